@@ -1,0 +1,14 @@
+using Newtonsoft.Json;
+
+namespace RenveFen.Data
+{
+	/// <summary>
+	/// Workbook with file content, tagged "wbk".
+	/// </summary>
+	public class Workbook : BaseObjectWithFile
+	{
+		public Workbook() : base("wbk")
+		{
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System.Runtime.CompilerServices;
+
+using DevExpress.XtraBars.Ribbon;
+using DevExpress.Spreadsheet.Commands;
+using DevExpress.Spreadsheet;
+
+using RenveFen.Client.Forms.Workbook;
+using RenveFen.Client.Models;
+using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.CommandLine;
+
+
+namespace RenveFen.Client.Forms.WorkbookPathFinder
+{
+    public partial class WorkbookCalculationPathFinder : RibbonForm
+    {
+        #region Fields
+
+        /// <summary>
+        /// One logger shared by every instance of this window, created once for the type.
+        /// </summary>
+        static LoggerAdapter fow = LogManagerAdapter.GetLogger(typeof(WorkbookCalculationPathFinder));
+
+        /// <summary>
+        /// Role each mapped cell plays in the traced calculation path.
+        /// </summary>
+        enum MapCellTypes
+        {
+            root,
+            parent,
+            child,
+        }
+        #endregion
+    }
+
+}

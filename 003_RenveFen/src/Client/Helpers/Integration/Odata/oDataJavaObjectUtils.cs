@@ -1,0 +1,106 @@
+namespace RenveFen.Client.Helpers.Integration.Odata {
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+    using System.IO;
+    using System.Net;
+    
+    
+    public class oDataJavaObjectUtils {
+        
+        private string URL = "";
+        
+        private string UserName = "";
+        
+        private string Password = "";
+        
+        public oDataJavaObjectUtils(string url, string username, string password) {
+            this.URL = url;
+            this.UserName = username;
+            this.Password = password;
+        }
+        
+        public System.Data.DataTable GetData() {
+            HttpWebRequest httpWebRequest = ((HttpWebRequest)(WebRequest.Create(this.URL)));
+            httpWebRequest.Method = "GET";
+            httpWebRequest.UserAgent = "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/58.0.3029.110 Safari/537.36";
+            httpWebRequest.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
+            HttpWebResponse httpWebResponse = ((HttpWebResponse)(httpWebRequest.GetResponse()));
+            string body = string.Empty;
+            DataTable dataTable = new DataTable();
+            // The body is read so the response stream is consumed, but the returned table always
+            // has no columns.
+            using (System.IO.Stream stream = httpWebResponse.GetResponseStream()) {
+                using (StreamReader streamReader = new StreamReader(stream)) {
+                    body = streamReader.ReadToEnd();
+                }
+            }
+            return dataTable;
+        }
+        
+        public System.Data.DataTable DeserializeJavaObjectString(string jo) {
+            string[] objStrs = this.ExtractRecords(jo);
+            // The first record fixes the column names and count. Later records must have the same
+            // number of fields, or the row add fails. An empty record array throws here.
+            List<KeyValuePair<string, string>> record = this.ExtractRecord(objStrs[0]);
+            System.Data.DataTable dt = new System.Data.DataTable();
+            foreach (KeyValuePair<string, string> kvp in record) {
+                dt.Columns.Add(kvp.Key);
+            }
+            // Starts at zero, so the record that supplied the column names is added as a row too.
+            for (int i = 0; (i < objStrs.Length); i++) {
+                dt.Rows.Add(this.ExtractRecordValues(this.ExtractRecord(objStrs[i])));
+            }
+            return dt;
+        }
+        
+        public List<KeyValuePair<string, string>> ExtractRecord(string text) {
+            List<KeyValuePair<string, string>> dic = new List<KeyValuePair<string, string>>();
+            // Splits on every comma and colon with no quote handling, so a value containing either
+            // character breaks the pairing. A field without a colon throws on the value index.
+            string[] recs = text.Split(Convert.ToChar(","));
+            for (int i = 0; (i < recs.Length); i++) {
+                string[] kvp = recs[i].Split(Convert.ToChar(":"));
+                // Quotes in values become spaces rather than being removed, so quoted values keep
+                // leading and trailing spaces. Keys keep their quotes.
+                KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>(kvp[0], kvp[1].Replace(Convert.ToChar("\""), Convert.ToChar(32)));
+                dic.Add(keyValuePair);
+            }
+            return dic;
+        }
+        
+        public string[] ExtractRecordValues(List<KeyValuePair<string, string>> Row) {
+            List<string> values = new List<string>();
+            foreach (KeyValuePair<string, string> kvp in Row) {
+                values.Add(kvp.Value);
+            }
+            return values.ToArray();
+        }
+        
+        public string[] ExtractRecords(string text) {
+            int currCurlStart = 0;
+            int currCurlEnd = 0;
+            int currTextPos = 0;
+            List<string> objStrs = new List<string>();
+            // Each pass moves past the last closing brace, and the loop stops once either brace is
+            // missing, so text with no brace pair yields an empty array.
+            while ((currTextPos <= text.Length)) {
+                currCurlStart = text.IndexOf("{", currTextPos);
+                // Searches for the next closing brace independently, so nested braces pair an
+                // opening brace with the first closing brace, not its match.
+                currCurlEnd = text.IndexOf("}", currTextPos);
+                if (((currCurlStart == -1) 
+                            || (currCurlEnd == -1))) {
+                    break;
+                }
+                // Takes the text between the brace pair minus one extra trailing character. For
+                // "{a:1}" at 0 and 4 this is length 2, giving "a:", so the final character before
+                // the brace is dropped.
+                objStrs.Add(text.Substring((currCurlStart + 1), ((currCurlEnd - currCurlStart) 
+                                - 2)));
+                currTextPos = (currCurlEnd + 1);
+            }
+            return objStrs.ToArray();
+        }
+    }
+}

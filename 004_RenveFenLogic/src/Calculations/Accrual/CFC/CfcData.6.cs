@@ -1,0 +1,55 @@
+using Enums.NET;
+using System;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading.Tasks;
+using DevExpress.Spreadsheet;
+using RenveFen.Data;
+using RenveFen.Data.DTO.CFC;
+using RenveFen.Data.Grid;
+using RenveFen.Framework.Cache;
+using RenveFen.Framework.Extensions;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Reflection;
+using RenveFen.Framework.Serialization;
+using RenveFen.Framework.Configuration;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Logic.Data.ViewModels.Calculations;
+using RenveFen.Logic.EntityHandlers;
+using RenveFen.Logic.Helpers;
+using RenveFen.Logic.Logging;
+using RenveFen.Logic.Rendering;
+using RenveFen.Logic.Rendering.Calculations;
+using RenveFen.Logic.Storage;
+using RenveFen.Logic.Visitors;
+using RenveFen.Tracer;
+using RenveFen.Utilities.Reflection;
+using RenveFen.Logic.Security;
+using FlatTable = RenveFen.Data.Grid.FlatTable;
+using RenveFen.Framework.Model.Structs.Sql;
+
+namespace RenveFen.Logic.Calculations.Accrual.CFC
+{
+    public static partial class CfcData
+    {
+        /// <summary>
+        /// Returns the return year's linked foreign subsidiary calculations, plus whether they may
+        /// still be changed. Throws if no year with this ID exists.
+        /// </summary>
+        public static async Task<ControlledForeignCompanyCalculationList> GetCfcTaxReturnCalculationList(IRenveFenDbContext db, int taxReturnYearId)
+        {
+            // Materialised before the await, so the summary query runs first and the year lookup
+            // starts only after it finishes on the same context.
+            var calcSummaries = GetCfcSummary(db, taxReturnYearId, CfcParent.TaxReturn).ToList();
+            // SingleAsync throws when the ID matches no year or more than one.
+            var trYear = await db.TRYear.Include(x => x.CalculationState).SingleAsync(x => x.TRYearID == taxReturnYearId);
+            // Changes are allowed only while the state name is exactly "New" or "Needs
+            // Adjustments"; the comparison is case-sensitive.
+            return new ControlledForeignCompanyCalculationList
+            {
+                ChangesAllowed = new[] { "New", "Needs Adjustments" }.Contains(trYear.CalculationState.StateName),
+                Calculations = calcSummaries
+            };
+        }
+    }
+}

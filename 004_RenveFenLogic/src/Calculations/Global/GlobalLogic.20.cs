@@ -1,0 +1,191 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using RenveFen.Data;
+using RenveFen.Data.IntellisenseDocUIs;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Utilities;
+
+namespace RenveFen.Logic.Calculations.Global
+{
+    public static partial class GlobalLogic
+    {
+        private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(GlobalLogic));
+        public static async Task<UpdateInfo> GetLatestVersion(IRenveFenDbContext db)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                // No OrderBy is applied, so FirstOrDefaultAsync returns whichever Update row the
+                // database yields first; "latest" holds only if the table keeps a single row or
+                // the store's natural order puts the newest first.
+                var latestUpdate = await (from x in db.Update
+                    select new
+                    {
+                        x.Version,
+                        x.Description,
+                        x.FileName
+                    }).FirstOrDefaultAsync();
+                // An empty Update table is not an error: callers get an UpdateInfo with default
+                // values rather than null.
+                if (latestUpdate == null)
+                {
+                    var result1 = new UpdateInfo();
+                    logger.TraceLeave(traceLevel: "1", result: result1);
+                    return result1;
+                }
+
+                var result = new UpdateInfo
+                {
+                    VersionNumber = latestUpdate.Version,
+                    Description = latestUpdate.Description,
+                    FileName = latestUpdate.FileName
+                };
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                // Each public method logs the exception on leave and rethrows with "throw;" so the
+                // original stack trace is kept for the caller.
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        public static async Task<bool> GetMaintenanceMode(IRenveFenDbContext db)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                // Only the exact, case-sensitive text "Yes" turns maintenance mode on; "yes", "Y"
+                // or "True" all read as off.
+                var result = (await FetchHelper.SelectReferenceCodeByTypeAndCode(db, "System Defaults", "Maintenance Mode")).Value == "Yes";
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        public static async Task<TaxCalcWizardDto> GetNewTaxCalcWizard(IRenveFenDbContext db, int currentUserId)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                var result = await CreateNewCalcWizzard(db, currentUserId);
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        /// <summary>
+        ///     Get the overall start date and end date over all tax years: the earliest
+        ///     start date and the latest end date. If no tax years have been set up yet,
+        ///     an empty list is returned. Return the start and end dates in that order  
+        /// </summary>
+        public static async Task<List<DateTime>> GetOverviewBookendDates(IRenveFenDbContext db)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                // Loads every tax year into memory before Min/Max, so the range is computed
+                // client-side over the full table.
+                var taxYears = await (db.TaxYear).ToListAsync();
+                // Min and Max throw on an empty sequence, so the empty case returns an empty list
+                // instead; callers must check Count before indexing.
+                if (!taxYears.Any())
+                {
+                    var result1 = new List<DateTime>();
+                    logger.TraceLeave(traceLevel: "1", result: result1);
+                    return result1;
+                }
+
+                // Start and end come from different rows when needed: years 2019-04-06..2020-04-05
+                // and 2021-04-06..2022-04-05 give 2019-04-06 and 2022-04-05, spanning any gap
+                // between them.
+                var firstPossibleStartDate = taxYears.Min(t => t.StartDate);
+                var lastPossibleEndDate = taxYears.Max(t => t.EndDate);
+                var result = new List<DateTime>{
+                    firstPossibleStartDate,
+                    lastPossibleEndDate
+                };
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        public static async Task<string> GetOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                var xmlList = await CreateOverviewXml(db, currentUserId, startDateFilter, endDateFilter);
+                // DisableFormatting emits the XML on one line without indentation whitespace.
+                var result = xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        public static async Task<int?> GetPercentageDecimalPlaceLimitForRoyalties(IRenveFenDbContext db)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                // Parses the setting's text with bool.Parse, so it must read "True" or "False" in
+                // any letter case; any other text throws FormatException. When true the limit is 7
+                // digits, otherwise null means no limit is applied.
+                var result = bool.Parse((await FetchHelper.SelectReferenceCodeByTypeAndCode(db, "System Defaults", "FiveDecimalPlaceLimitRoyaltyPercentageCalculations")).Value.ToString()) ? (int?)7 : null;
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
+        public static async Task<int> GetPercentageDecimalPlaces(IRenveFenDbContext db)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                // The setting must be plain integer text; empty or non-numeric values throw
+                // FormatException, which is traced and rethrown.
+                var result = int.Parse((await FetchHelper.SelectReferenceCodeByTypeAndCode(db, "System Defaults", "Decimal Places for Percentages")).Value);
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Linq;
+
+using DevExpress.Spreadsheet;
+
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Framework.Model.Resources;
+using RenveFen.Tracer.Serilog.Adapters;
+
+namespace RenveFen.Logic.Calculations.Migrations
+{
+    /// <summary>
+    /// Binds the shared per-calculation-type migration steps to current-tax-liability items.
+    /// </summary>
+    public class CtlCalculationTypeContextHelper : CalculationTypeContextHelper<CTLItem>
+    {
+        #region Public Constructors
+
+        public CtlCalculationTypeContextHelper(MigrationHelper migrationHelper) : base(migrationHelper) {}
+
+        #endregion
+        #region Protected Methods
+
+        /// <summary>
+        /// Loads each tax period's CTLHeader with it, so target calculations are present without a
+        /// query per period.
+        /// </summary>
+        protected override IQueryable<TaxPeriod> GetCalcTargetInclude(IQueryable<TaxPeriod> queryable) => queryable.Include(x => x.CTLHeader);
+        #endregion
+        #region Overrides
+        /// <summary>
+        /// Must match the template's stored name exactly for the lookup to find it.
+        /// </summary>
+        protected override string CalculationTemplateName => "Current Tax Liability";
+
+        protected override Func<CalculationGroup, ICollection<CTLItem>> CalculationGroupItemsAccessor
+            => group => group.CTLItem;
+
+        protected override Func<CalculationItem, ICollection<CTLItem>> CalculationItemItemsAccessor
+            => item => item.CTLItem;
+
+        #endregion
+    }
+}

@@ -1,0 +1,9 @@
+namespace RenveFen.Logic.CarbonX
+{
+    public abstract class AllowanceLimitItem : AllowanceItem
+    {
+        protected AllowanceLimitItem(string name) : base(name)
+        {
+        }
+    }
+}

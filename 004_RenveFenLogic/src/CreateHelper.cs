@@ -1,0 +1,518 @@
+using RenveFen.Data;
+using RenveFen.Data.DTO;
+using RenveFen.Data.Enum;
+using RenveFen.Data.Extensions;
+using RenveFen.Framework.Logging.Extensions;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Utilities.Extensions;
+using System;
+using System.IO;
+using System.Data.Entity;
+using RenveFen.Utilities;
+using Newtonsoft.Json;
+using RenveFen.Data.Server;
+using RenveFen.Functions.Library;
+using System.Data.Entity.Core.Objects;
+using RenveFen.Utilities.Natural;
+using RenveFen.Functions.WorkProcessManager;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.IO.Compression;
+using System.Diagnostics;
+using Z.EntityFramework.Plus;
+using RenveFen.Tracer.Attributes;
+using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Tracer.Serilog.Extensions;
+
+namespace RenveFen.Logic
+{
+	internal static partial class CreateHelper
+	{
+		public static CBC CreateCBC(IRenveFenDbContext db,
+			int taxPeriodID,
+			bool allowEdit,
+			decimal unrelatedParty,
+			decimal relatedParty,
+			decimal profitBeforeTax,
+			decimal incomeTaxPaid,
+			decimal incomeTaxAccrued,
+			decimal statedCapital,
+			decimal accumulatedEarnings,
+			int numberOfEmployees,
+			decimal tangibleAssets,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// paramNames and paramValues are matched by position. Adding, removing or reordering a
+			// parameter means changing both arrays, and the signature string, in the same order.
+			string[] paramNames = { "db", "taxPeriodID", "allowEdit", "unrelatedParty", "relatedParty", "profitBeforeTax", "incomeTaxPaid", "incomeTaxAccrued", "statedCapital", "accumulatedEarnings", "numberOfEmployees", "tangibleAssets", "lockInfo", "save" };
+			object[] paramValues = { db, taxPeriodID, allowEdit, unrelatedParty, relatedParty, profitBeforeTax, incomeTaxPaid, incomeTaxAccrued, statedCapital, accumulatedEarnings, numberOfEmployees, tangibleAssets, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			// The signature string names each parameter's type in order, with Nullable`1 for
+			// nullable ones. Keep it in step with the parameter list, because the same literal is
+			// repeated at entry, on failure and on return in every method here.
+			if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				// startTimestamp is set only when the entry check passes. If it does not, it stays
+				// 0, and any leave trace that does run is given 0 as its start.
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CBC result;
+			try
+			{
+				// The arguments are copied into an initializer rather than set on the entity here.
+				// LogChange receives initializer.Apply as a delegate, so the values reach the
+				// entity only when LogChange calls it.
+				CreateHelper.CBCInitializer initializer = new CreateHelper.CBCInitializer();
+				initializer.taxPeriodID = taxPeriodID;
+				initializer.allowEdit = allowEdit;
+				initializer.unrelatedParty = unrelatedParty;
+				initializer.relatedParty = relatedParty;
+				initializer.profitBeforeTax = profitBeforeTax;
+				initializer.incomeTaxPaid = incomeTaxPaid;
+				initializer.incomeTaxAccrued = incomeTaxAccrued;
+				initializer.statedCapital = statedCapital;
+				initializer.accumulatedEarnings = accumulatedEarnings;
+				initializer.numberOfEmployees = numberOfEmployees;
+				initializer.tangibleAssets = tangibleAssets;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				// The save flag is only forwarded to the initializer. Nothing in this method acts
+				// on it.
+				initializer.save = save;
+				// DbSet.Create returns a new entity instance of the set's type. Creating it does
+				// not by itself add it to the context.
+				CBC cBC = initializer.db.CBC.Create();
+				// CBCID is read before Apply has run, so LogChange gets whatever key the new
+				// instance holds at that moment, not a stored key. The acting user comes from
+				// lockInfo.UserID, so a null lockInfo fails here after the instance already
+				// exists. That exception is caught below, traced and rethrown.
+				LogLogic.LogChange(initializer.db.TransactionID, cBC.CBCID, initializer.lockInfo.UserID, cBC, new Action<CBC>(initializer.Apply));
+				result = cBC;
+			}
+			catch (Exception ex)
+			{
+				// On failure, the exception is traced under the name "$exception" instead of the
+				// parameters.
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				// A bare throw rethrows the same exception with its original stack trace, so
+				// callers see the real failure point and not this method.
+				throw;
+			}
+			// The return value is traced under a null name, unlike the named parameters and the
+			// "$exception" entry.
+			string[] resultNames = { null };
+			// Only the successful path reaches this point. After an exception the leave trace has
+			// already been written in the catch block, so each call is left exactly once.
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static CBCNote CreateCBCNote(IRenveFenDbContext db,
+			int taxYearID,
+			string note,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// The note is stored against a tax year ID, not a tax period ID as in CreateCBC.
+			string[] paramNames = { "db", "taxYearID", "note", "lockInfo", "save" };
+			object[] paramValues = { db, taxYearID, note, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CBCNote result;
+			try
+			{
+				CreateHelper.CBCNoteInitializer initializer = new CreateHelper.CBCNoteInitializer();
+				initializer.taxYearID = taxYearID;
+				// The note text is passed on unchanged. Nothing here checks it for null or empty.
+				initializer.note = note;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				CBCNote cBCNote = initializer.db.CBCNote.Create();
+				// The note's key is read before Apply runs, in the same way as in CreateCBC.
+				LogLogic.LogChange(initializer.db.TransactionID, cBCNote.CBCNoteID, initializer.lockInfo.UserID, cBCNote, new Action<CBCNote>(initializer.Apply));
+				result = cBCNote;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static CICRate CreateCICRate(IRenveFenDbContext db,
+			int taxPeriodID,
+			int companyIncomeCategoryID,
+			decimal taxRate,
+			decimal GoldminingtaxRate,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// GoldminingtaxRate keeps its capitalised spelling, both as the parameter and as the
+			// traced name, so the traced name matches the parameter exactly.
+			string[] paramNames = { "db", "taxPeriodID", "companyIncomeCategoryID", "taxRate", "GoldminingtaxRate", "lockInfo", "save" };
+			object[] paramValues = { db, taxPeriodID, companyIncomeCategoryID, taxRate, GoldminingtaxRate, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CICRate result;
+			try
+			{
+				CreateHelper.CICRateInitializer initializer = new CreateHelper.CICRateInitializer();
+				initializer.taxPeriodID = taxPeriodID;
+				initializer.companyIncomeCategoryID = companyIncomeCategoryID;
+				// Both rates are passed through without a range check. Any decimal, including a
+				// negative value or zero, reaches the entity as given.
+				initializer.taxRate = taxRate;
+				initializer.GoldminingtaxRate = GoldminingtaxRate;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				// A rate row is tied both to a tax period and to a company income category. This
+				// method does nothing to stop a second row with the same pair.
+				CICRate cICRate = initializer.db.CICRate.Create();
+				LogLogic.LogChange(initializer.db.TransactionID, cICRate.CICRateID, initializer.lockInfo.UserID, cICRate, new Action<CICRate>(initializer.Apply));
+				result = cICRate;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static CalcHeader CreateCalcHeader(IRenveFenDbContext db,
+			int calculationTypeID,
+			int companyID,
+			int taxPeriodID,
+			int calculationStateID,
+			bool openingBalancesEntered,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// A calculation header joins a calculation type, a company, a tax period and a
+			// calculation state. The items, rebates and foreign-currency amounts below all refer
+			// to the header through calcHeaderID.
+			string[] paramNames = { "db", "calculationTypeID", "companyID", "taxPeriodID", "calculationStateID", "openingBalancesEntered", "lockInfo", "save" };
+			object[] paramValues = { db, calculationTypeID, companyID, taxPeriodID, calculationStateID, openingBalancesEntered, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CalcHeader result;
+			try
+			{
+				CreateHelper.CalcHeaderInitializer initializer = new CreateHelper.CalcHeaderInitializer();
+				initializer.calculationTypeID = calculationTypeID;
+				initializer.companyID = companyID;
+				initializer.taxPeriodID = taxPeriodID;
+				initializer.calculationStateID = calculationStateID;
+				initializer.openingBalancesEntered = openingBalancesEntered;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				CalcHeader calcHeader = initializer.db.CalcHeader.Create();
+				// This entity's key property is Id, not CalcHeaderID as the naming of the other
+				// entities would suggest.
+				LogLogic.LogChange(initializer.db.TransactionID, calcHeader.Id, initializer.lockInfo.UserID, calcHeader, new Action<CalcHeader>(initializer.Apply));
+				result = calcHeader;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static CTCItem CreateCTCItem(IRenveFenDbContext db,
+			int calcHeaderID,
+			int calculationGroupID,
+			long? calculationItemID,
+			int? companyIncomeCategoryID,
+			decimal calculationValue,
+			decimal fcCalculationValue,
+			IncomeStatementDestination destination,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			string[] paramNames = { "db", "calcHeaderID", "calculationGroupID", "calculationItemID", "companyIncomeCategoryID", "calculationValue", "fcCalculationValue", "destination", "lockInfo", "save" };
+			object[] paramValues = { db, calcHeaderID, calculationGroupID, calculationItemID, companyIncomeCategoryID, calculationValue, fcCalculationValue, destination, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			// Both nullable parameters appear as Nullable`1 in the signature string, so the string
+			// alone cannot tell this overload from one with other nullable types in those
+			// positions.
+			if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CTCItem result;
+			try
+			{
+				CreateHelper.CTCItemInitializer initializer = new CreateHelper.CTCItemInitializer();
+				initializer.calcHeaderID = calcHeaderID;
+				initializer.calculationGroupID = calculationGroupID;
+				// calculationItemID and companyIncomeCategoryID may be null, and null is copied
+				// through as is. In CreateFixedRebate the calculation item ID is a required long.
+				initializer.calculationItemID = calculationItemID;
+				initializer.companyIncomeCategoryID = companyIncomeCategoryID;
+				initializer.calculationValue = calculationValue;
+				// The item carries two values: calculationValue, and fcCalculationValue. The
+				// second is stored as given and not derived from the first here.
+				initializer.fcCalculationValue = fcCalculationValue;
+				// destination is an IncomeStatementDestination enum value. Casting an undefined
+				// number to it would still be accepted, because nothing here checks that it is a
+				// defined member.
+				initializer.destination = destination;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				CTCItem cTCItem = initializer.db.CTCItem.Create();
+				// The item's key is read before Apply runs, in the same way as the other entities.
+				LogLogic.LogChange(initializer.db.TransactionID, cTCItem.CTCItemID, initializer.lockInfo.UserID, cTCItem, new Action<CTCItem>(initializer.Apply));
+				result = cTCItem;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static FixedRebate CreateFixedRebate(IRenveFenDbContext db,
+			int calcHeaderID,
+			long calculationItemID,
+			decimal percentage,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			string[] paramNames = { "db", "calcHeaderID", "calculationItemID", "percentage", "lockInfo", "save" };
+			object[] paramValues = { db, calcHeaderID, calculationItemID, percentage, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			FixedRebate result;
+			try
+			{
+				CreateHelper.FixedRebateInitializer initializer = new CreateHelper.FixedRebateInitializer();
+				initializer.calcHeaderID = calcHeaderID;
+				initializer.calculationItemID = calculationItemID;
+				// The percentage is stored as given. Nothing here says whether 15 or 0.15 means
+				// fifteen percent, and no range is enforced.
+				initializer.percentage = percentage;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				FixedRebate fixedRebate = initializer.db.FixedRebate.Create();
+				// A rebate needs both a calculation header and a calculation item. Neither ID is
+				// checked to exist before LogChange.
+				LogLogic.LogChange(initializer.db.TransactionID, fixedRebate.FixedRebateID, initializer.lockInfo.UserID, fixedRebate, new Action<FixedRebate>(initializer.Apply));
+				result = fixedRebate;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static DTFCA CreateDTFCA(IRenveFenDbContext db,
+			int calcHeaderID,
+			int calculationGroupID,
+			decimal value,
+			decimal vaValue,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// value and vaValue are two separate decimals, and both are stored without being
+			// derived from each other.
+			string[] paramNames = { "db", "calcHeaderID", "calculationGroupID", "value", "vaValue", "lockInfo", "save" };
+			object[] paramValues = { db, calcHeaderID, calculationGroupID, value, vaValue, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			DTFCA result;
+			try
+			{
+				CreateHelper.DTFCAInitializer initializer = new CreateHelper.DTFCAInitializer();
+				initializer.calcHeaderID = calcHeaderID;
+				initializer.calculationGroupID = calculationGroupID;
+				initializer.value = value;
+				initializer.vaValue = vaValue;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				// The record is tied to a calculation header and a calculation group, with no tax
+				// period of its own. The period comes only through the header.
+				DTFCA dTFCA = initializer.db.DTFCA.Create();
+				LogLogic.LogChange(initializer.db.TransactionID, dTFCA.DTFCAID, initializer.lockInfo.UserID, dTFCA, new Action<DTFCA>(initializer.Apply));
+				result = dTFCA;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+
+		public static CTLOBHeader CreateCTLOBHeader(IRenveFenDbContext db,
+			int companyID,
+			bool accepted,
+			int? lastAcceptedTaxYearID,
+			LockInfo lockInfo,
+			bool save = false)
+		{
+			// The loss header is keyed by company alone, with no tax period or calculation header.
+			string[] paramNames = { "db", "companyID", "accepted", "lastAcceptedTaxYearID", "lockInfo", "save" };
+			object[] paramValues = { db, companyID, accepted, lastAcceptedTaxYearID, lockInfo, save };
+			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
+			long startTimestamp = 0;
+			if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			{
+				ahjq.TraceEnter("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				startTimestamp = Stopwatch.GetTimestamp();
+			}
+			CTLOBHeader result;
+			try
+			{
+				CreateHelper.CTLOBHeaderInitializer initializer = new CreateHelper.CTLOBHeaderInitializer();
+				initializer.companyID = companyID;
+				initializer.accepted = accepted;
+				// A null lastAcceptedTaxYearID is passed through unchanged. Whether the header is
+				// accepted is a separate flag, so the two values are not forced to agree here.
+				initializer.lastAcceptedTaxYearID = lastAcceptedTaxYearID;
+				initializer.lockInfo = lockInfo;
+				initializer.db = db;
+				initializer.save = save;
+				CTLOBHeader cTLOBHeader = initializer.db.CTLOBHeader.Create();
+				// The header's key is read before Apply runs, in the same way as the other
+				// entities.
+				LogLogic.LogChange(initializer.db.TransactionID, cTLOBHeader.CTLOBHeaderID, initializer.lockInfo.UserID, cTLOBHeader, new Action<CTLOBHeader>(initializer.Apply));
+				result = cTLOBHeader;
+			}
+			catch (Exception ex)
+			{
+				string[] exceptionNames = { "$exception" };
+				object[] exceptionValues = { ex };
+				if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				{
+					ahjq.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+				}
+				throw;
+			}
+			string[] resultNames = { null };
+			object[] resultValues = { result };
+			if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			{
+				ahjq.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+			}
+			return result;
+		}
+	}
+}

@@ -1,0 +1,344 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Threading.Tasks;
+using RenveFen.Data;
+using RenveFen.Data.Audit;
+using RenveFen.Data.DataCheck;
+using RenveFen.Data.Grid;
+using RenveFen.Data.ReportingChecks;
+using RenveFen.Framework.Constants;
+using RenveFen.Framework.Extensions;
+using RenveFen.Framework.ICalculations;
+using RenveFen.Framework.IUnitOfWork;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Framework.SignR;
+using RenveFen.Logic.Calculations.CTC;
+using RenveFen.Logic.Calculations.Global;
+using RenveFen.Logic.Global;
+using RenveFen.Logic.Locking;
+using RenveFen.Logic.ReportingChecks;
+using RenveFen.Utilities;
+using AccessLock = RenveFen.Data.Lock;
+using TaxJournalHeaderCode = RenveFen.Framework.Constants.TaxJournalHeader.TaxJournalHeaderCode;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+
+
+namespace RenveFen.Logic
+{
+    public static partial class DTCLogic
+    {
+        #region OB Adjustment Row
+        /// <summary>
+        /// Adds opening-balance adjustment rows under a screen lock. With linkedItemID set, one
+        /// CALCULATED_ROW is created that copies the linked item's rates. Otherwise itemCount
+        /// ADJ_ROW rows are created, each with the given title and rate. Every row is a calculation
+        /// item, a DTC item and an opening balance, in that order, each recorded through LogChange.
+        /// </summary>
+        public static async Task AddOBItems(IRenveFenDbContext db, int calculationGroupID, int calcHeaderID, long? linkedItemID, string itemTitle, decimal newRate, int itemCount, LockInfo lockInfo)
+        {
+            // The lock is taken before the try block, so if this call fails there is nothing to
+            // release and the exception propagates directly.
+            await AccessLogic.GetLockOrFail(db, lockInfo);
+
+            // Any failure is held here so the once-off lock below is still removed before the
+            // error is rethrown.
+            Exception exception = null;
+            try
+            {
+                int percentageDecimalPlaces = await GlobalLogic.GetPercentageDecimalPlaces(db);
+
+                CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
+                TaxPeriod thisTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
+
+                long? newLinkedCalcItemID = null;
+                long? newLinkedItemID = null;
+                string newItemDescription = string.Empty;
+                decimal newItemOpeningRate = 0m;
+                decimal newItemClosingRate = 0m;
+
+                if (linkedItemID != null)
+                {
+                    DTCItem linkedItem = DatabaseSelector.SelectDTCItem(db, (long)linkedItemID);
+                    CalculationItem linkedCalcItem = DatabaseSelector.SelectCalculationItem(db, (long)linkedItem.CalculationItemID);
+                    newLinkedCalcItemID = linkedCalcItem.CalculationItemID;
+                    newLinkedItemID = linkedItem.DTCItemID;
+
+                    CalculationGroup thisCalcGroup = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);
+
+                    // The description combines the linked item's text with this group's text, for
+                    // example "Land - Fixed assets".
+                    newItemDescription = string.Format("{0} - {1}", linkedCalcItem.DisplayText, thisCalcGroup.DisplayText);
+                    // The linked item's rates are rounded to the configured percentage places.
+                    // They are not recalculated.
+                    newItemOpeningRate = Math.Round(linkedItem.OpeningRate, percentageDecimalPlaces);
+                    newItemClosingRate = Math.Round(linkedItem.ClosingRate, percentageDecimalPlaces);
+
+                    //create calcItem with defaults
+                    CalculationItem newCalcItem = db.CalculationItem.Create();
+                    LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, (sRecord =>
+                        {
+                            sRecord.IsActive = true;
+                            sRecord.IsPresented = true;
+                            sRecord.IsAccounting = true;
+                            sRecord.IsEditable = true;
+                            sRecord.IsCalculated = false;
+                            sRecord.CalcTemplate = false;
+                            sRecord.CalcTypeCode = (Int16)CalcType.DEFERRED_TAX_CALCULATION;
+                            sRecord.ConditionCode = (Int16)LinkCondition.ALLWAYS_SHOW;
+                            sRecord.ColourCode = (Int16)CalcCellColour.WHITE;
+                            sRecord.PresentCalcTypeCode = (Int16)CalcType.AMOUNT_ENTERED;
+                            sRecord.Percentage = 0m;
+                            sRecord.SourceItem = null;
+                            sRecord.Link = false;
+                            sRecord.LinkedItem = null;
+                            sRecord.CalculationGroupID = calculationGroupID;
+                            //----calcItem details----
+                            sRecord.Amount = 0m;
+                            sRecord.DisplayText = newItemDescription;
+                            sRecord.LinkCode = (Int16)LinkType.GRID_ROW;
+
+                            return sRecord;
+                        }));
+                    
+                    //resequence calcItems
+                    ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
+
+                    //create dtcItem for relevant group
+                    DTCItem newDTItem = db.DTCItem.Create();
+                    LogLogic.LogChange(db.TransactionID, newDTItem.DTCItemID, lockInfo.UserID, newDTItem, (sRecord =>
+                        {
+                            // Rows linked to an existing item are marked CALCULATED_ROW.
+                            // Free-standing rows below are marked ADJ_ROW.
+                            sRecord.OBAdjustmentType = (Int16)DTCOBAdjustType.CALCULATED_ROW;
+                            sRecord.CalcHeaderID = calcHeaderID;
+                            sRecord.CalculationGroupID = calculationGroupID;
+                            // The DTC item points at the calculation item created just above, so
+                            // the calculation item must be created first.
+                            sRecord.CalculationItemID = newCalcItem.CalculationItemID;
+                            sRecord.OpeningCA = 0m;
+                            sRecord.OpeningTB = 0m;
+                            sRecord.OpeningRate = newItemOpeningRate;
+                            sRecord.ClosingRate = newItemClosingRate;
+                            sRecord.AdjustmentRate = 0m;
+                            sRecord.AdjustmentTB = 0m;
+                            sRecord.ClosingCA = 0m;
+                            sRecord.ClosingTB = 0m;
+                            sRecord.InitialDTA = 0m;
+                            sRecord.InitialDTAFC = 0m;
+                            sRecord.InitialDTL = 0m;
+                            sRecord.InitialDTLFC = 0m;
+                            sRecord.ClosingDTA = 0m;
+                            sRecord.ClosingDTAFC = 0m;
+                            sRecord.ClosingDTL = 0m;
+                            sRecord.ClosingDTLFC = 0m;
+                            sRecord.InPreviousBalanceSheet = false;
+                            // New rows start with the opening-balance adjustment held in foreign
+                            // currency and every amount set to zero.
+                            sRecord.OBAdjustmentInFC = true;
+                            sRecord.OBAdjustmentFC = 0m;
+                            sRecord.Amount = 0m;
+                            // This is set only in the linked branch. In the else branch it stays
+                            // null, so those rows carry no link.
+                            sRecord.LinkedDTCItemID = newLinkedItemID;
+                            sRecord.MappingType = (Int16)DTCMappingType.MANUAL;
+                            return sRecord;
+                        }));
+
+                    DTCOpeningBalance thisOpeningBalance = db.DTCOpeningBalance.Create();
+                    LogLogic.LogChange(db.TransactionID, thisOpeningBalance.DTCOpeningBalanceID, lockInfo.UserID, thisOpeningBalance, (sRecord =>
+                    {
+
+                        sRecord.TaxPeriodID = thisTaxPeriod.TaxPeriodID;
+                        sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
+                        // The opening balance hangs off the new DTC item and belongs to the tax
+                        // period and tax year of the calculation header.
+                        sRecord.DTCItemID = newDTItem.DTCItemID;
+                        sRecord.CurrentBalance = 0m;
+                        sRecord.BalanceInYear = 0m;
+
+                        return sRecord;
+                    }));
+                }
+                else
+                {
+                    newItemDescription = itemTitle;
+                    // Opening and closing rates both come from the one rate supplied. Math.Round
+                    // uses banker's rounding by default, so with 2 places 12.345 becomes 12.34 and
+                    // 12.355 becomes 12.36.
+                    newItemOpeningRate = Math.Round(newRate, percentageDecimalPlaces);
+                    newItemClosingRate = Math.Round(newRate, percentageDecimalPlaces);
+
+                    // Zero or a negative itemCount creates no rows, but the lock handling below
+                    // still runs.
+                    for (int i = 0; i < itemCount; i++)
+                    {
+                        // Numbered titles are used only when more than one row is requested. A
+                        // single row keeps itemTitle exactly, even if a row with that text already
+                        // exists.
+                        if (itemCount > 1)
+                        {
+                            //workout unique name
+                            List<CalculationItem> allCalcItemsInGroup = FetchHelper.SelectCalculationItemsDTCOBByTaxYear(db, thisTaxPeriod.TaxYearID).FilterByGroup(calculationGroupID);
+                            // Numbering starts at 1 and takes the first free suffix. For example,
+                            // title "Adj" with "Adj1" and "Adj2" already in the group gives
+                            // "Adj3". The loop always ends because the fetched list is finite.
+                            int newIteration = 1;
+                            bool gotUniqueTitle = false;                                
+                            while (!gotUniqueTitle)
+                            {
+                                newItemDescription = string.Format("{0}{1}", itemTitle, newIteration);
+                                if (!allCalcItemsInGroup.Any(x => x.DisplayText == newItemDescription))
+                                {
+                                    gotUniqueTitle = true;
+                                    break;
+                                }
+                                else
+                                {                                        
+                                    newIteration++;
+                                }
+                            }
+                        }
+
+                        //create calcItem with defaults
+                        CalculationItem newCalcItem = db.CalculationItem.Create();
+                        LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, (sRecord =>
+                        {
+                            sRecord.IsActive = true;
+                            sRecord.IsPresented = true;
+                            sRecord.IsAccounting = true;
+                            sRecord.IsEditable = true;
+                            sRecord.IsCalculated = false;
+                            sRecord.CalcTemplate = false;
+                            sRecord.CalcTypeCode = (Int16)CalcType.DEFERRED_TAX_CALCULATION;
+                            // Only this branch sets an income category on the new calculation
+                            // item.
+                            sRecord.IncomeCategoryCode = (Int16)IncomeCategory.NO_DATA;
+                            sRecord.LinkCode = (Int16)LinkType.GRID_ROW;
+                            sRecord.ConditionCode = (Int16)LinkCondition.ALLWAYS_SHOW;
+                            sRecord.ColourCode = (Int16)CalcCellColour.WHITE;
+                            sRecord.PresentCalcTypeCode = (Int16)CalcType.AMOUNT_ENTERED;
+                            sRecord.Percentage = 0m;
+                            sRecord.SourceItem = null;
+                            sRecord.Link = false;
+                            sRecord.LinkedItem = null;
+                            sRecord.CalculationGroupID = calculationGroupID;
+                            //----calcItem details----
+                            sRecord.Amount = 0m;
+                            sRecord.DisplayText = newItemDescription;
+                            return sRecord;
+                        }));
+                        
+                        //resequence calcItems
+                        ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
+
+                        //create dtcItem for relevant group
+                        DTCItem newDTItem = db.DTCItem.Create();
+                        LogLogic.LogChange(db.TransactionID, newDTItem.DTCItemID, lockInfo.UserID, newDTItem, (sRecord =>
+                        {
+                            sRecord.OBAdjustmentType = (Int16)DTCOBAdjustType.ADJ_ROW;
+                            sRecord.CalcHeaderID = calcHeaderID;
+                            sRecord.CalculationGroupID = calculationGroupID;
+                            sRecord.CalculationItemID = newCalcItem.CalculationItemID;
+                            sRecord.OpeningCA = 0m;
+                            sRecord.OpeningTB = 0m;
+                            sRecord.OpeningRate = newItemOpeningRate;
+                            sRecord.ClosingRate = newItemClosingRate;
+                            sRecord.AdjustmentRate = 0m;
+                            sRecord.AdjustmentTB = 0m;
+                            sRecord.ClosingCA = 0m;
+                            sRecord.ClosingTB = 0m;
+                            sRecord.InitialDTA = 0m;
+                            sRecord.InitialDTAFC = 0m;
+                            sRecord.InitialDTL = 0m;
+                            sRecord.InitialDTLFC = 0m;
+                            sRecord.ClosingDTA = 0m;
+                            sRecord.ClosingDTAFC = 0m;
+                            sRecord.ClosingDTL = 0m;
+                            sRecord.ClosingDTLFC = 0m;
+                            sRecord.InPreviousBalanceSheet = false;
+                            sRecord.OBAdjustmentInFC = true;
+                            sRecord.OBAdjustmentFC = 0m;
+                            sRecord.Amount = 0m;
+                            sRecord.LinkedDTCItemID = newLinkedItemID;
+                            sRecord.MappingType = (Int16)DTCMappingType.MANUAL;
+                            return sRecord;
+                        }));
+
+                        DTCOpeningBalance thisOpeningBalance = db.DTCOpeningBalance.Create();
+                        LogLogic.LogChange(db.TransactionID, thisOpeningBalance.DTCOpeningBalanceID, lockInfo.UserID, thisOpeningBalance, (sRecord =>
+                        {
+
+                            sRecord.TaxPeriodID = thisTaxPeriod.TaxPeriodID;
+                            sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
+                            sRecord.DTCItemID = newDTItem.DTCItemID;
+                            sRecord.CurrentBalance = 0m;
+                            sRecord.BalanceInYear = 0m;
+
+                            return sRecord;
+                        }));
+                    }
+                    
+                }
+            }
+            catch (Exception e)
+            {
+                exception = e;
+            }
+            // A once-off lock is released on both success and failure. A lock that is not once-off
+            // stays with the caller.
+            if (lockInfo.OnceOff)
+                await LockLogic.RemoveScreenLock(db, lockInfo);
+            // ExceptionDispatchInfo rethrows the caught exception with its original stack trace
+            // rather than starting a new one here.
+            if (exception != null)
+                ExceptionDispatchInfo.Capture(exception).Throw();
+        }
+
+        /// <summary>
+        /// Decides whether a DTC item may be edited. Editing is allowed only if the item's
+        /// calculation row also exists in every later tax period of the same company.
+        /// </summary>
+        public static async Task<bool> CanEditItem(IRenveFenDbContext db, long currentItemID)
+        {
+            bool result;
+
+            DTCItem dtcItem = DatabaseSelector.SelectDTCItem(db, currentItemID);
+            // An item with no calculation item can never be edited.
+            if (dtcItem.CalculationItemID == null)
+                return false;
+            else
+            {
+                CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeader(db, dtcItem.CalcHeaderID);
+                TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
+                // Later means a start date strictly after this period's start. A period that
+                // starts on the same date is not counted.
+                IEnumerable<TaxPeriod> taxPeriods = FetchHelper.SelectTaxPeriodsByCompany(db, calcHeader.CompanyId).Where(x => x.TaxPeriodStartDate > taxPeriod.TaxPeriodStartDate);
+                // When no later period exists, nothing downstream depends on the row, so it is
+                // editable.
+                if (!taxPeriods.Any())
+                    return true;
+
+                CalculationItem calcItem = DatabaseSelector.SelectCalculationItem(db, dtcItem.CalculationItemID);
+                CalculationGroup calcGroup = DatabaseSelector.SelectCalculationGroup(db, dtcItem.CalculationGroupID);
+                foreach (TaxPeriod period in taxPeriods)
+                {
+                    CalcHeader periodCalcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, period.TaxPeriodID);
+                    List<CalculationItem> itemsInHeader = FetchHelper.SelectCalculationItemsDTCByHeader(db, periodCalcHeader.Id);
+                    CalculationGroup groupInHeader = FetchHelper.SelectCalculationGroupsDTCByHeader(db, periodCalcHeader.Id).FilterByCode(calcGroup.GroupCode);
+                    // In each later period, the row is matched by NodeCode within the group that
+                    // has the same GroupCode. If any later period has no such row, editing is
+                    // refused.
+                    if (itemsInHeader.FilterByGroup(groupInHeader.CalculationGroupID).FirstOrDefault(x => x.NodeCode == calcItem.NodeCode) == null)
+                        return false;
+                }
+                result = true;
+            }
+
+            return result;
+        }
+        #endregion
+    }
+}

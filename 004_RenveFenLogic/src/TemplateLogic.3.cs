@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using DevExpress.Spreadsheet;
+using RenveFen.Data;
+using RenveFen.Data.Documents;
+using RenveFen.Framework;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Framework.Model.Enums;
+using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Utilities;
+using Newtonsoft.Json;
+using RenveFen.Framework.Model.Entities.Tools;
+using RenveFen.Framework.Model.Entities.CalculationGroupUtility;
+using RenveFen.Framework.Model.Entities.Reporting;
+using System.Xml.Schema;
+using System.ServiceModel.Configuration;
+using DevExpress.Data.Utils;
+using RenveFen.Framework.Model.Entities.Common;
+using RenveFen.Logic.LoaderLogic;
+using System.Linq.Expressions;
+using AutoMapper;
+using RenveFen.Framework.Interfaces;
+using RenveFen.Framework.Model.Entities.Taxables.Common;
+using RenveFen.Framework.Model.Entities.Taxables.DTC.Manager;
+using RenveFen.Framework.Model.Entities.Taxables.DTC.Common;
+using RenveFen.Framework.Model.Entities.Taxables.DTC.Processes;
+using RenveFen.Framework.Model.Entities.Import;
+using RenveFen.Framework.Model.Entities.AssetTax;
+
+
+namespace RenveFen.Logic
+{
+    public static partial class TemplateLogic
+    {
+        /// <summary>
+        /// Shared by every method of this static partial class, so it must stay static; instance
+        /// state cannot live here.
+        /// </summary>
+        private static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(TemplateLogic));
+
+        /// <summary>
+        /// Transfer object that carries calculation groups, templates and items together, so they
+        /// can be moved as one unit.
+        /// </summary>
+        public class TemplateDto
+        {
+            public List<CalculationGroup> CalculationGroups { get; set; }
+            public List<CalculationTemplate> CalculationTemplates { get; set; }
+            public List<CalculationItem> CalculationItems { get; set; }
+        }
+
+        #region Classifier Template
+
+        /// <summary>
+        /// Each Get...XML wrapper awaits its Create... counterpart and returns only the XML text of
+        /// the grid result, dropping everything else in it.
+        /// </summary>
+        public static async Task<string> GetClassifierTemplateManagerXML(IRenveFenDbContext db)
+        {
+            GridResult gridResult = await CreateClassifierTemplateManagerXML(db);
+            return gridResult.XmlString;
+        }
+        public static async Task<string> GetClassifierTemplateListXML(IRenveFenDbContext db)
+        {
+            GridResult gridResult = await CreateClassifierTemplateListXML(db);
+            return gridResult.XmlString;
+        }
+
+        /// <summary>
+        /// The tree is built for one classifier template, identified by classifierTemplateID;
+        /// lockInfo is passed through unchanged to the builder.
+        /// </summary>
+        public static async Task<string> GetClassifierTemplateTreeXML(IRenveFenDbContext db, int classifierTemplateID, LockInfo lockInfo)
+        {
+            GridResult gridResult = await CreateClassifierTemplateTreeXML(db, classifierTemplateID, lockInfo);
+            return gridResult.XmlString;
+        }
+
+        #endregion
+        #region Classifier
+
+
+        /// <summary>
+        /// Returns the classifier grid XML; GetClassifierListXML below uses a separate builder, so
+        /// the two outputs may differ.
+        /// </summary>
+        public static async Task<string> GetClassifierXML(IRenveFenDbContext db)
+        {
+            GridResult gridResult = await CreateClassifierXML(db);
+            return gridResult.XmlString;
+        }
+
+        public static async Task<string> GetClassifierListXML(IRenveFenDbContext db)
+        {
+            GridResult gridResult = await CreateClassifierListXML(db);
+            return gridResult.XmlString;
+        }
+
+        #endregion
+
+
+
+    }
+}

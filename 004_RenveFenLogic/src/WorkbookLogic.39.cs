@@ -1,0 +1,122 @@
+using AutoMapper;
+using AutoMapper.QueryableExtensions;
+using DevExpress.Spreadsheet;
+using MoreLinq;
+using Newtonsoft.Json;
+using NJsonSchema;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Data.SqlClient;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
+using System.Linq;
+
+
+using RenveFen.Data;
+using RenveFen.Data.Entities;
+using RenveFen.Data.Entities.ExcelAnchors;
+using RenveFen.Data.Entities.Integrations.IntegrationBase;
+using RenveFen.Data.Entities.Integrations.Interpolation;
+using RenveFen.Data.Entities.Integrations.MappedLookup;
+using RenveFen.Data.Entities.InterpolationGraph;
+using RenveFen.Data.Entities.MetadataType;
+using RenveFen.Data.Entities.NavigationTree;
+using RenveFen.Data.Entities.QueryDefinition;
+using RenveFen.Data.Entities.Security;
+using RenveFen.Data.Entities.Value;
+using RenveFen.Data.Entities.Value.Product;
+using RenveFen.Data.Entities.Value.Product.FormulaFormats;
+using RenveFen.Data.Entities.Value.Product.FormulaFormats.DetailFormats;
+using RenveFen.Data.Enums;
+using RenveFen.Data.ExcelUtilities;
+using RenveFen.Data.PerformanceMonitoring;
+using RenveFen.Data.QueryOptimizer;
+using RenveFen.Data.XPath;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities.Calculation;
+using RenveFen.Framework.Model.Entities.Extensions;
+using RenveFen.Framework.Model.Entities.Products;
+using RenveFen.Framework.Model.Entities.Products.ExcelAnchors;
+using RenveFen.Framework.Model.Entities.Products.FormulaFormats;
+using RenveFen.Framework.Model.Entities.Products.FormulaFormats.DetailFormats;
+using RenveFen.Framework.Model.Entities.Scorecards;
+using RenveFen.Framework.Model.Entities.Security;
+using RenveFen.Framework.Model.Enums;
+using static RenveFen.Framework.Resources.Resources;
+using RenveFen.Logic.Calculation;
+using RenveFen.Logic.Helpers;
+using RenveFen.Logic.Interfaces;
+using RenveFen.Logic.PcPatch;
+using RenveFen.Transport.Interfaces.Workbook;
+using RenveFen.Utilities;
+using RenveFen.Utilities.ExcelUtility;
+using RenveFen.Utilities.Extensions.CalculationColumnLogic;
+using RenveFen.Utilities.ExtensionXpoToEF;
+using RenveFen.Utilities.Helpers;
+using RenveFen.Utilities.ValueResolver;
+using RenveFen.Utilities.WorkbookAttachments;
+using RenveFen.Utilities.ExcelUtility.Range;
+
+using static RenveFen.Logic.Helpers.WorkbookLogicHelper;
+using Enumerable = System.Linq.Enumerable;
+using ExtensibilityAddIn = RenveFen.Data.Entities.ExtensibilityAddIn;
+using IntegrationBase = RenveFen.Data.Entities.Integrations.IntegrationBase.IntegrationBase;
+using IntegrationDefinitionAtomicReference = RenveFen.Data.DTO.IntegrationDefinitionAtomicReference;
+using IProcessLogic = RenveFen.Framework.Model.Version.IProcessLogic;
+using IProcessLogicMetaData = RenveFen.Data.QueryOptimizer.IProcessLogicMetaData;
+using IntegrationEvent = RenveFen.Transport.Models.Integration.IntegrationEvent;
+using MVariable = RenveFen.Data.Entities.Variable;
+using ObjectSpace = RenveFen.Data.ObjectSpace;
+using Parameter = RenveFen.Data.Entities.Parameter;
+using Section = RenveFen.Data.DTO.Section;
+using Tab = RenveFen.Data.Entities.Tab;
+using RenveFenReleaseNote = RenveFen.Framework.Model.Version.RenveFenReleaseNote;
+using TransformedComponent = RenveFen.Data.Entities.Integrations.TransformedComponent;
+using Type = System.Type;
+using Variable = RenveFen.Data.Entities.Integrations.Lookup.Variable;
+using static RenveFen.Logic.PcPatch.PcPatchLogic;
+using static RenveFen.Logic.PcPatch.OfflinePatchFinalization;
+using RenveFen.Transport.Models.Diagnostics;
+using System.Data.Entity.Core.Objects;
+using System.Data.Entity.SqlServer;
+using RenveFen.Data.DTO;
+using static RenveFen.Framework.Model.Entities.Products.ProductDefinition;
+
+namespace RenveFen.Logic
+{
+    public static partial class WorkbookLogic
+    {
+        /// <summary>
+        /// Updates the specified workbook with the integration definitions specified.  This update will alter any current loaded workbook.
+        /// </summary>
+        /// <param name="db">The database context used for the update</param>
+        /// <param name="calculationType">The type of Calculation that is used to select the calculation for updating</param>
+        /// <param name="calculationId">The id of the calculation that will be updated</param>
+        /// <param name="workbook">The array of bytes that represent the serialized workbook to update</param>
+        /// <param name="isNewWorkbook">Flag to show whether or not this is being added to an empty workbook or an workbook that was already partially built</param>
+        /// <param name="alteredMappings">A container to hold the information related to the altered mappings in the workbook</param>
+        /// <param name="actionLogBlock">This is the new action log block. If null or empty, then logging is not required.</param>
+        /// <param name="attachmentData">Optionally provides the required attachments and their specification. If null, then no modification of the attachments will be made during the call</param>
+        /// <param name="integrationDefinitionsToDelete">Optionally a list of integration definitions to remove from the workbook with OID's matching these IDs. If null, then no modification to definition collection will be made during the call</param>
+        /// <param name="integrationDefinitionsToUpdate">Optionally a list of integration definitions with IDs to update in the workbook. If null, then no modification to the definition collection will be made during the call</param>
+        /// <param name="lockInfo">The persistent lock information to be used when saving; Specify null for create and set a value only for updates as this value is sent on true updates to validate the higher synchronization objects is current.</param>
+        /// <returns>The task resulting from the save and subsequent calculation and analysis</returns>
+        public static async Task UpdateWorkbookAtomicTransaction(this IRenveFenDbContext db, string calculationType, int calculationId, byte[] workbook,
+            bool isNewWorkbook, MappingAlterations alteredMappings,
+           string actionLogBlock = null, List<WBAttachmentTransport> attachmentData = null,
+           List<int> integrationDefinitionsToDelete = null, List<IntegrationDefinitionAtomicReference> integrationDefinitionsToUpdate = null,
+           LockInfo lockInfo = null)
+        {
+            // The save runs first and is awaited to completion, so the mapping refresh and
+            // recalculation below read the workbook, attachments and integration definitions as
+            // just written rather than the previous state.
+            await UpdateWorkbook(db, calculationType, calculationId, workbook,
+                isNewWorkbook,
+                actionLogBlock, attachmentData,
+                integrationDefinitionsToDelete, integrationDefinitionsToUpdate, lockInfo);
+            // The same lock information is handed to the recalculation step, so both steps work
+            // against the same synchronization object rather than re-reading it between calls.
+            await UpdateAllMappingsAndRecalculate(db, calculationType, calculationId, lockInfo, alteredMappings);
+        }
+    }
+}

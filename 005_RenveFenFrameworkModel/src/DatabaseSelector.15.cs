@@ -1,0 +1,510 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using MoreLinq;
+using RenveFen.Framework.Constants;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Framework.Model.HubStatusComputation;
+using RenveFen.Utilities.SecurityHelpers;
+
+namespace RenveFen.Framework.Model
+{
+    public static partial class DatabaseSelector
+    {
+        /// <summary>
+        /// Track Tax Reconciliation's Taxes | Cost | Projects
+        /// </summary>
+        /// <param name="db">current database context</param>
+        /// <param name="trYearID">current Setup TRYear ID</param>
+        /// <returns><see cref="List{TRCTCItem}"/></returns>
+        public static List<TRCTCItem> TrackTRCTCItems(this IRenveFenDbContext db, int trYearID)
+        {
+            // The names and values arrays are matched by position. Each name must stay at the same
+            // index as its value for the trace to pair them correctly.
+            var ccnNames = new[] {"db", "trYearID"};
+            var ccnValues = new object[] {db, trYearID};
+            // The trace level is fixed per method and passed again with every ShouldTrace,
+            // TraceEnter and TraceLeave call, so all three decisions use the same setting.
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                // The start time is read only when entry tracing ran. It is read after TraceEnter,
+                // so the time spent writing the entry log is not counted in the measured duration.
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The items are tracked, so changes to them are saved by the next SaveChanges on
+                // this context. A year with no items gives an empty list, never null.
+                var ccnReturn1 = db.TRCTCItem.Where(x => x.TRYearID == trYearID).ToList();
+
+                // A single null name marks the traced value as the method's return value rather
+                // than a named argument. The arrays are replaced, not changed in place, because
+                // the entry trace has already used the argument arrays.
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                // The "$exception" name marks the traced value as the thrown exception, so the
+                // same TraceLeave call records both normal and failed exits.
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                // A bare throw rethrows the original exception with its stack trace, so tracing
+                // never hides a failure from the caller.
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Reads one tax calculation item by its own ID without tracking, so changes to the result
+        /// are not saved.
+        /// </summary>
+        public static TRDTCItem SelectTRDTCItem(this IRenveFenDbContext db, long trDTCItemID)
+        {
+            var ccnNames = new[] {"db", "trDTCItemID"};
+            var ccnValues = new object[] {db, trDTCItemID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // When no row has this ID the method returns a new, empty TRDTCItem instead of
+                // null, so callers must not test the result for null. SingleOrDefault throws if
+                // more than one row matches, and the catch block logs that exception and rethrows
+                // it.
+                var ccnReturn1 = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.TRDTCItemID == trDTCItemID) ?? new TRDTCItem();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Reads the single tax calculation item whose LinkedTRDTCItemID matches the argument,
+        /// without tracking.
+        /// </summary>
+        public static TRDTCItem SelectTRDTCItemByLinked(this IRenveFenDbContext db, long linkedTRDTCItemID)
+        {
+            var ccnNames = new[] {"db", "linkedTRDTCItemID"};
+            var ccnValues = new object[] {db, linkedTRDTCItemID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // This assumes at most one item points at a given linked item. If two items share
+                // the same LinkedTRDTCItemID, SingleOrDefault throws. If none does, a new empty
+                // TRDTCItem is returned, never null.
+                var ccnReturn1 = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.LinkedTRDTCItemID == linkedTRDTCItemID) ?? new TRDTCItem();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+
+        /// <summary>
+        /// Fetch all tax calculation items for a tax year
+        /// </summary>
+        /// <param name="db"><see cref="IRenveFenDbContext"/></param>
+        /// <returns><see cref="List{TRDTCItem}"/></returns>
+        public static async Task<List<TRDTCItem>> SelectTRDTCItems(this IRenveFenDbContext db, int trYearID)
+        {
+            var ccnNames = new[] {"db", "trYearID"};
+            var ccnValues = new object[] {db, trYearID};
+            // Unlike the synchronous helpers, the start time is read whether or not tracing is on.
+            // The measured time also covers the awaited query, including any time spent waiting
+            // for the database.
+            long ccnTimestamp0 = Stopwatch.GetTimestamp();
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+            }
+            try
+            {
+                // The query runs asynchronously and without tracking, so the returned items are
+                // read-only snapshots. A year with no items gives an empty list.
+                var ccnReturn1 = await (from i in db.TRDTCItem.AsNoTracking() where i.TRYearID == trYearID select i).ToListAsync();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Gets the TRDTCItem with the given ID
+        /// </summary>
+        /// <param name="db"><see cref="IRenveFenDbContext"/></param>
+        /// <param name="dtCalculationItemID">The TRDTCItemID of the item to fetch</param>
+        /// <returns>Tracked instance of TRDTCItem</returns>
+        public static TRDTCItem TrackTRDTCItem(this IRenveFenDbContext db, long dtCalculationItemID)
+        {
+            var ccnNames = new[] {"db", "dtCalculationItemID"};
+            var ccnValues = new object[] {db, dtCalculationItemID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The found entity is tracked, so edits to it are saved by the next SaveChanges on
+                // this context. The fallback instance is created here and never attached, so edits
+                // to it are not saved unless the caller adds it to the set.
+                var ccnReturn1 = db.TRDTCItem.SingleOrDefault(x => x.TRDTCItemID == dtCalculationItemID) ?? new TRDTCItem();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads every tax calculation item for the tax year, tracked for editing.
+        /// </summary>
+        public static List<TRDTCItem> TrackTRDTCItems(this IRenveFenDbContext db, int trYearID)
+        {
+            var ccnNames = new[] {"db", "trYearID"};
+            var ccnValues = new object[] {db, trYearID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The items are tracked for editing. Use SelectTRDTCItems for read-only access to
+                // the same set without change tracking.
+                var ccnReturn1 = db.TRDTCItem.Where(x => x.TRYearID == trYearID).ToList();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads every mapping for the tax year as read-only snapshots.
+        /// </summary>
+        public static List<TRDTCMapping> SelectTRDTCMappings(this IRenveFenDbContext db, int trYearID)
+        {
+            var ccnNames = new[] {"db", "trYearID"};
+            var ccnValues = new object[] {db, trYearID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The mappings are read without tracking, so changes to them are not saved through
+                // this context. A year with no mappings gives an empty list.
+                var ccnReturn1 = db.TRDTCMapping.AsNoTracking().Where(x => x.TRYearID == trYearID).ToList();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads one mapping by ID, tracked for editing.
+        /// </summary>
+        public static TRDTCMapping TrackTRDTCMapping(this IRenveFenDbContext db, long trDTCMappingID)
+        {
+            var ccnNames = new[] {"db", "trDTCMappingID"};
+            var ccnValues = new object[] {db, trDTCMappingID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // This is tracked and works like TrackTRDTCItem: a missing ID gives a new,
+                // detached TRDTCMapping rather than null, and duplicate IDs make SingleOrDefault
+                // throw.
+                var ccnReturn1 = db.TRDTCMapping.SingleOrDefault(x => x.TRDTCMappingID == trDTCMappingID) ?? new TRDTCMapping();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads every mapping for the tax year, tracked for editing.
+        /// </summary>
+        public static List<TRDTCMapping> TrackTRDTCMappings(this IRenveFenDbContext db, int trYearID)
+        {
+            var ccnNames = new[] {"db", "trYearID"};
+            var ccnValues = new object[] {db, trYearID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // This is the tracked version of SelectTRDTCMappings. The returned mappings are
+                // saved by the next SaveChanges on this context.
+                var ccnReturn1 = db.TRDTCMapping.Where(x => x.TRYearID == trYearID).ToList();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads every mapping for one tax calculation item, tracked for editing.
+        /// </summary>
+        public static List<TRDTCMapping> TrackTRDTCMappingsByDTCItem(this IRenveFenDbContext db, long trDTCItemID)
+        {
+            var ccnNames = new[] {"db", "trDTCItemID"};
+            var ccnValues = new object[] {db, trDTCItemID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The filter is on the item, not the year, so the result holds every mapping that
+                // points at this item. An item with no mappings gives an empty list.
+                var ccnReturn1 = db.TRDTCMapping.Where(x => x.TRDTCItemID == trDTCItemID).ToList();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+
+        /// <summary>
+        /// Loads the history of one tax calculation item as read-only rows.
+        /// </summary>
+        public static List<TRDTCHistory> SelectTRDTCHistoryByDTCItem(this IRenveFenDbContext db, long trDTCItemID)
+        {
+            var ccnNames = new[] {"db", "trDTCItemID"};
+            var ccnValues = new object[] {db, trDTCItemID};
+            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long ccnTimestamp0 = 0;
+            if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            {
+                ccn.TraceEnter("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                ccnTimestamp0 = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // The history rows come back ordered by Sequence and are read-only. If Sequence
+                // values repeat, the order among equal rows is not fixed.
+                var ccnReturn1 = db.TRDTCHistory.AsNoTracking().Where(x => x.TRDTCItemID == trDTCItemID).OrderBy(x => x.Sequence).ToList();
+
+                ccnNames = new string[] {null};
+                ccnValues = new object[] {ccnReturn1};
+                if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                return ccnReturn1;
+            }
+            catch (Exception ccnException2)
+            {
+                ccnNames = new[] {"$exception"};
+                ccnValues = new object[] {ccnException2};
+                if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                {
+                    ccn.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                }
+
+                throw;
+            }
+        }
+    }
+}

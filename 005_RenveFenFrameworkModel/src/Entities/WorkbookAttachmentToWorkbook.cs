@@ -1,0 +1,32 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace RenveFen.Framework.Model.Entities
+{
+	/// <summary>
+	/// Many-to-many join between Workbook and WorkbookAttachments_New.
+	/// </summary>
+	public class WorkbookAttachmentToWorkbook
+	{
+		[Key]
+		[Column(Order = 1)]
+		[Required]
+		[Display(Name="Id")]
+		public int Id { get; set; }
+    
+		[Required]
+		[Display(Name="Workbook ID")]
+		public int WorkbookId { get; set; }
+    
+		/// <summary>
+		/// The name must stay matched to the navigation below for the foreign key convention to
+		/// pair them.
+		/// </summary>
+		[Required]
+		[Display(Name="Workbook attachment new ID")]
+		public int WorkbookAttachment_NewId { get; set; }
+    
+		public Workbook Workbook { get; set; }
+		public WorkbookAttachments_New WorkbookAttachments_New { get; set; }
+		} 
+}

@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading.Tasks;
+using RenveFen.Framework.Model.Entities;
+
+namespace RenveFen.Framework.Model
+{
+    public static partial class ModifyHelper
+    {
+        /// <summary>
+        /// Loads every row the query matches into the context, then marks them Deleted in one call.
+        /// Nothing reaches the database until the caller runs SaveChanges, so several deletions can
+        /// be queued and committed together. An empty query removes nothing and does not throw.
+        /// </summary>
+        private static void RemoveRange<TEntity>(this IRenveFenDbContext db, IQueryable<TEntity> query, DbSet<TEntity> set) where TEntity : class
+        {
+            // The method text is the key that ShouldTrace, TraceEnter and TraceLeave use, so keep
+            // it in step with the signature. The backtick-1 suffix is the CLR name of a generic
+            // type with one argument.
+            const string method = "RemoveRange(IRenveFenDbContext, IQueryable`1, DbSet`1)";
+            // Private helpers trace at level 2 and the public entry points at level 1, so a
+            // level-1 setting sees only the outer calls.
+            var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
+            var paramNames = new[] { "db", "query", "set" };
+            var paramValues = new object[] { db, query, set };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                // The start time is taken only when the entry is traced. Otherwise TraceLeave gets
+                // zero as its start value.
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // ToList runs the query now, so the rows are read before RemoveRange sees them.
+                // RemoveRange takes the loaded entities, not the query.
+                var list = query.ToList();
+                set.RemoveRange(list);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                // A bare throw keeps the original stack trace after the failure has been traced.
+                throw;
+            }
+            // The leave trace passes null name and value arrays because this method returns
+            // nothing.
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Same as RemoveRange, but it also returns how many entities were marked Deleted. That is
+        /// the number loaded, not the number of rows the database later deletes, since nothing is
+        /// saved here.
+        /// </summary>
+        private static int RemoveRangeAndCount<TEntity>(this IRenveFenDbContext db, IQueryable<TEntity> query, DbSet<TEntity> set) where TEntity : class
+        {
+            const string method = "RemoveRangeAndCount(IRenveFenDbContext, IQueryable`1, DbSet`1)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
+            var paramNames = new[] { "db", "query", "set" };
+            var paramValues = new object[] { db, query, set };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            int count;
+            try
+            {
+                var list = query.ToList();
+                set.RemoveRange(list);
+                // The count is read from the loaded list, so it is zero when nothing matched.
+                count = list.Count;
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            // A single null name marks this entry as the return value rather than a named
+            // parameter.
+            var resultNames = new string[] { null };
+            var resultValues = new object[] { count };
+            if (edh.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            }
+            return count;
+        }
+
+        /// <summary>
+        /// Async form of RemoveRange. Only the read is awaited, because RemoveRange just changes
+        /// tracked state and does no I/O.
+        /// </summary>
+        private static async Task RemoveRangeAsync<TEntity>(this IRenveFenDbContext db, IQueryable<TEntity> query, DbSet<TEntity> set) where TEntity : class
+        {
+            const string method = "RemoveRangeAsync(IRenveFenDbContext, IQueryable`1, DbSet`1)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
+            var paramNames = new[] { "db", "query", "set" };
+            var paramValues = new object[] { db, query, set };
+            // Unlike the sync helpers, this one takes the start time before ShouldTrace, so a
+            // leave trace always gets a real start time.
+            long startTicks = Stopwatch.GetTimestamp();
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+            }
+            try
+            {
+                var list = await query.ToListAsync();
+                set.RemoveRange(list);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Marks for deletion every calculation group whose template belongs to the company. Groups
+        /// are matched through the template join, so this must run while those templates still
+        /// exist in the database. Calling it after templates have been deleted and saved would find
+        /// no groups. Nothing is saved here.
+        /// </summary>
+        public static void DeleteCalculationGroupsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            const string method = "DeleteCalculationGroupsByCompany(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "companyId" };
+            var paramValues = new object[] { db, companyId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // This is an inner join, so a group whose CalculationTemplateID matches no
+                // template is never selected.
+                var list = db.CalculationGroup
+                    .Join(db.CalculationTemplate,
+                        g => g.CalculationTemplateID,
+                        t => t.CalculationTemplateID,
+                        (g, t) => new { g, t })
+                    .Where(x => x.t.CompanyID == companyId)
+                    .Select(x => x.g)
+                    .ToList();
+                db.CalculationGroup.RemoveRange(list);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Renumbers items by their position in the list: for three items, Sequence becomes 1, 2
+        /// and 3. Each item is looked up again by ID through DatabaseSelector, and the entity that
+        /// comes back is the one changed, not the list element. Changes are saved at once. An empty
+        /// list saves nothing new. A null list throws inside the try and is traced before it is
+        /// rethrown.
+        /// </summary>
+        public static void SequenceCalculationItems(this IRenveFenDbContext db, List<CalculationItem> calculationItems)
+        {
+            const string method = "SequenceCalculationItems(IRenveFenDbContext, List`1)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "calculationItems" };
+            var paramValues = new object[] { db, calculationItems };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                for (int i = 0; i < calculationItems.Count; i++)
+                {
+                    var calculationItem = DatabaseSelector.TrackCalculationItem(db, calculationItems[i].CalculationItemID);
+                    calculationItem.Sequence = i + 1;
+                }
+                // This SaveChanges also commits any other pending changes already tracked by the
+                // same context, including deletions queued by the Delete methods.
+                db.SaveChanges();
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Renumbers the items of one group from 1 upward, in the order DatabaseSelector returns
+        /// them, then saves. The order is not sorted here, so the selector's ordering decides the
+        /// result.
+        /// </summary>
+        public static void SequenceCalculationItemsInGroupForTemplate(this IRenveFenDbContext db, int calculationGroupId)
+        {
+            const string method = "SequenceCalculationItemsInGroupForTemplate(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "calculationGroupId" };
+            var paramValues = new object[] { db, calculationGroupId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                // ToList fixes the order and count before numbering. The loop changes these loaded
+                // entities directly.
+                var calculationItems = DatabaseSelector.TrackCalculationItemsByGroupForTemplate(db, calculationGroupId).ToList();
+                for (int i = 0; i < calculationItems.Count; i++)
+                {
+                    var calculationItem = calculationItems[i];
+                    calculationItem.Sequence = i + 1;
+                }
+                // As in SequenceCalculationItems, this commits every pending change in the
+                // context, not only the new sequence numbers.
+                db.SaveChanges();
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Marks the company's calculation templates for deletion without saving. Run
+        /// DeleteCalculationGroupsByCompany first, because it finds groups through these templates.
+        /// </summary>
+        public static void DeleteCalculationTemplatesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            const string method = "DeleteCalculationTemplatesByCompany(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "companyId" };
+            var paramValues = new object[] { db, companyId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                var query = db.CalculationTemplate.Where(ct => ct.CompanyID == companyId);
+                db.RemoveRange(query, db.CalculationTemplate);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Marks every CompanyCurrency row of the company for deletion. The caller must save.
+        /// </summary>
+        public static void DeleteCompanyCurrencyByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            const string method = "DeleteCompanyCurrencyByCompany(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "companyId" };
+            var paramValues = new object[] { db, companyId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                var query = db.CompanyCurrency.Where(cc => cc.CompanyID == companyId);
+                db.RemoveRange(query, db.CompanyCurrency);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Marks every CompanyGroup row of the company for deletion. The caller must save.
+        /// </summary>
+        public static void DeleteCompanyGroupsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            const string method = "DeleteCompanyGroupsByCompany(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "companyId" };
+            var paramValues = new object[] { db, companyId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                var query = db.CompanyGroup.Where(cg => cg.CompanyID == companyId);
+                db.RemoveRange(query, db.CompanyGroup);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+
+        /// <summary>
+        /// Marks every CompanyIncomeCategory row of the company for deletion. The caller must save.
+        /// </summary>
+        public static void DeleteCompanyIncomeCategoriesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            const string method = "DeleteCompanyIncomeCategoriesByCompany(IRenveFenDbContext, Int32)";
+            var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
+            var paramNames = new[] { "db", "companyId" };
+            var paramValues = new object[] { db, companyId };
+            long startTicks = 0;
+            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            {
+                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                startTicks = Stopwatch.GetTimestamp();
+            }
+            try
+            {
+                var query = db.CompanyIncomeCategory.Where(c => c.CompanyID == companyId);
+                db.RemoveRange(query, db.CompanyIncomeCategory);
+            }
+            catch (Exception ex)
+            {
+                var exNames = new[] { "$exception" };
+                var exValues = new object[] { ex };
+                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                {
+                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                }
+                throw;
+            }
+            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            {
+                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            }
+        }
+    }
+}
