@@ -6,7 +6,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 /// Fixed settings for the data layer. IsTestingBuild always returns false, and its entry and exit
 /// are traced, including any exception.
 /// </summary>
-public static class RuntimeConstants
+internal static class RuntimeConstants
 {
     static LoggerAdapter _log = LogManagerAdapter.GetLogger (typeof (RuntimeConstants));
     /// <summary>

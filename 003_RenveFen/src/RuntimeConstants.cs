@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-public static class RuntimeConstants
+internal static class RuntimeConstants
 {
     /// <summary>
     /// Schema version the application expects to find in the database; compared elsewhere against

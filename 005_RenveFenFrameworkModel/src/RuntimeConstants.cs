@@ -4,7 +4,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 /// <summary>
 /// Holds process-wide constants plus a check for whether this is a testing build.
 /// </summary>
-public static class RuntimeConstants
+internal static class RuntimeConstants
 {
 	/// <summary>
 	/// Schema version this build expects the database to report; a change here must match the

@@ -1,4 +1,4 @@
-public static class RuntimeConstants
+internal static class RuntimeConstants
 {
     /// <summary>
     /// Schema version the database must report to match this build.

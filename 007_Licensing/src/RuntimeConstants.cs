@@ -1,5 +1,5 @@
 // ReSharper disable CheckNamespace
-public static class RuntimeConstants
+internal static class RuntimeConstants
 {
     public const int EXPECTED_DATABASE_VERSION = 160;
 
