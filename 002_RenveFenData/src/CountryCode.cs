@@ -1,4 +1,4 @@
-using Enums.NET;
+using EnumsNET;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

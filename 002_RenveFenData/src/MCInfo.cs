@@ -1,4 +1,4 @@
-using Enums.NET;
+using EnumsNET;
 using System;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;

@@ -1,5 +1,4 @@
 using RenveFen.Data;
-using DevExpress.Xpo;
 using System;
 using RenveFen.Framework.Model;
 using System.Collections.Generic;

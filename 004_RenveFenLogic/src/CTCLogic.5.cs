@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     /// <summary>
     /// CTCLogic
     /// </summary>
-    public static class CTCLogic
+    public static partial class CTCLogic
     {
         #region Copy CF CTCItems to CF CTCItems in new CalcGroup
         public static void CopyCalcGroup(CalculationGroup newCalcGroup, CalculationGroup currentcalcGroup)

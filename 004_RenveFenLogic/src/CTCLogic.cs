@@ -1,6 +1,5 @@
 namespace RenveFen.Logic
 {
-    using DevExpress.Xpo;
     using Enums.NET;
     using MoreLinq;
     using System;

@@ -1,5 +1,4 @@
 using DevExpress.Spreadsheet;
-using DevExpress.Xpo.Helpers;
 using Serilog.Events;
 using System;
 using System.Collections.Generic;

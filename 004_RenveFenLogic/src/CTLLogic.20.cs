@@ -25,7 +25,7 @@ using static RenveFen.Data.DataGridUtils;
 
 namespace RenveFen.Logic
 {
-    public static class CTLLogic
+    public static partial class CTLLogic
     {
         #region Editable Methods
         /// <summary>

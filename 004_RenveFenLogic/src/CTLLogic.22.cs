@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
 using DevExpress.Data.Filtering;
-using DevExpress.Xpo;
 using MoreLinq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;

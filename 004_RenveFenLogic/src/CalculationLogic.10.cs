@@ -1,4 +1,3 @@
-using DevExpress.Xpo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

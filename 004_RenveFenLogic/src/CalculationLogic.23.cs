@@ -1,5 +1,4 @@
 using DevExpress.Spreadsheet;
-using DevExpress.Xpo;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -8,8 +8,6 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Reactive.Disposables;
 using System.Threading.Tasks;
-using DevExpress.Xpo;
-using DevExpress.Xpo.DB;
 using File = System.IO.File;
 using RenveFen.Core;
 using RenveFen.Data;

@@ -13,7 +13,7 @@ using RenveFen.Logic.Utilities;
 
 namespace RenveFen.Logic
 {
-    public static class CalculationLogic
+    public static partial class CalculationLogic
     {
         /// <summary>
         /// Creates a new current-tax-liability worksheet for the tax period and saves it once at

@@ -8,7 +8,7 @@ namespace RenveFen.Logic {
     /// <summary>
     /// Module for working with Calculations.
     /// </summary>
-    public static class CalculationLogic {
+    public static partial class CalculationLogic {
         /// <summary>
         /// Check for Template match of Source and Destination Calculation.
         /// </summary>

@@ -1,7 +1,6 @@
 using AutoMapper;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Linq.Helpers;
-using DevExpress.Xpo;
 using DevExpress.XtraEditors.Filtering;
 using Enums.NET;
 using Newtonsoft.Json;

@@ -21,7 +21,7 @@ namespace RenveFen.Logic
     /// modifier, and add it to the context. With save false the record stays pending until the
     /// caller saves, so a batch of records can be written together.
     /// </summary>
-    internal static class CreateHelper
+    internal static partial class CreateHelper
     {
         #region ProvHeaderValue |-----------------
 

@@ -10,7 +10,7 @@ namespace RenveFen.Logic
 	/// Each method creates a detached entity through the context set and leaves persisting to the
 	/// caller.
 	/// </summary>
-	internal static class CreateHelper
+	internal static partial class CreateHelper
 	{
 		/// <summary>
 		/// The save flag is never read here; nothing in this method saves or adds the entity to its

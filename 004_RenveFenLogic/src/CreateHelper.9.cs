@@ -13,7 +13,7 @@ namespace RenveFen.Logic
     /// Callers that create many rows in one unit of work pass false and call SaveChanges
     /// themselves, so the rows are written together or not at all.
     /// </summary>
-    static class CreateHelper
+    static partial class CreateHelper
     {
         /// <summary>
         /// Adds one DTCItem. The Original* values are kept next to the current ones, and the FC*

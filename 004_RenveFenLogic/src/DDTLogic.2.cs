@@ -9,7 +9,6 @@ using System.Xml.Linq;
 using System.Xml;
 using RenveFen.Data;
 using RenveFen.Data.DataModel;
-using DevExpress.Xpo;
 using RenveFen.Utilities.Logic;
 using RenveFen.Framework.Model.Entities;
 using System.Data;
@@ -21,7 +20,6 @@ using RenveFen.Framework.SecurityHelper;
 using System.Data.Entity;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
-using DevExpress.Xpo.Metadata;
 using RenveFen.Framework.Caching;
 
 namespace RenveFen.Logic

@@ -10,7 +10,6 @@ using DevExpress.Data.Filtering;
 using DevExpress.Data.Linq;
 using DevExpress.Data.Linq.Helpers;
 using DevExpress.Data.Filtering.Exceptions;
-using DevExpress.Xpo;
 using DevExpress.XtraEditors;
 using Newtonsoft.Json;
 using RenveFen.Data;

@@ -16,7 +16,7 @@ namespace RenveFen.Logic
 	/// when items are split, linked, updated or unlocked. Every change made through
 	/// LogLogic.LogChange is recorded against the current transaction and user.
 	/// </summary>
-	public static class DTCLogic
+	public static partial class DTCLogic
 	{
 		public static void SplitJournal(this IRenveFenDbContext db, LockInfo lockInfo, DTCInfo[] items, int calcHeaderID, DTCInfo[] linkedItems)
 		{

@@ -1,5 +1,4 @@
 using DevExpress.Data.XtraReports.Wizard;
-using DevExpress.Xpo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

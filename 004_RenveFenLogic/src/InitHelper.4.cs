@@ -12,7 +12,6 @@ using RenveFen.Logic.Mapping;
 using RenveFen.Logic.Oracle;
 using RenveFen.Logic.Analytics;
 using RenveFen.Logic.CountryByCountry;
-using DevExpress.Xpo;
 using RenveFen.Logic.BusinessRules;
 using System.Diagnostics.Tracing;
 using Serilog.Events; 

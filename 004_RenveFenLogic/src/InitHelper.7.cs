@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using System.Data.Entity;
 
-using DevExpress.Xpo;
 
 using RenveFen.Data;
 

@@ -14,6 +14,7 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Services;
+using RenveFen.Logic.Properties;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Workbook = RenveFen.Data.Workbook;

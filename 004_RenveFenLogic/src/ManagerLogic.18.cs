@@ -12,7 +12,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 namespace RenveFen.Logic
 {
-    public static class ManagerLogic
+    public static partial class ManagerLogic
     {
         /// <summary>
         /// Deletes a provisional tax year with its periods, headers, header values and columns, CTC

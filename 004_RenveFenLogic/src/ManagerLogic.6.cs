@@ -26,7 +26,7 @@ namespace RenveFen.Logic
     /// them. CloneCalculation and CloneWorksheetMapping reset some of the maps when they start, and
     /// concurrent calls on different threads would overwrite each other's entries.
     /// </summary>
-    public static class ManagerLogic
+    public static partial class ManagerLogic
     {        
         /// <summary>
         /// Maps a source CalculationItemID to the ID of its copy. It is filled while DTC items are

@@ -1,5 +1,4 @@
 using DevExpress.Data;
-using DevExpress.Xpo;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

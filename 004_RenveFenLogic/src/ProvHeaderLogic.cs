@@ -9,7 +9,6 @@ using RenveFen.Framework.Model.Entities;
 using Z.EntityFramework.Plus;
 using System.Threading.Tasks;
 using static RenveFen.Logic.SecurityLogic;
-using DevExpress.Xpo.Metadata.Helpers;
 using DevExpress.XtraEditors.Filtering;
 namespace RenveFen.Logic
 {

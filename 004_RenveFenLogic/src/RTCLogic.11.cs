@@ -14,7 +14,6 @@ using RenveFen.Logic.Calculations;
 
 using System.Reflection;
 using System.Threading.Tasks;
-using DevExpress.Xpo;
 using System.Windows.Forms;
 using System.Data;
 using RenveFen.Logic.Global;

@@ -8,7 +8,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.SignalR;
 using RenveFen.Logic.Comments;
-using DevExpress.Xpo;
 using System.IO;
 using RenveFen.Logic.SignalR.Models;
 using Newtonsoft.Json;

@@ -12,7 +12,7 @@ using System.Xml.Linq;
 
 namespace RenveFen.Logic
 {
-    public static class RTLLogic
+    public static partial class RTLLogic
     {
         #region RTL
 

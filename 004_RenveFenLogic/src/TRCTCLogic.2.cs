@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Xml.Linq;
 using DevExpress.Spreadsheet;
-using DevExpress.Xpo.DB;
 using Newtonsoft.Json;
 using Serilog;
 using RenveFen.Data;

@@ -1,7 +1,6 @@
 namespace RenveFen.Logic
 {
 	using AutoMapper;
-	using DevExpress.Xpo;
 	using MoreLinq;
 	using System;
 	using System.Collections.Generic;

@@ -24,7 +24,7 @@ namespace RenveFen.Logic
     /// Tax-return (TR) counterparts of the CTC routines, working on TRYear headers and the New*
     /// value fields.
     /// </summary>
-    public static class TRCalculationLogic
+    public static partial class TRCalculationLogic
     {
         /// <summary>
         /// Headers are keyed by TRYearID and TRCTCHeaderID instead of Id.

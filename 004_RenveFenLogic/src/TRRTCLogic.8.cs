@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
-using DevExpress.Xpo.Helpers;
 using MoreLinq.Extensions;
 using RenveFen.Data;
 using RenveFen.Data.Exceptions;

@@ -1,4 +1,3 @@
-using DevExpress.Xpo;
 using MoreLinq;
 using System;
 using System.Collections.Generic;
@@ -24,7 +23,7 @@ namespace RenveFen.Logic
     /// finally block, so it is freed even if the edit throws. Classifier and classifier-template
     /// edits take no lock and save immediately.
     /// </summary>
-    public static class TemplateLogic
+    public static partial class TemplateLogic
     {
         #region CalculationItemExpressionItems
 

@@ -36,7 +36,6 @@ using RenveFen.Data.Model.VATAttachmentArchiveData;
 using RenveFen.Framework.Session;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
-using DevExpress.Xpo;
 using DevExpress.Spreadsheet;
 using DevExpress.Spreadsheet.Functions;
 using System;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Managers;
-using RenveFen.Framework.Infrastructure.Extensions;
 
 namespace RenveFen.Framework.Model
 {

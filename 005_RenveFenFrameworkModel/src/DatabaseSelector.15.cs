@@ -5,9 +5,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using MoreLinq;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.HubStatusComputation;
 using RenveFen.Utilities.SecurityHelpers;
 
 namespace RenveFen.Framework.Model

@@ -3,7 +3,6 @@ using System.Data.Entity;
 using System.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
 using RenveFen.Tracer.Serilog;
 
 namespace RenveFen.Framework.Model

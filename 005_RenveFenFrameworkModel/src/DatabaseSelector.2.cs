@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Framework.Model.Constants;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 

@@ -13,6 +13,7 @@ namespace RenveFen.Framework.Model
 
     public static partial class DatabaseSelector
     {
+#if OTHER_VERSION // other version of GetCFCCalcIDsByCTCHeaderID; the copy built is the extension method in DatabaseSelector.32.cs
         /// <summary>
         /// Returns an empty list, never null, when no ControlledForeignCompanyCalculation row
         /// matches the header; duplicates are kept if several rows share a calculation header.
@@ -25,6 +26,7 @@ namespace RenveFen.Framework.Model
                                 select x.CalculationCalcHeaderId).ToListAsync();
             return result;
         }
+#endif
 
         private static async Task<System.Collections.Generic.List<BusinessActivity>> DetermineBusinessActivities(IRenveFenDbContext db)
         {

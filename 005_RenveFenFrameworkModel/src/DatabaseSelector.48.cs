@@ -15,11 +15,12 @@ namespace RenveFen.Framework.Model
     /// that are independent to any one solution, i.e., get 
     /// all companies, get CalcHeaders.
     /// </summary>
-    public static class DatabaseSelector
+    public static partial class DatabaseSelector
     {
         private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
 
         // Async versions
+#if OTHER_VERSION // other version of SelectCompany; the copy built is the extension method in DatabaseSelector.33.cs
         public static async Task<Company> SelectCompany(IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
@@ -30,7 +31,9 @@ namespace RenveFen.Framework.Model
                 return await db.Company.Include(x => x.carbonx_DataProvider).FirstOrDefaultAsync(x => x.CompanyID == companyID) ?? new Company();
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderFirstByCompany; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<CalcHeader> SelectCalcHeaderFirstByCompany(IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCalcHeaderFirstByCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
@@ -44,7 +47,9 @@ namespace RenveFen.Framework.Model
                 return firstCalcHeaderByCompany;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderLastByCompany; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<CalcHeader> SelectCalcHeaderLastByCompany(IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCalcHeaderLastByCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
@@ -58,7 +63,9 @@ namespace RenveFen.Framework.Model
                 return lastCalcHeaderByCompany;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCompanyByCompanyName; the copy built is the extension method in DatabaseSelector.33.cs
         public static async Task<Company> SelectCompanyByCompanyName(IRenveFenDbContext db, string companyName)
         {
             using (logger.BeginTraceScope("SelectCompanyByCompanyName(IRenveFenDbContext, String)", "traceLevel", "1"))
@@ -68,7 +75,9 @@ namespace RenveFen.Framework.Model
                 return await db.Company.SingleOrDefaultAsync(x => x.CompanyName == companyName);
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCompanyCurrenciesByCompany; the copy built is the extension method in DatabaseSelector.34.cs
         public static async Task<List<CompanyCurrency>> SelectCompanyCurrenciesByCompany(IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCompanyCurrenciesByCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
@@ -78,7 +87,9 @@ namespace RenveFen.Framework.Model
                 return await db.CompanyCurrency.Where(x => x.CompanyID == companyID).OrderBy(x => x.Sequence).ToListAsync();
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCtcCalcHeadersByTaxPeriods; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<List<CalcHeader>> SelectCtcCalcHeadersByTaxPeriods(IRenveFenDbContext db, List<int> taxPeriodIDs)
         {
             using (logger.BeginTraceScope("SelectCtcCalcHeadersByTaxPeriods(IRenveFenDbContext, List`1)", "traceLevel", "1"))
@@ -94,6 +105,7 @@ namespace RenveFen.Framework.Model
                 return ctcCalcHeaders;
             }
         }
+#endif
 
         public static async Task<List<DTCItem>> SelectDtcItems(IRenveFenDbContext db, int calcHeaderID)
         {

@@ -11,8 +11,11 @@ namespace RenveFen.Framework.Model
 {
     public static partial class DatabaseSelector
     {
+#if OTHER_VERSION // other version of logger; the copy built is the logger field in DatabaseSelector.48.cs
         private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
+#endif
 
+#if OTHER_VERSION // other version of SelectUser; the copy built is the extension method in DatabaseSelector.42.cs
         /// <summary>
         /// Returns an empty User, not null, when no row matches; callers cannot tell "not found"
         /// from a real record except by its fields. SqlQuery throws if USER_SELECT yields more than
@@ -25,6 +28,7 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
 
         public static async Task<TaxPeriod> SelectTaxPeriod(IRenveFenDbContext db, int taxPeriodID)
         {
@@ -38,6 +42,7 @@ namespace RenveFen.Framework.Model
             return ret;
         }
 
+#if OTHER_VERSION // other version of SelectTRDocument; the copy built is the extension method in DatabaseSelector.17.cs
         public static async Task<TRDocument> SelectTRDocument(IRenveFenDbContext db, long trDocumentID)
         {
             logger.TraceEnter();
@@ -47,7 +52,9 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectTRDTCItems; the copy built is the extension method in DatabaseSelector.15.cs
         public static async Task<List<TRDTCItem>> SelectTRDTCItems(IRenveFenDbContext db, int trYearID)
         {
             logger.TraceEnter();
@@ -58,7 +65,9 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectProvHeader; the copy built is the extension method in DatabaseSelector.22.cs
         public static async Task<ProvHeader> SelectProvHeader(IRenveFenDbContext db, int provHeaderID)
         {
             logger.TraceEnter();
@@ -68,7 +77,9 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectWorksheetAttachment; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<WorksheetAttachment> SelectWorksheetAttachment(IRenveFenDbContext db, long worksheetAttachmentID)
         {
             logger.TraceEnter();
@@ -78,7 +89,9 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectUserByUserName; the copy built is the extension method in DatabaseSelector.42.cs
         public static async Task<User> SelectUserByUserName(IRenveFenDbContext db, string userName)
         {
             logger.TraceEnter();
@@ -90,5 +103,6 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
+#endif
     }
 }

@@ -5,7 +5,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Linq.Expressions;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.RenveFenSystem;
 using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog.Adapters;
 

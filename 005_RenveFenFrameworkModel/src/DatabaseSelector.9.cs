@@ -4,16 +4,12 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Framework.Model.Common;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.ACL;
 
 using RenveFen.Utilities.Extensions;
 using RenveFen.Data.Model;
 
 using Z.EntityFramework.Plus;
-using RenveFen.Framework.Caching.Services;
-using RenveFen.Framework.Model.Standard;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model

@@ -10,7 +10,7 @@ namespace RenveFen.Framework.Model
     /// <summary>
     /// Clase que agrupa funciones extensoras para consultas LINQ realizadas sobre listas de RTC Items.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         private static LoggerAdapter logger;
 

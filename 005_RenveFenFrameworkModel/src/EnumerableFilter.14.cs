@@ -11,7 +11,7 @@ namespace RenveFen.Framework.Model
     /// <summary>
     /// Class EnumerableFilter.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         #region Public Methods and Operators
 

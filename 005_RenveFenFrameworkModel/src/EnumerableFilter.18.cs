@@ -5,7 +5,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         private static LoggerAdapter trace = new LoggerAdapter(typeof(EnumerableFilter));
 

@@ -5,7 +5,7 @@ using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         /// <summary>
         /// Выборка списка заметок калькуляции в соответствии с определенной группой

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracing;
 
 namespace RenveFen.Framework.Model
 {

@@ -5,7 +5,7 @@ using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model
 {
-	public static class EnumerableFilter
+	public static partial class EnumerableFilter
 	{
 		public static List<TRDocumentItem> FilterByCalculationType(this IEnumerable<TRDocumentItem> items, int calculationTypeID)
 		{

@@ -10,7 +10,7 @@ namespace RenveFen.Framework.Model
     /// Each single-record lookup returns a new empty entity instead of null, so callers should
     /// check key fields rather than null.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         #region - Currency
 

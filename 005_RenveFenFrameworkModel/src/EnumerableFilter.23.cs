@@ -8,7 +8,7 @@ using RenveFen.Utilities;
 
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         #region Clean Distincts
 

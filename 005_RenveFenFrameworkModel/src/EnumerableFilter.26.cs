@@ -4,7 +4,7 @@ using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         public static CompanyJournal FilterItem(this IEnumerable<CompanyJournal> items, long companyJournalID)
         {

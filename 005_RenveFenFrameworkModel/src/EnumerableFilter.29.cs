@@ -4,7 +4,7 @@ using System.Linq;
 using RenveFen.Framework.Model.Entities;
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
 		public static CalculationItem FilterBySequence(this IEnumerable<CalculationItem> items, int sequence)
         {

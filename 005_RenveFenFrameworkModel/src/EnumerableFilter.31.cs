@@ -13,7 +13,7 @@ namespace RenveFen.Framework.Model
     /// source is null. The selecting methods return deferred Where results, which re-run the
     /// predicate each time they are enumerated, unless they end in ToList.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         public static bool FilterFullDTCItemID(this IEnumerable<TRDTCMapping> dataSource, long trDTCItemID)
         {

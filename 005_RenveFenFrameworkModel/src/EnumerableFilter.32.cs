@@ -10,7 +10,7 @@ namespace RenveFen.Framework.Model
     /// <summary>
     /// The enumerable filter.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         /// <summary>
         /// Keeps only rows whose calculation group and calculation item both match and that have

@@ -16,7 +16,7 @@ namespace RenveFen.Framework.Model
     /// <see cref="FilterItem(IEnumerable{RTCHeader}, int)"/>  that filters an IEnumerable of <see cref="RTCHeader" /> by the RTCHeader
     /// trRTCHeaderID.
     /// </summary>
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         #region EnumberableFilter Methods
         /// <summary>

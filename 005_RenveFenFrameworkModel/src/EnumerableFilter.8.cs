@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace RenveFen.Framework.Model
 {
-    public static class EnumerableFilter
+    public static partial class EnumerableFilter
     {
         /// <summary>
         /// A null companyIncomeCategoryID matches only items with no income category, since the

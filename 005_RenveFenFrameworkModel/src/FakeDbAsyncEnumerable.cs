@@ -10,7 +10,7 @@ namespace RenveFen.Framework.Model
     /// <summary>
     /// See http://msdn.microsoft.com/en-gb/data/dn314429
     /// </summary>
-    public class FakeDbAsyncEnumerable<T> : EnumerableQuery<T>, IDbAsyncEnumerable<T>
+    public class FakeDbAsyncEnumerable<T> : EnumerableQuery<T>, IDbAsyncEnumerable<T>, IQueryable<T>
     {
         #region RenveFen-specific
 

@@ -7,6 +7,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using RenveFen.Data.Model;
 using RenveFen.Framework.Model.Custom;
+using System.Linq;
+using RenveFen.Framework.Cache;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Framework.Model.Infrastructure;
+using Version = RenveFen.Framework.Model.Entities.Version;
 
 namespace RenveFen.Framework.Model
 {
@@ -124,10 +129,16 @@ namespace RenveFen.Framework.Model
             IncomeCategory                 = new FakeDbSet<IncomeCategory>("IncomeCategoryID");
             IntegrationColumn              = new FakeDbSet<IntegrationColumn>("ID");
             IntegrationDefinition          = new FakeDbSet<IntegrationDefinition>("ID");
-            ITLHeader                      = new FakeDbSet<ITLHeader>("ITLHeaderID");
-            ITLItem                        = new FakeDbSet<ITLItem>("ITLItemID");
-            ITLOBHeader                    = new FakeDbSet<ITLOBHeader>("ITLOBHeaderID");
-            ITLOBItem                      = new FakeDbSet<ITLOBItem>("ITLOBItemID");
+            CTLHeader                      = new FakeDbSet<CTLHeader>("CTLHeaderID");
+            CTLItem                        = new FakeDbSet<CTLItem>("CTLItemID");
+            CTLOBHeader                    = new FakeDbSet<CTLOBHeader>("CTLOBHeaderID");
+            CTLOBItem                      = new FakeDbSet<CTLOBItem>("CTLOBItemID");
+            CompanyDivisionEffectiveInfo   = new FakeDbSet<CompanyDivisionEffectiveInfo>("CompanyId");
+            SupportedAuthentication        = new FakeDbSet<SupportedAuthentication>("Id");
+            UserExternalAuthentication     = new FakeDbSet<UserExternalAuthentication>("Id");
+            WorkbookActionLog              = new FakeDbSet<WorkbookActionLog>("ID", "WorkbookID");
+            WorkbookAttachments            = new FakeDbSet<WorkbookAttachments>("SystemID");
+            WorkbookAttachmentsLink        = new FakeDbSet<WorkbookAttachmentsLink>("SystemID", "WorkbookID", "AttachmentID");
             JournalPushingDefinition       = new FakeDbSet<JournalPushingDefinition>("ID");
             JournalPushingHistory          = new FakeDbSet<JournalPushingHistory>("ID");
             JournalTemplate                = new FakeDbSet<JournalTemplate>("JournalTemplateID");
@@ -201,7 +212,7 @@ namespace RenveFen.Framework.Model
             // including UserID and the date columns. Any column added to or renamed in the view
             // has to be reflected here, or the key names will no longer match the entity's
             // properties.
-            vw_OverviewView                = new FakeDbSet<vw_OverviewView>("GroupName", "CompanyName", "TaxYear", "TaxYearStartDate", "TaxYearEndDate", "TaxPeriod", "TaxPeriodStartDate", "TaxPeriodEndDate", "CalculationHeaderId", "CalculationTypeCode", "CalculationTypeDescription", "CalculationStateName", "UserID");
+            vw_OverviewView                = new FakeDbSet<OverviewView>("GroupName", "CompanyName", "TaxYear", "TaxYearStartDate", "TaxYearEndDate", "TaxPeriod", "TaxPeriodStartDate", "TaxPeriodEndDate", "CalculationHeaderId", "CalculationTypeCode", "CalculationTypeDescription", "CalculationStateName", "UserID");
             Workbook                       = new FakeDbSet<Workbook>("WorkbookID");
             WorkbookAttachments_New        = new FakeDbSet<WorkbookAttachments_New>("Id");
             WorkbookAttachmentToWorkbook   = new FakeDbSet<WorkbookAttachmentToWorkbook>("Id");
@@ -215,7 +226,7 @@ namespace RenveFen.Framework.Model
         /// Item caches are not supported here. Code under test that asks for a cache throws
         /// whatever the type argument or estimation type is.
         /// </summary>
-        public ICalcItemCache<TCalcItemType> GetCacheForItem<TCalcItemType>(int? provEstimationType = null) where TCalcItemType : ICalcItem
+        public ICalcItemCache<TCalcItemType> GetCacheForItem<TCalcItemType>(int? provEstimationType = null) where TCalcItemType : ICalcItemWithIncomeCategory
         {
             throw new NotImplementedException();
         }
@@ -330,10 +341,16 @@ namespace RenveFen.Framework.Model
         public DbSet<IncomeCategory>                  IncomeCategory                  { get; set; }
         public DbSet<IntegrationColumn>               IntegrationColumn               { get; set; }
         public DbSet<IntegrationDefinition>           IntegrationDefinition           { get; set; }
-        public DbSet<ITLHeader>                       ITLHeader                       { get; set; }
-        public DbSet<ITLItem>                         ITLItem                         { get; set; }
-        public DbSet<ITLOBHeader>                     ITLOBHeader                     { get; set; }
-        public DbSet<ITLOBItem>                       ITLOBItem                       { get; set; }
+        public DbSet<CTLHeader>                       CTLHeader                       { get; set; }
+        public DbSet<CTLItem>                         CTLItem                         { get; set; }
+        public DbSet<CTLOBHeader>                     CTLOBHeader                     { get; set; }
+        public DbSet<CTLOBItem>                       CTLOBItem                       { get; set; }
+        public DbSet<CompanyDivisionEffectiveInfo>    CompanyDivisionEffectiveInfo    { get; set; }
+        public DbSet<SupportedAuthentication>         SupportedAuthentication         { get; set; }
+        public DbSet<UserExternalAuthentication>      UserExternalAuthentication      { get; set; }
+        public DbSet<WorkbookActionLog>               WorkbookActionLog               { get; set; }
+        public DbSet<WorkbookAttachments>             WorkbookAttachments             { get; set; }
+        public DbSet<WorkbookAttachmentsLink>         WorkbookAttachmentsLink         { get; set; }
         public DbSet<JournalPushingDefinition>        JournalPushingDefinition        { get; set; }
         public DbSet<JournalPushingHistory>           JournalPushingHistory           { get; set; }
         public DbSet<JournalTemplate>                 JournalTemplate                 { get; set; }
@@ -402,7 +419,7 @@ namespace RenveFen.Framework.Model
         public DbSet<UserSetting>                     UserSetting                     { get; set; }
         public DbSet<UserUserGroup>                   UserUserGroup                   { get; set; }
         public DbSet<Version>                         Version                         { get; set; }
-        public DbSet<vw_OverviewView>                 vw_OverviewView                 { get; set; }
+        public DbSet<OverviewView>                    vw_OverviewView                 { get; set; }
         public DbSet<Workbook>                        Workbook                        { get; set; }
         public DbSet<WorkbookAttachments_New>         WorkbookAttachments_New         { get; set; }
         public DbSet<WorkbookAttachmentToWorkbook>    WorkbookAttachmentToWorkbook    { get; set; }
@@ -420,19 +437,19 @@ namespace RenveFen.Framework.Model
         /// value how much was written. Nothing is persisted, because FakeDbSet contents already
         /// live only in memory.
         /// </summary>
-        public int SaveChanges() { SaveChangesCount++; return 1; }
+        public int SaveChanges() { SaveChangesCount++; RunPostSaveActions(); return 1; }
         /// <summary>
         /// The counter goes up on the calling thread before the task starts, so a test can read
         /// SaveChangesCount right after the call without awaiting. The task only yields the
         /// constant 1.
         /// </summary>
-        public Task<int> SaveChangesAsync() { SaveChangesCount++; return Task.Factory.StartNew(() => 1); }
+        public Task<int> SaveChangesAsync() { SaveChangesCount++; RunPostSaveActions(); return Task.Factory.StartNew(() => 1); }
         /// <summary>
         /// The count still goes up when the token is already cancelled, because the increment runs
         /// before StartNew sees the token. In that case the returned task is cancelled and does not
         /// yield 1, yet the save is still counted.
         /// </summary>
-        public Task<int> SaveChangesAsync(CancellationToken cancellationToken) { SaveChangesCount++; return Task.Factory.StartNew(() => 1, cancellationToken); }
+        public Task<int> SaveChangesAsync(CancellationToken cancellationToken) { SaveChangesCount++; RunPostSaveActions(); return Task.Factory.StartNew(() => 1, cancellationToken); }
 
         /// <summary>
         /// The ID is fixed once per instance from local time when the object is built, down to
@@ -446,6 +463,45 @@ namespace RenveFen.Framework.Model
         /// </summary>
         protected virtual void Dispose(bool disposing) { }
         public void Dispose() => Dispose(true);
+
+        #region Post-save actions, cache, history and temporary ids
+
+        private readonly List<Action> _postSaveActions = new List<Action>();
+        private readonly object _temporaryIdLock = new object();
+        private int _temporaryId;
+
+        public bool AutomaticIsDivisionUpdate { get; set; } = true;
+
+        /// <summary>Actions queued here run, in order, at the next save, and only once.</summary>
+        public void AddPostSaveAction(Action action) => _postSaveActions.Add(action);
+
+        private void RunPostSaveActions()
+        {
+            var actions = _postSaveActions.ToList();
+            _postSaveActions.Clear();
+            actions.ForEach(x => x());
+        }
+
+        /// <summary>None unless a test supplies one.</summary>
+        public IWorkbookCache WorkbookCache { get; set; }
+
+        /// <summary>The in-memory migration history; empty unless a test adds rows.</summary>
+        public List<RenveFenHistoryRow> HistoryRows { get; } = new List<RenveFenHistoryRow>();
+
+        public IEnumerable<RenveFenHistoryRow> GetAllHistoryRows() => HistoryRows.ToList();
+
+        public IEnumerable<RenveFenHistoryRow> GetHistoryRowById(string migrationId) => HistoryRows.Where(x => x.MigrationId == migrationId).ToList();
+
+        /// <summary>Counts down from 0 like the real context: -1, -2, ...</summary>
+        public int GetNewTemporaryId()
+        {
+            lock (_temporaryIdLock)
+            {
+                return --_temporaryId;
+            }
+        }
+
+        #endregion
 
         #region DbContext stubs
 

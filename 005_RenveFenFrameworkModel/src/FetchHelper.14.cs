@@ -11,7 +11,7 @@ namespace RenveFen.Framework.Model
     /// Extension methods on IRenveFenDbContext. Each one traces entry and exit at trace level 1
     /// through the shared adapter, and rethrows any failure after tracing it.
     /// </summary>
-    public static class FetchHelper
+    public static partial class FetchHelper
     {
         #region Class Level
         /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Serilog;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;

@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.QueryResults;
 
 namespace RenveFen.Framework.Model {
     public static partial class FetchHelper {

@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using Serilog;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Services;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model

@@ -33,6 +33,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Methods: Select-Groups
 
+#if OTHER_VERSION // other version of GertOrderedDivisionGroups; the copy built is the one in FetchHelper.19.cs
         /// <summary>
         /// A group is kept only if it is a tax payer and every one of its companies satisfies the
         /// predicate. All() is true on an empty list, so a tax-paying group with no companies is
@@ -60,9 +61,11 @@ namespace RenveFen.Framework.Model
             // Groups come back sorted by name, whatever order the database returned them in.
             return resultGroups.OrderBy(g => g.GroupName).ToList();
         }
+#endif
         #endregion
 
         #region Methods: Select-CalcHeader
+#if OTHER_VERSION // other version of IsFirstCalculation; the copy built is the extension method in FetchHelper.2.cs
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsFirstCalculation(IRenveFenDbContext db, CalcHeader calculation)
         {
@@ -75,6 +78,7 @@ namespace RenveFen.Framework.Model
 
             return selectedCalc.Id == calculation.Id;
         }
+#endif
 
         /// <summary>
         /// The tuple holds whether the local currency changed, the current company currency, and

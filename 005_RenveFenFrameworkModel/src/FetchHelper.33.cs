@@ -12,6 +12,7 @@ namespace RenveFen.Framework.Model
     {
         private static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(FetchHelper));
 
+#if OTHER_VERSION // other version of IsLocalCurrencyChange; the copy built is the extension method in FetchHelper.16.cs
         /// <summary>
         /// Returns whether the company's local currency changed in the period, with the changed and
         /// prior currencies. When no change is found, both are empty CompanyCurrency objects rather
@@ -42,7 +43,9 @@ namespace RenveFen.Framework.Model
                 return Tuple.Create(false, changeLC, nonChangeLC);
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCBCsByCompanyAndDateRange; the copy built is the extension method in FetchHelper.15.cs
         public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (_logger.TraceMethod("SelectCBCsByCompanyAndDateRange", ("traceLevel", "1")))
@@ -55,6 +58,7 @@ namespace RenveFen.Framework.Model
                 return SelectCBCsByCompany(db, companyID).Join(taxPeriodList, cbc => cbc.TaxPeriodID, tp => tp.TaxPeriodID, (cbc, tp) => cbc).ToList();
             }
         }
+#endif
 
         public static async Task<decimal?> SelectCTLClosingBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodId)
         {

@@ -4,7 +4,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enumerations;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model
@@ -14,6 +13,7 @@ namespace RenveFen.Framework.Model
         {
                 private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(FetchHelper));
 
+#if OTHER_VERSION // other version of SelectCalcHeaderLastByTaxYear; the copy built is the extension method in FetchHelper.2.cs
                 [SuppressMessage("SonarLint", "CodeDuplication", Justification = "The core logic is cohesive and cannot be reasonably extracted for reuse.")]
                 public static async Task<CalcHeader> SelectCalcHeaderLastByTaxYear(IRenveFenDbContext db, int taxYearId)
                 {
@@ -29,7 +29,9 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCalcHeaderLastByTaxYear), results);
                         }
                 }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderPreviousByCalculation; the copy built is the extension method in FetchHelper.2.cs
                 [SuppressMessage("SonarLint", "CodeDuplication", Justification = "The core logic is cohesive and cannot be reasonably extracted for reuse.")]
                 public static async Task<CalcHeader> SelectCalcHeaderPreviousByCalculation(IRenveFenDbContext db, int calcHeaderId)
                 {
@@ -46,7 +48,9 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCalcHeaderPreviousByCalculation), results);
                         }
                 }
+#endif
 
+#if OTHER_VERSION // other version of SelectCompaniesAccessibleByGroupDateRangeAndUser; the copy built is the extension method in FetchHelper.15.cs
                 public static async Task<List<Company>> SelectCompaniesAccessibleByGroupDateRangeAndUser(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, int userID)
                 {
                         using (Logger.Enter(nameof(SelectCompaniesAccessibleByGroupDateRangeAndUser), TraceLevel.High, db, groupID, startDate, endDate, userID))
@@ -70,6 +74,7 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCompaniesAccessibleByGroupDateRangeAndUser), res);
                         }
                 }
+#endif
 
                 /// <summary>
                 /// Takes userID before the dates, unlike

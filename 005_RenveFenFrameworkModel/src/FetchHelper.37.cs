@@ -7,10 +7,7 @@ using RenveFen.Data.Caching;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Rules.Validation;
-using RenveFen.Framework.Model.ProcedureCode;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Rules;
 using MoreLinq;
 using System.Diagnostics;
 using RenveFen.Tracer.Serilog;
@@ -27,6 +24,7 @@ namespace RenveFen.Framework.Model
             return new[] { Tuple.Create("traceLevel", "1") };
         }
 
+#if OTHER_VERSION // other version of SelectDISBSGLRItemsToMap; the copy built is the extension method in FetchHelper.18.cs
         /// <summary>
         /// Select all DISBSItems that are used to generate the DISBS journal.
         /// </summary>
@@ -148,6 +146,7 @@ namespace RenveFen.Framework.Model
                 new string[] { null }, new object[] { result });
             return result;
         }
+#endif
 
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.

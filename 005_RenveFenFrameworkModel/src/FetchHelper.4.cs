@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenveFen.Framework.Interfaces;
 using RenveFen.Framework.Model.Entities;
 
 using RenveFen.Tracer.Serilog;

@@ -11,6 +11,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class FetchHelper
     {
+#if OTHER_VERSION // other version of SelectRTLOpeningBalance; the copy built is the extension method in FetchHelper.23.cs
         /// <summary>
         /// Select the 'closing balance' or 'opening balance' of the provided RTLHeader
         /// </summary>
@@ -42,7 +43,9 @@ namespace RenveFen.Framework.Model
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectRTLOpeningBalanceByTaxPeriod; the copy built is the extension method in FetchHelper.23.cs
         /// <summary>
         /// Select the 'closing balance' or 'opening balance' of the provided TaxPeriod
         /// </summary>
@@ -55,7 +58,9 @@ namespace RenveFen.Framework.Model
 
             return await SelectRTLOpeningBalance(db, rtlHeader.RTLHeaderID);
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectReferenceCodeByTypeAndCode; the copy built is the extension method in FetchHelper.22.cs
         [Trace]
         public static async Task<ReferenceCode> SelectReferenceCodeByTypeAndCode(IRenveFenDbContext db, string referenceType,
                                                                                                        string referenceCode)
@@ -68,7 +73,9 @@ namespace RenveFen.Framework.Model
                            .Select(rc_rt => rc_rt.rc)
                            .SingleOrDefaultAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompany; the copy built is the extension method in FetchHelper.30.cs
         /// <summary>
         /// Select all years in the Group of the Provided Company, excluding year where Company was not in the Group
         /// </summary>
@@ -101,7 +108,9 @@ namespace RenveFen.Framework.Model
             return taxReturnYears.OrderBy(txry => txry.EndDate)
                                  .ToList();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompanyAndDateRange; the copy built is the extension method in FetchHelper.30.cs
         /// <summary>
         /// Select all years in the Group of the Provided Company and within a date range, excluding year where Company was not in the Group
         /// </summary>
@@ -121,6 +130,7 @@ namespace RenveFen.Framework.Model
                                                .OrderBy(txry => txry.StartDate)
                                                .ToList();
         }
+#endif
 
         /// <summary>
         /// Select the TaxPeriods of the provided journal.

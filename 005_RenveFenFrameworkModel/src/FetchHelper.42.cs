@@ -10,6 +10,7 @@ namespace RenveFen.Framework.Model
     public static partial class FetchHelper
     {
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter LOG = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(FetchHelper));
+#if OTHER_VERSION // other version of SelectTaxYearsForGroupByCompanyAndDateRange; the copy built is the extension method in FetchHelper.26.cs
         public static async Task<List<TaxYear>> SelectTaxYearsForGroupByCompanyAndDateRange(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (LOG.RecordTrace(new Tuple<string, string>("traceLevel", "1")))
@@ -24,7 +25,9 @@ namespace RenveFen.Framework.Model
                 return DatabaseSelector.SelectTaxYearsByCompany(db, companyID).Join(taxPeriodsInRange, ty => ty.TaxYearID, tp => tp.TaxYearID, (ty, tp) => ty).Distinct().OrderBy(y => y.StartDate).ToList();
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectUserGroupsAccessibleByUser; the copy built is the extension method in FetchHelper.30.cs
         /// <summary>
         /// Distinct returns each group once even when the user has more than one link row to it.
         /// </summary>
@@ -45,6 +48,7 @@ namespace RenveFen.Framework.Model
                    .ToListAsync(); ;
             }
         }
+#endif
 
         /// <summary>
         /// A user reaches a company through any of their groups, so one user can match through

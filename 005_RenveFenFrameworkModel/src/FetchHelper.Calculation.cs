@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using RenveFen.Data.Exceptions;
-using RenveFen.Framework.Model.BusinessObjects;
 using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model

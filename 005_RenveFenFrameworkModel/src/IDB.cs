@@ -13,6 +13,14 @@ using System.Data.SqlClient;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Security.Principal;
+using RenveFen.Framework.Model.Entities;
+// The built entity set names the tbl_ITL* entities CTL*; IDB keeps its older ITL* names for them.
+using ITLHeader = RenveFen.Framework.Model.Entities.CTLHeader;
+using ITLItem = RenveFen.Framework.Model.Entities.CTLItem;
+using ITLOBHeader = RenveFen.Framework.Model.Entities.CTLOBHeader;
+using ITLOBItem = RenveFen.Framework.Model.Entities.CTLOBItem;
+using Version = RenveFen.Framework.Model.Entities.Version;
+using License = RenveFen.Framework.Model.Entities.License;
 
 namespace RenveFen.Framework.Model
 {

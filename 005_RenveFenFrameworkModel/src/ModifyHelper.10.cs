@@ -11,17 +11,6 @@ using Microsoft.Extensions.Caching.Memory;
 
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Identity;
-using RenveFen.Framework.Model.Maintenance;
-using RenveFen.Framework.Model.SavedViews;
-using RenveFen.Framework.Model.SchedulerAppointments;
-using RenveFen.Framework.Model.TaxReview;
-using RenveFen.Framework.Model.TaxReview.TenFortyCRecord;
-using RenveFen.Framework.Model.TaxReview.TenFortySPPRecord;
-using RenveFen.Framework.Model.TaxReview.TenSixtyFiveRecord;
-using RenveFen.Framework.Model.TaxReview.TenTwentyRecord;
-using RenveFen.Framework.Model.TaxReview.TenTwentySRecord;
-using RenveFen.Framework.Model.Validators;
 
 using RenveFen.Utilities;
 using System.Data.Entity.Infrastructure.Annotations;

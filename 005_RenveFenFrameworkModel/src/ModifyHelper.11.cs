@@ -1,6 +1,5 @@
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Framework.Security;
 
 namespace RenveFen.Framework.Model
 {

@@ -1,7 +1,6 @@
 using System.Data.Entity;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Interfaces;
 
 namespace RenveFen.Framework.Model
 {

@@ -1,5 +1,4 @@
 using System.Linq;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model

@@ -84,6 +84,15 @@ namespace RenveFen.Framework.Model
             this.InitialiseAudit(appCache);
         }
 
+        /// <summary>
+        /// A context on the given connection string or "Name=..." entry; the constructor the others
+        /// chain to. Audit is left as set up by the first (IAppCache, IWorkbookCache) context.
+        /// </summary>
+        public RenveFenDbContext(string nameOrConnectionString) : base(nameOrConnectionString: nameOrConnectionString)
+        {
+            this.Initialise();
+        }
+
         [ObsoleteAttribute("This constructor should not be used in the main RenveFen projects")]
         public RenveFenDbContext(System.Data.Common.DbConnection existingConnection, bool contextOwnsConnection) : base(existingConnection: existingConnection, contextOwnsConnection: contextOwnsConnection)
         {
@@ -800,6 +809,12 @@ namespace RenveFen.Framework.Model
             // Reads Entity Framework's migration history table directly, bypassing the model, and
             // loads every row into memory.
             return this.Database.SqlQuery<RenveFenHistoryRow>("SELECT [MigrationId]\r\n      ,[ContextKey]\r\n      ,[ProductVersion]\r\n      ,[DateApplied]\r\n  FROM [dbo].[__MigrationHistory]").ToList();
+        }
+
+        public IEnumerable<RenveFenHistoryRow> GetHistoryRowById(string migrationId)
+        {
+            // The same migration history read as GetAllHistoryRows, limited to one migration id.
+            return this.Database.SqlQuery<RenveFenHistoryRow>("SELECT [MigrationId], [ContextKey], [ProductVersion], [DateApplied] FROM [dbo].[__MigrationHistory] WHERE [MigrationId] = @p0", migrationId).ToList();
         }
 
         public void AddPostSaveAction(Action action) 

@@ -34,7 +34,7 @@ namespace RenveFen.Framework.Model
             {
                 // Constructor failures are traced with the exception and then rethrown with their
                 // original stack.
-                context = new RenveFenDbContext();
+                context = new RenveFenDbContext("Name=Default");
             }
             catch (Exception ex)
             {

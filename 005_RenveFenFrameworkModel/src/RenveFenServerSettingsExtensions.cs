@@ -3,9 +3,7 @@ using RenveFen.Core.API.Diagnostics;
 using System.Data.Entity.Validation;
 using System.Linq;
 using RenveFen.Data;
-using RenveFen.Framework.Entity;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Settings;
 
 namespace RenveFen.Framework.Model
 {

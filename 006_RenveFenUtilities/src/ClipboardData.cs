@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using RenveFen.Tracer.Serilog.Adapters;
-using CSVWriter = RenveFen.Utilities.CSV.CSVWriter;
 
 namespace RenveFen.Utilities
 {

@@ -1,5 +1,3 @@
-using Dangl.TextConverter.Core.Cross.Helper;
-using DevExpress.Spreadsheet;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

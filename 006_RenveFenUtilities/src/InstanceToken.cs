@@ -7,7 +7,7 @@ namespace RenveFen.Utilities {
     /// Value type, so assignment and passing copy every field; setting a property on a copy leaves
     /// the original unchanged.
     /// </summary>
-    public struct InstanceToken {
+    public struct InstanceToken : IInstanceTokenReadOnly {
 
         private Guid instanceId;
 
@@ -80,6 +80,11 @@ namespace RenveFen.Utilities {
         /// Returns a copy of the shared instance each time, so setters called on the result cannot
         /// alter Empty.
         /// </summary>
+        Guid IInstanceTokenReadOnly.InstanceId => this.instanceId;
+        int IInstanceTokenReadOnly.CurrentUserId => this.currentUserId;
+        string IInstanceTokenReadOnly.SessionId => this.sessionId;
+        string IInstanceTokenReadOnly.MachineName => this.machineName;
+        decimal IInstanceTokenReadOnly.DbVersion => this.dbVersion;
         public static InstanceToken Empty {
             get {
                 return InstanceToken.empty;

@@ -74,6 +74,14 @@ namespace RenveFen.Utilities
 			}
 		}
 
+		/// <summary>The property the expression's body reads, or null when it is not a property access.</summary>
+		///<param name="expression">used to retrieve Property Info</param>
+		///<returns> The PropertyInfo of the given expression, or null.</returns>
+		public static PropertyInfo GetPropertyInfoFromExpression<T1, T2>(Expression<Func<T1, T2>> expression)
+		{
+			return ((expression.Body as MemberExpression)?.Member as PropertyInfo);
+		}
+
 		/// <summary>This is required in order to bypass exceptionFromGetProperty when accessing the reflection properties in obfuscated .dlls in the client machine. More info at http://stackoverflow.com/questions/21685751/c-sharp-reflection-getaccessors-of-an-expression-fails-when-assembly-is-obfusc</summary>
 		///<param name="expression">used to retrieve Field Info</param>
 		///<returns> The FieldInfo of the given property.</returns>

@@ -14,7 +14,7 @@ namespace RenveFen.Utilities
     /// Shared helpers for opening workbooks, removing protection, resolving sheet and cell
     /// addresses, and handling the hidden and reconciliation sheets.
     /// </summary>
-    public static class WorkbookUtilsDevx
+    public static partial class WorkbookUtils
     {
         private const string RECON_SHEET_SENTINEL = "#####RECON#####";
         private const string INDEX_SHEET_NAME = "_Index_";
@@ -49,7 +49,7 @@ namespace RenveFen.Utilities
         private static readonly Regex PercentageRegex = new Regex(@"[^()%]*%", RegexOptions.Compiled);
 
         #region LOGGER
-        private static readonly LoggerAdapter Log = LogManagerAdapter.GetLogger(typeof(WorkbookUtilsDevx));
+        private static readonly LoggerAdapter Log = LogManagerAdapter.GetLogger(typeof(WorkbookUtils));
         #endregion
 
         public static string AbsoluteAddressWithSheet(this CellRange cellRange)
@@ -291,7 +291,7 @@ namespace RenveFen.Utilities
         /// <summary>
         /// A recon data sheet is a data sheet whose cell A2 holds the label "Target Recon Value:".
         /// </summary>
-        private static bool IsReconDataSheet(Worksheet worksheet)
+        public static bool IsReconDataSheet(Worksheet worksheet)
         {
             try
             {
@@ -307,7 +307,7 @@ namespace RenveFen.Utilities
             }
         }
 
-        public static Worksheet GetHiddenCommentWorkSheet(IWorkbook workbook)
+        public static Worksheet GetHiddenCommentWorkSheet(this IWorkbook workbook)
         {
             try
             {

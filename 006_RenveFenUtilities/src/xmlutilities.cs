@@ -14,11 +14,11 @@ using RenveFen.Tracer.Serilog.Adapters;
 namespace RenveFen.Utilities {
 	public interface IXmlObject : IXmlGenerator {
 		bool IsPopulated { get; }
+		List<IXmlGenerator> Children { get; }
 		void AssignFromXML(XPathNavigator node);
 	}
 	public interface IXmlGenerator {
 		string XmlElementName { get; }
-		List<IXmlGenerator> Children { get; }
 		XElement ToXML();
 	}
 	/// <summary>
@@ -53,6 +53,8 @@ namespace RenveFen.Utilities {
 		//*********** Members ***********************************
 		//*******************************************************
 		protected internal HashSet<string> SubObjects;
+		/// <summary>XML attribute names mapped to the member they fill (see ConfigureMappings).</summary>
+		protected internal Dictionary<string, string> NameMap;
 
 
 		//*******************************************************
@@ -62,6 +64,7 @@ namespace RenveFen.Utilities {
 			this.IsPopulated	= false;
 			this.XmlElementName	= xmlElementName;
 			this.SubObjects	= new HashSet<string>();
+			this.NameMap	= new Dictionary<string, string>();
 			this._children	= new List<IXmlGenerator>();
 		}
 
@@ -83,7 +86,7 @@ namespace RenveFen.Utilities {
 				var nodeElemPropName = attrNode.Name;
 				// Lookup is case-sensitive and public-instance only. An attribute with no matching
 				// field leaves fieldInfo null, so the next line throws.
-				var fieldInfo = type.GetField(nodeElemPropName);
+				var fieldInfo = type.GetField(NameMap.TryGetValue(nodeElemPropName, out var mappedName) ? mappedName : nodeElemPropName);
 				var fieldType = fieldInfo.FieldType;
 				// Static, const and readonly fields are skipped, so such attributes never reach
 				// SetValue.

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using RenveFen.Data.Entities;
 using RenveFen.Data.Enumerations;
 
 namespace RenveFen.Data.DTO

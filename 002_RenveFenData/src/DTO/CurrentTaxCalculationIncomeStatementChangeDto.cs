@@ -1,4 +1,3 @@
-using RenveFen.Data.JsonTypes;
 
 namespace RenveFen.Data.DTO;
 

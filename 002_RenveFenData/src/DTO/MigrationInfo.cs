@@ -9,6 +9,12 @@ public class MigrationInfo : DbUpdateInfo
     private readonly Version _version;
     private readonly string _id;
 
+    public MigrationInfo(bool? applied, string name, Version version, string id) : base(applied, name)
+    {
+        _version = version;
+        _id = id;
+    }
+
     public Version Version => _version;
     public string Id => _id;
 

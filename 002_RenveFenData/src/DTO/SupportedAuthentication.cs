@@ -1,7 +1,7 @@
 using System;
 using RenveFen.Data.Enumerations;
 using RenveFen.Tracer.Serilog.Adapters;
-using Enums.NET;
+using EnumsNET;
 
 namespace RenveFen.Data.DTO
 {

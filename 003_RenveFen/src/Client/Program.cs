@@ -21,21 +21,10 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Properties;
 using RenveFen.Data;
-using RenveFen.Framework.Options;
-using RenveFen.Logic.Base;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
-using RenveFen.Utilities.DataHelpers;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.ExposureAdapters;
-using RenveFen.Utilities.Infrastructure;
-using RenveFen.Utilities.Logging;
-using RenveFen.Utilities.Options;
-using RenveFen.Utilities.Paths;
-using RenveFen.Utilities.Session;
-using RenveFen.Utilities.Updating;
-using RenveFen.Utilities.Web;
 using RenveFen.Utilities.WaitOperations;
 using Environment = System.Environment;
 using Exception = System.Exception;
@@ -283,7 +272,10 @@ internal static class Program
         High = 3
     }
 
-    public static void HandleError(Exception exception, Severity severity, Func<string, string, MessageBoxButtons, MessageBoxIcon, DialogResult>? showMessageBoxFunc = null)
+    /// <summary>
+    /// Most callers pass only the exception; they get Medium, the severity the client uses for ordinary errors.
+    /// </summary>
+    public static void HandleError(Exception exception, Severity severity = Severity.Medium, Func<string, string, MessageBoxButtons, MessageBoxIcon, DialogResult>? showMessageBoxFunc = null)
     {
         HandleError(exception, severity, exception.Message, showMessageBoxFunc);
     }

@@ -11,7 +11,7 @@ namespace RenveFen.Logic.Comments
     /// Turns a comment store item into a number, picking the source from the prefix of its
     /// MetaAddress.
     /// </summary>
-    public static class CommentsLogic
+    public static partial class CommentsLogic
     {
         public static async Task<decimal?> GetNumberFromCommentStoreItem(CommentStoreItems item, ApplicationDbContext db)
         {

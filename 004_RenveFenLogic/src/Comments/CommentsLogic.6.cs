@@ -9,7 +9,7 @@ using RenveFen.Utilities.Types;
 
 namespace RenveFen.Logic.Comments
 {
-    public static class CommentsLogic
+    public static partial class CommentsLogic
     {
         /// <summary>
         /// Resolves the figure a comment points at from the RTL ledger of the comment item's tax

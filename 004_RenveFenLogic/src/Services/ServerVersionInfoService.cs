@@ -12,7 +12,7 @@ namespace RenveFen.Logic.Services
     /// Provides access to database migration information, allowing checks for specific migrations.
     /// </summary>
     [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.All)]
-    public class ServerVersionInfoService : IServerVersionInfoService, IVersionInfoService
+    public partial class ServerVersionInfoService : IServerVersionInfoService, IVersionInfoService
     {
         private readonly IDbContextFactory _dbContextFactory;
         private readonly SemaphoreLocker _migrationInfoLock;

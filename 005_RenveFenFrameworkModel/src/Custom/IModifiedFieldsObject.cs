@@ -1,6 +1,6 @@
 using System;
 
-namespace RenveFen.Framework.Model.Custom
+namespace RenveFen.Framework.Model.Infrastructure
 {
     /// <summary>
     /// Audit fields recording which user created and last changed a record, and when.

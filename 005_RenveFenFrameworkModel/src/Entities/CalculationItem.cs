@@ -4,6 +4,7 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Diagnostics;
 using System.Globalization;
+using RenveFen.Framework.Model.Custom.CarbonX;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Tracer.Serilog.Adapters;
 

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using RenveFen.Data;
-using RenveFen.Framework.Model.Standard;
 using RenveFen.Framework.Model.Custom.CarbonX;
 
 using RenveFen.Utilities;

@@ -7,7 +7,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using RenveFen.Data;
-using RenveFen.Framework.Model.Standard;
 
 using RenveFen.Utilities;
 

@@ -2,8 +2,6 @@ namespace RenveFen.Framework.Model.Entities
 {
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using RenveFen.Framework.Common;
-    using RenveFen.Framework.Common.Extensions;
     using RenveFen.Utilities.Model.Entities;
     using RenveFen.Utilities.Extensions;
 

@@ -3,8 +3,6 @@ namespace RenveFen.Framework.Model.Entities
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using RenveFen.Framework.Common;
-    using RenveFen.Framework.Common.Extensions;
 
     /// <summary>
     /// Totals of DTC item figures per calculation header, optionally per group, with the same

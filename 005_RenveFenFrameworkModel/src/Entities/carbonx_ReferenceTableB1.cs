@@ -3,8 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Linq;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Framework.Common.Extensions;
-using RenveFen.Framework.Common.Utilities;
 using Logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 
 

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.DataTypes;
 
 namespace RenveFen.Utilities.Api
 {

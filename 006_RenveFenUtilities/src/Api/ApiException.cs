@@ -26,6 +26,14 @@ namespace RenveFen.Utilities.Api
         /// </summary>
         public IReadOnlyDictionary<string, IEnumerable<string>> Headers { get; private set; }
 
+        public ApiException(string message, int statusCode, string response, IReadOnlyDictionary<string, IEnumerable<string>> headers, Exception innerException)
+            : base(message, innerException)
+        {
+            StatusCode = statusCode;
+            Response = response;
+            Headers = headers;
+        }
+
         public override string ToString()
         {
             // Response comes first so the HTTP body is read before the stack trace; a null

@@ -1,6 +1,5 @@
 using System;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.DataTypes;
 
 namespace RenveFen.Utilities.Api
 {

@@ -1,4 +1,3 @@
-using Dangl.TextConverter;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -10,7 +10,6 @@ using System.Net;
 
 #region Extension Namespaces
 
-using DevExpress.Utils.Extensions;
 using MailKit.Security;
 using MimeKit;
 using MailKit.Net.Smtp;

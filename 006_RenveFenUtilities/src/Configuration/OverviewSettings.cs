@@ -124,6 +124,32 @@ public class OverviewSettings
         }
     }
 
+    #region Colours
+
+    // Each colour is read from OverviewColors under its own name; they are not serialized, the
+    // dictionary is.
+    [JsonIgnore] public Color NewAccrualColor => GetOverviewColor(nameof(NewAccrualColor));
+    [JsonIgnore] public Color NewProvisionalColor => GetOverviewColor(nameof(NewProvisionalColor));
+    [JsonIgnore] public Color NewTaxReturnColor => GetOverviewColor(nameof(NewTaxReturnColor));
+    [JsonIgnore] public Color NewCarbonTaxColor => GetOverviewColor(nameof(NewCarbonTaxColor));
+    [JsonIgnore] public Color NeedsAdjustmentColor => GetOverviewColor(nameof(NeedsAdjustmentColor));
+    [JsonIgnore] public Color ApprovedAccrualColor => GetOverviewColor(nameof(ApprovedAccrualColor));
+    [JsonIgnore] public Color ApprovedProvisionalColor => GetOverviewColor(nameof(ApprovedProvisionalColor));
+    [JsonIgnore] public Color ApprovedTaxReturnColor => GetOverviewColor(nameof(ApprovedTaxReturnColor));
+    [JsonIgnore] public Color PlaceholderColor => GetOverviewColor(nameof(PlaceholderColor));
+    [JsonIgnore] public Color GridBackgroundColor => GetOverviewColor(nameof(GridBackgroundColor));
+    [JsonIgnore] public Color GridHeaderColor => GetOverviewColor(nameof(GridHeaderColor));
+    [JsonIgnore] public Color GridHeaderRowColor => GetOverviewColor(nameof(GridHeaderRowColor));
+    [JsonIgnore] public Color YearEndBorderColor => GetOverviewColor(nameof(YearEndBorderColor));
+    [JsonIgnore] public Color OverviewGridBorderColor => GetOverviewColor(nameof(OverviewGridBorderColor));
+
+    private Color GetOverviewColor(string key)
+    {
+        return ColorTranslator.FromHtml(_overviewColors[key]);
+    }
+
+    #endregion Colours
+
     #region Grid Elements
 
     public int GridBorderThickness

@@ -1,4 +1,3 @@
-using DevExpress.Utils.Helpers;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Utilities.Comments;
-using WorkbookUtils;
+using static RenveFen.Utilities.WorkbookUtils;
 
 namespace RenveFen.Utilities.RenveFenCells
 {
@@ -259,7 +259,7 @@ namespace RenveFen.Utilities.RenveFenCells
         {
             // Quotes and dollar signs are removed so the key takes the form Sheet!A1. The
             // dictionary keys must follow the same form to match.
-            string address = cell.Worksheet.Name.Replace("'", "") + "!" + WorkbookUtils.WorkbookUtils.RelativeAddressDevX(cell).Replace("$", "");
+            string address = cell.Worksheet.Name.Replace("'", "") + "!" + WorkbookUtils.RelativeAddressDevX(cell).Replace("$", "");
             int counts = 0;
             if (MappedCellCounts.ContainsKey(address))
                 counts = MappedCellCounts[address.Replace("'", "")];

@@ -7,6 +7,11 @@ namespace RenveFen.Utilities.WaitOperations
   {
     private static readonly Tracer.Serilog.Adapters.LoggerAdapter _logger = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DefaultWaitOperationTask));
 
+    private DefaultWaitOperationTask(string title, string description)
+      : base(title, description, WaitFormProgressBarType.Indeterminate)
+    {
+    }
+
     private static DefaultWaitOperationTask _instance = null;
     private static readonly object Lock = new object();
 

@@ -1,6 +1,5 @@
 namespace RenveFen.Utilities.WaitOperations
 {
-  using CommonDomainModelTaxPackage;
   using DevExpress.Utils.Taskbar;
   using DevExpress.Utils.Taskbar.Core;
   using System;

@@ -3,6 +3,11 @@ namespace RenveFen.Utilities.WaitOperations
     /// <summary>Class <see cref="MeasuredWaitOperationTask"/> represents a measured wait operation task with children.</summary>
     public class MeasuredWaitOperationTask : WaitOperationTaskWithChildren
     {
+        public MeasuredWaitOperationTask(string title, string description, int progressMaxValue, int progressCurrentValue = 0)
+            : base(title, description, WaitFormProgressBarType.Measured, progressMaxValue, progressCurrentValue)
+        {
+        }
+
         /// <summary>Method <see cref="UpdateTask"/> updates the task.</summary>
         /// <param name="description">The description to be set.</param>
         /// <param name="progressCurrentValue">The current value of progress (State).</param>

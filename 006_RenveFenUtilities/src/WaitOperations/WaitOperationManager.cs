@@ -1,9 +1,6 @@
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
-using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraLayout;
-using DevExpress.XtraLayout.Customization;
 using DevExpress.XtraLayout.Utils;
 using DevExpress.XtraSplashScreen;
 using Microsoft.AspNet.SignalR.Client;
@@ -1302,6 +1299,13 @@ namespace RenveFen.Utilities.WaitOperations
             static BlockingWaitOperationController()
             {
                 _newBlockingWaitOperationController = (updateOperationAction, endOperationAction, cancellable) => new BlockingWaitOperationController(updateOperationAction, endOperationAction, cancellable);
+            }
+
+            private BlockingWaitOperationController(Action<BlockingWaitOperationController, WaitOperationTask> updateOperationAction,
+                Action<BlockingWaitOperationController, bool> endOperationAction, bool cancellable = false)
+                : base((controller, task) => updateOperationAction((BlockingWaitOperationController)controller, task),
+                    (controller, cancelled) => endOperationAction((BlockingWaitOperationController)controller, cancelled), cancellable)
+            {
             }
 
             /// <summary>

@@ -21,6 +21,14 @@ namespace RenveFen.Utilities.WaitOperations
 		}
 
 		/// <summary>
+		/// A new task gets its own id.
+		/// </summary>
+		protected WaitOperationTask(string title, string description, WaitFormProgressBarType progressBarType, int? progressMaxValue = null, int progressCurrentValue = 0)
+			: this(Guid.NewGuid(), title, description, progressBarType, progressMaxValue, progressCurrentValue)
+		{
+		}
+
+		/// <summary>
 		/// Json.NET rebuilds a task through this constructor, matching JSON properties to parameter
 		/// names; Title, ProgressMaxValue and ProgressBarType have no setters, so renaming a
 		/// parameter leaves that value at its default.

@@ -1,6 +1,5 @@
 namespace RenveFen.Data.DTO.CarbonX
 {
-	using RenveFen.Utilities.Locking;
 
 	/// <summary>
 	/// Carries a request to move one period's calculation state forward or backward. The setters

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using Exceptionless.DateTimeExtensions;
-using RenveFen.Data.Structures.CarbonX;
 
 namespace RenveFen.Data.DTO.CarbonX
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Diagnostics;
-using RenveFen.Data.Attributes;
 using System.ComponentModel.DataAnnotations;
 using RenveFen.Tracer.Serilog.Adapters;
 

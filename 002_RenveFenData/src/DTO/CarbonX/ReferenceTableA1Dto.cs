@@ -1,7 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
-using RenveFen.Data.DTO.Utilities;
-using RenveFen.Data.Validation.Attributes;
 using RenveFen.Utilities;
 
 namespace RenveFen.Data.DTO.CarbonX

@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Attributes;
 
 namespace RenveFen.Data.DTO.CarbonX
 {

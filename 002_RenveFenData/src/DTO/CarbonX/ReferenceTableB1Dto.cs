@@ -1,15 +1,13 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using RenveFen.Data.DTO.Abstraction;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Attributes;
-using RenveFen.Utilities.Helpers;
 namespace RenveFen.Data.DTO.CarbonX
 {
     /// <summary>
     /// Represents a standard data model.
     /// </summary>
-    [DisplayColumns(nameof(ReferenceTableB1Dto), nameof(ReferenceTableB1Dto.IPCCCode), nameof(ReferenceTableB1Dto.GasType), nameof(ReferenceTableB1Dto.NoData), nameof(ReferenceTableB1Dto.NotApplicable), nameof(ReferenceTableB1Dto.Units), nameof(ReferenceTableB1Dto.StationaryOrMobile), nameof(ReferenceTableB1Dto.EffectiveDate))]
+    [DisplayColumns(nameof(ReferenceTableB1Dto), nameof(ReferenceTableB1Dto.IPCCCode), nameof(ReferenceTableB1Dto.GasType), nameof(ReferenceTableB1Dto.NoData), nameof(ReferenceTableB1Dto.NotApplicable), nameof(ReferenceTableB1Dto.Units), "StationaryOrMobile", nameof(ReferenceTableB1Dto.EffectiveDate))]
 
     public class ReferenceTableB1Dto : ReferenceTableDtoBase
     {

@@ -1,7 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using RenveFen.Data.DTO.Reports;
-using RenveFen.Data.DTO.Reports.Cer;
-using RenveFen.Data.Models.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Data.DTO.CarbonX

@@ -1,6 +1,5 @@
 namespace RenveFen.Data.DTO.CarbonX
 {
-    using RenveFen.Data.Models.CarbonX;
     using RenveFen.Tracer.Serilog.Adapters;
 
     /// <summary>

@@ -1,6 +1,6 @@
 using DevExpress.Data.Filtering.Helpers;
 using DevExpress.Spreadsheet;
-using Enums.NET;
+using EnumsNET;
 using Newtonsoft.Json;
 using NJsonSchema.Annotations;
 using System;

@@ -1,16 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Newtonsoft.Json;
-using RenveFen.Data.DTO.SCR;
-using RenveFen.Data.Enums;
-using RenveFen.Data.Enums.CarbonX;
-using RenveFen.Data.Extension;
-using RenveFen.Data.Services;
-using RenveFen.Data.SourceData.CarbonX;
-using RenveFen.Data.SourceData.Swrs.ReportingV2;
-using RenveFen.Data.SourceData.Swrs.ReportV2;
-using RenveFen.Structure;
 using EnumsNET;
-using RenveFen.Data.ViewModels.Factories.CarbonX;
 
 namespace RenveFen.Data.DTO.CarbonX
 {
@@ -27,7 +17,7 @@ namespace RenveFen.Data.DTO.CarbonX
                 // When TierNameChangeCutoffMet holds, every tier except SupplierProvided shows the
                 // shared carbon-tax tier text instead of its own abbreviation. For example, a fuel
                 // named Diesel past the cutoff shows "Diesel - " followed by that text.
-                var displayValue = $"{Fuel} - "+(TierNameChangeCutoffMet && Tier != NCVTier.SupplierProvided ? CarbonTax.Constants.Tiers.CARBON_TAX_TIER_TEXT : Tier.AsString(AbbreviationAttribute.AbbreviationEnumFormat));
+                var displayValue = $"{Fuel} - "+(TierNameChangeCutoffMet && Tier != NCVTier.SupplierProvided ? CARBON_TAX_TIER_TEXT : Tier.AsString(AbbreviationAttribute.AbbreviationEnumFormat));
 
                 return displayValue;
             }

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using RenveFen.Shared.DataTypeEntities;
 using Exceptionless.DateTimeExtensions;
 
 #endregion

@@ -8,7 +8,6 @@ using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraRichEdit.Model;
 using DevExpress.XtraRichEdit.Utils;
 using DevExpress.XtraTreeList.Nodes;
-using RenveFen.Framework.GridEvents;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.CarbonX

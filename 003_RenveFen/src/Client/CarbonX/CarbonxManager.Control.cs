@@ -7,16 +7,10 @@ using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Nodes;
 
-using RenveFen.Client.CarbonX.Dialogs;
-using RenveFen.Client.CarbonX.Utilities;
-using RenveFen.Client.CarbonX.Utilities.Extensions;
-using RenveFen.Client.Framework.Extensions;
-using RenveFen.Data.CarbonX.Managers;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 
 using CarbonXDto = RenveFen.Data.DTO.CarbonX;
-using CarbonXUrlParser = RenveFen.Client.CarbonX.Utilities.UrlParser;
 
 namespace RenveFen.Client.CarbonX
 {

@@ -13,27 +13,11 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using RenveFen.Client.CarbonX.Documents;
-using RenveFen.Client.Models;
-using RenveFen.Client.Reporting;
-using RenveFen.Client.Shared.Ribbon;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.Utilities;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.Import;
-using RenveFen.Data.Import.EReporting;
-using RenveFen.Data.Import.OldITEngineering;
-using RenveFen.Data.OData.Aeroway;
 using RenveFen.Logic;
-using RenveFen.Logic.Data;
-using RenveFen.Logic.TaxLoss;
-using RenveFen.Reporting.Data;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Fluent;
-using RenveFen.Utilities.Logging;
-using RenveFen.Utilities.Reporting;
-using R = RenveFen.Resources.Labels;
 
 namespace RenveFen.Client.CarbonX
 {

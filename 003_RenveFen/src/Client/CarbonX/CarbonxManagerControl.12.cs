@@ -14,10 +14,6 @@ using DevExpress.XtraTreeList.Nodes;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.Services.CarbonX;
-using RenveFen.Data.Services.CarbonX.Base;
-using RenveFen.Logic.Utilities;
-using RenveFen.Logic.Utilities.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 
 #endregion

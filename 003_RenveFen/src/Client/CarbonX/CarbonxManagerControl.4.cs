@@ -18,18 +18,11 @@ using DevExpress.XtraLayout;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
 using FluentDateTime;
-using RenveFen.Client.Behaviours;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;
 using RenveFen.Client.WebApiClient;
-using RenveFen.Data.DTO.Client;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Utilities;
-using RenveFen.Client.UserControls.CarbonX;
-using RenveFen.Data.Enums.CarbonX;
-using RenveFen.Data.Enums.Client;
-using RenveFen.Data.Enums.General;
-using RenveFen.Utilities.Diagnostics;
 using UserControl = DevExpress.XtraEditors.XtraUserControl;
 
 #endregion

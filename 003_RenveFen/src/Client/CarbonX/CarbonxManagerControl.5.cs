@@ -9,12 +9,10 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;
-using RenveFen.Client.Utilities;
 using RenveFen.Client.WebApiClient;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.ProblemDetails;
 
 namespace RenveFen.Client.CarbonX
 {

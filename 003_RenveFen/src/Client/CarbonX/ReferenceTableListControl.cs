@@ -16,7 +16,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using RenveFen.Client.Infrastructure;
 using RenveFen.Client.UserControls.Generic;
 using RenveFen.Client.WebApiClient;
 using RenveFen.Data.DTO.CarbonX;

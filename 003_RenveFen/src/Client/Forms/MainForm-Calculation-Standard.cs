@@ -4,17 +4,10 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations.Standard;
-using RenveFen.Client.UserControls.Calculations.Standard.Items;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Common;
 using RenveFen.Client.Helpers.Objects;
-using RenveFen.Client.Helpers.Objects.CustomWindowState;
 using RenveFen.Data;
-using RenveFen.Logic.Managers;
-using RenveFen.Utilities.WorkBooks.Helpers;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Data.Common;
-using RenveFen.Logic.Interfaces;
 
 namespace RenveFen.Client.Forms
 {

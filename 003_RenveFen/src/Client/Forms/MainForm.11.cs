@@ -10,15 +10,10 @@ using DevExpress.XtraEditors;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
 using RenveFen.Data.Enumerations;
-using RenveFen.Utilities.Helpers;
-using RenveFen.Utilities.Constants;
-using RenveFen.Client.Windows.Forms;
-using RenveFen.Logic.Objects.BaseObjects;
 using RenveFen.Utilities.Configuration;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using DevExpress.Spreadsheet;
-using RenveFen.Client.Helpers.Timers;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraBars.Docking2010;
 using DevExpress.XtraBars.Docking2010.Views;
@@ -199,6 +194,7 @@ namespace RenveFen.Client.Forms
         }
 
 
+#if RENVEFEN_OTHER_VERSION // the same Dispose stands in MainForm.designer.cs, which is built
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -207,5 +203,6 @@ namespace RenveFen.Client.Forms
             }
             base.Dispose(disposing);
         }
+#endif
     }
 }

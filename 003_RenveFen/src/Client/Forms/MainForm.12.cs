@@ -24,8 +24,6 @@ namespace RenveFen.Client.Forms
     using Syroot.Windows.IO;
     using RenveFen.Client.Helpers;
     using RenveFen.Client.UserControls.Base;
-    using RenveFen.Client.UserControls.ComponentsV2;
-    using RenveFen.Client.UserControls.ComponentsV2.SpecialKeyActions;
     using RenveFen.Data;
     using RenveFen.Data.DTO;
     using RenveFen.Data.Enumerations;
@@ -35,7 +33,6 @@ namespace RenveFen.Client.Forms
     using RenveFen.Utilities.Extensions;
     using RenveFen.Utilities.WaitOperations;
 
-    using RenveFen.Utilities.WaitOperations.WaitOperationManager;
 
     using Client.UserControls.Calculations.Standard;
 

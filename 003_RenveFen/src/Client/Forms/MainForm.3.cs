@@ -4,14 +4,11 @@ using System.Windows.Forms;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraEditors;
 using RenveFen.Client.Forms.Dialogs.Calculations.Group;
-using RenveFen.Client.Forms.Settings;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Utilities;
 using RenveFen.Data;
 using RenveFen.Utilities;
-using RenveFen.Logic.GLProcessing;
 
 namespace RenveFen.Client.Forms
 {

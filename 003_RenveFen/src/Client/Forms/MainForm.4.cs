@@ -17,32 +17,18 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTreeList;
-using RenveFen.Client.Forms.Financials;
-using RenveFen.Client.Forms.Users;
 using RenveFen.Client.Forms.Wizards;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.EventManager;
-using RenveFen.Client.Helpers.EventManager.RenveFenEvents;
-using RenveFen.Client.Helpers.Extensions;
-using RenveFen.Client.Helpers.Interfaces;
 using RenveFen.Client.Helpers.Objects;
-using RenveFen.Data.Classes;
 using RenveFen.Data.Enumerations;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Linq;
 using RenveFen.Data.Objects;
-using RenveFen.Data.Objects.Billing;
-using RenveFen.Data.Objects.DAP;
-using RenveFen.Data.Objects.Tax;
 using RenveFen.Tracer.Serilog.Adapters;
 using UnitsNet;
 using UnitsNet.Serialization.JsonNet;
-using RenveFen.Data.GR226;
-using RenveFen.Client.UserControls.Balances;
 using RenveFen.Client.UserControls.Calculations;
 using RenveFen.Client.UserControls.Calculations.TaxReturn;
-using RenveFen.Client.UserControls.ConnectorControls;
-using RenveFen.Data.Constants;
 namespace RenveFen.Client.Forms;
 
 public partial class MainForm
@@ -302,6 +288,7 @@ public partial class MainForm
         _ = this.BringWindowToFront(windowAttributes: attributes, preventCombining: false);
     }
 
+#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.12.cs and MainForm.13.cs
     /// <summary>
     /// This is an async void event handler, so every exception is caught here. Anything escaping
     /// would reach the synchronisation context rather than a caller.
@@ -516,6 +503,7 @@ public partial class MainForm
         logger.Debug("Link update published ...");
     }
 
+#endif
     void DisplayAndUpdateUnsuccessfulLink(AuthenticationProviders authProvider)
     {
         DevExpress.XtraEditors.XtraMessageBox.Show(
@@ -529,6 +517,7 @@ public partial class MainForm
             MessageBoxIcon.Asterisk);
     }
 
+#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.12.cs and MainForm.13.cs
     async void UpdateMenuStripAuthenticationProviders(
         ActiveAuthenticationProvidersChangedEvent e)
     {
@@ -577,4 +566,5 @@ public partial class MainForm
         }
         this.EndUpdate();
     }
+#endif
 }

@@ -12,7 +12,6 @@ using DevExpress.XtraBars.Docking;
 
 using Syroot.Windows.IO;
 
-using RenveFen.Constants;
 using RenveFen.Data;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Forms.Wizards;
@@ -236,7 +235,7 @@ namespace RenveFen.Client.Forms
                             {
                                 using (var td = new Client.Helpers.Utils.DownloadManager())
                                 {
-                                    var url = $"{Program.ServerUrl}api//Global//DownloadFile//?sDownloadConfiguration=Live Updates (Only)&iVersionID=-1&iID={updateInfo.ID}";
+                                    var url = $"{Server}api//Global//DownloadFile//?sDownloadConfiguration=Live Updates (Only)&iVersionID=-1&iID={updateInfo.ID}";
                                     await td.StartDownloadAsync(url, updateFile.FullName, RenveFenConstants.TimeoutConnection, bdWaitController);
                                 }
                             }
@@ -249,7 +248,7 @@ namespace RenveFen.Client.Forms
                                 }
                                 else
                                 {
-                                    XtraMessageBox.Show(this, $"An error occurred trying to download the new version installer (\"{downloadEx.Message}\").\n\nMake sure you can manually connect to the URL \"{Program.ServerUrl}\" " +
+                                    XtraMessageBox.Show(this, $"An error occurred trying to download the new version installer (\"{downloadEx.Message}\").\n\nMake sure you can manually connect to the URL \"{Server}\" " +
                                         "before trying to download an update.",
                                         "Error downloading update",
                                         MessageBoxButtons.OK, MessageBoxIcon.Error);

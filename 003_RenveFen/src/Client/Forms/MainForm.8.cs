@@ -10,46 +10,21 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Customization;
-using RenveFen.Client.Configuration.Server;
-using RenveFen.Client.Enumerations;
-using RenveFen.Client.Forms.Blending;
-using RenveFen.Client.Forms.CarbonX;
 using RenveFen.Client.Forms.Comments;
 using RenveFen.Client.Forms.Dialogs.Global;
-using RenveFen.Client.Forms.Enterprise;
-using RenveFen.Client.Forms.Excise;
-using RenveFen.Client.Forms.Executive;
-using RenveFen.Client.Forms.FuelSchedule;
-using RenveFen.Client.Forms.Grants;
-using RenveFen.Client.Forms.Standards;
-using RenveFen.Client.Forms.TaxTermsSetup;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Integration.Parameters;
-using RenveFen.Client.Helpers.Services.Implementations;
 using RenveFen.Client.UserControls;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Collection;
-using RenveFen.Client.UserControls.Management;
 using RenveFen.Client.UserControls.Managers;
-using RenveFen.Client.UserControls.OutsideWorld.NationalGrid;
-using RenveFen.Client.UserControls.Technical.Calculator;
-using RenveFen.Client.UserControls.Technical.Reports;
-using RenveFen.Client.UserControls.Technical.Sources;
-using RenveFen.Client.UserControls.Technical.System.Collators;
-using RenveFen.Client.UserControls.Technical.System.Parameters;
 using RenveFen.Data.Enumerations;
 using RenveFen.Logic.Licencing;
 using System.Windows;
 using AutoMapper;
 using System.Collections.Concurrent;
 using System.Net.Mail;
-using RenveFen.Client.Interfaces;
-using RenveFen.Client.Interfaces.Services;
-using RenveFen.Client.Options;
-using RenveFen.Client.UserControls.Base.Controllers;
 using RenveFen.Client.UserControls.Comments;
-using RenveFen.Logic.DTO.Base;
 using DevExpress.XtraLayout.Find;
 using DevExpress.XtraLayout.Utils;
 using System.Globalization;
@@ -58,51 +33,17 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraTab;
 using DevExpress.XtraTreeList.Receptacle;
-using RenveFen.Logic.Facades.Setup;
 using System.Windows.Forms.VisualStyles;
-using CarbonService = RenveFen.Client.Helpers.Services.Implementations.CarbonService;
-using DataPackage = RenveFen.Client.Forms.Enterprise.DataPackage;
-using DataPackageController = RenveFen.Client.Forms.Enterprise.DataPackageController;
-using DataPackageItemController = RenveFen.Client.Forms.Enterprise.DataPackageItemController;
 using DevExpress.Xpo;
 using DevExpress.XtraGrid.Views.Grid;
-using RenveFen.Client.UserControls.Overhead;
-using RenveFen.Client.UserControls.Support.Revalidate;
-using RenveFen.Data.Common;
 using RenveFen.Framework;
-using RenveFen.Framework.Assets;
-using RenveFen.Framework.Cashflows;
-using RenveFen.Framework.Components;
-using RenveFen.Framework.Components.Compliance;
-using RenveFen.Framework.Components.Compliance.RED;
-using RenveFen.Framework.Engines;
-using RenveFen.Framework.Layout;
-using RenveFen.Framework.Products;
-using RenveFen.Framework.Projects;
-using RenveFen.Framework.UI;
-using RenveFen.Framework.Utilities;
 using RenveFen.Logic;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
-using Break = RenveFen.Client.UserControls.OutsideWorld.Xbrl.Break;
-using CalculatorControl = RenveFen.Client.UserControls.Technical.Calculator.CalculatorControl;
-using EnergyCalculatorV2 = RenveFen.Client.UserControls.Technical.Calculator.EnergyCalculatorV2;
-using Error = RenveFen.Client.UserControls.Base.Error;
-using InstanceToken = RenveFen.Client.Helpers.Services.Implementations.InstanceToken;
-using LicenceService = RenveFen.Client.Helpers.Services.Implementations.LicenceService;
-using Log = RenveFen.Client.UserControls.Technical.Reports.Log;
-using ManualInstanceToken = RenveFen.Client.Helpers.Services.Implementations.ManualInstanceToken;
-using NavigationController = RenveFen.Client.UserControls.Base.NavigationController;
-using NodeManagerView = RenveFen.Client.UserControls.Home.NodeManagerView;
-using Parameters = RenveFen.Client.UserControls.Technical.System.Parameters.Parameters;
-using ReSettlementManualControl = RenveFen.Client.UserControls.OutsideWorld.ReSettlement.ReSettlementManualControl;
 using RestClient = RenveFen.Client.Helpers.RestClient;
-using Tools = RenveFen.Client.UserControls.Technical.Tools.Tools;
-using TraceLevelXml = RenveFen.Client.Helpers.Tracing.TraceLevel;
-using Views = RenveFen.Client.Helpers.Views;
 
 namespace RenveFen.Client.Forms
 {
@@ -265,7 +206,7 @@ namespace RenveFen.Client.Forms
                 return;
             }
             // Any other update result ends sign-in but leaves the form open.
-            if (updateStatus != UpdateCheckResult.UpToDateWithSystem)
+            if (updateStatus != UpdateCheckResult.NoUpdateRequired)
             {
                 return;
             };
@@ -390,6 +331,7 @@ namespace RenveFen.Client.Forms
             CommentsController.CreateFlyoutHolder();
         }
 
+#if RENVEFEN_OTHER_VERSION // a shortened version; the built copy (asks the server which providers apply) is in MainForm.12.cs
         /// <summary>
         /// Gets the auth provider menu items that should be visible
         /// </summary>
@@ -400,6 +342,7 @@ namespace RenveFen.Client.Forms
         {
             return MapAuthenticationProviderToMenuTitles([AuthenticationProviders.EntraID, AuthenticationProviders.ActiveDirectory]);
         }
+#endif
         /// <summary>
         /// Maps the specified authentication providers to their corresponding menu titles.
         /// </summary>

@@ -9,25 +9,10 @@ using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Global;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls;
-using RenveFen.Client.UserControls.Accounting;
-using RenveFen.Client.UserControls.Analysers;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Common;
-using RenveFen.Client.UserControls.Compilers;
-using RenveFen.Client.UserControls.Dialogs;
-using RenveFen.Client.UserControls.Imports;
 using RenveFen.Client.UserControls.Managers;
-using RenveFen.Client.UserControls.Reports;
-using RenveFen.Client.UserControls.Testers;
 using RenveFen.Logic.Licencing;
-using RenveFen.Logic.Reports.Global;
 using RenveFen.Utilities;
-using RenveFen.Data.Common;
-using RenveFen.Data.Common.Bookkeeping;
-using RenveFen.Data.CompanyTax;
-using RenveFen.Data.Global;
-using RenveFen.Data.Submissions;
-using RenveFen.Framework.Common;
 namespace RenveFen.Client.Forms
 {
     public partial class MainForm

@@ -10,7 +10,6 @@ using RenveFen.Client.Properties;
 
 using RenveFen.Data;
 
-using RenveFen.Tracer.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Client.UserControls.Calculations.Provisional;
 

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 
-using RenveFen.Tracer.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Forms

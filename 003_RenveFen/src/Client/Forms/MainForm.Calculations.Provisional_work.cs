@@ -8,7 +8,6 @@ using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Calculations.Provisional;
 using RenveFen.Client.UserControls.Base;
 
-using RenveFen.Tracer.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Forms

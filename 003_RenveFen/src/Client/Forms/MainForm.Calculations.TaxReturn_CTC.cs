@@ -6,7 +6,6 @@ using RenveFen.Client.UserControls.Calculations.TaxReturn;
 
 using RenveFen.Client.Forms.Dialogs.Calculations.Group;
 using RenveFen.Data;
-using RenveFen.Tracer.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Forms

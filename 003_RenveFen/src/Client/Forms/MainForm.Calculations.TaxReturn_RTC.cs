@@ -8,7 +8,6 @@ using RenveFen.Client.UserControls.Calculations.TaxReturn;
 using RenveFen.Data;
 using DevExpress.Office.Utils;
 
-using RenveFen.Tracer.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Forms

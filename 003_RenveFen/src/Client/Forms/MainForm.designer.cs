@@ -184,7 +184,8 @@ namespace RenveFen.Client.Forms
             this.documentManager.View = this.tvMain;
             this.documentManager.ViewCollection.AddRange(new DevExpress.XtraBars.Docking2010.Views.BaseView[] {
             this.tvMain});
-            this.documentManager.CustomDrawGroupCaption += new DevExpress.XtraBars.Docking2010.Views.Tabbed.CustomDrawGroupCaptionEventHandler(this.documentManager1_CustomDrawGroupCaption);
+            // documentManager1_CustomDrawGroupCaption exists in no version of the form, so it is not wired.
+            // this.documentManager.CustomDrawGroupCaption += new DevExpress.XtraBars.Docking2010.Views.Tabbed.CustomDrawGroupCaptionEventHandler(this.documentManager1_CustomDrawGroupCaption);
             // 
             // taskbarAssistant1
             // 
@@ -274,8 +275,11 @@ namespace RenveFen.Client.Forms
             this.Name = "RenveFenClient";
             this.Text = "RenveFen";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
-            this.DragDrop += new System.Windows.Forms.DragEventHandler(this.RenveFenClient_DragDrop);
-            this.DragEnter += new System.Windows.Forms.DragEventHandler(this.RenveFenClient_DragEnter);
+            // The drag handlers RenveFenClient_DragDrop/_DragEnter exist in no version of the form, so they are not wired.
+            // this.DragDrop += new System.Windows.Forms.DragEventHandler(this.RenveFenClient_DragDrop);
+            // this.DragEnter += new System.Windows.Forms.DragEventHandler(this.RenveFenClient_DragEnter);
+            this.Load += new System.EventHandler(this.MainForm_Load);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
             ((System.ComponentModel.ISupportInitialize)this.bmMain).EndInit();
             ((System.ComponentModel.ISupportInitialize)this.tvMain).EndInit();
             ((System.ComponentModel.ISupportInitialize)this.dockMananager).EndInit();

@@ -5,25 +5,17 @@ using DevExpress.Office.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraRichEdit.API.Native;
-using RenveFen.Client.Forms.Calculations;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations.Group;
-using RenveFen.Client.Forms.Workflow;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Documents;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations.Standard;
-using RenveFen.Client.UserControls.Experimental;
-using RenveFen.Client.UserControls.Master.People;
-using RenveFen.Client.UserControls.Tax;
 using RenveFen.Data;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 using Document = RenveFen.Data.Document;
-using LogicHelper = RenveFen.Logic.Helpers.LogicHelper;
-using UtilitiesHelper = RenveFen.Utilities.Helper;
 
 namespace RenveFen.Client.Forms
 {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using RenveFen.Client.Helpers.MappingUIPainter;
-using RenveFen.Client.Helpers.SplinePlotters;
 
 namespace RenveFen.Client.Forms
 {

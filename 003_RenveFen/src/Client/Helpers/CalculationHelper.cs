@@ -6,7 +6,6 @@ using DevExpress.Skins;
 using DevExpress.XtraEditors;
 
 using RenveFen.Data;
-using RenveFen.Logic.DataModel;
 using EnumsNET;
 #pragma warning disable CA1416 // Windows specific, only to be used in such projects.
 #pragma warning disable CS0618 // Type or member is obsolete.

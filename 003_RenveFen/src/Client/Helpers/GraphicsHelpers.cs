@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Services;
 using RenveFen.Utilities.Configuration;
 
 namespace RenveFen.Client.Helpers

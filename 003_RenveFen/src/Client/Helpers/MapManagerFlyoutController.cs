@@ -1,26 +1,19 @@
 using DevExpress.XtraPivotGrid.Data;
 using System.Collections.Generic;
 using RenveFen.Client.Forms.Dialogs.Calculations;
-using RenveFen.Client.Interfaces;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Logic.Services;
-using RenveFen.Utilities.CommonTools.Workbook;
 using DevExpress.Utils.MVVM.Services;
 using RenveFen.Utilities;
 using System.Windows.Forms;
 using DevExpress.XtraPrinting.Shape.Native;
 using DevExpress.XtraSpreadsheet.Extensions.Helpers;
 using static RenveFen.Client.Forms.Dialogs.Calculations.MappingSelector;
-using RenveFen.Client.Forms.Dialogs.Base;
 using SourceGrid.Cells;
 using DevExpress.XtraSpreadsheet;
 using DevExpress.XtraSpreadsheet.Model;
-using RenveFen.Client.Helpers.Environment;
-using RenveFen.Client.UserControls.Spreadsheet;
 using RenveFen.Tracer.Serilog.Adapters;
-using WalkThroughs = RenveFen.Client.Forms.Dialogs.Common.WalkThroughs;
-using RenveFen.Client.Draw;
 
 namespace RenveFen.Client.Helpers
 {

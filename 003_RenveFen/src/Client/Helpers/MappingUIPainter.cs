@@ -1,4 +1,3 @@
-using Common.Extensions;
 using DevExpress.Utils.VisualEffects;
 using System;
 using System.Collections.Generic;
@@ -8,9 +7,6 @@ using System.Linq;
 using System.Windows;
 using RenveFen.Client;
 using RenveFen.Client.Forms;
-using RenveFen.Client.UserControls.MapSelector;
-using RenveFen.Logics.CalculationFunctions;
-using RenveFen.Logics.Mapping;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Helpers

@@ -5,15 +5,10 @@ namespace RenveFen.Client.Helpers
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using RenveFen.Common;
-    using RenveFen.Common.DataModels;
     using RenveFen.Data;
-    using RenveFen.Data.Constants;
     using RenveFen.Data.DataIntegration;
-    using RenveFen.Data.ViewModels;
     using RenveFen.Logic.DataIntegration;
     using RenveFen.Utilities;
-    using RenveFen.Utilities.Helpers;
 
     public class WorkbookHelperDevX
     {

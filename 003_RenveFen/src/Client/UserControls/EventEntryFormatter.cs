@@ -2,7 +2,6 @@ using EnumsNET;
 
 using System;
 
-using RenveFen.Framework.Model.Entities.ControlledForeignCompanyHistory;
 
 namespace RenveFen.Client.UserControls {
     public class EventEntryFormatter : IFormatProvider, ICustomFormatter {

@@ -27,7 +27,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// Assembles the output of several tax calculations for one tax period into grids plus one
     /// combined XML document, reporting progress as it goes.
     /// </summary>
-    public static class GlobalLogic
+    public static partial class GlobalLogic
     {
         #region Xml
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Data.SqlTypes;
 using System.Text;
 using System.Threading.Tasks;
-using DevExpress.Xpo.DB.Helpers;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;

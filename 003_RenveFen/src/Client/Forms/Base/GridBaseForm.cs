@@ -9,7 +9,6 @@ using System.Net.Http;
 
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Enumerations.extensions;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Forms;
 using RenveFen.Tracer.Serilog;

@@ -6,14 +6,10 @@ using System.Windows.Forms;
 
 using DevExpress.XtraEditors;
 
-using RenveFen.Client.Classes;
-using RenveFen.Client.Dialogs;
 using RenveFen.Data;
-using RenveFen.Framework.Data;
 
 using SourceGrid;
 using SourceGrid.Cells.Views;
-using ADS = RenveFen.Data.AccountDataSet;
 
 namespace RenveFen.Client.Forms.Base
 {

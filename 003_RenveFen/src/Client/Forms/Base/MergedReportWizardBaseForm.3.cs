@@ -12,7 +12,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using MoreLinq.Extensions;
-using RenveFen.Cs.Library;
 using RenveFen.Data;
 using RenveFen.Utilities;
 

@@ -13,7 +13,6 @@ using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.SourceCurrency;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Comments;
 using static RenveFen.Client.Helpers.Utils;

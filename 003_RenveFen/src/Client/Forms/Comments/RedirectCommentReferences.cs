@@ -15,7 +15,6 @@ using DevExpress.XtraGrid.Views.BandedGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.ErrorsMgmt;
 
 namespace RenveFen.Client.Forms.Comments
 {

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Data.DataIntegration;
-using RenveFen.Framework.Components;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 

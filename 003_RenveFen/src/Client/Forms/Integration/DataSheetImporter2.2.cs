@@ -19,7 +19,6 @@ using DevExpress.XtraSpreadsheet;
 
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Forms.Integration.DataSources;
-using RenveFen.Client.Forms.Integration.DataSources.GenericDataSources;
 
 using RenveFen.Data.DataIntegration;
 

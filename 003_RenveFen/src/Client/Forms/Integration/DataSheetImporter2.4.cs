@@ -5,19 +5,8 @@ using DevExpress.XtraSpreadsheet;
 
 using Syroot.KnownFolders;
 
-using RenveFen.Client.Components.RowIndicators;
-using RenveFen.Client.Controls.ExcelControls;
 using RenveFen.Client.Forms.Base;
-using RenveFen.Client.Managers;
-using RenveFen.Data.Contracts;
-using RenveFen.Data.Context;
-using RenveFen.Framework.Enums.Helpers;
-using RenveFen.Logic.Handlers.Interface;
 using RenveFen.Tracer.Serilog;
-using RenveFen.Utilities.CredentialCache;
-using RenveFen.Utilities.IO.CSV;
-using RenveFen.Utilities.IO.Excel;
-using RenveFen.Utilities.IO.JSON;
 
 namespace RenveFen.Client.Forms.Integration
 {

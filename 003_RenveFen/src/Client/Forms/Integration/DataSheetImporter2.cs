@@ -19,13 +19,10 @@ using RenveFen.Client.Forms.Integration.DataSources;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Utilities;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.MessageBoxes;
 using RenveFen.Data;
-using RenveFen.Logic.Base.Configurations;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
 using CellRange = DevExpress.Spreadsheet.CellRange;
-using RenveFen.Framework.TraceLog;
 
 namespace RenveFen.Client.Forms.Integration
 {

@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Data;
-using RenveFen.Tracer.Serilog.Extensions;
 using UnitsNet.Serialization.JsonNet;
 using static RenveFen.Data.TaxCalcWizardDto;
 using Exceptionless.DateTimeExtensions;

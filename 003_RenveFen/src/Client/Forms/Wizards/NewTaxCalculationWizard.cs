@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using Exceptionless.DateTimeExtensions;
-using RenveFen.Data.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Forms.Wizards

@@ -9,20 +9,15 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.XPath;
 using DevExpress.XtraEditors;
-using RenveFen.Client.Class_Code;
-using RenveFen.Client.DTO;
 using RenveFen.Client.Forms.Dialogs.General;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Webservice.Common;
 using RenveFen.Client.Properties;
 using RenveFen.Data;
 using RenveFen.Logic.Licencing;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities;
-using RenveFen.Framework.Error;
-using RenveFen.Utilities.Common;
 using Xml = RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.Forms.Wizards

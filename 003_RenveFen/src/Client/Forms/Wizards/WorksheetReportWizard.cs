@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Data.Extensions;
 

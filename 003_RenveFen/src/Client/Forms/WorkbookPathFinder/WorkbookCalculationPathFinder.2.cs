@@ -4,10 +4,7 @@ using DevExpress.XtraBars.Ribbon;
 using DevExpress.Spreadsheet.Commands;
 using DevExpress.Spreadsheet;
 
-using RenveFen.Client.Forms.Workbook;
-using RenveFen.Client.Models;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.CommandLine;
 
 
 namespace RenveFen.Client.Forms.WorkbookPathFinder

@@ -13,26 +13,15 @@ using MoreLinq;
 
 using Newtonsoft.Json;
 
-using RenveFen.Client.Controls;
-using RenveFen.Client.Controls.Common;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.NavigationTabControl.Grid;
 using RenveFen.Data;
-using RenveFen.Data.Comments;
 using RenveFen.Data.Grid;
 using RenveFen.Logic;
 using RenveFen.Tracer;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Communication;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.Configuration;
-using RenveFen.Utilities.ExceptionHandling;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.FileSystem;
-using RenveFen.Utilities.GridView;
-using RenveFen.Utilities.Integration.Services.RDT_Portal;
-using RenveFen.Utilities.Misc;
-using RenveFen.Utilities.ReportBlocks;
 using RenveFen.Utilities.WaitOperations;
 #endregion
 

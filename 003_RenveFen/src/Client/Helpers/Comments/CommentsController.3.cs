@@ -11,7 +11,6 @@ using RenveFen.Client.UserControls.Comments;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.Flags;
 using RenveFen.Tracer.Serilog.Adapters;
 using DevExpress.XtraBars.Docking2010.Views.Widget;
 

@@ -6,13 +6,10 @@ using System.Linq;
 using System.Windows.Forms;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Content.Navigation;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.UserControls;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.Document;
-using RenveFen.Utilities.ExtensionMethods;
 using RenveFen.Client.Helpers.WBHighlights;
 
 

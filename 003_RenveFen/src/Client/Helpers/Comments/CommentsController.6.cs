@@ -6,14 +6,12 @@ using System.Linq;
 using System.Net.Http;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Comments;
-using RenveFen.Client.Forms.Settings;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Comments;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.Comments.CellAddressingUtils;
 
 
 namespace RenveFen.Client.Helpers.Comments {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Serilog;
-using RenveFen.Data.Calculation;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Utilities.Comments;

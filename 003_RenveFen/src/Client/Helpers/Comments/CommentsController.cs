@@ -21,21 +21,13 @@ using DevExpress.XtraSpreadsheet.Commands;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
-using RenveFen.Data.Enum;
-using RenveFen.Data.Entity;
 using RenveFen.Data.Grid;
-using RenveFen.Data.DTO.SharePoint;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Entity.Tax;
-using RenveFen.Data.Entity.Configuration;
 using RenveFen.Client.UserControls.Comments;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.LH.LH_Location_Wise;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.UserControls.WH_2017.FixedKbakes;
 using DevExpress.XtraEditors.Controls;
 
-using Enums;
 
 
 namespace RenveFen.Client.Helpers.Comments

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Controllers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;

@@ -7,7 +7,6 @@ using DevExpress.XtraSpreadsheet.Services;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using RenveFen.Client.Helpers.GridView.OneClickEditDataGridView;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Helpers.DevxCustomCommands

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using FluentDateTime;
 using RenveFen.Data;
 using RenveFen.Logic;
-using RenveFen.Tracer.Serilog.Resources.BootStrap.Log;
 
 namespace RenveFen.Client.Helpers.GoMenuHelper
 {

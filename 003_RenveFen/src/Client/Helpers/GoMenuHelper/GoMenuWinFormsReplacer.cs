@@ -1,4 +1,3 @@
-using GoMenuWinForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;

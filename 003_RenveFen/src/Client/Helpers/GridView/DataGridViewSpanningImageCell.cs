@@ -5,9 +5,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using RenveFen.Data.Grid;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
-using Utilities;
-using RenveFen.Framework.WPF.Progress;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 

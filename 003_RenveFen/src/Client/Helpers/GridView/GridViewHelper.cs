@@ -8,7 +8,6 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraSpreadsheet;
-using RenveFen.Client.Controls.Grid;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Data;
 using RenveFen.Data.Grid;

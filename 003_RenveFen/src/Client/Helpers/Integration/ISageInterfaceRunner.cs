@@ -1,11 +1,6 @@
-using BravelinLogic.Logic.INT.SAGE50CA.Storage;
 
 using System.Collections.Generic;
 
-using RenveFen.Data.Entities.Entities;
-using RenveFen.Data.Entities.INT.SAGE50CA.XmlObjects;
-using RenveFen.Utilities.Enums;
-using RenveFen.Utilities.ExtendedModel.INT.SAGE50CA;
 
 namespace RenveFen.Client.Helpers.Integration
 {

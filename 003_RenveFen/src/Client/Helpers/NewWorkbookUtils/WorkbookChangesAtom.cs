@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
 using RenveFen.Data.DataIntegration;
-using RenveFen.Data.MetaDataItems;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WorkbookAttachments;
 

@@ -1,6 +1,5 @@
 namespace RenveFen.Client.Helpers.PropertyEditor
 {
-    using RenveFen.Tracer.Interfaces;
     using RenveFen.Tracer.Serilog;
     using RenveFen.Tracer.Serilog.Adapters;
     using System.ComponentModel;

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using RenveFen.Tracer.Serilog;
 using Adapters = global::RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Decorators;
 using RenveFen.Data;
 
 namespace RenveFen.Client.Helpers.PropertyEditor

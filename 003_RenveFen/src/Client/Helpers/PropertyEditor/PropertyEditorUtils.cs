@@ -4,21 +4,14 @@ using RenveFen.Data;
 using DevExpress.Spreadsheet;
 using System.Drawing;
 using System.Reflection;
-using RenveFen.Client.Helpers.ExcelFormula;
-using RenveFen.Client.Helpers.CommandHandling.WorkbookRenderers;
-using Enums.NET;
 using Brushes = System.Drawing.Brushes;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Client.Helpers.Attributes;
 using System.Globalization;
 using System.Security.Cryptography;
 using MoreLinq;
 using Newtonsoft.Json;
-using RenveFen.Client.Helpers.Annotations;
-using ImageResources = RenveFen.Client.Resources.ImageResources;
-using RenveFen.Client.Helpers.CommandHandling.MappingEditors;
 
 namespace RenveFen.Client.Helpers.PropertyEditor
 {

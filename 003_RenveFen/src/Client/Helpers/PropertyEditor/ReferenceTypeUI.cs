@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using DevExpress.XtraEditors.DXErrorProvider;
 using RenveFen.Data;
-using RenveFen.Data.Client.API.Configuration;
 using RenveFen.Logic;
 
 namespace RenveFen.Client.Helpers.PropertyEditor

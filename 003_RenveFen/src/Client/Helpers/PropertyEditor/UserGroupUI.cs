@@ -3,7 +3,6 @@ using System.ComponentModel;
 using RenveFen.Data;
 using RenveFen.Tracer.Serilog;
 using Adapters = global::RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Decorators;
 
 namespace RenveFen.Client.Helpers.PropertyEditor
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing.Design;
-using RenveFen.Client.UserControls.JsonSchemaEditors.JsonSchemaEditor;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Data.Enumerations;

@@ -1,15 +1,11 @@
 using System.Windows.Forms;
 using DevExpress.Spreadsheet;
 using SourceGrid;
-using RenveFen.Client.Helpers.Annotations;
-using RenveFen.Client.Helpers.Highlighting;
-using RenveFen.Client.Services;
 using RenveFen.Data;
 using DevExpress.XtraEditors;
 using System.Drawing;
 using DevExpress.Utils;
 using SourceGrid.Cells;
-using RenveFen.Client.Helpers.CommandHandling.WorkbookRenderers;
 
 namespace RenveFen.Client.Helpers.WBHighlights
 {

@@ -21,23 +21,11 @@ using System.Web;
 using System.Net.Http;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Client.Helpers.Datasource;
-using RenveFen.Client.Helpers.Exceptions;
-using RenveFen.Client.Helpers.Formulas;
-using RenveFen.Client.Helpers.Filters;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Messages;
-using RenveFen.Utilities.Notification;
-using RenveFen.Utilities.Notification.Error;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Client.Interface;
 using RenveFen.Data.Services;
 using RenveFen.Data.DTO;
 using RenveFen.Data;
-using RenveFen.Client.Forms.Drafts;
-using RenveFen.Client.Forms.Dialogs.ContentDialogs;
-using RenveFen.Client.Helpers.Messages;
-using RenveFen.Client.Helpers.WorkingFormula;
 using RenveFen.Client.UserControls.Base;
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
@@ -48,15 +36,8 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors.Controls;
 
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.UserControls.Controls;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Data.Common;
-using RenveFen.Client.UserControls.Controls.Calculations;
-using RenveFen.Client.UserControls.Controls.Calculations.Models;
-using RenveFen.Client.Interface.Calculations.Models;
-using RenveFen.Client.Helpers.Datasource.FieldData;
-using RenveFen.Client.Forms.Dialogs.ContentDialogs.ElementFind;
 
 namespace RenveFen.Client.UserControls.Base
 {

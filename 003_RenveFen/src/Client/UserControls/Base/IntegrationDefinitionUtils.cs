@@ -10,9 +10,6 @@ using RenveFen.Data.DataIntegration;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.ServerClient.Cache;
-using RenveFen.Data.ServerClient.Common;
-using RenveFenServer.Data;
 
 namespace RenveFen.Client.UserControls.Base
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
-using RenveFen.Framework.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Utilities.Xml;

@@ -7,31 +7,21 @@ using System.Xml.XPath;
 using DevExpress.XtraPdfViewer;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Services.Printing;
-using RenveFen.Framework.Mapping;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Model.Base;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 
 
-using RenveFen.Client.Classes;
-using RenveFen.Client.Services.Addin;
-using RenveFen.Client.Services.Communication;
-using RenveFen.Logic.Utility;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.Utils;
-using RenveFen.Model.Data;
-using RenveFen.Model.Entity;
 using Color = System.Drawing.Color;
 using DevExpress.Pdf;
 using DevExpress.Printing;
 using Span = RenveFen.Data.Grid.Span;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.FileHandling;
 
 namespace RenveFen.Client.UserControls.Base
 {

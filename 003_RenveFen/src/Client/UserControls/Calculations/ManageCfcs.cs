@@ -25,9 +25,7 @@ using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.General;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
-using RenveFen.Client.Helpers.Objects.Import.ImportItems;
 using RenveFen.Data;
-using RenveFen.Data.Common.ExtentionMethods;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Utilities;
 

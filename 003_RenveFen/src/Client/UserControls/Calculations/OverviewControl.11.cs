@@ -13,7 +13,6 @@ using DevExpress.XtraLayout;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
-using RenveFen.Logic.Lookup;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Enum = System.Enum;

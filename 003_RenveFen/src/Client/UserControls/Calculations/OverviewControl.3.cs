@@ -16,27 +16,15 @@ using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Windows.Forms.ComponentModel;
 using System.Xml.XPath;
-using RenveFen.Client.Enumerators;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.GridHelpers;
-using RenveFen.Client.Helpers.ParameterObjects;
-using RenveFen.Client.Helpers.ParameterObjects.ModifyResults;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.WebApiClient;
-using RenveFen.Common.DTO;
 using RenveFen.Data;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.Enumerations.Calculations;
-using RenveFen.Data.Enumerations.Guarantees;
-using RenveFen.Data.Enumerators;
 using RenveFen.Data.Extensions;
-using RenveFen.Model.DTO.Guarantees;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
-using RenveFen.Utilities.ArgumentData.Guarantees;
-using RenveFen.Utilities.Guarantees;
-using RenveFen.Utilities.Logging;
 using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Calculations

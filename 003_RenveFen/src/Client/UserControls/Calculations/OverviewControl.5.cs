@@ -12,15 +12,10 @@ using System.Drawing;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using RenveFen.Client.Common;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Common;
-using RenveFen.Common.Extensions.ExceptionHandling;
 using RenveFen.Data;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Logic;
-using RenveFen.Logic.Extensions.ObjectExtensions;
-using RenveFen.Logic.MDIHelpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 

@@ -19,16 +19,13 @@ using SourceGrid;
 using SourceGrid.Cells;
 using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
-using RenveFen.Client.Utilities;
 using static RenveFen.Data.Accrual;
 using Environment = System.Environment;
 using Cell = SourceGrid.Cells.Cell;
 using System.Drawing.Printing;
 using DevExpress.XtraLayout.Library;
 using DevExpress.XtraLayout.Utils;
-using TracerAttributes;
 using RenveFen.Tracer.Serilog;
-using RenveFen.Client.UserControls.Shared;
 using RenveFen.Utilities.Configuration;
 using SourceGrid.Utils;
 

@@ -24,25 +24,11 @@ using SelectionMode = DevAge.ComponentModel.SelectionMode;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors.Repository;
 using System.Windows.Forms.VisualStyles;
-using RenveFen.Client.UserControls.Calculations.ExistingCalcControls;
-using RenveFen.Client.UserControls.CarbonX;
-using RenveFen.Client.UserControls.CBCRReports;
-using RenveFen.Client.Forms.Accountants;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using RenveFen.Client.UserControls.TaskMessages;
-using RenveFen.Client.UserControls.LeftTaskListSearch;
-using RenveFen.Client.UserControls.UserMessages;
 using RenveFen.Data;
-using RenveFen.Client.Libraries.RenveFenClasses;
-using RenveFen.Data.DTO.Forms;
-using RenveFen.Client.WebApiClient.CarbonX.Calculations;
 using Newtonsoft.Json;
-using RenveFen.Data.Enums;
 using static RenveFen.Client.UserControls.Calculations.OverviewControl;
-using RenveFen.Client.UserControls.Calculations.ExistingCalcControls.ModalExistingCalcForms;
-using RenveFen.Client.Forms.Overview;
-using RenveFen.Client.UserControls.Calculations.ExistingCalcControls.ModalCalcForms;
 
 namespace RenveFen.Client.UserControls.Calculations
 {
@@ -183,11 +169,14 @@ namespace RenveFen.Client.UserControls.Calculations
         private bool _cleared;
 
         private System.ComponentModel.IContainer components;
+#if RENVEFEN_OTHER_VERSION // second declaration of designer fields; the built copy is in OverviewControl.Designer.cs
         private SourceGrid.Grid gOverview;
         private DevExpress.Utils.ToolTipController tTipController;
         private System.Windows.Forms.ImageList imageListToolTips;
         private System.Windows.Forms.Timer ToolTipTimer;
+#endif
         private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
+#if RENVEFEN_OTHER_VERSION // second declaration of designer fields; the built copy is in OverviewControl.Designer.cs
         private DevExpress.XtraBars.PopupMenu ShortcutMenuStripDevX;
         private DevExpress.XtraBars.BarButtonItem createNewTaxYearAndPeriodToolStripMenuItem;
         private DevExpress.XtraBars.BarManager barManager1;
@@ -260,6 +249,7 @@ namespace RenveFen.Client.UserControls.Calculations
         private DevExpress.XtraEditors.Repository.RepositoryItemCheckedComboBoxEdit UserViewOptionsCheckList;
         private DevExpress.XtraBars.Bar bar2;
         private DevExpress.XtraBars.BarButtonItem taskMessagesBtn;
+#endif
 
         /// <summary>
         /// Returns the handle of the window under a screen point, including windows that do not

@@ -10,10 +10,8 @@ using System.Linq;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Comments;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Client.RenveFenClientTemplates;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Utilities.Comments;
-using RenveFen.Tracer.Serilog.Aspects;
 
 namespace RenveFen.Client.UserControls.Comments
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using RenveFen.Client.UserControls.Generic.Expressions;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 

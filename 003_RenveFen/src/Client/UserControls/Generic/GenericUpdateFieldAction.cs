@@ -5,10 +5,8 @@ using DevExpress.XtraEditors;
 using Serilog.Events;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework;
-using RenveFen.Framework.Client.Factories;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.UserControls.Generic;
-using RenveFen.UserControls.Utilities;
 using static RenveFen.Utilities.Guards;
 
 namespace RenveFen.Client.UserControls.Generic

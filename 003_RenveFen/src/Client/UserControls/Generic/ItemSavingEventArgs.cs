@@ -1,7 +1,5 @@
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.ViewEntities;
 using RenveFen.Tracer;
-using RenveFen.Data.ModelConverters;
 using RenveFen.Logic.Services;
 
 namespace RenveFen.Client.UserControls.Generic

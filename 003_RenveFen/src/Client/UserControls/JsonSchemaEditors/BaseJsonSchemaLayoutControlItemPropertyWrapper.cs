@@ -3,7 +3,6 @@ using DevExpress.XtraLayout;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Security.Cryptography.X509Certificates;
-using RenveFen.Client.Enums;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Design;

@@ -10,7 +10,6 @@ using System.ComponentModel.Design;
 using System.Security.Cryptography.X509Certificates;
 using System.Linq;
 using DevExpress.XtraBars;
-using RenveFen.Client.Enums;
 using DevExpress.Utils;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraEditors;

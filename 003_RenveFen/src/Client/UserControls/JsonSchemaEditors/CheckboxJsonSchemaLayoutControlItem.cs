@@ -6,7 +6,6 @@ using DevExpress.XtraLayout;
 using System.ComponentModel.Design;
 using System.Security.Cryptography.X509Certificates;
 using DevExpress.XtraBars;
-using RenveFen.Client.Enums;
 using DevExpress.Utils;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraEditors;

@@ -18,7 +18,6 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.PropertyEditor;
-using RenveFen.Client.Logic;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;

@@ -13,12 +13,9 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.PropertyEditor;
-using RenveFen.Client.Helpers.Utils;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.Validations;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Utilities.Serializable;
 using RenveFen.Utilities.Xml;
 
 #endregion

@@ -13,7 +13,6 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.PropertyEditor;
-using RenveFen.Client.Helpers.UIBase;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data.Grid;

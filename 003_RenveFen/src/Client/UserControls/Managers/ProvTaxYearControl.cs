@@ -10,7 +10,6 @@ using System.Xml;
 using System.Xml.XPath;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Documents.Excel;
 using RenveFen.Data;
 using RenveFen.Client.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -9,8 +9,6 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.PropertyEditor;
-using RenveFen.Client.Helpers.PropertyEditor.Types;
-using RenveFen.Client.Helpers.Windows;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -13,7 +13,6 @@ using System.Xml.XPath;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Dialogs;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;

@@ -15,7 +15,6 @@ using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.PropertyEditor;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
-using RenveFen.Utilities.Messages;
 using RenveFen.Utilities.Xml;
 
 

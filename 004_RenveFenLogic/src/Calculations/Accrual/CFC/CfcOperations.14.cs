@@ -12,7 +12,7 @@ using RenveFen.Framework.Exceptions;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {
-    public static class CfcOperations
+    public static partial class CfcOperations
     {
         /// <summary>
         /// Copies a linked subsidiary's tax rate, CTC lines and summed DISBS_C value onto the

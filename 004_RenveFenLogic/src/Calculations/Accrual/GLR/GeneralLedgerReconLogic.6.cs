@@ -28,7 +28,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
     using M = Models.GLR;
 
-    public static class GeneralLedgerReconLogic
+    public static partial class GeneralLedgerReconLogic
     {
         public static async Task<GridResult> RunCalculation(
             this IRenveFenDbContext db,

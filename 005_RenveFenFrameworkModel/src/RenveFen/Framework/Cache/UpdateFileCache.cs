@@ -1,6 +1,5 @@
 namespace RenveFen.Framework.Cache
 {
-    using RenveFen.Framework.Model.Cache;
     using RenveFen.Framework.Model.Entities;
     using RenveFen.Utilities.Configuration;
 

@@ -12,9 +12,7 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 
-using RenveFen.Client.ClientController;
 using RenveFen.Data;
-using RenveFen.Tracer.Serilog.Traceable;
 
 namespace RenveFen.Client.Forms.Base.Dialogs
 {

@@ -1,5 +1,4 @@
 using System;
-using RenveFen.Data.UserSettings;
 using System.Windows.Forms;
 
 using RenveFen.Tracer.Serilog.Adapters;

@@ -12,8 +12,6 @@ using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.RenveFenCells;
 using System.Runtime.InteropServices;
 using RenveFen.Utilities.WorkbookLogging;
-using Enums.NET;
-using RenveFen.Utilities.WorkbookManagement;
 using static RenveFen.Utilities.PropertySystem.SQLDynamic;
 using RenveFen.Tracer.Serilog.Adapters;
 using Serilog;

@@ -3,21 +3,14 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Base;
-using RenveFen.Client.Forms.Input.Trial_Balance;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.Entities;
-using RenveFen.Logic.Extraction;
-using RenveFen.Logic.Parsing;
-using RenveFen.Logic.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using System.Xml.XPath;
 using RenveFen.Utilities.Xml;
 using System.IO;
-using RenveFen.Client.Helpers.Worksheet;
-using RenveFen.Client.Helpers.JsonPOCO.Calc.XmlMappedValueVM;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations
 {

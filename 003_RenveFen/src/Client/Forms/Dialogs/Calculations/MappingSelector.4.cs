@@ -10,7 +10,6 @@ using DevExpress.Spreadsheet;
 using DevExpress.Utils;
 using System.Linq;
 using RenveFen.Utilities;
-using Enums.NET;
 using DevExpress.XtraBars;
 using RenveFen.Data;
 using RenveFen.Client.Helpers;

@@ -9,13 +9,8 @@ using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraEditors;
-using RenveFen.Client.Forms.ServicesUsed;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.UserLayoutPersistance;
-using RenveFen.Client.ServiceClients.Http;
-using RenveFen.Client.SignalRServiceModels;
-using RenveFen.Data.BaseClasses;
-using RenveFen.Data.POCOHelpers;
 using RenveFen.Utilities;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations

@@ -9,7 +9,6 @@ using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Utilities.WaitOperations;
 using static RenveFen.Utilities.WaitOperations.WaitOperationManager;
 using static RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;

@@ -16,7 +16,6 @@ using RenveFen.Client.Forms.Base.Dialogs;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Tracer.Serilog.Enrichers;
 
 namespace RenveFen.Client.Forms.Dialogs.General
 {

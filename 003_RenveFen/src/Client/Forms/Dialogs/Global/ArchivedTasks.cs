@@ -11,7 +11,6 @@ using DevExpress.XtraTreeList;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Data;
-using RenveFen.Data.Server;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers.Objects;
 using DevExpress.XtraTreeList.Nodes;

@@ -12,7 +12,6 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Utils;
-using Enums.NET;
 using RenveFen.Client.Credentials;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;

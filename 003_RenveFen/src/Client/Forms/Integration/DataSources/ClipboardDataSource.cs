@@ -8,8 +8,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 using RenveFen.Client.Properties;
-using RenveFen.Framework.Data;
-using RenveFen.Utilities.DevExpress;
 using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Client.Forms.Integration.DataSources

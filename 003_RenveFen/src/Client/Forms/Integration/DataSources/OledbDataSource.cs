@@ -13,9 +13,7 @@ using System.Data.OleDb;
 using System.Drawing;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Forms.Dialogs.Integration;
 using RenveFen.Client.Helpers.Integration.Parameters;
-using RenveFen.Framework.Integration.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 

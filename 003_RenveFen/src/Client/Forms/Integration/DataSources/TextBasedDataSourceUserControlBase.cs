@@ -8,7 +8,6 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using RenveFen.Logic.Global;
-using RenveFen.Utilities.Global;
 
 namespace RenveFen.Client.Forms.Integration.DataSources
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using RenveFen.Diagnostics;
-using RenveFen.Tracer.Serilog.AspectJ;
 using RenveFen.Tracer.Serilog.Adapters;
 
 using System.Globalization;

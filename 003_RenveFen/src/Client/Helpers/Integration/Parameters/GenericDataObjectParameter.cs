@@ -1,8 +1,6 @@
 using System;
 
-using RenveFen.Diagnostics;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.AspectJ;
 
 namespace RenveFen.Client.Helpers.Integration.Parameters
 {

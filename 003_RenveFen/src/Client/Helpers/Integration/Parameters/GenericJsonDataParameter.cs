@@ -2,8 +2,6 @@ using System;
 
 using Newtonsoft.Json.Linq;
 
-using RenveFen.Diagnostics;
-using RenveFen.Tracer.Serilog.AspectJ;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Helpers.Integration.Parameters

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NJsonSchema;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Client.Helpers.Integration.Parameters;
 

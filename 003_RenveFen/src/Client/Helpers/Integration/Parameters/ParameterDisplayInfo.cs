@@ -1,5 +1,4 @@
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Client.Helpers.Integration.Parameters;
 

@@ -1,6 +1,5 @@
 using System;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Attributes;
 
 
 namespace RenveFen.Client.Helpers.Integration.Parameters;

@@ -15,7 +15,6 @@ using RenveFen.Client.Helpers.Integration.Parameters;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Utilities.WaitOperations.WaitOperationManager;
 
 namespace RenveFen.Client.Helpers.Integration.SAPNested
 {

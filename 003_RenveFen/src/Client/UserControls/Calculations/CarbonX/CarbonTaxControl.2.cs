@@ -15,8 +15,6 @@ using DevExpress.PivotGrid.OLAP;
 using DevExpress.XtraExport.Helpers;
 using DevExpress.XtraGrid.Columns;
 
-using RenveFen.Client.Windows;
-using RenveFen.Client.Windows.Base;
 using DevExpress.XtraEditors.Repository;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Helpers.Events;
@@ -26,12 +24,8 @@ using DevExpress.XtraTreeList.Frames;
 using System.Net.Http.Formatting;
 using DevExpress.XtraEditors;
 using System.Net.Http;
-using RenveFen.Utilities.Web.Http;
 using System.Windows.Forms.VisualStyles;
 using Newtonsoft.Json;
-using RenveFen.Data.CalcOptions.Tickler;
-using RenveFen.Logic.CalcFW.Carbon;
-using RenveFen.Logic.Events.Carbon;
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {

@@ -8,34 +8,9 @@ using MoreLinq;
 using System;
 using System.Transactions;
 using System.Windows.Forms;
-using RenveFen.Client.RepositoryRows;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.Wrappers;
-using RenveFen.Core.Dalc;
-using RenveFen.Core.Engines;
-using RenveFen.Data.Dalc.Convenience;
-using RenveFen.Data.Dalc.PersistenceAuxiliary;
-using RenveFen.Data.Dtos.Aggregates;
-using RenveFen.Data.Dtos.DataElements;
-using RenveFen.Data.Dtos.DataElements.Aggregates;
-using RenveFen.Data.Dtos.Entities;
-using RenveFen.Data.Dtos.Entities.Calculations;
-using RenveFen.Data.Dtos.Entities.Components;
-using RenveFen.Data.Dtos.Entities.Components.CarbonTG;
-using RenveFen.Data.Dtos.Entities.Components.TaxDepreciation;
-using RenveFen.Data.Dtos.Entities.Components.UnitCarbonTax;
-using RenveFen.Data.Dtos.Entities.EntitySanitizer;
-using RenveFen.Data.Dtos.Entities.Helpers;
-using RenveFen.Data.Dtos.Entities.Interfaces;
-using RenveFen.Data.Dtos.Entities.ItemChanger;
-using RenveFen.Data.Dtos.Optionsets;
-using RenveFen.Data.Http.Adapters.Base;
-using RenveFen.Data.Http.Dtos;
 using RenveFen.Forms;
-using RenveFen.Logic.ClassMappings;
-using RenveFen.Logic.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
-using PropertyMap = RenveFen.Client.Helpers.PropertyMap;
 #endregion
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX

@@ -19,28 +19,18 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Newtonsoft.Json;
-using RenveFen.Calculations.CarbonX;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Forms.Dialogs.Global;
-using RenveFen.Client.Forms.GridView;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.EF;
 using RenveFen.Data;
-using RenveFen.Data.Common;
 using RenveFen.Data.Extensions;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Integrations;
-using RenveFen.Data.Interfaces;
-using RenveFen.Data.Models;
-using RenveFen.Data.Producers;
-using RenveFen.Data.Repositories;
 using RenveFen.Logic;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Attributes;
 using ResourceManager = RenveFen.Utilities.ResourceManager;
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX

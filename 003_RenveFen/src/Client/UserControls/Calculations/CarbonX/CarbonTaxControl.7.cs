@@ -7,12 +7,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 
-using RenveFen.Client.Helpers.Calculations;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Data.Entities.Calculations.CarbonX;
-using RenveFen.Schema.Calculations.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.BuiltInReports;
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX {
     public partial class CarbonTaxControl : MappableControl {

@@ -15,7 +15,6 @@ using DevExpress.XtraSpreadsheet.Services.Implementation;
 using SourceGrid;
 using SourceGrid.Cells.Views;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Support;
 using RenveFen.Data;
 using RenveFen.Logic;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -7,19 +7,15 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
     using System.Windows.Forms;
     using DevExpress.XtraGrid.Views.Grid;
     using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-    using RenveFen.Client.Adapters;
     using RenveFen.Client.Forms.Dialogs;
     using RenveFen.Client.Helpers;
-    using RenveFen.Client.Models;
     using RenveFen.Client.Properties;
-    using RenveFen.Client.Tracer;
     using RenveFen.Client.UserControls.Base;
     using RenveFen.Client.WebApiClient;
     using RenveFen.Data;
     using RenveFen.Data.DTO.CarbonX;
     using RenveFen.Data.CalcOptions;
     using RenveFen.Utilities;
-    using RenveFen.Client.Forms.Windows;
 
     /// <summary>
     /// User control for Carbon Tax Calculation (CTC) management.

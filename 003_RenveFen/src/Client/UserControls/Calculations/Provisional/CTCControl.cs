@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Client.Forms.Dialogs.Calculations;
-using RenveFen.Client.Forms.Dialogs.Calculations.Provisional;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Events;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using RenveFen.Client.Forms.Dialogs.Calculations.Provisional;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;

@@ -6,19 +6,15 @@ using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using RenveFen.Data;
-using RenveFen.Data.Constants;
 using RenveFen.Data.Enumerations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data.Grid;
-using RenveFen.Client.Globalization;
 using DevExpress.XtraEditors.Repository;
-using RenveFen.Client.Helpers.Validation;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Global;
 using DevExpress.XtraRichEdit.Services;
-using RenveFen.Utilities.Logic.Fluent_Validation;
 using RenveFen.Tracer;
 
 namespace RenveFen.Client.UserControls.Calculations.Provisional

@@ -16,12 +16,10 @@ using RenveFen.Client.Helpers.Components;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
 using DevExpress.Utils.Menu;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Services;
 
 namespace RenveFen.Client.UserControls.Calculations.Provisional
 {

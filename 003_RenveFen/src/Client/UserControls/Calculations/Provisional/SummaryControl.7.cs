@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using RenveFen.Client.BundleProvider;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Utils;
 using RenveFen.Client.Properties;
 using RenveFen.Data;
 using RenveFen.Data.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Settings;
 using EnumsNET;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Floats;
 
 namespace RenveFen.Client.UserControls.Calculations.Provisional
 {

@@ -8,23 +8,15 @@ using System.ComponentModel;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Applications;
-using RenveFen.Client.Classes;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Forms.Windows;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.API;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Components;
-using RenveFen.Client.Helpers.Identity;
-using RenveFen.Client.Helpers.Settings;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
-using RenveFen.Data.LiveData;
 using RenveFen.Data.Objects;
-using RenveFen.Data.Objects.WebEvents;
 using RenveFen.Utilities;
 
 namespace RenveFen.Client.UserControls.Calculations.Provisional

@@ -7,11 +7,8 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.WorkbookAssociates;
-using RenveFen.Client.UserControls.Internal;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.SignalR.Client;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 

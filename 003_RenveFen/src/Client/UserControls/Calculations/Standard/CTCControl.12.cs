@@ -9,13 +9,10 @@ using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Framework;
 using RenveFen.Logic;
-using RenveFen.Logic.SimpleQueryDto;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Client.Script;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.TPADocument;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

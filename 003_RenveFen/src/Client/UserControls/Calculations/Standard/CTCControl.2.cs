@@ -11,26 +11,19 @@ using DevExpress.Spreadsheet;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
-using RenveFen.Data.Formulae;
-using RenveFen.Data.Interfaces;
 using RenveFen.Data.Objects;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Forms.Windows;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Formulae.Standard;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.MapDependencies;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Mapping;
 using RenveFen.Utilities.Xml;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Client;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Client.Helpers.Debugging;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

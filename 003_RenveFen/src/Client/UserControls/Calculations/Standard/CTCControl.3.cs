@@ -5,28 +5,19 @@ using System;
 using System.Xml.XPath;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
-using RenveFen.Client.Forms.Popups;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Printing.DynamicPrinting;
-using RenveFen.Client.Helpers.Printing.Util;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.CommentsControl;
 using RenveFen.Data.CalcOptions;
 
 using RenveFen.Data;
-using RenveFen.Data.Enums;
-using RenveFen.Utilities.Constants;
-using RenveFen.Utilities.CustomWorkbook;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Xml;
 using System.Collections.Generic;
 using DevExpress.XtraPrinting;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.Popups.Accrual;
 using RenveFen.Data.Extensions;
 using DevExpress.XtraTreeList.Nodes;
 using System.ComponentModel.DataAnnotations;
-using RenveFen.Utilities.Tracing;
 #endregion
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -19,23 +19,10 @@ using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Imports;
-using RenveFen.Client.Helpers.SpreadsheetAPI;
-using RenveFen.Client.Helpers.SpreadsheetAPI.CustomCommandImplementations;
-using RenveFen.Client.Messages;
-using RenveFen.Client.Ribbon;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Calculations.Reconciling;
-using RenveFen.Client.Windows;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
-using RenveFen.Client.Helpers.CurrencyConversion;
-using RenveFen.Client.Helpers.Routing;
-using RenveFen.Client.Helpers.ClosePeriod;
-using RenveFen.Client.Helpers.AIHelperFiles;
-using RenveFen.Client.Forms.Dialogs.Calculations.Mappings;
-using RenveFen.Client.UserControls.Globals;
 
 #endregion Using Directives
 

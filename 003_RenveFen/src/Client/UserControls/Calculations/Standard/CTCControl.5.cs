@@ -1,11 +1,6 @@
 using System;
-using Logic.Models;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.Forms.TaxComputation;
-using RenveFen.Framework.Extensions;
 using RenveFen.Logic;
-using RenveFen.Logic.Misc;
-using RenveFen.Logic.Services.Client;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -8,7 +8,6 @@ using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.ImportExport;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using Enums.NET;
 using Syroot.KnownFolders;
 using System;
 using System.Linq;
@@ -8,18 +7,15 @@ using System.Collections.Generic;
 using System.Reactive;
 using System.Web.Http;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.CTC;
 using RenveFen.Client.Forms.Dialogs.Global;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Components;
-using RenveFen.Client.Helpers.Managers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Logic.Models;
 using RenveFen.Utilities.Extensions;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

@@ -10,14 +10,9 @@ using System.Windows.Forms;
 
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Reconciliation;
-using RenveFen.Client.Helpers.States;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Calculations.IncomeCategories;
-using RenveFen.Client.UserControls.Calculations.Reports;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Client.Commands;
 using RenveFen.Data.DTO;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout.Utils;
@@ -25,12 +20,8 @@ using EnumsNET;
 using System.Windows.Forms.UserControlsLib;
 using DevExpress.Spreadsheet;
 using Syroot.KnownFolders;
-using RenveFen.Data.Capex;
-using RenveFen.Data.Exceptions;
 using RenveFen.Logic;
 using RenveFen.Utilities;
-using RenveFen.Utilities.BackgroundServices.Extensions;
-using RenveFen.Utilities.ReconciliationXML;
 using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

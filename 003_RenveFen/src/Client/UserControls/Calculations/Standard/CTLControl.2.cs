@@ -11,8 +11,6 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Enums;
-using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 namespace RenveFen.Client.UserControls.Calculations.Standard

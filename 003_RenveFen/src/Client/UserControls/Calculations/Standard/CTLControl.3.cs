@@ -1,19 +1,14 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.Core;
-using RenveFen.Client.Forms.Modal;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Logic;
-using DataEntity = RenveFen.Data.Schema.RenveFen;
 using UnitsNet;
 using UnitsNet.Units;
-using RenveFen.Client.Forms.TB;
-using RenveFen.Client.Forms.TB.Recon;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard {
 	public partial class CTLControl : MappableControl {

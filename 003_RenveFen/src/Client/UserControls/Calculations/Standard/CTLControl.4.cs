@@ -14,16 +14,10 @@ using System.Windows.Forms;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.ModelContainers;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.Reviews;
-using RenveFen.Data.Misc;
-using RenveFen.Data.Object;
 using RenveFen.Data.Reporting;
-using RenveFen.Logic.Common;
-using RenveFen.Tracer.Serilog.Extensions;
 using RenveFen.Utilities;
 
 #endregion Using Directives

@@ -13,7 +13,6 @@ using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Components;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
-using RenveFen.Client.Helpers.Objects.ReportObjects;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;

@@ -11,7 +11,6 @@ using DevExpress.XtraTreeList.Nodes;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Forms.Dialogs.Base;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
@@ -24,7 +23,6 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
 using Label = System.Windows.Forms.Label;
-using Enums.NET;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

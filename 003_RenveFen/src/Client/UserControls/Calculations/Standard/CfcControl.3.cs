@@ -10,12 +10,9 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
-using RenveFen.Client.Helpers.Extensions;
-using RenveFen.Client.Workflow;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
-using RenveFen.Client.Forms.UI;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -9,7 +9,6 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.Utilities;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Objects;

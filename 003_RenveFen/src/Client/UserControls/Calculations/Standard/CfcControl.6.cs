@@ -4,14 +4,10 @@ using System.Data.Common;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.General;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.Interfaces;
-using RenveFen.Data.Grid.Types;
-using RenveFen.Framework.i18n;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

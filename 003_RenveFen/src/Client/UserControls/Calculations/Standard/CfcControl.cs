@@ -19,13 +19,8 @@ using DevExpress.Office.Utils;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Data.GridView;
 using DevExpress.XtraGrid.Views.Layout;
-using RenveFen.Client.Logic.Standard;
-using RenveFen.Client.Logic;
-using RenveFen.Client.Logic.Client;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Data.Interfaces;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 

@@ -5,18 +5,14 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using RenveFen.Client.Exporter.Pdfs;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Group;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Printer;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.TaskPane;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Utilities.Json;
 using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

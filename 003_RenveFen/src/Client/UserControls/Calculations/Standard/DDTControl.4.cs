@@ -11,13 +11,8 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Logic;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Comments;
-using RenveFen.Data.Common;
-using RenveFen.Data.Drilldowns;
-using RenveFen.Data.DTO.WEB;
 using RenveFen.Data.Grid;
 
 using static RenveFen.Client.Program;

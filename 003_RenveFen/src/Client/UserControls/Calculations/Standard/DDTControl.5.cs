@@ -1,24 +1,11 @@
 using System;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.Calculations.Standard;
 using RenveFen.Client.Forms.Dialogs.Managers;
-using RenveFen.Client.Forms.Dialogs.Reports.Managers;
-using RenveFen.Client.Forms.Dialogs.Setup;
-using RenveFen.Client.Forms.Navigation;
-using RenveFen.Client.Forms.Reports;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.GridHelpers;
-using RenveFen.Client.Helpers.Modules;
-using RenveFen.Client.Helpers.Modules.Formats;
-using RenveFen.Client.Helpers.Modules.IO;
-using RenveFen.Client.Helpers.Modules.Managers;
-using RenveFen.Client.Helpers.Modules.Minions;
-using RenveFen.Client.Helpers.Templates;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Tax.Performance;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -12,7 +12,6 @@ using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DDT;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.GridView.ColumnTemplates;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;

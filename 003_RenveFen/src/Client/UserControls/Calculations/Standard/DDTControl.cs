@@ -20,9 +20,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     using Helpers.GridView;
     using Data.Extensions;
     using Helpers.Events;
-    using RenveFen.Client.UserControls.Calculations.Standard.DeferredTax;
     using Calculations;
-    using RenveFen.Utilities.Optimisation;
 
     public partial class DDTControl : ExportableControl
     {

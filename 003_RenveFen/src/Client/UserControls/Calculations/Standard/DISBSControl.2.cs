@@ -3,23 +3,16 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using RenveFen.Client.DataAccess.Clients;
-using RenveFen.Client.DataAccess.Exceptions;
-using RenveFen.Client.DataMapping;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DISBS;
-using RenveFen.Client.Forms.Dialogs.ExceptionDialog;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Exceptions;
-using RenveFen.Data.Workflow;
-using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using Enums.NET;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using RenveFen.Framework;
 using RenveFen.Client.Helpers.GridView;
 using DevExpress;
-using RenveFen.Contract;
 using RenveFen.Data.Grid;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data;

@@ -13,17 +13,12 @@ using Exceptionless;
 using MoreLinq;
 using Newtonsoft.Json;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Templates.Base;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Client.Templates.Calculations;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.UserControls.Explorers;
-using AcctOptions = RenveFen.Client.Dialogs.AccountOptions.AcctOptions;
 using System.Net.Http;
-using RenveFen.Client.Helpers.Ribbon;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

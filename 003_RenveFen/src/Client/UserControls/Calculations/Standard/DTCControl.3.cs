@@ -14,10 +14,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
-using RenveFen.Data.ViewModels;
-using RenveFen.Framework.Constants.Const;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Interfaces.Tracing;
 
 #endregion
 

@@ -9,15 +9,12 @@ using MoreLinq;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC;
-using RenveFen.Client.Forms.Dialogs.Calculations.Lite;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Enums;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.SharePoint;
 using Tracer = RenveFen.Tracer.Serilog.Adapters.LoggerAdapter;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

@@ -5,10 +5,6 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing;
 using DevExpress.XtraBars;
-using RenveFen.Client.Commands;
-using RenveFen.Client.Commands.DTC;
-using RenveFen.Client.Commands.Calculations;
-using RenveFen.Client.Commands.Reports;
 using Serilog;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Components;
@@ -16,10 +12,8 @@ using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Utilities;
-using RenveFen.Client.UserControls.Dialogs;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.Fca;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -11,7 +11,6 @@ using System.Text;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using DevExpress.XtraEditors;
-using Enums.NET;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC;
 using RenveFen.Client.Helpers;

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Client.Controller;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Helpers;
@@ -16,7 +15,6 @@ using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using Resx = RenveFen.Client.Resources;
 using RenveFen.Utilities.Xml;
-using RenveFen.Tracer.Serilog.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

@@ -16,10 +16,8 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data;
-using RenveFen.Utilities.DevExpress.CellValueHelpers;
 using RenveFen.Data.JsonSchemas;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Logic.Decorators;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -10,31 +10,16 @@ using SourceGrid.Selection;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using RenveFen.Client.Dialogs;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.SourceGrid;
-using RenveFen.Client.Controls.DataGridViews.RunDisplay.TransferPricing;
-using RenveFen.Client.Dialogs.CalculationResults;
-using RenveFen.Client.Dialogs.GLRDialogs;
-using RenveFen.Client.Dialogs.ImportFromJson;
-using RenveFen.Client.Dialogs.MaintainGLRJournals;
-using RenveFen.Client.Dialogs.MaintainGLRLines;
-using RenveFen.Client.Dialogs.TrialBalances;
-using RenveFen.Client.Dialogs.TrialBalances.SelectTrialBalance;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.JsonSchemaEditors;
 using RenveFen.Data;
-using RenveFen.Data.AuditTrail;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Enums;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Log;
-using RenveFen.Utilities.Well_Known;
 using static RenveFen.Client.Helpers.Utils;
 using static RenveFen.Data.Global;
-using View = RenveFen.Client.Helpers.GridView.View;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -7,28 +7,15 @@ using System.Windows.Forms;
 using System.Data;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Components;
-using RenveFen.Client.Helpers.Excel;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data;
-using RenveFen.Data.Entitlements;
-using RenveFen.Data.Lists;
-using RenveFen.Client.CommandPattern;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Helpers.SourceGridColouring;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.PBC;
-using RenveFen.Data.Mapping;
 using RenveFen.Data.JsonSchemas;
-using RenveFen.Data.Remote;
-using RenveFen.Data.Rules;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Data.DTO;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Client.UserControls.Calculations.Simple;
-using RenveFen.UI.Framework;
-using RenveFen.Tracing;
-using RenveFen.Client.Helpers.IncomeTaxOptions;
 
 #pragma warning disable IDE1006 // Naming Styles
 

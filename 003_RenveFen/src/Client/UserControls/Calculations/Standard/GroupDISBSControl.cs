@@ -8,20 +8,12 @@ using RenveFen.Client.Forms.Dialogs.Managers;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.GroupPrintExport.GroupDISBS;
-using RenveFen.Client.Helpers.GroupPrintExport.GroupPrintExportHandler;
-using RenveFen.Client.Helpers.GroupPrintExport.Shared;
-using RenveFen.Client.Helpers.GroupPrintExport.Shared.Rows;
-using RenveFen.Client.Helpers.GroupPrintExport.Shared.Rows.Cells;
-using RenveFen.Client.Helpers.GroupPrintExport.Shared.Rows.Cells.Style;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Source.GridView.GroupDISBS;
 using RenveFen.Client.UserControls.Base;
 
 // Type-Specific
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Utilities.Text;
 using RenveFen.Utilities.Xml;
 using System.Xml.XPath;
 

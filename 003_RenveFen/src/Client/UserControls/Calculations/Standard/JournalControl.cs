@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Xml.XPath;
-using RenveFen.Client.DataHelpers;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
@@ -14,8 +13,6 @@ using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Comments;
-using RenveFen.Data.GridView;
 using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

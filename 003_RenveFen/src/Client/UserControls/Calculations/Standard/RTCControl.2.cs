@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Forms.Calcs.Standard;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Client.Forms.Calcs.Standard.RTC;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using System.Xml.XPath;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Forms.Dialogs.Calculations;
-using RenveFen.Client.UserControls.TaxPeriods;
 using RenveFen.Client.UserControls.Base;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard

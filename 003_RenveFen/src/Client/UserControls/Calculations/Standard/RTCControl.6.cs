@@ -5,15 +5,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
-    using RenveFen.Client.AbstractAndInterface;
     using RenveFen.Client.Forms;
     using RenveFen.Client.Helpers;
     using RenveFen.Client.UserControls.Base;
-    using RenveFen.Client.UserControls.Calculations.Standard.Maintenance;
     using RenveFen.Data;
     using RenveFen.Data.CalcOptions;
     using RenveFen.Data.Grid;
-    using RenveFen.Framework.Data;
     using RenveFen.Tracer.Serilog;
     using RenveFen.Utilities;
 

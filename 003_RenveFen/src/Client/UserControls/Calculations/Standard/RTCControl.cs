@@ -2,27 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.Popups;
-using RenveFen.Client.Helpers.ExceptionHelper;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Validation;
-using RenveFen.Client.Helpers.WindowManagement;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.DataGridViewCells;
-using RenveFen.Client.UserControls.DataGridViewCells.Enums;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
-using RenveFen.Formatters;
 using RenveFen.Logic;
 using RenveFen.Logic.Extensions;
-using RenveFen.Logic.Negotiators;
-using RenveFen.Utilities.Helpers;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.UserControls.Dashboard;
-using RenveFen.Client.UserControls.Calculations.Reconciliation;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

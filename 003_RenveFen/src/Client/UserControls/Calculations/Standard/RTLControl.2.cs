@@ -13,7 +13,6 @@ using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Queries;
 using RenveFen.Logic;
 using RenveFen.Utilities.Xml;
 

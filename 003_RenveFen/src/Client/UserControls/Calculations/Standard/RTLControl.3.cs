@@ -7,17 +7,10 @@ using SourceGrid.Cells.Models;
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Forms.System;
-using RenveFen.Client.Helpers.CellEditors;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Importation;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Client.UserControls.Calculations.Excel;
-using RenveFen.Client.UserControls.Calculations.Trackers;
-using RenveFen.Client.UserControls.Prototype;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Framework.Security.Models;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

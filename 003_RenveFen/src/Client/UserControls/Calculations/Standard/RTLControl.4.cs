@@ -9,16 +9,9 @@ using System.Windows.Forms;
 
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Options;
-using RenveFen.Client.Helpers.Security;
-using RenveFen.Client.Helpers.TcDocx;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.EntityResources.Data;
-using RenveFen.EntityResources.Result;
-using RenveFen.LogicContracts.Service;
-using RenveFen.UtilitiesContracts.Manager;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
-using ExtensionMethods;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;

@@ -5,13 +5,10 @@ using System.Linq;
 using System.Windows.Forms;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Calculations;
 using RenveFen.Data.DTO;
-using RenveFen.Data.Exceptions;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Client.Helpers.Common;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Tracer.Serilog.Adapters;
 

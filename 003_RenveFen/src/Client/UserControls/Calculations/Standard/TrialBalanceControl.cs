@@ -5,8 +5,6 @@ using DevExpress.XtraBars;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Tracer.Core;
-using RenveFen.Tracer.Core.Attributes;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard;
 

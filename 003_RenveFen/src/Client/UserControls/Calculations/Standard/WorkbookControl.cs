@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GoMenuHelper;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.TCTL;
 using RenveFen.Framework;
 
 #endregion

@@ -8,7 +8,6 @@ using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout;
 using System.Windows.Forms;
-using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Client.UserControls;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Helpers.GridView;

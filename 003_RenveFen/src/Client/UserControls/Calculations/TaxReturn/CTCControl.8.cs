@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
-using RenveFen.Client.Forms.Mdi.Perpetual;
-using RenveFen.Client.Forms.Mdi.TaxReturn;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Helpers;
@@ -12,14 +10,10 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
 using RenveFen.Data.DTO.CFC;
-using RenveFen.MVC.Framework.Controllers;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Helpers.Office;
 using DevExpress.XtraGrid.Columns;
-using RenveFen.Client.Forms.RenveFenApp;
-using RenveFen.Client.Forms.Admin;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {

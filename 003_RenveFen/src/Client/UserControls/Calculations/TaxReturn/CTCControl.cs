@@ -11,12 +11,9 @@ using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using RenveFen.Client.Forms.Dialogs;
-using RenveFen.Client.Forms.GridActionFilters;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
-using RenveFen.Client.Helpers.FilterControlToControls;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Service;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
@@ -258,6 +255,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of the designer code and fields; the built copy is CTCControl.Designer.cs (it also creates btnRate)
         private System.ComponentModel.IContainer components = null;
 
         #region Component Designer generated code
@@ -858,5 +856,6 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         private DevExpress.XtraBars.BarDockControl barDockControlRight;
         private System.Windows.Forms.ToolStripButton btnSubmitApproval;
         private System.Windows.Forms.ToolStripButton tsbTryDeCalc;
+#endif
     }
 }

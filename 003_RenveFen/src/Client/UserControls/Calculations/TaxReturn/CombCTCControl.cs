@@ -8,7 +8,6 @@ using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.Export;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Utilities.Xml;

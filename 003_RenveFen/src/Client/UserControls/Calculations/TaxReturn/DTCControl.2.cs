@@ -8,16 +8,11 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn;
 using RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC;
-using RenveFen.Client.Forms.TCForms.Locks;
-using RenveFen.Client.Forms.TCForms.Taxbook;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations;
-using RenveFen.Tracer.Serilog.Classes;
-using RenveFen.Utilities.Constants;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Forms.Dialogs.Reports.TaxPack;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {

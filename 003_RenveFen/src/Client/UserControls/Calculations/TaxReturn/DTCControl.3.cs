@@ -6,17 +6,11 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using RenveFen.Client.Enumerations.Colours;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.ExtendedProperties;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Mapping;
-using RenveFen.Data.Mapping.Keys;
-using RenveFen.Data.RichNote;
 using RenveFen.Utilities;
-using Note = RenveFen.Data.Note;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {

@@ -11,42 +11,30 @@ using DevExpress.XtraGrid.Views.Grid ;
 
 using DevEx = DevExpress ;
 
-using Ex = RenveFen.Core.Extensions ;
-using Ov = RenveFen.Core.ObjectExtensions ;
 using Enumerable = System.Linq.Enumerable ;
 using Syroot.KnownFolders ;
 using Newtonsoft.Json ;
 
 using RenveFen.Client.Helpers.Components ;
 using RenveFen.Client.Helpers.GridView ;
-using RenveFen.Client.Helpers.UI.Initialisation ;
 using RenveFen.Client.Properties ;
 using RenveFen.Client.UserControls.Base ;
-using RenveFen.Client.UserControls.Reports;
 using RenveFen.Core ;
 using RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC ;
 
-using RenveFen.Data.Dims ;
 using RenveFen.Data ;
 using RenveFen.Data.Grid ;
-using RenveFen.Data.Reports ;
-using RenveFen.Data.Tax ;
 using RenveFen.Logic ;
 
-using DialogResult_BV = RenveFen.Core.Interfaces.DialogResult_BV;
 using Task = System.Threading.Tasks.Task ;
-using RenveFen.Core.UI;
 
 using Utilities = RenveFen.Utilities ;
 using Tracer = RenveFen.Tracer.Serilog;
 using Serilog;
 using static RenveFen.Core.Constants;
 using Cursors = System.Windows.Forms.Cursors;
-using RenveFen.Client.Core.Rendering;
-using RenveFen.Client.Properties.Controls;
 
 using Font = System.Drawing.Font;
-using RenveFen.Client.Core.GridView;
 using System.Diagnostics.Tracing;
 using MoreLinq.Extensions;
 using static RenveFen.Client.Core.GridView.GroupingHelper;

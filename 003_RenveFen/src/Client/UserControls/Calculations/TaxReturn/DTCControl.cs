@@ -9,14 +9,10 @@ using DevExpress.XtraRichEdit.Layout;
 using Newtonsoft.Json.Linq;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Components;
-using RenveFen.Client.Helpers.Exceptions;
 using RenveFen.Client.Helpers.GridView;
-using RenveFen.Client.Helpers.Mapping;
-using RenveFen.Client.Helpers.MasterLock;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.Calculations;
 using RenveFen.Framework;
 using RenveFen.Tracer.Serilog;
 

@@ -18,8 +18,6 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Interfaces;
-using RenveFen.Data.Workbook;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 

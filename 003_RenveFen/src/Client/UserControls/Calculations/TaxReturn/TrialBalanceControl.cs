@@ -3,14 +3,8 @@
 using DevExpress.XtraBars;
 using System;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.Extensions;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.StandardReturns;
-using RenveFen.Framework.BusinessClasses.DAO.Abstractions;
-using RenveFen.Framework.BusinessClasses.DAO.Base;
-using RenveFen.Framework.BusinessClasses.DAO.Base.StandardContainers;
-using RenveFen.Framework.BusinessClasses.DAO.ResultsContainers.TaxReturn;
 using RenveFen.Tracer.Serilog.Adapters;
 
 #endregion Usings

@@ -21,10 +21,8 @@ using Data = RenveFen.Data;
 using RenveFen.Client.Helpers.GoMenuHelper;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers.Events;
-using RenveFen.Client.Helpers.ServerConnectionHelper;
 using System.Net.Http;
 using System.Web;
-using RenveFen.Utilities.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using Utils = RenveFen.Client.Helpers.Utils;
 

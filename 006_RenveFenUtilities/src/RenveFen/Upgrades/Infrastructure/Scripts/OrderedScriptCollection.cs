@@ -6,7 +6,6 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
    using System.Collections.ObjectModel;
    using System.Linq;
 
-   using RenveFen.Framework.ExLib.Diagnostics;
    using RenveFen.Tracer.Serilog.Adapters;
 
    /// <summary>

@@ -11,8 +11,6 @@ using System.Xml.XPath;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
-using RenveFen.Utilities.Enums;
-using RenveFen.Data.Logging.Attributes;
 
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;

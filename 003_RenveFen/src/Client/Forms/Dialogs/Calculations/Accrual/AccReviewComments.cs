@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using DevExpress.XtraEditors;
-using RenveFen.Client.Helpers.ConversationCtrl;
 
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;

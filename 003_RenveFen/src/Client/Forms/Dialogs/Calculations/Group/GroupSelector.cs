@@ -7,12 +7,8 @@ using System.Xml;
 using System.Xml.XPath;
 using Newtonsoft.Json;
 using RenveFen.Client.Forms.Base;
-using RenveFen.Client.Forms.Dialogs.CommonForms;
-using RenveFen.Client.Forms.Dialogs.Company;
-using RenveFen.Client.Forms.Dialogs.Filter;
 using RenveFen.Client.Helpers;
 using RenveFen.Data;
-using RenveFen.Utilities.Reflection;
 using RenveFen.Utilities.Xml;
 using static System.Windows.Forms.LinkLabel;
 

@@ -8,15 +8,12 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using DevExpress.XtraEditors;
 using RenveFen.Client.Forms.Base;
-using RenveFen.Client.Forms.Dialogs.Utilities;
 using RenveFen.Client.Helpers;
-using RenveFen.Client.Helpers.ConversationCtrl;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Properties;
 using RenveFen.Data;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Xml;
-using RenveFen.Utilities.Xml.Extensions;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn
 {

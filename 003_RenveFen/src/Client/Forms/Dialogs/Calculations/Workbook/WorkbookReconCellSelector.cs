@@ -4,12 +4,8 @@ using System.Drawing;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers.WBHighlights;
-using RenveFen.Client.Source;
-using RenveFen.Entity;
 using DevExpress.Spreadsheet;
-using RenveFen.Shared.Interface;
 using RenveFen.Utilities;
-using RenveFen.Utilities.WorkbookUtils;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook {
   public partial class WorkbookReconCellSelector : SelectorBaseForm {

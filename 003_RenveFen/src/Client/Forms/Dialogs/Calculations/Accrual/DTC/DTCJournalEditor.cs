@@ -14,7 +14,6 @@ using RenveFen.Utilities.Xml;
 
 using RenveFen.Data;
 using RenveFen.Tracer;
-using RenveFen.Utilities.DataConversions;
 using RenveFen.Tracer.Serilog.Adapters;
 
 
@@ -22,7 +21,6 @@ using RenveFen.Client.Properties;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Forms;
-using RenveFen.Data.Rest;
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 {
     public partial class DTCJournalEditor : StatusBaseForm

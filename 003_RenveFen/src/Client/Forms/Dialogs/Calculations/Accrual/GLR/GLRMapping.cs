@@ -9,13 +9,9 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Forms.Base;
 using System.Diagnostics;
 
-using RenveFen.Tracer.Serilog.Extensions;
-using RenveFen.Data.Common;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Ajax;
 using RenveFen.Utilities.Xml;
 using RenveFen.Utilities;
-using RenveFen.Client.Forms.Dialogs.Other;
 using RenveFen.Data;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.GLR

@@ -9,19 +9,13 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC;
-using RenveFen.Client.Forms.Dialogs.Connectivity;
-using RenveFen.Client.Forms.Dialogs.Supporting;
-using RenveFen.Client.Forms.TaxReturn.TRCalculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Data;
-using RenveFen.Client.Helpers.Tracing;
-using RenveFen.Client.Forms.TrialBalance.TBCalculations;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
-using JournalInfo = RenveFen.Data.JournalInfo;
 
 #endregion
 

@@ -7,19 +7,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
-using RenveFen.Client.Forms.Dialogs.Base.Server.Calculations.Delegates;
 using System.Xml.XPath;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Types;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC;
 using RenveFen.Tracer.Serilog;
-using RenveFen.Utilities.Formatters;
 
 #endregion
 

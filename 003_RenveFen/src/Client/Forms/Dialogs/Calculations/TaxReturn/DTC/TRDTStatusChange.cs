@@ -5,12 +5,10 @@ using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC;
-using RenveFen.Client.Forms.Interface.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Interface.Query;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Xml;
 

@@ -1,0 +1,50 @@
+namespace RenveFen.Data.DataIntegration
+{
+    /// <summary>
+    /// Type of a data integration column.
+    /// </summary>
+    public enum IntegrationColumnType
+    {
+        A,
+        ATTACHMENTS,
+        Amount,
+        B,
+        C,
+        CheckItems,
+        Classifier,
+        ClassifierPicker,
+        Constant,
+        CreateDate,
+        CreatedBy,
+        Currency,
+        D,
+        Data,
+        DataColumn,
+        DataSelector,
+        Date,
+        Decimal,
+        DecimalCurrency,
+        DerivedClassifierLabel,
+        DescriptionServerValue,
+        DesignatedDataEntry,
+        E,
+        ExternalReference,
+        Field,
+        FixedText,
+        FixedValue,
+        Formula,
+        HardCurrent,
+        ID_List,
+        Integer,
+        MultiSelectGroup,
+        Numeric,
+        ReconUnsureColumn,
+        RowID,
+        RowNumber,
+        Tag,
+        Text,
+        UnMapped,
+        UpdateDate,
+        UpdatedBy,
+    }
+}

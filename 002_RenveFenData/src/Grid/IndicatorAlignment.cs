@@ -1,0 +1,14 @@
+namespace RenveFen.Data.Grid
+{
+    /// <summary>
+    /// Where a grid cell draws its indicator.
+    /// </summary>
+    public enum IndicatorAlignment
+    {
+        None,
+        Left,
+        Right,
+        Center,
+        BottomRight,
+    }
+}

@@ -1,0 +1,261 @@
+// Part of the RenveFen tracer library: a traced method scope (enter on creation, leave on Dispose).
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using global::Serilog.Events;
+
+namespace RenveFen.Tracer.Serilog.Adapters
+{
+    public partial class LoggerAdapter
+    {
+        [ThreadStatic] private static Stack<ScopedLogger> _openScopes;
+
+        /// <summary>The scopes opened on the current thread, innermost on top.</summary>
+        internal static Stack<ScopedLogger> OpenScopes => _openScopes ??= new Stack<ScopedLogger>();
+
+        /// <summary>Scopes that are never disposed are dropped from the bottom of the stack beyond this depth.</summary>
+        private const int MaxOpenScopes = 256;
+
+        private static void TrimOpenScopes(Stack<ScopedLogger> stack)
+        {
+            var keep = stack.Take(MaxOpenScopes / 2).Reverse().ToList();
+            stack.Clear();
+            foreach (var scope in keep) stack.Push(scope);
+        }
+
+        /// <summary>The innermost open scope of this logger on the current thread, or null.</summary>
+        internal ScopedLogger CurrentScope
+        {
+            get
+            {
+                foreach (var scope in OpenScopes)
+                    if (scope.Owner == this) return scope;
+                return null;
+            }
+        }
+
+        /// <summary>Opens a scope for the calling method (or <paramref name="memberName"/>) at a trace level.</summary>
+        internal ScopedLogger OpenScope(string memberName, int? traceLevel, IEnumerable<KeyValuePair<string, object>> arguments)
+            => new ScopedLogger(this, memberName, traceLevel, arguments);
+
+        internal Span OpenSpan(string memberName, int? traceLevel, object[] args)
+        {
+            var arguments = TraceFormat.Expand(args, out var level);
+            return new Span(this, memberName, traceLevel ?? level, arguments);
+        }
+
+        /// <summary>A scope opened with tags (see <see cref="LoggerAdapter.EnterWithTag"/>).</summary>
+        public class Span : ScopedLogger
+        {
+            protected internal Span(LoggerAdapter owner, string memberName, int? traceLevel, IEnumerable<KeyValuePair<string, object>> arguments)
+                : base(owner, memberName, traceLevel, arguments)
+            {
+            }
+        }
+
+        /// <summary>Opens a scope from loosely typed arguments (pairs, anonymous objects, values, a traceLevel entry).</summary>
+        internal ScopedLogger OpenScope(string memberName, int? traceLevel, object[] args)
+        {
+            var arguments = TraceFormat.Expand(args, out var level);
+            return new ScopedLogger(this, memberName, traceLevel ?? level, arguments);
+        }
+
+        /// <summary>
+        /// A traced method: writes the entry when created and the exit with the elapsed time, the
+        /// <see cref="ReturnValue"/> or the recorded exception when disposed. It is itself a logger of the
+        /// same source context, so calls on it log as the owner does.
+        /// </summary>
+        public class ScopedLogger : LoggerAdapter
+        {
+            private readonly long _startTimestamp = Stopwatch.GetTimestamp();
+            private List<KeyValuePair<string, object>> _arguments;
+            private bool _entered;
+            private bool _disposed;
+            private bool _hasReturnValue;
+            private object _returnValue;
+
+            protected internal ScopedLogger(LoggerAdapter owner, string memberName, int? traceLevel, IEnumerable<KeyValuePair<string, object>> arguments)
+                : base(owner.Name)
+            {
+                Owner = owner is ScopedLogger scoped ? scoped.Owner : owner;
+                TraceEventLevel = owner.TraceEventLevel;
+                MemberName = memberName;
+                TraceLevel = traceLevel;
+                _arguments = arguments == null ? new List<KeyValuePair<string, object>>() : new List<KeyValuePair<string, object>>(arguments);
+                var stack = OpenScopes;
+                if (stack.Count >= MaxOpenScopes) TrimOpenScopes(stack);
+                stack.Push(this);
+                Enter();
+            }
+
+            /// <summary>Writes through the logger the scope was opened on.</summary>
+            public override global::Serilog.ILogger Logger => Owner.Logger;
+
+            /// <summary>The logger the scope was opened on.</summary>
+            public LoggerAdapter Owner { get; }
+
+            /// <summary>The traced method; the caller's name when not given.</summary>
+            public string MemberName { get; private set; }
+
+            /// <summary>The trace level of the traced method (null means 1).</summary>
+            public int? TraceLevel { get; private set; }
+
+            /// <summary>Whether this scope writes events.</summary>
+            public bool Enabled => IsTraceLevelEnabled(TraceLevel);
+
+            /// <summary>The milliseconds since the scope was opened.</summary>
+            public double ElapsedMilliseconds => TraceFormat.ElapsedMilliseconds(_startTimestamp, Stopwatch.GetTimestamp());
+
+            /// <summary>The exception the method is leaving with, written on exit.</summary>
+            public Exception Exception { get; set; }
+
+            /// <summary>The value the method returns, written on exit.</summary>
+            public dynamic ReturnValue
+            {
+                get => _returnValue;
+                set { _returnValue = value; _hasReturnValue = true; }
+            }
+
+            private void Enter()
+            {
+                if (_entered || !Enabled) return;
+                MemberName ??= TraceFormat.CallerName();
+                _entered = true;
+                WriteEnter(MemberName, _arguments);
+            }
+
+            /// <summary>Changes the trace level of the scope.</summary>
+            public ScopedLogger Level(int traceLevel)
+            {
+                TraceLevel = traceLevel;
+                Enter();
+                return this;
+            }
+
+            /// <summary>Adds argument values to the scope and writes them.</summary>
+            private ScopedLogger AddParams(object[] args)
+            {
+                var added = TraceFormat.Expand(args, out var level);
+                _arguments.AddRange(added);
+                if (level != null && level != TraceLevel) Level(level.Value);
+                if (_entered && added.Count > 0 && Enabled)
+                    Logger.Write(TraceEventLevel, "{Method} arguments: {Arguments}", MemberName, TraceFormat.Describe(added));
+                return this;
+            }
+
+            /// <summary>Records the returned value and hands it back.</summary>
+            public T Return<T>(T value)
+            {
+                ReturnValue = value;
+                return value;
+            }
+
+            public T Returning<T>(T value) => Return(value);
+
+            /// <summary>Records the returned value, leaves the scope and hands the value back.</summary>
+            public T Exit<T>(T value)
+            {
+                ReturnValue = value;
+                Dispose();
+                return value;
+            }
+
+            /// <summary>Leaves the scope, recording the value (or exception) it leaves with.</summary>
+            public void Leave(object value = null)
+            {
+                if (value is Exception exception) Exception = exception;
+                else if (value != null) ReturnValue = value;
+                Dispose();
+            }
+
+            /// <summary>Runs the body of the traced method, recording its result, and leaves the scope.</summary>
+            public T WhenExited<T>(Func<T> body)
+            {
+                try
+                {
+                    return Exit(body());
+                }
+                catch (Exception exception)
+                {
+                    Exception = exception;
+                    Dispose();
+                    throw;
+                }
+            }
+
+            public void Throwing(Exception exception) => Exception = exception;
+            public void SetException(Exception exception) => Exception = exception;
+
+            public ScopedLogger WhenThrew(Exception exception)
+            {
+                Exception = exception;
+                return this;
+            }
+
+            public ScopedLogger WhenEntered(params object[] args) => Params(args);
+            public ScopedLogger Parameters(params object[] args) => Params(args);
+
+            /// <summary>Adds one named argument.</summary>
+            public ScopedLogger P(string name, object value) => Params(new KeyValuePair<string, object>(name, value));
+
+            /// <summary>Adds arguments and a level given as an enum or number.</summary>
+            public ScopedLogger EnterScope(object args = null, object level = null)
+            {
+                if (level == null && args is Enum) { level = args; args = null; }
+                if (TraceFormat.ToLevel(level) is int l) Level(l);
+                return args == null ? this : Params(args);
+            }
+
+            /// <summary>Adds arguments and writes the enter/leave events of this scope at Information.</summary>
+            public ScopedLogger Info(object args)
+            {
+                TraceEventLevel = LogEventLevel.Information;
+                return Params(args);
+            }
+
+            /// <summary>Writes the enter/leave events of this scope at Debug.</summary>
+            public new ScopedLogger Debug()
+            {
+                TraceEventLevel = LogEventLevel.Debug;
+                return this;
+            }
+
+            public new ScopedLogger Params(params object[] args) => AddParams(args);
+
+            /// <summary>Records the exception the method leaves with and hands it back.</summary>
+            public TException Throw<TException>(TException exception) where TException : Exception
+            {
+                Exception = exception;
+                return exception;
+            }
+
+            public override void Dispose()
+            {
+                if (_disposed) return;
+                _disposed = true;
+                RemoveFromOpenScopes();
+                if (!_entered) return;
+                var results = new List<KeyValuePair<string, object>>();
+                if (Exception != null) results.Add(new KeyValuePair<string, object>("$exception", Exception));
+                else if (_hasReturnValue) results.Add(new KeyValuePair<string, object>("$return", _returnValue));
+                WriteLeave(MemberName, ElapsedMilliseconds, results);
+            }
+
+            private void RemoveFromOpenScopes()
+            {
+                var stack = OpenScopes;
+                if (stack.Count > 0 && stack.Peek() == this) { stack.Pop(); return; }
+                if (!stack.Contains(this)) return;
+                var keep = new List<ScopedLogger>();
+                while (stack.Count > 0)
+                {
+                    var top = stack.Pop();
+                    if (top == this) break;
+                    keep.Add(top);
+                }
+                for (int i = keep.Count - 1; i >= 0; i--) stack.Push(keep[i]);
+            }
+        }
+    }
+}

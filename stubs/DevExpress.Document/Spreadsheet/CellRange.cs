@@ -1,0 +1,311 @@
+// Stand-in for the DevExpress library (DevExpress.Spreadsheet): rectangular ranges of cells and single cells.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace DevExpress.Spreadsheet
+{
+    /// <summary>A rectangle of cells on one worksheet. Enumerates its cells row by row.</summary>
+    public class CellRange : IEnumerable<Cell>, IFormatTarget
+    {
+        internal CellRange(Worksheet worksheet, int top, int left, int bottom, int right)
+        {
+            Worksheet = worksheet;
+            TopRowIndex = top; LeftColumnIndex = left; BottomRowIndex = bottom; RightColumnIndex = right;
+        }
+
+        public Worksheet Worksheet { get; }
+        public int TopRowIndex { get; internal set; }
+        public int LeftColumnIndex { get; internal set; }
+        public int BottomRowIndex { get; internal set; }
+        public int RightColumnIndex { get; internal set; }
+        public int RowCount => BottomRowIndex - TopRowIndex + 1;
+        public int ColumnCount => RightColumnIndex - LeftColumnIndex + 1;
+
+        /// <summary>The cell at the row/column offset inside this range.</summary>
+        public Cell this[int rowOffset, int columnOffset] => Worksheet.GetCell(TopRowIndex + rowOffset, LeftColumnIndex + columnOffset);
+
+        /// <summary>The cell at a position counted row by row inside this range.</summary>
+        public Cell this[int position] => this[position / ColumnCount, position % ColumnCount];
+
+        public CellValue Value
+        {
+            get => this[0, 0].Value;
+            set { foreach (var c in this) c.Value = value; }
+        }
+
+        public string Formula
+        {
+            get => this[0, 0].Formula;
+            set { foreach (var c in this) c.Formula = value; }
+        }
+
+        public SpreadsheetFont Font => new SpreadsheetFont(this);
+        public Fill Fill => new Fill(this);
+        public Alignment Alignment => new Alignment(this);
+        public Protection Protection => new Protection(this);
+        public Borders Borders => new Borders(this);
+        public string NumberFormat { get => ReadFormat().NumberFormat; set => WriteFormat(f => f.NumberFormat = value); }
+
+        public Style Style
+        {
+            get => ReadFormat().Style ?? Worksheet.Workbook.Styles.DefaultStyle;
+            set => WriteFormat(f => { var data = value.Data.Clone(); CopyFormat(data, f); f.Style = value; });
+        }
+
+        private static void CopyFormat(FormatData from, FormatData to)
+        {
+            to.Bold = from.Bold; to.Italic = from.Italic; to.Strikethrough = from.Strikethrough; to.Underline = from.Underline;
+            to.FontSize = from.FontSize; to.FontName = from.FontName; to.FontColor = from.FontColor;
+            to.BackgroundColor = from.BackgroundColor; to.Pattern = from.Pattern; to.NumberFormat = from.NumberFormat;
+            to.Horizontal = from.Horizontal; to.Vertical = from.Vertical; to.WrapText = from.WrapText; to.ShrinkToFit = from.ShrinkToFit;
+            to.Indent = from.Indent; to.RotationAngle = from.RotationAngle; to.Locked = from.Locked; to.Hidden = from.Hidden;
+            to.Borders.Clear();
+            foreach (var kv in from.Borders) to.Borders[kv.Key] = kv.Value;
+        }
+
+        internal FormatData ReadFormat() => Worksheet.TryGetExisting(TopRowIndex, LeftColumnIndex)?.Format ?? Worksheet.DefaultFormat;
+
+        internal void WriteFormat(Action<FormatData> change)
+        {
+            foreach (var c in this) { change(c.Format); c.MarkUsed(); }
+        }
+
+        FormatData IFormatTarget.ReadFormat() => ReadFormat();
+        void IFormatTarget.WriteFormat(Action<FormatData> change) => WriteFormat(change);
+
+        /// <summary>The cells of this range that hold a value, formula or formatting.</summary>
+        public IEnumerable<Cell> ExistingCells =>
+            Worksheet.UsedCells.Where(Contains).OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).ToList();
+
+        internal bool Contains(Cell c) =>
+            c.RowIndex >= TopRowIndex && c.RowIndex <= BottomRowIndex && c.ColumnIndex >= LeftColumnIndex && c.ColumnIndex <= RightColumnIndex;
+
+        public string GetReferenceA1() => GetReferenceA1(ReferenceElement.None);
+
+        public string GetReferenceA1(ReferenceElement options)
+        {
+            string text = CellReference.Format(TopRowIndex, LeftColumnIndex, BottomRowIndex, RightColumnIndex, options);
+            if ((options & ReferenceElement.IncludeSheetName) != 0) text = CellReference.QuoteSheet(Worksheet.Name) + "!" + text;
+            return text;
+        }
+
+        public CellRange Offset(int rowOffset, int columnOffset) =>
+            Worksheet.Range.FromLTRB(LeftColumnIndex + columnOffset, TopRowIndex + rowOffset, RightColumnIndex + columnOffset, BottomRowIndex + rowOffset);
+
+        public CellRange Resize(int rowCount, int columnCount) =>
+            Worksheet.Range.FromLTRB(LeftColumnIndex, TopRowIndex, LeftColumnIndex + columnCount - 1, TopRowIndex + rowCount - 1);
+
+        public bool IsIntersecting(CellRange other) =>
+            other.Worksheet == Worksheet && other.TopRowIndex <= BottomRowIndex && other.BottomRowIndex >= TopRowIndex
+            && other.LeftColumnIndex <= RightColumnIndex && other.RightColumnIndex >= LeftColumnIndex;
+
+        public CellRange Intersect(CellRange other) =>
+            IsIntersecting(other)
+                ? Worksheet.Range.FromLTRB(Math.Max(LeftColumnIndex, other.LeftColumnIndex), Math.Max(TopRowIndex, other.TopRowIndex),
+                    Math.Min(RightColumnIndex, other.RightColumnIndex), Math.Min(BottomRowIndex, other.BottomRowIndex))
+                : null;
+
+        /// <summary>Removes values, formulas and formatting.</summary>
+        public void Clear() { foreach (var c in ExistingCells) Worksheet.RemoveCell(c); }
+
+        /// <summary>Removes values and formulas, keeps formatting.</summary>
+        public void ClearContents() { foreach (var c in ExistingCells) c.SetContent(CellValue.Empty, null); }
+
+        public void ClearFormats() { foreach (var c in ExistingCells) c.Format = Worksheet.DefaultFormat.Clone(); }
+
+        /// <summary>Copies values, formulas and formatting of <paramref name="source"/> to this range, starting at its top-left cell.</summary>
+        public void CopyFrom(CellRange source)
+        {
+            var snapshot = source.ExistingCells.Select(c => (c.RowIndex - source.TopRowIndex, c.ColumnIndex - source.LeftColumnIndex,
+                c.RawValue, c.RawFormula, c.Format.Clone())).ToList();
+            foreach (var (r, col, value, formula, format) in snapshot)
+            {
+                var target = Worksheet.GetCell(TopRowIndex + r, LeftColumnIndex + col);
+                target.SetContent(value, formula);
+                target.Format = format;
+            }
+        }
+
+        public Cell TopLeftCell => this[0, 0];
+        public Cell BottomRightCell => Worksheet.GetCell(BottomRowIndex, RightColumnIndex);
+
+        /// <summary>The A1 reference with sheet name, for comparing references.</summary>
+        public string Reference => GetReferenceA1(ReferenceElement.IncludeSheetName);
+
+        /// <summary>Sets every cell as if the text were typed: numbers, TRUE/FALSE and formulas ("=...") are recognised.</summary>
+        public void SetValueFromText(string text)
+        {
+            foreach (var c in this)
+            {
+                if (text != null && text.StartsWith("=") && text.Length > 1) c.Formula = text;
+                else c.Value = string.IsNullOrEmpty(text) ? CellValue.Empty : Cell.ParseTyped(text);
+            }
+        }
+
+        public Formatting BeginUpdateFormatting() => new Formatting(ReadFormat());
+
+        public void EndUpdateFormatting(Formatting formatting)
+        {
+            foreach (var change in formatting.Changes) WriteFormat(change);
+        }
+
+        public void ClearComments()
+        {
+            Worksheet.Comments.RemoveIn(this);
+            Worksheet.ThreadedComments.RemoveIn(this);
+        }
+
+        /// <summary>Joins the cells into one merged cell; only the top-left value is kept.</summary>
+        public void Merge()
+        {
+            foreach (var c in ExistingCells.Where(c => c.RowIndex != TopRowIndex || c.ColumnIndex != LeftColumnIndex))
+                c.SetContent(CellValue.Empty, null);
+            Worksheet.MergedRanges.RemoveAll(r => r.IsIntersecting(this));
+            Worksheet.MergedRanges.Add(this);
+        }
+
+        public void UnMerge() => Worksheet.MergedRanges.RemoveAll(r => r.IsIntersecting(this));
+
+        public void Delete(DeleteMode mode)
+        {
+            switch (mode)
+            {
+                case DeleteMode.EntireRow: Worksheet.Rows.Remove(TopRowIndex, RowCount); break;
+                case DeleteMode.EntireColumn: Worksheet.Columns.Remove(LeftColumnIndex, ColumnCount); break;
+                case DeleteMode.ShiftCellsUp: Worksheet.Shift(true, TopRowIndex, -RowCount, LeftColumnIndex, RightColumnIndex); break;
+                default: Worksheet.Shift(false, LeftColumnIndex, -ColumnCount, TopRowIndex, BottomRowIndex); break;
+            }
+        }
+
+        public void Insert(InsertCellsMode mode)
+        {
+            switch (mode)
+            {
+                case InsertCellsMode.EntireRow: Worksheet.Rows.Insert(TopRowIndex, RowCount); break;
+                case InsertCellsMode.EntireColumn: Worksheet.Columns.Insert(LeftColumnIndex, ColumnCount); break;
+                case InsertCellsMode.ShiftCellsDown: Worksheet.Shift(true, TopRowIndex, RowCount, LeftColumnIndex, RightColumnIndex); break;
+                default: Worksheet.Shift(false, LeftColumnIndex, ColumnCount, TopRowIndex, BottomRowIndex); break;
+            }
+        }
+
+        public IEnumerator<Cell> GetEnumerator()
+        {
+            for (int r = TopRowIndex; r <= BottomRowIndex; r++)
+                for (int c = LeftColumnIndex; c <= RightColumnIndex; c++)
+                    yield return Worksheet.GetCell(r, c);
+        }
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+        public override string ToString() => GetReferenceA1(ReferenceElement.IncludeSheetName);
+    }
+
+    /// <summary>One cell: value, formula text and formatting.</summary>
+    public class Cell : CellRange
+    {
+        private CellValue _value = CellValue.Empty;
+        private string _formula;
+        internal FormatData Format;
+        internal bool Used;
+
+        internal Cell(Worksheet worksheet, int row, int column) : base(worksheet, row, column, row, column)
+        {
+            Format = worksheet.DefaultFormat.Clone();
+        }
+
+        public int RowIndex => TopRowIndex;
+        public int ColumnIndex => LeftColumnIndex;
+
+        internal CellValue RawValue => _value;
+        internal string RawFormula => _formula;
+
+        internal void MarkUsed()
+        {
+            if (!Used) { Used = true; Worksheet.OnCellUsed(this); }
+        }
+
+        internal void SetContent(CellValue value, string formula)
+        {
+            _value = value ?? CellValue.Empty;
+            _formula = formula;
+            MarkUsed();
+        }
+
+        internal void SetCachedValue(CellValue value) => _value = value ?? CellValue.Empty;
+
+        internal void MoveTo(int row, int column)
+        {
+            TopRowIndex = BottomRowIndex = row;
+            LeftColumnIndex = RightColumnIndex = column;
+        }
+
+        /// <summary>The value; for a formula cell the last calculated value.</summary>
+        public new CellValue Value
+        {
+            get => _value;
+            set => SetContent(value, null);
+        }
+
+        /// <summary>The formula text with its leading '='; for a cell without formula, the value as typed.</summary>
+        public new string Formula
+        {
+            get => _formula ?? (_value.IsEmpty ? string.Empty : ValueAsFormulaText());
+            set
+            {
+                if (string.IsNullOrEmpty(value)) SetContent(CellValue.Empty, null);
+                else if (value.StartsWith("=")) { SetContent(_value, value); Worksheet.Workbook.CalculateCell(this); }
+                else SetContent(ParseTyped(value), null);
+            }
+        }
+
+        public bool HasFormula => _formula != null;
+
+        /// <summary>The formula in invariant-culture notation (formulas are kept in that notation here).</summary>
+        public string FormulaInvariant { get => Formula; set => Formula = value; }
+
+        public object Tag { get; set; }
+
+        /// <summary>The formula as an expression tree (null for a cell without formula).</summary>
+        public Formulas.ParsedExpression ParsedExpression
+        {
+            get => _formula == null ? null : Formulas.ParsedExpression.FromFormula(_formula, Worksheet);
+            set => Formula = value?.ToString();
+        }
+
+        /// <summary>The cells and ranges the formula refers to directly.</summary>
+        public IList<CellRange> DirectPrecedents
+        {
+            get
+            {
+                if (_formula == null) return new List<CellRange>();
+                try { return ParsedExpression.GetRanges(); }
+                catch (FormatException) { return new List<CellRange>(); }
+            }
+        }
+
+        private string ValueAsFormulaText()
+        {
+            if (_value.IsText) return _value.TextValue;
+            if (_value.IsBoolean) return _value.BooleanValue ? "TRUE" : "FALSE";
+            if (_value.IsNumeric) return _value.NumericValue.ToString(CultureInfo.InvariantCulture);
+            return _value.ToString();
+        }
+
+        /// <summary>Text typed into a cell: a number, TRUE/FALSE, an error name or else text.</summary>
+        internal static CellValue ParseTyped(string text)
+        {
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var d)) return d;
+            if (string.Equals(text, "TRUE", StringComparison.OrdinalIgnoreCase)) return true;
+            if (string.Equals(text, "FALSE", StringComparison.OrdinalIgnoreCase)) return false;
+            return CellValue.ErrorFromName(text) ?? CellValue.FromText(text);
+        }
+
+        /// <summary>The value as shown, with a simple application of the number format.</summary>
+        public string DisplayText => NumberFormatter.Format(_value, Format.NumberFormat);
+
+        public override string ToString() => GetReferenceA1();
+    }
+}

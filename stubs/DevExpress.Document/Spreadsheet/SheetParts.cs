@@ -1,0 +1,207 @@
+// Stand-in for the DevExpress library (DevExpress.Spreadsheet): worksheet parts kept in memory
+// (view settings, hyperlinks, comments, threaded comments, shapes, protected ranges) and update-formatting batches.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+namespace DevExpress.Spreadsheet
+{
+    public enum DeleteMode { ShiftCellsUp, ShiftCellsLeft, EntireRow, EntireColumn }
+    public enum InsertCellsMode { ShiftCellsDown, ShiftCellsRight, EntireRow, EntireColumn }
+
+    public class WorksheetView
+    {
+        public Color TabColor { get; set; } = Color.Empty;
+        public bool IsSelected { get; set; }
+        public int FrozenRows { get; internal set; }
+        public int FrozenColumns { get; internal set; }
+    }
+
+    public class Hyperlink
+    {
+        internal Hyperlink(CellRange range, string uri, bool isExternal, string displayText)
+        {
+            Range = range; Uri = uri; IsExternal = isExternal; DisplayText = displayText;
+        }
+        public CellRange Range { get; }
+        public string Uri { get; set; }
+        public bool IsExternal { get; set; }
+        public string DisplayText { get; set; }
+        public string TooltipText { get; set; }
+    }
+
+    public class HyperlinkCollection : IEnumerable<Hyperlink>
+    {
+        private readonly List<Hyperlink> _items = new List<Hyperlink>();
+        public int Count => _items.Count;
+        public Hyperlink this[int index] => _items[index];
+
+        /// <summary>Adds a link on <paramref name="range"/>; the display text is written into the range's first cell.</summary>
+        public Hyperlink Add(CellRange range, string uri, bool isExternal, string displayText)
+        {
+            var link = new Hyperlink(range, uri, isExternal, displayText);
+            _items.Add(link);
+            if (!string.IsNullOrEmpty(displayText)) range[0, 0].Value = displayText;
+            return link;
+        }
+
+        public void Remove(Hyperlink hyperlink) => _items.Remove(hyperlink);
+        public void Clear() => _items.Clear();
+        public IEnumerator<Hyperlink> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class Comment
+    {
+        internal Comment(Cell cell, string author, string text) { Cell = cell; Author = author; Text = text; }
+        public Cell Cell { get; }
+        public string Author { get; set; }
+        public string Text { get; set; }
+        public bool Visible { get; set; }
+    }
+
+    public class CommentCollection : IEnumerable<Comment>
+    {
+        private readonly List<Comment> _items = new List<Comment>();
+        public int Count => _items.Count;
+        public Comment this[int index] => _items[index];
+        public Comment Add(CellRange range, string author, string text)
+        {
+            var c = new Comment(range[0, 0], author, text);
+            _items.Add(c);
+            return c;
+        }
+        public void Remove(Comment comment) => _items.Remove(comment);
+        internal void RemoveIn(CellRange range) => _items.RemoveAll(c => range.Contains(c.Cell));
+        public void Clear() => _items.Clear();
+        public IList<Comment> GetComments(CellRange range) => _items.Where(c => range.Contains(c.Cell)).ToList();
+        public IEnumerator<Comment> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public class ThreadedComment
+    {
+        private readonly List<ThreadedComment> _replies = new List<ThreadedComment>();
+        internal ThreadedComment(CellRange reference, string author, string text) { Reference = reference; Author = author; Text = text; Date = DateTime.Now; }
+        public CellRange Reference { get; }
+        public string Author { get; }
+        public string Text { get; set; }
+        public DateTime Date { get; }
+        public IList<ThreadedComment> Replies => _replies;
+        public ThreadedComment Reply(string author, string text)
+        {
+            var r = new ThreadedComment(Reference, author, text);
+            _replies.Add(r);
+            return r;
+        }
+    }
+
+    public class ThreadedCommentCollection : IEnumerable<ThreadedComment>
+    {
+        private readonly List<ThreadedComment> _items = new List<ThreadedComment>();
+        public int Count => _items.Count;
+        public ThreadedComment this[int index] => _items[index];
+        public ThreadedComment Add(CellRange reference, string author, string text)
+        {
+            var c = new ThreadedComment(reference, author, text);
+            _items.Add(c);
+            return c;
+        }
+        public void Remove(ThreadedComment comment) => _items.Remove(comment);
+        internal void RemoveIn(CellRange range) => _items.RemoveAll(c => c.Reference.IsIntersecting(range));
+        public void Clear() => _items.Clear();
+        public IEnumerator<ThreadedComment> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A drawing object on a worksheet.</summary>
+    public class Shape
+    {
+        private readonly ShapeCollection _owner;
+        internal Shape(ShapeCollection owner, string name) { _owner = owner; Name = name; }
+        public string Name { get; set; }
+        public void Delete() => _owner.Remove(this);
+    }
+
+    public class ShapeCollection : IEnumerable<Shape>
+    {
+        private readonly List<Shape> _items = new List<Shape>();
+        public int Count => _items.Count;
+        public Shape this[int index] => _items[index];
+        internal Shape Add(string name) { var s = new Shape(this, name); _items.Add(s); return s; }
+        internal void Remove(Shape shape) => _items.Remove(shape);
+        public void Clear() => _items.Clear();
+        public IEnumerator<Shape> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>A range users may edit on a protected sheet.</summary>
+    public class ProtectedRange
+    {
+        internal ProtectedRange(string name, CellRange range) { Name = name; Range = range; }
+        public string Name { get; set; }
+        public CellRange Range { get; set; }
+        internal string Password;
+        public bool IsProtected => !string.IsNullOrEmpty(Password);
+        public void SetPassword(string password) => Password = password;
+    }
+
+    public class ProtectedRangeCollection : IEnumerable<ProtectedRange>
+    {
+        private readonly List<ProtectedRange> _items = new List<ProtectedRange>();
+        public int Count => _items.Count;
+        public ProtectedRange this[int index] => _items[index];
+        public ProtectedRange Add(string name, CellRange range)
+        {
+            var p = new ProtectedRange(name, range);
+            _items.Add(p);
+            return p;
+        }
+        public void Remove(ProtectedRange range) => _items.Remove(range);
+        public void Clear() => _items.Clear();
+        public IEnumerator<ProtectedRange> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>Formatting collected between BeginUpdateFormatting and EndUpdateFormatting, then applied to the range.</summary>
+    public class Formatting : IFormatTarget
+    {
+        internal readonly FormatData Data;
+        internal readonly List<Action<FormatData>> Changes = new List<Action<FormatData>>();
+        internal Formatting(FormatData start) { Data = start.Clone(); }
+        public SpreadsheetFont Font => new SpreadsheetFont(this);
+        public Fill Fill => new Fill(this);
+        public Alignment Alignment => new Alignment(this);
+        public Protection Protection => new Protection(this);
+        public Borders Borders => new Borders(this);
+        public string NumberFormat { get => Data.NumberFormat; set => ((IFormatTarget)this).WriteFormat(f => f.NumberFormat = value); }
+        FormatData IFormatTarget.ReadFormat() => Data;
+        void IFormatTarget.WriteFormat(Action<FormatData> change) { change(Data); Changes.Add(change); }
+    }
+
+    public class WorkbookOptions
+    {
+        public CellsOptions Cells { get; } = new CellsOptions();
+    }
+
+    public class CellsOptions
+    {
+        public bool AutoFitMergedCellRowHeight { get; set; } = true;
+    }
+
+    /// <summary>The sheets of a workbook (all are worksheets here) and the active one.</summary>
+    public class SheetCollection : IEnumerable<Worksheet>
+    {
+        private readonly WorksheetCollection _worksheets;
+        internal SheetCollection(WorksheetCollection worksheets) { _worksheets = worksheets; }
+        public int Count => _worksheets.Count;
+        public Worksheet this[int index] => _worksheets[index];
+        public Worksheet ActiveSheet { get => _worksheets.ActiveWorksheet; set => _worksheets.ActiveWorksheet = value; }
+        public IEnumerator<Worksheet> GetEnumerator() => _worksheets.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public enum BuiltInStyleId { Normal, Comma, Heading1, Heading4, Accent1, Accent1_40percent, Accent1_60percent }
+}

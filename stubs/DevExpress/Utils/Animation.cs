@@ -1,0 +1,6 @@
+// Stand-in for the DevExpress WinForms library (DevExpress.Utils.Animation), written from the project's callers.
+namespace DevExpress.Utils.Animation
+{
+    /// <summary>Which shapes the wait indicator animates.</summary>
+    public enum LineAnimationElementType { Circle, Triangle, Rectangle, Both }
+}

@@ -1,0 +1,67 @@
+// Stand-in for the DevExpress WinForms library (DevExpress.Utils.ImageCollection, SvgImageCollection), written from the project's callers.
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Windows.Forms;
+using DevExpress.Utils.Svg;
+
+namespace DevExpress.Utils
+{
+    /// <summary>A list of images addressed by index or key, like an ImageList, that keeps the images at their own size.</summary>
+    public class ImageCollection : Component, ISupportInitialize
+    {
+        public ImageCollection() { }
+        public ImageCollection(IContainer container) { container?.Add(this); }
+        public ImageCollectionImages Images { get; } = new ImageCollectionImages();
+        public Size ImageSize { get; set; } = new Size(16, 16);
+        public ImageListStreamer ImageStream { set { if (value == null) return; using (var list = new ImageList { ImageStream = value }) { for (int i = 0; i < list.Images.Count; i++) Images.Add(list.Images[i], list.Images.Keys[i]); } } }
+        public void AddImage(Image image) => Images.Add(image);
+        public void AddImage(Image image, string key) => Images.Add(image, key);
+        public void BeginInit() { }
+        public void EndInit() { }
+        public static implicit operator ImageList(ImageCollection collection)
+        {
+            if (collection == null) return null;
+            var list = new ImageList { ImageSize = collection.ImageSize, ColorDepth = ColorDepth.Depth32Bit };
+            for (int i = 0; i < collection.Images.Count; i++) list.Images.Add(collection.Images.Keys[i] ?? i.ToString(), collection.Images[i]);
+            return list;
+        }
+    }
+
+    public class ImageCollectionImages : IEnumerable<Image>
+    {
+        private readonly List<Image> images = new List<Image>();
+        public List<string> Keys { get; } = new List<string>();
+        public int Count => images.Count;
+        public Image this[int index] => index >= 0 && index < images.Count ? images[index] : null;
+        public Image this[string key] { get { var i = Keys.IndexOf(key); return i < 0 ? null : images[i]; } }
+        public void Add(Image image) => Add(image, null);
+        public void Add(Image image, string key) { images.Add(image); Keys.Add(key); }
+        public void SetKeyName(int index, string key) { while (Keys.Count <= index) Keys.Add(null); Keys[index] = key; }
+        public void Clear() { images.Clear(); Keys.Clear(); }
+        public IEnumerator<Image> GetEnumerator() => images.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => images.GetEnumerator();
+    }
+
+    /// <summary>Named SVG images; GetImage renders one at the requested size.</summary>
+    public class SvgImageCollection : Component, IEnumerable<SvgImage>
+    {
+        private readonly List<SvgImage> images = new List<SvgImage>();
+        private readonly List<string> keys = new List<string>();
+        public SvgImageCollection() { }
+        public SvgImageCollection(IContainer container) { container?.Add(this); }
+        public Size ImageSize { get; set; } = new Size(16, 16);
+        public int Count => images.Count;
+        public SvgImage this[int index] => index >= 0 && index < images.Count ? images[index] : null;
+        public SvgImage this[string key] { get { var i = keys.IndexOf(key); return i < 0 ? null : images[i]; } }
+        public void Add(string key, SvgImage image) { keys.Add(key); images.Add(image); }
+        public void Add(SvgImage image) => Add(null, image);
+        public void Add(string key, string resourceUri) { keys.Add(key); images.Add(new SvgImage()); }
+        public Image GetImage(int index) => this[index]?.Render(ImageSize);
+        public Image GetImage(int index, Size size) => this[index]?.Render(size);
+        public Image GetImage(string key) => this[key]?.Render(ImageSize);
+        public IEnumerator<SvgImage> GetEnumerator() => images.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => images.GetEnumerator();
+    }
+}
