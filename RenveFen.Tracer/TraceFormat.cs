@@ -77,6 +77,14 @@ namespace RenveFen.Tracer
             return null;
         }
 
+        /// <summary>The level in alternating option names and values ("traceLevel", "1").</summary>
+        public static object LevelFromOptions(string[] options)
+        {
+            for (int i = 0; options != null && i + 1 < options.Length; i += 2)
+                if (IsLevelName(options[i])) return ToLevel(options[i + 1]);
+            return null;
+        }
+
         /// <summary>
         /// Splits loosely typed trace arguments into named values and a trace level. Name/value pairs
         /// (tuples, key/value pairs, dictionaries), anonymous objects and argument-producing lambdas are
@@ -147,6 +155,18 @@ namespace RenveFen.Tracer
         public static bool TryPair(object arg, out string name, out object value)
         {
             name = null; value = null;
+            if (arg is RenveFen.Tracer.Serilog.Adapters.TraceTag tag)
+            {
+                name = tag.Name;
+                value = tag.Value;
+                return true;
+            }
+            if (arg is RenveFen.Tracer.Serilog.Adapters.LogTraceOptions options)
+            {
+                name = "traceLevel";
+                value = (int)options.traceLevel;
+                return true;
+            }
             if (arg is RenveFen.Tracer.Serilog.Adapters.TraceParameter parameter)
             {
                 name = parameter.Name;
@@ -174,6 +194,9 @@ namespace RenveFen.Tracer
             return true;
         }
 
+        /// <summary>A one-value argument list, or an empty one for null (an optional argument not given).</summary>
+        public static object[] One(object value) => value == null ? new object[0] : new[] { value };
+
         public static bool IsAnonymous(Type type)
             => type.Name.Contains("AnonymousType") && type.IsDefined(typeof(CompilerGeneratedAttribute), false);
 
@@ -184,7 +207,7 @@ namespace RenveFen.Tracer
             int count = Math.Max(names?.Length ?? 0, values?.Length ?? 0);
             for (int i = 0; i < count; i++)
                 list.Add(new KeyValuePair<string, object>(
-                    names != null && i < names.Length ? names[i] : "arg" + i,
+                    names != null && i < names.Length ? names[i] ?? "$return" : "arg" + i,
                     values != null && i < values.Length ? values[i] : null));
             return list;
         }

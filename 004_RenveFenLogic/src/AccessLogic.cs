@@ -19,6 +19,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using User = RenveFen.Framework.Model.Entities.User;
 using Roles = System.Web.Security.Roles;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
 
 namespace RenveFen.Logic
 {

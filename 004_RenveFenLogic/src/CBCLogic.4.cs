@@ -4,8 +4,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.PreLodingCellValidation;
-using RenveFen.Data.Grid.WebSocket;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;

@@ -3,15 +3,9 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.BaseTypes;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
-using RenveFen.Framework.WorkbookDataProvider;
-using RenveFen.Logic.XML;
-using RenveFen.Logic.XMLParsing;
-using RenveFen.Utilities.Utilities;
 
 namespace RenveFen.Logic
 {

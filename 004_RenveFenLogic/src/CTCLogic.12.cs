@@ -16,6 +16,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
+using RenveFen.Logic.Services;
 using Lock = RenveFen.Data.Lock;
 
 namespace RenveFen.Logic

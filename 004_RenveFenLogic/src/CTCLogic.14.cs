@@ -10,7 +10,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Utilities.Error;
 
 namespace RenveFen.Logic
 {

@@ -5,7 +5,6 @@ using System.Dynamic;
 using System.Linq;
 using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
-using RenveFen.Data.AdjustmentMovements;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Helpers;
@@ -15,6 +14,13 @@ using RenveFen.Data.DTO;
 using RenveFen.Logic.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 using Z.EntityFramework.Plus;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

@@ -6,20 +6,16 @@ namespace RenveFen.Logic
     using System.Linq;
     using RenveFen.Data;
     using RenveFen.Data.DTO;
-    using RenveFen.Data.Models;
-    using RenveFen.Data.Models.GroupResult;
     using RenveFen.Data.Objects;
-    using RenveFen.Framework.Extensions;
     using RenveFen.Framework.Model;
     using RenveFen.Framework.Model.Entities;
     using RenveFen.Logic.Extensions;
     using RenveFen.Logic.Services;
     using RenveFen.Tracer.Serilog;
     using RenveFen.Utilities;
-    using RenveFen.Utilities.Constants;
-    using RenveFen.Utilities.Enums;
-    using RenveFen.Utilities.FileOperations;
-    using RenveFen.Utilities.Helpers;
+    using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+    using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+    using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
     /// <summary>
     /// The CTC logic class

@@ -8,11 +8,10 @@ namespace RenveFen.Logic
     using System.Linq;
     using RenveFen.Data;
     using RenveFen.Data.DTO;
-    using RenveFen.Framework.Diagnostics;
-    using RenveFen.Framework.Exceptions;
     using RenveFen.Framework.Model;
     using RenveFen.Framework.Model.Entities;
-    using static RenveFen.Logic.DtoMappings;
+    using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+    using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
     #endregion
 
     /// <summary>

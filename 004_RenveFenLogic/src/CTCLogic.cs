@@ -1,6 +1,6 @@
 namespace RenveFen.Logic
 {
-    using Enums.NET;
+    using EnumsNET;
     using MoreLinq;
     using System;
     using System.Collections.Generic;
@@ -11,9 +11,7 @@ namespace RenveFen.Logic
     using System.Linq;
     using System.Text.RegularExpressions;
     using System.Threading.Tasks;
-    using RenveFen.Common;
     using RenveFen.Data;
-    using RenveFen.Framework.ExtensionMethods;
     using RenveFen.Framework.Model;
     using RenveFen.Framework.Model.Entities;
     using RenveFen.Tracer.Serilog.Adapters;

@@ -7,24 +7,18 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Utils;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Checks;
-using RenveFen.Framework.Model.Constants;
-using RenveFen.Framework.Model.CTL;
-using RenveFen.Framework.Model.DTO.Data;
-using RenveFen.Framework.Model.DTO.Document;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Structs;
-using RenveFen.Logic.Utils;
-using RenveFen.Utilities.Helpers;
 using System.Data.Entity.Core.EntityClient;
 using System.Collections;
 using System.Data.Entity;
 using MoreLinq;
 using Newtonsoft.Json;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Enums;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 #endregion
 

@@ -17,7 +17,7 @@ namespace RenveFen.Logic
     /// CTL-specific business logic (item-add/remove lock and journal coordination).
     /// </summary>
     [SuppressMessage("ReSharper", "ExceptionNotRethrown", Justification = "Javascript support")]
-    public static class CTLLogic
+    public static partial class CTLLogic
     {
         public static async Task AddItem(IRenveFenDbContext db, int taxPeriodID, string name, LockInfo lockInfo)
         {

@@ -7,19 +7,12 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Automation;
-using RenveFen.Logic.CalculationFlow;
-using RenveFen.Logic.Configuration;
-using RenveFen.Logic.DynCalcN;
-using RenveFen.Logic.Folders;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Reporting;
-using RenveFen.Logic.Templates;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using DevExpressUtils = DevExpress.Utils;
-using DocsHelpers = RenveFen.Framework.Model.Helpers;
 
 namespace RenveFen.Logic
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
 using RenveFen.Data.Grid;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using System.Threading.Tasks;
-using RenveFen.Framework.Exception;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
@@ -18,6 +17,10 @@ using Z.EntityFramework.Plus;
 using UnitsNet.Units;
 using System.Data.Entity.Validation;
 using Newtonsoft.Json;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

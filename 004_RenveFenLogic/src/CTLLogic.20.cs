@@ -4,24 +4,14 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Collections;
 using RenveFen.Data;
-using RenveFen.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
-using RenveFen.Framework.SemanticVersion;
 using RenveFen.Logic.Exceptions;
 using static RenveFen.Framework.Model.EnumerableFilter;
-using RenveFen.Logic.Exceptions.TaskExceptions;
-using RenveFen.MVC;
-using static RenveFen.Tracer.MethodBase;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Annotations.CalculationLogic;
-using RenveFen.Logic.TaskExceptions;
-using RenveFen.FileStorage;
-using static RenveFen.Data.DataGridUtils;
 
 namespace RenveFen.Logic
 {

@@ -6,8 +6,8 @@ using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Service;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

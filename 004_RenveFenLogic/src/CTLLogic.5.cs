@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Extension;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;

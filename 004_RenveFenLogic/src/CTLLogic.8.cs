@@ -7,6 +7,8 @@ using RenveFen.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

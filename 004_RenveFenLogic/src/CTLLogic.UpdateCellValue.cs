@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Serilog;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Workflow;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Data;
 

@@ -4,10 +4,8 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Parsers.Gateway;
-using RenveFen.Logic.CalculationModel.Impl;
-using RenveFen.Logic.CalculationModel.Interface;
 using System.Diagnostics;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
 
 namespace RenveFen.Logic
 {

@@ -22,6 +22,7 @@ namespace RenveFen.Logic
     using System.Data.Entity;
     using System.Linq;
     using System.Threading.Tasks;
+    using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
     using global::RenveFen.Utilities.Extensions;
     using global::RenveFen.Tracer.Serilog.Adapters;
 

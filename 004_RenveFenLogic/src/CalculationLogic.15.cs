@@ -11,6 +11,9 @@ using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Accrual;
 using RenveFen.Utilities;
 using Calculation = RenveFen.Logic.Calculations.Accrual.Calculation;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

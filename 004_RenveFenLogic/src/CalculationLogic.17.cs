@@ -7,18 +7,11 @@ using DevExpress.XtraEditors;
 using Z.EntityFramework.Plus;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Constants;
 using RenveFen.Framework.Model.Custom;
-using RenveFen.Framework.Model.Domain.CalculationItems;
-using RenveFen.Framework.Model.DTO;
-using RenveFen.Framework.Model.DTO.Calculation;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.Report;
-using RenveFen.Framework.Model.Enums;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Logic.Helpers;
 using static RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
-using RenveFen.Logic.Report;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -5,9 +5,7 @@ using System.Data;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using DevExpress.Office.History;
 using DevExpress.Spreadsheet;
-using DevExpress.Data.Utils;
 using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
@@ -15,6 +13,10 @@ using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Tracer.Serilog.Adapters;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic;
 

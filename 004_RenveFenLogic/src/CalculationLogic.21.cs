@@ -6,10 +6,9 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq.Expressions;
 using RenveFen.Data;
-using RenveFen.Data.BusinessLogic;
-using RenveFen.Data.DataMapping;
-using RenveFen.Framework.Model.DataBase;
 using System.Runtime.CompilerServices;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

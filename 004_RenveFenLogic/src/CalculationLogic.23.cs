@@ -5,9 +5,7 @@ using System.Data;
 using System.Linq;
 using RenveFen.Data.DTO;
 using RenveFen.Framework;
-using RenveFen.Framework.Model.DataAccessLayer;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utils;
 using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
 

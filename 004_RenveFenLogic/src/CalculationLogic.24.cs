@@ -17,10 +17,11 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Logic.DataProvider;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
 using RenveFen.Utilities;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

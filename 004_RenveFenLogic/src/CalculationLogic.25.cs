@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
-using RenveFen.Framework.Common;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using System.Data.Entity;

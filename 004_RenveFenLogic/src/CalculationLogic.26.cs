@@ -5,11 +5,10 @@ using System.Linq;
 using AutoMapper;
 using MoreLinq;
 using RenveFen.Data;
-using RenveFen.Data.Utility;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Extensions;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Linq;
+using RenveFen.Logic.Calculations.Accrual.CFC;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

@@ -4,6 +4,9 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic
 {

@@ -7,12 +7,17 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Utilities.ApplicationBusinessLogic;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
 using System.Data.SqlClient;
 using MoreLinq;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -1,16 +1,11 @@
 using System.Linq.Expressions;
 using RenveFen.Framework;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Data.DataFactories;
-using RenveFen.Logic.CalculationEngine;
-using EntityFramework.Extensions;
 using Z.EntityFramework.Plus;
 using DevExpress.Spreadsheet;
 using AutoMapper;
-using RenveFen.Framework.ReportModel;
 using UnitsNet;
 
 namespace RenveFen.Logic

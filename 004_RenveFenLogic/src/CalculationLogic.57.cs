@@ -9,10 +9,9 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Framework.Model.Enums;
 using RenveFen.Framework.Cache;
-using DevExpress.Office.History;
 
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 namespace RenveFen.Logic
 {
     public static partial class CalculationLogic

@@ -9,7 +9,6 @@ using MoreLinq;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Utilities;
-using RenveFen.Logic.Utilities;
 
 namespace RenveFen.Logic
 {

@@ -6,6 +6,10 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using ProvTaxYear = RenveFen.Framework.Model.Entities.ProvTaxYear;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

@@ -1,6 +1,5 @@
 using AutoMapper;
 using Microsoft.AspNet.SignalR;
-using Microsoft.AspNet.SignalR.Infrastructure;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -11,35 +10,11 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.General;
-using RenveFen.Logic.Calculations.Income;
-using RenveFen.Logic.Calculations.ET;
-using RenveFen.Logic.Calculations.TA;
-using RenveFen.Logic.Calculations.CT;
-using RenveFen.Logic.Calculations.CEQCT;
-using RenveFen.Logic.Calculations.DT;
-using RenveFen.Logic.Calculations.ETX;
-using RenveFen.Logic.Calculations.QRT;
-using RenveFen.Logic.Calculations.TO;
-using RenveFen.Logic.Calculations.FDC;
-using RenveFen.Logic.Calculations.FTC;
-using RenveFen.Logic.Calculations.HT;
-using RenveFen.Logic.Calculations.NOLVF;
-using RenveFen.Logic.Calculations.CPT;
-using RenveFen.Logic.Calculations.FAR;
-using RenveFen.Logic.Calculations.CPTNCEQ;
-using RenveFen.Utilities.Calcfile;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Logic.Calculations.CIT;
-using RenveFen.Logic.Calculations.IT;
-using RenveFen.Logic.Calculations.COMMENT;
-using RenveFen.Logic.Calculation;
-using RenveFen.Configuration;
-using RenveFen.Utilities.Json;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.IntercompBalAcct;
 using System.ComponentModel;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 
 namespace RenveFen.Logic
 {

@@ -14,6 +14,7 @@ using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic {
 	public static partial class CalculationLogic {

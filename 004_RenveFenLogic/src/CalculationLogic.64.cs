@@ -4,16 +4,10 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Data.Exceptions;
-using RenveFen.Data.Exceptions.Logic;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Units;
-using RenveFen.Framework.Model.Utility;
 
-using static RenveFen.Logic.TrialBalanceLogic;
-using RenveFen.Framework.Report.Template;
 
 namespace RenveFen.Logic
 {

@@ -4,26 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNet.SignalR;
 using MoreLinq;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Framework.Model.Custom;
-using RenveFen.Framework.Model.Functions;
-using RenveFen.Framework.Model.Functions.Calculation;
-using RenveFen.Framework.Model.Functions.CalculationLogic;
-using RenveFen.Framework.Model.Functions.Capex;
 using RenveFen.Data;
-using RenveFen.Framework.Model.View;
-using RenveFen.Framework.Model.Infrastructure.Capex;
-using RenveFen.Framework.Model.Infrastructure.CommonIncludes;
-using RenveFen.Framework.Model.Infrastructure.FixedAsset;
-using RenveFen.Framework.Model.Infrastructure.FixedAsset.Capex;
-using RenveFen.Framework.Model.Infrastructure.Intangibles;
-using RenveFen.Framework.Model.Infrastructure.Royalty;
-using RenveFen.Framework.Model.Infrastructure.VariationOrder;
-using RenveFen.Framework.Model.Infrastructure.VOS;
-using FixedAsset = RenveFen.Framework.Model.FixedAsset;
-using Royalty = RenveFen.Framework.Model.Royalty;
 
 namespace RenveFen.Logic
 {

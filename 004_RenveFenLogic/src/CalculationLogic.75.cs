@@ -5,18 +5,14 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using TaxAccrual.Data.Types;
 using RenveFen.Data;
-using RenveFen.Framework.Configuration;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Comments;
-using RenveFen.Logic.Hubs;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Grid;
 using RenveFen.Utilities.WaitOperations;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 

@@ -11,6 +11,7 @@ using UnitsNet;
 using UnitsNet.Units;
 using System.Text.RegularExpressions;
 using RenveFen.Tracer.Serilog.Adapters;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 namespace RenveFen.Logic;
 
 public static partial class CalculationLogic

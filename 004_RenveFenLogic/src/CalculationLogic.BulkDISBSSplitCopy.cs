@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.Calculations;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer;
 using RenveFen.Utilities.Comments;

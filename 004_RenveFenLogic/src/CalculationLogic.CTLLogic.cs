@@ -7,14 +7,11 @@ using System.Data.Entity;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
-using RenveFen.Framework.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using DevExpress.Spreadsheet.Layout.Extensions;
-using DevExpress.Spreadsheet.Layout;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using MoreLinq;

@@ -1,22 +1,11 @@
 using System.Data.Entity;
 using RenveFen.Data;
-using RenveFen.Data.DocumentTemplateOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
-using RenveFen.Logic.Document;
-using RenveFen.Logic.Document.Excel;
-using RenveFen.Logic.Document.Global;
-using RenveFen.Logic.Grid;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Core.Global;
-using RenveFen.Logic.Core.GlobalParameterOptions.Structures;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Grid.Global;
-using RenveFen.Logic.GlobalOptions;
-using RenveFen.Logic.History.Global;
-using RenveFen.Logic.Security.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -6,11 +6,8 @@ using Serilog;
 using RenveFen.Data;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Logic.Calculations.Accrual.Calculation;
-using RenveFen.Logic.Calculations.Accrual.Cfc;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Tools;
-using RenveFen.Logic.Imports.Excel;
 using RenveFen.Logic.Services;
 using RenveFen.Utilities;
 using RenveFen.Logic.Helpers;
@@ -21,6 +18,8 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

@@ -13,6 +13,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Exceptions;
 using System.Resources;
 using System.Threading.Tasks;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 
 namespace RenveFen.Logic

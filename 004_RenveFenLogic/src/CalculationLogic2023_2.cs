@@ -14,8 +14,6 @@ using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Logic.Comments;
-using RenveFen.Logic.DTO;
-using RenveFen.Projects;
 using Z.EntityFramework.Plus;
 
 namespace RenveFen.Logic

@@ -9,7 +9,6 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Utilities.Transform;
 using static RenveFen.Logic.Global.LockLogic;
 
 namespace RenveFen.Logic

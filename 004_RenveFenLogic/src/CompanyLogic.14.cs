@@ -2,7 +2,7 @@ using AutoMapper;
 using DevExpress.Data.Filtering;
 using DevExpress.Data.Linq.Helpers;
 using DevExpress.XtraEditors.Filtering;
-using Enums.NET;
+using EnumsNET;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog.Debugging;

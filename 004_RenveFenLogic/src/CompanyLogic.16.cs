@@ -9,6 +9,7 @@ using RenveFen.Utilities.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using Trace = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
+using BusinessActivity = RenveFen.Framework.Model.Entities.BusinessActivity;
 
 namespace RenveFen.Logic
 {

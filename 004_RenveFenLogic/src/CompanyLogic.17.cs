@@ -6,14 +6,12 @@ using System.Runtime.ExceptionServices;
 
 using RenveFen.Data;
 
-using RenveFen.Data.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.ExtensionMethods;
 
 namespace RenveFen.Logic {
     public static partial class CompanyLogic {

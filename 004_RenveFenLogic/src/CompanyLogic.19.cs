@@ -8,10 +8,6 @@ using RenveFen.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Calculations.CTC;
-using RenveFen.Logic.Calculations.DTC;
-using RenveFen.Logic.Export;
-using RenveFen.Logic.Import;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities.Exceptions;
 

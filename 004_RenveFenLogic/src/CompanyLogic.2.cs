@@ -15,6 +15,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
 
 namespace RenveFen.Logic
 {

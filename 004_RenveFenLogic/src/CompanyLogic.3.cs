@@ -3,26 +3,14 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Cache;
 using RenveFen.Data;
 using RenveFen.Data.Helpers;
-using RenveFen.DataAccess;
-using RenveFen.DataAccess.Helpers;
-using RenveFen.DataFiles;
-using RenveFen.Framework.Auditing;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Logic;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.Auxiliary;
-using RenveFen.Framework.Resources;
-using RenveFen.Framework.Security.Interfaces;
-using RenveFen.Framework.Security.Objects;
-using RenveFen.TemplateMerging;
-using RenveFen.Utilities.Collections;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Tokens;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {

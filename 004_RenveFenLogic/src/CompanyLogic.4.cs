@@ -6,16 +6,12 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Requests;
-using RenveFen.Data.Responses;
-using RenveFen.Framework.Attributes;
-using RenveFen.Framework.BusinessLogic.Global;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Lists.Global;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 #endregion
 

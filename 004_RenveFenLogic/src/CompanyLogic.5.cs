@@ -5,19 +5,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.DbContexts;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Callback;
-using RenveFen.Logic.CommandLogic;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Helpers.Converters;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
 using User = RenveFen.Framework.Model.Entities.User;
-using RenveFen.Framework.Model.DependencyRegistrar;
-using RenveFen.Logic.Debugger.Logic;
-using RenveFen.Framework.Model.QueryableExtensions;
 using RenveFen.Utilities.Exceptions;
 
 namespace RenveFen.Logic {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic {
     public static partial class CompanyLogic {

@@ -5,11 +5,9 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.Classification;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.Tools;
 
 namespace RenveFen.Logic
 {

@@ -9,7 +9,6 @@ namespace RenveFen.Logic {
     using RenveFen.Framework.Model;
     using RenveFen.Framework.Model.Entities;
     using RenveFen.Logic.Calculations.Global;
-    using RenveFen.Logic.Classifier;
     using RenveFen.Tracer.Serilog.Adapters;
     using RenveFen.Utilities;
 

@@ -5,14 +5,24 @@ using System.Data.Entity.Core.Objects;
 using System.Transactions;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
-using RenveFen.Data.DTO.Ctag;
-using RenveFen.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.DTO.TaxYear;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Permissions;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using FixedRebate = RenveFen.Framework.Model.Entities.FixedRebate;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using ProvCTCLineMode = RenveFen.Framework.Model.Entities.ProvCTCLineMode;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
+using ProvHeaderValue = RenveFen.Framework.Model.Entities.ProvHeaderValue;
+using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
+using ProvRTCLineMode = RenveFen.Framework.Model.Entities.ProvRTCLineMode;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -3,6 +3,11 @@ using System.Linq;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

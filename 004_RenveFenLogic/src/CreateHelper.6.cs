@@ -3,6 +3,13 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
+using ProvHeaderValue = RenveFen.Framework.Model.Entities.ProvHeaderValue;
 
 namespace RenveFen.Logic
 {

@@ -3,12 +3,14 @@ using System.Data.Entity;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Provision;
-using RenveFen.Logic.Queries.ProvisionQueries;
-using RenveFen.Tracer.Contracts;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Logic.MergeReportLogic;
-using static RenveFen.Logic.Provision.GroupHelpers.GroupHelper;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using ProvCTCLineMode = RenveFen.Framework.Model.Entities.ProvCTCLineMode;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
+using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
+using ProvRTCLineMode = RenveFen.Framework.Model.Entities.ProvRTCLineMode;
 
 namespace RenveFen.Logic
 {

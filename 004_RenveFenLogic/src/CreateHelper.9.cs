@@ -3,7 +3,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
-using RenveFen.Utilities.DevEx;
 
 namespace RenveFen.Logic
 {

@@ -1,8 +1,6 @@
 using RenveFen.Data;
 using RenveFen.Data.DTO;
-using RenveFen.Data.Enum;
 using RenveFen.Data.Extensions;
-using RenveFen.Framework.Logging.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Extensions;
@@ -11,19 +9,18 @@ using System.IO;
 using System.Data.Entity;
 using RenveFen.Utilities;
 using Newtonsoft.Json;
-using RenveFen.Data.Server;
-using RenveFen.Functions.Library;
 using System.Data.Entity.Core.Objects;
-using RenveFen.Utilities.Natural;
-using RenveFen.Functions.WorkProcessManager;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.IO.Compression;
 using System.Diagnostics;
 using Z.EntityFramework.Plus;
-using RenveFen.Tracer.Attributes;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog.Extensions;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CBCNote = RenveFen.Framework.Model.Entities.CBCNote;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
+using FixedRebate = RenveFen.Framework.Model.Entities.FixedRebate;
 
 namespace RenveFen.Logic
 {

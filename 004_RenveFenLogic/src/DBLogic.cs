@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 
 using RenveFen.Data;
-using RenveFen.Data.Utilities;
 using RenveFen.Framework.Model;
 
 using RenveFen.Tracer.Serilog.Adapters;

@@ -2,7 +2,6 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Logic.Calculations.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Data;

@@ -8,19 +8,14 @@ using RenveFen.Utilities;
 using System.Xml.Linq;
 using System.Xml;
 using RenveFen.Data;
-using RenveFen.Data.DataModel;
-using RenveFen.Utilities.Logic;
 using RenveFen.Framework.Model.Entities;
 using System.Data;
-using RenveFen.Utilities.DataModel;
 using System.Windows.Forms;
 using System.Security.Cryptography;
 using System.Security.Claims;
-using RenveFen.Framework.SecurityHelper;
 using System.Data.Entity;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
-using RenveFen.Framework.Caching;
 
 namespace RenveFen.Logic
 {

@@ -5,14 +5,9 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.DatabaseUtilities.Relationships;
-using RenveFen.Framework.Enums;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Reporting.Formats.Interfaces;
-using RenveFen.Logic.Reporting.Formats.Spreadsheets;
-using RenveFen.Logic.Reporting.Results;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 

@@ -12,7 +12,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Data.CustomException;
 using System.Transactions;
 
 namespace RenveFen.Logic

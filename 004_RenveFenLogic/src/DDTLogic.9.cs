@@ -11,7 +11,7 @@ namespace RenveFen.Logic
     using RenveFen.Framework.Model;
     using RenveFen.Utilities;
 
-    using Enums.NET;
+    using EnumsNET;
     using DevExpress.Spreadsheet;
     using DevExpress.Spreadsheet.Functions;
     using Z.EntityFramework.Plus;

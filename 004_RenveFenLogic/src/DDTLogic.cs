@@ -3,7 +3,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using RenveFen.Data;
-using RenveFen.Data.EntityStateDbSet;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;

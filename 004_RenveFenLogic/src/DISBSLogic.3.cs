@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Auth;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog;
 

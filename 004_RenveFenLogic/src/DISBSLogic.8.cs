@@ -7,7 +7,6 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Helper;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

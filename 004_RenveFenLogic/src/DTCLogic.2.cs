@@ -4,13 +4,13 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Enums.NET;
+using EnumsNET;
 using Z.EntityFramework.Plus;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Logic.Utility;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {

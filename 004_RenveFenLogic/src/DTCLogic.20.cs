@@ -8,7 +8,6 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.AppSearch;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;

@@ -12,15 +12,12 @@ using System.Xml;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Extensions;
-using RenveFen.Framework.Model.Enums;
 using Z.EntityFramework.Plus;
 using RenveFen.Utilities;
 using MoreLinq;
 using RenveFen.Tracer.Serilog.Adapters;
 using AutoMapper;
 using AutoMapper.Configuration;
-using RenveFen.Framework.Model.Helpers;
 
 
 namespace RenveFen.Logic

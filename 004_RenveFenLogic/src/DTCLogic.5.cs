@@ -4,12 +4,13 @@ using System.Linq;
 using System.Linq.Expressions;
 using RenveFen.Framework.Model;
 using System.Data.Entity;
-using RenveFen.Framework.Helpers;
 using RenveFen.Framework.Model.Entities;
-using Enums.NET;
 using UnitsNet;
+using EnumsNET;
 using RenveFen.Framework;
 using RenveFen.Data;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.ConfigModel;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer;
 

@@ -4,14 +4,12 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.QueryModels;
-using RenveFen.Data.SchemaModels;
 using RenveFen.Framework;
-using RenveFen.Framework.Logic;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using RenveFen.Tracer;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {

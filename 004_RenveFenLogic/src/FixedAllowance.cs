@@ -1,4 +1,5 @@
 using RenveFen.Tracer;
+using RenveFen.Logic.CarbonX;
 
 namespace RenveFen.Logic
 {

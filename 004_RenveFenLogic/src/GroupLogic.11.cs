@@ -7,24 +7,9 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Interface;
-using RenveFen.Logic.Calculations.Database;
-using RenveFen.Logic.Calculations.Group;
-using RenveFen.Logic.Calculations.Group.CTL;
-using RenveFen.Logic.Calculations.Group.LIA;
-using RenveFen.Logic.Calculations.Group.MDF;
-using RenveFen.Logic.Group.DTA_DTL;
-using RenveFen.Logic.Group.UPL;
 using RenveFen.Utilities;
-using RenveFen.Logic.Calculations.History;
-using RenveFen.Logic.Schedules;
-using RenveFen.Framework.Model.Types;
-using RenveFen.Cryptography;
 using RenveFen.Tracer;
-using RenveFen.Logic.Calculations.Group.AssetSwitch;
-using RenveFen.Logic.Calculations.Group.Disposals;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.Group.Common;
 
 namespace RenveFen.Logic
 {

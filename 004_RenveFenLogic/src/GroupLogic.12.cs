@@ -11,6 +11,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

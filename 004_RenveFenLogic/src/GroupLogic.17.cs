@@ -1,4 +1,3 @@
-using DevExpress.DataProcessing;
 using EnumsNET;
 using System;
 using System.Collections;
@@ -12,23 +11,15 @@ using System.Web;
 using System.Web.Management;
 using System.Web.UI.WebControls;
 using System.Windows.Forms;
-using RenveFen.Containers.Library;
 using RenveFen.Data;
-using RenveFen.Framework.Core.Library;
-using RenveFen.Framework.Logic;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Previews.Combined;
 using RenveFen.Logic.Reporting;
-using RenveFen.Reports.Library;
-using RenveFen.Reports.Library.IncomeTax;
-using RenveFen.Reports.Library.RTC;
-using RenveFen.Shared.Library.RTC;
-using RenveFen.Shared.Library.RTC_Libraries;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Models;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
 
 namespace RenveFen.Logic

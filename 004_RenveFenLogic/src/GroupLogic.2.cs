@@ -12,7 +12,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Reporting;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RTCLogic;
 using Helpers = RenveFen.Data.Helpers;
 
 namespace RenveFen.Logic;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenveFen.Framework.Model.AutoMapper;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using System.Data.Entity;
@@ -12,9 +11,12 @@ using System.Threading.Tasks;
 using System.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data;
-using RenveFen.Tracer.Serilog.Core;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
 namespace RenveFen.Logic
 {

@@ -4,16 +4,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.Messaging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Reporting;
-using RenveFen.Logic.Security;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using CIC = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
 namespace RenveFen.Logic
 {

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using RTCLogic;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Excel;
 using RenveFen.Utilities.WaitOperations;
 using System.Data.Entity;
 using DevExpress.Spreadsheet;
@@ -17,7 +15,6 @@ using Color = System.Drawing.Color;
 using Font = System.Drawing.Font;
 using Style = DevExpress.Spreadsheet.Style;
 using RenveFen.Logic.Reporting;
-using RenveFen.Utilities.Ftp;
 
 namespace RenveFen.Logic
 {

@@ -8,14 +8,10 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Validation;
-using RenveFen.Framework.Commands;
-using RenveFen.Framework.Commands.Group;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Reporting;
-using RenveFen.Logic.Templates;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 

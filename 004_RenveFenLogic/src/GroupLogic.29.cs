@@ -5,11 +5,6 @@ namespace RenveFen.Logic
     using System.Linq;
     using System.Text;
     using System.Windows.Forms;
-    using Data;
-    using Data.Grid;
-    using Data.Helpers;
-    using Framework.Model;
-    using Framework.Model.Entities;
 
     using RenveFen.Utilities;
 

@@ -2,12 +2,8 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using RenveFen.Data;
-using RenveFen.Data.Constants;
-using RenveFen.Data.OData;
-using RenveFen.Data.OData.Enums;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.AOP;
 
 namespace RenveFen.Logic
 {

@@ -11,22 +11,12 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.Threading;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Data.Queries;
 using RenveFen.Data.CalcOptions;
 using Z.EntityFramework.Plus;
 using RenveFen.Data.Grid;
-using RenveFen.Utilities.Excel;
-using RenveFen.Utilities.IO;
 using RenveFen.Utilities.Xml;
-using RenveFen.Data.Logging;
-using RenveFen.Data.Expressions;
 using RenveFen.Data;
-using RenveFen.Domain.Routines.LockManagementRoutines;
-using RenveFen.Domain.Routines.ReportCreationRoutines;
-using RenveFen.Domain.Routines.ExtensionRoutines;
-using RenveFen.Domain.Services;
 
 namespace RenveFen.Logic
 {

@@ -5,15 +5,12 @@ using System.Data.Entity;
 using System.Data.Entity.SqlServer;
 
 using RenveFen.Framework;
-using RenveFen.Common;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Routing;
 
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using System.Data;
-using RenveFen.Logic.DerivedEntities;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

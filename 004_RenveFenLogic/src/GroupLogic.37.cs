@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Global.DTO;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic {

@@ -12,6 +12,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using LogManagerAdapter = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 using RenveFen.Tracer.Serilog.Adapters;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

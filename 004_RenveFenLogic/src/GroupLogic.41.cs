@@ -1,7 +1,6 @@
 using System;
 using System.Data.Entity;
 using System.Threading.Tasks;
-using RenveFen.Logic.ExceptionClasses;
 using DevExpress.Data;
 using System.Data.Entity.Core.Objects;
 using System.Xml.Linq;
@@ -12,11 +11,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Framework;
 using System.Data.Entity.Validation;
-using RenveFen.Framework.UnitOfWork;
 
 using MoreLinq;
-using RenveFen.Data.Search;
-using static RenveFen.Utilities.TplUtils;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Logic.Extensions;
 

@@ -5,18 +5,10 @@ using System.Threading.Tasks;
 
 using DevExpress.Spreadsheet;
 
-using RenveFen.Data.Xtra;
-using RenveFen.Framework.DAL;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Utilities.Mathematics.MathNet;
-using RenveFen.Utilities.Mathematics.UnitsNet;
 
-using TD = DevExpress.Spreadsheet.TableStyleTableElementType;
-using DT = RenveFen.Utilities.Mathematics.UnitsNet.DataTypes;
 using Stopwatch = System.Diagnostics.Stopwatch;
-using RowAttributes = RenveFen.Data.Xtra.XtraHelpers.RowAttributes;
-using ColumnOptions = RenveFen.Data.Xtra.XtraHelpers.ColumnOptions;
 
 using RenveFen.Tracer;
 using System.Diagnostics;

@@ -4,14 +4,10 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Repositories;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.ActionResponse;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.MappingViews;
-using RenveFen.Framework.Model.QueryObjects;
-using RenveFen.Logic.DapperRepositories;
 using RenveFen.Utilities;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

@@ -5,17 +5,14 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.AccountModels;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Charts;
-using RenveFen.Logic.Files;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Group = RenveFen.Framework.Model.Entities.Group;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 
 namespace RenveFen.Logic

@@ -8,6 +8,7 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {

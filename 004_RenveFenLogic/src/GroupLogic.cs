@@ -8,11 +8,9 @@ using RenveFen.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Data.Abstract;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Logic.Reporting;
-using RenveFen.Logic.Common;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -20,7 +20,6 @@ using System.Threading.Tasks;
 using static RenveFen.Logic.RTCLogic;
 using System.Security.Cryptography;
 using Serilog;
-using RenveFen.Logic.Serial.ACPDT;
 
 namespace RenveFen.Logic
 {

@@ -8,7 +8,7 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
-using CalculationGroup = RenveFen.Framework.Model.CalculationGroup;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {

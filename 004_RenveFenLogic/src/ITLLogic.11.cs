@@ -16,7 +16,7 @@ namespace RenveFen.Logic
     {
         private sealed partial class CalculationItemRowScope
         {
-            internal void AddCalculationItemRow(FrameworkModel.CalculationItem calcItem)
+            internal void AddCalculationItemRow(FrameworkModel.Entities.CalculationItem calcItem)
             {
                 // count rises before the add/delete check below, so the first row of the scope
                 // sees 1.
@@ -115,7 +115,7 @@ namespace RenveFen.Logic
             public XmlList gl;
             public XmlList wcl;
             public XmlList wml;
-            public List<FrameworkModel.TaxYear> taxYearList;
+            public List<FrameworkModel.Entities.TaxYear> taxYearList;
             public bool addColumn;
             public bool deleteColumn;
             public ColumnList cl;
@@ -124,34 +124,34 @@ namespace RenveFen.Logic
             public Dictionary<int, decimal> ppTotals;
             public CellList cellList;
             public RowList rl;
-            public FrameworkModel.Currency fc;
-            public List<FrameworkModel.CalculationItem> calcItemList;
-            public List<FrameworkModel.TaxJournalItem> journalItems;
-            public List<FrameworkModel.CalcReviewComment> reviewComments;
+            public FrameworkModel.Entities.Currency fc;
+            public List<FrameworkModel.Entities.CalculationItem> calcItemList;
+            public List<FrameworkModel.Entities.TaxJournalItem> journalItems;
+            public List<FrameworkModel.Entities.CalcReviewComment> reviewComments;
             public List<FrameworkModel.ITLItem> thisITLItems;
             public List<FrameworkModel.ITLItem> prevITLItems;
-            public List<FrameworkModel.CalculationGroup> prevCalcGroupList;
-            public FrameworkModel.TaxYear lastTaxYear;
-            public List<FrameworkModel.ExcelMeta> itlMetaList;
+            public List<FrameworkModel.Entities.CalculationGroup> prevCalcGroupList;
+            public FrameworkModel.Entities.TaxYear lastTaxYear;
+            public List<FrameworkModel.Entities.ExcelMeta> itlMetaList;
             public string[] roles;
-            public List<FrameworkModel.CompanyJournal> companyJournals;
-            public List<FrameworkModel.CalculationItem> prevCalcItemList;
+            public List<FrameworkModel.Entities.CompanyJournal> companyJournals;
+            public List<FrameworkModel.Entities.CalculationItem> prevCalcItemList;
             public FrameworkModel.ITLOBHeader obITL;
-            public FrameworkModel.TaxYear thisTaxYear;
-            public FrameworkModel.Currency lc;
+            public FrameworkModel.Entities.TaxYear thisTaxYear;
+            public FrameworkModel.Entities.Currency lc;
             public bool editable;
             public bool nextCalcLocked;
             public bool captureOnly;
-            public List<FrameworkModel.WorksheetMapping> wmList;
-            public FrameworkModel.Company thisCompany;
-            public FrameworkModel.TaxPeriod thisTaxPeriod;
+            public List<FrameworkModel.Entities.WorksheetMapping> wmList;
+            public FrameworkModel.Entities.Company thisCompany;
+            public FrameworkModel.Entities.TaxPeriod thisTaxPeriod;
             public DateTime fcValidDate;
             public FrameworkModel.IRenveFenDbContext db;
             public List<IRange> mappingRows;
             public string percentageFormat;
             public bool addDeleteAllowed;
 
-            internal void AddGroup(FrameworkModel.Group item)
+            internal void AddGroup(FrameworkModel.Entities.Group item)
             {
                 Group group = InitHelper.CopyFrom(new Group(), item);
                 gl.Add(group);
@@ -178,7 +178,7 @@ namespace RenveFen.Logic
                 }
             }
 
-            internal void AddWorksheetMapping(FrameworkModel.WorksheetMapping item)
+            internal void AddWorksheetMapping(FrameworkModel.Entities.WorksheetMapping item)
             {
                 WorksheetMapping mapping = InitHelper.CopyFrom(new WorksheetMapping(), item);
                 wml.Add(mapping);
@@ -210,13 +210,13 @@ namespace RenveFen.Logic
             /// Sets both running totals for the year to zero, creating the keys that
             /// AddCalculationItemRow later adds into.
             /// </summary>
-            internal void ResetTotals(FrameworkModel.TaxYear taxYear)
+            internal void ResetTotals(FrameworkModel.Entities.TaxYear taxYear)
             {
                 totals[taxYear.TaxYearID] = decimal.Zero;
                 ppTotals[taxYear.TaxYearID] = decimal.Zero;
             }
 
-            internal void AddTaxYearHeaderCell(FrameworkModel.TaxYear taxYear)
+            internal void AddTaxYearHeaderCell(FrameworkModel.Entities.TaxYear taxYear)
             {
                 // The header shows the year description above "DR / (CR)", for example "2023\nDR /
                 // (CR)".
@@ -226,13 +226,13 @@ namespace RenveFen.Logic
                 CreateHelper.AddCell<string>(cellList, cl.ColumnIndex(taxYear.Description), headerText, StyleName.ColumnHeader, null, null, CellType.ColumnHeader, taxYear.TaxYearID * -1, true);
             }
 
-            internal void AddTaxYearSecondHeaderCell(FrameworkModel.TaxYear taxYear)
+            internal void AddTaxYearSecondHeaderCell(FrameworkModel.Entities.TaxYear taxYear)
             {
                 string headerText = string.Format("{0}\nDR / (CR)", taxYear.Description);
                 CreateHelper.AddCell<string>(cellList, cl.ColumnIndex(taxYear.Description), headerText, StyleName.ColumnHeader, null, null, CellType.ColumnHeader, taxYear.TaxYearID * -1, true);
             }
 
-            internal void AddCurrencyCell(FrameworkModel.TaxYear taxYear)
+            internal void AddCurrencyCell(FrameworkModel.Entities.TaxYear taxYear)
             {
                 CreateHelper.AddCell<string>(cellList, cl.ColumnIndex(taxYear.Description), lc.CurrencyCode, StyleName.CurrencyHeader, null, null, null, null, true);
             }

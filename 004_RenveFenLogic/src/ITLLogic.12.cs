@@ -6,9 +6,7 @@ using Serilog;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Security;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Tools;
 using RenveFen.Utilities;
 
 

@@ -6,27 +6,19 @@ using System.Text.RegularExpressions;
 using App = System.Windows.Forms.Application;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Service;
-using RenveFen.Framework.Operator;
 using RenveFen.Utilities;
 using RenveFen.Logic;
 using RenveFen.Data.Helpers;
-using RenveFen.Logic.Helper;
 using Serilog;
 using Serilog.Configuration;
 using MoreLinq;
-using RenveFen.Services;
-using RenveFen.Logic.ExternalSite.Controllers;
-using User = RenveFen.Framework.Model.User;
-using CalculationGroup = RenveFen.Framework.Model.CalculationGroup;
-using CalculationItem = RenveFen.Framework.Model.CalculationItem;
-using CompanyJournal = RenveFen.Framework.Model.CompanyJournal;
-using RenveFen.Framework.Operator.CommonJsonFields;
+using User = RenveFen.Framework.Model.Entities.User;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 using System.Data.Entity;
-using RenveFen.Framework.Model.Spellbook;
 
 namespace RenveFen.Logic
 {

@@ -8,8 +8,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Extensions;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Constants;
-using RenveFen.Utilities.Enumerations;
 
 namespace RenveFen.Logic
 {

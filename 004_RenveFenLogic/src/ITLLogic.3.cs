@@ -6,10 +6,8 @@ using System.Data.SqlTypes;
 using System.IO;
 using System.Windows.Forms;
 using RenveFen.Data;
-using RenveFen.Data.Models;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Comments;
-using RenveFen.Logic.Transaction.Accounting;
 using System.IO.IsolatedStorage;
 using System.Dynamic;
 

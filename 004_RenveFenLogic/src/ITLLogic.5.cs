@@ -4,7 +4,6 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Functions;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 

@@ -10,12 +10,9 @@ using System.Windows.Forms;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Logging;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.SharedFunctions;
-using RenveFen.Logic.Grid.Logic;
 using RenveFen.Utilities;
-using TaxYear = RenveFen.Framework.Model.TaxYear;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic {
   public static partial class ITLLogic {

@@ -1,5 +1,4 @@
 using NJsonSchema.Validation;
-using RenveFen.Framework.Web.Services.TaxYearService;
 using RenveFen.Tracer.Serilog.Adapters;
 using Framework = RenveFen.Framework.Model.Entities;
 

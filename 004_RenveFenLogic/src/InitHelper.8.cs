@@ -4,7 +4,6 @@ using RenveFen.Framework;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model.Entities;
 using Newtonsoft.Json;
-using RenveFen.Framework.Interfaces;
 using RenveFen.Framework.Model;
 
 namespace RenveFen.Logic

@@ -1,9 +1,8 @@
 using MoreLinq;
-using Enums.NET;
+using EnumsNET;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Framework.Logic;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;

@@ -9,7 +9,6 @@ using MoreLinq;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Report;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
@@ -23,7 +22,6 @@ using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
-using RenveFen.Framework.Cache.Workbooks;
 
 
 

@@ -5,28 +5,16 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Web;
-using RenveFen.Data.SmartForms;
 using RenveFen.Data;
-using RenveFen.ErrorHandling;
-using RenveFen.Framework.Constants;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.ServiceDataPacket;
-using RenveFen.Locking;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Services;
-using RenveFen.Tax;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Attributes;
-using RenveFen.Data.Caching;
 using NJsonSchema;
 using Newtonsoft.Json;
-using RenveFen.Logic.CMS;
 using UnitsNet;
-using RenveFen.Logic.Utils;
-using Claims = RenveFen.Utilities.Claims;
-using RenveFen.Tracer.Serilog.Validation;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

@@ -11,7 +11,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Logic.HelperLogic;
 using JournalPushingDefinition = RenveFen.Data.DataIntegration.JournalPushingDefinition;
 using JournalPushingHistory = RenveFen.Data.DataIntegration.JournalPushingHistory;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using EnumsNET;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Tracer.Serilog.Attributes.JetBrains;
 
 namespace RenveFen.Logic
 {

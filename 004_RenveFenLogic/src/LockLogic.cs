@@ -21,7 +21,7 @@ namespace RenveFen.Logic
         /// stored lock when the caller holds it afterwards, or false with the other user's lock.
         /// Throws LockOverrideException when the caller's own lock has been removed or replaced.
         /// </summary>
-        public static Tuple<bool, Framework.Model.Lock> LockRecord(IRenveFenDbContext db, LockInfo lockInfo)
+        public static Tuple<bool, Framework.Model.Entities.Lock> LockRecord(IRenveFenDbContext db, LockInfo lockInfo)
         {
             const string traceMethod = "LockRecord(IRenveFenDbContext, LockInfo)";
             long traceStart = 0;
@@ -189,7 +189,7 @@ namespace RenveFen.Logic
         /// Looks up a lock by ID and falls back to the calculation type and item. Never returns
         /// null: when nothing is found, the result is an empty Lock whose CreatedByUserID is 0.
         /// </summary>
-        public static Framework.Model.Lock FetchLock(IRenveFenDbContext db, LockInfo lockInfo)
+        public static Framework.Model.Entities.Lock FetchLock(IRenveFenDbContext db, LockInfo lockInfo)
         {
             const string traceMethod = "FetchLock(IRenveFenDbContext, LockInfo)";
             long traceStart = 0;
@@ -229,7 +229,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Builds the "Locked by" message shown to users. Returns an empty string for a null lock.
         /// </summary>
-        public static string GetLockInfo(IRenveFenDbContext db, Framework.Model.Lock lockInfo)
+        public static string GetLockInfo(IRenveFenDbContext db, Framework.Model.Entities.Lock lockInfo)
         {
             const string traceMethod = "GetLockInfo(IRenveFenDbContext, Lock)";
             long traceStart = 0;
@@ -277,7 +277,7 @@ namespace RenveFen.Logic
         /// Returns the expiry in UTC. LockTime is read as local time because LockRecord stores
         /// DateTime.Now.
         /// </summary>
-        public static DateTime GetLockExpiry(Framework.Model.Lock lockInfo)
+        public static DateTime GetLockExpiry(Framework.Model.Entities.Lock lockInfo)
         {
             const string traceMethod = "GetLockExpiry(Lock)";
             long traceStart = 0;

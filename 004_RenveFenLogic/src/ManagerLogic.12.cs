@@ -18,7 +18,6 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Services;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using ProvTaxPeriod = RenveFen.Data.ProvTaxPeriod;

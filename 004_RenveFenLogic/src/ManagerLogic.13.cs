@@ -4,13 +4,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using RenveFen.Data;
-using RenveFen.Data.Exceptions;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Shared;
-using RenveFen.Logic.Validators;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

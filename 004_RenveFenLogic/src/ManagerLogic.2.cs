@@ -7,24 +7,22 @@ using System.Data.Entity;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Signalr;
-using RenveFen.Framework.API;
 using RenveFen.Logic.Licencing;
 using System.Transactions;
 using System.Web.Security;
 using System.Collections.Specialized;
 using System.Transactions;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Signalr.Hubs;
 using Z.EntityFramework.Extensions;
-using RenveFen.Framework.Model.Managers;
 using Microsoft.AspNet.SignalR;
 using System.Collections.Concurrent;
-using BusinessObjectsLibrary.Utilities;
-using BusinessObjectsLibrary.BusinessObjects.Extensions;
 using RenveFen.Utilities;
 using Microsoft.SqlServer.Server;
 using User = RenveFen.Data.User;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 /// <summary>
 /// The Manager Logic contains all methods relating to User, Group, Role and Reference
 /// Code administration

@@ -6,7 +6,6 @@ using System.Xml.Linq;
 
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;

@@ -7,12 +7,7 @@ using System.Xml.Linq;
 
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Report;
 using RenveFen.Framework;
-using RenveFen.Framework.Adapters;
-using RenveFen.Framework.Attributes;
-using RenveFen.Framework.Log;
-using RenveFen.Framework.Methods;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using User = RenveFen.Framework.Model.Entities.User;

@@ -9,10 +9,8 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Framework.License;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Data;
 using static RenveFen.Framework.ServerConstants;
 using static RenveFen.Utilities.Helpers;
 

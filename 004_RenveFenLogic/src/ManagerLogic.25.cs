@@ -7,7 +7,6 @@ using System.ServiceModel;
 using System.IdentityModel.Metadata;
 using Z.EntityFramework.Plus;
 using System.Transactions;
-using EntityFramework.Extensions;
 using MoreLinq;
 
 using RenveFen.Data;
@@ -16,8 +15,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Settings;
-using RenveFen.Utilities.Settings.Application;
 
 
 namespace RenveFen.Logic

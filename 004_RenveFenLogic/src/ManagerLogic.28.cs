@@ -8,15 +8,10 @@ using RenveFen.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.DocumentProcessing.Excel;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Processing;
-using RenveFen.Logic.VM;
-using RenveFen.Tracer.Abstraction.Interfaces;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.General;
 using Entities = RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Logic

@@ -8,7 +8,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.EntitiesExtended;
 using RenveFen.Logic.Calculations.Accrual.CFC;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
-using Enums.NET;
+using EnumsNET;
 using MoreLinq;
 using Newtonsoft.Json;
 using NJsonSchema;
@@ -12,13 +12,10 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Abs;
 using RenveFen.Logic.Global;
-using RenveFen.Security;
 using UnitsNet;
 using UnitsNet.Units;
 using Z.EntityFramework.Plus;
-using static RenveFen.Logic.SyncronousAlternateLogic;
 
 namespace RenveFen.Logic
 {

@@ -13,8 +13,8 @@ using RenveFen.Data.DTO;
 using RenveFen.Data.Extensions;
 using Version = RenveFen.Framework.Model.Entities.Version;
 using System.Data.Entity;
-using RenveFen.Data.Enums;
 using System.Web;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {

@@ -6,18 +6,12 @@ using System.Linq;
 using DevExpress.Data.Filtering;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraEditors;
-using Enums.NET;
+using EnumsNET;
 using RenveFen.Data;
-using RenveFen.Framework.Constants;
-using RenveFen.Framework.ExcelValidator;
-using RenveFen.Framework.ExcelValidator.Types;
-using RenveFen.Framework.ExternalConfiguration;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
 using Newtonsoft.Json;
-using RenveFen.Framework.JsonSchemas;
-using RenveFen.Framework.Excel;
 
 namespace RenveFen.Logic
 {

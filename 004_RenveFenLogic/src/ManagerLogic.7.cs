@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web.Security;
 using AutoMapper;
 using RenveFen.Data;
-using RenveFen.Framework.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;

@@ -17,27 +17,9 @@ using Newtonsoft.Json;
 using NJsonSchema;
 using Serilog;
 using RenveFen.Data;
-using Chart = RenveFen.Data.Chart;
-using RenveFen.Data.Catalogues;
-using RenveFen.Data.CURTT;
-using RenveFen.Data.Financial_Statements;
-using RenveFen.Data.Interfaces;
-using RenveFen.Data.Reports;
-using RenveFen.Data.Tables;
-using RenveFen.Data.Version;
-using RenveFen.Framework.Engines;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.ViewModels;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Hubs;
-using RenveFen.Logic.PostProcessing;
-using RenveFen.Logic.Proxies;
-using RenveFen.Logic.Reports;
-using RenveFen.Logic.Reports.ReportGeneration;
-using RenveFen.Logic.SignalR;
-using RenveFen.Logic.SignalR.Classes;
-using RenveFen.Logic.SignalR.Progress;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
@@ -45,6 +27,7 @@ using RenveFen.Utilities.Extensions;
 using Trace = System.Diagnostics.Trace;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
+using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 
 namespace RenveFen.Logic
 {

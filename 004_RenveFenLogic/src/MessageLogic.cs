@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 namespace RenveFen.Logic
 {
     using RenveFen.Logic.Global;
-    using RenveFen.Utilities.Extension;
     using RenveFen.Tracer.Serilog.Adapters;
     using System.Runtime.ExceptionServices;
     using RenveFen.Logic.Calculations.Global;

@@ -11,6 +11,11 @@ using RenveFen.Data.Objects;
 using RenveFen.Tracer.Serilog.Adapters;
 using System.Data.Entity;
 using System.Threading.Tasks;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvTaxYear = RenveFen.Framework.Model.Entities.ProvTaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 
 namespace RenveFen.Logic

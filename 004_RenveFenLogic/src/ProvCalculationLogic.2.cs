@@ -3,12 +3,11 @@ using System.Data.Entity;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Interfaces;
 using RenveFen.Logic.Global;
 using NJsonSchema.Annotations;
-using RenveFen.Logic.PreprocessingTools.DynamicFormula;
 
 using RenveFen.Utilities;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
 
 namespace RenveFen.Logic
 {

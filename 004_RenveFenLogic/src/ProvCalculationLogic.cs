@@ -11,8 +11,9 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Helpers.ProvisionalTax.RTC;
 using RenveFen.Tracer.Serilog.Adapters;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 #endregion
 

@@ -5,12 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.QueryExtensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Entities = RenveFen.Framework.Model.Entities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -5,12 +5,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Provision;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Context;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
 
 namespace RenveFen.Logic
 {

@@ -8,7 +8,7 @@ using RenveFen.Logic.Shared;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Framework.Model;
-using Enums.NET;
+using EnumsNET;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic

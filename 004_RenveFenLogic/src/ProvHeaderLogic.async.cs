@@ -7,26 +7,18 @@ using System.Threading.Tasks;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using RenveFen.Data;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog.Extensions;
-using RenveFen.Utilities.Concurrent;
 using CollectionFrequency = RenveFen.Data.CollectionFrequency;
 using TaskMessage = RenveFen.Data.TaskMessage;
 using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
 using LockInfo = RenveFen.Data.LockInfo;
 using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using System.Linq.Expressions;
-using RenveFen.Logic.CustomQueries;
-using RenveFen.Logic.Core;
-using RenveFen.Logic.Core.QuarterlyProcesses;
-using RenveFen.Logic.Custom;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Local;
 
 namespace RenveFen.Logic
 {

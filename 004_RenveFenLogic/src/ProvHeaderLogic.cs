@@ -2,14 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data.Entity;
-using SQLDepend;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using Z.EntityFramework.Plus;
 using System.Threading.Tasks;
-using static RenveFen.Logic.SecurityLogic;
-using DevExpress.XtraEditors.Filtering;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic

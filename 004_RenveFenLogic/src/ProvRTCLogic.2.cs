@@ -12,6 +12,7 @@ using RenveFen.Utilities;
 using XB = XLARB.Tool;
 using RenveFen.Tracer.Serilog.Adapters;
 using DevExpress.Spreadsheet;
+using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
 
 namespace RenveFen.Logic
 {

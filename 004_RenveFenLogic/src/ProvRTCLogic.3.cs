@@ -12,9 +12,7 @@ using RenveFen.Framework.Cache;
 using RenderedWorkbookContainer = RenveFen.Framework.Cache.RenderedWorkbookContainer;
 using CalcType = RenveFen.Data.CalcType;
 using RenveFen.Logic.Helpers;
-using RenveFen.Tracer.Log;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.ProvRTC;
 using DevExpress.Office.Utils;
 
 namespace RenveFen.Logic

@@ -9,6 +9,10 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 
 using ProvRTCLineMode = RenveFen.Framework.Model.Entities.ProvRTCLineMode;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
+using ProvTaxYear = RenveFen.Framework.Model.Entities.ProvTaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

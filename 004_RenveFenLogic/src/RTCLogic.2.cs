@@ -1,15 +1,14 @@
 using AutoMapper;
-using DevExpress.Utils.Filtering;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using System;
 using System.Data.Entity;
 using System.Threading.Tasks;
-using RenveFen.Framework.RTC;
 using static System.Net.Mime.MediaTypeNames;
 using System.Collections.Concurrent;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement.TrackBar;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
 
 namespace RenveFen.Logic
 {

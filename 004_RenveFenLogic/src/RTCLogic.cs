@@ -6,15 +6,14 @@ using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Linq;
 using RenveFen.Framework;
-using RenveFen.Framework.Logging;
-using RenveFen.Framework.Logging.Formatters.Parameters;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using System.Data.SqlClient;
 using RenveFen.Framework.Model;
-using RenveFen.Logic.SP;
 using RenveFen.Utilities;
 using System.Reflection;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
 
 namespace RenveFen.Logic
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Platform;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;

@@ -7,13 +7,8 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Data.DTO_s;
-using RenveFen.Logic.Tax;
-using RenveFen.Logic.Parameter;
 using RenveFen.Logic.Global;
 using RenveFen.Data.Extensions;
-using RenveFen.Data.Extensions.MathNet;
-using RenveFen.Framework.Model.Admin;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

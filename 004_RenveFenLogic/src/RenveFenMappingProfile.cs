@@ -10,7 +10,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Framework.DesignByContract;
 using RenveFen.Framework;
 
 public class RenveFenMappingProfile : Profile

@@ -4,23 +4,13 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Core;
-using RenveFen.Data.DTOs;
-using RenveFen.Data.Enums;
-using RenveFen.Data.Models;
-using RenveFen.Data.Resources;
-using RenveFen.Data.Utilities;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Framework.Services.Interfaces;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Core;
 using RenveFen.Logic.Services;
-using RenveFen.Logic.Services.Interfaces;
-using RenveFen.Logic.Utilities;
 
 namespace RenveFen.Logic
 {

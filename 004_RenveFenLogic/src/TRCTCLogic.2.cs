@@ -12,19 +12,16 @@ using Serilog;
 using RenveFen.Data;
 using RenveFen.Data.Extensions;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Interfaces;
-using RenveFen.Data.Model;
 using RenveFen.Data.Objects;
-using RenveFen.Data.Templates;
-using RenveFen.Framework.Data;
-using RenveFen.Framework.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.ComputationCalculate;
-using RenveFen.Utilities.TRCTCSummary;
 using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -13,13 +13,13 @@ using System.Diagnostics;
 
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Enumerations;
 using RenveFen.Data;
 using AutoMapper;
 using MoreLinq;
 using RenveFen.Tracer.Serilog.Adapters;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 
 namespace RenveFen.Logic {
 	/// <summary>

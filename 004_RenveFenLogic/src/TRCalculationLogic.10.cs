@@ -10,9 +10,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Collections;
 
-using static RenveFen.Logic.Trace;
 
 namespace RenveFen.Logic
 {

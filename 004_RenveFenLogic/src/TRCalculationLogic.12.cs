@@ -5,31 +5,15 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data.DTO;
 using RenveFen.Data.DTO.CFC;
-using RenveFen.Data.DTO.CompanyTaxProcess;
-using RenveFen.Data.DTO.CTC;
-using RenveFen.Data.DTO.CurrencyExchange;
 using RenveFen.Framework;
-using RenveFen.Framework.Attributes;
-using RenveFen.Framework.Exceptions;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Results;
-using RenveFen.Framework.Search;
 using RenveFen.Logic.Calculations.Accrual.CFC;
 using RenveFen.Logic.Exceptions;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Helpers.Tax;
-using RenveFen.Logic.Validation;
-using RenveFen.Logic.CompanyTaxProcess;
-using RenveFen.Logic.Tax;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Documents;
 using RenveFen.Logic.Comments;
-using RenveFen.Logic.Calculations.Provisional;
-using RenveFen.Logic.Calculations.Accrual.Taxes;
-using RenveFen.Framework.Extensions.DateTimeExtensions;
 
 namespace RenveFen.Logic
 {

@@ -8,16 +8,14 @@ namespace RenveFen.Logic
 	using System.Threading.Tasks;
 	using RenveFen.Framework;
 	using RenveFen.Framework.Model;
-	using RenveFen.Framework.Model.Dtos;
 	using RenveFen.Framework.Model.Entities;
-	using RenveFen.Framework.Model.PersonalAccountingEntities;
 	using RenveFen.Tracer.Serilog.Adapters;
 	using RenveFen.Utilities;
 	using RenveFen.Utilities.Extensions;
 	using RenveFen.Data;
-	using Enums.NET;
 	using System.Data.Entity;
 
+	using EnumsNET;
 	public static partial class TRCalculationLogic
 	{
 		private static LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(TRCalculationLogic));

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Windows.Forms;
 using RenveFen.Data;
-using RenveFen.Framework.Common.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;

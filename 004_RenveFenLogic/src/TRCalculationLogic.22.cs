@@ -7,8 +7,6 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.TR.Grid;
-using RenveFen.Logic.Configurations;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;

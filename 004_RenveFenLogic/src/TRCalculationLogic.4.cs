@@ -11,15 +11,11 @@ using System.Security.AccessControl;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enum;
-using RenveFen.Logic.Security;
-using RenveFen.Logic.UserOption;
 using RenveFen.Utilities;
 using Z.EntityFramework.Extensions;
-using static RenveFen.Data.DataLayer;
-using static RenveFen.Data.DataLayerFramework;
-using static RenveFen.Data.DataLayerUserOption;
-using static RenveFen.Logic.GenericLogic;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 
 namespace RenveFen.Logic

@@ -4,9 +4,10 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Data.Entity.Validation;
 using System;
-using RenveFen.Framework.Helper;
 using RenveFen.Framework.Model;
 using RenveFen.Data;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic
 {

@@ -12,6 +12,9 @@ using System.Data.SqlClient;
 using RenveFen.Tracer;
 using EnumsNET;
 using RenveFen.Framework;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic 
 {

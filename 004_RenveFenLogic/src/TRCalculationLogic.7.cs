@@ -2,13 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Managers;
-using RenveFen.Framework.Reporting.BaseService;
-using RenveFen.Framework.Task;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Assert;
 using Tan = RenveFen.Framework.Asserts.TRCalculationAssert;
 using Taj = RenveFen.Framework.Asserts.TemplateAssert;
 

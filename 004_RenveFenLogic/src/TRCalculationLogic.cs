@@ -3,20 +3,20 @@ using System.Data.Entity;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.DataProvider;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
 using System.Linq;
 using System.Data.Entity.Core.Objects;
 using System;
-using RenveFen.Framework.Reference;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Data;
 using System.Collections.Generic;
 using RenveFen.Framework;
-using RenveFen.Framework.Model.IdentityUserDomain.Infrastructure;
 using static RenveFen.Logic.CalculationLogic;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic
 {

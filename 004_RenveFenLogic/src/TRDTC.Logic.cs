@@ -9,6 +9,8 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 
 namespace RenveFen.Logic

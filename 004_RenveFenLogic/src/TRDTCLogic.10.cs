@@ -9,6 +9,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
@@ -18,10 +17,8 @@ using static RenveFen.Data.Grid.Column.ColumnTypes;
 using static RenveFen.Data.Grid.IndicatorAlignment;
 using static RenveFen.Data.Grid.StyleName;
 using static RenveFen.Data.Helpers.CreateHelper;
-using static RenveFen.Data.InfoNamesList;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Framework.Model.EnumerableFilter;
-using static RenveFen.Utilities.Logging.TraceDetail;
 namespace RenveFen.Logic
 {
 	/// <summary>

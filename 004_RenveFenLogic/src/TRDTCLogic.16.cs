@@ -7,17 +7,13 @@ using RenveFen.Framework;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utility;
 using RenveFen.Tracer.Serilog;
-using RenveFen.Logic.ControlUtilities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using System.Data.Entity;
-using Enums.NET;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.TaxReturn;
-using RenveFen.Logic.TaxReturn.TR;
 
+using EnumsNET;
 namespace RenveFen.Logic
 {
     public static partial class TRDTCLogic

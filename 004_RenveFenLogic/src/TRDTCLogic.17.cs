@@ -5,16 +5,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.Const;
 using RenveFen.Data.Grid;
-using RenveFen.Data.SearchFilter;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
-using RenveFen.Utilities.GlobalTools;
 using Z.EntityFramework.Plus;
 
 namespace RenveFen.Logic

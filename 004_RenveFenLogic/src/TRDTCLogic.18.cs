@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Column;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Serilog.Decorators;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic {

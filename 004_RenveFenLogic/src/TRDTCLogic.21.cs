@@ -6,9 +6,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.ValueTypes;
-using RenveFen.Logic.TB2;
-using RenveFen.Framework.LanguageConstants;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

@@ -5,16 +5,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Cache.Reports;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.TRDTC;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Others;
-using RenveFen.Logic.Settings;
-using RenveFen.Utilities.Mathematics;
-using RenveFen.Utilities.Strings;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -7,11 +7,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.Reporting;
 using RenveFen.Logic.Helpers;
 using RenveFen.Data.Grid;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Calculations.CorporateTaxComputationSchedule;
 
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;

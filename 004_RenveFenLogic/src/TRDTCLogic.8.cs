@@ -4,14 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.ExcelDocuments;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Framework.CalculationEngine;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Utilities.ConstantStrings;
 
 namespace RenveFen.Logic
 {

@@ -11,8 +11,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.GTL;
-using RenveFen.Logic.Calculations.PPE;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using Lock = RenveFen.Data.Lock;

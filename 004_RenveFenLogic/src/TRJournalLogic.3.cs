@@ -3,20 +3,14 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Constants;
 using RenveFen.Framework.Model.Entities;
 using AutoMapper;
-using RenveFen.Utilities.XmlValidation;
 using RenveFen.Framework.Cache;
 using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using System.Data.Entity;
 using RenveFen.Logic.Services;
-using RenveFen.Logic.Spreadsheets;
-using Operation = RenveFen.Utilities.Messaging.Operation;
-using RenveFen.Logic.Hubs;
-using RenveFen.Logic.Diagnostics;
 
 namespace RenveFen.Logic
 {

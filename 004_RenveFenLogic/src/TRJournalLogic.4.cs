@@ -16,6 +16,7 @@ using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using RenveFen.Logic.Services;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
 using Group = RenveFen.Framework.Model.Entities.Group;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
 
 namespace RenveFen.Logic
 {

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

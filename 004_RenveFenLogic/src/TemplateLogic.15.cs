@@ -4,14 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using RenveFen.Data;
-using RenveFen.Data.Subledger;
-using RenveFen.Data.Subledger.Components;
-using RenveFen.Data.Subledger.Components.Stages.CodeComponent;
-using RenveFen.Data.Subledger.Components.Stages.Column;
-using RenveFen.Data.Subledger.Components.Stages.DataFilter;
-using RenveFen.Data.Subledger.Components.Stages.DefaultCodeComponent;
-using RenveFen.Data.Subledger.Components.Stages.DefaultTextStage;
-using RenveFen.Data.Subledger.Components.Stages.TextStage;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;

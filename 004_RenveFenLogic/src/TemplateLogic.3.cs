@@ -3,31 +3,19 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
-using RenveFen.Data.Documents;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Newtonsoft.Json;
-using RenveFen.Framework.Model.Entities.Tools;
-using RenveFen.Framework.Model.Entities.CalculationGroupUtility;
-using RenveFen.Framework.Model.Entities.Reporting;
 using System.Xml.Schema;
 using System.ServiceModel.Configuration;
-using DevExpress.Data.Utils;
-using RenveFen.Framework.Model.Entities.Common;
-using RenveFen.Logic.LoaderLogic;
 using System.Linq.Expressions;
 using AutoMapper;
-using RenveFen.Framework.Interfaces;
-using RenveFen.Framework.Model.Entities.Taxables.Common;
-using RenveFen.Framework.Model.Entities.Taxables.DTC.Manager;
-using RenveFen.Framework.Model.Entities.Taxables.DTC.Common;
-using RenveFen.Framework.Model.Entities.Taxables.DTC.Processes;
-using RenveFen.Framework.Model.Entities.Import;
-using RenveFen.Framework.Model.Entities.AssetTax;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 
 
 namespace RenveFen.Logic

@@ -5,15 +5,13 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.ComponentModel;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.ClassifierWrappers;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Reporting;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
 using Classifier = RenveFen.Data.Classifier;
 using ClassifierTemplate = RenveFen.Data.ClassifierTemplate;
+using ClassifierTree = RenveFen.Framework.Model.Entities.ClassifierTree;
 
 namespace RenveFen.Logic
 {

@@ -3,16 +3,10 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.ClassNoEdit;
 using RenveFen.Framework;
-using RenveFen.Framework.Enum;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
-using RenveFen.Logic.Logging;
-using RenveFen.Logic.Access;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.NewObject;
-using RenveFen.Logic.Create;
 
 namespace RenveFen.Logic
 {

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.PBMResearch;
-using RenveFen.Framework.Model.Entities.Reports;
 using RenveFen.Tracer.Serilog.Adapters; // APPLICATION LOGGING
 using Z.EntityFramework.Plus;
 

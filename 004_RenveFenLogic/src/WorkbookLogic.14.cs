@@ -11,8 +11,6 @@ using RenveFen.Data;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.ExtensionMethods;
-using RenveFen.Utilities.Settings;
 using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Logic

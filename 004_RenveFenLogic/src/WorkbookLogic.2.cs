@@ -15,13 +15,13 @@ using Newtonsoft.Json;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.DataAnalyticsService;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Security;
 
 using Z.EntityFramework.Plus;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

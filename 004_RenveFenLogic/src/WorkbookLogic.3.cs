@@ -7,12 +7,12 @@ using RenveFen.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Processing.EFiling;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Common.Models;
 using RenveFen.Utilities;
 using Z.EntityFramework.Plus;
 using Task = System.Threading.Tasks.Task;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
 
 namespace RenveFen.Logic
 {

@@ -11,9 +11,7 @@ using RenveFen.Logic.Global;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Accrual.GLR;
 using RenveFen.Utilities;
-using static RenveFen.Framework.Model.Constants;
 using static RenveFen.Tracer.Serilog.Tracer;
-using static RenveFen.Utilities.Constants;
 
 
 

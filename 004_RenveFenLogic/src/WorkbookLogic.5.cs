@@ -5,6 +5,7 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -1,4 +1,3 @@
-using DevExpress.Xpo;
 using DevExpress.Data.Filtering;
 using DevExpress.Office.Utils;
 using DevExpress.Spreadsheet;
@@ -9,19 +8,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Constants;
 using RenveFen.Data.DTO;
-using RenveFen.Data.DTO.QuestionnaireSubmission;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Bases;
 using RenveFen.Utilities.WorkbookAttachments;
-using RenveFen.Utilities.WorkbookDataSetup;
 using RenveFen.Utilities.WorkbookLogging;
-using RenveFen.Utilities.WorkbookSharing;
-using RenveFen.Utilities.WorkbookValidation;
 
 namespace RenveFen.Logic
 {

@@ -6,24 +6,13 @@ using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
 using Newtonsoft.Json;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
-using RenveFen.Data.Fp;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Core;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Models.Shared;
-using RenveFen.Framework.Units.Taxation;
-using RenveFen.Framework.Utilities;
-using RenveFen.Logic.Company;
 using RenveFen.Logic.Imports;
-using RenveFen.Logic.Programmability;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Csv;
-using RenveFen.Utilities.Excel;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
-using TraceLoggerAttribute = RenveFen.Log.TraceLoggerAttribute;
 
 namespace RenveFen.Logic
 {

@@ -12,12 +12,12 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using System.Security.Cryptography;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 namespace RenveFen.Logic
 {

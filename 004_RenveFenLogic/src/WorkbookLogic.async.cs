@@ -14,7 +14,6 @@ using System.Linq;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using System;
-using RenveFen.Universal;
 using System.ServiceModel;
 
 namespace RenveFen.Logic {

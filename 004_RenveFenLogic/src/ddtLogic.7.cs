@@ -7,13 +7,11 @@ using AutoMapper;
 using Newtonsoft.Json;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
-using RenveFen.Data.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Attributes;
 using System.Data.Entity;
-using RenveFen.Framework.Exceptions;
 
 namespace RenveFen.Logic
 {

@@ -4,7 +4,6 @@ using System.Data.Entity.Core.Metadata.Edm;
 using System.Data.Entity.Infrastructure.Annotations;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using System.Data.Entity.SqlServer;
-using RenveFen.Utilities.EnsureThat;
 
 namespace RenveFen.Framework.Model
 {

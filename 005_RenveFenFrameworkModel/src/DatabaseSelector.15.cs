@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using MoreLinq;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Utilities.SecurityHelpers;
 
 namespace RenveFen.Framework.Model
 {

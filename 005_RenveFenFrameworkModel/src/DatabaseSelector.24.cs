@@ -87,6 +87,7 @@ namespace RenveFen.Framework.Model
 
         #region Selecting/Tracking records from [Classifier]
 
+#if OTHER_VERSION // other version of SelectAllClassifiers (its body is written for the other entity set); the copy built is the one in DatabaseSelector.45.cs
         /// <summary>
         /// The awaited list is untracked and holds every classifier row.
         /// </summary>
@@ -94,6 +95,7 @@ namespace RenveFen.Framework.Model
         {
             return await db.Database.SqlQuery<Classifier>(CLASSIFIER_SELECT_ALL).ToListAsync();
         }
+#endif
 
         public static Classifier SelectClassifier(this IRenveFenDbContext db, int classifierID)
         {

@@ -4,7 +4,6 @@ using System.Linq;
 
 using RenveFen.Framework.Model.Entities;
 
-using static RenveFen.Framework.Model.SQLConstants;
 
 namespace RenveFen.Framework.Model
 {

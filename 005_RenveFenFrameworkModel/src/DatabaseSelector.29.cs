@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.MapObject.Extensions;
 
 namespace RenveFen.Framework.Model {
     public static partial class DatabaseSelector {

@@ -57,25 +57,30 @@ namespace RenveFen.Framework.Model
             return await db.CalcHeader.ToListAsync();
         }
 
+#if OTHER_VERSION // other version of SelectAllCTCCalcHeaders (its body is written for the other entity set); the copy built is the one in DatabaseSelector.45.cs
         public static async Task<List<CalcHeader>> SelectAllCTCCalcHeaders(this IRenveFenDbContext db)
         {
             return await db.CalcHeader.Where(x => x.IncludeOnCTC == true).ToListAsync();
         }
+#endif
 
 
+#if OTHER_VERSION // other version of SelectCalcHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.47.cs
         public static async Task<CalcHeader> SelectCalcHeader(this IRenveFenDbContext db, int calcHeaderId)
         {
             // A miss returns a new CalcHeader, so callers must check its ID rather than test for
             // null.
             return await db.CalcHeader.SingleOrDefaultAsync(ch => ch.CalcHeaderID == calcHeaderId) ?? new CalcHeader();
         }
+#endif
 
         public static async Task<CalcHeader> SelectCalcHeaderByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
             // Throws if two calc headers share the tax period; none gives an empty new CalcHeader.
-            return await db.CalcHeader.SingleOrDefaultAsync(ch => ch.TaxPeriodID == taxPeriodID) ?? new CalcHeader();
+            return await db.CalcHeader.SingleOrDefaultAsync(ch => ch.TaxPeriodId == taxPeriodID) ?? new CalcHeader();
         }
 
+#if OTHER_VERSION // other version of GetCFCCalcIDsByCTCHeaderID (its body is written for the other entity set); the copy built is the one in DatabaseSelector.44.cs
         /// <summary>
         /// Gets CalcIDs for a CTC, specifically for the reports
         /// </summary>
@@ -86,7 +91,9 @@ namespace RenveFen.Framework.Model
             .Select(x => x.CalcHeaderID)
             .ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCtcCalcHeadersByTaxPeriods (its body is written for the other entity set); the copy built is the one in DatabaseSelector.48.cs
         /// <summary>
         /// Used to get CalcHeaders based on TaxPeriodIDs to get CTCs related to these TaxPeriods
         /// </summary>
@@ -98,7 +105,9 @@ namespace RenveFen.Framework.Model
                 .Where(x => taxPeriodIDs.Contains(x.TaxPeriodID) && x.IncludeOnCTC)
                 .ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderByRTCHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.47.cs
         /// <summary>
         /// Used by CTC4 BA tiles
         /// </summary>
@@ -108,7 +117,9 @@ namespace RenveFen.Framework.Model
             // picking one.
             return await db.CalcHeader.Where(x => x.RTCHeaderID == rtcHeaderID).SingleOrDefaultAsync() ?? new CalcHeader();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderFirstByCompany (its body is written for the other entity set); the copy built is the one in DatabaseSelector.48.cs
         /// <summary>
         /// Used by CTC4 BA tiles, but now, with MGL stuff... sort of obsolete, because of compare to previous year, etc
         /// </summary>
@@ -121,7 +132,9 @@ namespace RenveFen.Framework.Model
                 OrderBy(o => o.TaxPeriod.StartDate).
                 FirstOrDefaultAsync() ?? new CalcHeader();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderLastByCompany (its body is written for the other entity set); the copy built is the one in DatabaseSelector.48.cs
         /// <summary>
         /// Used by CTC4 BA tiles, but now, with MGL stuff... sort of obsolete, because of compare to previous year, etc
         /// </summary>
@@ -133,6 +146,7 @@ namespace RenveFen.Framework.Model
                 OrderByDescending(o => o.TaxPeriod.StartDate).
                 FirstOrDefaultAsync() ?? new CalcHeader();
         }
+#endif
 
         /// <summary>
         /// Used by Workpaper attachments functionality

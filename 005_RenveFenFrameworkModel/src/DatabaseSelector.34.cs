@@ -144,6 +144,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if OTHER_VERSION // other version of SelectAllGroupsExceptCBC (its body is written for the other entity set); the copy built is the one in DatabaseSelector.46.cs
         public static async Task<List<Group>> SelectAllGroupsExceptCBC(this IRenveFenDbContext db)
         {
             List<Group> iObjResult;
@@ -162,6 +163,7 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
         public static Group SelectGroup(this IRenveFenDbContext db, int groupID)
         {

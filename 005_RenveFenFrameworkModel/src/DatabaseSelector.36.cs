@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
-using static RenveFen.Framework.Model.ExceptionFormatter.SqlExceptionFormat;
 using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;

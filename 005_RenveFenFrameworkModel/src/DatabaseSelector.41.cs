@@ -189,6 +189,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if OTHER_VERSION // other version of SelectLock (its body is written for the other entity set); the copy built is the one in DatabaseSelector.49.cs
         /// <summary>
         /// Retrieves the Lock instance with the supplied SQL record ID.
         /// </summary>
@@ -207,5 +208,6 @@ namespace RenveFen.Framework.Model
                     );
             }
         }
+#endif
     }
 }

@@ -9,16 +9,14 @@ namespace RenveFen.Framework.Model
     using RenveFen.Framework.Cache;
     using RenveFen.Framework.Model.Entities;
     using RenveFen.Utilities.Configuration;
-    using CalculationItemType = RenveFen.Framework.Model.Entities.CalculationItemType;
 
     public static partial class DatabaseSelector
     {
-#if OTHER_VERSION // other version of GetCFCCalcIDsByCTCHeaderID; the copy built is the extension method in DatabaseSelector.32.cs
         /// <summary>
         /// Returns an empty list, never null, when no ControlledForeignCompanyCalculation row
         /// matches the header; duplicates are kept if several rows share a calculation header.
         /// </summary>
-        private static async Task<System.Collections.Generic.List<int>> GetCFCCalcIDsByCTCHeaderID(IRenveFenDbContext db, int CTCHeaderID)
+        private static async Task<System.Collections.Generic.List<int>> GetCFCCalcIDsByCTCHeaderID(this IRenveFenDbContext db, int CTCHeaderID)
         {
             // The query runs on the database only when ToListAsync is awaited.
             var result = await (from x in db.ControlledForeignCompanyCalculation
@@ -26,7 +24,6 @@ namespace RenveFen.Framework.Model
                                 select x.CalculationCalcHeaderId).ToListAsync();
             return result;
         }
-#endif
 
         private static async Task<System.Collections.Generic.List<BusinessActivity>> DetermineBusinessActivities(IRenveFenDbContext db)
         {

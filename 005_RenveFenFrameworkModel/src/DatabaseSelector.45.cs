@@ -17,6 +17,7 @@ namespace RenveFen.Framework.Model
         /// changes.
         /// </summary>
         private static readonly LoggerAdapter _log = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
+#if OTHER_VERSION // other version of SelectAllCompanies; the copy built is the extension method in DatabaseSelector.33.cs
         /// <summary>
         /// Loads every company, sorted by CompanyName, in one awaited query. The caller owns the
         /// context, and it must not run another operation until this task has completed.
@@ -47,6 +48,8 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
+#if OTHER_VERSION // other version of SelectAllCompanyGroups; the copy built is the extension method in DatabaseSelector.34.cs
         public async static Task<List<Entities.CompanyGroup>> SelectAllCompanyGroups(IRenveFenDbContext db)
         {
             _log.TraceEnter("SelectAllCompanyGroups(IRenveFenDbContext)", Tuple.Create("traceLevel", "1"));
@@ -67,6 +70,8 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
+#if OTHER_VERSION // other version of SelectAllBusinessActivities; the copy built is the extension method in DatabaseSelector.25.cs
         public async static Task<List<Entities.BusinessActivity>> SelectAllBusinessActivities(IRenveFenDbContext db)
         {
             _log.TraceEnter("SelectAllBusinessActivities(IRenveFenDbContext)", Tuple.Create("traceLevel", "1"));
@@ -85,7 +90,8 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-        public async static Task<List<Entities.Classifier>> SelectAllClassifiers(IRenveFenDbContext db)
+#endif
+        public async static Task<List<Entities.Classifier>> SelectAllClassifiers(this IRenveFenDbContext db)
         {
             _log.TraceEnter("SelectAllClassifiers(IRenveFenDbContext)", Tuple.Create("traceLevel", "1"));
             try
@@ -104,6 +110,7 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#if OTHER_VERSION // other version of SelectAllClassifierTemplates; the copy built is the extension method in DatabaseSelector.25.cs
         public async static Task<List<Entities.ClassifierTemplate>> SelectAllClassifierTemplates(IRenveFenDbContext db)                   
         {
             _log.TraceEnter("SelectAllClassifierTemplates(IRenveFenDbContext)", Tuple.Create("traceLevel", "1"));
@@ -121,7 +128,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectAllCalcHeaders; the copy built is the extension method in DatabaseSelector.32.cs
         /// <summary>
         /// This returns the headers of all calculation types without a filter. The method below
         /// restricts the same query to one type.
@@ -143,8 +152,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
-        public async static Task<List<CalcHeader>> SelectAllCTCCalcHeaders(IRenveFenDbContext db)
+        public async static Task<List<CalcHeader>> SelectAllCTCCalcHeaders(this IRenveFenDbContext db)
         {
             _log.TraceEnter("SelectAllCTCCalcHeaders(IRenveFenDbContext)", Tuple.Create("traceLevel", "1"));
             try

@@ -17,6 +17,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         private static LoggerAdapter traceLog = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
 
+#if OTHER_VERSION // other version of SelectAllCountryCodes; the copy built is the extension method in DatabaseSelector.25.cs
         /// <summary>
         /// Returns every country code sorted by Country. An empty table gives an empty list rather
         /// than null.
@@ -54,7 +55,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectAllCurrencies; the copy built is the extension method in DatabaseSelector.RenveFenDbContext.cs
         public static async Task<List<Currency>> SelectAllCurrencies(IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
@@ -81,8 +84,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
-        public static async Task<List<ERHeader>> SelectAllERHeaders(IRenveFenDbContext db)
+        public static async Task<List<ERHeader>> SelectAllERHeaders(this IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
 
@@ -108,7 +112,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
-        public static async Task<List<Group>> SelectAllGroupsExceptCBC(IRenveFenDbContext db)
+        public static async Task<List<Group>> SelectAllGroupsExceptCBC(this IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
 
@@ -134,6 +138,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if OTHER_VERSION // other version of SelectAllIncomeCategories; the copy built is the extension method in DatabaseSelector.31.cs
         public static async Task<List<IncomeCategory>> SelectAllIncomeCategories(IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
@@ -159,7 +164,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectAllReferenceCodes; the copy built is the extension method in DatabaseSelector.RenveFenDbContext.cs
         public static async Task<List<ReferenceCode>> SelectAllReferenceCodes(IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
@@ -185,7 +192,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectAllReferenceTypes; the copy built is the extension method in DatabaseSelector.38.cs
         public static async Task<List<ReferenceType>> SelectAllReferenceTypes(IRenveFenDbContext db)
         {
             var lTraceMessageCollection = new[] { Tuple.Create<string, string>("traceLevel", "1") };
@@ -211,5 +220,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
     }
 }

@@ -4,9 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using MoreLinq;
-using RenveFen.CommonInterfaces;
-using RenveFen.Framework.Helpers;
-using RenveFen.Framework.Helpers.Utility;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
@@ -18,6 +15,7 @@ namespace RenveFen.Framework.Model
     /// </summary>
     public static partial class DatabaseSelector
     {
+#if OTHER_VERSION // other version of SelectAllReferenceTypes; the copy built is the extension method in DatabaseSelector.38.cs
         /// <summary>
         /// Select all reference types.
         /// </summary>
@@ -28,7 +26,9 @@ namespace RenveFen.Framework.Model
             // Code is the primary sort key, and Description orders entries that share a code.
             return await db.ReferenceType.OrderBy(x => x.Code).ThenBy(x => x.Description).ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectAllUsers; the copy built is the extension method in DatabaseSelector.42.cs
         /// <summary>
         /// Select all users.
         /// </summary>
@@ -39,7 +39,9 @@ namespace RenveFen.Framework.Model
             // No ordering is applied, so the row order is whatever the database returns.
             return await db.User.ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcDocument; the copy built is the extension method in DatabaseSelector.9.cs
         /// <summary>
         /// Select calc document.
         /// </summary>
@@ -53,6 +55,7 @@ namespace RenveFen.Framework.Model
             // absence.
             return await db.CalcDocument.AsNoTracking().SingleOrDefaultAsync(x => x.Id == taxCalculationDocumentID) ?? new CalcDocument();
         }
+#endif
 
         /// <summary>
         /// Select calc header.
@@ -60,7 +63,7 @@ namespace RenveFen.Framework.Model
         /// <param name="db">A db.</param>
         /// <param name="calcHeaderId">Identifier for the calc header.</param>
         /// <returns>A CalcHeader.</returns>
-        public static async Task<CalcHeader> SelectCalcHeader(IRenveFenDbContext db, int calcHeaderId)
+        public static async Task<CalcHeader> SelectCalcHeader(this IRenveFenDbContext db, int calcHeaderId)
         {
             // This result is tracked, unlike SelectCalcDocument. A missing id yields a new,
             // unsaved CalcHeader rather than null.
@@ -74,7 +77,7 @@ namespace RenveFen.Framework.Model
         /// <param name="db">A db.</param>
         /// <param name="rtcHeaderID">Identifier for the RTC header.</param>
         /// <returns>A CalcHeader.</returns>
-        public static async Task<CalcHeader> SelectCalcHeaderByRTCHeader(IRenveFenDbContext db, int rtcHeaderID)
+        public static async Task<CalcHeader> SelectCalcHeaderByRTCHeader(this IRenveFenDbContext db, int rtcHeaderID)
         {
             // The filter runs on RTCHeader and projects its linked CalcHeader. If no row matches,
             // or the matching row has no CalcHeader, an empty CalcHeader is returned; more than
@@ -84,13 +87,14 @@ namespace RenveFen.Framework.Model
                     SingleOrDefaultAsync() ?? new CalcHeader();
         }
 
+#if OTHER_VERSION // other version of SelectCalcHeaderByTaxPeriod (needs an EnumHelper.CalculationTypes declared nowhere); the copy built is the extension method in DatabaseSelector.32.cs
         /// <summary>
         /// Select calc header by tax period.
         /// </summary>
         /// <param name="db">A db.</param>
         /// <param name="taxPeriodID">Identifier for the tax period.</param>
         /// <returns>A CalcHeader.</returns>
-        public static async Task<CalcHeader> SelectCalcHeaderByTaxPeriod(IRenveFenDbContext db, int taxPeriodID)
+        public static async Task<CalcHeader> SelectCalcHeaderByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
             // Only headers whose CalculationTypeId is the Calculation type match, so other header
             // types for the same tax period are skipped. SingleOrDefaultAsync throws if more than
@@ -101,5 +105,6 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefaultAsync(x => x.TaxPeriodId == taxPeriodID && x.CalculationTypeId==(int)EnumHelper.CalculationTypes.Calculation)
                    ?? new CalcHeader();
         }
+#endif
     }
 }

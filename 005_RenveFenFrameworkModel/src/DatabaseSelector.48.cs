@@ -33,8 +33,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectCalcHeaderFirstByCompany; the copy built is the extension method in DatabaseSelector.32.cs
-        public static async Task<CalcHeader> SelectCalcHeaderFirstByCompany(IRenveFenDbContext db, int companyID)
+        public static async Task<CalcHeader> SelectCalcHeaderFirstByCompany(this IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCalcHeaderFirstByCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
             {
@@ -47,10 +46,8 @@ namespace RenveFen.Framework.Model
                 return firstCalcHeaderByCompany;
             }
         }
-#endif
 
-#if OTHER_VERSION // other version of SelectCalcHeaderLastByCompany; the copy built is the extension method in DatabaseSelector.32.cs
-        public static async Task<CalcHeader> SelectCalcHeaderLastByCompany(IRenveFenDbContext db, int companyID)
+        public static async Task<CalcHeader> SelectCalcHeaderLastByCompany(this IRenveFenDbContext db, int companyID)
         {
             using (logger.BeginTraceScope("SelectCalcHeaderLastByCompany(IRenveFenDbContext, Int32)", "traceLevel", "1"))
             {
@@ -63,7 +60,6 @@ namespace RenveFen.Framework.Model
                 return lastCalcHeaderByCompany;
             }
         }
-#endif
 
 #if OTHER_VERSION // other version of SelectCompanyByCompanyName; the copy built is the extension method in DatabaseSelector.33.cs
         public static async Task<Company> SelectCompanyByCompanyName(IRenveFenDbContext db, string companyName)
@@ -89,8 +85,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectCtcCalcHeadersByTaxPeriods; the copy built is the extension method in DatabaseSelector.32.cs
-        public static async Task<List<CalcHeader>> SelectCtcCalcHeadersByTaxPeriods(IRenveFenDbContext db, List<int> taxPeriodIDs)
+        public static async Task<List<CalcHeader>> SelectCtcCalcHeadersByTaxPeriods(this IRenveFenDbContext db, List<int> taxPeriodIDs)
         {
             using (logger.BeginTraceScope("SelectCtcCalcHeadersByTaxPeriods(IRenveFenDbContext, List`1)", "traceLevel", "1"))
             {
@@ -105,13 +100,12 @@ namespace RenveFen.Framework.Model
                 return ctcCalcHeaders;
             }
         }
-#endif
 
         public static async Task<List<DTCItem>> SelectDtcItems(IRenveFenDbContext db, int calcHeaderID)
         {
             using (logger.BeginTraceScope("SelectDtcItems(IRenveFenDbContext, Int32)", "traceLevel", "1"))
             {
-                return await db.DTCItem.Where(x => x.CalcHeaderId == calcHeaderID).ToListAsync();
+                return await db.DTCItem.Where(x => x.CalcHeaderID == calcHeaderID).ToListAsync();
             }
         }
     }

@@ -17,6 +17,7 @@ namespace RenveFen.Framework.Model
 		/// </summary>
 		private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
 
+#if OTHER_VERSION // other version of SelectDTCItems; the copy built is the extension method in DatabaseSelector.29.cs
 		/// <summary>
 		/// Returns all deferred tax items of one calculation header, possibly an empty list.
 		/// </summary>
@@ -57,6 +58,7 @@ namespace RenveFen.Framework.Model
 				throw;
 			}
 		}
+#endif
 
 		/// <summary>
 		///     Retrieves an ERHeader entity with a specific ERHeaderID from a database context based on a specific equality
@@ -182,6 +184,7 @@ namespace RenveFen.Framework.Model
 			}
 		}
 		
+#if OTHER_VERSION // other version of SelectLatestTrialBalanceByCalculationTypeAndID; the copy built is the extension method in DatabaseSelector.6.cs
 		/// <summary>
 		/// calculationType is compared by exact equality in the database query; a null type matches
 		/// no rows unless Entity Framework's null comparison rules apply to the column.
@@ -223,6 +226,7 @@ namespace RenveFen.Framework.Model
 				throw;
 			}
 		}
+#endif
 		
 		/// <summary>
 		///     Selects a Lock instance with a matching LockID from the database asynchronously.

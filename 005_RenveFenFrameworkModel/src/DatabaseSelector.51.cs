@@ -12,8 +12,11 @@ namespace RenveFen.Framework.Model
 
     public static partial class DatabaseSelector
     {
+#if OTHER_VERSION // other version of logger; the copy built is the logger field in DatabaseSelector.48.cs
         private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
+#endif
 
+#if OTHER_VERSION // other version of SelectWorksheetAttachmentsByCalculationID; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<List<WorksheetAttachment>> SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext db, int calculationID)
         {
             const string method = "SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext, Int32)";
@@ -41,7 +44,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectWorksheetReportByCalculationTypeIDAndRow; the copy built is the extension method in DatabaseSelector.6.cs
         public static async Task<MergedReport> SelectWorksheetReportByCalculationTypeIDAndRow(IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow)
         {
             const string method = "SelectWorksheetReportByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)";
@@ -69,7 +74,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectWorksheetReportsByCalculationTypeAndID; the copy built is the extension method in DatabaseSelector.6.cs
         public static async Task<List<MergedReport>> SelectWorksheetReportsByCalculationTypeAndID(IRenveFenDbContext db, string calculationType, int calculationID)
         {
             const string method = "SelectWorksheetReportsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)";
@@ -96,11 +103,12 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Loads one exchange-rate header by ID for editing.
         /// </summary>
-        public static async Task<ERHeader> TrackERHeader(IRenveFenDbContext db, int erHeaderID)
+        public static async Task<ERHeader> TrackERHeader(this IRenveFenDbContext db, int erHeaderID)
         {
             const string method = "TrackERHeader(IRenveFenDbContext, Int32)";
             logger.TraceEnter(method, new[] { Tuple.Create("traceLevel", "1") }, new[] { "db", "erHeaderID" }, new object[] { db, erHeaderID });
@@ -132,7 +140,7 @@ namespace RenveFen.Framework.Model
         /// Loads the exchange-rate headers whose origin or destination is the given currency, for
         /// editing.
         /// </summary>
-        public static async Task<List<ERHeader>> TrackERHeadersByCurrency(IRenveFenDbContext db, int currencyID)
+        public static async Task<List<ERHeader>> TrackERHeadersByCurrency(this IRenveFenDbContext db, int currencyID)
         {
             const string method = "TrackERHeadersByCurrency(IRenveFenDbContext, Int32)";
             logger.TraceEnter(method, new[] { Tuple.Create("traceLevel", "1") }, new[] { "db", "currencyID" }, new object[] { db, currencyID });

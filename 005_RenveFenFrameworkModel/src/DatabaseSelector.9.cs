@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
 
 using RenveFen.Utilities.Extensions;
-using RenveFen.Data.Model;
 
 using Z.EntityFramework.Plus;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using SimpleInjector;
-using RenveFen.Data.Framework.Databases;
-using RenveFen.Data.Framework.Databases.Helpers;
 using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model

@@ -2,7 +2,6 @@ using RenveFen.Framework.Model.Entities;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using static RenveFen.Framework.Constants;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Tracer.Serilog.Adapters;

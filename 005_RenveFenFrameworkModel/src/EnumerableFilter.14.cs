@@ -2,7 +2,6 @@ namespace RenveFen.Framework.Model
 {
     using Entities;
 
-    using Framework.TracingAspects;
 
     using System;
     using System.Collections.Generic;

@@ -23,7 +23,7 @@ namespace RenveFen.Framework.Model
 
         public static CTLItem FilterItem(this IEnumerable<CTLItem> items, long itlItemID)
         {
-            return items.Where(i => i.ITLItemID == itlItemID).SingleOrDefault() ?? new CTLItem();
+            return items.Where(i => i.CTLItemID == itlItemID).SingleOrDefault() ?? new CTLItem();
         }
 
         public static CTLItem FilterByGroupAndTaxYear(this IEnumerable<CTLItem> items, int  calculationGroupID, int taxYearID)

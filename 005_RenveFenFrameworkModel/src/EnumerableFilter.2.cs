@@ -49,7 +49,7 @@ namespace RenveFen.Framework.Model
             // Distinct relies on the equality defined by CalcDocument itself. Without an equality
             // override it removes only repeated references to the same instance, not separate
             // objects with equal fields. Order of first appearance is kept.
-            return items.Where(i => i.CalculationTypeID == calculationTypeID)
+            return items.Where(i => i.CalculationTypeId == calculationTypeID)
                 .Distinct().ToList();
         }
 
@@ -64,7 +64,7 @@ namespace RenveFen.Framework.Model
             // Document ids are expected to be unique in the sequence, and a duplicate makes
             // SingleOrDefault throw. A miss returns a new empty CalcDocument, whose id is the
             // default 0.
-            return items.Where(i => i.CalcDocumentID == calcDocumentID).SingleOrDefault() ?? new CalcDocument();
+            return items.Where(i => i.Id == calcDocumentID).SingleOrDefault() ?? new CalcDocument();
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace RenveFen.Framework.Model
         public static List<CalcDocumentItem> FilterByCalculationType(this IEnumerable<CalcDocumentItem> items, int calculationTypeID)
         {
             // The result is always a new list, empty when nothing matches, never null.
-            return items.Where(i => i.CalculationTypeID == calculationTypeID)
+            return items.Where(i => i.CalculationTypeId == calculationTypeID)
                 .Distinct().ToList();
         }
 
@@ -88,7 +88,7 @@ namespace RenveFen.Framework.Model
         /// <returns>Список документов</returns>
         public static List<CalcDocumentItem> FilterByDocument(this IEnumerable<CalcDocumentItem> items, long calcDocumentID)
         {
-            return items.Where(i => i.CalcDocumentID == calcDocumentID).Distinct().ToList();
+            return items.Where(i => i.CalcDocumentId == calcDocumentID).Distinct().ToList();
         }
 
         /// <summary>

@@ -2,6 +2,9 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Framework.Model
 {
@@ -11,13 +14,13 @@ namespace RenveFen.Framework.Model
 		{
 			// Distinct removes only items that are equal, so distinct objects with the same values
 			// all stay; an empty input gives an empty list, never null.
-			List<TRDocumentItem> results = items.Where(i => i.CalculationTypeId == calculationTypeID).Distinct().ToList();
+			List<TRDocumentItem> results = items.Where(i => i.CalculationTypeID == calculationTypeID).Distinct().ToList();
 			return results;
 		}
 
 		public static List<TRDocumentItem> FilterByDocument(this IEnumerable<TRDocumentItem> items, long calcDocumentID)
 		{
-			List<TRDocumentItem> results = items.Where(i => i.CalcDocumentID == calcDocumentID).Distinct().ToList();
+			List<TRDocumentItem> results = items.Where(i => i.TRDocumentID == calcDocumentID).Distinct().ToList();
 			return results;
 		}
 
@@ -38,13 +41,13 @@ namespace RenveFen.Framework.Model
 			// SingleOrDefault throws InvalidOperationException when two distinct headers share the
 			// ID; Distinct only merges items that are equal. With no match, an empty CalcHeader is
 			// returned instead of null.
-			CalcHeader results = items.Where(i => i.CalcHeaderID == calcHeaderID).Distinct().SingleOrDefault() ?? new CalcHeader();
+			CalcHeader results = items.Where(i => i.Id == calcHeaderID).Distinct().SingleOrDefault() ?? new CalcHeader();
 			return results;
 		}
 
         public static CalcHeader FilterByTaxPeriod(this IEnumerable<CalcHeader> items, int taxPeriodID)
         {
-            CalcHeader results = items.Where(i => i.TaxPeriodID == taxPeriodID).Distinct().SingleOrDefault() ?? new CalcHeader();
+            CalcHeader results = items.Where(i => i.TaxPeriodId == taxPeriodID).Distinct().SingleOrDefault() ?? new CalcHeader();
             return results;
         }
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using RenveFen.Data.Provision;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;

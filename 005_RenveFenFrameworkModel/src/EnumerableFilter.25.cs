@@ -38,7 +38,7 @@ namespace RenveFen.Framework.Model
                 // matches, the caller gets a new TaxPeriod rather than null, so the result never
                 // needs a null check, but an empty record has to be told apart from a real one by
                 // its fields.
-                result = items.Where(i => taxPeriodID == i.ID).SingleOrDefault() ?? new TaxPeriod();
+                result = items.Where(i => taxPeriodID == i.TaxPeriodID).SingleOrDefault() ?? new TaxPeriod();
             }
             catch (Exception ex)
             {
@@ -170,7 +170,7 @@ namespace RenveFen.Framework.Model
             {
                 // Duplicate IDs make SingleOrDefault throw. When no ProvTaxYear matches, a new
                 // empty ProvTaxYear is returned instead of null.
-                result = items.Where(ty => ty.ID == provTaxYearID).SingleOrDefault() ?? new ProvTaxYear();
+                result = items.Where(ty => ty.ProvTaxYearID == provTaxYearID).SingleOrDefault() ?? new ProvTaxYear();
             }
             catch (Exception ex)
             {
@@ -250,7 +250,7 @@ namespace RenveFen.Framework.Model
             {
                 // Duplicate IDs throw. When nothing matches, a new empty ProvHeader is returned,
                 // the same rule as the other FilterItem overloads.
-                result = items.Where(ty => ty.ID == provHeaderID).SingleOrDefault() ?? new ProvHeader();
+                result = items.Where(ty => ty.ProvHeaderID == provHeaderID).SingleOrDefault() ?? new ProvHeader();
             }
             catch (Exception ex)
             {
@@ -373,7 +373,7 @@ namespace RenveFen.Framework.Model
             {
                 // Duplicate IDs throw. When nothing matches, a new empty TRYear is returned
                 // instead of null.
-                result = items.Where(ty => ty.ID == trYearID).SingleOrDefault() ?? new TRYear();
+                result = items.Where(ty => ty.TRYearID == trYearID).SingleOrDefault() ?? new TRYear();
             }
             catch (Exception ex)
             {
@@ -449,7 +449,7 @@ namespace RenveFen.Framework.Model
             {
                 // Duplicate IDs throw. When nothing matches, a new empty TaxYear is returned
                 // instead of null.
-                result = items.Where(ty => ty.ID == taxYearID).SingleOrDefault() ?? new TaxYear();
+                result = items.Where(ty => ty.TaxYearID == taxYearID).SingleOrDefault() ?? new TaxYear();
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
         {
             // Unlike the CTLOBItem lookups, this returns null when no record has the ID, and
             // throws if the ID appears more than once.
-            return items.Where(delegate (ExcelMeta x) { return x.ID == excelMetaID; }).SingleOrDefault();
+            return items.Where(delegate (ExcelMeta x) { return x.ExcelMetaID == excelMetaID; }).SingleOrDefault();
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace RenveFen.Framework.Model
             // Never returns null: no match yields a fresh CTLOBItem with default field values, so
             // callers cannot tell "not found" from a real entry by a null check. SingleOrDefault
             // throws InvalidOperationException if two entries share the ITLOBItemID.
-            return items.Where(delegate (CTLOBItem x) { return x.ITLOBItemID == itlobItemID; }).SingleOrDefault() ?? new CTLOBItem();
+            return items.Where(delegate (CTLOBItem x) { return x.CTLOBItemID == itlobItemID; }).SingleOrDefault() ?? new CTLOBItem();
         }
 
         /// <summary>

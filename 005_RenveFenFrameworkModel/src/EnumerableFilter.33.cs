@@ -3,7 +3,6 @@ namespace RenveFen.Framework.Model
     using RenveFen.Framework.Model.Entities;
     using System.Collections.Generic;
     using System.Linq;
-    using static RenveFen.Framework.Model.Filter;
 
     /// <summary>
     /// Shared helper methods for filtering IEnumerable<T> values.

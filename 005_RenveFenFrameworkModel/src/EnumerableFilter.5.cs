@@ -110,7 +110,7 @@ namespace RenveFen.Framework.Model
             // Distinct removes repeats only as TRRTCHeader equality defines them. Two unequal
             // headers with the same id make SingleOrDefault throw. When nothing matches, the
             // result is a fresh empty TRRTCHeader, never null.
-            return items.Where(i => i.trRTCHeaderID == trRTCHeaderID).Distinct().SingleOrDefault() ?? new TRRTCHeader();
+            return items.Where(i => i.TRRTCHeaderID == trRTCHeaderID).Distinct().SingleOrDefault() ?? new TRRTCHeader();
         }
 
         /// <summary>
@@ -126,7 +126,7 @@ namespace RenveFen.Framework.Model
             // NullReferenceException during the scan, even when another header matches. Distinct
             // only prevents the SingleOrDefault exception for repeats that compare equal under the
             // type's Equals. Two distinct headers for one year still throw.
-            return items.Where(i => i.trYear.trYearID == trYearID).Distinct().SingleOrDefault() ?? new TRRTCHeader();
+            return items.Where(i => i.TRYear.TRYearID == trYearID).Distinct().SingleOrDefault() ?? new TRRTCHeader();
         }
         
         /// <summary>
@@ -140,7 +140,7 @@ namespace RenveFen.Framework.Model
         {
             // Same rule as the other single-header lookups: more than one unequal match throws,
             // and no match returns a new empty RTCHeader.
-            return items.Where(i => i.rtcHeaderID == rtcHeaderID).Distinct().SingleOrDefault() ?? new RTCHeader();
+            return items.Where(i => i.RTCHeaderID == rtcHeaderID).Distinct().SingleOrDefault() ?? new RTCHeader();
         }
         /// <summary>
         /// The FilterByCalcHeader filters the IEnumerable of <see cref="RTCHeader"/>
@@ -153,7 +153,7 @@ namespace RenveFen.Framework.Model
         {
             // Many RTCHeaders may point at one calcHeaderID in principle, but this lookup throws
             // if more than one unequal match exists. No match returns a new empty RTCHeader.
-            return items.Where(i => i.calcHeaderID == calcHeaderID).Distinct().SingleOrDefault() ?? new RTCHeader();
+            return items.Where(i => i.CalcHeaderID == calcHeaderID).Distinct().SingleOrDefault() ?? new RTCHeader();
         }
 
         /// <summary>
@@ -167,7 +167,7 @@ namespace RenveFen.Framework.Model
         {
             // Lines come back ascending by Sequence. OrderBy is stable, so lines with equal
             // Sequence keep their input order. No match gives an empty list, not null.
-            return items.Where(i => i.CalcReviewCommentID == calcReviewCommentID).Distinct().OrderBy(c => c.Sequence).ToList();
+            return items.Where(i => i.CalcReviewCommentId == calcReviewCommentID).Distinct().OrderBy(c => c.Sequence).ToList();
         }
         #endregion
     }

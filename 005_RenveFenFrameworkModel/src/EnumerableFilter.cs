@@ -196,7 +196,7 @@ namespace RenveFen.Framework.Model {
             // dropped. Two separate objects with the same field values both survive unless
             // equality is overridden.
             return items
-                .Where(item => item.CalculationTypeID == calculationTypeID)
+                .Where(item => item.CalculationTypeId == calculationTypeID)
                 .Distinct()
                 .ToList();
         }

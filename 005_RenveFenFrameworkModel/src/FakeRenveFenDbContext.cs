@@ -5,7 +5,6 @@ using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.Threading;
 using System.Threading.Tasks;
-using RenveFen.Data.Model;
 using RenveFen.Framework.Model.Custom;
 using System.Linq;
 using RenveFen.Framework.Cache;

@@ -9,6 +9,7 @@ using RenveFen.Utilities;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 #endregion
 

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
 
 namespace RenveFen.Framework.Model
 {
@@ -40,6 +42,7 @@ namespace RenveFen.Framework.Model
 			return db.DISBSItem.Count(di => di.CalculationItemID == calculationItemID);
 		}
 
+#if OTHER_VERSION // other version of SelectCBCsByCompanyAndDateRange (its body is written for the other entity set); the copy built is the one in FetchHelper.33.cs
 		public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
 		{
 			// Year and period are compared as a pair. For a range from 2022-03 to 2023-02, 2022/03
@@ -51,6 +54,7 @@ namespace RenveFen.Framework.Model
 													  .Include(cbc => cbc.CbcDetails)
 													  .ToListAsync()).OrderBy(cbc => cbc.CbcYear).ThenBy(cbc => cbc.CbcPeriod).ToList();
 		}
+#endif
 
 		public static async Task<List<Company>> SelectCompaniesAccessibleByUser(this IRenveFenDbContext db, int userID)
 		{

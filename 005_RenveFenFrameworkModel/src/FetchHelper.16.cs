@@ -112,6 +112,7 @@ namespace RenveFen.Framework.Model
             return data;
         }
 
+#if OTHER_VERSION // other version of IsLocalCurrencyChange (its body is written for the other entity set); the copy built is the one in FetchHelper.33.cs
         /// <summary>
         /// Returns (change flag, LC row, FC row). Only the row whose StartDate is strictly later is
         /// returned filled; the other stays an empty CompanyCurrency. With equal dates both come
@@ -182,6 +183,7 @@ namespace RenveFen.Framework.Model
             trace.Leave(result);
             return result;
         }
+#endif
 
         public static List<CompanyJournal> SelectCompanyJournalsByJournal(this IRenveFenDbContext db,
                                                                            Int32 taxJournalHeaderID)

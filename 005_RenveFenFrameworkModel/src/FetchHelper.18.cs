@@ -83,6 +83,7 @@ namespace RenveFen.Framework.Model
                     .ToList();
         }
 
+#if OTHER_VERSION // other version of SelectDISBSGLRItemsToMap (its body is written for the other entity set); the copy built is the one in FetchHelper.37.cs
         /// <summary>
         /// When splitDeferredTaxMappings is false, every DDT_B/DDT_C item for the header is
         /// returned. When it is true, items whose calculation item is the IDT_CTDT_DEFREV
@@ -166,5 +167,6 @@ namespace RenveFen.Framework.Model
             // empty, not null, when no header matches calcHeaderID.
             return Tuple.Create(disbsItems, ddtItems);
         }
+#endif
     }
 }

@@ -4,7 +4,6 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using Constants = RenveFen.Framework.Utility.ConstantsManager;
 
 namespace RenveFen.Framework.Model
 {
@@ -95,6 +94,7 @@ namespace RenveFen.Framework.Model
                         f => f.UserId == userID && (!f.EndTaxPeriodId.HasValue && f.BeginTaxPeriodId <= Constants.TaxPeriod.CurrentTaxPeriodId || f.EndTaxPeriodId >= Constants.TaxPeriod.CurrentTaxPeriodId)))
                 .GroupBy(q => q.Group).Select(m => m.Key).ToListAsync();
         }
+#if OTHER_VERSION // other version of SelectGroupsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.38.cs
         /// <summary>
         /// Select a list of associated groups and company items to an input company id
         /// </summary>
@@ -108,6 +108,8 @@ namespace RenveFen.Framework.Model
             return await db.Company.Where(c => c.Id == companyId)
                 .GroupBy(q => q.Group).Select(m => m.Key).ToListAsync();
         }
+#endif
+#if OTHER_VERSION // other version of SelectGroupsByUserInUserGroup (its body is written for the other entity set); the copy built is the one in FetchHelper.38.cs
         /// <summary>
         /// Select the names of the groups an input user is approved in
         /// </summary>
@@ -124,7 +126,9 @@ namespace RenveFen.Framework.Model
 
             return await query.ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectGroupsWithOnlyDivisionsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         /// <summary>
         /// Select a list of associated groups and company items to an input company id
         /// </summary>
@@ -139,7 +143,9 @@ namespace RenveFen.Framework.Model
             return await db.Company.Where(c => c.Id == companyID)
                 .GroupBy(q => q.Group.Id).Select(m => m.FirstOrDefault().Group).ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectGroupsWithOnlyDivisionsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         /// <summary>
         /// The taxPeriod argument is not used; the result is the same as the other overloads.
         /// </summary>
@@ -148,19 +154,25 @@ namespace RenveFen.Framework.Model
             return await db.Company.Where(c => c.Id == companyID)
                 .GroupBy(q => q.Group.Id).Select(m => m.FirstOrDefault().Group).ToListAsync();
         }
+#endif
+#if OTHER_VERSION // other version of SelectGroupsWithOnlyDivisionsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db, int companyID, TRYear trYear)
         {
             return await db.Company.Where(c => c.Id == companyID)
                 .GroupBy(q => q.Group.Id).Select(m => m.FirstOrDefault().Group).ToListAsync();
         }
+#endif
+#if OTHER_VERSION // other version of SelectGroupsWithOnlyDivisionsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db, int companyID, ProvTaxYear provTaxYear)
         {
             return await db.Company.Where(c => c.Id == companyID)
                 .GroupBy(q => q.Group.Id).Select(m => m.FirstOrDefault().Group).ToListAsync();
         }
+#endif
         #endregion
 
         #region Private
+#if OTHER_VERSION // other version of GertOrderedDivisionGroups (its body is written for the other entity set); the copy built is the one in FetchHelper.32.cs
         /// <summary>
         /// Private method to filter database to give the list of ordered(ascending) groups with their Division companies
         /// </summary>
@@ -188,6 +200,7 @@ namespace RenveFen.Framework.Model
                 return g;
             }).ToList();
         }
+#endif
         #endregion
 
         #endregion

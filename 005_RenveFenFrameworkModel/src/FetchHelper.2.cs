@@ -76,6 +76,7 @@ namespace RenveFen.Framework.Model
             return lst;
         }
 
+#if OTHER_VERSION // other version of IsFirstCalculation (its body is written for the other entity set); the copy built is the one in FetchHelper.32.cs
         public async static Task<Boolean> IsFirstCalculation(this IRenveFenDbContext db, CalcHeader calculation)
         {
             Boolean isFirstCalc = false;
@@ -99,7 +100,9 @@ namespace RenveFen.Framework.Model
 
             return isFirstCalc; 
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderLastByTaxYear (its body is written for the other entity set); the copy built is the one in FetchHelper.34.cs
         public async static Task<CalcHeader> SelectCalcHeaderLastByTaxYear(this IRenveFenDbContext db, int taxYearId)
         {
             // Both the calculation and its provision version must be out of DRAFT; a final
@@ -120,7 +123,9 @@ namespace RenveFen.Framework.Model
             CalcHeader calc = (await query.ToListAsync()).FirstOrDefault(); 
             return calc;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectCalcHeaderPreviousByCalculation (its body is written for the other entity set); the copy built is the one in FetchHelper.34.cs
         public async static Task<CalcHeader> SelectCalcHeaderPreviousByCalculation(this IRenveFenDbContext db, int calcHeaderId)
         {
             // Earlier means a lower CalcHeaderID, not a date, and it is not restricted to the same
@@ -137,6 +142,7 @@ namespace RenveFen.Framework.Model
             // FirstOrDefault, so every earlier match is read.
             return (await query.ToListAsync()).FirstOrDefault();
         }
+#endif
 
         #endregion
 

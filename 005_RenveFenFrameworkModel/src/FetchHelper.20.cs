@@ -7,6 +7,7 @@ using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model {
     public static partial class FetchHelper {
+#if OTHER_VERSION // other version of SelectGroupsWhichAreTaxPayersByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         /// <summary>
         /// Only groups flagged as tax payers are returned. This is the only method here that
         /// queries asynchronously.
@@ -15,6 +16,7 @@ namespace RenveFen.Framework.Model {
         {
             return await db.Group.Where(g => g.CompanyID == companyID && g.IsTaxPayer).ToListAsync();
         }
+#endif
 
         public static List<Entities.CompanyIncomeCategory> SelectIncomeCategoriesByCalculation(
             this IRenveFenDbContext db, int calcHeaderID) {

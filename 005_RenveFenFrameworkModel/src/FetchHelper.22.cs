@@ -104,6 +104,7 @@ namespace RenveFen.Framework.Model
                     select x).FirstOrDefault() ?? new ProvTaxPeriod();
         }
 
+#if OTHER_VERSION // other version of SelectReferenceCodeByTypeAndCode (its body is written for the other entity set); the copy built is the one in FetchHelper.40.cs
         public static async Task<ReferenceCode> SelectReferenceCodeByTypeAndCode(this IRenveFenDbContext db,
             string referenceType, string referenceCode)
         {
@@ -113,5 +114,6 @@ namespace RenveFen.Framework.Model
                             && x.Key_ReferenceCode == referenceCode)
                 .FirstOrDefaultAsync() ?? new ReferenceCode();
         }
+#endif
     }
 }

@@ -50,6 +50,7 @@ namespace RenveFen.Framework.Model
             return await Task.FromResult(0.00m);
         }
 
+#if OTHER_VERSION // other version of SelectRTLOpeningBalanceByTaxPeriod (its body is written for the other entity set); the copy built is the one in FetchHelper.40.cs
         public static async Task<decimal> SelectRTLOpeningBalanceByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
             // get the first year
@@ -58,7 +59,9 @@ namespace RenveFen.Framework.Model
             // get the opening balance
             return firstTaxPeriod.RTLOpeningBalance;
         }
+#endif
 
+#if OTHER_VERSION // other version of SelectRTLClosingBalanceByTaxPeriod (its body is written for the other entity set); the copy built is the one in FetchHelper.39.cs
         /// <summary>
         /// Takes the first matching closing value across every RTLHeader of the period's company,
         /// in no defined order. A null Value counts as 0, and having no match at all also returns
@@ -74,6 +77,7 @@ namespace RenveFen.Framework.Model
                 .SelectMany(ri => ri.RTLItems.Where(rt => rt.TaxPeriodID == firstTaxPeriod.TaxPeriodID && rt.CalculationGroup.GroupCode == RTLCalculation.CGC_BALANCE && rt.CalculationItem.ItemCode == RTLCalculation.CIC_CLOSING).Select(rt => rt.Value ?? 0))
                 .FirstOrDefaultAsync();
         }
+#endif
 
         /// <summary>
         /// The earliest tax year by StartDate counts as the first year. With no history, an empty
@@ -88,7 +92,7 @@ namespace RenveFen.Framework.Model
 
             // get the opening balance
             return db.RTLOBItem.Where(ri => ri.RTLOBHeaderID == rtlHeaderID && ri.TaxYearID == firstTaxYear.TaxYearID && ri.CalculationGroup.GroupCode == "RTLOB_A")
-                .Sum(ri => ri.Value) ?? 0;
+                .Sum(ri => (decimal?)ri.Value) ?? 0;
         }
 
         public static decimal SelectRTLOBOpeningBalanceByCompany(this IRenveFenDbContext db, int companyID)
@@ -107,7 +111,7 @@ namespace RenveFen.Framework.Model
         public static decimal SelectRTLOBClosingBalanceByCompany(this IRenveFenDbContext db, int companyID)
         {
             // get the closing balance
-            return db.RTLOBItem.Where(ri => ri.RTLOBHeader.CompanyID == companyID).Sum(ri => ri.Value) ?? 0;
+            return db.RTLOBItem.Where(ri => ri.RTLOBHeader.CompanyID == companyID).Sum(ri => (decimal?)ri.Value) ?? 0;
         }
 
         /// <summary>

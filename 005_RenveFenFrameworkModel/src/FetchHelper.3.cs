@@ -5,6 +5,7 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Framework.Model
 {

@@ -53,6 +53,7 @@ namespace RenveFen.Framework.Model
 			return db.SelectTRYearsByCompany(trYear.CompanyID).Where(p => p.StartDate > trYear.StartDate).OrderBy(p => p.StartDate).FirstOrDefault() ?? new TRYear();
 		}
 
+#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.40.cs
 		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
 		public static async Task<List<TRYear>>		SelectTRYearsForGroupByCompany(this IRenveFenDbContext db, int companyID)
 		{
@@ -66,7 +67,9 @@ namespace RenveFen.Framework.Model
 							select	ty).ToList();
 			});
 		}
+#endif
 
+#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompanyAndDateRange (its body is written for the other entity set); the copy built is the one in FetchHelper.40.cs
 		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
 		public static async Task<List<TRYear>>		SelectTRYearsForGroupByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
 		{
@@ -84,6 +87,7 @@ namespace RenveFen.Framework.Model
 							select	ty).ToList();
 			});
 		}
+#endif
 
 		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
 		public static List<User>					SelectUsersAccessibleByUserGroups(this IRenveFenDbContext db, IEnumerable<int> userGroupIDs)

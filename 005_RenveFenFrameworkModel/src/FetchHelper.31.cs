@@ -97,6 +97,7 @@ namespace RenveFen.Framework.Model
 
 
 
+#if OTHER_VERSION // other version of SelectUsersWithAccessToCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.43.cs
         /// <summary>
         /// Returns a list of users associated with a specific company.
         /// </summary>
@@ -162,5 +163,6 @@ namespace RenveFen.Framework.Model
 
             return result;
         }
+#endif
     }
 }

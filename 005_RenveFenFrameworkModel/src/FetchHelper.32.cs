@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using RenveFen.Data.WorkflowDatabase.InterfaceMasterDb;
-using RenveFen.Data.WorkflowDatabase.MasterDb;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 
@@ -33,7 +31,6 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Methods: Select-Groups
 
-#if OTHER_VERSION // other version of GertOrderedDivisionGroups; the copy built is the one in FetchHelper.19.cs
         /// <summary>
         /// A group is kept only if it is a tax payer and every one of its companies satisfies the
         /// predicate. All() is true on an empty list, so a tax-paying group with no companies is
@@ -61,13 +58,11 @@ namespace RenveFen.Framework.Model
             // Groups come back sorted by name, whatever order the database returned them in.
             return resultGroups.OrderBy(g => g.GroupName).ToList();
         }
-#endif
         #endregion
 
         #region Methods: Select-CalcHeader
-#if OTHER_VERSION // other version of IsFirstCalculation; the copy built is the extension method in FetchHelper.2.cs
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
-        public static async Task<bool> IsFirstCalculation(IRenveFenDbContext db, CalcHeader calculation)
+        public static async Task<bool> IsFirstCalculation(this IRenveFenDbContext db, CalcHeader calculation)
         {
             // This returns false, not true, when the company has no calculation at all. Only a
             // calculation whose Id matches the company's first one counts as first.
@@ -78,7 +73,6 @@ namespace RenveFen.Framework.Model
 
             return selectedCalc.Id == calculation.Id;
         }
-#endif
 
         /// <summary>
         /// The tuple holds whether the local currency changed, the current company currency, and
@@ -521,6 +515,7 @@ namespace RenveFen.Framework.Model
 
         #endregion
         #region Methods: Select-Calculations
+#if NOT_YET_COMPILING // FetchCalcParams: CalcParam, CacheHelper and DatabaseSelector.SelectCalcParams are declared nowhere
         public static async Task<List<CalcParam>> FetchCalcParams(IRenveFenDbContext db, int calcHeaderID)
         {
 
@@ -529,6 +524,7 @@ namespace RenveFen.Framework.Model
                 calcHeaderID,
                 async () => await DatabaseSelector.SelectCalcParams(db, calcHeaderID));
         }
+#endif
         #endregion
         #region Methods: Select-Provisions
 
@@ -602,6 +598,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Select - TaxProvInspection Classes
 
+#if NOT_YET_COMPILING // FetchTaxProvInspectionRTLByReference: TaxProvInspectionRTL and FetchHelper.SelectTaxProvInspectionsRTL are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxProvInspectionRTL> FetchTaxProvInspectionRTLByReference(IRenveFenDbContext db, string referenceType, string referenceCode)
         {
@@ -611,7 +608,9 @@ namespace RenveFen.Framework.Model
             // ReferenceType is not handled here.
             return taxProvInspections.FirstOrDefault(t => t.ReferenceType.Equals(referenceType) && t.ReferenceCode.Equals(referenceCode));
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchMaxTenYearsAmortGlosaVersion: TaxProvInspectionRTL, ReferenceTypeTaxProvInspection and SelectTaxProvInspectionsRTL are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchMaxTenYearsAmortGlosaVersion(IRenveFenDbContext db, int companyId)
         {
@@ -630,7 +629,9 @@ namespace RenveFen.Framework.Model
             var glosaVersion = rtls.Max(r => r.Version);
             return glosaVersion;
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchMaxTenYearsAmortGlosaVersionForDate: SelectTaxProvInspectionsRTLOB and ReferenceTypeTaxProvInspection are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchMaxTenYearsAmortGlosaVersionForDate(IRenveFenDbContext db, int companyId, DateTime dateTime)
         {
@@ -648,6 +649,7 @@ namespace RenveFen.Framework.Model
             return 0;
 
         }
+#endif
         #endregion
         #region Select - Tax Councils
 

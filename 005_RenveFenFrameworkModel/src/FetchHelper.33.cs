@@ -12,13 +12,12 @@ namespace RenveFen.Framework.Model
     {
         private static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(FetchHelper));
 
-#if OTHER_VERSION // other version of IsLocalCurrencyChange; the copy built is the extension method in FetchHelper.16.cs
         /// <summary>
         /// Returns whether the company's local currency changed in the period, with the changed and
         /// prior currencies. When no change is found, both are empty CompanyCurrency objects rather
         /// than null.
         /// </summary>
-        public static async Task<Tuple<bool, CompanyCurrency, CompanyCurrency>> IsLocalCurrencyChange(IRenveFenDbContext db, int companyID, int taxPeriodID, DateTime? startDate)
+        public static async Task<Tuple<bool, CompanyCurrency, CompanyCurrency>> IsLocalCurrencyChange(this IRenveFenDbContext db, int companyID, int taxPeriodID, DateTime? startDate)
         {
             using (_logger.TraceMethod("IsLocalCurrencyChange", ("traceLevel", "1")))
             {
@@ -43,10 +42,8 @@ namespace RenveFen.Framework.Model
                 return Tuple.Create(false, changeLC, nonChangeLC);
             }
         }
-#endif
 
-#if OTHER_VERSION // other version of SelectCBCsByCompanyAndDateRange; the copy built is the extension method in FetchHelper.15.cs
-        public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
+        public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (_logger.TraceMethod("SelectCBCsByCompanyAndDateRange", ("traceLevel", "1")))
             {
@@ -58,7 +55,6 @@ namespace RenveFen.Framework.Model
                 return SelectCBCsByCompany(db, companyID).Join(taxPeriodList, cbc => cbc.TaxPeriodID, tp => tp.TaxPeriodID, (cbc, tp) => cbc).ToList();
             }
         }
-#endif
 
         public static async Task<decimal?> SelectCTLClosingBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodId)
         {

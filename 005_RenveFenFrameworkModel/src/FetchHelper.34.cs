@@ -13,9 +13,8 @@ namespace RenveFen.Framework.Model
         {
                 private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(FetchHelper));
 
-#if OTHER_VERSION // other version of SelectCalcHeaderLastByTaxYear; the copy built is the extension method in FetchHelper.2.cs
                 [SuppressMessage("SonarLint", "CodeDuplication", Justification = "The core logic is cohesive and cannot be reasonably extracted for reuse.")]
-                public static async Task<CalcHeader> SelectCalcHeaderLastByTaxYear(IRenveFenDbContext db, int taxYearId)
+                public static async Task<CalcHeader> SelectCalcHeaderLastByTaxYear(this IRenveFenDbContext db, int taxYearId)
                 {
                         // Enter traces the arguments and Return traces the result at the same
                         // level.
@@ -29,11 +28,9 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCalcHeaderLastByTaxYear), results);
                         }
                 }
-#endif
 
-#if OTHER_VERSION // other version of SelectCalcHeaderPreviousByCalculation; the copy built is the extension method in FetchHelper.2.cs
                 [SuppressMessage("SonarLint", "CodeDuplication", Justification = "The core logic is cohesive and cannot be reasonably extracted for reuse.")]
-                public static async Task<CalcHeader> SelectCalcHeaderPreviousByCalculation(IRenveFenDbContext db, int calcHeaderId)
+                public static async Task<CalcHeader> SelectCalcHeaderPreviousByCalculation(this IRenveFenDbContext db, int calcHeaderId)
                 {
                         using (Logger.Enter(nameof(SelectCalcHeaderPreviousByCalculation), TraceLevel.High, db, calcHeaderId))
                         {
@@ -48,7 +45,6 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCalcHeaderPreviousByCalculation), results);
                         }
                 }
-#endif
 
 #if OTHER_VERSION // other version of SelectCompaniesAccessibleByGroupDateRangeAndUser; the copy built is the extension method in FetchHelper.15.cs
                 public static async Task<List<Company>> SelectCompaniesAccessibleByGroupDateRangeAndUser(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, int userID)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
 using System.Data.Entity;
-using RenveFen.Data.Caching;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
@@ -12,6 +11,7 @@ using MoreLinq;
 using System.Diagnostics;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Framework.Model
 {
@@ -24,7 +24,6 @@ namespace RenveFen.Framework.Model
             return new[] { Tuple.Create("traceLevel", "1") };
         }
 
-#if OTHER_VERSION // other version of SelectDISBSGLRItemsToMap; the copy built is the extension method in FetchHelper.18.cs
         /// <summary>
         /// Select all DISBSItems that are used to generate the DISBS journal.
         /// </summary>
@@ -32,7 +31,7 @@ namespace RenveFen.Framework.Model
         /// Whether to remove the 'Deferred tax (liability) / asset' DISBSItem of group DISBS_D
         /// and return the DDT_B and DDT_C items instead.
         /// </param>
-        public static async Task<Tuple<List<DISBSItem>, List<DDTItem>>> SelectDISBSGLRItemsToMap(IRenveFenDbContext db, int calcHeaderID, bool splitDeferredTaxMappings)
+        public static async Task<Tuple<List<DISBSItem>, List<DDTItem>>> SelectDISBSGLRItemsToMap(this IRenveFenDbContext db, int calcHeaderID, bool splitDeferredTaxMappings)
         {
             const string methodSignature = "SelectDISBSGLRItemsToMap(IRenveFenDbContext, Int32, Boolean)";
             var startTimestamp = Stopwatch.GetTimestamp();
@@ -146,7 +145,6 @@ namespace RenveFen.Framework.Model
                 new string[] { null }, new object[] { result });
             return result;
         }
-#endif
 
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.
@@ -165,7 +163,7 @@ namespace RenveFen.Framework.Model
                 // The login filter runs inside the database query, and a group counts only when
                 // both the group and at least one of that user's logins are active; a null
                 // IsActive counts as inactive.
-                result = await db.Groups
+                result = await db.Group
                     .Where(x => x.IsActive == true &&
                         x.CompanyLogins.Where(y => y.UserID == userID && y.IsActive == true).Count() > 0).ToListAsync();
             }

@@ -6,10 +6,7 @@ using System.Data.Entity;
 using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Framework.Model.Abstract;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
-using RenveFen.Model.Concrete;
 using RenveFen.Tracer.Serilog.Adapters;
 using LogManager = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 
@@ -23,14 +20,16 @@ namespace RenveFen.Framework.Model
     {
         private static readonly LoggerAdapter TraceLogger = LogManager.GetLogger(typeof(FetchHelper));
 
+#if OTHER_VERSION // other version of TraceConfiguration; the copy built is the one in FetchHelper.37.cs
         private static Tuple<string, string>[] TraceConfiguration()
         {
             // A new array is built on each call, so a caller cannot change the shared trace
             // settings.
             return new[] {Tuple.Create("traceLevel", "1")};
         }
+#endif
 
-        public static async Task<List<Group>> SelectGroupsByCompany(IRenveFenDbContext db, int companyId)
+        public static async Task<List<Group>> SelectGroupsByCompany(this IRenveFenDbContext db, int companyId)
         {
             const string methodInfo = "SelectGroupsByCompany(IRenveFenDbContext, Int32)";
             TraceLogger.TraceEnter(methodInfo, TraceConfiguration(), new[] {"db", "companyId"}, new object[] {db, companyId});
@@ -72,7 +71,7 @@ namespace RenveFen.Framework.Model
             return groups;
         }
 
-        public static async Task<List<string>> SelectGroupsByUserInUserGroup(IRenveFenDbContext db, int userID)
+        public static async Task<List<string>> SelectGroupsByUserInUserGroup(this IRenveFenDbContext db, int userID)
         {
             const string methodInfo = "SelectGroupsByUserInUserGroup(IRenveFenDbContext, Int32)";
             TraceLogger.TraceEnter(methodInfo, TraceConfiguration(), new[] {"db", "userID"}, new object[] {db, userID});

@@ -2,18 +2,15 @@ using MoreLinq;
 using System.Data.Entity;
 using System.Linq;
 using System;
-using RenveFen.Data.Model;
-using RenveFen.Data.Model.Entities;
 using System.Collections.Generic;
 using RenveFen.Framework.Model.Entities;
 using System.Threading.Tasks;
-using RenveFen.Data.Workspaces;
 
 namespace RenveFen.Framework.Model
 {
     public static partial class FetchHelper
     {
-        public static async Task<List<Group>> SelectGroupsWhichAreTaxPayersByCompany(IRenveFenDbContext db,
+        public static async Task<List<Group>> SelectGroupsWhichAreTaxPayersByCompany(this IRenveFenDbContext db,
             int companyID)
         {
             var groups = await SelectGroupsByCompany(db, companyID);
@@ -23,7 +20,7 @@ namespace RenveFen.Framework.Model
             return groups.Where(g => g.IsTaxPayer).OrderBy(g => g.GroupName).ToList();
         }
 
-        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(IRenveFenDbContext db,
+        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, DateTime dateTime)
         {
             // Both bounds compare whole dates, so a division that starts or closes on the given
@@ -31,7 +28,7 @@ namespace RenveFen.Framework.Model
             return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= dateTime.Date&& dateTime.Date <= c.BusinessIsClosedOn);
         }
 
-        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(IRenveFenDbContext db,
+        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TaxPeriod taxPeriod)
         {
             // The division must be open on the period's first day; divisions starting later in the
@@ -41,19 +38,19 @@ namespace RenveFen.Framework.Model
                 taxPeriod.StartDate <= c.BusinessIsClosedOn);
         }
 
-        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(IRenveFenDbContext db,
+        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TRYear trYear)
         {
             return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= trYear.YearStartDate && trYear.YearStartDate <= c.BusinessIsClosedOn);
         }
 
-        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(IRenveFenDbContext db,
+        public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, ProvTaxYear provTaxYear)
         {
             return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= provTaxYear.YearFirstDate.Date && provTaxYear.YearFirstDate.Date <= c.BusinessIsClosedOn);
         }
 
-        public static async Task<decimal> SelectRTLClosingBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodID)
+        public static async Task<decimal> SelectRTLClosingBalanceByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
             var rtlHeader = DatabaseSelector.SelectRTLHeaderByTaxPeriod(db, taxPeriodID);
             decimal rtlBalance;
@@ -63,7 +60,7 @@ namespace RenveFen.Framework.Model
             if (rtlHeader.CreatedByUserID != 0)
             {
                 rtlBalance = db.RTLItem.Where(ri => ri.RTLHeader.TaxPeriodID == taxPeriodID)
-                    .Select(ri => ri.Value).Sum() ?? default;
+                    .Select(ri => (decimal?)ri.Value).Sum() ?? default;
             } else
             {
                 var calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);

@@ -45,12 +45,11 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectRTLOpeningBalanceByTaxPeriod; the copy built is the extension method in FetchHelper.23.cs
         /// <summary>
         /// Select the 'closing balance' or 'opening balance' of the provided TaxPeriod
         /// </summary>
         [Trace]
-        public static async Task<decimal> SelectRTLOpeningBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodID)
+        public static async Task<decimal> SelectRTLOpeningBalanceByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
             // Looks up the ledger header for the period, then takes the same path as a direct
             // header lookup.
@@ -58,11 +57,9 @@ namespace RenveFen.Framework.Model
 
             return await SelectRTLOpeningBalance(db, rtlHeader.RTLHeaderID);
         }
-#endif
 
-#if OTHER_VERSION // other version of SelectReferenceCodeByTypeAndCode; the copy built is the extension method in FetchHelper.22.cs
         [Trace]
-        public static async Task<ReferenceCode> SelectReferenceCodeByTypeAndCode(IRenveFenDbContext db, string referenceType,
+        public static async Task<ReferenceCode> SelectReferenceCodeByTypeAndCode(this IRenveFenDbContext db, string referenceType,
                                                                                                        string referenceCode)
         {
             // SingleOrDefaultAsync gives null when no code matches and throws when the type and
@@ -73,14 +70,12 @@ namespace RenveFen.Framework.Model
                            .Select(rc_rt => rc_rt.rc)
                            .SingleOrDefaultAsync();
         }
-#endif
 
-#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompany; the copy built is the extension method in FetchHelper.30.cs
         /// <summary>
         /// Select all years in the Group of the Provided Company, excluding year where Company was not in the Group
         /// </summary>
         [Trace]
-        public static async Task<List<TRYear>> SelectTRYearsForGroupByCompany(IRenveFenDbContext db, int companyID)
+        public static async Task<List<TRYear>> SelectTRYearsForGroupByCompany(this IRenveFenDbContext db, int companyID)
         {
             // retrieve all years for the group
             List<TRYear> taxReturnYears = DatabaseSelector.SelectTRYearsByCompany(db, companyID);
@@ -108,14 +103,12 @@ namespace RenveFen.Framework.Model
             return taxReturnYears.OrderBy(txry => txry.EndDate)
                                  .ToList();
         }
-#endif
 
-#if OTHER_VERSION // other version of SelectTRYearsForGroupByCompanyAndDateRange; the copy built is the extension method in FetchHelper.30.cs
         /// <summary>
         /// Select all years in the Group of the Provided Company and within a date range, excluding year where Company was not in the Group
         /// </summary>
         [Trace]
-        public static async Task<List<TRYear>> SelectTRYearsForGroupByCompanyAndDateRange(IRenveFenDbContext db, int companyID, DateTime startDate,
+        public static async Task<List<TRYear>> SelectTRYearsForGroupByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate,
                                                                                                                                 DateTime endDate)
         {
             // select all years in the Group of the Provided Company, excluding year where Company was not in the Group
@@ -130,7 +123,6 @@ namespace RenveFen.Framework.Model
                                                .OrderBy(txry => txry.StartDate)
                                                .ToList();
         }
-#endif
 
         /// <summary>
         /// Select the TaxPeriods of the provided journal.

@@ -7,11 +7,8 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Framework.Exceptions;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Typescript.ModelExtensions;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Framework.Model.ModelInterfaces;
 
 #endregion Imports
 
@@ -26,7 +23,7 @@ namespace RenveFen.Framework.Model
         /// groups. Unknown company IDs and companies with no assigned groups yield an empty list,
         /// not null.
         /// </summary>
-        public static async Task<List<User>> SelectUsersWithAccessToCompany(IRenveFenDbContext db, int companyId)
+        public static async Task<List<User>> SelectUsersWithAccessToCompany(this IRenveFenDbContext db, int companyId)
         {
             // The joined query runs as a single database call. Distinct is needed because a user
             // holding several groups assigned to the same company would otherwise appear once per

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Data.Entity;
 using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Framework.Model

@@ -14,7 +14,7 @@ namespace RenveFen.Framework.Model
         private static readonly LoggerAdapter Log = LogManagerAdapter.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         // Clean up for all possible records for a workbook from all possible tables
-        public static async Task CleanUpFullWorkbook(IRenveFenDbContext db, int workbookId)
+        public static async Task CleanUpFullWorkbook(this IRenveFenDbContext db, int workbookId)
         {
             Log.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
             // The calculation id is read before any deletion, so the lookup runs while the
@@ -30,18 +30,19 @@ namespace RenveFen.Framework.Model
             Log.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
         }
         
-        private static async Task CleanupUnusedWorkbookAttachmentsNew(IRenveFenDbContext db)
+        private static async Task CleanupUnusedWorkbookAttachmentsNew(this IRenveFenDbContext db)
         {
             Log.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
             // Selects only attachments that no workbook links to through
             // WorkbookAttachmentToWorkbook.
-            await RemoveRangeAsync(db.WorkbookAttachments_New.Where(x => x.WorkbookAttachmentToWorkbook.Count == 0), db.WorkbookAttachments_New);
+            await RemoveRangeAsync(db, db.WorkbookAttachments_New.Where(x => x.WorkbookAttachmentToWorkbook.Count == 0), db.WorkbookAttachments_New);
             Log.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
         }
         
         // Deletes the DataSheetData that are in the Integration Definitions
         // That are associated with a Particular Workbook. Also removes references to any Import Mappings and
         // Import Mapped Columns
+#if OTHER_VERSION // other version of DeleteDataSheetDataByWorkbook; the copy built is the extension method in ModifyHelper.8.cs
         private static async Task DeleteDataSheetDataByWorkbook(IRenveFenDbContext db, int workbookId)
         {
             Log.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
@@ -76,8 +77,9 @@ namespace RenveFen.Framework.Model
             await db.SaveChangesAsync();
             Log.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
         }
+#endif
         
-        private static async Task DeleteWorkbookByCalculationId(IRenveFenDbContext db, int calculationId, string calculationType, int userId)
+        private static async Task DeleteWorkbookByCalculationId(this IRenveFenDbContext db, int calculationId, string calculationType, int userId)
         {
             Log.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
             // The rendered workbook is looked up by calculation type, id and user, and only its

@@ -7,18 +7,19 @@ namespace RenveFen.Framework.Model
 {
     public static partial class ModifyHelper
     {
-        public static async Task DeleteWorksheetAttachmentsByWorkbook(IRenveFenDbContext db, int calculationId)
+        public static async Task DeleteWorksheetAttachmentsByWorkbook(this IRenveFenDbContext db, int calculationId)
         {
             await RemoveRangeAsync(db,
                 db.WorksheetAttachment.Where(x => x.CalculationID == calculationId)
                 , db.WorksheetAttachment);
         }
-        public static async Task DeleteWorksheetMappingsByWorkbook(IRenveFenDbContext db, int calculationId)
+        public static async Task DeleteWorksheetMappingsByWorkbook(this IRenveFenDbContext db, int calculationId)
         {
             await RemoveRangeAsync(db,
                 db.WorksheetMapping.Where(x => x.CalculationID == calculationId)
                 , db.WorksheetMapping);
         }
+#if OTHER_VERSION // other version of DeleteWorksheetAttachmentNewByWorkbook; the copy built is the extension method in ModifyHelper.8.cs
         public static async Task DeleteWorksheetAttachmentNewByWorkbook(IRenveFenDbContext db, int workbookId)
         {
             // The links are staged for removal before the unused-attachment cleanup runs.
@@ -28,7 +29,9 @@ namespace RenveFen.Framework.Model
             // Now clean up WorkbookAttachments which have no pointers
             await CleanupUnusedWorkbookAttachmentsNew(db);
         }
+#endif
 
+#if OTHER_VERSION // other version of RemoveRangeAsync; the copy built is the extension method in ModifyHelper.cs
         /// <summary>
         /// Stages deletion of every row the query matches without saving, so the caller must call
         /// SaveChanges. An empty match stages nothing.
@@ -42,5 +45,6 @@ namespace RenveFen.Framework.Model
             var list = await query.ToListAsync();
             set.RemoveRange(list);
         }
+#endif
     }
 }

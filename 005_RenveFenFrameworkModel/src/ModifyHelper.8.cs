@@ -99,6 +99,7 @@ namespace RenveFen.Framework.Model
             db.SaveChanges();
         }
 
+#if OTHER_VERSION // other version of DeleteWorksheetMappingsByWorkbook (its body is written for the other entity set); the copy built is the one in ModifyHelper.15.cs
         public static async Task DeleteWorksheetMappingsByWorkbook(this IRenveFenDbContext db, int calculationId)
         {
             // Only documents whose Type is exactly this string are selected.
@@ -111,7 +112,9 @@ namespace RenveFen.Framework.Model
             var removed = await db.SaveChangesAsync();
             edh.ActionableException("Removed Mapping object", $"Workbook ID = {calculationId}, Count = {removed}");
         }
+#endif
 
+#if OTHER_VERSION // other version of DeleteWorksheetAttachmentsByWorkbook (its body is written for the other entity set); the copy built is the one in ModifyHelper.15.cs
         public static async Task DeleteWorksheetAttachmentsByWorkbook(this IRenveFenDbContext db, int calculationId)
         {
             var docs = db.XmlDocument.Where(xd => xd.ReportCalculationID == calculationId && xd.Type == "WORKSHEET.ATTACHMENTS");
@@ -121,6 +124,7 @@ namespace RenveFen.Framework.Model
             var removed = await db.SaveChangesAsync();
             edh.ActionableException("Removed Attachment object", $"Workbook ID = {calculationId}, Count = {removed}");
         }
+#endif
 
         public static async Task DeleteWorksheetAttachmentNewByWorkbook(this IRenveFenDbContext db, int workbookId)
         {

@@ -16,6 +16,7 @@ namespace RenveFen.Framework.Model;
 /// </summary>
 public static partial class ModifyHelper
 {
+#if OTHER_VERSION // other version of DeleteWorkbookByCalculationId (its body is written for the other entity set); the copy built is the one in ModifyHelper.14.cs
     /// <summary>
     /// Deletes the workbook(s) identified by the given arguments.
     /// </summary>
@@ -301,7 +302,9 @@ public static partial class ModifyHelper
         // procedures above have already run on their own.
         db.SaveChanges();
     }
+#endif
 
+#if OTHER_VERSION // other version of CleanUpFullWorkbook (its body is written for the other entity set); the copy built is the one in ModifyHelper.14.cs
     /// <summary>
     /// Deletes a workbook with its tables, answers not tied to a page, attachments, file transfers,
     /// interview comments and pages. The workbook row itself is only marked for removal and goes
@@ -348,7 +351,9 @@ public static partial class ModifyHelper
         await db.WorkbookPage.Where(wp => wp.WorkbookID == workbookId).DeleteAsync();
         db.Workbook.Remove(db.Workbook.Find(workbookId));
     }
+#endif
 
+#if OTHER_VERSION // other version of CleanupUnusedWorkbookAttachmentsNew (its body is written for the other entity set); the copy built is the one in ModifyHelper.14.cs
     /// <summary>
     /// Works on all attachments in the database, not one workbook: any attachment no questionnaire
     /// answer refers to is deleted.
@@ -414,6 +419,7 @@ public static partial class ModifyHelper
         // the code.
         await _discovery.ExecuteSqlAsync(deletedAttachmentsSql, new { rowStatus });
     }
+#endif
 
     #region ProvisionCalculation generation & WP related
 

@@ -4,6 +4,8 @@ using System.Data.Entity.Validation;
 using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Framework.Model
 {

@@ -16,5 +16,21 @@ namespace RenveFen.Utilities
                 builder = append(builder, item);
             return builder;
         }
+
+        /// <summary>
+        /// Runs the append function only when the condition holds; returns the builder either way.
+        /// </summary>
+        public static StringBuilder AppendWhen(this StringBuilder builder, Func<bool> condition, Func<StringBuilder, StringBuilder> append)
+        {
+            return condition() ? append(builder) : builder;
+        }
+
+        /// <summary>
+        /// Appends the formatted text followed by a line terminator.
+        /// </summary>
+        public static StringBuilder AppendFormattedLine(this StringBuilder builder, string format, params object[] args)
+        {
+            return builder.AppendFormat(format, args).AppendLine();
+        }
     }
 }

@@ -153,6 +153,76 @@ namespace RenveFen.Utilities
             return string.Empty;
         }
 
+        public static Worksheet GetHiddenReportWorksheet(this IWorkbook workbook)
+        {
+            return FindOrAddHiddenSheet(workbook, REPORT_SHEET_NAME);
+        }
+
+        /// <summary>
+        /// One range per row of the sheet's used range, each from column A to the last used column.
+        /// </summary>
+        public static List<CellRange> GetUsedRows(this Worksheet worksheet)
+        {
+            var rows = new List<CellRange>();
+            if (worksheet == null)
+                return rows;
+            var usedRange = worksheet.GetUsedRange();
+            for (var row = usedRange.TopRowIndex; row <= usedRange.BottomRowIndex; row++)
+                rows.Add(worksheet.Range.FromLTRB(0, row, usedRange.RightColumnIndex, row));
+            return rows;
+        }
+
+        /// <summary>
+        /// True for a hidden-sheet row that holds nothing: its first cell is blank or was
+        /// disabled by writing "EMPTY" into it.
+        /// </summary>
+        public static bool IsSpecialRowEmpty(this CellRange row)
+        {
+            var first = row[0, 0];
+            var formula = first.Formula;
+            return string.IsNullOrEmpty(formula) || formula == "EMPTY" || first.DisplayText == "EMPTY";
+        }
+
+        public static string SheetName(CellRange range)
+        {
+            return range.Worksheet.Name;
+        }
+
+        /// <summary>
+        /// The absolute address with its sheet, e.g. 'Sheet 1'!$B$5.
+        /// </summary>
+        public static string AbsoluteAddressWithSheetDevX(this CellRange cellRange)
+        {
+            return cellRange.AbsoluteAddressWithSheet();
+        }
+
+        /// <summary>
+        /// The relative address with its quoted sheet name, e.g. 'Sheet 1'!B5.
+        /// </summary>
+        public static string RelativeAddressWithSheetDevX(this CellRange cellRange)
+        {
+            return cellRange.Worksheet.Name.AddQuotes() + "!" + RelativeAddressDevX(cellRange);
+        }
+
+        /// <summary>
+        /// Protects the sheet with the password chosen for its name or kind (no password for
+        /// sheets that have none) and, unless given, the permissions for its kind.
+        /// </summary>
+        public static void ProtectSheet(Worksheet worksheet, WorksheetProtectionPermissions? permissions = null)
+        {
+            if (worksheet == null || worksheet.IsProtected)
+                return;
+            worksheet.Protect(GetPasswordForSheet(worksheet) ?? string.Empty, permissions ?? worksheet.GetRenveFenSheetPermissions());
+        }
+
+        /// <summary>
+        /// Removes protection with the sheet's own password or the shared one.
+        /// </summary>
+        public static UnprotectSheetResult UnprotectSheet(Worksheet worksheet)
+        {
+            return worksheet.TryUnprotectSheet();
+        }
+
         /// <summary>
         /// Takes the Excel quoting off a sheet name: surrounding single quotes are removed and
         /// doubled quotes become one.

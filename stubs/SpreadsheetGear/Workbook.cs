@@ -52,15 +52,43 @@ namespace SpreadsheetGear
     public static class Factory
     {
         public static IWorkbook GetWorkbook() => new Workbook("Book1");
+
+        /// <summary>
+        /// Reads an .xlsx workbook held in memory: every sheet with each non-empty cell's value
+        /// (the value last calculated and stored in the file) and formula.
+        /// </summary>
+        public static IWorkbook OpenFromMemory(byte[] data)
+        {
+            if (data == null) throw new ArgumentNullException(nameof(data));
+            var workbook = new Workbook("Book1", addDefaultSheet: false);
+            using (var stream = new System.IO.MemoryStream(data, writable: false))
+            using (var source = new ClosedXML.Excel.XLWorkbook(stream))
+            {
+                foreach (var sourceSheet in source.Worksheets)
+                {
+                    var sheet = (Worksheet)workbook.Worksheets.Add(sourceSheet.Name);
+                    foreach (var cell in sourceSheet.CellsUsed(ClosedXML.Excel.XLCellsUsedOptions.Contents))
+                    {
+                        var data1 = new CellData();
+                        if (cell.HasFormula) data1.Formula = "=" + cell.FormulaA1;
+                        data1.Value = cell.HasFormula ? cell.CachedValue : cell.Value;
+                        if (data1.Value is string text && text.Length == 0) data1.Value = null;
+                        sheet.CellStore[(cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1)] = data1;
+                    }
+                }
+            }
+
+            return workbook;
+        }
     }
 
     internal sealed class Workbook : IWorkbook
     {
-        public Workbook(string name)
+        public Workbook(string name, bool addDefaultSheet = true)
         {
             Name = name;
             Worksheets = new Worksheets(this);
-            Worksheets.Add("Sheet1");
+            if (addDefaultSheet) Worksheets.Add("Sheet1");
         }
 
         public string Name { get; }

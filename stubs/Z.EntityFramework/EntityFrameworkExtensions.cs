@@ -1,7 +1,7 @@
 // Stand-in for Z.EntityFramework.Extensions (EF6) and Z.BulkOperations: query and bulk operations done through EF6 itself.
+// The callers reach these extension methods with only System.Data.Entity imported, so they are declared there.
 using System;
 using System.Collections.Generic;
-using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
@@ -19,7 +19,7 @@ namespace Z.BulkOperations
     }
 }
 
-namespace Z.EntityFramework.Extensions
+namespace System.Data.Entity
 {
     public static class DeleteFromQueryExtensions
     {

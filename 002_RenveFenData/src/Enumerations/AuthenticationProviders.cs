@@ -8,5 +8,6 @@ namespace RenveFen.Data.Enumerations
         RenveFen,
         EntraID,
         ActiveDirectory,
+        OfflineMode,
     }
 }

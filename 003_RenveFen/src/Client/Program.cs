@@ -399,14 +399,16 @@ internal static class Program
     {
         get
         {
-            return _credentialService;
+            // Loaded on first use, after Main has loaded the settings (a field initialiser would run in the type
+            // initialiser, before LoadSettings, and the saved cache would be lost at exit).
+            return _credentialService ??= CredentialService.LoadCredentialCacheFromSettings();
         }
     }
 
     /// <summary>
     /// Credential service used to store user credentials entered on the login form
     /// </summary>
-    private static readonly CredentialService _credentialService = CredentialService.LoadCredentialCacheFromSettings();
+    private static CredentialService _credentialService;
 
     private static LoggerAdapter _traceLogger;
 

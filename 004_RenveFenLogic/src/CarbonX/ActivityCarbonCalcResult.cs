@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Framework.Model.Entities.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic.CarbonX

@@ -4,7 +4,6 @@ using AutoMapper;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 using data = RenveFen.Data.DTO.CarbonX.ActivityDto;
 using entity = RenveFen.Framework.Model.Entities.carbonx_Activity;

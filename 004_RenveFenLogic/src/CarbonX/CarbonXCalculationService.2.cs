@@ -16,21 +16,11 @@ using RenveFen.Data;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.DtoServices.V2;
-using RenveFen.Logic.DtoServices.V2.CarbonX;
-using RenveFen.Utilities.DataAccess;
-using RenveFen.Utilities.CarbonXOutput;
-using RenveFen.Utilities.ExtensionMethods;
-using RenveFen.Utilities.Security;
 using RenveFen.Tracer;
-using RenveFen.Tracer.Log;
 using Z.EntityFramework.Extensions;
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Entities.ACTCodes;
-using RenveFen.Utilities.ExecutionContext;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
-using static RenveFen.Logic.DtoServices.V2.CarbonX.CarbonXDataCompleteDtoService;
 
 namespace RenveFen.Logic.CarbonX
 {

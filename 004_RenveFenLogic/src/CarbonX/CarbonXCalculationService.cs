@@ -11,8 +11,6 @@ using RenveFen.Data.DTO;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.GenericRepos;
-using RenveFen.Logic.CarbonX.CalculationModels;
 using RenveFen.Logic.CarbonX.Units;
 using RenveFen.Tracer.Serilog.Adapters;
 using UnitsNet;

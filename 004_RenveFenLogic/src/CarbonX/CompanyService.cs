@@ -5,7 +5,6 @@ using AutoMapper;
 using RenveFen.Data.DTO.CarbonX;
 using System.Data.Entity;
 using System.Threading.Tasks;
-using RenveFen.Data.Query;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Licencing;
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Framework.Attributes;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;

@@ -1,7 +1,6 @@
 namespace RenveFen.Logic.CarbonX;
 using System.Collections.Generic;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Logic.Compiler.Attributes;
 using RenveFen.Tracer.Serilog.Adapters;
 using UnitsNet;
 using UnitsNet.Units;

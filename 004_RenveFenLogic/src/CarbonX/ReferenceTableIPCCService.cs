@@ -1,11 +1,9 @@
 using AutoMapper;
 using System.Linq;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.Queryable;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Services;
 using RenveFen.Logic;
 using RenveFen.Tracer;
 using EntityType = RenveFen.Framework.Model.Entities.carbonx_ReferenceTableIPCCCodes;

@@ -5,19 +5,15 @@ using Serilog;
 using System;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.Excel;
 using RenveFen.Logic;
 using System.Web.Security;
 using System.Data.Entity;
 using RenveFen.Logic.CarbonX;
 using RenveFen.Framework.Model;
 
-using RenveFen.Data.DTO.GenericHelpers;
-using RenveFen.Logic.Generic;
 
 using RenveFen.Framework.Model.Entities;
 
-using RenveFen.Framework.Model.Enums.Area;
 
 using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog.Adapters;

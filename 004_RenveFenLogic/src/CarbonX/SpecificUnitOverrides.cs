@@ -2,7 +2,6 @@ using System;
 using Serilog;
 using RenveFen.Utilities;
 using UnitsNet;
-using UnitsNet.GenericPhysicalQuantityInterfaces;
 using UnitsNet.Units;
 
 using RenveFen.Tracer;

@@ -1,9 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
-using RenveFen.Data.CarbonX;
-using RenveFen.Framework.Services;
-using RenveFen.Tracer.Serilog.Audit;
 using RenveFen.Utilities.Extensions;
 using UnitsNet;
 

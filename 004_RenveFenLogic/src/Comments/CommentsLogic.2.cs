@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Comments;
-using RenveFen.Framework.Spreadsheet;
 using Z.EntityFramework.Plus;
 
 namespace RenveFen.Logic.Comments

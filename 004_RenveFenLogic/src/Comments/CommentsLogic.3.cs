@@ -1,8 +1,6 @@
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Calculations;
-using RenveFen.Utilities.Calculations.DTC;
 using RenveFen.Utilities.Comments;
 using System;
 using System.Data.SqlClient;
@@ -10,8 +8,6 @@ using System.Linq;
 using System.Data.Common;
 using System.Threading.Tasks;
 using static RenveFen.Utilities.Comments.CommentItemDto;
-using static RenveFenServer.Comments.CommentsCoreLogic;
-using static RenveFen.Utilities.Enums.CalculationEnum;
 
 namespace RenveFen.Logic.Comments
 {

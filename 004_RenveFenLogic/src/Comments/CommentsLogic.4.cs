@@ -5,15 +5,8 @@ using System.Data.Entity.SqlServer;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.Audit;
-using RenveFen.Framework.Common;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Audit;
-using RenveFen.Logic.DTC;
-using RenveFen.Logic.Excel;
-using RenveFen.Logic.GLR;
-using RenveFen.Logic.RTC;
 
 namespace RenveFen.Logic.Comments
 {

@@ -2,7 +2,6 @@ using System;
 using RenveFen.Framework.Model.Entities;
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Framework.Model.Context;
 using System.Threading.Tasks;
 
 namespace RenveFen.Logic.Comments

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.ViewModels;
-using RenveFen.Utilities.Types;
 
 namespace RenveFen.Logic.Comments
 {

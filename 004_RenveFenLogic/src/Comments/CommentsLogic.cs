@@ -7,10 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Frameworks;
-using RenveFen.Logic.Editor;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.Enums;
 using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Logic.Comments

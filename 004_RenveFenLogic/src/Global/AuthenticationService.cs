@@ -12,8 +12,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Exceptions;
-using RenveFen.Logic.Util;
 using RenveFen.Tracer.Serilog.Adapters;
+using SupportedAuthentication = RenveFen.Data.DTO.SupportedAuthentication;
 
 namespace RenveFen.Logic.Global
 {

@@ -9,6 +9,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Data;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
 
 namespace RenveFen.Logic.Global
 {

@@ -10,7 +10,6 @@ using RenveFen.Data;
 using RenveFen.Data.Enumerations;
 using RenveFen.Framework.Model;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracing.Attributes;
 
 namespace RenveFen.Logic.Global;
 

@@ -10,8 +10,11 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Logic.CalculationLogic;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Logic;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic.Helpers
 {

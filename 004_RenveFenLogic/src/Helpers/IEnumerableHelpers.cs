@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RenveFen.Framework.Extensions;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Extensions;

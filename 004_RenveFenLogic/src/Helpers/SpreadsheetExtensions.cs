@@ -1,6 +1,5 @@
 using DevExpress.Spreadsheet;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracing.Attributes;
 
 namespace RenveFen.Logic.Helpers;
 

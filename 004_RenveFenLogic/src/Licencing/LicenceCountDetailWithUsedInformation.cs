@@ -1,5 +1,4 @@
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Serilog.Logger;
 
 namespace RenveFen.Logic.Licencing;
 

@@ -5,7 +5,6 @@ using System.Data.Entity;
 using System.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Common.Interfaces;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using static RenveFen.Framework.Model.DatabaseSelector;

@@ -4,9 +4,8 @@ using System.Diagnostics.CodeAnalysis;
 using Newtonsoft.Json;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Serilog.Logger;
 using RenveFen.Utilities.PDFReports;
-using RenveFen.Utilities.PDFReports.PDFRenderer;
+using System.IO;
 
 namespace RenveFen.Logic.PDFReports;
 

@@ -2,6 +2,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Data;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Framework.Model.Configurations
 {

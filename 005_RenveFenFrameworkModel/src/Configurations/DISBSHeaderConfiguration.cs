@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity.ModelConfiguration;
 using RenveFen.Framework.Model.Entities;
-using Z.EntityFramework.Extensions;
 
 namespace RenveFen.Framework.Model.Configurations
 {

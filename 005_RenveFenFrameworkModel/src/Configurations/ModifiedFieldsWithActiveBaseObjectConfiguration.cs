@@ -16,5 +16,14 @@ namespace RenveFen.Framework.Model.Configurations
             // Property configurations
             Property(x => x.Active).HasColumnName("Active").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
         }
+
+        /// <summary>
+        /// Maps the core column that is not one of the modified fields, Active, once more after a
+        /// derived configuration has mapped its own columns, so the shared mapping is what stands.
+        /// </summary>
+        protected void InitializeRemainingCoreFields()
+        {
+            Property(x => x.Active).HasColumnName("Active").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
+        }
     }
 }

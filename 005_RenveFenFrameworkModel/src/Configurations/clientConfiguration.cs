@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.SharedEnum;
 
 namespace RenveFen.Framework.Model.Configurations
 {

@@ -3,7 +3,6 @@ namespace RenveFen.Framework.Model.Entities
     using System;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using RenveFen.Utilities.Model.Entities;
     using RenveFen.Utilities.Extensions;
 
     /// <summary>

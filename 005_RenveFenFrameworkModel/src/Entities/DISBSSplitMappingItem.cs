@@ -4,7 +4,6 @@ namespace RenveFen.Framework.Model.Entities
     using System.Collections.Generic;
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
-    using RenveFen.Utilities.Model.Entities;
     using RenveFen.Utilities.Extensions;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace RenveFen.Framework.Model.Entities
     using System.ComponentModel.DataAnnotations;
     using System.ComponentModel.DataAnnotations.Schema;
     using System.Diagnostics;
-    using RenveFen.Utilities.Model.Entities;
     using RenveFen.Utilities.Extensions;
     using RenveFen.Tracer.Serilog.Adapters;
 

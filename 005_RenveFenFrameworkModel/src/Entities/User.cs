@@ -20,7 +20,7 @@ namespace RenveFen.Framework.Model.Entities
         {
             DateCreated = System.DateTime.Now;
             DateModified = System.DateTime.Now;
-            AllowedAuthentication = AuthenticationProviderFlags.Undefined;
+            AllowedAuthentication = AuthenticationProviderFlags.None;
             CalculationStateHistory = new List<CalculationStateHistory>();
             LoginRef_UserID = new List<LoginRef>();
             TaskArchive_UserID = new List<TaskArchive>();

@@ -32,6 +32,15 @@ namespace RenveFen.Framework.Model.Infrastructure
             return primitivePropertyConfiguration.HasDefaultSqlValue($"''");
         }
 
+        /// <summary>
+        /// The string-property form, so a length can still be set after it, as in
+        /// .HasEmptyStringDefaultSqlValue().HasMaxLength(100).
+        /// </summary>
+        public static StringPropertyConfiguration HasEmptyStringDefaultSqlValue(this StringPropertyConfiguration stringPropertyConfiguration)
+        {
+            return HasDefaultSqlValue(stringPropertyConfiguration, $"''") as StringPropertyConfiguration;
+        }
+
         public static DecimalPropertyConfiguration HasDefaultSqlValue(this DecimalPropertyConfiguration decimalPropertyConfiguration, decimal sqlDefaultValue)
         {
             // Invariant culture keeps the decimal point a dot, e.g. 1.5m becomes "1.5" whatever

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Pdf;
+using PDFPopulator;
 namespace RenveFen.Utilities.PDFReports;
 
 // Helper methods for working with PDF Report Definitions and related objects.

@@ -13,7 +13,7 @@ namespace RenveFen.Utilities.WorkbookAttachments
     /// One logger shared by every instance; each property access and constructor opens a trace
     /// scope through it.
     /// </summary>
-    private static readonly Tracer.Serilog.Adapters.LoggerAdapter _logger = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WBAttachmentTransport));
+    private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter _logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WBAttachmentTransport));
 
     /// <summary>
     /// Gets or sets the identifier.

@@ -75,6 +75,25 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public void LogInformation(string memberName, string message) => Logger.Write(LogEventLevel.Information, "{Method}: {Message}", memberName, message);
         public void LogDebug(string memberName, string message) => Logger.Write(LogEventLevel.Debug, "{Method}: {Message}", memberName, message);
 
+        /// <summary>Write a message at their level when that level is enabled.</summary>
+        public void InfoIf(string message) => WriteMessage(LogEventLevel.Information, "{Message}", new object[] { message });
+        public void DebugIf(string message) => WriteMessage(LogEventLevel.Debug, "{Message}", new object[] { message });
+        public void ErrorIf(string message) => WriteMessage(LogEventLevel.Error, "{Message}", new object[] { message });
+
+        /// <summary>Records the value (or "name", value) returned by the innermost open scope of this logger.</summary>
+        public void TraceReturnValue(object value)
+        {
+            var scope = CurrentScope;
+            if (scope != null) scope.ReturnValue = TraceFormat.IsAnonymous(value?.GetType() ?? typeof(object)) ? TraceFormat.Describe(TraceFormat.Expand(new[] { value }, out _)) : value;
+        }
+
+        /// <summary>Records the value returned by the method <paramref name="memberName"/> (the innermost open scope) and hands it back.</summary>
+        public T TraceMethodReturn<T>(string memberName, T value)
+        {
+            TraceReturnValue(value);
+            return value;
+        }
+
         // ----- exceptions inside traced methods -----
 
         /// <summary>Writes an exception at Error, with the method it was caught in.</summary>
@@ -119,8 +138,36 @@ namespace RenveFen.Tracer.Serilog.Adapters
         }
 
         /// <summary>Leaves the innermost open scope of this logger (of <paramref name="memberName"/>) with a result or an exception.</summary>
-        public void TraceLeave(string memberName = null, Exception exception = null, object traceLevel = null, object result = null, string name = null, object value = null, object parameters = null)
-            => LeaveCurrent(result, exception, name, value);
+        /// <remarks><paramref name="target"/> may be the method name, a trace option, the exception or the result.</remarks>
+        public void TraceLeave(object target = null, object exception = null, object traceLevel = null, object result = null, string name = null, object value = null, object parameters = null)
+        {
+            // The second argument is the exception the method leaves with, or else its result.
+            var thrown = exception as Exception ?? target as Exception;
+            if (exception != null && !(exception is Exception) && result == null) result = exception;
+            if (target is ScopedLogger scope)
+            {
+                if (thrown != null) scope.Exception = thrown;
+                else if (result != null) scope.ReturnValue = result;
+                scope.Dispose();
+                return;
+            }
+            if (!(target is Exception) && !(target is string) && !(target is Tuple<string, string>) && !TraceFormat.IsAnonymous(target?.GetType() ?? typeof(object)) && result == null)
+                result = target;
+            LeaveCurrent(result, thrown, name, value);
+        }
+
+        /// <summary>Leaves the innermost open scope (timed from <paramref name="startTimestamp"/> by the caller).</summary>
+        public void TraceLeave(long startTimestamp) => LeaveCurrent(null, null, null, null);
+
+        /// <summary>Leaves the innermost open scope with named results (a "$exception" entry is the exception).</summary>
+        public void TraceLeave(string[] parmNames, object[] parmValues, long startTimestamp = 0)
+        {
+            var results = TraceFormat.Zip(parmNames, parmValues);
+            var exception = results.Where(r => r.Key == "$exception").Select(r => r.Value).OfType<Exception>().FirstOrDefault();
+            results.RemoveAll(r => r.Key == "$exception");
+            object result = results.Count == 0 ? null : results.Count == 1 ? results[0].Value : TraceFormat.Describe(results);
+            LeaveCurrent(result, exception, null, null);
+        }
 
         /// <summary>Leaves the innermost open scope; the first two arguments are a trace option (e.g. "traceLevel", "1").</summary>
         public void TraceLeave(string optionName, string optionValue, Exception exception = null, object result = null)

@@ -37,7 +37,11 @@ namespace RenveFen.Tracer.Serilog.Adapters
 
         /// <summary>Opens a scope for the calling method (or <paramref name="memberName"/>) at a trace level.</summary>
         internal ScopedLogger OpenScope(string memberName, int? traceLevel, IEnumerable<KeyValuePair<string, object>> arguments)
-            => new ScopedLogger(this, memberName, traceLevel, arguments);
+        {
+            var list = arguments?.ToList();
+            if ((list == null || list.Count == 0) && PresetArguments != null) list = PresetArguments;
+            return new ScopedLogger(this, memberName, traceLevel ?? PresetLevel, list);
+        }
 
         internal Span OpenSpan(string memberName, int? traceLevel, object[] args)
         {
@@ -57,8 +61,10 @@ namespace RenveFen.Tracer.Serilog.Adapters
         /// <summary>Opens a scope from loosely typed arguments (pairs, anonymous objects, values, a traceLevel entry).</summary>
         internal ScopedLogger OpenScope(string memberName, int? traceLevel, object[] args)
         {
+            // With tracing off nothing is written, so the arguments are not examined at all.
+            if (!(ConfiguredTracingLevel > 0)) return OpenScope(memberName, traceLevel, (IEnumerable<KeyValuePair<string, object>>)null);
             var arguments = TraceFormat.Expand(args, out var level);
-            return new ScopedLogger(this, memberName, traceLevel ?? level, arguments);
+            return OpenScope(memberName, traceLevel ?? level, arguments);
         }
 
         /// <summary>

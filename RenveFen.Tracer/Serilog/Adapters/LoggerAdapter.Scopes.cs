@@ -1,6 +1,7 @@
 // Part of the RenveFen tracer library: the scope-opening members of LoggerAdapter (enter now, leave on Dispose).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using RenveFen.Tracer.Serilog;
 using System.Runtime.CompilerServices;
@@ -22,7 +23,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
             => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel) ?? TraceFormat.ToLevel(tracingLevel) ?? TraceFormat.ToLevel(level), parameters, args, values);
 
         public ScopedLogger Trace(params object[] args) => OpenScope(null, null, Pairs(args));
-        public ScopedLogger Trace(int levelModifier = 0, object args = null) => OpenScope(null, levelModifier > 0 ? levelModifier : (int?)null, new[] { args });
+        public ScopedLogger Trace(int levelModifier = 0, object args = null) => OpenScope(null, levelModifier > 0 ? levelModifier : (int?)null, TraceFormat.One(args));
         /// <summary>Runs <paramref name="body"/> as a traced call and returns (and traces) its result.</summary>
         public T Trace<T>(Func<T> body)
         {
@@ -52,10 +53,13 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger TraceScope(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceScope(string memberName, Tuple<string, string> traceParm, string[] parmNames = null, object[] parmValues = null)
             => OpenScope(memberName, TraceFormat.LevelOf(new[] { traceParm }), TraceFormat.Zip(parmNames, parmValues));
+        public ScopedLogger TraceScope(string memberName, VerbosityState verbosity, object options, params (string, object)[] arguments)
+            => OpenScope(string.IsNullOrEmpty(memberName) ? null : memberName, (int)verbosity, Box(arguments));
         public ScopedLogger TraceScope(string memberName, Func<object> arguments) => OpenScope(memberName, null, new object[] { arguments });
         public ScopedLogger TraceScope(object target = null, object level = null) => OpenTargetScope(target, TraceFormat.ToLevel(level));
 
         public ScopedLogger TraceEnter(params object[] args) => OpenScope(null, null, args);
+        public ScopedLogger TraceEnter(string[] parmNames, object[] parmValues) => OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
         public ScopedLogger TraceEnter(object target = null, object traceLevel = null, object parameters = null) => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel), parameters);
         public ScopedLogger DebugCall(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger VerboseCall(params object[] args) => OpenScope(null, null, args);
@@ -64,7 +68,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger Enter(object target = null, object traceLevel = null) => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel));
         public ScopedLogger EnterMethod(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger EnterMethod(int traceLevel, string[] parmNames = null, object[] parmValues = null) => OpenScope(null, traceLevel, TraceFormat.Zip(parmNames, parmValues));
-        public ScopedLogger TraceMethodEntry(object args = null, int traceLevel = 1) => OpenScope(null, traceLevel, new[] { args });
+        public ScopedLogger EnterMethod(int traceLevel, object arg0, params object[] more) => OpenScope(null, traceLevel, new[] { arg0 }.Concat(more ?? new object[0]).ToArray());
+        public ScopedLogger TraceMethodEntry(object arg0 = null, object arg1 = null, object arg2 = null, object arg3 = null, object arg4 = null, object arg5 = null, object arg6 = null, object arg7 = null, int traceLevel = 1)
+            => OpenScope(null, traceLevel, TrimTrailingNulls(arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7));
         public ScopedLogger TraceMethodScope(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceMethodScope(string memberName, params (string, object)[] args) => OpenScope(memberName, null, Box(args));
         public ScopedLogger TraceIn(params object[] args) => OpenScope(null, null, args);
@@ -78,7 +84,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger TraceEnterExit(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceEnterExit(Tuple<string, string> traceParm, string[] parmNames = null, object[] parmValues = null)
             => OpenScope(null, TraceFormat.LevelOf(new[] { traceParm }), TraceFormat.Zip(parmNames, parmValues));
-        public ScopedLogger TraceLeaveScope(object args = null, string level = null) => OpenScope(null, TraceFormat.ToLevel(level), new[] { args });
+        public ScopedLogger TraceLeaveScope(object args = null, string level = null) => OpenScope(null, TraceFormat.ToLevel(level), TraceFormat.One(args));
         public Tracer StartTrace(int traceLevel = 1, params object[] args) => new Tracer(this, null, traceLevel, TraceFormat.Expand(args, out _));
         public Tracer StartTrace(string memberName, int traceLevel = 1, params object[] args) => new Tracer(this, memberName, traceLevel, TraceFormat.Expand(Pairs(args), out _));
 
@@ -97,19 +103,27 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger TraceMethodInformation(object arg0 = null, object arg1 = null, object arg2 = null, object arg3 = null, object arg4 = null, object arg5 = null,
             object arg6 = null, object arg7 = null, object arg8 = null, object arg9 = null, object arg10 = null, object arg11 = null, object traceLevel = null)
         {
-            var args = new List<object> { arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8, arg9, arg10, arg11 };
-            while (args.Count > 0 && args[args.Count - 1] == null) args.RemoveAt(args.Count - 1);
-            return OpenScope(null, TraceFormat.ToLevel(traceLevel), args.ToArray());
+            return OpenScope(null, TraceFormat.ToLevel(traceLevel), TrimTrailingNulls(arg0, arg1, arg2, arg3, arg4, arg5, arg6, arg7, arg8, arg9, arg10, arg11));
+        }
+
+        /// <summary>The given values without the unset (null) ones at the end.</summary>
+        private static object[] TrimTrailingNulls(params object[] args)
+        {
+            int count = args.Length;
+            while (count > 0 && args[count - 1] == null) count--;
+            var result = new object[count];
+            Array.Copy(args, result, count);
+            return result;
         }
         public ScopedLogger BeginMemberMethodScope(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger LogMethodScope(int level = 1, params object[] args) => OpenScope(null, level, args);
         public ScopedLogger VoidEnterExitContext(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger ReturnEnterExitContext(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger EnteringNewScope(object arguments = null, [CallerMemberName] string memberName = null) => OpenScope(memberName, null, new[] { arguments });
+        public ScopedLogger EnteringNewScope(object arguments = null, [CallerMemberName] string memberName = null) => OpenScope(memberName, null, TraceFormat.One(arguments));
         public ScopedLogger TraceExecuteMethod(int traceLevel = 1, params object[] args) => OpenScope(null, traceLevel, args);
-        public ScopedLogger TraceMemberScope(object args = null, int traceLevel = 1) => OpenScope(null, traceLevel, new[] { args });
+        public ScopedLogger TraceMemberScope(object args = null, int traceLevel = 1) => OpenScope(null, traceLevel, TraceFormat.One(args));
         public ScopedLogger RunTimer(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger RunTimer(object args = null, int traceLevel = 1, bool gettersOrSetters = false) => OpenScope(null, traceLevel, new[] { args });
+        public ScopedLogger RunTimer(object args = null, int traceLevel = 1, bool gettersOrSetters = false) => OpenScope(null, traceLevel, TraceFormat.One(args));
         public ScopedLogger BeginSemanticScope(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceTraceLevel2Method(params object[] args) => OpenScope(null, 2, Pairs(args));
         public ScopedLogger TraceTraceLevel3Method(params object[] args) => OpenScope(null, 3, Pairs(args));
@@ -118,7 +132,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger MethodTraceLevel5Entry(params object[] args) => OpenScope(null, 5, args);
         public ScopedLogger MethodTraceLevel3Entry(params object[] args) => OpenScope(null, 3, args);
         public ScopedLogger DebugTrace(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger TraceWithParams(params object[] args) => OpenScope(null, null, args);
+        public LogScope TraceWithParams(params object[] args) => new LogScope(this, null, null, TraceFormat.Expand(args, out _));
         public ScopedLogger EnterMember(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger EnterMember(int traceLevel, params object[] args) => OpenScope(null, traceLevel, args);
         public ScopedLogger TraceMethodL1(params object[] args) => OpenScope(null, 1, args);
@@ -136,17 +150,19 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger EnterGetter(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger Track(int level, params object[] args) => OpenScope(null, level, args);
         public ScopedLogger TraceTrack(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger TraceMethodWithLevel(object level, object parameters = null) => OpenScope(null, null, new[] { parameters });
+        public ScopedLogger TraceMethodWithLevel(object level, object parameters = null) => OpenScope(null, null, TraceFormat.One(parameters));
         public ScopedLogger LogEnterAndLeaveLevel1(params object[] args) => OpenScope(null, 1, Pairs(args));
         public ScopedLogger LogEnterAndLeaveLevel3(params object[] args) => OpenScope(null, 3, Pairs(args));
         public ScopedLogger VoidEntryExit(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger VoidEntryExitWithArguments(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger ValueEntryExit(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger ValueEntryExitWithArguments(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger TraceMethodLevel1(params object[] args) => OpenScope(null, 1, args);
-        public ScopedLogger TraceMethodLevel2(params object[] args) => OpenScope(null, 2, args);
-        public ScopedLogger TraceMethodLevel3(params object[] args) => OpenScope(null, 3, args);
-        public ScopedLogger TraceMethodLevel3(string memberName) => OpenScope(memberName, 3, (object[])null);
+        public IDisposable TraceMethodLevel1(params object[] args) => OpenScope(null, 1, args);
+        public IDisposable TraceMethodLevel2(params object[] args) => OpenScope(null, 2, args);
+        public IDisposable TraceMethodLevel3(params object[] args) => OpenScope(null, 3, args);
+        public IDisposable TraceMethodLevel1(object[] args = null, [CallerMemberName] string memberName = null) => OpenScope(memberName, 1, args);
+        public IDisposable TraceMethodLevel2(object[] args = null, [CallerMemberName] string memberName = null) => OpenScope(memberName, 2, args);
+        public IDisposable TraceMethodLevel3(object[] args = null, [CallerMemberName] string memberName = null) => OpenScope(memberName, 3, args);
         public ScopedLogger TraceIf(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger EnterExitLog(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceEnterLeave(params object[] args) => OpenScope(null, null, args);
@@ -162,9 +178,19 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger TraceTimedMethod(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger EnterClass(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger AutoTrace(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger TraceExecutionTime(params object[] args) => OpenScope(null, null, args);
+        public LogScope TraceExecutionTime(params object[] args) => new LogScope(this, null, null, TraceFormat.Expand(args, out _));
+        public ScopedLogger TraceWithObjectState(string memberName, object state) => OpenScope(memberName, null, TraceFormat.One(state));
+        public ScopedLogger traceEnter(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger Tracer(string memberName, params object[] args) => OpenScope(memberName, null, Pairs(args));
         public ScopedLogger TracerTrace(string memberName, params object[] args) => OpenScope(memberName, null, Pairs(args));
+        public ScopedLogger DebugWatch(string[] parmNames, object[] parmValues) => WithEventLevel(LogEventLevel.Debug).OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
+        public ScopedLogger RenveFenTrace(string[] parmNames = null, object[] parmValues = null) => OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
+        public ScopedLogger TracerLogger(string[] parmNames, object[] parmValues) => OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
+        public ScopedLogger TraceScope2(string memberName, string[] parmNames = null, params object[] parmValues) => OpenScope(memberName, null, TraceFormat.Zip(parmNames, parmValues));
+        public ScopedLogger TraceMethodTrace(params object[] args) => OpenScope(null, null, Pairs(args));
+        public ScopedLogger TraceWithLevel(params object[] args) => OpenScope(null, null, args);
+        public ScopedLogger BeginTraceVerboseScope(object args = null) => WithEventLevel(LogEventLevel.Verbose).OpenScope(null, null, TraceFormat.One(args));
+        public ScopedLogger BeginTraceDebugScope(object args = null) => WithEventLevel(LogEventLevel.Debug).OpenScope(null, null, TraceFormat.One(args));
         public ScopedLogger WriteEntryAndArguments(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger IfTrace(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger LogReturn(object returnValue)

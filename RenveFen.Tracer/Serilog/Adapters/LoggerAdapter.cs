@@ -15,7 +15,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
     /// the traced method (call sites tag their methods with traceLevel 1 = coarse ... 5 = finest).
     /// Ordinary log calls go to Serilog's static <see cref="Log.Logger"/> at their own level.
     /// </summary>
-    public partial class LoggerAdapter : IDisposable
+    public partial class LoggerAdapter : IDisposable, RenveFen.Tracer.Logging.ILogger, ITraceAdapter
     {
         /// <summary>The appSettings key holding the client's configured tracing level.</summary>
         public const string TracingLevelSettingKey = "TracingLevel";
@@ -127,6 +127,17 @@ namespace RenveFen.Tracer.Serilog.Adapters
 
         public bool ShouldTrace(string memberName, Tuple<string, string> traceParm, string[] parmNames = null, object[] parmValues = null)
             => IsTraceLevelEnabled(TraceFormat.LevelOf(new[] { traceParm }));
+
+        // The same three members under the parameter names (caller, varNames, varValues) other call sites use;
+        // maxTraceLevel only tells these overloads apart from the ones above.
+        public bool ShouldTrace(string caller, Tuple<string, string>[] traceAttributes, string[] varNames, object[] varValues, int maxTraceLevel = 0)
+            => ShouldTrace(caller, traceAttributes, varNames, varValues);
+
+        public void TraceEnter(string caller, Tuple<string, string>[] traceAttributes, string[] varNames, object[] varValues, int maxTraceLevel = 0)
+            => TraceEnter(caller, traceAttributes, varNames, varValues);
+
+        public void TraceLeave(string caller, Tuple<string, string>[] traceAttributes, long startTimestamp, long endTimestamp, string[] varNames, object[] varValues, int maxTraceLevel = 0)
+            => TraceLeave(caller, traceAttributes, startTimestamp, endTimestamp, varNames, varValues);
 
         /// <summary>Writes the entry of <paramref name="memberName"/> with its arguments.</summary>
         public void TraceEnter(string memberName, Tuple<string, string>[] traceParms, string[] parmNames = null, object[] parmValues = null)

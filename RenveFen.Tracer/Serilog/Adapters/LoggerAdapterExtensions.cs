@@ -11,5 +11,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
     {
         /// <summary>A logger of the same source context whose method scopes are written at <paramref name="level"/>.</summary>
         public static LoggerAdapter TraceLevel(this LoggerAdapter logger, LogEventLevel level) => logger.WithEventLevel(level);
+
+        /// <summary>Writes an exception of the calling method at Error (see <see cref="LoggerAdapter.TraceException"/>).</summary>
+        public static System.Exception TraceMethodException(this LoggerAdapter logger, System.Exception exception)
+            => (logger ?? LogManagerAdapter.GetLogger(TraceFormat.CallerType())).TraceException(exception);
     }
 }

@@ -59,26 +59,67 @@ namespace DevExpress.Spreadsheet
         {
             to.Bold = from.Bold; to.Italic = from.Italic; to.Strikethrough = from.Strikethrough; to.Underline = from.Underline;
             to.FontSize = from.FontSize; to.FontName = from.FontName; to.FontColor = from.FontColor;
-            to.BackgroundColor = from.BackgroundColor; to.Pattern = from.Pattern; to.NumberFormat = from.NumberFormat;
+            to.BackgroundColor = from.BackgroundColor; to.PatternColor = from.PatternColor; to.Pattern = from.Pattern; to.MergeCells = from.MergeCells; to.NumberFormat = from.NumberFormat;
             to.Horizontal = from.Horizontal; to.Vertical = from.Vertical; to.WrapText = from.WrapText; to.ShrinkToFit = from.ShrinkToFit;
             to.Indent = from.Indent; to.RotationAngle = from.RotationAngle; to.Locked = from.Locked; to.Hidden = from.Hidden;
             to.Borders.Clear();
             foreach (var kv in from.Borders) to.Borders[kv.Key] = kv.Value;
         }
 
-        internal FormatData ReadFormat() => Worksheet.TryGetExisting(TopRowIndex, LeftColumnIndex)?.Format ?? Worksheet.DefaultFormat;
+        internal FormatData ReadFormat() => Worksheet.TryGetExisting(TopRowIndex, LeftColumnIndex)?.Format ?? Worksheet.DefaultFormatFor(TopRowIndex, LeftColumnIndex);
 
+        /// <summary>Applies a formatting change to every cell. Whole rows, whole columns and the whole sheet keep the
+        /// change as their row/column/sheet format (for cells created later) and change only the cells that exist.</summary>
         internal void WriteFormat(Action<FormatData> change)
         {
-            foreach (var c in this) { change(c.Format); c.MarkUsed(); }
+            bool fullRows = LeftColumnIndex == 0 && RightColumnIndex == CellReference.MaxColumns - 1;
+            bool fullColumns = TopRowIndex == 0 && BottomRowIndex == CellReference.MaxRows - 1;
+            if (!fullRows && !fullColumns)
+            {
+                foreach (var c in this) { change(c.WritableFormat); c.MarkUsed(); }
+                return;
+            }
+            if (fullRows && fullColumns) change(Worksheet.DefaultFormat);
+            else if (fullRows)
+                for (int r = TopRowIndex; r <= BottomRowIndex; r++)
+                {
+                    var f = Worksheet.DefaultFormatFor(r, -1).Clone();
+                    change(f);
+                    Worksheet.RowFormats[r] = f;
+                }
+            else
+                for (int c = LeftColumnIndex; c <= RightColumnIndex; c++)
+                {
+                    var f = Worksheet.DefaultFormatFor(-1, c).Clone();
+                    change(f);
+                    Worksheet.ColumnFormats[c] = f;
+                }
+            foreach (var c in ExistingCells) { change(c.WritableFormat); c.MarkUsed(); }
         }
 
         FormatData IFormatTarget.ReadFormat() => ReadFormat();
         void IFormatTarget.WriteFormat(Action<FormatData> change) => WriteFormat(change);
 
         /// <summary>The cells of this range that hold a value, formula or formatting.</summary>
-        public IEnumerable<Cell> ExistingCells =>
-            Worksheet.UsedCells.Where(Contains).OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).ToList();
+        public IEnumerable<Cell> ExistingCells
+        {
+            get
+            {
+                long size = (long)RowCount * ColumnCount;
+                if (size <= 4096)
+                {
+                    var list = new List<Cell>();
+                    for (int r = TopRowIndex; r <= BottomRowIndex; r++)
+                        for (int c = LeftColumnIndex; c <= RightColumnIndex; c++)
+                        {
+                            var cell = Worksheet.TryGetExisting(r, c);
+                            if (cell != null && cell.Used) list.Add(cell);
+                        }
+                    return list;
+                }
+                return Worksheet.UsedCells.Where(Contains).OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).ToList();
+            }
+        }
 
         internal bool Contains(Cell c) =>
             c.RowIndex >= TopRowIndex && c.RowIndex <= BottomRowIndex && c.ColumnIndex >= LeftColumnIndex && c.ColumnIndex <= RightColumnIndex;
@@ -114,7 +155,7 @@ namespace DevExpress.Spreadsheet
         /// <summary>Removes values and formulas, keeps formatting.</summary>
         public void ClearContents() { foreach (var c in ExistingCells) c.SetContent(CellValue.Empty, null); }
 
-        public void ClearFormats() { foreach (var c in ExistingCells) c.Format = Worksheet.DefaultFormat.Clone(); }
+        public void ClearFormats() { foreach (var c in ExistingCells) c.Format = null; }
 
         /// <summary>Copies values, formulas and formatting of <paramref name="source"/> to this range, starting at its top-left cell.</summary>
         public void CopyFrom(CellRange source)
@@ -128,6 +169,21 @@ namespace DevExpress.Spreadsheet
                 target.Format = format;
             }
         }
+
+        /// <summary>True when any cell of the range holds a formula.</summary>
+        public bool HasFormula => ExistingCells.Any(c => c.HasFormula);
+
+        /// <summary>The cells and ranges the formulas of this range refer to directly.</summary>
+        public IList<CellRange> DirectPrecedents => ExistingCells.SelectMany(c => c.DirectPrecedents).ToList();
+
+        /// <summary>The formula cells of the workbook that refer directly to a cell of this range.</summary>
+        public IList<CellRange> DirectDependents =>
+            Worksheet.Workbook.Worksheets.SelectMany(s => s.GetExistingCells()).Where(c => c.HasFormula)
+                .Where(c => c.DirectPrecedents.Any(p => p.IsIntersecting(this))).Cast<CellRange>().ToList();
+
+        public bool IsMerged => Worksheet.MergedRanges.Any(r => r.IsIntersecting(this));
+
+        public void SetValue(object value) => Value = CellValue.FromObject(value);
 
         public Cell TopLeftCell => this[0, 0];
         public Cell BottomRightCell => Worksheet.GetCell(BottomRowIndex, RightColumnIndex);
@@ -208,13 +264,19 @@ namespace DevExpress.Spreadsheet
     {
         private CellValue _value = CellValue.Empty;
         private string _formula;
-        internal FormatData Format;
+        private FormatData _format;
         internal bool Used;
 
-        internal Cell(Worksheet worksheet, int row, int column) : base(worksheet, row, column, row, column)
+        /// <summary>The cell's own formatting, or the row/column/sheet formatting it takes while it has none.</summary>
+        internal FormatData Format
         {
-            Format = worksheet.DefaultFormat.Clone();
+            get => _format ?? Worksheet.DefaultFormatFor(RowIndex, ColumnIndex);
+            set => _format = value;
         }
+
+        internal FormatData WritableFormat => _format ?? (_format = Worksheet.DefaultFormatFor(RowIndex, ColumnIndex).Clone());
+
+        internal Cell(Worksheet worksheet, int row, int column) : base(worksheet, row, column, row, column) { }
 
         public int RowIndex => TopRowIndex;
         public int ColumnIndex => LeftColumnIndex;
@@ -232,9 +294,15 @@ namespace DevExpress.Spreadsheet
             _value = value ?? CellValue.Empty;
             _formula = formula;
             MarkUsed();
+            Worksheet.Workbook.ContentVersion++;
         }
 
+        /// <summary>The workbook content version the formula value was calculated at.</summary>
+        internal long CalculatedVersion = -1;
+        internal bool IsCalculated => CalculatedVersion == Worksheet.Workbook.ContentVersion;
+
         internal void SetCachedValue(CellValue value) => _value = value ?? CellValue.Empty;
+        internal void SetFormulaText(string formula) => _formula = formula;
 
         internal void MoveTo(int row, int column)
         {
@@ -242,10 +310,14 @@ namespace DevExpress.Spreadsheet
             LeftColumnIndex = RightColumnIndex = column;
         }
 
-        /// <summary>The value; for a formula cell the last calculated value.</summary>
+        /// <summary>The value; a formula cell is recalculated first when the workbook changed since its last calculation.</summary>
         public new CellValue Value
         {
-            get => _value;
+            get
+            {
+                if (_formula != null && !IsCalculated) Worksheet.Workbook.CalculateCell(this);
+                return _value;
+            }
             set => SetContent(value, null);
         }
 
@@ -261,7 +333,7 @@ namespace DevExpress.Spreadsheet
             }
         }
 
-        public bool HasFormula => _formula != null;
+        public new bool HasFormula => _formula != null;
 
         /// <summary>The formula in invariant-culture notation (formulas are kept in that notation here).</summary>
         public string FormulaInvariant { get => Formula; set => Formula = value; }
@@ -276,7 +348,7 @@ namespace DevExpress.Spreadsheet
         }
 
         /// <summary>The cells and ranges the formula refers to directly.</summary>
-        public IList<CellRange> DirectPrecedents
+        public new IList<CellRange> DirectPrecedents
         {
             get
             {
@@ -304,7 +376,7 @@ namespace DevExpress.Spreadsheet
         }
 
         /// <summary>The value as shown, with a simple application of the number format.</summary>
-        public string DisplayText => NumberFormatter.Format(_value, Format.NumberFormat);
+        public string DisplayText => NumberFormatter.Format(Value, Format.NumberFormat);
 
         public override string ToString() => GetReferenceA1();
     }

@@ -9,6 +9,8 @@ namespace DevExpress.Spreadsheet
     public enum SpreadsheetVerticalAlignment { Top, Center, Bottom, Justify, Distributed }
     public enum PatternType { None, Solid, MediumGray, DarkGray, LightGray }
     public enum BorderLineStyle { None, Thin, Medium, Dashed, Dotted, Thick, Double, Hair }
+    public enum SpreadsheetFontStyle { Regular, Bold, Italic, BoldItalic }
+    public enum FillType { Pattern, Gradient, Solid }
     public enum UnderlineType { None, Single, Double, SingleAccounting, DoubleAccounting }
 
     /// <summary>The formatting stored for one cell or one named style.</summary>
@@ -20,6 +22,8 @@ namespace DevExpress.Spreadsheet
         public string FontName = "Calibri";
         public Color FontColor = Color.Empty;
         public Color BackgroundColor = Color.Empty;
+        public Color PatternColor = Color.Empty;
+        public bool MergeCells;
         public PatternType Pattern = PatternType.None;
         public string NumberFormat = "General";
         public SpreadsheetHorizontalAlignment Horizontal = SpreadsheetHorizontalAlignment.General;
@@ -65,6 +69,11 @@ namespace DevExpress.Spreadsheet
         public double Size { get => Get(f => f.FontSize); set => Set(f => f.FontSize = value); }
         public string Name { get => Get(f => f.FontName); set => Set(f => f.FontName = value); }
         public Color Color { get => Get(f => f.FontColor); set => Set(f => f.FontColor = value); }
+        public SpreadsheetFontStyle FontStyle
+        {
+            get => Get(f => f.Bold ? (f.Italic ? SpreadsheetFontStyle.BoldItalic : SpreadsheetFontStyle.Bold) : (f.Italic ? SpreadsheetFontStyle.Italic : SpreadsheetFontStyle.Regular));
+            set => Set(f => { f.Bold = value == SpreadsheetFontStyle.Bold || value == SpreadsheetFontStyle.BoldItalic; f.Italic = value == SpreadsheetFontStyle.Italic || value == SpreadsheetFontStyle.BoldItalic; });
+        }
     }
 
     public class Fill : FormatPart
@@ -76,6 +85,13 @@ namespace DevExpress.Spreadsheet
             set => Set(f => { f.BackgroundColor = value; f.Pattern = value.IsEmpty ? PatternType.None : PatternType.Solid; });
         }
         public PatternType PatternType { get => Get(f => f.Pattern); set => Set(f => f.Pattern = value); }
+        public Color PatternColor { get => Get(f => f.PatternColor); set => Set(f => f.PatternColor = value); }
+        /// <summary>Solid and Pattern fill with the colours above; Gradient is kept as a solid fill here.</summary>
+        public FillType FillType
+        {
+            get => Get(f => f.Pattern == PatternType.Solid ? FillType.Solid : FillType.Pattern);
+            set => Set(f => { if (value != FillType.Pattern) f.Pattern = PatternType.Solid; });
+        }
     }
 
     public class Alignment : FormatPart
@@ -87,6 +103,12 @@ namespace DevExpress.Spreadsheet
         public bool ShrinkToFit { get => Get(f => f.ShrinkToFit); set => Set(f => f.ShrinkToFit = value); }
         public int Indent { get => Get(f => f.Indent); set => Set(f => f.Indent = value); }
         public int RotationAngle { get => Get(f => f.RotationAngle); set => Set(f => f.RotationAngle = value); }
+        /// <summary>Whether cells formatted with this style are merged (Default reads as not merged).</summary>
+        public DevExpress.Utils.DefaultBoolean MergeCells
+        {
+            get => Get(f => f.MergeCells) ? DevExpress.Utils.DefaultBoolean.True : DevExpress.Utils.DefaultBoolean.False;
+            set => Set(f => f.MergeCells = value == DevExpress.Utils.DefaultBoolean.True);
+        }
     }
 
     public class Protection : FormatPart
@@ -162,6 +184,42 @@ namespace DevExpress.Spreadsheet
         public Style this[int index] => _styles[index];
         public Style this[string name] => _styles.Find(s => string.Equals(s.Name, name, StringComparison.OrdinalIgnoreCase));
         public bool Contains(string name) => this[name] != null;
+
+        /// <summary>A built-in style; it is added to the collection the first time it is asked for.</summary>
+        public Style this[BuiltInStyleId id]
+        {
+            get
+            {
+                string name = BuiltInName(id);
+                var existing = this[name];
+                if (existing != null) return existing;
+                var s = new Style(name);
+                var d = s.Data;
+                switch (id)
+                {
+                    case BuiltInStyleId.Comma: d.NumberFormat = "#,##0.00"; break;
+                    case BuiltInStyleId.Heading1: d.Bold = true; d.FontSize = 15; d.FontColor = Color.FromArgb(0x44, 0x54, 0x6A); break;
+                    case BuiltInStyleId.Heading4: d.Bold = true; d.FontColor = Color.FromArgb(0x44, 0x54, 0x6A); break;
+                    case BuiltInStyleId.Accent1: d.Pattern = PatternType.Solid; d.BackgroundColor = Color.FromArgb(0x44, 0x72, 0xC4); d.FontColor = Color.White; break;
+                    case BuiltInStyleId.Accent1_60percent: d.Pattern = PatternType.Solid; d.BackgroundColor = Color.FromArgb(0x8E, 0xA9, 0xDB); d.FontColor = Color.White; break;
+                    case BuiltInStyleId.Accent1_40percent: d.Pattern = PatternType.Solid; d.BackgroundColor = Color.FromArgb(0xB4, 0xC6, 0xE7); break;
+                }
+                _styles.Add(s);
+                return s;
+            }
+        }
+
+        private static string BuiltInName(BuiltInStyleId id)
+        {
+            switch (id)
+            {
+                case BuiltInStyleId.Heading1: return "Heading 1";
+                case BuiltInStyleId.Heading4: return "Heading 4";
+                case BuiltInStyleId.Accent1_40percent: return "40% - Accent1";
+                case BuiltInStyleId.Accent1_60percent: return "60% - Accent1";
+                default: return id.ToString();
+            }
+        }
         public Style Add(string name)
         {
             if (Contains(name)) throw new ArgumentException("A style with this name already exists: " + name);

@@ -17,13 +17,16 @@ namespace DevExpress.Spreadsheet
 
         private sealed class Unsupported : Exception { }
 
-        public FormulaEvaluator(Workbook workbook) { _workbook = workbook; }
+        /// <summary>Recalculate every formula reached even when it is up to date (Calculate/CalculateFull).</summary>
+        private readonly bool _force;
+
+        public FormulaEvaluator(Workbook workbook, bool force = false) { _workbook = workbook; _force = force; }
 
         public void CalculateAll(IList<Cell> cells) { foreach (var c in cells) Evaluate(c); }
 
         private CellValue Evaluate(Cell cell)
         {
-            if (!cell.HasFormula || _done.Contains(cell)) return cell.RawValue;
+            if (!cell.HasFormula || _done.Contains(cell) || (cell.IsCalculated && !_force)) return cell.RawValue;
             if (!_inProgress.Add(cell)) return cell.RawValue;        // circular reference: keep the last value
             try
             {
@@ -32,7 +35,7 @@ namespace DevExpress.Spreadsheet
             }
             catch (Unsupported) { }
             catch (FormatException) { }
-            finally { _inProgress.Remove(cell); _done.Add(cell); }
+            finally { _inProgress.Remove(cell); _done.Add(cell); cell.CalculatedVersion = _workbook.ContentVersion; }
             return cell.RawValue;
         }
 

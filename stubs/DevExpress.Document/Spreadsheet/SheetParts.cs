@@ -17,6 +17,8 @@ namespace DevExpress.Spreadsheet
         public bool IsSelected { get; set; }
         public int FrozenRows { get; internal set; }
         public int FrozenColumns { get; internal set; }
+        public int TopRowIndex { get; internal set; }
+        public int LeftColumnIndex { get; internal set; }
     }
 
     public class Hyperlink
@@ -151,6 +153,10 @@ namespace DevExpress.Spreadsheet
     public class ProtectedRangeCollection : IEnumerable<ProtectedRange>
     {
         private readonly List<ProtectedRange> _items = new List<ProtectedRange>();
+        private readonly Worksheet _sheet;
+        internal ProtectedRangeCollection(Worksheet sheet) { _sheet = sheet; }
+        /// <summary>Adds a protected range given by an A1 reference on this worksheet.</summary>
+        public ProtectedRange Add(string name, string reference) => Add(name, _sheet.Range[reference]);
         public int Count => _items.Count;
         public ProtectedRange this[int index] => _items[index];
         public ProtectedRange Add(string name, CellRange range)
@@ -201,6 +207,16 @@ namespace DevExpress.Spreadsheet
         public Worksheet ActiveSheet { get => _worksheets.ActiveWorksheet; set => _worksheets.ActiveWorksheet = value; }
         public IEnumerator<Worksheet> GetEnumerator() => _worksheets.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>Helpers on ranges: sum of the numbers, merge, and clearing contents or formats.</summary>
+    public static class RangeExtensions
+    {
+        /// <summary>The sum of the numeric values in the range (text, booleans and empty cells count as nothing).</summary>
+        public static double Sum(this CellRange range) => range.ExistingCells.Where(c => c.Value.IsNumeric).Sum(c => c.Value.NumericValue);
+        public static void Merge(CellRange range) => range.Merge();
+        public static void ClearContents(CellRange range) => range.ClearContents();
+        public static void ClearFormats(CellRange range) => range.ClearFormats();
     }
 
     public enum BuiltInStyleId { Normal, Comma, Heading1, Heading4, Accent1, Accent1_40percent, Accent1_60percent }

@@ -9,7 +9,7 @@ using System.Xml;
 
 namespace DevExpress.Spreadsheet
 {
-    public enum DocumentFormat { Undefined, Xlsx, Xlsm, Xls, Xltx, Xltm, Csv, Text, OpenXml = Xlsx, OpenXmlWithMacros = Xlsm, Xlam }
+    public enum DocumentFormat { Undefined, Xlsx, Xlsm, Xls, Xltx, Xltm, Csv, Text, OpenXml = Xlsx, OpenXmlWithMacros = Xlsm, Xlam, Xlt, Xlsb, XmlSpreadsheet2003 }
 
     public interface IWorkbook : IDisposable
     {
@@ -47,6 +47,8 @@ namespace DevExpress.Spreadsheet
     public class Workbook : IWorkbook
     {
         private int _updateLevel;
+        /// <summary>Goes up with every change of a cell value or formula; formula values older than it are recalculated when read.</summary>
+        internal long ContentVersion;
 
         public Workbook()
         {
@@ -177,10 +179,14 @@ namespace DevExpress.Spreadsheet
         }
 
         /// <summary>Recalculates the formula cells of every worksheet.</summary>
-        public void Calculate() { foreach (var s in Worksheets) CalculateSheet(s); }
+        public void Calculate()
+        {
+            var evaluator = new FormulaEvaluator(this, force: true);
+            foreach (var s in Worksheets) evaluator.CalculateAll(s.UsedCells.Where(c => c.HasFormula).ToList());
+        }
         public void CalculateFull() => Calculate();
 
-        internal void CalculateSheet(Worksheet sheet) => new FormulaEvaluator(this).CalculateAll(sheet.UsedCells.Where(c => c.HasFormula).ToList());
+        internal void CalculateSheet(Worksheet sheet) => new FormulaEvaluator(this, force: true).CalculateAll(sheet.UsedCells.Where(c => c.HasFormula).ToList());
         internal void CalculateCell(Cell cell) => new FormulaEvaluator(this).CalculateAll(new List<Cell> { cell });
 
         public void Dispose() { }

@@ -8,11 +8,25 @@ namespace DevExpress.Spreadsheet
 {
     public enum WorksheetVisibilityType { Visible, Hidden, VeryHidden }
 
-    public class Worksheet
+    /// <summary>A sheet of a workbook (all sheets are worksheets here).</summary>
+    public abstract class Sheet
+    {
+        public abstract string Name { get; set; }
+        public abstract bool Visible { get; set; }
+    }
+
+    public class Worksheet : Sheet
     {
         private readonly Dictionary<long, Cell> _cells = new Dictionary<long, Cell>();
         private readonly HashSet<Cell> _used = new HashSet<Cell>();
         internal readonly FormatData DefaultFormat = new FormatData();
+        internal readonly Dictionary<int, FormatData> RowFormats = new Dictionary<int, FormatData>();
+        internal readonly Dictionary<int, FormatData> ColumnFormats = new Dictionary<int, FormatData>();
+
+        /// <summary>The formatting a cell without its own takes: its row's, else its column's, else the sheet's.</summary>
+        internal FormatData DefaultFormatFor(int row, int column) =>
+            row >= 0 && RowFormats.TryGetValue(row, out var rf) ? rf
+            : column >= 0 && ColumnFormats.TryGetValue(column, out var cf) ? cf : DefaultFormat;
         internal readonly Dictionary<int, double> RowHeights = new Dictionary<int, double>();
         internal readonly Dictionary<int, double> ColumnWidths = new Dictionary<int, double>();
         internal readonly HashSet<int> HiddenRows = new HashSet<int>();
@@ -28,11 +42,12 @@ namespace DevExpress.Spreadsheet
             Columns = new ColumnCollection(this);
             Range = new RangeProvider(this);
             DefinedNames = new DefinedNameCollection(workbook, this);
+            ProtectedRanges = new ProtectedRangeCollection(this);
         }
 
         public Workbook Workbook { get; }
 
-        public string Name
+        public override string Name
         {
             get => _name;
             set
@@ -51,7 +66,7 @@ namespace DevExpress.Spreadsheet
         public DefinedNameCollection DefinedNames { get; }
 
         public WorksheetVisibilityType VisibilityType { get; set; }
-        public bool Visible
+        public override bool Visible
         {
             get => VisibilityType == WorksheetVisibilityType.Visible;
             set => VisibilityType = value ? WorksheetVisibilityType.Visible : WorksheetVisibilityType.Hidden;
@@ -104,11 +119,17 @@ namespace DevExpress.Spreadsheet
 
         internal Cell TryGetExisting(int row, int column) => _cells.TryGetValue(Key(row, column), out var c) ? c : null;
 
-        internal void OnCellUsed(Cell cell) => _used.Add(cell);
+        internal void OnCellUsed(Cell cell)
+        {
+            _used.Add(cell);
+            long key = Key(cell.RowIndex, cell.ColumnIndex);
+            if (!_cells.ContainsKey(key)) _cells[key] = cell;    // a cell removed earlier and written again comes back
+        }
         internal IEnumerable<Cell> UsedCells => _used;
 
         internal void RemoveCell(Cell cell)
         {
+            cell.Used = false;
             _used.Remove(cell);
             _cells.Remove(Key(cell.RowIndex, cell.ColumnIndex));
         }
@@ -139,19 +160,21 @@ namespace DevExpress.Spreadsheet
             foreach (var c in moving)
             {
                 int pos = (rows ? c.RowIndex : c.ColumnIndex);
-                if (delta < 0 && pos < index - delta) { _used.Remove(c); continue; }   // deleted
+                if (delta < 0 && pos < index - delta) { c.Used = false; _used.Remove(c); continue; }   // deleted
                 int newPos = pos + delta;
                 int limit = rows ? CellReference.MaxRows : CellReference.MaxColumns;
-                if (newPos >= limit) { _used.Remove(c); continue; }
+                if (newPos >= limit) { c.Used = false; _used.Remove(c); continue; }
                 if (rows) c.MoveTo(newPos, c.ColumnIndex); else c.MoveTo(c.RowIndex, newPos);
                 _cells[Key(c.RowIndex, c.ColumnIndex)] = c;
             }
             if (!full) return;
+            Formulas.ReferenceAdjuster.Adjust(this, rows, index, delta);
             ShiftIndexes(rows ? RowHeights : ColumnWidths, index, delta);
+            ShiftIndexes(rows ? RowFormats : ColumnFormats, index, delta);
             ShiftIndexes(rows ? HiddenRows : HiddenColumns, index, delta);
         }
 
-        private static void ShiftIndexes(Dictionary<int, double> map, int index, int delta)
+        private static void ShiftIndexes<T>(Dictionary<int, T> map, int index, int delta)
         {
             var moved = map.Where(kv => kv.Key >= index).ToList();
             foreach (var kv in moved) map.Remove(kv.Key);
@@ -173,8 +196,40 @@ namespace DevExpress.Spreadsheet
         public CommentCollection Comments { get; } = new CommentCollection();
         public ThreadedCommentCollection ThreadedComments { get; } = new ThreadedCommentCollection();
         public ShapeCollection Shapes { get; } = new ShapeCollection();
-        public ProtectedRangeCollection ProtectedRanges { get; } = new ProtectedRangeCollection();
+        public ProtectedRangeCollection ProtectedRanges { get; }
         internal readonly List<CellRange> MergedRanges = new List<CellRange>();
+        public SheetAutoFilter AutoFilter { get; } = new SheetAutoFilter();
+        public TableCollection Tables { get; } = new TableCollection();
+        public DataValidationCollection DataValidations { get; } = new DataValidationCollection();
+        public ConditionalFormattingCollection ConditionalFormattings { get; } = new ConditionalFormattingCollection();
+
+        public Cell this[int rowIndex, int columnIndex] => GetCell(rowIndex, columnIndex);
+        public CellRange this[string reference] => Range[reference];
+
+        /// <summary>The cells that hold a value, formula or formatting, row by row.</summary>
+        public IEnumerable<Cell> GetExistingCells() => _used.OrderBy(c => c.RowIndex).ThenBy(c => c.ColumnIndex).ToList();
+
+        public void Clear(CellRange range) => range.Clear();
+        public void ClearFormats(CellRange range) => range.ClearFormats();
+
+        /// <summary>Writes the items into consecutive cells from (firstRowIndex, firstColumnIndex), down a column or along a row.</summary>
+        public void Import(System.Collections.IEnumerable items, int firstRowIndex, int firstColumnIndex, bool isVertical)
+        {
+            int i = 0;
+            foreach (var item in items)
+            {
+                var cell = isVertical ? GetCell(firstRowIndex + i, firstColumnIndex) : GetCell(firstRowIndex, firstColumnIndex + i);
+                cell.Value = CellValue.FromObject(item);
+                i++;
+            }
+        }
+
+        /// <summary>Moves this worksheet behind the worksheet named <paramref name="sheetName"/>.</summary>
+        public void MoveAfter(string sheetName)
+        {
+            var target = Workbook.Worksheets[sheetName];
+            Workbook.Worksheets.Move(this, Workbook.Worksheets.IndexOf(target) + (Index < Workbook.Worksheets.IndexOf(target) ? 0 : 1));
+        }
 
         /// <summary>Keeps the top <paramref name="rowOffset"/>+1 rows in view.</summary>
         public void FreezeRows(int rowOffset) { ActiveView.FrozenRows = rowOffset + 1; ActiveView.FrozenColumns = 0; }
@@ -186,11 +241,14 @@ namespace DevExpress.Spreadsheet
 
         public void Move(int position) => Workbook.Worksheets.Move(this, position);
 
+        /// <summary>Scrolls the view so that the given cell is at its top-left corner.</summary>
+        public void ScrollTo(int rowIndex, int columnIndex) { ActiveView.TopRowIndex = rowIndex; ActiveView.LeftColumnIndex = columnIndex; }
+
         public override string ToString() => Name;
     }
 
     [Flags]
-    public enum WorksheetProtectionPermissions { Default = 0, SelectLockedCells = 1, SelectUnlockedCells = 2, FormatCells = 4, FormatColumns = 8, FormatRows = 16, InsertRows = 32, DeleteRows = 64 }
+    public enum WorksheetProtectionPermissions { Default = 0, SelectLockedCells = 1, SelectUnlockedCells = 2, FormatCells = 4, FormatColumns = 8, FormatRows = 16, InsertRows = 32, DeleteRows = 64, AutoFilter = 128 }
 
     /// <summary>All cells of a worksheet, addressable by zero-based indexes or by A1 reference.</summary>
     public class CellCollection : CellRange

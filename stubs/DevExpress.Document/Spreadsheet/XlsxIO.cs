@@ -25,7 +25,7 @@ namespace DevExpress.Spreadsheet
                     foreach (var xc in xs.CellsUsed(XLCellsUsedOptions.All))
                     {
                         var cell = sheet.GetCell(xc.Address.RowNumber - 1, xc.Address.ColumnNumber - 1);
-                        ReadFormat(xc.Style, cell.Format);
+                        ReadFormat(xc.Style, cell.WritableFormat);
                         cell.SetContent(ReadValue(xc), xc.HasFormula ? "=" + xc.FormulaA1 : null);
                     }
                     foreach (var row in xs.RowsUsed(XLCellsUsedOptions.All))
@@ -151,6 +151,8 @@ namespace DevExpress.Spreadsheet
                     var xs = xl.Worksheets.Add(sheet.Name);
                     xs.Visibility = sheet.VisibilityType == WorksheetVisibilityType.Visible ? XLWorksheetVisibility.Visible
                         : sheet.VisibilityType == WorksheetVisibilityType.Hidden ? XLWorksheetVisibility.Hidden : XLWorksheetVisibility.VeryHidden;
+                    foreach (var kv in sheet.ColumnFormats) WriteFormat(kv.Value, xs.Column(kv.Key + 1).Style);
+                    foreach (var kv in sheet.RowFormats) WriteFormat(kv.Value, xs.Row(kv.Key + 1).Style);
                     foreach (var cell in sheet.UsedCells)
                     {
                         var xc = xs.Cell(cell.RowIndex + 1, cell.ColumnIndex + 1);
@@ -183,12 +185,12 @@ namespace DevExpress.Spreadsheet
                     bytes = ms.ToArray();
                 }
             }
-            if (workbook.CustomXmlParts.Count == 0 && !workbook.IsProtected) return bytes;
             using (var ms = new MemoryStream())
             {
                 ms.Write(bytes, 0, bytes.Length);
                 using (var doc = SpreadsheetDocument.Open(ms, true))
                 {
+                    WriteCachedValues(workbook, doc);
                     foreach (var part in workbook.CustomXmlParts.Where(p => p.CustomXmlPartDocument != null))
                     {
                         var xmlPart = doc.WorkbookPart.AddCustomXmlPart(CustomXmlPartType.CustomXml);
@@ -206,6 +208,38 @@ namespace DevExpress.Spreadsheet
                     }
                 }
                 return ms.ToArray();
+            }
+        }
+
+        /// <summary>Stores the last calculated value of each formula cell in the file, as a spreadsheet application does.</summary>
+        private static void WriteCachedValues(Workbook workbook, SpreadsheetDocument doc)
+        {
+            var wbPart = doc.WorkbookPart;
+            foreach (var sheetEl in wbPart.Workbook.Descendants<global::DocumentFormat.OpenXml.Spreadsheet.Sheet>())
+            {
+                var sheet = workbook.Worksheets.Find(sheetEl.Name);
+                if (sheet == null) continue;
+                var part = (WorksheetPart)wbPart.GetPartById(sheetEl.Id);
+                bool changed = false;
+                foreach (var c in part.Worksheet.Descendants<global::DocumentFormat.OpenXml.Spreadsheet.Cell>())
+                {
+                    if (c.CellFormula == null || c.CellReference == null) continue;
+                    var area = CellReference.ParseArea(c.CellReference.Value);
+                    var v = sheet.TryGetExisting(area.Top, area.Left)?.Value;
+                    if (v == null || v.IsEmpty) continue;
+                    string text; global::DocumentFormat.OpenXml.Spreadsheet.CellValues type;
+                    switch (v.Type)
+                    {
+                        case CellValueType.Boolean: text = v.BooleanValue ? "1" : "0"; type = global::DocumentFormat.OpenXml.Spreadsheet.CellValues.Boolean; break;
+                        case CellValueType.Text: text = v.TextValue; type = global::DocumentFormat.OpenXml.Spreadsheet.CellValues.String; break;
+                        case CellValueType.Error: text = v.ErrorValue.Name; type = global::DocumentFormat.OpenXml.Spreadsheet.CellValues.Error; break;
+                        default: text = v.NumericValue.ToString("R", System.Globalization.CultureInfo.InvariantCulture); type = global::DocumentFormat.OpenXml.Spreadsheet.CellValues.Number; break;
+                    }
+                    c.CellValue = new global::DocumentFormat.OpenXml.Spreadsheet.CellValue(text);
+                    c.DataType = type;
+                    changed = true;
+                }
+                if (changed) part.Worksheet.Save();
             }
         }
 

@@ -1,4 +1,5 @@
 // Stand-in for the DevExpress WinForms library (DevExpress.Utils.ImageCollection, SvgImageCollection), written from the project's callers.
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -45,7 +46,7 @@ namespace DevExpress.Utils
     }
 
     /// <summary>Named SVG images; GetImage renders one at the requested size.</summary>
-    public class SvgImageCollection : Component, IEnumerable<SvgImage>
+    public class SvgImageCollection : Component, IEnumerable<SvgImage>, ISupportInitialize
     {
         private readonly List<SvgImage> images = new List<SvgImage>();
         private readonly List<string> keys = new List<string>();
@@ -61,6 +62,12 @@ namespace DevExpress.Utils
         public Image GetImage(int index) => this[index]?.Render(ImageSize);
         public Image GetImage(int index, Size size) => this[index]?.Render(size);
         public Image GetImage(string key) => this[key]?.Render(ImageSize);
+        /// <summary>Renders the named image; a name not in the collection gives an empty (transparent) image of the size.</summary>
+        public Image GetImage(string key, DevExpress.Utils.Design.ISvgPaletteProvider palette, Size size) => this[key]?.Render(size) ?? new Bitmap(Math.Max(1, size.Width), Math.Max(1, size.Height));
+        public Image GetImage(int index, DevExpress.Utils.Design.ISvgPaletteProvider palette, Size size) => this[index]?.Render(size);
+        public Control ParentControl { get; set; }
+        public void BeginInit() { }
+        public void EndInit() { }
         public IEnumerator<SvgImage> GetEnumerator() => images.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => images.GetEnumerator();
     }

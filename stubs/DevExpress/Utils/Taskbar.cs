@@ -18,6 +18,7 @@ namespace DevExpress.Utils.Taskbar
         public TaskbarAssistant() { }
         public TaskbarAssistant(IContainer container) : this() { container?.Add(this); }
         public Control ParentControl { get; set; }
+        public Control Control { get => ParentControl; set => ParentControl = value; }
         public TaskbarButtonProgressMode ProgressMode { get => progressMode; set { progressMode = value; UpdateCaption(); } }
         public long ProgressCurrentValue { get => progressCurrentValue; set { progressCurrentValue = value; UpdateCaption(); } }
         public long ProgressMaximumValue { get => progressMaximumValue; set { progressMaximumValue = value; UpdateCaption(); } }

@@ -80,6 +80,7 @@ namespace DevExpress.Utils
         public ToolTipIconType IconType { get; set; }
         public bool KeepWhileHovered { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
+        public object ImageList { get; set; }
 
         public event ToolTipControllerGetActiveObjectInfoEventHandler GetActiveObjectInfo;
         public event ToolTipControllerBeforeShowEventHandler BeforeShow;

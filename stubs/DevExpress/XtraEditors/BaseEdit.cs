@@ -98,7 +98,7 @@ namespace DevExpress.XtraEditors.Repository
         }
         public EditorButtonCollection Buttons { get; } = new EditorButtonCollection();
         public TextEditStyles TextEditStyle { get => textEditStyle; set { textEditStyle = value; OnPropertiesChanged(); } }
-        public bool AllowButtonNavigation { get; set; }
+        public DevExpress.Utils.DefaultBoolean AllowButtonNavigation { get; set; }
         public BorderStyles ButtonsBorderStyle { get; set; }
         public event ButtonPressedEventHandler ButtonClick;
         public event ButtonPressedEventHandler ButtonPressed;
@@ -186,6 +186,7 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItem Properties => properties;
         public IStyleController StyleController { get; set; }
+        public DevExpress.Utils.Menu.IDXMenuManager MenuManager { get; set; }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel => properties?.LookAndFeel;
         public bool AutoSizeInLayoutControl { get; set; }
         public bool IsModified { get; set; }

@@ -22,7 +22,7 @@ namespace DevExpress.XtraEditors.Repository
         private int radioGroupIndex = -1;
         public string Caption { get => caption; set { caption = value ?? string.Empty; OnPropertiesChanged(); } }
         public CheckBoxOptions CheckBoxOptions { get; } = new CheckBoxOptions();
-        public CheckStyles CheckStyle { get => CheckBoxOptions.Style == CheckBoxStyle.Radio || CheckBoxOptions.Style == CheckBoxStyle.SvgRadio ? CheckStyles.Radio : CheckStyles.Standard; set { if (value == CheckStyles.Radio) CheckBoxOptions.Style = CheckBoxStyle.Radio; } }
+        public CheckStyles CheckStyle { get => CheckBoxOptions.Style == CheckBoxStyle.Radio || CheckBoxOptions.Style == CheckBoxStyle.SvgRadio1 ? CheckStyles.Radio : CheckStyles.Standard; set { if (value == CheckStyles.Radio) CheckBoxOptions.Style = CheckBoxStyle.Radio; } }
         public int RadioGroupIndex { get => radioGroupIndex; set { radioGroupIndex = value; OnPropertiesChanged(); } }
         public HorzAlignment GlyphAlignment { get; set; }
         public bool AllowGrayed { get => allowGrayed; set { allowGrayed = value; OnPropertiesChanged(); } }
@@ -107,6 +107,7 @@ namespace DevExpress.XtraEditors
 
         public RepositoryItemCheckEdit Properties { get; }
         public IStyleController StyleController { get; set; }
+        public DevExpress.Utils.Menu.IDXMenuManager MenuManager { get; set; }
         public bool AutoSizeInLayoutControl { get; set; }
         public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
         public string ErrorText { get; set; }

@@ -13,6 +13,17 @@ namespace DevExpress.XtraEditors
     public enum VistaCalendarInitialViewStyle { MonthView, YearView, YearsGroupView, CenturyView }
 }
 
+namespace DevExpress.XtraEditors
+{
+    public enum DateEditCalendarViewType { MonthInfo, YearInfo, YearsInfo, YearsGroupInfo, QuarterInfo }
+
+    /// <summary>Says which dates a date editor must not accept.</summary>
+    public interface ICalendarDisabledDateProvider
+    {
+        bool IsDisabledDate(DateTime date, DateEditCalendarViewType view);
+    }
+}
+
 namespace DevExpress.XtraEditors.Repository
 {
     public class RepositoryItemTimeEdit : RepositoryItemButtonEdit
@@ -35,6 +46,7 @@ namespace DevExpress.XtraEditors.Repository
         public VistaCalendarViewStyle VistaCalendarViewStyle { get; set; }
         public VistaCalendarInitialViewStyle VistaCalendarInitialViewStyle { get; set; }
         public DateTime NullDate { get; set; } = DateTime.MinValue;
+        public ICalendarDisabledDateProvider DisabledDateProvider { get; set; }
         public DayOfWeek FirstDayOfWeek { get; set; } = CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek;
         public override Control CreateEditor() { var e = new DateEdit(); e.Properties.Assign(this); return e; }
 
@@ -112,7 +124,13 @@ namespace DevExpress.XtraEditors
         {
             InitProperties(new RepositoryItemDateEdit());
             SetInner(picker);
-            picker.ValueChanged += (s, e) => { if (!UpdatingInner) UserChanged(picker.Value); };
+            picker.ValueChanged += (s, e) =>
+            {
+                if (UpdatingInner) return;
+                // A date the provider disables is refused; the editor goes back to its value.
+                if (Properties.DisabledDateProvider != null && Properties.DisabledDateProvider.IsDisabledDate(picker.Value, DateEditCalendarViewType.MonthInfo)) { UpdateInner(); return; }
+                UserChanged(picker.Value);
+            };
             picker.KeyDown += (s, e) =>
             {
                 if ((e.KeyCode == Keys.Delete || e.KeyCode == Keys.Back) && Properties.AllowNullInput != DefaultBoolean.False && !Properties.ReadOnly) { UserChanged(null); e.Handled = true; }

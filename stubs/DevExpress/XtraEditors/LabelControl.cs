@@ -9,7 +9,9 @@ namespace DevExpress.XtraEditors
     public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
     public enum LabelLineStyle { Default, Solid, Dash, Dot }
     public enum LineLocation { Default, Top, Bottom, Left, Right, Center }
-    public enum LineOrientation { Default, Horizontal, Vertical }
+    public enum LabelLineOrientation { Default, Horizontal, Vertical }
+    public enum Alignment { Default, Near, Center, Far }
+    public enum FormBorderEffect { Default, None, Shadow, Glow }
     public enum ImageAlignToText { None, LeftTop, LeftCenter, LeftBottom, RightTop, RightCenter, RightBottom, TopLeft, TopCenter, TopRight, BottomLeft, BottomCenter, BottomRight }
 
     public class LabelControlImageOptions
@@ -57,7 +59,7 @@ namespace DevExpress.XtraEditors
         public string ToolTip { get; set; }
         public LabelLineStyle LineStyle { get; set; }
         public LineLocation LineLocation { get; set; }
-        public LineOrientation LineOrientation { get; set; }
+        public LabelLineOrientation LineOrientation { get; set; }
         public bool LineVisible { get; set; }
         public ImageAlignToText ImageAlignToText { get; set; }
         public int IndentBetweenImageAndText { get; set; }

@@ -7,10 +7,10 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraEditors
 {
-    public class FormIconOptions
+    public class BaseFormIconOptions
     {
         private readonly Form form;
-        internal FormIconOptions(Form form) { this.form = form; }
+        internal BaseFormIconOptions(Form form) { this.form = form; }
         public Icon Icon { get => form.Icon; set => form.Icon = value; }
         public Image Image { get; set; }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
@@ -20,15 +20,23 @@ namespace DevExpress.XtraEditors
     /// <summary>The DevExpress form: a WinForms Form with look-and-feel and appearance settings.</summary>
     public class XtraForm : Form
     {
-        public XtraForm() { IconOptions = new FormIconOptions(this); }
+        public XtraForm() { IconOptions = new BaseFormIconOptions(this); }
         public UserLookAndFeel LookAndFeel { get; } = new UserLookAndFeel();
         public AppearanceObject Appearance { get; } = new AppearanceObject();
-        public FormIconOptions IconOptions { get; }
+        public BaseFormIconOptions IconOptions { get; }
         public bool AllowFormSkin { get; set; } = true;
         public bool AllowMdiBar { get; set; }
         public bool ShowMdiChildCaptionInParentTitle { get; set; }
-        public DefaultBoolean FormBorderEffect { get; set; }
+        public FormBorderEffect FormBorderEffect { get; set; }
         public bool IsMdiChildManagerEnabled { get; set; }
+
+        private string htmlText;
+        /// <summary>A caption with HTML tags; the title bar shows its text without the tags.</summary>
+        public string HtmlText
+        {
+            get => htmlText;
+            set { htmlText = value; Text = System.Text.RegularExpressions.Regex.Replace(value ?? string.Empty, "<[^>]*>", string.Empty); }
+        }
     }
 
     /// <summary>The DevExpress user control: a WinForms UserControl with look-and-feel and appearance settings.</summary>

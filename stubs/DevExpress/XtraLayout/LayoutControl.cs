@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
@@ -69,6 +70,31 @@ namespace DevExpress.XtraLayout
 
         public IEnumerable<BaseLayoutItem> Items => root.AllItems();
 
+        private readonly List<Type> fixedItemTypes = new List<Type>();
+        private readonly Dictionary<Type, Type> propertyGridWrappers = new Dictionary<Type, Type>();
+        /// <summary>Item types the customization form offers for adding.</summary>
+        public IReadOnlyList<Type> FixedItemTypes => fixedItemTypes;
+        public void RegisterFixedItemType(Type itemType) { if (itemType != null && !fixedItemTypes.Contains(itemType)) fixedItemTypes.Add(itemType); }
+        public void UnRegisterFixedItemType(Type itemType) => fixedItemTypes.Remove(itemType);
+        public void RegisterCustomPropertyGridWrapper(Type itemType, Type wrapperType) { if (itemType != null) propertyGridWrappers[itemType] = wrapperType; }
+        public Type GetCustomPropertyGridWrapper(Type itemType) => itemType != null && propertyGridWrappers.TryGetValue(itemType, out var t) ? t : null;
+        public event UniqueNameRequestHandler RequestUniqueName;
+
+        /// <summary>Asks RequestUniqueName handlers for a name for an item being added; by default the type name plus a number.</summary>
+        public string GetUniqueName(BaseLayoutItem item)
+        {
+            var existing = new System.Collections.ArrayList(Items.Select(i => i.Name).Where(n => n != null).ToList());
+            var e = new UniqueNameRequestArgs(item, existing);
+            RequestUniqueName?.Invoke(this, e);
+            if (string.IsNullOrEmpty(item.Name) || existing.Contains(item.Name))
+            {
+                var n = 1;
+                while (existing.Contains(item.TypeName + n)) n++;
+                item.Name = item.TypeName + n;
+            }
+            return item.Name;
+        }
+
         public LayoutControlGroup AddGroup() => root.AddGroup();
         public LayoutControlGroup AddGroup(string text) => root.AddGroup(text);
         public LayoutControlItem AddItem() => root.AddItem();
@@ -92,6 +118,37 @@ namespace DevExpress.XtraLayout
         {
             foreach (var item in Items) if (item is LayoutControlItem lci && lci.Control == control) return lci;
             return null;
+        }
+
+        public new AutoSizeMode AutoSizeMode { get => GetAutoSizeMode(); set => SetAutoSizeMode(value); }
+
+        /// <summary>Saves every item's name, visibility, position and size as XML.</summary>
+        public void SaveLayoutToStream(System.IO.Stream stream)
+        {
+            var doc = new System.Xml.Linq.XElement("Layout", Items.Where(i => !string.IsNullOrEmpty(i.Name)).Select(i => new System.Xml.Linq.XElement("Item",
+                new System.Xml.Linq.XAttribute("Name", i.Name), new System.Xml.Linq.XAttribute("Visibility", i.Visibility),
+                new System.Xml.Linq.XAttribute("X", i.Location.X), new System.Xml.Linq.XAttribute("Y", i.Location.Y),
+                new System.Xml.Linq.XAttribute("Width", i.Size.Width), new System.Xml.Linq.XAttribute("Height", i.Size.Height))));
+            doc.Save(stream);
+        }
+
+        /// <summary>Applies a layout saved by SaveLayoutToStream to the items with the same names.</summary>
+        public void RestoreLayoutFromStream(System.IO.Stream stream)
+        {
+            var doc = System.Xml.Linq.XElement.Load(stream);
+            BeginUpdate();
+            try
+            {
+                foreach (var x in doc.Elements("Item"))
+                {
+                    var item = Items.FirstOrDefault(i => i.Name == (string)x.Attribute("Name"));
+                    if (item == null) continue;
+                    if (Enum.TryParse((string)x.Attribute("Visibility"), out DevExpress.XtraLayout.Utils.LayoutVisibility v)) item.Visibility = v;
+                    item.Location = new Point((int)x.Attribute("X"), (int)x.Attribute("Y"));
+                    item.Size = new Size((int)x.Attribute("Width"), (int)x.Attribute("Height"));
+                }
+            }
+            finally { EndUpdate(); }
         }
 
         public void BeginUpdate() { updateCount++; }

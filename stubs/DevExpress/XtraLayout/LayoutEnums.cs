@@ -5,7 +5,6 @@ namespace DevExpress.XtraLayout
     public enum TextAlignModeItem { UseParentOptions, AutoSize, CustomSize, UseTextOrientation }
     public enum TextAlignModeGroup { UseParentOptions, AlignLocal, AlignWithChildren, AutoSize, CustomSize }
     public enum TextAlignMode { AlignInLayoutControl, AlignInGroups, AlignInGroupsRecursive, CustomSize, AutoSize }
-    public enum FlowDirection { LeftToRight, TopDown, RightToLeft, BottomUp }
 }
 
 namespace DevExpress.XtraLayout.Utils
@@ -34,5 +33,5 @@ namespace DevExpress.Utils
 {
     public enum Locations { Default, Left, Top, Right, Bottom }
     public enum GroupElementLocation { Default, BeforeText, AfterText }
-    public enum GroupStyle { Inherited, Light, Title, Card, Tile }
+    public enum GroupStyle { Inherited, Light, Title, Card, Tile, LightOutsetTab }
 }

@@ -23,9 +23,13 @@ namespace DevExpress.XtraLayout
         internal bool HasLocation;
         internal Rectangle Bounds;
 
-        public string Name { get; set; }
+        private string name;
+        public string Name { get => name; set { if (name == value) return; name = value; NameChanged(); } }
         public object Tag { get; set; }
-        public string CustomizationFormText { get; set; }
+        public virtual string CustomizationFormText { get; set; }
+        /// <summary>The kind of the item, as shown by the customization form.</summary>
+        public virtual string TypeName => GetType().Name;
+        protected virtual void NameChanged() { }
         public LayoutControlGroup Parent { get; internal set; }
         public virtual LayoutControl Owner => Parent?.Owner;
         public bool IsDisposing { get; private set; }
@@ -59,6 +63,7 @@ namespace DevExpress.XtraLayout
 
         public void BeginInit() { }
         public void EndInit() { Changed(); }
+        public void Invalidate() => Owner?.Invalidate(Bounds);
 
         protected internal virtual void OnVisibilityChanged() { }
         protected internal virtual void OnEnabledChanged() { }
@@ -85,6 +90,61 @@ namespace DevExpress.XtraLayout
         }
     }
 
+    public class UniqueNameRequestArgs : EventArgs
+    {
+        public UniqueNameRequestArgs(BaseLayoutItem targetItem, System.Collections.ArrayList existingNames) { TargetItem = targetItem; ExistingNames = existingNames; }
+        public BaseLayoutItem TargetItem { get; }
+        public System.Collections.ArrayList ExistingNames { get; }
+    }
+    public delegate void UniqueNameRequestHandler(object sender, UniqueNameRequestArgs e);
+
+    /// <summary>An item the customization form offers as a ready-made field: it creates its own control.</summary>
+    public interface IFixedLayoutControlItem
+    {
+        Control OnCreateControl();
+        void OnInitialize();
+        void OnDestroy();
+        string CustomizationName { get; }
+        Image CustomizationImage { get; }
+        bool AllowClipText { get; }
+        bool AllowChangeTextVisibility { get; }
+        bool AllowChangeTextLocation { get; }
+    }
+
+    /// <summary>What the customization property grid edits in place of an item: the item's properties through a wrapper.</summary>
+    public abstract class BasePropertyGridObjectWrapper : ICustomTypeDescriptor
+    {
+        public object WrappedObject { get; private set; }
+        public void SetWrappedObject(object target) { WrappedObject = target; }
+        public abstract BasePropertyGridObjectWrapper Clone();
+
+        /// <summary>Writes a property value to the wrapped item.</summary>
+        protected virtual void OnSetValue(object target, object value) { }
+        internal void SetValue(object target, object value) => OnSetValue(target, value);
+
+        AttributeCollection ICustomTypeDescriptor.GetAttributes() => TypeDescriptor.GetAttributes(this, true);
+        string ICustomTypeDescriptor.GetClassName() => TypeDescriptor.GetClassName(this, true);
+        string ICustomTypeDescriptor.GetComponentName() => TypeDescriptor.GetComponentName(this, true);
+        TypeConverter ICustomTypeDescriptor.GetConverter() => TypeDescriptor.GetConverter(this, true);
+        EventDescriptor ICustomTypeDescriptor.GetDefaultEvent() => TypeDescriptor.GetDefaultEvent(this, true);
+        PropertyDescriptor ICustomTypeDescriptor.GetDefaultProperty() => TypeDescriptor.GetDefaultProperty(this, true);
+        object ICustomTypeDescriptor.GetEditor(Type editorBaseType) => TypeDescriptor.GetEditor(this, editorBaseType, true);
+        EventDescriptorCollection ICustomTypeDescriptor.GetEvents() => TypeDescriptor.GetEvents(this, true);
+        EventDescriptorCollection ICustomTypeDescriptor.GetEvents(Attribute[] attributes) => TypeDescriptor.GetEvents(this, attributes, true);
+        PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties() => TypeDescriptor.GetProperties(this, true);
+        PropertyDescriptorCollection ICustomTypeDescriptor.GetProperties(Attribute[] attributes) => TypeDescriptor.GetProperties(this, attributes, true);
+        object ICustomTypeDescriptor.GetPropertyOwner(PropertyDescriptor pd) => this;
+    }
+
+    /// <summary>The property-grid wrapper of a layout control item.</summary>
+    public class LayoutControlItemWrapper : BasePropertyGridObjectWrapper
+    {
+        public LayoutControlItem Item => WrappedObject as LayoutControlItem;
+        public string Text { get => Item?.Text; set { if (Item != null) { Item.Text = value; OnSetValue(Item, value); } } }
+        public bool TextVisible { get => Item?.TextVisible ?? false; set { if (Item != null) { Item.TextVisible = value; OnSetValue(Item, value); } } }
+        public override BasePropertyGridObjectWrapper Clone() => new LayoutControlItemWrapper();
+    }
+
     public class BaseLayoutItemOptionsToolTip
     {
         public string ToolTip { get; set; }
@@ -104,6 +164,8 @@ namespace DevExpress.XtraLayout
         public Graphics Graphics { get; }
         public Rectangle Bounds { get; }
         public bool Handled { get; set; }
+        /// <summary>The layout control paints items itself, so the default drawing has already happened.</summary>
+        public void DefaultDraw() { }
     }
 
     /// <summary>A caption plus one control. The control is parented to the owning LayoutControl and kept within the item's bounds.</summary>
@@ -275,7 +337,7 @@ namespace DevExpress.XtraLayout
         public GroupStyle GroupStyle { get; set; }
         public bool GroupBordersVisible { get => groupBordersVisible; set { groupBordersVisible = value; Changed(); } }
         public DefaultBoolean EnableIndentsWithoutBorders { get; set; }
-        public FlowDirection FlowDirection { get; set; }
+        public System.Windows.Forms.FlowDirection FlowDirection { get; set; }
         public LayoutMode LayoutMode { get; set; }
         public OptionsItemText OptionsItemText { get; } = new OptionsItemText();
         public GroupElementLocation HeaderButtonsLocation { get; set; }
@@ -330,7 +392,7 @@ namespace DevExpress.XtraLayout
         {
             get
             {
-                if (FlowDirection == FlowDirection.TopDown) return true;
+                if (FlowDirection == System.Windows.Forms.FlowDirection.TopDown) return true;
                 int placed = 0;
                 foreach (var item in Items) if (item.HasLocation) placed++;
                 return placed == 0 || placed < Items.Count;

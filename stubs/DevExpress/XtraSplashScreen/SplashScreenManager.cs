@@ -7,7 +7,6 @@ using DevExpress.XtraWaitForm;
 
 namespace DevExpress.XtraSplashScreen
 {
-    public enum ShowFormOnTopMode { Default, ObsoleteAboveParent, AboveParent, AboveAll }
     public enum SplashFormStartPosition { Default, Manual }
 
     public class OverlayWindowOptions

@@ -5,10 +5,11 @@ using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.Utils.Animation;
 using DevExpress.XtraEditors;
-using DevExpress.XtraSplashScreen;
 
 namespace DevExpress.XtraWaitForm
 {
+    public enum ShowFormOnTopMode { Default, ObsoleteAboveParent, AboveParent, AboveAll }
+
     /// <summary>A panel showing an animated wait indicator with a caption and a description.</summary>
     public class ProgressPanel : Control
     {

@@ -1,7 +1,6 @@
 using DevExpress.XtraBars.Docking;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using SourceGrid.Events;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -162,6 +162,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         ChangeControl(new IPCCCodeManagement());
     }
 
+#if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeletePeriod_ItemClick(object sender, ItemClickEventArgs e)
     {
         // PDF: Get the currently selected node's underlying DTO
@@ -180,7 +181,9 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         // delete are not caught here.
         await DeleteNodeItem(() => CarbonCalculationEndpoint.Delete(carbonCalc.Id));
     }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeleteDevice_ItemClick(object sender, ItemClickEventArgs e)
     {
         var dev = GetSelectedMappedObject<Device>();
@@ -196,6 +199,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         // Devices are deleted by UniqueID instead of by Id.
         await DeleteNodeItem(() => DeviceEndpoint.Delete(dev.UniqueID));
     }
+#endif
 
     private async Task<DeleteObjectResult?> DeleteNodeItem(Func<Task<DeleteObjectResult>> serviceDelete)
     {
@@ -251,6 +255,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         return result;
     }
 
+#if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeleteDataProvider_ItemClick(object sender, ItemClickEventArgs e)
     {
         // PDF: Get the currently selected node's underlying DTO
@@ -266,7 +271,9 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         if (confirm != DialogResult.OK) return;
         await DeleteNodeItem(() => DataProviderEndpoint.Delete(dataProvider.Id));
     }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeleteActivity_ItemClick(object sender, ItemClickEventArgs e)
     {
         // PDF: Get the currently selected node's underlying DTO
@@ -290,6 +297,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
             await DeleteNodeItem(() => CarbonxFacilityEndpoint.DeleteActivityMultiyear(carbonActivity.Id, true));
         }
     }
+#endif
     private List<Tuple<string, string>> GenerateFieldDataHeader(CarbonCalculation carbonCalculation, DataProviderDto dataProvider)
     {
         // The keys must match the form field names in the PDF template. The null-forgiving
@@ -324,6 +332,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         return dt;
     }
 
+#if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeleteFacility_ItemClick(object sender, ItemClickEventArgs e)
     {
         // PDF: Get the currently selected node's underlying DTO
@@ -340,6 +349,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         // Facilities are deleted by VisionNumber, the same key shown to the user in the prompt.
         await DeleteNodeItem(() => CarbonxFacilityEndpoint.Delete(facility.VisionNumber));
     }
+#endif
 
     private byte[] PolulateSpecificPdf(string reportId, List<Tuple<string, string>> fieldData, List<Tuple<string, DataTable>> dataTables)
     {

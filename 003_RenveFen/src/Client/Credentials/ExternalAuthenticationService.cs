@@ -54,7 +54,7 @@ namespace RenveFen.Client.Credentials
                     // The server decides which Microsoft registration is active, so the client id
                     // and redirect URL are fetched on every sign-in rather than kept in the
                     // client.
-                    SupportedAuthentication supportedAuthn = await _restClient.GetAsync<SupportedAuthentication>(string.Format("{0}?authenticationProvider={1}", "AuthenticationProviders/SpecificActiveAuthenticationProvider", AuthenticationProviders.Microsoft), renveFenRequestHeaders);
+                    SupportedAuthentication supportedAuthn = await _restClient.GetAsync<SupportedAuthentication>(string.Format("{0}?authenticationProvider={1}", "AuthenticationProviders/SpecificActiveAuthenticationProvider", AuthenticationProviders.EntraID), renveFenRequestHeaders);
 
                     // The API scope is built from the fetched client id, so the token is issued
                     // for that same registration's exposed API.

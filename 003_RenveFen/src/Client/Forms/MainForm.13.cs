@@ -37,7 +37,7 @@ namespace RenveFen.Client.Forms
 
             try
             {
-                var requestHeaders = CreateUserRequestHeaders(AuthenticationProviders.MicrosoftEntraID);
+                var requestHeaders = CreateUserRequestHeaders(AuthenticationProviders.EntraID);
 
                 string clientSecret = await _thirdPartyAuthService.TryAuthenticateUserWithMicrosoft(requestHeaders);
 
@@ -46,15 +46,15 @@ namespace RenveFen.Client.Forms
                 // An empty or whitespace secret means the Microsoft sign-in yielded no credential,
                 // and that is reported as a failed link rather than thrown.
                 if (string.IsNullOrWhiteSpace(clientSecret))
-                    DisplayAndUpdateUnsuccessfulLink(AuthenticationProviders.MicrosoftEntraID);
+                    DisplayAndUpdateUnsuccessfulLink(AuthenticationProviders.EntraID);
                 else
-                    await DisplayAndUpdateSuccessfulLink(AuthenticationProviders.MicrosoftEntraID);
+                    await DisplayAndUpdateSuccessfulLink(AuthenticationProviders.EntraID);
             }
             catch (Exception ex)
             {
                 // Any failure from sign-in, the link request or the success display ends up here,
                 // and only the message is passed on, not the exception.
-                await HandleAuthenticationLinkingIssue(ex.Message, AuthenticationProviders.MicrosoftEntraID);
+                await HandleAuthenticationLinkingIssue(ex.Message, AuthenticationProviders.EntraID);
             }
         }
 

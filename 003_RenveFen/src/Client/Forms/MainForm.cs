@@ -13,6 +13,7 @@ using DevExpress.XtraBars.Docking2010.Base;
 using DevExpress.XtraBars.Docking2010.Command;
 using DevExpress.XtraBars.Docking2010.Views;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
+using Document = DevExpress.XtraBars.Docking2010.Views.Tabbed.Document;
 using DevExpress.XtraEditors;
 using Newtonsoft.Json;
 using Serilog;
@@ -62,7 +63,7 @@ namespace RenveFen.Client.Forms
         public List<Group> Groups = new List<Group>();
         public string CurrentGroupFilter = "All";
         private static List<RenveFen.Data.Enumerations.AuthenticationProviders> _allAuthProviders;
-        private List<DevXControlHelper.ComboBoxBridger> GroupFiltersLinked = new();
+        private List<Helpers.DevXControlHelper.ComboBoxBridger> GroupFiltersLinked = new();
         private readonly DevExpress.Utils.Design.ISvgPaletteProvider _svgPaletteProvider;
         private readonly Dictionary<string, Bitmap> _standardBitmapCache = new Dictionary<string, Bitmap>();
         private readonly List<SpecialKeyAction> _specialKeyActions = new List<SpecialKeyAction>();

@@ -51,7 +51,7 @@ namespace RenveFen.Client.Forms
             this.MainFlyoutPanel = new DevExpress.Utils.FlyoutPanelControl();
             this.SharedImageCollection = new DevExpress.Utils.SvgImageCollection(this.components);
             this.BrokenLinksLabel = new DevExpress.XtraEditors.LabelControl();
-            this.tcTasks = new RenveFen.Client.UserControls.Managers.TaskControl(this.components);
+            this.tcTasks = new RenveFen.Client.UserControls.Managers.TaskControl();
             ((System.ComponentModel.ISupportInitialize)this.bmMain).BeginInit();
             ((System.ComponentModel.ISupportInitialize)this.tvMain).BeginInit();
             ((System.ComponentModel.ISupportInitialize)this.dockMananager).BeginInit();

@@ -28,7 +28,7 @@ namespace RenveFen.Client.Helpers
         int DDTId { get; }
         int DISBSId { get; }
         int GLRId { get; }
-        int ITLId { get; }
+        int CTLId { get; }
         int CalculationId { get; }
         bool OpeningBalancesEntered { get; }
 

@@ -217,7 +217,7 @@ namespace RenveFen.Client.Helpers
         {
             // Every provider other than Windows goes through the client without default
             // credentials.
-            if (authenticationProvider == AuthenticationProviders.Windows)
+            if (authenticationProvider == AuthenticationProviders.ActiveDirectory)
             {
                 return _defaultCredentialClient;
             }

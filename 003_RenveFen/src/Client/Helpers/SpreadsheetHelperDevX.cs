@@ -4,6 +4,7 @@ using System.Linq;
 
 
 using DevExpress.Spreadsheet;
+using Workbook = DevExpress.Spreadsheet.Workbook;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using System.Runtime.CompilerServices;

@@ -12,7 +12,7 @@ using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using static RenveFen.Client.Helpers.GoMenuHelper;
+using RenveFen.Client.Helpers.GoMenuHelper;
 using Control = System.Windows.Forms.Control;
 using Image = System.Drawing.Image;
 

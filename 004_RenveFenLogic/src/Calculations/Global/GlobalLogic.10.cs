@@ -11,25 +11,13 @@ using NJsonSchema;
 using NJsonSchema.Validation;
 using Serilog;
 using RenveFen.Data;
-using RenveFen.Data.Export;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Licensing;
-using RenveFen.Data.Models;
-using RenveFen.Data.Processing;
-using RenveFen.Data.Taxation;
-using RenveFen.Data.Taxation.Oecd.Pillar;
-using RenveFen.Data.Taxation.Oecd;
-using RenveFen.Data.Tracing;
-using RenveFen.Framework.Common;
-using RenveFen.Logic.Calculations.Global.Schedule;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Shared;
 using Z.EntityFramework.Extensions;
 using Z.BulkOperations;
 using RenveFen.Tracer.Common;
 using System.Diagnostics.Tracing;
 using RenveFen.Tracer.Serilog;
-using RenveFen.Tracer.Models;
 using static System.FormattableString;
 
 namespace RenveFen.Logic.Calculations.Global

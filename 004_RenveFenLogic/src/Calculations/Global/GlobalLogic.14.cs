@@ -9,17 +9,10 @@ using System.Threading.Tasks;
 using EnumsNET;
 using MoreLinq.Extensions;
 using RenveFen.Logic.Calculations.Accrual.CFC;
-using RenveFen.Logic.Calculations.Accrual.Consolidation;
-using RenveFen.Logic.Calculations.Accrual.DDT;
-using RenveFen.Logic.Calculations.Accrual.DISB;
-using RenveFen.Logic.Calculations.Accrual.DT;
 using RenveFen.Logic.Calculations.Accrual.GLR;
-using RenveFen.Logic.Calculations.Accrual.Journal;
-using RenveFen.Logic.Calculations.Accrual.RTC;
-using RenveFen.Logic.Calculations.Accrual.RTL;
-using RenveFen.Logic.Calculations.Provision.Summary;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using RenveFen.Logic.Services;
 
 namespace RenveFen.Logic.Calculations.Global
 {

@@ -4,14 +4,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Exceptions;
-using RenveFen.Data.TaxCalcWizardDto;
-using RenveFen.Framework.Core;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Exceptions;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.ReportExport.Taxes;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

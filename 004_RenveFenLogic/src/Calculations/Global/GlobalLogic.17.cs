@@ -16,7 +16,6 @@ using System.Web.Hosting;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using RenveFen.Data;
-using RenveFen.Data.Common;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
@@ -29,7 +28,7 @@ using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Logic.Calculations.Global
 {
-    public static class GlobalLogic
+    public static partial class GlobalLogic
     {
         static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(GlobalLogic));
 

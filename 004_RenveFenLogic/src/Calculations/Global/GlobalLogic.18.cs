@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using EnumsNET;
 using MoreLinq;
 using RenveFen.Data;
-using RenveFen.Data.Entities;
 using RenveFen.Data.DTO;
 using System.IO;
 using RenveFen.Utilities;

@@ -5,7 +5,6 @@ using DevExpress.Spreadsheet;
 using EnumsNET;
 using Newtonsoft.Json;
 using NJsonSchema.Validation;
-using RTCLogic;
 using Serilog;
 using System;
 using System.Collections.Concurrent;
@@ -25,9 +24,7 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Services;
-using RenveFen.Resources;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Json;
 
 namespace RenveFen.Logic.Calculations.Global {
     public static partial class GlobalLogic {

@@ -3,22 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
-using DevExpress.Office.History;
 using System.Data;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Logic.Security;
-using RenveFen.Folder;
-using Features.Config;
-using RenveFen.Data.Interface.Repositories.UnitOfWork;
 using System.ServiceModel.Configuration;
-using Esquire.Entityframework;
 using RenveFen.Framework;
-using RenveFen.Imaging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Printing;
 using System.Diagnostics;
 
 namespace RenveFen.Logic.Calculations.Global

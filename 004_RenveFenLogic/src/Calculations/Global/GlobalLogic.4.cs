@@ -6,17 +6,13 @@ using System.Threading.Tasks;
 
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Helpers;
 using RenveFen.Data.DTO;
 using RenveFen.Data.Extensions;
-using RenveFen.Data.Structures;
-using RenveFen.Logic.Structures;
 using System.Data.Entity.Core.EntityClient;
 using System.Xml.Linq;
 using System.Xml.Xsl;
 using System.Web.UI.WebControls;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Helpers.Structures;
 using System.Web;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
@@ -26,8 +22,8 @@ using Serilog;
 using System.Data.Entity.Migrations;
 using System.Transactions;
 using System.Xml.Schema;
-using RenveFen.Logic.Filters;
 using Serilog.Events;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic.Calculations.Global
 {

@@ -8,8 +8,6 @@ using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.QuickData;
-using RenveFen.Logic.Utilities.System;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic.Calculations.Global

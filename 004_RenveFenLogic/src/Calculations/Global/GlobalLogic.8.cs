@@ -6,22 +6,13 @@ using System.Data.Entity.Infrastructure;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.CTC;
 using RenveFen.Data.Helpers;
-using RenveFen.Data.Roles;
-using Computation = RenveFen.Framework.Computation.Computation;
-using CalculationState = RenveFen.Framework.Constants.CalculationState;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.UnitConversion;
-using RenveFen.Logic.Calculations.EYA;
 using RenveFen.Tracer.Serilog.Adapters;
-using Period = RenveFen.Framework.Model.Constants.Period;
 using Group = RenveFen.Data.Group;
 using TaxPeriod = RenveFen.Data.TaxPeriod;
-using RenveFen.Logic.Enums;
-using GroupCode = RenveFen.Framework.Constants.GroupCode;
 using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Logic.Calculations.Global

@@ -4,17 +4,7 @@ namespace RenveFen.Logic.Calculations.Global
     using System.Collections.Generic;
     using System.Linq;
     using System.Threading.Tasks;
-    using Data;
-    using Data.Grid;
-    using Enums;
-    using Framework.Model;
-    using Framework.Model.Entities;
-    using Model;
     using MoreLinq.Extensions;
-    using Utilities;
-    using Utilities.Exceptions;
-    using Utilities.Extensions;
-    using CalculationMethod = Enums.CalculationMethod;
     using TaxPeriod = Framework.Model.Entities.TaxPeriod;
 
     public static partial class GlobalLogic

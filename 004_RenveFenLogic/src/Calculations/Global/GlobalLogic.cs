@@ -15,10 +15,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Grid;
 using EntityList = RenveFen.Framework.Model.Entities.List;
-using RenveFen.Data.EnumGeneration;
-using RenveFen.Framework.Model.Enumerations;
 using DevExpress.Spreadsheet.Export;
 using RenveFen.Tracer.Serilog.Adapters;
 

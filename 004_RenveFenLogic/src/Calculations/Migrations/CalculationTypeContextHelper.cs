@@ -10,9 +10,13 @@ using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Enumerations;
 using Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using Template = RenveFen.Framework.Model.Entities.Template;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

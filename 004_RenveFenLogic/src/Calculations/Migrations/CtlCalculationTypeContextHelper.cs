@@ -6,7 +6,6 @@ using System.Linq;
 using DevExpress.Spreadsheet;
 
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Resources;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic.Calculations.Migrations

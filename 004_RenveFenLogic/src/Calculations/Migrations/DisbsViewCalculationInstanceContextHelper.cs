@@ -4,10 +4,8 @@ using System.Data.Entity;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using RenveFen.Framework.Model.DataAccess;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.Calculations.ViewCalculations;
 using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Logic.Calculations.Migrations

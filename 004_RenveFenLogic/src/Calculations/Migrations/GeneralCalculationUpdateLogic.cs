@@ -8,6 +8,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Comments;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 
 namespace RenveFen.Logic.Calculations.Migrations

@@ -12,9 +12,9 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Framework.Utilities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

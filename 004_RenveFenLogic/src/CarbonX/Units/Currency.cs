@@ -4,7 +4,6 @@ namespace RenveFen.Logic.CarbonX.Units
     using System.Globalization;
     using System.Linq;
     using System.Text;
-    using PostSharp.Patterns.Diagnostics;
     using RenveFen.Tracer.Serilog.Adapters;
     using UnitsNet;
     using UnitsNet.Units;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Licensing
 {

@@ -11,7 +11,7 @@ namespace DevExpress.XtraEditors.Controls
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
     public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
     public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
-    public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox, SvgRadio, SvgRadioButton, SvgToggle1, SvgStar1, SvgHeart1, SvgThumb1, SvgLock1, SvgFlag1, SvgFlag2, Custom }
+    public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox1, SvgRadio1, SvgRadioButton1, SvgRadio2, SvgToggle1, SvgStar1, SvgHeart1, SvgThumb1, SvgLock1, SvgFlag1, SvgFlag2, Custom }
     public enum CameraMenuItemVisibility { Auto, Enabled, Disabled }
     public enum ExceptionMode { Default, DisplayError, ThrowException, NoAction, Ignore }
     public enum EditValueChangedFiringMode { Default, Buffered }

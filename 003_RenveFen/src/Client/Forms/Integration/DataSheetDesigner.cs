@@ -13,6 +13,7 @@ using RenveFen.Data;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls.Base;
+using RenveFen.Client.Forms.Base;
 using RenveFen.Utilities;
 using CloseReason = DevExpress.XtraEditors.Controls.CloseReason;
 using Control = System.Windows.Forms.Control;

@@ -5,7 +5,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Syroot.KnownFolders;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraEditors;
 using RenveFen.Client.Forms.Base;
@@ -19,7 +18,6 @@ using DevExpress.XtraRichEdit.Model;
 using EnumsNET;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
-using static RenveFen.Client.Forms.Integration.DataSheetImporter.ColumnMappingForm;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 

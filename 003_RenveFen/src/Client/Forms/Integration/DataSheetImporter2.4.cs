@@ -3,7 +3,6 @@ using System.Diagnostics;
 using DevExpress.XtraEditors.DXErrorProvider;
 using DevExpress.XtraSpreadsheet;
 
-using Syroot.KnownFolders;
 
 using RenveFen.Client.Forms.Base;
 using RenveFen.Tracer.Serilog;

@@ -12,6 +12,7 @@ using UnitsNet.Serialization.JsonNet;
 using static RenveFen.Data.TaxCalcWizardDto;
 using Exceptionless.DateTimeExtensions;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Tracer.Serilog.Extensions;
 
 namespace RenveFen.Client.Forms.Wizards
 {

@@ -21,12 +21,14 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
         /// <summary>
         /// Role each mapped cell plays in the traced calculation path.
         /// </summary>
+#if RENVEFEN_OTHER_VERSION // the same enum stands in WorkbookCalculationPathFinder.cs, which is built
         enum MapCellTypes
         {
             root,
             parent,
             child,
         }
+#endif
         #endregion
     }
 

@@ -8,7 +8,7 @@ using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.UserControls;
+using RenveFen.Client.UserControls;
 using RenveFen.Utilities.Comments;
 using RenveFen.Client.Helpers.WBHighlights;
 

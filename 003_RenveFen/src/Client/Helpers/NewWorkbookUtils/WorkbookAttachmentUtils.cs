@@ -9,7 +9,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Model;
+using RenveFen.Client.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WorkbookAttachments;

@@ -1,5 +1,6 @@
 using SpreadsheetGear;
 using SpreadsheetGear.Commands;
+using RenveFen.Tracer.Serilog.Extensions;
 
 namespace RenveFen.Client.Helpers.Undo
 {

@@ -13,6 +13,7 @@ using RenveFen.Utilities.Configuration;
 
 namespace RenveFen.Client.Helpers.UserLayoutPersistance
 {
+    using GridView = DevExpress.XtraGrid.Views.Grid.GridView;
     public static class DevXLayoutUtils
     {
         private static readonly LoggerAdapter Log_trace1 = LogManagerAdapter.GetLogger(typeof(DevXLayoutUtils));

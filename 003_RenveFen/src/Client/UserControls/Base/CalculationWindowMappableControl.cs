@@ -126,6 +126,11 @@ namespace RenveFen.Client.UserControls.Base
         /// <summary>
         /// Same trace pattern. The ID is read from ThisGLR.
         /// </summary>
+        /// <summary>
+        /// The calculation header the window shows; for most calculation windows that is the calculation itself.
+        /// </summary>
+        public virtual int CurrentCalculationHeaderId => CalculationID;
+
         public int GLRId
         {
             get

@@ -20,7 +20,6 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using WorkbookView = SpreadsheetGear.Windows.Forms.WorkbookView;
-using static RenveFen.Client.UserControls.Base.RenveFenBase;
 
 // ReSharper disable RedundantArgumentDefaultValue
 

@@ -21,7 +21,6 @@ using DevExpress.XtraSpreadsheet;
 using DevExpress.Utils.Serializing;
 using System.Collections.Generic;
 using DevExpress.DataProcessing;
-using DevExpress.Spreadsheet.Formatting;
 using DevExpress.Spreadsheet.Navigation;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraGrid.Implementation;

@@ -16,7 +16,6 @@ using RenveFen.Data;
 using RenveFen.Client.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Client.UserControls.Base;
-using Syroot.KnownFolders;
 
 using DevExpress.XtraEditors.Controls;
 using RenveFen.Client.Helpers.Objects;

@@ -19,7 +19,6 @@ using RenveFen.Client.Helpers.Events;
 using FluentDateTime;
 using System.Globalization;
 using System.Net.Http;
-using Syroot.KnownFolders;
 using Newtonsoft.Json;
 using MoreLinq.Extensions;
 

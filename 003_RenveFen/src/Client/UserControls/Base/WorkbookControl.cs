@@ -152,7 +152,9 @@ namespace RenveFen.Client.UserControls.Base
 		private Dictionary<string, int> MappedCellCounts;
 		private bool WorkbookExplorerIsOpen;
 
+#if RENVEFEN_OTHER_VERSION // declared again in WorkbookControl.Designer.cs, which is built (and creates it)
 		private System.ComponentModel.IContainer components;
+#endif
 		public ToolStripContainer tscMain;
 		public ToolStrip tsWorkbook;
 		public ToolStripButton btnImport;

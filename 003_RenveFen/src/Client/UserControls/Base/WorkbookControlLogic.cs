@@ -14,7 +14,6 @@ using SpreadsheetGear;
 using SpreadsheetGear.Charts;
 using SpreadsheetGear.Controls;
 using SpreadsheetGear.Windows.Forms;
-using Syroot.KnownFolders;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers;

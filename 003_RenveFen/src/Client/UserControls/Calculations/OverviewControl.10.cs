@@ -18,8 +18,6 @@ using SourceGrid;
 using SourceGrid.Cells;
 using SourceGrid.Cells.Controllers;
 using SourceGrid.Cells.Views;
-using SourceGrid.Conditions;
-using SourceGrid.Selection;
 using View = SourceGrid.Cells.Views.View;
 using RenveFen.Utilities.Configuration;
 using MoreLinq;

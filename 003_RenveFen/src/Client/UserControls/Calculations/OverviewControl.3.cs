@@ -5,8 +5,6 @@ using DevExpress.XtraGrid.Views.Layout.Drawing;
 using DevExpress.XtraGrid.Views.Layout.ViewInfo;
 using SourceGrid;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Editors;
-using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
 using System;
 using System.Collections.Generic;
@@ -31,6 +29,7 @@ namespace RenveFen.Client.UserControls.Calculations
 {
     public partial class OverviewControl : RefreshControl, IMessageFilter
     {
+#if RENVEFEN_OTHER_VERSION // second declaration of these fields; the built copies are in OverviewControl.cs
         private readonly CarbonXDataProviderClient _dataProviderClient;
         private int _unreadMessageCount;
         private int _displayYearStart;
@@ -38,6 +37,7 @@ namespace RenveFen.Client.UserControls.Calculations
         public int _displayDefaultYearEnd;
         private List<DataProviderDto> _dataProviderData;
         private Position? _lastSelectedCellPosition;
+#endif
 
         public override void OnClose()
         {
@@ -56,7 +56,7 @@ namespace RenveFen.Client.UserControls.Calculations
             CalculateBounds();
             // The current group selection is read after the lists are reloaded and reapplied so
             // the user's chosen group is kept across a refresh.
-            var index = DevXControlHelper.ComboBoxHelper.GetSelectedIndex(FilterGroupDropDown);
+            var index = Helpers.DevXControlHelper.ComboBoxHelper.GetSelectedIndex(FilterGroupDropDown);
             PopulateGroupsDevX(index);
             LoadOverviewSettings();
 

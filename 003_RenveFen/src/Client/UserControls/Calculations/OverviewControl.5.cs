@@ -5,7 +5,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList;
 using SourceGrid;
 using SourceGrid.Cells.Controllers;
-using SourceGrid.Cells.Editors;
 using SourceGrid.Cells.Views;
 using System;
 using System.Drawing;

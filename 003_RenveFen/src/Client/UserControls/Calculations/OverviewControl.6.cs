@@ -17,9 +17,7 @@ using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities;
 using SourceGrid;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Models;
 using SourceGrid.Cells.Views;
-using static RenveFen.Data.Accrual;
 using Environment = System.Environment;
 using Cell = SourceGrid.Cells.Cell;
 using System.Drawing.Printing;
@@ -27,7 +25,6 @@ using DevExpress.XtraLayout.Library;
 using DevExpress.XtraLayout.Utils;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities.Configuration;
-using SourceGrid.Utils;
 
 namespace RenveFen.Client.UserControls.Calculations
 {

@@ -10,7 +10,6 @@ using RenveFen.Data.Services;
 using DevExpress.Utils;
 using BarItemLinkCollection = DevExpress.XtraBars.BarItemLinkCollection;
 using ItemClickEventArgs = DevExpress.XtraBars.ItemClickEventArgs;
-using Tag = RenveFen.Client.Forms.MainForm.Tag;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using static RenveFen.Client.Program;
@@ -19,7 +18,6 @@ using Newtonsoft.Json;
 using System.DirectoryServices.AccountManagement;
 using RenveFen.Data;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Editors;
 using static System.Net.Mime.MediaTypeNames;
 
 namespace RenveFen.Client.UserControls.Calculations;

@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using SourceGrid;
 using SourceGrid.Cells;
 using SourceGrid.Cells.Views;
+using Cell = SourceGrid.Cells.Cell;
 using DevAge.Drawing;
 using DevAge.ComponentModel;
 using DevExpress.Utils;

@@ -6,7 +6,7 @@ using Serilog.Events;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.UserControls.Generic;
+using RenveFen.Client.UserControls.Generic;
 using static RenveFen.Utilities.Guards;
 
 namespace RenveFen.Client.UserControls.Generic

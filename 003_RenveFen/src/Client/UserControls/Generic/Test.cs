@@ -1,4 +1,3 @@
-using Syroot.KnownFolders;
 using System;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;

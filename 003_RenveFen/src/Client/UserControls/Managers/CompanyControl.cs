@@ -29,8 +29,6 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using RenveFen.Utilities.Xml;
-using static RenveFen.Client.Helpers.Managers;
-using static RenveFen.Client.Helpers.Objects.Managers;
 
 namespace RenveFen.Client.UserControls.Managers
 {

@@ -15,7 +15,6 @@ using RenveFen.Client.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using DevExpress.XtraEditors;
-using static RenveFen.Client.Helpers.GridView.ControlGridUtils;
 
 namespace RenveFen.Client.UserControls.Managers
 {

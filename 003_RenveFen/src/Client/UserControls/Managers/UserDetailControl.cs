@@ -319,7 +319,7 @@ namespace RenveFen.Client.UserControls.Managers
 							{
 								new AlternativeAuthenticationKey
 								{
-									AuthenticationProvider = AuthenticationProviders.EntraId,
+									AuthenticationProvider = AuthenticationProviders.EntraID,
 									AlternativeKey = ui.EntraIdAlternativeKey
 								},
 								new AlternativeAuthenticationKey

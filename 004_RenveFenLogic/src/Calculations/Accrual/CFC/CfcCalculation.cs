@@ -9,6 +9,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC;
 

@@ -4,16 +4,23 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using RenveFen.Data;
-using RenveFen.Data.Calculation;
 using RenveFen.Data.Enumerations;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.CentralData;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using ControlledForeignCompany = RenveFen.Framework.Model.Entities.ControlledForeignCompany;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

@@ -1,4 +1,4 @@
-using Enums.NET;
+using EnumsNET;
 using System;
 using System.Data.Entity;
 using System.Linq;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.CTC;
 using RenveFen.Utilities.Extensions;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC

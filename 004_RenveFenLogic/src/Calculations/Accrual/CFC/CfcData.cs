@@ -3,12 +3,10 @@ using AutoMapper.QueryableExtensions;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
-using RenveFen.Data.Calculation;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Data.Calculation.Calculate;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

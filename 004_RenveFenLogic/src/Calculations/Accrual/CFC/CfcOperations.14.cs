@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Exceptions;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

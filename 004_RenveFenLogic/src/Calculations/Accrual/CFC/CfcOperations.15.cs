@@ -4,8 +4,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Logic.Calculations.Accrual.CFC.Accrual;
-using RenveFen.Logic.Calculations.Accrual.CFC.Requirements;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC

@@ -4,14 +4,13 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Calculations;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Data.GuidDef;
-using RenveFen.Logic.Calculations.Q4C.CFC_Activity;
-using RenveFen.Data.Enums;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

@@ -6,17 +6,13 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Data.DTO.CFC;
-using RenveFen.Data.XlsExport;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Reporting;
-using RenveFen.Logic.Audit;
-using RenveFen.Logic.Calculations.Accrual.TaxReturn;
-using RenveFen.Logic.Calculations.AMT;
-using RenveFen.Logic.Reports;
-using RenveFen.Logic.SignalR;
 using EntityState = System.Data.Entity.EntityState;
 using RenveFen.Tracer;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

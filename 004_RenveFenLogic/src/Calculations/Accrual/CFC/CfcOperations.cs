@@ -8,9 +8,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Data;
 using System.Windows.Forms;
 using RenveFen.Framework;
-using RenveFen.Framework.Model.Entities.Enums;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Adapters;
 
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC

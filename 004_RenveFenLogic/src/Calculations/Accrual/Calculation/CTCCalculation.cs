@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using RenveFen.Data;
-using RenveFen.Data.Common.Tools;
-using RenveFen.Data.Enums;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Patterns;
-using RenveFen.Logic.Calculations.BHAccrual;
-using YTY = RenveFen.Data.Constants;
-using RenveFen.Data.Enums.CTC;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Accrual.Calculation
 {

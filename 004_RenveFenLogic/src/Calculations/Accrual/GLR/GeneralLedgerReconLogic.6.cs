@@ -9,12 +9,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 
 using RenveFen.Utilities;
-using RenveFen.Utilities.Trace;
 
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.JsonSchemas;
-using RenveFen.Data.XmlMapping;
 using RenveFen.Data.CalcOptions;
 
 using DevExpress.Spreadsheet;
@@ -24,9 +22,15 @@ using CalcType = RenveFen.Data.CalcType;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR
 {
-    using AccessLogic;
 
     using M = Models.GLR;
+    using Company = RenveFen.Framework.Model.Entities.Company;
+    using Currency = RenveFen.Framework.Model.Entities.Currency;
+    using Group = RenveFen.Framework.Model.Entities.Group;
+    using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+    using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+    using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+    using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
     public static partial class GeneralLedgerReconLogic
     {

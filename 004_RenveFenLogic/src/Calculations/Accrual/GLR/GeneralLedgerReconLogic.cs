@@ -8,7 +8,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
-using static RenveFen.Utilities.LogUtil;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR
 {

@@ -27,7 +27,7 @@ namespace RenveFen.Framework.Cache
 		public async Task<byte[]> GetBytes()
 		{
 			// Saves as OpenXml (.xlsx) bytes.
-			var xlsBytes = await RenderedWorkbook.SaveDocumentAsync(DocumentFormat.OpenXml);
+			var xlsBytes = await RenderedWorkbook.SaveDocumentAsync(DevExpress.Spreadsheet.DocumentFormat.OpenXml);
 
 			return xlsBytes;
 		}

@@ -65,7 +65,7 @@ namespace RenveFen.Framework.Cache
             IRenveFenWorkbookDbContext dbContext = (IRenveFenWorkbookDbContext)_dbContextFactory.GetContextInstance();
             // Serialises the current in-memory state, so unsaved edits to the rendered workbook
             // are carried into the new period.
-            byte[] bytes = await originalWorkbook.RenderedWorkbook.SaveDocumentAsync(DocumentFormat.OpenXml);
+            byte[] bytes = await originalWorkbook.RenderedWorkbook.SaveDocumentAsync(DevExpress.Spreadsheet.DocumentFormat.OpenXml);
             Workbook newWorkbook = await CreateWorkbookDbObjectAsyncInternal(newCalculationType, newCalculationId, userId, bytes);
             // Must run after the new workbook entity exists, because the copied definitions attach
             // to that object instead of an ID that is not assigned until save.
@@ -96,7 +96,7 @@ namespace RenveFen.Framework.Cache
 			int companyId = await FindCompanyId(dbContext, calculationType, calculationId);
 			// With no data supplied, a blank workbook with the default number format is stored as
 			// the original file.
-			byte[] originalFile = existingWorkbookData ?? await WorkbookCache.CreateBlankWorkbook().SaveDocumentAsync(DocumentFormat.OpenXml);
+			byte[] originalFile = existingWorkbookData ?? await WorkbookCache.CreateBlankWorkbook().SaveDocumentAsync(DevExpress.Spreadsheet.DocumentFormat.OpenXml);
 			Workbook result = dbContext.Workbook.Create();
 			result.CompanyID = companyId;
 			result.CalculationType = calculationType;

@@ -53,7 +53,7 @@ namespace RenveFen.Framework.Cache
                 var workbook = db.Workbook.Single(x => x.WorkbookID == workbookContainer.WorkbookId);
                 // The rendered workbook is stored as OpenXml bytes in OriginalFile, replacing the
                 // stored file.
-                workbook.OriginalFile = await workbookContainer.RenderedWorkbook.SaveDocumentAsync(DocumentFormat.OpenXml);
+                workbook.OriginalFile = await workbookContainer.RenderedWorkbook.SaveDocumentAsync(DevExpress.Spreadsheet.DocumentFormat.OpenXml);
                 workbook.ModifiedByUserID = userId;
                 // Local server time, not UTC, is recorded.
                 workbook.DateModified = DateTime.Now;

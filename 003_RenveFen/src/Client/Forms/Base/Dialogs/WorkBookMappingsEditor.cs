@@ -12,7 +12,6 @@ using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.RenveFenCells;
 using System.Runtime.InteropServices;
 using RenveFen.Utilities.WorkbookLogging;
-using static RenveFen.Utilities.PropertySystem.SQLDynamic;
 using RenveFen.Tracer.Serilog.Adapters;
 using Serilog;
 using Serilog.Context;

@@ -21,7 +21,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
         private readonly string _area;
 
         private readonly BindingList<MultiViewItem> _views;
-        private readonly BindingList<Group> _groups;
+        private readonly BindingList<RenveFen.Data.Group> _groups;
 
         /// <summary>
         /// Non-empty while the code itself sets the combo's selection, and
@@ -33,7 +33,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
         /// <summary>
         /// The inputs are copied, so later edits to the mappings stay inside this dialog.
         /// </summary>
-        public MultiViewGroupManager(IEnumerable<Group> groups, IEnumerable<MultiViewItem> views, 
+        public MultiViewGroupManager(IEnumerable<RenveFen.Data.Group> groups, IEnumerable<MultiViewItem> views, 
                                      IEnumerable<ViewGroupMapping> mappings, string area) {
             _mappings = new List<ViewGroupMapping>(mappings);
             _area = area;

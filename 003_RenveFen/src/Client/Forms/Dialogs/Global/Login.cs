@@ -35,7 +35,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         private readonly IExternalAuthenticationService _thirdPartyAuthService = ExternalAuthenticationService.Instance;
         private readonly Dictionary<AuthenticationProviders, int> _authProviderTabIndexMap = new Dictionary<AuthenticationProviders, int>
         {
-            { AuthenticationProviders.RenveFen, 0 }, { AuthenticationProviders.ActiveDirectory, 1 }, { AuthenticationProviders.EntraId, 2 }
+            { AuthenticationProviders.RenveFen, 0 }, { AuthenticationProviders.ActiveDirectory, 1 }, { AuthenticationProviders.EntraID, 2 }
         };
 
         private RenveFenUserSettingsManager _renveFenUserSettingsManager;
@@ -268,7 +268,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 
             lcgRenveFen.Visibility = allowedProviders.Contains(AuthenticationProviders.RenveFen) ? LayoutVisibility.Always : LayoutVisibility.Never;
             lcgActiveDirectory.Visibility = allowedProviders.Contains(AuthenticationProviders.ActiveDirectory) ? LayoutVisibility.Always : LayoutVisibility.Never;
-            lcgEntraID.Visibility = allowedProviders.Contains(AuthenticationProviders.EntraId) ? LayoutVisibility.Always : LayoutVisibility.Never;
+            lcgEntraID.Visibility = allowedProviders.Contains(AuthenticationProviders.EntraID) ? LayoutVisibility.Always : LayoutVisibility.Never;
 
             // A missing or unparsable saved provider falls back to RenveFen, which is tab 0 in the
             // map.
@@ -352,7 +352,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             {
                 ClearLoginDetail();
 
-                var requestHeaders = _restClient.NewRenveFenRequestHeaders(AuthenticationProviders.EntraId);
+                var requestHeaders = _restClient.NewRenveFenRequestHeaders(AuthenticationProviders.EntraID);
                 var accessToken = await _thirdPartyAuthService.TryAuthenticateUserWithMicrosoft(requestHeaders);
 
                 // An empty token is treated as a sign-in the user did not finish, so the method
@@ -369,12 +369,12 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 // The provider is set on the settings object before SetLoginDataAndSaveLoginName,
                 // so that method's SaveSettings call writes it. Unlike the password path, the
                 // auto-open choice is not saved here.
-                _renveFenUserSettingsManager.CurrentSettings.LastUsedAuthenticationProvider = AuthenticationProviders.EntraId.ToString();
+                _renveFenUserSettingsManager.CurrentSettings.LastUsedAuthenticationProvider = AuthenticationProviders.EntraID.ToString();
                 SetLoginDataAndSaveLoginName(user);
             }
             catch (Exception ex)
             {
-                HandleExternalAuthenticationLoginException(ex.Message, AuthenticationProviders.EntraId);
+                HandleExternalAuthenticationLoginException(ex.Message, AuthenticationProviders.EntraID);
             }
         }
 

@@ -15,6 +15,7 @@ using RenveFen.Client.Helpers.Integration.Parameters;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.WaitOperations;
+using static RenveFen.Utilities.WaitOperations.WaitOperationManager;
 
 namespace RenveFen.Client.Helpers.Integration.SAPNested
 {

@@ -9,7 +9,7 @@ using System;
 using System.Transactions;
 using System.Windows.Forms;
 using RenveFen.Client.UserControls.Base;
-using RenveFen.Forms;
+using RenveFen.Client.Forms;
 using RenveFen.Tracer.Serilog.Adapters;
 #endregion
 

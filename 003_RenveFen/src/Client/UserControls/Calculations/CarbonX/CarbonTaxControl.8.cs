@@ -10,7 +10,6 @@ using RenveFen.Client.WebApiClient;
 using static RenveFen.Client.Properties.Resources;
 using RenveFen.Data.DTO.CarbonX;
 using DevExpress.XtraEditors;
-using static RenveFen.Client.UserControls.Base.DXControl;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraPivotGrid.Localization;
 using DevExpress.XtraPrinting;
@@ -35,6 +34,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 
         #region Event Handlers
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// Submitting for approval moves the state forward. TryMoveCalculationState asks for its
         /// own confirmation, so no prompt is shown here.
@@ -52,7 +52,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// Approve asks the user to confirm here, and TryMoveCalculationState then asks again
         /// before checking with the server.
@@ -73,7 +75,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnReject_Click(object sender, EventArgs e)
         {
             s_log.TraceEnter("btnReject_Click(Object, EventArgs)", new[] { new Tuple<string, string>("traceLevel", "2") }, new[] { nameof(sender), nameof(e) }, new object[] { sender, e });
@@ -103,9 +107,11 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
+#endif
 
         #endregion Event Handlers
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.3.cs
         /// <summary>
         /// Asks the server whether the state may change. It returns true when the server reports
         /// nothing, either null or an empty list. Otherwise it shows a warning and returns false.
@@ -144,7 +150,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             s_log.TraceLeave("CanAdvanceCalculationState()", new[] { new Tuple<string, string>("traceLevel", "2") }, startTimestamp, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { canAdvance });
             return canAdvance;
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// The steps run in order: confirm, check open issues, build the task message, move the
         /// state, report issues, then reload and refresh. Both early returns still pass through the
@@ -199,6 +207,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                     s_log.TraceLeave("TryMoveCalculationState(String, String, Boolean)", new[] { new Tuple<string, string>("traceLevel", "2") }, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
+#endif
 
         /// <summary>
         /// Sends one edited grid cell to the server. A combo box cell carries a unit. Otherwise, a

@@ -29,6 +29,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
     {
         #region Methods
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnReviewed_Click(object sender, EventArgs e)
         {
             // Defaults to No, so pressing Enter does not mark the calculation reviewed.
@@ -51,7 +52,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnSubmitReview_Click(object sender, EventArgs e)
         {
             try
@@ -63,6 +66,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
+#endif
 
         private async void dgvCTC_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {

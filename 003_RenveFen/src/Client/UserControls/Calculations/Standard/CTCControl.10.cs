@@ -13,7 +13,6 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities.WaitOperations;
-using static RenveFen.Client.UserDialogs.InputBox;
 using Control = System.Windows.Forms.Control;
 using CellType = RenveFen.Data.CellType;
 using CalcHeader = RenveFen.Data.CalcHeader;

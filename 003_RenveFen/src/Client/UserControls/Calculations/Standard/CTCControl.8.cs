@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using Syroot.KnownFolders;
 using System;
 using System.Linq;
 using System.Net.Http;

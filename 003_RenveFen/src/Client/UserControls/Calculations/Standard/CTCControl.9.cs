@@ -8,7 +8,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
-using static RenveFen.Client.Helpers.Objects;
+using RenveFen.Client.Helpers.Objects;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -19,7 +19,6 @@ using DevExpress.XtraLayout.Utils;
 using EnumsNET;
 using System.Windows.Forms.UserControlsLib;
 using DevExpress.Spreadsheet;
-using Syroot.KnownFolders;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
@@ -307,6 +306,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         private System.Windows.Forms.ToolStripButton btnUploadWorkbook;
         private System.Windows.Forms.ToolStripSplitButton btnExport;
         private System.Windows.Forms.ToolStripMenuItem selectCalculationsToolStripMenuItem;
+#if RENVEFEN_OTHER_VERSION // declared again in CTCControl.Designer.cs, which is built
         private System.ComponentModel.IContainer components;
+#endif
     }
 }

@@ -19,6 +19,7 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Reporting;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Extensions;
 
 #endregion Using Directives
 

@@ -18,7 +18,6 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
-using static RenveFen.Client.Helpers.Config.GridSettings;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -6,7 +6,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {
-    public class CfcControl : CalculationWindowMappableControl
+    public partial class CfcControl : CalculationWindowMappableControl
     {
         private static LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CfcControl));
 

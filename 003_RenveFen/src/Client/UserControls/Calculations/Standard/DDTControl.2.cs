@@ -26,7 +26,6 @@ using System.Diagnostics.Eventing.Reader;
 using DevExpress.XtraVerticalGrid.Rows;
 using DevExpress.XtraGrid.Export;
 using DevExpress.XtraGrid.Views.Grid;
-using static RenveFen.Client.Enhancements.CustomExtenders.SafeChangeExtender;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

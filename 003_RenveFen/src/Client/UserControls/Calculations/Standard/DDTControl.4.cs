@@ -16,8 +16,6 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 
 using static RenveFen.Client.Program;
-using static RenveFen.Client.UserControls.Calculations.Standard.ScheduleContainerControlCode;
-using static RenveFen.Client.UserControls.DrilldownControl;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

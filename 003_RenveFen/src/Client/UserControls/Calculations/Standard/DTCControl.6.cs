@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Syroot.KnownFolders;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Nodes;
 using MoreLinq;

@@ -16,6 +16,7 @@ using RenveFen.Client.UserControls.Base;
 using Resx = RenveFen.Client.Resources;
 using RenveFen.Utilities.Xml;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Tracer.Serilog.Extensions;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -23,9 +23,7 @@ using EnumsNET;
 using Newtonsoft.Json;
 using SourceGrid;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Editors;
 using SourceGrid.Cells.Views;
-using SourceGrid.Selection;
 using XmlHelpers = RenveFen.Utilities.Xml.XmlHelpers;
 
 #endregion

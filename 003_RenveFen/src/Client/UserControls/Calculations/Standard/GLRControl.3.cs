@@ -8,7 +8,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraSpreadsheet;
 using MoreLinq;
 using Newtonsoft.Json;
-using Syroot.KnownFolders;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Components;
 using RenveFen.Client.Helpers.GridView;

@@ -2,8 +2,6 @@ using DevExpress.XtraPrinting;
 using Exceptionless.DateTimeExtensions;
 using SourceGrid;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Editors;
-using SourceGrid.Cells.Models;
 using System;
 using System.Linq;
 using System.Windows.Forms;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Windows.Forms;
-using Syroot.KnownFolders;
 using DevExpress.Data.Filtering;
 using DevExpress.Spreadsheet;
 using DevExpress.Utils;

@@ -8,7 +8,6 @@ using DevExpress.XtraSpreadsheet;
 using DevExpress.XtraTab;
 using SourceGrid;
 using SourceGrid.Cells;
-using SourceGrid.Cells.Data;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn;

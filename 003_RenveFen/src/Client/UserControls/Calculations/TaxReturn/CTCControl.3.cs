@@ -15,7 +15,6 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using static RenveFen.Client.Helpers.SignalR.RenveFenConnection;
 using Grid = RenveFen.Data.Grid;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn

@@ -12,7 +12,6 @@ using DevExpress.XtraGrid.Views.Grid ;
 using DevEx = DevExpress ;
 
 using Enumerable = System.Linq.Enumerable ;
-using Syroot.KnownFolders ;
 using Newtonsoft.Json ;
 
 using RenveFen.Client.Helpers.Components ;
@@ -31,13 +30,11 @@ using Task = System.Threading.Tasks.Task ;
 using Utilities = RenveFen.Utilities ;
 using Tracer = RenveFen.Tracer.Serilog;
 using Serilog;
-using static RenveFen.Core.Constants;
 using Cursors = System.Windows.Forms.Cursors;
 
 using Font = System.Drawing.Font;
 using System.Diagnostics.Tracing;
 using MoreLinq.Extensions;
-using static RenveFen.Client.Core.GridView.GroupingHelper;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {

@@ -19,7 +19,7 @@ using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers.Objects;
 using ClientUtils = RenveFen.Client.Helpers.Utils;
 
-using static Program;
+using static RenveFen.Client.Program;
 
 using RenveFen.Tracer.Serilog.Adapters;
 

@@ -14,6 +14,7 @@ using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.CTC
 {
+    using Group = RenveFen.Data.Group;
 	public partial class EditIncomeCategories : AutoCloseBaseForm
 	{
 		/// <summary>

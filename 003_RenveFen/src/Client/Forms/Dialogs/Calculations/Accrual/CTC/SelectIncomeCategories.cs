@@ -17,6 +17,7 @@ using System.IO;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.CTC
 {
+    using Group = RenveFen.Data.Group;
     /// <summary>
     /// Dialog that lists a company's income categories for one calculation, pre-ticks those already
     /// applied, and posts the ticked set back to the server on OK. CurrentCompanyID,

@@ -13,6 +13,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Xml;
 using RenveFen.Utilities;
 using RenveFen.Data;
+using RenveFen.Tracer.Serilog.Extensions;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.GLR
 {

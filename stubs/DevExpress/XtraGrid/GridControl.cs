@@ -1,0 +1,145 @@
+// Stand-in for the DevExpress WinForms library (DevExpress.XtraGrid.GridControl), written from the project's callers.
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraEditors.Repository;
+using DevExpress.XtraGrid.Views.Base;
+
+namespace DevExpress.XtraGrid
+{
+    public class GridLevelNode
+    {
+        public GridLevelNode() { Nodes = new GridLevelNodeCollection(); }
+        public string RelationName { get; set; }
+        public BaseView LevelTemplate { get; set; }
+        public GridLevelNodeCollection Nodes { get; }
+    }
+
+    public class GridLevelNodeCollection : List<GridLevelNode>
+    {
+        public void AddRange(GridLevelNode[] nodes) => base.AddRange(nodes);
+        public GridLevelNode Add(string relationName, BaseView template) { var n = new GridLevelNode { RelationName = relationName, LevelTemplate = template }; Add(n); return n; }
+    }
+
+    public class GridLevelTree : GridLevelNode { }
+
+    public class ViewRepositoryCollection : List<BaseView>
+    {
+        private readonly GridControl owner;
+        internal ViewRepositoryCollection(GridControl owner) { this.owner = owner; }
+        public void AddRange(BaseView[] views) { foreach (var v in views) if (!Contains(v)) { Add(v); v.GridControl = owner; } }
+    }
+
+    public class EmbeddedNavigatorSettings
+    {
+        public Padding Margin { get; set; }
+        public bool Visible { get; set; } = true;
+    }
+
+    /// <summary>
+    /// The grid: a DataGridView whose MainView (a GridView) decides columns, editors and behaviour. DataSource is any list,
+    /// IListSource or DataTable; RefreshDataSource rereads it.
+    /// </summary>
+    public class GridControl : DataGridView, ISupportInitialize
+    {
+        private BaseView mainView;
+        private object dataSource;
+        private int initCount;
+
+        public GridControl()
+        {
+            ViewCollection = new ViewRepositoryCollection(this);
+            BackgroundColor = SystemColors.Window;
+            BorderStyle = BorderStyle.FixedSingle;
+            AllowUserToResizeRows = false;
+            RowHeadersWidth = 24;
+            ColumnHeadersHeightSizeMode = DataGridViewColumnHeadersHeightSizeMode.AutoSize;
+        }
+
+        public ViewRepositoryCollection ViewCollection { get; }
+        public IEnumerable<BaseView> Views => ViewCollection;
+        public GridLevelTree LevelTree { get; } = new GridLevelTree();
+        public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
+        public PersistentRepository ExternalRepository { get; set; }
+        public bool UseEmbeddedNavigator { get; set; }
+        public EmbeddedNavigatorSettings EmbeddedNavigator { get; } = new EmbeddedNavigatorSettings();
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
+        public DevExpress.Utils.Menu.IDXMenuManager MenuManager { get; set; }
+        public DevExpress.Utils.ToolTipController ToolTipController { get; set; }
+        public BaseView FocusedView { get => mainView; set { } }
+        public BaseView DefaultView => mainView;
+
+        public BaseView MainView
+        {
+            get => mainView;
+            set => SetMainView(value);
+        }
+
+        internal void SetMainView(BaseView view)
+        {
+            if (mainView == view) return;
+            mainView?.Detach();
+            mainView = view;
+            if (view == null) return;
+            if (!ViewCollection.Contains(view)) ViewCollection.Add(view);
+            view.Attach(this);
+            if (dataSource != null && initCount == 0) view.DataSourceSet();
+        }
+
+        public new object DataSource
+        {
+            get => dataSource;
+            set
+            {
+                if (dataSource is IBindingList oldList) oldList.ListChanged -= List_ListChanged;
+                dataSource = value;
+                var list = (mainView as Views.Grid.GridView)?.DataList() ?? value as IBindingList;
+                if (list is IBindingList bl) bl.ListChanged += List_ListChanged;
+                if (initCount == 0) mainView?.DataSourceSet();
+            }
+        }
+
+        private void List_ListChanged(object sender, ListChangedEventArgs e)
+        {
+            if (e.ListChangedType == ListChangedType.PropertyDescriptorAdded || e.ListChangedType == ListChangedType.PropertyDescriptorDeleted || e.ListChangedType == ListChangedType.PropertyDescriptorChanged) mainView?.DataSourceSet();
+            else mainView?.RefreshData();
+        }
+
+        public void RefreshDataSource() => mainView?.RefreshData();
+        public void ForceInitialize() { if (mainView != null && dataSource != null) mainView.DataSourceSet(); }
+        public void BeginUpdate() => SuspendLayout();
+        public void EndUpdate() { ResumeLayout(); Invalidate(); }
+        public void BeginInit() => initCount++;
+        public void EndInit() { if (initCount > 0) initCount--; if (initCount == 0 && dataSource != null) mainView?.DataSourceSet(); }
+        public BaseView GetViewAt(Point point) => mainView;
+        public void ShowPrintPreview() { }
+        public void ExportToXlsx(string path) => ExportToCsvLike(path, ",");
+        public void ExportToCsv(string path) => ExportToCsvLike(path, ",");
+
+        private void ExportToCsvLike(string path, string separator)
+        {
+            using (var w = new System.IO.StreamWriter(path))
+            {
+                w.WriteLine(string.Join(separator, Columns.Cast<DataGridViewColumn>().Select(c => Quote(c.HeaderText))));
+                foreach (DataGridViewRow r in Rows)
+                    if (!r.IsNewRow) w.WriteLine(string.Join(separator, r.Cells.Cast<DataGridViewCell>().Select(c => Quote(Convert.ToString(c.FormattedValue)))));
+            }
+        }
+
+        private static string Quote(string s) => "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\"";
+
+        protected override void OnKeyDown(KeyEventArgs e) { base.OnKeyDown(e); mainView?.RaiseKeyDown(e); }
+        protected override void OnKeyUp(KeyEventArgs e) { base.OnKeyUp(e); mainView?.RaiseKeyUp(e); }
+        protected override void OnKeyPress(KeyPressEventArgs e) { base.OnKeyPress(e); mainView?.RaiseKeyPress(e); }
+        protected override void OnMouseDown(MouseEventArgs e) { base.OnMouseDown(e); mainView?.RaiseMouseDown(e); }
+        protected override void OnMouseUp(MouseEventArgs e) { base.OnMouseUp(e); mainView?.RaiseMouseUp(e); }
+        protected override void OnMouseMove(MouseEventArgs e) { base.OnMouseMove(e); mainView?.RaiseMouseMove(e); }
+        protected override void OnClick(EventArgs e) { base.OnClick(e); mainView?.RaiseClick(e); }
+        protected override void OnDoubleClick(EventArgs e) { base.OnDoubleClick(e); mainView?.RaiseDoubleClick(e); }
+        protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); mainView?.RaiseGotFocus(); }
+        protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); mainView?.RaiseLostFocus(); }
+    }
+}
