@@ -21,6 +21,7 @@ using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 
 namespace RenveFen.Logic
 {

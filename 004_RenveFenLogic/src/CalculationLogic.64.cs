@@ -7,6 +7,13 @@ using System.Threading.Tasks;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using RenveFen.Data;
+using RenveFen.Utilities.Comments;
+using RenveFen.Utilities.WaitOperations;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 
 namespace RenveFen.Logic

@@ -9,6 +9,7 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
+using RenveFen.Data;
 using static RenveFen.Logic.Global.LockLogic;
 
 namespace RenveFen.Logic

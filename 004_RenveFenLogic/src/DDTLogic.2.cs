@@ -16,6 +16,7 @@ using System.Security.Claims;
 using System.Data.Entity;
 using System.IO;
 using System.Runtime.Remoting.Messaging;
+using RenveFen.Data.DTO;
 
 namespace RenveFen.Logic
 {

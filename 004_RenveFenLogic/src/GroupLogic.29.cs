@@ -1,3 +1,5 @@
+using RenveFen.Data;
+using RenveFen.Framework.Model;
 namespace RenveFen.Logic
 {
     using System;
@@ -7,6 +9,7 @@ namespace RenveFen.Logic
     using System.Windows.Forms;
 
     using RenveFen.Utilities;
+    using RenveFen.Data.Grid;
 
     using Company = Framework.Model.Entities.Company;
 

@@ -9,6 +9,7 @@ using Z.EntityFramework.Plus;
 using System.Threading.Tasks;
 using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic

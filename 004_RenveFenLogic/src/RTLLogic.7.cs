@@ -14,6 +14,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using RenveFen.Data;
 using static RenveFen.Logic.RTCLogic;
 using core = RenveFen.Data;
 

@@ -20,6 +20,7 @@ using MoreLinq;
 using RenveFen.Tracer.Serilog.Adapters;
 using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 
 namespace RenveFen.Logic {
 	/// <summary>

@@ -14,6 +14,7 @@ using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Helpers;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
+using RenveFen.Data;
 
 namespace RenveFen.Logic
 {

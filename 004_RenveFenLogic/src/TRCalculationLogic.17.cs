@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
+using RenveFen.Data;
 using EnumerableFilter = RenveFen.Framework.Model.EnumerableFilter;
 
 namespace RenveFen.Logic

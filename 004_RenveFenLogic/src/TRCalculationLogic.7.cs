@@ -4,8 +4,10 @@ using System.Data.Entity;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using RenveFen.Data;
 using Tan = RenveFen.Framework.Asserts.TRCalculationAssert;
 using Taj = RenveFen.Framework.Asserts.TemplateAssert;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

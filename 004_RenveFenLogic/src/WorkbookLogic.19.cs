@@ -15,6 +15,7 @@ using RenveFen.Tracer;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
+using RenveFen.Framework.Model;
 
 namespace RenveFen.Logic
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Core.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model

@@ -44,6 +44,7 @@ namespace RenveFen.Framework.Model
         #region SelectProvHeader
             
 
+#if NOT_YET_COMPILING // SelectProvHeader: 'ProvHeader' has no 'EffectiveFromDate'
         public static async Task<ProvHeader>
         SelectProvHeader(this IRenveFenDbContext db,int provHeaderID)
         {
@@ -73,6 +74,7 @@ namespace RenveFen.Framework.Model
             methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( ccn.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   ccn.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return ___returnValue___;
         } // SelectProvHeader
+#endif
 
         #endregion // SelectProvHeader
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Tracer.Abstractions;
 
 namespace RenveFen.Framework.Model
 {
@@ -29,6 +28,7 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region MergedReport
+#if NOT_YET_COMPILING // FilterByVersion: 'MergedReport' has no 'VersionID'
         /// <summary>
         /// Returns a MergedReport given by version
         /// </summary>
@@ -44,9 +44,11 @@ namespace RenveFen.Framework.Model
             return items.Where(c => c.VersionID == version).
                 FirstOrDefault() ?? new MergedReport();
         }
+#endif
         #endregion
 
         #region CalculationStateHistory
+#if NOT_YET_COMPILING // FilterCalcHeaderItems: 'CalculationStateHistory' has no 'CalculationHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Calculation Header ID and New Calculation StateID
         /// </summary>
@@ -62,7 +64,9 @@ namespace RenveFen.Framework.Model
             return items.Where(c => c.CalculationHeaderID == calcHeaderID && c.NewCalculationStateID == newCalculationStateID).
                 FirstOrDefault();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterProvHeaderItems: 'CalculationStateHistory' has no 'ProvisionalHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Provisional Header ID and  New Calculation StateID
         /// </summary>
@@ -76,7 +80,9 @@ namespace RenveFen.Framework.Model
             return items.Where(c => c.ProvisionalHeaderID == provHeaderID && c.NewCalculationStateID == newCalculationStateID).
                 FirstOrDefault();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterTRYearItems: 'CalculationStateHistory' has no 'NewCalculationStateID'
         /// <summary>
         /// Returns a CalculationStateHistory given by TR Year ID and New Calculation StateID
         /// </summary>
@@ -90,6 +96,7 @@ namespace RenveFen.Framework.Model
             return items.Where(c => c.TRYearID == trYearID && c.NewCalculationStateID == newCalculationStateID).
                 FirstOrDefault();
         }
+#endif
         #endregion
 
         #region MineType
@@ -106,6 +113,7 @@ namespace RenveFen.Framework.Model
                 SingleOrDefault() ?? new MineType();
         }
 
+#if NOT_YET_COMPILING // FilterByName: 'MineType' has no 'MineTypeName'
         public static MineType FilterByName(this IEnumerable<MineType> items, String mineTypeName)
         {
             using var _L1 = dfd.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
@@ -118,6 +126,7 @@ namespace RenveFen.Framework.Model
             return items.Where(c => c.MineTypeName.ToLower() == mineTypeName.ToLower()).
                 SingleOrDefault() ?? new MineType();
         }
+#endif
         #endregion
 
         #region CalculationState

@@ -36,6 +36,7 @@ namespace RenveFen.Framework.Model
         #endregion FilterByTRReviewComment
 
         #region FilterItem
+#if NOT_YET_COMPILING // FilterItem: 'TRCTCItem' has no 'CTCItemID'
         /// <summary>
         /// filter the item by given CTCItemID
         /// </summary>
@@ -53,10 +54,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterItem
 
         #region FilterGroupLevelTotalItem
 
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -79,10 +82,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterGroupLevelTotalItem
 
         #region FilterItemLevelTotalItem
 
+#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -106,10 +111,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterItemLevelTotalItem
 
         #region FilterDetailItem
 
+#if NOT_YET_COMPILING // FilterDetailItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the detail item by a calculation group id
         /// </summary>
@@ -135,10 +142,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterDetailItem
 
         #region FilterGroupLevelIncomeCategoryRowItems
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the group level income category items by a calculation group id
         /// </summary>
@@ -161,10 +170,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterGroupLevelIncomeCategoryRowItems
 
         #region FilterGroupLevelIncomeCategoryItem
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the income category item by a calculation group id
         /// </summary>
@@ -187,10 +198,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterGroupLevelIncomeCategoryItem
 
         #region FilterItemLevelIncomeCategoryRowItems
 
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level income category items by a calculation group id
         /// </summary>
@@ -214,10 +227,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterItemLevelIncomeCategoryRowItems
 
         #region FilterItemLevelRow
 
+#if NOT_YET_COMPILING // FilterItemLevelRow: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level rows by a calculation group id
         /// </summary>
@@ -239,10 +254,12 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterItemLevelRow
 
         #region FilterTotalColumnItems
 
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -264,6 +281,7 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
+#endif
         #endregion FilterTotalColumnItems
     }
 }

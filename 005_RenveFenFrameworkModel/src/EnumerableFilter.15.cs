@@ -7,6 +7,7 @@ namespace RenveFen.Framework.Model
 {
   public static partial class EnumerableFilter
   {
+#if NOT_YET_COMPILING // FilterDetailItem: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static CTCItem FilterDetailItem(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -35,7 +36,9 @@ namespace RenveFen.Framework.Model
         return items.Where(getSingleBasic).OrderByDescending(x => x.CTCItemID).FirstOrDefault() ?? new CTCItem();
       }
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static List<CTCItem> FilterGroupLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -47,7 +50,9 @@ namespace RenveFen.Framework.Model
       // Distinct compares by CTCItem's own equality, by reference unless CTCItem overrides it.
       return filteredItems.Distinct().ToList();
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static CTCItem FilterGroupLevelIncomeCategoryItem(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -62,7 +67,9 @@ namespace RenveFen.Framework.Model
       // InvalidOperationException.
       return items.SingleOrDefault(getSingleBasic) ?? new CTCItem();
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static List<CTCItem> FilterItemLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID);
@@ -73,12 +80,14 @@ namespace RenveFen.Framework.Model
 
       return filteredItems.Distinct().ToList();
     }
+#endif
 
     public static List<CTCItem> FilterItemLevelRow(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
     {
       return items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID).Distinct().ToList();
     }
 
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static List<CTCItem> FilterTotalColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -92,7 +101,9 @@ namespace RenveFen.Framework.Model
       // No Distinct here, so repeated rows stay in the list.
       return filteredItems.ToList();
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static List<CTCItem> FilterIncomeCategoryColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CompanyIncomeCategoryID == companyIncomeCategoryID);
@@ -105,7 +116,9 @@ namespace RenveFen.Framework.Model
 
       return filteredItems.Distinct().ToList();
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelTotal: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static decimal FilterGroupLevelTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -117,7 +130,9 @@ namespace RenveFen.Framework.Model
       }
       return filteredItems.Select(c => c.CalculationValue).Sum();
     }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelFCTotal: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
     public static decimal FilterGroupLevelFCTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -128,5 +143,6 @@ namespace RenveFen.Framework.Model
       // Same filter as FilterGroupLevelTotal, summing the foreign-currency value instead.
       return filteredItems.Select(c => c.FCCalculationValue).Sum();
     }
+#endif
   }
 }

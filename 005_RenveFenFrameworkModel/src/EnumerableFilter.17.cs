@@ -18,6 +18,7 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.TRDTCItemID == trDTCItemID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -30,6 +31,8 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.TaxCalculationGroupID == calculationGroupID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
+#endif
+#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -42,6 +45,8 @@ namespace RenveFen.Framework.Model
                     t.CalculationItemID == calculationItemID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
+#endif
+#if NOT_YET_COMPILING // FilterLinkedItem: 'TRDTCItem' has no 'LinkTRDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với TrDTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -51,6 +56,7 @@ namespace RenveFen.Framework.Model
             // empty item.
             return items.Where(t => t.LinkTRDTCItemID == trDTCItemID).SingleOrDefault() ?? new TRDTCItem();
         }
+#endif
         /// <summary>
         /// Trả về toàn bộ TaxCalculationGroup (các item không có CalculationItemID)
         /// </summary>
@@ -60,6 +66,7 @@ namespace RenveFen.Framework.Model
             // comparer treats as equal.
             return items.Where(c => c.CalculationItemID == null).Distinct().ToList();
         }
+#if NOT_YET_COMPILING // FilterAllItemsInGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về toàn bộ item trong calculationGroup
         /// </summary>
@@ -69,6 +76,8 @@ namespace RenveFen.Framework.Model
             // this TaxCalculationGroupID.
             return items.Where(i => i.TaxCalculationGroupID == calculationGroupID).Distinct().ToList();
         }
+#endif
+#if NOT_YET_COMPILING // FilterCalculationIDsByGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về CalculationItemIDs của calculationGroup.
         /// </summary>
@@ -82,6 +91,7 @@ namespace RenveFen.Framework.Model
                     .Select(i => i.CalculationItemID.Value)
                     .Distinct().ToList();
         }
+#endif
 
         /// <summary>
         /// Trả về 1 item qua DTCItemID, hoặc item mới nếu không tìm thấy
@@ -93,6 +103,7 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.DTCItemID == dtcItemID)
                     .SingleOrDefault() ?? new DTCItem();
         }
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -104,6 +115,8 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.TaxCalculationGroupID == calculationGroupID)
                     .SingleOrDefault() ?? new DTCItem();
         }
+#endif
+#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -114,6 +127,8 @@ namespace RenveFen.Framework.Model
                     t.CalculationItemID == calculationItemID)
                     .SingleOrDefault() ?? new DTCItem();
         }
+#endif
+#if NOT_YET_COMPILING // FilterLinkedItem: 'DTCItem' has no 'LinkDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với DTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -121,6 +136,7 @@ namespace RenveFen.Framework.Model
         {
             return items.Where(t => t.LinkDTCItemID == dtcItemID).SingleOrDefault() ?? new DTCItem();
         }
+#endif
 
         /// <summary>
         /// Trả về toàn bộ TaxCalculationGroup (các item không có CalculationItemID)

@@ -45,10 +45,12 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().ToList();
         }
 
+#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCMapping' has no 'TRDTCItemID'
         public static List<DTCMapping> FilterByDTCItem(this IEnumerable<DTCMapping> items, long dtcItemID)
         {
             return items.Where(i => i.TRDTCItemID == dtcItemID).Distinct().ToList();
         }
+#endif
 
         /// <summary>
         /// Filter all TRDTC versions by TRDTCItem ordered by sequence
@@ -60,11 +62,13 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().OrderBy(i => i.Sequence).ToList();
         }
 
+#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCHistory' has no 'TRDTCItemID'
         public static List<DTCHistory> FilterByDTCItem(this IEnumerable<DTCHistory> items, long dtcItemID)
         {
             // Same rule as the TRDTC history filter: distinct, then stable order by Sequence.
             return items.Where(i => i.TRDTCItemID == dtcItemID).Distinct().OrderBy(i => i.Sequence).ToList();
         }
+#endif
 
         /// <summary>
         /// Filter DTCOpeningBalance by calculationGroup and Item ID
@@ -98,6 +102,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.GLRItemID == glrItemID).SingleOrDefault() ?? new GLRItem();
         }
 
+#if NOT_YET_COMPILING // FilterDRByGLRItem: 'GLRJournal' has no 'GLRItemID'
         public static List<GLRJournal> FilterDRByGLRItem(this IEnumerable<GLRJournal> items, long glrItemID)
         {
             return items
@@ -105,7 +110,9 @@ namespace RenveFen.Framework.Model
                 .Distinct()
                 .ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterAnyByGLRItem: 'GLRJournal' has no 'GLRItemID'
         /// <summary>
         /// Unlike FilterDRByGLRItem, this keeps duplicate journals as they appear in the input.
         /// </summary>
@@ -115,5 +122,6 @@ namespace RenveFen.Framework.Model
                 .Where(i => i.GLRItemID == glrItemID)
                 .ToList();
         }
+#endif
     }
 }

@@ -119,6 +119,7 @@ namespace RenveFen.Framework.Model
                 .Distinct().ToList();
         }
 
+#if NOT_YET_COMPILING // FilterByItemType: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов единиц измерения
         /// </summary>
@@ -134,7 +135,9 @@ namespace RenveFen.Framework.Model
             // not be null, or Contains throws.
             return items.Where(i => i.SearchType.Contains(searchType)).ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterByItemTypeAndSubtype: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов и подтипов единиц измерения 
         /// </summary>
@@ -151,7 +154,9 @@ namespace RenveFen.Framework.Model
             string searchType = $"{itemType}:{subType}";
             return items.Where(i => i.SearchType == searchType).ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterByItemTypeSubtypeAndID: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка конкретной единицы измерения
         /// </summary>
@@ -169,5 +174,6 @@ namespace RenveFen.Framework.Model
             // the same search type and id throws InvalidOperationException.
             return items.Where(i => i.SearchType == searchType && i.ItemID == itemID).SingleOrDefault();
         }
+#endif
     }
 }

@@ -14,6 +14,7 @@ namespace RenveFen.Framework.Model
     {
         #region - Currency
 
+#if NOT_YET_COMPILING // FilterLC: 'CompanyCurrency' has no 'BeginDate'
         [Trace]
         public static CompanyCurrency FilterLC(this IEnumerable<CompanyCurrency> items, int companyID, DateTime startDate)
         {
@@ -29,7 +30,9 @@ namespace RenveFen.Framework.Model
                 .FirstOrDefault()
                 ?? new CompanyCurrency();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterFC: 'CompanyCurrency' has no 'BeginDate'
         [Trace]
         public static CompanyCurrency FilterFC(this IEnumerable<CompanyCurrency> items, int companyID, DateTime startDate)
         {
@@ -43,11 +46,13 @@ namespace RenveFen.Framework.Model
                 .FirstOrDefault()
                 ?? new CompanyCurrency();
         }
+#endif
 
         #endregion
 
         #region - LineMode
 
+#if NOT_YET_COMPILING // FilterItem: 'ProvCTCLineMode' has no 'ProvCTCItemID'
         [Trace]
         public static ProvCTCLineMode FilterItem(this IEnumerable<ProvCTCLineMode> items, long provCTCItemID)
         {
@@ -60,6 +65,7 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault()
                 ?? new ProvCTCLineMode();
         }
+#endif
 
         [Trace]
         public static List<ProvCTCLineMode> FilterItemsByCalculationType(this IEnumerable<ProvCTCLineMode> items, int provEstimationTypeID)

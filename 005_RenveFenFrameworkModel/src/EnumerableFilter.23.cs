@@ -26,6 +26,7 @@ namespace RenveFen.Framework.Model
         }
 
         #region Summary Level CTC Item Handling
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         public static ProvCTCItem FilterGroupLevelTotalItemNoCompany(
            this IEnumerable<ProvCTCItem> items, int calculationGroupID)
         {
@@ -39,6 +40,8 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
+#endif
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Throws InvalidOperationException when more than one distinct line matches; no match
         /// yields a new empty ProvCTCItem, so callers never receive null.
@@ -54,7 +57,9 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Row lines have CalculationColumnID of zero or more and a non-null column category.
         /// SummaryLevelCalculationInSumID of -1 marks group-level lines.
@@ -72,7 +77,9 @@ namespace RenveFen.Framework.Model
                   .ToList();
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Nullable comparison: a null companyIncomeCategoryID matches lines whose
         /// CompanyIncomeCategoryID is also null, not every line.
@@ -90,7 +97,9 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Total column lines: negative CalculationColumnID at group level, for any category.
         /// </summary>
@@ -106,6 +115,8 @@ namespace RenveFen.Framework.Model
                 .ToList();
             return result;
         }
+#endif
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Column lines are those with CalculationColumnID below zero. A null category picks lines
         /// whose column category is null.
@@ -123,10 +134,12 @@ namespace RenveFen.Framework.Model
                 .ToList();
             return result;
         }
+#endif
         #endregion
 
         #region Detail Level CTC Item Handling
 
+#if NOT_YET_COMPILING // FilterItemLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Matches every company. Throws if two companies each hold a total line for this item.
         /// </summary>
@@ -142,6 +155,8 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
+#endif
+#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Throws on more than one distinct match; returns an empty item when none match.
         /// </summary>
@@ -158,7 +173,9 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Item-level row lines are those whose SummaryLevelCalculationInSumID equals their own
         /// CalculationItemID, with that ID equal to calculationItemID.
@@ -178,6 +195,7 @@ namespace RenveFen.Framework.Model
                   .ToList();
             return result;
         }
+#endif
         #endregion
         #endregion
     }

@@ -19,6 +19,7 @@ namespace RenveFen.Framework.Model
             return companyJournal ?? new CompanyJournal();
         }
 
+#if NOT_YET_COMPILING // FilterItem: 'CompanyJournal' has no 'JournalCode'
         public static CompanyJournal FilterItem(this IEnumerable<CompanyJournal> items, string journalCode)
         {
             CompanyJournal companyJournal = null;
@@ -29,7 +30,9 @@ namespace RenveFen.Framework.Model
 
             return companyJournal ?? new CompanyJournal();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterByType: 'CompanyJournal' has no 'JournalType'
         public static List<CompanyJournal> FilterByType(this IEnumerable<CompanyJournal> items, string journalType)
         {
             List<CompanyJournal> companyItems = null;
@@ -38,6 +41,7 @@ namespace RenveFen.Framework.Model
 
             return companyItems;
         }
+#endif
         /// <summary>
         /// TR Extensions
         /// </summary>

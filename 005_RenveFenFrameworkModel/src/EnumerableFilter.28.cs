@@ -125,6 +125,7 @@ namespace RenveFen.Framework.Model
 			}
 		}
 
+#if NOT_YET_COMPILING // FilterBy3LetterCode: 'CountryCode' has no 'Code'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBy3LetterCode(this IEnumerable<CountryCode> items, string code)
 		{
@@ -146,7 +147,9 @@ namespace RenveFen.Framework.Model
 				}
 			}
 		}
+#endif
 
+#if NOT_YET_COMPILING // FilterBySimilarName: 'CountryCode' has no 'Name'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBySimilarName(this IEnumerable<CountryCode> items, string name)
 		{
@@ -166,6 +169,7 @@ namespace RenveFen.Framework.Model
 				}
 			}
 		}
+#endif
 
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static CalculationGroup FilterItem(this IEnumerable<CalculationGroup> items, int calculationGroupID)

@@ -15,6 +15,7 @@ namespace RenveFen.Framework.Model
 			return calculationItem;
 		}
 
+#if NOT_YET_COMPILING // FilterByDisplayText: 'CalculationItem' has no 'CalculationItemDisplayText'
         public static CalculationItem FilterByDisplayText(this IEnumerable<CalculationItem> items, string displayText)
         {
 			// FirstOrDefault takes the first of duplicate display texts in source order instead of
@@ -23,6 +24,7 @@ namespace RenveFen.Framework.Model
 
 			return calculationItem;
 		}
+#endif
 
         public static List<CalculationItem> FilterByGroup(this IEnumerable<CalculationItem> items, int calculationGroupID)
         {
@@ -33,6 +35,7 @@ namespace RenveFen.Framework.Model
 			return calculationItem;
 		}
 
+#if NOT_YET_COMPILING // FilterForTemplateByGroup: 'CalculationItem' has no 'CalculationItemDisplayText'
         public static List<CalculationItem> FilterForTemplateByGroup(this IEnumerable<CalculationItem> items, int calculationGroupID)
         {
 			// Items whose display text contains "<set>" are left out, and the result is ordered by
@@ -41,6 +44,7 @@ namespace RenveFen.Framework.Model
 
 			return calculationItem;
 		}
+#endif
 
         public static List<CalculationItem> FilterByIDs(this IEnumerable<CalculationItem> items, IEnumerable<long> calculationItemIDs)
         {

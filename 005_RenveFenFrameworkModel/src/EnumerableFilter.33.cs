@@ -9,6 +9,7 @@ namespace RenveFen.Framework.Model
     /// </summary>
     public static partial class EnumerableFilter
     {
+#if NOT_YET_COMPILING // FilterByCompany: 'RTCItem' has no 'GetCompanyID'
         /// <summary>
         /// A null or zero companyId returns the input unchanged. GetCompanyID receives the whole
         /// input sequence as well as the item, so the company of one item may depend on the other
@@ -19,7 +20,9 @@ namespace RenveFen.Framework.Model
             if (companyId is null || companyId == 0) return items;
             return items.Where(i => i.GetCompanyID(items) == companyId);
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterByCompany: 'ProvHeaderValue' has no 'CompanyID'
         /// <summary>
         /// A null or zero companyId returns the input unchanged, the same rule as the RTCItem
         /// overload.
@@ -30,6 +33,7 @@ namespace RenveFen.Framework.Model
             if (companyId is null || companyId == 0) return items;
             return items.Where(i => i.CompanyID == companyId);
         }
+#endif
 
         // ------------------------------------------------------------------
         // RTLItem
@@ -76,6 +80,7 @@ namespace RenveFen.Framework.Model
         // RTLOBItem
         // ------------------------------------------------------------------
 
+#if NOT_YET_COMPILING // JoinTaxYear: 'mContext' is declared nowhere
         public static IEnumerable<RTLOBItem> JoinTaxYear(this IEnumerable<RTLOBItem> items)
         {
             // The inner join drops every item whose TaxYearIDA has no tax year with a null
@@ -86,7 +91,9 @@ namespace RenveFen.Framework.Model
                 c => c.TaxYearIDA, ty => ty.TaxYearID, (c, ty) => new {c, ty})
                 .Select(a => a.c);
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'mContext' is declared nowhere
         /// <summary>
         /// The tax-year join happens only when an id is given. A null id returns the input without
         /// the join, so items tied to deleted or missing tax years stay in that branch but are
@@ -102,7 +109,9 @@ namespace RenveFen.Framework.Model
                             .Where(a => (a.c.CalculationGroupID == calculationGroupId.Value))
                             .Select(a => a.c)
                 : items;
+#endif
 
+#if NOT_YET_COMPILING // FilterByCalculationItem: 'mContext' is declared nowhere
         /// <summary>
         /// The branches differ in the same way as FilterByCalculationGroup. With an id, the result
         /// also requires a tax year with a null Deleted. With null, it is the raw input.
@@ -116,7 +125,9 @@ namespace RenveFen.Framework.Model
                             .Where(a => a.c.CalculationItemID == calculationItemId.Value)
                             .Select(a => a.c)
                 : items;
+#endif
 
+#if NOT_YET_COMPILING // FilterByCount: 'mContext' is declared nowhere
         /// <summary>
         /// The join runs before Take, so count is applied only to items with a tax year whose
         /// Deleted is null. The sort puts the most recently modified items first. For example, with
@@ -130,6 +141,7 @@ namespace RenveFen.Framework.Model
                 .OrderByDescending(a => a.c.ModifiedWhen)
                 .Take(count)
                 .Select(a => a.c);
+#endif
 
         /// <summary>
         /// This is an exact match on a non-nullable id, and zero is not treated as "all".
@@ -483,12 +495,14 @@ namespace RenveFen.Framework.Model
         // RTLOBItem
         // ------------------------------------------------------------------
 
+#if NOT_YET_COMPILING // FilterByLatestYear: 'mContext' is declared nowhere
         public static IEnumerable<RTLOBItem> FilterByLatestYear(this IEnumerable<RTLOBItem> items, int year)
             => items.Join(mContext.TaxYears.Where(i => i.Deleted == null),
                     c => c.TaxYearIDA, ty => ty.TaxYearID,
                     (c, ty) => new {c, ty})
                 .Where(a => a.ty.TaxYearID <= year)
                 .Select(a => a.c).OrderByDescending(a => a.TaxYearIDA);
+#endif
 
         // ------------------------------------------------------------------
         // RTCItem

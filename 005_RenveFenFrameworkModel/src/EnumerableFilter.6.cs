@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
-using static RenveFen.Tracer.Serilog.Adapters.Static;
 
 namespace RenveFen.Framework.Model
 {
@@ -9,14 +8,14 @@ namespace RenveFen.Framework.Model
     {
         public static List<CalcReviewComment> FilterByTaxPeriod(this IEnumerable<CalcReviewComment> items, int taxPeriodID) 
         {
-            return items.Where(cr => cr.TaxPeriodID == taxPeriodID).Distinct().ToList();
+            return items.Where(cr => cr.TaxPeriodId == taxPeriodID).Distinct().ToList();
         }
 
         public static List<CalcReviewComment> FilterByCalculationType(this IEnumerable<CalcReviewComment> items, int calculationTypeID) 
         {
             // Distinct uses the type's own equality. The result is sorted by group, then item, so
             // a group's items stay together.
-            return items.Where(cr => cr.CalculationTypeID == calculationTypeID).Distinct().OrderBy(ct => ct.CalculationGroupID).ThenBy(ct => ct.CalculationItemID).ToList();
+            return items.Where(cr => cr.CalculationTypeId == calculationTypeID).Distinct().OrderBy(ct => ct.CalculationGroupID).ThenBy(ct => ct.CalculationItemID).ToList();
         }
 
         public static CalcReviewComment FilterByGroup(this IEnumerable<CalcReviewComment> items, int calculationGroupID)
@@ -58,15 +57,19 @@ namespace RenveFen.Framework.Model
             return items.Where(ci => ci.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
         }
 
+#if NOT_YET_COMPILING // FilterItem: 'ProvRTCLineMode' has no 'ProvRTCItemID'
         public static ProvRTCLineMode FilterItem(this IEnumerable<ProvRTCLineMode> items, long provRTCItemID)
         {
             return items.Where(rtcItem => rtcItem.ProvRTCItemID == provRTCItemID).SingleOrDefault() ?? new ProvRTCLineMode();
         }
+#endif
 
+#if NOT_YET_COMPILING // FilterItemsByEstimationType: 'ProvRTCLineMode' has no 'ProvisionEstimationTypeID'
         public static List<ProvRTCLineMode> FilterItemsByEstimationType(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID)
         {
             return items.Where(rtcItem => rtcItem.ProvisionEstimationTypeID == provEstimationTypeID).Distinct().ToList();
         }
+#endif
 
         public static ProvRTCLineMode FilterItemByCalculationGroup(this IEnumerable<ProvRTCLineMode> items, int calculationGroupID)
         {

@@ -82,6 +82,7 @@ namespace RenveFen.Framework.Model
 
         #region Group
 
+#if NOT_YET_COMPILING // SelectGroupsAccessibleByUser: 'Company' has no 'UserCompanyAccess'
         public static async Task<List<Group>> SelectGroupsAccessibleByUser(this IRenveFenDbContext db, int userID)
         {
             // A user reaches a company through an access row that either has no end period and
@@ -94,6 +95,7 @@ namespace RenveFen.Framework.Model
                         f => f.UserId == userID && (!f.EndTaxPeriodId.HasValue && f.BeginTaxPeriodId <= Constants.TaxPeriod.CurrentTaxPeriodId || f.EndTaxPeriodId >= Constants.TaxPeriod.CurrentTaxPeriodId)))
                 .GroupBy(q => q.Group).Select(m => m.Key).ToListAsync();
         }
+#endif
 #if OTHER_VERSION // other version of SelectGroupsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.38.cs
         /// <summary>
         /// Select a list of associated groups and company items to an input company id

@@ -15,6 +15,7 @@ namespace RenveFen.Framework.Model
         #region Methods: Select-JournalLanguages
         #endregion
         #region Methods: Select-ERHeader
+#if NOT_YET_COMPILING // FetchERHeaderByCurrencies: 'CacheHelper' is declared nowhere
         /// <summary>
         /// The cache key joins both IDs with a colon, so origin 12 and destination 34 give "12:34".
         /// The direction matters: 34 to 12 is a separate entry.
@@ -28,6 +29,7 @@ namespace RenveFen.Framework.Model
 
             return erheader;
         }
+#endif
         #endregion
         #region Methods: Select-Groups
 
@@ -74,6 +76,7 @@ namespace RenveFen.Framework.Model
             return selectedCalc.Id == calculation.Id;
         }
 
+#if NOT_YET_COMPILING // GetCalculationCurrencies: 'GetLastChangeLCDivisionCurrencyBeforeDate' is declared nowhere
         /// <summary>
         /// The tuple holds whether the local currency changed, the current company currency, and
         /// the currency before the change. The third item stays null when no change is found.
@@ -119,20 +122,26 @@ namespace RenveFen.Framework.Model
             // over all of the company's currencies.
             return Tuple.Create(changeLC, getCompanyCurrency(cc), prevCompanyCurrency);
         }
+#endif
         #endregion
         #region Methods: Select-TaxPeriod
+#if NOT_YET_COMPILING // FetchTaxPeriodByID: 'DatabaseSelector' has no 'SelectTaxPeriodByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByID(IRenveFenDbContext db, int taxPeriodId)
         {
             return await DatabaseSelector.SelectTaxPeriodByID(db, taxPeriodId);
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxPeriodByCode: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByCode(IRenveFenDbContext db, string taxPeriodCode)
         {
             return await DatabaseSelector.SelectTaxPeriodByCode(db, taxPeriodCode);
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxPeriodDuration: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchTaxPeriodDuration(IRenveFenDbContext db, string taxPeriodCode)
         {
@@ -143,7 +152,9 @@ namespace RenveFen.Framework.Model
             // finds no period fails here.
             return (int)(taxPeriod.EndDate - taxPeriod.StartDate).TotalDays;
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyBeforeDate: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyBeforeDate(IRenveFenDbContext db, int companyId, DateTime endDate)
         {
@@ -159,7 +170,9 @@ namespace RenveFen.Framework.Model
             // The comparison is strict, so a period ending on endDate itself is excluded.
             return taxPeriods.Where(p => p.EndDate.Date < endDate.Date).ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyAfterDate: 'DatabaseSelector' has no 'SelectTaxPeriods'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyAfterDate(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
@@ -167,7 +180,9 @@ namespace RenveFen.Framework.Model
             // adjacent period that starts on that same end date is left out.
             return (await DatabaseSelector.SelectTaxPeriods(db)).Where(p => p.StartDate.Date > taxPeriod.EndDate.Date).ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchCompanyTaxPeriodsWithLocalCurrencies: No overload for method 'SelectTaxPeriodsByCompany' takes 2 arguments
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchCompanyTaxPeriodsWithLocalCurrencies(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
@@ -205,7 +220,9 @@ namespace RenveFen.Framework.Model
             // company.
             return await FetchCompanyTaxPeriodsByDates(db, companyID, startDate, endDate);
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchCompanyCurrencyForDate: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<CompanyCurrency> FetchCompanyCurrencyForDate(IRenveFenDbContext db, int companyId, DateTime dateTime)
         {
@@ -300,16 +317,20 @@ namespace RenveFen.Framework.Model
             };
             return groupCurrency;
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxPeriodsForDateInterval: 'DatabaseSelector' has no 'SelectTaxPeriods'
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForDateInterval(IRenveFenDbContext db, DateTime startDate, DateTime endDate)
         {
             // Only periods lying fully inside the interval are returned. A period that straddles
             // either boundary is excluded.
             return (await DatabaseSelector.SelectTaxPeriods(db)).Where(tp => tp.StartDate.Date >= startDate.Date && tp.EndDate.Date <= endDate.Date).ToList();
         }
+#endif
 
         #endregion
         #region Methods: Select-TRY  
+#if NOT_YET_COMPILING // FetchTRYear: 'DatabaseSelector' has no 'SelectTRYearList'
         /// <summary>
         /// For a disposed company, a year that starts after the disposal date is treated as not
         /// found and null is returned.
@@ -326,7 +347,9 @@ namespace RenveFen.Framework.Model
             return tryears.Where(x => x.TRYearID == trYearID)
                           .FirstOrDefault(txry => txry.StartDate.Date <= company.DisposalDate.Value.Date);
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearForTaxPeriod: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TRYear> FetchTRYearForTaxPeriod(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
@@ -341,14 +364,18 @@ namespace RenveFen.Framework.Model
             // none, the result is null.
             return tryearList.Any() ? tryearList.OrderBy(x => x.StartDate).Last() : null;
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTaxYearList: 'DatabaseSelector' has no 'SelectTRYearList'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTaxYearList(IRenveFenDbContext db)
         {
             // Every consumer of this list relies on it being ordered by start date.
             return (await DatabaseSelector.SelectTRYearList(db)).OrderBy(x => x.StartDate).ToList();            
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearsForCompany: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompany(IRenveFenDbContext db, int companyID)
         {
@@ -365,7 +392,9 @@ namespace RenveFen.Framework.Model
                                                .Where(txry => txry.StartDate.Date <= company.DisposalDate.Value.Date)
                                                .ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearsForClosedTaxPeriodYears: 'TRYear' has no 'TRYearCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForClosedTaxPeriodYears(IRenveFenDbContext db, IList<TaxPeriod> closedPeriods, int correspondingTaxYearID)
         {
@@ -393,7 +422,9 @@ namespace RenveFen.Framework.Model
             // The result is sorted by TRYearCode using its CompareTo, not by date.
             return closedTaxYears.Select(y => y).OrderBy(y => y, Comparer<TRYear>.Create(intTrYearComparer)).ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDates: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDates(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
@@ -409,7 +440,9 @@ namespace RenveFen.Framework.Model
                 .OrderBy(y => y.EndDate)
                 .ToList();
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyLastAndLastLastYear: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyLastAndLastLastYear(IRenveFenDbContext db, int companyID)
         {
@@ -446,7 +479,9 @@ namespace RenveFen.Framework.Model
 
             return validTRyears;
         }
+#endif
 
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDatesNoDisposal: 'DatabaseSelector' has no 'SelectTRYears'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDatesNoDisposal(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate, bool includeOpenPeriods = false, bool includeActualTaxPeriod = false)
         {
@@ -479,6 +514,7 @@ namespace RenveFen.Framework.Model
 
             return txyList.Where(txy => txyIDList.Contains(txy.TRYearID)).ToList();
         }
+#endif
 
         #endregion
         #region Methods: Select -Class Users
@@ -488,6 +524,7 @@ namespace RenveFen.Framework.Model
         #region Methods: Select-Company        
 
 
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TaxPeriod taxPeriod)
         {
@@ -496,7 +533,9 @@ namespace RenveFen.Framework.Model
             // The three overloads differ only in what the company's division test is asked about.
             return company.IsCompanyDivision(taxPeriod);
         }
+#endif
 
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TRYear trYear)
         {
@@ -504,7 +543,9 @@ namespace RenveFen.Framework.Model
 
             return company.IsCompanyDivision(trYear);
         }
+#endif
 
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, ProvTaxYear provTaxYear)
         {
@@ -512,6 +553,7 @@ namespace RenveFen.Framework.Model
 
             return company.IsCompanyDivision(provTaxYear);
         }
+#endif
 
         #endregion
         #region Methods: Select-Calculations
@@ -528,6 +570,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Methods: Select-Provisions
 
+#if NOT_YET_COMPILING // FetchProvHeader: 'FetchHelper' has no 'SelectProvHeaderByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<ProvHeader> FetchProvHeader(IRenveFenDbContext db, int provHeaderId, int forCompanyId)
         {
@@ -543,7 +586,9 @@ namespace RenveFen.Framework.Model
             // With no calculation header, the result is null.
             return provHeaders.FirstOrDefault(x => x.IsCalculation && (!isCompanyDivision || (isCompanyDivision && x.CompanyID == forCompanyId)));
         }
+#endif
 
+#if NOT_YET_COMPILING // SelectProvisionWithPaymentDate: 'SelectProvHeader' is declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static ProvHeader SelectProvisionWithPaymentDate(IRenveFenDbContext db, ProvHeader header, int companyID, DateTime minDate, DateTime maxDate)
         {
@@ -557,6 +602,7 @@ namespace RenveFen.Framework.Model
 
             return headerCalculated;
         }
+#endif
 
         #endregion
         #region Methods: Select-ITLHeaders

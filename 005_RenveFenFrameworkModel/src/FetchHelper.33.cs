@@ -43,6 +43,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if NOT_YET_COMPILING // SelectCBCsByCompanyAndDateRange: 'SelectCBCsByCompany' is declared nowhere
         public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (_logger.TraceMethod("SelectCBCsByCompanyAndDateRange", ("traceLevel", "1")))
@@ -55,6 +56,7 @@ namespace RenveFen.Framework.Model
                 return SelectCBCsByCompany(db, companyID).Join(taxPeriodList, cbc => cbc.TaxPeriodID, tp => tp.TaxPeriodID, (cbc, tp) => cbc).ToList();
             }
         }
+#endif
 
         public static async Task<decimal?> SelectCTLClosingBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodId)
         {
@@ -107,6 +109,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if NOT_YET_COMPILING // SelectCalcHeaderByPreviousTaxYear: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxYear'
         public static async Task<CalcHeader> SelectCalcHeaderByPreviousTaxYear(IRenveFenDbContext db, int taxYearId)
         {
             using (_logger.TraceMethod("SelectCalcHeaderByPreviousTaxYear", ("traceLevel", "1")))
@@ -116,5 +119,6 @@ namespace RenveFen.Framework.Model
                 return await DatabaseSelector.SelectCalcHeaderByTaxYear(db, previousTaxYear);
             }
         }
+#endif
     }
 }

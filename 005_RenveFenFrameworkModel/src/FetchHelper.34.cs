@@ -72,6 +72,7 @@ namespace RenveFen.Framework.Model
                 }
 #endif
 
+#if NOT_YET_COMPILING // SelectCompaniesAccessibleByGroupDateRangeAndUserFast: 'IRenveFenDbContext' has no 'TaxPeriods'
                 /// <summary>
                 /// Takes userID before the dates, unlike
                 /// SelectCompaniesAccessibleByGroupDateRangeAndUser, so positional callers must not
@@ -130,5 +131,6 @@ namespace RenveFen.Framework.Model
                                 return Logger.Return(nameof(SelectCompaniesAccessibleByGroupDateRangeAndUserFast), res);
                         }
                 }
+#endif
         }
 }

@@ -146,6 +146,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 
+#if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.
         /// </summary>
@@ -178,5 +179,6 @@ namespace RenveFen.Framework.Model
                 new string[] { null }, new object[] { result });
             return result;
         }
+#endif
     }
 }

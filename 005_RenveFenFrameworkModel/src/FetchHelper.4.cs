@@ -5,7 +5,6 @@ using RenveFen.Framework.Model.Entities;
 
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Framework.Extension;
 
 
 

@@ -124,6 +124,7 @@ namespace RenveFen.Framework.Model
                                                .ToList();
         }
 
+#if NOT_YET_COMPILING // SelectTaxPeriodsForTaxJournalHeader: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxJournalHeader'
         /// <summary>
         /// Select the TaxPeriods of the provided journal.
         /// </summary>
@@ -175,5 +176,6 @@ namespace RenveFen.Framework.Model
                               .ToList();
             }
         }
+#endif
     }
 }

@@ -50,6 +50,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
+#if NOT_YET_COMPILING // SelectUsersByCompany: 'IRenveFenDbContext' has no 'UserGroupCompany'
         /// <summary>
         /// A user reaches a company through any of their groups, so one user can match through
         /// several groups; Distinct returns each user once.
@@ -76,5 +77,6 @@ namespace RenveFen.Framework.Model
                 .Distinct().ToListAsync();
             }
         }
+#endif
     }
 }

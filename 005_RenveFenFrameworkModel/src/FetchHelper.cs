@@ -1703,6 +1703,7 @@ namespace RenveFen.Framework.Model
         private static LoggerAdapter cow;
 #endif
 
+#if NOT_YET_COMPILING // FetchObjects: 'DbHelper' is declared nowhere
         public static List<T> FetchObjects<T>(string sql, params object[] args)
             where T : class
         {
@@ -1724,5 +1725,6 @@ namespace RenveFen.Framework.Model
                 return result;
             });
         }
+#endif
     }
 }

@@ -1,5 +1,4 @@
 using System.Globalization;
-using RenveFen.Tracer.Core.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model

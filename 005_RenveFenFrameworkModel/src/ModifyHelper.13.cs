@@ -5,7 +5,6 @@ using System.Linq;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Tracers;
 
 namespace RenveFen.Framework.Model
 {

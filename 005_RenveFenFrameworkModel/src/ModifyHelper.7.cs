@@ -1,5 +1,6 @@
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model
 {

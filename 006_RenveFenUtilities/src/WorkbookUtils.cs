@@ -183,6 +183,34 @@ namespace RenveFen.Utilities
             return string.IsNullOrEmpty(formula) || formula == "EMPTY" || first.DisplayText == "EMPTY";
         }
 
+        /// <summary>
+        /// Reads one hidden mapping row: its row index (the mapping's id), whether the link is
+        /// broken (#REF! or an error value), the linked cell's value, the mapping name (column B)
+        /// and the linked location (the formula in column A without its "=").
+        /// </summary>
+        public static Tuple<int, bool, double, string, string> GetMappingInfo(this CellRange row)
+        {
+            var linkCell = row[0, 0];
+            var formula = linkCell.Formula ?? string.Empty;
+            var value = linkCell.Value;
+            var isInvalid = formula.Contains("#REF!") || (value != null && value.IsError);
+            var numericValue = value != null && value.IsNumeric ? value.NumericValue : 0d;
+            var sheetLocation = formula.StartsWith("=") ? formula.Substring(1) : formula;
+            return Tuple.Create(row.TopRowIndex, isInvalid, numericValue, row[0, 1].DisplayText, sheetLocation);
+        }
+
+        /// <summary>
+        /// The mapping info of the used row at the given sheet row index; a row that is not there
+        /// reads as an invalid mapping with no value.
+        /// </summary>
+        public static Tuple<int, bool, double, string, string> GetMappingInfo(this List<CellRange> rows, int row)
+        {
+            var mappingRow = rows.FirstOrDefault(r => r.TopRowIndex == row);
+            return mappingRow == null
+                ? Tuple.Create(row, true, 0d, string.Empty, string.Empty)
+                : mappingRow.GetMappingInfo();
+        }
+
         public static string SheetName(CellRange range)
         {
             return range.Worksheet.Name;

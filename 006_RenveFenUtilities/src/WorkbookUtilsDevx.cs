@@ -138,7 +138,7 @@ namespace RenveFen.Utilities
         /// leading part is skipped and the result is ("Sheet1", "A1"). "REF" or input without '!'
         /// gives an empty pair.
         /// </summary>
-        private static Tuple<string, string> GetSheetAndCell(string sheetLocation)
+        public static Tuple<string, string> GetSheetAndCell(this string sheetLocation)
         {
             if (sheetLocation == "REF")
                 return new Tuple<string, string>("", "");

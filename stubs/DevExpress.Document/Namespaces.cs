@@ -65,3 +65,4 @@ namespace DevExpress.XtraSpreadsheet.Tables.Export { internal static class XtraS
 namespace DevExpress.XtraSpreadsheet.Utils { internal static class XtraSpreadsheetUtilsNamespace { } }
 namespace DevExpress.Spreadsheet.Layout { internal static class SpreadsheetLayoutNamespace { } }
 namespace DevExpress.Spreadsheet.Layout.Extensions { internal static class SpreadsheetLayoutExtensionsNamespace { } }
+namespace DevExpress.XtraSpreadsheet.Extensions.Helpers { internal static class XtraSpreadsheetExtensionsHelpersNamespace { } }

@@ -1,12 +1,10 @@
 // Stand-in for the DevExpress WinForms library: namespaces the project imports. Types the project uses from them are
 // written in the files of the matching folders; a namespace with only this placeholder holds nothing the project calls.
 
-namespace DevExpress.Diagram.Core { internal static class DevExpressDiagramCoreNamespace { } }
 namespace DevExpress.Diagram.Core.Selection { internal static class DevExpressDiagramCoreSelectionNamespace { } }
 namespace DevExpress.PivotGrid { internal static class DevExpressPivotGridNamespace { } }
 namespace DevExpress.PivotGrid.OLAP { internal static class DevExpressPivotGridOLAPNamespace { } }
 namespace DevExpress.Utils.About { internal static class DevExpressUtilsAboutNamespace { } }
-namespace DevExpress.Utils.Commands { internal static class DevExpressUtilsCommandsNamespace { } }
 namespace DevExpress.Utils.DPI { internal static class DevExpressUtilsDPINamespace { } }
 namespace DevExpress.Utils.Extensions { internal static class DevExpressUtilsExtensionsNamespace { } }
 namespace DevExpress.Utils.Filtering { internal static class DevExpressUtilsFilteringNamespace { } }
@@ -17,19 +15,14 @@ namespace DevExpress.Utils.Serializing { internal static class DevExpressUtilsSe
 namespace DevExpress.Utils.Serializing.Helpers { internal static class DevExpressUtilsSerializingHelpersNamespace { } }
 namespace DevExpress.Utils.VisualEffects { internal static class DevExpressUtilsVisualEffectsNamespace { } }
 namespace DevExpress.Utils.Win { internal static class DevExpressUtilsWinNamespace { } }
-namespace DevExpress.XtraDataLayout { internal static class DevExpressXtraDataLayoutNamespace { } }
-namespace DevExpress.XtraDiagram { internal static class DevExpressXtraDiagramNamespace { } }
 namespace DevExpress.XtraDiagram.Base { internal static class DevExpressXtraDiagramBaseNamespace { } }
 namespace DevExpress.XtraDiagram.Designer.Native { internal static class DevExpressXtraDiagramDesignerNativeNamespace { } }
 namespace DevExpress.XtraEditors.Design { internal static class DevExpressXtraEditorsDesignNamespace { } }
-namespace DevExpress.XtraEditors.Drawing { internal static class DevExpressXtraEditorsDrawingNamespace { } }
 namespace DevExpress.XtraEditors.FilterEditor { internal static class DevExpressXtraEditorsFilterEditorNamespace { } }
 namespace DevExpress.XtraEditors.Filtering { internal static class DevExpressXtraEditorsFilteringNamespace { } }
 namespace DevExpress.XtraEditors.Filtering.Templates { internal static class DevExpressXtraEditorsFilteringTemplatesNamespace { } }
 namespace DevExpress.XtraEditors.Popup { internal static class DevExpressXtraEditorsPopupNamespace { } }
-namespace DevExpress.XtraEditors.Registrator { internal static class DevExpressXtraEditorsRegistratorNamespace { } }
 namespace DevExpress.XtraEditors.TextEditController.Win32 { internal static class DevExpressXtraEditorsTextEditControllerWin32Namespace { } }
-namespace DevExpress.XtraEditors.ViewInfo { internal static class DevExpressXtraEditorsViewInfoNamespace { } }
 namespace DevExpress.XtraFilterEditor { internal static class DevExpressXtraFilterEditorNamespace { } }
 namespace DevExpress.XtraGrid.Columns.Layout { internal static class DevExpressXtraGridColumnsLayoutNamespace { } }
 namespace DevExpress.XtraGrid.Export { internal static class DevExpressXtraGridExportNamespace { } }
@@ -48,17 +41,12 @@ namespace DevExpress.XtraLayout.Find { internal static class DevExpressXtraLayou
 namespace DevExpress.XtraLayout.Helpers { internal static class DevExpressXtraLayoutHelpersNamespace { } }
 namespace DevExpress.XtraLayout.Library { internal static class DevExpressXtraLayoutLibraryNamespace { } }
 namespace DevExpress.XtraLayout.Printing { internal static class DevExpressXtraLayoutPrintingNamespace { } }
-namespace DevExpress.XtraPdfViewer { internal static class DevExpressXtraPdfViewerNamespace { } }
 namespace DevExpress.XtraPivotGrid.Data { internal static class DevExpressXtraPivotGridDataNamespace { } }
 namespace DevExpress.XtraPivotGrid.Localization { internal static class DevExpressXtraPivotGridLocalizationNamespace { } }
 namespace DevExpress.XtraRichEdit.Commands { internal static class DevExpressXtraRichEditCommandsNamespace { } }
 namespace DevExpress.XtraRichEdit.Layout { internal static class DevExpressXtraRichEditLayoutNamespace { } }
-namespace DevExpress.XtraRichEdit.Services { internal static class DevExpressXtraRichEditServicesNamespace { } }
 namespace DevExpress.XtraRichEdit.Utils { internal static class DevExpressXtraRichEditUtilsNamespace { } }
-namespace DevExpress.XtraSpreadsheet.Commands { internal static class DevExpressXtraSpreadsheetCommandsNamespace { } }
 namespace DevExpress.XtraSpreadsheet.Extensions.Helpers { internal static class DevExpressXtraSpreadsheetExtensionsHelpersNamespace { } }
-namespace DevExpress.XtraSpreadsheet.Forms { internal static class DevExpressXtraSpreadsheetFormsNamespace { } }
 namespace DevExpress.XtraSpreadsheet.Menu { internal static class DevExpressXtraSpreadsheetMenuNamespace { } }
-namespace DevExpress.XtraSpreadsheet.Services { internal static class DevExpressXtraSpreadsheetServicesNamespace { } }
 namespace DevExpress.XtraSpreadsheet.Services.Implementation { internal static class DevExpressXtraSpreadsheetServicesImplementationNamespace { } }
 namespace DevExpress.XtraVerticalGrid.Events { internal static class DevExpressXtraVerticalGridEventsNamespace { } }

@@ -1,5 +1,6 @@
 // Stand-in for Z.EntityFramework.Extensions (EF6) and Z.BulkOperations: query and bulk operations done through EF6 itself.
-// The callers reach these extension methods with only System.Data.Entity imported, so they are declared there.
+// The callers reach DeleteFromQuery, UpdateFromQuery and BulkSaveChanges with only System.Data.Entity imported, so they are
+// declared there; BulkInsert is called from files importing Z.EntityFramework.Extensions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,11 @@ namespace System.Data.Entity
         public static Task<int> BulkSaveChangesAsync(this DbContext context, BulkOperationOptions options, CancellationToken cancellationToken = default(CancellationToken)) =>
             context.SaveChangesAsync(cancellationToken);
     }
+}
+
+namespace Z.EntityFramework.Extensions
+{
+    using System.Data.Entity;
 
     public static class BulkInsertExtensions
     {

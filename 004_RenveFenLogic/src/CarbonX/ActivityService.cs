@@ -5,6 +5,7 @@ using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Data;
 using data = RenveFen.Data.DTO.CarbonX.ActivityDto;
 using entity = RenveFen.Framework.Model.Entities.carbonx_Activity;
 

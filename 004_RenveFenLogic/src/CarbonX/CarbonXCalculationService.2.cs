@@ -20,6 +20,7 @@ using RenveFen.Tracer;
 using Z.EntityFramework.Extensions;
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities;
+using System.Web;
 using static System.Windows.Forms.VisualStyles.VisualStyleElement;
 
 namespace RenveFen.Logic.CarbonX

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Data;
 
 namespace RenveFen.Logic.CarbonX
 {

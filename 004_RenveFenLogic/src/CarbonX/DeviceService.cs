@@ -8,6 +8,7 @@ using RenveFen.Framework.Model.Entities;
 
 using AutoMapper;
 using System.Data.Entity;
+using RenveFen.Data;
 
 namespace RenveFen.Logic.CarbonX
 {

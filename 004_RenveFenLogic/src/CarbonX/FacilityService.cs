@@ -6,6 +6,7 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Logic;
 using RenveFen.Tracer;
+using RenveFen.Data;
 using EntityType = RenveFen.Framework.Model.Entities.carbonx_Facility;
 using DtoType = RenveFen.Data.DTO.CarbonX.FacilityDto;
 

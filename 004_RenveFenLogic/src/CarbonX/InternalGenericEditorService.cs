@@ -9,6 +9,7 @@ using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Data;
 
 namespace RenveFen.Logic.CarbonX
 {

@@ -8,6 +8,7 @@ using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Data;
 
 namespace RenveFen.Logic.CarbonX
 {

@@ -77,6 +77,15 @@ namespace RenveFen.Tracer.Serilog.Adapters
         }
     }
 
+    /// <summary>The scope returned by <see cref="LoggerAdapter.TraceMethodTrace"/>.</summary>
+    public class ScopedLock : LoggerAdapter.ScopedLogger
+    {
+        protected internal ScopedLock(LoggerAdapter owner, string memberName, int? traceLevel, IEnumerable<KeyValuePair<string, object>> arguments)
+            : base(owner, memberName, traceLevel, arguments)
+        {
+        }
+    }
+
     /// <summary>Named parameter lists: <c>Parameters.New("name", value, "name", value)</c>.</summary>
     public static class Parameters
     {

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace RenveFen.Tracer.Serilog.Adapters
 {
@@ -31,10 +32,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
         /// <summary>Leaves the innermost scope open on this thread with <paramref name="result"/>, and hands it back.</summary>
         public static T WriteExit<T>(T result)
         {
-            var scopes = LoggerAdapter.OpenScopes;
-            if (scopes.Count > 0)
+            var scope = LoggerAdapter.OpenScopes.FirstOrDefault();
+            if (scope != null)
             {
-                var scope = scopes.Peek();
                 scope.ReturnValue = result;
                 scope.Dispose();
             }

@@ -9,19 +9,60 @@ namespace RenveFen.Tracer.Serilog.Adapters
 {
     public partial class LoggerAdapter
     {
-        [ThreadStatic] private static Stack<ScopedLogger> _openScopes;
+        /// <summary>An immutable list of open scopes, innermost first.</summary>
+        internal sealed class ScopeNode
+        {
+            public ScopeNode(ScopedLogger scope, ScopeNode next)
+            {
+                Scope = scope;
+                Next = next;
+                Depth = (next?.Depth ?? 0) + 1;
+            }
 
-        /// <summary>The scopes opened on the current thread, innermost on top.</summary>
-        internal static Stack<ScopedLogger> OpenScopes => _openScopes ??= new Stack<ScopedLogger>();
+            public ScopedLogger Scope { get; }
+            public ScopeNode Next { get; }
+            public int Depth { get; }
+        }
 
-        /// <summary>Scopes that are never disposed are dropped from the bottom of the stack beyond this depth.</summary>
+        /// <summary>
+        /// The scopes open in the current logical flow (it follows awaits), innermost first. Scopes that are never
+        /// disposed are dropped from the bottom beyond <see cref="MaxOpenScopes"/>.
+        /// </summary>
+        private static readonly System.Threading.AsyncLocal<ScopeNode> _openScopes = new System.Threading.AsyncLocal<ScopeNode>();
+
         private const int MaxOpenScopes = 256;
 
-        private static void TrimOpenScopes(Stack<ScopedLogger> stack)
+        /// <summary>The open scopes, innermost first.</summary>
+        internal static IEnumerable<ScopedLogger> OpenScopes
         {
-            var keep = stack.Take(MaxOpenScopes / 2).Reverse().ToList();
-            stack.Clear();
-            foreach (var scope in keep) stack.Push(scope);
+            get
+            {
+                for (var node = _openScopes.Value; node != null; node = node.Next)
+                    yield return node.Scope;
+            }
+        }
+
+        private static void PushScope(ScopedLogger scope)
+        {
+            var top = _openScopes.Value;
+            if (top != null && top.Depth >= MaxOpenScopes) top = Rebuild(OpenScopes.Take(MaxOpenScopes / 2));
+            _openScopes.Value = new ScopeNode(scope, top);
+        }
+
+        private static void RemoveScope(ScopedLogger scope)
+        {
+            var top = _openScopes.Value;
+            if (top == null) return;
+            if (top.Scope == scope) { _openScopes.Value = top.Next; return; }
+            if (OpenScopes.Contains(scope)) _openScopes.Value = Rebuild(OpenScopes.Where(s => s != scope));
+        }
+
+        /// <summary>A list holding <paramref name="innermostFirst"/> in the same order.</summary>
+        private static ScopeNode Rebuild(IEnumerable<ScopedLogger> innermostFirst)
+        {
+            ScopeNode node = null;
+            foreach (var scope in innermostFirst.Reverse()) node = new ScopeNode(scope, node);
+            return node;
         }
 
         /// <summary>The innermost open scope of this logger on the current thread, or null.</summary>
@@ -89,9 +130,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
                 MemberName = memberName;
                 TraceLevel = traceLevel;
                 _arguments = arguments == null ? new List<KeyValuePair<string, object>>() : new List<KeyValuePair<string, object>>(arguments);
-                var stack = OpenScopes;
-                if (stack.Count >= MaxOpenScopes) TrimOpenScopes(stack);
-                stack.Push(this);
+                PushScope(this);
                 Enter();
             }
 
@@ -248,20 +287,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
                 WriteLeave(MemberName, ElapsedMilliseconds, results);
             }
 
-            private void RemoveFromOpenScopes()
-            {
-                var stack = OpenScopes;
-                if (stack.Count > 0 && stack.Peek() == this) { stack.Pop(); return; }
-                if (!stack.Contains(this)) return;
-                var keep = new List<ScopedLogger>();
-                while (stack.Count > 0)
-                {
-                    var top = stack.Pop();
-                    if (top == this) break;
-                    keep.Add(top);
-                }
-                for (int i = keep.Count - 1; i >= 0; i--) stack.Push(keep[i]);
-            }
+            private void RemoveFromOpenScopes() => RemoveScope(this);
         }
     }
 }

@@ -65,6 +65,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger VerboseCall(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger InfoCall(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger Enter(params object[] args) => OpenScope(null, null, args);
+        public ScopedLogger Enter(int traceLevel) => OpenScope(null, traceLevel, (object[])null);
         public ScopedLogger Enter(object target = null, object traceLevel = null) => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel));
         public ScopedLogger EnterMethod(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger EnterMethod(int traceLevel, string[] parmNames = null, object[] parmValues = null) => OpenScope(null, traceLevel, TraceFormat.Zip(parmNames, parmValues));
@@ -187,7 +188,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger RenveFenTrace(string[] parmNames = null, object[] parmValues = null) => OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
         public ScopedLogger TracerLogger(string[] parmNames, object[] parmValues) => OpenScope(null, null, TraceFormat.Zip(parmNames, parmValues));
         public ScopedLogger TraceScope2(string memberName, string[] parmNames = null, params object[] parmValues) => OpenScope(memberName, null, TraceFormat.Zip(parmNames, parmValues));
-        public ScopedLogger TraceMethodTrace(params object[] args) => OpenScope(null, null, Pairs(args));
+        public ScopedLock TraceMethodTrace(params object[] args) => new ScopedLock(this, null, null, TraceFormat.Expand(Pairs(args), out _));
         public ScopedLogger TraceWithLevel(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger BeginTraceVerboseScope(object args = null) => WithEventLevel(LogEventLevel.Verbose).OpenScope(null, null, TraceFormat.One(args));
         public ScopedLogger BeginTraceDebugScope(object args = null) => WithEventLevel(LogEventLevel.Debug).OpenScope(null, null, TraceFormat.One(args));

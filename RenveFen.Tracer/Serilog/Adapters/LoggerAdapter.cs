@@ -21,8 +21,8 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public const string TracingLevelSettingKey = "TracingLevel";
 
         private static int? _configuredTracingLevel = ReadConfiguredTracingLevel();
-        private ILogger _root;
-        private ILogger _logger;
+        /// <summary>The Serilog root logger and this source context's logger made from it, swapped as one.</summary>
+        private Tuple<ILogger, ILogger> _bound;
 
         protected internal LoggerAdapter(string name)
         {
@@ -86,12 +86,10 @@ namespace RenveFen.Tracer.Serilog.Adapters
             {
                 if (_fixedLogger != null) return _fixedLogger;
                 var root = global::Serilog.Log.Logger;
-                if (!ReferenceEquals(root, _root))
-                {
-                    _logger = root.ForContext(Constants.SourceContextPropertyName, Name);
-                    _root = root;
-                }
-                return _logger;
+                var bound = _bound;
+                if (bound == null || !ReferenceEquals(bound.Item1, root))
+                    _bound = bound = Tuple.Create(root, root.ForContext(Constants.SourceContextPropertyName, Name));
+                return bound.Item2;
             }
         }
 

@@ -52,7 +52,11 @@ namespace DevExpress.Spreadsheet
         public Style Style
         {
             get => ReadFormat().Style ?? Worksheet.Workbook.Styles.DefaultStyle;
-            set => WriteFormat(f => { var data = value.Data.Clone(); CopyFormat(data, f); f.Style = value; });
+            set
+            {
+                var style = value ?? Worksheet.Workbook.Styles.DefaultStyle;
+                WriteFormat(f => { CopyFormat(style.Data, f); f.Style = style; });
+            }
         }
 
         private static void CopyFormat(FormatData from, FormatData to)
@@ -150,7 +154,7 @@ namespace DevExpress.Spreadsheet
                 : null;
 
         /// <summary>Removes values, formulas and formatting.</summary>
-        public void Clear() { foreach (var c in ExistingCells) Worksheet.RemoveCell(c); }
+        public void Clear() { foreach (var c in ExistingCells) Worksheet.ResetCell(c); }
 
         /// <summary>Removes values and formulas, keeps formatting.</summary>
         public void ClearContents() { foreach (var c in ExistingCells) c.SetContent(CellValue.Empty, null); }
@@ -338,7 +342,13 @@ namespace DevExpress.Spreadsheet
         /// <summary>The formula in invariant-culture notation (formulas are kept in that notation here).</summary>
         public string FormulaInvariant { get => Formula; set => Formula = value; }
 
-        public object Tag { get; set; }
+        private object _tag;
+        /// <summary>Caller data kept with the cell; a tagged cell counts as an existing cell.</summary>
+        public object Tag
+        {
+            get => _tag;
+            set { _tag = value; if (value != null) MarkUsed(); }
+        }
 
         /// <summary>The formula as an expression tree (null for a cell without formula).</summary>
         public Formulas.ParsedExpression ParsedExpression

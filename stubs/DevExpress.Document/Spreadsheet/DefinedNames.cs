@@ -14,9 +14,14 @@ namespace DevExpress.Spreadsheet
             _workbook = workbook; Scope = scope; Name = name; RefersTo = refersTo;
         }
 
+        private string _refersTo;
         public string Name { get; set; }
-        /// <summary>The formula the name stands for, e.g. "Sheet1!$A$1" or "=Sheet1!$A$1:$B$2".</summary>
-        public string RefersTo { get; set; }
+        /// <summary>The formula the name stands for, always with its leading '=', e.g. "=Sheet1!$A$1:$B$2".</summary>
+        public string RefersTo
+        {
+            get => _refersTo;
+            set => _refersTo = string.IsNullOrEmpty(value) || value.StartsWith("=") ? value : "=" + value;
+        }
         public string Comment { get; set; }
         public bool Hidden { get; set; }
         /// <summary>The worksheet the name is local to, or null for a workbook-level name.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for the DevExpress library (DevExpress.Spreadsheet): calculation of simple formulas
-// (arithmetic, comparison, '&', cell/range references, defined names, SUM/MIN/MAX/AVERAGE/COUNT/IF/ROUND/ABS/AND/OR/NOT/IFERROR).
+// (arithmetic, comparison, '&', cell/range references, defined names, SUM/MIN/MAX/AVERAGE/COUNT/IF/ROUND/ABS/AND/OR/NOT/IFERROR,
+// and SUMIF/SUMIFS, which the mapping sheets use).
 // A formula it cannot read or a function it does not know keeps the value the cell had (e.g. the value cached in the loaded file).
 using System;
 using System.Collections.Generic;
@@ -137,6 +138,43 @@ namespace DevExpress.Spreadsheet
             }
         }
 
+        /// <summary>Whether a cell value meets a SUMIF-style criterion: a value, or text such as "&gt;5", "&lt;&gt;x", "ab*" (with * and ? wildcards).</summary>
+        private static bool Matches(CellValue value, CellValue criteria)
+        {
+            if (criteria.IsNumeric) return value.IsNumeric ? value.NumericValue == criteria.NumericValue
+                : value.IsText && double.TryParse(value.TextValue, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) && d == criteria.NumericValue;
+            if (criteria.IsBoolean) return value.IsBoolean && value.BooleanValue == criteria.BooleanValue;
+            string text = criteria.IsText ? criteria.TextValue : string.Empty;
+            string op = "=";
+            foreach (var candidate in new[] { "<=", ">=", "<>", "=", "<", ">" })
+                if (text.StartsWith(candidate)) { op = candidate; text = text.Substring(candidate.Length); break; }
+            if (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out var number) && text.Length > 0)
+            {
+                if (!value.IsNumeric) return op == "<>";
+                int cmp = value.NumericValue.CompareTo(number);
+                switch (op)
+                {
+                    case "=": return cmp == 0;
+                    case "<>": return cmp != 0;
+                    case "<": return cmp < 0;
+                    case "<=": return cmp <= 0;
+                    case ">": return cmp > 0;
+                    default: return cmp >= 0;
+                }
+            }
+            string actual = value.IsEmpty ? string.Empty : Text(value);
+            if (op == "=" || op == "<>")
+            {
+                string pattern = "^" + System.Text.RegularExpressions.Regex.Escape(text).Replace("~\\*", "\u0001").Replace("~\\?", "\u0002")
+                    .Replace("\\*", ".*").Replace("\\?", ".").Replace("\u0001", "\\*").Replace("\u0002", "\\?") + "$";
+                bool equal = System.Text.RegularExpressions.Regex.IsMatch(actual, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+                return op == "=" ? equal : !equal;
+            }
+            if (value.IsNumeric || value.IsEmpty) return false;
+            int c = string.Compare(actual, text, StringComparison.OrdinalIgnoreCase);
+            return op == "<" ? c < 0 : op == "<=" ? c <= 0 : op == ">" ? c > 0 : c >= 0;
+        }
+
         /// <summary>Numbers of the arguments: ranges give their numeric cells, plain values are converted.</summary>
         private IEnumerable<CellValue> Numbers(IEnumerable<IExpression> args, Worksheet sheet)
         {
@@ -212,6 +250,49 @@ namespace DevExpress.Spreadsheet
                     return Num(Arg(0), out var n0, out var en) ? CellValue.FromBoolean(n0 == 0) : en;
                 case "NA":
                     return CellValue.ErrorValueNotAvailable;
+                case "SUMIF":
+                {
+                    if (!(Eval(args[0], sheet) is CellRange range)) return CellValue.ErrorInvalidValueInFunction;
+                    var criteria = Arg(1);
+                    var sumRange = args.Count > 2 ? Eval(args[2], sheet) as CellRange : range;
+                    if (sumRange == null) return CellValue.ErrorInvalidValueInFunction;
+                    double total = 0;
+                    foreach (var c in range.ExistingCells)
+                    {
+                        if (!Matches(Evaluate(c), criteria)) continue;
+                        var target = sumRange.Worksheet.TryGetExisting(sumRange.TopRowIndex + c.RowIndex - range.TopRowIndex, sumRange.LeftColumnIndex + c.ColumnIndex - range.LeftColumnIndex);
+                        var v = target == null ? CellValue.Empty : Evaluate(target);
+                        if (v.IsError) return v;
+                        if (v.IsNumeric) total += v.NumericValue;
+                    }
+                    return total;
+                }
+                case "SUMIFS":
+                {
+                    if (!(Eval(args[0], sheet) is CellRange sumRange) || args.Count < 3 || args.Count % 2 == 0) return CellValue.ErrorInvalidValueInFunction;
+                    var conditions = new List<(CellRange Range, CellValue Criteria)>();
+                    for (int i = 1; i + 1 < args.Count; i += 2)
+                    {
+                        if (!(Eval(args[i], sheet) is CellRange cr)) return CellValue.ErrorInvalidValueInFunction;
+                        conditions.Add((cr, Arg(i + 1)));
+                    }
+                    double total = 0;
+                    foreach (var c in sumRange.ExistingCells)
+                    {
+                        var v = Evaluate(c);
+                        if (!v.IsNumeric && !v.IsError) continue;
+                        int dr = c.RowIndex - sumRange.TopRowIndex, dc = c.ColumnIndex - sumRange.LeftColumnIndex;
+                        bool all = conditions.All(cond =>
+                        {
+                            var cell = cond.Range.Worksheet.TryGetExisting(cond.Range.TopRowIndex + dr, cond.Range.LeftColumnIndex + dc);
+                            return Matches(cell == null ? CellValue.Empty : Evaluate(cell), cond.Criteria);
+                        });
+                        if (!all) continue;
+                        if (v.IsError) return v;
+                        total += v.NumericValue;
+                    }
+                    return total;
+                }
                 default:
                     throw new Unsupported();
             }

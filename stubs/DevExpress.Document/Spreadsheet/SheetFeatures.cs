@@ -89,4 +89,33 @@ namespace DevExpress.Spreadsheet
         public IEnumerator<SpecialConditionalFormatting> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
+
+    public enum CustomCellInplaceEditorType { Custom, ComboBox, CheckBox, DateEdit }
+
+    /// <summary>An in-place editor the spreadsheet control shows for cells of a range (e.g. a combo box with comma-separated items).</summary>
+    public class CustomCellInplaceEditor
+    {
+        internal CustomCellInplaceEditor(CellRange range, CustomCellInplaceEditorType editorType, string value)
+        {
+            Range = range; EditorType = editorType; Value = value;
+        }
+        public CellRange Range { get; }
+        public CustomCellInplaceEditorType EditorType { get; }
+        public string Value { get; }
+    }
+
+    public class CustomCellInplaceEditorCollection : IEnumerable<CustomCellInplaceEditor>
+    {
+        private readonly List<CustomCellInplaceEditor> _items = new List<CustomCellInplaceEditor>();
+        public int Count => _items.Count;
+        public CustomCellInplaceEditor Add(CellRange range, CustomCellInplaceEditorType editorType, string value)
+        {
+            var e = new CustomCellInplaceEditor(range, editorType, value);
+            _items.Add(e);
+            return e;
+        }
+        public void Clear() => _items.Clear();
+        public IEnumerator<CustomCellInplaceEditor> GetEnumerator() => _items.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
 }

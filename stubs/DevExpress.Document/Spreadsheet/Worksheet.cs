@@ -127,11 +127,14 @@ namespace DevExpress.Spreadsheet
         }
         internal IEnumerable<Cell> UsedCells => _used;
 
-        internal void RemoveCell(Cell cell)
+        /// <summary>Empties a cell (value, formula, formatting, tag); the cell object stays the one for its position.</summary>
+        internal void ResetCell(Cell cell)
         {
+            cell.SetContent(CellValue.Empty, null);
+            cell.Format = null;
+            cell.Tag = null;
             cell.Used = false;
             _used.Remove(cell);
-            _cells.Remove(Key(cell.RowIndex, cell.ColumnIndex));
         }
 
         /// <summary>The smallest range holding every cell with a value, formula or formatting (A1 for an empty sheet).</summary>
@@ -202,6 +205,26 @@ namespace DevExpress.Spreadsheet
         public TableCollection Tables { get; } = new TableCollection();
         public DataValidationCollection DataValidations { get; } = new DataValidationCollection();
         public ConditionalFormattingCollection ConditionalFormattings { get; } = new ConditionalFormattingCollection();
+
+        public CustomCellInplaceEditorCollection CustomCellInplaceEditors { get; } = new CustomCellInplaceEditorCollection();
+
+        private CellRange _selection;
+        private Cell _selectedCell;
+        /// <summary>The selected range (A1 until something is selected).</summary>
+        public CellRange Selection
+        {
+            get => _selection ?? GetCell(0, 0);
+            set { _selection = value; _selectedCell = value?[0, 0]; }
+        }
+        /// <summary>The active cell of the selection.</summary>
+        public Cell SelectedCell { get => _selectedCell ?? Selection[0, 0]; set => _selectedCell = value; }
+
+        /// <summary>Selects the ranges; the first one is kept as Selection (merged-cell expansion does not apply here).</summary>
+        public void SetSelectedRanges(IList<CellRange> ranges, bool expandToMergedCells)
+        {
+            if (ranges == null || ranges.Count == 0) return;
+            Selection = ranges[0];
+        }
 
         public Cell this[int rowIndex, int columnIndex] => GetCell(rowIndex, columnIndex);
         public CellRange this[string reference] => Range[reference];
@@ -326,6 +349,8 @@ namespace DevExpress.Spreadsheet
             set { if (value) Worksheet.HiddenColumns.Remove(Index); else Worksheet.HiddenColumns.Add(Index); }
         }
         public void Delete() => Worksheet.Columns.Remove(Index);
+        /// <summary>The width in screen pixels at 96 dpi.</summary>
+        public int WidthInPixels { get => (int)Math.Round(Width * 96 / 72); set => Width = value * 72d / 96; }
         /// <summary>The width in points (same storage as Width).</summary>
         public double ColumnWidth { get => Width; set => Width = value; }
         /// <summary>Sets the width to fit the longest displayed text of the column.</summary>

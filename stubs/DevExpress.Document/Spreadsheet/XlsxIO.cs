@@ -40,13 +40,13 @@ namespace DevExpress.Spreadsheet
                     }
                     if (xs.Protection.IsProtected) sheet.LoadedProtection = (IXLSheetProtection)xs.Protection.Clone();
                     foreach (var nr in xs.NamedRanges)
-                        if (!sheet.DefinedNames.Contains(nr.Name)) sheet.DefinedNames.Add(nr.Name, nr.RefersTo).Comment = nr.Comment;
+                        if (!sheet.DefinedNames.Contains(nr.Name)) { var dn = sheet.DefinedNames.Add(nr.Name, nr.RefersTo); dn.Comment = nr.Comment; dn.Hidden = !nr.Visible; }
                 }
                 if (workbook.Worksheets.Count == 0) workbook.Worksheets.Add();
                 int active = xl.Worksheets.Where(w => w.TabActive).Select(w => w.Position - 1).DefaultIfEmpty(0).First();
                 if (active < workbook.Worksheets.Count) workbook.Worksheets.ActiveWorksheet = workbook.Worksheets[active];
                 foreach (var nr in xl.NamedRanges)
-                    if (!workbook.DefinedNames.Contains(nr.Name)) workbook.DefinedNames.Add(nr.Name, nr.RefersTo).Comment = nr.Comment;
+                    if (!workbook.DefinedNames.Contains(nr.Name)) { var dn = workbook.DefinedNames.Add(nr.Name, nr.RefersTo); dn.Comment = nr.Comment; dn.Hidden = !nr.Visible; }
                 foreach (var p in xl.CustomProperties)
                     workbook.DocumentProperties.Custom[p.Name] = CellValue.FromObject(p.Value);
                 workbook.DocumentProperties.Title = xl.Properties.Title;
@@ -156,7 +156,7 @@ namespace DevExpress.Spreadsheet
                     foreach (var cell in sheet.UsedCells)
                     {
                         var xc = xs.Cell(cell.RowIndex + 1, cell.ColumnIndex + 1);
-                        WriteFormat(cell.Format, xc.Style);
+                        if (!ReferenceEquals(cell.Format, sheet.DefaultFormat)) WriteFormat(cell.Format, xc.Style);
                         if (cell.HasFormula) xc.FormulaA1 = cell.RawFormula.Substring(1);
                         else WriteValue(xc, cell.RawValue);
                     }
@@ -245,7 +245,7 @@ namespace DevExpress.Spreadsheet
 
         private static void TryAddName(IXLNamedRanges names, DefinedName dn)
         {
-            try { names.Add(dn.Name, dn.RefersTo.TrimStart('='), dn.Comment); }
+            try { names.Add(dn.Name, dn.RefersTo.TrimStart('='), dn.Comment).Visible = !dn.Hidden; }
             catch (Exception) { /* a name ClosedXML cannot hold (e.g. a bad reference) is left out of the file */ }
         }
 
@@ -261,19 +261,30 @@ namespace DevExpress.Spreadsheet
             }
         }
 
+        private static readonly FormatData Defaults = new FormatData();
+
+        /// <summary>Writes the settings that differ from the defaults (each style change costs ClosedXML a style lookup).</summary>
         private static void WriteFormat(FormatData f, IXLStyle style)
         {
-            style.Font.Bold = f.Bold; style.Font.Italic = f.Italic; style.Font.Strikethrough = f.Strikethrough;
+            var d = Defaults;
+            if (f.Bold != d.Bold) style.Font.Bold = f.Bold;
+            if (f.Italic != d.Italic) style.Font.Italic = f.Italic;
+            if (f.Strikethrough != d.Strikethrough) style.Font.Strikethrough = f.Strikethrough;
             if (f.Underline != UnderlineType.None) style.Font.Underline = XLFontUnderlineValues.Single;
-            style.Font.FontSize = f.FontSize; style.Font.FontName = f.FontName;
+            if (f.FontSize != d.FontSize) style.Font.FontSize = f.FontSize;
+            if (f.FontName != d.FontName) style.Font.FontName = f.FontName;
             if (!f.FontColor.IsEmpty) style.Font.FontColor = XLColor.FromColor(f.FontColor);
             if (f.Pattern != PatternType.None && !f.BackgroundColor.IsEmpty) style.Fill.BackgroundColor = XLColor.FromColor(f.BackgroundColor);
             if (!string.IsNullOrEmpty(f.NumberFormat) && f.NumberFormat != "General") style.NumberFormat.Format = f.NumberFormat;
-            style.Alignment.Horizontal = (XLAlignmentHorizontalValues)Enum.Parse(typeof(XLAlignmentHorizontalValues), f.Horizontal.ToString());
-            style.Alignment.Vertical = f.Vertical == SpreadsheetVerticalAlignment.Top ? XLAlignmentVerticalValues.Top
-                : f.Vertical == SpreadsheetVerticalAlignment.Center ? XLAlignmentVerticalValues.Center : XLAlignmentVerticalValues.Bottom;
-            style.Alignment.WrapText = f.WrapText; style.Alignment.Indent = f.Indent; style.Alignment.ShrinkToFit = f.ShrinkToFit;
-            style.Protection.Locked = f.Locked; style.Protection.Hidden = f.Hidden;
+            if (f.Horizontal != d.Horizontal) style.Alignment.Horizontal = (XLAlignmentHorizontalValues)Enum.Parse(typeof(XLAlignmentHorizontalValues), f.Horizontal.ToString());
+            if (f.Vertical != d.Vertical)
+                style.Alignment.Vertical = f.Vertical == SpreadsheetVerticalAlignment.Top ? XLAlignmentVerticalValues.Top
+                    : f.Vertical == SpreadsheetVerticalAlignment.Center ? XLAlignmentVerticalValues.Center : XLAlignmentVerticalValues.Bottom;
+            if (f.WrapText) style.Alignment.WrapText = true;
+            if (f.Indent != 0) style.Alignment.Indent = f.Indent;
+            if (f.ShrinkToFit) style.Alignment.ShrinkToFit = true;
+            if (!f.Locked) style.Protection.Locked = false;
+            if (f.Hidden) style.Protection.Hidden = true;
             foreach (var kv in f.Borders)
             {
                 var s = Enum.TryParse<XLBorderStyleValues>(kv.Value.Style.ToString(), out var parsed) ? parsed : XLBorderStyleValues.Thin;

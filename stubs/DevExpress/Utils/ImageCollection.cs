@@ -16,9 +16,11 @@ namespace DevExpress.Utils
         public ImageCollection(IContainer container) { container?.Add(this); }
         public ImageCollectionImages Images { get; } = new ImageCollectionImages();
         public Size ImageSize { get; set; } = new Size(16, 16);
-        public ImageListStreamer ImageStream { set { if (value == null) return; using (var list = new ImageList { ImageStream = value }) { for (int i = 0; i < list.Images.Count; i++) Images.Add(list.Images[i], list.Images.Keys[i]); } } }
+        public ImageCollectionStreamer ImageStream { get => null; set { if (value?.Images == null) return; foreach (var pair in value.Images) Images.Add(pair.Value, pair.Key); } }
         public void AddImage(Image image) => Images.Add(image);
         public void AddImage(Image image, string key) => Images.Add(image, key);
+        /// <summary>Puts an image (read from a resource class by the designer) at an index under a key.</summary>
+        public void InsertImage(Image image, string key, Type resourceType, int index) => Images.Insert(index, image, key);
         public void BeginInit() { }
         public void EndInit() { }
         public static implicit operator ImageList(ImageCollection collection)
@@ -30,6 +32,24 @@ namespace DevExpress.Utils
         }
     }
 
+    /// <summary>Serialized images of an image collection (as stored by the resource designer).</summary>
+    [Serializable]
+    public class ImageCollectionStreamer : System.Runtime.Serialization.ISerializable
+    {
+        public ImageCollectionStreamer() { }
+        protected ImageCollectionStreamer(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            try
+            {
+                var data = (byte[])info.GetValue("Data", typeof(byte[]));
+                using (var ms = new System.IO.MemoryStream(data)) Images.Add(new KeyValuePair<string, Image>(null, Image.FromStream(ms)));
+            }
+            catch (Exception) { }
+        }
+        public List<KeyValuePair<string, Image>> Images { get; } = new List<KeyValuePair<string, Image>>();
+        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { }
+    }
+
     public class ImageCollectionImages : IEnumerable<Image>
     {
         private readonly List<Image> images = new List<Image>();
@@ -39,6 +59,7 @@ namespace DevExpress.Utils
         public Image this[string key] { get { var i = Keys.IndexOf(key); return i < 0 ? null : images[i]; } }
         public void Add(Image image) => Add(image, null);
         public void Add(Image image, string key) { images.Add(image); Keys.Add(key); }
+        public void Insert(int index, Image image, string key) { index = Math.Max(0, Math.Min(index, images.Count)); images.Insert(index, image); Keys.Insert(index, key); }
         public void SetKeyName(int index, string key) { while (Keys.Count <= index) Keys.Add(null); Keys[index] = key; }
         public void Clear() { images.Clear(); Keys.Clear(); }
         public IEnumerator<Image> GetEnumerator() => images.GetEnumerator();

@@ -42,7 +42,8 @@ namespace DevExpress.Utils
         public ToolTipItem Contents { get; } = new ToolTipItem();
     }
 
-    public class BaseToolTipItem { public string Text { get; set; } }
+    public class BaseToolTipItem { public string Text { get; set; } public ToolTipItemImageOptions ImageOptions { get; } = new ToolTipItemImageOptions(); }
+    public class ToolTipItemImageOptions { public System.Drawing.Image Image { get; set; } public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; } public System.Drawing.Size SvgImageSize { get; set; } }
     public class ToolTipItem : BaseToolTipItem { }
     public class ToolTipTitleItem : BaseToolTipItem { }
     public class ToolTipSeparatorItem : BaseToolTipItem { }

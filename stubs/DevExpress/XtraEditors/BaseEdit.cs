@@ -147,6 +147,7 @@ namespace DevExpress.XtraEditors
         private string errorText = string.Empty;
         private ErrorProvider errorProvider;
         private RepositoryItem properties;
+        private System.Windows.Forms.ToolTip toolTip;
 
         protected BaseEdit()
         {
@@ -163,6 +164,10 @@ namespace DevExpress.XtraEditors
 
         /// <summary>The WinForms control doing the input; it fills this host.</summary>
         protected Control Inner { get; private set; }
+        public Control InnerControl => Inner;
+
+        /// <summary>The tooltip for a point of the editor; by default its ToolTip text.</summary>
+        protected virtual ToolTipControlInfo GetToolTipInfo(Point point) => string.IsNullOrEmpty(ToolTip) ? null : new ToolTipControlInfo(this, ToolTip);
 
         protected void SetInner(Control inner)
         {
@@ -177,7 +182,15 @@ namespace DevExpress.XtraEditors
             inner.DoubleClick += (s, e) => { OnDoubleClick(e); properties?.RaiseDoubleClick(this, e); };
             inner.MouseDown += (s, e) => OnMouseDown(e);
             inner.MouseUp += (s, e) => OnMouseUp(e);
-            inner.MouseMove += (s, e) => OnMouseMove(e);
+            inner.MouseMove += (s, e) =>
+            {
+                OnMouseMove(e);
+                var info = GetToolTipInfo(e.Location);
+                var text = info?.Text ?? string.Empty;
+                if (toolTip == null && text.Length == 0) return;
+                if (toolTip == null) toolTip = new System.Windows.Forms.ToolTip();
+                if (toolTip.GetToolTip(inner) != text) toolTip.SetToolTip(inner, text);
+            };
             inner.MouseEnter += (s, e) => OnMouseEnter(e);
             inner.MouseLeave += (s, e) => OnMouseLeave(e);
             inner.PreviewKeyDown += (s, e) => OnPreviewKeyDown(e);

@@ -18,7 +18,7 @@ namespace DevExpress.XtraEditors
         public ImageLocation Location { get; set; }
         public int ImageIndex { get => owner.ImageIndex; set => owner.ImageIndex = value; }
         public object ImageList { get; set; }
-        public ContentAlignment ImageToTextAlignment { get; set; }
+        public ImageAlignToText ImageToTextAlignment { get; set; }
     }
 
     /// <summary>A push button whose Appearance sets its colours and font.</summary>
@@ -269,6 +269,7 @@ namespace DevExpress.XtraEditors
     {
         public SeparatorControl() { Size = new Size(100, 20); }
         public Orientation LineOrientation { get; set; }
+        public Alignment LineAlignment { get; set; }
         public int LineThickness { get; set; } = 1;
         public Color LineColor { get; set; } = SystemColors.ControlDark;
         protected override void OnPaint(PaintEventArgs e)

@@ -57,7 +57,7 @@ namespace DevExpress.XtraEditors
         public bool ShowToolTips { get; set; } = true;
         public ToolTipIconType ToolTipIconType { get; set; }
         public string ToolTip { get; set; }
-        public LabelLineStyle LineStyle { get; set; }
+        public System.Drawing.Drawing2D.DashStyle LineStyle { get; set; }
         public LineLocation LineLocation { get; set; }
         public LabelLineOrientation LineOrientation { get; set; }
         public bool LineVisible { get; set; }

@@ -83,8 +83,30 @@ namespace DevExpress.XtraEditors.Repository
         }
     }
 
+    public class LookUpCustomDrawRowArgs : EventArgs
+    {
+        private readonly RepositoryItemLookUpEdit item;
+        private readonly object row;
+        internal LookUpCustomDrawRowArgs(RepositoryItemLookUpEdit item, object row, System.Drawing.Graphics graphics, System.Drawing.Rectangle bounds) { this.item = item; this.row = row; Graphics = graphics; Bounds = bounds; }
+        public System.Drawing.Graphics Graphics { get; }
+        public System.Drawing.Rectangle Bounds { get; }
+        public object Row => row;
+        public bool Handled { get; set; }
+        /// <summary>The row's value of the given lookup column (by index among Columns, else the display member).</summary>
+        public object GetCellValue(int columnIndex) => DataSourceReader.Value(row, columnIndex >= 0 && columnIndex < item.Columns.Count ? item.Columns[columnIndex].FieldName : item.DisplayMember);
+    }
+    public delegate void LookUpCustomDrawRowEventHandler(object sender, LookUpCustomDrawRowArgs e);
+
     public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase
     {
+        public event LookUpCustomDrawRowEventHandler CustomDrawRow;
+        internal bool HasCustomDrawRow => CustomDrawRow != null;
+        internal bool RaiseCustomDrawRow(object sender, object row, System.Drawing.Graphics g, System.Drawing.Rectangle bounds)
+        {
+            var e = new LookUpCustomDrawRowArgs(this, row, g, bounds);
+            CustomDrawRow?.Invoke(sender, e);
+            return e.Handled;
+        }
         public LookUpColumnInfoCollection Columns { get; } = new LookUpColumnInfoCollection();
         public int DropDownRows { get; set; } = 7;
         public bool ShowLines { get; set; } = true;
@@ -182,7 +204,20 @@ namespace DevExpress.XtraEditors
     public class LookUpEdit : LookUpEditBase
     {
         public LookUpEdit() : this(new RepositoryItemLookUpEdit()) { }
-        protected LookUpEdit(RepositoryItemLookUpEdit properties) : base(properties) { }
+        protected LookUpEdit(RepositoryItemLookUpEdit properties) : base(properties)
+        {
+            // Rows are drawn by CustomDrawRow handlers when there are any; otherwise as text.
+            ComboBox.DrawMode = DrawMode.OwnerDrawFixed;
+            ComboBox.DrawItem += (s, e) =>
+            {
+                if (e.Index < 0) return;
+                e.DrawBackground();
+                var row = Properties.RowsCache.Count > e.Index ? Properties.RowsCache[e.Index] : null;
+                if (!(Properties.HasCustomDrawRow && Properties.RaiseCustomDrawRow(this, row, e.Graphics, e.Bounds)))
+                    TextRenderer.DrawText(e.Graphics, ComboBox.GetItemText(ComboBox.Items[e.Index]), e.Font, e.Bounds, (e.State & DrawItemState.Selected) != 0 ? System.Drawing.SystemColors.HighlightText : e.ForeColor, TextFormatFlags.Left | TextFormatFlags.VerticalCenter);
+                e.DrawFocusRectangle();
+            };
+        }
         public new RepositoryItemLookUpEdit Properties => (RepositoryItemLookUpEdit)base.Properties;
     }
 

@@ -25,6 +25,34 @@ namespace DevExpress.XtraGrid
     }
 
     public class GridLevelTree : GridLevelNode { }
+}
+
+namespace DevExpress.XtraGrid.Registrator
+{
+    using DevExpress.XtraGrid.Views.Base;
+
+    /// <summary>Creates views of one kind, by name.</summary>
+    public abstract class BaseInfoRegistrator
+    {
+        public abstract string ViewName { get; }
+        public abstract BaseView CreateView(GridControl grid);
+    }
+
+    public class GridInfoRegistrator : BaseInfoRegistrator
+    {
+        public override string ViewName => "GridView";
+        public override BaseView CreateView(GridControl grid) => new DevExpress.XtraGrid.Views.Grid.GridView(grid);
+    }
+
+    public class InfoCollection : System.Collections.Generic.List<BaseInfoRegistrator>
+    {
+        public BaseInfoRegistrator this[string viewName] => Find(r => r.ViewName == viewName);
+    }
+}
+
+namespace DevExpress.XtraGrid
+{
+    using DevExpress.XtraGrid.Registrator;
 
     public class ViewRepositoryCollection : List<BaseView>
     {
@@ -74,9 +102,34 @@ namespace DevExpress.XtraGrid
 
         public BaseView MainView
         {
-            get => mainView;
+            get => mainView ?? (mainView = CreateDefaultViewAttached());
             set => SetMainView(value);
         }
+
+        private InfoCollection availableViews;
+        private bool creatingDefault;
+        private BaseView CreateDefaultViewAttached()
+        {
+            if (creatingDefault) return null;
+            creatingDefault = true;
+            try { var v = CreateDefaultView(); SetMainView(v); return v; } finally { creatingDefault = false; }
+        }
+
+        /// <summary>The view made when none was assigned.</summary>
+        protected virtual BaseView CreateDefaultView() => CreateView("GridView");
+
+        /// <summary>Makes a view of a registered kind.</summary>
+        public BaseView CreateView(string viewName)
+        {
+            if (availableViews == null) { availableViews = new InfoCollection(); RegisterAvailableViewsCore(availableViews); }
+            var registrator = availableViews[viewName] ?? availableViews["GridView"];
+            var view = registrator?.CreateView(this) ?? new DevExpress.XtraGrid.Views.Grid.GridView();
+            if (!ViewCollection.Contains(view)) ViewCollection.Add(view);
+            view.GridControl = this;
+            return view;
+        }
+
+        protected virtual void RegisterAvailableViewsCore(InfoCollection collection) => collection.Add(new GridInfoRegistrator());
 
         internal void SetMainView(BaseView view)
         {
@@ -131,7 +184,12 @@ namespace DevExpress.XtraGrid
 
         private static string Quote(string s) => "\"" + (s ?? string.Empty).Replace("\"", "\"\"") + "\"";
 
-        protected override void OnKeyDown(KeyEventArgs e) { base.OnKeyDown(e); mainView?.RaiseKeyDown(e); }
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.Control && e.KeyCode == Keys.V && mainView is Views.Grid.GridView gv && !IsCurrentCellInEditMode) { gv.PasteFromClipboard(); e.Handled = true; }
+            base.OnKeyDown(e);
+            mainView?.RaiseKeyDown(e);
+        }
         protected override void OnKeyUp(KeyEventArgs e) { base.OnKeyUp(e); mainView?.RaiseKeyUp(e); }
         protected override void OnKeyPress(KeyPressEventArgs e) { base.OnKeyPress(e); mainView?.RaiseKeyPress(e); }
         protected override void OnMouseDown(MouseEventArgs e) { base.OnMouseDown(e); mainView?.RaiseMouseDown(e); }

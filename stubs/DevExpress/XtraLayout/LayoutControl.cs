@@ -23,6 +23,7 @@ namespace DevExpress.XtraLayout
         public bool UseDefaultDragAndDropRendering { get; set; } = true;
         public bool AlwaysScrollActiveControlIntoView { get; set; } = true;
         public bool DrawItemBorders { get; set; }
+        public bool UseParentAutoScaleFactor { get; set; }
     }
 
     public class HiddenItemsCollection : List<BaseLayoutItem>

@@ -15,6 +15,8 @@ using DevExpress.XtraTreeList.Nodes;
 namespace DevExpress.XtraTreeList
 {
     public enum TreeListEditingMode { Default, Inplace, EditForm }
+    public enum DrawFocusRectStyle { None, RowFocus, CellFocus, RowFullFocus }
+    public enum ShowFilterPanelMode { Default, ShowAlways, Never }
     public enum EditFormBindingMode { Default, Cached, Direct }
     public enum EditFormResult { Update, Cancel }
     public enum HitInfoType { None, Cell, Button, RowIndicator, Column, Empty, StateImage, SelectImage }
@@ -27,6 +29,11 @@ namespace DevExpress.XtraTreeList
 
     public class BeforeFocusNodeEventArgs : NodeEventArgs { public BeforeFocusNodeEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; } public TreeListNode OldNode { get; } public bool CanFocus { get; set; } = true; }
     public delegate void BeforeFocusNodeEventHandler(object sender, BeforeFocusNodeEventArgs e);
+
+    public class BeforeDragNodeEventArgs : NodeEventArgs { public BeforeDragNodeEventArgs(TreeListNode node) : base(node) { } public bool CanDrag { get; set; } = true; }
+    public delegate void BeforeDragNodeEventHandler(object sender, BeforeDragNodeEventArgs e);
+    public class AfterDropNodeEventArgs : NodeEventArgs { public AfterDropNodeEventArgs(TreeListNode node, TreeListNode destination) : base(node) { DestinationNode = destination; } public TreeListNode DestinationNode { get; } }
+    public delegate void AfterDropNodeEventHandler(object sender, AfterDropNodeEventArgs e);
 
     public class GetStateImageEventArgs : NodeEventArgs { public GetStateImageEventArgs(TreeListNode node) : base(node) { } public int NodeImageIndex { get; set; } = -1; }
     public delegate void GetStateImageEventHandler(object sender, GetStateImageEventArgs e);
@@ -75,6 +82,8 @@ namespace DevExpress.XtraTreeList
         public bool EnableAppearanceEvenRow { get; set; }
         public bool EnableAppearanceOddRow { get; set; }
         public bool ShowAutoFilterRow { get; set; }
+        public ShowFilterPanelMode ShowFilterPanelMode { get; set; }
+        public DrawFocusRectStyle FocusRectStyle { get; set; }
     }
 
     public class TreeListOptionsBehavior
@@ -112,11 +121,11 @@ namespace DevExpress.XtraTreeList
 
     public class TreeListOptionsMenu { public bool EnableColumnMenu { get; set; } = true; public bool EnableFooterMenu { get; set; } = true; public bool ShowAutoFilterRowItem { get; set; } = true; public bool EnableNodeMenu { get; set; } = true; public bool ShowExpandCollapseItems { get; set; } = true; }
     public class TreeListOptionsLayout { public bool RemoveOldColumns { get; set; } public bool AddNewColumns { get; set; } = true; public bool StoreAppearance { get; set; } }
-    public class TreeListOptionsFilter { public bool AllowFilterEditor { get; set; } = true; public bool ShowAllValuesInFilterPopup { get; set; } public FilterMode FilterMode { get; set; } public bool AllowColumnMRUFilterList { get; set; } = true; }
+    public class TreeListOptionsFilter { public bool AllowMRUFilterList { get; set; } = true; public bool AllowFilterEditor { get; set; } = true; public bool ShowAllValuesInFilterPopup { get; set; } public FilterMode FilterMode { get; set; } public bool AllowColumnMRUFilterList { get; set; } = true; }
     public enum FilterMode { Default, Standard, Smart, Extended, ParentBranch, EntireBranch, Matches }
-    public class TreeListOptionsSelection { public bool MultiSelect { get; set; } public bool EnableAppearanceFocusedCell { get; set; } = true; public bool EnableAppearanceFocusedRow { get; set; } = true; public bool InvertSelection { get; set; } public bool UseIndicatorForSelection { get; set; } public TreeListMultiSelectMode MultiSelectMode { get; set; } }
+    public class TreeListOptionsSelection { public bool SelectNodesOnRightClick { get; set; } public bool MultiSelect { get; set; } public bool EnableAppearanceFocusedCell { get; set; } = true; public bool EnableAppearanceFocusedRow { get; set; } = true; public bool InvertSelection { get; set; } public bool UseIndicatorForSelection { get; set; } public TreeListMultiSelectMode MultiSelectMode { get; set; } }
     public enum TreeListMultiSelectMode { RowSelect, CellSelect }
-    public class TreeListOptionsNavigation { public bool AutoMoveRowFocus { get; set; } = true; public bool EnterMovesNextColumn { get; set; } public bool UseTabKey { get; set; } }
+    public class TreeListOptionsNavigation { public bool UseBandsAdvVertNavigation { get; set; } public bool UseBandsAdvHorzNavigation { get; set; } public bool AutoMoveRowFocus { get; set; } = true; public bool EnterMovesNextColumn { get; set; } public bool UseTabKey { get; set; } }
     public class TreeListOptionsEditForm { public EditFormBindingMode BindingMode { get; set; } public int EditFormColumnCount { get; set; } = 3; public DefaultBoolean ShowOnDoubleClick { get; set; } public DefaultBoolean ShowOnEnterKey { get; set; } public DefaultBoolean ShowOnF2Key { get; set; } }
     public class TreeListOptionsDragAndDrop { public DragNodesMode DragNodesMode { get; set; } public bool AcceptOuterNodes { get; set; } public DefaultBoolean CanCloneNodesOnDrop { get; set; } }
     public enum DragNodesMode { None, Single, Multiple }
@@ -229,6 +238,38 @@ namespace DevExpress.XtraTreeList
         public event EditFormPreparedEventHandler EditFormPrepared;
         public event EditFormHiddenEventHandler EditFormHidden;
         public event NodeEventHandler AfterCheckNode;
+        public event BeforeDragNodeEventHandler BeforeDragNode;
+        public event AfterDropNodeEventHandler AfterDropNode;
+
+        /// <summary>With DragNodesMode set, a node dragged onto another becomes its child (or a root when dropped on empty space).</summary>
+        protected override void OnItemDrag(ItemDragEventArgs e)
+        {
+            base.OnItemDrag(e);
+            if (OptionsDragAndDrop.DragNodesMode == DragNodesMode.None || !(e.Item is TreeListNode node)) return;
+            var before = new BeforeDragNodeEventArgs(node);
+            BeforeDragNode?.Invoke(this, before);
+            if (!before.CanDrag) return;
+            AllowDrop = true;
+            DoDragDrop(node, DragDropEffects.Move);
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            if (e.Data.GetDataPresent(typeof(TreeListNode)) && e.Data.GetData(typeof(TreeListNode)) is TreeListNode n && n.TreeView == this) e.Effect = DragDropEffects.Move;
+        }
+
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            if (!(e.Data.GetData(typeof(TreeListNode)) is TreeListNode node) || node.TreeView != this) return;
+            var target = GetNodeAt(PointToClient(new Point(e.X, e.Y)));
+            for (var p = target; p != null; p = p.ParentNode) if (p == node) return;
+            node.Remove();
+            if (target == null) base.Nodes.Add(node); else { ((TreeNode)target).Nodes.Add(node); target.Expand(); }
+            SelectedNode = node;
+            AfterDropNode?.Invoke(this, new AfterDropNodeEventArgs(node, target));
+        }
 
         // ---- nodes --------------------------------------------------------------------------------
 
@@ -558,17 +599,43 @@ namespace DevExpress.XtraTreeList
     {
         private readonly TreeList tree;
         internal TreeListViewInfo(TreeList tree) { this.tree = tree; }
-        public List<RowInfo> RowsInfo => tree.AllNodes().Where(n => n.IsVisible).Select(n => new RowInfo(n, n.Bounds)).ToList();
+        public RowInfoCollection RowsInfo => new RowInfoCollection(tree, tree.AllNodes().Where(n => n.IsVisible).Select(n => new RowInfo(tree, n, n.Bounds)));
         public int RowHeight => tree.ItemHeight;
-        public RowInfo GetRowInfo(TreeListNode node) => node == null ? null : new RowInfo(node, node.Bounds);
+        public RowInfo GetRowInfo(TreeListNode node) => node == null ? null : new RowInfo(tree, node, node.Bounds);
+    }
+
+    public class RowInfoCollection : List<RowInfo>
+    {
+        private readonly TreeList tree;
+        internal RowInfoCollection(TreeList tree, IEnumerable<RowInfo> rows) : base(rows) { this.tree = tree; }
+        public RowInfo this[TreeListNode node] => Find(r => r.Node == node) ?? (node == null ? null : new RowInfo(tree, node, node.Bounds));
     }
 
     public class RowInfo
     {
-        internal RowInfo(TreeListNode node, Rectangle bounds) { Node = node; Bounds = bounds; }
+        internal RowInfo(TreeList tree, TreeListNode node, Rectangle bounds)
+        {
+            Node = node; Bounds = bounds;
+            var x = bounds.Left;
+            foreach (var c in tree.Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex))
+            {
+                var w = Cells.Count == 0 ? Math.Max(c.Width - node.Level * tree.Indent, 40) : c.Width;
+                Cells.Add(new CellInfo(c, new Rectangle(x, bounds.Top, w, bounds.Height)));
+                x += w;
+            }
+            if (Cells.Count == 0) Cells.Add(new CellInfo(null, bounds));
+        }
         public TreeListNode Node { get; }
         public Rectangle Bounds { get; }
         public Rectangle DataBounds => Bounds;
+        public List<CellInfo> Cells { get; } = new List<CellInfo>();
+    }
+
+    public class CellInfo
+    {
+        internal CellInfo(TreeListColumn column, Rectangle bounds) { Column = column; Bounds = bounds; }
+        public TreeListColumn Column { get; }
+        public Rectangle Bounds { get; }
     }
 }
 
@@ -586,7 +653,16 @@ namespace DevExpress.XtraTreeList.StyleFormatConditions
     public class TreeListFormatRuleCollection : List<TreeListFormatRule> { }
 }
 
-namespace DevExpress.XtraTreeList.Menu { internal static class MenuNamespace { } }
+namespace DevExpress.XtraTreeList.Menu
+{
+    /// <summary>A context menu for a tree list; Show opens it at a point of the tree.</summary>
+    public class TreeListMenu : DevExpress.Utils.Menu.DXPopupMenu
+    {
+        public TreeListMenu(TreeList treeList) { TreeList = treeList; }
+        public TreeList TreeList { get; }
+        public void Show(System.Drawing.Point point) { if (TreeList != null) ShowAt(TreeList, point); }
+    }
+}
 namespace DevExpress.XtraTreeList.Frames { internal static class FramesNamespace { } }
 namespace DevExpress.XtraTreeList.Receptacle { internal static class ReceptacleNamespace { } }
 namespace DevExpress.XtraTreeList.Registrator { internal static class RegistratorNamespace { } }

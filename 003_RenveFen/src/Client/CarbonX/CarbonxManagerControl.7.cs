@@ -14,7 +14,6 @@ using System.Net.Http;
 using Newtonsoft.Json;
 using RenveFen.Utilities;
 using System.Linq;
-using DevExpress.Xpo;
 using DevExpress.XtraEditors.Filtering.Templates;
 using DevExpress.XtraVerticalGrid.Rows;
 using DevExpress.XtraSpreadsheet.Model;

@@ -17,7 +17,6 @@ using DevExpress.Spreadsheet;
 using DevExpress.LookAndFeel;
 using DevExpress.XtraBars.Docking2010;
 using DevExpress.XtraBars.Docking2010.Views;
-using DevExpress.Xpo.DB.Helpers;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraSpreadsheet;
 using DevExpress.Utils.Commands;

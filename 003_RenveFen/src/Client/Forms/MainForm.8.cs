@@ -34,7 +34,6 @@ using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraTab;
 using DevExpress.XtraTreeList.Receptacle;
 using System.Windows.Forms.VisualStyles;
-using DevExpress.Xpo;
 using DevExpress.XtraGrid.Views.Grid;
 using RenveFen.Framework;
 using RenveFen.Logic;

@@ -18,6 +18,7 @@ using Z.BulkOperations;
 using RenveFen.Tracer.Common;
 using System.Diagnostics.Tracing;
 using RenveFen.Tracer.Serilog;
+using RenveFen.Framework.Model;
 using static System.FormattableString;
 
 namespace RenveFen.Logic.Calculations.Global

@@ -13,6 +13,7 @@ using RenveFen.Utilities;
 
 
 using System.Collections.Generic;
+using RenveFen.Data.DTO.CarbonX;
 
 namespace RenveFen.Logic.Calculations.Global;
 

@@ -1,3 +1,5 @@
+using RenveFen.Framework.Model;
+using RenveFen.Utilities;
 namespace RenveFen.Logic.Calculations.Global
 {
     using System;

@@ -15,6 +15,8 @@ namespace DevExpress.Spreadsheet.Formulas
             foreach (var ws in workbook.Worksheets)
                 foreach (var cell in ws.UsedCells.Where(c => c.HasFormula).ToList())
                 {
+                    // a formula on another sheet can only point here through the sheet's name
+                    if (ws != sheet && cell.RawFormula.IndexOf(sheet.Name, StringComparison.OrdinalIgnoreCase) < 0) continue;
                     string rewritten = Rewrite(cell.RawFormula.Substring(1), ws, sheet, rows, index, delta);
                     if (rewritten != null) cell.SetFormulaText("=" + rewritten);
                 }

@@ -62,6 +62,13 @@ namespace DevExpress.XtraBars.Docking2010.Base
 
 namespace DevExpress.XtraBars.Docking2010
 {
+    /// <summary>The control a document's control sits in (a tab page of the view).</summary>
+    public class DocumentContainer : TabPage
+    {
+        internal DocumentContainer(BaseDocument document) { Document = document; }
+        public BaseDocument Document { get; }
+    }
+
     public class ViewCollection : List<BaseView>
     {
         public void AddRange(BaseView[] views) => base.AddRange(views);
@@ -150,8 +157,8 @@ namespace DevExpress.XtraBars.Docking2010.Views
     public class BaseDocument
     {
         private string caption;
-        internal readonly TabPage Page = new TabPage();
-        public BaseDocument() { }
+        internal readonly DocumentContainer Page;
+        public BaseDocument() { Page = new DocumentContainer(this); }
         public Control Control { get; internal set; }
         public Form Form => Control as Form ?? Control?.FindForm();
         public DocumentManager Manager { get; internal set; }
@@ -274,7 +281,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     {
         public bool ShowCaptionImage { get; set; }
         public DefaultBoolean ShowTabHeader { get; set; }
-        public Orientation HeaderOrientation { get; set; }
+        public DevExpress.XtraTab.TabOrientation HeaderOrientation { get; set; }
     }
 
     public class TabbedViewAppearancePage

@@ -38,6 +38,9 @@ namespace DevExpress.XtraBars.Navigation
     }
     public delegate void StateChangingEventHandler(object sender, StateChangingEventArgs e);
 
+    public class NavigationPageEventArgs : EventArgs { public NavigationPageEventArgs(NavigationPageBase page) { Page = page; } public NavigationPageBase Page { get; } }
+    public delegate void NavigationPageEventHandler(object sender, NavigationPageEventArgs e);
+
     /// <summary>A page of a navigation container; PageVisible hides its tab.</summary>
     public class NavigationPageBase : Panel
     {
@@ -61,9 +64,9 @@ namespace DevExpress.XtraBars.Navigation
         internal NavigationPageCollection(NavigationContainer owner) { this.owner = owner; }
         public int Count => pages.Count;
         public NavigationPageBase this[int index] => pages[index];
-        public void Add(NavigationPageBase page) { if (page == null || pages.Contains(page)) return; pages.Add(page); page.Owner = owner; owner.PagesChanged(); }
-        public void AddRange(NavigationPageBase[] range) { foreach (var p in range) if (!pages.Contains(p)) { pages.Add(p); p.Owner = owner; } owner.PagesChanged(); }
-        public void Remove(NavigationPageBase page) { if (pages.Remove(page)) { page.Owner = null; owner.PagesChanged(); } }
+        public void Add(NavigationPageBase page) { if (page == null || pages.Contains(page)) return; pages.Add(page); page.Owner = owner; owner.PagesChanged(); owner.RaisePageAdded(page); }
+        public void AddRange(NavigationPageBase[] range) { var added = new List<NavigationPageBase>(); foreach (var p in range) if (!pages.Contains(p)) { pages.Add(p); p.Owner = owner; added.Add(p); } owner.PagesChanged(); foreach (var p in added) owner.RaisePageAdded(p); }
+        public void Remove(NavigationPageBase page) { if (pages.Remove(page)) { page.Owner = null; owner.PagesChanged(); owner.RaisePageRemoved(page); } }
         public void Clear() { foreach (var p in pages) p.Owner = null; pages.Clear(); owner.PagesChanged(); }
         public int IndexOf(NavigationPageBase page) => pages.IndexOf(page);
         public bool Contains(NavigationPageBase page) => pages.Contains(page);
@@ -84,6 +87,10 @@ namespace DevExpress.XtraBars.Navigation
         public TransitionAnimationProperties TransitionAnimationProperties { get; } = new TransitionAnimationProperties();
         public event SelectedPageChangedEventHandler SelectedPageChanged;
         public event SelectedPageChangingEventHandler SelectedPageChanging;
+        public event NavigationPageEventHandler PageAdded;
+        public event NavigationPageEventHandler PageRemoved;
+        internal void RaisePageAdded(NavigationPageBase page) => PageAdded?.Invoke(this, new NavigationPageEventArgs(page));
+        internal void RaisePageRemoved(NavigationPageBase page) => PageRemoved?.Invoke(this, new NavigationPageEventArgs(page));
 
         public NavigationPageBase SelectedPage
         {

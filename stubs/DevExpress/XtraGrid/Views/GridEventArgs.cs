@@ -137,6 +137,16 @@ namespace DevExpress.XtraGrid.Views.Grid
     public enum DrawFocusRectStyle { None, RowFocus, CellFocus, RowFullFocus }
     public enum GridGroupPanelVisibility { Default, Visible, Hidden }
 
+    /// <summary>One pasted row: the values per column, which handlers may change; Cancel skips the row.</summary>
+    public class ClipboardRowPastingEventArgs : CancelEventArgs
+    {
+        public ClipboardRowPastingEventArgs(int rowHandle, System.Collections.Generic.Dictionary<GridColumn, object> values) { RowHandle = rowHandle; Values = values; }
+        public int RowHandle { get; }
+        public System.Collections.Generic.Dictionary<GridColumn, object> Values { get; }
+        public bool IsRowValid { get; set; } = true;
+    }
+    public delegate void ClipboardRowPastingEventHandler(object sender, ClipboardRowPastingEventArgs e);
+
     public class RowStyleEventArgs : EventArgs
     {
         public RowStyleEventArgs(int rowHandle, AppearanceObject appearance) { RowHandle = rowHandle; Appearance = appearance; }

@@ -51,6 +51,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridOptionsPrint OptionsPrint { get; } = new GridOptionsPrint();
         public GridGroupSummaryItemCollection GroupSummary { get; } = new GridGroupSummaryItemCollection();
         public DrawFocusRectStyle FocusRectStyle { get; set; }
+        public int FixedLineWidth { get; set; } = 2;
         public int DetailHeight { get; set; } = 350;
         public string NewItemRowText { get; set; }
         public int GroupCount => 0;
@@ -58,9 +59,15 @@ namespace DevExpress.XtraGrid.Views.Grid
         public int IndicatorWidth { get; set; } = -1;
         public int LevelIndent { get; set; }
         public int HorzScrollVisibility { get; set; }
-        public string ActiveFilterString { get; set; }
-        public bool ActiveFilterEnabled { get; set; } = true;
-        public DevExpress.Data.Filtering.CriteriaOperator ActiveFilterCriteria { get; set; }
+        private DevExpress.Data.Filtering.CriteriaOperator activeFilterCriteria;
+        private bool activeFilterEnabled = true;
+        private int[] rowMap = new int[0];
+        private GridColumn sortColumn;
+        private ColumnSortOrder sortOrder;
+        public string ActiveFilterString { get => DevExpress.Data.Filtering.CriteriaOperator.ToString(activeFilterCriteria); set { } }
+        public bool ActiveFilterEnabled { get => activeFilterEnabled; set { activeFilterEnabled = value; RefreshData(); ColumnFilterChanged?.Invoke(this, EventArgs.Empty); } }
+        /// <summary>Rows not fitting the criteria are hidden (StartsWith/EndsWith/Contains/IsNullOrEmpty over fields, combined with And/Or).</summary>
+        public DevExpress.Data.Filtering.CriteriaOperator ActiveFilterCriteria { get => activeFilterCriteria; set { activeFilterCriteria = value; RefreshData(); ColumnFilterChanged?.Invoke(this, EventArgs.Empty); } }
         public List<GridColumnSortInfo> SortInfo { get; } = new List<GridColumnSortInfo>();
         public bool IsEditing => grid != null && grid.IsCurrentCellInEditMode;
         public bool IsFindPanelVisible { get; private set; }
@@ -93,6 +100,30 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event RowDeletingEventHandler RowDeleting;
         public event CustomSummaryEventHandler CustomSummaryCalculate;
         public event CustomRowCellEditEventHandler CustomRowCellEdit;
+        public event ClipboardRowPastingEventHandler ClipboardRowPasting;
+
+        /// <summary>Pastes tab-separated clipboard rows into the columns from the focused one on, starting at the focused row; rows past the end are added when the list allows.</summary>
+        public void PasteFromClipboard()
+        {
+            if (grid == null || !Clipboard.ContainsText() || !OptionsBehavior.Editable || OptionsBehavior.ReadOnly) return;
+            var lines = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
+            var columns = Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
+            var startColumn = Math.Max(0, columns.IndexOf(FocusedColumn));
+            var row = Math.Max(0, FocusedRowHandle);
+            foreach (var line in lines)
+            {
+                var cells = line.Split('\t');
+                var values = new Dictionary<GridColumn, object>();
+                for (int i = 0; i < cells.Length && startColumn + i < columns.Count; i++) values[columns[startColumn + i]] = cells[i];
+                var e = new ClipboardRowPastingEventArgs(row, values);
+                ClipboardRowPasting?.Invoke(this, e);
+                if (e.Cancel || !e.IsRowValid) { row++; continue; }
+                if (row >= RowCount) { if (DataList() is IBindingList bl && bl.AllowNew) { bl.AddNew(); RefreshData(); } else break; }
+                foreach (var pair in e.Values) if (pair.Key.OptionsColumn.AllowEdit && !pair.Key.OptionsColumn.ReadOnly) SetRowCellValue(row, pair.Key, pair.Value);
+                row++;
+            }
+            RefreshData();
+        }
         public event CustomRowCellEditEventHandler CustomRowCellEditForEditing;
         public event MasterRowEmptyEventHandler MasterRowEmpty;
         public event MasterRowGetChildListEventHandler MasterRowGetChildList;
@@ -126,7 +157,11 @@ namespace DevExpress.XtraGrid.Views.Grid
             grid.RowValidating += Grid_RowValidating;
             grid.RowValidated += (s, e) => { if (e.RowIndex >= 0 && e.RowIndex < grid.Rows.Count) RowUpdated?.Invoke(this, new RowObjectEventArgs(e.RowIndex, GetRow(e.RowIndex))); };
             grid.UserDeletingRow += Grid_UserDeletingRow;
-            grid.DefaultValuesNeeded += (s, e) => InitNewRow?.Invoke(this, new InitNewRowEventArgs(e.Row.Index));
+            grid.NewRowNeeded += (s, e) =>
+            {
+                // The new-item row becomes a real item of the list as soon as the user starts typing in it.
+                if (DataList() is IBindingList bl && bl.AllowNew) { bl.AddNew(); BuildRowMap(); InitNewRow?.Invoke(this, new InitNewRowEventArgs(rowMap.Length - 1)); }
+            };
             grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, FocusedRowHandle));
             grid.CellMouseClick += Grid_CellMouseClick;
             grid.CellContentClick += Grid_CellContentClick;
@@ -243,9 +278,9 @@ namespace DevExpress.XtraGrid.Views.Grid
                     grid.Columns.Add(col);
                 }
                 grid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
-                var list = DataList();
+                BuildRowMap();
                 var extra = grid.AllowUserToAddRows ? 1 : 0;
-                grid.RowCount = Math.Max(0, (list?.Count ?? 0)) + extra;
+                grid.RowCount = rowMap.Length + extra;
                 grid.ResumeLayout();
                 if (focused >= 0 && focused < RowCount) FocusedRowHandle = focused;
             }
@@ -316,7 +351,76 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         // ---- rows ---------------------------------------------------------------------------------
 
-        public int RowCount => grid == null ? 0 : grid.Rows.Count - (grid.AllowUserToAddRows ? 1 : 0);
+        /// <summary>Recomputes which list rows are shown and in which order (filter, then sort); the row handle indexes this map.</summary>
+        private void BuildRowMap()
+        {
+            var list = DataList();
+            var count = list?.Count ?? 0;
+            var indexes = Enumerable.Range(0, count);
+            if (activeFilterEnabled && !ReferenceEquals(activeFilterCriteria, null)) indexes = indexes.Where(i => Fits(activeFilterCriteria, list[i]));
+            var result = indexes.ToList();
+            if (sortColumn != null && sortOrder != ColumnSortOrder.None)
+            {
+                var sign = sortOrder == ColumnSortOrder.Descending ? -1 : 1;
+                var values = result.ToDictionary(i => i, i => sortColumn.IsUnbound ? UnboundValueAt(sortColumn, i) : DataSourceValue(list[i], sortColumn.FieldName));
+                result.Sort((a, b) =>
+                {
+                    if (CustomColumnSort != null)
+                    {
+                        var e = new CustomColumnSortEventArgs(sortColumn, values[a], values[b], sortOrder, a, b);
+                        CustomColumnSort(this, e);
+                        if (e.Handled) return sign * e.Result;
+                    }
+                    var va = values[a] is DBNull ? null : values[a]; var vb = values[b] is DBNull ? null : values[b];
+                    int r;
+                    try { r = Comparer.Default.Compare(va, vb); } catch (ArgumentException) { r = string.Compare(Convert.ToString(va), Convert.ToString(vb), StringComparison.CurrentCulture); }
+                    return r != 0 ? sign * r : a.CompareTo(b);
+                });
+            }
+            rowMap = result.ToArray();
+        }
+
+        private static bool Fits(DevExpress.Data.Filtering.CriteriaOperator criteria, object row)
+        {
+            switch (criteria)
+            {
+                case null: return true;
+                case DevExpress.Data.Filtering.GroupOperator g:
+                    return g.OperatorType == DevExpress.Data.Filtering.GroupOperatorType.And ? g.Operands.All(o => Fits(o, row)) : g.Operands.Any(o => Fits(o, row));
+                case DevExpress.Data.Filtering.FunctionOperator f:
+                    var a = Convert.ToString(Operand(f.Operands.ElementAtOrDefault(0), row)) ?? string.Empty;
+                    var b = Convert.ToString(Operand(f.Operands.ElementAtOrDefault(1), row)) ?? string.Empty;
+                    switch (f.OperatorType)
+                    {
+                        case DevExpress.Data.Filtering.FunctionOperatorType.StartsWith: return a.StartsWith(b, StringComparison.CurrentCultureIgnoreCase);
+                        case DevExpress.Data.Filtering.FunctionOperatorType.EndsWith: return a.EndsWith(b, StringComparison.CurrentCultureIgnoreCase);
+                        case DevExpress.Data.Filtering.FunctionOperatorType.Contains: return a.IndexOf(b, StringComparison.CurrentCultureIgnoreCase) >= 0;
+                        case DevExpress.Data.Filtering.FunctionOperatorType.IsNullOrEmpty: return string.IsNullOrEmpty(a);
+                        default: return true;
+                    }
+                default: return Operand(criteria, row) is bool v ? v : true;
+            }
+        }
+
+        private static object Operand(DevExpress.Data.Filtering.CriteriaOperator operand, object row)
+        {
+            switch (operand)
+            {
+                case DevExpress.Data.Filtering.OperandValue v: return v.Value;
+                case DevExpress.Data.Filtering.OperandProperty p: return DataSourceValue(row, p.PropertyName);
+                default: return null;
+            }
+        }
+
+        private object UnboundValueAt(GridColumn column, int listIndex)
+        {
+            var list = DataList();
+            var e = new CustomColumnDataEventArgs(column, listIndex, list != null && listIndex < list.Count ? list[listIndex] : null, true, null);
+            CustomUnboundColumnData?.Invoke(this, e);
+            return e.Value;
+        }
+
+        public int RowCount => rowMap.Length;
         public int DataRowCount => RowCount;
         public bool IsValidRowHandle(int rowHandle) => rowHandle >= 0 && rowHandle < RowCount;
         public bool IsDataRow(int rowHandle) => IsValidRowHandle(rowHandle);
@@ -324,13 +428,14 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool IsNewItemRow(int rowHandle) => rowHandle == NewItemRowHandle || (grid != null && rowHandle == grid.Rows.Count - 1 && grid.AllowUserToAddRows);
         public int GetVisibleIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? rowHandle : -1;
         public int GetVisibleRowHandle(int visibleIndex) => IsValidRowHandle(visibleIndex) ? visibleIndex : InvalidRowHandle;
-        public int GetRowHandle(int listSourceRowIndex) => listSourceRowIndex >= 0 && listSourceRowIndex < RowCount ? listSourceRowIndex : InvalidRowHandle;
-        public int GetDataSourceRowIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? rowHandle : -1;
+        public int GetRowHandle(int listSourceRowIndex) { var h = Array.IndexOf(rowMap, listSourceRowIndex); return h >= 0 ? h : InvalidRowHandle; }
+        public int GetDataSourceRowIndex(int rowHandle) => IsValidRowHandle(rowHandle) ? rowMap[rowHandle] : -1;
 
         public override object GetRow(int rowHandle)
         {
             var list = DataList();
-            return list != null && rowHandle >= 0 && rowHandle < list.Count ? list[rowHandle] : null;
+            var index = GetDataSourceRowIndex(rowHandle);
+            return list != null && index >= 0 && index < list.Count ? list[index] : null;
         }
 
         public DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as DataRowView)?.Row ?? GetRow(rowHandle) as DataRow;
@@ -384,7 +489,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void SetRowCellValue(int rowHandle, GridColumn column, object value)
         {
             if (column == null) return;
-            if (column.IsUnbound) { CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, rowHandle, GetRow(rowHandle), false, value)); }
+            if (column.IsUnbound) { CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, GetDataSourceRowIndex(rowHandle), GetRow(rowHandle), false, value)); }
             else SetFieldValue(GetRow(rowHandle), column.FieldName, value);
             grid?.InvalidateRow(rowHandle);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
@@ -417,7 +522,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         private object UnboundValue(GridColumn column, int rowHandle)
         {
-            var e = new CustomColumnDataEventArgs(column, rowHandle, GetRow(rowHandle), true, null);
+            var e = new CustomColumnDataEventArgs(column, GetDataSourceRowIndex(rowHandle), GetRow(rowHandle), true, null);
             CustomUnboundColumnData?.Invoke(this, e);
             return e.Value;
         }
@@ -466,9 +571,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         public override void RefreshData()
         {
             if (grid == null) return;
-            var list = DataList();
+            BuildRowMap();
             var extra = grid.AllowUserToAddRows ? 1 : 0;
-            var wanted = (list?.Count ?? 0) + extra;
+            var wanted = rowMap.Length + extra;
             if (grid.RowCount != wanted) { try { grid.RowCount = wanted; } catch (InvalidOperationException) { Rebuild(); } }
             grid.Invalidate();
         }
@@ -493,7 +598,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             var e = new RowDeletingEventArgs(rowHandle, GetRow(rowHandle));
             RowDeleting?.Invoke(this, e);
             if (e.Cancel) return;
-            list.RemoveAt(rowHandle);
+            list.RemoveAt(GetDataSourceRowIndex(rowHandle));
             RefreshData();
         }
 
@@ -514,7 +619,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public void HideFindPanel() { IsFindPanelVisible = false; }
         public void ApplyFindFilter(string text) { }
         public void ClearColumnsFilter() { ActiveFilterString = null; ActiveFilterCriteria = null; ColumnFilterChanged?.Invoke(this, EventArgs.Empty); }
-        public void ClearSorting() { SortInfo.Clear(); foreach (var c in Columns) c.SortIndex = -1; }
+        public void ClearSorting() { SortInfo.Clear(); foreach (var c in Columns) c.SortIndex = -1; sortColumn = null; sortOrder = ColumnSortOrder.None; RefreshData(); }
         public void CopyToClipboard() { if (grid != null && grid.GetCellCount(DataGridViewElementStates.Selected) > 0) Clipboard.SetDataObject(grid.GetClipboardContent()); }
         public void ShowCustomization() { }
         public void HideCustomization() { }
@@ -556,31 +661,14 @@ namespace DevExpress.XtraGrid.Views.Grid
             SortData(column, column.SortOrder);
         }
 
-        /// <summary>Sorts a list source in place (IBindingList sort, DataView sort, or a stable List sort), using CustomColumnSort when handled.</summary>
+        /// <summary>Shows the rows ordered by the column (the data source itself is not reordered).</summary>
         private void SortData(GridColumn column, ColumnSortOrder order)
         {
-            if (order == ColumnSortOrder.None) return;
-            var list = DataList();
-            if (list is DataView view && !column.IsUnbound && CustomColumnSort == null) { view.Sort = column.FieldName + (order == ColumnSortOrder.Descending ? " DESC" : " ASC"); }
-            else if (list != null && !list.IsReadOnly && !list.IsFixedSize)
-            {
-                var items = list.Cast<object>().Select((row, i) => (row, i, value: column.IsUnbound ? UnboundValue(column, i) : DataSourceValue(row, column.FieldName))).ToList();
-                var sign = order == ColumnSortOrder.Descending ? -1 : 1;
-                items.Sort((a, b) =>
-                {
-                    if (CustomColumnSort != null)
-                    {
-                        var e = new CustomColumnSortEventArgs(column, a.value, b.value, order, a.i, b.i);
-                        CustomColumnSort(this, e);
-                        if (e.Handled) return sign * e.Result;
-                    }
-                    var r = Comparer.Default.Compare(a.value is DBNull ? null : a.value, b.value is DBNull ? null : b.value);
-                    return r != 0 ? sign * r : a.i.CompareTo(b.i);
-                });
-                for (int i = 0; i < items.Count; i++) list[i] = items[i].row;
-            }
+            sortColumn = order == ColumnSortOrder.None ? null : column;
+            sortOrder = order;
+            RefreshData();
             foreach (DataGridViewColumn c in grid.Columns) c.HeaderCell.SortGlyphDirection = SortOrder.None;
-            if (map.TryGetValue(column, out var col)) col.HeaderCell.SortGlyphDirection = order == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.Ascending;
+            if (sortColumn != null && map.TryGetValue(column, out var col)) col.HeaderCell.SortGlyphDirection = order == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.Ascending;
             grid.Invalidate();
         }
 
@@ -619,7 +707,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 value = v.Value;
             }
             if (e.RowIndex >= RowCount) return;
-            if (column.IsUnbound) CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, e.RowIndex, GetRow(e.RowIndex), false, value));
+            if (column.IsUnbound) CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs(column, GetDataSourceRowIndex(e.RowIndex), GetRow(e.RowIndex), false, value));
             else SetFieldValue(GetRow(e.RowIndex), column.FieldName, value);
             CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(e.RowIndex, column, value));
         }
@@ -720,7 +808,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             RowDeleting?.Invoke(this, args);
             if (args.Cancel) { e.Cancel = true; return; }
             var list = DataList();
-            if (list != null && e.Row.Index < list.Count) { e.Cancel = true; list.RemoveAt(e.Row.Index); RefreshData(); }
+            var index = GetDataSourceRowIndex(e.Row.Index);
+            if (list != null && index >= 0 && index < list.Count) { e.Cancel = true; list.RemoveAt(index); RefreshData(); }
         }
 
         private void Grid_CellMouseClick(object sender, DataGridViewCellMouseEventArgs e)

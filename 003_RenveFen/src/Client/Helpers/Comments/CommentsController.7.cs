@@ -1,4 +1,3 @@
-using DevExpress.Xpo;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,6 @@ using View = SourceGrid.Cells.Views.View;
 using RenveFen.Utilities.Configuration;
 using MoreLinq;
 using System.Diagnostics;
-using DevExpress.Xpo;
 using RenveFen.Tracer.Serilog;
 using DevExpress.XtraBars.ToolbarForm;
 

@@ -18,6 +18,7 @@ using System.Xml.XPath;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.EventManager;
+using static RenveFen.Client.Helpers.EventManager.RenveFenEvents;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.Helpers.PropertyEditor;
 using RenveFen.Client.UserControls.Base;

@@ -27,7 +27,6 @@ using DevExpress.XtraEditors;
 using DevExpress.Spreadsheet;
 using RenveFen.Client.Helpers.UserLayoutPersistance;
 using RenveFen.Client.UserControls;
-using DevExpress.Xpo.DB;
 using System.ComponentModel.Design;
 using DevExpress.XtraGrid.Views.Card;
 using static RenveFen.Client.Helpers.CalculationMappingManager;

@@ -40,7 +40,6 @@ using UnitsNet;
 using DevExpress.XtraFilterEditor;
 using DevExpress.XtraEditors.Filtering;
 using RenveFen.Data;
-using DevExpress.Xpo;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations
 {
