@@ -20,6 +20,7 @@ using RenveFen.Utilities.Exceptions;
 using User = RenveFen.Framework.Model.Entities.User;
 using Roles = System.Web.Security.Roles;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
+using PasswordException = RenveFen.Utilities.Exceptions.PasswordException;
 
 namespace RenveFen.Logic
 {
@@ -133,7 +134,7 @@ namespace RenveFen.Logic
 
         public static async Task<Tuple<bool, Lock>> TryGetLock(IRenveFenDbContext db, LockInfo lockInfo)
         {
-            return await LockLogic.LockRecord(db, lockInfo);
+            return await Global.LockLogic.LockRecord(db, lockInfo);
         }
 
         public static async Task GetLockOrFail(IRenveFenDbContext db, LockInfo lockInfo)

@@ -47,7 +47,7 @@ namespace RenveFen.Logic
                     // Rows are moved, not duplicated: CalculationGroupID is rewritten on the
                     // existing row, so afterwards the current group no longer holds these items,
                     // comments, documents, review comments or provisional entries.
-                    LogLogic.LogChange(db.TransactionID, pr.Id, lockInfo.UserID, pr,
+                    LogLogic.LogChange(db.TransactionID, pr.CTCItemID, lockInfo.UserID, pr,
                         x => {
                                 x.CalculationGroupID = newCalcGroup.CalculationGroupID;
                                 x.ModifiedByUserID = lockInfo.UserID;

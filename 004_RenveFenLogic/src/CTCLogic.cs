@@ -498,7 +498,7 @@ namespace RenveFen.Logic
                         // save must come first so the refresh sees the detached row.
                         for (int i = 0; i < ctItems.Length; i++)
                         {
-                            returnable = ctItems[i].CalcItemID;
+                            returnable = ctItems[i].CalcItemId;
 
                             if (dtcRowRates != null)
                             {

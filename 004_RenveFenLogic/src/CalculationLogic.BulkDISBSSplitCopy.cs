@@ -31,11 +31,11 @@ namespace RenveFen.Logic
 			var newTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, waitOperationTask.DataId);
 			var lockInfo = await AccessLogic.GetLockInfo(db, waitOperationTask.CompanyId);
 
-			var companyCalculationTemplates = await db.CalculationTemplates.Where(b => b.CompanyID == waitOperationTask.CompanyId).ToListAsync();
+			var companyCalculationTemplates = await db.CalculationTemplate.Where(b => b.CompanyID == waitOperationTask.CompanyId).ToListAsync();
 			// Groups and items are narrowed to the company's own templates; the item loop below
 			// uses them to skip foreign records.
-			var companyCalculationGroups = await db.CalculationGroups.Where(b => companyCalculationTemplates.Select(b => b.Id).Contains(b.CalculationTemplateID)).ToListAsync();
-			var companyCalculationItems = await db.CalculationItems.Where(b => companyCalculationGroups.Select(b => b.Id).Contains(b.CalculationGroupID)).ToListAsync();
+			var companyCalculationGroups = await db.CalculationGroup.Where(b => companyCalculationTemplates.Select(b => b.Id).Contains(b.CalculationTemplateID)).ToListAsync();
+			var companyCalculationItems = await db.CalculationItem.Where(b => companyCalculationGroups.Select(b => b.Id).Contains(b.CalculationGroupID)).ToListAsync();
 
 			var previousTaxPeriod = await DatabaseSelector.SelectPreviousTaxPeriod(db, newTaxPeriod.TaxYearID, newTaxPeriod.Ordinal);
 			var previousCalculationId = -1;
@@ -48,7 +48,7 @@ namespace RenveFen.Logic
 				var latestPreviousCalculation = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, previousTaxPeriod.Id);
 				var latestPreviousCalculationVersionId = latestPreviousCalculation.CalculationVersionId;
 
-				var taxYearCalculations = await db.CalcHeaders.Where(b => db.TaxPeriods.Where(c => c.TaxYearID == previousTaxPeriod.TaxYearID).Select(d => d.Id).Contains(b.TaxPeriodId)
+				var taxYearCalculations = await db.CalcHeader.Where(b => db.TaxPeriod.Where(c => c.TaxYearID == previousTaxPeriod.TaxYearID).Select(d => d.Id).Contains(b.TaxPeriodId)
 																	&& b.CompanyId == latestPreviousCalculation.CompanyId && b.CalculationVersionId == latestPreviousCalculationVersionId).ToListAsync();
 
 				// With no calculation of the same version in the previous period's tax year,
@@ -66,7 +66,7 @@ namespace RenveFen.Logic
 
 			// Only ISRD9 items marked previously recorded and not yet processed are passed on;
 			// null when there is no previous calculation.
-			var prevCTCItems = previousCalculationId == -1 ? null : await db.CTCItems
+			var prevCTCItems = previousCalculationId == -1 ? null : await db.CTCItem
 																		.Where(b => b.CalculationId == previousCalculationId && b.ISRDType == ISRDType.ISRD9
 																			&& b.ISRDTypeChange == ISRDTypeChange.Previously_Recorded && b.Processed == false)
 																			.ToListAsync();
@@ -82,12 +82,12 @@ namespace RenveFen.Logic
 			var current = waitOperationTask.DataId;
 
 			var companyCalculationGroupIds = calcGroupMapping.Select(m => m.Key).ToList();
-			var previousDISBSItems = companyCalculationGroupIds.Count == 0 ? null : await db.DISBSItems.Where(b => companyCalculationGroupIds.Contains(b.CalculationGroupID) && b.CTCDetailID == null).ToListAsync();
+			var previousDISBSItems = companyCalculationGroupIds.Count == 0 ? null : await db.DISBSItem.Where(b => companyCalculationGroupIds.Contains(b.CalculationGroupID) && b.CTCDetailID == null).ToListAsync();
 
 			// Views tied to an item are sorted ahead of group-level views. This query reads
 			// previousTaxPeriod.Id, so it expects a previous period whenever the company has
 			// groups.
-			var previousDISBSViews = companyCalculationGroups.Count == 0 ? null : await db.DISBSViews.Where(b => b.TaxPeriodId == previousTaxPeriod.Id)
+			var previousDISBSViews = companyCalculationGroups.Count == 0 ? null : await db.DISBSView.Where(b => b.TaxPeriodId == previousTaxPeriod.Id)
 				.Where(b => companyCalculationGroups.Select(c => c.Id).Contains(b.CalculationGroupId))
 				.OrderByDescending(b => b.CalcItemId.HasValue)
 				.ToListAsync();
@@ -96,7 +96,7 @@ namespace RenveFen.Logic
 			{
 				foreach (var previousDISBSView in previousDISBSViews)
 				{
-					var disbs = await CalculationUISelector.GetDISBSDataNotTD3000(db, previousDISBSView.TaxPeriodId, dISBSHeader.Id, previousDISBSView.CalculationGroupId, previousDISBSView.CalcItemId);
+					var disbs = await CalculationUISelector.GetDISBSDataNotTD3000(db, previousDISBSView.TaxPeriodId, dISBSHeader.DISBSHeaderID, previousDISBSView.CalculationGroupId, previousDISBSView.CalcItemId);
 					// A group with no mapping leaves currentCalculationGroupId at 0.
 					calcGroupMapping.TryGetValue(previousDISBSView.CalculationGroupId, out var currentCalculationGroupId);
 
@@ -109,10 +109,10 @@ namespace RenveFen.Logic
 						{
 							foreach (var disbsView in disbs)
 							{
-								var calculationTemplate = await db.CalculationTemplates
+								var calculationTemplate = await db.CalculationTemplate
 									.Where(x => x.Id == disbsView.CalculationTemplateId)
 									.FirstOrDefaultAsync();
-								var calcHeader = await db.CalcHeaders
+								var calcHeader = await db.CalcHeader
 									.Where(x => x.Id == calculationTemplate.CalcHeaderID)
 									.FirstOrDefaultAsync();
 
@@ -132,10 +132,10 @@ namespace RenveFen.Logic
 					{
 						foreach (var disbsView in disbs)
 						{
-							var calculationTemplate = await db.CalculationTemplates
+							var calculationTemplate = await db.CalculationTemplate
 									.Where(x => x.Id == disbsView.CalculationTemplateId)
 									.FirstOrDefaultAsync();
-							var calcHeader = await db.CalcHeaders
+							var calcHeader = await db.CalcHeader
 									.Where(x => x.Id == calculationTemplate.CalcHeaderID)
 									.FirstOrDefaultAsync();
 
@@ -151,7 +151,7 @@ namespace RenveFen.Logic
 				}
 			}
 
-			var previousDISBSSplitMapping = companyCalculationGroupIds.Count == 0 ? null : await db.DISBSSplitMappings
+			var previousDISBSSplitMapping = companyCalculationGroupIds.Count == 0 ? null : await db.DISBSSplitMapping
 				.Where(b => companyCalculationGroupIds.Contains(b.CalculationGroupId)).ToListAsync();
 
 			if (previousDISBSSplitMapping != null && previousDISBSSplitMapping.Count > 0)
@@ -193,7 +193,7 @@ namespace RenveFen.Logic
 								dISBSSplitMapping.CalcItemId = addCalcItem ? currentCalculationItemId : null;
 
                                 dISBSSplitMapping = await LockRecordLogic.ObtainAddDbLock(db, dISBSSplitMapping, lockInfo);
-                                var previousDISBSSplitMappingItems = await db.DISBSSplitMappingItems.Where(b => b.DISBSSplitMappingId == previousSplitMapping.Id).ToListAsync();
+                                var previousDISBSSplitMappingItems = await db.DISBSSplitMappingItem.Where(b => b.DISBSSplitMappingId == previousSplitMapping.Id).ToListAsync();
                                 foreach (var previousSplitMappingItem in previousDISBSSplitMappingItems)
                                 {
                                     var dISBSSplitMappingItem = previousSplitMappingItem.CopyFields(false);

@@ -110,7 +110,7 @@ namespace RenveFen.Logic
                             // in the change log for this user.
                             LogLogic.LogChange(db.TransactionID, cba.CompanyBusinessActivityID, lockInfo.UserID, cba, c =>
                             {
-                                c.BusinessActivityID = ba.ID;
+                                c.BusinessActivityID = ba.BusinessActivityId;
                                 c.CompanyID = companyID;
                             });
                         }

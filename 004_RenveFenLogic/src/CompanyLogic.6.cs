@@ -41,10 +41,10 @@ namespace RenveFen.Logic {
                     }
                 }
 
-                var company = await DatabaseSelector.SelectCompany(db, sourceCompany.ID);
-                var taxYears = DatabaseSelector.SelectTaxYearsByCompany(db, sourceCompany.ID);
-                var companyCurrencies = await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, sourceCompany.ID);
-                var incomeCategories = DatabaseSelector.SelectCompanyIncomeCategoriesByCompany(db, sourceCompany.ID);
+                var company = await DatabaseSelector.SelectCompany(db, sourceCompany.Id);
+                var taxYears = DatabaseSelector.SelectTaxYearsByCompany(db, sourceCompany.Id);
+                var companyCurrencies = await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, sourceCompany.Id);
+                var incomeCategories = DatabaseSelector.SelectCompanyIncomeCategoriesByCompany(db, sourceCompany.Id);
                 var newState = DatabaseSelector.SelectCalculationStateByName(db, "New");
                 // The total is 11 fixed gathering steps, plus 17 steps per new company, plus one
                 // step per source tax year per company. For example, 2 companies and 3 tax years
@@ -55,17 +55,17 @@ namespace RenveFen.Logic {
                 var waitTask = new MeasuredWaitOperationTask(string.Format("Cloning {0} to {1} companies...", company.CompanyName, newCompanyDataList.Count), string.Empty, totalSteps, 0);
                 await channel.SendUpdateAsync(waitTask);
 
-                var templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, sourceCompany.ID);
-                var calculationGroups = FetchHelper.SelectCalculationGroupsByCompany(db, sourceCompany.ID);
+                var templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, sourceCompany.Id);
+                var calculationGroups = FetchHelper.SelectCalculationGroupsByCompany(db, sourceCompany.Id);
                 // The result is discarded. Only the loading side effect of this call is used.
-                FetchHelper.SelectCalculationGroupsWithNoForTemplateByCompany(db, sourceCompany.ID);
-                var calculationItems = FetchHelper.SelectCalculationItemsByCompany(db, sourceCompany.ID);
+                FetchHelper.SelectCalculationGroupsWithNoForTemplateByCompany(db, sourceCompany.Id);
+                var calculationItems = FetchHelper.SelectCalculationItemsByCompany(db, sourceCompany.Id);
 
                 await channel.SendUpdateAsync(waitTask.UpdateTask("Gathering CTC data...", 1));
                 // Everything copied into each clone comes from the source company's latest calc
                 // header and its tax period. Data from older periods is not copied, apart from
                 // opening balances and tax years.
-                var calcHeader = await DatabaseSelector.SelectCalcHeaderLastByCompany(db, sourceCompany.ID);
+                var calcHeader = await DatabaseSelector.SelectCalcHeaderLastByCompany(db, sourceCompany.Id);
                 var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeader.Id);
                 var cicRates = DatabaseSelector.SelectCICRatesByTaxPeriod(db, calcHeader.TaxPeriodId);
                 var fixedRebates = DatabaseSelector.SelectFixedRebatesByCalculation(db, calcHeader.Id);
@@ -92,16 +92,16 @@ namespace RenveFen.Logic {
                 // loads the RTL items and RTL opening-balance items into the context, for use by
                 // code that runs later.
                 db.RTLItem.Where(x => x.RTLHeaderID == rtlHeader.RTLHeaderID).ToList();
-                var rtlObHeader = DatabaseSelector.SelectRTLOBHeaderByCompany(db, sourceCompany.ID);
+                var rtlObHeader = DatabaseSelector.SelectRTLOBHeaderByCompany(db, sourceCompany.Id);
                 DatabaseSelector.SelectRTLOBItems(db, rtlObHeader.RTLOBHeaderID);
 
                 await channel.SendUpdateAsync(waitTask.UpdateTask("Gathering GLR data...", 6));
-                var glrHeader = DatabaseSelector.SelectGLRHeaderByCompanyTaxPeriod(db, sourceCompany.ID, taxPeriod.TaxPeriodID);
+                var glrHeader = DatabaseSelector.SelectGLRHeaderByCompanyTaxPeriod(db, sourceCompany.Id, taxPeriod.TaxPeriodID);
                 var glrItems = DatabaseSelector.SelectGLRItems(db, glrHeader.GLRHeaderID);
                 var glrMappings = DatabaseSelector.SelectGLRMappings(db, glrHeader.GLRHeaderID);
 
                 await channel.SendUpdateAsync(waitTask.UpdateTask("Gathering DDT data...", 7));
-                var ddtHeader = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, sourceCompany.ID, taxPeriod.TaxPeriodID);
+                var ddtHeader = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, sourceCompany.Id, taxPeriod.TaxPeriodID);
                 var ddtViews = db.DDTView
                     .Include(x => x.DDTItem)
                     .Include(x => x.DDTMapping)
@@ -109,7 +109,7 @@ namespace RenveFen.Logic {
                     .ToList();
 
                 await channel.SendUpdateAsync(waitTask.UpdateTask("Gathering DISBS data...", 8));
-                var disbsHeader = DatabaseSelector.SelectDISBSHeaderByCompanyTaxPeriod(db, sourceCompany.ID, taxPeriod.TaxPeriodID);
+                var disbsHeader = DatabaseSelector.SelectDISBSHeaderByCompanyTaxPeriod(db, sourceCompany.Id, taxPeriod.TaxPeriodID);
                 var disbsViews = db.DISBSView
                     .Include(x => x.DISBSItem)
                     .Include(x => x.DISBSMapping)
@@ -210,7 +210,7 @@ namespace RenveFen.Logic {
                                 templateMap[template.CalculationTemplateID] = newTemplate.CalculationTemplateID;
                             }
                         }
-                        await TemplateLogic.CopyJournalTemplates(db, newCompany.CompanyID, sourceCompany.ID, lockInfo);
+                        await TemplateLogic.CopyJournalTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo);
 
                         // The tax period starts on the same month-aligned startDate as the year,
                         // but it ends on the caller's own TaxPeriodEnd.
@@ -332,7 +332,7 @@ namespace RenveFen.Logic {
                         }
 
                         await channel.SendUpdateAsync(waitTask.UpdateTask(string.Concat("Creating CTL template for ", newCompanyData.Name, "..."), stepOffset + 8));
-                        var sourceTaxPeriods = FetchHelper.SelectTaxPeriodsByCompany(db, sourceCompany.ID);
+                        var sourceTaxPeriods = FetchHelper.SelectTaxPeriodsByCompany(db, sourceCompany.Id);
                         // If the source company has no tax periods, an empty TaxPeriod is passed
                         // as the previous period.
                         var previousTaxPeriod = new TaxPeriod();
@@ -340,7 +340,7 @@ namespace RenveFen.Logic {
                             previousTaxPeriod = sourceTaxPeriods.OrderByDescending(tp => tp.EndDate).First();
                         }
                         var commentHelper = new CommentItemRollforwardHelper();
-                        await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.ID, lockInfo, false, "Current Tax Liability", true);
+                        await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo, false, "Current Tax Liability", true);
                         // These are re-read after the Current Tax Liability template has been
                         // copied. The RTL call on line 259 reuses these lists, so it does not see
                         // templates added on line 258.
@@ -357,7 +357,7 @@ namespace RenveFen.Logic {
                         calcGroupIDs = calculationGroups.Where(x => x.GroupCode.StartsWith("RTC")).Select(x => x.CalculationGroupID).ToList();
                         calcItemIDs = calculationItems.Where(x => calcGroupIDs.Contains(x.CalculationGroupID)).Select(x => x.CalculationItemID).ToList();
                         _InsertCalculationGroupsAndItems(db, templateMap, calcGroupIDs, groupMap, calculationGroups, calcItemIDs, itemMap, calculationItems, lockInfo);
-                        await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.ID, lockInfo, false, "Royalty Tax Liability", true);
+                        await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo, false, "Royalty Tax Liability", true);
                         await CalculationLogic.CreateRtlCalculation(db, 0, newCompany, newCompany.CompanyID, newTaxPeriod, newTemplates, newGroups, newItems, groupMap, itemMap, previousTaxPeriod, commentHelper, lockInfo);
                         // RTC data is copied only when a real RTC header exists, meaning one with
                         // a non-zero creator. Otherwise newRtcHeader stays empty and the RTCH

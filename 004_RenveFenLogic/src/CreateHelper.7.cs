@@ -45,7 +45,7 @@ namespace RenveFen.Logic
                 x.CompanyID = companyID;
                 x.CompanyIncomeCategoryID = companyIncomeCategoryID;
                 x.CalculationValue = calculationValue;
-                x.FcCalculationValue = fcCalculationValue;
+                x.FCCalculationValue = fcCalculationValue;
                 // Both the foreign key and the navigation property are set, so the ID and the
                 // attached group refer to the same row.
                 x.CalculationGroup = calculationGroup;

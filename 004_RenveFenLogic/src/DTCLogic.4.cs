@@ -187,7 +187,7 @@ namespace RenveFen.Logic
                 var calcItem = db.CalculationItem.Find(itemID);
                 // Only common rates whose Rate equals the requested rate are kept; with no match,
                 // no item is touched and an error message is returned instead.
-                var commonRates = db.Database.SqlQuery<toolsCommonRateDisplay>(@"EXEC AT_GetCommonTaxRates @taxPeriodID", new SqlParameter("@taxPeriodID", taxPeriod.ID)).ToList<toolsCommonRateDisplay>().Where(x => x.Rate == rate).ToList();
+                var commonRates = db.Database.SqlQuery<toolsCommonRateDisplay>(@"EXEC AT_GetCommonTaxRates @taxPeriodID", new SqlParameter("@taxPeriodID", taxPeriod.TaxPeriodID)).ToList<toolsCommonRateDisplay>().Where(x => x.Rate == rate).ToList();
                 if (commonRates.Count() > 0)
                 {
                     // This loop never calls save, so changes made here persist only if a later
@@ -295,14 +295,14 @@ namespace RenveFen.Logic
                 int take = list.Count();
 
                 var commonRates = db.Database
-                    .SqlQuery<toolsCommonRateDisplay>(@"EXEC AT_GetCommonTaxRates @taxPeriodID", new SqlParameter("@taxPeriodID", taxPeriod.ID))
+                    .SqlQuery<toolsCommonRateDisplay>(@"EXEC AT_GetCommonTaxRates @taxPeriodID", new SqlParameter("@taxPeriodID", taxPeriod.TaxPeriodID))
                     .ToList<toolsCommonRateDisplay>()
                     .Where(x => x.Rate == rate)
                     .ToList();
 
                 // The calculation header is looked up by the tax period ID, not by calcHeaderID.
                 var calcHeader = db.CalculationHeader
-                    .Find(taxPeriod.ID);
+                    .Find(taxPeriod.TaxPeriodID);
 
                 // The custom type mapper is inserted at index 21 of AutoMapper's mapper list, so
                 // it runs before the built-in mappers that follow that position. The list must

@@ -32,9 +32,9 @@ namespace RenveFen.Logic
         {
             try
             {
-                var grp = await db.Groups.FindAsync( groupID );
+                var grp = await db.Group.FindAsync( groupID );
                 var companyList = await GroupLogic.GetCompanies( db, groupID, currentUserID );
-                var trYear = await db.TRYears.FindAsync( trYearID );
+                var trYear = await db.TRYear.FindAsync( trYearID );
                 // Only calculation parts whose Code matches the group-impdes algorithm code,
                 // ignoring case, are kept; parts with a null Code are skipped.
                 var templateGroups = ( await RenveFenCalculationHandler.GetTRCalcParts( db ) )

@@ -22,7 +22,7 @@ namespace RenveFen.Logic
             List<CalculationState> calculationStates = DatabaseSelector.SelectAllCalculationStates(db);
 
             // Single throws unless exactly one Income Tax Liability header exists for the period.
-            CalcHeader ch = db.CalcHeader.Include(x => x.Company).Single(c => c.TaxPeriodID == taxPeriodID && c.CalculationTypeID == 1 /* Income Tax Liability */);
+            CalcHeader ch = db.CalcHeader.Include(x => x.Company).Single(c => c.TaxPeriodId == taxPeriodID && c.CalculationTypeId == 1 /* Income Tax Liability */);
 
             TaxPeriod tp = DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
             TaxYear ty = DatabaseSelector.SelectTaxYear(db, tp.TaxYearID);

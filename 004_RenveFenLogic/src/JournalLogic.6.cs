@@ -46,8 +46,8 @@ namespace RenveFen.Logic
             {
                 // For DataCenter, join with CompanyFirms to ensure firm ownership
                 var query = from tp in db.Set<TaxPeriod>()
-                           join ty in db.Set<TaxYear>() on tp.TaxYearID equals ty.ID
-                           join c in db.Set<Company>() on ty.CompanyID equals c.ID
+                           join ty in db.Set<TaxYear>() on tp.TaxYearID equals ty.TaxYearID
+                           join c in db.Set<Company>() on ty.CompanyID equals c.Id
                            join cf in db.Set<CompanyFirm>() on c.ID equals cf.CompanyID
                            where tp.ID == taxPeriodID && cf.Firm == lockInfo.Domain
                            select new { TaxPeriod = tp, Company = c };
@@ -126,13 +126,13 @@ namespace RenveFen.Logic
             }
 
             // Check for and use merged report data if available            
-            var mergedReport = await MergedReportLogic.GetMergedReportAsync(db, taxPeriod.ID, MergedReportType.Calculation, MergedReportFormat.AISLI3);
+            var mergedReport = await MergedReportLogic.GetMergedReportAsync(db, taxPeriod.TaxPeriodID, MergedReportType.Calculation, MergedReportFormat.AISLI3);
             bool isReportMerged = mergedReport != null;
             // A final calculation must agree with the stored merged-report state. A mismatch means
             // the saved header and the report disagree, and the request stops.
             if (isFinal && calcHdr.IsReportMerged != isReportMerged)
             {
-                throw new InvalidOperationException($"Calculation '{calcHdr.ID}' is final and IsReportMerged ({calcHdr.IsReportMerged}) does not match the state of the report ({isReportMerged}).");
+                throw new InvalidOperationException($"Calculation '{calcHdr.Id}' is final and IsReportMerged ({calcHdr.IsReportMerged}) does not match the state of the report ({isReportMerged}).");
             }
 
             // Only a non-final calculation with no merged report is recalculated. Every other case
@@ -141,7 +141,7 @@ namespace RenveFen.Logic
             {
                 // Get the AISLI 3 data after a calculation.
                 (CalcHeader calcHdr1, bool bIsCTLHeaderGenerated, bool bIsCTLOBHeaderGenerated, bool bIsTaxCOAGenerated, RenderedWorkbookContainer rwc1) =
-                    await CalculationLogic.ExecuteCalcAsync(db, taxPeriod.ID);
+                    await CalculationLogic.ExecuteCalcAsync(db, taxPeriod.TaxPeriodID);
                 // The header is replaced by the one returned from the calculation, so later steps
                 // read the fresh header instead of the one loaded at the top.
                 calcHdr = calcHdr1;
@@ -160,7 +160,7 @@ namespace RenveFen.Logic
                 {
                     versionNumber = mergedReport.ReportVersionNumber;
                 }
-                rwc = await RenderReportCacheLogic.GetWorkbookCacheAsync(db, taxPeriod.ID, MergedReportType.Calculation, MergedReportFormat.AISLI3, null, versionNumber);
+                rwc = await RenderReportCacheLogic.GetWorkbookCacheAsync(db, taxPeriod.TaxPeriodID, MergedReportType.Calculation, MergedReportFormat.AISLI3, null, versionNumber);
             }
 
             // now log the rest of the invocation parameters
@@ -168,7 +168,7 @@ namespace RenveFen.Logic
                   useGatewayBestPractices, serverProductVersion, taxPeriod, isTaxCOAGenerated, reportingCurrency, reportingCurrency, isTaxYearEnd, isReportMerged, mergedReport,
                   ctlHeader, ctlOBHeader, tjHeader, ddtHeader, disbsHeader, glrHeader, calcHdr.BalanceSheetVarianceLevel, calcHdr.IncomeStatementVarianceLevel);
 
-            var errorsWarningsRules = await ValidationLogic.GetErrorAndWarningResultsAsync(db, taxPeriod.ID);
+            var errorsWarningsRules = await ValidationLogic.GetErrorAndWarningResultsAsync(db, taxPeriod.TaxPeriodID);
             // Even if there are MessagesAndChecks items, those may be for COM checks, which don't matter here.  So first get potentialErrorsAndWarnings.
             int potentialErrorsAndWarnings = await CompanyJournalLogic.GetHighestJournalIndicatorAsync(db, taxPeriod);
             TaxJournalItem balanceSheetVarianceSummaryItem = null, incomeStatementVarianceSummaryItem = null;
@@ -181,7 +181,7 @@ namespace RenveFen.Logic
                 // We need to find out if there really are validation errors/warnings, not just rule-execution errors,
                 // so run the ValidationData to get MessageAndChecks.
                 // util = true for ExecuteValidation, just like we have for GridResult.
-                errorsWarningsRules = await ValidationLogic.ExecuteValidation(db, calcHdr.TaxPeriodID, true, false, false, ValidationType.Server, false);
+                errorsWarningsRules = await ValidationLogic.ExecuteValidation(db, calcHdr.TaxPeriodId, true, false, false, ValidationType.Server, false);
             }
 
             // Lock validation results are appended after the optional re-run, so they are never
@@ -206,16 +206,16 @@ namespace RenveFen.Logic
             else
             {
                 // If we got to this point, the CompanyTaxDataByCOA worksheet either exists or was created this pass.                
-                calculationEditableState = CalcColorsLogic.GetCalculationEditableState(lockInfo.UserName, taxPeriod.ID);
+                calculationEditableState = CalcColorsLogic.GetCalculationEditableState(lockInfo.UserName, taxPeriod.TaxPeriodID);
                 // With no cached colour schema, the workbook is rebuilt from the calculation
                 // engine output. The alternate scheme then comes from the calculation header
                 // rather than the container.
                 useAlternateColors = calcHdr.UseAlternateColorScheme;
 
-                calculationEditableState.TaxCOARowIndexes = await EditableStates.GetTaxCOARowStyleResultsAsync(db, taxPeriod.ID, lockInfo.User.ID, calculationEditableState.OriginalFile);
+                calculationEditableState.TaxCOARowIndexes = await EditableStates.GetTaxCOARowStyleResultsAsync(db, taxPeriod.TaxPeriodID, lockInfo.User.ID, calculationEditableState.OriginalFile);
                 AISLIX aisli = new AISLIX();
 
-                WorksheetNameItemList tpReportCacheNames = await TaxPeriodLogic.GetResultReportSheetNamesAsync(db, taxPeriod.ID);
+                WorksheetNameItemList tpReportCacheNames = await TaxPeriodLogic.GetResultReportSheetNamesAsync(db, taxPeriod.TaxPeriodID);
                 WorksheetNameItemList baseNames = await TaxPeriodLogic.GetBaseWorksheetGroupNamesAsync(db);
                 WorkbookReader wbr = new WorkbookReader(baseNames);
 
@@ -224,8 +224,8 @@ namespace RenveFen.Logic
                 workbook.Columns = 0;
                 int i = 0;
 
-                workbook.WorkBookXML = aisli.GetCalcEngineReportAISLIXForWorkbookReader(db, taxPeriod, calcHdr, calculationEditableState, await DISBSHeaderLogic.GetDISBSHeaderAsync(db, taxPeriod.ID),
-                                            await DDTHeaderLogic.GetDDTHeaderAsync(db, taxPeriod.ID), await GLRHeaderLogic.GetGLRHeaderAsync(db, taxPeriod.ID), calculationEditableState.FirstDataRowIndex, calculationEditableState.TotalDataRows).ToString();
+                workbook.WorkBookXML = aisli.GetCalcEngineReportAISLIXForWorkbookReader(db, taxPeriod, calcHdr, calculationEditableState, await DISBSHeaderLogic.GetDISBSHeaderAsync(db, taxPeriod.TaxPeriodID),
+                                            await DDTHeaderLogic.GetDDTHeaderAsync(db, taxPeriod.TaxPeriodID), await GLRHeaderLogic.GetGLRHeaderAsync(db, taxPeriod.TaxPeriodID), calculationEditableState.FirstDataRowIndex, calculationEditableState.TotalDataRows).ToString();
                 rwc = await wbr.LoadWorksheetsIntoContainerAsync(lockInfo.UserName, calcHdr.TaxPeriod, tpReportCacheNames, false, db, workbook, calcHdr.UseAlternateColorScheme, i, true);
             }
 

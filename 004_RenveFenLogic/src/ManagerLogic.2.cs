@@ -179,7 +179,7 @@ namespace RenveFen.Logic
 
             var getUser = new Func<IRenveFenDbContext, ILockInfo, int, Task<User>>(async (serverDC, prevLockInfo, userID) =>
             {
-                return await serverDC.Users.FindAsync(prevLockInfo, userID);
+                return await serverDC.User.FindAsync(prevLockInfo, userID);
             });
 
             // When the old name has no membership account, mu stays null, yet the ManageUsers
@@ -227,7 +227,7 @@ namespace RenveFen.Logic
 
             var getUser = new Func<IRenveFenDbContext, ILockInfo, int, Task<User>>(async (serverDC, prevLockInfo, userID) =>
             {
-                var r = await serverDC.Users.Where(prevLockInfo, (u) => u.UserID == userID);
+                var r = await serverDC.User.Where(prevLockInfo, (u) => u.UserID == userID);
                 var singleR = r.Single();
                 return singleR;
             });
@@ -262,7 +262,7 @@ namespace RenveFen.Logic
         {
             bool retVal = false;
 
-            List<Group> groups = await db.Groups.Where(g => g.GroupName == UserRoles.CarbonXUser).ToListAsync();
+            List<Group> groups = await db.Group.Where(g => g.GroupName == UserRoles.CarbonXUser).ToListAsync();
 
             Group group = groups.FirstOrDefault();
             if(group != null)
@@ -340,7 +340,7 @@ namespace RenveFen.Logic
                 
                 // The old name is read from the database before ManagerManager.UpdateUser writes
                 // the new one. Reversing these two steps would pass the new name as the old one.
-                await UpdateUserName(db, (await db.Users.FindAsync(lockInfo, u.UserID)).UserName, u.UserName, lockInfo);
+                await UpdateUserName(db, (await db.User.FindAsync(lockInfo, u.UserID)).UserName, u.UserName, lockInfo);
 
                 retVal = await ManagerManager.UpdateUser(db, u, lockInfo);
 
@@ -416,7 +416,7 @@ namespace RenveFen.Logic
 
         public static async Task SetOverviewDisplayMode(IRenveFenDbContext db, int userId, string displayMode, LockInfo lockInfo)
         {
-            var user = await db.Users.FindAsync(lockInfo, userId);
+            var user = await db.User.FindAsync(lockInfo, userId);
 
             user.OverviewMode = displayMode;
 
@@ -440,9 +440,9 @@ namespace RenveFen.Logic
 
             // The user is loaded with a lock built from their own ID. A missing user makes curUser
             // null and throws inside the loop.
-            curUser = (User)(await db.Users.FindAsync(new LockInfo(UserID), UserID));
+            curUser = (User)(await db.User.FindAsync(new LockInfo(UserID), UserID));
 
-            var groups = await db.Groups.ToListAsync();
+            var groups = await db.Group.ToListAsync();
             // Loads every group and then each group's linked users, so this costs one query per
             // group.
             foreach (Group curGroup in groups)
@@ -464,11 +464,11 @@ namespace RenveFen.Logic
         {
             // Get User
             User curUser = new User();
-            curUser = await db.Users.FindAsync(new LockInfo(UserID), UserID);
+            curUser = await db.User.FindAsync(new LockInfo(UserID), UserID);
 
             // Loop through groups
             List<string> retVal = new List<string>();
-            var groups = await db.Groups.ToListAsync();
+            var groups = await db.Group.ToListAsync();
             foreach (Group curGroup in groups)
             {
                 var linkedUsers = await curGroup.LinkedUsers.ToListAsync();
@@ -478,7 +478,7 @@ namespace RenveFen.Logic
                     if (curLinkedUser.UserID == UserID)
                     {
                         // Loop through controls
-                        Group curGroupToRetrieve = (Group)(await db.Groups.FindAsync(new LockInfo(UserID), curGroup.GroupID));
+                        Group curGroupToRetrieve = (Group)(await db.Group.FindAsync(new LockInfo(UserID), curGroup.GroupID));
 
                         var linkedControls = await curGroupToRetrieve.LinkedControls.ToListAsync();
 
@@ -513,7 +513,7 @@ namespace RenveFen.Logic
             var retVal = new TaxYearFeedback();
             var getUser = new Func<IRenveFenDbContext, int, Task<User>>(async (serverDC, userID) =>
             {
-                return await serverDC.Users.FindAsync(lockInfo, userID);
+                return await serverDC.User.FindAsync(lockInfo, userID);
             });
             var linkTaxYearFunct = new Func<IRenveFenDbContext, int, int, LockInfo, Task>(async (serverDC, curCompanyID, taxYearID, curLockInfo) =>
             {
@@ -603,7 +603,7 @@ namespace RenveFen.Logic
                 case "Carbon.LAR.Admin.EmailKey":
                 case "Carbon.FUELSUPPLIERS.EmailKey":
                     {
-                        var curLookup = await db.ReferenceCodes.Where(new LockInfo(), r => r.ReferenceCode1 == referenceCode);
+                        var curLookup = await db.ReferenceCode.Where(new LockInfo(), r => r.ReferenceCode1 == referenceCode);
                         // Count and FirstOrDefault each go over the result, so curRC should not be
                         // null in the else branch. The check only raises a coded error if it is.
                         if(curLookup.Count() == 0)
@@ -643,7 +643,7 @@ namespace RenveFen.Logic
             // A missing code returns an empty string instead of null.
             string retVal = "";
 
-            var rcs = await db.ReferenceCodes.Where(new LockInfo(), o => o.ReferenceCode1 == referenceCode);
+            var rcs = await db.ReferenceCode.Where(new LockInfo(), o => o.ReferenceCode1 == referenceCode);
             var rc = rcs.FirstOrDefault();
 
             if (rc != null)
@@ -656,7 +656,7 @@ namespace RenveFen.Logic
         {
             var getReferenceCodeByReferenceCodeID = new Func<IRenveFenDbContext, int, Task<ReferenceCode>>(async (serverDC, searchID) =>
             {
-                var result = await serverDC.ReferenceCodes.FindAsync(lockInfo, searchID);
+                var result = await serverDC.ReferenceCode.FindAsync(lockInfo, searchID);
                 return result as ReferenceCode;
             });
 

@@ -234,12 +234,12 @@ namespace RenveFen.Logic
                 if (userIdsToGet == null)
                     users = (await db.User.AsNoTracking().ToListAsync()).OrderBy(c => c.FirstName).ThenBy(c => c.LastName);
                 else
-                    users = (await db.User.AsNoTracking().Where(c => userIdsToGet.Contains(c.UserId)).ToListAsync())
+                    users = (await db.User.AsNoTracking().Where(c => userIdsToGet.Contains(c.UserID)).ToListAsync())
                         .OrderBy(c => c.FirstName).ThenBy(c => c.LastName);
 
                 foreach (User user in users)
                 {
-                    result.rows.Add(new GridResultRow(user.UserId, user.ToCategoryIn().ToXML()));
+                    result.rows.Add(new GridResultRow(user.UserID, user.ToCategoryIn().ToXML()));
                 }
 
                 return result;

@@ -47,7 +47,7 @@ namespace RenveFen.Logic
         /// <param name="roles">The employee roles</param>
         public static async Task<string> GetCTCXML(IRenveFenDbContext db, int provHeaderID, PCTCDisplay displayType, LockInfo lockInfo, string[] roles)
         {
-            var provFirstHeader = await db.ProvHeaders
+            var provFirstHeader = await db.ProvHeader
                 .FirstAsync(ph => ph.ProvHeaderID == provHeaderID).ConfigureAwait(false);
 
             var provEstimations = new Dictionary<string, bool>();
@@ -62,12 +62,12 @@ namespace RenveFen.Logic
             });
 
             var provTaxYear = provFirstHeader.ProvTaxYear;
-            var thisGroup = await db.Groups
+            var thisGroup = await db.Group
                 .FirstOrDefaultAsync(g => g.TaxYear.TaxYearID == provTaxYear.TaxYearID);
 
             var thisCompanyGroups = thisGroup == null
                 ? new List<RenveFen.Framework.Model.Entities.Group>()
-                : await db.Groups.Where(g => g.ParentGroupID == thisGroup.GroupID).ToListAsync();
+                : await db.Group.Where(g => g.ParentGroupID == thisGroup.GroupID).ToListAsync();
 
             // Divisions and companies without isolated income categories are left out once their calculation was created after 14.2.
             // Only companies whose calculation date has a valid CIC rate are kept.
@@ -98,7 +98,7 @@ namespace RenveFen.Logic
 
             if (thisGroup != null && provEstimations[PCTCDisplay.Es1.ToString()])
             {
-                var goldMiningIncomeCategory = await db.IncomeCategories
+                var goldMiningIncomeCategory = await db.IncomeCategory
                     .FirstOrDefaultAsync(ic => ic.Code == IncCat.Mining.GetDescription()).ConfigureAwait(false);
                 // This throws when no income category has the mining code, because the lookup
                 // result is not checked for null.
@@ -187,7 +187,7 @@ namespace RenveFen.Logic
                     //Add the loss if it qualified
                     if (shouldAddLoss)
                     {
-                        var assessableLossId = await db.CalculationItems
+                        var assessableLossId = await db.CalculationItem
                             .Where(ci => ci.CalculationGroup.GroupCode == GroupCode.CTC_I.GetDescription() && ci.CalculationItemCode == ItemCode.CC_20.GetDescription())
                             .Select(ci => ci.CalculationItemID).FirstAsync().ConfigureAwait(false);
 
@@ -201,7 +201,7 @@ namespace RenveFen.Logic
                             // top-level group with no parent, else 0 when neither exists.
                             await CalcProcessor.GetAssessableLossProc(
                                 db, lockInfo.UserID, lockInfo.CompanyID, historyItem.ProvCICHistoryID,
-                                thisGroup?.GroupID ?? (await db.Groups.FirstOrDefaultAsync(g => g.TaxYear.TaxYearID == provTaxYear.TaxYearID &&
+                                thisGroup?.GroupID ?? (await db.Group.FirstOrDefaultAsync(g => g.TaxYear.TaxYearID == provTaxYear.TaxYearID &&
                                     g.ParentGroupID == null).ConfigureAwait(false))?.GroupID ?? 0, provHeaderID).ConfigureAwait(false);
 
                             // The totalling calculation is taken from the first CIC calculation

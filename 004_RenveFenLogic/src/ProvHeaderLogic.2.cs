@@ -125,7 +125,7 @@ namespace RenveFen.Logic
             newMsg.UserID = lockInfo.UserID;
             newMsg.ResponseTo = tasks.Last().TaskMessage.TaskMessageID;
 
-            db.TaskMessages.Add(newMsg);
+            db.TaskMessage.Add(newMsg);
             foreach (var attachment in attachments)
             {
                 attachment.TaskMessageID = newMsg.TaskMessageID;
@@ -215,7 +215,7 @@ namespace RenveFen.Logic
             newMsg.Message = msg.Message;
             newMsg.UserID = lockInfo.UserID;
 
-            db.TaskMessages.Add(newMsg);
+            db.TaskMessage.Add(newMsg);
 
             foreach (var attachment in attachments)
             {

@@ -54,7 +54,7 @@ namespace RenveFen.Logic
 
             // New approval object
             var approval = new CalculationApproval();
-            approval.approved = false;
+            approval.Approved = false;
 
             // Moving from Review Requested to Approval Requested is always checked against review
             // rights, whatever the self-review setting.
@@ -81,7 +81,7 @@ namespace RenveFen.Logic
                 // Admin users are allowed to bypass all approval steps
                 if ((await SecurityLogic.CanApprove(db, provheader.ProvTaxPeriod.ProvTaxYear.Company.CompanyID, lockInfo)).approved)
                 {
-                    approval.approved = true;
+                    approval.Approved = true;
                     approval.message = "Admin bypass approved.";
                 }
             }

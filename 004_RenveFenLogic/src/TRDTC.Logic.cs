@@ -95,7 +95,7 @@ namespace RenveFen.Logic
 
 			// creating new calc groups
 			CalculationGroup newCalcGroup = new CalculationGroup();
-			db.CalculationGroups.Add(newCalcGroup);
+			db.CalculationGroup.Add(newCalcGroup);
 			db.SaveChanges();
 			// Code is built from the identity value, which exists only after the first save. That
 			// is why each new group is saved twice.
@@ -103,7 +103,7 @@ namespace RenveFen.Logic
 			db.SaveChanges();
 
 			CalculationGroup newLinkedCalcGroup = new CalculationGroup();
-			db.CalculationGroups.Add(newLinkedCalcGroup);
+			db.CalculationGroup.Add(newLinkedCalcGroup);
 			db.SaveChanges();
 			newLinkedCalcGroup.Code = newLinkedCalcGroup.CalculationGroupID.ToString();
 			db.SaveChanges();
@@ -184,8 +184,8 @@ namespace RenveFen.Logic
 			if (newCalcGroup.CalculationGroupID > newLinkedCalcGroup.CalculationGroupID)
 			{
 				// First throws if the other group has no calculation items.
-				int newSequence = (int)db.CalculationItems.Where(x => x.CalculationGroupID == newLinkedCalcGroup.CalculationGroupID).OrderByDescending(x => x.Sequence).First().Sequence + 1;
-				CalculationItem sequencingCalcItem = db.CalculationItems.Where(x => x.CalculationGroupID == newCalcGroup.CalculationGroupID).OrderBy(x => x.Sequence).First();
+				int newSequence = (int)db.CalculationItem.Where(x => x.CalculationGroupID == newLinkedCalcGroup.CalculationGroupID).OrderByDescending(x => x.Sequence).First().Sequence + 1;
+				CalculationItem sequencingCalcItem = db.CalculationItem.Where(x => x.CalculationGroupID == newCalcGroup.CalculationGroupID).OrderBy(x => x.Sequence).First();
 				LogLogic.LogChange(db.TransactionID, sequencingCalcItem.CalculationItemID, lockInfo.UserID, sequencingCalcItem,
 					x =>
 					{
@@ -197,8 +197,8 @@ namespace RenveFen.Logic
 			}
 			else
 			{
-				int newSequence = (int)db.CalculationItems.Where(x => x.CalculationGroupID == newCalcGroup.CalculationGroupID).OrderByDescending(x => x.Sequence).First().Sequence + 1;
-				CalculationItem sequencingCalcItem = db.CalculationItems.Where(x => x.CalculationGroupID == newLinkedCalcGroup.CalculationGroupID).OrderBy(x => x.Sequence).First();
+				int newSequence = (int)db.CalculationItem.Where(x => x.CalculationGroupID == newCalcGroup.CalculationGroupID).OrderByDescending(x => x.Sequence).First().Sequence + 1;
+				CalculationItem sequencingCalcItem = db.CalculationItem.Where(x => x.CalculationGroupID == newLinkedCalcGroup.CalculationGroupID).OrderBy(x => x.Sequence).First();
 				LogLogic.LogChange(db.TransactionID, sequencingCalcItem.CalculationItemID, lockInfo.UserID, sequencingCalcItem,
 					x =>
 					{
@@ -225,7 +225,7 @@ namespace RenveFen.Logic
 			int trYearID = trDTCItem.TRYearID;
 			trDTCItem.ModifiedByUserID = lockInfo.UserID;
 			trDTCItem.DateModified = trDTCItem.DateCreated = DateTime.Now;
-			db.TRDTCItems.Add(trDTCItem);
+			db.TRDTCItem.Add(trDTCItem);
 			db.SaveChanges();
 
 			int newSequence;
@@ -233,7 +233,7 @@ namespace RenveFen.Logic
 			{
 				// With no insert point, every calculation item of the year moves down by one to
 				// free the first place.
-				CalculationItem[] items = db.CalculationItems.Where(x => x.TRYearID == trYearID).ToArray();
+				CalculationItem[] items = db.CalculationItem.Where(x => x.TRYearID == trYearID).ToArray();
 				for (int i = 0; i < items.Length; i++)
 				{
 					CalculationItem pr = items[i];
@@ -245,13 +245,13 @@ namespace RenveFen.Logic
 				// Min reads the stored values, not the increments above. For sequences 1,2,3 it
 				// returns 1 while the tracked items already hold 2,3,4, so the new item lands
 				// first.
-				newSequence = (int)(db.CalculationItems.Where(x => x.TRYearID == trYearID).Select(x => (int?)x.Sequence).Min() ?? 0);
+				newSequence = (int)(db.CalculationItem.Where(x => x.TRYearID == trYearID).Select(x => (int?)x.Sequence).Min() ?? 0);
 			}
 			else
 			{
 				// Skip counts positions, not sequence values. With sequences 1,2,3,4 and
 				// afterItemSequence 2, the items at 3 and 4 are shifted to 4 and 5.
-				CalculationItem[] items = db.CalculationItems.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip((int)afterItemSequence.Value).ToArray();
+				CalculationItem[] items = db.CalculationItem.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip((int)afterItemSequence.Value).ToArray();
 				for (int i = 0; i < items.Length; i++)
 				{
 					CalculationItem pr = items[i];
@@ -265,7 +265,7 @@ namespace RenveFen.Logic
 				// still reads 3, so the new item takes 3. If nothing follows the insert point, the
 				// new item takes the sequence of the item at position afterItemSequence - 1. If
 				// neither query returns a row, it takes 0.
-				newSequence = (int)(db.CalculationItems.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip((int)afterItemSequence.Value).Select(x => (int?)x.Sequence).FirstOrDefault() ?? (int)(db.CalculationItems.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip(((int?)afterItemSequence.Value ?? 0) - 1).Select(x => (int?)x.Sequence).FirstOrDefault() ?? 0));
+				newSequence = (int)(db.CalculationItem.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip((int)afterItemSequence.Value).Select(x => (int?)x.Sequence).FirstOrDefault() ?? (int)(db.CalculationItem.Where(x => x.TRYearID == trYearID).OrderBy(x => x.Sequence).Skip(((int?)afterItemSequence.Value ?? 0) - 1).Select(x => (int?)x.Sequence).FirstOrDefault() ?? 0));
 			}
 
 			// The new item's calculation item is placed last, after all shifted sequences are
@@ -290,7 +290,7 @@ namespace RenveFen.Logic
 		public static void SaveTRDTCItem(LockInfo lockInfo, IRenveFenDbContext db, TRDTCItem trDTCItem, decimal openingCA, decimal openingTB, decimal rate, int? afterItemSequence)
 		{
 			InsertTRDTCItemInList(db, lockInfo, trDTCItem, afterItemSequence);
-			TRYear trYear = db.TRYears.First(x => x.TRYearID == trDTCItem.TRYearID);
+			TRYear trYear = db.TRYear.First(x => x.TRYearID == trDTCItem.TRYearID);
 
 			int decimalPlaces = RenveFenRules.Default.CaculationsDecimalPlaces;
 			int percentageDecimalPlaces = RenveFenRules.Default.TaxPercentageDecimalPlaces;
@@ -320,7 +320,7 @@ namespace RenveFen.Logic
 
 			// This bulk update runs directly in the database and is not passed through LogChange.
 			// Any existing history rows for the item are reset to sequence 1.
-			db.TRDTCHistories.Where(x => x.TRDTCItemID == trDTCItem.TRDTCItemID).Update(x => new TRDTCHistory()
+			db.TRDTCHistory.Where(x => x.TRDTCItemID == trDTCItem.TRDTCItemID).Update(x => new TRDTCHistory()
 			{
 				Sequence = 1,
 				ModifiedByUserID = lockInfo.UserID,
@@ -330,7 +330,7 @@ namespace RenveFen.Logic
 			// numbered 1 to 60.
 			for (int i = 1; i < 60; i++)
 			{
-				db.TRDTCHistories.Add(new TRDTCHistory()
+				db.TRDTCHistory.Add(new TRDTCHistory()
 				{
 					TRDTCItemID = trDTCItem.TRDTCItemID,
 					Sequence = i + 1,
@@ -351,7 +351,7 @@ namespace RenveFen.Logic
 		public static void EditTRDTCItem(LockInfo lockInfo, IRenveFenDbContext db, TRDTCItem trDTCItem)
 		{
 			TRDTCItem prTRDTCItem = DatabaseSelector.TrackTRDTCItem(db, trDTCItem.TRDTCItemID);
-			TRYear trYear = db.TRYears.First(x => x.TRYearID == trDTCItem.TRYearID);
+			TRYear trYear = db.TRYear.First(x => x.TRYearID == trDTCItem.TRYearID);
 
 			// The change is applied to the caller's instance, not to the tracked copy. The rates
 			// are copied back from the stored copy, so this edit never changes OpeningRate or
@@ -410,7 +410,7 @@ namespace RenveFen.Logic
 
 			// inserts file
 			// specific in relation to database selector, needs separated code
-			TRYear trYear = db.TRYears.Include("TaxCalculationYear").First(x => x.TRYearID == trYearID);
+			TRYear trYear = db.TRYear.Include("TaxCalculationYear").First(x => x.TRYearID == trYearID);
 			ExportFile file = new ExportFile();
 
 			if (((System.Data.Entity.DbContext)db).Database.Connection.State != System.Data.ConnectionState.Open)
@@ -474,7 +474,7 @@ namespace RenveFen.Logic
 			// TRDTC items are ordered by their calculation item's sequence, which was just
 			// rewritten from the order of items. items[i] is paired with trDTCItems[i], so items
 			// needs at least as many entries as there are TRDTC items in the year.
-			TRDTCItem[] trDTCItems = db.TRDTCItems.Where(x => x.TRYearID == trYearID).OrderBy(x => x.CalculationItem.Sequence).ToArray();
+			TRDTCItem[] trDTCItems = db.TRDTCItem.Where(x => x.TRYearID == trYearID).OrderBy(x => x.CalculationItem.Sequence).ToArray();
 
 			string dtCRJournal = trYear.DTCRJournal;
 			for (int i = 0; i < trDTCItems.Length; i++)
@@ -511,7 +511,7 @@ namespace RenveFen.Logic
 			for (int i = 0; i < trDTCItems.Length; i++)
 			{
 				TRDTCItem so = trDTCItems[i];
-				TRDTCHistory[] histories = db.TRDTCHistories.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
+				TRDTCHistory[] histories = db.TRDTCHistory.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
 				foreach (var history in histories)
 				{
 					TRDTCHistory pr = DatabaseSelector.TrackTRDTCHistory(db, history.TRDTCHistoryID);
@@ -547,7 +547,7 @@ namespace RenveFen.Logic
 
 				// Journal items and company journals whose account matches the item's BalanceCodeA
 				// are pointed at this calculation item.
-				TRJournalItem[] items1 = db.TRJournalItems.Where(x => x.TRYearID == trYearID && (bool)x.Transaction.TaxTransaction.IsImportedValueForCalcItem && x.AccountCode == trDTCCalcItem.BalanceCodeA).ToArray();
+				TRJournalItem[] items1 = db.TRJournalItem.Where(x => x.TRYearID == trYearID && (bool)x.Transaction.TaxTransaction.IsImportedValueForCalcItem && x.AccountCode == trDTCCalcItem.BalanceCodeA).ToArray();
 				foreach (var trJournalItem in items1)
 				{
 					TRJournalItem pr2 = DatabaseSelector.TrackTRJournalItem(db, trJournalItem.TRJournalItemID);
@@ -561,7 +561,7 @@ namespace RenveFen.Logic
 					);
 				}
 
-				CompanyJournal[] items2 = db.CompanyJournals.Where(x => x.TRYearID == trYearID && x.AccountCode == trDTCCalcItem.BalanceCodeA).ToArray();
+				CompanyJournal[] items2 = db.CompanyJournal.Where(x => x.TRYearID == trYearID && x.AccountCode == trDTCCalcItem.BalanceCodeA).ToArray();
 				foreach (var companyJournal in items2)
 				{
 					CompanyJournal pr2 = DatabaseSelector.TrackCompanyJournal(db, companyJournal.CompanyJournalID);
@@ -641,7 +641,7 @@ namespace RenveFen.Logic
 
 			// inserts file
 			// specific in relation to database selector, needs separated code
-			TRYear trYear = db.TRYears.Include("TaxCalculationYear").First(x => x.TRYearID == trYearID);
+			TRYear trYear = db.TRYear.Include("TaxCalculationYear").First(x => x.TRYearID == trYearID);
 			ExportFile file = new ExportFile();
 
 			if (((System.Data.Entity.DbContext)db).Database.Connection.State != System.Data.ConnectionState.Open)
@@ -742,8 +742,8 @@ namespace RenveFen.Logic
 
 			// Grouping 1 holds the main TRDTC items and grouping 2 holds the linked ones. Each
 			// list is paired by index with items and linkedItems respectively.
-			TRDTCItem[] trDTCItems = db.TRDTCItems.Where(x => x.TRYearID == trYearID && x.CalculationItem.CalculationGroupingID == 1).OrderBy(x => x.CalculationItem.Sequence).ToArray();
-			TRDTCItem[] linkedTRDTCItems = db.TRDTCItems.Where(x => x.TRYearID == trYearID && x.CalculationItem.CalculationGroupingID == 2).OrderBy(x => x.CalculationItem.Sequence).ToArray();
+			TRDTCItem[] trDTCItems = db.TRDTCItem.Where(x => x.TRYearID == trYearID && x.CalculationItem.CalculationGroupingID == 1).OrderBy(x => x.CalculationItem.Sequence).ToArray();
+			TRDTCItem[] linkedTRDTCItems = db.TRDTCItem.Where(x => x.TRYearID == trYearID && x.CalculationItem.CalculationGroupingID == 2).OrderBy(x => x.CalculationItem.Sequence).ToArray();
 
 			for (int i = 0; i < trDTCItems.Length; i++)
 			{
@@ -859,7 +859,7 @@ namespace RenveFen.Logic
 			for (int i = 0; i < trDTCItems.Length; i++)
 			{
 				TRDTCItem so = trDTCItems[i];
-				TRDTCHistory[] histories = db.TRDTCHistories.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
+				TRDTCHistory[] histories = db.TRDTCHistory.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
 				foreach (var history in histories)
 				{
 					TRDTCHistory pr = DatabaseSelector.TrackTRDTCHistory(db, history.TRDTCHistoryID);
@@ -877,7 +877,7 @@ namespace RenveFen.Logic
 			for (int i = 0; i < linkedTRDTCItems.Length; i++)
 			{
 				TRDTCItem so = linkedTRDTCItems[i];
-				TRDTCHistory[] histories = db.TRDTCHistories.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
+				TRDTCHistory[] histories = db.TRDTCHistory.Where(x => x.TRDTCItemID == so.TRDTCItemID).ToArray();
 				foreach (var history in histories)
 				{
 					TRDTCHistory pr = DatabaseSelector.TrackTRDTCHistory(db, history.TRDTCHistoryID);
@@ -972,7 +972,7 @@ namespace RenveFen.Logic
 			bool autoCalculateCATBPercentages = trYear.AutoCalculateCATBPercentages;
 			string dtCRJournal = trYear.DTCRJournal;
 
-			foreach (TRDTCItem trDTCItem in db.TRDTCItems.Where(x => x.TRYearID == trYear.TRYearID))
+			foreach (TRDTCItem trDTCItem in db.TRDTCItem.Where(x => x.TRYearID == trYear.TRYearID))
 			{
 				TRDTCItem so = DatabaseSelector.TrackTRDTCItem(db, trDTCItem.TRDTCItemID);
 

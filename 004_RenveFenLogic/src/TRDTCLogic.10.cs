@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             // instead, so callers get null only when no calculation state exists.
             try
             {
-                var taxYear = await db.TRYears.FindAsync(trYearID);
+                var taxYear = await db.TRYear.FindAsync(trYearID);
                 var company = await CompanyLogic.FindCompanyAsync(db, taxYear);
                 // A missing tax year is passed on as ID 0 rather than stopping here.
                 var groups = await GroupLogic.GetAllVisibleItemsOrderedAsync(db, taxYear != null ? taxYear.ID : 0);
@@ -147,13 +147,13 @@ namespace RenveFen.Logic
         {
             // Item1 reports that a lock was found and Item2 holds it; both must hold before
             // LockValue is read.
-            var xresult = await LockLogic.GetExistingLockAsync(db, Framework.Model.Entities.Lock.LockType.TRDTC, tr.ID);
+            var xresult = await LockLogic.GetExistingLockAsync(db, Framework.Model.Entities.Lock.LockType.TRDTC, tr.TRYearID);
             if (xresult.Item1 && xresult.Item2 != null)
             {
                 if (long.TryParse(xresult.Item2.LockValue, out var itemID))
                 {
                     var group = groups.FirstOrDefault(b => b.dTCItems.Any(a => a.ID == itemID));
-                    var item = dtcItems.FirstOrDefault(b => b.ID == itemID);
+                    var item = dtcItems.FirstOrDefault(b => b.TRDTCItemID == itemID);
                     var calculationGroup = new CalculationGroup(group, true);
                     var calculationItem = new CalculationItem(item, CalcType.Grid1, true);
 

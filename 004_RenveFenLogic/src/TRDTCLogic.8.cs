@@ -25,23 +25,23 @@ namespace RenveFen.Logic
         {
             try
             {
-                var trYear = await db.TRYears.GetItemByIDAsync(trYearID);
-                var company = await db.Companies.GetCompanyByTRYearIDAsync(trYearID);
+                var trYear = await db.TRYear.GetItemByIDAsync(trYearID);
+                var company = await db.Company.GetCompanyByTRYearIDAsync(trYearID);
 
                 CalculationState calculationState = await RenveFenCalculationEngine.GetCalculationState(db, trYearID);
-                List<Group> groups = await db.Groups.GetAllGroupsByTRYearId(trYearID);
+                List<Group> groups = await db.Group.GetAllGroupsByTRYearId(trYearID);
                 List<CalculationGroup> calculationGroups = calculationState.CalculationGroups;
                 List<CalculationItem> calculationItems = calculationState.CalculationItems;
 
-                List<TRDTCItem> trDTCItems = await db.TRDTCItems.GetAllItemsWithOwner(trYearID);
+                List<TRDTCItem> trDTCItems = await db.TRDTCItem.GetAllItemsWithOwner(trYearID);
                 // Update rights and holding a lock are tracked separately: a lock can be present
                 // without Update rights, and both flags feed the lock state.
                 bool isWebAccounting = lockInfo.ActualAccessRight == AccessRight.Update;
                 bool hasWebAccounting = lockInfo.Lock != null;
                 if (!isWebAccounting)
                 {
-                    var lockItem = await db.Locks.GetItemByUserIDAndTRYearIDAsync(lockInfo.CurrentUserId, trYearID);
-                    var user = await db.Users.GetItemByIDAsync(lockInfo.CurrentUserId);
+                    var lockItem = await db.Lock.GetItemByUserIDAndTRYearIDAsync(lockInfo.CurrentUserId, trYearID);
+                    var user = await db.User.GetItemByIDAsync(lockInfo.CurrentUserId);
                     CalcType calcType = new CalcType(company, rate, trYear, calculationState, user, lockItem, calculationGroups, calculationItems, currentYear);
                     await RenveFenCalculationEngine.EditTRDTC(calcType, trDTCItems, trYearID, itemID, db);
                 }
@@ -63,11 +63,11 @@ namespace RenveFen.Logic
                 // The lock holder's code is looked up only when a lock exists; with no lock the
                 // empty code is passed on.
                 if (lockInfo.Lock != null)
-                    userCode = (await db.Users.GetItemByIDAsync(lockInfo.Lock.UserID)).GetUserCode();
+                    userCode = (await db.User.GetItemByIDAsync(lockInfo.Lock.UserID)).GetUserCode();
 
                 var lockState = await RenveFenLock.GetLockStateAsync(lockInfo.Lock, isWebAccounting, hasWebAccounting, rate, db, userCode);
 
-                string fullUserCode = await db.Users.GetItemCodeByID(lockInfo.CurrentUserId);
+                string fullUserCode = await db.User.GetItemCodeByID(lockInfo.CurrentUserId);
 
                 XmlList summaValue = new TRDTCData().GetSummaValue(roles, trYear, trDTCItems, company, db);
                 XmlList chargeValue = new TRDTCData().GetChargeValue(roles, trYear, trDTCItems, company, db);

@@ -21,8 +21,8 @@ namespace RenveFen.Logic
             var query = from t in db.TRRTCItemMaps
                         from s in db.TRRTCLocationMaps.Where(sm => sm.TRRTCLocationMapID == t.TRRTCLocationMapID).DefaultIfEmpty()
                         from l in db.Locations.Where(sm => sm.LocationID == s.LocationID).DefaultIfEmpty()
-                        from h in db.TRRTCHeaders.Where(hm => hm.TRRTCHeaderID == l.TRRTCHeaderID).DefaultIfEmpty()
-                        from i in db.TRRTCItems.Where(im => im.TRRTCItemID == t.TRRTCItemID).DefaultIfEmpty()
+                        from h in db.TRRTCHeader.Where(hm => hm.TRRTCHeaderID == l.TRRTCHeaderID).DefaultIfEmpty()
+                        from i in db.TRRTCItem.Where(im => im.TRRTCItemID == t.TRRTCItemID).DefaultIfEmpty()
                         from g in db.TRRTCCalculationGroups.Where(gm => gm.TRRTCCalculationGroupID == i.TRRTCCalculationGroupID).DefaultIfEmpty()
                         where h.TRYearID == trYearID && g.LockStatusType != LockStatusType.Locked && ((itemType == TRRTCItemType.TransitionalCreditRefined && s.TransitionalCreditRefinedRow == row) || 
                         (itemType == TRRTCItemType.TransitionalCreditUnrefined && s.TransitionalCreditUnrefinedRow == row))
@@ -372,7 +372,7 @@ namespace RenveFen.Logic
                     break;
                 }
 
-                var ttItems = db.TRRTCItems
+                var ttItems = db.TRRTCItem
                     .Where(l => l.TRRTCCalculationGroupID == tGroup.TRRTCCalculationGroupID);
 
                 foreach (var ttItem in ttItems)
@@ -396,7 +396,7 @@ namespace RenveFen.Logic
 
             // Defaults to false when there is no header, or when the header's flag is null. In
             // that case no maps or order values are added.
-            var hasTransitionalCredits = db.TRRTCHeaders
+            var hasTransitionalCredits = db.TRRTCHeader
                 .Where(l => l.TRYearID == trYearID)
                 .Select(l => l.HasTransitionalCredits)
                 .FirstOrDefault() ?? false;
@@ -419,7 +419,7 @@ namespace RenveFen.Logic
                 item.ExpenseDetailType = ExpenseDetailType.No;
                 item.ExpenseType = ExpenseType.Other;
 
-                db.TRRTCItems.AddOrUpdate(transactionID, item);
+                db.TRRTCItem.AddOrUpdate(transactionID, item);
 
                 if (!hasTransitionalCredits)
                     continue;
@@ -475,7 +475,7 @@ namespace RenveFen.Logic
 
                 // Items below the deleted one in the same group move up by one, so the order stays
                 // contiguous. For example, deleting order 2 out of 1–4 turns 3 and 4 into 2 and 3.
-                var query = from l in db.TRRTCItems
+                var query = from l in db.TRRTCItem
                             where l.TRRTCCalculationGroupID == removableTrrtcItem.TRRTCCalculationGroupID && l.Order > deletedOrder
                             orderby l.Order
                             select l;
@@ -495,7 +495,7 @@ namespace RenveFen.Logic
                 // This is a soft delete: the row stays, flagged as deleted.
                 removableTrrtcItem.IsDeleted = true;
 
-                db.TRRTCItems.AddOrUpdate(transactionID, removableTrrtcItem);
+                db.TRRTCItem.AddOrUpdate(transactionID, removableTrrtcItem);
             }
 
             await db.SaveChangesAsync();
@@ -509,11 +509,11 @@ namespace RenveFen.Logic
             if (!await RecordLogic.IsRecordAsync(db, typeof(TRRTCCalculationItemVM).Name, key, lockInfo.UserID))
                 return;
 
-            var trrtcItem = await db.TRRTCItems.Where(l => l.TRRTCItemID == calculationItemID).FirstOrDefaultAsync();
+            var trrtcItem = await db.TRRTCItem.Where(l => l.TRRTCItemID == calculationItemID).FirstOrDefaultAsync();
 
             // The item above is the one in the same group with order one less. If there is none,
             // the item is already at the top and nothing changes.
-            var previousItem = await db.TRRTCItems.Where(l => l.TRRTCCalculationGroupID == trrtcItem.TRRTCCalculationGroupID && l.Order == trrtcItem.Order - 1).FirstOrDefaultAsync();
+            var previousItem = await db.TRRTCItem.Where(l => l.TRRTCCalculationGroupID == trrtcItem.TRRTCCalculationGroupID && l.Order == trrtcItem.Order - 1).FirstOrDefaultAsync();
 
             if (previousItem == null)
                 return;
@@ -551,11 +551,11 @@ namespace RenveFen.Logic
             if (!await RecordLogic.IsRecordAsync(db, typeof(TRRTCCalculationItemVM).Name, key, lockInfo.UserID))
                 return;
 
-            var trrtcItem = await db.TRRTCItems.Where(l => l.TRRTCItemID == calculationItemID).FirstOrDefaultAsync();
+            var trrtcItem = await db.TRRTCItem.Where(l => l.TRRTCItemID == calculationItemID).FirstOrDefaultAsync();
 
             // If no item in the group has order one higher, this item is already last and nothing
             // changes.
-            var nextItem = await db.TRRTCItems.Where(l => l.TRRTCCalculationGroupID == trrtcItem.TRRTCCalculationGroupID && l.Order == trrtcItem.Order + 1).FirstOrDefaultAsync();
+            var nextItem = await db.TRRTCItem.Where(l => l.TRRTCCalculationGroupID == trrtcItem.TRRTCCalculationGroupID && l.Order == trrtcItem.Order + 1).FirstOrDefaultAsync();
 
             if (nextItem == null)
                 return;

@@ -240,7 +240,7 @@ namespace RenveFen.Logic
                 // means nothing is removed.
                 if (mappingsToRemove == null)
                 {
-                    mappingsToRemove = await (from wm in db.WorksheetMappings
+                    mappingsToRemove = await (from wm in db.WorksheetMapping
                                               where wm.CalculationType == calculationType &&
                                                     wm.CalculationID == calculationId
                                               select wm).ToListAsyncSafe();
@@ -270,7 +270,7 @@ namespace RenveFen.Logic
 
                     db.WorkbookAttachmentMaps_New.RemoveRange(wam_new_to_remove);
 
-                    db.WorksheetMappings.RemoveRange(mappingsToRemove);
+                    db.WorksheetMapping.RemoveRange(mappingsToRemove);
 
                     await db.CommitChangesAsync();
 

@@ -28,7 +28,6 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region MergedReport
-#if NOT_YET_COMPILING // FilterByVersion: 'MergedReport' has no 'VersionID'
         /// <summary>
         /// Returns a MergedReport given by version
         /// </summary>
@@ -41,10 +40,9 @@ namespace RenveFen.Framework.Model
             // When several reports share a version, the first in enumeration order wins, so the
             // result depends on the source order. No match yields an empty MergedReport, never
             // null.
-            return items.Where(c => c.VersionID == version).
+            return items.Where(c => c.Version == version).
                 FirstOrDefault() ?? new MergedReport();
         }
-#endif
         #endregion
 
         #region CalculationStateHistory
@@ -113,7 +111,6 @@ namespace RenveFen.Framework.Model
                 SingleOrDefault() ?? new MineType();
         }
 
-#if NOT_YET_COMPILING // FilterByName: 'MineType' has no 'MineTypeName'
         public static MineType FilterByName(this IEnumerable<MineType> items, String mineTypeName)
         {
             using var _L1 = dfd.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
@@ -123,10 +120,9 @@ namespace RenveFen.Framework.Model
             // Both sides are lowered with the current culture, so the comparison depends on that
             // culture. A null MineTypeName on any item, or a null mineTypeName argument, throws
             // NullReferenceException. Duplicate names throw; no match gives an empty MineType.
-            return items.Where(c => c.MineTypeName.ToLower() == mineTypeName.ToLower()).
+            return items.Where(c => c.TypeName.ToLower() == mineTypeName.ToLower()).
                 SingleOrDefault() ?? new MineType();
         }
-#endif
         #endregion
 
         #region CalculationState

@@ -15,16 +15,14 @@ namespace RenveFen.Framework.Model
 			return calculationItem;
 		}
 
-#if NOT_YET_COMPILING // FilterByDisplayText: 'CalculationItem' has no 'CalculationItemDisplayText'
         public static CalculationItem FilterByDisplayText(this IEnumerable<CalculationItem> items, string displayText)
         {
 			// FirstOrDefault takes the first of duplicate display texts in source order instead of
 			// throwing.
-			var calculationItem = items.Where(a => a.CalculationItemDisplayText == displayText).FirstOrDefault() ?? new CalculationItem();
+			var calculationItem = items.Where(a => a.DisplayText == displayText).FirstOrDefault() ?? new CalculationItem();
 
 			return calculationItem;
 		}
-#endif
 
         public static List<CalculationItem> FilterByGroup(this IEnumerable<CalculationItem> items, int calculationGroupID)
         {
@@ -35,16 +33,14 @@ namespace RenveFen.Framework.Model
 			return calculationItem;
 		}
 
-#if NOT_YET_COMPILING // FilterForTemplateByGroup: 'CalculationItem' has no 'CalculationItemDisplayText'
         public static List<CalculationItem> FilterForTemplateByGroup(this IEnumerable<CalculationItem> items, int calculationGroupID)
         {
 			// Items whose display text contains "<set>" are left out, and the result is ordered by
 			// Sequence. A null display text in a matching group throws here.
-			var calculationItem = items.Where(a => a.CalculationGroupID == calculationGroupID && !a.CalculationItemDisplayText.Contains("<set>")).Distinct().OrderBy(i => i.Sequence).ToList();
+			var calculationItem = items.Where(a => a.CalculationGroupID == calculationGroupID && !a.DisplayText.Contains("<set>")).Distinct().OrderBy(i => i.Sequence).ToList();
 
 			return calculationItem;
 		}
-#endif
 
         public static List<CalculationItem> FilterByIDs(this IEnumerable<CalculationItem> items, IEnumerable<long> calculationItemIDs)
         {

@@ -19,7 +19,6 @@ namespace DevExpress.XtraDiagram.Base { internal static class DevExpressXtraDiag
 namespace DevExpress.XtraDiagram.Designer.Native { internal static class DevExpressXtraDiagramDesignerNativeNamespace { } }
 namespace DevExpress.XtraEditors.Design { internal static class DevExpressXtraEditorsDesignNamespace { } }
 namespace DevExpress.XtraEditors.FilterEditor { internal static class DevExpressXtraEditorsFilterEditorNamespace { } }
-namespace DevExpress.XtraEditors.Filtering { internal static class DevExpressXtraEditorsFilteringNamespace { } }
 namespace DevExpress.XtraEditors.Filtering.Templates { internal static class DevExpressXtraEditorsFilteringTemplatesNamespace { } }
 namespace DevExpress.XtraEditors.Popup { internal static class DevExpressXtraEditorsPopupNamespace { } }
 namespace DevExpress.XtraEditors.TextEditController.Win32 { internal static class DevExpressXtraEditorsTextEditControllerWin32Namespace { } }
@@ -50,3 +49,4 @@ namespace DevExpress.XtraSpreadsheet.Extensions.Helpers { internal static class 
 namespace DevExpress.XtraSpreadsheet.Menu { internal static class DevExpressXtraSpreadsheetMenuNamespace { } }
 namespace DevExpress.XtraSpreadsheet.Services.Implementation { internal static class DevExpressXtraSpreadsheetServicesImplementationNamespace { } }
 namespace DevExpress.XtraVerticalGrid.Events { internal static class DevExpressXtraVerticalGridEventsNamespace { } }
+namespace DevExpress.Internal { internal static class DevExpressInternalNamespace { } }

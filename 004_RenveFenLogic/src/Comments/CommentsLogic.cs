@@ -144,7 +144,7 @@ namespace RenveFen.Logic.Comments
             // names come back in no set order.
             var commentUserIds = await db.CommentStoreItems.Select(x => x.CommentUserID).Distinct().ToArrayAsync();
             
-            var users = await db.Users.Where(x => commentUserIds.Contains(x.UserID)).
+            var users = await db.User.Where(x => commentUserIds.Contains(x.UserID)).
                 Select(x => x.UserName).
                 ToListAsync();
 

@@ -20,6 +20,13 @@ namespace DevExpress.Utils
         public ToolTipType ToolTipType { get; set; }
     }
 
+    /// <summary>A control that tells the tooltip controller what is under the mouse.</summary>
+    public interface IToolTipControlClient
+    {
+        ToolTipControlInfo GetObjectInfo(Point point);
+        bool ShowToolTips { get; }
+    }
+
     public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
     {
         public ToolTipControllerGetActiveObjectInfoEventArgs(Control control, object selectedObject, ToolTipControlInfo info, Point controlMousePosition)
@@ -107,7 +114,7 @@ namespace DevExpress.Utils
         private void Client_MouseMove(object sender, MouseEventArgs e)
         {
             var control = (Control)sender;
-            var args = new ToolTipControllerGetActiveObjectInfoEventArgs(control, null, null, e.Location);
+            var args = new ToolTipControllerGetActiveObjectInfoEventArgs(control, null, control is IToolTipControlClient client && client.ShowToolTips ? client.GetObjectInfo(e.Location) : null, e.Location);
             GetActiveObjectInfo?.Invoke(this, args);
             var info = args.Info;
             if (info == null) { if (lastObject != null) { toolTip.Hide(control); lastObject = null; } return; }

@@ -111,6 +111,7 @@ namespace DevExpress.XtraEditors.Repository
         public int DropDownRows { get; set; } = 7;
         public bool ShowLines { get; set; } = true;
         public int AutoSearchColumnIndex { get; set; }
+        public DefaultBoolean AcceptEditorTextAsNewValue { get; set; }
         public DefaultBoolean AllowFocusedRowChanged { get; set; }
         public override Control CreateEditor() { var e = new LookUpEdit(); e.Properties.Assign(this); return e; }
         public override void Assign(RepositoryItem item)

@@ -92,6 +92,7 @@ namespace DevExpress.XtraSplashScreen
             using (var ready = new ManualResetEventSlim(false))
             {
                 Exception error = null;
+                var readySignalled = false;
                 thread = new Thread(() =>
                 {
                     try
@@ -103,13 +104,12 @@ namespace DevExpress.XtraSplashScreen
                             form.Location = new Point(parentBounds.Left + (parentBounds.Width - form.Width) / 2, parentBounds.Top + (parentBounds.Height - form.Height) / 2);
                         }
                         else form.StartPosition = FormStartPosition.CenterScreen;
-                        form.HandleCreated += (s, e) => ready.Set();
-                        form.Shown += (s, e) => ready.Set();
                         var handle = form.Handle; // make Invoke usable before the loop starts
+                        readySignalled = true;
                         ready.Set();
                         Application.Run(form);
                     }
-                    catch (Exception ex) { error = ex; ready.Set(); }
+                    catch (Exception ex) { error = ex; if (!readySignalled) ready.Set(); }
                     finally { form = null; }
                 }) { IsBackground = true, Name = "SplashScreenManager" };
                 thread.SetApartmentState(ApartmentState.STA);

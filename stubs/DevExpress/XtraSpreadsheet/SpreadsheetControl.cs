@@ -33,18 +33,6 @@ namespace DevExpress.Utils.Commands
 
 namespace DevExpress.XtraSpreadsheet.Model
 {
-    /// <summary>The model's view of a cell range, handed to commands that change ranges.</summary>
-    public class CellRange
-    {
-        internal CellRange(DevExpress.Spreadsheet.CellRange range) { Range = range; }
-        public DevExpress.Spreadsheet.CellRange Range { get; }
-        public int TopRowIndex => Range.TopRowIndex;
-        public int BottomRowIndex => Range.BottomRowIndex;
-        public int LeftColumnIndex => Range.LeftColumnIndex;
-        public int RightColumnIndex => Range.RightColumnIndex;
-        public DevExpress.Spreadsheet.Worksheet Worksheet => Range.Worksheet;
-    }
-
     /// <summary>A cell identified by sheet and position.</summary>
     public struct CellKey
     {
@@ -154,11 +142,14 @@ namespace DevExpress.XtraSpreadsheet.Commands
             var selection = Control.Selection;
             if (selection == null) return false;
             Control.BeginUpdate();
-            try { ModifyRange(new DevExpress.XtraSpreadsheet.Model.CellRange(selection)); }
+            try { ModifyRange(selection); }
             finally { Control.EndUpdate(); }
             return true;
         }
-        protected virtual void ModifyRange(DevExpress.XtraSpreadsheet.Model.CellRange range) => range.Range.ClearContents();
+        /// <summary>Changes one range; clearing its contents by default. (The stand-in has no separate model range type,
+        /// so the public range is passed; a public DevExpress.XtraSpreadsheet.Model.CellRange would clash with
+        /// DevExpress.Spreadsheet.CellRange in files importing both namespaces.)</summary>
+        protected virtual void ModifyRange(DevExpress.Spreadsheet.CellRange range) => range.ClearContents();
     }
 
     /// <summary>Protects the active sheet: asks for a password in the protect form and applies the permissions.</summary>

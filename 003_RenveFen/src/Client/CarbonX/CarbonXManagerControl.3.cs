@@ -77,7 +77,7 @@ TreeListNode parentNode)
         private void EditDto<T>(T dto, string itemName, TreeListNode parentNode,
             Action<T, TreeListNode> createOrUpdateNodeMethod,
             Func<T, System.Threading.Tasks.Task<T>> saveObject,
-            Func<T, System.Threading.Tasks.Task<RenveFen.Data.DTO.CarbonX.DeleteObjectResult?>> deleteObject,
+            Func<T, System.Threading.Tasks.Task<RenveFen.Data.DeleteObjectResult?>> deleteObject,
             System.Collections.Generic.IEnumerable<RenveFen.Client.UserControls.Generic.GenericLookupInfo<T>> lookups,
             bool shouldUseGenericDelete = false)
            where T : RenveFen.Data.DTO.CarbonX.DtoBase, new()

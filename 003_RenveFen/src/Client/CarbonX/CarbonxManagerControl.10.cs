@@ -32,7 +32,7 @@ namespace RenveFen.Client.CarbonX
             return result;
         }
 
-        public async Task<Data.DTO.CarbonX.DeleteObjectResult?> DeleteFacility(FacilityDto dto)
+        public async Task<Data.DeleteObjectResult?> DeleteFacility(FacilityDto dto)
         {
             var result = await _facilityClient.DeleteFacilityAsync(dto);
 

@@ -96,7 +96,7 @@ public static partial class GlobalLogic
         var groups = new List<Group>();
         var taxPeriods = new List<TaxPeriod>();
 
-        var user = await db.User.Where(p => p.UserId == userId).FirstOrDefaultAsync();
+        var user = await db.User.Where(p => p.UserID == userId).FirstOrDefaultAsync();
         var companiesList = new List<Company>();
 
 

@@ -6,6 +6,7 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Tracer.Serilog.Attributes;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic.Calculations.Global
 {

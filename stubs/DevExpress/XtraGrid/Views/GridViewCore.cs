@@ -52,6 +52,9 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridGroupSummaryItemCollection GroupSummary { get; } = new GridGroupSummaryItemCollection();
         public DrawFocusRectStyle FocusRectStyle { get; set; }
         public int FixedLineWidth { get; set; } = 2;
+        private GridColumn autoFillColumn;
+        /// <summary>The column that takes the width left over by the others.</summary>
+        public GridColumn AutoFillColumn { get => autoFillColumn; set { autoFillColumn = value; if (grid != null) foreach (var pair in map) pair.Value.AutoSizeMode = pair.Key == value ? DataGridViewAutoSizeColumnMode.Fill : DataGridViewAutoSizeColumnMode.NotSet; } }
         public int DetailHeight { get; set; } = 350;
         public string NewItemRowText { get; set; }
         public int GroupCount => 0;

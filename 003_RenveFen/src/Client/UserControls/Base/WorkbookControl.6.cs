@@ -19,7 +19,7 @@ using RenveFen.Client.UserControls.Base;
 
 using DevExpress.XtraEditors.Controls;
 using RenveFen.Client.Helpers.Objects;
-using static RenveFen.Client.Helpers.Program;
+using static RenveFen.Client.Program;
 using Timer = System.Timers.Timer;
 using DevExpress.XtraBars;
 using AutoMapper;

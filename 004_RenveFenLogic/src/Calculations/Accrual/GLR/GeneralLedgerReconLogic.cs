@@ -98,7 +98,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var ap = await db.SelectForAccrualPeriod(calcHeaderId, LookupLogic.EntryMethod);
                 // This counts amounts, not items: an item with three GLRAmount rows adds three to
                 // the total that the mapped count must match.
-                var total = db.GLRItem.Where(x => x.GLRHeaderId == glrHeaderId).SelectMany(x => x.GLRAmount).Count();
+                var total = db.GLRItem.Where(x => x.GLRHeaderID == glrHeaderId).SelectMany(x => x.GLRAmount).Count();
                 var mapped = await db.SelectMappedForEntryMethod(ap.TaxPeriodID, LookupLogic.EntryMethod, true, LockInfo.Empty, false);
                 var resultNames = new string[] { null };
                 var result = new object[] { total == mapped.Count };
@@ -199,7 +199,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     {
                         // GLRAmount is loaded eagerly because each item's amounts are changed in
                         // the loop before the one save below.
-                        var glrItems = db.GLRItem.Include("GLRAmount").Where(x => x.GLRHeaderId == glrHeaderId);
+                        var glrItems = db.GLRItem.Include("GLRAmount").Where(x => x.GLRHeaderID == glrHeaderId);
 
                         foreach (var item in glrItems)
                         {

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using RenveFen.Client.Helpers.Integration;
 using RenveFen.Data.DataIntegration;
+using RenveFen.Client.Forms.Integration.DataSources;
 
 namespace RenveFen.Client.Forms.Integration.JournalPosting
 {

@@ -18,6 +18,7 @@ using RenveFen.Data.DataIntegration;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
+using JournalPushingDefinition = RenveFen.Data.DataIntegration.JournalPushingDefinition;
 
 #endregion
 

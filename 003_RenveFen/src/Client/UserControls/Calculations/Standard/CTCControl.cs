@@ -17,7 +17,6 @@ using RenveFen.Data.DTO;
 using DevExpress.XtraEditors;
 using DevExpress.XtraLayout.Utils;
 using EnumsNET;
-using System.Windows.Forms.UserControlsLib;
 using DevExpress.Spreadsheet;
 using RenveFen.Logic;
 using RenveFen.Utilities;

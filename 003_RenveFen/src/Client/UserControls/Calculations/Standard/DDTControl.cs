@@ -11,11 +11,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     using Helpers.Components;
     using Data;
     using Data.CalcOptions;
-    using Enums.Upperlevel;
     using Framework.WebApi.Models.DrillThrough;
     using Framework.WebApi.Models.DrillThrough.DDT;
     using Microsoft.AspNet.SignalR.Client;
-    using Serilog.Sinks.SignalR;
     using Base;
     using Helpers.GridView;
     using Data.Extensions;

@@ -13,7 +13,6 @@ using RenveFen.Client.Helpers.Components;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
-using Resx = RenveFen.Client.Resources;
 using RenveFen.Utilities.Xml;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog.Extensions;

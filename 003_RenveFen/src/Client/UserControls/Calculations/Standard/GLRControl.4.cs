@@ -7,7 +7,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using Utils = RenveFen.Client.Helpers.Utils;
-using Program = RenveFen.Client.Forms.Program;
+using Program = RenveFen.Client.Program;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

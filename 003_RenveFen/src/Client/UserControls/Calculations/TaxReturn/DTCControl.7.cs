@@ -231,7 +231,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             SetNumOp(dgvDTC);
         }
 
-        public override CalcOptions.GeneralCalcOptions GetCalcOptions()
+        public override RenveFen.Data.CalcOptions.GeneralCalcOptions GetCalcOptions()
         {
             return ThisCalcOptions;
         }

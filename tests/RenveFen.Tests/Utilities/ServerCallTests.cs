@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using RenveFen.Data;
+using RenveFen.Utilities;
+using RenveFen.Utilities.Configuration;
+using Xunit;
+
+namespace RenveFen.Tests.Utilities
+{
+    [Collection("GlobalState")]
+    public class ServerCallTests
+    {
+        /// <summary>A local HTTP server answering each request through <paramref name="answer"/> (status, body).</summary>
+        private sealed class LocalServer : IDisposable
+        {
+            private readonly HttpListener _listener = new HttpListener();
+            public readonly List<string> Requests = new List<string>();
+            public readonly string Url;
+
+            public LocalServer(Func<HttpListenerRequest, string, Tuple<int, string>> answer)
+            {
+                var probe = new TcpListener(IPAddress.Loopback, 0);
+                probe.Start();
+                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+                probe.Stop();
+                Url = $"http://localhost:{port}/";
+                _listener.Prefixes.Add(Url);
+                _listener.Start();
+                new Thread(() =>
+                {
+                    while (_listener.IsListening)
+                    {
+                        HttpListenerContext context;
+                        try { context = _listener.GetContext(); } catch { return; }
+                        string body;
+                        using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                        lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
+                        var reply = answer(context.Request, body);
+                        var bytes = Encoding.UTF8.GetBytes(reply.Item2);
+                        context.Response.StatusCode = reply.Item1;
+                        context.Response.ContentType = "application/json";
+                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                        context.Response.Close();
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public void Dispose() => _listener.Close();
+        }
+
+        // Job 8 (check for updates): POST Global/GetLatestVersionInfo under the server's api/ base,
+        // with the session headers, then compare the server's version with the client's.
+        [Fact]
+        public void CheckForUpdatesPostsToTheApiRouteAndComparesVersions()
+        {
+            string instanceHeader = null;
+            using (var server = new LocalServer((request, body) =>
+            {
+                instanceHeader = request.Headers["X-RenveFen-InstanceID"];
+                return Tuple.Create(200, "{\"VersionNumber\":\"2.1.0.0\"}");
+            }))
+            {
+                var token = new InstanceToken { InstanceID = Guid.NewGuid(), SessionID = "s", MachineName = "m" };
+                var ok = 0;
+                var info = ConnectionUtils.ServerPostCall<UpdateInfo>("Global/GetLatestVersionInfo", string.Empty, token, null, () => ok++, null, null, server.Url);
+
+                Assert.Equal("POST /api/Global/GetLatestVersionInfo \"\"", Assert.Single(server.Requests));
+                Assert.Equal(token.InstanceID.ToString(), instanceHeader);
+                Assert.Equal(1, ok);
+                Assert.Equal(1, MiscUtils.IsNewerVersion(info.VersionNumber, "2.0.9.9"));
+            }
+            Assert.Equal(-1, MiscUtils.IsNewerVersion("2.0.9.9", "2.1.0.0"));
+            Assert.Equal(-1, MiscUtils.IsNewerVersion("2.1.0.0", "2.1.0.1"));
+            Assert.Equal(0, MiscUtils.IsNewerVersion("2.1", "2.1.0.0"));
+            Assert.Equal(1, MiscUtils.IsNewerVersion("2.1", ""));
+        }
+
+        // A server that answers 404 counts as unreachable: after five tries the call moves to the
+        // connection's fallback URL and carries on there.
+        [Fact]
+        public void UnreachableServerSwitchesToTheFallbackUrl()
+        {
+            using (var server = new LocalServer((request, body) => request.Url.AbsolutePath.StartsWith("/fallback/")
+                ? Tuple.Create(200, "{\"VersionNumber\":\"3.0\"}")
+                : Tuple.Create(404, "")))
+            {
+                var manager = RenveFenUserSettingsManager.Instance;
+                manager.LoadSettings(true);
+                try
+                {
+                    manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url + "main/", FallbackUrl = server.Url + "fallback/" });
+                    var notFound = 0;
+                    var info = ConnectionUtils.ServerGetCall<UpdateInfo>("Global/GetLatestVersionInfo", InstanceToken.Empty, null, null, null, () => notFound++);
+
+                    Assert.Equal("3.0", info.VersionNumber);
+                    Assert.Equal(5, notFound);
+                    Assert.Equal(server.Url + "fallback/", ConnectionUtils.CurrentServerUrl);
+                }
+                finally
+                {
+                    manager.LoadSettings(true);
+                }
+            }
+        }
+    }
+}

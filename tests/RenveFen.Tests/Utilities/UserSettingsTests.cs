@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Reflection;
+using RenveFen.Utilities;
+using RenveFen.Utilities.Configuration;
+using Xunit;
+
+namespace RenveFen.Tests.Utilities
+{
+    /// <summary>Tests of process-wide state (settings singleton, global logger) run alone, one at a time.</summary>
+    [CollectionDefinition("GlobalState", DisableParallelization = true)]
+    public class GlobalStateCollection { }
+
+    [Collection("GlobalState")]
+    public class UserSettingsTests
+    {
+        // Job 5 (choose server connection): the saved list is written to Settings/userDebugSettings.json
+        // beside the entry assembly, read back on start-up, and gives the URL every server call uses.
+        [Fact]
+        public void SavedServerConnectionIsLoadedBackAndChosenForServerCalls()
+        {
+            var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Settings");
+            var file = Path.Combine(folder, "userDebugSettings.json");
+            var folderExisted = Directory.Exists(folder);
+            var manager = RenveFenUserSettingsManager.Instance;
+            try
+            {
+                manager.LoadSettings(true);
+                manager.CurrentSettings.ServerConnections.Clear();
+                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = "http://main.example/", FallbackUrl = "http://fallback.example/" });
+                manager.CurrentSettings.ServerConnectionIndex = 0;
+                var changed = 0;
+                EventHandler onChanged = (s, e) => changed++;
+                manager.ServerConnectionChanged += onChanged;
+                manager.SaveSettings();
+                manager.ServerConnectionChanged -= onChanged;
+
+                Assert.True(File.Exists(file));
+                Assert.Equal(1, changed);
+
+                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = "http://other.example/" });
+                Assert.True(manager.HasChanges());
+                Assert.Throws<InvalidOperationException>(() => manager.LoadSettings());
+
+                manager.LoadSettings(true);
+                Assert.Single(manager.CurrentSettings.ServerConnections);
+                Assert.Equal("http://main.example/", ConnectionUtils.CurrentServerUrl);
+                manager.CurrentSettings.CurrentServerConnection.UsingFallbackUrl = true;
+                Assert.Equal("http://fallback.example/", ConnectionUtils.CurrentServerUrl);
+            }
+            finally
+            {
+                if (File.Exists(file)) File.Delete(file);
+                if (!folderExisted && Directory.Exists(folder)) Directory.Delete(folder);
+                manager.LoadSettings(true);
+            }
+        }
+    }
+}

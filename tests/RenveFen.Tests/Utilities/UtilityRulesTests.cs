@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using RenveFen.Upgrades.Infrastructure.Scripts;
+using RenveFen.Utilities;
+using Xunit;
+
+namespace RenveFen.Tests.Utilities
+{
+    public class UtilityRulesTests
+    {
+        // Data import re-run (ImportCompare): rows gone from the new data are dropped unless their
+        // key is to be kept; new rows are added; the merged list is in key order.
+        [Fact]
+        public void OrderedListMergeKeepsOnlyPreservedDeletedRows()
+        {
+            var result = OrderedListMerger.Merge(new[] { "a", "b", "c" }, new[] { "d", "a" }, new[] { "b" }, x => x);
+
+            Assert.Equal(new[] { "a", "b", "d" }, result.MergedResult);
+            Assert.Equal(new[] { "b", "c" }, result.DeletedItems);
+            Assert.Equal(new[] { "d" }, result.InsertedItems);
+            Assert.Equal(OrderedListMergeResultItemState.Unchanged, result.FullResult.Single(x => x.Item == "a").State);
+            Assert.Equal(OrderedListMergeResultItemState.Inserted, result.FullResult.Single(x => x.Item == "d").State);
+            Assert.Throws<ArgumentException>(() => OrderedListMerger.Merge(new string[0], new[] { "a", "a" }, null, x => x));
+        }
+
+        // Data import (ImportBase): keys of the new data are compared with the old; blank keys are ignored.
+        [Fact]
+        public void MergerFindsNewDeletedAndDuplicateKeys()
+        {
+            var results = new Merger<string, string>(new List<string> { "a", "b", "", "c" }, new List<string> { "b", "d", "b", "", "c" }, x => x, string.IsNullOrEmpty).GetResults();
+
+            Assert.Equal(new[] { "d" }, results.NewKeys);
+            Assert.Equal(new[] { "a" }, results.DeletedKeys);
+            Assert.Equal(new[] { "b" }, results.DuplicateKeys);
+        }
+
+        // Database upgrade scripts: the number and kind come from the script's name.
+        [Fact]
+        public void SqlScriptNumberAndTypeComeFromItsName()
+        {
+            var create = new SqlScript("C_07_Tables", "");
+            var general = new SqlScript("G_12_Views", "");
+            var update = new SqlScript("U_Rates_00420101", "");
+            var fix = new SqlScript("F_Rates_01310101", "");
+            var inFolder = new SqlScript("Upgrades\\183.sql", "");
+
+            Assert.Equal(Tuple.Create(7, ScriptType.Create), Tuple.Create(create.ScriptNumber, create.ScriptType));
+            Assert.Equal(Tuple.Create(12, ScriptType.General), Tuple.Create(general.ScriptNumber, general.ScriptType));
+            Assert.Equal(Tuple.Create(42, ScriptType.Change), Tuple.Create(update.ScriptNumber, update.ScriptType));
+            Assert.Equal(Tuple.Create(131, ScriptType.Fixes), Tuple.Create(fix.ScriptNumber, fix.ScriptType));
+            Assert.Equal(Tuple.Create(183, ScriptType.Change), Tuple.Create(inFolder.ScriptNumber, inFolder.ScriptType));
+            Assert.False(SqlScript.TryParseScriptNumberFromName("C_xx_Tables", out var number));
+            Assert.Equal(-1, number);
+            Assert.Throws<ArgumentException>(() => new SqlScript("X_01_Other", ""));
+        }
+
+        // Attachments (Calculation/AddDocument...) travel as Base64 lines of 2048 characters.
+        [Fact]
+        public void FileSplitIntoLinesJoinsBackToTheSameBytes()
+        {
+            var bytes = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
+            var lines = FileUtils.SplitFile(bytes);
+
+            Assert.Equal(new[] { 2048, 2048, 2048, 524 }, lines.Select(x => x.Length));
+            Assert.Equal(bytes, FileUtils.JoinFile(lines));
+            Assert.Null(FileUtils.SplitFile(null));
+        }
+
+        // CSV import/export of data sheets: quoted fields survive a write and read.
+        [Fact]
+        public void CsvWrittenAndParsedGivesTheSameCells()
+        {
+            var lines = new List<string[]> { new[] { "Name", "Value" }, new[] { "a, b", "say \"hi\"" } };
+            var parsed = FileUtils.ParseCsv(FileUtils.WriteCSV(lines));
+
+            Assert.Equal(lines, parsed);
+            Assert.Equal(new[] { "1", "2" }, FileUtils.ParseCsv(Encoding.UTF8.GetBytes("1;2"), delimiter: ";").Single());
+        }
+
+        [Fact]
+        public void ZippedFileUnzipsToTheSameContent()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(dir);
+            try
+            {
+                var content = Encoding.UTF8.GetBytes("tax data");
+                File.WriteAllBytes(dir + "data.zip", ZipUtils.ZipFile(content, "folder/data.txt"));
+
+                Assert.Equal("Operation Complete", ZipUtils.UnzipFile(dir, "data.zip"));
+                Assert.Equal(content, File.ReadAllBytes(dir + "data.txt"));
+                Assert.Equal("File Not Found", ZipUtils.UnzipFile(dir, "missing.zip"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+    }
+}
