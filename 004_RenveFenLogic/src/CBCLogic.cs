@@ -231,7 +231,7 @@ namespace RenveFen.Logic
             GridResult result = new GridResult();
             try
             {
-                var tp = await db.TaxPeriods.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
+                var tp = await db.TaxPeriod.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
                 // A missing tax period makes tp null, and the resulting exception is reported
                 // through the same failure message.
                 var resultPackage = await RenveFenDataConverterForOECDUtilities.CreateCbCXmlAsync(taxPeriodID, tp.LangID, tp.CBaseCurrency.CBaseCurrencyID);
@@ -253,8 +253,8 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task<string> GetCBCXML(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, string[] roles)
         {
-            var company = await db.Companies.FirstOrDefaultAsync(c => c.CompanyId == companyID);
-            var tp = await db.TaxPeriods.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
+            var company = await db.Company.FirstOrDefaultAsync(c => c.CompanyId == companyID);
+            var tp = await db.TaxPeriod.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
             return await RenveFenUIRenderingOECDUtilities.CreateCbCPreview(taxPeriodID, tp.LangID);
         }
     }

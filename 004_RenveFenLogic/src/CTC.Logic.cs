@@ -13,6 +13,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -147,7 +149,7 @@ namespace RenveFen.Logic
                         }
 
                         // Create Royalty Calculation Item once off:
-                        if (!DatabaseSelector.SelectRTCItems(db, thisRTCHeader.RTCHeaderID).Where(item => item.CalcItemID == IDConstants.CalcItem_RTC_Cost_Of_Royalty && item.CTCIncomeCategoryID == companyIncomeCategoryID).Any())
+                        if (!DatabaseSelector.SelectRTCItems(db, thisRTCHeader.RTCHeaderID).Where(item => item.CalcItemId == IDConstants.CalcItem_RTC_Cost_Of_Royalty && item.CTCIncomeCategoryID == companyIncomeCategoryID).Any())
                         {
                             var ctcCalcTemplateRoyaltyItems = new List<CalculationItem>();
                             var ctcCalcTemplateRoyaltyGroups = FetchHelper.SelectCalculationGroupsRTCByHeader(db, thisRTCHeader.RTCHeaderID);

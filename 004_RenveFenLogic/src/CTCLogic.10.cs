@@ -8,13 +8,8 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Framework.Interface.Logic;
 using RenveFen.Utilities;
-using RenveFen.Logic.Calculations.Cash;
-using RenveFen.Logic.Calculations.Deferred;
-using RenveFen.Framework.License;
 using RenveFen.Logic.Calculations.Accrual.GLR;
-using RenveFen.Framework.Grid.Menu;
 
 namespace RenveFen.Logic
 {

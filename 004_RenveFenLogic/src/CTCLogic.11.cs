@@ -5,7 +5,6 @@ using System.Data.Entity;
 using RenveFen.Data;
 using System.Data.Entity.Infrastructure;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.UI;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;

@@ -5,29 +5,17 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using RenveFen.Common.Fields;
-using RenveFen.Common.Helpers;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Contexts;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Repository.SelectImports;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
-using RenveFen.Framework.Parameters;
 using RenveFen.Logic.Calculations.Accrual.CFC;
-using RenveFen.Logic.CalculationViews.TE;
-using RenveFen.Logic.Environments;
 using DevExpress.Spreadsheet;
 using RenveFen.Logic.Services;
 using RenveFen.Utilities.Extensions;
-using ISpreadsheetOutput = RenveFen.Logic.Rendering.Spreadsheet.SpreadsheetOutput;
-using ISpreadsheet = RenveFen.Contexts.ISpreadsheet;
 using RenveFen.Logic.Calculations.Accrual;
-using RenveFen.Framework.Model.Contexts.Repository;
-using RenveFen.Framework.Model.Contexts.Repository.Impl;
-using RenveFen.Logic.Calculations.Accrual.DT;
-using RenveFen.Framework.Helpers;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using RenveFen.Data; 
 using RenveFen.Framework.Model; 
 using RenveFen.Framework.Model.Entities; 
-using RenveFen.Framework.Properties; 
 using RenveFen.Utilities; 
  
 namespace RenveFen.Logic 

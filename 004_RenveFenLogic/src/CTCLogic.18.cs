@@ -35,7 +35,7 @@ namespace RenveFen.Logic
                 }
                 calcHeader = await db.SelectCalcHeader(calcHeaderID);
                 var newState = db.SelectCalculationStateByName("Needs Adjustments");
-                LogLogic.LogChange(db.TransactionID, calcHeader.Id, lockInfo.UserID, calcHeader, x => x.CalculationStateID = newState.Id);
+                LogLogic.LogChange(db.TransactionID, calcHeader.Id, lockInfo.UserID, calcHeader, x => x.CalculationStateId = newState.CalculationStateID);
                 // The state change is saved before any message is sent, so the messages describe a
                 // state already stored.
                 await db.SaveChangesAsync();
@@ -87,7 +87,7 @@ namespace RenveFen.Logic
             {
                 var calcHeader = await db.SelectCalcHeader(calcHeaderID);
                 var newState = db.SelectCalculationStateByName("Reviewed");
-                LogLogic.LogChange(db.TransactionID, calcHeader.Id, lockInfo.UserID, calcHeader, x => x.CalculationStateID = newState.Id);
+                LogLogic.LogChange(db.TransactionID, calcHeader.Id, lockInfo.UserID, calcHeader, x => x.CalculationStateId = newState.CalculationStateID);
                 var user = db.User.FilterItem(lockInfo.UserID);
 
                 var taskHeaders = db.SelectTaskHeadersSubmittedForReviewByCalculation(calcHeaderID);

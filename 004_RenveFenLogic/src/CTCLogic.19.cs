@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using System.Diagnostics;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Framework.Constants;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;

@@ -6,18 +6,17 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Data;
-using RenveFen.Framework.Model.Report;
 using System.Xml.Serialization;
 using System.Linq.Expressions;
 using Z.EntityFramework.Plus;
 using UnitsNet;
 using System.Data.Entity;
-using RenveFen.Data.CTC;
 using Newtonsoft.Json;
-using RenveFen.Data.FIM;
-using RenveFen.Framework.Model.DTO;
 using Newtonsoft.Json.Linq;
 using RenveFen.Logic.Global;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 
 namespace RenveFen.Logic
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
 using System.Web.UI.WebControls;
-using RenveFen.Logic.AssessmentReturn;
 using System.Web.UI;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;

@@ -1,10 +1,8 @@
-using RenveFen.Data.Inv;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using DevExpress.Data.Ado;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;

@@ -5,6 +5,8 @@ using MoreLinq;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

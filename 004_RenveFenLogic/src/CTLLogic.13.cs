@@ -13,7 +13,6 @@ using System.DirectoryServices.AccountManagement;
 
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Reports;
 using RenveFen.Utilities;
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities.WaitOperations;

@@ -8,6 +8,9 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic {
     public static partial class CTLLogic {

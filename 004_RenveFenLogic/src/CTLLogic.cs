@@ -9,7 +9,6 @@ using DevExpress.Data;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 using Z.EntityFramework.Plus;
 

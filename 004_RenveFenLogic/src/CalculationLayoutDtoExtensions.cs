@@ -1,6 +1,8 @@
 using System;
 using RenveFen.Data.DTO;
 using RenveFen.Framework.Model.Entities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

@@ -1,8 +1,5 @@
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
-using DevExpress.Xpo;
-using DevExpress.Xpo.DB;
-using DevExpress.Xpo.Metadata;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,25 +8,17 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.AuditCommons;
-using RenveFen.Data.AuditYourselfData;
 using RenveFen.Data.DTO;
-using RenveFen.Data.DTO.Messages;
 using RenveFen.Framework;
-using RenveFen.Framework.Business;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.Calculations.Lines;
-using RenveFen.Logic.Helper;
-using RenveFen.Logic.Helper.CsvReport;
-using RenveFen.Logic.Helper.ExcelReport;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Interfaces;
-using RenveFen.Logic.Summarise;
 using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog;
-using XPOException = DevExpress.Xpo.Exceptions.XPOException;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

@@ -3,6 +3,8 @@ using System.Drawing;
 using System.Linq;
 using DevExpress.Spreadsheet;
 using RenveFen.Framework.Model.Entities;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;

@@ -9,7 +9,6 @@ using RenveFen.Data;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Framework.Model.Misc;
 using System.Data.Entity;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Framework.Model.EnumerableFilter;

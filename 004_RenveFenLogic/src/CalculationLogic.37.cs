@@ -9,10 +9,10 @@ using System.Xml.XPath;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.BrownFields;
 using RenveFen.Logic.Comments;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.Assembler;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

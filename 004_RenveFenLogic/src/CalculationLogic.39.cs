@@ -11,13 +11,9 @@ using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.AccessRight;
-using RenveFen.Logic.Adjustments;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.Lease;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
-using RenveFen.Utilities.Extension;
 using Z.EntityFramework.Plus;
 
 namespace RenveFen.Logic

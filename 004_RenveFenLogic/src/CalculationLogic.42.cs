@@ -6,19 +6,13 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Data.DTO.CFC;
-using RenveFen.Data.Enum;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Accrual;
 using RenveFen.Logic.Calculations.Accrual.CFC;
 using RenveFen.Logic.Calculations.Accrual.Calculation;
-using RenveFen.Logic.Calculations.CTL;
-using RenveFen.Logic.Calculations.CTL.Calculation;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
-using RenveFen.Logic.Processes;
-using RenveFen.Logic.WebAPI.WorkflowReports.Deferrals;
-using RenveFen.Utilities.Enum;
 using static RenveFen.Framework.Model.EnumerableFilter;
 
 namespace RenveFen.Logic

@@ -7,22 +7,12 @@ using System.Linq.Expressions;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Entities;
-using RenveFen.Framework.Custom;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Configuration;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Filters;
-using RenveFen.Framework.Model.Helpers;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Logic.Custom;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.InputOutputHelpers;
-using RenveFen.Logic.Plumbing;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Helpers;
-using RenveFen.Utilities.OfficeOpenXml;
 
 namespace RenveFen.Logic
 {

@@ -6,14 +6,12 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using MoreLinq.Extensions;
 using RenveFen.Data;
-using RenveFen.Data.Dto;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Time;
 using Z.EntityFramework.Plus;
 using System.Data.Entity;
 

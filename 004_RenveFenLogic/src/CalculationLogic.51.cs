@@ -13,12 +13,10 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Accrual.CFC;
-using RenveFen.Logic.Calculations.Current.Gold;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
-using RenveFen.Utilities.TestingHelpers;
 using RenveFen.Utilities.WaitOperations;
 using RenveFen.Tracer;
 

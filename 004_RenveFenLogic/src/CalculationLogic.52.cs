@@ -7,24 +7,16 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Exceptions;
-using RenveFen.Framework.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
-using RenveFen.Logic.Calculations.Common;
-using RenveFen.Logic.Calculations.Ctc.Child;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Json;
-using RenveFen.Logic.Taxing;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Framework.Model.FetchHelper;
-using static RenveFen.Framework.Utilities;
 using static RenveFen.Logic.GroupLogic;
-using static RenveFen.Logic.RceCtcValueAllocationFactorHelper;
 
 #endregion
 

@@ -5,12 +5,11 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Enums;
 using RenveFen.Framework;
-using RenveFen.Framework.Diagnostics;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using DataHelper = RenveFen.Data.Helpers.RtlCalculationValuesHelper;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

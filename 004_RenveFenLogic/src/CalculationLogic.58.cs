@@ -5,16 +5,10 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Logging;
-using RenveFen.Framework.Logic.Calculations.Accrual.GLR;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
-using RenveFen.Data.Enum;
-using RenveFen.Data.Sort;
-using RenveFen.Framework.Logic;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.Logging;
 
 namespace RenveFen.Logic
 {

@@ -1,5 +1,3 @@
-using GridHelpers;
-using Microsoft.AspNet.SignalR.Infrastructure;
 using Serilog.Events;
 using System;
 using System.Collections.Generic;
@@ -12,10 +10,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
 using RenveFen.Logic;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.Calculations.CompanyCalculation;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.RoyaltyTaxLiability;
-using static RenveFen.Logic.GridLogic;
 
 namespace RenveFen.Logic
 {

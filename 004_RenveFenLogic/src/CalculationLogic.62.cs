@@ -6,6 +6,11 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Comments;
 using LockInfo = RenveFen.Data.LockInfo;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -9,17 +9,11 @@ using AutoMapper;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.Advancing;
-using RenveFen.Framework.Model.Entities.Others;
-using RenveFen.Framework.Model.Entities.UnderlyingCalculation;
-using RenveFen.Framework.Model.Entities.Utilities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Attributes;
 
 namespace RenveFen.Logic
 {

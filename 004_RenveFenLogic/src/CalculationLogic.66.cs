@@ -13,11 +13,8 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Core.GlobalParameterOptions.Structures;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Logic.Core;
-using RenveFen.Logic.Core.GlobalParameterOptions;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

@@ -6,20 +6,19 @@ using System.Security.Principal;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.Enums;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Util;
-using RenveFen.Resources;
-using RenveFen.Resources.Enums;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 
 namespace RenveFen.Logic
 {

@@ -1,36 +1,23 @@
-using RenveFen.Framework.Enums;
 using RenveFen.Framework.Model.Entities;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
-using RenveFen.Utilities.Constants;
 using System.Data.Common;
 using System.Web;
-using RenveFen.Framework.Model.Stored_Procedures;
 using RenveFen.Utilities.Comments;
-using RenveFen.Utilities.Extensions_Methods;
-using ComputedPermission = RenveFen.Framework.Model.ComputedPermission;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Enum = System.Enum;
-using RenveFen.Utilities.Documents;
 using RenveFen.Utilities;
 using RenveFen.Data;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.WaitOperations;
 using System.Data.Entity;
-using RenveFen.Reporting.Enums;
-using RenveFen.Utilities.Documents.Factories.CalcEngine;
-using RenveFen.Utilities.Dependencies;
-using RenveFen.Logic.CalcEngine;
-using RenveFen.Logic.PackLogic;
-using RenveFen.Logic.UpgradeLogic;
-using RenveFen.Framework.Logic;
-using RenveFen.Utilities.Comments.Factories.CalcEngine;
-using RenveFen.Utilities.Legacy.Calculation;
-using RenveFen.Utilities.Legacy.Pack;
-using RenveFen.Framework.Model.Entities.Legacy.Calculation;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

@@ -8,16 +8,11 @@ using AutoMapper;
 using Serilog;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Import;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.UserProfile;
-using RenveFen.Logic.Ctc;
 using System.Data.Entity.Validation;
-using RenveFen.Framework.Model.Entities.Calculation;
 using RenveFen.Tracer;
 using RenveFen.Utilities.WaitOperations;
-using SourceColumn = RenveFen.Framework.Model.Entities.SourceColumn;
 
 namespace RenveFen.Logic
 {

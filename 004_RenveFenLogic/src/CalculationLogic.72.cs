@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.Enums;
-using RenveFen.Utilities.ConvertersExtensions.Extensions;
 
 namespace RenveFen.Logic
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.GridModels;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;

@@ -8,6 +8,9 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

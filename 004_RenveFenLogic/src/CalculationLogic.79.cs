@@ -8,7 +8,9 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using static RenveFen.Logic.Partners.ErrorConstants;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

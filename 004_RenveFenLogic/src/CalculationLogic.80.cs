@@ -9,13 +9,9 @@ using System.Threading.Tasks;
 using System.Web;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.DisbsMapping;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Spreadsheet;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logging.TraceSources;
-using RenveFen.Logic.Mappers;
 using RenveFen.Utilities;
 using Z.EntityFramework.Plus;
 

@@ -3,25 +3,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Helpers;
 using RenveFen.Framework.Model;
 using System.Data.Entity;
-using RenveFen.Utilities.Helpers;
 using RenveFen.Logic.Global;
 using Serilog;
 using System.Data;
 using RenveFen.Utilities;
-using RenveFen.Framework.Reconstruction;
-using RenveFen.Framework.Server;
-using RenveFen.Utilities.Server;
 using RenveFen.Data;
-using RenveFen.Framework.ModelView;
-using RenveFen.Framework.ModelProxy;
-using RenveFen.Utilities.Calculation;
 using RenveFen.Tracer;
 using RenveFen.Framework.Model;
 using System.Threading.Tasks;
-using RenveFen.Utilities.Logic;
 using RenveFen.Utilities.Extensions;
 
 namespace RenveFen.Logic

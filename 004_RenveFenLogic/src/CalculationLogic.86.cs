@@ -12,9 +12,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;
-using RenveFen.Localisation;
-using RenveFen.Runtime.Module;
 using RenveFen.Tracer.Serilog.Attributes;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

@@ -48,7 +48,7 @@ namespace RenveFen.Logic
 				var latestPreviousCalculation = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, previousTaxPeriod.Id);
 				var latestPreviousCalculationVersionId = latestPreviousCalculation.CalculationVersionId;
 
-				var taxYearCalculations = await db.CalcHeader.Where(b => db.TaxPeriod.Where(c => c.TaxYearID == previousTaxPeriod.TaxYearID).Select(d => d.Id).Contains(b.TaxPeriodId)
+				var taxYearCalculations = await db.CalcHeader.Where(b => db.TaxPeriod.Where(c => c.TaxYearID == previousTaxPeriod.TaxYearID).Select(d => d.TaxPeriodID).Contains(b.TaxPeriodId)
 																	&& b.CompanyId == latestPreviousCalculation.CompanyId && b.CalculationVersionId == latestPreviousCalculationVersionId).ToListAsync();
 
 				// With no calculation of the same version in the previous period's tax year,
@@ -110,7 +110,7 @@ namespace RenveFen.Logic
 							foreach (var disbsView in disbs)
 							{
 								var calculationTemplate = await db.CalculationTemplate
-									.Where(x => x.Id == disbsView.CalculationTemplateId)
+									.Where(x => x.CalculationTemplateID == disbsView.CalculationTemplateId)
 									.FirstOrDefaultAsync();
 								var calcHeader = await db.CalcHeader
 									.Where(x => x.Id == calculationTemplate.CalcHeaderID)
@@ -133,7 +133,7 @@ namespace RenveFen.Logic
 						foreach (var disbsView in disbs)
 						{
 							var calculationTemplate = await db.CalculationTemplate
-									.Where(x => x.Id == disbsView.CalculationTemplateId)
+									.Where(x => x.CalculationTemplateID == disbsView.CalculationTemplateId)
 									.FirstOrDefaultAsync();
 							var calcHeader = await db.CalcHeader
 									.Where(x => x.Id == calculationTemplate.CalcHeaderID)

@@ -13,7 +13,6 @@ using System.Data.Entity;
 using RenveFen.Logic.Global;
 using System.Threading.Tasks;
 using System.Runtime.ExceptionServices;
-using ListValues = RenveFen.Framework.Model.ViewModel.ListValues;
 using System.Xml.Linq;
 
 namespace RenveFen.Logic

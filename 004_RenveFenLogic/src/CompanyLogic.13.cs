@@ -5,14 +5,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Data.Entity;
-using RenveFen.Data.VM;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Framework.Model;
-using RenveFen.Data.Enum;
 using RenveFen.Data;
-using RenveFen.Framework.Model.Admin;
-using RenveFen.Utilities.Transfer;
 
 namespace RenveFen.Logic
 {

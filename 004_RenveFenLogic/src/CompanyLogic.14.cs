@@ -1,6 +1,5 @@
 using AutoMapper;
 using DevExpress.Data.Filtering;
-using DevExpress.Data.Linq.Helpers;
 using DevExpress.XtraEditors.Filtering;
 using EnumsNET;
 using Newtonsoft.Json;
@@ -19,21 +18,12 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Xml.XPath;
 using RenveFen.Data;
-using RenveFen.Data.Common;
 using RenveFen.Framework;
-using RenveFen.Framework.Common;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
-using RenveFen.Framework.Solution;
-using RenveFen.Logic.Cache;
-using RenveFen.Logic.Methods;
-using RenveFen.Logic.Validation;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using static RenveFen.Framework.Security.SecurityHelper;
-using static RenveFen.Logic.CompanyCountryGenerationHelper;
 
 namespace RenveFen.Logic
 {

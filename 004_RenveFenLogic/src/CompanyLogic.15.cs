@@ -9,14 +9,9 @@ using System.Xml.Linq;
 using MoreLinq;
 
 using RenveFen.Data;
-using RenveFen.Data.Access;
 using RenveFen.Data.DTO;
-using RenveFen.Data.ExceptionHandling;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Journals;
-using RenveFen.Data.Logging;
 using RenveFen.Data.Reporting;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer;

@@ -8,16 +8,10 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Models;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Comparers;
 using RenveFen.Logic.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Cache;
-using RenveFen.Utilities.InstanceProperties;
-using RenveFen.Utilities.Tracing;
-using RenveFen.Utilities.Tracing.Attributes;
 using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Logic

@@ -11,20 +11,17 @@ using AutoMapper;
 using Newtonsoft.Json;
 using MoreLinq;
 using RenveFen.Data;
-using RenveFen.Data.Migrations;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utlilities;
-using RenveFen.Framework.Utlilities.XML;
 using RenveFen.Tracer.Serilog.Adapters;
 using SM = System.Windows.Forms;
 
 using CalcHeader = RenveFen.Framework.Model.Entities.CalcHeader;
 using TaxYear = RenveFen.Data.TaxYear;
-using Comparison = RenveFen.Data.Comparison;
 using AgreementStatus = RenveFen.Data.AgreementStatus;
-using Result = RenveFen.Data.Result;
 using DevExpress.XtraEditors;
+using BusinessActivity = RenveFen.Framework.Model.Entities.BusinessActivity;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

@@ -10,8 +10,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Exceptions;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Global.Extensions;
-using RenveFen.Logic.Security.Permissions;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 

@@ -9,8 +9,6 @@ using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Services;
-using RenveFen.Framework.Model.Utilites;
 using RenveFen.Utilities;
 using Z.EntityFramework.Plus;
 using RenveFen.Tracer.Serilog.Adapters;

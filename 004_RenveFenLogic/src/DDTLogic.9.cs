@@ -2,18 +2,12 @@ namespace RenveFen.Logic
 {
     #region Dependency
 
-    using static RenveFen.Framework.Model.ModelContext;
-    using static RenveFen.Framework.Model.SPParameterTypes;
-    using static RenveFen.Framework.Roles.SecurityRoles;
-    using static RenveFen.Utilities.XmlHelper;
-    using static RenveFen.Utilities.XmlNodeConstant;
 
     using RenveFen.Framework.Model;
     using RenveFen.Utilities;
 
     using EnumsNET;
     using DevExpress.Spreadsheet;
-    using DevExpress.Spreadsheet.Functions;
     using Z.EntityFramework.Plus;
 
     using System;

@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 
-using RenveFen.Data.Financial.Calculation;
-using RenveFen.Framework.Model.Entities.Reporting;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
-using RenveFen.Data.Financial;
 using System.Threading.Tasks;
 using RenveFen.Data;
 

@@ -8,7 +8,6 @@ using System.Linq.Expressions;
 using System.Security;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;

@@ -7,25 +7,14 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using System.Data.Entity;
-using System.Linq.Dynamic;
-using RenveFen.Framework.Model.Dynamics;
 using RenveFen.Data;
 using RenveFen.Logic;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using static RenveFen.Data.ListObject;
-using static RenveFen.Framework.Model.Entities.ImportConfiguration;
-using static RenveFen.Utilities.Constants.CalculationType;
-using static RenveFen.Utilities.Constants.ItemType;
-using static RenveFen.Utilities.Constants.ItemSubtype;
 using RenveFen.Logic.Calculations;
-using RenveFen.Framework.Model.Calculations.Models;
-using RenveFen.Utilities.Structures.Calculations;
-using RenveFen.Framework.Model.Data;
 using static RenveFen.Logic.Calculations.Global.GlobalLogic;
 using static RenveFen.Logic.Comments.CommentsLogic;
 using static RenveFen.Framework.Model.Entities.ExcelMeta;
-using RenveFen.Logic.Audit;
 
 namespace RenveFen.Logic
 {

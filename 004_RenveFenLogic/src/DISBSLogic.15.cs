@@ -8,7 +8,6 @@ using RenveFen.Utilities;
 using System;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Schema.PAYG;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

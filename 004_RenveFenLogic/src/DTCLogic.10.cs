@@ -4,25 +4,13 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Audit;
-using RenveFen.Data.DataCheck;
 using RenveFen.Data.Grid;
-using RenveFen.Data.ReportingChecks;
-using RenveFen.Framework.Constants;
-using RenveFen.Framework.Extensions;
-using RenveFen.Framework.ICalculations;
-using RenveFen.Framework.IUnitOfWork;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.SignR;
-using RenveFen.Logic.Calculations.CTC;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Locking;
-using RenveFen.Logic.ReportingChecks;
 using RenveFen.Utilities;
 using AccessLock = RenveFen.Data.Lock;
-using TaxJournalHeaderCode = RenveFen.Framework.Constants.TaxJournalHeader.TaxJournalHeaderCode;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
-using RenveFen.Framework.Access.Entities;
-using RenveFen.Framework.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;

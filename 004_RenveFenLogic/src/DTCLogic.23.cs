@@ -6,7 +6,6 @@ using System.Data.Entity;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Log;
 using RenveFen.Data;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Global;

@@ -7,7 +7,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Spreadsheet;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

@@ -6,7 +6,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Model;
 using RenveFen.Utilities;
 using static RenveFen.Framework.Model.DatabaseSelector;
 

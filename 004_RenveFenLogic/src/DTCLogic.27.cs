@@ -3,28 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Web;
-using RenveFen.Framework.Logic;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
-using RenveFen.Framework.Model.DataAccess;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Exceptions;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Business.Tax.Core.Logic.API.Validator.DTCItem;
-using RenveFen.Business.Tax.Core.Logic.API.Runner.DTCItem;
-using RenveFen.Business.Tax.Core.Logic.API.Logic;
-using RenveFen.Framework.Model.DataAccess.QueryInfo;
-using RenveFen.Business.Tax.Core.Logic.Calculations.CompanyTax.Config.Logic;
-using RenveFen.Utilities.EnumUtils;
-using RenveFen.Framework.Model.Logging;
 using RenveFen.Data;
-using refac_query_service_dotnet.Logic;
-using Diary = refac_query_service_dotnet.Logic.Diary;
-using Diaries = refac_query_service_dotnet.Logic.Diaries;
-using IDiaries = refac_query_service_dotnet.Logic.IDiaries;
-using refac_query_service_dotnet.Business.QueryPanel;
-using RenveFen.Logic.Calculations.Global.CompanyTax;
 
 namespace RenveFen.Logic
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Common;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Calculations;
 using System.Linq;

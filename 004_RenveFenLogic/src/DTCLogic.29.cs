@@ -10,7 +10,6 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Extensions;
-using static RenveFen.Utilities.Utilities;
 
 namespace RenveFen.Logic
 {

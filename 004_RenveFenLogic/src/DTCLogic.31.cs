@@ -5,15 +5,12 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using RenveFen.Data;
-using RenveFen.Data.DI;
 using RenveFen.Data.Grid;
-using RenveFen.Data.Grid.Columns;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using Param = RenveFen.Framework.Model.Param;
 
 namespace RenveFen.Logic
 {

@@ -9,14 +9,11 @@ using System.Windows.Forms;
 
 using RenveFen.Utilities;
 using RenveFen.Data;
-using RenveFen.Data.Transfer;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Central;
 using AutoMapper;
-using EnumHelper = RenveFen.Utilities.EnumHelper;
 
 namespace RenveFen.Logic
 {

@@ -8,12 +8,9 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
-using RenveFen.Framework.Shared.Exceptions;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 
-using Tracer;
 
 namespace RenveFen.Logic
 {

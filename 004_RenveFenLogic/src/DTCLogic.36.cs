@@ -10,8 +10,6 @@ using RenveFen.Logic.Global;
 
 using MoreLinq;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Extensions.MoreLinq;
-using RenveFen.Utilities.Extensions.System.String;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -2,12 +2,9 @@ using AutoMapper;
 using System;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Security;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Migrations;
-using RenveFen.Framework.Model.Security;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 

@@ -1,6 +1,7 @@
 using System;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic {
     /// <summary>

@@ -10,7 +10,6 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utils;
 using RenveFen.Tracer.Core;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;

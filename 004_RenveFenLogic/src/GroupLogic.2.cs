@@ -13,6 +13,7 @@ using RenveFen.Logic.Reporting;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Helpers = RenveFen.Data.Helpers;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic;
 

@@ -64,7 +64,7 @@ namespace RenveFen.Logic
                         // The group is reloaded through GroupHandler because its Alternative feeds
                         // the per-company headers and the combined calculation; grp from FindAsync
                         // is null for an unknown id, which fails here.
-                        group = await GroupHandler.GetGroup(null, grp.Id );
+                        group = await GroupHandler.GetGroup(null, grp.ID );
                         Data.TRYear year = await TRYearHandler.GetTRYear( null, trYearID );
                         XmlList xmlListB2Parts = await RenveFenCalculationHandler.GetXmlListB2Parts( db );
                         XmlList xmlListImpdesB2Parts = await RenveFenCalculationHandler.GetXmlListImpdesB2PartsCompany( db );

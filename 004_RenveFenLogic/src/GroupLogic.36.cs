@@ -12,6 +12,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using System.Data;
 using RenveFen.Logic.Global;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

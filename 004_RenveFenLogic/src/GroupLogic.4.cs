@@ -14,7 +14,6 @@ using RenveFen.Utilities;
 using System.Data.Entity.Validation;
 using Z.EntityFramework.Extensions;
 using System.Security.Cryptography;
-using static RenveFen.Logic.Jobs.ClassifyJob;
 using System.Text.RegularExpressions;
 using DevExpress.Data;
 using Z.EntityFramework.Plus;

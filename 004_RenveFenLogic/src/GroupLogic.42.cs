@@ -12,6 +12,7 @@ using Stopwatch = System.Diagnostics.Stopwatch;
 
 using RenveFen.Tracer;
 using System.Diagnostics;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 
 namespace RenveFen.Logic

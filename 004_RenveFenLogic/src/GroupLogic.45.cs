@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 
 

@@ -2,11 +2,20 @@ using MoreLinq;
 using System.Collections.Generic;
 using System.Dynamic;
 using RenveFen.Data;
-using RenveFen.Framework.Logic.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Iterators;
-using RenveFen.Framework.Utilities;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic
 {

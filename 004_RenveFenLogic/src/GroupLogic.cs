@@ -12,6 +12,9 @@ using RenveFen.Data.Grid;
 using RenveFen.Data.Helpers;
 using RenveFen.Logic.Reporting;
 using RenveFen.Tracer.Serilog.Adapters;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
 namespace RenveFen.Logic
 {

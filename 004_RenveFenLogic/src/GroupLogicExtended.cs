@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using static RenveFen.Logic.RTCLogic;
 using System.Security.Cryptography;
 using Serilog;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

@@ -9,6 +9,7 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -7,6 +7,9 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

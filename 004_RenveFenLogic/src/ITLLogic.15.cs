@@ -8,6 +8,9 @@ using RenveFen.Utilities;
 
 using CellType = RenveFen.Data.CellType;
 using ITLInfo = RenveFen.Data.ITLInfo;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -8,6 +8,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Extensions;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

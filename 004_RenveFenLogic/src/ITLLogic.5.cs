@@ -6,6 +6,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

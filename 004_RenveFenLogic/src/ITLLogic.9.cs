@@ -13,6 +13,8 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic {
   public static partial class ITLLogic {

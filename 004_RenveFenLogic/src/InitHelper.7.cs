@@ -4,6 +4,16 @@ using System.Data.Entity;
 
 
 using RenveFen.Data;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using Template = RenveFen.Framework.Model.Entities.Template;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
+using User = RenveFen.Framework.Model.Entities.User;
+using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 
 namespace RenveFen.Logic
 {
@@ -20,12 +30,12 @@ namespace RenveFen.Logic
         public static TaxPeriod CopyFrom(this TaxPeriod self, RenveFen.Framework.Model.Entities.TaxPeriod item)
         {
             #region "Body"
-            self.ID = item.TaxPeriodID;
+            self.TaxPeriodID = item.TaxPeriodID;
             self.TaxYearID = item.TaxYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
-            self.GoldminingTaxRate = item.GoldMiningTaxRate;
+            self.GoldMiningTaxRate = item.GoldMiningTaxRate;
             self.TaxRate = item.TaxRate;
 
             return self;
@@ -58,12 +68,12 @@ namespace RenveFen.Logic
         public static TaxYear CopyFrom(this TaxYear self, RenveFen.Framework.Model.Entities.TaxYear item)
         {
             #region "Body"
-            self.ID = item.TaxYearID;
+            self.TaxYearID = item.TaxYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
             self.TaxRate = item.TaxRate;
-            self.GoldminingTaxRate = item.GoldMiningTaxRate;
+            self.GoldMiningTaxRate = item.GoldMiningTaxRate;
             // DisplayOnly on the stored record becomes IsDisplayOnly here.
             self.IsDisplayOnly = item.DisplayOnly;
 
@@ -82,7 +92,7 @@ namespace RenveFen.Logic
         public static Template CopyFrom(this Template self, RenveFen.Framework.Model.Entities.Template item)
         {
             #region "Body"
-            self.ID = item.TemplateID;
+            self.TemplateID = item.TemplateID;
             self.Name = item.TemplateName;
             self.Hidden = item.Hidden;
 
@@ -93,7 +103,7 @@ namespace RenveFen.Logic
         public static TemplateGroup CopyFrom(this TemplateGroup self, RenveFen.Framework.Model.Entities.TemplateGroup item)
         {
             #region "Body"
-            self.ID = item.TemplateGroupID;
+            self.TemplateGroupID = item.TemplateGroupID;
             self.Code = item.GroupCode;
             self.Name = item.DisplayText;
             // LinkedItems is assigned by reference, not copied, so both objects share the same
@@ -107,7 +117,7 @@ namespace RenveFen.Logic
         public static TemplateItem CopyFrom(this TemplateItem self, RenveFen.Framework.Model.Entities.TemplateItem item)
         {
             #region "Body"
-            self.ID = item.TemplateItemID;
+            self.TemplateItemID = item.TemplateItemID;
             self.GroupID = item.TemplateGroupID;
             self.Name = item.DisplayText;
             self.LinkedItemID = item.LinkedTemplateItemID;
@@ -126,7 +136,7 @@ namespace RenveFen.Logic
         /// </summary>
         static void CopyMergedReportData(MergedReport destination, RenveFen.Framework.Model.Entities.MergedReport source)
         {
-            destination.ID = source.MergedReportID;
+            destination.MergedReportID = source.MergedReportID;
             destination.CalculationType = source.CalculationType;
             destination.CalculationID = source.CalculationID;
             // The original file goes through SetOriginalFile rather than a plain assignment, so
@@ -159,7 +169,7 @@ namespace RenveFen.Logic
         public static TRRTCHeader CopyFrom(this TRRTCHeader self, RenveFen.Framework.Model.Entities.TRRTCHeader item)
         {
             #region "Body"
-            self.ID = item.TRRTCHeaderID;
+            self.TRRTCHeaderID = item.TRRTCHeaderID;
             self.RoyaltyPctExclMinRefined = item.RoyaltyPctExclMinRefined;
             self.RoyaltyPctExclMinUnrefined = item.RoyaltyPctExclMinUnrefined;
             self.RoyaltyPctRefined = item.RoyaltyPctRefined;
@@ -191,7 +201,7 @@ namespace RenveFen.Logic
         public static TRYear CopyFrom(this TRYear self, RenveFen.Framework.Model.Entities.TRYear item)
         {
             #region "Body"
-            self.ID = item.TRYearID;
+            self.TRYearID = item.TRYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
@@ -216,7 +226,7 @@ namespace RenveFen.Logic
             #region "Body"
             return new RenveFen.Framework.Model.Entities.TRYear()
             {
-                TRYearID = dataTrYear.ID,
+                TRYearID = dataTrYear.TRYearID,
                 Description = dataTrYear.Description,
                 StartDate = dataTrYear.StartDate,
                 EndDate = dataTrYear.EndDate,
@@ -261,7 +271,7 @@ namespace RenveFen.Logic
         public static UserGroup CopyFrom(this UserGroup self, RenveFen.Framework.Model.Entities.UserGroup item)
         {
             #region "Body"
-            self.ID = item.UserGroupID;
+            self.UserGroupID = item.UserGroupID;
             self.Name = item.UserGroupName;
 
             return self;

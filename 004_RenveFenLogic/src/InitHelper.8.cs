@@ -5,6 +5,12 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model.Entities;
 using Newtonsoft.Json;
 using RenveFen.Framework.Model;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using UserSetting = RenveFen.Framework.Model.Entities.UserSetting;
+using UserUserGroup = RenveFen.Framework.Model.Entities.UserUserGroup;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

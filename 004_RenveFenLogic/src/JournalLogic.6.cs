@@ -48,7 +48,7 @@ namespace RenveFen.Logic
                 var query = from tp in db.Set<TaxPeriod>()
                            join ty in db.Set<TaxYear>() on tp.TaxYearID equals ty.TaxYearID
                            join c in db.Set<Company>() on ty.CompanyID equals c.Id
-                           join cf in db.Set<CompanyFirm>() on c.ID equals cf.CompanyID
+                           join cf in db.Set<CompanyFirm>() on c.Id equals cf.CompanyID
                            where tp.ID == taxPeriodID && cf.Firm == lockInfo.Domain
                            select new { TaxPeriod = tp, Company = c };
 

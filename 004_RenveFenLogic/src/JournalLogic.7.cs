@@ -10,17 +10,13 @@ namespace RenveFen.Logic
     using System.Windows.Forms;
 
     using RenveFen.Data;
-    using RenveFen.Data.BaseCalculations;
     using RenveFen.Data.CalcOptions;
-    using RenveFen.Data.Enums;
     using RenveFen.Data.Grid;
     using RenveFen.Data.Helpers;
     using RenveFen.Framework;
     using RenveFen.Framework.Cache;
-    using RenveFen.Framework.Data;
     using RenveFen.Framework.Model;
     using RenveFen.Framework.Model.Entities;
-    using RenveFen.Framework.Model.Framework;
     using RenveFen.Logic.Global;
     using RenveFen.Utilities;
     using RenveFen.Logic.Calculations.Global;

@@ -4,6 +4,7 @@ using System.Linq;
 using EnumsNET;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Exceptions;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

@@ -9,6 +9,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic
 {

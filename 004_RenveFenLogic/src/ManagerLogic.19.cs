@@ -5,11 +5,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Schedules;
 
 namespace RenveFen.Logic
 {

@@ -130,13 +130,13 @@ namespace RenveFen.Logic
         {
             // This takes the first code that matches. If the same code is stored more than once,
             // only that first one is returned.
-            ReferenceCode code = await db.ReferenceCodes
+            ReferenceCode code = await db.ReferenceCode
                 .Where(r => r.Code == referenceCode)
                 .FirstOrDefaultAsync();
 
             Data.ReferenceCode referenceCodeXML = new Data.ReferenceCode
             {
-                ID = code.Id.ToString(),
+                ID = code.ID.ToString(),
                 Number = code.Code,
                 Name = code.Name
             };

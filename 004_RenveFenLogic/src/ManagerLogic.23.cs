@@ -11,8 +11,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using static RenveFen.Framework.ServerConstants;
-using static RenveFen.Utilities.Helpers;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic
 {

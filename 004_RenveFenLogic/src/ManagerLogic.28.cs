@@ -105,7 +105,7 @@ namespace RenveFen.Logic
                                 {
                                     // Single throws unless exactly one calculation header exists
                                     // for the period.
-                                    var calcHeader = calcHeaders.Single(ch => ch.TaxPeriodID == taxPeriod.TaxPeriodID);
+                                    var calcHeader = calcHeaders.Single(ch => ch.TaxPeriodId == taxPeriod.TaxPeriodID);
                                     // The order matters: current tax first, then the deferred tax
                                     // journals, then deferred tax, then the period journal.
                                     await CalculationLogic.CalculateCTC(db, calcHeader.Id, lockInfo);

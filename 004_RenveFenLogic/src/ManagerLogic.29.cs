@@ -11,6 +11,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Accrual.CFC;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic
 {

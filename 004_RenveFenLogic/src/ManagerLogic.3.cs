@@ -7,6 +7,12 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using IncomeCategory = RenveFen.Framework.Model.Entities.IncomeCategory;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using ReferenceType = RenveFen.Framework.Model.Entities.ReferenceType;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

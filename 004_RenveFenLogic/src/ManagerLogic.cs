@@ -1,7 +1,6 @@
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Tax;
 using RenveFen.Framework;
 using System;
 using System.Collections.Generic;
@@ -13,6 +12,9 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Data.Extensions;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
+using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 
 namespace RenveFen.Logic
 {

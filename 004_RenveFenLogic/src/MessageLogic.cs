@@ -19,6 +19,8 @@ namespace RenveFen.Logic
     using RenveFen.Tracer.Serilog.Adapters;
     using System.Runtime.ExceptionServices;
     using RenveFen.Logic.Calculations.Global;
+    using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
+    using User = RenveFen.Framework.Model.Entities.User;
     
     public static class MessageLogic
     {

@@ -10,9 +10,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.DataModel;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.User;
 using static RenveFen.Logic.CalculationLogic;
 using static RenveFen.Logic.RTCLogic;
 

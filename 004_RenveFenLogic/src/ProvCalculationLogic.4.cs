@@ -8,16 +8,9 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 using System.Data.Entity;
-using RenveFen.Logic.RI;
-using RenveFen.Utilities.Constants;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Data.EF.Mappers;
 using System.Text;
 using System.Web;
-using RenveFen.Data.Model;
-using static RenveFen.Utilities.ErrorCodes.ProvCalc;
-using static RenveFen.Utilities.SystemModules;
-using Framework.Exceptions;
 
 namespace RenveFen.Logic
 {
@@ -31,18 +24,18 @@ namespace RenveFen.Logic
             int provHeaderID,
             bool skipDesignatedEntityCalc = false)
         {
-            ProvTaxYear provTaxYear = await db.ProvTaxYears.FindAsync(lockInfo.EntityId);
+            ProvTaxYear provTaxYear = await db.ProvTaxYear.FindAsync(lockInfo.EntityId);
             int taxPeriodID = provTaxYear.TaxPeriodID;
             int companyID = provTaxYear.CompYear.CompanyID;
             // These reference tables are read whole, once per run, and shared by every header's
             // calculator.
-            List<ProvEstimationType> provEstimationTypes = await db.ProvEstimationTypes.ToListAsync();
-            List<ProvHeaderValue> provHeaderValues = await db.ProvHeaderValues.ToListAsync();
-            List<ProvHeaderCol> provHeaderCols = await db.ProvHeaderCols.ToListAsync();
-            List<ProvHeaderColValue> provHeaderColValues = await db.ProvHeaderColValues.ToListAsync();
-            List<ProvCTCItem> provCTCItems = await db.ProvCTCItems.ToListAsync();
-            List<CalculationGroup> calculationGroups = await db.CalculationGroups.ToListAsync();
-            List<CalculationItem> calculationItems = await db.CalculationItems.ToListAsync();
+            List<ProvEstimationType> provEstimationTypes = await db.ProvEstimationType.ToListAsync();
+            List<ProvHeaderValue> provHeaderValues = await db.ProvHeaderValue.ToListAsync();
+            List<ProvHeaderCol> provHeaderCols = await db.ProvHeaderCol.ToListAsync();
+            List<ProvHeaderColValue> provHeaderColValues = await db.ProvHeaderColValue.ToListAsync();
+            List<ProvCTCItem> provCTCItems = await db.ProvCTCItem.ToListAsync();
+            List<CalculationGroup> calculationGroups = await db.CalculationGroup.ToListAsync();
+            List<CalculationItem> calculationItems = await db.CalculationItem.ToListAsync();
 
             bool isCustomer = RenveFenContext.Current.User.IsCustomer;
             bool isConsolidated = provTaxYear.CompYear.Company.IsConsolidated();
@@ -71,7 +64,7 @@ namespace RenveFen.Logic
                 // This keeps headers whose date range overlaps the tax year at all, including
                 // ranges that only touch it at one end. Consolidation headers are excluded as soon
                 // as any qualifying special taxpayer is active.
-                provHeaders = await db.ProvHeaders
+                provHeaders = await db.ProvHeader
                     .Where(c => !(c.StartDate > provTaxYear.PeriodEndDate
                         || c.EndDate < provTaxYear.PeriodStartDate)
                         && (!c.IsConsolidationHeader || !activeSpecialTaxpayers.Any()))
@@ -85,7 +78,7 @@ namespace RenveFen.Logic
                 // This loads the calculation header for the requested header period. Its tax
                 // period, company and calculation type drive the consolidated-payer check, the
                 // draft flag and the conditions step.
-                var prodCallGroupHeader = await db.CalcHeaders
+                var prodCallGroupHeader = await db.CalcHeader
                     .Include(x => x.TaxPeriod)
                     .Include(x => x.Company)
                     .Include(x => x.ProvHeaderPeriod.ProvHeader)
@@ -109,7 +102,7 @@ namespace RenveFen.Logic
                 // fails on the next line.
                 if (isConsolidated)
                 {
-                    companyCalc = await db.CalcHeaders
+                    companyCalc = await db.CalcHeader
                         .Include(ch => ch.CalculationGroups)
                         .Include(ch => ch.CalculationItems.Select(ci => ci.Expressions))
                         .Where(ch => ch.CompanyID == companyID
@@ -122,7 +115,7 @@ namespace RenveFen.Logic
                 }
                 else
                 {
-                    taxPeriod = await db.TaxPeriods.SingleOrDefaultAsync(tp => tp.ID == taxPeriodID);
+                    taxPeriod = await db.TaxPeriod.SingleOrDefaultAsync(tp => tp.ID == taxPeriodID);
 
                     // For a company that is not consolidated, a non-draft calculation belonging to
                     // a group it pays for is used when one exists. When there is none, companyCalc
@@ -134,7 +127,7 @@ namespace RenveFen.Logic
 
                         if (consolidatedTaxGroup != null)
                         {
-                            var consolidatedPaymentCompanyCalc = await db.CalcHeaders
+                            var consolidatedPaymentCompanyCalc = await db.CalcHeader
                                 .Include(ch => ch.CalculationGroups)
                                 .Include(ch => ch.CalculationItems.Select(ci => ci.Expressions))
                                 .Where(ch => ch.CompanyID == consolidatedTaxGroup.PaymentCompanyID
@@ -148,7 +141,7 @@ namespace RenveFen.Logic
                     }
                 }
 
-                Company company = await db.Companies
+                Company company = await db.Company
                     .Include(c => c.IndustryType)
                     .Include(c => c.ActualIndustryType)
                     .SingleOrDefaultAsync(c => c.ID == companyID);
@@ -161,7 +154,7 @@ namespace RenveFen.Logic
                 // below reuses the same list.
                 if (companyGroup.CTCItems == null)
                 {
-                    companyGroup.CTCItems = await db.CTCItems
+                    companyGroup.CTCItems = await db.CTCItem
                         .Where(ci => ci.TaxPeriodID == taxPeriodID && ci.IsForCalculation)
                         .ToListAsync().ConfigureAwait(false);
                 }
@@ -245,7 +238,7 @@ namespace RenveFen.Logic
 
                     // Each header is queued for saving as soon as its own estimate is done. The
                     // accounting step further down reads the totals gathered across all headers.
-                    db.ProvHeaders.AddOrUpdateProvHeader(header);
+                    db.ProvHeader.AddOrUpdateProvHeader(header);
                 }
                 
                 // Accounting is booked only for tax periods that support a tax payment date. The
@@ -281,17 +274,17 @@ namespace RenveFen.Logic
                 var isDraft = prodCallGroupHeader.CalcType.RenvefenCalcID == (int)CalcTypeConstants.EstimatedDraft;
 
                 await CalculationManager.ApplyCalculationBasedConditions(
-                    await db.ProvHeaders.SingleAsync(x => x.ID == prodCallGroupHeader.ProvHeaderPeriod.ProvHeaderID),
+                    await db.ProvHeader.SingleAsync(x => x.ID == prodCallGroupHeader.ProvHeaderPeriod.ProvHeaderID),
                     await TaxGroupLogic.GetConsolidTaxGroupByIds(
                         taxPeriodID,
                         prodCallGroupHeader.CompanyID).ConfigureAwait(false),
                     taxPayerIsConsolidatedPayer,
-                    await db.CalcHeaders.GetTaxYear(prodCallGroupHeader.TaxPeriodID)
+                    await db.CalcHeader.GetTaxYear(prodCallGroupHeader.TaxPeriodID)
                         .ConfigureAwait(false),
                     (int)CompanyCodes.IntuiEjuna,
                     isCustomer,
                     hasIc,
-                    await db.CalcHeaders.GetProvPeriodFields(prodCallGroupHeader.ProvHeaderPeriodID)
+                    await db.CalcHeader.GetProvPeriodFields(prodCallGroupHeader.ProvHeaderPeriodID)
                         .ConfigureAwait(false),
                     isDraft,
                     activeEstimationMethods: estimationMethods);

@@ -8,6 +8,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Helpers;
 using DevExpress.Spreadsheet;
 using RenveFen.Tracer.Serilog.Adapters;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

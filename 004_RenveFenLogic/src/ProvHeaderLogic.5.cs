@@ -12,7 +12,6 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Data.Objects;
-using RenveFen.Data.Objects.Validation;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;

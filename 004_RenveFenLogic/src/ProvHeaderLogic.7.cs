@@ -8,7 +8,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Validation;
 
 namespace RenveFen.Logic
 {

@@ -4,11 +4,13 @@ using System.Threading.Tasks;
 using System.Data.Entity;
 
 using RenveFen.Data;
-using RenveFen.Logic.Shared;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Framework.Model;
 using EnumsNET;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic

@@ -11,7 +11,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog.Extensions;
-using CollectionFrequency = RenveFen.Data.CollectionFrequency;
 using TaskMessage = RenveFen.Data.TaskMessage;
 using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
 using LockInfo = RenveFen.Data.LockInfo;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
-using Resource = RenveFen.Data.Resource;
 using RenveFen.Utilities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.QueryHelperClasses;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
-using RenveFen.Framework.Model.Permissions;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.CalculationSchedule;
 using RenveFen.Logic.Global; 
 #pragma warning disable AsyncAwaitBestPractices
 #if DotNet6

@@ -8,8 +8,6 @@ using DevExpress;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Queryable;
-using RenveFen.Logic.Calculations.Entities;
 using RenveFen.Logic.Calculations;
 
 using System.Reflection;
@@ -17,11 +15,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Data;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Global.Base;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.RTC;
-using RenveFen.Logic.Calculations.RTC.KfyLogic;
-using RenveFen.Logic.Calculations.Metadata.KfyItemHeader;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Tracing;
-using RenveFen.Framework.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Data;
 using System.Data;
@@ -12,6 +10,7 @@ using RenveFen.Framework.Cache;
 using System.Threading.Tasks;
 using RenveFen.Logic.Global;
 using System.Xml;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {

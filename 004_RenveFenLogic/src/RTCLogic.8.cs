@@ -6,7 +6,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
-using RenveFen.Logic.FormulaImplementations;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

@@ -30,7 +30,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic
 {
-    public static class RTCLogic
+    public static partial class RTCLogic
     {
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(RTCLogic));
 

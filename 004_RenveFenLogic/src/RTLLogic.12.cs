@@ -4,14 +4,12 @@ using AutoMapper;
 using System.Collections.Generic;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Resources;
 using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.AuditLog;
 using RenveFen.Utilities;
 
 namespace RenveFen.Logic

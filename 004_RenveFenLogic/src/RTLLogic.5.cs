@@ -8,25 +8,14 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.DataModel;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Headers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.Models;
-using RenveFen.Utilities.Models.AM;
-using RenveFen.Utilities.Models.Imports;
-using RenveFen.Utilities.Models.Reports;
-using RenveFen.Utilities.Models.SAPBalances;
-using RenveFen.Utilities.Models.TaxItems;
-using RenveFen.Utilities.Models.WBBalances;
-using RenveFen.Utilities.Models.WBNonCapForReserves;
 using UnitsNet;
-using Units = RenveFen.Utilities.Models.TaxItems.Units;
 
 namespace RenveFen.Logic
 {

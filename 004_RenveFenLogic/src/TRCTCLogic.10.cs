@@ -11,6 +11,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
+using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 
 namespace RenveFen.Logic
 {
@@ -44,7 +47,7 @@ namespace RenveFen.Logic
                 // are given. If neither applies, an empty string is returned.
                 if (msg != null && msg.ResponseTo.HasValue)
                 {
-                    response = await MessageLogic.SendMessage(db, task.ID, msg, attachments, lockInfo);
+                    response = await MessageLogic.SendMessage(db, task.TaskHeaderID, msg, attachments, lockInfo);
                 }
                 else if (task != null && msg != null)
                 {
@@ -83,7 +86,7 @@ namespace RenveFen.Logic
                 var response = string.Empty;
                 if (msg != null && msg.ResponseTo.HasValue)
                 {
-                    response = await MessageLogic.SendMessage(db, task.ID, msg, attachments, lockInfo);
+                    response = await MessageLogic.SendMessage(db, task.TaskHeaderID, msg, attachments, lockInfo);
                 }
                 else if (task != null && msg != null)
                 {

@@ -4,17 +4,10 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.ChangeTracking;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.TRBookEnt.TRCTC.Maintenance;
-using RenveFen.Logic.TRBookEnt.TRCTC.Maintenance.Model;
-using RenveFen.Logic.TRBookEnt.TRCTC.Rebates;
-using RenveFen.Logic.TRBookEnt.TRCTC.TaxSetup;
-using RenveFen.Logic.TRBookEnt.TRReturn.Adjustments;
 using RenveFen.Tracer.Serilog;
 
 namespace RenveFen.Logic

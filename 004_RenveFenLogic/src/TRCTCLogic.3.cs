@@ -10,16 +10,9 @@ using Newtonsoft.Json;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Enums;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Misc;
-using RenveFen.Logic.Models;
-using RenveFen.Model;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Enums;
-using RenveFen.Utilities.Helpers;
-using RenveFen.Utilities.Misc;
 using System.Net.Mail;
 using System.Net.NetworkInformation;
 using System.Runtime.Remoting.Contexts;
@@ -31,7 +24,7 @@ using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Logic
 {
-    public static class TRCTCLogic
+    public static partial class TRCTCLogic
     {
         public static async Task AddItems(IRenveFenDbContext db, int calculationGroupID, int trYearID,
             string itemTitle, int itemCount, LockInfo lockInfo)

@@ -4,31 +4,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
-using RenveFen.Data.CustomExceptions.TB_API;
-using RenveFen.Framework.GridModels;
-using RenveFen.Framework.Logging;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Cache;
-using RenveFen.Logic.ErrorHandling;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.ServiceDatabaseSyncing;
-using RenveFen.Logic.States;
-using RenveFen.Data.RequestReturnObj;
-using RenveFen.Framework.Model.ModelExtensions.NonPersisted;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Filtering;
-using RenveFen.Data.CustomExceptions;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.GridModels.ModelExtensions;
-using RenveFen.Utilities.GridModel.ExtensionMethods;
-using RenveFen.Utilities.SoundEx;
-using RenveFen.Utilities.WorkbookNotifier;
-using RenveFen.Logic.ManagementReport;
-using RenveFen.Utilities.Filtering.Settings;
-using RenveFen.Framework.MessageBroker;
-using RenveFen.Framework.MessageBroker.Message;
-using RenveFen.Data.Queues;
 
 namespace RenveFen.Logic
 {

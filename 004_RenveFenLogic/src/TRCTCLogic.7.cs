@@ -9,17 +9,14 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.CalculationItem;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
-using RenveFen.Utilities.Csla.Core;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Utilities.Stores;
-using static RenveFen.Data.WorksheetInfo.EntityTypeUnions;
 using System.Threading.Tasks;
 using SaveOptions = System.Xml.Linq.SaveOptions;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic {
   public static partial class TRCTCLogic {

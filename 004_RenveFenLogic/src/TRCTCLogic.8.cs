@@ -4,18 +4,16 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Worksheets;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Logic.AccessLogic;
-using static RenveFen.Logic.LogicFactory;
 
 namespace RenveFen.Logic
 {
-    public static class TRCTCLogic
+    public static partial class TRCTCLogic
     {
         /// <summary>
         /// For the financial year, has the CTC been matched between the CTC component and the Assessment Outcomes component?

@@ -14,6 +14,7 @@ using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
 using TaskMessage = RenveFen.Data.TaskMessage;
+using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 
 namespace RenveFen.Logic
 {

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
-using RenveFen.Logic.Administration;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;

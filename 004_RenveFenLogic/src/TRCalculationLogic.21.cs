@@ -4,7 +4,6 @@ using System.Security;
 using Microsoft.AspNet.SignalR;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
-using RenveFen.Data.CalcStatus;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;

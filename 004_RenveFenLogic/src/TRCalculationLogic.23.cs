@@ -9,7 +9,6 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.MasterFile;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

@@ -26,11 +26,6 @@ using RenveFen.Framework.Model.Entities;
 using UnitsNet;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
-using RenveFen.Uplift;
-using RenveFen.Uplift.Module;
-using RenveFen.Uplift.Item.Adjustment;
-using RenveFen.Uplift.Item.Calculation;
-using RenveFen.Uplift.ItemParameter.ValueByOtherItemClass;
 
 namespace RenveFen.Logic
 {

@@ -43,8 +43,8 @@ namespace RenveFen.Logic
                 var taxYear = await db.TRYear.FindAsync(trYearID);
                 var company = await CompanyLogic.FindCompanyAsync(db, taxYear);
                 // A missing tax year is passed on as ID 0 rather than stopping here.
-                var groups = await GroupLogic.GetAllVisibleItemsOrderedAsync(db, taxYear != null ? taxYear.ID : 0);
-                var dtcItems = await TRDTCItemLogic.GetAllVisibleDTCItemsOrderedAsync(db, taxYear != null ? taxYear.ID : 0);
+                var groups = await GroupLogic.GetAllVisibleItemsOrderedAsync(db, taxYear != null ? taxYear.TRYearID : 0);
+                var dtcItems = await TRDTCItemLogic.GetAllVisibleDTCItemsOrderedAsync(db, taxYear != null ? taxYear.TRYearID : 0);
 
                 // Without a calculation state there is nothing to draw, so null is returned before
                 // the lock check or grid building runs.

@@ -6,7 +6,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Calculations.Global;
 using System.Data.Entity;
-using RenveFen.Framework.Logging;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
 

@@ -15,7 +15,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.File.Financial;
 
 namespace RenveFen.Logic
 {

@@ -19,8 +19,6 @@ using System.Diagnostics;
 #if !NO_TRACER
 using Serilog;
 #endif
-using RenveFen.Common;
-using RenveFen.Framework.Classes;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Constants;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;

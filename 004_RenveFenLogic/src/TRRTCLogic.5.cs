@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Enums;
 using RenveFen.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;

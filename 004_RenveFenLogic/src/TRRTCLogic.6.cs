@@ -5,11 +5,9 @@ using System.Linq;
 using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Stubs;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using XMLS.Common;
 
 namespace RenveFen.Logic
 {

@@ -5,13 +5,10 @@ using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using MoreLinq.Extensions;
 using RenveFen.Data;
-using RenveFen.Data.Exceptions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Enums;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.ReportsLogic.TaxCalMasterFileDocList.Masterfile.ReportYear;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic

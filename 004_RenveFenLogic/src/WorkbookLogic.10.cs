@@ -4,22 +4,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DevExpress.Data.Utils;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
 using RenveFen.Utilities;
-using RenveFen.Data.Export;
 using RenveFen.Data.Grid;
-using RenveFen.Data.LogicContracts.Cache;
-using RenveFen.Data.LogicContracts.Grid;
-using RenveFen.Data.LogicContracts.Workbook;
-using RenveFen.Data.LogicContracts.WorkbookGeneration;
-using RenveFen.Data.Rule;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Cache.Interface;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.WorkbookGeneration;
 
 namespace RenveFen.Logic
 {

@@ -4,14 +4,7 @@ namespace RenveFen.Logic
     using System.Data.Entity;
     using System.Linq;
     using System.Threading.Tasks;
-    using Data;
     using DevExpress.Spreadsheet;
-    using Framework.Cache;
-    using Framework.Exceptions;
-    using Framework.Model;
-    using Framework.Model.Entities;
-    using Helper;
-    using Utilities;
 
     /// <summary>
     /// Workbook Logic

@@ -6,25 +6,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
 using DevExpress.Spreadsheet;
-using DevExpress.Spreadsheet.Charts;
 using DevExpress.XtraSpreadsheet;
 using RenveFen.Data.DTO;
-using RenveFen.Data.DTO.DAX;
-using RenveFen.Data.DTO.Filters;
-using RenveFen.Data.Enums;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Events;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Providers;
-using RenveFen.Framework.Services;
-using RenveFen.Framework.Services.Integration;
-using RenveFen.Logic.Factories;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Data.DTO.Dashboard;
-using RenveFen.Framework.Providers.Excel;
 using System.Data.Entity;
 
 namespace RenveFen.Logic

@@ -9,10 +9,8 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Workbook;
 using RenveFen.Utilities;
 using Newtonsoft.Json;
-using static RenveFen.Logic.GridLogic;
 
 namespace RenveFen.Logic
 {

@@ -13,6 +13,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Logic.Extensions;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {

@@ -10,20 +10,15 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using DevExpress.XtraSpreadsheet.Model;
 using RenveFen.Data;
-using RenveFen.Data.FileAccess;
-using RenveFen.Data.Repositories;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.BottomUp;
-using RenveFen.Logic.BottomUp.Compartments;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Utilities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using Trial_Balance.Utilities;
 using LockInfo = RenveFen.Data.LockInfo;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 #endregion
 

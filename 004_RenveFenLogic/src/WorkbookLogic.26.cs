@@ -21,16 +21,14 @@ using System.Xml.XPath;
 using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Helper;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Settings;
-using RenveFen.Logic.DataModels;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

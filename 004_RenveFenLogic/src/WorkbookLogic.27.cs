@@ -10,14 +10,11 @@ using System.Threading.Tasks;
 using System.Web.Routing;
 using System.Xml.Linq;
 using DevExpress.Spreadsheet;
-using DevExpress.Utils.Extensions;
 using Newtonsoft.Json;
 using Serilog;
-using RenveFen.Data.Common.MasterDetail;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Serialization.Model;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

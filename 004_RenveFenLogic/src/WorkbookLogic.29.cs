@@ -8,18 +8,13 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using System.Web;
 using RenveFen.Data;
-using RenveFen.Data.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Ancillary.Token;
-using RenveFen.Logic.AR.Global;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Workbook.Ancillary;
-using RenveFen.Logic.Workbook.WorkbookLogicTask;
-using RenveFen.Logic.Workbook.WorkbookLogicTask.WorkbookLogicTasks;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.WaitOperations;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 #pragma warning disable 1591
 

@@ -1,6 +1,4 @@
 using DevExpress.Office.Utils;
-using DevExpress.XtraPrinting;
-using DevExpress.XtraPrinting.Native;
 using DevExpress.XtraSpreadsheet.Model;
 using DevExpress.Spreadsheet;
 using Microsoft.SqlServer.Server;
@@ -16,13 +14,8 @@ using RenveFen.Utilities;
 using System.DirectoryServices.ActiveDirectory;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.WaitOperations;
-using RenveFen.Framework.Common;
 using RenveFen.Tracer.Core;
-using RenveFen.Tracer.Core.Loggers;
-using RenveFen.Tracer.Core.Hooks;
-using RenveFen.Tracer.Core.Helper;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Framework.Model.EntityConstants;
 
 namespace RenveFen.Logic
 {

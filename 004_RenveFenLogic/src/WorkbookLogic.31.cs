@@ -9,17 +9,10 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Accrual;
-using RenveFen.Logic.Calculations.Accrual.CTC;
-using RenveFen.Logic.Calculations.Accrual.CTL;
-using RenveFen.Logic.Calculations.Accrual.DISBS;
-using RenveFen.Logic.Calculations.Accrual.DTC;
 using RenveFen.Logic.Calculations.Accrual.GLR;
-using RenveFen.Logic.Calculations.Accrual.RTC;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.DTOs;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using RenveFen.Utilities.WorkbookProcessing;
 
 namespace RenveFen.Logic
 {

@@ -3,23 +3,16 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using DevExpress.Services;
 using DevExpress.Spreadsheet;
-using DevExpress.XtraPrinting;
 using Newtonsoft.Json;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.CTC;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.RTC;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Utility;
 using RenveFen.Utilities;
-using RenveFen.Utilities.DevEx;
 using RenveFen.Utilities.Extensions;
-using DataTable = DevExpress.Spreadsheet.DataTable;
 using DXCellRange = DevExpress.Spreadsheet.CellRange;
 
 namespace RenveFen.Logic

@@ -12,17 +12,8 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Utilities.DataManipulation;
-using RenveFen.Utilities.ExportAssembly;
-using RenveFen.Utilities.ExtensionClasses;
-using RenveFen.Utilities.ExternalCom;
-using RenveFen.Utilities.Spreadsheets;
-using RenveFen.Utilities.Spreadsheets.Masks;
-using RenveFen.Utilities.XmlNamingContainer;
 using RenveFen.Utilities.WorkbookAttachments;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Utilities.Spreadsheets.MathDefinitions;
-using RenveFen.Utilities.Spreadsheets.SpreadSheetCell;
 
 namespace RenveFen.Logic
 {

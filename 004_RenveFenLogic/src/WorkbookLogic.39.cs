@@ -14,34 +14,16 @@ using System.Linq;
 
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using static RenveFen.Framework.Resources.Resources;
 using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WorkbookAttachments;
 
-using static RenveFen.Logic.Helpers.WorkbookLogicHelper;
 using Enumerable = System.Linq.Enumerable;
-using ExtensibilityAddIn = RenveFen.Data.Entities.ExtensibilityAddIn;
-using IntegrationBase = RenveFen.Data.Entities.Integrations.IntegrationBase.IntegrationBase;
 using IntegrationDefinitionAtomicReference = RenveFen.Data.DTO.IntegrationDefinitionAtomicReference;
-using IProcessLogic = RenveFen.Framework.Model.Version.IProcessLogic;
-using IProcessLogicMetaData = RenveFen.Data.QueryOptimizer.IProcessLogicMetaData;
-using IntegrationEvent = RenveFen.Transport.Models.Integration.IntegrationEvent;
-using MVariable = RenveFen.Data.Entities.Variable;
-using ObjectSpace = RenveFen.Data.ObjectSpace;
-using Parameter = RenveFen.Data.Entities.Parameter;
-using Section = RenveFen.Data.DTO.Section;
-using Tab = RenveFen.Data.Entities.Tab;
-using RenveFenReleaseNote = RenveFen.Framework.Model.Version.RenveFenReleaseNote;
-using TransformedComponent = RenveFen.Data.Entities.Integrations.TransformedComponent;
 using Type = System.Type;
-using Variable = RenveFen.Data.Entities.Integrations.Lookup.Variable;
-using static RenveFen.Logic.PcPatch.PcPatchLogic;
-using static RenveFen.Logic.PcPatch.OfflinePatchFinalization;
 using System.Data.Entity.Core.Objects;
 using System.Data.Entity.SqlServer;
 using RenveFen.Data.DTO;
-using static RenveFen.Framework.Model.Entities.Products.ProductDefinition;
 
 namespace RenveFen.Logic
 {

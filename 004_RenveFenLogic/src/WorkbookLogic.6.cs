@@ -127,7 +127,7 @@ namespace RenveFen.Logic
                     // For CIT the GL sheet comes from newTrialBalance, otherwise from
                     // colFilterSheetName. With a null collection existingTBs stays null and is
                     // passed on as it is.
-                    IList<TrialBalance> existingTBs = calculationType == CalculationModelVersion.Type_CIT ? db.Company.First(x => x.ID == companyID).GetTrialBalances?.Where(x => x.GLPathExcelSheetName == newTrialBalance.GLPathExcelSheetName && x.RowFilterExcelSheetName == rowFilterSheetName)?.ToList() : ((BaseFiling)calculationID).GetTrialBalances?.Where(x => x.GLPathExcelSheetName == colFilterSheetName && x.RowFilterExcelSheetName == rowFilterSheetName)?.ToList();
+                    IList<TrialBalance> existingTBs = calculationType == CalculationModelVersion.Type_CIT ? db.Company.First(x => x.Id == companyID).GetTrialBalances?.Where(x => x.GLPathExcelSheetName == newTrialBalance.GLPathExcelSheetName && x.RowFilterExcelSheetName == rowFilterSheetName)?.ToList() : ((BaseFiling)calculationID).GetTrialBalances?.Where(x => x.GLPathExcelSheetName == colFilterSheetName && x.RowFilterExcelSheetName == rowFilterSheetName)?.ToList();
 
                     // The import is attributed to the process account from Environment.UserName,
                     // not to an application user.

@@ -8,7 +8,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Interfaces;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;

@@ -4,7 +4,6 @@ using DevExpress.Spreadsheet;
 using DevExpress.XtraSpreadsheet;
 using DevExpress.XtraSpreadsheet.Commands;
 using Newtonsoft.Json;
-using SpreadsheetProtection;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
@@ -15,19 +14,15 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.FiscalEngine;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.EntityExtensions;
-using RenveFen.Framework.Utility.PolicyProtection;
-using RenveFen.Framework.Utility.Reports;
-using RenveFen.Framework.Utility.SpreadsheetFormulaParser;
 using RenveFen.Logic.Extensions;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using UnitsNet;
-using static RenveFen.Framework.Model.EntityExtensions.ActiveCalculationsExtensions;
-using static RenveFen.Framework.Model.EntityExtensions.ReportVariationExtensions;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic {
     public static partial class WorkbookLogic {

@@ -16,7 +16,7 @@ namespace RenveFen.Framework.Model
         /// Returns an empty list, never null, when no ControlledForeignCompanyCalculation row
         /// matches the header; duplicates are kept if several rows share a calculation header.
         /// </summary>
-        private static async Task<System.Collections.Generic.List<int>> GetCFCCalcIDsByCTCHeaderID(this IRenveFenDbContext db, int CTCHeaderID)
+        public static async Task<System.Collections.Generic.List<int>> GetCFCCalcIDsByCTCHeaderID(this IRenveFenDbContext db, int CTCHeaderID)
         {
             // The query runs on the database only when ToListAsync is awaited.
             var result = await (from x in db.ControlledForeignCompanyCalculation

@@ -27,7 +27,8 @@ namespace RenveFen.Framework.Model
         public FakeDbSet(params string[] keyNames)
         {
             _query = _data.AsQueryable();
-            _keyProperties = keyNames.Select(name => typeof(TEntity).GetProperty(name)
+            // Key names are matched ignoring case (CompanyID finds CompanyId).
+            _keyProperties = keyNames.Select(name => typeof(TEntity).GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.IgnoreCase)
                 ?? throw new ArgumentException($"{typeof(TEntity).Name} has no property {name}.", nameof(keyNames))).ToArray();
         }
 

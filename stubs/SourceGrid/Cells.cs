@@ -190,13 +190,13 @@ namespace SourceGrid.Cells
         public int RowSpan
         {
             get => _rowSpan;
-            set { _rowSpan = Math.Max(1, value); Grid?.Invalidate(); }
+            set { _rowSpan = Math.Max(1, value); Grid?.SpansChanged(); }
         }
 
         public int ColumnSpan
         {
             get => _columnSpan;
-            set { _columnSpan = Math.Max(1, value); Grid?.Invalidate(); }
+            set { _columnSpan = Math.Max(1, value); Grid?.SpansChanged(); }
         }
 
         public Grid Grid { get; private set; }

@@ -318,6 +318,7 @@ namespace SourceGrid
                     if (r >= rows || c >= columns)
                         _cells[r, c]?.UnBindToGrid();
             _cells = cells;
+            _spansValid = false;
             while (Rows.Items.Count > rows) Rows.Items.RemoveAt(Rows.Items.Count - 1);
             while (Rows.Items.Count < rows) Rows.Items.Add(new RowInfo(this, Rows.Items.Count));
             while (Columns.Items.Count > columns) Columns.Items.RemoveAt(Columns.Items.Count - 1);
@@ -336,7 +337,7 @@ namespace SourceGrid
                 old?.UnBindToGrid();
                 _cells[row, column] = value;
                 value?.BindToGrid(this, new Position(row, column));
-                Invalidate();
+                SpansChanged();
             }
         }
 
@@ -359,13 +360,43 @@ namespace SourceGrid
             return new Range(owner, new Position(Math.Min(RowsCount - 1, owner.Row + rowSpan - 1), Math.Min(ColumnsCount - 1, owner.Column + columnSpan - 1)));
         }
 
-        /// <summary>The position of the cell drawn at position: itself, or a cell up/left whose span covers it.</summary>
+        private int _maxRowSpan = 1;
+        private int _maxColumnSpan = 1;
+        private bool _spansValid;
+
+        /// <summary>A cell was placed or a span changed: the span limits are worked out again on next use.</summary>
+        internal void SpansChanged()
+        {
+            _spansValid = false;
+            Invalidate();
+        }
+
+        private void EnsureSpans()
+        {
+            if (_spansValid)
+                return;
+            _maxRowSpan = 1;
+            _maxColumnSpan = 1;
+            foreach (var cell in _cells)
+            {
+                if (cell == null) continue;
+                _maxRowSpan = Math.Max(_maxRowSpan, cell.RowSpan);
+                _maxColumnSpan = Math.Max(_maxColumnSpan, cell.ColumnSpan);
+            }
+            _spansValid = true;
+        }
+
+        /// <summary>
+        /// The position of the cell drawn at position: a cell above or to the left whose span covers it (the top-left
+        /// most one wins), else the position itself.
+        /// </summary>
         internal Position OwnerOf(Position position)
         {
             if (!IsValid(position))
                 return position;
-            for (var r = position.Row; r >= 0; r--)
-                for (var c = position.Column; c >= 0; c--)
+            EnsureSpans();
+            for (var r = Math.Max(0, position.Row - _maxRowSpan + 1); r <= position.Row; r++)
+                for (var c = Math.Max(0, position.Column - _maxColumnSpan + 1); c <= position.Column; c++)
                 {
                     var cell = _cells[r, c];
                     if (cell == null)

@@ -12,15 +12,8 @@ using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.DTO.CarbonX;
-using RenveFen.Data.EnumsNET;
-using RenveFen.Data.HelperEntities;
-using RenveFen.Framework.Domain;
-using RenveFen.Framework.Domain.EntityFramework.Repository;
-using RenveFen.Framework.Domain.UnitOfWork;
-using RenveFen.Framework.Domain.UnitOfWork.Contracts;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
-using RenveFen.Logic.CarbonX.DTO;
 using RenveFen.Tracer.Serilog.Adapters;
 namespace RenveFen.Logic.CarbonX
 {

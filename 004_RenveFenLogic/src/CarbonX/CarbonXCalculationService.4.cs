@@ -10,7 +10,6 @@ using RenveFen.Logic.CarbonX.Units;
 using RenveFen.Tracer;
 using UnitsNet;
 using UnitsNet.Units;
-using ExtraMassUnit = RenveFen.Logic.CarbonX.Units.ExtraMassUnit;
 
 
 namespace RenveFen.Logic.CarbonX

@@ -7,6 +7,8 @@ using RenveFen.Framework.Model.Entities;
 using System.Collections.Concurrent;
 using MethodLogger = RenveFen.Tracer.Serilog.Attributes.MethodLoggerAttribute;
 using Version = RenveFen.Framework.Model.Entities.Version;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic.Global
 {

@@ -5,6 +5,9 @@ using System.Linq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic.Helpers
 {

@@ -1,4 +1,5 @@
 using RenveFen.Framework.Model.Entities;
+using System.Collections.Generic;
 
 namespace RenveFen.Logic.Licencing;
 

@@ -6,6 +6,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.PDFReports;
 using System.IO;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace RenveFen.Logic.PDFReports;
 

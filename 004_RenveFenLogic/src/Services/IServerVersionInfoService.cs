@@ -17,6 +17,8 @@ namespace RenveFen.Data.Services
 namespace RenveFen.Logic.Services
 {
     using RenveFen.Data.Services;
+    using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+    using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
     /// <summary>
     /// Version information of the running server and of the calculations stored in its database.

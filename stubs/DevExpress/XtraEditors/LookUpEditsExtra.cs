@@ -60,6 +60,7 @@ namespace DevExpress.XtraEditors
     {
         public Image Image { get; set; }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
+        public Size SvgImageSize { get; set; }
     }
 
     public class StepProgressBarIndicatorOptions
@@ -114,7 +115,9 @@ namespace DevExpress.XtraEditors
         public void AddRange(StepProgressBarItem[] items) { foreach (var i in items) { base.Add(i); i.Owner = owner; } owner.ItemsChanged(); }
     }
 
-    public class StepProgressBarAppearances { public AppearanceObject ItemAppearance { get; } = new AppearanceObject(); }
+    public class StepProgressBarContentBlockAppearance { public AppearanceObject Caption { get; } = new AppearanceObject(); public AppearanceObject Description { get; } = new AppearanceObject(); }
+    public class StepProgressBarItemAppearance : AppearanceObject { public StepProgressBarContentBlockAppearance ContentBlockAppearance { get; } = new StepProgressBarContentBlockAppearance(); }
+    public class StepProgressBarAppearances { public StepProgressBarItemAppearance ItemAppearance { get; } = new StepProgressBarItemAppearance(); }
 
     /// <summary>A row of steps; the steps up to the selected one are active. SelectNext/SelectPrevious move the selection.</summary>
     public class StepProgressBar : Control, ISupportInitialize

@@ -31,7 +31,8 @@ namespace DevExpress.Utils.Commands
     }
 }
 
-namespace DevExpress.XtraSpreadsheet.Model
+
+namespace DevExpress.XtraSpreadsheet.Services
 {
     /// <summary>A cell identified by sheet and position.</summary>
     public struct CellKey
@@ -41,14 +42,11 @@ namespace DevExpress.XtraSpreadsheet.Model
         public int ColumnIndex { get; }
         public int RowIndex { get; }
     }
-}
 
-namespace DevExpress.XtraSpreadsheet.Services
-{
     public class CellCalculationArgs : EventArgs
     {
-        public CellCalculationArgs(DevExpress.XtraSpreadsheet.Model.CellKey cellKey) { CellKey = cellKey; }
-        public DevExpress.XtraSpreadsheet.Model.CellKey CellKey { get; }
+        public CellCalculationArgs(CellKey cellKey) { CellKey = cellKey; }
+        public CellKey CellKey { get; }
     }
 
     /// <summary>Hooks into formula calculation, registered on the control with ReplaceService.</summary>
@@ -58,8 +56,8 @@ namespace DevExpress.XtraSpreadsheet.Services
         void OnBeginCellCalculation(CellCalculationArgs args);
         bool OnBeginCircularReferencesCalculation();
         void OnEndCalculation();
-        void OnEndCellCalculation(DevExpress.XtraSpreadsheet.Model.CellKey cellKey, CellValue startValue, CellValue endValue);
-        void OnEndCircularReferencesCalculation(IList<DevExpress.XtraSpreadsheet.Model.CellKey> cellKeys);
+        void OnEndCellCalculation(CellKey cellKey, CellValue startValue, CellValue endValue);
+        void OnEndCircularReferencesCalculation(IList<CellKey> cellKeys);
         bool ShouldMarkupCalculateAlwaysCells();
     }
 

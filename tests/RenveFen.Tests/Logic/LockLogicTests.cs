@@ -19,7 +19,7 @@ namespace RenveFen.Tests.Logic
         [Fact]
         public async Task ScreenLockIsHeldUntilTheHoldersLastScreenCloses()
         {
-            var db = TestDb.Create().Object;
+            var db = new FakeRenveFenDbContext();
             Guid first = Guid.NewGuid(), second = Guid.NewGuid();
 
             Assert.True((await LockLogic.LockRecord(db, Screen(1, first, "Edit"))).Item1);
@@ -40,7 +40,7 @@ namespace RenveFen.Tests.Logic
         [Fact]
         public async Task IdleLockIsTakenOverAndARemovedLockIsReported()
         {
-            var db = TestDb.Create().Object;
+            var db = new FakeRenveFenDbContext();
             var held = (await LockLogic.LockRecord(db, Screen(1, Guid.NewGuid(), "Edit"))).Item2;
             held.LockTime = DateTime.Now.AddMinutes(-16);
 

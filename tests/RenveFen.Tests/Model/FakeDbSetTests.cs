@@ -9,11 +9,11 @@ namespace RenveFen.Tests.Model
 {
     public class FakeDbSetTests
     {
-        // The in-memory set the server logic is tested on: Find by key (with key type conversion) and async queries.
+        // The in-memory context the server logic is tested on: Find by key (with key type conversion) and async queries.
         [Fact]
         public async Task FindsByKeyAndAnswersAsyncQueries()
         {
-            var settings = new FakeDbSet<SystemAdminWebServiceSettings>("ID");
+            var settings = new FakeRenveFenDbContext().SystemAdminWebServiceSettings;
             settings.Add(new SystemAdminWebServiceSettings { ID = 1, URL = "http://a" });
             settings.Add(new SystemAdminWebServiceSettings { ID = 2, URL = "http://b" });
 

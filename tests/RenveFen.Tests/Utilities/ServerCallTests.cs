@@ -5,9 +5,12 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using Newtonsoft.Json;
 using RenveFen.Data;
 using RenveFen.Utilities;
+using RenveFen.Utilities.Api;
 using RenveFen.Utilities.Configuration;
+using RenveFen.Utilities.Exceptions;
 using Xunit;
 
 namespace RenveFen.Tests.Utilities
@@ -78,6 +81,22 @@ namespace RenveFen.Tests.Utilities
             Assert.Equal(-1, MiscUtils.IsNewerVersion("2.1.0.0", "2.1.0.1"));
             Assert.Equal(0, MiscUtils.IsNewerVersion("2.1", "2.1.0.0"));
             Assert.Equal(1, MiscUtils.IsNewerVersion("2.1", ""));
+        }
+
+        // Any job: an exception the server sends back is raised again on the client with its
+        // type and message; a body that is not a serialised exception becomes UnknownRequestException.
+        [Fact]
+        public void ServerErrorsAreRaisedOnTheClient()
+        {
+            var error = JsonConvert.SerializeObject(new ValidationException("Only one group may be marked as used for CbC reporting."), RenveFenApi.GetSharedStandardApiSerializerSettings());
+            using (var server = new LocalServer((request, body) => request.Url.AbsolutePath.EndsWith("AddGroup") ? Tuple.Create(500, error) : Tuple.Create(500, "oops")))
+            {
+                var raised = Assert.Throws<ValidationException>(() => ConnectionUtils.ServerPostCall<object>("Group/AddGroup", new { Name = "g" }, InstanceToken.Empty, null, null, null, null, server.Url));
+                Assert.Equal("Only one group may be marked as used for CbC reporting.", raised.Message);
+
+                var unknown = Assert.Throws<UnknownRequestException>(() => ConnectionUtils.ServerGetCall<object>("Group/GetGroupXML", InstanceToken.Empty, null, null, null, null, server.Url));
+                Assert.Equal(Tuple.Create(500, "oops"), Tuple.Create(unknown.StatusCode, unknown.ResponseContents));
+            }
         }
 
         // A server that answers 404 counts as unreachable: after five tries the call moves to the

@@ -14,10 +14,11 @@ namespace RenveFen.Tests.Utilities
     [Collection("GlobalState")]
     public class UserSettingsTests
     {
-        // Job 5 (choose server connection): the saved list is written to Settings/userDebugSettings.json
-        // beside the entry assembly, read back on start-up, and gives the URL every server call uses.
+        // Jobs 5 and 6 (choose server connection, user preferences): settings are written to
+        // Settings/userDebugSettings.json beside the entry assembly and read back on start-up; the
+        // chosen connection gives the URL every server call uses.
         [Fact]
-        public void SavedServerConnectionIsLoadedBackAndChosenForServerCalls()
+        public void SavedSettingsAreLoadedBackAndTheChosenServerIsUsed()
         {
             var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Settings");
             var file = Path.Combine(folder, "userDebugSettings.json");
@@ -29,6 +30,7 @@ namespace RenveFen.Tests.Utilities
                 manager.CurrentSettings.ServerConnections.Clear();
                 manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = "http://main.example/", FallbackUrl = "http://fallback.example/" });
                 manager.CurrentSettings.ServerConnectionIndex = 0;
+                manager.CurrentSettings.UserAutoSaveInterval = 12;
                 var changed = 0;
                 EventHandler onChanged = (s, e) => changed++;
                 manager.ServerConnectionChanged += onChanged;
@@ -44,6 +46,7 @@ namespace RenveFen.Tests.Utilities
 
                 manager.LoadSettings(true);
                 Assert.Single(manager.CurrentSettings.ServerConnections);
+                Assert.Equal(12, manager.CurrentSettings.UserAutoSaveInterval);
                 Assert.Equal("http://main.example/", ConnectionUtils.CurrentServerUrl);
                 manager.CurrentSettings.CurrentServerConnection.UsingFallbackUrl = true;
                 Assert.Equal("http://fallback.example/", ConnectionUtils.CurrentServerUrl);

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using RenveFen.Upgrades.Infrastructure.Scripts;
 using RenveFen.Utilities;
+using RenveFen.Utilities.Comments;
 using Xunit;
 
 namespace RenveFen.Tests.Utilities
@@ -35,6 +36,22 @@ namespace RenveFen.Tests.Utilities
             Assert.Equal(new[] { "d" }, results.NewKeys);
             Assert.Equal(new[] { "a" }, results.DeletedKeys);
             Assert.Equal(new[] { "b" }, results.DuplicateKeys);
+        }
+
+        // Job 35 (comments): a comment finds its cell again by address; a missing Section on the sought address matches any.
+        [Fact]
+        public void CommentCellAddressesMatchOnTheirKeys()
+        {
+            CellAddressingUtils.CellAddressBox Address(string rowKey, string section) => new CellAddressingUtils.CellAddressBox
+                { ColumnGroupKey = "CY", ColumnKey = "Amount", ItemName = "Wear and tear", GroupCode = "CTC_D", RowKey = rowKey, Section = section };
+            var cell = Address("17", "A");
+            cell.CurrentRowIndex = 4;
+
+            Assert.True(cell.IsAddressEqual(Address("17", "A")));
+            Assert.True(cell.IsAddressEqual(Address("17", null)));
+            Assert.False(cell.IsAddressEqual(Address("17", "B")));
+            Assert.False(cell.IsAddressEqual(Address("18", "A")));
+            Assert.False(cell.IsAddressEqual(null));
         }
 
         // Database upgrade scripts: the number and kind come from the script's name.

@@ -6,6 +6,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Nodes;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX
 {

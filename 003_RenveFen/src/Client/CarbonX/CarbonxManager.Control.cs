@@ -9,6 +9,7 @@ using DevExpress.XtraTreeList.Nodes;
 
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 using CarbonXDto = RenveFen.Data.DTO.CarbonX;
 

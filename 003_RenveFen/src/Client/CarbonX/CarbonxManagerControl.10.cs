@@ -18,6 +18,7 @@ using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX
 {

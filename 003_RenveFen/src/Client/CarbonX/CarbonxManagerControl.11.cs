@@ -11,6 +11,7 @@ using RenveFen.Client.UserControls.Generic;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Data.DTO.CarbonX;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX
 {

@@ -15,6 +15,7 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX;
 

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX
 {

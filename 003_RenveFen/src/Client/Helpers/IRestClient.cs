@@ -10,7 +10,7 @@ namespace RenveFen.Client.Helpers
     /// </summary>
     public interface IRestClient
     {
-        Task<T> GetAsync<T>(string url, RenveFenRequestHeaders renvefenRequestHeaders, string authHeader = null);
+        Task<T> GetAsync<T>(string url, RenveFenRequestHeaders headers, string authHeader = null);
 
         Task PostAsync(string url, object body, RenveFenRequestHeaders renvefenRequestHeaders, string authHeader = null);
 

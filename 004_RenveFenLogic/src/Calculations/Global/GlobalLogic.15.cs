@@ -107,7 +107,7 @@ public static partial class GlobalLogic
         #region get companies from UserClient
         // Admins and the user with id 2 get companies through their client's group subtree; every
         // other user only gets companies linked directly to their ClientId.
-        if (user.UserType == (int)UserType.Admin || user.UserId == 2)
+        if (user.UserType == (int)UserType.Admin || user.UserID == 2)
         {
             //Get assigned groups for the admin without Root Client
             var assignedGroupsWithoutRootClient = new List<int>();
@@ -129,7 +129,7 @@ public static partial class GlobalLogic
                 {
                     // Blocks on the async call instead of awaiting it, and runs only when ClientId
                     // is set but no group has that id.
-                    assignedGroupsWithoutRootClient = GlobalLogic.GetAssignedGroupsForUser((int)user.UserId).GetAwaiter().GetResult();
+                    assignedGroupsWithoutRootClient = GlobalLogic.GetAssignedGroupsForUser((int)user.UserID).GetAwaiter().GetResult();
                 }
             }
 

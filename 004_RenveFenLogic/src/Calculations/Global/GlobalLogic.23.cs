@@ -18,20 +18,15 @@ using RenveFen.Data.Grid;
 
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using static RenveFen.Framework.SystemErrorHandling.ExceptionHandling;
 
 using RenveFen.Logic.Calculations.EntityLogic;
 using RenveFen.Logic.Global;
-using static RenveFen.Logic.Global.QuestionLogic;
-using static RenveFen.Logic.Global.ErrorLogic;
 
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 
 using RenveFen.Framework;
 
-using CheckLogic = RenveFen.Logic.Global.CheckLogic;
-using Structures = RenveFen.Data.Structures;
 using System.Diagnostics;
 
 namespace RenveFen.Logic.Calculations.Global

@@ -1,5 +1,4 @@
 using DevExpress.Data;
-using DevExpress.Export;
 using DevExpress.Spreadsheet;
 using Newtonsoft.Json;
 using System;
@@ -15,9 +14,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Extensions;
-using EntityList = RenveFen.Framework.Model.Entities.List;
-using DevExpress.Spreadsheet.Export;
 using RenveFen.Tracer.Serilog.Adapters;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic.Calculations.Global
 {

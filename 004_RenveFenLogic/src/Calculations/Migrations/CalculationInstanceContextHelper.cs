@@ -11,6 +11,8 @@ using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Logic.Comments;
 using RenveFen.Utilities.Exceptions;
 using Z.EntityFramework.Plus;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

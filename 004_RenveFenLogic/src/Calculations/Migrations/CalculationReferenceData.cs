@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using Template = RenveFen.Framework.Model.Entities.Template;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

@@ -7,6 +7,8 @@ using DevExpress.Spreadsheet;
 
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

@@ -2,6 +2,9 @@ using System.Data.Entity;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Attributes;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

@@ -7,6 +7,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using Z.EntityFramework.Plus;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using JournalTemplate = RenveFen.Framework.Model.Entities.JournalTemplate;
 
 // ReSharper disable InconsistentNaming
 

@@ -1,7 +1,6 @@
 namespace RenveFen.Data
 {
     using System;
-    using RenveFen.Data.ModelFilter;
 
     public partial class LockInfo
     {

@@ -176,6 +176,13 @@ namespace DevExpress.XtraBars.Navigation
         protected override NavigationPageBase CreatePage() => new NavigationPage();
     }
 
+    public class NavigationPanePageProperties
+    {
+        public DevExpress.Utils.AppearanceObject AppearanceCaption { get; } = new DevExpress.Utils.AppearanceObject();
+        public bool ShowCollapseButton { get; set; } = true;
+        public bool ShowExpandButton { get; set; } = true;
+    }
+
     /// <summary>Pages switched by buttons down the left side; the pane can collapse to its buttons.</summary>
     public class NavigationPane : NavigationContainer
     {
@@ -184,6 +191,8 @@ namespace DevExpress.XtraBars.Navigation
         public NavigationPane() { Controls.Add(buttons); buttons.BringToFront(); Body.BringToFront(); }
         public event StateChangingEventHandler StateChanging;
         public event EventHandler StateChanged;
+        public NavigationPanePageProperties PageProperties { get; } = new NavigationPanePageProperties();
+        public DevExpress.Utils.DefaultBoolean AllowTransitionAnimation { get; set; }
         public Size RegularSize { get; set; }
         public bool ShowToolTips { get; set; }
         public NavigationPaneState State

@@ -159,6 +159,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public ColumnViewAppearances Appearance { get; } = new ColumnViewAppearances();
         public ColumnViewAppearances AppearancePrint { get; } = new ColumnViewAppearances();
 
+        /// <summary>The find panel's visibility (the stand-in grid has no find panel of its own).</summary>
+        public bool IsFindPanelVisible { get; private set; }
+        public void ShowFindPanel() { IsFindPanelVisible = true; }
+        public void HideFindPanel() { IsFindPanelVisible = false; }
+
         internal abstract void ColumnChanged(GridColumn column);
         internal abstract void ColumnsChanged();
         internal abstract void ApplyOptions();

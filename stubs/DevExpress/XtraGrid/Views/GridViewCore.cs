@@ -57,6 +57,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridColumn AutoFillColumn { get => autoFillColumn; set { autoFillColumn = value; if (grid != null) foreach (var pair in map) pair.Value.AutoSizeMode = pair.Key == value ? DataGridViewAutoSizeColumnMode.Fill : DataGridViewAutoSizeColumnMode.NotSet; } }
         public int DetailHeight { get; set; } = 350;
         public string NewItemRowText { get; set; }
+        public string ChildGridLevelName { get; set; }
         public int GroupCount => 0;
         public int RowHeight { get; set; } = -1;
         public int IndicatorWidth { get; set; } = -1;
@@ -73,7 +74,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public DevExpress.Data.Filtering.CriteriaOperator ActiveFilterCriteria { get => activeFilterCriteria; set { activeFilterCriteria = value; RefreshData(); ColumnFilterChanged?.Invoke(this, EventArgs.Empty); } }
         public List<GridColumnSortInfo> SortInfo { get; } = new List<GridColumnSortInfo>();
         public bool IsEditing => grid != null && grid.IsCurrentCellInEditMode;
-        public bool IsFindPanelVisible { get; private set; }
+
         public object EditingValue { get => grid?.EditingControl?.Text; set { if (grid?.EditingControl != null) grid.EditingControl.Text = Convert.ToString(value); } }
 
         public event FocusedRowChangedEventHandler FocusedRowChanged;
@@ -618,8 +619,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool GetMasterRowExpanded(int rowHandle) => false;
         public BaseView GetDetailView(int rowHandle, int relationIndex) => null;
         public int GetVisibleDetailRelationIndex(int rowHandle) => -1;
-        public void ShowFindPanel() { IsFindPanelVisible = true; }
-        public void HideFindPanel() { IsFindPanelVisible = false; }
+
         public void ApplyFindFilter(string text) { }
         public void ClearColumnsFilter() { ActiveFilterString = null; ActiveFilterCriteria = null; ColumnFilterChanged?.Invoke(this, EventArgs.Empty); }
         public void ClearSorting() { SortInfo.Clear(); foreach (var c in Columns) c.SortIndex = -1; sortColumn = null; sortOrder = ColumnSortOrder.None; RefreshData(); }
@@ -747,8 +747,25 @@ namespace DevExpress.XtraGrid.Views.Grid
             else if (ap.FontStyleDelta != FontStyle.Regular) e.CellStyle.Font = new Font(e.CellStyle.Font ?? grid.Font, (e.CellStyle.Font ?? grid.Font).Style | ap.FontStyleDelta);
         }
 
+        /// <summary>The editor of one cell: the column's, unless CustomRowCellEdit handlers pick another (or none).</summary>
+        public RepositoryItem GetRowCellRepositoryItem(int rowHandle, GridColumn column)
+        {
+            var args = new CustomRowCellEditEventArgs(rowHandle, column, column?.ColumnEdit);
+            CustomRowCellEdit?.Invoke(this, args);
+            return args.RepositoryItem;
+        }
+
+        private bool CellHasNoEditor(int rowHandle, GridColumn column) => CustomRowCellEdit != null && column?.ColumnEdit != null && GetRowCellRepositoryItem(rowHandle, column) == null;
+
         private void Grid_CellPainting(object sender, DataGridViewCellPaintingEventArgs e)
         {
+            // A cell whose CustomRowCellEdit handler removed the editor shows no value (for example, no check box).
+            if (e.RowIndex >= 0 && e.ColumnIndex >= 0 && e.RowIndex < RowCount && grid.Columns[e.ColumnIndex].Tag is GridColumn gc && CellHasNoEditor(e.RowIndex, gc))
+            {
+                e.PaintBackground(e.CellBounds, (e.State & DataGridViewElementStates.Selected) != 0);
+                e.Handled = true;
+                return;
+            }
             if (CustomDrawCell == null || e.RowIndex < 0 || e.ColumnIndex < 0 || e.RowIndex >= RowCount) return;
             if (!(grid.Columns[e.ColumnIndex].Tag is GridColumn column)) return;
             var args = new RowCellCustomDrawEventArgs(e.Graphics, e.CellBounds, e.RowIndex, column, GetRowCellValue(e.RowIndex, column), Convert.ToString(e.FormattedValue), new AppearanceObject());
@@ -791,7 +808,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             var cancel = new CancelEventArgs();
             ShowingEditor?.Invoke(this, cancel);
-            if (cancel.Cancel) e.Cancel = true;
+            if (cancel.Cancel || (grid.Columns[e.ColumnIndex].Tag is GridColumn gc && CellHasNoEditor(e.RowIndex, gc))) e.Cancel = true;
         }
 
         private void Grid_CellValidating(object sender, DataGridViewCellValidatingEventArgs e) { }

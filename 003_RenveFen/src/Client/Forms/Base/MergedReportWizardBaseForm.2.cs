@@ -174,6 +174,11 @@ namespace RenveFen.Client.Forms.Base
 
 		#region Data Members
 
+		// Backing fields of the three properties below (declared in none of the parts).
+		private string gee;
+		private int gef;
+		private int geg;
+
 		protected string WorkingSelectedRows
 		{
 			get { return gee; }

@@ -24,6 +24,9 @@ namespace RenveFen.Client.Forms.Base
     /// </summary>
     public partial class MergedReportWizardBaseForm : AutoCloseBaseForm
     {
+        // The tracer of the preview helpers below; declared in none of the parts.
+        private static readonly LoggerAdapter geh = LogManagerAdapter.GetLogger(typeof(MergedReportWizardBaseForm));
+
         #region Preview row highlight helpers
 
         /// <summary>

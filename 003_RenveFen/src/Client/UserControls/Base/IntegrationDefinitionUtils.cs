@@ -11,6 +11,8 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Data.Helpers;
 
+using RenveFen.Client.Helpers;
+
 namespace RenveFen.Client.UserControls.Base
 {
     public class IntegrationDefinitionUtils

@@ -20,7 +20,6 @@ using DevExpress.Utils;
 using Color = System.Drawing.Color;
 using DevExpress.Pdf;
 using DevExpress.Printing;
-using Span = RenveFen.Data.Grid.Span;
 using RenveFen.Client.Helpers;
 
 namespace RenveFen.Client.UserControls.Base

@@ -6,6 +6,7 @@ namespace RenveFen.Client.UserControls.Generic
     using System.Threading.Tasks;
     using DevExpress.XtraBars.Ribbon;
     using RenveFen.Data.DTO.CarbonX;
+    using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
     /// <summary>
     /// Typed wrapper over the untyped settings: each delegate given here is adapted to object-typed

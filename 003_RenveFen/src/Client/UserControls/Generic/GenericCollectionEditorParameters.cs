@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data.DTO.CarbonX;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.UserControls.Generic
 {

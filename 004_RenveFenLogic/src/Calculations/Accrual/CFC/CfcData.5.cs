@@ -11,8 +11,6 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Calculations.Utils;
-using RenveFen.Logic.Configuration;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using Company = RenveFen.Framework.Model.Entities.Company;

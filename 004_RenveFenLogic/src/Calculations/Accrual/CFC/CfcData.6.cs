@@ -8,25 +8,10 @@ using RenveFen.Data;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Reflection;
-using RenveFen.Framework.Serialization;
-using RenveFen.Framework.Configuration;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Data.ViewModels.Calculations;
-using RenveFen.Logic.EntityHandlers;
 using RenveFen.Logic.Helpers;
-using RenveFen.Logic.Logging;
-using RenveFen.Logic.Rendering;
-using RenveFen.Logic.Rendering.Calculations;
-using RenveFen.Logic.Storage;
-using RenveFen.Logic.Visitors;
 using RenveFen.Tracer;
-using RenveFen.Utilities.Reflection;
-using RenveFen.Logic.Security;
-using FlatTable = RenveFen.Data.Grid.FlatTable;
-using RenveFen.Framework.Model.Structs.Sql;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

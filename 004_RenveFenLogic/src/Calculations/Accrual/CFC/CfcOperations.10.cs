@@ -8,7 +8,7 @@ using RenveFen.Utilities.WaitOperations;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {
-    public static class CfcOperations
+    public static partial class CfcOperations
     {
         /// <summary>
         /// Removes the company with this Id together with its calculations, history, templates,

@@ -2,13 +2,9 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using Tracer;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.Accrual.Excel;
-using RenveFen.Logic.Calculations.Grids;
-using RenveFen.Logic.Enums;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 

@@ -9,17 +9,13 @@ using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.Accrual.CFC.MetaMapping;
-using RenveFen.Logic.Enums;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Util.XML;
 using RenveFen.Utilities;
 using static RenveFen.Framework.Model.Entities.ControlledForeignCompanyHistory;
 
 using RenveFen.Tracer.Serilog.Traceable;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
-using RenveFen.Tracer.Serilog.Interface;
  
 namespace RenveFen.Logic.Calculations.Accrual.CFC {
     public static partial class CfcOperations {

@@ -9,8 +9,6 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Utils;
-using RenveFen.Logic.Utils.DateTimeUtils;
 using RenveFen.Tracer;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC

@@ -7,11 +7,7 @@ using RenveFen.Data;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.CalculationEngine;
-using RenveFen.Framework.Model.Entities.Update.VersionUpdating.UpdateExecutions.Executors;
-using RenveFen.Framework.Shared.CalculationEngine;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Utilities.Access;
 using RenveFen.Data.DTO.CFC;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC

@@ -12,14 +12,8 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Entities.Other;
-using RenveFen.Logic.Calculations.Accrual.Other;
 using RenveFen.Logic.Calculations.Global;
-using RenveFen.Logic.Common.Imports;
-using RenveFen.Logic.Common.Other;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Integrations.Broker;
-using RenveFen.Logic.Other;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 

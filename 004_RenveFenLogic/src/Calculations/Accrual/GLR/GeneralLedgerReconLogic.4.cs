@@ -7,7 +7,6 @@ using System.Data.SqlClient;
 using DevExpress.Spreadsheet;
 using RenveFen.Data;
 using RenveFen.Framework.Cache;
-using RenveFen.Framework.Dto.Calculations;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;

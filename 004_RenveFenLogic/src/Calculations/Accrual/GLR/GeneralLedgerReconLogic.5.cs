@@ -10,7 +10,6 @@ using RenveFen.Logic;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using Calculation = RenveFen.Data.Grid.Calculation;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR
 {

@@ -4,21 +4,12 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Threading.Tasks;
 using RenveFen.Data;
-using RenveFen.Data.Control;
-using RenveFen.Data.General;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Blaze;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Exports;
-using RenveFen.Logic.Utilities;
 using RenveFen.Utilities;
 using RenveFen.Data.Grid;
 using System.Xml.Linq;
-using RenveFen.Data.UI;
-using RenveFen.Infrastructure.Logic;
-using RenveFen.Logic.Control;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Global.UI;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR

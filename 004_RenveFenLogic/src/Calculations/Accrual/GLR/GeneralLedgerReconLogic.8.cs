@@ -5,8 +5,8 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Calculations.Accrual.Util;
 using RenveFen.Logic.Global;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR
 {
@@ -19,7 +19,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             List<WorksheetMapping> glrMappings = EnumerableFilter.FilterByType(workSheetMappings, "GLR").ToList();
             // Only lines of types FO, FT, O and T under GLR mappings of this header's tax period
             // get the new flag.
-            SetItemsValue(db, newValue, glrMappings, glrHeaderEntity.ID);
+            SetItemsValue(db, newValue, glrMappings, glrHeaderEntity.GLRHeaderID);
             // SetItemsValue only changes tracked entities. This save is what persists the flag.
             _ = await db.SaveChangesAsync();
         }
@@ -96,7 +96,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         // Orders are rewritten 1-based from list position, so they stay
                         // contiguous. For [A,B,C], moving B down gives [A,C,B] with orders 1, 2
                         // and 3.
-                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItems.Find(item.ID), item =>
+                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.ID), item =>
                         {
                             item.Order = i + 1;
                         });
@@ -142,7 +142,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
                     for (int i = 0; i < itemsList.Count; i++)
                     {
-                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItems.Find(item.ID), item =>
+                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.ID), item =>
                         {
                             item.Order = i + 1;
                         });

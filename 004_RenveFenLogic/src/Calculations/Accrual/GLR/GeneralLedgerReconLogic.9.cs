@@ -8,8 +8,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
-using RenveFen.Logic.Calculations.Adjustment;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using UnitsNet;

@@ -59,10 +59,10 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             // 
             this.imageList.ColorDepth = ColorDepth.Depth32Bit;
             this.imageList.ImageSize = new Size(16, 16);
-            this.imageList.Images.Add("MappedCell_ListIcon.png", WBHighlights.RenveFenCellGFX.MappedCellBitmap24 ?? new Bitmap(16, 16));
+            this.imageList.Images.Add("MappedCell_ListIcon.png", RenveFen.Client.Helpers.WBHighlights.RenveFenCellGFX.MappedCellBitmap24 ?? new Bitmap(16, 16));
             this.imageList.Images.Add("BalanceGroupingOpen_ListIcon.png", new Bitmap(16, 16));
             this.imageList.Images.Add("BalanceGroupingClose_ListIcon.png", new Bitmap(16, 16));
-            this.imageList.Images.Add("LookupCell_ListIcon.png", WBHighlights.RenveFenCellGFX.MappableCellBitmap24 ?? new Bitmap(16, 16));
+            this.imageList.Images.Add("LookupCell_ListIcon.png", RenveFen.Client.Helpers.WBHighlights.RenveFenCellGFX.MappableCellBitmap24 ?? new Bitmap(16, 16));
             // 
             // DragImageOverlays
             // 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Moq;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
@@ -12,14 +11,14 @@ using DataGroup = RenveFen.Data.Group;
 
 namespace RenveFen.Tests.Logic
 {
-    public class AccessAndSettingsLogicTests
+    public class JobLogicTests
     {
         // Job 1 (sign in): one live login per user; another instance is refused until the old
         // session has been idle 15 minutes (or comes from the same machine) and is taken over.
         [Fact]
         public void LoginIsRefusedElsewhereUntilTheOldSessionIsTakenOver()
         {
-            var db = TestDb.Create().Object;
+            var db = new FakeRenveFenDbContext();
             Guid first = Guid.NewGuid(), second = Guid.NewGuid();
             db.Lock.Add(new Lock { CreatedByUserID = 5, CalculationType = "CTC", ScreenReferences = "Edit" });
 
@@ -38,7 +37,7 @@ namespace RenveFen.Tests.Logic
         [Fact]
         public async Task LogoutRemovesTheUsersLocksAndTheInstanceLogin()
         {
-            var db = TestDb.Create().Object;
+            var db = new FakeRenveFenDbContext();
             var instance = Guid.NewGuid();
             db.Lock.Add(new Lock { CreatedByUserID = 5, CalculationType = "CTC", ScreenReferences = "Edit" });
             db.Lock.Add(new Lock { CreatedByUserID = 6, CalculationType = "DTC", ScreenReferences = "Edit" });
@@ -55,8 +54,7 @@ namespace RenveFen.Tests.Logic
         [Fact]
         public async Task AddGroupStoresTheGroupAndAllowsOneCbcGroup()
         {
-            var mock = TestDb.Create();
-            var db = mock.Object;
+            var db = new FakeRenveFenDbContext();
             var lockInfo = new RenveFen.Data.LockInfo { UserID = 3 };
 
             await GroupLogic.AddGroup(db, new DataGroup { Name = "Mining", IsCBCGroup = true, IsTaxPayer = true }, lockInfo);
@@ -65,7 +63,7 @@ namespace RenveFen.Tests.Logic
             Assert.Equal("Mining", group.GroupName);
             Assert.Equal(3, group.CreatedByUserID);
             Assert.True(group.IsCBCGroup && group.IsTaxPayer);
-            mock.Verify(x => x.SaveChangesAsync(), Times.Once());
+            Assert.Equal(1, db.SaveChangesCount);
             await Assert.ThrowsAsync<ValidationException>(() => GroupLogic.AddGroup(db, new DataGroup { Name = "Other", IsCBCGroup = true }, lockInfo));
         }
 
@@ -73,7 +71,7 @@ namespace RenveFen.Tests.Logic
         [Fact]
         public async Task WebServiceSettingsAreAddedThenUpdated()
         {
-            var db = TestDb.Create().Object;
+            var db = new FakeRenveFenDbContext();
             Assert.True(await SystemAdminWebServiceSettingsLogic.SaveSystemAdminWebServiceSettings(db, new SystemAdminWebServiceSettings { URL = "http://a", SettingsJson = "{}" }));
             db.SystemAdminWebServiceSettings.Single().ID = 4;
 
