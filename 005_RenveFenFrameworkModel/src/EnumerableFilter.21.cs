@@ -63,7 +63,6 @@ namespace RenveFen.Framework.Model
 			MergedReport result = items.Where(i => i.WorksheetRow == worksheetRow).FirstOrDefault() ?? new MergedReport();
 			return result;
 		}
-#if NOT_YET_COMPILING // FilterByType: 'WorksheetMapping' has no 'ExcelMapKey'
 		public static List<WorksheetMapping> FilterByType(this IEnumerable<WorksheetMapping> items, string itemType)
 		{
 			// The trailing colon keeps type "Tax" from matching keys that begin "TaxRate:"; only
@@ -71,28 +70,23 @@ namespace RenveFen.Framework.Model
 			var typeTag = itemType + ":";
 			// StartsWith(string) with no StringComparison compares case-sensitively under the
 			// current culture; a null ExcelMapKey throws NullReferenceException.
-			var results = items.Where(i => i.ExcelMapKey.StartsWith(typeTag)).ToList();
+			var results = items.Where(i => i.ItemType.StartsWith(typeTag)).ToList();
 			return results;
 		}
-#endif
 
-#if NOT_YET_COMPILING // FilterByRow: 'WorksheetMapping' has no 'ExcelRow'
 		public static WorksheetMapping FilterByRow(this IEnumerable<WorksheetMapping> items, int row)
 		{
 			// Two mappings on the same ExcelRow throw InvalidOperationException; no match yields
 			// an empty WorksheetMapping.
-			var results = items.Where(i => i.ExcelRow == row).SingleOrDefault() ?? new WorksheetMapping();
+			var results = items.Where(i => i.WorksheetRow == row).SingleOrDefault() ?? new WorksheetMapping();
 			return results;
 		}
-#endif
-#if NOT_YET_COMPILING // FilterDetail: 'WorksheetMapping' has no 'ID'
 		public static WorksheetMapping FilterDetail(this IEnumerable<WorksheetMapping> items, string type, string qualifier, long itemID)
 		{
 			var searchTag = SelectHelper.CreateTag(type, qualifier);
-			WorksheetMapping results = items.Where(r => r.ID == itemID && r.ExcelMapKey == searchTag).SingleOrDefault() ?? new WorksheetMapping();
+			WorksheetMapping results = items.Where(r => r.ItemID == itemID && r.ItemType == searchTag).SingleOrDefault() ?? new WorksheetMapping();
 			return results;
 		}
-#endif
 		public static Company FilterItem(this IEnumerable<Company> items, int companyID)
 		{
 			Company results = items.Where(i => i.CompanyID == companyID).SingleOrDefault() ?? new Company();

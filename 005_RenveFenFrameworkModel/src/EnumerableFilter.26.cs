@@ -19,18 +19,16 @@ namespace RenveFen.Framework.Model
             return companyJournal ?? new CompanyJournal();
         }
 
-#if NOT_YET_COMPILING // FilterItem: 'CompanyJournal' has no 'JournalCode'
         public static CompanyJournal FilterItem(this IEnumerable<CompanyJournal> items, string journalCode)
         {
             CompanyJournal companyJournal = null;
 
             // Unlike the id lookup, duplicate codes do not throw; the first match in enumeration
             // order wins.
-            companyJournal = items.Where(e => e.JournalCode == journalCode).FirstOrDefault();
+            companyJournal = items.Where(e => e.Code == journalCode).FirstOrDefault();
 
             return companyJournal ?? new CompanyJournal();
         }
-#endif
 
 #if NOT_YET_COMPILING // FilterByType: 'CompanyJournal' has no 'JournalType'
         public static List<CompanyJournal> FilterByType(this IEnumerable<CompanyJournal> items, string journalType)

@@ -1,0 +1,47 @@
+using System;
+using System.Globalization;
+using System.Text;
+
+namespace RenveFen.Utilities.Extensions
+{
+    /// <summary>
+    /// String and number-text helpers the client's calculation screens use (only the client calls them, under this
+    /// namespace): lenient decimal parsing of what users type or grids show, the number format of amounts, and a
+    /// conditional StringBuilder append.
+    /// </summary>
+    public static class StringExtensions
+    {
+        /// <summary>
+        /// The display format of amounts: thousands separators, two decimals, negatives in brackets. It is valid both as
+        /// a .NET custom format and as a spreadsheet number format.
+        /// </summary>
+        public const string RenveFenNumberFormatString = "#,##0.00;(#,##0.00)";
+
+        /// <summary>
+        /// Parses a number as users type or screens show it: surrounding spaces, thousands separators, a currency
+        /// symbol, a leading or trailing sign or brackets for negatives; current culture first, then invariant.
+        /// An empty or unparsable text gives false and null.
+        /// </summary>
+        public static bool CompleteTryParse(this string text, out decimal? value)
+        {
+            value = null;
+            if (string.IsNullOrWhiteSpace(text))
+                return false;
+            var trimmed = text.Trim();
+            if (decimal.TryParse(trimmed, NumberStyles.Any, CultureInfo.CurrentCulture, out var parsed) ||
+                decimal.TryParse(trimmed, NumberStyles.Any, CultureInfo.InvariantCulture, out parsed) ||
+                decimal.TryParse(trimmed, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+            {
+                value = parsed;
+                return true;
+            }
+            return false;
+        }
+
+        /// <summary>Appends with whenTrue when the condition holds, else with whenFalse.</summary>
+        public static StringBuilder AppendIfElse(this StringBuilder builder, Func<bool> condition, Func<StringBuilder, StringBuilder> whenTrue, Func<StringBuilder, StringBuilder> whenFalse)
+        {
+            return condition() ? whenTrue(builder) : whenFalse(builder);
+        }
+    }
+}
