@@ -131,7 +131,7 @@ public static partial class CBCLogic {
         // not ours, to explain who holds it.
         var lockData = InitHelper.CopyFrom(new RenveFen.Data.Lock {
             UserName = $"{lockUser.FirstName} {lockUser.LastName}",
-            LockInfo = IsLockValid ? string.Empty : await LockLogic.GetLockInfo(db, Lock),
+            LockInfo = IsLockValid ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, Lock),
             LockExpiry = LockLogic.GetLockExpiry(Lock)
         }, Lock);
 

@@ -95,7 +95,7 @@ namespace RenveFen.Logic
                 // the once-off screen lock in place.
                 if (lockInfo.OnceOff) // Required to make sure the lock removed if an exception occurs
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
                 if (exception != null)
                 {
@@ -244,7 +244,7 @@ namespace RenveFen.Logic
                 // outlives the call.
                 if (lockInfo.OnceOff) // Required to make sure the lock removed if an exception occurs
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
                 if (exception != null)
                 {
@@ -290,7 +290,7 @@ namespace RenveFen.Logic
                 // outlives the call.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 if (exception != null)

@@ -61,7 +61,7 @@ namespace RenveFen.Logic
                     // A once-off lock is released whether the save succeeded or threw. A lock that
                     // is not once-off stays held for the caller to release.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)
@@ -99,7 +99,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)
@@ -134,7 +134,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)
@@ -167,7 +167,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)

@@ -52,13 +52,13 @@ namespace RenveFen.Logic
                 // replaces the original one. A lock that is not once-off is kept for the caller to
                 // manage.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 throw;
             }
             // This release is reached only after the save succeeded. Together with the catch
             // above, a once-off lock is freed exactly once on either path.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             catch (Exception exception) {
                 // Any failure, including lock acquisition and release, is traced with the
@@ -93,11 +93,11 @@ namespace RenveFen.Logic
             catch (Exception)
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 throw;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             catch (Exception exception) {
                 Log.TraceLeave(methodInfo, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
@@ -132,11 +132,11 @@ namespace RenveFen.Logic
             catch (Exception)
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 throw;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             catch (Exception exception) {
                 Log.TraceLeave(methodInfo, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
@@ -166,11 +166,11 @@ namespace RenveFen.Logic
             catch (Exception)
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 throw;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             catch (Exception exception) {
                 Log.TraceLeave(methodInfo, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
@@ -200,11 +200,11 @@ namespace RenveFen.Logic
             catch (Exception)
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 throw;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             catch (Exception exception) {
                 Log.TraceLeave(methodInfo, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });

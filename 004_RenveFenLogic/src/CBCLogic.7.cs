@@ -38,7 +38,7 @@ namespace RenveFen.Logic
                // does not leave the screen locked.
                if (lockInfo.OnceOff)
                {
-                   await LockLogic.RemoveScreenLock(db, lockInfo);
+                   await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                }
             }
 

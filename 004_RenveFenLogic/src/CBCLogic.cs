@@ -253,7 +253,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task<string> GetCBCXML(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, string[] roles)
         {
-            var company = await db.Company.FirstOrDefaultAsync(c => c.CompanyId == companyID);
+            var company = await db.Company.FirstOrDefaultAsync(c => c.CompanyID == companyID);
             var tp = await db.TaxPeriod.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
             return await RenveFenUIRenderingOECDUtilities.CreateCbCPreview(taxPeriodID, tp.LangID);
         }

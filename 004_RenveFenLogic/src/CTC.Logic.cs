@@ -15,6 +15,7 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -184,7 +185,7 @@ namespace RenveFen.Logic
                 // The screen lock is released whether or not an error occurred, but only for
                 // once-off locks.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -200,7 +200,7 @@ namespace RenveFen.Logic
             xmlLock.UserName = user.FirstName + " " + user.LastName;
             // The lock description text is left empty when the current user holds the lock, so
             // only other users see who holds it.
-            xmlLock.LockInfo = lockedByMe == true ? String.Empty : await LockLogic.GetLockInfo(db, lockInformation);
+            xmlLock.LockInfo = lockedByMe == true ? String.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation);
             xmlLock.LockExpiry = LockLogic.GetLockExpiry(lockInformation);
             xmlLock.isReviwer = editableState.Reviewer;
             xmlLock.LockedByMe = lockedByMe;

@@ -10,6 +10,11 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -125,7 +130,7 @@ namespace RenveFen.Logic
                 // exception; a longer-held lock stays for its owner to remove.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                 }
             }
         }

@@ -169,7 +169,7 @@ namespace RenveFen.Logic
                 // A once-off screen lock is released even when a delete or recalculation throws;
                 // other locks stay held by the caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             
         }

@@ -71,7 +71,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock lives only for this call and is removed whether the call
                 // succeeds or throws.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -143,7 +143,7 @@ namespace RenveFen.Logic
             }
             finally
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -68,7 +68,7 @@ namespace RenveFen.Logic
                     // A once-off lock is released here even when the update or recalculation
                     // throws. Other locks stay held for the caller to release.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)
@@ -120,7 +120,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)

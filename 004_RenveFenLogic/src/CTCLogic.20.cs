@@ -91,7 +91,7 @@ namespace RenveFen.Logic
                 // Releases the lock only when it was taken for this one call; a lock held across
                 // several actions stays with its caller, even if the work above threw.
                 if(lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -127,7 +127,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -159,7 +159,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -139,7 +139,7 @@ namespace RenveFen.Logic
                 // stay held by the caller.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -222,7 +222,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

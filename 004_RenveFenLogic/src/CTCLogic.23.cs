@@ -51,7 +51,7 @@ namespace RenveFen.Logic
             // A once-off lock is released whether or not the update succeeded, so the captured
             // error is rethrown only after the lock is removed.
             if (lockInfo.OnceOff == true)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             if (errorToThrow != null)
                 throw errorToThrow;

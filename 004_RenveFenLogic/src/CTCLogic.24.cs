@@ -243,7 +243,7 @@ namespace RenveFen.Logic
                 // caller holds for longer is left in place, even when an update above throws.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
 

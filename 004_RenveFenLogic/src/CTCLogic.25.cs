@@ -318,7 +318,7 @@ namespace RenveFen.Logic
                 // place after this method returns.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
 

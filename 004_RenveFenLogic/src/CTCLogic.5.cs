@@ -12,6 +12,8 @@ namespace RenveFen.Logic
     using RenveFen.Framework.Model.Entities;
     using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
     using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+    using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+    using FixedRebate = RenveFen.Framework.Model.Entities.FixedRebate;
     #endregion
 
     /// <summary>

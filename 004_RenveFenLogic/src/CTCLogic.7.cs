@@ -213,7 +213,7 @@ namespace RenveFen.Logic
                 // Other locks stay held for the caller.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 if (batchException != null)
@@ -285,7 +285,7 @@ namespace RenveFen.Logic
                 // failed.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 if (batchException != null)

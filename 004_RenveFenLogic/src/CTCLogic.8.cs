@@ -2921,7 +2921,7 @@ namespace RenveFen.Logic
             {
                 // Unlock, unless told not to
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // The caller gets the next period's ID so it can continue on the next period.

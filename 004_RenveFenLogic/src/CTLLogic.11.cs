@@ -143,7 +143,7 @@ namespace RenveFen.Logic
 
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (exception != null)
             {
@@ -219,7 +219,7 @@ namespace RenveFen.Logic
 
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (exception != null)
             {

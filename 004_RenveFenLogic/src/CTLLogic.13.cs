@@ -228,7 +228,7 @@ namespace RenveFen.Logic
                 // A once-off screen lock is released whether the method returned early, completed
                 // or failed.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
                 if (aTask != null)
                     await waitOperationChannel.ClearTaskAsync(aTask);

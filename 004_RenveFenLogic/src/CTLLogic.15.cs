@@ -116,7 +116,7 @@ namespace RenveFen.Logic
 			};
 			// The lock holder's details are shown only to users who did not get the lock; the
 			// holder sees an empty string.
-			lockRenveFenLock.LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, lockTuple);
+			lockRenveFenLock.LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockTuple);
 			lockRenveFenLock.LockExpiry = LockLogic.GetLockExpiry(lockTuple);
 			var lockInitData = InitHelper.CopyFrom(lockRenveFenLock, lockTuple);
 

@@ -19,6 +19,10 @@ using RenveFen.Utilities;
 using RenveFen.Logic.Services;
 using Exception = System.Exception;
 using Workbook = RenveFen.Data.Workbook;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -239,7 +243,7 @@ namespace RenveFen.Logic
             var lockData = new Data.Lock
             {
                 UserName = user.FirstName + " " + user.LastName,
-                LockInfo = iListedYou ? String.Empty : await LockLogic.GetLockInfo(db, li),
+                LockInfo = iListedYou ? String.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, li),
                 LockExpiry = LockLogic.GetLockExpiry(li)
             }.CopyFrom(li);
 

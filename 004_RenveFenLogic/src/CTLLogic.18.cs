@@ -246,7 +246,7 @@ namespace RenveFen.Logic
                 // Only a once-off lock is released here, on success, on early return and on
                 // failure after the lock was taken. Other locks stay with the caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

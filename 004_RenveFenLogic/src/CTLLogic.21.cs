@@ -124,7 +124,7 @@ namespace RenveFen.Logic
 					// A one-off lock is released even when a paste fails partway. Cells applied
 					// earlier stay saved.
 					if (lockInfo.OnceOff)
-						await LockLogic.RemoveScreenLock(db, lockInfo);
+						await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}

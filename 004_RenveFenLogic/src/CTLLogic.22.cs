@@ -97,7 +97,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released whether the method returns or throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

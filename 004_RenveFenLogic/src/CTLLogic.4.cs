@@ -8,6 +8,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -7,6 +7,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Data;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

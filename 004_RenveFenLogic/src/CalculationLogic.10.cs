@@ -6,6 +6,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using System.Diagnostics;
 using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

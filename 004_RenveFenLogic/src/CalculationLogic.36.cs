@@ -14,6 +14,10 @@ using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Framework.Model.EnumerableFilter;
 using static RenveFen.Framework.Model.FetchHelper;
 using static RenveFen.Logic.Calculations.Global.GlobalLogic;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic
 {

@@ -12,6 +12,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Framework.Cache;
 
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 namespace RenveFen.Logic
 {
     public static partial class CalculationLogic

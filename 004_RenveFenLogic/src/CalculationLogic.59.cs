@@ -9,6 +9,9 @@ using MoreLinq;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 
 namespace RenveFen.Logic
 {

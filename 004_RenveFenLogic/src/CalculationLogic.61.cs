@@ -15,6 +15,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using System.ComponentModel;
 using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
 
 namespace RenveFen.Logic
 {

@@ -15,6 +15,13 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic {
 	public static partial class CalculationLogic {

@@ -113,7 +113,7 @@ namespace RenveFen.Logic
 			{
 				UserName = $"{lockOwner.FirstName} {lockOwner.LastName}",
 				LockInfo = !lockExistsAndCurrentUserIsLockOwner
-					? await LockLogic.GetLockInfo(db, lck)
+					? await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lck)
 					: string.Empty,
 				LockExpiry = LockLogic.GetLockExpiry(lck)
 			};

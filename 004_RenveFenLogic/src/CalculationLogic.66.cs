@@ -83,7 +83,7 @@ namespace RenveFen.Logic
             var lockInfo_ = new RenveFen.Data.Lock
             {
                 UserName = string.Concat(createdByuser.FirstName, " ", createdByuser.LastName),
-                LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, lock_),
+                LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lock_),
                 LockExpiry = LockLogic.GetLockExpiry(lock_)
             };
             var l = InitHelper.CopyFrom(lockInfo_, lock_);

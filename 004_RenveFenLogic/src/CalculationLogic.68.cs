@@ -96,7 +96,7 @@ namespace RenveFen.Logic
                 var commentLock = new Data.Lock()
                 {
                     UserName = $"{user.FirstName} {user.LastName}",
-                    LockInfo = lockInfoInDatabase ? string.Empty : await LockLogic.GetLockInfo(db, @lock),
+                    LockInfo = lockInfoInDatabase ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, @lock),
                     LockExpiry = LockLogic.GetLockExpiry(@lock)
                 };
 

@@ -196,7 +196,7 @@ namespace RenveFen.Logic
             // rather than allowed to propagate.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             if (loggingException != null)
@@ -230,7 +230,7 @@ namespace RenveFen.Logic
             // Runs on both success and failure, so the catch above must not return early.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             if (loggingException != null)

@@ -91,7 +91,7 @@ namespace RenveFen.Logic
                     // that is not once-off stays with the caller.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

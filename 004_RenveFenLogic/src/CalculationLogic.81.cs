@@ -10,6 +10,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using Serilog;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

@@ -114,7 +114,7 @@ namespace RenveFen.Logic
                 // The screen lock is removed only when this call acquired it and the lock is
                 // marked once-off. This also happens when an exception is thrown or when the
                 // method returns early.
-                if (lockAcquired && lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockAcquired && lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             await CalculationLogic.CalculateJournal(db, taxPeriod.TaxPeriodID, lockInfo);
 
             // The screen lock is released only when every step succeeds; a failure leaves it held.
-            await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
 
             Log.Debug("Period [{description}] for company {company} with id [{id}] recalculated and unlocked!", taxPeriod.Description, taxPeriod.TaxYear.Company.CompanyName, taxPeriod.TaxPeriodID);
         }
@@ -96,7 +96,7 @@ namespace RenveFen.Logic
             // freed even when the delete or save fails.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // ExceptionDispatchInfo rethrows with the original stack trace intact, unlike a plain
@@ -142,7 +142,7 @@ namespace RenveFen.Logic
 
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // Same rethrow as for document removal: the once-off lock is already released, then

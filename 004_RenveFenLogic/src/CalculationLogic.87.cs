@@ -148,7 +148,7 @@ namespace RenveFen.Logic
                 // Once-off locks last for this single update only.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 if (exception != null)
@@ -206,7 +206,7 @@ namespace RenveFen.Logic
                 // Once-off locks last for this single update only.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 if (exception != null)

@@ -15,6 +15,9 @@ using RenveFen.Data;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using MoreLinq;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 #endregion
 
@@ -372,7 +375,7 @@ namespace RenveFen.Logic
                 // A one-off lock is released even when acceptance fails; other locks stay with the
                 // caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

@@ -56,7 +56,7 @@ namespace RenveFen.Logic
 			var calcLock = new RenveFen.Data.Lock
 			{
 				UserName = $"{user.FirstName} {user.LastName}",
-				LockInfo = lockObtained ? string.Empty : await LockLogic.GetLockInfo(db, dbLock),
+				LockInfo = lockObtained ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, dbLock),
 				LockExpiry = LockLogic.GetLockExpiry(dbLock)
 			};
 			var gridData = InitHelper.CopyFrom(calcLock, dbLock);

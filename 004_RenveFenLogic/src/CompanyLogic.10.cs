@@ -11,6 +11,7 @@ using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
 using RenveFen.Data;
 using static RenveFen.Logic.Global.LockLogic;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
@@ -316,7 +317,7 @@ namespace RenveFen.Logic
           finally
           {
             // Only once-off locks are released here. Other locks are left to their owner.
-            if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+            if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             // Setting the timeout to null puts back the provider default for later commands on
             // this context.
             db.Database.CommandTimeout = null;

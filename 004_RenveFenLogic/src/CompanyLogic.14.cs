@@ -24,6 +24,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -10,6 +10,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using Trace = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 using BusinessActivity = RenveFen.Framework.Model.Entities.BusinessActivity;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
 
 namespace RenveFen.Logic
 {

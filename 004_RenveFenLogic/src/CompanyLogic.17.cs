@@ -109,7 +109,7 @@ namespace RenveFen.Logic {
             } catch (Exception e) { eToThrow = e; }
 
             if (lockInfo.OnceOff) {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // Rethrowing through ExceptionDispatchInfo keeps the original stack trace, even though

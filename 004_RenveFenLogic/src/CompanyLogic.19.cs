@@ -10,6 +10,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities.Exceptions;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {

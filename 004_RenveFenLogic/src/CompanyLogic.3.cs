@@ -11,6 +11,12 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Extensions;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

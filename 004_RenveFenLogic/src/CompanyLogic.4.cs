@@ -795,7 +795,7 @@ namespace RenveFen.Logic
 				// or threw.
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}

@@ -68,7 +68,7 @@ namespace RenveFen.Logic {
             finally {
                 // Step 7 Conditionally remove the lock from the screen
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion
@@ -130,7 +130,7 @@ namespace RenveFen.Logic {
             finally {
                 // Step 7 Conditionally remove the lock from the screen
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion

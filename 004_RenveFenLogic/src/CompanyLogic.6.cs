@@ -611,7 +611,7 @@ namespace RenveFen.Logic {
                 await db.SaveChangesAsync();
             } finally {
                 if (lockInfo.OnceOff) {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -3,6 +3,14 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

@@ -134,7 +134,7 @@ namespace RenveFen.Logic
                 // Locks that are not one-off stay held after this call returns.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
                 if (exception != null)
                 {

@@ -66,7 +66,7 @@ public static partial class DDTLogic
       // A one-off lock is released even when the move throws.
       if (lockInfo.OnceOff)
       {
-        await LockLogic.RemoveScreenLock(db, lockInfo);
+        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
       }
     }
   }

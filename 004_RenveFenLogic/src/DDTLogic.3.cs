@@ -10,6 +10,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 #endregion
 
@@ -94,7 +95,7 @@ namespace RenveFen.Logic
                 // stay with the caller.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -89,7 +89,7 @@ namespace RenveFen.Logic
             Lock _lock = new()
             {
                 UserName = $"{lockInitiator.FirstName} {lockInitiator.LastName}",
-                LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, l),
+                LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, l),
                 LockExpiry = LockLogic.GetLockExpiry(l)
             };
             // CopyFrom runs after the initializer, so fields it copies from the entity may replace

@@ -49,7 +49,7 @@ namespace RenveFen.Logic
             {
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -84,7 +84,7 @@ namespace RenveFen.Logic
                 // Only one-off locks are freed; a held screen lock stays with the caller.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -77,7 +77,7 @@ namespace RenveFen.Logic
                     // throws. Longer-lived locks are left in place.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

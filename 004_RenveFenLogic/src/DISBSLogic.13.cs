@@ -130,7 +130,7 @@ namespace RenveFen.Logic
                 exception = ex;
             }
 
-            if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+            if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // Rethrowing through ExceptionDispatchInfo keeps the original stack trace.
             if (exception != null) ExceptionDispatchInfo.Capture(exception).Throw();

@@ -59,7 +59,7 @@ namespace RenveFen.Logic
                 {
                     // A one-off lock is released even when the lookup, duplicate check or save
                     // throws.
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -102,7 +102,7 @@ namespace RenveFen.Logic
             // Lock details are sent only when the lock was not obtained, to tell the user who
             // holds it.
             if (isLocked) lockData.LockInfo = string.Empty;
-            else lockData.LockInfo = await LockLogic.GetLockInfo(db, lockObj);
+            else lockData.LockInfo = await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockObj);
             lockData.LockExpiry = LockLogic.GetLockExpiry(lockObj);
 
             RenveFen.Data.Lock dbLock = InitHelper.CopyFrom(lockData, lockObj);

@@ -12,6 +12,7 @@ using System.Linq.Expressions;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
 using RenveFen.Data;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -92,7 +93,7 @@ namespace RenveFen.Logic
             // a one-off screen lock behind.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             // Rethrowing through ExceptionDispatchInfo keeps the original stack trace once the
             // lock has been dealt with.
@@ -131,7 +132,7 @@ namespace RenveFen.Logic
             }
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (err != null)
                 ExceptionDispatchInfo.Capture(err).Throw();

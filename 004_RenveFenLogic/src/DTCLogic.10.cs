@@ -278,7 +278,7 @@ namespace RenveFen.Logic
             // A once-off lock is released on both success and failure. A lock that is not once-off
             // stays with the caller.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             // ExceptionDispatchInfo rethrows the caught exception with its original stack trace
             // rather than starting a new one here.
             if (exception != null)

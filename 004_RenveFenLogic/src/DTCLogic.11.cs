@@ -118,7 +118,7 @@ namespace RenveFen.Logic
             var lockModel = InitHelper.CopyFrom(new RenveFen.Data.Lock
             {
                 UserName = string.Format("{0} {1}", user.FirstName, user.LastName),
-                LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, currentLock),
+                LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, currentLock),
                 LockExpiry = LockLogic.GetLockExpiry(currentLock)
             }, currentLock);
 

@@ -72,7 +72,7 @@ namespace RenveFen.Logic
 				UserName = string.Format("{0} {1}", lockedBy.FirstName, lockedBy.LastName),
 				LockInfo = locked 
 					? string.Empty
-					: await LockLogic.GetLockInfo(db, dbLock),
+					: await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, dbLock),
 				LockExpiry = LockLogic.GetLockExpiry(dbLock)
 			};
 

@@ -116,7 +116,7 @@ namespace RenveFen.Logic
             bool allowRoyalty = await ManagerLogic.IsRoyaltyValid(db, calculation.DateCreated) && company.UseRoyalty;
             bool royaltyRuleActivation = allowRoyalty && royaltyAvailable;
             MergedReport tbOB = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, "TP", taxPeriodID);
-            Lock lockHeader = await LockLogic.FetchLock(db, lockInfo);
+            Lock lockHeader = await RenveFen.Logic.Global.LockLogic.FetchLock(db, lockInfo);
             // The lock belongs to the caller when the caller created it. In that case LockInfo is
             // left blank below, and only other users see the lock details.
             bool lockIndicator = lockHeader.CreatedByUserID == lockInfo.UserID;
@@ -133,7 +133,7 @@ namespace RenveFen.Logic
             Data.Lock returnLock = new Data.Lock()
             {
                 UserName = string.Format("{0} {1}", user.FirstName, user.LastName),
-                LockInfo = lockIndicator ? string.Empty : await LockLogic.GetLockInfo(db, lockHeader),
+                LockInfo = lockIndicator ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockHeader),
                 LockExpiry = LockLogic.GetLockExpiry(lockHeader)
             };
 

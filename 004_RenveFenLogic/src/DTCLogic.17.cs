@@ -7,6 +7,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

@@ -73,7 +73,7 @@ namespace RenveFen.Logic
       RenveFen.Data.Lock xmlLock = new RenveFen.Data.Lock()
       {
         UserName = user.FirstName + " " + user.LastName,
-        LockInfo = existingLock == true ? "" : await LockLogic.GetLockInfo(db, lck),
+        LockInfo = existingLock == true ? "" : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lck),
         LockExpiry = LockLogic.GetLockExpiry(lck)
       }.CopyFrom(lck);
 

@@ -148,7 +148,7 @@ namespace RenveFen.Logic
             DataDictionary.Lock lockControls = InitHelper.CopyFrom(new DataDictionary.Lock
             {
                 UserName = $"{u.FirstName} {u.LastName}",
-                LockInfo = (lockStatus ? string.Empty : await LockLogic.GetLockInfo(db, l)),
+                LockInfo = (lockStatus ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, l)),
                 LockExpiry = LockLogic.GetLockExpiry(l)
             }, l);
 

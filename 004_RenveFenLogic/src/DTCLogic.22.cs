@@ -79,7 +79,7 @@ namespace RenveFen.Logic
 
 			// Lock details are filled in only when someone else holds the lock, so the screen can
 			// say who holds it. The lock's creator supplies the user name shown in either case.
-			updatedBy.LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, actualLock);
+			updatedBy.LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, actualLock);
 
 			updatedBy.LockExpiry = LockLogic.GetLockExpiry(actualLock);
 

@@ -151,7 +151,7 @@ namespace RenveFen.Logic
             {
                 // A one-off screen lock is released even when a step above throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -70,7 +70,7 @@ namespace RenveFen.Logic
             {
                 // Always release a once-off lock so the UI isn't left stuck
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -315,7 +315,7 @@ namespace RenveFen.Logic
                 // after this method returns or throws.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

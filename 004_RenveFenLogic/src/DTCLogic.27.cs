@@ -522,7 +522,7 @@ namespace RenveFen.Logic
                 // locks are left in place.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -757,7 +757,7 @@ namespace RenveFen.Logic
                 // alike. Any other lock stays with the caller after this method returns.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -278,7 +278,7 @@ namespace RenveFen.Logic
                 // This runs on success and on failure, so a once-off lock never outlives the call.
                 // Locks that are not once-off are left for the caller.
                 if (lockInfo.OnceOff)       // clear lock if onceoff
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

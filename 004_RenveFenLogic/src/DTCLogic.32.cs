@@ -78,7 +78,7 @@ namespace RenveFen.Logic
 					}
 					await db.SaveChangesAsync();
 				}
-				finally { if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo); }
+				finally { if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo); }
 		}
 
 		/// <summary>
@@ -131,7 +131,7 @@ namespace RenveFen.Logic
 					}
 					await db.SaveChangesAsync();
 				}
-				finally { if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo); }
+				finally { if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo); }
 		}
 	}
 }

@@ -116,7 +116,7 @@ namespace RenveFen.Logic
             }
 
             // Release the screen lock
-            if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+            if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // Rethrow any exception once the lock has been released
             if (exception != null) ExceptionDispatchInfo.Capture(exception).Throw();

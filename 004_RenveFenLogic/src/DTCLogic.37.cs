@@ -128,7 +128,7 @@ namespace RenveFen.Logic
         // A one-off lock is released whether the method succeeds or throws; other locks are kept
         // for the caller.
         if (lockInfo.OnceOff)
-          await LockLogic.RemoveScreenLock(db, lockInfo);
+          await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         deferment.End();
       }
     }
@@ -199,7 +199,7 @@ namespace RenveFen.Logic
       finally
       {
         if (lockInfo.OnceOff)
-          await LockLogic.RemoveScreenLock(db, lockInfo);
+          await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         deferment.End();
       }
     }

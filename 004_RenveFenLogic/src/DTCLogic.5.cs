@@ -11,6 +11,7 @@ using RenveFen.Framework;
 using RenveFen.Data;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
 
 namespace RenveFen.Logic
 {

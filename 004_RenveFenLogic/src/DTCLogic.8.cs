@@ -128,7 +128,7 @@ namespace RenveFen.Logic
             finally
             {
                 // always release lock even if there's a failure
-                if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

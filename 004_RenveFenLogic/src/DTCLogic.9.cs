@@ -158,7 +158,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // Rethrown only after the finally block has released a once-off lock, so the lock is
@@ -226,7 +226,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released whether or not the work succeeded.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             if (exception is Exception ex2)

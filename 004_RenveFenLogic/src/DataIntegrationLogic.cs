@@ -8,6 +8,7 @@ using Serilog;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using static MoreLinq.Extensions.ForEachExtension;
 using IntegrationColumn = RenveFen.Data.DataIntegration.IntegrationColumn;
 using IntegrationDefinition = RenveFen.Data.DataIntegration.IntegrationDefinition;
 

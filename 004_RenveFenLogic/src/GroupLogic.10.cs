@@ -57,7 +57,7 @@ namespace RenveFen.Logic
                 // A once-off lock is released whether the save succeeds or throws, so a failed
                 // change never leaves the screen locked.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -80,7 +80,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released even when the save fails.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion

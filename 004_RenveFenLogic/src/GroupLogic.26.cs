@@ -14,6 +14,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Reporting;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

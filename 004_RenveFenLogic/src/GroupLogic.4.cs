@@ -18,6 +18,8 @@ using System.Text.RegularExpressions;
 using DevExpress.Data;
 using Z.EntityFramework.Plus;
 using Group = RenveFen.Framework.Model.Entities.Group;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 #nullable enable
 
 namespace RenveFen.Logic

@@ -146,7 +146,7 @@ namespace RenveFen.Logic
                     // A once-off lock is released whether the save succeeds or throws.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -227,7 +227,7 @@ namespace RenveFen.Logic
                     // As in UpdateGroup, a once-off lock is removed even when the save fails.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

@@ -152,7 +152,7 @@ namespace RenveFen.Logic
 
 			var it = new ITL { OpeningBalance = lastA.Value, ClosingBalance = closingBalance, FCOpeningBalance = lastA.FCValue, FCClosingBalance = fcClosingBalance }.CopyFrom(itlHeader, obITL);
 			// opening balance tax year
-			var taxYear = new RenveFen.Framework.Model.TaxYear();
+			var taxYear = new RenveFen.Framework.Model.Entities.TaxYear();
 			if(obITL.LastAcceptedTaxYearID != null)
 				taxYear = taxYearList.FilterItem(obITL.LastAcceptedTaxYearID.Value);
 			var oty = new RenveFen.Data.TaxYear().CopyFrom(taxYear);

@@ -217,7 +217,7 @@ namespace RenveFen.Logic
                 FCClosingBalance = fcClosingBalance
             }.CopyFrom(ITLHeader, ITLOBHeader);
 
-            var taxYearITL = new Framework.Model.TaxYear();
+            var taxYearITL = new Framework.Model.Entities.TaxYear();
             // If there is no last accepted year, an empty TaxYear is written, so the XML node is
             // always present.
             if (ITLOBHeader.LastAcceptedTaxYearID != null)

@@ -4,16 +4,16 @@ using System.Data.Entity;
 
 
 using RenveFen.Data;
-using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
-using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
-using TRYear = RenveFen.Framework.Model.Entities.TRYear;
-using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
-using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
-using Template = RenveFen.Framework.Model.Entities.Template;
-using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
-using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
-using User = RenveFen.Framework.Model.Entities.User;
-using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
+using MergedReport = RenveFen.Data.MergedReport;
+using TRRTCHeader = RenveFen.Data.TRRTCHeader;
+using TRYear = RenveFen.Data.TRYear;
+using TaxPeriod = RenveFen.Data.TaxPeriod;
+using TaxYear = RenveFen.Data.TaxYear;
+using Template = RenveFen.Data.Template;
+using TemplateGroup = RenveFen.Data.TemplateGroup;
+using TemplateItem = RenveFen.Data.TemplateItem;
+using User = RenveFen.Data.User;
+using UserGroup = RenveFen.Data.UserGroup;
 
 namespace RenveFen.Logic
 {

@@ -20,6 +20,9 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using User = RenveFen.Framework.Model.Entities.User;
 
 
 namespace RenveFen.Logic
@@ -96,7 +99,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock currentLock = new RenveFen.Data.Lock()
             {
                 UserName = createdUser.FirstName + ' ' + createdUser.LastName,
-                LockInfo = (lockAcquired) ? string.Empty : await LockLogic.GetLockInfo(db, neededLock),
+                LockInfo = (lockAcquired) ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, neededLock),
                 LockExpiry = LockLogic.GetLockExpiry(neededLock)
             };
 

@@ -100,7 +100,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock l = new RenveFen.Data.Lock()
             {
                 UserName = string.Format("{0} {1}", user.FirstName, user.LastName),
-                LockInfo = acquiredLock ? string.Empty : await LockLogic.GetLockInfo(db, lockObj),
+                LockInfo = acquiredLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockObj),
                 LockExpiry = LockLogic.GetLockExpiry(lockObj)
             };
 

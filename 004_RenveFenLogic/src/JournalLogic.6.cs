@@ -22,6 +22,9 @@ using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using User = RenveFen.Framework.Model.Entities.User;
 
 
 

@@ -236,7 +236,7 @@ namespace RenveFen.Logic
                             calculationLockOwner.FirstName,
                             calculationLockOwner.LastName),
                     LockInfo =
-                        isLocked ? string.Empty : await LockLogic.GetLockInfo(db, calculationLock),
+                        isLocked ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, calculationLock),
                     LockExpiry =
                         LockLogic.GetLockExpiry(calculationLock),
                     isReviwer =

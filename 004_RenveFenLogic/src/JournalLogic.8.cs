@@ -197,7 +197,7 @@ namespace RenveFen.Logic
             {
                 if (lockInfo.OnceOff == true)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

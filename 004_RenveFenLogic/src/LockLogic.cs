@@ -34,11 +34,11 @@ namespace RenveFen.Logic
                 traceStart = Stopwatch.GetTimestamp();
             }
 
-            Tuple<bool, Framework.Model.Lock> result;
+            Tuple<bool, Framework.Model.Entities.Lock> result;
             try
             {
-                Framework.Model.Lock overideLock = null;
-                Framework.Model.Lock @lock = null;
+                Framework.Model.Entities.Lock overideLock = null;
+                Framework.Model.Entities.Lock @lock = null;
                 // A non-empty LockID means the caller already held a lock. If that row is gone,
                 // the lock was removed or taken over, and the caller is told to reload instead of
                 // silently getting a new lock.
@@ -200,7 +200,7 @@ namespace RenveFen.Logic
                 traceStart = Stopwatch.GetTimestamp();
             }
 
-            Framework.Model.Lock result;
+            Framework.Model.Entities.Lock result;
             try
             {
                 var @lock = DatabaseSelector.SelectLock(db, lockInfo.LockID);
@@ -210,7 +210,7 @@ namespace RenveFen.Logic
                 if (@lock.CreatedByUserID == 0)
                     @lock = DatabaseSelector.SelectLockByCalculationTypeAndItem(db, lockInfo.CalculationType, lockInfo.ItemID);
 
-                result = @lock ?? new Framework.Model.Lock();
+                result = @lock ?? new Framework.Model.Entities.Lock();
             }
             catch (Exception exception)
             {

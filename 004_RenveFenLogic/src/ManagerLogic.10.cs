@@ -14,6 +14,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 
 namespace RenveFen.Logic
@@ -108,7 +110,7 @@ namespace RenveFen.Logic
                     // caller.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

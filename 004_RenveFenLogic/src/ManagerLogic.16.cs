@@ -214,7 +214,7 @@ namespace RenveFen.Logic
 					// held for the caller.
 					if (lockInfo.OnceOff)
 					{
-						await LockLogic.RemoveScreenLock(db, lockInfo);
+						await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 					}
 				}
 			}
@@ -260,7 +260,7 @@ namespace RenveFen.Logic
 					// not the save succeeded.
 					if (lockInfo.OnceOff)
 					{
-						await LockLogic.RemoveScreenLock(db, lockInfo);
+						await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 					}
 				}
 			}

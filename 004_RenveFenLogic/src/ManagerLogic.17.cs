@@ -50,7 +50,7 @@ namespace RenveFen.Logic
                 // lock stays held for the caller to release.
                 if (lockInfo.OnceOff == true)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -70,7 +70,7 @@ namespace RenveFen.Logic
             {
                 if (lockInfo.OnceOff == true)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -109,7 +109,7 @@ namespace RenveFen.Logic
             {
                 if (lockInfo.OnceOff == true)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -129,7 +129,7 @@ namespace RenveFen.Logic
             {
                 if (lockInfo.OnceOff == true)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

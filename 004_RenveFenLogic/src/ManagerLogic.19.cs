@@ -186,7 +186,7 @@ namespace RenveFen.Logic
             {
                 //finally remove lock if it's for a screen
                 if (lockInfo.OnceOff == true)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion Delete TRYear
@@ -442,7 +442,7 @@ namespace RenveFen.Logic
 
             //finally remove lock if it's for a screen
             if (lockInfo.OnceOff == true)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
         #endregion
 

@@ -24,6 +24,7 @@ using RenveFen.Tracer;
 
 
 using RenveFen.Utilities;
+using UserUserGroup = RenveFen.Framework.Model.Entities.UserUserGroup;
 
 namespace RenveFen.Logic
 {
@@ -136,7 +137,7 @@ namespace RenveFen.Logic
 
             Data.ReferenceCode referenceCodeXML = new Data.ReferenceCode
             {
-                ID = code.ID.ToString(),
+                ID = code.ReferenceCodeID.ToString(),
                 Number = code.Code,
                 Name = code.Name
             };

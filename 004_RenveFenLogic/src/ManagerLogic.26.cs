@@ -51,7 +51,7 @@ namespace RenveFen.Logic
                     // a throw, the exception still goes on to the outer catch.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -101,7 +101,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -158,7 +158,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -212,7 +212,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

@@ -223,7 +223,7 @@ namespace RenveFen.Logic
                     // Only once-off locks are removed here; any other lock stays with the caller.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

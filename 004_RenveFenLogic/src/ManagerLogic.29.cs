@@ -655,7 +655,7 @@ namespace RenveFen.Logic
             // failure.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             if (unhandledException != null)

@@ -10,6 +10,7 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
@@ -71,7 +72,7 @@ namespace RenveFen.Logic
                 rowCells.AddCell(columns.ColumnIndex("Email"), RenveFenUser.Email);
                 // Each user's SelectedCompanyID must match a company returned for the current
                 // user, or the CompanyName access fails.
-                rowCells.AddCell(columns.ColumnIndex("CompanyName"), Companies.FirstOrDefault(c => c.ID == RenveFenUser.SelectedCompanyID).CompanyName);
+                rowCells.AddCell(columns.ColumnIndex("CompanyName"), Companies.FirstOrDefault(c => c.Id == RenveFenUser.SelectedCompanyID).CompanyName);
                 rowCells.AddCell(columns.ColumnIndex("StatusCode"), RenveFenUser.Status.CapitaliseFirstLetter() ?? "");
                 // The Role cell starts empty.
                 rowCells.AddCell(columns.ColumnIndex("Role"), "");

@@ -218,7 +218,7 @@ ORDER BY AuditLog.AuditDate";
 				{
 					// Once-off locks are released whether or not the save succeeded; other locks
 					// stay with the caller.
-					if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+					if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 			catch (Exception exc)
@@ -256,7 +256,7 @@ ORDER BY AuditLog.AuditDate";
 				}
 				finally
 				{
-					if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+					if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 			catch (Exception exc)
@@ -303,7 +303,7 @@ ORDER BY AuditLog.AuditDate";
 				}
 				finally
 				{
-					if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+					if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 			catch (Exception exc)

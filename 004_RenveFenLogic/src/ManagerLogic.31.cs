@@ -16,6 +16,8 @@ using RenveFen.Logic.Global;
 using UnitsNet;
 using UnitsNet.Units;
 using Z.EntityFramework.Plus;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic
 {
@@ -64,7 +66,7 @@ namespace RenveFen.Logic
                 // Only a once-off lock is released here. Any other lock stays with the caller, and
                 // it is released even when saving fails.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -227,7 +229,7 @@ namespace RenveFen.Logic
                 // Only a once-off lock is released here. Any other lock stays with the caller, and
                 // it is released even when saving or recalculation fails.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion

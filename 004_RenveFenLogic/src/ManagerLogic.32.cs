@@ -12,6 +12,10 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using CompanyIncomeCategory = RenveFen.Data.CompanyIncomeCategory;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvTaxPeriod = RenveFen.Framework.Model.Entities.ProvTaxPeriod;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 #nullable disable
 namespace RenveFen.Logic
@@ -251,7 +255,7 @@ namespace RenveFen.Logic
         // A once-off lock is always released here, even when validation or saving throws.
         if (lockInfo.OnceOff)
         {
-          await LockLogic.RemoveScreenLock(db, lockInfo);
+          await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
       }
     }

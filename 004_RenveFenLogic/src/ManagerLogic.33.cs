@@ -50,7 +50,7 @@ namespace RenveFen.Logic
             // The one-off lock is released whether or not the update failed, so a failed save
             // still frees the screen. The error is then rethrown with its original stack trace.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
 
@@ -97,7 +97,7 @@ namespace RenveFen.Logic
                 exception = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
 
@@ -173,7 +173,7 @@ namespace RenveFen.Logic
                 exception = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
 
@@ -223,7 +223,7 @@ namespace RenveFen.Logic
                 exception = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
 

@@ -91,7 +91,7 @@ namespace RenveFen.Logic
                     // too. Any other lock stays held for the caller to release.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -158,7 +158,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -205,7 +205,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -311,7 +311,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

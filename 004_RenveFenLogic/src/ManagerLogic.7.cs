@@ -17,6 +17,8 @@ using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using User = RenveFen.Framework.Model.Entities.User;
 using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 using UserSetting = RenveFen.Framework.Model.Entities.UserSetting;
+using CompanyUserGroup = RenveFen.Framework.Model.Entities.CompanyUserGroup;
+using UserUserGroup = RenveFen.Framework.Model.Entities.UserUserGroup;
 
 namespace RenveFen.Logic
 {

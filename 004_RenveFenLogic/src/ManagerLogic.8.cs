@@ -840,7 +840,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }
@@ -897,7 +897,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }
@@ -979,7 +979,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }
@@ -1104,7 +1104,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }
@@ -1150,7 +1150,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }
@@ -1194,7 +1194,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
                     }
                 }
             }

@@ -17,6 +17,7 @@ using IncomeCategory = RenveFen.Framework.Model.Entities.IncomeCategory;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
 using ReferenceType = RenveFen.Framework.Model.Entities.ReferenceType;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

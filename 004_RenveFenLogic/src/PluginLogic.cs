@@ -17,6 +17,14 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -136,7 +144,7 @@ namespace RenveFen.Logic
                 exception = null;
             }
             catch (Exception ex) { exception = ex; str = null; }
-            if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+            if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exception != null)
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture((Exception)exception).Throw();
             return str;
@@ -939,7 +947,7 @@ namespace RenveFen.Logic
             catch (Exception ex) { exception = ex; }
             // A once-off lock is released on both success and failure, and only afterwards is any
             // captured exception rethrown.
-            if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+            if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             // ExceptionDispatchInfo rethrows the original exception with its stack trace intact,
             // after the lock has been dealt with.
             if (exception != null)

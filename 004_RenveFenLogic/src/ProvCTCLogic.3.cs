@@ -10,6 +10,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvTaxPeriod = RenveFen.Framework.Model.Entities.ProvTaxPeriod;
+using ProvTaxYear = RenveFen.Framework.Model.Entities.ProvTaxYear;
 
 namespace RenveFen.Logic
 {
@@ -85,7 +90,7 @@ namespace RenveFen.Logic
                     // A once-off lock is released even when an update or the recalculation throws.
                     // A failure inside GetLockOrFail happens before this try, so the release does
                     // not run then.
-                    if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                    if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -141,7 +146,7 @@ namespace RenveFen.Logic
                 {
                     // As with cell updates, a once-off screen lock is released whether or not the
                     // change and recalculation succeed.
-                    if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                    if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

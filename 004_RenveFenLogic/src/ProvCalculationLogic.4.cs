@@ -11,6 +11,16 @@ using System.Data.Entity;
 using RenveFen.Tracer.Serilog.Adapters;
 using System.Text;
 using System.Web;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
+using ProvHeaderValue = RenveFen.Framework.Model.Entities.ProvHeaderValue;
+using ProvTaxYear = RenveFen.Framework.Model.Entities.ProvTaxYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {
@@ -105,8 +115,8 @@ namespace RenveFen.Logic
                     companyCalc = await db.CalcHeader
                         .Include(ch => ch.CalculationGroups)
                         .Include(ch => ch.CalculationItems.Select(ci => ci.Expressions))
-                        .Where(ch => ch.CompanyID == companyID
-                            && ch.TaxPeriodID == taxPeriodID
+                        .Where(ch => ch.CompanyId == companyID
+                            && ch.TaxPeriodId == taxPeriodID
                             && !ch.IsDraft)
                         .FirstOrDefaultAsync();
 
@@ -115,7 +125,7 @@ namespace RenveFen.Logic
                 }
                 else
                 {
-                    taxPeriod = await db.TaxPeriod.SingleOrDefaultAsync(tp => tp.ID == taxPeriodID);
+                    taxPeriod = await db.TaxPeriod.SingleOrDefaultAsync(tp => tp.TaxPeriodID == taxPeriodID);
 
                     // For a company that is not consolidated, a non-draft calculation belonging to
                     // a group it pays for is used when one exists. When there is none, companyCalc
@@ -130,8 +140,8 @@ namespace RenveFen.Logic
                             var consolidatedPaymentCompanyCalc = await db.CalcHeader
                                 .Include(ch => ch.CalculationGroups)
                                 .Include(ch => ch.CalculationItems.Select(ci => ci.Expressions))
-                                .Where(ch => ch.CompanyID == consolidatedTaxGroup.PaymentCompanyID
-                                    && ch.TaxPeriodID == taxPeriodID
+                                .Where(ch => ch.CompanyId == consolidatedTaxGroup.PaymentCompanyID
+                                    && ch.TaxPeriodId == taxPeriodID
                                     && !ch.IsDraft)
                                 .FirstOrDefaultAsync();
 
@@ -144,7 +154,7 @@ namespace RenveFen.Logic
                 Company company = await db.Company
                     .Include(c => c.IndustryType)
                     .Include(c => c.ActualIndustryType)
-                    .SingleOrDefaultAsync(c => c.ID == companyID);
+                    .SingleOrDefaultAsync(c => c.Id == companyID);
 
                 var depreciationRatesCalc = await CalculationManager
                     .GetCalculationSimple(CalculationLogicMap.DepreciationRatesCalc, db);
@@ -274,7 +284,7 @@ namespace RenveFen.Logic
                 var isDraft = prodCallGroupHeader.CalcType.RenvefenCalcID == (int)CalcTypeConstants.EstimatedDraft;
 
                 await CalculationManager.ApplyCalculationBasedConditions(
-                    await db.ProvHeader.SingleAsync(x => x.ID == prodCallGroupHeader.ProvHeaderPeriod.ProvHeaderID),
+                    await db.ProvHeader.SingleAsync(x => x.ProvHeaderID == prodCallGroupHeader.ProvHeaderPeriod.ProvHeaderID),
                     await TaxGroupLogic.GetConsolidTaxGroupByIds(
                         taxPeriodID,
                         prodCallGroupHeader.CompanyID).ConfigureAwait(false),
@@ -311,7 +321,7 @@ namespace RenveFen.Logic
                 // data.
                 var taxPeriods = new Dictionary<int, TaxPeriod>()
                 {
-                    { taxPeriod.ID, taxPeriod }
+                    { taxPeriod.TaxPeriodID, taxPeriod }
                 };
                 var calcHeaders = new Dictionary<int, CalcHeader>()
                 {

@@ -13,6 +13,7 @@ using Entities = RenveFen.Framework.Model.Entities;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {

@@ -42,7 +42,7 @@ public static partial class ProvHeaderLogic {
             // A once-off lock is released even when the work throws; a lock that is not once-off
             // stays held for the caller to release.
             if (lockInfo.OnceOff) {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }
@@ -64,7 +64,7 @@ public static partial class ProvHeaderLogic {
             await WorkbookLogic.UpdateMapping(db, worksheetMappingID, lockInfo);
         } finally {
             if (lockInfo.OnceOff) {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

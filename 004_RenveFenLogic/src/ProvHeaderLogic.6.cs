@@ -129,7 +129,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock lockToClient = InitHelper.CopyFrom(new RenveFen.Data.Lock
             {
                 UserName = string.Concat(lockedByUser.FirstName, " ", lockedByUser.LastName),
-                LockInfo = lockedByMe ? string.Empty : await LockLogic.GetLockInfo(db, lockInformation),
+                LockInfo = lockedByMe ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation),
                 LockExpiry = LockLogic.GetLockExpiry(lockInformation),
                 LockedByMe = lockedByMe
             }, lockInformation);

@@ -52,7 +52,7 @@ public static partial class ProvHeaderLogic
 			// Runs even when the update or recalculation throws, so a one-off lock is always
 			// released once it has been acquired.
 			if (lockInfo.OnceOff)
-				await LockLogic.RemoveScreenLock(db, lockInfo);
+				await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 		}
 	}
 
@@ -89,7 +89,7 @@ public static partial class ProvHeaderLogic
 		finally
 		{
 			if (lockInfo.OnceOff)
-				await LockLogic.RemoveScreenLock(db, lockInfo);
+				await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 		}
 	}
 }

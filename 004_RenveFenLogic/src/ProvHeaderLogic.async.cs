@@ -100,7 +100,7 @@ namespace RenveFen.Logic
                     // call does not leave the screen locked. Persistent locks stay with the
                     // caller.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -170,7 +170,7 @@ namespace RenveFen.Logic
                     // One-off locks are released whether the steps succeed or throw. Persistent
                     // locks stay with the caller.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

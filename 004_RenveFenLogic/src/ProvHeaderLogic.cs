@@ -10,6 +10,9 @@ using System.Threading.Tasks;
 using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
 using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic

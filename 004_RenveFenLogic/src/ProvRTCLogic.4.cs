@@ -76,7 +76,7 @@ namespace RenveFen.Logic
                     // its owner.
                     if (lockInfo.OnceOff)
                     {
-                       await LockLogic.RemoveScreenLock(db, lockInfo);
+                       await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }
@@ -119,7 +119,7 @@ namespace RenveFen.Logic
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

@@ -51,7 +51,7 @@ namespace RenveFen.Logic {
                 // A once-off lock was taken only for this call, so it is released on every exit
                 // path, including early false returns and exceptions.
                 if (lockInfo.OnceOff) {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -88,7 +88,7 @@ namespace RenveFen.Logic {
 
             } finally {
                 if (lockInfo.OnceOff) {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

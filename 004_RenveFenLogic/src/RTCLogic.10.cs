@@ -13,6 +13,8 @@ using RenveFen.Tracer.Serilog.Adapters;
 #else 
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Tracer.Serilog;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
 #endif
 
 namespace RenveFen.Logic
@@ -71,7 +73,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -109,7 +111,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -148,7 +150,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 		#endregion

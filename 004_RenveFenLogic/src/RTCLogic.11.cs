@@ -17,6 +17,7 @@ using System.Data;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -78,7 +79,7 @@ namespace RenveFen.Logic
             {
                 // A lock taken only for this one call is released in the finally block, so it is
                 // freed on a return of false or on an exception as well as on success.
-                if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -193,7 +194,7 @@ namespace RenveFen.Logic
             finally
             {
                 // A one-off lock is released whether the copy succeeds or throws.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion CalcAsync

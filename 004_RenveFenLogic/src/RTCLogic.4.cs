@@ -51,7 +51,7 @@ namespace RenveFen.Logic
                 {
                     // Runs whether or not the mapping succeeded, so a one-off lock never outlives
                     // this call.
-                    if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                    if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception ex)

@@ -485,7 +485,7 @@ namespace RenveFen.Logic
 				UserName = userName,
 				LockInfo = (lockedByMe)
 					? string.Empty
-					: await LockLogic.GetLockInfo(db, lockInformation),
+					: await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation),
 				LockExpiry = LockLogic.GetLockExpiry(lockInformation),
 				isReviwer = calculationEditableState.Reviewer
 			}.CopyFrom(lockInformation);

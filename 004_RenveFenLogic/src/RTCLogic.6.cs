@@ -133,7 +133,7 @@ namespace RenveFen.Logic
                     // caller after the delete.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
 

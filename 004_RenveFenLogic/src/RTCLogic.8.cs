@@ -7,6 +7,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -70,7 +71,7 @@ namespace RenveFen.Logic
                 // The lock is only removed here when it is once-off; otherwise the caller keeps
                 // holding it.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
             }
         }
     }

@@ -155,7 +155,7 @@ namespace RenveFen.Logic
                     if (lockInfo.OnceOff)
                     {
                         // Remove lockInfo as this is once off
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -185,7 +187,7 @@ namespace RenveFen.Logic
                 // A once-off screen lock is released even when a cell throws. Other locks stay
                 // held.
                 if (lockInfo.OnceOff == true)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

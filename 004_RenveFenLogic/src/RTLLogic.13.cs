@@ -10,6 +10,10 @@ using RenveFen.Logic.Global;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
@@ -97,7 +101,7 @@ namespace RenveFen.Logic
 				// Only a once-off lock is released here; any other lock stays held after the edit.
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}
@@ -181,7 +185,7 @@ namespace RenveFen.Logic
 			{
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}

@@ -80,7 +80,7 @@ namespace RenveFen.Logic {
       finally {
         // A one-off lock is released even when a step above throws.
         if  (lockInfo.OnceOff) {
-          await LockLogic.RemoveScreenLock(db, lockInfo);
+          await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
       }
     }

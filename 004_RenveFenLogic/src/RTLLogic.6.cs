@@ -126,7 +126,7 @@ namespace RenveFen.Logic {
                     }
                 } finally {
                     if (lockInfo.OnceOff) {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

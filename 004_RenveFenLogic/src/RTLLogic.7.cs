@@ -17,6 +17,14 @@ using RenveFen.Utilities.Exceptions;
 using RenveFen.Data;
 using static RenveFen.Logic.RTCLogic;
 using core = RenveFen.Data;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Data.TaxYear;
 
 namespace RenveFen.Logic
 {
@@ -120,7 +128,7 @@ namespace RenveFen.Logic
             core.Lock lck = new core.Lock()
             {
                 UserName = $"{user.FirstName} {user.LastName}",
-                LockInfo = editingLock ? string.Empty : await LockLogic.GetLockInfo(db, testLock),
+                LockInfo = editingLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, testLock),
                 LockExpiry = LockLogic.GetLockExpiry(testLock)
             };
             var workbookLock = lck.CopyFrom(testLock);

@@ -24,6 +24,11 @@ using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using Worksheet = DevExpress.Spreadsheet.Worksheet;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -141,7 +146,7 @@ namespace RenveFen.Logic
 			Lock lockData = new Lock
 			{
 				UserName = $"{user.FirstName} {user.LastName}",
-				LockInfo = (isLocked ? string.Empty : (await LockLogic.GetLockInfo(db, lockInformation))),
+				LockInfo = (isLocked ? string.Empty : (await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation))),
 				LockExpiry = LockLogic.GetLockExpiry(lockInformation)
 			}.CopyFrom(lockInformation);
 			GeneralCalcOptions calcOptions = new GeneralCalcOptions

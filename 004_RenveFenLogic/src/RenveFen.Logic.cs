@@ -54,7 +54,7 @@ namespace RenveFen.Logic
             {
                 // The lock is released here only for one-off locks, so a failure in the delete
                 // still frees it; a held screen lock stays with the caller.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

@@ -21,6 +21,7 @@ using System.Web.UI.WebControls;
 using Z.EntityFramework.Extensions;
 
 using RenveFen.Tracer.Serilog.Attributes;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -145,7 +146,7 @@ namespace RenveFen.Logic
                 // A once-off lock is released even when adding fails. Other lock holders keep
                 // their lock.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -217,7 +218,7 @@ namespace RenveFen.Logic
             // This method has no try/finally, so a once-off lock stays held if anything above
             // throws.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
         /// <summary>
@@ -301,7 +302,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // The summary is written after the save and after the lock is released, so it reads
             // the finalised state.
@@ -335,7 +336,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
         public static async Task SetStateOpen(IRenveFenDbContext db, int trYearId, LockInfo lockInfo)
@@ -361,7 +362,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // Reopening a return deletes its audit summary.
             AuditLogic.TaxReturnSummaryDelete(db, trYearId);
@@ -398,7 +399,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // A summary is written only when the return goes from Presented straight to Approved.
             if (prevState == AppEnum.GetName(CalculationStateLevels.Presented))
@@ -434,7 +435,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             // A rate change deletes the audit summary, so any stored summary for this return goes
             // away.
@@ -462,7 +463,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
         public static async Task SetSheetName(IRenveFenDbContext db, XmlDataGridMultiplePaste cell, LockInfo lockInfo)
@@ -482,7 +483,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
 
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
     }
 }

@@ -56,7 +56,7 @@ namespace RenveFen.Logic
                     // Only a once-off lock is released here; any other lock stays held by the
                     // caller, even when an exception is thrown.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception exception)
@@ -154,7 +154,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch (Exception exception)

@@ -25,6 +25,9 @@ using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 namespace RenveFen.Logic
 {
@@ -189,7 +192,7 @@ namespace RenveFen.Logic
             var lockXml = InitHelper.CopyFrom(new RenveFen.Data.Lock
             {
                 UserName = lockOwner.FirstName + " " + lockOwner.LastName,
-                LockInfo = lockedByMe ? string.Empty : await LockLogic.GetLockInfo(db, taxReturnLock),
+                LockInfo = lockedByMe ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, taxReturnLock),
                 LockExpiry = LockLogic.GetLockExpiry(taxReturnLock),
                 LockedByMe = lockedByMe
             }, taxReturnLock);

@@ -82,10 +82,10 @@ namespace RenveFen.Logic {
         await TRCalculationLogic.CalculateTRJournal(db, trYearID, lockInfo);
       }
       catch (Exception) {
-        if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+        if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         throw;
       }
-      if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+      if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
     }
 
     //--------------------------------------------------------------------------

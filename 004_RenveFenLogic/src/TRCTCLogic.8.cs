@@ -10,6 +10,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using static RenveFen.Logic.AccessLogic;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -90,7 +91,7 @@ namespace RenveFen.Logic
                 // Runs on every exit, including the early returns for a single-item group or a
                 // move past either end, so a one-off lock taken by GetLockOrFail is never left
                 // behind.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -135,7 +136,7 @@ namespace RenveFen.Logic
             }
             finally // We want to remove the lock if one exists
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -78,7 +78,7 @@ namespace RenveFen.Logic
                 // Once-off locks are released on both success and failure. Other locks stay with
                 // the caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -136,7 +136,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -164,7 +164,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

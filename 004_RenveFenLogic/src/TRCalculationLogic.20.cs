@@ -35,7 +35,7 @@ namespace RenveFen.Logic
             var comments = DatabaseSelector.SelectTRReviewComments(db, trYearID);
             var groups = FetchHelper.SelectAllCalculationGroupsByCompany(db, year.CompanyID);
             var items = FetchHelper.SelectCalculationItemsByCompany(db, year.CompanyID);
-            var lk = await LockLogic.FetchLock(db, lockInfo);
+            var lk = await RenveFen.Logic.Global.LockLogic.FetchLock(db, lockInfo);
             // The lock holder is compared with the caller so that lock details are shown only to
             // other users.
             var isLockedByMe = lk.CreatedByUserID == lockInfo.UserID;
@@ -52,7 +52,7 @@ namespace RenveFen.Logic
             var lockNode = new Lock
             {
                 UserName = user.FirstName + " " + user.LastName,
-                LockInfo = isLockedByMe ? string.Empty : await LockLogic.GetLockInfo(db, lk),
+                LockInfo = isLockedByMe ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lk),
                 LockExpiry = LockLogic.GetLockExpiry(lk)
             };
 

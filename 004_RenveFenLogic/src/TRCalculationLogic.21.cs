@@ -63,7 +63,7 @@ namespace RenveFen.Logic
 			var calculationState = new RenveFen.Data.Lock
 			{
 				UserName = string.Format("{0} {1}", lockedByUser.FirstName, lockedByUser.LastName),
-				LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, lockData),
+				LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockData),
 				LockExpiry = LockLogic.GetLockExpiry(lockData)
 			}.CopyFrom(lockData);
 
@@ -161,7 +161,7 @@ namespace RenveFen.Logic
 			var calculationState = new RenveFen.Data.Lock
 			{
 				UserName = string.Format("{0} {1}", lockedByUser.FirstName, lockedByUser.LastName),
-				LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, lockData),
+				LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockData),
 				LockExpiry = LockLogic.GetLockExpiry(lockData)
 			}.CopyFrom(lockData);
 

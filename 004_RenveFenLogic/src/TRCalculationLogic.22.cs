@@ -72,7 +72,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock currentLock = new RenveFen.Data.Lock
             {
                 UserName = $"{createdBy.FirstName} {createdBy.LastName}",
-                LockInfo = lockCreated ? string.Empty : await LockLogic.GetLockInfo(db, @lock),
+                LockInfo = lockCreated ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, @lock),
                 LockExpiry = LockLogic.GetLockExpiry(@lock)
             };
 
@@ -192,7 +192,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock currentLock = new RenveFen.Data.Lock
             {
                 UserName = $"{createdBy.FirstName} {createdBy.LastName}",
-                LockInfo = lockCreated ? string.Empty : await LockLogic.GetLockInfo(db, @lock),
+                LockInfo = lockCreated ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, @lock),
                 LockExpiry = LockLogic.GetLockExpiry(@lock)
             };
 

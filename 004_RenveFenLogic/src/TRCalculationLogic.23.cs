@@ -11,6 +11,8 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -79,7 +81,7 @@ namespace RenveFen.Logic
                 RenveFen.Data.Lock lockObj = new RenveFen.Data.Lock()
                 {
                     UserName = lockCreator.FirstName + " " + lockCreator.LastName,
-                    LockInfo = allowMasterFileEdits == true ? string.Empty : await LockLogic.GetLockInfo(db, lockEntity),
+                    LockInfo = allowMasterFileEdits == true ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockEntity),
                     LockExpiry = LockLogic.GetLockExpiry(lockEntity)
                 };
 
@@ -167,7 +169,7 @@ namespace RenveFen.Logic
                     // lookup or the save throws. A lock that is not one-off is kept for the open
                     // screen.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -192,7 +194,7 @@ namespace RenveFen.Logic
                 finally
                 {
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

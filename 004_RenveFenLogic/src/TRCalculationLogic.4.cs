@@ -16,6 +16,7 @@ using Z.EntityFramework.Extensions;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 
 namespace RenveFen.Logic

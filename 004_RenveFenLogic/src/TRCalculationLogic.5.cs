@@ -8,6 +8,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Data;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

@@ -15,6 +15,7 @@ using RenveFen.Framework;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
 using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic 
 {

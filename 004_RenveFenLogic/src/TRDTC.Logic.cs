@@ -11,6 +11,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 
 namespace RenveFen.Logic

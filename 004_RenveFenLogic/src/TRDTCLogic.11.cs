@@ -162,7 +162,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock lockData = InitHelper.CopyFrom(new RenveFen.Data.Lock
             {
                 UserName = $"{user.FirstName} {user.LastName}",
-                LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, temp),
+                LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, temp),
                 LockExpiry = LockLogic.GetLockExpiry(temp)
             }, temp);
 

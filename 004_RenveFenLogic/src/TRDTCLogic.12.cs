@@ -105,7 +105,7 @@ namespace RenveFen.Logic
 			RenveFen.Data.Lock lockIN = new RenveFen.Data.Lock()
 			{
 				UserName = $@"{user.FirstName} {user.LastName}",
-				LockInfo = lockAcquired ? string.Empty : await LockLogic.GetLockInfo(db, co),
+				LockInfo = lockAcquired ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, co),
 				LockExpiry = LockLogic.GetLockExpiry(co)
 			};
 

@@ -107,7 +107,7 @@ namespace RenveFen.Logic
 				// the work above throws; otherwise the caller keeps the lock.
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}
@@ -198,7 +198,7 @@ namespace RenveFen.Logic
 			{
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}
@@ -217,7 +217,7 @@ namespace RenveFen.Logic
 			{
 				if (lockInfo.OnceOff)
 				{
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}

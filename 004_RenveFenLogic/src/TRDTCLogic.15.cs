@@ -108,7 +108,7 @@ namespace RenveFen.Logic
 			}
 			finally
 			{
-				if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+				if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 		#endregion

@@ -1562,7 +1562,7 @@ namespace RenveFen.Logic
                 // Release the screen transaction lock
                 //
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

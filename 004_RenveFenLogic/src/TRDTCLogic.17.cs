@@ -156,7 +156,7 @@ namespace RenveFen.Logic
                 // Only a once-off lock is released here; a longer-held screen lock stays with the
                 // caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

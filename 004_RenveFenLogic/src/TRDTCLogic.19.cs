@@ -30,7 +30,7 @@ namespace RenveFen.Logic
 				// The finally releases a one-off lock even when mapping throws; a lock that is not
 				// one-off stays held for the caller to release.
 				if (lockInfo.OnceOff)
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 
@@ -88,7 +88,7 @@ namespace RenveFen.Logic
 			finally
 			{
 				if (lockInfo.OnceOff)
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 
@@ -130,7 +130,7 @@ namespace RenveFen.Logic
 			finally
 			{
 				if (lockInfo.OnceOff)
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 

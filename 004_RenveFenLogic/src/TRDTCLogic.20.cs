@@ -99,7 +99,7 @@ namespace RenveFen.Logic
             {
                 // A one-off screen lock is released whether the rollback succeeds or throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -249,7 +249,7 @@ namespace RenveFen.Logic
                 // Only a once-off lock is released here. A longer-held lock stays with the caller,
                 // even when an exception is thrown.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

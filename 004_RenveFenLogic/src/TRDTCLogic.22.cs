@@ -49,7 +49,7 @@ namespace RenveFen.Logic
 			}
 
 			if (lockInfo.OnceOff)
-				await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+				await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
 
 			// Rethrowing through ExceptionDispatchInfo keeps the original stack trace after the
 			// lock cleanup.
@@ -88,7 +88,7 @@ namespace RenveFen.Logic
 
 
 			if (lockInfo.OnceOff)
-				await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+				await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
 
 			if (exception != null)
 				ExceptionDispatchInfo.Capture(exception).Throw();
@@ -165,7 +165,7 @@ namespace RenveFen.Logic
 
 
 			if (lockInfo.OnceOff)
-				await LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
+				await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo).ConfigureAwait(false);
 
 			if (exception != null)
 				ExceptionDispatchInfo.Capture(exception).Throw();

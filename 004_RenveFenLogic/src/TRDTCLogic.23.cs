@@ -54,7 +54,7 @@ namespace RenveFen.Logic
             {
                 // Only one-off locks are released here; other locks stay with the caller.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

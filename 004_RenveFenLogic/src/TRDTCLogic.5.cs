@@ -74,7 +74,7 @@ namespace RenveFen.Logic
                 // succeeds or throws. A longer-lived screen lock stays in place.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -136,7 +136,7 @@ namespace RenveFen.Logic
 
             // The lock description is filled in only when someone else holds the lock. It stays
             // empty for the holder.
-            dataLock.LockInfo = hasLock ? string.Empty : await LockLogic.GetLockInfo(db, theLock);
+            dataLock.LockInfo = hasLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, theLock);
             dataLock.LockExpiry = LockLogic.GetLockExpiry(theLock);
             X.Lock lockX = InitHelper.CopyFrom(dataLock, theLock);
 

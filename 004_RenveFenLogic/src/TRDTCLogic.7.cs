@@ -14,6 +14,9 @@ using RenveFen.Logic.Global;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -75,7 +78,7 @@ namespace RenveFen.Logic
 			Data.Lock lockData = new Data.Lock
 			{
 				UserName = String.Format("{0} {1}", createdByUser.FirstName, createdByUser.LastName),
-				LockInfo = isLock ? String.Empty : await LockLogic.GetLockInfo(db, @lock),
+				LockInfo = isLock ? String.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, @lock),
 				LockExpiry = LockLogic.GetLockExpiry(@lock)
 			};
 

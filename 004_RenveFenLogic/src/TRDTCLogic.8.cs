@@ -9,6 +9,9 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {

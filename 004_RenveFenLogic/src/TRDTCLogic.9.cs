@@ -71,7 +71,7 @@ namespace RenveFen.Logic
             RenveFen.Data.Lock returnLockReduced = new()
             {
                 UserName = string.Format("{0} {1}", user.FirstName, user.LastName),
-                LockInfo = returnLocked ? string.Empty : await LockLogic.GetLockInfo(db, returnLock),
+                LockInfo = returnLocked ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, returnLock),
                 LockExpiry = LockLogic.GetLockExpiry(returnLock)
             };
 

@@ -14,6 +14,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using Lock = RenveFen.Data.Lock;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {
@@ -80,7 +81,7 @@ namespace RenveFen.Logic
                 var lockData = new Lock()
                 {
                     UserName = string.Format("{0} {1}", user.FirstName, user.LastName),
-                    LockInfo = isUserLock ? string.Empty : await LockLogic.GetLockInfo(db, lockDetails),
+                    LockInfo = isUserLock ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockDetails),
                     LockExpiry = LockLogic.GetLockExpiry(lockDetails)
                 };
 

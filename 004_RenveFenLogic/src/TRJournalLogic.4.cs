@@ -115,7 +115,7 @@ namespace RenveFen.Logic
 					cjs.Add(creditItem.CompanyJournal);
 				}
 			}
-			Lock lk = await LockLogic.FetchLock(db, lockInfo);
+			Lock lk = await RenveFen.Logic.Global.LockLogic.FetchLock(db, lockInfo);
 			// The viewer holds the lock only when the current user created it. Otherwise the lock
 			// description is filled in so the viewer can show who holds it.
 			bool hasLock = lk.CreatedByUserID == lockInfo.UserID;
@@ -131,7 +131,7 @@ namespace RenveFen.Logic
 			{
 				UserName = createdByUser.FirstName + " " + createdByUser.LastName
 			};
-			krGridLock.LockInfo = ((!hasLock) ? (await LockLogic.GetLockInfo(db, lk)) : string.Empty);
+			krGridLock.LockInfo = ((!hasLock) ? (await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lk)) : string.Empty);
 			krGridLock.LockExpiry = LockLogic.GetLockExpiry(lk);
 			DataLock newLock = InitHelper.CopyFrom(krGridLock, lk);
 			GeneralCalcOptions options = new GeneralCalcOptions

@@ -153,7 +153,7 @@ namespace RenveFen.Logic
           // A once-off lock is released here even if the update or a calculation throws. Other
           // locks stay with the caller.
           if (lockInfo.OnceOff)
-            await LockLogic.RemoveScreenLock(db, lockInfo);
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
       }
     }
@@ -183,7 +183,7 @@ namespace RenveFen.Logic
         finally
         {
           if (lockInfo.OnceOff)
-            await LockLogic.RemoveScreenLock(db, lockInfo);
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
       }
     }

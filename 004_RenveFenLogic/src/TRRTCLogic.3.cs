@@ -110,7 +110,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released even when an earlier step throws; other locks stay
                 // held by the caller.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -138,7 +138,7 @@ namespace RenveFen.Logic
             }
             finally
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -27,6 +27,12 @@ using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using User = RenveFen.Framework.Model.Entities.User;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
 
 namespace RenveFen.Logic
 {
@@ -248,7 +254,7 @@ namespace RenveFen.Logic
                 RenveFen.Data.Lock currentLock = InitHelper.CopyFrom(new RenveFen.Data.Lock
                 {
                     UserName = $"{lockUser.FirstName} {lockUser.LastName}",
-                    LockInfo = lockedByMe ? string.Empty : await LockLogic.GetLockInfo(db, lockInformation),
+                    LockInfo = lockedByMe ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation),
                     LockExpiry = LockLogic.GetLockExpiry(lockInformation)
                 }, lockInformation);
 

@@ -104,7 +104,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released even when deletion or recalculation throws; other
                 // locks stay with the caller.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

@@ -63,7 +63,7 @@ namespace RenveFen.Logic
             // The lock is released before any captured failure is rethrown, so a failed move never
             // leaves a one-off screen lock behind.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             // Capture(...).Throw() rethrows the original exception with its original stack trace,
             // not one that starts here.
             if (exSave != null)
@@ -112,7 +112,7 @@ namespace RenveFen.Logic
                 exSave = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exSave != null)
                 ExceptionDispatchInfo.Capture(exSave).Throw();
         }
@@ -142,7 +142,7 @@ namespace RenveFen.Logic
                 exSave = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exSave != null)
                 ExceptionDispatchInfo.Capture(exSave).Throw();
         }
@@ -169,7 +169,7 @@ namespace RenveFen.Logic
                 exSave = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (exSave != null)
                 ExceptionDispatchInfo.Capture(exSave).Throw();
         }

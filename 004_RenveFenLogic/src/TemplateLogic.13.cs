@@ -7,6 +7,14 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using Classifier = RenveFen.Framework.Model.Entities.Classifier;
+using ClassifierTree = RenveFen.Framework.Model.Entities.ClassifierTree;
+using Template = RenveFen.Framework.Model.Entities.Template;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic
 {

@@ -6,6 +6,7 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {

@@ -41,7 +41,7 @@ namespace RenveFen.Logic
             {
                 // The one-off lock is released whether the save succeeds or throws; a lock that is
                 // not one-off stays held for the rest of the screen session.
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -83,7 +83,7 @@ namespace RenveFen.Logic
             }
             finally
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -111,7 +111,7 @@ namespace RenveFen.Logic
             }
             finally
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -135,7 +135,7 @@ namespace RenveFen.Logic
             }
             finally
             {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -7,6 +7,7 @@ using RenveFen.Framework;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Global;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {
@@ -47,7 +48,7 @@ namespace RenveFen.Logic
                 for_catch = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             // ExceptionDispatchInfo rethrows the captured exception with its original stack trace,
             // after the once-off lock has already been released above.
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
@@ -87,7 +88,7 @@ namespace RenveFen.Logic
                 for_catch = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
@@ -113,7 +114,7 @@ namespace RenveFen.Logic
                 for_catch = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
@@ -130,7 +131,7 @@ namespace RenveFen.Logic
                 for_catch = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
@@ -185,7 +186,7 @@ namespace RenveFen.Logic
                 for_catch = ex;
             }
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
     }

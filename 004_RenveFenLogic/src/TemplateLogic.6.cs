@@ -11,6 +11,12 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
+using ClassifierTemplate = RenveFen.Framework.Model.Entities.ClassifierTemplate;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Template = RenveFen.Framework.Model.Entities.Template;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic {
     public static partial class TemplateLogic {

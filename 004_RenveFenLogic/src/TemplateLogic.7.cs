@@ -84,7 +84,7 @@ namespace RenveFen.Logic
             var lockdata = new RenveFen.Data.Lock
             {
                 UserName = $"{user.FirstName} {user.LastName}",
-                LockInfo = editable ? string.Empty : await LockLogic.GetLockInfo(db, lockObj),
+                LockInfo = editable ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockObj),
                 Editable = editable,
                 LockExpiry = LockLogic.GetLockExpiry(lockObj)
             };

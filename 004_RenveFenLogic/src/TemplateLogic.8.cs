@@ -9,6 +9,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using Column = RenveFen.Data.Grid.Column;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 
 namespace RenveFen.Logic

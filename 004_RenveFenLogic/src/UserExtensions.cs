@@ -2,7 +2,7 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
-using User = RenveFen.Framework.Model.Entities.User;
+using User = RenveFen.Data.User;
 
 namespace RenveFen.Logic
 {

@@ -197,7 +197,7 @@ namespace RenveFen.Logic
             var lockInfoString = string.Empty;
             if (!lockedByMe)
             {
-                lockInfoString = await LockLogic.GetLockInfo(db, lockInfomation);
+                lockInfoString = await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInfomation);
             }
             lockObj.LockInfo = lockInfoString;
             lockObj.LockExpiry = LockLogic.GetLockExpiry(lockInfomation);

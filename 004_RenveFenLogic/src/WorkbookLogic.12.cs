@@ -78,7 +78,7 @@ namespace RenveFen.Logic
             Data.Lock lockForXml = InitHelper.CopyFrom(new Data.Lock()
             {
                 UserName = string.Format("{0} {1}", lockingUser.FirstName, lockingUser.LastName),
-                LockInfo = isLocked ? string.Empty : await LockLogic.GetLockInfo(db, theLock),
+                LockInfo = isLocked ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, theLock),
                 LockExpiry = LockLogic.GetLockExpiry(theLock)
             }, theLock);
 

@@ -12,6 +12,7 @@ using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -31,7 +32,7 @@ namespace RenveFen.Logic
 			finally
 			{
 				// A once-off lock is released even when the delete fails.
-				if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+				if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 
@@ -54,7 +55,7 @@ namespace RenveFen.Logic
 			}
 			finally
 			{
-				if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+				if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
 		public static async Task DeleteMergedReport(IRenveFenDbContext db, int mergedReportId, List<int> rowsToDelete, string sheetName, LockInfo lockInfo)
@@ -153,7 +154,7 @@ namespace RenveFen.Logic
 				}
 				finally
 				{
-					if(lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+					if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			}
 		}

@@ -86,7 +86,7 @@ namespace RenveFen.Logic {
                     // A once-off lock is released here even when loading or deleting fails, so the
                     // screen is never left locked after this call.
                     if (lockInfo.OnceOff) {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }                
             }

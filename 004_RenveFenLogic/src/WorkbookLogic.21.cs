@@ -7,7 +7,7 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
-using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using MergedReport = RenveFen.Data.MergedReport;
 
 namespace RenveFen.Logic;
 

@@ -72,7 +72,7 @@ namespace RenveFen.Logic
             // locked.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             if (caughtException != null)

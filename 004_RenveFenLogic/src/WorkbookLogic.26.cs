@@ -134,7 +134,7 @@ namespace RenveFen.Logic
             // A one-off screen lock is released only after a successful import; if any step
             // throws, this line is never reached and the lock stays held.
             if (lockInfo != null && lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
         /// <summary>

@@ -157,7 +157,7 @@ namespace RenveFen.Logic
             // caller.
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             // ExceptionDispatchInfo rethrows the original exception with its stack trace kept,

@@ -12,7 +12,7 @@ using RenveFen.Utilities;
 using Z.EntityFramework.Plus;
 using Task = System.Threading.Tasks.Task;
 using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
-using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using WorksheetAttachment = RenveFen.Data.WorksheetAttachment;
 
 namespace RenveFen.Logic
 {

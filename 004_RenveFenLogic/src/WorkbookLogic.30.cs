@@ -84,7 +84,7 @@ namespace RenveFen.Logic
                 // A once-off lock is released even when a step throws, so the screen is not left
                 // locked.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

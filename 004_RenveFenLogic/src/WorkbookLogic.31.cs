@@ -419,7 +419,7 @@ namespace RenveFen.Logic
                 // was obtained, including the early return and any exception thrown by the updates
                 // or recalculations.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

@@ -13,6 +13,7 @@ using System.Data;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using System.Threading.Tasks;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -316,7 +316,7 @@ namespace RenveFen.Logic
                 // for the caller, whether the method succeeds or throws.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock( db, lockInfo );
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock( db, lockInfo );
                 }
             }
         }

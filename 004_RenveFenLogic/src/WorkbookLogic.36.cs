@@ -12,6 +12,7 @@ using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Accrual.GLR;
 using RenveFen.Utilities;
 using static RenveFen.Tracer.Serilog.Tracer;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
 
 
 
@@ -443,7 +444,7 @@ namespace RenveFen.Logic
                 // update succeeded or failed. Other locks are left for the caller to release.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

@@ -51,7 +51,7 @@ namespace RenveFen.Logic
             {
                 // A once-off lock is released even when the save or the update throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -460,7 +460,7 @@ namespace RenveFen.Logic
 
                 // The screen lock taken above is released before the lock state is re-read.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
                 // The lock state is read again because the updates above may have changed it. MCR
                 // is validated only while it is still unlocked.

@@ -170,7 +170,7 @@ namespace RenveFen.Logic {
 				// A one-off lock is released only after a successful save. If an exception is
 				// thrown, the lock is left in place.
 				if (lockInfo.OnceOff) {
-					await LockLogic.RemoveScreenLock(db, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 				}
 			} catch (Exception ex) {
 				Trace.TraceLeave(new("traceLevel", "2"), exception: ex);

@@ -112,7 +112,7 @@ namespace RenveFen.Logic
                     // call even when saving the workbook or the attachment throws.
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
             }

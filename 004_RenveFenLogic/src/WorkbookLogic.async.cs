@@ -291,7 +291,7 @@ namespace RenveFen.Logic {
 			// When the current user holds the lock, no lock message is shown.
 			var myLockInfo = lockedByMe
 				? string.Empty
-				: await LockLogic.GetLockInfo(db, lockInformation);
+				: await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation);
 
 			myLockUser.LockInfo = myLockInfo;
 			myLockUser.LockExpiry = LockLogic.GetLockExpiry(lockInformation);

@@ -97,7 +97,7 @@ namespace RenveFen.Logic
                 // A one-off lock is released even when the delete or the recalculation throws.
                 // Other locks are left for their holder to release.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 

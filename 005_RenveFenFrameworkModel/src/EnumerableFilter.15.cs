@@ -7,7 +7,7 @@ namespace RenveFen.Framework.Model
 {
   public static partial class EnumerableFilter
   {
-#if NOT_YET_COMPILING // FilterDetailItem: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterDetailItem: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static CTCItem FilterDetailItem(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -38,7 +38,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterGroupLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -52,7 +52,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static CTCItem FilterGroupLevelIncomeCategoryItem(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -69,7 +69,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterItemLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID);
@@ -87,7 +87,7 @@ namespace RenveFen.Framework.Model
       return items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID).Distinct().ToList();
     }
 
-#if NOT_YET_COMPILING // FilterTotalColumnItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterTotalColumnItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterTotalColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -103,7 +103,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterIncomeCategoryColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CompanyIncomeCategoryID == companyIncomeCategoryID);
@@ -118,7 +118,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelTotal: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterGroupLevelTotal: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static decimal FilterGroupLevelTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -132,7 +132,7 @@ namespace RenveFen.Framework.Model
     }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelFCTotal: 'IEnumerable<CTCItem>' has no 'ContainsFakeIncomeCategory'
+#if NOT_YET_COMPILING // FilterGroupLevelFCTotal: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static decimal FilterGroupLevelFCTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);

@@ -14,7 +14,6 @@ namespace RenveFen.Framework.Model
     {
         #region - Currency
 
-#if NOT_YET_COMPILING // FilterLC: 'CompanyCurrency' has no 'BeginDate'
         [Trace]
         public static CompanyCurrency FilterLC(this IEnumerable<CompanyCurrency> items, int companyID, DateTime startDate)
         {
@@ -24,15 +23,13 @@ namespace RenveFen.Framework.Model
             return items
                 .Where(c =>
                     c.CompanyID == companyID &&
-                    c.BeginDate <= startDate &&
+                    c.StartDate <= startDate &&
                     (c.EndDate == null || c.EndDate >= startDate))
                 .OrderByDescending(c => c.Sequence)
                 .FirstOrDefault()
                 ?? new CompanyCurrency();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterFC: 'CompanyCurrency' has no 'BeginDate'
         [Trace]
         public static CompanyCurrency FilterFC(this IEnumerable<CompanyCurrency> items, int companyID, DateTime startDate)
         {
@@ -40,13 +37,12 @@ namespace RenveFen.Framework.Model
             return items
                 .Where(c =>
                     c.CompanyID == companyID &&
-                    c.BeginDate <= startDate &&
+                    c.StartDate <= startDate &&
                     (c.EndDate == null || c.EndDate >= startDate))
                 .OrderByDescending(c => c.Sequence)
                 .FirstOrDefault()
                 ?? new CompanyCurrency();
         }
-#endif
 
         #endregion
 

@@ -24,6 +24,7 @@ namespace RenveFen.Framework.Model
             return new[] { Tuple.Create("traceLevel", "1") };
         }
 
+#if NOT_YET_COMPILING // SelectDISBSGLRItemsToMap: calls FetchHelper.SelectLC/SelectFC, which are in FetchHelper.16.cs (waits for RenveFen.Tracer LoggingScope.Leave)
         /// <summary>
         /// Select all DISBSItems that are used to generate the DISBS journal.
         /// </summary>
@@ -145,6 +146,7 @@ namespace RenveFen.Framework.Model
                 new string[] { null }, new object[] { result });
             return result;
         }
+#endif
 
 #if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
         /// <summary>

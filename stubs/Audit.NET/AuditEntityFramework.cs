@@ -266,14 +266,20 @@ namespace Audit.EntityFramework
                     Table = GetTableName(entityType),
                     Action = entry.State == EntityState.Added ? "Insert" : entry.State == EntityState.Modified ? "Update" : "Delete"
                 };
+                var columns = GetColumnNames(entityType);
                 var values = entry.State == EntityState.Deleted ? entry.OriginalValues : entry.CurrentValues;
-                eventEntry.ColumnValues = values.PropertyNames.Where(x => !settings.IsIgnored(entityType, x)).ToDictionary(x => x, x => values[x]);
+                eventEntry.ColumnValues = values.PropertyNames.Where(x => !settings.IsIgnored(entityType, x)).ToDictionary(x => Column(columns, x), x => values[x]);
                 if (entry.State == EntityState.Modified)
                 {
                     eventEntry.Changes = entry.OriginalValues.PropertyNames
                         .Where(x => !settings.IsIgnored(entityType, x) && !Equals(entry.OriginalValues[x], entry.CurrentValues[x]))
-                        .Select(x => new EventEntryChange { ColumnName = x, OriginalValue = entry.OriginalValues[x], NewValue = entry.CurrentValues[x] })
+                        .Select(x => new EventEntryChange { ColumnName = Column(columns, x), OriginalValue = entry.OriginalValues[x], NewValue = entry.CurrentValues[x] })
                         .ToList();
+                }
+                if (entry.State != EntityState.Added)
+                {
+                    // A deleted row has no state entry after the save, so its key is read now.
+                    eventEntry.PrimaryKey = GetPrimaryKey(entry.Entity, columns);
                 }
                 entries.Add(eventEntry);
             }
@@ -298,15 +304,13 @@ namespace Audit.EntityFramework
             var ef = auditEvent.EntityFrameworkEvent;
             ef.Success = exception == null;
             ef.ErrorMessage = exception?.GetBaseException().Message;
-            var objectContext = ((IObjectContextAdapter)this).ObjectContext;
-            foreach (var eventEntry in ef.Entries)
+            foreach (var eventEntry in ef.Entries.Where(x => x.PrimaryKey == null))
             {
-                // Keys are read after the save so that identity values of inserted rows are known.
-                var stateEntry = eventEntry.Entry.State == EntityState.Detached ? null : objectContext.ObjectStateManager.GetObjectStateEntry(eventEntry.Entry.Entity);
-                var key = stateEntry?.EntityKey?.EntityKeyValues;
-                eventEntry.PrimaryKey = key == null
+                // Keys of inserted rows are read after the save, so identity values are known.
+                var entity = eventEntry.Entry.Entity;
+                eventEntry.PrimaryKey = eventEntry.Entry.State == EntityState.Detached
                     ? new Dictionary<string, object>()
-                    : key.ToDictionary(x => x.Key, x => x.Value);
+                    : GetPrimaryKey(entity, GetColumnNames(System.Data.Entity.Core.Objects.ObjectContext.GetObjectType(entity.GetType())));
             }
             using (var scope = new AuditScope(auditEvent))
             {
@@ -314,21 +318,47 @@ namespace Audit.EntityFramework
             }
         }
 
-        private string GetTableName(Type entityType)
+        private IDictionary<string, object> GetPrimaryKey(object entity, IDictionary<string, string> columns)
+        {
+            var stateEntry = ((IObjectContextAdapter)this).ObjectContext.ObjectStateManager.GetObjectStateEntry(entity);
+            var key = stateEntry.EntityKey?.EntityKeyValues;
+            return key == null
+                ? new Dictionary<string, object>()
+                : key.ToDictionary(x => Column(columns, x.Key), x => x.Value);
+        }
+
+        private static string Column(IDictionary<string, string> columns, string propertyName) =>
+            columns.TryGetValue(propertyName, out var column) ? column : propertyName;
+
+        /// <summary>Property name to column name of the entity's table mapping.</summary>
+        private IDictionary<string, string> GetColumnNames(Type entityType)
+        {
+            var mapping = GetMappingFragment(entityType);
+            return mapping == null
+                ? new Dictionary<string, string>()
+                : mapping.PropertyMappings.OfType<ScalarPropertyMapping>().ToDictionary(x => x.Property.Name, x => x.Column.Name);
+        }
+
+        private MappingFragment GetMappingFragment(Type entityType)
         {
             var workspace = ((IObjectContextAdapter)this).ObjectContext.MetadataWorkspace;
             var objectItems = (ObjectItemCollection)workspace.GetItemCollection(DataSpace.OSpace);
             var objectType = workspace.GetItems<EntityType>(DataSpace.OSpace).FirstOrDefault(x => objectItems.GetClrType(x) == entityType);
             if (objectType == null)
             {
-                return entityType.Name;
+                return null;
             }
             var entitySet = workspace.GetItems<EntityContainer>(DataSpace.CSpace).Single().EntitySets
                 .FirstOrDefault(x => x.ElementType.Name == objectType.Name || objectType.BaseType != null && x.ElementType.Name == objectType.BaseType.Name);
             var mapping = entitySet == null ? null : workspace.GetItems<EntityContainerMapping>(DataSpace.CSSpace).Single().EntitySetMappings
                 .FirstOrDefault(x => x.EntitySet == entitySet);
-            var table = mapping?.EntityTypeMappings.SelectMany(x => x.Fragments).Select(x => x.StoreEntitySet).FirstOrDefault();
-            return table == null ? entityType.Name : (string)table.MetadataProperties["Table"].Value ?? table.Name;
+            return mapping?.EntityTypeMappings.SelectMany(x => x.Fragments).FirstOrDefault();
+        }
+
+        private string GetTableName(Type entityType)
+        {
+            var table = GetMappingFragment(entityType)?.StoreEntitySet;
+            return table == null ? entityType.Name : table.Table ?? table.Name;
         }
     }
 }

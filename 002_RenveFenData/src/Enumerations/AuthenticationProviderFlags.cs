@@ -10,5 +10,10 @@ namespace RenveFen.Data.Enumerations
         RenveFen = 1,
         EntraID = 2,
         ActiveDirectory = 4,
+        // Other names callers use: Renvefen for RenveFen; TraditionalLogin is the user-name-and-password
+        // login, which is the RenveFen provider; Microsoft is the Microsoft Entra ID provider.
+        Renvefen = RenveFen,
+        TraditionalLogin = RenveFen,
+        Microsoft = EntraID,
     }
 }

@@ -50,6 +50,18 @@ namespace RenveFen.Logic.CarbonX
             }
         }
 
+        /// <summary>
+        /// Subtracts the right result from the left; the issues of both operands carry through. Only numeric
+        /// (double) results subtract; when either result is missing the difference is missing too.
+        /// </summary>
+        public static CalculationResult<T> operator -(CalculationResult<T> left, CalculationResult<T> right)
+        {
+            var issues = left.Issues.Concat(right.Issues).ToList();
+            if (left.Result is double leftValue && right.Result is double rightValue)
+                return new CalculationResult<T>((T)(object)(leftValue - rightValue), issues);
+            return new CalculationResult<T>(default(T), issues);
+        }
+
         public bool HasWarning
         {
             get

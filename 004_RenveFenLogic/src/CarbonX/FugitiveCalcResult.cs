@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnitsNet;
 using UnitsNet.Units;
 using RenveFen.Data.DTO.CarbonX;
@@ -16,6 +17,19 @@ public class FugitiveCalcResult : InputBasedCarbonCalcResult<PeriodDto>
     private readonly ICompoundQuantity _conversionFactor;
     private static readonly LoggerAdapter _log = LogManagerAdapter.GetLogger(typeof(FugitiveCalcResult));
 
+    /// <summary>
+    /// The gas is the one of the reference emission factor; the conversion factor (a global warming potential for
+    /// the gas) is kept for the emissions.
+    /// </summary>
+    public FugitiveCalcResult(PeriodDto identityObject, CalculationLabel calculationLabel, IQuantity activityInput,
+        EmissionFactorReferenceValue fugitiveGasAndFacility, ICompoundQuantity conversionFactor, double randPerTonOfCO2,
+        IEnumerable<AllowanceItem> allowances)
+        : base(identityObject, calculationLabel, activityInput, fugitiveGasAndFacility.GasType, randPerTonOfCO2, allowances)
+    {
+        _fugitiveGasAndFacility = fugitiveGasAndFacility;
+        _conversionFactor = conversionFactor;
+    }
+
     public EmissionFactorReferenceValue EmissionFactor
     {
         get
@@ -32,7 +46,7 @@ public class FugitiveCalcResult : InputBasedCarbonCalcResult<PeriodDto>
             using var _ = _log.LogTraceScope(3);
             // Reads ActivityInput.Result, so that result must hold a mass quantity. Converting
             // through Kilogram makes, for example, 500 g come out as 0.5 kg.
-            return CheckIssuesOrCreateResult<Mass?>(null, () => new Mass(ActivityInput.Result.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram));
+            return CheckIssuesOrCreateResult<Mass?>(null, () => new Mass((double) ActivityInput.Result.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram));
         }
     }
 

@@ -489,6 +489,6 @@ namespace RenveFen.Logic.CarbonX
     /// always works on a kilogram value whatever unit EmissionsAsKg uses. Example: 0.5 t of N2O
     /// becomes 500 kg, and 500 × 296 gives 148000 kg.
     /// </summary>
-    private Mass? CalculateEmissionsAsCo2Kg() => new Mass?(new Mass(UnitExtensions.ToAnyUnit((IQuantity) this.EmissionsAsKg.Result, (Enum) MassUnit.Kilogram).Value * this.EquivalentFactor, MassUnit.Kilogram));
+    private Mass? CalculateEmissionsAsCo2Kg() => new Mass?(new Mass((double)UnitExtensions.ToAnyUnit((IQuantity) this.EmissionsAsKg.Result, (Enum) MassUnit.Kilogram).Value * this.EquivalentFactor, MassUnit.Kilogram));
   }
 }

@@ -55,7 +55,7 @@ public class ManualInputCalcResult : InputBasedCarbonCalcResult<PeriodDto>
     /// </value>
     [CalculationPredecessor(nameof(InputEmissions))]
     public override CalculationResult<Mass?> EmissionsAsKg => CheckIssuesOrCreateResult<Mass?>(null,
-        () => new Mass(InputEmissions.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram));
+        () => new Mass((double)InputEmissions.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram));
 
     /// <summary>
     /// Gets the input emission.

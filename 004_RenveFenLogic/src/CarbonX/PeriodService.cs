@@ -267,7 +267,7 @@ namespace RenveFen.Logic.CarbonX
 			{
 				// A once-off lock is released whether the move succeeds or throws.
 				if (lockInfo.OnceOff)
-					await LockLogic.RemoveScreenLock(DbContext, lockInfo);
+					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(DbContext, lockInfo);
 			}
 		}
 

@@ -22,5 +22,9 @@ namespace RenveFen.Logic.CarbonX
         static LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof (RemainderFixedAllowance));
 
         #endregion Logger
+
+        public RemainderFixedAllowance(string name, double amount) : base(name, amount)
+        {
+        }
     }
 }

@@ -122,7 +122,7 @@ namespace RenveFen.Logic.CarbonX
 			// units with no offset. Example: a factor of 1000 turns 2.5 of the source unit into
 			// 2500 of the target.
 			ConversionFunction conversion = src =>
-				Activator.CreateInstance(targetQuantityInfo.ValueType, src.Value * conversionFactor.Value, unit) as IQuantity;
+				Activator.CreateInstance(targetQuantityInfo.ValueType, (double) src.Value * conversionFactor.Value, unit) as IQuantity;
 			ConversionCache.TryAdd(conversionKey, conversion);
 			result = conversion(quantity);
 			return true;
@@ -161,7 +161,7 @@ namespace RenveFen.Logic.CarbonX
 		/// <returns>The value of the quantity as the specified unit.</returns>
 		public static double AsAnyUnit(this IQuantity quantity, Enum unit)
 		{
-			return quantity.ToAnyUnit(unit).Value;
+			return (double) quantity.ToAnyUnit(unit).Value;
 		}
 
 		/// <summary>
@@ -170,7 +170,7 @@ namespace RenveFen.Logic.CarbonX
 		/// <param name="currentUnit">The current unit.</param>
 		/// <param name="targetUnit">The target unit.</param>
 		/// <returns>The conversion factor from the current unit to the target unit, or null if the conversion factor could not be found.</returns>
-		public static double? GetConversionFactor(Enum currentUnit, Enum targetUnit)
+		public static double? GetConversionFactor(this Enum currentUnit, Enum targetUnit)
 		{
 			// Equal units return 1 without looking up quantity info or touching the cache.
 			if (Equals(currentUnit, targetUnit))
@@ -237,7 +237,7 @@ namespace RenveFen.Logic.CarbonX
 				// The quantity type must have a (double, unit) constructor; otherwise the as-cast
 				// yields null.
 				var currentQuantity = Activator.CreateInstance(currentQuantityInfo.ValueType, (double)1, currentUnit) as IQuantity;
-				return conversionFunction(currentQuantity).Value;
+				return (double) conversionFunction(currentQuantity).Value;
 			});
 		}
 

@@ -7,6 +7,8 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Common.Interfaces;
+using License = Standard.Licensing.License;
 using static RenveFen.Framework.Model.DatabaseSelector;
 
 namespace RenveFen.Logic.Licencing

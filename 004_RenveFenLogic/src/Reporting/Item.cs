@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using RenveFen.Logic.Reporting.Base;
+using static MoreLinq.Extensions.ForEachExtension;
 
 namespace RenveFen.Logic.Reporting
 {
@@ -45,7 +46,7 @@ namespace RenveFen.Logic.Reporting
             set { SetData(column.Parent.Parent.Parent.IndexOf(column), value); }
         }
 
-        private Item()
+        private Item() : base(null, null, null)
         {
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Logic.Reporting.Base;
 using RenveFen.Tracer.Serilog.Adapters;
+using static MoreLinq.Extensions.GroupAdjacentExtension;
 
 
 namespace RenveFen.Logic.Reporting
@@ -20,7 +21,7 @@ namespace RenveFen.Logic.Reporting
             // codes side by side; otherwise the same code can appear twice in the unique list.
             var combinedItems = left.Concat(right).OrderBy(item => item, comparer).ToList();
             var uniqueItems = combinedItems
-                .DistinctUntilChanged((i) => i.Code)
+                .GroupAdjacent((i) => i.Code).Select((g) => g.First())
                 .ToList();
             // Every original item from both sides maps to the first unique item that compares
             // equal to it. ToDictionary throws if the same object appears in both inputs. First

@@ -33,6 +33,16 @@ namespace RenveFen.Logic.Reporting
             _Groups = new GroupList();
         }
 
+        /// <summary>
+        /// Creates a new section owned by the specified alternative, with its own empty column group list.
+        /// </summary>
+        public Section(Alternative parent, string code, string name, params object[] metaData)
+            : this(code, name, null, metaData)
+        {
+            ChangeColumnGroupList(new ColumnGroupList(this));
+            Parent = parent;
+        }
+
         #endregion
         #region Properties
 

@@ -189,6 +189,13 @@ namespace DevExpress.Spreadsheet
 
         public void SetValue(object value) => Value = CellValue.FromObject(value);
 
+        /// <summary>The fill colour of the first cell; setting it fills every cell solid (empty colour: no fill).</summary>
+        public System.Drawing.Color FillColor { get => Fill.BackgroundColor; set => Fill.BackgroundColor = value; }
+
+        /// <summary>The top-left and bottom-right corners as one-based row/column numbers (WorkbookLogic.31 compares Row - 1 with a zero-based row).</summary>
+        public CellPosition TopLeft => new CellPosition(TopRowIndex + 1, LeftColumnIndex + 1);
+        public CellPosition BottomRight => new CellPosition(BottomRowIndex + 1, RightColumnIndex + 1);
+
         public Cell TopLeftCell => this[0, 0];
         public Cell BottomRightCell => Worksheet.GetCell(BottomRowIndex, RightColumnIndex);
 
@@ -261,6 +268,14 @@ namespace DevExpress.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         public override string ToString() => GetReferenceA1(ReferenceElement.IncludeSheetName);
+    }
+
+    /// <summary>A one-based row and column number pair.</summary>
+    public struct CellPosition
+    {
+        public CellPosition(int row, int column) { Row = row; Column = column; }
+        public int Row { get; }
+        public int Column { get; }
     }
 
     /// <summary>One cell: value, formula text and formatting.</summary>

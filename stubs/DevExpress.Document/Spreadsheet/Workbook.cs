@@ -49,6 +49,7 @@ namespace DevExpress.Spreadsheet
         private int _updateLevel;
         /// <summary>Goes up with every change of a cell value or formula; formula values older than it are recalculated when read.</summary>
         internal long ContentVersion;
+        internal bool AutomaticDependencyChainUpdate = true;
 
         public Workbook()
         {

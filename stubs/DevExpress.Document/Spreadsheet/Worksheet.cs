@@ -227,6 +227,23 @@ namespace DevExpress.Spreadsheet
         }
 
         public Cell this[int rowIndex, int columnIndex] => GetCell(rowIndex, columnIndex);
+
+        private int _updateLevel;
+        /// <summary>Starts a batch of changes; disposing the result ends it.</summary>
+        public IDisposable BeginUpdate()
+        {
+            _updateLevel++;
+            return new UpdateScope(this);
+        }
+
+        private sealed class UpdateScope : IDisposable
+        {
+            private Worksheet _sheet;
+            public UpdateScope(Worksheet sheet) { _sheet = sheet; }
+            public void Dispose() { if (_sheet != null && _sheet._updateLevel > 0) _sheet._updateLevel--; _sheet = null; }
+        }
+
+        public WorksheetDataContext DataContext => new WorksheetDataContext(this);
         public CellRange this[string reference] => Range[reference];
 
         /// <summary>The cells that hold a value, formula or formatting, row by row.</summary>
@@ -313,10 +330,30 @@ namespace DevExpress.Spreadsheet
         }
     }
 
+    /// <summary>The calculation settings reached through a worksheet.</summary>
+    public class WorksheetDataContext
+    {
+        internal WorksheetDataContext(Worksheet sheet) { FormulaCalculation = new FormulaCalculation(sheet.Workbook); }
+        public FormulaCalculation FormulaCalculation { get; }
+    }
+
+    /// <summary>Formula dependency settings. Formula values here are recalculated when read after any change,
+    /// so the dependency chain is always up to date; the switch is kept as set.</summary>
+    public class FormulaCalculation
+    {
+        private readonly Workbook _workbook;
+        internal FormulaCalculation(Workbook workbook) { _workbook = workbook; }
+        public bool AutomaticDependencyChainUpdate { get => _workbook.AutomaticDependencyChainUpdate; set => _workbook.AutomaticDependencyChainUpdate = value; }
+        /// <summary>Marks every formula for recalculation on its next read.</summary>
+        public void DelayDependencyUpdateTillAllCellsLoaded() => _workbook.ContentVersion++;
+    }
+
     /// <summary>One worksheet row.</summary>
     public class Row : CellRange
     {
         internal Row(Worksheet sheet, int index) : base(sheet, index, 0, index, CellReference.MaxColumns - 1) { }
+        /// <summary>The row's cells by column index (Cells[3] is the cell in column D).</summary>
+        public CellRange Cells => this;
         public int Index => TopRowIndex;
         public double Height
         {

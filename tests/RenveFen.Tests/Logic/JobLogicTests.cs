@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.XPath;
+using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
+using RenveFen.Logic.Calculations.Accrual.CFC;
 using RenveFen.Logic.DataIntegration;
 using RenveFen.Utilities.Exceptions;
 using Xunit;
@@ -50,21 +55,91 @@ namespace RenveFen.Tests.Logic
             Assert.NotEqual(instance, db.LoginRef.Single().InstanceID);
         }
 
-        // Job 19 (company groups): Group/AddGroup stores the group for the user; only one CbC group may exist.
+        // Job 19 (company groups): Group/AddGroup stores the group for the user and it reads back as the
+        // same group (sort mode kept as a byte in the table); only one CbC group may exist.
         [Fact]
         public async Task AddGroupStoresTheGroupAndAllowsOneCbcGroup()
         {
             var db = new FakeRenveFenDbContext();
             var lockInfo = new RenveFen.Data.LockInfo { UserID = 3 };
 
-            await GroupLogic.AddGroup(db, new DataGroup { Name = "Mining", IsCBCGroup = true, IsTaxPayer = true }, lockInfo);
+            await GroupLogic.AddGroup(db, new DataGroup { Name = "Mining", IsCBCGroup = true, IsTaxPayer = true, SortMode = RenveFen.Data.GroupSortMode.ByMineNumber }, lockInfo);
 
             var group = db.Group.Single();
             Assert.Equal("Mining", group.GroupName);
             Assert.Equal(3, group.CreatedByUserID);
             Assert.True(group.IsCBCGroup && group.IsTaxPayer);
             Assert.Equal(1, db.SaveChangesCount);
+            var read = new DataGroup().CopyFrom(group);
+            Assert.Equal(Tuple.Create("Mining", RenveFen.Data.GroupSortMode.ByMineNumber, true), Tuple.Create(read.Name, read.SortMode, read.IsCBCGroup));
             await Assert.ThrowsAsync<ValidationException>(() => GroupLogic.AddGroup(db, new DataGroup { Name = "Other", IsCBCGroup = true }, lockInfo));
+        }
+
+        // Jobs 16/18 (company lists): Company/GetCompanyListXML lists, once each, the companies of the user's user groups.
+        [Fact]
+        public async Task CompanyListHoldsOnlyTheUsersCompaniesOnce()
+        {
+            var db = new FakeRenveFenDbContext();
+            foreach (var (id, name) in new[] { (1, "Alpha Mining"), (2, "Beta Retail") })
+            {
+                var company = new Company { CompanyID = id, CompanyName = name };
+                // The real context records the division check when a company is loaded.
+                typeof(Company).GetProperty(nameof(Company.IsDivisionLastCheck)).SetValue(company, false);
+                db.Company.Add(company);
+            }
+            db.User.Add(new User { UserID = 5 });
+            foreach (var groupID in new[] { 10, 11, 12 }) db.UserGroup.Add(new UserGroup { UserGroupID = groupID });
+            db.UserUserGroup.Add(new UserUserGroup { UserID = 5, UserGroupID = 10 });
+            db.UserUserGroup.Add(new UserUserGroup { UserID = 5, UserGroupID = 12 });
+            db.CompanyUserGroup.Add(new CompanyUserGroup { CompanyID = 1, UserGroupID = 10 });
+            db.CompanyUserGroup.Add(new CompanyUserGroup { CompanyID = 1, UserGroupID = 12 });
+            db.CompanyUserGroup.Add(new CompanyUserGroup { CompanyID = 2, UserGroupID = 11 });
+
+            var xml = await CompanyLogic.GetCompanyListXML(db, 0, 5);
+
+            var companies = new RenveFen.Utilities.XmlList<RenveFen.Data.Company>("cl");
+            companies.AssignFromXML(new XPathDocument(new StringReader(xml)).CreateNavigator().Select("/cl/*"));
+            Assert.Equal("Alpha Mining", Assert.Single(companies).Name);
+        }
+
+        // Job 20 (tax years): Manager/DeleteTaxYear refuses a year that still has tax periods.
+        [Fact]
+        public async Task TaxYearWithPeriodsIsNotDeleted()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.TaxYear.Add(new TaxYear { TaxYearID = 3 });
+            db.TaxPeriod.Add(new TaxPeriod { TaxPeriodID = 8, TaxYearID = 3 });
+
+            Assert.False(await CalculationLogic.DeleteTaxYear(db, 3));
+            Assert.Single(db.TaxYear);
+        }
+
+        // Job 47 (CFC IT10B): CFC/UpdateIT10BData writes the schedule values to the company; an unknown company stops the save.
+        [Fact]
+        public async Task It10BValuesAreWrittenToTheForeignCompany()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.ControlledForeignCompany.Add(new ControlledForeignCompany { Id = 2, RegisteredName = "Old" });
+
+            await CfcData.UpdateIT10BData(db, new List<IT10BRecord> { new IT10BRecord(2) { RegisteredName = "Minco BV", NumberOfEmployees = 40 } });
+
+            var cfc = db.ControlledForeignCompany.Single();
+            Assert.Equal(Tuple.Create("Minco BV", (int?)40), Tuple.Create(cfc.RegisteredName, cfc.NumberOfEmployees));
+            Assert.Equal(1, db.SaveChangesCount);
+            await Assert.ThrowsAnyAsync<InvalidOperationException>(() => CfcData.UpdateIT10BData(db, new List<IT10BRecord> { new IT10BRecord(9) }));
+            Assert.Equal(1, db.SaveChangesCount);
+        }
+
+        // Start-up / job 12: the server's database version is the highest one recorded; none recorded is an error.
+        [Fact]
+        public void DatabaseVersionIsTheHighestRecorded()
+        {
+            var db = new FakeRenveFenDbContext();
+            Assert.Throws<InvalidOperationException>(() => DBLogic.GetDatabaseVersion(db));
+
+            db.Version.Add(new RenveFen.Framework.Model.Entities.Version { VersionNumber = 183m });
+            db.Version.Add(new RenveFen.Framework.Model.Entities.Version { VersionNumber = 182m });
+            Assert.Equal(183m, DBLogic.GetDatabaseVersion(db));
         }
 
         // Job 33 (web-service settings): a new setting is added, a known one is updated in place.

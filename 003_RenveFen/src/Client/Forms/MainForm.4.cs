@@ -68,7 +68,7 @@ public partial class MainForm
 
         // An open window is matched on window type plus TRYearID. With newGroup true, an existing
         // window is not reused and a new one opens in its own group.
-        if (!this.BringWindowToFront(windowAttributes: attributes, preventCombining: newGroup))
+        if (!this.BringWindowToFront(attributes, newGroup))
         {
             // Not Already Open, so open a new one
             DTCControl dtcControl = new DTCControl()
@@ -118,7 +118,7 @@ public partial class MainForm
             { "TRYearID", trYearID.ToString() }
         };
 
-        if (!this.BringWindowToFront(windowAttributes: attributes, preventCombining: newGroup))
+        if (!this.BringWindowToFront(attributes, newGroup))
         {
             // Not Already Open, so open a new one
             JournalControl dtcControl = new JournalControl()
@@ -150,7 +150,7 @@ public partial class MainForm
 
         // Trial balance windows are matched on calculation type "TR" and the tax-return year as
         // CalculationID. No CanShow check is made before adding.
-        if (!this.BringWindowToFront(windowAttributes: attributes, preventCombining: newGroup))
+        if (!this.BringWindowToFront(attributes, newGroup))
         {
             // Not Already Open, so open a new one
             TrialBalanceControl trialBalance = new TrialBalanceControl()
@@ -192,7 +192,7 @@ public partial class MainForm
             { "CalculationID", trYearID.ToString() }
         };
 
-        if (!this.BringWindowToFront(windowAttributes: attributes, preventCombining: newGroup))
+        if (!this.BringWindowToFront(attributes, newGroup))
         {
             // Not Already Open, so open a new one
             WorkbookControl workbook = new WorkbookControl()
@@ -241,7 +241,7 @@ public partial class MainForm
         catch (Exception exception)
         {
             // Errors are reported here rather than escaping the menu event handler.
-            Program.HandleError(exception, severity: Program.Severity.Medium, handler: null);
+            Program.HandleError(exception, Program.Severity.Medium, null);
         }
     }
 
@@ -254,7 +254,7 @@ public partial class MainForm
                 { "RequestedWindowType", "Overview" }
             };
 
-            if (!this.BringWindowToFront(windowAttributes: attributes, preventCombining: false))
+            if (!this.BringWindowToFront(attributes, false))
             {
                 OverviewControl oc = new();
 
@@ -272,7 +272,7 @@ public partial class MainForm
         }
         catch (Exception ex)
         {
-            Program.HandleError(ex, severity: Program.Severity.Medium, handler: null);
+            Program.HandleError(ex, Program.Severity.Medium, null);
         }
     }
 
@@ -285,7 +285,7 @@ public partial class MainForm
             { "RequestedWindowType", "Overview" }
         };
         // Once ShowOverview has run, the tab exists, so this call brings it to the front.
-        _ = this.BringWindowToFront(windowAttributes: attributes, preventCombining: false);
+        _ = this.BringWindowToFront(attributes, false);
     }
 
 #if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.12.cs and MainForm.13.cs
@@ -352,7 +352,7 @@ public partial class MainForm
         {
             logger.Error(ex);
 
-            Program.HandleError(ex, severity: Program.Severity.Medium, handler: null);
+            Program.HandleError(ex, Program.Severity.Medium, null);
         }
         finally
         {
@@ -422,7 +422,7 @@ public partial class MainForm
         {
             logger.Error(ex);
 
-            Program.HandleError(ex, severity: Program.Severity.Medium, handler: null);
+            Program.HandleError(ex, Program.Severity.Medium, null);
         }
         finally
         {

@@ -12,6 +12,9 @@ namespace RenveFen.Client.Forms
 {
     public partial class MainForm
     {
+        // The tracer of the MainForm.Calculations.* parts; declared in none of the MainForm parts.
+        private static readonly LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(MainForm));
+
         #region Public Functions
         /// <summary>
         /// Opens the tax-return CTC for a year without item navigation. Zero is the other

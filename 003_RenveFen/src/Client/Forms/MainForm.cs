@@ -139,7 +139,7 @@ namespace RenveFen.Client.Forms
 
             _svgPaletteProvider = SvgPaletteHelper.GetSvgPalette(LookAndFeel, ObjectState.Normal);
 
-            WBHighlights.RenveFenCellGFX.Init(this);
+            Helpers.WBHighlights.RenveFenCellGFX.Init(this);
 
             // ServicePointManager is static, so this callback applies to every request in the
             // process. It accepts a certificate only when there are no SSL policy errors.

@@ -5,6 +5,7 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Global
 {

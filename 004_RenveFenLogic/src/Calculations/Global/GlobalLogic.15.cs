@@ -14,6 +14,9 @@ using RenveFen.Utilities;
 
 using System.Collections.Generic;
 using RenveFen.Data.DTO.CarbonX;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Global;
 

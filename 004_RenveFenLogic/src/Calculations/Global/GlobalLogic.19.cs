@@ -11,6 +11,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Services;
 using RenveFen.Utilities.WaitOperations;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 #pragma warning disable CS0168 // Variable is declared but never used
 #pragma warning disable CS1998 // Async method lacks 'await' operators and will run synchronously
 #pragma warning disable CS0618 // Type or member is obsolete

@@ -15,6 +15,7 @@ using System.Xml.Linq;
 using RenveFen.Logic.Services;
 using Newtonsoft.Json.Linq;
 using System.Dynamic;
+using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
 
 namespace RenveFen.Logic.Calculations.Global
 {

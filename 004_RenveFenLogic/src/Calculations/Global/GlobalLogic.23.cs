@@ -202,7 +202,7 @@ namespace RenveFen.Logic.Calculations.Global
             // Only once-off locks are released here; any other lock stays held by the caller after
             // this method returns.
             if (lockInfo.OnceOff)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 
             if (lastException != null)
                 ExceptionDispatchInfo.Capture(lastException).Throw();

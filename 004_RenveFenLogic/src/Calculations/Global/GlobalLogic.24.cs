@@ -118,7 +118,7 @@ namespace RenveFen.Logic.Calculations.Global
                 }
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
                 if (innerException != null)
                 {
@@ -203,7 +203,7 @@ namespace RenveFen.Logic.Calculations.Global
                 }
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
                 if (innerException != null)
                 {

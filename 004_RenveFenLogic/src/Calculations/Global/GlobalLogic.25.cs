@@ -93,7 +93,7 @@ namespace RenveFen.Logic.Calculations.Global {
         } finally {
 
           if (lockInfo.OnceOff) {
-            await LockLogic.RemoveScreenLock(db, lockInfo);
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
           }
         }
 

@@ -17,6 +17,7 @@ using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Template = RenveFen.Framework.Model.Entities.Template;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

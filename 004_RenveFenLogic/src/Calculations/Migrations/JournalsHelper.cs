@@ -178,7 +178,7 @@ namespace RenveFen.Logic.Calculations.Migrations
             {
                 // Counter is reported before it is incremented, so the first company shows as 0 of
                 // N.
-                progress?.Report(new GenericLogStyleProgressUpdate($"Remapping journal entries for {taxPeriod.TaxYear.Company.CompanyName}... {counter++} of {lastTaxPeriods.Count}"));
+                progress?.Report(new GenericLogStyleProgressUpdate($"Remapping journal entries for {taxPeriod.TaxYear.Company.CompanyName}... {counter++} of {lastTaxPeriods.Count}", GenericEventType.Info));
 
                 var companyJournalForCurrentCompany = this.AddCompanyJournalTemplate(companyJournal, taxPeriod.TaxYear.Company);
 

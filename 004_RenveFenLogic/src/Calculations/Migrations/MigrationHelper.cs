@@ -80,7 +80,7 @@ namespace RenveFen.Logic.Calculations.Migrations
         {
             // Reading LockInfo here may query the superadmin id first if it has not been loaded
             // yet.
-            await LockLogic.RemoveScreenLock(DbContext, LockInfo);
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(DbContext, LockInfo);
         }
 
         #endregion Global Locking

@@ -19,8 +19,6 @@ namespace RenveFen.Logic.CarbonX.Units
         /// </summary>
         private readonly CurrencyUnit unit;
 
-        private readonly QuantityType quantityType;
-
         /// <summary>
         ///     The base dimensions of <see cref="Currency" />.
         /// </summary>
@@ -44,19 +42,11 @@ namespace RenveFen.Logic.CarbonX.Units
                 new UnitInfo<CurrencyUnit>(
                     CurrencyUnit.Rand,
                     "Rands",
-                    new BaseUnits(
-                        LengthUnit.Undefined,
-                        MassUnit.Undefined,
-                        DurationUnit.Undefined,
-                        ElectricCurrentUnit.Undefined,
-                        TemperatureUnit.Undefined,
-                        AmountOfSubstanceUnit.Undefined,
-                        LuminousIntensityUnit.Undefined)),
+                    BaseUnits.Undefined),
             },
             CurrencyUnit.Rand,
             default(Currency),
-            BaseDimensions,
-            QuantityType.AmountOfSubstance);
+            BaseDimensions);
 
         /// <summary>
         /// Registers the quantity, its conversions and its abbreviations.
@@ -106,12 +96,6 @@ namespace RenveFen.Logic.CarbonX.Units
         public QuantityInfo<CurrencyUnit> QuantityInfo => Info;
 
         /// <summary>
-        ///     The quantity type.
-        /// </summary>
-        [Trace]
-        public readonly QuantityType Type => quantityType;
-
-        /// <summary>
         ///     The base dimensions of this quantity.
         /// </summary>
         [Trace]
@@ -140,6 +124,16 @@ namespace RenveFen.Logic.CarbonX.Units
         /// CurrencyUnit is needed.
         /// </summary>
         Enum IQuantity.Unit => Unit;
+
+        QuantityValue IQuantity.Value => Value;
+
+        /// <summary>
+        /// Equal when the other quantity is a <see cref="Currency"/> whose value, read in this unit, lies within the
+        /// tolerance (also read in this unit) of this value.
+        /// </summary>
+        bool IQuantity.Equals(IQuantity other, IQuantity tolerance) =>
+            other is Currency otherCurrency && tolerance is Currency toleranceCurrency
+            && Math.Abs(Value - otherCurrency.As(Unit)) <= toleranceCurrency.As(Unit);
 
         /// <summary>
         ///     The numeric value this quantity was constructed with.

@@ -7,7 +7,6 @@ namespace RenveFen.Logic.CarbonX.Units
     {
         private readonly ExtraEnergyUnit _unit;
         private static readonly QuantityInfo<ExtraEnergyUnit> InfoField;
-        private readonly QuantityType _type;
         private static readonly BaseDimensions Dimensionality;
         private static readonly EnergyUnit BaseUnitField;
         private readonly double _value;
@@ -24,8 +23,8 @@ namespace RenveFen.Logic.CarbonX.Units
             // Undefined, so no unit system maps onto this quantity.
             InfoField = new QuantityInfo<ExtraEnergyUnit>("Energy",
                 new UnitInfo<ExtraEnergyUnit>[] {
-                new UnitInfo<ExtraEnergyUnit>(ExtraEnergyUnit.Terajoule, "Terajoules", new BaseUnits(length: LengthUnit.Undefined, mass: MassUnit.Undefined, time: DurationUnit.Undefined, current: ElectricCurrentUnit.Undefined, temperature: TemperatureUnit.Undefined, amount: AmountOfSubstanceUnit.Undefined, luminousIntensity: LuminousIntensityUnit.Undefined))
-                }, ExtraEnergyUnit.Terajoule, default(ExtraEnergy), Dimensionality, QuantityType.Energy);
+                new UnitInfo<ExtraEnergyUnit>(ExtraEnergyUnit.Terajoule, "Terajoules", BaseUnits.Undefined)
+                }, ExtraEnergyUnit.Terajoule, default(ExtraEnergy), Dimensionality);
             
             // This runs only after InfoField is set, so the registered delegate never returns an
             // uninitialised Info. The lambda reads Info each time it is called rather than
@@ -143,15 +142,6 @@ namespace RenveFen.Logic.CarbonX.Units
         }
         
         IQuantity IQuantity.ToUnit(UnitSystem unitSystem) => ToUnit(unitSystem);
-        public QuantityType Type
-        {
-            get
-            {
-                using var traceMethod = __logger.TraceMethod("get_Type()", traceLevel: 3);
-                
-                return this._type;
-            }
-        }
 
         public BaseDimensions Dimensions
         {
@@ -186,6 +176,14 @@ namespace RenveFen.Logic.CarbonX.Units
         
         UnitsNet.QuantityInfo IQuantity.QuantityInfo => this.QuantityInfo;
         System.Enum IQuantity.Unit => (System.Enum) this.Unit;
+        QuantityValue IQuantity.Value => this.Value;
+        /// <summary>
+        /// Equal when the other quantity is an <see cref="ExtraEnergy"/> whose value, read in this unit, lies within the
+        /// tolerance (also read in this unit) of this value.
+        /// </summary>
+        bool IQuantity.Equals(IQuantity other, IQuantity tolerance) =>
+            other is ExtraEnergy otherEnergy && tolerance is ExtraEnergy toleranceEnergy
+            && System.Math.Abs(this.Value - otherEnergy.As((System.Enum) this.Unit)) <= toleranceEnergy.As((System.Enum) this.Unit);
         public double Value
         {
             get
@@ -240,10 +238,10 @@ namespace RenveFen.Logic.CarbonX.Units
             using var traceMethod = __logger.TraceMethod("RegisterDefaultConversions(UnitConverter)", traceLevel: 2, parameters: new object[] { unitConverter });
             
             // 1 TJ is 10¹² J. For example, 2.5 TJ becomes 2,500,000,000,000 J.
-            unitConverter.SetConversionFunction<ExtraEnergy, Energy>(ExtraEnergyUnit.Terajoule, EnergyUnit.Joule, (quantity) => new Energy((double) (quantity.Value * 1000000000000.0), EnergyUnit.Joule));
+            unitConverter.SetConversionFunction<ExtraEnergy, Energy>(ExtraEnergyUnit.Terajoule, EnergyUnit.Joule, (quantity) => new Energy((double) quantity.Value * 1000000000000.0, EnergyUnit.Joule));
             // This is the inverse of the line above. For example, 3,600,000,000 J becomes 0.0036
             // TJ. Keep the two factors equal, or a round trip will drift.
-            unitConverter.SetConversionFunction<Energy, ExtraEnergy>(EnergyUnit.Joule, ExtraEnergyUnit.Terajoule, (quantity) => new ExtraEnergy(quantity.Value / 1000000000000.0, ExtraEnergyUnit.Terajoule));
+            unitConverter.SetConversionFunction<Energy, ExtraEnergy>(EnergyUnit.Joule, ExtraEnergyUnit.Terajoule, (quantity) => new ExtraEnergy((double) quantity.Value / 1000000000000.0, ExtraEnergyUnit.Terajoule));
         }
         
         private static void RegisterAbbreviations(UnitAbbreviationsCache unitAbbreviationsCache)

@@ -29,7 +29,7 @@ public static class ExtraUnitRegistry
 		where TEnum : Enum
 	{
 		using var traceIf = _logger.TraceIf();
-		if (traceIf.IsEnabled)
+		if (traceIf.IsTraceEnabled())
 		{
 			traceIf.Enter(unitInfoFunc);
 		}
@@ -55,7 +55,7 @@ public static class ExtraUnitRegistry
 		get
 		{
 			using var traceIf = _logger.TraceIf(3);
-			if (traceIf.IsEnabled)
+			if (traceIf.IsTraceEnabled())
 			{
 				traceIf.Enter();
 			}
@@ -84,7 +84,7 @@ public static class ExtraUnitRegistry
 		get
 		{
 			using var traceIf = _logger.TraceIf(3);
-			if (traceIf.IsEnabled)
+			if (traceIf.IsTraceEnabled())
 			{
 				traceIf.Enter();
 			}
@@ -112,7 +112,7 @@ public static class ExtraUnitRegistry
 	public static bool Contains(Enum unit)
 	{
 		using var traceIf = _logger.TraceIf();
-		if (traceIf.IsEnabled)
+		if (traceIf.IsTraceEnabled())
 		{
 			traceIf.Enter(unit);
 		}

@@ -12,7 +12,6 @@ namespace RenveFen.Logic.CarbonX.Units
     {
         private readonly ExtraVolumeUnit _unit;
         private static readonly QuantityInfo<ExtraVolumeUnit> _info;
-        private readonly QuantityType _quantityType;
         private static readonly BaseDimensions _baseDimensions;
         private static readonly VolumeUnit _baseUnit;
         private readonly double _value;
@@ -38,9 +37,9 @@ namespace RenveFen.Logic.CarbonX.Units
                 new UnitInfo<ExtraVolumeUnit>[]
                 {
                     new UnitInfo<ExtraVolumeUnit>(ExtraVolumeUnit.NormalMetreCubed, "Normal Metres Cubed",
-                        new BaseUnits(LengthUnit.Undefined, MassUnit.Undefined, DurationUnit.Undefined, ElectricCurrentUnit.Undefined, TemperatureUnit.Undefined, AmountOfSubstanceUnit.Undefined, LuminousIntensityUnit.Undefined))
+                        BaseUnits.Undefined)
                 },
-                ExtraVolumeUnit.NormalMetreCubed, default(ExtraVolume), BaseDimensions, QuantityType.Volume);
+                ExtraVolumeUnit.NormalMetreCubed, default(ExtraVolume), BaseDimensions);
             // A lambda is passed rather than the value, so the registry reads Info when it needs
             // it rather than here.
             ExtraUnitRegistry.RegisterUnit<ExtraVolumeUnit>(() => Info);
@@ -379,6 +378,16 @@ namespace RenveFen.Logic.CarbonX.Units
             }
         }
 
+        QuantityValue IQuantity.Value => Value;
+
+        /// <summary>
+        /// Equal when the other quantity is an <see cref="ExtraVolume"/> whose value, read in this unit, lies within the
+        /// tolerance (also read in this unit) of this value.
+        /// </summary>
+        bool IQuantity.Equals(IQuantity other, IQuantity tolerance) =>
+            other is ExtraVolume otherVolume && tolerance is ExtraVolume toleranceVolume
+            && Math.Abs(Value - otherVolume.As(Unit)) <= toleranceVolume.As(Unit);
+
         /// <summary>
         ///     The <see cref="Unit"/> enum which this quantity was specified in. To get the unit abbreviation, call
         ///     <see cref="ToString()"/> instead.
@@ -395,30 +404,6 @@ namespace RenveFen.Logic.CarbonX.Units
                     // The unit passed to the constructor is returned unchanged. A
                     // default-constructed struct returns the enum's default value.
                     var results = _unit;
-                    if (_logger.ShouldTrace(TCL.VERYVERBOSE)) _logger.TraceLeave(new string[] { null }, new object[] { (object)results }, entryTicks);
-                    return results;
-                }
-                catch (Exception ex)
-                {
-                    if (_logger.ShouldTrace(TCL.VERYVERBOSE)) _logger.TraceLeave(new string[] { "$exception" }, new object[] { (object)ex }, entryTicks);
-                    throw;
-                }
-            }
-        }
-
-        /// <summary>
-        ///     The <see cref="QuantityType" /> of this quantity.
-        /// </summary>
-        public QuantityType Type
-        {
-            get
-            {
-                if (_logger.ShouldTrace(TCL.VERYVERBOSE)) _logger.TraceEnter();
-                var entryTicks = _logger.ShouldTrace(TCL.VERBOSE) ? System.Diagnostics.Stopwatch.GetTimestamp() : 0;
-
-                try
-                {
-                    var results = _quantityType;
                     if (_logger.ShouldTrace(TCL.VERYVERBOSE)) _logger.TraceLeave(new string[] { null }, new object[] { (object)results }, entryTicks);
                     return results;
                 }
@@ -657,16 +642,16 @@ namespace RenveFen.Logic.CarbonX.Units
             try
             {
                 // Register in unit converter: ExtraVolumeUnit -> VolumeUnit
-                unitConverter.SetConversionFunction<ExtraVolume, Volume>(ExtraVolumeUnit.NormalMetreCubed, VolumeUnit.CubicMeter, quantity => new Volume(quantity.Value / 1000d * 1000d, VolumeUnit.CubicMeter));
+                unitConverter.SetConversionFunction<ExtraVolume, Volume>(ExtraVolumeUnit.NormalMetreCubed, VolumeUnit.CubicMeter, quantity => new Volume((double) quantity.Value / 1000d * 1000d, VolumeUnit.CubicMeter));
 
                 // Register in unit converter: VolumeUnit -> ExtraVolumeUnit
-                unitConverter.SetConversionFunction<Volume, ExtraVolume>(VolumeUnit.CubicMeter, ExtraVolumeUnit.NormalMetreCubed, quantity => new ExtraVolume(quantity.Value * 1000d / 1000d, ExtraVolumeUnit.NormalMetreCubed));
+                unitConverter.SetConversionFunction<Volume, ExtraVolume>(VolumeUnit.CubicMeter, ExtraVolumeUnit.NormalMetreCubed, quantity => new ExtraVolume((double) quantity.Value * 1000d / 1000d, ExtraVolumeUnit.NormalMetreCubed));
 
                 // Register in unit converter: ExtraVolumeUnit -> VolumeUnit
-                unitConverter.SetConversionFunction<ExtraVolume, Volume>(ExtraVolumeUnit.NormalMetreCubed, VolumeUnit.Kiloliter, quantity => new Volume(quantity.Value * 1d, VolumeUnit.Kiloliter));
+                unitConverter.SetConversionFunction<ExtraVolume, Volume>(ExtraVolumeUnit.NormalMetreCubed, VolumeUnit.Kiloliter, quantity => new Volume((double) quantity.Value * 1d, VolumeUnit.Kiloliter));
 
                 // Register in unit converter: VolumeUnit -> ExtraVolumeUnit
-                unitConverter.SetConversionFunction<Volume, ExtraVolume>(VolumeUnit.Kiloliter, ExtraVolumeUnit.NormalMetreCubed, quantity => new ExtraVolume(quantity.Value / 1d, ExtraVolumeUnit.NormalMetreCubed));
+                unitConverter.SetConversionFunction<Volume, ExtraVolume>(VolumeUnit.Kiloliter, ExtraVolumeUnit.NormalMetreCubed, quantity => new ExtraVolume((double) quantity.Value / 1d, ExtraVolumeUnit.NormalMetreCubed));
                 // The registrations overwrite any earlier function for the same unit pair in this
                 // converter, so they take effect as soon as the static constructor finishes.
                 if (_logger.ShouldTrace(TCL.VERBOSE)) _logger.TraceLeave(entryTicks);

@@ -21,7 +21,7 @@ namespace RenveFen.Logic.Reporting.Base
         {
             get
             {
-                if (logger.IsTraceEnabled) logger.Trace();
+                if (logger.IsTraceEnabled()) logger.Trace();
                 return this.items;
             }
         }
@@ -30,7 +30,7 @@ namespace RenveFen.Logic.Reporting.Base
         {
             get
             {
-                if (logger.IsTraceEnabled) logger.Trace();
+                if (logger.IsTraceEnabled()) logger.Trace();
 
                 // always include all keys, up to the max
                 if (this.Items.Count == 0) return 0;
@@ -44,7 +44,7 @@ namespace RenveFen.Logic.Reporting.Base
         {
             get
             {
-                if (logger.IsTraceEnabled) logger.Trace();
+                if (logger.IsTraceEnabled()) logger.Trace();
                 return this.Items.Count;
             }
         }
@@ -53,7 +53,7 @@ namespace RenveFen.Logic.Reporting.Base
         {
             get
             {
-                if (logger.IsTraceEnabled) logger.Trace();
+                if (logger.IsTraceEnabled()) logger.Trace();
                 // The wrapper reads through to the live list, so later changes show in it.
                 return new ReadOnlyDictionary<int, T>(this.Items);
             }
@@ -63,7 +63,7 @@ namespace RenveFen.Logic.Reporting.Base
         {
             get
             {
-                if (logger.IsTraceEnabled) logger.Trace(index);
+                if (logger.IsTraceEnabled()) logger.Trace(index);
 
                 // check absolute range against the Count
                 if (index > this.Count)
@@ -74,27 +74,27 @@ namespace RenveFen.Logic.Reporting.Base
                     ? this.Items[index]
                     : default(T);
 
-                if (logger.IsTraceEnabled) logger.Trace(result);
+                if (logger.IsTraceEnabled()) logger.Trace(result);
 
                 return result;
             }
             set
             {
-                if (logger.IsTraceEnabled) logger.Trace(index, value);
+                if (logger.IsTraceEnabled()) logger.Trace(index, value);
                 this.Set(index, value);
             }
         }
 
         protected ListObject() : base()
         {
-            if (logger.IsTraceEnabled) logger.Trace();
+            if (logger.IsTraceEnabled()) logger.Trace();
             this.items = new SortedList<int, T>();
         }
 
         protected ListObject(string code, string name, params object[] metaData)
             : base(code, name, metaData)
         {
-            if (logger.IsTraceEnabled) logger.Trace(code, name, metaData);
+            if (logger.IsTraceEnabled()) logger.Trace(code, name, metaData);
             this.items = new SortedList<int, T>();
         }
 
@@ -102,7 +102,7 @@ namespace RenveFen.Logic.Reporting.Base
 
         public IEnumerator<T> GetEnumerator()
         {
-            if (logger.IsTraceEnabled) logger.Trace();
+            if (logger.IsTraceEnabled()) logger.Trace();
             // MUST return a copy of the enumerator
             if (this.Items.Count == 0) yield break;
             var max = this.Items.Keys.Last();
@@ -132,7 +132,7 @@ namespace RenveFen.Logic.Reporting.Base
 
         public virtual void Add(T item)
         {
-            if (logger.IsTraceEnabled) logger.Trace(item);
+            if (logger.IsTraceEnabled()) logger.Trace(item);
 
             int index = -1;
             if (this.Items.Keys.Count > 0)
@@ -145,7 +145,7 @@ namespace RenveFen.Logic.Reporting.Base
 
         public virtual void Set(int index, T item)
         {
-            if (logger.IsTraceEnabled) logger.Trace(index, item);
+            if (logger.IsTraceEnabled()) logger.Trace(index, item);
 
             // set should operate independently of count
             if (index < 0)
@@ -158,7 +158,7 @@ namespace RenveFen.Logic.Reporting.Base
 
         public virtual T Unset(int index)
         {
-            if (logger.IsTraceEnabled) logger.Trace(index);
+            if (logger.IsTraceEnabled()) logger.Trace(index);
 
             // unset should operate independently of count
             if (index < 0)
@@ -169,14 +169,14 @@ namespace RenveFen.Logic.Reporting.Base
             var result = this.Items[index];
             this.Items.Remove(index);
 
-            if (logger.IsTraceEnabled) logger.Trace(result);
+            if (logger.IsTraceEnabled()) logger.Trace(result);
 
             return result;
         }
 
         public virtual int IndexOf(T item)
         {
-            if (logger.IsTraceEnabled) logger.Trace(item);
+            if (logger.IsTraceEnabled()) logger.Trace(item);
             // The cast to a nullable pair lets FirstOrDefault return null when nothing matches,
             // rather than a default pair that reads as key 0.
             var result = this.Items
@@ -187,7 +187,7 @@ namespace RenveFen.Logic.Reporting.Base
             // to it.
             if (!result.HasValue) return -1;
             var r = result.Value.Key;
-            if (logger.IsTraceEnabled) logger.Trace(r);
+            if (logger.IsTraceEnabled()) logger.Trace(r);
             return r;
         }
 

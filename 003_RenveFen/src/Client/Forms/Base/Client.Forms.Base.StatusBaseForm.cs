@@ -1,5 +1,6 @@
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities;
+using RenveFen.Utilities.Extensions;
 
 namespace RenveFen.Client.Forms.Base {
     

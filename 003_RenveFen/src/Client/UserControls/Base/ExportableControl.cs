@@ -1,6 +1,7 @@
 using DevExpress.Data.Utils;
 using DevExpress.Docs;
 using DevExpress.Spreadsheet;
+using Workbook = DevExpress.Spreadsheet.Workbook;
 using DevExpress.Utils.Menu;
 using DevExpress.Utils.Serializing;
 using DevExpress.Utils.Serializing.Helpers;

@@ -22,6 +22,11 @@ using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using User = RenveFen.Framework.Model.Entities.User;
+using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {
@@ -176,7 +181,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             Data.Lock lk = new Data.Lock()
             {
                 UserName = $"{lockUser.FirstName} {lockUser.LastName}",
-                LockInfo = lockAcquired ? string.Empty : await LockLogic.GetLockInfo(db, lck),
+                LockInfo = lockAcquired ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lck),
                 LockExpiry = LockLogic.GetLockExpiry(lck)
             };
             Data.Lock l = InitHelper.CopyFrom(lk, lck);

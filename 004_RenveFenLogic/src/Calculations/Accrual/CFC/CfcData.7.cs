@@ -151,7 +151,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             var lockData = new RenveFen.Data.Lock
             {
                 UserName = lockUser.FirstName + " " + lockUser.LastName,
-                LockInfo = hasLock ? String.Empty : await LockLogic.GetLockInfo(db, currentLock),
+                LockInfo = hasLock ? String.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, currentLock),
                 LockExpiry = LockLogic.GetLockExpiry(currentLock)
             };
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Data.Entity;
 
+using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.WaitOperations;
 

@@ -6,6 +6,9 @@ using RenveFen.Data;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using ControlledForeignCompany = RenveFen.Framework.Model.Entities.ControlledForeignCompany;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

@@ -7,6 +7,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {
@@ -67,7 +68,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 {
                     if (lockInfo.OnceOff)
                     {
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                     }
                 }
 

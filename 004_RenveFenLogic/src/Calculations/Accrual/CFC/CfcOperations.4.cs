@@ -94,7 +94,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC {
 
             } finally {
                 if (lockInfo.OnceOff) {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
 

@@ -70,7 +70,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 // Runs even when the lock could not be acquired or the save failed, so a one-off
                 // lock never outlives this call.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

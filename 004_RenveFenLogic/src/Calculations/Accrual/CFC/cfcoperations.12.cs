@@ -144,7 +144,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             {
                 // A once-off lock is released whether the paste succeeds, stops early or throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

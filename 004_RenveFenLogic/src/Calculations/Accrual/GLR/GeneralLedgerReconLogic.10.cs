@@ -90,7 +90,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     // A once-off lock is released whether the save and recalculation succeed or
                     // throw. Other locks stay held for the caller to release.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
 
                 log.TraceLeave("UpdateGLRCapturedValue(IRenveFenDbContext, List`1, LockInfo)", new [] { Tuple.Create("traceLevel", "1")}, traceStart, Stopwatch.GetTimestamp(), null, null);
@@ -185,7 +185,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     // The return value is captured before this finally runs, so releasing a
                     // once-off lock does not affect what the caller receives.
                     if (lockInfo.OnceOff)
-                        await LockLogic.RemoveScreenLock(db, lockInfo);
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
             catch(Exception exception)

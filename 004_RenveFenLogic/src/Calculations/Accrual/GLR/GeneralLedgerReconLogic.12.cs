@@ -78,7 +78,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR{
             {
                 // Once-off locks are released even when an update throws.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
         #endregion Database actions

@@ -20,7 +20,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR {
                     x.CRItemID = glrItemID;
                 });
             } finally {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -48,7 +48,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR {
                 // under the same lock.
                 ModifyHelper.SequenceGLRItems(db, glrHeaderID);
             } finally {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -68,7 +68,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR {
                 db.GLRJournal.Add(glrJournal);
                 await db.SaveChangesAsync();
             } finally {
-                if (lockInfo.OnceOff) await LockLogic.RemoveScreenLock(db, lockInfo);
+                if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

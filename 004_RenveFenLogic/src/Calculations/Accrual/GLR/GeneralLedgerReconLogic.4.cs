@@ -59,7 +59,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 // persistent locks stay with the caller.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

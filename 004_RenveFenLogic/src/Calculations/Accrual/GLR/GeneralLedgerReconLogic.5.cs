@@ -70,7 +70,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             // Lock details are shown only while someone else's lock is still active; an expired
             // lock gets an empty string.
-            lockObj.LockInfo = hasEditLockExpired ? string.Empty : await LockLogic.GetLockInfo(db, editLock);
+            lockObj.LockInfo = hasEditLockExpired ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, editLock);
 
             lockObj.LockExpiry = LockLogic.GetLockExpiry(editLock);
 

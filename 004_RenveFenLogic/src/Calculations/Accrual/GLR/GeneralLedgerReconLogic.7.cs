@@ -119,7 +119,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 // delete or recalculation throws; a lock that is not once-off stays held.
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }
@@ -144,7 +144,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
                 if (lockInfo.OnceOff)
                 {
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
                 }
             }
         }

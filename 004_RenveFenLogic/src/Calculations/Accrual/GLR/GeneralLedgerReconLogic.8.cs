@@ -59,7 +59,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 // A one-off lock is released even when mapping or calculation throws. Any other
                 // lock stays with its holder.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -96,7 +96,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         // Orders are rewritten 1-based from list position, so they stay
                         // contiguous. For [A,B,C], moving B down gives [A,C,B] with orders 1, 2
                         // and 3.
-                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.ID), item =>
+                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.GLRItemID), item =>
                         {
                             item.Order = i + 1;
                         });
@@ -110,7 +110,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
                 // Released even when reordering throws, but only for a one-off lock.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -142,7 +142,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
                     for (int i = 0; i < itemsList.Count; i++)
                     {
-                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.ID), item =>
+                        InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.GLRItemID), item =>
                         {
                             item.Order = i + 1;
                         });
@@ -156,7 +156,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
                 // Released even when reordering throws, but only for a one-off lock.
                 if (lockInfo.OnceOff)
-                    await LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
     }

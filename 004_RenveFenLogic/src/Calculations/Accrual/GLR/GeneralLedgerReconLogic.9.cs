@@ -69,7 +69,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (wrapperException != null)
             {
@@ -103,7 +103,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (wrapperException != null)
             {
@@ -148,7 +148,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
             if (lockInfo.OnceOff)
             {
-                await LockLogic.RemoveScreenLock(db, lockInfo);
+                await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             if (wrapperException != null)
             {

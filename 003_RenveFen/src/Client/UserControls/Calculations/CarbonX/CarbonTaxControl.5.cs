@@ -31,7 +31,7 @@ using RenveFen.Data.Extensions;
 using RenveFen.Data.Grid;
 using RenveFen.Logic;
 using RenveFen.Utilities;
-using ResourceManager = RenveFen.Utilities.ResourceManager;
+using static RenveFen.Client.Properties.Resources;
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {

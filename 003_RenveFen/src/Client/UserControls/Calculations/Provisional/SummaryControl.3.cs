@@ -13,7 +13,6 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Utilities;
-using static RenveFen.Utilities.StringUtils;
 using static RenveFen.Client.Helpers.Utils;
 using DevExpress.XtraGrid.Columns;
 

@@ -15,7 +15,6 @@ using RenveFen.Data.Grid;
 using RenveFen.Utilities.WaitOperations;
 using Control = System.Windows.Forms.Control;
 using CellType = RenveFen.Data.CellType;
-using CalcHeader = RenveFen.Data.CalcHeader;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

@@ -10,7 +10,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     {
         private static LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CfcControl));
 
-        protected override decimal GetMappedCellValue(WorksheetMapping mapping)
+        protected decimal GetMappedCellValue(WorksheetMapping mapping)
         {
             // The match is on the cell ID against the mapping's worksheet row, and only the first
             // matching cell is used if several share that ID.

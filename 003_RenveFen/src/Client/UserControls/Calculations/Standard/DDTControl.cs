@@ -11,8 +11,6 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     using Helpers.Components;
     using Data;
     using Data.CalcOptions;
-    using Framework.WebApi.Models.DrillThrough;
-    using Framework.WebApi.Models.DrillThrough.DDT;
     using Microsoft.AspNet.SignalR.Client;
     using Base;
     using Helpers.GridView;

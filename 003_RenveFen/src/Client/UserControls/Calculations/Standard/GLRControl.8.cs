@@ -17,7 +17,6 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Utilities;
 using static RenveFen.Client.Helpers.Utils;
-using static RenveFen.Data.Global;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {

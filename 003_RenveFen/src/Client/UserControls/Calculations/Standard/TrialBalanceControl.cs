@@ -5,6 +5,7 @@ using DevExpress.XtraBars;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
+using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Client.UserControls.Calculations.Standard;
 

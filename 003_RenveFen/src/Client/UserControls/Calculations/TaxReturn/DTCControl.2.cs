@@ -13,6 +13,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {
