@@ -1,4 +1,5 @@
 using DevExpress.Spreadsheet;
+using Workbook = DevExpress.Spreadsheet.Workbook;
 using System;
 using System.Collections.Generic;
 using System.Data;

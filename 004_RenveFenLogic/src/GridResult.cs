@@ -85,7 +85,7 @@ public class GridResult
 		    // below 6.
 		    sepCol.ColumnIndex = 6;
 		    sepCol.ColumnName = "b_sep";
-		    sepCol.ColumnType = Column.ColumnTypes.NORMAL;
+		    sepCol.ColumnType = Column.ColumnTypes.Text;
 		    Grid.Columns.Add(sepCol);
 		    
 		    foreach (var c in MergeWith.Columns)

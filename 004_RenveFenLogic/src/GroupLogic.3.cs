@@ -1,4 +1,5 @@
 using System;
+using TraceAttribute = RenveFen.Tracer.Serilog.Attributes.TraceAttribute;
 using System.Data.Entity;
 using System.Linq;
 using RenveFen.Data;

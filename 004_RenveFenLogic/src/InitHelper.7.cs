@@ -30,12 +30,12 @@ namespace RenveFen.Logic
         public static TaxPeriod CopyFrom(this TaxPeriod self, RenveFen.Framework.Model.Entities.TaxPeriod item)
         {
             #region "Body"
-            self.TaxPeriodID = item.TaxPeriodID;
+            self.ID = item.TaxPeriodID;
             self.TaxYearID = item.TaxYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
-            self.GoldMiningTaxRate = item.GoldMiningTaxRate;
+            self.GoldminingTaxRate = item.GoldMiningTaxRate;
             self.TaxRate = item.TaxRate;
 
             return self;
@@ -68,12 +68,12 @@ namespace RenveFen.Logic
         public static TaxYear CopyFrom(this TaxYear self, RenveFen.Framework.Model.Entities.TaxYear item)
         {
             #region "Body"
-            self.TaxYearID = item.TaxYearID;
+            self.ID = item.TaxYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
             self.TaxRate = item.TaxRate;
-            self.GoldMiningTaxRate = item.GoldMiningTaxRate;
+            self.GoldminingTaxRate = item.GoldMiningTaxRate;
             // DisplayOnly on the stored record becomes IsDisplayOnly here.
             self.IsDisplayOnly = item.DisplayOnly;
 
@@ -92,7 +92,7 @@ namespace RenveFen.Logic
         public static Template CopyFrom(this Template self, RenveFen.Framework.Model.Entities.Template item)
         {
             #region "Body"
-            self.TemplateID = item.TemplateID;
+            self.ID = item.TemplateID;
             self.Name = item.TemplateName;
             self.Hidden = item.Hidden;
 
@@ -103,7 +103,7 @@ namespace RenveFen.Logic
         public static TemplateGroup CopyFrom(this TemplateGroup self, RenveFen.Framework.Model.Entities.TemplateGroup item)
         {
             #region "Body"
-            self.TemplateGroupID = item.TemplateGroupID;
+            self.ID = item.TemplateGroupID;
             self.Code = item.GroupCode;
             self.Name = item.DisplayText;
             // LinkedItems is assigned by reference, not copied, so both objects share the same
@@ -117,7 +117,7 @@ namespace RenveFen.Logic
         public static TemplateItem CopyFrom(this TemplateItem self, RenveFen.Framework.Model.Entities.TemplateItem item)
         {
             #region "Body"
-            self.TemplateItemID = item.TemplateItemID;
+            self.ID = item.TemplateItemID;
             self.GroupID = item.TemplateGroupID;
             self.Name = item.DisplayText;
             self.LinkedItemID = item.LinkedTemplateItemID;
@@ -136,7 +136,7 @@ namespace RenveFen.Logic
         /// </summary>
         static void CopyMergedReportData(MergedReport destination, RenveFen.Framework.Model.Entities.MergedReport source)
         {
-            destination.MergedReportID = source.MergedReportID;
+            destination.ID = source.MergedReportID;
             destination.CalculationType = source.CalculationType;
             destination.CalculationID = source.CalculationID;
             // The original file goes through SetOriginalFile rather than a plain assignment, so
@@ -169,7 +169,7 @@ namespace RenveFen.Logic
         public static TRRTCHeader CopyFrom(this TRRTCHeader self, RenveFen.Framework.Model.Entities.TRRTCHeader item)
         {
             #region "Body"
-            self.TRRTCHeaderID = item.TRRTCHeaderID;
+            self.ID = item.TRRTCHeaderID;
             self.RoyaltyPctExclMinRefined = item.RoyaltyPctExclMinRefined;
             self.RoyaltyPctExclMinUnrefined = item.RoyaltyPctExclMinUnrefined;
             self.RoyaltyPctRefined = item.RoyaltyPctRefined;
@@ -201,7 +201,7 @@ namespace RenveFen.Logic
         public static TRYear CopyFrom(this TRYear self, RenveFen.Framework.Model.Entities.TRYear item)
         {
             #region "Body"
-            self.TRYearID = item.TRYearID;
+            self.ID = item.TRYearID;
             self.Description = item.Description;
             self.StartDate = item.StartDate;
             self.EndDate = item.EndDate;
@@ -226,7 +226,7 @@ namespace RenveFen.Logic
             #region "Body"
             return new RenveFen.Framework.Model.Entities.TRYear()
             {
-                TRYearID = dataTrYear.TRYearID,
+                TRYearID = dataTrYear.ID,
                 Description = dataTrYear.Description,
                 StartDate = dataTrYear.StartDate,
                 EndDate = dataTrYear.EndDate,
@@ -271,7 +271,7 @@ namespace RenveFen.Logic
         public static UserGroup CopyFrom(this UserGroup self, RenveFen.Framework.Model.Entities.UserGroup item)
         {
             #region "Body"
-            self.UserGroupID = item.UserGroupID;
+            self.ID = item.UserGroupID;
             self.Name = item.UserGroupName;
 
             return self;

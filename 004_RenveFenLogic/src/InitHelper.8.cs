@@ -85,7 +85,7 @@ namespace RenveFen.Logic
 
     public static Data.WorksheetReport CopyFrom(this Data.WorksheetReport self, MergedReport item)
     {
-      self.CopyMergedReportData(item);
+      CopyMergedReportData(self, item);
 
       // A null WorksheetRow is stored as -1, so reading code must treat -1 as "no row" rather than
       // a real row index.

@@ -11,7 +11,7 @@ namespace RenveFen.Logic
 {
     public static class JournalAccounts
     {
-        static Tracer _tracer = TracerManager.GetLogger(typeof(JournalAccounts));
+        static RenveFen.Tracer.Serilog.Adapters.ITraceAdapter _tracer = TracerManager.GetLogger(typeof(JournalAccounts));
 
         /// <summary>
         /// This dictionary will remap old journal names to new ones

@@ -1,4 +1,5 @@
 using System;
+using TraceAttribute = RenveFen.Tracer.Serilog.Attributes.TraceAttribute;
 using System.Collections.Generic;
 using System.Linq;
 using EnumsNET;

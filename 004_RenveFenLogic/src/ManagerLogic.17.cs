@@ -1,11 +1,11 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.Auth;
 
 namespace RenveFen.Logic
 {
@@ -86,14 +86,14 @@ namespace RenveFen.Logic
             {
                 var rec = DatabaseSelector.TrackProvTaxYear(db, provTaxYearId);
 
-                var provTaxPeriods = DatabaseSelector.TrackProvTaxPeriodsByProvTaxYearId(db, provTaxYearId);
+                var provTaxPeriods = DatabaseSelector.TrackProvTaxPeriodsForTaxYear(db, provTaxYearId);
 
                 // Children are removed before their parents: each period's prov headers, then the
                 // period, then the year. All of these are saved together in one SaveChangesAsync
                 // call.
                 foreach (var period in provTaxPeriods)
                 {
-                    var provHeaders = DatabaseSelector.TrackProvHeadersByProvTaxPeriodId(db, period.ProvTaxPeriodID);
+                    var provHeaders = db.ProvHeader.Where(x => x.ProvTaxPeriodID == period.ProvTaxPeriodID).ToList();
                     foreach (var provHeader in provHeaders)
                     {
                         db.ProvHeader.Remove(provHeader);

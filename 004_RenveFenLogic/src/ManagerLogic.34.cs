@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

@@ -5,7 +5,6 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Services.Configuration;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
 

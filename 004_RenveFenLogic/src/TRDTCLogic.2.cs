@@ -8,7 +8,6 @@ using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Logic.Resources;
 
 namespace RenveFen.Logic
 {

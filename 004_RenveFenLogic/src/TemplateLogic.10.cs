@@ -9,14 +9,11 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.DTO;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Model.Extensions;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Exceptions;
-using RenveFen.Utilities.ExtensionMethods.Enumerable;
 
 namespace RenveFen.Logic
 {

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using RenveFen.Data.Common;
 using RenveFen.Data.DataImportMapping;
 using RenveFen.Data.DTO;
-using RenveFen.Data.Lock;
 using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;

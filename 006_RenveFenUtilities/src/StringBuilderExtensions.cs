@@ -26,6 +26,14 @@ namespace RenveFen.Utilities
         }
 
         /// <summary>
+        /// Runs the first append function when the condition holds, else the second; returns the result.
+        /// </summary>
+        public static StringBuilder AppendIfElse(this StringBuilder builder, Func<bool> condition, Func<StringBuilder, StringBuilder> appendIf, Func<StringBuilder, StringBuilder> appendElse)
+        {
+            return condition() ? appendIf(builder) : appendElse(builder);
+        }
+
+        /// <summary>
         /// Appends the formatted text followed by a line terminator.
         /// </summary>
         public static StringBuilder AppendFormattedLine(this StringBuilder builder, string format, params object[] args)

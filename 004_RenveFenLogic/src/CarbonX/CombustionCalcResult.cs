@@ -24,6 +24,21 @@ namespace RenveFen.Logic.CarbonX
         private readonly string _fuelDescription;
         #endregion Variables
 
+        /// <summary>
+        /// The gas is the one of the emission factor; the NCV and density turn the activity input into kilograms and
+        /// kilojoules.
+        /// </summary>
+        public CombustionCalcResult(DtoPeriod identityObject, CalculationLabel calculationLabel, IQuantity activityInput,
+            EmissionFactorReferenceValue emissionFactor, NCVReferenceValue ncv, double randPerTonOfCO2,
+            System.Collections.Generic.IEnumerable<AllowanceItem> allowances, string fuelDescription, ICompoundQuantity density)
+            : base(identityObject, calculationLabel, activityInput, emissionFactor.GasType, randPerTonOfCO2, allowances)
+        {
+            _emissionFactor = emissionFactor;
+            _nonCorporateNCVAverage = ncv;
+            _fuelDescription = fuelDescription;
+            _nonCompanyDensity = density;
+        }
+
         #region Prerequisites
         [CalculationPredecessor("EmissionFactor")]
         public CalculationResult<double?> EmissionFactorAsKilogramPerKilojoule
@@ -32,7 +47,7 @@ namespace RenveFen.Logic.CarbonX
             {
                 // Expresses the factor as kilograms emitted per kilojoule so it can multiply
                 // EnergyAsKj directly.
-                return CheckIssuesOrCreateResult(null, () => EmissionFactor.ReferenceValue.As(MassUnit.Kilogram, EnergyUnit.Kilojoule));
+                return CheckIssuesOrCreateResult<double?>(null, () => EmissionFactor.ReferenceValue.As(MassUnit.Kilogram, EnergyUnit.Kilojoule));
 			}
 		}
 
@@ -76,7 +91,7 @@ namespace RenveFen.Logic.CarbonX
 					// unit throws.
 					return activityInputUnit switch
 					{
-						MassUnit _ => new Mass(ActivityInput.Result.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram),
+						MassUnit _ => new Mass((double)ActivityInput.Result.ToUnit(MassUnit.Kilogram).Value, MassUnit.Kilogram),
 						VolumeUnit _ or ExtraVolumeUnit => new Mass(ActivityInput.Result.As(VolumeUnit.Liter) * Density.As(MassUnit.Kilogram, VolumeUnit.Liter), MassUnit.Kilogram),
 						EnergyUnit _ or ExtraEnergyUnit => new Mass(ActivityInput.Result.AsAnyUnit(EnergyUnit.Kilojoule) / NCVAsKjPerKg.Result.Value, MassUnit.Kilogram),
 						_ => throw new Exception("Unknown activity input unit"),
@@ -91,7 +106,7 @@ namespace RenveFen.Logic.CarbonX
 		{
             get
             {
-                return CheckIssuesOrCreateResult(null, () =>
+                return CheckIssuesOrCreateResult<Energy?>(null, () =>
 				{
 					// Mass times NCV, e.g. 800 kg × 45,000 kJ/kg = 36,000,000 kJ. For an energy
 					// input this gives back the recorded energy.
@@ -106,7 +121,7 @@ namespace RenveFen.Logic.CarbonX
 		{
             get
             {
-                return CheckIssuesOrCreateResult(null, () =>
+                return CheckIssuesOrCreateResult<Mass?>(null, () =>
 				{
 					// Energy times the factor in kg/kJ, e.g. 36,000,000 kJ × 0.00007 kg/kJ = 2,520
 					// kg.

@@ -12,6 +12,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Custom.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Data;
+using static MoreLinq.Extensions.ForEachExtension;
 
 namespace RenveFen.Logic.CarbonX
 {

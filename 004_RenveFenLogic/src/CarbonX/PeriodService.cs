@@ -261,7 +261,7 @@ namespace RenveFen.Logic.CarbonX
 				await DbContext.SaveChangesAsync();
 
 				// Callers get null rather than an empty list when every message went out.
-				return warnings.IsEmpty() ? null : warnings;
+				return !warnings.Any() ? null : warnings;
 			}
 			finally
 			{

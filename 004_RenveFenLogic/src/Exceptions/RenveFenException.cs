@@ -38,5 +38,9 @@ namespace RenveFen.Logic.Exceptions
     public class UserAlreadyLinkedException : Exception
     {
         private static LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(UserAlreadyLinkedException));
+
+        public UserAlreadyLinkedException(RenveFen.Data.Enumerations.AuthenticationProviders authenticationProvider)
+        {
+        }
     }
 }

@@ -14,6 +14,7 @@ using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Exceptions;
 using RenveFen.Tracer.Serilog.Adapters;
 using SupportedAuthentication = RenveFen.Data.DTO.SupportedAuthentication;
+using UserExternalAuthentication = RenveFen.Framework.Model.Entities.UserExternalAuthentication;
 
 namespace RenveFen.Logic.Global
 {
@@ -450,10 +451,11 @@ namespace RenveFen.Logic.Global
                 var list = new List<AuthenticationProviders>();
                 if (!user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.Renvefen))
                     list.Add(AuthenticationProviders.RenveFen);
-                if (!user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.Google))
-                    list.Add(AuthenticationProviders.Google);
+                // no Google provider in RenveFen.Data.Enumerations (002): restore when it has one
+                // if (!user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.Google))
+                //     list.Add(AuthenticationProviders.Google);
                 if (!user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.Microsoft))
-                    list.Add(AuthenticationProviders.Microsoft);
+                    list.Add(AuthenticationProviders.EntraID);
                 var rv2 = list;
                 Aop.LogLeave(returnValue: rv2);
                 return rv2;

@@ -74,7 +74,7 @@ public class OpenIdAuthenticationService : IOpenIdAuthenticationService
         var tokenHandler = new JwtSecurityTokenHandler();
         TokenValidationParameters tokenValidationParameters = null;
         var authenticationResult = await _authenticationService.GetActiveAuthenticationProvider(db, authenticationProvider);
-        if (authenticationProvider == AuthenticationProviders.AzureAdB2C)
+        if (authenticationProvider == AuthenticationProviders.EntraID)
         {
             var url = authenticationResult.Authority.Replace("[tenantId]", authenticationResult.TenantId);
             SetConfig(url);

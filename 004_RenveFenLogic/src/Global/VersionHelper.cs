@@ -6,6 +6,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using System.Collections.Concurrent;
 using MethodLogger = RenveFen.Tracer.Serilog.Attributes.MethodLoggerAttribute;
+using TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel;
 using Version = RenveFen.Framework.Model.Entities.Version;
 using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;

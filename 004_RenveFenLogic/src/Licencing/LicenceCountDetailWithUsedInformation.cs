@@ -1,5 +1,6 @@
 using RenveFen.Framework.Model.Entities;
 using System.Collections.Generic;
+using RenveFen.Tracer.Serilog.Logger;
 
 namespace RenveFen.Logic.Licencing;
 

@@ -63,13 +63,13 @@ namespace RenveFen.Logic.Licencing
             RenveFenEntities = new LicencedFeatureBasedOnCount(3,
                                                               "RenveFen Entities",
                                                               "RenveFen Entities",
-                                                              db => GetRenvefenUsedlicenceCountForEntities(db),
-                                                              db => GetRenveFenLicencedEntites(db));
+                                                              db => db.GetRenvefenUsedlicenceCountForEntities(),
+                                                              db => db.GetRenveFenLicencedEntites());
             CarbonXEntities = new LicencedFeatureBasedOnCount(4,
                                                               "CarbonX Entities",
                                                               "CarbonX Entities",
-                                                              db => GetCarbonXUsedlicenceCountForEntities(db),
-                                                              db => GetCarbonXLicencedEntities(db));
+                                                              db => db.GetCarbonXUsedlicenceCountForEntities(),
+                                                              db => db.GetCarbonXLicencedEntities());
         }
 
         /// <summary>

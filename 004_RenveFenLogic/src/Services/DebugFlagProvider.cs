@@ -1,5 +1,7 @@
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Attributes;
+using TraceAttribute = RenveFen.Tracer.Serilog.Attributes.TraceAttribute;
+using TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel;
 
 namespace RenveFen.Logic.Services
 {

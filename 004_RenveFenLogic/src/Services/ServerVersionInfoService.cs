@@ -13,7 +13,7 @@ namespace RenveFen.Logic.Services
     /// <summary>
     /// Provides access to database migration information, allowing checks for specific migrations.
     /// </summary>
-    [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.All)]
+    [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.All)]
     public partial class ServerVersionInfoService : IServerVersionInfoService, IVersionInfoService
     {
         private readonly IDbContextFactory _dbContextFactory;
@@ -35,7 +35,7 @@ namespace RenveFen.Logic.Services
         /// </summary>
         /// <param name="migrationId">The ID of the migration to check.</param>
         /// <returns>True if the migration has been applied, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool IsMigrationApplied(string migrationId)
         {
             return GetMigrationInfos().Any(x => x.MigrationId == migrationId);
@@ -47,7 +47,7 @@ namespace RenveFen.Logic.Services
         /// <param name="migrationId">The ID of the migration to check.</param>
         /// <param name="date">The date to compare against.</param>
         /// <returns>True if the migration was applied before the specified date, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool IsMigrationAppliedBeforeDate(string migrationId, DateTime date)
         {
             // SingleOrDefault throws if the history holds the same migration ID twice, so this
@@ -69,7 +69,7 @@ namespace RenveFen.Logic.Services
         /// <param name="taxPeriod">The tax period associated with the entity.</param>
         /// <param name="groupCode">The calculation template group code to check.</param>
         /// <returns>True if the group is present in the calculation, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool AccrualCalculationHasSpecificCalculationTemplateGroup(TaxPeriod taxPeriod, string groupCode)
         {
             // This query runs against the database on every call and is not cached, unlike the
@@ -87,7 +87,7 @@ namespace RenveFen.Logic.Services
         /// <param name="taxReturnYear">The tax return year.</param>
         /// <param name="groupCode">The calculation template group code to verify.</param>
         /// <returns>True if the group code is found, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool TaxReturnCalculationHasSpecificCalculationTemplateGroup(TRYear taxReturnYear, string groupCode)
         {
             // This is filtered only by tax return year, so any calculation item for that year with
@@ -103,7 +103,7 @@ namespace RenveFen.Logic.Services
         /// Retrieves the list of migration information from the database, ensuring thread safety.
         /// </summary>
         /// <returns>A collection of <see cref="RenveFenHistoryRow"/> objects representing applied migrations.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Rows)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Rows)]
         private IEnumerable<RenveFenHistoryRow> GetMigrationInfos()
         {
             // The lock makes concurrent first calls load the history rows only once, and the null
@@ -128,7 +128,7 @@ namespace RenveFen.Logic.Services
         /// </summary>
         /// <param name="taxPeriod">The tax period associated with the entity.</param>
         /// <returns>True if the OCI Equity Change migration was applied before the entity was created or a specific template group exists, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool IsOCIEquityChangeApplicableToAccrualCalculation(TaxPeriod taxPeriod)
         {
             var dateCreated = taxPeriod.DateCreated;
@@ -147,7 +147,7 @@ namespace RenveFen.Logic.Services
         /// </summary>
         /// <param name="taxReturnYear">The tax return year associated with the entity.</param>
         /// <returns>True if the OCI Equity Change migration was applied before the entity was created or a specific template group exists, otherwise false.</returns>
-        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.TraceLevel.Calls)]
+        [RenveFen.Tracer.Serilog.Attributes.Trace(TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel.Calls)]
         public bool IsOCIEquityChangeApplicableToTaxReturnCalculation(TRYear taxReturnYear)
         {
             var dateCreated = taxReturnYear.DateCreated;

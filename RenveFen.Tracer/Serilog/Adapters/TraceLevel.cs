@@ -33,6 +33,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
         Maximum = 5,
         Every = 5,
         TraceAndExtractStructure = 5,
+        Calls = 1,
+        Rows = 4,
+        All = 5,
     }
 
     /// <summary>The kind of a trace event written by <see cref="LoggerAdapter.MethodTrace"/>.</summary>

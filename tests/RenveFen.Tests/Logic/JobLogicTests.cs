@@ -18,24 +18,48 @@ namespace RenveFen.Tests.Logic
 {
     public class JobLogicTests
     {
-        // Job 1 (sign in): one live login per user; another instance is refused until the old
-        // session has been idle 15 minutes (or comes from the same machine) and is taken over.
+        // Job 1 (sign in, Access/AuthenticateUser): the client's database version must match; one live
+        // login per user; another instance is refused until the old session has been idle 15 minutes
+        // (or comes from the same machine) and is then taken over, dropping its locks.
         [Fact]
-        public void LoginIsRefusedElsewhereUntilTheOldSessionIsTakenOver()
+        public async Task SignInChecksTheVersionAndAllowsOneSessionPerUser()
         {
             var db = new FakeRenveFenDbContext();
-            Guid first = Guid.NewGuid(), second = Guid.NewGuid();
+            db.Version.Add(new RenveFen.Framework.Model.Entities.Version { VersionNumber = 183m });
             db.Lock.Add(new Lock { CreatedByUserID = 5, CalculationType = "CTC", ScreenReferences = "Edit" });
+            RenveFen.Data.LockInfo Session(string machine) => new RenveFen.Data.LockInfo { UserID = 5, InstanceID = Guid.NewGuid(), SessionID = machine, MachineName = machine };
+            var first = Session("pc1");
+            var second = Session("pc2");
 
-            Assert.True(LoginLogic.LoginUser(db, 5, first, "s1", "pc1"));
-            Assert.True(LoginLogic.LoginUser(db, 5, first, "s1", "pc1"));
-            Assert.False(LoginLogic.LoginUser(db, 5, second, "s2", "pc2"));
-            Assert.False(LoginLogic.OverrideLock(db, 5, second, "s2", "pc2"));
+            await Assert.ThrowsAsync<ServerException>(() => AccessLogic.AssertLogin(db, first, 179m));
+            Assert.Equal(LoginOverrideState.LoggedIn, await AccessLogic.AssertLogin(db, first, 183m));
+            Assert.Equal(LoginOverrideState.LoggedIn, await AccessLogic.AssertLogin(db, first, 183m));
+            Assert.Equal(LoginOverrideState.Logout, await AccessLogic.AssertLogin(db, second, 183m));
 
             db.LoginRef.Single().LastActiveTime = DateTime.Now.AddMinutes(-16);
-            Assert.True(LoginLogic.OverrideLock(db, 5, second, "s2", "pc2"));
-            Assert.Equal(second, db.LoginRef.Single().InstanceID);
+            Assert.Equal(LoginOverrideState.Override, await AccessLogic.AssertLogin(db, second, 183m));
+            Assert.Equal(second.InstanceID, db.LoginRef.Single().InstanceID);
             Assert.Empty(db.Lock);
+        }
+
+        // Job 9 (licence info / enter licence key): no stored licence, an unsigned one and an unreadable one are all refused with their reason.
+        [Fact]
+        public async Task MissingUnsignedOrUnreadableLicenceIsRefused()
+        {
+            var db = new FakeRenveFenDbContext();
+            var none = await AccessLogic.GetLicence(db);
+            Assert.Equal("No licence found.", none.LicenceErrorMessage);
+            Assert.True(none.IsGraceExpired);
+            Assert.NotEmpty(none.LicenceCounts);
+            Assert.All(none.LicenceCounts, x => Assert.Equal(0, x.TotalLicenceCount));
+
+            var unsigned = "<License><Customer><Company>Acme</Company></Customer><Expiration>2099-01-01</Expiration></License>";
+            var stored = await AccessLogic.UpdateLicence(db, unsigned);
+            Assert.StartsWith("The licence signature verification failed.", stored.LicenceErrorMessage);
+            Assert.Equal(unsigned, db.License.Single().Data);
+
+            Assert.Equal("There was an error reading the licence.", (await AccessLogic.UpdateLicence(db, "not a licence")).LicenceErrorMessage);
+            Assert.Single(db.License);
         }
 
         // Job 2 (sign out): Access/LogoutUser drops the user's locks and the instance's login.
@@ -140,6 +164,44 @@ namespace RenveFen.Tests.Logic
             db.Version.Add(new RenveFen.Framework.Model.Entities.Version { VersionNumber = 183m });
             db.Version.Add(new RenveFen.Framework.Model.Entities.Version { VersionNumber = 182m });
             Assert.Equal(183m, DBLogic.GetDatabaseVersion(db));
+        }
+
+        // Job 47 (manage CFCs): CFC/DeleteCFC removes a company with at most one calculation, with that calculation; more calculations refuse the delete.
+        [Fact]
+        public async Task CfcWithOneCalculationIsDeletedButNotOneWithMore()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.ControlledForeignCompany.Add(new ControlledForeignCompany { Id = 1 });
+            db.ControlledForeignCompany.Add(new ControlledForeignCompany { Id = 2 });
+            db.ControlledForeignCompanyCalculation.Add(new ControlledForeignCompanyCalculation { Id = 10, ControlledForeignCompanyId = 1 });
+            db.ControlledForeignCompanyCalculation.Add(new ControlledForeignCompanyCalculation { Id = 20, ControlledForeignCompanyId = 2 });
+            db.ControlledForeignCompanyCalculation.Add(new ControlledForeignCompanyCalculation { Id = 21, ControlledForeignCompanyId = 2 });
+
+            Assert.True(await CfcOperations.DeleteCFC(db, 1));
+            Assert.False(await CfcOperations.DeleteCFC(db, 2));
+
+            Assert.Equal(2, db.ControlledForeignCompany.Single().Id);
+            Assert.Equal(new[] { 20, 21 }, db.ControlledForeignCompanyCalculation.Select(x => x.Id));
+        }
+
+        // Job 27 (income categories): Manager/DeleteIncomeCategory needs the screen lock; another user's lock blocks it,
+        // and a once-off lock taken for the delete is released afterwards.
+        [Fact]
+        public async Task IncomeCategoryDeleteNeedsTheLockAndReleasesIt()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.IncomeCategory.Add(new IncomeCategory { IncomeCategoryID = 4 });
+            RenveFen.Data.LockInfo Editor(int userID) => new RenveFen.Data.LockInfo { CalculationType = "IncomeCategory", ItemID = 4, UserID = userID, InstanceID = Guid.NewGuid(), Screen = "Delete", OnceOff = true };
+            var other = Editor(2);
+            await RenveFen.Logic.Global.LockLogic.LockRecord(db, other);
+
+            await Assert.ThrowsAsync<LockFailException>(() => ManagerLogic.DeleteIncomeCategory(db, 4, Editor(1)));
+            Assert.Single(db.IncomeCategory);
+
+            await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, other);
+            await ManagerLogic.DeleteIncomeCategory(db, 4, Editor(1));
+            Assert.Empty(db.IncomeCategory);
+            Assert.Empty(db.Lock);
         }
 
         // Job 33 (web-service settings): a new setting is added, a known one is updated in place.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using TraceAttribute = RenveFen.Tracer.Serilog.TraceAttribute;
 
 namespace RenveFen.Data.DTO.CFC
 {

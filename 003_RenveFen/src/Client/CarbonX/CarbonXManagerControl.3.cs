@@ -12,6 +12,8 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, RenveFen.Client.UserControls.Base.IDocumentControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter hpc = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl)); // woven tracer field the decompiled code uses
+
         /// <summary>
         /// Adds or refreshes the tree node for a device year values record under parentNode,
         /// labelled by DeviceName. These records have no child nodes, so no child factory is

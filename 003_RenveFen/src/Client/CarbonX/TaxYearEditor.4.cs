@@ -7,6 +7,8 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class TaxYearEditor : XtraUserControl, RenveFen.Client.UserControls.Generic.IEditorControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter iia = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(TaxYearEditor)); // woven tracer field the decompiled code uses
+
         /// <summary>
         /// Display-text handler for the grid: for network calculations from 2024 on, every tier
         /// except tier3 shows the fixed schedule label instead of the stored value.

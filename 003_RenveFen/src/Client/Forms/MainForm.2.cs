@@ -18,7 +18,7 @@ namespace RenveFen.Client.Forms
         /// passed through as given, null included.
         /// </summary>
         public void ShowReviewComments(
-            IWin32Window? owner,int companyId,int taxPeriodId,string calculationType, int calculationGroupId,long ? calculationItemId,int ? calcHeaderId)
+            IWin32Window? owner,int companyId,int taxPeriodId,string calculationType, int calculationGroupId,long ? calculationItemId,int ? calcHeaderId = null) // several callers leave the header out
         {
 
             const string __name = "ShowReviewComments(IWin32Window, Int32, Int32, String, Int32, Nullable`1, Nullable`1)";

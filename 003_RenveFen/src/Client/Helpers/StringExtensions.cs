@@ -17,6 +17,15 @@ namespace RenveFen.Utilities.Extensions
         /// </summary>
         public const string RenveFenNumberFormatString = "#,##0.00;(#,##0.00)";
 
+        /// <summary>True when the text is null or empty (whitespace is content).</summary>
+        public static bool IsEmpty(this string text) => string.IsNullOrEmpty(text);
+
+        /// <summary>
+        /// The bytes of a file the user picked, read even while another program (Excel, Word) holds it open;
+        /// the reading itself is RenveFen.Data's.
+        /// </summary>
+        public static byte[] RealAllBytesFileCanBeOpen(this string path) => RenveFen.Data.Helpers.StringExtensions.RealAllBytesFileCanBeOpen(path);
+
         /// <summary>
         /// Parses a number as users type or screens show it: surrounding spaces, thousands separators, a currency
         /// symbol, a leading or trailing sign or brackets for negatives; current culture first, then invariant.

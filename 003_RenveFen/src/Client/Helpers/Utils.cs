@@ -121,7 +121,7 @@ namespace RenveFen.Client.Helpers
         /// Posts are the only calls that may show a wait window; gets and the async calls only
         /// switch the cursor.
         /// </summary>
-        public static T ServerPostCall<T>(string path, object data)
+        public static T ServerPostCall<T>(string path, object data = null) // callers post some paths without a body
         {
             using var __trace = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(RenveFen.Client.Helpers.Utils)).TraceDebugMethod( new { path, data }, traceLevel: 1);
             try

@@ -13,13 +13,11 @@ using DevExpress.XtraEditors;
 using AutoMapper;
 
 using RenveFen.Data;
-using RenveFen.Data.Calculation;
 using RenveFen.Data.Grid;
 
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 
-using RenveFen.Logic.Calculations.EntityLogic;
 using RenveFen.Logic.Global;
 
 using RenveFen.Utilities;

@@ -18,6 +18,7 @@ using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Template = RenveFen.Framework.Model.Entities.Template;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
+using static MoreLinq.Extensions.ForEachExtension;
 
 namespace RenveFen.Logic.Calculations.Migrations
 {

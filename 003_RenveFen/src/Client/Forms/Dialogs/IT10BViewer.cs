@@ -24,6 +24,8 @@ namespace RenveFen.Client.Forms.Dialogs
 {
     public partial class IT10BViewer : RibbonForm
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter gkh = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IT10BViewer)); // woven tracer field the decompiled code uses
+
         internal IT10BReportData ReportData
         {
             get

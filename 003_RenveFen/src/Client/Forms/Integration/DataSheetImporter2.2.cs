@@ -30,6 +30,8 @@ namespace RenveFen.Client.Forms.Integration
 {
     public partial class DataSheetImporter2 : RenveFen.Client.Forms.Base.AutoCloseBaseForm, IIntegrationDataObjectProvider
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fww = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DataSheetImporter2)); // woven tracer field the decompiled code uses
+
         #region Private Methods
 
         private void LoadDataSources()

@@ -18,6 +18,8 @@ namespace RenveFen.Client.Helpers.Comments
 {
     public static partial class CommentsController
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fhf = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CommentsController)); // woven tracer field the decompiled code uses
+
         #region Event Handlers
         /// <summary>
         /// Menu handler that adds a system template comment to the cell selected in the grid stored

@@ -22,6 +22,7 @@ using Color = System.Drawing.Color;
 using Column = RenveFen.Data.Grid.Column;
 using Font = System.Drawing.Font;
 using Row = RenveFen.Data.Grid.Row;
+using CalculationIssue = RenveFen.Data.CalculationIssue; // XmlDataControl stores RenveFen.Data issues in LocalData
 
 namespace RenveFen.Client.Helpers.GridView
 {

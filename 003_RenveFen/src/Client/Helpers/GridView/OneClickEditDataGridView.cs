@@ -9,6 +9,7 @@ using System.Text;
 using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using Newtonsoft.Json;
+using Serilog.Events;
 using RenveFen.Client.Properties;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations.Standard;

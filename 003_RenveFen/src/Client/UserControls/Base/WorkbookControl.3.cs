@@ -15,6 +15,8 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WorkbookControl)); // woven tracer field the decompiled code uses
+
         /// <summary>
         /// Takes the workbook-set lock itself, so it reads the sheet names in their current order.
         /// </summary>

@@ -18,6 +18,7 @@ using SourceGrid;
 using SourceGrid.Cells;
 using SourceGrid.Cells.Controllers;
 using SourceGrid.Cells.Views;
+using Cell = SourceGrid.Cells.Cell;
 using View = SourceGrid.Cells.Views.View;
 using RenveFen.Utilities.Configuration;
 using MoreLinq;
@@ -29,6 +30,7 @@ namespace RenveFen.Client.UserControls.Calculations
 {
 	public partial class OverviewControl : RefreshControl, IMessageFilter
 	{
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter czg = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(OverviewControl));
 		#region UI
 
 		private void createNewTaxYearAndPeriodToolStripMenuItem_ItemClick(object sender, ItemClickEventArgs e)

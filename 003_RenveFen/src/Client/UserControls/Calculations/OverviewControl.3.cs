@@ -24,6 +24,7 @@ using RenveFen.Data.Extensions;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
+using Group = RenveFen.Data.Group;
 
 namespace RenveFen.Client.UserControls.Calculations
 {

@@ -361,5 +361,24 @@ namespace RenveFen.Client.UserControls.Calculations
 			if (czg.ShouldTrace("CalculateBounds()", traceParams, null, null))
 				czg.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
+
+		// Per-company state of the CalculateBounds lambdas: the company and the carbon tax company matched to it.
+		private sealed class hj
+		{
+			public OverviewControl dbk;
+			public RenveFen.Data.Company company;
+
+			// The carbon tax company linked to this company (as in OverviewControl.5's carbon tax check).
+			public bool dbl(RenveFen.Data.DTO.CarbonX.CompanyDto dbo) => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName;
+		}
+
+		private sealed class hk
+		{
+			public hj dbm;
+			public RenveFen.Data.DTO.CarbonX.CompanyDto carbonTaxCompany;
+
+			// The carbon tax years the matched company has a year of.
+			public bool dbn(RenveFen.Data.DTO.CarbonX.YearDto year) => carbonTaxCompany.CompanyYears.Any(x => x.YearId == year.Id);
+		}
 	}
 }

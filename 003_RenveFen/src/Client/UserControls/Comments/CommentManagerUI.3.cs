@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Aspects;
 using DevExpress.RichEdit.Export.Rtf;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;

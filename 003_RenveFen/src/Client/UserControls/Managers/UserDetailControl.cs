@@ -1,5 +1,6 @@
 #region Imports
 
+using RenveFen.Tracer.Serilog.Attributes;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraPrinting;

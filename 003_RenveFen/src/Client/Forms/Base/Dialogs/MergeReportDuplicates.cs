@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Traceable;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -20,6 +20,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 {
     public partial class MappingSelector : XtraUserControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter gtk = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MappingSelector)); // woven tracer field the decompiled code uses
+
         /// <summary>
         /// Selects the master row whose MapSheetRowID equals worksheetMapping.WorksheetRow, expands
         /// it, draws a link from the active worksheet cell, and selects the detail item whose

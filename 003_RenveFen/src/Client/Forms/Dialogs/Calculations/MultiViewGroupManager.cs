@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Attributes;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using System;

@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Attributes;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Helpers.Integration.Parameters;

@@ -17,6 +17,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dqx = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonTaxControl));
 		#region Message Bars 
 
 		

@@ -349,7 +349,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                             StateMachineStateChanged stateMachineStateChanged = new StateMachineStateChanged()
                             {
                                 CalculationID = ThisCalculation.ID,
-                                CalculationType = CalculationType.CTC,
+                                CalculationType = RenveFen.Data.CalculationType.CTC,
                                 ChangeSetTicketNumbers = RenveFen.Data.Integrations.ELuminX.Environment
                                     .GetTicketsInfoFromUnderstanding(ThisCalculation.Understanding),
                                 DescriptiveMessage = $"{stateMachinStateChangedText}",
@@ -373,7 +373,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                                     TaskHeader = taskHeader,
                                     InitialMessage = initialMessage,
                                     PeriodID = ThisTaxPeriod.ID,
-                                    CalculationType = CalculationType.CTC,
+                                    CalculationType = RenveFen.Data.CalculationType.CTC,
                                     CalculationID = ThisCalculation.ID,
                                     CalculationDescription = ThisCalculation.ReadableIdentifier
                                 };

@@ -8,6 +8,7 @@ using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Helpers.Events;
@@ -801,7 +802,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 				var row = dgvRTC.Rows[cell.RowIndex].Tag as RenveFen.Data.Grid.Row;
 				// The row's CalculationGroup must have a value; CalculationItem may be null.
 				int groupSelection = row.CalculationGroup.Value;
-				int? calculationUnitGrid = row.CalculationItem;
+				long? calculationUnitGrid = row.CalculationItem;
 
 				Dictionary<string, object> localColData = Grid.Columns[cell.ColumnIndex].LocalData;
 				ProvEstimationType est = null;
@@ -851,7 +852,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 				long itemID = tag.ItemID ?? 0;
 				var row = dgvRTC.Rows[cell.RowIndex].Tag as RenveFen.Data.Grid.Row;
 				int groupSelection = row.CalculationGroup.Value;
-				int? calculationUnitGrid = row.CalculationItem;
+				long? calculationUnitGrid = row.CalculationItem;
 
 				Dictionary<string, object> localColData = Grid.Columns[cell.ColumnIndex].LocalData;
 				ProvEstimationType est = null;
@@ -1491,7 +1492,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
             this.dgvRTC.Size = new System.Drawing.Size(1391, 989);
             this.dgvRTC.TabIndex = 1;
             this.dgvRTC.CellDoubleClick += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvRTC_CellDoubleClick);
-            this.dgvRTC.CellValueChanged += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvRTC_CellValueChanged);
+            this.dgvRTC.CellValueChanged += new System.EventHandler<RenveFen.Client.Helpers.GridView.CellValueChangedEventArgs>(this.dgvRTC_CellValueChanged);
             this.dgvRTC.SelectionChanged += new System.EventHandler(this.dgvRTC_SelectionChanged);
             // 
             // RTCControl

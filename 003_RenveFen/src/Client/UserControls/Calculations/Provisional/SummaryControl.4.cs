@@ -178,7 +178,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
                             {
                                 var form = new NewTask()
                                 {
-                                    CalculationType = CalculationType.Provisional,
+                                    CalculationType = RenveFen.Data.CalculationType.Provisional,
                                     AssociatedCalculationID = CurrentProvHeaderID,
                                     AssociatedCalculation = $"Provisional: {ThisCompany.Name} - {ThisTaxPeriod.Description}",
                                     ReviewersOnly = true,
@@ -335,7 +335,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
                         {
                             var form = new NewTask()
                             {
-                                CalculationType = CalculationType.Provisional,
+                                CalculationType = RenveFen.Data.CalculationType.Provisional,
                                 AssociatedCalculationID = CurrentProvHeaderID,
                                 AssociatedCalculation = $"Provisional: {ThisCompany.Name} - {ThisTaxPeriod.Description}",
                                 ReviewersOnly = false,

@@ -8,6 +8,7 @@ using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Data.Grid;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Utilities;

@@ -22,6 +22,7 @@ using RenveFen.Client.Helpers.GridView;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
+using Row = RenveFen.Data.Grid.Row;
 using RenveFen.Utilities;
 
 #endregion Using Directives

@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Attributes;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

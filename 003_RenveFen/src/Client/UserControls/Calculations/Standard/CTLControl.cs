@@ -26,6 +26,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	public partial class CTLControl : MappableControl
 	{
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dop = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTLControl));
 		/// <summary>
 		/// The lock ID must be set before the control loads, because OnLoad copies it into
 		/// LockInfo.

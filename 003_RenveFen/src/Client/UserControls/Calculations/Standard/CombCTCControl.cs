@@ -14,6 +14,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
+using Column = RenveFen.Data.Grid.Column;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 using DevExpress.Spreadsheet;

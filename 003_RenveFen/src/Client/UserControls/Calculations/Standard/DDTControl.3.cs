@@ -7,6 +7,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
     public partial class DDTControl : ExportableControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dkc = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DDTControl));
         private void Workflow()
         {
             const string methodName = "Workflow()";

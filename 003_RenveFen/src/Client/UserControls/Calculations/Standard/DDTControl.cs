@@ -162,7 +162,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 // Lists are loaded before the grid is populated.
                 LoadLists();
-                PopulateGrid(refreshDetails: true);
+                PopulateGrid(doRedraw: true);
 
                 base.DoRefresh();
 

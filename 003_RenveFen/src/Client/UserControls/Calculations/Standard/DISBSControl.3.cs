@@ -231,7 +231,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         }
 
-        private void PopulateGrid(bool doRedraw)
+        private void PopulateGrid(bool doRedraw = true)
         {
             try
             {

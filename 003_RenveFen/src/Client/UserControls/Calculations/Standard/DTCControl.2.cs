@@ -340,7 +340,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         /// When the grid is fully redrawn, the current selection is lost. Every selection-dependent
         /// action is disabled, and NM is unchecked, until a new cell is chosen.
         /// </summary>
-        private void PopulateGrid(bool doRedraw)
+        private void PopulateGrid(bool doRedraw = true)
         {
             DrawGrid(dgvDTC, doRedraw);
 

@@ -260,7 +260,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		public void ForceRecalculateAndRefresh()
 		{
-			this.LoadLists(force: true);
+			this.LoadLists(forceRecalculate: true);
 			this.PopulateGrid();
 			base.DoRefresh();
 		}

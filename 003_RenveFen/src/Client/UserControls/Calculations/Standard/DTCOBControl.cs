@@ -144,7 +144,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -199,7 +199,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -232,7 +232,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -313,7 +313,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -424,7 +424,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -450,7 +450,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -761,14 +761,14 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 					if (dtcInfo.VA)
 					{
-						_ = XtraMessageBox.Show(this, "Please delete the associated valuation allowances before attempting to delete the items.", "Valuation allowance attached");
+						XtraMessageBox.Show(this, "Please delete the associated valuation allowances before attempting to delete the items.", "Valuation allowance attached");
 						return;
 					}
 				}
 
 				if (!isDeletable)
 				{
-					_ = XtraMessageBox.Show(this, "Some of the items you have selected may not be deleted.", "Unable to Delete", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					XtraMessageBox.Show(this, "Some of the items you have selected may not be deleted.", "Unable to Delete", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 					return;
 				}
 
@@ -822,7 +822,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					// error.
 					if (exeption.Message.StartsWith("The DELETE statement conflicted with the SAME TABLE REFERENCE constraint", StringComparison.Ordinal))
 					{
-						_ = XtraMessageBox.Show(this,
+						XtraMessageBox.Show(this,
 												"Please delete the associated valuation allowance before attempting to delete this item.",
 												"Valuation allowance attached");
 					}
@@ -1167,7 +1167,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -1181,7 +1181,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -1195,7 +1195,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -1209,7 +1209,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -1224,7 +1224,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}
@@ -1558,7 +1558,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			}
 			catch (Exception exception)
 			{
-				_ = Logger.TraceExceptionDetails(exception);
+				Logger.TraceExceptionDetails(exception);
 				throw;
 			}
 		}

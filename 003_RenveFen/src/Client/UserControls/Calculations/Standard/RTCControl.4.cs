@@ -28,6 +28,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	public partial class RTCControl : MappableControl
 	{
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dic = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(RTCControl));
 		private void groupISToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// Every handler opens a method-scoped log entry at trace level 2. Errors go to

@@ -89,7 +89,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if ((cellTag != null) && (cellTag.CellType == CellType.Autocalc))
                 {
-                    Grid.Row thisRow = dgvRTL.Rows[thisCell.RowIndex].Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row thisRow = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     // Cells in the RTL_K calculation group are never offered for mapping.
                     if (thisRow.CalculationGroupCode != "RTL_K")
                     {
@@ -132,7 +132,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if (cellTag != null)
                 {
-                    Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     long ItemID = cellTag.ItemID ?? 0;
 
                     WorksheetMapping mapping = ThisWorksheetMappings.SelectDetail("RTL", String.Empty, ItemID);
@@ -171,7 +171,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if (cellTag != null)
                 {
-                    Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     long ItemID = cellTag.ItemID ?? 0;
 
                     WorksheetMapping mapping = ThisWorksheetMappings.SelectDetail("RTL", String.Empty, ItemID);
@@ -246,7 +246,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     DataGridViewCell thisCell = dgvRTL.CurrentCell;
                     AddDelete addDelete = null;
 
-                    Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     if (row != null)
                     {
                         Annotation annotation = null;
@@ -324,7 +324,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if (cellTag?.CellType == CellType.ReviewCommentsIcon)
                 {
-                    Grid.Row row = dgvRTL.CurrentRow.Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row row = dgvRTL.CurrentRow.Tag as RenveFen.Data.Grid.Row;
                     // Rows with no calculation group, such as headings or totals, have no review
                     // comments to open.
                     if (!row.CalculationGroup.HasValue)
@@ -350,7 +350,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if (cellTag?.CellType == CellType.Autocalc)
                 {
-                    Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as Grid.Row;
+                    RenveFen.Data.Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     long ItemID = cellTag.ItemID ?? 0;
 
                     WorksheetMapping mapping = ThisWorksheetMappings.SelectDetail("RTL", String.Empty, ItemID);

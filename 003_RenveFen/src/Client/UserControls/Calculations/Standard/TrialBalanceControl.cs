@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Core;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

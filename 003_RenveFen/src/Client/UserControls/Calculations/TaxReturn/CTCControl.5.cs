@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Attributes;
 using System;
 using System.Collections.Generic;
 using DevExpress.Data;
@@ -177,7 +178,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
           // ReviewersOnly is set here, while the approval path sets ApproversOnly instead.
           var form = new NewTask
           {
-            CalculationType = CalculationType.TAXRETURN,
+            CalculationType = RenveFen.Data.CalculationType.TAXRETURN,
             AssociatedCalculationID = this.CalculationID,
             AssociatedCalculation = "Tax Return: " + ThisCompany.Name + " - " + ThisTRYear.Description,
             ReviewersOnly = true,
@@ -351,7 +352,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         {
           NewTask form = new NewTask
           {
-            CalculationType = CalculationType.TAXRETURN,
+            CalculationType = RenveFen.Data.CalculationType.TAXRETURN,
             AssociatedCalculationID = this.CalculationID,
             AssociatedCalculation = string.Format("Tax Return: {0} - {1}", ThisCompany.Name, ThisTRYear.Description),
             ReviewersOnly = false,

@@ -19,6 +19,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {
     public partial class CTCControl : MappableControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dei = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTCControl));
         private void dgvCTC_SelectionChanged(object sender, EventArgs e)
         {
             const string traceName = "dgvCTC_SelectionChanged(Object, EventArgs)";

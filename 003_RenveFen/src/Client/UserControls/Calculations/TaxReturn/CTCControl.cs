@@ -152,7 +152,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                                 { nameof(LockInfo), LockInfo }
                             }));
 
-                var wb = new Workbook();
+                var wb = new DevExpress.Spreadsheet.Workbook();
                 wb.LoadDocument(xls);
 
                 var ssViewer = new SpreadsheetViewer();

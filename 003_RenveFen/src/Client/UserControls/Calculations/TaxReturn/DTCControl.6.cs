@@ -16,6 +16,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 	using Helpers.Objects;
 
 	using Data;
+	using Grid = RenveFen.Data.Grid;
 
 	using Utilities;
 	using Properties;
