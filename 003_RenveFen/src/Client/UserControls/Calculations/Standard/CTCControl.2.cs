@@ -33,7 +33,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             // The audit trail is filtered to CTCItem records whose CTCItemId equals the item of
             // the current grid cell.
-            var forms = new AuditViewer(new AuditLogSearchParameters(null, null, new List<string>() { nameof(CTCItem) }, null, new Dictionary<string, object>() { { $"{nameof(CTCItem)}Id", (dgvCTC.CurrentCell.Tag as CellTag).ItemID } }));
+            var forms = new AuditViewer(new AuditLogSearchParameters(null, null, new List<string>() { nameof(RenveFen.Framework.Model.Entities.CTCItem) }, null, new Dictionary<string, object>() { { $"{nameof(RenveFen.Framework.Model.Entities.CTCItem)}Id", (dgvCTC.CurrentCell.Tag as CellTag).ItemID } }));
 
             forms.ShowDialog(this);
         }

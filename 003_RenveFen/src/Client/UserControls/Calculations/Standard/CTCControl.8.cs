@@ -91,7 +91,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     // change so the server can check the caller's lock.
                     Utils.ServerPostCall<string>(
                         "CTC/Reviewed",
-                        new()
+                        new Dictionary<string, object>()
                         {
                             {"CalcHeaderID", CurrentCalcHeaderID},
                             {"TaskHeaderID", ThisTaskHeader.ID},
@@ -174,7 +174,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                     var strMessage = Utils.ServerPostCall<string>(
                         "CTC/Approve",
-                        new()
+                        new Dictionary<string, object>()
                         {
                             {"CalcHeaderID", CurrentCalcHeaderID},
                             {"TaskHeaderID", ThisTaskHeader.ID},
@@ -257,7 +257,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 Utils.ServerPostCall<string>(
                     "CTC/Reject",
-                    new()
+                    new Dictionary<string, object>()
                     {
                         { "CalcHeaderID", CurrentCalcHeaderID },
                         { "TaskHeaderID", ThisTaskHeader.ID },
@@ -298,7 +298,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 Utils.ServerPostCall<string>(
                     "CTC/ChangeTaxRate",
-                    new()
+                    new Dictionary<string, object>()
                     {
                         { "TaxPeriodID", ThisTaxPeriod.ID },
                         { "Rate", val },
@@ -412,7 +412,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 }
 
                 Utils.ServerPostCall<string>("Calculation/CloneCalculations",
-                    new()
+                    new Dictionary<string, object>()
                     {
                         { "SourceCompanyID", selectedCompany.ID },
                         { "DestinationCompanyID", CurrentCompanyID },

@@ -187,7 +187,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     WaitOperationTask.CreateIndeterminateTask("Updating income statement destination for item..."),
                     _ =>
                     {
-                        Utils.ServerPostCall("CTC/UpdateReconChargedAmount", new Dictionary<string, object>
+                        Utils.ServerPostCall<string>("CTC/UpdateReconChargedAmount", new Dictionary<string, object>
                         {
                             {"calculationHeaderId", CurrentCalcHeaderID},
                             {"itemId", itemId },

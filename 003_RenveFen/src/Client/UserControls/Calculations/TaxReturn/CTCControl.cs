@@ -175,7 +175,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             var viewer = new AuditViewer(new AuditLogSearchParameters(
                 null,
                 null,
-                new List<string> { nameof(CTCItem) },
+                new List<string> { nameof(RenveFen.Framework.Model.Entities.CTCItem) },
                 null,
                 new Dictionary<string, object>
                 {
