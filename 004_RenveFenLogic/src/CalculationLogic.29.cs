@@ -11,7 +11,7 @@ using RenveFen.Utilities;
 
 namespace RenveFen.Logic
 {
-    public static class CalculationLogic
+    public static partial class CalculationLogic
     {
         /// <summary>
         /// Creates a calculation document and returns its Id, after validating the edit lock. A

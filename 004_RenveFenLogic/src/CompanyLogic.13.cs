@@ -9,13 +9,14 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Framework.Model;
 using RenveFen.Data;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
     /// <summary>
     /// Contains common business logic functions for companies.
     /// </summary>
-    public static class CompanyLogic
+    public static partial class CompanyLogic
     {
         /// <summary>
         /// Gets the company list with out xml.

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     /// Deferred tax calculation (DTC) operations that run under a screen lock obtained through
     /// AccessLogic.
     /// </summary>
-    public static class DTCLogic
+    public static partial class DTCLogic
     {
         /// <summary>
         /// Tries to rollback the item status.

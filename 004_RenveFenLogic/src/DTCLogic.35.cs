@@ -9,7 +9,7 @@ using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic
 {
-    public static class DTCLogic
+    public static partial class DTCLogic
     {
         public static async Task SwapItem(IRenveFenDbContext db, int calcHeaderID, long itemID, LockInfo lockInfo)
         {

@@ -169,7 +169,7 @@ namespace RenveFen.Utilities
             UnknownError
         }
 
-        private static void UnprotectWorkbook(IWorkbook wb)
+        public static void UnprotectWorkbook(IWorkbook wb)
         {
             try
             {

@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace SpreadsheetGear
 {
-    public interface IWorkbook
+    public partial interface IWorkbook
     {
         string Name { get; }
         IWorksheets Worksheets { get; }
@@ -29,7 +29,7 @@ namespace SpreadsheetGear
         IRange UsedRange { get; }
     }
 
-    public interface IRange
+    public partial interface IRange
     {
         /// <summary>Cells of this range, addressed relative to its top-left cell (zero-based).</summary>
         IRange Cells { get; }
@@ -49,7 +49,7 @@ namespace SpreadsheetGear
     }
 
     /// <summary>Creates workbooks.</summary>
-    public static class Factory
+    public static partial class Factory
     {
         public static IWorkbook GetWorkbook() => new Workbook("Book1");
 
@@ -82,7 +82,7 @@ namespace SpreadsheetGear
         }
     }
 
-    internal sealed class Workbook : IWorkbook
+    internal sealed partial class Workbook : IWorkbook
     {
         public Workbook(string name, bool addDefaultSheet = true)
         {
@@ -118,7 +118,7 @@ namespace SpreadsheetGear
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    internal sealed class CellData
+    internal sealed partial class CellData
     {
         public object Value;
         public string Formula;
@@ -153,7 +153,7 @@ namespace SpreadsheetGear
         }
     }
 
-    internal sealed class Range : IRange
+    internal sealed partial class Range : IRange
     {
         private readonly Worksheet sheet;
 

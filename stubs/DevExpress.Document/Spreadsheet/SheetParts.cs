@@ -204,6 +204,7 @@ namespace DevExpress.Spreadsheet
         internal SheetCollection(WorksheetCollection worksheets) { _worksheets = worksheets; }
         public int Count => _worksheets.Count;
         public Worksheet this[int index] => _worksheets[index];
+        public Worksheet this[string name] => _worksheets[name];
         public Worksheet ActiveSheet { get => _worksheets.ActiveWorksheet; set => _worksheets.ActiveWorksheet = value; }
         public IEnumerator<Worksheet> GetEnumerator() => _worksheets.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -288,7 +288,7 @@ namespace DevExpress.Spreadsheet
     }
 
     [Flags]
-    public enum WorksheetProtectionPermissions { Default = 0, SelectLockedCells = 1, SelectUnlockedCells = 2, FormatCells = 4, FormatColumns = 8, FormatRows = 16, InsertRows = 32, DeleteRows = 64, AutoFilter = 128 }
+    public enum WorksheetProtectionPermissions { Default = 0, SelectLockedCells = 1, SelectUnlockedCells = 2, FormatCells = 4, FormatColumns = 8, FormatRows = 16, InsertRows = 32, DeleteRows = 64, AutoFilter = 128, EditObjects = 256, Objects = EditObjects, EditScenarios = 512, Scenarios = EditScenarios }
 
     /// <summary>All cells of a worksheet, addressable by zero-based indexes or by A1 reference.</summary>
     public class CellCollection : CellRange

@@ -27,7 +27,7 @@ namespace DevExpress.XtraEditors.Repository
         public CameraMenuItemVisibility ShowCameraMenuItem { get; set; }
         public DefaultBoolean ShowEditMenuItem { get; set; }
         public Size SvgImageSize { get; set; }
-        public int ZoomPercent { get; set; } = 100;
+        public double ZoomPercent { get; set; } = 100;
         public PictureEditOptionsMask OptionsMask { get; } = new PictureEditOptionsMask();
         public PictureStoreMode PictureStoreMode { get; set; }
         public ContentAlignment PictureAlignment { get; set; } = ContentAlignment.MiddleCenter;

@@ -36,7 +36,7 @@ namespace DevExpress.XtraLayout
     /// positions (stretching with the control at the right and bottom edges), items added at run time are stacked.
     /// It paints item captions and group titles and offers group header buttons as small buttons.
     /// </summary>
-    public class LayoutControl : ScrollableControl, ISupportInitialize, IStyleController
+    public partial class LayoutControl : ScrollableControl, ISupportInitialize, IStyleController
     {
         private LayoutControlGroup root;
         private int updateCount;

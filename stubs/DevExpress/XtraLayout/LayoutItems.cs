@@ -480,5 +480,7 @@ namespace DevExpress.XtraLayout
         public LayoutControlGroup SelectedTabPage { get; set; }
         public int SelectedTabPageIndex { get => SelectedTabPage == null ? -1 : Items.IndexOf(SelectedTabPage); set => SelectedTabPage = value >= 0 && value < Items.Count ? Items[value] as LayoutControlGroup : null; }
         public LayoutGroupItemCollection TabPages => Items;
+        /// <summary>Whether the row of tab headers is shown above the selected page (Default shows it).</summary>
+        public DefaultBoolean ShowTabHeader { get; set; } = DefaultBoolean.Default;
     }
 }

@@ -138,6 +138,22 @@ namespace RenveFen.Tests.Logic
             Assert.Single(db.TaxYear);
         }
 
+        // Job 44 (DISBS split mapping): a renamed split item loses one leading "- " and its name must be unique within its view.
+        [Fact]
+        public async Task SplitItemRenameIsNormalisedAndUniqueInItsView()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 1, DISBSViewID = 3, Description = "Fees" });
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 2, DISBSViewID = 3, Description = "Rent" });
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 3, DISBSViewID = 4, Description = "Legal" });
+            RenveFen.Data.LockInfo Editor() => new RenveFen.Data.LockInfo { CalculationType = "DISBS", ItemID = 3, UserID = 1, InstanceID = Guid.NewGuid(), Screen = "Split", OnceOff = true };
+
+            await DISBSLogic.UpdateSplitItem(db, 2, "- Legal", Editor());
+            Assert.Equal("Legal", db.DISBSSplitMappingItem.Find(2).Description);
+            await Assert.ThrowsAsync<ArgumentException>(() => DISBSLogic.UpdateSplitItem(db, 2, "Fees", Editor()));
+            Assert.Empty(db.Lock);
+        }
+
         // Job 47 (CFC IT10B): CFC/UpdateIT10BData writes the schedule values to the company; an unknown company stops the save.
         [Fact]
         public async Task It10BValuesAreWrittenToTheForeignCompany()
@@ -202,6 +218,36 @@ namespace RenveFen.Tests.Logic
             await ManagerLogic.DeleteIncomeCategory(db, 4, Editor(1));
             Assert.Empty(db.IncomeCategory);
             Assert.Empty(db.Lock);
+        }
+
+        // Job 51 (data import sheets): a sheet name may be used once per workbook; deleting a definition only deactivates it and its columns.
+        [Fact]
+        public async Task ImportDefinitionNamesAreUniqueAndDeleteDeactivates()
+        {
+            var db = new FakeRenveFenDbContext();
+            var column = new IntegrationColumn { ID = 3, Active = true };
+            db.IntegrationDefinition.Add(new IntegrationDefinition { ID = 1, WorkBookID = 7, SheetName = "TB", Active = true, IntegrationColumn_IntegrationDefinitionID = new List<IntegrationColumn> { column } });
+
+            var duplicate = await Assert.ThrowsAsync<Exception>(() => DataIntegrationLogic.SaveIntegrationDefinition(db, new RenveFen.Data.DataIntegration.IntegrationDefinition { WorkBookID = 7, SheetName = "TB" }));
+            Assert.StartsWith("There is already a sheet with the name: TB", duplicate.Message);
+
+            Assert.True(await DataIntegrationLogic.SoftDeleteIntegrationDefinition(db, 1));
+            Assert.False(db.IntegrationDefinition.Single().Active || column.Active);
+            Assert.False(await DataIntegrationLogic.SoftDeleteIntegrationDefinition(db, 9));
+        }
+
+        // Job 43 (GLR journal posting): a journal-push definition saved for a tax period is found again for it, stamped with the editor.
+        [Fact]
+        public async Task JournalPushDefinitionIsSavedAndFoundForItsPeriod()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.User.Add(new User { UserID = 5, UserName = "anna" });
+
+            Assert.True(await JournalPushingLogic.SaveJournalPushingDefinition(db, new RenveFen.Data.DataIntegration.JournalPushingDefinition { TaxPeriodID = 12, Settings = "{\"url\":\"x\"}" }, 5));
+
+            var found = await JournalPushingLogic.GetJournalPushingDefinition(db, 12);
+            Assert.Equal(Tuple.Create("{\"url\":\"x\"}", "anna"), Tuple.Create(found.Settings, found.LastEditBy));
+            Assert.Null(await JournalPushingLogic.GetJournalPushingDefinition(db, 13));
         }
 
         // Job 33 (web-service settings): a new setting is added, a known one is updated in place.

@@ -87,7 +87,7 @@ namespace RenveFen.Client.CarbonX
             return result;
         }
 
-        private async Task<Data.CarbonX.DeleteObjectResult?> DeleteItemAsync(Data.CarbonX.PeriodDto dto)
+        private async Task<RenveFen.Data.DeleteObjectResult?> DeleteItemAsync(Data.CarbonX.PeriodDto dto)
         {
             var result = await this._periodsClient.DeleteItemAsync(dto);
             return result;
@@ -158,7 +158,7 @@ namespace RenveFen.Client.CarbonX
             var result = await this._referenceTableClient.AddOrUpdateReferenceTableItemsAsync(false, items);
             return result;
         }
-        private async Task<Data.CarbonX.DeleteObjectResult?> DeleteItemAsync(Data.CarbonX.ReferenceTableDtoBase dto)
+        private async Task<RenveFen.Data.DeleteObjectResult?> DeleteItemAsync(Data.CarbonX.ReferenceTableDtoBase dto)
         {
             var result = await this._referenceTableClient.DeleteReferenceTableItemAsync(dto);
             return result;

@@ -12,6 +12,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Client.Helpers
 {
+    using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
     public static class DataIntegrationHelper
     {
         static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(DataIntegrationHelper));

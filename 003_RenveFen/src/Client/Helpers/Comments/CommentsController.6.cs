@@ -52,7 +52,7 @@ namespace RenveFen.Client.Helpers.Comments {
 			}
 		}
 
-		public static CellAddressBox GetTriangleNames(DataGridViewCell uiCell) {
+		public static CellAddressingUtils.CellAddressBox GetTriangleNames(DataGridViewCell uiCell) {
 			var ctrl = uiCell.DataGridView as OneClickEditSpanningDataGridView;
 			var taxPeriodId = GetTaxPeriodDataByGrid(ctrl).GetGridLinkDefByGrid(ctrl);
 			if (taxPeriodId.addressTable == null) return null;

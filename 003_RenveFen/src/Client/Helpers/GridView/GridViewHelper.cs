@@ -329,7 +329,7 @@ namespace RenveFen.Client.Helpers.GridView
                     for (var i = 0; i < gridData.Columns.Count; i++)
                     {
                         var column = gridData.Columns[i];
-                        if (column.ColumnType == Column.ColumnTypes.Cell)
+                        if (column.ColumnType == Column.ColumnTypes.Text)
                         {
                             var c = new DataGridViewSpanningTextBoxColumn(column.BaseWidth)
                             {
@@ -618,7 +618,7 @@ namespace RenveFen.Client.Helpers.GridView
                         }
                         else
                         {
-                            if (column.ColumnType == Column.ColumnTypes.Cell)
+                            if (column.ColumnType == Column.ColumnTypes.Text)
                             {
                                 var issues = cell.GetCalculationIssues();
 

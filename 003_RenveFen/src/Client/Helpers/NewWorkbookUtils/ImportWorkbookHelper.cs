@@ -3,6 +3,7 @@ using System.Windows.Forms;
 
 namespace RenveFen.Client.Helpers.NewWorkbookUtils
 {
+    using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
     public static class ImportWorkbookHelper
     {
         /// <summary>

@@ -243,7 +243,7 @@ namespace RenveFen.Client.UserControls.Base
                     // save dialog offers, whatever extension the user typed.
                     workbook.LoadDocument(exportedWorkbookData.Data);
 
-                    workbook.SaveDocument(fileName, DocumentFormat.Xlsx);
+                    workbook.SaveDocument(fileName, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
                 });
 
                 String exportMessage = fileName + " was successfully created.";

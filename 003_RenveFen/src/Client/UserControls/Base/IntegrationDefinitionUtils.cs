@@ -389,7 +389,7 @@ namespace RenveFen.Client.UserControls.Base
                                     // A currency cell whose text does not parse is set to 0. Any
                                     // exception here is swallowed, so one bad cell does not stop
                                     // the remaining rows.
-                                    if (workSheet.Rows[r1][currentImportDefinition.IntegrationDefinition.Columns.IndexOf(integrationColumn)].DisplayText.UglyDatasheetsCompleteTryParseThatIAmForcedToWrite(ref numberCurrent))
+                                    if (workSheet.Rows[r1][currentImportDefinition.IntegrationDefinition.Columns.IndexOf(integrationColumn)].DisplayText.CompleteTryParse(out numberCurrent))
                                     {
                                         workSheet.Rows[r1][currentImportDefinition.IntegrationDefinition.Columns.IndexOf(integrationColumn)].Value = numberCurrent.HasValue ? (CellValue)numberCurrent.Value : null;
                                     }
@@ -422,7 +422,7 @@ namespace RenveFen.Client.UserControls.Base
 
                         rowIndex += 1;
 
-                        if (rowInsert.State == OrderedListMergeResultItemState.Removed)
+                        if (rowInsert.State == OrderedListMergeResultItemState.Deleted)
                         {
                             // Removed rows are deleted, and the index steps back so that the next
                             // item reuses the same row position.
@@ -431,7 +431,7 @@ namespace RenveFen.Client.UserControls.Base
                             continue;
                         }
 
-                        if (rowInsert.State == OrderedListMergeResultItemState.Added)
+                        if (rowInsert.State == OrderedListMergeResultItemState.Inserted)
                         {
                             // For added items, a new row is inserted at this position, which
                             // pushes the existing rows below it down by one.
@@ -467,7 +467,7 @@ namespace RenveFen.Client.UserControls.Base
 
                                 // For changed rows, only key values are kept; non-key cells are
                                 // written empty.
-                                if (rowInsert.State == OrderedListMergeResultItemState.Changed && integrationColumn.IsPartOfUniqueKey == false)
+                                if (rowInsert.State == OrderedListMergeResultItemState.Updated && integrationColumn.IsPartOfUniqueKey == false)
                                 {
                                     columnDisplayValue = string.Empty;
                                 }
@@ -476,13 +476,13 @@ namespace RenveFen.Client.UserControls.Base
                                 // for changed, transparent otherwise.
                                 if (integrationColumn.IsPartOfUniqueKey)
                                 {
-                                    if (rowInsert.State == OrderedListMergeResultItemState.Added)
+                                    if (rowInsert.State == OrderedListMergeResultItemState.Inserted)
                                     {
                                         currentCell.FillColor = Color.Gold;
                                         currentCell.Fill.FillType = FillType.Solid;
                                         currentCell.Fill.PatternType = DevExpress.Spreadsheet.PatternType.Solid;
                                     }
-                                    else if (rowInsert.State == OrderedListMergeResultItemState.Changed)
+                                    else if (rowInsert.State == OrderedListMergeResultItemState.Updated)
                                     {
                                         currentCell.FillColor = Color.BurlyWood;
                                         currentCell.Fill.FillType = FillType.Solid;
@@ -503,7 +503,7 @@ namespace RenveFen.Client.UserControls.Base
                                         break;
                                     case IntegrationColumnType.DecimalCurrency:
                                         decimal? numberResult = null;
-                                        if (columnDisplayValue.UglyDatasheetsCompleteTryParseThatIAmForcedToWrite(ref numberResult))
+                                        if (columnDisplayValue.CompleteTryParse(out numberResult))
                                         {
                                             currentCell.SetValue(numberResult);
                                         }

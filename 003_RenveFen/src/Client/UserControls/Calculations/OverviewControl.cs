@@ -392,7 +392,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 // Both caches are cleared before the colours are read again. Otherwise text
                 // colours and icons built from the old settings would still be served after a
                 // reload.
-                RenveFenUserSettingsManager.Instance.LoadSettings(reloadFromFile: false);
+                RenveFenUserSettingsManager.Instance.LoadSettings(forceReload: false);
 
                 _textColorCache.Clear();
 

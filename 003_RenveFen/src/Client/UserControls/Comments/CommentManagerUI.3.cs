@@ -1,4 +1,5 @@
 using RenveFen.Tracer.Serilog.Aspects;
+using RenveFen.Tracer.Serilog.Adapters;
 using DevExpress.RichEdit.Export.Rtf;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;

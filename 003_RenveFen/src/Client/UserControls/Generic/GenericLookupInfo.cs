@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using static RenveFen.Utilities.Guards;
 
 namespace RenveFen.Client.UserControls.Generic
 {

@@ -7,7 +7,6 @@ using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Client.UserControls.Generic;
-using static RenveFen.Utilities.Guards;
 
 namespace RenveFen.Client.UserControls.Generic
 {

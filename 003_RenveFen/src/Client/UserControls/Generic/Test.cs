@@ -1,7 +1,6 @@
 using System;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
-using static RenveFen.Utilities.Guards;
 
 namespace RenveFen.Client.UserControls.Generic
 {

@@ -1,4 +1,5 @@
 using RenveFen.Tracer.Serilog.Attributes;
+using RenveFen.Tracer.Serilog.Traceable;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 using System;

@@ -330,7 +330,7 @@ namespace RenveFen.Client.Forms.Dialogs.General
         /// </summary>
         public int TotalOptionsSelected()
         {
-            using (TTracer.Trace(traceLevel: ETraceLevel.Info))
+            using (TTracer.Trace(traceLevel: ETraceLevel.Information))
             {
                 try
                 {

@@ -18,6 +18,7 @@ using RenveFen.Data.CalcOptions;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.Helpers.GridView;
 using System.Drawing;
+using Color = System.Drawing.Color;
 using RenveFen.Utilities.Xml;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.Components;

@@ -347,6 +347,30 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
       }
     }
 
+    private void btnPrint_ButtonClick(object sender, EventArgs e)
+    {
+      try
+      {
+        PrintCurrentGroupCalculation(CurrentGroupID, CurrentStartDate, CurrentEndDate);
+      }
+      catch (Exception ex)
+      {
+        Program.HandleError(ex);
+      }
+    }
+
+    private void btnExport_ButtonClick(object sender, EventArgs e)
+    {
+      try
+      {
+        ExportCurrentGroupCalculation(CurrentGroupID, CurrentStartDate, CurrentEndDate);
+      }
+      catch (Exception ex)
+      {
+        Program.HandleError(ex);
+      }
+    }
+
     public bool CanShow(IWin32Window parent)
     {
       using (ddt.Trace(levelModifier: 1, args: parent))

@@ -255,6 +255,30 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             return strFileName;
         }
 
+        private void btnPrint_ButtonClick(object sender, EventArgs e)
+        {
+            try
+            {
+                PrintCurrentGroupCalculation(CurrentGroupID, CurrentStartDate, CurrentEndDate);
+            }
+            catch (Exception ex)
+            {
+                Program.HandleError(ex);
+            }
+        }
+
+        private void btnExport_ButtonClick(object sender, EventArgs e)
+        {
+            try
+            {
+                ExportCurrentGroupCalculation(CurrentGroupID, CurrentStartDate, CurrentEndDate);
+            }
+            catch (Exception ex)
+            {
+                Program.HandleError(ex);
+            }
+        }
+
         public bool CanShow(IWin32Window parent)
         {
             MissingExchangeRates frmMissingER;

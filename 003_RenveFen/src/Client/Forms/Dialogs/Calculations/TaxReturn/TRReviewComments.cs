@@ -10,6 +10,7 @@ using DevExpress.XtraEditors;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
+using RenveFen.Client.Helpers.ConversationCtrl;
 using RenveFen.Client.Properties;
 using RenveFen.Data;
 using RenveFen.Tracer.Serilog.Adapters;

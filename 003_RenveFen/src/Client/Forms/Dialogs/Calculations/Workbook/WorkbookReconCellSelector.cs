@@ -6,6 +6,7 @@ using RenveFen.Client.Forms.Base;
 using RenveFen.Client.Helpers.WBHighlights;
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities;
+using static RenveFen.Utilities.WorkbookUtils;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook {
   public partial class WorkbookReconCellSelector : SelectorBaseForm {

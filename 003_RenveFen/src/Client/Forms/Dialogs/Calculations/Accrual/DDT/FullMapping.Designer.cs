@@ -1,3 +1,6 @@
+using RenveFen.Client.Helpers;
+using RenveFen.Tracer.Serilog.Adapters;
+
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DDT
 {
     partial class FullMapping
