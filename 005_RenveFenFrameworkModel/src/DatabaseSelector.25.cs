@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model
 {
@@ -31,7 +32,7 @@ namespace RenveFen.Framework.Model
         public static async Task<List<BusinessActivity>> SelectAllBusinessActivities(this IRenveFenDbContext db)
         {
             var models = db.BusinessActivity
-                .OrderBy(m => m.BusinessActivityName)
+                .OrderBy(m => m.ActivityName)
                 .ToList();
             return models;
         }
@@ -49,7 +50,7 @@ namespace RenveFen.Framework.Model
         public static async Task<List<CountryCode>> SelectAllCountryCodes(this IRenveFenDbContext db)
         {
             var models = db.CountryCode
-                .OrderBy(m => m.CountryName)
+                .OrderBy(m => m.Country)
                 .ToList();
             return models;
         }

@@ -1,3 +1,4 @@
+using RenveFen.Tracer.Serilog.Adapters;
 namespace RenveFen.Framework.Model
 {
     using Entities;

@@ -7,7 +7,6 @@ namespace RenveFen.Framework.Model
 {
   public static partial class EnumerableFilter
   {
-#if NOT_YET_COMPILING // FilterDetailItem: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static CTCItem FilterDetailItem(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -36,9 +35,7 @@ namespace RenveFen.Framework.Model
         return items.Where(getSingleBasic).OrderByDescending(x => x.CTCItemID).FirstOrDefault() ?? new CTCItem();
       }
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterGroupLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -50,9 +47,7 @@ namespace RenveFen.Framework.Model
       // Distinct compares by CTCItem's own equality, by reference unless CTCItem overrides it.
       return filteredItems.Distinct().ToList();
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static CTCItem FilterGroupLevelIncomeCategoryItem(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       Func<CTCItem, bool> getSingleBasic = x => x.CalculationGroupID == calculationGroupID &&
@@ -67,9 +62,7 @@ namespace RenveFen.Framework.Model
       // InvalidOperationException.
       return items.SingleOrDefault(getSingleBasic) ?? new CTCItem();
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterItemLevelIncomeCategoryRowItems(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID);
@@ -80,14 +73,12 @@ namespace RenveFen.Framework.Model
 
       return filteredItems.Distinct().ToList();
     }
-#endif
 
     public static List<CTCItem> FilterItemLevelRow(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
     {
       return items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID == calculationItemID).Distinct().ToList();
     }
 
-#if NOT_YET_COMPILING // FilterTotalColumnItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterTotalColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -101,9 +92,7 @@ namespace RenveFen.Framework.Model
       // No Distinct here, so repeated rows stay in the list.
       return filteredItems.ToList();
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static List<CTCItem> FilterIncomeCategoryColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID, int? companyIncomeCategoryID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CompanyIncomeCategoryID == companyIncomeCategoryID);
@@ -116,9 +105,7 @@ namespace RenveFen.Framework.Model
 
       return filteredItems.Distinct().ToList();
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelTotal: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static decimal FilterGroupLevelTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -130,9 +117,7 @@ namespace RenveFen.Framework.Model
       }
       return filteredItems.Select(c => c.CalculationValue).Sum();
     }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelFCTotal: calls ContainsFakeIncomeCategory, which is in EnumerableFilter.14.cs (waits for RenveFen.Tracer)
     public static decimal FilterGroupLevelFCTotal(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
       IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
@@ -143,6 +128,5 @@ namespace RenveFen.Framework.Model
       // Same filter as FilterGroupLevelTotal, summing the foreign-currency value instead.
       return filteredItems.Select(c => c.FCCalculationValue).Sum();
     }
-#endif
   }
 }

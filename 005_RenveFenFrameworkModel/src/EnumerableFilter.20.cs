@@ -1,11 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Framework.Model.Entities;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
+#if NOT_YET_COMPILING // NYC-TRIAL // FilterHistoryByGroupAndItem: reads CTLItem.IsDeleted and TaxYear.IsDeleted, which exist nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<CTLItem> FilterHistoryByGroupAndItem(this IEnumerable<CTLItem> items, IEnumerable<TaxYear> itlTaxYears, int calculationGroupID, long calculationItemID)
         {
@@ -27,7 +29,9 @@ namespace RenveFen.Framework.Model
 
             return filteredItems;
         }
+#endif
 
+#if NOT_YET_COMPILING // NYC-TRIAL // FilterByTRYear: reads TRReviewComment.IsDeleted, which exists nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<TRReviewComment> FilterByTRYear(this IEnumerable<TRReviewComment> items, int trYearID)
         {
@@ -36,6 +40,7 @@ namespace RenveFen.Framework.Model
                 && a.TRYearID == trYearID).Distinct().ToList();
             return filteredItems;
         }
+#endif
 
         [Trace(Level = TraceLevel.Method)]
         public static List<TRReviewComment> FilterByCalculationType(this IEnumerable<TRReviewComment> items, int calculationTypeID)

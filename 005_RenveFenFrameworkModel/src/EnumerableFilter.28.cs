@@ -125,7 +125,7 @@ namespace RenveFen.Framework.Model
 			}
 		}
 
-#if NOT_YET_COMPILING // FilterBy3LetterCode: 'CountryCode' has no 'Code'
+#if NOT_YET_COMPILING // NYC-TRIAL // FilterBy3LetterCode: 'CountryCode' has no 'Code'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBy3LetterCode(this IEnumerable<CountryCode> items, string code)
 		{
@@ -149,7 +149,7 @@ namespace RenveFen.Framework.Model
 		}
 #endif
 
-#if NOT_YET_COMPILING // FilterBySimilarName: 'CountryCode' has no 'Name'
+#if NOT_YET_COMPILING // NYC-TRIAL // FilterBySimilarName: 'CountryCode' has no 'Name'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBySimilarName(this IEnumerable<CountryCode> items, string name)
 		{

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Serilog;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog;
+using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 
 namespace RenveFen.Framework.Model

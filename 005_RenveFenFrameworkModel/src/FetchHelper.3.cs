@@ -5,7 +5,9 @@ using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Attributes;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
 
 namespace RenveFen.Framework.Model
 {

@@ -24,7 +24,6 @@ namespace RenveFen.Framework.Model
             return new[] { Tuple.Create("traceLevel", "1") };
         }
 
-#if NOT_YET_COMPILING // SelectDISBSGLRItemsToMap: calls FetchHelper.SelectLC/SelectFC, which are in FetchHelper.16.cs (waits for RenveFen.Tracer LoggingScope.Leave)
         /// <summary>
         /// Select all DISBSItems that are used to generate the DISBS journal.
         /// </summary>
@@ -146,9 +145,8 @@ namespace RenveFen.Framework.Model
                 new string[] { null }, new object[] { result });
             return result;
         }
-#endif
 
-#if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
+#if NOT_YET_COMPILING // NYC-TRIAL // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.
         /// </summary>

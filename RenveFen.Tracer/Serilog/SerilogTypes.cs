@@ -53,6 +53,9 @@ namespace RenveFen.Tracer.Serilog
             return this;
         }
 
+        /// <summary>Leaves the traced method, recording the value it returns.</summary>
+        public void Leave(object result = null) => _scope?.Leave(result);
+
         public void Dispose() => _scope?.Dispose();
     }
 }

@@ -34,6 +34,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         Every = 5,
         TraceAndExtractStructure = 5,
         Calls = 1,
+        Method = 1,
         Rows = 4,
         All = 5,
     }
