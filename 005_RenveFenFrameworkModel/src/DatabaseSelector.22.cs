@@ -44,7 +44,7 @@ namespace RenveFen.Framework.Model
         #region SelectProvHeader
             
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectProvHeader: 'ProvHeader' has no 'EffectiveFromDate'
+#if NOT_YET_COMPILING // SelectProvHeader: 'ProvHeader' has no 'EffectiveFromDate'
         public static async Task<ProvHeader>
         SelectProvHeader(this IRenveFenDbContext db,int provHeaderID)
         {

@@ -11,7 +11,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class DatabaseSelector
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // GetRegenerateMissingDISBSETemplateItemsInCalc: 'CalculationItem' has no 'ExtraValues'
+#if NOT_YET_COMPILING // GetRegenerateMissingDISBSETemplateItemsInCalc: 'CalculationItem' has no 'ExtraValues'
         /// <summary>
         /// Returns the DISBS_E template items, minus the "Section 6quat rebate" line, that are
         /// matched by a DISBS_E calculation item in the given view.

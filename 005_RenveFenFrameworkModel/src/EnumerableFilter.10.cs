@@ -16,7 +16,7 @@ namespace RenveFen.Framework.Model
 
         #region Extensores GROUP
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelTotalItem: 'RTCItem' has no 'RowType'
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene el item para el total agrupado, identificando la fila del anexo por el ID del grupo correspondiente y los datos de tipo de renta y columna (simple).
         /// </summary>
@@ -61,7 +61,7 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region Extensores Item
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotalItem: 'RTCItem' has no 'RowID'
+#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene el item para el total agrupado, identificando la fila del anexo por el ID del grupo, ID del item correspondiente y los datos de tipo de renta y columna (simple).
         /// </summary>
@@ -90,7 +90,7 @@ namespace RenveFen.Framework.Model
             }
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotal: 'RTCItem' has no 'RowID'
+#if NOT_YET_COMPILING // FilterItemLevelTotal: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Rows of every RowType for the item are added together. For example, values 100, 250 and
         /// -50 give 300, and no matching rows give 0.
@@ -116,7 +116,7 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region Extensores Tradicionales
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterDetailItem: 'RTCItem' has no 'RowID'
+#if NOT_YET_COMPILING // FilterDetailItem: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene el detalle de la celda que intercepta la columna, el item y columna correspondiente a los parametros asignados.
         /// </summary>
@@ -150,7 +150,7 @@ namespace RenveFen.Framework.Model
 
         #region Extensores Tipo de Renta
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowType'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para las columnas tipo de renta, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -177,7 +177,7 @@ namespace RenveFen.Framework.Model
             }
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryItem: 'RTCItem' has no 'RowType'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene el item de la columna de tipo de renta, identificando la fila que tiene el total agrupado para la columna del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -205,7 +205,7 @@ namespace RenveFen.Framework.Model
             }
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowID'
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para las columnas tipo de renta, identificando la fila del anexo por el ID del grupo, ID del item correspondiente.
         /// </summary>
@@ -236,7 +236,7 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region Extensores Row
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelRow: 'RTCItem' has no 'RowID'
+#if NOT_YET_COMPILING // FilterItemLevelRow: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para la fila correspondiente a la fila de tipo item, identificando la fila del anexo por el ID del grupo, ID del item correspondiente.
         /// </summary>
@@ -268,7 +268,7 @@ namespace RenveFen.Framework.Model
 
         #region Extensores Column
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterTotalColumnItems: 'RTCItem' has no 'RowType'
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las columnas del anexo asociadas a los totales por columna, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -294,7 +294,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterIncomeCategoryColumnItems: 'RTCItem' has no 'RowType'
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las columnas del anexo asociadas al tipo de renta específico para el total por columna, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>

@@ -46,7 +46,7 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region CalculationStateHistory
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterCalcHeaderItems: 'CalculationStateHistory' has no 'CalculationHeaderID'
+#if NOT_YET_COMPILING // FilterCalcHeaderItems: 'CalculationStateHistory' has no 'CalculationHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Calculation Header ID and New Calculation StateID
         /// </summary>
@@ -64,7 +64,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterProvHeaderItems: 'CalculationStateHistory' has no 'ProvisionalHeaderID'
+#if NOT_YET_COMPILING // FilterProvHeaderItems: 'CalculationStateHistory' has no 'ProvisionalHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Provisional Header ID and  New Calculation StateID
         /// </summary>
@@ -80,7 +80,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterTRYearItems: 'CalculationStateHistory' has no 'NewCalculationStateID'
+#if NOT_YET_COMPILING // FilterTRYearItems: 'CalculationStateHistory' has no 'NewCalculationStateID'
         /// <summary>
         /// Returns a CalculationStateHistory given by TR Year ID and New Calculation StateID
         /// </summary>

@@ -36,7 +36,7 @@ namespace RenveFen.Framework.Model
         #endregion FilterByTRReviewComment
 
         #region FilterItem
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItem: 'TRCTCItem' has no 'CTCItemID'
+#if NOT_YET_COMPILING // FilterItem: 'TRCTCItem' has no 'CTCItemID'
         /// <summary>
         /// filter the item by given CTCItemID
         /// </summary>
@@ -59,7 +59,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterGroupLevelTotalItem
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelTotalItem: 'TRCTCItem' has no 'IsGroupLevelRow'
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -87,7 +87,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterItemLevelTotalItem
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotalItem: 'TRCTCItem' has no 'IsItemLevelRow'
+#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -116,7 +116,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterDetailItem
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterDetailItem: 'TRCTCItem' has no 'IsItemLevelRow'
+#if NOT_YET_COMPILING // FilterDetailItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the detail item by a calculation group id
         /// </summary>
@@ -147,7 +147,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterGroupLevelIncomeCategoryRowItems
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsGroupLevelRow'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the group level income category items by a calculation group id
         /// </summary>
@@ -175,7 +175,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterGroupLevelIncomeCategoryItem
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryItem: 'TRCTCItem' has no 'IsGroupLevelRow'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the income category item by a calculation group id
         /// </summary>
@@ -203,7 +203,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterItemLevelIncomeCategoryRowItems
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsItemLevelRow'
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level income category items by a calculation group id
         /// </summary>
@@ -232,7 +232,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterItemLevelRow
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelRow: 'TRCTCItem' has no 'IsItemLevelRow'
+#if NOT_YET_COMPILING // FilterItemLevelRow: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level rows by a calculation group id
         /// </summary>
@@ -259,7 +259,7 @@ namespace RenveFen.Framework.Model
 
         #region FilterTotalColumnItems
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterTotalColumnItems: 'TRCTCItem' has no 'IsItemLevelRow'
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>

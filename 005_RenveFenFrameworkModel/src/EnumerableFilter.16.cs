@@ -6,7 +6,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotal: 'CTCItem' has no 'ItemLevel'
+#if NOT_YET_COMPILING // FilterItemLevelTotal: 'CTCItem' has no 'ItemLevel'
         public static decimal FilterItemLevelTotal(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             // Only top-level lines (ItemLevel 1) count, so nested lines are not added twice. A
@@ -23,7 +23,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelFCTotal: 'CTCItem' has no 'ItemLevel'
+#if NOT_YET_COMPILING // FilterItemLevelFCTotal: 'CTCItem' has no 'ItemLevel'
         public static decimal FilterItemLevelFCTotal(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             // Same filter as the base-currency total; only the summed field differs, so keep the
@@ -77,7 +77,7 @@ namespace RenveFen.Framework.Model
             return items.Where(d => d.DISBSItemID == disbsItemID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCTCItem: 'DISBSMapping' has no 'CTCMappingItemID'
+#if NOT_YET_COMPILING // FilterByCTCItem: 'DISBSMapping' has no 'CTCMappingItemID'
         public static DISBSMapping FilterByCTCItem(this IEnumerable<DISBSMapping> items, long ctcItemID)
         {
             // FirstOrDefault tolerates several mappings for one CTC item and takes the first in

@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.TRDTCItemID == trDTCItemID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCalculationGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -32,7 +32,7 @@ namespace RenveFen.Framework.Model
                     .SingleOrDefault() ?? new TRDTCItem();
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCalculationGroupAndItem: 'TRDTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -46,7 +46,7 @@ namespace RenveFen.Framework.Model
                     .SingleOrDefault() ?? new TRDTCItem();
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterLinkedItem: 'TRDTCItem' has no 'LinkTRDTCItemID'
+#if NOT_YET_COMPILING // FilterLinkedItem: 'TRDTCItem' has no 'LinkTRDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với TrDTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -66,7 +66,7 @@ namespace RenveFen.Framework.Model
             // comparer treats as equal.
             return items.Where(c => c.CalculationItemID == null).Distinct().ToList();
         }
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterAllItemsInGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterAllItemsInGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về toàn bộ item trong calculationGroup
         /// </summary>
@@ -77,7 +77,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TaxCalculationGroupID == calculationGroupID).Distinct().ToList();
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterCalculationIDsByGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterCalculationIDsByGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về CalculationItemIDs của calculationGroup.
         /// </summary>
@@ -103,7 +103,7 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.DTCItemID == dtcItemID)
                     .SingleOrDefault() ?? new DTCItem();
         }
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCalculationGroup: 'DTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -116,7 +116,7 @@ namespace RenveFen.Framework.Model
                     .SingleOrDefault() ?? new DTCItem();
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCalculationGroupAndItem: 'DTCItem' has no 'TaxCalculationGroupID'
+#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -128,7 +128,7 @@ namespace RenveFen.Framework.Model
                     .SingleOrDefault() ?? new DTCItem();
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterLinkedItem: 'DTCItem' has no 'LinkDTCItemID'
+#if NOT_YET_COMPILING // FilterLinkedItem: 'DTCItem' has no 'LinkDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với DTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>

@@ -45,7 +45,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByDTCItem: 'DTCMapping' has no 'TRDTCItemID'
+#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCMapping' has no 'TRDTCItemID'
         public static List<DTCMapping> FilterByDTCItem(this IEnumerable<DTCMapping> items, long dtcItemID)
         {
             return items.Where(i => i.TRDTCItemID == dtcItemID).Distinct().ToList();
@@ -62,7 +62,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().OrderBy(i => i.Sequence).ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByDTCItem: 'DTCHistory' has no 'TRDTCItemID'
+#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCHistory' has no 'TRDTCItemID'
         public static List<DTCHistory> FilterByDTCItem(this IEnumerable<DTCHistory> items, long dtcItemID)
         {
             // Same rule as the TRDTC history filter: distinct, then stable order by Sequence.
@@ -102,7 +102,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.GLRItemID == glrItemID).SingleOrDefault() ?? new GLRItem();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterDRByGLRItem: 'GLRJournal' has no 'GLRItemID'
+#if NOT_YET_COMPILING // FilterDRByGLRItem: 'GLRJournal' has no 'GLRItemID'
         public static List<GLRJournal> FilterDRByGLRItem(this IEnumerable<GLRJournal> items, long glrItemID)
         {
             return items
@@ -112,7 +112,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterAnyByGLRItem: 'GLRJournal' has no 'GLRItemID'
+#if NOT_YET_COMPILING // FilterAnyByGLRItem: 'GLRJournal' has no 'GLRItemID'
         /// <summary>
         /// Unlike FilterDRByGLRItem, this keeps duplicate journals as they appear in the input.
         /// </summary>

@@ -119,7 +119,7 @@ namespace RenveFen.Framework.Model
                 .Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByItemType: 'ExcelMeta' has no 'SearchType'
+#if NOT_YET_COMPILING // FilterByItemType: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов единиц измерения
         /// </summary>
@@ -137,7 +137,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByItemTypeAndSubtype: 'ExcelMeta' has no 'SearchType'
+#if NOT_YET_COMPILING // FilterByItemTypeAndSubtype: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов и подтипов единиц измерения 
         /// </summary>
@@ -156,7 +156,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByItemTypeSubtypeAndID: 'ExcelMeta' has no 'SearchType'
+#if NOT_YET_COMPILING // FilterByItemTypeSubtypeAndID: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка конкретной единицы измерения
         /// </summary>

@@ -7,7 +7,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterHistoryByGroupAndItem: reads CTLItem.IsDeleted and TaxYear.IsDeleted, which exist nowhere in this model
+#if NOT_YET_COMPILING // FilterHistoryByGroupAndItem: reads CTLItem.IsDeleted and TaxYear.IsDeleted, which exist nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<CTLItem> FilterHistoryByGroupAndItem(this IEnumerable<CTLItem> items, IEnumerable<TaxYear> itlTaxYears, int calculationGroupID, long calculationItemID)
         {
@@ -31,7 +31,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByTRYear: reads TRReviewComment.IsDeleted, which exists nowhere in this model
+#if NOT_YET_COMPILING // FilterByTRYear: reads TRReviewComment.IsDeleted, which exists nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<TRReviewComment> FilterByTRYear(this IEnumerable<TRReviewComment> items, int trYearID)
         {

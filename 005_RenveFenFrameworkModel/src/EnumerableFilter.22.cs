@@ -48,7 +48,7 @@ namespace RenveFen.Framework.Model
 
         #region - LineMode
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItem: 'ProvCTCLineMode' has no 'ProvCTCItemID'
+#if NOT_YET_COMPILING // FilterItem: 'ProvCTCLineMode' has no 'ProvCTCItemID'
         [Trace]
         public static ProvCTCLineMode FilterItem(this IEnumerable<ProvCTCLineMode> items, long provCTCItemID)
         {

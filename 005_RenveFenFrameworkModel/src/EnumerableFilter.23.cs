@@ -26,7 +26,7 @@ namespace RenveFen.Framework.Model
         }
 
         #region Summary Level CTC Item Handling
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         public static ProvCTCItem FilterGroupLevelTotalItemNoCompany(
            this IEnumerable<ProvCTCItem> items, int calculationGroupID)
         {
@@ -41,7 +41,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
+#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Throws InvalidOperationException when more than one distinct line matches; no match
         /// yields a new empty ProvCTCItem, so callers never receive null.
@@ -59,7 +59,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Row lines have CalculationColumnID of zero or more and a non-null column category.
         /// SummaryLevelCalculationInSumID of -1 marks group-level lines.
@@ -79,7 +79,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryItem: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Nullable comparison: a null companyIncomeCategoryID matches lines whose
         /// CompanyIncomeCategoryID is also null, not every line.
@@ -99,7 +99,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterTotalColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterTotalColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Total column lines: negative CalculationColumnID at group level, for any category.
         /// </summary>
@@ -116,7 +116,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterIncomeCategoryColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Column lines are those with CalculationColumnID below zero. A null category picks lines
         /// whose column category is null.
@@ -139,7 +139,7 @@ namespace RenveFen.Framework.Model
 
         #region Detail Level CTC Item Handling
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
+#if NOT_YET_COMPILING // FilterItemLevelTotalItemNoCompany: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Matches every company. Throws if two companies each hold a total line for this item.
         /// </summary>
@@ -156,7 +156,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 #endif
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
+#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'ProvCTCItem' has no 'CalculationItemDisplayLevelID'
         /// <summary>
         /// Throws on more than one distinct match; returns an empty item when none match.
         /// </summary>
@@ -175,7 +175,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Item-level row lines are those whose SummaryLevelCalculationInSumID equals their own
         /// CalculationItemID, with that ID equal to calculationItemID.

@@ -30,7 +30,7 @@ namespace RenveFen.Framework.Model
             return companyJournal ?? new CompanyJournal();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByType: 'CompanyJournal' has no 'JournalType'
+#if NOT_YET_COMPILING // FilterByType: 'CompanyJournal' has no 'JournalType'
         public static List<CompanyJournal> FilterByType(this IEnumerable<CompanyJournal> items, string journalType)
         {
             List<CompanyJournal> companyItems = null;

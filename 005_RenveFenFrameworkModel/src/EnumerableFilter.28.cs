@@ -125,7 +125,6 @@ namespace RenveFen.Framework.Model
 			}
 		}
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterBy3LetterCode: 'CountryCode' has no 'Code'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBy3LetterCode(this IEnumerable<CountryCode> items, string code)
 		{
@@ -138,7 +137,7 @@ namespace RenveFen.Framework.Model
 					string loweredCode = code.ToLowerInvariant();
 					// This is a case-insensitive prefix match, so "de" returns every code
 					// beginning with those letters, not only one exact code.
-					return l.TraceLeave(items.Where(cc => cc.Code.ToLowerInvariant().StartsWith(loweredCode)).ToList());
+					return l.TraceLeave(items.Where(cc => cc.ThreeLetterCode.ToLowerInvariant().StartsWith(loweredCode)).ToList());
 				}
 				catch (Exception ex)
 				{
@@ -147,9 +146,7 @@ namespace RenveFen.Framework.Model
 				}
 			}
 		}
-#endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterBySimilarName: 'CountryCode' has no 'Name'
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static List<CountryCode> FilterBySimilarName(this IEnumerable<CountryCode> items, string name)
 		{
@@ -160,7 +157,7 @@ namespace RenveFen.Framework.Model
 					// The same prefix rule applies to names: a null name throws, and an empty name
 					// returns the whole list.
 					string loweredName = name.ToLowerInvariant();
-					return l.TraceLeave(items.Where(cc => cc.Name.ToLowerInvariant().StartsWith(loweredName)).ToList());
+					return l.TraceLeave(items.Where(cc => cc.Country.ToLowerInvariant().StartsWith(loweredName)).ToList());
 				}
 				catch (Exception ex)
 				{
@@ -169,7 +166,6 @@ namespace RenveFen.Framework.Model
 				}
 			}
 		}
-#endif
 
 		[SuppressMessage("Usage", "CC0021:Use nameof", Justification = "Legacy code")]
 		public static CalculationGroup FilterItem(this IEnumerable<CalculationGroup> items, int calculationGroupID)

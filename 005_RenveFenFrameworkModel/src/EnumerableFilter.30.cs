@@ -39,7 +39,7 @@ namespace RenveFen.Framework.Model
 						.ToList();
 		}
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterByCalculation: 'TaskHeader' has no 'CalculationID'
+#if NOT_YET_COMPILING // FilterByCalculation: 'TaskHeader' has no 'CalculationID'
 		public static List<TaskHeader> FilterByCalculation(this IEnumerable<TaskHeader> items, int calculationID)
 		{
 			return items.Where(t => t.CalculationID == calculationID)

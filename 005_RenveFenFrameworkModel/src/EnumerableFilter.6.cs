@@ -57,14 +57,14 @@ namespace RenveFen.Framework.Model
             return items.Where(ci => ci.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItem: 'ProvRTCLineMode' has no 'ProvRTCItemID'
+#if NOT_YET_COMPILING // FilterItem: 'ProvRTCLineMode' has no 'ProvRTCItemID'
         public static ProvRTCLineMode FilterItem(this IEnumerable<ProvRTCLineMode> items, long provRTCItemID)
         {
             return items.Where(rtcItem => rtcItem.ProvRTCItemID == provRTCItemID).SingleOrDefault() ?? new ProvRTCLineMode();
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemsByEstimationType: 'ProvRTCLineMode' has no 'ProvisionEstimationTypeID'
+#if NOT_YET_COMPILING // FilterItemsByEstimationType: 'ProvRTCLineMode' has no 'ProvisionEstimationTypeID'
         public static List<ProvRTCLineMode> FilterItemsByEstimationType(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID)
         {
             return items.Where(rtcItem => rtcItem.ProvisionEstimationTypeID == provEstimationTypeID).Distinct().ToList();

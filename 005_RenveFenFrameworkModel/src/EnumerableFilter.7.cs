@@ -12,7 +12,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemByTypeAndCalculationGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
+#if NOT_YET_COMPILING // FilterItemByTypeAndCalculationGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         /// <summary>
         /// FirstOrDefault takes the first match in list order and ignores the rest. With no match
         /// the result is a new ProvRTCLineMode, so callers never get null. A line mode whose
@@ -24,21 +24,21 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemByCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
+#if NOT_YET_COMPILING // FilterItemByCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         public static ProvRTCLineMode FilterItemByCalculationItem(this IEnumerable<ProvRTCLineMode> items, long calculationItemID)
         {
             return items.Where(i => i.ProvRTCLineModeGroup.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemByTypeAndCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
+#if NOT_YET_COMPILING // FilterItemByTypeAndCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         public static ProvRTCLineMode FilterItemByTypeAndCalculationItem(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID, long calculationItemID)
         {
             return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID && i.ProvRTCLineModeGroup.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterAllItemsInGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
+#if NOT_YET_COMPILING // FilterAllItemsInGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         /// <summary>
         /// Distinct uses the type's Equals, so without an override only repeated references of one
         /// instance are removed. An empty list comes back when nothing matches.
@@ -61,7 +61,7 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterDetailItem: 'ProvRTCItem' has no 'IsGroupLevelIncomeCategory'
+#if NOT_YET_COMPILING // FilterDetailItem: 'ProvRTCItem' has no 'IsGroupLevelIncomeCategory'
         /// <summary>
         /// SingleOrDefault after Distinct throws InvalidOperationException when two unequal items
         /// match; equal duplicates collapse first. Null IDs match only null, since lifted == treats
@@ -73,7 +73,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryRowItems: 'ProvRTCItem' has no 'HasDetails'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvRTCItem' has no 'HasDetails'
         /// <summary>
         /// Rows with a null CompanyIncomeCategoryID are left out, so each returned row carries a
         /// category.
@@ -84,14 +84,14 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryRowItemsAllCompanies: 'ProvRTCItem' has no 'HasDetails'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItemsAllCompanies: 'ProvRTCItem' has no 'HasDetails'
         public static List<ProvRTCItem> FilterGroupLevelIncomeCategoryRowItemsAllCompanies(this IEnumerable<ProvRTCItem> items, int calculationGroupID)
         {
             return items.Where(i => i.CalculationGroupID == calculationGroupID && i.IsGroupLevelIncomeCategory && i.HasDetails == false && i.CompanyIncomeCategoryID != null).Distinct().ToList();
         }
 #endif
                 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryItem: 'ProvRTCItem' has no 'HasDetails'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'ProvRTCItem' has no 'HasDetails'
         /// <summary>
         /// A null companyIncomeCategoryID selects only rows whose category is null.
         /// </summary>

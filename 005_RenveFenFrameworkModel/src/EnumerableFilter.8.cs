@@ -5,7 +5,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelIncomeCategoryColumnItems: 'ProvRTCItem' has no 'RTLIncomeCategoryID'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryColumnItems: 'ProvRTCItem' has no 'RTLIncomeCategoryID'
         /// <summary>
         /// A null companyIncomeCategoryID matches only items with no income category, since the
         /// cast makes the comparison lifted and null equals null.
@@ -46,7 +46,7 @@ namespace RenveFen.Framework.Model
                 ).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelRow: 'ProvRTCItem' has no 'RTLGroupID'
+#if NOT_YET_COMPILING // FilterGroupLevelRow: 'ProvRTCItem' has no 'RTLGroupID'
         public static List<Entities.ProvRTCItem> FilterGroupLevelRow(this IEnumerable<Entities.ProvRTCItem> items, int calculationGroupID)
         {
             return items.Where(c =>
@@ -57,7 +57,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelRow: 'ProvRTCItem' has no 'RTCGroupID'
+#if NOT_YET_COMPILING // FilterItemLevelRow: 'ProvRTCItem' has no 'RTCGroupID'
         /// <summary>
         /// A null calculationItemID matches only rows whose RTCItemID is also null, because lifted
         /// == treats two nulls as equal, so passing null selects the group-level rows.
@@ -72,7 +72,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelTotal: 'ProvRTCItem' has no 'RTLGroupID'
+#if NOT_YET_COMPILING // FilterGroupLevelTotal: 'ProvRTCItem' has no 'RTLGroupID'
         /// <summary>
         /// Sums CalculationValue over the same rows FilterGroupLevelRow selects but without
         /// Distinct, so duplicate entries count twice. An empty match gives 0.
@@ -87,7 +87,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterGroupLevelProvTotal: 'ProvRTCItem' has no 'RTLGroupID'
+#if NOT_YET_COMPILING // FilterGroupLevelProvTotal: 'ProvRTCItem' has no 'RTLGroupID'
         /// <summary>
         /// Same selection as FilterGroupLevelTotal, summing ProvCalculationValue instead.
         /// </summary>
@@ -101,7 +101,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelTotal: 'ProvRTCItem' has no 'RTCGroupID'
+#if NOT_YET_COMPILING // FilterItemLevelTotal: 'ProvRTCItem' has no 'RTCGroupID'
         /// <summary>
         /// Same selection as FilterItemLevelRow, and a null calculationItemID sums the rows with no
         /// RTCItemID; returns 0 when nothing matches.
@@ -116,7 +116,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FilterItemLevelProvTotal: 'ProvRTCItem' has no 'RTCGroupID'
+#if NOT_YET_COMPILING // FilterItemLevelProvTotal: 'ProvRTCItem' has no 'RTCGroupID'
         public static decimal FilterItemLevelProvTotal(this IEnumerable<Entities.ProvRTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             return items.Where(c =>

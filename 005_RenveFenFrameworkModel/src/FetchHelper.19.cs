@@ -82,7 +82,7 @@ namespace RenveFen.Framework.Model
 
         #region Group
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectGroupsAccessibleByUser: 'Company' has no 'UserCompanyAccess'
+#if NOT_YET_COMPILING // SelectGroupsAccessibleByUser: 'Company' has no 'UserCompanyAccess'
         public static async Task<List<Group>> SelectGroupsAccessibleByUser(this IRenveFenDbContext db, int userID)
         {
             // A user reaches a company through an access row that either has no end period and

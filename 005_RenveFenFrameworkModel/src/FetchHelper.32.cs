@@ -15,7 +15,7 @@ namespace RenveFen.Framework.Model
         #region Methods: Select-JournalLanguages
         #endregion
         #region Methods: Select-ERHeader
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchERHeaderByCurrencies: 'CacheHelper' is declared nowhere
+#if NOT_YET_COMPILING // FetchERHeaderByCurrencies: 'CacheHelper' is declared nowhere
         /// <summary>
         /// The cache key joins both IDs with a colon, so origin 12 and destination 34 give "12:34".
         /// The direction matters: 34 to 12 is a separate entry.
@@ -76,7 +76,7 @@ namespace RenveFen.Framework.Model
             return selectedCalc.Id == calculation.Id;
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // GetCalculationCurrencies: 'GetLastChangeLCDivisionCurrencyBeforeDate' is declared nowhere
+#if NOT_YET_COMPILING // GetCalculationCurrencies: 'GetLastChangeLCDivisionCurrencyBeforeDate' is declared nowhere
         /// <summary>
         /// The tuple holds whether the local currency changed, the current company currency, and
         /// the currency before the change. The third item stays null when no change is found.
@@ -125,7 +125,7 @@ namespace RenveFen.Framework.Model
 #endif
         #endregion
         #region Methods: Select-TaxPeriod
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodByID: 'DatabaseSelector' has no 'SelectTaxPeriodByID'
+#if NOT_YET_COMPILING // FetchTaxPeriodByID: 'DatabaseSelector' has no 'SelectTaxPeriodByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByID(IRenveFenDbContext db, int taxPeriodId)
         {
@@ -133,7 +133,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodByCode: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
+#if NOT_YET_COMPILING // FetchTaxPeriodByCode: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByCode(IRenveFenDbContext db, string taxPeriodCode)
         {
@@ -141,7 +141,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodDuration: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
+#if NOT_YET_COMPILING // FetchTaxPeriodDuration: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchTaxPeriodDuration(IRenveFenDbContext db, string taxPeriodCode)
         {
@@ -154,7 +154,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodsForCompanyBeforeDate: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyBeforeDate: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyBeforeDate(IRenveFenDbContext db, int companyId, DateTime endDate)
         {
@@ -172,7 +172,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodsForCompanyAfterDate: 'DatabaseSelector' has no 'SelectTaxPeriods'
+#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyAfterDate: 'DatabaseSelector' has no 'SelectTaxPeriods'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyAfterDate(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
@@ -182,7 +182,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchCompanyTaxPeriodsWithLocalCurrencies: No overload for method 'SelectTaxPeriodsByCompany' takes 2 arguments
+#if NOT_YET_COMPILING // FetchCompanyTaxPeriodsWithLocalCurrencies: No overload for method 'SelectTaxPeriodsByCompany' takes 2 arguments
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchCompanyTaxPeriodsWithLocalCurrencies(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
@@ -222,7 +222,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchCompanyCurrencyForDate: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchCompanyCurrencyForDate: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<CompanyCurrency> FetchCompanyCurrencyForDate(IRenveFenDbContext db, int companyId, DateTime dateTime)
         {
@@ -319,7 +319,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxPeriodsForDateInterval: 'DatabaseSelector' has no 'SelectTaxPeriods'
+#if NOT_YET_COMPILING // FetchTaxPeriodsForDateInterval: 'DatabaseSelector' has no 'SelectTaxPeriods'
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForDateInterval(IRenveFenDbContext db, DateTime startDate, DateTime endDate)
         {
             // Only periods lying fully inside the interval are returned. A period that straddles
@@ -330,7 +330,7 @@ namespace RenveFen.Framework.Model
 
         #endregion
         #region Methods: Select-TRY  
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYear: 'DatabaseSelector' has no 'SelectTRYearList'
+#if NOT_YET_COMPILING // FetchTRYear: 'DatabaseSelector' has no 'SelectTRYearList'
         /// <summary>
         /// For a disposed company, a year that starts after the disposal date is treated as not
         /// found and null is returned.
@@ -349,7 +349,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearForTaxPeriod: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTRYearForTaxPeriod: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TRYear> FetchTRYearForTaxPeriod(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
@@ -366,7 +366,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxYearList: 'DatabaseSelector' has no 'SelectTRYearList'
+#if NOT_YET_COMPILING // FetchTaxYearList: 'DatabaseSelector' has no 'SelectTRYearList'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTaxYearList(IRenveFenDbContext db)
         {
@@ -375,7 +375,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearsForCompany: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTRYearsForCompany: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompany(IRenveFenDbContext db, int companyID)
         {
@@ -394,7 +394,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearsForClosedTaxPeriodYears: 'TRYear' has no 'TRYearCode'
+#if NOT_YET_COMPILING // FetchTRYearsForClosedTaxPeriodYears: 'TRYear' has no 'TRYearCode'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForClosedTaxPeriodYears(IRenveFenDbContext db, IList<TaxPeriod> closedPeriods, int correspondingTaxYearID)
         {
@@ -424,7 +424,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearsForCompanyBetweenDates: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDates: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDates(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
@@ -442,7 +442,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearsForCompanyLastAndLastLastYear: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyLastAndLastLastYear: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyLastAndLastLastYear(IRenveFenDbContext db, int companyID)
         {
@@ -481,7 +481,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTRYearsForCompanyBetweenDatesNoDisposal: 'DatabaseSelector' has no 'SelectTRYears'
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDatesNoDisposal: 'DatabaseSelector' has no 'SelectTRYears'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDatesNoDisposal(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate, bool includeOpenPeriods = false, bool includeActualTaxPeriod = false)
         {
@@ -524,7 +524,7 @@ namespace RenveFen.Framework.Model
         #region Methods: Select-Company        
 
 
-#if NOT_YET_COMPILING // NYC-TRIAL // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TaxPeriod taxPeriod)
         {
@@ -535,7 +535,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TRYear trYear)
         {
@@ -545,7 +545,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, ProvTaxYear provTaxYear)
         {
@@ -557,7 +557,7 @@ namespace RenveFen.Framework.Model
 
         #endregion
         #region Methods: Select-Calculations
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchCalcParams: CalcParam, CacheHelper and DatabaseSelector.SelectCalcParams are declared nowhere
+#if NOT_YET_COMPILING // FetchCalcParams: CalcParam, CacheHelper and DatabaseSelector.SelectCalcParams are declared nowhere
         public static async Task<List<CalcParam>> FetchCalcParams(IRenveFenDbContext db, int calcHeaderID)
         {
 
@@ -570,7 +570,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Methods: Select-Provisions
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchProvHeader: 'FetchHelper' has no 'SelectProvHeaderByID'
+#if NOT_YET_COMPILING // FetchProvHeader: 'FetchHelper' has no 'SelectProvHeaderByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<ProvHeader> FetchProvHeader(IRenveFenDbContext db, int provHeaderId, int forCompanyId)
         {
@@ -588,7 +588,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectProvisionWithPaymentDate: 'SelectProvHeader' is declared nowhere
+#if NOT_YET_COMPILING // SelectProvisionWithPaymentDate: 'SelectProvHeader' is declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static ProvHeader SelectProvisionWithPaymentDate(IRenveFenDbContext db, ProvHeader header, int companyID, DateTime minDate, DateTime maxDate)
         {
@@ -644,7 +644,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Select - TaxProvInspection Classes
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchTaxProvInspectionRTLByReference: TaxProvInspectionRTL and FetchHelper.SelectTaxProvInspectionsRTL are declared nowhere
+#if NOT_YET_COMPILING // FetchTaxProvInspectionRTLByReference: TaxProvInspectionRTL and FetchHelper.SelectTaxProvInspectionsRTL are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxProvInspectionRTL> FetchTaxProvInspectionRTLByReference(IRenveFenDbContext db, string referenceType, string referenceCode)
         {
@@ -656,7 +656,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchMaxTenYearsAmortGlosaVersion: TaxProvInspectionRTL, ReferenceTypeTaxProvInspection and SelectTaxProvInspectionsRTL are declared nowhere
+#if NOT_YET_COMPILING // FetchMaxTenYearsAmortGlosaVersion: TaxProvInspectionRTL, ReferenceTypeTaxProvInspection and SelectTaxProvInspectionsRTL are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchMaxTenYearsAmortGlosaVersion(IRenveFenDbContext db, int companyId)
         {
@@ -677,7 +677,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchMaxTenYearsAmortGlosaVersionForDate: SelectTaxProvInspectionsRTLOB and ReferenceTypeTaxProvInspection are declared nowhere
+#if NOT_YET_COMPILING // FetchMaxTenYearsAmortGlosaVersionForDate: SelectTaxProvInspectionsRTLOB and ReferenceTypeTaxProvInspection are declared nowhere
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchMaxTenYearsAmortGlosaVersionForDate(IRenveFenDbContext db, int companyId, DateTime dateTime)
         {

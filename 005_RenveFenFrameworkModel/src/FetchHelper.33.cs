@@ -43,7 +43,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectCBCsByCompanyAndDateRange: 'SelectCBCsByCompany' is declared nowhere
+#if NOT_YET_COMPILING // SelectCBCsByCompanyAndDateRange: 'SelectCBCsByCompany' is declared nowhere
         public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (_logger.TraceMethod("SelectCBCsByCompanyAndDateRange", ("traceLevel", "1")))
@@ -109,7 +109,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectCalcHeaderByPreviousTaxYear: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxYear'
+#if NOT_YET_COMPILING // SelectCalcHeaderByPreviousTaxYear: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxYear'
         public static async Task<CalcHeader> SelectCalcHeaderByPreviousTaxYear(IRenveFenDbContext db, int taxYearId)
         {
             using (_logger.TraceMethod("SelectCalcHeaderByPreviousTaxYear", ("traceLevel", "1")))

@@ -72,7 +72,7 @@ namespace RenveFen.Framework.Model
                 }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectCompaniesAccessibleByGroupDateRangeAndUserFast: 'IRenveFenDbContext' has no 'TaxPeriods'
+#if NOT_YET_COMPILING // SelectCompaniesAccessibleByGroupDateRangeAndUserFast: 'IRenveFenDbContext' has no 'TaxPeriods'
                 /// <summary>
                 /// Takes userID before the dates, unlike
                 /// SelectCompaniesAccessibleByGroupDateRangeAndUser, so positional callers must not

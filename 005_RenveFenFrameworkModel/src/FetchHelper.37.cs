@@ -146,7 +146,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
+#if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.
         /// </summary>

@@ -20,7 +20,7 @@ namespace RenveFen.Framework.Model
             return groups.Where(g => g.IsTaxPayer).OrderBy(g => g.GroupName).ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'BusinessIsClosedOn'
+#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'BusinessIsClosedOn'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, DateTime dateTime)
         {
@@ -30,7 +30,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'DateInWhichItStartedYieldingTaxableCapital'
+#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'DateInWhichItStartedYieldingTaxableCapital'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TaxPeriod taxPeriod)
         {
@@ -42,7 +42,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectGroupsWithOnlyDivisionsByCompany: 'TRYear' has no 'YearStartDate'
+#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'TRYear' has no 'YearStartDate'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TRYear trYear)
         {
@@ -50,7 +50,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectGroupsWithOnlyDivisionsByCompany: 'ProvTaxYear' has no 'YearFirstDate'
+#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'ProvTaxYear' has no 'YearFirstDate'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, ProvTaxYear provTaxYear)
         {

@@ -124,7 +124,7 @@ namespace RenveFen.Framework.Model
                                                .ToList();
         }
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectTaxPeriodsForTaxJournalHeader: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxJournalHeader'
+#if NOT_YET_COMPILING // SelectTaxPeriodsForTaxJournalHeader: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxJournalHeader'
         /// <summary>
         /// Select the TaxPeriods of the provided journal.
         /// </summary>

@@ -50,7 +50,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectUsersByCompany: 'IRenveFenDbContext' has no 'UserGroupCompany'
+#if NOT_YET_COMPILING // SelectUsersByCompany: 'IRenveFenDbContext' has no 'UserGroupCompany'
         /// <summary>
         /// A user reaches a company through any of their groups, so one user can match through
         /// several groups; Distinct returns each user once.

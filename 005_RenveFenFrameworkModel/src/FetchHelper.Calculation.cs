@@ -8,7 +8,7 @@ namespace RenveFen.Framework.Model
 {
     public static partial class FetchHelper
     {
-#if NOT_YET_COMPILING // NYC-TRIAL // SelectCTCItemsForDTCMappingByCalcHeader: 'MineTypes' is declared nowhere
+#if NOT_YET_COMPILING // SelectCTCItemsForDTCMappingByCalcHeader: 'MineTypes' is declared nowhere
         public static List<CTCItem> SelectCTCItemsForDTCMappingByCalcHeader(this IRenveFenDbContext db, int calcHeaderId)
         {
             // Single throws when the header id is absent, so an unknown header fails before any

@@ -1703,7 +1703,7 @@ namespace RenveFen.Framework.Model
         private static LoggerAdapter cow;
 #endif
 
-#if NOT_YET_COMPILING // NYC-TRIAL // FetchObjects: 'DbHelper' is declared nowhere
+#if NOT_YET_COMPILING // FetchObjects: 'DbHelper' is declared nowhere
         public static List<T> FetchObjects<T>(string sql, params object[] args)
             where T : class
         {

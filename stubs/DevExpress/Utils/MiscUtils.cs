@@ -44,7 +44,7 @@ namespace DevExpress.Utils
 
     public class BaseToolTipItem { public string Text { get; set; } public ToolTipItemImageOptions ImageOptions { get; } = new ToolTipItemImageOptions(); }
     public class ToolTipItemImageOptions { public System.Drawing.Image Image { get; set; } public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; } public System.Drawing.Size SvgImageSize { get; set; } }
-    public class ToolTipItem : BaseToolTipItem { }
+    public class ToolTipItem : BaseToolTipItem { public System.Drawing.Icon Icon { get; set; } }
     public class ToolTipTitleItem : BaseToolTipItem { }
     public class ToolTipSeparatorItem : BaseToolTipItem { }
 }

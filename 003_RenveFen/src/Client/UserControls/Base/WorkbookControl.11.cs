@@ -216,7 +216,7 @@ namespace RenveFen.Client.UserControls.Base
         /// only if the caller did not already hold it, and released on both exits so a caller's
         /// lock is left in place.
         /// </summary>
-        public bool RemoveRenveFenSensitiveCells(IRange range, RenveFenWorksheetCellTypesX AffectCellTypes)
+        public bool RemoveRenveFenSensitiveCells(IRange range, RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes AffectCellTypes)
         {
             // Tracks whether the caller already held the lock so this method releases only a lock
             // it took itself.
@@ -280,7 +280,7 @@ namespace RenveFen.Client.UserControls.Base
                     IRange usedRng = sheetCurr.UsedRange;
                     // Checks the whole used range of the sheet for all cell types; a cancel leaves
                     // the sheet in place.
-                    if (!RemoveRenveFenSensitiveCells(usedRng, RenveFenWorksheetCellTypesX.All))
+                    if (!RemoveRenveFenSensitiveCells(usedRng, RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.All))
                     {
                         return;
                     }//-end of if(...)

@@ -54,7 +54,7 @@ namespace RenveFen.Client.UserControls.Base
 		/// <summary>
 		/// Returns which kinds of mapped or datasheet cells lie within the cells passed as a parameter
 		/// </summary>
-		public RenveFenWorksheetCellTypesX GetRenveFenCellTypesInRange(IRange cells)
+		public RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes GetRenveFenCellTypesInRange(IRange cells)
 		{
 			// WorkbookControl.GetRenveFenCellTypesInRange(IRange)
 			long fug_ts = 0;
@@ -76,7 +76,7 @@ namespace RenveFen.Client.UserControls.Base
 				var lastColumn = cells.Column + cells.ColumnCount;
 
 				// Initialize list of cell types
-				var cellTypes = RenveFenWorksheetCellTypesX.None;
+				var cellTypes = RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.None;
 
 				// Track if we found a type in the list already
 				var isLocationInMappingFile = false;
@@ -191,13 +191,13 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					// The result is a flags value, so one range can report MappingFile and
 					// DatasheetFile together, or None when neither sheet references it.
-					cellTypes |= RenveFenWorksheetCellTypesX.MappingFile;
+					cellTypes |= RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.MappingFile;
 				}
 				if (isLocationInDataSheetFile)
 				{
-					cellTypes |= RenveFenWorksheetCellTypesX.DatasheetFile;
+					cellTypes |= RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.DatasheetFile;
 				}
-				RenveFenWorksheetCellTypesX fug_rv = cellTypes;
+				RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes fug_rv = cellTypes;
 				#region Return Tracing
 				if (fug.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
 				{
