@@ -335,7 +335,7 @@ namespace RenveFen.Logic
             int temp = 0;
             foreach (LicenceCountDetail lcd in licenceManager.LicenceCounts)
             {
-                if (lcd.Name == "RenveFen Users")
+                if (lcd.Name == "RenveFen User")
                     temp = lcd.TotalLicenceCount;
             }
 
