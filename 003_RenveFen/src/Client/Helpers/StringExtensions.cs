@@ -46,11 +46,5 @@ namespace RenveFen.Utilities.Extensions
             }
             return false;
         }
-
-        /// <summary>Appends with whenTrue when the condition holds, else with whenFalse.</summary>
-        public static StringBuilder AppendIfElse(this StringBuilder builder, Func<bool> condition, Func<StringBuilder, StringBuilder> whenTrue, Func<StringBuilder, StringBuilder> whenFalse)
-        {
-            return condition() ? whenTrue(builder) : whenFalse(builder);
-        }
     }
 }

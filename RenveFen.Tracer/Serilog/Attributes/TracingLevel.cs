@@ -1,5 +1,5 @@
-// Written for the client: the class-level tracing level given to TraceLevelAttribute (TrialBalanceControl). Missing from
-// the RenveFen tracer library; its numeric value is the trace level the tracer compares (as RenveFen.Tracer.Serilog.Adapters.TraceLevel).
+// Part of the RenveFen tracer library: the class-level tracing level given to TraceLevelAttribute (the client's
+// TrialBalanceControl); its numeric value is the trace level the tracer compares (as Adapters.TraceLevel).
 namespace RenveFen.Tracer.Serilog.Attributes
 {
     /// <summary>Named class-level tracing levels; the number is the trace level (1 coarse ... 5 finest).</summary>
