@@ -16,6 +16,12 @@ namespace RenveFen.Tracer
         /// <summary>Leaves the scope opened by <see cref="TraceEnter"/>, optionally with the result.</summary>
         public static void TraceLeave(int traceLevel = 1, object result = null)
             => LogManagerAdapter.GetLogger(TraceFormat.CallerType()).TraceLeave(result: result);
+
+        /// <summary>Opens a scope for the calling method at <paramref name="traceLevel"/>, left by <see cref="Leave"/>.</summary>
+        public static void Enter(int traceLevel = 1) => TraceEnter(null, traceLevel);
+
+        /// <summary>Leaves the scope opened by <see cref="Enter"/>, optionally with the result.</summary>
+        public static void Leave(int traceLevel = 1, object result = null) => TraceLeave(traceLevel, result);
     }
 
     /// <summary>Trace levels named by the RenveFen.Tracer attributes.</summary>
