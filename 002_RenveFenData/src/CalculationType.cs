@@ -8,5 +8,6 @@ namespace RenveFen.Data
         CTC,
         Provisional,
         CarbonTaxCalculation,
+        TAXRETURN,
     }
 }

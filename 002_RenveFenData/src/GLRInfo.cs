@@ -21,5 +21,6 @@ namespace RenveFen.Data
     /// Sequence is kept separately from ID, so row order need not follow ID order.
     /// </summary>
     public int Sequence { get; set; }
+    public decimal RenveFenAmount { get; set; }
   }
 }

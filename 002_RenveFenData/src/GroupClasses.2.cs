@@ -189,6 +189,7 @@ namespace RenveFen.Data
         public AssessableLossBroughtForwardInputMethod AssessableLossBroughtForwardInputMethod;
         public RoyaltyCapexRingFencingMethod RoyaltyCapexRingFencingMethod;
         public string GroupOverviewDisplayText;
+        public string DbName;
 
         /// <summary>
         /// Default Constructor
@@ -258,6 +259,12 @@ namespace RenveFen.Data
         /// Count of open review comments, so zero means none are outstanding.
         /// </summary>
         public int OpenReviewComments;
+        public int DelayReasonID;
+        public DelayReason DelayReason;
+        public DateTime? ExpectedPaymentDate;
+        public DateTime? ApprovedPaymentDate;
+        public string StateRollbackByName;
+        public bool WriteOnMisstatement;
         /// <summary>
         /// Nullable, so a null value is a third state separate from an explicit true or false.
         /// </summary>

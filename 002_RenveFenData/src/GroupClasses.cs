@@ -30,6 +30,7 @@ namespace RenveFen.Data
 
     public class UpdateInfo
     {
+        public int ID;
         public string VersionNumber;
         public string Description;
         public string FileName;

@@ -29,6 +29,11 @@ namespace RenveFen.Data
         public string Data1;
 
         /// <summary>
+        /// Position of the field in the quick access list.
+        /// </summary>
+        public int DisplayOrder;
+
+        /// <summary>
         /// The base name "JsonQuickAccessFieldInfo" is fixed here, so renaming the class does not
         /// change the serialized name.
         /// </summary>

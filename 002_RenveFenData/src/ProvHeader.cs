@@ -22,6 +22,8 @@ namespace RenveFen.Data {
 		public string ReviewedUser;
 		public string ApprovalRequestedUser;
 		public string ApprovalUser;
+		public int OpenReviewComments;
+		public string StateRollbackByName;
 		#endregion Fields
 
 		#region Constructor

@@ -19,6 +19,12 @@ namespace RenveFen.Data
         public DateTime EndDate;
         public decimal TaxRate;
         public int OpenReviewComments;
+        public int DelayReasonID;
+        public DelayReason DelayReason;
+        public DateTime? ExpectedPaymentDate;
+        public DateTime? ApprovedPaymentDate;
+        public string StateRollbackByName;
+        public bool InProgress;
         public string CreatingUser;
         public string ReviewRequestedUser;
         public string ReviewedUser;

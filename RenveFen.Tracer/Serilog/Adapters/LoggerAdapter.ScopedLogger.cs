@@ -113,7 +113,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         /// <see cref="ReturnValue"/> or the recorded exception when disposed. It is itself a logger of the
         /// same source context, so calls on it log as the owner does.
         /// </summary>
-        public class ScopedLogger : LoggerAdapter
+        public partial class ScopedLogger : LoggerAdapter
         {
             private readonly long _startTimestamp = Stopwatch.GetTimestamp();
             private List<KeyValuePair<string, object>> _arguments;

@@ -20,6 +20,10 @@ namespace RenveFen.Data.DTO.CarbonX {
 		[Editable(false)]
 		public ICollection<FacilityDto> Facilities { get; set; }
 
+		public int? AssociatedCompanyId { get; set; }
+
+		public string AssociatedDataBaseName { get; set; }
+
 		[Editable(false)]
 		[Display(AutoGenerateField = false)]
 		[Browsable(false)]
