@@ -29,6 +29,14 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public static LoggerAdapter BeginScopedType(TraceSeverity severity)
             => GetLogger(TraceFormat.CallerType()).WithEventLevel((global::Serilog.Events.LogEventLevel)severity);
 
+        /// <summary>Records <paramref name="value"/> as the result of the innermost scope open on this thread, and hands it back.</summary>
+        public static T LogReturnValue<T>(T value)
+        {
+            var scope = LoggerAdapter.OpenScopes.FirstOrDefault();
+            if (scope != null) scope.ReturnValue = value;
+            return value;
+        }
+
         /// <summary>Leaves the innermost scope open on this thread with <paramref name="result"/>, and hands it back.</summary>
         public static T WriteExit<T>(T result)
         {

@@ -15,7 +15,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
     /// the traced method (call sites tag their methods with traceLevel 1 = coarse ... 5 = finest).
     /// Ordinary log calls go to Serilog's static <see cref="Log.Logger"/> at their own level.
     /// </summary>
-    public partial class LoggerAdapter : IDisposable, RenveFen.Tracer.Logging.ILogger, ITraceAdapter
+    public partial class LoggerAdapter : LoggerAdapterLevels, IDisposable, RenveFen.Tracer.Logging.ILogger, ITraceAdapter
     {
         /// <summary>The appSettings key holding the client's configured tracing level.</summary>
         public const string TracingLevelSettingKey = "TracingLevel";
