@@ -28,7 +28,9 @@ namespace RenveFen.Data.Grid {
     public string SystemInfoMetaData;
 
     public enum ColumnTypes {
-      Text, Image
+      Text, Image,
+      String, Normal, Label, Decimal, Standard, Spacer, Blank, None, Boolean, List, Data, Currency, CheckBox, Common,
+      Advanced, BlankHeading, HeaderBlank, TextBox, Split
     }
 
     public Column() : base("c") {

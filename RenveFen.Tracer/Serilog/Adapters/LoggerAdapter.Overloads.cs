@@ -88,6 +88,13 @@ namespace RenveFen.Tracer.Serilog.Adapters
         {
             /// <summary>Hands back this scope, which writes its leave line when disposed.</summary>
             public ScopedLogger TraceLeave(string traceLevel) => this;
+
+            /// <summary>Leaves this scope with <paramref name="e"/>.</summary>
+            public void LeaveException(Exception e)
+            {
+                Exception = e;
+                Dispose();
+            }
         }
     }
 }

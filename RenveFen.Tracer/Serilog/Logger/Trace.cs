@@ -8,7 +8,7 @@ namespace RenveFen.Tracer.Serilog.Logger
     public static class Trace
     {
         /// <summary>Opens a scope for the calling method of <paramref name="instance"/>; leaves on Dispose.</summary>
-        public static IDisposable Enter(object instance, params object[] args)
+        public static LoggerAdapter.ScopedLogger Enter(object instance, params object[] args)
         {
             var type = instance as Type ?? instance?.GetType() ?? TraceFormat.CallerType();
             return LogManagerAdapter.GetLogger(type).OpenScope(null, null, args);

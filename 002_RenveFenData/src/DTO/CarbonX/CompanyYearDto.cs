@@ -32,6 +32,11 @@ namespace RenveFen.Data.DTO.CarbonX
             }
         }
 
+        /// <summary>
+        /// The identifier the company year was imported under (matched with YearDto.ExternalId).
+        /// </summary>
+        public string ImportIdentifier { get; set; }
+
         public int CompanyId
         {
             get

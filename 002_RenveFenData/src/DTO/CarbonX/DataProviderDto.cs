@@ -21,6 +21,11 @@ namespace RenveFen.Data.DTO.CarbonX
         private const string ContactDetailsGroup = RootGroup + "/[Contact Details]>";
         private const string InfoGroup = RootGroup + "/[Information (Can not be edited)|]";
 
+        /// <summary>
+        /// The tenant's own data provider this one belongs to; null on the tenant's provider itself.
+        /// </summary>
+        public DataProviderDto TenantDataProvider { get; set; }
+
         #region Private fields
 
         private String wareHouseNumber;

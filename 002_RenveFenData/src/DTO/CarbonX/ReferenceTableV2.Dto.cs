@@ -9,6 +9,11 @@ namespace RenveFen.Data.DTO.CarbonX
     {
         #region Properties
 
+        /// <summary>
+        /// The fuel-mix reference table the row belongs to.
+        /// </summary>
+        public ReferenceTable ReferenceTable1 { get; set; }
+
         [Display(Order = 0)]
         public override string DisplayValue
         {

@@ -55,6 +55,11 @@ namespace RenveFen.Data.DTO.CarbonX
         [Display(Name = "Description")]
         public string Description { get; set; }
 
+        /// <summary>
+        /// The year's identifier in the system it was imported from (matched with CompanyYearDto.ImportIdentifier).
+        /// </summary>
+        public string ExternalId { get; set; }
+
 
         [Required]
         [Display(Name = "Carbon tax rate")]
