@@ -18,6 +18,7 @@ namespace RenveFen.Data
         public Guid ID;
         public string Name;
         public int ClassifierID;
+        public string KeyValue;
 
         #endregion Properties
 

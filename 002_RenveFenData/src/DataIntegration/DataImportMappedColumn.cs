@@ -17,6 +17,7 @@ namespace RenveFen.Data.DataIntegration
         public string ColumnName { get; set; } //Nombre de la columna destino para el mapeo    
         public string MapsToSpreadSheetColumn { get; set; } //Nombre de la columna origen para el mapeo
         public bool DoImport { get; set; }
+        public IntegrationColumnType Type { get; set; }
 
         public DataImportMappedColumn()
         {

@@ -89,6 +89,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
             /// <summary>Hands back this scope, which writes its leave line when disposed.</summary>
             public ScopedLogger TraceLeave(string traceLevel) => this;
 
+            /// <summary>Adds a named argument to this scope, and hands the scope back.</summary>
+            public ScopedLogger AddParameters(string name, object value) => P(name, value);
+
             /// <summary>Leaves this scope with <paramref name="e"/>.</summary>
             public void LeaveException(Exception e)
             {
