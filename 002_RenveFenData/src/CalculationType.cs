@@ -9,5 +9,6 @@ namespace RenveFen.Data
         Provisional,
         CarbonTaxCalculation,
         TAXRETURN,
+        DDT,
     }
 }

@@ -67,7 +67,7 @@ namespace RenveFen.Logic
 
                 // Remove CTC entries
 
-                foreach (CTCItem ctItem in ctCTCItemsAll.Where(x => x.CICRateID == companyIncomeCategoryID))
+                foreach (CTCItem ctItem in ctCTCItemsAll.Where(x => x.CompanyIncomeCategoryID == companyIncomeCategoryID))
                 {
                     // Remove associated PII Fields
 

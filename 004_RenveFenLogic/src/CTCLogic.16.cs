@@ -17,12 +17,14 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+#if NOT_YET_COMPILING // needs CreateCTXML/CreateCompanyIncomeCategoryListXML, which stand only in the other-version pieces CTCLogic.11.cs/CTCLogic.2.cs
         public static async Task<string> GetCTXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown) {
             var (xml1, xml2) = await CreateCTXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, returnCapexBreakdown);
             // Combines both XML parts under one root element and serializes it without
             // indentation.
             return new XmlList("u"){ xml1, xml2 }.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         public static async Task<CalculationEditableState> GetCalculationEditableState(IRenveFenDbContext db, int calcHeaderID, string[] roles) {
             var header = db.CalcHeader
@@ -61,9 +63,11 @@ namespace RenveFen.Logic
             return new CalculationEditableState(isLocked, isEditable, isUserRFCEntity, isApproved, isReviewable);
         }
 
+#if NOT_YET_COMPILING // needs CreateCTXML/CreateCompanyIncomeCategoryListXML, which stand only in the other-version pieces CTCLogic.11.cs/CTCLogic.2.cs
         public static async Task<string> GetCompanyIncomeCategoryListXML(IRenveFenDbContext db, int companyID, int calcHeaderID) {
             return (await CreateCompanyIncomeCategoryListXML(db, companyID, calcHeaderID)).ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, int taxPeriodId) {
             var decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);

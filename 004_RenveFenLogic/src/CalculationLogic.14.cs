@@ -15,7 +15,6 @@ namespace RenveFen.Logic
     using global::RenveFen.Data.DTO;
     using global::RenveFen.Framework.Model;
     using global::RenveFen.Framework.Model.Entities;
-    using global::RenveFen.Framework.Utilities;
     using global::RenveFen.Utilities;
     using System;
     using System.Collections.Generic;
@@ -144,6 +143,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // written for another model: CalculationApprovalDto.DISBSIds/DTCIds/DDTIds, db.GetUnmapped*, TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper
         public static async Task<CalculationApprovalDto> GetUnmappedViews(IRenveFenDbContext db, Int32 taxPeriodId, Boolean mismatch = false)
         {
             try
@@ -158,7 +158,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model: CalculationApprovalDto.DISBSIds/DTCIds/DDTIds, db.GetUnmapped*, TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper
         /// <summary>
         /// Recomputes the figures of every mapped disclosure line in the tax period from its mapped
         /// tax-computation items. Changed lines are updated in memory and passed to the helper.
@@ -262,7 +264,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // built from CalculationLogic.80.cs / CalculationLogic.81.cs
         /// <summary>
         /// Builds, per currency, the share that one mapped item's functional-currency value has in
         /// the total of items with the same calculation group, calculation item and currency. For
@@ -299,6 +303,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Calculate Disbs Group total for previous year.
@@ -338,6 +343,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // built from CalculationLogic.80.cs / CalculationLogic.81.cs
         /// <summary>
         /// Calculate Disbs Tax Expense.
         /// </summary>
@@ -358,7 +364,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // built from CalculationLogic.80.cs / CalculationLogic.81.cs
         /// <summary>
         /// Calculate Disbs Total Tax Expense.
         /// </summary>
@@ -377,9 +385,11 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
         #endregion
         #region DDT
 
+#if NOT_YET_COMPILING // needs DTCLogic.GetDT (DTCLogic.cs, listed out)
         /// <summary>
         /// Sums the deferred tax of every item mapped to the given line, in local currency. Null
         /// inputs return 0. The previous flag chooses between DTCItemID and PreviousDTCItemID.
@@ -423,7 +433,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // needs DTCLogic.GetDT (DTCLogic.cs, listed out)
         /// <summary>
         /// Works like GetDDTMappedTotal, but uses the functional-currency carrying amounts and tax
         /// bases while still applying ClosingRate.
@@ -466,6 +478,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
         #endregion
     }
 }

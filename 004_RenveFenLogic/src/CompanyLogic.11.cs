@@ -5,6 +5,7 @@ using System.Web.UI.WebControls;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
 using RenveFen.Data;
 using System.Data.Entity;
 using RenveFen.Logic.Global;

@@ -61,7 +61,7 @@ namespace RenveFen.Logic
 				oldCompanyIncomeCategory.CategoryCode = categoryCode;
 				oldCompanyIncomeCategory.CategoryDescription = categoryDescription;
 				oldCompanyIncomeCategory.Sequence = sequence;
-				oldCompanyIncomeCategory.MineType = mineType;
+				oldCompanyIncomeCategory.MineTypeID = mineType;
 				oldCompanyIncomeCategory.MineNumber = mineNumber;
 				oldCompanyIncomeCategory.IsNewMine = isNewMine;
 				oldCompanyIncomeCategory.IsIsolated = isIsolated;

@@ -16,7 +16,7 @@ public static partial class DDTLogic
   /// </summary>
   public static async Task MoveItem(this IRenveFenDbContext db, int currentItemId, int movementCount, LockInfo lockInfo)
   {
-    await db.GetLockOrFail(lockInfo);
+    await AccessLogic.GetLockOrFail(db, lockInfo);
     try
     {
       var ddtItem = db.DDTItem.Include(x => x.DDTView.DDTHeader).Single(x => x.DDTItemID == currentItemId);
@@ -27,7 +27,7 @@ public static partial class DDTLogic
         return;
       }
 
-      db.DetachCalculationItemsInGroup(ddtItem.DDTViewID, ddtItem.CalculationGroupID, lockInfo);
+      DetachCalculationItemsInGroup(db, ddtItem.DDTViewID, ddtItem.CalculationGroupID, lockInfo);
       var calculationItems = db.DDTItem.Where(x => x.DDTViewID == ddtItem.DDTViewID).Select(x => x.CalculationItem).Where(x => x.CalculationGroupID == ddtItem.CalculationGroupID).OrderBy(x => x.Sequence).ToList();
       var currentItem = calculationItems.Single(x => x.CalculationItemID == ddtItem.CalculationItemID);
       var orderedItems = calculationItems.ToList();

@@ -7,11 +7,13 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using System.Threading.Tasks;
 using RenveFen.Data;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
     public static partial class DDTLogic
     {
+#if NOT_YET_COMPILING // CalculationType.DDT: the CalculationType enum (002) has no DDT member (asked in session3-002-from-logic-calc.txt)
         /// <summary>
         /// Returns whether the DDT calculation for the tax period may be edited by a user holding
         /// any of the given roles. Single throws unless exactly one DDT header exists for the
@@ -41,9 +43,11 @@ namespace RenveFen.Logic
             return false;
             
         }
+#endif
 
         #region Core
 
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         /// <summary>
         /// Creates a duplicate DDT View from the provided ViewId.
         /// </summary>
@@ -96,7 +100,9 @@ namespace RenveFen.Logic
             db.SaveChanges();
             return destintationView.DDTViewID;
         }
+#endif
 
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         public static async Task RenameDDTView(IRenveFenDbContext db, int viewId, string newName, LockInfo lockInfo)
         {
             // Renaming an unknown id matches nothing and saves without error.
@@ -107,7 +113,9 @@ namespace RenveFen.Logic
             });
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId); no other copy fits either (ddtLogic.7.cs, DDTLogic.14.cs)
         public static async Task DeleteDDTView(IRenveFenDbContext db, int viewId, LockInfo lockInfo)
         {
             DDTView destintationView = db.DDTView.Include(x => x.CalculationGroup)
@@ -121,7 +129,9 @@ namespace RenveFen.Logic
             db.DDTView.Remove(destintationView);
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         /// <summary>
         /// Makes the given view the only journal view within the lock holder's region.
         /// </summary>
@@ -146,6 +156,7 @@ namespace RenveFen.Logic
             userView.DateModified = DateTime.Now;
             await db.SaveChangesAsync();
         }
+#endif
 
 
 
@@ -154,6 +165,7 @@ namespace RenveFen.Logic
 
 
         #region Client-Specific
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         /// <summary>
         /// Assigns the group to a view. A missing group id changes nothing and still saves.
         /// </summary>
@@ -166,7 +178,9 @@ namespace RenveFen.Logic
                 });
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         /// <summary>
         /// Returns the first item in the period that belongs to a group with no view, or null when
         /// every item is mapped.
@@ -185,7 +199,9 @@ namespace RenveFen.Logic
                                       }).FirstOrDefaultAsync();
             return unmappedItem;
         }
+#endif
 
+#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
         /// <summary>
         /// Writes the value into slot 0 of either the foreign currency or the local amount list for
         /// every DDT item that uses the calculation item.
@@ -218,7 +234,9 @@ namespace RenveFen.Logic
             });
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId); no other copy fits either (ddtLogic.7.cs, DDTLogic.14.cs)
         /// <summary>
         /// Carries custom mappings forward from every editable, non-journal view whose tax year is
         /// one less than the target view's year. Views from any header in that year are scanned.
@@ -272,6 +290,7 @@ namespace RenveFen.Logic
             }
             
         }
+#endif
         #endregion
         #region Exception-Checking
         /// <summary>

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class GroupLogic
     {
-        public static async Task<Tuple<SortedDictionary<string, List<DataRow>>, DataRow, Dictionary<int, bool>, SortedDictionary<string, SortedDictionary<string, DataRow>>, SortedDictionary<string, DataRow>, List<Workbook>>> CreateCombinedCTCTableNew(
+        internal static async Task<Tuple<SortedDictionary<string, List<DataRow>>, DataRow, Dictionary<int, bool>, SortedDictionary<string, SortedDictionary<string, DataRow>>, SortedDictionary<string, DataRow>, List<Workbook>>> CreateCombinedCTCTableNew(
             IRenveFenDbContext db, int taxPeriodID, List<Company> companies, List<CompanyGroupCTCData> companyData, bool anyIsolated, bool cicRateValid, bool isMiningCTC,
             bool multipleFCs, int currentUserID, bool returnCapexBreakdowns = false, bool replaceDesignatedEntityTaxRatesAndRevenues = false)
         {

@@ -33,7 +33,7 @@ namespace RenveFen.Logic
         /// company's inclusion percentage, and then allocates royalty percentages and expenses
         /// across the categories.
         /// </summary>
-        public async static Task<CombinedRTC> CreateCombinedRTCTable(IRenveFenDbContext db, TaxPeriod taxPeriod, List<CompanyGroupRTCData> companyData, List<TemplateGroup> templateGroupList, int currentUserID, bool consolidateCapex)
+        internal async static Task<CombinedRTC> CreateCombinedRTCTable(IRenveFenDbContext db, TaxPeriod taxPeriod, List<CompanyGroupRTCData> companyData, List<TemplateGroup> templateGroupList, int currentUserID, bool consolidateCapex)
         {
             var report = new Reporting.Report("Combined RTC", taxPeriod);
             var alt = report.AddAlternative("CRTC", "Combined RTC", taxPeriod);

@@ -23,7 +23,7 @@ namespace RenveFen.Logic
         /// IDs of the companies whose capex was recalculated. The companies and companyData lists
         /// are read by the same index throughout, so they must have the same length and order.
         /// </summary>
-        public static async Task<Tuple<SortedDictionary<string, List<DataRow>>, DataRow, Dictionary<int, bool>>> CreateCombinedTRCTCTableNew(
+        internal static async Task<Tuple<SortedDictionary<string, List<DataRow>>, DataRow, Dictionary<int, bool>>> CreateCombinedTRCTCTableNew(
             IRenveFenDbContext db,
             TRYear trYear,
             List<Company> companies,

@@ -25,7 +25,7 @@ namespace RenveFen.Logic
         /// income type ends up with a negative net royalty expense, and ProgrammingException when a
         /// company in the capex calculation lacks a category for one of the used income types.
         /// </summary>
-        public static async Task<CombinedTRRTC> CreateCombinedTRRTCTable(IRenveFenDbContext db, TRYear trYear, List<CompanyGroupTRRTCData> companyData, List<TemplateGroup> templateGroupList, int currentUserID)
+        internal static async Task<CombinedTRRTC> CreateCombinedTRRTCTable(IRenveFenDbContext db, TRYear trYear, List<CompanyGroupTRRTCData> companyData, List<TemplateGroup> templateGroupList, int currentUserID)
         {
             var report = new Report("Combined Tax Return RTC", trYear);
             var combinedRTC = report.AddAlternative("CTRRTC", "Combined TRRTC", trYear);

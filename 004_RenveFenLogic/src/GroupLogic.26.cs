@@ -15,6 +15,7 @@ using RenveFen.Logic.Reporting;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using ColumnList = RenveFen.Data.Grid.ColumnList;
 
 namespace RenveFen.Logic
 {

@@ -23,7 +23,7 @@ namespace RenveFen.Logic
         /// The period actually used is the latest one inside the ownership window that ends no
         /// later than the chosen period, so it can differ from taxPeriodID.
         /// </summary>
-        public static async Task<CompanyGroupCTCData> GetCTCGroupDataForCompany2(IRenveFenDbContext db, Company company, int? groupIdForDISBS, int taxPeriodID, int reportingCurrencyID = -1)
+        internal static async Task<CompanyGroupCTCData> GetCTCGroupDataForCompany2(IRenveFenDbContext db, Company company, int? groupIdForDISBS, int taxPeriodID, int reportingCurrencyID = -1)
         {
             var companyGroupCTCData = new CompanyGroupCTCData()
             {

@@ -17,7 +17,7 @@ namespace RenveFen.Logic {
         /// Gathers one company's current-tax data for a period; the disclosure view parts are
         /// loaded only when groupIdForDISBS has a value, otherwise they stay at their defaults.
         /// </summary>
-        public static async Task<CompanyGroupCTCData> GetCTCGroupDataForCompany(IRenveFenDbContext db, Framework.Model.Entities.Company company, int? groupIdForDISBS, int taxPeriodID, int reportingCurrencyID) {
+        internal static async Task<CompanyGroupCTCData> GetCTCGroupDataForCompany(IRenveFenDbContext db, Framework.Model.Entities.Company company, int? groupIdForDISBS, int taxPeriodID, int reportingCurrencyID) {
 
             CompanyGroupCTCData result = new CompanyGroupCTCData();
             result.Company = company;

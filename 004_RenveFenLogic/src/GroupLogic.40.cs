@@ -8,13 +8,18 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
     public static partial class GroupLogic
     {
         //  This is the main procedure that serves the analysis page on the group view tab. 
-        public static async Task<CompanyGroupDDTData> GetDDTGroupDataForCompany(
+        private static async Task<CompanyGroupDDTData> GetDDTGroupDataForCompany(
             IRenveFenDbContext db,
             int groupId,
             Company company,

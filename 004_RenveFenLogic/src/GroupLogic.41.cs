@@ -15,6 +15,7 @@ using System.Data.Entity.Validation;
 using MoreLinq;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Logic.Extensions;
+using SaveOptions = System.Xml.Linq.SaveOptions;
 
 namespace RenveFen.Logic
 {

@@ -32,7 +32,7 @@ namespace RenveFen.Logic
         /// <param name="startDate">The begging date range to include.</param>
         /// <param name="endDate">The ending date to range to include.</param>
         /// <returns>The populated CompanyGroupDISBSData object.</returns>
-        public static async Task<CompanyGroupDISBSData>
+        private static async Task<CompanyGroupDISBSData>
             GetDISBSGroupDataForCompany(IRenveFenDbContext db,
             Company company, int groupId, DateTime startDate, DateTime endDate)
         {

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         /// Gets the groups, last tax period, calculation header, income categories, RTC data and CBC of a company for the given date range.
         /// </summary>
 
-        public static async Task<CompanyGroupRTCData> GetRTCGroupDataForCompanyV2(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
+        internal static async Task<CompanyGroupRTCData> GetRTCGroupDataForCompanyV2(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             // Groups are loaded before anything else; they depend only on the company, not on the
             // date range.

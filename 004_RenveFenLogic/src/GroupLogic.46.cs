@@ -8,6 +8,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {
@@ -18,7 +22,7 @@ namespace RenveFen.Logic
         /// per-period results are stored in dictionaries keyed by TaxPeriodID, and per-year period
         /// lists are keyed by TaxYearID.
         /// </summary>
-        public static async Task<CompanyGroupRotatedDDTData> GetRotatedDDTGroupDataForCompany(
+        private static async Task<CompanyGroupRotatedDDTData> GetRotatedDDTGroupDataForCompany(
             IRenveFenDbContext db,
             Company company,
             int groupId,

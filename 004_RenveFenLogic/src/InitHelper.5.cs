@@ -1,9 +1,9 @@
 using NJsonSchema.Validation;
 using RenveFen.Tracer.Serilog.Adapters;
-using Framework = RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Logic
 {
+    using Framework = RenveFen.Framework.Model.Entities;
     public static partial class InitHelper
     {
         /// <summary>

@@ -27,5 +27,27 @@ public static class JournalListExtensions
 
 			return results;
 		}
+
+		/// <summary>
+		/// The items matching any of the given journal codes (each matched as in JournalService.FilterJournalsByCode),
+		/// in the order of the list.
+		/// </summary>
+		public static List<TaxJournalItem> FilterByJournalCodes(this List<TaxJournalItem> taxJournalItems, params JournalCodeSpecifier[] journalCodes)
+		{
+			var results = new List<TaxJournalItem>();
+			if (taxJournalItems == null) return results;
+			foreach (var item in taxJournalItems)
+			{
+				foreach (var journalCode in journalCodes)
+				{
+					if (JournalService.FilterJournalsByCode(new[] { item }, journalCode).Count > 0)
+					{
+						results.Add(item);
+						break;
+					}
+				}
+			}
+			return results;
+		}
 	}
 }

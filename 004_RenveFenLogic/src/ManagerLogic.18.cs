@@ -9,10 +9,13 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
+using ReferenceType = RenveFen.Framework.Model.Entities.ReferenceType;
 namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
         /// <summary>
         /// Deletes a provisional tax year with its periods, headers, header values and columns, CTC
         /// and RTC items and line modes, RTC global values, calculation history, reports, mappings,
@@ -135,6 +138,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         /// <summary>
         /// Removes one reference code under a screen lock; rows that still point to it are not
         /// touched here.

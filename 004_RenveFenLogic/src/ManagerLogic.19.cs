@@ -11,7 +11,7 @@ using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic
 {
-    public static class ManagerLogic
+    public static partial class ManagerLogic
     {
         #region Delete TRYear
         /// <summary>
@@ -192,6 +192,7 @@ namespace RenveFen.Logic
         #endregion Delete TRYear
 
         #region Delete User
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
         /// <summary>
         /// Deletes a user account. Rows that cannot exist without the user are removed. Rows that
         /// only point at the user have the reference set to null. Everything is applied in one save
@@ -444,6 +445,7 @@ namespace RenveFen.Logic
             if (lockInfo.OnceOff == true)
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
+#endif
         #endregion
 
 

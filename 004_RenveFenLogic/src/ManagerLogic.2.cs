@@ -33,6 +33,7 @@ namespace RenveFen.Logic
     {
         #region "Companies"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.26.cs
         public static async Task LinkCompaniesToUserGroup(IRenveFenDbContext db, int userGroupID, List<Company> companies, LockInfo lockInfo)
         {
             List<ClientRequest> cls = null;
@@ -92,10 +93,12 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         #endregion
 
         #region "Users"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.26.cs
         public static async Task LinkUsersToUserGroup(IRenveFenDbContext db, int userGroupID, List<User> users, LockInfo lockInfo)
         {
             UserGroupAssignedToUser curUserGroupAssigned;
@@ -138,6 +141,7 @@ namespace RenveFen.Logic
                 ts.Complete();
             }
         }
+#endif
 
         /// <summary>
         /// Membership roles are gathered per user name into a NameValueCollection, so a user in
@@ -172,6 +176,7 @@ namespace RenveFen.Logic
         }
 
         
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.36.cs
         private static async Task UpdateUserName(IRenveFenDbContext db, string oldUserName, string newUserName, LockInfo lockInfo)
         {
             var lockInfoWithNoRoles = LockInfo.CloneLockInfo(lockInfo);
@@ -219,7 +224,9 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
         
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
         private static async Task UpdateEmailAddress(IRenveFenDbContext db, string userName, string emailAddress, LockInfo lockInfo)
         {
             var lockInfoWithNoRoles = LockInfo.CloneLockInfo(lockInfo);
@@ -252,7 +259,9 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
         
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
         /// <summary>
         /// Returns true, if the user has the Carbon Calculation role
         /// </summary>
@@ -274,7 +283,9 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.35.cs
         public static async Task<User> UpdateUser(IRenveFenDbContext db, User u, LockInfo lockInfo)
         {
             // Selects the one licensed role this user consumes; CarbonPA and CarbonX are counted
@@ -367,6 +378,7 @@ namespace RenveFen.Logic
                 return retVal;
             }
         }
+#endif
 
         /// <summary>
         /// Method that checks if the old list of roles for a user match
@@ -398,6 +410,7 @@ namespace RenveFen.Logic
             return retVal;
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
         public static async Task DeleteUser(IRenveFenDbContext db, int userID, LockInfo lockInfo)
         {
             // Links and the UserDTO row are removed before the user record, so no rows are left
@@ -413,7 +426,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.30.cs
         public static async Task SetOverviewDisplayMode(IRenveFenDbContext db, int userId, string displayMode, LockInfo lockInfo)
         {
             var user = await db.User.FindAsync(lockInfo, userId);
@@ -422,10 +437,12 @@ namespace RenveFen.Logic
 
             await db.UpdateAsync(user, lockInfo);
         }
+#endif
         #endregion
 
         #region "Groups"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         /// <summary>
         /// Gets all the groups that the current group belongs to.
         /// A group can be a member of another group
@@ -455,11 +472,13 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
         #endregion
 
         #region "Role Rights"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
         public static async Task<List<string>> GetGroupsAccessByUser(IRenveFenDbContext db, int UserID)
         {
             // Get User
@@ -503,11 +522,13 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
         #endregion
 
         #region "Tax Years"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.10.cs
         public static async Task<TaxYearFeedback> AddTaxYear(IRenveFenDbContext db, int companyID, TaxYear ty, LockInfo lockInfo)
         {
             var retVal = new TaxYearFeedback();
@@ -562,6 +583,7 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
         public static async Task UpdateTaxYear(IRenveFenDbContext db, TaxYear ty, LockInfo lockInfo)
         {
@@ -576,6 +598,7 @@ namespace RenveFen.Logic
 
         #region "Reference Codes"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.9.cs
         public static async Task AddReferenceCode(IRenveFenDbContext db, ReferenceCode rc, LockInfo lockInfo)
         {
             // The add runs with a new, empty LockInfo, not the caller's lockInfo.
@@ -584,6 +607,7 @@ namespace RenveFen.Logic
             using (await RenveFenReferenceCodeHelper.Semaphore.BlockAsync())
                 RenveFenReferenceCodeHelper.Instance.AddReferenceCode(rc.ReferenceCode1);
         }
+#endif
 
         public static async Task UpdateReferenceCode(IRenveFenDbContext db, ReferenceCode rc, LockInfo lockInfo)
         {
@@ -593,6 +617,7 @@ namespace RenveFen.Logic
                 RenveFenReferenceCodeHelper.Instance.UpdateReferenceCode(rc.ReferenceCode1);
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.9.cs
         public static async Task AddOrUpdateHiddenReferenceCodeValue(IRenveFenDbContext db, string referenceCode, string newValue)
         {
             switch(referenceCode)
@@ -637,7 +662,9 @@ namespace RenveFen.Logic
                     throw new Exception($"Code not set up to overwrite this reference code, {referenceCode}. Code: c8ejgndfj");
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
         public static async Task<string> GetReferenceCodeValue(IRenveFenDbContext db, string referenceCode)
         {
             // A missing code returns an empty string instead of null.
@@ -651,7 +678,9 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.18.cs
         public static async Task DeleteReferenceCode(IRenveFenDbContext db, int referenceCodeID, LockInfo lockInfo)
         {
             var getReferenceCodeByReferenceCodeID = new Func<IRenveFenDbContext, int, Task<ReferenceCode>>(async (serverDC, searchID) =>
@@ -668,11 +697,13 @@ namespace RenveFen.Logic
             using (await RenveFenReferenceCodeHelper.Semaphore.BlockAsync())
                 RenveFenReferenceCodeHelper.Instance.DeleteReferenceCode(referenceCodeID);
         }
+#endif
 
         #endregion
 
         #region "Fuel Calculation date methods"
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         private static async Task<DateTime> GetDateForSystemRefCode(IRenveFenDbContext db, string code)
         {
             // Text1 must hold a day/month/year string split on '/': "01/07/2021" gives day 1,
@@ -687,7 +718,9 @@ namespace RenveFen.Logic
 
             return new DateTime(Convert.ToInt32(splitComparisonDate[2]), Convert.ToInt32(splitComparisonDate[1]), Convert.ToInt32(splitComparisonDate[0]));
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         private static async Task<bool> IsDateForSystemRefCodeValid(IRenveFenDbContext db, DateTime date, string code)
         {
             // If selected date is on or after the first tade date - use new calculation
@@ -699,55 +732,70 @@ namespace RenveFen.Logic
             // day.
             return date >= maxValidIssuanceDate;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
         internal static async Task<DateTime> GetFCValidDate(IRenveFenDbContext db)
         {
             const string FC_IMPLEMENTED_DATE_CODE = "FC.DATIMP";
 
             return await GetDateForSystemRefCode(db, FC_IMPLEMENTED_DATE_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         internal static async Task<bool> IsFCValid(IRenveFenDbContext db, DateTime date)
         {
             const string FC_IMPLEMENTED_DATE_CODE = "FC.DATIMP";
 
             return await IsDateForSystemRefCodeValid(db, date, FC_IMPLEMENTED_DATE_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
         internal static async Task<DateTime> GetNewJnlMethodDate(IRenveFenDbContext db)
         {
             const string NEW_JNL_CODE = "JNLEV.DATIMP";
 
             return await GetDateForSystemRefCode(db, NEW_JNL_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         internal static async Task<bool> IsNewJnlMethodValid(IRenveFenDbContext db, DateTime date)
         {
             const string NEW_JNL_CODE = "JNLEV.DATIMP";
 
             return await IsDateForSystemRefCodeValid(db, date, NEW_JNL_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         internal static async Task<bool> IsCICRateValid(IRenveFenDbContext db, DateTime date)
         {
             const string NEW_CIC_CODE = "BA.DATIMP";
 
             return await IsDateForSystemRefCodeValid(db, date, NEW_CIC_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         internal static async Task<bool> IsCBCValid(IRenveFenDbContext db, DateTime date)
         {
             const string NEW_CBC_CODE = "CB.DATIMP";
 
             return await IsDateForSystemRefCodeValid(db, date, NEW_CBC_CODE);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<bool> IsCBCCurrentlyAvailable(IRenveFenDbContext db)
         {
             // Compares the current UTC time with a date built from the reference text, so near
             // midnight the answer can differ from a comparison using local time.
             return await IsDateForSystemRefCodeValid(db, DateTime.UtcNow, "CB.DATIMP");
         }
+#endif
 
         #endregion
     }

@@ -16,6 +16,8 @@ using Entities = RenveFen.Framework.Model.Entities;
 
 namespace RenveFen.Logic
 {
+  using Tracer = RenveFen.Tracer.CodeInfo;
+
   public static partial class ManagerLogic
   {
     public static async Task<string> GetCurrencyListXML(IRenveFenDbContext db, bool onlyReportingCurrencies = false)
@@ -94,6 +96,7 @@ namespace RenveFen.Logic
       return result;
     }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.4.cs
     public static async Task<string> GetCurrencyXML(IRenveFenDbContext db)
     {
       Tracer.Enter(1);
@@ -110,7 +113,9 @@ namespace RenveFen.Logic
       Tracer.Leave(1, result);
       return result;
     }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.4.cs
     public static async Task<string> GetExchangeRateXML(IRenveFenDbContext db, int erHeaderID)
     {
       Tracer.Enter(1);
@@ -126,6 +131,7 @@ namespace RenveFen.Logic
       Tracer.Leave(1, result);
       return result;
     }
+#endif
 
     public static async Task<DateTime> GetDateForSystemRefCode(IRenveFenDbContext db, string code)
     {

@@ -19,12 +19,14 @@ namespace RenveFen.Logic
     public static partial class ManagerLogic
     {
         #region logger implementation
+#if OTHER_VERSION // the same field is built from ManagerLogic.26.cs
         /// <summary>
         /// Shared by every method in this class; each public method brackets its body with
         /// TraceEnter and TraceLeave so entry, duration and outcome are logged in one consistent
         /// shape.
         /// </summary>
         private static Tracer.Serilog.Adapters.LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
+#endif
         #endregion
 
         #region Metadata

@@ -8,10 +8,13 @@ namespace RenveFen.Logic
     using System;
     using System.Collections.Generic;
     using System.Threading.Tasks;
-    using Utilities.Helpers;
     using Global;
     using RenveFen.Tracer.Serilog.Adapters;
     using System.Diagnostics;
+    using User = RenveFen.Data.User;
+    using Company = RenveFen.Framework.Model.Entities.Company;
+    using CompanyUserGroup = RenveFen.Framework.Model.Entities.CompanyUserGroup;
+    using UserUserGroup = RenveFen.Framework.Model.Entities.UserUserGroup;
 
     #endregion
 
@@ -120,6 +123,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         public static async Task MoveCompanyIncomeCategoryDown(IRenveFenDbContext db, int companyIncomeCategoryID, LockInfo lockInfo)
         {
             const string methodInfo = "MoveCompanyIncomeCategoryDown(IRenveFenDbContext, Int32, LockInfo)";
@@ -176,7 +180,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         public static async Task MoveCompanyIncomeCategoryToBottom(IRenveFenDbContext db, int companyIncomeCategoryID, LockInfo lockInfo)
         {
             const string methodInfo = "MoveCompanyIncomeCategoryToBottom(IRenveFenDbContext, Int32, LockInfo)";
@@ -230,5 +236,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -127,6 +127,7 @@ namespace RenveFen.Logic
             log.TraceLeave(traceName, traceLevel, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
         
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.5.cs
         /// <summary>
         /// Saves the provisional tax year and all its provisional tax periods.
         /// </summary>
@@ -234,5 +235,6 @@ namespace RenveFen.Logic
             }
             log.TraceLeave(traceName, traceLevel, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
     }
 }

@@ -20,6 +20,7 @@ namespace RenveFen.Logic
     {
         #region Available Methods
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         /// <summary>
         /// Returns a boolean indicating if royalty tables are valid for a given date
         /// </summary>
@@ -44,7 +45,9 @@ namespace RenveFen.Logic
                 return ttFiltered.Any() | ttArr.Length == 0;
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         public static async Task<bool> IsRoyaltyCurrentlyAvailable(IRenveFenDbContext db)
         {
             return await Task.Run(() =>
@@ -54,7 +57,9 @@ namespace RenveFen.Logic
                 return IsRoyaltyValid(db, null);
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.25.cs
         public static async Task<bool> IsDesignatedEntitiesEnabled(IRenveFenDbContext db)
         {
             return await Task.Run(() =>
@@ -65,9 +70,11 @@ namespace RenveFen.Logic
                 return company != null && company.DesignatedCalculationMode != DesignatedCalculationMode.Disabled;
             });
         }
+#endif
 
         #region ReferenceType
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.9.cs
         public static async Task AddReferenceType(IRenveFenDbContext db, ReferenceType rt, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -76,7 +83,9 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.34.cs
         public static async Task UpdateReferenceType(IRenveFenDbContext db, ReferenceType rt, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -96,7 +105,9 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.18.cs
         public static async Task DeleteReferenceType(IRenveFenDbContext db, int referenceTypeID, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -109,6 +120,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
         #endregion
 
@@ -123,6 +135,7 @@ namespace RenveFen.Logic
             });
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
         public static async Task UpdateIncomeCategory(IRenveFenDbContext db, IncomeCategory ic, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -149,7 +162,9 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
         public static async Task DeleteIncomeCategory(IRenveFenDbContext db, int incomeCategoryID, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -162,6 +177,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
         public static RenveFen.Framework.Model.Entities.CompanyIncomeCategory AddCompanyIncomeCategoryPassthrough(IRenveFenDbContext db, RenveFen.Data.CompanyIncomeCategory ic, LockInfo lockInfo)
         {
@@ -286,6 +302,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.27.cs
         public static async Task MoveCompanyIncomeCategoryToTop(IRenveFenDbContext db, int companyIncomeCategoryID, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -302,7 +319,9 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.27.cs
         public static async Task MoveCompanyIncomeCategoryUp(IRenveFenDbContext db, int companyIncomeCategoryID, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -324,6 +343,7 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
         public static async Task MoveCompanyIncomeCategoryDown(IRenveFenDbContext db, int companyIncomeCategoryID, LockInfo lockInfo)
         {

@@ -20,7 +20,9 @@ namespace RenveFen.Logic
 {
 	public static partial class ManagerLogic
 	{
+#if OTHER_VERSION // the same field is built from ManagerLogic.34.cs
 		private readonly static LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
+#endif
 
 		public static async Task<IEnumerable<AuditLogEntry>> SearchAuditLogEntries(IRenveFenDbContext db, AuditLogSearchParameters searchParameters)
 		{
@@ -233,6 +235,7 @@ ORDER BY AuditLog.AuditDate";
 			}
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
 		public static async Task SwapAverageCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			Logger.TraceEnter(Tuple.Create("traceLevel", "1"));
@@ -270,6 +273,7 @@ ORDER BY AuditLog.AuditDate";
 				Logger.TraceLeave();
 			}
 		}
+#endif
 
 		public static async Task VerifyReview(IRenveFenDbContext db, Int32 erHeaderID, LockInfo lockInfo)
 		{

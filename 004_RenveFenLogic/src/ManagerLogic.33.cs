@@ -8,10 +8,8 @@ using System.Runtime.ExceptionServices;
 using System.Threading.Tasks;
 using System.Web.Security;
 using RenveFen.Data;
-using RenveFen.Framework.Extensions;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Framework.Utilities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Exceptions;
@@ -20,7 +18,9 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // the same field is built from ManagerLogic.28.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
+#endif
 
         #region Currency
 
@@ -66,6 +66,7 @@ namespace RenveFen.Logic
         #region ER Item
 
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
         public static async Task UpdateERItem(IRenveFenDbContext db, long erItemID, decimal oValue, decimal aValue, decimal cValue, LockInfo lockInfo)
         {
             const int traceLevel = 1;
@@ -105,6 +106,7 @@ namespace RenveFen.Logic
                             {"traceLevel", traceLevel.ToString()},
                         });
         }
+#endif
 
         #endregion
 

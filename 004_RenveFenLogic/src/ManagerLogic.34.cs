@@ -20,6 +20,7 @@ namespace RenveFen.Logic
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Logger =
                 RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ManagerLogic));
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
         internal static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateRates(IRenveFenDbContext, List`1, LockInfo)";
@@ -105,10 +106,12 @@ namespace RenveFen.Logic
 
             Logger?.TraceLeave(traceMethod, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
 
         #endregion
 
         #region Reference Codes
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.cs
         internal static async Task UpdateReferenceCode(IRenveFenDbContext db, RenveFen.Data.ReferenceCode rc,
                 LockInfo lockInfo)
         {
@@ -170,6 +173,7 @@ namespace RenveFen.Logic
 
             Logger?.TraceLeave(traceMethod, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
         #endregion
 
         #region Reference Types
@@ -220,6 +224,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Tax Years
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.cs
         internal static async Task UpdateTaxYear(IRenveFenDbContext db, RenveFen.Data.TaxYear ty, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateTaxYear(IRenveFenDbContext, TaxYear, LockInfo)";
@@ -323,6 +328,7 @@ namespace RenveFen.Logic
 
             Logger?.TraceLeave(traceMethod, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
         #endregion
     }
 }

@@ -15,6 +15,7 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.cs
         public static async Task UpdateTaxYear(
           IRenveFenDbContext db,
           RenveFen.Data.TaxYear ty,
@@ -48,6 +49,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         public static async Task<RenveFen.Data.User> UpdateUser(
           IRenveFenDbContext db,

@@ -17,6 +17,7 @@ namespace RenveFen.Logic
 
         #region Update User Group
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.35.cs
         public static async System.Threading.Tasks.Task UpdateUserGroup(IRenveFenDbContext db, RenveFen.Data.UserGroup ug, LockInfo lockInfo)
         {
             // The screen lock is taken before the try, so a failed lock attempt never reaches the
@@ -47,6 +48,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         #endregion
 

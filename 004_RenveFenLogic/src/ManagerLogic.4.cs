@@ -21,6 +21,7 @@ namespace RenveFen.Logic
     public static partial class ManagerLogic
     {
         #region Income Category
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.WinForm.cs
         /// <summary>
         /// Builds grid rows for one company's income categories, read without change tracking since
         /// the rows are only serialized. Errors are logged through the context and then rethrown,
@@ -49,13 +50,17 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
         public static async Task<string> GetIncomeCategoryXML(IRenveFenDbContext db, int companyID)
         {
             return (await CreateIncomeCategoryXML(db, companyID)).XML.ToString();
         }
+#endif
         #endregion
         #region Reference Type
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.2.cs
         internal static async Task<GridResult> CreateReferenceTypeXML(IRenveFenDbContext db)
         {
             try
@@ -79,12 +84,16 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
         public static async Task<string> GetReferenceTypeXML(IRenveFenDbContext db)
         {
             return (await CreateReferenceTypeXML(db)).XML.ToString();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
         public static async Task<string> GetReferenceTypeListXML(IRenveFenDbContext db)
         {
             try
@@ -100,10 +109,12 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         #endregion
         #region Reference Code
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.13.cs
         internal static async Task<GridResult> CreateReferenceCodeXML(IRenveFenDbContext db)
         {
             try
@@ -125,14 +136,18 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
         public static async Task<string> GetReferenceCodeXML(IRenveFenDbContext db)
         {
             return (await CreateReferenceCodeXML(db)).XML.ToString();
         }
+#endif
 
         #endregion
         #region Tax Year
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.15.cs
         internal static async Task<GridResult> CreateTaxYearXML(IRenveFenDbContext db, int currentUserID)
         {
             try
@@ -161,13 +176,17 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<string> GetTaxYearXML(IRenveFenDbContext db, int currentUserID)
         {
             return (await CreateTaxYearXML(db, currentUserID)).XML.ToString();
         }
+#endif
         #endregion
         #region User Group
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.15.cs
         internal static async Task<GridResult> CreateUserGroupXML(IRenveFenDbContext db)
         {
             try
@@ -191,11 +210,14 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<string> GetUserGroupXML(IRenveFenDbContext db)
         {
             return (await CreateUserGroupXML(db)).XML.ToString();
         }
+#endif
         #endregion
         #region Role & User
 
@@ -251,11 +273,14 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<string> GetUserXML(IRenveFenDbContext db, int requestingUserID)
         {
             return (await CreateUserXML(db, requestingUserID)).XML.ToString();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
         public static async Task<string> GetLinkUserXML(IRenveFenDbContext db, int userGroupID)
         {
             try
@@ -273,25 +298,31 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<IEnumerable<User>> GetUsers(IRenveFenDbContext db)
         {
             // Loads every user with change tracking and no filter or ordering.
             return await db.User.ToListAsync();
         }
+#endif
         #endregion
 
         #region Audit Log
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
         public static async Task<IEnumerable<string>> GetAuditEntityList(IRenveFenDbContext db)
         {
             // DISTINCT returns each entity type once, with no ORDER BY, so the order is whatever
             // the database returns.
             return await db.Database.SqlQuery<string>("SELECT DISTINCT(EntityType) FROM AuditLog").ToListAsync();
         }
+#endif
         #endregion
 
         #region Version Utilities
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
         public static async Task<Version> GetSpecificVersion(IRenveFenDbContext db, int databaseVersionNumber)
         {
             try
@@ -307,10 +338,12 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
         #endregion
 
         #region Audit Log Search
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.30.cs
         public static async Task<IEnumerable<AuditLogEntry>> SearchAuditLogEntries(IRenveFenDbContext db, AuditLogSearchParameters searchParameters)
         {
             try
@@ -397,6 +430,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         public static IEnumerable<AuditLogEntry> SearchAuditLogHeadEntries(IRenveFenDbContext db, AuditLogSearchParameters searchParameters)
         {
@@ -505,6 +539,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Currency
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.10.cs
         internal static async Task<GridResult> CreateCurrencyXML(IRenveFenDbContext db)
         {
             try
@@ -526,12 +561,14 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         public static async Task<string> GetCurrencyXML(IRenveFenDbContext db)
         {
             return (await CreateCurrencyXML(db)).XML.ToString();
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         public static async Task<string> GetCurrencyListXML(IRenveFenDbContext db, bool onlyReportingCurrencies = false)
         {
             try
@@ -551,6 +588,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
 
         #endregion
@@ -586,6 +624,7 @@ namespace RenveFen.Logic
             return (await CreateExchangeRateXML(db, erHeaderID)).XML.ToString();
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         public static async Task<string> GetERListXML(IRenveFenDbContext db)
         {
             try
@@ -600,6 +639,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
         #endregion
     }
 }

@@ -21,6 +21,7 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
         public static async Task<string> GetBusinessActivityListXML(IRenveFenDbContext db)
         {
             var results = await db.ReferenceCode.Where(r => r.ListType == ReferenceCodeTypeEnum.BusinessActivity).ToListAsync();
@@ -38,7 +39,9 @@ namespace RenveFen.Logic
             sb.Append("</items>");
             return sb.ToString();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         public static async Task<string> GetCountryCodeListXML(IRenveFenDbContext db)
         {
             var results = await db.ReferenceCode.Where(r => r.ListType == ReferenceCodeTypeEnum.CountryCode).ToListAsync();
@@ -54,6 +57,7 @@ namespace RenveFen.Logic
             sb.Append("</items>");
             return sb.ToString();
         }
+#endif
 
 		private static string GetProvisionalPaymentName(int paymentNumber)
 		{
@@ -168,6 +172,7 @@ namespace RenveFen.Logic
 			}
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteProvTaxYear(IRenveFenDbContext db, int provTaxYearId, LockInfo lockInfo)
 		{
 			// SingleOrDefaultAsync gives null for an unknown id, and Entry then receives that
@@ -176,7 +181,9 @@ namespace RenveFen.Logic
 			db.Entry<ProvTaxYear>(provTaxYear).State = System.Data.Entity.EntityState.Deleted;
 			await db.SaveChangesAsync().ConfigureAwait(false);
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.WinForm.cs
 		internal static async Task<GridResult> CreateProvTaxYearListXML(IRenveFenDbContext db, int currentUserID)
 		{
 			var results = await db.ProvTaxYear.Include(a => a.ProvHeader).ToListAsync();
@@ -197,7 +204,9 @@ namespace RenveFen.Logic
 			}
 			return gridResult;
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
 		public static async Task<string> GetProvTaxYearListXML(IRenveFenDbContext db, int currentUserID)
 		{
 			var results = await db.ProvTaxYear.Include(a => a.ProvHeader).OrderByDescending(x => x.CreatedDate).ToListAsync();
@@ -221,6 +230,7 @@ namespace RenveFen.Logic
 			sb.Append("</items>");
 			return sb.ToString();
 		}
+#endif
 
 		internal static async Task<GridResult> CreateProvTaxYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.ProvTaxYear pTaxYear, RenveFen.Data.ProvTaxPeriod[] pTaxPeriods)
 		{
@@ -242,6 +252,7 @@ namespace RenveFen.Logic
 			return gridResult;
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
 		public static async Task<string> GetProvTaxYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.ProvTaxYear pTaxYear, RenveFen.Data.ProvTaxPeriod[] pTaxPeriods)
 		{
 
@@ -264,6 +275,7 @@ namespace RenveFen.Logic
 			sb.Append("</items>");
 			return sb.ToString();
 		}
+#endif
 
 		public static async Task SaveTRYear(IRenveFenDbContext db, int companyID, RenveFen.Data.TRYear trYear, LockInfo lockInfo)
 		{
@@ -293,6 +305,7 @@ namespace RenveFen.Logic
 			);
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.19.cs
 		public static async Task DeleteTRYear(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
 		{
 			// SingleOrDefaultAsync gives null for an unknown id, and Entry then receives that
@@ -301,7 +314,9 @@ namespace RenveFen.Logic
 			db.Entry<TRYear>(trYear).State = System.Data.Entity.EntityState.Deleted;
 			await db.SaveChangesAsync().ConfigureAwait(false);
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.CreateTrYearList.cs
 		public static async Task<GridResult> CreateTRYearListXML(IRenveFenDbContext db, int currentUserID)
 		{
 			// Lists only years that include reconciliation details and have at least one usage
@@ -323,7 +338,9 @@ namespace RenveFen.Logic
 			}
 			return gridResult;
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
 		public static async Task<string> GetTRYearListXML(IRenveFenDbContext db, int currentUserID)
 		{
 			var user = db.User.Find(currentUserID);
@@ -351,7 +368,9 @@ namespace RenveFen.Logic
 			sb.Append("</items>");
 			return sb.ToString();
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.14.cs
 		internal static async Task<GridResult> CreateTRYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.TRYear trYear, bool ForcePreviousDate)
 		{
 			bool isReadOnly = true;
@@ -472,7 +491,9 @@ namespace RenveFen.Logic
 
 			return gridResult;
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.23.cs
 		public static async Task<string> GetTRYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.TRYear trYear, bool ForcePrevious)
 		{
 			bool isReadOnly = true;
@@ -543,5 +564,6 @@ namespace RenveFen.Logic
 			sb.Append("</items>");
 			return sb.ToString();
 		}
+#endif
     }
 }

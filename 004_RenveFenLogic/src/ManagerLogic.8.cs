@@ -33,8 +33,11 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // the same field is built from ManagerLogic.34.cs
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         /// <summary>
         /// Adds one income category for a company under a screen lock. It rejects a duplicate
         /// description, appends the category to the end of the sequence and returns the new
@@ -103,6 +106,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             return result;
         }
+#endif
         
         public static async Task UpdateCompanyIncomeCategory(IRenveFenDbContext db, RenveFen.Data.CompanyIncomeCategory ic,
             LockInfo lockInfo)
@@ -657,6 +661,7 @@ namespace RenveFen.Logic
             return ret;
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
         /// <summary>
         /// Adds a currency, then creates one exchange-rate header per currency that already exists,
         /// with one rate item for every distinct tax period date pair.
@@ -749,6 +754,7 @@ namespace RenveFen.Logic
                 new[] { new Tuple<string, string>("traceLevel", "1") },
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
 
         /// <summary>
         /// Only checks that a type-1 calculation header with a status exists for the period. The
@@ -793,6 +799,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.10.cs
         public static async Task<int> AddUserGroup(IRenveFenDbContext db, UserGroup userGroup, LockInfo lockInfo)
         {
             long startTicks = Stopwatch.GetTimestamp();
@@ -857,6 +864,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             return result;
         }
+#endif
 
         public static async Task ModifyUserGroup(IRenveFenDbContext db, UserGroup userGroup, LockInfo lockInfo)
         {

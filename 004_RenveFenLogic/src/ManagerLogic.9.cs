@@ -23,6 +23,7 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         /// <summary>
         /// Adds an income category and sets it up for every company, retiring older categories with
         /// the same code. This runs under the screen lock described by lockInfo.
@@ -110,6 +111,7 @@ namespace RenveFen.Logic
                     await Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Looks up a hidden reference code by code and sets its value, creating it if it is

@@ -235,6 +235,7 @@ namespace RenveFen.Logic
 			return returnItems;
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.28.cs
 		/// <summary>
 		/// Refreshes deferred tax and reapplies justifications for every balance touched by the
 		/// changed items. Opening and closing changes go through ocList, and average changes go
@@ -328,6 +329,7 @@ namespace RenveFen.Logic
 			}
 			
 		}
+#endif
 
 		/// <summary>
 		/// Each entry has the form METHOD_id=value. For example, "CER_42=1.25" sets the closing
@@ -488,6 +490,7 @@ namespace RenveFen.Logic
 			await db.SaveChangesAsync();
 		}
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
 		public static async Task UpdateCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)
 		{
 			currency.WasStarred = false;
@@ -502,17 +505,21 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteCurrency(IRenveFenDbContext db, int currencyID, LockInfo lockInfo)
 		{
 			IGATManager.markAsDeleted(db, "Currency", currencyID);
 
 			await db.SaveChangesAsync();
 		}
+#endif
 		#endregion
 
 		#region Security
 		#region UserGroup
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.10.cs
 		public static async Task AddUserGroup(IRenveFenDbContext db, UserGroup ug, LockInfo lockInfo)
 		{
 			ug.WasStarred = false;
@@ -524,7 +531,9 @@ namespace RenveFen.Logic
 			
 			await db.SaveChangesAsync();
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.35.cs
 		public static async Task UpdateUserGroup(IRenveFenDbContext db, UserGroup ug, LockInfo lockInfo)
 		{
 			ug.WasStarred = false;
@@ -548,7 +557,9 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
 		public static async Task DeleteUserGroup(IRenveFenDbContext db, int userGroupID, LockInfo lockInfo)
 		{
 			// Permissions are marked deleted before the group. Only the group row with the latest
@@ -561,9 +572,11 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 		#endregion
 
 		#region CompanyUserGroup
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteCompanyUserGroup(IRenveFenDbContext db, int companyUserGroupID, LockInfo lockInfo)
 		{
 			CompanyUserGroup cug = DatabaseSelector.SelectCompanyUserGroup(db, companyUserGroupID);
@@ -582,9 +595,11 @@ namespace RenveFen.Logic
 
 			DatabaseHelper.LogAfter(db);
 		}
+#endif
 		#endregion
 
 		#region UserUserGroup
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
 		public static async Task DeleteUserUserGroup(IRenveFenDbContext db, int userUserGroupID, LockInfo lockInfo)
 		{
 			UserUserGroup uug = DatabaseSelector.SelectUserUserGroup(db, userUserGroupID);
@@ -601,6 +616,7 @@ namespace RenveFen.Logic
 
 			DatabaseHelper.LogAfter(db);
 		}
+#endif
 		#endregion
 		#endregion
 	}

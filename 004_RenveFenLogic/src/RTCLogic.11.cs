@@ -28,6 +28,7 @@ namespace RenveFen.Logic
         #region Update
 
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.cs
         /// <summary>
         /// This function will update the cells of an RTC sheet
         /// </summary>
@@ -82,6 +83,7 @@ namespace RenveFen.Logic
                 if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         #endregion Update
         #endregion InsertUpdateDelete
@@ -94,6 +96,7 @@ namespace RenveFen.Logic
 
         #region CalcAsync
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.cs
         public static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int rtcHeaderID,
             long calculationItemID,
@@ -197,6 +200,7 @@ namespace RenveFen.Logic
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
         #endregion CalcAsync
     }
 }

@@ -14,6 +14,7 @@ namespace RenveFen.Logic
 {
     public static partial class RTCLogic
     {
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.4.cs
         /// <summary>
         /// Maps the specified ROM item to the specified RTC report row.
         /// </summary>
@@ -26,6 +27,7 @@ namespace RenveFen.Logic
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
         }
+#endif
 
         /// <summary>
         /// Updates the Calculation Value of the specified RTC Item if it is "mapped".

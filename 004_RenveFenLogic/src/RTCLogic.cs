@@ -23,6 +23,7 @@ namespace RenveFen.Logic
     public static partial class RTCLogic
     {
         #region Methods
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
         /// <summary>
         /// Updates a Column 8, Value cell in the grid.
         /// </summary>
@@ -62,6 +63,7 @@ namespace RenveFen.Logic
                 return true;
             });
         }
+#endif
 
         private static void UpdateCellValuePassthrough(
             IRenveFenDbContext db
@@ -411,6 +413,7 @@ namespace RenveFen.Logic
         }
 
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
         /// <summary>
         /// Removes the selected calculation item from the data model in the edit section.
         /// </summary>
@@ -652,7 +655,9 @@ namespace RenveFen.Logic
                 return resultItemIDs.Count > 0 ? resultItemIDs : null;
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.3.cs
         /// <summary>
         /// Creates items for an RTCHeader
         /// </summary>
@@ -714,7 +719,9 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
         /// <summary>
         /// Deletes items of an RTCHeader
         /// </summary>
@@ -763,7 +770,9 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.8.cs
         /// <summary>
         /// Moves the row up in the grid.
         /// </summary>
@@ -852,7 +861,9 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.7.cs
         /// <summary>
         /// Moves the row down in the grid.
         /// </summary>
@@ -941,7 +952,9 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.5.cs
         /// <summary>
         /// Calculates and selects all RTC data and returns a GridResult.
         /// </summary>
@@ -1063,7 +1076,9 @@ namespace RenveFen.Logic
                 transportation, rtcStatusMessages, processedData, IsPartialResult);
             return result;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
         /// <summary>
         /// Returns the RTC xml.
         /// </summary>
@@ -1079,6 +1094,7 @@ namespace RenveFen.Logic
                 doc.Add(XDocument.Parse(gridResult.Data.ToArray()[0]).Root);
                 return doc.ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         /// <summary>
         /// Splits the list of CompanyIncomeCategory into Refined and Unrefined lists.
@@ -1124,6 +1140,7 @@ namespace RenveFen.Logic
             return splitIDList;
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.7.cs
         /// <summary>
         /// Returns bool True if input items have mismatch flag enabled.
         /// </summary>
@@ -1156,6 +1173,7 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
         #endregion
     }
 }

@@ -11,7 +11,9 @@ namespace RenveFen.Logic
 {
     public static partial class RTLLogic
     {
+#if OTHER_VERSION // the same field is built from RTLLogic.2.cs
         private static LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(RTLLogic));
+#endif
         /// <summary>
         /// Returns true when the period's return-to-provision total differs from the current tax
         /// calculation total.

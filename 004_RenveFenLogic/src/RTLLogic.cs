@@ -20,6 +20,7 @@ namespace RenveFen.Logic
     {
         #region RTL
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.10.cs
         /// <summary>
         /// Check if there the latest rtl exist in this tax period.
         /// </summary>
@@ -57,7 +58,9 @@ namespace RenveFen.Logic
 
             return false;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.11.cs
         /// <summary>
         /// A missing header in both the current and last accepted year counts as a mismatch;
         /// otherwise the result is the reverse of its acceptance flag.
@@ -82,7 +85,9 @@ namespace RenveFen.Logic
                 return true;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.4.cs
         /// <summary>
         /// Accept RTL
         /// </summary>
@@ -126,7 +131,9 @@ namespace RenveFen.Logic
                 InitHelper.Save(lockInfo, db, journalHeader, "ResetAllSource");
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(cellValues[0].TaxPeriodID);
@@ -170,6 +177,7 @@ namespace RenveFen.Logic
                 UpdateCellValuePassthrough(db, rtlItem, taxPeriod.TaxPeriodID, value, journalName, drJournal, crJournal, obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, journalHeader, journalItems, companyJournals, decimalPlaces, lockInfo);
             }
         }
+#endif
 
         public static void UpdateCellValuePassthrough(IRenveFenDbContext db, RTLItem rtlItem, int taxPeriodID, decimal value, string journalName, string drJournal, string crJournal, RTLOBHeader obRTL, RTLItem obItem, CalculationGroup itemCalcGroup, CalculationItem itemCalcItem, TaxYear currentYear, TaxYear valueYear, TaxYear lastAcceptedYear, TaxJournalHeader journalHeader, IEnumerable<TaxJournalItem> journalItems, IEnumerable<CompanyJournal> companyJournals, int decimalPlaces, LockInfo lockInfo)
         {
@@ -510,6 +518,7 @@ namespace RenveFen.Logic
             db.SaveChanges();
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.12.cs
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(cellValues[0].TaxPeriodID);
@@ -744,6 +753,7 @@ namespace RenveFen.Logic
                 UpdateCellValuePassthrough(db, rtlItem, taxPeriod.TaxPeriodID, value, "JN_22", "JN_23", "JN_22", obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, null, null, null, decimalPlaces, lockInfo);
             }
         }
+#endif
 
         private async static Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo)
         {
@@ -783,6 +793,7 @@ namespace RenveFen.Logic
             return await db.SaveChangesAsync();
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> valueCheck = new List<string>();
@@ -994,9 +1005,11 @@ namespace RenveFen.Logic
 
             return valueCheck;
         }
+#endif
         #endregion
 
         #region Backup and Restore
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.6.cs
         public static async Task AddTaxYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
@@ -1349,7 +1362,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.10.cs
         public static async Task DeleteLastYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
@@ -1371,7 +1386,9 @@ namespace RenveFen.Logic
                 RTLOBHeader.Delete(db, lockInfo, rtlHeaderID: obRTL.RTLOBHeaderID);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.5.cs
         public static async Task AddItem(IRenveFenDbContext db, int taxPeriodID, string name, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
@@ -1392,6 +1409,7 @@ namespace RenveFen.Logic
             }
             await db.SaveChangesAsync();
         }
+#endif
         #endregion
     }
 }

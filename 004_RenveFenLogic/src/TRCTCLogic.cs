@@ -105,6 +105,7 @@ namespace RenveFen.Logic {
 		}
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Check if the mapping item has a mismatch.
 		/// </summary>
@@ -133,7 +134,9 @@ namespace RenveFen.Logic {
 					.Where(y => y.TRCTCItemID == x.TRCTCItemID).OrderByDescending(y => y.AuditDate).Take(1).SingleOrDefault().MappingPercentage.Equals(x.MappedValue ?? 0))
 					.Any();
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Verifies that the current user can approve the specified task at the specified time.
 		/// </summary>
@@ -212,6 +215,7 @@ namespace RenveFen.Logic {
 			// When no step blocks, the result of the first check is returned unchanged.
 			return approval;
 		}
+#endif
 
 		/// <summary>
 		/// Calculates the mapped total for a given calculation total row.
@@ -290,6 +294,7 @@ namespace RenveFen.Logic {
 			return mappedTotal;
 		}
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Changes the applicable tax rate for the specified tax year and recalculates tax return items
 		/// and income adjustment values.
@@ -322,7 +327,9 @@ namespace RenveFen.Logic {
 				UpdateLogic.UpdateTaxReturnYearTaxRate(lockInfo, db, trYearID, rate);
 			}
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Adds a calculation item mapping to the specified account or amount on the specified row of the
 		/// tax return description block.
@@ -390,6 +397,7 @@ namespace RenveFen.Logic {
 					});
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Updates a TRCTCItem mapped to a TRDTCItem
@@ -454,6 +462,7 @@ namespace RenveFen.Logic {
 		}
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Edits a Tax Return value and updates all applicable year-to-date and opening values. This method recalculates the calculation
 		/// items and income adjustments where applicable.
@@ -546,6 +555,7 @@ namespace RenveFen.Logic {
 			// Indication that the operation was successful
 			return true;
 		}
+#endif
 
 
 		/// <summary>
@@ -611,6 +621,7 @@ namespace RenveFen.Logic {
 		}
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Updates tax return calculation group values.
 		/// </summary>
@@ -732,8 +743,10 @@ namespace RenveFen.Logic {
 			}
 
 		}
+#endif
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Updates the value of a tax return calculation item with the specified new value.
 		/// </summary>
@@ -1026,9 +1039,11 @@ namespace RenveFen.Logic {
 			// flagged above and items reported by the mapped value updates after rounding.
 			return unMappedItems;
 		}
+#endif
 
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Adds all calculation items to an existing calculation group.
 		/// </summary>
@@ -1318,8 +1333,10 @@ namespace RenveFen.Logic {
 				UpdateLogic.UpdateTaxReturnDependents(lockInfo, db, DatabaseSelector.SelectTRCT(db, trYearID), ctCalculationGroup.Total);
 			}
 		}
+#endif
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Deletes all items from a calculation group
 		/// </summary>
@@ -1423,8 +1440,10 @@ namespace RenveFen.Logic {
 			// Sync rows after deleting calculation groups
 			db.SyncTRCTRowPosition(trYearID);
 		}
+#endif
 
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Moves the specified calculation item up by one row.
 		/// </summary>
@@ -1448,7 +1467,9 @@ namespace RenveFen.Logic {
 			// Only the move is performed here. The selected items are not used.
 			DatabaseCommitMethods.MoveTRCTItemUp(db, trYearID, currentItemID, lockInfo);
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Moves the specified calculation item down by one row.
 		/// </summary>
@@ -1472,7 +1493,9 @@ namespace RenveFen.Logic {
 			// Moving down mirrors moving up, with the bounds handled by the commit method.
 			DatabaseCommitMethods.MoveTRCTItemDown(db, trYearID, currentItemID, lockInfo);
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Submits the tax return for review, or directly to approval if there is no reviewer on the tax branch.
 		/// </summary>
@@ -1565,7 +1588,9 @@ namespace RenveFen.Logic {
 
 			return "";
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Submits the tax return for approval.
 		/// </summary>
@@ -1648,7 +1673,9 @@ namespace RenveFen.Logic {
 
 			return "";
 		}
+#endif
 
+#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
 		/// <summary>
 		/// Clears prior reviewer or approver task message for the specified tax year and updates or adds
 		/// the new reviewer's message.
@@ -1689,5 +1716,6 @@ namespace RenveFen.Logic {
 				db.TransactionID, attachments.Select(a => a.FileName).JoinAlt(","), attachments.Select(a => a.FileData).JoinAlt(",")
 			);
 		}
+#endif
 	}
 }

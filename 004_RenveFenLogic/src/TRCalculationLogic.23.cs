@@ -26,7 +26,7 @@ namespace RenveFen.Logic
         /// here is dereferenced without a null check, so the tax-return year, the review comment
         /// and the lock creator must all exist.
         /// </summary>
-        public static async Task<GridResult> CreateReviewCommentXML(IRenveFenDbContext db, string calculationType, int trYearID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
+        public static async Task<GridResult> CreateReviewCommentXML(IRenveFenDbContext db, int trYearID, string calculationType, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
         {
             CalculationType typeEntity;
             RenveFen.Framework.Model.Entities.TRYear item;

@@ -92,7 +92,7 @@ namespace RenveFen.Logic
                     // after IsMarkedForReview is set.
                     LogLogic.LogChange(db.TransactionID, trReviewComment.TRReviewCommentID, lockInfo.UserID, trReviewComment, rowToEdit =>
                     {
-                        rowToEdit.IsMarkedForReview = state;
+                        rowToEdit.IsClosed = state;
                     });
 
                     await db.SaveChangesAsync();

@@ -101,6 +101,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         /// <summary>
         /// Renames one calculation item, then copies the new name onto at most one item of the same
         /// template that links to it, prefixed with that item's group name.
@@ -152,5 +153,6 @@ namespace RenveFen.Logic
                 await db.RemoveScreenLock(lockInfo);
             }
         }
+#endif
     }
 }

@@ -45,6 +45,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         public static async Task UpdateClassifier(IRenveFenDbContext db, Classifier classifier, LockInfo lockInfo, params string[] roles)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -86,6 +87,7 @@ namespace RenveFen.Logic
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// The description and both journal values are overwritten as given, so null or empty input

@@ -42,6 +42,7 @@ namespace RenveFen.Logic
 
         #region DB Insert/Update/Delete
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.16.cs
         /// <summary>
         /// Every write in this region goes through a stored procedure and passes lockInfo as its
         /// last parameter, so the procedure can check the caller's lock.
@@ -53,6 +54,7 @@ namespace RenveFen.Logic
                 new SqlParam("DisplayText", displayText),
                 lockInfo.GetSqlParam());
         }
+#endif
 
         public static async Task AddCalculationItem(IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
         {
@@ -62,6 +64,7 @@ namespace RenveFen.Logic
                 lockInfo.GetSqlParam());
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.14.cs
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
         {
             // This sets the command timeout on the shared context before the call, so it also
@@ -73,6 +76,7 @@ namespace RenveFen.Logic
                 new SqlParam("DisplayText", displayText),
                 lockInfo.GetSqlParam());
         }
+#endif
 
         public static async Task UpdateCalculationItem(IRenveFenDbContext db, long calculationItemID, string displayText, LockInfo lockInfo)
         {
@@ -82,20 +86,25 @@ namespace RenveFen.Logic
                 lockInfo.GetSqlParam());
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
         public static async Task DeleteTemplateItem(IRenveFenDbContext db, int templateItemID, LockInfo lockInfo)
         {
             await db.ExecuteProcAsync("pDeleteTemplateItem", "",
                 new SqlParam("TemplateItemID", templateItemID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         public static async Task DeleteCalculationItem(IRenveFenDbContext db, long calculationItemID, LockInfo lockInfo)
         {
             await db.ExecuteProcAsync("pDeleteCalculationItem", "",
                 new SqlParam("CalculationItemID", calculationItemID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         /// <summary>
         /// Removes every calculation template for the company in one procedure call; the caller's
         /// lock info goes with it.
@@ -106,7 +115,9 @@ namespace RenveFen.Logic
                 new SqlParam("CompanyID", companyID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.14.cs
         /// <summary>
         /// The company is passed as TargetCompanyID; the procedure decides where the imported
         /// templates come from.
@@ -117,6 +128,7 @@ namespace RenveFen.Logic
                 new SqlParam("TargetCompanyID", companyID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
         /// <summary>
         /// Templates are copied from copyCompanyID into companyID. Swapping the two arguments
@@ -130,6 +142,7 @@ namespace RenveFen.Logic
                 lockInfo.GetSqlParam());
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.15.cs
         public static async Task UpdateJournalTemplate(IRenveFenDbContext db, int journalTemplateID, string description, string drJournal, string crJournal, LockInfo lockInfo)
         {
             await db.ExecuteProcAsync("pUpdateJournalTemplate", "",
@@ -139,7 +152,9 @@ namespace RenveFen.Logic
                 new SqlParam("Crjournal", crJournal),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.15.cs
         public static async Task UpdateCompanyJournal(IRenveFenDbContext db, long companyJournalID, string description, string drJournal, string crJournal, LockInfo lockInfo)
         {
             await db.ExecuteProcAsync("pUpdateCompanyJournal", "",
@@ -149,14 +164,18 @@ namespace RenveFen.Logic
                 new SqlParam("Crjournal", crJournal),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
         public static async Task DeleteCompanyJournal(IRenveFenDbContext db, long companyJournalID, LockInfo lockInfo)
         {
             await db.ExecuteProcAsync("pDeleteCompanyJournal", "",
                 new SqlParam("CompanyJournalID", companyJournalID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         /// <summary>
         /// Deletes every journal for the company, not only the ones shown in the editor.
         /// </summary>
@@ -166,6 +185,7 @@ namespace RenveFen.Logic
                 new SqlParam("CompanyID", companyID),
                 lockInfo.GetSqlParam());
         }
+#endif
 
         #endregion
 
@@ -196,6 +216,7 @@ namespace RenveFen.Logic
             return ResultSetToGridResultHelper.ToGridResult(dataSet);
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.12.cs
         public static async Task<string> GetJournalTemplateEditorXML(IRenveFenDbContext db, int companyID, int currentUserID, string[] roles)
         {
             var dt = await db.GetDataTableAsync("pGetJournalTemplateEditorXML", "",
@@ -231,6 +252,7 @@ namespace RenveFen.Logic
 
             return xmlDoc.ToXML();
         }
+#endif
 
         internal static async Task<GridResult> CreateCalculationTemplateEditorXML(IRenveFenDbContext db, int companyID, int templateID, string[] roles)
         {

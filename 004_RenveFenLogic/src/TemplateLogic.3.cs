@@ -41,6 +41,7 @@ namespace RenveFen.Logic
 
         #region Classifier Template
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.12.cs
         /// <summary>
         /// Each Get...XML wrapper awaits its Create... counterpart and returns only the XML text of
         /// the grid result, dropping everything else in it.
@@ -50,12 +51,16 @@ namespace RenveFen.Logic
             GridResult gridResult = await CreateClassifierTemplateManagerXML(db);
             return gridResult.XmlString;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
         public static async Task<string> GetClassifierTemplateListXML(IRenveFenDbContext db)
         {
             GridResult gridResult = await CreateClassifierTemplateListXML(db);
             return gridResult.XmlString;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.12.cs
         /// <summary>
         /// The tree is built for one classifier template, identified by classifierTemplateID;
         /// lockInfo is passed through unchanged to the builder.
@@ -65,11 +70,13 @@ namespace RenveFen.Logic
             GridResult gridResult = await CreateClassifierTemplateTreeXML(db, classifierTemplateID, lockInfo);
             return gridResult.XmlString;
         }
+#endif
 
         #endregion
         #region Classifier
 
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.12.cs
         /// <summary>
         /// Returns the classifier grid XML; GetClassifierListXML below uses a separate builder, so
         /// the two outputs may differ.
@@ -79,12 +86,15 @@ namespace RenveFen.Logic
             GridResult gridResult = await CreateClassifierXML(db);
             return gridResult.XmlString;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
         public static async Task<string> GetClassifierListXML(IRenveFenDbContext db)
         {
             GridResult gridResult = await CreateClassifierListXML(db);
             return gridResult.XmlString;
         }
+#endif
 
         #endregion
 

@@ -38,6 +38,7 @@ namespace RenveFen.Logic
 
         #region CalculationItem
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         /// <summary>
         /// Creates a new calculation item with only its display text and audit fields set. The
         /// group is then resequenced so that sequence numbers stay consistent.
@@ -71,6 +72,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Copies every setting of an existing item into a new item in the same group. The new
@@ -260,6 +262,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         /// <summary>
         /// Deleting an item runs in a fixed order: its detail rows are removed, journal references
         /// to it are cleared, the item is removed, and the group is resequenced. Clearing the
@@ -356,6 +359,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         #endregion
 
@@ -562,6 +566,7 @@ namespace RenveFen.Logic
 
         #region Classifier
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Validation happens before anything is created. The code must be greater than 0 and the
         /// name must not be blank. Codes below 10000 and system classifiers need the "System
@@ -602,6 +607,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         /// <summary>
         /// Updates the code and the name. The system flag is not changed here, and the role rules
@@ -643,6 +649,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Saves the template first so that its generated ID exists. Only then is it used for the
         /// template's root tree node, which has no parent.
@@ -686,6 +693,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         public static async Task ModifyClassifierTemplate(IRenveFenDbContext db, ClassifierTemplate template, LockInfo lockInfo)
         {

@@ -13,6 +13,7 @@ namespace RenveFen.Logic
 {
 	public static partial class TemplateLogic
 	{
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Add A New Template Branch
         /// </summary>
@@ -53,7 +54,9 @@ namespace RenveFen.Logic
             // after the once-off lock has already been released above.
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Add A New Template Item
         /// </summary>
@@ -91,6 +94,7 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
+#endif
 
         public static async Task ChangeTemplateBranch(IRenveFenDbContext db, Guid branchID, Guid newParentID, LockInfo lockInfo)
         {
@@ -135,6 +139,7 @@ namespace RenveFen.Logic
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         public static async Task CopyJournalTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -189,5 +194,6 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
+#endif
     }
 }

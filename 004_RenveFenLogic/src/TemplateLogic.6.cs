@@ -59,6 +59,7 @@ namespace RenveFen.Logic {
             return new GridResult(xmlList, grid);
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         /// <summary>
         /// Builds the template editor grid. With companyID 0 it lists the default templates and,
         /// when templateID is set, their visible groups and items; otherwise it lists the company's
@@ -218,5 +219,6 @@ namespace RenveFen.Logic {
 
             return new GridResult(xmlList, grid);
         }
+#endif
     }
 }

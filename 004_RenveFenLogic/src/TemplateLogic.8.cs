@@ -75,6 +75,7 @@ namespace RenveFen.Logic
 
       #region Copy Templates
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
       /// <summary>Copies the calculation templates of the copy company to the destination company</summary>
       /// <param name="db">Database connection</param>
       /// <param name="companyID">The info for the destination company</param>
@@ -187,6 +188,7 @@ namespace RenveFen.Logic
          }
 
       }
+#endif
       #endregion Copy Templates
    }
 }

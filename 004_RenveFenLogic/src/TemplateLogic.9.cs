@@ -24,6 +24,7 @@ namespace RenveFen.Logic
         //
         //  External calls
         //
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         public static async Task<GridResult> CreateJournalTemplateEditorXML(IRenveFenDbContext db, int companyID, int currentUserID, params string[] roles)
         {
             var tl = log.Enter(("traceLevel","2"));
@@ -183,6 +184,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         public static async Task SaveJournalTemplateEditorXML(IRenveFenDbContext db, LockInfo lockInfo, int companyID)
         {

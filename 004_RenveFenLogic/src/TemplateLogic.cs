@@ -66,6 +66,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         public static async Task DeleteClassifier(IRenveFenDbContext db, int classifierID, Data.LockInfo lockInfo, string[] roles)
         {
             // A missing ID is ignored, and no save is made.
@@ -76,6 +77,7 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
         public static async Task AddClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
@@ -83,6 +85,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.15.cs
         public static async Task UpdateClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
             Data.ClassifierTemplate? existingTemplateItem = await db.FindAsync<Data.ClassifierTemplate>(template.ClassifierTemplateId);
@@ -95,7 +98,9 @@ namespace RenveFen.Logic
             db.Entry(existingTemplateItem).CurrentValues.SetValues(template);
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         public static async Task DeleteClassifierTemplate(IRenveFenDbContext db, int classifierTemplateID, Data.LockInfo lockInfo)
         {
             Data.ClassifierTemplate? classifierTemplate = await db.FindAsync<Data.ClassifierTemplate>(classifierTemplateID);
@@ -105,6 +110,7 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
         public static async Task AddTemplateBranch(IRenveFenDbContext db, int classifierTemplateID, Guid parentID, int classifierID, Data.LockInfo lockInfo)
         {
@@ -118,6 +124,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.5.cs
         public static async Task ChangeTemplateBranch(IRenveFenDbContext db, Guid branchID, Guid newParentID, Data.LockInfo lockInfo)
         {
             // An unknown branch ID is ignored, but SaveChangesAsync still runs and commits any
@@ -130,7 +137,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
         public static async Task DeleteTemplateBranch(IRenveFenDbContext db, Guid branchID, Data.LockInfo lockInfo)
         {
             // An unknown ID is ignored. The save still commits other pending changes.
@@ -142,7 +151,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
         public static async Task ImportIndividualTemplateIfMissing(IRenveFenDbContext db, int companyId, int cfcId, Data.LockInfo lockInfo, string templateName)
         {
             List<CalculationTemplate> templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, companyId);
@@ -158,6 +169,7 @@ namespace RenveFen.Logic
                     templateName: templateName, CopyOneTemplate: true);
             }
         }
+#endif
 
         public static List<TemplateDto> GetTemplateDtos(IRenveFenDbContext db, int copyCompanyID, string copyTemplate, bool CopyOneTemplate, bool defaultTemplate)
         {
@@ -286,6 +298,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
         public static async Task ImportCalculationTemplates(IRenveFenDbContext db, int companyID, Data.LockInfo lockInfo)
         {
             int copyCompanyID = 0; // Use the Default Template company
@@ -318,7 +331,9 @@ namespace RenveFen.Logic
             // Copy new version of calculation templates
             await CopyCalculationTemplates(db, companyID, copyCompanyID, lockInfo, true);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.5.cs
         /// <summary>
         /// The order is fixed: first build the source lists, then remove differences, then insert,
         /// then add missing entities. Each step receives the same three lists. With defaultTemplate
@@ -350,6 +365,7 @@ namespace RenveFen.Logic
             await AddMissingEntities(db, companyID, TemplatesToCopy, GroupsToCopy, ItemsToCopy);
 
         }
+#endif
 
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, Data.LockInfo lockInfo)
         { 
@@ -371,6 +387,7 @@ namespace RenveFen.Logic
         }
 
         //Update Template Group based on displayText and templateGroupId
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.16.cs
         public static async Task UpdateTemplateGroup(IRenveFenDbContext db, int templateGroupID, string displayText, Data.LockInfo lockInfo)
         {
             Framework.Model.Entities.TemplateGroup existingGroup = await db.TemplateGroups.FindAsync(templateGroupID);
@@ -390,5 +407,6 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
     }
 }

@@ -112,6 +112,21 @@ namespace RenveFen.Logic
             return uniqueRows;
         }
 
+        /// <summary>
+        /// The index of the first row whose first cell holds neither a value nor a formula (0 on an empty sheet),
+        /// where AddReport writes the next report entry; blanked ("EMPTY") rows count as used.
+        /// </summary>
+        private static int GetFirstUnusedRow(Worksheet reportSheet)
+        {
+            int rowIndex = 0;
+            while (!reportSheet.Cells[rowIndex, 0].Value.IsEmpty || !string.IsNullOrEmpty(reportSheet.Cells[rowIndex, 0].Formula))
+            {
+                rowIndex++;
+            }
+
+            return rowIndex;
+        }
+
         private static List<CellRange> FindAllReportRows(Worksheet reportSheet, string sheet)
         {
             List<CellRange> matches = new List<CellRange>();
@@ -150,8 +165,8 @@ namespace RenveFen.Logic
 
             // The leading "=" is removed before the reference is parsed into sheet and cell; any
             // null part collapses to an empty string.
-            var sheetAndCell = GetSheetAndCell(row.Formula.Remove(0, 1));
-            return (sheetAndCell != null ? RemoveQuotes(sheetAndCell.Item1) : null) ?? string.Empty;
+            var sheetAndCell = WorkbookUtils.GetSheetAndCell(row.Formula.Remove(0, 1));
+            return (sheetAndCell != null ? WorkbookUtils.RemoveQuotes(sheetAndCell.Item1) : null) ?? string.Empty;
         }
 
         /// <summary>
@@ -168,7 +183,7 @@ namespace RenveFen.Logic
 
             // The entry points to cell A1 of the source sheet; this throws if no worksheet has the
             // normalized name.
-            var reportSource = AbsoluteAddressWithSheetDevX(reportSheet.Workbook.Worksheets[normalizedSheetName].Cells[0, 0]);
+            var reportSource = WorkbookUtils.AbsoluteAddressWithSheetDevX(reportSheet.Workbook.Worksheets[normalizedSheetName].Cells[0, 0]);
             reportSheet.Cells[firstUnused, 0].Formula = "=" + reportSource;
             // The apostrophe prefix makes the report name stay text even if it looks like a number
             // or formula.
@@ -188,7 +203,7 @@ namespace RenveFen.Logic
             // The protection state is captured before unprotecting so that only a sheet that was
             // protected gets protected again.
             var sheetIsProtected = workbook.Worksheets.ActiveWorksheet.IsProtected;
-            Cell cell = GetCell(workbook, cellLocation);
+            Cell cell = WorkbookUtils.GetCell(workbook, cellLocation);
 
             CellValue value = cell.Value;
 
@@ -197,25 +212,25 @@ namespace RenveFen.Logic
             if (value != null && !string.IsNullOrEmpty(Convert.ToString(value)))
                 throw new ServerException("Attempt to add attachment to a cell that already contains a value");
 
-            UnprotectSheet(workbook.Worksheets.ActiveWorksheet);
+            WorkbookUtils.UnprotectSheet(workbook.Worksheets.ActiveWorksheet);
             cell.Protection.Locked = false;
             // "@" marks the cell as holding an attachment.
             cell.Value = "@";
             cell.Alignment.Horizontal = SpreadsheetHorizontalAlignment.Center;
             cell.Protection.Locked = true;
             if (sheetIsProtected)
-                ProtectSheet(workbook.Worksheets.ActiveWorksheet);
+                WorkbookUtils.ProtectSheet(workbook.Worksheets.ActiveWorksheet);
         }
 
         public static void ClearAttachmentCell(CellRange cell)
         {
             // The sheet is protected again only if it was protected on entry.
             var sheetIsProtected = cell.Worksheet.IsProtected;
-            UnprotectSheet(cell.Worksheet);
+            WorkbookUtils.UnprotectSheet(cell.Worksheet);
             cell.Value = null;
             cell.ClearComments();
             if (sheetIsProtected)
-                ProtectSheet(cell.Worksheet);
+                WorkbookUtils.ProtectSheet(cell.Worksheet);
         }
 
         public static void RollBalancesForward(IWorkbook workbook)
@@ -295,12 +310,12 @@ namespace RenveFen.Logic
                 // Rows are deleted bottom-up so that shifting cells up never moves a row that is
                 // still waiting to be deleted.
                 emptyRows.Reverse();
-                UnprotectSheet(worksheet);
+                WorkbookUtils.UnprotectSheet(worksheet);
                 foreach (var emptyRow in emptyRows)
                 {
                     emptyRow.Delete(DeleteMode.ShiftCellsUp);
                 }
-                UnprotectSheet(worksheet);
+                WorkbookUtils.UnprotectSheet(worksheet);
             }
         }
     }

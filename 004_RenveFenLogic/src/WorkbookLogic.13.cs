@@ -5,6 +5,8 @@ namespace RenveFen.Logic
     using System.Linq;
     using System.Threading.Tasks;
     using DevExpress.Spreadsheet;
+    using RenveFen.Data;
+    using RenveFen.Framework.Model;
 
     /// <summary>
     /// Workbook Logic

@@ -11,6 +11,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using static RenveFen.Framework.Model.DatabaseSelector;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 namespace RenveFen.Logic;
 

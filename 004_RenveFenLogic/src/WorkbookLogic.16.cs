@@ -24,6 +24,8 @@ namespace RenveFen.Logic
     using Org.BouncyCastle.Utilities.Collections;
     using System.Security.Policy;
     using Org.BouncyCastle.Asn1.X509;
+    using RenveFen.Data;
+    using RenveFen.Framework.Model;
 
     public static partial class WorkbookLogic
     {

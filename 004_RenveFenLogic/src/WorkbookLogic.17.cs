@@ -14,6 +14,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using static RenveFen.Framework.Model.DatabaseSelector;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 // ReSharper disable InconsistentNaming
 // ReSharper disable LocalVariableHidesMember
@@ -23,7 +24,9 @@ using static RenveFen.Framework.Model.DatabaseSelector;
 namespace RenveFen.Logic {
     public static partial class WorkbookLogic {
 
+#if OTHER_VERSION // the same field is built from WorkbookLogic.34.cs
         private static LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(WorkbookLogic));
+#endif
 
 
         /// <summary>
@@ -92,6 +95,7 @@ namespace RenveFen.Logic {
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.8.cs
         /// <summary>
         /// Chooses the trial balance to compare with: the opening period's latest one when allowed
         /// and different, otherwise a given version, the previous version for -1, or the current
@@ -144,6 +148,7 @@ namespace RenveFen.Logic {
                 return (compareVersion, compareTrialBalance, compareToOpeningPeriod);
             }
         }
+#endif
 
         public static async Task<Dictionary<int, string>> GetAllWorkbooksForCompany(IRenveFenDbContext db, int companyId) {
             using (var _ = logger.TraceDebugScope("CompanyID", companyId)) {

@@ -90,6 +90,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.9.cs
         /// <summary>
         /// Creates one workbook style for each stored spreadsheet style. Each is named Style.id so
         /// that stored styles with the same name do not collide.
@@ -151,6 +152,7 @@ namespace RenveFen.Logic
                 afep.TraceLeave("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
         /// <summary>
         /// Get string for tooltip.
@@ -321,6 +323,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.27.cs
         /// <summary>
         /// Remove all the mapping that were mapping to a data point, to which are no longer mapped to any data point.
         /// </summary>
@@ -366,6 +369,7 @@ namespace RenveFen.Logic
                 afep.TraceLeave("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
         /// <summary>
         /// Creates a report classifier and records the field changes through LogLogic under the
@@ -525,6 +529,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.9.cs
         /// <summary>
         /// Links a file to a cell for a calculation and returns the new attachment record's id. The
         /// caller must have an open transaction on db.
@@ -760,7 +765,9 @@ namespace RenveFen.Logic
             }
             return result;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.13.cs
         /// <summary>
         /// Remove the attachment and all the data associated with it.
         /// </summary>
@@ -806,7 +813,9 @@ namespace RenveFen.Logic
                 afep.TraceLeave("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.13.cs
         /// <summary>
         /// Remove the attachment and all the data associated with it.
         /// </summary>
@@ -860,7 +869,9 @@ namespace RenveFen.Logic
                 afep.TraceLeave("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.18.cs
         /// <summary>
         /// Return the contents of an individual attachment blob.
         /// </summary>
@@ -918,6 +929,7 @@ namespace RenveFen.Logic
             }
             return result;
         }
+#endif
 
         /// <summary>
         /// Remove all the AttachmentBlobs but the first one. Can be done on a sorted list of IDs.

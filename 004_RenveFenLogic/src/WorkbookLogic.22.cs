@@ -11,12 +11,14 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using Newtonsoft.Json;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 
 namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
         #region GetMergedTrailBalanceInfo
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.8.cs
         /// <summary>
         /// Gets the merged comparison of the selected trial balance to the previous one
         /// and the version metadata
@@ -125,6 +127,7 @@ namespace RenveFen.Logic
             mergedTrialBalance.ComparedVersion = compareVersion;
             return (info, mergedTrialBalance);
         }
+#endif
 		#endregion
 
 		#region GetTrialBalance

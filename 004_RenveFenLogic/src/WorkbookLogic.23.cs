@@ -19,7 +19,9 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
+#if OTHER_VERSION // the same field is built from WorkbookLogic.34.cs
         private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(WorkbookLogic));
+#endif
         /// <summary>
         /// Every public method follows the same pattern: trace entry with its arguments, trace the
         /// result or the exception on leave with start and end timestamps, and rethrow so callers

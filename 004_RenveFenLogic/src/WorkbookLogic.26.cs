@@ -29,6 +29,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CellRange = DevExpress.Spreadsheet.CellRange;
 
 namespace RenveFen.Logic
 {

@@ -78,6 +78,7 @@ namespace RenveFen.Logic
         }
 
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.18.cs
         public static async Task<string[]> GetAttachment_New(IRenveFenDbContext db, string ID)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -100,6 +101,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
 
         public static async Task<List<WorksheetAttachment>> SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext db, int CalcID)
@@ -124,6 +126,7 @@ namespace RenveFen.Logic
         }
 
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
         public static async Task<string> GetWorksheetReportListXML(IRenveFenDbContext db, string calculationType, int calculationID)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -143,7 +146,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
         public static async Task<WorksheetReport> GetWorksheetReport(IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -169,7 +174,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.30.cs
         internal static async Task<int> SetWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, WorksheetReport worksheetReport, ReportWorksheet rw, RenderedWorkbookContainer workbook, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -400,6 +407,8 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.16.cs
         public static async Task DeleteReportSheet(IRenveFenDbContext db, string calculationType, int calculationId, string sheet, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -423,7 +432,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.17.cs
         public static async Task DeleteWorksheetReportRows(IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow, List<int> rowsToDelete, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -444,7 +455,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.10.cs
         /// <summary>
         /// Removes WorksheetReports and MergedReportRows for report names/sheets that are
         /// no longer present among the calculation's sheets.
@@ -485,6 +498,7 @@ namespace RenveFen.Logic
                 return false;
             }
         }
+#endif
 
         static async System.Threading.Tasks.Task RemoveMissingReportsPassthrough(IRenveFenDbContext db, string calculationType, int calculationID, int userID)
         {
@@ -498,6 +512,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.26.cs
         public static async Task ImportWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, string reportName, string rowFilterSheetName, WorksheetReport newWorksheetReport, string newSelectedRows, List<string[]> leftFileLines, List<string[]> modifiedRightFileLines, List<string> deletedKeysToKeep, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -601,7 +616,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.29.cs
         internal static async Task<int> SetMergedReport(IRenveFenDbContext db, int companyId, string calculationType, int calculationId, int mergedReportId, MergedReport mr, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -648,8 +665,10 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.15.cs
         internal static async Task DeleteMergedReportRows(IRenveFenDbContext db, int mergedReportId, string sheetName, List<int> rowsToDelete, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -669,6 +688,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         private static string GetMergeKey(string[] fields, int keyColumn)
         {

@@ -104,6 +104,7 @@ namespace RenveFen.Logic
                     lockInfo);
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.38.cs
         /// <summary>
         /// This method updates an existing Workbook and informs the application that it has changed
         /// </summary>
@@ -479,5 +480,6 @@ namespace RenveFen.Logic
             // when an exception is thrown.
             await LogLogic.EndAction(db, provHeader);
         }
+#endif
     }
 }

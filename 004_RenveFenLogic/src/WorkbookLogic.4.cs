@@ -259,6 +259,7 @@ namespace RenveFen.Logic
             return issues;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.20.cs
         public static async Task<MergedReportDuplicateCheckData> GetMergedReportDuplicateCheck(IRenveFenDbContext db, string calculationType, int calculationId, int? version, int? worksheetRow, string rowFilterSheetName, byte[] newFile)
         {
             return await Task<MergedReportDuplicateCheckData>.Run(() =>
@@ -352,5 +353,6 @@ namespace RenveFen.Logic
                 };
             });
         }
+#endif
     }
 }

@@ -49,6 +49,7 @@ namespace RenveFen.Logic
 
         #endregion
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.16.cs
         /// <summary>
         /// Deletes the given trial balance rows for one version, then rebuilds the row classifier
         /// allocation. Only XPO LockingException counts toward the retry limit; any other exception
@@ -103,7 +104,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.25.cs
         /// <summary>
         /// Imports a trial balance under the calculation lock and retries on record locking
         /// conflicts. Here CheckLock sits outside the try, so a lock denial leaves the method
@@ -159,7 +162,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.16.cs
         /// <summary>
         /// Removes the whole trial balance for a calculation, using the same lock check and retry
         /// rules as DeleteTrialBalanceRows.
@@ -197,21 +202,27 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         #region Helpers
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.37.cs
         private static async System.Threading.Tasks.Task UpdateWorkbook(IRenveFenDbContext db, string calculationType, int calculationId,
             RenderedWorkbookContainer workbook, bool isNewWorkbook, LockInfo lockInfo)
         {
             await UpdateWorkbook(db, calculationType, calculationId, workbook, isNewWorkbook, "n/a", lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.37.cs
         private static async System.Threading.Tasks.Task UpdateWorkbook(IRenveFenDbContext db, string calculationType, int calculationId,
             RenderedWorkbookContainer workbook, bool isNewWorkbook, string actionLogBlock, LockInfo lockInfo)
         {
             await UpdateWorkbook(db, calculationType, calculationId, workbook, isNewWorkbook, actionLogBlock, null, null, null, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.37.cs
         /// <summary>
         /// Builds the rendered workbook from raw bytes and hands it to the merge overload. Failures
         /// other than a lock denial are logged and swallowed, so callers do not learn that the save
@@ -242,7 +253,9 @@ namespace RenveFen.Logic
                 WBUtils.Instance.RunGCWithSleep(2000);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.38.cs
         /// <summary>
         /// Filters formula warnings against the calculation's suppression settings before the
         /// workbook is merged.
@@ -302,7 +315,9 @@ namespace RenveFen.Logic
                 WBUtils.Instance.RunGCWithSleep(2000);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.39.cs
         /// <summary>
         /// Applies mapping changes for every workbook section, then saves the workbook bytes.
         /// Cached templates are invalidated first so that later reads rebuild them from the altered
@@ -417,6 +432,7 @@ namespace RenveFen.Logic
                 WBUtils.Instance.RunGCWithSleep(2000);
             }
         }
+#endif
 
         /// <summary>
         /// Checks if a cell's fill color matches a managed merged-report import highlight color.

@@ -13,6 +13,7 @@ using RenveFen.Logic.Imports;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
+using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Logic
 {
@@ -403,6 +404,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.22.cs
         [TraceLogger]
         public static async Task<string> GetUniqueWorkbookSheetName
         (
@@ -437,7 +439,9 @@ namespace RenveFen.Logic
 
             return proposedName;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.35.cs
         [TraceLogger]
         public static async Task UpdateLockFromWorkbookModified(IRenveFenDbContext db, LockInfo lockInfo)
         {
@@ -450,6 +454,7 @@ namespace RenveFen.Logic
             
             await LockLogic.UpdateLock(db, lockInfo);
         }
+#endif
 
         [TraceLogger]
         internal static async Task<GridResult> CreateWorkbookXML
@@ -470,6 +475,7 @@ namespace RenveFen.Logic
             return gridResult;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
         [TraceLogger]
         public static async Task<string> GetWorkbookXML
         (
@@ -565,7 +571,9 @@ namespace RenveFen.Logic
                 return Utility.CompressString(JsonConvert.SerializeObject(mergedReport, Utility.CreateDefaultJsonSerializer()));
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.23.cs
         [TraceLogger]
         public static async Task<RenveFen.Data.Workbook> GetWorkbookForDownload(IRenveFenDbContext db, string calculationType, int calculationId)
         {
@@ -592,7 +600,9 @@ namespace RenveFen.Logic
 
             return wbook;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.17.cs
         [TraceLogger]
         public static async Task<Dictionary<int, string>> GetAllWorkbooksForCompany(IRenveFenDbContext db, int companyId)
         { 
@@ -632,7 +642,9 @@ namespace RenveFen.Logic
 
             return xml_workbooks;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.18.cs
         [TraceLogger]
         public static async Task<Dictionary<int, string>> GetAllWorkbooksForCompanyWithDatasheets(IRenveFenDbContext db, int CompanyID)
         {
@@ -673,7 +685,9 @@ namespace RenveFen.Logic
 
             return xml_workbooks;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.23.cs
         [TraceLogger]
         public static async Task<Dictionary<int, string>> GetWorkbookLogHistory(IRenveFenDbContext db, int workbookID)
         {
@@ -709,7 +723,9 @@ namespace RenveFen.Logic
 
             return logDictionary;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.23.cs
         [TraceLogger]
         public static async Task<string> GetWorkbookLogBlock(IRenveFenDbContext db, int blockID)
         {
@@ -718,6 +734,7 @@ namespace RenveFen.Logic
                 .ChangeSheetBlock?
                 .Decompress();
         }
+#endif
 
         [TraceLogger]
         private static string GetCalculationTypeNameFromCode(string code)

@@ -23,13 +23,17 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
+#if OTHER_VERSION // the same field is built from WorkbookLogic.cs
         readonly static SHA1CryptoServiceProvider Sha1CryptoServiceProvider = new SHA1CryptoServiceProvider();
+#endif
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
         public static async Task<string> GetWorkbookMappingListXML(IRenveFenDbContext db, string calculationType, int calculationID, int userId)
         {
             var result = await ReportMappingsXml.BuildAsync(db, calculationType, calculationID);
 
             return result;
         }
+#endif
 
         internal static async Task<GridResult> CreateWorkbookAttachmentXML(IRenveFenDbContext db, string calculationType, int calculationID, string sheetAddress, LockInfo lockInfo, string[] roles)
         {
@@ -38,11 +42,13 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.23.cs
         public static async Task<string> GetWorkbookAttachmentXML(IRenveFenDbContext db, string calculationType, int calculationID, string sheetAddress, LockInfo lockInfo, string[] roles)
         {
             var c = await CreateWorkbookAttachmentXML(db, calculationType, calculationID, sheetAddress, lockInfo, roles);
             return c.XML;
         }
+#endif
 
         static async Task<(int, MergedReport, bool)> FindComparativeTB(IRenveFenDbContext db, string calculationType, int calculationID, int compareVersion, bool canCompareToPreviousPeriod, MergedReport currentTrialBalance, int previousCalculationID)
         {
@@ -188,11 +194,13 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.22.cs
         public static async Task<string> GetTrialBalanceXML(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)
         {
             var c = await CreateTrialBalanceXML(db, calculationType, calculationID, version, compareVersion, lockInfo);
             return c.XML;
         }
+#endif
 
         public static void CreateIndexSheetForExportedFile(IWorkbook wb, DateTime calculationDate)
         {
@@ -501,6 +509,7 @@ namespace RenveFen.Logic
             public IReadOnlyDictionary<Cell, Cell> Mappings { get; }
         }
 
+#if OTHER_VERSION // the same nested type is built from WorkbookLogic.cs (its callers there construct it with a Cell)
         public class ExportProtectionIssue
         {
             public ExportProtectionIssue(Type issueType, CellRange targetRange, string message)
@@ -522,6 +531,7 @@ namespace RenveFen.Logic
                 Other
             }
         }
+#endif
 
         private sealed class ReportRowInfo
         {

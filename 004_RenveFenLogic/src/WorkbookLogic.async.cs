@@ -18,6 +18,7 @@ using System.ServiceModel;
 
 namespace RenveFen.Logic {
 	public static partial class WorkbookLogic {
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.7.cs
 		/// <summary>
 		/// Builds the data list and empty grid shell for a workbook screen of an accrual,
 		/// provisional or tax-return calculation. Returns null only when a tax return has no
@@ -443,5 +444,6 @@ namespace RenveFen.Logic {
 
 			return result;
 		}
+#endif
 	}
 }

@@ -21,7 +21,7 @@ using StyleName = RenveFen.Data.Grid.StyleName;
 
 namespace RenveFen.Logic
 {
-    public static class WorkbookLogic
+    public static partial class WorkbookLogic
     {
         private static readonly SHA1CryptoServiceProvider Sha1CryptoServiceProvider = new SHA1CryptoServiceProvider();
         private const string CALCULATION_TYPE_ACCRUAL = "TP";

@@ -650,6 +650,11 @@ namespace RenveFen.Framework.Model
         public DbSet<DDTView> DDTView { get => _renveFenDbContextImplementation.DDTView; set => _renveFenDbContextImplementation.DDTView = value; }
 
         /// <summary>
+        /// Get or set the DDEnumeration DbSet for the wrapper to use.
+        /// </summary>
+        public DbSet<DDEnumeration> DDEnumeration { get => _renveFenDbContextImplementation.DDEnumeration; set => _renveFenDbContextImplementation.DDEnumeration = value; }
+
+        /// <summary>
         /// Get or set the DDTViewGroupMapping DbSet for the wrapper to use.
         /// </summary>
         public DbSet<DDTViewGroupMapping> DDTViewGroupMapping { get => _renveFenDbContextImplementation.DDTViewGroupMapping; set => _renveFenDbContextImplementation.DDTViewGroupMapping = value; }

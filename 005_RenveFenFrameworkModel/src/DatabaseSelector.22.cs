@@ -44,7 +44,7 @@ namespace RenveFen.Framework.Model
         #region SelectProvHeader
             
 
-#if NOT_YET_COMPILING // SelectProvHeader: 'ProvHeader' has no 'EffectiveFromDate'
+#if OTHER_VERSION // other version of SelectProvHeader (its placeholder sets ProvHeader.EffectiveFromDate/MAXSCADATE, which exist nowhere in the built entity set); the copy built is the one in DatabaseSelector.50.cs
         public static async Task<ProvHeader>
         SelectProvHeader(this IRenveFenDbContext db,int provHeaderID)
         {

@@ -17,7 +17,6 @@ public static partial class DatabaseSelector
         return db.Database.SqlQuery<TemplateItem>(TEMPLATEITEMS_SELECT_BY_TEMPLATEGROUP, templateGroupID).ToList();
     }
 
-#if NOT_YET_COMPILING // SelectDISBSETemplateItemsUsedInCalc: 'CalculationItem' has no 'TemplateItemCode'
     /// <summary>
     /// Returns only those DISBS_E template items whose TemplateItemCode appears among the
     /// calculation items linked to this view, with the "Section 6quat rebate" line always left out.
@@ -54,6 +53,5 @@ public static partial class DatabaseSelector
 
         return keepETIs;
     }
-#endif
 
 }

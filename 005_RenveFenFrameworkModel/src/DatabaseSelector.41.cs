@@ -11,7 +11,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class DatabaseSelector
     {
-#if NOT_YET_COMPILING // GetRegenerateMissingDISBSETemplateItemsInCalc: 'CalculationItem' has no 'ExtraValues'
         /// <summary>
         /// Returns the DISBS_E template items, minus the "Section 6quat rebate" line, that are
         /// matched by a DISBS_E calculation item in the given view.
@@ -65,7 +64,6 @@ namespace RenveFen.Framework.Model
                 return ccn.traceLeave(maxTraceLevel:1)(regenerableDISBSItems);
             }
         }
-#endif
         /// <summary>
         /// Returns all of the available DISBS_E template items.
         /// </summary>

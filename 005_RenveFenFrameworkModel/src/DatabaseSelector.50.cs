@@ -67,8 +67,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectProvHeader; the copy built is the extension method in DatabaseSelector.22.cs
-        public static async Task<ProvHeader> SelectProvHeader(IRenveFenDbContext db, int provHeaderID)
+        public static async Task<ProvHeader> SelectProvHeader(this IRenveFenDbContext db, int provHeaderID)
         {
             logger.TraceEnter();
 
@@ -77,7 +76,6 @@ namespace RenveFen.Framework.Model
             logger.TraceLeave(ret);
             return ret;
         }
-#endif
 
 #if OTHER_VERSION // other version of SelectWorksheetAttachment; the copy built is the extension method in DatabaseSelector.32.cs
         public static async Task<WorksheetAttachment> SelectWorksheetAttachment(IRenveFenDbContext db, long worksheetAttachmentID)

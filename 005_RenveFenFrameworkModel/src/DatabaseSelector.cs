@@ -168,6 +168,14 @@ namespace RenveFen.Framework.Model {
 		private const string CBCNOTE_SELECT_BY_TAXYEAR =
 			@"SELECT * FROM dbo.tbl_CBCNote WHERE TaxYearID = @p0";
 
+		// DDEnumeration: the base query ends in a WHERE clause, because SelectDDEnumerations extends it with "and".
+		private const string DDEnumeration_SELECT_ALL =
+			@"SELECT * FROM dbo.DD_Enumerations WHERE 1 = 1";
+
+		// DDEnumeration
+		private const string DDENUMERATION_SELECT =
+			@"SELECT * FROM dbo.DD_Enumerations WHERE [CustomerName] = @p0 AND [Name] = @p1";
+
 		//CBC
 		private const string CBC_SELECT =
 			@"SELECT * FROM dbo.tbl_CBC WHERE CBCID = @p0";

@@ -16,7 +16,6 @@ namespace RenveFen.Framework.Model
 
         #region Extensores GROUP
 
-#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene el item para el total agrupado, identificando la fila del anexo por el ID del grupo correspondiente y los datos de tipo de renta y columna (simple).
         /// </summary>
@@ -41,7 +40,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         public static decimal FilterGroupLevelTotal(this IEnumerable<RTCItem> items, int calculationGroupID)
         {
             try
@@ -61,7 +59,6 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region Extensores Item
-#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene el item para el total agrupado, identificando la fila del anexo por el ID del grupo, ID del item correspondiente y los datos de tipo de renta y columna (simple).
         /// </summary>
@@ -79,7 +76,7 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.RowID == calculationItemID &&
+                    s.CalculationItemID == calculationItemID &&
                     // Que la fila sea Total general.
                     s.RowType == RTCRowType.Totals
                     ).SingleOrDefault() ?? new RTCItem();
@@ -89,8 +86,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
-#if NOT_YET_COMPILING // FilterItemLevelTotal: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Rows of every RowType for the item are added together. For example, values 100, 250 and
         /// -50 give 300, and no matching rows give 0.
@@ -103,7 +98,7 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.RowID == calculationItemID
+                    s.CalculationItemID == calculationItemID
                     ).Select(c => c.CalculationValue)
                     .Sum();
             }
@@ -112,11 +107,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         #endregion
 
         #region Extensores Tradicionales
-#if NOT_YET_COMPILING // FilterDetailItem: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene el detalle de la celda que intercepta la columna, el item y columna correspondiente a los parametros asignados.
         /// </summary>
@@ -136,7 +129,7 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.RowID == calculationItemID &&
+                    s.CalculationItemID == calculationItemID &&
                     // Que la columna sea la del parametro.
                     s.CompanyIncomeCategoryID == companyIncomeCategoryID).SingleOrDefault() ?? new RTCItem();
             }
@@ -145,12 +138,10 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         #endregion
 
         #region Extensores Tipo de Renta
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para las columnas tipo de renta, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -176,8 +167,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene el item de la columna de tipo de renta, identificando la fila que tiene el total agrupado para la columna del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -204,8 +193,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
-#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para las columnas tipo de renta, identificando la fila del anexo por el ID del grupo, ID del item correspondiente.
         /// </summary>
@@ -222,7 +209,7 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.RowID == calculationItemID &&
+                    s.CalculationItemID == calculationItemID &&
                     // Se filtra por el tipo de fila del anexo.
                     s.RowType == RTCRowType.RowIncomeCategory
                 ).Distinct().ToList();
@@ -232,11 +219,9 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         #endregion
 
         #region Extensores Row
-#if NOT_YET_COMPILING // FilterItemLevelRow: 'RTCItem' has no 'RowID'
         /// <summary>
         /// Obtiene la lista de items únicos de las filas para la fila correspondiente a la fila de tipo item, identificando la fila del anexo por el ID del grupo, ID del item correspondiente.
         /// </summary>
@@ -253,7 +238,7 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.RowID == calculationItemID &&
+                    s.CalculationItemID == calculationItemID &&
                     // Se filtra por el tipo de fila del anexo.
                     s.RowType == RTCRowType.Row
                 ).Distinct().ToList();
@@ -263,12 +248,10 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         #endregion
 
         #region Extensores Column
 
-#if NOT_YET_COMPILING // FilterTotalColumnItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las columnas del anexo asociadas a los totales por columna, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -292,9 +275,7 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'RTCItem' has no 'RowType'
         /// <summary>
         /// Obtiene la lista de items únicos de las columnas del anexo asociadas al tipo de renta específico para el total por columna, identificando la fila del anexo por el ID del grupo correspondiente.
         /// </summary>
@@ -321,7 +302,6 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
-#endif
         #endregion
     }
 }

@@ -46,7 +46,6 @@ namespace RenveFen.Framework.Model
         #endregion
 
         #region CalculationStateHistory
-#if NOT_YET_COMPILING // FilterCalcHeaderItems: 'CalculationStateHistory' has no 'CalculationHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Calculation Header ID and New Calculation StateID
         /// </summary>
@@ -59,12 +58,10 @@ namespace RenveFen.Framework.Model
             // Unlike the other lookups, this returns null when nothing matches, so callers must
             // check for null. With several history rows for the same header and state, the first
             // in source order is returned.
-            return items.Where(c => c.CalculationHeaderID == calcHeaderID && c.NewCalculationStateID == newCalculationStateID).
+            return items.Where(c => c.CalcHeaderID == calcHeaderID && c.NewStateID == newCalculationStateID).
                 FirstOrDefault();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterProvHeaderItems: 'CalculationStateHistory' has no 'ProvisionalHeaderID'
         /// <summary>
         /// Returns a CalculationStateHistory given by Provisional Header ID and  New Calculation StateID
         /// </summary>
@@ -75,12 +72,10 @@ namespace RenveFen.Framework.Model
                 traceLevel: 1);
 
             // Returns null when no row matches; if several do, the first in source order wins.
-            return items.Where(c => c.ProvisionalHeaderID == provHeaderID && c.NewCalculationStateID == newCalculationStateID).
+            return items.Where(c => c.ProvHeaderID == provHeaderID && c.NewStateID == newCalculationStateID).
                 FirstOrDefault();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterTRYearItems: 'CalculationStateHistory' has no 'NewCalculationStateID'
         /// <summary>
         /// Returns a CalculationStateHistory given by TR Year ID and New Calculation StateID
         /// </summary>
@@ -91,10 +86,9 @@ namespace RenveFen.Framework.Model
                 traceLevel: 1);
 
             // Returns null when no row matches; if several do, the first in source order wins.
-            return items.Where(c => c.TRYearID == trYearID && c.NewCalculationStateID == newCalculationStateID).
+            return items.Where(c => c.TRYearID == trYearID && c.NewStateID == newCalculationStateID).
                 FirstOrDefault();
         }
-#endif
         #endregion
 
         #region MineType

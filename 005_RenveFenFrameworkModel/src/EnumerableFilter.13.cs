@@ -36,7 +36,6 @@ namespace RenveFen.Framework.Model
         #endregion FilterByTRReviewComment
 
         #region FilterItem
-#if NOT_YET_COMPILING // FilterItem: 'TRCTCItem' has no 'CTCItemID'
         /// <summary>
         /// filter the item by given CTCItemID
         /// </summary>
@@ -50,16 +49,14 @@ namespace RenveFen.Framework.Model
             // CTCItemID, so duplicate IDs surface as an exception rather than a silent pick. With
             // no match the caller gets a new empty TRCTCItem instead of null, so a blank row can
             // be read without a null check.
-            var item = items.Where(i => i.CTCItemID == ctcItemID).SingleOrDefault() ?? new TRCTCItem();
+            var item = items.Where(i => i.TRCTCItemID == ctcItemID).SingleOrDefault() ?? new TRCTCItem();
 
             return item;
         }
-#endif
         #endregion FilterItem
 
         #region FilterGroupLevelTotalItem
 
-#if NOT_YET_COMPILING // FilterGroupLevelTotalItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -82,12 +79,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterGroupLevelTotalItem
 
         #region FilterItemLevelTotalItem
 
-#if NOT_YET_COMPILING // FilterItemLevelTotalItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -111,12 +106,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterItemLevelTotalItem
 
         #region FilterDetailItem
 
-#if NOT_YET_COMPILING // FilterDetailItem: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the detail item by a calculation group id
         /// </summary>
@@ -142,12 +135,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterDetailItem
 
         #region FilterGroupLevelIncomeCategoryRowItems
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the group level income category items by a calculation group id
         /// </summary>
@@ -170,12 +161,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterGroupLevelIncomeCategoryRowItems
 
         #region FilterGroupLevelIncomeCategoryItem
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'TRCTCItem' has no 'IsGroupLevelRow'
         /// <summary>
         /// filter the income category item by a calculation group id
         /// </summary>
@@ -198,12 +187,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterGroupLevelIncomeCategoryItem
 
         #region FilterItemLevelIncomeCategoryRowItems
 
-#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level income category items by a calculation group id
         /// </summary>
@@ -227,12 +214,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterItemLevelIncomeCategoryRowItems
 
         #region FilterItemLevelRow
 
-#if NOT_YET_COMPILING // FilterItemLevelRow: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the item level rows by a calculation group id
         /// </summary>
@@ -254,12 +239,10 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterItemLevelRow
 
         #region FilterTotalColumnItems
 
-#if NOT_YET_COMPILING // FilterTotalColumnItems: 'TRCTCItem' has no 'IsItemLevelRow'
         /// <summary>
         /// filter the total item by a calculation group id
         /// </summary>
@@ -281,7 +264,6 @@ namespace RenveFen.Framework.Model
 
             return item;
         }
-#endif
         #endregion FilterTotalColumnItems
     }
 }

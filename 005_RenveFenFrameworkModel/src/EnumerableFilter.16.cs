@@ -6,7 +6,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // FilterItemLevelTotal: 'CTCItem' has no 'ItemLevel'
         public static decimal FilterItemLevelTotal(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             // Only top-level lines (ItemLevel 1) count, so nested lines are not added twice. A
@@ -21,9 +20,7 @@ namespace RenveFen.Framework.Model
             // Sum of an empty sequence is 0, so no match yields 0 rather than an error.
             return filteredList.Select(ctcItem => ctcItem.CalculationValue).Sum();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemLevelFCTotal: 'CTCItem' has no 'ItemLevel'
         public static decimal FilterItemLevelFCTotal(this IEnumerable<CTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             // Same filter as the base-currency total; only the summed field differs, so keep the
@@ -35,7 +32,6 @@ namespace RenveFen.Framework.Model
             }
             return filteredList.Select(ctcItem => ctcItem.FCCalculationValue).Sum();
         }
-#endif
 
         public static DDTItem FilterItem(this IEnumerable<DDTItem> items, long ddtItemID)
         {
@@ -77,14 +73,12 @@ namespace RenveFen.Framework.Model
             return items.Where(d => d.DISBSItemID == disbsItemID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // FilterByCTCItem: 'DISBSMapping' has no 'CTCMappingItemID'
         public static DISBSMapping FilterByCTCItem(this IEnumerable<DISBSMapping> items, long ctcItemID)
         {
             // FirstOrDefault tolerates several mappings for one CTC item and takes the first in
             // sequence order.
-            return items.Where(d => d.CTCMappingItemID == ctcItemID).FirstOrDefault() ?? new DISBSMapping();
+            return items.Where(d => d.CTCItemID == ctcItemID).FirstOrDefault() ?? new DISBSMapping();
         }
-#endif
 
         public static List<DISBSSplitMapping> FilterByDISBSSplitMappingItem(this IEnumerable<DISBSSplitMapping> items, int disbsSplitMappingItemID)
         {

@@ -18,7 +18,6 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.TRDTCItemID == trDTCItemID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
-#if NOT_YET_COMPILING // FilterByCalculationGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -28,11 +27,9 @@ namespace RenveFen.Framework.Model
             // group. So this only suits groups with exactly one row, not groups that also hold
             // their line items.
             return items
-                    .Where(t => t.TaxCalculationGroupID == calculationGroupID)
+                    .Where(t => t.CalculationGroupID == calculationGroupID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
-#endif
-#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -41,12 +38,10 @@ namespace RenveFen.Framework.Model
             // CalculationItemID is nullable. A lifted comparison against a long is never true for
             // null, so group header rows never match here.
             return items
-                    .Where(t => t.TaxCalculationGroupID == calculationGroupID &&
+                    .Where(t => t.CalculationGroupID == calculationGroupID &&
                     t.CalculationItemID == calculationItemID)
                     .SingleOrDefault() ?? new TRDTCItem();
         }
-#endif
-#if NOT_YET_COMPILING // FilterLinkedItem: 'TRDTCItem' has no 'LinkTRDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với TrDTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -54,9 +49,8 @@ namespace RenveFen.Framework.Model
         {
             // Two items linking to the same id make SingleOrDefault throw. No link returns a new
             // empty item.
-            return items.Where(t => t.LinkTRDTCItemID == trDTCItemID).SingleOrDefault() ?? new TRDTCItem();
+            return items.Where(t => t.LinkedTRDTCItemID == trDTCItemID).SingleOrDefault() ?? new TRDTCItem();
         }
-#endif
         /// <summary>
         /// Trả về toàn bộ TaxCalculationGroup (các item không có CalculationItemID)
         /// </summary>
@@ -66,7 +60,6 @@ namespace RenveFen.Framework.Model
             // comparer treats as equal.
             return items.Where(c => c.CalculationItemID == null).Distinct().ToList();
         }
-#if NOT_YET_COMPILING // FilterAllItemsInGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về toàn bộ item trong calculationGroup
         /// </summary>
@@ -74,10 +67,8 @@ namespace RenveFen.Framework.Model
         {
             // The result includes the group's header row as well as its line items when both carry
             // this TaxCalculationGroupID.
-            return items.Where(i => i.TaxCalculationGroupID == calculationGroupID).Distinct().ToList();
+            return items.Where(i => i.CalculationGroupID == calculationGroupID).Distinct().ToList();
         }
-#endif
-#if NOT_YET_COMPILING // FilterCalculationIDsByGroup: 'TRDTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về CalculationItemIDs của calculationGroup.
         /// </summary>
@@ -87,11 +78,10 @@ namespace RenveFen.Framework.Model
             // InvalidOperationException. This includes a group header row, which FilterAllGroups
             // treats as having no CalculationItemID.
             return items
-                    .Where(t => t.TaxCalculationGroupID == calculationGroupID)
+                    .Where(t => t.CalculationGroupID == calculationGroupID)
                     .Select(i => i.CalculationItemID.Value)
                     .Distinct().ToList();
         }
-#endif
 
         /// <summary>
         /// Trả về 1 item qua DTCItemID, hoặc item mới nếu không tìm thấy
@@ -103,7 +93,6 @@ namespace RenveFen.Framework.Model
                     .Where(t => t.DTCItemID == dtcItemID)
                     .SingleOrDefault() ?? new DTCItem();
         }
-#if NOT_YET_COMPILING // FilterByCalculationGroup: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID, hoặc item mới nếu không tìm thấy
         /// </summary>
@@ -112,31 +101,26 @@ namespace RenveFen.Framework.Model
             // SingleOrDefault throws InvalidOperationException when more than one item shares the
             // group, so this works only for single-row groups.
             return items
-                    .Where(t => t.TaxCalculationGroupID == calculationGroupID)
+                    .Where(t => t.CalculationGroupID == calculationGroupID)
                     .SingleOrDefault() ?? new DTCItem();
         }
-#endif
-#if NOT_YET_COMPILING // FilterByCalculationGroupAndItem: 'DTCItem' has no 'TaxCalculationGroupID'
         /// <summary>
         /// Trả về 1 item qua calculationGroupID và calculationItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
         public static DTCItem FilterByCalculationGroupAndItem(this IEnumerable<DTCItem> items, int calculationGroupID, long calculationItemID)
         {
             return items
-                    .Where(t => t.TaxCalculationGroupID == calculationGroupID &&
+                    .Where(t => t.CalculationGroupID == calculationGroupID &&
                     t.CalculationItemID == calculationItemID)
                     .SingleOrDefault() ?? new DTCItem();
         }
-#endif
-#if NOT_YET_COMPILING // FilterLinkedItem: 'DTCItem' has no 'LinkDTCItemID'
         /// <summary>
         /// Trả về 1 item liên kết với DTCItemID, hoặc item mới nếu không tìm thấy
         /// </summary>
         public static DTCItem FilterLinkedItem(this IEnumerable<DTCItem> items, long dtcItemID)
         {
-            return items.Where(t => t.LinkDTCItemID == dtcItemID).SingleOrDefault() ?? new DTCItem();
+            return items.Where(t => t.LinkedDTCItemID == dtcItemID).SingleOrDefault() ?? new DTCItem();
         }
-#endif
 
         /// <summary>
         /// Trả về toàn bộ TaxCalculationGroup (các item không có CalculationItemID)

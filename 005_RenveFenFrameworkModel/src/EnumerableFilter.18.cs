@@ -45,12 +45,10 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCMapping' has no 'TRDTCItemID'
         public static List<DTCMapping> FilterByDTCItem(this IEnumerable<DTCMapping> items, long dtcItemID)
         {
-            return items.Where(i => i.TRDTCItemID == dtcItemID).Distinct().ToList();
+            return items.Where(i => i.DTCItemID == dtcItemID).Distinct().ToList();
         }
-#endif
 
         /// <summary>
         /// Filter all TRDTC versions by TRDTCItem ordered by sequence
@@ -62,13 +60,11 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.TRDTCItemID == trDTCItemID).Distinct().OrderBy(i => i.Sequence).ToList();
         }
 
-#if NOT_YET_COMPILING // FilterByDTCItem: 'DTCHistory' has no 'TRDTCItemID'
         public static List<DTCHistory> FilterByDTCItem(this IEnumerable<DTCHistory> items, long dtcItemID)
         {
             // Same rule as the TRDTC history filter: distinct, then stable order by Sequence.
-            return items.Where(i => i.TRDTCItemID == dtcItemID).Distinct().OrderBy(i => i.Sequence).ToList();
+            return items.Where(i => i.DTCItemID == dtcItemID).Distinct().OrderBy(i => i.Sequence).ToList();
         }
-#endif
 
         /// <summary>
         /// Filter DTCOpeningBalance by calculationGroup and Item ID
@@ -102,26 +98,22 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.GLRItemID == glrItemID).SingleOrDefault() ?? new GLRItem();
         }
 
-#if NOT_YET_COMPILING // FilterDRByGLRItem: 'GLRJournal' has no 'GLRItemID'
         public static List<GLRJournal> FilterDRByGLRItem(this IEnumerable<GLRJournal> items, long glrItemID)
         {
             return items
-                .Where(i => i.GLRItemID == glrItemID)
+                .Where(i => i.DRItemID == glrItemID)
                 .Distinct()
                 .ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterAnyByGLRItem: 'GLRJournal' has no 'GLRItemID'
         /// <summary>
         /// Unlike FilterDRByGLRItem, this keeps duplicate journals as they appear in the input.
         /// </summary>
         public static List<GLRJournal> FilterAnyByGLRItem(this IEnumerable<GLRJournal> items, long glrItemID)
         {
             return items
-                .Where(i => i.GLRItemID == glrItemID)
+                .Where(i => (i.DRItemID == glrItemID || i.CRItemID == glrItemID))
                 .ToList();
         }
-#endif
     }
 }

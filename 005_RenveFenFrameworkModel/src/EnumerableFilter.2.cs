@@ -119,7 +119,6 @@ namespace RenveFen.Framework.Model
                 .Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // FilterByItemType: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов единиц измерения
         /// </summary>
@@ -133,11 +132,9 @@ namespace RenveFen.Framework.Model
             // "BA:x" contains "A:". The colon keeps "A" from matching "AB:x". An itemType of null
             // or empty gives ":", which matches every entry that has any colon. SearchType must
             // not be null, or Contains throws.
-            return items.Where(i => i.SearchType.Contains(searchType)).ToList();
+            return items.Where(i => i.ItemType.Contains(searchType)).ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterByItemTypeAndSubtype: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка списка из коллекции типов и подтипов единиц измерения 
         /// </summary>
@@ -152,11 +149,9 @@ namespace RenveFen.Framework.Model
             // "A:B". Null parts interpolate as empty strings, so a null subtype matches "A:"
             // exactly.
             string searchType = $"{itemType}:{subType}";
-            return items.Where(i => i.SearchType == searchType).ToList();
+            return items.Where(i => i.ItemType == searchType).ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterByItemTypeSubtypeAndID: 'ExcelMeta' has no 'SearchType'
         /// <summary>
         /// Выборка конкретной единицы измерения
         /// </summary>
@@ -172,8 +167,7 @@ namespace RenveFen.Framework.Model
             // Unlike the other single lookups, this one has no empty-object fallback: it returns
             // null when nothing matches, so callers must check for null. More than one entry with
             // the same search type and id throws InvalidOperationException.
-            return items.Where(i => i.SearchType == searchType && i.ItemID == itemID).SingleOrDefault();
+            return items.Where(i => i.ItemType == searchType && i.ItemID == itemID).SingleOrDefault();
         }
-#endif
     }
 }

@@ -7,7 +7,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // FilterHistoryByGroupAndItem: reads CTLItem.IsDeleted and TaxYear.IsDeleted, which exist nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<CTLItem> FilterHistoryByGroupAndItem(this IEnumerable<CTLItem> items, IEnumerable<TaxYear> itlTaxYears, int calculationGroupID, long calculationItemID)
         {
@@ -19,8 +18,8 @@ namespace RenveFen.Framework.Model
                 i => i.TaxYearID,
                 y => y.TaxYearID,
                 (i, y) => new { i, y })
-                .Where(a => !a.i.IsDeleted
-                    && !a.y.IsDeleted
+                .Where(a => a.i.Active
+                    && a.y.Active
                     && a.i.CalculationGroupID == calculationGroupID
                     && a.i.CalculationItemID == calculationItemID
                 )
@@ -29,18 +28,15 @@ namespace RenveFen.Framework.Model
 
             return filteredItems;
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterByTRYear: reads TRReviewComment.IsDeleted, which exists nowhere in this model
         [Trace(Level = TraceLevel.Method)]
         public static List<TRReviewComment> FilterByTRYear(this IEnumerable<TRReviewComment> items, int trYearID)
         {
             // Drops deleted comments; an empty list comes back when nothing matches the year.
-            var filteredItems = items.Where(a => !a.IsDeleted
+            var filteredItems = items.Where(a => a.Active
                 && a.TRYearID == trYearID).Distinct().ToList();
             return filteredItems;
         }
-#endif
 
         [Trace(Level = TraceLevel.Method)]
         public static List<TRReviewComment> FilterByCalculationType(this IEnumerable<TRReviewComment> items, int calculationTypeID)

@@ -48,7 +48,7 @@ namespace RenveFen.Framework.Model
 
         #region - LineMode
 
-#if NOT_YET_COMPILING // FilterItem: 'ProvCTCLineMode' has no 'ProvCTCItemID'
+#if NOT_YET_COMPILING // FilterItem: 'ProvCTCLineMode' has no 'ProvCTCItemID' (a line mode is keyed by header, estimation type, group and item); nothing calls this overload
         [Trace]
         public static ProvCTCLineMode FilterItem(this IEnumerable<ProvCTCLineMode> items, long provCTCItemID)
         {

@@ -59,7 +59,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'CompanyIncomeCategoryIDColumn' (exists nowhere; nothing calls this overload)
         /// <summary>
         /// Row lines have CalculationColumnID of zero or more and a non-null column category.
         /// SummaryLevelCalculationInSumID of -1 marks group-level lines.
@@ -79,7 +79,6 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Nullable comparison: a null companyIncomeCategoryID matches lines whose
         /// CompanyIncomeCategoryID is also null, not every line.
@@ -97,9 +96,7 @@ namespace RenveFen.Framework.Model
                 .SingleOrDefault() ?? new ProvCTCItem();
             return result;
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterTotalColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
         /// <summary>
         /// Total column lines: negative CalculationColumnID at group level, for any category.
         /// </summary>
@@ -115,8 +112,7 @@ namespace RenveFen.Framework.Model
                 .ToList();
             return result;
         }
-#endif
-#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterIncomeCategoryColumnItems: 'ProvCTCItem' has no 'CompanyIncomeCategoryIDColumn' (exists nowhere; nothing calls this overload)
         /// <summary>
         /// Column lines are those with CalculationColumnID below zero. A null category picks lines
         /// whose column category is null.
@@ -175,7 +171,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'SummaryLevelCalculationInSumID'
+#if NOT_YET_COMPILING // FilterItemLevelIncomeCategoryRowItems: 'ProvCTCItem' has no 'CompanyIncomeCategoryIDColumn' (exists nowhere; nothing calls this overload)
         /// <summary>
         /// Item-level row lines are those whose SummaryLevelCalculationInSumID equals their own
         /// CalculationItemID, with that ID equal to calculationItemID.

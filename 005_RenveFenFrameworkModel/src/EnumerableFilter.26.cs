@@ -30,16 +30,14 @@ namespace RenveFen.Framework.Model
             return companyJournal ?? new CompanyJournal();
         }
 
-#if NOT_YET_COMPILING // FilterByType: 'CompanyJournal' has no 'JournalType'
         public static List<CompanyJournal> FilterByType(this IEnumerable<CompanyJournal> items, string journalType)
         {
             List<CompanyJournal> companyItems = null;
 
-            companyItems = items.Where(e => e.JournalType == journalType).Distinct().ToList();
+            companyItems = items.Where(e => e.Code == journalType).Distinct().ToList();
 
             return companyItems;
         }
-#endif
         /// <summary>
         /// TR Extensions
         /// </summary>

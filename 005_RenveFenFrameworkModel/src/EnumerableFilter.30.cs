@@ -39,13 +39,11 @@ namespace RenveFen.Framework.Model
 						.ToList();
 		}
 
-#if NOT_YET_COMPILING // FilterByCalculation: 'TaskHeader' has no 'CalculationID'
 		public static List<TaskHeader> FilterByCalculation(this IEnumerable<TaskHeader> items, int calculationID)
 		{
-			return items.Where(t => t.CalculationID == calculationID)
+			return items.Where(t => t.AssociatedHeaderID == calculationID)
 						.ToList();
 		}
-#endif
 
 		public static CompanyUserGroup FilterItem(this IEnumerable<CompanyUserGroup> items, int companyUserGroupID)
 		{

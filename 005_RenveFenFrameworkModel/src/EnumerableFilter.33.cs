@@ -9,7 +9,7 @@ namespace RenveFen.Framework.Model
     /// </summary>
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // FilterByCompany: 'RTCItem' has no 'GetCompanyID'
+#if NOT_YET_COMPILING // FilterByCompany: 'RTCItem' has no 'GetCompanyID' (declared nowhere); nothing calls this overload
         /// <summary>
         /// A null or zero companyId returns the input unchanged. GetCompanyID receives the whole
         /// input sequence as well as the item, so the company of one item may depend on the other
@@ -22,7 +22,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterByCompany: 'ProvHeaderValue' has no 'CompanyID'
+#if NOT_YET_COMPILING // FilterByCompany: 'ProvHeaderValue' has no 'CompanyID' (nor has its ProvHeader); nothing calls this overload
         /// <summary>
         /// A null or zero companyId returns the input unchanged, the same rule as the RTCItem
         /// overload.
@@ -80,7 +80,7 @@ namespace RenveFen.Framework.Model
         // RTLOBItem
         // ------------------------------------------------------------------
 
-#if NOT_YET_COMPILING // JoinTaxYear: 'mContext' is declared nowhere
+#if NOT_YET_COMPILING // JoinTaxYear: 'mContext' is declared nowhere (an extension with no context parameter), and RTLOBItem.TaxYearIDA and TaxYear.Deleted exist nowhere; nothing calls it
         public static IEnumerable<RTLOBItem> JoinTaxYear(this IEnumerable<RTLOBItem> items)
         {
             // The inner join drops every item whose TaxYearIDA has no tax year with a null
@@ -93,7 +93,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterByCalculationGroup: 'mContext' is declared nowhere
+#if NOT_YET_COMPILING // FilterByCalculationGroup: 'mContext' is declared nowhere (an extension with no context parameter), and RTLOBItem.TaxYearIDA and TaxYear.Deleted exist nowhere; nothing calls it
         /// <summary>
         /// The tax-year join happens only when an id is given. A null id returns the input without
         /// the join, so items tied to deleted or missing tax years stay in that branch but are
@@ -111,7 +111,7 @@ namespace RenveFen.Framework.Model
                 : items;
 #endif
 
-#if NOT_YET_COMPILING // FilterByCalculationItem: 'mContext' is declared nowhere
+#if NOT_YET_COMPILING // FilterByCalculationItem: 'mContext' is declared nowhere (an extension with no context parameter), and RTLOBItem.TaxYearIDA and TaxYear.Deleted exist nowhere; nothing calls it
         /// <summary>
         /// The branches differ in the same way as FilterByCalculationGroup. With an id, the result
         /// also requires a tax year with a null Deleted. With null, it is the raw input.
@@ -127,7 +127,7 @@ namespace RenveFen.Framework.Model
                 : items;
 #endif
 
-#if NOT_YET_COMPILING // FilterByCount: 'mContext' is declared nowhere
+#if NOT_YET_COMPILING // FilterByCount: 'mContext' is declared nowhere (an extension with no context parameter), and RTLOBItem.TaxYearIDA and TaxYear.Deleted exist nowhere; nothing calls it
         /// <summary>
         /// The join runs before Take, so count is applied only to items with a tax year whose
         /// Deleted is null. The sort puts the most recently modified items first. For example, with
@@ -495,7 +495,7 @@ namespace RenveFen.Framework.Model
         // RTLOBItem
         // ------------------------------------------------------------------
 
-#if NOT_YET_COMPILING // FilterByLatestYear: 'mContext' is declared nowhere
+#if NOT_YET_COMPILING // FilterByLatestYear: 'mContext' is declared nowhere (an extension with no context parameter), and RTLOBItem.TaxYearIDA and TaxYear.Deleted exist nowhere; nothing calls it
         public static IEnumerable<RTLOBItem> FilterByLatestYear(this IEnumerable<RTLOBItem> items, int year)
             => items.Join(mContext.TaxYears.Where(i => i.Deleted == null),
                     c => c.TaxYearIDA, ty => ty.TaxYearID,

@@ -57,19 +57,17 @@ namespace RenveFen.Framework.Model
             return items.Where(ci => ci.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
         }
 
-#if NOT_YET_COMPILING // FilterItem: 'ProvRTCLineMode' has no 'ProvRTCItemID'
+#if NOT_YET_COMPILING // FilterItem: 'ProvRTCLineMode' has no 'ProvRTCItemID' (a line mode is keyed by header, estimation type, group and item); nothing calls this overload
         public static ProvRTCLineMode FilterItem(this IEnumerable<ProvRTCLineMode> items, long provRTCItemID)
         {
             return items.Where(rtcItem => rtcItem.ProvRTCItemID == provRTCItemID).SingleOrDefault() ?? new ProvRTCLineMode();
         }
 #endif
 
-#if NOT_YET_COMPILING // FilterItemsByEstimationType: 'ProvRTCLineMode' has no 'ProvisionEstimationTypeID'
         public static List<ProvRTCLineMode> FilterItemsByEstimationType(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID)
         {
-            return items.Where(rtcItem => rtcItem.ProvisionEstimationTypeID == provEstimationTypeID).Distinct().ToList();
+            return items.Where(rtcItem => rtcItem.ProvEstimationTypeID == provEstimationTypeID).Distinct().ToList();
         }
-#endif
 
         public static ProvRTCLineMode FilterItemByCalculationGroup(this IEnumerable<ProvRTCLineMode> items, int calculationGroupID)
         {

@@ -12,7 +12,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // FilterItemByTypeAndCalculationGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         /// <summary>
         /// FirstOrDefault takes the first match in list order and ignores the rest. With no match
         /// the result is a new ProvRTCLineMode, so callers never get null. A line mode whose
@@ -20,34 +19,27 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ProvRTCLineMode FilterItemByTypeAndCalculationGroup(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID, int calculationGroupID)
         {
-            return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID && i.ProvRTCLineModeGroup.CalculationGroupID == calculationGroupID).FirstOrDefault() ?? new ProvRTCLineMode();
+            return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID && i.CalculationGroupID == calculationGroupID).FirstOrDefault() ?? new ProvRTCLineMode();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemByCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         public static ProvRTCLineMode FilterItemByCalculationItem(this IEnumerable<ProvRTCLineMode> items, long calculationItemID)
         {
-            return items.Where(i => i.ProvRTCLineModeGroup.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
+            return items.Where(i => i.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemByTypeAndCalculationItem: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         public static ProvRTCLineMode FilterItemByTypeAndCalculationItem(this IEnumerable<ProvRTCLineMode> items, int provEstimationTypeID, long calculationItemID)
         {
-            return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID && i.ProvRTCLineModeGroup.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
+            return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID && i.CalculationItemID == calculationItemID).FirstOrDefault() ?? new ProvRTCLineMode();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterAllItemsInGroup: 'ProvRTCLineMode' has no 'ProvRTCLineModeGroup'
         /// <summary>
         /// Distinct uses the type's Equals, so without an override only repeated references of one
         /// instance are removed. An empty list comes back when nothing matches.
         /// </summary>
         public static List<ProvRTCLineMode> FilterAllItemsInGroup(this IEnumerable<ProvRTCLineMode> items, int calculationGroupID)
         {
-            return items.Where(i => i.ProvRTCLineModeGroup.CalculationGroupID == calculationGroupID).Distinct().ToList();
+            return items.Where(i => i.CalculationGroupID == calculationGroupID).Distinct().ToList();
         }
-#endif
 
         public static ProvRTCItem FilterItem(this IEnumerable<ProvRTCItem> items, long provRTCItemID)
         {
@@ -61,7 +53,6 @@ namespace RenveFen.Framework.Model
             return items.Where(i => i.ProvEstimationTypeID == provEstimationTypeID).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // FilterDetailItem: 'ProvRTCItem' has no 'IsGroupLevelIncomeCategory'
         /// <summary>
         /// SingleOrDefault after Distinct throws InvalidOperationException when two unequal items
         /// match; equal duplicates collapse first. Null IDs match only null, since lifted == treats
@@ -71,9 +62,7 @@ namespace RenveFen.Framework.Model
         {
             return items.Where(i => i.IsGroupLevelIncomeCategory == false && i.HasDetails == false && i.CalculationGroupID == calculationGroupID && i.CalculationItemID == calculationItemID && i.CompanyID == companyID && i.CompanyIncomeCategoryID == companyIncomeCategoryID).Distinct().SingleOrDefault() ?? new ProvRTCItem();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItems: 'ProvRTCItem' has no 'HasDetails'
         /// <summary>
         /// Rows with a null CompanyIncomeCategoryID are left out, so each returned row carries a
         /// category.
@@ -82,16 +71,12 @@ namespace RenveFen.Framework.Model
         {
             return items.Where(i => i.CalculationGroupID == calculationGroupID && i.IsGroupLevelIncomeCategory && i.HasDetails == false && i.CompanyIncomeCategoryID != null && i.CompanyID == companyID).Distinct().ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryRowItemsAllCompanies: 'ProvRTCItem' has no 'HasDetails'
         public static List<ProvRTCItem> FilterGroupLevelIncomeCategoryRowItemsAllCompanies(this IEnumerable<ProvRTCItem> items, int calculationGroupID)
         {
             return items.Where(i => i.CalculationGroupID == calculationGroupID && i.IsGroupLevelIncomeCategory && i.HasDetails == false && i.CompanyIncomeCategoryID != null).Distinct().ToList();
         }
-#endif
                 
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryItem: 'ProvRTCItem' has no 'HasDetails'
         /// <summary>
         /// A null companyIncomeCategoryID selects only rows whose category is null.
         /// </summary>
@@ -99,6 +84,5 @@ namespace RenveFen.Framework.Model
         {
             return items.Where(i => i.CalculationGroupID == calculationGroupID && i.IsGroupLevelIncomeCategory && i.CompanyIncomeCategoryID == companyIncomeCategoryID && i.CompanyID == companyID && i.HasDetails == false).Distinct().SingleOrDefault() ?? new ProvRTCItem();
         }
-#endif
     }
 }

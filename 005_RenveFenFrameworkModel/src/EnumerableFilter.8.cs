@@ -5,7 +5,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class EnumerableFilter
     {
-#if NOT_YET_COMPILING // FilterGroupLevelIncomeCategoryColumnItems: 'ProvRTCItem' has no 'RTLIncomeCategoryID'
         /// <summary>
         /// A null companyIncomeCategoryID matches only items with no income category, since the
         /// cast makes the comparison lifted and null equals null.
@@ -19,7 +18,6 @@ namespace RenveFen.Framework.Model
                 c.RTLGroupID == null && c.RTLItemID == null
                 ).Distinct().ToList();
         }
-#endif
         
         /// <summary>
         /// Distinct uses ProvRTCItem's own equality, which is reference equality unless Equals is
@@ -46,7 +44,6 @@ namespace RenveFen.Framework.Model
                 ).Distinct().ToList();
         }
 
-#if NOT_YET_COMPILING // FilterGroupLevelRow: 'ProvRTCItem' has no 'RTLGroupID'
         public static List<Entities.ProvRTCItem> FilterGroupLevelRow(this IEnumerable<Entities.ProvRTCItem> items, int calculationGroupID)
         {
             return items.Where(c =>
@@ -55,9 +52,7 @@ namespace RenveFen.Framework.Model
                 c.RTCGroupID == null && c.RTCItemID == null
                 ).Distinct().ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemLevelRow: 'ProvRTCItem' has no 'RTCGroupID'
         /// <summary>
         /// A null calculationItemID matches only rows whose RTCItemID is also null, because lifted
         /// == treats two nulls as equal, so passing null selects the group-level rows.
@@ -70,9 +65,7 @@ namespace RenveFen.Framework.Model
                 ).Distinct().ToList();
 
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelTotal: 'ProvRTCItem' has no 'RTLGroupID'
         /// <summary>
         /// Sums CalculationValue over the same rows FilterGroupLevelRow selects but without
         /// Distinct, so duplicate entries count twice. An empty match gives 0.
@@ -85,9 +78,7 @@ namespace RenveFen.Framework.Model
                 c.RTCGroupID == null && c.RTCItemID == null
                 ).Select(c => c.CalculationValue).Sum();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterGroupLevelProvTotal: 'ProvRTCItem' has no 'RTLGroupID'
         /// <summary>
         /// Same selection as FilterGroupLevelTotal, summing ProvCalculationValue instead.
         /// </summary>
@@ -99,9 +90,7 @@ namespace RenveFen.Framework.Model
                 c.RTCGroupID == null && c.RTCItemID == null
                 ).Select(c => c.ProvCalculationValue).Sum();
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemLevelTotal: 'ProvRTCItem' has no 'RTCGroupID'
         /// <summary>
         /// Same selection as FilterItemLevelRow, and a null calculationItemID sums the rows with no
         /// RTCItemID; returns 0 when nothing matches.
@@ -114,9 +103,7 @@ namespace RenveFen.Framework.Model
                 ).Select(c => c.CalculationValue).Sum();
 
         }
-#endif
 
-#if NOT_YET_COMPILING // FilterItemLevelProvTotal: 'ProvRTCItem' has no 'RTCGroupID'
         public static decimal FilterItemLevelProvTotal(this IEnumerable<Entities.ProvRTCItem> items, int calculationGroupID, long? calculationItemID)
         {
             return items.Where(c =>
@@ -125,7 +112,6 @@ namespace RenveFen.Framework.Model
                 ).Select(c => c.ProvCalculationValue).Sum();
 
         }
-#endif
 
         public static Entities.RTLItem FilterItem(this IEnumerable<Entities.RTLItem> items, long rtlItemID)
         {

@@ -98,6 +98,7 @@ namespace RenveFen.Framework.Model
             DDTItem                        = new FakeDbSet<DDTItem>("DDTItemID");
             DDTMapping                     = new FakeDbSet<DDTMapping>("DDTMappingID");
             DDTView                        = new FakeDbSet<DDTView>("DDTViewID");
+            DDEnumeration                  = new FakeDbSet<DDEnumeration>("CustomerName", "Name");
             DDTViewGroupMapping            = new FakeDbSet<DDTViewGroupMapping>("DDTViewGroupMappingId");
             DISBSHeader                    = new FakeDbSet<DISBSHeader>("DISBSHeaderID");
             DISBSItem                      = new FakeDbSet<DISBSItem>("DISBSItemID");
@@ -313,6 +314,7 @@ namespace RenveFen.Framework.Model
         public DbSet<DDTItem>                         DDTItem                         { get; set; }
         public DbSet<DDTMapping>                      DDTMapping                      { get; set; }
         public DbSet<DDTView>                         DDTView                         { get; set; }
+        public DbSet<DDEnumeration>                   DDEnumeration                   { get; set; }
         public DbSet<DDTViewGroupMapping>             DDTViewGroupMapping             { get; set; }
         public DbSet<DISBSHeader>                     DISBSHeader                     { get; set; }
         public DbSet<DISBSItem>                       DISBSItem                       { get; set; }

@@ -39,6 +39,28 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
+        /// The calculation's item-level DTC items (those with a calculation item), the rows the DTC
+        /// mapping screen offers for mapping. Returned untracked; the caller orders them.
+        /// </summary>
+        public static List<DTCItem> FetchDTItemsToMap(this IRenveFenDbContext db, int calcHeaderId)
+        {
+            return db.DTCItem.AsNoTracking()
+                .Where(d => d.CalcHeaderID == calcHeaderId && d.CalculationItemID != null)
+                .ToList();
+        }
+
+        /// <summary>
+        /// The tax return year's item-level TRDTC items (those with a calculation item), offered for
+        /// mapping like FetchDTItemsToMap. Returned untracked.
+        /// </summary>
+        public static List<TRDTCItem> FetchTRDTItemsToMap(this IRenveFenDbContext db, int trYearId)
+        {
+            return db.TRDTCItem.AsNoTracking()
+                .Where(d => d.TRYearID == trYearId && d.CalculationItemID != null)
+                .ToList();
+        }
+
+        /// <summary>
         /// Items come back tracked by the context, unlike the current-tax query.
         /// </summary>
         public static List<DDTItem> FetchDDTItemsToMap(this IRenveFenDbContext db, int ddtViewId)

@@ -14,7 +14,17 @@ namespace RenveFen.Framework.Model
     {
         #region Fields
 
-        
+        /// <summary>
+        /// Values the selects compare against: CurrentTaxPeriodId is the tax period the host works in
+        /// (it sets it); SelectGroupsAccessibleByUser checks each access row's tax period window against it.
+        /// </summary>
+        public static class Constants
+        {
+            public static class TaxPeriod
+            {
+                public static int CurrentTaxPeriodId { get; set; }
+            }
+        }
 
         #endregion
 
@@ -82,7 +92,6 @@ namespace RenveFen.Framework.Model
 
         #region Group
 
-#if NOT_YET_COMPILING // SelectGroupsAccessibleByUser: 'Company' has no 'UserCompanyAccess'
         public static async Task<List<Group>> SelectGroupsAccessibleByUser(this IRenveFenDbContext db, int userID)
         {
             // A user reaches a company through an access row that either has no end period and
@@ -93,9 +102,8 @@ namespace RenveFen.Framework.Model
             return await db.Company.Where(c =>
                     c.UserCompanyAccess.Any(
                         f => f.UserId == userID && (!f.EndTaxPeriodId.HasValue && f.BeginTaxPeriodId <= Constants.TaxPeriod.CurrentTaxPeriodId || f.EndTaxPeriodId >= Constants.TaxPeriod.CurrentTaxPeriodId)))
-                .GroupBy(q => q.Group).Select(m => m.Key).ToListAsync();
+                .SelectMany(q => q.CompanyGroup).GroupBy(q => q.Group).Select(m => m.Key).ToListAsync();
         }
-#endif
 #if OTHER_VERSION // other version of SelectGroupsByCompany (its body is written for the other entity set); the copy built is the one in FetchHelper.38.cs
         /// <summary>
         /// Select a list of associated groups and company items to an input company id

@@ -125,15 +125,13 @@ namespace RenveFen.Framework.Model
 #endif
         #endregion
         #region Methods: Select-TaxPeriod
-#if NOT_YET_COMPILING // FetchTaxPeriodByID: 'DatabaseSelector' has no 'SelectTaxPeriodByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByID(IRenveFenDbContext db, int taxPeriodId)
         {
-            return await DatabaseSelector.SelectTaxPeriodByID(db, taxPeriodId);
+            return await DatabaseSelector.SelectTaxPeriod(db, taxPeriodId);
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTaxPeriodByCode: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
+#if NOT_YET_COMPILING // FetchTaxPeriodByCode: 'DatabaseSelector' has no 'SelectTaxPeriodByCode' (a TaxPeriod has no code in this model); nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TaxPeriod> FetchTaxPeriodByCode(IRenveFenDbContext db, string taxPeriodCode)
         {
@@ -141,7 +139,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchTaxPeriodDuration: 'DatabaseSelector' has no 'SelectTaxPeriodByCode'
+#if NOT_YET_COMPILING // FetchTaxPeriodDuration: 'DatabaseSelector' has no 'SelectTaxPeriodByCode' (a TaxPeriod has no code in this model); nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<int> FetchTaxPeriodDuration(IRenveFenDbContext db, string taxPeriodCode)
         {
@@ -154,35 +152,31 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyBeforeDate: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyBeforeDate(IRenveFenDbContext db, int companyId, DateTime endDate)
         {
             // Migration: async.
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyId);
+            Company company = await DatabaseSelector.SelectCompany(db, companyId);
 
             // For a disposed company, periods ending after the disposal date are dropped before
             // the endDate cut.
-            var taxPeriods = (await DatabaseSelector.SelectTaxPeriods(db))
+            var taxPeriods = DatabaseSelector.SelectAllTaxPeriods(db)
                 .Where(tp => company.DisposalDate == null || tp.EndDate.Date <= company.DisposalDate.Value.Date)
                 .ToList();
 
             // The comparison is strict, so a period ending on endDate itself is excluded.
             return taxPeriods.Where(p => p.EndDate.Date < endDate.Date).ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTaxPeriodsForCompanyAfterDate: 'DatabaseSelector' has no 'SelectTaxPeriods'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForCompanyAfterDate(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
             // Only periods that start strictly after the given period's end date are returned. An
             // adjacent period that starts on that same end date is left out.
-            return (await DatabaseSelector.SelectTaxPeriods(db)).Where(p => p.StartDate.Date > taxPeriod.EndDate.Date).ToList();
+            return DatabaseSelector.SelectAllTaxPeriods(db).Where(p => p.StartDate.Date > taxPeriod.EndDate.Date).ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchCompanyTaxPeriodsWithLocalCurrencies: No overload for method 'SelectTaxPeriodsByCompany' takes 2 arguments
+#if NOT_YET_COMPILING // FetchCompanyTaxPeriodsWithLocalCurrencies: DatabaseSelector.SelectCompanyCurrencies(db), SelectCurrenciesByTaxPeriods, FetchCompanyTaxPeriodsByDates and Company.FunctionalCurrencyID exist nowhere; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TaxPeriod>> FetchCompanyTaxPeriodsWithLocalCurrencies(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
@@ -222,7 +216,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchCompanyCurrencyForDate: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchCompanyCurrencyForDate: Company.GroupCurrencyID/DangerousDate, CompanyCurrency.DangerousDate/CompanyDivisionFrom/CompanyDivisionTo and DatabaseSelector.SelectCompanyCurrencies(db) exist nowhere; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<CompanyCurrency> FetchCompanyCurrencyForDate(IRenveFenDbContext db, int companyId, DateTime dateTime)
         {
@@ -319,18 +313,15 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchTaxPeriodsForDateInterval: 'DatabaseSelector' has no 'SelectTaxPeriods'
         public static async Task<List<TaxPeriod>> FetchTaxPeriodsForDateInterval(IRenveFenDbContext db, DateTime startDate, DateTime endDate)
         {
             // Only periods lying fully inside the interval are returned. A period that straddles
             // either boundary is excluded.
-            return (await DatabaseSelector.SelectTaxPeriods(db)).Where(tp => tp.StartDate.Date >= startDate.Date && tp.EndDate.Date <= endDate.Date).ToList();
+            return DatabaseSelector.SelectAllTaxPeriods(db).Where(tp => tp.StartDate.Date >= startDate.Date && tp.EndDate.Date <= endDate.Date).ToList();
         }
-#endif
 
         #endregion
         #region Methods: Select-TRY  
-#if NOT_YET_COMPILING // FetchTRYear: 'DatabaseSelector' has no 'SelectTRYearList'
         /// <summary>
         /// For a disposed company, a year that starts after the disposal date is treated as not
         /// found and null is returned.
@@ -339,17 +330,16 @@ namespace RenveFen.Framework.Model
         {
             if (company.DisposalDate == null)
             {
-                return (await DatabaseSelector.SelectTRYearList(db)).FirstOrDefault(x => x.TRYearID == trYearID);
+                return DatabaseSelector.SelectAllTRYears(db).FirstOrDefault(x => x.TRYearID == trYearID);
             }
 
             // Migration: ToArray because it is async.
-            TRYear[] tryears = (await DatabaseSelector.SelectTRYearList(db)).ToArray();
+            TRYear[] tryears = DatabaseSelector.SelectAllTRYears(db).ToArray();
             return tryears.Where(x => x.TRYearID == trYearID)
                           .FirstOrDefault(txry => txry.StartDate.Date <= company.DisposalDate.Value.Date);
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTRYearForTaxPeriod: 'DatabaseSelector' has no 'SelectCompanyByID'
+#if NOT_YET_COMPILING // FetchTRYearForTaxPeriod: 'TaxPeriod' has no 'CompanyID' (a tax period hangs off a TaxYear in this model); nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<TRYear> FetchTRYearForTaxPeriod(IRenveFenDbContext db, TaxPeriod taxPeriod)
         {
@@ -366,20 +356,17 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchTaxYearList: 'DatabaseSelector' has no 'SelectTRYearList'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTaxYearList(IRenveFenDbContext db)
         {
             // Every consumer of this list relies on it being ordered by start date.
-            return (await DatabaseSelector.SelectTRYearList(db)).OrderBy(x => x.StartDate).ToList();            
+            return DatabaseSelector.SelectAllTRYears(db).OrderBy(x => x.StartDate).ToList();            
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTRYearsForCompany: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompany(IRenveFenDbContext db, int companyID)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyID);
+            Company company = await DatabaseSelector.SelectCompany(db, companyID);
 
             if (company.DisposalDate == null)
             {
@@ -392,9 +379,8 @@ namespace RenveFen.Framework.Model
                                                .Where(txry => txry.StartDate.Date <= company.DisposalDate.Value.Date)
                                                .ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTRYearsForClosedTaxPeriodYears: 'TRYear' has no 'TRYearCode'
+#if NOT_YET_COMPILING // FetchTRYearsForClosedTaxPeriodYears: 'TRYear' has no 'TRYearCode', and FetchTRYearForTaxPeriod stays out; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForClosedTaxPeriodYears(IRenveFenDbContext db, IList<TaxPeriod> closedPeriods, int correspondingTaxYearID)
         {
@@ -424,31 +410,28 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDates: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDates(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyID);
+            Company company = await DatabaseSelector.SelectCompany(db, companyID);
 
             // A year is kept if it starts on or after startDate, or straddles it, and also ends by
             // endDate. For startDate 1 July, a calendar year ending 31 December is kept only when
             // endDate is 31 December or later.
-            return (await DatabaseSelector.SelectTRYears(db, companyID))
+            return DatabaseSelector.SelectTRYearsByCompany(db, companyID)
                 .Where(txry => (company.DisposalDate == null || txry.StartDate.Date <= company.DisposalDate.Value.Date))
                 .Where(txry => txry.StartDate.Date >= startDate || (txry.StartDate.Date <= startDate  && txry.EndDate.Date >= startDate))
                 .Where(txry => txry.EndDate.Date <= endDate)
                 .OrderBy(y => y.EndDate)
                 .ToList();
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTRYearsForCompanyLastAndLastLastYear: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyLastAndLastLastYear(IRenveFenDbContext db, int companyID)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyID);
+            Company company = await DatabaseSelector.SelectCompany(db, companyID);
 
-            var taxYears = await DatabaseSelector.SelectTRYears(db, companyID);
+            var taxYears = DatabaseSelector.SelectTRYearsByCompany(db, companyID);
 
             // Only years that have already ended by today count, with the most recent end first.
             var validTaxYears = taxYears.Where(x => company.DisposalDate == null || x.StartDate.Date <= company.DisposalDate.Value.Date)
@@ -479,9 +462,8 @@ namespace RenveFen.Framework.Model
 
             return validTRyears;
         }
-#endif
 
-#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDatesNoDisposal: 'DatabaseSelector' has no 'SelectTRYears'
+#if NOT_YET_COMPILING // FetchTRYearsForCompanyBetweenDatesNoDisposal: 'TaxPeriod' has no 'IsOpen' nor 'TRYearID'; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<List<TRYear>> FetchTRYearsForCompanyBetweenDatesNoDisposal(IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate, bool includeOpenPeriods = false, bool includeActualTaxPeriod = false)
         {
@@ -524,36 +506,30 @@ namespace RenveFen.Framework.Model
         #region Methods: Select-Company        
 
 
-#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TaxPeriod taxPeriod)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyId);
+            Company company = await DatabaseSelector.SelectCompany(db, companyId);
 
             // The three overloads differ only in what the company's division test is asked about.
             return company.IsCompanyDivision(taxPeriod);
         }
-#endif
 
-#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, TRYear trYear)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyId);
+            Company company = await DatabaseSelector.SelectCompany(db, companyId);
 
             return company.IsCompanyDivision(trYear);
         }
-#endif
 
-#if NOT_YET_COMPILING // IsCompanyDivision: 'DatabaseSelector' has no 'SelectCompanyByID'
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<bool> IsCompanyDivision(IRenveFenDbContext db, int companyId, ProvTaxYear provTaxYear)
         {
-            Company company = await DatabaseSelector.SelectCompanyByID(db, companyId);
+            Company company = await DatabaseSelector.SelectCompany(db, companyId);
 
             return company.IsCompanyDivision(provTaxYear);
         }
-#endif
 
         #endregion
         #region Methods: Select-Calculations
@@ -570,7 +546,7 @@ namespace RenveFen.Framework.Model
         #endregion
         #region Methods: Select-Provisions
 
-#if NOT_YET_COMPILING // FetchProvHeader: 'FetchHelper' has no 'SelectProvHeaderByID'
+#if NOT_YET_COMPILING // FetchProvHeader: 'FetchHelper' has no 'SelectProvHeaderByID' (a list), and ProvHeader has no TaxYear, IsCalculation nor CompanyID; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static async Task<ProvHeader> FetchProvHeader(IRenveFenDbContext db, int provHeaderId, int forCompanyId)
         {
@@ -588,7 +564,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // SelectProvisionWithPaymentDate: 'SelectProvHeader' is declared nowhere
+#if NOT_YET_COMPILING // SelectProvisionWithPaymentDate: no SelectProvHeader(db, companyID, taxYearCode, taxPeriodCode), and ProvHeader has no TaxYearCode nor TaxPeriodCode; nothing calls it
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public static ProvHeader SelectProvisionWithPaymentDate(IRenveFenDbContext db, ProvHeader header, int companyID, DateTime minDate, DateTime maxDate)
         {

@@ -43,7 +43,14 @@ namespace RenveFen.Framework.Model
             }
         }
 
-#if NOT_YET_COMPILING // SelectCBCsByCompanyAndDateRange: 'SelectCBCsByCompany' is declared nowhere
+        /// <summary>
+        /// The CBCs of every tax period in the company's tax years (a CBC row is kept per tax period).
+        /// </summary>
+        public static List<CBC> SelectCBCsByCompany(this IRenveFenDbContext db, int companyID)
+        {
+            return db.CBC.AsNoTracking().Where(cbc => cbc.TaxPeriod.TaxYear.CompanyID == companyID).ToList();
+        }
+
         public static async Task<List<CBC>> SelectCBCsByCompanyAndDateRange(this IRenveFenDbContext db, int companyID, DateTime startDate, DateTime endDate)
         {
             using (_logger.TraceMethod("SelectCBCsByCompanyAndDateRange", ("traceLevel", "1")))
@@ -56,7 +63,6 @@ namespace RenveFen.Framework.Model
                 return SelectCBCsByCompany(db, companyID).Join(taxPeriodList, cbc => cbc.TaxPeriodID, tp => tp.TaxPeriodID, (cbc, tp) => cbc).ToList();
             }
         }
-#endif
 
         public static async Task<decimal?> SelectCTLClosingBalanceByTaxPeriod(IRenveFenDbContext db, int taxPeriodId)
         {
@@ -109,16 +115,14 @@ namespace RenveFen.Framework.Model
             }
         }
 
-#if NOT_YET_COMPILING // SelectCalcHeaderByPreviousTaxYear: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxYear'
         public static async Task<CalcHeader> SelectCalcHeaderByPreviousTaxYear(IRenveFenDbContext db, int taxYearId)
         {
             using (_logger.TraceMethod("SelectCalcHeaderByPreviousTaxYear", ("traceLevel", "1")))
             {
                 // Throws if there is no previous tax year, since TaxYearID is read directly.
                 var previousTaxYear = DatabaseSelector.SelectTaxYearPreviousByTaxYear(db, taxYearId).TaxYearID;
-                return await DatabaseSelector.SelectCalcHeaderByTaxYear(db, previousTaxYear);
+                return await SelectCalcHeaderLastByTaxYear(db, previousTaxYear);
             }
         }
-#endif
     }
 }

@@ -72,7 +72,7 @@ namespace RenveFen.Framework.Model
                 }
 #endif
 
-#if NOT_YET_COMPILING // SelectCompaniesAccessibleByGroupDateRangeAndUserFast: 'IRenveFenDbContext' has no 'TaxPeriods'
+#if NOT_YET_COMPILING // SelectCompaniesAccessibleByGroupDateRangeAndUserFast: its SQL reads a TaxPeriods table with CompanyID/PeriodStarts/PeriodEnds and TaxPeriod.CompanyID, which exist nowhere (tbl_TaxPeriod hangs off TaxYear); nothing calls it
                 /// <summary>
                 /// Takes userID before the dates, unlike
                 /// SelectCompaniesAccessibleByGroupDateRangeAndUser, so positional callers must not

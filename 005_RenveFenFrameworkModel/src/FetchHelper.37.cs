@@ -146,7 +146,7 @@ namespace RenveFen.Framework.Model
             return result;
         }
 
-#if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'IsActive'
+#if NOT_YET_COMPILING // SelectWhereUserHasApprovedCompanyLoginForCompany: 'Group' has no 'CompanyLogins' (no company-login entity exists in this model) nor 'IsActive'; nothing calls it
         /// <summary>
         /// Selects all active groups in which the user has at least one active company login.
         /// </summary>

@@ -20,7 +20,6 @@ namespace RenveFen.Framework.Model
             return groups.Where(g => g.IsTaxPayer).OrderBy(g => g.GroupName).ToList();
         }
 
-#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'BusinessIsClosedOn'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, DateTime dateTime)
         {
@@ -28,9 +27,7 @@ namespace RenveFen.Framework.Model
             // day counts as active on that day.
             return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= dateTime.Date&& dateTime.Date <= c.BusinessIsClosedOn);
         }
-#endif
 
-#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'Company' has no 'DateInWhichItStartedYieldingTaxableCapital'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TaxPeriod taxPeriod)
         {
@@ -40,23 +37,18 @@ namespace RenveFen.Framework.Model
                 c.DateInWhichItStartedYieldingTaxableCapital.Date <= taxPeriod.StartDate &&
                 taxPeriod.StartDate <= c.BusinessIsClosedOn);
         }
-#endif
 
-#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'TRYear' has no 'YearStartDate'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, TRYear trYear)
         {
-            return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= trYear.YearStartDate && trYear.YearStartDate <= c.BusinessIsClosedOn);
+            return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= trYear.StartDate && trYear.StartDate <= c.BusinessIsClosedOn);
         }
-#endif
 
-#if NOT_YET_COMPILING // SelectGroupsWithOnlyDivisionsByCompany: 'ProvTaxYear' has no 'YearFirstDate'
         public static async Task<List<Group>> SelectGroupsWithOnlyDivisionsByCompany(this IRenveFenDbContext db,
             int companyID, ProvTaxYear provTaxYear)
         {
-            return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= provTaxYear.YearFirstDate.Date && provTaxYear.YearFirstDate.Date <= c.BusinessIsClosedOn);
+            return await GertOrderedDivisionGroups(db, companyID, c => c.DateInWhichItStartedYieldingTaxableCapital.Date <= provTaxYear.StartDate.Date && provTaxYear.StartDate.Date <= c.BusinessIsClosedOn);
         }
-#endif
 
         public static async Task<decimal> SelectRTLClosingBalanceByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {

@@ -124,7 +124,7 @@ namespace RenveFen.Framework.Model
                                                .ToList();
         }
 
-#if NOT_YET_COMPILING // SelectTaxPeriodsForTaxJournalHeader: 'DatabaseSelector' has no 'SelectCalcHeaderByTaxJournalHeader'
+#if NOT_YET_COMPILING // SelectTaxPeriodsForTaxJournalHeader: a Return entity, CalcHeader.ReturnID/StartDate/EndDate and five DatabaseSelector selects (SelectCalcHeaderByTaxJournalHeader, SelectTaxPeriodsByReturn, ...) exist nowhere; nothing calls it
         /// <summary>
         /// Select the TaxPeriods of the provided journal.
         /// </summary>

@@ -50,7 +50,6 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if NOT_YET_COMPILING // SelectUsersByCompany: 'IRenveFenDbContext' has no 'UserGroupCompany'
         /// <summary>
         /// A user reaches a company through any of their groups, so one user can match through
         /// several groups; Distinct returns each user once.
@@ -67,7 +66,7 @@ namespace RenveFen.Framework.Model
                     (u, uug) => new { u, uug }
                 )
                 .Join(
-                    db.UserGroupCompany,
+                    db.CompanyUserGroup,
                     x => x.uug.UserGroupID,
                     ugc => ugc.UserGroupID,
                     (x, ugc) => new { x.u, ugc }
@@ -77,6 +76,5 @@ namespace RenveFen.Framework.Model
                 .Distinct().ToListAsync();
             }
         }
-#endif
     }
 }

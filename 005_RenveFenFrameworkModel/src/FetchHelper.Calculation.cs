@@ -8,7 +8,6 @@ namespace RenveFen.Framework.Model
 {
     public static partial class FetchHelper
     {
-#if NOT_YET_COMPILING // SelectCTCItemsForDTCMappingByCalcHeader: 'MineTypes' is declared nowhere
         public static List<CTCItem> SelectCTCItemsForDTCMappingByCalcHeader(this IRenveFenDbContext db, int calcHeaderId)
         {
             // Single throws when the header id is absent, so an unknown header fails before any
@@ -73,7 +72,7 @@ namespace RenveFen.Framework.Model
             // Mining items are added on top of whatever the group or division branches chose, so a
             // mining company heading a group gets both the group items and the CTC_O items.
             if (db.CTCItem.Where(cti => cti.CalcHeaderID == calcHeaderId).Any(cti =>
-                    cti.CompanyIncomeCategory != null && cti.CompanyIncomeCategory.MineTypeID != MineTypes.NonMine))
+                    cti.CompanyIncomeCategory != null && cti.CompanyIncomeCategory.MineTypeID != RenveFen.Data.MineTypeEnum.NonMine))
             {
                 var ctcItemsNoCategorization = (from cti in db.CTCItem
                     join cg in db.CalculationGroup on
@@ -87,6 +86,5 @@ namespace RenveFen.Framework.Model
 
             return ctcItemList;
         }
-#endif
     }
 }

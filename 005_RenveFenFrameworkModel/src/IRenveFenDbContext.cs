@@ -404,6 +404,14 @@ namespace RenveFen.Framework.Model
         DbSet<DDTView> DDTView { get; set; }
 
         /// <summary>
+        /// Gets or sets the DD enumerations.
+        /// </summary>
+        /// <value>
+        /// The DD enumerations.
+        /// </value>
+        DbSet<DDEnumeration> DDEnumeration { get; set; }
+
+        /// <summary>
         /// Gets or sets the DDT view group mapping.
         /// </summary>
         /// <value>

@@ -193,6 +193,34 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
+        /// Marks the calculation items of the company's calculation groups for deletion without
+        /// saving. Run it before DeleteCalculationGroupsByCompany, which removes those groups; the
+        /// items are found the same way, through the groups' calculation templates.
+        /// </summary>
+        public static void DeleteCalculationItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            var list = db.CalculationItem
+                .Join(db.CalculationGroup, i => i.CalculationGroupID, g => g.CalculationGroupID, (i, g) => new { i, g })
+                .Join(db.CalculationTemplate, x => x.g.CalculationTemplateID, t => t.CalculationTemplateID, (x, t) => new { x.i, t })
+                .Where(x => x.t.CompanyID == companyId)
+                .Select(x => x.i)
+                .ToList();
+            db.CalculationItem.RemoveRange(list);
+        }
+
+        /// <summary>
+        /// Detaches every entry the change tracker holds as Deleted, so a failed delete is not
+        /// tried again by the next SaveChanges.
+        /// </summary>
+        public static void RemoveDeletedObjectStates(this IRenveFenDbContext db)
+        {
+            foreach (var entry in db.ChangeTracker.Entries().Where(e => e.State == EntityState.Deleted).ToList())
+            {
+                entry.State = EntityState.Detached;
+            }
+        }
+
+        /// <summary>
         /// Renumbers items by their position in the list: for three items, Sequence becomes 1, 2
         /// and 3. Each item is looked up again by ID through DatabaseSelector, and the entity that
         /// comes back is the one changed, not the list element. Changes are saved at once. An empty

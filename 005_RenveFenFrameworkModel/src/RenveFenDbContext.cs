@@ -354,6 +354,7 @@ namespace RenveFen.Framework.Model
             modelBuilder.Configurations.Add(new Configurations.CompanyIncomeCategoryConfiguration());
             modelBuilder.Configurations.Add(new Configurations.CompanyJournalConfiguration());
             modelBuilder.Configurations.Add(new Configurations.CompanyUserGroupConfiguration());
+            modelBuilder.Configurations.Add(new Configurations.UserCompanyAccessConfiguration());
             modelBuilder.Configurations.Add(new Configurations.ContactConfiguration());
             modelBuilder.Configurations.Add(new Configurations.ControlledForeignCompanyConfiguration());
             modelBuilder.Configurations.Add(new Configurations.ControlledForeignCompanyCalculationConfiguration());
@@ -367,6 +368,7 @@ namespace RenveFen.Framework.Model
             modelBuilder.Configurations.Add(new Configurations.DDTItemConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDTMappingConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDTViewConfiguration());
+            modelBuilder.Configurations.Add(new Configurations.DDEnumerationConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDTViewGroupMappingConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DISBSHeaderConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DISBSItemConfiguration());
@@ -542,6 +544,7 @@ namespace RenveFen.Framework.Model
         public DbSet<DDTItem> DDTItem { get; set; }
         public DbSet<DDTMapping> DDTMapping { get; set; }
         public DbSet<DDTView> DDTView { get; set; }
+        public DbSet<DDEnumeration> DDEnumeration { get; set; }
         public DbSet<DDTViewGroupMapping> DDTViewGroupMapping { get; set; }
         public DbSet<DISBSHeader> DISBSHeader { get; set; }
         public DbSet<DISBSItem> DISBSItem { get; set; }

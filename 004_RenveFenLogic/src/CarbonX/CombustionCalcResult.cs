@@ -82,7 +82,7 @@ namespace RenveFen.Logic.CarbonX
 		{
             get
             {
-                return CheckIssuesOrCreateResult(null, () =>
+                return CheckIssuesOrCreateResult<Mass?>(null, () =>
 				{
 					var activityInputUnit = ActivityInput.Result.Unit;
 

@@ -3,6 +3,7 @@ using System.ComponentModel;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 
 namespace RenveFen.Logic.CarbonX
 {

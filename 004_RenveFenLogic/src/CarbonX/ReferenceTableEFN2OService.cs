@@ -4,6 +4,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 
 namespace RenveFen.Logic.CarbonX
 {

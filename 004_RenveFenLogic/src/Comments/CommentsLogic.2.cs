@@ -69,6 +69,7 @@ namespace RenveFen.Logic.Comments
 
         #region System Template
         
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.9.cs
         public static async Task<List<SystemTemplateInfoLookupDto>> GetSystemTemplateLookups(IRenveFenDbContext db)
         {
             return await db.SystemTemplateInfoLookup
@@ -88,7 +89,9 @@ namespace RenveFen.Logic.Comments
                 })
                 .ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.11.cs
         public static async Task<bool> SaveSystemTemplateLookups(IRenveFenDbContext db, List<SystemTemplateInfoLookupDto> items)
         {
             // Each DTO Id is used as the key. A DTO whose Id matches an existing row updates that
@@ -139,7 +142,9 @@ namespace RenveFen.Logic.Comments
             await db.SaveChangesAsync();
             return true;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.9.cs
         public static async Task<List<string>> GetTemplateCodes(IRenveFenDbContext db)
         {
             return await db.SystemTemplateLookup
@@ -148,7 +153,9 @@ namespace RenveFen.Logic.Comments
                 .Select(t => t.Code)
                 .ToListAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
         public static async Task<bool> DeleteSystemTemplateLookup(IRenveFenDbContext db, int id)
         {
             // Returns false when no row has this key. Otherwise the row is removed and saved at
@@ -159,12 +166,14 @@ namespace RenveFen.Logic.Comments
             await db.SaveChangesAsync();
             return true;
         }
+#endif
 
         #endregion
 
 
         #region Comment Deletion Methods
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.7.cs
         /// <summary>
         /// Delete all CommentStoreItems for a specific TaxPeriodID
         /// </summary>
@@ -196,7 +205,9 @@ namespace RenveFen.Logic.Comments
 
             return true;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
         /// <summary>
         /// Delete all CommentStoreItems for a specific worksheet
         /// </summary>
@@ -224,11 +235,13 @@ namespace RenveFen.Logic.Comments
 
             return true;
         }
+#endif
 
         #endregion
 
         #region CheckValueChange
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.7.cs
         public static async Task CheckValueChange(IRenveFenDbContext db, int taxPeriodId, string filterTemplateType)
         {
             var commentItems = await db.CommentStoreItems.Where(e => e.TaxPeriodID == taxPeriodId).ToListAsync();
@@ -238,6 +251,7 @@ namespace RenveFen.Logic.Comments
             if (commentItems.Count <= 0)
                 return;
         }
+#endif
 
         private static decimal getDTCCTCMovement(IRenveFenDbContext db, CommentStoreItems citem)
         {

@@ -50,6 +50,7 @@ namespace RenveFen.Logic.Comments
 
         
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.10.cs
         /// <summary>
         /// True means the stored figure differs from the current one, since each IsXSame result is
         /// negated. Reference entities not listed here, CTC_Prov among them, always report false
@@ -77,7 +78,9 @@ namespace RenveFen.Logic.Comments
 
             return false;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
         /// <summary>
         /// Returns the figure behind the commented cell right now, or null when the entity type or
         /// column key is not handled.
@@ -303,6 +306,7 @@ namespace RenveFen.Logic.Comments
 
             return value;
         }
+#endif
 
         #endregion
     }

@@ -121,6 +121,7 @@ namespace RenveFen.Logic.Comments
             return false;
         }
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
         /// <summary>
         /// Delete comments from worksheet
         /// </summary>
@@ -141,6 +142,7 @@ namespace RenveFen.Logic.Comments
 
             return false;
         }
+#endif
 
         #endregion
     }

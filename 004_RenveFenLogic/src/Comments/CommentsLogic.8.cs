@@ -30,6 +30,7 @@ namespace RenveFen.Logic.Comments
             var success = affected > 0;
             return success;
         }
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.cs
         /// <summary>
         /// get all the comment items that are in the store
         /// </summary>
@@ -40,6 +41,7 @@ namespace RenveFen.Logic.Comments
             var result = await db.CommentStoreItems.ToListAsync();
             return result;
         }
+#endif
 
         /// <summary>
         /// get the list of system tempalte column lookjup

@@ -28,6 +28,7 @@ namespace RenveFen.Logic.Comments
             return comments;
         }
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.12.cs
         /// <summary>
         /// Validation runs synchronously per comment; nothing here is awaited.
         /// </summary>
@@ -37,6 +38,7 @@ namespace RenveFen.Logic.Comments
             comments.ForEach(x => ValidateCommentItem(db, x));
 
         }
+#endif
 
         /// <summary>
         /// Updates the comment with this ID in this tax period, or adds a new one when none
@@ -138,6 +140,7 @@ namespace RenveFen.Logic.Comments
             return itemDTO;
         }
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.9.cs
         public async static Task<List<string>> GetUserNameList(IRenveFenDbContext db)
         {
             // Distinct user IDs are pulled first so the user lookup becomes one Contains query;
@@ -150,7 +153,9 @@ namespace RenveFen.Logic.Comments
 
             return users;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
         public async static Task<List<SystemTemplateColumnLookupDto>> GetColumnLookupList(IRenveFenDbContext db)
         {
             // Only columns referenced by at least one comment are returned.
@@ -168,7 +173,9 @@ namespace RenveFen.Logic.Comments
 
             return cols;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.7.cs
         /// <summary>
         /// Returns false when no comment has this ID; nothing is saved in that case.
         /// </summary>
@@ -189,6 +196,7 @@ namespace RenveFen.Logic.Comments
             }
 
         }
+#endif
 
         /// <summary>
         /// The query is never null, so this returns true even when the period has no comments.

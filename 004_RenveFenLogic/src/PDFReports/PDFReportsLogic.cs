@@ -9,6 +9,8 @@ using System.IO;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Linq;
+using RenveFen.Tracer.Serilog.Logger;
 
 namespace RenveFen.Logic.PDFReports;
 

@@ -22,6 +22,8 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.CalculationGroupID).HasColumnName("CalculationGroupID").HasColumnType("int").IsRequired();
 			Property(x => x.LinkedCalculationItemID).HasColumnName("LinkedCalculationItemID").HasColumnType("bigint").IsOptional();
 			Property(x => x.DisplayText).HasColumnName("DisplayText").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
+			Property(x => x.TemplateItemCode).HasColumnName("TemplateItemCode").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.ExtraValues).HasColumnName("ExtraValues").HasColumnType("nvarchar").IsOptional();
 			Property(x => x.Sequence).HasColumnName("Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");
 			Property(x => x.ForTemplate).HasColumnName("ForTemplate").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
 			Property(x => x.TaxYearID).HasColumnName("TaxYearID").HasColumnType("int").IsOptional();

@@ -35,6 +35,8 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.IsDivision).HasColumnName("IsDivision").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             Property(x => x.AcquisitionDate).HasColumnName("AcquisitionDate").HasColumnType("datetime").IsOptional();
             Property(x => x.DisposalDate).HasColumnName("DisposalDate").HasColumnType("datetime").IsOptional();
+            Property(x => x.DateInWhichItStartedYieldingTaxableCapital).HasColumnName("DateInWhichItStartedYieldingTaxableCapital").HasColumnType("datetime2").IsRequired();
+            Property(x => x.BusinessIsClosedOn).HasColumnName("BusinessIsClosedOn").HasColumnType("datetime").IsOptional();
             // InclusionPercentage has scale 9 within precision 28, leaving 19 integer digits. Its
             // default is 100, so full inclusion is stored as 100 rather than 1.
             Property(x => x.InclusionPercentage).HasColumnName("InclusionPercentage").HasColumnType("decimal").IsRequired().HasPrecision(28, 9).HasDefaultSqlValue(100m);

@@ -40,6 +40,11 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.FCCalculationValue).HasColumnName("FCCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.ProvCalculationValue).HasColumnName("ProvCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.ProvFCCalculationValue).HasColumnName("ProvFCCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.SummaryLevelCalculationInSumID).HasColumnName("SummaryLevelCalculationInSumID").HasColumnType("bigint").IsOptional();
+            Property(x => x.CalculationColumnID).HasColumnName("CalculationColumnID").HasColumnType("int").IsRequired();
+            Property(x => x.CalculationItemSequence).HasColumnName("CalculationItemSequence").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.CICCount).HasColumnName("CICCount").HasColumnType("int").IsOptional();
+            Property(x => x.Ratio).HasColumnName("Ratio").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
 
             // Relationship configurations
             HasOptional(a => a.CalculationItem).WithMany(b => b.ProvCTCItem).HasForeignKey(c => c.CalculationItemID).WillCascadeOnDelete(false);

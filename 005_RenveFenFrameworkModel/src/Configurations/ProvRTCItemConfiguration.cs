@@ -29,6 +29,14 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.CompanyIncomeCategoryID).HasColumnName("CompanyIncomeCategoryID").HasColumnType("int").IsOptional();
             Property(x => x.CalculationValue).HasColumnName("CalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
             Property(x => x.ProvCalculationValue).HasColumnName("ProvCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+            Property(x => x.HasDetails).HasColumnName("HasDetails").HasColumnType("bit").IsRequired();
+            Property(x => x.IsGroupLevelIncomeCategory).HasColumnName("IsGroupLevelIncomeCategory").HasColumnType("bit").IsRequired();
+            Property(x => x.RTLIncomeCategoryID).HasColumnName("RTLIncomeCategoryID").HasColumnType("int").IsOptional();
+            Property(x => x.RTLGroupID).HasColumnName("RTLGroupID").HasColumnType("int").IsOptional();
+            Property(x => x.RTLItemID).HasColumnName("RTLItemID").HasColumnType("bigint").IsOptional();
+            Property(x => x.RTCGroupID).HasColumnName("RTCGroupID").HasColumnType("int").IsOptional();
+            Property(x => x.RTCItemID).HasColumnName("RTCItemID").HasColumnType("bigint").IsOptional();
+            Property(x => x.Ratio).HasColumnName("Ratio").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
 
             // No relationship here cascades; every referenced row must outlive the item rows that
             // point to it.

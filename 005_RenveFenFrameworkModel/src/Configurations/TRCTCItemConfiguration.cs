@@ -30,6 +30,9 @@ namespace RenveFen.Framework.Model.Configurations
             // may be null, so a row can exist with no earlier figure.
             Property(x => x.NewCalculationValue).IsRequired().HasColumnName(@"NewCalculationValue").HasColumnType("decimal").HasPrecision(28,9);
             Property(x => x.NewFCCalculationValue).IsRequired().HasColumnName(@"NewFCCalculationValue").HasColumnType("decimal").HasPrecision(28,9);
+            Property(x => x.IsGroupLevelRow).IsRequired().HasColumnName(@"IsGroupLevelRow").HasColumnType("bit");
+            Property(x => x.IsItemLevelRow).IsRequired().HasColumnName(@"IsItemLevelRow").HasColumnType("bit");
+            Property(x => x.IsTotalRow).IsRequired().HasColumnName(@"IsTotalRow").HasColumnType("bit");
             //Navigation Properties
             HasOptional(a => a.CalculationItem).WithMany(b => b.TRCTCItem).HasForeignKey(c => c.CalculationItemID).WillCascadeOnDelete(false);
             // No relationship here cascades on delete, so a parent row cannot be deleted while

@@ -23,6 +23,8 @@ namespace RenveFen.Framework.Model.Configurations
             // Nullable self-reference: an item without a link keeps this null.
             Property(x => x.LinkedTemplateItemID).HasColumnName(@"LinkedTemplateItemID").HasColumnType("int").IsOptional();
             Property(x => x.DisplayText).HasColumnName(@"DisplayText").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
+            Property(x => x.TemplateItemCode).HasColumnName(@"TemplateItemCode").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.InitExclusionCode).HasColumnName(@"InitExclusionCode").HasColumnType("nvarchar").IsOptional();
             Property(x => x.Sequence).HasColumnName(@"Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue(@"0");
             // Self-referencing link with cascade off; an item that other items link to cannot be
             // deleted until those links are cleared.

@@ -44,6 +44,10 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Fcc alculation value")]
         public decimal FCCalculationValue { get; set; }
 
+        [Required]
+        [Display(Name = "Item level")]
+        public int ItemLevel { get; set; }
+
         public IncomeStatementDestination Destination { get; set; }
 
         public ICollection<DISBSMapping> DISBSMapping_CTCItemID { get; set; }

@@ -82,6 +82,12 @@ namespace RenveFen.Framework.Model.Entities
         [Required(AllowEmptyStrings = true)]
         public string DisplayText { get; set; }
 
+        [Display(Name = "Template item code")]
+        public string TemplateItemCode { get; set; }
+
+        [Display(Name = "Extra values")]
+        public string ExtraValues { get; set; }
+
         [Required(AllowEmptyStrings = false)][Display(Name = "For template")]
         public bool ForTemplate { get; set; }
 

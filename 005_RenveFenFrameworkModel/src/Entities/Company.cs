@@ -59,6 +59,7 @@ public class Company : ModifiedFieldsWithActiveBaseObject, IIdItem
       this.CompanyIncomeCategory = new List<CompanyIncomeCategory>();
       this.CompanyJournal = new List<CompanyJournal>();
       this.CompanyUserGroup = new List<CompanyUserGroup>();
+      this.UserCompanyAccess = new List<UserCompanyAccess>();
       this.DDTHeader = new List<DDTHeader>();
       this.DISBSHeader = new List<DISBSHeader>();
       this.GLRHeader = new List<GLRHeader>();
@@ -109,6 +110,13 @@ public class Company : ModifiedFieldsWithActiveBaseObject, IIdItem
 
 	[Display(Name = "Disposal date")]
 	public DateTime? DisposalDate { get; set; }
+
+	[Required]
+	[Display(Name = "Date in which it started yielding taxable capital")]
+	public DateTime DateInWhichItStartedYieldingTaxableCapital { get; set; }
+
+	[Display(Name = "Business is closed on")]
+	public DateTime? BusinessIsClosedOn { get; set; }
 
 	[Required]
 	[Display(Name = "Inclusion percentage")]
@@ -180,6 +188,7 @@ public class Company : ModifiedFieldsWithActiveBaseObject, IIdItem
 	public ICollection<CompanyIncomeCategory> CompanyIncomeCategory { get; set; }
 	public ICollection<CompanyJournal> CompanyJournal { get; set; }
 	public ICollection<CompanyUserGroup> CompanyUserGroup { get; set; }
+	public ICollection<UserCompanyAccess> UserCompanyAccess { get; set; }
 	public ICollection<Contact> Contact { get; set; }
 	public ICollection<ControlledForeignCompany> ControlledForeignCompany_LinkedForeignCompanyId { get; set; }
 	public ICollection<ControlledForeignCompany> ControlledForeignCompany_ParentCompanyId { get; set; }

@@ -24,7 +24,10 @@ namespace RenveFen.Framework.Model.Entities
             DisposedShares = 20,
 
             [Description("Change in third-party share ownership")]
-            ChangeInThirdPartyShareOwnership = 30
+            ChangeInThirdPartyShareOwnership = 30,
+
+            [Description("Other reasons")]
+            OtherReasons = 40
         }
 
         public ControlledForeignCompanyHistory()

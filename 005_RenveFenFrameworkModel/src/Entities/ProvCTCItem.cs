@@ -50,6 +50,24 @@ public class ProvCTCItem : ModifiedFieldsWithActiveBaseObject, ITemplateInfoProv
     [Display(Name = "Prov fcc alculation value")]
     public decimal ProvFCCalculationValue { get; set; }
 
+    [Display(Name = "Summary level calculation in sum ID")]
+    public long? SummaryLevelCalculationInSumID { get; set; }
+
+    [Required]
+    [Display(Name = "Calculation column ID")]
+    public int CalculationColumnID { get; set; }
+
+    [Required]
+    [Display(Name = "Calculation item sequence")]
+    public decimal CalculationItemSequence { get; set; }
+
+    [Display(Name = "Cic count")]
+    public int? CICCount { get; set; }
+
+    [Required]
+    [Display(Name = "Ratio")]
+    public decimal Ratio { get; set; }
+
     public Company Company { get; set; }
     public CompanyIncomeCategory CompanyIncomeCategory { get; set; }
     public ProvEstimationType ProvEstimationType { get; set; }

@@ -59,6 +59,33 @@ namespace RenveFen.Framework.Model.Entities
 		[Required] 
     [Display(Name = "Calculation value")]
     public Decimal CalculationValue { get; set; }
+
+    [Required]
+    [Display(Name = "Has details")]
+    public bool HasDetails { get; set; }
+
+    [Required]
+    [Display(Name = "Is group level income category")]
+    public bool IsGroupLevelIncomeCategory { get; set; }
+
+    [Display(Name = "Rtl income category ID")]
+    public int? RTLIncomeCategoryID { get; set; }
+
+    [Display(Name = "Rtl group ID")]
+    public int? RTLGroupID { get; set; }
+
+    [Display(Name = "Rtl item ID")]
+    public long? RTLItemID { get; set; }
+
+    [Display(Name = "Rtc group ID")]
+    public int? RTCGroupID { get; set; }
+
+    [Display(Name = "Rtc item ID")]
+    public long? RTCItemID { get; set; }
+
+    [Required]
+    [Display(Name = "Ratio")]
+    public decimal Ratio { get; set; }
     
     
     /// <summary>

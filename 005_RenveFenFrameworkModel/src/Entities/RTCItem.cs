@@ -80,6 +80,10 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Calculation value")]
         public decimal CalculationValue { get; set; }
 
+        [Required]
+        [Display(Name = "Row type")]
+        public RTCRowType RowType { get; set; }
+
         #endregion
 
         #region ToString

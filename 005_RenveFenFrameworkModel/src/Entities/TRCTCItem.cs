@@ -86,6 +86,27 @@ namespace RenveFen.Framework.Model.Entities
         public Nullable<int> CompanyIncomeCategoryID { get; set; }
 
         /// <summary>
+        /// Gets or sets whether the row is a group level row
+        /// </summary>
+        [Required]
+        [Display(Name = "Is group level row")]
+        public bool IsGroupLevelRow { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the row is an item level row
+        /// </summary>
+        [Required]
+        [Display(Name = "Is item level row")]
+        public bool IsItemLevelRow { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the row is a total row
+        /// </summary>
+        [Required]
+        [Display(Name = "Is total row")]
+        public bool IsTotalRow { get; set; }
+
+        /// <summary>
         /// Gets or sets the trdtc mapping
         /// </summary>
         public ICollection<TRDTCMapping> TRDTCMapping { get; set; }

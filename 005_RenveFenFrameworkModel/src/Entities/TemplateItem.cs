@@ -59,6 +59,12 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Display text")]
         public string DisplayText { get; set; }
 
+        [Display(Name = "Template item code")]
+        public string TemplateItemCode { get; set; }
+
+        [Display(Name = "Init exclusion code")]
+        public string InitExclusionCode { get; set; }
+
         /// <summary>
         /// Gets or sets the sequence
         /// </summary>

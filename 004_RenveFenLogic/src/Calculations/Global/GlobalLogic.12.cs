@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
@@ -42,6 +43,7 @@ namespace RenveFen.Logic.Calculations.Global
             return new GridResult(dXml, grid);
         }
 
+#if OTHER_VERSION // built from GlobalLogic.cs (it compiles while this piece waits on CompanyLogic.IsFunctionalCurrencyHyperInflationary)
         public static async Task<string> CreateTaxReturnPercentageFormat(IRenveFenDbContext db)
         {
             var percentageFormat = await GetTaxReturnPercentageDecimalPlaces(db);
@@ -51,6 +53,7 @@ namespace RenveFen.Logic.Calculations.Global
             // negatives show as -x% instead of in brackets.
             return CreateGeneralNumberFormat(percentageFormat).Replace(";", "%;").Replace("(", "-").Replace(")", "%");
         }
+#endif
 
         #endregion Create Exchange Rate Xml for Non-Word-Template
 

@@ -25,12 +25,15 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
+using EmailServerInfo = RenveFen.Utilities.Communications.EmailServerInfo;
 
 namespace RenveFen.Logic.Calculations.Global
 {
     public static partial class GlobalLogic
     {
+#if OTHER_VERSION // the _logger built is GlobalLogic.23.cs's (same initialiser)
         static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(GlobalLogic));
+#endif
 
 
         #region AR External
@@ -86,6 +89,7 @@ namespace RenveFen.Logic.Calculations.Global
             var decimalPlaces = int.Parse(rc.Value);
             return decimalPlaces;
         }
+#if NOT_YET_COMPILING // PerformTaxCalculationsAsync: WaitOperation, TaxResult, GridResultXmlResult, CalculationRoles and FetchHelper.GetUserTaxThresholdRate exist nowhere
         public static async Task<Tuple<List<GridResult>, XmlList>> PerformTaxCalculationsAsync
                                                                         (CalculationSelection calculations,
                                                                         IReadOnlyDictionary<CalculationSelection, string> options,
@@ -166,9 +170,11 @@ namespace RenveFen.Logic.Calculations.Global
                 return new Tuple<List<GridResult>, XmlList>(resultAssessments, xmlList);
             }
         }
+#endif
         #endregion
 
 
+#if NOT_YET_COMPILING // purge/extract members: OldTableData, ApplicationConstants.PurgeDataTypes and FetchHelper.GetAppSettings/GetOldTableData/DeleteOldTableData exist nowhere
         #region Purge
         public static List<OldTableData> GetOldTableDataRows(IRenveFenDbContext db, ApplicationConstants.PurgeDataTypes purgeDataTypes)
         {
@@ -322,6 +328,7 @@ namespace RenveFen.Logic.Calculations.Global
             }
         }
         #endregion
+#endif
 
 
         #region Text Encoding
@@ -359,6 +366,7 @@ namespace RenveFen.Logic.Calculations.Global
         #endregion
 
 
+#if NOT_YET_COMPILING // purge helper: RenveFenContext and FetchHelper.BackupTableData/DeleteOldTableDataFiltered exist nowhere
         /// <summary>
         /// Each backup opens its own context, so it does not share the one the caller is deleting
         /// through. Returns false when the backup reports failure.
@@ -376,7 +384,9 @@ namespace RenveFen.Logic.Calculations.Global
             
             return true;
         }
+#endif
 
+#if NOT_YET_COMPILING // purge helper: RenveFenContext and FetchHelper.BackupTableData/DeleteOldTableDataFiltered exist nowhere
         private static async Task<int> PurgeDataFromDatabase(string tableName, string where, IDictionary<string, string> parameters)
         {
             // A fresh context is used per call, because these run as separate unawaited tasks.
@@ -386,7 +396,9 @@ namespace RenveFen.Logic.Calculations.Global
                 return count;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // OldTableData exists nowhere (see the purge members above)
         /// <summary>
         /// Rebuilds the table-to-key map from every row regardless of unit. Duplicate tables keep
         /// the last key name.
@@ -403,6 +415,7 @@ namespace RenveFen.Logic.Calculations.Global
                 return count;
             }
         }
+#endif
     }
 
 }

@@ -22,6 +22,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
+#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData (only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs, written for another model), WorkbookLogic.GetCombinedExportedWorkbook, DatabaseSelector.SelectProvHeader, Workbook.Clone
         /// <summary>
         /// Gathers the data of the selected calculations and creates the merged export workbook,
         /// including the stored comments and the user names
@@ -113,7 +114,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return exportedDataObject;
         }
+#endif
 
+#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData (only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs, written for another model), WorkbookLogic.GetCombinedExportedWorkbook, DatabaseSelector.SelectProvHeader, Workbook.Clone
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db,
             CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId,
             DateTime startDate,
@@ -154,6 +157,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             return exportedDataObject;
         }
+#endif
 
         /// <summary>
         /// Loads the style list from the database

@@ -132,6 +132,7 @@ namespace RenveFen.Logic.Calculations.Global
             }
         }
 
+#if NOT_YET_COMPILING // needs CreateOverviewXml (GlobalLogic.3.cs, kept out there: it is written for another CalcHeader)
         public static async Task<string> GetOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
         {
             logger.TraceEnter(traceLevel: "1");
@@ -149,6 +150,7 @@ namespace RenveFen.Logic.Calculations.Global
                 throw;
             }
         }
+#endif
 
         public static async Task<int?> GetPercentageDecimalPlaceLimitForRoyalties(IRenveFenDbContext db)
         {

@@ -32,6 +32,7 @@ namespace RenveFen.Logic.Calculations.Global
             return int.Parse(decimalsConst?.Value ?? "2");
         }
 
+#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData, which stand only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs (written for another model)
         /// <summary>
         /// Returns the print XML for one calculation, covering only the parts flagged in
         /// calculations.
@@ -51,7 +52,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return xml;
         }
+#endif
 
+#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData, which stand only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs (written for another model)
         /// <summary>
         /// Returns the print XML for a calculation group, limited to the parts flagged in
         /// calculations and to the range from startDate to endDate.
@@ -69,6 +72,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             return xml;
         }
+#endif
         
         /// <summary>
         /// Reads the current user's stored proxy settings into a ProxyInfo.

@@ -26,6 +26,8 @@ using RenveFen.Utilities.Exceptions;
 using RenveFen.Framework;
 
 using System.Diagnostics;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 namespace RenveFen.Logic.Calculations.Global
 {
@@ -180,10 +182,10 @@ namespace RenveFen.Logic.Calculations.Global
                     {
                         TRYearID = tr.TRYearID,
                         PreviousStateID = tr.CalculationStateID,
-                        NewStateID = (int)CalculationStateType.NeedsAdjustmentsID,
+                        NewStateID = list.FilterByName("Needs Adjustments").CalculationStateID,
                         ChangedUserID = lockInfo.UserID,
                     });
-                    tr.CalculationStateID = (int)CalculationStateType.NeedsAdjustmentsID;
+                    tr.CalculationStateID = list.FilterByName("Needs Adjustments").CalculationStateID;
 
                     tr.ModifiedByUserID = lockInfo.UserID;
                     tr.DateModified = DateTime.Now;

@@ -18,6 +18,7 @@ namespace RenveFen.Logic.Calculations.Global
 {
     public static partial class GlobalLogic
     {
+#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
         public static async Task<ExchangeRate> FetchExchangeRate(IRenveFenDbContext db, TaxPeriod taxPeriod,
             int originCurrencyId, int destinationCurrencyId)
         {
@@ -52,7 +53,9 @@ namespace RenveFen.Logic.Calculations.Global
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
         /// <summary>
         /// Fetch exchange rate on given date period
         /// </summary>
@@ -95,6 +98,7 @@ namespace RenveFen.Logic.Calculations.Global
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Build up missing exchange rate lists
@@ -256,8 +260,8 @@ namespace RenveFen.Logic.Calculations.Global
             {
                 // Both fetchers are blocked on synchronously. The calc header and the tax period
                 // must exist for taxPeriodId, or the dereferences below throw.
-                CalcHeader calcHeader = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => new CalcHeaderFetcher(db.GetConnection()).FetchByTaxPeriodKey(taxPeriodId));
-                TaxPeriod taxPeriod = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => new TaxPeriodFetcher(db.GetConnection()).FetchByKey(taxPeriodId));
+                CalcHeader calcHeader = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodId));
+                TaxPeriod taxPeriod = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => DatabaseSelector.SelectTaxPeriod(db, taxPeriodId));
                 TaxYear taxYear = DatabaseSelector.SelectTaxYear(db, taxPeriod.TaxYearID);
 
                 #region variable declarations
@@ -475,7 +479,7 @@ namespace RenveFen.Logic.Calculations.Global
 
                 // This fetches the header through ERHeaderFetcher rather than DatabaseSelector,
                 // but it is keyed on the same local/functional currency pair.
-                ERHeader erheader = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => new ERHeaderFetcher(db.GetConnection()).FetchByCurrencyKeys(lcCurrency.CurrencyID, fcCurrency.CurrencyID));
+                ERHeader erheader = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => DatabaseSelector.SelectERHeaderByCurrencies(db, lcCurrency.CurrencyID, fcCurrency.CurrencyID));
 
                 string currencyCode1;
                 string currencyCode2;
@@ -510,7 +514,7 @@ namespace RenveFen.Logic.Calculations.Global
                 {
                     //local cc to conversion cc
                     Currency conversionCurrency = DatabaseSelector.SelectCurrency(db, reportingCurrencyId.Value);
-                    ERHeader erheaderCC = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => new ERHeaderFetcher(db.GetConnection()).FetchByCurrencyKeys(fcCurrency.CurrencyID, conversionCurrency.CurrencyID));
+                    ERHeader erheaderCC = RenveFen.Utilities.Extensions.TaskExtensions.GetResultViaTask(() => DatabaseSelector.SelectERHeaderByCurrencies(db, fcCurrency.CurrencyID, conversionCurrency.CurrencyID));
 
                     if (fcCurrency.CurrencyID != conversionCurrency.CurrencyID)
                     {
@@ -623,6 +627,7 @@ namespace RenveFen.Logic.Calculations.Global
                 alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
         }
 
+#if NOT_YET_COMPILING // CreateOverviewXml is written for another CalcHeader (CalcDate, ExistenceUser, IsSilver, ...) and XmlList.AddCandidateValue, CalcStatus, Config, which exist nowhere
         internal static async Task<XmlList> CreateOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
         {
             const String methodId = @"CreateOverviewXml(IRenveFenDbContext, Int32, DateTime, DateTime)";
@@ -855,5 +860,6 @@ namespace RenveFen.Logic.Calculations.Global
                 }
             });
         }
+#endif
     }
 }

@@ -14,6 +14,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
+using EmailServerInfo = RenveFen.Utilities.Communications.EmailServerInfo;
 
 namespace RenveFen.Logic.Calculations.Global
 {
@@ -22,6 +23,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
+#if OTHER_VERSION // built from GlobalLogic.21.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
         /// <summary>
         /// This method determines if there are any tax periods in the requested tax year with a missing exchange rate
         /// </summary>
@@ -76,7 +78,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return sb.ToString();
         }
+#endif
 
+#if OTHER_VERSION // built from GlobalLogic.21.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
         internal static async Task<GridResult> CreateTaxReturnMissingExchangeRateXml(IRenveFenDbContext db,
             int calcHeaderId, int? reportingCurrencyId)
         {
@@ -108,7 +112,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // built from GlobalLogic.21.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
         /// <summary>
         /// This method determines if there are any tax periods in the requested tax year with a missing exchange rate
         /// </summary>
@@ -162,6 +168,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             return sb.ToString();
         }
+#endif
 
         internal static EmailServerInfo EmailServer
         {
@@ -169,6 +176,23 @@ namespace RenveFen.Logic.Calculations.Global
             private set { alfh = value; }
         }
 
+        /// <summary>
+        /// Backing field of EmailServer, under the name the property reads and writes (no piece
+        /// declares it).
+        /// </summary>
+        private static EmailServerInfo alfh;
+
+        /// <summary>
+        /// Work of GlobalStartup: loads the mail server settings once, so that EmailServer (which
+        /// only GlobalLogic sets) holds them for the senders (MessageLogic passes it to
+        /// EmailHelper.SendMail).
+        /// </summary>
+        private static async Task GlobalStartup_Async(IRenveFenDbContext db)
+        {
+            EmailServer = await GetEmailServerInformation(db);
+        }
+
+#if OTHER_VERSION // built from GlobalLogic.21.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
         /// <summary>
         /// Returns a SINGLETON style list for all GridViews in the global context (client side)
         /// </summary>
@@ -199,6 +223,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             return globalList;
         }
+#endif
 
         public static void GlobalStartup(IRenveFenDbContext db)
         {
@@ -207,6 +232,7 @@ namespace RenveFen.Logic.Calculations.Global
             RenveFen.Utilities.Extensions.TaskExtensions.RunViaSyncContext(() => GlobalStartup_Async(db));
         }
 
+#if OTHER_VERSION // built from GlobalLogic.21.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
         public static async Task RebuildStyleList(IRenveFenDbContext db)
         {
             // The table is emptied before rebuilding, so every style row comes from the current
@@ -332,5 +358,6 @@ namespace RenveFen.Logic.Calculations.Global
                 .InitAsync(db)
                 .BulkCopyAsync("DTC", "StyleReference", xpo_dtcStyleReferences);
         }
+#endif
     }
 }

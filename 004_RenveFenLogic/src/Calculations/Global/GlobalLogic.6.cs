@@ -41,6 +41,7 @@ public static partial class GlobalLogic
         return percentageFormat;
     }
 
+#if NOT_YET_COMPILING // CannotExport/CheckExportAllowed: the approval getters CBCRLogic.GetCBCRApproval, DLLogic.GetDLApproval, GLLogic.GetGLApproval, OBRLogic.GetOBRApproval, EVLogic.GetEVApproval exist nowhere
     /// <summary>
     /// Ors together the issue flags from every CannotExport check whose key overlaps the selected
     /// calculation types, then throws one ValidationException that lists all of them. A type is
@@ -74,4 +75,5 @@ public static partial class GlobalLogic
         // The leave trace is declared after the throw, so a rejected export logs no leave entry.
         using var returnLogger = logger.TraceLeave(traceLevel: "2");
     }
+#endif
 }

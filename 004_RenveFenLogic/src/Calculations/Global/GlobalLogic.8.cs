@@ -19,6 +19,7 @@ namespace RenveFen.Logic.Calculations.Global
 {
     public static partial class GlobalLogic
     {
+#if NOT_YET_COMPILING // DbContextHelper, FetchHelper.SelectGroupIdValuesListAccessibleBy/SelectAccessibleCalculationList, Grid.Init/CreateRow and GridCellConstants exist nowhere
         /// <summary>
         /// Lists the calculations the user can reach through their groups, for the calculation
         /// template chosen by the period and calculation header. Each calculation becomes one grid
@@ -58,6 +59,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             return grid;
         }
+#endif
 
         /// <summary>
         /// Builds the wizard data for one user: the accessible groups, company-group links and

@@ -8,6 +8,9 @@ namespace RenveFen.Logic.Calculations.Global
     using System.Threading.Tasks;
     using MoreLinq.Extensions;
     using TaxPeriod = Framework.Model.Entities.TaxPeriod;
+    using CalculationState = Framework.Model.Entities.CalculationState;
+    using CalcHeader = Framework.Model.Entities.CalcHeader;
+    using RenveFen.Utilities.Exceptions;
 
     public static partial class GlobalLogic
     {
@@ -45,7 +48,7 @@ namespace RenveFen.Logic.Calculations.Global
 
         public static async Task<XmlList> CreateRollbackListXml(IRenveFenDbContext db, int currentUserId, int companyId)
         {
-            var roles = await db.GetRolesForUser(currentUserId);
+            var roles = await AccessLogic.GetRolesForUser(db, currentUserId);
             // Approvers pass this check as well as reviewers.
             if (!roles.Contains("Approver") && !roles.Contains("Reviewer"))
             {

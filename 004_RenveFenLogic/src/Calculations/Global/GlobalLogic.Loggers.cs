@@ -7,5 +7,6 @@ namespace RenveFen.Logic.Calculations.Global
     static partial class GlobalLogic
     {
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter alfi = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GlobalLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GlobalLogic));
     }
 }

@@ -16,6 +16,7 @@ using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Tracer.Serilog.Adapters;
 using User = RenveFen.Framework.Model.Entities.User;
+using EmailServerInfo = RenveFen.Utilities.Communications.EmailServerInfo;
 
 namespace RenveFen.Logic.Calculations.Global
 {
@@ -23,6 +24,7 @@ namespace RenveFen.Logic.Calculations.Global
     {
         #region Decimal Places
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         /// <summary>
         /// Each of these getters truncates the stored double toward zero. A negative stored value
         /// passes through unchanged, and the format builders below that do not clamp will throw
@@ -33,13 +35,17 @@ namespace RenveFen.Logic.Calculations.Global
             var setting = await db.GetSystemSettingValue<double>("MDPP_DataEntryPrecisionSYID");
             return (int)setting;
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<int> GetPercentageDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("PctDecPlaces_SYID");
             return (int)setting;
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         /// <summary>
         /// The setting is read as a double and truncated toward zero, so 3.9 becomes 3. The
         /// nullable return type never carries null here.
@@ -49,30 +55,38 @@ namespace RenveFen.Logic.Calculations.Global
             var setting = await db.GetSystemSettingValue<double>("MDPP_DataEntryPctPrecisionSYID");
             return (int)setting;
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<int> GetPercentageDecimalPlacesForRoyalities(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("PctDecPlaces_ROYA_SYID");
             return (int)setting;
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<int> GetTaxReturnPercentageDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("TaxRetPctDecPlaces_SYID");
             return (int)setting;
         }
+#endif
 
+#if OTHER_VERSION // built from GlobalLogic.17.cs
         public static async Task<int> GetExchangeRateDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("EXRatePctDecPlaces_SYID");
             return (int)setting;
         }
+#endif
 
         #endregion
 
 
         #region Grid Formats
 
+#if NOT_YET_COMPILING // CannotExport/CheckExportAllowed: the approval getters CBCRLogic.GetCBCRApproval, DLLogic.GetDLApproval, GLLogic.GetGLApproval, OBRLogic.GetOBRApproval, EVLogic.GetEVApproval exist nowhere
         private static readonly Dictionary<CalculationSelection, Func<IRenveFenDbContext, int, Task<CalculationApproval>>> CannotExport =
            new Dictionary<CalculationSelection, Func<IRenveFenDbContext, int, Task<CalculationApproval>>>
            {
@@ -82,6 +96,7 @@ namespace RenveFen.Logic.Calculations.Global
                 { CalculationSelection.OBR, OBRLogic.GetOBRApproval},
                 { CalculationSelection.EV, EVLogic.GetEVApproval}
            };
+#endif
 
         private static readonly CalculationStateHistory EmptyCalculationStateHistory = new CalculationStateHistory();
         private static readonly User EmptyUser = new User();
@@ -138,13 +153,16 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
         }
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreateNumberFormat(IRenveFenDbContext db)
         {
             int decimalPlaces = await GetDecimalPlaces(db);
 
             return CreateGeneralNumberFormat(decimalPlaces);
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreateNumberFormatForRoyalties(IRenveFenDbContext db)
         {
             int? decimalPlaceLimit = await GetPercentageDecimalPlaceLimitForRoyalties(db);
@@ -155,8 +173,10 @@ namespace RenveFen.Logic.Calculations.Global
 
             return CreateGeneralNumberFormat(decimalPlaces);
         }
+#endif
 
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreatePercentageFormat(IRenveFenDbContext db)
         {
             int percentageDecimalPlaces = await GetPercentageDecimalPlaces(db);
@@ -171,7 +191,9 @@ namespace RenveFen.Logic.Calculations.Global
             return CreateExponentNumberFormat(decimalPlaceLimit);
 
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreateFormattedPercentageFormat(IRenveFenDbContext db)
         {
             int decimalPlaces = await GetPercentageDecimalPlaces(db);
@@ -183,8 +205,10 @@ namespace RenveFen.Logic.Calculations.Global
                 .Append("%")
                 .ToString();
         }
+#endif
 
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreatePercentageFormatForRoyalties(IRenveFenDbContext db)
         {
             int maxRoyaltyDecPlaces = await GetPercentageDecimalPlacesForRoyalities(db);
@@ -195,6 +219,7 @@ namespace RenveFen.Logic.Calculations.Global
                 .Append("%")
                 .ToString();
         }
+#endif
 
 
         public static async Task<string> CreateTaxReturnPercentageFormat(IRenveFenDbContext db)
@@ -208,6 +233,7 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
         }
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         /// <summary>
         /// This reads the tax-return place count, not the royalty one, so it yields the same string
         /// as CreateTaxReturnPercentageFormat.
@@ -222,7 +248,9 @@ namespace RenveFen.Logic.Calculations.Global
                 .Append("%")
                 .ToString();
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<string> CreateExchangeRateFormat(IRenveFenDbContext db)
         {
             int exchangeRatePercentageDecimalPlaces = await GetExchangeRateDecimalPlaces(db);
@@ -237,7 +265,9 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
 
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         /// <summary>
         /// Uses the royalty percentage place count for exchange rates shown with royalties.
         /// </summary>
@@ -253,12 +283,16 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
 
         }
+#endif
 
         #endregion
 
         private static EmailServerInfo _emailServerInfo;
+#if OTHER_VERSION // the _logger built is GlobalLogic.23.cs's
         private static LoggerAdapter _logger;
+#endif
 
+#if OTHER_VERSION // built from GlobalLogic.17.cs
         public static async Task<EmailServerInfo> GetEmailServerInformation(IRenveFenDbContext db)
         {
             var result = new EmailServerInfo();
@@ -277,9 +311,11 @@ namespace RenveFen.Logic.Calculations.Global
             result.UseAuthentication = await db.GetSystemSettingValue<bool>("EMail_Authentication_SYID");
             return result;
         }
+#endif
 
         
 
+#if NOT_YET_COMPILING // db.SetSystemSettingValue exists nowhere (no caller; other copies in the other-version pieces GlobalLogic.24.cs/.25.cs)
         public static async Task<bool> SetEmailServerInformation(IRenveFenDbContext db, EmailServerInfo emailServerInfo, LockInfo lockInfo)
         {
             await db.SetSystemSettingValue("EMail_Server_SYID", emailServerInfo.Server, lockInfo);
@@ -309,6 +345,7 @@ namespace RenveFen.Logic.Calculations.Global
             await db.SaveChangesAsync();
             return true;
         }
+#endif
 
         public static string EmailServerSendTestMail(string toAddress, EmailServerInfo testEmailServerInfo)
         {
@@ -318,6 +355,7 @@ namespace RenveFen.Logic.Calculations.Global
 
 
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<ProxyInfo> GetProxyInformation(IRenveFenDbContext db, int currentUserId)
         {
             var result = new ProxyInfo();
@@ -347,7 +385,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // db.SetSystemSettingValue exists nowhere (no caller; other copies in the other-version pieces GlobalLogic.24.cs/.25.cs)
         /// <summary>
         /// The bypass lists and locale are read here but never written, so only the listed flags
         /// and values are persisted.
@@ -365,9 +405,11 @@ namespace RenveFen.Logic.Calculations.Global
             await db.SaveChangesAsync();
             return true;
         }
+#endif
 
         #region AutoUpdate
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<UpdateInfo> GetLatestVersion(IRenveFenDbContext db)
         {
             var latestVersionText = await db.GetSystemSettingValue<string>("AutoUpdate_LatestVersion_SYID");
@@ -380,7 +422,9 @@ namespace RenveFen.Logic.Calculations.Global
 
             return await GetVersionInfo(db, latestVersionText);
         }
+#endif
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         public static async Task<UpdateInfo> GetVersionInfo(IRenveFenDbContext db, string version)
         {
             // AsNoTracking is used because the row is only copied out. SingleOrDefaultAsync throws
@@ -392,6 +436,7 @@ namespace RenveFen.Logic.Calculations.Global
             }
             return null;
         }
+#endif
 
         public static UpdateInfo GetUpdate(IRenveFenDbContext db)
         {
@@ -414,6 +459,7 @@ namespace RenveFen.Logic.Calculations.Global
             return result;
         }
 
+#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
         /// <summary>
         /// Unlike GetVersionInfo, this query is tracked and returns the entity itself, so changes
         /// made to it can be saved through db.
@@ -422,6 +468,7 @@ namespace RenveFen.Logic.Calculations.Global
         {
             return await db.Updates.SingleOrDefaultAsync(x => x.Version == version);
         }
+#endif
 
         #endregion
     }
