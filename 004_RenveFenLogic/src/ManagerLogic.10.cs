@@ -12,6 +12,7 @@ using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
 using RenveFen.Logic.Global;
+using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
 using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
@@ -207,8 +208,8 @@ namespace RenveFen.Logic
                 // colCount++ numbers the columns 0 and 1 in order. Cells are placed by looking up
                 // the column name, so the column names and the cell keys must match.
                 int colCount = 0;
-                columns.AddColumn<String>(colCount++, "Code", 100, Column.ColumnTypes.text, 100, 100, "Code", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-                columns.AddColumn<String>(colCount++, "Name", 100, Column.ColumnTypes.text, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<String>(colCount++, "Code", 100, Column.ColumnTypes.Text, 100, 100, "Code", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<String>(colCount++, "Name", 100, Column.ColumnTypes.Text, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
                 RowList rows = new RowList();
                 int rowCount = 0;
@@ -292,8 +293,8 @@ namespace RenveFen.Logic
 
                 ColumnList columns = new ColumnList();
                 int colCount = 0;
-                columns.AddColumn<String>(colCount++, "Code", 100, Column.ColumnTypes.text, 100, 100, "Code", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-                columns.AddColumn<String>(colCount++, "Name", 100, Column.ColumnTypes.text, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<String>(colCount++, "Code", 100, Column.ColumnTypes.Text, 100, 100, "Code", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<String>(colCount++, "Name", 100, Column.ColumnTypes.Text, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
                 RowList rows = new RowList();
                 int rowCount = 0;

@@ -127,6 +127,22 @@ namespace RenveFen.Logic
             return rowIndex;
         }
 
+        /// <summary>
+        /// Whether no cell of the row range holds a value or a formula.
+        /// </summary>
+        private static bool IsRowEmpty(CellRange row)
+        {
+            for (int columnIndex = 0; columnIndex < row.ColumnCount; columnIndex++)
+            {
+                if (!row[0, columnIndex].Value.IsEmpty || !string.IsNullOrEmpty(row[0, columnIndex].Formula))
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
         private static List<CellRange> FindAllReportRows(Worksheet reportSheet, string sheet)
         {
             List<CellRange> matches = new List<CellRange>();
@@ -235,14 +251,14 @@ namespace RenveFen.Logic
 
         public static void RollBalancesForward(IWorkbook workbook)
         {
-            var worksheet = GetHiddenGroupingWorksheet(workbook);
+            var worksheet = WorkbookUtils.GetHiddenGroupingWorksheet(workbook);
 
             if (worksheet == null)
                 return;
 
             var range = worksheet.GetDataRange();
 
-            var rowsWithData = GetUsedRows(worksheet);
+            var rowsWithData = WorkbookUtils.GetUsedRows(worksheet);
 
             if (rowsWithData.Count == 0)
                 return;
@@ -280,7 +296,7 @@ namespace RenveFen.Logic
             // The row list is read again after the first pass, and rows are then compared against
             // emptyRows with Contains, so the empty rows recorded earlier must be the same range
             // objects.
-            rowsWithData = GetUsedRows(worksheet);
+            rowsWithData = WorkbookUtils.GetUsedRows(worksheet);
 
             if (rowsWithData.Count == 0)
                 return;
@@ -294,7 +310,7 @@ namespace RenveFen.Logic
                     string referencedCell = Convert.ToString(row[0, 1].Formula).Remove(0, 1);
                     // Every row that passes this check also passed the first loop's checks, so its
                     // key is always present in sourceAndValue.
-                    GetCell(workbook, referencedCell).Value = sourceAndValue[referencedCell];
+                    WorkbookUtils.GetCell(workbook, referencedCell).Value = sourceAndValue[referencedCell];
                 }
                 else
                 {

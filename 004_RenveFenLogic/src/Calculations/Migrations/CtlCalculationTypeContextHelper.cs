@@ -43,6 +43,33 @@ namespace RenveFen.Logic.Calculations.Migrations
         protected override Func<CalculationItem, ICollection<CTLItem>> CalculationItemItemsAccessor
             => item => item.CTLItem;
 
+        protected override IEnumerable<CTLItem> CreateNewCalculationGroupItemsPerTaxPeriod(IEnumerable<TaxPeriod> taxPeriods)
+            => CreateNewItemsPerTaxPeriod(taxPeriods);
+
+        protected override IEnumerable<CTLItem> CreateNewCalculationItemItemsPerTaxPeriod(IEnumerable<TaxPeriod> taxPeriods)
+            => CreateNewItemsPerTaxPeriod(taxPeriods);
+
+        /// <summary>
+        /// One new item per CTLHeader of each tax period, in that period's tax year.
+        /// </summary>
+        private IEnumerable<CTLItem> CreateNewItemsPerTaxPeriod(IEnumerable<TaxPeriod> taxPeriods)
+        {
+            foreach (var taxPeriod in taxPeriods.ToList())
+            {
+                foreach (var ctlHeader in taxPeriod.CTLHeader.ToList())
+                {
+                    var ctlItem = new CTLItem
+                    {
+                        CTLHeader = ctlHeader,
+                        CTLHeaderID = ctlHeader.CTLHeaderID,
+                        TaxYearID = taxPeriod.TaxYearID,
+                    };
+                    MigrationHelper.FixEntityBasics(ctlItem);
+                    yield return ctlItem;
+                }
+            }
+        }
+
         #endregion
     }
 }
