@@ -341,6 +341,7 @@ namespace RenveFen.Logic
             return new GridResult(DS.GetXml());
         }
 
+#if OTHER_VERSION // called only by the other copy of CreateCompanyXML (this file); CreateCompanyXML is built from CompanyLogic.9.cs
         /// <summary>
         /// A row passes if it has no parent group id or has a MatchOnCompanyId. Rows built in gs
         /// never set parentGroupId, so they pass on the first test. Rows built in gs2 always get 0
@@ -351,6 +352,7 @@ namespace RenveFen.Logic
             return xGroup.parentGroupId == null ||
                    xGroup.MatchOnCompanyId != null;
         }
+#endif
 
         public static async Task<string> GetCompanyXML(IRenveFenDbContext db, int currentUserID)
         {

@@ -18,7 +18,6 @@ using SM = System.Windows.Forms;
 
 using CalcHeader = RenveFen.Framework.Model.Entities.CalcHeader;
 using TaxYear = RenveFen.Data.TaxYear;
-using AgreementStatus = RenveFen.Data.AgreementStatus;
 using DevExpress.XtraEditors;
 using BusinessActivity = RenveFen.Framework.Model.Entities.BusinessActivity;
 using Company = RenveFen.Framework.Model.Entities.Company;

@@ -15,7 +15,7 @@ namespace RenveFen.Utilities
         /// <summary>
         /// Returns null for null input, so JoinFile(SplitFile(x)) keeps both null and the bytes.
         /// </summary>
-        public static String[] SplitFile(Byte[] file)
+        public static String[] SplitFile(this Byte[] file)
         {
             if (file == null)
             {
@@ -49,7 +49,7 @@ namespace RenveFen.Utilities
             return res;
         }
 
-        public static Byte[] JoinFile(String[] file)
+        public static Byte[] JoinFile(this String[] file)
         {
             if (file == null)
             {

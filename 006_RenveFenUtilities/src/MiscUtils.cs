@@ -277,7 +277,18 @@ namespace RenveFen.Utilities
             }
         }
         
-        public static List<int> ParseIntSequenceString(string sequence)
+        /// <summary>
+        /// Splits a mapping item tag such as "PH:PH_AA" into its calculation item kind ("PH") and the tag passed on to the
+        /// item's screen ("PH_AA"); a tag without ':' is all kind, with an empty second part.
+        /// </summary>
+        public static Tuple<string, string> DecodeTag(this string tag)
+        {
+            if (tag == null) return Tuple.Create(string.Empty, string.Empty);
+            var separator = tag.IndexOf(':');
+            return separator < 0 ? Tuple.Create(tag, string.Empty) : Tuple.Create(tag.Substring(0, separator), tag.Substring(separator + 1));
+        }
+
+        public static List<int> ParseIntSequenceString(this string sequence)
         {
             try
             {

@@ -36,6 +36,8 @@ namespace RenveFen.Utilities
             public string worksheetTitle;
             public string cellAddress;
             public bool balanced;
+            /// <summary>The amount still to reconcile (the recon cell's value less the recon rows' total); 0 when balanced.</summary>
+            public double balance;
             public bool hasRefError;
             public bool isLegacy;
         }
@@ -236,7 +238,7 @@ namespace RenveFen.Utilities
         /// Protects the sheet with the password chosen for its name or kind (no password for
         /// sheets that have none) and, unless given, the permissions for its kind.
         /// </summary>
-        public static void ProtectSheet(Worksheet worksheet, WorksheetProtectionPermissions? permissions = null)
+        public static void ProtectSheet(this Worksheet worksheet, WorksheetProtectionPermissions? permissions = null)
         {
             if (worksheet == null || worksheet.IsProtected)
                 return;
@@ -246,7 +248,7 @@ namespace RenveFen.Utilities
         /// <summary>
         /// Removes protection with the sheet's own password or the shared one.
         /// </summary>
-        public static UnprotectSheetResult UnprotectSheet(Worksheet worksheet)
+        public static UnprotectSheetResult UnprotectSheet(this Worksheet worksheet)
         {
             return worksheet.TryUnprotectSheet();
         }

@@ -20,6 +20,8 @@ namespace RenveFen.Utilities
             RenveFenCommentCells = 16,
             Mapping = RenveFenMapCells,
             OBCB = RenveFenGroupingCells,
+            /// <summary>The RenveFen cells that are not mapping cells (groupings, recon cells, comment cells).</summary>
+            NonMappableCells = RenveFenGroupingCells | RenveFenReconCells | RenveFenCommentCells,
             All = RenveFenMapCells | RenveFenGroupingCells | RenveFenReconCells | RenveFenCommentCells
         }
 

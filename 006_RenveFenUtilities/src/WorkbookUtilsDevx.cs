@@ -265,7 +265,7 @@ namespace RenveFen.Utilities
         /// A data sheet has its own name in bold in cell A1. Any exception while reading A1, for
         /// example an empty value, counts as "not a data sheet".
         /// </summary>
-        private static bool IsDataSheet(Worksheet worksheet)
+        public static bool IsDataSheet(this Worksheet worksheet)
         {
             try
             {
@@ -291,7 +291,7 @@ namespace RenveFen.Utilities
         /// <summary>
         /// A recon data sheet is a data sheet whose cell A2 holds the label "Target Recon Value:".
         /// </summary>
-        public static bool IsReconDataSheet(Worksheet worksheet)
+        public static bool IsReconDataSheet(this Worksheet worksheet)
         {
             try
             {
@@ -323,7 +323,7 @@ namespace RenveFen.Utilities
         /// Returns null for a null workbook. An existing sheet is returned as it is, so its
         /// visibility is left unchanged.
         /// </summary>
-        private static Worksheet FindOrAddHiddenSheet(IWorkbook workbook, string sheetName)
+        public static Worksheet FindOrAddHiddenSheet(IWorkbook workbook, string sheetName)
         {
             try
             {

@@ -52,7 +52,7 @@ namespace Serilog
                 property.Value.Render(writer, null, _formatProvider);
                 properties[property.Key] = writer.ToString();
             }
-            var data = new LogEventData
+            var data = new Serilog.Sinks.SignalR.Data.LogEvent
             {
                 Timestamp = logEvent.Timestamp,
                 Level = logEvent.Level.ToString(),
@@ -66,8 +66,12 @@ namespace Serilog
         }
     }
 
-    /// <summary>The payload sent to clients for one log event.</summary>
-    public class LogEventData
+}
+
+namespace Serilog.Sinks.SignalR.Data
+{
+    /// <summary>The payload sent to clients for one log event (read by the client's server log view).</summary>
+    public class LogEvent
     {
         public DateTimeOffset Timestamp { get; set; }
         public string Level { get; set; }

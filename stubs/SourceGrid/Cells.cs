@@ -33,6 +33,7 @@ namespace SourceGrid.Cells.Views
             Padding = source.Padding;
             TextAlignment = source.TextAlignment;
             ImageAlignment = source.ImageAlignment;
+            ImageStretch = source.ImageStretch;
             WordWrap = source.WordWrap;
         }
 
@@ -44,6 +45,8 @@ namespace SourceGrid.Cells.Views
         public DevAge.Drawing.ContentAlignment TextAlignment { get; set; } = DevAge.Drawing.ContentAlignment.MiddleLeft;
         public DevAge.Drawing.ContentAlignment ImageAlignment { get; set; } = DevAge.Drawing.ContentAlignment.MiddleLeft;
         public bool WordWrap { get; set; }
+        /// <summary>True: the image fills the cell; false: it keeps its size (clipped to the cell) at ImageAlignment.</summary>
+        public bool ImageStretch { get; set; }
 
         public virtual void DrawCell(Graphics graphics, RectangleF area, ICellVirtual cell, bool selected)
         {
@@ -62,7 +65,7 @@ namespace SourceGrid.Cells.Views
             var image = cell?.Image;
             if (image != null)
             {
-                var size = new SizeF(Math.Min(image.Width, area.Width), Math.Min(image.Height, area.Height));
+                var size = ImageStretch ? area.Size : new SizeF(Math.Min(image.Width, area.Width), Math.Min(image.Height, area.Height));
                 var location = AlignmentUtils.Place(ImageAlignment, area, size);
                 graphics.DrawImage(image, new RectangleF(location, size));
             }
@@ -203,6 +206,8 @@ namespace SourceGrid.Cells
         internal Position Position { get; private set; } = Position.Empty;
         public RowInfo Row => Grid?.Rows[Position.Row];
         public ColumnInfo Column => Grid?.Columns[Position.Column];
+        /// <summary>The cells this cell covers: from its position over its row and column spans.</summary>
+        public Range Range => new Range(Position, new Position(Position.Row + RowSpan - 1, Position.Column + ColumnSpan - 1));
 
         public void AddController(IController controller)
         {

@@ -74,6 +74,13 @@ namespace DevAge.Drawing
 
         public static readonly RectangleBorder NoBorder = new RectangleBorder(new BorderLine(Color.Empty, 0));
 
+        /// <summary>Two borders are equal when their four lines have the same colours and widths.</summary>
+        public static bool operator ==(RectangleBorder a, RectangleBorder b) => a.Equals(b);
+        public static bool operator !=(RectangleBorder a, RectangleBorder b) => !a.Equals(b);
+        public override bool Equals(object obj) => obj is RectangleBorder o && Same(Left, o.Left) && Same(Top, o.Top) && Same(Right, o.Right) && Same(Bottom, o.Bottom);
+        public override int GetHashCode() => Left.Color.ToArgb() ^ Top.Color.ToArgb() * 7 ^ Right.Color.ToArgb() * 31 ^ Bottom.Color.ToArgb() * 127;
+        private static bool Same(BorderLine a, BorderLine b) => a.Color.ToArgb() == b.Color.ToArgb() && a.Width == b.Width;
+
         public void Draw(Graphics graphics, RectangleF area)
         {
             DrawLine(graphics, Top, area.Left, area.Top + Top.Width / 2, area.Right, area.Top + Top.Width / 2);

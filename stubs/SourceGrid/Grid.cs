@@ -272,6 +272,9 @@ namespace SourceGrid
         public GridSelectionMode SelectionMode { get; set; }
         public bool AllowOverlappingCells { get; set; }
         public string ToolTipText { get; set; }
+        /// <summary>Whether the vertical / horizontal scroll bar is shown (the content is taller / wider than the grid).</summary>
+        public bool VScrollBarVisible => VerticalScroll.Visible;
+        public bool HScrollBarVisible => HorizontalScroll.Visible;
 
         protected void OnRangePaint(RangePaintEventArgs e) => RangePaint?.Invoke(this, e);
     }

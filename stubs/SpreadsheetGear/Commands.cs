@@ -102,17 +102,12 @@ namespace SpreadsheetGear.Commands
 
         private static CellFormat Copy(CellFormat format)
         {
-            if (format == null) return null;
-            return new CellFormat
-            {
-                Bold = format.Bold, Italic = format.Italic, Underline = format.Underline, FontColor = format.FontColor,
-                FillColor = format.FillColor, HorizontalAlignment = format.HorizontalAlignment, NumberFormat = format.NumberFormat, Merged = format.Merged
-            };
+            return format?.Clone();
         }
     }
 
     /// <summary>Runs commands and keeps the undo and redo histories.</summary>
-    public class CommandManager
+    public partial class CommandManager
     {
         private sealed class Entry
         {

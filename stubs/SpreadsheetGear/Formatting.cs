@@ -35,7 +35,7 @@ namespace SpreadsheetGear
 
     public enum UnderlineStyle { None, Single, Double, SingleAccounting, DoubleAccounting }
 
-    public interface IFont
+    public partial interface IFont
     {
         bool Bold { get; set; }
         bool Italic { get; set; }
@@ -43,7 +43,7 @@ namespace SpreadsheetGear
         Color Color { get; set; }
     }
 
-    public interface IInterior
+    public partial interface IInterior
     {
         Color Color { get; set; }
     }
@@ -58,7 +58,7 @@ namespace SpreadsheetGear
     }
 
     /// <summary>The format of one cell; a range reads its top-left cell and writes every cell it spans.</summary>
-    internal sealed class CellFormat
+    internal sealed partial class CellFormat
     {
         public bool Bold;
         public bool Italic;
@@ -136,7 +136,7 @@ namespace SpreadsheetGear
             set => WriteFormat(f => f.Merged = value);
         }
 
-        private sealed class RangeFont : IFont
+        private sealed partial class RangeFont : IFont
         {
             private readonly Range range;
             public RangeFont(Range range) { this.range = range; }
@@ -146,7 +146,7 @@ namespace SpreadsheetGear
             public Color Color { get => range.ReadFormat().FontColor; set => range.WriteFormat(f => f.FontColor = value); }
         }
 
-        private sealed class RangeInterior : IInterior
+        private sealed partial class RangeInterior : IInterior
         {
             private readonly Range range;
             public RangeInterior(Range range) { this.range = range; }

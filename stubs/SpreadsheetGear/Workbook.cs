@@ -12,7 +12,7 @@ namespace SpreadsheetGear
         IWorksheets Worksheets { get; }
     }
 
-    public interface IWorksheets : IEnumerable<IWorksheet>
+    public partial interface IWorksheets : IEnumerable<IWorksheet>
     {
         int Count { get; }
         IWorksheet this[int index] { get; }
@@ -20,7 +20,7 @@ namespace SpreadsheetGear
         IWorksheet Add(string name);
     }
 
-    public interface IWorksheet
+    public partial interface IWorksheet
     {
         string Name { get; set; }
         IWorkbook Workbook { get; }
@@ -91,11 +91,11 @@ namespace SpreadsheetGear
             if (addDefaultSheet) Worksheets.Add("Sheet1");
         }
 
-        public string Name { get; }
+        public string Name { get; internal set; }
         public IWorksheets Worksheets { get; }
     }
 
-    internal sealed class Worksheets : IWorksheets
+    internal sealed partial class Worksheets : IWorksheets
     {
         private readonly List<Worksheet> sheets = new List<Worksheet>();
         private readonly Workbook workbook;
@@ -124,7 +124,7 @@ namespace SpreadsheetGear
         public string Formula;
     }
 
-    internal sealed class Worksheet : IWorksheet
+    internal sealed partial class Worksheet : IWorksheet
     {
         internal const int MaxRows = 1048576;
         internal const int MaxColumns = 16384;

@@ -7,7 +7,7 @@ using System.Threading;
 
 namespace SpreadsheetGear
 {
-    public interface IWorkbookSet
+    public partial interface IWorkbookSet
     {
         CultureInfo Culture { get; }
         IWorkbooks Workbooks { get; }
@@ -37,7 +37,7 @@ namespace SpreadsheetGear
         int SplitRows { get; set; }
         int ScrollRow { get; set; }
         int ScrollColumn { get; set; }
-        int ActivePane { get; set; }
+        IPane ActivePane { get; }
     }
 
     internal sealed class WorksheetWindowInfo : IWorksheetWindowInfo
@@ -47,10 +47,11 @@ namespace SpreadsheetGear
         public int SplitRows { get; set; }
         public int ScrollRow { get; set; }
         public int ScrollColumn { get; set; }
-        public int ActivePane { get; set; }
+        /// <summary>The pane that has the focus; its first visible row follows the window's scroll row.</summary>
+        public IPane ActivePane => new Pane(this);
     }
 
-    internal sealed class WorkbookSet : IWorkbookSet
+    internal sealed partial class WorkbookSet : IWorkbookSet
     {
         // One re-entrant lock per set: the view and background work take it before reading or changing cells.
         private readonly object gate = new object();
@@ -79,7 +80,7 @@ namespace SpreadsheetGear
 
             public IWorkbook Add()
             {
-                var workbook = new Workbook("Book" + (set.workbooks.Count + 1));
+                var workbook = new Workbook("Book" + (set.workbooks.Count + 1)) { Set = set };
                 set.workbooks.Add(workbook);
                 return workbook;
             }
@@ -87,6 +88,7 @@ namespace SpreadsheetGear
             public IWorkbook OpenFromMemory(byte[] data)
             {
                 var workbook = Factory.OpenFromMemory(data);
+                ((Workbook)workbook).Set = set;
                 set.workbooks.Add(workbook);
                 return workbook;
             }
@@ -112,6 +114,8 @@ namespace SpreadsheetGear
     internal sealed partial class Workbook
     {
         public bool IsModified { get; set; }
-        public IWorksheet ActiveWorksheet => Worksheets.Count > 0 ? Worksheets[0] : null;
+        internal IWorksheet activeWorksheet;
+        /// <summary>The sheet last selected (the first sheet until one is selected or when the selected one was deleted).</summary>
+        public IWorksheet ActiveWorksheet => activeWorksheet != null && ((Worksheets)Worksheets).Contains(activeWorksheet) ? activeWorksheet : Worksheets.Count > 0 ? Worksheets[0] : null;
     }
 }

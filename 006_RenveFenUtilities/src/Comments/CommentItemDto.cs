@@ -242,6 +242,19 @@ namespace RenveFen.Utilities.Comments
         #region Utils
 
         /// <summary>
+        /// The same comment: the same object, or a saved comment (ID set) with the same ID, or an unsaved one at the same
+        /// address (period, calculation type, group, item, column and section) with the same text.
+        /// </summary>
+        public bool IsEqualTo(CommentItemDto other)
+        {
+            if (other == null) return false;
+            if (ReferenceEquals(this, other)) return true;
+            if (ID != 0 || other.ID != 0) return ID == other.ID;
+            return TaxPeriodID == other.TaxPeriodID && CalculationType == other.CalculationType && GroupName == other.GroupName
+                   && ItemName == other.ItemName && ColumnName == other.ColumnName && Section == other.Section && Comment == other.Comment;
+        }
+
+        /// <summary>
         /// A match needs ColumnGroupKey, ColumnKey, ItemName, GroupName and Section to be equal to
         /// this comment's values.
         /// </summary>

@@ -33,7 +33,13 @@ namespace RenveFen.Utilities.WorkbookLogging
             DataImportedToDatasheet,
             CommentInvalidatedByValueChanged,
             ConvertSSGLegacyReconToDXLegacyRecon,
-            LegacyTrialBalanceImported
+            LegacyTrialBalanceImported,
+            MappingCellMarkedForDelete,
+            GroupingCellMarkedForDelete,
+            Recon_SourceCell_Deleted,
+            OutputCellValue,
+            InputCellValue,
+            CellMappingCreated
         }
 
         /// <summary>

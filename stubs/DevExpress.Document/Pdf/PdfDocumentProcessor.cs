@@ -56,6 +56,44 @@ namespace DevExpress.Pdf
             using (var fs = File.Create(path)) SaveDocument(fs);
         }
 
+        /// <summary>The stream a document made with CreateEmptyDocument is written to after each change.</summary>
+        private Stream _output;
+
+        /// <summary>Starts a new document with no pages that is written to the stream as pages are appended.</summary>
+        public void CreateEmptyDocument(Stream outputStream)
+        {
+            _doc?.Dispose();
+            _doc = new SharpDocument();
+            _bytes = null;
+            _output = outputStream;
+            Document = new PdfDocument(this);
+        }
+
+        /// <summary>Appends all pages of the PDF in the stream to the end of the document.</summary>
+        public void AppendDocument(Stream stream)
+        {
+            if (stream.CanSeek) stream.Position = 0;
+            var ms = new MemoryStream();
+            stream.CopyTo(ms);
+            using (var source = PdfReader.Open(new MemoryStream(ms.ToArray()), PdfDocumentOpenMode.Import))
+                foreach (var page in source.Pages) Sharp.AddPage(page);
+            if (_output != null) WriteOutput();
+        }
+
+        private void WriteOutput()
+        {
+            if (Sharp.PageCount == 0) return;
+            var ms = new MemoryStream();
+            Sharp.Save(ms, false);
+            byte[] bytes = ms.ToArray();
+            if (_output.CanSeek) { _output.Position = 0; _output.SetLength(0); }
+            _output.Write(bytes, 0, bytes.Length);
+            if (_output.CanSeek) _output.Position = 0;
+            var output = _output;
+            LoadDocument(bytes);
+            _output = output;
+        }
+
         /// <summary>A copy of the loaded bytes opened for importing pages into another document.</summary>
         internal SharpDocument OpenForImport() => PdfReader.Open(new MemoryStream(_bytes), PdfDocumentOpenMode.Import);
 

@@ -23,6 +23,25 @@ namespace DevExpress.Spreadsheet
         public int RightColumnIndex { get; internal set; }
         public int RowCount => BottomRowIndex - TopRowIndex + 1;
         public int ColumnCount => RightColumnIndex - LeftColumnIndex + 1;
+        /// <summary>The number of cells of the range, worked out without visiting them: with usedOnly only those inside the
+        /// sheet's used range, with visibleOnly only those in rows and columns that are not hidden.</summary>
+        public long Count(bool usedOnly, bool visibleOnly)
+        {
+            var range = this;
+            if (usedOnly)
+            {
+                var used = Worksheet.GetUsedRange();
+                if (used == null || !range.IsIntersecting(used)) return 0;
+                range = range.Intersect(used);
+            }
+            long rows = range.RowCount, columns = range.ColumnCount;
+            if (visibleOnly)
+            {
+                rows -= Worksheet.HiddenRows.Count(i => i >= range.TopRowIndex && i <= range.BottomRowIndex);
+                columns -= Worksheet.HiddenColumns.Count(i => i >= range.LeftColumnIndex && i <= range.RightColumnIndex);
+            }
+            return rows * columns;
+        }
 
         /// <summary>The cell at the row/column offset inside this range.</summary>
         public Cell this[int rowOffset, int columnOffset] => Worksheet.GetCell(TopRowIndex + rowOffset, LeftColumnIndex + columnOffset);
@@ -172,6 +191,14 @@ namespace DevExpress.Spreadsheet
                 target.SetContent(value, formula);
                 target.Format = format;
             }
+        }
+
+        /// <summary>Copies only what the paste choice names from <paramref name="source"/> (Formats: the formatting, values stay).</summary>
+        public void CopyFrom(CellRange source, PasteSpecial pasteOptions)
+        {
+            var snapshot = source.ExistingCells.Select(c => (c.RowIndex - source.TopRowIndex, c.ColumnIndex - source.LeftColumnIndex, c.Format.Clone())).ToList();
+            foreach (var (r, col, format) in snapshot)
+                if (pasteOptions == PasteSpecial.Formats) Worksheet.GetCell(TopRowIndex + r, LeftColumnIndex + col).Format = format;
         }
 
         /// <summary>True when any cell of the range holds a formula.</summary>

@@ -34,6 +34,17 @@ namespace DevExpress.Spreadsheet
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
+    /// <summary>A value given to a data validation: here a reference to a range of cells.</summary>
+    public class ValueObject
+    {
+        private ValueObject(CellRange range) { Range = range; }
+        public CellRange Range { get; }
+        public bool IsRange => Range != null;
+        /// <summary>A value standing for the cells of the range (its absolute reference with the sheet name).</summary>
+        public static ValueObject FromRange(CellRange range) => new ValueObject(range);
+        public override string ToString() => Range == null ? string.Empty : "=" + Range.GetReferenceA1(ReferenceElement.IncludeSheetName | ReferenceElement.RowAbsolute | ReferenceElement.ColumnAbsolute);
+    }
+
     public enum DataValidationType { AnyValue, WholeNumber, Decimal, List, Date, Time, TextLength, Custom }
 
     public class DataValidation
@@ -56,6 +67,8 @@ namespace DevExpress.Spreadsheet
             _items.Add(v);
             return v;
         }
+        /// <summary>Adds a validation whose criteria come from a value object (for a list: a reference to the cells holding the items).</summary>
+        public DataValidation Add(CellRange range, DataValidationType type, ValueObject criteria) => Add(range, type, criteria?.ToString());
         public void Clear() => _items.Clear();
         public IEnumerator<DataValidation> GetEnumerator() => _items.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -10,6 +10,10 @@ namespace DevExpress.Spreadsheet
 {
     public enum DeleteMode { ShiftCellsUp, ShiftCellsLeft, EntireRow, EntireColumn }
     public enum InsertCellsMode { ShiftCellsDown, ShiftCellsRight, EntireRow, EntireColumn }
+    /// <summary>What CopyFrom pastes: Formats copies the formatting only.</summary>
+    public enum PasteSpecial { Formats }
+    /// <summary>How a row is inserted: ShiftDown moves the rows from it on down by one.</summary>
+    public enum InsertMode { ShiftDown }
 
     public class WorksheetView
     {
@@ -19,6 +23,9 @@ namespace DevExpress.Spreadsheet
         public int FrozenColumns { get; internal set; }
         public int TopRowIndex { get; internal set; }
         public int LeftColumnIndex { get; internal set; }
+        /// <summary>The sheet's zoom in percent (10..400).</summary>
+        public int Zoom { get => zoom; set => zoom = Math.Max(10, Math.Min(400, value)); }
+        private int zoom = 100;
     }
 
     public class Hyperlink
@@ -190,6 +197,53 @@ namespace DevExpress.Spreadsheet
     public class WorkbookOptions
     {
         public CellsOptions Cells { get; } = new CellsOptions();
+        /// <summary>How the workbook is written to other formats.</summary>
+        public WorkbookExportOptions Export { get; } = new WorkbookExportOptions();
+        /// <summary>How text files are read into the workbook.</summary>
+        public WorkbookImportOptions Import { get; } = new WorkbookImportOptions();
+        /// <summary>How workbooks the formulas refer to are handled.</summary>
+        public ExternalOptions External { get; } = new ExternalOptions();
+        /// <summary>The format a loaded document is read as when the format is not given and not recognised (not a zip package).</summary>
+        public DocumentFormat DefaultFormat { get; set; } = DocumentFormat.Csv;
+        /// <summary>The culture numbers are written in when cells are exported as raw values.</summary>
+        public System.Globalization.CultureInfo Culture { get; set; } = System.Globalization.CultureInfo.CurrentCulture;
+    }
+
+    public class WorkbookImportOptions
+    {
+        public CsvImportOptions Csv { get; } = new CsvImportOptions();
+    }
+
+    public class CsvImportOptions
+    {
+        /// <summary>True: fields that look like formulas (=...) are read as their text; false: they become formulas.</summary>
+        public bool ConvertFormulasToValues { get; set; }
+        /// <summary>True: the text encoding is taken from the byte order mark (UTF-8 when there is none).</summary>
+        public bool DetectEncodingAutomatically { get; set; } = true;
+        /// <summary>The columns (by index in the file) that are left out when the file is read.</summary>
+        public List<int> ExcludedColumns { get; } = new List<int>();
+    }
+
+    public class ExternalOptions
+    {
+        public ExternalWorkbookOptions Workbooks { get; } = new ExternalWorkbookOptions();
+    }
+
+    public class ExternalWorkbookOptions
+    {
+        /// <summary>True: workbooks referred to by formulas are not loaded (their cached values are used).</summary>
+        public bool SkipLoad { get; set; }
+    }
+
+    public class WorkbookExportOptions
+    {
+        public CsvExportOptions Csv { get; } = new CsvExportOptions();
+    }
+
+    public class CsvExportOptions
+    {
+        /// <summary>True: cells are written as they are shown (number format applied); false: as their raw values.</summary>
+        public bool UseCellNumberFormat { get; set; } = true;
     }
 
     public class CellsOptions

@@ -44,7 +44,7 @@ namespace DevExpress.Spreadsheet
         void CalculateFull();
     }
 
-    public class Workbook : IWorkbook
+    public class Workbook : IWorkbook, DevExpress.Utils.IBatchUpdateable
     {
         private int _updateLevel;
         /// <summary>Goes up with every change of a cell value or formula; formula values older than it are recalculated when read.</summary>
@@ -124,7 +124,7 @@ namespace DevExpress.Spreadsheet
             stream.CopyTo(ms);
             byte[] bytes = ms.ToArray();
             if (format == DocumentFormat.Undefined)
-                format = bytes.Length >= 2 && bytes[0] == 'P' && bytes[1] == 'K' ? DocumentFormat.Xlsx : DocumentFormat.Csv;
+                format = bytes.Length >= 2 && bytes[0] == 'P' && bytes[1] == 'K' ? DocumentFormat.Xlsx : Options.DefaultFormat == DocumentFormat.Undefined ? DocumentFormat.Csv : Options.DefaultFormat;
             if (format == DocumentFormat.Csv || format == DocumentFormat.Text) CsvIO.Load(this, bytes, format == DocumentFormat.Text ? '\t' : ',');
             else if (format == DocumentFormat.Xls) throw new NotSupportedException("The binary .xls format is not supported.");
             else XlsxIO.Load(this, bytes);
@@ -152,7 +152,7 @@ namespace DevExpress.Spreadsheet
         public void SaveDocument(Stream stream, DocumentFormat format)
         {
             byte[] bytes;
-            if (format == DocumentFormat.Csv || format == DocumentFormat.Text) bytes = CsvIO.Save(Worksheets.ActiveWorksheet, format == DocumentFormat.Text ? '\t' : ',');
+            if (format == DocumentFormat.Csv || format == DocumentFormat.Text) bytes = CsvIO.Save(Worksheets.ActiveWorksheet, format == DocumentFormat.Text ? '\t' : ',', Options.Export.Csv.UseCellNumberFormat, Options.Culture ?? System.Globalization.CultureInfo.CurrentCulture);
             else if (format == DocumentFormat.Xls) throw new NotSupportedException("The binary .xls format is not supported.");
             else bytes = XlsxIO.Save(this);
             stream.Write(bytes, 0, bytes.Length);

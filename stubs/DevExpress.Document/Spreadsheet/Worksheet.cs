@@ -367,6 +367,8 @@ namespace DevExpress.Spreadsheet
         }
         public void Delete() => Worksheet.Rows.Remove(Index);
         public void Insert() => Worksheet.Rows.Insert(Index);
+        /// <summary>Inserts a blank row here; this row and those below move down.</summary>
+        public void Insert(InsertMode mode) => Worksheet.Rows.Insert(Index);
     }
 
     /// <summary>One worksheet column.</summary>

@@ -306,15 +306,29 @@ namespace DevExpress.Spreadsheet
         {
             workbook.Reset();
             var sheet = workbook.Worksheets.Add("Sheet1");
-            string text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF');
+            var csv = workbook.Options.Import.Csv;
+            string text;
+            if (csv.DetectEncodingAutomatically)
+                using (var reader = new StreamReader(new MemoryStream(bytes), System.Text.Encoding.UTF8, true)) text = reader.ReadToEnd();
+            else text = System.Text.Encoding.UTF8.GetString(bytes);
+            text = text.TrimStart('\uFEFF');
+            bool formulas = false;
+            int fileColumn = 0;
             int row = 0, col = 0, i = 0;
             var field = new System.Text.StringBuilder();
             bool quoted = false, wasQuoted = false;
             void Flush()
             {
                 string s = field.ToString();
-                if (s.Length > 0) sheet.GetCell(row, col).SetContent(wasQuoted ? CellValue.FromText(s) : Cell.ParseTyped(s), null);
+                bool excluded = csv.ExcludedColumns.Contains(fileColumn);
+                if (s.Length > 0 && !excluded)
+                {
+                    if (!wasQuoted && !csv.ConvertFormulasToValues && s.Length > 1 && s[0] == '=') { sheet.GetCell(row, col).SetContent(CellValue.Empty, s); formulas = true; }
+                    else sheet.GetCell(row, col).SetContent(wasQuoted ? CellValue.FromText(s) : Cell.ParseTyped(s), null);
+                }
                 field.Clear(); wasQuoted = false;
+                if (!excluded) col++;
+                fileColumn++;
             }
             while (i < text.Length)
             {
@@ -325,15 +339,18 @@ namespace DevExpress.Spreadsheet
                     else field.Append(ch);
                 }
                 else if (ch == '"') { quoted = true; wasQuoted = true; }
-                else if (ch == separator) { Flush(); col++; }
+                else if (ch == separator) Flush();
                 else if (ch == '\r') { }
-                else if (ch == '\n') { Flush(); row++; col = 0; }
+                else if (ch == '\n') { Flush(); row++; col = 0; fileColumn = 0; }
                 else field.Append(ch);
             }
             Flush();
+            if (formulas) workbook.Calculate();
         }
 
-        public static byte[] Save(Worksheet sheet, char separator)
+        public static byte[] Save(Worksheet sheet, char separator) => Save(sheet, separator, true, System.Globalization.CultureInfo.CurrentCulture);
+
+        public static byte[] Save(Worksheet sheet, char separator, bool useNumberFormat, System.Globalization.CultureInfo culture)
         {
             var sb = new System.Text.StringBuilder();
             var used = sheet.GetUsedRange();
@@ -343,7 +360,7 @@ namespace DevExpress.Spreadsheet
                 for (int c = 0; c <= used.RightColumnIndex; c++)
                 {
                     var cell = sheet.TryGetExisting(r, c);
-                    string s = cell == null ? string.Empty : cell.DisplayText;
+                    string s = cell == null ? string.Empty : useNumberFormat ? cell.DisplayText : cell.Value.IsNumeric ? cell.Value.NumericValue.ToString(culture) : cell.Value.ToString();
                     if (s.IndexOf(separator) >= 0 || s.IndexOf('"') >= 0 || s.IndexOf('\n') >= 0) s = "\"" + s.Replace("\"", "\"\"") + "\"";
                     line.Add(s);
                 }

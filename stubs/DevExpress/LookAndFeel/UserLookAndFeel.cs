@@ -22,4 +22,13 @@ namespace DevExpress.LookAndFeel
         public void SetSkinStyle(string skinName, string paletteName) { ActiveSvgPaletteName = paletteName ?? ""; SkinName = skinName; }
         public void SetDefaultStyle() { UseDefaultLookAndFeel = true; }
     }
+
+    /// <summary>Colours of the active skin for the common meanings of a text.</summary>
+    public static class DXSkinColors
+    {
+        public static class ForeColors
+        {
+            public static System.Drawing.Color Warning => System.Drawing.Color.DarkOrange;
+        }
+    }
 }

@@ -5,6 +5,9 @@ namespace DevExpress.Utils.Drawing
 {
     using System.Drawing;
 
+    /// <summary>The letter case of the text drawn as a stand-in glyph.</summary>
+    public enum GlyphTextCaseMode { Default, UpperCase, LowerCase }
+
     /// <summary>Drawing helpers handed to custom-draw handlers.</summary>
     public class GraphicsCache
     {

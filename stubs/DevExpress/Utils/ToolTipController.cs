@@ -12,6 +12,9 @@ namespace DevExpress.Utils
         public ToolTipControlInfo() { }
         public ToolTipControlInfo(object obj, string text) { Object = obj; Text = text; }
         public ToolTipControlInfo(object obj, string text, string title) : this(obj, text) { Title = title; }
+        public ToolTipControlInfo(object obj, string text, string title, ToolTipIconType iconType) : this(obj, text, title) { IconType = iconType; }
+        /// <summary>The area (in the control) the tooltip belongs to.</summary>
+        public Rectangle ObjectBounds { get; set; }
         public object Object { get; set; }
         public string Text { get; set; }
         public string Title { get; set; }

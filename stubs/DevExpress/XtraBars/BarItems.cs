@@ -27,8 +27,10 @@ namespace DevExpress.XtraBars
     public class ItemClickEventArgs : EventArgs
     {
         public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
-        public ItemClickEventArgs(BarItem item, BarItemLink link, MouseButtons button) : this(item, link) { Button = button; }
-        public MouseButtons Button { get; }
+        public ItemClickEventArgs(BarItem item, BarItemLink link, MouseButtons button) : this(item, link) { MouseButton = button; }
+        /// <summary>The mouse button that clicked the item (Left for a click by keyboard or code).</summary>
+        public MouseButtons MouseButton { get; } = MouseButtons.Left;
+        public MouseButtons Button => MouseButton;
         public BarItem Item { get; }
         public BarItemLink Link { get; }
     }
@@ -54,7 +56,8 @@ namespace DevExpress.XtraBars
         public Image LargeImage { get => largeImage; set { largeImage = value; owner.Changed(); } }
         public DevExpress.Utils.Svg.SvgImage SvgImage { get; set; }
         public Size SvgImageSize { get; set; }
-        public string ImageUri { get; set; }
+        /// <summary>A named image (from the image gallery) for the item.</summary>
+        public DevExpress.Utils.DxImageUri ImageUri { get; } = new DevExpress.Utils.DxImageUri();
         public int ImageIndex { get => imageIndex; set { imageIndex = value; owner.Changed(); } }
         public int LargeImageIndex { get; set; } = -1;
         public bool AllowGlyphSkinning { get; set; }
@@ -120,9 +123,13 @@ namespace DevExpress.XtraBars
         public void PerformClick() => OnClick(Links.Count > 0 ? Links[0] : null);
         public void PerformClick(BarItemLink link) => OnClick(link);
 
+        /// <summary>The mouse button last pressed on one of the item's visuals (Left when clicked by keyboard or code).</summary>
+        private MouseButtons clickButton = MouseButtons.Left;
+
         protected internal virtual void OnClick(BarItemLink link)
         {
-            var e = new ItemClickEventArgs(this, link);
+            var e = new ItemClickEventArgs(this, link, clickButton);
+            clickButton = MouseButtons.Left;
             ItemPress?.Invoke(this, e);
             ItemClick?.Invoke(this, e);
             manager?.RaiseItemClick(this, e);
@@ -147,6 +154,7 @@ namespace DevExpress.XtraBars
         internal virtual ToolStripItem CreateVisual(BarItemLink link, bool inMenu)
         {
             ToolStripItem visual = inMenu ? (ToolStripItem)new ToolStripMenuItem() : new ToolStripButton();
+            visual.MouseDown += (s, e) => clickButton = e.Button;
             visual.Click += (s, e) => OnClick(link);
             return visual;
         }
@@ -188,6 +196,8 @@ namespace DevExpress.XtraBars
         public BarButtonItem(BarManager manager, string caption) : base(manager, caption) { }
         public BarButtonItem(BarManager manager, string caption, int imageIndex) : base(manager, caption) { ImageIndex = imageIndex; }
         public BarButtonStyle ButtonStyle { get; set; }
+        /// <summary>Stretch: the button's caption and image spread over the item's width, else they keep to the given side.</summary>
+        public BarItemContentAlignment ContentHorizontalAlignment { get; set; }
         public bool AllowAllUp { get; set; }
         public int GroupIndex { get; set; }
         public bool Down { get; set; }
@@ -212,7 +222,9 @@ namespace DevExpress.XtraBars
         public BarCheckItem(BarManager manager, bool isChecked) : base(manager, string.Empty) { this.isChecked = isChecked; }
         public BarCheckItem(BarManager manager, string caption) : base(manager, caption) { }
         public int GroupIndex { get; set; }
-        public BarCheckStyles CheckBoxVisibility { get; set; }
+        /// <summary>Whether a check box is drawn before or after the caption (as a box glyph on a toolbar).</summary>
+        public CheckBoxVisibility CheckBoxVisibility { get => checkBoxVisibility; set { checkBoxVisibility = value; Changed(); } }
+        private CheckBoxVisibility checkBoxVisibility;
         public event ItemClickEventHandler CheckedChanged;
         public bool Checked
         {
@@ -230,11 +242,19 @@ namespace DevExpress.XtraBars
         {
             base.UpdateVisual(visual, link);
             if (visual is ToolStripMenuItem mi) mi.Checked = isChecked;
-            else if (visual is ToolStripButton b) b.Checked = isChecked;
+            else if (visual is ToolStripButton b)
+            {
+                b.Checked = isChecked;
+                var box = isChecked ? "\u2611" : "\u2610";
+                if (checkBoxVisibility == CheckBoxVisibility.BeforeText) b.Text = box + " " + b.Text;
+                else if (checkBoxVisibility == CheckBoxVisibility.AfterText) b.Text = b.Text + " " + box;
+            }
         }
     }
 
-    public enum BarCheckStyles { None, BeforeText, AfterText }
+    public enum CheckBoxVisibility { None, BeforeText, AfterText }
+    /// <summary>How a bar item's content sits across its width (Stretch: it takes the whole width).</summary>
+    public enum BarItemContentAlignment { Default, Near, Center, Far, Stretch }
 
     public class BarToggleSwitchItem : BarCheckItem
     {
@@ -248,6 +268,12 @@ namespace DevExpress.XtraBars
         public BarStaticItem(BarManager manager, string caption) : base(manager, caption) { }
         public BarStaticItemSize AutoSize { get; set; } = BarStaticItemSize.Content;
         public int Width { get; set; }
+        /// <summary>Limits of the label's width (0: no limit).</summary>
+        public int MinWidth { get; set; }
+        public int MaxWidth { get; set; }
+        /// <summary>The label's size when AutoSize is None.</summary>
+        public Size Size { get => new Size(Width, height); set { Width = value.Width; height = value.Height; Refresh(); } }
+        private int height;
         public StringAlignment TextAlignment { get; set; }
         public bool AllowHtmlText { get; set; }
         internal override ToolStripItem CreateVisual(BarItemLink link, bool inMenu)
@@ -261,7 +287,13 @@ namespace DevExpress.XtraBars
         internal override void UpdateVisual(ToolStripItem visual, BarItemLink link)
         {
             base.UpdateVisual(visual, link);
-            if (Width > 0 && AutoSize == BarStaticItemSize.None) { visual.AutoSize = false; visual.Width = Width; }
+            if (Width > 0 && AutoSize == BarStaticItemSize.None) { visual.AutoSize = false; visual.Width = Width; if (height > 0) visual.Height = height; }
+            if (visual.AutoSize && (MinWidth > 0 || MaxWidth > 0))
+            {
+                var w = visual.GetPreferredSize(Size.Empty).Width;
+                if (MaxWidth > 0 && w > MaxWidth) { visual.AutoSize = false; visual.Width = MaxWidth; }
+                else if (MinWidth > 0 && w < MinWidth) { visual.AutoSize = false; visual.Width = MinWidth; }
+            }
         }
     }
 
@@ -289,6 +321,11 @@ namespace DevExpress.XtraBars
         public BarEditItem(BarManager manager, RepositoryItem edit) : base(manager, string.Empty) { Edit = edit; }
         public RepositoryItem Edit { get => edit; set { edit = value; Changed(); } }
         public int EditWidth { get; set; } = 100;
+        /// <summary>Where the caption stands before the editor, and the space between caption and editor.</summary>
+        public DevExpress.Utils.HorzAlignment CaptionAlignment { get; set; }
+        public int CaptionToEditorIndent { get; set; } = 3;
+        /// <summary>The editor takes the width left over in its bar.</summary>
+        public bool AutoFillWidth { get; set; }
         public int EditHeight { get; set; }
         public Size Size { get; set; }
         public bool CanOpenEdit { get; set; } = true;
@@ -321,6 +358,7 @@ namespace DevExpress.XtraBars
         internal override ToolStripItem CreateVisual(BarItemLink link, bool inMenu)
         {
             var editor = edit?.CreateEditor() ?? new TextBox();
+            if (editor is DevExpress.XtraEditors.BaseEdit hosted) hosted.InplaceType = DevExpress.XtraEditors.Controls.InplaceType.Bars;
             editor.Width = EditWidth > 0 ? EditWidth : 100;
             if (EditHeight > 0) editor.Height = EditHeight;
             SetEditorValue(editor, editValue);
@@ -357,6 +395,9 @@ namespace DevExpress.XtraBars
         public BarSubItem() { ItemLinks = new BarItemLinkCollection(this); LinksPersistInfo = new LinksInfo(ItemLinks); }
         public BarSubItem(BarManager manager, string caption) : base(manager, caption) { ItemLinks = new BarItemLinkCollection(this); LinksPersistInfo = new LinksInfo(ItemLinks); }
         public BarSubItem(BarManager manager, string caption, int imageIndex) : this(manager, caption) { ImageIndex = imageIndex; }
+        public BarSubItem(BarManager manager, string caption, BarItem[] items) : this(manager, caption) { foreach (var item in items) ItemLinks.Add(item); }
+        /// <summary>Whether the menu shows the sub item's caption as its header.</summary>
+        public bool ShowMenuCaption { get; set; } = true;
         public BarItemLinkCollection ItemLinks { get; }
         public LinksInfo LinksPersistInfo { get; }
         public MenuDrawMode MenuDrawMode { get; set; }

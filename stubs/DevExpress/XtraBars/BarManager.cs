@@ -58,6 +58,10 @@ namespace DevExpress.XtraBars
         public object Images { get; set; }
         public object LargeImages { get; set; }
         public int MaxItemId { get; set; }
+        /// <summary>Whether the manager disposes its items when it is disposed.</summary>
+        public bool AllowDisposeItems { get; set; } = true;
+        /// <summary>The component the manager serves: the form (or a ribbon's control).</summary>
+        public virtual Component Component => form;
         public bool AllowCustomization { get; set; } = true;
         public bool AllowQuickCustomization { get; set; } = true;
         public bool AllowMoveBarOnToolbar { get; set; } = true;
@@ -165,6 +169,10 @@ namespace DevExpress.XtraBars
         public Bar(BarManager manager, string name) : this() { BarName = name; Text = name; manager?.Bars.Add(this); }
 
         public BarManager Manager { get; internal set; }
+        private int updateCount;
+        /// <summary>Holds back the bar's redraw while its links are changed; EndUpdate shows them.</summary>
+        public void BeginUpdate() => updateCount++;
+        public void EndUpdate() { if (updateCount == 0) return; updateCount--; if (updateCount == 0) Fill(); }
         public string BarName { get; set; }
         public string Text { get; set; }
         public int DockCol { get; set; }
@@ -226,7 +234,7 @@ namespace DevExpress.XtraBars
 
         private void Fill()
         {
-            if (strip == null) return;
+            if (strip == null || updateCount > 0) return;
             strip.SuspendLayout();
             BarLinkPresenter.Fill(ItemLinks, strip.Items, false);
             strip.ResumeLayout();
@@ -269,8 +277,10 @@ namespace DevExpress.XtraBars
     }
 
     /// <summary>A context menu of item links, shown at a screen point.</summary>
-    public class PopupMenu : Component, IBarLinksHolder, DevExpress.Utils.Menu.IDXDropDownControl
+    public class PopupMenu : Component, IBarLinksHolder, DevExpress.Utils.Menu.IDXDropDownControl, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() { }
+        void ISupportInitialize.EndInit() { }
         private ContextMenuStrip strip;
         public PopupMenu() { ItemLinks = new BarItemLinkCollection(this); LinksPersistInfo = new LinksInfo(ItemLinks); }
         public PopupMenu(IContainer container) : this() { container?.Add(this); }
@@ -323,7 +333,15 @@ namespace DevExpress.XtraBars
 
     public class PopupControlContainer : Panel
     {
+        public PopupControlContainer() { }
+        public PopupControlContainer(IContainer container) : this() { container?.Add(this); }
         public BarManager Manager { get; set; }
+        /// <summary>The ribbon whose manager shows the popup.</summary>
+        public DevExpress.XtraBars.Ribbon.RibbonControl Ribbon { get => ribbon; set { ribbon = value; if (value != null) Manager = value.Manager; } }
+        private DevExpress.XtraBars.Ribbon.RibbonControl ribbon;
+        /// <summary>The border of the popup (NoBorder: none).</summary>
+        public new DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get => borderStyle; set { borderStyle = value; base.BorderStyle = value == DevExpress.XtraEditors.Controls.BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; } }
+        private DevExpress.XtraEditors.Controls.BorderStyles borderStyle;
         public bool ShowCloseButton { get; set; }
         public bool ShowSizeGrip { get; set; }
         private ToolStripDropDown dropDown;

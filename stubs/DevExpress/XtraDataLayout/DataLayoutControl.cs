@@ -23,6 +23,12 @@ namespace DevExpress.XtraDataLayout
     }
     public delegate void FieldRetrievingEventHandler(object sender, FieldRetrievingEventArgs e);
 
+    /// <summary>Settings for RetrieveFields: how the made editors write back to the data source.</summary>
+    public class RetrieveFieldsParameters
+    {
+        public DataSourceUpdateMode DataSourceUpdateMode { get; set; } = DataSourceUpdateMode.OnValidation;
+    }
+
     /// <summary>After an editor was made and bound for a field.</summary>
     public class FieldRetrievedEventArgs : EventArgs
     {
@@ -30,6 +36,8 @@ namespace DevExpress.XtraDataLayout
         public string FieldName { get; }
         public Control Control { get; }
         public LayoutControlItem Item { get; }
+        /// <summary>The settings of the editor made for the field (null when the editor is not a DevExpress editor).</summary>
+        public DevExpress.XtraEditors.Repository.RepositoryItem RepositoryItem => (Control as DevExpress.XtraEditors.BaseEdit)?.Properties;
     }
     public delegate void FieldRetrievedEventHandler(object sender, FieldRetrievedEventArgs e);
 
@@ -42,7 +50,10 @@ namespace DevExpress.XtraDataLayout
         public event FieldRetrievedEventHandler FieldRetrieved;
 
         /// <summary>Rebuilds the items: one per browsable property; editors bound to DataSource through data bindings.</summary>
-        public void RetrieveFields()
+        public void RetrieveFields() => RetrieveFields(new RetrieveFieldsParameters { DataSourceUpdateMode = DataSourceUpdateMode.OnPropertyChanged });
+
+        /// <summary>Rebuilds the items as RetrieveFields() does, the editors' bindings writing back as the parameters say.</summary>
+        public void RetrieveFields(RetrieveFieldsParameters parameters)
         {
             var item = DataSource is BindingSource bs ? bs.Current ?? (bs.DataSource is Type t ? null : bs.List.Count > 0 ? bs.List[0] : null) : DataSource is IList l ? (l.Count > 0 ? l[0] : null) : DataSource;
             PropertyDescriptorCollection props = DataSource is BindingSource b2 ? b2.GetItemProperties(null) : item != null ? TypeDescriptor.GetProperties(item) : null;
@@ -54,7 +65,7 @@ namespace DevExpress.XtraDataLayout
                 foreach (PropertyDescriptor p in props)
                 {
                     if (!p.IsBrowsable) continue;
-                    var retrieving = new FieldRetrievingEventArgs(p.Name, p.PropertyType);
+                    var retrieving = new FieldRetrievingEventArgs(p.Name, p.PropertyType) { DataSourceUpdateMode = parameters?.DataSourceUpdateMode ?? DataSourceUpdateMode.OnPropertyChanged };
                     FieldRetrieving?.Invoke(this, retrieving);
                     if (!retrieving.Visible) continue;
                     var editorType = retrieving.Handled && retrieving.EditorType != null ? retrieving.EditorType : DefaultEditorType(p.PropertyType);

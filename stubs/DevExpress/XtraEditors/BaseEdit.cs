@@ -203,7 +203,8 @@ namespace DevExpress.XtraEditors
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel => properties?.LookAndFeel;
         public bool AutoSizeInLayoutControl { get; set; }
         public bool IsModified { get; set; }
-        public bool InplaceType { get; set; }
+        /// <summary>Where the editor is hosted: Standalone on a form, or inside a bar or a property grid.</summary>
+        public DevExpress.XtraEditors.Controls.InplaceType InplaceType { get; internal set; } = DevExpress.XtraEditors.Controls.InplaceType.Standalone;
         public bool EnterMoveNextControl { get; set; }
         public ToolTipIconType ToolTipIconType { get; set; }
         public string ToolTip { get; set; }
@@ -522,6 +523,7 @@ namespace DevExpress.XtraEditors
 
         protected virtual void OnButtonClick(EditorButton button)
         {
+            button.RaiseClick();
             var e = new ButtonPressedEventArgs(button);
             Properties.RaiseButtonClick(this, e);
             ButtonClick?.Invoke(this, e);

@@ -265,8 +265,10 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>A thin horizontal or vertical line.</summary>
-    public class SeparatorControl : Control
+    public class SeparatorControl : Control, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() => SuspendLayout();
+        void ISupportInitialize.EndInit() => ResumeLayout();
         public SeparatorControl() { Size = new Size(100, 20); }
         public Orientation LineOrientation { get; set; }
         public Alignment LineAlignment { get; set; }

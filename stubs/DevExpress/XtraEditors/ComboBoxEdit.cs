@@ -11,6 +11,8 @@ namespace DevExpress.XtraEditors.Repository
 {
     public class RepositoryItemPopupBase : RepositoryItemButtonEdit
     {
+        /// <summary>The border style of the editor's buttons.</summary>
+        public DevExpress.XtraEditors.Controls.BorderStyles ButtonsStyle { get; set; }
         public bool PopupSizeable { get; set; } = true;
         public bool ShowPopupShadow { get; set; } = true;
         public bool ImmediatePopup { get; set; }

@@ -234,9 +234,39 @@ namespace DevExpress.XtraEditors
                 if (decimal.TryParse(spinner.Text, NumberStyles.Any, CultureInfo.CurrentCulture, out var d)) UserChanged(Clamp(d));
             };
             Height = spinner.PreferredHeight;
+            Controls.Add(buttonPanel);
+            buttonPanel.SendToBack();
+            spinner.BringToFront();
             ApplyRange();
             base.EditValue = 0m;
             UpdateInner();
+        }
+
+        /// <summary>The editor's own buttons (Properties.Buttons other than the spin arrows), right of the spinner.</summary>
+        private readonly FlowLayoutPanel buttonPanel = new FlowLayoutPanel { Dock = DockStyle.Right, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = Padding.Empty, Padding = Padding.Empty };
+
+        /// <summary>Raised when one of the editor's buttons is clicked.</summary>
+        public event ButtonPressedEventHandler ButtonClick;
+
+        private void RebuildButtons()
+        {
+            foreach (Control c in buttonPanel.Controls) c.Dispose();
+            buttonPanel.Controls.Clear();
+            foreach (EditorButton editorButton in Properties.Buttons)
+            {
+                if (!editorButton.Visible || editorButton.Kind == ButtonPredefines.Combo || editorButton.Kind == ButtonPredefines.SpinUp || editorButton.Kind == ButtonPredefines.SpinDown) continue;
+                var button = editorButton;
+                var b = new Button { Text = button.DisplayText, Enabled = button.Enabled && Enabled, Width = button.Width > 0 ? button.Width : 20, Height = Math.Max(18, Height - 2), FlatStyle = FlatStyle.Flat, TabStop = false, Margin = Padding.Empty, Image = button.Image };
+                b.FlatAppearance.BorderSize = 0;
+                b.Click += (s, e) =>
+                {
+                    button.RaiseClick();
+                    var args = new ButtonPressedEventArgs(button);
+                    Properties.RaiseButtonClick(this, args);
+                    ButtonClick?.Invoke(this, args);
+                };
+                buttonPanel.Controls.Add(b);
+            }
         }
 
         public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
@@ -268,6 +298,7 @@ namespace DevExpress.XtraEditors
         {
             base.OnPropertiesChanged();
             ApplyRange();
+            if (buttonPanel != null) RebuildButtons();
             UpdateInner();
         }
 

@@ -60,8 +60,10 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>A list box; items may be drawn by Templates, and their text adjusted through CustomItemDisplayText.</summary>
-    public class ListBoxControl : ListBox
+    public class ListBoxControl : ListBox, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() => BeginUpdate();
+        void ISupportInitialize.EndInit() => EndUpdate();
         public ListBoxControl()
         {
             FormattingEnabled = true;
@@ -120,8 +122,10 @@ namespace DevExpress.XtraEditors
     /// A checked list box. ItemCheck is raised after an item's state changed (DevExpress order), ItemChecking before,
     /// and may cancel the change.
     /// </summary>
-    public class CheckedListBoxControl : CheckedListBox
+    public class CheckedListBoxControl : CheckedListBox, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() => BeginUpdate();
+        void ISupportInitialize.EndInit() => EndUpdate();
         private bool suppress;
         public CheckedListBoxControl()
         {
@@ -134,9 +138,21 @@ namespace DevExpress.XtraEditors
         public IStyleController StyleController { get; set; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public bool HotTrackItems { get; set; }
+        /// <summary>The bool property of the data source's items that holds whether an item is checked (read when bound, written when the user checks).</summary>
+        public string CheckMember { get => checkMember; set { checkMember = value; ApplyCheckMember(); } }
+        private string checkMember;
         public event CustomItemDisplayTextEventHandler CustomItemDisplayText;
         public event CustomItemTemplateEventHandler CustomItemTemplate;
         public new event DevExpress.XtraEditors.Controls.ItemCheckEventHandler ItemCheck;
+
+        protected override void OnDataSourceChanged(EventArgs e) { base.OnDataSourceChanged(e); ApplyCheckMember(); }
+
+        private void ApplyCheckMember()
+        {
+            if (string.IsNullOrEmpty(checkMember)) return;
+            for (int i = 0; i < Items.Count; i++)
+                if (DataSourceReaderBridge.Value(Items[i], checkMember) is bool value) SetQuietly(i, value ? CheckState.Checked : CheckState.Unchecked);
+        }
         public event ItemCheckingEventHandler ItemChecking;
 
         protected override void OnItemCheck(System.Windows.Forms.ItemCheckEventArgs ice)
@@ -147,6 +163,11 @@ namespace DevExpress.XtraEditors
             ItemChecking?.Invoke(this, checking);
             if (checking.Cancel) { ice.NewValue = ice.CurrentValue; return; }
             ice.NewValue = checking.NewValue;
+            if (!string.IsNullOrEmpty(checkMember) && ice.Index >= 0 && ice.Index < Items.Count)
+            {
+                var property = System.ComponentModel.TypeDescriptor.GetProperties(Items[ice.Index]).Find(checkMember, false);
+                if (property != null && !property.IsReadOnly && property.PropertyType == typeof(bool)) property.SetValue(Items[ice.Index], ice.NewValue == CheckState.Checked);
+            }
             var index = ice.Index;
             var state = ice.NewValue;
             // The WinForms event comes before the state is stored; DevExpress handlers expect the new state in place.
@@ -181,6 +202,8 @@ namespace DevExpress.XtraEditors
         public IEnumerable<object> GetCheckedValues() => CheckedItems.Cast<object>().Select(i => i is CheckedListBoxItem c ? c.Value : string.IsNullOrEmpty(ValueMember) ? i : DataSourceReaderBridge.Value(i, ValueMember));
         public object GetItemValue(int index) => index < 0 || index >= Items.Count ? null : Items[index] is CheckedListBoxItem c ? c.Value : string.IsNullOrEmpty(ValueMember) ? Items[index] : DataSourceReaderBridge.Value(Items[index], ValueMember);
         public object GetItem(int index) => index >= 0 && index < Items.Count ? Items[index] : null;
+        /// <summary>The selected items (as a list, for LINQ).</summary>
+        public new List<object> SelectedItems => base.SelectedItems.Cast<object>().ToList();
 
         /// <summary>Sets a state without raising the DevExpress check events.</summary>
         internal void SetQuietly(int index, CheckState state) { suppress = true; try { SetItemCheckState(index, state); } finally { suppress = false; } }
@@ -191,13 +214,16 @@ namespace DevExpress.XtraEditors
         public ImageListBoxItem() { }
         public ImageListBoxItem(object value) : base(value) { }
         public ImageListBoxItem(object value, int imageIndex) : base(value) { ImageIndex = imageIndex; }
+        public ImageListBoxItem(object value, string description) : base(value, description) { }
         public ImageListBoxItem(object value, string description, int imageIndex) : base(value, description) { ImageIndex = imageIndex; }
         public int ImageIndex { get; set; } = -1;
     }
 
     /// <summary>A list box drawing each item's image (from ImageList by ImageIndex) before its text.</summary>
-    public class ImageListBoxControl : ListBox
+    public class ImageListBoxControl : ListBox, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() => BeginUpdate();
+        void ISupportInitialize.EndInit() => EndUpdate();
         public ImageListBoxControl() { DrawMode = DrawMode.OwnerDrawFixed; IntegralHeight = false; ItemHeight = 20; }
         public object ImageList { get; set; }
         public IStyleController StyleController { get; set; }

@@ -22,6 +22,8 @@ namespace DevExpress.XtraEditors.Repository
 
     public class RepositoryItemSearchLookUpEdit : RepositoryItemGridLookUpEdit
     {
+        /// <summary>Makes a column in the drop-down view for each property of the DataSource's rows.</summary>
+        public void PopulateViewColumns() => View.PopulateColumns(DataSource);
         public override Control CreateEditor() { var e = new SearchLookUpEdit(); e.Properties.Assign(this); return e; }
     }
 

@@ -6,7 +6,7 @@ using DevExpress.Utils;
 namespace DevExpress.XtraEditors.Repository
 {
     /// <summary>Settings of a progress bar; changes are pushed to the bar that owns them.</summary>
-    public class RepositoryItemProgressBar
+    public class RepositoryItemProgressBar : RepositoryItem
     {
         private int minimum, maximum = 100, step = 10;
         internal event EventHandler Changed;
@@ -16,7 +16,8 @@ namespace DevExpress.XtraEditors.Repository
         public bool ShowTitle { get; set; }
         public bool FlowAnimationEnabled { get; set; }
         public bool PercentView { get; set; } = true;
-        public AppearanceObject Appearance { get; } = new AppearanceObject();
+        /// <summary>A grid cell or bar item edits its value in a progress bar using these settings.</summary>
+        public override System.Windows.Forms.Control CreateEditor() => new ProgressBarControl();
     }
 
     public class RepositoryItemMarqueeProgressBar : RepositoryItemProgressBar

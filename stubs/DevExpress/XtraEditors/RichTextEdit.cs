@@ -10,7 +10,15 @@ namespace DevExpress.XtraEditors.Repository
 {
     public class RepositoryItemRichTextEdit : RepositoryItem
     {
+        public RepositoryItemRichTextEdit() { OptionsVerticalScrollbar.Changed += (s, e) => OnPropertiesChanged(); }
         public DevExpress.XtraRichEdit.DocumentFormat DocumentFormat { get; set; } = DevExpress.XtraRichEdit.DocumentFormat.PlainText;
+        /// <summary>When the editor shows its vertical scroll bar.</summary>
+        public DevExpress.XtraRichEdit.ScrollbarOptions OptionsVerticalScrollbar { get; } = new DevExpress.XtraRichEdit.ScrollbarOptions();
+        /// <summary>Whether a read-only editor still takes the caret (false: it does not take the focus).</summary>
+        public bool ShowCaretInReadOnly { get => showCaretInReadOnly; set { showCaretInReadOnly = value; OnPropertiesChanged(); } }
+        private bool showCaretInReadOnly = true;
+        /// <summary>The editor's height in grid cells and bar items (0: the default height).</summary>
+        public int CustomHeight { get; set; }
         public override Control CreateEditor() { var e = new RichTextEdit(); e.Properties.Assign(this); return e; }
     }
 }
@@ -87,6 +95,12 @@ namespace DevExpress.XtraEditors
             editor.ContentChanged += (s, e) => { if (!UpdatingInner) UserChanged(editor.Text); };
         }
         public new RepositoryItemRichTextEdit Properties => (RepositoryItemRichTextEdit)base.Properties;
+        protected override void OnPropertiesChanged()
+        {
+            base.OnPropertiesChanged();
+            editor.Options.VerticalScrollbar.Visibility = Properties.OptionsVerticalScrollbar.Visibility;
+            editor.TabStop = !(Properties.ReadOnly && !Properties.ShowCaretInReadOnly);
+        }
         protected override void ShowValue(object value) { var text = Convert.ToString(value) ?? string.Empty; if (editor.Text != text) editor.Text = text; }
     }
 }

@@ -88,6 +88,9 @@ namespace DevExpress.XtraEditors
 
     public class XtraInputBoxArgs
     {
+        public XtraInputBoxArgs() { }
+        /// <summary>Prompt and caption for an owner's input box; the editor is a text box the caller may fill in.</summary>
+        public XtraInputBoxArgs(IWin32Window owner, string prompt, string caption, object defaultResponse) { Owner = owner; Prompt = prompt; Caption = caption; DefaultResponse = defaultResponse; Editor = new TextEdit(); }
         public IWin32Window Owner { get; set; }
         public string Caption { get; set; }
         public string Prompt { get; set; }
@@ -111,7 +114,7 @@ namespace DevExpress.XtraEditors
         public static object Show(XtraInputBoxArgs args)
         {
             var editor = args.Editor ?? new TextEdit();
-            editor.EditValue = args.DefaultResponse;
+            if (args.DefaultResponse != null || args.Editor == null) editor.EditValue = args.DefaultResponse;
             using (var form = new XtraForm { Text = args.Caption ?? string.Empty, FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = args.Owner != null ? FormStartPosition.CenterParent : FormStartPosition.CenterScreen, ClientSize = new Size(380, 120) })
             {
                 var label = new Label { Text = args.Prompt ?? string.Empty, Location = new Point(12, 10), AutoSize = true, MaximumSize = new Size(356, 0) };

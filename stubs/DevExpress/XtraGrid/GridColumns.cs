@@ -71,6 +71,17 @@ namespace DevExpress.XtraGrid.Columns
         public int ColumnHandle => AbsoluteIndex;
         public FixedStyle Fixed { get; set; }
         public UnboundColumnType UnboundType { get; set; }
+        /// <summary>The type of an unbound column's values; setting it makes the column unbound.</summary>
+        public Type UnboundDataType
+        {
+            get => UnboundType == UnboundColumnType.Bound ? null : ColumnType;
+            set
+            {
+                ColumnType = value ?? typeof(object);
+                UnboundType = value == null ? UnboundColumnType.Bound : value == typeof(string) ? UnboundColumnType.String : value == typeof(int) || value == typeof(long) ? UnboundColumnType.Integer
+                    : value == typeof(decimal) || value == typeof(double) || value == typeof(float) ? UnboundColumnType.Decimal : value == typeof(DateTime) ? UnboundColumnType.DateTime : value == typeof(bool) ? UnboundColumnType.Boolean : UnboundColumnType.Object;
+            }
+        }
         public string UnboundExpression { get; set; }
         public Type ColumnType { get; internal set; } = typeof(object);
         public bool IsUnbound => UnboundType != UnboundColumnType.Bound || string.IsNullOrEmpty(fieldName);

@@ -88,7 +88,9 @@ namespace DevExpress.XtraGrid
         }
 
         public ViewRepositoryCollection ViewCollection { get; }
-        public IEnumerable<BaseView> Views => ViewCollection;
+        public ViewRepositoryCollection Views => ViewCollection;
+        /// <summary>Raised when the grid's main (default) view is replaced.</summary>
+        public event EventHandler DefaultViewChanged;
         public GridLevelTree LevelTree { get; } = new GridLevelTree();
         public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
         public PersistentRepository ExternalRepository { get; set; }
@@ -140,6 +142,7 @@ namespace DevExpress.XtraGrid
             if (!ViewCollection.Contains(view)) ViewCollection.Add(view);
             view.Attach(this);
             if (dataSource != null && initCount == 0) view.DataSourceSet();
+            DefaultViewChanged?.Invoke(this, EventArgs.Empty);
         }
 
         public new object DataSource
@@ -168,8 +171,33 @@ namespace DevExpress.XtraGrid
         public void BeginInit() => initCount++;
         public void EndInit() { if (initCount > 0) initCount--; if (initCount == 0 && dataSource != null) mainView?.DataSourceSet(); }
         public BaseView GetViewAt(Point point) => mainView;
-        public void ShowPrintPreview() { }
-        public void ExportToXlsx(string path) => ExportToCsvLike(path, ",");
+        /// <summary>Shows the grid's shown columns and rows in a print preview, page by page.</summary>
+        public void ShowPrintPreview()
+        {
+            using (var document = new GridPrintDocument(this))
+            using (var dialog = new PrintPreviewDialog { Document = document, Width = 900, Height = 700, ShowIcon = false })
+                dialog.ShowDialog(FindForm());
+        }
+
+        /// <summary>The print preview shown from a ribbon form (the same preview here).</summary>
+        public void ShowRibbonPrintPreview() => ShowPrintPreview();
+
+        /// <summary>Writes the shown columns and rows (header row first, values as shown) to an .xlsx workbook.</summary>
+        public void ExportToXlsx(string path)
+        {
+            var workbook = new DevExpress.Spreadsheet.Workbook();
+            var sheet = workbook.Worksheets[0];
+            var columns = Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            for (int c = 0; c < columns.Count; c++) sheet.Cells[0, c].Value = columns[c].HeaderText;
+            int row = 1;
+            foreach (DataGridViewRow r in Rows)
+            {
+                if (r.IsNewRow) continue;
+                for (int c = 0; c < columns.Count; c++) sheet.Cells[row, c].Value = Convert.ToString(r.Cells[columns[c].Index].FormattedValue);
+                row++;
+            }
+            workbook.SaveDocument(path, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
+        }
         public void ExportToCsv(string path) => ExportToCsvLike(path, ",");
 
         private void ExportToCsvLike(string path, string separator)
@@ -199,5 +227,59 @@ namespace DevExpress.XtraGrid
         protected override void OnDoubleClick(EventArgs e) { base.OnDoubleClick(e); mainView?.RaiseDoubleClick(e); }
         protected override void OnGotFocus(EventArgs e) { base.OnGotFocus(e); mainView?.RaiseGotFocus(); }
         protected override void OnLostFocus(EventArgs e) { base.OnLostFocus(e); mainView?.RaiseLostFocus(); }
+    }
+}
+
+namespace DevExpress.XtraGrid
+{
+    using System.Drawing.Printing;
+
+    /// <summary>Prints a grid's shown columns (scaled to the page width) and rows, header repeated on each page.</summary>
+    internal class GridPrintDocument : PrintDocument
+    {
+        private readonly DataGridView grid;
+        private int nextRow;
+
+        public GridPrintDocument(DataGridView grid) { this.grid = grid; DocumentName = grid.Name; }
+
+        protected override void OnBeginPrint(PrintEventArgs e) { base.OnBeginPrint(e); nextRow = 0; }
+
+        protected override void OnPrintPage(PrintPageEventArgs e)
+        {
+            base.OnPrintPage(e);
+            var columns = grid.Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).OrderBy(c => c.DisplayIndex).ToList();
+            var area = e.MarginBounds;
+            var total = Math.Max(1, columns.Sum(c => c.Width));
+            var scale = Math.Min(1f, area.Width / (float)total);
+            var font = grid.Font;
+            var rowHeight = font.GetHeight(e.Graphics) + 6;
+            float y = area.Top;
+            using (var header = new Font(font, FontStyle.Bold))
+            using (var format = new StringFormat { Trimming = StringTrimming.EllipsisCharacter, FormatFlags = StringFormatFlags.NoWrap, LineAlignment = StringAlignment.Center })
+            {
+                DrawRow(e.Graphics, columns, scale, area.Left, y, rowHeight, c => c.HeaderText, header, format, SystemBrushes.Control);
+                y += rowHeight;
+                while (nextRow < grid.Rows.Count && y + rowHeight <= area.Bottom)
+                {
+                    var row = grid.Rows[nextRow++];
+                    if (row.IsNewRow || !row.Visible) continue;
+                    DrawRow(e.Graphics, columns, scale, area.Left, y, rowHeight, c => Convert.ToString(row.Cells[c.Index].FormattedValue), font, format, null);
+                    y += rowHeight;
+                }
+            }
+            e.HasMorePages = nextRow < grid.Rows.Count;
+        }
+
+        private static void DrawRow(Graphics g, List<DataGridViewColumn> columns, float scale, float x, float y, float height, Func<DataGridViewColumn, string> text, Font font, StringFormat format, Brush back)
+        {
+            foreach (var column in columns)
+            {
+                var cell = new RectangleF(x, y, column.Width * scale, height);
+                if (back != null) g.FillRectangle(back, cell);
+                g.DrawRectangle(Pens.Gray, cell.X, cell.Y, cell.Width, cell.Height);
+                g.DrawString(text(column) ?? string.Empty, font, Brushes.Black, new RectangleF(cell.X + 2, cell.Y, cell.Width - 4, cell.Height), format);
+                x += cell.Width;
+            }
+        }
     }
 }

@@ -11,10 +11,19 @@ using DevExpress.XtraEditors.ButtonPanel;
 
 namespace DevExpress.XtraLayout
 {
+    /// <summary>A list of layout items that can be searched by item name.</summary>
+    public class LayoutItemList : List<BaseLayoutItem>
+    {
+        public LayoutItemList(IEnumerable<BaseLayoutItem> items) : base(items) { }
+        public BaseLayoutItem FindByName(string name) => Find(i => i.Name == name);
+    }
+
     public class OptionsCustomizationForm
     {
-        public Rectangle DesignTimeCustomizationFormPositionAndSize { get; set; }
+        public Rectangle? DesignTimeCustomizationFormPositionAndSize { get; set; }
         public bool ShowPropertyGrid { get; set; }
+        public bool ShowLoadButton { get; set; } = true;
+        public bool ShowSaveButton { get; set; } = true;
     }
 
     public class LayoutControlOptionsView
@@ -69,7 +78,8 @@ namespace DevExpress.XtraLayout
         public bool AllowCustomization { get; set; } = true;
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
 
-        public IEnumerable<BaseLayoutItem> Items => root.AllItems();
+        /// <summary>All items of the layout (in every group), a new list each time.</summary>
+        public LayoutItemList Items => new LayoutItemList(root.AllItems());
 
         private readonly List<Type> fixedItemTypes = new List<Type>();
         private readonly Dictionary<Type, Type> propertyGridWrappers = new Dictionary<Type, Type>();
@@ -114,6 +124,17 @@ namespace DevExpress.XtraLayout
         }
 
         public void Remove(BaseLayoutItem item) => Remove(item, false);
+
+        /// <summary>Takes the item out of its group into the customization list (HiddenItems); RestoreFromCustomization puts it back.</summary>
+        public void HideItem(BaseLayoutItem item)
+        {
+            if (item == null || item.Parent == null) return;
+            item.hiddenFrom = item.Parent;
+            item.Parent.Items.Remove(item);
+            if (item is LayoutControlItem lci && lci.Control != null) lci.Control.Visible = false;
+            if (!HiddenItems.Contains(item)) HiddenItems.Add(item);
+            RequestLayout();
+        }
 
         public LayoutControlItem GetItemByControl(Control control)
         {

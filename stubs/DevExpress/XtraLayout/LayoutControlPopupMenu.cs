@@ -37,10 +37,10 @@ namespace DevExpress.XtraLayout
         {
             if (!AllowCustomization) return;
             var form = new Form { Text = "Customization", FormBorderStyle = FormBorderStyle.SizableToolWindow, ShowInTaskbar = false, Size = new Size(260, 360), StartPosition = FormStartPosition.CenterParent };
-            if (!OptionsCustomizationForm.DesignTimeCustomizationFormPositionAndSize.IsEmpty)
+            if (OptionsCustomizationForm.DesignTimeCustomizationFormPositionAndSize is Rectangle designBounds && !designBounds.IsEmpty)
             {
                 form.StartPosition = FormStartPosition.Manual;
-                form.Bounds = OptionsCustomizationForm.DesignTimeCustomizationFormPositionAndSize;
+                form.Bounds = designBounds;
             }
             var list = new ListBox { Dock = DockStyle.Fill, DisplayMember = "Key" };
             var buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34 };

@@ -31,7 +31,23 @@ namespace DevExpress.XtraLayout
         public virtual string TypeName => GetType().Name;
         protected virtual void NameChanged() { }
         public LayoutControlGroup Parent { get; internal set; }
-        public virtual LayoutControl Owner => Parent?.Owner;
+        public virtual LayoutControl Owner => Parent?.Owner ?? hiddenFrom?.Owner;
+
+        /// <summary>The group a hidden item (LayoutControl.HideItem) came from.</summary>
+        internal LayoutControlGroup hiddenFrom;
+
+        /// <summary>Puts an item hidden in the customization list back into the group it came from.</summary>
+        public void RestoreFromCustomization()
+        {
+            var group = hiddenFrom;
+            if (group == null) return;
+            var owner = group.Owner;
+            hiddenFrom = null;
+            owner?.HiddenItems.Remove(this);
+            if (this is LayoutControlItem lci && lci.Control != null) lci.Control.Visible = true;
+            group.Items.Add(this);
+            owner?.RequestLayout();
+        }
         public bool IsDisposing { get; private set; }
         public bool AllowHotTrack { get; set; }
         public double BestFitWeight { get; set; } = 100;
@@ -296,7 +312,12 @@ namespace DevExpress.XtraLayout
     {
         public SplitterItem() { TextVisible = false; }
         public SplitterItemResizeMode ResizeMode { get; set; }
-        public bool IsCollapsible { get; set; }
+        public DefaultBoolean IsCollapsible { get; set; }
+        /// <summary>Collapsed: the items on the splitter's collapsing side are hidden.</summary>
+        public bool IsCollapsed { get; set; }
+        /// <summary>The splitter collapses the items after it instead of those before it.</summary>
+        public bool Inverted { get; set; }
+        public DefaultBoolean ShowSplitGlyph { get; set; }
         internal override int PreferredHeight(int width) => 5;
     }
 
@@ -434,12 +455,27 @@ namespace DevExpress.XtraLayout
             var designWidth = Math.Max(1, Size.Width - inner.Width);
             var designHeight = Math.Max(1, Size.Height - inner.Height);
             int dw = area.Width - designWidth, dh = area.Height - designHeight;
+            // The right edge of the items (short of the design width by the group's indent when that is not drawn).
+            int right = 0, bottom = 0;
+            foreach (var item in Items) if (item.Visible) { right = Math.Max(right, item.Location.X + item.Size.Width); bottom = Math.Max(bottom, item.Location.Y + item.Size.Height); }
+            // When no item reaches the bottom edge (the group's indent is not drawn), the extra height goes to the tallest
+            // group or empty space: it grows, items ending with it grow too, and the items below it move down.
+            BaseLayoutItem grower = null;
+            if (Size.Height > 0 && dh > 0 && bottom < designHeight - 1)
+                foreach (var item in Items)
+                    if (item.Visible && (item is LayoutControlGroup || item is EmptySpaceItem) && (grower == null || item.Size.Height > grower.Size.Height)) grower = item;
+            int growerBottom = grower == null ? int.MaxValue : grower.Location.Y + grower.Size.Height;
             foreach (var item in Items)
             {
                 if (!item.Visible) { HideControls(item); continue; }
                 var r = new Rectangle(area.X + item.Location.X, area.Y + item.Location.Y, item.Size.Width, item.Size.Height);
-                if (Size.Width > 0 && item.Location.X + item.Size.Width >= designWidth - 1) r.Width = Math.Max(0, r.Width + dw);
+                if (Size.Width > 0 && item.Location.X + item.Size.Width >= Math.Min(designWidth, right) - 1) r.Width = Math.Max(0, r.Width + dw);
                 if (Size.Height > 0 && item.Location.Y + item.Size.Height >= designHeight - 1) r.Height = Math.Max(0, r.Height + dh);
+                if (grower != null)
+                {
+                    if (item.Location.Y >= growerBottom) r.Y += dh;
+                    else if (item.Location.Y + item.Size.Height == growerBottom) r.Height += dh;
+                }
                 item.Arrange(r);
             }
         }

@@ -60,10 +60,11 @@ namespace DevExpress.XtraPivotGrid
         public PivotGridFieldCollection Fields { get; } = new PivotGridFieldCollection();
         public event EventHandler<PivotCellValueEventArgs> CustomCellValue;
         public new object DataSource { get => dataSource; set { dataSource = value; RefreshData(); } }
-        public void BeginRefresh() => refreshLock++;
-        public void EndRefresh() { if (refreshLock > 0) refreshLock--; RefreshData(); }
+        /// <summary>Raised before and after the pivot table is rebuilt from the data.</summary>
+        public event EventHandler BeginRefresh;
+        public event EventHandler EndRefresh;
         public void BeginInit() => refreshLock++;
-        public void EndInit() => EndRefresh();
+        public void EndInit() { if (refreshLock > 0) refreshLock--; RefreshData(); }
 
         private static IList SourceRows(object source) => source is IListSource ls ? ls.GetList() : source is DataTable t ? t.DefaultView : source as IList ?? (source as IEnumerable)?.Cast<object>().ToList();
 
@@ -76,6 +77,13 @@ namespace DevExpress.XtraPivotGrid
         public void RefreshData()
         {
             if (refreshLock > 0) return;
+            BeginRefresh?.Invoke(this, EventArgs.Empty);
+            try { RefreshCore(); }
+            finally { EndRefresh?.Invoke(this, EventArgs.Empty); }
+        }
+
+        private void RefreshCore()
+        {
             Columns.Clear();
             var rows = SourceRows(dataSource);
             if (rows == null) return;

@@ -89,6 +89,8 @@ namespace DevExpress.XtraSpreadsheet.Commands
     {
         protected SpreadsheetCommand(ISpreadsheetControl control) { Control = (SpreadsheetControl)control; }
         public SpreadsheetControl Control { get; }
+        /// <summary>The control the command works on (its Document is the workbook).</summary>
+        protected SpreadsheetControl InnerControl => Control;
         public virtual SpreadsheetCommandId Id => SpreadsheetCommandId.None;
         public virtual string MenuCaption => Id.ToString();
         public virtual string Description => MenuCaption;
@@ -98,6 +100,10 @@ namespace DevExpress.XtraSpreadsheet.Commands
         protected virtual bool ExecuteCore(ICommandUIState state) => true;
         public virtual void UpdateUIState(ICommandUIState state) { state.Enabled = !Control.ReadOnly; }
         public bool CanExecute() { var s = CreateDefaultCommandUIState(); UpdateUIState(s); return s.Enabled; }
+        /// <summary>The control's document model (updates from the UI, active sheet, undo history).</summary>
+        protected DevExpress.XtraSpreadsheet.Model.DocumentModel DocumentModel => Control.DocumentModel;
+        /// <summary>Shows the errors the model reports.</summary>
+        protected DevExpress.XtraSpreadsheet.Model.ErrorHandler ErrorHandler => new DevExpress.XtraSpreadsheet.Model.ErrorHandler(Control);
     }
 
     public class UndoCommand : SpreadsheetCommand
@@ -140,22 +146,29 @@ namespace DevExpress.XtraSpreadsheet.Commands
             var selection = Control.Selection;
             if (selection == null) return false;
             Control.BeginUpdate();
-            try { ModifyRange(selection); }
+            try { ModifyRange(new DevExpress.XtraSpreadsheet.Model.CellRange(selection)); }
             finally { Control.EndUpdate(); }
             return true;
         }
-        /// <summary>Changes one range; clearing its contents by default. (The stand-in has no separate model range type,
-        /// so the public range is passed; a public DevExpress.XtraSpreadsheet.Model.CellRange would clash with
-        /// DevExpress.Spreadsheet.CellRange in files importing both namespaces.)</summary>
-        protected virtual void ModifyRange(DevExpress.Spreadsheet.CellRange range) => range.ClearContents();
+        /// <summary>Changes one range; clearing its contents by default.</summary>
+        protected virtual void ModifyRange(DevExpress.XtraSpreadsheet.Model.CellRange range) => range.Range.ClearContents();
     }
 
     /// <summary>Protects the active sheet: asks for a password in the protect form and applies the permissions.</summary>
-    public class ProtectSheetCommand : SpreadsheetCommand
+    /// The active sheet is visited: a worksheet and a chart sheet each get their own protect form.
+    public class ProtectSheetCommand : SpreadsheetCommand, DevExpress.XtraSpreadsheet.Model.ISheetVisitor
     {
         public ProtectSheetCommand(ISpreadsheetControl control) : base(control) { }
         public override SpreadsheetCommandId Id => SpreadsheetCommandId.ReviewProtectSheet;
-        protected override bool ExecuteCore(ICommandUIState state) { Control.ShowProtectSheetForm(new ProtectSheetViewModel(Control)); return true; }
+        protected override bool ExecuteCore(ICommandUIState state)
+        {
+            var sheet = DocumentModel.GetActiveSheetCore();
+            if (sheet == null) return false;
+            sheet.Visit(this);
+            return true;
+        }
+        void DevExpress.XtraSpreadsheet.Model.ISheetVisitor.Visit(DevExpress.XtraSpreadsheet.Model.Worksheet worksheet) => Control.ShowProtectSheetForm(new ProtectSheetViewModel(Control));
+        void DevExpress.XtraSpreadsheet.Model.ISheetVisitor.Visit(DevExpress.XtraSpreadsheet.Model.Chartsheet chartsheet) => Control.ShowProtectChartsheetForm(new ProtectChartsheetViewModel(Control));
     }
 
     /// <summary>Removes the active sheet's protection, asking for the password.</summary>
@@ -191,8 +204,10 @@ namespace DevExpress.XtraSpreadsheet.Commands
 namespace DevExpress.XtraSpreadsheet.Forms
 {
     /// <summary>The settings of the protect sheet form: password and whether it is applied.</summary>
-    public class ProtectSheetViewModel
+    public class ProtectSheetViewModel : IDisposable
     {
+        /// <summary>Forgets the password typed into the form.</summary>
+        public void Dispose() => Password = null;
         public ProtectSheetViewModel(ISpreadsheetControl control) { Control = (SpreadsheetControl)control; }
         public SpreadsheetControl Control { get; }
         public string Password { get; set; }
@@ -276,7 +291,7 @@ namespace DevExpress.XtraSpreadsheet
         public System.Globalization.CultureInfo Culture { get; set; } = System.Globalization.CultureInfo.CurrentCulture;
     }
 
-    public class SpreadsheetPopupMenu : DevExpress.Utils.Menu.DXPopupMenu { }
+    public class SpreadsheetPopupMenu : DevExpress.Utils.Menu.CommandPopupMenu<DevExpress.XtraSpreadsheet.Commands.SpreadsheetCommandId> { }
 
     public class PopupMenuShowingEventArgs : EventArgs
     {
@@ -344,7 +359,14 @@ namespace DevExpress.XtraSpreadsheet
                 var cell = CellAt(e.RowIndex, e.ColumnIndex);
                 var args = new SpreadsheetCellCancelEventArgs(cell);
                 CellBeginEdit?.Invoke(this, args);
-                if (args.Cancel || ReadOnly || (ActiveWorksheet?.IsProtected ?? false) && !(cell?.Protection.Locked == false)) e.Cancel = true;
+                if (args.Cancel || ReadOnly) { e.Cancel = true; return; }
+                if ((ActiveWorksheet?.IsProtected ?? false) && !(cell?.Protection.Locked == false))
+                {
+                    e.Cancel = true;
+                    var warning = new HandledEventArgs(false);
+                    ProtectionWarning?.Invoke(this, warning);
+                    if (!warning.Handled) XtraEditors.XtraMessageBox.Show(FindForm(), "The cell you are trying to change is on a protected sheet.", "Spreadsheet", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                }
             };
             grid.CurrentCellChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
             grid.SelectionChanged += (s, e) => SelectionChanged?.Invoke(this, EventArgs.Empty);
@@ -368,6 +390,8 @@ namespace DevExpress.XtraSpreadsheet
         public event SpreadsheetCellEventHandler CellValueChanged;
         public event SpreadsheetCellCancelEventHandler CellBeginEdit;
         public event PopupMenuShowingEventHandler PopupMenuShowing;
+        /// <summary>Raised when the user tries to change a locked cell of a protected sheet; unhandled, a message is shown.</summary>
+        public event HandledEventHandler ProtectionWarning;
 
         public IWorkbook Document
         {
@@ -378,7 +402,21 @@ namespace DevExpress.XtraSpreadsheet
         public Worksheet ActiveWorksheet => document?.Worksheets.ActiveWorksheet;
         public Worksheet ActiveSheet => ActiveWorksheet;
         public Cell ActiveCell => grid.CurrentCell == null ? null : CellAt(grid.CurrentCell.RowIndex, grid.CurrentCell.ColumnIndex);
-        public Cell SelectedCell => ActiveCell;
+        /// <summary>The selected range (the active cell when one cell is selected); setting it selects the range and makes its top-left cell current.</summary>
+        public CellRange SelectedCell
+        {
+            get => Selection;
+            set
+            {
+                if (value == null) return;
+                if (value.Worksheet != null && value.Worksheet != ActiveWorksheet && document != null) { document.Worksheets.ActiveWorksheet = value.Worksheet; ShowSheet(); }
+                if (value.TopRowIndex < grid.RowCount && value.LeftColumnIndex < grid.ColumnCount) grid.CurrentCell = grid.Rows[value.TopRowIndex].Cells[value.LeftColumnIndex];
+                Selection = value;
+            }
+        }
+
+        /// <summary>The service registered for the type (the control's own services first).</summary>
+        public new object GetService(Type serviceType) => services.TryGetValue(serviceType, out var s) ? s : base.GetService(serviceType);
 
         /// <summary>The selected cells as one range (from the top-left to the bottom-right selected cell).</summary>
         public DevExpress.Spreadsheet.CellRange Selection
@@ -436,6 +474,12 @@ namespace DevExpress.XtraSpreadsheet
         }
 
         public void ShowProtectChartsheetForm(ProtectChartsheetViewModel model) => ShowProtectSheetForm(model);
+
+        /// <summary>The document model the control's commands work on.</summary>
+        public DevExpress.XtraSpreadsheet.Model.DocumentModel DocumentModel => documentModel ?? (documentModel = new DevExpress.XtraSpreadsheet.Model.DocumentModel(this));
+        private DevExpress.XtraSpreadsheet.Model.DocumentModel documentModel;
+
+        internal void ClearUndo() => undo.Clear();
 
         internal void Undo()
         {
@@ -553,11 +597,11 @@ namespace DevExpress.XtraSpreadsheet
         {
             if (e.Button != MouseButtons.Right || Options.Behavior.ShowPopupMenu == DocumentCapability.Disabled) return;
             var menu = new SpreadsheetPopupMenu();
-            menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Copy", (s, a) => { var content = grid.GetClipboardContent(); if (content != null) Clipboard.SetDataObject(content); }));
+            menu.AddCommandItem(SpreadsheetCommandId.CopySelection, new DevExpress.Utils.Menu.DXMenuItem("Copy", (s, a) => { var content = grid.GetClipboardContent(); if (content != null) Clipboard.SetDataObject(content); }));
             if (!ReadOnly)
             {
-                menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Paste", (s, a) => Run(SpreadsheetCommandId.PasteSelection)));
-                menu.Items.Add(new DevExpress.Utils.Menu.DXMenuItem("Clear Contents", (s, a) => { Run(SpreadsheetCommandId.FormatClearContentsContextMenuItem); grid.Invalidate(); }));
+                menu.AddCommandItem(SpreadsheetCommandId.PasteSelection, new DevExpress.Utils.Menu.DXMenuItem("Paste", (s, a) => Run(SpreadsheetCommandId.PasteSelection)));
+                menu.AddCommandItem(SpreadsheetCommandId.FormatClearContentsContextMenuItem, new DevExpress.Utils.Menu.DXMenuItem("Clear Contents", (s, a) => { Run(SpreadsheetCommandId.FormatClearContentsContextMenuItem); grid.Invalidate(); }));
             }
             var args = new PopupMenuShowingEventArgs(SpreadsheetMenuType.CellSelection, menu);
             PopupMenuShowing?.Invoke(this, args);

@@ -34,6 +34,8 @@ namespace DevExpress.XtraTab
         public bool PageVisible { get => pageVisible; set { pageVisible = value; (Owner ?? Parent as XtraTabControl)?.PageVisibilityChanged(this); } }
         public bool PageEnabled { get => Enabled; set => Enabled = value; }
         public string Tooltip { get => ToolTipText; set => ToolTipText = value; }
+        /// <summary>Whether the page's header shows a close button (Default: as the tab control says).</summary>
+        public DefaultBoolean ShowCloseButton { get; set; }
         internal XtraTabControl Owner { get; set; }
     }
 
@@ -47,6 +49,8 @@ namespace DevExpress.XtraTab
         public TabOrientation HeaderOrientation { get; set; }
         public ClosePageButtonShowMode ClosePageButtonShowMode { get; set; }
         public DefaultBoolean ShowTabHeader { get; set; }
+        /// <summary>Whether the headers wrap onto several rows.</summary>
+        public DefaultBoolean MultiLine { get => Multiline ? DefaultBoolean.True : DefaultBoolean.False; set => Multiline = value == DefaultBoolean.True; }
         public new XtraTabPage SelectedTabPage { get => base.SelectedTab as XtraTabPage; set => base.SelectedTab = value; }
         public int SelectedTabPageIndex { get => SelectedIndex; set => SelectedIndex = value; }
         public event TabPageChangedEventHandler SelectedPageChanged;

@@ -127,7 +127,7 @@ namespace DevExpress.XtraTreeList.Columns
         public DevExpress.Data.UnboundColumnType UnboundType { get; set; }
         public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
         public TreeList TreeList { get; internal set; }
-        public void BestFit() { }
+        public void BestFit() => TreeList?.BestFitColumn(this);
         public string GetCaption() => Caption ?? FieldName;
     }
 

@@ -49,9 +49,22 @@ namespace DevExpress.XtraTreeList
     public class CellValueChangedEventArgs : NodeEventArgs { public CellValueChangedEventArgs(TreeListNode node, TreeListColumn column, object value) : base(node) { Column = column; Value = value; } public TreeListColumn Column { get; } public object Value { get; } }
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
-    public class EditFormPreparedEventArgs : EventArgs { public EditFormPreparedEventArgs(Dictionary<TreeListColumn, Control> controls, Form form) { BindableControls = controls; Panel = form; } public Dictionary<TreeListColumn, Control> BindableControls { get; } public Control Panel { get; } }
+    public class EditFormPreparedEventArgs : EventArgs
+    {
+        public EditFormPreparedEventArgs(TreeListNode node, BindableControlsCollection controls, Form form) { Node = node; BindableControls = controls; Panel = form; }
+        /// <summary>The node the edit form edits.</summary>
+        public TreeListNode Node { get; }
+        public BindableControlsCollection BindableControls { get; }
+        public Control Panel { get; }
+    }
+
+    /// <summary>The editors of an edit form by column; also reachable by the column's field name.</summary>
+    public class BindableControlsCollection : Dictionary<TreeListColumn, Control>
+    {
+        public Control this[string fieldName] { get { foreach (var pair in this) if (pair.Key.FieldName == fieldName) return pair.Value; return null; } }
+    }
     public delegate void EditFormPreparedEventHandler(object sender, EditFormPreparedEventArgs e);
-    public class EditFormHiddenEventArgs : EventArgs { public EditFormHiddenEventArgs(EditFormResult result, Dictionary<TreeListColumn, Control> controls) { Result = result; BindableControls = controls; } public EditFormResult Result { get; } public Dictionary<TreeListColumn, Control> BindableControls { get; } }
+    public class EditFormHiddenEventArgs : EventArgs { public EditFormHiddenEventArgs(EditFormResult result, BindableControlsCollection controls) { Result = result; BindableControls = controls; } public EditFormResult Result { get; } public BindableControlsCollection BindableControls { get; } }
     public delegate void EditFormHiddenEventHandler(object sender, EditFormHiddenEventArgs e);
 
     public class TreeListHitInfo
@@ -129,7 +142,7 @@ namespace DevExpress.XtraTreeList
     public class TreeListOptionsEditForm { public EditFormBindingMode BindingMode { get; set; } public int EditFormColumnCount { get; set; } = 3; public DefaultBoolean ShowOnDoubleClick { get; set; } public DefaultBoolean ShowOnEnterKey { get; set; } public DefaultBoolean ShowOnF2Key { get; set; } }
     public class TreeListOptionsDragAndDrop { public DragNodesMode DragNodesMode { get; set; } public bool AcceptOuterNodes { get; set; } public DefaultBoolean CanCloneNodesOnDrop { get; set; } }
     public enum DragNodesMode { None, Single, Multiple }
-    public enum TreeLineStyle { None, Percent50, Dark, Light, Solid, Large, Wide }
+    public enum LineStyle { None, Percent50, Dark, Light, Solid, Large, Wide }
 
     public class TreeListAppearanceCollection
     {
@@ -210,12 +223,15 @@ namespace DevExpress.XtraTreeList
         public string ParentFieldName { get; set; } = "ParentID";
         public object RootValue { get; set; }
         public string Caption { get; set; }
-        public TreeLineStyle TreeLineStyle { get; set; }
+        public LineStyle TreeLineStyle { get => treeLineStyle; set { treeLineStyle = value; ShowLines = value != LineStyle.None; } }
+        private LineStyle treeLineStyle = LineStyle.Percent50;
         public int TreeLevelWidth { get => Indent; set => Indent = Math.Max(1, value); }
         public int HorzScrollStep { get; set; }
         public int FixedLineWidth { get; set; }
         public bool IsLoading => updateCount > 0;
         public int AllNodesCount => AllNodes().Count();
+        /// <summary>All nodes of the tree (every level), parents before their children.</summary>
+        public List<TreeListNode> GetNodeList() => AllNodes().ToList();
         public object SelectImageList { get; set; }
         /// <summary>Geometry of the shown nodes.</summary>
         public TreeListViewInfo ViewInfo => new TreeListViewInfo(this);
@@ -236,6 +252,10 @@ namespace DevExpress.XtraTreeList
         public event EventHandler SelectionChanged;
         public event NodeEventHandler NodeChanged;
         public event EditFormPreparedEventHandler EditFormPrepared;
+        /// <summary>Raised after a node has become the focused node.</summary>
+        public event NodeEventHandler AfterFocusNode;
+        /// <summary>The narrowest the tree may be made.</summary>
+        public int MinWidth { get => MinimumSize.Width; set => MinimumSize = new Size(value, MinimumSize.Height); }
         public event EditFormHiddenEventHandler EditFormHidden;
         public event NodeEventHandler AfterCheckNode;
         public event BeforeDragNodeEventHandler BeforeDragNode;
@@ -352,6 +372,8 @@ namespace DevExpress.XtraTreeList
             return info;
         }
 
+        /// <summary>Widens or narrows one column to its widest shown text.</summary>
+        internal void BestFitColumn(TreeListColumn c) { if (c == null) return; c.Width = Math.Max(c.MinWidth, AllNodes().Select(n => TextRenderer.MeasureText(DisplayText(n, c) ?? string.Empty, Font).Width + 8).Concat(new[] { TextRenderer.MeasureText(c.GetCaption() ?? string.Empty, Font).Width + 8 }).Max()); Invalidate(); }
         public void BestFitColumns() { foreach (var c in VisibleColumns()) c.Width = Math.Max(c.MinWidth, AllNodes().Select(n => TextRenderer.MeasureText(DisplayText(n, c) ?? string.Empty, Font).Width + 8).DefaultIfEmpty(c.Width).Max()); Invalidate(); }
         public new void BeginUpdate() { updateCount++; base.BeginUpdate(); }
         public new void EndUpdate() { if (updateCount > 0) updateCount--; base.EndUpdate(); if (updateCount == 0) Invalidate(); }
@@ -362,8 +384,51 @@ namespace DevExpress.XtraTreeList
         public void ForceInitialize() { if (dataSource != null) BuildFromDataSource(); }
         public void RefreshNode(TreeListNode node) { if (node == null) return; node.Text = NodeText(node); ApplyNodeStyle(node); Invalidate(); }
         public void RefreshDataSource() => BuildFromDataSource();
-        public void ShowEditForm() { }
-        public void CloseEditForm() { }
+        private Form editForm;
+
+        /// <summary>Edits the focused node in a form: one editor per shown column (the column's ColumnEdit, else a text editor).
+        /// EditFormPrepared is raised before the form shows; OK writes the values into the node, and EditFormHidden tells the result.</summary>
+        public void ShowEditForm()
+        {
+            var node = FocusedNode;
+            if (node == null || editForm != null) return;
+            var controls = new BindableControlsCollection();
+            using (var form = new DevExpress.XtraEditors.XtraForm { Text = "Edit", FormBorderStyle = FormBorderStyle.FixedDialog, MinimizeBox = false, MaximizeBox = false, ShowInTaskbar = false, StartPosition = FormStartPosition.CenterParent })
+            {
+                editForm = form;
+                int y = 12;
+                foreach (var column in VisibleColumns())
+                {
+                    var label = new Label { Text = column.GetCaption() + ":", Location = new Point(12, y + 3), AutoSize = true };
+                    var editor = column.ColumnEdit?.CreateEditor() as DevExpress.XtraEditors.BaseEdit ?? new DevExpress.XtraEditors.TextEdit();
+                    editor.Location = new Point(130, y);
+                    editor.Width = 260;
+                    editor.EditValue = node.GetValue(column);
+                    editor.ReadOnly = column.OptionsColumn.ReadOnly || !column.OptionsColumn.AllowEdit;
+                    form.Controls.Add(label);
+                    form.Controls.Add(editor);
+                    controls[column] = editor;
+                    y += editor.Height + 8;
+                }
+                var ok = new DevExpress.XtraEditors.SimpleButton { Text = "Update", DialogResult = DialogResult.OK, Location = new Point(234, y + 8) };
+                var cancel = new DevExpress.XtraEditors.SimpleButton { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(315, y + 8) };
+                form.Controls.Add(ok);
+                form.Controls.Add(cancel);
+                form.AcceptButton = ok;
+                form.CancelButton = cancel;
+                form.ClientSize = new Size(404, ok.Bottom + 12);
+                EditFormPrepared?.Invoke(this, new EditFormPreparedEventArgs(node, controls, form));
+                var result = form.ShowDialog(FindForm()) == DialogResult.OK ? EditFormResult.Update : EditFormResult.Cancel;
+                editForm = null;
+                if (result == EditFormResult.Update)
+                    foreach (var pair in controls) if (pair.Value is DevExpress.XtraEditors.BaseEdit edit && !edit.ReadOnly) node.SetValue(pair.Key, edit.EditValue);
+                EditFormHidden?.Invoke(this, new EditFormHiddenEventArgs(result, controls));
+                RefreshNode(node);
+            }
+        }
+
+        /// <summary>Closes an open edit form without writing its values.</summary>
+        public void CloseEditForm() { if (editForm != null) editForm.DialogResult = DialogResult.Cancel; }
         public void PostEditor() { }
         public void CloseEditor() { }
         public void ShowEditor() { }
@@ -572,6 +637,7 @@ namespace DevExpress.XtraTreeList
                 var old = lastFocused;
                 lastFocused = node;
                 FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, node));
+                if (node != null) AfterFocusNode?.Invoke(this, new NodeEventArgs(node));
             }
         }
 

@@ -155,6 +155,7 @@ namespace DevExpress.XtraVerticalGrid
             var p = selectedObject == null || string.IsNullOrEmpty(row.Properties.FieldName) ? null : TypeDescriptor.GetProperties(selectedObject).Find(row.Properties.FieldName, false);
             var item = row.Properties.RowEdit ?? DefaultEditors.FirstOrDefault(d => p != null && d.EditingType == p.PropertyType)?.Editor;
             var editor = item?.CreateEditor() ?? new DevExpress.XtraEditors.TextEdit();
+            if (editor is DevExpress.XtraEditors.BaseEdit hosted) hosted.InplaceType = DevExpress.XtraEditors.Controls.InplaceType.Grid;
             var value = p != null ? p.GetValue(selectedObject) : row.Properties.Value;
             if (editor is DevExpress.XtraEditors.BaseEdit be)
             {

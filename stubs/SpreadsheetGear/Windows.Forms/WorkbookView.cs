@@ -5,12 +5,18 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using SpreadsheetGear.Commands;
 
 namespace SpreadsheetGear.Windows.Forms
 {
-    public class ActiveTabChangedEventArgs : EventArgs { }
+    public class ActiveTabChangedEventArgs : EventArgs
+    {
+        public ActiveTabChangedEventArgs(int tabIndex) { TabIndex = tabIndex; }
+        /// <summary>The position of the newly active sheet among the workbook's sheets (-1 when there is none).</summary>
+        public int TabIndex { get; }
+    }
     public delegate void ActiveTabChangedEventHandler(object sender, ActiveTabChangedEventArgs e);
 
     public class CellBeginEditEventArgs : CancelEventArgs { }
@@ -75,7 +81,7 @@ namespace SpreadsheetGear.Windows.Forms
     }
 
     /// <summary>Shows the active worksheet of the active workbook; a click selects a cell.</summary>
-    public class WorkbookView : Control
+    public partial class WorkbookView : Control
     {
         private const int RowHeaderWidth = 40, ColumnWidth = 80, RowHeight = 20;
         private IWorkbook activeWorkbook;
@@ -87,6 +93,7 @@ namespace SpreadsheetGear.Windows.Forms
         {
             DoubleBuffered = true;
             ActiveWorkbookSet = Factory.GetWorkbookSet(CultureInfo.CurrentCulture);
+            ActiveWorkbookSet.EndCalculate += OnWorkbookSetEndCalculate;
             ActiveWorkbook = ActiveWorkbookSet.Workbooks.Add();
         }
 
@@ -114,18 +121,19 @@ namespace SpreadsheetGear.Windows.Forms
                 activeWorkbook = value;
                 ActiveCommandManager = new CommandManager();
                 ActiveWorksheetWindowInfo = new WorksheetWindowInfo();
-                ActiveWorksheet = value != null && value.Worksheets.Count > 0 ? value.Worksheets[0] : null;
+                ActiveWorksheet = value?.ActiveWorksheet;
             }
         }
 
         public IWorksheet ActiveWorksheet
         {
             get => activeWorksheet;
-            private set
+            set
             {
                 activeWorksheet = value;
-                rangeSelection = value?.Cells[0, 0];
-                ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs());
+                value?.Select();
+                rangeSelection = (value as Worksheet)?.Selection ?? value?.Cells[0, 0];
+                ActiveTabChanged?.Invoke(this, new ActiveTabChangedEventArgs(value == null ? -1 : value.Workbook.Worksheets.ToList().IndexOf(value)));
                 RefreshView();
             }
         }
@@ -158,7 +166,7 @@ namespace SpreadsheetGear.Windows.Forms
         /// <summary>Pastes clipboard text into the selection, tab-separated columns and one row a line.</summary>
         public void Paste()
         {
-            if (rangeSelection == null || !Clipboard.ContainsText()) return;
+            if (!AllowEditCommands || rangeSelection == null || !Clipboard.ContainsText()) return;
             string[] lines = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
             for (int r = 0; r < lines.Length; r++)
             {
@@ -205,6 +213,7 @@ namespace SpreadsheetGear.Windows.Forms
             RangeSelectionChanging?.Invoke(this, changing);
             if (changing.Cancel) return;
             rangeSelection = target;
+            if (activeWorksheet is Worksheet sheet) sheet.Selection = target;
             RangeSelectionChanged?.Invoke(this, new RangeSelectionChangedEventArgs(target));
             RefreshView();
         }
@@ -257,11 +266,14 @@ namespace SpreadsheetGear.Windows.Forms
         protected override void OnKeyPress(KeyPressEventArgs e)
         {
             base.OnKeyPress(e);
-            if (e.Handled || ActiveCell == null || char.IsControl(e.KeyChar)) return;
+            if (e.Handled || !AllowEditCommands || ActiveCell == null || char.IsControl(e.KeyChar)) return;
             var begin = new CellBeginEditEventArgs();
             CellBeginEdit?.Invoke(this, begin);
             if (begin.Cancel) return;
+            IsEditing = true;
             ActiveCell.Formula = ActiveCell.Formula + e.KeyChar;
+            if (!IsEditing) return;
+            IsEditing = false;
             activeWorkbook.IsModified = true;
             (ActiveWorkbookSet as WorkbookSet)?.RaiseEndCalculate();
             CellEndEdit?.Invoke(this, new CellEndEditEventArgs());

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
+using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;

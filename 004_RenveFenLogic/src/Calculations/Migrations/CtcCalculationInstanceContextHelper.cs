@@ -46,6 +46,7 @@ namespace RenveFen.Logic.Calculations.Migrations
             return x => x.CalcHeaderID == CalculationIdentifier;
         }
 
+#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (copies CalculationLogic.39.cs and CalculationLogic.14.cs are written for another model)
         protected override async Task PostRenameCalculationItemAction(CalculationItem calculationItem)
         {
             var taxPeriodInfo = await GetTaxPeriodInfo();
@@ -59,5 +60,6 @@ namespace RenveFen.Logic.Calculations.Migrations
                 await CalculationLogic.CalculateDisbs(DbContext, taxPeriodInfo.TaxPeriodId, MigrationHelper.LockInfo);
             }
         }
+#endif
     }
 }

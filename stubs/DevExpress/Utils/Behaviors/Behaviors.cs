@@ -16,8 +16,10 @@ namespace DevExpress.Utils.Behaviors
     }
 
     /// <summary>Attaches behaviours (drag-and-drop, disabled cells) to controls and views.</summary>
-    public class BehaviorManager : Component
+    public class BehaviorManager : Component, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() { }
+        void ISupportInitialize.EndInit() { }
         private readonly Dictionary<object, Behavior[]> attached = new Dictionary<object, Behavior[]>();
         public BehaviorManager() { }
         public BehaviorManager(IContainer container) { container?.Add(this); }

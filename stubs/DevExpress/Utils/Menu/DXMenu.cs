@@ -42,7 +42,8 @@ namespace DevExpress.Utils.Menu
         public DXMenuItemImageOptions ImageOptions { get; } = new DXMenuItemImageOptions();
         public Keys Shortcut { get; set; }
         public DXMenuItemPriority MenuItemPriority { get; set; }
-        public DXSubMenuItem Collection => Parent;
+        /// <summary>The items of the menu holding this item (with this item among them).</summary>
+        public DXMenuItemCollection Collection => Parent?.Items;
         public DXSubMenuItem Parent { get; internal set; }
         public event EventHandler Click;
         public void GenerateClickEvent() => OnClick();
@@ -123,6 +124,19 @@ namespace DevExpress.Utils.Menu
                 target.Add(item.CreateVisual());
             }
         }
+    }
+
+    /// <summary>A popup menu whose items stand for commands: an item is found by its command to disable or remove it.</summary>
+    public class CommandPopupMenu<T> : DXPopupMenu
+    {
+        private readonly Dictionary<T, DXMenuItem> commandItems = new Dictionary<T, DXMenuItem>();
+        /// <summary>Adds an item that runs the command.</summary>
+        public void AddCommandItem(T command, DXMenuItem item) { commandItems[command] = item; Items.Add(item); }
+        public DXMenuItem GetMenuItemById(T command) => commandItems.TryGetValue(command, out var item) ? item : null;
+        /// <summary>Leaves the command's item in the menu, greyed out.</summary>
+        public void DisableMenuItem(T command) { var item = GetMenuItemById(command); if (item != null) item.Enabled = false; }
+        /// <summary>Takes the command's item out of the menu.</summary>
+        public void RemoveMenuItem(T command) { var item = GetMenuItemById(command); if (item != null) { Items.Remove(item); commandItems.Remove(command); } }
     }
 
     /// <summary>A context menu shown at a point of a control.</summary>

@@ -109,6 +109,9 @@ namespace DevExpress.XtraBars.Docking2010
         public void EndInit() => Attach();
         public void BeginUpdate() => view?.BeginUpdate();
         public void EndUpdate() => view?.EndUpdate();
+        /// <summary>Marks the documents' area for redraw; Update redraws what is marked now.</summary>
+        public void Invalidate() => (ClientControl ?? form)?.Invalidate(true);
+        public void Update() => (ClientControl ?? form)?.Update();
         public BaseDocument GetDocument(Control control) => view?.Documents.FirstOrDefault(d => d.Control == control);
     }
 }

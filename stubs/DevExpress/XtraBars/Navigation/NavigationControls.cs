@@ -9,7 +9,6 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraBars.Navigation
 {
-    public enum TransitionType { None, Fade, Push, Shape, SlideFade, Cover, Dissolve, Comb, Clock }
     public enum NavigationPaneState { Default, Collapsed, Expanded, Regular }
 
     public class TransitionAnimationProperties { public int FrameInterval { get; set; } = 1000; public int FrameCount { get; set; } }
@@ -83,7 +82,7 @@ namespace DevExpress.XtraBars.Navigation
         protected NavigationContainer() { Pages = new NavigationPageCollection(this); Controls.Add(Body); }
 
         public NavigationPageCollection Pages { get; }
-        public TransitionType TransitionType { get; set; }
+        public DevExpress.Utils.Animation.Transitions TransitionType { get; set; }
         public TransitionAnimationProperties TransitionAnimationProperties { get; } = new TransitionAnimationProperties();
         public event SelectedPageChangedEventHandler SelectedPageChanged;
         public event SelectedPageChangingEventHandler SelectedPageChanging;
@@ -112,6 +111,8 @@ namespace DevExpress.XtraBars.Navigation
         public void SelectNextPage() => SelectedPageIndex = Math.Min(Pages.Count - 1, SelectedPageIndex + 1);
         public void SelectPrevPage() => SelectedPageIndex = Math.Max(0, SelectedPageIndex - 1);
         public NavigationPageBase AddPage(string caption) { var p = CreatePage(); p.Caption = caption; Pages.Add(p); return p; }
+        /// <summary>Adds a page hosting the control (filling it) and returns the page.</summary>
+        public NavigationPageBase AddPage(Control content) { var p = CreatePage(); p.Caption = content?.Text ?? string.Empty; if (content != null) { content.Dock = DockStyle.Fill; p.Controls.Add(content); } Pages.Add(p); return p; }
         protected abstract NavigationPageBase CreatePage();
 
         /// <summary>Pages live inside the container's body; only the selected one is shown.</summary>
@@ -173,6 +174,8 @@ namespace DevExpress.XtraBars.Navigation
     /// <summary>Pages switched by code only (no tabs), as a wizard frame.</summary>
     public class NavigationFrame : NavigationContainer
     {
+        /// <summary>The page shown (the frame holds NavigationPage pages).</summary>
+        public new NavigationPage SelectedPage { get => base.SelectedPage as NavigationPage; set => base.SelectedPage = value; }
         protected override NavigationPageBase CreatePage() => new NavigationPage();
     }
 
@@ -192,6 +195,9 @@ namespace DevExpress.XtraBars.Navigation
         public event StateChangingEventHandler StateChanging;
         public event EventHandler StateChanged;
         public NavigationPanePageProperties PageProperties { get; } = new NavigationPanePageProperties();
+        /// <summary>Whether the user may resize the pane's page area.</summary>
+        public bool AllowResize { get; set; } = true;
+        public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public DevExpress.Utils.DefaultBoolean AllowTransitionAnimation { get; set; }
         public Size RegularSize { get; set; }
         public bool ShowToolTips { get; set; }
@@ -231,6 +237,8 @@ namespace DevExpress.XtraBars.Navigation
         public object Tag { get; set; }
         public bool Expanded { get; set; }
         public bool Visible { get; set; } = true;
+        /// <summary>Whether a group shows its header (hidden: its elements show without the header).</summary>
+        public bool HeaderVisible { get; set; } = true;
         public List<AccordionControlElement> Elements { get; } = new List<AccordionControlElement>();
     }
 }

@@ -9,7 +9,7 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraBars.Ribbon
 {
-    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2016, MacOffice2016, Office2019, OfficeUniversal, TabletOffice }
+    public enum RibbonControlStyle { Default, Office2007, Office2010, Office2013, Office2016, MacOffice2016, Office2019, OfficeUniversal, TabletOffice, Office365 }
     public enum RibbonQuickAccessToolbarLocation { Default, Above, Below, Hidden }
     public enum RibbonPageGroupAlignment { Default, Near, Far }
     public enum RibbonMdiMergeStyle { Default, Always, OnlyWhenMaximized, Never }
@@ -34,6 +34,20 @@ namespace DevExpress.XtraBars.Ribbon
     {
         public RibbonBarManager(RibbonControl ribbon) { Ribbon = ribbon; }
         public RibbonControl Ribbon { get; }
+        public override Component Component => Ribbon;
+    }
+
+    /// <summary>How the ribbon draws the stand-in glyph of an item that has no image (from its caption's letters).</summary>
+    public class RibbonOptionsStubGlyphs
+    {
+        public DefaultBoolean AllowStubGlyphs { get; set; }
+        public DevExpress.Utils.Drawing.GlyphTextCaseMode CaseMode { get; set; }
+    }
+
+    /// <summary>The quick access toolbar of a ribbon.</summary>
+    public class RibbonQuickAccessToolbar
+    {
+        public bool ShowCustomizeItem { get; set; } = true;
     }
 
     /// <summary>A group of item links on a ribbon page, shown as one toolbar.</summary>
@@ -47,8 +61,8 @@ namespace DevExpress.XtraBars.Ribbon
         public string Text { get => text; set { text = value ?? string.Empty; strip.Text = text; } }
         public BarItemLinkCollection ItemLinks { get; }
         public bool AllowTextClipping { get; set; } = true;
-        public bool CaptionButtonVisible { get; set; }
-        public bool ShowCaptionButton { get => CaptionButtonVisible; set => CaptionButtonVisible = value; }
+        public DefaultBoolean CaptionButtonVisible { get; set; }
+        public DefaultBoolean ShowCaptionButton { get => CaptionButtonVisible; set => CaptionButtonVisible = value; }
         public RibbonPageGroupAlignment Alignment { get; set; }
         public bool Visible { get => strip.Visible; set => strip.Visible = value; }
         public object Tag { get; set; }
@@ -99,7 +113,7 @@ namespace DevExpress.XtraBars.Ribbon
     }
 
     /// <summary>A ribbon shown as tabs (pages) of toolbars (groups); it owns a BarManager for its items.</summary>
-    public class RibbonControl : Control, ISupportInitialize
+    public class RibbonControl : Control, ISupportInitialize, DevExpress.Utils.Menu.IDXMenuManager
     {
         private readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
         private RibbonStatusBar statusBar;
@@ -128,7 +142,10 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonMdiMergeStyle MdiMergeStyle { get; set; }
         public ShowPageHeadersMode ShowPageHeadersMode { get; set; }
         public bool ShowToolbarCustomizeItem { get; set; } = true;
-        public bool ShowExpandCollapseButton { get; set; } = true;
+        public DefaultBoolean ShowExpandCollapseButton { get; set; }
+        public bool ShowQatLocationSelector { get; set; } = true;
+        public RibbonOptionsStubGlyphs OptionsStubGlyphs { get; } = new RibbonOptionsStubGlyphs();
+        public RibbonQuickAccessToolbar Toolbar { get; } = new RibbonQuickAccessToolbar();
         public DefaultBoolean ShowDisplayOptionsMenuButton { get; set; }
         public bool Minimized { get; set; }
         public bool AllowMinimizeRibbon { get; set; } = true;
@@ -143,7 +160,7 @@ namespace DevExpress.XtraBars.Ribbon
 
         public RibbonPage SelectedPage
         {
-            get => Pages.FirstOrDefault(p => p.Tab == tabs.SelectedTab);
+            get => Pages.Concat(MergedPages).FirstOrDefault(p => p.Tab == tabs.SelectedTab);
             set { if (value != null) tabs.SelectedTab = value.Tab; }
         }
 
@@ -154,8 +171,28 @@ namespace DevExpress.XtraBars.Ribbon
             page.Rebuild();
         }
 
-        public void MergeRibbon(RibbonControl child) => Merge?.Invoke(this, new RibbonMergeEventArgs(child));
-        public void UnMergeRibbon() => UnMerge?.Invoke(this, new RibbonMergeEventArgs(null));
+        /// <summary>The child ribbon merged into this one (null when none).</summary>
+        public RibbonControl MergedRibbon { get; private set; }
+        /// <summary>The pages of the merged child, shown as tabs of this ribbon while merged.</summary>
+        public IEnumerable<RibbonPage> MergedPages => MergedRibbon == null ? Enumerable.Empty<RibbonPage>() : MergedRibbon.Pages.Where(p => p.Visible);
+
+        /// <summary>Shows the child's pages in this ribbon (the child's tabs move here until UnMergeRibbon).</summary>
+        public void MergeRibbon(RibbonControl child)
+        {
+            if (MergedRibbon != null) UnMergeRibbon();
+            MergedRibbon = child;
+            if (child != null) foreach (var page in MergedPages.ToList()) { child.tabs.TabPages.Remove(page.Tab); tabs.TabPages.Add(page.Tab); }
+            Merge?.Invoke(this, new RibbonMergeEventArgs(child));
+        }
+
+        /// <summary>Gives the merged child its pages back.</summary>
+        public void UnMergeRibbon()
+        {
+            var child = MergedRibbon;
+            if (child != null) foreach (var page in MergedPages.ToList()) { tabs.TabPages.Remove(page.Tab); child.tabs.TabPages.Add(page.Tab); }
+            MergedRibbon = null;
+            UnMerge?.Invoke(this, new RibbonMergeEventArgs(child));
+        }
         public void BeginInit() { }
         public void EndInit() { foreach (var p in Pages) p.Rebuild(); }
         public void ForceInitialize() => EndInit();
@@ -168,8 +205,19 @@ namespace DevExpress.XtraBars.Ribbon
         public RibbonStatusBar() { ItemLinks = new BarItemLinkCollection(this); SizingGrip = false; }
         public RibbonControl Ribbon { get; set; }
         public BarItemLinkCollection ItemLinks { get; }
-        void IBarLinksHolder.LinksChanged() => BarLinkPresenter.Fill(ItemLinks, Items, false);
+        void IBarLinksHolder.LinksChanged() { BarLinkPresenter.Fill(ItemLinks, Items, false); if (merged != null) foreach (var link in merged.ItemLinks) AddMergedLink(link); }
         BarManager IBarLinksHolder.Manager => Ribbon?.Manager;
+
+        private RibbonStatusBar merged;
+        /// <summary>Shows the child status bar's items after this bar's own, until UnMergeStatusBar.</summary>
+        public void MergeStatusBar(RibbonStatusBar child) { merged = child; ((IBarLinksHolder)this).LinksChanged(); }
+        public void UnMergeStatusBar() { merged = null; ((IBarLinksHolder)this).LinksChanged(); }
+        private void AddMergedLink(BarItemLink link)
+        {
+            var visual = link.Item.CreateVisual(link, false);
+            link.Item.UpdateVisual(visual, link);
+            Items.Add(visual);
+        }
     }
 
     public class RibbonForm : DevExpress.XtraEditors.XtraForm

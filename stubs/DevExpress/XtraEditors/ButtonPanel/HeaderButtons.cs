@@ -30,6 +30,8 @@ namespace DevExpress.XtraEditors.ButtonPanel
         public event EventHandler Changed;
         public int Count => buttons.Count;
         public IBaseButton this[int index] => buttons[index];
+        /// <summary>The button with this caption (null when there is none).</summary>
+        public IBaseButton this[string caption] => buttons.Find(b => b.Properties?.Caption == caption);
         public void Add(IBaseButton button) { buttons.Add(button); Changed?.Invoke(this, EventArgs.Empty); }
         public void AddRange(IBaseButton[] items) { buttons.AddRange(items); Changed?.Invoke(this, EventArgs.Empty); }
         public void Clear() { buttons.Clear(); Changed?.Invoke(this, EventArgs.Empty); }

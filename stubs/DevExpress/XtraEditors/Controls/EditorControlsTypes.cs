@@ -9,6 +9,8 @@ namespace DevExpress.XtraEditors.Controls
 {
     public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, Ellipsis, Combo, Minus, Plus, OK, Delete, Undo, Redo, Search, Clear, Separator, OpenMenu, DropDown, SpinUp, SpinDown, SpinRight, SpinLeft }
     public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    /// <summary>Where an editor is hosted.</summary>
+    public enum InplaceType { Standalone, Bars, Grid }
     public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
     public enum PictureSizeMode { Clip, Stretch, Zoom, StretchHorizontal, StretchVertical, Squeeze }
     public enum CheckBoxStyle { Default, CheckBox, Radio, SvgCheckBox1, SvgRadio1, SvgRadioButton1, SvgRadio2, SvgToggle1, SvgStar1, SvgHeart1, SvgThumb1, SvgLock1, SvgFlag1, SvgFlag2, Custom }
@@ -121,6 +123,9 @@ namespace DevExpress.XtraEditors.Controls
         public DevExpress.Utils.KeyShortcut Shortcut { get; set; }
         public EditorButton(object tag, ButtonPredefines kind) { Tag = tag; Kind = kind; }
         internal event EventHandler Changed;
+        /// <summary>Raised when the user clicks this button in its editor.</summary>
+        public event EventHandler Click;
+        internal void RaiseClick() => Click?.Invoke(this, EventArgs.Empty);
         public ButtonPredefines Kind { get; set; }
         public string Caption { get; set; }
         public int Width { get; set; } = -1;
@@ -231,6 +236,11 @@ namespace DevExpress.XtraEditors.Controls
         public LookUpColumnInfo(string fieldName, string caption, int width) { FieldName = fieldName; Caption = caption; Width = width; }
         public LookUpColumnInfo(string fieldName, string caption, int width, DevExpress.Utils.FormatType formatType, string formatString, bool visible, DevExpress.Utils.HorzAlignment alignment)
         { FieldName = fieldName; Caption = caption; Width = width; FormatType = formatType; FormatString = formatString; Visible = visible; Alignment = alignment; }
+        public LookUpColumnInfo(string fieldName, string caption, int width, DevExpress.Utils.FormatType formatType, string formatString, bool visible, DevExpress.Utils.HorzAlignment alignment, DevExpress.Data.ColumnSortOrder sortOrder, DevExpress.Utils.DefaultBoolean allowSort)
+            : this(fieldName, caption, width, formatType, formatString, visible, alignment) { SortOrder = sortOrder; AllowSort = allowSort; }
+        /// <summary>The order the drop-down's rows are sorted by this column.</summary>
+        public DevExpress.Data.ColumnSortOrder SortOrder { get; set; }
+        public DevExpress.Utils.DefaultBoolean AllowSort { get; set; }
         public string FieldName { get; set; }
         public string Caption { get; set; }
         public int Width { get; set; } = 20;
@@ -265,6 +275,7 @@ namespace DevExpress.XtraEditors.Controls
         public CheckedListBoxItem() { }
         public CheckedListBoxItem(object value) : base(value) { }
         public CheckedListBoxItem(object value, bool isChecked) : base(value) { CheckState = isChecked ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked; }
+        public CheckedListBoxItem(object value, System.Windows.Forms.CheckState checkState) : base(value) { CheckState = checkState; }
         public CheckedListBoxItem(object value, string description) : base(value, description) { }
         public CheckedListBoxItem(object value, string description, System.Windows.Forms.CheckState checkState) : base(value, description) { CheckState = checkState; }
         public CheckedListBoxItem(object value, string description, System.Windows.Forms.CheckState checkState, bool enabled) : base(value, description) { CheckState = checkState; Enabled = enabled; }
@@ -273,14 +284,16 @@ namespace DevExpress.XtraEditors.Controls
         public bool Checked { get => CheckState == System.Windows.Forms.CheckState.Checked; set => CheckState = value ? System.Windows.Forms.CheckState.Checked : System.Windows.Forms.CheckState.Unchecked; }
     }
 
-    public class CheckedListBoxItemCollection : CollectionBase
+    public class CheckedListBoxItemCollection : CollectionBase, IEnumerable<CheckedListBoxItem>
     {
+        IEnumerator<CheckedListBoxItem> IEnumerable<CheckedListBoxItem>.GetEnumerator() { foreach (CheckedListBoxItem item in List) yield return item; }
         public event CollectionChangeEventHandler CollectionChanged;
         public CheckedListBoxItem this[int index] => (CheckedListBoxItem)List[index];
         public CheckedListBoxItem this[object value] { get { foreach (CheckedListBoxItem i in List) if (Equals(i.Value, value)) return i; return null; } }
         public int Add(CheckedListBoxItem item) => List.Add(item);
         public int Add(object value) => List.Add(value as CheckedListBoxItem ?? new CheckedListBoxItem(value));
         public int Add(object value, bool isChecked) => List.Add(new CheckedListBoxItem(value, isChecked));
+        public int Add(object value, System.Windows.Forms.CheckState checkState) => List.Add(new CheckedListBoxItem(value, checkState));
         public int Add(object value, string description) => List.Add(new CheckedListBoxItem(value, description));
         public int Add(object value, string description, System.Windows.Forms.CheckState state, bool enabled) => List.Add(new CheckedListBoxItem(value, description, state, enabled));
         public void AddRange(CheckedListBoxItem[] items) { foreach (var i in items) List.Add(i); }

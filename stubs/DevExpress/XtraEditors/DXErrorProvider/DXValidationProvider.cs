@@ -78,8 +78,10 @@ namespace DevExpress.XtraEditors.DXErrorProvider
     }
 
     /// <summary>Checks controls against their rules; failures show the rule's error text on the control (ErrorText or an ErrorProvider).</summary>
-    public class DXValidationProvider : Component
+    public class DXValidationProvider : Component, ISupportInitialize
     {
+        void ISupportInitialize.BeginInit() { }
+        void ISupportInitialize.EndInit() { }
         private readonly Dictionary<Control, ValidationRuleBase> rules = new Dictionary<Control, ValidationRuleBase>();
         private readonly List<Control> invalid = new List<Control>();
         private ErrorProvider errorProvider;

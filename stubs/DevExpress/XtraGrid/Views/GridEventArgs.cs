@@ -140,12 +140,22 @@ namespace DevExpress.XtraGrid.Views.Grid
     /// <summary>One pasted row: the values per column, which handlers may change; Cancel skips the row.</summary>
     public class ClipboardRowPastingEventArgs : CancelEventArgs
     {
-        public ClipboardRowPastingEventArgs(int rowHandle, System.Collections.Generic.Dictionary<GridColumn, object> values) { RowHandle = rowHandle; Values = values; }
+        public ClipboardRowPastingEventArgs(int rowHandle, ClipboardRowValues values) { RowHandle = rowHandle; Values = values; }
         public int RowHandle { get; }
-        public System.Collections.Generic.Dictionary<GridColumn, object> Values { get; }
+        public ClipboardRowValues Values { get; }
         public bool IsRowValid { get; set; } = true;
     }
     public delegate void ClipboardRowPastingEventHandler(object sender, ClipboardRowPastingEventArgs e);
+
+    /// <summary>The values of one pasted row by column; also reachable by the column's field name.</summary>
+    public class ClipboardRowValues : System.Collections.Generic.Dictionary<GridColumn, object>
+    {
+        public object this[string fieldName]
+        {
+            get { foreach (var pair in this) if (pair.Key.FieldName == fieldName) return pair.Value; return null; }
+            set { foreach (var key in new System.Collections.Generic.List<GridColumn>(Keys)) if (key.FieldName == fieldName) { this[key] = value; return; } }
+        }
+    }
 
     public class RowStyleEventArgs : EventArgs
     {

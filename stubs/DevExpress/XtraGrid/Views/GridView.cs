@@ -21,6 +21,9 @@ namespace DevExpress.XtraGrid.Views.Base
     /// <summary>The base of grid views: the grid control showing it and the data rows.</summary>
     public abstract class BaseView : Component, ISupportInitialize
     {
+        /// <summary>The geometry of the view's rows and cells (a GridViewInfo for a grid view).</summary>
+        public object GetViewInfo() => ViewInfoCore();
+        internal virtual object ViewInfoCore() => null;
         public GridControl GridControl { get; set; }
         public string Name { get; set; }
         public object Tag { get; set; }
@@ -107,6 +110,11 @@ namespace DevExpress.XtraGrid.Views.Base
         public bool ImmediateUpdateRowPosition { get; set; } = true;
         public bool SmartVertScrollBar { get; set; } = true;
         public bool KeepFocusedRowOnUpdate { get; set; } = true;
+        public DefaultBoolean AllowFixedGroups { get; set; }
+        public DefaultBoolean AllowGroupExpandAnimation { get; set; }
+        public DefaultBoolean AllowPixelScrolling { get; set; }
+        /// <summary>Group rows start expanded.</summary>
+        public bool AutoExpandAllGroups { get; set; }
     }
 
     public class ColumnViewOptionsSelection
@@ -146,6 +154,10 @@ namespace DevExpress.XtraGrid.Views.Base
     /// <summary>A view made of columns; the data row handles are the shown row indexes.</summary>
     public abstract class ColumnView : BaseView
     {
+        /// <summary>Lets handlers change the text a cell shows.</summary>
+        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
+        internal bool HasCustomColumnDisplayText => CustomColumnDisplayText != null;
+        internal void RaiseCustomColumnDisplayText(CustomColumnDisplayTextEventArgs e) => CustomColumnDisplayText?.Invoke(this, e);
         protected ColumnView()
         {
             Columns = new GridColumnCollection(this);
@@ -277,6 +289,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class GridOptionsClipboard
     {
+        /// <summary>Update: pasted rows overwrite rows from the focused one; Append: they are added as new rows.</summary>
+        public DevExpress.Export.PasteMode PasteMode { get; set; }
         public DefaultBoolean AllowCopy { get; set; }
         public DefaultBoolean CopyColumnHeaders { get; set; }
         public DefaultBoolean AllowExcelFormat { get; set; }

@@ -58,8 +58,16 @@ namespace DevExpress.XtraGrid.Views.Grid
         public int DetailHeight { get; set; } = 350;
         public string NewItemRowText { get; set; }
         public string ChildGridLevelName { get; set; }
-        public int GroupCount => 0;
+        /// <summary>The number of grouped columns (the stand-in keeps the count; rows are shown ungrouped).</summary>
+        public int GroupCount { get; set; }
         public int RowHeight { get; set; } = -1;
+        /// <summary>The space left between rows (added below each row).</summary>
+        public int RowSeparatorHeight { get => rowSeparatorHeight; set { rowSeparatorHeight = Math.Max(0, value); if (grid != null) grid.RowTemplate.DividerHeight = rowSeparatorHeight; } }
+        private int rowSeparatorHeight;
+        /// <summary>The text of a group row: {0} the column caption, {1} the value, {2} the summary; [#image] the row image.</summary>
+        public string GroupFormat { get; set; } = "{0}: [#image]{1} {2}";
+        /// <summary>Where the column customization form opens.</summary>
+        public Rectangle CustomizationFormBounds { get; set; }
         public int IndicatorWidth { get; set; } = -1;
         public int LevelIndent { get; set; }
         public int HorzScrollVisibility { get; set; }
@@ -81,7 +89,6 @@ namespace DevExpress.XtraGrid.Views.Grid
         public event FocusedColumnChangedEventHandler FocusedColumnChanged;
         public event CellValueChangedEventHandler CellValueChanged;
         public event CellValueChangedEventHandler CellValueChanging;
-        public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
         public event CustomColumnDataEventHandler CustomUnboundColumnData;
         public event CustomColumnSortEventHandler CustomColumnSort;
         public event CustomColumnSortEventHandler CustomColumnGroup;
@@ -113,11 +120,11 @@ namespace DevExpress.XtraGrid.Views.Grid
             var lines = Clipboard.GetText().Replace("\r\n", "\n").TrimEnd('\n').Split('\n');
             var columns = Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ToList();
             var startColumn = Math.Max(0, columns.IndexOf(FocusedColumn));
-            var row = Math.Max(0, FocusedRowHandle);
+            var row = OptionsClipboard.PasteMode == DevExpress.Export.PasteMode.Append ? RowCount : Math.Max(0, FocusedRowHandle);
             foreach (var line in lines)
             {
                 var cells = line.Split('\t');
-                var values = new Dictionary<GridColumn, object>();
+                var values = new ClipboardRowValues();
                 for (int i = 0; i < cells.Length && startColumn + i < columns.Count; i++) values[columns[startColumn + i]] = cells[i];
                 var e = new ClipboardRowPastingEventArgs(row, values);
                 ClipboardRowPasting?.Invoke(this, e);
@@ -140,10 +147,17 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         // ---- attaching to the grid control -------------------------------------------------------
 
+        /// <summary>The border of the grid the view is shown in (NoBorder: none).</summary>
+        public DevExpress.XtraEditors.Controls.BorderStyles BorderStyle { get => borderStyle; set { borderStyle = value; ApplyBorderStyle(); } }
+        private DevExpress.XtraEditors.Controls.BorderStyles borderStyle;
+        private void ApplyBorderStyle() { if (grid != null && borderStyle != DevExpress.XtraEditors.Controls.BorderStyles.Default) grid.BorderStyle = borderStyle == DevExpress.XtraEditors.Controls.BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
+
         internal override void Attach(GridControl control)
         {
             GridControl = control;
             grid = control;
+            ApplyBorderStyle();
+            if (rowSeparatorHeight > 0) grid.RowTemplate.DividerHeight = rowSeparatorHeight;
             grid.AutoGenerateColumns = false;
             grid.VirtualMode = true;
             grid.CellValueNeeded += Grid_CellValueNeeded;
@@ -218,13 +232,15 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
         }
 
-        public void PopulateColumns(object dataSource) { PopulateColumns(); }
+        /// <summary>Adds a column for each property of the given source's items (the view's own source when null).</summary>
+        public void PopulateColumns(object dataSource) { populateSource = dataSource; try { PopulateColumns(); } finally { populateSource = null; } }
+        private object populateSource;
 
         private static string SplitName(string name) => System.Text.RegularExpressions.Regex.Replace(name ?? string.Empty, "(?<=[a-z])([A-Z])", " $1");
 
         private PropertyDescriptorCollection ItemProperties()
         {
-            var list = DataList();
+            var list = populateSource != null ? ListOf(populateSource) : DataList();
             if (list is ITypedList typed) return typed.GetItemProperties(null);
             if (list == null) return null;
             var itemType = ListBindingHelper.GetListItemType(list);
@@ -232,9 +248,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             return list.Count > 0 && list[0] != null ? TypeDescriptor.GetProperties(list[0]) : null;
         }
 
-        internal IList DataList()
+        internal IList DataList() => ListOf(GridControl?.DataSource);
+
+        private static IList ListOf(object source)
         {
-            var source = GridControl?.DataSource;
             if (source == null) return null;
             if (source is IListSource ls) return ls.GetList();
             if (source is DataTable t) return t.DefaultView;
@@ -536,10 +553,10 @@ namespace DevExpress.XtraGrid.Views.Grid
             string text;
             if (column.ColumnEdit != null && !(column.ColumnEdit is RepositoryItemCheckEdit)) text = column.ColumnEdit.GetDisplayText(column.DisplayFormat.IsEmpty ? null : column.DisplayFormat, value);
             else text = column.DisplayFormat.IsEmpty ? Convert.ToString(value) : column.DisplayFormat.GetDisplayText(value);
-            if (CustomColumnDisplayText != null)
+            if (HasCustomColumnDisplayText)
             {
                 var e = new CustomColumnDisplayTextEventArgs(rowHandle, column, value, text);
-                CustomColumnDisplayText(this, e);
+                RaiseCustomColumnDisplayText(e);
                 text = e.DisplayText;
             }
             return text;
@@ -647,9 +664,11 @@ namespace DevExpress.XtraGrid.Views.Grid
         }
 
         public GridHitInfo CalcHitInfo(int x, int y) => CalcHitInfo(new Point(x, y));
-        public GridViewInfo GetViewInfo() => new GridViewInfo(this);
+        public new GridViewInfo GetViewInfo() => new GridViewInfo(this);
+        internal override object ViewInfoCore() => GetViewInfo();
         /// <summary>Reads and writes row values, as the DevExpress data controller does.</summary>
-        public GridDataController DataController => new GridDataController(this);
+        public GridDataController DataController => dataController ?? (dataController = new GridDataController(this));
+        private GridDataController dataController;
 
         internal Rectangle CellBounds(int rowHandle, GridColumn column) => grid != null && column != null && map.TryGetValue(column, out var c) && IsValidRowHandle(rowHandle) ? grid.GetCellDisplayRectangle(c.Index, rowHandle, false) : Rectangle.Empty;
         internal Rectangle RowBounds(int rowHandle) => grid != null && IsValidRowHandle(rowHandle) ? grid.GetRowDisplayRectangle(rowHandle, false) : Rectangle.Empty;
@@ -901,6 +920,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         public object GetListSourceRowValue(int listSourceRowIndex, string fieldName) => view.GetRowCellValue(listSourceRowIndex, fieldName);
         public void SetRowValue(int rowHandle, string fieldName, object value) => view.SetRowCellValue(rowHandle, fieldName, value);
         public void RefreshData() => view.RefreshData();
+        /// <summary>Whether IEnumerable properties of the rows (not only lists) give detail rows.</summary>
+        public bool AllowIEnumerableDetails { get; set; }
     }
 
     public class GridCell
