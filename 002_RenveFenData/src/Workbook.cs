@@ -10,5 +10,8 @@ namespace RenveFen.Data
 		public Workbook() : base("wbk")
 		{
 		}
+
+		/// <summary>The workbook file's bytes as loaded (read by the datasheet import).</summary>
+		public byte[] Content;
 	}
 }

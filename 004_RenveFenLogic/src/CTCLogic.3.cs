@@ -29,6 +29,7 @@ namespace RenveFen.Logic
         /// <param name="groupLookup">The group lookup.</param>
         /// <param name="itemLookup">The item lookup.</param>
         /// <returns>A sequence of CalculationLayoutDto.</returns>
+#if NOT_YET_COMPILING // CTCHelper.SliceCalculationItemsInGroup is declared nowhere
         public static IEnumerable<CalculationLayoutDto> GetCalculationLayout(
             IRenveFenDbContext db,
             Func<IRenveFenDbContext, IEnumerable<CalculationGroup>> groupLookup,
@@ -63,6 +64,7 @@ namespace RenveFen.Logic
 
             return list;
         }
+#endif
 
         /// <summary>
         /// Cleans the assessable loss mappings.
@@ -73,6 +75,7 @@ namespace RenveFen.Logic
         /// <param name="ctcItemList">The CTC item list.</param>
         /// <param name="wmList">The worksheet mapping list.</param>
         /// <returns>The result message.</returns>
+#if NOT_YET_COMPILING // written for another model: CTCItem.AssessableLossSource*/Destination*, WorksheetMapping.ColumnName/CellName/SheetName
         internal static MetaMessage CleanAssessableLossMappings(IRenveFenDbContext db
             , List<CalculationGroup> calcGroupList
             , List<CalculationItem> calcItemList
@@ -124,6 +127,7 @@ namespace RenveFen.Logic
             }
             return retMessage;
         }
+#endif
 
         /// <summary>
         /// Create the error for multi group tax payer lock.

@@ -11,13 +11,16 @@ using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Logic.Helpers;
+#if NOT_YET_COMPILING // Helpers/AssessableLossLimitationCalculator.cs is listed out; only the wrapped members use it
 using static RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
+#endif
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
+#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere
         [Trace]
         public static async Task<string> GetAllReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string[] roles)
         {
@@ -25,6 +28,7 @@ namespace RenveFen.Logic
             var data = ReviewCommentReportLogic.GetAllReviewCommentXML(commentsData);
             return data;
         }
+#endif
 
         /// <summary>
         /// Decides whether review comments are allowed for the given roles at a workflow state.
@@ -71,6 +75,7 @@ namespace RenveFen.Logic
             return false;
         }
 
+#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere
         [Trace]
         public static async Task AddReviewComment(IRenveFenDbContext db, int taxPeriodID, string calculationType, int calculationGroupID, long? calculationItemID, int? calcHeaderId, string comment, LockInfo lockInfo)
         {
@@ -268,6 +273,7 @@ namespace RenveFen.Logic
 
             return ctcDeDataData;
         }
+#endif
 
         /// <summary>
         /// The sequence number is matched as text, so it uses the same lookup as the display-text

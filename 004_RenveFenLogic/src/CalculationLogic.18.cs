@@ -80,6 +80,7 @@ public static partial class CalculationLogic
 
         return ret;
     }
+#if NOT_YET_COMPILING // written for another program version: IMineFieldCalcItem, CalcGroupSR, TRRow, CalculationReportPeriod, ColumnHeading, DisposeCollector declared nowhere
     
     /// <summary>
     /// Manages the processing of CalcItem for DE (Designated Entity) CTC Calculations
@@ -735,4 +736,5 @@ public static partial class CalculationLogic
                 UserId = lockInfo.UserID
             });
         }
+#endif
 }

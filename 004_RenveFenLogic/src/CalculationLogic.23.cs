@@ -134,7 +134,7 @@ namespace RenveFen.Logic
                             decimal ratioMinimum;
                             // Only RTR uses 12.5 and 0.045; every other income type falls through
                             // to 9 and 0.065.
-                            if (IncomeType == RTCLogic.RTCIncomeType.RTR)
+                            if (IncomeType == RTCLogic.RTCIncomeType.Refined)
                             {
                                 ratio = rtrRatio;
                                 ratioMinimum = rtrRatioMinimum;
@@ -331,9 +331,11 @@ namespace RenveFen.Logic
                     incomeType, this));
             }
 
+#if OTHER_VERSION // built from CalculationLogic.22.cs
             public IEnumerator<RoyaltyDataPerIncomeCategory> GetEnumerator() => _collectionImplementation.GetEnumerator();
 
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+#endif
 
             /// <summary>
             /// SingleOrDefault returns null when no item matches; uniqueness in AddItem keeps it

@@ -27,6 +27,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if NOT_YET_COMPILING // CompanyJournal has no IsPosted/PeriodNumber in the 005 model
         private static List<long> GetPreviousCalculationItemIDs(long currentCalculationItemId, IEnumerable<CompanyJournal> companyJournals, IEnumerable<TaxJournalItem> currentJournalItems)
         {
             // This is deferred, so it is re-evaluated for every candidate id in the All check
@@ -51,6 +52,7 @@ namespace RenveFen.Logic
 
             return posedPreviousIds;
         }
+#endif
 
         public static bool JournalItemChange(TaxJournalItem journalItem, decimal? debitValue = null, decimal? creditValue = null, decimal? yearToDateDebitValue = null, decimal? yearToDateCreditValue = null,
                                             decimal? foreignCurrencyDebitValue = null, decimal? foreignCurrencyCreditValue = null, decimal? foreignCurrencyYearToDateDebitValue = null, decimal? foreignCurrencyYearToDateCreditValue = null)
@@ -68,6 +70,7 @@ namespace RenveFen.Logic
                 (foreignCurrencyYearToDateCreditValue != null && journalItem.FCYearToDateCRValue != foreignCurrencyYearToDateCreditValue);
         }
 
+#if NOT_YET_COMPILING // needs CreateDTCJournalCode/GetSwapGroup (CalculationLogic.9.cs / .10.cs, listed out)
         private static List<TaxJournalItem> GetJournalsForBothGroups(string journalType, string calculationGroup, long calculationItemId, List<CompanyJournal> companyJournals, List<TaxJournalItem> prevJournalItems)
         {
             var journalCode = CreateDTCJournalCode(journalType, calculationGroup, calculationItemId);
@@ -85,5 +88,6 @@ namespace RenveFen.Logic
 
             return matchingJournalItems;
         }
+#endif
     }
 }

@@ -15,11 +15,13 @@ using RenveFen.Data.Reporting;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer;
+using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 
 using Company = RenveFen.Framework.Model.Entities.Company;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CompanyUserGroup = RenveFen.Framework.Model.Entities.CompanyUserGroup;
 
 namespace RenveFen.Logic
 {

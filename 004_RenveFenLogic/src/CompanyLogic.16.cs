@@ -23,7 +23,7 @@ namespace RenveFen.Logic
             using (Trc.TraceMethod(new Tuple<string, string>("traceLevel", "2")))
             {
                 // ReSharper disable once PossibleLinqMultipleIteration
-                var companyCurrencies = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyID)).Where(c => c.EffectiveDate <= periodStartDate).OrderByDescending(cc => cc.Sequence).ToList();
+                var companyCurrencies = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyID)).Where(c => c.StartDate <= periodStartDate).OrderByDescending(cc => cc.Sequence).ToList();
                 // Picks the latest currency row flagged as a functional-currency change on or
                 // before the date; with none, the threshold below falls back to sequence 0, so
                 // every row qualifies.
@@ -134,6 +134,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // cannot compile as it stands: another program version (ReportLogic, _HyperCalc, DatabaseSelector.IsFunctionalCurrencyHyperInflationary, CompanyCurrency.CurrencyID_Local, Currency(a,b) declared nowhere); no other copy
         public static async Task ChangeStartDate(IRenveFenDbContext db, LockInfo lockInfo, DateTime effectiveDate, int companyID, bool changeLocal)
         {
             using (Trc.TraceMethod(new Tuple<string, string>("traceLevel", "1")))
@@ -146,7 +147,7 @@ namespace RenveFen.Logic
                     // This is the latest currency row already in effect at the new date. First
                     // throws if none is; that error is held like any other and rethrown after the
                     // lock is released.
-                    var cc = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyID)).OrderByDescending(c => c.Sequence).First(c => effectiveDate >= c.EffectiveDate);
+                    var cc = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyID)).OrderByDescending(c => c.Sequence).First(c => effectiveDate >= c.StartDate);
 
                     // When the functional currency is being changed, the existing local currency
                     // is tested. Otherwise the functional currency is checked as of the new date.
@@ -161,7 +162,7 @@ namespace RenveFen.Logic
                     {
                         // ChangeFC marks the row as a functional-currency change exactly when the
                         // local currency is not the one being changed.
-                        LogLogic.LogChange(db.TransactionID, cc, lockInfo.UserID, c => { c.EffectiveDate = effectiveDate; c.ChangeFC = !changeLocal; });
+                        LogLogic.LogChange(db.TransactionID, cc, lockInfo.UserID, c => { c.StartDate = effectiveDate; c.ChangeFC = !changeLocal; });
                         // Recalculation runs forward from the new date, so periods before it are
                         // left as they are.
                         await _recalculateForward(db, companyID, effectiveDate, lockInfo);
@@ -181,5 +182,6 @@ namespace RenveFen.Logic
                     ExceptionDispatchInfo.Capture(exception).Throw();
             }
         }
+#endif
     }
 }

@@ -301,7 +301,7 @@ namespace RenveFen.Logic
                         // Fire change on these fields by signalling the tracked entity.
                         x.CurrencyID = currencyID;
                         // A null effective date is stored as given.
-                        x.EffectiveDate = effectiveDate;
+                        x.StartDate = effectiveDate;
                     });
 
                 await db.SaveChangesAsync();

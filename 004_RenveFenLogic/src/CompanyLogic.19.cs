@@ -50,7 +50,7 @@ namespace RenveFen.Logic
                 // started; any period starting on or before the effective date blocks it.
                 if (companyCurrency.ChangeLC && effectiveDate.HasValue && FetchHelper.SelectTaxPeriodsByCompany(db, companyCurrency.CompanyID).Where(tp => tp.StartDate <= effectiveDate.Value).Any())
                     throw new ValidationException("The local currency cannot be changed within an existing tax period.");
-                LogLogic.LogChange(db.TransactionID, companyCurrency.CompanyCurrencyID, lockInfo.UserID, companyCurrency, c => { c.EffectiveDate = effectiveDate; });
+                LogLogic.LogChange(db.TransactionID, companyCurrency.CompanyCurrencyID, lockInfo.UserID, companyCurrency, c => { c.StartDate = effectiveDate; });
                 await db.SaveChangesAsync();
 
                 // A null effective date means the currency applies from the company's earliest

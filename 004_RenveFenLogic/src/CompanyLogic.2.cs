@@ -23,6 +23,7 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(CompanyLogic));
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.12.cs
         public static async Task<string> GetCompanyCurrencyXML(IRenveFenDbContext db, int companyID)
         {
             // For a zero or negative id, no query runs and null is passed on to the table builder.
@@ -38,7 +39,9 @@ namespace RenveFen.Logic
             DS.Clear();
             return retVal;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.14.cs
         public static async Task<string> GetCompanyListXML(IRenveFenDbContext db, int currentUserID, int toMatchLocalCompanyId = 0)
         {
             // The synchronous EF query runs on a thread-pool thread. Include loads each group's
@@ -59,7 +62,9 @@ namespace RenveFen.Logic
             DS.Tables.Add(DT);
             return DS.GetXml();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.13.cs
         public static async Task<List<RenveFen.Data.Company>> GetCompanyListWithOutXML(IRenveFenDbContext db, int currentUserID, int toMatchLocalCompanyId = 0)
         {
             // This is the same user and active-status filter as GetCompanyListXML, but only the
@@ -77,7 +82,9 @@ namespace RenveFen.Logic
             // callers.
             return Mapper.Map<List<RenveFen.Data.Company>>(companies);
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.15.cs
         public static async Task<string> GetGroupCompanyListXML(IRenveFenDbContext db, int groupID, int currentUserID)
         {
             return await Task.Run(() =>
@@ -114,7 +121,9 @@ namespace RenveFen.Logic
                 return DS.GetXml();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.15.cs
         public static async Task<CompanyTaxPeriodSelectionData> GetCompanyTaxPeriodSelectionData(IRenveFenDbContext db,
             int currentUserID)
         {
@@ -164,7 +173,9 @@ namespace RenveFen.Logic
                 return retVal;
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.12.cs
         public static async Task<List<RenveFen.Framework.Model.Entities.Company>> GetCompanyListAvailableToUser(IRenveFenDbContext db, int UserID)
         {
             return await Task.Run(() =>
@@ -178,7 +189,9 @@ namespace RenveFen.Logic
 
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.12.cs
         public static async Task<string> GetCompanyLastTaxPeriodXML(IRenveFenDbContext db, int companyID)
         {
             return await Task.Run(() =>
@@ -205,7 +218,9 @@ namespace RenveFen.Logic
                 return DS.GetXml();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.11.cs
         public static async Task<string> GetApprovedCompanyListXML(IRenveFenDbContext db, int currentUserID)
         {
             return await Task.Run(() =>
@@ -230,7 +245,9 @@ namespace RenveFen.Logic
                 return DS.GetXml();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.9.cs
         internal static async Task<GridResult> CreateCompanyXML(IRenveFenDbContext db, int currentUserID)
         {
             // Create the admin companies data table
@@ -340,6 +357,7 @@ namespace RenveFen.Logic
 
             return new GridResult(DS.GetXml());
         }
+#endif
 
 #if OTHER_VERSION // called only by the other copy of CreateCompanyXML (this file); CreateCompanyXML is built from CompanyLogic.9.cs
         /// <summary>
@@ -354,12 +372,15 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.15.cs
         public static async Task<string> GetCompanyXML(IRenveFenDbContext db, int currentUserID)
         {
             GridResult result = await CreateCompanyXML(db, currentUserID);
             return result.xml;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.15.cs
         public static async Task<string> GetLinkCompanyXML(IRenveFenDbContext db, int userGroupID)
         {
             return await Task.Run(() =>
@@ -386,6 +407,7 @@ namespace RenveFen.Logic
                 return DS.GetXml();
             });
         }
+#endif
 
         public static bool IsADesignatedEntity(IRenveFenDbContext db, int companyId)
         {

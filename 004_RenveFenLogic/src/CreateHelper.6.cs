@@ -44,7 +44,9 @@ namespace RenveFen.Logic
                     // LockID always comes from lockInfo, never from a parameter. The lock that
                     // owns the record and the user written to the change log are therefore always
                     // the same LockInfo.
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     provHeader.LockID = lockInfo.LockID;
+#endif
                 });
 
             // The header is returned unsaved. Child rows that take provHeaderID need the saved
@@ -74,7 +76,9 @@ namespace RenveFen.Logic
                     provHeaderValue.ProvisionalValue = provisionalValue;
                     provHeaderValue.RebateValue = rebateValue;
                     provHeaderValue.UseInEstimate = useInEstimate;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     provHeaderValue.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newProvHeaderValue;
@@ -99,7 +103,9 @@ namespace RenveFen.Logic
                     provHeaderCol.ProvHeaderID = provHeaderID;
                     provHeaderCol.Sequence = sequence;
                     provHeaderCol.Description = description;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     provHeaderCol.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newProvHeaderCol;
@@ -123,7 +129,9 @@ namespace RenveFen.Logic
                     provHeaderColValue.ProvHeaderColID = provHeaderColID;
                     provHeaderColValue.ProvEstimationTypeID = provEstimationTypeID;
                     provHeaderColValue.Value = value;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     provHeaderColValue.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newProvHeaderColValue;
@@ -148,7 +156,9 @@ namespace RenveFen.Logic
                     provHeaderColValue.ProvHeaderColID = provHeaderColID;
                     provHeaderColValue.ProvEstimationTypeID = provEstimationTypeID;
                     provHeaderColValue.Value = value;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     provHeaderColValue.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newProvHeaderColValue;
@@ -182,7 +192,9 @@ namespace RenveFen.Logic
                     calculationTemplate.CompanyID = companyID;
                     calculationTemplate.TemplateName = templateName;
                     calculationTemplate.Hidden = hidden;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     calculationTemplate.LockID = lockInfo.LockID;
+#endif
 
                 });
 
@@ -237,7 +249,9 @@ namespace RenveFen.Logic
                     calculationGroup.NegativeNumbers = negativeNumbers;
                     calculationGroup.EnforceSign = enforceSign;
                     calculationGroup.ForTemplate = forTemplate;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     calculationGroup.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newCalculationGroup;
@@ -279,7 +293,9 @@ namespace RenveFen.Logic
                     calculationItem.Sequence = sequence;
                     calculationItem.ForTemplate = forTemplate;
                     calculationItem.TaxYearID = taxYearID;
+#if NOT_YET_COMPILING // the 005 entities have no LockID column
                     calculationItem.LockID = lockInfo.LockID;
+#endif
                 });
 
             return newCalculationItem;

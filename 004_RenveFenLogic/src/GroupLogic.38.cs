@@ -18,8 +18,10 @@ namespace RenveFen.Logic
 {
     public static partial class GroupLogic
     {
+#if OTHER_VERSION // another copy of this member (logger) is built from GroupLogic.16.cs
         private static LoggerAdapter logger = LogManagerAdapter.GetLogger(nameof(GroupLogic));
-        public static async Task<CompanyGroupCTLData> GetCTLGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
+#endif
+        internal static async Task<CompanyGroupCTLData> GetCTLGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             logger.TraceEnter("GetCTLGroupDataForCompany(IRenveFenDbContext, Company, DateTime, DateTime)");
             try

@@ -50,7 +50,7 @@ namespace RenveFen.Logic
                 (from ch in changeCompanyCurrencies
                  where ch.ChangeFC
                  orderby ch.Sequence descending
-                 where ch.EffectiveDate.Date <= endDate.Date
+                 where ch.StartDate.Value.Date <= endDate.Date
                  select ch).FirstOrDefault().CurrencyID);
 
             var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange

@@ -655,7 +655,7 @@ namespace RenveFen.Logic
             }
         }
 
-        private partial class CompanyGroupCTLData
+        internal partial class CompanyGroupCTLData
         {
             public Company Company { get; set; }
             public Boolean StartMatchesTaxYear { get; set; }

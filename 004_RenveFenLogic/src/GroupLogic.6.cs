@@ -21,7 +21,7 @@ namespace RenveFen.Logic
 {
 	public static partial class GroupLogic
     {
-		private partial class CompanyGroupCTLData
+		internal partial class CompanyGroupCTLData
         {
 			/// <summary>
 			/// Every collection starts empty rather than null, so code that fills this bundle can

@@ -27,6 +27,7 @@ namespace RenveFen.Logic
     public static partial class GroupLogic
     {
         #region DDT Missing Exchange Rate
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.27.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateDDTMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             // The template and the name selector pick the DDT variant of the shared missing-rate
@@ -35,15 +36,19 @@ namespace RenveFen.Logic
             GridResult result = GridResult.CreateMissingExchangeRateSuccessResult(wbk);
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.41.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetDDTMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             GridResult result = await CreateDDTMissingGroupExchangeRateXML(db, groupID, startDate, endDate, lockInfo);
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region DISBS Missing Exchange Rate
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetDISBSMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             // Unlike DDT and CTL, DISBS has no internal Create method returning the GridResult.
@@ -53,24 +58,30 @@ namespace RenveFen.Logic
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region CTL Missing Exchange Rate
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.11.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCTLMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             var wbk = await CreateMissingExchangeRateModel(db, groupID, startDate, endDate, lockInfo, () => HtmlMissingExchangeRateTemplates.TemplateCTL, nm => nm.CTLMissingExchangeRate);
             GridResult result = GridResult.CreateMissingExchangeRateSuccessResult(wbk);
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.38.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCTLMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             GridResult result = await CreateCTLMissingGroupExchangeRateXML(db, groupID, startDate, endDate, lockInfo);
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region Group DISBS Results
+#if OTHER_VERSION // cannot compile as it stands: another program version (GridResult.Success/.Data, Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateGroupDISBSXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate,
                                                                 bool showSplit, bool showDetail, DISBSType disbsType, int currentUserID)
         {
@@ -80,6 +91,8 @@ namespace RenveFen.Logic
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate,
                                                 bool showSplit, bool showDetail, DISBSType disbsType, int currentUserID)
         {
@@ -87,10 +100,12 @@ namespace RenveFen.Logic
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region Group DDT Results
         //Standard
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.34.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateStandardGroupDDTXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, DDTType ddtType, int currentUserID, string[] roles)
         {
             // The bool selects the standard layout. CreateRotatedGroupDDTXML passes true for the
@@ -99,13 +114,17 @@ namespace RenveFen.Logic
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
         //Rotated
+#if OTHER_VERSION // cannot compile as it stands: another program version (GridResult.Success/.Data, Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateRotatedGroupDDTXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, DDTType ddtType, int currentUserID, string[] roles)
         {
             var wbk = await CreateGroupDDTWorkbook(db, groupID, startDate, endDate, true, ddtType, currentUserID);
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is passed on to CreateGroupDDTXML. The standard and rotated builders accept roles
         /// but do not use it.
@@ -118,16 +137,20 @@ namespace RenveFen.Logic
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region Group CTL Results
         //Standard
+#if OTHER_VERSION // cannot compile as it stands: another program version (GridResult.Success/.Data, Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateGroupCTLXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, int currentUserID, string[] roles)
         {
             var wbk = await CreateGroupCTLWorkbook(db, groupID, startDate, endDate, currentUserID);
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is accepted but not passed to the workbook builder.
         /// </summary>
@@ -137,39 +160,49 @@ namespace RenveFen.Logic
             string xml = result.Data;
             return xml;
         }
+#endif
 
         //Combined
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.15.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCombinedCTLXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             var wbk = await CreateCombinedCTLWorkbook(db, groupID, taxPeriodID, currentUserID);
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.39.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCombinedCTLXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             GridResult result = await CreateCombinedCTLXML(db, groupID, taxPeriodID, currentUserID);
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region Group CTC Results
         //Combined
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.13.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             var wbk = await CreateCombinedCTCWorkbook(db, groupID, taxPeriodID, showDetail, currentUserID, returnCapexBreakdowns);
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.38.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             GridResult result = await CreateCombinedCTCXML(db, groupID, taxPeriodID, showDetail, currentUserID, returnCapexBreakdowns);
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         #region Group CBC Results
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.29.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is accepted but not passed to CreateGroupCBCWorkbook.
         /// </summary>
@@ -179,12 +212,15 @@ namespace RenveFen.Logic
             GridResult result = new GridResult { Success = true, Data = wbk };
             return result;
         }
+#endif
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetGroupCBCXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, CBCType cbcType, int currentUserID, string[] roles)
         {
             GridResult result = await CreateGroupCBCXML(db, groupID, startDate, endDate, cbcType, currentUserID, roles);
             string xml = result.Data;
             return xml;
         }
+#endif
         #endregion
 
         /// <summary>
@@ -253,7 +289,7 @@ namespace RenveFen.Logic
         /// stay in step. Example: newValue 200 with inclusionPercentage 98 adds 196 to each. A
         /// percentage of 0 adds nothing, and 100 adds the full value.
         /// </summary>
-        internal static void AdjustData(Data existingData, decimal newValue, decimal inclusionPercentage, Data totalData)
+        internal static void AdjustData(Reporting.Data existingData, decimal newValue, decimal inclusionPercentage, Reporting.Data totalData)
         {
             // NOTE: Inclusion percentage is expressed as a percentage, e.g. 98%.
             decimal partialValue = newValue * (inclusionPercentage / 100);

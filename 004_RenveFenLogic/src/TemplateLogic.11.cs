@@ -6,6 +6,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using ClassifierTree = RenveFen.Framework.Model.Entities.ClassifierTree;
 
 namespace RenveFen.Logic
 {

@@ -11,6 +11,8 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using Classifier = RenveFen.Framework.Model.Entities.Classifier;
 using ClassifierTree = RenveFen.Framework.Model.Entities.ClassifierTree;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using ClassifierTemplate = RenveFen.Framework.Model.Entities.ClassifierTemplate;
 
 namespace RenveFen.Logic
 {

@@ -145,8 +145,8 @@ public static partial class WorkbookLogic {
                 LogLogic.LogChange<MergedReport>(db.TransactionID, existingReport.MergedReportID, lockInfo.UserID, existingReport, EditedReport => {
                     EditedReport.OriginalFile = newReportFile;
                     EditedReport.SelectedRows = selectedRowsString;
-                    EditedReport.ModificationTimestamp = DateTime.Now;
-                    EditedReport.ModifierUserID = lockInfo.UserID;
+                    EditedReport.DateModified = DateTime.Now;
+                    EditedReport.ModifiedByUserID = lockInfo.UserID;
                 });
                 await db.SaveChangesAsync();
 

@@ -15,6 +15,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
 using static RenveFen.Framework.Model.DatabaseSelector;
 using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 // ReSharper disable InconsistentNaming
 // ReSharper disable LocalVariableHidesMember

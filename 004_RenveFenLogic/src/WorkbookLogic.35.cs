@@ -3,6 +3,7 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Tracer.CodeInfo;
 
 namespace RenveFen.Logic
 {

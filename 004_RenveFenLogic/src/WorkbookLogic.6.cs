@@ -32,8 +32,8 @@ namespace RenveFen.Logic
             {
                 new WorkbookLogUtils.WorkbookEventLogEntry
                 {
-                    WorkbookEvent = WorkbookLogUtils.WorkbookEvents.LegacyTrialBalance,
-                    EntryName = WorkbookLogUtils.WorkbookEvents.LegacyTrialBalance.ToString(),
+                    WorkbookEvent = WorkbookLogUtils.WorkbookEvents.LegacyTrialBalanceImported,
+                    EntryName = WorkbookLogUtils.WorkbookEvents.LegacyTrialBalanceImported.ToString(),
                     Description = "Legacy Trial Balance Imported",
                     cell = null,
                     originalCellAddress = "RenveFen_TB!A1",

@@ -95,7 +95,7 @@ namespace RenveFen.Logic
                     {
                         // Sequences run per defined name. With existing rows at 1 and 3, the next
                         // one is 4 and gaps are not filled. With no rows it stays at 1.
-                        var attachments = worksheetAttachments.Where(a => a.DefinedNameName == cellName);
+                        var attachments = worksheetAttachments.Where(a => a.DefinedName == cellName);
                         if (attachments.Any())
                         {
                             sequence = attachments.Max(a => a.Sequence) + 1;

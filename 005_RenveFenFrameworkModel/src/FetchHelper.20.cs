@@ -68,5 +68,22 @@ namespace RenveFen.Framework.Model {
                 .Select(h => h.cic)
                 .Distinct().ToList();
         }
+
+        /// <summary>
+        /// Same query shape as the calculation version, over the tax return year's TRCTC items.
+        /// </summary>
+        public static List<Entities.CompanyIncomeCategory> SelectIncomeCategoriesByTaxReturn(
+            this IRenveFenDbContext db, int trYearId)
+        {
+            return db.CompanyIncomeCategory
+                .Join(db.TRCTCItem,
+                    cic => (int?)cic.CompanyIncomeCategoryID, tri => tri.CompanyIncomeCategoryID,
+                    (cic, tri) => new { cic, tri })
+                .Where(h => h.tri.TRYearID == trYearId)
+                .OrderBy(h => h.cic.CategoryCode)
+                .ThenBy(h => h.cic.Sequence)
+                .Select(h => h.cic)
+                .Distinct().ToList();
+        }
     }
 }

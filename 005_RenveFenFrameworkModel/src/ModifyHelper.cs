@@ -209,6 +209,204 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
+        /// Marks the company's worksheet mappings for deletion without saving: the rows keyed by one of its tax periods ("TP"), tax return years ("TR"), provisional headers ("PH") or by the company itself ("Company").
+        /// </summary>
+        public static void DeleteWorksheetMappingsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            var taxPeriodIds = db.TaxPeriod.Where(tp => tp.TaxYear.CompanyID == companyId).Select(tp => tp.TaxPeriodID);
+            var trYearIds = db.TRYear.Where(ty => ty.CompanyID == companyId).Select(ty => ty.TRYearID);
+            var provHeaderIds = db.ProvHeader.Where(ph => ph.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId).Select(ph => ph.ProvHeaderID);
+            RemoveRange(db, db.WorksheetMapping.Where(x => (x.CalculationType == "TP" && taxPeriodIds.Contains(x.CalculationID))
+                || (x.CalculationType == "TR" && trYearIds.Contains(x.CalculationID))
+                || (x.CalculationType == "PH" && provHeaderIds.Contains(x.CalculationID))
+                || (x.CalculationType == "Company" && x.CalculationID == companyId)), db.WorksheetMapping);
+        }
+
+        /// <summary>
+        /// Marks the company's worksheet attachments for deletion without saving, found by calculation type and ID as in DeleteWorksheetMappingsByCompany.
+        /// </summary>
+        public static void DeleteWorksheetAttachmentsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            var taxPeriodIds = db.TaxPeriod.Where(tp => tp.TaxYear.CompanyID == companyId).Select(tp => tp.TaxPeriodID);
+            var trYearIds = db.TRYear.Where(ty => ty.CompanyID == companyId).Select(ty => ty.TRYearID);
+            var provHeaderIds = db.ProvHeader.Where(ph => ph.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId).Select(ph => ph.ProvHeaderID);
+            RemoveRange(db, db.WorksheetAttachment.Where(x => (x.CalculationType == "TP" && taxPeriodIds.Contains(x.CalculationID))
+                || (x.CalculationType == "TR" && trYearIds.Contains(x.CalculationID))
+                || (x.CalculationType == "PH" && provHeaderIds.Contains(x.CalculationID))
+                || (x.CalculationType == "Company" && x.CalculationID == companyId)), db.WorksheetAttachment);
+        }
+
+        /// <summary>
+        /// Marks the company's spreadsheet metadata rows for deletion without saving, found by calculation type and ID as in DeleteWorksheetMappingsByCompany.
+        /// </summary>
+        public static void DeleteExcelMetasByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            var taxPeriodIds = db.TaxPeriod.Where(tp => tp.TaxYear.CompanyID == companyId).Select(tp => tp.TaxPeriodID);
+            var trYearIds = db.TRYear.Where(ty => ty.CompanyID == companyId).Select(ty => ty.TRYearID);
+            var provHeaderIds = db.ProvHeader.Where(ph => ph.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId).Select(ph => ph.ProvHeaderID);
+            RemoveRange(db, db.ExcelMeta.Where(x => (x.CalculationType == "TP" && taxPeriodIds.Contains(x.CalculationID))
+                || (x.CalculationType == "TR" && trYearIds.Contains(x.CalculationID))
+                || (x.CalculationType == "PH" && provHeaderIds.Contains(x.CalculationID))
+                || (x.CalculationType == "Company" && x.CalculationID == companyId)), db.ExcelMeta);
+        }
+
+        /// <summary>
+        /// Marks the CBCs of the company's tax periods for deletion without saving.
+        /// </summary>
+        public static void DeleteCBCsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.CBC.Where(x => x.TaxPeriod.TaxYear.CompanyID == companyId), db.CBC);
+        }
+
+        /// <summary>
+        /// Marks the items of the review comments DeleteCalcReviewCommentsByCompany removes for deletion without saving; run it first.
+        /// </summary>
+        public static void DeleteCalcReviewCommentItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, from crci in db.CalcReviewCommentItem
+                            join crc in db.CalcReviewComment on crci.CalcReviewCommentId equals crc.Id
+                            join tch in db.CalcHeader on crc.TaxPeriodId equals tch.TaxPeriodId
+                            where tch.CompanyId == companyId
+                            select crci, db.CalcReviewCommentItem);
+        }
+
+        /// <summary>
+        /// Marks the history rows of the company's DTC items for deletion without saving.
+        /// </summary>
+        public static void DeleteDTCHistoryByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.DTCHistory.Where(x => x.DTCItem.CalcHeader.CompanyId == companyId), db.DTCHistory);
+        }
+
+        /// <summary>
+        /// Marks the provisional CTC items under the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvCTCItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvCTCItem.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvCTCItem);
+        }
+
+        /// <summary>
+        /// Marks the provisional CTC line modes under the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvCTCLineModesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvCTCLineMode.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvCTCLineMode);
+        }
+
+        /// <summary>
+        /// Marks the column values of the company's provisional header columns for deletion without saving.
+        /// </summary>
+        public static void DeleteProvHeaderColValuesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvHeaderColValue.Where(x => x.ProvHeaderCol.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvHeaderColValue);
+        }
+
+        /// <summary>
+        /// Marks the columns of the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvHeaderColsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvHeaderCol.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvHeaderCol);
+        }
+
+        /// <summary>
+        /// Marks the values of the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvHeaderValuesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvHeaderValue.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvHeaderValue);
+        }
+
+        /// <summary>
+        /// Marks the provisional headers of the company's provisional tax periods for deletion without saving; run it after the header's values, columns and items.
+        /// </summary>
+        public static void DeleteProvHeadersByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvHeader.Where(x => x.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvHeader);
+        }
+
+        /// <summary>
+        /// Marks the provisional RTC global values under the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvRTCGlobalValuesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvRTCGlobalValue.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvRTCGlobalValue);
+        }
+
+        /// <summary>
+        /// Marks the provisional RTC items under the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvRTCItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvRTCItem.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvRTCItem);
+        }
+
+        /// <summary>
+        /// Marks the provisional RTC line modes under the company's provisional headers for deletion without saving.
+        /// </summary>
+        public static void DeleteProvRTCLineModesByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.ProvRTCLineMode.Where(x => x.ProvHeader.ProvTaxPeriod.ProvTaxYear.CompanyID == companyId), db.ProvRTCLineMode);
+        }
+
+        /// <summary>
+        /// Marks the RTC items of the company's calculations for deletion without saving.
+        /// </summary>
+        public static void DeleteRTCItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.RTCItem.Where(x => x.RTCHeader.CalcHeader.CompanyId == companyId), db.RTCItem);
+        }
+
+        /// <summary>
+        /// Marks the history rows of the company's TRDTC items for deletion without saving.
+        /// </summary>
+        public static void DeleteTRDTCHistoryByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TRDTCHistory.Where(x => x.TRDTCItem.TRYear.CompanyID == companyId), db.TRDTCHistory);
+        }
+
+        /// <summary>
+        /// Marks the TRDTC mappings of the company's tax return years for deletion without saving.
+        /// </summary>
+        public static void DeleteTRDTCMappingsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TRDTCMapping.Where(x => x.TRYear.CompanyID == companyId), db.TRDTCMapping);
+        }
+
+        /// <summary>
+        /// Marks the TRRTC items of the company's tax return years for deletion without saving.
+        /// </summary>
+        public static void DeleteTRRTCItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TRRTCItem.Where(x => x.TRRTCHeader.TRYear.CompanyID == companyId), db.TRRTCItem);
+        }
+
+        /// <summary>
+        /// Marks the items of the company's tax return review comments for deletion without saving.
+        /// </summary>
+        public static void DeleteTRReviewCommentItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TRReviewCommentItem.Where(x => x.TRReviewComment.TRYear.CompanyID == companyId), db.TRReviewCommentItem);
+        }
+
+        /// <summary>
+        /// Marks the items of the company's tax journal headers for deletion without saving.
+        /// </summary>
+        public static void DeleteTaxJournalItemsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TaxJournalItem.Where(x => x.TaxJournalHeader.CalcHeader.CompanyId == companyId), db.TaxJournalItem);
+        }
+
+        /// <summary>
+        /// Marks the exchange rates of the company's tax periods for deletion without saving.
+        /// </summary>
+        public static void DeleteTaxPeriodERsByCompany(this IRenveFenDbContext db, int companyId)
+        {
+            RemoveRange(db, db.TaxPeriodER.Where(x => x.TaxPeriod.TaxYear.CompanyID == companyId), db.TaxPeriodER);
+        }
+
+        /// <summary>
         /// Detaches every entry the change tracker holds as Deleted, so a failed delete is not
         /// tried again by the next SaveChanges.
         /// </summary>

@@ -8,7 +8,7 @@ namespace SpreadsheetGear
 {
     public partial interface IWorkbook
     {
-        string Name { get; }
+        string Name { get; set; }
         IWorksheets Worksheets { get; }
     }
 
@@ -75,6 +75,17 @@ namespace SpreadsheetGear
                         if (data1.Value is string text && text.Length == 0) data1.Value = null;
                         sheet.CellStore[(cell.Address.RowNumber - 1, cell.Address.ColumnNumber - 1)] = data1;
                     }
+                    sheet.Visible = sourceSheet.Visibility == ClosedXML.Excel.XLWorksheetVisibility.Hidden ? SheetVisibility.Hidden
+                        : sourceSheet.Visibility == ClosedXML.Excel.XLWorksheetVisibility.VeryHidden ? SheetVisibility.VeryHidden : SheetVisibility.Visible;
+                }
+                // Defined names (workbook-level) that refer to one cell block of a sheet.
+                foreach (var named in source.NamedRanges)
+                {
+                    var block = named.Ranges.FirstOrDefault();
+                    var target = block == null ? null : (Worksheet)workbook.Worksheets[block.Worksheet.Name];
+                    if (target == null) continue;
+                    workbook.DefinedNames[named.Name] = (target, block.RangeAddress.FirstAddress.RowNumber - 1, block.RangeAddress.FirstAddress.ColumnNumber - 1,
+                        block.RowCount(), block.ColumnCount());
                 }
             }
 
@@ -91,7 +102,7 @@ namespace SpreadsheetGear
             if (addDefaultSheet) Worksheets.Add("Sheet1");
         }
 
-        public string Name { get; internal set; }
+        public string Name { get; set; }
         public IWorksheets Worksheets { get; }
     }
 

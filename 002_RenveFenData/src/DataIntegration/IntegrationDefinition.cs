@@ -94,6 +94,14 @@ namespace RenveFen.Data.DataIntegration
         public string ReconDifferenceLocalAddress => "F2";
         public string SheetDetailsLocalAddress => "A3";
         public string SheetDetaulsLocalAddressEnd => "F3";
+        /// <summary>
+        /// Zero-based column of the imported file that holds the row descriptions; the datasheet
+        /// import leaves it out of the CSV columns and gives it the header DescriptionColumnName.
+        /// </summary>
+        public int DescriptionColumnIndex { get; set; }
+        public string DescriptionColumnName { get; set; }
+        /// <summary>Zero-based row of the imported file where the rows to retrieve begin.</summary>
+        public int FirstRowToRetrieve { get; set; }
         #endregion
         public void SetUniqueIdColumns(List<IntegrationColumn> uniqueColumns)
         {

@@ -174,6 +174,12 @@ internal static class Program
 
     private static List<RefreshData> _RefreshList = null!;
 
+    /// <summary>
+    /// The tax year the user is working in (a calendar year); it names the custom XML part that keeps the original file
+    /// of a datasheet import. Starts as the current year.
+    /// </summary>
+    public static int CurrentTaxYear { get; set; } = DateTime.Today.Year;
+
     private static SystemInfo _SystemInfo = null!;
 
     public static SystemInfo SystemInfo

@@ -3,7 +3,7 @@ namespace RenveFen.Logic.Helpers
     /// <summary>
     /// Constant values the assessable loss helpers compare against.
     /// </summary>
-    internal static class Constants
+    internal static partial class Constants
     {
         /// <summary>
         /// Two-letter country code of South Africa, the jurisdiction whose assessable loss rules

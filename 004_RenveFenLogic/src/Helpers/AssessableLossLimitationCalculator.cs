@@ -12,6 +12,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Logic;
+using static RenveFen.Logic.CalculationLogic;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
@@ -146,7 +147,7 @@ namespace RenveFen.Logic.Helpers
                         // source company's loss for it is taken off the share.
                         var assessableLossIncomeCategoryData = ctcDesignatedEntityData.AssessableLossIncomeCategoryData.Single(x => x.TargetIncomeCategoryId == incomeCategoryData.IncomeCategoryId);
 
-                        var assessableLossCompanyValue = CalculationLogic.CalculationLogic.GetValueFromCombinedCtcData(ctcDesignatedEntityData.CombinedCtcData.Item1, "CTC_I", 1, assessableLossIncomeCategoryData.SourceIncomeCategoryId);
+                        var assessableLossCompanyValue = CalculationLogic.GetValueFromCombinedCtcData(ctcDesignatedEntityData.CombinedCtcData.Item1, "CTC_I", 1, assessableLossIncomeCategoryData.SourceIncomeCategoryId);
                         // When the source company has no value for the category, the share is
                         // written as it is.
                         if (assessableLossCompanyValue != null)

@@ -8,7 +8,7 @@ namespace RenveFen.Framework.Model.Infrastructure
     /// A calculation value row that belongs to a company income category (CTC, RTC, their
     /// provisional and tax-return variants); the calculation item caches group rows by it.
     /// </summary>
-    public interface ICalcItemWithIncomeCategory : ICalcItem
+    public interface ICalcItemWithIncomeCategory : ICalcItem, ICalculationValueItem
     {
         int? CompanyIncomeCategoryID { get; set; }
     }

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 namespace RenveFen.Client.CarbonX;
 
@@ -84,7 +85,7 @@ public partial class CarbonxManagerControl : DevExpress.XtraEditors.XtraUserCont
             string result = await _companyClient.LinkCompaniesToDataProviderAsync(dataProviderDto.Id, selectCompaniesControl.SelectedRecords.Select(x => x.Id));
             // A non-empty result is a message from the link call and is shown to the user; linking
             // has already been attempted.
-            if (!result.IsEmpty())
+            if (!string.IsNullOrEmpty(result))
             {
                 XtraMessageBox.Show(result, "Licence Detail", MessageBoxButtons.OK, MessageBoxIcon.Information);
             }

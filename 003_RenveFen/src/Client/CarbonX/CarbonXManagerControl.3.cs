@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Linq.Expressions;
 
 using DevExpress.XtraEditors;
@@ -42,12 +43,11 @@ TreeListNode parentNode)
                         dto: dto,
                         itemName: "Device Values",
                         parentNode: parentNode,
-                        getItemDisplayString:
+                        displayValue:
                         delegate(RenveFen.Data.DTO.CarbonX.DeviceYearValuesDto x)
                         {
                             return x.DeviceName;
-                        },
-                        createChildrenMethod: null);
+                        });
                 }
             }
             catch (Exception caughtException)
@@ -122,14 +122,14 @@ TreeListNode parentNode)
                 // the delegate returned.
                 genericEditorControl.ItemSaved += (s, e) =>
                   {
-                      createOrUpdateNodeMethod((T)e.Item, parentNode);
+                      createOrUpdateNodeMethod((T)e.TargetItem, parentNode);
                   };
                 // One delete can report several items, some of another type. Only items of type T
                 // are matched here, and only among the direct children of parentNode. Without a
                 // parent node nothing is removed from the tree.
                 genericEditorControl.ItemDeleted += (s, e) =>
                 {
-                    foreach (RenveFen.Data.DTO.CarbonX.DtoBase item in e.DeletedItems)
+                    foreach (RenveFen.Data.DTO.CarbonX.DtoBase item in new[] { e.Item })
                     {
                         if (item is T && parentNode != null)
                         {
@@ -210,6 +210,7 @@ TreeListNode parentNode)
                         {
                             // A row that has not been stored yet has no tree entry, so there is
                             // nothing to focus.
+#if RENVEFEN_OTHER_VERSION // this lookup uses DtoBase.IsNew, DtoType, CarbonXTreeViewFilter, IToStringFindable, AllNodes and _treeList, which exist in no part; the #else branch finds the node by the record's Id
                             if (dto.IsNew)
                             {
                                 return;
@@ -245,6 +246,22 @@ TreeListNode parentNode)
                                     }
                                 }
                             }
+#else
+                            // A row not stored yet (Id 0) has no tree entry. Otherwise the first tree node whose tag is
+                            // the same kind of record with the same Id is focused.
+                            if (dto.Id == default(int))
+                            {
+                                return;
+                            }
+                            foreach (TreeListNode node in this.treeList.GetNodeList())
+                            {
+                                if (node.Tag is T nodeDto && nodeDto.Id == dto.Id)
+                                {
+                                    this.treeList.SetFocusedNode(node);
+                                    break;
+                                }
+                            }
+#endif
                         };
                 }
                 RenveFen.Client.UserControls.Generic.GenericListControl genericEditorListControl = new RenveFen.Client.UserControls.Generic.GenericListControl
@@ -304,9 +321,9 @@ TreeListNode parentNode)
             try
             {
                 RenveFen.Client.UserControls.Generic.GenericCollectionEditorParameters modeParameters =
-        new RenveFen.Client.UserControls.Generic.GenericCollectionEditorParameters(GetObjects: () => System.Threading.Tasks.Task.FromResult<System.Collections.Generic.IEnumerable<RenveFen.Data.DTO.CarbonX.DtoBase>>(dtos),
-                                                                                  CreateObject: (Func<RenveFen.Data.DTO.CarbonX.DtoBase>)initNewObject,
-allowView: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
+        new RenveFen.Client.UserControls.Generic.GenericCollectionEditorParameters(getDataAsync: () => System.Threading.Tasks.Task.FromResult<System.Collections.Generic.IEnumerable<RenveFen.Data.DTO.CarbonX.DtoBase>>(dtos),
+                                                                                  initNewObject: (Func<RenveFen.Data.DTO.CarbonX.DtoBase>)initNewObject,
+listMode: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
         {
             UseDisplayColumns = true,
             DisplayColumnsLabel = "SimpleList",
@@ -362,12 +379,12 @@ allowView: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
                     saveObject:
 async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
                     {
-                        return await this.Connection.SaveObjectAsync<RenveFen.Data.DTO.CarbonX.DataProviderDto>(dto);
+                        return await this.SaveDataProviderAsync(dto);
                     },
 deleteObject:
 async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
                     {
-                        return await this.Connection.DeleteObjectAsync<RenveFen.Data.DTO.CarbonX.DataProviderDto>(dto);
+                        return await this.DeleteDataProviderAsync(dto);
                     },
                     lookups: new System.Collections.Generic.List<RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.DataProviderDto>>
                     {
@@ -378,11 +395,11 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
                                 },
                                 async delegate
                                 {
-                                    return await this.Connection.GetObjectsAsync<RenveFen.Data.DTO.CarbonX.ContactDto>();
+                                    return (await System.Threading.Tasks.Task.WhenAll(dataProviderDto.Companies.Select(c => this._contactsClient.GetContactsAsync(c.Id)))).SelectMany(x => x);
                                 },
                                 displayMember: "Name",
                                 valueMember: "Id",
-                                dtoIdMember: "Id")
+                                keyMember: "Id")
                     },
                     shouldUseGenericDelete: true);
             }
@@ -435,30 +452,30 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
                     saveObject:
 async delegate(RenveFen.Data.DTO.CarbonX.FacilityDto dto)
                     {
-                        return await this.Connection.SaveObjectAsync<RenveFen.Data.DTO.CarbonX.FacilityDto>(dto);
+                        return await this._facilityClient.AddOrUpdateFacilityAsync(dto);
                     },
 deleteObject:
 async delegate(RenveFen.Data.DTO.CarbonX.FacilityDto dto)
                     {
-                        return await this.Connection.DeleteObjectAsync<RenveFen.Data.DTO.CarbonX.FacilityDto>(dto);
+                        return await this._facilityClient.DeleteFacilityAsync(dto);
                     },
                     lookups: new System.Collections.Generic.List<RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>>
                         {
-              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(async delegate
+              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(new System.Collections.Generic.List<Expression<System.Func<RenveFen.Data.DTO.CarbonX.FacilityDto, object>>> { ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.CompanyId) }, async delegate
                   {
-                      return await this.Connection.GetObjectsAsync<RenveFen.Data.DTO.CarbonX.CompanyDto>();
+                      return GetTagData<RenveFen.Data.DTO.CarbonX.DataProviderDto>(parentNode, true).Companies;
                   },
-"Name", "Id", "Id", null, ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.CompanyId)),
-              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(async delegate
+"Name", "Id", "Id", null),
+              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(new System.Collections.Generic.List<Expression<System.Func<RenveFen.Data.DTO.CarbonX.FacilityDto, object>>> { ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.AddressId) }, async delegate
                   {
-                      return await this.Connection.GetObjectsAsync<RenveFen.Data.DTO.CarbonX.AddressDto>();
+                      return await this._addressBookClient.GetAddressBookEntriesAsync(GetTagData<RenveFen.Data.DTO.CarbonX.DataProviderDto>(parentNode, true).Companies.Select(c => c.Id));
                   },
-"Name", "Id", "Id", null, ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.AddressId)),
-              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(async delegate
+"Name", "Id", "Id", null),
+              new RenveFen.Client.UserControls.Generic.GenericLookupInfo<RenveFen.Data.DTO.CarbonX.FacilityDto>(new System.Collections.Generic.List<Expression<System.Func<RenveFen.Data.DTO.CarbonX.FacilityDto, object>>> { ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.ContactId) }, async delegate
                   {
-                      return await this.Connection.GetObjectsAsync<RenveFen.Data.DTO.CarbonX.ContactDto>();
+                      return (await System.Threading.Tasks.Task.WhenAll(GetTagData<RenveFen.Data.DTO.CarbonX.DataProviderDto>(parentNode, true).Companies.Select(c => this._contactsClient.GetContactsAsync(c.Id)))).SelectMany(x => x);
                   },
-"Name", "Id", "Id", null, ((RenveFen.Data.DTO.CarbonX.FacilityDto dto) =>dto.ContactId))
+"Name", "Id", "Id", null)
                         },
                     shouldUseGenericDelete: true);
             }

@@ -15,6 +15,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Generic;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Tracer.Serilog.Adapters;
+using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 
 #endregion
 

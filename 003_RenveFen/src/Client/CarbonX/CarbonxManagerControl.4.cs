@@ -46,19 +46,19 @@ namespace RenveFen.Client.CarbonX
                 CreateOrUpdateActivityNode,
                 async dto =>
                 {
-                    return (await ApiClientsContainer.GetClient<IActivityClient>().InsertOrUpdateAsync(dto));
+                    return (await _activityClient.AddOrUpdateItemAsync(dto));
                 },
-                dto => ApiClientsContainer.GetClient<IActivityClient>().DeleteItemAsync(dto),
+                async dto => await _activityClient.DeleteItemAsync(dto),
                 new List<GenericLookupInfo<ActivityDto>>()
                 {
                 new GenericLookupInfo<ActivityDto>(
-                key => $"{key}/IPCCCodeForLookups",
-                "DisplayIPCCCode","IPCCCode","Id",new Dictionary<string, string>(){ {"IPCCCode",null} },
-                dto=>dto.IPCCCode
+                new List<Expression<Func<ActivityDto, object>>>{ dto=>dto.IPCCCode },
+                LoadIpccCodesAsync,
+                "DisplayIPCCCode","IPCCCode","Id",new Dictionary<string, string>(){ {"IPCCCode",null} }
                 ),
                 new GenericLookupInfo<ActivityDto>(
-                new List<string>{"FacilityId"},
-                key => $"{key}/FacilitiesForLookups",
+                new List<Expression<Func<ActivityDto, object>>>{ dto=>dto.FacilityId },
+                LoadFacilitiesAsync,
                 "Name","Id","Id" ,null)
                  },
                  true
@@ -74,6 +74,7 @@ namespace RenveFen.Client.CarbonX
             Proc.TraceOut();
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
         /// <summary>
         /// Declared async void, so any exception rethrown here goes to the UI thread's handler
         /// instead of the caller.
@@ -90,9 +91,9 @@ namespace RenveFen.Client.CarbonX
                     CreateOrUpdateYearNode,
                     async dto =>
                 {
-                    return (await ApiClientsContainer.GetClient<IYearClient>().InsertOrUpdateAsync(dto));
+                    return (await _yearsClient.AddOrUpdateItemAsync(dto));
                 },
-                dto => ApiClientsContainer.GetClient<IYearClient>().DeleteItemAsync(dto),
+                async dto => await _yearsClient.DeleteItemAsync(dto),
                 new List<GenericLookupInfo<YearDto>>()
                 ,true
             );
@@ -104,6 +105,7 @@ namespace RenveFen.Client.CarbonX
             }
             Proc.TraceOut();
         }
+#endif
 
         private void EditDevice(DeviceDto deviceDto, TreeListNode parentNode)
         {
@@ -117,14 +119,14 @@ namespace RenveFen.Client.CarbonX
                  CreateOrUpdateDeviceNode,
                  async dto =>
                  {
-                     return (await ApiClientsContainer.GetClient<IDeviceClient>().InsertOrUpdateAsync(dto));
+                     return (await _devicesClient.AddOrUpdateItemAsync(dto));
                  },
-                 dto => ApiClientsContainer.GetClient<IDeviceClient>().DeleteItemAsync(dto),
+                 async dto => await _devicesClient.DeleteItemAsync(dto),
                  new List<GenericLookupInfo<DeviceDto>>()
                  {
                      new GenericLookupInfo<DeviceDto>(
-                 new List<string>{"ActivityId"},
-                key => $"{key}/ActivitiesForLookups",
+                 new List<Expression<Func<DeviceDto, object>>>{ dto=>dto.ActivityId },
+                LoadActivitiesAsync,
                 "IPCCCode","Id","Id" ,new Dictionary<string, string>(){ {"IPCCCode",null} })
                  },
                  true
@@ -220,9 +222,9 @@ namespace RenveFen.Client.CarbonX
                         () => new PeriodDto(),
                         async dto =>
                         {
-                            return (await ApiClientsContainer.GetClient<IPeriodClient>().InsertOrUpdateAsync(dto));
+                            return (await _periodsClient.AddOrUpdateItemAsync(dto));
                         },
-                        dto => ApiClientsContainer.GetClient<IPeriodClient>().DeleteItemAsync(dto))
+                        async dto => await _periodsClient.DeleteItemAsync(dto))
                     {
                        // Deleting a period is done without a confirmation prompt.
                        ConfirmDeletions = false
@@ -235,10 +237,11 @@ namespace RenveFen.Client.CarbonX
                 };
                 genericEditorControl.ItemSaved += (sender, args) =>
                 {
-                    CreateOrUpdatePeriodNode((PeriodDto)args.ModelItem, parentNode);
+                    CreateOrUpdatePeriodNode((PeriodDto)args.TargetItem, parentNode);
                     // Monthly provider periods are added only on insert, one per calendar month
                     // between the saved start and end dates, each filled from the active
                     // facilities for that month.
+#if RENVEFEN_OTHER_VERSION // ItemSavedEventArgs.PerformActionResult, DataProviderDto.AddPeriod/ActiveFacilities, DataProviderPeriodDto, DataProviderPeriodType, GetDevicePeriodOutputs and Linq.GetMonths exist in no part (another generation of the CarbonX data model); the saved period is stored by the server and the tree node is updated above
                     if(args.PerformActionResult == PerformActionResult.RecordInserted)
                     {
                         if(currentSelectedYearDto != null)
@@ -263,6 +266,7 @@ namespace RenveFen.Client.CarbonX
                         }
                
                     }
+#endif
              
 
                 };
@@ -288,12 +292,12 @@ namespace RenveFen.Client.CarbonX
                 var editControl = new GenericListControl()
                 {
                     CollectionEditorParameters =
-                        new GenericCollectionEditorParameters<PeriodDto>(() =>
-                            _periodsClient.SearchAsync(filterText: tag.Id.ToString()) , () => new PeriodDto(),ListMode.Editable,(gcep) =>
+                        new GenericCollectionEditorParameters(async () =>
+                            (await _periodsClient.SearchAsync(filterText: tag.Id.ToString())).Cast<DtoBase>() , () => new PeriodDto(),ListMode.Editable,(gcep) =>
                            {
-                               if (gcep.Mode == ListMode.Editable)
+                               if (gcep.ListMode == ListMode.Editable)
                                {
-                                   CompanyYearDto ct = (CompanyYearDto)gcep.ParentItem;
+                                   CompanyYearDto ct = (CompanyYearDto)gcep.Tag;
                                    // Every row in an editable list is tied to the parent company
                                    // year before saving, so new rows are not left unassigned.
                                    for (int index = 0; index < gcep.Items.Count; ++index)
@@ -399,6 +403,7 @@ namespace RenveFen.Client.CarbonX
             }
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
         private async void CarbonxManagerControl_Load(object sender, EventArgs e)
         {
             Proc.TraceIn(new object[] { $"{nameof(sender)}", sender, $"{nameof(e)}", e });
@@ -413,5 +418,6 @@ namespace RenveFen.Client.CarbonX
             }
             Proc.TraceOut();
         }
+#endif
     }
 }

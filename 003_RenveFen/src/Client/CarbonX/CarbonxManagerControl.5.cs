@@ -18,6 +18,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
     {
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
         async private void bbiLinkDivision_ItemClick(object sender, ItemClickEventArgs e)
         {
             // Every handler opens a trace scope that records the method signature and arguments
@@ -35,7 +36,9 @@ namespace RenveFen.Client.CarbonX
                 await _referenceTableClient.CreateCompanyHierarchy(result);
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
         async private void bbiUnlinkDivision_ItemClick(object sender, ItemClickEventArgs e)
         {
             using (hpc.TraceScope2("bbiUnlinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
@@ -49,6 +52,7 @@ namespace RenveFen.Client.CarbonX
                 await _referenceTableClient.DeleteCompanyHierarchy(result);
             }
         }
+#endif
 
         private void ShowGenericList()
         {
@@ -64,6 +68,7 @@ namespace RenveFen.Client.CarbonX
             }
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of EditTable2 below, the one CarbonXManagerControl.Events.cs calls (it edits the table through ReferenceTableListControl and the CarbonX reference table client); nothing calls this one
         void EditTable(ReferenceTableTag referenceTableTag)
         {
             using (hpc.TraceScope2("EditTable(ReferenceTableTag)", new[] { "referenceTableTag" }, referenceTableTag))
@@ -116,6 +121,7 @@ namespace RenveFen.Client.CarbonX
                 }
             }
         }
+#endif
 
         void EditTable2(ReferenceTableTag referenceTableTag)
         {
@@ -276,7 +282,7 @@ namespace RenveFen.Client.CarbonX
                         CollectionEditorParameters = new GenericCollectionEditorParameters<AddressBookDto>(
                             description: "Address Book",
                             getCollection: () => _referenceTableClient.ReadAddressBook(division),
-                            addNew: () => AddressBookDto.CreateNewAddressBook(division.Id),
+                            addNew: () => new AddressBookDto { CompanyId = division.Id },
                             save: (items, createNew) => _referenceTableClient.SaveCollection(items, createNew, division),
                             delete: dto => _referenceTableClient.Remove(dto),
                             listMode: ListMode.Editable,
@@ -306,7 +312,7 @@ namespace RenveFen.Client.CarbonX
                         CollectionEditorParameters = new GenericCollectionEditorParameters<ContactDto>(
                             description: "Contact Book",
                             getCollection: () => _referenceTableClient.ReadContacts(division),
-                            addNew: () => ContactDto.CreateNewContact(division.Id),
+                            addNew: () => new ContactDto { CompanyId = division.Id },
                             save: (items, createNew) => _referenceTableClient.SaveCollection(items, createNew, division),
                             delete: dto => _referenceTableClient.Remove(dto),
                             listMode: ListMode.Editable,

@@ -60,6 +60,7 @@ namespace RenveFen.Client.CarbonX
             editMethod(newItem, itemNode);
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
         /// <summary>
         /// This method will perform a delete of the currently selected node.  Regardless of the level of the node in the tree, if the node is selected then we will perform the action
         /// </summary>
@@ -68,7 +69,9 @@ namespace RenveFen.Client.CarbonX
         {
             await DeleteItem();
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
         /// <summary>
         /// This method will perform a refresh of the currently selected node(s).  If no node is selected then we will refresh all the data in the tree
         /// </summary>
@@ -77,6 +80,7 @@ namespace RenveFen.Client.CarbonX
         {
             await RefreshAll();
         }
+#endif
 
         /// <summary>
         /// This method indicates whether the screen can bring itself to the front and get focus.  In this case this method will check the match list to see if it requests the CarbonX manager window type.
@@ -176,7 +180,7 @@ namespace RenveFen.Client.CarbonX
                 }
             }
 
-            PDFViewer pdfViewer = new PDFViewer () ;
+            Forms.PDFViewer.PDFViewer pdfViewer = new Forms.PDFViewer.PDFViewer () ;
             MemoryStream pdfData = new MemoryStream () ;
 
             // The data provider is read from the first selected node before the selection count is

@@ -202,6 +202,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
     }
 #endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
     private async Task<DeleteObjectResult?> DeleteNodeItem(Func<Task<DeleteObjectResult>> serviceDelete)
     {
         // PDF: Call the service delete method
@@ -255,6 +256,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
 
         return result;
     }
+#endif
 
 #if RENVEFEN_OTHER_VERSION // another version of this handler; the built one is in CarbonxManager.Control.cs
     private async void bbiDeleteDataProvider_ItemClick(object sender, ItemClickEventArgs e)

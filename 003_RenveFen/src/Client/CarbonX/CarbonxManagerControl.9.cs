@@ -36,7 +36,7 @@ namespace RenveFen.Client.CarbonX
 
 			// Only codes with a known calculation type are returned; entries with Unknown are
 			// dropped. The query is deferred and runs when the caller enumerates it.
-			return list.Cast<ReferenceTableIPCCCodeDto>().Where(x => x.CalculationType != CalculationType.Unknown);
+			return list.Cast<ReferenceTableIPCCCodeDto>().Where(x => (CarbonCalculationType)x.CalculationType != CarbonCalculationType.Unknown);
 		}
 
 		private async Task<DeleteObjectResult?> DeleteActivityAsync(ActivityDto dto) =>

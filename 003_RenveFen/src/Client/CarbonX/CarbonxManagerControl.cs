@@ -205,7 +205,7 @@ namespace RenveFen.Client.CarbonX
 
 				var nodesToDelete = parentNode.Nodes
 					.Where(x => x.Tag.ToString() != NEW_NODE_TAG) // leave new nodes alone
-					.Where(x => !childObjectsList.Select(y => y.Id).Contains((Guid)x.Tag))
+					.Where(x => !childObjectsList.Select(y => y.Id).Contains(((DtoBase)x.Tag).Id))
 					.ToList();
 				foreach (var nodeToDelete in nodesToDelete)
 				{

@@ -610,14 +610,14 @@ public class ReferenceTableItemEditorControl : XtraUserControl, IEditorControl
                 {
                     CompoundQuantity unitParsedOne = UnitExtensions.ParseCompoundQuantity(value, 1);
 
-                    if (!unitParsedOne.NumeratorUnit.IsEnergyUnit())
+                    if (!UnitExtensions.IsEnergyUnit(unitParsedOne.NumeratorUnit))
                         errorMessage = "NCV unit's numerator must be energy based.";
 
                     // Set whenever the NCV unit validates, even if the numerator is wrong. It
                     // drives the density rules and the popup gate, and it stays false until this
                     // field is validated.
-                    _isNCVVolumeUnit = unitParsedOne.DenominatorUnit.IsVolumeUnit();
-                    if (!_isNCVVolumeUnit && !unitParsedOne.DenominatorUnit.IsMassUnit())
+                    _isNCVVolumeUnit = UnitExtensions.IsVolumeUnit(unitParsedOne.DenominatorUnit);
+                    if (!_isNCVVolumeUnit && !UnitExtensions.IsMassUnit(unitParsedOne.DenominatorUnit))
                     {
                         string denominatorError = "NCV unit's denominator must be volume or mass based.";
                         errorMessage = string.IsNullOrWhiteSpace(errorMessage) ? denominatorError : $"{errorMessage} {denominatorError}";
@@ -629,10 +629,10 @@ public class ReferenceTableItemEditorControl : XtraUserControl, IEditorControl
                 {
                     CompoundQuantity unitParsedOne = UnitExtensions.ParseCompoundQuantity(value, 1);
 
-                    if (!unitParsedOne.NumeratorUnit.IsMassUnit())
+                    if (!UnitExtensions.IsMassUnit(unitParsedOne.NumeratorUnit))
                         errorMessage = "Density unit's numerator must be mass based.";
 
-                    if (!unitParsedOne.DenominatorUnit.IsVolumeUnit())
+                    if (!UnitExtensions.IsVolumeUnit(unitParsedOne.DenominatorUnit))
                     {
                         string denominatorError = "Density unit's denominator must be volume based.";
                         errorMessage = string.IsNullOrWhiteSpace(errorMessage) ? denominatorError : $"{errorMessage} {denominatorError}";
@@ -725,7 +725,7 @@ public class ReferenceTableItemEditorControl : XtraUserControl, IEditorControl
             _logAdapter.TraceEnter(new { sender, e }, traceLevel: 2);
             if (XtraMessageBox.Show("Are you sure you want to delete this item?", "Delete?", MessageBoxButtons.YesNo,
                     MessageBoxIcon.Warning) == DialogResult.No) return;
-            OnRaiseItemDeleted(new(_dtoNew));
+            OnRaiseItemDeleted(new(_dtoNew, 0, false));
             await this._referenceTableClient.DeleteReferenceTableItemAsync(this._dtoNew);
         }
         catch (Exception ex)

@@ -199,16 +199,16 @@ namespace RenveFen.Client.CarbonX
 				{
 					case "ReferenceTableNCVKey":
 						// SingleOrDefault throws if two entries share the same key.
-						isOutOfDate = _referenceTableNCVDto.SingleOrDefault(x => x.Key == e.CellValue as string)?.IsOutOfDate == true;
+						isOutOfDate = _referenceTableNCVDto.SingleOrDefault(x => x.Id.ToString() == e.CellValue as string)?.IsOutOfDate == true;
 						break;
 					case "ReferenceTableEFCO2Key":
-						isOutOfDate = _referenceTableEFCO2.SingleOrDefault(x => x.Key == e.CellValue as string)?.IsOutOfDate == true;
+						isOutOfDate = _referenceTableEFCO2.SingleOrDefault(x => x.Id.ToString() == e.CellValue as string)?.IsOutOfDate == true;
 						break;
 					case "ReferenceTableEFCH4Key":
-						isOutOfDate = _referenceTableEFCH4.SingleOrDefault(x => x.Key == e.CellValue as string)?.IsOutOfDate == true;
+						isOutOfDate = _referenceTableEFCH4.SingleOrDefault(x => x.Id.ToString() == e.CellValue as string)?.IsOutOfDate == true;
 						break;
 					case "ReferenceTableEFN2OKey":
-						isOutOfDate = _referenceTableEFN2O.SingleOrDefault(x => x.Key == e.CellValue as string)?.IsOutOfDate == true;
+						isOutOfDate = _referenceTableEFN2O.SingleOrDefault(x => x.Id.ToString() == e.CellValue as string)?.IsOutOfDate == true;
 						break;
 				}
 

@@ -97,10 +97,10 @@ namespace RenveFen.Client.CarbonX
                 // unlisted table all yield DEFAULT_NULL_TEXT.
                 result = referenceTable switch
                 {
-                    Data.DTO.CarbonX.ReferenceTable.NCV => _referenceTableNCVDto.SingleOrDefault(r => r.ID == id)?.Fuel ?? DEFAULT_NULL_TEXT,
-                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorCH4 => _referenceTableEFCH4.SingleOrDefault(r => r.ID == id)?.Fuel ?? DEFAULT_NULL_TEXT,
-                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorCO2 => _referenceTableEFCO2.SingleOrDefault(r => r.ID == id)?.Fuel ?? DEFAULT_NULL_TEXT,
-                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorN2O => _referenceTableEFN2O.SingleOrDefault(r => r.ID == id)?.Fuel ?? DEFAULT_NULL_TEXT,
+                    Data.DTO.CarbonX.ReferenceTable.NCV => _referenceTableNCVDto.SingleOrDefault(r => r.Id == id)?.Fuel ?? DEFAULT_NULL_TEXT,
+                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorCH4 => _referenceTableEFCH4.SingleOrDefault(r => r.Id == id)?.Fuel ?? DEFAULT_NULL_TEXT,
+                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorCO2 => _referenceTableEFCO2.SingleOrDefault(r => r.Id == id)?.Fuel ?? DEFAULT_NULL_TEXT,
+                    Data.DTO.CarbonX.ReferenceTable.EmissionFactorN2O => _referenceTableEFN2O.SingleOrDefault(r => r.Id == id)?.Fuel ?? DEFAULT_NULL_TEXT,
                     _ => DEFAULT_NULL_TEXT
                 };
             }

@@ -139,16 +139,16 @@ namespace RenveFen.Client.CarbonX
                     switch (((ReferenceTable)item.Value))
                     {
                         case ReferenceTable.ReferenceTableNCV:
-                            _ = _referenceTableNCVDto.Where(w => w.Tier.Contains(CARBON_TAX_TIER_TEXT)).OrderByDescending(x => x.ValidFrom).ToList();
+                            _ = _referenceTableNCVDto.Where(w => w.DisplayValue.Contains(CARBON_TAX_TIER_TEXT)).OrderByDescending(x => x.EffectiveDate).ToList();
                             break;
                         case ReferenceTable.ReferenceTableEFCO2:
-                            _ = _referenceTableEFCO2.OrderByDescending(x => x.ValidFrom).ToList();
+                            _ = _referenceTableEFCO2.OrderByDescending(x => x.EffectiveDate).ToList();
                             break;
                         case ReferenceTable.ReferenceTableEFCH4:
-                            _ = _referenceTableEFCH4.OrderByDescending(x => x.ValidFrom).ToList();
+                            _ = _referenceTableEFCH4.OrderByDescending(x => x.EffectiveDate).ToList();
                             break;
                         case ReferenceTable.ReferenceTableEFN2O:
-                            _ = _referenceTableEFN2O.OrderByDescending(x => x.ValidFrom).ToList();
+                            _ = _referenceTableEFN2O.OrderByDescending(x => x.EffectiveDate).ToList();
                             break;
                         default:
                             break;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Calculations.Standard;
+using TrialBalanceControl = RenveFen.Client.UserControls.Calculations.Standard.TrialBalanceControl;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Data;
@@ -244,6 +245,7 @@ namespace RenveFen.Client.Forms
         {
             try
             {
+#if RENVEFEN_OTHER_VERSION // the server-side loader (TaxPeriodStateManager/TaxPeriodWorkbookManager on a DbContext); the client opens the workbook control, which loads it from the server
                 WorkBookHelper loadedWorkbook;
 
                 // Any failure while finding, loading or navigating the workbook ends here with a
@@ -290,6 +292,31 @@ namespace RenveFen.Client.Forms
                         }
                     }
 
+#else
+                try
+                {
+                    Dictionary<string, string> State = new Dictionary<string, string>
+                    {
+                        { _FormWindowState.RequestedWindowType, "Workbook" },
+                        { _FormWindowState.CalculationType, "TP" },
+                        { _FormWindowState.CalculationID, taxPeriodID.ToString() }
+                    };
+
+                    if (!BringWindowToFront(State, newGroup))
+                    {
+                        UserControls.Calculations.Standard.WorkbookControl workbook = new UserControls.Calculations.Standard.WorkbookControl()
+                        {
+                            CurrentLockId = lockID,
+                            CurrentCompanyId = companyID,
+                            CalculationID = taxPeriodID
+                        };
+
+                        workbook.Initialise();
+
+                        AddDocument(workbook, newGroup);
+                    }
+
+#endif
                     // Empty or whitespace-only locations mean open only. Otherwise the cell is
                     // sent after the window is open or brought forward.
                     if (!string.IsNullOrWhiteSpace(sheetLocation))

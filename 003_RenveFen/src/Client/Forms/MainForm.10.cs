@@ -12,6 +12,7 @@ using RenveFen.Client.UserControls.Calculations.CarbonX;
 using RenveFen.Client.UserControls.Calculations.Standard;
 using DevExpress.XtraBars.Docking2010;
 using RenveFen.Client.UserControls.Comments;
+using WorkbookControl = RenveFen.Client.UserControls.Base.WorkbookControl;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Client.Forms.Dialogs.Calculations;
 

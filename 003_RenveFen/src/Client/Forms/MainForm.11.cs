@@ -114,7 +114,7 @@ namespace RenveFen.Client.Forms
             base.OnFormClosed(e);
             // After this, provider changes no longer call UpdateMenuStripAuthenticationProviders
             // for this closed form.
-            EventManager.RenveFenEventManager.Unsubscribe<EventManager.RenveFenEvents.ActiveAuthenticationProvidersChangedEvent>(UpdateMenuStripAuthenticationProviders);
+            Helpers.EventManager.RenveFenEventManager.Unsubscribe<Helpers.EventManager.RenveFenEvents.ActiveAuthenticationProvidersChangedEvent>(UpdateMenuStripAuthenticationProviders);
 
         }
 

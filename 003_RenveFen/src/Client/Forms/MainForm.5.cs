@@ -39,8 +39,8 @@ namespace RenveFen.Client.Forms
                 }
                 else
                 {
-                    NewCompanyWizard ctcCompanyWizard = new NewCompanyWizard();
-                    ctcCompanyWizard.CompanyCreated += new NewCompanyWizard.CompanyCreatedEvent(ctcCompanyWizard_CompanyCreated);
+                    NewCompanyWizard2 ctcCompanyWizard = new NewCompanyWizard2();
+                    ctcCompanyWizard.CompanyCreated += new NewCompanyWizard2.CompanyCreatedEvent(ctcCompanyWizard_CompanyCreated);
                     ctcCompanyWizard.ShowDialog(this);
                 }
             }
@@ -241,8 +241,8 @@ namespace RenveFen.Client.Forms
                             }
                             catch (Exception downloadEx)
                             {
-                                var asyncWaitOperationController = bdWaitController as WaitOperationManager.AsyncWaitOperationController;
-                                if (asyncWaitOperationController != null && asyncWaitOperationController.CancelCalled == true)
+                                var asyncWaitOperationController = bdWaitController;
+                                if (asyncWaitOperationController != null && asyncWaitOperationController.CancellationToken.IsCancellationRequested == true)
                                 {
                                     updateCancelled = true;
                                 }

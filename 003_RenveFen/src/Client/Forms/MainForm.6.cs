@@ -23,6 +23,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Managers;
 using RenveFen.Client.Forms.Base.Dialogs;
 using RenveFen.Client.Forms.Integration;
+using RenveFen.Client.Forms.Dialogs.Global;
 using RenveFen.Data;
 using RenveFen.Logic;
 using RenveFen.Tracer;
@@ -98,11 +99,8 @@ namespace RenveFen.Client.Forms
             {
                 object[] args = new object[]
                     { Program.CurrentUser };
-                AdvServiceEditorForm advForm = new AdvServiceEditorForm(args, settings: new Helpers.Integration.AdvancedHttpRequestSettings("URL Here"),
-                    enableClassificationFiltering: true,
-                    enableAppRequestTypeSelection: true,
-                    enableWebProtocol: true, enableHttpHeader: true, enableHttpTimeout: true,
-                    enableRequestParameters: true, enableRequestHeaderData: true, enableAdditionalData: true);
+                AdvServiceEditorForm advForm = new AdvServiceEditorForm(args, new Helpers.Integration.AdvancedHttpRequestSettings("URL Here"),
+                    isInSystemAdminSettingsMode: true);
                 advForm.ShowDialog();
             }
             catch (Exception exception)

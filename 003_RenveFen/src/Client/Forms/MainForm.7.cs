@@ -10,6 +10,7 @@ using Serilog;
 using Serilog.Events;
 using RenveFen.Client.Forms.Dialogs.Managers;
 using RenveFen.Client.Forms.Dialogs.General;
+using RenveFen.Client.Forms.Dialogs.Global;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Managers;
 using RenveFen.Data;

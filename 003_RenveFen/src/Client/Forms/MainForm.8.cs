@@ -181,6 +181,8 @@ namespace RenveFen.Client.Forms
                 {
                     // The packages are stored through the captured local pendingUpgrades. The
                     // lambda itself always reports success.
+                    Program.SystemInfo = Utils.ServerGetCall<RenveFen.Data.SystemInfo>("Access/GetSystemInfo");
+                    UseAD = Program.SystemInfo.UseAD;
                     var packages = Utils.ServerGetCall<List<PackageInfoDto>>("Access/GetPackages?includeIntegrationPackages=true", null);
                     pendingUpgrades = packages;
                     return true;

@@ -7,6 +7,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.UserControls.Calculations.Provisional;
 using RenveFen.Client.UserControls.Base;
+using WorkbookControl = RenveFen.Client.UserControls.Calculations.Provisional.WorkbookControl;
 
 using RenveFen.Tracer.Serilog.Adapters;
 

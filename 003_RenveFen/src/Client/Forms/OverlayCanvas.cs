@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
+using static RenveFen.Client.Helpers.MappingUIPainter;
+using static RenveFen.Client.Helpers.SplinePlotters;
 
 namespace RenveFen.Client.Forms
 {

@@ -190,6 +190,7 @@ namespace RenveFen.Client.Helpers
                     foreach (var mapping in (CurrentMappings ?? new List<WorksheetMapping>()).Where(m => m.WorksheetRow == cell.ID))
                         record.LinkedEndpoints.Add(new MappingEndpointRecord(mapping));
                     record.FlaggedForDeletion = marked.Contains(cell.ID);
+                    record.Icon = record.IsLookup ? MappableLookupImage : MappableCellImage;
                     records.Add(record);
                 }
                 MarkedForDelete.Clear();
@@ -218,6 +219,12 @@ namespace RenveFen.Client.Helpers
 
         /// <summary>During a drag: the calculation item of DropTargetCell.</summary>
         public static long DragDropItemID { get; set; }
+
+        /// <summary>The icon of a mappable cell in the mapping manager (set from the manager's image list).</summary>
+        public static Image MappableCellImage { get; set; }
+
+        /// <summary>The icon of a mappable lookup cell in the mapping manager.</summary>
+        public static Image MappableLookupImage { get; set; }
 
         public static Cursor DragMapCursorOK { get; set; }
 
@@ -447,6 +454,67 @@ namespace RenveFen.Client.Helpers
             var mapping = block.CurrentMappings.FirstOrDefault(m => m.ItemID == tag.ItemID.Value);
             if (mapping != null)
                 selector.SetSelectedRowFromCalc(CurrentCalculationID, mapping.WorksheetRow, tag.ItemID.Value);
+        }
+
+        #endregion
+
+        #region Mapping checks and navigation
+
+        /// <summary>
+        /// Counts the calculation's mappings whose workbook cell no longer exists among its mappable cells and shows the
+        /// count as a warning in the mapping manager (no warning when there are none).
+        /// </summary>
+        public static void CheckBrokenLinks(TaxPeriodMapData block, LockInfo lockInfo)
+        {
+            if (block == null)
+                return;
+            var cellIDs = new HashSet<int>(block.Records.Concat(block.UnsavedRecords).Select(r => r.MapSheetRowID));
+            var broken = (block.CurrentMappings ?? new List<WorksheetMapping>()).Count(m => !cellIDs.Contains(m.WorksheetRow));
+            var selector = GetMapSelectorWindow();
+            if (selector != null && broken > 0)
+                selector.SetStatusMessage($"{broken} mapping(s) point at workbook cells that no longer exist.", true);
+        }
+
+        /// <summary>
+        /// Opens (or brings forward) the calculation screen of a mapped item, decoded from its ItemType into screen and
+        /// qualifier, and selects the item's row; unknown screens open nothing (as the workbook's own Go To Mapping).
+        /// </summary>
+        public static void NavigateToCalculationCell(Tuple<string, string> decodedItemTag, long itemId, TaxPeriodMapData block, LockInfo lockInfo)
+        {
+            if (decodedItemTag == null || block == null || lockInfo == null)
+                return;
+            var form = Program.MainTCForm;
+            var companyID = block.CurrentCompanyID;
+            var calculationID = block.CurrentCalculationID;
+            var tag = decodedItemTag.Item2;
+            switch (decodedItemTag.Item1)
+            {
+                case "DTC":
+                    form.ShowDTC(companyID, calculationID, block.LinkedWorkbookControl?.ThisCalculation?.OpeningBalancesEntered ?? false, lockInfo.LockID, itemId, tag);
+                    break;
+                case "RTC":
+                case "RTCH":
+                    form.ShowRTC(companyID, calculationID, lockInfo.LockID, itemId, tag);
+                    break;
+                case "CTC":
+                    form.ShowCTC(companyID, block.TaxHeaderID, itemId);
+                    break;
+                case "CTL":
+                    form.ShowCTL(companyID, calculationID, lockInfo.LockID, itemId);
+                    break;
+                case "RTL":
+                    form.ShowRTL(companyID, calculationID, lockInfo.LockID, itemId);
+                    break;
+                case "CBC":
+                    form.ShowCBC(companyID, calculationID, lockInfo.LockID, itemId, tag);
+                    break;
+                case "GLR":
+                    form.ShowGLR(companyID, calculationID, lockInfo.LockID, itemId, tag);
+                    break;
+                case "DISBS":
+                    form.ShowDISBS(companyID, calculationID, lockInfo.LockID, itemId);
+                    break;
+            }
         }
 
         #endregion

@@ -49,6 +49,16 @@ namespace RenveFen.Client.Helpers
 
         }
 
+        /// <summary>
+        /// The same for the SpreadsheetGear workbook of the workbook screen: it is handed over as its .xlsx document.
+        /// </summary>
+        public static string RestoreDataSheetsFromDefinitions(List<IntegrationDefinition> integrationDefinitions, SpreadsheetGear.IWorkbook wbMain)
+        {
+            var workbook = new Workbook();
+            workbook.LoadDocument(wbMain.SaveToMemory(SpreadsheetGear.FileFormat.OpenXMLWorkbook), DocumentFormat.OpenXml);
+            return RestoreDataSheetsFromDefinitions(integrationDefinitions, workbook);
+        }
+
         public static void RenderSheet(IntegrationDefinition definition, Worksheet _targetWorksheet)
         {
             var currentImportDefinition = Utils.ServerPostCall<DataImportMapDefinition>("DataImportMapping/GetImportDataMapping", definition.ID);

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Windows;
+using Point = System.Drawing.Point;
 using RenveFen.Client;
 using RenveFen.Client.Forms;
 using RenveFen.Tracer.Serilog.Adapters;

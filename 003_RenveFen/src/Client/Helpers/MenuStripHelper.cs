@@ -7,6 +7,7 @@ using System.Xml;
 using DevExpress.XtraBars;
 using RenveFen.Client.Properties;
 using RenveFen.Tracer.Serilog.Adapters;
+using EH = RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 
 namespace RenveFen.Client.Helpers

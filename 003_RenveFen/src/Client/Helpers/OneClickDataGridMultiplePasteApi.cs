@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
+using RenveFen.Utilities.Extensions;
 
 namespace RenveFen.Client.Helpers
 {

@@ -13,6 +13,7 @@ namespace RenveFen.Client.Helpers
     using System.Windows.Forms;
 
     using RenveFen.Tracer.Serilog.Adapters;
+    using EH = RenveFen.Tracer.Serilog.Adapters;
     using RenveFen.Utilities;
     #endregion
 

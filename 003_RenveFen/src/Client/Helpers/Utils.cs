@@ -443,6 +443,39 @@ namespace RenveFen.Client.Helpers
                 throw;
             }
         }
+        /// <summary>
+        /// Downloads one file (the update installer) to a path, showing its progress in the blocking wait operation
+        /// that runs it. The download stops with a TimeoutException after the timeout and with an
+        /// OperationCanceledException when the wait operation is cancelled.
+        /// </summary>
+        public sealed class DownloadManager : IDisposable
+        {
+            private ConnectionUtils.HttpClientDownloadWithProgress _download;
+
+            public async Task StartDownloadAsync(string url, string destinationPath, TimeSpan timeout, WaitOperationManager.BlockingWaitOperationController waitController)
+            {
+                _download?.Dispose();
+                _download = new ConnectionUtils.HttpClientDownloadWithProgress(url, destinationPath, Global.GetProxyInfo(), Program.InstanceToken);
+                _download.ProgressChanged += (totalFileSize, totalBytesDownloaded, progressPercentage) =>
+                    waitController?.UpdateOperation(new MeasuredWaitOperationTask("Downloading update", Path.GetFileName(destinationPath), 100, (int)(progressPercentage ?? 0)));
+
+                var downloadTask = _download.StartDownload();
+                var cancellationToken = waitController?.CancellationToken ?? CancellationToken.None;
+                var finished = await Task.WhenAny(downloadTask, Task.Delay(timeout, cancellationToken)).ConfigureAwait(false);
+                if (finished != downloadTask)
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+                    throw new TimeoutException($"The download of {url} did not finish within {timeout}.");
+                }
+                await downloadTask.ConfigureAwait(false);
+            }
+
+            public void Dispose()
+            {
+                _download?.Dispose();
+                _download = null;
+            }
+        }
     }  //  class Utils
 
 } //  namespace RenveFen.Client.Helpers

@@ -14,6 +14,15 @@ namespace RenveFen.Client.Helpers
     {
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter logger =
             RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WorkbookHelperDevX));
+
+        /// <summary>
+        /// The recon data sheets of a SpreadsheetGear workbook (the base workbook screen): one (target address, sheet name,
+        /// worksheet) per recon definition, in definition order; other definitions are skipped.
+        /// </summary>
+        public static List<Tuple<string, string, SpreadsheetGear.IWorksheet>> GetReconDataSheetCells(SpreadsheetGear.IWorksheets sheets, List<IntegrationDefinition> workBookIntegrationDefinitions)
+        {
+            return workBookIntegrationDefinitions.Where(s => s.IsReconSheet).Select(s => Tuple.Create(s.Settings.ReconTargetAddress, s.SheetName, sheets[s.SheetName])).ToList();
+        }
         /// <summary>
         /// Returns one entry per recon sheet as (formula of the recon target cell, sheet name,
         /// sheet), in definition order. An empty list comes back when no definition is marked as a

@@ -79,7 +79,7 @@ namespace RenveFen.Client.Helpers
         {
             private System.Windows.Forms.ListView RealTimeOutputList;
 
-            public WorkbookControlReference(WorkbookControl workbookControl, Workbook workbookView)
+            public WorkbookControlReference(WorkbookControl workbookControl, SpreadsheetGear.Windows.Forms.WorkbookView workbookView)
             {
                 this.workbookControl = workbookControl;
                 this.WorkbookView = workbookView;
@@ -88,7 +88,7 @@ namespace RenveFen.Client.Helpers
             public bool IsModified { get; set; }
             public bool UpdateAllMappings { get; set; }
             public WorkbookControl workbookControl { get; }
-            public Workbook WorkbookView { get; }
+            public SpreadsheetGear.Windows.Forms.WorkbookView WorkbookView { get; }
             public DateTime AutoSaveTime { get; set; }
             public List<WorkbookLogUtils.WorkbookEventLogEntry> EventLog = new List<WorkbookLogUtils.WorkbookEventLogEntry>();
 
@@ -526,7 +526,7 @@ namespace RenveFen.Client.Helpers
         /// The first due time is one full interval after registration. A workbook is still queued
         /// only once IsModified becomes true.
         /// </summary>
-        public static void RegisterWorkbook(WorkbookControl control, Workbook view)
+        public static void RegisterWorkbook(WorkbookControl control, SpreadsheetGear.Windows.Forms.WorkbookView view)
         {
             WorkbookControlReference newReference = new WorkbookControlReference(control, view);
             newReference.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
@@ -702,14 +702,14 @@ namespace RenveFen.Client.Helpers
                             string sheetName = item.cell.Worksheet.Name;
                             // The cell's current sheet name is looked up again, so navigation
                             // still works after the sheet has been renamed.
-                            workbookcontrol.wbMain.Document.Worksheets.ActiveWorksheet = workbookcontrol.wbMain.Document.Worksheets[sheetName];
-                            workbookcontrol.wbMain.Document.Worksheets.ActiveWorksheet.Range[item.cell.RelativeAddressDevX()].Select();
+                            workbookcontrol.wbMain.ActiveWorksheet = workbookcontrol.wbMain.ActiveWorkbook.Worksheets[sheetName];
+                            workbookcontrol.wbMain.ActiveWorksheet.Cells[RenveFen.Utilities.WorkbookUtils.RelativeAddressDevX(item.cell)].Select();
                             workbookcontrol.EnsureSelectedCellIsVisible(true);
                         }
                         else
                         {
-                            workbookcontrol.wbMain.Document.Worksheets.ActiveWorksheet = workbookcontrol.wbMain.Document.Worksheets[item.originalWorksheetName];
-                            workbookcontrol.wbMain.Document.Worksheets.ActiveWorksheet.Range[item.originalCellAddress].Select();
+                            workbookcontrol.wbMain.ActiveWorksheet = workbookcontrol.wbMain.ActiveWorkbook.Worksheets[item.originalWorksheetName];
+                            workbookcontrol.wbMain.ActiveWorksheet.Cells[item.originalCellAddress].Select();
                             workbookcontrol.EnsureSelectedCellIsVisible(true);
                         }
                     }

@@ -1,4 +1,5 @@
 using EnumsNET;
+using RenveFen.Framework.Model.Entities;
 
 using System;
 
@@ -13,7 +14,7 @@ namespace RenveFen.Client.UserControls {
 
             // Parsing goes through the argument's text, so both enum values and their names are
             // accepted.
-            if (!Enums.TryParse(arg.ToString(), out EventEntry entry)) {
+            if (!Enums.TryParse(arg.ToString(), out ControlledForeignCompanyHistory.EventEntry entry)) {
                 throw new ArgumentException("Value cannot be parsed as an ActionEntry.");
             }
 

@@ -21,6 +21,7 @@ using RenveFen.Client.Forms.Integration;
 using RenveFen.Client.Helpers.Integration;
 using RenveFen.Client.Helpers.Integration.Parameters;
 using RenveFen.Tracer.Serilog.Adapters;
+using static MoreLinq.Extensions.ForEachExtension;
 using DocumentPosition = DevExpress.XtraRichEdit.API.Native.DocumentPosition;
 
 #endregion

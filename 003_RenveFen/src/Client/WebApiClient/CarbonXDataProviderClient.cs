@@ -52,7 +52,7 @@ namespace RenveFen.Client.WebApiClient
             return SendAsync<RenveFen.Data.DTO.CarbonX.DataProviderDto>("POST", "AddOrUpdateDataProvider", dataProvider, cancellationToken);
         }
 
-        public virtual async System.Threading.Tasks.Task<RenveFen.Data.DeleteObjectResult?> DeleteDataProviderAsync(RenveFen.Data.DTO.CarbonX.DataProviderDto dataProvider, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))
+        public virtual async System.Threading.Tasks.Task<RenveFen.Data.DeleteObjectResult> DeleteDataProviderAsync(RenveFen.Data.DTO.CarbonX.DataProviderDto dataProvider, System.Threading.CancellationToken cancellationToken = default(System.Threading.CancellationToken))
         {
             return await SendAsync<RenveFen.Data.DeleteObjectResult>("POST", "DeleteDataProvider", dataProvider, cancellationToken).ConfigureAwait(false);
         }

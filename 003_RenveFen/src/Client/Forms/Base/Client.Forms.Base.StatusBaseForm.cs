@@ -73,6 +73,14 @@ namespace RenveFen.Client.Forms.Base {
         /// <summary>
         /// Represents the constructor for the StatusBaseForm.
         /// </summary>
+        /// <summary>
+        /// Called by the opener after the dialog's ID properties are set and before it is shown, as RefreshControl.Initialise
+        /// is for screens; a dialog that must prepare itself from those IDs before loading overrides it. Its data is loaded
+        /// on Load.
+        /// </summary>
+        public virtual void Initialise() {
+        }
+
         public StatusBaseForm() {
             // The progress bar is created inside InitializeComponent, so its style can only be set
             // after that call returns.

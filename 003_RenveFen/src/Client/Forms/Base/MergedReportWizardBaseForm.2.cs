@@ -40,12 +40,12 @@ namespace RenveFen.Client.Forms.Base
 			byte[] newFile = null)
 			: this()
 		{
-			gdt = company;
-			gdu = calculationType;
-			gdv = calculationID;
-			gdw = columnFilterSheetName;
-			gdx = rowFilterSheetName;
-			gdz = newFile;
+			_currentCompany = company;
+			_calculationType = calculationType;
+			_calculationID = calculationID;
+			_columnFilterSheetName = columnFilterSheetName;
+			_rowFilterSheetName = rowFilterSheetName;
+			_rightReportFile = newFile;
 		}
 
 		/// <summary>
@@ -97,9 +97,9 @@ namespace RenveFen.Client.Forms.Base
 
 		protected virtual MergedReportPreviewData GetMergePreview(
 			MergedReport mergedReport,
-			List<string[]> rightFileLines,
-			List<string> deletedKeysToKeep,
-			bool blankKeptDeletedRows)
+			List<string[]> rightFileLines = null,
+			List<string> deletedKeysToKeep = null,
+			bool blankKeptDeletedRows = false)
 		{
 			return null;
 		}

@@ -547,7 +547,7 @@ namespace RenveFen.Client.Forms.Base
                 }
 
                 // Only the first classification with a matching account number is used.
-                var clarificationItem = classificationList.Find(x => x.AccountNumber == key);
+                var clarificationItem = classificationList.Find(x => x.KeyValue == key);
                 if (clarificationItem != null)
                 {
                     var clarificationBranch = RenveFen.Data.SelectHelper.FilterItem(_allClassifiers, clarificationItem.ClassifierID);

@@ -54,10 +54,11 @@ public partial class MergedReportWizardBaseForm : AutoCloseBaseForm
 		RenveFen.Utilities.WaitOperations.WaitOperationManager.Instance.StartBlockingWaitOperation(this.FindForm(),
 			RenveFen.Utilities.WaitOperations.WaitOperationTask.CreateIndeterminateTask(msg), controller => {
 				using (var d = new PerfCounter("Save(report)")) {
-					Save(report);
+					// Save and tax-id/classifier update are one step: the subclass's DoMerge.
+					DoMerge(RowFilterSheetName, ColumnFilterSheetName, report, MiscUtils.GenerateIntSequenceString(_selectedRowList), _leftFileLines, _newRightFileLines, deletedKeysToKeep, classifierAllocation);
 				}
 				using (var d = new PerfCounter("UpdateMainMergedTaxIdsAndClassifierIds(report, deletedKeysToKeep, classifierAllocation)")) {
-					UpdateMainMergedTaxIdsAndClassifierIds(report, deletedKeysToKeep, classifierAllocation);
+					// UpdateMainMergedTaxIdsAndClassifierIds(report, deletedKeysToKeep, classifierAllocation): done by DoMerge above.
 				}
 			});
 		// Setting DialogResult to OK before closing tells the caller the report was saved.

@@ -15,6 +15,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.Forms.Base;
 using RenveFen.Utilities;
+using RenveFen.Utilities.WaitOperations;
 using CloseReason = DevExpress.XtraEditors.Controls.CloseReason;
 using Control = System.Windows.Forms.Control;
 
@@ -186,7 +187,7 @@ namespace RenveFen.Client.Forms.Integration
             IntegrationDefinition.SheetName = txtSheetName.Text;  //Updates the sheet name
             spreadsheetControl1.ActiveWorksheet.Name = IntegrationDefinition.SheetName;
             //Draws the sheet from the currently populated columns
-            IntegrationDefinitionUtils.DrawSheetFromIntegrationDefinition(true, spreadsheetControl1.ActiveWorksheet, IntegrationDefinition, false);
+            IntegrationDefinitionUtils.DrawSheetFromIntegrationDefinition(IntegrationDefinitionUtils.DrawingModes.DesignMode, spreadsheetControl1.ActiveWorksheet, IntegrationDefinition, false);
 
             RepopulateColumnList(previouslySelectedIndex);
             spreadsheetControl1.EndUpdate();  //Ends the control's update
@@ -762,7 +763,7 @@ namespace RenveFen.Client.Forms.Integration
             templatedItemElement3.TextAlignment = DevExpress.XtraEditors.TileItemContentAlignment.MiddleLeft;
             templatedItemElement4.ColumnIndex = 2;
             templatedItemElement4.FieldName = "";
-            templatedItemElement4.ImageOptions.Image = global::RenveFen.Properties.Resources.new_star;
+            templatedItemElement4.ImageOptions.Image = global::RenveFen.Client.Properties.Resources.new_star;
             templatedItemElement4.ImageOptions.ImageAlignment = DevExpress.XtraEditors.TileItemContentAlignment.MiddleCenter;
             templatedItemElement4.ImageOptions.ImageScaleMode = DevExpress.XtraEditors.TileItemImageScaleMode.NoScale;
             templatedItemElement4.RowIndex = 1;
@@ -799,7 +800,7 @@ namespace RenveFen.Client.Forms.Integration
             templatedItemElement6.TextAlignment = DevExpress.XtraEditors.TileItemContentAlignment.MiddleLeft;
             templatedItemElement7.ColumnIndex = 2;
             templatedItemElement7.FieldName = "";
-            templatedItemElement7.ImageOptions.Image = global::RenveFen.Properties.Resources.flag_yellow;
+            templatedItemElement7.ImageOptions.Image = global::RenveFen.Client.Properties.Resources.flag_yellow;
             templatedItemElement7.ImageOptions.ImageAlignment = DevExpress.XtraEditors.TileItemContentAlignment.MiddleCenter;
             templatedItemElement7.ImageOptions.ImageScaleMode = DevExpress.XtraEditors.TileItemImageScaleMode.NoScale;
             templatedItemElement7.RowIndex = 1;
@@ -833,9 +834,9 @@ namespace RenveFen.Client.Forms.Integration
             // 
             // btnSave
             // 
-            this.btnSave.Appearance.Image = global::RenveFen.Properties.Resources.tb_save;
+            this.btnSave.Appearance.Image = global::RenveFen.Client.Properties.Resources.tb_save;
             this.btnSave.Appearance.Options.UseImage = true;
-            this.btnSave.ImageOptions.Image = global::RenveFen.Properties.Resources.disk;
+            this.btnSave.ImageOptions.Image = global::RenveFen.Client.Properties.Resources.disk;
             this.btnSave.Location = new System.Drawing.Point(989, 648);
             this.btnSave.MinimumSize = new System.Drawing.Size(100, 0);
             this.btnSave.Name = "btnSave";
@@ -848,11 +849,11 @@ namespace RenveFen.Client.Forms.Integration
             // 
             // simpleButton1
             // 
-            this.simpleButton1.Appearance.Image = global::RenveFen.Properties.Resources.tb_save;
+            this.simpleButton1.Appearance.Image = global::RenveFen.Client.Properties.Resources.tb_save;
             this.simpleButton1.Appearance.Options.UseImage = true;
             this.simpleButton1.CausesValidation = false;
             this.simpleButton1.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-            this.simpleButton1.ImageOptions.Image = global::RenveFen.Properties.Resources.cancel;
+            this.simpleButton1.ImageOptions.Image = global::RenveFen.Client.Properties.Resources.cancel;
             this.simpleButton1.Location = new System.Drawing.Point(1094, 648);
             this.simpleButton1.MinimumSize = new System.Drawing.Size(100, 0);
             this.simpleButton1.Name = "simpleButton1";
@@ -920,13 +921,13 @@ namespace RenveFen.Client.Forms.Integration
             this.layoutControlGroup1.Name = "Root";
             this.layoutControlGroup1.Size = new System.Drawing.Size(1208, 682);
             this.layoutControlGroup1.TextVisible = false;
-            imageOptions1.Image = global::RenveFen.Properties.Resources.add;
-            imageOptions2.Image = global::RenveFen.Properties.Resources.edit;
-            imageOptions3.Image = global::RenveFen.Properties.Resources.delete;
-            imageOptions4.Image = global::RenveFen.Properties.Resources.new_star;
-            imageOptions5.Image = global::RenveFen.Properties.Resources.flag_yellow;
-            imageOptions6.Image = global::RenveFen.Properties.Resources.triangle_up;
-            imageOptions7.Image = global::RenveFen.Properties.Resources.triangle_down;
+            imageOptions1.Image = global::RenveFen.Client.Properties.Resources.add;
+            imageOptions2.Image = global::RenveFen.Client.Properties.Resources.edit;
+            imageOptions3.Image = global::RenveFen.Client.Properties.Resources.delete;
+            imageOptions4.Image = global::RenveFen.Client.Properties.Resources.new_star;
+            imageOptions5.Image = global::RenveFen.Client.Properties.Resources.flag_yellow;
+            imageOptions6.Image = global::RenveFen.Client.Properties.Resources.triangle_up;
+            imageOptions7.Image = global::RenveFen.Client.Properties.Resources.triangle_down;
             this.lcgSheetPreview.CustomHeaderButtons.AddRange(new DevExpress.XtraEditors.ButtonPanel.IBaseButton[] {
             new DevExpress.XtraEditors.ButtonsPanelControl.GroupBoxButton("Add", true, imageOptions1, DevExpress.XtraBars.Docking2010.ButtonStyle.PushButton, "", -1, true, null, true, false, true, null, -1),
             new DevExpress.XtraEditors.ButtonsPanelControl.GroupBoxButton("Edit", true, imageOptions2, DevExpress.XtraBars.Docking2010.ButtonStyle.PushButton, "", -1, true, null, true, false, true, null, -1),

@@ -58,7 +58,7 @@ namespace RenveFen.Client.Forms.Integration
             var operationTask = new MeasuredWaitOperationTask("Preparing data...",string.Empty,100,10);
             var dt = WaitOperationManager.Instance.StartBlockingWaitOperation(this, operationTask, op => 
             {
-                var result = DataTableHelpers.WriteToOutgoingSheet(this, _targetWorksheet, _currentMappingDefinition, op,
+                var result = WriteToOutgoingSheet(this, _targetWorksheet, _currentMappingDefinition, op,
                     ref _lastImportParseErrors, out var writeOutcome);
                 LastWriteToSheetOutcome = writeOutcome;
                 return result;

@@ -98,7 +98,7 @@ namespace RenveFen.Client.Forms.Integration
                         if (!IsColumnMappable(mappedColumn, importHelperSheet))
                         {
                             // Add an UnmappableColumn issue if there isn't already one for this column.
-                            if (!_mappingIssues.Any(x => x is MappedColumnRemovedIssue && ((MappedColumnRemovedIssue)x).MappingColumnReferenced == mappedColumn.MapsToSpreadSheetColumn))
+                            if (!_mappingIssues.Any(x => x is MappedColumnRemovedIssue && ((MappedColumnRemovedIssue)x).ColumnName == mappedColumn.MapsToSpreadSheetColumn))
                             {
                                 _mappingIssues.Add(new MappedColumnRemovedIssue(mappedColumn.MapsToSpreadSheetColumn));
                             }
@@ -140,7 +140,7 @@ namespace RenveFen.Client.Forms.Integration
             // A match needs both the cell value type expected for the mapped column type and a
             // name that equals it ignoring case. A lookup key missing from CellValueForEquals
             // throws.
-            var isColumnMappable = validMappableColumns.ToList().Any(c => c.Value.DataType == ImportHelpersConfiguration.CellValueForEquals[mappedColumn.Type] && c.Value.ToString().Equals(mappedColumn.ColumnName, StringComparison.OrdinalIgnoreCase));
+            var isColumnMappable = validMappableColumns.ToList().Any(c => c.Value.Type == ImportHelpersConfiguration.CellValueForEquals[mappedColumn.Type] && c.Value.ToString().Equals(mappedColumn.ColumnName, StringComparison.OrdinalIgnoreCase));
             return isColumnMappable;
         }
 

@@ -66,7 +66,7 @@ namespace RenveFen.Client.Forms.Wizards
 
             if (!PreSelectedWindow)
             {
-                List<Company> companies = CompanyCalcdetails.GetAllCompanies();
+                List<TaxCalcWizardDto.CompanyDto> companies = CompanyCalcdetails.GetAllCompanies();
                 CompaniesToLoad = Utils.ServerPostCall<List<TaxCalcWizardDto.CompanyDto>>("Global/GetCompanyWithLockState", new Dictionary<string, object>
                 {
                     { "Companies", companies }

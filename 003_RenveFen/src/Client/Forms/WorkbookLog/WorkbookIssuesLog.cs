@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RenveFen.Client.Helpers.NewWorkbookUtils;
 using RenveFen.Client.UserControls.Base;
 using RenveFen.Utilities;
 
@@ -12,6 +13,12 @@ namespace RenveFen.Client.Forms.WorkbookLog
 	public class WorkbookIssuesLog : DevExpress.XtraEditors.XtraForm
 		{
 		private WorkbookControl linkedWorkbook = null;
+
+		/// <summary>
+		/// Checks a DevExpress copy of the linked workbook (the workbook view itself is a SpreadsheetGear one), taken
+		/// when the log opens.
+		/// </summary>
+		private DevXCircularReferenceChecker circularReferenceChecker;
 		private ImageList imageList = new ImageList();
 
 		public WorkbookIssuesLog(WorkbookControl linkToWorkbook, Image image)
@@ -19,9 +26,12 @@ namespace RenveFen.Client.Forms.WorkbookLog
 			InitializeComponent();
 
 			linkedWorkbook = linkToWorkbook;
+			var workbookCopy = new DevExpress.Spreadsheet.Workbook();
+			workbookCopy.LoadDocument(linkedWorkbook.wbMain.ActiveWorkbook.SaveToMemory(SpreadsheetGear.FileFormat.OpenXMLWorkbook));
+			circularReferenceChecker = new DevXCircularReferenceChecker(workbookCopy);
 			// The form rebuilds whenever the checker reports a change, so it must unsubscribe on
 			// closing.
-			linkedWorkbook.circularReferenceChecker.CellsCheckedChanged += CircularReferenceChecker_CellsCheckedChanged;
+			circularReferenceChecker.CellsCheckedChanged += CircularReferenceChecker_CellsCheckedChanged;
 			imageList.Images.Add(image);
 			issuesList.SmallImageList = imageList;
             }
@@ -33,6 +43,8 @@ namespace RenveFen.Client.Forms.WorkbookLog
 
 		private void WorkbookIssuesLog_Load(object sender, EventArgs e)
             {
+			// The check raises CellsCheckedChanged, which rebuilds the list.
+			circularReferenceChecker.checkBookForCircularReferences();
             RebuildList();
             }
 
@@ -45,7 +57,7 @@ namespace RenveFen.Client.Forms.WorkbookLog
 				issuesList.Items.Clear();
 
 				// Add circular reference cells
-				foreach (var cellCL in linkedWorkbook.circularReferenceChecker.CircularCells)
+				foreach (var cellCL in circularReferenceChecker.CircularCells)
 					{
 					ListViewItem lvi = new ListViewItem();
 					lvi.Text = cellCL.AbsoluteAddressWithSheetDevX();
@@ -63,7 +75,7 @@ namespace RenveFen.Client.Forms.WorkbookLog
 					}
 
 				// Add error cells
-				foreach (var cellCL in linkedWorkbook.circularReferenceChecker.ErrorCells)
+				foreach (var cellCL in circularReferenceChecker.ErrorCells)
 					{
 					ListViewItem lvi = new ListViewItem();
 					lvi.Text = cellCL.AbsoluteAddressWithSheetDevX();
@@ -92,8 +104,8 @@ namespace RenveFen.Client.Forms.WorkbookLog
 				string trimmedSheetName = WorkbookUtils.SheetName(cellCL);
 				// The sheet must be made active before the cell is selected; selecting first would
 				// target whichever sheet was already showing.
-				linkedWorkbook.wbMain.Document.Worksheets.ActiveWorksheet = linkedWorkbook.wbMain.Document.Worksheets[trimmedSheetName];
-				linkedWorkbook.wbMain.SelectedCell = cellCL;
+				linkedWorkbook.wbMain.ActiveWorksheet = linkedWorkbook.wbMain.ActiveWorkbook.Worksheets[trimmedSheetName];
+				linkedWorkbook.wbMain.ActiveWorksheet.Cells[cellCL.GetReferenceA1()].Select();
 				linkedWorkbook.EnsureSelectedCellIsVisible(true);
 				}
 			}
@@ -104,7 +116,7 @@ namespace RenveFen.Client.Forms.WorkbookLog
 				{
 				// Unhooking here stops the checker from keeping this closed form alive and calling
 				// RebuildList on disposed controls.
-				linkedWorkbook.circularReferenceChecker.CellsCheckedChanged -= CircularReferenceChecker_CellsCheckedChanged;
+				circularReferenceChecker.CellsCheckedChanged -= CircularReferenceChecker_CellsCheckedChanged;
 				}
             }
 

@@ -398,8 +398,8 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
                                 string sheetName = RenveFen.Utilities.WorkbookUtils.SheetName(cell);
                                 // The sheet is made active first because selection only applies to
                                 // cells on the active worksheet.
-                                this.workbookControl.wbMain.Document.Worksheets.ActiveWorksheet = this.workbookControl.wbMain.Document.Worksheets[sheetName];
-                                this.workbookControl.wbMain.SelectedCell = cell;
+                                this.workbookControl.wbMain.ActiveWorksheet = this.workbookControl.wbMain.ActiveWorkbook.Worksheets[sheetName];
+                                this.workbookControl.wbMain.ActiveWorksheet.Cells[cell.GetReferenceA1()].Select();
                                 this.workbookControl.EnsureSelectedCellIsVisible(true);
                             }
                         }
@@ -408,8 +408,8 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
                         {
                             DevExpress.Spreadsheet.CellRange range = diagramItem.Tag as DevExpress.Spreadsheet.CellRange;
                             string sheetName = RenveFen.Utilities.WorkbookUtils.SheetName(range);
-                            this.workbookControl.wbMain.Document.Worksheets.ActiveWorksheet = this.workbookControl.wbMain.Document.Worksheets[sheetName];
-                            this.workbookControl.wbMain.Selection = range;
+                            this.workbookControl.wbMain.ActiveWorksheet = this.workbookControl.wbMain.ActiveWorkbook.Worksheets[sheetName];
+                            this.workbookControl.wbMain.ActiveWorksheet.Cells[range.GetReferenceA1()].Select();
                             this.workbookControl.EnsureSelectedCellIsVisible(true);
 
                         }

@@ -284,11 +284,11 @@ namespace RenveFen.Client.Helpers.Comments
                     // a column that is also mining and income, and mining only for an income
                     // column.
                     if (column.IsIncomeCategory)
-                        dictInfo.FlagData = SystemCommentFlags.IsIncomeCat;
+                        dictInfo.FlagData = SystemCommentFlags.IncomeCategory;
                     if (column.IsIncomeCategory && column.IsMiningIncome)
-                        dictInfo.FlagData = SystemCommentFlags.IsIncomeCat | SystemCommentFlags.IsMiningCategory;
+                        dictInfo.FlagData = SystemCommentFlags.IncomeCategory | SystemCommentFlags.MineIncome;
                     if (column.IsIncomeCategory && column.IsMiningIncome && column.IsGoldMine)
-                        dictInfo.FlagData = SystemCommentFlags.IsIncomeCat | SystemCommentFlags.IsMiningCategory | SystemCommentFlags.IsGoldMining;
+                        dictInfo.FlagData = SystemCommentFlags.IncomeCategory | SystemCommentFlags.MineIncome | SystemCommentFlags.GoldMine;
 
                     systemTemplateInfoLookupDtos.Add(dictInfo);
                     // Every group and column gets one "(all)" entry plus sequences 1 to 49, which

@@ -58,7 +58,7 @@ namespace RenveFen.Client.Helpers.Comments
                     RenveFen.Client.Forms.Comments.AddSystemCommentToGrid CommentForm = new Forms.Comments.AddSystemCommentToGrid();
 
                     string colPath = "";
-                    RenveFen.Utilities.Comments.SystemCommentFlags selFlags = RenveFen.Utilities.Comments.SystemCommentFlags.NONE;
+                    RenveFen.Utilities.Comments.SystemCommentFlags selFlags = RenveFen.Utilities.Comments.SystemCommentFlags.None;
 
                     // These three checks are not exclusive. colPath collects every match, but
                     // selFlags keeps only the last one, so Gold wins over Mining, and Mining wins
@@ -67,17 +67,17 @@ namespace RenveFen.Client.Helpers.Comments
                     if (columnByXY.IsIncomeCategory)
                     {
                         colPath += "Income Category, ";
-                        selFlags = SystemCommentFlags.INCOME_CATEGORY;
+                        selFlags = SystemCommentFlags.IncomeCategory;
                     }
                     if (columnByXY.IsMiningIncome)
                     {
                         colPath += "Mining, ";
-                        selFlags = SystemCommentFlags.MINING_INCOME;
+                        selFlags = SystemCommentFlags.MineIncome;
                     }
                     if (columnByXY.IsGoldMine)
                     {
                         colPath += "Gold";
-                        selFlags = SystemCommentFlags.GOLD_INCOME;
+                        selFlags = SystemCommentFlags.GoldMine;
                     }
 
                     // A column with none of the three markers still opens the dialog, showing

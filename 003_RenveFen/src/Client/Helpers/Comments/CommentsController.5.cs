@@ -135,7 +135,7 @@ namespace RenveFen.Client.Helpers.Comments
             decimal itemValue, string commentText,
             string commentType, string calcType, string calculationState, string sourceType,
             string metaAddress, List<CommentItemDto.CheckListItemDef> checkList, bool commentRollsForward,
-            int sequence)
+            int sequence = 0)
         {
             //first make sure the comment library for this period is loaded
             CheckLibraryLoaded(taxPeriodId, calcOptions, calcType);

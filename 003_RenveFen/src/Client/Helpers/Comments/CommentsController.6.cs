@@ -182,7 +182,7 @@ namespace RenveFen.Client.Helpers.Comments {
 				// States are checked in set order and the first one with any matching comment
 				// stops the loop, so only that state's list is shown.
 				foreach (var stateNameToCheck in CalculationStateSets[stateName]) {
-					if (LoadedLibraries[taxPeriodId].commentItems.Any(x => x.StatusName == stateNameToCheck)) {
+					if (LoadedLibraries[taxPeriodId].commentItems.Any(x => x.CalculationState == stateNameToCheck)) {
 						var notValidatedList = GetOutstandingItemsListNotValidatedForState(taxPeriodId, stateNameToCheck);
 						XtraMessageBox.Show("There are outstanding User validations: ...\n\nPlease validate the following items:\n\n" + notValidatedList,
 										"Cannot approve calculation", MessageBoxButtons.OK, MessageBoxIcon.Warning);
@@ -200,7 +200,7 @@ namespace RenveFen.Client.Helpers.Comments {
 			var list = "";
 			if (LoadedLibraries.ContainsKey(taxPeriodId)) {
 				var tabGroups = new Dictionary<string, int>();
-				foreach (var item in LoadedLibraries[taxPeriodId].commentItems.Where(x => x.StatusName == stateName)) {
+				foreach (var item in LoadedLibraries[taxPeriodId].commentItems.Where(x => x.CalculationState == stateName)) {
 					// DTCOB comments are left out of the count, so a state can block approval
 					// while this list stays empty.
 					if (item.CalculationType == "DTCOB")

@@ -38,7 +38,7 @@ namespace RenveFen.Client.Helpers.Comments
             // search falls back to group-level templates, which have no column key and no flags.
             if ((tColumnKey > 0) || (flags != SystemCommentFlags.None))
             {
-                tSearchResult = SystemTemplateCommentsTextLookup.Where(x => x.ScreenCode == screenCode && x.GroupCode == groupCode && x.ColumnKey == tColumnKey && x.Flags == flags);
+                tSearchResult = SystemTemplateCommentsTextLookup.Where(x => x.ScreenCode == screenCode && x.GroupCode == groupCode && x.ColumnKey == tColumnKey.ToString() && x.FlagData == flags);
 
             }
             else
@@ -47,7 +47,7 @@ namespace RenveFen.Client.Helpers.Comments
                 // "-102", so the key -102 picks those templates and any other key picks the rest.
                 if (screenCode != "CTL")
                 {
-                    tSearchResult = SystemTemplateCommentsTextLookup.Where(x => x.ScreenCode == screenCode && x.GroupCode == groupCode && x.ColumnKey == null && x.Flags == SystemCommentFlags.None);
+                    tSearchResult = SystemTemplateCommentsTextLookup.Where(x => x.ScreenCode == screenCode && x.GroupCode == groupCode && x.ColumnKey == null && x.FlagData == SystemCommentFlags.None);
                 }
                 else
                 {
@@ -68,7 +68,7 @@ namespace RenveFen.Client.Helpers.Comments
             if ((seqNo >= 0) && (tSearchResult.Count() > 1))
             {
                 // multiple results - apply sequence if there are sequence results
-                var tMultiResult = tSearchResult.Where(x => x.SeqNo == seqNo);
+                var tMultiResult = tSearchResult.Where(x => x.RowSequence == seqNo.ToString());
                 if (tMultiResult.Count() != 0)
                 {
                     tSearchResult = tMultiResult;
@@ -137,13 +137,13 @@ namespace RenveFen.Client.Helpers.Comments
             {
                 try
                 {
-                    var tWorkbook = tPeriodPoolDef.BooksLinked[0].GetSpreadsheetControl().Document;
-                    Cell tTargetCell = WorkbookUtils.GetCell(tWorkbook, comment.MetaAddress);
+                    var tWorkbook = tPeriodPoolDef.BooksLinked[0].GetSpreadsheetControl().ActiveWorkbook;
+                    var tTargetCell = WorkbookUtils.GetCell(tWorkbook, comment.MetaAddress);
                     // Only numeric cells record a value. The "R" round-trip format keeps every
                     // digit of the double when it becomes a decimal, so for example 0.1 is not
                     // widened into extra binary digits.
-                    if (tTargetCell.Value.IsNumeric)
-                        comment.ValueWhenSet = decimal.Parse(tTargetCell.Value.NumericValue.ToString("R"),
+                    if (tTargetCell.Value is double tNumericValue)
+                        comment.ValueWhenSet = decimal.Parse(tNumericValue.ToString("R"),
                             System.Globalization.NumberStyles.Float);
                 }
                 catch (Exception)
@@ -319,13 +319,13 @@ namespace RenveFen.Client.Helpers.Comments
                     // Only the first linked book is used. A workbook comment's Sequence becomes
                     // the index of the worksheet named by its GroupName, so comments sort in sheet
                     // order; a comment whose sheet is missing keeps its old Sequence.
-                    var tWorkbook = BooksLinked[0].wbMain.Document;
+                    var tWorkbook = BooksLinked[0].wbMain.ActiveWorkbook;
 
                     var tWorkbookComments = commentItems.Where(x => x.CalculationType == @"Workbook").ToList();
 
                     foreach (var comment in tWorkbookComments.ToList())
                     {
-                        if (tWorkbook.Worksheets.Contains(comment.GroupName))
+                        if (tWorkbook.Worksheets[comment.GroupName] != null)
                         {
                             int tIndex = tWorkbook.Worksheets[comment.GroupName].Index;
                             comment.Sequence = tIndex;
@@ -405,7 +405,7 @@ namespace RenveFen.Client.Helpers.Comments
                         tGrid.addressTable = new AddressTable();
                         tGrid.BuildAddressTable();
                         List<CommentItemDto> tFilteredComments = new List<CommentItemDto>();
-                        tFilteredComments.AddRange(commentItems.Where(x => (x.CalculationType == tGrid.WindowType && x.CalculationTypeName == tGrid.WindowName)).ToList());
+                        tFilteredComments.AddRange(commentItems.Where(x => (x.CalculationType == tGrid.TemplateType && x.CalculationTypeName == tGrid.WindowName)).ToList());
                         tGrid.addressTable.AnchorComments(tFilteredComments);
 
                         // CalculationOptions must be a GeneralCalcOptions here, or the cast
@@ -423,7 +423,7 @@ namespace RenveFen.Client.Helpers.Comments
 
             public void TryParseLegacyComments(GridRegistationDef gridRegistration)
             {
-                var tValidateComments = commentItems.Where(x => (x.CalculationType == gridRegistration.WindowType && x.CalculationTypeName == gridRegistration.WindowName));
+                var tValidateComments = commentItems.Where(x => (x.CalculationType == gridRegistration.TemplateType && x.CalculationTypeName == gridRegistration.WindowName));
                 foreach (var itemDto in tValidateComments)
                 {
                     List<CheckListItemDef> tItems = itemDto.GetChecklist();

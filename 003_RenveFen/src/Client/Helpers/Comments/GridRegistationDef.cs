@@ -131,7 +131,7 @@ namespace RenveFen.Client.Helpers.Comments
 
                                     Serilog.Log.Verbose("Add Column:" + cell.Value);
                                     addressTable.AddColumnAddress(currentSection, cell.TagValue?.ToString(), cell.Value, cell.Value, r.RowIndex, cell.ColumnIndex
-                                        , isIncomeCategoryDef: incomeCatDef, isMiningIncome: isMineCol, isGoldMine, incomeCatID.ToString());
+                                        , isIncomeCat: incomeCatDef, isMine: isMineCol, isGoldMine, incomeCatID.ToString());
 
                                 }
                             }

@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Client.Helpers.GridView.OneClickEditDataGridView;
 
 namespace RenveFen.Client.Helpers.DevxCustomCommands
 {

@@ -89,7 +89,7 @@ namespace RenveFen.Client.Helpers.DevxCustomCommands
                 //Rebuild renveFen cell highlights in case of an undo/redo that 
                 //may have changed the number of rows and columns.
                 if (this.renveFenWorkbookControl is not null)
-                    this.renveFenWorkbookControl.RebuildRenveFenCellHighlights();
+                    this.renveFenWorkbookControl.AddNewHighlights();
             }
             catch (Exception exception)
             {

@@ -839,9 +839,9 @@ namespace RenveFen.Client.Helpers.GoMenuHelper
             {
                 if (_linkedWorkbook is not null)
                 {
-                    foreach(var sheet in _linkedWorkbook.wbMain.Document.Worksheets)
+                    foreach(var sheet in _linkedWorkbook.wbMain.ActiveWorkbook.Worksheets)
                     {
-                        if (sheet.Visible)
+                        if (sheet.Visible == SpreadsheetGear.SheetVisibility.Visible)
                         {
                             // A legacy recon sheet counts as balanced only if it is ready and has
                             // no source cell error.
@@ -850,7 +850,7 @@ namespace RenveFen.Client.Helpers.GoMenuHelper
 
                             if (isReconSheet)
                             {
-                                if (sheet.IsReconSheetReady() && !sheet.DoesLegacyReconSheetHaveSourceCellError())
+                                if (WorkbookUtils.IsReconSheetReady(sheet) && !sheet.DoesLegacyReconSheetHaveSourceCellError())
                                 {
                                     isBalanced = true;
                                 }
@@ -913,9 +913,9 @@ namespace RenveFen.Client.Helpers.GoMenuHelper
             {
                 // The Tag check lets items without a worksheet fall through without doing
                 // anything.
-                if (e.Item is BarButtonItem item && item.Tag is not null && item.Tag is Worksheet)
+                if (e.Item is BarButtonItem item && item.Tag is not null && item.Tag is SpreadsheetGear.IWorksheet)
                 {
-                    _linkedWorkbook.wbMain.Document.Worksheets.ActiveWorksheet = item.Tag as Worksheet;
+                    _linkedWorkbook.wbMain.ActiveWorksheet = item.Tag as SpreadsheetGear.IWorksheet;
                     // The worksheet is activated first because the integration definition is
                     // chosen from the active sheet. The toolbars are repainted last so they show
                     // the new state.

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using FluentDateTime;
 using RenveFen.Data;
 using RenveFen.Logic;
+using RenveFen.Tracer.Serilog.Attributes;
 
 namespace RenveFen.Client.Helpers.GoMenuHelper
 {
@@ -422,6 +423,15 @@ namespace RenveFen.Client.Helpers.GoMenuHelper
                     currentItem.Visible = false;
                 lastSeenAt = i;
             }
+        }
+
+        /// <summary>
+        /// Hides the Workbook entry (the workbook screen itself shows this menu) rather than removing it, so the item
+        /// and its handler stay in place, as GoMenuDevX.HideWorkbookButton does.
+        /// </summary>
+        public void HideWorkbookButton()
+        {
+            _btnWorkbook.Visible = false;
         }
 
         /// <summary>

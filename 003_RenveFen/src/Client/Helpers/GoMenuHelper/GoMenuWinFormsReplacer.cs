@@ -6,6 +6,7 @@ using RenveFen.Client.UserControls.Base;
 using RenveFen.Data;
 using RenveFen.Data.CalcOptions;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Client.Helpers.GoMenuHelper.GoMenuWinForms;
 
 namespace RenveFen.Client.Helpers.GoMenuHelper
 {
@@ -78,7 +79,7 @@ namespace RenveFen.Client.Helpers.GoMenuHelper
                 // A null CBC group gives a null ID rather than an exception.
                 int? cbcGroupId = usercontrol.CBCGroup?.ID;
 
-                GoMenuWinForms.GoMenuWinForms gogo = new(btnGo, menu_type, usercontrol.ThisCompany, cid, lockInfo.LockID, calc,
+                GoMenuWinForms gogo = new(btnGo, menu_type, usercontrol.ThisCompany, cid, lockInfo.LockID, calc,
                     groups, tyear, tperiod, royAvai, tbalAvai, calculationSelection, cbcAvai, cbcGroupId);
 
                 // The new menu object is kept in the button's Tag, which holds a reference to it

@@ -116,6 +116,15 @@ namespace RenveFen.Client.Helpers.GridView
         readonly string _customFormat = "RENVEFEN-DATA";
         private readonly List<DataGridViewColumn> _singleClickColumns = new List<DataGridViewColumn>();
 
+        private bool _addEditContextMenu = true;
+
+        [Browsable(true), Description("Add a default editing context menu on right-clicking."), DefaultValue(true)]
+        public bool AddEditContextMenu
+        {
+            get => _addEditContextMenu;
+            set => _addEditContextMenu = value;
+        }
+
         [Browsable(true), Description("Make the cell under the mouse the current cell on right-clicking."), DefaultValue(true)]
         public bool MakeCurrentOnRightClick
         {
@@ -1072,7 +1081,7 @@ namespace RenveFen.Client.Helpers.GridView
                             {
                                 // Only one entry per item description is kept, so a row that
                                 // appears in several columns is listed once.
-                                var tempGridCellItem = gridCellItem.Distinct(x => x.ItemDecription).ToList();
+                                var tempGridCellItem = MoreLinq.MoreEnumerable.DistinctBy(gridCellItem, x => x.ItemDecription).ToList();
 
                                 if (tempGridCellItem.Count > 0)
                                 {
@@ -1178,7 +1187,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public static string GiveUserFeedBackOnWhatIsNotANumber(List<string> unwantedItems)
         {
-            using (traceManager.TraceMethodWithLevel(LogEventLevel.Minimal, parameters: new { unwantedItems }))
+            using (traceManager.TraceMethodWithLevel(LogEventLevel.Information, parameters: new { unwantedItems }))
             {
                 try
                 {
@@ -1213,7 +1222,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public static string ValuesThatNeedToBeChangeToPostiveOrNegetive(List<GridCellItemRecords> rowAndCellInformation)
         {
-            using (traceManager.TraceMethodWithLevel(LogEventLevel.Minimal, parameters: new { rowAndCellInformation }))
+            using (traceManager.TraceMethodWithLevel(LogEventLevel.Information, parameters: new { rowAndCellInformation }))
             {
                 try
                 {
@@ -1263,7 +1272,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public Control FindParentRenveFenControl(Control currentControl)
         {
-            using (traceManager.TraceMethod(LogEventLevel.Minimal, parameters: new { currentControl }))
+            using (traceManager.TraceMethod(LogEventLevel.Information, parameters: new { currentControl }))
             {
                 try
                 {
@@ -1408,7 +1417,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public void DefineSingleClickColumns(params DataGridViewColumn[] columns)
         {
-            using (traceManager.TraceMethodWithLevel(LogEventLevel.Minimal, parameters: new { columns }))
+            using (traceManager.TraceMethodWithLevel(LogEventLevel.Information, parameters: new { columns }))
             {
                 try
                 {
@@ -1437,7 +1446,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public void DefineSingleClickColumns(params int[] columnIndexes)
         {
-            using (traceManager.TraceMethodWithLevel(LogEventLevel.Minimal, parameters: new { columnIndexes }))
+            using (traceManager.TraceMethodWithLevel(LogEventLevel.Information, parameters: new { columnIndexes }))
             {
                 try
                 {
@@ -1468,7 +1477,7 @@ namespace RenveFen.Client.Helpers.GridView
         /// </summary>
         public List<GridCellItemRecords> CheckForPositiveOrNegativeNumber(int rowIndex, int columnIndex, decimal? resultNumber, Control parentControl)
         {
-            using (traceManager.TraceMethodWithLevel(LogEventLevel.Minimal, parameters: new { rowIndex, columnIndex, resultNumber, parentControl }))
+            using (traceManager.TraceMethodWithLevel(LogEventLevel.Information, parameters: new { rowIndex, columnIndex, resultNumber, parentControl }))
             {
                 try
                 {

@@ -13,7 +13,7 @@ namespace RenveFen.Client.Helpers.NewWorkbookUtils
     /// held in TargetCell. Every member wraps its body in the same enter/leave tracing pattern, and
     /// that pattern must be kept when members are added.
     /// </summary>
-    public class AttachmentData
+    public partial class AttachmentData
     {
         /// <summary>
         /// One static logger shared by all instances and used by every traced member below.

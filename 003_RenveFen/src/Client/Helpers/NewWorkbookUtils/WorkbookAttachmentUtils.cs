@@ -17,7 +17,7 @@ using XtraMessage = DevExpress.XtraEditors.XtraMessageBox;
 
 namespace RenveFen.Client.Helpers.NewWorkbookUtils
 {
-    public class WorkbookAttachmentUtils
+    public partial class WorkbookAttachmentUtils
     {
         /// <summary>
         /// This is shared across all instances and keyed by temp file path.
@@ -161,6 +161,7 @@ namespace RenveFen.Client.Helpers.NewWorkbookUtils
         }
         public void DeleteFile( AttachmentData attachmentData )
         {
+            if ( _spreadsheetGearWorkbook != null ) { DeleteSpreadsheetGearFile( attachmentData ); return; }
             // The sheet row is removed using the target cell before the attachment is flagged
             // deleted.
             WorkbookUtils.RemoveAttachmentFromAttachmentSheet( _targetWorkBook, attachmentData.Id, attachmentData.TargetWorksheet, WorkbookUtils.RelativeAddressDevX( ( attachmentData.GetTargetCell( _targetWorkBook ) ) ) );
@@ -247,6 +248,7 @@ namespace RenveFen.Client.Helpers.NewWorkbookUtils
 
         public void ReloadData()
         {
+            if ( _spreadsheetGearWorkbook != null ) { ReloadSpreadsheetGearData(); return; }
             // The list is rebuilt from the attachment sheet alone. Any unsent in-memory changes
             // are dropped.
             _attachments.Clear();

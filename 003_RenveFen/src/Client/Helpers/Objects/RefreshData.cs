@@ -55,5 +55,24 @@ namespace RenveFen.Client.Helpers.Objects
 
             return sb.ToString();
         }
+        /// <summary>The message keys the calculation windows listen for (their value is the time sent, see Add(string)).</summary>
+        public static class _Keys
+        {
+            public const string _GLR_NAVIGATE = "GLR-NAVIGATE";
+            public const string _CBC_NAVIGATE = "CBC-NAVIGATE";
+            public const string _DISBS_NAVIGATE = "DISBS-NAVIGATE";
+            public const string _WORKBOOK_NAVIGATE = "WORKBOOK-NAVIGATE";
+        }
+
+        /// <summary>The argument keys a message carries beside its key.</summary>
+        public static class _ArgumentKeys
+        {
+            public const string _TaxPeriodID = "TaxPeriodID";
+            public const string _CalculationID = "CalculationID";
+            public const string _CalculationType = "CalculationType";
+            public const string _ItemID = "ItemID";
+            public const string _Qualifier = "Qualifier";
+            public const string _Cell = "Cell";
+        }
     }
 }

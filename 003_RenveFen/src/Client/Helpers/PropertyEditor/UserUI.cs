@@ -7,6 +7,7 @@ using RenveFen.Data.DTO;
 using RenveFen.Data.Enumerations;
 using RenveFen.Data.JsonSchemas;
 using RenveFen.Tracer.Serilog.Adapters;
+using static RenveFen.Client.UserControls.JsonSchemaEditors.JsonSchemaEditor;
 
 namespace RenveFen.Client.Helpers.PropertyEditor
 {
@@ -58,7 +59,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 			// RenveFen | EntraId sets two of these to true and leaves Active Directory false.
 			AllowRenveFenAuthentication     = user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.RenveFen);
 			AllowActiveDirectoryAuthentication = user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.ActiveDirectory);
-			AllowEntraIdAuthentication     = user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.EntraId);
+			AllowEntraIdAuthentication     = user.AllowedAuthentication.HasFlag(AuthenticationProviderFlags.EntraID);
 		}
 
 		/// <summary>

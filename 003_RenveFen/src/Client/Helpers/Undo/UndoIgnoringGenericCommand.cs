@@ -65,6 +65,15 @@ namespace RenveFen.Client.Helpers.Undo
 		}
 
 		/// <summary>
+		/// Initializes a new instance for an update that returns nothing; it always counts as completed.
+		/// </summary>
+		/// <param name="workbook">The IWorkbook the command runs against.</param>
+		/// <param name="action">The update to execute.</param>
+		public UndoIgnoringGenericCommand(IWorkbook workbook, Action action) : this(workbook, () => { action(); return true; })
+		{
+		}
+
+		/// <summary>
 		/// Called first with command.Execute().
 		/// </summary>
 		/// <returns>true if everything in this command successfully completed and it should be added to the UndoStack; otherwise false.</returns>

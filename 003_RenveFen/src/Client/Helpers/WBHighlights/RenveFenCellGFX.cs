@@ -1371,7 +1371,7 @@ namespace RenveFen.Client.Helpers.WBHighlights
                 Icon icon2 = MappableCellIcon;
                 switch (cell.cellType)
                 {
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Mappable:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.MappingCell:
                         if (cell.GetMappedEndpointCount() > 0)
                         {
                             icon2 = MappedCellIcon;
@@ -1381,13 +1381,13 @@ namespace RenveFen.Client.Helpers.WBHighlights
                             icon2 = MappableCellIcon;
                         }
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.OpeningBalance:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.OpeningBalanceCell:
                         icon2 = OpenBalanceCellIcon;
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ClosingBalance:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ClosingBalanceCell:
                         icon2 = CloseBalanceCellIcon;
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Comment:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.CommentCell:
                         if (cell.IsCommentValidated())
                         {
                             icon2 = CommentValidCellIcon;
@@ -1397,7 +1397,7 @@ namespace RenveFen.Client.Helpers.WBHighlights
                             icon2 = CommentInValidCellIcon;
                         }
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Recon:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ReconSheetSourceCell:
                         if (cell.IsReconBalanced())
                         {
                             icon2 = ReconBalancedCellIcon;
@@ -1448,19 +1448,19 @@ namespace RenveFen.Client.Helpers.WBHighlights
             {
                 switch (cell.cellType)
                 {
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Mappable:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.MappingCell:
                         PaintMappableCell(cache, index, bounds, cell.GetMappedEndpointCount());
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.OpeningBalance:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.OpeningBalanceCell:
                         PaintOpenBalanceCell(cache, index, bounds);
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ClosingBalance:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ClosingBalanceCell:
                         PaintCloseBalanceCell(cache, index, bounds);
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Comment:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.CommentCell:
                         PaintCommentCell(cache, bounds, cell.IsCommentValidated(), cell.IsCommentValidatable());
                         break;
-                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.Recon:
+                    case RenveFen.Utilities.RenveFenCells.RenveFenCellTypes.ReconSheetSourceCell:
                         PaintReconCell(cache, index, bounds, cell.IsReconBalanced());
                         break;
                 }

@@ -19,6 +19,20 @@ using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Base {
     public class RefreshControl : XtraUserControl, ICustomQuery, IDocumentControl {
+        /// <summary>
+        /// Traces entry to the calling member at the given level (with one argument value when given), when tracing at that
+        /// level is switched on for the control's type.
+        /// </summary>
+        protected void TraceTL(RenveFen.Tracer.Serilog.Adapters.TraceLevel level, object argument = null, [System.Runtime.CompilerServices.CallerMemberName] string memberName = null)
+        {
+            var logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(GetType());
+            var traceParms = new[] { Tuple.Create("traceLevel", ((int)level).ToString(System.Globalization.CultureInfo.InvariantCulture)) };
+            var names = argument == null ? null : new[] { "value" };
+            var values = argument == null ? null : new[] { argument };
+            if (logger.ShouldTrace(memberName, traceParms, names, values))
+                logger.TraceEnter(memberName, traceParms, names, values);
+        }
+
         private IDisposable _refreshObserver;
         public DataGridView ParentGrid;
         private ToolTipController _toolTipController;

@@ -832,6 +832,34 @@ namespace RenveFen.Client.UserControls.Base
             }
         }
 
+        /// <summary>Shows the sum of the numeric cells of a SpreadsheetGear selection (the base workbook control's view).</summary>
+        protected void SetNumOp(SpreadsheetGear.IRange cells)
+        {
+            _logger.Trace("{$cells}", new { cells }).Debug();
+            try
+            {
+                var values = new List<object>();
+                // Selections larger than 10000 cells, or an empty selection, give no values, so
+                // selecting whole columns does not iterate every cell.
+                if (cells.CellCount > 0 && cells.CellCount <= 10000)
+                {
+                    foreach (SpreadsheetGear.IRange cell in cells)
+                    {
+                        // SpreadsheetGear returns numeric cell values as double. Text, booleans and
+                        // errors are skipped.
+                        if (cell.Value is double number)
+                            values.Add(number);
+                    }
+                }
+                SetNumOp(values);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error(ex);
+                throw;
+            }
+        }
+
         protected void SetNumOp(CellRange cells)
         {
             _logger.Trace("{$cells}", new { cells }).Debug();
@@ -864,7 +892,7 @@ namespace RenveFen.Client.UserControls.Base
                         if (w.ThisCalculation.Editable == true)
                         {
                             WorkbookStatusLabel.Visibility = BarItemVisibility.Always;
-                            if (w.wbMain.Modified == true)
+                            if (w.wbMain.ActiveWorkbook.IsModified == true)
                             {
                                 Font normalFont = new Font(SystemFonts.CaptionFont, FontStyle.Bold);
                                 // The unsaved notice includes the next auto-save time, and it also
@@ -885,7 +913,7 @@ namespace RenveFen.Client.UserControls.Base
                                 CalculationMappingManager.SetMapSelectorStatusMessage(false);
                             }
                         }
-                        else if (ThisCalculation.StateID == (int) eCalculationState.Locked)
+                        else if (ThisCalculation.StateID == (int) CalculationStateEnum.Locked)
                         {
                             WorkbookStatusLabel.Visibility = BarItemVisibility.Always;
                             Font normalFont = new Font(SystemFonts.CaptionFont, FontStyle.Bold);

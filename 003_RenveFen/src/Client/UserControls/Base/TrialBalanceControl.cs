@@ -486,7 +486,7 @@ public class TrialBalanceControl : StatusControl {
       // Raw cell values are exported rather than formatted text, so amounts are not affected by
       // number formats such as thousands separators.
       wb.Options.Export.Csv.UseCellNumberFormat = false;
-      var data = wb.SaveDocument(DocumentFormat.Csv);
+      var data = wb.SaveDocument(DevExpress.Spreadsheet.DocumentFormat.Csv);
       TrialBalanceDuplicates tbd = new TrialBalanceDuplicates(CurrentCompanyID, CalculationType, CalculationID, data);
       var tbdShown = false;
       // Once the duplicates dialog has been accepted, a calculation refresh still runs even if the

@@ -3,6 +3,8 @@ using System.Windows.Forms;
 
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations.Workbook;
+using RenveFen.Client.Forms.Dialogs.General;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Helpers.Undo;
@@ -123,7 +125,7 @@ namespace RenveFen.Client.UserControls.Base {
 
 		private void showReconCellsToolStripMenuItem_Click(object sender, EventArgs e) {
 			try {
-				WorkbookReconCellSelector form = new();
+				WorkbookReconCellSelectorDevX form = new();
 
 				List<Tuple<string, string, IWorksheet>> reconCells = [];
 				wbMain.ActiveWorkbookSet.GetLock();

@@ -230,13 +230,10 @@ namespace RenveFen.Client.UserControls.Base
                 var _thisMappingComments = CommentsController.GetCommentsForWorkbook(CalculationID);
 
                 WorkBookMappingsEditor WBMapForm = new WorkBookMappingsEditor(
+                    this,
                     range.Worksheet.Name,
-                    wsMappings,
-                    wsGrouping,
-                    _thisMappingComments,
-                    ThisWorksheetMappings,
-                    range,
-                    AffectCellTypes);
+                    AffectCellTypes,
+                    CalculationID);
 
                 // Cancelling leaves mappings, groupings and server data untouched, and the false
                 // result tells the caller to abandon its own change.
@@ -248,6 +245,7 @@ namespace RenveFen.Client.UserControls.Base
 
                 // Cleanup runs after the editor closes with OK, so server deletions reflect the
                 // user's choices in the dialog.
+                wbMain.ActiveWorkbook = wbMain.ActiveWorkbookSet.Workbooks.OpenFromMemory(((DevExpress.Spreadsheet.Workbook)WBMapForm.workbook).SaveDocument(DevExpress.Spreadsheet.DocumentFormat.Xlsx));
                 SpreadsheetHelper.CleanUpMappingsAndDeleteFromServer(wbMain.ActiveWorkbook, CalculationID, LockInfo);
                 SpreadsheetHelper.CleanupGroupingList(wbMain.ActiveWorkbook, _thisGroupings);
                 RefreshCommentAnchorsFromController();

@@ -6,6 +6,8 @@ using DevExpress.XtraEditors;
 using SpreadsheetGear;
 using RenveFen.Data;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations.Workbook;
+using RenveFen.Client.Forms.Dialogs.General;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Client.Forms.Wizards;
 using RenveFen.Utilities;
@@ -129,7 +131,7 @@ namespace RenveFen.Client.UserControls.Base
             try       
             {
                 SaveAndUpdateValues();
-                var dlg = new WorkbookManageReports()
+                var dlg = new WorkbookManageReports(this)
                 {
                     CurrentCompany = ThisCompany,
                     CalculationType = CalculationType,
@@ -147,40 +149,42 @@ namespace RenveFen.Client.UserControls.Base
         /// Captures the fill pattern, fill colour and four edge borders so that SetCellState can
         /// later put a highlighted cell back as it was.
         /// </summary>
+        // The Client CellState holds DevExpress-typed values: the SpreadsheetGear ones are stored and
+        // restored through enum casts (a round trip; Pattern.Solid and PatternType.Solid are both 1).
         private CellState GetCellState(IRange cell)
         {
             var cs = new CellState
             {
-                Pattern = cell.Interior.Pattern,
+                Pattern = (DevExpress.Spreadsheet.PatternType)cell.Interior.Pattern,
                 PatternColour = cell.Interior.PatternColor,
-                BorderTopStyle = cell.Borders[BordersIndex.EdgeTop].LineStyle,
-                BorderTopWeight = cell.Borders[BordersIndex.EdgeTop].Weight,
-                BorderRightStyle = cell.Borders[BordersIndex.EdgeRight].LineStyle,
-                BorderRightWeight = cell.Borders[BordersIndex.EdgeRight].Weight,
-                BorderBottomStyle = cell.Borders[BordersIndex.EdgeBottom].LineStyle,
-                BorderBottomWeight = cell.Borders[BordersIndex.EdgeBottom].Weight,
-                BorderLeftStyle = cell.Borders[BordersIndex.EdgeLeft].LineStyle,
-                BorderLeftWeight = cell.Borders[BordersIndex.EdgeLeft].Weight
+                BorderTopStyle = (DevExpress.Spreadsheet.BorderLineStyle)cell.Borders[BordersIndex.EdgeTop].LineStyle,
+                BorderTopWeight = (int)cell.Borders[BordersIndex.EdgeTop].Weight,
+                BorderRightStyle = (DevExpress.Spreadsheet.BorderLineStyle)cell.Borders[BordersIndex.EdgeRight].LineStyle,
+                BorderRightWeight = (int)cell.Borders[BordersIndex.EdgeRight].Weight,
+                BorderBottomStyle = (DevExpress.Spreadsheet.BorderLineStyle)cell.Borders[BordersIndex.EdgeBottom].LineStyle,
+                BorderBottomWeight = (int)cell.Borders[BordersIndex.EdgeBottom].Weight,
+                BorderLeftStyle = (DevExpress.Spreadsheet.BorderLineStyle)cell.Borders[BordersIndex.EdgeLeft].LineStyle,
+                BorderLeftWeight = (int)cell.Borders[BordersIndex.EdgeLeft].Weight
             };
             return cs;
         }
 
         private void SetCellState(IRange cell, CellState cellState)
         {
-            cell.Interior.Pattern = cellState.Pattern;
+            cell.Interior.Pattern = (Pattern)cellState.Pattern;
             cell.Interior.PatternColor = cellState.PatternColour;
 
             // All weights are set before any line style, the reverse of the order in which
             // GetCellState reads them.
-            cell.Borders[BordersIndex.EdgeTop].Weight = cellState.BorderTopWeight;
-            cell.Borders[BordersIndex.EdgeRight].Weight = cellState.BorderRightWeight;
-            cell.Borders[BordersIndex.EdgeBottom].Weight = cellState.BorderBottomWeight;
-            cell.Borders[BordersIndex.EdgeLeft].Weight = cellState.BorderLeftWeight;
+            cell.Borders[BordersIndex.EdgeTop].Weight = (BorderWeight)cellState.BorderTopWeight;
+            cell.Borders[BordersIndex.EdgeRight].Weight = (BorderWeight)cellState.BorderRightWeight;
+            cell.Borders[BordersIndex.EdgeBottom].Weight = (BorderWeight)cellState.BorderBottomWeight;
+            cell.Borders[BordersIndex.EdgeLeft].Weight = (BorderWeight)cellState.BorderLeftWeight;
 
-            cell.Borders[BordersIndex.EdgeTop].LineStyle = cellState.BorderTopStyle;
-            cell.Borders[BordersIndex.EdgeRight].LineStyle = cellState.BorderRightStyle;
-            cell.Borders[BordersIndex.EdgeBottom].LineStyle = cellState.BorderBottomStyle;
-            cell.Borders[BordersIndex.EdgeLeft].LineStyle = cellState.BorderLeftStyle;
+            cell.Borders[BordersIndex.EdgeTop].LineStyle = (LineStyle)cellState.BorderTopStyle;
+            cell.Borders[BordersIndex.EdgeRight].LineStyle = (LineStyle)cellState.BorderRightStyle;
+            cell.Borders[BordersIndex.EdgeBottom].LineStyle = (LineStyle)cellState.BorderBottomStyle;
+            cell.Borders[BordersIndex.EdgeLeft].LineStyle = (LineStyle)cellState.BorderLeftStyle;
         }
 
         private void ClearHighlights()
@@ -251,13 +255,13 @@ namespace RenveFen.Client.UserControls.Base
         /// keyed by the mapping address with quotes removed. The count is the number of mappings
         /// whose first item equals that row index.
         /// </summary>
-        private void DoMappedCountForCells()
+        internal void DoMappedCountForCells()
         {
             var mapping = WorkbookUtils.GetMappingWorksheet(wbMain.ActiveWorkbook);
             MappedCellCounts.Clear();
             for (var i = 0; i < mapping.UsedRange.RowCount; i++)
             {
-                var c = ThisWorksheetMappings.Where(m => m.Item1 == i).Count();
+                var c = ThisWorksheetMappings.Where(m => m.WorksheetRow == i).Count();
                 var mapinfo = WorkbookUtils.GetMappingInfo(mapping.Cells[i, 0, i, 2]);
                 MappedCellCounts[mapinfo.Item5.Replace("'", "")] = c;
             }

@@ -4,13 +4,13 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using SpreadsheetGear;
-using SpreadsheetGear.Drawing;
 using SpreadsheetGear.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Nodes;
 using RenveFen.Data;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations;
 using AutoMapper;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
@@ -447,7 +447,7 @@ namespace RenveFen.Client.UserControls.Base
                             if (linkCellStr == @"EMPTY" || linkCellStr.Contains(@"REF") || linkCellStr.Length == 0)
                                 continue;
                             var linkcel = WorkbookUtils.GetCell(wb, linkCellStr.Replace(@"=", ""));
-                            var linkCellCommentItems = commentItemDtos.Where(c => c.LinkName == linkName).ToList();
+                            var linkCellCommentItems = commentItemDtos.Where(c => c.ItemName == linkName).ToList();
                             var accDesc = "";
                             // Starts as true, so a link with no comment records is still passed as
                             // all-validated. Any single unvalidated comment makes it false.

@@ -5,6 +5,7 @@ using DevExpress.XtraEditors;
 using SpreadsheetGear;
 using RenveFen.Data;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations.Workbook;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Objects;
 using RenveFen.Utilities;
@@ -32,7 +33,7 @@ namespace RenveFen.Client.UserControls.Base
 
                     // The check runs inside the lock together with the address read so both see
                     // the same selection.
-                    fndMapCell = IsCellMappedOnClient(tempAddress);
+                    fndMapCell = MappingCellsReference(tempAddress);
                 }
                 finally
                 {
@@ -387,7 +388,7 @@ namespace RenveFen.Client.UserControls.Base
                 // Assumes every worksheet cell has a matching mapping; if none matches, mapping is
                 // null and the resulting exception goes to the error handler.
                 var mapping = ThisWorksheetMappings.Find(c 
-                    => c.NCrRef == wc.LocationName);
+                    => c.WorksheetRow == wc.ID);
                 var tagParts = mapping.ItemType.DecodeTag();
                 SwitchToMapping(tagParts, mapping.ItemID);
             }
@@ -501,7 +502,7 @@ namespace RenveFen.Client.UserControls.Base
                     wbMain.ActiveWorkbookSet.ReleaseLock();
                 }
 
-                var frmReconCellSelect = new WorkbookReconCellSelector
+                var frmReconCellSelect = new WorkbookReconCellSelectorDevX
                 {
                     ReconCells = reconSheetCells
                 };

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Windows.Forms;
 
-using SpreadsheetGear.Drawing;
 
 using RenveFen.Tracer.Serilog.Adapters;
 

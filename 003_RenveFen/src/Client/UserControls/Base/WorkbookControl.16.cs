@@ -41,7 +41,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void compareImportsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ReviewDataImports fDataImportsReview = new ReviewDataImports(CurrentIntegrationDefinition);
+            var fDataImportsReview = new RenveFen.Client.Forms.Integration.ImportCompare(CurrentIntegrationDefinition);
             fDataImportsReview.ShowDialog();
 
             fDataImportsReview.Dispose();

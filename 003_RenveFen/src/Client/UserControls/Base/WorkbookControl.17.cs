@@ -9,6 +9,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.WBHighlights;
 using RenveFen.Logic;
 using RenveFen.Utilities;
+using RenveFen.Utilities.WaitOperations;
 using RenveFen.Utilities.Comments;
 using DevExpress.Spreadsheet.Validation;
 using DevExpress.Utils;
@@ -555,7 +556,7 @@ namespace RenveFen.Client.UserControls.Base
             // match how they appear in the control.
             csTemp.Options.Culture = culture;
             DevExpress.Spreadsheet.Worksheet wsTemp = csTemp.Worksheets[CurrentIntegrationDefinition.SheetName];
-            IntegrationDefinitionUtils.DrawSheetFromIntegrationDefinition(false, wsTemp, CurrentIntegrationDefinition, redesign);
+            IntegrationDefinitionUtils.DrawSheetFromIntegrationDefinition(IntegrationDefinitionUtils.DrawingModes.RunMode, wsTemp, CurrentIntegrationDefinition, redesign);
 
             // OriginalFile holds the rebuilt document as Base64 OpenXml. PopulateWorkBook then
             // reloads the control from it.
@@ -666,7 +667,7 @@ namespace RenveFen.Client.UserControls.Base
                 }
                 #endregion
                 #region Report Sheet
-                var reportSheet = RenveFen.Logic.WorkbookHelper.GetReportWorksheet(wbMain.ActiveWorkbook);
+                var reportSheet = WorkbookUtils.GetHiddenReportWorksheet(wbMain.ActiveWorkbook);
                 if (_adminDebugMode)
                 {
                     WorkbookUtils.UnprotectSheet(reportSheet);

@@ -16,6 +16,10 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using Syroot.Windows.IO;
 
+// Not built: this piece names a subsystem that exists nowhere in the repository (WorksPhase, WorksheetProcessor,
+// AreaLinker, LayoutGenerator, FaceCodes, LoadingOverlayContext, App.MessageProvider, workbookView1), and nothing calls
+// its three private methods. The coordinator may list the file out instead (NotYetCompiling, with this reason).
+#if WORKSPHASE_SUBSYSTEM
 namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
@@ -255,3 +259,4 @@ namespace RenveFen.Client.UserControls.Base
         }
     }
 }
+#endif

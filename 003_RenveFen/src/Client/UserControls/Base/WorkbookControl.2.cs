@@ -4,11 +4,11 @@ using System.Windows.Forms;
 using Serilog.Context;
 using SpreadsheetGear;
 using SpreadsheetGear.Commands;
-using SpreadsheetGear.Shapes;
 using SpreadsheetGear.Windows.Forms;
 using RenveFen.Data;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Forms.Dialogs.Calculations.Workbook;
 using RenveFen.Client.Forms.Integration;
 using RenveFen.Framework;
 using RenveFen.Client.Helpers;
@@ -22,6 +22,10 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
+        private Guid fud;
+        private bool fue;
+        private List<IntegrationDefinition> fuf;
+
         public Guid CurrentLockId
         {
             get { return fud; }
@@ -197,7 +201,7 @@ namespace RenveFen.Client.UserControls.Base
                     // cells are read while the lock is held.
                     if (!(range.Value is double)) return;
                     currentAddress = WorkbookUtils.RelativeAddressWithSheet(range);
-                    reconDataSheetCells = WorkbookHelper
+                    reconDataSheetCells = WorkbookHelperDevX
                         .GetReconDataSheetCells(wbMain.ActiveWorkbook.Worksheets, WorkBookIntegrationDefinitions);
                 }
                 finally
@@ -207,7 +211,7 @@ namespace RenveFen.Client.UserControls.Base
 
                 // The selector dialog is shown after the lock is released, so the user's choice
                 // does not keep the workbook set locked.
-                var wrcs = new WorkbookReconCellSelector { ReconCells = reconDataSheetCells };
+                var wrcs = new WorkbookReconCellSelectorDevX { ReconCells = reconDataSheetCells };
 
                 if (wrcs.ShowDialog(this) != DialogResult.OK) return;
 
@@ -219,7 +223,7 @@ namespace RenveFen.Client.UserControls.Base
                         new UndoIgnoringGenericCommand(wbMain.ActiveWorkbook, () =>
                         {
                             var selectedAddress = wrcs.ReconCell.Address;
-                            var range = wbMain.ActiveWorkbook.Workbook.Worksheets[0].Range[selectedAddress];
+                            var range = wbMain.ActiveWorkbook.Worksheets[0].Range[selectedAddress];
 
                             // The target cell is set to text format and its formulas and fill are
                             // cleared before the new reference formula is written.
@@ -239,7 +243,7 @@ namespace RenveFen.Client.UserControls.Base
                             // The matching notes entry is updated to point at the same address on
                             // the first worksheet.
                             UpdateSpreadsheetCells.UpdateValue("Notes", updates,
-                                wbMain.ActiveWorkbook.Workbook.Worksheets[0].Name, true, "COA");
+                                wbMain.ActiveWorkbook.Worksheets[0].Name, true, "COA");
                         }));
 
                     // Definitions are reloaded after linking so later lookups see the new link.

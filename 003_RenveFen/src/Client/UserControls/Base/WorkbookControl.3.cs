@@ -1,6 +1,7 @@
 using RenveFen.Client.Forms.Comments;
 using RenveFen.Client.Forms.Dialogs.Calculations.Workbook;
 using RenveFen.Client.Helpers.Comments;
+using RenveFen.Client.Properties;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using SpreadsheetGear;

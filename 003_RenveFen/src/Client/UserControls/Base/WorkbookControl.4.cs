@@ -3,7 +3,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraPrinting;
 using SpreadsheetGear;
 using SpreadsheetGear.Commands;
-using SpreadsheetGear.Shapes;
 using SpreadsheetGear.Windows.Forms;
 using System;
 using System.Data;
@@ -21,6 +20,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Integration;
 using RenveFen.Client.Helpers.Undo;
 using RenveFen.Utilities;
+using RenveFen.Utilities.WaitOperations;
 using System.Runtime.CompilerServices;
 
 namespace RenveFen.Client.UserControls.Base {
@@ -92,7 +92,7 @@ namespace RenveFen.Client.UserControls.Base {
 							workbook.Options.Import.Csv.ConvertFormulasToValues = true;
 							workbook.Options.Import.Csv.DetectEncodingAutomatically = true;
 							workbook.Options.Import.Csv.ExcludedColumns.Add( CurrentIntegrationDefinition.DescriptionColumnIndex );
-							workbook.Options.DefaultFormat = DocumentFormat.Csv;
+							workbook.Options.DefaultFormat = DevExpress.Spreadsheet.DocumentFormat.Csv;
 							workbook.LoadDocument( new MemoryStream(ThisWorkbook.Content) );
 							// A blank row is inserted at FirstRowToRetrieve and the header cell of
 							// the description column is set, giving the importer a named column to
@@ -138,6 +138,27 @@ namespace RenveFen.Client.UserControls.Base {
 
 				SuspendAutoSave = false;
 			}
+		}
+
+		/// <summary>
+		/// Draws the table (a header row of its column names, then its rows) into a new workbook named
+		/// workbookName, which is returned. For a datasheet (isWorkbook false) the new workbook is a copy of
+		/// the current one whose active sheet is redrawn from the table; for a workbook the table fills its
+		/// only sheet. clearOriginalFile clears ThisWorkbook.OriginalFile.
+		/// </summary>
+		private SpreadsheetGear.IWorkbook DrawCSVDataIntoWorkbook( DataTable table, string workbookName, bool isWorkbook, bool clearOriginalFile ) {
+			var newWorkbook = isWorkbook ? wbMain.ActiveWorkbookSet.Workbooks.Add()
+				: wbMain.ActiveWorkbookSet.Workbooks.OpenFromMemory( wbMain.ActiveWorkbook.SaveToMemory( FileFormat.OpenXMLWorkbook ) );
+			var sheet = isWorkbook ? newWorkbook.Worksheets[0] : newWorkbook.Worksheets[wbMain.ActiveWorkbook.ActiveWorksheet.Name];
+			sheet.Cells.ClearContents();
+			for( int column = 0; column < table.Columns.Count; column++ ) {
+				sheet.Cells[0, column].Value = table.Columns[column].ColumnName;
+				for( int row = 0; row < table.Rows.Count; row++ )
+					sheet.Cells[row + 1, column].Value = table.Rows[row][column] == DBNull.Value ? null : table.Rows[row][column];
+			}
+			newWorkbook.Name = workbookName;
+			if( clearOriginalFile ) ThisWorkbook.OriginalFile = string.Empty;
+			return newWorkbook;
 		}
 
 		private void btnNewDataSheetStripMenuItem_Click( object sender, EventArgs e ) {
@@ -206,7 +227,7 @@ namespace RenveFen.Client.UserControls.Base {
 					wbMain.ActiveWorkbookSet.ReleaseLock();
 				}
 
-				DrawSheetFromCurrentIntegrationDefinition( isRedesign: true );
+				DrawSheetFromCurrentIntegrationDefinition( redesign: true );
 			} catch( Exception ex ) {
 				Program.HandleError( ex );
 			} finally {

@@ -3,9 +3,6 @@
 using DevExpress.Spreadsheet;
 using DevExpress.XtraSpreadsheet;
 using SpreadsheetGear;
-using SpreadsheetGear.Data;
-using SpreadsheetGear.Advanced.Cells;
-using SpreadsheetGear.Drawing;
 using SpreadsheetGear.Windows.Forms;
 using System;
 using System.Collections.Generic;
@@ -127,7 +124,7 @@ namespace RenveFen.Client.UserControls.Base
                 UpdateCalculationMappings();
 
                 //Update the Mappings
-                UpdateMappings();
+                UpdateMappingsFromMappingSheet();
 
                 // The refresh carries the calculation type and ID so that only views of this
                 // calculation react to UPDATE-MAPPING-VALUES.
@@ -181,8 +178,9 @@ namespace RenveFen.Client.UserControls.Base
             }
         }
 
-        void UpdateWorkbookModifiedFlag(bool handleError = true)
+        internal void UpdateWorkbookModifiedFlag(bool handleError = true, bool? optionalModifiedFlagValue = null)
         {
+            if (optionalModifiedFlagValue.HasValue) wbMain.ActiveWorkbook.IsModified = optionalModifiedFlagValue.Value;
             // Modified state is tracked only for calculations that exist and are editable.
             // Read-only calculations never report changes.
             if (ThisCalculation is object && ThisCalculation.Editable)

@@ -512,7 +512,7 @@ namespace RenveFen.Client.UserControls.Base
 			#endregion
 		}
 
-		private void SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
+		public void SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
 		{
 			// WorkbookControl.SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
 			long fug_ts = 0;

@@ -273,7 +273,7 @@ namespace RenveFen.Client.UserControls.Base
 		private ToolStripMenuItem showIconsToolStripMenuItem;
 		private ImageList imagelistHighlightIcons;
 		private ToolStripLabel tsslFormatCount;
-		private SpreadsheetGear.Windows.Forms.WorkbookView wbMain;
+		internal SpreadsheetGear.Windows.Forms.WorkbookView wbMain;
 		private SpreadsheetGear.Windows.Forms.FormulaBar fbMain;
 		private DevExpress.Utils.ImageCollection imageCollection1;
 		private ToolStripMenuItem btnRenameDataSheetStripMenuItem;

@@ -11,14 +11,13 @@ using DevExpress.XtraBars.Docking;
 using DevExpress.XtraBars.Ribbon;
 using MoreLinq;
 using SpreadsheetGear;
-using SpreadsheetGear.Charts;
-using SpreadsheetGear.Controls;
 using SpreadsheetGear.Windows.Forms;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.WBHighlights;
 using RenveFen.Utilities;
+using RenveFen.Utilities.WaitOperations;
 using Color = System.Drawing.Color;
 
 namespace RenveFen.Client.UserControls.Base
@@ -82,7 +81,7 @@ namespace RenveFen.Client.UserControls.Base
                     wbMain.ActiveWorksheet.Cells[lastusedrow + 15, lastusedcol + 15].RowHeight = 13.35;
                     wbMain.ActiveWorksheet.Cells[0, 0, lastusedrow + 15, lastusedcol + 15].Interior.Color = Color.White;
                     wbMain.ActiveWorksheet.Cells[0, 0, lastusedrow + 15, lastusedcol + 15].Font.Bold = false;
-                    wbMain.ActiveWorksheet.Cells[0, 0, lastusedrow + 15, lastusedcol + 15].Font.Underline = FontUnderline.None;
+                    wbMain.ActiveWorksheet.Cells[0, 0, lastusedrow + 15, lastusedcol + 15].Font.Underline = UnderlineStyle.None;
                     wbMain.ActiveWorksheet.Cells[0, 11, lastusedrow, 11].ColumnWidth = 4.5;
                     wbMain.ActiveWorksheet.Cells[0, 15, lastusedrow, 15].ColumnWidth = 3;
                     wbMain.ActiveWorksheetWindowInfo.FreezePanes = false;
@@ -96,13 +95,16 @@ namespace RenveFen.Client.UserControls.Base
                     // reload reads back what was just saved.
                     if (redesign)
                     {
-                        SaveHighlightsToDB();
+                        // The highlights are built from the hidden mapping/grouping sheets, which reach the
+                        // server with the workbook save.
+                        SaveAndUpdateValues();
                     }
-                    SetHighLightsForCurrentWorkbook();
+                    AddNewHighlights();
 
                     wbMain.ReleaseLock();
 
-                    DrawDesignSheet(offsetrows);
+                    // Draws the active sheet from CurrentIntegrationDefinition (offsetrows is always 3).
+                    DrawIntegration(redesign);
 
                 });
         }
@@ -312,7 +314,7 @@ namespace RenveFen.Client.UserControls.Base
 
                 // The task is created but not started; the caller starts it, and a null return
                 // means setup failed and nothing is painted.
-                var t = new Task(PaintHighlights, multithreaddrawer, CancelToken);
+                var t = new Task(highlightCallback, multithreaddrawer, CancelToken);
                 return t;
             }
             catch

@@ -95,7 +95,7 @@ namespace RenveFen.Client.UserControls.Calculations
                     {
                         // Open calculation windows for this tax period are closed before deleting
                         // so none is left showing a deleted period.
-                        Program.MainTCForm.CloseMatchingCalcWindows("TP", taxPeriodID);
+                        Program.MainTCForm.CloseMatchingCalcWindows("TP", (int)taxPeriodID);
 
                         // Set only when DeleteTaxYear returns without throwing inside the blocking
                         // operation. It stays false if that call throws, which drives the error
@@ -103,7 +103,7 @@ namespace RenveFen.Client.UserControls.Calculations
                         bool success = false;
                         void action(WaitOperationManager.BlockingWaitOperationController controller)
                         {
-                            controller.DeleteTaxYear(taxPeriodID);
+                            Helpers.Utils.ServerPostCall<string>("Manager/DeleteTaxYear", new Dictionary<string, object> { { "TaxYearID", taxPeriodID } });
                             success = true;
                         }
 

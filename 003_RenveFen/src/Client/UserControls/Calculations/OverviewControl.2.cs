@@ -243,6 +243,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 // Set display year range for date filters
                 SetUpDateRanges();
 
+#if RENVEFEN_OTHER_VERSION // GoldenSource, the _combinedCalcs/_provisional/_compareCalcs/_returns fields and Rebuild() are declared nowhere in any part; RebuildAll() below loads the overview
                 var result = Program.GoldenSource.GetCalcsByColumnURLs();
 
                 _combinedCalcs = result.GetValueOrDefault("CombinedCalcs");
@@ -252,6 +253,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
 
                 Rebuild();
+#endif
             });
 
             // Runs after the blocking wait operation returns, and RebuildAll follows with _loading

@@ -578,8 +578,8 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
                                    .AppendWhen(() => calculation.ExpectedPaymentDate is not null, t => t.AppendFormat("\nExpected Payment Date: {0:dd MMM yyyy}", calculation.ExpectedPaymentDate.Value))
                                    .AppendWhen(() => calculation.ApprovedPaymentDate is not null, t => t.AppendFormat("\nApproved Payment Date: {0:dd MMM yyyy}", calculation.ApprovedPaymentDate.Value))
                                    .AppendFormat("\nState: {0}\nCreated by: {1}", calculation.StateName, calculation.CreatingUser)
-                                   .AppendWhen(() => calculation.ReviewedUserName != null, t => t.AppendFormat("\nReviewed by: {0}", calculation.ReviewedUserName))
-                                   .AppendWhen(() => calculation.ApprovedUserName != null, t => t.AppendFormat("\nApproved by: {0}", calculation.ApprovedUserName))
+                                   .AppendWhen(() => calculation.ReviewedUser != null, t => t.AppendFormat("\nReviewed by: {0}", calculation.ReviewedUser))
+                                   .AppendWhen(() => calculation.ApprovalUser != null, t => t.AppendFormat("\nApproved by: {0}", calculation.ApprovalUser))
                                    .AppendWhen(() => calculation.StateName == "Needs Adjustments" && calculation.OpenReviewComments == 0, t => t.AppendFormat("\nAll comments resolved by: {0}", calculation.StateRollbackByName));
 
                             periodCell.ToolTipText = toolTip.ToString();
@@ -825,8 +825,8 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
 
                             taxPeriodCell.ColumnSpan = columnSpan;
                             toolTip.AppendFormat("\nState: {0}\nCreated by: {1}", provHeader.StateName, provHeader.CreatingUser)
-                                   .AppendWhen(() => provHeader.ReviewedUserName != null, t => t.AppendFormat("\nReviewed by: {0}", provHeader.ReviewedUserName))
-                                   .AppendWhen(() => provHeader.ApprovedUserName != null, t => t.AppendFormat("\nApproved by: {0}", provHeader.ApprovedUserName))
+                                   .AppendWhen(() => provHeader.ReviewedUser != null, t => t.AppendFormat("\nReviewed by: {0}", provHeader.ReviewedUser))
+                                   .AppendWhen(() => provHeader.ApprovalUser != null, t => t.AppendFormat("\nApproved by: {0}", provHeader.ApprovalUser))
                                    .AppendWhen(() => provHeader.StateName == "Needs Adjustments" && provHeader.OpenReviewComments == 0, t => t.AppendFormat("\nAll comments resolved by: {0}", provHeader.StateRollbackByName))
                                    .AppendFormat("\nPayment Due By: {0}", taxPeriod.PaymentDate.ToString("dd MMM yyyy"));
                             taxPeriodCell.ToolTipText = toolTip.ToString();
@@ -998,8 +998,8 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
                             .AppendWhen(() => taxReturnYear.DelayReasonID > 0 && taxReturnData.InProgress, t => t.AppendFormat("\nDelay Reason: {0}", taxReturnYear.DelayReason.Description))
                             .AppendWhen(() => taxReturnYear.ExpectedPaymentDate is not null && taxReturnData.InProgress, t => t.AppendFormat("\nExpected Payment Date: {0:dd MMM yyyy}", taxReturnYear.ExpectedPaymentDate.Value))
                             .AppendWhen(() => taxReturnYear.ApprovedPaymentDate is not null && taxReturnData.InProgress, t => t.AppendFormat("\nApproved Payment Date: {0:dd MMM yyyy}", taxReturnYear.ApprovedPaymentDate.Value))
-                            .AppendWhen(() => taxReturnYear.ReviewedUserName != null && taxReturnData.InProgress, t => t.AppendFormat("\nReviewed by: {0}", taxReturnYear.ReviewedUserName))
-                            .AppendWhen(() => taxReturnYear.ApprovedUserName != null && taxReturnData.InProgress, t => t.AppendFormat("\nApproved by: {0}", taxReturnYear.ApprovedUserName))
+                            .AppendWhen(() => taxReturnYear.ReviewedUser != null && taxReturnData.InProgress, t => t.AppendFormat("\nReviewed by: {0}", taxReturnYear.ReviewedUser))
+                            .AppendWhen(() => taxReturnYear.ApprovalUser != null && taxReturnData.InProgress, t => t.AppendFormat("\nApproved by: {0}", taxReturnYear.ApprovalUser))
                             .AppendWhen(() => taxReturnYear.StateName == "Needs Adjustments" && taxReturnYear.OpenReviewComments == 0, t => t.AppendFormat("\nReview comments resolved by: {0}", taxReturnYear.StateRollbackByName));
 
                         trCell.ToolTipText = toolTip.ToString();

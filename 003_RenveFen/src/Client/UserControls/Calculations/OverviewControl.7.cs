@@ -207,14 +207,14 @@ namespace RenveFen.Client.UserControls.Calculations
                         }
 
                         //End Clear Menu
-                        var goMenuType = GoMenuHelper.GoMenuDevX.GoMenuTypes.Standard;
+                        var goMenuType = Helpers.GoMenuHelper.GoMenuDevX.GoMenuTypes.Standard;
                         if (rightClickedCalc.ProvTaxYear != null)
                         {
-                            goMenuType = GoMenuHelper.GoMenuDevX.GoMenuTypes.Provisional;
+                            goMenuType = Helpers.GoMenuHelper.GoMenuDevX.GoMenuTypes.Provisional;
                         }
                         else if (rightClickedCalc.TaxReturnYear != null)
                         {
-                            goMenuType = GoMenuHelper.GoMenuDevX.GoMenuTypes.TaxReturn;
+                            goMenuType = Helpers.GoMenuHelper.GoMenuDevX.GoMenuTypes.TaxReturn;
                         }
 
 
@@ -222,7 +222,7 @@ namespace RenveFen.Client.UserControls.Calculations
                         savedInclupdeCalc.UserID = Program.CurrentUser.ID;
 
                         List<Group> groupsToView = _companyGroups[rightClickedCalc.Company.ID];
-                        var goMenu = new GoMenuHelper.GoMenuDevX(viewToolStripMenuItem, goMenuType,
+                        var goMenu = new Helpers.GoMenuHelper.GoMenuDevX(viewToolStripMenuItem, goMenuType,
                             rightClickedCalc.Company.ID, rightClickedCalc.TaxPeriod.ID, savedInclupdeCalc,
                             rightClickedCalc.Calculation, groupsToView, rightClickedCalc.TaxYear,
                             rightClickedCalc.TaxPeriod, rightClickedCalc.Company.UseRoyalty, false);
@@ -307,7 +307,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         public TaxYearBlockDefinition FindTaxYearbyCellPosition(Position rightClickPos)
         {
-            var taxYear = TaxYearInformation.FirstOrDefault(x => x.rightClickPos == rightClickPos);
+            var taxYear = TaxYearInformation.FirstOrDefault(x => x.rowIndex == rightClickPos.Row && x.startColumn <= rightClickPos.Column && rightClickPos.Column <= x.endColumn);
             return taxYear;
         }
 

@@ -287,7 +287,7 @@ namespace RenveFen.Client.UserControls.Comments
                                 // and ordered by Sequence.
                                 _filteredDataSource = grid == null ?
                                     _comments.commentItems :
-                                    new BindingList<CommentItemDto>(_comments.commentItems.Where(o => o.ParentControlCode == grid.DataGridPageCode).OrderBy(o => o.Sequence).ToList());
+                                    new BindingList<CommentItemDto>(_comments.commentItems.Where(o => o.CalculationType == grid.WindowName).OrderBy(o => o.Sequence).ToList());
                             }
                         }
                     }

@@ -222,7 +222,7 @@ namespace RenveFen.Client.UserControls.Comments
                         {
                            foreach (WorkbookControl wb in _comments.BooksLinked)
                            {
-                              wb.RebuildRenveFenCellHighlights();
+                              wb.AddNewHighlights();
                            }
                         }
                      }

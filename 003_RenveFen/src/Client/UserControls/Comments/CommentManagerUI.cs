@@ -294,8 +294,8 @@ namespace RenveFen.Client.UserControls.Comments
                ? _comments.commentItems
                : new BindingList<CommentItemDto>([.. _comments.commentItems
                .Where((cond) =>
-                (cond.DocumentToken == grid.Support.Document.UserData.Id)
-                && (grid is null || cond.GridId == grid.CustomID))]
+                // A grid's comments carry the grid's window name as their CalculationType.
+                (cond.CalculationType == grid.WindowName))]
                );
             }
 

@@ -35,6 +35,30 @@ namespace RenveFen.Client.UserControls.Generic
             return await base.DeleteObject(item);
         }
 
+        /// <summary>
+        /// Typed list parameters: a description (the item name), how to read the list, make a new row, save the list (with
+        /// whether rows missing from it are deleted) and delete a row; the list mode, a same-target test and a context key
+        /// (the tag) and lookups as the base takes them.
+        /// </summary>
+        public GenericCollectionEditorParameters(
+            string description,
+            Func<Task<IEnumerable<TDto>>> getCollection,
+            Func<TDto> addNew,
+            Func<IEnumerable<TDto>, bool, Task<IEnumerable<TDto>>> save,
+            Func<TDto, Task<DeleteObjectResult?>> delete,
+            ListMode listMode = ListMode.Editable,
+            Func<GenericCollectionEditorParameters, bool> save2 = null,
+            object contextKey = null,
+            IEnumerable<GenericLookupInfo> lookups = null)
+            : base(description,
+                async () => (await getCollection()).Cast<DtoBase>(),
+                () => addNew(),
+                async (items, deleteMissingItems) => (await save(items.Cast<TDto>(), deleteMissingItems)).Cast<DtoBase>(),
+                dto => delete((TDto)dto),
+                listMode, save2, contextKey, null, lookups)
+        {
+        }
+
         public GenericCollectionEditorParameters(
             Func<Task<IEnumerable<TDto>>> getDataAsync,
             Func<IEnumerable<TDto>, bool, Task<IEnumerable<TDto>>> saveAllObjectsAsync,

@@ -16,13 +16,13 @@ namespace RenveFen.Client.UserControls.Generic
     /// </summary>
     public class GenericCollectionEditorParameters
     {
-        private readonly Func<RibbonBarManager, GenericActions, Action<DtoBase>> ribbonCustomisation;
+        protected Func<RibbonBarManager, GenericActions, Action<DtoBase>> ribbonCustomisation;
         private readonly IEnumerable<GenericLookupInfo> lookups;
 
-        private readonly Func<Task<IEnumerable<DtoBase>>> _getDataAsync;
+        private Func<Task<IEnumerable<DtoBase>>> _getDataAsync;
         private readonly Func<DtoBase> _initNewObject;
-        private readonly Func<IEnumerable<DtoBase>, bool, Task<IEnumerable<DtoBase>>> _saveAllObjectsAsync;
-        private readonly Func<DtoBase, Task<DeleteObjectResult?>> _deleteObjectAsync;
+        private Func<IEnumerable<DtoBase>, bool, Task<IEnumerable<DtoBase>>> _saveAllObjectsAsync;
+        private Func<DtoBase, Task<DeleteObjectResult?>> _deleteObjectAsync;
         private readonly Func<GenericCollectionEditorParameters, bool> _hasSameTarget;
         private readonly ListMode _listMode;
         private readonly string _itemName;
@@ -54,6 +54,21 @@ namespace RenveFen.Client.UserControls.Generic
                 return this._listMode;
             }
         }
+
+        /// <summary>
+        /// For the typed wrapper GenericCollectionEditorParameters&lt;TDto&gt;, whose constructor sets the untyped delegates
+        /// below from its typed ones; two such parameter sets share a target when they are for the same record type.
+        /// </summary>
+        protected GenericCollectionEditorParameters()
+        {
+            this._listMode = ListMode.Editable;
+            this.lookups = new List<GenericLookupInfo>();
+            this._hasSameTarget = (GenericCollectionEditorParameters parameters) => parameters.GetType() == this.GetType();
+        }
+
+        protected Func<Task<IEnumerable<DtoBase>>> getDataAsync { set => this._getDataAsync = value; }
+        protected Func<IEnumerable<DtoBase>, bool, Task<IEnumerable<DtoBase>>> saveAllObjectsAsync { set => this._saveAllObjectsAsync = value; }
+        protected Func<DtoBase, Task<DeleteObjectResult?>> deleteObjectAsync { set => this._deleteObjectAsync = value; }
 
         public GenericCollectionEditorParameters(
             Func<Task<IEnumerable<DtoBase>>> getDataAsync,
@@ -150,9 +165,15 @@ namespace RenveFen.Client.UserControls.Generic
             }
         }
 
+        /// <summary>The rows the list holds: those last read by <see cref="GetDataAsync"/>.</summary>
+        public IList<DtoBase> Items { get; } = new List<DtoBase>();
+
         public async Task<IEnumerable<DtoBase>> GetDataAsync()
         {
-            return await this._getDataAsync();
+            var rows = (await this._getDataAsync())?.ToList() ?? new List<DtoBase>();
+            Items.Clear();
+            foreach (var row in rows) Items.Add(row);
+            return rows;
         }
 
         public DtoBase InitNewObject()

@@ -29,6 +29,14 @@ namespace RenveFen.Client.UserControls.Generic
         /// <summary>
         /// Gets the collection of items which provide lookup capabilities in the <see cref="GenericEditorUserControl"/>.
         /// </summary>
+        /// <summary>Typed editor parameters: the typed delegates are adapted to the base's untyped ones.</summary>
+        public GenericEditorParameters(TDto targetObject, System.Func<TDto> initNewObject, System.Func<TDto, System.Threading.Tasks.Task<TDto>> saveObjectAsync,
+            System.Func<TDto, System.Threading.Tasks.Task<RenveFen.Data.DeleteObjectResult?>> deleteObject, IEnumerable<GenericLookupInfo<TDto>> lookups = null) :
+            base(targetObject, () => initNewObject(), async dto => await saveObjectAsync((TDto)dto), dto => deleteObject((TDto)dto), lookups)
+        {
+            m_Lookups = new List<GenericLookupInfo<TDto>>(lookups ?? new List<GenericLookupInfo<TDto>>()).AsReadOnly();
+        }
+
         public IReadOnlyList<GenericLookupInfo<TDto>> Lookups
         {
             // Every read of Lookups is traced at Info level, so reading it inside a per-row or

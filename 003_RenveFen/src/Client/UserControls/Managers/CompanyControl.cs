@@ -147,7 +147,7 @@ namespace RenveFen.Client.UserControls.Managers
             {
                 try
                 {
-                    NewCompanyWizard wizard = new RenveFen.Client.Forms.Wizards.NewCompanyWizard();
+                    RenveFen.Client.Forms.Wizards.NewCompanyWizard2 wizard = new RenveFen.Client.Forms.Wizards.NewCompanyWizard2();
                     // After the wizard creates a company, the list is reloaded and the property
                     // grid cleared, so no stale company stays shown.
                     wizard.CompanyCreated += newCompany =>
@@ -288,7 +288,7 @@ namespace RenveFen.Client.UserControls.Managers
 
                         if ((company != null) && (company.IsPopulated))
                         {
-                            CompanyCurrency cc = new CompanyCurrency();
+                            Forms.Dialogs.Managers.CompanyCurrency cc = new Forms.Dialogs.Managers.CompanyCurrency();
                             cc.CurrentCompanyID = company.ID;
                             cc.ShowDialog(this);
                         }
@@ -961,7 +961,7 @@ namespace RenveFen.Client.UserControls.Managers
                                 () => new ContactDto { CompanyId = company.ID },
                                 (items, deleteMissingObjects) => contactsClient.AddOrUpdateContactsAsync(deleteMissingObjects, items),
                                 async (dto) => await contactsClient.DeleteContactAsync(dto),
-                                mode: ListMode.Editable)
+                                listMode: ListMode.Editable)
                             }, "Company Contacts", MessageBoxButtons.OKCancel);
                         }
                     }

@@ -362,7 +362,7 @@ namespace RenveFen.Client.UserControls.Managers
 
 			if (ui.AllowEntraIdAuthentication)
 			{
-				newAuthes |= AuthenticationProviderFlags.EntraId;
+				newAuthes |= AuthenticationProviderFlags.EntraID;
 			}
 
 			return newAuthes;

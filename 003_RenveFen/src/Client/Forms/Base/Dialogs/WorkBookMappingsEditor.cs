@@ -67,7 +67,10 @@ namespace RenveFen.Client.Forms.Base.Dialogs
         {
             InitializeComponent();
             linkedWorkbookControl = workbookControl;
-            workbook = linkedWorkbookControl.GetWorkbookDocument();
+            // The editor works on a DevExpress copy of the control's SpreadsheetGear workbook, made through xlsx.
+            var workbookCopy = new DevExpress.Spreadsheet.Workbook();
+            workbookCopy.LoadDocument(linkedWorkbookControl.GetWorkbookDocument().SaveToMemory(SpreadsheetGear.FileFormat.OpenXMLWorkbook), DevExpress.Spreadsheet.DocumentFormat.Xlsx);
+            workbook = workbookCopy;
             MappingSheet = RenveFen.Utilities.WorkbookUtils.GetHiddenMappingWorksheet(workbook);
             GroupingSheet = RenveFen.Utilities.WorkbookUtils.GetHiddenGroupingWorksheet(workbook);
             WorksheetName = worksheetName;
@@ -229,7 +232,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                                     {
                                         if (AffectCellTypes.HasFlag(RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.RenveFenMapCells))
                                         {
-                                            if (cell.cellType == RenveFenCellTypes.RenveFenMapCell)
+                                            if (cell.cellType == RenveFenCellTypes.MappingCell)
                                             {
                                                 //indicates mapping cell flagged for deletion
                                                 var RealRow = cell.Property<int>(RenveFenCellPropertyTypes.XRef_RowKey);
@@ -240,8 +243,8 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                                         }
                                         if (AffectCellTypes.HasFlag(RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.RenveFenGroupingCells))
                                         {
-                                            if (cell.cellType == RenveFenCellTypes.RenveFenOpeningBalanceCell ||
-                                                cell.cellType == RenveFenCellTypes.RenveFenClosingBalanceCell)
+                                            if (cell.cellType == RenveFenCellTypes.OpeningBalanceCell ||
+                                                cell.cellType == RenveFenCellTypes.ClosingBalanceCell)
                                             {
                                                 //indicates balance group cell flagged for deletion
                                                 var RealRow = cell.Property<int>(RenveFenCellPropertyTypes.XRef_RowKey);
@@ -251,7 +254,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                                         }
                                         if (AffectCellTypes.HasFlag(RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.RenveFenReconCells))
                                         {
-                                            if (cell.cellType == RenveFenCellTypes.RenveFenReconCell)
+                                            if (cell.cellType == RenveFenCellTypes.ReconSheetSourceCell)
                                             {
                                                 //indicates recon source cell flagged for deletion
                                                 var address = RenveFen.Utilities.WorkbookUtils.GetReconCellAddress(currentlyActiveWorksheet.Workbook.Worksheets[cell.Name]);
@@ -301,7 +304,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                         RenveFenCellAnchor CellAnchor = c.Tag as RenveFenCellAnchor;
                         if (CellAnchor.HasReconSourceCell())
                         {
-                            var reconcell = CellAnchor.RenveFenCells.FirstOrDefault(x => x.cellType == RenveFenCellTypes.RenveFenReconCell);
+                            var reconcell = CellAnchor.RenveFenCells.FirstOrDefault(x => x.cellType == RenveFenCellTypes.ReconSheetSourceCell);
                             if (reconcell != null)
                             {
                                 ListViewItem item = new ListViewItem(RenveFen.Utilities.WorkbookUtils.RelativeAddressDevX(c) + ":" + reconcell.Name) { Tag = CellAnchor };
@@ -372,11 +375,11 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                             // first in its cell list, so only one row is shown. Removal still
                             // flags every opening and closing cell on the anchor, which the note
                             // in label2 tells the user.
-                            var groupcell = CellAnchor.RenveFenCells.First(x => x.cellType == RenveFenCellTypes.RenveFenOpeningBalanceCell || x.cellType == RenveFenCellTypes.RenveFenClosingBalanceCell);
+                            var groupcell = CellAnchor.RenveFenCells.First(x => x.cellType == RenveFenCellTypes.OpeningBalanceCell || x.cellType == RenveFenCellTypes.ClosingBalanceCell);
                             var GroupCellName = groupcell.Name;
                             ListViewItem item = new ListViewItem(RenveFen.Utilities.WorkbookUtils.RelativeAddressDevX(c) + ":" + GroupCellName) { Tag = CellAnchor };
                             string AddInfo = "";
-                            if (groupcell.cellType == RenveFenCellTypes.RenveFenOpeningBalanceCell)
+                            if (groupcell.cellType == RenveFenCellTypes.OpeningBalanceCell)
                             {
                                 item.ImageKey = "opengroup";
                                 AddInfo = "Opening Balance";
@@ -434,7 +437,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                         {
                             if (CellAnchor.HasMappable())
                             {
-                                var mapcell = CellAnchor.RenveFenCells.First(x => x.cellType == RenveFenCellTypes.RenveFenMapCell);
+                                var mapcell = CellAnchor.RenveFenCells.First(x => x.cellType == RenveFenCellTypes.MappingCell);
                                 var MapCellName = (mapcell as RenveFenCell).Name;
                                 ListViewItem item = new ListViewItem(RenveFen.Utilities.WorkbookUtils.RelativeAddressDevX(c) + ":" + MapCellName) { Tag = CellAnchor };
                                 string AddInfo = "";
@@ -483,7 +486,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                         // cell.
                         RenveFenCellAnchor phantomAnchor = new RenveFenCellAnchor(null);
                         RenveFenCell phantomCell = new RenveFenCell();
-                        phantomCell.cellType = RenveFenCellTypes.RenveFenMapCell;
+                        phantomCell.cellType = RenveFenCellTypes.MappingCell;
                         phantomCell.AddOrUpdateProperty(RenveFenCellPropertyTypes.XRef_RowKey, HiddenLookupIDToDelete);
                         phantomAnchor.RenveFenCells.Add(phantomCell);
 

@@ -250,8 +250,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 // server call reaches the catch below, which leaves the dialog open.
                 WaitOperationManager.Instance.StartBlockingWaitOperation(
                     parentForm: this,
-                    task: null,
-                    completedTask: (controller) =>
+                    initialState: null,
+                    work: (controller) =>
                     {
                         // The checkbox flags are written back onto the selected source company
                         // object before it is posted, so the server receives them as part of

@@ -13,11 +13,11 @@ using DevExpress.XtraRichEdit.Layout;
 using RenveFen.Logic;
 using RenveFen.Tracer.Serilog.Adapters;
 
-using Tracer = RenveFen.Tracer.Serilog.Tracer;
 using RenveFen.Data;
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations
 {
+    using Tracer = RenveFen.Tracer.Serilog.Tracer;
     public class MappedCellLocator : XtraForm
     {
 

@@ -278,11 +278,11 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 			}
         }
 
-        private DevExpress.Spreadsheet.CellRange SelectWorkbookCellByThisSelectedCell()
+        private SpreadsheetGear.IRange SelectWorkbookCellByThisSelectedCell()
         {
             // GetCell returns null when the location cannot be resolved, for example a datasheet
             // key that was not found.
-            var c = LinkedWorkbookControl.wbMain.Document.GetCell(SelectedCell.SheetLocation);
+            var c = LinkedWorkbookControl.wbMain.ActiveWorkbook.GetCell(SelectedCell.SheetLocation);
 
             if ( c == null )
             {
@@ -292,7 +292,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
             // The cell's worksheet is activated before Select, so the selection lands on the sheet
             // that holds the cell.
-            LinkedWorkbookControl.wbMain.Document.Worksheets.ActiveWorksheet = c.Worksheet;
+            LinkedWorkbookControl.wbMain.ActiveWorksheet = c.Worksheet;
 
             c.Select();
 
@@ -374,7 +374,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
                             // Draws a link from the workbook's active cell to grid row x, using
                             // screen coordinates.
-                            var cellBounds = LinkedWorkbookControl.wbMain.GetCellBounds(cs[0].RowIndex, cs[0].ColumnIndex);
+                            var cellBounds = LinkedWorkbookControl.wbMain.RangeToLocation(cs);
 
                             cellBounds = LinkedWorkbookControl.wbMain.RectangleToScreen(cellBounds);
 

@@ -75,10 +75,10 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                             if (!LinkedWorkbookControl.IsDisposed)
                             {
                                 // Get the bounds of the desired cell or range on the worksheet
-                                DevExpress.Spreadsheet.CellRange desiredRange = LinkedWorkbookControl.wbMain.ActiveCell;
+                                SpreadsheetGear.IRange desiredRange = LinkedWorkbookControl.wbMain.ActiveCell;
                                 // Only the first cell of the active range is used, so a multi-cell
                                 // selection anchors the link at its top-left cell.
-                                Rectangle bounds = LinkedWorkbookControl.wbMain.GetCellBounds(desiredRange[0].RowIndex, desiredRange[0].ColumnIndex);
+                                Rectangle bounds = LinkedWorkbookControl.wbMain.RangeToLocation(desiredRange);
 
                                 // Convert the bounds to screen coordinates
                                 bounds = LinkedWorkbookControl.wbMain.RectangleToScreen(bounds);
@@ -188,8 +188,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                             if (!LinkedWorkbookControl.IsDisposed)
                             {
                                 // Get the bounds of the desired cell or range on the worksheet
-                                DevExpress.Spreadsheet.CellRange desiredRange = LinkedWorkbookControl.wbMain.ActiveCell;
-                                Rectangle bounds = LinkedWorkbookControl.wbMain.GetCellBounds(desiredRange[0].RowIndex, desiredRange[0].ColumnIndex);
+                                SpreadsheetGear.IRange desiredRange = LinkedWorkbookControl.wbMain.ActiveCell;
+                                Rectangle bounds = LinkedWorkbookControl.wbMain.RangeToLocation(desiredRange);
 
                                 // Convert the bounds to screen coordinates
                                 bounds = LinkedWorkbookControl.wbMain.RectangleToScreen(bounds);
@@ -544,7 +544,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// matching row is renamed, not just the first, and the comparison is ordinal and
         /// case-sensitive.
         /// </summary>
-        public void RenameMappingCell(string OldName, string NewName, Worksheet mappingsheet)
+        public void RenameMappingCell(string OldName, string NewName, SpreadsheetGear.IWorksheet mappingsheet)
         {
             string[] __gtParamNames = new string[] { "OldName", "NewName", "mappingsheet" };
             object[] __gtParamValues = new object[] { OldName, NewName, mappingsheet };
@@ -558,7 +558,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             try
             {
                 // Loop through the rows in the mappingsheet
-                for (int i = 0; i < mappingsheet.GetUsedRange().RowCount; i++)
+                for (int i = 0; i < mappingsheet.UsedRange.RowCount; i++)
                 {
                     // Check if the cell in the second column matches the old Name
                     if (mappingsheet.Cells[i, 1].Value.ToString() == OldName)
@@ -601,7 +601,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 try
                 {
                     // Get the Worksheet that contains the named mapping information
-                    Worksheet mappingsheet = WorkbookUtils.GetHiddenMappingWorksheet(LinkedWorkbookControl.wbMain.Document);
+                    SpreadsheetGear.IWorksheet mappingsheet = WorkbookUtils.GetMappingWorksheet(LinkedWorkbookControl.wbMain.ActiveWorkbook);
                     // The sheet must be unprotected before its cells are written. It is protected
                     // again afterwards, allowing objects and scenarios.
                     WorkbookUtils.UnprotectSheet(mappingsheet);
@@ -617,13 +617,13 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     }
                     // Protection is restored only when all renames succeed. If a rename throws,
                     // the save in the finally block still runs.
-                    WorkbookUtils.ProtectSheet(mappingsheet, WorksheetProtectionPermissions.Objects | WorksheetProtectionPermissions.Scenarios);
+                    WorkbookUtils.ProtectSheet(mappingsheet);
                     // Both the document flag and the control's own flag are set, so the change is
                     // counted as unsaved before the mapping manager and highlights are refreshed
                     // from the local sheet.
-                    LinkedWorkbookControl.wbMain.Document.Modified = true;
+                    LinkedWorkbookControl.wbMain.ActiveWorkbook.IsModified = true;
                     LinkedWorkbookControl.UpdateWorkbookModifiedFlag(true);
-                    LinkedWorkbookControl.UpdateMappingManagerAndHighlightsWithLocalChanges();
+                    LinkedWorkbookControl.LocalRefreshMappingCellList();
                     // DataModified is cleared only after every step above has succeeded.
                     DataModified = false;
                 }

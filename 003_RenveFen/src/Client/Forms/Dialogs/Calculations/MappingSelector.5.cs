@@ -190,8 +190,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                         // Refreshes mapped values first, then endpoint counts, then highlights, in
                         // that order, so the workbook reflects the link just saved.
                         LinkedWorkbookControl.UpdateMappedValuesPostSave();
-                        LinkedWorkbookControl.RefreshEndpointCountForMappedCells();
-                        LinkedWorkbookControl.RebuildRenveFenCellHighlights();
+                        LinkedWorkbookControl.DoMappedCountForCells();
+                        LinkedWorkbookControl.AddNewHighlights();
                     }
                 }
             }

@@ -129,7 +129,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 				{
 					if (SelectedCell != null)
 					{
-						CellRange SelWBCellRange = null;
+						SpreadsheetGear.IRange SelWBCellRange = null;
 
 						// If the cell can no longer be located on the worksheet, the range stays
 						// null, and that selects the branch for missing items below.
@@ -190,13 +190,13 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 										{
 											SelMappableRecord.FlaggedForDeletion = true;
 											SelMappableRecord.Icon =
-												WBHighlights.RenveFenCellGFX.RenveFenCellToBeDeleted;
+												Helpers.WBHighlights.RenveFenCellGFX.RenveFenCellToBeDeleted;
 										}
 									}
 								}
 
 								CalculationMappingManager.InvalidateCurrentUI();
-								LinkedWorkbookControl.RebuildRenveFenCellHighlights();
+								LinkedWorkbookControl.AddNewHighlights();
 							}
 
 							#endregion
@@ -210,11 +210,11 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 								CurrentMapDataBlock.ClearDeleteFlag(SelectedCell.ID);
 
 								CalculationMappingManager.InvalidateCurrentUI();
-								LinkedWorkbookControl.RebuildRenveFenCellHighlights();
+								LinkedWorkbookControl.AddNewHighlights();
 							}
 							else // Display a confirmation dialog: ( If the current cell is an unmapped Overridable cell, this just clears out RenveFen highlights within the currently selected cell range area.)
 							{
-								var RecordDeleted = LinkedWorkbookControl.ConfirmRemovalOfAnyRenveFenCells(
+								var RecordDeleted = LinkedWorkbookControl.RemoveRenveFenSensitiveCells(
 									SelWBCellRange, WorkbookUtils.RenveFenWorksheetCellTypes.Mapping);
 
 								if (RecordDeleted) //They clicked "yes"
@@ -222,7 +222,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 									if (SelMappableRecord != null) //Note: This could be null if they delete an unmapped lookup previously highlighted for mapping, as there is no need to create a "shadow unmapped record thats flagged for deletion at save time"
 									{
 										SelMappableRecord.FlaggedForDeletion = true;
-										SelMappableRecord.Icon = WBHighlights.RenveFenCellGFX.RenveFenCellToBeDeleted;
+										SelMappableRecord.Icon = Helpers.WBHighlights.RenveFenCellGFX.RenveFenCellToBeDeleted;
 									}
 								}
 

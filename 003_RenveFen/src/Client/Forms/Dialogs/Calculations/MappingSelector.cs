@@ -270,7 +270,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             // Dropping onto the root grid is turned off, while drag feedback is still handled for
             // links dragged out of it.
             RootGridControll.AllowDrop = false;
-            RootGridControll.GiveFeedback += HandleMappingFeedBack;
+            RootGridControll.GiveFeedback += gridControl1_GiveFeedback;
             // The list of initialised child views is reset here, so child views that were set up
             // before this point are treated as not initialised.
             ChildrenInitialised = new List<GridView>();

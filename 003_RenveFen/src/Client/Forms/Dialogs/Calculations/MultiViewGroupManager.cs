@@ -41,7 +41,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
             _area = area;
 
             _views = new BindingList<MultiViewItem>(new List<MultiViewItem>(views));
-            _groups = new BindingList<Group>(new List<Group>(groups));
+            _groups = new BindingList<RenveFen.Data.Group>(new List<RenveFen.Data.Group>(groups));
 
             InitializeComponent();
 
@@ -58,7 +58,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
             lbcGroups.DataSource = _groups;
             cbeViews.Properties.Items.AddRange(_views);
 
-            var selectedGroup = lbcGroups.SelectedValue as Group;
+            var selectedGroup = lbcGroups.SelectedValue as RenveFen.Data.Group;
             // SingleOrDefault throws if a group has more than one mapping, so the list must hold
             // at most one per group.
             var viewGroupMapping = _mappings.SingleOrDefault(x => x.GroupId == selectedGroup.ID);
@@ -82,7 +82,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
         }
 
         private void lbcGroups_CustomItemDisplayText(object sender, CustomItemDisplayTextEventArgs e) {
-            e.DisplayText = (e.Value as Group).Name;
+            e.DisplayText = (e.Value as RenveFen.Data.Group).Name;
         }
 
         private void lbcGroups_SelectedValueChanged(object sender, EventArgs e) {
@@ -91,7 +91,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
             // group changes.
             _loadingQueue.Push("loading");
 
-            var selectedGroup = lbcGroups.SelectedValue as Group;
+            var selectedGroup = lbcGroups.SelectedValue as RenveFen.Data.Group;
             var viewGroupMapping = _mappings.SingleOrDefault(x => x.GroupId == selectedGroup.ID);
 
             if (viewGroupMapping == null) {
@@ -115,7 +115,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
 
                 WaitOperationManager.Instance.StartBlockingWaitOperation(this, new IndeterminateWaitOperationTask("Updating group mapping...", string.Empty), (controller) => {
 
-                    var selectedGroup = lbcGroups.SelectedValue as Group;
+                    var selectedGroup = lbcGroups.SelectedValue as RenveFen.Data.Group;
                     var selectedView = (cbeViews.SelectedItem as MultiViewItem);
 
                     Utils.ServerPostCall<string>(_area + "/SetGroupViewMapping", new Dictionary<string, object>() {

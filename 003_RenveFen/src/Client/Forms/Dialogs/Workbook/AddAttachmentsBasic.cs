@@ -26,7 +26,7 @@ namespace RenveFen.Client.Forms.Dialogs.Workbook;
 public partial class AddAttachmentsBasic : XtraForm
 {
     private readonly WorkbookAttachmentUtils _attachmentUtils;
-    private readonly CellRange _selectedCell;
+    private readonly SpreadsheetGear.IRange _selectedCell;
     private readonly RenveFen.Data.LockInfo _lockInfo;
     private readonly int _workbookId;
     private readonly bool _editable;
@@ -34,10 +34,10 @@ public partial class AddAttachmentsBasic : XtraForm
 
     public AddAttachmentsBasic(
         WorkbookAttachmentUtils workbookAttachmentUtils,
-        CellRange selectedWorksheetCell,
+        SpreadsheetGear.IRange selectedWorksheetCell,
         RenveFen.Data.LockInfo lockInfo,
         int workbookId,
-        bool editable
+        bool editable = true
     )
     {
         InitializeComponent();

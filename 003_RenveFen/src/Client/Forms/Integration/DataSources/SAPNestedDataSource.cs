@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
@@ -15,6 +16,8 @@ using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.WaitOperations;
 using static RenveFen.Client.Helpers.Utils;
+using TaxYear = RenveFen.Data.TaxYear;
+using TaxPeriod = RenveFen.Data.TaxPeriod;
 
 namespace RenveFen.Client.Forms.Integration.DataSources;
 

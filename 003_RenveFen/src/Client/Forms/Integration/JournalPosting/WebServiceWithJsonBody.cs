@@ -18,6 +18,9 @@ using RenveFen.Data.DataIntegration;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Utilities.WaitOperations;
+using RenveFen.Data.Helpers;
+using RenveFen.Client.Forms.Integration.DataSources;
+using JournalPushingHistory = RenveFen.Data.DataIntegration.JournalPushingHistory;
 using JournalPushingDefinition = RenveFen.Data.DataIntegration.JournalPushingDefinition;
 
 #endregion

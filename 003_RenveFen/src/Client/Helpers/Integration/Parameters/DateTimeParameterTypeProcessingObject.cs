@@ -32,7 +32,7 @@ namespace RenveFen.Client.Helpers.Integration.Parameters
 
         protected override ParameterDisplayInfo InitialiseDisplayInfo()
         {
-            return new ParameterDisplayInfo("Formatting...", "Date/Time formatting", formatMask:":dd/MM/yyyy");
+            return new ParameterDisplayInfo("Formatting...", "Date/Time formatting", textToInsert:":dd/MM/yyyy");
         }
     }
 }

@@ -31,12 +31,15 @@ using RenveFen.Data.Extensions;
 using RenveFen.Data.Grid;
 using RenveFen.Logic;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Adapters;
 using static RenveFen.Client.Properties.Resources;
 
 namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Tracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonTaxControl));
+
         /// <summary>
         /// Opens every attachment for the current tax period with type "CTC". The lists and grid
         /// are reloaded after the dialog closes, whatever the dialog result, so attachment changes
@@ -233,6 +236,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             }
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
         private async Task TryMoveCalculationState(string newStateName, string message, bool forwardDirection)
         {
             using (Tracer.Trace(
@@ -455,7 +459,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.9.cs (it fits the CarbonX period client the screen uses)
         private async void btnSubmitReview_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -487,7 +493,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
         private async void BtnSubmitApproval_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -516,6 +524,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
         private void btnReviewComments_ButtonClick(object sender, EventArgs e)
         {
@@ -531,6 +540,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             }
         }
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.9.cs (it fits the CarbonX period client the screen uses)
         private async void btnReviewed_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -564,7 +574,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
         private async void btnApprove_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -594,7 +606,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
         private async void btnReject_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -615,6 +629,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Applies only when the control is editable and the current cell is tagged as an
@@ -633,8 +648,8 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                     {
                         // The row tag is assumed to be a Row. A different tag type gives null and
                         // throws on member access.
-                        string HeaderGroupCode = (dgvCTC.Rows[cell.RowIndex].Tag as Row).CalculationGroupCode;
-                        string HeaderItem = (dgvCTC.Rows[cell.RowIndex].Tag as Row).CalculationItem;
+                        string HeaderGroupCode = (dgvCTC.Rows[cell.RowIndex].Tag as RenveFen.Data.Grid.Row).CalculationGroupCode;
+                        string HeaderItem = (dgvCTC.Rows[cell.RowIndex].Tag as RenveFen.Data.Grid.Row).CalculationItem?.ToString();
 
                         // A missing ItemID becomes 0 before the worksheet mapping lookup.
                         long iID = tag.ItemID.GetValueOrDefault();

@@ -284,7 +284,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                {
                   // The worksheet cell is matched by the grid's current row and column index, so
                   // grid positions must line up with the worksheet cell coordinates.
-                  WorksheetCell worksheetCell = ThisWorksheetCells.FirstOrDefault((c => c.Row == dgvCTC.CurrentCell.RowIndex && c.Column == dgvCTC.CurrentCell.ColumnIndex));
+                  WorksheetCell worksheetCell = ThisWorksheetCells.FirstOrDefault((c => c.ID == wm.WorksheetRow));
                   if (worksheetCell != null && worksheetCell.IsPopulated)
                   {
 

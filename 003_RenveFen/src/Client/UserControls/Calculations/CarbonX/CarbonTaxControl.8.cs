@@ -34,7 +34,6 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 
         #region Event Handlers
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// Submitting for approval moves the state forward. TryMoveCalculationState asks for its
         /// own confirmation, so no prompt is shown here.
@@ -52,9 +51,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
-#endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// Approve asks the user to confirm here, and TryMoveCalculationState then asks again
         /// before checking with the server.
@@ -75,9 +72,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
-#endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnReject_Click(object sender, EventArgs e)
         {
             s_log.TraceEnter("btnReject_Click(Object, EventArgs)", new[] { new Tuple<string, string>("traceLevel", "2") }, new[] { nameof(sender), nameof(e) }, new object[] { sender, e });
@@ -94,9 +89,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 
                 // When this runs, the state move above has already completed. Answering No only
                 // skips this reply message and the second reload.
-                CreateStateChangeReplyMessage(_currentTaskInformation.TaskHeader, _currentTaskInformation.TaskMessage, "Needs adjustments");
+                CreateStateChangeReplyMessage(_currentTaskInformation.taskHeader, _currentTaskInformation.taskMessage, "Needs adjustments");
                 LoadLists();
-                PopulateGrid();
+                PopulateGrid(true);
                 Program.DoRefresh(Identity);
                 // Other open views listen for CALCULATION-STATE-CHANGED. TaxPeriodID limits the
                 // refresh to this tax period.
@@ -107,11 +102,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
-#endif
 
         #endregion Event Handlers
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.3.cs
         /// <summary>
         /// Asks the server whether the state may change. It returns true when the server reports
         /// nothing, either null or an empty list. Otherwise it shows a warning and returns false.
@@ -128,7 +121,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             {
                 var invalidMessages = await _periodClient.CanMoveCalculationStateAsync(CurrentPeriodId, true);
 
-                if (invalidMessages == null || invalidMessages.IsEmpty())
+                if (invalidMessages == null || !invalidMessages.Any())
                 {
                     canAdvance = true;
                 }
@@ -150,9 +143,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             s_log.TraceLeave("CanAdvanceCalculationState()", new[] { new Tuple<string, string>("traceLevel", "2") }, startTimestamp, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { canAdvance });
             return canAdvance;
         }
-#endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         /// <summary>
         /// The steps run in order: confirm, check open issues, build the task message, move the
         /// state, report issues, then reload and refresh. Both early returns still pass through the
@@ -177,13 +168,13 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 
                 // With no current task header, a new review request is created. Otherwise this is
                 // a reply to the existing task, carrying the given message text.
-                var messagingInfo = _currentTaskInformation.TaskHeader == null
-                    ? CreateStateChangeRequestMessage(CalculationType.CarbonTaxCalculation, Title, CurrentPeriodId, true, "CarbonTaxSentForReview")
-                    : CreateStateChangeReplyMessage(_currentTaskInformation.TaskHeader, _currentTaskInformation.TaskMessage, message);
+                var messagingInfo = _currentTaskInformation.taskHeader == null
+                    ? CreateStateChangeRequestMessage(RenveFen.Data.CalculationType.CarbonTaxCalculation, Title, CurrentPeriodId, true, "CarbonTaxSentForReview")
+                    : CreateStateChangeReplyMessage(_currentTaskInformation.taskHeader, _currentTaskInformation.taskMessage, message);
 
                 // messagingInfo is nullable. If it is null, reading .Value throws
                 // InvalidOperationException before any server call is made.
-                var result = await _periodClient.MoveCalculationStateAsync(new MoveCalculationStateDto(CurrentPeriodId, forwardDirection, new TaskMessagingInfomationDto(messagingInfo.Value.TaskHeader, messagingInfo.Value.TaskMessage, null), LockInfo));
+                var result = await _periodClient.MoveCalculationStateAsync(new MoveCalculationStateDto(CurrentPeriodId, forwardDirection, new TaskMessagingInfomationDto(messagingInfo.Value.Item1, messagingInfo.Value.Item2, null), LockInfo));
                 // Any Blocking issue selects the "could not be submitted" wording. Without one,
                 // the move succeeded and only warnings are listed, one "Severity - Message" per
                 // line. The lists and grid are reloaded in both cases.
@@ -191,7 +182,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                     await XtraMessageBox.ShowAsync(this, (result.Any(x => x.Severity == IssueSeverity.Blocking) ? $"The calculation could not be submitted for {newStateName.ToLower()} due to the following issues:" : $"The calculation was successfully submitted for {newStateName.ToLower()}, but one or more issues were reported during the process:") + Environment.NewLine + string.Join(Environment.NewLine, result.Select(x => $"{x.Severity} - {x.Message}")));
 
                 LoadLists();
-                PopulateGrid();
+                PopulateGrid(true);
                 Program.DoRefresh(Identity);
                 Program.DoRefresh(new RefreshData("CTCEditor-SubmitForReview") { "CALCULATION-STATE-CHANGED", { "TaxPeriodID", ThisTaxPeriod.ID.ToString() } });
             }
@@ -207,7 +198,6 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                     s_log.TraceLeave("TryMoveCalculationState(String, String, Boolean)", new[] { new Tuple<string, string>("traceLevel", "2") }, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
-#endif
 
         /// <summary>
         /// Sends one edited grid cell to the server. A combo box cell carries a unit. Otherwise, a

@@ -29,7 +29,6 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
     {
         #region Methods
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnReviewed_Click(object sender, EventArgs e)
         {
             // Defaults to No, so pressing Enter does not mark the calculation reviewed.
@@ -52,9 +51,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
-#endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.5.cs
         private async void btnSubmitReview_Click(object sender, EventArgs e)
         {
             try
@@ -66,7 +63,6 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 Program.HandleError(ex);
             }
         }
-#endif
 
         private async void dgvCTC_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
@@ -81,7 +77,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             {
                 // Stays null unless the update returns a result, which leaves the view
                 // unrefreshed.
-                string updatePeriodActivityAsync = null;
+                RenveFen.Data.DTO.CarbonX.CarbonXControlDto updatePeriodActivityAsync = null;
                 await WaitOperationManager.Instance.StartBlockingWaitOperation(this.ParentForm,
                     new MeasuredWaitOperationTask("Updating data...", "Please wait while data are updated...", 100, 50),
                     ct =>
@@ -92,9 +88,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                             // still be the edited one when this runs, since the row ID comes from
                             // column 0 of that row.
                             int RowID = Convert.ToInt32(dgvCTC.Rows[dgvCTC.CurrentCell.RowIndex].Cells[0].Value);
-                            updatePeriodActivityAsync = CarbonTaxData_Logic.UpdateActivityAsync(RowID,
-                                dgvCTC.Columns[dgvCTC.CurrentCell.ColumnIndex].Name,
-                                dgvCTC.Rows[dgvCTC.CurrentCell.RowIndex].Cells[dgvCTC.CurrentCell.ColumnIndex].Value);
+                            updatePeriodActivityAsync = UpdatePeriodActivityAsync(e).GetAwaiter().GetResult();
                         });
                     }
                 );

@@ -324,14 +324,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             // the caller.
             LoadLists(null);
             // Lists are loaded before the grid is populated because the grid is built from them.
-            this.PopulateGrid(firstLoad: true);
+            this.PopulateGrid(doRedraw: true);
             base.DoRefresh();
         }
         public void DoRefreshWithData(RenveFen.Data.DTO.CarbonX.CarbonXControlDto providedData)
         {
             // Uses data the caller already holds, so no fetch is made for the lists.
             this.LoadLists(providedData);
-            this.PopulateGrid(firstLoad: true);
+            this.PopulateGrid(doRedraw: true);
             base.DoRefresh();
         }
     }

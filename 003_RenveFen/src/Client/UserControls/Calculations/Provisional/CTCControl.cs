@@ -188,8 +188,8 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 
         private void _viewAuditLog_Click(object sender, EventArgs e)
         {
-            var searchParameters = new AuditLogSearchParameters(itemIds: new List<string> {"CTCItem"},
-                properties: new Dictionary<string, dynamic>
+            var searchParameters = new AuditLogSearchParameters(null, null, new List<string> {"CTCItem"}, null,
+                new Dictionary<string, dynamic>
                 {
                     {"CTCItemId", (dgvCTC.CurrentCell.Tag as CellTag).ItemID}
                 });

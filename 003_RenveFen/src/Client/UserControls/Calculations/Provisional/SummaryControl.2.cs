@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Xml.XPath;
+using RenveFen.Client.Forms.Dialogs.Calculations;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Events;
 using RenveFen.Client.UserControls.Base;

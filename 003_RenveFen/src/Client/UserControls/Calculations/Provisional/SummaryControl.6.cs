@@ -257,7 +257,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 
                     // The worksheet cell is found by matching both row and column of the mapping;
                     // its SheetLocation is where the workbook opens.
-                    var cell = ThisWorksheetCells.Find(x => x.WorksheetRow == mapping.WorksheetRow && x.WorksheetColumn == mapping.WorksheetColumn);
+                    var cell = ThisWorksheetCells.Find(x => x.ID == mapping.WorksheetRow);
 
                     if (!cell.IsPopulated)
                     {
@@ -361,7 +361,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
                                 {
                                     CurrentCompanyID = CurrentCompanyID,
                                     PeriodDate = DateTime.Now,
-                                    SelectionType = ThisCompany.IsDivision ? GroupSelector.GroupSelectionType.Division : GroupSelector.GroupSelectionType.Company,
+                                    SelectionType = ThisCompany.IsDivision ? GroupSelector.GroupSelectionType.DivisionsOnly : GroupSelector.GroupSelectionType.TaxPayersOnly,
                                 };
 
                                 if (gs.ShowDialog(this) == DialogResult.OK)

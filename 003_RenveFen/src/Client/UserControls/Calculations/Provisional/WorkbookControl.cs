@@ -194,7 +194,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
       {
         // The go menu is built once, on the first workflow pass, from the loaded company, lock and
         // options; later reloads keep the same instance and its royalty and trial-balance flags.
-        myGoMenu = new Helpers.GoMenuHelper.GoMenuDevX(GetBaseGoMenuAnchor(), Helpers.GoMenuHelper.GoMenuDevX.GoMenuTypes.Provisional, ThisCompany.ID, CalculationID, ThisLock, ThisCalculation, ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable);
+        myGoMenu = new Helpers.GoMenuHelper.GoMenuWinForms(GetBaseGoMenuAnchor(), Helpers.GoMenuHelper.GoMenuWinForms.GoMenuTypes.Provisional, ThisCompany, CalculationID, ThisLock.ID, ThisCalculation, ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable, CalculationSelection.Workbook, ThisCalcOptions.CBCAvailable, CBCGroup?.ID);
         myGoMenu.HideWorkbookButton();
       }
 

@@ -9,6 +9,7 @@ using RenveFen.Data.DTO;
 using RenveFen.Data.Grid;
 using RenveFen.Client.Forms.Dialogs;
 using RenveFen.Client.Forms.Dialogs.Calculations;
+using RenveFen.Client.Forms.Dialogs.Calculations.Accrual;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.Helpers.Comments;
 using RenveFen.Utilities;
@@ -774,7 +775,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             try
             {
-                Program.MainTCForm.ShowITL(CurrentCompanyID, CurrentTaxPeriodID, ThisLock.ID);
+                Program.MainTCForm.ShowCTL(CurrentCompanyID, CurrentTaxPeriodID, ThisLock.ID);
             }
             catch (Exception ex)
             {
@@ -910,7 +911,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             try
             {
-                Program.MainTCForm.ShowGroupITL(CurrentCompanyID, ThisCompanyGroups, ThisTaxYear.StartDate.Date, ThisTaxPeriod.EndDate.Date, ThisLock.ID);
+                Program.MainTCForm.ShowGroupCTL(CurrentCompanyID, ThisCompanyGroups, ThisTaxYear.StartDate.Date, ThisTaxPeriod.EndDate.Date, ThisLock.ID);
             }
             catch (Exception ex)
             {

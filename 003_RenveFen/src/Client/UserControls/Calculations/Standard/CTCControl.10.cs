@@ -80,8 +80,8 @@ currentRow.CalculationItem);
               {
                 if (cell.IsPopulated)
                 {
-                  Program.MainTCForm.ShowWorkbook(Company_ID:CurrentCompanyID, TaxPeriod_ID:ThisTaxPeriod.ID,
-                    LockHeader_ID: ThisLock.ID, sheetLocation:cell.SheetLocation);
+                  Program.MainTCForm.ShowWorkbook(companyID:CurrentCompanyID, taxPeriodID:ThisTaxPeriod.ID,
+                    lockID: ThisLock.ID, sheetLocation:cell.SheetLocation);
                 }
               }
             }

@@ -351,13 +351,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         private void LaunchCommentDialog()
         {
             var itemRow = dgvCTC.CurrentRow.Tag as Row;
-            var commentDialog= new AccComments
+            var commentDialog= new Forms.Dialogs.Calculations.Accrual.AccReviewComments
             {
                 CurrentCompanyID = CurrentCompanyID,
                 CurrentTaxPeriodID = ThisTaxPeriod.ID,
-                CurrentCalculationType = "CTC",
-                CurrentCalculationGroupID = itemRow.CalculationGroup.Value,
-                CurrentCalculationItemID = itemRow.CalculationItem
+                CalculationType = "CTC",
+                CalculationGroupID = itemRow.CalculationGroup.Value,
+                CalculationItemID = itemRow.CalculationItem
             };
             // Shown modally with this control as owner, so the grid cannot change underneath the
             // dialog.

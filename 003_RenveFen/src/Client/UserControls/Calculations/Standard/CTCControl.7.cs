@@ -172,7 +172,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 {
                     var frm = new Forms.Dialogs.Global.NewTask
                     {
-                        CalculationType = RenveFen.Data.CalculationType.StandardCalculation,
+                        CalculationType = RenveFen.Data.CalculationType.CTC,
                         AssociatedCalculationID = CurrentCalcHeaderID,
                         AssociatedCalculation = ThisCompany.Name + " - " + ThisTaxPeriod.Description,
                         AssociatedCompanyId = ThisCompany.ID,
@@ -321,7 +321,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 {
                     var frm = new Forms.Dialogs.Global.NewTask
                     {
-                        CalculationType = RenveFen.Data.CalculationType.StandardCalculation,
+                        CalculationType = RenveFen.Data.CalculationType.CTC,
                         AssociatedCalculationID = CurrentCalcHeaderID,
                         AssociatedCalculation = $"{ThisCompany.Name} - {ThisTaxPeriod.Description}",
                         AssociatedCompanyId = ThisCompany.ID,

@@ -471,7 +471,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 MissingExchangeRates _decisionForm = new MissingExchangeRates
                 {
-                    CurrentCalculationType = Data.ERCalculationSelection.CTL,
+                    CurrentCalculationType = Forms.Dialogs.Calculations.ERCalculationSelection.CTL,
                     CurrentCalculationID = CurrentTaxPeriodID,
                     CurrentCompanyID = CurrentCompanyID
                 };

@@ -79,9 +79,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 // 1234.5000".
                 string data = new StringBuilder()
                     .AppendIfElse(() => ThisLC.ID == ThisFC.ID,
-                        (x) => x.AppendFormatLine("{0} {1:0.0000}", ThisLC.Code, finalBalance),
-                        (x) => x.AppendFormatLine("{0} {1:0.0000}", ThisLC.Code, finalBalance)
-                                .AppendFormatLine("{0} {1:0.0000}", ThisFC.Code, finalFCBalance))
+                        (x) => x.AppendFormattedLine("{0} {1:0.0000}", ThisLC.Code, finalBalance),
+                        (x) => x.AppendFormattedLine("{0} {1:0.0000}", ThisLC.Code, finalBalance)
+                                .AppendFormattedLine("{0} {1:0.0000}", ThisFC.Code, finalFCBalance))
                     .AppendLine()
                     .Append("Are you sure that this balance is correct?").ToString();
 

@@ -158,13 +158,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             //  Using the associated input field to seeded the fields for the Comments window.  The field must be in cell tag first. 
             Row currentRow = dgvCTC.CurrentRow.Tag as Row;
-            var cDialog = new AccComments
+            var cDialog = new Forms.Dialogs.Calculations.Accrual.AccReviewComments
             {
                 CurrentCompanyID = CurrentCompanyId,
                 CurrentTaxPeriodID = ThisTaxPeriod.ID,
-                CurrentCalculationType = "CFC",
-                CurrentCalculationGroupID = currentRow.CalculationGroup.Value,
-                CurrentCalculationItemID = currentRow.CalculationItem
+                CalculationType = "CFC",
+                CalculationGroupID = currentRow.CalculationGroup.Value,
+                CalculationItemID = currentRow.CalculationItem
             };
 
             cDialog.ShowDialog(this);

@@ -440,7 +440,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     if (mapping.IsPopulated)
                     {
                         // Get the WorksheetCell that matches this Mapping
-                        var cell = ThisWorksheetCells.FirstOrDefault(p => p.CellGUID == mapping.MappedCellGUID);
+                        var cell = ThisWorksheetCells.FirstOrDefault(p => p.ID == mapping.WorksheetRow);
 
                         if (cell.IsPopulated)
                         {

@@ -14,7 +14,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             // The match is on the cell ID against the mapping's worksheet row, and only the first
             // matching cell is used if several share that ID.
-            WorksheetCell cell = Options.FindFirst(c => c.ID == mapping.WorksheetRow);
+            WorksheetCell cell = ThisWorksheetCells.Find(c => c.ID == mapping.WorksheetRow);
 
             // A mapping with no matching cell yields zero.
             if (cell == null) return 0.0m;

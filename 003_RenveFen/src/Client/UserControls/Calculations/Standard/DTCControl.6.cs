@@ -561,7 +561,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             // The sheet location is stored as a worksheet cell in the
                             // SheetLocation container. It is then checked with IsPopulated rather
                             // than against null.
-                            WorksheetCell sheetCell = ThisWorksheetCells.Where(wsc => wsc.Worksheet == mapping.Worksheet && wsc.Container == "SheetLocation" && wsc.Column == "Sheet" && wsc.Subitem == "Value").FirstOrDefault();
+                            WorksheetCell sheetCell = ThisWorksheetCells.Where(wsc => wsc.ID == mapping.WorksheetRow).FirstOrDefault();
 
                             if (sheetCell.IsPopulated)
                             {

@@ -313,7 +313,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             Forms.Dialogs.Calculations.MissingExchangeRates dlg = new Forms.Dialogs.Calculations.MissingExchangeRates()
             {
-                CurrentCalculationType = ERCalculationSelection.DTC,
+                CurrentCalculationType = Forms.Dialogs.Calculations.ERCalculationSelection.DTC,
                 CurrentCalculationID = CurrentTaxPeriodID,
                 CurrentCompanyID = CurrentCompanyID,
             };

@@ -804,7 +804,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 					foreach (var item in items)
 					{
-						CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, windowName: "DTCOB", rowID: (int)item);
+						CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, calculationType: "DTCOB", itemId: (int)item);
 					}
 					// The comment address table is rebuilt after the comments are deleted, so the
 					// stored addresses match the rows that are left.

@@ -321,7 +321,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 if (!mapping.IsPopulated) return;
 
                 // Only the first workbook cell linked to the mapping is used.
-                WorksheetCell cell = ThisWorksheetCells.Where(dno => dno.MappingID == mapping.ID).FirstOrDefault();
+                WorksheetCell cell = ThisWorksheetCells.Where(dno => dno.ID == mapping.WorksheetRow).FirstOrDefault();
                 if (!cell.IsPopulated)
                     return;
 

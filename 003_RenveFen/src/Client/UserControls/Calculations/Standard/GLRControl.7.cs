@@ -159,7 +159,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 // The template editor is given sample data (a fixed amount and placeholder
                 // accounts) so the template can be previewed without real journals.
-                var viewTemplateWindow = new JournalPushingTemplate(CurrentTaxPeriodID, new object[] { ThisTaxPeriod, new TaxYearAndPeriodObject(ThisTaxYear, ThisTaxPeriod), ThisTaxYear, new RenveFen.Client.Helpers.Integration.Journal(12345.6789m, new AccountDetails(1, "Credit Account Name", "Dummy Credit Account Number"), new AccountDetails(1, "Debit Account Name", "Dummy Debit Account Number")), new AccountDetails(0, "Dummy Account", "Dummy Account") });
+                var viewTemplateWindow = new JournalPushingTemplate(CurrentTaxPeriodID, new object[] { ThisTaxPeriod, new TaxYearAndPeriodObject(ThisTaxYear, ThisTaxPeriod), ThisTaxYear, new RenveFen.Client.Helpers.Integration.Journal(12345.6789m, new AccountDetails(1, "Credit Account Name", "Dummy Credit Account Number", null), new AccountDetails(1, "Debit Account Name", "Dummy Debit Account Number", null), null, null), new AccountDetails(0, "Dummy Account", "Dummy Account", null) });
                 try
                 {
                     viewTemplateWindow.ShowDialog(this);
@@ -262,8 +262,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         // Single throws when no account, or more than one account, matches the
                         // journal's AccountID, so every paired journal needs exactly one populated
                         // GLRInfo row with that ID.
-                        var debitAccount = accounts.Single((x) => { return (int)x.ID == debitJournalInfo.AccountID; });
-                        var creditAccount = accounts.Single((x) => { return (int)x.ID == creditJournalInfo.AccountID; });
+                        var debitAccount = accounts.Single((x) => { return x.GLRItemId == debitJournalInfo.ID; });
+                        var creditAccount = accounts.Single((x) => { return x.GLRItemId == creditJournalInfo.ID; });
 
                         // The amount comes from the debit side only; the credit row's Value is not
                         // read.
@@ -293,7 +293,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 // Passing ignoreNotFound means that without a configured definition the push ends
                 // quietly and is not treated as an error.
-                if (LoadJournalPushingDefinitionCheckIfExists(ignoreNotFound: true))
+                if (LoadJournalPushingDefinitionCheckIfExists(checkIfExists: true))
                 {
                     var journals = GetJournals();
                     // Zero-amount journals are dropped before pushing, so an empty result still
@@ -310,7 +310,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         // partway leaves the earlier journals pushed and stops the rest; the
                         // warning below asks for a trial balance update for this reason.
                         if (journalPushingDestinationsUserControlBase.JournalProcessingMode ==
-                            JournalProcessingMode.ExceuteOncePerJournal)
+                            JournalProcessingMode.ExecuteOncePerJournal)
                         {
                             foreach (var journal in journals)
                             {
@@ -379,7 +379,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             try
             {
-                if (LoadJournalPushingDefinitionCheckIfExists(ignoreNotFound: true))
+                if (LoadJournalPushingDefinitionCheckIfExists(checkIfExists: true))
                 {
                     // History is shown as a modeless window owned by this control and is tied to
                     // the current definition's ID.

@@ -133,15 +133,15 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     // A notification from any other window leaves this grid untouched. A
                     // notification that names no window skips this filter and is judged only by
                     // the ID checks further down.
-                    if (e.Objects.ContainsKey(nameof(RenveFen.Data.Window)))
+                    if (e.Objects.ContainsKey("Window"))
                     {
-                        type = e.Objects[nameof(RenveFen.Data.Window)];
+                        type = e.Objects["Window"];
                         switch (type)
                         {
-                            case nameof(CTC):
+                            case "CTC":
                             case nameof(CBC):
                             case nameof(CTL):
-                            case nameof(ExchangeRateManager):
+                            case "ExchangeRateManager":
                                 break;
                             default:
                                 return;
@@ -149,18 +149,18 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     }
                     // A change of exchange rates can alter every converted amount in the grid, so
                     // it always forces a refresh.
-                    if (type == nameof(ExchangeRateManager))
+                    if (type == "ExchangeRateManager")
                     {
                         activate = true;
                     }
                     // A notification naming a company or tax period forces a refresh only when
                     // that ID is one currently shown. IDs are compared as strings, so the values
                     // sent must use the same text form as ID.ToString().
-                    if (e.Objects.ContainsKey(nameof(DataHelpers.Companies_E.CompanyID)) || e.Objects.ContainsKey(nameof(CBC_E.TaxPeriodID)))
+                    if (e.Objects.ContainsKey("CompanyID") || e.Objects.ContainsKey("TaxPeriodID"))
                     {
-                        if (e.Objects.ContainsKey(nameof(CBC_E.TaxPeriodID)))
+                        if (e.Objects.ContainsKey("TaxPeriodID"))
                         {
-                            type = e.Objects[nameof(CBC_E.TaxPeriodID)];
+                            type = e.Objects["TaxPeriodID"];
                             // ThisCBCs and ThisCompanies are filled by LoadLists, so this relies
                             // on at least one DoRefresh having already run.
                             foreach (var cbc in ThisCBCs)
@@ -170,9 +170,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                 break;
                             }
                         }
-                        if (e.Objects.ContainsKey(nameof(DataHelpers.Companies_E.CompanyID)))
+                        if (e.Objects.ContainsKey("CompanyID"))
                         {
-                            type = e.Objects[nameof(DataHelpers.Companies_E.CompanyID)];
+                            type = e.Objects["CompanyID"];
                             foreach (var company in ThisCompanies)
                             {
                                 if (type != company.ID.ToString()) continue;
@@ -377,15 +377,15 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 // roles. Changing the variant therefore needs a fresh server call, not just a
                 // redraw.
                 ParseReceivedXML(
-                    tag: Utils.ServerPostCall<string>(
-                        method: $"{nameof(Group)}/{nameof(DataHelpers.Groups_M.GetGroupCBCXML)}",
-                        parameters: new Dictionary<string, object>
+                    receivedXML: Utils.ServerPostCall<string>(
+                        path: $"{nameof(Group)}/GetGroupCBCXML",
+                        data: new Dictionary<string, object>
                         {
-                            { $"{nameof(Group)}{nameof(DataHelpers.Groups_E.ID)}", CurrentGroupID },
+                            { $"{nameof(Group)}ID", CurrentGroupID },
                             { $"{nameof(StartDate)}", CurrentStartDate},
                             { $"{nameof(EndDate)}", CurrentEndDate },
                             { nameof(CBCType), _cbcType },
-                            { nameof(DataHelpers.Roles_E.Roles), Program.Roles }
+                            { "Roles", Program.Roles }
                         }
                     )
                 );
@@ -615,11 +615,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     var lockInfo = Utils.CreateLockInfo(Guid.Empty, nameof(Group), CurrentGroupID, "GCBC", true);
 
                     Utils.ServerPostCall<string>(
-                        $"{nameof(Group)}/{nameof(DataHelpers.Groups_M.ChangeReportingCurrency)}",
+                        $"{nameof(Group)}/ChangeReportingCurrency",
                         new Dictionary<string, object>
                         {
-                            {$"{nameof(Group)}{nameof(DataHelpers.Groups_E.ID)}", CurrentGroupID},
-                            {$"{nameof(Currency)}{nameof(DataHelpers.Currencies_E.ID)}", currencySelector.SelectedCurrency.ID},
+                            {$"{nameof(Group)}ID", CurrentGroupID},
+                            {$"{nameof(Currency)}ID", currencySelector.SelectedCurrency.ID},
                             {$"{nameof(LockInfo)}", lockInfo}
                         }
                     );
@@ -698,7 +698,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 if (thisCBC == null || thisCBC.ID == 0) return;
                 // The company's report opens with navigation turned off, under the lock this
                 // window holds.
-                Program.MainTCForm.ShowCBC(thisCompany.ID, thisCBC.TaxPeriodID, CurrentLockID, allowNavigation: false);
+                Program.MainTCForm.ShowCBC(thisCompany.ID, thisCBC.TaxPeriodID, CurrentLockID);
             }
             catch (Exception ex)
             {

@@ -807,7 +807,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             // nothing is opened.
                             if (thisDDT.ID != 0)
                             {
-                                Program.MainTCForm.ShowDDT(thisCompany.ID, thisDDT.TaxPeriodID);
+                                Program.MainTCForm.ShowDDT(thisCompany.ID, thisDDT.TaxPeriodID, Guid.Empty);
                             }
                         }
                     }
@@ -827,7 +827,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     // A malformed tag throws here and is reported through Program.HandleError.
                     int caID = int.Parse(cTags[0].Split(new[] { ':' })[1]);
                     int ddtID = int.Parse(cTags[1].Split(new[] { ':' })[1]);
-                    Program.MainTCForm.ShowDDT(caID, ddtID);
+                    Program.MainTCForm.ShowDDT(caID, ddtID, Guid.Empty);
                 }
             }
             catch (Exception ex)

@@ -254,13 +254,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // These dialogs need a current row whose Tag is a grid Row with a CalculationGroup
             // value, otherwise the property reads fail.
             RenveFen.Data.Grid.Row row = dgvRTC.CurrentRow.Tag as RenveFen.Data.Grid.Row;
-            new AccComments()
+            new Forms.Dialogs.Calculations.Accrual.AccReviewComments()
             {
                 CurrentCompanyID = CurrentCompanyID,
                 CurrentTaxPeriodID = CalculationID,
-                CurrentCalculationType = "RTC",
-                CurrentCalculationGroupID = row.CalculationGroup.Value,
-                CurrentCalculationItemID = row.CalculationItem
+                CalculationType = "RTC",
+                CalculationGroupID = row.CalculationGroup.Value,
+                CalculationItemID = row.CalculationItem
             }.ShowDialog(this);
         }
 

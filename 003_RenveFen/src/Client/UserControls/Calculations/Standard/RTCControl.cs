@@ -151,8 +151,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             dictionary.Add("RTCItemId", item.ItemID);
             new AuditViewer(
                 new AuditLogSearchParameters(
-                    class_names: klass,
-                    specific_json_clause: dictionary
+                    null, null, klass, null,
+                    dictionary
                     )).ShowDialog(this);
         }
 
@@ -330,7 +330,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     // or a non-numeric ItemID throws and is reported as a medium-severity error.
                     var itemId = Convert.ToInt64(e.Objects["ItemID"]);
                     var qualifier = e.Objects["Qualifier"];
-                    base.SelectCell(itemId, qualifier);
+                    this.SelectCell(itemId, Convert.ToString(qualifier));
                 }
             }
             catch (Exception ex)

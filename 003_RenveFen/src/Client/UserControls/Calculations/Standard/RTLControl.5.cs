@@ -361,7 +361,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         // Picks the first workbook cell at the mapping's row and column that also
                         // matches the fixed ControlName and FieldName codes.
                         WorksheetCell worksheetCell = (from t in ThisWorksheetCells
-                                                       where (t.ControlName == 32) && (t.FieldName == 3) && (mapping.WorksheetRow == t.RowRef) && (mapping.WorksheetColumn == t.ColumnRef)
+                                                       where (mapping.WorksheetRow == t.ID)
                                                        select t).FirstOrDefault();
 
                         if (worksheetCell.IsPopulated)

@@ -58,7 +58,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                         if (row.LocalData.ContainsKey("Validate"))
                         {
-                            var val = row.LocalData["Validate"] as RenveFen.Utilities.XmlDataGrid;
+                            var val = row.LocalData["Validate"];
                         }
 
                         switch (currentCellTag.CellType)
@@ -70,7 +70,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                     // Cells are matched by the GUID held in the grid column's Tag.
                                     // If no cell matches, the empty dictionary leads to the
                                     // missing item data exception below.
-                                    Data.Grid.Cell cell = row.Cells.FirstOrDefault(c => c.ColumnId == dgvRTL.Columns[currentCell.ColumnIndex].Tag.ToGuid());
+                                    Data.Grid.Cell cell = row.Cells.FirstOrDefault(c => c.ColumnIndex == currentCell.ColumnIndex);
                                     if (cell != null)
                                     {
                                         rowLocalData = cell.LocalData;

@@ -305,7 +305,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         {
                             // The worksheet cell is matched on the Account Detail sheet using the
                             // mapped row number as its location. The first match wins.
-                            WorksheetCell cell = ThisWorksheetCells.Where(wc => wc.EndsWithSheet("Account Detail") && wc.Location == mapping.WorksheetRow.ToString()).FirstOrDefault();
+                            WorksheetCell cell = ThisWorksheetCells.Where(wc => wc.ID == mapping.WorksheetRow).FirstOrDefault();
                             // This relies on FirstOrDefault returning a value whose IsPopulated is
                             // false when nothing matches. For a reference type, a miss would throw
                             // here and be reported instead.

@@ -127,7 +127,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             // The go-menu is built once and reused on later Workflow calls, so the company, lock
             // and options passed here are the ones in force when it was first created.
-            if (myGoMenu == null) myGoMenu = new GoMenuDevX(base.GetBaseGoMenuAnchor(), GoMenuDevX.GoMenuTypes.Standard, ThisCompany.ID, CalculationID, ThisLock, ThisCalculation, ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable);
+            if (myGoMenu == null) myGoMenu = new GoMenuWinForms(base.GetBaseGoMenuAnchor(), GoMenuWinForms.GoMenuTypes.Standard, ThisCompany, CalculationID, ThisLock.ID, ThisCalculation, ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable, RenveFen.Data.CalculationSelection.Workbook, ThisCalcOptions.CBCAvailable, CBCGroup?.ID);
             // This control is the workbook, so its own button in the go-menu is hidden.
             myGoMenu.HideWorkbookButton();
             base.Workflow();

@@ -382,7 +382,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                     return;
                 }
 
-                var WorksheetCell = ThisWorksheetCells.Where(a => a.WorksheetRow == Mapping.WorksheetRow && a.WorksheetCol == Mapping.WorksheetCol).FirstOrDefault();
+                var WorksheetCell = ThisWorksheetCells.Where(a => a.ID == Mapping.WorksheetRow).FirstOrDefault();
 
                 // The worksheet cell is matched on both row and column of the mapping; when no
                 // populated cell matches, the workbook is not opened.

@@ -478,7 +478,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 							// FirstOrDefault can return null when no cell matches the mapped row
 							// and column, so the IsPopulated check after it relies on a match
 							// existing.
-							WorksheetCell cell = this.ThisWorksheetCells.Where(worksheetCell => worksheetCell.WorksheetRow == mapping.WorksheetRow && worksheetCell.WorksheetColumn == mapping.WorksheetColumn).FirstOrDefault();
+							WorksheetCell cell = this.ThisWorksheetCells.Where(worksheetCell => worksheetCell.ID == mapping.WorksheetRow).FirstOrDefault();
 							if (cell.IsPopulated)
 							{
 								Program.MainTCForm.ShowTRWorkbook(this.CurrentCompanyID, this.CurrentTRYearID, this.ThisLock.ID, cell.SheetLocation, false);

@@ -126,8 +126,8 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         {
             // Audit entries are filtered by entity "RTCItem" and by the current cell's item ID. A
             // cell whose tag has no item ID passes a null value.
-            var searchParams = new AuditLogSearchParameters(entities: new List<string> { "RTCItem" },
-                                                            properties: new Dictionary<string, object>
+            var searchParams = new AuditLogSearchParameters(null, null, new List<string> { "RTCItem" }, null,
+                                                            new Dictionary<string, object>
                                                             {
                                                                 { "RTCItemId", (dgvRTC.CurrentCell.Tag as CellTag).ItemID }
                                                             });

@@ -204,8 +204,8 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                 // and trial balance availability flags are read only the first time; changes to
                 // them after that are not reflected.
                 if (myGoMenu == null)
-                    myGoMenu = new GoMenuDevX(GetBaseGoMenuAnchor(), GoMenuDevX.GoMenuTypes.TaxReturn, ThisCompany.ID, CalculationID, ThisLock, ThisCalculation,
-                        ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable);
+                    myGoMenu = new GoMenuWinForms(GetBaseGoMenuAnchor(), GoMenuWinForms.GoMenuTypes.TaxReturn, ThisCompany, CalculationID, ThisLock.ID, ThisCalculation,
+                        ThisCompanyGroups, ThisTaxYear, ThisTaxPeriod, ThisCalcOptions.RoyaltyAvailable, ThisCalcOptions.TBAvailable, CalculationSelection.Workbook, ThisCalcOptions.CBCAvailable, CBCGroup?.ID);
                 
 
                 // The workbook entry is hidden because this screen is already the workbook.

@@ -198,7 +198,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual
 				{
 					var fileInfo = new FileInfo(ofd.FileName);
 
-					string[] file = ofd.FileName.RealAllBytesFileCanBeOpen().SplitFile();
+					string[] file = FileUtils.SplitFile(ofd.FileName.RealAllBytesFileCanBeOpen());
 					string fileName = fileInfo.Name;
 
 					Utils.ServerPostCall<long>("Calculation/AddDocument", new Dictionary<string, object> {
@@ -256,7 +256,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual
 			{
 				var document = (Document)lvDocuments.SelectedItems[0].Tag;
 
-				var bytes = Utils.ServerPostCall<string[]>("Calculation/GetDocument", new Dictionary<string, object> { { "CalcDocumentID", document.ID } }).JoinFile();
+				var bytes = FileUtils.JoinFile(Utils.ServerPostCall<string[]>("Calculation/GetDocument", new Dictionary<string, object> { { "CalcDocumentID", document.ID } }));
 
 				string filepath = Path.GetTempPath();
 				if (!Directory.Exists(filepath))

@@ -133,21 +133,21 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
 			try
 			{
 				//get the hidden reports sheet
-				var reportsSheet = RenveFen.Utilities.WorkbookUtils.GetHiddenReportWorksheet(workbook.wbMain.Document);
+				var reportsSheet = RenveFen.Utilities.WorkbookUtils.GetHiddenReportWorksheet(workbook.wbMain.ActiveWorkbook);
 
 				if (reportsSheet != null)
 				{
-					foreach (CellRange cell in WorkbookHelper.GetUniqueReportRows(reportsSheet))
+					foreach (SpreadsheetGear.IRange cell in GetUniqueReportRows(reportsSheet))
 					{
 						try
 						{
-							if (cell.IsSpecialRowEmpty())
+							if (IsSpecialRowEmpty(cell))
 								continue;
 
 							// The row index doubles as the report ID passed to the wizard and the
 							// duplicates dialog, so it stays meaningful only while the hidden
 							// sheet's rows keep their positions.
-							int index = cell.TopRowIndex;
+							int index = cell.Row;
 							// The formula's first character is dropped before splitting it into
 							// sheet and cell, so only the sheet name is kept; any row that throws
 							// here is skipped by the catch below rather than aborting the whole
@@ -178,6 +178,36 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
 			{
 				throw;
 			}
+		}
+
+		/// <summary>
+		/// One row of the hidden reports sheet per report source sheet: the rows whose first cell refers to a
+		/// sheet, the first row kept for each sheet (names compared ignoring case).
+		/// </summary>
+		private static List<SpreadsheetGear.IRange> GetUniqueReportRows(SpreadsheetGear.IWorksheet reportSheet)
+		{
+			var uniqueRows = new List<SpreadsheetGear.IRange>();
+			var seenSheets = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+			var usedRange = reportSheet.UsedRange;
+			for (int rowIndex = usedRange.Row; rowIndex < usedRange.Row + usedRange.RowCount; rowIndex++)
+			{
+				var row = reportSheet.Cells[rowIndex, 0];
+				var formula = row.Formula;
+				if (string.IsNullOrWhiteSpace(formula) || !formula.StartsWith("="))
+					continue;
+				var referencedSheet = formula.Remove(0, 1).GetSheetAndCell()?.Item1?.RemoveQuotes();
+				if (string.IsNullOrWhiteSpace(referencedSheet) || !seenSheets.Add(referencedSheet))
+					continue;
+				uniqueRows.Add(row);
+			}
+			return uniqueRows;
+		}
+
+		/// <summary>A report row marked empty: no formula, or the text "EMPTY".</summary>
+		private static bool IsSpecialRowEmpty(SpreadsheetGear.IRange row)
+		{
+			var formula = row.Formula;
+			return string.IsNullOrEmpty(formula) || formula == "EMPTY" || row.Text == "EMPTY";
 		}
 
 		private void PopulateReports()
@@ -286,7 +316,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
 				// Cell number formats are ignored so the CSV carries raw values rather than
 				// display text.
 				wb.Options.Export.Csv.UseCellNumberFormat = false;
-				byte[] binaryContent = wb.SaveDocument(DocumentFormat.Csv);
+				byte[] binaryContent = wb.SaveDocument(DevExpress.Spreadsheet.DocumentFormat.Csv);
 
 				try
 				{
@@ -396,7 +426,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
 				}
 
 				wb.Options.Export.Csv.UseCellNumberFormat = false;
-				byte[] binaryContent = wb.SaveDocument(DocumentFormat.Csv);
+				byte[] binaryContent = wb.SaveDocument(DevExpress.Spreadsheet.DocumentFormat.Csv);
 
 				ReportWorksheet report = lvReports.SelectedItems[0].Tag as ReportWorksheet;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using DevExpress.Spreadsheet;
+using Worksheet = SpreadsheetGear.IWorksheet; // the workbook control that opens this selector is a SpreadsheetGear view
 
 namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
 {
@@ -23,6 +24,10 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook
         /// Selected Recon cell Address.
         /// </summary>
         public string SelectedCellAddress { get; private set; }
+        /// <summary>
+        /// The selected recon cell itself (Item1 of the selected entry on its worksheet); null before a selection.
+        /// </summary>
+        public SpreadsheetGear.IRange ReconCell => SelectedReconInfo?.Item3.Range[SelectedCellAddress];
         /// <summary>
         /// List of cells with recon sheets.  
         /// Tuple Tem1 = Sheet name, Tem2 = Title, Item3 = Worksheet

@@ -1005,7 +1005,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
             RenveFen.Data.DTCInfo tDTI = null;
             if (row.LocalData.ContainsKey("DTInfo")) tDTI = row.LocalData["DTInfo"] as RenveFen.Data.DTCInfo;
-            if (System.ReferenceEquals(tDTI, null)) return;
+            if (object.ReferenceEquals(tDTI, null)) return;
             if (!tDTI.IsPopulated) return;
             // NewJNMethodValid picks the flow. The new method sends only the credit journals, and
             // the server is left to work out the amounts. The older method works out the amounts

@@ -486,13 +486,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
             try
             {
                 ParseReceivedXML(Utils.ServerPostCall<string>(
-                    "Journal/GetDTCEditorXML",
-                    new Dictionary<string, object>() {
-                    { "CalcHeaderID", CurrentCalculationID },
-                    { "DTCalculationItemID", CurrentItemID },
-                    { "LockInfo", LockInfo },
-                    { "Roles", Program.Roles }
-                    }
+                    EditorXmlRoute,
+                    EditorXmlParameters()
                   ));
                 // Later update calls send LockInfo, so the lock id is replaced here after every
                 // fetch. A stale id would not match the server's current lock.
@@ -570,7 +565,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                 // A null ThisCalculationItem makes this line throw before the grid is drawn.
                 this.Text = "DTC - Journal Detail - [" + ThisCompany.Name + " - " + ThisTaxPeriod.Description + "]  (" + ThisCalculationItem.Name + ")";
                 DrawGrid(
-                  grid: dgvJournal,
+                  gridView: dgvJournal,
                   doRedraw: doRedraw
                 );
                 
@@ -665,7 +660,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                             CellTag ct = (CellTag)dgvJournal.CurrentCell.Tag;
                             if (ct.CellType == CellType.Description)
                             {
-                                Utils.ServerPostCall<string>("Journal/UpdateDTCEditorDescription", new Dictionary<string, object>
+                                Utils.ServerPostCall<string>(DescriptionUpdateRoute, new Dictionary<string, object>
                                        {
                                         { "TaxJournalItemID", ct.ItemID.Value },
                                         { "NewValue", value },
@@ -676,7 +671,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                             }
                             else if (ct.CellType == CellType.CreditRetainAmt)
                             {
-                                Utils.ServerPostCall<string>("Journal/UpdateDTCEditorCRJournal", new Dictionary<string, object>
+                                Utils.ServerPostCall<string>(CRJournalUpdateRoute, new Dictionary<string, object>
                                        {
                                         { "TaxJournalItemID", ct.ItemID.Value },
                                         { "DTCalculationItemID", CurrentItemID },

@@ -94,8 +94,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
         {
             var LocalData = base.ProcessUpdateLocalData(data);
 
-            LocalData["DTInfos"] = XmlHelpers.ParseAndCreateListFromXML<DTCInfo>(data: data, elementName: "dtil");
-            LocalData["TRYear"] = XmlHelpers.ParseAndCreateFromXML<TRYear>(data: data);
+            LocalData["DTInfos"] = XmlHelpers.ParseAndCreateListFromXML<DTCInfo>(data, "dtil");
+            LocalData["TRYear"] = XmlHelpers.ParseAndCreateFromXML<TRYear>(data);
 
             return LocalData;
         }
@@ -105,8 +105,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
             var LocalData = base.ProcessRowLocalData(rowIndex, data);
 
             if (data != null) {
-                LocalData["DTInfo"] = XmlHelpers.ParseAndCreateFromXML<DTCInfo>(data: data);
-                LocalData["Validate"] = XmlHelpers.ParseAndCreateFromXML<Validate>(data: data);
+                LocalData["DTInfo"] = XmlHelpers.ParseAndCreateFromXML<DTCInfo>(data);
+                LocalData["Validate"] = XmlHelpers.ParseAndCreateFromXML<Validate>(data);
             }
 
             return LocalData;

@@ -1,0 +1,65 @@
+using System;
+using DevExpress.XtraTreeList.Nodes;
+
+namespace RenveFen.Client.CarbonX
+{
+    public partial class CarbonxManagerControl
+    {
+        // The tracer the CarbonxManagerControl.4.cs members write to (Proc.TraceIn / Proc.TraceOut); no part declared it.
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
+
+        /// <summary>
+        /// Returns the node's tag as T. Without searchParents, a tag of another type throws
+        /// ArgumentException instead of returning null; with it, parents are searched and null
+        /// comes back at the root.
+        /// (Taken over from the older copy of this class, 003_RenveFen/src/CarbonX/CarbonxManagerControl.3.cs.)
+        /// </summary>
+        private static T GetTagData<T>(TreeListNode treeListNode, bool searchParents = false) where T : class
+        {
+            while(true)
+            {
+                var result = treeListNode.Tag as T;
+
+                if (result != null)
+                {
+                    return result;
+                }
+
+                if (!searchParents)
+                {
+                    break;
+                }
+                else
+                {
+                    if (treeListNode.ParentNode == null)
+                    {
+                        return default(T);
+                    }
+                    else
+                    {
+                        treeListNode = treeListNode.ParentNode;
+                    }
+                }
+            }
+
+            throw new ArgumentException("Tag is wrong data type.");
+        }
+
+        /// <summary>
+        /// The non-throwing form of GetTagData: data is the node's tag as T (or, with searchParents,
+        /// the nearest ancestor's), and the result says whether one was found. Only with
+        /// throwExceptionIfMissing does a missing tag throw, as GetTagData does.
+        /// </summary>
+        private static bool TryGetTagData<T>(TreeListNode treeListNode, out T data, bool searchParents = false, bool throwExceptionIfMissing = false) where T : class
+        {
+            data = searchParents ? GetTagData<T>(treeListNode, true) : treeListNode.Tag as T;
+
+            if (data == null && throwExceptionIfMissing)
+            {
+                throw new ArgumentException("Tag is wrong data type.");
+            }
+
+            return data != null;
+        }
+    }
+}
