@@ -16,7 +16,7 @@ namespace RenveFen.Tests.Licensing
                 licenses.Add(new License { LicenseID = 1, Data = data });
             var db = new Mock<IDB>();
             db.SetupGet(x => x.License).Returns(licenses);
-            db.SetupGet(x => x.Client).Returns(new FakeDbSet<Client>("ClientID"));
+            db.SetupGet(x => x.Client).Returns(new FakeDbSet<RenveFen.Framework.Model.Entities.Client>("ClientID"));
             return db;
         }
 
