@@ -155,7 +155,7 @@ namespace RenveFen.Logic
                     );
 
                     // The result is true only when the header is currently in the Mismatch state.
-                    return calcHeader.CalculationStateId == DatabaseSelector.SelectCalculationState(db, "Mismatch").CalculationStateID;
+                    return calcHeader.CalculationStateId == DatabaseSelector.SelectAllCalculationStates(db).FilterByName("Mismatch").CalculationStateID;
                 }
                 catch (Exception __exception__)
                 {
@@ -328,6 +328,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // AddMapping, UpdateMappedItemValuePassthrough, IsAccepted, CanEditItem: written for another model (ViewModel, TaxGenericLogic, WorkflowHelper, UpdateItemPassthrough, db.Workflow/MappedItem/CompanyCalc, XmlSchemaDataTypes are declared nowhere); other copies in DTCLogic.9.cs/.31.cs/.10.cs
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodID,
@@ -618,5 +619,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -11,6 +11,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Extensions;
 using RenveFen.Logic.Services;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Attributes;
 using NJsonSchema;
 using Newtonsoft.Json;
 using UnitsNet;
@@ -56,6 +57,7 @@ namespace RenveFen.Logic
             return calculationEditable;
         }
 
+#if NOT_YET_COMPILING // waits on CalculationLogic.REGEX_NEWJN (only in CalculationLogic.cs, logic-calc, listed out)
         [LogAspect]
         internal static decimal GetJournalItemsTotal(List<TaxJournalItem> journalItems, List<CompanyJournal> companyJournals)
         {
@@ -77,6 +79,7 @@ namespace RenveFen.Logic
             }
             return total;
         }
+#endif
 
         [LogAspect]
         public static void ClearOBJournals(IRenveFenDbContext db, TaxJournalHeader jh, string[] journalsCodesToRemove)
@@ -116,6 +119,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (ILockable declared nowhere, TaxJournalItem.Description)
         [LogAspect]
         public static async Task UpdateEditorDescription(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -127,7 +131,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (ILockable declared nowhere, CompanyJournal.Name)
         [LogAspect]
         public static async Task UpdateEditorCRJournal(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -147,6 +153,7 @@ namespace RenveFen.Logic
             item.YearToDateDRValue = 0;
             await db.SaveChangesAsync();
         }
+#endif
 
         //journals items dropdown lists
         [LogAspect]
@@ -175,6 +182,7 @@ namespace RenveFen.Logic
             return list;
         }
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
         [LogAspect]
         public static async Task UpdateDTCEditorDescription(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -184,7 +192,9 @@ namespace RenveFen.Logic
             item.Description = newValue;
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.8.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
         [LogAspect]
         public static async Task UpdateDTCEditorCRJournal(IRenveFenDbContext db, long currentItemID, long currentDTCItemID, string newValue, LockInfo lockInfo)
         {
@@ -206,7 +216,9 @@ namespace RenveFen.Logic
             item.YearToDateDRValue = 0;
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.7.cs; this one is of another version (JournalViewerPacket, TaxSummaryNodePacket, SmartFormFactory declared nowhere)
         [LogAspect]
         internal static async Task<GridResult> CreateViewerXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
         {
@@ -629,7 +641,9 @@ namespace RenveFen.Logic
             db.SaveChanges();
             return k;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: JournalLogic.8.cs (not yet compiling); this one calls the CreateViewerXML of this file (another version)
         [LogAspect]
         public static async Task<string> GetViewerXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
         {
@@ -642,7 +656,9 @@ namespace RenveFen.Logic
             var labelOverrides = "\"LabelOverrides\": " + gridResult.labelOverridesJson;
             return "{ \"ExchangeRatesInfo\":\"" + gridResult.ExchangeRatesInfo + "\", \"showTaxSummary\":\"" + gridResult.showTaxSummary + "\", \"CalculationView\":" + gridResult.serializerCalcView + ",\"" + "journalsTreeView" + "\":" + calculationPortion + ",\"JournalItemsFileStructure\": [" + mainPortion + "], " + labelOverrides + ", \"About\": " + gridResult.versionData + "}";
         }
+#endif
 
+#if OTHER_VERSION // cannot compile as it stands: another version (reads entity members the 005 model lacks)
         [LogAspect]
         public static async Task<Tuple<TaxJournalItem, TaxJournalItem>> CalculateFullEquityOciJournals(IRenveFenDbContext db, int calcHeaderId)
         {
@@ -750,5 +766,6 @@ namespace RenveFen.Logic
 
             return new Tuple<TaxJournalItem, TaxJournalItem>(element1, element2);
         }
+#endif
     }
 }

@@ -126,6 +126,7 @@ namespace RenveFen.Logic
 
         #region IncomeCategory
 
+#if OTHER_VERSION // another copy of this member: ManagerLogic.9.cs; this one is of another version (CreateHelper.CreateIncomeCategory, IncomeCategory.Code/MineType/... the 005 model lacks)
         public static async Task AddIncomeCategory(IRenveFenDbContext db, IncomeCategory ic, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -134,6 +135,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
         public static async Task UpdateIncomeCategory(IRenveFenDbContext db, IncomeCategory ic, LockInfo lockInfo)
@@ -183,9 +185,10 @@ namespace RenveFen.Logic
         {
             // Unlike the async variant, this passes saveChanges as true, so the helper does the
             // saving and the created entity is returned to the caller.
-            return CreateHelper.CreateCompanyIncomeCategory(db, ic.CompanyID, ic.Code, ic.Description, ic.Sequence, ic.MineType, ic.MineNumber, ic.IsNewMine, ic.IsIsolated, ic.IsRefined, lockInfo, saveChanges: true);
+            return CreateHelper.CreateCompanyIncomeCategory(db, ic.CompanyID, ic.Code, ic.Description, ic.Sequence, ic.MineType, ic.MineNumber, ic.IsNewMine, ic.IsIsolated, ic.IsRefined, lockInfo, save: true);
         }
 
+#if OTHER_VERSION // another copy of this member: ManagerLogic.8.cs; this one calls CreateHelper.CreateCompanyIncomeCategory(saveChanges:) of another version
         public static async Task<int> AddCompanyIncomeCategory(IRenveFenDbContext db, RenveFen.Data.CompanyIncomeCategory ic, LockInfo lockInfo)
         {
             int retVal = 0;
@@ -200,7 +203,9 @@ namespace RenveFen.Logic
 
             return retVal;
         }
+#endif
 
+#if NOT_YET_COMPILING // waits on CreateHelper.CreateRTCItem (logic-calc, not built)
         internal static void AddRTCIncomeCategoryPassthrough(IRenveFenDbContext db, int companyIncomeCategoryID, RTCHeader rtc, List<CalculationGroup> rtcCalcGroups, List<CalculationItem> rtcCalcItems, LockInfo lockInfo)
         {
             // Only groups that allow special income get rows. Each such group gets one group-level
@@ -222,6 +227,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Delete the calculation items and worksheet mappings associated with the specified company income category.  NOTE: changes must be saved for this to take effect.
@@ -252,6 +258,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member: ManagerLogic.32.cs / ManagerLogic.8.cs; this one is of another version (CompanyIncomeCategory.CompanyIncomeCategoryID/ExportSequence, LockInfo.RemoteIPAddress the model lacks)
         public static async Task UpdateCompanyIncomeCategory(IRenveFenDbContext db, RenveFen.Data.CompanyIncomeCategory ic, int calcHeaderId, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -275,7 +282,9 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: ManagerLogic.16.cs; this one is of another version (ActionLogger.LogDelete of 5 arguments)
         public static async Task DeleteCompanyIncomeCategory(IRenveFenDbContext db, int cicID, LockInfo lockInfo)
         {
             await Task.Run(() =>
@@ -286,6 +295,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             });
         }
+#endif
 
         private static void RenumberCompanyIncomeCategoriesPassthrough(IRenveFenDbContext db, List<RenveFen.Framework.Model.Entities.CompanyIncomeCategory> cicList, int userID)
         {

@@ -331,8 +331,10 @@ namespace DevExpress.XtraBars
         protected override void Dispose(bool disposing) { if (disposing) strip?.Dispose(); base.Dispose(disposing); }
     }
 
-    public class PopupControlContainer : Panel
+    public class PopupControlContainer : Panel, ISupportInitialize
     {
+        void System.ComponentModel.ISupportInitialize.BeginInit() => SuspendLayout();
+        void System.ComponentModel.ISupportInitialize.EndInit() => ResumeLayout();
         public PopupControlContainer() { }
         public PopupControlContainer(IContainer container) : this() { container?.Add(this); }
         public BarManager Manager { get; set; }

@@ -51,8 +51,10 @@ namespace DevExpress.Utils.VisualEffects
     }
 
     /// <summary>Draws adorner elements (badges) over the owner form after it paints.</summary>
-    public class AdornerUIManager : Component
+    public class AdornerUIManager : Component, System.ComponentModel.ISupportInitialize
     {
+        void System.ComponentModel.ISupportInitialize.BeginInit() { }
+        void System.ComponentModel.ISupportInitialize.EndInit() { }
         private ContainerControl owner;
         private int updateCount;
         public AdornerUIManager() { Elements = new AdornerElementCollection(this); }

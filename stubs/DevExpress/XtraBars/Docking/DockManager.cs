@@ -210,8 +210,10 @@ namespace DevExpress.XtraBars.Docking
     }
 
     /// <summary>The strip at a form edge listing auto-hidden panels as buttons; a click slides the panel out or back.</summary>
-    public class AutoHideContainer : Panel
+    public class AutoHideContainer : Panel, System.ComponentModel.ISupportInitialize
     {
+        void System.ComponentModel.ISupportInitialize.BeginInit() => SuspendLayout();
+        void System.ComponentModel.ISupportInitialize.EndInit() => ResumeLayout();
         private readonly FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = System.Windows.Forms.DockStyle.Fill, FlowDirection = FlowDirection.TopDown, WrapContents = false };
         public AutoHideContainer()
         {
