@@ -257,7 +257,7 @@ namespace RenveFen.Logic
                 // Only a reference constraint conflict is turned into a user message. Any other
                 // error is rethrown as it stands. The check uses the innermost exception because
                 // EF wraps the SQL error.
-                if (!e.GetDeepestException().Message.StartsWith("The DELETE statement conflicted with the REFERENCE constraint ", StringComparison.Ordinal))
+                if (!e.GetBaseException().Message.StartsWith("The DELETE statement conflicted with the REFERENCE constraint ", StringComparison.Ordinal))
                 {
                   throw;
                 }
