@@ -40,5 +40,14 @@ namespace RenveFen.Tests.Logic
             Assert.False(await ManagerLogic.IsRoyaltyValid(db, null));
             Assert.False(await ManagerLogic.IsDesignatedEntitiesEnabled(db));
         }
+
+        // Deferred tax (DTC screen): the temporary difference is tax base less carrying amount, taxed at the rate in percent.
+        [Fact]
+        public void DeferredTaxIsTheTemporaryDifferenceAtTheRate()
+        {
+            Assert.Equal(200m, DTCLogic.GetTD(800m, 1000m));
+            Assert.Equal(-200m, DTCLogic.GetTD(1000m, 800m));
+            Assert.Equal(56m, DTCLogic.GetDT(800m, 1000m, 28m));
+        }
     }
 }
