@@ -12,6 +12,7 @@ using RenveFen.Client.Helpers.PropertyEditor;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Tracer.Serilog.Adapters;
+using RenveFen.Utilities;
 using RenveFen.Utilities.Xml;
 
 namespace RenveFen.Client.UserControls.Managers
@@ -48,6 +49,31 @@ namespace RenveFen.Client.UserControls.Managers
             }
         }
 
+		// What the managers built on this one (ReferenceCodeControl, ClassifierTemplateControl) change: the item's name
+		// (its XML element and LocalData key, its routes, its ID parameter, the window type "<name>Manager"), the route
+		// folder, the list route, and the item and property-editor types. The defaults are this screen's own.
+		protected virtual string ItemName => "ReferenceType";
+		protected virtual string RouteFolder => "Manager";
+		protected virtual string ListRoute => "Manager/GetReferenceTypeXML";
+		protected virtual XmlObject NewItem(XPathNavigator data) => data == null ? new ReferenceType() : XmlHelpers.ParseAndCreateFromXML<ReferenceType>(data);
+		protected virtual object NewEditor(XmlObject item) => item == null ? new ReferenceTypeUI() : new ReferenceTypeUI((ReferenceType)item);
+		protected virtual int ItemID(XmlObject item) => ((ReferenceType)item).ID;
+
+		protected virtual XmlObject ItemFromEditor(object editor)
+		{
+            // The property grid only ever holds a ReferenceTypeUI here, set by PopulateObject or
+            // Add New; any other object type would make this cast throw.
+            ReferenceTypeUI referenceType = (ReferenceTypeUI)editor;
+            ReferenceType rt =
+                new ReferenceType
+                {
+                    ID          = referenceType.ReferenceTypeID,
+                    Code        = referenceType.Code,
+                    Description = referenceType.Description
+                };
+            return rt;
+		}
+
 		#endregion Properties + Delegates + Fields
 
 		#region Support Functions
@@ -60,7 +86,7 @@ namespace RenveFen.Client.UserControls.Managers
 
 				// These lock values identify this screen to the server and are sent with every
 				// add, update and delete, so they must be set before the first refresh.
-				LockInfo.CalculationType = "ReferenceTypes";
+				LockInfo.CalculationType = ItemName + "s";
 				LockInfo.ItemID = 1;
 				LockInfo.Screen = "RefTypMan";
 
@@ -85,7 +111,7 @@ namespace RenveFen.Client.UserControls.Managers
                 if (!MethodResult &&
                     matchList != null &&
                     matchList.ContainsKey("RequestedWindowType") &&
-                    matchList["RequestedWindowType"] == "ReferenceTypeManager")
+                    matchList["RequestedWindowType"] == ItemName + "Manager")
                 {
                     MethodResult = true;
                 }
@@ -111,7 +137,7 @@ namespace RenveFen.Client.UserControls.Managers
                 if (e.Objects != null &&
                     e.Objects.ContainsKey("SELF") &&
                     (!e.Objects.ContainsKey("Window") ||
-                     e.Objects["Window"] == "ReferenceTypeManager"))
+                     e.Objects["Window"] == ItemName + "Manager"))
                 {
                     refreshMyInfo = true;
                 }
@@ -156,34 +182,25 @@ namespace RenveFen.Client.UserControls.Managers
                 return MethodResult;
             }
 
-            // The property grid only ever holds a ReferenceTypeUI here, set by PopulateObject or
-            // Add New; any other object type would make this cast throw.
-            ReferenceTypeUI referenceType = (ReferenceTypeUI)pgMain.SelectedObject;
-            ReferenceType rt =
-                new ReferenceType
-                {
-                    ID          = referenceType.ReferenceTypeID,
-                    Code        = referenceType.Code,
-                    Description = referenceType.Description
-                };
+            XmlObject rt = ItemFromEditor(pgMain.SelectedObject);
 
             // An ID of 0 marks an entry created by Add New that the server has not stored yet, so
             // it goes to AddReferenceType; any other ID is sent as an update.
-            if (rt.ID == 0)
+            if (ItemID(rt) == 0)
             {
-                Utils.ServerPostCall<string>("Manager/AddReferenceType",
+                Utils.ServerPostCall<string>(RouteFolder + "/Add" + ItemName,
                     new Dictionary<string, object>
                     {
-                        { "ReferenceType", rt },
+                        { ItemName, rt },
                         { "LockInfo",      LockInfo }
                     });
             }
             else
             {
-                Utils.ServerPostCall<string>("Manager/UpdateReferenceType",
+                Utils.ServerPostCall<string>(RouteFolder + "/Update" + ItemName,
                     new Dictionary<string, object>
                     {
-                        { "ReferenceType", rt },
+                        { ItemName, rt },
                         { "LockInfo",      LockInfo }
                     });
             }
@@ -211,7 +228,7 @@ namespace RenveFen.Client.UserControls.Managers
 				return localData;
 			}
 
-			localData["ReferenceType"] = XmlHelpers.ParseAndCreateFromXML<ReferenceType>(data);
+			localData[ItemName] = NewItem(data);
 			localData["AddDelete"] = XmlHelpers.ParseAndCreateFromXML<AddDelete>(data);
 				
 			return localData;
@@ -223,7 +240,7 @@ namespace RenveFen.Client.UserControls.Managers
 
 		private void LoadLists()
 		{
-            ParseReceivedXML(Utils.ServerPostCall<string>("Manager/GetReferenceTypeXML", null));
+            ParseReceivedXML(Utils.ServerPostCall<string>(ListRoute, null));
 		}
 		
 		private void PopulateGrid(bool doRedraw)
@@ -243,10 +260,10 @@ namespace RenveFen.Client.UserControls.Managers
             }
         }
 
-		private void PopulateObject(ReferenceType rt)
+		private void PopulateObject(XmlObject rt)
 		{
-            ReferenceTypeUI refTyp =
-                new ReferenceTypeUI(rt);
+            object refTyp =
+                NewEditor(rt);
 
             pgMain.SelectedObject = refTyp;
         }
@@ -261,7 +278,7 @@ namespace RenveFen.Client.UserControls.Managers
             {
 				// A new ReferenceTypeUI is taken to carry ID 0, which makes SaveChanges add it
 				// instead of updating.
-				ReferenceTypeUI refTyp = new ReferenceTypeUI();
+				object refTyp = NewEditor(null);
                 pgMain.SelectedObject = refTyp;
                 btnSave.Enabled = true;
             }
@@ -306,10 +323,10 @@ namespace RenveFen.Client.UserControls.Managers
 					return;
                 }
 
-                ReferenceType rt = null;
-                if (row.LocalData.ContainsKey("ReferenceType"))
+                XmlObject rt = null;
+                if (row.LocalData.ContainsKey(ItemName))
                 {
-                    rt = row.LocalData["ReferenceType"] as ReferenceType;
+                    rt = row.LocalData[ItemName] as XmlObject;
                 }
 
                 if (rt == null || !rt.IsPopulated)
@@ -319,7 +336,7 @@ namespace RenveFen.Client.UserControls.Managers
 
 				// The server is given only the ID plus LockInfo, so the delete is tied to the same
 				// lock identity set in OnLoad.
-				Utils.ServerPostCall<string>("Manager/DeleteReferenceType", new Dictionary<string, object> { { "ReferenceTypeID", rt.ID },{ "LockInfo",      LockInfo } });
+				Utils.ServerPostCall<string>(RouteFolder + "/Delete" + ItemName, new Dictionary<string, object> { { ItemName + "ID", ItemID(rt) },{ "LockInfo",      LockInfo } });
 
 				// DoRefresh clears Changes before the editor is emptied, so dropping the deleted
 				// item from the property grid does not raise the save prompt.
@@ -377,10 +394,10 @@ namespace RenveFen.Client.UserControls.Managers
 
                 // A blank ReferenceType is the fallback when the row has no parsed data, so the
                 // editor always gets an object.
-                ReferenceType rt = new ReferenceType();
-                if (row.LocalData.ContainsKey("ReferenceType"))
+                XmlObject rt = NewItem(null);
+                if (row.LocalData.ContainsKey(ItemName))
                 {
-                    rt = row.LocalData["ReferenceType"] as ReferenceType;
+                    rt = row.LocalData[ItemName] as XmlObject;
                 }
 
                 PopulateObject(rt);
