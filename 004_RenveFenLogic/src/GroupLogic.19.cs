@@ -1,7 +1,6 @@
 using DevExpress.Data;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
-using Microsoft.AspNet.SignalR.Hosting;
 using System.ServiceModel;
 using RenveFen.Data;
 using RenveFen.Framework.Model;

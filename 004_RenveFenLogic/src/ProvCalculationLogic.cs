@@ -40,6 +40,7 @@ namespace RenveFen.Logic
             return isDirty;
         }
 
+#if NOT_YET_COMPILING // written for another model: ProvRTCGlobalValue.AdjustedEBIT/CompanyID/ProvDescriptionData, LockInfo.IsNewRecord, RoyaltyTypeEnum, GrantCalcData, ProvEstimationType.ListSequence, CalculationGroup.CalculationGroupTypeID, db.DisableValidation exist nowhere
         public static async Task CalculateProvRTC(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo,
             bool skipDesignatedEntityCalc = false)
         {
@@ -683,6 +684,7 @@ namespace RenveFen.Logic
             db.DisableValidation = false;
 #pragma warning restore
         }
+#endif
 
         /// <summary>
         /// Each argument left null is ignored, so a caller can test only the values it is about to
@@ -695,19 +697,19 @@ namespace RenveFen.Logic
             decimal? provFCCalcValue = null)
         {
             var isDirty = false;
-            if (calcValue != null && Math.Abs(provCTCItem.CalculationValue - calcValue.Value) > default)
+            if (calcValue != null && Math.Abs(provCTCItem.CalculationValue - calcValue.Value) > default(decimal))
             {
                 isDirty = true;
             }
-            if (provCalcValue != null && Math.Abs(provCTCItem.ProvCalculationValue - provCalcValue.Value) > default)
+            if (provCalcValue != null && Math.Abs(provCTCItem.ProvCalculationValue - provCalcValue.Value) > default(decimal))
             {
                 isDirty = true;
             }
-            if (fcCalcValue != null && Math.Abs(provCTCItem.FCCalculationValue - fcCalcValue.Value) > default)
+            if (fcCalcValue != null && Math.Abs(provCTCItem.FCCalculationValue - fcCalcValue.Value) > default(decimal))
             {
                 isDirty = true;
             }
-            if (provFCCalcValue != null && Math.Abs(provCTCItem.ProvFCCalculationValue - provFCCalcValue.Value) > default)
+            if (provFCCalcValue != null && Math.Abs(provCTCItem.ProvFCCalculationValue - provFCCalcValue.Value) > default(decimal))
             {
                 isDirty = true;
             }
@@ -753,6 +755,7 @@ namespace RenveFen.Logic
                 percentageDefaultMinerals, tonnageThreshold);
         }
 
+#if NOT_YET_COMPILING // written for another model: ProvRTCGlobalValue.AdjustedEBIT/CompanyID/ProvDescriptionData, LockInfo.IsNewRecord, ProvEstimationType.ListSequence, db.DisableValidation, Workbook.Worksheets on the 005 entity exist nowhere
         public static async Task CalculateProvisional(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo,
             bool skipDesignatedEntityCalc = false)
         {
@@ -1287,6 +1290,7 @@ namespace RenveFen.Logic
                 });
             return workbook;
         }
+#endif
 
         private static LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(ProvCalculationLogic));
     }
