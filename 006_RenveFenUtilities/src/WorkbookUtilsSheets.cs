@@ -128,9 +128,7 @@ namespace RenveFen.Utilities
             var mappingSheet = GetMappingWorksheet(workbook);
             var status = mappingSheet.Cells[mappingRow, MAPPING_STATUS_COL];
             if (status.Text != RENVEFEN_CELL_FLAG_FOR_DELETE) return;
-            var wasProtected = UnprotectSheet(mappingSheet);
-            status.Value = null;
-            if (wasProtected) ProtectSheet(mappingSheet);
+            DoWorkOnPossiblyProtectedSheet(mappingSheet, () => status.Value = null);
             workbook.IsModified = true;
         }
 

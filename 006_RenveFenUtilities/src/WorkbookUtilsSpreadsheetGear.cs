@@ -337,10 +337,11 @@ namespace RenveFen.Utilities
             {
                 var address = GetReconCellAddress(reconSheet);
                 if (address.Length == 0 || GetSheetAndCell(address).Item1 != sheet.Name) continue;
-                bool wasProtected = UnprotectSheet(reconSheet);
-                reconSheet.Cells[RECON_ADDRESS_ROW, HIDDEN_CONTROL_COL].Value = "#REF!#REF";
-                reconSheet.Cells[1, 1].Formula = "=#REF!";
-                if (wasProtected) ProtectSheet(reconSheet);
+                DoWorkOnPossiblyProtectedSheet(reconSheet, () =>
+                {
+                    reconSheet.Cells[RECON_ADDRESS_ROW, HIDDEN_CONTROL_COL].Value = "#REF!#REF";
+                    reconSheet.Cells[1, 1].Formula = "=#REF!";
+                });
             }
         }
 

@@ -193,7 +193,7 @@ namespace SpreadsheetGear
             return (int.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture) - 1, column - 1);
         }
 
-        private static string ColumnName(int column)
+        internal static string ColumnName(int column)
         {
             string name = string.Empty;
             for (int c = column + 1; c > 0; c = (c - 1) / 26) name = (char)('A' + (c - 1) % 26) + name;

@@ -68,15 +68,8 @@ namespace SpreadsheetGear.Windows.Forms
             base.OnPaint(e);
             var cell = view?.ActiveCell;
             if (cell == null) return;
-            string text = ColumnName(cell.Column) + (cell.Row + 1) + "   " + cell.Formula;
+            string text = Range.ColumnName(cell.Column) + (cell.Row + 1) + "   " + cell.Formula;
             TextRenderer.DrawText(e.Graphics, text, Font, ClientRectangle, ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left);
-        }
-
-        internal static string ColumnName(int column)
-        {
-            string name = string.Empty;
-            for (int c = column + 1; c > 0; c = (c - 1) / 26) name = (char)('A' + (c - 1) % 26) + name;
-            return name;
         }
     }
 
@@ -239,7 +232,7 @@ namespace SpreadsheetGear.Windows.Forms
                 {
                     int x = RowHeaderWidth + c * ColumnWidth;
                     g.DrawLine(grid, x, 0, x, ClientSize.Height);
-                    g.DrawString(FormulaBar.ColumnName(info.ScrollColumn + c), Font, Brushes.DimGray, x + 2, 2);
+                    g.DrawString(Range.ColumnName(info.ScrollColumn + c), Font, Brushes.DimGray, x + 2, 2);
                 }
                 for (int r = 0; r < rows; r++)
                 {

@@ -6,7 +6,8 @@ namespace RenveFen.Client.CarbonX
     public partial class CarbonxManagerControl
     {
         // The tracer the CarbonxManagerControl.4.cs members write to (Proc.TraceIn / Proc.TraceOut); no part declared it.
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
+        // It is the class's one tracer, hpc (set by the static constructor, CarbonxManagerControl.9.cs).
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc => hpc;
 
         /// <summary>
         /// Returns the node's tag as T. Without searchParents, a tag of another type throws

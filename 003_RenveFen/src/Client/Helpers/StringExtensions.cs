@@ -38,8 +38,7 @@ namespace RenveFen.Utilities.Extensions
                 return false;
             var trimmed = text.Trim();
             if (decimal.TryParse(trimmed, NumberStyles.Any, CultureInfo.CurrentCulture, out var parsed) ||
-                decimal.TryParse(trimmed, NumberStyles.Any, CultureInfo.InvariantCulture, out parsed) ||
-                decimal.TryParse(trimmed, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+                decimal.TryParse(trimmed, NumberStyles.Any, CultureInfo.InvariantCulture, out parsed))
             {
                 value = parsed;
                 return true;

@@ -16,7 +16,7 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WorkbookControl)); // woven tracer field the decompiled code uses
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug => logger; // woven tracer field the decompiled code uses: the class's one tracer (WorkbookControl.17.cs)
 
         /// <summary>
         /// Takes the workbook-set lock itself, so it reads the sheet names in their current order.

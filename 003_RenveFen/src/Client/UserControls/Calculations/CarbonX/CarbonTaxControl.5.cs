@@ -38,7 +38,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Tracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CarbonTaxControl));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Tracer => s_log; // the class's one tracer (CarbonTaxControl.8.cs)
 
         /// <summary>
         /// Opens every attachment for the current tax period with type "CTC". The lists and grid
