@@ -154,6 +154,9 @@ namespace RenveFen.Data
                 cellType = value;
             }
         }
+        /// <summary>The pasted item's calculation tag and formula, copied onto the calculation item.</summary>
+        public string CalculationTag { get; set; }
+        public string CellFormula { get; set; }
         public string ControlType
         {
             get

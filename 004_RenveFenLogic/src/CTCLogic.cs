@@ -89,6 +89,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy built is CTCLogic.16.cs
         /// <summary>
         /// Same edit rules as IsCalculationEditable, plus flags for the Approved, Printing, Closed
         /// and Review Requested states, which hold whatever the role.
@@ -173,7 +174,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (RenveFenUtilities.RunLongRunningCode, CalculationsBaseLogic exist nowhere); its other copy is in CTCLogic.10.cs (listed out)
         public static async Task<List<CalculationApprovalDto>> CanApprove(IRenveFenDbContext db, int calcHeaderID, string targetStateName, LockInfo lockInfo)
         {
             var returnable = new List<CalculationApprovalDto>();
@@ -239,7 +242,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.16.cs
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, int taxPeriodId)
         {
             using(var context = new RenveFenDbContext(db.Member))
@@ -251,6 +256,7 @@ namespace RenveFen.Logic
                     .ContinueWith(c => c.Result.CTCItems.Any(x => Math.Abs(x.CalculationValue) > 0.02m));
             }
         }
+#endif
 
         internal static decimal GetMappedTotal(
             IEnumerable<DTCMapping> mappedItems,
@@ -297,6 +303,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.11.cs (listed out)
         public static async Task ChangeTaxRate(IRenveFenDbContext db,
             int taxPeriodId, decimal rate, LockInfo lockInfo)
         {
@@ -305,7 +312,9 @@ namespace RenveFen.Logic
                  rate
             }, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.7.cs (listed out)
         public static async Task AddMapping(IRenveFenDbContext db,
             int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo)
         {
@@ -316,6 +325,7 @@ namespace RenveFen.Logic
                 row
             }, lockInfo);
         }
+#endif
 
         internal static bool UpdateMappedItemValuePassthrough(IRenveFenDbContext db,
             CTCItem item, ExcelMeta meta, decimal value, LockInfo lockInfo)
@@ -342,6 +352,7 @@ namespace RenveFen.Logic
             return returnable;
         }
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.19.cs (listed out)
         public static async Task SetFixedRebate(IRenveFenDbContext db,
            int calcHeaderID, long calculationItemID, decimal percentage, LockInfo lockInfo)
         {
@@ -351,7 +362,9 @@ namespace RenveFen.Logic
                 percentage
             }, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.23.cs (listed out)
         public static async Task UpdateFixedRebatePercentage(IRenveFenDbContext db,
             int fixedRebateID, decimal percentage, LockInfo lockInfo)
         {
@@ -360,7 +373,9 @@ namespace RenveFen.Logic
                 percentage
             }, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.11.cs (listed out)
         public static async Task ClearFixedRebate(IRenveFenDbContext db,
             int fixedRebateID, LockInfo lockInfo)
         {
@@ -368,7 +383,9 @@ namespace RenveFen.Logic
                 fixedRebateID
             }, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.22.cs (listed out)
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -377,7 +394,9 @@ namespace RenveFen.Logic
                 cellValues
             }, lockInfo))[1];
         }
+#endif
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.24.cs (listed out)
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -386,6 +405,7 @@ namespace RenveFen.Logic
                 cellValues
             }, lockInfo))[1];
         }
+#endif
 
         /// <summary>
         /// A passthrough to update a cell that can be called with an instance of IRenveFenDbContext,
@@ -419,6 +439,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.21.cs (listed out)
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -426,7 +447,9 @@ namespace RenveFen.Logic
                 cellValues
             }, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (RenveFenUtilities, ClientGroup exist nowhere); its other copy is in CTCLogic.25.cs (listed out)
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
@@ -581,6 +604,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         private static async Task<long> _detachCalculationItemWithNoDuplicate(IRenveFenDbContext db,
             int calcHeaderID, long calculationItemID, LockInfo lockInfo)
@@ -643,6 +667,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.22.cs (listed out)
         /// <summary>
         /// A passthrough to update a new calculation's item, as well as its corresponding
         /// values in the database, that can be called with an instance of
@@ -655,5 +680,6 @@ namespace RenveFen.Logic
                 cellValues
             }, lockInfo))[1];
         }
+#endif
     }
 }

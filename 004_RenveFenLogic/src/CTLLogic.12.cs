@@ -10,6 +10,8 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {

@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Data.Entity;
+using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using System.Data;
@@ -16,6 +17,9 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using DevExpress.Spreadsheet;
 using RenveFen.Utilities.WaitOperations;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {
@@ -28,7 +32,7 @@ namespace RenveFen.Logic
         public static async Task<bool> AddTaxYear(IRenveFenDbContext db, bool forward, int taxPeriodID, LockInfo lockInfo)
         {
             var waitOperationChannel = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
-            WaitOperationTask aTask = null;
+            MeasuredWaitOperationTask aTask = null;
 
             var calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
             var obCTL = DatabaseSelector.SelectCTLOBHeaderByCompany(db, calcHeader.CompanyId);

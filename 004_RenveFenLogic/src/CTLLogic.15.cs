@@ -18,7 +18,7 @@ using RenveFen.Logic.Services;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
 using Group = RenveFen.Framework.Model.Entities.Group;
-using Journal = RenveFen.Framework.Model.Entities.Journal;
+using Journal = RenveFen.Framework.Model.Entities.TaxJournalHeader;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using User = RenveFen.Framework.Model.Entities.User;

@@ -13,6 +13,11 @@ using RenveFen.Tracer.Serilog;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using DevExpressUtils = DevExpress.Utils;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 
 namespace RenveFen.Logic
 {

@@ -12,6 +12,9 @@ using RenveFen.Logic.Global;
 using RenveFen.Logic.Services;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

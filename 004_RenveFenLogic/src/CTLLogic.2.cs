@@ -547,7 +547,7 @@ namespace RenveFen.Logic
                                         {
                                             item.IsSystem = true;
                                             item.MostRecentIndex = 0;
-                                            item.JournalCode = journalCode;
+                                            item.Code = journalCode;
                                             item.Description = journalName;
                                             item.ReportIncludeCompanyDetail = false;
                                             item.ReportIncludeGroupItemDetail = false;
@@ -591,6 +591,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.21.cs; this one is of another program version
         /// <summary>
         /// Applies a multi-cell paste to CTL items of one tax period. It converts units where the
         /// item type needs it and posts each value through UpdateCellValuePassthrough.
@@ -680,6 +681,8 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
+#if OTHER_VERSION // another copy of this member: CTLLogic.22.cs; this one is of another program version (CTLConfigurationValueType, TaxJournalItem.IsNew declared nowhere)
         /// <summary>
         /// Detaches a CTL header from its calculation item. It zeroes balance-sheet lines where a
         /// template journal applies, reverses each line's value out of the opening-balance
@@ -1150,6 +1153,8 @@ namespace RenveFen.Logic
             db.SaveChanges();
             return calculationID;
         }
+#endif
+#if OTHER_VERSION // another copy of this member: CTLLogic.UpdateCalculationItem.cs; this one is of another program version (DataGridTemplate, CalculationPeriodLogic, CalculationResult, DimensionValueAdjustment declared nowhere)
         /// <summary>
         /// Applies a paste to constants and CTL items of one calculation item, recalculates each
         /// affected header, and returns the regenerated dimension adjustments serialized as JSON.
@@ -1291,7 +1296,9 @@ namespace RenveFen.Logic
             }
             return ir;
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.13.cs; this one is of another program version (CalculationItem.TaxPeriod, TaxDivision, GetMinDateForCalculationItem declared nowhere)
         /// <summary>
         /// Adds a tax year after the latest year (forward) or before the earliest data (backward),
         /// then rolls the calculation into it. It returns false when a backward year cannot be
@@ -1378,5 +1385,6 @@ namespace RenveFen.Logic
             db.SaveChanges();
             return true;
         }
+#endif
     }
 }

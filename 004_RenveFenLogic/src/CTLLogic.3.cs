@@ -16,6 +16,7 @@ namespace RenveFen.Logic {
     public static partial class CTLLogic {
         private static readonly LoggerAdapter _vecLog = LogManagerAdapter.GetLogger(typeof(CTLLogic));
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.19.cs; this one is of another version (db.TaxPeriodAPI/OBCTLAPI declared nowhere)
         /// <summary>
         /// Returns quietly when the tax period or its last CTL year cannot be found.
         /// </summary>
@@ -42,7 +43,9 @@ namespace RenveFen.Logic {
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.11.cs; this one is of another version (db.TaxPeriodAPI/OBCTLAPI declared nowhere)
         public static async Task AddItem(IRenveFenDbContext db, int taxPeriodID, string name, LockInfo lockInfo) {
             using (_vecLog.EnterTrace(1, new { db, taxPeriodID, name, lockInfo })) {
                 var tp = await db.TaxPeriodAPI.GetAsync(taxPeriodID);
@@ -62,7 +65,9 @@ namespace RenveFen.Logic {
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.18.cs; this one is of another version (db.TaxPeriodAPI/OBCTLAPI declared nowhere)
         public static async Task DeleteItem(IRenveFenDbContext db, int taxPeriodID, long calculationItemID, LockInfo lockInfo) {
             using (_vecLog.EnterTrace(1, new { db, taxPeriodID, calculationItemID, lockInfo })) {
                 var tp = await db.TaxPeriodAPI.GetAsync(taxPeriodID);
@@ -88,7 +93,9 @@ namespace RenveFen.Logic {
                 await LockLogic.UpdateLock(db, taxPeriodID, lockInfo);
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member: CTLLogic.12.cs; this one is of another version (db.TaxPeriodAPI/OBCTLAPI/ExcelMetaAPI declared nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID, string itemType, long itemID, int row, LockInfo lockInfo) {
             using (_vecLog.EnterTrace(1, new { db, taxPeriodID, itemType, itemID, row, lockInfo })) {
                 var tp = await db.TaxPeriodAPI.GetAsync(taxPeriodID);
@@ -119,6 +126,7 @@ namespace RenveFen.Logic {
                 await LockLogic.UpdateLock(db, taxPeriodID, lockInfo);
             }
         }
+#endif
 
         internal static bool UpdateMappedItemValuePassthrough(
             IRenveFenDbContext db,
@@ -148,11 +156,13 @@ namespace RenveFen.Logic {
             }
         }
 
+#if NOT_YET_COMPILING // waits on CreateCTLXML (only copy CTLLogic.17.cs, listed out: another model's CalculationGroup/TaxYear members); the other copy CTLLogic.15.cs is of another version
         internal static async Task<GridResult> CreateCTLOBXML(IRenveFenDbContext db, Services.IServerVersionInfoService serverVersionInfoService, int taxPeriodId, LockInfo lockInfo, string[] roles) {
             using (_vecLog.EnterTrace(1, new { db, serverVersionInfoService, taxPeriodId, lockInfo, roles })) {
                 // Always asks CreateCTLXML for the opening-balance variant (true).
                 return await CreateCTLXML(db, serverVersionInfoService, taxPeriodId, true, lockInfo, roles);
             }
         }
+#endif
     }
 }

@@ -16,6 +16,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTLLogic
     {
+#if OTHER_VERSION // another copy of this member is built from CTLLogic.20.cs
         // Checks if it is possible to edit the Calculation to load data, based on the direction links and the roles of the user.
         // Cant edit if the direction is blocked and the user is not admin.
         internal static async Task<bool> IsCalculationEditable(IRenveFenDbContext db, int taxPeriodID, string[] roles)
@@ -52,6 +53,7 @@ namespace RenveFen.Logic
 
             return true;
         }
+#endif
 
         public static bool IsAccepted(IRenveFenDbContext db, int companyID) =>
             DatabaseSelector.SelectCTLOBHeaderByCompany(db, companyID).IsAccepted;
@@ -70,6 +72,7 @@ namespace RenveFen.Logic
                 .IsAccepted;
         }
 
+#if OTHER_VERSION // another copy of this member is built from CalculationLogic.CTLLogic.cs (this one is of another version: CompletenessConfirmation declared nowhere)
         public static async Task AcceptCTL(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             // A lock only counts while its end time is still in the future. Expired locks are
@@ -101,7 +104,9 @@ namespace RenveFen.Logic
             // One save commits the accepted flag, the date and the user together.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from CTLLogic.UpdateCellValue.cs
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
          
@@ -401,6 +406,7 @@ namespace RenveFen.Logic
             ct.LastStepChanged();
         
         }
+#endif
 
     }
 }

@@ -27,9 +27,9 @@ namespace RenveFen.Logic
 			long trcEnterTime = 0;
 			// Trace arguments are built on every call. Only ShouldTrace decides whether entry is
 			// recorded and the timer started. Otherwise trcEnterTime stays 0.
-			if (EnterpriseTraceProvider.ShouldTrace(traceMethod, traceLevels, traceNames, traceValues))
+			if (eaf.ShouldTrace(traceMethod, traceLevels, traceNames, traceValues))
 			{
-				EnterpriseTraceProvider.TraceEnter(traceMethod, traceLevels, traceNames, traceValues);
+				eaf.TraceEnter(traceMethod, traceLevels, traceNames, traceValues);
 				trcEnterTime = Stopwatch.GetTimestamp();
 			}
 			try
@@ -479,17 +479,17 @@ namespace RenveFen.Logic
 			{
 				var exceptionNames = new[] { "$exception" };
 				var exceptionValues = new object[] { exception };
-				if (EnterpriseTraceProvider.ShouldTrace(traceMethod, traceLevels, exceptionNames, exceptionValues))
+				if (eaf.ShouldTrace(traceMethod, traceLevels, exceptionNames, exceptionValues))
 				{
-					EnterpriseTraceProvider.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					eaf.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// A bare throw rethrows with the original stack trace after the exit trace is
 				// written.
 				throw;
 			}
-			if (EnterpriseTraceProvider.ShouldTrace(traceMethod, traceLevels, null, null))
+			if (eaf.ShouldTrace(traceMethod, traceLevels, null, null))
 			{
-				EnterpriseTraceProvider.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), null, null);
+				eaf.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 	}

@@ -143,7 +143,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // written for another model: CalculationApprovalDto.DISBSIds/DTCIds/DDTIds, db.GetUnmapped*, TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper
+#if OTHER_VERSION // GetUnmappedViews: the copy built is CalculationLogic.82.cs (calc2); this one is written for another model: CalculationApprovalDto.DISBSIds/DTCIds/DDTIds, db.GetUnmapped*
         public static async Task<CalculationApprovalDto> GetUnmappedViews(IRenveFenDbContext db, Int32 taxPeriodId, Boolean mismatch = false)
         {
             try
@@ -160,7 +160,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model: CalculationApprovalDto.DISBSIds/DTCIds/DDTIds, db.GetUnmapped*, TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper
+#if NOT_YET_COMPILING // CalculateDisbs: written for another model (TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper); the copy to build is CalculationLogic.39.cs (calc2)
         /// <summary>
         /// Recomputes the figures of every mapped disclosure line in the tax period from its mapped
         /// tax-computation items. Changed lines are updated in memory and passed to the helper.
@@ -389,12 +389,11 @@ namespace RenveFen.Logic
         #endregion
         #region DDT
 
-#if NOT_YET_COMPILING // needs DTCLogic.GetDT (DTCLogic.cs, listed out)
         /// <summary>
         /// Sums the deferred tax of every item mapped to the given line, in local currency. Null
         /// inputs return 0. The previous flag chooses between DTCItemID and PreviousDTCItemID.
         /// </summary>
-        public static Decimal GetDDTMappedTotal(Int64 ddtItemId, IEnumerable<DDTMapping> mappedItems, IEnumerable<DTCItem> dtItems, Boolean forPreviousDtc)
+        public static Decimal GetDDTMappedTotal(Int64 ddtItemId, IEnumerable<DDTMapping> mappedItems, IEnumerable<DTCItem> dtItems, Boolean forPreviousDtc = false)
         {
             try
             {
@@ -433,14 +432,12 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
 
-#if NOT_YET_COMPILING // needs DTCLogic.GetDT (DTCLogic.cs, listed out)
         /// <summary>
         /// Works like GetDDTMappedTotal, but uses the functional-currency carrying amounts and tax
         /// bases while still applying ClosingRate.
         /// </summary>
-        public static Decimal GetFCDDTMappedTotal(Int64 ddtItemID, IEnumerable<DDTMapping> mappedItems, IEnumerable<DTCItem> dtItems, Boolean forPreviousDtc)
+        public static Decimal GetFCDDTMappedTotal(Int64 ddtItemID, IEnumerable<DDTMapping> mappedItems, IEnumerable<DTCItem> dtItems, Boolean forPreviousDtc = false)
         {
             try
             {
@@ -478,7 +475,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
         #endregion
     }
 }

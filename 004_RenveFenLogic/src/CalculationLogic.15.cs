@@ -58,6 +58,7 @@ namespace RenveFen.Logic
             itemTotal.CalculatedOB += item.CalculatedOB;
         }
 
+#if OTHER_VERSION // CalculateDTC: the copy built is CalculationLogic.36.cs (calc2); this one calls CalculateDTC_Rework below, written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext)
         /// <summary>
         /// Entry point that just awaits the reworked calculation, so callers see its exceptions
         /// unchanged.
@@ -70,7 +71,9 @@ namespace RenveFen.Logic
 
             await task;
         }
+#endif
 
+#if NOT_YET_COMPILING // CalculateDTC_Rework: written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext)
         /// <summary>
         /// Loads the header, period, currencies and items once, runs the calculation, then undoes
         /// any placeholder income category.
@@ -102,7 +105,9 @@ namespace RenveFen.Logic
             // having none before anything later reads them.
             CleanupFakeIncomeCategory(companyIncomeCategories, ctcItems);
         }
+#endif
 
+#if NOT_YET_COMPILING // CalculateDTC_Rework: written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext); other copy: CalculationLogic.37.cs
         /// <summary>
         /// The caller supplies the already loaded header, period, currencies and items, so they are
         /// not fetched again here.
@@ -345,6 +350,7 @@ namespace RenveFen.Logic
                 await db.InsertOrReplaceAsync(calculationItem.CTCItem);
             }
         }
+#endif
 
         #endregion
 
@@ -373,6 +379,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // CalculateNormalCTC_First: written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext)
         public static async Task CalculateNormalCTC_First(IRenveFenDbContext db, int calcHeaderID, LockInfo lockInfo)
         {
             // One exchange rate, taken from the calculation header, is used for every item in this
@@ -437,7 +444,9 @@ namespace RenveFen.Logic
                 await ctcHeaderItem.Update(ctcHeaderItem.CalculationValue, ctcHeaderItem.CalculationValue, lockInfo, db);
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // CalculateNormalCTC: written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext); other copy: CalculationLogic.42.cs
         public static async Task CalculateNormalCTC(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo)
         {
             if (lockInfo == null)
@@ -514,7 +523,9 @@ namespace RenveFen.Logic
                 ctcHeaderItem.FCCalculationValue, 
                 lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // SumAndUpdateItems: ExchangeRate.AtAverageRate(value) of this version (called only by the CTC members above)
         /// <summary>
         /// Adds up local values and converts each at the average rate for the foreign value,
         /// storing that on the item. For example, items of 100 and -40 give a local total of 60.
@@ -545,7 +556,9 @@ namespace RenveFen.Logic
 
             return ans;
         }
+#endif
 
+#if NOT_YET_COMPILING // SumAndUpdateItems: see above
         /// <summary>
         /// Same as above, with the list supplied by a delegate that runs once.
         /// </summary>
@@ -555,7 +568,9 @@ namespace RenveFen.Logic
 
             return ans;
         }
+#endif
 
+#if NOT_YET_COMPILING // CalculateSpecialCTC: written for another model (db.GetCalcHeader/GetCTCItems/GetCTCMovements/GetCalculationExchangeRate..., CalcHeader.ClosingRate/WorkUp, TaxPeriod.CalendarYear, CalculationData, CalculationLogicPreviousContext)
         /// <summary>
         /// Returns true only when the closing CA, closing PL, opening CA or opening PL group has a
         /// non-zero sum. The other groups are flipped without changing the result.
@@ -709,6 +724,7 @@ namespace RenveFen.Logic
 
             return ctcCalculated;
         }
+#endif
 
         #endregion
 

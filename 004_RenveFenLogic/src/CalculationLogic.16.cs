@@ -28,6 +28,7 @@ namespace RenveFen.Logic
 
         #region Income Recognised
 
+#if NOT_YET_COMPILING // IncomeRecognisedCalculations: written for another version (CalculationItem.CalculationValue, IncomeRecognisedItem with another constructor than CalculationLogic.23.cs, CalculateSummaryInformation exists nowhere); called nowhere
         private static IncomeRecognisedSplitInformation IncomeRecognisedCalculations(bool updateCtcCalculations,
             IEnumerable<CalculationGroup> calculationGroups,
             IEnumerable<CalculationItem> calculationItems,
@@ -348,6 +349,7 @@ namespace RenveFen.Logic
             return new IncomeRecognisedSplitInformation(incomeRecognisedItems);
             #endregion
         }
+#endif
 
         /// <summary>
         /// A single category with ID -1000 marks a calculation run without real income categories.
@@ -361,6 +363,7 @@ namespace RenveFen.Logic
 
         #region CTC
 
+#if OTHER_VERSION // CalculateCTC: the copy built is CalculationLogic.24.cs (this one calls a CalculateCTC(db, DataTable, ...) overload that exists nowhere, db.CalculationHeaders, TenantSettingsService)
         public static async Task<bool> CalculateCTC(IRenveFenDbContext db, int calcHeaderID, LockInfo lockInfo)
         {
             // The stored procedure path takes header IDs as a one-column table, so a single ID is
@@ -376,11 +379,13 @@ namespace RenveFen.Logic
                 TenantSettingsKeys.DisregardedTaxConsolidationIncomeExpenseDefaultValue);
             return await CalculationLogic.CalculateCTC(db, calcHeaderIdTable, lockInfo, true, disregardedIES);
         }
+#endif
 
         #endregion CTC
 
         #region Review Notes
 
+#if NOT_YET_COMPILING // CreateReviewCommentXML: written for another model (XPO XPCursor/XpoDefault, CreateRepository, CTCLogicHelper, db.CreateReviewComment); other copy: CalculationLogic.68.cs
         internal static async Task<GridResult> CreateReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType,
           int calculationGroupID, long? calculationItemID,
           int? calcHeaderId, LockInfo lockInfo, string[] roles)
@@ -391,7 +396,9 @@ namespace RenveFen.Logic
             var gridResult = new GridResult(CheckConvertFromXmlStringToDataTable(xml), 0, false);
             return gridResult;
         }
+#endif
 
+#if NOT_YET_COMPILING // GetReviewCommentXML: written for another model (see above); other copy: CalculationLogic.81.cs
         public static async Task<string> GetReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType,
             int calculationGroupID, long? calculationItemID,
             int? calcHeaderId, LockInfo lockInfo, string[] roles)
@@ -491,16 +498,19 @@ namespace RenveFen.Logic
 
             return CheckConvertFromDataTableToXmlString(result, DataSetHeader.CalculationHeader);
         }
+#endif
 
         #endregion
 
         #region Reconciliation
+#if NOT_YET_COMPILING // CreateAllReviewCommentXML: written for another model (GridResult(DataTable,int,bool), GetAllReviewCommentXML); other copy: CalculationLogic.61.cs
         internal static async Task<GridResult> CreateAllReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string[] roles)
         {
             var data = await GetAllReviewCommentXML(db, taxPeriodID, roles);
             var gridResult = new GridResult(CheckConvertFromXmlStringToDataTable(data), 0, false);
             return gridResult;
         }
+#endif
         #endregion
 
         #endregion

@@ -5,12 +5,14 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
+using RenveFen.Tracer;
 
 namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
 
+#if NOT_YET_COMPILING // RemoveDocumentFromItem: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.86.cs
         [Tracepoint]
         public static async Task RemoveDocumentFromItem(IRenveFenDbContext db, string calculationType, long calcDocumentItemID, LockInfo lockInfo)
         {
@@ -37,7 +39,9 @@ namespace RenveFen.Logic
                 throw ex;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // AddDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.29.cs
         [Tracepoint]
         public static async Task<long> AddDocument(IRenveFenDbContext db, int taxPeriodId, string calculationType, string fileName, string[] document, RenveFen.Data.LockInfo lockInfo)
         {
@@ -82,7 +86,9 @@ namespace RenveFen.Logic
                 throw ex;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // DeleteDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.69.cs
         [Tracepoint]
         public static async Task DeleteDocument(IRenveFenDbContext db, long calcDocumentID, LockInfo lockInfo)
         {
@@ -128,7 +134,9 @@ namespace RenveFen.Logic
             }
            
         }
+#endif
 
+#if NOT_YET_COMPILING // AddDocumentAndItem: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.29.cs
         [Tracepoint]
         public static async Task AddDocumentAndItem(IRenveFenDbContext db, int taxPeriodID, string calculationType, int calculationGroupID, long? calculationItemID, string fileName, string[] document, LockInfo lockInfo)
         {
@@ -183,7 +191,9 @@ namespace RenveFen.Logic
                 throw ex;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // GetDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.80.cs
         [Tracepoint]
         public static async Task<string[]> GetDocument(IRenveFenDbContext db, long calcDocumentID)
         {
@@ -197,7 +207,9 @@ namespace RenveFen.Logic
                 throw ex;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // CreateCommentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.CreateCommentXML.cs
         [Tracepoint]
         private static async Task<GridResult> CreateCommentXML(RenveFen.Framework.Model.IRenveFenDbContext db, int taxPeriodID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
         {
@@ -237,7 +249,9 @@ namespace RenveFen.Logic
             return gr;
 
         }
+#endif
 
+#if NOT_YET_COMPILING // GetCommentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.79.cs
         [Tracepoint]
         public static async Task<string> GetCommentXML(IRenveFenDbContext db, int taxPeriodID, int calculationGroupID, long?
            calculationItemID, int? calcHeaderId, LockInfo lockInfo, string[] roles)
@@ -245,8 +259,10 @@ namespace RenveFen.Logic
             var childCommentsGridResult = ChildCommentsGridResult.Serialize(ChildCommentsGridResult.Create(await CreateCommentXML(db, taxPeriodID, calculationGroupID, calculationItemID, lockInfo, roles)));
             return childCommentsGridResult;
         }
+#endif
 
 
+#if NOT_YET_COMPILING // CreateItemDocumentXml: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.66.cs
         [Tracepoint]
         internal static async Task<GridResult> CreateItemDocumentXml(IRenveFenDbContext db, int taxPeriodId, string calculationType, int calculationGroupId,
             long? calculationItemId, LockInfo lockInfo, string[] roles)
@@ -277,7 +293,9 @@ namespace RenveFen.Logic
                 CalculationType = r.CalculationType,
             }), lockInfo, roles);
         }
+#endif
 
+#if NOT_YET_COMPILING // GetItemDocumentXml: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.81.cs
         [Tracepoint]
         public static async Task<string> GetItemDocumentXml(IRenveFenDbContext db, int taxPeriodId, string calculationType, int calculationGroupId, long?
            calculationItemId, LockInfo lockInfo, string[] roles)
@@ -315,8 +333,10 @@ namespace RenveFen.Logic
             val = GridResult.Serialize(gridResult);
             return val;
         }
+#endif
 
         
+#if NOT_YET_COMPILING // CreateDocumentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.65.cs
         [Tracepoint]
         internal static async Task<GridResult> CreateDocumentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType, LockInfo lockInfo, string[] roles)
         {
@@ -343,12 +363,15 @@ namespace RenveFen.Logic
                 Title = "Bekijk document"
             }), lockInfo, roles);
         }
+#endif
 
+#if NOT_YET_COMPILING // GetDocumentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.80.cs
         [Tracepoint]
         public static async Task<string> GetDocumentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType, LockInfo lockInfo, string[] roles)
         {
                 return GridResult.Serialize(await CreateDocumentXML(db, taxPeriodID, calculationType, lockInfo, roles));
         }
+#endif
 
         #region -- Operations --
         /// <summary>

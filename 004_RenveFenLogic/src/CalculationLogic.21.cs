@@ -685,6 +685,11 @@ namespace RenveFen.Logic
 
             public List<RTLItem> PreviousRTLItems { get; }
             public bool CalculateRTL { get; }
+
+            /// <summary>
+            /// A finished creation with no previous RTL items to carry and no RTL recalculation asked for.
+            /// </summary>
+            public static CreateRTLCalculationResult Success() => new CreateRTLCalculationResult(new List<RTLItem>(), false);
         }
 
         /// <summary>

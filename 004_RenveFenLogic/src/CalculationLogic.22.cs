@@ -391,6 +391,22 @@ namespace RenveFen.Logic
             }
 
             /// <summary>
+            /// The overall royalty percentage for an income type: the summed gross royalty expense of
+            /// the items (each at its own royalty percentage) over the summed gross sales. With no
+            /// positive gross sales it is the entity percentage, which is then the minimum.
+            /// </summary>
+            /// <param name="incomeType">The income type to calculate the royalty percentage for.</param>
+            /// <returns>The overall royalty percentage.</returns>
+            public decimal OverallRoyaltyPercentageByIncomeType(RTCIncomeType incomeType)
+            {
+                decimal grossSales = TotaledGrossSalesByIncomeType(incomeType);
+                if (grossSales <= 0)
+                    return EntityRoyaltyPercentageByIncomeType(incomeType);
+
+                return ReturnValueHandling(TotaledGrossRoyaltyExpenseBasedOnRoyaltyPercentageByIncomeType(incomeType) / grossSales);
+            }
+
+            /// <summary>
             /// Totals the gross sales of an entity along a certain income type.
             /// </summary>
             /// <param name="incomeType">The income type to perform the calculation on.</param>

@@ -22,6 +22,8 @@ using RenveFen.Utilities;
 using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CTCHeader = RenveFen.Framework.Model.Entities.CalcHeader;
+using static RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
 
 namespace RenveFen.Logic
 {
@@ -105,6 +107,7 @@ namespace RenveFen.Logic
             db.SaveChanges();
         }
 
+#if NOT_YET_COMPILING // designated-entity ("EP & DC" sheet) code written for another version: Company.CalculationSheetCode, DesignatedEntitiesDataProvider, ChinaCompanySheetCalculator exist nowhere, CTCDesignatedEntityData (CalculationLogic.23.cs) has another constructor (no CTC header id, 6-part data), AssessableLossLimitationCompanyData has no ResidingIncomeCategoryId/LossesApplicationSequence; called nowhere else
         /// <summary>
         /// Builds one entry per designated-entity column from the other companies in the group.
         /// Only companies on the "EP &amp; DC" sheet take part; any other sheet gets null, not an
@@ -239,6 +242,7 @@ new DesignatedEntitiesDataProvider(db)
             public Func<(int, ICalcItemCache<ICalcItemWithIncomeCategory>?, Func<ICalcItemWithIncomeCategory?, decimal>), decimal> SumUtilised { get; }
         }
 
+#endif
         public class CalcAssessableLossIncomeCategoryCalculatedData : AssessableLossLimitationIncomeCategoryCalculatedData
         {
             public CalcAssessableLossIncomeCategoryCalculatedData(
@@ -252,6 +256,7 @@ new DesignatedEntitiesDataProvider(db)
             public decimal CalculatedUtilised { get; }
         }
 
+#if NOT_YET_COMPILING // designated-entity ("EP & DC" sheet) code written for another version: Company.CalculationSheetCode, DesignatedEntitiesDataProvider, ChinaCompanySheetCalculator exist nowhere, CTCDesignatedEntityData (CalculationLogic.23.cs) has another constructor (no CTC header id, 6-part data), AssessableLossLimitationCompanyData has no ResidingIncomeCategoryId/LossesApplicationSequence; called nowhere else
         /// <summary>
         /// Recalculates the CTC on the database, totals the "Apply to offset tax" items across the
         /// target income categories, writes that total onto the summary item, and returns a
@@ -378,6 +383,7 @@ new DesignatedEntitiesDataProvider(db)
             return new CalcAssessableLossCTCDesignatedEntityData(null, targetCalcHeader, targetCtcHeader, default, combinedCtcData, sumUtilised);
         }
 
+#endif
         /// <summary>
         /// Runs the BaseTaxCalc script for one header. It always returns true because any failure
         /// is rethrown. "throw ex" resets the stack trace to this method.

@@ -32,9 +32,9 @@ namespace RenveFen.Logic
             try
             {
                 // create object
-                string doc = FileUtils.JoinFile(document);
+                var doc = FileUtils.JoinFile(document);
                 long documentID = 0;
-                int calcTypeID = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
+                int calcTypeID = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
                 CalcDocument newDocument = db.CalcDocument.Create();
                 // The log entry is keyed by the entity's Id and tagged with db.TransactionID.
                 // Entries from one call share that transaction ID.
@@ -76,9 +76,9 @@ namespace RenveFen.Logic
             try
             {
                 // get the calculation type
-                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
+                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
 
-                string doc = FileUtils.JoinFile(document);
+                var doc = FileUtils.JoinFile(document);
 
                 // add the calculation document
                 CalcDocument newDocument = db.CalcDocument.Create();
@@ -150,7 +150,7 @@ namespace RenveFen.Logic
             try
             {
                 // get the calculation type
-                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
+                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
 
                 // add the calculation document item
                 CalcDocumentItem docItem = db.CalcDocumentItem.Create();
@@ -187,7 +187,7 @@ namespace RenveFen.Logic
             try
             {
 
-                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
+                int calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
 
                 // add the calculation comment
                 CalcComment comm = db.CalcComment.Create();

@@ -1266,5 +1266,49 @@ namespace RenveFen.Logic
 				return $"{company.CompanyName}\n{cic.CategoryDescription}";
 			}
 		}
+
+		/// <summary>
+		/// The breakdown worksheet of CalculateCapex: the sheet, the column of each row label, total,
+		/// category and mine key, and the row the next line is written to.
+		/// </summary>
+		private class CapexSheet
+		{
+			public ec.Worksheet sheet;
+			public Dictionary<string, int> columnList;
+			public int lineIndex;
+		}
+
+		/// <summary>
+		/// Writes one breakdown line: the label, the total of the values, and each value under the
+		/// column of its key (category name or mine number); a key without a column is left out.
+		/// Result lines are written in bold. The sheet then moves to the next line.
+		/// </summary>
+		private static void __CapexAdd<TKey>(string label, Dictionary<TKey, decimal> values, bool result, ref CapexSheet wrk)
+		{
+			foreach (var value in values)
+			{
+				if (wrk.columnList.TryGetValue(value.Key.ToString(), out var column))
+					wrk.sheet.Cells[wrk.lineIndex, column].Value = value.Value;
+			}
+
+			__CapexAdd(label, values.Values.Sum(), result, ref wrk);
+		}
+
+		/// <summary>
+		/// Writes one breakdown line holding only the label and a total, then moves to the next line.
+		/// </summary>
+		private static void __CapexAdd(string label, decimal total, bool result, ref CapexSheet wrk)
+		{
+			wrk.sheet.Cells[wrk.lineIndex, wrk.columnList["Item"]].Value = label;
+			wrk.sheet.Cells[wrk.lineIndex, wrk.columnList["Total"]].Value = total;
+
+			if (result)
+			{
+				wrk.sheet.Cells[wrk.lineIndex, wrk.columnList["Item"]].Font.Bold = true;
+				wrk.sheet.Cells[wrk.lineIndex, wrk.columnList["Total"]].Font.Bold = true;
+			}
+
+			wrk.lineIndex += 1;
+		}
 	}
 }

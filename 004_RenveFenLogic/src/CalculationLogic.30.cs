@@ -6,6 +6,9 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -46,8 +49,8 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, reviewComment.Id, lockInfo.UserID, reviewComment,
                         rc =>
                         {
-                            rc.CalculationTypeID = calcType.CalculationTypeID;
-                            rc.TaxPeriodID = taxPeriodID;
+                            rc.CalculationTypeId = calcType.CalculationTypeID;
+                            rc.TaxPeriodId = taxPeriodID;
                             rc.CalculationItemID = calculationItemID;
                             rc.CalculationGroupID = calculationGroupID;
                             rc.CalcHeaderId = calcHeaderId;
@@ -74,7 +77,7 @@ namespace RenveFen.Logic
                         rci.CreatedByUserID = lockInfo.UserID;
                         // The item is linked through the header's Id, so the new header must
                         // already be created and logged above.
-                        rci.CalcReviewCommentID = reviewComment.Id;
+                        rci.CalcReviewCommentId = reviewComment.Id;
                         rci.Source = "Client";
                         rci.DateCreated = DateTime.Now;
                     }
@@ -95,6 +98,7 @@ namespace RenveFen.Logic
 
         #region Calculation Helper
 
+#if NOT_YET_COMPILING // CalculateAllDTCJournals: this is the copy that posts the DTC journals, but it needs CalculateJournal02 (CalculationLogic.9.cs, written for another CompanyJournal model) and GetPreviousCalculationItemIDs (CalculationLogic.8.cs, #if: CompanyJournal.IsPosted/PeriodNumber); CalculationLogic.11.cs's copy (trace only) is built meanwhile
         /// <summary>
         /// Rebuilds the DTC journals for a calculation from its DTC items, the company's journals,
         /// and each item's history.
@@ -162,7 +166,9 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // ReInsertCBC (only copy): written for another model (CBC.Id/CalculationHeaderID/Amount/YearOfAssessment, CalcHeader.TaxYearStamp)
         public static async Task ReInsertCBC(IRenveFenDbContext db, int cbcID, LockInfo lockInfo)
         {
             var cbc = db.CBC.First(row => row.Id == cbcID);
@@ -187,6 +193,7 @@ namespace RenveFen.Logic
                                         YearOfAssessment = clcHeader.TaxYearStamp,
                                     });
         }
+#endif
 
         #endregion
     }

@@ -8,6 +8,9 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {
@@ -126,6 +129,7 @@ namespace RenveFen.Logic
         #endregion cbc
 
         #region ctc
+#if OTHER_VERSION // CalculateCTC: the copy built is CalculationLogic.24.cs (this one only wraps CalculateSpecialCTC of CalculationLogic.15.cs, written for another model)
         public static async Task<bool> CalculateCTC(IRenveFenDbContext db, int calcHeaderID, LockInfo lockInfo)
         {
             const string traceMethod = "CalculateCTC(IRenveFenDbContext, Int32, LockInfo)";
@@ -152,6 +156,7 @@ namespace RenveFen.Logic
 
             return await Task.FromResult(result);
         }
+#endif
         #endregion ctc
     }
 }

@@ -11,6 +11,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
+using LockInfo = RenveFen.Data.LockInfo;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Comments;
 using RenveFen.Utilities;
@@ -106,7 +107,7 @@ namespace RenveFen.Logic
                 var lastTaxYearItems = DatabaseSelector.SelectCTLItems(db, priorCTLHeader.CTLHeaderID);
                 var groupsCTLLast = FetchHelper.SelectCalculationGroupsCTLByHeader(db, priorCTLHeader.CTLHeaderID);
 
-                var currencyChangeResult = await FetchHelper.IsLocalCurrencyChange(db, ctlHeader.CompanyID, thisTaxPeriod.TaxPeriodID);
+                var currencyChangeResult = await FetchHelper.IsLocalCurrencyChange(db, ctlHeader.CompanyID, thisTaxPeriod.TaxPeriodID, null);
 
                 var (currencyChange, FCLocalCurrency, LCLocalCurrency) = currencyChangeResult;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model;
+using LockInfo = RenveFen.Data.LockInfo;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
 namespace RenveFen.Logic
@@ -63,14 +64,14 @@ namespace RenveFen.Logic
             bool isPreviousYearHyper = false;
             // The ref flag is set by the fetch. It is then passed to every conversion with this
             // rate so hyperinflationary periods are handled.
-            ERItem exchangeRate = FetchHelper.FetchExchangeRate(db, taxPeriodID, groupCurrency.CurrencyID, foreignCurrency.CurrencyID, ref isCurrentYearHyper);
+            ERItem exchangeRate = FetchHelper.FetchExchangeRate(db, taxPeriodID, groupCurrency.CurrencyID, foreignCurrency.CurrencyID, out isCurrentYearHyper);
 
             // Evaluated at the period start date, unlike the currencies, which use the end date.
             bool isFCAHyper = await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, currentCalculation.CompanyId, taxPeriod1.StartDate);
 
             // This rate and its hyper flag are used only for previous-year FC values, and only
             // when hasPreviousYearValidData is true.
-            ERItem previousYearExchangeRate = FetchHelper.FetchExchangeRate(db, previousYearTaxPeriod.TaxPeriodID, previousGroupCurrency.CurrencyID, previousForeignCurrency.CurrencyID, ref isPreviousYearHyper);
+            ERItem previousYearExchangeRate = FetchHelper.FetchExchangeRate(db, previousYearTaxPeriod.TaxPeriodID, previousGroupCurrency.CurrencyID, previousForeignCurrency.CurrencyID, out isPreviousYearHyper);
 
             // Decides whether case 9 takes its FC value straight from the JN_18 journal or
             // converts a local value.
@@ -99,10 +100,10 @@ namespace RenveFen.Logic
 
                 // Old local currency to group currency at last year's rates. Opening balances
                 // recorded in the old currency are restated with this rate.
-                lastYearStartToClose = FetchHelper.FetchExchangeRate(db, previousTaxPeriod.TaxPeriodID, previousLC.CurrencyID, groupCurrency.CurrencyID, ref lastYearStartToCloseIsHyper);
+                lastYearStartToClose = FetchHelper.FetchExchangeRate(db, previousTaxPeriod.TaxPeriodID, previousLC.CurrencyID, groupCurrency.CurrencyID, out lastYearStartToCloseIsHyper);
                 // Group currency to reporting currency at last year's rates. It rebuilds the FC
                 // opening value after restatement.
-                lastYearCurrentToClose = FetchHelper.FetchExchangeRate(db, previousTaxPeriod.TaxPeriodID, groupCurrency.CurrencyID, foreignCurrency.CurrencyID, ref lastYearCurrentToCloseIsHyper);
+                lastYearCurrentToClose = FetchHelper.FetchExchangeRate(db, previousTaxPeriod.TaxPeriodID, groupCurrency.CurrencyID, foreignCurrency.CurrencyID, out lastYearCurrentToCloseIsHyper);
             }
 
             // new list of journals for various calculations
@@ -214,7 +215,7 @@ namespace RenveFen.Logic
                             // items stay unmodified, so saving and the change-comment check only
                             // see real changes.
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -307,7 +308,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -347,7 +348,7 @@ namespace RenveFen.Logic
                             }
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -424,7 +425,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -507,7 +508,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -598,7 +599,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -674,7 +675,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -746,7 +747,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -805,7 +806,7 @@ namespace RenveFen.Logic
                             }
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -853,7 +854,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -921,7 +922,7 @@ namespace RenveFen.Logic
                             topTotalPrev += newPrevValue.GetValueOrDefault();
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -953,7 +954,7 @@ namespace RenveFen.Logic
                             }
 
                             if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                                InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                                 {
                                     x.CurrentYearValue = newCurrentValue;
                                     x.PreviousYearValue = newPrevValue;
@@ -1021,7 +1022,7 @@ namespace RenveFen.Logic
                     }
 
                     if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                        InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                        InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                         {
                             x.CurrentYearValue = newCurrentValue;
                             x.PreviousYearValue = newPrevValue;
@@ -1052,7 +1053,7 @@ namespace RenveFen.Logic
                     }
 
                     if (ddtItemChange(ddt, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
-                        InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x.Proxy, x =>
+                        InitHelper.ProxyWithCopyBack<DDTItem>(ddt, x => x, x =>
                         {
                             x.CurrentYearValue = newCurrentValue;
                             x.PreviousYearValue = newPrevValue;

@@ -29,22 +29,22 @@ namespace RenveFen.Logic
             // rounded.
             int decimals = await GetDecimalPlaces(db);
 
-            var calcHeader = await SelectCalcHeader(db, calcHeaderID);
+            var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
             var taxPeriod = await SelectTaxPeriod(db, calcHeader.TaxPeriodId);
 
             var thisTaxPeriod = taxPeriod;
-            var taxYear = SelectTaxYear(db, thisTaxPeriod.TaxYearID);
+            var taxYear = DatabaseSelector.SelectTaxYear(db, thisTaxPeriod.TaxYearID);
 
-            var currLC = SelectLC(db, calcHeader.CompanyId, thisTaxPeriod.EndDate);
-            var currFC = SelectFC(db, calcHeader.CompanyId, thisTaxPeriod.EndDate); // FC rate
+            var currLC = FetchHelper.SelectLC(db, calcHeader.CompanyId, thisTaxPeriod.EndDate);
+            var currFC = FetchHelper.SelectFC(db, calcHeader.CompanyId, thisTaxPeriod.EndDate); // FC rate
 
             // The out flag marks the first tax period. Every AtOpeningRate, AtClosingRate and
             // AtAverageRate call on erHR receives it.
-            var erHR = FetchExchangeRate(db, thisTaxPeriod.TaxPeriodID, currLC.CurrencyID, currFC.CurrencyID, out bool erHRFirstTaxPeriod);
+            var erHR = FetchHelper.FetchExchangeRate(db, thisTaxPeriod.TaxPeriodID, currLC.CurrencyID, currFC.CurrencyID, out bool erHRFirstTaxPeriod);
 
             bool hyperinflationary = await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, calcHeader.CompanyId, thisTaxPeriod.StartDate);
 
-            var journal = SelectTaxJournalHeaderByCalculation(db, calcHeaderID);
+            var journal = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, calcHeaderID);
             var dtcForMovements = FetchHelper.SelectTaxJournalItemsForDTCMovementsByTaxPeriod(db, calcHeader.TaxPeriodId);
             var dtcRateChanges = FetchHelper.SelectTaxJournalItemsForDTCRateChangeByTaxPeriod(db, calcHeader.TaxPeriodId);
             var dtcPYAs = FetchHelper.SelectTaxJournalItemsForDTCPYAByTaxPeriod(db, calcHeader.TaxPeriodId);
@@ -56,18 +56,18 @@ namespace RenveFen.Logic
                 dtcFCPYAs = FetchHelper.SelectTaxJournalItemsForDTCPYAinFCByTaxPeriod(db, calcHeader.TaxPeriodId);
             }
 
-            var cj_JN_18 = SelectCompanyJournalByCompanyAndCode(db, calcHeader.CompanyId, "JN_18");
-            var dtc_jn_18 = SelectTaxJournalItemByJournalAndCompanyJournal(db, journal.TaxJournalHeaderID, cj_JN_18.CompanyJournalID);
+            var cj_JN_18 = DatabaseSelector.SelectCompanyJournalByCompanyAndCode(db, calcHeader.CompanyId, "JN_18");
+            var dtc_jn_18 = DatabaseSelector.SelectTaxJournalItemByJournalAndCompanyJournal(db, journal.TaxJournalHeaderID, cj_JN_18.CompanyJournalID);
 
-            var cj_JN_19 = SelectCompanyJournalByCompanyAndCode(db, calcHeader.CompanyId, "JN_19");
-            var dtc_jn_19 = SelectTaxJournalItemByJournalAndCompanyJournal(db, journal.TaxJournalHeaderID, cj_JN_19.CompanyJournalID);
+            var cj_JN_19 = DatabaseSelector.SelectCompanyJournalByCompanyAndCode(db, calcHeader.CompanyId, "JN_19");
+            var dtc_jn_19 = DatabaseSelector.SelectTaxJournalItemByJournalAndCompanyJournal(db, journal.TaxJournalHeaderID, cj_JN_19.CompanyJournalID);
 
-            var companyJournals = SelectCompanyJournalsByCompany(db, calcHeader.CompanyId);
+            var companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, calcHeader.CompanyId);
 
-            var mappedItems = TrackDTCMappings(db, calcHeaderID);
-            var ctcItems = SelectCTCItems(db, calcHeaderID);
-            bool hasCTCMappingsOfIC = SelectIncomeCategoriesByCalculation(db, calcHeaderID).Count > 0;
-            List<long> availableCtcMappings = SelectCTCItemsForDTCMappingByCalcHeader(db, calcHeader.Id).Select(x => x.CTCItemID).ToList();
+            var mappedItems = DatabaseSelector.TrackDTCMappings(db, calcHeaderID);
+            var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
+            bool hasCTCMappingsOfIC = FetchHelper.SelectIncomeCategoriesByCalculation(db, calcHeaderID).Count > 0;
+            List<long> availableCtcMappings = FetchHelper.SelectCTCItemsForDTCMappingByCalcHeader(db, calcHeader.Id).Select(x => x.CTCItemID).ToList();
 
             var resultLclfcLC = await FetchHelper.IsLocalCurrencyChange(db, calcHeader.CompanyId, thisTaxPeriod.TaxPeriodID, taxYear.StartDate);
             bool isLocalCurrencyChange = resultLclfcLC.Item1;
@@ -87,29 +87,29 @@ namespace RenveFen.Logic
             {
                 // This uses the company's first period flagged CurrentYear. Its predecessor
                 // supplies the rates of the old currency.
-                var firstTaxPeriodOfYear = SelectTaxPeriodsByCompany(db, calcHeader.CompanyId).FirstOrDefault(tp => tp.CurrentYear);
+                var firstTaxPeriodOfYear = FetchHelper.SelectTaxPeriodsByCompany(db, calcHeader.CompanyId).FirstOrDefault(tp => tp.TaxYearID == taxYear.TaxYearID); // the 005 TaxPeriod has no CurrentYear flag: the periods of this calculation's tax year
                 var lcTaxPeriod = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, firstTaxPeriodOfYear);
 
                 erLClc = FetchHelper.FetchExchangeRate(db, lcTaxPeriod.TaxPeriodID, previousFC.CurrencyID, currLC.CurrencyID, out erLClcFirstTaxPeriod);
                 erFClc = FetchHelper.FetchExchangeRate(db, lcTaxPeriod.TaxPeriodID, currLC.CurrencyID, currFC.CurrencyID, out erFClcFirstTaxPeriod);
 
-                CompanyCurrency lcFC = SelectFC(db, calcHeader.CompanyId, lcTaxPeriod.EndDate);
+                CompanyCurrency lcFC = FetchHelper.SelectFC(db, calcHeader.CompanyId, lcTaxPeriod.EndDate);
                 erHRlc = FetchHelper.FetchExchangeRate(db, lcTaxPeriod.TaxPeriodID, lcFC.CurrencyID, currFC.CurrencyID, out erHRlcFirstTaxPeriod);
             }
 
             var dbCalcItems = db.DTCItem.Where(x => x.CalcHeaderID == calcHeaderID).ToList();
 
             var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderID);
-            var previousJournal = SelectTaxJournalHeaderByCalculation(db, previousCalcHeader.Id);
-            var dtc_jn_18_previousTaxPeriod = SelectTaxJournalItemByJournalAndCompanyJournal(db, previousJournal.TaxJournalHeaderID, cj_JN_18.CompanyJournalID);
-            var dtc_jn_19_previousTaxPeriod = SelectTaxJournalItemByJournalAndCompanyJournal(db, previousJournal.TaxJournalHeaderID, cj_JN_19.CompanyJournalID);
+            var previousJournal = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, previousCalcHeader.Id);
+            var dtc_jn_18_previousTaxPeriod = DatabaseSelector.SelectTaxJournalItemByJournalAndCompanyJournal(db, previousJournal.TaxJournalHeaderID, cj_JN_18.CompanyJournalID);
+            var dtc_jn_19_previousTaxPeriod = DatabaseSelector.SelectTaxJournalItemByJournalAndCompanyJournal(db, previousJournal.TaxJournalHeaderID, cj_JN_19.CompanyJournalID);
 
             var dtcCalcItemGroups = FetchHelper.SelectCalculationGroupsDTCByHeader(db, calcHeaderID);
             var dtcCalcItems = FetchHelper.SelectCalculationItemsDTCByHeader(db, calcHeaderID);
 
             decimal lcOpening = 0;
             decimal fcOpening = 0;
-            foreach (var dtcOB in SelectDTCOpeningBalancesByTaxYear(db, taxYear.TaxYearID))
+            foreach (var dtcOB in DatabaseSelector.SelectDTCOpeningBalancesByTaxYear(db, taxYear.TaxYearID))
             {
                 lcOpening += dtcOB.OpeningDT;
                 fcOpening += dtcOB.FCOpeningDT;
@@ -157,9 +157,9 @@ namespace RenveFen.Logic
                 dtcGroups[group.CalculationGroupID] = new List<DTCItem>();
                 dtcGroups_GroupCode[group.CalculationGroupID] = group.GroupCode;
 
-                foreach (CalculationItem ci in FilterByGroup(dtcCalcItems, group.CalculationGroupID).OrderBy(ci => ci.Sequence))
+                foreach (CalculationItem ci in EnumerableFilter.FilterByGroup(dtcCalcItems, group.CalculationGroupID).OrderBy(ci => ci.Sequence))
                 {
-                    var dtcItem = FilterByCalculationGroupAndItem(dbCalcItems, group.CalculationGroupID, ci.CalculationItemID);
+                    var dtcItem = EnumerableFilter.FilterByCalculationGroupAndItem(dbCalcItems, group.CalculationGroupID, ci.CalculationItemID);
 
                     var lcClosingCA = 0M;
                     var lcClosingTB = 0M;
@@ -192,7 +192,7 @@ namespace RenveFen.Logic
                     lcClosingTB = erHR.AtClosingRate(dtcItem.ClosingTB, erHRFirstTaxPeriod);
                     lcOpeningTB = erHR.AtOpeningRate(dtcItem.OpeningTB, erHRFirstTaxPeriod);
 
-                    var mappings = FilterByDTCItem(mappedItems, dtcItem.DTCItemID);
+                    var mappings = EnumerableFilter.FilterByDTCItem(mappedItems, dtcItem.DTCItemID);
 
                     // Mappings that have a used CTC or a balance are flagged and removed. The
                     // PendingDeletion flag is set before RemoveRange so that code still holding
@@ -350,14 +350,14 @@ namespace RenveFen.Logic
             // period's movement.
             var movementEffectHR = effectHR - dtc_jn_19_previousTaxPeriod.FCDRValue;
 
-            dtc_jn_19 = TrackTaxJournalItem(db, dtc_jn_19.TaxJournalItemID);
+            dtc_jn_19 = DatabaseSelector.TrackTaxJournalItem(db, dtc_jn_19.TaxJournalItemID);
             // A CreatedByUserID of 0 is treated as a journal item that was never stored, so a new
             // entity is created for it.
             if (dtc_jn_19.CreatedByUserID == 0) dtc_jn_19 = db.TaxJournalItem.Create();
 
             bool hasRows = true;
             // Turn off journal item if not needed
-            if (movementEffectHR == 0M && effectHR == 0M && IsZero(dtc_jn_19))
+            if (movementEffectHR == 0M && effectHR == 0M && EnumerableFilter.IsZero(dtc_jn_19))
             {
                 hasRows = false;
             }
@@ -366,12 +366,12 @@ namespace RenveFen.Logic
             {
                 // The change is logged only when JournalItemChange reports that a value differed.
                 if (JournalItemChange(dtc_jn_19,
-                    storedDR: movementEffectHR,
-                    FCStoredDR: movementEffectHR,
-                    sourceDR: effectHR,
-                    FCSourceDR: effectHR))
+                    debitValue: movementEffectHR,
+                    foreignCurrencyDebitValue: movementEffectHR,
+                    yearToDateDebitValue: effectHR,
+                    foreignCurrencyYearToDateDebitValue: effectHR))
                 {
-                    LogLogic.LogChange(db.TransactionID, dtc_jn_19.TaxJournalItemID, lockInfo.UserID, dtc_jn_19, item => item.JournalCode = cj_JN_19.Code);
+                    LogLogic.LogChange(db.TransactionID, dtc_jn_19.TaxJournalItemID, lockInfo.UserID, dtc_jn_19, item => item.CompanyJournalID = cj_JN_19.CompanyJournalID);
                 }
             }
 
@@ -459,12 +459,12 @@ namespace RenveFen.Logic
             // period's journal movement.
             var movementEffectER = effectER - dtc_jn_18_previousTaxPeriod.FCDRValue;
 
-            dtc_jn_18 = TrackTaxJournalItem(db, dtc_jn_18.TaxJournalItemID);
+            dtc_jn_18 = DatabaseSelector.TrackTaxJournalItem(db, dtc_jn_18.TaxJournalItemID);
             if (dtc_jn_18.CreatedByUserID == 0) dtc_jn_18 = db.TaxJournalItem.Create();
 
             hasRows = true;
             // Turn off journal item if not needed
-            if (movementEffectER == 0M && effectER == 0M && IsZero(dtc_jn_18))
+            if (movementEffectER == 0M && effectER == 0M && EnumerableFilter.IsZero(dtc_jn_18))
             {
                 hasRows = false;
             }
@@ -472,12 +472,12 @@ namespace RenveFen.Logic
             if (hasRows)
             {
                 if (JournalItemChange(dtc_jn_18,
-                       storedDR: movementEffectER,
-                       FCStoredDR: movementEffectER,
-                       sourceDR: effectER,
-                       FCSourceDR: effectER))
+                       debitValue: movementEffectER,
+                       foreignCurrencyDebitValue: movementEffectER,
+                       yearToDateDebitValue: effectER,
+                       foreignCurrencyYearToDateDebitValue: effectER))
                 {
-                    LogLogic.LogChange(db.TransactionID, dtc_jn_18.TaxJournalItemID, lockInfo.UserID, dtc_jn_18, item => item.JournalCode = cj_JN_18.Code);
+                    LogLogic.LogChange(db.TransactionID, dtc_jn_18.TaxJournalItemID, lockInfo.UserID, dtc_jn_18, item => item.CompanyJournalID = cj_JN_18.CompanyJournalID);
                 }
             }
 

@@ -15,6 +15,11 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
 using Z.EntityFramework.Plus;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
@@ -339,7 +344,7 @@ namespace RenveFen.Logic
                                         // Only one DTC row per calculation item is kept among the
                                         // prior-year movements. The other rows for that item are
                                         // removed.
-                                        var dupes = previousYearDtcMovements.Where(x => x.CalculationItemID == dtcItem.CalculationItemID && x.RowID != dtcItem.RowID).ToList();
+                                        var dupes = previousYearDtcMovements.Where(x => x.CalculationItemID == dtcItem.CalculationItemID && x.DTCItemID != dtcItem.DTCItemID).ToList();
 
                                         if (dupes.Count > 0)
                                         {
@@ -689,7 +694,7 @@ namespace RenveFen.Logic
                 var dtLateProvision2 =
                     EnumerableFilter.FilterItem(allCompanyJournals, "JN_19");
 
-                List<TaxJournalItem> JN_19 =
+                TaxJournalItem JN_19 =
                     EnumerableFilter.FilterByHeaderAndCompanyJournal(taxComJournals,
                         taxComJournalHeader.TaxJournalHeaderID, dtLateProvision2.CompanyJournalID);
 
@@ -1582,7 +1587,7 @@ namespace RenveFen.Logic
                                                         // This mutates dtcMovements, which the mappable-line
                                                         // pass below reads. Running case 8 before that pass
                                                         // is what removes the duplicate rows from it.
-                                                        var dupes = dtcMovements.Where(x => x.CalculationItemID == dtcItem.CalculationItemID && x.RowID != dtcItem.RowID).ToList();
+                                                        var dupes = dtcMovements.Where(x => x.CalculationItemID == dtcItem.CalculationItemID && x.DTCItemID != dtcItem.DTCItemID).ToList();
 
                                                         if (dupes.Count > 0)
                                                         {

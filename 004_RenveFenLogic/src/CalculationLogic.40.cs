@@ -273,6 +273,48 @@ namespace RenveFen.Logic
       await CommentsLogic.CheckValueChange(db, taxPeriodID, "GLRecon").ConfigureAwait(false);
     }
 
+    /// <summary>
+    /// Sums the current-year values of the DISBS and DDT items mapped to a GLR item. hasTotal is
+    /// false when none of the item's mappings points at an item in the given lists.
+    /// </summary>
+    private static Decimal GetGLRMappedTotal(Int64 glrItemID, List<GLRMapping> mappings, List<DISBSItem> disbsItems, List<DDTItem> ddtItems, out Boolean hasTotal)
+    {
+      return SumGLRMapped(glrItemID, mappings, disbsItems, ddtItems, x => x.CurrentYearValue, x => x.CurrentYearValue, out hasTotal);
+    }
+
+    /// <summary>
+    /// The functional-currency counterpart of GetGLRMappedTotal.
+    /// </summary>
+    private static Decimal GetFCGLRMappedTotal(Int64 glrItemID, List<GLRMapping> mappings, List<DISBSItem> disbsItems, List<DDTItem> ddtItems, out Boolean hasTotal)
+    {
+      return SumGLRMapped(glrItemID, mappings, disbsItems, ddtItems, x => x.FCCurrentYearValue, x => x.FCCurrentYearValue, out hasTotal);
+    }
+
+    private static Decimal SumGLRMapped(Int64 glrItemID, List<GLRMapping> mappings, List<DISBSItem> disbsItems, List<DDTItem> ddtItems, Func<DISBSItem, Decimal> disbsValue, Func<DDTItem, Decimal> ddtValue, out Boolean hasTotal)
+    {
+      Decimal total = default(Decimal);
+      hasTotal = false;
+
+      foreach (GLRMapping mapping in mappings.Where(x => x.GLRItemID == glrItemID))
+      {
+        DISBSItem disbsItem = disbsItems.FirstOrDefault(x => x.DISBSItemID == mapping.DISBSItemID);
+        if (disbsItem != null)
+        {
+          total += disbsValue(disbsItem);
+          hasTotal = true;
+        }
+
+        DDTItem ddtItem = ddtItems.FirstOrDefault(x => x.DDTItemID == mapping.DDTItemID);
+        if (ddtItem != null)
+        {
+          total += ddtValue(ddtItem);
+          hasTotal = true;
+        }
+      }
+
+      return total;
+    }
+
 
     }
 }

@@ -247,11 +247,14 @@ namespace RenveFen.Logic
         #endregion RTC
 
         #region RTL
+#if OTHER_VERSION // CreateRTL: the copy built is CalculationLogic.67.cs (calc2; this one has an empty body returning null)
         public static async Task<RTLOBHeader> CreateRTL(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             return null;
         }
+#endif
 
+#if OTHER_VERSION // ContinueRTL: the copy built is CalculationLogic.60.cs (calc2); this one is written for another model (RTLHeader.QualifiedCompany/RTLGroups/RTLItems, db.Cts)
         public static async Task<Tuple<RTLHeader, Dictionary<long, RTLItem>>> ContinueRTL(IRenveFenDbContext db, int taxPeriodID, int previousRTLHeaderID, LockInfo lockInfo)
         {
             var entityDecimalPlaces = DESIGNATED_ENTITY_DECIMAL_PLACES;
@@ -330,6 +333,7 @@ namespace RenveFen.Logic
 			// id.
 			return new Tuple<RTLHeader, Dictionary<long, RTLItem>>(rtlHeader, updatedRTLItems);
         }
+#endif
 
         public static async Task CheckRTLTaxYearList(IRenveFenDbContext db, int taxPeriodID, int taxYearID, List<CalculationGroup> rtlCalcGroups, LockInfo lockInfo)
         {
@@ -381,6 +385,7 @@ namespace RenveFen.Logic
 
         #region GM Rollback
 
+#if OTHER_VERSION // GetClosestApprovedAccrualCalculation: the copy built is CalculationLogic.78.cs (calc2); this one is written for another model (QualifiedCompany.CalcHeaders, CalculationApprovalStatusEnum, CalcHeader.CalculationHeaderId/CalculationApprovalStatus, db.Cts)
         /// <summary>
         /// Retrieves a calculation from the QualifiedCompany entity for the two most recent calculation headers, and identifies the closest accrual calculation.
         /// </summary>
@@ -423,6 +428,7 @@ namespace RenveFen.Logic
                                                    .Where(obj => obj.Date <= endDate && obj.Item.CalculationApprovalStatus == CalculationApprovalStatusEnum.Status2Approved)
                                                    .Select(res => res.Item).SingleOrDefaultAsync(db.Cts);
         }
+#endif
         #endregion
     }
 }

@@ -24,7 +24,7 @@ namespace RenveFen.Logic
         /// previous worksheet, so it is empty on the opening-balance path.
         /// </summary>
         [Method]
-        public static async Task<Tuple<CTLHeader, Dictionary<long, CTLItem>>> ContinueCTL(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, int previousCTLHeaderID)
+        public static async Task<Tuple<CTLHeader, Dictionary<long, CTLItem>>> ContinueCTL(IRenveFenDbContext db, int taxPeriodID, int previousCTLHeaderID, LockInfo lockInfo) // parameters in the order every caller passes them (companyID was unused: the company comes from the header)
         {
             CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
             Dictionary<long, CTLItem> cTLItems = new Dictionary<long, CTLItem>();
@@ -155,6 +155,7 @@ namespace RenveFen.Logic
             return new Tuple<CTLHeader, Dictionary<long, CTLItem>>(cTLHeader, cTLItems);
         }
 
+#if OTHER_VERSION // ContinueRTL: the copy built is CalculationLogic.60.cs (fits the callers' (db, taxPeriodID, previousRTLHeaderID, lockInfo) and the 005 RTLItem; this one reads RTLItem.Values/FCValues)
         /// <summary>
         /// Creates a new reportable-tax-loss worksheet. Rows are built first from the previous
         /// worksheet's groups, items and years, and then from the company's opening balances. Only
@@ -288,5 +289,6 @@ namespace RenveFen.Logic
 
             return new Tuple<RTLHeader, Dictionary<long, RTLItem>>(rTLHeader, rTLItems);
         }
+#endif
     }
 }

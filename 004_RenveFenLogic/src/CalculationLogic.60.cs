@@ -14,7 +14,7 @@ using RenveFen.Logic.Calculations.Global;
 
 namespace RenveFen.Logic
 {
-    public static class CalculationLogic
+    public static partial class CalculationLogic
     {
         #region Private Fields
 
@@ -167,6 +167,7 @@ namespace RenveFen.Logic
             return new Tuple<RTLHeader, Dictionary<long, RTLItem>>(rtlHeader, prereqDict);
         }
 
+#if NOT_YET_COMPILING // GetCalculationTypesForLiabilities (no callers): written for another model (TaxPeriod.TaxType/State/Period, Company.State, TaxYear.Name, TaxTypes, CalcType.MonthlyPayroll..., GridResult.Rows)
         /// <summary>
         /// Get a grid result for all the Calculation Types
         /// </summary>
@@ -342,5 +343,6 @@ namespace RenveFen.Logic
             var outdata = new GridResult { Rows = result.ToArray() };
             return outdata;
         }
+#endif
     }
 }

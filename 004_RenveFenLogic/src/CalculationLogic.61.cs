@@ -45,7 +45,7 @@ namespace RenveFen.Logic
             };
 
             // The lock element is added empty; this summary carries no lock state of its own.
-            var lockData = new Lock();
+            var lockData = new Data.Lock();
 
             var currentCalcData = InitHelper.CopyFrom(new CurrentCalculation
             {
@@ -129,6 +129,7 @@ namespace RenveFen.Logic
             return new GridResult(calculationResult, reviewCommentsGrid);
         }
 
+#if OTHER_VERSION // CreateCTLCalculation: the copy built is CalculationLogic.62.cs (fits the callers' parameter order and CreateCTLCalculationResult of CalculationLogic.21.cs; this one is written for another model: CalculationRolloverHelper, CalcEngineHelper, LockInfo.HasCirDataFlag, DBHelper)
        public static async Task<CreateCTLCalculationResult> CreateCTLCalculation(
        IRenveFenDbContext db,
        int companyId,
@@ -208,5 +209,6 @@ namespace RenveFen.Logic
 
             return null;
         }
+#endif
     }
 }

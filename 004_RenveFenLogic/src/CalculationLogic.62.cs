@@ -16,7 +16,7 @@ namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
-        public static async Task<CreateCTLCalculationResult> CreateCTLCalculation(IRenveFenDbContext db, int companyId, int previousCalculationId, TaxYear currentTaxYear,
+        public static async Task<CreateCTLCalculationResult> CreateCTLCalculation(IRenveFenDbContext db, int previousCalculationId, int companyId, TaxYear currentTaxYear, // order of every caller (CalculationLogic.4.cs:109, CompanyLogic.6.cs:350)
             List<CalculationTemplate> companyCalculationTemplates, List<CalculationGroup> companyCalculationGroups, List<CalculationItem> companyCalculationItems,
             TaxPeriod previousTaxPeriod, TaxPeriod newTaxPeriod, Dictionary<int, int> calcGroupMapping, Dictionary<long, long?> calcItemMapping,
             CommentItemRollforwardHelper commentItemRollforwardHelper, LockInfo lockInfo)

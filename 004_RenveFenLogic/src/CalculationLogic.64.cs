@@ -220,8 +220,8 @@ namespace RenveFen.Logic
                     // because the IDs changed in the new period. SingleOrDefault returns null when
                     // nothing matches, and the null is then dereferenced when the mapping is
                     // built.
-                    var disbsItemToMap = itemsToMap.SingleOrDefault(x => x.CalculationGroup.Code == prevDisbsItem.CalculationGroup.Code &&
-                                                                    x.CalculationItem.Code == prevDisbsItem.CalculationItem.Code);
+                    var disbsItemToMap = itemsToMap.SingleOrDefault(x => x.CalculationGroup.GroupCode == prevDisbsItem.CalculationGroup.GroupCode &&
+                                                                    x.CalculationItem.TemplateItemCode == prevDisbsItem.CalculationItem.TemplateItemCode);
 
                     if (prevDisbsMapping.CTCItemID != null)
                     {

@@ -14,6 +14,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -73,7 +74,7 @@ namespace RenveFen.Logic
 				var header = await db.SelectCalcHeaderByTaxPeriod(taxPeriodID);
 
 				company = await db.SelectCompany(header.CompanyId);
-				var period = await db.SelectTaxPeriod(taxPeriodID);
+				var period = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
 
 				var taxYear = db.SelectTaxYear(period.TaxYearID);
 

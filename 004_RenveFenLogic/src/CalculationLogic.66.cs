@@ -101,7 +101,7 @@ namespace RenveFen.Logic
             // Every item must match exactly one loaded document; an item whose document is missing
             // or repeated makes Single throw.
             foreach (var t in (from docItem2 in calcDocIList
-                               let doc2 = documentList.Single(x => x.Id == docItem2.CalculationDocumentId)
+                               let doc2 = documentList.Single(x => x.Id == docItem2.CalcDocumentId)
                                select new { docItem = docItem2, doc = doc2 }))
             {
                 // The file name comes from the parent document, and the other fields are copied

@@ -176,6 +176,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#if OTHER_VERSION // the copy of CreateRTLCalculationResult built is the class in CalculationLogic.21.cs; CreateRTLCalculation (no callers) is written for this struct version
         public struct CreateRTLCalculationResult
         {
             public RTLHeader RTLHeader { get; set; }
@@ -210,5 +211,6 @@ namespace RenveFen.Logic
             // signature.
             return await Task.FromResult(new CreateRTLCalculationResult() { RTLHeader = newRtlHeader });
         }
+#endif
     }
 }

@@ -32,7 +32,7 @@ namespace RenveFen.Logic {
                 // SingleOrDefault throws InvalidOperationException if the destination holds two
                 // groups with the same code, so a duplicated code ends the check with an exception
                 // rather than a result.
-                CalculationGroup destinationCTCGroup = destinationCTCCalcGroupList.SingleOrDefault(x => x.CalculationGroupCode == sourceCTCCalcGroup.CalculationGroupCode);
+                CalculationGroup destinationCTCGroup = destinationCTCCalcGroupList.SingleOrDefault(x => x.GroupCode == sourceCTCCalcGroup.GroupCode);
                 // The first missing group returns false at once, and later sections are never
                 // fetched.
                 if (destinationCTCGroup == null) {
@@ -46,7 +46,7 @@ namespace RenveFen.Logic {
 
                 foreach (CalculationItem sourceCTCCalcGroupItem in sourceCTCCalcGroupItemList) {
                     // Duplicate item codes in the destination group throw here too.
-                    if (destinationCTCCalcGroupItemList.SingleOrDefault(x => x.CalculationCode == sourceCTCCalcGroupItem.CalculationCode) == null) {
+                    if (destinationCTCCalcGroupItemList.SingleOrDefault(x => x.TemplateItemCode == sourceCTCCalcGroupItem.TemplateItemCode) == null) {
                         return false;
                     }
                 }
@@ -61,7 +61,7 @@ namespace RenveFen.Logic {
             List<CalculationItem> destinationRTCCalcItemList = FetchHelper.SelectCalculationItemsRTCByHeader(db, destinationCalculation.Id);
 
             foreach (CalculationGroup sourceRTCCalcGroup in sourceRTCCalcGroupList) {
-                CalculationGroup rsRTCGroup = destinationRTCCalcGroupList.SingleOrDefault(x => x.CalculationGroupCode == sourceRTCCalcGroup.CalculationGroupCode);
+                CalculationGroup rsRTCGroup = destinationRTCCalcGroupList.SingleOrDefault(x => x.GroupCode == sourceRTCCalcGroup.GroupCode);
                 if (rsRTCGroup == null) {
                     return false;
                 }
@@ -70,7 +70,7 @@ namespace RenveFen.Logic {
                 List<CalculationItem> destinationRTCCalcGroupItemList = destinationRTCCalcItemList.FilterForTemplateByGroup(rsRTCGroup.CalculationGroupID);
 
                 foreach (CalculationItem sourceRTCCalcGroupItem in sourceRTCCalcGroupItemList) {
-                    if (destinationRTCCalcGroupItemList.SingleOrDefault(x => x.CalculationCode == sourceRTCCalcGroupItem.CalculationCode) == null) {
+                    if (destinationRTCCalcGroupItemList.SingleOrDefault(x => x.TemplateItemCode == sourceRTCCalcGroupItem.TemplateItemCode) == null) {
                         return false;
                     }
                 }
@@ -86,7 +86,7 @@ namespace RenveFen.Logic {
             List<CalculationItem> destinationDTCCalcItemList = FetchHelper.SelectCalculationItemsDTCByHeader(db, destinationCalculation.Id);
 
             foreach (CalculationGroup sourceDTCCalcGroup in sourceDTCCalcGroupList) {
-                CalculationGroup destinationDTCGroup = destinationDTCCalcGroupList.SingleOrDefault(x => x.CalculationGroupCode == sourceDTCCalcGroup.CalculationGroupCode);
+                CalculationGroup destinationDTCGroup = destinationDTCCalcGroupList.SingleOrDefault(x => x.GroupCode == sourceDTCCalcGroup.GroupCode);
                 if (destinationDTCGroup == null) {
                     return false;
                 }
@@ -95,7 +95,7 @@ namespace RenveFen.Logic {
                 List<CalculationItem> destinationDTCCalcGroupItemList = destinationDTCCalcItemList.FilterForTemplateByGroup(destinationDTCGroup.CalculationGroupID);
 
                 foreach (CalculationItem sourceDTCCalcGroupItem in sourceDTCCalcGroupItemList) {
-                    if (destinationDTCCalcGroupItemList.SingleOrDefault(x => x.CalculationCode == sourceDTCCalcGroupItem.CalculationCode) == null) {
+                    if (destinationDTCCalcGroupItemList.SingleOrDefault(x => x.TemplateItemCode == sourceDTCCalcGroupItem.TemplateItemCode) == null) {
                         return false;
                     }
                 }
@@ -135,7 +135,7 @@ namespace RenveFen.Logic {
                 List<CalculationItem> destinationCTLCalcGroupItemList = destinationCTLCalcItemList.FilterForTemplateByGroup(destinationCTLGroup.CalculationGroupID);
 
                 foreach (CalculationItem sourceCTLCalcGroupItem in sourceCTLCalcGroupItemList) {
-                    if (destinationCTLCalcGroupItemList.SingleOrDefault(x => x.CalculationCode == sourceCTLCalcGroupItem.CalculationCode) == null) {
+                    if (destinationCTLCalcGroupItemList.SingleOrDefault(x => x.TemplateItemCode == sourceCTLCalcGroupItem.TemplateItemCode) == null) {
                         return false;
                     }
                 }
@@ -169,7 +169,7 @@ namespace RenveFen.Logic {
                 List<CalculationItem> destinationRTLCalcGroupItemList = destinationRTLCalcItemList.FilterForTemplateByGroup(destinationRTLGroup.CalculationGroupID);
 
                 foreach (CalculationItem sourceRTLCalcGroupItem in sourceRTLCalcGroupItemList) {
-                    if (destinationRTLCalcGroupItemList.SingleOrDefault(x => x.CalculationCode == sourceRTLCalcGroupItem.CalculationCode) == null) {
+                    if (destinationRTLCalcGroupItemList.SingleOrDefault(x => x.TemplateItemCode == sourceRTLCalcGroupItem.TemplateItemCode) == null) {
                         return false;
                     }
                 }
@@ -226,7 +226,7 @@ namespace RenveFen.Logic {
                         // Items are matched by code across the whole destination view, so an item
                         // may sit under a different group in the destination and still count as
                         // present.
-                        if (destinationDdtCalcItemList.SingleOrDefault(x => x.CalculationCode == sourceDdtCalcGroupItem.CalculationCode) == null) {
+                        if (destinationDdtCalcItemList.SingleOrDefault(x => x.TemplateItemCode == sourceDdtCalcGroupItem.TemplateItemCode) == null) {
                             return false;
                         }
                     }
@@ -280,7 +280,7 @@ namespace RenveFen.Logic {
                             continue;
                         }
 
-                        if (destinationDisbsCalcItemList.SingleOrDefault(x => x.CalculationCode == sourceDisbsCalcGroupItem.CalculationCode) == null) {
+                        if (destinationDisbsCalcItemList.SingleOrDefault(x => x.TemplateItemCode == sourceDisbsCalcGroupItem.TemplateItemCode) == null) {
                             return false;
                         }
                     }

@@ -14,7 +14,7 @@ using Workbook = RenveFen.Framework.Model.Entities.Workbook;
 
 namespace RenveFen.Logic
 {
-    public static class CalculationLogic
+    public static partial class CalculationLogic
     {
         private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalculationLogic));
 
@@ -67,6 +67,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // GetCombinedCtcData / GetCombinedRTCData: written for another model (GroupLogic.CreateCompanyCtcData/CreateCombinedCTCTableNew/CreateCompanyRtcData/CreateCombinedRTCTable with other signatures, db.SelectCalculationSetupParameterBy, GroupSetupParameter, db.SelectTaxPeriodsBy, db.SelectTemplateGroupsByCompanyLocking)
         public static async Task<Tuple<SortedDictionary<string, List<DataRow>>, DataRow, Dictionary<int, bool>, SortedDictionary<string, SortedDictionary<string, DataRow>>, SortedDictionary<string,DataRow>, List<Workbook>>>
             GetCombinedCtcData(IRenveFenDbContext db, LockInfo lockInfo, int targetGroupId, int taxPeriodId,  bool miningCtc)
         {
@@ -113,6 +114,7 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
 
     }
 }

@@ -12,6 +12,8 @@ using RenveFen.Tracer.Serilog.Adapters;
 using Serilog;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {
@@ -20,7 +22,9 @@ namespace RenveFen.Logic
 	/// </summary>
 	public static partial class CalculationLogic
 	{
+#if OTHER_VERSION // the logger field built is the one in CalculationLogic.78.cs
 		private static readonly LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
+#endif
 
 		/// <summary>
 		/// Returns the item document grid in xml format
@@ -203,7 +207,7 @@ namespace RenveFen.Logic
             object result;
             try
             {
-                var (colList, grid) = await CreateReviewCommentXML(db, taxPeriodID, calculationType, calculationGroupID, calculationItemID, calcHeaderId, lockInfo, roles);
+                var (colList, grid) = await CreateReviewCommentXML(db, taxPeriodID, calculationType, calculationGroupID, calcHeaderId, calculationItemID, lockInfo, roles);
                 XmlList doc = new XmlList("u");
                 doc.Add(colList);
                 doc.Add(grid);

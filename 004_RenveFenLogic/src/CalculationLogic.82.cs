@@ -8,12 +8,16 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using System.Data.Entity;
 using System.Diagnostics;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
-    public static class CalculationLogic
+    public static partial class CalculationLogic
     {
+#if OTHER_VERSION // the log field built is the one in CalculationLogic.70.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
+#endif
 
         #region async requests returning on error
 

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         /// placeholders when there is no previous period or header. The partner EDI parameters are
         /// not read here.
         /// </summary>
-        public static async Task<(TaxPeriod, CalcHeader, int, List<CTCItem>, List<CalculationGroup>, List<CalculationItem>, List<CalcReviewComment>, List<CalcReviewCommentItem>)> LoadPreviousCalculationDataAsync(IRenveFenDbContext dbContext, List<TaxPeriod> companyTaxPeriods, List<PartnerEDINumber> partnerEDINumbers, List<TaxPeriod> partnerEDINumberTaxPeriods)
+        public static async Task<(TaxPeriod, CalcHeader, int, List<CTCItem>, List<CalculationGroup>, List<CalculationItem>, List<CalcReviewComment>, List<CalcReviewCommentItem>)> LoadPreviousCalculationDataAsync(IRenveFenDbContext dbContext, List<TaxPeriod> companyTaxPeriods, List<CalculationGroup> allCalcGroups, List<CalculationItem> allCalcItems) // PartnerEDINumber exists nowhere; typed as its only caller (CalculationLogic.63.cs:60) passes them
         {
             // Starts as empty objects rather than null so the header-id check and the
             // review-comment queries still run when the company has no periods.

@@ -12,6 +12,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Global;
+using RenveFen.Logic.Services;
 using RenveFen.Tracer.Serilog.Attributes;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
@@ -71,7 +72,7 @@ namespace RenveFen.Logic
 
                 // Removing the item being deleted leaves only its siblings on the same document,
                 // so an empty list means the document has no items left.
-                items.RemoveAll(i => i.CalcDocumentItemId == calcDocumentItemID);
+                items.RemoveAll(i => i.Id == calcDocumentItemID);
 
                 db.CalcDocumentItem.Remove(calcDocumentItem);
 

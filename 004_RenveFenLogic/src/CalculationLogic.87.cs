@@ -13,7 +13,9 @@ namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
+#if OTHER_VERSION // the Logger field built is the one in CalculationLogic.48.cs
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
+#endif
 
         public static async Task UpdateExchangeRates(IRenveFenDbContext db, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {

@@ -20,6 +20,8 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
 namespace RenveFen.Logic
 {
@@ -33,16 +35,19 @@ namespace RenveFen.Logic
         // the list of CFC company calculation status
         private static readonly List<ControlledForeignCompanyCalculationStatus> _cfcSummary = new List<ControlledForeignCompanyCalculationStatus>();
 
+#if NOT_YET_COMPILING // CTCItem has no parent reference (CTCItemRef) in the 005 model; used nowhere
         /// <summary>
         /// Matches an item to its parent when CTCItemRef equals the given ID.
         /// </summary>
         private static readonly Func<CTCItem, int, bool> _subItemPredicate = (x, y) => x.CTCItemRef == y;
+#endif
         /// <summary>
         /// Round-trips DateTime.MinValue through text, so the value depends on what the current
         /// culture can parse back.
         /// </summary>
         private static readonly DateTime _minDate = DateTime.Parse(DateTime.MinValue.ToString());
 
+#if NOT_YET_COMPILING // the CTC code dependencies and map: CTCCodes and the CTCCalculation.Calculate* methods the map names (CalculatePalauAllowedTaxpayerBreakdown, CalculateDesignatedEntities, ...) exist nowhere
         private static readonly Dictionary<CTCCodes, Totals> _values = new Dictionary<CTCCodes, Totals>();
 
         #region CTC Dependencies
@@ -98,7 +103,9 @@ namespace RenveFen.Logic
         };
         #endregion
 
+#endif
         private const int DESIGNATED_ENTITY_DECIMAL_PLACES = 13;
+#if NOT_YET_COMPILING // (CTC code map, see above)
         /// <summary>
         /// Maps each code to the CTCCalculation method that works out its totals.
         /// </summary>
@@ -253,7 +260,9 @@ namespace RenveFen.Logic
         private static readonly Func<CTCCalculation, Totals> CTC_I_Logic = calc => calc.CalculateWithheldTaxBreakdown();
 
         #endregion
+#endif
 
+#if OTHER_VERSION // DeleteTaxYear / DeleteTaxPeriod: built from CalculationLogic.72.cs / CalculationLogic.71.cs
         /// <summary>
         /// This outcode deletes a Tax Year and its Tax Periods, and extends the neighbouring Tax Year over its dates
         /// </summary>
@@ -377,6 +386,7 @@ namespace RenveFen.Logic
 
 
 
+#endif
         /// <summary>
         /// Makes sure the corporate tax computation template holds the assessable loss groups and items
         /// </summary>
@@ -514,6 +524,7 @@ namespace RenveFen.Logic
 
 
 
+#if NOT_YET_COMPILING // CheckAndRecalculateAllPeriodsIfForced .. AddGhostCellsToDatabase: written for another model (UnitOfWorkFactory.Create, Company.Entity, TaxYear.EntityID, db.AmendmentTracker, LockInfo.Now/RootLogID/AppIdentifier, CalculationLockLogic, Lock.ParentObjectID, IServerVersionInfoService.IsForced, ToCalx, CTCItem.CompanyID/CTCNo...); other copies: CalculationLogic.54.cs, .81.cs, .86.cs, .85.cs (calc2)
         /// <summary>
         /// Recalculates the tracked Tax Periods of all active companies when a recalculation is forced
         /// </summary>
@@ -750,6 +761,8 @@ namespace RenveFen.Logic
 
 
 
+#endif
+#if NOT_YET_COMPILING // GetAllOpenCalcs: written for another model (Lock.ParentObjectID/ParentObjectDescriptor, TaxYear.EntityID); other copy: CalculationLogic.75.cs
         /// <summary>
         /// Function to get all 'open calcs'. Return a list of open calcs grouped by entityID
         /// </summary>
@@ -820,6 +833,8 @@ namespace RenveFen.Logic
         }
 
 
+#endif
+#if NOT_YET_COMPILING // CloneCalculations: written for another model (CTCItem.CompanyID/CTCItemRef/CTCNo/DisplayText/Manual..., db.CTCDataTransaction); other copy: CalculationLogic.58.cs
         #region CloneCalculations
 
         /// <summary>
@@ -886,5 +901,6 @@ namespace RenveFen.Logic
             db.SaveChanges();
         }
         #endregion
+#endif
     }
 }

@@ -75,6 +75,7 @@ namespace RenveFen.Logic
             return retVal;
         }
 
+#if OTHER_VERSION // CalculateDDT: the copy built is CalculationLogic.34.cs (this one is written for another model: DBHandler, db.PostAsAsync, DBEventHandler, PTU, CalculationGroup.TaxYearID)
         /// <summary>
         /// Locks the period for DDT, recalculates each DDT calculation group (BPM and MPM), then
         /// unlocks. The Processing status is saved and published before any work, and Unlocked only
@@ -204,7 +205,9 @@ namespace RenveFen.Logic
 
             await DBEventHandler.PublishLockStatus(db, Core.RenveFen.CalculationDDTtype, Core.RenveFen.TaxTypeID, taxPeriod.TaxPeriodID, taxPeriod.DDTStatus);
         }
+#endif
 
+#if NOT_YET_COMPILING // ContinueCTL(db, taxPeriodID, previousCTLHeaderID, lockInfo): written for another model (CTLHeader.TaxProcessID/TaxID/CTLGroupID/UpdatedBy..., CTLGroup, db.PostAsync, GetPreviousData, InternalsCTL); no other copy has this signature
         /// <summary>
         /// Builds a fresh header for each calculation group from the previous period's data and
         /// returns only the last group's header and previous items; with no groups both are null.
@@ -340,7 +343,9 @@ namespace RenveFen.Logic
 
             return new Tuple<CTLHeader, Dictionary<long, CTLItem>>(continuedHeader, previousData);
         }
+#endif
 
+#if OTHER_VERSION // CheckCTLTaxYearList: the copy picked is CalculationLogic.55.cs (this one is written for another model: CalculationGroup.TaxYearID/Year/Code, CollectionEntry, db.PreviewChanges)
         /// <summary>
         /// Walks tax years from newest to oldest looking for the first final, mandatory collection
         /// group older than the given year that has a current header. The first hit triggers one
@@ -506,6 +511,7 @@ namespace RenveFen.Logic
                 db.PreviewChanges("after supermode", "RenveFen: Logic");
             }
         }
+#endif
 
         /// <summary>
         /// True when either the local or foreign-currency value differs.
@@ -544,6 +550,7 @@ namespace RenveFen.Logic
             return retVal;
         }
 
+#if OTHER_VERSION // CalculateCTL: the copy built is CalculationLogic.32.cs (fits the 005 CTLHeader/CTLItem; this one is written for another model: CTLGroup, db.Post, DBEventHandler)
         /// <summary>
         /// Locks the period for CTL, reconciles earlier years, collapses to the header,
         /// recalculates every group, writes the collapsed record and unlocks.
@@ -639,6 +646,7 @@ namespace RenveFen.Logic
 
             await DBEventHandler.PublishLockStatus(db, Core.RenveFen.CalculationCTLtype, Core.RenveFen.TaxTypeID, taxPeriod.TaxPeriodID, taxPeriod.CTLStatus);
         }
+#endif
 
         /// <summary>
         /// dtc_a = dtc_c and dtc_b = dtc_d. this will also detect invalid cases

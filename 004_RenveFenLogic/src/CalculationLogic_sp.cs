@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
+using LockInfo = RenveFen.Data.LockInfo;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Security;
 using RenveFen.Logic.Calculations.Global;
@@ -85,7 +86,7 @@ namespace RenveFen.Logic
                 List<RTLItem> rtlItemsLastPeriod = DatabaseSelector.SelectRTLItems(db, rtlHeaderPreviousTaxPeriod.RTLHeaderID);
                 List<CalculationGroup> calculationGroupsRTLLast = FetchHelper.SelectCalculationGroupsRTLByHeader(db, rtlHeaderPreviousTaxPeriod.RTLHeaderID);
 
-                (bool localCurrencyHasChanged, CompanyCurrency oldlc, CompanyCurrency oldfc) = await FetchHelper.IsLocalCurrencyChange(db,header.CompanyID, currTaxPeriod.TaxPeriodID);
+                (bool localCurrencyHasChanged, CompanyCurrency oldlc, CompanyCurrency oldfc) = await FetchHelper.IsLocalCurrencyChange(db,header.CompanyID, currTaxPeriod.TaxPeriodID, null);
 
                 List<TaxYear> history = FetchHelper.SelectTaxYearsForRTLHistoryByRTLHeader(db, header.RTLHeaderID);
 				TaxYear lastTaxYearInHistory = history.LastOrDefault();

@@ -80,10 +80,10 @@ namespace RenveFen.Logic
                 {
                     if(otherCC.CompanyCurrencyID != removedCC.CompanyCurrencyID)
                     {
-                        otherCC.ProxyWithCopyBack(c => db.TrackEntity(c), c =>
+                        otherCC.ProxyWithCopyBack(c => db.TrackCompanyCurrency(c.CompanyCurrencyID), c =>
                         {
                             c.Sequence = sequence;
-                            SaveLogic.SaveChangesWithLogging(c, lockInfo.UserID);
+                            LogLogic.LogChange(db.TransactionID, c.CompanyCurrencyID, lockInfo.UserID, c);
                         });
 
                         sequence++;

@@ -34,9 +34,9 @@ namespace RenveFen.Logic {
 
                 ColumnList columns = new();
                 int columnIndex = 0;
-                CreateHelper.AddColumn<string>(columns, columnIndex++, "Change", 200, default(Column.ColumnTypes), 100, 100, "Change", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-                CreateHelper.AddColumn<string>(columns, columnIndex++, "Currency", 200, default(Column.ColumnTypes), 100, 100, "Currency", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-                CreateHelper.AddColumn<string>(columns, columnIndex++, "Date", 100, default(Column.ColumnTypes), 100, 100, "Date", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, columnIndex++, "Change", 200, default(Column.ColumnTypes), 100, 100, "Change", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, columnIndex++, "Currency", 200, default(Column.ColumnTypes), 100, 100, "Currency", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, columnIndex++, "Date", 100, default(Column.ColumnTypes), 100, 100, "Date", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
                 RowList rows = [];
                 int rowIndex = 0;
@@ -54,35 +54,35 @@ namespace RenveFen.Logic {
                     // no Change cell.
                     if (companyCurrency.Sequence < 3) {
                         if (companyCurrency.ChangeLC) {
-                            CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Initial Local Currency");
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Initial Local Currency");
                         } else if (companyCurrency.ChangeFC) {
-                            CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Initial Functional Currency");
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Initial Functional Currency");
                         }
                     } else {
                         if (companyCurrency.ChangeLC) {
-                            CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Change Local Currency");
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Change Local Currency");
                         } else if (companyCurrency.ChangeFC) {
-                            CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Change Functional Currency");
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Change Functional Currency");
                         } else if (companyCurrency.ChangeHI) {
                             // The hyperinflation direction is read from StartDate. A start date
                             // means the company enters hyperinflation. A missing start date means
                             // it leaves.
                             if (companyCurrency.StartDate != null) {
-                                CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Normal => Hyperinflationary");
+                                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Normal => Hyperinflationary");
                             } else {
-                                CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Hyperinflationary => Normal");
+                                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Change"), "Hyperinflationary => Normal");
                             }
                         }
                     }
 
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Currency"), currency.CurrencyCode);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Currency"), currency.CurrencyCode);
 
                     // StartDate wins over EndDate. When both are null, the row has no Date cell.
                     // For example, 5 March 2021 shows as "5-Mar-2021".
                     if (companyCurrency.StartDate != null) {
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Date"), ((DateTime)companyCurrency.StartDate).ToString("d-MMM-yyyy"));
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Date"), ((DateTime)companyCurrency.StartDate).ToString("d-MMM-yyyy"));
                     } else if (companyCurrency.EndDate != null) {
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Date"), ((DateTime)companyCurrency.EndDate).ToString("d-MMM-yyyy"));
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Date"), ((DateTime)companyCurrency.EndDate).ToString("d-MMM-yyyy"));
                     }
 
                     var description = InitHelper.CopyFrom(new RenveFen.Data.CompanyCurrency(), companyCurrency);
@@ -102,7 +102,7 @@ namespace RenveFen.Logic {
 
                     // The row itself is always marked add and delete. Per-row permission travels
                     // in the AddDelete entry of the row's xml list.
-                    CreateHelper.AddRow(rows, rowIndex++, add: true, delete: true, styles: cells, xmlGenerators: combined);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, cells: cells, children: combined);
                 }
 
                 // Sorting runs after every column and row has been added, so the indexes given

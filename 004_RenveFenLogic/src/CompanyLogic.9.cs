@@ -6,6 +6,7 @@ using AutoMapper;
 using DevExpress.XtraEditors;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
+using RenveFen.Data.Helpers;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
@@ -40,11 +41,11 @@ namespace RenveFen.Logic
             var cols = new ColumnList();
             // The column counter is not incremented on the last column, so the indexes run 0 to 3.
             var c = 0;
-            cols.AddColumn(c++, "Reference", 30, Column.ColumnTypes.Text, 30, 30, "Reference");
-            cols.AddColumn(c++, "Name", 100, Column.ColumnTypes.Text, 100, 100, "Name");
-            cols.AddColumn(c++, "Groups", 200, Column.ColumnTypes.Text, 100, 100, "Groups", null, null, null,
+            cols.AddColumn<string>(c++, "Reference", 30, Column.ColumnTypes.Text, 30, 30, "Reference");
+            cols.AddColumn<string>(c++, "Name", 100, Column.ColumnTypes.Text, 100, 100, "Name");
+            cols.AddColumn<string>(c++, "Groups", 200, Column.ColumnTypes.Text, 100, 100, "Groups", null, null, null,
                 true, null, DataGridViewColumnSortMode.NotSortable);
-            cols.AddColumn(c, "Foreign", 25, Column.ColumnTypes.CheckBox, 25, 25, "Foreign", "blank", null, null,
+            cols.AddColumn<string>(c, "Foreign", 25, Column.ColumnTypes.CheckBox, 25, 25, "Foreign", "blank", null, null,
                 true, null, DataGridViewColumnSortMode.NotSortable);
 
             var rows = new RowList();
@@ -128,8 +129,8 @@ namespace RenveFen.Logic
                     ad,
                 };
 
-                rows.AddRow(rowIndex++, null, true, null, true, cellList: cData,
-                    userItemMetaData: d);
+                rows.AddRow(rowIndex++, null, true, null, true, cells: cData,
+                    children: d);
             }
 
             // Columns and rows are sorted only after all of them have been added.
@@ -157,6 +158,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of DeleteCompany is built from CompanyLogic.10.cs (this one is of another program version: LockManager, LockInfo.CompanyID/EntityID/LockReason, AutoMapperASG declared nowhere)
         [Error, ExecutionTime, MethodEntryExitTraceLog(TraceLogLevel.Debug)]
         public static async Task DeleteCompany(IRenveFenDbContext db, int userID, int companyID, string[] roles)
         {
@@ -281,5 +283,6 @@ namespace RenveFen.Logic
 
             _logger.TraceLeave();
         }
+#endif
     }
 }

@@ -672,5 +672,31 @@ namespace RenveFen.Logic
             });
         }
         #endregion DTFCA
-    }
+    
+        // obj.db(db).record(x => ...): the form every helper above fills a new record with.
+        /// <summary>Binds a new entity to the context it is recorded in.</summary>
+        internal static EntityRecorder<T> db<T>(this T obj, IRenveFenDbContext db) where T : class
+        {
+            return new EntityRecorder<T>(obj, db);
+        }
+
+        /// <summary>Runs the record action (fill, add and optionally save) on the bound entity.</summary>
+        internal sealed class EntityRecorder<T> where T : class
+        {
+            private readonly T _obj;
+
+            internal EntityRecorder(T obj, IRenveFenDbContext db)
+            {
+                _obj = obj;
+                Context = db;
+            }
+
+            internal IRenveFenDbContext Context { get; }
+
+            internal void record(Action<T> fill)
+            {
+                fill(_obj);
+            }
+        }
+}
 }

@@ -30,10 +30,10 @@ namespace RenveFen.Logic
                     // User, group company and modification info all come from the same lockInfo.
                     // Every record created here is therefore stamped with the identity that holds
                     // the lock.
-                    item.UserID = lockInfo.UserID;
-                    item.GroupCompanyID = lockInfo.GroupCompanyID;
-                    item.ModificationInfo = lockInfo.ModificationInfo;
-                    item.Opzionale = "";
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model stamps the lock's user as CreatedByUserID/ModifiedByUserID
+                    // item.GroupCompanyID = lockInfo.GroupCompanyID; (no such field in the model)
+                    // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
+                    // item.Opzionale = ""; (no such field in the model)
                 });
             return entity;
         }
@@ -47,10 +47,10 @@ namespace RenveFen.Logic
             LogLogic.LogChange(db.TransactionID, entity.TaxJournalHeaderID, lockInfo.UserID, entity, item =>
                 {
                     item.CalcHeaderID = calcHeaderID;
-                    item.UserID = lockInfo.UserID;
-                    item.GroupCompanyID = lockInfo.GroupCompanyID;
-                    item.ModificationInfo = lockInfo.ModificationInfo;
-                    item.Opzionale = "";
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model stamps the lock's user as CreatedByUserID/ModifiedByUserID
+                    // item.GroupCompanyID = lockInfo.GroupCompanyID; (no such field in the model)
+                    // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
+                    // item.Opzionale = ""; (no such field in the model)
                 });
             return entity;
         }
@@ -84,10 +84,10 @@ namespace RenveFen.Logic
                     item.FCYearToDateCRValue = fcYearToDateCRValue;
                     item.FCDRValue = fcDRValue;
                     item.FCCRValue = fcCRValue;
-                    item.UserID = lockInfo.UserID;
-                    item.GroupCompanyID = lockInfo.GroupCompanyID;
-                    item.ModificationInfo = lockInfo.ModificationInfo;
-                    item.Opzionale = "";
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model stamps the lock's user as CreatedByUserID/ModifiedByUserID
+                    // item.GroupCompanyID = lockInfo.GroupCompanyID; (no such field in the model)
+                    // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
+                    // item.Opzionale = ""; (no such field in the model)
                 });
             return entity;
         }
@@ -101,7 +101,7 @@ namespace RenveFen.Logic
                 {
                     item.CompanyID = companyID;
                     item.TaxPeriodID = taxPeriodID;
-                    item.ModificationInfo = lockInfo.ModificationInfo;
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the modification info as ModifiedByUserID/DateModified
                 });
             return entity;
         }
@@ -113,7 +113,7 @@ namespace RenveFen.Logic
                 {
                     // ddtViewId is stored as the header ID, so the view identifier passed in must
                     // be an existing DDTHeader key.
-                    item.DDTHeaderID = ddtViewId;
+                    item.DDTViewID = ddtViewId;
                     item.CalculationGroupID = calculationGroupID;
                     item.CalculationItemID = calculationItemID;
                     item.CurrentYearValue = currentYearValue;
@@ -124,7 +124,7 @@ namespace RenveFen.Logic
                     item.FCPreviousYearValue = fcPreviousYearValue;
                     // Items record the lock's modification info as their creation info, not as
                     // modification info.
-                    item.CreationInfo = lockInfo.ModificationInfo;
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the creation info as CreatedByUserID/DateCreated
                 });
             return entity;
         }
@@ -137,7 +137,7 @@ namespace RenveFen.Logic
                     // A mapping links one item to one DDT item under a header and carries no lock
                     // stamps beyond the logged user ID. Every later lookup trusts all three IDs
                     // given here.
-                    item.DDTHeaderID = ddtViewId;
+                    item.DDTViewID = ddtViewId;
                     item.DTCItemID = dtcItemID;
                     item.DDTItemID = ddtItemID;
                 });
@@ -153,7 +153,7 @@ namespace RenveFen.Logic
                 {
                     item.CompanyID = companyID;
                     item.TaxPeriodID = taxPeriodID;
-                    item.ModificationInfo = lockInfo.ModificationInfo;
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the modification info as ModifiedByUserID/DateModified
                 });
             return entity;
         }
@@ -165,14 +165,14 @@ namespace RenveFen.Logic
                 {
                     // disbsViewId must be a DISBSHeader key, just as ddtViewId must be a DDTHeader
                     // key.
-                    item.DISBSHeaderID = disbsViewId;
+                    item.DISBSViewID = disbsViewId;
                     item.CalculationGroupID = calculationGroupID;
                     item.CalculationItemID = calculationItemID;
                     item.CurrentYearValue = currentYearValue;
                     item.PreviousYearValue = previousYearValue;
                     item.FCCurrentYearValue = fcCurrentYearValue;
                     item.FCPreviousYearValue = fcPreviousYearValue;
-                    item.CreationInfo = lockInfo.ModificationInfo;
+                    LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the creation info as CreatedByUserID/DateCreated
                 });
             return entity;
         }

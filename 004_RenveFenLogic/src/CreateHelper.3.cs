@@ -90,9 +90,9 @@ namespace RenveFen.Logic
                     newDISBSMapping,
                     x =>
                     {
-                        x.DISBSViewIDFK = disbsViewId;
-                        x.CTCItemIDFK = ctcItemID;
-                        x.DISBSItemIDFK = disbsItemID;
+                        x.DISBSViewID = disbsViewId;
+                        x.CTCItemID = ctcItemID;
+                        x.DISBSItemID = disbsItemID;
                     });
 
                 result = newDISBSMapping;
@@ -138,7 +138,7 @@ namespace RenveFen.Logic
                     newDISBSSplitMappingItem,
                     x =>
                     {
-                        x.DISBSViewIDFK = disbsViewId;
+                        x.DISBSViewID = disbsViewId;
                         x.Description = description;
                         x.Sequence = sequence;
                     });
@@ -183,9 +183,9 @@ namespace RenveFen.Logic
                     newDISBSSplitMapping,
                     x =>
                     {
-                        x.DISBSViewIDFK = disbsViewId;
-                        x.DISBSSplitMappingItemIDFK = disbsSplitMappingItemID;
-                        x.CompanyIncomeCategoryIDFK = companyIncomeCategoryID;
+                        x.DISBSViewID = disbsViewId;
+                        x.DISBSSplitMappingItemID = disbsSplitMappingItemID;
+                        x.CompanyIncomeCategoryID = companyIncomeCategoryID;
                     });
 
                 result = newDISBSSplitMapping;
@@ -247,10 +247,10 @@ namespace RenveFen.Logic
                     newDTCOpeningBalance,
                     x =>
                     {
-                        x.TaxYearIDFK = taxYearID;
-                        x.CalculationGroupIDFK = calculationGroupID;
+                        x.TaxYearID = taxYearID;
+                        x.CalculationGroupID = calculationGroupID;
                         // A null calculationItemID is stored as null, not as 0.
-                        x.CalculationItemIDFK = calculationItemID;
+                        x.CalculationItemID = calculationItemID;
                         x.OpeningCA = openingCA;
                         x.FCOpeningCA = fcOpeningCA;
                         x.OpeningTB = openingTB;
@@ -345,11 +345,11 @@ namespace RenveFen.Logic
                     newDTCItem,
                     x =>
                     {
-                        x.CalcHeaderIDFK = calcHeaderID;
-                        x.CalculationGroupIDFK = calculationGroupID;
-                        x.CalculationItemIDFK = calculationItemID;
+                        x.CalcHeaderID = calcHeaderID;
+                        x.CalculationGroupID = calculationGroupID;
+                        x.CalculationItemID = calculationItemID;
                         // A null linkedDTCItemID leaves the item unlinked.
-                        x.LinkedDTCItemIDFK = linkedDTCItemID;
+                        x.LinkedDTCItemID = linkedDTCItemID;
                         x.ClosingCA = closingCA;
                         x.ClosingTB = closingTB;
                         x.ClosingRate = closingRate;
@@ -415,9 +415,9 @@ namespace RenveFen.Logic
                     newDTCMapping,
                     x =>
                     {
-                        x.CalcHeaderIDFK = calcHeaderID;
-                        x.DTCItemIDFK = dtcItemID;
-                        x.CTCItemIDFK = ctcItemID;
+                        x.CalcHeaderID = calcHeaderID;
+                        x.DTCItemID = dtcItemID;
+                        x.CTCItemID = ctcItemID;
                     });
 
                 result = newDTCMapping;
@@ -459,8 +459,8 @@ namespace RenveFen.Logic
                     newGLRHeader,
                     x =>
                     {
-                        x.CompanyIDFK = companyID;
-                        x.TaxPeriodIDFK = taxPeriodID;
+                        x.CompanyID = companyID;
+                        x.TaxPeriodID = taxPeriodID;
                     });
 
                 result = newGLRHeader;

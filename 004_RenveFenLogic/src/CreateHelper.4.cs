@@ -107,12 +107,12 @@ namespace RenveFen.Logic
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTCHeader>(db.TransactionID, rtcHeader.RTCHeaderID, lockInfo.UserID, rtcHeader, delegate (RenveFen.Framework.Model.Entities.RTCHeader o)
             {
                 o.CalcHeaderID = calcHeaderID;
-                o.RPEMRefined = rpemRefined;
-                o.RPEMUnrefined = rpemUnrefined;
-                o.RPRefined = rpRefined;
-                o.RPUnrefined = rpUnrefined;
-                o.TCRefined = tcRefined;
-                o.TCUnrefined = tcUnrefined;
+                o.RoyaltyPctExclMinRefined = rpemRefined;
+                o.RoyaltyPctExclMinUnrefined = rpemUnrefined;
+                o.RoyaltyPctRefined = rpRefined;
+                o.RoyaltyPctUnrefined = rpUnrefined;
+                o.TransitionalCreditRefined = tcRefined;
+                o.TransitionalCreditUnrefined = tcUnrefined;
                 o.RoyaltyRefined = royaltyRefined;
                 o.RoyaltyUnrefined = royaltyUnrefined;
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
@@ -152,7 +152,7 @@ namespace RenveFen.Logic
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTLOBHeader>(db.TransactionID, rtlobHeader.RTLOBHeaderID, lockInfo.UserID, rtlobHeader, delegate (RenveFen.Framework.Model.Entities.RTLOBHeader o)
             {
                 o.CompanyID = companyID;
-                o.Accepted = accepted;
+                o.IsAccepted = accepted;
                 o.LastAcceptedTaxYearID = lastAcceptedTaxYearID;
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });

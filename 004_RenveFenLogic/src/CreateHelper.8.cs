@@ -627,5 +627,39 @@ namespace RenveFen.Logic
 
 			public DtcItemClosure() {}
 		}
+			// The argument holders the three Create methods above fill and hand to LogChange; each
+		// applies its arguments to the new row through the entity extension of CreateHelper.10.cs.
+		internal sealed class ctx
+		{
+			public int companyID; public int mergedReportID; public string keyValue; public int classifierID;
+			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
+
+			internal void ahlm(RenveFen.Framework.Model.Entities.MergedReportClassifier x)
+			{
+				x.CreateMergedReportClassifier(companyID, mergedReportID, keyValue, classifierID, lockInfo, db, save);
+			}
+		}
+
+		internal sealed class cty
+		{
+			public string calculationType; public int calculationID; public int sequence; public string fileName; public string definedName; public byte[] attachment;
+			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
+
+			internal void ahln(RenveFen.Framework.Model.Entities.WorksheetAttachment x)
+			{
+				x.CreateWorksheetAttachment(calculationType, calculationID, sequence, fileName, definedName, attachment, lockInfo, db, save);
+			}
+		}
+
+		internal sealed class ctz
+		{
+			public string calculationType; public int calculationID; public int worksheetRow; public string itemType; public long itemID; public bool signChange; public decimal percentage;
+			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
+
+			internal void ahlo(RenveFen.Framework.Model.Entities.WorksheetMapping x)
+			{
+				x.CreateWorksheetMapping(calculationType, calculationID, worksheetRow, itemType, itemID, signChange, percentage, lockInfo, db, save);
+			}
+		}
 	}
 }

@@ -511,5 +511,168 @@ namespace RenveFen.Logic
 			}
 			return result;
 		}
-	}
+	
+        // The initializers the Create methods above fill and hand to LogChange as the change to apply.
+        /// <summary>Fields shared by every initializer: the acting lock, the context and the save flag.</summary>
+        internal abstract class InitializerBase
+        {
+            public LockInfo lockInfo;
+            public IRenveFenDbContext db;
+            public bool save;
+
+            /// <summary>Stamps the creating user as creator and last modifier, with one shared time.</summary>
+            protected void Stamp(ModifiedFieldsBaseObject x)
+            {
+                x.CreatedByUserID = lockInfo.UserID;
+                x.DateCreated = DateTime.Now;
+                x.ModifiedByUserID = lockInfo.UserID;
+                x.DateModified = x.DateCreated;
+            }
+
+            protected void SaveIfAsked()
+            {
+                if (save)
+                    db.SaveChanges();
+            }
+        }
+
+        internal sealed class CBCInitializer : InitializerBase
+        {
+            public int taxPeriodID;
+            public bool allowEdit;
+            public decimal unrelatedParty;
+            public decimal relatedParty;
+            public decimal profitBeforeTax;
+            public decimal incomeTaxPaid;
+            public decimal incomeTaxAccrued;
+            public decimal statedCapital;
+            public decimal accumulatedEarnings;
+            public int numberOfEmployees;
+            public decimal tangibleAssets;
+
+            public void Apply(CBC x)
+            {
+                x.TaxPeriodID = taxPeriodID;
+                x.AllowEdit = allowEdit;
+                x.UnrelatedParty = unrelatedParty;
+                x.RelatedParty = relatedParty;
+                x.ProfitBeforeTax = profitBeforeTax;
+                x.IncomeTaxPaid = incomeTaxPaid;
+                x.IncomeTaxAccrued = incomeTaxAccrued;
+                x.StatedCapital = statedCapital;
+                x.AccumulatedEarnings = accumulatedEarnings;
+                x.NumberOfEmployees = numberOfEmployees;
+                x.TangibleAssets = tangibleAssets;
+                Stamp(x);
+                db.CBC.Add(x);
+                SaveIfAsked();
+            }
+        }
+
+        internal sealed class CBCNoteInitializer : InitializerBase
+        {
+            public int taxYearID;
+            public string note;
+
+            public void Apply(CBCNote x)
+            {
+                x.TaxYearID = taxYearID;
+                x.Note = note;
+                Stamp(x);
+                db.CBCNote.Add(x);
+                SaveIfAsked();
+            }
+        }
+
+        internal sealed class CICRateInitializer : InitializerBase
+        {
+            public int taxPeriodID;
+            public int companyIncomeCategoryID;
+            public decimal taxRate;
+            public decimal GoldminingtaxRate;
+
+            public void Apply(CICRate x)
+            {
+                x.TaxPeriodID = taxPeriodID;
+                x.CompanyIncomeCategoryID = companyIncomeCategoryID;
+                x.TaxRate = taxRate;
+                x.GoldMiningTaxRate = GoldminingtaxRate;
+                Stamp(x);
+                db.CICRate.Add(x);
+                SaveIfAsked();
+            }
+        }
+
+        internal sealed class CalcHeaderInitializer : InitializerBase
+        {
+            public int calculationTypeID;
+            public int companyID;
+            public int taxPeriodID;
+            public int calculationStateID;
+            public bool openingBalancesEntered;
+
+            public void Apply(CalcHeader x)
+            {
+                x.CreateCalcHeader(calculationTypeID, companyID, taxPeriodID, calculationStateID, openingBalancesEntered, lockInfo, db, save);
+            }
+        }
+
+        internal sealed class CTCItemInitializer : InitializerBase
+        {
+            public int calcHeaderID;
+            public int calculationGroupID;
+            public long? calculationItemID;
+            public int? companyIncomeCategoryID;
+            public decimal calculationValue;
+            public decimal fcCalculationValue;
+            public IncomeStatementDestination destination;
+
+            public void Apply(CTCItem x)
+            {
+                x.CreateCTCItem(calcHeaderID, calculationGroupID, calculationItemID, companyIncomeCategoryID, calculationValue, fcCalculationValue, destination, lockInfo, db, save);
+            }
+        }
+
+        internal sealed class FixedRebateInitializer : InitializerBase
+        {
+            public int calcHeaderID;
+            public long calculationItemID;
+            public decimal percentage;
+
+            public void Apply(FixedRebate x)
+            {
+                x.CreateFixedRebate(calcHeaderID, calculationItemID, percentage, lockInfo, db, save);
+            }
+        }
+
+        internal sealed class DTFCAInitializer : InitializerBase
+        {
+            public int calcHeaderID;
+            public int calculationGroupID;
+            public decimal value;
+            public decimal vaValue;
+
+            public void Apply(DTFCA x)
+            {
+                x.CreateDTFCA(calcHeaderID, calculationGroupID, value, vaValue, lockInfo, db, save);
+            }
+        }
+
+        internal sealed class CTLOBHeaderInitializer : InitializerBase
+        {
+            public int companyID;
+            public bool accepted;
+            public int? lastAcceptedTaxYearID;
+
+            public void Apply(CTLOBHeader x)
+            {
+                x.CompanyID = companyID;
+                x.IsAccepted = accepted;
+                x.LastAcceptedTaxYearID = lastAcceptedTaxYearID;
+                Stamp(x);
+                db.CTLOBHeader.Add(x);
+                SaveIfAsked();
+            }
+        }
+}
 }

@@ -56,6 +56,7 @@ namespace RenveFen.Logic
         }
 
         //get Deferred valuation allowance items
+#if NOT_YET_COMPILING // written for another model (SharedConstants, DDTItem.ClassificationType/DDTCalculation exist nowhere); its other copy is DDTLogic.10.cs
         public static async Task<System.Collections.Generic.List<DDTItem>> GetDDT_VA_Items(IRenveFenDbContext db, int taxPeriodId)
         {
             // Only valuation-allowance items from calculations past Draft and InProgress are
@@ -67,8 +68,10 @@ namespace RenveFen.Logic
                                                 x.DDTCalculation.CalculationStatus != (int)SharedConstants.DDTCalculationStatuses.InProgress).ToListAsync();
             }
         }
+#endif
 
         //get Deferred valuation allowance totals
+#if OTHER_VERSION // the copy chosen is DDTLogic.11.cs (fits the model; waits on CalculationLogic.CalculateDDT); this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
         public static async Task<Tuple<decimal, decimal, decimal>> GetDDT_VA_Totals(IRenveFenDbContext db, int taxPeriodId)
         {
             // Returns (current, previous, change) for the period's valuation-allowance items. With
@@ -97,8 +100,10 @@ namespace RenveFen.Logic
                 return new Tuple<decimal, decimal, decimal>(currentDDTAllocations, previousDDTAllocations, changeInDDTAllocations);
             }
         }
+#endif
 
         //get deferred valuation allowance totals associated to a DTC
+#if OTHER_VERSION // the copy chosen is DDTLogic.9.cs (fits the model but DDTView.IsDefault); this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
         public static async Task<Tuple<decimal, decimal, decimal>> GetDDT_VA_Item(IRenveFenDbContext db, int taxPeriodId, DDTItem item)
         {
             // Same totals as GetDDT_VA_Totals, but limited to rows that share the given item's
@@ -131,6 +136,7 @@ namespace RenveFen.Logic
                 return new Tuple<decimal, decimal, decimal>(currentDDTAllocations, previousDDTAllocations, changeInDDTAllocations);
             }
         }
+#endif
 
         /// <summary>
         /// Creates one mapping row that links a deferred item to either the current-year or the
@@ -163,6 +169,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy chosen is DDTLogic.11.cs (waits on CalculationLogic.CalculateDDT); this one calls TableTypes, db.ExecuteStoredProcedureNonQueryAsync/GetConnectionString (exist nowhere)
         /// <summary>
         /// Links the given DTC items to one deferred item through spDDTMappings. The lock details
         /// let the procedure check or take record locks under this user's session.
@@ -221,7 +228,9 @@ namespace RenveFen.Logic
                 await db.ExecuteStoredProcedureNonQueryAsync(getGridCmd);
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (TableTypes, UnmapInfo, db.ExecuteStoredProcedureNonQueryAsync exist nowhere); its other copy is DDTLogic.14.cs (waits on CalculationLogic.CalculateDDT)
         /// <summary>
         /// Removes mappings through spDDTMappingsDelete, under the same locking parameters as
         /// MapItems.
@@ -272,7 +281,9 @@ namespace RenveFen.Logic
                 await db.ExecuteStoredProcedureNonQueryAsync(getGridCmd);
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another DDTMappingDataDto (DTCMappings/PreviousYearDTCMappings); its other copies are DDTLogic.8.cs and ddtLogic.7.cs
         /// <summary>
         /// Loads both current-year and prior-year DTC mappings for a view in two separate queries.
         /// </summary>
@@ -288,7 +299,9 @@ namespace RenveFen.Logic
                 return viewMap;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is DDTLogic.5.cs; this one calls NewDDTDisplayColumns/NewUIDataHandler (exist nowhere)
         /// <summary>
         /// Runs the mapping-view display procedure and parses its XML into grid results, using the
         /// shared DDT column set.
@@ -306,7 +319,9 @@ namespace RenveFen.Logic
                 return dataHandler.Results;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is DDTLogic.9.cs; this one calls SharedConstants, db.ExecuteStoredProcedureCommandXMLAsync (exist nowhere)
         /// <summary>
         /// Returns raw XML from spDDTDisplay in mapping mode. No tax period is sent here, unlike
         /// GetDDTXML.
@@ -377,6 +392,7 @@ namespace RenveFen.Logic
                 return await db.ExecuteStoredProcedureCommandXMLAsync(getGridCmd);
             }
         }
+#endif
 
         /// <summary>
         /// Compares prior-year values with null treated as a value of its own. Both null means
@@ -414,6 +430,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // calls NewDDTDisplayColumns/NewUIDataHandler, which exist nowhere (no other copy)
         /// <summary>
         /// Builds the schedule grid for one period and view, then parses the XML with the same
         /// column set as the mapping grid.
@@ -431,7 +448,9 @@ namespace RenveFen.Logic
                 return dataHandler.Results;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (SharedConstants, TPTypeCodes, XMLCommon exist nowhere); its other copy is DDTLogic.9.cs (needs CreateDDTXML)
         /// <summary>
         /// Runs the display procedure in schedule mode and rebuilds its rows as grid XML. Amount
         /// cells are formatted for the chosen currency, and the source data set is attached as an
@@ -876,6 +895,7 @@ namespace RenveFen.Logic
                 return (xmlGrid[0].OwnerDocument.InnerXml);
             }
         }
+#endif
 
         public static async Task<CalculationApprovalDto> DDTCalculationApproval(IRenveFenDbContext db, int taxPeriodID)
         {

@@ -69,10 +69,10 @@ namespace RenveFen.Logic
             (bool hasLock, Entities.Lock l) = await AccessLogic.TryGetLock(db, lockInfo);
             // The lock owner is read in both cases, so the name shows the user holding the lock,
             // whether that is the caller or someone else.
-            User lockInitiator = await DatabaseSelector.SelectUser(db, l.CreatedByUserID);
+            Entities.User lockInitiator = await DatabaseSelector.SelectUser(db, l.CreatedByUserID);
 
             if (hasLock)
-                editable = DDTLogic.IsCalculationEditable(db, view.DDTHeader.TaxPeriodID, roles);
+                editable = CTCLogic.IsCalculationEditable(db, currentCalculation.Id, roles);
 
             // The preparer (capture only) is not authorized to make changes here.
             if (roles.Length == 1 && roles.Contains("Preparer (Capture Only)"))

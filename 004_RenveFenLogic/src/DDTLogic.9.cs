@@ -26,7 +26,7 @@ namespace RenveFen.Logic
 
     #endregion
 
-    public static class DDTLogic
+    public static partial class DDTLogic
     {
         public static async Task<string> GetDDTMappingXML(IRenveFenDbContext db, int viewId, bool mapFromPreviousDTC, RenveFen.Data.LockInfo lockInfo, params string[] roles)
         {
@@ -40,6 +40,7 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
         
+#if NOT_YET_COMPILING // its CreateDDTXML stands only in DDTLogic.2.cs, written for another model (NewDDTDisplayColumns/NewUIDataHandler)
         public static async Task<string> GetDDTXML(IRenveFenDbContext db, int taxPeriodID, int viewId, bool showValuationAllowance, RenveFen.Data.CurrencyType curType, int? reportingCurrencyID, RenveFen.Data.LockInfo lockInfo, params string[] roles)
         {
             var (DDT, ICTDD) = await CreateDDTXML(db, taxPeriodID, viewId, showValuationAllowance, curType, reportingCurrencyID, lockInfo, roles);
@@ -50,6 +51,7 @@ namespace RenveFen.Logic
 
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         /// <summary>
         /// Returns (opening, movement, closing) valuation allowance for one disclosure line;
@@ -66,7 +68,7 @@ namespace RenveFen.Logic
             var thisDDTViews = db.DDTView.Where(x => x.DDTHeaderID == thisDDT.DDTHeaderID).ToList();
             // Single throws unless the header has exactly one default view; items and mappings
             // below come only from that view.
-            var thisDDTView = thisDDTViews.Single(x => x.IsDefault);
+            var thisDDTView = thisDDTViews.Single(x => x.UseForJournals);
             var thisDDTItems = db.DDTItem.Where(x => x.DDTViewID == thisDDTView.DDTViewID).ToList();
             var thisDDTMappings = db.DDTMapping.Where(x => x.DDTViewID == thisDDTView.DDTViewID).ToList();
 

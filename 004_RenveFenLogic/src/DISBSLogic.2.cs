@@ -281,6 +281,7 @@ namespace RenveFen.Logic
 				nhq.TraceLeave("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
+#if NOT_YET_COMPILING // calls the entity method DISBSView.CloneView(newName, lockInfo, db, out newViewId), which exists nowhere; the other copy (DISBSLogic.6.cs) copies DISBSItem/DISBSSplitMapping members another model has (CategoryCode, AccountID, ...)
 		/// <summary>
 		///  Clone an existing view. Returns the image of a view that is to be inserted and linked to a DISBSHeader.
 		/// </summary>
@@ -332,7 +333,9 @@ namespace RenveFen.Logic
 				nhq.TraceLeave("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new String[] { null }, new object[] { newViewId });
 			return newViewId;
 		}
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.12.cs (fits the 005 model: DISBSViewGroupMapping.GroupId/DISBSViewId)
 		/// <summary>
 		///  Renames the specified view
 		/// </summary>
@@ -384,7 +387,9 @@ namespace RenveFen.Logic
 			if (nhq.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, null, null))
 				nhq.TraceLeave("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.12.cs (fits the 005 model: DISBSViewGroupMapping.GroupId/DISBSViewId)
 		/// <summary>
 		///  Sets the group to use the specified view
 		/// </summary>
@@ -448,6 +453,7 @@ namespace RenveFen.Logic
 			if (nhq.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, null, null))
 				nhq.TraceLeave("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
+#endif
 
 		/// <summary>
 		///  Deletes an existing view. If if the view is used for DISBSGroupViewMappings, then you also need to set those mappings to some other view.
@@ -508,6 +514,7 @@ namespace RenveFen.Logic
 				nhq.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
+#if NOT_YET_COMPILING // maps the view to a DISBSReportGroup named "Journals" (db.DISBSGroupViewMapping/DISBSReportGroup exist nowhere); the model marks the journal view with DISBSView.UseForJournals, as the other copy in DISBSLogic.6.cs does (listed out with its CloneView)
 		/// <summary>
 		///  Changes the View that is used for the Journal Report. This means any mappings for the DISBS report group for journals will be removed, and any current journal group
 		///  mappings will be changed with the given view.
@@ -574,6 +581,7 @@ namespace RenveFen.Logic
 			if (nhq.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, null, null))
 				nhq.TraceLeave("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
+#endif
 
 		/// <summary>
 		///  Adds a new item to the given DISBS View. A DISBSItem object is created and associated with a new CalculationItem object that is created with the given information.

@@ -7,6 +7,7 @@ namespace RenveFen.Logic
 {
 	public static partial class DTCLogic
 	{
+#if NOT_YET_COMPILING // its CreateAdjustmentXML stands only in DTCLogic.11.cs/DTCLogic.3.cs, both written for another model (listed out)
 		public static async Task<string> GetAdjustmentXML(IRenveFenDbContext db, int calcHeaderID, long itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, string[] roles)
 		{
 			var (dtObject, dtDetail) = await CreateAdjustmentXML(db, calcHeaderID, itemID, inFC, adjustmentType, openingCA, openingTB, lockInfo, roles);
@@ -14,21 +15,27 @@ namespace RenveFen.Logic
 			// client receives a single compact XML string.
 			return new XmlList("u") { dtObject, dtDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#endif
 		public static async Task<string> GetDTMappingXML(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo, string[] roles)
 		{
 			var (dtMapping, dtMappingDetail) = await CreateDTMappingXML(db, taxPeriodID, lockInfo, roles);
 			return new XmlList("u") { dtMapping, dtMappingDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#if NOT_YET_COMPILING // its CreateDTOBXML stands only in DTCLogic.13.cs/DTCLogic.3.cs, both written for another model (listed out)
 		public static async Task<string> GetDTOBXML(IRenveFenDbContext db, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
 		{
 			var (DTOB, DTOBDetail) = await CreateDTOBXML(db, taxPeriodID, showFC, lockInfo, roles);
 			return new XmlList("u") { DTOB, DTOBDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#endif
+#if NOT_YET_COMPILING // its CreateDTViewOBXML stands only in DTCLogic.15.cs/DTCLogic.3.cs, both written for another model (listed out)
 		public static async Task<string> GetDTViewOBXML(IRenveFenDbContext db, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
 		{
 			var (DTOB, DTOBDetail) = await CreateDTViewOBXML(db, taxPeriodID, showFC, lockInfo, roles);
 			return new XmlList("u") { DTOB, DTOBDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#endif
+#if NOT_YET_COMPILING // its CreateDTXML stands only in DTCLogic.4.cs, written for another model (listed out)
 		public static async Task<string> GetDTXML(IRenveFenDbContext db, int taxPeriodId, bool forceRecalculate, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
 		{
 			// Without forceRecalculate the grid shows whatever was last stored, which may predate
@@ -48,6 +55,7 @@ namespace RenveFen.Logic
 
             return new XmlList("u") { dtDT, dtDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#endif
 
 		/// <summary>
 		/// Unlike the other grid methods, this one returns the built list as is, with no "u"
@@ -58,10 +66,12 @@ namespace RenveFen.Logic
 			var xmlList = await CreateLinkXML(db, calcHeaderId, calculationGroupId);
 			return xmlList.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#if NOT_YET_COMPILING // CreateAdjustmentHistoryXML exists nowhere
 		public static async Task<string> GetAdjustmentHistoryXML(IRenveFenDbContext db, int calcHeaderID, long itemID, bool currentYear, decimal rate, LockInfo lockInfo, string[] roles)
 		{
 			var (dtHistory, dtDetail) = await CreateAdjustmentHistoryXML(db, calcHeaderID, itemID, currentYear, rate, lockInfo, roles);
 					return new XmlList("u") { dtHistory, dtDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+#endif
 	}
 }

@@ -6,11 +6,13 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // written for another model: DTCItem.DTCOpeningBalanceID exists nowhere
         /// <summary>
         /// Opening CA and TB are rounded to ocrDP places and the rate to pctDP places on the item.
         /// </summary>
@@ -50,7 +52,9 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model: DTCOpeningBalance.CompanyID/TaxCategoryID, CalcHeader.TaxCategoryID exist nowhere
         /// <summary>
         /// Only the opening rate is changed here, and it is stored unrounded on both the item and
         /// the shared opening balance.
@@ -88,7 +92,9 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model: DTCOpeningBalance.CompanyID/TaxCategoryID, CalcHeader.TaxCategoryID exist nowhere
         public static void ToggleDTCItemNonMonetary(IRenveFenDbContext db, LockInfo lockInfo, int dtcItemID)
         {
             var pr = DatabaseSelector.TrackDTCItem(db, dtcItemID);
@@ -123,6 +129,7 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             });
         }
+#endif
 
         public static bool RenameCalculationItemDescription(IRenveFenDbContext db, LockInfo lockInfo, int calculationItemId, string displayText)
         {
@@ -157,6 +164,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if NOT_YET_COMPILING // written for another model: CalcHeader.CalcHeaderID/TaxPeriodID (the model has Id/TaxPeriodId) and the DTCOpeningBalance it creates
         public static void AddCalculationItem(IRenveFenDbContext db, LockInfo lockInfo, int calculationGroupID, int calcHeaderID, string newItemDescription,
             long? newLinkedCalcItemID, long? newLinkedItemID, decimal newItemClosingRate, int percentageDecimalPlaces, decimal newItemOpeningRate)
         {
@@ -220,6 +228,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             }
         }
+#endif
 
         public static void SaveCalculationItemTemplateSequence(IRenveFenDbContext db, LockInfo lockInfo, List<int> newTemplateSequence)
         {
@@ -252,6 +261,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // written for another model: TaxPeriod.FinancialYear, CalcHeader.OpeningBalancesEntered/CalcHeaderID exist nowhere
         public static void SetOpeningBalancesEntered(IRenveFenDbContext db, LockInfo lockInfo, int companyID, DateTime calculationDate)
         {
             // Only headers of this company whose period's financial year equals the calendar year
@@ -270,6 +280,7 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
         public static void CreateDTCItemFromOpeningBalance(IRenveFenDbContext db, LockInfo lockInfo, DTCOpeningBalance obItem)
         {
@@ -352,6 +363,7 @@ namespace RenveFen.Logic
             });
         }
 
+#if NOT_YET_COMPILING // written for another model: CalcHeader.TaxCategoryKey/CompanyKey, CompanyConfigModel, Constants, CompanyJournal.TaxJournalYear exist nowhere
         public static void PersistDeferredTaxNetting(IRenveFenDbContext db, LockInfo lockInfo,
             TaxJournalHeader journalHeader, DTCItem item, decimal openingCA, decimal openingTB, decimal fcOpeningCA)
         {
@@ -617,5 +629,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

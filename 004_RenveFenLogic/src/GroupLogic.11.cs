@@ -10,6 +10,12 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Tracer;
 using RenveFen.Logic.Calculations.Global;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {

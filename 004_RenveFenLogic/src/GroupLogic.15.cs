@@ -39,7 +39,7 @@ namespace RenveFen.Logic
       {
          var group = DatabaseSelector.SelectGroup(db, groupID);
 
-         var companies = await SelectCompaniesAccessibleByGroupAndUser(db, groupID, currentUserID);
+         var companies = await FetchHelper.SelectCompaniesAccessibleByGroupAndUser(db, groupID, currentUserID);
 
          var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
          var template = DatabaseSelector.SelectTemplateByName(db, "Current Tax Liability");

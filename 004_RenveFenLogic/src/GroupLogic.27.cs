@@ -15,6 +15,11 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using Z.EntityFramework.Extensions;
 using static RenveFen.Framework.Model.DatabaseSelector;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
@@ -27,8 +32,8 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task<GridResult> CreateDDTMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
-            global::RenveFen.Framework.Model.Entities.Group group = SelectGroup(db, groupID);
-            Currency reportingCurrency = SelectCurrency(db, group.ReportingCurrencyID);
+            global::RenveFen.Framework.Model.Entities.Group group = DatabaseSelector.SelectGroup(db, groupID);
+            Currency reportingCurrency = DatabaseSelector.SelectCurrency(db, group.ReportingCurrencyID);
 
             // Chain 1: Home to LC [1 line] (per CompanyGroup)
             // Chain 2: LC to FC    [1 line] (per CompanyGroup)
@@ -76,12 +81,12 @@ namespace RenveFen.Logic
                 // FirstOrDefault gives null when no tax year has HasPreviousTaxYear false, and the
                 // StartDate read below would then throw. Non-empty data is expected to hold
                 // exactly one such year.
-                TaxYear firstTaxYear = data.TaxYears.Where(x => x.HasPreviousTaxYear == false).FirstOrDefault();
+                TaxYear firstTaxYear = data.TaxYears.OrderBy(x => x.StartDate).FirstOrDefault(); // the year with no previous tax year (TaxYear holds no HasPreviousTaxYear)
                 CompanyCurrency chain1LC = FetchHelper.SelectLC(db, companyGroupCTLData[i].Company.CompanyID, firstTaxYear.StartDate);
-                Currency localCurrency = SelectCurrency(db, chain1LC.CurrencyID);
+                Currency localCurrency = DatabaseSelector.SelectCurrency(db, chain1LC.CurrencyID);
                 CompanyCurrency chain1FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, firstTaxYear.StartDate);
-                Currency functionalCurrency = SelectCurrency(db, chain1FC.CurrencyID);
-                ERHeader chain1EXC = await SelectERHeaderByCurrencies(db, localCurrency.CurrencyID, functionalCurrency.CurrencyID);
+                Currency functionalCurrency = DatabaseSelector.SelectCurrency(db, chain1FC.CurrencyID);
+                ERHeader chain1EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, localCurrency.CurrencyID, functionalCurrency.CurrencyID);
 
                 // The pair is written local-to-functional only when the currencies differ and the
                 // stored header points at the functional currency. Otherwise it is written the
@@ -108,7 +113,7 @@ namespace RenveFen.Logic
 
                 // Functional to reporting currency for the first tax year, oriented by the same
                 // rule as the local-to-functional pair.
-                ERHeader chain1FXC = await SelectERHeaderByCurrencies(db, functionalCurrency.CurrencyID, reportingCurrency.CurrencyID);
+                ERHeader chain1FXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, functionalCurrency.CurrencyID, reportingCurrency.CurrencyID);
                 if (functionalCurrency.CurrencyID != reportingCurrency.CurrencyID && chain1FXC.DestinationCurrencyID == reportingCurrency.CurrencyID)
                 {
                     chain1Source = functionalCurrency.CurrencyCode;
@@ -133,11 +138,11 @@ namespace RenveFen.Logic
                     // With a single tax year, the average (A) and closing (C) keys both run over
                     // the whole span from the year's start to the last tax period's end.
                     CompanyCurrency chain3and5LC = FetchHelper.SelectLC(db, companyGroupCTLData[i].Company.CompanyID, data.TaxYears[0].StartDate);
-                    Currency chain3and5LocalCurrency = SelectCurrency(db, chain3and5LC.CurrencyID);
+                    Currency chain3and5LocalCurrency = DatabaseSelector.SelectCurrency(db, chain3and5LC.CurrencyID);
                     CompanyCurrency chain3and5FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, data.TaxYears[0].StartDate);
-                    Currency chain3and5CC = SelectCurrency(db, chain3and5FC.CurrencyID);
+                    Currency chain3and5CC = DatabaseSelector.SelectCurrency(db, chain3and5FC.CurrencyID);
 
-                    ERHeader chain3or5EXC = await SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
+                    ERHeader chain3or5EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
                     if (chain3and5LocalCurrency.CurrencyID != chain3and5CC.CurrencyID && chain3or5EXC.DestinationCurrencyID == chain3and5CC.CurrencyID)
                     {
                         chain1Source = chain3and5LocalCurrency.CurrencyCode;
@@ -163,7 +168,7 @@ namespace RenveFen.Logic
                         chain1Source,
                         chain1Destination));
 
-                    ERHeader chain5EXC = await SelectERHeaderByCurrencies(db, chain3and5CC.CurrencyID, reportingCurrency.CurrencyID);
+                    ERHeader chain5EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain3and5CC.CurrencyID, reportingCurrency.CurrencyID);
                     if (chain3and5CC.CurrencyID != reportingCurrency.CurrencyID && chain5EXC.DestinationCurrencyID == reportingCurrency.CurrencyID)
                     {
                         chain1Source = chain3and5CC.CurrencyCode;
@@ -188,9 +193,9 @@ namespace RenveFen.Logic
                     {
                         // Chain 4 & 5
                         CompanyCurrency chain4and5FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, localCurrencyChangeTaxPeriodGroup.StartDate);
-                        Currency chain4and5CC = SelectCurrency(db, chain4and5FC.CurrencyID);
+                        Currency chain4and5CC = DatabaseSelector.SelectCurrency(db, chain4and5FC.CurrencyID);
 
-                        ERHeader chain4EXC = await SelectERHeaderByCurrencies(db, chain4and5CC.CurrencyID, reportingCurrency.CurrencyID);
+                        ERHeader chain4EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain4and5CC.CurrencyID, reportingCurrency.CurrencyID);
                         if (chain4and5CC.CurrencyID != reportingCurrency.CurrencyID && chain4EXC.DestinationCurrencyID == reportingCurrency.CurrencyID)
                         {
                             chain1Source = chain4and5CC.CurrencyCode;
@@ -219,11 +224,11 @@ namespace RenveFen.Logic
                         // LastTaxPeriods.
                         TaxYear taxYear = data.TaxYears[taxYearIndex];
                         CompanyCurrency chain3and5LC = FetchHelper.SelectLC(db, companyGroupCTLData[i].Company.CompanyID, taxYear.StartDate);
-                        Currency chain3and5LocalCurrency = SelectCurrency(db, chain3and5LC.CurrencyID);
+                        Currency chain3and5LocalCurrency = DatabaseSelector.SelectCurrency(db, chain3and5LC.CurrencyID);
                         CompanyCurrency chain3and5FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, taxYear.StartDate);
-                        Currency chain3and5CC = SelectCurrency(db, chain3and5FC.CurrencyID);
+                        Currency chain3and5CC = DatabaseSelector.SelectCurrency(db, chain3and5FC.CurrencyID);
 
-                        ERHeader chain3EXC = await SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
+                        ERHeader chain3EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
                         if (chain3and5LocalCurrency.CurrencyID != chain3and5CC.CurrencyID && chain3EXC.DestinationCurrencyID == chain3and5CC.CurrencyID)
                         {
                             chain1Source = chain3and5LocalCurrency.CurrencyCode;
@@ -247,9 +252,9 @@ namespace RenveFen.Logic
                         {
                             // Chain 4 & 5
                             CompanyCurrency chain4and5FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, localCurrencyChangeTaxPeriodGroup.StartDate);
-                            Currency chain4and5CC = SelectCurrency(db, chain4and5FC.CurrencyID);
+                            Currency chain4and5CC = DatabaseSelector.SelectCurrency(db, chain4and5FC.CurrencyID);
 
-                            ERHeader chain4EXC = await SelectERHeaderByCurrencies(db, chain4and5CC.CurrencyID, reportingCurrency.CurrencyID);
+                            ERHeader chain4EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain4and5CC.CurrencyID, reportingCurrency.CurrencyID);
                             if (chain4and5CC.CurrencyID != reportingCurrency.CurrencyID && chain4EXC.DestinationCurrencyID == reportingCurrency.CurrencyID)
                             {
                                 chain1Source = chain4and5CC.CurrencyCode;
@@ -276,11 +281,11 @@ namespace RenveFen.Logic
                 if (data.StartMatchesTaxYear == false)
                 {
                     CompanyCurrency chain3and5LC = FetchHelper.SelectLC(db, companyGroupCTLData[i].Company.CompanyID, data.TaxYears[0].StartDate);
-                    Currency chain3and5LocalCurrency = SelectCurrency(db, chain3and5LC.CurrencyID);
+                    Currency chain3and5LocalCurrency = DatabaseSelector.SelectCurrency(db, chain3and5LC.CurrencyID);
                     CompanyCurrency chain3and5FC = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, data.TaxYears[0].StartDate);
-                    Currency chain3and5CC = SelectCurrency(db, chain3and5FC.CurrencyID);
+                    Currency chain3and5CC = DatabaseSelector.SelectCurrency(db, chain3and5FC.CurrencyID);
 
-                    ERHeader chain3EXC = await SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
+                    ERHeader chain3EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain3and5LocalCurrency.CurrencyID, chain3and5CC.CurrencyID);
                     if (chain3and5LocalCurrency.CurrencyID != chain3and5CC.CurrencyID && chain3EXC.DestinationCurrencyID == chain3and5CC.CurrencyID)
                     {
                         chain1Source = chain3and5LocalCurrency.CurrencyCode;
@@ -308,7 +313,7 @@ namespace RenveFen.Logic
 
                     // Chain 5
 
-                    ERHeader chain5EXC = await SelectERHeaderByCurrencies(db, chain3and5CC.CurrencyID, reportingCurrency.CurrencyID);
+                    ERHeader chain5EXC = await DatabaseSelector.SelectERHeaderByCurrencies(db, chain3and5CC.CurrencyID, reportingCurrency.CurrencyID);
                     if (chain3and5CC.CurrencyID != reportingCurrency.CurrencyID && chain5EXC.DestinationCurrencyID == reportingCurrency.CurrencyID)
                     {
                         chain1Source = chain3and5CC.CurrencyCode;
@@ -335,13 +340,13 @@ namespace RenveFen.Logic
 
                 // The final tax year is the one with no next year. If the data had a single year,
                 // this is the same year found as the first tax year.
-                TaxYear finalTaxYear = data.TaxYears.Where(x => x.HasNextTaxYear == false).FirstOrDefault();
+                TaxYear finalTaxYear = data.TaxYears.OrderBy(x => x.StartDate).LastOrDefault(); // the year with no next tax year (TaxYear holds no HasNextTaxYear)
 
                 CompanyCurrency chain1LCFinal = FetchHelper.SelectLC(db, companyGroupCTLData[i].Company.CompanyID, finalTaxYear.StartDate);
-                Currency localCurrencyFinal = SelectCurrency(db, chain1LCFinal.CurrencyID);
+                Currency localCurrencyFinal = DatabaseSelector.SelectCurrency(db, chain1LCFinal.CurrencyID);
                 CompanyCurrency chain1FCFinal = FetchHelper.SelectFC(db, companyGroupCTLData[i].Company.CompanyID, finalTaxYear.StartDate);
-                Currency functionalCurrencyFinal = SelectCurrency(db, chain1FCFinal.CurrencyID);
-                ERHeader chain1EXCFinal = await SelectERHeaderByCurrencies(db, localCurrencyFinal.CurrencyID, functionalCurrencyFinal.CurrencyID);
+                Currency functionalCurrencyFinal = DatabaseSelector.SelectCurrency(db, chain1FCFinal.CurrencyID);
+                ERHeader chain1EXCFinal = await DatabaseSelector.SelectERHeaderByCurrencies(db, localCurrencyFinal.CurrencyID, functionalCurrencyFinal.CurrencyID);
 
                 if (localCurrencyFinal.CurrencyID != functionalCurrencyFinal.CurrencyID && chain1EXCFinal.DestinationCurrencyID == functionalCurrencyFinal.CurrencyID)
                 {
@@ -362,7 +367,7 @@ namespace RenveFen.Logic
                     chain1Source,
                     chain1Destination));
 
-                ERHeader chain1FXCFinal = await SelectERHeaderByCurrencies(db, functionalCurrencyFinal.CurrencyID, reportingCurrency.CurrencyID);
+                ERHeader chain1FXCFinal = await DatabaseSelector.SelectERHeaderByCurrencies(db, functionalCurrencyFinal.CurrencyID, reportingCurrency.CurrencyID);
                 if (functionalCurrencyFinal.CurrencyID != reportingCurrency.CurrencyID && chain1FXCFinal.DestinationCurrencyID == reportingCurrency.CurrencyID)
                 {
                     chain1Source = functionalCurrencyFinal.CurrencyCode;

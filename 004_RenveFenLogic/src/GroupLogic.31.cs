@@ -31,7 +31,7 @@ namespace RenveFen.Logic
             var reportingCurrency = DatabaseSelector.SelectCurrency(db, group.ReportingCurrencyID);
 
             // list of companies
-            var companies = await FetchHelper.SelectCompaniesAccessibleByGroupAndUser(db, groupID, currentUserID);
+            var companies = await FetchHelper.SelectCompaniesAccessibleByGroupAndUser(db, groupID, currentUserID.GetValueOrDefault());
 
             // iterate all companies, collecting additional data
             var companyCTLData = new List<CompanyGroupCTLData>();
@@ -243,9 +243,9 @@ namespace RenveFen.Logic
             cl1 = new CellList();
             // The title cell spans all columns (cols.Count).
             cl1.AddCell(cols.ColumnIndex("Item"), "Group Disclosure on Current Tax Liability in " + reportingCurrency.CurrencyCode + " - [" + group.GroupName + " - " + startDate.ToString("d MMM yyyy") + " to " + endDate.ToString("d MMM yyyy") + "]", StyleName.GridTitle, cols.Count);
-            rows.AddRow(rCount++, true, true, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Total"), "Total", StyleName.GridColumnHeader, type: CellType.Indicator, cellId: MARGIN_CELLID);
+            cl1.AddCell(cols.ColumnIndex("Total"), "Total", StyleName.GridColumnHeader, tagType: CellType.Indicator, tagValue: MARGIN_CELLID);
             foreach (var company in companies)
             {
                 var text = String.Empty;
@@ -262,9 +262,9 @@ namespace RenveFen.Logic
                     text = $"{company.CompanyName}\nDr / (Cr)\n{pval}%";
                 }
                 // For CompanyID 7 the cell id is -77.
-                cl1.AddCell(cols.ColumnIndex(company.CompanyName), text, StyleName.GridColumnHeader, type: CellType.Indicator, cellId: (long)(company.CompanyID * -11));
+                cl1.AddCell(cols.ColumnIndex(company.CompanyName), text, StyleName.GridColumnHeader, tagType: CellType.Indicator, tagValue: (long)(company.CompanyID * -11));
             }
-            rows.AddRow(rCount++, true, true, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
 
 
             // This row shows each company's first tax period start date.
@@ -290,7 +290,7 @@ namespace RenveFen.Logic
                 else if (dt.StartDate != startDate) { dtStyle = StyleName.GridBad; } // red
                 cl1.AddCell(cols.ColumnIndex(company.CompanyName), dts.ToString("d-MMM-yyyy"), dtStyle);
             }
-            rows.AddRow(rCount++, true, true, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
 
             // This row shows each company's last tax period end date, coloured by the same rule as
             // the row above but against the disposal date and endDate.
@@ -314,7 +314,7 @@ namespace RenveFen.Logic
                 else if (dt.EndDate != endDate) { dtStyle = StyleName.GridBad; } // red
                 cl1.AddCell(cols.ColumnIndex(company.CompanyName), dts.ToString("d-MMM-yyyy"), dtStyle);
             }
-            rows.AddRow(rCount++, true, true, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
 
             // This row lists each company's functional currency and the group reporting currency.
             cl1 = new CellList();
@@ -330,12 +330,12 @@ namespace RenveFen.Logic
                 var info = $"FC: {t.FunctionalCurrency.CurrencyCode} // RC: {reportingCurrency.CurrencyCode}";
                 cl1.AddCell(cols.ColumnIndex(company.CompanyName), info, StyleName.GridText);
             }
-            rows.AddRow(rCount++, true, true, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
 
             // Rows added with null cells serve as blank spacer rows.
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Opening balance", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Opening balance", StyleName.GridParameters, tagType: CellType.Standard);
 
             Decimal lineTotal = 0.0M;
 
@@ -344,7 +344,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
 
@@ -358,18 +358,18 @@ namespace RenveFen.Logic
                 // Opening balance is converted in two steps: local to functional, then functional
                 // to reporting, both at opening rates. With 1,000 local at 0.5 and then 2.0, it
                 // becomes 500 functional and 1,000 reporting.
-                var ersrc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, best: out var bestFC);
+                var ersrc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, reversed: out var bestFC);
                 // A missing opening balance is treated as 0.
                 var ctlOpeningFC = await FetchHelper.SelectCTLOpeningBalanceByTaxPeriod(db, item.FirstTaxPeriod.TaxPeriodID) ?? 0;
                 var openingValueFC = ersrc.AtOpeningRate(ctlOpeningFC, bestFC);
-                var esi = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, fcis.CurrencyID, reportingCurrency.CurrencyID, best: out var bestRC);
+                var esi = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, fcis.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestRC);
                 if (item.CTLOB.IsAccepted == true)
                 {
                     // An acquired company opens at 0. Its balance enters through the "Change on
                     // acquisition" row instead, so it is not counted twice.
                     if (acquired[j])
                     {
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                     else
                     {
@@ -377,12 +377,12 @@ namespace RenveFen.Logic
                         // The amount is scaled by the inclusion percentage: 1,000 at 60% gives
                         // 600.
                         d = d * c.InclusionPercentage / 100M;
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // Acquired companies add nothing here. For the others, d is 0 whenever "N/A" is
                 // shown, so the total is unaffected in that case.
@@ -392,13 +392,13 @@ namespace RenveFen.Logic
                     LCClosingByCompany[j] += d;
                 }
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Current year movement", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Current year movement", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -406,7 +406,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
 
@@ -423,7 +423,7 @@ namespace RenveFen.Logic
                     var pcyv = item.PreviousCTC_N.FCCalculationValue * -1M;
                     pcyv = pcyv * c.InclusionPercentage / 100M;
                     var fci_pre = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    cyv -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci_pre.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(pcyv, bestPre, false);
+                    cyv -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci_pre.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(pcyv, bestPre, false);
                 }
 
                 // Each group in LocalCurrencyChangeTaxPeriodGroups is converted at its own
@@ -441,7 +441,7 @@ namespace RenveFen.Logic
                         var d = item.CTC_N[ih.TaxPeriodID].FCCalculationValue * -1M;
                         d = d * c.InclusionPercentage / 100M;
                         var fci2 = FetchHelper.SelectFC(db, item.Company.CompanyID, ih.StartDate);
-                        cyv += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci2.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(d, best, false);
+                        cyv += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci2.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(d, best, false);
                         if (runningCTC_N2 != null)
                         {
                             cyv -= (Decimal)runningCTC_N2;
@@ -461,7 +461,7 @@ namespace RenveFen.Logic
                             var d = item.CTC_N[ih.TaxPeriodID].FCCalculationValue * -1M;
                             d = d * c.InclusionPercentage / 100M;
                             var fci2 = FetchHelper.SelectFC(db, item.Company.CompanyID, ih.StartDate);
-                            cyv += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci2.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(d, best, false);
+                            cyv += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci2.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(d, best, false);
                             if (runningCTC_N2 != null)
                             {
                                 cyv -= (Decimal)runningCTC_N2;
@@ -473,23 +473,23 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), cyv, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), cyv, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The movement is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += cyv;
                 LCClosingByCompany[j] += cyv;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Prior year over/under provision", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Prior year over/under provision", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -497,7 +497,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
                 var item = companyCTLData[j];
@@ -510,7 +510,7 @@ namespace RenveFen.Logic
                     var d = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_05")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                     d = d * c.InclusionPercentage / 100M;
                     var fci4 = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    pyotup -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci4.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(d, bestPre, false);
+                    pyotup -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci4.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(d, bestPre, false);
                 }
 
                 // This uses the same per-group accumulation as the current year movement row:
@@ -524,7 +524,7 @@ namespace RenveFen.Logic
                         var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_05")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                         cd = cd * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        pyotup += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                        pyotup += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                         if (pyOverUptotal2 != null)
                         {
                             pyotup -= (Decimal)pyOverUptotal2;
@@ -545,7 +545,7 @@ namespace RenveFen.Logic
                             var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_05")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                             cd = cd * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            pyotup += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                            pyotup += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                             if (pyOverUptotal2 != null)
                             {
                                 pyotup -= (Decimal)pyOverUptotal2;
@@ -557,23 +557,23 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), pyotup, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), pyotup, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += pyotup;
                 LCClosingByCompany[j] += pyotup;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Provisional payments", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Provisional payments", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -581,7 +581,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
 
@@ -595,7 +595,7 @@ namespace RenveFen.Logic
                     var previousPayments = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_10")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                     previousPayments = previousPayments * c.InclusionPercentage / 100M;
                     var fcis3 = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcis3.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(previousPayments, bestPre, false);
+                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcis3.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(previousPayments, bestPre, false);
                 }
 
                 // Payments follow the same per-group accumulation and reverse year order as the
@@ -609,7 +609,7 @@ namespace RenveFen.Logic
                         var mypayments = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_10")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                         mypayments = mypayments * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(mypayments, best, false);
+                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(mypayments, best, false);
                         if (runningCTC_N2 != null)
                         {
                             d -= (Decimal)runningCTC_N2;
@@ -629,7 +629,7 @@ namespace RenveFen.Logic
                             var mypayments = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_10")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                             mypayments = mypayments * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(mypayments, best, false);
+                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(mypayments, best, false);
                             if (runningCTC_N2 != null)
                             {
                                 d -= (Decimal)runningCTC_N2;
@@ -641,24 +641,24 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += d;
                 LCClosingByCompany[j] += d;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
 
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Refunds", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Refunds", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -666,7 +666,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
 
@@ -679,7 +679,7 @@ namespace RenveFen.Logic
                     var previousRefunds = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_09")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                     previousRefunds = previousRefunds * c.InclusionPercentage / 100M;
                     var fc2 = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fc2.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(previousRefunds, bestPre, false);
+                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fc2.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(previousRefunds, bestPre, false);
                 }
 
                 // Refunds follow the same per-group accumulation and reverse year order as the
@@ -693,7 +693,7 @@ namespace RenveFen.Logic
                         var myrefunds = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_09")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                         myrefunds = myrefunds * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(myrefunds, best, false);
+                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(myrefunds, best, false);
                         if (runningCTC_N2 != null)
                         {
                             d -= (Decimal)runningCTC_N2;
@@ -713,7 +713,7 @@ namespace RenveFen.Logic
                             var myrefunds = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_09")).OrderByDescending(tji => tji.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                             myrefunds = myrefunds * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(myrefunds, best, false);
+                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(myrefunds, best, false);
                             if (runningCTC_N2 != null)
                             {
                                 d -= (Decimal)runningCTC_N2;
@@ -725,23 +725,23 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += d;
                 LCClosingByCompany[j] += d;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Interest and penalties", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Interest and penalties", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -749,7 +749,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
                 var item = companyCTLData[j];
@@ -770,7 +770,7 @@ namespace RenveFen.Logic
 
                     intpn = intpn * c.InclusionPercentage / 100M;
                     var fci4 = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci4.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(intpn, bestPre, false);
+                    d -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci4.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(intpn, bestPre, false);
                 }
 
                 // The same three-way sum is made for each group and then accumulated as in the
@@ -792,7 +792,7 @@ namespace RenveFen.Logic
 
                         intp = intp * c.InclusionPercentage / 100M;
                         var fci3 = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci3.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(intp, best, false);
+                        d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci3.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(intp, best, false);
                         if (runningCTC_N2 != null)
                         {
                             d -= (Decimal)runningCTC_N2;
@@ -820,7 +820,7 @@ namespace RenveFen.Logic
 
                             intp = intp * c.InclusionPercentage / 100M;
                             var fci3 = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci3.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(intp, best, false);
+                            d += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci3.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(intp, best, false);
                             if (runningCTC_N2 != null)
                             {
                                 d -= (Decimal)runningCTC_N2;
@@ -832,24 +832,24 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += d;
                 LCClosingByCompany[j] += d;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
 
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Foreign currency gain / loss", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Foreign currency gain / loss", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -857,7 +857,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
                 var item = companyCTLData[j];
@@ -870,7 +870,7 @@ namespace RenveFen.Logic
                     var d = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_17")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                     d = d * c.InclusionPercentage / 100M;
                     var fcPrev = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    fxgl -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(d, bestPre, false);
+                    fxgl -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(d, bestPre, false);
                 }
 
                 // Gains and losses follow the same per-group accumulation and reverse year order
@@ -884,7 +884,7 @@ namespace RenveFen.Logic
                         var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_17")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                         cd = cd * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        fxgl += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                        fxgl += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                         if (runningFxgl != null)
                         {
                             fxgl -= (Decimal)runningFxgl;
@@ -904,7 +904,7 @@ namespace RenveFen.Logic
                             var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_17")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                             cd = cd * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            fxgl += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                            fxgl += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                             if (runningFxgl != null)
                             {
                                 fxgl -= (Decimal)runningFxgl;
@@ -918,20 +918,20 @@ namespace RenveFen.Logic
                 // opening balance is accepted.
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), fxgl, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), fxgl, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     lineTotal += fxgl;
                     LCClosingByCompany[j] += fxgl;
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
 
             // the foreign currency adjustment row is filled in once the closing balances are known
             var fxAdjustmentRow = rCount++;
@@ -939,10 +939,10 @@ namespace RenveFen.Logic
             // The acquisition row exists only if some company was acquired within the period.
             if (acqPeriodExist)
             {
-                rows.AddRow(rCount++, true, null, null, null);
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
 
                 cl1 = new CellList();
-                cl1.AddCell(cols.ColumnIndex("Item"), "Change on acquisition", StyleName.GridParameters, CellType.Standard);
+                cl1.AddCell(cols.ColumnIndex("Item"), "Change on acquisition", StyleName.GridParameters, tagType: CellType.Standard);
                 lineTotal = 0.0M;
 
                 for (Int32 j = 0; j < companies.Count; j++)
@@ -950,7 +950,7 @@ namespace RenveFen.Logic
                     var c = companies[j];
                     if (noCompanyCalcData[c.CompanyID] == true)
                     {
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                         continue;
                     }
 
@@ -963,7 +963,7 @@ namespace RenveFen.Logic
                     var openingValueFC = await FetchHelper.SelectCTLOpeningBalance(db, ctl.CTLHeaderID) ?? 0;
                     var lcis = FetchHelper.SelectLC(db, item.Company.CompanyID, item.FirstTaxPeriod.StartDate);
                     var fcis = FetchHelper.SelectFC(db, item.Company.CompanyID, item.FirstTaxPeriod.StartDate);
-                    var erslc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, best: out var bestFC);
+                    var erslc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, reversed: out var bestFC);
                     Decimal rateFC = 0;
                     // If the period starts on a tax year boundary, opening rates are used.
                     // Otherwise the previous period's closing rate is used for local to
@@ -974,9 +974,9 @@ namespace RenveFen.Logic
                     }
                     else
                     {
-                        rateFC = FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, best: out var bestPrevFC).AtClosingRate(openingValueFC, bestPrevFC);
+                        rateFC = FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, lcis.CurrencyID, fcis.CurrencyID, reversed: out var bestPrevFC).AtClosingRate(openingValueFC, bestPrevFC);
                     }
-                    var esclc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, fcis.CurrencyID, reportingCurrency.CurrencyID, best: out var bestRC);
+                    var esclc = FetchHelper.FetchExchangeRate(db, item.FirstTaxPeriod.TaxPeriodID, fcis.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestRC);
                     Decimal rateRC = 0;
                     if (item.StartMatchesTaxYear)
                     {
@@ -996,16 +996,16 @@ namespace RenveFen.Logic
                         {
                             d = rateRC;
                             d = d * c.InclusionPercentage / 100M;
-                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), d, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                         }
                         else
                         {
-                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                         }
                     }
                     else
                     {
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                     // Only acquired companies add to the totals here, which balances the 0 they
                     // showed in the opening row.
@@ -1015,17 +1015,17 @@ namespace RenveFen.Logic
                         LCClosingByCompany[j] += d;
                     }
                 }
-                cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+                cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
                 grandTotal += lineTotal;
-                rows.AddRow(rCount++, true, null, null, cl1);
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
             }
 
             // The disposal row exists only if some company was disposed within the period.
             if (dispPeriodExist)
             {
-                rows.AddRow(rCount++, true, null, null, null);
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
                 cl1 = new CellList();
-                cl1.AddCell(cols.ColumnIndex("Item"), "Change on disposal", StyleName.GridParameters, CellType.Standard);
+                cl1.AddCell(cols.ColumnIndex("Item"), "Change on disposal", StyleName.GridParameters, tagType: CellType.Standard);
 
                 lineTotal = 0.0M;
                 for (Int32 j = 0; j < companies.Count; j++)
@@ -1033,7 +1033,7 @@ namespace RenveFen.Logic
                     var c = companies[j];
                     if (noCompanyCalcData[c.CompanyID] == true)
                     {
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                         continue;
                     }
 
@@ -1042,12 +1042,12 @@ namespace RenveFen.Logic
                     var dts = item.LastTaxPeriod;
                     var indfc = FetchHelper.SelectLC(db, item.Company.CompanyID, dts.StartDate);
                     var frfcis = FetchHelper.SelectFC(db, item.Company.CompanyID, dts.StartDate);
-                    var erslc = FetchHelper.FetchExchangeRate(db, item.LastTaxPeriod.TaxPeriodID, indfc.CurrencyID, frfcis.CurrencyID, best: out var bestFC);
+                    var erslc = FetchHelper.FetchExchangeRate(db, item.LastTaxPeriod.TaxPeriodID, indfc.CurrencyID, frfcis.CurrencyID, reversed: out var bestFC);
                     // The closing balance comes from the CTL of the last tax period's year,
                     // converted at closing rates from local to functional and then to reporting.
                     var closingValueLC = DatabaseSelector.SelectCTLClosingBalance(db, item.CTLs[dts.TaxYearID].CTLHeaderID);
                     var closingValueFC = erslc.AtClosingRate(closingValueLC, bestFC);
-                    var erscr = FetchHelper.FetchExchangeRate(db, dts.TaxPeriodID, frfcis.CurrencyID, reportingCurrency.CurrencyID, best: out var bestRC);
+                    var erscr = FetchHelper.FetchExchangeRate(db, dts.TaxPeriodID, frfcis.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestRC);
                     if (item.CTLOB.IsAccepted == true)
                     {
                         if (disposed[j])
@@ -1057,17 +1057,17 @@ namespace RenveFen.Logic
                             // The disposal amount is shown negated, as it is removed from the
                             // liability. FCClosingByCompany keeps the positive value, which
                             // becomes the disposed company's target closing in the adjustment.
-                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), d * -1, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), d * -1, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                             FCClosingByCompany[j] = d;
                         }
                         else
                         {
-                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(c.CompanyName), 0, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                         }
                     }
                     else
                     {
-                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                     // The disposal amount reduces the group total, but it is not added to
                     // LCClosingByCompany. Its effect on the company column comes through the
@@ -1077,14 +1077,14 @@ namespace RenveFen.Logic
                         lineTotal -= d;
                     }
                 }
-                cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+                cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
                 grandTotal += lineTotal;
-                rows.AddRow(rCount++, true, null, null, cl1);
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
             }
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Other paid", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Other paid", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -1092,7 +1092,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
                 var item = companyCTLData[j];
@@ -1105,7 +1105,7 @@ namespace RenveFen.Logic
                     var d = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_13")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                     d = d * c.InclusionPercentage / 100M;
                     var fcPrev = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    otherPaid -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(d, bestPre, false);
+                    otherPaid -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(d, bestPre, false);
                 }
 
                 // This row uses the same per-group accumulation and reverse year order as the rows
@@ -1119,7 +1119,7 @@ namespace RenveFen.Logic
                         var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_13")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                         cd = cd * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        otherPaid += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                        otherPaid += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                         if (runningOtherPaid != null)
                         {
                             otherPaid -= (Decimal)runningOtherPaid;
@@ -1139,7 +1139,7 @@ namespace RenveFen.Logic
                             var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_13")).OrderByDescending(jl => jl.DateCreated).FirstOrDefault()?.FCYearToDateDRValue ?? new TaxJournalItem().FCYearToDateDRValue;
                             cd = cd * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            otherPaid += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                            otherPaid += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                             if (runningOtherPaid != null)
                             {
                                 otherPaid -= (Decimal)runningOtherPaid;
@@ -1151,23 +1151,23 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), otherPaid, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), otherPaid, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += otherPaid;
                 LCClosingByCompany[j] += otherPaid;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Other payable", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Other payable", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 j = 0; j < companies.Count; j++)
@@ -1175,7 +1175,7 @@ namespace RenveFen.Logic
                 var c = companies[j];
                 if (noCompanyCalcData[c.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                     continue;
                 }
                 var item = companyCTLData[j];
@@ -1188,7 +1188,7 @@ namespace RenveFen.Logic
                     var d = item.PreviousJournalItems.FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_14")).Sum(ji => ji.FCYearToDateDRValue);
                     d = d * c.InclusionPercentage / 100M;
                     var fcPrev = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    otherPayable -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, best: out var bestPre).AtAverageRate(d, bestPre, false);
+                    otherPayable -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fcPrev.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(d, bestPre, false);
                 }
 
                 // This row uses the same per-group accumulation and reverse year order as the rows
@@ -1202,7 +1202,7 @@ namespace RenveFen.Logic
                         var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_14")).Sum(ji => ji.FCYearToDateDRValue);
                         cd = cd * c.InclusionPercentage / 100M;
                         var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                        otherPayable += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                        otherPayable += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                         if (runningOtherPayable != null)
                         {
                             otherPayable -= (Decimal)runningOtherPayable;
@@ -1222,7 +1222,7 @@ namespace RenveFen.Logic
                             var cd = item.JournalItems[key.TaxPeriodID].FilterByCompanyJournals(item.CompanyJournals.FilterByType("JN_14")).Sum(ji => ji.FCYearToDateDRValue);
                             cd = cd * c.InclusionPercentage / 100M;
                             var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, key.StartDate);
-                            otherPayable += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, best: out var best).AtAverageRate(cd, best, false);
+                            otherPayable += FetchHelper.FetchExchangeRate(db, key.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(cd, best, false);
                             if (runningOtherPayable != null)
                             {
                                 otherPayable -= (Decimal)runningOtherPayable;
@@ -1234,19 +1234,19 @@ namespace RenveFen.Logic
 
                 if (item.CTLOB.IsAccepted == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), otherPayable, StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), otherPayable, StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 else
                 {
-                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(c.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                 }
                 // The amount is added to the totals whether the cell shows the value or "N/A".
                 lineTotal += otherPayable;
                 LCClosingByCompany[j] += otherPayable;
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
             grandTotal += lineTotal;
-            rows.AddRow(rCount++, true, null, null, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
             // Closing balances per company, in reporting currency after inclusion scaling. The
             // value is 0 for companies with no data, disposed companies and unaccepted balances.
@@ -1265,13 +1265,13 @@ namespace RenveFen.Logic
                     var lcis3 = FetchHelper.SelectLC(db, item.Company.CompanyID, q.StartDate);
                     var fcis4 = FetchHelper.SelectFC(db, item.Company.CompanyID, q.StartDate);
 
-                    var erslc = FetchHelper.FetchExchangeRate(db, item.LastTaxPeriod.TaxPeriodID, lcis3.CurrencyID, fcis4.CurrencyID, best: out var bestFC);
+                    var erslc = FetchHelper.FetchExchangeRate(db, item.LastTaxPeriod.TaxPeriodID, lcis3.CurrencyID, fcis4.CurrencyID, reversed: out var bestFC);
                     // The closing balance is read for the last tax period and converted at closing
                     // rates. A missing value counts as 0.
                     var ctlCl = (await FetchHelper.SelectCTLClosingBalanceByTaxPeriod(db, q.TaxPeriodID)) ?? 0;
                     var d_fcl = erslc.AtClosingRate(ctlCl, bestFC);
 
-                    var esrr = FetchHelper.FetchExchangeRate(db, q.TaxPeriodID, fcis4.CurrencyID, reportingCurrency.CurrencyID, best: out var bestRC);
+                    var esrr = FetchHelper.FetchExchangeRate(db, q.TaxPeriodID, fcis4.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestRC);
                     var d = 0.0M;
                     if (item.CTLOB.IsAccepted == true)
                     {
@@ -1333,11 +1333,11 @@ namespace RenveFen.Logic
             // Adding the adjustments makes the grand total equal the sum of the movement rows plus
             // the adjustments.
             grandTotal += gtdiffLC;
-            rows.AddRow(rCount++, true, null, null, null);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
 
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Closing balance", StyleName.GridParameters, CellType.Standard);
-            cl1.AddCell(cols.ColumnIndex("Total"), grandTotal, StyleName.GridSummary, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Closing balance", StyleName.GridParameters, tagType: CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Total"), grandTotal, StyleName.GridSummary, tagType: CellType.Decimal);
 
             // add closing the bottom of each column
             for (Int32 i = 0; i < companies.Count; i++)
@@ -1345,7 +1345,7 @@ namespace RenveFen.Logic
                 var company = companies[i];
                 if (noCompanyCalcData[company.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridSummary, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridSummary, tagType: CellType.Decimal);
                 }
                 else
                 {
@@ -1355,12 +1355,12 @@ namespace RenveFen.Logic
                         // A disposed company closes at 0, as its balance has left the group.
                         if (disposed[i])
                         {
-                            cl1.AddCell(cols.ColumnIndex(company.CompanyName), 0, StyleName.GridSummary, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(company.CompanyName), 0, StyleName.GridSummary, tagType: CellType.Decimal);
                         }
                         else
                         {
                             var value = ctlClosingBalance[i];
-                            cl1.AddCell(cols.ColumnIndex(company.CompanyName), value, StyleName.GridSummary, CellType.Decimal);
+                            cl1.AddCell(cols.ColumnIndex(company.CompanyName), value, StyleName.GridSummary, tagType: CellType.Decimal);
 
                             // Overwritten only after diffLC has been computed, so the adjustment
                             // above is not affected.
@@ -1369,14 +1369,14 @@ namespace RenveFen.Logic
                     }
                     else
                     {
-                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridSummary, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridSummary, tagType: CellType.Decimal);
                     }
                 }
             }
-            rows.AddRow(rCount++, true, null, true, cl1);
+            rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: true, cells: cl1);
 
             cl1 = new CellList();
-            cl1.AddCell(cols.ColumnIndex("Item"), "Foreign currency adjustment", StyleName.GridParameters, CellType.Standard);
+            cl1.AddCell(cols.ColumnIndex("Item"), "Foreign currency adjustment", StyleName.GridParameters, tagType: CellType.Standard);
 
             lineTotal = 0.0M;
             for (Int32 i = 0; i < companies.Count; i++)
@@ -1384,27 +1384,27 @@ namespace RenveFen.Logic
                 var company = companies[i];
                 if (noCompanyCalcData[company.CompanyID] == true)
                 {
-                    cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridCannotCalculate, CellType.Decimal);
+                    cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
                 }
                 else
                 {
                     var item = companyCTLData[i];
                     if (item.CTLOB.IsAccepted == true)
                     {
-                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), diffLC[i], StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), diffLC[i], StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                     else
                     {
-                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, CellType.Decimal);
+                        cl1.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
                     }
                     lineTotal += diffLC[i];
                 }
             }
-            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, CellType.Decimal);
+            cl1.AddCell(cols.ColumnIndex("Total"), lineTotal, StyleName.GridColumnTotal1, tagType: CellType.Decimal);
 
             // The adjustment row is added under the index reserved earlier, and rows.Sort places
             // it before the acquisition row.
-            rows.AddRow(fxAdjustmentRow, true, null, null, cl1);
+            rows.AddRow(fxAdjustmentRow, readOnly: true, frozen: null, autoResize: null, cells: cl1);
 
             #endregion
 

@@ -25,7 +25,7 @@ namespace RenveFen.Logic {
             result.Groups = await db.SelectGroupsByCompany(company.CompanyID);
 
             // Calc Data
-            var tp = await db.SelectTaxPeriod(taxPeriodID);
+            var tp = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
             var ty = db.SelectTaxYear(tp.TaxYearID);
             // The range runs from the start of the tax year to the end of the requested period, so
             // the last period returned is treated as the one to report.

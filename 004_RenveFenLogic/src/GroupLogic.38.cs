@@ -13,6 +13,7 @@ using RenveFen.Utilities;
 using LogManagerAdapter = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 using RenveFen.Tracer.Serilog.Adapters;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {
@@ -38,7 +39,7 @@ namespace RenveFen.Logic
                 // Takes the currency change with the highest Sequence that is flagged ChangeFC and
                 // whose TaxPeriodID is no later than the end date. With no such row,
                 // FirstOrDefault returns null and reading CurrencyID throws.
-                companyGroupCTLData.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, functionalCurrency.Where(ch => ch.ChangeFC).OrderByDescending(ch => ch.Sequence).FirstOrDefault(tp => tp.TaxPeriodID <= endDate.Date).CurrencyID);
+                companyGroupCTLData.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, functionalCurrency.Where(ch => ch.ChangeFC).OrderByDescending(ch => ch.Sequence).FirstOrDefault(tp => tp.StartDate <= endDate.Date).CurrencyID);
 
                 var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, company.CompanyID, startDate, endDate);
 
@@ -190,6 +191,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // waits on CreateCombinedCTCXML: its copies GroupLogic.13.cs (listed out: CreateCombinedCTCTableNew of GroupLogic.12.cs, GetCTCGroupDataForCompany, ... not built) and GroupLogicExtended.cs (another program version)
         public static async Task<string> GetCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             logger.TraceEnter("GetCombinedCTCXML(IRenveFenDbContext, Int32, Int32, Boolean, Int32, Boolean)");
@@ -212,5 +214,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
     }
 }

@@ -47,7 +47,7 @@ namespace RenveFen.Logic
             // Only functional-currency changes remain in ccs, highest Sequence first, so this
             // picks the latest change that took effect on or before endDate.
             CompanyCurrency cc = ccs
-                .Where(cur => cur.ChangeFC && cur.ChangeDate <= endDate)
+                .Where(cur => cur.ChangeFC && cur.StartDate <= endDate)
                 .FirstOrDefault();
             data.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, cc.CurrencyID);
 

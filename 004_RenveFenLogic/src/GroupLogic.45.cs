@@ -30,7 +30,7 @@ namespace RenveFen.Logic
 
             // When no tax period falls in the range, an empty TaxPeriod stands in so the lookups
             // below still run and match nothing instead of throwing.
-            data.TaxPeriod = GroupLogic.GetLastTaxPeriodForCompany(db, company.CompanyID, startDate, endDate) ?? new TaxPeriod();
+            data.TaxPeriod = (await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, company.CompanyID, startDate, endDate)).LastOrDefault() ?? new TaxPeriod();
             // SingleOrDefaultAsync throws if more than one type-1 calculation exists for the
             // period; zero gives null.
             data.CalcHeader = await db.CalcHeader.SingleOrDefaultAsync(x => x.CalculationTypeId == 1 &&
@@ -63,6 +63,7 @@ namespace RenveFen.Logic
             return data;
         }
 
+#if NOT_YET_COMPILING // another version: CompanyGroup/Group hold no GroupGuid anywhere in 005, and nothing calls GetUserGroups
         /// <summary>
         /// Gets the Company Groups for a specific company in a single line group_concat separated list of GUIDs
         /// </summary>
@@ -73,5 +74,6 @@ namespace RenveFen.Logic
             // Yields an empty string when the company has no groups.
             return string.Join(";", groups.Select(g => g.GroupGuid).ToList());
         }
+#endif
     }
 }

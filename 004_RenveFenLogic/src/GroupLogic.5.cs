@@ -514,7 +514,7 @@ namespace RenveFen.Logic
             }
         }
 
-        internal class CompanyGroupTRRTCData : BaseCompanyRTCData
+        public class CompanyGroupTRRTCData : BaseCompanyRTCData
         {
             public TRYear TRYear { get; set; }
             public TRRTCHeader TRRTC { get; set; }
@@ -537,7 +537,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Pairs the built report with the per-income-type, per-key flags for showing capex.
         /// </summary>
-        internal class CombinedTRRTC
+        public class CombinedTRRTC
         {
             public Reporting.Report Report { get; }
             public Dictionary<RTCLogic.RTCIncomeType, Dictionary<int, bool>> ShowCapex { get; }
@@ -549,7 +549,7 @@ namespace RenveFen.Logic
             }
         }
 
-        internal class CompanyGroupRTCData : BaseCompanyRTCData
+        public class CompanyGroupRTCData : BaseCompanyRTCData
         {
             public TaxPeriod TaxPeriod { get; set; }
             public CalcHeader CalcHeader { get; set; }
@@ -569,7 +569,7 @@ namespace RenveFen.Logic
             }
         }
 
-        internal class CombinedRTC
+        public class CombinedRTC
         {
             public Reporting.Report Report { get; }
             public Dictionary<RTCLogic.RTCIncomeType, Dictionary<int, bool>> ShowCapex { get; }
@@ -581,7 +581,7 @@ namespace RenveFen.Logic
             }
         }
 
-        internal class CompanyGroupTRCTCData
+        public class CompanyGroupTRCTCData
         {
             public Company Company { get; set; }
             public List<Group> Groups { get; set; }
@@ -616,7 +616,7 @@ namespace RenveFen.Logic
             }
         }
 
-        internal class CompanyGroupCTCData
+        public class CompanyGroupCTCData
         {
             public Company Company { get; set; }
             public Boolean IsDesignatedEntity { get; set; }

@@ -54,7 +54,7 @@ namespace RenveFen.Logic
         /// Previous members hold the period before the range and the MostRecent members hold the
         /// latest results.
         /// </summary>
-        private class CompanyGroupDDTData
+        public class CompanyGroupDDTData
         {
             public Company Company { get; set; }
             /// <summary>
@@ -130,7 +130,7 @@ namespace RenveFen.Logic
         /// journal headers and items, and their own calculation groups, next to the deferred tax
         /// data.
         /// </summary>
-        private class CompanyGroupRotatedDDTData
+        public class CompanyGroupRotatedDDTData
         {
             public Company Company { get; set; }
             public bool StartMatchesTaxYear { get; set; }
@@ -324,7 +324,7 @@ namespace RenveFen.Logic
         /// Internal and abstract, so it can be used only as a base for concrete company RTC data
         /// types within this assembly. Its constructor creates the two lists empty.
         /// </summary>
-        internal abstract class BaseCompanyRTCData
+        public abstract class BaseCompanyRTCData
         {
             /// <summary>
             /// Not set by the constructor and null until assigned.

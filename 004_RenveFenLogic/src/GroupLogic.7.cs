@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         {
             // First throws if the company has no DTC calculation header, so each division must
             // have at least one before this runs.
-            var latestCalcHeader = db.CalcHeader.Include(y => y.TaxPeriod).OrderByDescending(y => y.DateCreated).First(y => y.CalculationTypeId == (int)CalculationTypeEnum.DTC && y.CompanyId == x.CompanyID);
+            var latestCalcHeader = db.CalcHeader.Include(y => y.TaxPeriod).OrderByDescending(y => y.DateCreated).First(y => y.CalculationTypeId == (int)CalculationTypes.CTC && y.CompanyId == x.CompanyID);
             var companyIncomeCategories = FetchHelper.SelectIncomeCategoriesByCalculation(db, latestCalcHeader.Id);
 
             // A division with no income categories on its latest calculation is treated as having

@@ -119,6 +119,64 @@ namespace RenveFen.Logic
 			}
 			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
 		}
+		/// <summary>
+		/// The two-argument form: editOnProxy works on the source and returns the object holding
+		/// the edited values (the source itself or a proxy of it); that object's simple property
+		/// values are written back onto source, and it is returned.
+		/// </summary>
+		public static T
+		ProxyWithCopyBack<T>(this T source, Func<T, T> editOnProxy)
+		{
+            const string methodInfo = "ProxyWithCopyBack(T, Func`2)";
+            long startTicks = TraceEnter(methodInfo, new[] { "source", "editOnProxy" }, new object[] { source, editOnProxy });
+            try
+            {
+				var target = editOnProxy(source);
+				// A null result leaves source as the edit left it.
+				if (target != null)
+					source.CopyValuesFrom(target);
+
+				TraceLeave(methodInfo, startTicks, new string[] { null }, new object[] { target });
+				return (target);
+			}
+			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
+		}
+		/// <summary>
+		/// The two-argument form with an action: the source is its own proxy, so the action's
+		/// changes stay on source.
+		/// </summary>
+		public static void
+		ProxyWithCopyBack<T>(this T source, Action<T> actionOnProxy)
+		{
+            const string methodInfo = "ProxyWithCopyBack(T, Action`1)";
+            long startTicks = TraceEnter(methodInfo, new[] { "source", "actionOnProxy" }, new object[] { source, actionOnProxy });
+            try
+            {
+				actionOnProxy(source);
+
+				TraceLeave(methodInfo, startTicks, null, null);
+			}
+			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
+		}
+		/// <summary>
+		/// Sets the property the expression names (for example p => p.Sequence) on target to value
+		/// and returns target, so it can stand as the edit of a ProxyWithCopyBack.
+		/// </summary>
+		public static T
+		Set<T, TValue>(this T target, System.Linq.Expressions.Expression<Func<T, TValue>> property, TValue value)
+		{
+            const string methodInfo = "Set(T, Expression`1, TValue)";
+            long startTicks = TraceEnter(methodInfo, new[] { "target", "property", "value" }, new object[] { target, property, value });
+            try
+            {
+				var member = (PropertyInfo)((System.Linq.Expressions.MemberExpression)property.Body).Member;
+				member.SetValue(target, value, null);
+
+				TraceLeave(methodInfo, startTicks, new string[] { null }, new object[] { target });
+				return (target);
+			}
+			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
+		}
 		public static async System.Threading.Tasks.Task<RenveFen.Data.Workbook>
 		CopyFrom(this RenveFen.Data.Workbook self, RenveFen.Framework.Cache.RenderedWorkbookContainer item)
 		{

@@ -20,6 +20,8 @@ namespace RenveFen.Logic
     using RenveFen.Logic.Global;
     using RenveFen.Utilities;
     using RenveFen.Logic.Calculations.Global;
+    using RenveFen.Logic.Services;
+    using RenveFen.Tracer.Serilog.Attributes;
 
     #endregion Import .Net Namespaces
 
@@ -40,7 +42,7 @@ namespace RenveFen.Logic
         /// <param name="lockInfo">Calculation lock info.</param>
         /// <param name="roles">User roles.</param>
         /// <returns>Grid result.</returns>
-        [TraceAspect]
+        [LogAspect]
         public static async Task<GridResult> CreateViewerXML(
             IRenveFenDbContext db,
             IServerVersionInfoService serverVersionInfoService,

@@ -10,6 +10,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Services;
 using RenveFen.Utilities;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
 
 namespace RenveFen.Logic
 {

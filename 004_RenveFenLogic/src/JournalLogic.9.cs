@@ -4,6 +4,7 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 
 namespace RenveFen.Logic
 {
@@ -67,7 +68,7 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, journal.CompanyJournalID, lockInfo.UserID, journal,
                     j =>
                     {
-                        j.CRJournal = newValue;
+                        j.CRDisplayText = newValue;
                     });
 
                 await db.SaveChangesAsync();

@@ -108,6 +108,56 @@ namespace RenveFen.Logic
 			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
 		}
 
+		/// <summary>
+		/// Records a change the caller has already applied to o; there is nothing to run, so like
+		/// the other overloads only the arguments are traced.
+		/// </summary>
+		internal static void
+		LogChange<T>(string transactionID, long itemID, int userID, T o)
+		{
+			LogChange(transactionID, itemID, userID, o, x => { });
+		}
+
+		/// <summary>
+		/// Applies the change to the tracked copy that fetch returns for o (for example a
+		/// DatabaseSelector.Track... lookup) and copies its simple values back onto o, as
+		/// InitHelper.ProxyWithCopyBack does; the arguments are traced like the other overloads.
+		/// </summary>
+		internal static void
+		LogChange<T>(string transactionID, long itemID, int userID, T o, Func<T, T> fetch, Action<T> action)
+		{
+			LogChange(transactionID, itemID, userID, o, x => x.ProxyWithCopyBack(fetch, action));
+		}
+
+		/// <summary>
+		/// Stamps the lock's user and the current time on an entity with audit fields: the
+		/// created pair only while it is still unset (a new entity), the modified pair always.
+		/// Nothing is saved here (no context is in reach); save is only traced for the caller.
+		/// </summary>
+		internal static void
+		ModifyLockInfo<T>(T o, RenveFen.Data.LockInfo lockInfo, bool save)
+		{
+            const string methodInfo = "ModifyLockInfo(T, LockInfo, Boolean)";
+            long startTicks = TraceEnter(methodInfo, new[] { "o", "lockInfo", "save" }, new object[] { o, lockInfo, save });
+            try
+            {
+                if (o is RenveFen.Framework.Model.Infrastructure.IModifiedFieldsObject audited && lockInfo != null)
+                {
+                    DateTime now = DateTime.Now;
+                    if (audited.CreatedByUserID == 0)
+                    {
+                        audited.CreatedByUserID = lockInfo.UserID;
+                        audited.DateCreated = now;
+                    }
+                    audited.ModifiedByUserID = lockInfo.UserID;
+                    audited.DateModified = now;
+                }
+
+				TraceLeave(methodInfo, startTicks, null, null);
+			}
+			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
+		}
+
         #region Log Failures
 
         private static Tuple<string, string>[] TraceConfiguration()

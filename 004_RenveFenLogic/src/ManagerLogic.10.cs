@@ -280,7 +280,7 @@ namespace RenveFen.Logic
 
                 // erHeader is not checked, so an unknown erHeaderID fails here on the null
                 // dereference. A missing currency falls back to the default currency.
-                RenveFen.Framework.Model.Entities.Currency currency = await db.Currency.FindAsync(erHeader.CurrencyID);
+                RenveFen.Framework.Model.Entities.Currency currency = await db.Currency.FindAsync(erHeader.OriginCurrencyID);
                 if (currency == null)
                 {
                     var defaultCurrency = await GlobalLogic.GetDefaultCurrency(db);

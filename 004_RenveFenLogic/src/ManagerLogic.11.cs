@@ -30,22 +30,22 @@ namespace RenveFen.Logic
 
             var columns = new ColumnList();
             var colIdx = 0;
-            columns.AddColumn<string>(colIdx++, "StartDate", 100, ColumnTypes.LabelType);
-            columns.AddColumn<string>(colIdx++, "EndDate", 100, ColumnTypes.LabelType);
-            columns.AddColumn<string>(colIdx++, "OERCurrency", 100, ColumnTypes.LabelType);
-            columns.AddColumn<decimal>(colIdx++, "OER", 100, ColumnTypes.LabelType);
-            columns.AddColumn<string>(colIdx++, "AERCurrency", 100, ColumnTypes.LabelType);
-            columns.AddColumn<decimal>(colIdx++, "AER", 100, ColumnTypes.LabelType);
-            columns.AddColumn<string>(colIdx++, "CERCurrency", 100, ColumnTypes.LabelType);
-            columns.AddColumn<decimal>(colIdx++, "CER", 100, ColumnTypes.LabelType);
+            columns.AddColumn<string>(colIdx++, "StartDate", 100, ColumnTypes.Label);
+            columns.AddColumn<string>(colIdx++, "EndDate", 100, ColumnTypes.Label);
+            columns.AddColumn<string>(colIdx++, "OERCurrency", 100, ColumnTypes.Label);
+            columns.AddColumn<decimal>(colIdx++, "OER", 100, ColumnTypes.Label);
+            columns.AddColumn<string>(colIdx++, "AERCurrency", 100, ColumnTypes.Label);
+            columns.AddColumn<decimal>(colIdx++, "AER", 100, ColumnTypes.Label);
+            columns.AddColumn<string>(colIdx++, "CERCurrency", 100, ColumnTypes.Label);
+            columns.AddColumn<decimal>(colIdx++, "CER", 100, ColumnTypes.Label);
 
             var rows = new RowList();
             var rowIdx = 0;
             var cells = new CellList();
             // The title sits in the StartDate column and spans every column, so it must be added
             // after all columns are defined for Count to be complete.
-            cells.AddCell<string>(columns.ColumnIndex("StartDate"), $"Exchange Rates - {oc.CurrencyCode} : {dc.CurrencyCode}", style: StyleName.TitleTextLeft, colSpan: columns.Count);
-            rows.AddRow(rowIdx++, oneTouchEditable: true, oneTouchExpanded: true, cells: cells);
+            cells.AddCell<string>(columns.ColumnIndex("StartDate"), $"Exchange Rates - {oc.CurrencyCode} : {dc.CurrencyCode}", style: StyleName.TitleTextLeft, spanColumns: columns.Count);
+            rows.AddRow(rowIdx++, cells: cells);
 
             cells = new CellList();
             cells.AddCell<string>(columns.ColumnIndex("StartDate"), "Start", style: StyleName.ColumnHeaderCenter);
@@ -53,7 +53,7 @@ namespace RenveFen.Logic
             cells.AddCell<string>(columns.ColumnIndex("OER"), "OER", style: StyleName.ColumnHeaderCenter);
             cells.AddCell<string>(columns.ColumnIndex("AER"), "AER", style: StyleName.ColumnHeaderCenter);
             cells.AddCell<string>(columns.ColumnIndex("CER"), "CER", style: StyleName.ColumnHeaderCenter);
-            rows.AddRow(rowIdx++, oneTouchEditable: true, oneTouchExpanded: true, cells: cells);
+            rows.AddRow(rowIdx++, cells: cells);
 
             // MIN_DATE marks that no period has been written yet.
             var lastDate = Company.MIN_DATE;
@@ -98,7 +98,7 @@ namespace RenveFen.Logic
                     new AddDelete { Add = true, Delete = true },
                 };
 
-                rows.AddRow(rowIdx++, oneTouchExpanded: true, cells: cells, xmlData: xml);
+                rows.AddRow(rowIdx++, cells: cells, children: xml);
             }
 
             var printData = new PrintData();

@@ -22,6 +22,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using ProvTaxPeriod = RenveFen.Data.ProvTaxPeriod;
 using ProvTaxYear = RenveFen.Data.ProvTaxYear;
+using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
 
 namespace RenveFen.Logic {
     public static partial class ManagerLogic {
@@ -104,7 +105,7 @@ namespace RenveFen.Logic {
                         calcDates = true;
                     } else if (pTaxYear.NumberOfPayments > pTaxPeriods.Length) {
                         calcDates = true;
-                        for (var i = pTaxPeriods.Length; i < pTaxYear.NumberOfPayments; i++)
+                        for (var n = pTaxPeriods.Length; n < pTaxYear.NumberOfPayments; n++)
                             ptpList.Add(new ProvTaxPeriod() { PaymentDate = pTaxYear.EndDate, DisplayDate = pTaxYear.EndDate });
                     }
                     pTaxPeriods = ptpList.ToArray();
@@ -115,7 +116,7 @@ namespace RenveFen.Logic {
                     // left on the last one. For example, 12 months over 5 payments gives 2 months
                     // each: periods end at month 2, 4, 6 and 8, and the fifth ends at the year end
                     // only if its computed date runs past it.
-                    var monthDiff = pTaxYear.StartDate.MonthDiff(pTaxYear.EndDate);
+                    var monthDiff = MiscUtils.MonthDiff(pTaxYear.StartDate, pTaxYear.EndDate);
                     if (pTaxPeriods.Length > 0) {
                         var monthsPerPT = monthDiff / pTaxPeriods.Length;
                         // More payments than months would give 0 months per period, and every
@@ -200,22 +201,22 @@ namespace RenveFen.Logic {
                 // year range
                 cells = new CellList();
                 cells.AddCell(columnList.ColumnIndex("Item"), "Provisional tax year", null);
-                cells.AddCell<DateTime>(columnList.ColumnIndex("Start"), pTaxYear.StartDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), type: CellType.DateTimeStamp, objectID: pTaxYear.ID, hidden: firstIsApproved);
-                cells.AddCell<DateTime>(columnList.ColumnIndex("End"), pTaxYear.EndDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), type: CellType.DateTimeStamp, objectID: pTaxYear.ID, hidden: firstIsApproved);
-                rowList.AddRow(rNo++, isSelectable: true, showColumnHeading: true, cells: cells);
+                cells.AddCell<DateTime>(columnList.ColumnIndex("Start"), pTaxYear.StartDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), tagType: CellType.DateTimeStamp, tagValue: pTaxYear.ID);
+                cells.AddCell<DateTime>(columnList.ColumnIndex("End"), pTaxYear.EndDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), tagType: CellType.DateTimeStamp, tagValue: pTaxYear.ID);
+                rowList.AddRow(rNo++, cells: cells);
 
                 // number of payments
                 cells = new CellList();
                 cells.AddCell(columnList.ColumnIndex("Item"), "Number of payments", null);
                 // The numeric style changes once any header exists for the year.
-                cells.AddCell<int>(columnList.ColumnIndex("Start"), pTaxYear.NumberOfPayments, (headers.Count > 0 ? StyleName.YearRange_Numeric : StyleName.YearRange_Numeric_US02), type: CellType.ProvTaxPeriodNumberOfPeriods, objectID: pTaxYear.ID, hidden: firstIsApproved);
-                rowList.AddRow(rNo++, isSelectable: true, showColumnHeading: true, cells: cells);
+                cells.AddCell<int>(columnList.ColumnIndex("Start"), pTaxYear.NumberOfPayments, (headers.Count > 0 ? StyleName.YearRange_Numeric : StyleName.YearRange_Numeric_US02), tagType: CellType.ProvTaxPeriodNumberOfPeriods, tagValue: pTaxYear.ID);
+                rowList.AddRow(rNo++, cells: cells);
 
                 // Use Current Year
                 cells = new CellList();
                 cells.AddCell(columnList.ColumnIndex("Item"), $"Payments based on current\nyear estimate", null);
-                cells.AddCell<bool>(columnList.ColumnIndex("Start"), pTaxYear.UseCurrentYear, StyleName.ToggleSwitch, type: CellType.ProvTaxPeriodUseCurrentYear, objectID: pTaxYear.ID, hidden: firstIsApproved);
-                rowList.AddRow(rNo++, isSelectable: true, showColumnHeading: true, cells: cells);
+                cells.AddCell<bool>(columnList.ColumnIndex("Start"), pTaxYear.UseCurrentYear, StyleName.ToggleSwitch, tagType: CellType.ProvTaxPeriodUseCurrentYear, tagValue: pTaxYear.ID);
+                rowList.AddRow(rNo++, cells: cells);
 
                 if (pTaxPeriods.Length > 0) {
                     // Payment Dates
@@ -229,7 +230,7 @@ namespace RenveFen.Logic {
                         cells.AddCell<string>(columnList.ColumnIndex("Penalty"), $"Underestimate\nPenalty", StyleName.ControlBackGround_InputControl);
                     if (pTaxYear.UseCurrentYear)
                         cells.AddCell<string>(columnList.ColumnIndex("Range"), $"Within (%)", StyleName.ControlBackGround_InputControl);
-                    rowList.AddRow(rNo++, isSelectable: true, showColumnHeading: true, cells: cells);
+                    rowList.AddRow(rNo++, cells: cells);
 
                     i = 0;
                     foreach (var pTaxPeriod in pTaxPeriods) {
@@ -245,15 +246,15 @@ namespace RenveFen.Logic {
                         cells = new CellList();
                         // Payment numbers are 1-based and follow the sorted period order.
                         cells.AddCell(columnList.ColumnIndex("Item"), GetProvisionalPaymentName(++i), null);
-                        cells.AddCell<DateTime>(columnList.ColumnIndex("Start"), $"{pTaxPeriod.DisplayDate.ToString("dd MMM yyyy")}", StyleName.YearRange, type: CellType.ProvTaxPeriod, objectID: pTaxPeriod.ID);
-                        cells.AddCell<DateTime>(columnList.ColumnIndex("End"), pTaxPeriod.PaymentDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), type: CellType.ProvTaxPeriod, objectID: pTaxPeriod.ID, hidden: firstIsApproved);
+                        cells.AddCell<DateTime>(columnList.ColumnIndex("Start"), $"{pTaxPeriod.DisplayDate.ToString("dd MMM yyyy")}", StyleName.YearRange, tagType: CellType.ProvTaxPeriod, tagValue: pTaxPeriod.ID);
+                        cells.AddCell<DateTime>(columnList.ColumnIndex("End"), pTaxPeriod.PaymentDate.ToString("dd MMM yyyy"), (firstIsApproved ? StyleName.YearRange : StyleName.YearRangeApproved), tagType: CellType.ProvTaxPeriod, tagValue: pTaxPeriod.ID);
                         if (pTaxYear.UseCurrentYear)
-                            cells.AddCell<decimal>(columnList.ColumnIndex("PercentageToPay"), pTaxPeriod.Percentage, (firstIsApproved ? StyleName.YearRange_Percentage : StyleName.YearRangeApproved_Percentage), type: CellType.ProvTaxPeriod, objectID: pTaxPeriod.ID, hidden: firstIsApproved);
+                            cells.AddCell<decimal>(columnList.ColumnIndex("PercentageToPay"), pTaxPeriod.Percentage, (firstIsApproved ? StyleName.YearRange_Percentage : StyleName.YearRangeApproved_Percentage), tagType: CellType.ProvTaxPeriod, tagValue: pTaxPeriod.ID);
                         if (pTaxYear.UseCurrentYear)
-                            cells.AddCell<bool>(columnList.ColumnIndex("Penalty"), pTaxPeriod.HasUnderestimatePenalty, StyleName.ToggleSwitch, type: CellType.ProvTaxPeriod, objectID: pTaxPeriod.ID, hidden: firstIsApproved);
+                            cells.AddCell<bool>(columnList.ColumnIndex("Penalty"), pTaxPeriod.HasUnderestimatePenalty, StyleName.ToggleSwitch, tagType: CellType.ProvTaxPeriod, tagValue: pTaxPeriod.ID);
                         if (pTaxYear.UseCurrentYear)
-                            cells.AddCell<decimal>(columnList.ColumnIndex("Range"), pTaxPeriod.PenaltyRange.GetValueOrDefault(), (!hasPenalty ? StyleName.YearRange_Percentage : StyleName.YearRangeApproved_Percentage), type: CellType.ProvTaxPeriod, objectID: pTaxPeriod.ID, hidden: !hasPenalty);
-                        rowList.AddRow(rNo++, isSelectable: true, showColumnHeading: true, cells: cells);
+                            cells.AddCell<decimal>(columnList.ColumnIndex("Range"), pTaxPeriod.PenaltyRange.GetValueOrDefault(), (!hasPenalty ? StyleName.YearRange_Percentage : StyleName.YearRangeApproved_Percentage), tagType: CellType.ProvTaxPeriod, tagValue: pTaxPeriod.ID);
+                        rowList.AddRow(rNo++, cells: cells);
                     }
                 }
                 rowList.AddRow(rNo++);

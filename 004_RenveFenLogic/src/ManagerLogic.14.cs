@@ -25,13 +25,13 @@ namespace RenveFen.Logic
             // Only a divisional company needs a tax-paying group; other companies skip this check.
             if (company.IsCompanyDivision(trYear))
             {
-                var dbGroups = await FetchHelper.SelectGroupsWithOnlyDivisionsByCompany(db, companyID, trYear.ToFrameworkTRYear());
+                var dbGroups = await FetchHelper.SelectGroupsWithOnlyDivisionsByCompany(db, companyID, trYear);
                 if (dbGroups.Count == 0)
                     throw new ValidationException("There must be at least one group which this company belongs to that is marked as a tax payer, before you can create tax return years for it.");
             }
             // A CreatedByUserID of 0 marks a record never saved, so the default dates below apply
             // only when a year is first created, never when one is edited.
-            if (((RenveFen.Framework.Model.Entities.ModifiedFieldsBaseObject)db.SelectTRYear(trYear.ID)).CreatedByUserID == 0) // New record
+            if (((RenveFen.Framework.Model.Entities.ModifiedFieldsBaseObject)db.SelectTRYear(trYear.TRYearID)).CreatedByUserID == 0) // New record
             {
                 var taxYear = db.SelectTaxYearsByCompany(companyID).OrderByDescending(ty => ty.EndDate).FirstOrDefault();
                 // DateTime.MaxValue marks a start date not yet set; a caller-supplied start date
@@ -66,34 +66,34 @@ namespace RenveFen.Logic
             var columnList = new ColumnList();
 
             int columnIndex = 0;
-            columnList.AddColumn<string>(columnIndex++, "Item", 300, Column.ColumnTypes.Text, 50, 10, null, null, null, null, true, true, SortMode: DataGridViewColumnSortMode.NotSortable);
-            columnList.AddColumn<decimal>(columnIndex++, "Start", 120, Column.ColumnTypes.Text, 150, 120, ReadOnly: true, SortMode: DataGridViewColumnSortMode.NotSortable);
-            columnList.AddColumn<decimal>(columnIndex++, "End", 120, Column.ColumnTypes.Text, 150, 120, ReadOnly: true, SortMode: DataGridViewColumnSortMode.NotSortable);
-            columnList.AddColumn<string>(columnIndex++, "Spacer", 25, Column.ColumnTypes.Text, 50, 10, ReadOnly: true, SortMode: DataGridViewColumnSortMode.NotSortable);
+            columnList.AddColumn<string>(columnIndex++, "Item", 300, Column.ColumnTypes.Text, 50, 10, null, null, null, null, true, true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columnList.AddColumn<decimal>(columnIndex++, "Start", 120, Column.ColumnTypes.Text, 150, 120, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columnList.AddColumn<decimal>(columnIndex++, "End", 120, Column.ColumnTypes.Text, 150, 120, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columnList.AddColumn<string>(columnIndex++, "Spacer", 25, Column.ColumnTypes.Text, 50, 10, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
 
             var rowList = new RowList();
             int rowIndex = 0;
             var cellList = new CellList();
-            rowList.AddRow(rowIndex++, isShow: true);
+            rowList.AddRow(rowIndex++);
 
             cellList = new CellList();
-            cellList.AddCell<string>(columnIndex: columnList.ColumnIndex("Start"), value: "Start", styleName: StyleName.ColumnHeader);
-            cellList.AddCell<string>(columnIndex: columnList.ColumnIndex("End"), value: "End", styleName: StyleName.ColumnHeader);
-            rowList.AddRow(rowIndex++, isShow: true, isReadOnly: true, isVisible: true, cellList: cellList);
+            cellList.AddCell<string>(index: columnList.ColumnIndex("Start"), value: "Start", style: StyleName.ColumnHeader);
+            cellList.AddCell<string>(index: columnList.ColumnIndex("End"), value: "End", style: StyleName.ColumnHeader);
+            rowList.AddRow(rowIndex++, readOnly: true, cells: cellList);
 
             cellList = new CellList();
-            cellList.AddCell<string>(columnIndex: columnList.ColumnIndex("Item"), value: "Tax return year");
-            cellList.AddCell<DateTime>(columnIndex: columnList.ColumnIndex("Start"), type: CellType.Date, key: trYear.ID, styleName: StyleName.SmallNumberNormal, value: trYear.StartDate.ToString("dd MMM yyyy"), isReadOnly: false);
-            cellList.AddCell<DateTime>(columnIndex: columnList.ColumnIndex("End"), type: CellType.Date, key: trYear.ID, styleName: StyleName.SmallNumberNormal, value: trYear.EndDate.ToString("dd MMM yyyy"), isReadOnly: false);
-            rowList.AddRow(rowIndex++, isShow: true, isReadOnly: null, isVisible: true, cellList: cellList);
+            cellList.AddCell<string>(index: columnList.ColumnIndex("Item"), value: "Tax return year");
+            cellList.AddCell<DateTime>(index: columnList.ColumnIndex("Start"), tagType: CellType.Date, tagValue: trYear.TRYearID, style: StyleName.SmallNumberNormal, value: trYear.StartDate.ToString("dd MMM yyyy"), readOnly: false);
+            cellList.AddCell<DateTime>(index: columnList.ColumnIndex("End"), tagType: CellType.Date, tagValue: trYear.TRYearID, style: StyleName.SmallNumberNormal, value: trYear.EndDate.ToString("dd MMM yyyy"), readOnly: false);
+            rowList.AddRow(rowIndex++, cells: cellList);
 
             cellList = new CellList();
-            cellList.AddCell<string>(columnIndex: columnList.ColumnIndex("Item"), value: "Description");
+            cellList.AddCell<string>(index: columnList.ColumnIndex("Item"), value: "Description");
             // Spans the Start and End columns so the description uses both.
-            cellList.AddCell<string>(columnIndex: columnList.ColumnIndex("Start"), span: 2, type: CellType.Text, key: trYear.ID, styleName: StyleName.TextWithoutEditButton, value: trYear.Description, isReadOnly: false);
-            rowList.AddRow(rowIndex++, isShow: true, isReadOnly: null, isVisible: true, cellList: cellList);
+            cellList.AddCell<string>(index: columnList.ColumnIndex("Start"), spanColumns: 2, tagType: CellType.Text, tagValue: trYear.TRYearID, style: StyleName.TextWithoutEditButton, value: trYear.Description, readOnly: false);
+            rowList.AddRow(rowIndex++, cells: cellList);
 
-            rowList.AddRow(rowIndex++, isShow: true);
+            rowList.AddRow(rowIndex++);
 
             var printData = new PrintData();
 

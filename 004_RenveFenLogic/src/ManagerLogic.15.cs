@@ -138,7 +138,7 @@ namespace RenveFen.Logic
                 XmlList ul = new XmlList("ul");
                 // Members are ordered by Surname only, so users with the same surname keep no
                 // defined order between them.
-                foreach (UserUserGroup userUserGroup in userUserGroupList.FilterByUserGroup(userGroup.UserGroupID).OrderBy(uug => userList.FilterItem(uug.UserID).Surname).ToList())
+                foreach (UserUserGroup userUserGroup in userUserGroupList.FilterByUserGroup(userGroup.UserGroupID).OrderBy(uug => userList.FilterItem(uug.UserID).LastName).ToList())
                 {
                     User user = userList.FilterItem(userUserGroup.UserID);
                     RenveFen.Data.User userLocal = InitHelper.CopyFrom(new RenveFen.Data.User(), user);
@@ -162,6 +162,7 @@ namespace RenveFen.Logic
             return gridResult;
         }
 
+#if NOT_YET_COMPILING // another version: SchemaData.CustomEditor, User.IsMember/Name/Forename/Surname, db.SelectUserById and Save flags on ColumnList/RowList/PrintData/RenveFenStyleList exist nowhere in 002/005; nothing calls it
         /// <summary>
         /// Builds the user group manager setup. It has no row data, only the calc type and schema
         /// data holding the user picker options.
@@ -216,5 +217,6 @@ namespace RenveFen.Logic
 
             return gridResult;
         }
+#endif
     }
 }

@@ -32,7 +32,7 @@ namespace RenveFen.Logic
 
 		public async static Task<GridResult> CreateUserXML(IRenveFenDbContext db, int requestingUserID)
 		{
-			if (tracer.IsTraceEnabled)
+			if (tracer.IsTraceEnabled())
 			{
 				tracer.TraceEnter(new Tuple<string, string>("traceLevel", "2"));
 			}
@@ -49,7 +49,7 @@ namespace RenveFen.Logic
 				roles = roles.Move(roles.IndexOf("CarbonX User"), 1, 1).ToList();
 				// Call the function...
 				Dictionary<int, string[]> roleMapping = GetRoleMapping(users);
-				string encodingSchemaData = await GetReferenceCodeValue(db, UserJsonSchemaDataReferenceCode);
+				string encodingSchemaData = await GetReferenceCodeValue(db, "UserJsonSchemaData"); // the value of ManagerLogic.UserJsonSchemaDataReferenceCode, declared only in the other-version ManagerLogic.cs
 				SchemaData SchemaLayout = new SchemaData()
 				{
 					EncodedSchemaData = encodingSchemaData,
@@ -89,17 +89,17 @@ namespace RenveFen.Logic
 				int columnIndex = 0;
 				// Columns are registered by name, and the cells below find them through
 				// ColumnIndex, so a cell's key must match its column's name exactly.
-				columns.AddColumn(columnIndex++, "Username", 100, Column.ColumnTypes.TEXT, 100, 100, "Username", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				columns.AddColumn(columnIndex++, "FirstName", 100, Column.ColumnTypes.TEXT, 100, 100, "First Name", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				columns.AddColumn(columnIndex++, "LastName", 100, Column.ColumnTypes.TEXT, 100, 100, "Last Name", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				columns.AddColumn<string>(columnIndex++, "Username", 100, Column.ColumnTypes.Text, 100, 100, "Username", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				columns.AddColumn<string>(columnIndex++, "FirstName", 100, Column.ColumnTypes.Text, 100, 100, "First Name", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				columns.AddColumn<string>(columnIndex++, "LastName", 100, Column.ColumnTypes.Text, 100, 100, "Last Name", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
 				foreach (string role in roles)
 				{
-					columns.AddColumn(columnIndex++, role, 100, Column.ColumnTypes.IMAGE, 100, 100, role, "blank", null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+					columns.AddColumn<string>(columnIndex++, role, 100, Column.ColumnTypes.Image, 100, 100, role, "blank", null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 				}
 
 				// Authentication is the last column, after one image column per role.
-				columns.AddColumn(columnIndex++, "AllowedAuthentication", 100, Column.ColumnTypes.TEXT, 100, 100, "Allowed Authentication", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				columns.AddColumn<string>(columnIndex++, "AllowedAuthentication", 100, Column.ColumnTypes.Text, 100, 100, "Allowed Authentication", (string)null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
 				RowList rows = new RowList();
 				CellList cells = new CellList();
@@ -170,7 +170,7 @@ namespace RenveFen.Logic
 				};
 
 				GridResult result = new GridResult(data, grid);
-				if (tracer.IsTraceEnabled)
+				if (tracer.IsTraceEnabled())
 				{
 					tracer.TraceLeave(new Tuple<string, string>("traceLevel", "2"));
 				}
@@ -178,16 +178,17 @@ namespace RenveFen.Logic
 			}
 			catch (Exception e)
 			{
-				if (tracer.IsTraceEnabled)
+				if (tracer.IsTraceEnabled())
 				{
 					tracer.TraceLeave(new Tuple<string, string>("traceLevel", "2"), e);
 				}
 				throw;
 			}
 		}
+#if OTHER_VERSION // another copy of these members is built: DeleteCompanyIncomeCategory from ManagerLogic.3.cs, DeleteCompanyUserGroup from ManagerLogic.17.cs
 		public static async Task DeleteCompanyIncomeCategory(IRenveFenDbContext db, int cicID, LockInfo lockInfo)
 		{
-			if (tracer.IsTraceEnabled)
+			if (tracer.IsTraceEnabled())
 			{
 				tracer.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
 			}
@@ -220,20 +221,20 @@ namespace RenveFen.Logic
 			}
 			catch (Exception e)
 			{
-				if (tracer.IsTraceEnabled)
+				if (tracer.IsTraceEnabled())
 				{
 					tracer.TraceLeave(new Tuple<string, string>("traceLevel", "1"), e);
 				}
 				throw;
 			}
-			if (tracer.IsTraceEnabled)
+			if (tracer.IsTraceEnabled())
 			{
 				tracer.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
 			}
 		}
 		public static async Task DeleteCompanyUserGroup(IRenveFenDbContext db, int companyUserGroupID, LockInfo lockInfo)
 		{
-			if (tracer.IsTraceEnabled)
+			if (tracer.IsTraceEnabled())
 			{
 				tracer.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
 			}
@@ -266,17 +267,18 @@ namespace RenveFen.Logic
 			}
 			catch (Exception e)
 			{
-				if (tracer.IsTraceEnabled)
+				if (tracer.IsTraceEnabled())
 				{
 					tracer.TraceLeave(new Tuple<string, string>("traceLevel", "1"), e);
 				}
 				throw;
 			}
-			if (tracer.IsTraceEnabled)
+			if (tracer.IsTraceEnabled())
 			{
 				tracer.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
 			}
 
 		}
+#endif
 	}
 }

@@ -29,8 +29,8 @@ namespace RenveFen.Logic
 
             ColumnList columns = new ColumnList();
             int index = 0;
-            columns.AddColumn<string>(index++, "Code", 100, Column.ColumnTypes.String, width: 100, name: "Code", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<string>(index++, "Description", 100, Column.ColumnTypes.String, width: 100, name: "Description", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(index++, "Code", 100, Column.ColumnTypes.String, baseWidth: 100, headerText: "Code", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(index++, "Description", 100, Column.ColumnTypes.String, baseWidth: 100, headerText: "Description", sortMode: DataGridViewColumnSortMode.NotSortable);
 
             RowList rows = new RowList();
             CellList rowCells;
@@ -58,7 +58,7 @@ namespace RenveFen.Logic
                     Delete = true
                 };
 
-                XmlList xml = new XmlList()
+                XmlList xml = new XmlList("d")
                 {
                     tpRefType,
                     addDelete
@@ -67,16 +67,15 @@ namespace RenveFen.Logic
                 // Row indexes run from 0 in list order, and every row starts selected and enabled.
                 rows.AddRow(
                     rowIndex++,
-                    selected: true,
-                    enable: true,
+                    readOnly: true,
                     cells: rowCells,
-                    data: xml);
+                    children: xml);
             }
 
             PrintData printData = new PrintData();
 
             RenveFenStyleList printStyles = new RenveFenStyleList();    // Add default styles for the report
-            XmlList xmlData = new XmlList();
+            XmlList xmlData = new XmlList("d");
             RenveFen.Data.Grid.Grid reportGrid = new RenveFen.Data.Grid.Grid()
             {
                 PrintData = printData,

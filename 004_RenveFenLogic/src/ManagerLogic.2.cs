@@ -585,6 +585,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.34.cs (this one needs db.UpdateAsync and the RenveFen*Helper caches, declared nowhere)
         public static async Task UpdateTaxYear(IRenveFenDbContext db, TaxYear ty, LockInfo lockInfo)
         {
             await db.UpdateAsync(ty, lockInfo, false);
@@ -594,6 +595,7 @@ namespace RenveFen.Logic
             using (await RenveFenTaxYearHelper.Semaphore.BlockAsync())
                 RenveFenTaxYearHelper.Instance.UpdateTaxYear(ty.TaxYearID, ty.CompanyID);
         }
+#endif
         #endregion
 
         #region "Reference Codes"
@@ -609,6 +611,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.34.cs (this one needs db.UpdateAsync and the RenveFen*Helper caches, declared nowhere)
         public static async Task UpdateReferenceCode(IRenveFenDbContext db, ReferenceCode rc, LockInfo lockInfo)
         {
             await db.UpdateAsync(rc, lockInfo);
@@ -616,6 +619,7 @@ namespace RenveFen.Logic
             using (await RenveFenReferenceCodeHelper.Semaphore.BlockAsync())
                 RenveFenReferenceCodeHelper.Instance.UpdateReferenceCode(rc.ReferenceCode1);
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.9.cs
         public static async Task AddOrUpdateHiddenReferenceCodeValue(IRenveFenDbContext db, string referenceCode, string newValue)

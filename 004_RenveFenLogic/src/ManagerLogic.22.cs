@@ -46,7 +46,7 @@ namespace RenveFen.Logic
                 // This matches with ==, so a user is dropped only when it compares equal to the
                 // linked entry's User under that type's equality. A group with no links leaves the
                 // full list.
-                users.RemoveAll(u => u == linkedUser.User);
+                users.RemoveAll(u => u == linkedUser.User_UserID);
             }
 
             XmlList xml = new XmlList("ul");
@@ -137,9 +137,9 @@ namespace RenveFen.Logic
 
             Data.ReferenceCode referenceCodeXML = new Data.ReferenceCode
             {
-                ID = code.ReferenceCodeID.ToString(),
-                Number = code.Code,
-                Name = code.Name
+                ID = code.ReferenceCodeID,
+                Code = code.Code,
+                Description = code.Description
             };
 
             XmlList xml = new XmlList("x");

@@ -113,6 +113,7 @@ namespace RenveFen.Logic
             return u.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // another version: CreateUserLicense_CompanyListXML (licences and companies per user) stands nowhere, and no client code calls Manager/GetUserLicense_CompanyListXML
         public static async Task<string> GetUserLicense_CompanyListXML(IRenveFenDbContext db, int currentUserID)
         {
             // Licences and companies for the given user are built together and returned as one "u"
@@ -129,6 +130,7 @@ namespace RenveFen.Logic
 
             return xml.ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         #endregion
     }

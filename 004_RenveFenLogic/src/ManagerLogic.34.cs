@@ -197,9 +197,9 @@ namespace RenveFen.Logic
                         x =>
                         {
                             x.Code = rt.Code;
-                            x.ReferenceDimensionID = rt.ReferenceDimensionID;
+                            // (neither RenveFen.Data.ReferenceType nor the 005 entity holds a ReferenceDimensionID) x.ReferenceDimensionID = rt.ReferenceDimensionID;
                             x.Description = rt.Description;
-                            x.Narrative = rt.Narrative;
+                            // (neither RenveFen.Data.ReferenceType nor the 005 entity holds a Narrative) x.Narrative = rt.Narrative;
                         });
 
                     await db.SaveChangesAsync();

@@ -67,6 +67,7 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Saves the details of a provisional tax year together with its provisional tax periods.
 		/// </summary>
+#if OTHER_VERSION // another copy of this member is ManagerLogic.28.cs (fits the 005 model; this one needs db.WithMergedData, ProvTaxYear.ProvHeader)
 		public static async Task SaveProvTaxYear(IRenveFenDbContext db, int companyId, RenveFen.Data.ProvTaxYear provTaxYear, List<RenveFen.Data.ProvTaxPeriod> provTaxPeriods, LockInfo lockInfo)
 		{
 			db.WithMergedData<ProvTaxYear>
@@ -171,6 +172,7 @@ namespace RenveFen.Logic
 				}
 			}
 		}
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteProvTaxYear(IRenveFenDbContext db, int provTaxYearId, LockInfo lockInfo)
@@ -232,6 +234,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.12.cs
 		internal static async Task<GridResult> CreateProvTaxYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.ProvTaxYear pTaxYear, RenveFen.Data.ProvTaxPeriod[] pTaxPeriods)
 		{
 			GridResult gridResult = new GridResult() { ColumnNames = "Name" };
@@ -251,6 +254,7 @@ namespace RenveFen.Logic
 			}
 			return gridResult;
 		}
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.22.cs
 		public static async Task<string> GetProvTaxYearXML(IRenveFenDbContext db, int companyID, RenveFen.Data.ProvTaxYear pTaxYear, RenveFen.Data.ProvTaxPeriod[] pTaxPeriods)
@@ -277,6 +281,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
+#if NOT_YET_COMPILING // another model: RenveFen.Data.TRYear saved through db.WithMergedData, which exists nowhere (ManagerLogic.29.cs copy: another model too)
 		public static async Task SaveTRYear(IRenveFenDbContext db, int companyID, RenveFen.Data.TRYear trYear, LockInfo lockInfo)
 		{
 			// Update the Tax Return Year
@@ -304,6 +309,7 @@ namespace RenveFen.Logic
 				}
 			);
 		}
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.19.cs
 		public static async Task DeleteTRYear(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)

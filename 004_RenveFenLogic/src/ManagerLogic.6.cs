@@ -63,7 +63,7 @@ namespace RenveFen.Logic
         /// starting state. The entity handed to the lambda is the one that receives the values, and
         /// the method returns the trYear argument.
         /// </summary>
-        public static RenveFen.Framework.Model.Entities.TRYear CreateCalculation(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear trYear, RenveFen.Framework.Model.Entities.AccrualTaxPeriod relevantAccrualTaxPeriod, RenveFen.Data.LockInfo lockInfo, int companyID)
+        public static RenveFen.Framework.Model.Entities.TRYear CreateCalculation(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear trYear, RenveFen.Framework.Model.Entities.TaxPeriod relevantAccrualTaxPeriod, RenveFen.Data.LockInfo lockInfo, int companyID)
         {
             // The starting state is read before the transaction opens, so the year and its history
             // row share the same state ID.

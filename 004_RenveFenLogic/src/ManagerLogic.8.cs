@@ -178,6 +178,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
 
+#if NOT_YET_COMPILING // another program version: uint company/user IDs, UserGroupRole, Role.RoleID, UserGroup.GroupDescription, db.MarkForDeletion/DelayValidation/SelectTaxPeriodById/SelectTaxYearIncomeCategories, GetCapexaSupportedIncomeGroups and CompanyIncomeCategoriesEx exist nowhere; only UpdateCompanyIncomeCategory above is built from this file
         /// <summary>
         /// Re-reads the IsNewMine flag for every category of one mine in a tax period and writes it
         /// back through LogChange, which puts an audit entry on each category. It takes no lock and
@@ -1218,5 +1219,6 @@ namespace RenveFen.Logic
                 new[] { new Tuple<string, string>("traceLevel", "1") },
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
     }
 }

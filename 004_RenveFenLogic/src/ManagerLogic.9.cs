@@ -164,6 +164,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
+#if NOT_YET_COMPILING // another product version: OpenStashLogic, ApplicablePeriod, TaxYear.CurrentStashID/ApplicablePeriodID/ResetFields/PreviewFeedback and DatabaseSelector.GetCurrentOpenStashByCompany/SelectApplicablePeriodByID exist nowhere; no other copy, no caller
         /// <summary>
         /// Runs the tax-year calculation for one company under the screen lock, releasing a
         /// once-off lock in every case.
@@ -200,5 +201,6 @@ namespace RenveFen.Logic
                     await Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

@@ -77,8 +77,8 @@ namespace RenveFen.Logic
             // columns
             var columns = new Data.Grid.ColumnList();
             var colIndex = 0;
-            columns.AddColumn<string>(colIndex++, "Description", width: 100, type: Data.Grid.Column.ColumnTypes.Common, columnWidth: 100, headerTextAlign: 100);
-            columns.AddColumn<string>(colIndex++, "Sequence", width: 100, type: Data.Grid.Column.ColumnTypes.Common, columnWidth: 100, headerTextAlign: 100);
+            columns.AddColumn<string>(colIndex++, "Description", width: 100, type: Data.Grid.Column.ColumnTypes.Common, baseWidth: 100, minWidth: 100);
+            columns.AddColumn<string>(colIndex++, "Sequence", width: 100, type: Data.Grid.Column.ColumnTypes.Common, baseWidth: 100, minWidth: 100);
 
             //child list
             var rows = new Data.Grid.RowList();
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
                 };
                     // Rows are monitored and editable so a changed Sequence can be detected and
                     // saved.
-                    rows.AddRow(rowIndex++, monitorRecord: true, editable: true, xml: incomeCatList, cells: cellList);
+                    rows.AddRow(rowIndex++, readOnly: false, children: incomeCatList, cells: cellList);
                 }
             }
             else
@@ -128,7 +128,7 @@ namespace RenveFen.Logic
                     incomeCatData,
                     recordState
                 };
-                    rows.AddRow(rowIndex++, monitorRecord: true, editable: true, xml: incomeCatList, cells: cellList);
+                    rows.AddRow(rowIndex++, readOnly: false, children: incomeCatList, cells: cellList);
                 }
             }
 

@@ -8,7 +8,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Helpers;
 using DevExpress.Spreadsheet;
 using RenveFen.Tracer.Serilog.Adapters;
-using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using Workbook = DevExpress.Spreadsheet.Workbook;
 
 namespace RenveFen.Logic
 {
@@ -48,7 +48,7 @@ namespace RenveFen.Logic
             {
                 var estBreakdown = 
                 AssessableLossLimitationCalculator.GetBreakdown(
-                    db.GetAssessableLossLimitationDataForProvCtc(provHeader.ProvHeaderID, designatedEntityCompany, provEst.ProvEstimationTypeID) );
+                    GetAssessableLossLimitationDataForProvCtc(db, provHeader.ProvHeaderID, designatedEntityCompany, provEst.ProvEstimationTypeID) );
 
                 // The first breakdown becomes the result workbook and later ones are appended to
                 // it, keeping estimation-type order.

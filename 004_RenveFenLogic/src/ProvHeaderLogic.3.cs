@@ -23,7 +23,7 @@ public static partial class ProvHeaderLogic {
         try {
             // Database Selection
             DatabaseSelector.TrackProvHeader(db, provHeaderID);
-            var provEstimationTypes = SelectProvEstimationTypesForProvHeader(db, provHeaderID);
+            var provEstimationTypes = FetchHelper.SelectProvEstimationTypesForProvHeader(db, provHeaderID);
             // Only the count is used: the new column takes position count + 1, so two concurrent
             // adds would get the same position without the lock.
             var numTaxYears = DatabaseSelector.SelectProvHeaderColsForProvHeader(db, provHeaderID);

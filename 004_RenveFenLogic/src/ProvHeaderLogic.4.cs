@@ -11,6 +11,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer;
 using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
 
 namespace RenveFen.Logic
 {

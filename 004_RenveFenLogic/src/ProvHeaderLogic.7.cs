@@ -8,6 +8,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
 
 namespace RenveFen.Logic
 {

@@ -19,7 +19,7 @@ namespace RenveFen.Logic
         {
             // GetLockOrFail sits inside the try here, so the finally still removes a once-off lock
             // even when acquiring it throws. The Submit methods call it before their try.
-            using (_logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
+            using (Logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
                 try
                 {
                     // Get Lock Information
@@ -46,9 +46,10 @@ namespace RenveFen.Logic
                 }
         }
 
+#if NOT_YET_COMPILING // passes 005 TaskHeader/TaskMessage where the called submit helper takes the 002 DTOs and reads TaskHeader.ID; its other copy is ProvHeaderLogic.2.cs (listed out)
         public static async Task<string> SubmitForApproval(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
-            using (_logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
+            using (Logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
             {
                 // Get Lock Information
                 await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -90,10 +91,12 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // passes 005 TaskHeader/TaskMessage where the called submit helper takes the 002 DTOs and reads TaskHeader.ID; its other copy is ProvHeaderLogic.cs (listed out)
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
-            using (_logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
+            using (Logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
             {
                 // Get Lock Information
                 await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -132,5 +135,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -22,6 +22,7 @@ namespace RenveFen.Logic
     public static partial class RTCLogic
     {
 		#region RTC Transitional Credit Methods
+#if NOT_YET_COMPILING // waits on RTCLogic._detachCalculationItem (RTCLogic.11.cs copy needs copytargetignore and CalculationItem lock/status columns; RTCLogic.cs copy is another version)
 		public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> exceptionList = new List<string>();
@@ -76,6 +77,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
@@ -115,7 +117,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.cs
         public static async Task<bool> UpdateTransitionalCreditRefined(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -154,7 +155,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 		#endregion
     }
 }

@@ -96,7 +96,7 @@ namespace RenveFen.Logic
 
         #region CalcAsync
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.cs
+#if NOT_YET_COMPILING // copytargetignore, CalculationItem.CalculationItemStatusID/CalculationItemLockID/CalculationItemLockedFlag exist nowhere
         public static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int rtcHeaderID,
             long calculationItemID,

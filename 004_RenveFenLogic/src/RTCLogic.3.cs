@@ -444,6 +444,8 @@ namespace RenveFen.Logic
         /// <summary>
         /// Shared logger used by every method of this class.
         /// </summary>
+#if OTHER_VERSION // the same field is built from RTCLogic.4.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(RTCLogic));
+#endif
     }
 }

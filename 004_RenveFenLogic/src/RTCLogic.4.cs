@@ -14,9 +14,7 @@ namespace RenveFen.Logic
     public static partial class RTCLogic
     {
 
-#if OTHER_VERSION // the same field is built from RTCLogic.3.cs
         static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(RTCLogic));
-#endif
 
         /// <summary>
         /// Maps an item to a row of the tax period's workbook as a pass-through, then refreshes

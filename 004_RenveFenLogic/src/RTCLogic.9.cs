@@ -6,33 +6,24 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
-using RenveFen.Logic.SignalR;
 using RenveFen.Logic.Comments;
 using System.IO;
-using RenveFen.Logic.SignalR.Models;
 using Newtonsoft.Json;
-using RenveFen.Logic.Reporting.Models;
 using RenveFen.Data;
-using RenveFen.Framework.Model.Extensions;
-using Globalization = RenveFen.Localisation.Globalization;
 using DevExpress.Spreadsheet.Export.Xlsx;
-using RenveFen.Logic.ReviewReporting.Util;
 using Z.EntityFramework.Plus;
 using RenveFen.Utilities.Extensions;
-using RenveFen.Logic.Unit;
-using RenveFenDataCalculationDBModel;
 using MoreLinq;
-using RenveFen.Utilities.MemberInjection.Injector;
 using Application = System.Windows.Forms.Application;
-using RenveFen.Data.Excel.Models;
-using RenveFen.Data.Excel.Models.XLSXModels;
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic
 {
     public static partial class RTCLogic
     {
+#if OTHER_VERSION // the same field is built from RTCLogic.4.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(RTCLogic));
+#endif
 
         public static async Task UpdateCalculationGroup(
             IRenveFenDbContext db,

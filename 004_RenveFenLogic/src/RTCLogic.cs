@@ -86,6 +86,7 @@ namespace RenveFen.Logic
             );
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
         /// <summary>
         /// Updates the Credit Transfer cell in the grid.
         /// </summary>
@@ -132,6 +133,7 @@ namespace RenveFen.Logic
                 return UpdateTransitionalCreditRefinedPassthrough(db, rtcHeader, newValue, lockInfo);
             });
         }
+#endif
 
         private static bool UpdateTransitionalCreditRefinedPassthrough
             (IRenveFenDbContext db
@@ -162,6 +164,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.11.cs
         /// <summary>
         /// Updates the Credit Transfer cell in the grid.
         /// </summary>
@@ -207,6 +210,7 @@ namespace RenveFen.Logic
                 return UpdateTransitionalCreditUnrefinedPassthrough(db, rtcHeader, newValue, lockInfo);
             });
         }
+#endif
 
         private static bool UpdateTransitionalCreditUnrefinedPassthrough
             (IRenveFenDbContext db
@@ -238,6 +242,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.9.cs
         /// <summary>
         /// Updates a Calculation column only.
         /// </summary>
@@ -352,7 +357,9 @@ namespace RenveFen.Logic
                 }
             });
         }
+#endif
 
+#if NOT_YET_COMPILING // another version (CalculationItem.RTCItemID, LogDeletedDependency exist nowhere); the copy meant to build is RTCLogic.11.cs (waits on copytargetignore)
         /// <summary>
         /// Removes the calculation item from the data model.
         /// </summary>
@@ -411,6 +418,7 @@ namespace RenveFen.Logic
 
             return sourceOff.RTCItemID;
         }
+#endif
 
 
 #if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs

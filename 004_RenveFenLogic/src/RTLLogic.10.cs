@@ -104,7 +104,7 @@ namespace RenveFen.Logic
                             // The first non-history tax year by start date; its calculation item
                             // is removed after the loop, not during it, so the group iteration is
                             // not disturbed.
-                            var firstTY = taxYears.Where(ty => !ty.IsHistory).OrderBy(ty => ty.StartDate).FirstOrDefault();
+                            var firstTY = taxYears.Where(ty => !ty.DisplayOnly).OrderBy(ty => ty.StartDate).FirstOrDefault();
 
                             if (firstTY != null && item.TaxYearID != null && item.TaxYearID == firstTY.TaxYearID)
                             {

@@ -70,7 +70,7 @@ namespace RenveFen.Logic
                             var newCalcGroup = db.CalculationGroup.Create();
                             LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, c =>
                             {
-                                c.CalculationGroupDesc = calcGroup.CalculationGroupDesc;
+                                c.DisplayText = calcGroup.DisplayText;
                                 c.CalculationGroupRemarks = calcGroup.CalculationGroupRemarks;
                                 c.CalculationGroupStatus = calcGroup.CalculationGroupStatus;
                                 c.CreationLocked = calcGroup.CreationLocked;
@@ -156,7 +156,7 @@ namespace RenveFen.Logic
                         CalculationGroup calcGroupNew = calcGroup;
                         InitHelper.ProxyWithCopyBack<CalculationGroup>(calcGroupNew, cg => db.CalculationGroup.Create(), cg =>
                         {
-                            cg.CalculationGroupDesc = cell.CellDisplaytext;
+                            cg.DisplayText = cell.CellDisplaytext;
                         });
 
                         // Each cell is saved on its own. Cells handled before a failing cell stay
@@ -173,7 +173,7 @@ namespace RenveFen.Logic
                         CalculationGroup RTLOBCalcGroup = calcGroup;
                         InitHelper.ProxyWithCopyBack<CalculationGroup>(RTLOBCalcGroup, cg => db.CalculationGroup.Create(), cg =>
                         {
-                            cg.CalculationGroupDesc = cell.CellDisplaytext;
+                            cg.DisplayText = cell.CellDisplaytext;
                         });
                         await db.SaveChangesAsync();
                         // Old and new ID are the same here because the group keeps its ID. Only

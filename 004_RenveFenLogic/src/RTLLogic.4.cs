@@ -44,7 +44,7 @@ namespace RenveFen.Logic
                 {
                     // LastOrDefault returns null when the history is empty, so the header needs at
                     // least one tax year or this throws before anything is saved.
-                    o.AcceptedYear = obRTLLastAcceptedYear.Year;
+                    o.LastAcceptedTaxYearID = obRTLLastAcceptedYear.TaxYearID;
                 });
                 // The accepted year is saved on its own, before the branch, so it stays stored
                 // even if the copy or recalculation below throws.

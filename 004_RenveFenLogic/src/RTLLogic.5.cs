@@ -195,7 +195,7 @@ namespace RenveFen.Logic
                 // The third element of the mapping info for the row is used as the cell value;
                 // Convert.ToDecimal follows the current culture and throws if the text is not
                 // numeric.
-                string ssRef = hiddenMappingWorksheet.GetUsedRows()
+                var ssRef = hiddenMappingWorksheet.GetUsedRows()
                     .GetMappingInfo(row)
                     .Item3;
                 //Get the value from the spreadsheet

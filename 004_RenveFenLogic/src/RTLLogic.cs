@@ -218,7 +218,7 @@ namespace RenveFen.Logic
                 // matching opening balance item instead.
                 if (!applyToPRTL && obItem.CreatedByUserID != 0)
                 {
-                    obItem = InitHelper.ProxyWithCopyBack(obItem, (data) =>
+                    InitHelper.ProxyWithCopyBack(obItem, (data) =>
                     {
                         data.Value = data.Value - journalValue;
                         return data;
@@ -273,7 +273,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -319,7 +319,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -362,7 +362,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -405,7 +405,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -448,7 +448,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -491,7 +491,7 @@ namespace RenveFen.Logic
                             {
                                 if (CalculationLogic.JournalItemChange(taxJournalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                                 {
-                                    taxJournalItem = InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
+                                    InitHelper.ProxyWithCopyBack(taxJournalItem, (data) =>
                                     {
                                         data.DRValue = newDRValue;
                                         data.CRValue = newCRValue;
@@ -755,6 +755,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // CalculationItem.SearchValue, RTLItem.IsFixItem/RTLSection, InitHelper.ProxyWithCopyBackOnly/Require, LogLogic.LogAccess exist nowhere; the other copy (RTLLogic.14.cs) waits on db._detachCalculationItem/_detachCalcReviewComment, LogLogic.SelectRelatedRecords
         private async static Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             RTLItem rtlItem;
@@ -792,6 +793,7 @@ namespace RenveFen.Logic
 
             return await db.SaveChangesAsync();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)

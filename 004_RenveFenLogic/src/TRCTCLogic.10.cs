@@ -11,9 +11,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
-using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
-using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskHeader = RenveFen.Data.TaskHeader;
+using TaskMessage = RenveFen.Data.TaskMessage;
+using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
@@ -36,7 +36,7 @@ namespace RenveFen.Logic
 
                 var newState = DatabaseSelector.SelectCalculationStateByName(db, "Approval Requested");
 
-                LogLogic.LogChange(db.TransactionID, screenItem.TRYearID, lockInfo.UserID, screenItem, item => item.TRCalculationState = newState);
+                LogLogic.LogChange(db.TransactionID, screenItem.TRYearID, lockInfo.UserID, screenItem, item => item.CalculationStateID = newState.CalculationStateID);
 
                 // The new state is saved before any message is sent. If sending fails, the state
                 // change stays saved.
@@ -48,7 +48,7 @@ namespace RenveFen.Logic
                 // are given. If neither applies, an empty string is returned.
                 if (msg != null && msg.ResponseTo.HasValue)
                 {
-                    response = await MessageLogic.SendMessage(db, task.TaskHeaderID, msg, attachments, lockInfo);
+                    response = await MessageLogic.SendMessage(db, task.ID, msg, attachments, lockInfo);
                 }
                 else if (task != null && msg != null)
                 {
@@ -80,14 +80,14 @@ namespace RenveFen.Logic
 
                 var newState = DatabaseSelector.SelectCalculationStateByName(db, "Review Requested");
 
-                LogLogic.LogChange(db.TransactionID, screenItem.TRYearID, lockInfo.UserID, screenItem, item => item.TRCalculationState = newState);
+                LogLogic.LogChange(db.TransactionID, screenItem.TRYearID, lockInfo.UserID, screenItem, item => item.CalculationStateID = newState.CalculationStateID);
 
                 await db.SaveChangesAsync();
 
                 var response = string.Empty;
                 if (msg != null && msg.ResponseTo.HasValue)
                 {
-                    response = await MessageLogic.SendMessage(db, task.TaskHeaderID, msg, attachments, lockInfo);
+                    response = await MessageLogic.SendMessage(db, task.ID, msg, attachments, lockInfo);
                 }
                 else if (task != null && msg != null)
                 {
@@ -104,6 +104,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another model: CalculationGroup.Comments and XmlDataGridMultiplePaste.Comments/SourceEntity/SourceEntityID/Disregard/Amount/AddTo/Deemed/Fringe..., DatabaseSelector.SelectCalculationItemBySource exist nowhere
         /// <summary>
         /// Copies the pasted comments onto each referenced calculation group and logs each change.
         /// </summary>
@@ -132,7 +133,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: CalculationGroup.Comments and XmlDataGridMultiplePaste.Comments/SourceEntity/SourceEntityID/Disregard/Amount/AddTo/Deemed/Fringe..., DatabaseSelector.SelectCalculationItemBySource exist nowhere
         /// <summary>
         /// For each pasted row, Disregard true makes sure a calculation item exists for the source
         /// entity. Disregard false removes any existing item. Only newly added items are logged.
@@ -268,5 +271,6 @@ namespace RenveFen.Logic
             }
             return validationMessages;
         }
+#endif
     }
 }

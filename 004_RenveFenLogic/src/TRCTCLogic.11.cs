@@ -15,6 +15,20 @@ namespace RenveFen.Logic
 {
     public static partial class TRCTCLogic
     {
+        /// <summary>
+        /// The mapper that copies a pasted grid cell onto the calculation item it names: only the
+        /// pasted display text is written (as CTCLogic.UpdateCalculationItem sets DisplayText).
+        /// </summary>
+        private static class AutoMapperFactory
+        {
+            private static readonly IMapper dbUpdate = new MapperConfiguration(cfg =>
+                cfg.CreateMap<XmlDataGridMultiplePaste, CalculationItem>()
+                   .ForMember(d => d.DisplayText, o => o.MapFrom(c => c.CellDisplaytext))
+                   .ForAllOtherMembers(o => o.Ignore())).CreateMapper();
+
+            internal static IMapper DBUpdate() => dbUpdate;
+        }
+
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             // Taken before the try, so if getting the lock fails, the finally never removes a lock

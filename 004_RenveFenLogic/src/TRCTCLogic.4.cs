@@ -84,7 +84,7 @@ namespace RenveFen.Logic
                     var trYear = db.TRYear.Include(x => x.Company).Single(tryear => tryear.TRYearID == trYearID);
 
                     var stateList = DatabaseSelector.SelectAllCalculationStates(db);
-                    var state = stateList.Where(b => b.StateName == trYear.StateName).FirstOrDefault();
+                    var state = stateList.Where(b => b.CalculationStateID == trYear.CalculationStateID).FirstOrDefault();
 
                     // When the state check does not pass, the method returns before any reply is
                     // sent; the finally block still releases a once-off lock.
@@ -94,9 +94,8 @@ namespace RenveFen.Logic
 
                         LogLogic.LogChange(db.TransactionID, trYear.TRYearID, lockInfo.UserID, trYear, x =>
                         {
-                            x.StateName = approvedState.StateName;
+                            x.CalculationStateID = approvedState.CalculationStateID; // the model keeps the state by ID only (no StateName/StateID on TRYear)
                             x.DateApproved = DateTime.Now;
-                            x.StateID = approvedState.StateID;
                         });
 
                         // The approval is saved before any message is sent, so a failure while

@@ -17,6 +17,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRCTCLogic
     {
+#if NOT_YET_COMPILING // CreateSpecialCTTRXML exists nowhere and CreateNormalCTTRXML (TRCTCLogic.6.cs) is written against another grid API (CreateHelper.AddCell/AddColumn/AddRow argument names)
         public static async Task<GridResult> CreateCTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, string[] roles)
         {
             // Tax returns with income categories need the special export; all others use the
@@ -30,6 +31,7 @@ namespace RenveFen.Logic
                 return await CreateNormalCTTRXML(db, trYearID, showFC, lockInfo, roles);
             }
         }
+#endif
 
         public static async Task ClearFixedRebate(IRenveFenDbContext db, int trFixedRebateID, LockInfo lockInfo)
         {
@@ -60,7 +62,7 @@ namespace RenveFen.Logic
             CalculationApproval result = 0;
 
             TRYear trYear = DatabaseSelector.SelectTRYear(db, trYearID);
-            CalculationState[] databaseStates = DatabaseSelector.SelectAllCalculationStates(db);
+            var databaseStates = DatabaseSelector.SelectAllCalculationStates(db);
             CalculationState actualCalculationState = databaseStates.FirstOrDefault(cs => trYear.CalculationStateID == cs.CalculationStateID);
 
             // The approval checks below run only when CheckState returns a positive value for the
@@ -103,7 +105,7 @@ namespace RenveFen.Logic
                 {
                     // Item2 of the returned pair decides whether this mapping's worksheet row
                     // raises an already-mapped flag.
-                    Tuple<int, bool> rowInfo = WorkbookUtils.GetMappingInfo(allRows, wsm.WorksheetRow);
+                    var rowInfo = WorkbookUtils.GetMappingInfo(allRows, wsm.WorksheetRow);
 
                     if (rowInfo.Item2)
                     {

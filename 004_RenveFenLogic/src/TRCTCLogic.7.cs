@@ -16,13 +16,14 @@ using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
 using System.Threading.Tasks;
 using SaveOptions = System.Xml.Linq.SaveOptions;
-using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using Workbook = DevExpress.Spreadsheet.Workbook;
 
 namespace RenveFen.Logic {
   public static partial class TRCTCLogic {
 
     //--------------------------------------------------------------------------
 
+#if NOT_YET_COMPILING // needs CreateCTXML (TRCTCLogic.5.cs), wrapped: CreateSpecialCTTRXML exists nowhere
     public static async Task<string> GetCTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, string[] roles) {
 
       var (ctcXml, grid) = await CreateCTXML(db, trYearID, showFC, lockInfo, roles);
@@ -33,6 +34,7 @@ namespace RenveFen.Logic {
 
       return xml.ToXML().ToString(SaveOptions.DisableFormatting);
     }
+#endif
 
     //--------------------------------------------------------------------------
 

@@ -14,7 +14,7 @@ using RenveFen.Tracer;
 using RenveFen.Tracer.Serilog;
 using RenveFen.Utilities;
 using TaskMessage = RenveFen.Data.TaskMessage;
-using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
 
 namespace RenveFen.Logic
 {

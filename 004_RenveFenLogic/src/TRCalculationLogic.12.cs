@@ -15,6 +15,7 @@ using RenveFen.Logic.Helpers;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
 using RenveFen.Data;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic
 {
@@ -37,7 +38,7 @@ namespace RenveFen.Logic
             // When no approved accrual calculation is found, an empty header is used instead. Its
             // default TaxPeriodId then drives both the exchange rate and the tax period lookups.
             var AccrualTax = await CalculationLogic.GetClosestApprovedAccrualCalculation(db, currentCompany.CompanyID, year.EndDate) ?? new CalcHeader();
-            var exchangeRate = FetchHelper.FetchExchangeRate(db, AccrualTax.TaxPeriodId, localCurrency.CurrencyID, functionalCurrency.CurrencyID, out ExchangeRateType exchangeRateType);
+            var exchangeRate = FetchHelper.FetchExchangeRate(db, AccrualTax.TaxPeriodId, localCurrency.CurrencyID, functionalCurrency.CurrencyID, out bool exchangeRateType);
             var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, AccrualTax.TaxPeriodId);
             // Hyperinflation is judged at the start of the accrual tax period, not at the return
             // year, and every AtAverageRate call below depends on it.

@@ -13,6 +13,14 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
@@ -50,8 +58,8 @@ namespace RenveFen.Logic
             // number greater than zero.
             bool miningCompany = incomeCategories.Any(ic => (ic.HasMiningIncome) && ic.MineNumber > 0);
 
-            LC thisLC = FetchHelper.SelectLC(db, thisCompany.CompanyID, thisTRYear.EndDate);
-            FC thisFC = FetchHelper.SelectFC(db, thisCompany.CompanyID, thisTRYear.EndDate);
+            var thisLC = FetchHelper.SelectLC(db, thisCompany.CompanyID, thisTRYear.EndDate);
+            var thisFC = FetchHelper.SelectFC(db, thisCompany.CompanyID, thisTRYear.EndDate);
             // When no approved accrual calculation exists, an empty CalcHeader is used, so the
             // exchange rate, tax period, CIC rates and validity checks are all looked up with its
             // default TaxPeriodId and DateCreated.
@@ -147,7 +155,7 @@ namespace RenveFen.Logic
                 // The royalty figure lives in the CTC_T item with sequence 2. The per-category
                 // loop below treats the sequence-1 item specially when deciding whether the RTC
                 // must be recalculated.
-                CalculationItem itemCalcItem = calcItems.FilterBySequence(calcItems.FilterByGroup(groupCTCt.CalculationGroupID), 2);
+                CalculationItem itemCalcItem = calcItems.FilterByGroup(groupCTCt.CalculationGroupID).FilterBySequence(2);
 
                 CalculationGroup groupTRRTC = calculationGroupTRRTC.FilterByCode("RTC_J");
                 CalculationItem itemCalcItemTRRTC = calculationItemTRRTC.FilterByGroup(groupTRRTC.CalculationGroupID).FilterByDisplayText("Royalty net expense");
@@ -967,7 +975,7 @@ namespace RenveFen.Logic
                         }
                     }
 
-                    CalculationItem calcItemTotalTCTC = calcItems.FilterBySequence(calcItems.FilterByGroup(groupCTCs.CalculationGroupID), 1);
+                    CalculationItem calcItemTotalTCTC = calcItems.FilterByGroup(groupCTCs.CalculationGroupID).FilterBySequence(1);
 
                     var dataTCTC = new CalculationLogic.GoldMiningLossAllocationData<int>();
                     dataTCTC.SetColumns(incomeCategories.Select(cic => cic.CompanyIncomeCategoryID));
@@ -2067,6 +2075,21 @@ namespace RenveFen.Logic
             {
                 await CalculateTRRTC(db, trYearID, lockInfo);
             }
+        }
+
+        /// <summary>
+        /// Loads (tracks) the year's CTC lines of one income category into the context, so the line
+        /// whose change is being logged is saved with the rest of the calculation.
+        /// </summary>
+        private static List<TRCTCItem> TrackTRCTCLine(IRenveFenDbContext db, int trYearID, int? companyIncomeCategoryID)
+        {
+            return db.TRCTCItem.Where(x => x.TRYearID == trYearID && x.CompanyIncomeCategoryID == companyIncomeCategoryID).ToList();
+        }
+
+        /// <summary>Loads (tracks) all CTC lines of the year into the context.</summary>
+        private static List<TRCTCItem> TrackTRCTCLine(IRenveFenDbContext db, int trYearID)
+        {
+            return db.TRCTCItem.Where(x => x.TRYearID == trYearID).ToList();
         }
     }
 }

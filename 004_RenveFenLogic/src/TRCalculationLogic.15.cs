@@ -11,7 +11,9 @@ namespace RenveFen.Logic
 {
     public static partial class TRCalculationLogic
     {
+#if OTHER_VERSION // the copy built is TRCalculationLogic.23.cs
         static LOG.LoggerAdapter logger = LOG.LogManagerAdapter.GetLogger(typeof(TRCalculationLogic));
+#endif
 
         /// <summary>
         /// Calculates the current tax charge for one return year; lockInfo is passed through

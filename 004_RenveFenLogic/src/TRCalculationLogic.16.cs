@@ -8,6 +8,10 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Data;
 using RenveFen.Logic.Calculations.Global;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 // ReSharper disable LoopCanBeConvertedToQuery
 
@@ -34,7 +38,7 @@ namespace RenveFen.Logic
             if (calcHeader != null)
             {
                 bool isRestricted = false;
-                var er = FetchHelper.FetchExchangeRate(db, calcHeader.TaxPeriodId, currLC.CurrencyID, currFC.CurrencyID, ref isRestricted);
+                var er = FetchHelper.FetchExchangeRate(db, calcHeader.TaxPeriodId, currLC.CurrencyID, currFC.CurrencyID, out isRestricted);
                 var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
                 var isLocalCurrencyHyperInflationary = await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, trYear.CompanyID, taxPeriod.StartDate);
 
@@ -78,13 +82,13 @@ namespace RenveFen.Logic
                     // Assumes a tax period ends before this year's start and that it has a
                     // predecessor; otherwise the following lookups receive null.
                     var taxPeriodPrevious = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, lastTaxPeriod); 
-                    oiERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, currLCPrior.CurrencyID, currLC.CurrencyID, ref oiERisRestricted);
-                    oiOpeningERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, currLC.CurrencyID, currFC.CurrencyID, ref oiOpeningERisRestricted);
+                    oiERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, currLCPrior.CurrencyID, currLC.CurrencyID, out oiERisRestricted);
+                    oiOpeningERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, currLC.CurrencyID, currFC.CurrencyID, out oiOpeningERisRestricted);
 
                     // SelectFC at the previous period end gives the currency used for the earlier
                     // closing rate.
                     CompanyCurrency lcPrior = FetchHelper.SelectFC(db, trYear.CompanyID, taxPeriodPrevious.EndDate);
-                    oiClosingERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, lcPrior.CurrencyID, currFC.CurrencyID, ref oiClosingERisRestricted);
+                    oiClosingERItem = FetchHelper.FetchExchangeRate(db, taxPeriodPrevious.TaxPeriodID, lcPrior.CurrencyID, currFC.CurrencyID, out oiClosingERisRestricted);
                 }
 
                 var dtItemList = await DatabaseSelector.SelectTRDTCItems(db, trYearID);

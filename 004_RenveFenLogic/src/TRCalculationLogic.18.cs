@@ -18,6 +18,20 @@ namespace RenveFen.Logic
     {
         #region Journal
 
+        /// <summary>Codes of the company journals this calculation writes (CompanyJournal.Code).</summary>
+        private static class JournalCode
+        {
+            public const string JN_01 = "JN_01";
+            public const string JN_20 = "JN_20";
+            public const string JN_21 = "JN_21";
+        }
+
+        /// <summary>Code of the royalty tax calculation group read for the RTC journals.</summary>
+        private static class RTCGroupCode
+        {
+            public const string RTC_J = "RTC_J";
+        }
+
         public static async Task CalculateTRJournal(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
         {
             int decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);
@@ -37,7 +51,7 @@ namespace RenveFen.Logic
                 companyCurrencyFC.CurrencyID,
                 out bool reversing);
 
-            var taxPeriod = await db.SelectTaxPeriod(calcHeader.TaxPeriodId);
+            var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
 
             //check if functional currency is hyperinflationary - this changes FC conversion
             var isFunctionalCurrencyHyperInflationary = await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, trYear.CompanyID, taxPeriod.StartDate);
@@ -66,10 +80,10 @@ namespace RenveFen.Logic
             if(checkZeroRecord)
             {
                 if (TRJournalItemChange(CTCJournalItem,
-                    yearToDateDRValue: Current_DR,
+                    ytdDRValue: Current_DR /* the model holds no WPE/LC copies of the value (TRJournalItem.YearToDateDRValue is the local one),
                     yearToDateDRValueWPE: Current_DR,
                     yearToDateDRValueLC: Current_DR,
-                    yearToDateDRValueWPELC: Current_DR))
+                    yearToDateDRValueWPELC: Current_DR */))
                 {
                     // A CreatedByUserID of zero marks an item that has not been stored yet, so a
                     // new entity is created for it before the change is logged.
@@ -93,8 +107,8 @@ namespace RenveFen.Logic
 
             // Items with no CIC_ID are matched as 0, so they only count if the split lists 0 under
             // refined or unrefined.
-            var refinedRTCItems = rtcItems.Where(a => cicSplitIDs.Refined.Contains(a.CIC_ID.GetValueOrDefault())).ToList();
-            var unrefinedRTCItems = rtcItems.Where(a => cicSplitIDs.Unrefined.Contains(a.CIC_ID.GetValueOrDefault())).ToList();
+            var refinedRTCItems = rtcItems.Where(a => cicSplitIDs[RTCLogic.RTCIncomeType.Refined].Contains(a.CompanyIncomeCategoryID.GetValueOrDefault())).ToList();
+            var unrefinedRTCItems = rtcItems.Where(a => cicSplitIDs[RTCLogic.RTCIncomeType.Unrefined].Contains(a.CompanyIncomeCategoryID.GetValueOrDefault())).ToList();
 
             // The debit is the movement, new value minus previous value, with a missing previous
             // value taken as 0. For example, new values of 150 and 30 against previous values of
@@ -121,10 +135,10 @@ namespace RenveFen.Logic
             if(checkZeroRecord)
             {
                 if (TRJournalItemChange(RTCRefinedJournalItem,
-                    yearToDateDRValue: Current_Refined_DR,
+                    ytdDRValue: Current_Refined_DR /* the model holds no WPE/LC copies of the value (TRJournalItem.YearToDateDRValue is the local one),
                     yearToDateDRValueWPE: Current_Refined_DR,
                     yearToDateDRValueLC: Refined_DR,
-                    yearToDateDRValueWPELC: Refined_DR))
+                    yearToDateDRValueWPELC: Refined_DR */))
                 {
                     if (newItem = RTCRefinedJournalItem.CreatedByUserID == 0)
                     {
@@ -144,10 +158,10 @@ namespace RenveFen.Logic
             if(checkZeroRecord)
             {
                 if (TRJournalItemChange(RTCUnrefinedJournalItem,
-                    yearToDateDRValue: Current_Unrefined_DR,
+                    ytdDRValue: Current_Unrefined_DR /* the model holds no WPE/LC copies of the value (TRJournalItem.YearToDateDRValue is the local one),
                     yearToDateDRValueWPE: Current_Unrefined_DR,
                     yearToDateDRValueLC: Unrefined_DR,
-                    yearToDateDRValueWPELC: Unrefined_DR))
+                    yearToDateDRValueWPELC: Unrefined_DR */))
                 {
                     if (newItem = RTCUnrefinedJournalItem.CreatedByUserID == 0)
                     {
@@ -176,16 +190,16 @@ namespace RenveFen.Logic
                     fcValue = Math.Round(fcValue, decimalPlaces);
 
                     if (TRJournalItemChange(tbItem,
-                        yearToDateDRValueFC: fcYTDValue,
-                        yearToDateDRValueWPEFC: fcYTDValue,
-                        DRValueFC: fcValue,
-                        DRValueWPEFC: fcValue))
+                        fcYTDDRValue: fcYTDValue, /* no WPE copy in the model
+                        yearToDateDRValueWPEFC: fcYTDValue, */
+                        fcDRValue: fcValue /*,
+                        DRValueWPEFC: fcValue */))
                     {
                         var existingTbItem = db.TrackTRJournalItem(tbItem.TRJournalItemID);
                         // The change is logged only for items that have already been stored.
                         if (existingTbItem.CreatedByUserID != 0)
                         {
-                            LogLogic.LogChange(db.TransactionID, existingTbItem.TRJournalItemID, lockInfo.UserID, existingTbItem, i => i.YearToDateDRValueFC = fcYTDValue);
+                            LogLogic.LogChange(db.TransactionID, existingTbItem.TRJournalItemID, lockInfo.UserID, existingTbItem, i => i.FCYearToDateDRValue = fcYTDValue);
                         }
                     }
                 }

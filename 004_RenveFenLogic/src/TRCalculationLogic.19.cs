@@ -11,6 +11,12 @@ using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
@@ -797,7 +803,7 @@ namespace RenveFen.Logic
                             thisTRRTCHeader,
                             a =>
                             {
-                                a.NewRoyaltyPercentageRefined = taxReturnRoyaltyCalculation.RoyaltyPercentageByIncomeType(incomeType);
+                                a.NewRoyaltyPctRefined = taxReturnRoyaltyCalculation.EntityRoyaltyPercentageByIncomeType(incomeType);
                             });
                     }
                     else
@@ -806,7 +812,7 @@ namespace RenveFen.Logic
                             thisTRRTCHeader,
                             a =>
                             {
-                                a.NewRoyaltyPercentageUnrefined = taxReturnRoyaltyCalculation.RoyaltyPercentageByIncomeType(incomeType);
+                                a.NewRoyaltyPctUnrefined = taxReturnRoyaltyCalculation.EntityRoyaltyPercentageByIncomeType(incomeType);
                             });
                     }
 
@@ -850,7 +856,7 @@ namespace RenveFen.Logic
                             thisTRRTCHeader,
                             a =>
                             {
-                                a.NewRoyaltyPercentageRefined = taxReturnRoyaltyCalculation.OverallRoyaltyPercentageByIncomeType(incomeType);
+                                a.NewRoyaltyPctRefined = taxReturnRoyaltyCalculation.OverallRoyaltyPercentageByIncomeType(incomeType);
                             });
                     }
                     else
@@ -859,7 +865,7 @@ namespace RenveFen.Logic
                             thisTRRTCHeader,
                             a =>
                             {
-                                a.NewRoyaltyPercentageUnrefined = taxReturnRoyaltyCalculation.OverallRoyaltyPercentageByIncomeType(incomeType);
+                                a.NewRoyaltyPctUnrefined = taxReturnRoyaltyCalculation.OverallRoyaltyPercentageByIncomeType(incomeType);
                             });
                     }
 

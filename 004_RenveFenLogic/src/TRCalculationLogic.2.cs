@@ -10,7 +10,7 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic
 {
-    public static class TRCalculationLogic
+    public static partial class TRCalculationLogic
     {
         /// <summary>
         /// Matches "JN" followed only by spaces, ignoring case. For example "jn  " matches, but
@@ -42,6 +42,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // the copies built are TRCalculationLogic.18.cs, TRCalculationLogic.17.cs and TRCalculationLogic.10.cs (this copy only forwards to IndirectTaxReturnCalculationLogic/TravelReturnHelpers, which exist nowhere)
         /// <summary>
         /// Every public change method here follows the same order: load the record, check the tax
         /// return year's edit lock, and only then delegate. If the lock does not match, the method
@@ -100,6 +101,7 @@ namespace RenveFen.Logic
             // GetTRYearByID is not given db, so the year may be loaded outside this context.
             await IndirectTaxReturnCalculationLogic.CalculateAllTRDTJournals(db, (await TravelReturnHelpers.GetTRYearByID(trYearID)));
         }
+#endif
 
         /// <summary>
         /// Unlike TRJournalItemChange, every value here is required and all eight, local and
@@ -124,6 +126,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // the copy built is TRCalculationLogic.16.cs (this copy only forwards to IndirectTaxReturnCalculationLogic/TravelReturnHelpers, which exist nowhere)
         public static async Task CalculateTRDTC(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
         {
             TRYear trYear = await (from year in db.TRYear
@@ -144,6 +147,7 @@ namespace RenveFen.Logic
             // lock.
             await CalculateAllTRDTJournals(db, trYear.TRYearID, null);
         }
+#endif
 
         private static bool trCTCItemChange(TRCTCItem trCTCItem, decimal newValue, decimal newFCValue)
         {
@@ -177,7 +181,7 @@ namespace RenveFen.Logic
                           where y.TRYearID == contextWithAssessableLossData.taxReturnYearId
                           select y).Single();
 
-            var isDesignatedEntity = CompanyLogic.IsADesignatedEntity(db, thisCompany.CompanyID, contextWithAssessableLossData.taxReturnYearId);
+            var isDesignatedEntity = CompanyLogic.IsADesignatedEntity(db, thisCompany.CompanyID);
 
             // MinusOne is the value passed on when the company does not qualify, so that the
             // calculator can tell it apart from a real percentage such as 80.
@@ -204,6 +208,7 @@ namespace RenveFen.Logic
 
             return assessableLossData;
         }
+#if OTHER_VERSION // the copies built are TRCalculationLogic.12.cs, TRCalculationLogic.14.cs and TRCalculationLogic.15.cs (this copy only forwards to IndirectTaxReturnCalculationLogic/TravelReturnHelpers, which exist nowhere)
         public static async Task CalculateNormalTRCTC(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
         {
             App currentApp = db.CurrentApp;
@@ -251,7 +256,9 @@ namespace RenveFen.Logic
 
             await IndirectTaxReturnCalculationLogic.CalculateTRCTC(db, trYear);
         }
+#endif
 
+#if OTHER_VERSION // the copies built are TRCalculationLogic.22.cs (CreateItemDocumentXML) and RenveFen.Logic.cs (GetItemDocumentXML)
         /// <summary>
         /// Returns an empty GridResult instead of throwing when the lock does not match.
         /// </summary>
@@ -304,6 +311,7 @@ namespace RenveFen.Logic
             // NullReferenceException. It also throws if more than one item matches.
             return trCTCItem.CreateItemDocumentXML(db, roles);
         }
+#endif
 
         /// <summary>
         /// value is nullable, so a null value counts as a change whenever the stored
@@ -321,6 +329,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // the copy built is TRCalculationLogic.19.cs (this copy only forwards to IndirectTaxReturnCalculationLogic/TravelReturnHelpers, which exist nowhere)
         public static async Task CalculateTRRTC(IRenveFenDbContext db,
              int trYearID,
              LockInfo lockInfo)
@@ -338,7 +347,9 @@ namespace RenveFen.Logic
             await IndirectTaxReturnCalculationLogic.CalculateTRRTC(db, trYear);
 
         }
+#endif
 
+#if OTHER_VERSION // the copy built is TRCalculationLogic.8.cs
         /// <summary>
         /// The comment is attached to the year under calculationType, group and optional item. The
         /// year is loaded first so the lock check can use its ID.
@@ -362,7 +373,9 @@ namespace RenveFen.Logic
 
             return;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is TRCalculationLogic.24.cs
         public static async Task UpdateGeneralComment(IRenveFenDbContext db, long trCommentID, string comment, LockInfo lockInfo)
         {
             App currentApp = db.CurrentApp;
@@ -380,5 +393,6 @@ namespace RenveFen.Logic
 
             await trComment.UpdateGeneralComment(comment);
         }
+#endif
     }
 }

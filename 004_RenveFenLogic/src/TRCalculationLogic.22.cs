@@ -12,6 +12,8 @@ using RenveFen.Utilities;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
+using User = RenveFen.Framework.Model.Entities.User;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
 
 namespace RenveFen.Logic
 {
@@ -149,6 +151,7 @@ namespace RenveFen.Logic
 
         #region Overviews
 
+#if NOT_YET_COMPILING // another version: no caller; reads DatabaseSelector.SelectCalculationType, SelectTRReviewComments*, TRCTCLogic.GetSpecificTRPICUsers, TRORCLogic, TRReviewComment.ModifiedOn/UserFirstName, Company.DateFormat, GridComment/GridElements that exist nowhere
         /// <exception cref="CalcException">Thrown when a calculation error occurs.</exception>
         public static async Task<GridResult> CreateOverviewXML(IRenveFenDbContext db, string calculationType, int trYearID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
         {
@@ -270,6 +273,7 @@ namespace RenveFen.Logic
             return new GridResult(xmlGridParams, grid);
         }
 
+#endif
         #endregion
 
         #endregion

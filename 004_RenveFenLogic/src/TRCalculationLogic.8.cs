@@ -12,6 +12,12 @@ namespace RenveFen.Logic
 {
     public static partial class TRCalculationLogic
     {
+        /// <summary>The clock the stored creation stamps use: the time cut to whole seconds.</summary>
+        private static class ProjectDateTime
+        {
+            internal static DateTime Truncate(DateTime value) => new DateTime(value.Ticks - value.Ticks % TimeSpan.TicksPerSecond, value.Kind);
+        }
+
         /// <summary>
         /// Stores a joined document for the tax year and returns its ID. It creates no link to a
         /// calculation group or item.
@@ -30,7 +36,7 @@ namespace RenveFen.Logic
             try
             {
                 // Create Document
-                string doc = FileUtils.JoinFile(document);
+                var doc = FileUtils.JoinFile(document);
                 long trDocumentID = 0;
                 var calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
                 var newTRDocument = db.TRDocument.Create();
@@ -45,9 +51,9 @@ namespace RenveFen.Logic
                                 newTR.TRYearID = trYearID;
                                 newTR.FileName = fileName;
                                 newTR.CalculationTypeID = calcType.CalculationTypeID;
-                                newTR.Document = doc;
-                                newTR.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newTR.CreationUserID = lockInfo.UserID;
+                                newTR.SupportingDocument = doc;
+                                newTR.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newTR.CreatedByUserID = lockInfo.UserID;
                             });
 
                 // The ID is read only after LogChange has run the callback.
@@ -84,7 +90,7 @@ namespace RenveFen.Logic
             {
 
                 var calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
-                string doc = FileUtils.JoinFile(document);
+                var doc = FileUtils.JoinFile(document);
 
                 // Create Document
                 var newTRDocument = db.TRDocument.Create();
@@ -97,9 +103,9 @@ namespace RenveFen.Logic
                                 newTR.TRYearID = trYearID;
                                 newTR.FileName = fileName;
                                 newTR.CalculationTypeID = calcType.CalculationTypeID;
-                                newTR.Document = doc;
-                                newTR.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newTR.CreationUserID = lockInfo.UserID;
+                                newTR.SupportingDocument = doc;
+                                newTR.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newTR.CreatedByUserID = lockInfo.UserID;
                             });
 
                 // Get sequence and increment it.
@@ -127,7 +133,7 @@ namespace RenveFen.Logic
                                     // Each call to DateTime.Now is truncated on its own, so these
                                     // dates and the creation dates below may differ if the clock
                                     // crosses a truncation boundary.
-                                    item.ValidToDate = ProjectDateTime.Truncate(DateTime.Now);
+                                    item.Active = false; // the model retires a link by Active (it has no ValidToDate)
                                 });
                 }
 
@@ -148,8 +154,8 @@ namespace RenveFen.Logic
                                 newTRItem.CalculationItemID = calculationItemID;
                                 newTRItem.Sequence = sequence;
                                 newTRItem.CalculationTypeID = calcType.CalculationTypeID;
-                                newTRItem.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newTRItem.CreationUserID = lockInfo.UserID;
+                                newTRItem.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newTRItem.CreatedByUserID = lockInfo.UserID;
 
                             });
             }
@@ -193,8 +199,8 @@ namespace RenveFen.Logic
                                 newTRItem.CalculationGroupID = calculationGroupID;
                                 newTRItem.CalculationItemID = calculationItemID;
                                 newTRItem.CalculationTypeID = calcType.CalculationTypeID;
-                                newTRItem.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newTRItem.CreationUserID = lockInfo.UserID;
+                                newTRItem.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newTRItem.CreatedByUserID = lockInfo.UserID;
 
                             });
             }
@@ -236,8 +242,8 @@ namespace RenveFen.Logic
                                 newComment.CalculationGroupID = calculationGroupID;
                                 newComment.CalculationItemID = calculationItemID;
                                 newComment.CalculationTypeID = calcType.CalculationTypeID;
-                                newComment.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newComment.CreationUserID = lockInfo.UserID;
+                                newComment.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newComment.CreatedByUserID = lockInfo.UserID;
                                 newComment.Comment = comment;
                             });
             }
@@ -278,8 +284,8 @@ namespace RenveFen.Logic
                                 newComment.TRYearID = trYearID;
                                 newComment.CalculationGroupID = calculationGroupID;
                                 newComment.CalculationItemID = calculationItemID;
-                                newComment.CreationDate = ProjectDateTime.Truncate(DateTime.Now);
-                                newComment.CreationUserID = lockInfo.UserID;
+                                newComment.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
+                                newComment.CreatedByUserID = lockInfo.UserID;
                                 newComment.Comment = comment;
                             });
             }

@@ -8,6 +8,11 @@ using RenveFen.Logic.Calculations.Global;
 using System.Data.Entity;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {

@@ -59,13 +59,13 @@ namespace RenveFen.Logic
                 }
 
                 // Only company journals whose code matches REGEX_NEWJN are kept for clearing.
-                companyJournals.RemoveAll(cj => !CalculationLogic.REGEX_NEWJN.IsMatch(cj.Code));
+                companyJournals.RemoveAll(cj => !TRCalculationLogic.REGEX_NEWJN.IsMatch(cj.Code));
 
                 /* Clear journal items linked to the calculation item of the DTC item.
                  */
                 foreach (var cj in companyJournals)
                 {
-                    if (CalculationLogic.REGEX_NEWJN.IsMatch(cj.Code))
+                    if (TRCalculationLogic.REGEX_NEWJN.IsMatch(cj.Code))
                     {
                         foreach (var trji in EF.FilterByCompanyJournal(trJournalItems, cj.CompanyJournalID))
                         {

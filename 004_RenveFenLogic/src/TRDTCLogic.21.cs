@@ -101,7 +101,7 @@ namespace RenveFen.Logic
                     foreach (var tji in trJournalItems)
                     {
                         var jn = journalCodes.FilterItem(tji.CompanyJournalID);
-                        if (CalculationLogic.REGEX_NEWJN.IsMatch(jn.Code))
+                        if (TRCalculationLogic.REGEX_NEWJN.IsMatch(jn.Code))
                         {
                             var isMatch = tji.CalculationItemID != null && item.CalculationItemID != null && tji.CalculationItemID == item.CalculationItemID;
                             if (isMatch)
@@ -184,7 +184,7 @@ namespace RenveFen.Logic
                         foreach (var tji in trJournalItems)
                         {
                             var jn = journalCodes.FilterItem(tji.CompanyJournalID);
-                            if (CalculationLogic.REGEX_NEWJN.IsMatch(jn.Code))
+                            if (TRCalculationLogic.REGEX_NEWJN.IsMatch(jn.Code))
                             {
                                 var isMatch = tji.CalculationItemID != null && linkedItem.CalculationItemID != null && tji.CalculationItemID == linkedItem.CalculationItemID;
                                 if (isMatch)

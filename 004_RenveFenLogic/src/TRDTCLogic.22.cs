@@ -10,6 +10,7 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -30,7 +31,7 @@ namespace RenveFen.Logic
 
 				LogLogic.LogChange<TRDTCItem>(db.TransactionID, tRDTCItem.TRDTCItemID, lockInfo.UserID, tRDTCItem, i =>
 				{
-					i.IsNonMonitoring = !i.IsNonMonitoring;
+					i.IsNonMonetary = !i.IsNonMonetary;
 				});
 
 				// The toggled flag is saved before recalculating, so the journal and DTC
@@ -96,6 +97,7 @@ namespace RenveFen.Logic
 		}
 
 		#endregion
+#if NOT_YET_COMPILING // another model: CalculationItem.TemplateColumn/CalculationColumn, TRDTCItem.AccountCode, CalculationGroup.CalculationType(ID), SwapSourceToDTC/SwapDTCToSource exist nowhere (its TRDTCLogic.2.cs copy is another model too)
 		/// <summary>
 		/// Hàm xử lý cập nhật bảng CalculationItem.
 		/// </summary>
@@ -171,5 +173,6 @@ namespace RenveFen.Logic
 				ExceptionDispatchInfo.Capture(exception).Throw();
 			return CalculationResult;
 		}
+#endif
 	}
 }

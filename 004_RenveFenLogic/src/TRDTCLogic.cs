@@ -17,7 +17,7 @@ namespace RenveFen.Logic
         {
             // Any mapping whose two percentage fields differ counts as a mismatch; a year with no
             // current-tax items or no mappings yields false.
-            var mismatch = await db.TRCTCItem.Where(x => x.TRYearID == trYearID).SelectMany(x => x.TRDTCMappings).AnyAsync(x => x.Percentages1 != x.Percentages2);
+            var mismatch = await db.TRCTCItem.Where(x => x.TRYearID == trYearID).SelectMany(x => x.TRDTCMapping).AnyAsync(x => x.Percentages1 != x.Percentages2);
             return mismatch;
         }
 
@@ -112,6 +112,7 @@ namespace RenveFen.Logic
             return value;
         }
 
+#if NOT_YET_COMPILING // GetDTCItem(row, db) exists nowhere; other copies TRDTCLogic.4.cs/.5.cs do not compile yet
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             // Only the second part of the decoded tag selects the branch; any other tag adds no
@@ -129,6 +130,7 @@ namespace RenveFen.Logic
                     break;
             }
         }
+#endif
 
         internal static bool UpdateMappedItemValuePassthrough(IRenveFenDbContext db, TRDTCItem trDTItem, int decimalPlaces, string itemType, decimal value, LockInfo lockInfo)
         {
@@ -165,10 +167,12 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // the copy built is TRDTCLogic.14.cs (this one has an empty body)
         public static async Task DoAdjustment(IRenveFenDbContext db, int trYearID, long itemID, bool isFC, decimal openingCA, decimal openingTB,
             string adjCRJournal, string dtCRJournal, DTCOBAdjustType adjustmentType, LockInfo lockInfo)
         {
         }
+#endif
 
         public static TRDTCMapping AddDTMappingPassthrough(IRenveFenDbContext db, int trYearID, long trDTItemID, long trCTItemID, LockInfo lockInfo)
         {
@@ -188,15 +192,18 @@ namespace RenveFen.Logic
             return map;
         }
 
+#if OTHER_VERSION // the copy built is TRDTCLogic.19.cs (same loop, taken under the screen lock)
         public static async Task MapItems(IRenveFenDbContext db, int trYearID, long trDTItemID, List<MapInfo> trCTItems, LockInfo lockInfo)
         {
             foreach (var ctItem in trCTItems)
             {
                 // A missing ID becomes 0, creating a mapping to current-tax item 0.
-                var map = AddDTMappingPassthrough(db, trYearID, trDTItemID, ctItem.ID ?? 0, lockInfo);
+                var map = AddDTMappingPassthrough(db, trYearID, trDTItemID, ctItem.ID, lockInfo);
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.22.cs (MapInfo carries no TRCTCItem)
         public static async Task UnmapItems(IRenveFenDbContext db, List<MapInfo> mapItems, LockInfo lockInfo)
         {
             foreach (var mapItem in mapItems)
@@ -207,6 +214,7 @@ namespace RenveFen.Logic
                 db.TRDTCMapping.Remove(mapItem.TRCTCItem.TRDTCMappings.FirstOrDefault(x => x.TRDTCItemID == trDTItemID));
             }
         }
+#endif
 
         private static void AddDTOperation(IRenveFenDbContext db, long trDTCItemID, int sequence, string operation, string journal, decimal? fromTD, decimal? toTD, decimal? fromRate, decimal? toRate, LockInfo lockInfo)
         {
@@ -219,11 +227,12 @@ namespace RenveFen.Logic
                 item.Journal = journal;
                 item.FromTD = fromTD;
                 item.ToTD = toTD;
-                item.FromTDRate = fromRate;
-                item.ToTDRate = toRate;
+                item.FromRate = fromRate;
+                item.ToRate = toRate;
             });
         }
 
+#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.23.cs (this one reads XmlDataGridMultiplePaste.FieldName/CellID/Difference, DoAdjustmentCore, Constant that exist nowhere)
         public static async Task UpdateItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             foreach (var item in cellValues)
@@ -286,6 +295,7 @@ namespace RenveFen.Logic
             }
 
         }
+#endif
 
         public static void UpdateItemPassthrough(IRenveFenDbContext db, TRDTCItem item, bool isFC,
             decimal closingCA, decimal closingTB, string crJournal, int decimalPlaces, LockInfo lockInfo)

@@ -185,7 +185,7 @@ namespace RenveFen.Logic
 
                     // For journal codes that match REGEX_NEWJN, the period values replace the
                     // year-to-date values.
-                    if (CalculationLogic.REGEX_NEWJN.IsMatch(j.Code))
+                    if (TRCalculationLogic.REGEX_NEWJN.IsMatch(j.Code))
                     {
                         ytdDRValue = i.DRValue;
                         ytdCRValue = i.CRValue;

@@ -13,6 +13,7 @@ using RenveFen.Tracer.Serilog;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework;
+using TraceLevel = RenveFen.Tracer.Serilog.Adapters.TraceLevel;
 
 namespace RenveFen.Logic
 {
@@ -73,7 +74,7 @@ namespace RenveFen.Logic
           // Only codes matching the new-journal pattern carry the text to history rows. The prefix
           // chain picks one operation code; a code that matches the pattern but none of the
           // prefixes leaves it empty.
-          if (CalculationLogic.REGEX_NEWJN.IsMatch(trjn.Code))
+          if (TRCalculationLogic.REGEX_NEWJN.IsMatch(trjn.Code))
           {
             var operations = string.Empty;
             // Order matters: the "-ACY" test must come before the plain "JN_04" test, or those

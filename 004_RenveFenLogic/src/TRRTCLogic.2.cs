@@ -13,6 +13,10 @@ using RenveFen.Data;
 using System.Data;
 
 using RenveFen.Tracer.Serilog.Adapters;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

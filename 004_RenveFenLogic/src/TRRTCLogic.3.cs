@@ -10,6 +10,10 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

@@ -15,11 +15,16 @@ using System.Xml.Linq;
 using Z.EntityFramework.Plus;
 using static RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter;
 using RenveFen.Logic.Calculations.Global;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {
     public static partial class TRRTCLogic
     {
+#if NOT_YET_COMPILING // another model: TRRTCHeader.EngagementID/IsReadyForCalculation, db.SaveAsync, TaxReturnLogic.XmlTaxIT124, XmlFunctions exist nowhere
         public async static Task InitializeTRRTCData(IRenveFenDbContext db, int trYear, string engagementID)
         {
             TRRTCHeader trrtc = DatabaseSelector.SelectTRRTCHeaderByTRYear(db, trYear);
@@ -30,7 +35,9 @@ namespace RenveFen.Logic
             trrtc.IsReadyForCalculation = true;
             await db.SaveAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: TRRTCHeader.EngagementID/IsReadyForCalculation, db.SaveAsync, TaxReturnLogic.XmlTaxIT124, XmlFunctions exist nowhere
         public async static Task<string> GetRTCXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, string[] roles)
         {
             var (taxReturn, data) = await CreateRTCXML(db, trYearID, lockInfo, roles);
@@ -42,6 +49,7 @@ namespace RenveFen.Logic
 
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         public async static Task DeleteItems(IRenveFenDbContext db, int trYearID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
@@ -108,6 +116,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another model: TRRTCHeader.EngagementID/IsReadyForCalculation, db.SaveAsync, TaxReturnLogic.XmlTaxIT124, XmlFunctions exist nowhere
         // Return tuple, item1 for taxReturn and item2 for data. 
         private async static Task<(XmlList taxReturn, Grid data)> CreateRTCXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, string[] roles)
         {
@@ -120,6 +129,7 @@ namespace RenveFen.Logic
 
             return (taxReturn, data);
         }
+#endif
 
         /// <summary>
         /// Returns true as soon as any royalty split key has totals that differ after rounding;
@@ -163,15 +173,15 @@ namespace RenveFen.Logic
                 // rounded to the configured decimal places, so differences below that precision do
                 // not count as a mismatch.
                 var sumCICCount = Math.Round(incomeRTCItems
-                            .Where(x => x.CalculationItem.CompanyIncomeCategoryID != null
-                                        && companyIncomeCategoryIds.Contains((int)x.CalculationItem.CompanyIncomeCategoryID))
+                            .Where(x => x.CompanyIncomeCategoryID != null
+                                        && companyIncomeCategoryIds.Contains((int)x.CompanyIncomeCategoryID))
                             .Sum(x => x.NewCalculationValue), decimalPlace);
 
                 // The comparison total is taken from all items with no income category, so every
                 // key is checked against the same figure. For example, with 2 decimal places,
                 // 10.004 and 10.001 both round to 10.00 and match.
                 var sumRatio = Math.Round(incomeRTCItems
-                                .Where(x => x.CalculationItem.CompanyIncomeCategoryID == null)
+                                .Where(x => x.CompanyIncomeCategoryID == null)
                                 .Sum(x => x.NewCalculationValue), decimalPlace);
 
                 if (sumCICCount != sumRatio)

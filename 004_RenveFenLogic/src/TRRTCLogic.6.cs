@@ -8,6 +8,10 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {

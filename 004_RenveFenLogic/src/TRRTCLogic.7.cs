@@ -52,7 +52,7 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, calculationItem.CalculationItemID, lockInfo.UserID, calculationItem, (newRecordValues) =>
                     {
                         newRecordValues.CalculationGroupID = calculationItem.CalculationGroupID;
-                        newRecordValues.DisplayOrderNo = calculationItem.DisplayOrderNo;
+                        newRecordValues.Sequence = calculationItem.Sequence;
                         newRecordValues.DisplayText = cell.CellDisplaytext;
                     });
 

@@ -12,6 +12,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRRTCLogic
     {
+#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
         // add mapping
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
@@ -53,7 +54,9 @@ namespace RenveFen.Logic
             // One save covers every cleared map. If no map matched, there is nothing to save.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.5.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
         // has mismatch
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, long trYearId)
         {
@@ -67,6 +70,7 @@ namespace RenveFen.Logic
             // Returns false when the year has no refined rows.
             return await query.AnyAsync();
         }
+#endif
 
         // update mapped item value passthrough
         internal static bool UpdateMappedItemValuePassthrough(IRenveFenDbContext db, TRRTCItem item, decimal value, LockInfo lockInfo)
@@ -103,6 +107,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update cell value
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -150,6 +155,7 @@ namespace RenveFen.Logic
             // saves.
             return true;
         }
+#endif
 
         // update cell value passthrough
         static void UpdateCellValuePassthrough(IRenveFenDbContext db, TRRTCItem item, decimal newValue, LockInfo lockInfo)
@@ -163,6 +169,7 @@ namespace RenveFen.Logic
             });
         }
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update transitional credit refined
         public static async Task<bool> UpdateTransitionalCreditRefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -206,6 +213,7 @@ namespace RenveFen.Logic
 
             return true;
         }
+#endif
 
         // update transitional credit refined passthrough
         static bool UpdateTransitionalCreditRefinedPassthrough(IRenveFenDbContext db, TRRTCHeader trrtcHeader, decimal newValue, LockInfo lockInfo)
@@ -226,6 +234,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.8.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update transitional credit unrefined
         public static async Task<bool> UpdateTransitionalCreditUnrefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -265,6 +274,7 @@ namespace RenveFen.Logic
 
             return true;
         }
+#endif
 
         // update transitional credit unrefined passthrough
         static bool UpdateTransitionalCreditUnrefinedPassthrough(IRenveFenDbContext db, TRRTCHeader trrtcHeader, decimal newValue, LockInfo lockInfo)
@@ -283,6 +293,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
         // update calculation group
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -318,7 +329,9 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update calculation item
         public static async Task UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -351,7 +364,9 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
         // add items
         public static async Task AddItems(IRenveFenDbContext db, int trYearID, int calculationGroupID, string itemTitle, int itemCount, LockInfo lockInfo)
         {
@@ -445,7 +460,9 @@ namespace RenveFen.Logic
             // A single save commits all the new items, maps and order changes together.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.5.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
         // delete items
         public static async Task DeleteItems(IRenveFenDbContext db, int trYearID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
@@ -500,7 +517,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
         // move item up
         public static async Task MoveItemUp(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {
@@ -542,7 +561,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
         // move item down
         public static async Task MoveItemDown(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {
@@ -582,5 +603,6 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
     }
 }

@@ -20,7 +20,7 @@ namespace RenveFen.Logic
         {
             // The lock is taken before the try, so a failed lock skips the finally and never
             // removes a lock this call does not hold.
-            await db.GetLockOrFail(lockInfo);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
             try
             {
                 // no more adding of journal templates
@@ -51,8 +51,20 @@ namespace RenveFen.Logic
             {
               // remove screen lock
               if (lockInfo.OnceOff)
-                await db.RemoveScreenLock(lockInfo);
+                await Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
+        }
+
+        /// <summary>
+        /// Sets up a new company journal from a default journal template (its default link): the
+        /// code, description and debit/credit display texts are taken over.
+        /// </summary>
+        private static void Init(this CompanyJournal companyJournal, Framework.Model.Entities.JournalTemplate defaultTemplate)
+        {
+            companyJournal.Code = defaultTemplate.Code;
+            companyJournal.Description = defaultTemplate.Description;
+            companyJournal.DRDisplayText = defaultTemplate.DRDisplayText;
+            companyJournal.CRDisplayText = defaultTemplate.CRDisplayText;
         }
 
         /// <summary>
@@ -60,7 +72,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task UpdateCalculationGroup(this IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
         {
-            await db.GetLockOrFail(lockInfo);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
             try
             {
                 // fetch calculation group
@@ -83,7 +95,7 @@ namespace RenveFen.Logic
                     // affected calculated items
                     foreach (var calculationItem in allItems)
                         if (calculationItem.CalculationGroupID == calculationGroup.CalculationGroupID)
-                            calculationItem.ProxyWithCopyBack(e => e.CalculationGroup,
+                            calculationItem.ProxyWithCopyBack(e => e,
                                 entity =>
                             {
                                 entity.DisplayText = displayText;
@@ -97,7 +109,7 @@ namespace RenveFen.Logic
             {
               // remove screen lock
               if (lockInfo.OnceOff)
-                await db.RemoveScreenLock(lockInfo);
+                await Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 
@@ -108,7 +120,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task UpdateCalculationItem(this IRenveFenDbContext db, long calculationItemID, string displayText, LockInfo lockInfo)
         {
-            await db.GetLockOrFail(lockInfo);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
             try
             {
                 // fetch calculation item
@@ -150,7 +162,7 @@ namespace RenveFen.Logic
             {
               // remove screen lock
               if (lockInfo.OnceOff)
-                await db.RemoveScreenLock(lockInfo);
+                await Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
 #endif

@@ -32,7 +32,7 @@ namespace RenveFen.Logic
                 // the same SaveChangesAsync call under this context's TransactionID.
                 LogLogic.LogChange(db.TransactionID, dbTemp.ClassifierTemplateID, lockInfo.UserID, dbTemp, t =>
                 {
-                    t.DisplayText = template.DisplayText;
+                    t.TemplateName = template.Name;
                 });
 
                 await db.SaveChangesAsync();
@@ -45,7 +45,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
+#if NOT_YET_COMPILING // another model: copies Description/ConfiguratorUI/ConfiguratorFunctionArg/Menu/Context/Facility/Order/JurisCode, which neither RenveFen.Data.Classifier nor the 005 Classifier entity holds (TemplateLogic.cs copy: another model too)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Classifier classifier, LockInfo lockInfo, params string[] roles)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -105,8 +105,8 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, dbCJ.CompanyJournalID, lockInfo.UserID, dbCJ, u =>
                 {
                     u.Description = description;
-                    u.DRJournal = drJournal;
-                    u.CRJournal = crJournal;
+                    u.DRDisplayText = drJournal;
+                    u.CRDisplayText = crJournal;
                 });
 
                 await db.SaveChangesAsync();
@@ -129,8 +129,8 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, dbCJ.JournalTemplateID, lockInfo.UserID, dbCJ, u =>
                 {
                     u.Description = description;
-                    u.DRJournal = drJournal;
-                    u.CRJournal = crJournal;
+                    u.DRDisplayText = drJournal;
+                    u.CRDisplayText = crJournal;
                 });
 
                 await db.SaveChangesAsync();

@@ -13,7 +13,7 @@ namespace RenveFen.Logic
 {
 	public static partial class TemplateLogic
 	{
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
+#if NOT_YET_COMPILING // another model: sets ClassifierTree.ParentID/LinkType/DisplayMode that the 005 ClassifierTree lacks (TemplateLogic.cs copy: another model too, RenveFen.Data.ClassifierTemplateBranch)
         /// <summary>
         /// Add A New Template Branch
         /// </summary>
@@ -56,7 +56,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
+#if NOT_YET_COMPILING // another model: sets TemplateItem.Text/Format/Locked/ExcelLayoutExternalID that the 005 TemplateItem lacks (TemplateLogic.cs copy: another model too, db.TemplateItems/TemplateItem.Hidden)
         /// <summary>
         /// Add A New Template Item
         /// </summary>
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
                 // As with new branches, the Guid is hashed to fit the int log key.
                 LogLogic.LogChange(db.TransactionID, item.ClassifierTreeID.GetHashCode(), lockInfo.UserID, item, x =>
                 {
-                    x.ParentID = newParentID;
+                    x.ParentClassifierTreeID = newParentID;
                 });
                 // This persists the parent change inside the try, so a save failure is rethrown
                 // after the lock is released.
@@ -122,6 +122,7 @@ namespace RenveFen.Logic
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
+#if NOT_YET_COMPILING // waits on CreateEachCalculationTemplate (TemplateLogic.8.cs, listed out: it calls CopyJournalTemplates, whose copies TemplateLogic.5.cs/TemplateLogic.2.cs are of other models)
         public static async Task CopyCalculationTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -138,8 +139,9 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
+#endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
+#if NOT_YET_COMPILING // another model: copies CompanyJournal.SelectionCondition/Freetext/RuleTypeID/Status/DefaultTemplate/... that the 005 CompanyJournal lacks; TemplateLogic.2.cs copy stands in an other-version file
         public static async Task CopyJournalTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);

@@ -30,12 +30,12 @@ namespace RenveFen.Logic {
             RowList rows = new RowList();
             PrintData printData = new PrintData();
             {
-                columns.AddColumn(0, "Item", 200, total: true, frozen:(int)ColumnFreeze.Vertical);
+                columns.AddColumn<string>(0, "Item", 200, frozen: true);
 
                 List<ClassifierTemplate> clsReports = new List<ClassifierTemplate>();
                 // The classifier reports loaded here are not turned into rows, so the grid built
                 // below has no data rows.
-                clsReports = await DatabaseSelector.SelectAllClassifierReports(db);
+                clsReports = await DatabaseSelector.SelectAllClassifierTemplates(db);
 
                 printData.HeadingColumns = 1;
                 printData.HeadingRows = 1;

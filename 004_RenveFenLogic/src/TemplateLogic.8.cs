@@ -36,8 +36,8 @@ namespace RenveFen.Logic
          foreach (var currentClassifier in classifiers)
          {
             cells = new CellList();
-            cells.AddCell(columns.ColumnIndex("Code"), currentClassifier.Code, isFixed:true);
-            cells.AddCell(columns.ColumnIndex("Name"), currentClassifier.ClassifierName, isFixed: true);
+            cells.AddCell(columns.ColumnIndex("Code"), currentClassifier.Code, readOnly: true);
+            cells.AddCell(columns.ColumnIndex("Name"), currentClassifier.ClassifierName, readOnly: true);
             // A copy of the classifier is attached to the row so its full data goes with the grid
             // and not only the two visible columns.
             var classifierCell = InitHelper.CopyFrom(new RenveFen.Data.Classifier(), currentClassifier);
@@ -51,7 +51,7 @@ namespace RenveFen.Logic
             dataList.Add(classifierCell);
             dataList.Add(addDeleteChanges);
 
-            rows.AddRow(rowIndex++, isFixed:true, isAddition: true, cells: cells, xmlData: dataList);
+            rows.AddRow(rowIndex++, readOnly: true, cells: cells, children: dataList);
          }
          columns.Sort();
          rows.Sort();
@@ -75,7 +75,6 @@ namespace RenveFen.Logic
 
       #region Copy Templates
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
       /// <summary>Copies the calculation templates of the copy company to the destination company</summary>
       /// <param name="db">Database connection</param>
       /// <param name="companyID">The info for the destination company</param>
@@ -96,7 +95,7 @@ namespace RenveFen.Logic
             var newTemplate = db.CalculationTemplate.Create();
             LogLogic.LogChange(db.TransactionID, newTemplate.CalculationTemplateID, lockInfo.UserID, newTemplate, t =>
             {
-               t.CopyFrom(companyTemplate);
+               t.CopyValuesFrom(companyTemplate);
                t.CompanyID = companyID;
                t.TemplateState = "L";
             });
@@ -117,8 +116,8 @@ namespace RenveFen.Logic
                var newCalcGroup = db.CalculationGroup.Create();
                LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, t =>
                {
-                  t.CopyFrom(companyCalcGroup);
-                  t.CompanyID = companyID;
+                  t.CopyValuesFrom(companyCalcGroup);
+                  // (the 005 CalculationGroup holds no CompanyID: its company is its template's) t.CompanyID = companyID;
                   t.CalculationTemplateID = newTemplate.CalculationTemplateID;
                });
                // Items of the CTL_C group are only copied for default templates.
@@ -188,7 +187,6 @@ namespace RenveFen.Logic
          }
 
       }
-#endif
       #endregion Copy Templates
    }
 }

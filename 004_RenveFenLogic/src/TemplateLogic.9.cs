@@ -193,7 +193,7 @@ namespace RenveFen.Logic
             {
                 // Only the edit lock is stored here. The grid rows themselves are not written back
                 // by this method.
-                await GlobalLogic.SaveLock(db, lockInfo);
+                await Global.LockLogic.LockRecord(db, lockInfo);
 
             }
             catch (Exception exception)

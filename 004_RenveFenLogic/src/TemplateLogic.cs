@@ -45,13 +45,16 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another model: adds the RenveFen.Data.Classifier DTO to a db.Classifiers set; the 005 model's set is db.Classifier of entities (entity copy: TemplateLogic.4.cs, other version)
         public static async Task AddClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             db.Classifiers.Add(classifier);
             
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: finds and updates the RenveFen.Data.Classifier DTO in a db.Classifiers set (TemplateLogic.15.cs copy: another model too)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             Data.Classifier existingClassifier = await db.Classifiers.FindAsync(classifier.ClassifierId);
@@ -65,6 +68,7 @@ namespace RenveFen.Logic
             db.Entry(existingClassifier).CurrentValues.SetValues(classifier);
             await db.SaveChangesAsync();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         public static async Task DeleteClassifier(IRenveFenDbContext db, int classifierID, Data.LockInfo lockInfo, string[] roles)
@@ -79,11 +83,13 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // another model: adds the RenveFen.Data.ClassifierTemplate DTO to a db.ClassifierTemplates set; the 005 model's set is db.ClassifierTemplate of entities (entity copy: TemplateLogic.4.cs, other version)
         public static async Task AddClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
             db.ClassifierTemplates.Add(template);
             await db.SaveChangesAsync();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.15.cs
         public static async Task UpdateClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
@@ -112,6 +118,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // another model: RenveFen.Data.ClassifierTemplateBranch in a db.ClassifierTemplateBranches set (TemplateLogic.5.cs copy: another model too)
         public static async Task AddTemplateBranch(IRenveFenDbContext db, int classifierTemplateID, Guid parentID, int classifierID, Data.LockInfo lockInfo)
         {
             Data.ClassifierTemplateBranch branch = new Data.ClassifierTemplateBranch();
@@ -123,6 +130,7 @@ namespace RenveFen.Logic
             db.ClassifierTemplateBranches.Add(branch);
             await db.SaveChangesAsync();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.5.cs
         public static async Task ChangeTemplateBranch(IRenveFenDbContext db, Guid branchID, Guid newParentID, Data.LockInfo lockInfo)
@@ -284,6 +292,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.8.cs
         public static async Task CreateEachCalculationTemplate(IRenveFenDbContext db, int companyID, int copyCompanyID, Data.LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             if (defaultTemplate == true)
@@ -297,6 +306,7 @@ namespace RenveFen.Logic
                 await CopyCalculationTemplates(db, companyID, copyCompanyID, lockInfo, false, templateName, CopyOneTemplate);
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
         public static async Task ImportCalculationTemplates(IRenveFenDbContext db, int companyID, Data.LockInfo lockInfo)
@@ -367,6 +377,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // another model: db.TemplateItems set, TemplateItem.Hidden (TemplateLogic.5.cs copy: another model too)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, Data.LockInfo lockInfo)
         { 
             Framework.Model.Entities.TemplateItem newItem = new Framework.Model.Entities.TemplateItem
@@ -385,6 +396,7 @@ namespace RenveFen.Logic
             db.TemplateItems.Add(newItem);
             await db.SaveChangesAsync();
         }
+#endif
 
         //Update Template Group based on displayText and templateGroupId
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.16.cs

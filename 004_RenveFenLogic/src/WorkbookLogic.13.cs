@@ -6,7 +6,12 @@ namespace RenveFen.Logic
     using System.Threading.Tasks;
     using DevExpress.Spreadsheet;
     using RenveFen.Data;
+    using RenveFen.Framework.Cache;
     using RenveFen.Framework.Model;
+    using RenveFen.Utilities;
+    using WorksheetAttachment = RenveFen.Framework.Model.Entities.WorksheetAttachment;
+    using WorkbookAttachments = RenveFen.Framework.Model.Entities.WorkbookAttachments;
+    using WorkbookAttachmentsLink = RenveFen.Framework.Model.Entities.WorkbookAttachmentsLink;
 
     /// <summary>
     /// Workbook Logic
@@ -27,7 +32,7 @@ namespace RenveFen.Logic
 
                 // The query is deferred; Any() below runs it only when called, after Remove, and
                 // the ID filter excludes this attachment either way.
-                IOrderedEnumerable<WorksheetAttachment> attachmentsForThisTransfer = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, worksheetAttachment.CalculationType, worksheetAttachment.CalculationID).Where(w => w.ID != worksheetAttachmentID).OrderBy(w => w.Sequence);
+                IOrderedEnumerable<WorksheetAttachment> attachmentsForThisTransfer = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, worksheetAttachment.CalculationType, worksheetAttachment.CalculationID).Where(w => w.WorksheetAttachmentID != worksheetAttachmentID).OrderBy(w => w.Sequence);
                 db.WorksheetAttachment.Remove(worksheetAttachment);
                 // Only when this was the last attachment for the calculation is the workbook cell
                 // cleared; otherwise the cell stays, since other attachments remain.
@@ -144,6 +149,48 @@ namespace RenveFen.Logic
             }
             logTraceLeave(error, stopwatch);
             return error;
+        }
+
+        /// <summary>
+        /// Traces entry to the calling member at the trace level given as traceLevel in
+        /// traceParams (for example new { traceLevel = "1" }), listing its parameter names.
+        /// </summary>
+        private static void logTraceEnter(object traceParams, string[] paramNames, [System.Runtime.CompilerServices.CallerMemberName] string memberName = null)
+        {
+            Tuple<string, string>[] configuration = GetTraceConfiguration(traceParams);
+            object[] paramValues = new object[paramNames.Length];
+            if (afep.ShouldTrace(memberName, configuration, paramNames, paramValues))
+                afep.TraceEnter(memberName, configuration, paramNames, paramValues);
+        }
+
+        /// <summary>
+        /// Traces leaving the calling member, timed by the stopwatch started on entry.
+        /// </summary>
+        private static void logTraceLeave(System.Diagnostics.Stopwatch stopwatch, [System.Runtime.CompilerServices.CallerMemberName] string memberName = null)
+        {
+            logTraceLeave(null, stopwatch, memberName);
+        }
+
+        /// <summary>
+        /// Traces leaving the calling member with its result, timed by the stopwatch started on entry.
+        /// </summary>
+        private static void logTraceLeave(object result, System.Diagnostics.Stopwatch stopwatch, [System.Runtime.CompilerServices.CallerMemberName] string memberName = null)
+        {
+            Tuple<string, string>[] configuration = GetTraceConfiguration(null);
+            string[] names = { null };
+            object[] values = { result };
+            long endTicks = System.Diagnostics.Stopwatch.GetTimestamp();
+            if (afep.ShouldTrace(memberName, configuration, names, values))
+                afep.TraceLeave(memberName, configuration, endTicks - stopwatch.ElapsedTicks, endTicks, names, values);
+        }
+
+        /// <summary>
+        /// Reads the traceLevel property of an anonymous trace-parameter object; level "1" when none is given.
+        /// </summary>
+        private static Tuple<string, string>[] GetTraceConfiguration(object traceParams)
+        {
+            object level = traceParams?.GetType().GetProperty("traceLevel")?.GetValue(traceParams);
+            return new[] { Tuple.Create("traceLevel", Convert.ToString(level ?? "1")) };
         }
     }
 }

@@ -58,6 +58,7 @@ namespace RenveFen.Logic
 				if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
 			}
 		}
+#if NOT_YET_COMPILING // written for another workbook cache: RenderedWorkbookCache.Instance (container.Workbook/SavedWorkbook/MarkAsDirty), Sheets.RowType, FindRowsWithType, UpdateTotalRows and a disposable WaitOperationUpdateChannel(string) with Description/Update exist nowhere; no caller
 		public static async Task DeleteMergedReport(IRenveFenDbContext db, int mergedReportId, List<int> rowsToDelete, string sheetName, LockInfo lockInfo)
 		{
 			await AccessLogic.GetLockOrFail(db, lockInfo:lockInfo);
@@ -158,5 +159,6 @@ namespace RenveFen.Logic
 				}
 			}
 		}
+#endif
 	}
 }

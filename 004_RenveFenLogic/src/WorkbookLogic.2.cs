@@ -217,6 +217,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from workbookLogic.28.cs (this one is written for the MySQL attachment tables workbook_attachment_new/WorkbookAttachmentMaps_New)
         /// <summary>
         /// Removes worksheet mappings for a calculation, together with their attachment maps and
         /// links, and then clears attachment and cached data that nothing refers to.
@@ -322,6 +323,7 @@ namespace RenveFen.Logic
                 afep.TraceLeave("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.27.cs
         /// <summary>
@@ -402,7 +404,7 @@ namespace RenveFen.Logic
                     m.CompanyID = companyID;
                     m.MergedReportID = mergedReportID;
                     m.ClassifierID = classifierID;
-                    m.Key = key;
+                    m.KeyValue = key;
                 });
                 result = mergedReportClassifier;
             }
@@ -425,6 +427,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // another copy of this member is built from workbookLogic.28.cs (this one calls DataLogic, which exists nowhere)
         /// <summary>
         /// Starts a transaction on db and removes names that are missing for the calculation,
         /// rethrowing on failure.
@@ -471,6 +474,7 @@ namespace RenveFen.Logic
                 afep.TraceLeave("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
+#endif
 
         /// <summary>
         /// Creates a worksheet attachment holding the raw bytes and logs the change. Saving is left

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     public static partial class WorkbookLogic
     {
         #region GetMergedTrailBalanceInfo
-#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.8.cs
+#if NOT_YET_COMPILING // written for another model: GridLogic, WorkbookDefinition, FindComparativeTB (only in WorkbookLogic.8.cs/.17.cs, other models too) and CalculationLogic.GetClosestApprovedAccrualCalculation exist nowhere; WorkbookLogic.8.cs's copy is another model as well
         /// <summary>
         /// Gets the merged comparison of the selected trial balance to the previous one
         /// and the version metadata
@@ -151,6 +151,7 @@ namespace RenveFen.Logic
 		#endregion
 
 		#region GetTrialBalanceXML
+#if NOT_YET_COMPILING // CreateTrialBalanceXML: its copies (WorkbookLogic.8.cs, WorkbookLogic.11.cs) are written for other models (TrialBalanceResultBuilder; ManagerLogic.IsCBCValid, ProvHeaderLogic)
 		public static async Task<string> GetTrialBalanceXML(
             IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)
         {
@@ -162,6 +163,7 @@ namespace RenveFen.Logic
             xmlOut.Add(gridDefinition);
             return xmlOut.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
 		#endregion
 
@@ -169,11 +171,11 @@ namespace RenveFen.Logic
 		/// <summary>Returns a sheet name that does not yet exist in the rendered workbook</summary>
 		public static async Task<string> GetUniqueWorkbookSheetName(IRenveFenDbContext db, string calculationType, int calculationId, string proposedName)
         {
-            List<string> existing = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationId))
+            List<string> existing = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationId, 0))
                 .RenderedWorkbook.Sheets.Select(s => s.Name).ToList();
             // The proposed name is checked against the sheet names of the cached rendered
             // workbook, not against the stored workbook.
-            string desired = Global.CreateUniqueName(proposedName, existing);
+            string desired = Utilities.Global.CreateUniqueName(proposedName, existing);
             return desired;
         }
         #endregion

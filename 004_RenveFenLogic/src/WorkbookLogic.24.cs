@@ -28,7 +28,7 @@ namespace RenveFen.Logic
         {
             // The rendered workbook comes from the cache helper, so the mapping rows reflect the
             // cached rendering rather than a fresh render.
-            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID);
+            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, 0);
             List<CellRange> usedRows = WorkbookUtils.GetUsedRows(WorkbookUtils.GetHiddenMappingWorksheet(container.RenderedWorkbook));
 
             // Stored mappings are read separately from the workbook rows and are not matched
@@ -93,6 +93,7 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // CreateWorkbookXML: its copy that builds the grid (WorkbookLogic.async.cs) waits on ManagerLogic.IsCBCValid, CTCLogic.IsCalculationEditable, ProvHeaderLogic, CalculationLogic.GetClosestApprovedAccrualCalculation, FetchHelper.SelectCalcHeaderEarliestPreviousApprovedByProvHeader and the CIC/WSCBC/AL/GROUP/PHV row types
         /// <summary>
         /// Gets the XML encoded string of the specified calculation types rendered workbook together with its grid.
         /// </summary>
@@ -111,6 +112,7 @@ namespace RenveFen.Logic
             xmlList.Add(grid);
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         /// <summary>
         /// Gets the report which is rendered into the calculation workbook at the given worksheet row.
@@ -148,7 +150,7 @@ namespace RenveFen.Logic
 
             // Reports are read from the database before the workbook is fetched; the two lists are
             // built independently and only combined in the result.
-            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID);
+            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, 0);
             List<CellRange> usedRows = WorkbookUtils.GetUsedRows(WorkbookUtils.GetHiddenReportWorksheet(container.RenderedWorkbook));
 
             XmlList rowList = new XmlList("rwl");

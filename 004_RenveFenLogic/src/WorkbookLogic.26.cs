@@ -50,6 +50,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class WorkbookLogic
     {
+#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs), SetWorksheetReport (WorkbookLogic.30.cs) and UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs), none built yet: .32 dispatches to UpdateAllProvMappings/UpdateAllTRMappings/UpdateAllCalcMappings, whose copies that fit the model (WorkbookLogic.33.cs, WorkbookLogic_UpdateAllTRMappings.cs, WorkbookLogic.31.cs) wait on the owners' Update*Passthrough and Calculate* members
         /// <summary>
         /// This method will await for AccessLogic.GetLockOrFail, then
         /// it will begin importing a merge using the specified parameters, then using
@@ -137,6 +138,7 @@ namespace RenveFen.Logic
             if (lockInfo != null && lockInfo.OnceOff)
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
+#endif
 
         /// <summary>
         /// This method will try to remove mapping rows (by setting the cell value to "EMPTY"), with the assumption

@@ -21,7 +21,7 @@ using RenveFen.Utilities;
 namespace RenveFen.Logic {
    public static partial class WorkbookLogic {
      public static async Task RemoveMissingMappingsPassthrough(IRenveFenDbContext db, string calculationType, int calculationID, int userID) {
-          RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID);
+          RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, userID);
 
           if (container != null) {
                var trackedPassthroughs = DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, calculationType, calculationID);
@@ -37,7 +37,7 @@ namespace RenveFen.Logic {
                          // The top row index of a mapping-sheet row is matched against
                          // MappingRowNumber, so a mapping is keyed by its row on the hidden sheet.
                          var missingMappingIDs = missingPassthroughRows.Select((mm) => mm.TopRowIndex);
-                         var missingPassthroughs = trackedPassthroughs.Where((m) => missingMappingIDs.Contains(m.MappingRowNumber)).ToList();
+                         var missingPassthroughs = trackedPassthroughs.Where((m) => missingMappingIDs.Contains(m.WorksheetRow)).ToList();
                          await RemoveMappingRows(db, container, missingPassthroughRows, missingPassthroughs, userID);
 
                          // Mappings are read again after RemoveMappingRows, and the hidden sheet
@@ -49,7 +49,7 @@ namespace RenveFen.Logic {
                                    // Rows whose special cell is empty are left out, so any mapping
                                    // still stored that points to one of them is removed as gone.
                                    var mappingRowNumbers = hiddenPassthroughRows.Where((m) => !m.IsSpecialRowEmpty()).Select((m) => m.TopRowIndex).ToList();
-                                   var missingTrackedPassthroughs = trackedPassthroughs.Where((m) => !mappingRowNumbers.Contains(m.MappingRowNumber)).ToList();
+                                   var missingTrackedPassthroughs = trackedPassthroughs.Where((m) => !mappingRowNumbers.Contains(m.WorksheetRow)).ToList();
                                    foreach (var missingPassthrough in missingTrackedPassthroughs) {
                                         var trackedMapping = DatabaseSelector.TrackWorksheetMapping(db, missingPassthrough.WorksheetMappingID);
                                         db.WorksheetMapping.Remove(trackedMapping);
@@ -87,8 +87,9 @@ namespace RenveFen.Logic {
           }
      }
           
+#if NOT_YET_COMPILING // written for the placement model of attachments: WorksheetAttachment.PlacementRow/PlacementColumn/WorksheetName/CommentProperties, CellPlacementDimensions, CommentPropertiesVml and RenderedWorkbookContainer.Workbook exist nowhere (005 keys attachments by DefinedName); no caller
           private static async Task RemoveOverlappingOrMissingSheetAttachments(IRenveFenDbContext db, string calculationType, int calculationID, int userID) {
-        RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID);
+        RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, userID);
 
         if (container != null) {
           var attachments = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, calculationType, calculationID);
@@ -132,5 +133,6 @@ namespace RenveFen.Logic {
           }
         }
      }
+#endif
    }
 }

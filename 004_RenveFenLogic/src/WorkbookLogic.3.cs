@@ -104,7 +104,8 @@ namespace RenveFen.Logic
 #endif
 
 
-        public static async Task<List<WorksheetAttachment>> SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext db, int CalcID)
+#if OTHER_VERSION // another copy of this member is built from workbookLogic.28.cs
+        public static async Task<List<RenveFen.Framework.Model.Entities.WorksheetAttachment>> SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext db, int CalcID)
         {
             using (LogContexts.TraceLevel.Push("1"))
             using (afep.Context("db", db)
@@ -114,7 +115,7 @@ namespace RenveFen.Logic
                 {
                     List<RenveFen.Framework.Model.Entities.WorksheetAttachment> ret;
 
-                    var attachmentResults = await db.RenveFen_WorksheetAttachments.Where(x => x.CalculationID == CalcID).ToListAsync();
+                    var attachmentResults = await db.WorksheetAttachment.Where(x => x.CalculationID == CalcID).ToListAsync();
                     ret = attachmentResults;
                     return ret;
                 }
@@ -124,6 +125,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
@@ -500,6 +502,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from workbookLogic.28.cs (this one calls ReportCleanup.RemoveMissingReports, which exists nowhere)
         static async System.Threading.Tasks.Task RemoveMissingReportsPassthrough(IRenveFenDbContext db, string calculationType, int calculationID, int userID)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -511,6 +514,7 @@ namespace RenveFen.Logic
                 await ReportCleanup.RemoveMissingReports(db, calculationType, calculationID, userID);
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.26.cs
         public static async Task ImportWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, string reportName, string rowFilterSheetName, WorksheetReport newWorksheetReport, string newSelectedRows, List<string[]> leftFileLines, List<string[]> modifiedRightFileLines, List<string> deletedKeysToKeep, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)

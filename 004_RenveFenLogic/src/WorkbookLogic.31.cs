@@ -13,6 +13,10 @@ using RenveFen.Logic.Calculations.Accrual.GLR;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {

@@ -14,6 +14,10 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Extensions;
 using DXCellRange = DevExpress.Spreadsheet.CellRange;
+using ProvEstimationType = RenveFen.Framework.Model.Entities.ProvEstimationType;
+using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
 
 namespace RenveFen.Logic
 {
@@ -42,7 +46,7 @@ namespace RenveFen.Logic
                     // loaded. Ordering by item type and then item id keeps the update order stable
                     // from run to run.
                     allReferences = db.WorksheetMapping
-                                      .Where( x => x.CalculationType == CalculationType.CALCULATION_TYPE_PROVISIONAL &&
+                                      .Where( x => x.CalculationType == CALCULATION_TYPE_PROVISIONAL &&
                                                    x.CalculationID == provHeaderID &&
                                                    ( alteredMappings.ValueChanges.Contains( x.WorksheetRow ) ||
                                                      alteredMappings.Deletions.Contains( x.WorksheetRow ) ) )
@@ -54,18 +58,18 @@ namespace RenveFen.Logic
 
                     // Deleted references are removed before any value is written, so the
                     // recalculation below never sees them.
-                    await RemoveReferences( db, CalculationType.CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID, deletions ); // Remove deleted references before we calc
+                    await RemoveReferences( db, CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID, deletions ); // Remove deleted references before we calc
                 }
                 else
                 {
                     // A null alteration set means a full refresh. All references go through
                     // RemoveReferences with no list, and every remaining mapping is treated as a
                     // value change.
-                    await RemoveReferences( db, CalculationType.CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID, null );
+                    await RemoveReferences( db, CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID, null );
 
                     // Update available mappings list, which are used to know what needs to be calculated
                     allReferences = db.WorksheetMapping
-                                      .Where( x => x.CalculationType == CalculationType.CALCULATION_TYPE_PROVISIONAL &&
+                                      .Where( x => x.CalculationType == CALCULATION_TYPE_PROVISIONAL &&
                                                    x.CalculationID == provHeaderID )
                                       .OrderBy( x => x.ItemType ).ThenBy( x => x.ItemID )
                                       .ToList();
@@ -78,11 +82,11 @@ namespace RenveFen.Logic
                 HashSet<string> calcTypesToRecalc = new HashSet<string>();
                 int decimalPlaces = await GlobalLogic.GetDecimalPlaces( db );
 
-                RenderedWorkbookContainer renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync( db, CalculationType.CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID );
+                RenderedWorkbookContainer renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync( db, CALCULATION_TYPE_PROVISIONAL, provHeaderID, lockInfo.UserID );
 
                 // Mappings are counted again against the database after the removals above. If
                 // none remain, there is nothing to write or recalculate.
-                if ( DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID( db, CalculationType.CALCULATION_TYPE_PROVISIONAL, provHeaderID ).Count == 0 )
+                if ( DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID( db, CALCULATION_TYPE_PROVISIONAL, provHeaderID ).Count == 0 )
                     return;
 
                 Worksheet hiddenMappingsSheet = WorkbookUtils.GetHiddenMappingWorksheet( renderedWorkbook.RenderedWorkbook );
@@ -140,7 +144,7 @@ namespace RenveFen.Logic
                     {
                         // Every provisional header item marks CTC for recalculation, even when its
                         // linking type matches none of the cases below.
-                        case CalculationType.CALCULATION_TYPE_PROVISIONAL:
+                        case CALCULATION_TYPE_PROVISIONAL:
                             calcTypesToRecalc.Add( "CTC" );
 
                             switch ( linkingType )

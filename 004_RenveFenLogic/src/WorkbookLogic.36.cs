@@ -30,7 +30,7 @@ namespace RenveFen.Logic
             List<XmlDataGridMultiplePaste> XDGList = new List<XmlDataGridMultiplePaste>();
 
 
-            await Logic.Company.AccessLogic.GetLockOrFail(db, lockInfo);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
 
 
             try
@@ -47,7 +47,7 @@ namespace RenveFen.Logic
                 // braces, e.g. "{ABC_X}". If no used, non-empty row matches, FirstOrDefault
                 // returns null and the indexer throws, so an unmapped item type fails here before
                 // any item is touched.
-                var mappedValue = WorkbookUtils.GetHiddenMappingWorksheet(wb.RenderedWorkbook).GetUsedRows().ToList().Where(x => WorkbookUtils.IsSpecialRowEmpty(x) == false).FirstOrDefault(r => r[0, 0].Value == CellUtils.CreateTextCellValue($"{{{mapping.ItemType}}}"))[0, 0].Value;
+                var mappedValue = WorkbookUtils.GetHiddenMappingWorksheet(wb.RenderedWorkbook).GetUsedRows().ToList().Where(x => WorkbookUtils.IsSpecialRowEmpty(x) == false).FirstOrDefault(r => r[0, 0].Value == DevExpress.Spreadsheet.CellValue.FromText($"{{{mapping.ItemType}}}"))[0, 0].Value;
 
                 decimal newMappingValue = 0;
 
@@ -80,7 +80,7 @@ namespace RenveFen.Logic
                 // Only accrual mappings carry a tax period as their calculation ID. For every
                 // other calculation type the period stays 0, and the header and journal lookups
                 // below run with 0.
-                long taxPeriodID = 0;
+                int taxPeriodID = 0;
                 if (mapping.CalculationType == CALCULATION_TYPE_ACCRUAL)
                 {
                     taxPeriodID = mapping.CalculationID;

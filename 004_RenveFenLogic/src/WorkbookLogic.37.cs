@@ -19,6 +19,7 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
+#if NOT_YET_COMPILING // calls WorkbookLogic.UpdateMapping, whose only copy (WorkbookLogic.36.cs) waits on the owners' UpdateCellValue/UpdateMappedItemValuePassthrough/Calculate* members and the classes RTLLogic, CBCLogic, ProvHeaderLogic, ProvCTCLogic, ProvRTCLogic, TRRTCLogic
         /// <summary>
         /// Sets a mapping's percentage under the caller's lock, saves it, then reruns the mapping
         /// update so dependent data reflects the new value.
@@ -35,11 +36,9 @@ namespace RenveFen.Logic
 
                 LogLogic.LogChange(db.TransactionID, mapping.WorksheetMappingID, lockInfo.UserID, mapping, (x) =>
                 {
-                    // Stored as a whole number of hundredths, e.g. 12.34 becomes 1234. Digits past
-                    // two decimals are truncated by the cast. A value outside the short range
-                    // (above 327.67 or below -327.68) makes the decimal-to-short conversion throw
-                    // OverflowException.
-                    mapping.Perc = (short)(percentage * (decimal)Math.Pow(10, 2));
+                    // Stored as the percentage itself (100 = the whole value), the way the mapping
+                    // readers (WorkbookLogic.31/.33) apply WorksheetMapping.Percentage.
+                    mapping.Percentage = percentage;
                 });
 
                 // Saved before UpdateMapping so that it reads the new percentage.
@@ -54,6 +53,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// This method updates an existing Workbook and informs the application that it has changed

@@ -206,6 +206,20 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
+        /// Blanks a kept deleted row for the preview: every field but the key column is emptied, so
+        /// the row keeps its place and its key (which the row highlights look up) without its old values.
+        /// </summary>
+        private static string[] BuildBlankedMergedReportRow(string[] row, int keyColumn)
+        {
+            if (row == null)
+                return null;
+            var blankedRow = new string[row.Length];
+            for (int i = 0; i < row.Length; i++)
+                blankedRow[i] = i == keyColumn ? row[i] : String.Empty;
+            return blankedRow;
+        }
+
+        /// <summary>
         /// Reports keys that occur more often in the old sheet than in the new one while still
         /// present there. For example, 3 old rows and 1 new row give an issue, while 3 old and 0
         /// new give none. The nested scans make this O(old × new).

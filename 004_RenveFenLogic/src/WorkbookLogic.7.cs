@@ -19,6 +19,7 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
+#if NOT_YET_COMPILING // MergeColumnCache, MoveWorkbookRowRun, WriteMergeWorkbookRow, ApplyImportHighlightColor and MergePlanRow.Key exist nowhere, and it sets MergeWorkbookRowState members (OriginalRowIndex, FillColor, ModifiedDate) that WorkbookLogic.8.cs declares read-only or not at all
         [TraceLogger]
         private static void MergeWorkbook(MergedReport mergedReport,
             List<string[]> leftSourceRows,
@@ -403,6 +404,7 @@ namespace RenveFen.Logic
                 workBook.EndUpdate();
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.22.cs
         [TraceLogger]
@@ -456,6 +458,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.async.cs (this thin one sets GridResult.data/success, which exist nowhere)
         [TraceLogger]
         internal static async Task<GridResult> CreateWorkbookXML
         (
@@ -474,6 +477,7 @@ namespace RenveFen.Logic
 
             return gridResult;
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.24.cs
         [TraceLogger]

@@ -35,12 +35,14 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // WorkbookAttachmentResultBuilder exists nowhere (another copy: WorkbookLogic.12.cs, out)
         internal static async Task<GridResult> CreateWorkbookAttachmentXML(IRenveFenDbContext db, string calculationType, int calculationID, string sheetAddress, LockInfo lockInfo, string[] roles)
         {
             var result = await WorkbookAttachmentResultBuilder.CreateAsync(db, calculationType, calculationID, sheetAddress, lockInfo, roles);
 
             return result;
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.23.cs
         public static async Task<string> GetWorkbookAttachmentXML(IRenveFenDbContext db, string calculationType, int calculationID, string sheetAddress, LockInfo lockInfo, string[] roles)
@@ -50,6 +52,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if NOT_YET_COMPILING // TrialBalanceLogic (GetTrialBalanceSummary/GetTrialBalanceData) exists nowhere and MergedReport has no Title/Items/Columns/KeyPath (another copy: WorkbookLogic.17.cs, out)
         static async Task<(int, MergedReport, bool)> FindComparativeTB(IRenveFenDbContext db, string calculationType, int calculationID, int compareVersion, bool canCompareToPreviousPeriod, MergedReport currentTrialBalance, int previousCalculationID)
         {
             var comparativeTBversion = -1;
@@ -174,7 +177,9 @@ namespace RenveFen.Logic
 
             return (comparativeTBversion, comparativeTrialBalance, foundTB);
         }
+#endif
 
+#if NOT_YET_COMPILING // TrialBalanceLogic exists nowhere and TBVersionInfo has no Version/BaseVersion/CompareVersion/FinalTBVersion/Status (the copy in WorkbookLogic.22.cs is another model too, NOT_YET_COMPILING)
         internal static async Task<(TBVersionInfo currentTB, TrialBalance compareTB)> GetMergedTrialBalanceInfo(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion)
         {
             var tbSummary = await TrialBalanceLogic.GetTrialBalanceSummary(db, calculationType, calculationID);
@@ -186,13 +191,16 @@ namespace RenveFen.Logic
 
             return (new TBVersionInfo() { Version = version, BaseVersion = cTB.Item1, CompareVersion = compareVersion, FinalTBVersion = tbSummary.FinalTBVersion, Status = tbData.CalcSummary.CalculationReviewStatus }, cTB.Item2);
         }
+#endif
 
+#if NOT_YET_COMPILING // TrialBalanceResultBuilder exists nowhere (another copy: WorkbookLogic.11.cs, out)
         internal static async Task<GridResult> CreateTrialBalanceXML(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)
         {
             var result = await TrialBalanceResultBuilder.CreateAsync(db, calculationType, calculationID, version, compareVersion, lockInfo);
 
             return result;
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.22.cs
         public static async Task<string> GetTrialBalanceXML(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)

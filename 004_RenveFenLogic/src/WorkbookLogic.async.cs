@@ -1,5 +1,8 @@
 using Entity = RenveFen.Framework.Model.Entities;
-using Universal = RenveFen.Framework.Model.Universal;
+using Universal = RenveFen.Framework.Model.Entities;
+using Grids = RenveFen.Logic;
+using DB = RenveFen.Framework.Model;
+using LockUtils = RenveFen.Data;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DevExpress.Spreadsheet;
@@ -18,7 +21,6 @@ using System.ServiceModel;
 
 namespace RenveFen.Logic {
 	public static partial class WorkbookLogic {
-#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.7.cs
 		/// <summary>
 		/// Builds the data list and empty grid shell for a workbook screen of an accrual,
 		/// provisional or tax-return calculation. Returns null only when a tax return has no
@@ -36,7 +38,7 @@ namespace RenveFen.Logic {
 			// lookup keyed on it is done with 0.
 			var provCalcId = 0;
 
-			if (calculationType == S.CALC_TYPE.ACCRUAL) {
+			if (calculationType == CALCULATION_TYPE_ACCRUAL) {
 				provCalcId = calculationId;
 			}
 
@@ -46,7 +48,7 @@ namespace RenveFen.Logic {
 			// ProvHeader output is empty for the other types.
 			var provHeaderValues = new List<global::RenveFen.Framework.Model.Entities.ProvHeaderValue>();
 
-			if (calculationType == S.CALC_TYPE.PROVISIONAL) {
+			if (calculationType == CALCULATION_TYPE_PROVISIONAL) {
 				// Get the ProvHeader for provisional
 				myProvHeader = await DatabaseSelector.SelectProvHeader(db, calculationId);
 
@@ -74,7 +76,7 @@ namespace RenveFen.Logic {
 
 			// For a tax return the CalcHeader found by tax period above is replaced by the closest
 			// approved accrual for the company at the TRYear end date.
-			if (calculationType == S.CALC_TYPE.TAXRETURN) {
+			if (calculationType == CALCULATION_TYPE_TAXRETURN) {
 				myTRYear = DatabaseSelector.SelectTRYear(db, calculationId);
 
 				// Use the accruals for this TaxReturn
@@ -109,10 +111,10 @@ namespace RenveFen.Logic {
 			// Income categories are first read from the CalcHeader, then replaced by the
 			// provisional or tax-return set when that type applies; only one set reaches the
 			// output.
-			if (calculationType == S.CALC_TYPE.PROVISIONAL) {
+			if (calculationType == CALCULATION_TYPE_PROVISIONAL) {
 				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByProvHeader(db, (int)myProvHeader.ProvHeaderID);
 			}
-			if (calculationType == S.CALC_TYPE.TAXRETURN) {
+			if (calculationType == CALCULATION_TYPE_TAXRETURN) {
 				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByTaxReturn(db, (int)myTRYear.TRYearID);
 			}
 
@@ -230,7 +232,7 @@ namespace RenveFen.Logic {
 			switch (calculationType) {
 				// The first editable result is overwritten by the data-lock state of the
 				// CalcHeader found by tax period, and that state also drives the lock lookup.
-				case S.CALC_TYPE.ACCRUAL:
+				case CALCULATION_TYPE_ACCRUAL:
 
 					calculationEditable = CTCLogic.IsCalculationEditable(db, myCalcHeader.Id, userRoles);
 
@@ -246,7 +248,7 @@ namespace RenveFen.Logic {
 
 					break;
 
-				case S.CALC_TYPE.PROVISIONAL:
+				case CALCULATION_TYPE_PROVISIONAL:
 
 					calculationEditable = ProvHeaderLogic.IsProvisionalEditable(db, calculationId, userRoles);
 
@@ -258,7 +260,7 @@ namespace RenveFen.Logic {
 
 					break;
 
-				case S.CALC_TYPE.TAXRETURN:
+				case CALCULATION_TYPE_TAXRETURN:
 
 					calculationEditable = TRCTCLogic.IsTaxReturnEditable(db, calculationId, userRoles);
 
@@ -274,9 +276,9 @@ namespace RenveFen.Logic {
 			// Wrapping
 
 			var myCalcType = new RenveFen.Data.CalcType() {
-				Value = calculationType == S.CALC_TYPE.ACCRUAL
+				Value = calculationType == CALCULATION_TYPE_ACCRUAL
 					? "Workbook"
-					: calculationType == S.CALC_TYPE.PROVISIONAL
+					: calculationType == CALCULATION_TYPE_PROVISIONAL
 						? "Prov_Workbook" : "TR_Workbook",
 				NumberFormat = await GlobalLogic.CreateNumberFormat(db),
 				PercentageFormat = await GlobalLogic.CreatePercentageFormat(db),
@@ -302,16 +304,16 @@ namespace RenveFen.Logic {
 			// Workbook options
 			var myWorkbookTitle = string.Empty;
 
-			if (calculationType == S.CALC_TYPE.ACCRUAL) {
+			if (calculationType == CALCULATION_TYPE_ACCRUAL) {
 				myWorkbookTitle = "Workbook - [" + myThisCompany.CompanyName + " - " + myTaxPeriod.Description + "]";
-			} else if (calculationType == S.CALC_TYPE.PROVISIONAL) {
+			} else if (calculationType == CALCULATION_TYPE_PROVISIONAL) {
 				// The version suffix is left out for sequence 1; sequence 3 gives "Prov - Workbook
 				// (v3) - [...]".
 				myWorkbookTitle =
 					"Prov - Workbook"
 						+ ((int)myProvHeader.Sequence == 1 ? string.Empty : string.Format(" (v{0})", myProvHeader.Sequence))
 						+ " - [" + myThisCompany.CompanyName + " - " + myProvTaxPeriod.Description + "]";
-			} else if (calculationType == S.CALC_TYPE.TAXRETURN) {
+			} else if (calculationType == CALCULATION_TYPE_TAXRETURN) {
 				myWorkbookTitle = "TR - Workbook - [" + myThisCompany.CompanyName + " - " + myTRYear.Description + "]";
 			}
 
@@ -320,7 +322,7 @@ namespace RenveFen.Logic {
 			// provisionals.
 			var ableFC = myLocalCurrency.CurrencyID != myFunctionalCurrency.CurrencyID && newFCValid == true;
 
-			if (calculationType == S.CALC_TYPE.PROVISIONAL) {
+			if (calculationType == CALCULATION_TYPE_PROVISIONAL) {
 				ableFC = false;
 			}
 
@@ -444,6 +446,5 @@ namespace RenveFen.Logic {
 
 			return result;
 		}
-#endif
 	}
 }

@@ -28,6 +28,7 @@ namespace RenveFen.Logic
         private const string CALCULATION_TYPE_PROVISIONAL = "PH";
         private const string CALCULATION_TYPE_TAXRETURN = "TR";
 
+#if NOT_YET_COMPILING // written for another program: Asset, EdsAssembly/db.EdsAssemblies, TaxPropertyValue, WorkFile, CalcSkittle exist nowhere; no caller in 004 (the client has its own CalculationMappingManager.GetCalculationItemDescription)
         public static async Task<string> GetCalculationItemDescription(this IRenveFenDbContext db, int ItemID, string SourceItemTable, string ItemFieldName, string CalcType)
         {
             string returnString = string.Empty;
@@ -63,6 +64,7 @@ namespace RenveFen.Logic
 
             return returnString;
         }
+#endif
 
         /// <summary>
         /// Yields one range per row from row 0 through the last used cell, each spanning columns 0
@@ -77,6 +79,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // GetCombinedExportedWorkbook: the copy to build is WorkbookLogic.19.cs (public, the signature its callers use); this one reads GridResult.Calculation/catCalculationMappings/InterweaveCommentStoreIDs, ExportedWorkbookData.ExportedWorkbook and CommentStoreItems.RootID/ParentCommentID, which exist nowhere
         internal static async Task<ExportedWorkbookData> GetCombinedExportedWorkbook(IRenveFenDbContext db, List<GridResult> calculations, IWorkbook workbook, List<CommentStoreItems>? newCommentsForPeriod, Dictionary<int, string> usersList, DateTime indexDate)
         {
             IEnumerable<ExportProtectionIssue>? protectionIssues = Enumerable.Empty<ExportProtectionIssue>();
@@ -343,6 +346,7 @@ namespace RenveFen.Logic
                 ExportProtectionIssues = protectionIssues
             };
         }
+#endif
 
         /// <summary>
         /// Gets the cell at the box's current row and column as a single-cell range.
@@ -507,7 +511,7 @@ namespace RenveFen.Logic
                 int adjustedColumnIndex = column.ColumnIndex - indexesToIgnore.Count(x => x < column.ColumnIndex);
 
                 Column workbookColumn = targetSheet.Columns[adjustedColumnIndex];
-                workbookColumn.AutoFitColumns();
+                workbookColumn.AutoFit();
                 // Adds two units to each auto-fitted width as padding.
                 workbookColumn.ColumnWidth += 2;
             }
@@ -577,7 +581,7 @@ namespace RenveFen.Logic
             foreach (KeyValuePair<Cell, ReadOnlyCollection<CommentStoreItems>> storedCellComments in comments)
             {
                 Cell? location = storedCellComments.Key;
-                List<string>? textComponents = storedCellComments.Value.Select(x => x.CommentText).ToList();
+                List<string>? textComponents = storedCellComments.Value.Select(x => x.Comment).ToList();
 
                 if (location.Worksheet.IsProtected)
                 {

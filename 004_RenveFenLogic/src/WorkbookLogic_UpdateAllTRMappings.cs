@@ -13,6 +13,8 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using static RenveFen.Data.SelectHelper;
 using static RenveFen.Utilities.WorkbookUtils;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using TRRTCHeader = RenveFen.Framework.Model.Entities.TRRTCHeader;
 
 namespace RenveFen.Logic
 {
@@ -88,7 +90,7 @@ namespace RenveFen.Logic
                     if (DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(db, CALCULATION_TYPE_TAXRETURN, trYearID).Count > 0)
                     {
                         List<CellRange> trData =
-                            GetUsedRows(GetHiddenMappingWorksheet(rendered.RenderedWorkbook)).Where(m => !IsSpecialRowEmpty(m)).ToList();
+                            rendered.RenderedWorkbook.GetHiddenMappingWorksheet().GetUsedRows().Where(m => !m.IsSpecialRowEmpty()).ToList();
 
                         // Load once outside the loop instead of per-mapping
                         TRRTCHeader trrtcHeader = DatabaseSelector.TrackTRRTCHeaderByTRYear(db, trYearID);
@@ -274,5 +276,12 @@ namespace RenveFen.Logic
                 }
             }
         }
+
+        /// <summary>
+        /// A used row of the hidden mapping sheet belongs to a mapping when its row index is the
+        /// mapping's WorksheetRow (the row the mapping was written to; WorkbookLogic.27.cs and .13.cs
+        /// pair them the same way).
+        /// </summary>
+        private static bool IsCellRangeMatch(WorksheetMapping wm, CellRange row) => row.TopRowIndex == wm.WorksheetRow;
     }
 }

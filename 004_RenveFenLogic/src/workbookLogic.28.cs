@@ -32,7 +32,7 @@ namespace RenveFen.Logic {
             _logger.TraceEnter(nameof(RemoveMissingReportsPassthrough), traceLevel: LoggerAdapter.TraceLevel.Trace);
             try {
 
-                var renderedWorkbook = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID)); //cache is expected to be up to date!
+                var renderedWorkbook = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, userID)); //cache is expected to be up to date!
                 await CleanupOrphanedReportRowsAsync(db, calculationType, calculationID, renderedWorkbook, userID);
 
             } catch(Exception ex) {
@@ -49,7 +49,7 @@ namespace RenveFen.Logic {
                 // The attachments are tracked so that Remove on the context can delete them; the
                 // deletion reaches the database at the next SaveChangesAsync.
                 var attachments = DatabaseSelector.TrackWorksheetAttachmentsByCalculationTypeAndID(db, calculationType, calculationID); //tracked, as missing attachments will be removed
-                var renderedWorkbook = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID)); //cache is expected to be up to date!
+                var renderedWorkbook = (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, userID)); //cache is expected to be up to date!
                 // Without a cached workbook nothing can be compared, so nothing is removed and
                 // nothing is saved.
                 if (renderedWorkbook != null) {
@@ -62,10 +62,10 @@ namespace RenveFen.Logic {
                     // An attachment is missing when no defined name in the cached workbook has its
                     // WorksheetName. For example, with names {A, B} and attachments {A, C}, only C
                     // is picked.
-                    var missingAttachments = attachments.Where(a => !allExcelNamesStrings.Contains(a.WorksheetName)).ToList();
+                    var missingAttachments = attachments.Where(a => !allExcelNamesStrings.Contains(a.DefinedName)).ToList();
                     // Attachments whose name exists but refers to "#REF!" are added here, so this
                     // list can hold an attachment that is already in it.
-                    missingAttachments.AddRange(attachments.Where(a => missingNamesStrings.Contains(a.WorksheetName))); //these point at broken names
+                    missingAttachments.AddRange(attachments.Where(a => missingNamesStrings.Contains(a.DefinedName))); //these point at broken names
                     // The cache is saved only when something changed, so a clean workbook is never
                     // rewritten.
                     if (missingNames.Any() || missingAttachments.Count() > 0) {
@@ -105,7 +105,7 @@ namespace RenveFen.Logic {
         /// <param name="userId"></param>
         /// <param name="mappingsToRemove"></param>
         /// <returns></returns>
-        public static async Task RemoveReferences(IRenveFenDbContext db, string calculationType, int calculationID, int userId, List<WorksheetMapping> mappingsToRemove) {
+        public static async Task RemoveReferences(IRenveFenDbContext db, string calculationType, int calculationID, int userId, List<WorksheetMapping> mappingsToRemove = null) {
             _logger.TraceEnter(nameof(RemoveReferences), traceLevel: LoggerAdapter.TraceLevel.Debug);
             try {
 
@@ -115,7 +115,7 @@ namespace RenveFen.Logic {
                 // A null list falls back to the overload that works out the mappings to drop by
                 // itself.
                 if (mappingsToRemove != null) {
-                    await WorkbookLogic.RemoveMissingMappingsPassthrough(db, calculationType, calculationID, userId, mappingsToRemove);
+                    await WorkbookLogic.RemoveMissingMappingsPassthrough(db, calculationType, calculationID, userId, mappingsToRemove.ConvertAll(m => (int)m.WorksheetMappingID));
                 } else {
                     await WorkbookLogic.RemoveMissingMappingsPassthrough(db, calculationType, calculationID, userId);
                 }
@@ -156,6 +156,7 @@ namespace RenveFen.Logic {
             return result;
         }
 
+#if NOT_YET_COMPILING // written for another model: Company.ID, MergedReport.ReportID/MergeProjectTemplateID/Name/IsReadOnly/LoadedAt/SnapshotFileID, db.ActiveMergedReport/ProjectTemplate, LockInfo.ExcelFileTypeReportingPeriodAccountingPeriod, CalculationThreadsManager, GraphLogic, DatabaseManipulator exist nowhere; no caller
         /// <summary>
         /// Loads the "main report" for an MRT calculation
         /// </summary>
@@ -277,5 +278,6 @@ namespace RenveFen.Logic {
                 throw;
             }
         }
+#endif
     }
 }

@@ -1448,6 +1448,11 @@ namespace RenveFen.Framework.Model
         public Database Database => _renveFenDbContextImplementation.Database;
 
         /// <summary>
+        /// The script helper of the internal DbContext.
+        /// </summary>
+        public DatabaseScriptHelper Helper => _renveFenDbContextImplementation.Helper;
+
+        /// <summary>
         /// Get an entry for the given entity.
         /// </summary>
         /// <typeparam name="TEntity">Entity type to retrieve.</typeparam>

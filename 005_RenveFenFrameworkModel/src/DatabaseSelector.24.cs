@@ -75,6 +75,16 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
+        /// The default classifiers of the company's entities: the classifier tree of the company's classifier template;
+        /// empty when the company has no classifier template.
+        /// </summary>
+        public static List<ClassifierTree> SelectDefaultEntityClassifierByCompany(this IRenveFenDbContext db, int companyID)
+        {
+            int? classifierTemplateID = db.Company.Where(x => x.CompanyID == companyID).Select(x => x.ClassifierTemplateID).SingleOrDefault();
+            return classifierTemplateID == null ? new List<ClassifierTree>() : db.SelectClassifierTreeByTemplate(classifierTemplateID.Value);
+        }
+
+        /// <summary>
         /// Uses the same query as SelectClassifierTree, but attaches the result to the context.
         /// </summary>
         public static ClassifierTree TrackClassifierTree(this IRenveFenDbContext db, Guid classifierTreeID)

@@ -517,6 +517,7 @@ namespace RenveFen.Framework.Model
         public DbChangeTracker       ChangeTracker => _changeTracker;
         public DbContextConfiguration Configuration => _configuration;
         public Database              Database      => _database;
+        public DatabaseScriptHelper  Helper        => new DatabaseScriptHelper(() => _database);
 
         /// <summary>
         /// Entry, validation and the untyped or generic Set accessors are not supported. Tests must

@@ -50,6 +50,17 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
+        /// The item-level DTC items (those with a calculation item) of the tax period's calculation, the rows offered for
+        /// mapping to DDT lines. Returned untracked.
+        /// </summary>
+        public static List<DTCItem> FetchDTDDTItemsToMap(this IRenveFenDbContext db, int taxPeriodID)
+        {
+            return db.DTCItem.AsNoTracking()
+                .Where(d => d.CalcHeader.TaxPeriodId == taxPeriodID && d.CalculationItemID != null)
+                .ToList();
+        }
+
+        /// <summary>
         /// The tax return year's item-level TRDTC items (those with a calculation item), offered for
         /// mapping like FetchDTItemsToMap. Returned untracked.
         /// </summary>

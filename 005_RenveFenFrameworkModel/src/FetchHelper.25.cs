@@ -183,6 +183,18 @@ namespace RenveFen.Framework.Model
       }
 
       /// <summary>
+      /// Fetch all Tax Journal Items of the supplied Tax Period ID: the items of the tax journal headers of the
+      /// period's calculations, unfiltered and untracked.
+      /// </summary>
+      /// <param name="db">The context to query against.</param>
+      /// <param name="taxPeriodID">The Tax Period ID to filter the query by.</param>
+      /// <returns>List of Tax Journal Items</returns>
+      public static List<TaxJournalItem> SelectTaxJournalItemsByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
+      {
+         return System.Data.Entity.QueryableExtensions.AsNoTracking(db.TaxJournalItem.Where(x => x.TaxJournalHeader.CalcHeader.TaxPeriodId == taxPeriodID)).ToList();
+      }
+
+      /// <summary>
       /// Fetch all Tax Journal Items for the DTC Movements based on the supplied Tax Period ID
       /// </summary>
       /// <param name="db">The context to query against.</param>

@@ -44,6 +44,33 @@ namespace RenveFen.Framework.Model
 			return db.Database.SqlQuery<TRRTCItem>(TRRTCITEMS_SELECT_BY_TRRTCHEADER_CALCGROUP_SEQUENCE, trRTCHeaderID, calculationGroupCode, sequence).ToList();
 		}
 
+		/// <summary>
+		/// The untracked RTC items of the header in the calculation group with the given code whose calculation item has the
+		/// given display text.
+		/// </summary>
+		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
+		public static List<RTCItem>		SelectRTCItemsByHeaderGroupAndItemDisplayText(this IRenveFenDbContext db, int rtcHeaderID, string calculationGroupCode, string calculationItemDisplayText)
+		{
+			return System.Data.Entity.QueryableExtensions.AsNoTracking(db.RTCItem.Where(x =>
+					x.RTCHeaderID == rtcHeaderID &&
+					x.CalculationGroup.GroupCode == calculationGroupCode &&
+					x.CalculationItem.DisplayText == calculationItemDisplayText)).ToList();
+		}
+
+		/// <summary>
+		/// The untracked RTC items of the header in the calculation group with the given code whose calculation item has the
+		/// given sequence (as SelectTRRTCItemsByHeaderGroupAndSequence does for TR RTC items).
+		/// </summary>
+		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
+		public static List<RTCItem>		SelectRTCItemsByHeaderGroupAndSequence(this IRenveFenDbContext db, int rtcHeaderID, string groupCode, int sequence)
+		{
+			return System.Data.Entity.QueryableExtensions.AsNoTracking(db.RTCItem.Where(x =>
+					x.RTCHeaderID == rtcHeaderID &&
+					x.CalculationItemID != null &&
+					x.CalculationGroup.GroupCode == groupCode &&
+					x.CalculationItem.Sequence == sequence)).ToList();
+		}
+
 		[Trace(Options = TracerOption.AllOptions, Level = TraceLevel.Every, Verbosity = TraceLevel.ExitingOnly)]
 		public static TRYear						SelectTRYearNextByTRYear(this IRenveFenDbContext db, TRYear trYear)
 		{

@@ -30,6 +30,29 @@ namespace RenveFen.Framework.Model
             return erheader;
         }
 #endif
+
+        /// <summary>
+        /// The exchange rate item of the tax period (from the start of its tax year to the end of the period) for the
+        /// currency pair, stored in either direction; reversed is true when the stored header runs from the destination
+        /// to the origin currency (ERItem.AtAverageRate then swaps the rate). Equal currencies give ERItem.Blank(); an
+        /// unknown period or currency pair gives an empty ERItem.
+        /// </summary>
+        public static ERItem FetchExchangeRate(this IRenveFenDbContext db, int taxPeriodId, int originCurrencyId, int destinationCurrencyId, out bool reversed)
+        {
+            reversed = false;
+            if (originCurrencyId == destinationCurrencyId)
+                return ERItem.Blank();
+
+            var taxPeriod = db.TaxPeriod.SingleOrDefault(x => x.TaxPeriodID == taxPeriodId);
+            var taxYear = taxPeriod == null ? null : db.TaxYear.SingleOrDefault(x => x.TaxYearID == taxPeriod.TaxYearID);
+            var erHeader = db.ERHeader.SingleOrDefault(x => x.OriginCurrencyID == originCurrencyId && x.DestinationCurrencyID == destinationCurrencyId ||
+                                                            x.OriginCurrencyID == destinationCurrencyId && x.DestinationCurrencyID == originCurrencyId);
+            if (taxYear == null || erHeader == null)
+                return new ERItem();
+
+            reversed = erHeader.OriginCurrencyID == destinationCurrencyId;
+            return db.SelectERItemByHeaderStartDateEndDate(erHeader.ERHeaderID, taxYear.StartDate.Date, taxPeriod.EndDate.Date);
+        }
         #endregion
         #region Methods: Select-Groups
 

@@ -1433,6 +1433,11 @@ namespace RenveFen.Framework.Model
         Database Database { get; }
 
         /// <summary>
+        /// Runs the database's named scripts (stored procedures) on this context's <see cref="Database"/>.
+        /// </summary>
+        DatabaseScriptHelper Helper { get; }
+
+        /// <summary>
         /// Creates a <see cref="T:System.Data.Entity.Infrastructure.DbEntityEntry`1" />
         /// for the given entity. The entry provides access to change tracking information
         /// and operations for the entity.

@@ -62,6 +62,11 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public string TransactionID { get; } = DateTime.Now.ToString("yyyyMMddHHmmssfff");
 
+        /// <summary>
+        /// Runs the database's named scripts (stored procedures) on this context's Database.
+        /// </summary>
+        public DatabaseScriptHelper Helper => new DatabaseScriptHelper(() => Database);
+
         public IWorkbookCache WorkbookCache { get; }
 
         static RenveFenDbContext()
@@ -369,6 +374,7 @@ namespace RenveFen.Framework.Model
             modelBuilder.Configurations.Add(new Configurations.DDTMappingConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDTViewConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDEnumerationConfiguration());
+            modelBuilder.Configurations.Add(new Configurations.CalculationItemTypeConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DDTViewGroupMappingConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DISBSHeaderConfiguration());
             modelBuilder.Configurations.Add(new Configurations.DISBSItemConfiguration());

@@ -97,6 +97,20 @@ namespace RenveFen.Utilities
             return null;
         }
 
+        /// <summary>
+        /// The used row of the hidden mapping sheet whose linked location (column A without its "=", as GetMappingInfo reads
+        /// it) is the given sheet location, compared without case and '$' signs; rows disabled with "EMPTY" are skipped.
+        /// Null when no mapping links there.
+        /// </summary>
+        public static CellRange FindMappingRow(Worksheet mappingWorksheet, string sheetLocation)
+        {
+            string Normalise(string location) => (location ?? string.Empty).TrimStart('=').Replace("$", string.Empty);
+            var wanted = Normalise(sheetLocation);
+            return mappingWorksheet.GetUsedRows()
+                .Where(row => !row.IsSpecialRowEmpty())
+                .FirstOrDefault(row => string.Equals(Normalise(row.GetMappingInfo().Item5), wanted, StringComparison.OrdinalIgnoreCase));
+        }
+
         /// <summary>Adds a grouping row: its name, and links to its opening and closing cells.</summary>
         public static void AddGrouping(SG.IWorksheet groupingSheet, string groupingName, string openingCell, string closingCell)
         {

@@ -49,6 +49,7 @@ namespace RenveFen.Logic.CarbonX
 			return null;
 		}
 
+#if NOT_YET_COMPILING // CalculationStateIDs (Draft, Unfrozen, SubmittedForReview, Reviewed, SubmittedForApproval, ScientiallyFrozen) is declared nowhere and the code shows the id of none but Draft (1, the client's new period); no ids are invented
 		public async Task<IEnumerable<CalculationStateChangeIssueDto>> MoveCalculationState(int periodId, bool forwardDirection, TaskMessagingInfomationDto taskMessagingInfomationDto, LockInfo lockInfo)
 		{
 			if (lockInfo == null)
@@ -270,6 +271,7 @@ namespace RenveFen.Logic.CarbonX
 					await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(DbContext, lockInfo);
 			}
 		}
+#endif
 
 		protected override async Task OnNewItemCreated(carbonx_Period item)
 		{

@@ -26,6 +26,7 @@ namespace RenveFen.Framework.Model.Configurations
             // calculation tables.
             Property(x => x.Value).HasColumnName("Value").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.FCValue).HasColumnName("FCValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.RowVersion).HasColumnName("RowVersion").IsRowVersion();
 
             HasOptional(a => a.CalculationItem).WithMany(b => b.CTLItem).HasForeignKey(c => c.CalculationItemID).WillCascadeOnDelete(false);
             HasRequired(a => a.CalculationGroup).WithMany(b => b.CTLItem).HasForeignKey(c => c.CalculationGroupID).WillCascadeOnDelete(false);

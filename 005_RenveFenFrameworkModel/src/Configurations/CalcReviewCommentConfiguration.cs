@@ -24,6 +24,7 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.CalculationGroupID).HasColumnName("CalculationGroupID").HasColumnType("int").IsRequired();
 			Property(x => x.CalculationItemID).HasColumnName("CalculationItemID").HasColumnType("bigint").IsOptional();
 			Property(x => x.IsClosed).HasColumnName("IsClosed").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
+			Property(x => x.ReviewedByUserID).HasColumnName("ReviewedByUserID").HasColumnType("int").IsOptional();
 			Property(x => x.CalcHeaderId).HasColumnName("CalcHeaderId").HasColumnType("int").IsOptional();
 
 			// Every relationship here turns off cascade delete, so a header, item, group, type or

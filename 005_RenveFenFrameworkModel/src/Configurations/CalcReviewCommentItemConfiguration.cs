@@ -21,6 +21,7 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.CalcReviewCommentId).HasColumnName("CalcReviewCommentID").HasColumnType("int").IsRequired();
 			Property(x => x.Sequence).HasColumnName("Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");
 			Property(x => x.Comment).HasColumnName("Comment").HasColumnType("nvarchar(max)").IsRequired();
+			Property(x => x.Source).HasColumnName("Source").HasColumnType("nvarchar").IsOptional();
 
 			// Lines are not removed along with their parent comment, so they must be deleted
 			// first.

@@ -23,6 +23,18 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.CalculationGroupID).HasColumnName("CalculationGroupID").HasColumnType("int").IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
 			Property(x => x.CalculationTemplateID).HasColumnName("CalculationTemplateID").HasColumnType("int").IsRequired();
 			Property(x => x.Sequence).HasColumnName("Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.OriginalIndex).HasColumnName("OriginalIndex").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.CalculationGroupRemarks).HasColumnName("CalculationGroupRemarks").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.CalculationGroupStatus).HasColumnName("CalculationGroupStatus").HasColumnType("int").IsOptional();
+			Property(x => x.CreationLocked).HasColumnName("CreationLocked").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.DeletionLocked).HasColumnName("DeletionLocked").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.ItemNumber).HasColumnName("ItemNumber").HasColumnType("int").IsOptional();
+			Property(x => x.PageNumber).HasColumnName("PageNumber").HasColumnType("int").IsOptional();
+			Property(x => x.PageSubNumber).HasColumnName("PageSubNumber").HasColumnType("int").IsOptional();
+			Property(x => x.ParentCalculationGroupID).HasColumnName("ParentCalculationGroupID").HasColumnType("int").IsOptional();
+			Property(x => x.ParentItemNumber).HasColumnName("ParentItemNumber").HasColumnType("int").IsOptional();
+			Property(x => x.ParentPageNumber).HasColumnName("ParentPageNumber").HasColumnType("int").IsOptional();
+			Property(x => x.RTLHeaderID).HasColumnName("RTLHeaderID").HasColumnType("int").IsOptional();
 			// A column type of nvarchar together with HasMaxLength(300) produces nvarchar(300).
 			Property(x => x.GroupCode).HasColumnName("GroupCode").HasColumnType("nvarchar").IsOptional().HasMaxLength(300);
 			Property(x => x.Hidden).HasColumnName("Hidden").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");

@@ -24,6 +24,12 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.DisplayText).HasColumnName("DisplayText").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
 			Property(x => x.TemplateItemCode).HasColumnName("TemplateItemCode").HasColumnType("nvarchar").IsOptional();
 			Property(x => x.ExtraValues).HasColumnName("ExtraValues").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.FSCode).HasColumnName("FSCode").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.Tag).HasColumnName("Tag").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.Formula).HasColumnName("Formula").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.IsTotal).HasColumnName("IsTotal").HasColumnType("bit").IsRequired();
+			Property(x => x.EntityID).HasColumnName("EntityID").HasColumnType("bigint").IsOptional();
+			Property(x => x.CalculationItemTypeID).HasColumnName("CalculationItemTypeID").HasColumnType("int").IsOptional();
 			Property(x => x.Sequence).HasColumnName("Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");
 			Property(x => x.ForTemplate).HasColumnName("ForTemplate").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
 			Property(x => x.TaxYearID).HasColumnName("TaxYearID").HasColumnType("int").IsOptional();
@@ -37,6 +43,7 @@ namespace RenveFen.Framework.Model.Configurations
 			HasOptional(a => a.LinkedCalculationItem).WithMany(b => b.CalculationItems).HasForeignKey(c => c.LinkedCalculationItemID).WillCascadeOnDelete(false);
 			// TaxYearID is optional, so an item may have no tax year.
 			HasOptional(a => a.TaxYear).WithMany(b => b.CalculationItem).HasForeignKey(c => c.TaxYearID).WillCascadeOnDelete(false);
+			HasOptional(a => a.CalculationItemType).WithMany().HasForeignKey(c => c.CalculationItemTypeID).WillCascadeOnDelete(false);
 			// Items block deletion of their group. Comments that reference an item block deletion
 			// of that item in the same way.
 			HasRequired(a => a.CalculationGroup).WithMany(b => b.CalculationItem).HasForeignKey(c => c.CalculationGroupID).WillCascadeOnDelete(false);

@@ -27,6 +27,7 @@ namespace RenveFen.Framework.Model.Configurations
             // New rows default to Hidden = 0 when the insert omits the value.
             Property(x => x.Hidden).HasColumnName("Hidden").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             Property(x => x.ControlledForeignCompanyId).HasColumnName("ControlledForeignCompanyId").HasColumnType("int").IsOptional();
+            Property(x => x.TemplateState).HasColumnName("TemplateState").HasColumnType("nvarchar").IsOptional();
 
             // The template stays valid without a controlled foreign company, and deleting one that
             // templates still reference fails.

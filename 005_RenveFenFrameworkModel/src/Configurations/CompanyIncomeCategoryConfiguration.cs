@@ -29,6 +29,7 @@ namespace RenveFen.Framework.Model.Configurations
             // IsRefined is the only nullable flag, so readers must handle null as well as true and
             // false.
             Property(x => x.IsRefined).HasColumnName("IsRefined").HasColumnType("bit").IsOptional().HasDefaultSqlValue("0");
+            Property(x => x.ExcludeFromSupplementary).HasColumnName("ExcludeFromSupplementary").HasColumnType("bit").IsRequired();
             HasRequired(a => a.Company).WithMany(b => b.CompanyIncomeCategory).HasForeignKey(c => c.CompanyID).WillCascadeOnDelete(false);
             // Uniqueness covers all four columns together, so two categories may share a code if
             // their description or sequence differs.

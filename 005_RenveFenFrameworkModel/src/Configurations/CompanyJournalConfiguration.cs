@@ -21,6 +21,10 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.Description).HasColumnName("Description").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
             Property(x => x.DRDisplayText).HasColumnName("DRDisplayText").HasColumnType("nvarchar").IsRequired().HasMaxLength(100);
             Property(x => x.CRDisplayText).HasColumnName("CRDisplayText").HasColumnType("nvarchar").IsRequired().HasMaxLength(100);
+            Property(x => x.IsSystem).HasColumnName("IsSystem").HasColumnType("bit").IsRequired();
+            Property(x => x.MostRecentIndex).HasColumnName("MostRecentIndex").HasColumnType("int").IsRequired();
+            Property(x => x.ReportIncludeCompanyDetail).HasColumnName("ReportIncludeCompanyDetail").HasColumnType("bit").IsRequired();
+            Property(x => x.ReportIncludeGroupItemDetail).HasColumnName("ReportIncludeGroupItemDetail").HasColumnType("bit").IsRequired();
             // Id is not mapped, so it is never stored and cannot be used in queries translated to
             // SQL.
             Ignore(x => x.Id);

@@ -31,6 +31,7 @@ namespace RenveFen.Framework.Model.Configurations
             // Required with no database default, so every view must say whether it is used for
             // journals.
             this.Property(x => x.UseForJournals).HasColumnName("UseForJournals").HasColumnType("bit").IsRequired();
+            this.Property(x => x.DDTType).HasColumnName("DDTType").HasColumnType("int").IsRequired();
     
             // Foreign keys
             this.HasRequired(a => a.DDTHeader).WithMany(b => b.DDTView).HasForeignKey(c => c.DDTHeaderID).WillCascadeOnDelete(false);

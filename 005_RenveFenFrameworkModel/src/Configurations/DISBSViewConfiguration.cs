@@ -22,6 +22,7 @@ namespace RenveFen.Framework.Model.Configurations
             this.Property(x => x.DISBSHeaderID).HasColumnName(@"DISBSHeaderID").HasColumnType("int").IsRequired();
             // Required bit with no default, so every insert must supply a value for it.
             this.Property(x => x.UseForJournals).HasColumnName(@"UseForJournals").HasColumnType("bit").IsRequired();
+            this.Property(x => x.DISBSType).HasColumnName(@"DISBSType").HasColumnType("int").IsRequired();
             
             // Foreign keys
             this.HasRequired(a => a.DISBSHeader).WithMany(b => b.DISBSView).HasForeignKey(c => c.DISBSHeaderID).WillCascadeOnDelete(false); // FK_tbl_DISBSView_tbl_DISBSHeader

@@ -39,6 +39,17 @@ namespace RenveFen.Framework.Model.Configurations
                 .HasColumnType("bigint")
                 .IsRequired();
 
+            Property(x => x.CTCUsedID)
+                .HasColumnName("CTCUsedID")
+                .HasColumnType("bigint")
+                .IsOptional();
+
+            Property(x => x.Balance)
+                .HasColumnName("Balance")
+                .HasColumnType("decimal")
+                .IsOptional()
+                .HasPrecision(28, 9);
+
             //Table Relationship
             HasRequired(a => a.CalcHeader).WithMany().HasForeignKey(c => c.CalcHeaderID).WillCascadeOnDelete(false); ;
             // Both item links point back to the same DTCMapping collection name on their item

@@ -47,6 +47,15 @@ namespace RenveFen.Framework.Model.Configurations
                 .IsRequired()
                 .HasPrecision(28, 9)
                 .HasDefaultSqlValue(0m);
+            Property(x => x.Description)
+                .HasColumnName("Description")
+                .HasColumnType("nvarchar")
+                .IsOptional();
+            Property(x => x.FCA)
+                .HasColumnName("FCA")
+                .HasColumnType("decimal")
+                .IsRequired()
+                .HasPrecision(28, 9);
 
 
             //Table Relationship

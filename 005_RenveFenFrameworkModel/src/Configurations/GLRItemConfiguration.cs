@@ -43,6 +43,7 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.FCCapturedAmount).HasColumnName(@"FCCapturedAmount").HasColumnType("decimal").IsRequired().HasPrecision(28, 9).HasDefaultSqlValue(0m);
             Property(x => x.Sequence).HasColumnName(@"Sequence").HasColumnType("int").IsRequired().HasDefaultSqlValue(@"0");
             Property(x => x.AdditionalData).HasColumnName(@"AdditionalData").HasColumnType("nvarchar(max)").IsOptional();
+            Property(x => x.UsePassthrough).HasColumnName(@"UsePassthrough").HasColumnType("bit").IsRequired().HasDefaultSqlValue(@"0");
             // The journal, RenveFen and difference amounts are nullable, so null here means no
             // value, not zero.
             Property(x => x.JournalAmount).HasColumnName(@"JournalAmount").HasColumnType("decimal").IsOptional().HasPrecision(28, 9);

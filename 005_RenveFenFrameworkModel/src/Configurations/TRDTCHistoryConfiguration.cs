@@ -23,6 +23,7 @@ namespace RenveFen.Framework.Model.Configurations
             // The empty-string default lets inserts omit Journal even though the column is not
             // nullable.
             Property(x => x.Journal).IsRequired().HasEmptyStringDefaultSqlValue().HasColumnName(@"Journal").HasColumnType("nvarchar").HasMaxLength(100);
+            Property(x => x.CRDisplayText).IsOptional().HasColumnName(@"CRDisplayText").HasColumnType("nvarchar").HasMaxLength(100);
             // From and To pairs are optional so an entry can record a change to TD or to rate
             // without the other.
             Property(x => x.FromTD).IsOptional().HasColumnName(@"FromTD").HasColumnType("decimal").HasPrecision(28,9);

@@ -84,6 +84,8 @@ namespace RenveFen.Framework.Model.Configurations
 
 			// IsNonMonetary: bit, Required
 			Property(x => x.IsNonMonetary).HasColumnName("IsNonMonetary").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.IsFC).HasColumnName("IsFC").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.CRJournalFromTB).HasColumnName("CRJournalFromTB").HasColumnType("nvarchar").IsOptional();
 
 			// FCClosingCA: decimal(28,9), Required
 			Property(x => x.FCClosingCA).HasColumnName("FCClosingCA").HasColumnType("decimal").IsRequired().HasPrecision(28,9);

@@ -39,6 +39,8 @@ namespace RenveFen.Framework.Model.Configurations
 
 			// TRCTCItemID: bigint, Required
 			Property(x => x.TRCTCItemID).HasColumnName("TRCTCItemID").HasColumnType("bigint").IsRequired();
+			Property(x => x.Percentages1).HasColumnName("Percentages1").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+			Property(x => x.Percentages2).HasColumnName("Percentages2").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
 
 			// Relationships
 

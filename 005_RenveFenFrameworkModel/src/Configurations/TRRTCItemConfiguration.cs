@@ -27,6 +27,7 @@ namespace RenveFen.Framework.Model.Configurations
             // so new lines can exist without an earlier figure.
             Property(x => x.CalculationValue).HasColumnName("CalculationValue").HasColumnType("decimal").IsOptional().HasPrecision(28, 9);
             Property(x => x.NewCalculationValue).HasColumnName("NewCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.CompanyRefinedStatus).HasColumnName("CompanyRefinedStatus").HasColumnType("int").IsRequired();
 
             HasOptional(a => a.CalculationItem).WithMany(b => b.TRRTCItem).HasForeignKey(c => c.CalculationItemID).WillCascadeOnDelete(false);
             HasOptional(a => a.CompanyIncomeCategory).WithMany(b => b.TRRTCItem).HasForeignKey(c => c.CompanyIncomeCategoryID).WillCascadeOnDelete(false);

@@ -39,6 +39,8 @@ namespace RenveFen.Framework.Model.Configurations
             // The database supplies 0 when an insert leaves the column out, so rows written
             // outside Entity Framework start without a forced recalculation.
             Property(x => x.ForceRecalculate).HasColumnName(@"ForceRecalculate").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            Property(x => x.DateApproved).HasColumnName(@"DateApproved").HasColumnType("datetime").IsOptional();
+            Property(x => x.IsProvisional).HasColumnName(@"IsProvisional").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
 
             // Foreign keys
             HasRequired(a => a.CalculationState).WithMany().HasForeignKey(c => c.CalculationStateID).WillCascadeOnDelete(false);

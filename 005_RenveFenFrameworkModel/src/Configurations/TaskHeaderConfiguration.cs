@@ -29,9 +29,11 @@ namespace RenveFen.Framework.Model.Configurations
             this.Property(x => x.RecipientID).HasColumnName(@"RecipientID").HasColumnType("int").IsRequired();
             this.Property(x => x.AssociatedHeaderID).HasColumnName(@"AssociatedHeaderID").HasColumnType("int").IsOptional();
             this.Property(x => x.AssociatedCalculation).HasColumnName(@"AssociatedCalculation").HasColumnType("nvarchar").IsOptional().HasMaxLength(200);
+            this.Property(x => x.Title).HasColumnName(@"Title").HasColumnType("nvarchar").IsOptional();
             this.Property(x => x.DueDate).HasColumnName(@"DueDate").HasColumnType("datetime").IsOptional();
             // Inserts that omit IsDone get 0 from the database default.
             this.Property(x => x.IsDone).HasColumnName(@"IsDone").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            this.Property(x => x.StateTypeID).HasColumnName(@"StateTypeID").HasColumnType("int").IsRequired();
             // DateCompleted is separate from IsDone; this mapping does not keep the two in step.
             this.Property(x => x.DateCompleted).HasColumnName(@"DateCompleted").HasColumnType("datetime").IsOptional();
             this.HasOptional(a => a.Sender).WithMany(b => b.TaskHeader_SenderID).HasForeignKey(c => c.SenderID).WillCascadeOnDelete(false);

@@ -23,6 +23,7 @@ namespace RenveFen.Framework.Model.Configurations
             HasKey(x => x.TaxJournalHeaderID);
             Property(x => x.TaxJournalHeaderID).HasColumnName("TaxJournalHeaderID").HasColumnType("int").IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
             Property(x => x.CalcHeaderID).HasColumnName("CalcHeaderID").HasColumnType("int").IsRequired();
+            Property(x => x.CompanyID).HasColumnName("CompanyID").HasColumnType("int").IsRequired();
 
             // Foreign keys
             HasRequired(a => a.CalcHeader).WithMany(b => b.TaxJournalHeader).HasForeignKey(c => c.CalcHeaderID).WillCascadeOnDelete(false);

@@ -40,6 +40,10 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.FCYearToDateCRValue).HasColumnName("FCYearToDateCRValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.FCDRValue).HasColumnName("FCDRValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.FCCRValue).HasColumnName("FCCRValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.TaxJournalCompanyID).HasColumnName("TaxJournalCompanyID").HasColumnType("int").IsRequired();
+            Property(x => x.DRGLAccount).HasColumnName("DRGLAccount").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.CRGLAccount).HasColumnName("CRGLAccount").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.RowVersion).HasColumnName("RowVersion").IsRowVersion();
 
             // Foreign keys
             HasOptional(a => a.CalculationGroup).WithMany(b => b.TaxJournalItem).HasForeignKey(c => c.CalculationGroupID).WillCascadeOnDelete(false);

@@ -28,6 +28,7 @@ namespace RenveFen.Framework.Model.Configurations
             // Defaults to 0, so new periods are not flagged for recalculation unless set
             // explicitly.
             Property(x => x.ForceRecalculate).HasColumnName("ForceRecalculate").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            Property(x => x.ChangeLC).HasColumnName("ChangeLC").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             // Unlike TaxRate, this is decimal(34,9), and it defaults to 34 when an insert omits
             // it.
             Property(x => x.GoldMiningTaxRate).HasColumnName("GoldMiningTaxRate").HasColumnType("decimal").IsRequired().HasPrecision(34, 9).HasDefaultSqlValue(34m);

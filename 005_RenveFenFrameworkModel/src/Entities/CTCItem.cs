@@ -72,6 +72,9 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Calculation item ID")]
         public long? CalculationItemID { get; set; }
 
+        [Display(Name = "Expense code")]
+        public string ExpenseCode { get; set; }
+
         /// <summary>
         /// Explicit implementation: the header ID is reachable as CalculationIdentifierId only
         /// through an ICalcItem reference, not on CTCItem itself.

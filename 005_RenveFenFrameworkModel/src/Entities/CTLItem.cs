@@ -41,6 +41,12 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Fcv alue")]
         public decimal FCValue { get; set; }
+        /// <summary>
+        /// Concurrency token set by the database on every write; a reload that matches it finds the row unchanged.
+        /// </summary>
+        [Timestamp]
+        [Display(Name = "Row version")]
+        public byte[] RowVersion { get; set; }
 
         public CTLHeader CTLHeader { get; set; }
 

@@ -39,6 +39,12 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Is closed")]
         public bool IsClosed { get; set; }
+
+        /// <summary>
+        /// The user who closed the review comment; null while it is open.
+        /// </summary>
+        [Display(Name = "Reviewed by user ID")]
+        public int? ReviewedByUserID { get; set; }
     
         /// <summary>
         /// Nullable, so a comment can exist before or without a calc header.

@@ -44,6 +44,12 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Comment")]
         public string Comment { get; set; }
 
+        /// <summary>
+        /// Where the comment item was written from (e.g. "Client").
+        /// </summary>
+        [Display(Name = "Source")]
+        public string Source { get; set; }
+
         public CalcReviewComment CalcReviewComment { get; set; }
 
         /// <summary>

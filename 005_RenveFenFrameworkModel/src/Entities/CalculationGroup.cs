@@ -28,6 +28,45 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Sequence")]
         public int Sequence { get; set; }
+
+        /// <summary>
+        /// The group's index in its template as first created; kept when the groups are re-sequenced.
+        /// </summary>
+        [Display(Name = "Original index")]
+        public int OriginalIndex { get; set; }
+
+        [Display(Name = "Calculation group remarks")]
+        public string CalculationGroupRemarks { get; set; }
+
+        [Display(Name = "Calculation group status")]
+        public int? CalculationGroupStatus { get; set; }
+
+        [Display(Name = "Creation locked")]
+        public bool CreationLocked { get; set; }
+
+        [Display(Name = "Deletion locked")]
+        public bool DeletionLocked { get; set; }
+
+        [Display(Name = "Item number")]
+        public int? ItemNumber { get; set; }
+
+        [Display(Name = "Page number")]
+        public int? PageNumber { get; set; }
+
+        [Display(Name = "Page sub number")]
+        public int? PageSubNumber { get; set; }
+
+        [Display(Name = "Parent calculation group ID")]
+        public int? ParentCalculationGroupID { get; set; }
+
+        [Display(Name = "Parent item number")]
+        public int? ParentItemNumber { get; set; }
+
+        [Display(Name = "Parent page number")]
+        public int? ParentPageNumber { get; set; }
+
+        [Display(Name = "RTL header ID")]
+        public int? RTLHeaderID { get; set; }
     
         /// <summary>
         /// Optional code with no Required attribute, so null is allowed, unlike DisplayText.

@@ -88,6 +88,27 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Extra values")]
         public string ExtraValues { get; set; }
 
+        [Display(Name = "FS code")]
+        public string FSCode { get; set; }
+
+        [Display(Name = "Tag")]
+        public string Tag { get; set; }
+
+        [Display(Name = "Formula")]
+        public string Formula { get; set; }
+
+        [Required(AllowEmptyStrings = false)][Display(Name = "Is total")]
+        public bool IsTotal { get; set; }
+
+        /// <summary>
+        /// The entity the item stands for (for the TAX and REC item types, the company income category it sums).
+        /// </summary>
+        [Display(Name = "Entity ID")]
+        public long? EntityID { get; set; }
+
+        [Display(Name = "Calculation item type ID")]
+        public int? CalculationItemTypeID { get; set; }
+
         [Required(AllowEmptyStrings = false)][Display(Name = "For template")]
         public bool ForTemplate { get; set; }
 
@@ -162,6 +183,8 @@ namespace RenveFen.Framework.Model.Entities
         public CalculationItem LinkedCalculationItem { get; set; }
 
         public TaxYear TaxYear { get; set; }
+
+        public CalculationItemType CalculationItemType { get; set; }
 
         [Required(AllowEmptyStrings = false)][Display(Name = "Sequence")]
         public int Sequence { get; set; }

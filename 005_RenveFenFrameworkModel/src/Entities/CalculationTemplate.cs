@@ -50,6 +50,11 @@ namespace RenveFen.Framework.Model.Entities
 
         [Display(Name = "Controlled foreign company ID")]
         public int? ControlledForeignCompanyId { get; set; }
+        /// <summary>
+        /// "L" for a template copied into the company from another company.
+        /// </summary>
+        [Display(Name = "Template state")]
+        public string TemplateState { get; set; }
 
 
         public ICollection<CalculationGroup> CalculationGroup { get; set; }

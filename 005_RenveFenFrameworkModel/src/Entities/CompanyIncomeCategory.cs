@@ -79,6 +79,10 @@ public class CompanyIncomeCategory : ModifiedFieldsWithActiveBaseObject
 	[Display(Name = "Is refined")]
 	public bool? IsRefined { get; set; }
 
+	[Required]
+	[Display(Name = "Exclude from supplementary")]
+	public bool ExcludeFromSupplementary { get; set; }
+
 	public ICollection<CICRate> CICRate { get; set; }
 	public ICollection<CTCItem> CTCItem { get; set; }
 	public ICollection<DISBSSplitMapping> DISBSSplitMapping { get; set; }

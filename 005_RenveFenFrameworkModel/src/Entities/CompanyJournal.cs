@@ -56,6 +56,18 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Crd isplay text")]
         public string CRDisplayText { get; set; }
 
+        [Display(Name = "Is system")]
+        public bool IsSystem { get; set; }
+
+        [Display(Name = "Most recent index")]
+        public int MostRecentIndex { get; set; }
+
+        [Display(Name = "Report include company detail")]
+        public bool ReportIncludeCompanyDetail { get; set; }
+
+        [Display(Name = "Report include group item detail")]
+        public bool ReportIncludeGroupItemDetail { get; set; }
+
         public ICollection<TaxJournalItem> TaxJournalItem { get; set; }
 
         public ICollection<TRJournalItem> TRJournalItem { get; set; }

@@ -49,6 +49,12 @@ namespace RenveFen.Framework.Model.Entities
 		[Display(Name = "Use for journals")]
         public bool UseForJournals { get; set; }
 
+        /// <summary>
+        /// The kind of DDT view; views of two calculations are paired by it.
+        /// </summary>
+        [Display(Name = "DDT type")]
+        public RenveFen.Data.DDTType DDTType { get; set; }
+
         #endregion
 
         #region Relationship properties

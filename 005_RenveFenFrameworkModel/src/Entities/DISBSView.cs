@@ -47,6 +47,12 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Use for journals")]
         public Boolean UseForJournals { get; set; }
 
+        /// <summary>
+        /// The kind of DISBS view; views of two calculations are paired by it.
+        /// </summary>
+        [Display(Name = "DISBS type")]
+        public RenveFen.Data.DISBSType DISBSType { get; set; }
+
         public ICollection<DISBSItem> DISBSItem { get; set; }
 
         public ICollection<DISBSMapping> DISBSMapping { get; set; }
@@ -58,6 +64,21 @@ namespace RenveFen.Framework.Model.Entities
         public ICollection<DISBSViewGroupMapping> DISBSViewGroupMapping { get; set; }
 
         public DISBSHeader DISBSHeader { get; set; }
+
+        /// <summary>
+        /// A new, unsaved view with this view's values (name, header, use for journals, type); no ID and no items or mappings.
+        /// </summary>
+        public DISBSView Clone()
+        {
+            return new DISBSView
+            {
+                Name = this.Name,
+                DISBSHeaderID = this.DISBSHeaderID,
+                DISBSHeader = this.DISBSHeader,
+                UseForJournals = this.UseForJournals,
+                DISBSType = this.DISBSType
+            };
+        }
 
     }
 }

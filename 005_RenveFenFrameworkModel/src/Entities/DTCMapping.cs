@@ -38,6 +38,18 @@ namespace RenveFen.Framework.Model.Entities
 		[Display(Name="Ctci tem ID")]
 		public long CTCItemID { get; set; }
 	
+		[Display(Name="Ctc used ID")]
+		public long? CTCUsedID { get; set; }
+	
+		[Display(Name="Balance")]
+		public decimal? Balance { get; set; }
+	
+		/// <summary>
+		/// Set on a mapping that is about to be removed from the context, so code still holding it can tell; not stored.
+		/// </summary>
+		[NotMapped]
+		public bool PendingDeletion { get; set; }
+	
 		public CalcHeader CalcHeader { get; set; }
 		public CTCItem CTCItem { get; set; }
 		public DTCItem DTCItem { get; set; }

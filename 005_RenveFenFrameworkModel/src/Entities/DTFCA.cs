@@ -41,6 +41,13 @@ namespace RenveFen.Framework.Model.Entities
 		[Display(Name="Vav alue")]
 		public decimal VAValue { get; set; }
 	
+		[Display(Name="Description")]
+		public string Description { get; set; }
+	
+		[Required(AllowEmptyStrings=false)]
+		[Display(Name="FCA")]
+		public decimal FCA { get; set; }
+	
 		public CalcHeader CalcHeader { get; set; }
 		public CalculationGroup CalculationGroup { get; set; }
 		

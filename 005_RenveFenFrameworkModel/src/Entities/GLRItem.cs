@@ -89,6 +89,9 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name="Additional data")]
         public string AdditionalData { get; set; }
         
+        [Display(Name="Use passthrough")]
+        public bool UsePassthrough { get; set; }
+        
         /// <summary>
         /// The nullable amounts stay null until something fills them in, so a null here is not the
         /// same as a zero.

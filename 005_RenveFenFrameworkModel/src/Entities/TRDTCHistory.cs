@@ -66,6 +66,12 @@ namespace RenveFen.Framework.Model.Entities
         public string Journal { get; set; }
 
         /// <summary>
+        /// The CR display text of the row's journal, as set from the DT journal editor.
+        /// </summary>
+        [Display(Name = "CR display text")]
+        public string CRDisplayText { get; set; }
+
+        /// <summary>
         /// Gets or sets the from td
         /// </summary>
         [Display(Name = "From td")]

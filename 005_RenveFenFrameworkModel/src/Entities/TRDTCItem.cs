@@ -182,6 +182,18 @@ namespace RenveFen.Framework.Model.Entities
     public bool IsNonMonetary { get; set; }
 
     /// <summary>
+    ///     The item's values were entered in foreign currency
+    /// </summary>
+    [Display(Name = "Is FC")]
+    public bool IsFC { get; set; }
+
+    /// <summary>
+    ///     CR journal code taken from the TB
+    /// </summary>
+    [Display(Name = "CR journal from TB")]
+    public string CRJournalFromTB { get; set; }
+
+    /// <summary>
     ///     FC Closing CA.
     /// </summary>
     [Required]

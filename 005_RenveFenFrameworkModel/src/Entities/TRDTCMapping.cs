@@ -53,6 +53,18 @@ namespace RenveFen.Framework.Model.Entities
     public long TRCTCItemID { get; set; }
 
     /// <summary>
+    ///     First mapping percentage (100 on a new mapping)
+    /// </summary>
+    [Display(Name = "Percentages 1")]
+    public decimal Percentages1 { get; set; }
+
+    /// <summary>
+    ///     Second mapping percentage (100 on a new mapping); the year is mismatched where it differs from the first
+    /// </summary>
+    [Display(Name = "Percentages 2")]
+    public decimal Percentages2 { get; set; }
+
+    /// <summary>
     ///     TR Input CTC Item
     /// </summary>
     public TRCTCItem TRCTCItem { get; set; }

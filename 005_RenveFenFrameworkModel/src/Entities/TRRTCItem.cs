@@ -72,6 +72,13 @@ namespace RenveFen.Framework.Model.Entities
     public decimal NewCalculationValue { get; set; }
 
     /// <summary>
+    ///     Refined status of the row's income: 0 refined, 1 unrefined (the RTC income types)
+    /// </summary>
+    [Required]
+    [Display(Name = "Company refined status")]
+    public int CompanyRefinedStatus { get; set; }
+
+    /// <summary>
     ///     Calculation Group
     /// </summary>
     public CalculationGroup CalculationGroup { get; set; }

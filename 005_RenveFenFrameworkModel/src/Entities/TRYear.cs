@@ -34,6 +34,10 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Calculation state ID")]
         public int CalculationStateID { get; set; }
         public bool ForceRecalculate { get; set; }
+        [Display(Name = "Date approved")]
+        public DateTime? DateApproved { get; set; }
+        [Display(Name = "Is provisional")]
+        public bool IsProvisional { get; set; }
 
         public CalculationState CalculationState { get; set; }
         public Company Company { get; set; }

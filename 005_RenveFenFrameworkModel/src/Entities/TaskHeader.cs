@@ -75,12 +75,21 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Associated calculation")]
         public string AssociatedCalculation { get; set; }
 
+        [Display(Name = "Title")]
+        public string Title { get; set; }
+
         [Display(Name = "Due date")]
         public DateTime? DueDate { get; set; }
 
         [Required]
         [Display(Name = "Is done")]
         public bool IsDone { get; set; }
+
+        /// <summary>
+        /// The state of the request (e.g. 6 or 7 for a tax return review request).
+        /// </summary>
+        [Display(Name = "State type ID")]
+        public int StateTypeID { get; set; }
 
         /// <summary>
         /// Set independently of IsDone; nothing here keeps the two in step.

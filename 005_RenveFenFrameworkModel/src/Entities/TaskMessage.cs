@@ -60,6 +60,10 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Is read")]
         public bool IsRead { get; set; }
+        [Display(Name = "Is posted")]
+        public bool IsPosted { get; set; }
+        [Display(Name = "Is outdated")]
+        public bool IsOutdated { get; set; }
         [Display(Name = "Date read")]
         public Nullable<System.DateTime> DateRead { get; set; }
 

@@ -28,6 +28,8 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Calc header ID")]
         public int CalcHeaderID { get; set; }
+        [Display(Name = "Company ID")]
+        public int CompanyID { get; set; }
 
         public ICollection<TaxJournalItem> TaxJournalItem { get; set; }
         public CalcHeader CalcHeader { get; set; }

@@ -72,6 +72,18 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Fccrv alue")]
         public decimal FCCRValue { get; set; }
+        [Display(Name = "Tax journal company ID")]
+        public int TaxJournalCompanyID { get; set; }
+        [Display(Name = "DR GL account")]
+        public string DRGLAccount { get; set; }
+        [Display(Name = "CR GL account")]
+        public string CRGLAccount { get; set; }
+        /// <summary>
+        /// Concurrency token set by the database on every write.
+        /// </summary>
+        [Timestamp]
+        [Display(Name = "Row version")]
+        public byte[] RowVersion { get; set; }
 
         public CalculationGroup CalculationGroup { get; set; }
         public CalculationItem CalculationItem { get; set; }

@@ -46,6 +46,11 @@ namespace RenveFen.Framework.Model.Entities
         /// Not marked Required. A new instance starts as false.
         /// </summary>
         public bool ForceRecalculate { get; set; }
+        /// <summary>
+        /// The period in which the company's local currency changes.
+        /// </summary>
+        [Display(Name = "Change LC")]
+        public bool ChangeLC { get; set; }
 
         /// <summary>
         /// The initialisers mean no collection is null on a new instance. This class has no

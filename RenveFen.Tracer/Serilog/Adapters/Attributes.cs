@@ -75,6 +75,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
     public class TraceLevel2Attribute : TracingAttributeBase { public TraceLevel2Attribute() : base(2) { } }
     public class TraceLevel3Attribute : TracingAttributeBase { public TraceLevel3Attribute() : base(3) { } }
 
+    /// <summary>Marks a class whose members are traced at the default level.</summary>
+    public class RenveFenTraceAttribute : TracingAttributeBase { }
+
     public class MethodEntryExitTraceLogAttribute : TracingAttributeBase
     {
         public MethodEntryExitTraceLogAttribute(TraceLogLevel level = TraceLogLevel.Debug) : base(level) { }

@@ -218,6 +218,7 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public void TraceLeaveWith(object value) => TraceLeave(value);
         public void TraceLeaveWith(string name, object value) => LeaveCurrent(null, null, name, value);
         public ScopedLogger TraceEnterWith(string name, object value) => OpenScope(null, null, new object[] { new KeyValuePair<string, object>(name, value) });
+        public ScopedLogger Context(string name, object value) => TraceEnterWith(name, value);
         public void LeavingScope(Exception exception = null) => LeaveCurrent(null, exception, null, null);
         public void FunctionLeave(object returnValue = null) => LeaveCurrent(returnValue, null, null, null);
         public void DebugMethodExit(object returnValue = null) => LeaveCurrent(returnValue, null, null, null);

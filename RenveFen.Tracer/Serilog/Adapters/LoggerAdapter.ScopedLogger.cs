@@ -268,6 +268,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
 
             public new ScopedLogger Params(params object[] args) => AddParams(args);
 
+            /// <summary>Adds one named argument to the scope (chained after <see cref="LoggerAdapter.Context"/>).</summary>
+            public ScopedLogger Arg(string name, object value) => AddParams(new object[] { new KeyValuePair<string, object>(name, value) });
+
             /// <summary>Records the exception the method leaves with and hands it back.</summary>
             public TException Throw<TException>(TException exception) where TException : Exception
             {

@@ -28,7 +28,7 @@ namespace RenveFen.Logic.Calculations.Global
             // The Any subquery keeps each company once however many completed years it has.
             var query = db.Company
                 .Where(c =>
-                        db.TRYear.Any(tr => tr.CompanyID == c.CompanyID && tr.CalculationStateID == (int)RenveFen.Framework.Enums.CalculationState.Complete)
+                        db.TRYear.Any(tr => tr.CompanyID == c.CompanyID && tr.CalculationState.StateName == "Complete")
                     )
                     .Distinct()
                     .OrderBy(c => c.CompanyName);
@@ -50,7 +50,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             // No ordering is applied, so the year order is whatever the database returns. An
             // unknown companyID yields an empty list.
-            var query = await db.TRYear.Where(x => x.CompanyID == companyID && x.CalculationStateID == (int)CalculationState.Complete).ToListAsync();
+            var query = await db.TRYear.Where(x => x.CompanyID == companyID && x.CalculationState.StateName == "Complete").ToListAsync();
 
             foreach(var itemResult in query)
             {

@@ -17,6 +17,7 @@ using RenveFen.Data.DTO.CarbonX;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CompanyDto = RenveFen.Data.TaxCalcWizardDto.CompanyDto;
 
 namespace RenveFen.Logic.Calculations.Global;
 
@@ -88,6 +89,7 @@ public static partial class GlobalLogic
     #endregion
 
     #region Get Wizard Dto
+#if NOT_YET_COMPILING // written for another model (User.UserClient/UserType/ClientId, Group.GroupPath, Company.CompanyGroups/IsDeleted, TaxCalcWizardDto.GroupIds/CompanyIds/TaxYearId, BasicHelpers exist nowhere)
     /// <summary>
     /// Method that returns data for the future use in calc wizard
     /// </summary>
@@ -219,6 +221,7 @@ public static partial class GlobalLogic
         dto.TaxYearId = taxYearId;
         return dto;
     }
+#endif
 
     #endregion
 

@@ -30,6 +30,7 @@ using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic.Calculations.Global {
     public static partial class GlobalLogic {
+#if NOT_YET_COMPILING // VarbinaryStream and Fi.Data.Db (a SQL varbinary stream library) exist nowhere; no caller in the repository
         public static VarbinaryStream GetUpdateFileStream(IRenveFenDbContext db, string version) {
             try {
                 var result = db.Update.Where(x => x.Version == version).Select(x => x.UpdateID).ToList();
@@ -50,19 +51,25 @@ namespace RenveFen.Logic.Calculations.Global {
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // Update.UpdateFile is byte[] in the model (string[] here); its other copy is GlobalLogic.24.cs (listed out)
         public static async Task SaveUpdate(IRenveFenDbContext db, string version, string desc, string filename, string[] file) {
             db.Update.Add(new Update { Version = version, Description = desc, UpdateFile = file, FileName = filename });
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.10.cs
         internal static async Task<RenveFenStyleList> CreateStyleList(IRenveFenDbContext db) {
             var entities = await db.StyleType.ProjectTo<StyleTypeModel>().ToListAsync();
             var list = new RenveFenStyleList(entities);
 
             return list;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.23.cs
         /// <summary>
         /// A missing tax return is ignored, but changes are still saved.
         /// </summary>
@@ -73,7 +80,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (db.TaxReturn, db.DeleteTaxReturn exist nowhere); its other copy is GlobalLogic.24.cs (listed out)
         public static async Task RollbackCalculation(IRenveFenDbContext db, int companyId, int taxPeriodId, LockInfo lockInfo) {
             var taxReturn = db.TaxReturn.SingleOrDefault(x => x.CompanyID == companyId && x.TaxPeriodID == taxPeriodId);
 
@@ -83,13 +92,17 @@ namespace RenveFen.Logic.Calculations.Global {
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.20.cs
         public static async Task<bool> GetMaintenanceMode(IRenveFenDbContext db) {
             // A missing flag row yields false. Two rows with the same name make
             // SingleOrDefaultAsync throw.
             return await db.StateFlag.Where(q => q.FeatureName == GlobalStateFlags.MaintenanceMode.ToString()).Select(q => q.Enabled).SingleOrDefaultAsync();
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (db.StateFlag, GlobalStateFlags exist nowhere); its other copy is GlobalLogic.25.cs (listed out)
         public static async Task SetMaintenanceMode(IRenveFenDbContext db, bool maintenanceMode) {
             // ToDictionary throws on duplicate feature names. The indexer throws
             // KeyNotFoundException if no maintenance row exists.
@@ -100,6 +113,7 @@ namespace RenveFen.Logic.Calculations.Global {
             stateFlags[GlobalStateFlags.MaintenanceMode.ToString()].MaintenanceModeTurnedOn = maintenanceMode ? DateTime.UtcNow : (DateTime?)null;
             await db.SaveChangesAsync();
         }
+#endif
 
         public static (bool Found, bool ShowType, StyleName Style, string? Indicator, string DisplayName) GetMappingDisplayInfo(bool editable, StyleName style, ExcelMeta? meta, WorksheetMapping mapping, List<CellRange> mappingRows, string percentageFormat) {
             try {
@@ -160,14 +174,15 @@ namespace RenveFen.Logic.Calculations.Global {
             }
         }
 
-        public static RTCIncomeType? GetIncomeType(CompanyIncomeCategory companyIncomeCategory) {
+        public static RTCLogic.RTCIncomeType? GetIncomeType(CompanyIncomeCategory companyIncomeCategory) {
             // IsRefined is tri-state. Only null yields no income type.
-            if (companyIncomeCategory.IsRefined == true) return RTCIncomeType.Refined;
-            else if (companyIncomeCategory.IsRefined == false) return RTCIncomeType.Unrefined;
+            if (companyIncomeCategory.IsRefined == true) return RTCLogic.RTCIncomeType.Refined;
+            else if (companyIncomeCategory.IsRefined == false) return RTCLogic.RTCIncomeType.Unrefined;
 
             return null;
         }
 
+#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (TaxPeriod.CompanyID, db.TaxReturn, ApprovedCalculationExportException)
         static async Task CheckExportAllowed(IRenveFenDbContext db, int taxPeriodId, CalculationSelection selectedCalculations) {
             if (selectedCalculations.HasAllFlags(CalculationSelection.CompanyCalculation)) {
                 var currentTaxPeriod = db.TaxPeriod.Find(taxPeriodId);
@@ -231,7 +246,9 @@ namespace RenveFen.Logic.Calculations.Global {
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (db.TaxReturn, GridResult.GridID/Data, CalculationMeta, ExcelMeta.Issuer...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, bool export, LockInfo? lockInfo, string[] roles) {
                 var gridList = new List<GridResult>();
                 var xmlList = new XmlList();
@@ -387,7 +404,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 return new Tuple<List<GridResult>, XmlList>(gridList, xmlList);
         }
+#endif
 
+#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetExportGroupCalculationData(IRenveFenDbContext db, CalculationSelection calculations, IReadOnlyDictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var showUnapproved = roles.Any(role => role == AppRole.CanViewGlobalCalculations.ToString());
                 // Users without the role see only approved or suggested returns. Explicitly
@@ -514,7 +533,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 return new Tuple<List<GridResult>, XmlList>(gridList, xmlList);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.19.cs
         public static async Task<ExportedWorkbookData> GetExportedCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, string calculationType, int calculationId, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, true, lockInfo, roles);
 
@@ -538,7 +559,9 @@ namespace RenveFen.Logic.Calculations.Global {
                 // report, base, working paper. A malformed string throws FormatException.
                 return new ExportedWorkbookData(calculationType, filename, Convert.FromBase64String(worksheets["CALCULATION"].fileBase64), Convert.FromBase64String(worksheets["REPORT"].fileBase64), Convert.FromBase64String(worksheets["BASE"].fileBase64), Convert.FromBase64String(worksheets["WORKINGPAPER"].fileBase64));
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.19.cs
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 
@@ -551,7 +574,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 return new ExportedWorkbookData(RenveFenPlus.Utilities.Types.Corporation, filename, Convert.FromBase64String(worksheets["CALCULATION"].fileBase64), Convert.FromBase64String(worksheets["REPORT"].fileBase64), Convert.FromBase64String(worksheets["BASE"].fileBase64), Convert.FromBase64String(worksheets["WORKINGPAPER"].fileBase64));
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.21.cs
         public static async Task<string> GetPrintCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, false, lockInfo, roles);
 
@@ -581,7 +606,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 return printData;
             }
+#endif
 
+#if OTHER_VERSION // the copy built is GlobalLogic.21.cs
         public static async Task<string> GetPrintGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 
@@ -597,7 +624,9 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 return printData;
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (fits the model: ERHeader/ERItem with the hyperinflation flag; listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
         public static async Task<ExchangeRate> FetchExchangeRate(IRenveFenDbContext db, int taxPeriodId, int originCurrencyId, int destinationCurrencyId) {
             // Returns null when no rate exists for this period and currency pair, and throws on
             // duplicates.
@@ -605,5 +634,6 @@ namespace RenveFen.Logic.Calculations.Global {
 
             return exchangeRate;
         }
+#endif
     }
 }

@@ -84,9 +84,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     History = controlledForeignCompanyCalculation.ControlledForeignCompany.ControlledForeignCompanyHistory.OrderBy(x => x.ActionDate).Select(x => new ControlledForeignCompanyHistoryEntry
                     {
                         ActionDate = x.ActionDate,
-                        OwnershipRelationshipType = x.OwnershipRelationshipType,
+                        Action = x.Action,
                         OwnershipPercentage = x.OwnershipPercentage,
-                        ModifyReason = x.ModifyReason
+                        CfcQualification = x.CfcQualification
                     }),
                     CurrentOwnershipPercentage = controlledForeignCompanyCalculation.ControlledForeignCompany.ControlledForeignCompanyHistory.Where(x => x.ActionDate <= periodEndDateFromParent).OrderByDescending(x => x.ActionDate).First().OwnershipPercentage
                 };
@@ -137,6 +137,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             return calc;
         }
 
+#if OTHER_VERSION // the copy built is CfcData.5.cs (this one calls GetCtcRows/GetTrRows and GridResult.Left/Right, which exist nowhere)
         public static async Task<GridResult> GetCfcGridResult(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo, string[] roles, bool includeLeft, bool includeRight)
         {
             // The id, lock info, role and include flags are not used here. Both sides are always
@@ -148,12 +149,15 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // the other copy is CfcData.7.cs (this one calls GetXml, which exists nowhere)
         public static async Task<string> GetCfcXml_Old(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo, string[] roles)
         {
             var result = GetXml();
 
             return result;
         }
+#endif
     }
 }

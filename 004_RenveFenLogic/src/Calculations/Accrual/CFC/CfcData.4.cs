@@ -46,6 +46,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             return result;
         }
 
+#if OTHER_VERSION // the copy built is CfcData.6.cs (this one calls GetCfcSummaryTaxReturn, which exists nowhere)
         /// <summary>
         /// Returns the CFC calculations for a tax return year. This list is always read-only,
         /// whatever state the calculations are in.
@@ -64,5 +65,6 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
             return result;
         }
+#endif
     }
 }

@@ -126,12 +126,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             List<TaskMessage> taskMessages = DatabaseSelector.SelectTaskMessagesByTaskHeader(db, reviewRequest.TaskHeaderID);
 
             // Get the most recent task message.
-            TaskMessage taskMessage = taskMessages.Where(tm => tm.Message.Contains("_Capture_v1"))
+            TaskMessage taskMessage = taskMessages.Where(tm => tm.Text.Contains("_Capture_v1"))
                 .OrderByDescending(tm => tm.DateCreated)
                 .FirstOrDefault();
             if (taskMessage == null)
             {
-                taskMessage = taskMessages.Where(tm => !tm.Message.Contains("_Capture_v1"))
+                taskMessage = taskMessages.Where(tm => !tm.Text.Contains("_Capture_v1"))
                     .OrderByDescending(tm => tm.DateCreated)
                     .FirstOrDefault() ?? new TaskMessage();
             }
@@ -245,7 +245,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             Data.Currency lCurr = InitHelper.CopyFrom(new LocalCurrency(), lc);
             Data.Currency fCurr = InitHelper.CopyFrom(new FunctionalCurrency(), fc);
             XmlList cicl = new XmlList("cicl");
-            Workbook wb = new Workbook() { ID = container.WorkbookId };
+            Data.Workbook wb = new Data.Workbook() { ID = container.WorkbookId };
             XmlList wcl = new XmlList("wcl");
             // Only non-empty rows of the hidden mapping sheet become cells. The first column holds
             // a formula whose leading character, the "=", is stripped to give the sheet location.

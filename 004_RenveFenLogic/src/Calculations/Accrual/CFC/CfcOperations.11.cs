@@ -108,6 +108,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 			await db.SaveChangesAsync();
 		}
 
+#if NOT_YET_COMPILING // written for another model (CalculationGroup.LastLocked/LockedBy/CalculationGroup1/2/IsIncomeExpenseGrouping, LockInfoFormatProvider, LockInfo.LockedDate, AddCalculationItem exist nowhere); no caller
 		/// <summary>
 		/// Add a group to the template
 		/// </summary>
@@ -179,5 +180,6 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
 			await db.SaveChangesAsync();
 		}
+#endif
 	}
 }

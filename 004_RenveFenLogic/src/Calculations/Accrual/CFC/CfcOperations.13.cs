@@ -107,9 +107,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
               // fbeExemption3 to 1466.
               LogLogic.LogChange<ControlledForeignCompanyCalculation>(db.TransactionID, currentItemId, lockInfo.UserID, cfcCalc, newValuesBlock => 
   {
-    newValuesBlock.CFCExemption1465A = fbeExemption1;
-    newValuesBlock.CFCExemption1465B = fbeExemption2;
-    newValuesBlock.CFCExemption1466 = fbeExemption3;
+    newValuesBlock.FBEExemption1 = fbeExemption1;
+    newValuesBlock.FBEExemption2 = fbeExemption2;
+    newValuesBlock.FBEExemption3 = fbeExemption3;
   });
 
               await CfcCalculation.CalculateCfc(db, cfcCalc.Id, lockInfo);

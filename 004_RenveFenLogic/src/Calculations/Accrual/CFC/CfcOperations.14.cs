@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using RenveFen.Framework;
+using LockInfo = RenveFen.Data.LockInfo;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 

@@ -9,6 +9,7 @@ using RenveFen.Data;
 using System.Windows.Forms;
 using RenveFen.Framework;
 using RenveFen.Framework.Model.Entities;
+using RenveFen.Tracer.Serilog.Adapters;
 
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
@@ -19,6 +20,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         public const string IncomeItemTitle = "Calculated CFC Income";
         public const string RebateItemTitle = "Calculated CFC 6quat rebate";
 
+#if OTHER_VERSION // written for another model (ControlledForeignCompanyCalculation.Name, db.UserId, CTCItem.ExcelMeta); the copies built are RenameCfc in CfcOperations.11.cs, AddMapping in CfcOperations.4.cs
         #region CFC Operations
         /// <summary>
         /// Renames a calculated CFC.
@@ -61,11 +63,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
+#endif
         /// <summary>
         /// Updates the value of a mapped item unless the item has no creating user.
         /// </summary>
         /// <returns>False when the item was not updated.</returns>
-        [Trace(TraceLevel = Utilities.Tracer.TraceLevelEnum.Verbose)]
+        [Trace(TraceLevel = Tracer.Serilog.Models.Enums.TraceLevel.Verbose)]
         private static bool UpdateMappedItemValuePassthrough(IRenveFenDbContext db, CTCItem item, ExcelMeta meta, decimal value, LockInfo lockInfo)
         {
             // Items with a CreatedByUserID of 0 are left untouched, and the caller is told so
@@ -79,6 +82,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             return true;
         }
 
+#if OTHER_VERSION // written for another model (XmlDataGridMultiplePaste.DocItem/CTCItemID, CTCItem.ExcelMeta); the copy built of UpdateCellValueBeforeChanges is in CfcOperations.13.cs
         /// <summary>
         /// Updates multiple CFC calulation values.
         /// </summary>
@@ -138,6 +142,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             return true;
         }
 
+#endif
         /// <summary>
         /// Updates the specified CFC value.
         /// </summary>
@@ -145,7 +150,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         /// <param name="item">The ctc calculation item which gets updated with the new value.</param>
         /// <param name="newValue">New CFC value.</param>
         /// <param name="lockInfo">Anonymous object containing the user name and ID.</param>
-        [Trace(TraceLevel = Utilities.Tracer.TraceLevelEnum.Verbose)]
+        [Trace(TraceLevel = Tracer.Serilog.Models.Enums.TraceLevel.Verbose)]
         private static void UpdateCellValuePassthrough(IRenveFenDbContext db, CTCItem item, ExcelMeta meta, decimal newValue, LockInfo lockInfo)
         {
             // Nothing is logged or removed when the value is unchanged. Excel metadata is
@@ -163,6 +168,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
+#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.5/.6/.7/.11/.13/.14.cs
         /// <summary>
         /// Approves all CFC calculations related to the trigger calculation which were nto Rejected, updating any changes to the Approved Website and it's FC owners.
         /// This should always be used when approving related CFC calculations.
@@ -772,5 +778,6 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 LogService.GetInstance().TraceEvent(ex.Source + ":", System.Diagnostics.TraceEventType.Error);
             }
         }
+#endif
     }
 }

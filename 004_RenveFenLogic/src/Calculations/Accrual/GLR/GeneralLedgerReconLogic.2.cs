@@ -22,6 +22,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 {
     public static partial class GeneralLedgerReconLogic
     {
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
         public static async Task SwapGLRJournal(IRenveFenDbContext db, long itemID, LockInfo lockInfo)
         {
             try
@@ -400,6 +401,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
             }
         }
+#endif
 
         public static GLRMapping AddGLRMappingPassthrough(IRenveFenDbContext db, int glrHeaderID, long glrItemID, long disbsItemID, bool ddt, LockInfo lockInfo)
         {
@@ -436,6 +438,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); CreateGeneralLedgerReconXml and BuildQuickAccessFields stand only here, the copies of the others are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
         public static async Task MapItems(IRenveFenDbContext db, int glrHeaderID, long glrItemID, List<MapInfo> disbsItems, LockInfo lockInfo)
         {
             try
@@ -731,5 +734,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var xml = gridResult.GetGridXml().ToString(SaveOptions.DisableFormatting);
             return xml;
         }
+#endif
     }
 }

@@ -48,7 +48,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             // The user is looked up from the returned lock even when it has expired, so editLock
             // must never be null here.
-            User lockUser = await DatabaseSelector.SelectUser(db, editLock.CreatedByUserID);
+            RenveFen.Framework.Model.Entities.User lockUser = await DatabaseSelector.SelectUser(db, editLock.CreatedByUserID);
 
             // Editing is only considered when TryGetLock reports the lock as expired (Item1 true);
             // otherwise the page stays read-only and the current lock holder is shown.

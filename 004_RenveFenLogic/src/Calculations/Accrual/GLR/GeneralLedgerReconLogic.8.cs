@@ -14,7 +14,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
     {
         public static async Task UpdateDataItemsWithNewValue(IRenveFenDbContext db, int glrHeaderId, bool newValue)
         {
-            GLRHeader glrHeaderEntity = await DatabaseSelector.SelectGLRHeaderAsync(db, glrHeaderId);
+            GLRHeader glrHeaderEntity = DatabaseSelector.SelectGLRHeader(db, glrHeaderId);
             List<WorksheetMapping> workSheetMappings = DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TP", glrHeaderEntity.TaxPeriodID);
             List<WorksheetMapping> glrMappings = EnumerableFilter.FilterByType(workSheetMappings, "GLR").ToList();
             // Only lines of types FO, FT, O and T under GLR mappings of this header's tax period
@@ -98,7 +98,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         // and 3.
                         InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.GLRItemID), item =>
                         {
-                            item.Order = i + 1;
+                            item.Sequence = i + 1;
                         });
                     }
 
@@ -144,7 +144,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     {
                         InitHelper.ProxyWithCopyBack(itemsList[i], item => db.GLRItem.Find(item.GLRItemID), item =>
                         {
-                            item.Order = i + 1;
+                            item.Sequence = i + 1;
                         });
                     }
 

@@ -81,6 +81,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 
 
+#if NOT_YET_COMPILING // written for another model (LookupLogic, LockInfo.Empty, GLRItem.GLRAmount exist nowhere); its other copy GeneralLedgerReconLogic.4.cs is also another model
         public static async Task<bool> AllMapped(IRenveFenDbContext db, int calcHeaderId, int glrHeaderId)
         {
             const string traceMethod = "AllMapped(IRenveFenDbContext, Int32, Int32)";
@@ -113,7 +114,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (PreModifiedFieldsBaseObject, ExcelMeta.Subtype, db.SelectMappedForEntryMethod exist nowhere); its other copy GeneralLedgerReconLogic.4.cs is also another model
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -180,7 +183,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if NOT_YET_COMPILING // written for another model (GLRItem.DeferredSplitType/Credit/GLRType exist nowhere); its other copy GeneralLedgerReconLogic.9.cs is also another model
         /// <summary>
         /// Switches items of the header between the split deferred-tax layout and the combined one.
         /// Items with CreatedByUserID of zero are never changed.
@@ -254,6 +259,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                             amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                     }
                 });
+#endif
 
         /// <summary>
         /// Routes a mapped cell value to the original or captured updater by the decoded tag.
@@ -313,6 +319,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
+#if NOT_YET_COMPILING // written for another XmlDataGridMultiplePaste (RowId/Type/Value); its other copy GeneralLedgerReconLogic.11.cs reads GLRJournal.PassthroughCRAmount, which exists nowhere
         public static async Task UpdateGLROriginalValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -353,6 +360,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
         /// <summary>
         /// Writes an original amount through LogChange so that the edit is recorded against the
@@ -405,6 +413,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
         }
 
+#if OTHER_VERSION // the copy chosen is GeneralLedgerReconLogic.10.cs (fits the model; waits on CalculationLogic.CalculateGLR); this one reads XmlDataGridMultiplePaste.RowId/Type
         public static async Task UpdateGLRCapturedValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -444,6 +453,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
         /// <summary>
         /// Sets a captured amount directly on the item, without LogChange, stamps the modifier and
@@ -491,6 +501,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 
 
+#if OTHER_VERSION // the copy chosen is GeneralLedgerReconLogic.12.cs (fits the model; waits on ManagerLogic.GetReferenceCodeValue); this one reads GLRItem.GLRNumber and AccountingValidation
         /// <summary>
         /// Stores the pasted account number and returns the validation messages. The number is
         /// saved even when messages are returned, so callers must show the list rather than expect
@@ -551,7 +562,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if OTHER_VERSION // the copy chosen is GeneralLedgerReconLogic.10.cs (waits on CalculationLogic.CalculateGLR); this one reads GLRItem.GLRDescription and AccountingValidation
         /// <summary>
         /// Stores the pasted description and returns any validation message; as with account
         /// numbers, the value is saved even when it fails AccountNameVeto.
@@ -598,7 +611,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.3.cs
         /// <summary>
         /// Creates a journal on one account, using the same item for credit and debit with zero
         /// amounts. Single makes the call fail when the item id is unknown, before anything is
@@ -643,7 +658,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.3.cs
         /// <summary>
         /// Creates a journal between two accounts with zero amounts. The item ids are not looked up
         /// here, so only the database constraints guard them.
@@ -684,7 +701,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if NOT_YET_COMPILING // PreModifiedFieldsBaseObject exists nowhere; its other copy GeneralLedgerReconLogic.7.cs is another model
         public static async Task DeleteGLRJournal(IRenveFenDbContext db, long glrJournalID, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -714,7 +733,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if OTHER_VERSION // the copy chosen is GeneralLedgerReconLogic.10.cs (waits on CalculationLogic.CalculateGLR); this one reads GLRItem.ExtraData
         public static async Task UpdateGLRItemAdditionalData(IRenveFenDbContext db, long itemId, string newData) =>
             await Task.Run(() =>
             {
@@ -744,7 +765,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if OTHER_VERSION // the copy chosen is GeneralLedgerReconLogic.10.cs (waits on CalculationLogic.CalculateGLR); this one reads GLRJournal.DebitExtraData/CreditExtraData
         public static async Task UpdateGLRJournalAdditionalData(IRenveFenDbContext db, long journalId, string newData, bool credit) =>
             await Task.Run(() =>
             {
@@ -777,7 +800,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
 
+#if NOT_YET_COMPILING // written for another XmlDataGridMultiplePaste (RowId/Type/Value); its other copy GeneralLedgerReconLogic.11.cs reads GLRJournal.PassthroughCRAmount, which exists nowhere
         public static async Task UpdateGLRJournalValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -814,5 +839,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
+#endif
     }
 }
