@@ -9,6 +9,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
 
 namespace RenveFen.Logic
 {
@@ -16,6 +17,7 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CBCLogic));
 
+#if NOT_YET_COMPILING // its CreateCBCXML stands only in CBCLogic.3.cs/CBCLogic.cs, both written for another model (RenveFenDataConverterForOECDUtilities, GridResult.Success...)
         /// <summary>
         /// Builds the CBC grid for one company and tax period and returns it as a single XML
         /// string.
@@ -49,6 +51,7 @@ namespace RenveFen.Logic
                 return xmlStr;
             }
         }
+#endif
 
         /// <summary>
         /// Stores a new accumulated-earnings figure on the CBC for the tax period, under the
@@ -104,6 +107,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // written for another model (CBC.IncomeTaxPaidOverwritten/IncomeTaxAccruedOverwritten/ProfitBeforeTaxOverwritten exist nowhere; the model has the *LineMode strings); its other copy CBCLogic.cs is another model too
         /// <summary>
         /// Sets or clears one manual-override flag on the CBC. In line mode "C" it also removes
         /// user-created worksheet mappings for that figure and recalculates the CBC.
@@ -252,6 +256,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Replaces the text of a single CBC note, under the caller's screen lock.

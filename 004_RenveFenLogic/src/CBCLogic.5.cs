@@ -7,6 +7,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
 
 namespace RenveFen.Logic
 {
@@ -111,6 +112,7 @@ namespace RenveFen.Logic
             logger.TraceLeave(method, TraceConfig("1"), startTicks, Stopwatch.GetTimestamp(), null, null);
         }
 
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateProfitBeforeTax(IRenveFenDbContext db, int taxPeriodID, decimal profitBeforeTax, LockInfo lockInfo)
         {
             const string method = "UpdateProfitBeforeTax(IRenveFenDbContext, Int32, Decimal, LockInfo)";
@@ -145,6 +147,7 @@ namespace RenveFen.Logic
 
             logger.TraceLeave(method, TraceConfig("1"), startTicks, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
 
         public static async Task UpdateNumberOfEmployees(IRenveFenDbContext db, int taxPeriodID, int numberOfEmployees, LockInfo lockInfo)
         {

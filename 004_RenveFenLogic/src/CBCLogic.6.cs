@@ -12,10 +12,12 @@ namespace RenveFen.Logic
 {
     public static partial class CBCLogic
     {
+#if OTHER_VERSION // the same logger is declared in CBCLogic.2.cs (built)
         /// <summary>
         /// One logger is shared by every update in this class.
         /// </summary>
         private static LoggerAdapter Log = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CBCLogic));
+#endif
         /// <summary>
         /// Sets the profit before tax for one tax period under the screen lock and writes an audit
         /// entry. The value is stored without rounding.

@@ -385,7 +385,7 @@ namespace RenveFen.Logic
 
         #region Review Notes
 
-#if NOT_YET_COMPILING // CreateReviewCommentXML: written for another model (XPO XPCursor/XpoDefault, CreateRepository, CTCLogicHelper, db.CreateReviewComment); other copy: CalculationLogic.68.cs
+#if OTHER_VERSION // CreateReviewCommentXML: the copy built is CalculationLogic.68.cs; this one is written for another model (XPO XPCursor/XpoDefault, CreateRepository, CTCLogicHelper, db.CreateReviewComment)
         internal static async Task<GridResult> CreateReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType,
           int calculationGroupID, long? calculationItemID,
           int? calcHeaderId, LockInfo lockInfo, string[] roles)
@@ -398,7 +398,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // GetReviewCommentXML: written for another model (see above); other copy: CalculationLogic.81.cs
+#if OTHER_VERSION // GetReviewCommentXML: the copy built is CalculationLogic.81.cs; this one is written for another model (see above)
         public static async Task<string> GetReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType,
             int calculationGroupID, long? calculationItemID,
             int? calcHeaderId, LockInfo lockInfo, string[] roles)
@@ -503,7 +503,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Reconciliation
-#if NOT_YET_COMPILING // CreateAllReviewCommentXML: written for another model (GridResult(DataTable,int,bool), GetAllReviewCommentXML); other copy: CalculationLogic.61.cs
+#if OTHER_VERSION // CreateAllReviewCommentXML: the copy built is CalculationLogic.61.cs; this one is written for another model (GridResult(DataTable,int,bool), GetAllReviewCommentXML)
         internal static async Task<GridResult> CreateAllReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string[] roles)
         {
             var data = await GetAllReviewCommentXML(db, taxPeriodID, roles);

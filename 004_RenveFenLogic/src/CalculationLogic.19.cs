@@ -41,7 +41,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // AddDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.29.cs
+#if OTHER_VERSION // AddDocument: the copy built is CalculationLogic.29.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task<long> AddDocument(IRenveFenDbContext db, int taxPeriodId, string calculationType, string fileName, string[] document, RenveFen.Data.LockInfo lockInfo)
         {
@@ -88,7 +88,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // DeleteDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.69.cs
+#if OTHER_VERSION // DeleteDocument: the copy built is CalculationLogic.69.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task DeleteDocument(IRenveFenDbContext db, long calcDocumentID, LockInfo lockInfo)
         {
@@ -136,7 +136,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // AddDocumentAndItem: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.29.cs
+#if OTHER_VERSION // AddDocumentAndItem: the copy built is CalculationLogic.29.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task AddDocumentAndItem(IRenveFenDbContext db, int taxPeriodID, string calculationType, int calculationGroupID, long? calculationItemID, string fileName, string[] document, LockInfo lockInfo)
         {
@@ -193,7 +193,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // GetDocument: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.80.cs
+#if OTHER_VERSION // GetDocument: the copy built is CalculationLogic.80.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task<string[]> GetDocument(IRenveFenDbContext db, long calcDocumentID)
         {
@@ -209,7 +209,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // CreateCommentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.CreateCommentXML.cs
+#if OTHER_VERSION // CreateCommentXML: the copy built is CalculationLogic.CreateCommentXML.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         private static async Task<GridResult> CreateCommentXML(RenveFen.Framework.Model.IRenveFenDbContext db, int taxPeriodID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
         {
@@ -262,7 +262,7 @@ namespace RenveFen.Logic
 #endif
 
 
-#if NOT_YET_COMPILING // CreateItemDocumentXml: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.66.cs
+#if OTHER_VERSION // CreateItemDocumentXml: the copy built is CalculationLogic.66.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         internal static async Task<GridResult> CreateItemDocumentXml(IRenveFenDbContext db, int taxPeriodId, string calculationType, int calculationGroupId,
             long? calculationItemId, LockInfo lockInfo, string[] roles)
@@ -295,7 +295,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // GetItemDocumentXml: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.81.cs
+#if OTHER_VERSION // GetItemDocumentXml: the copy built is CalculationLogic.81.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task<string> GetItemDocumentXml(IRenveFenDbContext db, int taxPeriodId, string calculationType, int calculationGroupId, long?
            calculationItemId, LockInfo lockInfo, string[] roles)
@@ -336,7 +336,7 @@ namespace RenveFen.Logic
 #endif
 
         
-#if NOT_YET_COMPILING // CreateDocumentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.65.cs
+#if OTHER_VERSION // CreateDocumentXML: the copy built is CalculationLogic.65.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         internal static async Task<GridResult> CreateDocumentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType, LockInfo lockInfo, string[] roles)
         {
@@ -365,7 +365,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // GetDocumentXML: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.80.cs
+#if OTHER_VERSION // GetDocumentXML: the copy built is CalculationLogic.80.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task<string> GetDocumentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType, LockInfo lockInfo, string[] roles)
         {

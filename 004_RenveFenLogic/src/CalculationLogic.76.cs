@@ -31,6 +31,7 @@ namespace RenveFen.Logic
 			return strToReturn;
 		}
 
+#if NOT_YET_COMPILING // the two designated-entity members wait on GetCTCDesignatedEntityData (CalculationLogic.77.cs, another model: Company.IsActive, DesignatedEntityCalcAssessableLossIncomeCategoryData.IncomeCategoryId...) and GetCTCDesignatedEntityAssessableLossLimitationData / AssessableLossLimitationCalculator (CalculationLogic.17.cs, Helpers/AssessableLossLimitationCalculator.cs, listed out)
 		/// <summary>
 		/// Only the calculated figures are returned; the designated entity source data loaded
 		/// alongside them is discarded.
@@ -61,6 +62,7 @@ namespace RenveFen.Logic
 					new CalcItemCache<CTCItem>(db, null),
 					new CalcItemCache<RTCItem>(db, null)));
 		}
+#endif
 		#endregion
 	}
 }

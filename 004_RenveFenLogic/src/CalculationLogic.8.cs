@@ -70,7 +70,6 @@ namespace RenveFen.Logic
                 (foreignCurrencyYearToDateCreditValue != null && journalItem.FCYearToDateCRValue != foreignCurrencyYearToDateCreditValue);
         }
 
-#if NOT_YET_COMPILING // needs CreateDTCJournalCode/GetSwapGroup (CalculationLogic.9.cs / .10.cs, listed out)
         private static List<TaxJournalItem> GetJournalsForBothGroups(string journalType, string calculationGroup, long calculationItemId, List<CompanyJournal> companyJournals, List<TaxJournalItem> prevJournalItems)
         {
             var journalCode = CreateDTCJournalCode(journalType, calculationGroup, calculationItemId);
@@ -88,6 +87,5 @@ namespace RenveFen.Logic
 
             return matchingJournalItems;
         }
-#endif
     }
 }

@@ -152,7 +152,6 @@ namespace RenveFen.Logic
             return FileUtils.SplitFile((await DatabaseSelector.SelectCalcDocument(db, calcDocumentID)).SupportingDocument);
         }
 
-#if NOT_YET_COMPILING // GetDocumentXML waits on CreateDocumentXML (CalculationLogic.65.cs), which waits on CTCLogic.IsCalculationEditable (CTCLogic.cs, accrual)
         public static async Task<string> GetDocumentXML(IRenveFenDbContext db, int taxPeriodID, string calculationType, LockInfo lockInfo, string[] roles)
         {
             var (Wrapper, GridResultWrapper) = await CreateDocumentXML(
@@ -171,6 +170,5 @@ namespace RenveFen.Logic
             // DisableFormatting returns the XML without indentation or extra whitespace.
             return xWrapper.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
     }
 }

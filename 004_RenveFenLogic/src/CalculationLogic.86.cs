@@ -46,6 +46,7 @@ namespace RenveFen.Logic
             Log.Debug("Period [{description}] for company {company} with id [{id}] recalculated and unlocked!", taxPeriod.Description, taxPeriod.TaxYear.Company.CompanyName, taxPeriod.TaxPeriodID);
         }
 
+#if NOT_YET_COMPILING // RecalculateTaxYearDesignatedEntity waits on CalculateTRRtcDesignatedEntity / CalculateTRCtcDesignatedEntity, whose only copies (CalculationLogic.53.cs / .52.cs) are written for another model
         [TraceLogger]
         public static async Task RecalculateTaxYearDesignatedEntity(IRenveFenDbContext db, int taxYearId, LockInfo lockInfo)
         {
@@ -56,6 +57,7 @@ namespace RenveFen.Logic
             await CalculateTRRtcDesignatedEntity(db, taxYearId, lockInfo);
             await CalculateTRCtcDesignatedEntity(db, taxYearId, lockInfo);
         }
+#endif
 
         [TraceLogger]
         public static async Task RemoveDocumentFromItem(IRenveFenDbContext db, string calculationType, long calcDocumentItemID, LockInfo lockInfo)
@@ -128,7 +130,7 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, trackedCalcReviewComment.Id, lockInfo.UserID, trackedCalcReviewComment,
                         x =>
                         {
-                            x.Reviewed = state;
+                            x.IsClosed = state;
                             // Marking a comment unreviewed also clears the reviewer.
                             x.ReviewedByUserID = state ? lockInfo.UserID : (int?)null;
                         });

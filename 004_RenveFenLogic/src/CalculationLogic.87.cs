@@ -17,6 +17,7 @@ namespace RenveFen.Logic
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
 #endif
 
+#if NOT_YET_COMPILING // UpdateExchangeRates: written for another model (ERHeader.AverageRate/ClosingRate/ClosingSpot/SpotRate, ERItem.SwapOpening); the copy built is the one in CalculationLogic.5.cs
         public static async Task UpdateExchangeRates(IRenveFenDbContext db, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             const string traceSignature = "UpdateExchangeRates(IRenveFenDbContext, DateTime, DateTime, LockInfo)";
@@ -113,6 +114,7 @@ namespace RenveFen.Logic
 
             Logger.TraceLeave(traceSignature, new[] { Tuple.Create("traceLevel", "2") }, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
 
         public static async Task UpdateGeneralComment(IRenveFenDbContext db, long commentID, string comment, LockInfo lockInfo)
         {

@@ -207,7 +207,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // ContinueCTL(db, taxPeriodID, previousCTLHeaderID, lockInfo): written for another model (CTLHeader.TaxProcessID/TaxID/CTLGroupID/UpdatedBy..., CTLGroup, db.PostAsync, GetPreviousData, InternalsCTL); no other copy has this signature
+#if OTHER_VERSION // ContinueCTL(db, taxPeriodID, previousCTLHeaderID, lockInfo): the copy built is CalculationLogic.59.cs (calc2); this one is written for another model (CTLHeader.TaxProcessID/TaxID/CTLGroupID/UpdatedBy..., CTLGroup, db.PostAsync, GetPreviousData, InternalsCTL)
         /// <summary>
         /// Builds a fresh header for each calculation group from the previous period's data and
         /// returns only the last group's header and previous items; with no groups both are null.

@@ -106,7 +106,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // waits on CalculationLogic.CalculateDDT (listed out; it needs CommentsLogic.CheckValueChange, which needs GetDDT_VA_Totals here)
         private static async Task MapItems(IRenveFenDbContext db, int viewId, bool forPreviousYear, long ddtItemID, List<DTCInfo> dtItems, LockInfo lockInfo)
         {
             LogAdapter.TraceEnter();
@@ -152,6 +151,5 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
     }
 }

@@ -24,6 +24,7 @@ namespace RenveFen.Logic
     public static partial class DISBSLogic
     {
         #region master functions
+#if OTHER_VERSION // the copy built is DISBSLogic.2.cs
         /// <summary>
         /// update the calculation item in the calculation item, disbs view and disbs items tables
         /// </summary>
@@ -107,6 +108,7 @@ namespace RenveFen.Logic
             if (exception != null)
                 throw exception;
         }
+#endif
 
         /// <summary>
         /// unmap DISBS split mappings when split mappings are removed in the split mapping matrix

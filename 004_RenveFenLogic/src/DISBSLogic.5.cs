@@ -17,6 +17,7 @@ namespace RenveFen.Logic
     {
         #region Add
 
+#if OTHER_VERSION // the copy built is DISBSLogic.2.cs
         public static async Task AddItem(IRenveFenDbContext db, int calculationGroupId, int viewId, string itemTitle, LockInfo lockInfo)
         {
             // The lock is taken before the try block so that a failed acquisition never reaches
@@ -75,6 +76,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID, string itemType, long itemID, int row, LockInfo lockInfo)
         {

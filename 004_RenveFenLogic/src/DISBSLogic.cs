@@ -23,6 +23,7 @@ namespace RenveFen.Logic
 {
     public static partial class DISBSLogic
     {
+#if NOT_YET_COMPILING // reads CalculationType.Normal, which exists nowhere (the 002 CalculationType has CTC, Provisional, CarbonTaxCalculation, TAXRETURN, DDT)
         internal static bool IsCalculationEditable(IRenveFenDbContext db, int taxPeriodID,
             string[] roles)
         {
@@ -108,6 +109,7 @@ namespace RenveFen.Logic
             }
             return result;
         }
+#endif
 
         public static bool AllMapped(IRenveFenDbContext db, int taxPeriodID,
             int disbsHeaderID, bool forPreviousYear)
@@ -224,6 +226,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if NOT_YET_COMPILING // written for another model (DISBSHelper, CalculationApprovalDto.Message/MessageID, CalcHeader.AntilaTaxPeriodId, CTONonConformingResultsLogic exist nowhere); its other copy is DISBSLogic.11.cs (listed out)
         public async static Task<CalculationApprovalDto> IsMismatch(IRenveFenDbContext db,
             int taxPeriodID, LockInfo lockInfo)
         {
@@ -327,7 +330,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (DISBSHelper, DISBSMapping.TaxPeriodID exist nowhere); its other copy is DISBSLogic.5.cs (listed out)
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID,
             string itemType, long itemID, int row, LockInfo lockInfo)
         {
@@ -407,6 +412,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         internal static bool UpdateMappedItemValuePassthrough(IRenveFenDbContext db,
             DISBSItem item, ExcelMeta meta, decimal value, LockInfo lockInfo)
@@ -459,6 +465,7 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if NOT_YET_COMPILING // written for another model (CTCStaticLogic exists nowhere); its other copy is DISBSLogic.14.cs (listed out)
         public async static Task<bool> UpdateCellValue(IRenveFenDbContext db,
             long currentItemID, decimal value, bool prevYear,
             bool fc, LockInfo lockInfo)
@@ -518,6 +525,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         public static void UpdateCellValuePassthrough(IRenveFenDbContext db,
             DISBSItem item, ExcelMeta meta, decimal value,
@@ -544,10 +552,10 @@ namespace RenveFen.Logic
                     item, delegate (DISBSItem x)
                     {
                         if (prevYear)
-                            x.PreviousYearValues[DISBSLogic.GetCellRef(false, fc)] =
+                            if (fc) x.FCPreviousYearValue = value; else x.PreviousYearValue =
                                 value;
                         else
-                            x.Values[DISBSLogic.GetCellRef(false, fc)] =
+                            if (fc) x.FCCurrentYearValue = value; else x.CurrentYearValue =
                                 value;
                     }
                 );

@@ -105,7 +105,7 @@ namespace RenveFen.Logic
                     ret.DisbsETemplateItemsUsed[taxPeriod.TaxPeriodID] =
                         DatabaseSelector.SelectDISBSETemplateItemsUsedInCalc(db, disbsView.DISBSViewID);
                     ret.Split[taxPeriod.TaxPeriodID] =
-                        await CalculationLogic.GetFunctionalCurrencyDisbsIncomeSplit(db, header.DISBSHeaderID, taxPeriod.TaxPeriodID);
+                        await CalculationLogic.GetFunctionalCurrencyDisbsIncomeSplit(db, taxPeriod.TaxPeriodID, header.DISBSHeaderID);
                     var SIMI = disbsView.DISBSSplitMappingItem.ToList();
                     ret.SplitMappingItems[taxPeriod.TaxPeriodID] = SIMI;
                     var disbsViewItems = disbsView.DISBSItem.ToList();
@@ -157,7 +157,7 @@ namespace RenveFen.Logic
             ret.PreviousDisbsETemplateItemsUsed =
                 DatabaseSelector.SelectDISBSETemplateItemsUsedInCalc(db, previousDisbsView.DISBSViewID);
             ret.PreviousSplit = await CalculationLogic.GetFunctionalCurrencyDisbsIncomeSplit(db,
-                ret.PreviousDISBS.DISBSHeaderID, ret.PreviousTaxPeriod.TaxPeriodID);
+                ret.PreviousTaxPeriod.TaxPeriodID, ret.PreviousDISBS.DISBSHeaderID);
             ret.PreviousCalculationGroups = previousDisbsView.DISBSItem.Select(x =>
             x.CalculationGroup).Distinct().ToList();
             ret.PreviousCalculationItems = previousDisbsView.DISBSItem.Select(x =>

@@ -57,7 +57,6 @@ namespace RenveFen.Logic
             return calculationEditable;
         }
 
-#if NOT_YET_COMPILING // waits on CalculationLogic.REGEX_NEWJN (only in CalculationLogic.cs, logic-calc, listed out)
         [LogAspect]
         internal static decimal GetJournalItemsTotal(List<TaxJournalItem> journalItems, List<CompanyJournal> companyJournals)
         {
@@ -79,7 +78,6 @@ namespace RenveFen.Logic
             }
             return total;
         }
-#endif
 
         [LogAspect]
         public static void ClearOBJournals(IRenveFenDbContext db, TaxJournalHeader jh, string[] journalsCodesToRemove)

@@ -46,7 +46,7 @@ namespace RenveFen.Logic
                 // This matches with ==, so a user is dropped only when it compares equal to the
                 // linked entry's User under that type's equality. A group with no links leaves the
                 // full list.
-                users.RemoveAll(u => u == linkedUser.User_UserID);
+                users.RemoveAll(u => u.UserID == linkedUser.UserID); // the UserUserGroup rows come from a raw SqlQuery, so their User_UserID navigation is never loaded; matched by ID
             }
 
             XmlList xml = new XmlList("ul");

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     public static partial class ProvHeaderLogic
     {
         [Trace]
-        public static async Task Approve(this IRenveFenDbContext db, int provHeaderID, Guid taskHeaderID, RenveFen.Data.TaskMessage msg, List<WorksheetAttachment> attachments, LockInfo lockInfo)
+        public static async Task Approve(this IRenveFenDbContext db, int provHeaderID, Guid taskHeaderID, RenveFen.Data.TaskMessage msg, List<RenveFen.Data.TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             // The lock is taken before the try block, so a failed lock attempt never reaches the
             // finally block and never releases a lock it does not hold.

@@ -46,6 +46,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.5.cs
         public static async Task<CalculationApproval> CanApprove(IRenveFenDbContext db, int provHeaderID, string TargetCalculationStateName, LockInfo lockInfo)
         {
             // Get the CalculationStates
@@ -91,7 +92,9 @@ namespace RenveFen.Logic
 
             return approval;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere); its other copy is ProvHeaderLogic.3.cs (waits on WorkbookLogic.UpdateMapping)
         public static async Task AddMapping(IRenveFenDbContext db, int provHeaderID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             int colID;
@@ -127,7 +130,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (Queries, ProvHeaderElement exist nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
         public static async Task<int> GetProvHeaderIdFromItem(IRenveFenDbContext db, int itemID)
         {
             SerializedCollection<Object> provHeaderColResults = db.GetMethod.SELECT(db, Queries.getProvHeaderIDFromItem, new QueryParameter("@ElementValueID", itemID));
@@ -140,7 +145,9 @@ namespace RenveFen.Logic
             }
             return 0;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (ProvHeaderElement exists nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
         public static async Task<int> GetProvHeaderIDFromRTCItem(IRenveFenDbContext db, int itemID)
         {
             ProvHeaderElementValue provHeaderElementValue = db.ProvHeaderElementValue.Find(itemID);
@@ -153,6 +160,7 @@ namespace RenveFen.Logic
             }
             return 0;
         }
+#endif
 
         public static int GetColumnIDFromValueID(IRenveFenDbContext db, int ValueID)
         {
@@ -166,10 +174,12 @@ namespace RenveFen.Logic
             return output;
         }
 
+#if NOT_YET_COMPILING // forwards to an UpdateEstimationType(..., int userID) overload that exists nowhere
         public static async Task UpdateEstimationType(IRenveFenDbContext db, int provHeaderID, int groupID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateEstimationType(db, provHeaderID, groupID, provEstimationTypeID, selected, lockInfo.UserID);
         }
+#endif
 
         public static bool DoesProvHeaderHaveRoyalties(IRenveFenDbContext db, int provHeaderID)
         {
@@ -186,11 +196,14 @@ namespace RenveFen.Logic
             return UseRoyalty;
         }
 
+#if NOT_YET_COMPILING // forwards to an UpdateUseInEstimate(..., int userID) overload that exists nowhere; its other copy is ProvHeaderLogic.9.cs (waits on ProvCalculationLogic.CalculateProvisional)
         public static async Task UpdateUseInEstimate(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateUseInEstimate(db, provHeaderID, provEstimationTypeID, selected, lockInfo.UserID);
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is ProvHeaderLogic.8.cs (LogChange on the tracked header; waits on the tracer's TraceMethod(methodParams:)); this one calls a batch DbSet.Update with an entity
         public static async Task UpdateEstimatedTaxPayable(IRenveFenDbContext db, int provHeaderID, decimal estimatedTaxPayable, LockInfo lockInfo)
         {
             ProvHeader header = db.ProvHeader.Single(x => x.ProvHeaderID == provHeaderID);
@@ -202,7 +215,9 @@ namespace RenveFen.Logic
             // The change is saved at once, with the caller's user recorded as modifier.
             db.SaveChanges();
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (Queries, QuerySetParameter exist nowhere); its other copy is ProvHeaderLogic.3.cs (waits on WorkbookLogic.UpdateMapping)
         public static async Task AddProvHeaderCol(IRenveFenDbContext db, int provHeaderID, string description, LockInfo lockInfo)
         {
             ProvHeaderCol provHeaderCol = new ProvHeaderCol();
@@ -222,7 +237,9 @@ namespace RenveFen.Logic
                 new QuerySetParameter("@CreatedByUserID", lockInfo.UserID), new QuerySetParameter("@DateCreated", DateTime.Now), new QuerySetParameter("@ModifiedByUserID", lockInfo.UserID),
                 new QuerySetParameter("@DateModified", DateTime.Now));
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model (Queries, QueryParameter exist nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
         public static async Task DeleteProvHeaderCol(IRenveFenDbContext db, int provHeaderColID, LockInfo lockInfo)
         {
             SerializedCollection<Object> provHeaderCols = db.GetMethod.SELECT(db, Queries.getprovheadercol, new QueryParameter("@provheadercolid", provHeaderColID));
@@ -237,6 +254,7 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             }
         }
+#endif
 
         public static void CheckProvisionalHeaderColForRoyaltySectionExists(IRenveFenDbContext db, int provHeaderColID, decimal value, LockInfo lockInfo)
         {
@@ -274,13 +292,16 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // forwards to an UpdateProvHeaderColValue(..., int userID, string) overload that exists nowhere; its other copy is ProvHeaderLogic.9.cs (waits on ProvCalculationLogic.CalculateProvisional)
         public static async Task UpdateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, decimal value, string Section, LockInfo lockInfo)
         {
             await UpdateProvHeaderColValue(db, provHeaderColID, value, lockInfo.UserID, Section);
         }
+#endif
 
         // Updates the description and CalculationState of the ProvHeader.
         // Returns the description of the CalculationState
+#if NOT_YET_COMPILING // written for another model (ClientChangeLogic, SendProvUploadCompleteEmail exist nowhere); its other copy ProvHeaderLogic.8.cs is wrapped too
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             // Get the CalculationStates
@@ -397,5 +418,6 @@ namespace RenveFen.Logic
             // saved and logged.
             return nextstate.Description + " (" + nextstate.Name + ")";
         }
+#endif
     }
 }

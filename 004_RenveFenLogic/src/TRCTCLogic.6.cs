@@ -80,7 +80,7 @@ namespace RenveFen.Logic
             // its Swap flag. Example: not reciprocal, LC ZAR and FC USD gives currencyLabel "ZAR /
             // USD" and exchangeRateLabel "USD / ZAR".
             bool isreciprocal = false;
-            var exchangeRate = FetchHelper.FetchExchangeRate(db, aCalcHeader.TaxPeriodId, thisLC.CurrencyID, thisFC.CurrencyID, ref isreciprocal);
+            var exchangeRate = FetchHelper.FetchExchangeRate(db, aCalcHeader.TaxPeriodId, thisLC.CurrencyID, thisFC.CurrencyID, out isreciprocal);
             string currencyLabel = string.Empty;
             string exchangeRateLabel = string.Empty;
             if (!isreciprocal)
@@ -299,27 +299,27 @@ namespace RenveFen.Logic
 
             //COLUMNS
             //GENERAL COMMENT
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "Item", 300, Column.ColumnTypes.Decimal, 50, 10, editable: true, sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "SpacerGeneralComment", 25, Column.ColumnTypes.SPACER, 25, 25, heading: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "SpacerDocuments", 25, Column.ColumnTypes.SPACER, 25, 25, heading: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "SpacerReviewComment", 25, Column.ColumnTypes.SPACER, 25, 25, heading: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "TRTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "SpacerAccrual", 25, Column.ColumnTypes.SPACER, 25, 25, heading: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "AccTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<string>(columns, iRect++, "SpacerDiff", 25, Column.ColumnTypes.SPACER, 25, 25, heading: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
-            columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "DiffTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "Item", 300, Column.ColumnTypes.Decimal, 50, 10, readOnly: false, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "SpacerGeneralComment", 25, Column.ColumnTypes.Spacer, 25, 25, headerText: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "SpacerDocuments", 25, Column.ColumnTypes.Spacer, 25, 25, headerText: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "SpacerReviewComment", 25, Column.ColumnTypes.Spacer, 25, 25, headerText: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "TRTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "SpacerAccrual", 25, Column.ColumnTypes.Spacer, 25, 25, headerText: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "AccTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "SpacerDiff", 25, Column.ColumnTypes.Spacer, 25, 25, headerText: "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "DiffTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
             if (showFC)
             {
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCTRSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "FCTRTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCAccSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "FCAccTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCDiffSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "FCDiffTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCSpacerRates", 40, Column.ColumnTypes.Decimal, 40, 40, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCRateLabel", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<string>(columns, iRect++, "FCCurLabel", 70, Column.ColumnTypes.Decimal, 70, 70, sortMode: DataGridViewColumnSortMode.NotSortable);
-                columns = CreateHelper.AddColumn<decimal>(columns, iRect++, "FCRate", 80, Column.ColumnTypes.Decimal, 80, 80, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCTRSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "FCTRTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCAccSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "FCAccTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCDiffSpacer", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "FCDiffTotal", 75, Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCSpacerRates", 40, Column.ColumnTypes.Decimal, 40, 40, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCRateLabel", 50, Column.ColumnTypes.Decimal, 50, 50, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, iRect++, "FCCurLabel", 70, Column.ColumnTypes.Decimal, 70, 70, sortMode: DataGridViewColumnSortMode.NotSortable);
+                columns = RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, iRect++, "FCRate", 80, Column.ColumnTypes.Decimal, 80, 80, sortMode: DataGridViewColumnSortMode.NotSortable);
             }
 
             //ROWS
@@ -329,62 +329,62 @@ namespace RenveFen.Logic
             //HEADER
             cells = new CellList();
             string strTaxReturnHeader = "Tax Return - Current Tax Calculation - [" + thisCompany.CompanyName + " - " + thisTRYear.Description + "]";
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), strTaxReturnHeader, StyleName.NOTData_Header_Bold_Left_Text_Locked_Cell, columns.Count);
-            rows = CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cs: cells);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), strTaxReturnHeader, StyleName.NOTData_Header_Bold_Left_Text_Locked_Cell, columns.Count);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
 
             //TR Heading
             cells = new CellList();
             // The negative IDs mark the fixed header and total cells. They cannot clash with real
             // item IDs, which the data cells use as their IDs.
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), "Tax Return", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -100);
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), "Tax Accrual", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -101);
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), "Difference", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -102);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), "Tax Return", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -100);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), "Tax Accrual", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -101);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), "Difference", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader, -102);
             if (showFC)
             {
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), "Tax Return", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Tax Accrual", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Difference", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), "Tax Return", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Tax Accrual", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Difference", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
             }
-            rows = CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cs: cells);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
 
             //TOTAL
             cells = new CellList();
             // The total cells use a separate negative range (-200 for LC, -900 for FC) so each
             // total column has its own ID.
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -200);
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -201);
-            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -202);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -200);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -201);
+            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -202);
             if (showFC)
             {
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -900);
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -901);
-                cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -902);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -900);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -901);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -902);
             }
-            rows = CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cs: cells);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
             //FC Rates
             int fxidx = 0;
             List<CellList> lstFCXRates = new List<CellList>();
             if (showFC)
             {
                 cells = new CellList();
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "OER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "OER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
                 // Each rate row picks its own label: the Swap flag for that rate selects the
                 // reversed label, so opening, average and closing can be expressed in different
                 // directions.
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapOpening ? exchangeRateLabel : currencyLabel);
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.OpeningRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapOpening ? exchangeRateLabel : currencyLabel);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.OpeningRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
                 lstFCXRates.Add(cells);
 
                 cells = new CellList();
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "AER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapAverage ? exchangeRateLabel : currencyLabel);
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.AverageRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "AER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapAverage ? exchangeRateLabel : currencyLabel);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.AverageRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
                 lstFCXRates.Add(cells);
 
                 cells = new CellList();
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "CER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapClosing ? exchangeRateLabel : currencyLabel);
-                cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.ClosingRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRateLabel"), "CER", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCCurLabel"), exchangeRate.SwapClosing ? exchangeRateLabel : currencyLabel);
+                cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCRate"), Math.Round(exchangeRate.ClosingRate, exchangeRateDecPlaces), StyleName.Title_NOTData_Header_Bold_Right_Text_Locked_Grey);
                 lstFCXRates.Add(cells);
 
             }
@@ -419,31 +419,31 @@ namespace RenveFen.Logic
                             cells = new CellList();
                             cells.AddRange(lstFCXRates[fxidx]);
                             fxidx++;
-                            rows = CreateHelper.AddRow(rows, iRow++, xhr: true, cs: cells);
+                            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, cells: cells);
                         }
                         else
                         {
-                            rows = CreateHelper.AddRow(rows, iRow++, cs: null);
+                            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, cells: null);
                         }
                     }
                     else
                     {
-                        rows = CreateHelper.AddRow(rows, iRow++, cs: null);
+                        rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, cells: null);
                     }
                 }
                 else
                 {
                     cells = new CellList();
-                    cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
-                    cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
-                    cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("TRTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("DiffTotal"), thisLCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
                     if (showFC)
                     {
-                        cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
-                        cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
-                        cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCTRTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
                     }
-                    rows = CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cs: cells);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
                     firstRow = true;
                 }
 
@@ -452,7 +452,7 @@ namespace RenveFen.Logic
                 // The label depends on whether the stored text is "Current tax".
                 if (tcr.GroupCode == "CTC_N" && RenveFenServerSettingsExtensions.IsCompanyDivision(thisCompany, thisTRYear))
                 {
-                    cells = CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), tcr.DisplayText == "Current tax" ? "Current tax / (divisional loss)" : "Income tax payable / (divisional loss)", StyleName.Title_Bold_Left_Text_Locked_Cell, null, null, CellType.Group, rectcr.TRCTCItemID);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), tcr.DisplayText == "Current tax" ? "Current tax / (divisional loss)" : "Income tax payable / (divisional loss)", StyleName.Title_Bold_Left_Text_Locked_Cell, null, null, CellType.Group, rectcr.TRCTCItemID);
                 }
                 else
                 {
@@ -489,7 +489,7 @@ namespace RenveFen.Logic
                     }
                     if (!hide)
                     {
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dname, StyleName.Title_Bold_Left_Text_Locked_Cell, null, null, CellType.Group, rectcr.TRCTCItemID, !isEditable || readOnlyUser);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dname, StyleName.Title_Bold_Left_Text_Locked_Cell, null, null, CellType.Group, rectcr.TRCTCItemID, !isEditable || readOnlyUser);
                     }
                 }
                 StyleName? sn = null;
@@ -509,13 +509,13 @@ namespace RenveFen.Logic
                     if (EnumerableFilter.FilterByCalculationGroup(lstTRCTCComment, tcr.CalculationGroupID).CreatedByUserID != 0)
                     {
                         hasComment_Reviewer = true;
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, rectcr.TRCTCItemID);
                     }
 
                     if (EnumerableFilter.FilterByCalculationGroup(lstTRCTCDocument, tcr.CalculationGroupID).Count > 0)
                     {
                         hasDocuments = true;
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, rectcr.TRCTCItemID);
                     }
 
                     var lstRGTRCTC = EnumerableFilter.FilterByGroup(lstTRReviewComment, rectcr.CalculationGroupID);
@@ -528,7 +528,7 @@ namespace RenveFen.Logic
                         {
                             sHeaderComment = "comments_closed";
                         }
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, rectcr.TRCTCItemID);
                     }
 
                     if (tcr.AllowEdit)
@@ -553,7 +553,7 @@ namespace RenveFen.Logic
                         var mappingInfoTrue = GlobalLogic.GetMappingDisplayInfo(isEditable, sn.Value, null, wml, workbookCellMapping, percentageFormatStr);
                         if (mappingInfoTrue.Item1)
                         {
-                            cells = CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, mappingInfoTrue.Item3, null, null, CellType.Input, rectcr.TRCTCItemID, mappingInfoTrue.Item2, mappingInfoTrue.Item5, null, mappingInfoTrue.Item4);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, mappingInfoTrue.Item3, null, null, CellType.Input, rectcr.TRCTCItemID, mappingInfoTrue.Item2, mappingInfoTrue.Item5, null, mappingInfoTrue.Item4);
                         }
                         else
                         {
@@ -573,7 +573,7 @@ namespace RenveFen.Logic
                                     editingAllowed = true;
                                 }
                             }
-                            cells = CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, sn, null, null, CellType.Input, rectcr.TRCTCItemID, editingAllowed);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, sn, null, null, CellType.Input, rectcr.TRCTCItemID, editingAllowed);
 
                         }
                     }
@@ -584,7 +584,7 @@ namespace RenveFen.Logic
                         {
                             stn = StyleName.Title_Data_GreenFill_Text_Locked;
                         }
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, stn, null, null, CellType.Total, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, stn, null, null, CellType.Total, rectcr.TRCTCItemID);
                     }
 
                     if (rectcr.CalculationValue != null)
@@ -594,11 +594,11 @@ namespace RenveFen.Logic
                         {
                             val = StyleName.Title_Data_GreenFill_Text_Locked;
                         }
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("AccTotal"), rectcr.CalculationValue, val, null, null, CellType.Total, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("AccTotal"), rectcr.CalculationValue, val, null, null, CellType.Total, rectcr.TRCTCItemID);
                     }
                     else
                     {
-                        cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), string.Empty, StyleName.Sub_Totals_Data_GreenFill_Text_Locked);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), string.Empty, StyleName.Sub_Totals_Data_GreenFill_Text_Locked);
                     }
 
                     var valn = StyleName.Sub_Totals_Data_GreenFill_Text_Locked;
@@ -608,7 +608,7 @@ namespace RenveFen.Logic
                     }
                     // The difference treats a missing accrual value as 0. Example: return 1000 and
                     // accrual 800 give 200; return 1000 and no accrual give 1000.
-                    cells = CreateHelper.AddCell(cells, columns.ColumnIndex("DiffTotal"), rectcr.NewCalculationValue - (rectcr.CalculationValue ?? 0), valn, null, null, CellType.Total, rectcr.TRCTCItemID);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("DiffTotal"), rectcr.NewCalculationValue - (rectcr.CalculationValue ?? 0), valn, null, null, CellType.Total, rectcr.TRCTCItemID);
 
                     if (showFC)
                     {
@@ -617,11 +617,11 @@ namespace RenveFen.Logic
                         {
                             valf = tcr.AllowEdit ? StyleName.Title_NOTData_Grey_LeftBorder_Locked_Cell : StyleName.Title_Data_GreenFill_Text_Locked;
                         }
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCTRTotal"), rectcr.NewFCCalculationValue, valf, null, null, CellType.Total, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCTRTotal"), rectcr.NewFCCalculationValue, valf, null, null, CellType.Total, rectcr.TRCTCItemID);
 
                         if (rectcr.FCCalculationValue != null)
                         {
-                            cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCAccTotal"), rectcr.FCCalculationValue, valf, null, null, CellType.Total, rectcr.TRCTCItemID);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCAccTotal"), rectcr.FCCalculationValue, valf, null, null, CellType.Total, rectcr.TRCTCItemID);
                         }
                         else
                         {
@@ -630,7 +630,7 @@ namespace RenveFen.Logic
                             {
                                 valf = StyleName.Title_NOTData_Grey_LeftBorder_Locked_Cell;
                             }
-                            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), string.Empty, valf);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), string.Empty, valf);
                         }
 
                         var valfd = tcr.AllowEdit ? StyleName.NOTData_Grey_LeftBorder_Locked_Cell : StyleName.Sub_Totals_Data_GreenFill_Text_Locked;
@@ -640,7 +640,7 @@ namespace RenveFen.Logic
                         }
                         // The same rule applies in functional currency: a missing FC accrual value
                         // counts as 0 in the difference.
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCDiffTotal"), rectcr.NewFCCalculationValue - (rectcr.FCCalculationValue ?? 0), valfd, null, null, CellType.Total, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCDiffTotal"), rectcr.NewFCCalculationValue - (rectcr.FCCalculationValue ?? 0), valfd, null, null, CellType.Total, rectcr.TRCTCItemID);
 
                         // The next unused rate row is appended to this group row. Together with
                         // the spacer rows above, the three rates fill the right-hand rate columns
@@ -731,7 +731,7 @@ namespace RenveFen.Logic
                     a,ad,v
                 };
 
-                    rows = CreateHelper.AddRow(rows, iRow++, xhr: true, xid: rectcr.CalculationGroupID, xt: tcr.GroupCode, cs: cells, d: d);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, calculationGroupID: rectcr.CalculationGroupID, calculationGroupCode: tcr.GroupCode, cells: cells, d: d);
 
                     // CTC_V is a total-only group, so its item rows are never emitted.
                     if (tcr.GroupCode == "CTC_V") //SKIP TOTAL TAX
@@ -804,20 +804,20 @@ namespace RenveFen.Logic
                     }
 
 
-                    cells = CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), ddname, snt, null, null, CellType.Todo, ri.TRCTCItemID, !isEditable || readOnlyUser);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), ddname, snt, null, null, CellType.Todo, ri.TRCTCItemID, !isEditable || readOnlyUser);
 
                     hasComment_Reviewer = false;
                     if (EnumerableFilter.FilterByCalculationGroupAndItem(lstTRCTCComment, ri.CalculationGroupID, ri.CalculationItemID).CreatedByUserID != 0)
                     {
                         hasComment_Reviewer = true;
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, ri.TRCTCItemID);
                     }
 
                     hasDocuments = false;
                     if (EnumerableFilter.FilterByCalculationItem(lstTRCTCDocument, ri.CalculationGroupID, ri.CalculationItemID).Count > 0)
                     {
                         hasDocuments = true;
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, ri.TRCTCItemID);
                     }
 
                     hasReviewComments = false;
@@ -830,7 +830,7 @@ namespace RenveFen.Logic
                         {
                             sHeaderComment = "comments_closed";
                         }
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, ri.TRCTCItemID);
                     }
 
                     if (isFixedRebate)
@@ -880,41 +880,41 @@ namespace RenveFen.Logic
 
                     if (mappingInfoFalse.Item1)
                     {
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, mappingInfoFalse.Item3, null, null, CellType.Input, ri.TRCTCItemID, mappingInfoFalse.Item2, mappingInfoFalse.Item5, null, mappingInfoFalse.Item4);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, mappingInfoFalse.Item3, null, null, CellType.Input, ri.TRCTCItemID, mappingInfoFalse.Item2, mappingInfoFalse.Item5, null, mappingInfoFalse.Item4);
                     }
                     else
                     {
                         // This is true when the cell is not editable, matching the lock flag
                         // passed for the Item cell.
                         bool editingAllowed = !isEditable2;
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, snt, null, null, CellType.Input, ri.TRCTCItemID, editingAllowed);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, snt, null, null, CellType.Input, ri.TRCTCItemID, editingAllowed);
                     }
 
                     if (ri.CalculationValue != null)
                     {
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("AccTotal"), ri.CalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Input, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("AccTotal"), ri.CalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Input, ri.TRCTCItemID);
                     }
                     else
                     {
-                        cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), string.Empty, StyleName.NOTData_Grey_LeftBorder_Locked_Cell);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("AccTotal"), string.Empty, StyleName.NOTData_Grey_LeftBorder_Locked_Cell);
                     }
 
-                    cells = CreateHelper.AddCell(cells, columns.ColumnIndex("DiffTotal"), ri.NewCalculationValue - (ri.CalculationValue ?? 0), StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Input, ri.TRCTCItemID);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("DiffTotal"), ri.NewCalculationValue - (ri.CalculationValue ?? 0), StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Input, ri.TRCTCItemID);
 
                     if (showFC)
                     {
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCTRTotal"), ri.NewFCCalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCTRTotal"), ri.NewFCCalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
 
                         if (ri.FCCalculationValue != null)
                         {
-                            cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCAccTotal"), ri.FCCalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCAccTotal"), ri.FCCalculationValue, StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
                         }
                         else
                         {
-                            cells = CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), string.Empty, StyleName.NOTData_Grey_LeftBorder_Locked_Cell);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), string.Empty, StyleName.NOTData_Grey_LeftBorder_Locked_Cell);
                         }
 
-                        cells = CreateHelper.AddCell(cells, columns.ColumnIndex("FCDiffTotal"), ri.NewFCCalculationValue - (ri.FCCalculationValue ?? 0), StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("FCDiffTotal"), ri.NewFCCalculationValue - (ri.FCCalculationValue ?? 0), StyleName.NOTData_Grey_LeftBorder_Locked_Cell, null, null, CellType.Total, ri.TRCTCItemID);
                     }
 
                     canAddComment = false;
@@ -1015,7 +1015,7 @@ namespace RenveFen.Logic
                     // ri.CalculationItemID.Value throws if the item has no calculation item, so
                     // every row from FilterTotalColumnItems must carry one. xid2 carries the
                     // Sequence that the move flags are based on.
-                    rows = CreateHelper.AddRow(rows, iRow++, xhr: true, xid: ri.CalculationGroupID, xt: tcr.GroupCode, xi: ri.CalculationItemID.Value, xid2: cci.Sequence, cs: cells, d: d);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, calculationGroupID: ri.CalculationGroupID, calculationGroupCode: tcr.GroupCode, calculationItemID: ri.CalculationItemID.Value, calculationItemSequence: cci.Sequence, cells: cells, d: d);
                 }
             }
 

@@ -10,12 +10,21 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 
 namespace RenveFen.Logic
 {
     public static partial class TRCalculationLogic
     {
+        /// <summary>Opens the trace of the calling member with the given trace options (e.g. new { traceLevel = "1" }).</summary>
+        private static void TraceEnter(object traceOptions) => logger.TraceEnter(parameters: traceOptions);
+
+        /// <summary>Closes the trace opened by TraceEnter.</summary>
+        private static void TraceLeave(object traceOptions) => logger.TraceLeave(parameters: traceOptions);
+
         /// <summary>
         /// Builds or refreshes the deferred tax journals for one tax return year. For each deferred
         /// tax item it posts a reversal entry first, then one entry per history change. It saves
@@ -100,7 +109,7 @@ namespace RenveFen.Logic
                             JN_Group = db.CompanyJournal.Create();
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -126,7 +135,7 @@ namespace RenveFen.Logic
                         {
                             _.CompanyJournalID = JN_Group.CompanyJournalID;
                             _.GroupCode = calcGroup.GroupCode;
-                            _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                            _.CalculationItemID = calcItem.CalculationItemID;
                             _.TRYearID = trDTItem.TRYearID;
 
                             _.OpeningAmount = trDTItem.OpeningTD;
@@ -137,12 +146,12 @@ namespace RenveFen.Logic
                             _.CurrentRate = trDTItem.CurrentRate;
                             _.ClosingRate = trDTItem.ClosingRate;
 
-                            _.YTDDRValue = newYTDDRValue;
+                            _.YearToDateDRValue = newYTDDRValue;
                             _.DRValue = newDRValue;
                             // The reversal writes only the debit side and resets the credit and
                             // base values, so a credit left over from an earlier run does not
                             // remain.
-                            _.YTDCRValue = 0;
+                            _.YearToDateCRValue = 0;
                             _.CRValue = 0;
 
                             _.YTDDRBaseValue = 0;
@@ -206,7 +215,7 @@ namespace RenveFen.Logic
                             JN_Group = db.CompanyJournal.Create();
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -252,25 +261,25 @@ namespace RenveFen.Logic
                             {
                                 _.CompanyJournalID = JN_Group.CompanyJournalID;
                                 _.GroupCode = calcGroup.GroupCode;
-                                _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                                _.CalculationItemID = calcItem.CalculationItemID;
                                 _.TRYearID = trDTItem.TRYearID;
 
-                                _.OpeningAmount = historyItem.FromTD;
+                                _.OpeningAmount = historyItem.FromTD ?? 0;
                                 // The current amount holds the computed deferred tax movement, not
                                 // a temporary difference, while the opening and closing amounts
                                 // hold the history's temporary differences.
                                 _.CurrentAmount = prAmount;
-                                _.ClosingAmount = historyItem.ToTD;
+                                _.ClosingAmount = historyItem.ToTD ?? 0;
 
-                                _.OpeningRate = historyItem.FromRate;
-                                _.CurrentRate = historyItem.ToRate;
+                                _.OpeningRate = historyItem.FromRate ?? 0;
+                                _.CurrentRate = historyItem.ToRate ?? 0;
                                 // The closing rate is taken from ToRate, the same as the current
                                 // rate, because the history change ends at the new rate.
-                                _.ClosingRate = historyItem.ToRate;
+                                _.ClosingRate = historyItem.ToRate ?? 0;
 
                                 if (firstItem[historyItem.Operation])
                                 {
-                                    _.YTDDRValue = prAmount > 0 ? prAmount : 0;
+                                    _.YearToDateDRValue = prAmount > 0 ? prAmount : 0;
                                     _.DRValue = prAmount > 0 ? prAmount : 0;
                                     _.YTDDRBaseValue = 0;
                                     _.DRBaseValue = 0;
@@ -278,7 +287,7 @@ namespace RenveFen.Logic
                                 }
                                 else
                                 {
-                                    _.YTDCRValue = prAmount < 0 ? prAmount * -1 : 0;
+                                    _.YearToDateCRValue = prAmount < 0 ? prAmount * -1 : 0;
                                     _.CRValue = prAmount < 0 ? prAmount * -1 : 0;
                                     _.YTDCRBaseValue = 0;
                                     _.CRBaseValue = 0;
@@ -314,7 +323,7 @@ namespace RenveFen.Logic
                             // Repot The Addition Of This New Journal Entry
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -336,20 +345,20 @@ namespace RenveFen.Logic
                         {
                             _.CompanyJournalID = JN_Group.CompanyJournalID;
                             _.GroupCode = calcGroup.GroupCode;
-                            _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                            _.CalculationItemID = calcItem.CalculationItemID;
                             _.TRYearID = trDTItem.TRYearID;
 
-                            _.OpeningAmount = historyItem.FromTD;
+                            _.OpeningAmount = historyItem.FromTD ?? 0;
                             _.CurrentAmount = prAmount;
-                            _.ClosingAmount = historyItem.ToTD;
+                            _.ClosingAmount = historyItem.ToTD ?? 0;
 
-                            _.OpeningRate = historyItem.FromRate;
-                            _.CurrentRate = historyItem.ToRate;
-                            _.ClosingRate = historyItem.ToRate;
+                            _.OpeningRate = historyItem.FromRate ?? 0;
+                            _.CurrentRate = historyItem.ToRate ?? 0;
+                            _.ClosingRate = historyItem.ToRate ?? 0;
 
                             if (firstItem[historyItem.Operation])
                             {
-                                _.YTDDRValue = prAmount > 0 ? prAmount : 0;
+                                _.YearToDateDRValue = prAmount > 0 ? prAmount : 0;
                                 _.DRValue = prAmount > 0 ? prAmount : 0;
                                 _.YTDDRBaseValue = 0;
                                 _.DRBaseValue = 0;
@@ -357,7 +366,7 @@ namespace RenveFen.Logic
                             }
                             else
                             {
-                                _.YTDCRValue = prAmount < 0 ? prAmount * -1 : 0;
+                                _.YearToDateCRValue = prAmount < 0 ? prAmount * -1 : 0;
                                 _.CRValue = prAmount < 0 ? prAmount * -1 : 0;
                                 _.YTDCRBaseValue = 0;
                                 _.CRBaseValue = 0;
@@ -383,7 +392,7 @@ namespace RenveFen.Logic
                             JN_Group = db.CompanyJournal.Create();
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -411,20 +420,20 @@ namespace RenveFen.Logic
                         {
                             _.CompanyJournalID = JN_Group.CompanyJournalID;
                             _.GroupCode = calcGroup.GroupCode;
-                            _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                            _.CalculationItemID = calcItem.CalculationItemID;
                             _.TRYearID = trDTItem.TRYearID;
 
-                            _.OpeningAmount = historyItem.FromTD;
+                            _.OpeningAmount = historyItem.FromTD ?? 0;
                             _.CurrentAmount = ctdAmount;
-                            _.ClosingAmount = historyItem.ToTD;
+                            _.ClosingAmount = historyItem.ToTD ?? 0;
 
-                            _.OpeningRate = historyItem.FromRate;
-                            _.CurrentRate = historyItem.ToRate;
-                            _.ClosingRate = historyItem.ToRate;
+                            _.OpeningRate = historyItem.FromRate ?? 0;
+                            _.CurrentRate = historyItem.ToRate ?? 0;
+                            _.ClosingRate = historyItem.ToRate ?? 0;
 
                             if (firstItem[historyItem.Operation])
                             {
-                                _.YTDDRValue = ctdAmount > 0 ? ctdAmount : 0;
+                                _.YearToDateDRValue = ctdAmount > 0 ? ctdAmount : 0;
                                 _.DRValue = ctdAmount > 0 ? ctdAmount : 0;
                                 _.YTDDRBaseValue = 0;
                                 _.DRBaseValue = 0;
@@ -432,7 +441,7 @@ namespace RenveFen.Logic
                             }
                             else
                             {
-                                _.YTDCRValue = ctdAmount < 0 ? ctdAmount * -1 : 0;
+                                _.YearToDateCRValue = ctdAmount < 0 ? ctdAmount * -1 : 0;
                                 _.CRValue = ctdAmount < 0 ? ctdAmount * -1 : 0;
                                 _.YTDCRBaseValue = 0;
                                 _.CRBaseValue = 0;
@@ -460,7 +469,7 @@ namespace RenveFen.Logic
                             JN_Group = db.CompanyJournal.Create();
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -488,20 +497,20 @@ namespace RenveFen.Logic
                         {
                             _.CompanyJournalID = JN_Group.CompanyJournalID;
                             _.GroupCode = calcGroup.GroupCode;
-                            _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                            _.CalculationItemID = calcItem.CalculationItemID;
                             _.TRYearID = trDTItem.TRYearID;
 
-                            _.OpeningAmount = historyItem.FromTD;
+                            _.OpeningAmount = historyItem.FromTD ?? 0;
                             _.CurrentAmount = ctaAmount;
-                            _.ClosingAmount = historyItem.ToTD;
+                            _.ClosingAmount = historyItem.ToTD ?? 0;
 
-                            _.OpeningRate = historyItem.FromRate;
-                            _.CurrentRate = historyItem.ToRate;
-                            _.ClosingRate = historyItem.ToRate;
+                            _.OpeningRate = historyItem.FromRate ?? 0;
+                            _.CurrentRate = historyItem.ToRate ?? 0;
+                            _.ClosingRate = historyItem.ToRate ?? 0;
 
                             if (firstItem[historyItem.Operation])
                             {
-                                _.YTDDRValue = ctaAmount > 0 ? ctaAmount : 0;
+                                _.YearToDateDRValue = ctaAmount > 0 ? ctaAmount : 0;
                                 _.DRValue = ctaAmount > 0 ? ctaAmount : 0;
                                 _.YTDDRBaseValue = 0;
                                 _.DRBaseValue = 0;
@@ -509,7 +518,7 @@ namespace RenveFen.Logic
                             }
                             else
                             {
-                                _.YTDCRValue = ctaAmount < 0 ? ctaAmount * -1 : 0;
+                                _.YearToDateCRValue = ctaAmount < 0 ? ctaAmount * -1 : 0;
                                 _.CRValue = ctaAmount < 0 ? ctaAmount * -1 : 0;
                                 _.YTDCRBaseValue = 0;
                                 _.CRBaseValue = 0;
@@ -535,7 +544,7 @@ namespace RenveFen.Logic
                             JN_Group = db.CompanyJournal.Create();
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
-                                _.CompanyJournalCode = code;
+                                _.Code = code;
                                 _.GroupCode = calcGroup.GroupCode;
                                 _.CompanyID = trYear.CompanyID;
                                 _.CalculationItemID = calcItem.CalculationItemID;
@@ -563,20 +572,20 @@ namespace RenveFen.Logic
                         {
                             _.CompanyJournalID = JN_Group.CompanyJournalID;
                             _.GroupCode = calcGroup.GroupCode;
-                            _.CalculationItemID = calcItem.CalculationItemID ?? 0;
+                            _.CalculationItemID = calcItem.CalculationItemID;
                             _.TRYearID = trDTItem.TRYearID;
 
-                            _.OpeningAmount = historyItem.FromTD;
+                            _.OpeningAmount = historyItem.FromTD ?? 0;
                             _.CurrentAmount = ctsAmount;
-                            _.ClosingAmount = historyItem.ToTD;
+                            _.ClosingAmount = historyItem.ToTD ?? 0;
 
-                            _.OpeningRate = historyItem.FromRate;
-                            _.CurrentRate = historyItem.ToRate;
-                            _.ClosingRate = historyItem.ToRate;
+                            _.OpeningRate = historyItem.FromRate ?? 0;
+                            _.CurrentRate = historyItem.ToRate ?? 0;
+                            _.ClosingRate = historyItem.ToRate ?? 0;
 
                             if (firstItem[historyItem.Operation])
                             {
-                                _.YTDDRValue = ctsAmount > 0 ? ctsAmount : 0;
+                                _.YearToDateDRValue = ctsAmount > 0 ? ctsAmount : 0;
                                 _.DRValue = ctsAmount > 0 ? ctsAmount : 0;
                                 _.YTDDRBaseValue = 0;
                                 _.DRBaseValue = 0;
@@ -584,7 +593,7 @@ namespace RenveFen.Logic
                             }
                             else
                             {
-                                _.YTDCRValue = ctsAmount < 0 ? ctsAmount * -1 : 0;
+                                _.YearToDateCRValue = ctsAmount < 0 ? ctsAmount * -1 : 0;
                                 _.CRValue = ctsAmount < 0 ? ctsAmount * -1 : 0;
                                 _.YTDCRBaseValue = 0;
                                 _.CRBaseValue = 0;

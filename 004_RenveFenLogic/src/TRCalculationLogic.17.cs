@@ -8,6 +8,10 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Data;
 using EnumerableFilter = RenveFen.Framework.Model.EnumerableFilter;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -30,7 +34,7 @@ namespace RenveFen.Logic
                 TRYear trYear = DatabaseSelector.SelectTRYear(db, trDTItem.TRYearID);
                 int decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);
                 CalculationGroup calcGroup = DatabaseSelector.SelectCalculationGroup(db, trDTItem.CalculationGroupID);
-                TaxEngine.CalculationItem calcItem = DatabaseSelector.SelectCalculationItem(db, trDTItem.CalculationItemID);
+                CalculationItem calcItem = DatabaseSelector.SelectCalculationItem(db, trDTItem.CalculationItemID);
                 IEnumerable<TRJournalItem> trJournalItems = DatabaseSelector.SelectTRJournalItems(db, trDTItem.TRYearID);
                 IEnumerable<CompanyJournal> companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
 
@@ -93,9 +97,9 @@ namespace RenveFen.Logic
                                 jn.CalculationItemID = calcItem.CalculationItemID;
                                 jn.SchemaDT = calcGroup.AccountSchemaDT;
                                 jn.SchemaCT = calcGroup.AccountSchemaCT;
-                                jn.Description = calcGroup.Description;
-                                jn.JournalCode = code;
-                                jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                jn.Description = calcGroup.DisplayText;
+                                jn.Code = code;
+                                jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                 jn.TXB41JournalGroup = "JN_02";
                             });
                     }
@@ -111,9 +115,9 @@ namespace RenveFen.Logic
                                 jn.CalculationItemID = calcItem.CalculationItemID;
                                 jn.SchemaDT = calcGroup.AccountSchemaDT;
                                 jn.SchemaCT = calcGroup.AccountSchemaCT;
-                                jn.Description = calcGroup.Description;
-                                jn.JournalCode = code;
-                                jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                jn.Description = calcGroup.DisplayText;
+                                jn.Code = code;
+                                jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                             });
                     }
 
@@ -206,9 +210,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = journalOp;
                                 });
 
@@ -229,9 +233,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = journalOp;
                                 });
 
@@ -296,9 +300,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = journalOp;
                                 });
 
@@ -350,9 +354,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_04";
                                 });
 
@@ -370,9 +374,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_04";
                                 });
                         }
@@ -427,9 +431,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     // The journal group is "CTA" even though the code is built
                                     // from the JN_04 prefix. Reports that group by
                                     // TXB41JournalGroup therefore keep the two apart.
@@ -450,9 +454,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "CTA";
                                 });
                         }
@@ -502,9 +506,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_11";
                                 });
 
@@ -522,9 +526,9 @@ namespace RenveFen.Logic
                                     jn.CalculationItemID = calcItem.CalculationItemID;
                                     jn.SchemaDT = historyItem.SchemaDT;
                                     jn.SchemaCT = historyItem.SchemaCT;
-                                    jn.Description = calcGroup.Description;
-                                    jn.JournalCode = code;
-                                    jn.JournalName = calcGroup.GroupName + " - " + calcItem.ItemName;
+                                    jn.Description = calcGroup.DisplayText;
+                                    jn.Code = code;
+                                    jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_11";
                                 });
                         }

@@ -1,3 +1,4 @@
+#if OTHER_VERSION // global usings naming RenveFen.Uplift.* namespaces that exist nowhere; in force they would import RenveFen.Data and the Entities into every file
 global using System;
 global using System.Collections.Generic;
 global using System.Data;
@@ -15,6 +16,7 @@ global using RenveFen.Uplift.Module;
 global using RenveFen.Uplift.Item.Adjustment;
 global using RenveFen.Uplift.Item.Calculation;
 global using RenveFen.Uplift.ItemParameter.ValueByOtherItemClass;
+#endif
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -26,10 +28,11 @@ using RenveFen.Framework.Model.Entities;
 using UnitsNet;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
 
 namespace RenveFen.Logic
 {
-    public static class TRCalculationLogic
+    public static partial class TRCalculationLogic
     {
         /// <summary>
         /// Add Review Comment Item row.

@@ -17,7 +17,9 @@ namespace RenveFen.Logic
 {
 	public static partial class TRDTCLogic
 	{
+#if OTHER_VERSION // declared in TRDTCLogic.4.cs
 		static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(TRDTCLogic));
+#endif
 
 		/// <summary>
 		/// Adds a status-change deferred-tax item for the year using the given opening CA, TB and
@@ -112,6 +114,7 @@ namespace RenveFen.Logic
 			}
 		}
 
+#if OTHER_VERSION // the copy built is TRDTCLogic.7.cs
 		/// <summary>
 		/// Builds the mapping grid for the year: fixed Line No, Name and AC? columns, then columns
 		/// for each calculation item taken in Sequence order.
@@ -244,6 +247,7 @@ namespace RenveFen.Logic
 				throw;
 			}
 		}
+#endif
 
 		/// <summary>
 		/// Loads the same data as CreateDTCMappingXML but returns the mapping as XML through the

@@ -10,6 +10,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {
@@ -32,6 +34,8 @@ namespace RenveFen.Logic
                     // The percentage places are read once and used for every rate set in this
                     // call.
                     int globalPercentageDecimalPlaces = await GlobalLogic.GetPercentageDecimalPlaces(db);
+                    // The model keeps one configured number of decimal places for amounts (no per-company tax policy).
+                    int globalDecimalPlaces = await GlobalLogic.GetDecimalPlaces(db);
 
                     // reset as variables may be reused again for batch
                     long? newLinkedCalcItemID = null;
@@ -81,18 +85,18 @@ namespace RenveFen.Logic
                             // Amounts begin at zero rounded to the source company's transaction
                             // decimal places, and each Original field takes the same value, so
                             // both sides start equal.
-                            x.OpeningCA = Math.Round(0, sourceItem.CompanyTaxPolicy.TransactionDecimalPlaces);                            
+                            x.OpeningCA = Math.Round(0m, globalDecimalPlaces);                            
                             x.OriginalOpeningCA = x.OpeningCA;
-                            x.OpeningTB = Math.Round(0, sourceItem.CompanyTaxPolicy.TransactionDecimalPlaces);                            
+                            x.OpeningTB = Math.Round(0m, globalDecimalPlaces);                            
                             x.OriginalOpeningTB = x.OpeningTB;
                             // The rates are copied from the source item and rounded to the global
                             // percentage decimal places; a source rate of 12.34567 with 2 places
                             // gives 12.35.
                             x.OpeningRate = Math.Round(sourceItem.OpeningRate, globalPercentageDecimalPlaces);                            
                             x.OriginalOpeningRate = x.OpeningRate;
-                            x.ClosingCA = Math.Round(0, sourceItem.CompanyTaxPolicy.TransactionDecimalPlaces);                            
+                            x.ClosingCA = Math.Round(0m, globalDecimalPlaces);                            
                             x.OriginalClosingCA = x.ClosingCA;
-                            x.ClosingTB = Math.Round(0, sourceItem.CompanyTaxPolicy.TransactionDecimalPlaces);                            
+                            x.ClosingTB = Math.Round(0m, globalDecimalPlaces);                            
                             x.OriginalClosingTB = x.ClosingTB;
                             x.ClosingRate = Math.Round(sourceItem.ClosingRate, globalPercentageDecimalPlaces);                            
                             x.OriginalClosingRate = x.ClosingRate;

@@ -169,57 +169,57 @@ namespace RenveFen.Logic
 			// AddCell call.
 			ColumnList colList = new ColumnList();
 			int colNo = 0;
-			CreateHelper.AddColumn<string>(colList, colNo++, "Item", 500, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, true, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<string>(colList, colNo++, "TRSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "TRYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "TRYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<string>(colList, colNo++, "AccSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "AccYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-			CreateHelper.AddColumn<decimal>(colList, colNo++, "AccYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "Item", 500, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, true, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "TRSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "TRYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "TRYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "AccSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "AccYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "AccYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 			// The functional-currency block and the three rate-label columns exist only when
 			// showFC is set. Cells that refer to them are likewise added only under showFC.
 			if (showFC)
 			{
-				CreateHelper.AddColumn<string>(colList, colNo++, "FCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<string>(colList, colNo++, "TRFCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "TRFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "TRFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<string>(colList, colNo++, "AccFCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "AccFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "AccFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<string>(colList, colNo++, "FCSpacerRates", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<string>(colList, colNo++, "FCRateLabel", 50, Column.ColumnTypes.Label, 50, 50, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<string>(colList, colNo++, "FCCurLabel", 70, Column.ColumnTypes.Label, 70, 70, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-				CreateHelper.AddColumn<decimal>(colList, colNo++, "FCRate", 80, Column.ColumnTypes.Label, 80, 80, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "FCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "DiffFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "TRFCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "TRFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "TRFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "AccFCSpacer", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "AccFCYTDDR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "AccFCYTDCR", 100, Column.ColumnTypes.Label, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "FCSpacerRates", 40, Column.ColumnTypes.Label, 40, 40, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "FCRateLabel", 50, Column.ColumnTypes.Label, 50, 50, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(colList, colNo++, "FCCurLabel", 70, Column.ColumnTypes.Label, 70, 70, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(colList, colNo++, "FCRate", 80, Column.ColumnTypes.Label, 80, 80, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 			}
 			RowList rowList = new RowList();
 			CellList headerRow = new CellList();
 			int rowIndex = 0;
 			// The title cell spans every column (colList.Count), so it must be added after all the
 			// columns are defined.
-			headerRow = CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("Item"), "Tax Return - Journal - [" + company.CompanyName + " - " + tryear.Description + "]", StyleName.CLTitleText, colList.Count);
-			CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
+			headerRow = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("Item"), "Tax Return - Journal - [" + company.CompanyName + " - " + tryear.Description + "]", StyleName.CLTitleText, colList.Count);
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
 			headerRow = new CellList();
 			// These group headers each span two columns (the Dr and Cr pair). The negative ids
 			// keep header cells apart from journal ids, which are positive.
-			CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "Difference\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1000L), colList.ColumnIndex("TRYTDDR"), "Tax Return\nCr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1001L), colList.ColumnIndex("AccYTDDR"), "Tax Accrual\nCr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1002L);
+			RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "Difference\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1000L), colList.ColumnIndex("TRYTDDR"), "Tax Return\nCr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1001L), colList.ColumnIndex("AccYTDDR"), "Tax Accrual\nCr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1002L);
 			if (showFC)
 			{
-				CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), "Difference\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1003L), colList.ColumnIndex("TRFCYTDDR"), "Tax Return\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1004L), colList.ColumnIndex("AccFCYTDDR"), "Tax Accrual\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1005L);
+				RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), "Difference\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1003L), colList.ColumnIndex("TRFCYTDDR"), "Tax Return\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1004L), colList.ColumnIndex("AccFCYTDDR"), "Tax Accrual\nDr", StyleName.RGBHeader, 2, null, CellType.RGBDRStyled, -1005L);
 			}
-			CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
 			headerRow = new CellList();
-			CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -100L), colList.ColumnIndex("DiffYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -101L), colList.ColumnIndex("TRYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -102L);
-			CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("TRYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -103L), colList.ColumnIndex("AccYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -104L), colList.ColumnIndex("AccYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -105L);
+			RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -100L), colList.ColumnIndex("DiffYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -101L), colList.ColumnIndex("TRYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -102L);
+			RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("TRYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -103L), colList.ColumnIndex("AccYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -104L), colList.ColumnIndex("AccYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -105L);
 			if (showFC)
 			{
-				CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -106L), colList.ColumnIndex("DiffFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -107L), colList.ColumnIndex("TRFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -108L), colList.ColumnIndex("TRFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -109L), colList.ColumnIndex("AccFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -110L), colList.ColumnIndex("AccFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -111L);
+				RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -106L), colList.ColumnIndex("DiffFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -107L), colList.ColumnIndex("TRFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -108L), colList.ColumnIndex("TRFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -109L), colList.ColumnIndex("AccFCYTDDR"), "YTD\nDr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -110L), colList.ColumnIndex("AccFCYTDCR"), "YTD\nCr", StyleName.RGBHeader, null, null, CellType.RGBStyled, -111L);
 			}
-			CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
 			int jnCounter = 0;
 			// The three rate rows (opening, average and closing) are not separate grid rows. They
 			// are appended to the first three journal rows drawn, so with showFC the rates appear
@@ -228,19 +228,19 @@ namespace RenveFen.Logic
 			if (showFC)
 			{
 				CellList rateCells = new CellList();
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "OER", StyleName.CustomFontTRLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapOpening ? swapLabel : fromToLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.OpeningRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "OER", StyleName.CustomFontTRLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapOpening ? swapLabel : fromToLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.OpeningRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
 				fcBreakdownRows.Add(rateCells);
 				rateCells = new CellList();
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "AER", StyleName.CustomFontTRLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapAverage ? swapLabel : fromToLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.AverageRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "AER", StyleName.CustomFontTRLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapAverage ? swapLabel : fromToLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.AverageRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
 				fcBreakdownRows.Add(rateCells);
 				rateCells = new CellList();
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "CER", StyleName.CustomFontTRLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapClosing ? swapLabel : fromToLabel);
-				CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.ClosingRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRateLabel"), "CER", StyleName.CustomFontTRLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCCurLabel"), rate.SwapClosing ? swapLabel : fromToLabel);
+				RenveFen.Data.Helpers.CreateHelper.AddCell(rateCells, colList.ColumnIndex("FCRate"), Math.Round(rate.ClosingRate, exchangeDecimals), StyleName.CustomFontStandardLabel);
 				fcBreakdownRows.Add(rateCells);
 			}
 			// Merges both sources by journal grouping. A grouping can appear with only tax return
@@ -350,13 +350,13 @@ namespace RenveFen.Logic
 					{
 						rowIndex++;
 						headerRow = new CellList();
-						CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2);
-						CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, key.JournalType, null, null, null, headerRow);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccFCYTDDR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccFCYTDCR"), functional.CurrencyCode, StyleName.RGBPrintColumnHeaders2);
+						RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, key.JournalType, null, null, null, headerRow);
 						done = true;
 					}
 					else
 					{
-						CreateHelper.AddRow(rowList, rowIndex++, null, true);
+						RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true);
 					}
 					// noDifference looks only at the local debit totals. When it holds, the local
 					// cells show "N/A" while the functional-currency cells are still filled in.
@@ -388,10 +388,10 @@ namespace RenveFen.Logic
 					totalAccNet = totalAccydr;
 					totalAccFCNet = totalAccfcydr;
 					headerRow = new CellList();
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.DRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.DRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID);
 					if (noDifference)
 					{
-						CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("TRYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("AccYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("TRYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("AccYTDDR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number);
 					}
 					else
 					{
@@ -405,11 +405,11 @@ namespace RenveFen.Logic
 							{
 								cellStyle = StyleName.RGBStandardIndent;
 							}
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), totalNet, cellStyle, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), totalNet, cellStyle, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), Math.Abs(totalNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), Math.Abs(totalNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 						}
 						if (totalTrNet >= 0m)
 						{
@@ -418,11 +418,11 @@ namespace RenveFen.Logic
 							{
 								cellStyle = StyleName.RGBStandardIndent;
 							}
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), totalTrNet, cellStyle, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), totalTrNet, cellStyle, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), Math.Abs(totalTrNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), Math.Abs(totalTrNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 						}
 						if (totalAccNet >= 0m)
 						{
@@ -431,11 +431,11 @@ namespace RenveFen.Logic
 							{
 								cellStyle = StyleName.RGBStandardIndent;
 							}
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), totalAccNet, cellStyle, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), totalAccNet, cellStyle, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), Math.Abs(totalAccNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), Math.Abs(totalAccNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 						}
 					}
 					if (totalFCNet >= 0m)
@@ -445,11 +445,11 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), totalFCNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), totalFCNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDCR"), Math.Abs(totalFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDCR"), Math.Abs(totalFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
 					if (totalTrFCNet >= 0m)
 					{
@@ -458,11 +458,11 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDDR"), totalTrFCNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDDR"), totalTrFCNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDCR"), Math.Abs(totalTrFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDCR"), Math.Abs(totalTrFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
 					if (totalAccFCNet >= 0m)
 					{
@@ -471,11 +471,11 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDDR"), totalAccFCNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDDR"), totalAccFCNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDCR"), Math.Abs(totalAccFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDCR"), Math.Abs(totalAccFCNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
 					// jnCounter advances across rows and groupings. Once the three rate rows are
 					// used up, later rows get no rate cells.
@@ -483,15 +483,15 @@ namespace RenveFen.Logic
 					{
 						headerRow.AddRange(fcBreakdownRows[jnCounter++]);
 					}
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 1, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 1, null, headerRow);
 					headerRow = new CellList();
 					// The credit row reuses the journal id plus 10000 so its cell id differs from
 					// the debit row's. This assumes CompanyJournalID values stay below that offset
 					// apart.
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.CRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID + 10000L);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.CRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID + 10000L);
 					if (noDifference)
 					{
-						CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("TRYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("AccYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("TRYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number), colList.ColumnIndex("AccYTDCR"), "N/A", StyleName.StandardCenter, null, null, CellType.Number);
 					}
 					else
 					{
@@ -500,67 +500,67 @@ namespace RenveFen.Logic
 						// balance.
 						if (totalNet >= 0m)
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), totalNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), totalNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), Math.Abs(totalNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), Math.Abs(totalNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 						if (totalTrNet >= 0m)
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), totalTrNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), totalTrNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), Math.Abs(totalTrNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), Math.Abs(totalTrNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 						if (totalAccNet >= 0m)
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), totalAccNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), totalAccNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 						else
 						{
-							CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), Math.Abs(totalAccNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+							RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), Math.Abs(totalAccNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 						}
 					}
 					if (totalFCNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDCR"), totalFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDCR"), totalFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), Math.Abs(totalFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffFCYTDDR"), Math.Abs(totalFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					if (totalTrFCNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDCR"), totalTrFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDCR"), totalTrFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDDR"), Math.Abs(totalTrFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRFCYTDDR"), Math.Abs(totalTrFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					if (totalAccFCNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDCR"), totalAccFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDCR"), totalAccFCNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDDR"), Math.Abs(totalAccFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccFCYTDDR"), Math.Abs(totalAccFCNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					if (jnCounter < fcBreakdownRows.Count)
 					{
 						headerRow.AddRange(fcBreakdownRows[jnCounter++]);
 					}
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 2, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 2, null, headerRow);
 					headerRow = new CellList();
 					// The closing row labels the grouping with its journal type. In this branch it
 					// may also carry the last rate row.
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.JournalType, StyleName.CLJournalType, null, null, CellType.SubAccount);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.JournalType, StyleName.CLJournalType, null, null, CellType.SubAccount);
 					if (jnCounter < fcBreakdownRows.Count)
 					{
 						headerRow.AddRange(fcBreakdownRows[jnCounter++]);
 					}
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, null, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, null, null, headerRow);
 				}
 				else
 				{
@@ -603,13 +603,13 @@ namespace RenveFen.Logic
 					if (!done)
 					{
 						headerRow = new CellList();
-						CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2);
-						CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(RenveFen.Data.Helpers.CreateHelper.AddCell<string>(headerRow, colList.ColumnIndex("DiffYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("DiffYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("TRYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDDR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2), colList.ColumnIndex("AccYTDCR"), local.CurrencyCode, StyleName.RGBPrintColumnHeaders2);
+						RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, true, null, null, null, null, null, headerRow);
 						done = true;
 					}
 					else
 					{
-						CreateHelper.AddRow(rowList, rowIndex++, null, true);
+						RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true);
 					}
 					decimal totalNet = 0m;
 					decimal totalTrNet = 0m;
@@ -627,7 +627,7 @@ namespace RenveFen.Logic
 						totalAccNet = totalAccydr;
 					}
 					headerRow = new CellList();
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.DRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.DRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID);
 					if (totalNet >= 0m)
 					{
 						StyleName cellStyle = StyleName.StandardDebitLeftIndent;
@@ -635,11 +635,11 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), totalNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), totalNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), Math.Abs(totalNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), Math.Abs(totalNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
 					if (totalTrNet >= 0m)
 					{
@@ -648,11 +648,11 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), totalTrNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), totalTrNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), Math.Abs(totalTrNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), Math.Abs(totalTrNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
 					if (totalAccNet >= 0m)
 					{
@@ -661,43 +661,43 @@ namespace RenveFen.Logic
 						{
 							cellStyle = StyleName.RGBStandardIndent;
 						}
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), totalAccNet, cellStyle, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), totalAccNet, cellStyle, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), Math.Abs(totalAccNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), Math.Abs(totalAccNet), StyleName.StandardCreditLeftIndent, null, null, CellType.Number);
 					}
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 1, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 1, null, headerRow);
 					headerRow = new CellList();
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.CRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID + 10000L);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.CRJournal, null, null, null, CellType.SubAccount, cj.CompanyJournalID + 10000L);
 					if (totalNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), totalNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDCR"), totalNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), Math.Abs(totalNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("DiffYTDDR"), Math.Abs(totalNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					if (totalTrNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), totalTrNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDCR"), totalTrNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), Math.Abs(totalTrNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("TRYTDDR"), Math.Abs(totalTrNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					if (totalAccNet >= 0m)
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), totalAccNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDCR"), totalAccNet, StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
 					else
 					{
-						CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), Math.Abs(totalAccNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
+						RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(headerRow, colList.ColumnIndex("AccYTDDR"), Math.Abs(totalAccNet), StyleName.RGBStandardIndent, null, null, CellType.Number);
 					}
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 2, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, 2, null, headerRow);
 					headerRow = new CellList();
-					CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.JournalType, StyleName.CLJournalType, null, null, CellType.Normal);
-					CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, null, null, headerRow);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(headerRow, colList.ColumnIndex("Item"), key.JournalType, StyleName.CLJournalType, null, null, CellType.Normal);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, null, true, null, key.JournalType, null, null, null, headerRow);
 				}
 			}
 			// For printing, the first column and the first two rows repeat as headings.

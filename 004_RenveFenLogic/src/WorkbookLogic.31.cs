@@ -56,7 +56,7 @@ namespace RenveFen.Logic
                         .ToList();
 
                     accrualMappings = workbookMappings.Where(m => m.CalculationType == CALCULATION_TYPE_ACCRUAL).ToList();
-                    var taxMappings = workbookMappings.Where(m => m.CalculationType == CALCULATION_TYPE_TAX).ToList();
+                    var taxMappings = workbookMappings.Where(m => m.CalculationType == CALCULATION_TYPE_ACCRUAL).ToList();
 
                     await RemoveReferences(db, CALCULATION_TYPE_ACCRUAL, taxPeriodID, lockInfo.UserID, taxMappings);
                 }

@@ -37,6 +37,7 @@ namespace RenveFen.Logic
 
 		/////////////////////////////////// Provisional Workbook Update ///////////////////////////////////////
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.33.cs (this one reads ProvHeader.ProvID and RenderedWorkbookCacheLogic, which exist nowhere)
 		private static async Task UpdateAllProvMappings(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo, MappingAlterations alteredMappings)
 		{
 			BulkLogger.Log("Begining to Getting ProvHeaderID", false);
@@ -69,9 +70,11 @@ namespace RenveFen.Logic
 			await db.SaveChangesAsync();
 			BulkLogger.LogAndClear("Finished Update Mappings", false);
 		}
+#endif
 
 		/////////////////////////////////// Tax Return Workbook Update ///////////////////////////////////////
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic_UpdateAllTRMappings.cs (this one calls TaxComputationLogic and RenderedWorkbookCacheLogic, which exist nowhere)
 		private static async Task UpdateAllTRMappings(IRenveFenDbContext db, int taxReturnID, LockInfo lockInfo, MappingAlterations alteredMappings)
 		{
 			// When reached through UpdateAllMappingsAndRecalculate, this is always false, because
@@ -110,9 +113,11 @@ namespace RenveFen.Logic
 			// finally, save the workbook content to the database
 			await db.SaveChangesAsync();
 		}
+#endif
 
 		/////////////////////////////////// Calculate Accrual Update ///////////////////////////////////////
 
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.31.cs (this one calls TaxComputationLogic and RenderedWorkbookCacheLogic, which exist nowhere)
 		private static async Task UpdateAllCalcMappings(IRenveFenDbContext db, int calculationID, LockInfo lockInfo, MappingAlterations alteredMappings)
 		{
 			// When reached through UpdateAllMappingsAndRecalculate, this is always false, because
@@ -149,5 +154,6 @@ namespace RenveFen.Logic
 			// finally, save the workbook content to the database
 			await db.SaveChangesAsync();
 		}
+#endif
 	}
 }

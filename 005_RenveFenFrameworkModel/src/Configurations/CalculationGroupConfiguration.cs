@@ -35,6 +35,9 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.ParentItemNumber).HasColumnName("ParentItemNumber").HasColumnType("int").IsOptional();
 			Property(x => x.ParentPageNumber).HasColumnName("ParentPageNumber").HasColumnType("int").IsOptional();
 			Property(x => x.RTLHeaderID).HasColumnName("RTLHeaderID").HasColumnType("int").IsOptional();
+			Property(x => x.TreeNodePath).HasColumnName("TreeNodePath").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.AccountSchemaDT).HasColumnName("AccountSchemaDT").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.AccountSchemaCT).HasColumnName("AccountSchemaCT").HasColumnType("nvarchar").IsOptional();
 			// A column type of nvarchar together with HasMaxLength(300) produces nvarchar(300).
 			Property(x => x.GroupCode).HasColumnName("GroupCode").HasColumnType("nvarchar").IsOptional().HasMaxLength(300);
 			Property(x => x.Hidden).HasColumnName("Hidden").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");

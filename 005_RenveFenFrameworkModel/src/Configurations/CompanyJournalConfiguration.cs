@@ -25,6 +25,13 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.MostRecentIndex).HasColumnName("MostRecentIndex").HasColumnType("int").IsRequired();
             Property(x => x.ReportIncludeCompanyDetail).HasColumnName("ReportIncludeCompanyDetail").HasColumnType("bit").IsRequired();
             Property(x => x.ReportIncludeGroupItemDetail).HasColumnName("ReportIncludeGroupItemDetail").HasColumnType("bit").IsRequired();
+            Property(x => x.CalculationGroupID).HasColumnName("CalculationGroupID").HasColumnType("int").IsOptional();
+            Property(x => x.CalculationItemID).HasColumnName("CalculationItemID").HasColumnType("bigint").IsOptional();
+            Property(x => x.SchemaDT).HasColumnName("SchemaDT").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.SchemaCT).HasColumnName("SchemaCT").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.JournalName).HasColumnName("JournalName").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.GroupCode).HasColumnName("GroupCode").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.TXB41JournalGroup).HasColumnName("TXB41JournalGroup").HasColumnType("nvarchar").IsOptional();
             // Id is not mapped, so it is never stored and cannot be used in queries translated to
             // SQL.
             Ignore(x => x.Id);

@@ -30,6 +30,8 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.ToTD).IsOptional().HasColumnName(@"ToTD").HasColumnType("decimal").HasPrecision(28,9);
             Property(x => x.FromRate).IsOptional().HasColumnName(@"FromRate").HasColumnType("decimal").HasPrecision(28,9);
             Property(x => x.ToRate).IsOptional().HasColumnName(@"ToRate").HasColumnType("decimal").HasPrecision(28,9);
+            Property(x => x.SchemaDT).HasColumnName("SchemaDT").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.SchemaCT).HasColumnName("SchemaCT").HasColumnType("nvarchar").IsOptional();
             //Navigations
             HasRequired(a => a.TRDTCItem).WithMany(b => b.TRDTCHistory).HasForeignKey(c => c.TRDTCItemID).WillCascadeOnDelete(false);
             HasIndex(x => x.TRDTCItemID).HasName("IX_tbl_TRDTCHistory_TRDTCItemID");

@@ -110,6 +110,8 @@ namespace RenveFen.Framework.Model.Configurations
 
 			// OriginalFCOpeningTB: decimal(28,9), Required
 			Property(x => x.OriginalFCOpeningTB).HasColumnName("OriginalFCOpeningTB").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CurrentTD).HasColumnName("CurrentTD").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CurrentRate).HasColumnName("CurrentRate").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
 
 			// Relationships
 			this.HasOptional(a => a.CalculationItem)

@@ -66,6 +66,22 @@ namespace RenveFen.Framework.Model.Configurations
 
 			// FCCRValue: decimal(28,9), Required
 			Property(x => x.FCCRValue).HasColumnName("FCCRValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.GroupCode).HasColumnName("GroupCode").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.TRTreeNodePath).HasColumnName("TRTreeNodePath").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.OpeningAmount).HasColumnName("OpeningAmount").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CurrentAmount).HasColumnName("CurrentAmount").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.ClosingAmount).HasColumnName("ClosingAmount").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.OpeningRate).HasColumnName("OpeningRate").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CurrentRate).HasColumnName("CurrentRate").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.ClosingRate).HasColumnName("ClosingRate").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.YTDDRBaseValue).HasColumnName("YTDDRBaseValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.YTDCRBaseValue).HasColumnName("YTDCRBaseValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.DRBaseValue).HasColumnName("DRBaseValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CRBaseValue).HasColumnName("CRBaseValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.DRAdjustmentValue).HasColumnName("DRAdjustmentValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.YTDDRAdjustmentValue).HasColumnName("YTDDRAdjustmentValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.CRAdjustmentValue).HasColumnName("CRAdjustmentValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
+			Property(x => x.YTDCRAdjustmentValue).HasColumnName("YTDCRAdjustmentValue").HasColumnType("decimal").IsRequired().HasPrecision(28,9);
 
 			// Relationships
 			this.HasOptional(a => a.CalculationItem)

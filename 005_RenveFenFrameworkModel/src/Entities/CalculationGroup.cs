@@ -67,6 +67,15 @@ namespace RenveFen.Framework.Model.Entities
 
         [Display(Name = "RTL header ID")]
         public int? RTLHeaderID { get; set; }
+
+        [Display(Name = "Tree Node Path")]
+        public string TreeNodePath { get; set; }
+
+        [Display(Name = "Account Schema DT")]
+        public string AccountSchemaDT { get; set; }
+
+        [Display(Name = "Account Schema CT")]
+        public string AccountSchemaCT { get; set; }
     
         /// <summary>
         /// Optional code with no Required attribute, so null is allowed, unlike DisplayText.

@@ -68,6 +68,30 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Report include group item detail")]
         public bool ReportIncludeGroupItemDetail { get; set; }
 
+        [Display(Name = "Calculation Group ID")]
+        public int? CalculationGroupID { get; set; }
+
+        [Display(Name = "Calculation Item ID")]
+        public long? CalculationItemID { get; set; }
+
+        [Display(Name = "Schema DT")]
+        public string SchemaDT { get; set; }
+
+        [Display(Name = "Schema CT")]
+        public string SchemaCT { get; set; }
+
+        [Display(Name = "Journal Name")]
+        public string JournalName { get; set; }
+
+        [Display(Name = "Group Code")]
+        public string GroupCode { get; set; }
+
+        /// <summary>
+        /// The journal's operation code (e.g. CTD, CTA).
+        /// </summary>
+        [Display(Name = "TXB41 journal group")]
+        public string TXB41JournalGroup { get; set; }
+
         public ICollection<TaxJournalItem> TaxJournalItem { get; set; }
 
         public ICollection<TRJournalItem> TRJournalItem { get; set; }

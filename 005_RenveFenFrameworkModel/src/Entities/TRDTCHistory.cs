@@ -95,6 +95,12 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "To rate")]
         public Nullable<decimal> ToRate { get; set; }
 
+        [Display(Name = "Schema DT")]
+        public string SchemaDT { get; set; }
+
+        [Display(Name = "Schema CT")]
+        public string SchemaCT { get; set; }
+
         /// <summary>
         /// Gets or sets the trdtc item
         /// </summary>

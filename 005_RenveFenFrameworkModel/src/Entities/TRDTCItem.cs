@@ -249,6 +249,14 @@ namespace RenveFen.Framework.Model.Entities
     [Display(Name = "Original fco pening tb")]
     public decimal OriginalFCOpeningTB { get; set; }
 
+    [Required]
+    [Display(Name = "Current TD")]
+    public decimal CurrentTD { get; set; }
+
+    [Required]
+    [Display(Name = "Current Rate")]
+    public decimal CurrentRate { get; set; }
+
     // Navigation Properties
 
     /// <summary>

@@ -117,6 +117,68 @@ namespace RenveFen.Framework.Model.Entities
     [Display(Name = "Fccrv alue")]
     public decimal FCCRValue { get; set; }
 
+    [Display(Name = "Group Code")]
+    public string GroupCode { get; set; }
+
+    [Display(Name = "TR Tree Node Path")]
+    public string TRTreeNodePath { get; set; }
+
+    [Required]
+    [Display(Name = "Opening Amount")]
+    public decimal OpeningAmount { get; set; }
+
+    [Required]
+    [Display(Name = "Current Amount")]
+    public decimal CurrentAmount { get; set; }
+
+    [Required]
+    [Display(Name = "Closing Amount")]
+    public decimal ClosingAmount { get; set; }
+
+    [Required]
+    [Display(Name = "Opening Rate")]
+    public decimal OpeningRate { get; set; }
+
+    [Required]
+    [Display(Name = "Current Rate")]
+    public decimal CurrentRate { get; set; }
+
+    [Required]
+    [Display(Name = "Closing Rate")]
+    public decimal ClosingRate { get; set; }
+
+    [Required]
+    [Display(Name = "YTDDR Base Value")]
+    public decimal YTDDRBaseValue { get; set; }
+
+    [Required]
+    [Display(Name = "YTDCR Base Value")]
+    public decimal YTDCRBaseValue { get; set; }
+
+    [Required]
+    [Display(Name = "DR Base Value")]
+    public decimal DRBaseValue { get; set; }
+
+    [Required]
+    [Display(Name = "CR Base Value")]
+    public decimal CRBaseValue { get; set; }
+
+    [Required]
+    [Display(Name = "DR Adjustment Value")]
+    public decimal DRAdjustmentValue { get; set; }
+
+    [Required]
+    [Display(Name = "YTDDR Adjustment Value")]
+    public decimal YTDDRAdjustmentValue { get; set; }
+
+    [Required]
+    [Display(Name = "CR Adjustment Value")]
+    public decimal CRAdjustmentValue { get; set; }
+
+    [Required]
+    [Display(Name = "YTDCR Adjustment Value")]
+    public decimal YTDCRAdjustmentValue { get; set; }
+
     /// <summary>
     ///     Calculation Item
     /// </summary>

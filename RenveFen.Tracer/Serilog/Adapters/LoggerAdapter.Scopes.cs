@@ -19,8 +19,8 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public object[] Params(params object[] args) => args ?? new object[0];
 
         public ScopedLogger TraceMethod(params object[] args) => OpenScope(null, null, args);
-        public ScopedLogger TraceMethod(object target = null, object traceLevel = null, string tracingLevel = null, object parameters = null, object args = null, object level = null, object values = null)
-            => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel) ?? TraceFormat.ToLevel(tracingLevel) ?? TraceFormat.ToLevel(level), parameters, args, values);
+        public ScopedLogger TraceMethod(object target = null, object traceLevel = null, string tracingLevel = null, object parameters = null, object args = null, object level = null, object values = null, object methodParams = null)
+            => OpenTargetScope(target, TraceFormat.ToLevel(traceLevel) ?? TraceFormat.ToLevel(tracingLevel) ?? TraceFormat.ToLevel(level), parameters, args, values, methodParams);
 
         public ScopedLogger Trace(params object[] args) => OpenScope(null, null, Pairs(args));
         public ScopedLogger Trace(int levelModifier = 0, object args = null) => OpenScope(null, levelModifier > 0 ? levelModifier : (int?)null, TraceFormat.One(args));

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RenveFen.Data.DTO.CFC;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using LockInfo = RenveFen.Data.LockInfo;
 using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC;
