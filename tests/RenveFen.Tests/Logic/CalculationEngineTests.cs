@@ -1,0 +1,77 @@
+using System.Linq;
+using RenveFen.Data;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using RenveFen.Logic;
+using Xunit;
+
+namespace RenveFen.Tests.Logic
+{
+    public class CalculationEngineTests
+    {
+        // New calculation: the header joins type, company, period and state, stamped with the user, and its
+        // state history starts with a row that has no previous state.
+        [Fact]
+        public void CreateCalcHeaderAddsTheHeaderAndItsFirstStateHistoryRow()
+        {
+            var db = new FakeRenveFenDbContext();
+
+            // CreateHelper is internal to the logic; its callers (company set-up, new calculations) reach it so.
+            var create = typeof(CalculationLogic).Assembly.GetType("RenveFen.Logic.CreateHelper").GetMethods()
+                .Single(m => m.Name == "CreateCalcHeader" && m.GetParameters()[0].ParameterType == typeof(IRenveFenDbContext));
+            create.Invoke(null, new object[] { db, 1, 5, 7, 2, false, new LockInfo { UserID = 9 }, false });
+
+            var header = db.CalcHeader.Single();
+            Assert.Equal((1, 5, 7, 2), (header.CalculationTypeId, header.CompanyId, header.TaxPeriodId, header.CalculationStateId));
+            Assert.Equal((9, 9), (header.CreatedByUserID, header.ModifiedByUserID));
+            var history = db.CalculationStateHistory.Single();
+            Assert.Null(history.PreviousState);
+            Assert.Equal((2, 9), (history.NewStateID, history.ChangedUserID));
+        }
+
+        // Gold-mining tax (CTC): the assumed-profit fraction is profit over revenue in percent; the rate is
+        // y - y * 5 / x, never below zero, and no revenue gives zeros.
+        [Fact]
+        public void GoldMiningRateFollowsTheProfitFraction()
+        {
+            var rate = CalculationLogic.GetGoldMiningRatioAndRate(20m, 100m, 10m);
+            Assert.Equal((20m, 7.5m), (rate.Ratio, rate.Rate));
+            Assert.Equal(0m, CalculationLogic.GetGoldMiningRatioAndRate(2m, 100m, 10m).Rate);
+            rate = CalculationLogic.GetGoldMiningRatioAndRate(20m, 0m, 10m);
+            Assert.Equal((0m, 0m), (rate.Ratio, rate.Rate));
+        }
+
+        // Tax-return journals: a line is rewritten only when a value handed in differs; values not handed in
+        // are not compared.
+        [Fact]
+        public void TRJournalLineChangesOnlyWhenAGivenValueDiffers()
+        {
+            var item = new TRJournalItem { DRValue = 5m, YearToDateCRValue = 3m };
+
+            Assert.False(TRCalculationLogic.TRJournalItemChange(item, drValue: 5m, ytdCRValue: 3m));
+            Assert.True(TRCalculationLogic.TRJournalItemChange(item, ytdCRValue: 4m));
+            Assert.False(TRCalculationLogic.TRJournalItemChange(item));
+        }
+
+        // The exchange rate of a currency pair is found whichever way its header is stored, and says when it
+        // is reversed; one currency needs no rate.
+        [Fact]
+        public void ExchangeRateIsFoundForEitherDirectionOfThePair()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.TaxYear.Add(new TaxYear { TaxYearID = 1, StartDate = new System.DateTime(2024, 1, 1) });
+            db.TaxPeriod.Add(new TaxPeriod { TaxPeriodID = 3, TaxYearID = 1, EndDate = new System.DateTime(2024, 12, 31) });
+            db.ERHeader.Add(new ERHeader { ERHeaderID = 4, OriginCurrencyID = 2, DestinationCurrencyID = 1 });
+
+            FetchHelper.FetchExchangeRate(db, 3, 2, 1, out bool reversed);
+            Assert.False(reversed);
+            FetchHelper.FetchExchangeRate(db, 3, 1, 2, out reversed);
+            Assert.True(reversed);
+            FetchHelper.FetchExchangeRate(db, 3, 1, 1, out reversed);
+            Assert.False(reversed);
+        }
+    }
+}
