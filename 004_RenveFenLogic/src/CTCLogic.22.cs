@@ -14,6 +14,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs, which is built nowhere (its other copy in CTCLogic.cs is listed out too)
         public async static Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             /* Setup a lock and check a user has read/write rights.  All
@@ -114,6 +115,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /* Updated UpdateCellValue
          * Added addditional passthrough from UpdateCellValue so that we can log a "change" object
@@ -171,6 +173,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // needs CalculationLogic.CalculateFixedRebate, which is built nowhere
         public async static Task AddFixedRebate(IRenveFenDbContext db, decimal percentage, int fixedRebateID, LockInfo lockInfo)
         {
             /* Setup a lock and check a user has read/write rights.  All
@@ -202,5 +205,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

@@ -18,6 +18,7 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
+#if NOT_YET_COMPILING // written for another model (CalculationItem.Caption/ItemTypeID/IsCalculated..., CTCItem.Depreciation/Amount/SAR... exist nowhere); its other copy in CTCLogic.2.cs is listed out too
         /// <summary>
         /// Adds itemCount items to the group, each with one plain CTC item and, when the group
         /// allows special income, one extra CTC item per income category. Runs only while the lock
@@ -232,6 +233,7 @@ namespace RenveFen.Logic
 
             Logger.TraceLeave(nameof(AddItems), new Tuple<string, string>("traceLevel", "1"));
         }
+#endif
 
         /// <summary>
         /// Maps a row of the hidden mapping sheet onto a CTC item, stores that row's value on the

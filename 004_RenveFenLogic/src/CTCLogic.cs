@@ -314,7 +314,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.7.cs (listed out)
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; the copy built is in CTCLogic.7.cs
         public static async Task AddMapping(IRenveFenDbContext db,
             int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo)
         {
@@ -385,7 +385,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.22.cs (listed out)
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; the copy built is in CTCLogic.22.cs
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -667,7 +667,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.22.cs (listed out)
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy in CTCLogic.22.cs is wrapped too (needs CalculationLogic.CalculateDisbs)
         /// <summary>
         /// A passthrough to update a new calculation's item, as well as its corresponding
         /// values in the database, that can be called with an instance of

@@ -94,7 +94,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere); its other copy is ProvHeaderLogic.3.cs (waits on WorkbookLogic.UpdateMapping)
+#if NOT_YET_COMPILING // written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere); the copy built is ProvHeaderLogic.3.cs
         public static async Task AddMapping(IRenveFenDbContext db, int provHeaderID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             int colID;
@@ -217,7 +217,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (Queries, QuerySetParameter exist nowhere); its other copy is ProvHeaderLogic.3.cs (waits on WorkbookLogic.UpdateMapping)
+#if NOT_YET_COMPILING // written for another model (Queries, QuerySetParameter exist nowhere); the copy built is ProvHeaderLogic.3.cs
         public static async Task AddProvHeaderCol(IRenveFenDbContext db, int provHeaderID, string description, LockInfo lockInfo)
         {
             ProvHeaderCol provHeaderCol = new ProvHeaderCol();

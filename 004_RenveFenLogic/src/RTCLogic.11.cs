@@ -28,7 +28,6 @@ namespace RenveFen.Logic
         #region Update
 
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.cs
         /// <summary>
         /// This function will update the cells of an RTC sheet
         /// </summary>
@@ -83,7 +82,6 @@ namespace RenveFen.Logic
                 if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         #endregion Update
         #endregion InsertUpdateDelete

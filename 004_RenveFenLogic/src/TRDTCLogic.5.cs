@@ -79,6 +79,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // LoadBarGrid/PrintBarGrid/LoadTRESGrid/PrintTRESGrid: written for another model (db.TRYears/Groups/TRDTCMappings, GridUtils, BusinessSettings, RenveFenCalculationType, GridResult.RowList exist nowhere); no other copy
         /// <summary>
         /// Builds the deferred tax item grid for one tax reconciliation year. The items are
         /// rendered into a "TRDTC" workbook sheet and read back as columns and rows. HasData says
@@ -411,5 +412,6 @@ namespace RenveFen.Logic
 
             return printData1;
         }
+#endif
     }
 }

@@ -20,6 +20,7 @@ namespace RenveFen.Logic
     public static partial class TRRTCLogic
     {
         /// <summary>
+#if NOT_YET_COMPILING // written for another model (CalculationItem.Title/Autocalculated/Expression/Fund, TRRTCItem.IncomeType/Sequence exist nowhere); its other copy in TRRTCLogic.cs is listed out too
         /// Creates itemCount items in the group under an edit lock; with itemCount of zero no items
         /// are created, but the group is still resequenced.
         /// </summary>
@@ -117,6 +118,7 @@ namespace RenveFen.Logic
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Links a row of the hidden mapping worksheet to an item and then refreshes that mapping,

@@ -179,6 +179,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
+#if NOT_YET_COMPILING // CalculationLogic.CalculateDTC is built nowhere (and DTCLogic.UpdateMappedItemValuePassthrough stands only in DTCLogic.cs, written for another model)
                     case "DTC":
                         {
                             var dtcItem = DatabaseSelector.TrackDTCItem(db, mapping.ItemID);
@@ -202,6 +203,8 @@ namespace RenveFen.Logic
                             await CalculationLogic.CalculateJournal(db, taxPeriodID, lockInfo);
                             break;
                         }
+#endif
+#if NOT_YET_COMPILING // CTLLogic.UpdateCellValue (CTLLogic.UpdateCellValue.cs) needs CalculationLogic.CalculateCTL, which is built nowhere
                     case "CTL":
                         {
                             // The journal name fields are passed as empty strings. This call only
@@ -221,6 +224,7 @@ namespace RenveFen.Logic
                             XDGList.Clear();
                             break;
                         }
+#endif
                     case "RTL":
                         {
                             XDGList = new List<XmlDataGridMultiplePaste>(){
@@ -238,6 +242,7 @@ namespace RenveFen.Logic
                             XDGList.Clear();
                             break;
                         }
+#if NOT_YET_COMPILING // DISBSLogic.UpdateCellValue (DISBSLogic.14.cs) needs CalculationLogic.CalculateDisbs, which is built nowhere
                     case "DISBS":
                         {
                             // The two false flags are passed exactly as shown. Their meaning is
@@ -245,6 +250,7 @@ namespace RenveFen.Logic
                             await DISBSLogic.UpdateCellValue(db, mapping.ItemID, newMappingValue, false, false, lockInfo);
                             break;
                         }
+#endif
                     case "GLR":
                         {
                             var glrItem = DatabaseSelector.TrackGLRItem(db, mapping.ItemID);
@@ -276,6 +282,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
+#if NOT_YET_COMPILING // ProvCTCLogic.UpdateCellValue (ProvCTCLogic.3.cs) needs ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue/UpdateTransitionalCredit(Un)Refined (ProvRTCLogic.4.cs/.5.cs) need ProvCalculationLogic.CalculateProvRTC: both built nowhere
                     case "PCTC":
                         {
                             XDGList = new List<XmlDataGridMultiplePaste>(){
@@ -351,6 +358,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
+#endif
 
                     case "TRCTC":
                         {

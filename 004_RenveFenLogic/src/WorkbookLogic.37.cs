@@ -19,7 +19,6 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // calls WorkbookLogic.UpdateMapping, whose only copy (WorkbookLogic.36.cs) waits on the owners' UpdateCellValue/UpdateMappedItemValuePassthrough/Calculate* members and the classes RTLLogic, CBCLogic, ProvHeaderLogic, ProvCTCLogic, ProvRTCLogic, TRRTCLogic
         /// <summary>
         /// Sets a mapping's percentage under the caller's lock, saves it, then reruns the mapping
         /// update so dependent data reflects the new value.
@@ -53,7 +52,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         /// <summary>
         /// This method updates an existing Workbook and informs the application that it has changed
