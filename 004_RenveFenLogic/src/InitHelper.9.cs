@@ -159,6 +159,15 @@ namespace RenveFen.Logic
 			catch (Exception exception) when (LogFailure(methodInfo, startTicks, exception)) { throw; }
 		}
 		/// <summary>
+		/// A new entity of the set (an EF proxy where the type allows one) holding the simple values of
+		/// entity (CopyValuesFrom), e.g. as the proxy of ProxyWithCopyBack.
+		/// </summary>
+		public static T
+		CreateProxy<T>(this RenveFen.Framework.Model.IRenveFenDbContext db, T entity) where T : class
+		{
+			return db.Set<T>().Create().CopyValuesFrom(entity);
+		}
+		/// <summary>
 		/// Sets the property the expression names (for example p => p.Sequence) on target to value
 		/// and returns target, so it can stand as the edit of a ProxyWithCopyBack.
 		/// </summary>

@@ -65,25 +65,6 @@ namespace RenveFen.Framework.Model
                 .ToList();
 
         /// <summary>
-        /// A new entity of the set (an EF proxy where the type allows one) holding the simple values of
-        /// <paramref name="entity"/>, e.g. as the proxy of InitHelper.ProxyWithCopyBack.
-        /// </summary>
-        public static T CreateProxy<T>(this IRenveFenDbContext db, T entity) where T : class
-        {
-            // The proxy comes from the entity set (Create neither adds nor attaches it) and receives the entity's simple
-            // values: primitives, enums, decimal, string, Guid, dates and their nullable forms; references and collections
-            // are left as the set created them.
-            var proxy = db.Set<T>().Create();
-            foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0))
-            {
-                var type = System.Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-                if (type.IsPrimitive || type.IsEnum || type == typeof(decimal) || type == typeof(string) || type == typeof(System.Guid) || type == typeof(System.DateTime) || type == typeof(System.DateTimeOffset))
-                    property.SetValue(proxy, property.GetValue(entity, null), null);
-            }
-            return proxy;
-        }
-
-        /// <summary>
         /// The tracked GLR items that the GLR worksheet mappings point at (ItemID is the GLRItemID) whose mapping type, the
         /// part of the mapping's ItemType after "GLR:" (e.g. "GLR:FO"), is one of <paramref name="itemTypes"/>. The ids are
         /// read in pages of 1000, so a long mapping list never makes one oversized IN list.

@@ -313,10 +313,8 @@ namespace RenveFen.Logic.Comments
             {
                 var rtlHeader = db.RTLHeader.FirstOrDefault(x => x.TaxPeriodID == item.TaxPeriodID);
                 var listOfYearColumns = db.RTLItem.Where(x => x.RTLHeaderID == rtlHeader.RTLHeaderID).Select(x => x.TaxYearID).Distinct().ToList();
-                decimal total = 0;
-                foreach (var yearID in listOfYearColumns)
-                    total = total + DatabaseSelector.SelectRTLItems(db, rtlHeader.RTLHeaderID).Where(y => y.TaxYearID == yearID).Sum(y => y.Value);
-                value = total;
+                var items = DatabaseSelector.SelectRTLItems(db, rtlHeader.RTLHeaderID);
+                value = items.Where(y => listOfYearColumns.Contains(y.TaxYearID)).Sum(y => y.Value);
             }
             else if (item.MetaAddress.Length == 0)
             {
@@ -344,10 +342,8 @@ namespace RenveFen.Logic.Comments
             {
                 var ctlHeader = db.CTLHeader.FirstOrDefault(x => x.TaxPeriodID == item.TaxPeriodID);
                 var listOfYearColumns = db.CTLItem.Where(x => x.CTLHeaderID == ctlHeader.CTLHeaderID).Select(x => x.TaxYearID).Distinct().ToList();
-                decimal total = 0;
-                foreach (var yearID in listOfYearColumns)
-                    total = total + DatabaseSelector.SelectCTLItems(db, ctlHeader.CTLHeaderID).Where(y => y.TaxYearID == yearID).Sum(y => y.Value);
-                value = total;
+                var items = DatabaseSelector.SelectCTLItems(db, ctlHeader.CTLHeaderID);
+                value = items.Where(y => listOfYearColumns.Contains(y.TaxYearID)).Sum(y => y.Value);
             }
             else if (item.MetaAddress.Length == 0)
             {
