@@ -205,7 +205,6 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on CreateHelper.CreateRTCItem (logic-calc, not built)
         internal static void AddRTCIncomeCategoryPassthrough(IRenveFenDbContext db, int companyIncomeCategoryID, RTCHeader rtc, List<CalculationGroup> rtcCalcGroups, List<CalculationItem> rtcCalcItems, LockInfo lockInfo)
         {
             // Only groups that allow special income get rows. Each such group gets one group-level
@@ -227,7 +226,6 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
         /// <summary>
         /// Delete the calculation items and worksheet mappings associated with the specified company income category.  NOTE: changes must be saved for this to take effect.

@@ -626,7 +626,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (fits the model: ERHeader/ERItem with the hyperinflation flag; listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
+#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (fits the model: ERHeader/ERItem with the hyperinflation flag)
         public static async Task<ExchangeRate> FetchExchangeRate(IRenveFenDbContext db, int taxPeriodId, int originCurrencyId, int destinationCurrencyId) {
             // Returns null when no rate exists for this period and currency pair, and throws on
             // duplicates.

@@ -35,7 +35,6 @@ namespace RenveFen.Logic.Calculations.Global
 {
   public static partial class GlobalLogic
   {
-#if NOT_YET_COMPILING // needs CreateTaxReturnMissingExchangeRateXml (GlobalLogic.12.cs, listed out: it waits on CreateMissingExchangeRateXml in GlobalLogic.7.cs and CompanyLogic.IsFunctionalCurrencyHyperInflationary in CompanyLogic.16.cs)
     /// <summary>
     /// Retrieve a XML file that shows each entity on the tax return page that is missing an entity exchange rate.  
     /// This will add the company code, currency code, and entity ID where the exchange rate is missing.
@@ -64,7 +63,6 @@ namespace RenveFen.Logic.Calculations.Global
 
       return xml;
     }
-#endif
 
     public static async Task<int> GetTaxReturnPercentageDecimalPlaces(IRenveFenDbContext db)
     {
