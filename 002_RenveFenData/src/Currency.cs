@@ -30,6 +30,10 @@ namespace RenveFen.Data
 
 		public bool IsReportingCurrency;
 
+		public decimal? ConvertRate;
+
+		public bool HasLocalCurrencyOverride;
+
 		protected Currency(string xmlElementName)
 		: base(xmlElementName)
 		{

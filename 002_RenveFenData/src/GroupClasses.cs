@@ -10,6 +10,8 @@ namespace RenveFen.Data
         //Fields
         public int ID;
         public string Name;
+        public int AccessLevel;
+        public string AdditionalData;
 
         /// <summary>
         /// Default Constructor

@@ -15,6 +15,7 @@ namespace RenveFen.Data {
 		/// </summary>
 		public long ID;			// Tag ID -- equals Journal ID -- FK to GLRAccount ID
 		public string Name;			// Mapping Tag Name
+		public decimal Amount;
 
 		#region Tracer
 		public MapInfo() : base("mapInf") {

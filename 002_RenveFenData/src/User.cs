@@ -20,6 +20,7 @@ namespace RenveFen.Data {
     public string Roles;
     public string SessionID;
     public string AdditionalData;
+    public int? OneCode1ID;
     public AuthenticationProviderFlags AllowedAuthentication;
 
     public string FullName {

@@ -157,6 +157,9 @@ namespace RenveFen.Data
         /// <summary>The pasted item's calculation tag and formula, copied onto the calculation item.</summary>
         public string CalculationTag { get; set; }
         public string CellFormula { get; set; }
+        public string Comments { get; set; }
+        public string Color { get; set; }
+        public bool HasNoValue { get; set; }
         public string ControlType
         {
             get

@@ -13,6 +13,10 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using CellRange = DevExpress.Spreadsheet.CellRange;
+using CountryCode = RenveFen.Framework.Model.Entities.CountryCode;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic;
 
@@ -51,7 +55,7 @@ public static partial class CBCLogic {
         var taxYear = DatabaseSelector.SelectTaxYear(db, taxPeriod.TaxYearID);
 
         //Get all the other bits of and bobs required from the header child tables
-        CTLOB ctlob = DatabaseSelector.SelectCTLOBHeaderByCompany(db, companyID);
+        CTLOBHeader ctlob = DatabaseSelector.SelectCTLOBHeaderByCompany(db, companyID);
         var ctl = DatabaseSelector.SelectCTLHeaderByTaxPeriod(db, taxPeriodID);
         var journal = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, header.Id);
         var ddt = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, companyID, taxPeriodID);
@@ -204,17 +208,17 @@ public static partial class CBCLogic {
         int colID = 0;
         columns.AddColumn<string>(colID++, "Spacer", 15, Column.ColumnTypes.None, 15, 15, null, null, null, null, true, true);
         columns.AddColumn<string>(colID++, "TaxJurisdiction", 75, Column.ColumnTypes.None, 75, 75, null, null, null, null, true, true);
-        columns.AddColumn<decimal>(colID++, "UnrelatedParty", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "RelatedParty", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "Total", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "ProfitBeforeTax", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "IncomeTaxPaid", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "IncomeTaxAccrued", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "StatedCapital", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "AccumulatedEarnings", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<int>(colID++, "NumberOfEmployees", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<decimal>(colID++, "TangibleAssets", 75, Column.ColumnTypes.None, 75, 10, protect: true);
-        columns.AddColumn<string>(colID++, "EndSpacer", 15, Column.ColumnTypes.None, 15, 15, protect: true);
+        columns.AddColumn<decimal>(colID++, "UnrelatedParty", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "RelatedParty", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "Total", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "ProfitBeforeTax", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "IncomeTaxPaid", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "IncomeTaxAccrued", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "StatedCapital", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "AccumulatedEarnings", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<int>(colID++, "NumberOfEmployees", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<decimal>(colID++, "TangibleAssets", 75, Column.ColumnTypes.None, 75, 10, readOnly: true);
+        columns.AddColumn<string>(colID++, "EndSpacer", 15, Column.ColumnTypes.None, 15, 15, readOnly: true);
 
         RowList rows = new();
         var cells = new CellList();
@@ -222,49 +226,49 @@ public static partial class CBCLogic {
 
         cells = new CellList();
         cells.AddCell<string>(columns.ColumnIndex("Spacer"),
-            string.Format("{0} \n{1} ({2})", company.CompanyName, taxYear.Description, taxPeriod.Description), styleName: StyleName.CustomHeading, columnSpan: columns.Count, protect: true);
+            string.Format("{0} \n{1} ({2})", company.CompanyName, taxYear.Description, taxPeriod.Description), style: StyleName.CustomHeading, spanColumns: columns.Count, readOnly: true);
         // Title row: company, tax year and period, spanning all columns.
-        rows.AddRow(currentRow++, null, protect: true, allowSelect: true, allowFocus: true, cells: cells);
+        rows.AddRow(currentRow++, null, readOnly: true, allowSelect: true, allowFocus: true, cells: cells);
 
         cells = new CellList();
         // The "Revenues" heading spans three columns: unrelated, related and total.
-        cells.AddCell<string>(columns.ColumnIndex("UnrelatedParty"), "Revenues", styleName: StyleName.CustomSubHeading2, columnSpan: 3, protect: true);
+        cells.AddCell<string>(columns.ColumnIndex("UnrelatedParty"), "Revenues", style: StyleName.CustomSubHeading2, spanColumns: 3, readOnly: true);
 
         // Line mode selector cells sit above their value columns. They are editable only when the
         // current mode is "C", so the mode can be changed from that state.
         string lineModeChar = MiscUtils.GetLineModeCharacter(cbc.ProfitBeforeTaxLineMode);
         bool ro = !editable || cbc.ProfitBeforeTaxLineMode != "C";
-        cells.AddCell<string>(columns.ColumnIndex("ProfitBeforeTax"), lineModeChar, styleName: StyleName.LineMode, columnSpan: 1, protect: ro, cellType: CellType.CBCProfitBeforeTax, reference: cbc.CBCID);
+        cells.AddCell<string>(columns.ColumnIndex("ProfitBeforeTax"), lineModeChar, style: StyleName.LineMode, spanColumns: 1, readOnly: ro, tagType: CellType.CBCProfitBeforeTax, tagValue: cbc.CBCID);
 
         string lineModeChar2 = MiscUtils.GetLineModeCharacter(cbc.IncomeTaxPaidLineMode);
         bool ro2 = !editable || cbc.IncomeTaxPaidLineMode != "C";
-        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxPaid"), lineModeChar2, styleName: StyleName.LineMode, columnSpan: 1, protect: ro2, cellType: CellType.CBCIncomeTaxPaid, reference: cbc.CBCID);
+        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxPaid"), lineModeChar2, style: StyleName.LineMode, spanColumns: 1, readOnly: ro2, tagType: CellType.CBCIncomeTaxPaid, tagValue: cbc.CBCID);
 
         string lineModeChar3 = MiscUtils.GetLineModeCharacter(cbc.IncomeTaxAccruedLineMode);
         bool ro3 = !editable || cbc.IncomeTaxAccruedLineMode != "C";
-        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxAccrued"), lineModeChar3, styleName: StyleName.LineMode, columnSpan: 1, protect: ro3, cellType: CellType.CBCIncomeTaxAccrued, reference: cbc.CBCID);
+        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxAccrued"), lineModeChar3, style: StyleName.LineMode, spanColumns: 1, readOnly: ro3, tagType: CellType.CBCIncomeTaxAccrued, tagValue: cbc.CBCID);
         // The value cells further down are editable only in mode "M", so these selectors and the
         // values never share the same editable state.
-        rows.AddRow(currentRow++, null, protect: true, allowSelect: true, allowFocus: true, cells: cells);
+        rows.AddRow(currentRow++, null, readOnly: true, allowSelect: true, allowFocus: true, cells: cells);
 
         cells = new CellList();
-        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), "Tax\nJurisdiction", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("UnrelatedParty"), "Unrelated\nParty", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("RelatedParty"), "Related\nParty", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("Total"), "Total", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("ProfitBeforeTax"), "Profit (Loss)\nBefore\nIncome Tax", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxPaid"), "Income Tax\nPaid (on\ncash basis)", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxAccrued"), "Income Tax Accrued\nCurrent Year", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("StatedCapital"), "Stated\nCapital", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("AccumulatedEarnings"), "Accumulated\nEarnings", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("NumberOfEmployees"), "Number of\nEmployees", styleName: StyleName.CustomSubHeading2, protect: true);
-        cells.AddCell<string>(columns.ColumnIndex("TangibleAssets"), "Tangible Assets\nother than Cash and\nCash Equivalents", styleName: StyleName.CustomSubHeading2, protect: true);
-        rows.AddRow(currentRow++, null, protect: true, allowSelect: true, allowFocus: true, cells: cells);
+        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), "Tax\nJurisdiction", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("UnrelatedParty"), "Unrelated\nParty", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("RelatedParty"), "Related\nParty", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("Total"), "Total", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("ProfitBeforeTax"), "Profit (Loss)\nBefore\nIncome Tax", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxPaid"), "Income Tax\nPaid (on\ncash basis)", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("IncomeTaxAccrued"), "Income Tax Accrued\nCurrent Year", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("StatedCapital"), "Stated\nCapital", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("AccumulatedEarnings"), "Accumulated\nEarnings", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("NumberOfEmployees"), "Number of\nEmployees", style: StyleName.CustomSubHeading2, readOnly: true);
+        cells.AddCell<string>(columns.ColumnIndex("TangibleAssets"), "Tangible Assets\nother than Cash and\nCash Equivalents", style: StyleName.CustomSubHeading2, readOnly: true);
+        rows.AddRow(currentRow++, null, readOnly: true, allowSelect: true, allowFocus: true, cells: cells);
 
         // The single data row. Each field either shows a worksheet-mapped cell with its formula
         // and location, or a plain editable/read-only cell.
         cells = new CellList();
-        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), countryCode.Country, protect: true);
+        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), countryCode.Country, readOnly: true);
         // Total is the sum of unrelated and related revenue as stored, e.g. 1,000 + 250 = 1,250.
         // It is always read-only.
         decimal total = 0;
@@ -274,90 +278,90 @@ public static partial class CBCLogic {
         StyleName style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (bool MappingAvailable, bool MappingProtect, StyleName MappingStyle, string MappingFormula, string MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("UnrelatedParty"), cbc.UnrelatedParty, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCUnrelatedParty, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("UnrelatedParty"), cbc.UnrelatedParty, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCUnrelatedParty, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
 
         } else {
-            cells.AddCell(columns.ColumnIndex("UnrelatedParty"), cbc.UnrelatedParty, styleName: style, protect: !editable,
-            cellType: CellType.CBCUnrelatedParty, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("UnrelatedParty"), cbc.UnrelatedParty, style: style, readOnly: !editable,
+            tagType: CellType.CBCUnrelatedParty, tagValue: cbc.CBCID);
         }
         total += cbc.UnrelatedParty;
         map = worksheetMappings.FilterDetail("CBC", "RP", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("RelatedParty"), cbc.RelatedParty, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCRelatedParty, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("RelatedParty"), cbc.RelatedParty, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCRelatedParty, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
 
         } else {
-            cells.AddCell(columns.ColumnIndex("RelatedParty"), cbc.RelatedParty, styleName: style, protect: !editable,
-                cellType: CellType.CBCRelatedParty, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("RelatedParty"), cbc.RelatedParty, style: style, readOnly: !editable,
+                tagType: CellType.CBCRelatedParty, tagValue: cbc.CBCID);
         }
         total += cbc.RelatedParty;
-        cells.AddCell(columns.ColumnIndex("Total"), total, styleName: StyleName.TotalResult, protect: true);
+        cells.AddCell(columns.ColumnIndex("Total"), total, style: StyleName.TotalResult, readOnly: true);
 
         map = worksheetMappings.FilterDetail("CBC", "PBT", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable && cbc.AllowEdit, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("ProfitBeforeTax"), cbc.ProfitBeforeTax, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCProfitBeforeTax, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("ProfitBeforeTax"), cbc.ProfitBeforeTax, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCProfitBeforeTax, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
             // When not mapped, the value is editable only in line mode "M". Otherwise it falls
             // back to the result style so it looks read-only.
             bool ro4 = !editable || cbc.ProfitBeforeTaxLineMode != "M";
             if (ro4) style = StyleName.ResultEdit;
-            cells.AddCell(columns.ColumnIndex("ProfitBeforeTax"), cbc.ProfitBeforeTax, styleName: style, protect: ro4,
-            cellType: CellType.CBCProfitBeforeTax, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("ProfitBeforeTax"), cbc.ProfitBeforeTax, style: style, readOnly: ro4,
+            tagType: CellType.CBCProfitBeforeTax, tagValue: cbc.CBCID);
         }
 
         map = worksheetMappings.FilterDetail("CBC", "ITP", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable && cbc.AllowEdit, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("IncomeTaxPaid"), cbc.IncomeTaxPaid, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCIncomeTaxPaid, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("IncomeTaxPaid"), cbc.IncomeTaxPaid, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCIncomeTaxPaid, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
             bool ro5 = !editable || cbc.IncomeTaxPaidLineMode != "M";
             if (ro5) style = StyleName.ResultEdit;
-            cells.AddCell(columns.ColumnIndex("IncomeTaxPaid"), cbc.IncomeTaxPaid, styleName: style, protect: ro5,
-            cellType: CellType.CBCIncomeTaxPaid, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("IncomeTaxPaid"), cbc.IncomeTaxPaid, style: style, readOnly: ro5,
+            tagType: CellType.CBCIncomeTaxPaid, tagValue: cbc.CBCID);
         }
 
         map = worksheetMappings.FilterDetail("CBC", "ITA", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable && cbc.AllowEdit, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("IncomeTaxAccrued"), cbc.IncomeTaxAccrued, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCIncomeTaxAccrued, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("IncomeTaxAccrued"), cbc.IncomeTaxAccrued, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCIncomeTaxAccrued, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
             bool ro6 = !editable || cbc.IncomeTaxAccruedLineMode != "M";
             if (ro6) style = StyleName.ResultEdit;
-            cells.AddCell(columns.ColumnIndex("IncomeTaxAccrued"), cbc.IncomeTaxAccrued, styleName: style, protect: ro6,
-            cellType: CellType.CBCIncomeTaxAccrued, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("IncomeTaxAccrued"), cbc.IncomeTaxAccrued, style: style, readOnly: ro6,
+            tagType: CellType.CBCIncomeTaxAccrued, tagValue: cbc.CBCID);
         }
 
         map = worksheetMappings.FilterDetail("CBC", "SC", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("StatedCapital"), cbc.StatedCapital, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCStatedCapital, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("StatedCapital"), cbc.StatedCapital, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCStatedCapital, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
 
-            cells.AddCell(columns.ColumnIndex("StatedCapital"), cbc.StatedCapital, styleName: style, protect: !editable,
-            cellType: CellType.CBCStatedCapital, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("StatedCapital"), cbc.StatedCapital, style: style, readOnly: !editable,
+            tagType: CellType.CBCStatedCapital, tagValue: cbc.CBCID);
         }
         map = worksheetMappings.FilterDetail("CBC", "AE", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("AccumulatedEarnings"), cbc.AccumulatedEarnings, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCAccumulatedEarnings, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("AccumulatedEarnings"), cbc.AccumulatedEarnings, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCAccumulatedEarnings, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
 
-            cells.AddCell(columns.ColumnIndex("AccumulatedEarnings"), cbc.AccumulatedEarnings, styleName: style, protect: !editable,
-            cellType: CellType.CBCAccumulatedEarnings, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("AccumulatedEarnings"), cbc.AccumulatedEarnings, style: style, readOnly: !editable,
+            tagType: CellType.CBCAccumulatedEarnings, tagValue: cbc.CBCID);
         }
 
         map = worksheetMappings.FilterDetail("CBC", "NOE", cbc.CBCID);
@@ -367,44 +371,44 @@ public static partial class CBCLogic {
         if (MappingAvailable) {
             // The mapped path passes the count as decimal, matching the other mapped cells, while
             // the unmapped path keeps it as int.
-            cells.AddCell(columns.ColumnIndex("NumberOfEmployees"), (decimal)cbc.NumberOfEmployees, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCNumberOfEmployees, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("NumberOfEmployees"), (decimal)cbc.NumberOfEmployees, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCNumberOfEmployees, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
 
-            cells.AddCell(columns.ColumnIndex("NumberOfEmployees"), cbc.NumberOfEmployees, styleName: style, protect: !editable,
-            cellType: CellType.CBCNumberOfEmployees, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("NumberOfEmployees"), cbc.NumberOfEmployees, style: style, readOnly: !editable,
+            tagType: CellType.CBCNumberOfEmployees, tagValue: cbc.CBCID);
         }
 
         map = worksheetMappings.FilterDetail("CBC", "TA", cbc.CBCID);
         style = editable ? StyleName.Edit : StyleName.ResultEdit;
         (MappingAvailable, MappingProtect, MappingStyle, MappingFormula, MappingLocation) = GlobalLogic.GetMappingDisplayInfo(editable, style, null, map, hiddenMappingsCellRanges, pf);
         if (MappingAvailable) {
-            cells.AddCell(columns.ColumnIndex("TangibleAssets"), cbc.TangibleAssets, styleName: MappingStyle,
-                protect: MappingProtect, cellType: CellType.CBCTangibleAssets, reference: cbc.CBCID, formula: MappingFormula, location: MappingLocation);
+            cells.AddCell(columns.ColumnIndex("TangibleAssets"), cbc.TangibleAssets, style: MappingStyle,
+                readOnly: MappingProtect, tagType: CellType.CBCTangibleAssets, tagValue: cbc.CBCID, indicatorText: MappingFormula, toolTip: MappingLocation);
         } else {
 
-            cells.AddCell(columns.ColumnIndex("TangibleAssets"), cbc.TangibleAssets, styleName: style, protect: !editable,
-            cellType: CellType.CBCTangibleAssets, reference: cbc.CBCID);
+            cells.AddCell(columns.ColumnIndex("TangibleAssets"), cbc.TangibleAssets, style: style, readOnly: !editable,
+            tagType: CellType.CBCTangibleAssets, tagValue: cbc.CBCID);
         }
         // This row is added without allowSelect, unlike the heading rows above.
-        rows.AddRow(currentRow++, null, protect: true, allowFocus: true, cells: cells);
+        rows.AddRow(currentRow++, null, readOnly: true, allowFocus: true, cells: cells);
 
         cells = new CellList();
         // Note heading and note span all but the two spacer columns, starting at TaxJurisdiction.
-        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), "Additional Information (table 3 on the report)", styleName: StyleName.CustomHeading, columnSpan: columns.Count - 2, protect: true);
-        rows.AddRow(currentRow++, null, protect: true, allowFocus: true, cells: cells);
+        cells.AddCell<string>(columns.ColumnIndex("TaxJurisdiction"), "Additional Information (table 3 on the report)", style: StyleName.CustomHeading, spanColumns: columns.Count - 2, readOnly: true);
+        rows.AddRow(currentRow++, null, readOnly: true, allowFocus: true, cells: cells);
 
         cells = new CellList();
         style = editable ? StyleName.CellMultiline : StyleName.CellMultilineDisabled;
         // The note is keyed by its own CBCNoteID, not the CBC record, and follows the same
         // editable rule as the grid.
-        cells.AddCell(columns.ColumnIndex("TaxJurisdiction"), note.Note, styleName: style, columnSpan: columns.Count - 2, protect: !editable, cellType: CellType.CBCNoteMultiline, reference: note.CBCNoteID);
-        rows.AddRow(currentRow++, null, protect: true, allowFocus: true, cells: cells);
+        cells.AddCell(columns.ColumnIndex("TaxJurisdiction"), note.Note, style: style, spanColumns: columns.Count - 2, readOnly: !editable, tagType: CellType.CBCNoteMultiline, tagValue: note.CBCNoteID);
+        rows.AddRow(currentRow++, null, readOnly: true, allowFocus: true, cells: cells);
 
         cells = new CellList();
         // Empty protected row closing the grid.
-        cells.AddCell(columns.ColumnIndex("TaxJurisdiction"), null, columnSpan: columns.Count - 2, protect: true);
-        rows.AddRow(currentRow++, null, protect: true, allowFocus: true, cells: cells);
+        cells.AddCell(columns.ColumnIndex("TaxJurisdiction"), null, spanColumns: columns.Count - 2, readOnly: true);
+        rows.AddRow(currentRow++, null, readOnly: true, allowFocus: true, cells: cells);
 
         // Columns and rows are sorted by their IDs so the output order does not depend on
         // insertion order.

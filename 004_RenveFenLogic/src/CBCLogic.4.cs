@@ -17,7 +17,7 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CBCLogic));
 
-#if NOT_YET_COMPILING // its CreateCBCXML stands only in CBCLogic.3.cs/CBCLogic.cs, both written for another model (RenveFenDataConverterForOECDUtilities, GridResult.Success...)
+#if NOT_YET_COMPILING // needs CreateCBCXML from CBCLogic.3.cs (mended and built in the ctc scratch; not in the baseline until the mid-session merge); compiles with it
         /// <summary>
         /// Builds the CBC grid for one company and tax period and returns it as a single XML
         /// string.
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // written for another model (CBC.IncomeTaxPaidOverwritten/IncomeTaxAccruedOverwritten/ProfitBeforeTaxOverwritten exist nowhere; the model has the *LineMode strings); its other copy CBCLogic.cs is another model too
+#if OTHER_VERSION // the copy built is CBCLogic.cs (it sets AllowEdit and the *LineMode strings the model has); this one is written for another model (CBC.IncomeTaxPaidOverwritten/IncomeTaxAccruedOverwritten/ProfitBeforeTaxOverwritten exist nowhere)
         /// <summary>
         /// Sets or clears one manual-override flag on the CBC. In line mode "C" it also removes
         /// user-created worksheet mappings for that figure and recalculates the CBC.

@@ -40,6 +40,7 @@ namespace RenveFen.Logic
             }, lockInfo);
         }
 
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateUnrelatedParty(IRenveFenDbContext db, int taxPeriodID, decimal unrelatedParty, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -49,7 +50,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateRelatedParty(IRenveFenDbContext db, int taxPeriodID, decimal relatedParty, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -59,7 +62,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateProfitBeforeTax(IRenveFenDbContext db, int taxPeriodID, decimal profitBeforeTax, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -69,7 +74,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.5.cs
         public static async Task UpdateIncomeTaxPaid(IRenveFenDbContext db, int taxPeriodID, decimal incomeTaxPaid, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -79,7 +86,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.5.cs
         public static async Task UpdateIncomeTaxAccrued(IRenveFenDbContext db, int taxPeriodID, decimal incomeTaxAccrued, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -89,7 +98,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateStatedCapital(IRenveFenDbContext db, int taxPeriodID, decimal statedCapital, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -99,7 +110,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.4.cs
         public static async Task UpdateAccumulatedEarnings(IRenveFenDbContext db, int taxPeriodID, decimal accumulatedEarnings, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -114,7 +127,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.5.cs
         public static async Task UpdateNumberOfEmployees(IRenveFenDbContext db, int taxPeriodID, int numberOfEmployees, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -124,7 +139,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
          
+#if OTHER_VERSION // the copy built is CBCLogic.6.cs
         public static async Task UpdateTangibleAssets(IRenveFenDbContext db, int taxPeriodID, decimal tangibleAssets, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -134,7 +151,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.4.cs
         public static async Task UpdateCBCNote(IRenveFenDbContext db, int cbcNoteID, string note, LockInfo lockInfo)
         {
             await UpdateCbcNoteProperty(db, cbcNoteID, x =>
@@ -145,7 +164,9 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             }, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.2.cs
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodId,
@@ -159,7 +180,9 @@ namespace RenveFen.Logic
             // mapping here.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CBCLogic.5.cs
         internal static async Task<bool> UpdateMappedItemValue(
             IRenveFenDbContext db,
             int taxPeriodId,
@@ -221,7 +244,9 @@ namespace RenveFen.Logic
                 compatibilityMode: compatibilityMode);
             return true;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: GridResult() without arguments, GridResult.Success/Message, RenveFenDataConverterForOECDUtilities, TaxPeriod.LangID/CBaseCurrency exist nowhere; the copy chosen is CBCLogic.3.cs
         /// <summary>
         /// Never throws for generation failures: any exception becomes Success = false with its
         /// message appended to the user text.
@@ -246,7 +271,9 @@ namespace RenveFen.Logic
             }
             return result;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: RenveFenUIRenderingOECDUtilities, TaxPeriod.LangID exist nowhere; the copy chosen is CBCLogic.4.cs
         /// <summary>
         /// Returns the preview rendered for the period's language; the company is looked up but not
         /// used, and a missing tax period throws instead of being caught.
@@ -257,5 +284,6 @@ namespace RenveFen.Logic
             var tp = await db.TaxPeriod.FirstOrDefaultAsync(t => t.TaxPeriodID == taxPeriodID);
             return await RenveFenUIRenderingOECDUtilities.CreateCbCPreview(taxPeriodID, tp.LangID);
         }
+#endif
     }
 }

@@ -15,6 +15,7 @@ namespace RenveFen.Logic
 {
   public static partial class CTCLogic
   {
+#if NOT_YET_COMPILING // written for another model: db.CalculationApprovals and CalculationApprovalDto.Id/FormattedValue exist nowhere (no caller)
     public static async Task<List<CalculationApprovalDto>> GetCalculationApprovalListAsync(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
     {
       return await db.CalculationApprovals.Where(m => m.TaxPeriodID == taxPeriodId).OrderByDescending(m => m.ApprovedDate).Removed().Select(m => new CalculationApprovalDto
@@ -23,6 +24,7 @@ namespace RenveFen.Logic
         FormattedValue = m.ApprovedDate.ToString() + " - " + m.ApprovedBy,
       }).ToListAsync();
     }
+#endif
 
     /// <summary>
     /// The new rate is saved before recalculation so that the CTC calculation and the journal both
@@ -78,7 +80,7 @@ namespace RenveFen.Logic
 
     public static async Task<GridResult> CreateCTXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown)
     {
-      return await CreateSpecialXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, returnCapexBreakdown);
+      return await CreateNormalXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles);
     }
 
     /// <summary>

@@ -99,7 +99,7 @@ namespace RenveFen.Logic
             // Example: with local currency ZAR and functional currency USD, an unswapped rate is
             // labelled "ZAR / USD". If the ref flag comes back true, rateDescription becomes "USD
             // / ZAR" and the swapped label becomes "ZAR / USD".
-            var exchangeRate = FetchHelper.FetchExchangeRate(db, thisTaxPeriod.TaxPeriodID, companyLC.CurrencyID, companyFC.CurrencyID, ref ratesSwapped);
+            var exchangeRate = FetchHelper.FetchExchangeRate(db, thisTaxPeriod.TaxPeriodID, companyLC.CurrencyID, companyFC.CurrencyID, out ratesSwapped);
 
             string rateDescription;
             string swappedRateDescription;
@@ -135,15 +135,15 @@ namespace RenveFen.Logic
             // status-7 requests if there are no status-8 ones, and then the newest by creation
             // date. This keeps the reviewer's mode on the grid after a review request is rejected.
             // If none is found, an empty TaskHeader stands in.
-            var filteredRequests = reviewRequests.Where(th => th.TaskStatusID == 8).ToList();
-            if (filteredRequests.Count == 0) filteredRequests = reviewRequests.Where(th => th.TaskStatusID == 7).ToList();
+            var filteredRequests = reviewRequests.Where(th => th.StateTypeID == 8).ToList();
+            if (filteredRequests.Count == 0) filteredRequests = reviewRequests.Where(th => th.StateTypeID == 7).ToList();
             var lastReviewRequest = filteredRequests.OrderByDescending(th => th.DateCreated).ToList().FirstOrDefault() ?? new Framework.Model.Entities.TaskHeader();
             var taskMessages = DatabaseSelector.SelectTaskMessagesByTaskHeader(db, lastReviewRequest.TaskHeaderID);
             // Messages with LinkType 1 are preferred, newest first. If there are none, the newest
             // active message is used, and then an empty TaskMessage, so the lookups further down
             // always have an object to read from.
             var lastTaskMessage = taskMessages.Where(tm => tm.LinkType == 1).OrderByDescending(tm => tm.DateCreated).ToList().FirstOrDefault();
-            if (null == lastTaskMessage) lastTaskMessage = taskMessages.Where(tm => tm.IsActive == true).OrderByDescending(tm => tm.DateCreated).ToList().FirstOrDefault() ?? new Framework.Model.Entities.TaskMessage();
+            if (null == lastTaskMessage) lastTaskMessage = taskMessages.Where(tm => tm.Active == true).OrderByDescending(tm => tm.DateCreated).ToList().FirstOrDefault() ?? new Framework.Model.Entities.TaskMessage();
 
             var cbcIsCurrentAndCompanyUsesCBC = ((await ManagerLogic.IsCBCValid(db, thisCalcHeader.DateCreated)) & thisCompany.UseCBC);
             var cbc = DatabaseSelector.SelectCBCByTaxPeriod(db, thisCalcHeader.TaxPeriodId);
@@ -160,7 +160,7 @@ namespace RenveFen.Logic
             // itself is editable.
             var stateIsLocked = nextCalculationState.StateName == "Locked";
             var lockedByMe = false;
-            LockInformation lockInformation = null;
+            Framework.Model.Entities.Lock lockInformation = null;
             Framework.Model.Entities.User user = null;
 
             var editableState = await GetCalculationEditableState(db, thisCalcHeader.Id, roles);
@@ -525,11 +525,11 @@ namespace RenveFen.Logic
                                 }
                                 else
                                 {
-                                    var prevCTCItem = prevCTCItems.FilterDetailItem(ctcItem.CalculationGroupID, ctcItem.CalculationItemID);
+                                    var prevCTCItem = prevCTCItems.FilterDetailItem(ctcItem.CalculationGroupID, ctcItem.CalculationItemID, ctcItem.CompanyIncomeCategoryID);
                                     if (prevCTCItem.CreatedByUserID == 0)
                                     {
                                         var prevCalcGroup = prevCalcGroupsForHeader.FilterByCode(calcGroup.GroupCode);
-                                        prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, ctcItem.CalculationItemID);
+                                        prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, ctcItem.CalculationItemID, ctcItem.CompanyIncomeCategoryID);
                                     }
 
                                     if (prevCTCItem.CreatedByUserID == 0 || prevCTCItem.CalculationValue != ctcItem.CalculationValue)
@@ -661,7 +661,7 @@ namespace RenveFen.Logic
 
                         if (!skipGroup)
                         {
-                            xmlRowList.AddRow(rowIndex1++, null, true, null, true, ctcItem.CalculationGroupID, calcGroup.GroupCode, null, null, null, xmlCellList1, null, dValues);
+                            xmlRowList.AddRow(rowIndex1++, null, true, null, true, ctcItem.CalculationGroupID, calcGroup.GroupCode, null, null, null, xmlCellList1, null, children: dValues);
                         }
 
                         //Values
@@ -806,16 +806,16 @@ namespace RenveFen.Logic
                                         // prior group by code with this item, and finally the
                                         // prior group with the prior item. The first one with a
                                         // non-zero CreatedByUserID wins.
-                                        var priorCalcItem = prevCalcItemsForHeader.Where(a => (a.CalculationItemCode == calcItem.CalculationItemCode) & a.FootNote == null).FirstOrDefault() ?? new Framework.Model.Entities.CalculationItem();
+                                        var priorCalcItem = prevCalcItemsForHeader.Where(a => (a.TemplateItemCode == calcItem.TemplateItemCode) & a.FootNote == null).FirstOrDefault() ?? new Framework.Model.Entities.CalculationItem();
                                         var prevCalcGroup = prevCalcGroupsForHeader.FilterByCode(calcGroup.GroupCode);
 
-                                        var prevCTCItem = prevCTCItems.FilterDetailItem(thisCTCItem.CalculationGroupID, thisCTCItem.CalculationItemID);
+                                        var prevCTCItem = prevCTCItems.FilterDetailItem(thisCTCItem.CalculationGroupID, thisCTCItem.CalculationItemID, thisCTCItem.CompanyIncomeCategoryID);
                                         if (prevCTCItem.CreatedByUserID == 0)
-                                            prevCTCItem = prevCTCItems.FilterDetailItem(thisCTCItem.CalculationGroupID, priorCalcItem.CalculationItemID);
+                                            prevCTCItem = prevCTCItems.FilterDetailItem(thisCTCItem.CalculationGroupID, priorCalcItem.CalculationItemID, thisCTCItem.CompanyIncomeCategoryID);
                                         if (prevCTCItem.CreatedByUserID == 0)
-                                            prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, thisCTCItem.CalculationItemID);
+                                            prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, thisCTCItem.CalculationItemID, thisCTCItem.CompanyIncomeCategoryID);
                                         if (prevCTCItem.CreatedByUserID == 0)
-                                            prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, priorCalcItem.CalculationItemID);
+                                            prevCTCItem = prevCTCItems.FilterDetailItem(prevCalcGroup.CalculationGroupID, priorCalcItem.CalculationItemID, thisCTCItem.CompanyIncomeCategoryID);
 
                                         if (prevCTCItem.CreatedByUserID == 0 || prevCTCItem.CalculationValue != thisCTCItem.CalculationValue)
                                         {
@@ -944,7 +944,7 @@ namespace RenveFen.Logic
                                 dValues.Add(move);
                                 dValues.Add(validate);
 
-                                xmlRowList.AddRow(rowIndex1++, null, true, null, true, thisCTCItem.CalculationGroupID, calcGroup.GroupCode, thisCTCItem.CalculationItemID.Value, calcItem.Sequence, null, xmlCellList1, null, dValues);
+                                xmlRowList.AddRow(rowIndex1++, null, true, null, true, thisCTCItem.CalculationGroupID, calcGroup.GroupCode, thisCTCItem.CalculationItemID.Value, calcItem.Sequence, null, xmlCellList1, null, children: dValues);
                             }
                         }
                     }

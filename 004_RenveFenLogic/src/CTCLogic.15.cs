@@ -21,6 +21,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+#if NOT_YET_COMPILING // waits on CalculationLogic.GetCTCDesignatedEntityAssessableLossLimitationDataStandalone (CalculationLogic.17.cs/.76.cs, calc, not in the build; asked in needs7/calc-from-ctc.txt)
         public static async Task<Workbook> GetAssessableLossLimitationBreakdown(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
         {
             // Exactly one header must exist for the tax period, or SingleAsync throws.
@@ -37,7 +38,9 @@ namespace RenveFen.Logic
 
             return AssessableLossLimitationCalculator.GetBreakdown(data);
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: RetrieveCorporateIncomeTaxBreakdown, CTCInputBreakdownCacheManager, LockInfo.WorkingPeriodID exist nowhere
         public static async Task<string> RetrieveCorporateIncomeTaxBreakdownToCache(
 		    IRenveFenDbContext db,
             IServerVersionInfoService serverVersionInfoService,
@@ -63,6 +66,7 @@ namespace RenveFen.Logic
             // the breakdown up again.
             return calcHeaderID + "_" + lockInfo.WorkingPeriodID + "_" + serverVersionInfoKey;
         }
+#endif
 
         public static async Task DeleteItems(IRenveFenDbContext db, Int32 calcHeaderID, List<long> currentItemIDs, LockInfo lockInfo)
         {

@@ -12,6 +12,8 @@ using RenveFen.Data;
 using RenveFen.Framework.Model; 
 using RenveFen.Framework.Model.Entities; 
 using RenveFen.Utilities; 
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
  
 namespace RenveFen.Logic 
 { 
@@ -40,7 +42,7 @@ namespace RenveFen.Logic
 				@CalculationItem calcItem = RenveFen.Framework.Model.EnumerableFilter.FilterItem(allCtcCalculationItems, (long?) ctcItem.CalculationItemID.Value); 
 				RenveFen.Framework.Model.DatabaseSelector.SelectCalculationGroup(db, calcItem.CalculationGroupID); 
 				@CalcHeader cll = await RenveFen.Framework.Model.DatabaseSelector.SelectCalcHeader(db, calcHeaderID); 
-				@WorksheetMapping wsmDef = RenveFen.Framework.Model.EnumerableFilter.FilterByType(RenveFen.Framework.Model.DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TP", cll.TaxPeriodId), "CTC"); 
+				var wsmDef = RenveFen.Framework.Model.EnumerableFilter.FilterByType(RenveFen.Framework.Model.DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(db, "TP", cll.TaxPeriodId), "CTC"); 
 				List<CalculationItem> sortCalcItems = new List<CalculationItem>(); 
 				foreach (CalculationItem item in lstOfCalcItems) 
 				{ 
@@ -95,7 +97,7 @@ namespace RenveFen.Logic
 				@CalculationItem calcItem = RenveFen.Framework.Model.EnumerableFilter.FilterItem(allCtcCalculationItems, (long?) ctcItem.CalculationItemID.Value); 
 				RenveFen.Framework.Model.DatabaseSelector.SelectCalculationGroup(db, calcItem.CalculationGroupID); 
 				@CalcHeader cll = await RenveFen.Framework.Model.DatabaseSelector.SelectCalcHeader(db, calcHeaderID); 
-				@WorksheetMapping wsmDef = RenveFen.Framework.Model.EnumerableFilter.FilterByType(RenveFen.Framework.Model.DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TP", cll.TaxPeriodId), "CTC"); 
+				var wsmDef = RenveFen.Framework.Model.EnumerableFilter.FilterByType(RenveFen.Framework.Model.DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(db, "TP", cll.TaxPeriodId), "CTC"); 
 				List<CalculationItem> sortCalcItems = new List<CalculationItem>(); 
 				foreach (CalculationItem item in lstOfCalcItems) 
 				{ 

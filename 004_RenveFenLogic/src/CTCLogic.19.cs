@@ -8,10 +8,12 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Data;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
+using FixedRebate = RenveFen.Framework.Model.Entities.FixedRebate;
 
 namespace RenveFen.Logic
 {
-    public static class CTCLogic
+    public static partial class CTCLogic
     {
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(CTCLogic));
 
@@ -135,6 +137,7 @@ namespace RenveFen.Logic
             return;
         }
 
+#if NOT_YET_COMPILING // written for another model: CalcDetailCategory/CalcDetailItem, CalcHeader.TaxPeriodEndDate/EstimatedMonthNr/StatusDate, TaxPeriodLogic, GoldLogic, CICL exist nowhere (no caller)
         /// <summary>
         /// Resets the estimated month and the detail items of each selected category, writing a
         /// change record for every group and item row.
@@ -206,5 +209,6 @@ namespace RenveFen.Logic
             log.TraceLeave("UpdateDetailedCalculationInfo(IRenveFenDbContext, Int32, List`1, LockInfo)", new[] { new Tuple<string, string>("traceLevel", "1") },
                startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
     }
 }

@@ -29,6 +29,7 @@ namespace RenveFen.Logic
     {
         #region Misc Item operations
 
+#if NOT_YET_COMPILING // written for another program: IRenveFenDbContext.CalculationItems, WorkingSchedule, IRenveFenDbContext.DivisionalComputations, EagerLoader, CompanyLogic.GetCompany, RateLogic ... exist nowhere
         /// <summary>
         /// Appends itemCount items after the highest SortOrderID in the group, numbering from 0
         /// when the group is empty. The title is a format string whose {0} receives each item's
@@ -55,7 +56,9 @@ namespace RenveFen.Logic
                 await CalculationItemLogic.Create(db, lockInfo, calcHeaderID, calculationGroupID, string.Format(itemTitle, newSortOrderID.ToString()), 0, rate.Value, null, category: null, sortOrderID: newSortOrderID++);
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: CalculationItemLogic, CalculationGroupLogic, IRenveFenDbContext.Companies, IRenveFenDbContext.CalculationItems, RateLogic, CompanyRateLogic ... exist nowhere
         /// <summary>
         /// Returns false without saving when the item would share its income statement text with
         /// another income-statement-bound item in the same computation. Otherwise it saves and
@@ -121,7 +124,9 @@ namespace RenveFen.Logic
 
             return true;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: CalculationItemLogic exist nowhere
         /// <summary>
         /// Throws on an empty selection. Each item is deleted separately, so a failure part-way
         /// leaves the earlier deletions in place.
@@ -139,7 +144,9 @@ namespace RenveFen.Logic
                 await CalculationItemLogic.Delete(db, lockInfo, currentItem);
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.17.cs
         /// <summary>
         /// Swaps sort orders with the nearest item below it, across all groups of the computation
         /// and not only the item's own group. At the top of the order, nothing changes.
@@ -168,7 +175,9 @@ namespace RenveFen.Logic
                 await CalculationItemLogic.Update(db, currentItem, lockInfo);
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.17.cs
         /// <summary>
         /// Mirror of MoveItemUp: swaps with the nearest higher sort order within the computation.
         /// Nothing happens when the item is already last.
@@ -195,9 +204,11 @@ namespace RenveFen.Logic
                 await CalculationItemLogic.Update(db, currentItem, lockInfo);
             }
         }
+#endif
         #endregion
 
         #region CTC workflow
+#if NOT_YET_COMPILING // written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
         /// <summary>
         /// Creates a review task named "counter(6 digits)/entity/type/tax year". The counter is a
         /// shared static that is incremented in memory, so numbers are not guaranteed unique across
@@ -234,7 +245,9 @@ namespace RenveFen.Logic
             await TaskHeaderLogic.Create(db, task, lockInfo);
             return task.Name;
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
         /// <summary>
         /// Same as SubmitForReview except for the task type, TaskApproval. The title text is
         /// identical.
@@ -268,7 +281,9 @@ namespace RenveFen.Logic
             await TaskHeaderLogic.Create(db, task, lockInfo);
             return task.Name;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.18.cs
         /// <summary>
         /// Marks the task as reviewed. The timeline entry is only added when the reviewer is a
         /// company division user and the stored task type is Weitermeldung.
@@ -314,7 +329,9 @@ namespace RenveFen.Logic
                     eventType: "CTCReviewed");
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: TaskHeaderLogic, CorporateTaxComputationLogic, IRenveFenDbContext.CalculatedCorporateTaxes, IRenveFenDbContext.TaxPeriods, IRenveFenDbContext.RenveFenSettings, CompanyLogic.GetCompany ... exist nowhere
         /// <summary>
         /// Return codes: 0 means the approval was processed. 1 means another computation in the
         /// same week blocks approval. 2 means the hard lock applies to an old tax period, and
@@ -539,7 +556,9 @@ namespace RenveFen.Logic
 
             return 0;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.18.cs
         /// <summary>
         /// A non-typical template task also rolls back its 2-year TC adjustments before the task is
         /// marked rejected.
@@ -567,6 +586,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         #endregion
 
@@ -602,15 +622,18 @@ namespace RenveFen.Logic
 
         #region Assessable Loss Limitation tab
 
+#if NOT_YET_COMPILING // written for another program: AssessableLossLimitationCalculator.GetAssessableLossLimitationBreakdown(db, taxPeriodId, lockInfo) exists nowhere; the other copy is CTCLogic.15.cs (listed out)
         public static async Task<Workbook> GetAssessableLossLimitationBreakdown(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
         {
             return await AssessableLossLimitationCalculator.GetAssessableLossLimitationBreakdown(db, taxPeriodId, lockInfo);
         }
+#endif
 
         #endregion
 
         #region Non-Specific Income Categories tab
 
+#if OTHER_VERSION // the copy chosen is CTC.Logic.cs (listed out: IDConstants, RTCItem.CTCIncomeCategoryID exist nowhere)
         /// <summary>
         /// Reuses the group already tied to this income category. Otherwise it creates a
         /// user-removable CTCGroupOne group whose title carries the rate, for example "Mining
@@ -648,7 +671,9 @@ namespace RenveFen.Logic
             await CalculationItemLogic.Create(db, lockInfo, calcHeaderID, group.PrimaryKey(), cic.Name, 0, taxRate,
                 IncomeStatementDestination.IncomeStatement, category: null, sortOrderID: rowNbr);
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: CompanyIncomeCategoryLogic, CalculationGroup.CompanyIncomeCategoryID, CalculationGroupLogic exist nowhere
         /// <summary>
         /// Removes the whole group for the category. A category with no group does nothing.
         /// </summary>
@@ -663,7 +688,9 @@ namespace RenveFen.Logic
                 await CalculationGroupLogic.Delete(db, lockInfo, group);
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another program: EagerLoader, WorkingSchedule, IRenveFenDbContext.DivisionalComputations, IRenveFenDbContext.CompanyIncomeCategories, CompanyIncomeCategoryLogic, IRenveFenDbContext.CalculationGroups ... exist nowhere
         /// <summary>
         /// Includes the selected categories and deletes every calculation group of the header, then
         /// rebuilds the groups from all of the company's categories using the current rate.
@@ -722,7 +749,9 @@ namespace RenveFen.Logic
             await CalculationGroupLogic.CTCCalculationGroups(db, calcHeaderID, lockInfo, cics, calcGroups, calcItems, addItems: false, lockCTC: true, company: newVc.WorkingSchedule[0].Company, taxRate: rate.Value);
 
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.19.cs
         /// <summary>
         /// Sets the normal and gold mining rates on one category of this header and re-applies it
         /// to the CTC. An unknown cicID throws a null reference.
@@ -737,7 +766,9 @@ namespace RenveFen.Logic
             cic.CompanyMiningRate = GoldminingRate;
             await CompanyIncomeCategoryLogic.IncludeInCTC(db, lockInfo, cic);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.11.cs
         /// <summary>
         /// Builds the gold-mining income category list. The two header rows are only added when
         /// there is gold mining data; otherwise the list is empty. Both headers use record ID -3.
@@ -823,7 +854,9 @@ namespace RenveFen.Logic
             var xmlList = new XmlList("CTC Income Categories", data, "Description", "Description");
             return xmlList;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is CTCLogic.16.cs
         public static async Task<string> GetCompanyIncomeCategoryListXML(IRenveFenDbContext db, int companyID,
             int calcHeaderID)
         {
@@ -834,6 +867,7 @@ namespace RenveFen.Logic
 
             return new RenveFen.Utilities.Utilities().SerializeToXmlString(xml);
         }
+#endif
 
         /// <summary>
         /// Builds an abbreviation from the first letter of each space-separated word, upper-cased.

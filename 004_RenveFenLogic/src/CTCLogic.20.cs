@@ -14,14 +14,20 @@ using System.Data.Entity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RenveFen.Logic.Global;
-using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
-using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
-using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskHeader = RenveFen.Data.TaskHeader;
+using TaskMessage = RenveFen.Data.TaskMessage;
+using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+#if NOT_YET_COMPILING // waits on AddIncomeCategory (CTC.Logic.cs: IDConstants.CalcItem_RTC_Cost_Of_Royalty and RTCItem.CTCIncomeCategoryID exist nowhere) and on DeleteIncomeCategory(db, calcHeaderID, cicID, groups, items, lockInfo), which stands only in CTCLogic.2.cs (another program: CompanyIncomeCategoryLogic, CalculationGroupLogic)
         /// <summary>
         /// Makes the header's income categories match icList exactly. Current categories missing
         /// from icList are deleted and new IDs are added at the period's tax rate. Example: current
@@ -94,6 +100,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int calcHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {

@@ -14,7 +14,9 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+#if OTHER_VERSION // the same logger is declared in CTCLogic.19.cs (built)
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(CTCLogic));
+#endif
 
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {

@@ -9,12 +9,13 @@ using System.Web.UI.WebControls;
 using System.Web.UI;
 using RenveFen.Logic.Comments;
 using RenveFen.Logic.Global;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
-#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs, which is built nowhere (its other copy in CTCLogic.cs is listed out too)
+#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (CalculationLogic.39.cs, built by calc in its scratch; not in the baseline until the mid-session merge); compiles with it (ParentID mended to LinkedCalculationItemID)
         public async static Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             /* Setup a lock and check a user has read/write rights.  All
@@ -79,7 +80,7 @@ namespace RenveFen.Logic
                             {
                                 item.CalculationGroupID = cell.GroupID;
                                 item.DisplayText = cell.CellDisplaytext;
-                                item.ParentID = null;
+                                item.LinkedCalculationItemID = null;
                             }
                             );
                         // The old name and group are read before the item changes, so comments can

@@ -34,12 +34,12 @@ namespace RenveFen.Logic
 
             try
             {
-                var fixedRebate = TrackFixedRebate(db, fixedRebateID);
+                var fixedRebate = DatabaseSelector.TrackFixedRebate(db, fixedRebateID);
                 LogLogic.LogChange(db.TransactionID, fixedRebate.FixedRebateID, lockInfo.UserID, fixedRebate, x => x.Percentage = percentage);
                 await db.SaveChangesAsync();
 
                 // The header is read here because the journal needs its tax period.
-                var calcHeader = await SelectCalcHeader(db, fixedRebate.CalcHeaderID);
+                var calcHeader = await DatabaseSelector.SelectCalcHeader(db, fixedRebate.CalcHeaderID);
 				await CalculationLogic.CalculateCTC(db, fixedRebate.CalcHeaderID, lockInfo);
 				await CalculationLogic.CalculateJournal(db, calcHeader.TaxPeriodId, lockInfo);
             }
@@ -59,6 +59,7 @@ namespace RenveFen.Logic
             _Log.TraceLeave(Tuple.Create("traceLevel", "1"));
         }
 
+#if NOT_YET_COMPILING // written for another model: CTCItem.IncomeStatementDestination/IsZeroDeduction/CtcAmountA/CtcAmountB, XmlDataGridMultiplePaste.CTCItemID/CtcAmountA/CtcAmountB exist nowhere (UpdateIncomeStatementDestination, updatevalue)
         public static async Task<bool> UpdateIncomeStatementDestination(IRenveFenDbContext db, long itemId, IncomeStatementDestination newIncomeStatementDestination, LockInfo lockInfo)
         {
             _Log.TraceEnter(Tuple.Create("traceLevel", "1"));
@@ -130,5 +131,6 @@ namespace RenveFen.Logic
             ctcitem.CtcAmountA = item.CtcAmountA.HasValue == true ? Math.Round(item.CtcAmountA.Value, 2) : (decimal?)null;
             ctcitem.CtcAmountB = item.CtcAmountB.HasValue == true ? Math.Round(item.CtcAmountB.Value, 2) : (decimal?)null;
         }
+#endif
     }
 }

@@ -10,6 +10,8 @@ using System.Xml.Serialization;
 using RenveFen.Data;
 using RenveFen.Data.Helpers;
 using RenveFen.Framework;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Logic.Calculations.Accrual.GLR;

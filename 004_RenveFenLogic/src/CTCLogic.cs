@@ -303,7 +303,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.11.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.11.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task ChangeTaxRate(IRenveFenDbContext db,
             int taxPeriodId, decimal rate, LockInfo lockInfo)
         {
@@ -314,7 +314,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; the copy built is in CTCLogic.7.cs
+#if OTHER_VERSION // the copy built is CTCLogic.7.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task AddMapping(IRenveFenDbContext db,
             int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo)
         {
@@ -352,7 +352,7 @@ namespace RenveFen.Logic
             return returnable;
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.19.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.19.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task SetFixedRebate(IRenveFenDbContext db,
            int calcHeaderID, long calculationItemID, decimal percentage, LockInfo lockInfo)
         {
@@ -364,7 +364,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.23.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.23.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task UpdateFixedRebatePercentage(IRenveFenDbContext db,
             int fixedRebateID, decimal percentage, LockInfo lockInfo)
         {
@@ -375,7 +375,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.11.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.11.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task ClearFixedRebate(IRenveFenDbContext db,
             int fixedRebateID, LockInfo lockInfo)
         {
@@ -385,7 +385,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; the copy built is in CTCLogic.22.cs
+#if OTHER_VERSION // the copy built is CTCLogic.22.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {

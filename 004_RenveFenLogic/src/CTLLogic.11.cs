@@ -151,6 +151,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another program version (DBEntity, DeleteHelper, DatabaseSelector.SelectTaxJournalHeaderByTaxPeriod/SelectCTLItemByCTLIDAndItemID/SelectCTLOBItemByCTLOBHeaderAndCalculationItemID, FetchHelper.SelectTaxJournalItemsByTaxJournal, CompanyJournal.BalanceItemID exist nowhere); only copy, called by nothing
         public static async Task RemoveItem(IRenveFenDbContext db, int taxPeriodID, long itemID, int row, string itemType, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -226,5 +227,6 @@ namespace RenveFen.Logic
                 ExceptionDispatchInfo.Capture(exception).Throw();
             }
         }
+#endif
     }
 }

@@ -143,7 +143,7 @@ namespace RenveFen.Logic
                         if (!rTLOBHeader.IsAccepted)
                         {
                             List<RTLOBItem> rTLOBItems = db.SelectRTLOBItems(rTLOBHeader.RTLOBHeaderID);
-                            if (rTLOBItems.Any(rti => rti.TaxPeriodID == taxPeriodID))
+                            if (rTLOBItems.Any(rti => rti.TaxYearID == lastTaxYear.TaxYearID))
                                 await RTLLogic.DeleteLastYear(db, taxPeriodID, lockInfo);
 
                             TaxYear taxYearRTLOB = db.TrackTaxYear(lastTaxYear.TaxYearID);
@@ -166,6 +166,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // waits on CreateCTLXML (only CTL copy CTLLogic.17.cs: another model, dozens of CalculationGroup/TaxYear/WorksheetMapping members exist nowhere) and CreateCTLOBXML (CTLLogic.3.cs, waits on the same)
         public static async Task<string> GetCTLXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, params string[] roles)
         {
             using (log.TraceProfile(traceLevel: 1))
@@ -188,5 +189,6 @@ namespace RenveFen.Logic
                 return xmllist.ToXML().ToString(SaveOptions.DisableFormatting);
             }
         }
+#endif
     }
 }

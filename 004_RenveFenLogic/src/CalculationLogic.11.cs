@@ -45,6 +45,7 @@ namespace RenveFen.Logic
                 eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
 
+#if OTHER_VERSION // CalculateJournal: the copy built is CalculationLogic.41.cs (this one only traces)
         public static async Task CalculateJournal(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
         {
             const string methodName = "CalculateJournal(IRenveFenDbContext, Int32, LockInfo)";
@@ -59,6 +60,7 @@ namespace RenveFen.Logic
             if (eaf.ShouldTrace(methodName, traceParameters, null, null))
                 eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
+#endif
 
 
         /// <summary>

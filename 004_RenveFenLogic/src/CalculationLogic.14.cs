@@ -160,7 +160,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // CalculateDisbs: written for another model (TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper); the copy to build is CalculationLogic.39.cs (calc2)
+#if OTHER_VERSION // CalculateDisbs: the copy built is CalculationLogic.39.cs; this one is written for another model (TaxPeriod.TaxComputationItem, DISBSView.TaxPeriodID, db.DISBSItemHelper)
         /// <summary>
         /// Recomputes the figures of every mapped disclosure line in the tax period from its mapped
         /// tax-computation items. Changed lines are updated in memory and passed to the helper.

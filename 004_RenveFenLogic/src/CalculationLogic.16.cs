@@ -28,7 +28,6 @@ namespace RenveFen.Logic
 
         #region Income Recognised
 
-#if NOT_YET_COMPILING // IncomeRecognisedCalculations: written for another version (CalculationItem.CalculationValue, IncomeRecognisedItem with another constructor than CalculationLogic.23.cs, CalculateSummaryInformation exists nowhere); called nowhere
         private static IncomeRecognisedSplitInformation IncomeRecognisedCalculations(bool updateCtcCalculations,
             IEnumerable<CalculationGroup> calculationGroups,
             IEnumerable<CalculationItem> calculationItems,
@@ -106,11 +105,11 @@ namespace RenveFen.Logic
             // Any item other than the three nominated lines is rejected, so this local function
             // fails loudly instead of returning 0.
             decimal CalculateSplit(CalculationItem calcItem) => calcItem == profitAndLossLine
-                ? profitAndLossLine.CalculationValue
+                ? ctcItemsList.FilterItemLevelTotal(ctcRecognisedGroup.CalculationGroupID, profitAndLossLine.CalculationItemID)
                 : calcItem == ociLine
-                    ? ociLine.CalculationValue
+                    ? ctcItemsList.FilterItemLevelTotal(ctcRecognisedGroup.CalculationGroupID, ociLine.CalculationItemID)
                     : calcItem == equityLine
-                        ? equityLine.CalculationValue
+                        ? ctcItemsList.FilterItemLevelTotal(ctcRecognisedGroup.CalculationGroupID, equityLine.CalculationItemID)
                         : throw new ArgumentOutOfRangeException(nameof(calcItem), calcItem.CalculationItemID,
                             "Must be OCI, P/L or Equity.");
 
@@ -153,9 +152,9 @@ namespace RenveFen.Logic
                 // 250 and equity 650.
                 var equityCalc = ctcLine.CalculationValue - tempOciCalc - profitLossCalc;
 
-                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.OtherComprehensiveIncome, incomeCategory, tempOciCalc));
-                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.ProfitOrLoss, incomeCategory, profitLossCalc));
-                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.Equity, incomeCategory, equityCalc));
+                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.OtherComprehensiveIncome, incomeCategory, tempOciCalc, 0m));
+                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.ProfitOrLoss, incomeCategory, profitLossCalc, 0m));
+                incomeRecognisedItems.Add(new IncomeRecognisedItem(IncomeStatementDestination.Equity, incomeCategory, equityCalc, 0m));
 
                 if (updateCtcCalculations)
                 {
@@ -263,7 +262,7 @@ namespace RenveFen.Logic
 
                     // ToList takes a snapshot so the loop can remove and re-add items in
                     // incomeRecognisedItems without invalidating the enumerator.
-                    foreach (var incomeRecognisedItem in incomeRecognisedItems.Where(x => x.CompanyIncomeCategory == companyIncomeCategory).ToList())
+                    foreach (var incomeRecognisedItem in incomeRecognisedItems.Where(x => x.IncomeCategoryId == companyIncomeCategory.CompanyIncomeCategoryID).ToList())
                     {
                         decimal adjustedValue = default(decimal);
 
@@ -314,6 +313,17 @@ namespace RenveFen.Logic
 
             #region CTC Header Summaries
 
+            // A line's summary row (no income category) at the given item level takes the line's
+            // total over its income category rows.
+            void CalculateSummaryInformation(CalculationItem line, int itemLevel)
+            {
+                var summaryItem = ctcItemsList.FirstOrDefault(x => x.CalculationGroupID == ctcRecognisedGroup.CalculationGroupID && x.CalculationItemID == line.CalculationItemID && !x.CompanyIncomeCategoryID.HasValue && x.ItemLevel == itemLevel);
+                if (summaryItem != null)
+                {
+                    summaryItem.CalculationValue = ctcItemsList.FilterItemLevelTotal(ctcRecognisedGroup.CalculationGroupID, line.CalculationItemID);
+                }
+            }
+
             if (updateCtcCalculations)
             {
                 #region CTC Summaries
@@ -349,7 +359,6 @@ namespace RenveFen.Logic
             return new IncomeRecognisedSplitInformation(incomeRecognisedItems);
             #endregion
         }
-#endif
 
         /// <summary>
         /// A single category with ID -1000 marks a calculation run without real income categories.

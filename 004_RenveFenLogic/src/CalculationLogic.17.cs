@@ -75,7 +75,7 @@ namespace RenveFen.Logic
             return false;
         }
 
-#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere; AddReviewComment(db, int, string, int, long?, int?, string, LockInfo): the copy built is CalculationLogic.30.cs
+#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere; AddReviewComment(db, int, string, int, long?, int?, string, LockInfo): the copy built is CalculationLogic.30.cs; SetReviewCommentState: the copy built is CalculationLogic.86.cs
         [Trace]
         public static async Task AddReviewComment(IRenveFenDbContext db, int taxPeriodID, string calculationType, int calculationGroupID, long? calculationItemID, int? calcHeaderId, string comment, LockInfo lockInfo)
         {

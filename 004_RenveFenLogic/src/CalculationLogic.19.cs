@@ -12,7 +12,7 @@ namespace RenveFen.Logic
     public static partial class CalculationLogic
     {
 
-#if NOT_YET_COMPILING // RemoveDocumentFromItem: written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize); other copy: CalculationLogic.86.cs
+#if OTHER_VERSION // RemoveDocumentFromItem: the copy built is CalculationLogic.86.cs; this one is written for another model (CalculationDocument/DocumentData/CalculationComment, db.CalculationDocuments/DocumentDatas, SaveChangesAsync(lockInfo), GridResult.Serialize)
         [Tracepoint]
         public static async Task RemoveDocumentFromItem(IRenveFenDbContext db, string calculationType, long calcDocumentItemID, LockInfo lockInfo)
         {

@@ -370,7 +370,7 @@ namespace RenveFen.Logic
             // allCompanyIncomeCategories is used below.
             SetupFakeIncomeCategoryIfRequired(allCompanyIncomeCategories, allCtcItems);
             decimal rebateApportionment = IncomeRecognisedCalculations(false, ctcGroups, ctcItems, allCtcItems,
-                allCompanyIncomeCategories)?.Lines.SingleOrDefault(x => x.IncomeStatementDestination == IncomeStatementDestination.Profit)?.RebateApportionment ?? 0;
+                allCompanyIncomeCategories)?.Lines.SingleOrDefault(x => x.IncomeStatementDestination == IncomeStatementDestination.ProfitOrLoss)?.RebateApportionment ?? 0;
             // Single throws unless there is exactly one closing-balance total-column CTC item.
             decimal disbsEClosingBalance = allCtcItems.Single(IsClosingBalanceAndTotalColumn).CalculationValue;
             CleanupFakeIncomeCategory(allCompanyIncomeCategories, allCtcItems);
@@ -651,10 +651,10 @@ namespace RenveFen.Logic
                 if (ctcIncomeRecognisedGroup != null)
                 {
                     var ctcOci = allCtcItems.Single(x => x.CalculationItemID == ctcIncomeRecognisedOciLine.CalculationItemID);
-                    CalculateDisbsAItem("DISBS_OtherComprehensiveIncome_CurrentTax", ctcOci);
+                    SetGroupValues("DISBS_OtherComprehensiveIncome_CurrentTax", ctcOci);
 
                     var ctcEquity = allCtcItems.Single(x => x.CalculationItemID == ctcIncomeRecognisedEquityLine.CalculationItemID);
-                    CalculateDisbsAItem("DISBS_Equity_CurrentTax", ctcEquity);
+                    SetGroupValues("DISBS_Equity_CurrentTax", ctcEquity);
                 }
 
                 List<TaxJournalItem> dtLateMovements =
@@ -700,12 +700,215 @@ namespace RenveFen.Logic
 
                 decimal corporateTaxRate = thisTaxPeriod.TaxRate;
 
+                // SetGroupValues/SetGroupJournalValues and their helpers are the local functions of
+                // ProcessDisBSE (CalculationLogic.27.cs, another model's copy), on this method's lists.
+            // The caller's view must not be null here, because of the null-forgiving operator.
+            // Only the sequence 1 line of a group takes the current tax value. Every other line in
+            // the group is set to zero.
+            void SetGroupValues(string groupCode, CTCItem currentTaxCalculationValue)
+            {
+                foreach (var disbsEItem in disbsView!.DISBSItem.Where(x => x.CalculationGroup.GroupCode == groupCode).OrderBy(x => x.CalculationItem.Sequence).ToList())
+                {
+                    decimal? newPrevValue = 0m;
+                    decimal? fcNewPrevValue = 0m;
+                    var prevYearDISBSEItem = prevLastYearDisbsView?.DISBSItem.FilterByCalculationGroupAndItem(disbsEItem.CalculationGroupID, disbsEItem.CalculationItemID);
+                    // Without a view from two years back, the prior-year value stays zero rather
+                    // than keeping what is stored. This differs from SetGroupJournalValues, which
+                    // keeps the stored prior-year values.
+                    if (prevYearDISBSEItem != null && hasPreviousLastYearDisbsView)
+                    {
+                        newPrevValue = prevYearDISBSEItem.CurrentYearValue;
+                        // Prior-year amounts use the previous period's rate, so the same figure
+                        // can convert differently in the two columns.
+                        fcNewPrevValue = prevExchangeRate.AtAverageRate(newPrevValue.GetValueOrDefault());
+                    }
+                    var newCurrentValue = disbsEItem.CalculationItem.Sequence == 1 ? currentTaxCalculationValue.CalculationValue : 0;
+                    var fcNewCurrentValue = exchangeRate.AtAverageRate(newCurrentValue);
+                    if (DisbsItemChange(disbsEItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
+                    {
+                        disbsEItem.CurrentYearValue = newCurrentValue;
+                        disbsEItem.PreviousYearValue = newPrevValue;
+                        disbsEItem.FCCurrentYearValue = fcNewCurrentValue;
+                        disbsEItem.FCPreviousYearValue = fcNewPrevValue;
+                        disbsEItem.ModifiedByUserID = lockInfo.UserID;
+                        disbsEItem.DateModified = DateTime.Now;
+                    }
+                }
+            }
+
+            // Adds up the journal items whose debit or credit display text passes the match.
+            // Journals whose code matches REGEX_NEWJN add their period value. All others add their
+            // year-to-date value. With no matching items the result is zero.
+            decimal SumMatchingJournals(IEnumerable<TaxJournalItem> journalItems, Func<string, bool> journalAccountMatch, Func<TaxJournalItem, decimal> newJournalValue, Func<TaxJournalItem, decimal> otherJournalValue)
+            {
+                var total = 0m;
+                foreach (var journalItem in journalItems)
+                {
+                    // Each item's journal is looked up in the company's full journal list. The
+                    // match is tried on both sides, but an item counts once even when both sides
+                    // match.
+                    var journalMatch = allCompanyJournals.FilterItem(journalItem.CompanyJournalID);
+                    if (journalAccountMatch(journalMatch.DRDisplayText) || journalAccountMatch(journalMatch.CRDisplayText))
+                    {
+                        if (REGEX_NEWJN.IsMatch(journalMatch.Code))
+                        {
+                            total += newJournalValue(journalItem);
+                        }
+                        else
+                        {
+                            total += otherJournalValue(journalItem);
+                        }
+                    }
+                }
+                return total;
+            }
+
+            // When updateFCPrevValue is false, the stored converted prior-year value is kept even
+            // though the local prior-year value is written.
+            void ApplyDisbsItemChange(DISBSItem disbsItem, decimal newCurrentValue, decimal? newPrevValue, decimal fcNewCurrentValue, decimal? fcNewPrevValue, bool updateFCPrevValue)
+            {
+                if (DisbsItemChange(disbsItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue))
+                {
+                    disbsItem.CurrentYearValue = newCurrentValue;
+                    disbsItem.PreviousYearValue = newPrevValue;
+                    disbsItem.FCCurrentYearValue = fcNewCurrentValue;
+                    if (updateFCPrevValue)
+                    {
+                        disbsItem.FCPreviousYearValue = fcNewPrevValue;
+                    }
+                    disbsItem.ModifiedByUserID = lockInfo.UserID;
+                    disbsItem.DateModified = DateTime.Now;
+                }
+            }
+
+            // Sets every line of the group by its sequence. Sequences 1 to 3 sum different journal
+            // lists and negate the total. Sequence 4 only refreshes the converted columns.
+            void SetGroupJournalValues(string groupCode, Func<string, bool> journalAccountMatch, bool includeInTotal = false)
+            {
+                var calculationItems = disbsView!.DISBSItem.Select(x => x.CalculationItem).Where(x => x.CalculationGroup.GroupCode == groupCode).OrderBy(x => x.Sequence).ToList();
+                // count is shared with the enclosing method and reset on every call, so after the
+                // call it holds the number of lines in the last group processed.
+                count = 0;
+                foreach (var calculationGroupItem in calculationItems)
+                {
+                    count++;
+                    var disbsItem = disbsView.DISBSItem.Single(x => x.CalculationGroupID == calculationGroupItem.CalculationGroupID && x.CalculationItemID == calculationGroupItem.CalculationItemID);
+                    var newPrevValue = disbsItem.PreviousYearValue;
+                    var fcNewPrevValue = disbsItem.FCPreviousYearValue;
+                    // A blank item stands in when last year's line is missing, so its current
+                    // value reads as null. The converted prior-year value of a null becomes the
+                    // conversion of zero.
+                    var prevYearItem = prevLastYearDisbsView?.DISBSItem.SingleOrDefault(x => x.CalculationGroupID == disbsItem.CalculationGroupID && x.CalculationItemID == disbsItem.CalculationItemID) ?? new DISBSItem();
+
+                    switch (calculationGroupItem.Sequence)
+                    {
+                        case 1:
+                            {
+                                var total = SumMatchingJournals(deferredTaxMovements, journalAccountMatch, x => x.DRValue, x => x.YearToDateDRValue);
+                                // Under the old conversion for foreign companies, the deferred-tax
+                                // currency movements are added in full without any account match.
+                                // They are added before the negation. For example, a match total
+                                // of 100 plus FCA debits of 20 gives -120.
+                                if (!useNewFCCalc && thisCompany.IsForeign)
+                                {
+                                    foreach (var journalItem in dtFCA_I)
+                                    {
+                                        total += journalItem.DRValue;
+                                    }
+                                }
+                                // Journal debits are stored with the sign reversed, so a debit of
+                                // 50 becomes -50 on the disclosure line.
+                                var newCurrentValue = decimal.MinusOne * total;
+                                var fcNewCurrentValue = exchangeRate.AtAverageRate(newCurrentValue);
+                                if (hasPreviousLastYearDisbsView)
+                                {
+                                    newPrevValue = prevYearItem.CurrentYearValue;
+                                    fcNewPrevValue = prevExchangeRate.AtAverageRate(newPrevValue.GetValueOrDefault());
+                                }
+                                ApplyDisbsItemChange(disbsItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue, hasPreviousLastYearDisbsView);
+                                if (includeInTotal)
+                                {
+                                    totalIncomeStatement += newCurrentValue;
+                                }
+                                break;
+                            }
+                        case 2:
+                            {
+                                var total = SumMatchingJournals(dtLateProvision, journalAccountMatch, x => x.DRValue, x => x.YearToDateDRValue);
+                                var newCurrentValue = decimal.MinusOne * total;
+                                var fcNewCurrentValue = exchangeRate.AtAverageRate(newCurrentValue);
+                                if (hasPreviousLastYearDisbsView)
+                                {
+                                    newPrevValue = prevYearItem.CurrentYearValue;
+                                    fcNewPrevValue = prevExchangeRate.AtAverageRate(newPrevValue.GetValueOrDefault());
+                                }
+                                // The converted value adds functional-currency provision journals
+                                // on top of the rate conversion. These amounts are in converted
+                                // currency and are not negated. For example, a converted value of
+                                // -40 with FC debits of 5 gives -35.
+                                fcNewCurrentValue += SumMatchingJournals(functionalCurrencyDeferredTaxProvision, journalAccountMatch, x => x.FCDRValue, x => x.FCYearToDateDRValue);
+                                ApplyDisbsItemChange(disbsItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue, hasPreviousLastYearDisbsView);
+                                if (includeInTotal)
+                                {
+                                    totalIncomeStatement += newCurrentValue;
+                                }
+                                if (groupCode == "DISBS_B")
+                                {
+                                    // The DISBS_B prior-adjustment and tax-rate lines are kept for
+                                    // later use. With DISBS_BPL alone these stay null.
+                                    dtcPriorAdjustment = disbsItem;
+                                }
+                                break;
+                            }
+                        case 3:
+                            {
+                                var total = SumMatchingJournals(dtRate, journalAccountMatch, x => x.DRValue, x => x.YearToDateDRValue);
+                                var newCurrentValue = decimal.MinusOne * total;
+                                var fcNewCurrentValue = exchangeRate.AtAverageRate(newCurrentValue);
+                                if (hasPreviousLastYearDisbsView)
+                                {
+                                    newPrevValue = prevYearItem.CurrentYearValue;
+                                    fcNewPrevValue = prevExchangeRate.AtAverageRate(newPrevValue.GetValueOrDefault());
+                                }
+                                ApplyDisbsItemChange(disbsItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue, hasPreviousLastYearDisbsView);
+                                if (includeInTotal)
+                                {
+                                    totalIncomeStatement += newCurrentValue;
+                                }
+                                if (groupCode == "DISBS_B")
+                                {
+                                    dtcTaxRate = disbsItem;
+                                }
+                                break;
+                            }
+                        case 4:
+                            {
+                                // The local values are left as stored. Only the converted current
+                                // value, taken from JN_19's year-to-date FC debit, is recomputed.
+                                var newCurrentValue = disbsItem.CurrentYearValue;
+                                var fcNewCurrentValue = decimal.MinusOne * JN_19.FCYearToDateDRValue;
+                                newPrevValue = disbsItem.PreviousYearValue;
+                                if (hasPreviousLastYearDisbsView)
+                                {
+                                    // The converted prior-year value takes last year's unconverted
+                                    // current value, with no rate applied.
+                                    fcNewPrevValue = prevYearItem.CurrentYearValue;
+                                }
+                                // The converted prior-year value is always written here, even when
+                                // there is no view from two years back.
+                                ApplyDisbsItemChange(disbsItem, newCurrentValue, newPrevValue, fcNewCurrentValue, fcNewPrevValue, true);
+                                break;
+                            }
+                    }
+                }
+            }
+
                 // The deferred tax rows are filled from journals whose display text matches these
                 // predicates.
-                CalculateDisbsAItem("DISBS_B", s => s == "Deferred tax income statement", true);
-                CalculateDisbsAItem("DISBS_OtherComprehensiveIncome_DeferredTax",
+                SetGroupJournalValues("DISBS_B", s => s == "Deferred tax income statement", true);
+                SetGroupJournalValues("DISBS_OtherComprehensiveIncome_DeferredTax",
                     s => s.Contains("OCI"));
-                CalculateDisbsAItem("DISBS_Equity_DeferredTax", s => s.Contains("Equity"));
+                SetGroupJournalValues("DISBS_Equity_DeferredTax", s => s.Contains("Equity"));
 
                 List<CalculationItem> disbsCItems = disbsView.DISBSItem.Select(x => x.CalculationItem)
                      .Where(x => x.CalculationGroup.GroupCode == "DISBS_C").OrderBy(x => x.Sequence).ToList();
@@ -1127,8 +1330,8 @@ namespace RenveFen.Logic
                             break;
                         case 3:
 
-                            // Only disbsAAssessableLoss can be set here. dtcPriorAdjustment stays
-                            // null throughout this method, so it contributes nothing.
+                            // dtcPriorAdjustment is the DISBS_B sequence-2 line kept by
+                            // SetGroupJournalValues; it stays null when the view has no DISBS_B.
                             decimal newCurrentValueT1 = default(decimal);
                             decimal newPrevValueT1 = default(decimal);
 
@@ -1187,8 +1390,8 @@ namespace RenveFen.Logic
                             decimal ctcD = default(decimal);
                             decimal ctcDPrev = default(decimal);
 
-                            // dtcTaxRate is never assigned in this method, so this case always
-                            // yields 0 for both the current and the prior year.
+                            // dtcTaxRate is the DISBS_B sequence-3 line kept by
+                            // SetGroupJournalValues; without it this case yields 0.
                             if (dtcTaxRate != null)
                             {
                                 ctcD += dtcTaxRate.CurrentYearValue;
@@ -2013,5 +2216,19 @@ namespace RenveFen.Logic
 
             return closingBalance;
         }
+
+        /// <summary>
+        /// The closing-balance line of a liability schedule (CTL_C, RTL_C) in its total column: the
+        /// calculation item flagged as the total.
+        /// </summary>
+        private static bool IsClosingBalanceAndTotalColumn(CalculationItem calculationItem) => calculationItem.IsTotal;
+
+        /// <summary>
+        /// The closing balance of the rebates group (CTC_M): its group-level line (no calculation item)
+        /// in the total column (no income category, or the placeholder category -1000 that
+        /// SetupFakeIncomeCategoryIfRequired gives every item).
+        /// </summary>
+        private static bool IsClosingBalanceAndTotalColumn(CTCItem ctcItem) => ctcItem.CalculationGroup?.GroupCode == "CTC_M"
+            && ctcItem.CalculationItemID == null && (ctcItem.CompanyIncomeCategoryID == null || ctcItem.CompanyIncomeCategoryID == -1000);
     }
 }

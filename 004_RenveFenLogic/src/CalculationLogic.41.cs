@@ -6,6 +6,8 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Comments;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic
 {

@@ -370,9 +370,11 @@ namespace RenveFen.Logic
             return result;
         }
 
+#if OTHER_VERSION // CalculateRTL: the copy built is CalculationLogic_sp.cs (this one has an empty body)
         public static async Task CalculateRTL(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
         }
+#endif
         #endregion
 
         private static async Task UpdateExchangeRates(IRenveFenDbContext db, DateTime startDate, DateTime endDate, LockInfo lockInfo)

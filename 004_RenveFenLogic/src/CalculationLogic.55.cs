@@ -180,7 +180,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region CheckDivisionMismatch
-#if NOT_YET_COMPILING // CheckDivisionMismatch (TaxPeriod/TRYear/ProvTaxYear overloads): written for another model (Company.Division, RenveFenConstants, the 5-argument overload of CalculationLogic.56.cs / .6.cs, both other-model and listed out)
+#if NOT_YET_COMPILING // CheckDivisionMismatch (TaxPeriod/TRYear/ProvTaxYear overloads): written for another model (Company.Division, RenveFenConstants: the model holds this as Company.IsCompanyDivision(period)); the TaxPeriod overload built is CalculationLogic.6.cs, the 5-argument overload built is CalculationLogic.56.cs
         /// <summary>
         /// Tax period overload. The mismatch is judged as of the period's end date, and the
         /// predicate marks individual-corporation companies.

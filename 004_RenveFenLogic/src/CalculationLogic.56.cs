@@ -8,6 +8,7 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using RenveFen.Tracer.Serilog.Adapters;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using Company = RenveFen.Framework.Model.Entities.Company;
 
@@ -15,8 +16,9 @@ namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
-        private static readonly IRenveFenTracer Trace = BusinessLogicManager.Instance.CreateTracer(MethodBase.GetCurrentMethod().ReflectedType);
+        private static readonly LoggerAdapter Trace = LogManagerAdapter.GetLogger(MethodBase.GetCurrentMethod().ReflectedType);
 
+#if NOT_YET_COMPILING // SetTaxPeriodForRTCsByRtlHeader: written for another model (db.TaxYears/RTLHeaders, RTLHeader.RtlItems, CalculationGroup.AllowRtlAdjustment/CalculationItems, CalculationItem.OriginalID/ItemId, RTLItem.TaxPeriodID/IsHistorical); only copy
         public static async Task SetTaxPeriodForRTCsByRtlHeader(IRenveFenDbContext db, LockInfo lockInfo, int taxPeriodID, int taxYearID, List<CalculationGroup> rtlCalcGroups)
         {
             using (Trace.EnterMethod())
@@ -66,13 +68,14 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
         public static async Task<DivisionMismatchType> CheckDivisionMismatch(IRenveFenDbContext db, int groupId, DateTime endDate, int userId, Func<Company, bool> isCompanyDivision)
         {
             using (Trace.EnterMethod("traceLevel", 2.ToString()))
             {
                 List<Company> coys = await
-                    FetchHelper.SelectCompaniesAccessibleByGroupDateRangeAndUser(db, groupId, Company.MIN_DATE, endDate, userId);
+                    FetchHelper.SelectCompaniesAccessibleByGroupDateRangeAndUser(db, groupId, Data.Company.MIN_DATE, endDate, userId);
 
                 // With no reachable companies there is nothing to compare, so no mismatch is
                 // reported.
@@ -105,7 +108,7 @@ namespace RenveFen.Logic
                 {
                     Company comp = coys[i];
 
-                    var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, comp.CompanyID, Company.MIN_DATE, endDate);
+                    var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, comp.CompanyID, Data.Company.MIN_DATE, endDate);
 
                     // Taking LastOrDefault().EndDate assumes the list is non-empty and ordered by
                     // end date. The check fires only when the last period misses endDate and the
@@ -176,6 +179,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // CheckDivisionMismatch(db, int, int, int): the copy built is CalculationLogic.6.cs (its (groupId, taxPeriodId) order is the one GroupLogic.12/.17 pass)
         public static async Task<DivisionMismatchType> CheckDivisionMismatch(IRenveFenDbContext db, int taxPeriodId, int groupId, int userId)
         {
             using (Trace.EnterMethod("traceLevel", 1.ToString()))
@@ -185,5 +189,6 @@ namespace RenveFen.Logic
                 return await CheckDivisionMismatch(db, groupId, taxPeriod, userId);
             }
         }
+#endif
     }
 }

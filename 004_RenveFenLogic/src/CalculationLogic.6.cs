@@ -22,9 +22,10 @@ namespace RenveFen.Logic
         {
             return await CheckDivisionMismatch(db, groupId, taxPeriod.EndDate, userId,
                                         company =>
-                                        company.TaxPeriodId != taxPeriod.ID);
+                                        company.IsCompanyDivision(taxPeriod));
         }
 
+#if NOT_YET_COMPILING // CheckDivisionMismatch(ProvTaxYear): another program (TRYear.GetEndDateForYear, ProvTaxYear.Year/TaxPeriod, Company.TaxPeriodId); the copy that fits is CalculationLogic.55.cs (wrapped until CalculationLogic.56.cs is built for all)
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
         /// </summary>
@@ -34,7 +35,9 @@ namespace RenveFen.Logic
                                         company =>
                                         company.TaxPeriodId != provTaxYear.TaxPeriod.ID);
         }
+#endif
 
+#if NOT_YET_COMPILING // CheckDivisionMismatch(TRYear): another program (TRYear.GetEndDateForYear, TRYear.Year/TaxPeriod, Company.TaxPeriodId); the copy that fits is CalculationLogic.55.cs (wrapped until CalculationLogic.56.cs is built for all)
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
         /// </summary>
@@ -44,7 +47,9 @@ namespace RenveFen.Logic
                                         company =>
                                         company.TaxPeriodId != trYear.TaxPeriod.ID);
         }
+#endif
 
+#if OTHER_VERSION // CheckDivisionMismatch(endDate, isCompanyDivision): the copy built is CalculationLogic.56.cs; this one is written for another program (db.Groups, CalculationBO, TaxPeriod.Phase/ClosedStatus, Error/Errors/StaticVariables)
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
         /// </summary>
@@ -115,7 +120,9 @@ namespace RenveFen.Logic
 
             return DivisionMismatchType.Correct;
         }
+#endif
 
+#if OTHER_VERSION // CheckGroupMismatch: the copy built is CalculationLogic.56.cs; this one is written for another program (db.Groups, CenterGroup, GroupOrganization_Kurumsal, CalculationBO)
         public static async Task<GroupMismatchType> CheckGroupMismatch(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, int userId)
         {
             var group = await db.Groups.FindAsync(groupID);
@@ -147,6 +154,7 @@ namespace RenveFen.Logic
             }
             return GroupMismatchType.Correct;
         }
+#endif
 
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
@@ -155,7 +163,7 @@ namespace RenveFen.Logic
         {
             // FirstAsync throws when no tax period has this ID, so an unknown ID fails here rather
             // than being classified.
-            var taxPeriod = await db.TaxPeriods.FirstAsync(x => x.ID == taxPeriodId);
+            var taxPeriod = await db.TaxPeriod.FirstAsync(x => x.TaxPeriodID == taxPeriodId);
 
             return await CheckDivisionMismatch(db, groupId, taxPeriod, userId);
         }

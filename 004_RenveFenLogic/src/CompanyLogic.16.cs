@@ -36,7 +36,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // waits on _recalculateForward (CompanyLogic.19.cs, which waits on CalculationLogic.CalculateDTC); wrapped so IsFunctionalCurrencyHyperInflationary builds without the cycle through GlobalLogic.12
         public static async Task ReCalculateCompany(IRenveFenDbContext db, int companyID, LockInfo lockInfo)
         {
             using (Trc.TraceMethod(new Tuple<string, string>("traceLevel", "1")))
@@ -73,7 +72,6 @@ namespace RenveFen.Logic
                     ExceptionDispatchInfo.Capture(exception).Throw();
             }
         }
-#endif
 
         public static async Task SetBusinessActivities(IRenveFenDbContext db, int companyID, List<BusinessActivity> businessActivities, LockInfo lockInfo)
         {

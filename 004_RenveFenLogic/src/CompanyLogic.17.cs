@@ -12,6 +12,8 @@ using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using Company = RenveFen.Framework.Model.Entities.Company;
 
 namespace RenveFen.Logic {
     public static partial class CompanyLogic {
@@ -45,15 +47,15 @@ namespace RenveFen.Logic {
                     lastCC = companyCurrencies.Where(cc => cc.ChangeFC).OrderBy(cc => cc.Sequence).LastOrDefault();
                 }
                 
-                CompanyCurrency lastHI = companyCurrencies.Where(cc => cc.IsHI).OrderBy(cc => cc.Sequence).LastOrDefault();
+                CompanyCurrency lastHI = companyCurrencies.Where(cc => cc.ChangeHI).OrderBy(cc => cc.Sequence).LastOrDefault();
 
-                CompanyCurrency lastHIConnected = companyCurrencies.Where(cc => !cc.IsHI).OrderBy(cc => cc.Sequence).LastOrDefault();
+                CompanyCurrency lastHIConnected = companyCurrencies.Where(cc => !cc.ChangeHI).OrderBy(cc => cc.Sequence).LastOrDefault();
 
                 if (lastHIConnected != null) {
 
                     // The comparison date is the entry's StartDate if set, otherwise its EndDate,
                     // otherwise Company.MIN_DATE, which lets any effective date pass.
-                    DateTime date = Company.MIN_DATE;
+                    DateTime date = RenveFen.Data.Company.MIN_DATE;
                     if (lastHIConnected.StartDate != null) {
                         date = lastHIConnected.StartDate.Value;
                     } else if (lastHIConnected.EndDate != null) {
@@ -82,10 +84,10 @@ namespace RenveFen.Logic {
 
                         // Both rates come from the latest entry that changed the same currency
                         // side.
-                        c.RateUsed = lastCC.HistRate;
-                        c.HistRate = lastCC.HistRate;
+                        c.SpotRate = lastCC.SpotRate;
+                        c.SpotRate = lastCC.SpotRate;
 
-                        c.RelatedCurrencyID = lastCC.RelatedCurrencyID; ;
+                        c.CurrencyID = lastCC.CurrencyID; ;
                     } else {
                         c.ChangeLC = false;
                         c.ChangeFC = true;
@@ -94,13 +96,13 @@ namespace RenveFen.Logic {
                             throw new ValidationException("Unable to toggle LC/FC Currency as the local currency is not defined, because this company has no currency history.");
                         }
 
-                        c.RateUsed = lastCC.HistRate;
-                        c.HistRate = lastCC.HistRate;
+                        c.SpotRate = lastCC.SpotRate;
+                        c.SpotRate = lastCC.SpotRate;
 
-                        c.RelatedCurrencyID = lastCC.RelatedCurrencyID; ;
+                        c.CurrencyID = lastCC.CurrencyID; ;
                     }
 
-                    c.IsHI = lastHI == null ? false : !lastHI.IsHI;
+                    c.ChangeHI = lastHI == null ? false : !lastHI.ChangeHI;
                 });
 
                 // Later data is recalculated from the effective date only after the new entry is

@@ -24,8 +24,8 @@ namespace RenveFen.Logic
                 RenveFen.Framework.Model.Entities.Company dbCompany = DatabaseSelector.TrackCompany(db, company.ID);
 
                 int? taxJurisdictionID = dbCompany.TaxJurisdictionID;
-                int assessableLossHistoryInputMethod = dbCompany.AssessableLossBroughtForwardInputMethod;
-                int royaltyCapexRingFencingMethod = dbCompany.RoyaltyCapexRingFencingMethod;
+                int assessableLossHistoryInputMethod = (int)dbCompany.AssessableLossBroughtForwardInputMethod;
+                int royaltyCapexRingFencingMethod = (int)dbCompany.RoyaltyCapexRingFencingMethod;
 
                 string taxJurisdiction = company.TaxJurisdiction;
                 int? taxJurisdictionID_NEW = null;

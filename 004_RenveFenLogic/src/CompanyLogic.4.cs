@@ -11,7 +11,13 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities.Exceptions;
+using RenveFen.Tracer.Serilog.Adapters;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 #endregion
 
@@ -46,24 +52,24 @@ namespace RenveFen.Logic
 
 				// All source data is read once, here, and reused for every new company in the loop
 				// below.
-				var selectedSourceCompany = await db.SelectCompany(sourceCompany.ID);
+				var selectedSourceCompany = await db.SelectCompany(sourceCompany.Id);
 
-				var sourceCompanyTaxYears = db.SelectTaxYearsByCompany(sourceCompany.ID);
-				var sourceCompanyCompanyCurrencies = await db.SelectCompanyCurrenciesByCompany(sourceCompany.ID);
-				var sourceCompanyCompanyIncomeCategories = db.SelectCompanyIncomeCategoriesByCompany(sourceCompany.ID);
+				var sourceCompanyTaxYears = db.SelectTaxYearsByCompany(sourceCompany.Id);
+				var sourceCompanyCompanyCurrencies = await db.SelectCompanyCurrenciesByCompany(sourceCompany.Id);
+				var sourceCompanyCompanyIncomeCategories = db.SelectCompanyIncomeCategoriesByCompany(sourceCompany.Id);
 				var calculationStateNew = db.SelectCalculationStateByName("New");
-				var sourceCompanyCalculationTemplates = db.SelectCalculationTemplatesByCompany(sourceCompany.ID);
-				var sourceCompanyCalculationGroups = db.SelectCalculationGroupsByCompany(sourceCompany.ID);
-				var sourceCompanyCalculationItems = db.SelectCalculationItemsByCompany(sourceCompany.ID);
-				var sourceCompanyCompanyJournals = db.SelectCompanyJournalsByCompany(sourceCompany.ID);
-				var sourceCompanyBusinessActivities = db.SelectCompanyBusinessActivitiesByCompany(sourceCompany.ID);
+				var sourceCompanyCalculationTemplates = db.SelectCalculationTemplatesByCompany(sourceCompany.Id);
+				var sourceCompanyCalculationGroups = db.SelectCalculationGroupsByCompany(sourceCompany.Id);
+				var sourceCompanyCalculationItems = db.SelectCalculationItemsByCompany(sourceCompany.Id);
+				var sourceCompanyCompanyJournals = db.SelectCompanyJournalsByCompany(sourceCompany.Id);
+				var sourceCompanyBusinessActivities = db.SelectCompanyBusinessActivitiesByCompany(sourceCompany.Id);
 
-				var sourceCalcHeader = await db.SelectCalcHeaderLastByCompany(sourceCompany.ID);
+				var sourceCalcHeader = await db.SelectCalcHeaderLastByCompany(sourceCompany.Id);
 				var sourceCalcHeaderCTCItems = db.SelectCTCItems(sourceCalcHeader.Id);
 				var sourceCalcHeaderCICRates = db.SelectCICRatesByTaxPeriod(sourceCalcHeader.TaxPeriodId);
 				var sourceCalcHeaderFixedRebates = db.SelectFixedRebatesByCalculation(sourceCalcHeader.Id);
 
-				var sourceCalcHeaderTaxPeriod = await db.SelectTaxPeriod(sourceCalcHeader.TaxPeriodId);
+				var sourceCalcHeaderTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, sourceCalcHeader.TaxPeriodId);
 				var sourceCalcHeaderTaxYear = sourceCompanyTaxYears.FilterItem(sourceCalcHeaderTaxPeriod.TaxYearID);
 				var sourceCalcHeaderFirstTaxPeriodOfTaxYear = db.SelectTaxPeriodsForTaxYear(sourceCalcHeaderTaxPeriod.TaxYearID).OrderBy(tp => tp.StartDate).FirstOrDefault() ?? new TaxPeriod();
 				var sourceCalcHeaderPreviousTaxYear = db.SelectTaxYearPreviousByTaxYear(sourceCalcHeaderTaxPeriod.TaxYearID);
@@ -79,23 +85,23 @@ namespace RenveFen.Logic
 
 				var sourceCalcHeaderCTLHeader = db.SelectCTLHeaderByTaxPeriod(sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceCalcHeaderCTLItems = db.SelectCTLItems(sourceCalcHeaderCTLHeader.CTLHeaderID);
-				var sourceCalcHeaderCTLOBHeader = db.SelectCTLOBHeaderByCompany(sourceCompany.ID);
+				var sourceCalcHeaderCTLOBHeader = db.SelectCTLOBHeaderByCompany(sourceCompany.Id);
 				var sourceCalcHeaderCTLOBItems = db.SelectCTLOBItems(sourceCalcHeaderCTLOBHeader.CTLOBHeaderID);
 
 				var sourceCalcHeaderRTLHeader = db.SelectRTLHeaderByTaxPeriod(sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceCalcHeaderRTLItems = db.SelectRTLItems(sourceCalcHeaderRTLHeader.RTLHeaderID);
-				var sourceCalcHeaderRTLOBHeader = db.SelectRTLOBHeaderByCompany(sourceCompany.ID);
+				var sourceCalcHeaderRTLOBHeader = db.SelectRTLOBHeaderByCompany(sourceCompany.Id);
 				var sourceCalcHeaderRTLOBItems = db.SelectRTLOBItems(sourceCalcHeaderRTLOBHeader.RTLOBHeaderID);
 
 				// For GLR
-				var sourceGLR = db.SelectGLRHeaderByCompanyTaxPeriod(sourceCompany.ID, sourceCalcHeaderTaxPeriod.TaxPeriodID);
+				var sourceGLR = db.SelectGLRHeaderByCompanyTaxPeriod(sourceCompany.Id, sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceGLRItems = db.SelectGLRItems(sourceGLR.GLRHeaderID);
 				var sourceGLRJournals = db.SelectGLRJournals(sourceGLR.GLRHeaderID);
 				var sourceGLRMappings = db.SelectGLRMappings(sourceGLR.GLRHeaderID);
 
-				var sourceDDT = db.SelectDDTHeaderByCompanyTaxPeriod(sourceCompany.ID, sourceCalcHeaderTaxPeriod.TaxPeriodID);
+				var sourceDDT = db.SelectDDTHeaderByCompanyTaxPeriod(sourceCompany.Id, sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceDDTView = db.DDTView.Include(x => x.DDTItem).Include(x => x.DDTMapping).Where(x => x.DDTHeaderID == sourceDDT.DDTHeaderID).ToList();
-				var sourceDISBS = db.SelectDISBSHeaderByCompanyTaxPeriod(sourceCompany.ID, sourceCalcHeaderTaxPeriod.TaxPeriodID);
+				var sourceDISBS = db.SelectDISBSHeaderByCompanyTaxPeriod(sourceCompany.Id, sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceDISBSView = db.DISBSView.Include(x => x.DISBSItem).Include(x => x.DISBSMapping).Include(x => x.DISBSSplitMapping).Include(x => x.DISBSSplitMappingItem).Where(x => x.DISBSHeaderID == sourceDISBS.DISBSHeaderID).ToList();
 				var sourceCBC = db.SelectCBCByTaxPeriod(sourceCalcHeaderTaxPeriod.TaxPeriodID);
 				var sourceCBCNote = db.SelectCBCNoteByTaxYear(sourceCalcHeaderTaxPeriod.TaxYearID);
@@ -194,7 +200,7 @@ namespace RenveFen.Logic
 							calculationTemplatesCreated[sourceCompanyCalculationTemplate.CalculationTemplateID] = calculationTemplate.CalculationTemplateID;
 						}
 
-						await TemplateLogic.CopyJournalTemplates(db, newCompany.CompanyID, sourceCompany.ID, lockInfo);
+						await TemplateLogic.CopyJournalTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo);
 
 						// Create the new calculation periods
 						var taxPeriodStart = new DateTime(newCompanyData.TaxPeriodStart.Year, newCompanyData.TaxPeriodStart.Month, 1);
@@ -765,7 +771,7 @@ namespace RenveFen.Logic
 
 					// Calculation mappings are refreshed after the settings are restored, because
 					// the calculations below rely on the workbook mappings for the new period.
-					await WorkbookLogic.UpdateAllCalcMappings(db, calcHeader.TaxPeriodId, lockInfo);
+					await WorkbookLogic.UpdateAllCalcMappings(db, calcHeader.TaxPeriodId, lockInfo, null);
 
 					// The order matters: CTC first, then the DTC journals, then DTC, so each step
 					// reads figures the previous one produced.

@@ -11,6 +11,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
 using User = RenveFen.Framework.Model.Entities.User;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
 using RenveFen.Utilities.Exceptions;
 
 namespace RenveFen.Logic {

@@ -12,6 +12,10 @@ using System.Collections.Generic;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.WaitOperations;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using CBC = RenveFen.Framework.Model.Entities.CBC;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic {
     public static partial class CompanyLogic {

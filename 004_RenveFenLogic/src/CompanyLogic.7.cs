@@ -16,6 +16,7 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Create a Company
 		/// </summary>
+#if NOT_YET_COMPILING // another program: copies ~22 Company fields (AlertFromDate, AlertLevel, Ledger, Domain, PaymentStatus, ...) and ~20 TaxYear fields (CurrentTaxYear, FileSequenceYear, Next*/Previous*) that neither the 005 entities nor the 002 DTOs hold; CompanyLogic.cs copy: _CreateCompany exists nowhere
 		public static async Task CreateCompany(IRenveFenDbContext db, RenveFen.Data.Company company, string groupIDs, RenveFen.Data.TaxYear taxYear, int initialLC, int initialFC, bool createTemplates,
 			int copyTemplateCompanyID, LockInfo lockInfo)
 		{
@@ -247,6 +248,7 @@ namespace RenveFen.Logic
 			// and its groups already saved.
 			await db.SaveChangesAsync();
 		}
+#endif
 
         /// <summary>
         /// Check if a company exists

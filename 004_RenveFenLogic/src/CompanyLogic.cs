@@ -26,6 +26,7 @@ namespace RenveFen.Logic
 {
     public static partial class CompanyLogic
     {
+        private static readonly LoggerAdapter qwu = LogManagerAdapter.GetLogger(typeof(CompanyLogic));
         #region CalculationStructure
         /// <summary>
         /// CloneCompanyCalculationStructure
@@ -35,6 +36,7 @@ namespace RenveFen.Logic
         /// <param name="newCompanyDataList"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.6.cs (this one calls _CloneCompanyCalculationStructure, declared nowhere)
         public static async Task CloneCompanyCalculationStructure(IRenveFenDbContext db, Company sourceCompany, List<CompanyInfo> newCompanyDataList, bool GenCTL_RTLCalcs, LockInfo lockInfo)
         {
             {
@@ -62,6 +64,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         #endregion
 
         #region TaxPeriod
@@ -74,6 +77,7 @@ namespace RenveFen.Logic
         /// <param name="endDate"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls _UpdateTaxPeriod, declared nowhere)
         public static async Task UpdateTaxPeriod(IRenveFenDbContext db, int taxPeriodID, string description, DateTime endDate, LockInfo lockInfo)
         {
             {
@@ -100,6 +104,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         #endregion
 
         #region BusinessActivity
@@ -111,6 +116,7 @@ namespace RenveFen.Logic
         /// <param name="businessActivities"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs (this one calls _SetBusinessActivities, declared nowhere)
         public static async Task SetBusinessActivities(IRenveFenDbContext db, int companyID, List<BusinessActivity> businessActivities, LockInfo lockInfo)
         {
             {
@@ -132,6 +138,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         #endregion
 
         #region CalcHeaders
@@ -141,6 +148,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyId"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.11.cs
         public static async Task<List<CalcHeader>> GetCompaniesTaxCalcHeaders(IRenveFenDbContext db, int companyId)
         {
             {
@@ -153,6 +161,7 @@ namespace RenveFen.Logic
                 return list;
             }
         }
+#endif
         #endregion
 
         #region Company
@@ -163,6 +172,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="name"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.7.cs (this one reads Company.Name, which the 005 entity holds as CompanyName)
         public static async Task<bool> CompanyExists(IRenveFenDbContext db, string name)
         {
             {
@@ -177,6 +187,7 @@ namespace RenveFen.Logic
                 return await db.Company.AnyAsync(c => c.Name == name);
             }
         }
+#endif
 
         /// <summary>
         /// CreateCompany
@@ -191,6 +202,7 @@ namespace RenveFen.Logic
         /// <param name="copyTemplateCompanyID"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if NOT_YET_COMPILING // _CreateCompany exists nowhere; the other copy CompanyLogic.7.cs (which takes the client's RenveFen.Data.Company/TaxYear) is of another program
         public static async Task CreateCompany(IRenveFenDbContext db, Company company, String groupIDs, TaxYear taxYear, int initialLC, int initialFC, bool createTemplates, int copyTemplateCompanyID, LockInfo lockInfo)
         {
             {
@@ -213,6 +225,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Copies calculation groups and items into the target, recording old-to-new IDs in the
@@ -369,6 +382,7 @@ namespace RenveFen.Logic
         /// <param name="GenCTL_RTLCalcs"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.4.cs (this one calls _AddCompaniesAndCalculations, declared nowhere)
         public static async Task AddCompaniesAndCalculations(IRenveFenDbContext db, Company sourceCompany, List<CompanyInfo> newCompanyDataList, bool GenCTL_RTLCalcs, LockInfo lockInfo)
         {
             {
@@ -390,6 +404,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// UpdateCompany
@@ -399,6 +414,7 @@ namespace RenveFen.Logic
         /// <param name="groups"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.18.cs (this one calls _UpdateCompany, declared nowhere)
         public static async Task UpdateCompany(IRenveFenDbContext db, Company company, String groups, LockInfo lockInfo)
         {
             {
@@ -419,6 +435,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// DeleteCompany
@@ -428,6 +445,7 @@ namespace RenveFen.Logic
         /// <param name="roles"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.10.cs (this one calls _DeleteCompany, declared nowhere)
         public static async Task DeleteCompany(IRenveFenDbContext db, int companyID, String[] roles, LockInfo lockInfo)
         {
             {
@@ -450,6 +468,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         #endregion
 
@@ -459,15 +478,18 @@ namespace RenveFen.Logic
         /// This is a thin internal pass-through, so callers outside this class share the same
         /// check.
         /// </summary>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs
         internal static async Task<bool> IsFunctionalCurrencyHyperInflationary(IRenveFenDbContext db, int companyID, DateTime periodStartDate)
         {
             return await _IsFunctionalCurrencyHyperInflationary(db, companyID, periodStartDate);
         }
+#endif
 
         /// <summary>
         /// _recalculateForward
         /// </summary>
         /// <param name="db"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls TaxPeriodLogic._recalcTaxPeriod, declared nowhere)
         internal static async Task _recalculateForward(IRenveFenDbContext db, int companyID, DateTime startDate, LockInfo lockInfo)
         {
             {
@@ -502,6 +524,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// ChangeCompanyCurrency
@@ -511,6 +534,7 @@ namespace RenveFen.Logic
         /// <param name="changeLocal"></param>
         /// <param name="currencyID"></param>
         /// <param name="effectiveDate"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.5.cs (this one calls _ChangeCompanyCurrency, declared nowhere)
         public static async Task ChangeCompanyCurrency(IRenveFenDbContext db, int companyId, bool changeLocal, int currencyID, DateTime effectiveDate, decimal spotRate, LockInfo lockInfo)
         {
             {
@@ -541,6 +565,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// ChangeInitialCompanyCurrency
@@ -550,6 +575,7 @@ namespace RenveFen.Logic
         /// <param name="changeLocal"></param>
         /// <param name="currencyID"></param>
         /// <param name="lockInfo"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.5.cs (this one calls _ChangeInitialCompanyCurrency, declared nowhere)
         public static async Task ChangeInitialCompanyCurrency(IRenveFenDbContext db, int companyID, bool changeLocal, int currencyID, LockInfo lockInfo)
         {
             {
@@ -578,6 +604,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// ToggleCompanyCurrencyHI
@@ -586,6 +613,7 @@ namespace RenveFen.Logic
         /// <param name="companyID"></param>
         /// <param name="changeLocal"></param>
         /// <param name="lockInfo"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.17.cs (this one calls _ToggleCompanyCurrencyHI, declared nowhere)
         public static async Task ToggleCompanyCurrencyHI(IRenveFenDbContext db, int companyID, bool changeLocal, DateTime effectiveDate, LockInfo lockInfo)
         {
             {
@@ -609,6 +637,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// UpdateCompanyCurrency
@@ -618,6 +647,7 @@ namespace RenveFen.Logic
         /// <param name="currencyID"></param>
         /// <param name="effectiveDate"></param>
         /// <param name="lockInfo"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls _UpdateCompanyCurrency, declared nowhere)
         public static async Task UpdateCompanyCurrency(IRenveFenDbContext db, int companyCurrencyID, int currencyID, DateTime? effectiveDate, LockInfo lockInfo)
         {
             {
@@ -643,6 +673,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// DeleteCompanyCurrency
@@ -650,6 +681,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyCurrencyID"></param>
         /// <param name="lockInfo"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.11.cs (this one calls _DeleteCompanyCurrency, declared nowhere)
         public static async Task DeleteCompanyCurrency(IRenveFenDbContext db, int companyCurrencyID, LockInfo lockInfo)
         {
             {
@@ -671,6 +703,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// ReCalculateCompany
@@ -678,6 +711,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyID"></param>
         /// <param name="lockInfo"></param>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs
         public static async Task ReCalculateCompany(IRenveFenDbContext db, int companyID, LockInfo lockInfo)
         {
             {
@@ -700,6 +734,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// CreateCompanyCurrencyXML
@@ -707,6 +742,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyID"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.8.cs (this one calls _createCompanyCurrencyXML, declared nowhere)
         internal static async Task<GridResult> CreateCompanyCurrencyXML(IRenveFenDbContext db, int companyID)
         {
             {
@@ -715,6 +751,7 @@ namespace RenveFen.Logic
                 return await _createCompanyCurrencyXML(db, companyID);
             }
         }
+#endif
     }
     #endregion
 }

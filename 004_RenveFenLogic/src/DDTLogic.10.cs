@@ -8,6 +8,7 @@ using RenveFen.Framework.Model.Entities;
 namespace RenveFen.Logic {
 	public static partial class DDTLogic {
 
+#if NOT_YET_COMPILING // another model: DDTView.BaseCalcID exists nowhere; its other copy DDTLogic.2.cs is another model too
 		public static async Task<List<DDTItem>> GetDDT_VA_Items(IRenveFenDbContext db, int taxPeriodId) {
 			var thisCalcHeader = await db.SelectCalcHeaderByTaxPeriod(taxPeriodId);
 			var thisDTCItemList = await db.SelectDTCItems(thisCalcHeader.Id);
@@ -36,6 +37,7 @@ namespace RenveFen.Logic {
 			returnList = new List<DDTItem>(returnList.Distinct());
 			return returnList;
 		}
+#endif
 
 	}
 }

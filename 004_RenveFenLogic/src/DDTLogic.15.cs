@@ -68,9 +68,9 @@ namespace RenveFen.Logic
                     x.TableName = "DDTItem";
 
                     if (fc)
-                        x.FCValue = Math.Round(value, decimalPlaces);
+                        x.FCCurrentYearValue = Math.Round(value, decimalPlaces);
                     else
-                        x.SADValue = Math.Round(value, decimalPlaces);
+                        x.CurrentYearValue = Math.Round(value, decimalPlaces);
                 });
                 
                 // Saved before recalculation so CalculateDDT reads the new value.

@@ -71,7 +71,7 @@ namespace RenveFen.Logic
 #endif
 
         //get Deferred valuation allowance totals
-#if OTHER_VERSION // the copy chosen is DDTLogic.11.cs (fits the model; waits on CalculationLogic.CalculateDDT); this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
+#if OTHER_VERSION // the copy built is DDTLogic.11.cs (fits the model); this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
         public static async Task<Tuple<decimal, decimal, decimal>> GetDDT_VA_Totals(IRenveFenDbContext db, int taxPeriodId)
         {
             // Returns (current, previous, change) for the period's valuation-allowance items. With
@@ -103,7 +103,7 @@ namespace RenveFen.Logic
 #endif
 
         //get deferred valuation allowance totals associated to a DTC
-#if OTHER_VERSION // the copy chosen is DDTLogic.9.cs (fits the model but DDTView.IsDefault); this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
+#if OTHER_VERSION // the copy built is DDTLogic.9.cs; this one reads SharedConstants, DDTItem.ClassificationType/DDTCalculation
         public static async Task<Tuple<decimal, decimal, decimal>> GetDDT_VA_Item(IRenveFenDbContext db, int taxPeriodId, DDTItem item)
         {
             // Same totals as GetDDT_VA_Totals, but limited to rows that share the given item's
@@ -169,7 +169,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy chosen is DDTLogic.11.cs (waits on CalculationLogic.CalculateDDT); this one calls TableTypes, db.ExecuteStoredProcedureNonQueryAsync/GetConnectionString (exist nowhere)
+#if OTHER_VERSION // the copy built is DDTLogic.11.cs; this one calls TableTypes, db.ExecuteStoredProcedureNonQueryAsync/GetConnectionString (exist nowhere)
         /// <summary>
         /// Links the given DTC items to one deferred item through spDDTMappings. The lock details
         /// let the procedure check or take record locks under this user's session.
@@ -230,7 +230,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (TableTypes, UnmapInfo, db.ExecuteStoredProcedureNonQueryAsync exist nowhere); its other copy is DDTLogic.14.cs (waits on CalculationLogic.CalculateDDT)
+#if OTHER_VERSION // the copy built is DDTLogic.14.cs; this one is written for another model (TableTypes, UnmapInfo, db.ExecuteStoredProcedureNonQueryAsync exist nowhere)
         /// <summary>
         /// Removes mappings through spDDTMappingsDelete, under the same locking parameters as
         /// MapItems.
@@ -301,7 +301,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is DDTLogic.5.cs; this one calls NewDDTDisplayColumns/NewUIDataHandler (exist nowhere)
+#if OTHER_VERSION // the copy built is DDTLogic.5.cs; this one calls NewDDTDisplayColumns/NewUIDataHandler (exist nowhere)
         /// <summary>
         /// Runs the mapping-view display procedure and parses its XML into grid results, using the
         /// shared DDT column set.
@@ -321,7 +321,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is DDTLogic.9.cs; this one calls SharedConstants, db.ExecuteStoredProcedureCommandXMLAsync (exist nowhere)
+#if OTHER_VERSION // the copy built is DDTLogic.9.cs; this one calls SharedConstants, db.ExecuteStoredProcedureCommandXMLAsync (exist nowhere)
         /// <summary>
         /// Returns raw XML from spDDTDisplay in mapping mode. No tax period is sent here, unlike
         /// GetDDTXML.

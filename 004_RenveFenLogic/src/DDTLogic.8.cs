@@ -21,6 +21,7 @@ namespace RenveFen.Logic
         #region GET
 
         #region GetDDTMappingData
+#if NOT_YET_COMPILING // another model: CalcItemType exists nowhere; the other copies ddtLogic.7.cs/DDTLogic.2.cs are other models too
         public static async Task<DDTMappingDataDto> GetDDTMappingData(IRenveFenDbContext db, int viewId)
         {
             using (_Log.EnterExitLog())
@@ -68,12 +69,14 @@ namespace RenveFen.Logic
                 };
             }
         }
+#endif
         #endregion
         #endregion GET
 
         #region PUT
 
         #region SaveMappings
+#if NOT_YET_COMPILING // another model: ItemMappingDto.DDTItemID/DTCItemID/DDTMappingID, DDTMapping.HandlingLevel/Origin/OverriddenAt/OverriddenBy, MappingOrigin, DateUtils, TextConstants, GridResult.AddSuccess, db.TransferLock/GetActiveUser exist nowhere
         public static GridResult SaveMappings(IRenveFenDbContext db, int viewId, IEnumerable<ItemMappingDto> add, IEnumerable<ItemMappingDto> edit, IEnumerable<ItemMappingDto> delete, LockInfo lockInfo, params string[] roles)
         {
             using (_Log.EnterExitLog())
@@ -140,9 +143,11 @@ namespace RenveFen.Logic
                 return gridResult;
             }
         }
+#endif
         #endregion
 
         #region CopyMappingFromPreviousYear
+#if NOT_YET_COMPILING // calls UpdateDdtMapping (above, another model)
         public static async Task<string> CopyMappingFromPreviousYear(IRenveFenDbContext db, int viewId, bool mapFromPreviousDTC, LockInfo lockInfo, params string[] roles)
         {
             using (_Log.EnterExitLog())
@@ -262,7 +267,9 @@ namespace RenveFen.Logic
                 return null;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: CalcItemBase (a base of DTCItem/DDTItem carrying DTCItemID) exists nowhere
         private static string UpdateDdtMapping(IRenveFenDbContext db, int viewId, DDTItem currentYearDdtItem, IEnumerable<CalcItemBase> currentYearSrcItems, IList<DDTMapping> existingDdtMappings, LockInfo lockInfo, params string[] roles)
         {
             // Branches on how many current-year source items matched. Zero drops any existing
@@ -322,6 +329,7 @@ namespace RenveFen.Logic
             db.SaveChanges(lockInfo, roles);
             return null;
         }
+#endif
         #endregion
         #endregion
     }

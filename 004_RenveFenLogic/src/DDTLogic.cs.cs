@@ -13,7 +13,6 @@ namespace RenveFen.Logic
 {
     public static partial class DDTLogic
     {
-#if NOT_YET_COMPILING // CalculationType.DDT: the CalculationType enum (002) has no DDT member (asked in session3-002-from-logic-calc.txt)
         /// <summary>
         /// Returns whether the DDT calculation for the tax period may be edited by a user holding
         /// any of the given roles. Single throws unless exactly one DDT header exists for the
@@ -25,7 +24,7 @@ namespace RenveFen.Logic
 
             var calcHeader = db.CalcHeader
                 .Include(x => x.Company)
-                .Single(ch => ch.TaxPeriodId == taxPeriodID && ch.CalculationTypeId == (int)CalculationType.DDT);
+                .Single(ch => ch.TaxPeriodId == taxPeriodID && ch.CalculationTypeId == (int)RenveFen.Data.CalculationType.DDT);
 
             // Preparers may edit only while the calculation is New or Needs Adjustments.
             if ((roles.Contains("Preparer") || roles.Contains("Preparer (Capture Only)")) && (calcHeader.CalculationStateId == calcStates.FilterByName("New").CalculationStateID || calcHeader.CalculationStateId == calcStates.FilterByName("Needs Adjustments").CalculationStateID))
@@ -43,7 +42,6 @@ namespace RenveFen.Logic
             return false;
             
         }
-#endif
 
         #region Core
 
@@ -115,7 +113,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId); no other copy fits either (ddtLogic.7.cs, DDTLogic.14.cs)
+#if OTHER_VERSION // the copy built is ddtLogic.7.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
         public static async Task DeleteDDTView(IRenveFenDbContext db, int viewId, LockInfo lockInfo)
         {
             DDTView destintationView = db.DDTView.Include(x => x.CalculationGroup)
@@ -236,7 +234,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId); no other copy fits either (ddtLogic.7.cs, DDTLogic.14.cs)
+#if OTHER_VERSION // the copy built is DDTLogic.14.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
         /// <summary>
         /// Carries custom mappings forward from every editable, non-journal view whose tax year is
         /// one less than the target view's year. Views from any header in that year are scanned.

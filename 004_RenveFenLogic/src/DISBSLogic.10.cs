@@ -28,6 +28,7 @@ namespace RenveFen.Logic
 
         #region Public Methods
 
+#if OTHER_VERSION // the copy built is DISBSLogic.2.cs
         /// <summary>
         ///     Deletes a specified DISBS view and its associated data asynchronously.
         /// </summary>
@@ -98,6 +99,7 @@ namespace RenveFen.Logic
 
             Logger.TraceLeave();
         }
+#endif
 
         /// <summary>
         ///     Retrieves the XML representation of DISBS mappings for a given view asynchronously.
@@ -170,6 +172,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // its CreateDISBSXML stands only in DISBSLogic.3.cs, written for another program (GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere)
         /// <summary>
         /// Retrieves the XML representation of a DISBS View.
         /// </summary>
@@ -210,6 +213,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
         #endregion
     }
 }

@@ -71,7 +71,7 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, splitMapping.DISBSSplitMappingID, lockInfo.UserID, splitMapping, x =>
                     {
                         x.DISBSSplitMappingItemID = splitItemID;
-                        x.ICFieldID = icItem.ID;
+                        x.CompanyIncomeCategoryID = (int)icItem.ID;
                         x.Amount = icItem.Amount;
                     });
                 }

@@ -514,7 +514,7 @@ namespace RenveFen.Logic
 				nhq.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
-#if NOT_YET_COMPILING // maps the view to a DISBSReportGroup named "Journals" (db.DISBSGroupViewMapping/DISBSReportGroup exist nowhere); the model marks the journal view with DISBSView.UseForJournals, as the other copy in DISBSLogic.6.cs does (listed out with its CloneView)
+#if OTHER_VERSION // the copy built is DISBSLogic.6.cs (marks the journal view with DISBSView.UseForJournals, as the model does); this one maps the view to a DISBSReportGroup named "Journals" (db.DISBSGroupViewMapping/DISBSReportGroup exist nowhere)
 		/// <summary>
 		///  Changes the View that is used for the Journal Report. This means any mappings for the DISBS report group for journals will be removed, and any current journal group
 		///  mappings will be changed with the given view.

@@ -12,10 +12,9 @@ using RenveFen.Tracer.Serilog;
 
 namespace RenveFen.Logic
 {
-    using Services = Logic.Services;
-
     public static partial class DISBSLogic
     {
+#if OTHER_VERSION // the copy built is DISBSLogic.9.cs; this one reads DISBSItem.ParentItemID/RowType/Sequence (another model)
         public async static Task DeleteItem(IRenveFenDbContext db, int currentItemId, LockInfo lockInfo)
         {
             var dISBSItem = await db.DISBSItem.FirstOrDefaultAsync(f => f.DISBSItemID == currentItemId);
@@ -58,7 +57,9 @@ namespace RenveFen.Logic
             // 5, which then swaps with the row at 4.
             await Logic.DISBSLogic.MoveItem(db, newCurrentItemId, -1, lockInfo);
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.12.cs
         public async static Task MoveItem(IRenveFenDbContext db, int currentItemId, int movementCount, LockInfo lockInfo)
         {
             var currentItem = await db.DISBSItem.Where(w => w.DISBSItemID == currentItemId).FirstAsync();
@@ -78,7 +79,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.5.cs
         public async static Task AddSplitItem(IRenveFenDbContext db, int viewId, string itemTitle, LockInfo lockInfo)
         {
             // New split rows are appended after the highest Sequence in the view; an empty view
@@ -98,14 +101,18 @@ namespace RenveFen.Logic
             db.DISBSItem.Add(newItem);
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.15.cs
         public async static Task UpdateSplitItem(IRenveFenDbContext db, int disbsSplitMappingItemID, string description, LockInfo lockInfo)
         {
             var mappingItem = await db.DISBSSplitMapping.Where(w => w.DISBSSplitMappingItemID == disbsSplitMappingItemID).FirstOrDefaultAsync();
             mappingItem.PredecessorItemDescription = description;
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.9.cs
         public async static Task DeleteSplitItem(IRenveFenDbContext db, int taxPeriodID, int splitItemID, LockInfo lockInfo)
         {
             var taxPeriod = await db.TaxPeriod.Where(w => w.TaxPeriodID == taxPeriodID).FirstAsync();
@@ -120,7 +127,9 @@ namespace RenveFen.Logic
             }
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.11.cs; this one reads DISBSSplitMapping.CTCItemID/DISBSSplitItemID, MapInfo.ItemID/ViewID (another model)
         public async static Task MapSplitItems(IRenveFenDbContext db, int splitItemID, List<MapInfo> icItems, LockInfo lockInfo)
         {
             foreach (var item in icItems)
@@ -142,7 +151,9 @@ namespace RenveFen.Logic
             }
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.14.cs
         public async static Task UnmapSplitItems(IRenveFenDbContext db, List<MapInfo> mapItems, LockInfo lockInfo)
         {
             foreach (var item in mapItems)
@@ -155,7 +166,9 @@ namespace RenveFen.Logic
             }
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.13.cs
         /// <summary>
         /// Links unmapped DISBS rows to CTC items in passes from strictest to loosest: item name,
         /// then name and title, then name, title and direct flag, then the prior period's mappings.
@@ -370,6 +383,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Adds and saves a DISBS mapping at once, storing the CTC item either as the prior-year
@@ -403,6 +417,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy built is DISBSLogic.11.cs
         /// <summary>
         /// Only the first entry of ctItems is used; an empty list throws.
         /// </summary>
@@ -473,7 +488,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.13.cs
         /// <summary>
         /// Only the first entry of mapItems is used, and its ItemID is matched against DISBS item
         /// IDs and CTC item IDs alike.
@@ -549,7 +566,9 @@ namespace RenveFen.Logic
             // applied.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.8.cs; this one is another program (GridLogic, GridIDs, GridResult.Mode/XML)
         internal async static Task<GridResult> CreateDISBSSplitMappingXML(IRenveFenDbContext db, int viewId, LockInfo lockInfo, string[] roles)
         {
             GridResult result = new GridResult();
@@ -565,14 +584,18 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.10.cs
         public async static Task<string> GetDISBSSplitMappingXML(IRenveFenDbContext db, int viewId, LockInfo lockInfo, string[] roles)
         {
             GridResult result = await CreateDISBSSplitMappingXML(db, viewId, lockInfo, roles);
 
             return result.XML;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.7.cs; this one is another program (GridLogic, GridIDs, GridResult.Mode/XML)
         internal async static Task<GridResult> CreateDISBSMappingXML(IRenveFenDbContext db, int viewId, bool forPreviousYear, LockInfo lockInfo, string[] roles)
         {
             GridResult result = new GridResult();
@@ -588,13 +611,16 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DISBSLogic.10.cs
         public async static Task<string> GetDISBSMappingXML(IRenveFenDbContext db, int viewId, bool forPreviousYear, LockInfo lockInfo, string[] roles)
         {
             GridResult result = await CreateDISBSMappingXML(db, viewId, forPreviousYear, lockInfo, roles);
 
             return result.XML;
         }
+#endif
 
         /// <summary>
         /// Null on both sides counts as unchanged; null on one side only, or two different values,
@@ -644,6 +670,7 @@ namespace RenveFen.Logic
             return false;
         }
 
+#if NOT_YET_COMPILING // another program: GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere (no other copy)
         internal async static Task<GridResult> CreateDISBSXML(
               IRenveFenDbContext db
             , RenveFen.Logic.Services.IServerVersionInfoService serverVersionInfoService
@@ -707,7 +734,9 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is DISBSLogic.10.cs (waits on CreateDISBSXML, above); this one reads GridResult.XML (exists nowhere)
         public async static Task<string> GetDISBSXML(
                IRenveFenDbContext db
              , Services.IServerVersionInfoService serverVersionInfoService
@@ -725,5 +754,6 @@ namespace RenveFen.Logic
 
             return result.XML;
         }
+#endif
     }
 }

@@ -18,6 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class DISBSLogic
     {
+#if NOT_YET_COMPILING // private and uncalled; it calls Row.Create(headerRow:...) / AddCell(keyBind:...) forms whose meaning nothing in the repo holds
         /// <summary>
         /// Builds one section's rows: a blank spacer row, a group header row whose cells are filled
         /// only after the loop, then one row per calculation item in Sequence order, with optional
@@ -257,5 +258,6 @@ namespace RenveFen.Logic
 
             return rows;
         }
+#endif
     }
 }

@@ -133,7 +133,7 @@ namespace RenveFen.Logic
                     x.CreatedByUserID = lockInfo.UserID;
                     x.DateCreated = DateTime.Now;
                     x.DISBSViewID = viewId;
-                    x.DisplayText = itemTitle;
+                    x.Description = itemTitle;
                     x.ModifiedByUserID = lockInfo.UserID;
                     x.DateModified = x.DateCreated;
                 });
@@ -151,6 +151,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another model: DISBSView.CreatedByUserID/DateCreated/ModifiedByUserID/DateModified/DisplayText/Sequence, ModifyHelper.SequenceDISBSViews exist nowhere
         public static async Task<int> AddView(IRenveFenDbContext db, string newViewTitle, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -190,6 +191,7 @@ namespace RenveFen.Logic
 
             return newJournalViewId;
         }
+#endif
         #endregion
     }
 }

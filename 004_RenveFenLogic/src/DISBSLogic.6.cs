@@ -17,6 +17,7 @@ namespace RenveFen.Logic
         private static readonly LoggerAdapter logger =
             LogManagerAdapter.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().ReflectedType);
 
+#if NOT_YET_COMPILING // another model: DISBSItem.CategoryCode/CategoryLayer/CategoryLeg/DisplayOrder/Indent/IsSubtotal/..., DISBSMapping.MappingID, DISBSSplitMapping members exist nowhere; its other copy in DISBSLogic.2.cs calls DISBSView.CloneView (exists nowhere)
         /// <summary>
         /// Copies a view with its lines, account mappings and split mappings under the same header,
         /// saves, then recalculates the header's tax period. Returns the new view's ID.
@@ -133,6 +134,7 @@ namespace RenveFen.Logic
                 return newDISBSView.DISBSViewID;
             }
         }
+#endif
 
         /// <summary>
         /// Makes the given view the only one in its header that feeds journals, removes the journal

@@ -6,6 +6,7 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using User = RenveFen.Framework.Model.Entities.User;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
@@ -55,7 +56,7 @@ namespace RenveFen.Logic
             /* 2016-05-18: TFS 29151: the calculation must be selected from the taxperiod on the calculation view
                  * and not the latest calculation available
                  */
-            TaxPeriod taxPeriod = await db.SelectTaxPeriod(view.DISBSHeader.TaxPeriodID);
+            TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, view.DISBSHeader.TaxPeriodID);
             // taxYear always belongs to the view's own period, even in previous-year mode, while
             // calcState and the item lists follow ctc.
             TaxYear taxYear = db.SelectTaxYear(taxPeriod.TaxYearID);

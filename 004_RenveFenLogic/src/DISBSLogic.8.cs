@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Data.Grid;
 using RenveFen.Framework.Model.Entities;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 
@@ -58,11 +59,11 @@ namespace RenveFen.Logic
                 LockInfo = (lockAcquired) ? string.Empty : await Global.LockLogic.GetLockInfo(db, activeLock),
                 LockExpiry = Global.LockLogic.GetLockExpiry(activeLock)
             };
-            var currentLock = InitHelper.CopyFrom<Data.Lock>(lckDetails, activeLock);
-            var currentDetails = InitHelper.CopyFrom<CurrentCalculation>(new CurrentCalculation { StateName = state.StateName, Editable = isEditable }, calcHeader);
-            var header = InitHelper.CopyFrom<Data.TaxPeriod>(new Data.TaxPeriod(), view.DISBSHeader.TaxPeriod);
-            var year = InitHelper.CopyFrom<Data.TaxYear>(new Data.TaxYear(), view.DISBSHeader.TaxPeriod.TaxYear);
-            var company = InitHelper.CopyFrom<Data.Company>(new Data.Company(), view.DISBSHeader.Company);
+            var currentLock = InitHelper.CopyFrom(lckDetails, activeLock);
+            var currentDetails = InitHelper.CopyFrom(new CurrentCalculation { StateName = state.StateName, Editable = isEditable }, calcHeader);
+            var header = InitHelper.CopyFrom(new Data.TaxPeriod(), view.DISBSHeader.TaxPeriod);
+            var year = InitHelper.CopyFrom(new Data.TaxYear(), view.DISBSHeader.TaxPeriod.TaxYear);
+            var company = InitHelper.CopyFrom(new Data.Company(), view.DISBSHeader.Company);
 
             //mappings
             var incom = new List<CompanyIncomeCategory>(icItems);

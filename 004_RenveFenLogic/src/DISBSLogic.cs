@@ -23,7 +23,6 @@ namespace RenveFen.Logic
 {
     public static partial class DISBSLogic
     {
-#if NOT_YET_COMPILING // reads CalculationType.Normal, which exists nowhere (the 002 CalculationType has CTC, Provisional, CarbonTaxCalculation, TAXRETURN, DDT)
         internal static bool IsCalculationEditable(IRenveFenDbContext db, int taxPeriodID,
             string[] roles)
         {
@@ -55,7 +54,7 @@ namespace RenveFen.Logic
                     .CalcHeader
                     .Include(x => x.Company)
                     .Single(ch => ch.TaxPeriodId == taxPeriodID1
-                    && ch.CalculationTypeId == (int)CalculationType.Normal);
+                    && ch.CalculationTypeId == (int)CalculationTypes.CTC);
 
                 // Editing depends on the role together with the state of the Normal calculation.
                 // Preparers, including capture-only preparers, may edit only while the state is
@@ -109,7 +108,6 @@ namespace RenveFen.Logic
             }
             return result;
         }
-#endif
 
         public static bool AllMapped(IRenveFenDbContext db, int taxPeriodID,
             int disbsHeaderID, bool forPreviousYear)
@@ -226,7 +224,7 @@ namespace RenveFen.Logic
             return result;
         }
 
-#if NOT_YET_COMPILING // written for another model (DISBSHelper, CalculationApprovalDto.Message/MessageID, CalcHeader.AntilaTaxPeriodId, CTONonConformingResultsLogic exist nowhere); its other copy is DISBSLogic.11.cs (listed out)
+#if OTHER_VERSION // the copy built is DISBSLogic.11.cs; this one is written for another model (DISBSHelper, CalculationApprovalDto.Message/MessageID, CalcHeader.AntilaTaxPeriodId, CTONonConformingResultsLogic exist nowhere)
         public async static Task<CalculationApprovalDto> IsMismatch(IRenveFenDbContext db,
             int taxPeriodID, LockInfo lockInfo)
         {
@@ -332,7 +330,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (DISBSHelper, DISBSMapping.TaxPeriodID exist nowhere); its other copy is DISBSLogic.5.cs (listed out)
+#if OTHER_VERSION // the copy built is DISBSLogic.5.cs; this one is written for another model (DISBSHelper, DISBSMapping.TaxPeriodID exist nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID,
             string itemType, long itemID, int row, LockInfo lockInfo)
         {
@@ -465,7 +463,7 @@ namespace RenveFen.Logic
             return result;
         }
 
-#if NOT_YET_COMPILING // written for another model (CTCStaticLogic exists nowhere); its other copy is DISBSLogic.14.cs (listed out)
+#if OTHER_VERSION // the copy built is DISBSLogic.14.cs; this one is written for another model (CTCStaticLogic exists nowhere)
         public async static Task<bool> UpdateCellValue(IRenveFenDbContext db,
             long currentItemID, decimal value, bool prevYear,
             bool fc, LockInfo lockInfo)

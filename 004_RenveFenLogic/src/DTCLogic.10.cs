@@ -12,6 +12,8 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using AccessLock = RenveFen.Data.Lock;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 
 namespace RenveFen.Logic
@@ -19,6 +21,7 @@ namespace RenveFen.Logic
     public static partial class DTCLogic
     {
         #region OB Adjustment Row
+#if NOT_YET_COMPILING // another model: DTCItem.AdjustmentRate/AdjustmentTB/Amount/ClosingDTA/ClosingDTL/InitialDTA/.../MappingType/OBAdjustmentFC, CalcCellColour, CalcType exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Adds opening-balance adjustment rows under a screen lock. With linkedItemID set, one
         /// CALCULATED_ROW is created that copies the linked item's rates. Otherwise itemCount
@@ -284,6 +287,7 @@ namespace RenveFen.Logic
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
         }
+#endif
 
         /// <summary>
         /// Decides whether a DTC item may be edited. Editing is allowed only if the item's
@@ -303,7 +307,7 @@ namespace RenveFen.Logic
                 TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
                 // Later means a start date strictly after this period's start. A period that
                 // starts on the same date is not counted.
-                IEnumerable<TaxPeriod> taxPeriods = FetchHelper.SelectTaxPeriodsByCompany(db, calcHeader.CompanyId).Where(x => x.TaxPeriodStartDate > taxPeriod.TaxPeriodStartDate);
+                IEnumerable<TaxPeriod> taxPeriods = FetchHelper.SelectTaxPeriodsByCompany(db, calcHeader.CompanyId).Where(x => x.StartDate > taxPeriod.StartDate);
                 // When no later period exists, nothing downstream depends on the row, so it is
                 // editable.
                 if (!taxPeriods.Any())
@@ -319,7 +323,7 @@ namespace RenveFen.Logic
                     // In each later period, the row is matched by NodeCode within the group that
                     // has the same GroupCode. If any later period has no such row, editing is
                     // refused.
-                    if (itemsInHeader.FilterByGroup(groupInHeader.CalculationGroupID).FirstOrDefault(x => x.NodeCode == calcItem.NodeCode) == null)
+                    if (itemsInHeader.FilterByGroup(groupInHeader.CalculationGroupID).FirstOrDefault(x => x.TemplateItemCode == calcItem.TemplateItemCode) == null)
                         return false;
                 }
                 result = true;

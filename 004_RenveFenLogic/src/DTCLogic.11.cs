@@ -10,6 +10,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -21,7 +22,7 @@ namespace RenveFen.Logic
         /// <summary>
         ///     Creates the prior year adjustment xml;
         /// </summary>
-        public static async Task<GridResult> CreateAdjustmentXML(IRenveFenDbContext db, int itemID, long calcHeaderID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, params string[] roles)
+        public static async Task<GridResult> CreateAdjustmentXML(IRenveFenDbContext db, int calcHeaderID, long itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, params string[] roles)
         {
             // Populate fields.
             var roundingDecimals = await GlobalLogic.GetDecimalPlaces(db);
@@ -210,70 +211,70 @@ namespace RenveFen.Logic
             }
             // The title spans every column.
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("Item"),
+                index: calcColumnList.ColumnIndex("Item"),
                 value: title,
-                columnSpan: calcColumnList.Count,
-                styleName: StyleName.DataGridView_PTB_Header);
+                spanColumns: calcColumnList.Count,
+                style: StyleName.DataGridView_PTB_Header);
             calcRowList.AddRow(row++, null, true, true, true, null, null, null, null, null, cellList, null);
 
             // Movement and Calculated Amounts Header Row.
             cellList = new CellList();
             // Spans the two movement columns, TDMovement and CTCMovement.
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("TDMovement"),
+                index: calcColumnList.ColumnIndex("TDMovement"),
                 value: "Movement",
-                columnSpan: 2,
-                styleName: StyleName.DataGridView_Header_Text_Right);
+                spanColumns: 2,
+                style: StyleName.DataGridView_Header_Text_Right);
             // Spans seven columns, from OBCalculated through OpeningDT, including the spacer
             // between them.
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OBCalculated"),
+                index: calcColumnList.ColumnIndex("OBCalculated"),
                 value: taxYear.Description + " Opening Balances",
-                columnSpan: 7,
-                styleName: StyleName.DataGridView_Header_Text_Right);
+                spanColumns: 7,
+                style: StyleName.DataGridView_Header_Text_Right);
             calcRowList.AddRow(row++, null, true, true, null, null, null, null, null, null, cellList, null);
 
             // Column Header Row.
             cellList = new CellList();
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("TDMovement"),
+                index: calcColumnList.ColumnIndex("TDMovement"),
                 value: "TD Mvt",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Temporary Difference");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Temporary Difference");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("CTCMovement"),
+                index: calcColumnList.ColumnIndex("CTCMovement"),
                 value: "CTC Mvt",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "CTC");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "CTC");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OBCalculated"),
+                index: calcColumnList.ColumnIndex("OBCalculated"),
                 value: "TD Calculated",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Calculated Temporary Difference");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Calculated Temporary Difference");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OpeningCA"),
+                index: calcColumnList.ColumnIndex("OpeningCA"),
                 value: "CA\nDr / (Cr)",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Carrying Amount");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Carrying Amount");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OpeningTB"),
+                index: calcColumnList.ColumnIndex("OpeningTB"),
                 value: "TB\nDr / (Cr)",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Tax Base");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Tax Base");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OpeningTD"),
+                index: calcColumnList.ColumnIndex("OpeningTD"),
                 value: "TD",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Temporary Difference");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Temporary Difference");
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OpeningRate"),
+                index: calcColumnList.ColumnIndex("OpeningRate"),
                 value: "Rate (%)",
-                styleName: StyleName.DataGridView_Header_Text_Right);
+                style: StyleName.DataGridView_Header_Text_Right);
             cellList.AddCell<string>(
-                columnId: calcColumnList.ColumnIndex("OpeningDT"),
+                index: calcColumnList.ColumnIndex("OpeningDT"),
                 value: "DT\nDr / (Cr)",
-                styleName: StyleName.DataGridView_Header_Text_Right,
-                name: "Deferred Tax");
+                style: StyleName.DataGridView_Header_Text_Right,
+                toolTip: "Deferred Tax");
             calcRowList.AddRow(row++, null, true, true, true, null, null, null, null, null, cellList, null);
             // The currency row appears only in foreign currency mode, so data rows start one row
             // later.
@@ -282,33 +283,33 @@ namespace RenveFen.Logic
                 // FC Currency Row.
                 cellList = new CellList();
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("TDMovement"),
+                    index: calcColumnList.ColumnIndex("TDMovement"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("CTCMovement"),
+                    index: calcColumnList.ColumnIndex("CTCMovement"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("OBCalculated"),
+                    index: calcColumnList.ColumnIndex("OBCalculated"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("OpeningCA"),
+                    index: calcColumnList.ColumnIndex("OpeningCA"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("OpeningTB"),
+                    index: calcColumnList.ColumnIndex("OpeningTB"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("OpeningTD"),
+                    index: calcColumnList.ColumnIndex("OpeningTD"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 cellList.AddCell<string>(
-                    columnId: calcColumnList.ColumnIndex("OpeningDT"),
+                    index: calcColumnList.ColumnIndex("OpeningDT"),
                     value: fcRates.CurrencyCode,
-                    styleName: StyleName.DataGridView_PTB_Header_Text_Right);
+                    style: StyleName.DataGridView_PTB_Header_Text_Right);
                 calcRowList.AddRow(row++, null, true, true, true, null, null, null, null, null, cellList, null);
             }
 
@@ -349,11 +350,11 @@ namespace RenveFen.Logic
                     // group row.
                     cellList = new CellList();
                     cellList.AddCell(
-                        columnId: calcColumnList.ColumnIndex("Item"),
-                        columnType: CellType.String,
+                        index: calcColumnList.ColumnIndex("Item"),
+                        tagType: CellType.String,
                         value: calcGroup.DisplayText,
-                        styleName: StyleName.DataGridView_Group_Header_Text_Left,
-                        id: currentItem.DTCItemID);
+                        style: StyleName.DataGridView_Group_Header_Text_Left,
+                        tagValue: currentItem.DTCItemID);
                     calcRowList.AddRow(row++, null, true, null, true, currentItem.CalculationGroupID, null, null, null, null, cellList, null);
 
                     // Item cells.
@@ -366,10 +367,10 @@ namespace RenveFen.Logic
                         cellList = new CellList();
 
                         cellList.AddCell(
-                            columnId: calcColumnList.ColumnIndex("Item"),
-                            columnType: CellType.Text,
+                            index: calcColumnList.ColumnIndex("Item"),
+                            tagType: CellType.Text,
                             value: calcItem.DisplayText,
-                            id: item.DTCItemID);
+                            tagValue: item.DTCItemID);
 
                         if (inFC == true)
                         {
@@ -391,76 +392,76 @@ namespace RenveFen.Logic
                             var unmappedItemExists = Math.Round(dtc, 2) != Math.Round(dtcMapped, 2);
 
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("TDMovement"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("TDMovement"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(dtc, roundingDecimals),
-                                styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
                             // CTC movement and the calculated opening TD appear only for the DTC_A
                             // group. Other groups leave these cells blank.
                             if (calcGroup.GroupCode == "DTC_A")
                             {
                                 cellList.AddCell(
-                                    columnId: calcColumnList.ColumnIndex("CTCMovement"),
-                                    columnType: CellType.Numeric,
+                                    index: calcColumnList.ColumnIndex("CTCMovement"),
+                                    tagType: CellType.Numeric,
                                     value: Math.Round(dtcMapped, roundingDecimals),
-                                    styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                    id: item.DTCItemID);
+                                    style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                    tagValue: item.DTCItemID);
 
                                 // The calculated opening TD is closing TD less the mapped
                                 // movement, for example 1000 − 250 = 750. Unlike the other amounts
                                 // it is not rounded for display.
                                 decimal ob = closingTD - dtcMapped;
                                 cellList.AddCell(
-                                    columnId: calcColumnList.ColumnIndex("OBCalculated"),
-                                    columnType: CellType.Numeric,
+                                    index: calcColumnList.ColumnIndex("OBCalculated"),
+                                    tagType: CellType.Numeric,
                                     value: ob,
-                                    styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                    id: item.DTCItemID);
+                                    style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                    tagValue: item.DTCItemID);
                             }
 
                             // The opening carrying amount is the only input in foreign currency,
                             // and it is editable only when the calculation is editable.
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningCA"),
-                                columnType: CellType.NumericInput,
+                                index: calcColumnList.ColumnIndex("OpeningCA"),
+                                tagType: CellType.NumericEditor,
                                 readOnly: !calcEditable,
                                 value: infoGridRMS.FCOpeningCA,
-                                styleName: StyleName.DataGridView_Normal_Number_Edited,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_Edited,
+                                tagValue: item.DTCItemID);
 
                             // In foreign currency the tax base is display only.
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningTB"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningTB"),
+                                tagType: CellType.Numeric,
                                 value: infoGridRMS.FCOpeningTB,
-                                styleName: StyleName.DataGridView_Normal_Number_ReadOnly,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_ReadOnly,
+                                tagValue: item.DTCItemID);
 
                             // Opening TD and DT are recalculated from the adjusted opening values,
                             // so they reflect the passed carrying amount.
                             decimal td = DTCLogic.GetTD(infoGridRMS.FCOpeningCA, infoGridRMS.FCOpeningTB);
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningTD"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningTD"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(td, roundingDecimals),
-                                styleName: StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
 
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningRate"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningRate"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(infoGridRMS.OpeningRate, roundingDecimalPC),
-                                styleName: StyleName.DataGridView_Normal_Number_Editable,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_Editable,
+                                tagValue: item.DTCItemID);
 
                             decimal deferredTax = DTCLogic.GetDT(infoGridRMS.FCOpeningCA, infoGridRMS.FCOpeningTB, infoGridRMS.OpeningRate);
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningDT"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningDT"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(deferredTax, roundingDecimals),
-                                styleName: StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
 
                             // Add the data for validation and saving.
                             Validate infoValidateRMS = new Validate
@@ -496,72 +497,72 @@ namespace RenveFen.Logic
                             var unmappedItemExists = Math.Round(dtc, 2) != Math.Round(dtcMapped, 2);
 
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("TDMovement"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("TDMovement"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(dtc, roundingDecimals),
-                                styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
                             if (calcGroup.GroupCode == "DTC_A")
                             {
                                 cellList.AddCell(
-                                    columnId: calcColumnList.ColumnIndex("CTCMovement"),
-                                    columnType: CellType.Numeric,
+                                    index: calcColumnList.ColumnIndex("CTCMovement"),
+                                    tagType: CellType.Numeric,
                                     value: Math.Round(dtcMapped, roundingDecimals),
-                                    styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                    id: item.DTCItemID);
+                                    style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                    tagValue: item.DTCItemID);
 
                                 // Calculated opening TD is closing TD less mapped movement, left
                                 // unrounded.
                                 decimal ob = closingTD - dtcMapped;
                                 cellList.AddCell(
-                                   columnId: calcColumnList.ColumnIndex("OBCalculated"),
-                                   columnType: CellType.Numeric,
+                                   index: calcColumnList.ColumnIndex("OBCalculated"),
+                                   tagType: CellType.Numeric,
                                    value: ob,
-                                   styleName: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
-                                   id: item.DTCItemID);
+                                   style: unmappedItemExists ? StyleName.DataGridView_Validation_Highlighted : StyleName.DataGridView_Normal_Number,
+                                   tagValue: item.DTCItemID);
                             }
 
                             // Both the carrying amount and the tax base are editable here, but
                             // only when the calculation is editable.
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningCA"),
-                                columnType: CellType.NumericInput,
+                                index: calcColumnList.ColumnIndex("OpeningCA"),
+                                tagType: CellType.NumericEditor,
                                 readOnly: !calcEditable,
                                 value: infoGridRMS.OpeningCA,
-                                styleName: StyleName.DataGridView_Normal_Number_Edited,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_Edited,
+                                tagValue: item.DTCItemID);
 
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningTB"),
-                                columnType: CellType.NumericInput,
+                                index: calcColumnList.ColumnIndex("OpeningTB"),
+                                tagType: CellType.NumericEditor,
                                 readOnly: !calcEditable,
                                 value: infoGridRMS.OpeningTB,
-                                styleName: StyleName.DataGridView_Normal_Number_Edited,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_Edited,
+                                tagValue: item.DTCItemID);
 
                             // Recalculated from the adjusted opening CA and TB.
                             decimal td = DTCLogic.GetTD(infoGridRMS.OpeningCA, infoGridRMS.OpeningTB);
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningTD"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningTD"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(td, roundingDecimals),
-                                styleName: StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
 
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningRate"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningRate"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(infoGridRMS.OpeningRate, roundingDecimalPC),
-                                styleName: StyleName.DataGridView_Normal_Number_Editable,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number_Editable,
+                                tagValue: item.DTCItemID);
 
                             decimal deferredTax = DTCLogic.GetDT(infoGridRMS.OpeningCA, infoGridRMS.OpeningTB, infoGridRMS.OpeningRate);
                             cellList.AddCell(
-                                columnId: calcColumnList.ColumnIndex("OpeningDT"),
-                                columnType: CellType.Numeric,
+                                index: calcColumnList.ColumnIndex("OpeningDT"),
+                                tagType: CellType.Numeric,
                                 value: Math.Round(deferredTax, roundingDecimals),
-                                styleName: StyleName.DataGridView_Normal_Number,
-                                id: item.DTCItemID);
+                                style: StyleName.DataGridView_Normal_Number,
+                                tagValue: item.DTCItemID);
 
                             // Add the data for validation and save.
                             Validate infoValidateRMS = new Validate

@@ -17,6 +17,12 @@ namespace RenveFen.Logic
     using RenveFen.Logic.Global;
     using RenveFen.Tracer;
     using RenveFen.Utilities;
+    using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+    using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+    using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+    using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+    using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+    using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
     /// <summary>
     /// Class with all the business logic for the DTC calculations.
@@ -38,11 +44,11 @@ namespace RenveFen.Logic
 
             CalcHeader calcHeader = await db.SelectCalcHeaderByTaxPeriod(taxPeriodID);
             global::RenveFen.Framework.Model.Entities.Company company = await db.SelectCompany(calcHeader.CompanyId);
-            global::RenveFen.Framework.Model.Entities.TaxPeriod taxPeriod = await db.SelectTaxPeriod(taxPeriodID);
+            global::RenveFen.Framework.Model.Entities.TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
             global::RenveFen.Framework.Model.Entities.TaxYear taxYear = db.SelectTaxYear(taxPeriod.TaxYearID);
             CTLHeader ctlHeader = db.SelectCTLHeaderByTaxPeriod(taxPeriodID);
             CTLOBHeader ctlobHeader = db.SelectCTLOBHeaderByCompany(calcHeader.CompanyId);
-            JournalHeader taxJournalHeader = db.SelectTaxJournalHeaderByCalculation(calcHeader.Id);
+            TaxJournalHeader taxJournalHeader = db.SelectTaxJournalHeaderByCalculation(calcHeader.Id);
             DDTHeader ddtHeader = db.SelectDDTHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodID);
             DISBSHeader disbsHeader = db.SelectDISBSHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodID);
             GLRHeader glrHeader = db.SelectGLRHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodID);
@@ -73,7 +79,7 @@ namespace RenveFen.Logic
             CompanyCurrency fc = db.SelectFC(company.CompanyID, taxPeriod.EndDate);
             global::RenveFen.Framework.Model.Entities.Currency fcCurrency = db.SelectCurrency(fc.CurrencyID);
             bool swapRates = false;
-            ExchangeRate exchangeRate = db.FetchExchangeRate(taxPeriodID, lc.CurrencyID, fc.CurrencyID, ref swapRates);
+            ERItem exchangeRate = db.FetchExchangeRate(taxPeriodID, lc.CurrencyID, fc.CurrencyID, out swapRates);
             string oerOpen = string.Empty;
             string oerAve = string.Empty;
 
@@ -231,28 +237,28 @@ namespace RenveFen.Logic
             if (lcCurrency.CurrencyID != fcCurrency.CurrencyID)
             {
                 // We are in the foreign currency.
-                columns.AddColumn<string>(i++, "NMI", 25, Column.ColumnTypes.pixel, 25, 10, visible: true, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<string>(i++, "NMI", 25, Column.ColumnTypes.Normal, 25, 10, visible: true, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
             }
 
             // Create the primary columns which are always necessary to display
-            columns.AddColumn<string>(i++, "Item", 300, Column.ColumnTypes.pixel, 50, 10, visible: true, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(i++, "Item", 300, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
-            columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.percent, 25, 10, null, "blank", sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(i++, "OpeningCA", 70, Column.ColumnTypes.pixel, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(i++, "OpeningTB", 70, Column.ColumnTypes.pixel, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(i++, "OpeningTD", 70, Column.ColumnTypes.pixel, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(i++, "OpeningRate", 55, Column.ColumnTypes.pixel, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(i++, "OpeningDT", 70, Column.ColumnTypes.pixel, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, 25, 10, null, "blank", sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(i++, "OpeningCA", 70, Column.ColumnTypes.Normal, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(i++, "OpeningTB", 70, Column.ColumnTypes.Normal, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(i++, "OpeningTD", 70, Column.ColumnTypes.Normal, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(i++, "OpeningRate", 55, Column.ColumnTypes.Normal, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(i++, "OpeningDT", 70, Column.ColumnTypes.Normal, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
             // The rate columns are added only with showFC. They are referenced only in the branch
             // below that is taken when showFC is set.
             if (showFC)
             {
                 // Set up the exchange rate columns.
-                columns.AddColumn<string>(i++, "FCSpacerRates", 40, Column.ColumnTypes.pixel, 40, 40, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-                columns.AddColumn<string>(i++, "FCRateLabel", 50, Column.ColumnTypes.pixel, 50, 50, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-                columns.AddColumn<string>(i++, "FCCurLabel", 70, Column.ColumnTypes.pixel, 70, 70, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-                columns.AddColumn<decimal>(i++, "FCRate", 80, Column.ColumnTypes.pixel, 80, 80, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<string>(i++, "FCSpacerRates", 40, Column.ColumnTypes.Normal, 40, 40, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<string>(i++, "FCRateLabel", 50, Column.ColumnTypes.Normal, 50, 50, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<string>(i++, "FCCurLabel", 70, Column.ColumnTypes.Normal, 70, 70, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+                columns.AddColumn<decimal>(i++, "FCRate", 80, Column.ColumnTypes.Normal, 80, 80, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
             }
 
             decimal observationBE = 0.00M;

@@ -23,6 +23,13 @@ using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using User = RenveFen.Framework.Model.Entities.User;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using Workbook = RenveFen.Data.Workbook;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic
 {
@@ -81,7 +88,7 @@ namespace RenveFen.Logic
             bool convert = false;
             // FetchExchangeRate sets convert through the ref argument. That flag decides which
             // currency code comes first in the rate label below.
-            LCUExchangeRate rateLC = FetchHelper.FetchExchangeRate(db, taxPeriodID, currencyLocal.CurrencyID, currencyReporting.CurrencyID, ref convert);
+            ERItem rateLC = FetchHelper.FetchExchangeRate(db, taxPeriodID, currencyLocal.CurrencyID, currencyReporting.CurrencyID, out convert);
 
             string description = string.Empty;
             string descriptionSwapped = string.Empty;

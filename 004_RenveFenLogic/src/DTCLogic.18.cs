@@ -15,6 +15,7 @@ namespace RenveFen.Logic
 {
   public static partial class DTCLogic
   {
+    private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Log = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DTCLogic));
     public static async Task<GridResult> CreateRateChangeXML(IRenveFenDbContext db, int calcHeaderID, long itemID, bool currentYear, decimal rate, LockInfo lockInfo, params string[] roles)
     {
       var traceArgs = new[] { Tuple.Create("traceLevel", "2")  };
@@ -128,7 +129,7 @@ namespace RenveFen.Logic
         null, null, true, true, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
       //This is a spacer column... used between closing balances and items,
-      columnList.AddColumn<string>(i++, "SpacerClosingBalances", 25, Column.ColumnTypes.Color, 25, 10,
+      columnList.AddColumn<string>(i++, "SpacerClosingBalances", 25, Column.ColumnTypes.Spacer, 25, 10,
         null, "blank", null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
       //Closing balances
@@ -148,7 +149,7 @@ namespace RenveFen.Logic
         null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
       //This is a spacer column... used between closing and opening balances,
-      columnList.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Color, 25, 10,
+      columnList.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, 25, 10,
         null, "blank", null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
       //Opening balances

@@ -24,11 +24,14 @@ namespace RenveFen.Logic
     {
         #region Logger Attributes
 
+#if OTHER_VERSION // the field built is in DTCLogic.31.cs
         private static LoggerAdapter _logger = LogManagerAdapter.GetLogger(typeof(DTCLogic));
+#endif
 
         #endregion
 
 
+#if NOT_YET_COMPILING // another program: DTCInfo.Key, EnumRowType, CurrentCalculation/GLR/DDT/DISBS/CTL of another model, IRenveFenDbContext.GetCalcHeaderByIdAsync/GetCTLHeaderByIdAsync/GetCalculationGroups/ComputeAuditLogHash exist nowhere (uncalled)
         /// <summary>
         /// Builds the deferred tax credit grid for one item of one calculation. It returns the
         /// columns, the formatted rows and styles, the calculation status flags, the lock holder
@@ -456,5 +459,6 @@ namespace RenveFen.Logic
                 ConstMessageFrame = messageFrame
             };
         }
+#endif
     }
 }

@@ -11,6 +11,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Tracer.Serilog.Adapters;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
 
 namespace RenveFen.Logic
 {
@@ -40,14 +41,14 @@ namespace RenveFen.Logic
             {
                 obj.DTCItemID = dtcItemID;
                 obj.Sequence = sequence;
-                obj.OperationCode = operation;
-                obj.OperationJournal = journal;
-                obj.FromTB = fromTD;
-                obj.ToTB = toTD;
+                obj.Operation = operation;
+                obj.Journal = journal;
+                obj.FromTD = fromTD;
+                obj.ToTD = toTD;
                 obj.FromRate = fromRate;
                 obj.ToRate = toRate;
-                obj.CreateUserID = lockInfo.UserID;
-                obj.ModifyUserID = lockInfo.UserID;
+                obj.CreatedByUserID = lockInfo.UserID;
+                obj.ModifiedByUserID = lockInfo.UserID;
             });
         }
         #endregion
@@ -65,12 +66,12 @@ namespace RenveFen.Logic
         {
             foreach (var paste in cellValues)
             {
-                var item = await db.DTCItem.FindAsync(paste.ID);
+                var item = await db.DTCItem.FindAsync(paste.CalculationItemID);
                 LogLogic.LogChange<DTCItem>(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, (obj) =>
                 {
-                    obj.ClosingCA = paste.ClosingCA;
-                    obj.ClosingTB = paste.ClosingTB;
-                    obj.ModifyUserID = lockInfo.UserID;
+                    obj.ClosingCA = paste.CCA;
+                    obj.ClosingTB = paste.CTB;
+                    obj.ModifiedByUserID = lockInfo.UserID;
                 });
                 // Each pasted row is saved on its own, so a failure partway through leaves the
                 // earlier rows saved. An unknown ID gives a null item and throws.
@@ -78,6 +79,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another model: its old-method journal posting writes CompanyJournal.DTCMappingID/Journal/Direction/JournalType/JournalCode/HasTaxJournal/DTCItemID and TaxJournalItem.CompanyID/HeaderID/DrAccountCode/CrAccountCode/Adjustment/Amount/RecordedForeign/Direction/JournalCode, EnumDirection (the 005 CompanyJournal is a journal definition, TaxJournalItem has DR/CR values): exist nowhere
         /// <summary>
         /// Updates CA and/or TD of an <see cref="DTCItem"/>. Changes are not saved to the database.
         /// </summary>
@@ -189,10 +191,12 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             }
         }
+#endif
         #endregion
 
         #region Swap
 
+#if OTHER_VERSION // the copy built is DTCLogic.36.cs (recalculates; flips DTCItem.IsNonMonetary); this one flips DTCItem.IsFC, which exists nowhere
         /// <summary>
         /// Swap the values of the <see cref="DTCItem"/> without recalculating.
         /// </summary>
@@ -210,11 +214,13 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         #endregion
 
         #region CalculationItem
 
+#if NOT_YET_COMPILING // another model: CalculationItem.CalculationHeaderID/LinkedItemID/MapDetail, DTCItem.DTC exist nowhere
         /// <summary>
         /// Private method to detach a <see cref="CalculationItem"/>. The item and all its linked items will be detached.
         /// </summary>
@@ -267,7 +273,9 @@ namespace RenveFen.Logic
 
             return calculationItemID;
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: XmlDataGridMultiplePaste.ID/Label/LinkedItemID/LinkedCalcHeaderID, CalculationLogic2 exist nowhere; needs _detachCalculationItem (above); its other copy DTCLogic.37.cs waits on the same _detachCalculationItem
         /// <summary>
         /// Changes the items in a <see cref="DTCCalculationGroup"/>.
         /// </summary>
@@ -308,11 +316,13 @@ namespace RenveFen.Logic
 
             return messages;
         }
+#endif
 
         #endregion
 
         #region CalculationGroup
 
+#if OTHER_VERSION // the copy built is DTCLogic.9.cs
         /// <summary>
         /// Adds a new <see cref="DTCCalculationGroup"/>.
         /// </summary>
@@ -380,7 +390,9 @@ namespace RenveFen.Logic
                 });
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is DTCLogic.23.cs (waits on _detachCalculationItem); this one reads CalculationItem.CalculationHeaderID/DTCItemID/LinkedItemID, DTCItem.DTC, LogLogic.ExecuteAudited (exist nowhere)
         /// <summary>
         /// Deletes items in a <see cref="DTCCalculationGroup"/>.
         /// </summary>
@@ -437,6 +449,7 @@ namespace RenveFen.Logic
                 await LogLogic.ExecuteAudited(db, deleteItems, CancellationToken.None);
             }
         }
+#endif
 
         #endregion
 
@@ -458,7 +471,7 @@ namespace RenveFen.Logic
                 obj.OpeningCA = item.ClosingCA;
                 obj.OpeningTB = item.ClosingTB;
                 obj.CarryOverMode = true;
-                obj.ModifyUserID = lockInfo.UserID;
+                obj.ModifiedByUserID = lockInfo.UserID;
             });
 
             await db.SaveChangesAsync();
@@ -467,6 +480,7 @@ namespace RenveFen.Logic
 
         #region Sequence
 
+#if OTHER_VERSION // the copy built is DTCLogic.32.cs
         /// <summary>
         /// Moves the sequence of a <see cref="CalculationItem"/> one sequence slot higher.
         /// </summary>
@@ -510,7 +524,9 @@ namespace RenveFen.Logic
             // the top.
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.32.cs
         /// <summary>
         /// Moves the sequence of a <see cref="CalculationItem"/> one sequence slot lower.
         /// </summary>
@@ -550,7 +566,9 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.35.cs; this one reads CalculationItem.CalculationHeaderID/DTCItemID, DTCItem.IsFC/DTC, CalculationLogic2, EnumDetailLevel, EnumCategory (exist nowhere)
         /// <summary>
         /// Swap DTM/DTL at a <see cref="CalculationItem"/>; FC/equivalent and the items become non-monetary, and vice versa.
         /// </summary>
@@ -599,10 +617,12 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         #endregion
 
         #region FCA
 
+#if OTHER_VERSION // the copy built is DTCLogic.26.cs; this one reads db.CalculationHeader/DTCFCAItem, EnumFCA (exist nowhere)
         /// <summary>
         /// Executes FCA, splitting the total of a <see cref="DTCItem"/> into FCA categories.
         /// </summary>
@@ -676,6 +696,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         #endregion
 
@@ -694,14 +715,15 @@ namespace RenveFen.Logic
             var dtcMap = db.DTCMapping.Create();
             LogLogic.LogChange<DTCMapping>(db.TransactionID, dtcMap.DTCMappingID, lockInfo.UserID, dtcMap, (obj) =>
             {
-                obj.CalculationHeaderID = calcHeaderID;
-                obj.DTCalculationItemID = dtCalculationItemID;
-                obj.CTCalculationItemID = ctCalculationItemID;
-                obj.ModifyUserID = lockInfo.UserID;
+                obj.CalcHeaderID = calcHeaderID;
+                obj.DTCItemID = dtCalculationItemID;
+                obj.CTCItemID = ctCalculationItemID;
+                obj.ModifiedByUserID = lockInfo.UserID;
             });
             return dtcMap;
         }
 
+#if NOT_YET_COMPILING // another model: MapDetail (entity/set), CalculationHeader, CalculationItem.CalculationHeaderID/Label/MapDetailID/LinkedItemID, MapInfo.AccountID/AccountCode exist nowhere (no other copy)
         /// <summary>
         /// Maps items together into one CT item.
         /// </summary>
@@ -756,7 +778,9 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.36.cs
         /// <summary>
         /// Unmaps items that previously mapped together.
         /// </summary>
@@ -780,6 +804,7 @@ namespace RenveFen.Logic
             }
             await db.SaveChangesAsync();
         }
+#endif
         #endregion
     }
 }

@@ -227,20 +227,20 @@ namespace RenveFen.Logic
             // a column here means updating every ColumnIndex call that uses the old name.
             int colCount = 0;
 
-            CreateHelper.AddColumn<string>(cl, colCount++, "Item", 300, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, true, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingCA", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingTB", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingTD", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingRate", 55, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingDT", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<string>(cl, colCount++, "Item", 300, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, true, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingCA", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingTB", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingTD", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingRate", 55, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "ClosingDT", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
             // This is a fixed-width blank column that visually separates the closing-balance block
             // from the opening-balance block.
-            CreateHelper.AddColumn<string>(cl, colCount++, "SpacerOpeningBalances", 25, DataDictionary.Grid.Column.ColumnTypes.Fixed, 25, 10, null, "blank", null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningCA", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningTB", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningTD", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningRate", 55, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningDT", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<string>(cl, colCount++, "SpacerOpeningBalances", 25, DataDictionary.Grid.Column.ColumnTypes.Spacer, 25, 10, null, "blank", null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningCA", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningTB", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningTD", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningRate", 55, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
+            DataDictionary.Helpers.CreateHelper.AddColumn<decimal>(cl, colCount++, "OpeningDT", 70, DataDictionary.Grid.Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
             RowList rl = new RowList();
 
@@ -252,57 +252,57 @@ namespace RenveFen.Logic
                 cells = new CellList();
                 // The title cell spans all columns (cl.Count), so it stays correct if columns are
                 // added.
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("Item"), "Deferred Tax Calculation - Split Opening Balance", DataDictionary.Grid.StyleName.Heading5, cl.Count);
-                CreateHelper.AddRow(rl, rowCount++, null, true, true, true, null, null, null, null, null, cells);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("Item"), "Deferred Tax Calculation - Split Opening Balance", DataDictionary.Grid.StyleName.Heading5, cl.Count);
+                DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, true, true, null, null, null, null, null, cells);
 
                 cells = new CellList();
                 // Each span of 5 covers exactly the CA, TB, TD, Rate and DT columns of its block.
                 // Adding a column to a block requires changing this span.
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingCA"), $"{ty.Description} Closing Balances", DataDictionary.Grid.StyleName.HeadingMid, 5);
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningCA"), $"{ty.Description} Opening Balances", DataDictionary.Grid.StyleName.HeadingMid, 5);
-                CreateHelper.AddRow(rl, rowCount++, null, true, true, null, null, null, null, null, null, cells);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingCA"), $"{ty.Description} Closing Balances", DataDictionary.Grid.StyleName.HeadingMid, 5);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningCA"), $"{ty.Description} Opening Balances", DataDictionary.Grid.StyleName.HeadingMid, 5);
+                DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, true, null, null, null, null, null, null, cells);
 
                 //CA TB TD Rate DT Headings
                 cells = new CellList();
                 // The final argument is the tooltip that spells out the abbreviation in the column
                 // heading.
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingCA"), "CA\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Carrying Amount");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingTB"), "TB\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Tax Base");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingTD"), "TD", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Temporary Difference");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingRate"), "Rate (%)", DataDictionary.Grid.StyleName.HeadingMid);
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingDT"), "DT\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Deferred Tax");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningCA"), "CA\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Carrying Amount");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningTB"), "TB\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Tax Base");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningTD"), "TD", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Temporary Difference");
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningRate"), "Rate (%)", DataDictionary.Grid.StyleName.HeadingMid);
-                CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningDT"), "DT\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Deferred Tax");
-                CreateHelper.AddRow(rl, rowCount++, null, true, true, true, null, null, null, null, null, cells);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingCA"), "CA\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Carrying Amount");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingTB"), "TB\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Tax Base");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingTD"), "TD", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Temporary Difference");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingRate"), "Rate (%)", DataDictionary.Grid.StyleName.HeadingMid);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("ClosingDT"), "DT\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Deferred Tax");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningCA"), "CA\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Carrying Amount");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningTB"), "TB\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Tax Base");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningTD"), "TD", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Temporary Difference");
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningRate"), "Rate (%)", DataDictionary.Grid.StyleName.HeadingMid);
+                DataDictionary.Helpers.CreateHelper.AddCell<string>(cells, cl.ColumnIndex("OpeningDT"), "DT\nDr / (Cr)", DataDictionary.Grid.StyleName.HeadingMid, null, null, null, null, true, "Deferred Tax");
+                DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, true, true, null, null, null, null, null, cells);
 
                 //Calculation Group Rows
                 cells = new CellList();
                 // The group heading row carries the CalculationGroupID, which ties the rows that
                 // follow to this group.
-                CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcCGRegular.DisplayText, DataDictionary.Grid.StyleName.Heading4Alt, null, null, DataDictionary.CellType.String);
-                CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcCGRegular.DisplayText, DataDictionary.Grid.StyleName.Heading4Alt, null, null, DataDictionary.CellType.String);
+                DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells);
 
                 cells = new CellList();
-                CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcAIRegular.DisplayText, DataDictionary.Grid.StyleName.Heading3, null, null, DataDictionary.CellType.EditAdd, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcAIRegular.DisplayText, DataDictionary.Grid.StyleName.Heading3, null, null, DataDictionary.CellType.EditAdd, dtcOrig.DTCItemID);
                 // When the split no longer adds up, the alternate styles (18, and 19 for the rate)
                 // are used to highlight the whole original row. Otherwise the normal styles 12 and
                 // 15 are used.
-                CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), dtcOrig.ClosingCA, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), dtcOrig.ClosingTB, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), dtcOrig.ClosingCA, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), dtcOrig.ClosingTB, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
                 // TD and DT are always recalculated from CA, TB and the rate rather than read from
                 // storage. They are rounded to the configured decimal places, while rates are
                 // rounded to the configured percentage places.
-                CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(dtcOrig.ClosingCA, dtcOrig.ClosingTB), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(dtcOrig.ClosingRate, percentagePlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(dtcOrig.ClosingCA, dtcOrig.ClosingTB, dtcOrig.ClosingRate), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), dtcOrig.OpeningCA, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), dtcOrig.OpeningTB, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(dtcOrig.OpeningCA, dtcOrig.OpeningTB), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(dtcOrig.OpeningRate, percentagePlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
-                CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(dtcOrig.OpeningCA, dtcOrig.OpeningTB, dtcOrig.OpeningRate), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(dtcOrig.ClosingCA, dtcOrig.ClosingTB), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(dtcOrig.ClosingRate, percentagePlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(dtcOrig.ClosingCA, dtcOrig.ClosingTB, dtcOrig.ClosingRate), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), dtcOrig.OpeningCA, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), dtcOrig.OpeningTB, dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(dtcOrig.OpeningCA, dtcOrig.OpeningTB), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(dtcOrig.OpeningRate, percentagePlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
+                DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(dtcOrig.OpeningCA, dtcOrig.OpeningTB, dtcOrig.OpeningRate), decPlaces), dtcOrigTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcOrig.DTCItemID);
 
                 // The original item's row allows adding sub-items but not deleting, because only
                 // sub-item rows carry Delete.
@@ -312,7 +312,7 @@ namespace RenveFen.Logic
 
                 // The row's XML payload carries only the add/delete flags. Sub-item rows below
                 // also carry the sub-item itself.
-                CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells, null, origXmlRow);
+                DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells, null, origXmlRow);
 
                 if (items.Length != 0)
                 {
@@ -324,18 +324,18 @@ namespace RenveFen.Logic
                         // Only the name, CA and TB cells are inputs, and they are locked when the
                         // calculation is not editable. TD, Rate and DT are always derived display
                         // cells.
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), name, null, null, null, DataDictionary.CellType.EditAdd, item.ID, !newCal);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), name, null, null, null, DataDictionary.CellType.EditAdd, item.ID, !newCal);
                         // Styles 40 and 32 distinguish editable input cells from locked ones.
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), item.ClosingCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), item.ClosingTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(item.ClosingCA, item.ClosingTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(item.ClosingRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(item.ClosingCA, item.ClosingTB, item.ClosingRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), item.OpeningCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), item.OpeningTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(item.OpeningCA, item.OpeningTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(item.OpeningRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                        CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(item.OpeningCA, item.OpeningTB, item.OpeningRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), item.ClosingCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), item.ClosingTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(item.ClosingCA, item.ClosingTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(item.ClosingRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(item.ClosingCA, item.ClosingTB, item.ClosingRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), item.OpeningCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), item.OpeningTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(item.OpeningCA, item.OpeningTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(item.OpeningRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                        DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(item.OpeningCA, item.OpeningTB, item.OpeningRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
 
                         var addDelete = new DataDictionary.AddDelete { Delete = true, Add = true };
                         var xmlRow = new XmlList("d");
@@ -345,7 +345,7 @@ namespace RenveFen.Logic
                         // the row is edited or deleted.
                         xmlRow.Add(item);
 
-                        CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells, null, xmlRow);
+                        DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGRegular.CalculationGroupID, null, null, null, null, cells, null, xmlRow);
                     }
                 }
 
@@ -355,32 +355,32 @@ namespace RenveFen.Logic
                 {
                     // This row has no cells and serves as a blank separator between the original
                     // block and the linked block.
-                    CreateHelper.AddRow(rl, rowCount++, null, true, null, null, null, null, null, null, null, null);
+                    DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, null, null, null, null, null, null, null);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcCGLinked.DisplayText, DataDictionary.Grid.StyleName.Heading4Alt, null, null, DataDictionary.CellType.String);
-                    CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcCGLinked.DisplayText, DataDictionary.Grid.StyleName.Heading4Alt, null, null, DataDictionary.CellType.String);
+                    DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcAILinked.DisplayText, DataDictionary.Grid.StyleName.Heading3, null, null, DataDictionary.CellType.EditAdd, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), dtcAILinked.DisplayText, DataDictionary.Grid.StyleName.Heading3, null, null, DataDictionary.CellType.EditAdd, dtcLinked.DTCItemID);
                     // The highlight here follows the linked item's own total check, independent of
                     // the original item's check.
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), dtcLinked.ClosingCA, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), dtcLinked.ClosingTB, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(dtcLinked.ClosingCA, dtcLinked.ClosingTB), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(dtcLinked.ClosingRate, percentagePlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(dtcLinked.ClosingCA, dtcLinked.ClosingTB, dtcLinked.ClosingRate), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), dtcLinked.OpeningCA, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), dtcLinked.OpeningTB, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(dtcLinked.OpeningCA, dtcLinked.OpeningTB), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(dtcLinked.OpeningRate, percentagePlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
-                    CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(dtcLinked.OpeningCA, dtcLinked.OpeningTB, dtcLinked.OpeningRate), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), dtcLinked.ClosingCA, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), dtcLinked.ClosingTB, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(dtcLinked.ClosingCA, dtcLinked.ClosingTB), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(dtcLinked.ClosingRate, percentagePlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(dtcLinked.ClosingCA, dtcLinked.ClosingTB, dtcLinked.ClosingRate), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), dtcLinked.OpeningCA, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), dtcLinked.OpeningTB, dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(dtcLinked.OpeningCA, dtcLinked.OpeningTB), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(dtcLinked.OpeningRate, percentagePlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell19 : DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
+                    DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(dtcLinked.OpeningCA, dtcLinked.OpeningTB, dtcLinked.OpeningRate), decPlaces), dtcLinkedTotalChanged ? DataDictionary.Grid.StyleName.PrintCell18 : DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, dtcLinked.DTCItemID);
 
                     var linkedAddDelete = new DataDictionary.AddDelete { Add = true };
                     var linkedXmlRow = new XmlList("d");
                     linkedXmlRow.Add(linkedAddDelete);
 
-                    CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells, null, linkedXmlRow);
+                    DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells, null, linkedXmlRow);
 
                     if (linkedItems.Length != 0)
                     {
@@ -389,17 +389,17 @@ namespace RenveFen.Logic
                             string name = item.Name;
 
                             cells = new CellList();
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), name, null, null, null, DataDictionary.CellType.EditAdd, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), item.ClosingCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), item.ClosingTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(item.ClosingCA, item.ClosingTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(item.ClosingRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(item.ClosingCA, item.ClosingTB, item.ClosingRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), item.OpeningCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), item.OpeningTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(item.OpeningCA, item.OpeningTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(item.OpeningRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
-                            CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(item.OpeningCA, item.OpeningTB, item.OpeningRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("Item"), name, null, null, null, DataDictionary.CellType.EditAdd, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingCA"), item.ClosingCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTB"), item.ClosingTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingTD"), Math.Round(GetTD(item.ClosingCA, item.ClosingTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingRate"), Math.Round(item.ClosingRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("ClosingDT"), Math.Round(GetDT(item.ClosingCA, item.ClosingTB, item.ClosingRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningCA"), item.OpeningCA, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTB"), item.OpeningTB, newCal ? DataDictionary.Grid.StyleName.PrintCell40 : DataDictionary.Grid.StyleName.PrintCell32, null, null, DataDictionary.CellType.EditNumeric, item.ID, !newCal);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningTD"), Math.Round(GetTD(item.OpeningCA, item.OpeningTB), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningRate"), Math.Round(item.OpeningRate, percentagePlaces), DataDictionary.Grid.StyleName.PrintCell15, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
+                            DataDictionary.Helpers.CreateHelper.AddCell(cells, cl.ColumnIndex("OpeningDT"), Math.Round(GetDT(item.OpeningCA, item.OpeningTB, item.OpeningRate), decPlaces), DataDictionary.Grid.StyleName.PrintCell12, null, null, DataDictionary.CellType.EditAddNumeric, item.ID);
 
                             var addDelete = new DataDictionary.AddDelete { Delete = true, Add = true };
                             var xmlRow = new XmlList("d");
@@ -407,7 +407,7 @@ namespace RenveFen.Logic
                             xmlRow.Add(addDelete);
                             xmlRow.Add(item);
 
-                            CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells, null, xmlRow);
+                            DataDictionary.Helpers.CreateHelper.AddRow(rl, rowCount++, null, true, null, true, dtcCGLinked.CalculationGroupID, null, null, null, null, cells, null, xmlRow);
                         }
                     }
                 }

@@ -27,6 +27,7 @@ namespace RenveFen.Logic
 {
 	public static partial class DTCLogic
 	{
+#if NOT_YET_COMPILING // its data-section block is lost ('var columnStyleSettings = new CalcType' unterminated; updateLock/currentCalc/currentTaxPeriod/... declared nowhere); AddRow isHeader:/AddCell visible: have no 002 counterpart; its other copy DTCLogic.4.cs is another model
 		public static async Task<GridResult> CreateStatusChangeXML(this IRenveFenDbContext db, int calcHeaderID,
 			long itemID, decimal openingCA, decimal openingTB, decimal rate, LockInfo lockInfo, params string[] roles)
 		{
@@ -330,5 +331,6 @@ namespace RenveFen.Logic
 
 			return new GridResult(xml, grid);
 		}
+#endif
 	}
 }

@@ -14,6 +14,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // waits on _detachCalculationItem (only in DTCLogic.2.cs/.39.cs, both other models)
         /// <summary>
         /// Deletes each listed deferred-tax item with its dependants, then recalculates deferred
         /// tax and the journal. Every ID must name an existing item whose CalculationItemID is set.
@@ -154,5 +155,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

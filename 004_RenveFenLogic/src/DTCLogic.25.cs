@@ -13,6 +13,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // another model: CompanyJournal.CompanyJournalCategoryID/CreditAccountCode/CreditAmount/DebitAmount/JournalHeaderId..., AddOperation forms exist nowhere; its other copy DTCLogic.3.cs is another program
         public static async Task DoAdjustment(IRenveFenDbContext db, int calcHeaderID, long itemID, bool isFC, decimal openingCA,
             decimal openingTB, string adjJournalName, string adjDRJournal, string adjCRJournal, string dtJournalName, string dtDRJournal,
             string dtCRJournal, DTCOBAdjustType adjustmentType, LockInfo lockInfo)
@@ -319,5 +320,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -15,6 +15,7 @@ namespace RenveFen.Logic
     /// <summary>Methods for preparation of Deferred Tax Calculation Register workspace data.</summary>
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // another program: DTCRateChangeBusinessRunner, CCYTEntityCode, CalcItemTypes, FlagUtils, JournalReason, JournalType, ReviewStatus, HeadCompanyJnlStatus, DTCItem.CloneChildren/UpdateWithBusinessValues exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Applies a rate change to one deferred tax item and to the item linked to it, if any.
         /// Calculations created on or after the new journal method record history entries. Older
@@ -526,5 +527,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -13,6 +13,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // another model: CalculationItem.AnnexureID/Factor/FrisRef/IsEditable/Label/LineItemNumberId, CompanyJournal.DRRate/DRValue/Rate/ShowOnTF/TaxJournal... exist nowhere (254 errors); its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Performs a DTC split operation. It creates new <see cref="DTCItem"/> and
         /// <see cref="CalculationItem"/> records and then:
@@ -761,5 +762,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

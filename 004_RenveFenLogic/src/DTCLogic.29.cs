@@ -15,6 +15,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if NOT_YET_COMPILING // another model: CalendarRules, CompanyJournal.CalculationEffectiveDate/CalculationHeader/JournalCode/JournalDate/..., DTCItem.DTCItemCode/Description/ExchangeRate... exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Changes the status of a deferred tax item. Under the new journal method it rewrites the
         /// item's history. Otherwise it overwrites the closing figures and posts adjustment
@@ -281,5 +282,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

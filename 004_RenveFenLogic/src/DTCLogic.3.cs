@@ -18,6 +18,7 @@ namespace RenveFen.Logic
     {
         #region DO
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies a change of status to one worksheet item under the calculation header lock. Does
         /// nothing when the header is not a Worksheet calculation.
@@ -83,7 +84,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies a tax rate change to one worksheet item under the header lock; only Worksheet
         /// calculations are changed.
@@ -136,7 +139,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Sets hardship amounts and allowed flags on the item's differences and their linked
         /// partners from the split grid, then saves once at the end.
@@ -274,7 +279,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Updates the opening values of one item on an opening-balance calculation. SingleAsync
         /// throws if the item is not in this header.
@@ -322,7 +329,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// The header is not given by the caller but read from the item's group, so the item is
         /// loaded before any lock is taken.
@@ -373,7 +382,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.38.cs
         /// <summary>
         /// Relinks an opening-balance item to another calculation item and display text under the
         /// header lock.
@@ -421,7 +432,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Adds itemCount empty differences to the group's item, creating the item first when the
         /// group has none.
@@ -524,7 +537,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Deletes each listed item, saving after each one, so a failure part way leaves earlier
         /// deletions committed.
@@ -584,7 +599,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.33.cs
         /// <summary>
         /// Moves an item up within the ordering of the whole calculation; both the group's items
         /// and all items are loaded for MoveUp.
@@ -648,7 +665,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.33.cs
         /// <summary>
         /// Same as MoveOBItemUp, but moves the item down.
         /// </summary>
@@ -708,7 +727,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Accepts the opening balances after checking that every active item has a derivable other
         /// fund or PPE, and records whether any item had either.
@@ -818,7 +839,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies an opening-balance adjustment of the given type to one worksheet item under the
         /// header lock.
@@ -871,10 +894,12 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         #endregion
         #region Virtual columns
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Builds the opening-balance grid for a tax period. The eight parts are loaded in parallel
         /// over the same db context.
@@ -930,7 +955,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Serialises the opening-balance grid to JSON with default settings.
         /// </summary>
@@ -957,7 +984,9 @@ namespace RenveFen.Logic
 
             #endregion
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.15.cs
         /// <summary>
         /// Same layout as CreateDTOBXML, but reads the view calculation ID for the tax period and
         /// uses the view queries.
@@ -1009,7 +1038,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.30.cs
         /// <summary>
         /// Serialises the view grid to JSON with default settings.
         /// </summary>
@@ -1036,7 +1067,9 @@ namespace RenveFen.Logic
 
             #endregion
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Builds the worksheet grid filtered to items whose first difference is in the Adjustment
         /// group and whose DeferredTaxIn is OB.
@@ -1074,7 +1107,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         public static async Task<string> GetAdjustmentXML(IRenveFenDbContext db, int calcHeaderID, Int64 itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, string[] roles)
         {
             #region single object handling
@@ -1098,7 +1133,9 @@ namespace RenveFen.Logic
 
             #endregion
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Builds the worksheet grid with differences limited to the one item being split; amounts
         /// are always in local currency.
@@ -1135,7 +1172,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         public static async Task<string> GetSplitXML(IRenveFenDbContext db, int calcHeaderID, Int64 itemID, DTCInfo[] items, DTCInfo[] linkedItems, LockInfo lockInfo, string[] roles)
         {
             #region single object handling
@@ -1159,7 +1198,9 @@ namespace RenveFen.Logic
 
             #endregion
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.18.cs
         /// <summary>
         /// Builds the worksheet grid with rate-change differences for one item; currentYear selects
         /// which year the difference query covers.
@@ -1196,6 +1237,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         #endregion
     }

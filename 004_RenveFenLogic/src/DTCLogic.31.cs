@@ -65,7 +65,7 @@ namespace RenveFen.Logic
                     // The exception is attached to the log event under the "$exception" property
                     // and then rethrown unchanged, so callers still see the original error and
                     // stack trace.
-                    _logger.ForContext("$exception", exception).Error();
+                    _logger.Error(exception, "$exception");
                     throw;
                 }
         }
@@ -108,11 +108,12 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    _logger.ForContext("$exception", exception).Error();
+                    _logger.Error(exception, "$exception");
                     throw;
                 }
         }
 
+#if NOT_YET_COMPILING // its CreateStatusChangeXML stands only in DTCLogic.22.cs (its data-section block is lost: 'new CalcType' unterminated, updateLock/currentCalc/... declared nowhere; AddRow isHeader:/AddCell visible: have no 002 counterpart) and DTCLogic.4.cs (another model)
         /// <summary>
         /// Gets the status change XML data for the specified calculation header and item options.
         /// </summary>
@@ -155,10 +156,11 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    _logger.ForContext("$exception", exception).Error();
+                    _logger.Error(exception, "$exception");
                     throw;
                 }
         }
+#endif
 
         /// <summary>
         /// Returns whether opening balances were entered for the calculation header of the given
@@ -181,7 +183,7 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    _logger.ForContext("$exception", exception).Error();
+                    _logger.Error(exception, "$exception");
                     throw;
                 }
         }

@@ -11,6 +11,7 @@ using RenveFen.Utilities;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using RenveFen.Logic;
 using RenveFen.Logic.Global;
 using AutoMapper;
@@ -69,7 +70,7 @@ namespace RenveFen.Logic
 					{
 						InitHelper.ProxyWithCopyBack(tempList[i], (c) =>
 						{
-							return db.CalculationItems.Find(c.CalculationItemID);
+							return db.CalculationItem.Find(c.CalculationItemID);
 						}, (c) =>
 						{
 							c.Sequence = i;
@@ -122,7 +123,7 @@ namespace RenveFen.Logic
 					{
 						InitHelper.ProxyWithCopyBack(tempList[i], (c) =>
 						{
-							return db.CalculationItems.Find(c.CalculationItemID);
+							return db.CalculationItem.Find(c.CalculationItemID);
 						}, (c) =>
 						{
 							c.Sequence = i;

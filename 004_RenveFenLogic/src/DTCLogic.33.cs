@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 
@@ -48,7 +49,7 @@ namespace RenveFen.Logic
                 // Renumbers every item in the group from 1 upward, so sequences stay contiguous
                 // after the move even if the stored values had gaps.
                 for (int index3 = 0; index3 < calculationItemList1.Count; ++index3)
-                    InitHelper.ProxyWithCopyBack<CalculationItem>(calculationItemList1[index3], ci => ci, ci => ci.RecomputeSequence(index3 + 1));
+                    InitHelper.ProxyWithCopyBack<CalculationItem>(calculationItemList1[index3], ci => ci, ci => ci.Sequence = index3 + 1);
                 await db.SaveChangesAsync();
             }
             finally
@@ -90,7 +91,7 @@ namespace RenveFen.Logic
                 // Renumbers every item in the group from 1 upward, so sequences stay contiguous
                 // after the move even if the stored values had gaps.
                 for (int index3 = 0; index3 < calculationItemList1.Count; ++index3)
-                    InitHelper.ProxyWithCopyBack<CalculationItem>(calculationItemList1[index3], ci => ci, ci => ci.RecomputeSequence(index3 + 1));
+                    InitHelper.ProxyWithCopyBack<CalculationItem>(calculationItemList1[index3], ci => ci, ci => ci.Sequence = index3 + 1);
                 await db.SaveChangesAsync();
             }
             finally
@@ -100,6 +101,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another program: FetchHelper.SelectCalcHeaderAsync, DoesEmbeddingRatePaceExceedsMR, TPMessageBox, NativeDbUtils_Hack, LockInfo.LockType/LockedByName exist nowhere (uncalled)
         /// <summary>
         /// Embeds the item into its linked calculation, asking the user first when the embed rates
         /// would pass the initial rate; a -1 result from the check ends the action without
@@ -138,5 +140,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

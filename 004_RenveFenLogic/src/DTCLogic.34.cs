@@ -20,6 +20,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class DTCLogic
     {
+#if OTHER_VERSION // the copy built is DTCLogic.2.cs; this one reads DTCItem.Status/Code, Constants.StatusLookup, AmendStatus, AmendCalcStatus (exist nowhere) and waits on WorkbookLogic.UpdateAllCalcMappings and CalculateDTC
         /// <summary>
         /// Tries to rollback the item status.
         /// </summary>
@@ -121,5 +122,6 @@ namespace RenveFen.Logic
             // Rethrow any exception once the lock has been released
             if (exception != null) ExceptionDispatchInfo.Capture(exception).Throw();
         }
+#endif
     }
 }

@@ -5,6 +5,9 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic

@@ -51,7 +51,7 @@ namespace RenveFen.Logic
                         ,dtcItem.DTCItemID
                         ,lockInfo.UserID
                         ,dtcItem
-                        ,(modified) => { modified.DebitCredit = dtcItem.DebitCredit.Negate(); }
+                        ,(modified) => { modified.IsNonMonetary = !dtcItem.IsNonMonetary; }
                     );
 
                     // The sign change must be saved before the recalculations run, since they read
@@ -121,6 +121,7 @@ namespace RenveFen.Logic
                 );
         }
 
+#if NOT_YET_COMPILING // another model: DTCOpeningBalance.CrDr/OpeningBalance (a signed amount) exist nowhere
         /// <summary>
         /// Like SwapNonMonetary, but also flips the sign and amount of the item's matching opening
         /// balance for the tax year.
@@ -161,7 +162,7 @@ namespace RenveFen.Logic
                         ,dtcItem.DTCItemID
                         ,lockInfo.UserID
                         ,dtcItem
-                        ,(modified) => { modified.DebitCredit = dtcItem.DebitCredit.Negate(); }
+                        ,(modified) => { modified.IsNonMonetary = !dtcItem.IsNonMonetary; }
                         );
 
                     // Only an opening balance with a nonzero CreatedByUserID is flipped and
@@ -248,6 +249,7 @@ namespace RenveFen.Logic
                 ,null
                 );
         }
+#endif
 
         /// <summary>
         /// Deletes the given DTC mappings by ID, logging each deletion.

@@ -14,8 +14,11 @@ namespace RenveFen.Logic
 {
   public static partial class DTCLogic
   {
+#if OTHER_VERSION // the field built is in DTCLogic.14.cs
     private static readonly Tracer.Serilog.Adapters.LoggerAdapter logger = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DTCLogic));
+#endif
 
+#if NOT_YET_COMPILING // waits on _detachCalculationItem (only in DTCLogic.2.cs/.39.cs, other models), LoggerAdapter.BeginDeferrableTrace (tracer)
     /// <summary>
     /// Update Calculation Items and CalcHeader when Template Grid changes.
     /// </summary>
@@ -132,7 +135,9 @@ namespace RenveFen.Logic
         deferment.End();
       }
     }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.2.cs; this one (recalculating) waits on UpdateItemPassthrough (only in DTCLogic.2.cs, another model's journal posting), LoggerAdapter.BeginDeferrableTrace (tracer)
     /// <summary>
     /// Update CalcHeader and DTC Items.
     /// </summary>
@@ -203,7 +208,9 @@ namespace RenveFen.Logic
         deferment.End();
       }
     }
+#endif
 
+#if NOT_YET_COMPILING // another model: DTCItem.CCA/CRJournal/CTB/Comment/DRJournal/IsFC/JournalName/ODT, DatabaseSelector.TrackHJournalLineByCalcItem, TaxJournalLine, FetchHelper.SelectCalculationItems exist nowhere
     /// <summary>
     /// Transfers a DTC item's settings to the item of another period and relinks its journal line.
     /// </summary>
@@ -255,5 +262,6 @@ namespace RenveFen.Logic
       // and the recalculation runs against the unsaved changes.
       await CalculationLogic.CalculateJournal(db, calcHeaderID, lockInfo);
     }
+#endif
   }
 }

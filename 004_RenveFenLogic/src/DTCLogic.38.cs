@@ -5,6 +5,9 @@ using RenveFen.Data;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 
@@ -45,7 +48,7 @@ namespace RenveFen.Logic
                     LC.CurrencyID, FC.CurrencyID, out Boolean invert);
 
                 //Line 20 - LC OB, Line 25 - FC OB
-                InitHelper.ProxyWithCopyBack(item, i => i.Copy(), i =>
+                InitHelper.ProxyWithCopyBack(item, i => db.CreateProxy(i), i =>
                 {
                     if (isFC)
                     {
@@ -74,7 +77,7 @@ namespace RenveFen.Logic
                     if (!item.IsNonMonetary)
                         fcOCAValue = exchangeRate.AtOpeningRate(item.OpeningCA, invert);
                     fcOTBValue = exchangeRate.AtOpeningRate(item.OpeningTB, invert);
-                    InitHelper.ProxyWithCopyBack(item_ob, i => i.Copy(), i =>
+                    InitHelper.ProxyWithCopyBack(item_ob, i => db.CreateProxy(i), i =>
                     {
                         i.FCOpeningCA = fcOCAValue;
                         i.FCOpeningTB = fcOTBValue;
@@ -88,7 +91,7 @@ namespace RenveFen.Logic
                     // opening amounts; foreign amounts and the rate are not copied to them.
                     if (linkedItem.LinkedDTCItemID != null && linkedItem.LinkedDTCItemID == item.DTCItemID) //Because Opening will only update the linked item (e.g. Line 4.2 amount updates Line 16.2)
                     {
-                        InitHelper.ProxyWithCopyBack(linkedItem, i => i.Copy(), i =>
+                        InitHelper.ProxyWithCopyBack(linkedItem, i => db.CreateProxy(i), i =>
                         {
                             i.OpeningCA = item.OpeningCA;
                             i.OpeningTB = item.OpeningTB;
@@ -99,7 +102,7 @@ namespace RenveFen.Logic
                         item_ob = doc.FilterByCalculationGroupAndItem(linkedItem.CalculationGroupID, linkedItem.CalculationItemID);
                         if (item_ob.CreatedByUserID != 0)
                         {
-                            InitHelper.ProxyWithCopyBack(item_ob, i => i.Copy(), i =>
+                            InitHelper.ProxyWithCopyBack(item_ob, i => db.CreateProxy(i), i =>
                             {
                                 i.OpeningCA = linkedItem.OpeningCA;
                                 i.OpeningTB = linkedItem.OpeningTB;
@@ -144,7 +147,7 @@ namespace RenveFen.Logic
 
                 var newCalcItem = DatabaseSelector.TrackCalculationItem(db, calculationItemID);
                 LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem,
-                    c => c.ItemName = displayText);
+                    c => c.DisplayText = displayText);
 
                 foreach (var linkedItem in itemList)
                 {
@@ -158,10 +161,10 @@ namespace RenveFen.Logic
                         // The linked line's calculation item is pointed at the renamed item and
                         // takes its name and group, keeping the group object consistent with the
                         // new group ID.
-                        InitHelper.ProxyWithCopyBack(linkedCalcitem, l => l.Copy(), l =>
+                        InitHelper.ProxyWithCopyBack(linkedCalcitem, l => db.CreateProxy(l), l =>
                         {
                             l.CalculationItemID = newCalcItem.CalculationItemID;
-                            l.ItemName = newCalcItem.ItemName;
+                            l.DisplayText = newCalcItem.DisplayText;
                             l.CalculationGroupID = newCalcItem.CalculationGroupID;
                             l.CalculationGroup = linkedCalculationGroup;
                         });

@@ -15,6 +15,7 @@ namespace RenveFen.Logic
 
         private static readonly LoggerAdapter _tracer = LogManagerAdapter.GetLogger(typeof(DTCLogic));
 
+#if NOT_YET_COMPILING // another model: CalcReviewComment.CalcReviewCommentIDFWD/Detail/RTFDetail/Review/Status, CalculationItem.CalcHeader/CalcTaxPeriod/CalculationItemStatus/DTCApp... exist nowhere; its other copy DTCLogic.2.cs is another model too
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             const string methodInfo = "_detachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)";
@@ -236,6 +237,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         #endregion private members
     }

@@ -24,6 +24,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
+#if OTHER_VERSION // the copy built is DTCLogic.31.cs
         /// <summary>
         /// Gets the rate change XML.
         /// </summary>
@@ -151,7 +152,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Creates the status change XML.
         /// </summary>
@@ -262,7 +265,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         public static async Task<string> GetStatusChangeXML(IRenveFenDbContext db, int calcHeaderID, long itemID, decimal openingCA, decimal openingTB, decimal rate, LockInfo lockInfo, string[] roles)
         {
             MethodBase technicalMethod = System.Reflection.MethodInfo.GetCurrentMethod();
@@ -749,7 +754,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.12.cs
         /// <summary>
         /// Creates the dt mapping XML.
         /// </summary>
@@ -790,7 +797,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.30.cs
         /// <summary>
         /// Gets the dt mapping XML.
         /// </summary>
@@ -848,7 +857,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
         
+#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Gets the dt XML.
         /// </summary>
@@ -927,7 +938,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.17.cs
         /// <summary>
         /// Creates the link XML.
         /// </summary>
@@ -1001,7 +1014,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy built is DTCLogic.30.cs
         /// <summary>
         /// Gets the link XML.
         /// </summary>
@@ -1042,7 +1057,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Creates the dt XML.
         /// </summary>
@@ -1089,12 +1106,15 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// All methods here share one logger. The end of each call, with its time in milliseconds,
         /// is traced only when debug logging is on.
         /// </summary>
+#if OTHER_VERSION // the field built is in DTCLogic.14.cs
         private static LoggerAdapter logger = LogManagerAdapter.GetLogger(typeof(DTCLogic));
+#endif
 
     }
 }

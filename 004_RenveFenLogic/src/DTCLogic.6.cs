@@ -18,6 +18,7 @@ namespace RenveFen.Logic
 	/// </summary>
 	public static partial class DTCLogic
 	{
+#if NOT_YET_COMPILING // another program: CalculationHeader, DTCJournal, DTCItem.TempLockByUserID, Z.EntityFramework batch Update on the DTC set exist nowhere
 		public static void SplitJournal(this IRenveFenDbContext db, LockInfo lockInfo, DTCInfo[] items, int calcHeaderID, DTCInfo[] linkedItems)
 		{
 			List<long> ctItemIDs = items.Select(so => so.CalculationItem.CalculationItemID).ToList();
@@ -301,7 +302,9 @@ namespace RenveFen.Logic
 				}
 			}
 		}
+#endif
 
+#if NOT_YET_COMPILING // another program: CalculationHeader, DTCJournal, DTCItem.TempLockByUserID, Z.EntityFramework batch Update on the DTC set exist nowhere
 		public static void Insert(this IRenveFenDbContext db, int companyID, int calcHeaderID, DTCInfo[] items, double linkedJournalValue, DTCInfo[] linkedItems, string trJournalName, string dtJournalName, string trDRJournal, string trCRJournal, string dtDRJournal, string dtCRJournal, LockInfo lockInfo, bool checkLockInfo)
 		{
             // Clears the temporary lock on the first item only. No other work is done, and an
@@ -310,6 +313,8 @@ namespace RenveFen.Logic
 				.Where(so => so.DTCItemID == items.First().DTCItem.DTCItemID)
 				.Update(so => new DTCItem() { TempLockByUserID = null });
 		}
+#endif
+#if NOT_YET_COMPILING // another program: CalculationHeader, DTCJournal, DTCItem.TempLockByUserID, Z.EntityFramework batch Update on the DTC set exist nowhere
 		public static void Update(this IRenveFenDbContext db, int companyID, string trJournalName, string dtJournalName, string trDRJournal, string trCRJournal, string dtDRJournal, string dtCRJournal, LockInfo lockInfo, int recCount, DTCJournal journalHeader, DTCInfo[] items, CalculationHeader header, decimal linkedTDMovement, decimal linkedDTMovement, DTCInfo[] linkedItems, Action<int, int> updateProgressBar, bool checkLockInfo = true)
 		{
 			if (checkLockInfo)
@@ -794,9 +799,13 @@ namespace RenveFen.Logic
 					.Where(so => items.Select(x => x.DTCItem.DTCItemID).Contains(so.DTCItemID))
 					.Update(so => new DTCItem() { TempLockByUserID = null });
 		}
+#endif
+#if NOT_YET_COMPILING // another program: CalculationHeader, DTCJournal, DTCItem.TempLockByUserID, Z.EntityFramework batch Update on the DTC set exist nowhere
         public static void Undo(this IRenveFenDbContext db, int companyID, string dtJournalName, string trJournalName, LockInfo lockInfo, int recCount, DTCJournal journalHeader, DTCInfo[] items, CalculationHeader header, decimal lastTDMovement, decimal lastDTMovement, DTCInfo[] linkedItems, Func<string, DateTime?> getDate, Func<string, decimal> getValue, Action<int, int> updateProgressBar, bool checkLockInfo = true)
         {
         }
+#endif
+#if NOT_YET_COMPILING // DTCInfo.TaxableColumn (P_RPT/P_DED/P_TAA) exists nowhere; used only by Update (above, another program)
         /// <summary>
         /// Maps a history row's operation code to the matching taxable column of its group. Only
         /// "RPT", "DED" and "TAA" are recognised. Any other code, or a null column value, gives 0,
@@ -815,6 +824,7 @@ namespace RenveFen.Logic
                     return 0m;
             }
         };
+#endif
         /// <summary>
         /// Returns the character's UTF-16 code. With the "- 65 + 1" used in Update, an upper-case
         /// letter becomes its position in the alphabet: 'A' (65) gives 1 and 'C' (67) gives 3.

@@ -5,6 +5,8 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using RenveFen.Logic.Calculations;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
@@ -167,6 +169,7 @@ namespace RenveFen.Logic
                 ExceptionDispatchInfo.Capture(ex2).Throw();
         }
 
+#if NOT_YET_COMPILING // waits on UpdateMappedItemValuePassthrough (DTCLogic.cs, wrapped: it waits on UpdateItemPassthrough, another model); ExcelMetaType exists nowhere
         /// <summary>
         /// Adds an item mapping for passthrough mapped items and calculates the journal.
         /// </summary>
@@ -232,6 +235,7 @@ namespace RenveFen.Logic
             if (exception is Exception ex2)
                 ExceptionDispatchInfo.Capture(ex2).Throw();
         }
+#endif
 
         #endregion Methods
     }

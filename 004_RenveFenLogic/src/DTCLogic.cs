@@ -328,7 +328,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // AddMapping, UpdateMappedItemValuePassthrough, IsAccepted, CanEditItem: written for another model (ViewModel, TaxGenericLogic, WorkflowHelper, UpdateItemPassthrough, db.Workflow/MappedItem/CompanyCalc, XmlSchemaDataTypes are declared nowhere); other copies in DTCLogic.9.cs/.31.cs/.10.cs
+#if NOT_YET_COMPILING // UpdateMappedItemValuePassthrough (no other copy) waits on UpdateItemPassthrough, which stands only in DTCLogic.2.cs (another model's journal posting, wrapped there); AddMapping (the copy chosen is DTCLogic.9.cs, which waits on UpdateMappedItemValuePassthrough), IsAccepted and CanEditItem (copies built: DTCLogic.31.cs, DTCLogic.10.cs) are other versions written for another model (ViewModel, TaxGenericLogic, WorkflowHelper, db.Workflow/MappedItem/CompanyCalc, XmlSchemaDataTypes are declared nowhere)
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodID,

@@ -13,6 +13,10 @@ using DevExpress.Office.Utils;
 using RenveFen.Logic.Extensions;
 using RenveFen.Utilities;
 using System.Linq.Expressions;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {
@@ -23,12 +27,14 @@ namespace RenveFen.Logic
         /// Because this is a struct, FirstOrDefault returns a zeroed value instead of null when
         /// nothing matches, so all three IDs read as 0.
         /// </summary>
+#if NOT_YET_COMPILING // its name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.5.cs/.6.cs); only Dashboard (below, wrapped) uses it
         private struct CompanyGroupCTLData
         {
             public int CompanyGroupCTLID;
             public int CompanyGroupID;
             public int CompanyID;
         }
+#endif
         #endregion
 
         #region Save Functions
@@ -72,7 +78,7 @@ namespace RenveFen.Logic
                 Group group = db.TrackGroup(groupID);
                 LogLogic.LogChange(db.TransactionID, group.GroupID, lockInfo.UserID, group, g =>
                 {
-                    g.SortMode = sortMode;
+                    g.SortMode = (byte)sortMode;
                 });
                 await db.SaveChangesAsync();
             }
@@ -86,6 +92,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Group Dashboard
+#if NOT_YET_COMPILING // another version: builds on the private struct CompanyGroupCTLData of this file, whose name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.5.cs/.6.cs); nothing in the client calls Group/Dashboard
         public async static Task<GridResult> Dashboard(IRenveFenDbContext db, int groupID, LockInfo lockInfo, DateTime startDate, DateTime endDate)
         {
             //Fetch a XML report from the database
@@ -273,9 +280,11 @@ namespace RenveFen.Logic
             // it gives "SortSameGroup ASC, SortSameGroupMainCo DESC, Description DESC".
             return await gridDef.FactoryFromFGXmlData(db, xml, false, null, null, null, 0, true, 800, "{0:#,##0.00;-#,###;_}", lockInfo, $"{sortSameGroup} {sortCol} {(sortAsc ? "ASC" : "DESC")}");
         }
+#endif
         #endregion
 
         #region Meco Investment
+#if NOT_YET_COMPILING // another program: db.GetQuery, ERHeader.CompanyID/ProductID/ERARTypeID/CurrencyID/TaxYearID and Product exist nowhere; nothing calls it
         private async static Task<ERHeader> GetERHeader(IRenveFenDbContext db, int companyId, TaxYear selectedTaxYear, Currency selectedCurrency)
         {
             //// get the header and its elements lines
@@ -296,6 +305,7 @@ namespace RenveFen.Logic
             var header = await headerQuery.FirstOrDefaultAsync();
             return header;
         }
+#endif
         #endregion
     }
 }

@@ -5,14 +5,8 @@ using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework;
-using PR = RenveFen.Framework.Resources.ResourceLoader;
-using ST = RenveFen.Framework.Resources.StringTranslationConstants;
 using RenveFen.Logic.Global;
-using RenveFen.Resources;
 using RenveFen.Data;
-using static RenveFen.Logic.TaxCalcLogic;
-using static RenveFen.Logic.Global.ErrorLogLogic;
-using static RenveFen.Logic.DPTLogic;
 using RenveFen.Utilities;
 using System.Data.Entity;
 using Z.EntityFramework.Plus;
@@ -47,6 +41,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the same nested type is built from GroupLogic.5.cs
         public class CompanyGroupCBCData
         {
             public Company Company { get; set; }
@@ -63,10 +58,12 @@ namespace RenveFen.Logic
             public CBCNote? MostRecentCBCNote { get; set; } = null;
             public CalcHeader? MostRecentCalculation { get; set; }
         }
+#endif
 
         /// <summary>
         /// Gathers country-by-country reporting data for one company over startDate to endDate.
         /// </summary>
+#if OTHER_VERSION // another copy of this member stands in GroupLogic.cs (other-version list); this one fills the CompanyGroupCBCData of this file, whose name clashes with GroupLogic.5.cs's built nested class
         public static async Task<CompanyGroupCBCData> GetCBCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             var retval = new CompanyGroupCBCData()
@@ -118,5 +115,6 @@ namespace RenveFen.Logic
 
             return retval;
         }
+#endif
     }
 }

@@ -29,6 +29,7 @@ namespace RenveFen.Logic
         /// Same "u" wrapper as the current tax view, but the first child is the LocalData part of
         /// the result rather than a group list.
         /// </summary>
+#if NOT_YET_COMPILING // waits on CreateCombinedRTCXML (GroupLogic.18.cs, listed out: needs CreateCombinedRTCTable of GroupLogic.17.cs, another program version; GroupLogic.2.cs copy: other-version list)
         public static async Task<string> GetCombinedRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             var r = await CreateCombinedRTCXML(db, groupID, taxPeriodID, currentUserID);
@@ -38,10 +39,12 @@ namespace RenveFen.Logic
             result.Add(r.Grid);
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         /// <summary>
         /// Keyed by a tax year ID rather than a tax period ID, unlike the other combined views.
         /// </summary>
+#if NOT_YET_COMPILING // waits on CreateCombinedTRCTCXMLNew, whose only copy GroupLogic.22.cs is of another program version
         public static async Task<string> GetCombinedTRCTCXML(IRenveFenDbContext db, int groupID, int trYearID, int currentUserID)
         {
             (XmlList group, Data.Grid.Grid grid) = await CreateCombinedTRCTCXMLNew(db, groupID, trYearID, currentUserID);
@@ -51,7 +54,9 @@ namespace RenveFen.Logic
             result.Add(grid);
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
+#if NOT_YET_COMPILING // waits on CreateCombinedTRRTCXML (GroupLogic.26.cs, listed out: needs CreateCombinedTRRTCTable of GroupLogic.24.cs, another program version; GroupLogic.cs copy: another version)
         public static async Task<string> GetCombinedTRRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             var r = await CreateCombinedTRRTCXML(db, groupID, taxPeriodID, currentUserID);
@@ -61,6 +66,7 @@ namespace RenveFen.Logic
             result.Add(r.Grid);
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         public static async Task<string> GetCompanyGroupListXML(IRenveFenDbContext db, int companyID)
         {
@@ -77,6 +83,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Holds one XML generator per list, each named after the element name it was built with.
         /// </summary>
+#if OTHER_VERSION // the same nested type is built from GroupLogic.6.cs
         public class CompanyGroupDDTData
         {
             public IXmlGenerator gltch;
@@ -87,12 +94,14 @@ namespace RenveFen.Logic
             public IXmlGenerator gltpt;
             public IXmlGenerator gltpl;
         }
+#endif
 
         /// <summary>
         /// Gathers everything the group data entry screen needs for one company: tax years within
         /// the date range, the company itself, its currencies, reporting periods, the group and the
         /// country codes.
         /// </summary>
+#if NOT_YET_COMPILING // another model: DDTView.TaxPeriod/Reportable*, db.SelectTaxYearsByCompanyAndDateRange/SelectReportableCalcHeader/SelectPrevReportableTaxPeriodID/SelectGroupByID/SelectCBCs, General, GetCombinedTPDDTData exist nowhere; it fills the CompanyGroupDDTData of this file (OTHER_VERSION)
         public static async Task<CompanyGroupDDTData> GetCombinedCompanyGroupDDTData(int groupId,
                                                                                      Company company,
                                                                                      IRenveFenDbContext db,
@@ -225,5 +234,6 @@ namespace RenveFen.Logic
             result.gltpl = gltpl;
             return result;
         }
+#endif
     }
 }

@@ -43,6 +43,7 @@ namespace RenveFen.Logic
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // waits on GroupGetDivisionsEligibleForDesignatedEntity, whose only copy GroupLogic.48.cs is of another program (TaxRecLogic, CompanyForDesignatedEntity.TaxRecOpen/IsTaxPayer, Company.IsTaxPayer)
         public static async Task<List<CompanyForDesignatedEntity>> GetDesignatedEntityList(IRenveFenDbContext db, int groupID)
         {
             var divisions = await GroupGetDivisionsEligibleForDesignatedEntity(db, groupID);
@@ -51,6 +52,7 @@ namespace RenveFen.Logic
             var results = divisions.Distinct().ToList();
             return results;
         }
+#endif
 
 
         /// <summary>
@@ -72,6 +74,7 @@ namespace RenveFen.Logic
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // waits on CreateGroupCBCXML, whose copies (GroupLogic.29.cs, GroupLogicExtended.cs) are of another program version
         public static async Task<string> GetGroupCBCXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate,
             CBCType cbcType,
@@ -88,6 +91,7 @@ namespace RenveFen.Logic
             };
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
         public static async Task<string> GetGroupCTLXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, int currentUserID, string[] roles)
@@ -102,6 +106,7 @@ namespace RenveFen.Logic
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // CreateGroupDDTXML exists nowhere
         public static async Task<string> GetGroupDDTXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, DDTType ddtType,
             int currentUserID, string[] roles)
@@ -115,7 +120,9 @@ namespace RenveFen.Logic
             };
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
 
+#if NOT_YET_COMPILING // waits on CreateGroupDISBSXML, whose only copy (GroupLogicExtended.cs) is of another program version (GridResult.Success/.Data, Create*Workbook)
         public static async Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, bool showSplit, bool showDetail,
             DISBSType disbsType,
@@ -139,5 +146,6 @@ namespace RenveFen.Logic
             };
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
     }
 }

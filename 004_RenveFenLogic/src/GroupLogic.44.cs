@@ -5,15 +5,12 @@ using System.Linq;
 using System.Data.Entity;
 using RenveFen.Framework;
 using RenveFen.Framework.Model;
-using RenveFen.Framework.Model.Constants;
 using RenveFen.Framework.Model.Entities;
-using RenveFen.Model;
 using RenveFen.Data;
 using RenveFen.Logic;
 using RenveFen.Utilities;
 using DevExpress.Data;
 using System.Threading.Tasks;
-using RenveFen.Framework.Model.Entities.Enums;
 using RenveFen.Data.Grid;
 using RenveFen.Tracer;
 using Group = RenveFen.Framework.Model.Entities.Group;
@@ -61,6 +58,7 @@ namespace RenveFen.Logic
         /// </summary>
         /// <param name="db"></param>
         /// <returns></returns>
+#if NOT_YET_COMPILING // waits on CreateGroupXML, whose copies (GroupLogic.32.cs, GroupLogic.4.cs) are of another program version
         public static async Task<string> GetGroupXML(IRenveFenDbContext db)
         {
             TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
@@ -83,6 +81,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Returns the XML data for Group Info sorted in detail by DISBS period based on the provided date parameters.
@@ -96,6 +95,7 @@ namespace RenveFen.Logic
         /// <param name="disbsType"></param>
         /// <param name="currentUserID"></param>
         /// <returns></returns>
+#if OTHER_VERSION // another copy of this member is built from GroupLogic.43.cs
         public static async Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, bool showSplit, bool showDetail, DISBSType disbsType, int currentUserID)
         {
             TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
@@ -118,7 +118,9 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // the same nested type is built from GroupLogic.5.cs (this one holds CalculationGroupRTC/CalculationItemRTC/CountryByCountryReportCalculationHeader, which exist nowhere)
         public class CompanyGroupRTCData
         {
             public Company Company { get; set; }
@@ -134,7 +136,9 @@ namespace RenveFen.Logic
             public CountryByCountryReportCalculationHeader CBC { get; set; }
             public bool CalcCreatedAfterVersion180 { get; set; }
         }
+#endif
 
+#if NOT_YET_COMPILING // another model: its CompanyGroupRTCData (CalculationGroupRTC, CalculationItemRTC, CountryByCountryReportCalculationHeader) exists nowhere; the other copy stands in GroupLogic.2.cs
         public static async Task<CompanyGroupRTCData> GetRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate, int? overrideLastCalcHeaderId)
         {
             TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "2"));
@@ -191,5 +195,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
     }
 }

@@ -13,12 +13,16 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 
 
 namespace RenveFen.Logic
 {
     public static partial class GroupLogic
     {
+        // Trace levels handed to Logger.TraceEnter/TraceLeave by the methods below.
+        private static readonly Tuple<string, string>[] levelOne = { Tuple.Create("traceLevel", "1") };
+        private static readonly Tuple<string, string>[] levelTwo = { Tuple.Create("traceLevel", "2") };
         #region Methods
 
         #region Public Methods

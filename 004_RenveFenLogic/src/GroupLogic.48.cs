@@ -22,6 +22,7 @@ namespace RenveFen.Logic
         /// Lists the group's companies that are divisions as of now, with the flags used when
         /// choosing the designated entity.
         /// </summary>
+#if NOT_YET_COMPILING // another program: TaxRecLogic, TaxRecExtraFetch, CommonName, CompanyForDesignatedEntity.CompanyID/TaxRecOpen/IsTaxPayer/IsFormerTaxPayer/NormalGoldMiningRate, Company.IsTaxPayer/IsFormerTaxPayer exist nowhere (GroupLogic.4.cs copy: another program too)
         public static async Task<List<CompanyForDesignatedEntity>> GroupGetDivisionsEligibleForDesignatedEntity(IRenveFenDbContext db, int groupId)
         {
             using (tracer.TraceMethodEnterLeave(new Tuple<string, string>("traceLevel", "1")))
@@ -89,10 +90,12 @@ namespace RenveFen.Logic
                 return candidates;
             }
         }
+#endif
 
         /// <summary>
         /// Saves the group's flags and audit fields under a screen lock.
         /// </summary>
+#if NOT_YET_COMPILING // another program: Group.IsAffectiliate/IsFormerTaxpayer/IsPillar2Group/IsFixedRatio/CreatedBy/CreatedDate/LastModifiedBy/LastModifiedDate and TaxPayerGroupCompanyDivisionChecks (only in GroupLogic.4.cs, another program) exist nowhere; no other copy
         public static async Task UpdateGroup(IRenveFenDbContext db, RenveFen.Data.Group group, LockInfo lockInfo)
         {
             using (tracer.TraceMethodEnterLeave(new Tuple<string, string>("traceLevel", "1")))
@@ -151,6 +154,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         internal enum TRPart
         {
@@ -188,7 +192,7 @@ namespace RenveFen.Logic
                         {
                             o.GroupID = groupID;
                             o.CompanyID = rec.Value;
-                            o.SequenceToDisplay = rec.Key;
+                            o.Sequence = rec.Key;
                         });
 
                         // Tracks the highest sequence supplied, whatever order the entries come
@@ -214,7 +218,7 @@ namespace RenveFen.Logic
                         {
                             o.GroupID = groupID;
                             o.CompanyID = company.CompanyID;
-                            o.SequenceToDisplay = lastSequence;
+                            o.Sequence = lastSequence;
                         });
                     }
 

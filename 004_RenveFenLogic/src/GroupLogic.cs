@@ -177,6 +177,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from GroupLogic.47.cs
         internal static async Task<CompanyGroupTRRTCData> GetTRRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             // Get the combined displays from the query
@@ -221,6 +222,7 @@ namespace RenveFen.Logic
             };
             return groupTRRTCModel;
         }
+#endif
 
         /// <summary>
         /// Create a combined TRRTC table for all members of the group based on TR year.

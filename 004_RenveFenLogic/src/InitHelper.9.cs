@@ -168,6 +168,15 @@ namespace RenveFen.Logic
 			return db.Set<T>().Create().CopyValuesFrom(entity);
 		}
 		/// <summary>
+		/// The proxy of a company currency row for ProxyWithCopyBack: a new, untracked row holding
+		/// the simple values of source (CopyValuesFrom), edited and then copied back onto source.
+		/// </summary>
+		public static RenveFen.Framework.Model.Entities.CompanyCurrency
+		CreateProxyCompanyCurrency(RenveFen.Framework.Model.Entities.CompanyCurrency source)
+		{
+			return new RenveFen.Framework.Model.Entities.CompanyCurrency().CopyValuesFrom(source);
+		}
+		/// <summary>
 		/// Sets the property the expression names (for example p => p.Sequence) on target to value
 		/// and returns target, so it can stand as the edit of a ProxyWithCopyBack.
 		/// </summary>

@@ -30,7 +30,7 @@ namespace RenveFen.Logic
       {
         try
         {
-          var CTC_Recognised_Group = SelectCalculationGroupsCTCByHeader(db, calcHeaderId)
+          var CTC_Recognised_Group = FetchHelper.SelectCalculationGroupsCTCByHeader(db, calcHeaderId)
             .SingleOrDefault(x => x.GroupCode == "CTC_Income_Recognised");
 
           // When the recognised group is absent, both journals are returned as null instead of
@@ -40,9 +40,9 @@ namespace RenveFen.Logic
             return Tuple.Create<TaxJournalItem, TaxJournalItem>(null, null);
           }
 
-          var ctcList = SelectCTCItems(db, calcHeaderId);
+          var ctcList = DatabaseSelector.SelectCTCItems(db, calcHeaderId);
 
-          var calcItemList = SelectCalculationItemsCTCByHeader(db, calcHeaderId);
+          var calcItemList = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderId);
 
           var ctlRecItems = ctcList.Where(x => x.CalculationGroupID == CTC_Recognised_Group.Id).ToList();
 
@@ -67,7 +67,7 @@ namespace RenveFen.Logic
             YearToDateCRValue = ociCTCItem.CalculationValue,
             YearToDateDRValue = ociCTCItem.CalculationValue,
             CompanyJournalID = -98,
-            CompanyJournal = new CompanyJournal()
+            CompanyJournal = new RenveFen.Framework.Model.Entities.CompanyJournal()
             {
               CRDisplayText =
                 ociCTCItem.CalculationValue <= 0 ? "Current tax - OCI" : "Current tax - asset or (liability)",
@@ -84,7 +84,7 @@ namespace RenveFen.Logic
             YearToDateCRValue = equityCTCItem.CalculationValue,
             YearToDateDRValue = equityCTCItem.CalculationValue,
             CompanyJournalID = -99,
-            CompanyJournal = new CompanyJournal()
+            CompanyJournal = new RenveFen.Framework.Model.Entities.CompanyJournal()
             {
               CRDisplayText = equityCTCItem.CalculationValue <= 0 ? "Current tax - Equity" : "Current tax - asset or (liability)",
               DRDisplayText = equityCTCItem.CalculationValue <= 0 ? "Current tax - asset or (liability)" : "Current tax - Equity",
@@ -115,7 +115,7 @@ namespace RenveFen.Logic
       {
         try
         {
-          var previousCalcHeader = await SelectCalcHeaderPreviousByCalculation(db, calcHeaderId);
+          var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderId);
 
           // Both tuples come from CalculateEquityOciJournals, so either item may be null when that
           // header has no "CTC_Income_Recognised" group. The current pair is dereferenced below
@@ -143,6 +143,7 @@ namespace RenveFen.Logic
       }
     }
 
+#if OTHER_VERSION // the copy built is JournalLogic.3.cs; this one is of another program version (Column/Row object model, CalculationStateFactory)
     /// <summary>
     /// Builds the grid for the deferred-tax journal picker. It has one header row and one combo
     /// row, and the combo row is preselected with the current DTC journal.
@@ -274,7 +275,9 @@ namespace RenveFen.Logic
         }
       }
     }
+#endif
 
+#if OTHER_VERSION // the copy built is JournalLogic.8.cs; this one is of another program version (GridResult.XML)
     /// <summary>
     /// Returns grid xml for the DTC journal display cell
     /// </summary>
@@ -295,8 +298,10 @@ namespace RenveFen.Logic
         }
       }
     }
+#endif
 
 
+#if OTHER_VERSION // the copy built is JournalLogic.5.cs; this one is of another program version (Column/Row object model, CalculationStateFactory)
     /// <summary>
     /// Builds the grid for the general journal picker for one calculation item. The loaded and
     /// saved values come from that item.
@@ -449,7 +454,9 @@ namespace RenveFen.Logic
         }
       }
     }
+#endif
 
+#if OTHER_VERSION // the copy built is JournalLogic.8.cs; this one is of another program version (GridResult.XML)
     /// <summary>
     /// Returns grid xml for editor panels
     /// </summary>
@@ -470,5 +477,6 @@ namespace RenveFen.Logic
         }
       }
     }
+#endif
   }
 }

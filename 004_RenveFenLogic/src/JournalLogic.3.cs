@@ -158,10 +158,10 @@ namespace RenveFen.Logic
             // Columns get indexes 0 to 3 in the order they are added here. The cells below find
             // them by name through ColumnIndex.
             int j = 0;
-            cols = cols.AddColumn<string>(j++, "Item", 500, Column.ColumnTypes.Standard, width: 50, readOnly: true, compress: true, sortMode: DataGridViewColumnSortMode.NotSortable);
-            cols = cols.AddColumn<decimal>(j++, "DR", 100, Column.ColumnTypes.Standard, width: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
-            cols = cols.AddColumn<decimal>(j++, "CR", 100, Column.ColumnTypes.Standard, width: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
-            cols = cols.AddColumn<string>(j++, "PassedIn", 100, Column.ColumnTypes.Standard, width: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            cols = cols.AddColumn<string>(j++, "Item", 500, Column.ColumnTypes.Standard, baseWidth: 50, readOnly: true, frozen: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            cols = cols.AddColumn<decimal>(j++, "DR", 100, Column.ColumnTypes.Standard, baseWidth: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            cols = cols.AddColumn<decimal>(j++, "CR", 100, Column.ColumnTypes.Standard, baseWidth: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            cols = cols.AddColumn<string>(j++, "PassedIn", 100, Column.ColumnTypes.Standard, baseWidth: 50, readOnly: true, sortMode: DataGridViewColumnSortMode.NotSortable);
 
             RowList rows = new RowList();
             // Each row takes the next index, and rows.Sort later orders them by it. Every journal
@@ -173,15 +173,15 @@ namespace RenveFen.Logic
             // columns are added.
             cl = cl.AddCell<string>(cols.ColumnIndex("Item"), $"Journal Details - [{company.CompanyName} - {taxPeriod.Description}]  ({calcItem.DisplayText})", StyleName.FormTitle, cols.Count);
 
-            rows = rows.AddRow(i2++, groupHeader: true, expanded: true, expandable: true, cells:cl);
+            rows = rows.AddRow(i2++, frozen: true, readOnly: true, autoResize: true, cells:cl);
 
             cl = new CellList();
             // Header cells use negative keys so they cannot clash with journal item IDs, which are
             // used as keys on the data rows.
-            cl = cl.AddCell<string>(cols.ColumnIndex("DR"), "Dr", StyleName.ColumnHeading, cellType: CellType.ColumnHeader, key: -200);
-            cl = cl.AddCell<string>(cols.ColumnIndex("CR"), "Cr", StyleName.ColumnHeading, cellType: CellType.ColumnHeader, key: -201);
-            cl = cl.AddCell<string>(cols.ColumnIndex("PassedIn"), "Passed In", StyleName.ColumnHeading, cellType: CellType.ColumnHeader, key: -202);
-            rows = rows.AddRow(i2++, groupHeader: true, expanded: true, expandable: true, cells: cl);
+            cl = cl.AddCell<string>(cols.ColumnIndex("DR"), "Dr", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -200);
+            cl = cl.AddCell<string>(cols.ColumnIndex("CR"), "Cr", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -201);
+            cl = cl.AddCell<string>(cols.ColumnIndex("PassedIn"), "Passed In", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -202);
+            rows = rows.AddRow(i2++, frozen: true, readOnly: true, autoResize: true, cells: cl);
 
             foreach (TaxJournalItem item in taxJournalItemList)
             {
@@ -204,10 +204,10 @@ namespace RenveFen.Logic
                     continue;
                 }
 
-                rows = rows.AddRow(i2++, groupHeader: true);
+                rows = rows.AddRow(i2++, frozen: true);
 
                 cl = new CellList();
-                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.DRDisplayText, cellType: CellType.MultiLineText, key: item.TaxJournalItemID);
+                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.DRDisplayText, tagType: CellType.MultiLineText, tagValue: item.TaxJournalItemID);
                 // A negative year-to-date debit is shown as a positive amount in the Cr column, so
                 // -150 appears as 150 under Cr. Either way each amount lands in exactly one of the
                 // two columns.
@@ -232,12 +232,12 @@ namespace RenveFen.Logic
                     cl = cl.AddCell(cols.ColumnIndex("PassedIn"), period.EndDate.ToString("MMMM"), StyleName.ColumnHeading);
                 }
 
-                rows = rows.AddRow(i2++, expandable: true, cells: cl);
+                rows = rows.AddRow(i2++, autoResize: true, cells: cl);
 
                 cl = new CellList();
                 // The Item cell on the credit row is a dropdown. It draws its choices from the
                 // "DTC" cell value group built above, so the two names must stay the same.
-                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.CRDisplayText, cellType: CellType.MultiLineDropDown, key: item.TaxJournalItemID, visible: !editable, column: "DTC");
+                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.CRDisplayText, tagType: CellType.MultiLineDropDown, tagValue: item.TaxJournalItemID, readOnly: !editable, valueGroup: "DTC");
                 // The credit row mirrors the debit row: a negative credit moves to the Dr column
                 // as its absolute value.
                 if (tdCR >= 0)
@@ -249,11 +249,11 @@ namespace RenveFen.Logic
                     cl = cl.AddCell(cols.ColumnIndex("DR"), Math.Abs(tdCR), StyleName.FormComponentComplete);
                 }
 
-                rows = rows.AddRow(i2++, expandable: true, cells: cl);
+                rows = rows.AddRow(i2++, autoResize: true, cells: cl);
 
                 cl = new CellList();
-                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.Description, StyleName.FormComponentLabel, cellType: CellType.Text, key: item.TaxJournalItemID, visible: !editable);
-                rows = rows.AddRow(i2++, expandable: true, cells: cl);
+                cl = cl.AddCell(cols.ColumnIndex("Item"), itemCJ.Description, StyleName.FormComponentLabel, tagType: CellType.Text, tagValue: item.TaxJournalItemID, readOnly: !editable);
+                rows = rows.AddRow(i2++, autoResize: true, cells: cl);
             }
 
             cols.Sort();

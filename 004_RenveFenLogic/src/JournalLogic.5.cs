@@ -22,6 +22,9 @@ using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -133,10 +136,10 @@ namespace RenveFen.Logic
             int ct = 0;
 
             columns
-                .AddColumn<string>(ct++, "Item", 500, Column.ColumnTypes.Textbox, 50, 10, null, null, null, null, true, true)
-                .AddColumn<decimal>(ct++, "DR", 100, Column.ColumnTypes.Textbox, 50, 10)
-                .AddColumn<decimal>(ct++, "CR", 100, Column.ColumnTypes.Textbox, 50, 10)
-                .AddColumn<string>(ct++, "PassedIn", 100, Column.ColumnTypes.Textbox, 50, 10);
+                .AddColumn<string>(ct++, "Item", 500, Column.ColumnTypes.TextBox, 50, 10, null, null, null, null, true, true)
+                .AddColumn<decimal>(ct++, "DR", 100, Column.ColumnTypes.TextBox, 50, 10)
+                .AddColumn<decimal>(ct++, "CR", 100, Column.ColumnTypes.TextBox, 50, 10)
+                .AddColumn<string>(ct++, "PassedIn", 100, Column.ColumnTypes.TextBox, 50, 10);
 
             RowList rows = new RowList();
             CellList gridCells = new CellList();

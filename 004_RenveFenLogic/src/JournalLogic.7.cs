@@ -22,6 +22,9 @@ namespace RenveFen.Logic
     using RenveFen.Logic.Calculations.Global;
     using RenveFen.Logic.Services;
     using RenveFen.Tracer.Serilog.Attributes;
+    using User = RenveFen.Framework.Model.Entities.User;
+    using Lock = RenveFen.Framework.Model.Entities.Lock;
+    using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
     #endregion Import .Net Namespaces
 
@@ -147,7 +150,7 @@ namespace RenveFen.Logic
             var noExchangeRate = false;
             // FetchExchangeRate reports through noExchangeRate whether a rate was found. The flag
             // only decides the direction of the currency-pair labels below.
-            ExchangeRate exchange = FetchHelper.FetchExchangeRate(db, taxPeriodID, lc.CurrencyID, fc.CurrencyID, ref noExchangeRate);
+            ERItem exchange = FetchHelper.FetchExchangeRate(db, taxPeriodID, lc.CurrencyID, fc.CurrencyID, out noExchangeRate);
             
             var localToFunctional = string.Empty;
             var functionalToLocal = string.Empty;
@@ -203,7 +206,7 @@ namespace RenveFen.Logic
                     lockInfo);
 
             var isLocked = false;
-            LockInfo calculationLock =
+            Lock calculationLock =
             null;
             User calculationLockOwner =
                 null;
@@ -230,7 +233,7 @@ namespace RenveFen.Logic
             // calculationLockOwner is dereferenced here unconditionally, so this line needs ltDets
             // to have been non-null.
             var lockDets =
-                new Lock
+                new RenveFen.Data.Lock
                 {
                     UserName =
                         string.Format(

@@ -656,7 +656,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // cannot compile as it stands: another version (reads entity members the 005 model lacks)
+#if OTHER_VERSION // the copy built is JournalLogic.2.cs; this one is of another program version (TaxPeriodFormTaxPeriodHeader, TaxForm... declared nowhere)
         [LogAspect]
         public static async Task<Tuple<TaxJournalItem, TaxJournalItem>> CalculateFullEquityOciJournals(IRenveFenDbContext db, int calcHeaderId)
         {

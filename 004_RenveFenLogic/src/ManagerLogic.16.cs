@@ -19,6 +19,7 @@ using RenveFen.Logic.Licencing;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using User = RenveFen.Framework.Model.Entities.User;
+using CICRate = RenveFen.Framework.Model.Entities.CICRate;
 
 namespace RenveFen.Logic
 {
@@ -185,7 +186,6 @@ namespace RenveFen.Logic
 				throw;
 			}
 		}
-#if OTHER_VERSION // another copy of these members is built: DeleteCompanyIncomeCategory from ManagerLogic.3.cs, DeleteCompanyUserGroup from ManagerLogic.17.cs
 		public static async Task DeleteCompanyIncomeCategory(IRenveFenDbContext db, int cicID, LockInfo lockInfo)
 		{
 			if (tracer.IsTraceEnabled())
@@ -232,6 +232,7 @@ namespace RenveFen.Logic
 				tracer.TraceLeave(new Tuple<string, string>("traceLevel", "1"));
 			}
 		}
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteCompanyUserGroup(IRenveFenDbContext db, int companyUserGroupID, LockInfo lockInfo)
 		{
 			if (tracer.IsTraceEnabled())

@@ -96,7 +96,6 @@ namespace RenveFen.Logic
       return result;
     }
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.4.cs
     public static async Task<string> GetCurrencyXML(IRenveFenDbContext db)
     {
       Tracer.Enter(1);
@@ -113,9 +112,7 @@ namespace RenveFen.Logic
       Tracer.Leave(1, result);
       return result;
     }
-#endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.4.cs
     public static async Task<string> GetExchangeRateXML(IRenveFenDbContext db, int erHeaderID)
     {
       Tracer.Enter(1);
@@ -131,7 +128,6 @@ namespace RenveFen.Logic
       Tracer.Leave(1, result);
       return result;
     }
-#endif
 
     public static async Task<DateTime> GetDateForSystemRefCode(IRenveFenDbContext db, string code)
     {

@@ -18,7 +18,9 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
+#if OTHER_VERSION // the same field is built from ManagerLogic.33.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
+#endif
         
         /// <summary>
         /// Walks every company, then its tax years by start date, then each year's periods by start
@@ -127,10 +129,10 @@ namespace RenveFen.Logic
             log.TraceLeave(traceName, traceLevel, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
         
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.5.cs
         /// <summary>
         /// Saves the provisional tax year and all its provisional tax periods.
         /// </summary>
+#if NOT_YET_COMPILING // another model: ProvTaxYear/ProvTaxPeriod IntFieldValue/StringFieldValue/DateFieldValue, ProvTaxYear.CompanyID, ProvTaxPeriod.Ordinal/EndDate and ConvertType exist nowhere; the other copy ManagerLogic.5.cs is of another model too (db.WithMergedData, ProvTaxYear.ProvHeader/ExCalc)
         public static async Task SaveProvTaxYear(IRenveFenDbContext db, int companyId, ProvTaxYear provTaxYear, List<ProvTaxPeriod> provTaxPeriods, LockInfo lockInfo)
         {
             const string traceName = "SaveProvTaxYear(IRenveFenDbContext, Int32, ProvTaxYear, List`1, LockInfo)";

@@ -275,6 +275,7 @@ ORDER BY AuditLog.AuditDate";
 		}
 #endif
 
+#if NOT_YET_COMPILING // another version: DatabaseSelector.EntityObjectCloner/VerifyReviewModifications, ERDetailTypes and Exception.GetDebugInfo exist nowhere; no other copy
 		public static async Task VerifyReview(IRenveFenDbContext db, Int32 erHeaderID, LockInfo lockInfo)
 		{
 			Logger.TraceEnter(Tuple.Create("traceLevel", "1"));
@@ -321,5 +322,6 @@ ORDER BY AuditLog.AuditDate";
 				Logger.TraceLeave();
 			}
 		}
+#endif
 	}
 }

@@ -18,9 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
-#if OTHER_VERSION // the same field is built from ManagerLogic.28.cs
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
-#endif
 
         #region Currency
 
@@ -215,7 +213,7 @@ namespace RenveFen.Logic
                 {
                     //Get the membership record holding the email address
                     var membershipRecord = db.aspnet_Membership.FirstOrDefault(m => m.UserId == membershipUserRecord.UserId);
-                    LogLogic.LogChange(db.TransactionID, membershipRecord.UserId.ToString(), lockInfo.UserID, membershipRecord, m => { m.Email = emailAddress; m.LoweredEmail = emailAddress.ToLower(); m.LastActivityDate = System.DateTime.Now; });
+                    LogLogic.LogChange(db.TransactionID, membershipRecord.UserId.ToString(), lockInfo.UserID, membershipRecord, m => { m.Email = emailAddress; m.LoweredEmail = emailAddress.ToLower(); m.aspnet_Users.LastActivityDate = System.DateTime.Now; });
                     await db.SaveChangesAsync();
                     System.Data.SqlClient.SqlConnection.ClearAllPools();
                 }

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 using RenveFen.Logic.Global;
 
 namespace RenveFen.Logic
@@ -20,7 +21,6 @@ namespace RenveFen.Logic
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Logger =
                 RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ManagerLogic));
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
         internal static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateRates(IRenveFenDbContext, List`1, LockInfo)";
@@ -106,7 +106,6 @@ namespace RenveFen.Logic
 
             Logger?.TraceLeave(traceMethod, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
         }
-#endif
 
         #endregion
 

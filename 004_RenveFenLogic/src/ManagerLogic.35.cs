@@ -10,12 +10,14 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Logic.Licencing;
 using RenveFen.Utilities.Exceptions;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.cs
+#if NOT_YET_COMPILING // another version: RenveFen.Data.TaxYear.MapToEntity(entity, decimals), CalculationItem.RecalculateForTaxYear(ty) and FetchHelper.SelectCalculationItem(db, id) exist nowhere; the other copies (ManagerLogic.2.cs: db.UpdateAsync, RenveFen*Helper caches; ManagerLogic.34.cs: TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears) are of other models too
         public static async Task UpdateTaxYear(
           IRenveFenDbContext db,
           RenveFen.Data.TaxYear ty,
@@ -121,6 +123,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.36.cs (this one needs DatabaseSelector.SelectUserGroup, UserGroup.UserGroupID on the DTO and ManagerLogic.UpdateUserGroupAccess, declared nowhere)
         public static async Task UpdateUserGroup(
           IRenveFenDbContext db,
           RenveFen.Data.UserGroup ug,
@@ -139,5 +142,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

@@ -17,7 +17,6 @@ namespace RenveFen.Logic
 
         #region Update User Group
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.35.cs
         public static async System.Threading.Tasks.Task UpdateUserGroup(IRenveFenDbContext db, RenveFen.Data.UserGroup ug, LockInfo lockInfo)
         {
             // The screen lock is taken before the try, so a failed lock attempt never reaches the
@@ -31,7 +30,7 @@ namespace RenveFen.Logic
                 // this transaction and the acting user.
                 LogLogic.LogChange(db.TransactionID, (long)currentUserGroup.UserGroupID, lockInfo.UserID, currentUserGroup, u =>
                 {
-                    u.UserGroupName = ug.UserGroupName;
+                    u.UserGroupName = ug.Name;
                     u.AccessLevel = ug.AccessLevel;
                     u.AdditionalData = ug.AdditionalData;
                 });
@@ -48,7 +47,6 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
         #endregion
 

@@ -239,6 +239,7 @@ namespace RenveFen.Logic
             return rl.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.16.cs
         internal static async Task<GridResult> CreateUserXML(IRenveFenDbContext db, int requestingUserID)
         {
             try
@@ -272,6 +273,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.24.cs
         public static async Task<string> GetUserXML(IRenveFenDbContext db, int requestingUserID)
@@ -437,7 +439,7 @@ namespace RenveFen.Logic
             // With no parameters every filter is skipped and the full log is read, ordered by
             // AuditDate.
             if (searchParameters == null)
-                searchParameters = new AuditLogSearchParameters(null, null);
+                searchParameters = new AuditLogSearchParameters(null, null, null, null, null);
 
             var whereClauses = new List<string>();
 
@@ -563,10 +565,12 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs (this one reads GridResult.XML, which GridResult lacks)
         public static async Task<string> GetCurrencyXML(IRenveFenDbContext db)
         {
             return (await CreateCurrencyXML(db)).XML.ToString();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         public static async Task<string> GetCurrencyListXML(IRenveFenDbContext db, bool onlyReportingCurrencies = false)
@@ -597,6 +601,7 @@ namespace RenveFen.Logic
         /// Includes only rates belonging to the given exchange-rate header; erHeaderID is also
         /// passed to GridResult.
         /// </summary>
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.11.cs
         internal static async Task<GridResult> CreateExchangeRateXML(IRenveFenDbContext db, int erHeaderID)
         {
             try
@@ -618,11 +623,14 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs (this one reads GridResult.XML, which GridResult lacks)
         public static async Task<string> GetExchangeRateXML(IRenveFenDbContext db, int erHeaderID)
         {
             return (await CreateExchangeRateXML(db, erHeaderID)).XML.ToString();
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.21.cs
         public static async Task<string> GetERListXML(IRenveFenDbContext db)

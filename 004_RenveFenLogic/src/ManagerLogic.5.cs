@@ -67,7 +67,7 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Saves the details of a provisional tax year together with its provisional tax periods.
 		/// </summary>
-#if OTHER_VERSION // another copy of this member is ManagerLogic.28.cs (fits the 005 model; this one needs db.WithMergedData, ProvTaxYear.ProvHeader)
+#if NOT_YET_COMPILING // another model: db.WithMergedData, ProvTaxYear.ProvHeader, ProvHeader.ExCalc exist nowhere; the other copy ManagerLogic.28.cs is of another model too (IntFieldValue/DateFieldValue ...)
 		public static async Task SaveProvTaxYear(IRenveFenDbContext db, int companyId, RenveFen.Data.ProvTaxYear provTaxYear, List<RenveFen.Data.ProvTaxPeriod> provTaxPeriods, LockInfo lockInfo)
 		{
 			db.WithMergedData<ProvTaxYear>

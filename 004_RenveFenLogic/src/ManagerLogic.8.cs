@@ -37,7 +37,6 @@ namespace RenveFen.Logic
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(ManagerLogic));
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         /// <summary>
         /// Adds one income category for a company under a screen lock. It rejects a duplicate
         /// description, appends the category to the end of the sequence and returns the new
@@ -106,7 +105,6 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             return result;
         }
-#endif
         
         public static async Task UpdateCompanyIncomeCategory(IRenveFenDbContext db, RenveFen.Data.CompanyIncomeCategory ic,
             LockInfo lockInfo)
@@ -662,7 +660,6 @@ namespace RenveFen.Logic
             return ret;
         }
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
         /// <summary>
         /// Adds a currency, then creates one exchange-rate header per currency that already exists,
         /// with one rate item for every distinct tax period date pair.
@@ -755,7 +752,6 @@ namespace RenveFen.Logic
                 new[] { new Tuple<string, string>("traceLevel", "1") },
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
-#endif
 
         /// <summary>
         /// Only checks that a type-1 calculation header with a status exists for the period. The

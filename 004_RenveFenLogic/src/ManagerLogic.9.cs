@@ -23,11 +23,11 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.3.cs
         /// <summary>
         /// Adds an income category and sets it up for every company, retiring older categories with
         /// the same code. This runs under the screen lock described by lockInfo.
         /// </summary>
+#if NOT_YET_COMPILING // another model: IncomeCategory.Code/Description/ReportCode/CompanyIncomeCategory (the 005 entity holds CategoryCode/CategoryDescription; the DTO lacks ReportCode/CompanyIncomeCategory), BaseHelper.NEW_PREFIX and CompanyIncomeCategory.Code/MineType exist nowhere; the ManagerLogic.3.cs copy is of another model too
         public static async Task AddIncomeCategory(IRenveFenDbContext db, RenveFen.Data.IncomeCategory ic, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);

@@ -33,6 +33,7 @@ namespace RenveFen.Logic
 		/// when the item's opening and closing rates differ. All four entities are logged before a
 		/// single save.
 		/// </summary>
+#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapOpeningCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -54,7 +55,9 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
+#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapAverageCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -69,11 +72,13 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
 		/// <summary>
 		/// Same as SwapOpeningCurrencies, except the lookup starts from the item's end date and
 		/// then uses that row's start date.
 		/// </summary>
+#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapClosingCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -96,11 +101,13 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
 		/// <summary>
 		/// Swaps the header's from and to currencies first, then swaps every item under the header.
 		/// Only the header is logged here.
 		/// </summary>
+#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapBaseCurrencies(IRenveFenDbContext db, int erHeaderID, LockInfo lockInfo)
 		{
 			ERHeader header = DatabaseSelector.TrackERHeader(db, erHeaderID);
@@ -120,6 +127,7 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
 		/// <summary>
 		/// Sets the opening rate of an item and carries the change to neighbouring periods. Every
@@ -337,6 +345,7 @@ namespace RenveFen.Logic
 		/// are ignored. An entry that fails to parse or update is published and skipped, so the
 		/// other entries still apply. Recalculation runs once, after all entries are applied.
 		/// </summary>
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.34.cs (the client sends rates as C|id|value, which that copy parses; this one reads METHOD_id=value and needs DecimalUtility/ExceptionManager, declared nowhere)
 		public static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
 		{
 			var ocList = new List<ERItem>();
@@ -377,6 +386,7 @@ namespace RenveFen.Logic
 
 			await Recalculate(db, ocList, aveList, lockInfo);
 		}
+#endif
 		
 		public static async Task UpdateERItem(IRenveFenDbContext db, long erItemID, decimal oValue, decimal aValue, decimal cValue, LockInfo lockInfo)
 		{
@@ -399,6 +409,7 @@ namespace RenveFen.Logic
 		/// of the header. Otherwise it is the first other currency found in the header's exchange
 		/// rates.
 		/// </summary>
+#if NOT_YET_COMPILING // another model: db.ERHeaders, Currency.ClosingDate, LockInfo.DefaultCurrencyID, ERHeader.Clone, DatabaseSelector.SelectERHeaderCurrenciesFromDistinctExchangeRates exist nowhere; the other copy ManagerLogic.8.cs (inside its NOT_YET_COMPILING region) needs RenveFen.Data.Currency.DefaultRate and db.GetStrategyID, which exist nowhere
 		public static async Task AddCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)
 		{
 			ERHeader erHeader = db.ERHeaders.Where(x => x.ReportPeriod.ClosingDate.Year == currency.ClosingDate.Year && x != null).OrderByDescending(o => o.CreatedOn).FirstOrDefault();
@@ -489,6 +500,7 @@ namespace RenveFen.Logic
 
 			await db.SaveChangesAsync();
 		}
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
 		public static async Task UpdateCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)

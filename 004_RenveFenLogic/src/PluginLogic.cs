@@ -96,6 +96,7 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // GetSheetXML needs DTCLogic.CreateDTXML (dtc: only in the other-model DTCLogic.4.cs), CTLLogic.CreateCTLXML (itl: only in the other-model CTLLogic.17.cs), GeneralLedgerReconLogic.CreateGeneralLedgerReconXml (acc: only in the other-program GeneralLedgerReconLogic.2.cs)
         /// <summary>
         /// Builds the four grids, wraps each in "u" under its key, and transforms the result with
         /// the PluginTransform stylesheet. The lock is handled as in UpdateRenveFen.
@@ -117,7 +118,7 @@ namespace RenveFen.Logic
                 CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
                 // The last four arguments are the same for all grids. The GLR call also passes the
                 // company id and a true flag that the other grids do not take.
-                resUpdates["ctc"] = await CTCLogic.CreateCTXML(db, serverVersionInfoService, calcHeader.Id, false, lockInfo, roles);
+                resUpdates["ctc"] = await CTCLogic.CreateCTXML(db, serverVersionInfoService, calcHeader.Id, false, lockInfo, roles, false);
                 resUpdates["dtc"] = await DTCLogic.CreateDTXML(db, taxPeriodID, false, lockInfo, roles);
                 resUpdates["itl"] = await CTLLogic.CreateCTLXML(db, serverVersionInfoService, taxPeriodID, false, lockInfo, roles);
                 resUpdates["glr"] = await GeneralLedgerReconLogic.CreateGeneralLedgerReconXml(db, company.CompanyID, taxPeriodID, true, false, lockInfo, roles);
@@ -149,11 +150,13 @@ namespace RenveFen.Logic
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture((Exception)exception).Throw();
             return str;
         }
+#endif
 
         #endregion
 
         #region Update
 
+#if NOT_YET_COMPILING // UpdateRenveFen needs DTCLogic.UpdateItemPassthrough (dtc: only in the other-model DTCLogic.2.cs)
         /// <summary>
         /// Imports the Tp_CTC, Tp_DTC and Tp_CTL sheets. Each row is matched to the calculation by
         /// position and label, and any mismatch throws ValidationException. Valid cells are logged
@@ -953,6 +956,8 @@ namespace RenveFen.Logic
             if (exception != null)
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture((Exception)exception).Throw();
         }
+
+#endif
 
         #endregion
     }

@@ -37,6 +37,7 @@ namespace RenveFen.Logic
             return gridResult;
         }
 
+#if OTHER_VERSION // the copy chosen is ProvCTCLogic.3.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
         /// <summary>
         /// Gets the CTC XML from the database in string format.
         /// </summary>
@@ -247,6 +248,7 @@ namespace RenveFen.Logic
             // GridResult.
             return (string)ctc.ToJsonString().ToClientFormat();
         }
+#endif
         #endregion //CTC XML
     }
 }

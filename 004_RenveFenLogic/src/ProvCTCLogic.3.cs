@@ -20,7 +20,9 @@ namespace RenveFen.Logic
 {
     public static partial class ProvCTCLogic
     {
+#if OTHER_VERSION // the same logger is declared in ProvCTCLogic.2.cs
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(ProvCTCLogic));
+#endif
 
         /// <summary>
         /// Retrieves the provisional CTC XML data for the specified provisional header and display type.

@@ -305,6 +305,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy chosen is ProvCTCLogic.3.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
         /// <summary>
         /// Loads everything needed and runs the passthrough, then applies the per-mode rules below.
         /// It saves once and then clears assessable-loss mappings, which saves again.
@@ -424,6 +425,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Applies one value to an item through an audited LogChange call without saving. The
@@ -472,6 +474,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy chosen is ProvCTCLogic.3.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
 
@@ -758,6 +761,7 @@ namespace RenveFen.Logic
                 throw;
             }
         }
+#endif
 
         /// <summary>
         /// Removes every PH mapping tied to an item in group CTC_I. Found mappings are also dropped

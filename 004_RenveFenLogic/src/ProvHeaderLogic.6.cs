@@ -15,6 +15,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using CellType = RenveFen.Data.CellType;
+using LockInfo = RenveFen.Data.LockInfo;
 
 namespace RenveFen.Logic
 {

@@ -14,6 +14,7 @@ namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic
     {
+#if NOT_YET_COMPILING // waits on ProvCalculationLogic.CalculateProvisional (wrapped in ProvCalculationLogic.cs: written for another model, dozens of names exist nowhere)
         /// <summary>
         /// Deletes one column of a provision header with all its values, renumbers the remaining
         /// columns and recalculates the provision, all under the caller's lock.
@@ -67,6 +68,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         public static async Task<int> GetProvHeaderIDFromRTCItem(IRenveFenDbContext db, int itemID)
         {
@@ -106,6 +108,7 @@ namespace RenveFen.Logic
             return valueExists;
         }
 
+#if NOT_YET_COMPILING // waits on CreateProvSummaryXML, whose copies are another model: ProvHeaderLogic.6.cs (grid of another version: AddRow(isVisible:, isEnabled:, rowMappingID:, localData:), AddColumn(autoSize:, maxWidth:); CustColumnValueHelper, FetchHelper.SelectProvHeaderValuesForProvTaxYear/SelectProvRTCGlobalValuesForProvTaxYear exist nowhere) and ProvHeaderLogic.2.cs
         /// <summary>
         /// Creates an XML document of the provisional summary including the summary and summary transparent tables.
         /// </summary>
@@ -120,5 +123,6 @@ namespace RenveFen.Logic
 
             return xmlDoc.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
         }
+#endif
     }
 }

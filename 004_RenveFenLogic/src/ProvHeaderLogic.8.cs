@@ -8,9 +8,9 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Framework.Model;
 using EnumsNET;
-using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
-using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
-using TaskMessageAttachment = RenveFen.Framework.Model.Entities.TaskMessageAttachment;
+using TaskHeader = RenveFen.Data.TaskHeader;
+using TaskMessage = RenveFen.Data.TaskMessage;
+using TaskMessageAttachment = RenveFen.Data.TaskMessageAttachment;
 namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic
@@ -46,7 +46,6 @@ namespace RenveFen.Logic
                 }
         }
 
-#if NOT_YET_COMPILING // passes 005 TaskHeader/TaskMessage where the called submit helper takes the 002 DTOs and reads TaskHeader.ID; its other copy is ProvHeaderLogic.2.cs (listed out)
         public static async Task<string> SubmitForApproval(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             using (Logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
@@ -91,9 +90,7 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
-#if NOT_YET_COMPILING // passes 005 TaskHeader/TaskMessage where the called submit helper takes the 002 DTOs and reads TaskHeader.ID; its other copy is ProvHeaderLogic.cs (listed out)
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             using (Logger.TraceMethod(methodParams: new[] { Tuple.Create("traceLevel", "1") }))
@@ -135,6 +132,5 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
     }
 }

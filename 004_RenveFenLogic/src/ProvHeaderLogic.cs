@@ -94,7 +94,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere); the copy built is ProvHeaderLogic.3.cs
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.3.cs; this one is written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int provHeaderID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             int colID;
@@ -132,7 +132,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (Queries, ProvHeaderElement exist nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (Queries, ProvHeaderElement exist nowhere)
         public static async Task<int> GetProvHeaderIdFromItem(IRenveFenDbContext db, int itemID)
         {
             SerializedCollection<Object> provHeaderColResults = db.GetMethod.SELECT(db, Queries.getProvHeaderIDFromItem, new QueryParameter("@ElementValueID", itemID));
@@ -147,7 +147,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (ProvHeaderElement exists nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (ProvHeaderElement exists nowhere)
         public static async Task<int> GetProvHeaderIDFromRTCItem(IRenveFenDbContext db, int itemID)
         {
             ProvHeaderElementValue provHeaderElementValue = db.ProvHeaderElementValue.Find(itemID);
@@ -217,7 +217,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (Queries, QuerySetParameter exist nowhere); the copy built is ProvHeaderLogic.3.cs
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.3.cs; this one is written for another model (Queries, QuerySetParameter exist nowhere)
         public static async Task AddProvHeaderCol(IRenveFenDbContext db, int provHeaderID, string description, LockInfo lockInfo)
         {
             ProvHeaderCol provHeaderCol = new ProvHeaderCol();
@@ -239,7 +239,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (Queries, QueryParameter exist nowhere); its other copy is ProvHeaderLogic.7.cs (listed out)
+#if NOT_YET_COMPILING // written for another model (Queries, QueryParameter exist nowhere); its other copy is ProvHeaderLogic.7.cs (built, but its DeleteProvHeaderCol is wrapped: waits on ProvCalculationLogic.CalculateProvisional)
         public static async Task DeleteProvHeaderCol(IRenveFenDbContext db, int provHeaderColID, LockInfo lockInfo)
         {
             SerializedCollection<Object> provHeaderCols = db.GetMethod.SELECT(db, Queries.getprovheadercol, new QueryParameter("@provheadercolid", provHeaderColID));
@@ -301,7 +301,7 @@ namespace RenveFen.Logic
 
         // Updates the description and CalculationState of the ProvHeader.
         // Returns the description of the CalculationState
-#if NOT_YET_COMPILING // written for another model (ClientChangeLogic, SendProvUploadCompleteEmail exist nowhere); its other copy ProvHeaderLogic.8.cs is wrapped too
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.8.cs; this one is written for another model (ClientChangeLogic, SendProvUploadCompleteEmail exist nowhere)
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             // Get the CalculationStates

@@ -9,7 +9,9 @@ using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+#if OTHER_VERSION // used only by AddMapping, whose copy built is ProvRTCLogic.3.cs
 using XB = XLARB.Tool;
+#endif
 using RenveFen.Tracer.Serilog.Adapters;
 using DevExpress.Spreadsheet;
 using ProvRTCGlobalValue = RenveFen.Framework.Model.Entities.ProvRTCGlobalValue;
@@ -22,6 +24,7 @@ namespace RenveFen.Logic
 
         #region Dumb Passthrough
 
+#if OTHER_VERSION // the copy built is ProvRTCLogic.3.cs
         public static async Task AddMapping(IRenveFenDbContext db, int provHeaderID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             var mappedBuilder = new XmlList("cml");
@@ -142,10 +145,12 @@ namespace RenveFen.Logic
 
             #endregion
         }
+#endif
         #endregion
 
         #region Enhanced Passthrough - RTC Item
 
+#if NOT_YET_COMPILING // waits on UpdateRTCCellValuePassthrough (ProvRTCLogic.cs, wrapped: ProvRTCItem.Value exists nowhere)
         internal static bool UpdateMappedRTCItemValuePassthrough
             (IRenveFenDbContext db, ProvRTCItem item, decimal value, LockInfo lockInfo)
         {
@@ -156,6 +161,7 @@ namespace RenveFen.Logic
 
             return true;
         }
+#endif
 
         internal static bool UpdateMappedTransitionalCreditRefinedPassthrough(IRenveFenDbContext db, ProvRTCGlobalValue provRTCGlobalValue, decimal value, LockInfo lockInfo)
         {

@@ -15,7 +15,7 @@ using RenveFen.Utilities;
 
 namespace RenveFen.Logic
 {
-    public static class ProvRTCLogic
+    public static partial class ProvRTCLogic
     {
         private static LoggerAdapter _log = LogManagerAdapter.GetLogger(typeof(ProvRTCLogic));
 

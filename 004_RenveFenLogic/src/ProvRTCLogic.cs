@@ -18,6 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class ProvRTCLogic
     {
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.5.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
         /// <summary>
         /// Every pasted cell targets the one active global value row. Changes are saved once, only
         /// after every cell has passed.
@@ -42,6 +43,7 @@ namespace RenveFen.Logic
                 return true;
             });
         }
+#endif
 
         private static bool UpdateTransitionalCreditRefinedPassthrough(IRenveFenDbContext db, ProvRTCGlobalValue provRTCGlobalValue, decimal newValue, LockInfo lockInfo)
         {
@@ -70,6 +72,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.5.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
         public static async Task<bool> UpdateTransitionalCreditUnrefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             return await DatabaseUtils.PerformOperationAsync(db, async () =>
@@ -87,6 +90,7 @@ namespace RenveFen.Logic
                 return true;
             });
         }
+#endif
 
         private static bool UpdateTransitionalCreditUnrefinedPassthrough(IRenveFenDbContext db, ProvRTCGlobalValue provRTCGlobalValue, decimal newValue, LockInfo lockInfo)
         {
@@ -110,6 +114,7 @@ namespace RenveFen.Logic
             return true;
         }
 
+#if NOT_YET_COMPILING // written for another model: ProvRTCLineMode.Mode, ProvRTCItem.Value, ProvRTCItem.PriorValue, ProvRTCItem.ManualInput, ProvRTCItem.Yearly, ProvRTCItem.PriorValue1 exist nowhere
         internal static void UpdateRTCLineModePassthrough(IRenveFenDbContext db, ProvRTCLineMode provRTCLineMode,
             string lineMode, string calcGroupCode, int calcItemSequence, ProvHeader provHeader,
             ProvTaxYear provTaxYear, List<ProvRTCItem> provRTCItems, List<WorksheetMapping> worksheetMappings,
@@ -261,7 +266,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
         /// <summary>
         /// lineMode carries the mode and group code as sent by the caller. The line-mode entity
         /// itself is re-fetched as tracked, so that LogChange edits an attached instance.
@@ -288,7 +295,9 @@ namespace RenveFen.Logic
                 return true;
             });
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model: ProvRTCItem.Value exist nowhere
         internal static void UpdateRTCCellValuePassthrough(IRenveFenDbContext db, ProvRTCItem provRTCItem, decimal value,
             LockInfo lockInfo)
         {
@@ -297,7 +306,9 @@ namespace RenveFen.Logic
                 s.Value = value;
             });
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             await DatabaseUtils.PerformOperationAsync(db, async () =>
@@ -363,7 +374,9 @@ namespace RenveFen.Logic
                 return true;
             });
         }
+#endif
 
+#if NOT_YET_COMPILING // written for another model: DatabaseUtils exist nowhere
         internal static async Task<GridResult> CreateRTCXML(IRenveFenDbContext db, int provHeaderID,
             PCTCDisplay displayType, LockInfo lockInfo, string[] roles)
         {
@@ -482,7 +495,9 @@ namespace RenveFen.Logic
                 return rc;
             });
         }
+#endif
 
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
         public static async Task<string> GetRTCXML(IRenveFenDbContext db, int provHeaderID, PCTCDisplay displayType,
             LockInfo lockInfo, string[] roles)
         {
@@ -493,5 +508,6 @@ namespace RenveFen.Logic
                 return rcResult?.RTCXml;
             });
         }
+#endif
     }
 }

@@ -93,6 +93,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another program version (PortalCache, TaxPeriodPortalType, LockInfo.TaxPeriodID/CompanyID ... declared nowhere); only copy, called by nothing built
         public static async Task EditCell(IRenveFenDbContext db, string cellAddress, int row, string itemType, long itemID, LockInfo lockInfo)
         {
             try
@@ -177,7 +178,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program version (PortalCache, CellHelper, CalcItemType, FetchHelper.PopulateSelectTrack declared nowhere); only copy, called by nothing built
         public static async Task PasteCell(IRenveFenDbContext db, XmlDataGridMultiplePaste cell, LockInfo lockInfo)
         {
             try
@@ -301,7 +304,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program version (CalcItemType, FetchHelper.PopulateSelectTrack declared nowhere); only copy, called by nothing built
         public static async Task CopyTemplateItems(IRenveFenDbContext db, string xmlString, LockInfo lockInfo, Action<CalculationGroup> onBeforeAdd = null)
         {
             try
@@ -440,6 +445,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Shared logger used by every method of this class.

@@ -16,6 +16,13 @@ using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using CBC = RenveFen.Framework.Model.Entities.CBC;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using Lock = RenveFen.Framework.Model.Entities.Lock;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using Group = RenveFen.Framework.Model.Entities.Group;
@@ -336,7 +343,7 @@ namespace RenveFen.Logic
 				EnumerableFilter.FilterByCode(ctcCalcGroups, "CTC_T");
 
 			// These are the CTC items with sequence 2 in the CTC_T group.
-			List<CalculationItem> curCIC_R =
+			CalculationItem curCIC_R =
 				EnumerableFilter.FilterBySequence(
 					EnumerableFilter.FilterByGroup(ctcCalcItems, ctcParentCalcGroup.CalculationGroupID),
 					2);
@@ -427,7 +434,7 @@ namespace RenveFen.Logic
 			bool rollback =
 				nextCalculationState.StateName == "Locked";
 			bool lockedByMe = false;
-			LockInfo lockInformation = null;
+			Lock lockInformation = null;
 			User lockUser = null;
 			CalculationEditableState calculationEditableState =
 				await CTCLogic.GetCalculationEditableState(db, thisCalcHeader.Id, roles);
@@ -480,7 +487,7 @@ namespace RenveFen.Logic
 			// lockUser is dereferenced unconditionally. This relies on GetLockInformation
 			// returning details that include a user.
 			string userName = $"{lockUser.FirstName} {lockUser.LastName}";
-			Lock lockData = new Lock()
+			RenveFen.Data.Lock lockData = new RenveFen.Data.Lock()
 			{
 				UserName = userName,
 				LockInfo = (lockedByMe)
@@ -682,8 +689,8 @@ namespace RenveFen.Logic
 					columns.ColumnIndex(totalColumnName),
 					incomeType.ToString(),
 					StyleName.NonSummaryRowHeading,
-					cellType: CellType.IncomeCategoryHeader,
-					rowIndex: -200L);
+					tagType: CellType.IncomeCategoryHeader,
+					tagValue: -200L);
 				foreach (CompanyIncomeCategory cic in cicSplit[incomeType])
 				{
 					string cellDescription = cic.CategoryDescription;
@@ -702,8 +709,8 @@ namespace RenveFen.Logic
 						columns.ColumnIndex(cic.CategoryDescription),
 						cellDescription,
 						StyleName.NonSummaryRowHeading,
-						cellType: CellType.IncomeCategoryHeader,
-						rowIndex: cic.CompanyIncomeCategoryID);
+						tagType: CellType.IncomeCategoryHeader,
+						tagValue: cic.CompanyIncomeCategoryID);
 				}
 			}
 			rows.AddRow(r++, null, true, true, true, cells: itemCells);
@@ -771,7 +778,7 @@ namespace RenveFen.Logic
 							itemCells = new CellList();
 							itemCells.AddCell<string>(0, "Gross Sales Calculation",
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -782,7 +789,7 @@ namespace RenveFen.Logic
 							itemCells = new CellList();
 							itemCells.AddCell<string>(0, "EBIT Calculation",
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -793,7 +800,7 @@ namespace RenveFen.Logic
 							itemCells = new CellList();
 							itemCells.AddCell<string>(0, "Royalty Expense",
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -807,7 +814,7 @@ namespace RenveFen.Logic
 									? String.Empty
 									: $" - {thisCompany.RoyaltyCapexRingFencingMethod.AsString(EnumFormat.Description)}"),
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -820,7 +827,7 @@ namespace RenveFen.Logic
 								0,
 								calcGroup.DisplayText,
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -833,7 +840,7 @@ namespace RenveFen.Logic
 								0,
 								calcGroup.DisplayText,
 								StyleName.SummaryRowHeading,
-								columns.Count, cellType: CellType.None);
+								columns.Count, tagType: CellType.None);
 							rows.AddRow(r++, null, true, null, true, cells: itemCells);
 							break;
 						}
@@ -859,9 +866,9 @@ namespace RenveFen.Logic
 						columns.ColumnIndex("Item"),
 						calcGroup.DisplayText,
 						StyleName.GroupRowHeading,
-						cellType: CellType.None,
-						rowIndex: calcGroup.CalculationGroupID,
-						isEditable: !editable || rollback || hideAddOnly);
+						tagType: CellType.None,
+						tagValue: calcGroup.CalculationGroupID,
+						readOnly: !editable || rollback || hideAddOnly);
 
 					// Annotations
 					bool generalComments = false, documents = false, reviewComments = false;
@@ -873,7 +880,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerGeneralComment"),
 							"comment",
-							cellType: CellType.Comment);
+							tagType: CellType.Comment);
 					}
 					if (EnumerableFilter.FilterByCalculationGroup(calcDocumentItems, calcGroup.CalculationGroupID).Count > 0)
 					{
@@ -881,7 +888,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerDocuments"),
 							"attachment",
-							cellType: CellType.Children);
+							tagType: CellType.Children);
 					}
 					CalcReviewComment calcReviewComment =
 						EnumerableFilter.FilterByGroup(calcReviewComments, calcGroup.CalculationGroupID);
@@ -894,7 +901,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerReviewComment"),
 							commentStatus,
-							cellType: CellType.Credits);
+							tagType: CellType.Credits);
 					}
 
 					foreach (RTCIncomeType incomeType in rtcIncomeTypes)
@@ -938,8 +945,8 @@ namespace RenveFen.Logic
 							columns.ColumnIndex($"Total{incomeType}"),
 							groupTotalValue,
 							groupTotalStyleName,
-							cellType: CellType.CalculatedValue,
-							customSpecialFlag: "CrossTotal|" + incomeType + "|" + calcGroup.CalculationGroupID);
+							tagType: CellType.CalculatedValue,
+							systemMetaInfo: "CrossTotal|" + incomeType + "|" + calcGroup.CalculationGroupID);
 
 						foreach (CompanyIncomeCategory cic in cicSplit[incomeType])
 						{
@@ -1043,11 +1050,11 @@ namespace RenveFen.Logic
 										columns.ColumnIndex(cic.CategoryDescription),
 										groupDetailItem.CalculationValue,
 										groupMappingDisplayTuple.Item3,
-										cellType: CellType.Numeric,
-										rowIndex: groupDetailItem.RTCItemID,
-										isEditable: groupMappingDisplayTuple.Item2,
-										specialFlag2: groupMappingDisplayTuple.Item5,
-										specialFlag: groupMappingDisplayTuple.Item4);
+										tagType: CellType.Numeric,
+										tagValue: groupDetailItem.RTCItemID,
+										readOnly: groupMappingDisplayTuple.Item2,
+										toolTip: groupMappingDisplayTuple.Item5,
+										indicatorText: groupMappingDisplayTuple.Item4);
 								}
 								else
 								{
@@ -1055,9 +1062,9 @@ namespace RenveFen.Logic
 										columns.ColumnIndex(cic.CategoryDescription),
 										groupDetailItem.CalculationValue,
 										groupDetailStyleName,
-										cellType: CellType.Numeric,
-										rowIndex: groupDetailItem.RTCItemID,
-										isEditable: !editable);
+										tagType: CellType.Numeric,
+										tagValue: groupDetailItem.RTCItemID,
+										readOnly: !editable);
 								}
 							}
 							else
@@ -1066,8 +1073,8 @@ namespace RenveFen.Logic
 									columns.ColumnIndex(cic.CategoryDescription),
 									groupDetailItem.CalculationValue,
 									StyleName.TotalRowTopLine,
-									cellType: CellType.CalculatedValue,
-									rowIndex: groupDetailItem.RTCItemID);
+									tagType: CellType.CalculatedValue,
+									tagValue: groupDetailItem.RTCItemID);
 							}
 						}
 					}
@@ -1132,7 +1139,7 @@ namespace RenveFen.Logic
 					annotations.Add(new Validate() { Skip = true });
 
 					rows.AddRow(r++, null, true, null, true, calcGroup.CalculationGroupID,
-						calcGroup.GroupCode, cells: itemCells, xmlData: annotations);
+						calcGroup.GroupCode, cells: itemCells, children: annotations);
 				}
 
 				List<CalculationItem> groupCalcItems =
@@ -1175,9 +1182,9 @@ namespace RenveFen.Logic
 						columns.ColumnIndex("Item"),
 						rtcCalcItem.DisplayText,
 						itemStyleName,
-						cellType: CellType.Text,
-						rowIndex: rtcCalcItem.CalculationItemID,
-						isEditable: !editable
+						tagType: CellType.Text,
+						tagValue: rtcCalcItem.CalculationItemID,
+						readOnly: !editable
 							|| rollback
 							|| hideAddOnly
 							|| mineGroup);
@@ -1190,8 +1197,8 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerGeneralComment"),
 							"comment",
-							cellType: CellType.Comment,
-							rowIndex: rtcCalcItem.CalculationItemID);
+							tagType: CellType.Comment,
+							tagValue: rtcCalcItem.CalculationItemID);
 					}
 					if (EnumerableFilter.FilterByCalculationItem(calcDocumentItems, calcGroup.CalculationGroupID, rtcCalcItem.CalculationItemID).Count > 0)
 					{
@@ -1199,8 +1206,8 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerDocuments"),
 							"attachment",
-							cellType: CellType.Children,
-							rowIndex: rtcCalcItem.CalculationItemID);
+							tagType: CellType.Children,
+							tagValue: rtcCalcItem.CalculationItemID);
 					}
 					CalcReviewComment calcReviewCommentRow =
 						EnumerableFilter.FilterByItem(calcReviewComments, calcGroup.CalculationGroupID, rtcCalcItem.CalculationItemID);
@@ -1213,8 +1220,8 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerReviewComment"),
 							commentStatus,
-							cellType: CellType.Credits,
-							rowIndex: rtcCalcItem.CalculationItemID);
+							tagType: CellType.Credits,
+							tagValue: rtcCalcItem.CalculationItemID);
 					}
 
 					foreach (RTCIncomeType incomeType in rtcIncomeTypes)
@@ -1251,8 +1258,8 @@ namespace RenveFen.Logic
 									columns.ColumnIndex($"Total{incomeType}"),
 									rtcItemPercentCalcValue,
 									StyleName.UnderlinedPercentage,
-									cellType: CellType.CalculatedValue,
-									customSpecialFlag: "CrossTotal>" + rtcItemPercentCalcValueField);
+									tagType: CellType.CalculatedValue,
+									systemMetaInfo: "CrossTotal>" + rtcItemPercentCalcValueField);
 							}
 							else if (rtcCalcItem.Sequence == 2)
 							{
@@ -1273,8 +1280,8 @@ namespace RenveFen.Logic
 									columns.ColumnIndex($"Total{incomeType}"),
 									rtcItemPercentCalcValue,
 									StyleName.UnderlinedPercentage,
-									cellType: CellType.CalculatedValue,
-									customSpecialFlag: "CrossTotal>" + rtcItemPercentCalcValueField);
+									tagType: CellType.CalculatedValue,
+									systemMetaInfo: "CrossTotal>" + rtcItemPercentCalcValueField);
 							}
 							else
 							{
@@ -1301,8 +1308,8 @@ namespace RenveFen.Logic
 									columns.ColumnIndex($"Total{incomeType}"),
 									rtcItemTotalValue,
 									rtcItemStyleName,
-									cellType: CellType.CalculatedValue,
-									customSpecialFlag: "CrossTotal|" + incomeType);
+									tagType: CellType.CalculatedValue,
+									systemMetaInfo: "CrossTotal|" + incomeType);
 
 								foreach (CompanyIncomeCategory cic in cicSplit[incomeType])
 								{
@@ -1325,8 +1332,8 @@ namespace RenveFen.Logic
 												columns.ColumnIndex(cic.CategoryDescription),
 												itemDetailItem.CalculationValue,
 												StyleName.PreviousYearValue,
-												cellType: CellType.CalculatedValue,
-												rowIndex: itemDetailItem.RTCItemID);
+												tagType: CellType.CalculatedValue,
+												tagValue: itemDetailItem.RTCItemID);
 										}
 										else
 										{
@@ -1429,11 +1436,11 @@ namespace RenveFen.Logic
 															cic.CategoryDescription),
 														itemDetailItem.CalculationValue,
 														mappingDisplayTuple.Item3,
-														cellType: CellType.Numeric,
-														rowIndex: itemDetailItem.RTCItemID,
-														isEditable: mappingDisplayTuple.Item2,
-														specialFlag2: mappingDisplayTuple.Item5,
-														specialFlag: mappingDisplayTuple.Item4);
+														tagType: CellType.Numeric,
+														tagValue: itemDetailItem.RTCItemID,
+														readOnly: mappingDisplayTuple.Item2,
+														toolTip: mappingDisplayTuple.Item5,
+														indicatorText: mappingDisplayTuple.Item4);
 											}
 											else
 											{
@@ -1442,9 +1449,9 @@ namespace RenveFen.Logic
 														cic.CategoryDescription),
 													itemDetailItem.CalculationValue,
 													detailStyleName,
-													cellType: CellType.Numeric,
-													rowIndex: itemDetailItem.RTCItemID,
-													isEditable: !editable || mineGroup);
+													tagType: CellType.Numeric,
+													tagValue: itemDetailItem.RTCItemID,
+													readOnly: !editable || mineGroup);
 											}
 										}
 									}
@@ -1469,8 +1476,8 @@ namespace RenveFen.Logic
 								columns.ColumnIndex($"Total{incomeType}"),
 								rtcItemTotalValue,
 								totalStyleName,
-								cellType: CellType.CalculatedValue,
-								customSpecialFlag: "CrossTotal|" + incomeType);
+								tagType: CellType.CalculatedValue,
+								systemMetaInfo: "CrossTotal|" + incomeType);
 
 							foreach (CompanyIncomeCategory cic in cicSplit[incomeType])
 							{
@@ -1493,8 +1500,8 @@ namespace RenveFen.Logic
 											columns.ColumnIndex(cic.CategoryDescription),
 											itemDetailItem.CalculationValue,
 											StyleName.RenveFenIncomeStatementData,
-											cellType: CellType.CalculatedValue,
-											rowIndex: itemDetailItem.RTCItemID);
+											tagType: CellType.CalculatedValue,
+											tagValue: itemDetailItem.RTCItemID);
 									}
 									else
 									{
@@ -1596,8 +1603,8 @@ namespace RenveFen.Logic
 													columns.ColumnIndex(cic.CategoryDescription),
 													itemDetailItem.CalculationValue,
 													StyleName.TotalRowTopLine,
-													cellType: CellType.CalculatedValue,
-													rowIndex: itemDetailItem.RTCItemID);
+													tagType: CellType.CalculatedValue,
+													tagValue: itemDetailItem.RTCItemID);
 											}
 											else if (rtcCalcItem.Sequence == 6)
 											{
@@ -1605,8 +1612,8 @@ namespace RenveFen.Logic
 													columns.ColumnIndex(cic.CategoryDescription),
 													itemDetailItem.CalculationValue,
 													StyleName.PreviousYearValue,
-													cellType: CellType.CalculatedValue,
-													rowIndex: itemDetailItem.RTCItemID);
+													tagType: CellType.CalculatedValue,
+													tagValue: itemDetailItem.RTCItemID);
 											}
 											else if (mappingDisplayTuple.Item1)
 											{
@@ -1615,11 +1622,11 @@ namespace RenveFen.Logic
 														columns.ColumnIndex(cic.CategoryDescription),
 														itemDetailItem.CalculationValue,
 														mappingDisplayTuple.Item3,
-														cellType: CellType.Numeric,
-														rowIndex: itemDetailItem.RTCItemID,
-														isEditable: mappingDisplayTuple.Item2,
-														specialFlag2: mappingDisplayTuple.Item5,
-														specialFlag: mappingDisplayTuple.Item4);
+														tagType: CellType.Numeric,
+														tagValue: itemDetailItem.RTCItemID,
+														readOnly: mappingDisplayTuple.Item2,
+														toolTip: mappingDisplayTuple.Item5,
+														indicatorText: mappingDisplayTuple.Item4);
 											}
 											else
 											{
@@ -1627,9 +1634,9 @@ namespace RenveFen.Logic
 													columns.ColumnIndex(cic.CategoryDescription),
 													itemDetailItem.CalculationValue,
 													rtcItemStyleName,
-													cellType: CellType.Numeric,
-													rowIndex: itemDetailItem.RTCItemID,
-													isEditable: !editable || mineGroup);
+													tagType: CellType.Numeric,
+													tagValue: itemDetailItem.RTCItemID,
+													readOnly: !editable || mineGroup);
 											}
 										}
 										else if (mappingDisplayTuple.Item1)
@@ -1640,11 +1647,11 @@ namespace RenveFen.Logic
 														cic.CategoryDescription),
 													itemDetailItem.CalculationValue,
 													mappingDisplayTuple.Item3,
-													cellType: CellType.Numeric,
-													rowIndex: itemDetailItem.RTCItemID,
-													isEditable: mappingDisplayTuple.Item2,
-													specialFlag2: mappingDisplayTuple.Item5,
-													specialFlag: mappingDisplayTuple.Item4);
+													tagType: CellType.Numeric,
+													tagValue: itemDetailItem.RTCItemID,
+													readOnly: mappingDisplayTuple.Item2,
+													toolTip: mappingDisplayTuple.Item5,
+													indicatorText: mappingDisplayTuple.Item4);
 										}
 										else
 										{
@@ -1657,9 +1664,9 @@ namespace RenveFen.Logic
 												columns.ColumnIndex(cic.CategoryDescription),
 												itemDetailItem.CalculationValue,
 												rtcItemStyleName,
-												cellType: CellType.Numeric,
-												rowIndex: itemDetailItem.RTCItemID,
-												isEditable: !editable || mineGroup);
+												tagType: CellType.Numeric,
+												tagValue: itemDetailItem.RTCItemID,
+												readOnly: !editable || mineGroup);
 										}
 									}
 								}
@@ -1780,7 +1787,7 @@ namespace RenveFen.Logic
 						r++, null, true, null, true,
 						calcGroup.CalculationGroupID, calcGroup.GroupCode,
 						rtcCalcItem.CalculationItemID, rtcCalcItem.Sequence,
-						cells: itemCells, xmlData: itemAnnotations);
+						cells: itemCells, children: itemAnnotations);
 
 					// These extra rows follow RTC_J items 1 and 3. They are the fixed minimum
 					// percentage row, and the transitional credit row, which is stored on the
@@ -1802,7 +1809,7 @@ namespace RenveFen.Logic
 									columns.ColumnIndex($"Total{incomeType}"),
 									royaltyPctExclMinRefinedMin,
 									StyleName.UnderlinedPercentage,
-									cellType: CellType.CalculatedValue);
+									tagType: CellType.CalculatedValue);
 							}
 
 							// Annotations
@@ -1813,7 +1820,7 @@ namespace RenveFen.Logic
 
 							rows.AddRow(
 								r++, null, true, null, true, null, "RTC_J",
-								cells: itemCells, xmlData: itemAnnotations);
+								cells: itemCells, children: itemAnnotations);
 						}
 						else if (rtcCalcItem.Sequence == 3)
 						{
@@ -1874,12 +1881,12 @@ namespace RenveFen.Logic
 										columns.ColumnIndex($"Total{incomeType}"),
 										rtcItemTotalValue,
 										mappingDisplayTuple.Item3,
-										cellType: traCellType,
-										rowIndex: rtcHeader.RTCHeaderID,
-										isEditable: mappingDisplayTuple.Item2,
-										specialFlag2: mappingDisplayTuple.Item5,
-										specialFlag: mappingDisplayTuple.Item4,
-										customSpecialFlag: "CrossTotal>" + specialFlag);
+										tagType: traCellType,
+										tagValue: rtcHeader.RTCHeaderID,
+										readOnly: mappingDisplayTuple.Item2,
+										toolTip: mappingDisplayTuple.Item5,
+										indicatorText: mappingDisplayTuple.Item4,
+										systemMetaInfo: "CrossTotal>" + specialFlag);
 								}
 								else
 								{
@@ -1887,10 +1894,10 @@ namespace RenveFen.Logic
 										columns.ColumnIndex($"Total{incomeType}"),
 										rtcItemTotalValue,
 										transCreditStyleName,
-										cellType: traCellType,
-										rowIndex: rtcHeader.RTCHeaderID,
-										isEditable: !editable,
-										customSpecialFlag: "CrossTotal>" + specialFlag);
+										tagType: traCellType,
+										tagValue: rtcHeader.RTCHeaderID,
+										readOnly: !editable,
+										systemMetaInfo: "CrossTotal>" + specialFlag);
 								}
 							}
 
@@ -1903,7 +1910,7 @@ namespace RenveFen.Logic
 							rows.AddRow(
 								r++, null, true, null, true, null, null,
 								rtcCalcItem.CalculationItemID,
-								cells: itemCells, xmlData: itemAnnotations);
+								cells: itemCells, children: itemAnnotations);
 						}
 					}
 				}

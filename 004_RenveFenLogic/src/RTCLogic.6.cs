@@ -37,6 +37,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another program version: CalcHeader.CalcHeaderID/Period/CalculationType, CalcSaveType exist nowhere; only copy, called by nothing
         public static async Task<bool> IsRTCRebuildRequired(IRenveFenDbContext db, long taxPeriodId)
         {
             using (Trace.TraceMethod(1))
@@ -54,7 +55,9 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // waits on _detachCalculationItem (RTCLogic.11.cs, under NOT_YET_COMPILING: copytargetignore, CalculationItem.CalculationItemStatusID/LockID/LockedFlag) and RTCItem.WIP (exists nowhere); RTCLogic.cs copy is another program
         public static async Task DeleteItems(IRenveFenDbContext db, int taxPeriodID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
             using (Trace.TraceMethod(1))
@@ -140,7 +143,9 @@ namespace RenveFen.Logic
                 capturedException?.Throw();
             }
         }
+#endif
 
+#if NOT_YET_COMPILING // another program version: db.ReleaseHeader, ReleaseSource exist nowhere; only copy, called by nothing
         public static async Task<(bool isValidRelease, string errorMessage)> CheckReleaseForRTCProcess(IRenveFenDbContext db, long taxPeriodId)
         {
             using (Trace.TraceMethod(1))
@@ -177,6 +182,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
 
     }

@@ -242,7 +242,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.9.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.9.cs (listed out: another version too - db.LogChange, LogLogic.OP_UPD, AuditLogic declared nowhere)
         /// <summary>
         /// Updates a Calculation column only.
         /// </summary>
@@ -421,7 +421,7 @@ namespace RenveFen.Logic
 #endif
 
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.10.cs (there under #if NOT_YET_COMPILING: waits on _detachCalculationItem)
         /// <summary>
         /// Removes the selected calculation item from the data model in the edit section.
         /// </summary>
@@ -729,7 +729,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.6.cs (there under #if NOT_YET_COMPILING: waits on _detachCalculationItem, RTCItem.WIP)
         /// <summary>
         /// Deletes items of an RTCHeader
         /// </summary>
@@ -780,7 +780,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.8.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.8.cs (listed out: CalculationFormulaLogic.CalculateFormula exists nowhere)
         /// <summary>
         /// Moves the row up in the grid.
         /// </summary>

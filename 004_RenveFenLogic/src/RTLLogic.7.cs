@@ -24,7 +24,7 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
-using TaxYear = RenveFen.Data.TaxYear;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
@@ -38,7 +38,7 @@ namespace RenveFen.Logic
         public static async Task<GridResult> CreateRTLOBXML(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo, string[] roles)
         {
             CalcHeader cah = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
-            Dictionary<RTCIncomeType, List<CompanyIncomeCategory>> income = FetchHelper.SelectIncomeCategoriesByCalculation(db, cah.Id).GetRoyaltyCICSplit();
+            Dictionary<RTCIncomeType, List<CompanyIncomeCategory>> income = GetRoyaltyCICSplit(FetchHelper.SelectIncomeCategoriesByCalculation(db, cah.Id));
             List<RTCIncomeType> enums = MiscUtils.GetEnumEnumerable<RTCIncomeType>().ToList();
             // Iterates a copy so removing from enums does not break the enumeration; indexing
             // income assumes GetRoyaltyCICSplit returns a key for every enum value.
@@ -293,14 +293,14 @@ namespace RenveFen.Logic
 
             cells = new CellList();
 
-            cells.AddCell<string>(columns.ColumnIndex("Totals"), "Totals", StyleName.TextCentred, null, null, core.CellType.TextCentred, -1000);
+            cells.AddCell<string>(columns.ColumnIndex("Totals"), "Totals", StyleName.TextCentred, null, null, core.CellType.DecimalBold, -1000);
 
             foreach (RenveFen.Framework.Model.Entities.TaxYear ty in rtlObYears)
             {
                 var tyDescription = ty.Description;
                 // The header cell for each year uses TaxYearID * 2 as its id; for example, year id
                 // 7 gives 14.
-                cells.AddCell<string>(columns.ColumnIndex(tyDescription), $"{tyDescription}\nDr / (Cr)", StyleName.TextCentred, null, null, core.CellType.TextCentred, (ty.TaxYearID * 2));
+                cells.AddCell<string>(columns.ColumnIndex(tyDescription), $"{tyDescription}\nDr / (Cr)", StyleName.TextCentred, null, null, core.CellType.DecimalBold, (ty.TaxYearID * 2));
             }
 
             rows.AddRow(cnlt++, null, true, true, true, null, null, null, null, null, cells);
@@ -320,7 +320,7 @@ namespace RenveFen.Logic
                 if (grp.GroupCode != "RTL_H")
                 {
                     cells = new CellList();
-                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.EditControlNonEdit, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
+                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.String, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
                 }
 
                 var bold = 0;
@@ -348,7 +348,7 @@ namespace RenveFen.Logic
                     // Groups without items show their values on the group row; RTL_C is kept out
                     // even when empty.
                     var total = rtlObItems.FilterRTLOBItemTotal(grp.CalculationGroupID, null);
-                    cells.AddCell(columns.ColumnIndex("Totals"), total, StyleName.TextDecimal, null, null, core.CellType.TextDecimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
+                    cells.AddCell(columns.ColumnIndex("Totals"), total, StyleName.TextDecimal, null, null, core.CellType.Decimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
                     //Inline query to iterate though RTLOBItem list and select only items with set group and tax year
 
                     //foreach for history years
@@ -370,7 +370,7 @@ namespace RenveFen.Logic
                                 // edit rights.
                                 if (rtlObHeader.IsAccepted)
                                 {
-                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
                                 }
                                 else
                                 {
@@ -382,7 +382,7 @@ namespace RenveFen.Logic
                                         style = StyleName.TextCurrDelete;
                                     }
 
-                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                                 }
                                 // adding the revenue value to totals object here helps to combine some processes that we have to do
                                 // Combining things here helps us not to have to completely reprocess the whole dataset again
@@ -393,7 +393,7 @@ namespace RenveFen.Logic
                         {
                             if (rtlObHeader.IsAccepted)
                             {
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
                             else
                             {
@@ -403,7 +403,7 @@ namespace RenveFen.Logic
                                     style = StyleName.TextCurrDelete;
                                 }
 
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
 
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
@@ -418,7 +418,7 @@ namespace RenveFen.Logic
                                 style = StyleName.TextCurrDelete;
                             }
 
-                            cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                            cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
                             // Combining things here helps us not to have to completely reprocess the whole dataset again
                             totalsByYear[rtlItem.TaxYearID] += rtlItem.Value;
@@ -463,16 +463,16 @@ namespace RenveFen.Logic
 
                         if (grp.GroupCode == "RTL_C")
                         {
-                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.HyperLinkLabelControl, ci.CalculationItemID);
+                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Integer, ci.CalculationItemID);
                         }
                         else
                         {
-                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.HyperLinkLabelControl, ci.CalculationItemID, !(editable && !rolledBack && !capOnlyEdit));
+                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Integer, ci.CalculationItemID, !(editable && !rolledBack && !capOnlyEdit));
                         }
 
                         var oVal = rtlObItems.FilterRTLOBItemTotal(grp.CalculationGroupID, ci.CalculationItemID);
                         var style = StyleName.TextDecimal;
-                        cells.AddCell(columns.ColumnIndex("Totals"), oVal, style, null, null, core.CellType.TextDecimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
+                        cells.AddCell(columns.ColumnIndex("Totals"), oVal, style, null, null, core.CellType.Decimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
 
                         //Creation of cells values for RTLOBItem
                         var ctyr = 0;
@@ -507,7 +507,7 @@ namespace RenveFen.Logic
 
                             if (!cyEnableAndSet)
                             {
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, styleColor, null, null, core.CellType.TextCurr, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, styleColor, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
 
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
@@ -559,7 +559,7 @@ namespace RenveFen.Logic
                 if (grp.GroupCode == "RTL_H")
                 {
                     cells = new CellList();
-                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.EditControlNonEdit, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
+                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.String, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
 
                     decimal sum = 0;
 
@@ -569,14 +569,14 @@ namespace RenveFen.Logic
                         sum += t.Value;
                     }
 
-                    cells.AddCell(columns.ColumnIndex("Totals"), sum, StyleName.TextDecimal, null, null, core.CellType.TextDecimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
+                    cells.AddCell(columns.ColumnIndex("Totals"), sum, StyleName.TextDecimal, null, null, core.CellType.Decimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
 
                     foreach (var t in rtlHTotalsByYear)
                     {
                         var key = rtlObYears.FilterItem(t.Key).Description;
                         var loc = columns.ColumnIndex(key);
 
-                        cells.AddCell(loc, t.Value, StyleName.TextDecimal, null, null, core.CellType.TextDecimal, null, true);
+                        cells.AddCell(loc, t.Value, StyleName.TextDecimal, null, null, core.CellType.Decimal, null, true);
                     }
 
                     var calcGroup = new core.CalculationGroup().CopyFrom(grp);
@@ -595,7 +595,7 @@ namespace RenveFen.Logic
             // ====== All Total row ======
             cells = new CellList();
 
-            cells.AddCell(columns.ColumnIndex("Item"), "Total", StyleName.EditControlNonEdit, null, null, core.CellType.EditControlNonEdit);
+            cells.AddCell(columns.ColumnIndex("Item"), "Total", StyleName.EditControlNonEdit, null, null, core.CellType.String);
 
             decimal tHist = 0;
 
@@ -606,12 +606,12 @@ namespace RenveFen.Logic
                 for (var i = 0; i < rtlObYears.Count; i++)
                 {
                     var ty = rtlObYears[i].Description;
-                    cells.AddCell(columns.ColumnIndex(ty), totalsByYear[rtlObYears[i].TaxYearID], StyleName.Balances, null, null, core.CellType.TextDecimal);
+                    cells.AddCell(columns.ColumnIndex(ty), totalsByYear[rtlObYears[i].TaxYearID], StyleName.Balances, null, null, core.CellType.Decimal);
                     tHist = tHist + totalsByYear[rtlObYears[i].TaxYearID];
                 }
             }
 
-            cells.AddCell(columns.ColumnIndex("Totals"), tHist, StyleName.Balances, null, null, core.CellType.TextDecimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
+            cells.AddCell(columns.ColumnIndex("Totals"), tHist, StyleName.Balances, null, null, core.CellType.Decimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
 
             rows.AddRow(cnlt++, null, true, null, true, null, null, null, null, null, cells);
 

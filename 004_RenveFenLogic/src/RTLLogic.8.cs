@@ -42,7 +42,7 @@ namespace RenveFen.Logic
         public static async Task<GridResult> CreateRTLXML(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo, params string[] roles)
         {
 			bool isLocked = false;
-			string lockInformation = null;
+			Lock lockInformation = null;
 			User user = null;
 			CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
 			Dictionary<RTCLogic.RTCIncomeType, List<CompanyIncomeCategory>> royaltyCICSplit = RTCLogic.GetRoyaltyCICSplit(FetchHelper.SelectIncomeCategoriesByCalculation(db, calcHeader.Id));
@@ -143,7 +143,7 @@ namespace RenveFen.Logic
 				PercentageFormat = textRTLPercentageFormat,
 				ExchangeRateFormat = await GlobalLogic.CreateExchangeRateFormat(db)
 			};
-			Lock lockData = new Lock
+			RenveFen.Data.Lock lockData = new RenveFen.Data.Lock
 			{
 				UserName = $"{user.FirstName} {user.LastName}",
 				LockInfo = (isLocked ? string.Empty : (await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation))),
@@ -234,9 +234,9 @@ namespace RenveFen.Logic
 			int columnIndex = 0;
 			// The nested calls add Item, SpacerReviewComment and Totals in that order, taking
 			// column indexes 0, 1 and 2. Year columns follow from index 3.
-			CreateHelper.AddColumn<decimal>(
-				CreateHelper.AddColumn<string>(
-					CreateHelper.AddColumn<string>(columns, columnIndex++, "Item", 200, default(Column.ColumnTypes), 50, 10, null, null, null, null, true, true, DataGridViewColumnSortMode.NotSortable),
+			RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(
+					RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, columnIndex++, "Item", 200, default(Column.ColumnTypes), 50, 10, null, null, null, null, true, true, DataGridViewColumnSortMode.NotSortable),
 					columnIndex++, "SpacerReviewComment", 25, Column.ColumnTypes.HeaderBlank, 25, 25, null, "blank", null, null, true, null, DataGridViewColumnSortMode.NotSortable),
 				columnIndex++, "Totals", 70, default(Column.ColumnTypes), 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 			for (int yearIndex = 0; yearIndex < historyTaxYears.Count; yearIndex++)
@@ -256,7 +256,7 @@ namespace RenveFen.Logic
 				}
 				RenveFen.Data.TaxYear historyTaxYearData = new RenveFen.Data.TaxYear().CopyFrom(historyTaxYear);
 				IXmlGenerator columnLocalData = new RenveFen.Data.Grid.LocalData(addDeleteColumn, historyTaxYearData);
-				CreateHelper.AddColumn<decimal>(columns, columnIndex++, description, 70, default(Column.ColumnTypes), 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable, columnLocalData);
+				RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, columnIndex++, description, 70, default(Column.ColumnTypes), 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable, columnLocalData);
 			}
 			// Both dictionaries are seeded with zero for every history year. The += updates below
 			// rely on the key already existing.
@@ -277,30 +277,30 @@ namespace RenveFen.Logic
 			int rowIndex = 0;
 			cells = new CellList();
 			string title = $"Royalty Tax Liability - [{company.CompanyName} - {taxPeriod.Description}]";
-			CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), title, StyleName.Empty, columns.Count, null, null, null, true, null, null, null, null, default(IndicatorAlignment));
-			CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells, null);
+			RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), title, StyleName.Empty, columns.Count, null, null, null, true, null, null, null, null, default(IndicatorAlignment));
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells, null);
 			cells = new CellList();
 			// Header cells get negative IDs, -999 for Totals and TaxYearID * -3 for each year
 			// (year ID 12 gives -36). This keeps them apart from the positive group and item IDs
 			// used in data rows.
-			CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Totals"), "Totals", StyleName.Column, null, null, CellType.DecimalBold, -999L, true, null, null, null, null, default(IndicatorAlignment));
+			RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Totals"), "Totals", StyleName.Column, null, null, CellType.DecimalBold, -999L, true, null, null, null, null, default(IndicatorAlignment));
 			for (int yearIndex = 0; yearIndex < historyTaxYears.Count; yearIndex++)
 			{
 				string yearDescription = historyTaxYears[yearIndex].Description;
-				CreateHelper.AddCell<string>(cells, columns.ColumnIndex(yearDescription), $"{yearDescription}\nDr / (Cr)", StyleName.Column, null, null, CellType.DecimalBold, historyTaxYears[yearIndex].TaxYearID * -3, true, null, null, null, null, default(IndicatorAlignment));
+				RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(yearDescription), $"{yearDescription}\nDr / (Cr)", StyleName.Column, null, null, CellType.DecimalBold, historyTaxYears[yearIndex].TaxYearID * -3, true, null, null, null, null, default(IndicatorAlignment));
 			}
-			CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells, null);
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells, null);
 			foreach (CalculationGroup calculationGroup in calculationGroups)
 			{
 				// A blank spacer row goes before every group.
-				CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, null, null);
+				RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, null, null);
 				bool empty = false;
 				// The RTL_H heading is not built here. It is built after its items, once their
 				// history totals are known.
 				if (calculationGroup.GroupCode != "RTL_H")
 				{
 					cells = new CellList();
-					CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 				}
 				int totalRowIndex = 0;
 				bool hasReviewComment = false;
@@ -334,10 +334,10 @@ namespace RenveFen.Logic
 						{
 							commentImage = "comments_closed";
 						}
-						CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calculationGroup.CalculationGroupID, true, null, null, null, null, default(IndicatorAlignment), null);
+						RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calculationGroup.CalculationGroupID, true, null, null, null, null, default(IndicatorAlignment), null);
 					}
 					decimal groupTotal = EnumerableFilter.FilterRTLItemTotal(rtlItems, calculationGroup.CalculationGroupID, null);
-					CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), groupTotal, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), groupTotal, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
 					foreach (RTLItem rtlItem in EnumerableFilter.FilterHistoryByGroup(rtlItems, historyTaxYears, calculationGroup.CalculationGroupID))
 					{
 						string yearDescription = historyTaxYears.FirstOrDefault((TaxYear x) => x.TaxYearID == rtlItem.TaxYearID).Description;
@@ -359,13 +359,13 @@ namespace RenveFen.Logic
 						{
 							if (rtlItem.TaxYearID == lastTaxYear.TaxYearID)
 							{
-								CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 								yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 							}
 						}
 						else if (calculationGroup.GroupCode == "RTL_B")
 						{
-							CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 						}
 						else
@@ -394,11 +394,11 @@ namespace RenveFen.Logic
 							// cell.
 							if (mappingDisplayInfo.Item1)
 							{
-								CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 							}
 							else
 							{
-								CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 							}
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 						}
@@ -440,7 +440,7 @@ namespace RenveFen.Logic
 						NegativeNumbers = calculationGroup.NegativeNumbers
 					};
 					RenveFen.Data.Grid.LocalData groupLocalData = new RenveFen.Data.Grid.LocalData(annotation, calculationGroupData, validate);
-					CreateHelper.AddRow(rows, rowIndex++, null, empty, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, null, null, null, cells, null, groupLocalData);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, empty, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, null, null, null, cells, null, groupLocalData);
 				}
 				if (groupItems.Any())
 				{
@@ -454,11 +454,11 @@ namespace RenveFen.Logic
 						// capture-only.
 						if (calculationGroup.GroupCode == "RTL_C")
 						{
-							CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						else
 						{
-							CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						hasReviewComment = false;
 						CalcReviewComment itemReviewComment = EnumerableFilter.FilterByItem(reviewComments, calculationGroup.CalculationGroupID, calcItem.CalculationItemID);
@@ -470,11 +470,11 @@ namespace RenveFen.Logic
 							{
 								commentImage = "comments_closed";
 							}
-							CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						decimal itemTotal = EnumerableFilter.FilterRTLItemTotal(rtlItems, calculationGroup.CalculationGroupID, calcItem.CalculationItemID);
 						StyleName totalStyle = StyleName.InputDecimalNumberTotal;
-						CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), itemTotal, totalStyle, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
+						RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), itemTotal, totalStyle, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
 						foreach (RTLItem rtlItem in EnumerableFilter.FilterHistoryByGroupAndItem(rtlItems, historyTaxYears, calculationGroup.CalculationGroupID, calcItem.CalculationItemID))
 						{
 							string yearDescription = historyTaxYears.FirstOrDefault((TaxYear x) => x.TaxYearID == rtlItem.TaxYearID).Description;
@@ -547,18 +547,18 @@ namespace RenveFen.Logic
 									(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 									if (mappingDisplayInfo.Item1)
 									{
-										CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 									}
 									else
 									{
-										CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 									}
 								}
 								else if (calcItem.TaxYearID.Value == taxYear.TaxYearID)
 								{
 									if (rtlItem.TaxYearID == taxYear.TaxYearID)
 									{
-										CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Decimal, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Decimal, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 									}
 									else
 									{
@@ -580,11 +580,11 @@ namespace RenveFen.Logic
 										(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 										if (mappingDisplayInfo.Item1)
 										{
-											CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 										}
 										else
 										{
-											CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 										}
 									}
 								}
@@ -596,11 +596,11 @@ namespace RenveFen.Logic
 									(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(false, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 									if (mappingDisplayInfo.Item1)
 									{
-										CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 									}
 									else
 									{
-										CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Decimal, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Decimal, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 									}
 								}
 							}
@@ -624,11 +624,11 @@ namespace RenveFen.Logic
 								(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 								if (mappingDisplayInfo.Item1)
 								{
-									CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 								}
 								else
 								{
-									CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 								}
 							}
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
@@ -683,13 +683,13 @@ namespace RenveFen.Logic
 							};
 						}
 						RenveFen.Data.Grid.LocalData itemLocalData = new RenveFen.Data.Grid.LocalData(annotation, calculationGroupData, calculationItemData, validate, addDelete);
-						CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, calcItem.CalculationItemID, calcItem.Sequence, null, cells, null, itemLocalData);
+						RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, calcItem.CalculationItemID, calcItem.Sequence, null, cells, null, itemLocalData);
 					}
 				}
 				if (calculationGroup.GroupCode == "RTL_H")
 				{
 					cells = new CellList();
-					CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 					decimal historyTotal = 0m;
 					// The history total in the Totals column is the sum of every year's RTL_H
 					// total.
@@ -697,14 +697,14 @@ namespace RenveFen.Logic
 					{
 						historyTotal += historyTotalItem.Value;
 					}
-					CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), historyTotal, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), historyTotal, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
 					foreach (KeyValuePair<int, decimal> historyTotalItem in historyTotals)
 					{
 						string yearDescription = EnumerableFilter.FilterItem(historyTaxYears, historyTotalItem.Key).Description;
 						int yearColumnIndex = columns.ColumnIndex(yearDescription);
 						// Cells are tagged "PPTotal|" plus the tax year ID so each history column
 						// total can be found per year.
-						CreateHelper.AddCell(cells, yearColumnIndex, historyTotalItem.Value, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "PPTotal|" + historyTotalItem.Key);
+						RenveFen.Data.Helpers.CreateHelper.AddCell(cells, yearColumnIndex, historyTotalItem.Value, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "PPTotal|" + historyTotalItem.Key);
 					}
 					RenveFen.Data.CalculationGroup calculationGroupData = new RenveFen.Data.CalculationGroup().CopyFrom(calculationGroup);
 					Validate validate = new Validate
@@ -718,12 +718,12 @@ namespace RenveFen.Logic
 					RenveFen.Data.Grid.LocalData totalLocalData = new RenveFen.Data.Grid.LocalData(calculationGroupData, validate, addDelete);
 					// Uses the index reserved before the items were added, so this row sits above
 					// them after sorting.
-					CreateHelper.AddRow(rows, totalRowIndex, null, true, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, null, null, null, cells, null, totalLocalData);
+					RenveFen.Data.Helpers.CreateHelper.AddRow(rows, totalRowIndex, null, true, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, null, null, null, cells, null, totalLocalData);
 				}
 			}
-			CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, null, null);
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, null, null);
 			cells = new CellList();
-			CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Total", StyleName.NonBlankHeading, null, null, CellType.String, null, true, null, null, null, null, default(IndicatorAlignment), null);
+			RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Total", StyleName.NonBlankHeading, null, null, CellType.String, null, true, null, null, null, null, default(IndicatorAlignment), null);
 			decimal grandTotal = 0m;
 			// The grand total is the sum of the per-year column totals. It is zero when there are
 			// no history years.
@@ -732,12 +732,12 @@ namespace RenveFen.Logic
 				for (int yearIndex = 0; yearIndex < historyTaxYears.Count; yearIndex++)
 				{
 					string yearDescription = historyTaxYears[yearIndex].Description;
-					CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), yearTotals[historyTaxYears[yearIndex].TaxYearID], StyleName.DataTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "GrandColTotal|" + historyTaxYears[yearIndex].TaxYearID);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), yearTotals[historyTaxYears[yearIndex].TaxYearID], StyleName.DataTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "GrandColTotal|" + historyTaxYears[yearIndex].TaxYearID);
 					grandTotal += yearTotals[historyTaxYears[yearIndex].TaxYearID];
 				}
 			}
-			CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), grandTotal, StyleName.DataTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "GrandCrossTotal");
-			CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells, null);
+			RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), grandTotal, StyleName.DataTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "GrandCrossTotal");
+			RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells, null);
 			// Sorting is needed because the RTL_H rows were added out of index order.
 			columns.Sort();
 			rows.Sort();

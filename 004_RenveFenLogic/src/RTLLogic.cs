@@ -795,7 +795,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTLLogic.13.cs (there under #if NOT_YET_COMPILING: waits on _detachRTLItem)
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> valueCheck = new List<string>();
@@ -1011,7 +1011,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Backup and Restore
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.6.cs
+#if OTHER_VERSION // another copy of this member is meant to be built from RTLLogic.6.cs (listed out: waits on CreateHelper/InitHelper.CopyRTLOBItem)
         public static async Task AddTaxYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);

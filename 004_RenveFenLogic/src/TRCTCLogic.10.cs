@@ -104,7 +104,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // another model: CalculationGroup.Comments and XmlDataGridMultiplePaste.Comments/SourceEntity/SourceEntityID/Disregard/Amount/AddTo/Deemed/Fringe..., DatabaseSelector.SelectCalculationItemBySource exist nowhere
         /// <summary>
         /// Copies the pasted comments onto each referenced calculation group and logs each change.
         /// </summary>
@@ -118,7 +117,7 @@ namespace RenveFen.Logic
                 {
                     var screenItem = DatabaseSelector.TrackCalculationGroup(db, (int)cell.GroupCalculationID);
 
-                    LogLogic.LogChange(db.TransactionID, screenItem.CalculationGroupID, lockInfo.UserID, screenItem, item => item.Comments = cell.Comments);
+                    LogLogic.LogChange(db.TransactionID, screenItem.CalculationGroupID, lockInfo.UserID, screenItem, item => item.CalculationGroupRemarks = cell.Comments);
 
                     // Changes are saved once per cell, so cells handled before a failure stay
                     // saved.
@@ -133,7 +132,6 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
 #if NOT_YET_COMPILING // another model: CalculationGroup.Comments and XmlDataGridMultiplePaste.Comments/SourceEntity/SourceEntityID/Disregard/Amount/AddTo/Deemed/Fringe..., DatabaseSelector.SelectCalculationItemBySource exist nowhere
         /// <summary>

@@ -17,7 +17,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRCTCLogic
     {
-#if NOT_YET_COMPILING // CreateSpecialCTTRXML exists nowhere and CreateNormalCTTRXML (TRCTCLogic.6.cs) is written against another grid API (CreateHelper.AddCell/AddColumn/AddRow argument names)
+#if NOT_YET_COMPILING // CreateSpecialCTTRXML (the export for tax returns with income categories) exists nowhere; CreateNormalCTTRXML (TRCTCLogic.6.cs) is built
         public static async Task<GridResult> CreateCTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, string[] roles)
         {
             // Tax returns with income categories need the special export; all others use the

@@ -330,7 +330,7 @@ namespace RenveFen.Logic
             cells = new CellList();
             string strTaxReturnHeader = "Tax Return - Current Tax Calculation - [" + thisCompany.CompanyName + " - " + thisTRYear.Description + "]";
             cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), strTaxReturnHeader, StyleName.NOTData_Header_Bold_Left_Text_Locked_Cell, columns.Count);
-            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, frozen: true, autoResize: true, cells: cells);
 
             //TR Heading
             cells = new CellList();
@@ -345,7 +345,7 @@ namespace RenveFen.Logic
                 cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Tax Accrual", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
                 cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Difference", StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnHeader);
             }
-            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, frozen: true, autoResize: true, cells: cells);
 
             //TOTAL
             cells = new CellList();
@@ -360,7 +360,7 @@ namespace RenveFen.Logic
                 cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -901);
                 cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), "Total - " + thisTRYear.Description, StyleName.NOTData_Header_Bold_Center_Text_Locked_Cell, null, null, CellType.ColumnTotal, -902);
             }
-            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
+            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, frozen: true, autoResize: true, cells: cells);
             //FC Rates
             int fxidx = 0;
             List<CellList> lstFCXRates = new List<CellList>();
@@ -419,7 +419,7 @@ namespace RenveFen.Logic
                             cells = new CellList();
                             cells.AddRange(lstFCXRates[fxidx]);
                             fxidx++;
-                            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, cells: cells);
+                            rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, autoResize: true, cells: cells);
                         }
                         else
                         {
@@ -443,7 +443,7 @@ namespace RenveFen.Logic
                         cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCAccTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
                         cells = RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("FCDiffTotal"), thisFCCurrency.CurrencyCode, StyleName.NOTData_Header_Bold_Center_Text_Locked_Grey);
                     }
-                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhc: true, xhr: true, cells: cells);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, frozen: true, autoResize: true, cells: cells);
                     firstRow = true;
                 }
 
@@ -731,7 +731,7 @@ namespace RenveFen.Logic
                     a,ad,v
                 };
 
-                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, calculationGroupID: rectcr.CalculationGroupID, calculationGroupCode: tcr.GroupCode, cells: cells, d: d);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, autoResize: true, calculationGroupID: rectcr.CalculationGroupID, calculationGroupCode: tcr.GroupCode, cells: cells, children: d);
 
                     // CTC_V is a total-only group, so its item rows are never emitted.
                     if (tcr.GroupCode == "CTC_V") //SKIP TOTAL TAX
@@ -1015,7 +1015,7 @@ namespace RenveFen.Logic
                     // ri.CalculationItemID.Value throws if the item has no calculation item, so
                     // every row from FilterTotalColumnItems must carry one. xid2 carries the
                     // Sequence that the move flags are based on.
-                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, xhr: true, calculationGroupID: ri.CalculationGroupID, calculationGroupCode: tcr.GroupCode, calculationItemID: ri.CalculationItemID.Value, calculationItemSequence: cci.Sequence, cells: cells, d: d);
+                    rows = RenveFen.Data.Helpers.CreateHelper.AddRow(rows, iRow++, autoResize: true, calculationGroupID: ri.CalculationGroupID, calculationGroupCode: tcr.GroupCode, calculationItemID: ri.CalculationItemID.Value, calculationItemSequence: cci.Sequence, cells: cells, children: d);
                 }
             }
 

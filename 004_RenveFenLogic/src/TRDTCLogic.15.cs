@@ -82,7 +82,7 @@ namespace RenveFen.Logic
 				{
 					ci.OpeningRate = rate;
 					ci.ClosingRate = rate;
-					ci.DTCJournal = dtCRJournal;
+					ci.DefaultJournal = dtCRJournal;
 				});
 
 				if (linkedItem != null)
@@ -94,8 +94,8 @@ namespace RenveFen.Logic
 						return li;
 					}, li =>
 					{
-						li.TrackedDTCItem.OpeningRate = li.OpeningRate;
-						li.TrackedDTCItem.ClosingRate = li.ClosingRate;
+						DatabaseSelector.TrackTRDTCItem(db, li.TRDTCItemID).OpeningRate = li.OpeningRate;
+						DatabaseSelector.TrackTRDTCItem(db, li.TRDTCItemID).ClosingRate = li.ClosingRate;
 					});
 				}
 

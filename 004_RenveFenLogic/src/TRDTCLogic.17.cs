@@ -18,6 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRDTCLogic
     {
+#if NOT_YET_COMPILING // another model: TRDTCItem.AdjustmentType/HistoricalDebit/HistoricalCredit/OpeningDTCTo/CarryForwardCrJournalExportID/SubCarryForwardCrJournalExportID/Clear() exist nowhere; the route TRDTC/DoStatusChange waits (its TRDTCLogic.2.cs copy is another model too)
         /// <summary>
         /// Internal: Does the status change. Expects a lock.
         /// </summary>
@@ -160,6 +161,9 @@ namespace RenveFen.Logic
             }
         }
 
+#endif
+
+#if NOT_YET_COMPILING // CreateAdjustmentXML: its copies TRDTCLogic.6.cs and .2.cs are written against another grid API (AddCell spanCols:/styleName:, AddRow createEvenOddCells:, CellType.Column) and model
         public static async Task<string> GetAdjustmentXML(IRenveFenDbContext db, int trYearID, long itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, params string[] roles)
         {
             var (gridFilterItems, grid) = await CreateAdjustmentXML(db, trYearID, itemID, inFC, adjustmentType, openingCA, openingTB, lockInfo, roles);
@@ -174,6 +178,7 @@ namespace RenveFen.Logic
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#endif
         public static async Task<string> GetDTCMappingXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, params string[] roles)
         {
             var (gridFilterItems, grid) = await CreateDTCMappingXML(db, trYearID, lockInfo, roles);
@@ -186,6 +191,7 @@ namespace RenveFen.Logic
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
+#if NOT_YET_COMPILING // CreateSpecialLossesWorksheetXML exists nowhere
         public static async Task<string> GetSpecialLossesWorksheetXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, params string[] roles)
         {
             var (gridFilterItems, grid) = await CreateSpecialLossesWorksheetXML(db, trYearID, showFC, lockInfo, roles);
@@ -197,5 +203,6 @@ namespace RenveFen.Logic
 
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
+#endif
     }
 }

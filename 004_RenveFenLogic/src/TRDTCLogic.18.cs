@@ -5,10 +5,12 @@ using RenveFen.Data.Grid;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
+using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic {
     public static partial class TRDTCLogic {
 
+#if NOT_YET_COMPILING // CreateDTXML stands only in TRDTCLogic.3.cs (another model: Stopwatch.Checkpoint, ExceptionLogic, DataGridColumn, GetGridXMLForDeferredTaxControl...) and TRDTCLogic.2.cs
         [DecorateMethod]
 		public static async Task<string> GetDTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, params string[] roles) {
 			var (control, data) = await CreateDTXML(db, trYearID, showFC, lockInfo, roles);
@@ -20,6 +22,8 @@ namespace RenveFen.Logic {
 				data
 			}.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
+
+#endif
 
         [DecorateMethod]
 		public static async Task<string> GetLinkXML(IRenveFenDbContext db, int trYearID, int calculationGroupID) {
@@ -78,6 +82,7 @@ namespace RenveFen.Logic {
 			return dtil.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
 
+#if NOT_YET_COMPILING // GetRateChangeXML/GetSplitXML/GetStatusChangeXML: CreateRateChangeXML (TRDTCLogic.9.cs), CreateSplitXML (.11.cs), CreateStatusChangeXML (.12.cs) are written against another grid API (AddColumn minimumWidth:/sortModeEnum:, AddCell mergeCount:/cellType:/id:, AddRow isVisibleOnLoad:/inputBool:) and model
         [DecorateMethod]
 		public static async Task<string> GetRateChangeXML(IRenveFenDbContext db, int trYearID, long itemID, bool currentYear, decimal rate, LockInfo lockInfo, params string[] roles) {
 			var (control, data) = await CreateRateChangeXML(db, trYearID, itemID, currentYear, rate, lockInfo, roles);
@@ -108,6 +113,9 @@ namespace RenveFen.Logic {
 			}.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
 
+#endif
+
+#if NOT_YET_COMPILING // another model: db.IsTransferPricedTRDTCItem/TaxAdjMapItemTR/TaxAdjMapKeyItemValue/SaveTRMTItem/FixedCAMapKeyItemValue/FutureFRSMapItemValue/FutureTRSMapKeyValue, TransactionHelper, SimpleMessageException exist nowhere
         [DecorateMethod]
 		public static Task<string> SetDTIsTransferPriced(IRenveFenDbContext db, int trYearID, long trDTItemID) {
 			// The body is a local async function, so an exception thrown in it surfaces through
@@ -195,5 +203,6 @@ namespace RenveFen.Logic {
 					}
 			}
 		}
+#endif
     }
 }

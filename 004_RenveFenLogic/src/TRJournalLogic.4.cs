@@ -28,6 +28,11 @@ using DataCurrency = RenveFen.Data.Currency;
 using DataGroup = RenveFen.Data.Group;
 using DataLock = RenveFen.Data.Lock;
 using DataTRYear = RenveFen.Data.TRYear;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using Workbook = RenveFen.Data.Workbook;
 
 namespace RenveFen.Logic
 {
@@ -76,7 +81,7 @@ namespace RenveFen.Logic
 			// isOriginal tells which way round the fetched rate is stored. The two labels below
 			// are swapped to match, and each rate row later picks one of them through its own Swap
 			// flag.
-			ExchangeRate rate = FetchHelper.FetchExchangeRate(db, calc.TaxPeriodId, lc.CurrencyID, fc.CurrencyID, out var isOriginal);
+			var rate = FetchHelper.FetchExchangeRate(db, calc.TaxPeriodId, lc.CurrencyID, fc.CurrencyID, out var isOriginal);
 			string fromToLabel = string.Empty;
 			string swapLabel = string.Empty;
 			if (!isOriginal)

@@ -35,7 +35,6 @@ namespace RenveFen.Logic
       }
     }
 
-#if NOT_YET_COMPILING // needs CreateViewerXML (TRJournalLogic.4.cs, written against another grid API)
     public static async Task<string> GetViewerXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int trYearID, bool showFC, LockInfo lockInfo)
     {
       using (Profiler.Func(traceLevel: TraceLevel.Info))
@@ -48,7 +47,6 @@ namespace RenveFen.Logic
         }.ToXML().ToString(SaveOptions.DisableFormatting);
       }
     }
-#endif
 
     public static async Task UpdateDTCEditorCRJournal(IRenveFenDbContext db, long currentItemID, long currentTRDTItemID, string newValue, LockInfo lockInfo)
     {

@@ -733,7 +733,7 @@ namespace RenveFen.Logic
                         // Group and item rows are marked to skip validation.
                         kvpsRowList.Add(new Validate { Skip = true });
 
-                        rowList.AddRow(rowIndex++, null, true, null, true, cg.CalculationGroupID, cg.GroupCode, null, null, null, cellList, null, kvpsRowList);
+                        rowList.AddRow(rowIndex++, null, true, null, true, cg.CalculationGroupID, cg.GroupCode, null, null, null, cellList, null, children: kvpsRowList);
                     }
 
                     // Items are shown in Sequence order; the move up and move down rules below
@@ -1171,7 +1171,7 @@ namespace RenveFen.Logic
 
                         generatorsItemCells.Add(new Validate { Skip = true });
 
-                        rowList.AddRow(rowIndex++, null, true, null, true, cg.CalculationGroupID, cg.GroupCode, item.CalculationItemID, item.Sequence, null, cellList, null, generatorsItemCells);
+                        rowList.AddRow(rowIndex++, null, true, null, true, cg.CalculationGroupID, cg.GroupCode, item.CalculationItemID, item.Sequence, null, cellList, null, children: generatorsItemCells);
 
                         // Extra rows follow RTC_J items 1 and 3. They carry no group or item IDs,
                         // so they take no annotations, add, delete or move actions.
@@ -1196,7 +1196,7 @@ namespace RenveFen.Logic
                                 generatorsItemCells = new XmlList("d");
                                 generatorsItemCells.Add(new Validate { Skip = true });
 
-                                rowList.AddRow(rowIndex++, null, true, null, true, null, null, null, null, null, cellList, null, generatorsItemCells);
+                                rowList.AddRow(rowIndex++, null, true, null, true, null, null, null, null, null, cellList, null, children: generatorsItemCells);
                             }
                             else if (item.Sequence == 3)
                             {
@@ -1249,7 +1249,7 @@ namespace RenveFen.Logic
                                 generatorsItemCells = new XmlList("d");
                                 generatorsItemCells.Add(new Validate { Skip = true });
 
-                                rowList.AddRow(rowIndex++, null, true, null, true, null, null, null, null, null, cellList, null, generatorsItemCells);
+                                rowList.AddRow(rowIndex++, null, true, null, true, null, null, null, null, null, cellList, null, children: generatorsItemCells);
                             }
                         }
                     }

@@ -37,7 +37,6 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: TRRTCHeader.EngagementID/IsReadyForCalculation, db.SaveAsync, TaxReturnLogic.XmlTaxIT124, XmlFunctions exist nowhere
         public async static Task<string> GetRTCXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, string[] roles)
         {
             var (taxReturn, data) = await CreateRTCXML(db, trYearID, lockInfo, roles);
@@ -49,7 +48,6 @@ namespace RenveFen.Logic
 
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         public async static Task DeleteItems(IRenveFenDbContext db, int trYearID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
@@ -116,7 +114,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // another model: TRRTCHeader.EngagementID/IsReadyForCalculation, db.SaveAsync, TaxReturnLogic.XmlTaxIT124, XmlFunctions exist nowhere
+#if OTHER_VERSION // the copy built is TRRTCLogic.4.cs (this one reads TRRTCHeader.EngagementID, TaxReturnLogic.XmlTaxIT124, XmlFunctions, which exist nowhere)
         // Return tuple, item1 for taxReturn and item2 for data. 
         private async static Task<(XmlList taxReturn, Grid data)> CreateRTCXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, string[] roles)
         {

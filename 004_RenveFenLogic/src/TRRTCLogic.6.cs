@@ -40,7 +40,7 @@ namespace RenveFen.Logic
                     DatabaseSelector.SelectTRRTCItems(db, trrtcHeader.TRRTCHeaderID);
                     DatabaseSelector.SelectCalculationGroup(db, selected.CalculationGroupID);
                     DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TR", trYearID)
-                      .FilterByType(nameof(TRRTCC));
+                      .FilterByType("TRRTCC");
                     List<CalculationItem> calculationItemList = new List<CalculationItem>();
                     foreach (var ci in list)
                         calculationItemList.Add(ci);
@@ -55,7 +55,7 @@ namespace RenveFen.Logic
                     for (int i = 0; i < calculationItemList.Count; ++i)
                     {
                         CalculationItem item = calculationItemList[i];
-                        InitHelper.ProxyWithCopyBack(item, ci => { ci.Sequence = i + 1; ci.ObjectState = ObjectStateEnum.Changed; });
+                        InitHelper.ProxyWithCopyBack(item, ci => { ci.Sequence = i + 1; });
                     }
                     await db.SaveChangesAsync();
                 }
@@ -93,7 +93,7 @@ namespace RenveFen.Logic
                     DatabaseSelector.SelectTRRTCItems(db, trrtcHeader.TRRTCHeaderID);
                     DatabaseSelector.SelectCalculationGroup(db, selected.CalculationGroupID);
                     DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TR", trYearID)
-                      .FilterByType(nameof(TRRTCC));
+                      .FilterByType("TRRTCC");
                     List<CalculationItem> calculationItemList = new List<CalculationItem>();
                     foreach (var ci in list)
                         calculationItemList.Add(ci);
@@ -106,7 +106,7 @@ namespace RenveFen.Logic
                     for (int i = 0; i < calculationItemList.Count; ++i)
                     {
                         CalculationItem item = calculationItemList[i];
-                        InitHelper.ProxyWithCopyBack(item, ci => { ci.Sequence = i + 1; ci.ObjectState = ObjectStateEnum.Changed; });
+                        InitHelper.ProxyWithCopyBack(item, ci => { ci.Sequence = i + 1; });
                     }
                     await db.SaveChangesAsync();
                 }
@@ -150,6 +150,7 @@ namespace RenveFen.Logic
             if (exSave != null)
                 ExceptionDispatchInfo.Capture(exSave).Throw();
         }
+#if NOT_YET_COMPILING // another program: CalculationGroup.GroupCalPasswordProtected and XmlDataGridMultiplePaste.Checked exist nowhere; no caller
         [SuppressMessage("Style", "IDE0060:Remove unused parameter", Justification = "<Pending>")]
         public static async Task UpdateGroupCalCellsProtected(
           IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
@@ -177,5 +178,6 @@ namespace RenveFen.Logic
             if (exSave != null)
                 ExceptionDispatchInfo.Capture(exSave).Throw();
         }
+#endif
     }
 }

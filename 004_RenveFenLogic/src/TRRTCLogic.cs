@@ -293,7 +293,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
+#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/DataModule/TRRTCCalculationGroup, which exist nowhere)
         // update calculation group
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -519,7 +519,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
+#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
         // move item up
         public static async Task MoveItemUp(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {
@@ -563,7 +563,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
+#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
         // move item down
         public static async Task MoveItemDown(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {

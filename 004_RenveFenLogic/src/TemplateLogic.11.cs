@@ -24,6 +24,7 @@ namespace RenveFen.Logic
         /// Returns the calculation template editor grid as a single XML string, filtered by the
         /// caller's roles.
         /// </summary>
+#if NOT_YET_COMPILING // its only builder Create*TemplateEditorXML stands in TemplateLogic.2.cs, built on a stored-procedure/grid layer that exists nowhere (db.GetDataSetAsync, GridFunctions.ait, ResultSetToGridResultHelper.ToGridResult)
         public static async Task<string> GetCalculationTemplateEditorXML(IRenveFenDbContext db, int companyID, int templateID, params string[] roles)
         {
             GridResult gridResult = await TemplateLogic.CreateCalculationTemplateEditorXML(db, companyID, templateID, roles);
@@ -39,6 +40,7 @@ namespace RenveFen.Logic
             string result = xe.ToXML().ToString(SaveOptions.DisableFormatting);
             return result;
         }
+#endif
         #endregion
 
         public static async Task<string> GetClassifierListXML(IRenveFenDbContext db)

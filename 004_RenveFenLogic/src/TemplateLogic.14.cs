@@ -113,7 +113,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         /// <summary>
         /// Renames one calculation item, then copies the new name onto at most one item of the same
         /// template that links to it, prefixed with that item's group name.
@@ -146,7 +145,7 @@ namespace RenveFen.Logic
                         // The group is looked up per linked item because it may differ from the
                         // renamed item's group.
                         var itemGroup = db.SelectCalculationGroup(item.CalculationGroupID);
-                        item.ProxyWithCopyBack(e => e.CalculationGroup, entity =>
+                        item.ProxyWithCopyBack(e => e, entity =>
                             {
                                 // A missing group gives an empty prefix, so the result starts with
                                 // " - ", e.g. group "Income" and name "Rent" give "Income - Rent".
@@ -165,6 +164,12 @@ namespace RenveFen.Logic
                 await Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
+        /// <summary>
+        /// Formats the string with the invariant culture, as string.Format(CultureInfo.InvariantCulture, ...).
+        /// </summary>
+        internal static string FormatInvariant(this string format, params object[] args)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, format, args);
+        }
     }
 }

@@ -29,16 +29,17 @@ namespace RenveFen.Logic
         /// Returns every expression item of one calculation group. The query runs at once, so the
         /// caller receives a materialised list rather than a deferred query.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationItemExpressionItem / FieldTypeEnum exist nowhere
         public static List<CalculationItemExpressionItem> GetCalculationItemExpressionItems(IRenveFenDbContext db, int calculationGroupID)
         {
             return (from x in db.CalculationItemExpressionItem where x.CalculationGroupID == calculationGroupID select x).ToList();
         }
+#endif
 
         #endregion
 
         #region CalculationItem
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         /// <summary>
         /// Creates a new calculation item with only its display text and audit fields set. The
         /// group is then resequenced so that sequence numbers stay consistent.
@@ -72,13 +73,13 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         /// <summary>
         /// Copies every setting of an existing item into a new item in the same group. The new
         /// display text has the form "&lt;displayText&gt; - &lt;source text&gt;"; for example,
         /// "Copy" and "Tax" give "Copy - Tax".
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationItem.AlternateColumnIDToStoreMasterClassifierTableID, CalculationItem.AlternateColumnToStoreMasterClassifierTableID, CalculationItem.AlternateRetentionPeriodEnum, CalculationItem.AlternateRetentionPeriodToStoreMasterClassifierTableValue, CalculationItem.AlternateTenantLevelTypeToStoreMasterClassifierTableID, CalculationItem.AlternateUltimateParentClassifierID, CalculationItem.AssociationMasterFieldID, CalculationItem.ClassifierGroupID ... exist nowhere
         public static async Task CopyCalculationItem(IRenveFenDbContext db, long calculationItemID, string displayText,
             LockInfo lockInfo)
         {
@@ -179,6 +180,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Changes only the display text and the audit fields.
@@ -209,6 +211,7 @@ namespace RenveFen.Logic
         /// Overwrites all the validation flags, the field type and the lookup group together. A
         /// null lookupGroupID clears the lookup group.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationItemExpressionItem / FieldTypeEnum exist nowhere
         public static async Task ModifyCalculationItemValidation(IRenveFenDbContext db, long calculationItemID, bool isRequired, bool isReadOnly, bool isHidden, FieldTypeEnum fieldTypeEnum, int? lookupGroupID, bool validationEnabled, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -235,11 +238,13 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Points the item at another statement paragraph. Only that link and the audit fields
         /// change.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationItem.StatementParagraphID exist nowhere
         public static async Task ModifyCalculationItemStatementParagraph(IRenveFenDbContext db, long calculationItemID, int statementParagraphID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -261,6 +266,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
         /// <summary>
@@ -369,6 +375,7 @@ namespace RenveFen.Logic
         /// Creates a calculation group with a display name and an internal name. No items are added
         /// to it.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationGroup.Name exist nowhere
         public static async Task AddCalculationGroup(IRenveFenDbContext db, string displayText, string name, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -391,6 +398,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Changes only the display text and the audit fields.
@@ -426,6 +434,7 @@ namespace RenveFen.Logic
         /// Bracket grouping type. Each new journal copies the template's description, DR and CR
         /// texts and code. Calling this twice adds a second set of journals.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: DatabaseCacheLogic, GroupingDataTypeEnum exist nowhere
         public async static Task AddDefaultJournals(IRenveFenDbContext db, int companyID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -470,11 +479,13 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Adds a duplicate of an existing company journal to the given company. The source is
         /// looked up in the cache and can belong to a different company.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: DatabaseCacheLogic exist nowhere
         public async static Task CopyJournal(IRenveFenDbContext db, int companyID, int companyJournalID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -515,6 +526,7 @@ namespace RenveFen.Logic
 
 
         }
+#endif
 
         /// <summary>
         /// Updates a template journal's description and its DR and CR texts.
@@ -566,7 +578,6 @@ namespace RenveFen.Logic
 
         #region Classifier
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Validation happens before anything is created. The code must be greater than 0 and the
         /// name must not be blank. Codes below 10000 and system classifiers need the "System
@@ -607,12 +618,12 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
-#endif
 
         /// <summary>
         /// Updates the code and the name. The system flag is not changed here, and the role rules
         /// applied when adding are not checked again.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: Classifier.ClassifierID exist nowhere
         public static async Task ModifyClassifier(IRenveFenDbContext db, Classifier classifier, LockInfo lockInfo)
         {
             var classifiers = await DatabaseSelector.SelectAllClassifiers(db);
@@ -629,11 +640,13 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         /// <summary>
         /// A classifier cannot be deleted while any classifier tree uses it. Otherwise it is
         /// removed and saved at once.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: Classifier.ClassifierID, ClassifierLogic exist nowhere
         public static async Task DeleteClassifier(IRenveFenDbContext db, Classifier classifier, LockInfo lockInfo)
         {
             var usedClassifiers = await ClassifierLogic.GetUsedClassifiers(db);
@@ -648,8 +661,8 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.cs
         /// <summary>
         /// Saves the template first so that its generated ID exists. Only then is it used for the
         /// template's root tree node, which has no parent.
@@ -693,8 +706,8 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
-#endif
 
+#if NOT_YET_COMPILING // another program version: ClassifierTemplate.ClassifierTemplateID exist nowhere
         public static async Task ModifyClassifierTemplate(IRenveFenDbContext db, ClassifierTemplate template, LockInfo lockInfo)
         {
             var templates = await DatabaseSelector.SelectAllClassifierTemplates(db);
@@ -710,12 +723,14 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         /// <summary>
         /// The template is refused if any company uses it. Its tree nodes are removed and saved
         /// before the template row itself, so no tree row is left referring to a template that no
         /// longer exists.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: ClassifierLogic, ClassifierTemplate.ClassifierTemplateID, DatabaseSelector.SelectAllClassifierTrees exist nowhere
         public static async Task DeleteClassifierTemplate(IRenveFenDbContext db, ClassifierTemplate template, LockInfo lockInfo)
         {
             var usedClassifierTemplates = await ClassifierLogic.GetUsedClassifierTemplates(db);
@@ -736,6 +751,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         /// <summary>
         /// Adds a node under parentID and saves inside the logged change, so the node is stored
@@ -776,6 +792,7 @@ namespace RenveFen.Logic
         /// Only moves the node to a new parent. The template and classifier arguments are not
         /// applied. Single throws if the node is not in the wrapper set.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: DatabaseSelector.SelectAllClassifierWrappers exist nowhere
         public static async Task ModifyClassifierTree(IRenveFenDbContext db, Guid classifierTreeID, int classifierTemplateID, Guid parentID, int classifierID, LockInfo lockInfo)
         {
             var classifierWrappers = await DatabaseSelector.SelectAllClassifierWrappers(db);
@@ -794,11 +811,13 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         /// <summary>
         /// Removes the node and every descendant. The walk is post-order, so children are removed
         /// before their parents and no row is removed while a child still refers to it.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: DatabaseSelector.SelectAllClassifierWrappers exist nowhere
         public static async Task DeleteClassifierTree(IRenveFenDbContext db, Guid classifierTreeID, LockInfo lockInfo)
         {
             var classifierWrappers = await DatabaseSelector.SelectAllClassifierWrappers(db);
@@ -813,6 +832,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
         }
+#endif
 
         #endregion
 
@@ -823,6 +843,7 @@ namespace RenveFen.Logic
         /// parent whose classifier is ClassifierRoot. Nodes used by an enrolled company are then
         /// removed one by one.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: ClassifierLogic, DatabaseSelector.SelectAllClassifierTrees, DatabaseSelector.SelectAllCorporateGroupCompanyClassifierTreeEnrollments, Exception.GetActualException, LockLogic.TakeClassifierTemplateConfigurationLock, SqlDeadlockException exist nowhere
         public static async Task ValidateClassifierTemplate(IRenveFenDbContext db)
         {
             var classifierTemplateTrees = (await DatabaseSelector.SelectAllClassifierTrees(db))
@@ -935,6 +956,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         #endregion
 
@@ -943,6 +965,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Re-parents a tree node without saving. The caller must call SaveChanges.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: DatabaseSelector.SelectAllClassifierTrees exist nowhere
         public static async Task UpdateClassifierParent(IRenveFenDbContext db, ClassifierTree classifierTree, Guid newParentID, LockInfo lockInfo)
         {
             var classifierTrees = await DatabaseSelector.SelectAllClassifierTrees(db);
@@ -956,6 +979,7 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             });
         }
+#endif
 
         #endregion
 
@@ -965,6 +989,7 @@ namespace RenveFen.Logic
         /// Returns the expression items that have no company, meaning the template-level items. The
         /// query runs synchronously even though the method is async.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: CalculationItemExpressionItem / FieldTypeEnum exist nowhere
         public static async Task<List<CalculationItemExpressionItem>> GetExpressions(IRenveFenDbContext db)
         {
             var ciei = (from x in db.CalculationItemExpressionItem
@@ -973,6 +998,7 @@ namespace RenveFen.Logic
 
             return ciei;
         }
+#endif
 
         #endregion
 
@@ -981,10 +1007,12 @@ namespace RenveFen.Logic
         /// <summary>
         /// True when a template-level input parameter, one with no company, maps to this item.
         /// </summary>
+#if NOT_YET_COMPILING // another program version: IRenveFenDbContext.InputParameter exist nowhere
         public static async Task<bool> IsCalculationItemMappedToInputParameter(IRenveFenDbContext db, long calculationItemID)
         {
             return await db.InputParameter.Where(x => x.CompanyID == null && x.CalculationItemID == calculationItemID).AnyAsync();
         }
+#endif
 
         #endregion
     }

@@ -13,12 +13,12 @@ namespace RenveFen.Logic
 {
 	public static partial class TemplateLogic
 	{
-#if NOT_YET_COMPILING // another model: sets ClassifierTree.ParentID/LinkType/DisplayMode that the 005 ClassifierTree lacks (TemplateLogic.cs copy: another model too, RenveFen.Data.ClassifierTemplateBranch)
         /// <summary>
         /// Add A New Template Branch
         /// </summary>
         /// <param name="db">The database.</param>
         /// <param name="lockInfo">The lock info.</param>
+#if NOT_YET_COMPILING // another model: ClassifierTree.LinkType/DisplayMode and the option types LinkType/DisplayMode exist nowhere (ParentID mended to the 005 ParentClassifierTreeID); TemplateLogic.cs copy: another model too (RenveFen.Data.ClassifierTemplateBranch); TemplateLogic.4.cs builds AddClassifierTree, the same branch insert under another name
         public static async Task AddTemplateBranch(IRenveFenDbContext db, int classifierTemplateID, Guid parentID, int classifierID, LockInfo lockInfo)
         {
             // The lock is taken outside the try. If acquiring it fails, the method exits before
@@ -34,7 +34,7 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, item.ClassifierTreeID.GetHashCode(), lockInfo.UserID, item, x =>
                 {
                     x.ClassifierTemplateID = classifierTemplateID;
-                    x.ParentID = parentID;
+                    x.ParentClassifierTreeID = parentID;
                     x.ClassifierID = classifierID;
                     // Link type and display mode are stored as text: the first storage value of
                     // each enum-like option, converted with ToString.
@@ -56,13 +56,13 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: sets TemplateItem.Text/Format/Locked/ExcelLayoutExternalID that the 005 TemplateItem lacks (TemplateLogic.cs copy: another model too, db.TemplateItems/TemplateItem.Hidden)
         /// <summary>
         /// Add A New Template Item
         /// </summary>
         /// <param name="db">The database.</param>
         /// <param name="templateGroupId">The id of the template group that the new item will belong to.</param>
         /// <param name="lockInfo">The lock info.</param>
+#if NOT_YET_COMPILING // another model: TemplateItem.Format/Locked/ExcelLayoutExternalID and the option types CalcValueFormat/ExcelLayoutExternal exist nowhere (Text mended to the 005 DisplayText); TemplateLogic.cs copy: another model too (db.TemplateItems, TemplateItem.Hidden)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -74,7 +74,7 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, item.TemplateItemID, lockInfo.UserID, item, x =>
                 {
                     x.TemplateGroupID = templateGroupId;
-                    x.Text = displayText;
+                    x.DisplayText = displayText;
                     // Sequence starts at 0 only as a placeholder. The group is renumbered just
                     // below, so the new item's final position comes from that pass.
                     x.Sequence = 0;

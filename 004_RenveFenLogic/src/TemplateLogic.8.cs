@@ -83,6 +83,7 @@ namespace RenveFen.Logic
       /// <param name="defaultTemplate"></param>
       /// <param name="templateName"></param>
       /// <param name="CopyOneTemplate"></param>
+#if NOT_YET_COMPILING // calls TemplateLogic.CopyJournalTemplates, whose only copies are of other models (TemplateLogic.5.cs: CompanyJournal.SelectionCondition/Freetext/RuleTypeID/Status/DefaultTemplate/ExampleOutputTemplate/ErrorMessage, CompanyJournalStatus; TemplateLogic.2.cs: db.ExecuteProcAsync/SqlParam stored-procedure layer)
       public static async Task CreateEachCalculationTemplate(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
       {
          // Only the first DTO is read, so the templates, groups and items of the copy company are
@@ -187,6 +188,7 @@ namespace RenveFen.Logic
          }
 
       }
+#endif
       #endregion Copy Templates
    }
 }

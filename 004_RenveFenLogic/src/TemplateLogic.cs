@@ -45,7 +45,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // another model: adds the RenveFen.Data.Classifier DTO to a db.Classifiers set; the 005 model's set is db.Classifier of entities (entity copy: TemplateLogic.4.cs, other version)
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.4.cs (this one adds the RenveFen.Data.Classifier DTO to a db.Classifiers set; the 005 model's set is db.Classifier of entities)
         public static async Task AddClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             db.Classifiers.Add(classifier);
@@ -83,7 +83,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: adds the RenveFen.Data.ClassifierTemplate DTO to a db.ClassifierTemplates set; the 005 model's set is db.ClassifierTemplate of entities (entity copy: TemplateLogic.4.cs, other version)
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.4.cs (this one adds the RenveFen.Data.ClassifierTemplate DTO to a db.ClassifierTemplates set; the 005 model's set is db.ClassifierTemplate of entities)
         public static async Task AddClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
             db.ClassifierTemplates.Add(template);

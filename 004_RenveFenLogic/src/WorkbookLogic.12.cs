@@ -14,6 +14,7 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
 using RenveFen.Tracer.Serilog.Adapters;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -44,7 +45,7 @@ namespace RenveFen.Logic
             {
                 // Attachments must store exactly the same reference text as the defined name; the
                 // query is lazy and runs only when the loop below enumerates it.
-                walist = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, calculationType, calculationID).Where(wa => wa.Range == name.RefersTo).OrderBy(wa => wa.Sequence);
+                walist = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, calculationType, calculationID).Where(wa => wa.DefinedName == name.Name).OrderBy(wa => wa.Sequence);
             }
 
             bool editable = false;

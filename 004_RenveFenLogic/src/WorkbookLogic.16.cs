@@ -26,9 +26,11 @@ namespace RenveFen.Logic
     using Org.BouncyCastle.Asn1.X509;
     using RenveFen.Data;
     using RenveFen.Framework.Model;
+    using RenveFen.Framework.Cache;
 
     public static partial class WorkbookLogic
     {
+#if NOT_YET_COMPILING // DeleteReportSheet/DeleteTrialBalance wait on UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs: its provisional branch UpdateAllProvMappings, WorkbookLogic.33.cs, needs ProvCalculationLogic.CalculateProvisional/CalculateProvRTC, ProvCTCLogic, ProvRTCLogic.UpdateMapped*Passthrough, ProvHeaderLogic.UpdateProvHeaderColValue, WorkbookUtils.HiddenMappingCol; its accrual branch DTCLogic.UpdateMappedItemValuePassthrough)
         /// <summary>
         /// Deletes one report worksheet, marks its row in the report sheet as empty, removes its
         /// stored metadata and recalculates the mappings, sending progress updates throughout.
@@ -75,13 +77,13 @@ namespace RenveFen.Logic
 
                     // The report row stores the sheet name in quoted form, and the quotes are
                     // removed before the worksheet collection is looked up by name.
-                    Worksheet worksheetToDelete = updatedWorkbook.Worksheets[RemoveQuotes(sheet)];
+                    Worksheet worksheetToDelete = updatedWorkbook.Worksheets[sheet.RemoveQuotes()];
                     worksheetToDelete.Workbook.Worksheets.Remove(worksheetToDelete);
-                    UnprotectSheet(ws);
+                    ws.UnprotectSheet();
                     // The report row's marker cell is overwritten with "EMPTY" while the report
                     // sheet is unprotected, then protection is restored with default permissions.
                     modelRows[0, 1].Value = "EMPTY";
-                    ProtectSheet(ws, WorksheetProtectionPermissions.Default);
+                    ws.ProtectSheet(WorksheetProtectionPermissions.Default);
 
                     // The workbook is saved before the metadata is removed, so a failure in step 3
                     // leaves the sheet deleted but its metadata still present.
@@ -180,6 +182,7 @@ namespace RenveFen.Logic
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(exception).Throw();
             }
         }
+#endif
         /// <summary>
         /// Deletes chosen rows from the trial balance of the given version on the "RenveFen_TB"
         /// sheet.

@@ -166,6 +166,7 @@ namespace RenveFen.Logic {
             }
         }
 
+#if NOT_YET_COMPILING // another program: DatabaseRecordsSelector exists nowhere and it awaits the synchronous SelectTRYear/SelectProvTaxPeriod; no caller
         public static async Task<Dictionary<int, string>> GetAllProvisionsForCompany(IRenveFenDbContext db, int CompanyID) {
             using (var _ = logger.TraceDebugScope("CompanyID", CompanyID)) {
                 var resultDictionary = new Dictionary<int, string>();
@@ -186,5 +187,6 @@ namespace RenveFen.Logic {
                 return resultDictionary;
             }
         }
+#endif
     }
 }

@@ -88,6 +88,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // GetSourceItemValue, DoExport, BuildZipName: another program (GLRItem.TaxCategoryID/TaxTypeID, db.RateCategories/CompanyTaxPeriod, TAXTYPES, MapSqlBuilder, EntityLogicFactory, dashboard constants, MeasuredWaitOperationTask.ReportProgress exist nowhere); no callers
         public static async Task<string> GetSourceItemValue(IRenveFenDbContext db, int ItemID, string SourceItemTable, string ItemFieldName)
         {
             string backupRetVal = "";
@@ -626,5 +627,6 @@ namespace RenveFen.Logic
             // returns -1.
             return exportFileName.Substring(0, exportFileName.LastIndexOf(extension)) + ".zip";
         }
+#endif
     }
 }

@@ -13,7 +13,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Logic.Extensions;
-using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using Workbook = RenveFen.Data.Workbook;
 
 namespace RenveFen.Logic
 {
@@ -97,9 +97,9 @@ namespace RenveFen.Logic
                                 // "NotFound"; consumers that split on the pipe depend on this
                                 // order.
                                 metadata = "lookup|";
-                                metadata += johFormula.GetWorksheetNameToLookupFromSumIFFormula() + "|";
+                                metadata += WorkbookUtils.GetWorksheetNameToLookupFromSumIFFormula(johFormula) + "|";
                                 var dsLocation = johFormula.LookupLinkedCellFromDatasheet(cache.RenderedWorkbook);
-                                metadata += johFormula.GetLookupKeyFromSumIFFormula() + "|";
+                                metadata += new SumIfFormulaParts(johFormula).KeyToLookup + "|";
 
                                 // An empty linked location means the lookup key was not matched on
                                 // the datasheet; the cell is then flagged invalid only when the
@@ -166,7 +166,7 @@ namespace RenveFen.Logic
                 long sw = Stopwatch.GetTimestamp();
                 try
                 {
-                    GridResult result = await WorkbookLogic.CreateWorkbookAttachmentXML(db, calculationType, calculationID, sheetAddress, lockInfo, roles);
+                    GridResult result = await WorkbookLogic.CreateWorkbookAttachmentXML(db, sheetAddress, calculationID, calculationType, lockInfo, roles);
                     // The grid result is split into two parts, which are wrapped in a single "u"
                     // element in that order.
                     var (uXml, gXml) = result;

@@ -178,7 +178,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.30.cs
+#if OTHER_VERSION // another copy of this member stands in WorkbookLogic.30.cs (held there under NOT_YET_COMPILING: SetMergedReport, UpdateWorkbook)
         internal static async Task<int> SetWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, WorksheetReport worksheetReport, ReportWorksheet rw, RenderedWorkbookContainer workbook, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))

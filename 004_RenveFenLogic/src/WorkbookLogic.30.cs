@@ -23,6 +23,7 @@ namespace RenveFen.Logic
     {
         #region new API
 
+#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport (its copies WorkbookLogic.29.cs and .3.cs are written for other models) and UpdateWorkbook (.37/.38)
         /// <summary>
         /// Returns the merged report ID; the caller's lock is acquired first and fails the call if
         /// unavailable.
@@ -87,6 +88,7 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         #endregion
 
@@ -99,7 +101,7 @@ namespace RenveFen.Logic
                 var track = DatabaseSelector.TrackWorksheetMapping(db, mappingID);
                 // The sign is toggled through LogChange so the old and new values are recorded;
                 // any value other than Credit becomes Credit.
-                LogLogic.LogChange(db.TransactionID, track.WorksheetMappingID, lockInfo.UserID, track, (a) => a.MappingSign = (a.MappingSign == GlobalConstants.Credit) ? (byte)(GlobalConstants.Debit) : (byte)(GlobalConstants.Credit));
+                LogLogic.LogChange(db.TransactionID, track.WorksheetMappingID, lockInfo.UserID, track, (a) => a.SignChange = !a.SignChange);
                 await db.SaveChangesAsync();
                 // Runs after the save so UpdateMapping sees the new sign.
                 await UpdateMapping(db, mappingID, lockInfo);

@@ -179,7 +179,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
-#if NOT_YET_COMPILING // CalculationLogic.CalculateDTC is built nowhere (and DTCLogic.UpdateMappedItemValuePassthrough stands only in DTCLogic.cs, written for another model)
+#if NOT_YET_COMPILING // DTCLogic.UpdateMappedItemValuePassthrough stands only in DTCLogic.cs (wrapped there: every branch calls UpdateItemPassthrough, only in the other-model DTCLogic.2.cs); CalculationLogic.CalculateDTC is built now
                     case "DTC":
                         {
                             var dtcItem = DatabaseSelector.TrackDTCItem(db, mapping.ItemID);
@@ -204,7 +204,6 @@ namespace RenveFen.Logic
                             break;
                         }
 #endif
-#if NOT_YET_COMPILING // CTLLogic.UpdateCellValue (CTLLogic.UpdateCellValue.cs) needs CalculationLogic.CalculateCTL, which is built nowhere
                     case "CTL":
                         {
                             // The journal name fields are passed as empty strings. This call only
@@ -224,7 +223,6 @@ namespace RenveFen.Logic
                             XDGList.Clear();
                             break;
                         }
-#endif
                     case "RTL":
                         {
                             XDGList = new List<XmlDataGridMultiplePaste>(){
@@ -242,7 +240,6 @@ namespace RenveFen.Logic
                             XDGList.Clear();
                             break;
                         }
-#if NOT_YET_COMPILING // DISBSLogic.UpdateCellValue (DISBSLogic.14.cs) needs CalculationLogic.CalculateDisbs, which is built nowhere
                     case "DISBS":
                         {
                             // The two false flags are passed exactly as shown. Their meaning is
@@ -250,7 +247,6 @@ namespace RenveFen.Logic
                             await DISBSLogic.UpdateCellValue(db, mapping.ItemID, newMappingValue, false, false, lockInfo);
                             break;
                         }
-#endif
                     case "GLR":
                         {
                             var glrItem = DatabaseSelector.TrackGLRItem(db, mapping.ItemID);

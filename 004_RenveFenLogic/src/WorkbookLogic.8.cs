@@ -35,7 +35,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // WorkbookAttachmentResultBuilder exists nowhere (another copy: WorkbookLogic.12.cs, out)
+#if OTHER_VERSION // the copy built is WorkbookLogic.12.cs (this one calls WorkbookAttachmentResultBuilder, which exists nowhere)
         internal static async Task<GridResult> CreateWorkbookAttachmentXML(IRenveFenDbContext db, string calculationType, int calculationID, string sheetAddress, LockInfo lockInfo, string[] roles)
         {
             var result = await WorkbookAttachmentResultBuilder.CreateAsync(db, calculationType, calculationID, sheetAddress, lockInfo, roles);

@@ -9,9 +9,11 @@ using RenveFen.Data;
 using RenveFen.Data.DTO;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Attributes;
 using System.Data.Entity;
+using TraceLevel = System.Diagnostics.TraceLevel;
 
 namespace RenveFen.Logic
 {
@@ -101,6 +103,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // written for another DDTMappingDataDto (DDTMappingDto/ActiveItems/ChosenItems/OtherItems), DTCItemDto, DTCItem.DTCView, CalculationGroup.CalcType exist nowhere; its other copies are DDTLogic.2.cs and DDTLogic.8.cs
         [LogTraceMethod(TraceLevel.Verbose, TraceLevel.Warning)]
         public static async Task<DDTMappingDataDto> GetDDTMappingData(IRenveFenDbContext db, DDTMappingDataDto data, int viewId)
         {
@@ -175,5 +178,6 @@ namespace RenveFen.Logic
             data.OtherItems = mapDto;
             return data;
         }
+#endif
     }
 }

@@ -91,6 +91,16 @@ namespace RenveFen.Data.Grid
         /// </summary>
         public bool Hidden;
 
+        public bool? ShowAsGroup;
+
+        public bool? GrandTotal;
+
+        public bool? Total;
+
+        public bool? AllowSelect;
+
+        public bool? AllowFocus;
+
         /// <summary>
         /// The short tag "r" is the element name passed to the XmlObject base.
         /// </summary>

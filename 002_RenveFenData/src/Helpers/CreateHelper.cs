@@ -243,6 +243,43 @@ namespace RenveFen.Data.Helpers
             return result;
         }
 
+        /// <summary>
+        /// Adds a row that also carries the group, total and selection flags. The children are
+        /// an array here, not params, so calls that pass children positionally bind to the
+        /// overload above.
+        /// </summary>
+        public static RowList AddRow(
+            this RowList rowList,
+            int index,
+            string defaultStyle = null,
+            bool readOnly = true,
+            bool? frozen = null,
+            bool? autoResize = null,
+            int? calculationGroupID = null,
+            string calculationGroupCode = null,
+            long? calculationItemID = null,
+            int? calculationItemSequence = null,
+            string tag = null,
+            CellList cells = null,
+            string section = null,
+            bool? showAsGroup = null,
+            bool? grandTotal = null,
+            bool? total = null,
+            bool? allowSelect = null,
+            bool? allowFocus = null,
+            IXmlGenerator[] children = null)
+        {
+            rowList.AddRow(index, defaultStyle, readOnly, frozen, autoResize, calculationGroupID, calculationGroupCode,
+                           calculationItemID, calculationItemSequence, tag, cells, section, children ?? new IXmlGenerator[0]);
+            var row = rowList[rowList.Count - 1];
+            row.ShowAsGroup = showAsGroup;
+            row.GrandTotal = grandTotal;
+            row.Total = total;
+            row.AllowSelect = allowSelect;
+            row.AllowFocus = allowFocus;
+            return rowList;
+        }
+
         public static ColumnList AddColumn<T>(
             this ColumnList columnList,
             int index,

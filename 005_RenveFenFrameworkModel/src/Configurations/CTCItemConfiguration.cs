@@ -28,6 +28,7 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.FCCalculationValue).HasColumnName("FCCalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.ItemLevel).HasColumnName("ItemLevel").HasColumnType("int").IsRequired();
             Property(x => x.ExpenseCode).HasColumnName("ExpenseCode").HasColumnType("nvarchar").IsOptional();
+            Property(x => x.SplitDetail).HasColumnName("SplitDetail").HasColumnType("nvarchar").IsOptional();
             // The SQL default applies only when the column is omitted from an insert; EF still
             // sends the entity's value.
             Property(x => x.Destination).HasColumnName("Destination").HasColumnType("int").IsRequired().HasDefaultSqlValue("0");

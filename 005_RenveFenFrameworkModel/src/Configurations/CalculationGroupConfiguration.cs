@@ -51,6 +51,7 @@ namespace RenveFen.Framework.Model.Configurations
 			// EnforceSign and the other flags that have SQL defaults only receive them when the
 			// column is left out of an insert.
 			Property(x => x.EnforceSign).HasColumnName("EnforceSign").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+			Property(x => x.Color).HasColumnName("Color").HasColumnType("nvarchar").IsOptional();
 			Property(x => x.ForTemplate).HasColumnName("ForTemplate").HasColumnType("bit").IsRequired().HasDefaultSqlValue("1");
 
 			Ignore(x => x.Id);

@@ -27,6 +27,8 @@ namespace RenveFen.Framework.Model.Configurations
 			Property(x => x.FSCode).HasColumnName("FSCode").HasColumnType("nvarchar").IsOptional();
 			Property(x => x.Tag).HasColumnName("Tag").HasColumnType("nvarchar").IsOptional();
 			Property(x => x.Formula).HasColumnName("Formula").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.FootNote).HasColumnName("FootNote").HasColumnType("nvarchar").IsOptional();
+			Property(x => x.DefaultValue).HasColumnName("DefaultValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
 			Property(x => x.IsTotal).HasColumnName("IsTotal").HasColumnType("bit").IsRequired();
 			Property(x => x.EntityID).HasColumnName("EntityID").HasColumnType("bigint").IsOptional();
 			Property(x => x.CalculationItemTypeID).HasColumnName("CalculationItemTypeID").HasColumnType("int").IsOptional();

@@ -42,6 +42,7 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.UseLinkedCompanyValues).HasColumnName("UseLinkedCompanyValues").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             // Null means the row has not been unlinked; a value records when that happened.
             Property(x => x.DateUnlinkedDueToRollback).HasColumnName("DateUnlinkedDueToRollback").HasColumnType("datetime2").IsOptional();
+            Property(x => x.ForeignCompanyCalculationBeforeEditsID).HasColumnName("ForeignCompanyCalculationBeforeEditsID").HasColumnType("int").IsOptional();
             Property(x => x.CreatedByUserID).HasColumnName("CreatedByUserID").HasColumnType("int").IsRequired();
             Property(x => x.DateCreated).HasColumnName("DateCreated").HasColumnType("datetime2").IsRequired();
             Property(x => x.ModifiedByUserID).HasColumnName("ModifiedByUserID").HasColumnType("int").IsRequired();

@@ -22,6 +22,8 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.CurrencyCode).HasColumnName("CurrencyCode").HasColumnType("nchar").IsRequired().IsFixedLength().HasMaxLength(3);
             Property(x => x.CurrencyName).HasColumnName("CurrencyName").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
             Property(x => x.IsReportingCurrency).HasColumnName("IsReportingCurrency").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            Property(x => x.ConvertRate).HasColumnName("ConvertRate").HasColumnType("decimal").IsOptional().HasPrecision(28, 9);
+            Property(x => x.HasLocalCurrencyOverride).HasColumnName("HasLocalCurrencyOverride").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
 
             // Unique on CurrencyCode, so each three-character code can exist only once.
             HasIndex(x => x.CurrencyCode).HasName("IX_Currency_Unique").IsUnique();

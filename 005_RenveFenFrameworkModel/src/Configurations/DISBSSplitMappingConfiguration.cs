@@ -21,6 +21,7 @@ namespace RenveFen.Framework.Model.Configurations
             this.Property(x => x.DISBSViewID).HasColumnName(@"DISBSViewID").HasColumnType("int").IsRequired();
             this.Property(x => x.DISBSSplitMappingItemID).HasColumnName(@"DISBSSplitMappingItemID").HasColumnType("int").IsRequired();
             this.Property(x => x.CompanyIncomeCategoryID).HasColumnName(@"CompanyIncomeCategoryID").HasColumnType("int").IsRequired();
+            this.Property(x => x.Amount).HasColumnName(@"Amount").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
 
             // Foreign keys
             this.HasRequired(a => a.CompanyIncomeCategory).WithMany(b => b.DISBSSplitMapping).HasForeignKey(c => c.CompanyIncomeCategoryID).WillCascadeOnDelete(false); // FK_tbl_DISBSSplitMapping_tbl_CompanyIncomeCategory

@@ -53,6 +53,8 @@ namespace RenveFen.Framework.Model.Configurations
             // This default and the zero defaults below only cover inserts made outside Entity
             // Framework, because EF always writes the property's value.
             Property(x => x.IsNonMonetary).HasColumnName("IsNonMonetary").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            Property(x => x.CarryOverMode).HasColumnName("CarryOverMode").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
+            Property(x => x.IsCloned).HasColumnName("IsCloned").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             Property(x => x.FCClosingCA).HasColumnName("FCClosingCA").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.FCClosingTB).HasColumnName("FCClosingTB").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.FCOpeningCA).HasColumnName("FCOpeningCA").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);

@@ -32,6 +32,8 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.FCValue).HasColumnName(@"FCValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.AdditionalDataCredit).HasColumnName(@"AdditionalDataCredit").HasColumnType("nvarchar(max)").IsOptional();
             Property(x => x.AdditionalDataDebit).HasColumnName(@"AdditionalDataDebit").HasColumnType("nvarchar(max)").IsOptional();
+            Property(x => x.PassthroughCRAmount).HasColumnName(@"PassthroughCRAmount").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
+            Property(x => x.CompressedPassthroughCRAmount).HasColumnName(@"CompressedPassthroughCRAmount").HasColumnType("tinyint").IsRequired();
             
             // Foreign keys
             HasRequired(a => a.CRItem).WithMany(b => b.GLRJournal_CRItemID).HasForeignKey(c => c.CRItemID).WillCascadeOnDelete(false); // FK_tbl_GLRJournal_tbl_GLRItemCR

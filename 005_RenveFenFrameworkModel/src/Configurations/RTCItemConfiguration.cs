@@ -31,6 +31,7 @@ namespace RenveFen.Framework.Model.Configurations
             Property(x => x.CompanyIncomeCategoryID).HasColumnName("CompanyIncomeCategoryID").HasColumnType("int").IsOptional();
             Property(x => x.CalculationValue).HasColumnName("CalculationValue").HasColumnType("decimal").IsRequired().HasPrecision(28, 9);
             Property(x => x.RowType).HasColumnName("RowType").HasColumnType("int").IsRequired();
+            Property(x => x.SplitDetail).HasColumnName("SplitDetail").HasColumnType("nvarchar").IsOptional();
 
             HasOptional(a => a.CalculationItem).WithMany(b => b.RTCItem).HasForeignKey(c => c.CalculationItemID).WillCascadeOnDelete(false);
             HasOptional(a => a.CompanyIncomeCategory).WithMany(b => b.RTCItem).HasForeignKey(c => c.CompanyIncomeCategoryID).WillCascadeOnDelete(false);

@@ -34,6 +34,7 @@ namespace RenveFen.Framework.Model.Configurations
             // Inserts that omit IsDone get 0 from the database default.
             this.Property(x => x.IsDone).HasColumnName(@"IsDone").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             this.Property(x => x.StateTypeID).HasColumnName(@"StateTypeID").HasColumnType("int").IsRequired();
+            this.Property(x => x.ReviewingStage).HasColumnName(@"ReviewingStage").HasColumnType("int").IsRequired();
             // DateCompleted is separate from IsDone; this mapping does not keep the two in step.
             this.Property(x => x.DateCompleted).HasColumnName(@"DateCompleted").HasColumnType("datetime").IsOptional();
             this.HasOptional(a => a.Sender).WithMany(b => b.TaskHeader_SenderID).HasForeignKey(c => c.SenderID).WillCascadeOnDelete(false);

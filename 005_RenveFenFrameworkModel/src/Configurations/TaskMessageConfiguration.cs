@@ -35,6 +35,8 @@ namespace RenveFen.Framework.Model.Configurations
             this.Property(x => x.IsPosted).HasColumnName(@"IsPosted").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             this.Property(x => x.IsOutdated).HasColumnName(@"IsOutdated").HasColumnType("bit").IsRequired().HasDefaultSqlValue("0");
             this.Property(x => x.DateRead).HasColumnName(@"DateRead").HasColumnType("datetime").IsOptional();
+            this.Property(x => x.LinkType).HasColumnName(@"LinkType").HasColumnType("int").IsRequired();
+            this.Property(x => x.CommentType).HasColumnName(@"CommentType").HasColumnType("int").IsRequired();
             // The self-reference does not cascade, so a message that has replies cannot be deleted
             // until the replies are removed or unlinked.
             this.HasOptional(a => a.TaskMessage1).WithMany(b => b.TaskMessage2).HasForeignKey(c => c.ResponseTo).WillCascadeOnDelete(false);

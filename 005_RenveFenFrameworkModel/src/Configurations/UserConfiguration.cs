@@ -30,6 +30,7 @@ namespace RenveFen.Framework.Model.Configurations
             // AdditionalData is unbounded and optional, unlike the 1000-character cap on
             // ProxySettings.
             Property(x => x.AdditionalData).HasColumnName(@"AdditionalData").HasColumnType("nvarchar(max)").IsOptional();
+            Property(x => x.OneCode1ID).HasColumnName(@"OneCode1ID").HasColumnType("int").IsOptional();
             Property(x => x.AllowedAuthentication).HasColumnName(@"AllowedAuthentication").HasColumnType("int").IsRequired();
 
             // User names must be unique; with the column's default collation the comparison may

@@ -24,6 +24,8 @@ namespace RenveFen.Framework.Model.Configurations
 
             Property(x => x.UserGroupID).HasColumnName(@"UserGroupID").HasColumnType("int").IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
             Property(x => x.UserGroupName).HasColumnName(@"UserGroupName").HasColumnType("nvarchar").IsRequired().HasMaxLength(300);
+            Property(x => x.AccessLevel).HasColumnName(@"AccessLevel").HasColumnType("int").IsRequired();
+            Property(x => x.AdditionalData).HasColumnName(@"AdditionalData").HasColumnType("nvarchar(max)").IsOptional();
 
             // Group names are unique across all rows, including inactive ones, so an inactive
             // group still reserves its name.

@@ -76,6 +76,13 @@ namespace RenveFen.Framework.Model.Entities
         public string ExpenseCode { get; set; }
 
         /// <summary>
+        /// Names the split a generated row belongs to (e.g. "CummulativeCICTotals" for the cumulative
+        /// totals per company income category); null on ordinary rows.
+        /// </summary>
+        [Display(Name = "Split detail")]
+        public string SplitDetail { get; set; }
+
+        /// <summary>
         /// Explicit implementation: the header ID is reachable as CalculationIdentifierId only
         /// through an ICalcItem reference, not on CTCItem itself.
         /// </summary>

@@ -135,6 +135,12 @@ namespace RenveFen.Framework.Model.Entities
         [Required]
         [Display(Name = "Enforce sign")]
         public bool EnforceSign { get; set; }
+
+        /// <summary>
+        /// The colour the group is shown in on the tax return grids (set from a pasted cell).
+        /// </summary>
+        [Display(Name = "Color")]
+        public string Color { get; set; }
         public CalculationTemplate CalculationTemplate { get; set; }
         /// <summary>
         /// Each collection is set up empty when the object is built, so new groups can take

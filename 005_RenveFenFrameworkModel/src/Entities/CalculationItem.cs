@@ -97,6 +97,19 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Formula")]
         public string Formula { get; set; }
 
+        /// <summary>
+        /// Set on footnote items; items without a footnote (null) are the ones matched by template code to the prior period.
+        /// </summary>
+        [Display(Name = "Foot note")]
+        public string FootNote { get; set; }
+
+        /// <summary>
+        /// The value a new item starts with (zero for the items the RTC screen adds).
+        /// </summary>
+        [Required]
+        [Display(Name = "Default value")]
+        public decimal DefaultValue { get; set; }
+
         [Required(AllowEmptyStrings = false)][Display(Name = "Is total")]
         public bool IsTotal { get; set; }
 

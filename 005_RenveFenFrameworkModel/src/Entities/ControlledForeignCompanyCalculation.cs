@@ -160,6 +160,12 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Date unlinked due to rollback")]
         public DateTime? DateUnlinkedDueToRollback { get; set; }
 
+        /// <summary>
+        /// Set when the calculation is approved; cleared again when a rollback rejects it.
+        /// </summary>
+        [Display(Name = "Foreign company calculation before edits ID")]
+        public int? ForeignCompanyCalculationBeforeEditsID { get; set; }
+
         [Required]
         [Display(Name = "Created by user ID")]
         public int CreatedByUserID { get; set; }

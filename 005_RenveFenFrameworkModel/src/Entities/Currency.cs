@@ -59,6 +59,17 @@ namespace RenveFen.Framework.Model.Entities
 		[Display(Name = "Is reporting currency")]
         public bool IsReportingCurrency { get; set; }
 
+        /// <summary>
+        /// A conversion rate set on the currency itself; HasLocalCurrencyOverride says it overrides the
+        /// local currency rate.
+        /// </summary>
+		[Display(Name = "Convert rate")]
+        public decimal? ConvertRate { get; set; }
+
+        [Required]
+		[Display(Name = "Has local currency override")]
+        public bool HasLocalCurrencyOverride { get; set; }
+
         #endregion
 
         #region Relationship properties

@@ -67,6 +67,12 @@ namespace RenveFen.Framework.Model.Entities
 		[Display(Name = "Fcp revious year value")]
         public Nullable<decimal> FCPreviousYearValue { get; set; }
 
+        /// <summary>
+        /// The table a logged change of this item is made against ("DDTItem"); not stored.
+        /// </summary>
+        [NotMapped]
+        public string TableName { get; set; }
+
         #endregion
 
         #region Relationship properties

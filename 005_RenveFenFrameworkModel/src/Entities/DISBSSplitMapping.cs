@@ -42,6 +42,13 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Company income category ID")]
         public int CompanyIncomeCategoryID { get; set; }
 
+        /// <summary>
+        /// The amount mapped to the income category.
+        /// </summary>
+        [Required]
+        [Display(Name = "Amount")]
+        public decimal Amount { get; set; }
+
         public CompanyIncomeCategory CompanyIncomeCategory { get; set; }
 
         public DISBSSplitMappingItem DISBSSplitMappingItem { get; set; }

@@ -128,6 +128,17 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Is non monetary")]
         public Boolean IsNonMonetary { get; set; }
 
+        /// <summary>
+        /// Switched on when the item is rolled back (its closing CA/TB carried over to the opening values).
+        /// </summary>
+        [Required]
+        [Display(Name = "Carry over mode")]
+        public Boolean CarryOverMode { get; set; }
+
+        [Required]
+        [Display(Name = "Is cloned")]
+        public Boolean IsCloned { get; set; }
+
         [Required]
         [Display(Name = "Fcc losing ca")]
         public Decimal FCClosingCA { get; set; }

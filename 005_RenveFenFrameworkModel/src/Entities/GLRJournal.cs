@@ -59,6 +59,16 @@ namespace RenveFen.Framework.Model.Entities
         
         [Display(Name="Additional data debit")]
         public string AdditionalDataDebit { get; set; }
+        
+        /// <summary>
+        /// The credit amount pasted into the passthrough column; CompressedPassthroughCRAmount is
+        /// 0 when the pasted cell was blank and 1 when it held a value.
+        /// </summary>
+        [Display(Name="Passthrough cra mount")]
+        public decimal PassthroughCRAmount { get; set; }
+        
+        [Display(Name="Compressed passthrough cra mount")]
+        public byte CompressedPassthroughCRAmount { get; set; }
     
         public GLRHeader GLRHeader { get; set; }
         public GLRItem CRItem { get; set; }

@@ -84,6 +84,13 @@ namespace RenveFen.Framework.Model.Entities
         [Display(Name = "Row type")]
         public RTCRowType RowType { get; set; }
 
+        /// <summary>
+        /// Names the split a generated row belongs to (e.g. "RTCTotalsByCIC" for the totals per company
+        /// income category); null on ordinary rows.
+        /// </summary>
+        [Display(Name = "Split detail")]
+        public string SplitDetail { get; set; }
+
         #endregion
 
         #region ToString

@@ -92,6 +92,12 @@ namespace RenveFen.Framework.Model.Entities
         public int StateTypeID { get; set; }
 
         /// <summary>
+        /// The review stage the request was sent to (external review or approver).
+        /// </summary>
+        [Display(Name = "Reviewing stage")]
+        public ReviewingStage ReviewingStage { get; set; }
+
+        /// <summary>
         /// Set independently of IsDone; nothing here keeps the two in step.
         /// </summary>
         [Display(Name = "Date completed")]

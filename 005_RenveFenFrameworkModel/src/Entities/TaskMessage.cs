@@ -66,6 +66,23 @@ namespace RenveFen.Framework.Model.Entities
         public bool IsOutdated { get; set; }
         [Display(Name = "Date read")]
         public Nullable<System.DateTime> DateRead { get; set; }
+        /// <summary>
+        /// What the message links to; the review grid prefers messages with LinkType 1.
+        /// </summary>
+        [Display(Name = "Link type")]
+        public int LinkType { get; set; }
+        /// <summary>
+        /// Whom the comment is addressed to; the RTC grid prefers the newest comment to the reviewer,
+        /// then the newest to the external reviewer.
+        /// </summary>
+        [Display(Name = "Comment type")]
+        public TaskCommentType CommentType { get; set; }
+
+        public enum TaskCommentType
+        {
+            ToReviewer = 1,
+            ToReviewerExternal = 2
+        }
 
         public ICollection<TaskMessage> TaskMessage2 { get; set; }
         public ICollection<TaskMessageAttachment> TaskMessageAttachment { get; set; }

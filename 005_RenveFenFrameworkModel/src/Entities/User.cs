@@ -50,6 +50,8 @@ namespace RenveFen.Framework.Model.Entities
         public string ProxySettings { get; set; }
         [Display(Name = "Additional data")]
         public string AdditionalData { get; set; }
+        [Display(Name = "One code 1 ID")]
+        public int? OneCode1ID { get; set; }
         [Required]
         [Display(Name = "Allowed authentication")]
         public AuthenticationProviderFlags AllowedAuthentication { get; set; }

@@ -37,6 +37,13 @@ namespace RenveFen.Framework.Model.Entities
 			[Display(Name="User group name")]
 			public string UserGroupName { get; set; }
 
+			[Required]
+			[Display(Name="Access level")]
+			public int AccessLevel { get; set; }
+
+			[Display(Name="Additional data")]
+			public string AdditionalData { get; set; }
+
 
 
 

@@ -187,6 +187,10 @@ namespace RenveFen.Tracer.Serilog.Adapters
             LeaveCurrent(values.Count == 0 ? null : values.Count == 1 ? values[0].Value : TraceFormat.Describe(values), exception, null, null);
         }
 
+        /// <summary>Leaves the innermost open scope with <paramref name="result"/>, or with the first of <paramref name="exceptions"/>.</summary>
+        public void TraceLeave(Tuple<string, string>[] traceParms, string memberName, Exception[] exceptions, long startTimestamp, object result)
+            => LeaveCurrent(result, exceptions?.FirstOrDefault(), null, null);
+
         /// <summary>Writes the exit of <paramref name="memberName"/> without timing.</summary>
         public void TraceLeave(string memberName, Tuple<string, string>[] traceParms, string[] parmNames = null, object[] parmValues = null)
         {

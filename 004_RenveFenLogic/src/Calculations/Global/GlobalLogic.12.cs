@@ -43,7 +43,7 @@ namespace RenveFen.Logic.Calculations.Global
             return new GridResult(dXml, grid);
         }
 
-#if OTHER_VERSION // built from GlobalLogic.cs (it compiles while this piece waits on CompanyLogic.IsFunctionalCurrencyHyperInflationary)
+#if OTHER_VERSION // the copy built is GlobalLogic.cs
         public static async Task<string> CreateTaxReturnPercentageFormat(IRenveFenDbContext db)
         {
             var percentageFormat = await GetTaxReturnPercentageDecimalPlaces(db);

@@ -53,7 +53,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // Update.UpdateFile is byte[] in the model (string[] here); its other copy is GlobalLogic.24.cs (listed out)
+#if OTHER_VERSION // the copy built is GlobalLogic.24.cs; this one sets Update.UpdateFile (byte[] in the model) from string[]
         public static async Task SaveUpdate(IRenveFenDbContext db, string version, string desc, string filename, string[] file) {
             db.Update.Add(new Update { Version = version, Description = desc, UpdateFile = file, FileName = filename });
             await db.SaveChangesAsync();
@@ -82,7 +82,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (db.TaxReturn, db.DeleteTaxReturn exist nowhere); its other copy is GlobalLogic.24.cs (listed out)
+#if OTHER_VERSION // the copy built is GlobalLogic.24.cs; this one is written for another model (db.TaxReturn, db.DeleteTaxReturn exist nowhere)
         public static async Task RollbackCalculation(IRenveFenDbContext db, int companyId, int taxPeriodId, LockInfo lockInfo) {
             var taxReturn = db.TaxReturn.SingleOrDefault(x => x.CompanyID == companyId && x.TaxPeriodID == taxPeriodId);
 
@@ -102,7 +102,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (db.StateFlag, GlobalStateFlags exist nowhere); its other copy is GlobalLogic.25.cs (listed out)
+#if OTHER_VERSION // the copy built is GlobalLogic.25.cs; this one is written for another model (db.StateFlag, GlobalStateFlags exist nowhere)
         public static async Task SetMaintenanceMode(IRenveFenDbContext db, bool maintenanceMode) {
             // ToDictionary throws on duplicate feature names. The indexer throws
             // KeyNotFoundException if no maintenance row exists.
@@ -182,7 +182,7 @@ namespace RenveFen.Logic.Calculations.Global {
             return null;
         }
 
-#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (TaxPeriod.CompanyID, db.TaxReturn, ApprovedCalculationExportException)
+#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (TaxPeriod.CompanyID, db.TaxReturn, ApprovedCalculationExportException)
         static async Task CheckExportAllowed(IRenveFenDbContext db, int taxPeriodId, CalculationSelection selectedCalculations) {
             if (selectedCalculations.HasAllFlags(CalculationSelection.CompanyCalculation)) {
                 var currentTaxPeriod = db.TaxPeriod.Find(taxPeriodId);
@@ -248,7 +248,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (db.TaxReturn, GridResult.GridID/Data, CalculationMeta, ExcelMeta.Issuer...)
+#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (db.TaxReturn, GridResult.GridID/Data, CalculationMeta, ExcelMeta.Issuer...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, bool export, LockInfo? lockInfo, string[] roles) {
                 var gridList = new List<GridResult>();
                 var xmlList = new XmlList();
@@ -406,7 +406,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // helper of the export members above (built from GlobalLogic.19/.21.cs); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
+#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetExportGroupCalculationData(IRenveFenDbContext db, CalculationSelection calculations, IReadOnlyDictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var showUnapproved = roles.Any(role => role == AppRole.CanViewGlobalCalculations.ToString());
                 // Users without the role see only approved or suggested returns. Explicitly
@@ -535,7 +535,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GlobalLogic.19.cs
+#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (ExternalTermSet, RenveFenPlus)
         public static async Task<ExportedWorkbookData> GetExportedCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, string calculationType, int calculationId, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, true, lockInfo, roles);
 
@@ -561,7 +561,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GlobalLogic.19.cs
+#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (ExternalTermSet, RenveFenPlus)
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 
@@ -576,7 +576,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GlobalLogic.21.cs
+#if OTHER_VERSION // the copy chosen is GlobalLogic.21.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
         public static async Task<string> GetPrintCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, false, lockInfo, roles);
 
@@ -608,7 +608,7 @@ namespace RenveFen.Logic.Calculations.Global {
             }
 #endif
 
-#if OTHER_VERSION // the copy built is GlobalLogic.21.cs
+#if OTHER_VERSION // the copy chosen is GlobalLogic.21.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
         public static async Task<string> GetPrintGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 

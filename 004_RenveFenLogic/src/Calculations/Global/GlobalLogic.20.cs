@@ -132,7 +132,7 @@ namespace RenveFen.Logic.Calculations.Global
             }
         }
 
-#if NOT_YET_COMPILING // needs CreateOverviewXml (GlobalLogic.3.cs, kept out there: it is written for another CalcHeader)
+#if NOT_YET_COMPILING // needs CreateOverviewXml (GlobalLogic.3.cs), written for another program: ~90 errors (CalcHeader.IsSilver/CalcDate/ExistenceUser/ConfirmedUser..., Config, CalcStatus, XmlList.AddCandidateValue, DatabaseSelector.SelectCompanies/SelectCalcHeaders exist nowhere)
         public static async Task<string> GetOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
         {
             logger.TraceEnter(traceLevel: "1");

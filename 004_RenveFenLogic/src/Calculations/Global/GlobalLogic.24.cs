@@ -12,6 +12,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Communications;
 using RenveFen.Utilities.Exceptions;
+using EmailServerInfo = RenveFen.Utilities.Communications.EmailServerInfo;
 
 namespace RenveFen.Logic.Calculations.Global
 {
@@ -40,7 +41,7 @@ namespace RenveFen.Logic.Calculations.Global
                     var rejectedState = calculationStates.FilterByName("Needs Adjustments");
                     var lockedState = calculationStates.FilterByName("Locked");
 
-                    TaxPeriod taxPeriod;
+                    RenveFen.Framework.Model.Entities.TaxPeriod taxPeriod;
                     // Any taxPeriodId of zero or less falls back to the company's first tax
                     // period.
                     if (taxPeriodId > 0)
@@ -68,11 +69,11 @@ namespace RenveFen.Logic.Calculations.Global
                     // SingleOrDefault throws if more than one local-currency change matches this
                     // period's end date; that exception is held and rethrown after the lock is
                     // released.
-                    var matchingCompanyCurrency = companyCurrency.SingleOrDefault(x => x.TaxPeriod.EndDate == taxPeriod.EndDate);
+                    var matchingCompanyCurrency = companyCurrency.SingleOrDefault(x => x.EndDate == taxPeriod.EndDate); // CompanyCurrency holds its period end as EndDate (no TaxPeriod link in the model)
 
                     if (matchingCompanyCurrency != null)
                     {
-                        InitHelper.ProxyWithCopyBack(matchingCompanyCurrency, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.Id, lockInfo.UserID, x));
+                        InitHelper.ProxyWithCopyBack(matchingCompanyCurrency, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
                     }
 
                     // A taxPeriodId of -1 also takes the first-period branch above, and
@@ -104,7 +105,7 @@ namespace RenveFen.Logic.Calculations.Global
 
                         if (ec != null)
                         {
-                            InitHelper.ProxyWithCopyBack(ec, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.Id, lockInfo.UserID, x));
+                            InitHelper.ProxyWithCopyBack(ec, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
                         }
                     }
 
@@ -182,10 +183,10 @@ namespace RenveFen.Logic.Calculations.Global
                     {
                         // A newly created ReferenceCode is not added to the context here, so
                         // saving does not store it.
-                        rc = new ReferenceCode();
+                        rc = new RenveFen.Framework.Model.Entities.ReferenceCode();
                     }
                     var val = new System.Text.StringBuilder()
-                        .AppendWhen(() => (!string.IsNullOrEmpty(emailServerInfo.User)), (sb) => sb.Append("," + (emailServerInfo.User ?? "")))
+                        .AppendWhen(() => (!string.IsNullOrEmpty(emailServerInfo.UserName)), (sb) => sb.Append("," + (emailServerInfo.UserName ?? "")))
                         .ToString();
 
                     var encryptedValue = RenveFen.Framework.Security.Encryption.Encrypt(val);

@@ -9,6 +9,8 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Utilities;
 using RenveFen.Logic.Global;
 using System.Runtime.ExceptionServices;
+using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic.Calculations.Global {
   public static partial class GlobalLogic {
@@ -81,7 +83,7 @@ namespace RenveFen.Logic.Calculations.Global {
           sb.AppendFormat("\t{0}", proxyInfo.Password);
 
           LogLogic.LogChange<User>(db.TransactionID, user.UserID, lockInfo.UserID, user, changedUser => {
-            changedUser.LastEmailPart = sb.ToString();
+            changedUser.ProxySettings = sb.ToString();
           });
           
           await db.SaveChangesAsync();

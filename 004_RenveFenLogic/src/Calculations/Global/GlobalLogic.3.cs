@@ -18,7 +18,7 @@ namespace RenveFen.Logic.Calculations.Global
 {
     public static partial class GlobalLogic
     {
-#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
+#if OTHER_VERSION // the copy built is GlobalLogic.12.cs
         public static async Task<ExchangeRate> FetchExchangeRate(IRenveFenDbContext db, TaxPeriod taxPeriod,
             int originCurrencyId, int destinationCurrencyId)
         {
@@ -55,7 +55,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.12.cs (listed out until CompanyLogic.IsFunctionalCurrencyHyperInflationary builds)
+#if OTHER_VERSION // the copy built is GlobalLogic.12.cs
         /// <summary>
         /// Fetch exchange rate on given date period
         /// </summary>

@@ -315,7 +315,7 @@ namespace RenveFen.Logic.Calculations.Global
 
         
 
-#if NOT_YET_COMPILING // db.SetSystemSettingValue exists nowhere (no caller; other copies in the other-version pieces GlobalLogic.24.cs/.25.cs)
+#if OTHER_VERSION // the copy built is GlobalLogic.24.cs; this one calls db.SetSystemSettingValue, which exists nowhere
         public static async Task<bool> SetEmailServerInformation(IRenveFenDbContext db, EmailServerInfo emailServerInfo, LockInfo lockInfo)
         {
             await db.SetSystemSettingValue("EMail_Server_SYID", emailServerInfo.Server, lockInfo);
@@ -387,7 +387,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if NOT_YET_COMPILING // db.SetSystemSettingValue exists nowhere (no caller; other copies in the other-version pieces GlobalLogic.24.cs/.25.cs)
+#if OTHER_VERSION // the copy built is GlobalLogic.25.cs; this one calls db.SetSystemSettingValue, which exists nowhere
         /// <summary>
         /// The bypass lists and locale are read here but never written, so only the listed flags
         /// and values are persisted.

@@ -46,7 +46,7 @@ namespace RenveFen.Logic.Calculations.Migrations
             return x => x.CalcHeaderID == CalculationIdentifier;
         }
 
-#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (copies CalculationLogic.39.cs and CalculationLogic.14.cs are written for another model)
+#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (CalculationLogic.39.cs, which calc builds in s7a; checked: this member compiles with it, so drop this #if once .39 is in the merged build)
         protected override async Task PostRenameCalculationItemAction(CalculationItem calculationItem)
         {
             var taxPeriodInfo = await GetTaxPeriodInfo();

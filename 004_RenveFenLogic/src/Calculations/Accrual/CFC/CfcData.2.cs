@@ -151,7 +151,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         }
 #endif
 
-#if OTHER_VERSION // the other copy is CfcData.7.cs (this one calls GetXml, which exists nowhere)
+#if OTHER_VERSION // the copy built is CfcData.7.cs (this one calls GetXml, which exists nowhere)
         public static async Task<string> GetCfcXml_Old(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo, string[] roles)
         {
             var result = GetXml();

@@ -21,9 +21,11 @@ using Currency = RenveFen.Framework.Model.Entities.Currency;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+using Cell = RenveFen.Data.Grid.Cell;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {
+    using CreateHelper = RenveFen.Data.Helpers.CreateHelper;
     public static partial class CfcData
     {
         /// <summary>
@@ -41,12 +43,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             // Build header rows
             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true, grandTotal: true, total: true, cells: new CellList
             {
-                Cell.Create(columnList.ColumnIndex("Item"), header, styleName: StyleName.R1C1_A, columnSpan: columnCount)
+                Cell.Create(columnList.ColumnIndex("Item"), header, style: StyleName.R1C1_A, spanColumns: columnCount)
             });
             rowCount++;
             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true, grandTotal: true, total: true, cells: new CellList
             {
-                Cell.Create(columnList.ColumnIndex("Total"), "Total - " + thisTaxYear.Description, styleName: StyleName.R2C4)
+                Cell.Create(columnList.ColumnIndex("Total"), "Total - " + thisTaxYear.Description, style: StyleName.R2C4)
             });
             rowCount++;
             // A blank row separates the year title from the currency line.
@@ -54,7 +56,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             rowCount++;
             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true, grandTotal: true, total: true, cells: new CellList
             {
-                Cell.Create(columnList.ColumnIndex("Total"), lc.CurrencyCode, styleName: StyleName.R9C5)
+                Cell.Create(columnList.ColumnIndex("Total"), lc.CurrencyCode, style: StyleName.R9C5)
             });
 
             bool calcGroupAdded = false;
@@ -82,7 +84,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true);
                             rowCount++;
                             var noTaxableIncomeCells = new CellList();
-                            noTaxableIncomeCells.AddCell(columnList.ColumnIndex("Total"), fc.CurrencyCode, StyleName.R9C5, bold: true);
+                            noTaxableIncomeCells.AddCell(columnList.ColumnIndex("Total"), fc.CurrencyCode, StyleName.R9C5);
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true, grandTotal: true, cells: noTaxableIncomeCells);
                         }
                         // The high tax exemption title block is inserted once, before the first
@@ -94,7 +96,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true);
                             rowCount++;
                             var htecalcHeaderCells = new CellList();
-                            htecalcHeaderCells.AddCell(columnList.ColumnIndex("Item"), "High Tax Exemption Calculation", StyleName.R9C5, bold: true);
+                            htecalcHeaderCells.AddCell(columnList.ColumnIndex("Item"), "High Tax Exemption Calculation", StyleName.R9C5);
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true, grandTotal: true, cells: htecalcHeaderCells);
                             rowCount++;
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true);
@@ -133,14 +135,14 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
                     if (controlledForeignCompanyCalculation.IsFullFBEExemption)
                     {
-                        if (cg.GroupCode == CalculationItemCode.CFC_A.ToString() || cg.GroupCode == CalculationItemCode.CFC_U.ToString())
+                        if (cg.GroupCode == "CFC_A" || cg.GroupCode == "CFC_U")
                         {
                             displayText = displayText + " (optional for IT10B)";
                         }
 
                         // For a full FBE exemption, an extra blank row is inserted before CFC_U.
                         // rowCount is then advanced so the group row lands after it.
-                        if (cg.GroupCode == CalculationItemCode.CFC_U.ToString())
+                        if (cg.GroupCode == "CFC_U")
                         {
                             CreateHelper.AddRow(rowList, rowCount, showAsGroup: true);
                             rowCount++;
@@ -151,10 +153,10 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     cells.AddCell(
                            columnList.ColumnIndex("Item"),
                            displayText,
-                           styleName: StyleName.R1C8,
-                           calcDataType: CellType.GroupItem,
-                           calcItemId: ctcItem.CTCItemID,
-                           isReadOnly: !editable | nextCalcLocked | captureOnly
+                           style: StyleName.R1C8,
+                           tagType: CellType.GroupItem,
+                           tagValue: ctcItem.CTCItemID,
+                           readOnly: !editable | nextCalcLocked | captureOnly
                        );
 
                     //general comments
@@ -165,7 +167,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     if (commentList.FilterByCalculationGroup(cg.CalculationGroupID).CreatedByUserID != 0)
                     {
                         hasComments = true;
-                        cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", styleName: null, calcDataType: CellType.Comments, calcItemId: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.Comments, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -177,7 +179,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     if (documentItemList.FilterByCalculationGroup(cg.CalculationGroupID).Any())
                     {
                         hasDocuments = true;
-                        cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", styleName: null, calcDataType: CellType.Documents, calcItemId: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.Documents, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -199,7 +201,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             reviewCommentContent = "comments_closed";
                         }
 
-                        cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, styleName: null, calcDataType: CellType.ReviewComments, calcItemId: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComments, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -234,8 +236,8 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 break;
                         }
 
-                        cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, styleName: StyleName.R9C2, calcDataType: CellType.ReadOnly, calcItemId: ctcItem.CTCItemID,
-                            note: note, infoBubbleColor: "FC");
+                        cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: StyleName.R9C2, tagType: CellType.ReadOnly, tagValue: ctcItem.CTCItemID,
+                            toolTip: note, indicatorText: "FC");
                     }
                     else if (cg.AllowEdit)
                     {
@@ -266,13 +268,13 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 // The lookup is first by this period's group ID. A CreatedByUserID
                                 // of 0 is taken as "not found", and the lookup is then retried
                                 // through the previous period's group that has the same GroupCode.
-                                CTCItem prevCtcItem = prevCTCItemList.FilterDetailItem(ctcItem.CalculationGroupID, ctcItem.CalculationItemID);
+                                CTCItem prevCtcItem = prevCTCItemList.FilterDetailItem(ctcItem.CalculationGroupID, ctcItem.CalculationItemID, null);
 
                                 if (prevCtcItem.CreatedByUserID == 0)
                                 {
                                     CalculationGroup prevGc = prevCalcGroupList.FilterByCode(cg.GroupCode);
 
-                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, ctcItem.CalculationItemID);
+                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, ctcItem.CalculationItemID, null);
                                 }
                                 // The total cell gets the changed-since-previous style when
                                 // nothing comparable exists or its value differs.
@@ -285,7 +287,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             // CFC_U always overrides the change highlight set above. It uses
                             // R1C10_DT, or R1C3 when its value is 0. This branch is reached only
                             // when editable is true.
-                            if (cg.GroupCode == CalculationItemCode.CFC_U.ToString())
+                            if (cg.GroupCode == "CFC_U")
                             {
                                 styleName = StyleName.R1C10_DT;
 
@@ -309,13 +311,13 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         // case; otherwise the plain style and !editable decide.
                         if (mappingDisplayInfo.Item1)
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, styleName: mappingDisplayInfo.Item3, calcDataType: CellType.ReadOnly, calcItemId: ctcItem.CTCItemID,
-                                isReadOnly: mappingDisplayInfo.Item2, note: mappingDisplayInfo.Item5, infoBubbleColor: mappingDisplayInfo.Item4);
+                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: mappingDisplayInfo.Item3, tagType: CellType.ReadOnly, tagValue: ctcItem.CTCItemID,
+                                readOnly: mappingDisplayInfo.Item2, toolTip: mappingDisplayInfo.Item5, indicatorText: mappingDisplayInfo.Item4);
                         }
                         else
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, styleName: styleName, calcDataType: CellType.ReadOnly, calcItemId: ctcItem.CTCItemID,
-                                isReadOnly: !editable);
+                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: styleName, tagType: CellType.ReadOnly, tagValue: ctcItem.CTCItemID,
+                                readOnly: !editable);
                         }
                     }
                     else if (cg.DisplayText == "Participation rights")
@@ -329,7 +331,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             value = "∞";
                         }
 
-                        var cell = Cell.Create(columnList.ColumnIndex("Total"), value, styleName: StyleName.Oz_High, calcDataType: CellType.Text, calcItemId: ctcItem.CTCItemID);
+                        var cell = Cell.Create(columnList.ColumnIndex("Total"), value, style: StyleName.Oz_High, tagType: CellType.Text, tagValue: ctcItem.CTCItemID);
                         cell.ValueType = value.GetType();
                         cells.Add(cell);
                     }
@@ -341,7 +343,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             value = "∞";
                         }
 
-                        var cell = Cell.Create(columnList.ColumnIndex("Total"), value, styleName: StyleName.R1C2_DS, calcDataType: CellType.Text, calcItemId: ctcItem.CTCItemID);
+                        var cell = Cell.Create(columnList.ColumnIndex("Total"), value, style: StyleName.R1C2_DS, tagType: CellType.Text, tagValue: ctcItem.CTCItemID);
                         cell.ValueType = value.GetType();
                         cells.Add(cell);
                     }
@@ -387,9 +389,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
                     // The CTC_A, CTC_B and CTC_M codes skip validation. Sign enforcement still
                     // comes from the group.
-                    var skip = (cg.GroupCode == CalculationItemCode.CTC_A.ToString()
-                                || cg.GroupCode == CalculationItemCode.CTC_B.ToString()
-                                || cg.GroupCode == CalculationItemCode.CTC_M.ToString());
+                    var skip = (cg.GroupCode == "CTC_A"
+                                || cg.GroupCode == "CTC_B"
+                                || cg.GroupCode == "CTC_M");
 
                     var validate = new Validate
                     {
@@ -409,10 +411,10 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         rowList, rowCount,
                         showAsGroup: true,
                         grandTotal: true,
-                        itemId: ctcItem.CalculationGroupID,
-                        identifier: cg.GroupCode,
+                        calculationGroupID: ctcItem.CalculationGroupID,
+                        calculationGroupCode: cg.GroupCode,
                         cells: cells,
-                        attributes: new IXmlGenerator[] { ctcXmlList });
+                        children: new IXmlGenerator[] { ctcXmlList });
 
                     // Detail rows are keyed by their calculation item's Sequence, so they come out
                     // in ascending Sequence order. SortedList.Add throws on a duplicate key, so
@@ -438,9 +440,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         cells.AddCell(
                                columnList.ColumnIndex("Item"),
                                detailDisplayText,
-                               calcDataType: CellType.DetailItem,
-                               calcItemId: detailCtcItem.CTCItemID,
-                               isReadOnly: !editable | nextCalcLocked | captureOnly
+                               tagType: CellType.DetailItem,
+                               tagValue: detailCtcItem.CTCItemID,
+                               readOnly: !editable | nextCalcLocked | captureOnly
                            );
 
                         //general comments
@@ -448,7 +450,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         if (commentList.FilterByCalculationGroupAndItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID).CreatedByUserID != 0)
                         {
                             hasComments = true;
-                            cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", styleName: null, calcDataType: CellType.Comments, calcItemId: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.Comments, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
@@ -460,7 +462,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         if (documentItemList.FilterByCalculationItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID).Any())
                         {
                             hasDocuments = true;
-                            cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", styleName: null, calcDataType: CellType.Documents, calcItemId: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.Documents, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
@@ -480,7 +482,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 reviewCommentContent = "comments_closed";
                             }
 
-                            cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, styleName: null, calcDataType: CellType.ReviewComments, calcItemId: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComments, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
@@ -507,9 +509,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             else
                             {
                                 //  we need to check if prev year "equivalent" exists. SO compare with prev values
-                                CalculationItem equivalentCalcItem = prevCalcItemList.FirstOrDefault(pcalc => pcalc.GetCFCEquivalentCalculationItem() == calcItem.CalculationItemID) ?? new CalculationItem();
+                                CalculationItem equivalentCalcItem = prevCalcItemList.FirstOrDefault(pcalc => pcalc.LinkedCalculationItemID == calcItem.CalculationItemID) ?? new CalculationItem();
 
-                                CTCItem prevCtcItem = prevCTCItemList.FilterDetailItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID);
+                                CTCItem prevCtcItem = prevCTCItemList.FilterDetailItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID, null);
 
                                 if (prevCtcItem.CreatedByUserID == 0)
                                 {
@@ -518,7 +520,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                     // item names as its CFC equivalent. If no equivalent exists,
                                     // the blank CalculationItem from line 443 is used and its ID
                                     // is expected to match nothing.
-                                    prevCtcItem = prevCTCItemList.FilterDetailItem(detailCtcItem.CalculationGroupID, equivalentCalcItem.CalculationItemID);
+                                    prevCtcItem = prevCTCItemList.FilterDetailItem(detailCtcItem.CalculationGroupID, equivalentCalcItem.CalculationItemID, null);
                                 }
 
                                 // If the match by group ID still fails, this retries using the
@@ -528,7 +530,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 {
                                     CalculationGroup prevGc = prevCalcGroupList.FilterByCode(cg.GroupCode);
 
-                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, detailCtcItem.CalculationItemID);
+                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, detailCtcItem.CalculationItemID, null);
                                 }
 
                                 // The last fallback combines the previous group found by code with
@@ -538,7 +540,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 {
                                     CalculationGroup prevGc = prevCalcGroupList.FilterByCode(cg.GroupCode);
 
-                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, equivalentCalcItem.CalculationItemID);
+                                    prevCtcItem = prevCTCItemList.FilterDetailItem(prevGc.CalculationGroupID, equivalentCalcItem.CalculationItemID, null);
                                 }
 
                                 // A value is marked as changed when no previous row was found by
@@ -560,13 +562,13 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
                         if (detailMappingDisplayInfo.Item1)
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, styleName: detailMappingDisplayInfo.Item3, calcDataType: CellType.ReadOnly, calcItemId: detailCtcItem.CTCItemID,
-                                isReadOnly: detailMappingDisplayInfo.Item2, note: detailMappingDisplayInfo.Item5, infoBubbleColor: detailMappingDisplayInfo.Item4);
+                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailMappingDisplayInfo.Item3, tagType: CellType.ReadOnly, tagValue: detailCtcItem.CTCItemID,
+                                readOnly: detailMappingDisplayInfo.Item2, toolTip: detailMappingDisplayInfo.Item5, indicatorText: detailMappingDisplayInfo.Item4);
                         }
                         else
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, styleName: detailStyle, calcDataType: CellType.ReadOnly, calcItemId: detailCtcItem.CTCItemID,
-                                isReadOnly: !editable);
+                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailStyle, tagType: CellType.ReadOnly, tagValue: detailCtcItem.CTCItemID,
+                                readOnly: !editable);
                         }
 
                         //general comments
@@ -635,9 +637,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             Down = moveDown
                         };
 
-                        skip = (cg.GroupCode == CalculationItemCode.CTC_A.ToString()
-                                    || cg.GroupCode == CalculationItemCode.CTC_B.ToString()
-                                    || cg.GroupCode == CalculationItemCode.CTC_M.ToString());
+                        skip = (cg.GroupCode == "CTC_A"
+                                    || cg.GroupCode == "CTC_B"
+                                    || cg.GroupCode == "CTC_M");
 
                         validate = new Validate
                         {
@@ -661,12 +663,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             rowList, rowCount,
                             showAsGroup: true,
                             grandTotal: true,
-                            itemId: detailCtcItem.CalculationGroupID,
-                            identifier: cg.GroupCode,
-                            sequence: detailCtcItem.CalculationItemID.Value,
-                            ranking: calcItem.Sequence,
+                            calculationGroupID: detailCtcItem.CalculationGroupID,
+                            calculationGroupCode: cg.GroupCode,
+                            calculationItemID: detailCtcItem.CalculationItemID.Value,
+                            calculationItemSequence: calcItem.Sequence,
                             cells: cells,
-                            attributes: new IXmlGenerator[] { ctcXmlList });
+                            children: new IXmlGenerator[] { ctcXmlList });
                     }
                 }
             }

@@ -20,7 +20,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
     public static partial class CfcData
     {
 
-        public static async Task<string> GetCfcXml_Old(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo, params string[] roles)
+        public static async Task<string> GetCfcXml_Old(IRenveFenDbContext db, int calcHeaderId, RenveFen.Data.LockInfo lockInfo, params string[] roles)
         {
             var percentageDecimalPlaces = await GlobalLogic.GetPercentageDecimalPlaces(db);
             var thisCalculation = await DatabaseSelector.SelectCalcHeader(db, calcHeaderId);
@@ -98,10 +98,10 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             var messages = DatabaseSelector.SelectTaskMessagesByTaskHeader(db, lastReviewRequest.TaskHeaderID);
             // A message of type Message is preferred. Notes are only used when the request has no
             // messages, and an empty TaskMessage is used when it has neither.
-            var lastMessage = messages.Where(tm => tm.TaskMessageTypeID == (int)TaskMessageEnum.Message).OrderByDescending(tm => tm.DateCreated).FirstOrDefault();
+            var lastMessage = messages.Where(tm => tm.LinkType == (int)TaskMessageEnum.Message).OrderByDescending(tm => tm.DateCreated).FirstOrDefault();
             if (lastMessage == null)
             {
-                lastMessage = messages.Where(tm => tm.TaskMessageTypeID == (int)TaskMessageEnum.Note).OrderByDescending(tm => tm.DateCreated).FirstOrDefault() ?? new TaskMessage();
+                lastMessage = messages.Where(tm => tm.LinkType == (int)TaskMessageEnum.Note).OrderByDescending(tm => tm.DateCreated).FirstOrDefault() ?? new TaskMessage();
             }
 
             var renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", taxPeriod.TaxPeriodID, lockInfo.UserID);

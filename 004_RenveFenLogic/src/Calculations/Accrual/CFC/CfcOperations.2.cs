@@ -383,6 +383,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
+#if OTHER_VERSION // the copies built are DeleteCfc/GetCFCCalulationIDFromItemID in CfcOperations.11.cs and DeleteCFC in CfcOperations.10.cs
         #region CFC Deletion
 
         /// <summary>
@@ -433,5 +434,6 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         }
 
         #endregion
+#endif
     }
 }

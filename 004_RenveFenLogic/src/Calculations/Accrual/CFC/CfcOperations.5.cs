@@ -10,6 +10,9 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer;
+using TraceAttribute = RenveFen.Tracer.Serilog.Attributes.TraceAttribute;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic.Calculations.Accrual.CFC
 {

@@ -46,6 +46,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             await db.SaveChangesAsync();
         }
         
+#if NOT_YET_COMPILING // CreateCfc and its two helpers: ApplyCreateRequest, CreateDtoForExistingChanges, CalcLogic, RunContext exist nowhere; CreateOrRollForwardCfcCalculation(ForCtc) stand only in CfcOperations.2/.8/.9.cs (another model)
         public static async Task CreateCfc(IRenveFenDbContext db, ControlledForeignCompanyCreateRequest request, LockInfo lockInfo)
         {
             var cfc = db.ControlledForeignCompany.Create();
@@ -96,5 +97,6 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             await CreateDtoForExistingChanges(db, parentCalcHeaderId, false, true, cfcs, newControlledForeignCompanies: null, separatelyCapitalizedCtcItems: null);
             await CalcLogic.RunCtcAccrualCalculations(db, cfcs, null, null, null, parentCalcHeaderId,null, RunContext.CalculateCtcAccrualCalculations, lockInfo);
         }
+#endif
     }
 }

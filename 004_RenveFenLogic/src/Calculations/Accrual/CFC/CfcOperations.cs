@@ -208,6 +208,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
+#endif
+
+        // RollbackIfNeeded stands only here (called by GlobalLogic.24.cs RollbackCalculation); it fits the model, so it is built
         [Trace]
         public static void RollbackIfNeeded(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo)
         {
@@ -221,7 +224,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 .ToList();
             foreach (var cfcCalc in cfcCalcs)
             {
-                LogLogic.LogChange(db.TransactionID, cfcCalc.CalculationCalcHeaderId, lockInfo.UserID, cfcCalc.CalculationCalcHeader, x => x.ctcCalculationStateID = rejectedState.Id.ToString());
+                LogLogic.LogChange(db.TransactionID, cfcCalc.CalculationCalcHeaderId, lockInfo.UserID, cfcCalc.CalculationCalcHeader, x => x.CalculationStateId = rejectedState.CalculationStateID);
                 if (cfcCalc.ControlledForeignCompany.LinkedForeignCompanyId != null)
                 {
                     // Clearing the before-edits ID reverses what approval set. After this, value
@@ -236,6 +239,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
+#if OTHER_VERSION // written for another model (see above)
         [Trace]
         public static async Task UpdateForeignCompanyValueUsage(IRenveFenDbContext db, int controlledForeignCompanyCalculationId, LockInfo lockInfo)
         {

@@ -19,6 +19,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         /// return. When any were added, it marks the income item, the rebate item and the income
         /// group as not editable.
         /// </summary>
+#if NOT_YET_COMPILING // CTCLogic.AddItems / TRCTCLogic.AddItems exist nowhere; its only caller is CfcOperations.8.cs (another model, listed out)
         public static async Task SetupCtcItemsIfNeeded(IRenveFenDbContext db, int parentEntityId, CfcParent parentType, LockInfo lockInfo)
         {
             List<CalculationItem> items = parentType == CfcParent.CTC
@@ -108,6 +109,8 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 await db.SaveChangesAsync();
             }
         }
+
+#endif
 
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {

@@ -438,7 +438,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
-#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); CreateGeneralLedgerReconXml and BuildQuickAccessFields stand only here, the copies of the others are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); CreateGeneralLedgerReconXml stands only here (another program), the copies of the others are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
         public static async Task MapItems(IRenveFenDbContext db, int glrHeaderID, long glrItemID, List<MapInfo> disbsItems, LockInfo lockInfo)
         {
             try
@@ -687,6 +687,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             return xml;
         }
 
+#endif
+
+        // BuildQuickAccessFields stands only here and fits the model, so it is built (grid arguments mended to the 002 Cell.Create names)
         public static void BuildQuickAccessFields(CellList cellList, List<KeyValuePair<string, JsonSchemaProperty>> quickAccessProperties
                 , List<string> uniqueQuickAccessPropertyNames, ColumnList cl, bool editable, GLRJournal glrJournal, JObject jObject)
         {
@@ -714,7 +717,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     var styleName = StyleName.Normal;
                     var val = prop?.Value.ToString() ?? string.Empty;
 
-                    var cell = RenveFen.Data.Grid.Cell.Create<string>(column, val, styleName, rowEdited: rowEdited, cellType: cellType, keyValue: keyValue, customXML: new RenveFen.Utilities.IXmlGenerator[]
+                    var cell = RenveFen.Data.Grid.Cell.Create<string>(column, val, styleName, readOnly: rowEdited, tagType: cellType, tagValue: keyValue, children: new RenveFen.Utilities.IXmlGenerator[]
                     {
                         new XmlList("d"){
                             // The property name travels with the cell so that a paste can be
@@ -728,6 +731,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
+
+#if OTHER_VERSION // the copy of GetGlrXml chosen is GeneralLedgerReconLogic.7.cs (both wait on CreateGeneralLedgerReconXml)
         public static async Task<string> GetGlrXml(IRenveFenDbContext db, int companyId, int taxPeriodId, bool export, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
         {
             var gridResult = await CreateGeneralLedgerReconXml(db, companyId, taxPeriodId, export, showFunctionalCurrency, lockInfo, roles).ConfigureAwait(true);

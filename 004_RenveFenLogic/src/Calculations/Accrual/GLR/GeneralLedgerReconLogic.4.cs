@@ -12,7 +12,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
-using WorkbookLogic = RenveFen.Logic.Calculations.Workbook.WorkbookLogic;
+using WorkbookLogic = RenveFen.Logic.WorkbookLogic;
 
 namespace RenveFen.Logic.Calculations.Accrual.GLR
 {
@@ -31,11 +31,11 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 int scale = await GlobalLogic.GetDecimalPlaces(db);
 
                 var item = DatabaseSelector.TrackGLRItem(db, itemId);
-                var excelMetas = DatabaseSelector.TrackExcelMetasByCalculationTypeAndID(db, CalcType.TP.ToString(), taxPeriodId)
-                    .FilterByItemType(CalculationItemType.GLR.ToString())
+                var excelMetas = DatabaseSelector.TrackExcelMetasByCalculationTypeAndID(db, "TP", taxPeriodId)
+                    .FilterByItemType("GLR")
                     .FilterByItem(itemId);
 
-                var renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, CalcType.TP.ToString(), taxPeriodId, lockInfo.UserID);
+                var renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", taxPeriodId, lockInfo.UserID);
                 // Item3 of the mapping info for the given row is the cell value; Convert.ToDecimal
                 // throws if it is not numeric.
                 var value = Convert.ToDecimal(renderedWorkbook.RenderedWorkbook.GetHiddenMappingWorksheet().GetUsedRows().GetMappingInfo(row).Item3);
@@ -43,7 +43,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 // scale 2 becomes 1234.57 (midpoint rounds to even by default).
                 value = Math.Round(value, scale);
 
-                WorkbookLogic.AddMappingPassthrough(db, CalcType.TP.ToString(), taxPeriodId, itemType, itemId, row, lockInfo);
+                WorkbookLogic.AddMappingPassthrough(db, "TP", taxPeriodId, itemType, itemId, row, lockInfo);
 
                 UpdateMappedItemValuePassthrough(db, item, excelMetas, itemType, value, lockInfo);
 

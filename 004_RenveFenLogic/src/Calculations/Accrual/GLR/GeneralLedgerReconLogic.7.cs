@@ -35,6 +35,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             return xml;
         }
 
+#if NOT_YET_COMPILING // CreateGeneralLedgerReconXml stands only in GeneralLedgerReconLogic.2.cs, written for another program (GLRJournal.CompanyID/TaxPeriodID/GLRCalculationType, db.jp_GL_* procedures, DataTaxBasisGroupLookup, XmlBuilder ... exist nowhere)
         public static async Task<string> GetGlrXml(IRenveFenDbContext db, int companyId, int taxPeriodId, bool export, bool showFunctionalCurrency,
             LockInfo lockInfo, string[] roles)
         {
@@ -53,6 +54,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             return xml;
         }
+#endif
         #endregion
 
         public static async Task DeleteGLRItem(IRenveFenDbContext db, int glrHeaderID, long currentItemID, LockInfo lockInfo)

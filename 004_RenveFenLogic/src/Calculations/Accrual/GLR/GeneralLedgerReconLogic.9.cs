@@ -54,7 +54,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 // the same call. Calling the method twice restores the original direction.
                 LogLogic.LogChange(db.TransactionID, sourceJournal.GLRJournalID, lockInfo.UserID, sourceJournal, jrnl =>
                 {
-                    jrnl.SwapSourceTarget = !jrnl.SwapSourceTarget;
+                    jrnl.Swap = !jrnl.Swap;
                 });
                 await db.SaveChangesAsync();
                 // Recalculation runs only after the toggle is saved. The header ID is read from
@@ -111,6 +111,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
+#if NOT_YET_COMPILING // no caller; written for another model (XmlDataGridMultiplePaste.ID/FieldCaption/SelectedItemValuePair, GLRItem.GLRExpenseTypeID/GLRIncomeTypeID exist nowhere)
         public async static Task SetIncomeExpenseTypes(IRenveFenDbContext db, LockInfo lockInfo, List<XmlDataGridMultiplePaste> cellValues)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -155,5 +156,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 ExceptionDispatchInfo.Capture(wrapperException).Throw();
             }
         }
+#endif
     }
 }

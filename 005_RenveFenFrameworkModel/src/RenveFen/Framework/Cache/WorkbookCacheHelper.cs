@@ -15,7 +15,7 @@ namespace RenveFen.Framework.Cache
     {
         private static LoggerAdapter log = LogManagerAdapter.GetLogger(typeof(WorkbookCacheHelper));
 
-        public static async Task<RenderedWorkbookContainer> GetRenderedWorkbookByCalculationTypeAndIdAsync(this IRenveFenDbContext db, string calculationType, int calculationId, int userId)
+        public static async Task<RenderedWorkbookContainer> GetRenderedWorkbookByCalculationTypeAndIdAsync(this IRenveFenDbContext db, string calculationType, int calculationId, int userId = 0)
         {
             const string method = "GetRenderedWorkbookByCalculationTypeAndIdAsync(IRenveFenDbContext, String, Int32, Int32)";
             var paramNames = new[] { "db", "calculationType", "calculationId", "userId" };
