@@ -79,6 +79,7 @@ namespace RenveFen.Data
         Children,
         ClosingExchangeRate,
         ClosingRate,
+        Column,
         ColumnHeader,
         ColumnOther_CTC,
         ColumnTotal,

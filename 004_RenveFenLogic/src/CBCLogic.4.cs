@@ -17,7 +17,6 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CBCLogic));
 
-#if NOT_YET_COMPILING // needs CreateCBCXML from CBCLogic.3.cs (mended and built in the ctc scratch; not in the baseline until the mid-session merge); compiles with it
         /// <summary>
         /// Builds the CBC grid for one company and tax period and returns it as a single XML
         /// string.
@@ -51,7 +50,6 @@ namespace RenveFen.Logic
                 return xmlStr;
             }
         }
-#endif
 
         /// <summary>
         /// Stores a new accumulated-earnings figure on the CBC for the tax period, under the

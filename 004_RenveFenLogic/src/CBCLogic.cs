@@ -246,7 +246,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: GridResult() without arguments, GridResult.Success/Message, RenveFenDataConverterForOECDUtilities, TaxPeriod.LangID/CBaseCurrency exist nowhere; the copy chosen is CBCLogic.3.cs
+#if OTHER_VERSION // the copy built is CBCLogic.3.cs; this one is written for another program: GridResult() without arguments, GridResult.Success/Message, RenveFenDataConverterForOECDUtilities, TaxPeriod.LangID/CBaseCurrency exist nowhere
         /// <summary>
         /// Never throws for generation failures: any exception becomes Success = false with its
         /// message appended to the user text.
@@ -273,7 +273,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: RenveFenUIRenderingOECDUtilities, TaxPeriod.LangID exist nowhere; the copy chosen is CBCLogic.4.cs
+#if OTHER_VERSION // the copy built is CBCLogic.4.cs; this one is written for another program: RenveFenUIRenderingOECDUtilities, TaxPeriod.LangID exist nowhere
         /// <summary>
         /// Returns the preview rendered for the period's language; the company is looked up but not
         /// used, and a missing tax period throws instead of being caught.

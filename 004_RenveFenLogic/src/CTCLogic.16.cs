@@ -17,14 +17,12 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
-#if NOT_YET_COMPILING // waits on CreateCTXML (CTCLogic.11.cs), which waits on CreateNormalXML (CTCLogic.12.cs: TaskMessage.LinkType, CalculationItem.FootNote asked of the model)
         public static async Task<string> GetCTXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown) {
             var (xml1, xml2) = await CreateCTXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, returnCapexBreakdown);
             // Combines both XML parts under one root element and serializes it without
             // indentation.
             return new XmlList("u"){ xml1, xml2 }.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         public static async Task<CalculationEditableState> GetCalculationEditableState(IRenveFenDbContext db, int calcHeaderID, string[] roles) {
             var header = db.CalcHeader
@@ -63,11 +61,9 @@ namespace RenveFen.Logic
             return new CalculationEditableState(isLocked, isEditable, isUserRFCEntity, isApproved, isReviewable);
         }
 
-#if NOT_YET_COMPILING // compiles with CreateCompanyIncomeCategoryListXML from CTCLogic.11.cs, which only the ctc scratch csproj builds yet: unwrap once CTCLogic.11.cs is in the merged build (this file is built in every helper's baseline)
         public static async Task<string> GetCompanyIncomeCategoryListXML(IRenveFenDbContext db, int companyID, int calcHeaderID) {
             return (await CreateCompanyIncomeCategoryListXML(db, companyID, calcHeaderID)).ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, int taxPeriodId) {
             var decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);

@@ -208,7 +208,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region CTC workflow
-#if NOT_YET_COMPILING // written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.20.cs; this one is written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
         /// <summary>
         /// Creates a review task named "counter(6 digits)/entity/type/tax year". The counter is a
         /// shared static that is incremented in memory, so numbers are not guaranteed unique across
@@ -247,7 +247,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.20.cs; this one is written for another program: WorkingSchedule, IRenveFenDbContext.CalculatedCorporateTaxes, EagerLoader, IRenveFenDbContext.TaxPeriods, TaskHeader.TaskTypeRef, WFStatus ... exist nowhere
         /// <summary>
         /// Same as SubmitForReview except for the task type, TaskApproval. The title text is
         /// identical.

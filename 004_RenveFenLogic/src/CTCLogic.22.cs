@@ -15,7 +15,6 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
-#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (CalculationLogic.39.cs, built by calc in its scratch; not in the baseline until the mid-session merge); compiles with it (ParentID mended to LinkedCalculationItemID)
         public async static Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             /* Setup a lock and check a user has read/write rights.  All
@@ -116,7 +115,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         /* Updated UpdateCellValue
          * Added addditional passthrough from UpdateCellValue so that we can log a "change" object

@@ -667,7 +667,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy in CTCLogic.22.cs is wrapped too (needs CalculationLogic.CalculateDisbs)
+#if OTHER_VERSION // the copy built is CTCLogic.22.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         /// <summary>
         /// A passthrough to update a new calculation's item, as well as its corresponding
         /// values in the database, that can be called with an instance of

@@ -682,7 +682,7 @@ namespace RenveFen.Logic
             }
         }
 #endif
-#if OTHER_VERSION // another copy of this member: CTLLogic.22.cs; this one is of another program version (CTLConfigurationValueType, TaxJournalItem.IsNew declared nowhere)
+#if OTHER_VERSION // another copy of this member: ITLLogic.UpdateFunctions.cs (_detachITLItem renamed _detachCTLItem, the one built; CTLLogic.22.cs is a third, listed out); this one is of another program version (CTLConfigurationValueType, TaxJournalItem.IsNew declared nowhere)
         /// <summary>
         /// Detaches a CTL header from its calculation item. It zeroes balance-sheet lines where a
         /// template journal applies, reverses each line's value out of the opening-balance

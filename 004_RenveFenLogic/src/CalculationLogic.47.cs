@@ -13,6 +13,13 @@ using RenveFen.Logic.Comments;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RTCIncomeType = RenveFen.Logic.RTCLogic.RTCIncomeType;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {
@@ -692,5 +699,16 @@ namespace RenveFen.Logic
 
             await CalculateRTL(db, thisTaxPeriod.TaxPeriodID, lockInfo);
         }
+
+        // The setters the LogChange calls above apply: an RTC line's value, and on the header the
+        // royalty rate excluding the minimum (Rate), the rate with the minimum applied (RateCapped)
+        // and the net royalty expense (Royalty), per income type.
+        private static void UpdateRTCItem(this RTCItem rtcItem, decimal value) => rtcItem.CalculationValue = value;
+        private static void UpdateRateRefined(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyPctExclMinRefined = value;
+        private static void UpdateRateUnrefined(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyPctExclMinUnrefined = value;
+        private static void UpdateRateRefinedCapped(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyPctRefined = value;
+        private static void UpdateRateUnrefinedCapped(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyPctUnrefined = value;
+        private static void UpdateRoyaltyRefined(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyRefined = value;
+        private static void UpdateRoyaltyUnrefined(this RTCHeader rtcHeader, decimal value) => rtcHeader.RoyaltyUnrefined = value;
     }
 }

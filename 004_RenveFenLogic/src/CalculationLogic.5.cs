@@ -241,9 +241,11 @@ namespace RenveFen.Logic
         #endregion
 
         #region RTC
+#if OTHER_VERSION // CalculateRTC: the copy built is CalculationLogic.47.cs (this one has an empty body)
         public static async Task CalculateRTC(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
         }
+#endif
         #endregion RTC
 
         #region RTL

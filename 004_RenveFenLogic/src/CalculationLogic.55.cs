@@ -180,7 +180,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region CheckDivisionMismatch
-#if NOT_YET_COMPILING // CheckDivisionMismatch (TaxPeriod/TRYear/ProvTaxYear overloads): written for another model (Company.Division, RenveFenConstants: the model holds this as Company.IsCompanyDivision(period)); the TaxPeriod overload built is CalculationLogic.6.cs, the 5-argument overload built is CalculationLogic.56.cs
+#if OTHER_VERSION // CheckDivisionMismatch(TaxPeriod): the copy built is CalculationLogic.6.cs (this one is written for another model: Company.Division, RenveFenConstants)
         /// <summary>
         /// Tax period overload. The mismatch is judged as of the period's end date, and the
         /// predicate marks individual-corporation companies.
@@ -192,27 +192,27 @@ namespace RenveFen.Logic
             return await CheckDivisionMismatch(db, groupId, taxPeriod.EndDate, userId, company => 
                    company.Division.ToLower().Equals(RenveFenConstants.DIVISION_INDIVIDUAL_CORPORATION));
         }
+#endif
 
         /// <summary>
-        /// Tax return year overload. It uses the same individual-corporation predicate as the tax
-        /// period overload.
+        /// Tax return year overload. The predicate is the company's division test as of the
+        /// year (Company.IsCompanyDivision).
         /// </summary>
         public static async Task<DivisionMismatchType> CheckDivisionMismatch(IRenveFenDbContext db, int groupId, TRYear trYear, int userId)
         {
             return await CheckDivisionMismatch(db, groupId, trYear.EndDate, userId, company =>
-                   company.Division.ToLower().Equals(RenveFenConstants.DIVISION_INDIVIDUAL_CORPORATION));
+                   company.IsCompanyDivision(trYear));
         }
 
         /// <summary>
-        /// Provincial year overload. It marks provider-division companies instead.
+        /// Provincial year overload, with the division test as of the provisional year.
         /// </summary>
         public static async Task<DivisionMismatchType> CheckDivisionMismatch(IRenveFenDbContext db, int groupId, ProvTaxYear provTaxYear, int userId)
         {
             return await CheckDivisionMismatch(db, groupId, provTaxYear.EndDate, userId, company =>
-                   company.Division.ToLower().Equals(RenveFenConstants.DIVISION_PROVIDER));
+                   company.IsCompanyDivision(provTaxYear));
         }
 
-#endif
         #endregion
 
       

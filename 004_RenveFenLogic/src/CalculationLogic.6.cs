@@ -25,7 +25,7 @@ namespace RenveFen.Logic
                                         company.IsCompanyDivision(taxPeriod));
         }
 
-#if NOT_YET_COMPILING // CheckDivisionMismatch(ProvTaxYear): another program (TRYear.GetEndDateForYear, ProvTaxYear.Year/TaxPeriod, Company.TaxPeriodId); the copy that fits is CalculationLogic.55.cs (wrapped until CalculationLogic.56.cs is built for all)
+#if OTHER_VERSION // CheckDivisionMismatch(ProvTaxYear): the copy built is CalculationLogic.55.cs; this one is another program (TRYear.GetEndDateForYear, ProvTaxYear.Year/TaxPeriod, Company.TaxPeriodId)
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
         /// </summary>
@@ -37,7 +37,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // CheckDivisionMismatch(TRYear): another program (TRYear.GetEndDateForYear, TRYear.Year/TaxPeriod, Company.TaxPeriodId); the copy that fits is CalculationLogic.55.cs (wrapped until CalculationLogic.56.cs is built for all)
+#if OTHER_VERSION // CheckDivisionMismatch(TRYear): the copy built is CalculationLogic.55.cs; this one is another program (TRYear.GetEndDateForYear, TRYear.Year/TaxPeriod, Company.TaxPeriodId)
         /// <summary>
         /// Kullanılan EVF ile tutarsız bir girişim varsa onu kategorize et
         /// </summary>

@@ -7,7 +7,6 @@ namespace RenveFen.Logic
 {
 	public static partial class DTCLogic
 	{
-#if NOT_YET_COMPILING // DTC_AFTER_LANDING: its CreateAdjustmentXML (DTCLogic.11.cs) is built only in scratch s7d until the 19:10 landing; unwrapped after it
 		public static async Task<string> GetAdjustmentXML(IRenveFenDbContext db, int calcHeaderID, long itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, string[] roles)
 		{
 			var (dtObject, dtDetail) = await CreateAdjustmentXML(db, calcHeaderID, itemID, inFC, adjustmentType, openingCA, openingTB, lockInfo, roles);
@@ -15,26 +14,21 @@ namespace RenveFen.Logic
 			// client receives a single compact XML string.
 			return new XmlList("u") { dtObject, dtDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-#endif
 		public static async Task<string> GetDTMappingXML(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo, string[] roles)
 		{
 			var (dtMapping, dtMappingDetail) = await CreateDTMappingXML(db, taxPeriodID, lockInfo, roles);
 			return new XmlList("u") { dtMapping, dtMappingDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-#if NOT_YET_COMPILING // DTC_AFTER_LANDING: its CreateDTOBXML (DTCLogic.13.cs) is built only in scratch s7d until the 19:10 landing; unwrapped after it
 		public static async Task<string> GetDTOBXML(IRenveFenDbContext db, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
 		{
 			var (DTOB, DTOBDetail) = await CreateDTOBXML(db, taxPeriodID, showFC, lockInfo, roles);
 			return new XmlList("u") { DTOB, DTOBDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-#endif
-#if NOT_YET_COMPILING // DTC_AFTER_LANDING: its CreateDTViewOBXML (DTCLogic.15.cs) is built only in scratch s7d until the 19:10 landing; unwrapped after it
 		public static async Task<string> GetDTViewOBXML(IRenveFenDbContext db, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
 		{
 			var (DTOB, DTOBDetail) = await CreateDTViewOBXML(db, taxPeriodID, showFC, lockInfo, roles);
 			return new XmlList("u") { DTOB, DTOBDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-#endif
 #if NOT_YET_COMPILING // its CreateDTXML stands only in DTCLogic.4.cs (another model: db.CalculationHeader, LockInfo.TaxPeriodID, GridResult.Data; it calls GetDTXML back), wrapped there
 		public static async Task<string> GetDTXML(IRenveFenDbContext db, int taxPeriodId, bool forceRecalculate, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
 		{

@@ -7,8 +7,9 @@ using RenveFen.Utilities.Exceptions;
 
 namespace RenveFen.Logic
 {
-    public static partial class ITLLogic
+    public static partial class CTLLogic // ITLLogic before the ITL->CTL rename: only _detachCTLItem is built from this file (its other members are OTHER_VERSION)
     {
+#if OTHER_VERSION // ITL copy (before the ITL->CTL rename); the copy meant to build is CTLLogic.21.cs (the client sends cellValues)
         /// <summary>
         /// Updates the calc group.
         /// </summary>
@@ -197,6 +198,7 @@ namespace RenveFen.Logic
                     LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
 
         /// <summary>
         /// Detaches the ITL item.
@@ -207,7 +209,7 @@ namespace RenveFen.Logic
         /// <param name="lockInfo">The lock information.</param>
         /// <returns>The updated Calc Item ID, if it had been changed (generated).</returns>
         /// <exception cref="IRenveFenException"></exception>
-        private static long _detachITLItem(
+        private static async System.Threading.Tasks.Task<long> _detachCTLItem(
             IRenveFenDbContext db,
             int itlHeaderID,
             long calculationItemID,
@@ -216,7 +218,7 @@ namespace RenveFen.Logic
             // This takes the lock again although UpdateCalculationItem already holds it. With a
             // once-off lock, this method's finally removes it before the caller's remaining steps
             // and save.
-            AccessLogic.GetLockOrFail(db, lockInfo);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
 
             var result = 0L;
 
@@ -226,20 +228,20 @@ namespace RenveFen.Logic
                 // Item key has changed - item may not exist in past SSRs hence it's a new item
                 // and must be cloned into any and all existing SSR and have the correct new key.
 
-                var itlHeader = DatabaseSelector.SelectITLHeader(db, itlHeaderID);
+                var itlHeader = DatabaseSelector.SelectCTLHeader(db, itlHeaderID);
 
-                var calculationItems = FetchHelper.SelectCalculationItemsITLByITLHeader(db, itlHeaderID);
+                var calculationItems = FetchHelper.SelectCalculationItemsCTLByCTLHeader(db, itlHeaderID);
                 var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
 
                 // Get the existing calc groups for the earliest SSR (if none exist then can't update)
-                var thisTaxPeriod = DatabaseSelector.SelectTaxPeriod(db, itlHeader.TaxPeriodID);
+                var thisTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, itlHeader.TaxPeriodID);
                 var lastTaxPeriod = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, thisTaxPeriod);
-                var lastITLHeader = DatabaseSelector.SelectITLHeaderByTaxPeriod(db, lastTaxPeriod.TaxPeriodID);
+                var lastITLHeader = DatabaseSelector.SelectCTLHeaderByTaxPeriod(db, lastTaxPeriod.TaxPeriodID);
 
-                var calcItemsFor1stYear = FetchHelper.SelectCalculationItemsITLByITLHeader(db, lastITLHeader.ITLHeaderID);
+                var calcItemsFor1stYear = FetchHelper.SelectCalculationItemsCTLByCTLHeader(db, lastITLHeader.CTLHeaderID);
                 var oldCalcItem = EnumerableFilter.FilterItem(calcItemsFor1stYear, calculationItemID);
 
-                var itlItems = DatabaseSelector.SelectITLItems(db, itlHeaderID);
+                var itlItems = DatabaseSelector.SelectCTLItems(db, itlHeaderID);
 
                 // Defaults to the given ID, so a group that was not user-created returns the same
                 // item ID, with no clone.
@@ -286,18 +288,18 @@ namespace RenveFen.Logic
                         foreach (var item in itlItemsToUpdate)
                         {
                             item.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackITLItem(db, x.ITLItemID),
+                                x => DatabaseSelector.TrackCTLItem(db, x.CTLItemID),
                                 x => x.CalculationItemID = newItem.CalculationItemID);
                         }
 
                         // Update comments
-                        var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "ITL");
+                        var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTL");
                         // Every ITL comment of the period is tracked on each pass. Only those
                         // pointing at the current original item are repointed.
                         foreach (var commentItem in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, itlHeader.TaxPeriodID, calculationType.CalculationTypeID))
                         {
                             commentItem.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCalcReviewComment(db, x.CalcReviewCommentID),
+                                x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
                                 x =>
                                 {
                                     if (x.CalculationItemID == thisCalcItem.CalculationItemID)
@@ -317,12 +319,13 @@ namespace RenveFen.Logic
             finally
             {
                 if (lockInfo.OnceOff)
-                    LockLogic.RemoveScreenLock(db, lockInfo);
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
 
             return result;
         }
 
+#if OTHER_VERSION // ITL copy (before the ITL->CTL rename); the copy meant to build is CTLLogic.UpdateCalculationItem.cs (the client sends cellValues)
         /// <summary>
         /// Updates the ITL item.
         /// </summary>
@@ -415,5 +418,6 @@ namespace RenveFen.Logic
                     LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
+#endif
     }
 }

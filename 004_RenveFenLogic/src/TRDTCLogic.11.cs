@@ -19,6 +19,8 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -30,7 +32,7 @@ namespace RenveFen.Logic
         /// header data (calc type, lock, current state, return, company, groups, items, calculation
         /// groups) together with the grid of columns, rows, styles and print settings.
         /// </summary>
-        public static async Task<GridResult> CreateSplitXML(this IRenveFenDbContext db, int itemID, long trYearID, DTCInfo[] items, DTCInfo[] linkedItems, LockInfo lockInfo, params string[] roles)
+        public static async Task<GridResult> CreateSplitXML(this IRenveFenDbContext db, int trYearID, long itemID, DTCInfo[] items, DTCInfo[] linkedItems, LockInfo lockInfo, params string[] roles)
         {
             #region Setup
             int dp = await GlobalLogic.GetDecimalPlaces(db);
@@ -56,7 +58,7 @@ namespace RenveFen.Logic
             CalculationItem linkedCalcItem = calcItems.FilterItem(linkedItem.CalculationItemID);
 
             bool isLocked = false;
-            (bool hasLock, Lock temp) = await db.TryGetLock(lockInfo);
+            (bool hasLock, Lock temp) = await AccessLogic.TryGetLock(db, lockInfo);
 
             // The lock's creator is loaded whatever the outcome of TryGetLock, so temp must be
             // non-null here. Its name fills the lock banner.
@@ -215,19 +217,19 @@ namespace RenveFen.Logic
             // Rate, DT), the spacer and the opening block must stay contiguous, because the
             // headings below span five columns starting at ClosingCA and OpeningCA.
             int c = 0;
-            columns.AddColumn<string>(c++, "Item", 300, Column.ColumnTypes.Normal, 50, 10, horizontalAlignment: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(c++, "Item", 300, Column.ColumnTypes.Normal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
 
-            columns.AddColumn<decimal>(c++, "ClosingCA", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "ClosingTB", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "ClosingTD", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "ClosingRate", 55, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "ClosingDT", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<string>(c++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, 25, 10, null, "blank", visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "OpeningCA", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "OpeningTB", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "OpeningTD", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "OpeningRate", 55, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
-            columns.AddColumn<decimal>(c++, "OpeningDT", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortModeEnum: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "ClosingCA", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "ClosingTB", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "ClosingTD", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "ClosingRate", 55, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "ClosingDT", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(c++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, 25, 10, null, "blank", visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "OpeningCA", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "OpeningTB", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "OpeningTD", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "OpeningRate", 55, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<decimal>(c++, "OpeningDT", 70, Column.ColumnTypes.Normal, 50, 10, visible: true, sortMode: DataGridViewColumnSortMode.NotSortable);
             #endregion Define Columns
 
             int rowIndex = 0;
@@ -272,40 +274,40 @@ namespace RenveFen.Logic
 
             #region Add Calculation Group
             cells = new CellList();
-            cells.AddCell(columns.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.d_DTCSplitDialogGrouping, cellType: CellType.Desc);
+            cells.AddCell(columns.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.d_DTCSplitDialogGrouping, tagType: CellType.Desc);
 
             rows.AddRow(rowIndex++, null, true, null, true, calcGroup.CalculationGroupID, cells: cells);
             #endregion Add Calculation Group
 
             #region Add Source Item
             cells = new CellList();
-            cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, StyleName.d_DTCSplitItemDescription, cellType: CellType.IndentedDesc, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, StyleName.d_DTCSplitItemDescription, tagType: CellType.IndentedDesc, tagValue: dtcItem.TRDTCItemID);
             // When the parts do not agree with the source (isAnyItemCalculated), the source cells
             // use the plain read-only style. When they agree, the cells are greyed.
-            cells.AddCell(columns.ColumnIndex("ClosingCA"), dtcItem.ClosingCA, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
-            cells.AddCell(columns.ColumnIndex("ClosingTB"), dtcItem.ClosingTB, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("ClosingCA"), dtcItem.ClosingCA, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("ClosingTB"), dtcItem.ClosingTB, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
             // TD and DT are derived from CA, TB and the rate through DTCLogic and then rounded to
             // the configured decimal places. Rates round to the percentage decimal places instead.
             decimal tempTD = DTCLogic.GetTD(dtcItem.ClosingCA, dtcItem.ClosingTB);
-            cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
-            cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(dtcItem.ClosingRate, pdp), isAnyItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(dtcItem.ClosingRate, pdp), isAnyItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
             decimal tempDT = DTCLogic.GetDT(dtcItem.ClosingCA, dtcItem.ClosingTB, dtcItem.ClosingRate);
-            cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
 
-            cells.AddCell(columns.ColumnIndex("OpeningCA"), dtcItem.OpeningCA, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
-            cells.AddCell(columns.ColumnIndex("OpeningTB"), dtcItem.OpeningTB, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("OpeningCA"), dtcItem.OpeningCA, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("OpeningTB"), dtcItem.OpeningTB, isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
             tempTD = DTCLogic.GetTD(dtcItem.OpeningCA, dtcItem.OpeningTB);
-            cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
-            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(dtcItem.OpeningRate, pdp), isAnyItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(dtcItem.OpeningRate, pdp), isAnyItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
             tempDT = DTCLogic.GetDT(dtcItem.OpeningCA, dtcItem.OpeningTB, dtcItem.OpeningRate);
-            cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: dtcItem.TRDTCItemID);
+            cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), isAnyItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: dtcItem.TRDTCItemID);
 
 
             // The source row only offers Add. Split rows below offer Add and Delete, so the source
@@ -337,29 +339,29 @@ namespace RenveFen.Logic
                     // are hidden with visible set to false, and the locked style is applied. The
                     // linked-part rows below follow the same rule for CA and TB, but always show
                     // the name.
-                    cells.AddCell(columns.ColumnIndex("Item"), name, visible: !isLocked, cellType: CellType.IndentedDesc, id: info.ID);
+                    cells.AddCell(columns.ColumnIndex("Item"), name, tagType: CellType.IndentedDesc, tagValue: info.ID);
 
-                    cells.AddCell(columns.ColumnIndex("ClosingCA"), info.ClosingCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
-                    cells.AddCell(columns.ColumnIndex("ClosingTB"), info.ClosingTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
+                    cells.AddCell(columns.ColumnIndex("ClosingCA"), info.ClosingCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
+                    cells.AddCell(columns.ColumnIndex("ClosingTB"), info.ClosingTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
 
                     tempTD = DTCLogic.GetTD(info.ClosingCA, info.ClosingTB);
                     // TD, rate and DT on split rows always use grey read-only styles, whatever the
                     // balance state.
-                    cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
-                    cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(info.ClosingRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, id: info.ID, cellType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(info.ClosingRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, tagValue: info.ID, tagType: CellType.CADecimal);
 
                     tempDT = DTCLogic.GetDT(info.ClosingCA, info.ClosingTB, info.ClosingRate);
-                    cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
 
-                    cells.AddCell(columns.ColumnIndex("OpeningCA"), info.OpeningCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
-                    cells.AddCell(columns.ColumnIndex("OpeningTB"), info.OpeningTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
+                    cells.AddCell(columns.ColumnIndex("OpeningCA"), info.OpeningCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
+                    cells.AddCell(columns.ColumnIndex("OpeningTB"), info.OpeningTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
 
                     tempTD = DTCLogic.GetTD(info.OpeningCA, info.OpeningTB);
-                    cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
-                    cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(info.OpeningRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, id: info.ID, cellType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(info.OpeningRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, tagValue: info.ID, tagType: CellType.CADecimal);
 
                     tempDT = DTCLogic.GetDT(info.OpeningCA, info.OpeningTB, info.OpeningRate);
-                    cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
+                    cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
 
                     AddDelete cellData1 = new AddDelete
                     {
@@ -389,34 +391,34 @@ namespace RenveFen.Logic
 
                 rowIndex++;
                 cells = new CellList();
-                cells.AddCell(columns.ColumnIndex("Item"), linkedCalcGroup.DisplayText, StyleName.d_DTCSplitDialogGrouping, cellType: CellType.Desc);
+                cells.AddCell(columns.ColumnIndex("Item"), linkedCalcGroup.DisplayText, StyleName.d_DTCSplitDialogGrouping, tagType: CellType.Desc);
 
                 rows.AddRow(rowIndex++, null, true, null, true, linkedCalcGroup.CalculationGroupID, cells: cells);
 
                 cells = new CellList();
-                cells.AddCell(columns.ColumnIndex("Item"), linkedCalcItem.DisplayText, StyleName.d_DTCSplitItemDescription, cellType: CellType.IndentedDesc, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("Item"), linkedCalcItem.DisplayText, StyleName.d_DTCSplitItemDescription, tagType: CellType.IndentedDesc, tagValue: linkedItem.TRDTCItemID);
                 // Linked item cells are styled by the linked balance flag, not by the source flag.
-                cells.AddCell(columns.ColumnIndex("ClosingCA"), linkedItem.ClosingCA, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
-                cells.AddCell(columns.ColumnIndex("ClosingTB"), linkedItem.ClosingTB, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("ClosingCA"), linkedItem.ClosingCA, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("ClosingTB"), linkedItem.ClosingTB, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
                 tempTD = DTCLogic.GetTD(linkedItem.ClosingCA, linkedItem.ClosingTB);
-                cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
-                cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(linkedItem.ClosingRate, pdp), isAnyLinkedItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(linkedItem.ClosingRate, pdp), isAnyLinkedItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
                 tempDT = DTCLogic.GetDT(linkedItem.ClosingCA, linkedItem.ClosingTB, linkedItem.ClosingRate);
-                cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
 
-                cells.AddCell(columns.ColumnIndex("OpeningCA"), linkedItem.OpeningCA, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
-                cells.AddCell(columns.ColumnIndex("OpeningTB"), linkedItem.OpeningTB, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("OpeningCA"), linkedItem.OpeningCA, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("OpeningTB"), linkedItem.OpeningTB, isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
                 tempTD = DTCLogic.GetTD(linkedItem.OpeningCA, linkedItem.OpeningTB);
-                cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
-                cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(linkedItem.OpeningRate, pdp), isAnyLinkedItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(linkedItem.OpeningRate, pdp), isAnyLinkedItemCalculated ? StyleName.r_ReadOnlyRateClosingKnown : StyleName.r_ReadOnlyRateClosingUnknown, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
                 tempDT = DTCLogic.GetDT(linkedItem.OpeningCA, linkedItem.OpeningTB, linkedItem.OpeningRate);
-                cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, cellType: CellType.CADecimal, id: linkedItem.TRDTCItemID);
+                cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), isAnyLinkedItemCalculated ? StyleName.d_ReadOnly : StyleName.d_ReadOnlyGrey, tagType: CellType.CADecimal, tagValue: linkedItem.TRDTCItemID);
 
                 AddDelete linkedSourceCellData = new AddDelete
                 {
@@ -443,27 +445,27 @@ namespace RenveFen.Logic
 
                         cells = new CellList();
 
-                        cells.AddCell(columns.ColumnIndex("Item"), name, cellType: CellType.IndentedDesc, id: info.ID);
+                        cells.AddCell(columns.ColumnIndex("Item"), name, tagType: CellType.IndentedDesc, tagValue: info.ID);
 
-                        cells.AddCell(columns.ColumnIndex("ClosingCA"), info.ClosingCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
-                        cells.AddCell(columns.ColumnIndex("ClosingTB"), info.ClosingTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
+                        cells.AddCell(columns.ColumnIndex("ClosingCA"), info.ClosingCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
+                        cells.AddCell(columns.ColumnIndex("ClosingTB"), info.ClosingTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
 
                         tempTD = DTCLogic.GetTD(info.ClosingCA, info.ClosingTB);
-                        cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
-                        cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(info.ClosingRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, id: info.ID, cellType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(info.ClosingRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, tagValue: info.ID, tagType: CellType.CADecimal);
 
                         tempDT = DTCLogic.GetDT(info.ClosingCA, info.ClosingTB, info.ClosingRate);
-                        cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
 
-                        cells.AddCell(columns.ColumnIndex("OpeningCA"), info.OpeningCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
-                        cells.AddCell(columns.ColumnIndex("OpeningTB"), info.OpeningTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, cellType: CellType.CADecimalEditable, id: info.ID, visible: !isLocked);
+                        cells.AddCell(columns.ColumnIndex("OpeningCA"), info.OpeningCA, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
+                        cells.AddCell(columns.ColumnIndex("OpeningTB"), info.OpeningTB, isLocked ? StyleName.c_DTCSplitLocked : StyleName.c_DTC, tagType: CellType.CADecimalEditable, tagValue: info.ID);
 
                         tempTD = DTCLogic.GetTD(info.OpeningCA, info.OpeningTB);
-                        cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
-                        cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(info.OpeningRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, id: info.ID, cellType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("OpeningTD"), Math.Round(tempTD, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(info.OpeningRate, pdp), StyleName.r_ReadOnlyRateClosingUnknown, tagValue: info.ID, tagType: CellType.CADecimal);
 
                         tempDT = DTCLogic.GetDT(info.OpeningCA, info.OpeningTB, info.OpeningRate);
-                        cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, id: info.ID, cellType: CellType.CADecimal);
+                        cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(tempDT, dp), StyleName.d_ReadOnlyGrey, tagValue: info.ID, tagType: CellType.CADecimal);
 
                         AddDelete cellData1 = new AddDelete
                         {

@@ -12,6 +12,8 @@ using RenveFen.Utilities;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using static RenveFen.Framework.Model.FetchHelper;
 using static RenveFen.Data.Grid.Column.ColumnTypes;
 using static RenveFen.Data.Grid.IndicatorAlignment;
@@ -68,16 +70,16 @@ namespace RenveFen.Logic
 			// percentage setting.
 			int closePcDecimals = await GlobalLogic.GetPercentageDecimalPlaces(db);
 			
-			TRYear trYear = SelectTRYear(db, trYearID);
-			Company Company = await SelectCompany(db, trYear.CompanyID);
+			TRYear trYear = DatabaseSelector.SelectTRYear(db, trYearID);
+			Company Company = await DatabaseSelector.SelectCompany(db, trYear.CompanyID);
 
-			List<CalculationState> calcStatesAll = SelectAllCalculationStates(db);
+			List<CalculationState> calcStatesAll = DatabaseSelector.SelectAllCalculationStates(db);
 			CalculationState state = calcStatesAll.FilterItem(trYear.CalculationStateID);
 
-			var groups = await SelectGroupsByCompany(db, Company.CompanyID);
-			var calcGroups = SelectCalculationGroupsDTCByTaxReturn(db, trYearID);
-			var calcItems = SelectCalculationItemsDTCByTaxReturn(db, trYearID);
-			var items = await SelectTRDTCItems(db, trYearID);
+			var groups = await FetchHelper.SelectGroupsByCompany(db, Company.CompanyID);
+			var calcGroups = FetchHelper.SelectCalculationGroupsDTCByTaxReturn(db, trYearID);
+			var calcItems = FetchHelper.SelectCalculationItemsDTCByTaxReturn(db, trYearID);
+			var items = await DatabaseSelector.SelectTRDTCItems(db, trYearID);
 
 			// Editing needs two conditions: this call must hold the record lock, and the roles
 			// must pass the tax return check. Without the lock the grid stays read-only whatever
@@ -87,7 +89,7 @@ namespace RenveFen.Logic
 
 			// The user is looked up from the lock owner, so the name shown is whoever holds the
 			// lock, which may be another user.
-			var user = await SelectUser(db, co.CreatedByUserID);
+			var user = await DatabaseSelector.SelectUser(db, co.CreatedByUserID);
 
 			if (lockAcquired)
 			{
@@ -153,7 +155,7 @@ namespace RenveFen.Logic
 
 			ColumnList columns = new ColumnList();
 			int i = 0;
-			columns.AddColumn<string>(i++, "Item", 300, default, 50, 10, RemoveWhiteSpace: true);
+			columns.AddColumn<string>(i++, "Item", 300, default, 50, 10);
 			columns.AddColumn<decimal>(i++, "ClosingCA", 70);
 			columns.AddColumn<decimal>(i++, "ClosingTB", 70);
 			columns.AddColumn<decimal>(i++, "ClosingTD", 70);
@@ -162,7 +164,7 @@ namespace RenveFen.Logic
 			// The spacer column separates the closing block from the opening block. Each heading
 			// below spans 5 columns starting at ClosingCA and at OpeningCA, so adding or moving a
 			// balance column here also means changing those spans.
-			columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Spacer, 25, 10, text: "blank");
+			columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Spacer, 25, 10, headerText: "blank");
 			columns.AddColumn<decimal>(i++, "OpeningCA", 70);
 			columns.AddColumn<decimal>(i++, "OpeningTB", 70);
 			columns.AddColumn<decimal>(i++, "OpeningTD", 70);
@@ -224,7 +226,7 @@ namespace RenveFen.Logic
 					cells = new CellList();
 					cells.AddCell(columns.ColumnIndex("Item"), calcGroup.DisplayText, TRDTCTotal, null, null,
 						CellType.LabelGroupValue, group.TRDTCItemID);
-					rows.AddRow(j++, null, true, inputBool: true, CalculationGroupID: group.CalculationGroupID, cells: cells);
+					rows.AddRow(j++, null, true, autoResize: true, calculationGroupID: group.CalculationGroupID, cells: cells);
 
 					CalculationItem calcItem = calcItems.FilterItem(item.CalculationItemID);
 
@@ -266,12 +268,12 @@ namespace RenveFen.Logic
 					cells.AddCell(columns.ColumnIndex("OpeningCA"), info.OpeningCA,
 						editable ? StyleName.TRCEditableRateTextBox : StyleName.RenveFen_LabelRight, null, null,
 						CellType.TRCicTextEntryItemValue, item.TRDTCItemID,
-						readOnlyBool: !editable);
+						readOnly: !editable);
 
 					cells.AddCell(columns.ColumnIndex("OpeningTB"), info.OpeningTB,
 						editable ? StyleName.TRCEditableRateTextBox : StyleName.RenveFen_LabelRight, null, null,
 						CellType.TRCicTextEntryItemValue, item.TRDTCItemID,
-						readOnlyBool: !editable);
+						readOnly: !editable);
 					
 					// This reuses td and dt for the opening side, so the closing cells must be
 					// added before these values are overwritten.
@@ -282,7 +284,7 @@ namespace RenveFen.Logic
 					cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(info.OpeningRate, closePcDecimals),
 						editable ? StyleName.TRCEditableRatePercent : StyleName.RenveFen_LabelCenter, null, null,
 						CellType.TRCicTextEntryItemValue, item.TRDTCItemID,
-						readOnlyBool: !editable);
+						readOnly: !editable);
 
 					dt = DTCLogic.GetDT(info.OpeningCA, info.OpeningTB, info.OpeningRate);
 					cells.AddCell(columns.ColumnIndex("OpeningDT"), Math.Round(dt, closeDecimals), StyleName.TRCCalculated, null, null,
@@ -314,8 +316,8 @@ namespace RenveFen.Logic
 					xml.Add(validate);
 					long? calcItemID = item.CalculationItemID;
 					// A null CalculationItemID throws here when Value is read.
-					rows.AddRow(j++, null, true, inputBool: true, CalculationGroupID: item.CalculationGroupID,
-						CalculationItemID: calcItemID.Value, cells: cells, xmlGen: xml);
+					rows.AddRow(j++, null, true, autoResize: true, calculationGroupID: item.CalculationGroupID,
+						calculationItemID: calcItemID.Value, cells: cells, children: xml);
 				}
 			}
 

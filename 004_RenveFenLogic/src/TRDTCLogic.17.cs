@@ -163,7 +163,6 @@ namespace RenveFen.Logic
 
 #endif
 
-#if NOT_YET_COMPILING // CreateAdjustmentXML: its copies TRDTCLogic.6.cs and .2.cs are written against another grid API (AddCell spanCols:/styleName:, AddRow createEvenOddCells:, CellType.Column) and model
         public static async Task<string> GetAdjustmentXML(IRenveFenDbContext db, int trYearID, long itemID, bool inFC, DTCOBAdjustType adjustmentType, decimal openingCA, decimal openingTB, LockInfo lockInfo, params string[] roles)
         {
             var (gridFilterItems, grid) = await CreateAdjustmentXML(db, trYearID, itemID, inFC, adjustmentType, openingCA, openingTB, lockInfo, roles);
@@ -178,7 +177,6 @@ namespace RenveFen.Logic
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
-#endif
         public static async Task<string> GetDTCMappingXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo, params string[] roles)
         {
             var (gridFilterItems, grid) = await CreateDTCMappingXML(db, trYearID, lockInfo, roles);

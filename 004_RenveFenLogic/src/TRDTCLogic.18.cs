@@ -82,7 +82,6 @@ namespace RenveFen.Logic {
 			return dtil.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
 
-#if NOT_YET_COMPILING // GetRateChangeXML/GetSplitXML/GetStatusChangeXML: CreateRateChangeXML (TRDTCLogic.9.cs), CreateSplitXML (.11.cs), CreateStatusChangeXML (.12.cs) are written against another grid API (AddColumn minimumWidth:/sortModeEnum:, AddCell mergeCount:/cellType:/id:, AddRow isVisibleOnLoad:/inputBool:) and model
         [DecorateMethod]
 		public static async Task<string> GetRateChangeXML(IRenveFenDbContext db, int trYearID, long itemID, bool currentYear, decimal rate, LockInfo lockInfo, params string[] roles) {
 			var (control, data) = await CreateRateChangeXML(db, trYearID, itemID, currentYear, rate, lockInfo, roles);
@@ -113,7 +112,6 @@ namespace RenveFen.Logic {
 			}.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
 
-#endif
 
 #if NOT_YET_COMPILING // another model: db.IsTransferPricedTRDTCItem/TaxAdjMapItemTR/TaxAdjMapKeyItemValue/SaveTRMTItem/FixedCAMapKeyItemValue/FutureFRSMapItemValue/FutureTRSMapKeyValue, TransactionHelper, SimpleMessageException exist nowhere
         [DecorateMethod]

@@ -22,6 +22,12 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using Currency = RenveFen.Framework.Model.Entities.Currency;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using User = RenveFen.Framework.Model.Entities.User;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {
@@ -75,7 +81,7 @@ namespace RenveFen.Logic
             // expects a CTC_L group and a matching item to exist.
             if ((thisCompany.IsCompanyDivision(trYear) && !hasDesignatedEnitiy) || thisCompany.IsForConsolidation)
             {
-                List<CalculationGroup> ctcL = calcGroupsCTC.FilterByCode("CTC_L");
+                List<CalculationGroup> ctcL = new List<CalculationGroup> { calcGroupsCTC.FilterByCode("CTC_L") };
 
                 TRCTCItem assessableLossItem = trCTCitems.Where(x => x.CalculationGroupID == ctcL[0].CalculationGroupID).FirstOrDefault();
 
@@ -86,7 +92,7 @@ namespace RenveFen.Logic
             // from the mapped totals. This expects a CTC_O group and a matching item to exist.
             if (!cics.Any(cic => cic.HasMiningIncome))
             {
-                List<CalculationGroup> ctcO = calcGroupsCTC.FilterByCode("CTC_O");
+                List<CalculationGroup> ctcO = new List<CalculationGroup> { calcGroupsCTC.FilterByCode("CTC_O") };
 
                 TRCTCItem redemptionAllowance = trCTCitems.Where(x => x.CalculationGroupID == ctcO[0].CalculationGroupID).FirstOrDefault();
 
@@ -177,7 +183,7 @@ namespace RenveFen.Logic
             // index.
             int c = 0;
 
-            columns.AddColumn<string>(c++, "Item", 300, X.Grid.Column.ColumnTypes.Decimal, 50, 10, isEstBreakColumn: true, sortMode: DataGridViewColumnSortMode.NotSortable);
+            columns.AddColumn<string>(c++, "Item", 300, X.Grid.Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
             columns.AddColumn<string>(c++, "SpacerTDCTC", 25, X.Grid.Column.ColumnTypes.Text, 25, 10, null, "blank",
                 sortMode: DataGridViewColumnSortMode.NotSortable);
             columns.AddColumn<decimal>(c++, "TDMovement", 70, X.Grid.Column.ColumnTypes.Decimal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
@@ -221,28 +227,28 @@ namespace RenveFen.Logic
             }
 
             // The title spans every column.
-            cells.AddCell<string>(columns.ColumnIndex("Item"), title, X.Grid.StyleName.TitleLeftAlignStyle, spanCols: columns.Count);
-            rows.AddRow(r++, createEvenOddCells: true, showLabelCell: true, cells: cells);
+            cells.AddCell<string>(columns.ColumnIndex("Item"), title, X.Grid.StyleName.TitleLeftAlignStyle, spanColumns: columns.Count);
+            rows.AddRow(r++, cells: cells);
 
             cells = new X.Grid.CellList();
             // The span of 2 covers TD Mvt and CTC Mvt.
-            cells.AddCell<string>(columns.ColumnIndex("TDMovement"), "Movement", styleName: X.Grid.StyleName.ColumnHeader, spanCols: 2);
+            cells.AddCell<string>(columns.ColumnIndex("TDMovement"), "Movement", style: X.Grid.StyleName.ColumnHeader, spanColumns: 2);
             // The span of 7 runs from OBCalculated through OpeningDT, which includes the spacer
             // column.
-            cells.AddCell<string>(columns.ColumnIndex("OBCalculated"), trYear.Description + " Opening Balances", X.Grid.StyleName.ColumnHeader, spanCols: 7);
-            rows.AddRow(r++, createEvenOddCells: true, cells: cells);
+            cells.AddCell<string>(columns.ColumnIndex("OBCalculated"), trYear.Description + " Opening Balances", X.Grid.StyleName.ColumnHeader, spanColumns: 7);
+            rows.AddRow(r++, cells: cells);
 
             cells = new X.Grid.CellList();
-            cells.AddCell<string>(columns.ColumnIndex("TDMovement"), "TD Mvt", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("CTCMovement"), "CTC Mvt", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OBCalculated"), "TD Calculated", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OpeningCA"), "CA\nDr / (Cr)", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OpeningTB"), "TB\nDr / (Cr)", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OpeningTD"), "TD", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OpeningRate"), "Rate (%)", styleName: X.Grid.StyleName.ColumnHeader);
-            cells.AddCell<string>(columns.ColumnIndex("OpeningDT"), "DT\nDr / (Cr)", styleName: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("TDMovement"), "TD Mvt", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("CTCMovement"), "CTC Mvt", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OBCalculated"), "TD Calculated", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OpeningCA"), "CA\nDr / (Cr)", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OpeningTB"), "TB\nDr / (Cr)", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OpeningTD"), "TD", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OpeningRate"), "Rate (%)", style: X.Grid.StyleName.ColumnHeader);
+            cells.AddCell<string>(columns.ColumnIndex("OpeningDT"), "DT\nDr / (Cr)", style: X.Grid.StyleName.ColumnHeader);
 
-            rows.AddRow(r++, createEvenOddCells: true, showLabelCell: true, cells: cells);
+            rows.AddRow(r++, cells: cells);
 
             // In FC an extra header row shows the currency code over each amount column. The rate
             // column gets none because it is a percentage.
@@ -256,7 +262,7 @@ namespace RenveFen.Logic
                 cells.AddCell<string>(columns.ColumnIndex("OpeningTB"), fcCurrency.CurrencyCode, X.Grid.StyleName.ColumnHeaderFC);
                 cells.AddCell<string>(columns.ColumnIndex("OpeningTD"), fcCurrency.CurrencyCode, X.Grid.StyleName.ColumnHeaderFC);
                 cells.AddCell<string>(columns.ColumnIndex("OpeningDT"), fcCurrency.CurrencyCode, X.Grid.StyleName.ColumnHeaderFC);
-                rows.AddRow(r++, createEvenOddCells: true, showLabelCell: true, cells: cells);
+                rows.AddRow(r++, cells: cells);
             }
 
             // Only the group containing itemID produces rows. Every other group is skipped, so the

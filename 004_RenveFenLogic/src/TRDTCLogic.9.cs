@@ -14,6 +14,9 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using Lock = RenveFen.Framework.Model.Entities.Lock;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using User = RenveFen.Framework.Model.Entities.User;
 
 namespace RenveFen.Logic
 {
@@ -117,19 +120,19 @@ namespace RenveFen.Logic
 
             ColumnList columnList = new();
             int index = 0;
-            columnList.AddColumn<string>(index++, "Item", 300, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10, freeze: true);
-            columnList.AddColumn<string>(index++, "SpacerClosingBalances", 25, Column.ColumnTypes.Spacer, minimumWidth: 25, maximumWidth: 10, value: "blank", visible: true);
-            columnList.AddColumn<decimal>(index++, "ClosingCA", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "ClosingTB", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "ClosingTD", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "ClosingRate", 55, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "ClosingDT", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<string>(index++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, minimumWidth: 25, maximumWidth: 10, value: "blank", visible: true);
-            columnList.AddColumn<decimal>(index++, "OpeningCA", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "OpeningTB", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "OpeningTD", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "OpeningRate", 55, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
-            columnList.AddColumn<decimal>(index++, "OpeningDT", 70, Column.ColumnTypes.Standard, minimumWidth: 50, maximumWidth: 10);
+            columnList.AddColumn<string>(index++, "Item", 300, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10, frozen: true);
+            columnList.AddColumn<string>(index++, "SpacerClosingBalances", 25, Column.ColumnTypes.Spacer, baseWidth: 25, minWidth: 10, headerText: "blank", visible: true);
+            columnList.AddColumn<decimal>(index++, "ClosingCA", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "ClosingTB", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "ClosingTD", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "ClosingRate", 55, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "ClosingDT", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<string>(index++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Spacer, baseWidth: 25, minWidth: 10, headerText: "blank", visible: true);
+            columnList.AddColumn<decimal>(index++, "OpeningCA", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "OpeningTB", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "OpeningTD", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "OpeningRate", 55, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
+            columnList.AddColumn<decimal>(index++, "OpeningDT", 70, Column.ColumnTypes.Standard, baseWidth: 50, minWidth: 10);
 
             RowList rowList = new();
             CellList cellList = new();
@@ -149,18 +152,18 @@ namespace RenveFen.Logic
 
             // The title spans every column, so mergeCount follows columnList.Count and tracks any
             // added column.
-            CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("Item"), yearText, mergeCount: columnList.Count, style: StyleName.DTCTitleCenter);
-            CreateHelper.AddRow(rowList, rowIndex++, null, true, true, isVisibleOnLoad: true, cellList: cellList);
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("Item"), yearText, spanColumns: columnList.Count, style: StyleName.DTCTitleCenter);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, cells: cellList);
 
             cellList = new CellList();
             // Each balance heading spans five columns (CA, TB, TD, Rate, DT) from its CA column.
             // Reordering or adding columns in a block needs this count changed too.
-            CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("ClosingCA"), mergeCount: 5, style: StyleName.RateChangeItemChCloNorm, value: string.Format("{0} Closing Balances", taxReturn.Description));
-            CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("OpeningCA"), mergeCount: 5, style: StyleName.RateChangeItemChCloNorm, value: string.Format("{0} Opening Balances", taxReturn.Description));
-            CreateHelper.AddRow(rowList, rowIndex++, null, true, true, cellList: cellList);
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("ClosingCA"), spanColumns: 5, style: StyleName.RateChangeItemChCloNorm, value: string.Format("{0} Closing Balances", taxReturn.Description));
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("OpeningCA"), spanColumns: 5, style: StyleName.RateChangeItemChCloNorm, value: string.Format("{0} Opening Balances", taxReturn.Description));
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, cells: cellList);
 
             cellList = new CellList();
-            CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("ClosingCA"), value: "CA\nDr / (Cr)", style: StyleName.RateChangeItemChCloNorm)
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cellList, columnList.ColumnIndex("ClosingCA"), value: "CA\nDr / (Cr)", style: StyleName.RateChangeItemChCloNorm)
                 .AddCell<string>(columnList.ColumnIndex("ClosingTB"), value: "TB\nDr / (Cr)", style: StyleName.RateChangeItemChCloNorm)
                 .AddCell<string>(columnList.ColumnIndex("ClosingTD"), value: "TD", style: StyleName.RateChangeItemChCloNorm)
                 .AddCell<string>(columnList.ColumnIndex("ClosingRate"), value: "Rate (%)", style: StyleName.RateChangeItemChCloNorm)
@@ -170,7 +173,7 @@ namespace RenveFen.Logic
                 .AddCell<string>(columnList.ColumnIndex("OpeningTD"), value: "TD", style: StyleName.RateChangeItemChCloNorm)
                 .AddCell<string>(columnList.ColumnIndex("OpeningRate"), value: "Rate (%)", style: StyleName.RateChangeItemChCloNorm)
                 .AddCell<string>(columnList.ColumnIndex("OpeningDT"), value: "DT\nDr / (Cr)", style: StyleName.RateChangeItemChCloNorm);
-            CreateHelper.AddRow(rowList, rowIndex++, null, true, true, isVisibleOnLoad: true, cellList: cellList);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, null, true, true, cells: cellList);
 
             #endregion Build XML
 
@@ -194,14 +197,14 @@ namespace RenveFen.Logic
                     CalculationGroup calGroup = EnumerableFilter.FilterItem(dtcCalculationGroups, group.CalculationGroupID);
                     // This adds an empty spacer row before the group heading, which keeps each
                     // group visually separate.
-                    CreateHelper.AddRow(rowList, rowIndex++);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++);
 
                     #region Line Header
 
                     cellList = new CellList();
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("Item"), cellType: CellType.Heading, dbTRDtcItemID: group.TRDTCItemID, value: calGroup.DisplayText, style: StyleName.DTCScheduleHeadingLeftBold);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("Item"), tagType: CellType.Heading, tagValue: group.TRDTCItemID, value: calGroup.DisplayText, style: StyleName.DTCScheduleHeadingLeftBold);
 
-                    CreateHelper.AddRow(rowList, rowIndex++, isVisibleOnLoad: true, dbTRDtcCalGroupID: group.CalculationGroupID, cellList: cellList);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, calculationGroupID: group.CalculationGroupID, cells: cellList);
 
                     #endregion Line Header
 
@@ -210,7 +213,7 @@ namespace RenveFen.Logic
                     CalculationItem calItem = EnumerableFilter.FilterItem(dtcCalculationItems, line.CalculationItemID);
 
                     cellList = new CellList();
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("Item"), cellType: CellType.Description, value: calItem.DisplayText, dbTRDtcItemID: line.TRDTCItemID);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("Item"), tagType: CellType.Description, value: calItem.DisplayText, tagValue: line.TRDTCItemID);
 
                     // The incoming rate is rounded to the percentage decimal places before use, so
                     // the shown rate and the DT worked from it agree. For example 27.4567 with two
@@ -228,40 +231,40 @@ namespace RenveFen.Logic
                         lineItemDTC.OpeningRate = rate;
                     }
 
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingCA"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: lineItemDTC.ClosingCA);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingTB"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: lineItemDTC.ClosingTB);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingCA"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: lineItemDTC.ClosingCA);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingTB"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: lineItemDTC.ClosingTB);
                     decimal lineItemClosingTD = DTCLogic.GetTD(lineItemDTC.ClosingCA, lineItemDTC.ClosingTB);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingTD"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemClosingTD, dp.Value));
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingTD"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemClosingTD, dp.Value));
 
                     if (currentYear)
                     {
                         if (editable)
                         {
-                            CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.StdItemInputCenterNorm, cellType: CellType.Input, lockInputValue: false, dbTRDtcItemID: line.TRDTCItemID, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.StdItemInputCenterNorm, tagType: CellType.Input, readOnly: false, tagValue: line.TRDTCItemID, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
                         }
                         else
                         {
-                            CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.StdItemLockedCenterNorm, cellType: CellType.Input, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.StdItemLockedCenterNorm, tagType: CellType.Input, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
                         }
                     }
                     else
                     {
-                        CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.HeadingParticularsCalculate, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingRate"), style: StyleName.HeadingParticularsCalculate, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemDTC.ClosingRate, pdp.Value));
                     }
 
                     // DT is worked from the rate set just above, not the stored one, so the
                     // deferred tax always follows the rate passed in.
                     decimal lineItemClosingDT = DTCLogic.GetDT(lineItemDTC.ClosingCA, lineItemDTC.ClosingTB, lineItemDTC.ClosingRate);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingDT"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemClosingDT, dp.Value));
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("ClosingDT"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemClosingDT, dp.Value));
 
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningCA"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: lineItemDTC.OpeningCA);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningTB"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: lineItemDTC.OpeningTB);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningCA"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: lineItemDTC.OpeningCA);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningTB"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: lineItemDTC.OpeningTB);
                     decimal lineItemOpenTD = DTCLogic.GetTD(lineItemDTC.OpeningCA, lineItemDTC.OpeningTB);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningTD"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemOpenTD, dp.Value));
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningTD"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemOpenTD, dp.Value));
 
                     if (currentYear)
                     {
-                        CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningRate"), style: StyleName.HeadingParticularsCalculate, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemDTC.OpeningRate, pdp.Value));
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningRate"), style: StyleName.HeadingParticularsCalculate, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemDTC.OpeningRate, pdp.Value));
                     }
                     else
                     {
@@ -269,13 +272,13 @@ namespace RenveFen.Logic
                         // an editable return leaves the opening rate unlocked, and a read-only one
                         // locks it.
                         bool editableOpeningRate = !editable;
-                        CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningRate"), style: editable ? StyleName.StdItemInputCenterNorm : StyleName.StdItemLockedCenterNorm, cellType: CellType.Input, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: editableOpeningRate, value: Math.Round(lineItemDTC.OpeningRate, pdp.Value));
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningRate"), style: editable ? StyleName.StdItemInputCenterNorm : StyleName.StdItemLockedCenterNorm, tagType: CellType.Input, tagValue: line.TRDTCItemID, readOnly: editableOpeningRate, value: Math.Round(lineItemDTC.OpeningRate, pdp.Value));
                     }
 
                     // When currentYear is true the opening rate keeps its stored value, so the
                     // opening DT uses that rate and not the passed-in one.
                     decimal lineItemOpenDT = DTCLogic.GetDT(lineItemDTC.OpeningCA, lineItemDTC.OpeningTB, lineItemDTC.OpeningRate);
-                    CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningDT"), style: StyleName.HeadingParticularsMaintain, cellType: CellType.Value, dbTRDtcItemID: line.TRDTCItemID, lockInputValue: true, value: Math.Round(lineItemOpenDT, dp.Value));
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cellList, columnList.ColumnIndex("OpeningDT"), style: StyleName.HeadingParticularsMaintain, tagType: CellType.Value, tagValue: line.TRDTCItemID, readOnly: true, value: Math.Round(lineItemOpenDT, dp.Value));
 
                     // A null DefaultJournal is replaced with an empty string before the item goes
                     // into the row payload.
@@ -304,7 +307,7 @@ namespace RenveFen.Logic
 
                     // CalculationItemID.Value is safe here because the line filter above only
                     // accepted items that have a value.
-                    CreateHelper.AddRow(rowList, rowIndex++, isVisibleOnLoad: true, dbTRDtcCalGroupID: line.CalculationGroupID, dbCalItemId: line.CalculationItemID.Value, cellList: cellList, xmlContent: list);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rowList, rowIndex++, calculationGroupID: line.CalculationGroupID, calculationItemID: line.CalculationItemID.Value, cells: cellList, children: list);
 
                     #endregion Line Item
                 }

@@ -533,6 +533,7 @@ namespace RenveFen.Framework.Model
             }
         }
 
+#if OTHER_VERSION // the copy built is DatabaseSelector.48.cs (returns null for an unknown name, which its only caller CompanyLogic.CompanyExists tests)
         /// <summary>
         /// The company is looked up by its exact name, as compared by the database, so case and
         /// whitespace rules come from the column's collation.
@@ -566,6 +567,7 @@ namespace RenveFen.Framework.Model
                 throw;
             }
         }
+#endif
 
         #endregion Companies
     }

@@ -61,7 +61,6 @@ namespace RenveFen.Framework.Model
             }
         }
 
-#if OTHER_VERSION // other version of SelectCompanyByCompanyName; the copy built is the extension method in DatabaseSelector.33.cs
         public static async Task<Company> SelectCompanyByCompanyName(IRenveFenDbContext db, string companyName)
         {
             using (logger.BeginTraceScope("SelectCompanyByCompanyName(IRenveFenDbContext, String)", "traceLevel", "1"))
@@ -71,7 +70,6 @@ namespace RenveFen.Framework.Model
                 return await db.Company.SingleOrDefaultAsync(x => x.CompanyName == companyName);
             }
         }
-#endif
 
 #if OTHER_VERSION // other version of SelectCompanyCurrenciesByCompany; the copy built is the extension method in DatabaseSelector.34.cs
         public static async Task<List<CompanyCurrency>> SelectCompanyCurrenciesByCompany(IRenveFenDbContext db, int companyID)

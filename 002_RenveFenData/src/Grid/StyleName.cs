@@ -396,6 +396,7 @@ namespace RenveFen.Data.Grid
         TRCEditableRateTextBox,
         TRCRatePercent,
         TRDTCTitle,
+        TRDTCTotal,
         TRHeading2,
         TRHeadingCenter,
         TRReference,

@@ -46,7 +46,6 @@ namespace RenveFen.Logic.Calculations.Migrations
             return x => x.CalcHeaderID == CalculationIdentifier;
         }
 
-#if NOT_YET_COMPILING // needs CalculationLogic.CalculateDisbs (CalculationLogic.39.cs, which calc builds in s7a; checked: this member compiles with it, so drop this #if once .39 is in the merged build)
         protected override async Task PostRenameCalculationItemAction(CalculationItem calculationItem)
         {
             var taxPeriodInfo = await GetTaxPeriodInfo();
@@ -60,6 +59,5 @@ namespace RenveFen.Logic.Calculations.Migrations
                 await CalculationLogic.CalculateDisbs(DbContext, taxPeriodInfo.TaxPeriodId, MigrationHelper.LockInfo);
             }
         }
-#endif
     }
 }

@@ -168,7 +168,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
-#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.5/.6/.7/.11/.13/.14.cs
+#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.6/.11/.13/.14.cs (the .5/.7 copies of ApproveRelatedCfcCalculations/CreateCfcCalculationsFor*IfNeeded wait on CreateOrRollForwardCfcCalculation, CfcOperations.8.cs; CreateCfc in .6 is wrapped)
         /// <summary>
         /// Approves all CFC calculations related to the trigger calculation which were nto Rejected, updating any changes to the Approved Website and it's FC owners.
         /// This should always be used when approving related CFC calculations.
