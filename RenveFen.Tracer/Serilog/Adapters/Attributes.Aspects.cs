@@ -10,21 +10,3 @@ namespace RenveFen.Tracer.Serilog.Adapters
     /// <summary>The execution time of the marked method is traced, as an aspect.</summary>
     public class ExecutionTimeAspectAttribute : TracingAttributeBase { }
 }
-
-namespace RenveFen.Tracer.Serilog.Adapters
-{
-    /// <summary>The named parameters of the marked method are kept out of its trace context.</summary>
-    [System.AttributeUsage(System.AttributeTargets.Method | System.AttributeTargets.Constructor, AllowMultiple = true)]
-    public class TraceContextExcludeParameterAttribute : TracingAttributeBase
-    {
-        public TraceContextExcludeParameterAttribute(params string[] parameterNames) { ParameterNames = parameterNames; }
-
-        public string[] ParameterNames { get; }
-    }
-}
-
-namespace RenveFen.Tracer.Serilog.Adapters
-{
-    /// <summary>The marked method is decorated with the tracer's entry and exit tracing.</summary>
-    public class DecorateMethodAttribute : TracingAttributeBase { }
-}

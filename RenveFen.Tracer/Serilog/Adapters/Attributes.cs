@@ -93,4 +93,16 @@ namespace RenveFen.Tracer.Serilog.Adapters
     {
         public object AssemblyTraceLevel { get => Level; set => Level = value; }
     }
+
+    /// <summary>The named parameters of the marked method are kept out of its trace context.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = true)]
+    public class TraceContextExcludeParameterAttribute : TracingAttributeBase
+    {
+        public TraceContextExcludeParameterAttribute(params string[] parameterNames) { ParameterNames = parameterNames; }
+
+        public string[] ParameterNames { get; }
+    }
+
+    /// <summary>The marked method is decorated with the tracer's entry and exit tracing.</summary>
+    public class DecorateMethodAttribute : TracingAttributeBase { }
 }
