@@ -132,7 +132,124 @@ namespace RenveFen.Logic.Calculations.Global
             }
         }
 
-#if NOT_YET_COMPILING // needs CreateOverviewXml (GlobalLogic.3.cs), written for another program: ~90 errors (CalcHeader.IsSilver/CalcDate/ExistenceUser/ConfirmedUser..., Config, CalcStatus, XmlList.AddCandidateValue, DatabaseSelector.SelectCompanies/SelectCalcHeaders exist nowhere)
+        /// <summary>
+        /// Builds the overview document the client's OverviewControl reads: under "ov" the user's
+        /// setting, the groups ("gl") and the accessible companies ("col"). Each company carries
+        /// its groups, its tax years ("tyl") that overlap the filter range with their periods
+        /// ("tpl") and each period's calculation, its provisional tax years ("ptyl") with their
+        /// periods ("ptpl") and each period's latest provisional header, and its tax return years
+        /// ("tryl").
+        /// </summary>
+        internal static async Task<XmlList> CreateOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
+        {
+            logger.TraceEnter(traceLevel: "1");
+            try
+            {
+                var companies = await db.SelectCompaniesAccessibleByUser(currentUserId);
+                var calculationStates = db.SelectAllCalculationStates();
+                var taxYears = db.SelectAllTaxYears().ToList();
+                var taxPeriods = db.SelectAllTaxPeriods();
+                var calcHeaders = await db.SelectAllCalcHeaders();
+                var provTaxYears = db.SelectAllProvTaxYears();
+                var provTaxPeriods = db.SelectAllProvTaxPeriods();
+                var provHeaders = db.SelectAllProvHeaders();
+                var trYears = db.SelectAllTRYears();
+
+                // A year is listed when it overlaps the filter range.
+                Func<DateTime, DateTime, bool> inRange = (start, end) => start <= endDateFilter && end >= startDateFilter;
+
+                // The client looks every group listed under a company up in the top-level list,
+                // so that list holds each group of the listed companies once.
+                var groups = new List<RenveFen.Data.Group>();
+                var companyList = new XmlList("col");
+                foreach (var company in companies)
+                {
+                    var companyGroups = new XmlList("gl");
+                    foreach (var group in await db.SelectGroupsByCompany(company.CompanyID))
+                    {
+                        var groupData = new RenveFen.Data.Group().CopyFrom(group);
+                        companyGroups.Add(groupData);
+                        if (groups.All(g => g.ID != groupData.ID))
+                            groups.Add(new RenveFen.Data.Group().CopyFrom(group));
+                    }
+
+                    var taxYearList = new XmlList("tyl");
+                    foreach (var taxYear in taxYears.FilterByCompany(company.CompanyID).Where(ty => inRange(ty.StartDate, ty.EndDate)).OrderBy(ty => ty.StartDate))
+                    {
+                        var taxPeriodList = new XmlList("tpl");
+                        foreach (var taxPeriod in taxPeriods.FilterByTaxYear(taxYear.TaxYearID))
+                        {
+                            var taxPeriodData = new RenveFen.Data.TaxPeriod().CopyFrom(taxPeriod);
+                            var calcHeader = calcHeaders.FilterByTaxPeriod(taxPeriod.TaxPeriodID);
+                            if (calcHeader.Id != 0)
+                            {
+                                var calculation = new CurrentCalculation { StateName = calculationStates.FilterItem(calcHeader.CalculationStateId).StateName }.CopyFrom(calcHeader);
+                                taxPeriodData.Children.Add(calculation);
+                            }
+                            taxPeriodList.Add(taxPeriodData);
+                        }
+                        var taxYearData = new RenveFen.Data.TaxYear().CopyFrom(taxYear);
+                        taxYearData.Children.Add(taxPeriodList);
+                        taxYearList.Add(taxYearData);
+                    }
+
+                    var provTaxYearList = new XmlList("ptyl");
+                    foreach (var provTaxYear in provTaxYears.FilterByCompany(company.CompanyID).Where(pty => inRange(pty.StartDate, pty.EndDate)).OrderBy(pty => pty.StartDate))
+                    {
+                        var provTaxPeriodList = new XmlList("ptpl");
+                        foreach (var provTaxPeriod in provTaxPeriods.FilterByProvTaxYear(provTaxYear.ProvTaxYearID))
+                        {
+                            var provTaxPeriodData = new RenveFen.Data.ProvTaxPeriod().CopyFrom(provTaxPeriod);
+                            var provHeader = provHeaders.FilterLatestByProvTaxPeriod(provTaxPeriod.ProvTaxPeriodID);
+                            if (provHeader.ProvHeaderID != 0)
+                            {
+                                var provHeaderData = new RenveFen.Data.ProvHeader().CopyFrom(provHeader);
+                                provHeaderData.StateName = calculationStates.FilterItem(provHeader.CalculationStateID).StateName;
+                                provTaxPeriodData.Children.Add(provHeaderData);
+                            }
+                            provTaxPeriodList.Add(provTaxPeriodData);
+                        }
+                        var provTaxYearData = new RenveFen.Data.ProvTaxYear().CopyFrom(provTaxYear);
+                        provTaxYearData.Children.Add(provTaxPeriodList);
+                        provTaxYearList.Add(provTaxYearData);
+                    }
+
+                    var trYearList = new XmlList("tryl");
+                    foreach (var trYear in trYears.FilterByCompany(company.CompanyID).Where(tr => inRange(tr.StartDate, tr.EndDate)).OrderBy(tr => tr.StartDate))
+                    {
+                        var trYearData = new RenveFen.Data.TRYear().CopyFrom(trYear);
+                        trYearData.StateName = calculationStates.FilterItem(trYear.CalculationStateID).StateName;
+                        trYearList.Add(trYearData);
+                    }
+
+                    var companyData = new RenveFen.Data.Company().CopyFrom(company);
+                    companyData.Children.Add(companyGroups);
+                    companyData.Children.Add(taxYearList);
+                    companyData.Children.Add(provTaxYearList);
+                    companyData.Children.Add(trYearList);
+                    companyList.Add(companyData);
+                }
+
+                var groupList = new XmlList("gl");
+                foreach (var group in groups)
+                    groupList.Add(group);
+
+                var result = new XmlList("ov")
+                {
+                    new RenveFen.Data.UserSetting().CopyFrom(db.SelectUserSettingByUser(currentUserId)),
+                    groupList,
+                    companyList
+                };
+                logger.TraceLeave(traceLevel: "1", result: result);
+                return result;
+            }
+            catch (Exception exception)
+            {
+                logger.TraceLeave(traceLevel: "1", exception: exception);
+                throw;
+            }
+        }
+
         public static async Task<string> GetOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
         {
             logger.TraceEnter(traceLevel: "1");
@@ -150,7 +267,6 @@ namespace RenveFen.Logic.Calculations.Global
                 throw;
             }
         }
-#endif
 
         public static async Task<int?> GetPercentageDecimalPlaceLimitForRoyalties(IRenveFenDbContext db)
         {

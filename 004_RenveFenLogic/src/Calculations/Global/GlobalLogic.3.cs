@@ -627,7 +627,7 @@ namespace RenveFen.Logic.Calculations.Global
                 alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
         }
 
-#if NOT_YET_COMPILING // CreateOverviewXml is written for another CalcHeader (CalcDate, ExistenceUser, IsSilver, ...) and XmlList.AddCandidateValue, CalcStatus, Config, which exist nowhere
+#if OTHER_VERSION // the copy built is GlobalLogic.20.cs; this one is written for another program (CalcHeader.CalcDate/ExistenceUser/IsSilver..., XmlList.AddCandidateValue, CalcStatus, Config exist nowhere)
         internal static async Task<XmlList> CreateOverviewXml(IRenveFenDbContext db, int currentUserId, DateTime startDateFilter, DateTime endDateFilter)
         {
             const String methodId = @"CreateOverviewXml(IRenveFenDbContext, Int32, DateTime, DateTime)";
