@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
         
-#if NOT_YET_COMPILING // its CreateDDTXML stands only in DDTLogic.2.cs, written for another model (NewDDTDisplayColumns/NewUIDataHandler)
+#if NOT_YET_COMPILING // its CreateDDTXML stands only in DDTLogic.2.cs, another program: it parses the dbo.SpDDTDisplay output of DDTLogic.2's own GetDDTXML with NewUIDataHandler/NewDDTDisplayColumns (declared nowhere); not written: nothing in the repo gives the DDT schedule grid (the client DDTControl names only the OCLastYear column) nor which rate converts the stored LC/FC amounts for the Reporting view, nor the valuation-allowance layout
         public static async Task<string> GetDDTXML(IRenveFenDbContext db, int taxPeriodID, int viewId, bool showValuationAllowance, RenveFen.Data.CurrencyType curType, int? reportingCurrencyID, RenveFen.Data.LockInfo lockInfo, params string[] roles)
         {
             var (DDT, ICTDD) = await CreateDDTXML(db, taxPeriodID, viewId, showValuationAllowance, curType, reportingCurrencyID, lockInfo, roles);

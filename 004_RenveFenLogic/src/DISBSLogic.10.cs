@@ -172,7 +172,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // its CreateDISBSXML stands only in DISBSLogic.3.cs, written for another program (GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere)
+#if NOT_YET_COMPILING // its CreateDISBSXML stands only in DISBSLogic.3.cs, written for another program (GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere); not written: DISBSLogic.4.cs holds only a wrapped section-row helper (Item/ThisYear/LastYear), and nothing in the repo gives the rest of the grid (section order and totals per DISBSType, the split table rows, the OCLastYear column the client reads) nor which rate converts the stored LC/FC amounts for the Reporting/Source views
         /// <summary>
         /// Retrieves the XML representation of a DISBS View.
         /// </summary>

@@ -22,7 +22,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
-#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData (only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs, written for another model), WorkbookLogic.GetCombinedExportedWorkbook, DatabaseSelector.SelectProvHeader, Workbook.Clone
+#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: DTCLogic.CreateDTXML, CTLLogic.CreateCTLXML, ReconLogic.CreateReconXML, GeneralLedgerReconLogic.CreateGeneralLedgerReconXml, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic/TRDTCLogic.CreateCTXML/CreateDTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere); also WorkbookLogic.GetCombinedExportedWorkbook (its copies WorkbookLogic.cs/.19.cs are wrapped/listed out), CheckExportAllowed (GlobalLogic.6.cs, wrapped), Workbook.Clone
         /// <summary>
         /// Gathers the data of the selected calculations and creates the merged export workbook,
         /// including the stored comments and the user names
@@ -116,7 +116,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if NOT_YET_COMPILING // needs GetCalculationData / GetExportGroupCalculationData (only in the other-version pieces GlobalLogic.14.cs / GlobalLogic.18.cs, written for another model), WorkbookLogic.GetCombinedExportedWorkbook, DatabaseSelector.SelectProvHeader, Workbook.Clone
+#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: DTCLogic.CreateDTXML, CTLLogic.CreateCTLXML, ReconLogic.CreateReconXML, GeneralLedgerReconLogic.CreateGeneralLedgerReconXml, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic/TRDTCLogic.CreateCTXML/CreateDTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere); also WorkbookLogic.GetCombinedExportedWorkbook (its copies WorkbookLogic.cs/.19.cs are wrapped/listed out), CheckExportAllowed (GlobalLogic.6.cs, wrapped), Workbook.Clone
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db,
             CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId,
             DateTime startDate,

@@ -35,7 +35,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             return xml;
         }
 
-#if NOT_YET_COMPILING // CreateGeneralLedgerReconXml stands only in GeneralLedgerReconLogic.2.cs, written for another program (GLRJournal.CompanyID/TaxPeriodID/GLRCalculationType, db.jp_GL_* procedures, DataTaxBasisGroupLookup, XmlBuilder ... exist nowhere)
+#if NOT_YET_COMPILING // CreateGeneralLedgerReconXml stands only in GeneralLedgerReconLogic.2.cs, written for another program (GLRJournal.CompanyID/TaxPeriodID/GLRCalculationType, db.jp_GL_* procedures, DataTaxBasisGroupLookup, XmlBuilder ... exist nowhere); the same grid under another name, RunCalculation (GeneralLedgerReconLogic.6.cs), is another program too (rendered workbook templates, ExcelReference, Models.GLR); not written: the client GLRControl and the built GLR updaters give cell tags and a few column names (OriginalAmount, RenveFenAmount, Difference) but not the grid's rows (items, journal lines, totals, quick-access JSON columns)
         public static async Task<string> GetGlrXml(IRenveFenDbContext db, int companyId, int taxPeriodId, bool export, bool showFunctionalCurrency,
             LockInfo lockInfo, string[] roles)
         {
