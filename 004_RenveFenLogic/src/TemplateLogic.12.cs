@@ -59,7 +59,6 @@ namespace RenveFen.Logic
         /// <summary>
         /// The editor data arrives as a list and a grid, which go under "u" in that order.
         /// </summary>
-#if NOT_YET_COMPILING // its only builder Create*TemplateEditorXML stands in TemplateLogic.2.cs, built on a stored-procedure/grid layer that exists nowhere (db.GetDataSetAsync, GridFunctions.ait, ResultSetToGridResultHelper.ToGridResult)
         public static async Task<string> GetJournalTemplateEditorXML
         (IRenveFenDbContext db, int companyID, int currentUserID, string[] roles)
         {
@@ -72,7 +71,6 @@ namespace RenveFen.Logic
 
             return xmlList2.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         /// <summary>
         /// Builds the merged report screen: number format, the company template's classifier tree,

@@ -191,6 +191,7 @@ namespace RenveFen.Logic
 
         #region XML
 
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.9.cs
         internal static async Task<GridResult> CreateJournalTemplateEditorXML(IRenveFenDbContext db, int companyID, int currentUserID, string[] roles)
         {
             var selectStatement = " select jt.JournalTemplateID ";
@@ -215,6 +216,7 @@ namespace RenveFen.Logic
             var dataSet = await db.GetDataSetAsync(selectStatement);
             return ResultSetToGridResultHelper.ToGridResult(dataSet);
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.12.cs
         public static async Task<string> GetJournalTemplateEditorXML(IRenveFenDbContext db, int companyID, int currentUserID, string[] roles)
@@ -254,6 +256,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // a stored-procedure grid layer that exists nowhere (db.GetDataSetAsync, GridFunctions.ait, ResultSetToGridResultHelper); this model's copy is TemplateLogic.6.cs (not yet compiling)
         internal static async Task<GridResult> CreateCalculationTemplateEditorXML(IRenveFenDbContext db, int companyID, int templateID, string[] roles)
         {
             var selectStatement = " select ti.TemplateItemID";
@@ -281,6 +284,7 @@ namespace RenveFen.Logic
             var dataSet = await db.GetDataSetAsync(selectStatement);
             return ResultSetToGridResultHelper.ToGridResult(dataSet);
         }
+#endif
         #endregion
     }
 }

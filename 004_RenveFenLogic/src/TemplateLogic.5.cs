@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         /// </summary>
         /// <param name="db">The database.</param>
         /// <param name="lockInfo">The lock info.</param>
-#if NOT_YET_COMPILING // another model: ClassifierTree.LinkType/DisplayMode and the option types LinkType/DisplayMode exist nowhere (ParentID mended to the 005 ParentClassifierTreeID); TemplateLogic.cs copy: another model too (RenveFen.Data.ClassifierTemplateBranch); TemplateLogic.4.cs builds AddClassifierTree, the same branch insert under another name
+#if OTHER_VERSION // the copy built is TemplateLogic.cs; this one sets ClassifierTree.LinkType/DisplayMode from option types LinkType/DisplayMode that exist nowhere (ParentID mended to the 005 ParentClassifierTreeID)
         public static async Task AddTemplateBranch(IRenveFenDbContext db, int classifierTemplateID, Guid parentID, int classifierID, LockInfo lockInfo)
         {
             // The lock is taken outside the try. If acquiring it fails, the method exits before
@@ -62,7 +62,7 @@ namespace RenveFen.Logic
         /// <param name="db">The database.</param>
         /// <param name="templateGroupId">The id of the template group that the new item will belong to.</param>
         /// <param name="lockInfo">The lock info.</param>
-#if NOT_YET_COMPILING // another model: TemplateItem.Format/Locked/ExcelLayoutExternalID and the option types CalcValueFormat/ExcelLayoutExternal exist nowhere (Text mended to the 005 DisplayText); TemplateLogic.cs copy: another model too (db.TemplateItems, TemplateItem.Hidden)
+#if NOT_YET_COMPILING // another model: TemplateItem.Format/Locked/ExcelLayoutExternalID and the option types CalcValueFormat/ExcelLayoutExternal exist nowhere (Text mended to the 005 DisplayText); TemplateLogic.cs copy: another model too (TemplateItem.Hidden)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);

@@ -59,7 +59,7 @@ namespace RenveFen.Logic {
             return new GridResult(xmlList, grid);
         }
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
+#if NOT_YET_COMPILING // written on a grid API of another version: AddColumn(total:, frozen: (int)ColumnFreeze.Vertical), AddRow(hidden:, selectable:, expanded:, content:), AddCell(cellType:, cellValue:, editable:) - ColumnFreeze, a column total and a row expanded flag exist nowhere in 002; and its CellType.TemplateGroup tags and company rows do not fit the client (CalculationTemplateControl reads CellType.Group and CalculationItem rows); the other copy (TemplateLogic.2.cs) is a stored-procedure grid layer
         /// <summary>
         /// Builds the template editor grid. With companyID 0 it lists the default templates and,
         /// when templateID is set, their visible groups and items; otherwise it lists the company's

@@ -24,7 +24,6 @@ namespace RenveFen.Logic
         //
         //  External calls
         //
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.2.cs
         public static async Task<GridResult> CreateJournalTemplateEditorXML(IRenveFenDbContext db, int companyID, int currentUserID, params string[] roles)
         {
             var tl = log.Enter(("traceLevel","2"));
@@ -68,7 +67,7 @@ namespace RenveFen.Logic
                 // ColumnIndex lookups rely on these names.
                 int columnIndex = 0;
 
-                columnList.AddColumn<string>(columnIndex++, "Item", 500, Column.ColumnTypes.Standard, 50, 10, enabled: true);															// Item
+                columnList.AddColumn<string>(columnIndex++, "Item", 500, Column.ColumnTypes.Standard, 50, 10, readOnly: false);															// Item
                 columnList.AddColumn<string>(columnIndex++, "DR", 100, Column.ColumnTypes.Standard, 50, 10);    // DR
                 columnList.AddColumn<string>(columnIndex++, "CR", 100, Column.ColumnTypes.Standard, 50, 10);    // CR
 
@@ -94,13 +93,13 @@ namespace RenveFen.Logic
 
                     // Header rows are selectable but flagged as head rows, so they stay distinct
                     // from data rows.
-                    rowList.AddRow(rowIndex++, cells: cellList, allowSelection: true, headRow: true);
+                    rowList.AddRow(rowIndex++, cells: cellList, allowSelect: true, headRow: true);
 
                     cellList = new CellList();
                     cellList.AddCell(columnList.ColumnIndex("DR"), "Dr", StyleName.EntryGridColumnHeadingEven);
                     cellList.AddCell(columnList.ColumnIndex("CR"), "Cr", StyleName.EntryGridColumnHeadingEven);
 
-                    rowList.AddRow(rowIndex++, cells: cellList, allowSelection: true, headRow: true);
+                    rowList.AddRow(rowIndex++, cells: cellList, allowSelect: true, headRow: true);
                 }
 
                 //
@@ -122,7 +121,7 @@ namespace RenveFen.Logic
                         // entity without the database context.
                         XmlList data = new XmlList("d") { clientEntity };
 
-                        rowList.AddRow(rowIndex++, cells: cellList, allowSelection: true, data: data);
+                        rowList.AddRow(rowIndex++, cells: cellList, allowSelect: true, children: new[] { data });
                     }
                 }
                 else
@@ -150,7 +149,7 @@ namespace RenveFen.Logic
                         Data.CompanyJournal clientEntity = new Data.CompanyJournal().CopyFrom(entity);
                         XmlList data = new XmlList("d") { addDelete, clientEntity };
 
-                        rowList.AddRow(rowIndex++, cells: cellList, allowSelection: true, data: data);
+                        rowList.AddRow(rowIndex++, cells: cellList, allowSelect: true, children: new[] { data });
                     }
 
                 }
@@ -184,7 +183,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
 
         public static async Task SaveJournalTemplateEditorXML(IRenveFenDbContext db, LockInfo lockInfo, int companyID)
         {

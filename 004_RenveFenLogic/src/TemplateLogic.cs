@@ -54,7 +54,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: finds and updates the RenveFen.Data.Classifier DTO in a db.Classifiers set (TemplateLogic.15.cs copy: another model too)
+#if NOT_YET_COMPILING // another model: finds and updates the RenveFen.Data.Classifier DTO (by ClassifierId) in a db.Classifiers set; mended to the 005 db.Classifier entity and the DTO's ID, SetValues(classifier) would still copy nothing, as the DTO holds public fields (ID, Code, Name, IsSystemClassifier), not properties, and its Name is the entity's ClassifierName (TemplateLogic.15.cs copy: another model too)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             Data.Classifier existingClassifier = await db.Classifiers.FindAsync(classifier.ClassifierId);
@@ -118,19 +118,17 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: RenveFen.Data.ClassifierTemplateBranch in a db.ClassifierTemplateBranches set (TemplateLogic.5.cs copy: another model too)
         public static async Task AddTemplateBranch(IRenveFenDbContext db, int classifierTemplateID, Guid parentID, int classifierID, Data.LockInfo lockInfo)
         {
-            Data.ClassifierTemplateBranch branch = new Data.ClassifierTemplateBranch();
+            ClassifierTree branch = new ClassifierTree();
             branch.ClassifierTemplateID = classifierTemplateID;
             // The parent is stored as given. Nothing here checks that it exists or belongs to the
             // same template.
-            branch.ParentClassifierTemplateBranchID = parentID;
+            branch.ParentClassifierTreeID = parentID;
             branch.ClassifierID = classifierID;
-            db.ClassifierTemplateBranches.Add(branch);
+            db.ClassifierTree.Add(branch);
             await db.SaveChangesAsync();
         }
-#endif
 
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.5.cs
         public static async Task ChangeTemplateBranch(IRenveFenDbContext db, Guid branchID, Guid newParentID, Data.LockInfo lockInfo)
@@ -377,7 +375,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: db.TemplateItems set, TemplateItem.Hidden (TemplateLogic.5.cs copy: another model too)
+#if NOT_YET_COMPILING // another model: sets TemplateItem.Hidden, which the 005 TemplateItem (tbl_TemplateItem) does not have (the set name is mended to db.TemplateItem); TemplateLogic.5.cs copy: another model too (TemplateItem.Format/Locked/ExcelLayoutExternalID)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, Data.LockInfo lockInfo)
         { 
             Framework.Model.Entities.TemplateItem newItem = new Framework.Model.Entities.TemplateItem
@@ -393,7 +391,7 @@ namespace RenveFen.Logic
                 Sequence = 999 
             };
 
-            db.TemplateItems.Add(newItem);
+            db.TemplateItem.Add(newItem);
             await db.SaveChangesAsync();
         }
 #endif

@@ -101,6 +101,8 @@ namespace RenveFen.Data.Grid
 
         public bool? AllowFocus;
 
+        public bool? HeadRow;
+
         /// <summary>
         /// The short tag "r" is the element name passed to the XmlObject base.
         /// </summary>

@@ -267,7 +267,8 @@ namespace RenveFen.Data.Helpers
             bool? total = null,
             bool? allowSelect = null,
             bool? allowFocus = null,
-            IXmlGenerator[] children = null)
+            IXmlGenerator[] children = null,
+            bool? headRow = null)
         {
             rowList.AddRow(index, defaultStyle, readOnly, frozen, autoResize, calculationGroupID, calculationGroupCode,
                            calculationItemID, calculationItemSequence, tag, cells, section, children ?? new IXmlGenerator[0]);
@@ -277,6 +278,7 @@ namespace RenveFen.Data.Helpers
             row.Total = total;
             row.AllowSelect = allowSelect;
             row.AllowFocus = allowFocus;
+            row.HeadRow = headRow;
             return rowList;
         }
 
