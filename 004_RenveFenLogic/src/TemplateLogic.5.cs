@@ -122,7 +122,7 @@ namespace RenveFen.Logic
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
-#if NOT_YET_COMPILING // waits on CreateEachCalculationTemplate (TemplateLogic.8.cs, listed out: it calls CopyJournalTemplates, whose copies TemplateLogic.5.cs/TemplateLogic.2.cs are of other models)
+#if NOT_YET_COMPILING // waits on CreateEachCalculationTemplate (TemplateLogic.8.cs, wrapped: it calls CopyJournalTemplates, whose copies TemplateLogic.5.cs/TemplateLogic.2.cs are of other models); the TemplateLogic.cs copy calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
         public static async Task CopyCalculationTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
