@@ -62,7 +62,7 @@ namespace RenveFen.Logic
         /// <param name="db">The database.</param>
         /// <param name="templateGroupId">The id of the template group that the new item will belong to.</param>
         /// <param name="lockInfo">The lock info.</param>
-#if NOT_YET_COMPILING // another model: TemplateItem.Format/Locked/ExcelLayoutExternalID and the option types CalcValueFormat/ExcelLayoutExternal exist nowhere (Text mended to the 005 DisplayText); TemplateLogic.cs copy: another model too (TemplateItem.Hidden)
+#if OTHER_VERSION // the copy built is TemplateLogic.cs; this one is written for another model (TemplateItem.Format/Locked/ExcelLayoutExternalID and the option types CalcValueFormat/ExcelLayoutExternal exist nowhere)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);

@@ -375,7 +375,6 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: sets TemplateItem.Hidden, which the 005 TemplateItem (tbl_TemplateItem) does not have (the set name is mended to db.TemplateItem); TemplateLogic.5.cs copy: another model too (TemplateItem.Format/Locked/ExcelLayoutExternalID)
         public static async Task AddTemplateItem(IRenveFenDbContext db, int templateGroupId, string displayText, Data.LockInfo lockInfo)
         { 
             Framework.Model.Entities.TemplateItem newItem = new Framework.Model.Entities.TemplateItem
@@ -387,14 +386,12 @@ namespace RenveFen.Logic
                 DateCreated = DateTime.Now,
                 DateModified = DateTime.Now,
                 Active = true,
-                Hidden = false,
                 Sequence = 999 
             };
 
             db.TemplateItem.Add(newItem);
             await db.SaveChangesAsync();
         }
-#endif
 
         //Update Template Group based on displayText and templateGroupId
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.16.cs
