@@ -27,7 +27,6 @@ namespace RenveFen.Logic
 {
 	public static partial class DTCLogic
 	{
-#if NOT_YET_COMPILING // its data-section block is lost ('var columnStyleSettings = new CalcType' unterminated; updateLock/currentCalc/currentTaxPeriod/... declared nowhere); AddRow isHeader:/AddCell visible: have no 002 counterpart; its other copy DTCLogic.4.cs is another model
 		public static async Task<GridResult> CreateStatusChangeXML(this IRenveFenDbContext db, int calcHeaderID,
 			long itemID, decimal openingCA, decimal openingTB, decimal rate, LockInfo lockInfo, params string[] roles)
 		{
@@ -131,20 +130,20 @@ namespace RenveFen.Logic
 			// must sit behind the same isNewJnMethodValid check.
 			var i = 0;
 			columns.AddColumn<string>(i++, "Item", 300, Column.ColumnTypes.String, 50, 10, null, null, null, null, true, true)
-				.AddColumn<decimal>(i++, "ClosingCA", 70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-				.AddColumn<decimal>(i++, "ClosingTB", 70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-				.AddColumn<decimal>(i++, "ClosingTD", 70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-				.AddColumn<decimal>(i++, "ClosingRate", 55, Column.ColumnTypes.String, 55, 10, notSortable: true)
-				.AddColumn<decimal>(i++, "ClosingDT", 70, Column.ColumnTypes.String, 50, 10, notSortable: true);
+				.AddColumn<decimal>(i++, "ClosingCA", 70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+				.AddColumn<decimal>(i++, "ClosingTB", 70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+				.AddColumn<decimal>(i++, "ClosingTD", 70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+				.AddColumn<decimal>(i++, "ClosingRate", 55, Column.ColumnTypes.String, 55, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+				.AddColumn<decimal>(i++, "ClosingDT", 70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
 			if (isNewJnMethodValid)
 			{
-				columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Blank, 25, 10, null, "blank", notSortable: true)
-					.AddColumn<decimal>(i++, "OpeningCA",              70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-					.AddColumn<decimal>(i++, "OpeningTB",              70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-					.AddColumn<decimal>(i++, "OpeningTD",              70, Column.ColumnTypes.String, 50, 10, notSortable: true)
-					.AddColumn<decimal>(i++, "OpeningRate",            55, Column.ColumnTypes.String, 50, 10, notSortable: true)
-					.AddColumn<decimal>(i++, "OpeningDT",              70, Column.ColumnTypes.String, 50, 10, notSortable: true);
+				columns.AddColumn<string>(i++, "SpacerOpeningBalances", 25, Column.ColumnTypes.Blank, 25, 10, null, "blank", sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+					.AddColumn<decimal>(i++, "OpeningCA",              70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+					.AddColumn<decimal>(i++, "OpeningTB",              70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+					.AddColumn<decimal>(i++, "OpeningTD",              70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+					.AddColumn<decimal>(i++, "OpeningRate",            55, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable)
+					.AddColumn<decimal>(i++, "OpeningDT",              70, Column.ColumnTypes.String, 50, 10, sortMode: System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 			}
 
 			var rows = new RowList();
@@ -154,24 +153,24 @@ namespace RenveFen.Logic
 			// The title spans every column added so far, so it also covers the opening block when
 			// that block is present.
 			cells.AddCell<string>(columns.ColumnIndex("Item"), "Deferred Tax Calculation - Tax Status/Intention Change",
-				style: StyleName.LargeBoldLeft, columnSpan: columns.Count);
+				style: StyleName.LargeBoldLeft, spanColumns: columns.Count);
 
 			// The three header rows numbered 0 to 2 match HeadingRows = 3 in the print data below.
 			// Adding or removing a header row means updating that value as well.
-			rows.AddRow(j++, isHeader: true, isFixed: true, cells: cells);
+			rows.AddRow(j++, readOnly: true, frozen: true, cells: cells);
 
 			cells                      = new CellList();
 			var fiscalYearText = $"{taxYear.Description} Closing Balances";
 			// Each balances caption spans 5 columns: CA, TB, TD, Rate and DT of its block.
-			cells.AddCell<string>(columns.ColumnIndex("ClosingCA"), fiscalYearText, StyleName.BoldCenter, columnSpan: 5);
+			cells.AddCell<string>(columns.ColumnIndex("ClosingCA"), fiscalYearText, StyleName.BoldCenter, spanColumns: 5);
 
 			if (isNewJnMethodValid)
 			{
 				var seconderyFiscalYearText = $"{taxYear.Description} Opening Balances";
-				cells.AddCell<string>(columns.ColumnIndex("OpeningCA"), seconderyFiscalYearText, StyleName.BoldCenter, columnSpan: 5);
+				cells.AddCell<string>(columns.ColumnIndex("OpeningCA"), seconderyFiscalYearText, StyleName.BoldCenter, spanColumns: 5);
 			}
 
-			rows.AddRow(j++, isHeader: true, cells: cells);
+			rows.AddRow(j++, readOnly: true, cells: cells);
 
 			cells = new CellList();
 			cells.AddCell<string>(columns.ColumnIndex("ClosingCA"),       "CA\nDr / (Cr)",         style: StyleName.BoldCenter, toolTip: "Carrying Amount")
@@ -189,7 +188,7 @@ namespace RenveFen.Logic
 					.AddCell<string>(columns.ColumnIndex("OpeningDT"),    "DT\nDr / (Cr)", style: StyleName.BoldCenter, toolTip: "Deferred Tax");
 			}
 
-			rows.AddRow(j++, isHeader: true, isFixed: true, cells: cells);
+			rows.AddRow(j++, readOnly: true, frozen: true, cells: cells);
 
 			foreach (var dtcItem in dtcItems.FilterAllGroups())
 			{
@@ -225,15 +224,15 @@ namespace RenveFen.Logic
 
 				cells = new CellList();
 				cells.AddCell(columns.ColumnIndex("Item"), group.DisplayText, style: StyleName.BlueLeftBold,
-					cellType: CellType.ParentNode, id: dtcItem.DTCItemID);
-				rows.AddRow(j++, isFixed: true, groupId: dtcItem.CalculationGroupID, cells: cells);
+					tagType: CellType.ParentNode, tagValue: dtcItem.DTCItemID);
+				rows.AddRow(j++, frozen: true, calculationGroupID: dtcItem.CalculationGroupID, cells: cells);
 
 				foreach (var calcItem in items)
 				{
 					var item2 = calcItems.FilterItem(calcItem.CalculationItemID);
 
 					cells = new CellList();
-					cells.AddCell(columns.ColumnIndex("Item"), item2.DisplayText, cellType: CellType.ChildNode, id: calcItem.DTCItemID);
+					cells.AddCell(columns.ColumnIndex("Item"), item2.DisplayText, tagType: CellType.ChildNode, tagValue: calcItem.DTCItemID);
 
 					var dtc = new DTCInfo().CopyFrom(calcItem);
 					// The passed-in rate overrides the stored closing rate. Closing DT is
@@ -249,35 +248,35 @@ namespace RenveFen.Logic
 						dtc.OpeningCA  = openingCA;
 						dtc.OpeningTB  = openingTB;
 						dtc.OpeningRate = rate;
-						cells.AddCell(columns.ColumnIndex("ClosingCA"),  dtc.ClosingCA, style: StyleName.SmallBoldCenter, cellType: CellType.Display, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("ClosingTB"), dtc.ClosingTB, style: StyleName.SmallBoldCenter, cellType: CellType.Display, id: calcItem.DTCItemID)
+						cells.AddCell(columns.ColumnIndex("ClosingCA"),  dtc.ClosingCA, style: StyleName.SmallBoldCenter, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("ClosingTB"), dtc.ClosingTB, style: StyleName.SmallBoldCenter, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("ClosingTD"), Decimal.Round(GetTD(dtc.ClosingCA, dtc.ClosingTB), decimalPlaces),
-								StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
+								StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("ClosingRate"), Decimal.Round(dtc.ClosingRate, percentageFormatPlaces),
-					StyleName.Percentage, cellType: CellType.Display, id: calcItem.DTCItemID)
+					StyleName.Percentage, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("ClosingDT"), Decimal.Round(GetDT(dtc.ClosingCA, dtc.ClosingTB, dtc.ClosingRate), decimalPlaces),
-					StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("OpeningCA"),  dtc.OpeningCA, cellType: CellType.Edit, visible: !isEditable,
-					 style: isEditable ? StyleName.WhiteEdit : StyleName.SmallBoldCenter, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("OpeningTB"), dtc.OpeningTB, cellType: CellType.Edit, visible: !isEditable,
-					 style: isEditable ? StyleName.WhiteEdit : StyleName.SmallBoldCenter, id: calcItem.DTCItemID)
+					StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("OpeningCA"),  dtc.OpeningCA, tagType: CellType.Edit, readOnly: !isEditable,
+					 style: isEditable ? StyleName.WhiteEdit : StyleName.SmallBoldCenter, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("OpeningTB"), dtc.OpeningTB, tagType: CellType.Edit, readOnly: !isEditable,
+					 style: isEditable ? StyleName.WhiteEdit : StyleName.SmallBoldCenter, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("OpeningTD"), Decimal.Round(GetTD(dtc.OpeningCA,  dtc.OpeningTB), decimalPlaces),
-								StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("OpeningRate"), Decimal.Round(dtc.OpeningRate, percentageFormatPlaces), cellType: CellType.Edit, visible: !isEditable,
-                               style: isEditable ? StyleName.EditableGridNumbers : StyleName.ReadOnlyPercentage, id: calcItem.DTCItemID)
+								StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("OpeningRate"), Decimal.Round(dtc.OpeningRate, percentageFormatPlaces), tagType: CellType.Edit, readOnly: !isEditable,
+                               style: isEditable ? StyleName.EditableGridNumbers : StyleName.ReadOnlyPercentage, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("OpeningDT"),  Decimal.Round(GetDT(dtc.OpeningCA, dtc.OpeningTB, dtc.OpeningRate), decimalPlaces),
-							   StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID);
+							   StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID);
 					}
 					else
 					{
-						cells.AddCell(columns.ColumnIndex("ClosingCA"),  dtc.ClosingCA, StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("ClosingTB"), dtc.ClosingTB, StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
+						cells.AddCell(columns.ColumnIndex("ClosingCA"),  dtc.ClosingCA, StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("ClosingTB"), dtc.ClosingTB, StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("ClosingTD"), Decimal.Round(GetTD(dtc.ClosingCA, dtc.ClosingTB), decimalPlaces),
-								StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID)
-							.AddCell(columns.ColumnIndex("ClosingRate"), Decimal.Round(dtc.ClosingRate, percentageFormatPlaces), cellType: CellType.Edit, visible: !isEditable,
-								style: isEditable ? StyleName.EditableGridNumbers : StyleName.ReadOnlyPercentage, id: calcItem.DTCItemID)
+								StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID)
+							.AddCell(columns.ColumnIndex("ClosingRate"), Decimal.Round(dtc.ClosingRate, percentageFormatPlaces), tagType: CellType.Edit, readOnly: !isEditable,
+								style: isEditable ? StyleName.EditableGridNumbers : StyleName.ReadOnlyPercentage, tagValue: calcItem.DTCItemID)
 							.AddCell(columns.ColumnIndex("ClosingDT"), Decimal.Round(GetDT(dtc.ClosingCA, dtc.ClosingTB, dtc.ClosingRate), decimalPlaces),
-								StyleName.Currency, cellType: CellType.Display, id: calcItem.DTCItemID);
+								StyleName.Currency, tagType: CellType.Display, tagValue: calcItem.DTCItemID);
 					}
 
 					// A null default journal is replaced with an empty string before the item is
@@ -331,6 +330,5 @@ namespace RenveFen.Logic
 
 			return new GridResult(xml, grid);
 		}
-#endif
 	}
 }

@@ -113,7 +113,6 @@ namespace RenveFen.Logic
                 }
         }
 
-#if NOT_YET_COMPILING // its CreateStatusChangeXML stands only in DTCLogic.22.cs (its data-section block is lost: 'new CalcType' unterminated, updateLock/currentCalc/... declared nowhere; AddRow isHeader:/AddCell visible: have no 002 counterpart) and DTCLogic.4.cs (another model)
         /// <summary>
         /// Gets the status change XML data for the specified calculation header and item options.
         /// </summary>
@@ -160,7 +159,6 @@ namespace RenveFen.Logic
                     throw;
                 }
         }
-#endif
 
         /// <summary>
         /// Returns whether opening balances were entered for the calculation header of the given

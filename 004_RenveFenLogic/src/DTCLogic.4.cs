@@ -154,7 +154,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.22.cs; this one is of another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Creates the status change XML.
         /// </summary>
@@ -267,7 +267,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.31.cs; this one is of another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         public static async Task<string> GetStatusChangeXML(IRenveFenDbContext db, int calcHeaderID, long itemID, decimal openingCA, decimal openingTB, decimal rate, LockInfo lockInfo, string[] roles)
         {
             MethodBase technicalMethod = System.Reflection.MethodInfo.GetCurrentMethod();
