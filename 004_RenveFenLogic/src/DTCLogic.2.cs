@@ -720,10 +720,12 @@ namespace RenveFen.Logic
                 obj.CTCItemID = ctCalculationItemID;
                 obj.ModifiedByUserID = lockInfo.UserID;
             });
+            // Create() only makes the instance; the row is saved only once it is added to the set.
+            db.DTCMapping.Add(dtcMap);
             return dtcMap;
         }
 
-#if NOT_YET_COMPILING // another model: MapDetail (entity/set), CalculationHeader, CalculationItem.CalculationHeaderID/Label/MapDetailID/LinkedItemID, MapInfo.AccountID/AccountCode exist nowhere (no other copy)
+#if OTHER_VERSION // the copy built is the one below (DTCMapping rows, as the built TRDTC MapItems in TRDTCLogic.19.cs); this one is of another model: MapDetail (entity/set), CalculationHeader, CalculationItem.CalculationHeaderID/Label/MapDetailID/LinkedItemID, MapInfo.AccountID/AccountCode exist nowhere
         /// <summary>
         /// Maps items together into one CT item.
         /// </summary>
@@ -779,6 +781,28 @@ namespace RenveFen.Logic
             }
         }
 #endif
+
+        /// <summary>
+        /// Maps the chosen CTC items to one DTC item: one DTCMapping row per item (MapInfo.ID is
+        /// the CTCItemID offered by CreateDTMappingXML), under the DTC item's calculation header.
+        /// </summary>
+        public static async Task MapItems(IRenveFenDbContext db, long dtCalculationItemID, List<MapInfo> ctItems, LockInfo lockInfo)
+        {
+            await AccessLogic.GetLockOrFail(db, lockInfo);
+            try
+            {
+                var dtcItem = DatabaseSelector.SelectDTCItem(db, dtCalculationItemID);
+                foreach (var item in ctItems)
+                    AddDTCMappingPassthrough(db, dtcItem.CalcHeaderID, dtCalculationItemID, item.ID, lockInfo);
+
+                await db.SaveChangesAsync();
+            }
+            finally
+            {
+                if (lockInfo.OnceOff)
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+            }
+        }
 
 #if OTHER_VERSION // the copy built is DTCLogic.36.cs
         /// <summary>
