@@ -29,7 +29,7 @@ namespace RenveFen.Logic
 			var (DTOB, DTOBDetail) = await CreateDTViewOBXML(db, taxPeriodID, showFC, lockInfo, roles);
 			return new XmlList("u") { DTOB, DTOBDetail }.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-#if NOT_YET_COMPILING // its CreateDTXML stands only in DTCLogic.4.cs (another model: db.CalculationHeader, LockInfo.TaxPeriodID, GridResult.Data; it calls GetDTXML back), wrapped there
+#if NOT_YET_COMPILING // CreateDTXML (the DTC grid) exists under no name: DTCLogic.4.cs's copy only wraps a 5-argument GetDTXML declared nowhere (another model: db.CalculationHeader, LockInfo.TaxPeriodID, GridResult.Data); TRDTCLogic.3.cs's is another model's mining-income grid, and the DTOB/ViewOB/status/rate/split/adjustment builders give other grids. It is not written: the client DTCControl needs a DTCCalcOptions (FirstCalculation, NewJNMethodValid) that no server code fills, per-cell DTFCAInfo that no server code makes, and opening/movement/closing/journal columns whose layout nothing in the repo gives
 		public static async Task<string> GetDTXML(IRenveFenDbContext db, int taxPeriodId, bool forceRecalculate, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
 		{
 			// Without forceRecalculate the grid shows whatever was last stored, which may predate

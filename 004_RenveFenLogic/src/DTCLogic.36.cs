@@ -121,7 +121,7 @@ namespace RenveFen.Logic
                 );
         }
 
-#if NOT_YET_COMPILING // another model: DTCOpeningBalance.CrDr/OpeningBalance (a signed amount) exist nowhere
+#if NOT_YET_COMPILING // another model: DTCOpeningBalance.CrDr/OpeningBalance (a signed amount) exist nowhere; the 005 DTCOpeningBalance holds OpeningCA/OpeningTB/FCOpeningCA/FCOpeningTB/OpeningRate/IsNonMonetary, no sign or single amount to negate; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Like SwapNonMonetary, but also flips the sign and amount of the item's matching opening
         /// balance for the tax year.
