@@ -5,7 +5,12 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
+using RenveFen.Utilities.Exceptions;
 using Xunit;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyCurrency = RenveFen.Framework.Model.Entities.CompanyCurrency;
+using Group = RenveFen.Framework.Model.Entities.Group;
+using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using TaskHeader = RenveFen.Framework.Model.Entities.TaskHeader;
 using TaskMessage = RenveFen.Framework.Model.Entities.TaskMessage;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
@@ -91,6 +96,80 @@ namespace RenveFen.Tests.Logic
 
             var archive = db.TaskArchive.Single();
             Assert.Equal((task, 4, 4), (archive.TaskHeaderID, archive.UserID, archive.CreatedByUserID));
+            Assert.Empty(db.Lock);
+        }
+
+        // Job 18 (company currency history, Company/ToggleCompanyCurrencyHI): an effective date before the last
+        // currency event is refused with its reason, and the once-off lock is still released.
+        [Fact]
+        public async Task CurrencyToggleBeforeTheLastCurrencyEventIsRefused()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.CompanyCurrency.Add(new CompanyCurrency { CompanyCurrencyID = 1, CompanyID = 7, Sequence = 1, ChangeLC = true, StartDate = new DateTime(2024, 3, 1) });
+
+            var refused = await Assert.ThrowsAsync<ValidationException>(() => CompanyLogic.ToggleCompanyCurrencyHI(db, 7, true, new DateTime(2024, 2, 29), Editor("Company")));
+
+            Assert.Equal("The effective date cannot be before the last currency event for this currency.", refused.Message);
+            Assert.Equal(1, db.CompanyCurrency.Single().Sequence);
+            Assert.Empty(db.Lock);
+        }
+
+        // Job 37 (roll back an approved tax return, Global/GetAllTaxReturnCalcByCompanyID): the company's
+        // completed tax-return years are offered, no other state and no other company.
+        [Fact]
+        public async Task RollbackOffersOnlyTheCompanysCompletedTaxReturnYears()
+        {
+            var db = new FakeRenveFenDbContext();
+            var complete = new CalculationState { CalculationStateID = 1, StateName = "Complete" };
+            var inReview = new CalculationState { CalculationStateID = 2, StateName = "Review Requested" };
+            db.TRYear.Add(new TRYear { TRYearID = 1, CompanyID = 7, Description = "TR 2023", CalculationState = complete });
+            db.TRYear.Add(new TRYear { TRYearID = 2, CompanyID = 7, Description = "TR 2024", CalculationState = inReview });
+            db.TRYear.Add(new TRYear { TRYearID = 3, CompanyID = 8, Description = "TR 2023", CalculationState = complete });
+
+            var years = await RenveFen.Logic.Calculations.Global.GlobalLogic.GetAllTaxReturnCalcByCompanyID(db, 7);
+
+            var year = Assert.Single(years);
+            Assert.Equal((1, "TR 2023"), (year.ID, year.Description));
+        }
+
+        // Job 45 (DDT, DDT/UpdateCalculationItem): renaming an item another view shares gives this view its own
+        // copy under the new name, the other view keeps the original; a name already in the group is refused.
+        [Fact]
+        public async Task DdtRenameOfASharedItemCopiesItForThisViewOnly()
+        {
+            var db = new FakeRenveFenDbContext();
+            var shared = new CalculationItem { CalculationItemID = 7, CalculationGroupID = 2, DisplayText = "Leases", ForTemplate = true };
+            db.CalculationItem.Add(shared);
+            var header = new DDTHeader { DDTHeaderID = 1, TaxPeriodID = 8 };
+            db.DDTView.Add(new DDTView { DDTViewID = 1, DDTHeaderID = 1, DDTHeader = header });
+            db.DDTView.Add(new DDTView { DDTViewID = 2, DDTHeaderID = 1, DDTHeader = header });
+            DDTItem Item(long id, int view) => new DDTItem { DDTItemID = id, DDTViewID = view, CalculationGroupID = 2, CalculationItemID = 7, CalculationItem = shared };
+            var mine = Item(1, 1);
+            var theirs = Item(2, 2);
+            db.DDTItem.Add(mine);
+            db.DDTItem.Add(theirs);
+
+            await DDTLogic.UpdateCalculationItem(db, 1, 7, 2, "Right-of-use leases", Editor("DDT"));
+
+            Assert.Equal(("Right-of-use leases", true), (mine.CalculationItem.DisplayText, mine.CalculationItem.ForTemplate));
+            Assert.Equal(("Leases", false), (shared.DisplayText, shared.ForTemplate));
+            Assert.Same(shared, theirs.CalculationItem);
+            Assert.Equal(2, db.CalculationItem.Count());
+            await Assert.ThrowsAsync<ValidationException>(() => DDTLogic.UpdateCalculationItem(db, 2, 7, 2, "Leases", Editor("DDT")));
+        }
+
+        // Job 53 (group reports, Group/ChangeReportingCurrency): the group reports in the chosen currency from
+        // then on; other groups keep theirs.
+        [Fact]
+        public async Task GroupReportsInTheChosenCurrency()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.Group.Add(new Group { GroupID = 3, ReportingCurrencyID = 1 });
+            db.Group.Add(new Group { GroupID = 4, ReportingCurrencyID = 1 });
+
+            await GroupLogic.ChangeReportingCurrency(db, 3, 9, Editor("Group"));
+
+            Assert.Equal(new[] { 9, 1 }, db.Group.OrderBy(x => x.GroupID).Select(x => x.ReportingCurrencyID));
             Assert.Empty(db.Lock);
         }
     }
