@@ -24,7 +24,6 @@ namespace RenveFen.Logic
         /// Returns the calculation template editor grid as a single XML string, filtered by the
         /// caller's roles.
         /// </summary>
-#if NOT_YET_COMPILING // waits on CreateCalculationTemplateEditorXML (TemplateLogic.6.cs: grid API of another version - ColumnFreeze, column total, row expanded exist nowhere; TemplateLogic.2.cs: stored-procedure grid layer)
         public static async Task<string> GetCalculationTemplateEditorXML(IRenveFenDbContext db, int companyID, int templateID, params string[] roles)
         {
             GridResult gridResult = await TemplateLogic.CreateCalculationTemplateEditorXML(db, companyID, templateID, roles);
@@ -40,7 +39,6 @@ namespace RenveFen.Logic
             string result = xe.ToXML().ToString(SaveOptions.DisableFormatting);
             return result;
         }
-#endif
         #endregion
 
         public static async Task<string> GetClassifierListXML(IRenveFenDbContext db)

@@ -256,7 +256,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // a stored-procedure grid layer that exists nowhere (db.GetDataSetAsync, GridFunctions.ait, ResultSetToGridResultHelper); this model's copy is TemplateLogic.6.cs (not yet compiling)
+#if OTHER_VERSION // a stored-procedure grid layer that exists nowhere (db.GetDataSetAsync, GridFunctions.ait, ResultSetToGridResultHelper); the copy built is TemplateLogic.6.cs
         internal static async Task<GridResult> CreateCalculationTemplateEditorXML(IRenveFenDbContext db, int companyID, int templateID, string[] roles)
         {
             var selectStatement = " select ti.TemplateItemID";

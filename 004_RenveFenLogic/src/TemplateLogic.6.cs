@@ -59,7 +59,6 @@ namespace RenveFen.Logic {
             return new GridResult(xmlList, grid);
         }
 
-#if NOT_YET_COMPILING // written on a grid API of another version: AddColumn(total:, frozen: (int)ColumnFreeze.Vertical), AddRow(hidden:, selectable:, expanded:, content:), AddCell(cellType:, cellValue:, editable:) - ColumnFreeze, a column total and a row expanded flag exist nowhere in 002; and its CellType.TemplateGroup tags and company rows do not fit the client (CalculationTemplateControl reads CellType.Group and CalculationItem rows); the other copy (TemplateLogic.2.cs) is a stored-procedure grid layer
         /// <summary>
         /// Builds the template editor grid. With companyID 0 it lists the default templates and,
         /// when templateID is set, their visible groups and items; otherwise it lists the company's
@@ -85,7 +84,7 @@ namespace RenveFen.Logic {
                 calculationTemplates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, companyID);
             }
 
-            // editable2 is passed inverted to group cells (editable: !editable2), so when the
+            // editable2 is passed inverted to group cells (readOnly: editable2), so when the
             // calculation is editable the group text itself is locked.
             bool editable2 = IsCalculationEditable(companyID, roles);
 
@@ -112,7 +111,7 @@ namespace RenveFen.Logic {
             PrintData printData = new PrintData();
             {
                 int rowIndex = 0;
-                columns.AddColumn(0, "Item", 500, total: true, frozen: (int)ColumnFreeze.Vertical);
+                columns.AddColumn<string>(0, "Item", 500, frozen: true);
 
                 CellList cells = new CellList();
 
@@ -138,7 +137,7 @@ namespace RenveFen.Logic {
                         cells.AddCell(0, templateName, StyleName.Highlight, columns.Count);
                         // Row indices are handed out in order through rowIndex++, and the later
                         // Sort relies on them being unique.
-                        rows.AddRow(rowIndex++, hidden: true, selectable: true, total: true, cells: cells);
+                        rows.AddRow(rowIndex++, cells: cells, allowSelect: true, total: true, hidden: true);
                     }
 
                     if (companyID == 0) {
@@ -152,7 +151,7 @@ namespace RenveFen.Logic {
                             rows.AddRow(rowIndex++);
 
                             cells = new CellList();
-                            cells.AddCell(0, templateGroup.DisplayText, StyleName.LightGrayFont, cellType: CellType.TemplateGroup, cellValue: templateGroup.TemplateGroupID, editable: !editable2);
+                            cells.AddCell(0, templateGroup.DisplayText, StyleName.LightGrayFont, tagType: CellType.Group, tagValue: templateGroup.TemplateGroupID, readOnly: editable2);
 
                             bool add = false;
                             if (templateGroup.AllowChildren)
@@ -170,14 +169,14 @@ namespace RenveFen.Logic {
                             xmlList1.Add(addDelete);
                             xmlList1.Add(data1);
 
-                            rows.AddRow(rowIndex++, expanded: true, cells: cells, content: xmlList1);
+                            rows.AddRow(rowIndex++, cells: cells, children: xmlList1);
 
                             foreach (TemplateItem templateItem in templateItems.FilterByGroup(templateGroup.TemplateGroupID).OrderBy(ti => ti.Sequence)) {
                                 cells = new CellList();
                                 // Items in a group with linked items are always marked editable,
                                 // whatever the role check gives, so they differ from group cells,
                                 // which depend only on editable2.
-                                cells.AddCell(0, templateItem.DisplayText, editable: templateGroup.LinkedItems || !editable2, cellType: CellType.TemplateItem, cellValue: templateItem.TemplateItemID);
+                                cells.AddCell(0, templateItem.DisplayText, readOnly: !(templateGroup.LinkedItems || !editable2), tagType: CellType.TemplateItem, tagValue: templateItem.TemplateItemID);
 
                                 // Delete follows AllowChildren alone, while Add is also switched
                                 // off by LinkedItems, so a linked group's items can be deleted but
@@ -190,7 +189,7 @@ namespace RenveFen.Logic {
                                 xmlList2.Add(addDelete);
                                 xmlList2.Add(data2);
 
-                                rows.AddRow(rowIndex++, expanded: true, cells: cells, content: xmlList2);
+                                rows.AddRow(rowIndex++, cells: cells, children: xmlList2);
                             }
                         }
                     }
@@ -219,6 +218,5 @@ namespace RenveFen.Logic {
 
             return new GridResult(xmlList, grid);
         }
-#endif
     }
 }

@@ -268,7 +268,8 @@ namespace RenveFen.Data.Helpers
             bool? allowSelect = null,
             bool? allowFocus = null,
             IXmlGenerator[] children = null,
-            bool? headRow = null)
+            bool? headRow = null,
+            bool hidden = false)
         {
             rowList.AddRow(index, defaultStyle, readOnly, frozen, autoResize, calculationGroupID, calculationGroupCode,
                            calculationItemID, calculationItemSequence, tag, cells, section, children ?? new IXmlGenerator[0]);
@@ -279,6 +280,7 @@ namespace RenveFen.Data.Helpers
             row.AllowSelect = allowSelect;
             row.AllowFocus = allowFocus;
             row.HeadRow = headRow;
+            row.Hidden = hidden;
             return rowList;
         }
 
