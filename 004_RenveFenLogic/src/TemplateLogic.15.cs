@@ -45,7 +45,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // another model: copies Description/ConfiguratorUI/ConfiguratorFunctionArg/Menu/Context/Facility/Order/JurisCode, which neither RenveFen.Data.Classifier nor the 005 Classifier entity holds (TemplateLogic.cs copy: another model too)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Classifier classifier, LockInfo lockInfo, params string[] roles)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -65,19 +64,12 @@ namespace RenveFen.Logic
 
                 LogLogic.LogChange(db.TransactionID, dbClass.ClassifierID, lockInfo.UserID, dbClass, t =>
                 {
-                    t.Description = classifier.Description;
+                    t.ClassifierName = classifier.Name;
                     // Code and IsSystemClassifier are copied from the input, so a System
                     // Administrator can move a classifier into or out of the protected range, and
                     // later edits then follow the new values.
                     t.Code = classifier.Code;
                     t.IsSystemClassifier = classifier.IsSystemClassifier;
-                    t.ConfiguratorUI = classifier.ConfiguratorUI;
-                    t.ConfiguratorFunctionArg = classifier.ConfiguratorFunctionArg;
-                    t.Menu = classifier.Menu;
-                    t.Context = classifier.Context;
-                    t.Facility = classifier.Facility;
-                    t.Order = classifier.Order;
-                    t.JurisCode = classifier.JurisCode;
                 });
 
                 await db.SaveChangesAsync();
@@ -87,7 +79,6 @@ namespace RenveFen.Logic
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         /// <summary>
         /// The description and both journal values are overwritten as given, so null or empty input

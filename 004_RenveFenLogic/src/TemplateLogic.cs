@@ -54,7 +54,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: finds and updates the RenveFen.Data.Classifier DTO (by ClassifierId) in a db.Classifiers set; mended to the 005 db.Classifier entity and the DTO's ID, SetValues(classifier) would still copy nothing, as the DTO holds public fields (ID, Code, Name, IsSystemClassifier), not properties, and its Name is the entity's ClassifierName (TemplateLogic.15.cs copy: another model too)
+#if OTHER_VERSION // the copy built is TemplateLogic.15.cs (this one finds the RenveFen.Data.Classifier DTO by ClassifierId in a db.Classifiers set and SetValues(classifier) the DTO, whose public fields copy nothing onto the 005 entity)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             Data.Classifier existingClassifier = await db.Classifiers.FindAsync(classifier.ClassifierId);
