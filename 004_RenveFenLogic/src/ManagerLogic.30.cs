@@ -15,6 +15,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 
 namespace RenveFen.Logic
 {
@@ -235,7 +236,6 @@ ORDER BY AuditLog.AuditDate";
 			}
 		}
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.cs
 		public static async Task SwapAverageCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			Logger.TraceEnter(Tuple.Create("traceLevel", "1"));
@@ -248,14 +248,15 @@ ORDER BY AuditLog.AuditDate";
 					var erItem = DatabaseSelector.TrackERItem(db, erItemID);
 					var recalculateList = new List<ERItem>();
 
-					LogLogic.LogChange(db.TransactionID, erItem.ERItemID, lockInfo.UserID, erItem, x => x.UsesAverageRateApplication = !x.UsesAverageRateApplication);
+					LogLogic.LogChange(db.TransactionID, erItem.ERItemID, lockInfo.UserID, erItem, x => x.SwapAverage = !x.SwapAverage);
 					recalculateList.Add(erItem);
 
 					// The toggle is saved before recalculation so the recalculation reads the new
 					// average-rate flag.
 					await db.SaveChangesAsync();
 
-					await ManagerLogic.Recalculate(db, new List<ERItem>(), recalculateList, lockInfo);
+					// The built Recalculate (ManagerLogic.28.cs) takes the average-rate items first.
+					await ManagerLogic.Recalculate(db, recalculateList, new List<ERItem>(), lockInfo);
 				}
 				finally
 				{
@@ -273,7 +274,6 @@ ORDER BY AuditLog.AuditDate";
 				Logger.TraceLeave();
 			}
 		}
-#endif
 
 #if NOT_YET_COMPILING // another version: DatabaseSelector.EntityObjectCloner/VerifyReviewModifications, ERDetailTypes and Exception.GetDebugInfo exist nowhere; no other copy
 		public static async Task VerifyReview(IRenveFenDbContext db, Int32 erHeaderID, LockInfo lockInfo)

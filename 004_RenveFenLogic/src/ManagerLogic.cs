@@ -57,7 +57,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.30.cs (this one needs ManagerLogic.SwapCurrencies(item, source) and ERHeader.ExchangeRateSource of another model)
 		public static async Task SwapAverageCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
