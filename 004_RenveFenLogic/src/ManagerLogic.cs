@@ -13,6 +13,7 @@ using RenveFen.Utilities;
 using System.Threading.Tasks;
 using RenveFen.Data.Extensions;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
 using ERItem = RenveFen.Framework.Model.Entities.ERItem;
 using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 
@@ -33,7 +34,7 @@ namespace RenveFen.Logic
 		/// when the item's opening and closing rates differ. All four entities are logged before a
 		/// single save.
 		/// </summary>
-#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapOpeningCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -78,7 +79,7 @@ namespace RenveFen.Logic
 		/// Same as SwapOpeningCurrencies, except the lookup starts from the item's end date and
 		/// then uses that row's start date.
 		/// </summary>
-#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapClosingCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -107,27 +108,39 @@ namespace RenveFen.Logic
 		/// Swaps the header's from and to currencies first, then swaps every item under the header.
 		/// Only the header is logged here.
 		/// </summary>
-#if NOT_YET_COMPILING // another version: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item)/(item, source) exist nowhere; the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
 		public static async Task SwapBaseCurrencies(IRenveFenDbContext db, int erHeaderID, LockInfo lockInfo)
 		{
-			ERHeader header = DatabaseSelector.TrackERHeader(db, erHeaderID);
+			ERHeader header = await DatabaseSelector.TrackERHeader(db, erHeaderID);
 
-			var tempCurrency = header.FromCurrency;
-			header.FromCurrency = header.ToCurrency;
-			header.ToCurrency = tempCurrency;
+			var tempCurrency = header.OriginCurrencyID;
+			header.OriginCurrencyID = header.DestinationCurrencyID;
+			header.DestinationCurrencyID = tempCurrency;
 
 			var erItems = DatabaseSelector.SelectERItems(db, header.ERHeaderID);
 
 			foreach (var item in erItems)
 			{
-				SwapCurrencies(item, header.ExchangeRateSource);
+				SwapCurrencies(item);
 			}
 
 			LogLogic.LogChange(db.TransactionID, header.ERHeaderID, lockInfo.UserID, header);
 
 			await db.SaveChangesAsync();
 		}
-#endif
+
+		/// <summary>
+		/// Turns the direction of every rate the item holds, so that after its header's currencies
+		/// are swapped each rate still converts the same way (as ManagerLogic.7.cs's
+		/// SwitchERHeaderCurrencies does). A rate of zero is left unswapped. The 005 model keeps the
+		/// direction per rate in the item's swap flags and has no exchange-rate source, so the
+		/// source the other-model callers pass is not taken.
+		/// </summary>
+		private static void SwapCurrencies(ERItem item)
+		{
+			if (item.OpeningRate != 0) item.SwapOpening = !item.SwapOpening;
+			if (item.AverageRate != 0) item.SwapAverage = !item.SwapAverage;
+			if (item.ClosingRate != 0) item.SwapClosing = !item.SwapClosing;
+		}
 
 		/// <summary>
 		/// Sets the opening rate of an item and carries the change to neighbouring periods. Every
