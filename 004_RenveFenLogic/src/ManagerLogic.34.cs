@@ -223,7 +223,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Tax Years
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.2.cs
+#if OTHER_VERSION // another model (TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears); no copy of this member is built yet: the one that fits the 005 model is ManagerLogic.35.cs (NOT_YET_COMPILING)
         internal static async Task UpdateTaxYear(IRenveFenDbContext db, RenveFen.Data.TaxYear ty, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateTaxYear(IRenveFenDbContext, TaxYear, LockInfo)";

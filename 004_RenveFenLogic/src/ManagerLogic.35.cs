@@ -17,7 +17,7 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
-#if NOT_YET_COMPILING // another version: RenveFen.Data.TaxYear.MapToEntity(entity, decimals), CalculationItem.RecalculateForTaxYear(ty) and FetchHelper.SelectCalculationItem(db, id) exist nowhere; the other copies (ManagerLogic.2.cs: db.UpdateAsync, RenveFen*Helper caches; ManagerLogic.34.cs: TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears) are of other models too
+#if NOT_YET_COMPILING // RenveFen.Data.TaxYear.MapToEntity(entity, decimals) and CalculationItem.RecalculateForTaxYear(ty) exist nowhere, and what the latter sets on the CTL_C items cannot be told (ManagerLogic.7.cs's SaveTaxYear sets the items' DisplayText to the year's description, CTLLogic.13.cs names CTL_C items by the end year); the other copies (ManagerLogic.2.cs: db.UpdateAsync, RenveFen*Helper caches; ManagerLogic.34.cs: TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears) are of other models
         public static async Task UpdateTaxYear(
           IRenveFenDbContext db,
           RenveFen.Data.TaxYear ty,
@@ -39,7 +39,7 @@ namespace RenveFen.Logic
                 RenveFen.Logic.LogLogic.LogChange<RenveFen.Framework.Model.Entities.TaxYear>(db.TransactionID, (long)taxYear.TaxYearID, lockInfo.UserID, taxYear, x => ty.MapToEntity(x, percentageDecimalPlaces));
                 foreach (CalculationItem calculationItem in calculationItems)
                 {
-                    Func<CalculationItem, CalculationItem> fetch = x => FetchHelper.SelectCalculationItem(db, x.CalculationItemID);
+                    Func<CalculationItem, CalculationItem> fetch = x => DatabaseSelector.SelectCalculationItem(db, x.CalculationItemID);
                     Action<CalculationItem> action = x => x.RecalculateForTaxYear(ty);
                     calculationItem.ProxyWithCopyBack<CalculationItem>(fetch, action);
                 }
