@@ -28,7 +28,7 @@ namespace RenveFen.Logic
         /// when an average-rate item or an opening/closing-rate item touches it and the rate's
         /// currency pair matches the company's local and foreign currency, in either direction.
         /// </summary>
-        static async Task Recalculate(IRenveFenDbContext db, List<Entities.ERItem> aveList, List<Entities.ERItem> ocList, LockInfo lockInfo)
+        static async Task Recalculate(IRenveFenDbContext db, List<Entities.ERItem> ocList, List<Entities.ERItem> aveList, LockInfo lockInfo)
         {
             const string traceName = "Recalculate(IRenveFenDbContext, List`1, List`1, LockInfo)";
             var traceLevel = new[] { Tuple.Create("traceLevel", "2") };

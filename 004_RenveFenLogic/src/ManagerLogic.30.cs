@@ -255,8 +255,7 @@ ORDER BY AuditLog.AuditDate";
 					// average-rate flag.
 					await db.SaveChangesAsync();
 
-					// The built Recalculate (ManagerLogic.28.cs) takes the average-rate items first.
-					await ManagerLogic.Recalculate(db, recalculateList, new List<ERItem>(), lockInfo);
+					await ManagerLogic.Recalculate(db, new List<ERItem>(), recalculateList, lockInfo);
 				}
 				finally
 				{
