@@ -106,7 +106,7 @@ namespace RenveFen.Logic
             }
         }
 
-        private static async Task MapItems(IRenveFenDbContext db, int viewId, bool forPreviousYear, long ddtItemID, List<DTCInfo> dtItems, LockInfo lockInfo)
+        public static async Task MapItems(IRenveFenDbContext db, int viewId, bool forPreviousYear, long ddtItemID, List<DTCInfo> dtItems, LockInfo lockInfo)
         {
             LogAdapter.TraceEnter();
             try

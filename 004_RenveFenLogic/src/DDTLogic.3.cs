@@ -32,7 +32,7 @@ namespace RenveFen.Logic
             return result;
         }
 
-        private static async Task AddItem(
+        public static async Task AddItem(
             IRenveFenDbContext db,
             int calculationGroupId,
             int viewId,

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         /// together with user-created opening balances, resequence the remaining
         /// items, then recalculate DTC and the tax period's journals.
         /// </summary>
-        private static async Task DeleteOBItems(IRenveFenDbContext db, int calcHeaderID, List<long> currentItemIDs, LockInfo lockInfo)
+        public static async Task DeleteOBItems(IRenveFenDbContext db, int calcHeaderID, List<long> currentItemIDs, LockInfo lockInfo)
         {
             // The lock is taken before the try, so a failed lock attempt never reaches the finally
             // that removes a once-off lock.

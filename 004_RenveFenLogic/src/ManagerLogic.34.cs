@@ -21,7 +21,7 @@ namespace RenveFen.Logic
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Logger =
                 RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ManagerLogic));
 
-        internal static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
+        public static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateRates(IRenveFenDbContext, List`1, LockInfo)";
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
@@ -176,7 +176,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Reference Types
-        internal static async Task UpdateReferenceType(IRenveFenDbContext db, RenveFen.Data.ReferenceType rt,
+        public static async Task UpdateReferenceType(IRenveFenDbContext db, RenveFen.Data.ReferenceType rt,
             LockInfo lockInfo)
         {
             const string traceMethod = "UpdateReferenceType(IRenveFenDbContext, ReferenceType, LockInfo)";

@@ -45,7 +45,7 @@ namespace RenveFen.Logic {
         /// TargetCalculationStateName. An empty mask means nothing is missing, or the state check
         /// did not pass.
         /// </summary>
-        static async Task<CalculationApproval> CanApprove(IRenveFenDbContext db, int provHeaderID, string TargetCalculationStateName, LockInfo lockInfo) {
+        public static async Task<CalculationApproval> CanApprove(IRenveFenDbContext db, int provHeaderID, string TargetCalculationStateName, LockInfo lockInfo) {
             var approvalMask = default(CalculationApproval);
             var provHeader = await DatabaseSelector.SelectProvHeader(db, provHeaderID);
             var header = db.ProvHeader.Include(x => x.CalculationState).Single(ch => ch.ProvHeaderID == provHeaderID);

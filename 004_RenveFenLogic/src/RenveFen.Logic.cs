@@ -58,7 +58,7 @@ namespace RenveFen.Logic
             }
         }
 
-        private static async Task<string> GetAllReviewCommentXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
+        public static async Task<string> GetAllReviewCommentXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
         {
             (var sectionRows, var dataRows) = await CreateAllReviewCommentXML(db, trYearID, lockInfo);
             // The grid wraps section rows and data rows under one "u" element, written without

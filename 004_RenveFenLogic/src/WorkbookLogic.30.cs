@@ -92,7 +92,7 @@ namespace RenveFen.Logic
 
         #endregion
 
-        private async static Task SwapMappingSign(IRenveFenDbContext db, long mappingID, LockInfo lockInfo)
+        public async static Task SwapMappingSign(IRenveFenDbContext db, long mappingID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
             
