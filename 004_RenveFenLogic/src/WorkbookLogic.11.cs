@@ -19,6 +19,9 @@ using Company = RenveFen.Framework.Model.Entities.Company;
 using Currency = RenveFen.Data.Currency;
 using ProvHeader = RenveFen.Framework.Model.Entities.ProvHeader;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using User = RenveFen.Framework.Model.Entities.User;
+using Lock = RenveFen.Data.Lock;
+using Workbook = RenveFen.Data.Workbook;
 #pragma warning disable 1591
 
 namespace RenveFen.Logic
@@ -55,12 +58,12 @@ namespace RenveFen.Logic
                 //For prov header, get data from the prov ID's group tax period and get calc from there.
                 //Else use prov ID
                 var prevCalc = FetchHelper.SelectCalcHeaderEarliestPreviousApprovedByProvHeader(db, calculationID);
-                var taxPeriod = await db.SelectTaxPeriod(prevCalc.TaxPeriodId);
+                var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, prevCalc.TaxPeriodId);
                 provID = taxPeriod.TaxPeriodID;
             }
 
             // provID is used as a tax period ID from here on, whatever the calculation type.
-            var taxPeriodCurrent = await db.SelectTaxPeriod(provID);
+            var taxPeriodCurrent = await DatabaseSelector.SelectTaxPeriod(db, provID);
             var calculation = await db.SelectCalcHeaderByTaxPeriod(provID);
             var taxReturnYear = new TRYear();
             if (calculationType == CALCULATION_TYPE_TAXRETURN)
@@ -145,7 +148,7 @@ namespace RenveFen.Logic
             var lockedByMe = false;
             var userRoles = await AccessLogic.GetRolesForUser(db, lockInfo.UserID);
             var editable = false;
-            string lockInfomation = null;
+            RenveFen.Framework.Model.Entities.Lock lockInfomation = null;
             User user = null;
             var cfsEditable = await CTCLogic.GetCalculationEditableState(db, calculation.Id, userRoles);
             // Whether data may still be edited is passed as the negation of CalculationDataLocked.
@@ -201,7 +204,7 @@ namespace RenveFen.Logic
             }
             lockObj.LockInfo = lockInfoString;
             lockObj.LockExpiry = LockLogic.GetLockExpiry(lockInfomation);
-            var xLock = CopyFrom(lockObj, lockInfomation);
+            var xLock = InitHelper.CopyFrom(lockObj, lockInfomation);
             string verString=string.Empty;
             // TBVersions is a sequence string. For "1,2,3" with version 2 shown, the title gets
             // "(2 of 3)". When the latest version is shown, nothing is added.
@@ -254,27 +257,27 @@ namespace RenveFen.Logic
             };
 
             // The CurrentCalculation fields set above are passed with the calculation to CopyFrom.
-            var xCurrentCalculation = CopyFrom(currentCalculation, calculation);
-            var xTaxPeriod = CopyFrom(new Data.TaxPeriod(), taxPeriodCurrent);
-            var xTaxYear = CopyFrom(new Data.TaxYear(), taxYear);
-            var xTRYear = CopyFrom(new Data.TRYear(), taxReturnYear);
-            var xCompany = CopyFrom(new Data.Company(), company);
-            var xJournal = CopyFrom(new Journal(), journal);
+            var xCurrentCalculation = InitHelper.CopyFrom(currentCalculation, calculation);
+            var xTaxPeriod = InitHelper.CopyFrom(new Data.TaxPeriod(), taxPeriodCurrent);
+            var xTaxYear = InitHelper.CopyFrom(new Data.TaxYear(), taxYear);
+            var xTRYear = InitHelper.CopyFrom(new Data.TRYear(), taxReturnYear);
+            var xCompany = InitHelper.CopyFrom(new Data.Company(), company);
+            var xJournal = InitHelper.CopyFrom(new Journal(), journal);
 
             // The group list uses the "gl" element name.
             var xGroups = new XmlList(BaseName);
             foreach (var group in groups)
             {
-                var xGroup = CopyFrom(new Data.Group(), group);
+                var xGroup = InitHelper.CopyFrom(new Data.Group(), group);
                 xGroups.Add(xGroup);
             }
 
-            var xCTL = CopyFrom(new CTL(), ctl, ctlOB);
-            var xDDT = CopyFrom(new DDT(), ddt);
-            var xDisbs = CopyFrom(new DISBS(), disbs);
-            var xGLR = CopyFrom(new GLR(), glr);
-            var xLc = CopyFrom(new LocalCurrency(), lcCurr);
-            var xFc = CopyFrom(new FunctionalCurrency(), fcCurr);
+            var xCTL = InitHelper.CopyFrom(new CTL(), ctl, ctlOB);
+            var xDDT = InitHelper.CopyFrom(new DDT(), ddt);
+            var xDisbs = InitHelper.CopyFrom(new DISBS(), disbs);
+            var xGLR = InitHelper.CopyFrom(new GLR(), glr);
+            var xLc = InitHelper.CopyFrom(new LocalCurrency(), lcCurr);
+            var xFc = InitHelper.CopyFrom(new FunctionalCurrency(), fcCurr);
             var xwb = new Workbook { ID = wCache.WorkbookId };
 
             var wCells = new XmlList("wcl");
@@ -309,7 +312,7 @@ namespace RenveFen.Logic
             var wmList = new XmlList("wml");
             foreach (var wm in worksheetMappings)
             {
-                var wmData = CopyFrom(new Data.WorksheetMapping(), wm);
+                var wmData = InitHelper.CopyFrom(new Data.WorksheetMapping(), wm);
                 wmList.Add(wmData);
             }
 
@@ -317,13 +320,13 @@ namespace RenveFen.Logic
             var xTB = rulesState.Item2;
 
             //#ProvisionalArea
-            var xProvHeader = CopyFrom(new Data.ProvHeader(), provHeader);
+            var xProvHeader = InitHelper.CopyFrom(new Data.ProvHeader(), provHeader);
             // The provisional state and the editable flag are set after the copy so they take the
             // values worked out above.
             xProvHeader.StateName = provState.StateName;
             xProvHeader.Editable = editable;
-            var xProvTaxPeriod = CopyFrom(new Data.ProvTaxPeriod(), provTaxPeriod);
-            var xProvTaxYear = CopyFrom(new Data.ProvTaxYear(), provTaxYear);
+            var xProvTaxPeriod = InitHelper.CopyFrom(new Data.ProvTaxPeriod(), provTaxPeriod);
+            var xProvTaxYear = InitHelper.CopyFrom(new Data.ProvTaxYear(), provTaxYear);
             // Columns and rows stay empty. The grid only delivers styles and print settings.
             var reshapedList = new ColumnList();
             var newRowData = new RowList();

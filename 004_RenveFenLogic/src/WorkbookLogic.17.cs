@@ -96,7 +96,6 @@ namespace RenveFen.Logic {
             }
         }
 
-#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.8.cs
         /// <summary>
         /// Chooses the trial balance to compare with: the opening period's latest one when allowed
         /// and different, otherwise a given version, the previous version for -1, or the current
@@ -113,7 +112,7 @@ namespace RenveFen.Logic {
                 var compareToOpeningPeriod = false;
 
                 if (compareVersion == -1 && canCompareToPreviousPeriod) {
-                    var openingPeriodTrialBalance = await SelectLatestTrialBalanceByCalculationTypeAndID(db, calculationType, previousCalculationID);
+                    var openingPeriodTrialBalance = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, calculationType, previousCalculationID);
 
                     // Ensure this is not going to be a "compare to self" situation
                     if (openingPeriodTrialBalance.CreatedByUserID != 0 && Convert.ToBase64String(openingPeriodTrialBalance.OriginalFile) != Convert.ToBase64String(currentTrialBalance.OriginalFile)) {
@@ -149,7 +148,6 @@ namespace RenveFen.Logic {
                 return (compareVersion, compareTrialBalance, compareToOpeningPeriod);
             }
         }
-#endif
 
         public static async Task<Dictionary<int, string>> GetAllWorkbooksForCompany(IRenveFenDbContext db, int companyId) {
             using (var _ = logger.TraceDebugScope("CompanyID", companyId)) {

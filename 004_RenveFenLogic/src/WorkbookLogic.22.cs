@@ -18,7 +18,6 @@ namespace RenveFen.Logic
     public static partial class WorkbookLogic
     {
         #region GetMergedTrailBalanceInfo
-#if NOT_YET_COMPILING // written for another model: GridLogic, WorkbookDefinition, FindComparativeTB (only in WorkbookLogic.8.cs/.17.cs, other models too) and CalculationLogic.GetClosestApprovedAccrualCalculation exist nowhere; WorkbookLogic.8.cs's copy is another model as well
         /// <summary>
         /// Gets the merged comparison of the selected trial balance to the previous one
         /// and the version metadata
@@ -50,9 +49,9 @@ namespace RenveFen.Logic
 
             switch (calculationType)
             {
-                case GridLogic.CALCULATION_TYPE_ACCRUAL:
-                    TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calculationID);
-                    TaxPeriod taxPeriodPrevious = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, taxPeriod);
+                case CALCULATION_TYPE_ACCRUAL:
+                    RenveFen.Framework.Model.Entities.TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calculationID);
+                    RenveFen.Framework.Model.Entities.TaxPeriod taxPeriodPrevious = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, taxPeriod);
                     // Only a previous period in the same tax year, and not the period itself, can
                     // serve as the comparison; otherwise the description is left empty.
                     info.CanCompareToPreviousPeriod =
@@ -62,13 +61,13 @@ namespace RenveFen.Logic
                     else
                         info.PreviousPeriodDescription = string.Empty;
                     (compareVersion, compareTrialBalance, info.IsPreviousPeriodTBDifferent) = await FindComparativeTB(db,
-                        calculationType, calculationID, compareVersion, info.CanCompareToPreviousPeriod, sourceTrialBalance, taxPeriodPrevious.TaxPeriodID);
+                        calculationType, taxPeriodPrevious.TaxPeriodID, calculationID, info.CanCompareToPreviousPeriod, sourceTrialBalance, compareVersion);
                     break;
-                case GridLogic.CALCULATION_TYPE_PROVISIONAL:
-                    ProvHeader provHeader = await DatabaseSelector.SelectProvHeader(db, calculationID);
-                    ProvTaxPeriod provTaxPeriod = DatabaseSelector.SelectProvTaxPeriod(db, provHeader.ProvTaxPeriodID);
-                    ProvTaxPeriod provTaxPeriodPrevious = FetchHelper.SelectProvTaxPeriodPreviousByProvTaxPeriod(db, provHeader.ProvTaxPeriodID);
-                    ProvHeader provHeaderPrevious = DatabaseSelector.SelectProvHeaderLatestForProvTaxPeriod(db, provTaxPeriodPrevious.ProvTaxPeriodID);
+                case CALCULATION_TYPE_PROVISIONAL:
+                    RenveFen.Framework.Model.Entities.ProvHeader provHeader = await DatabaseSelector.SelectProvHeader(db, calculationID);
+                    RenveFen.Framework.Model.Entities.ProvTaxPeriod provTaxPeriod = DatabaseSelector.SelectProvTaxPeriod(db, provHeader.ProvTaxPeriodID);
+                    RenveFen.Framework.Model.Entities.ProvTaxPeriod provTaxPeriodPrevious = FetchHelper.SelectProvTaxPeriodPreviousByProvTaxPeriod(db, provHeader.ProvTaxPeriodID);
+                    RenveFen.Framework.Model.Entities.ProvHeader provHeaderPrevious = DatabaseSelector.SelectProvHeaderLatestForProvTaxPeriod(db, provTaxPeriodPrevious.ProvTaxPeriodID);
                     // Same rule as for accruals, applied to provisional tax years and periods; the
                     // previous header is the latest one of the previous period.
                     info.CanCompareToPreviousPeriod =
@@ -78,9 +77,9 @@ namespace RenveFen.Logic
                     else
                         info.PreviousPeriodDescription = string.Empty;
                     (compareVersion, compareTrialBalance, info.IsPreviousPeriodTBDifferent) = await FindComparativeTB(db,
-                        calculationType, calculationID, compareVersion, info.CanCompareToPreviousPeriod, sourceTrialBalance, provHeaderPrevious.ProvHeaderID);
+                        calculationType, provHeaderPrevious.ProvHeaderID, calculationID, info.CanCompareToPreviousPeriod, sourceTrialBalance, compareVersion);
                     break;
-                case GridLogic.CALCULATION_TYPE_TAXRETURN:
+                case CALCULATION_TYPE_TAXRETURN:
                     // Tax returns never compare with a previous period, only with an earlier
                     // version of the same calculation; -1 becomes the version before the source.
                     if (compareVersion == -1)
@@ -93,7 +92,7 @@ namespace RenveFen.Logic
                     {
                         compareVersion = 1; // No point to adjust
                     }
-                    TRYear year = DatabaseSelector.SelectTRYear(db, calculationID);
+                    RenveFen.Framework.Model.Entities.TRYear year = DatabaseSelector.SelectTRYear(db, calculationID);
                     CalcHeader calcHeader = await CalculationLogic.GetClosestApprovedAccrualCalculation(db, year.CompanyID, year.EndDate);
                     compareTrialBalance = DatabaseSelector.SelectTrialBalanceByCalculationTypeIDAndVersion(
                    db, calculationType, calculationID, compareVersion);
@@ -114,7 +113,7 @@ namespace RenveFen.Logic
             List<string[]> compMerge = FileUtils.ParseCsv(sourceTrialBalance.OriginalFile);
             // Rows are matched on the account number column; rows with an empty account number are
             // treated as having no key.
-            var merger = new Merger<string[], string>(originalData, compMerge, x => x[WorkbookDefinition.AccNoColIndex], x => string.IsNullOrEmpty(x));
+            var merger = new Merger<string[], string>(originalData, compMerge, x => x[sourceTrialBalance.KeyColumn], x => string.IsNullOrEmpty(x));
             var mergedData = merger.MergeData();
             // The keys of the second merge result are the positions of inserted rows, stored as a
             // sequence string on the result.
@@ -127,7 +126,6 @@ namespace RenveFen.Logic
             mergedTrialBalance.ComparedVersion = compareVersion;
             return (info, mergedTrialBalance);
         }
-#endif
 		#endregion
 
 		#region GetTrialBalance
@@ -151,7 +149,6 @@ namespace RenveFen.Logic
 		#endregion
 
 		#region GetTrialBalanceXML
-#if NOT_YET_COMPILING // CreateTrialBalanceXML: its copies (WorkbookLogic.8.cs, WorkbookLogic.11.cs) are written for other models (TrialBalanceResultBuilder; ManagerLogic.IsCBCValid, ProvHeaderLogic)
 		public static async Task<string> GetTrialBalanceXML(
             IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)
         {
@@ -163,7 +160,6 @@ namespace RenveFen.Logic
             xmlOut.Add(gridDefinition);
             return xmlOut.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
 		#endregion
 

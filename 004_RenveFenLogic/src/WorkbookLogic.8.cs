@@ -52,7 +52,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // TrialBalanceLogic (GetTrialBalanceSummary/GetTrialBalanceData) exists nowhere and MergedReport has no Title/Items/Columns/KeyPath (another copy: WorkbookLogic.17.cs, out)
+#if OTHER_VERSION // the copy built is WorkbookLogic.17.cs (this one calls TrialBalanceLogic, which exists nowhere, and reads MergedReport.Title/Items/Columns/KeyPath)
         static async Task<(int, MergedReport, bool)> FindComparativeTB(IRenveFenDbContext db, string calculationType, int calculationID, int compareVersion, bool canCompareToPreviousPeriod, MergedReport currentTrialBalance, int previousCalculationID)
         {
             var comparativeTBversion = -1;
@@ -179,7 +179,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // TrialBalanceLogic exists nowhere and TBVersionInfo has no Version/BaseVersion/CompareVersion/FinalTBVersion/Status (the copy in WorkbookLogic.22.cs is another model too, NOT_YET_COMPILING)
+#if OTHER_VERSION // the copy built is WorkbookLogic.22.cs (this one calls TrialBalanceLogic, which exists nowhere, and sets TBVersionInfo.Version/BaseVersion/CompareVersion/FinalTBVersion/Status)
         internal static async Task<(TBVersionInfo currentTB, TrialBalance compareTB)> GetMergedTrialBalanceInfo(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion)
         {
             var tbSummary = await TrialBalanceLogic.GetTrialBalanceSummary(db, calculationType, calculationID);
@@ -193,7 +193,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // TrialBalanceResultBuilder exists nowhere (another copy: WorkbookLogic.11.cs, out)
+#if OTHER_VERSION // the copy built is WorkbookLogic.11.cs (this one calls TrialBalanceResultBuilder, which exists nowhere)
         internal static async Task<GridResult> CreateTrialBalanceXML(IRenveFenDbContext db, string calculationType, int calculationID, int version, int compareVersion, LockInfo lockInfo)
         {
             var result = await TrialBalanceResultBuilder.CreateAsync(db, calculationType, calculationID, version, compareVersion, lockInfo);

@@ -35,6 +35,17 @@ namespace RenveFen.Framework.Model
         }
 
         [TraceLevel("1")]
+        public static CalcHeader SelectCalcHeaderEarliestPreviousApprovedByProvHeader(this IRenveFenDbContext db, int provHeaderId)
+        {
+            // The approved calculation is looked up for the company the provisional belongs to.
+            // Like SelectCalcHeaderForCompanyEarliestPreviousByEndDate, an empty CalcHeader comes
+            // back when none matches.
+            int companyId = db.ProvHeader.Where(x => x.ProvHeaderID == provHeaderId).Select(x => x.ProvTaxPeriod.ProvTaxYear.CompanyID).Single();
+
+            return SelectClosestPreviousApprovedCalcHeaderByProvHeader(db, provHeaderId, companyId) ?? new CalcHeader();
+        }
+
+        [TraceLevel("1")]
         public static CalcHeader SelectCalcHeaderForCompanyEarliestPreviousByEndDate(this IRenveFenDbContext db, int companyId, DateTime endDate)
         {
             // When no calculation ends on or before endDate, a new empty CalcHeader is returned
