@@ -25,6 +25,7 @@ namespace RenveFen.Logic
     {
         #region GetExportedWorkbook
 
+#if NOT_YET_COMPILING // written for another program (only copy): GetRenderedWorkbook(db, type, id, out Workbook), NoWorksheetsException, GetWorksheetSelectListForWorkbook, the static WaitOperationUpdateChannel.TaskUpdate and an ExportedWorkbookData with settable Data and a Worksheets list exist nowhere (the 002 DTO takes the bytes and protected-sheet failures in its constructor)
         public static async Task<ExportedWorkbookData> GetExportedWorkbook(
             IRenveFenDbContext db,
             string calculationType,
@@ -69,6 +70,7 @@ namespace RenveFen.Logic
                 exportedWorkbookData = null;
             }
         }
+#endif
 
         #endregion
 
@@ -181,6 +183,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // the copy built is WorkbookLogic.21.cs; this one (both overloads) reads MergedReportPreviewData.FinalLines/ProgressTotal/ProgressCurrent/ProgressPercentageComplete and calls GetLastRowWithData, ReportingWorksheetRow, SendProgressUpdateAsync/ProgressTask, MergeTextList, which exist nowhere
         public static async Task<MergedReportPreviewData> GetMergedReportPreview(
             IRenveFenDbContext db,
             bool sendProgressUpdates,
@@ -380,6 +383,9 @@ namespace RenveFen.Logic
                 false);
         }
 
+#endif
+
+#if NOT_YET_COMPILING // written for another program (only copy; no caller): MergedReport.WorksheetOrderPosition/RowFilterSheetName/CreatedDateTime, MergedReportRow, db.GetTable/MergedReports/MergedReportRows, RenderRowFilterReplaceLines, SuppressWorksheetEvents, WorkbookCacheHelper.SetRenderedWorkbookAsync and the static WaitOperationUpdateChannel.TaskUpdate exist nowhere
         /// <summary>
         /// Returns the ID of the newly inserted report. A re-save replaces the old report and its
         /// rows rather than updating them.
@@ -600,6 +606,8 @@ namespace RenveFen.Logic
 
             return mergedReportDTO.MergedReportID;
         }
+
+#endif
 
         #endregion
     }

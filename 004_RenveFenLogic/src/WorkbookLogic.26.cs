@@ -50,7 +50,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs), SetWorksheetReport (WorkbookLogic.30.cs) and UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs), none built yet: .32 dispatches to UpdateAllProvMappings/UpdateAllTRMappings/UpdateAllCalcMappings, whose copies that fit the model (WorkbookLogic.33.cs, WorkbookLogic_UpdateAllTRMappings.cs, WorkbookLogic.31.cs) wait on the owners' Update*Passthrough and Calculate* members
+#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, out: MergeWorkbook stands only in the other-version .6.cs/.7.cs pieces; it is called here with a WorksheetReport where it takes an Entities.MergedReport), SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport; called here with parameter names newWorksheetReport/newReportWorksheet/rendered it does not have) and UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs, out: its accrual branch waits on DTCLogic.UpdateMappedItemValuePassthrough, its provisional branch on the provisional layer)
         /// <summary>
         /// This method will await for AccessLogic.GetLockOrFail, then
         /// it will begin importing a merge using the specified parameters, then using

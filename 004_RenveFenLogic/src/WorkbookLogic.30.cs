@@ -23,7 +23,7 @@ namespace RenveFen.Logic
     {
         #region new API
 
-#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport (its copies WorkbookLogic.29.cs and .3.cs are written for other models) and UpdateWorkbook (.37/.38)
+#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport (its copies WorkbookLogic.29.cs and .3.cs are written for other models: MergedReport.TemplateType/OriginalFileType/PresentationFile..., CacheManager exist nowhere) and calls UpdateTask with parameter names stepMessage/progress (MeasuredWaitOperationTask.UpdateTask takes description/progressCurrentValue)
         /// <summary>
         /// Returns the merged report ID; the caller's lock is acquired first and fails the call if
         /// unavailable.

@@ -19,8 +19,8 @@ namespace RenveFen.Logic
 {
 	public static partial class WorkbookLogic
 	{
-		private static async Task UpdateAllMappingsAndRecalculate(IRenveFenDbContext db, string calculationType, int calculationID,
-			LockInfo lockInfo, MappingAlterations alteredMappings)
+		internal static async Task UpdateAllMappingsAndRecalculate(IRenveFenDbContext db, string calculationType, int calculationID,
+			LockInfo lockInfo, MappingAlterations alteredMappings = null)
 		{
 			// An UpdateAll request is passed on as a null alteredMappings, so the update methods
 			// below take their full-update path rather than an isolated one.

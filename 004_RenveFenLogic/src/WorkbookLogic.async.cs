@@ -225,7 +225,7 @@ namespace RenveFen.Logic {
 
 			var lockedByMe = false;
 
-			string lockInformation = null;
+			Entity.Lock lockInformation = null;
 			var user = default(Universal.User);
 
 			// Set default for editable
