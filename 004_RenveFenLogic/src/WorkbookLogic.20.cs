@@ -107,7 +107,7 @@ namespace RenveFen.Logic
                     currentMergedReport = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(
                         db,
                         calculationType,
-                        calculationId);
+                        calculationId) ?? new MergedReport();
                 }
                 else if (worksheetRow.HasValue)
                 {

@@ -1,0 +1,43 @@
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using Moq;
+using RenveFen.Framework.Cache;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Logic;
+using Xunit;
+
+namespace RenveFen.Tests.Logic
+{
+    public class WorkbookJobTests
+    {
+        // Workbook/PreviewWorksheetReportDuplicateCheck (WorkbookLogic.GetMergedReportDuplicateCheck): the saved
+        // report's rows are read back from its sheet and keyed on the report's key column; a key found twice in
+        // the sheet but only once in the new file is reported as a merge issue, a key matching one to one is not.
+        [Fact]
+        public async Task WorksheetReportDuplicateCheckReportsKeysThatLoseRows()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.MergedReport.Add(new MergedReport { MergedReportID = 1, CalculationType = "TP", CalculationID = 10, WorksheetRow = 3, SelectedColumns = "0,1", KeyColumn = 0 });
+            var workbook = new DevExpress.Spreadsheet.Workbook();
+            var sheet = workbook.Worksheets.Add("Data");
+            string[] keys = { "A1", "A1", "B2" };
+            for (int row = 0; row < keys.Length; row++)
+            {
+                sheet.Cells[row, 0].Value = keys[row];
+                sheet.Cells[row, 1].Value = row + 5;
+            }
+            var cache = new Mock<IWorkbookCache>();
+            cache.Setup(c => c.GetOrAddWorkbook("TP", 10)).ReturnsAsync(new RenderedWorkbookContainer(1, 0, new WorkbookCacheKey("TP", 10), 2, 4, workbook));
+            db.WorkbookCache = cache.Object;
+
+            var result = await WorkbookLogic.GetMergedReportDuplicateCheck(db, "TP", 10, null, 3, "Data", Encoding.UTF8.GetBytes("A1,9\nB2,7\nC3,1\n"));
+
+            Assert.Equal(new[] { "A1|5", "A1|6", "B2|7" }, result.OriginalLines.Select(l => string.Join("|", l)));
+            Assert.Equal(3, result.NewLines.Count);
+            var issue = Assert.Single(result.MergeIssues);
+            Assert.Equal("A1 0,1 0", issue.Key + " " + string.Join(",", issue.OriginalRows) + " " + string.Join(",", issue.NewRows));
+        }
+    }
+}
