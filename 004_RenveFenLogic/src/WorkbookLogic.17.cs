@@ -112,7 +112,7 @@ namespace RenveFen.Logic {
                 var compareToOpeningPeriod = false;
 
                 if (compareVersion == -1 && canCompareToPreviousPeriod) {
-                    var openingPeriodTrialBalance = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, calculationType, previousCalculationID);
+                    var openingPeriodTrialBalance = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, calculationType, previousCalculationID) ?? new MergedReport();
 
                     // Ensure this is not going to be a "compare to self" situation
                     if (openingPeriodTrialBalance.CreatedByUserID != 0 && Convert.ToBase64String(openingPeriodTrialBalance.OriginalFile) != Convert.ToBase64String(currentTrialBalance.OriginalFile)) {
