@@ -56,7 +56,7 @@ namespace RenveFen.Logic
 
                         // groupItems gains each new item below, so two items added in one call
                         // never get the same name.
-                        if (groupItems.Any(y => y.IncomeDesc == newName))
+                        if (groupItems.Any(y => y.DisplayText == newName))
                         {
                             cx++;
                             continue;
@@ -71,7 +71,7 @@ namespace RenveFen.Logic
                         x =>
                         {
                             x.CalculationGroupID = calculationGroupID;
-                            x.IncomeDesc = newName;
+                            x.DisplayText = newName;
                             // Sequence starts as the group ID and is only a placeholder;
                             // SequenceCalculationItems renumbers the whole group after the loop.
                             x.Sequence = calculationGroupID;
@@ -150,6 +150,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // another program: int.GetTRYearID/GetCalculationGroupID, DbSet.RemoveWhere, TRCTCWorksheetItem, ReportSettings and the worksheet-cell selectors (SelectTrCtcWorksheet, SelectWorkSheetCells, SelectReportSettings...) exist nowhere; no caller
         /// <summary>
         /// All IDs are taken to belong to one tax return and one group. Both are read from the
         /// first ID, and Single throws if a later ID is not in that group.
@@ -220,7 +221,9 @@ namespace RenveFen.Logic
             if (lockInfo.OnceOff)
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // another program: db.SelectCalculationGroupsCTCTaxReturnID, CalculationGroupCode, TRCTCItem.Sequence, worksheet-mapping selectors (SelectWorksheetMappings, SelectTrCtcWorksheet, SelectWorkSheetTasks...), AppConfiguration, SourceData exist nowhere; no caller
         /// <summary>
         /// Old mappings for every assessed-loss entry are always cleared first. A new mapping is
         /// made only when the source setting is not Current, a mapping-table row exists for the
@@ -273,7 +276,9 @@ namespace RenveFen.Logic
                 AppConfiguration.CompanyAssessableLossCellColumn, 0,
                 lockInfo);
         }
+#endif
 
+#if NOT_YET_COMPILING // SetState*/RevertToPreviousState/SetTaxRate: another program - CalculationStateLevels, AppEnum, AuditLogic, db.SelectCalculationStates exist nowhere; no caller
         public static async Task SetStateFinalised(IRenveFenDbContext db, int trYearId, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -441,6 +446,7 @@ namespace RenveFen.Logic
             // away.
             AuditLogic.TaxReturnSummaryDelete(db, trYearId);
         }
+#endif
 
         /// <summary>
         /// Only the one entry changes; its sibling category entries under the same item keep their
@@ -466,6 +472,7 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
+#if NOT_YET_COMPILING // another program: XmlDataGridMultiplePaste.ItemID exists nowhere (the cell's item key is another field here); no caller
         public static async Task SetSheetName(IRenveFenDbContext db, XmlDataGridMultiplePaste cell, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -485,5 +492,6 @@ namespace RenveFen.Logic
             if (lockInfo.OnceOff)
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
+#endif
     }
 }
