@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity.Migrations;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
@@ -65,7 +66,7 @@ namespace RenveFen.Logic {
                                     int decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);
                                     lastRoundedValue = Math.Round(previousTotal.Value, decimalPlaces);
 
-                                    InitHelper.ProxyWithCopyBack(previousTotal, rtl => CreateHelper.CopyRTLOBItem(rtl), rtl => InitHelper.CopyRTLOBItem(rtl));
+                                    InitHelper.ProxyWithCopyBack(previousTotal, rtl => rtl, rtl => db.RTLOBItem.AddOrUpdate(rtl));
                                 }
 
                                 previousTotal = null;

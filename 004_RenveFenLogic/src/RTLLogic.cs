@@ -1011,7 +1011,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Backup and Restore
-#if OTHER_VERSION // another copy of this member is meant to be built from RTLLogic.6.cs (listed out: waits on CreateHelper/InitHelper.CopyRTLOBItem)
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.6.cs
         public static async Task AddTaxYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
