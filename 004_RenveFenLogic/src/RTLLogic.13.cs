@@ -19,7 +19,6 @@ namespace RenveFen.Logic
 {
 	public static partial class RTLLogic
 	{
-#if NOT_YET_COMPILING // waits on RTLLogic._detachRTLItem (both copies, RTLLogic.cs and RTLLogic.14.cs, use change-tracking members declared nowhere)
 		/// <summary>
 		/// Renames the calculation items named in the pasted cells and returns the pasted names
 		/// that already exist in the same calculation group; those names are skipped only when the
@@ -106,7 +105,6 @@ namespace RenveFen.Logic
 				}
 			}
 		}
-#endif
 
 		/// <summary>
 		/// Rounds each pasted value to the configured decimal places and saves it only when it

@@ -11,6 +11,7 @@ using RenveFen.Logic.Global;
 namespace RenveFen.Logic {
   public static partial class RTLLogic {
 
+#if OTHER_VERSION // another change-tracking API (db._detachCalculationItem/_detachRTLItem/_detachCalcReviewComment extensions, CopyPropertiesTo, LogLogic.SelectRelatedRecords, CalcReviewComment.DetailID declared nowhere); the copy built is the one below, on the model of _detachCTLItem (ITLLogic.UpdateFunctions.cs)
     /// <summary>
     /// Detaches one calculation line of the period's schedule from the previous period. Returns the
     /// id of the new line, or the given id when nothing is copied.
@@ -84,6 +85,86 @@ namespace RenveFen.Logic {
         }
       }
     }
+#endif
 
+    /// <summary>
+    /// Detaches a calculation line of the period's RTL from the previous period, as _detachCTLItem
+    /// does for the CTL: when the previous period's matching line was user-created, every line of
+    /// its group gets a new calculation item, and this period's RTL items and review comments are
+    /// moved to it. Returns the new id of the given line, or the given id when nothing is copied.
+    /// </summary>
+    private static async Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo) {
+      await AccessLogic.GetLockOrFail(db, lockInfo);
+
+      var result = 0L;
+
+      try {
+        var rtlHeader = DatabaseSelector.SelectRTLHeader(db, rtlHeaderID);
+
+        var calculationItems = FetchHelper.SelectCalculationItemsRTLByRTLHeader(db, rtlHeaderID);
+        var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
+
+        var thisTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, rtlHeader.TaxPeriodID);
+        var lastTaxPeriod = FetchHelper.SelectTaxPeriodPreviousByTaxPeriod(db, thisTaxPeriod);
+        var lastRTLHeader = DatabaseSelector.SelectRTLHeaderByTaxPeriod(db, lastTaxPeriod.TaxPeriodID);
+
+        var lastCalculationItems = FetchHelper.SelectCalculationItemsRTLByRTLHeader(db, lastRTLHeader.RTLHeaderID);
+        var oldCalcItem = EnumerableFilter.FilterItem(lastCalculationItems, calculationItemID);
+
+        var rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeaderID);
+
+        var result2 = calculationItemID;
+
+        if (oldCalcItem.CreatedByUserID != 0) {
+          var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
+
+          foreach (var ci in itemsToBlock) {
+            ci.ProxyWithCopyBack(
+                x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
+                x => x.CreatedByUserID = lockInfo.UserID);
+
+            var newItem = db.CalculationItem.Create();
+            LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x => {
+              x.CalculationGroupID = ci.CalculationGroupID;
+              x.DisplayText = ci.DisplayText;
+              x.Sequence = ci.Sequence;
+              x.CreatedByUserID = lockInfo.UserID;
+            });
+
+            if (ci.CalculationItemID == calculationItemID) {
+              result2 = newItem.CalculationItemID;
+            }
+
+            var thisCalcItem = ci;
+            foreach (var item in rtlItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID)) {
+              item.ProxyWithCopyBack(
+                  x => DatabaseSelector.TrackRTLItem(db, x.RTLItemID),
+                  x => x.CalculationItemID = newItem.CalculationItemID);
+            }
+
+            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
+            foreach (var commentItem in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID)) {
+              commentItem.ProxyWithCopyBack(
+                  x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
+                  x => {
+                    if (x.CalculationItemID == thisCalcItem.CalculationItemID)
+                      x.CalculationItemID = newItem.CalculationItemID;
+                  });
+            }
+          }
+
+          db.SaveChanges();
+        }
+
+        result = result2;
+      }
+      finally {
+        if (lockInfo.OnceOff) {
+          await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+        }
+      }
+
+      return result;
+    }
   }
 }

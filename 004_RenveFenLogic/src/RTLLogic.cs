@@ -755,7 +755,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // CalculationItem.SearchValue, RTLItem.IsFixItem/RTLSection, InitHelper.ProxyWithCopyBackOnly/Require, LogLogic.LogAccess exist nowhere; the other copy (RTLLogic.14.cs) waits on db._detachCalculationItem/_detachCalcReviewComment, LogLogic.SelectRelatedRecords
+#if OTHER_VERSION // the copy built is RTLLogic.14.cs (this one reads CalculationItem.SearchValue, RTLItem.IsFixItem/RTLSection, InitHelper.ProxyWithCopyBackOnly/Require, LogLogic.LogAccess, which exist nowhere)
         private async static Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             RTLItem rtlItem;
@@ -795,7 +795,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTLLogic.13.cs (there under #if NOT_YET_COMPILING: waits on _detachRTLItem)
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> valueCheck = new List<string>();
