@@ -10,6 +10,10 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Data;
 using RenveFen.Utilities;
 using RenveFen.Logic.Calculations.Accrual.GLR;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using ControlledForeignCompanyCalculation = RenveFen.Framework.Model.Entities.ControlledForeignCompanyCalculation;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -91,7 +95,7 @@ namespace RenveFen.Logic
                     // Single requires the entity to belong to exactly one tax-payer group and
                     // throws otherwise.
                     var groupId = entityCompany.CompanyGroup.Single(x => x.Group.IsTaxPayer).GroupID;
-                    List<Company> divisionCompaniesOfSelectedEntity = db.Group.Include(x => x.CompanyGroup.Select(y => y.Company)).Single(x => x.GroupID == groupId).CompanyGroup.Select(x => x.Company).Where(x => x.Division == true).ToList();
+                    List<Company> divisionCompaniesOfSelectedEntity = db.Group.Include(x => x.CompanyGroup.Select(y => y.Company)).Single(x => x.GroupID == groupId).CompanyGroup.Select(x => x.Company).Where(x => x.IsDivision == true).ToList();
                     List<string> divisionsWithNoTaxPeriod = new List<string>();
                     List<CalcHeader> headerOfDivisions = new List<CalcHeader>();
                     foreach (Company division in divisionCompaniesOfSelectedEntity)
