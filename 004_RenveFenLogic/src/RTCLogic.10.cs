@@ -22,7 +22,6 @@ namespace RenveFen.Logic
     public static partial class RTCLogic
     {
 		#region RTC Transitional Credit Methods
-#if NOT_YET_COMPILING // waits on RTCLogic._detachCalculationItem (RTCLogic.11.cs copy needs copytargetignore and CalculationItem lock/status columns; RTCLogic.cs copy is another version)
 		public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> exceptionList = new List<string>();
@@ -77,7 +76,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)

@@ -94,7 +94,7 @@ namespace RenveFen.Logic
 
         #region CalcAsync
 
-#if NOT_YET_COMPILING // copytargetignore, CalculationItem.CalculationItemStatusID/CalculationItemLockID/CalculationItemLockedFlag exist nowhere
+#if OTHER_VERSION // copytargetignore, CalculationItem.CalculationItemStatusID/CalculationItemLockID/CalculationItemLockedFlag exist nowhere; the copy built is the one below, on the model of _detachCTLItem (ITLLogic.UpdateFunctions.cs)
         public static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int rtcHeaderID,
             long calculationItemID,
@@ -199,6 +199,109 @@ namespace RenveFen.Logic
             }
         }
 #endif
+
+        /// <summary>
+        /// Detaches a calculation item of the RTC from the previous calculation, as _detachCTLItem
+        /// does for the CTL: when the previous calculation's matching item was user-created, every
+        /// item of its group gets a new calculation item, and this calculation's RTC items,
+        /// comments, document links and review comments are moved to it. Returns the new id of the
+        /// given item, or the given id when nothing is copied.
+        /// </summary>
+        private static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
+            int rtcHeaderID,
+            long calculationItemID,
+            LockInfo lockInfo)
+        {
+            await AccessLogic.GetLockOrFail(db, lockInfo);
+
+            var result = 0L;
+
+            try
+            {
+                var rtcHeader = DatabaseSelector.SelectRTCHeader(db, rtcHeaderID);
+                var calcHeader = await DatabaseSelector.SelectCalcHeader(db, rtcHeader.CalcHeaderID);
+                var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeader.Id);
+                var previousRTCHeader = DatabaseSelector.SelectRTCHeaderByCalcHeader(db, previousCalcHeader.Id);
+
+                var calculationItems = FetchHelper.SelectCalculationItemsRTCByHeader(db, rtcHeaderID);
+                var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
+
+                var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsRTCByHeader(db, previousRTCHeader.RTCHeaderID), calculationItemID);
+
+                var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
+
+                var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTC");
+                var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+                var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+                var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+
+                var result2 = calculationItemID;
+
+                if (oldCalcItem.CreatedByUserID != 0)
+                {
+                    foreach (var ci in EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence))
+                    {
+                        ci.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
+                            x => x.CreatedByUserID = lockInfo.UserID);
+
+                        var newItem = db.CalculationItem.Create();
+                        LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                        {
+                            x.CalculationGroupID = ci.CalculationGroupID;
+                            x.DisplayText = ci.DisplayText;
+                            x.Sequence = ci.Sequence;
+                            x.CreatedByUserID = lockInfo.UserID;
+                        });
+
+                        if (ci.CalculationItemID == calculationItemID)
+                        {
+                            result2 = newItem.CalculationItemID;
+                        }
+
+                        var thisCalcItem = ci;
+                        foreach (var item in rtcItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID))
+                        {
+                            item.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackRTCItem(db, x.RTCItemID),
+                                x => x.CalculationItemID = newItem.CalculationItemID);
+                        }
+
+                        foreach (var comment in comments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
+                        {
+                            comment.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackCalcComment(db, x.Id),
+                                x => x.CalculationItemID = newItem.CalculationItemID);
+                        }
+
+                        foreach (var document in documents.Where(d => d.CalculationItemID == thisCalcItem.CalculationItemID))
+                        {
+                            document.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackCalcDocumentItem(db, x.Id),
+                                x => x.CalculationItemID = newItem.CalculationItemID);
+                        }
+
+                        foreach (var review in reviews.Where(r => r.CalculationItemID == thisCalcItem.CalculationItemID))
+                        {
+                            review.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
+                                x => x.CalculationItemID = newItem.CalculationItemID);
+                        }
+                    }
+
+                    db.SaveChanges();
+                }
+
+                result = result2;
+            }
+            finally
+            {
+                if (lockInfo.OnceOff)
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+            }
+
+            return result;
+        }
         #endregion CalcAsync
     }
 }

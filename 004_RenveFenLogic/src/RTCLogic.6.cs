@@ -57,7 +57,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on _detachCalculationItem (RTCLogic.11.cs, under NOT_YET_COMPILING: copytargetignore, CalculationItem.CalculationItemStatusID/LockID/LockedFlag) and RTCItem.WIP (exists nowhere); RTCLogic.cs copy is another program
+#if NOT_YET_COMPILING // waits on RTCItem.WIP (exists nowhere: which RTC items are work in progress cannot be derived); RTCLogic.cs copy is another program
         public static async Task DeleteItems(IRenveFenDbContext db, int taxPeriodID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
             using (Trace.TraceMethod(1))

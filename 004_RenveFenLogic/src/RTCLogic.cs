@@ -359,7 +359,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another version (CalculationItem.RTCItemID, LogDeletedDependency exist nowhere); the copy meant to build is RTCLogic.11.cs (waits on copytargetignore)
+#if OTHER_VERSION // another version (CalculationItem.RTCItemID, LogDeletedDependency exist nowhere); the copy built is RTCLogic.11.cs
         /// <summary>
         /// Removes the calculation item from the data model.
         /// </summary>
@@ -421,7 +421,7 @@ namespace RenveFen.Logic
 #endif
 
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.10.cs (there under #if NOT_YET_COMPILING: waits on _detachCalculationItem)
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
         /// <summary>
         /// Removes the selected calculation item from the data model in the edit section.
         /// </summary>
@@ -729,7 +729,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.6.cs (there under #if NOT_YET_COMPILING: waits on _detachCalculationItem, RTCItem.WIP)
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.6.cs (there under #if NOT_YET_COMPILING: waits on RTCItem.WIP)
         /// <summary>
         /// Deletes items of an RTCHeader
         /// </summary>
