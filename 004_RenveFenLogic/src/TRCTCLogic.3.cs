@@ -472,7 +472,7 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
-#if NOT_YET_COMPILING // another program: XmlDataGridMultiplePaste.ItemID exists nowhere (the cell's item key is another field here); no caller
+#if NOT_YET_COMPILING // another program: XmlDataGridMultiplePaste.ItemID exists nowhere; no caller
         public static async Task SetSheetName(IRenveFenDbContext db, XmlDataGridMultiplePaste cell, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
