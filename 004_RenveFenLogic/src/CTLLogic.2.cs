@@ -543,6 +543,7 @@ namespace RenveFen.Logic
                                         // and named after the group, item and line text built by
                                         // the caller.
                                         var JN_Group = db.CompanyJournal.Create();
+                                        db.CompanyJournal.Add(JN_Group);
                                         LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, item =>
                                         {
                                             item.IsSystem = true;
@@ -554,6 +555,7 @@ namespace RenveFen.Logic
                                         });
 
                                         TaxJournalItem JN_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_Item);
                                         // The journal line is tied to the period's header and to
                                         // the new company journal. It takes its GL accounts from
                                         // the CTL item's own company journal.

@@ -76,6 +76,7 @@ namespace RenveFen.Logic
 				if (JN_Group.CreatedByUserID == 0)
 				{
 					JN_Group = db.CompanyJournal.Create();
+					db.CompanyJournal.Add(JN_Group);
 					LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, o => {
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
@@ -127,7 +128,7 @@ namespace RenveFen.Logic
 				// entity is created below.
 				tiPrJnGrp = DatabaseSelector.TrackTaxJournalItem(db, tiPrJnGrp.TaxJournalItemID);
 				if (tiPrJnGrp.CreatedByUserID == 0)
-					tiPrJnGrp = db.TaxJournalItem.Create();
+					tiPrJnGrp = db.TaxJournalItem.Add(db.TaxJournalItem.Create());
 
 				LogLogic.LogChange(db.TransactionID, tiPrJnGrp.TaxJournalItemID, lockInfo.UserID, tiPrJnGrp, o => {
 								o.CompanyJournalID = JN_Group.CompanyJournalID;
@@ -176,6 +177,7 @@ namespace RenveFen.Logic
 				if (JN_Group.CreatedByUserID == 0)
 				{
 					JN_Group = db.CompanyJournal.Create();
+					db.CompanyJournal.Add(JN_Group);
 					LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, o => {
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
@@ -214,7 +216,7 @@ namespace RenveFen.Logic
 				bool newItem = tiPrJnGrp.CreatedByUserID == 0;
 				tiPrJnGrp = DatabaseSelector.TrackTaxJournalItem(db, tiPrJnGrp.TaxJournalItemID);
 				if (tiPrJnGrp.CreatedByUserID == 0)
-					tiPrJnGrp = db.TaxJournalItem.Create();
+					tiPrJnGrp = db.TaxJournalItem.Add(db.TaxJournalItem.Create());
 
 				LogLogic.LogChange(db.TransactionID, tiPrJnGrp.TaxJournalItemID, lockInfo.UserID, tiPrJnGrp, o => {
 								o.CompanyJournalID = JN_Group.CompanyJournalID;
@@ -251,6 +253,7 @@ namespace RenveFen.Logic
 				if (JN_Group.CreatedByUserID == 0)
 				{
 					JN_Group = db.CompanyJournal.Create();
+					db.CompanyJournal.Add(JN_Group);
 					LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, o => {
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
@@ -292,7 +295,7 @@ namespace RenveFen.Logic
 				bool newItem = tiCtdJnGrp.CreatedByUserID == 0;
 				tiCtdJnGrp = DatabaseSelector.TrackTaxJournalItem(db, tiCtdJnGrp.TaxJournalItemID);
 				if (tiCtdJnGrp.CreatedByUserID == 0)
-					tiCtdJnGrp = db.TaxJournalItem.Create();
+					tiCtdJnGrp = db.TaxJournalItem.Add(db.TaxJournalItem.Create());
 
 				LogLogic.LogChange(db.TransactionID, tiCtdJnGrp.TaxJournalItemID, lockInfo.UserID, tiCtdJnGrp, o => {
 								o.CompanyJournalID = JN_Group.CompanyJournalID;
@@ -335,6 +338,7 @@ namespace RenveFen.Logic
 				if (JN_Group.CreatedByUserID == 0)
 				{
 					JN_Group = db.CompanyJournal.Create();
+					db.CompanyJournal.Add(JN_Group);
 					LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, o => {
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
@@ -381,7 +385,7 @@ namespace RenveFen.Logic
 				bool newItem = tiCtaJnGrp.CreatedByUserID == 0;
 				tiCtaJnGrp = DatabaseSelector.TrackTaxJournalItem(db, tiCtaJnGrp.TaxJournalItemID);
 				if (tiCtaJnGrp.CreatedByUserID == 0)
-					tiCtaJnGrp = db.TaxJournalItem.Create();
+					tiCtaJnGrp = db.TaxJournalItem.Add(db.TaxJournalItem.Create());
 
 				LogLogic.LogChange(db.TransactionID, tiCtaJnGrp.TaxJournalItemID, lockInfo.UserID, tiCtaJnGrp, o => {
 								o.CompanyJournalID = JN_Group.CompanyJournalID;
@@ -417,6 +421,7 @@ namespace RenveFen.Logic
 				if (JN_Group.CreatedByUserID == 0)
 				{
 					JN_Group = db.CompanyJournal.Create();
+					db.CompanyJournal.Add(JN_Group);
 					LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, o => {
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
@@ -458,7 +463,7 @@ namespace RenveFen.Logic
 				bool newItem = tiJnGrp.CreatedByUserID == 0;
 				tiJnGrp = DatabaseSelector.TrackTaxJournalItem(db, tiJnGrp.TaxJournalItemID);
 				if (tiJnGrp.CreatedByUserID == 0)
-					tiJnGrp = db.TaxJournalItem.Create();
+					tiJnGrp = db.TaxJournalItem.Add(db.TaxJournalItem.Create());
 
 				LogLogic.LogChange(db.TransactionID, tiJnGrp.TaxJournalItemID, lockInfo.UserID, tiJnGrp, o => {
 								o.CompanyJournalID = JN_Group.CompanyJournalID;

@@ -36,6 +36,7 @@ namespace RenveFen.Logic
                 long documentID = 0;
                 int calcTypeID = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
                 CalcDocument newDocument = db.CalcDocument.Create();
+                db.CalcDocument.Add(newDocument);
                 // The log entry is keyed by the entity's Id and tagged with db.TransactionID.
                 // Entries from one call share that transaction ID.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
@@ -82,6 +83,7 @@ namespace RenveFen.Logic
 
                 // add the calculation document
                 CalcDocument newDocument = db.CalcDocument.Create();
+                db.CalcDocument.Add(newDocument);
                 // The new document is logged before the existing items are read and logged.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
                 {
@@ -114,6 +116,7 @@ namespace RenveFen.Logic
 
                 // add the calculation document item
                 CalcDocumentItem docItem = db.CalcDocumentItem.Create();
+                db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
 
@@ -154,6 +157,7 @@ namespace RenveFen.Logic
 
                 // add the calculation document item
                 CalcDocumentItem docItem = db.CalcDocumentItem.Create();
+                db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
 
@@ -191,6 +195,7 @@ namespace RenveFen.Logic
 
                 // add the calculation comment
                 CalcComment comm = db.CalcComment.Create();
+                db.CalcComment.Add(comm);
                 LogLogic.LogChange(db.TransactionID, comm.Id, lockInfo.UserID, comm, obj =>
                 {
 

@@ -46,6 +46,7 @@ namespace RenveFen.Logic
                 {
                     // Create new header
                     reviewComment = db.CalcReviewComment.Create();
+                    db.CalcReviewComment.Add(reviewComment);
                     LogLogic.LogChange(db.TransactionID, reviewComment.Id, lockInfo.UserID, reviewComment,
                         rc =>
                         {
@@ -69,6 +70,7 @@ namespace RenveFen.Logic
                 }
                 // Create comment item
                 CalcReviewCommentItem reviewCommentItem = db.CalcReviewCommentItem.Create();
+                db.CalcReviewCommentItem.Add(reviewCommentItem);
                 LogLogic.LogChange(db.TransactionID, reviewCommentItem.Id,lockInfo.UserID,  reviewCommentItem,
                     rci =>
                     {

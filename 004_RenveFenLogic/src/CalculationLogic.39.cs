@@ -1220,6 +1220,7 @@ namespace RenveFen.Logic
                     if (disbsItemE.CreatedByUserID == 0)
                     {
                         disbsItemE = db.DISBSItem.Create();
+                        db.DISBSItem.Add(disbsItemE);
                         LogLogic.LogChange(db.TransactionID, disbsItemE.DISBSItemID, lockInfo.UserID, disbsItemE, x =>
                         {
                             x.CalculationItem = disbsECalcItem;
@@ -2150,6 +2151,7 @@ namespace RenveFen.Logic
                     });
 
                     DISBSItem disbs_e_item = db.DISBSItem.Create();
+                    db.DISBSItem.Add(disbs_e_item);
                     LogLogic.LogChange(db.TransactionID, disbs_e_item.DISBSItemID, lockInfo.UserID, disbs_e_item, x =>
                     {
                         x.CalculationItem = disbs_e_calc_item;
@@ -2183,6 +2185,7 @@ namespace RenveFen.Logic
                     });
 
                     var disbs_e_item = db.DISBSItem.Create();
+                    db.DISBSItem.Add(disbs_e_item);
 
                     LogLogic.LogChange(db.TransactionID, disbs_e_item.DISBSItemID, lockInfo.UserID, disbs_e_item, x =>
                     {

@@ -107,6 +107,7 @@ namespace RenveFen.Logic
                         foreach (var ba in businessActivities)
                         {
                             var cba = db.CompanyBusinessActivity.Create();
+                            db.CompanyBusinessActivity.Add(cba);
                             // Fields are set inside LogChange so the values assigned are recorded
                             // in the change log for this user.
                             LogLogic.LogChange(db.TransactionID, cba.CompanyBusinessActivityID, lockInfo.UserID, cba, c =>

@@ -68,6 +68,7 @@ namespace RenveFen.Logic {
                 }
 
                 CompanyCurrency newCompanyCurrency = db.CompanyCurrency.Create();
+                db.CompanyCurrency.Add(newCompanyCurrency);
                 // The entry's fields are set inside the logged change, so a validation throw here
                 // stops before the forward recalculation runs.
                 LogLogic.LogChange(db.TransactionID, newCompanyCurrency.CompanyCurrencyID, lockInfo.UserID, newCompanyCurrency, c => {

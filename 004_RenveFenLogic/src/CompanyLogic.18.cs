@@ -203,6 +203,7 @@ namespace RenveFen.Logic
                 foreach (Group addGroup in addList)
                 {
                     CompanyGroup newCompanyGroup_add = db.CompanyGroup.Create();
+                    db.CompanyGroup.Add(newCompanyGroup_add);
 
                     LogLogic.LogChange(db.TransactionID, newCompanyGroup_add.CompanyGroupID, lockInfo.UserID, newCompanyGroup_add,
                        x =>
@@ -254,6 +255,7 @@ namespace RenveFen.Logic
                     // The CBC membership is always created when UseCBC is on, even when one
                     // already exists and was left in place above.
                     CompanyGroup newCompanyGroup = db.CompanyGroup.Create();
+                    db.CompanyGroup.Add(newCompanyGroup);
 
                     LogLogic.LogChange(db.TransactionID, newCompanyGroup.CompanyGroupID, lockInfo.UserID, newCompanyGroup,
                        x =>

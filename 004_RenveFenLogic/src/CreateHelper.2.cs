@@ -14,6 +14,7 @@ namespace RenveFen.Logic
             // Create only builds the instance from the set. The record is not added to the context
             // here, and the save flag is not read in this method.
             CTLOBItem entity = db.CTLOBItem.Create();
+            db.CTLOBItem.Add(entity);
             // The ID argument is read before the lambda runs, so it holds whatever the fresh
             // instance starts with, not a key assigned later on insert. All field assignments go
             // through LogChange so the log entry is written along with the values.
@@ -44,6 +45,7 @@ namespace RenveFen.Logic
             // A journal header carries only its calculation header link plus the lock stamps.
             // Lines are attached separately through CreateTaxJournalItem.
             TaxJournalHeader entity = db.TaxJournalHeader.Create();
+            db.TaxJournalHeader.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.TaxJournalHeaderID, lockInfo.UserID, entity, item =>
                 {
                     item.CalcHeaderID = calcHeaderID;
@@ -63,6 +65,7 @@ namespace RenveFen.Logic
             LockInfo lockInfo, bool save = false)
         {
             TaxJournalItem entity = db.TaxJournalItem.Create();
+            db.TaxJournalItem.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.TaxJournalHeaderID, lockInfo.UserID, entity, item =>
                 {
                     item.TaxJournalHeaderID = taxJournalHeaderID;
@@ -97,6 +100,7 @@ namespace RenveFen.Logic
             // Disclosure headers set only company, tax period and modification info. Unlike the
             // provision and journal records, no user or group company is stamped on them.
             DDTHeader entity = db.DDTHeader.Create();
+            db.DDTHeader.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.DDTHeaderID, lockInfo.UserID, entity, item =>
                 {
                     item.CompanyID = companyID;
@@ -109,6 +113,7 @@ namespace RenveFen.Logic
         public static DDTItem CreateDDTItem(IRenveFenDbContext db, int ddtViewId, int calculationGroupID, long calculationItemID, decimal currentYearValue, decimal? previousYearValue, decimal fcCurrentYearValue, decimal? fcPreviousYearValue, LockInfo lockInfo, bool save = false)
         {
             DDTItem entity = db.DDTItem.Create();
+            db.DDTItem.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.DDTItemID, lockInfo.UserID, entity, item =>
                 {
                     // ddtViewId is stored as the header ID, so the view identifier passed in must
@@ -132,6 +137,7 @@ namespace RenveFen.Logic
         public static DDTMapping CreateDDTMapping(IRenveFenDbContext db, int ddtViewId, long dtcItemID, long ddtItemID, LockInfo lockInfo, bool save = false)
         {
             DDTMapping entity = db.DDTMapping.Create();
+            db.DDTMapping.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.DDTMappingID, lockInfo.UserID, entity, item =>
                 {
                     // A mapping links one item to one DDT item under a header and carries no lock
@@ -149,6 +155,7 @@ namespace RenveFen.Logic
             // This follows the same shape as CreateDDTHeader, keeping balance sheet and deferred
             // tax views parallel per company and tax period.
             DISBSHeader entity = db.DISBSHeader.Create();
+            db.DISBSHeader.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.DISBSHeaderID, lockInfo.UserID, entity, item =>
                 {
                     item.CompanyID = companyID;
@@ -161,6 +168,7 @@ namespace RenveFen.Logic
         public static DISBSItem CreateDISBSItem(IRenveFenDbContext db, int disbsViewId, int calculationGroupID, long calculationItemID, decimal currentYearValue, decimal? previousYearValue, decimal fcCurrentYearValue, decimal? fcPreviousYearValue, LockInfo lockInfo, bool save = false)
         {
             DISBSItem entity = db.DISBSItem.Create();
+            db.DISBSItem.Add(entity);
             LogLogic.LogChange(db.TransactionID, entity.DISBSItemID, lockInfo.UserID, entity, item =>
                 {
                     // disbsViewId must be a DISBSHeader key, just as ddtViewId must be a DDTHeader

@@ -10,6 +10,7 @@ namespace RenveFen.Logic
             // DbSet.Create only builds the entity instance and does not add it to the set, so the
             // caller decides whether and when it is persisted.
             var glrItem = db.GLRItem.Create();
+            db.GLRItem.Add(glrItem);
 
             // The key is read here, before the delegate runs, so whatever value the new instance
             // holds at this point is what gets passed to LogChange.
@@ -41,6 +42,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.GLRMapping CreateGLRMapping(RenveFen.Framework.Model.IRenveFenDbContext db, int glrHeaderID, long glrItemID, long? disbsItemID, long? ddtItemID, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var glrMapping = db.GLRMapping.Create();
+            db.GLRMapping.Add(glrMapping);
 
             // The same pattern as CreateGLRItem: the key is read before any field is set, and the
             // fields are set only inside the delegate.
@@ -63,6 +65,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.CTLHeader CreateCTLHeader(RenveFen.Framework.Model.IRenveFenDbContext db, int companyID, int taxPeriodID, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var ctlHeader = db.CTLHeader.Create();
+            db.CTLHeader.Add(ctlHeader);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.CTLHeader>(db.TransactionID, ctlHeader.CTLHeaderID, lockInfo.UserID, ctlHeader, delegate (RenveFen.Framework.Model.Entities.CTLHeader o)
             {
@@ -80,6 +83,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.CTLItem CreateCTLItem(RenveFen.Framework.Model.IRenveFenDbContext db, int ctlHeaderID, int calculationGroupID, long? calculationItemID, int taxYearID, decimal value, decimal fcValue, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var ctlItem = db.CTLItem.Create();
+            db.CTLItem.Add(ctlItem);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.CTLItem>(db.TransactionID, ctlItem.CTLItemID, lockInfo.UserID, ctlItem, delegate (RenveFen.Framework.Model.Entities.CTLItem o)
             {
@@ -103,6 +107,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.RTCHeader CreateRTCHeader(RenveFen.Framework.Model.IRenveFenDbContext db, int calcHeaderID, decimal rpemRefined, decimal rpemUnrefined, decimal rpRefined, decimal rpUnrefined, decimal tcRefined, decimal tcUnrefined, decimal royaltyRefined, decimal royaltyUnrefined, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var rtcHeader = db.RTCHeader.Create();
+            db.RTCHeader.Add(rtcHeader);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTCHeader>(db.TransactionID, rtcHeader.RTCHeaderID, lockInfo.UserID, rtcHeader, delegate (RenveFen.Framework.Model.Entities.RTCHeader o)
             {
@@ -127,6 +132,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.RTCItem CreateRTCItem(RenveFen.Framework.Model.IRenveFenDbContext db, int rtcHeaderID, int calculationGroupID, long? calculationItemID, int? companyIncomeCategoryID, decimal calculationValue, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var rtcItem = db.RTCItem.Create();
+            db.RTCItem.Add(rtcItem);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTCItem>(db.TransactionID, rtcItem.RTCItemID, lockInfo.UserID, rtcItem, delegate (RenveFen.Framework.Model.Entities.RTCItem o)
             {
@@ -148,6 +154,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.RTLOBHeader CreateRTLOBHeader(RenveFen.Framework.Model.IRenveFenDbContext db, int companyID, bool accepted, int? lastAcceptedTaxYearID, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var rtlobHeader = db.RTLOBHeader.Create();
+            db.RTLOBHeader.Add(rtlobHeader);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTLOBHeader>(db.TransactionID, rtlobHeader.RTLOBHeaderID, lockInfo.UserID, rtlobHeader, delegate (RenveFen.Framework.Model.Entities.RTLOBHeader o)
             {
@@ -166,6 +173,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.RTLOBItem CreateRTLOBItem(RenveFen.Framework.Model.IRenveFenDbContext db, int rtlobHeaderID, int calculationGroupID, long? calculationItemID, int taxYearID, decimal value, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             var rtlobItem = db.RTLOBItem.Create();
+            db.RTLOBItem.Add(rtlobItem);
 
             LogLogic.LogChange<RenveFen.Framework.Model.Entities.RTLOBItem>(db.TransactionID, rtlobItem.RTLOBItemID, lockInfo.UserID, rtlobItem, delegate (RenveFen.Framework.Model.Entities.RTLOBItem o)
             {

@@ -24,6 +24,7 @@ namespace RenveFen.Logic
 		public static RTLHeader CreateRTLHeader(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.RTLHeader.Create();
+			db.RTLHeader.Add(result);
 			// The key is read from the freshly created entity before any field is set and before
 			// saving, so it holds the default value of its type, not a database-assigned ID.
 			LogLogic.LogChange(db.TransactionID, result.RTLHeaderID, lockInfo.UserID, result, new Action<RTLHeader>(oldRTLHeader =>
@@ -38,6 +39,7 @@ namespace RenveFen.Logic
 		public static RTLItem CreateRTLItem(IRenveFenDbContext db, int rtlHeaderID, int calculationGroupID, long? calculationItemID, int taxYearID, decimal value, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.RTLItem.Create();
+			db.RTLItem.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.RTLItemID, lockInfo.UserID, result, new Action<RTLItem>(oldRTLItem =>
 			{
 				oldRTLItem.RTLHeaderID = rtlHeaderID;
@@ -53,6 +55,7 @@ namespace RenveFen.Logic
 		public static CompanyIncomeCategory CreateCompanyIncomeCategory(IRenveFenDbContext db, int companyID, string categoryCode, string categoryDescription, int sequence, MineTypeEnum mineType, int mineNumber, bool isNewMine, bool isIsolated, bool? isRefined, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.CompanyIncomeCategory.Create();
+			db.CompanyIncomeCategory.Add(result);
 			// The key passed here is CompanyID, not a key of the category itself, read before the
 			// callback sets it.
 			LogLogic.LogChange(db.TransactionID, result.CompanyID, lockInfo.UserID, result, new Action<CompanyIncomeCategory>(oldCompanyIncomeCategory =>
@@ -74,6 +77,7 @@ namespace RenveFen.Logic
 		public static Company CreateCompany(IRenveFenDbContext db, string companyName, bool isForConsolidation, bool isForeign, bool isDivision, DateTime? acquisitionDate, DateTime? disposalDate, decimal inclusionPercentage, string companyReference, bool useCBC, int? taxJurisdictionID, int? incorporatedInID, int? classifierTemplateID, bool useRoyalty, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.Company.Create();
+			db.Company.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.CompanyID, lockInfo.UserID, result, new Action<Company>(oldCompany =>
 			{
 				oldCompany.CompanyName = companyName;
@@ -97,6 +101,7 @@ namespace RenveFen.Logic
 		public static CompanyCurrency CreateCompanyCurrency(IRenveFenDbContext db, int companyID, int sequence, bool changeLC, bool changeFC, bool changeHI, int currencyID, DateTime? startDate, DateTime? endDate, decimal? spotRate, bool implemented, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.CompanyCurrency.Create();
+			db.CompanyCurrency.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.CompanyCurrencyID, lockInfo.UserID, result, new Action<CompanyCurrency>(oldCompanyCurrency =>
 			{
 				oldCompanyCurrency.CompanyID = companyID;
@@ -117,6 +122,7 @@ namespace RenveFen.Logic
 		public static TaxPeriod CreateTaxPeriod(IRenveFenDbContext db, int taxYearID, string description, DateTime startDate, DateTime endDate, decimal taxRate, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.TaxPeriod.Create();
+			db.TaxPeriod.Add(result);
 			// TaxYearID is passed as the logged key, read before the callback assigns it.
 			LogLogic.LogChange(db.TransactionID, result.TaxYearID, lockInfo.UserID, result, new Action<TaxPeriod>(oldTaxPeriod =>
 			{
@@ -146,6 +152,7 @@ namespace RenveFen.Logic
 			}
 
 			var result = db.TaxYear.Create();
+			db.TaxYear.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.TaxYearID, lockInfo.UserID, result, new Action<TaxYear>(oldTaxYear =>
 			{
 				oldTaxYear.CompanyID = companyID;

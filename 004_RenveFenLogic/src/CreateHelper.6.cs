@@ -25,6 +25,7 @@ namespace RenveFen.Logic
             // The entity comes from the DbSet's Create, so it is not yet added to the context, and
             // its key still holds the default value when it is passed to LogChange below.
             ProvHeader newProvHeader = db.ProvHeader.Create();
+            db.ProvHeader.Add(newProvHeader);
 
             // The ID argument is read before the setter lambda runs and before any save. A
             // generated key is therefore not yet assigned when LogChange receives it.
@@ -62,6 +63,7 @@ namespace RenveFen.Logic
         public static ProvHeaderValue CreateProvHeaderValue(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, decimal accrualValue, decimal provisionalValue, decimal rebateValue, bool useInEstimate, LockInfo lockInfo, bool save = false)
         {
             ProvHeaderValue newProvHeaderValue = db.ProvHeaderValue.Create();
+            db.ProvHeaderValue.Add(newProvHeaderValue);
 
             LogLogic.LogChange(
                 db.TransactionID,
@@ -92,6 +94,7 @@ namespace RenveFen.Logic
         public static ProvHeaderCol CreateProvHeaderCol(IRenveFenDbContext db, int provHeaderID, int sequence, string description, LockInfo lockInfo, bool save = false)
         {
             ProvHeaderCol newProvHeaderCol = db.ProvHeaderCol.Create();
+            db.ProvHeaderCol.Add(newProvHeaderCol);
 
             LogLogic.LogChange(
                 db.TransactionID,
@@ -118,6 +121,7 @@ namespace RenveFen.Logic
         public static ProvHeaderColValue CreateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, int provEstimationTypeID, decimal value, LockInfo lockInfo, bool save = false)
         {
             ProvHeaderColValue newProvHeaderColValue = db.ProvHeaderColValue.Create();
+            db.ProvHeaderColValue.Add(newProvHeaderColValue);
 
             LogLogic.LogChange(
                 db.TransactionID,
@@ -145,6 +149,7 @@ namespace RenveFen.Logic
         public static ProvHeaderColValue CreateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, int provEstimationTypeID, decimal value, LockInfo lockInfo, string Section, bool save = false)
         {
             ProvHeaderColValue newProvHeaderColValue = db.ProvHeaderColValue.Create();
+            db.ProvHeaderColValue.Add(newProvHeaderColValue);
 
             LogLogic.LogChange(
                 db.TransactionID,
@@ -181,6 +186,7 @@ namespace RenveFen.Logic
             // LogChange. Setting the fields outside the lambda would keep those assignments out of
             // the change-logging step.
             CalculationTemplate newCalculationTemplate = db.CalculationTemplate.Create();
+            db.CalculationTemplate.Add(newCalculationTemplate);
 
             LogLogic.LogChange(
                 db.TransactionID,
@@ -228,6 +234,7 @@ namespace RenveFen.Logic
         )
         {
             CalculationGroup newCalculationGroup = db.CalculationGroup.Create();
+            db.CalculationGroup.Add(newCalculationGroup);
 
             LogLogic.LogChange(
                 db.TransactionID, 
@@ -277,6 +284,7 @@ namespace RenveFen.Logic
         )
         {
             CalculationItem newCalculationItem = db.CalculationItem.Create();
+            db.CalculationItem.Add(newCalculationItem);
 
             LogLogic.LogChange(
                 db.TransactionID,

@@ -34,6 +34,7 @@ namespace RenveFen.Logic
             // Create() only builds the entity; it is not added to the context here, and the save
             // flag is never read, so the caller must add and save it.
             var provCTCItem = db.ProvCTCItem.Create();
+            db.ProvCTCItem.Add(provCTCItem);
             // The key is read before any values are set, so a key the store generates on insert is
             // still at its default when passed to the change log.
             LogLogic.LogChange(db.TransactionID, provCTCItem.ProvCTCItemID, lockInfo.UserID, provCTCItem, x =>
@@ -63,6 +64,7 @@ namespace RenveFen.Logic
         public static ProvCTCLineMode CreateProvCTCLineMode(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, int calculationGroupID, long? calculationItemID, string lineMode, LockInfo lockInfo, bool save = false)
         {
             var provCTCLineMode = db.ProvCTCLineMode.Create();
+            db.ProvCTCLineMode.Add(provCTCLineMode);
             LogLogic.LogChange(db.TransactionID, provCTCLineMode.ProvCTCLineModeID, lockInfo.UserID, provCTCLineMode, x =>
             {
                 x.ProvHeaderID = provHeaderID;
@@ -93,6 +95,7 @@ namespace RenveFen.Logic
         {
 
             var provRTCGlobalValue = db.ProvRTCGlobalValue.Create();
+            db.ProvRTCGlobalValue.Add(provRTCGlobalValue);
             LogLogic.LogChange(db.TransactionID, provRTCGlobalValue.ProvRTCGlobalValueID, lockInfo.UserID, provRTCGlobalValue, x =>
             {
                 x.ProvHeaderID = provHeaderID;
@@ -128,6 +131,7 @@ namespace RenveFen.Logic
                 calculationItemID = calculationItem.CalculationItemID;
             }
             var provCTCItem = db.ProvRTCItem.Create();
+            db.ProvRTCItem.Add(provCTCItem);
             LogLogic.LogChange(db.TransactionID, provCTCItem.ProvRTCItemID, lockInfo.UserID, provCTCItem, x =>
             {
                 x.ProvHeaderID = provHeaderID;
@@ -149,6 +153,7 @@ namespace RenveFen.Logic
         public static ProvRTCLineMode CreateProvRTCLineMode(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, int calculationGroupID, long? calculationItemID, string lineMode, LockInfo lockInfo, bool save = false)
         {
             var provCTCLineMode = db.ProvRTCLineMode.Create();
+            db.ProvRTCLineMode.Add(provCTCLineMode);
             LogLogic.LogChange(db.TransactionID, provCTCLineMode.ProvRTCLineModeID, lockInfo.UserID, provCTCLineMode, x =>
             {
                 x.ProvHeaderID = provHeaderID;
@@ -170,6 +175,7 @@ namespace RenveFen.Logic
                         LockInfo lockInfo, bool save = false)
         {
             var mergedReport = db.MergedReport.Create();
+            db.MergedReport.Add(mergedReport);
             LogLogic.LogChange(db.TransactionID, mergedReport.MergedReportID, lockInfo.UserID, mergedReport, x =>
             {
                 x.CompanyID = companyID;

@@ -67,6 +67,7 @@ namespace RenveFen.Logic
                 foreach (var icItem in icItems)
                 {
                     var splitMapping = db.DISBSSplitMapping.Create();
+                    db.DISBSSplitMapping.Add(splitMapping);
                     // The new entity has not been saved, so its ID is still the default here.
                     LogLogic.LogChange(db.TransactionID, splitMapping.DISBSSplitMappingID, lockInfo.UserID, splitMapping, x =>
                     {

@@ -128,6 +128,7 @@ namespace RenveFen.Logic
             try
             {
                 var splitMappingItem = db.DISBSSplitMappingItem.Create();
+                db.DISBSSplitMappingItem.Add(splitMappingItem);
                 LogLogic.LogChange(db.TransactionID, splitMappingItem.DISBSSplitMappingItemID, lockInfo.UserID, splitMappingItem, x =>
                 {
                     x.CreatedByUserID = lockInfo.UserID;

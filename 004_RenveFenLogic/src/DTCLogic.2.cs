@@ -37,6 +37,7 @@ namespace RenveFen.Logic
             // The history row is only added to the context and never saved here. Its values are
             // set through LogChange so the creation is audited.
             var item = db.DTCHistory.Create();
+            db.DTCHistory.Add(item);
             LogLogic.LogChange<DTCHistory>(db.TransactionID, item.DTCHistoryID, lockInfo.UserID, item, (obj) =>
             {
                 obj.DTCItemID = dtcItemID;

@@ -66,6 +66,7 @@ namespace RenveFen.Logic
 
                     //Add a calc item:
                     CalculationItem newItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newItem);
                     LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
                     {
                         x.CalculationGroupID = calculationGroupID;
@@ -76,6 +77,7 @@ namespace RenveFen.Logic
                     // new item gets a position in the group's order.
                     ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
                     DTCItem newDTCItem = db.DTCItem.Create();
+                    db.DTCItem.Add(newDTCItem);
                     LogLogic.LogChange(db.TransactionID, newDTCItem.DTCItemID, lockInfo.UserID, newDTCItem, x =>
                     {
                         x.CalculationItemID = newItem.CalculationItemID;
@@ -125,6 +127,7 @@ namespace RenveFen.Logic
                         }
 
                         CalculationItem newItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newItem);
                         LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
                         {
                             x.CalculationGroupID = calculationGroupID;
@@ -135,6 +138,7 @@ namespace RenveFen.Logic
                         });
                         ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
                         DTCItem newDTCItem = db.DTCItem.Create();
+                        db.DTCItem.Add(newDTCItem);
                         LogLogic.LogChange(db.TransactionID, newDTCItem.DTCItemID, lockInfo.UserID, newDTCItem, x =>
                         {
                             x.CalculationItemID = newItem.CalculationItemID;

@@ -187,6 +187,7 @@ namespace RenveFen.Logic
                     foreach (var rec in companySortOrder)
                     {
                         var groupCompanyOrder = db.GroupCompanyOrder.Create();
+                        db.GroupCompanyOrder.Add(groupCompanyOrder);
 
                         LogLogic.LogChange(db.TransactionID, groupCompanyOrder.GroupID, lockInfo.UserID, groupCompanyOrder, o =>
                         {
@@ -213,6 +214,7 @@ namespace RenveFen.Logic
                         lastSequence++;
 
                         var groupCompanyOrder = db.GroupCompanyOrder.Create();
+                        db.GroupCompanyOrder.Add(groupCompanyOrder);
 
                         LogLogic.LogChange(db.TransactionID, groupCompanyOrder.GroupID, lockInfo.UserID, groupCompanyOrder, o =>
                         {

@@ -264,6 +264,7 @@ namespace RenveFen.Logic
 
                         // Create new Calc Item and set all identical properties to the Calc Item that's being saved
                         var newItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newItem);
                         LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
                         {
                             x.CalculationGroupID = ci.CalculationGroupID;

@@ -43,6 +43,7 @@ namespace RenveFen.Logic
                     foreach (var company in companies)
                     {
                         var newCompanyUserGroup = db.CompanyUserGroup.Create();
+                        db.CompanyUserGroup.Add(newCompanyUserGroup);
                         LogLogic.LogChange<CompanyUserGroup>(db.TransactionID, newCompanyUserGroup.CompanyUserGroupID, lockInfo.UserID, newCompanyUserGroup, id => { });
                     }
 
@@ -94,6 +95,7 @@ namespace RenveFen.Logic
                     foreach (var user in users)
                     {
                         var newUserUserGroup = db.UserUserGroup.Create();
+                        db.UserUserGroup.Add(newUserUserGroup);
                         LogLogic.LogChange<UserUserGroup>(db.TransactionID, newUserUserGroup.UserUserGroupID, lockInfo.UserID, newUserUserGroup, id => { });
                     }
 

@@ -203,6 +203,7 @@ ORDER BY AuditLog.AuditDate";
 					if (userSetting.CreatedByUserID == 0)
 					{
 						userSetting = db.UserSetting.Create();
+						db.UserSetting.Add(userSetting);
 					
 						// No reason to update if the setting is the same as what we have currently (i.e. default settings)
 					} else if (displayMode == userSetting.CalculationDisplayMode) {

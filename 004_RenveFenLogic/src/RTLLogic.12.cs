@@ -68,6 +68,7 @@ namespace RenveFen.Logic
 
                             });
                             var newCalcGroup = db.CalculationGroup.Create();
+                            db.CalculationGroup.Add(newCalcGroup);
                             LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, c =>
                             {
                                 c.DisplayText = calcGroup.DisplayText;

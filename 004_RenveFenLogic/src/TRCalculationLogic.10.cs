@@ -107,6 +107,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
                                 _.Code = code;
@@ -129,7 +130,7 @@ namespace RenveFen.Logic
                         await db.SaveChangesAsync();
 
                         if (trJournal.CreatedByUserID == 0)
-                            trJournal = db.TRJournalItem.Create();
+                            trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                         LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                         {
@@ -213,6 +214,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
                                 _.Code = code;
@@ -255,7 +257,7 @@ namespace RenveFen.Logic
                         trJournal = db.TrackTRJournalItem(trJournal.TRJournalItemID);
                         {
                             if (trJournal.CreatedByUserID == 0)
-                                trJournal = db.TRJournalItem.Create();
+                                trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                             LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                             {
@@ -319,6 +321,7 @@ namespace RenveFen.Logic
                         {
                             // Create A New Journal Entry
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
 
                             // Repot The Addition Of This New Journal Entry
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
@@ -339,7 +342,7 @@ namespace RenveFen.Logic
 
                         trJournal = db.TrackTRJournalItem(trJournal.TRJournalItemID);
                         if (trJournal.CreatedByUserID == 0)
-                            trJournal = db.TRJournalItem.Create();
+                            trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                         LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                         {
@@ -390,6 +393,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
                                 _.Code = code;
@@ -414,7 +418,7 @@ namespace RenveFen.Logic
 
                         trJournal = db.TrackTRJournalItem(trJournal.TRJournalItemID);
                         if (trJournal.CreatedByUserID == 0)
-                            trJournal = db.TRJournalItem.Create();
+                            trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                         LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                         {
@@ -467,6 +471,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
                                 _.Code = code;
@@ -491,7 +496,7 @@ namespace RenveFen.Logic
 
                         trJournal = db.TrackTRJournalItem(trJournal.TRJournalItemID);
                         if (trJournal.CreatedByUserID == 0)
-                            trJournal = db.TRJournalItem.Create();
+                            trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                         LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                         {
@@ -542,6 +547,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group, _ =>
                             {
                                 _.Code = code;
@@ -566,7 +572,7 @@ namespace RenveFen.Logic
 
                         trJournal = db.TrackTRJournalItem(trJournal.TRJournalItemID);
                         if (trJournal.CreatedByUserID == 0)
-                            trJournal = db.TRJournalItem.Create();
+                            trJournal = db.TRJournalItem.Add(db.TRJournalItem.Create());
 
                         LogLogic.LogChange(db.TransactionID, trJournal.TRJournalItemID, lockInfo.UserID, trJournal, _ =>
                         {

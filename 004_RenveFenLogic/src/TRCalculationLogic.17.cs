@@ -90,6 +90,7 @@ namespace RenveFen.Logic
                         // the journal group. An existing one below has its descriptive fields
                         // refreshed, while its TXB41JournalGroup is left as stored.
                         JN_Group = db.CompanyJournal.Create();
+                        db.CompanyJournal.Add(JN_Group);
                         LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                             jn =>
                             {
@@ -129,6 +130,7 @@ namespace RenveFen.Logic
                     if (trJournalItem.CreatedByUserID == 0)
                     {
                         trJournalItem = db.TRJournalItem.Create();
+                        db.TRJournalItem.Add(trJournalItem);
                     }
 
                     LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,
@@ -203,6 +205,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                                 jn =>
                                 {
@@ -259,6 +262,7 @@ namespace RenveFen.Logic
                         if (trJournalItem.CreatedByUserID == 0)
                         {
                             trJournalItem = db.TRJournalItem.Create();
+                            db.TRJournalItem.Add(trJournalItem);
                         }
 
                         LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,
@@ -293,6 +297,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                                 jn =>
                                 {
@@ -316,6 +321,7 @@ namespace RenveFen.Logic
                         if (trJournalItem.CreatedByUserID == 0)
                         {
                             trJournalItem = db.TRJournalItem.Create();
+                            db.TRJournalItem.Add(trJournalItem);
                         }
 
                         LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,
@@ -347,6 +353,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                                 jn =>
                                 {
@@ -390,6 +397,7 @@ namespace RenveFen.Logic
                         if (trJournalItem.CreatedByUserID == 0)
                         {
                             trJournalItem = db.TRJournalItem.Create();
+                            db.TRJournalItem.Add(trJournalItem);
                         }
 
                         LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,
@@ -424,6 +432,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                                 jn =>
                                 {
@@ -469,6 +478,7 @@ namespace RenveFen.Logic
                         if (trJournalItem.CreatedByUserID == 0)
                         {
                             trJournalItem = db.TRJournalItem.Create();
+                            db.TRJournalItem.Add(trJournalItem);
                         }
 
                         LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,
@@ -499,6 +509,7 @@ namespace RenveFen.Logic
                         if (JN_Group.CreatedByUserID == 0)
                         {
                             JN_Group = db.CompanyJournal.Create();
+                            db.CompanyJournal.Add(JN_Group);
                             LogLogic.LogChange(db.TransactionID, JN_Group.CompanyJournalID, lockInfo.UserID, JN_Group,
                                 jn =>
                                 {
@@ -541,6 +552,7 @@ namespace RenveFen.Logic
                         if (trJournalItem.CreatedByUserID == 0)
                         {
                             trJournalItem = db.TRJournalItem.Create();
+                            db.TRJournalItem.Add(trJournalItem);
                         }
 
                         LogLogic.LogChange(db.TransactionID, trJournalItem.TRJournalItemID, lockInfo.UserID, trJournalItem,

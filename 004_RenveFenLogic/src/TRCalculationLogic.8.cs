@@ -40,6 +40,7 @@ namespace RenveFen.Logic
                 long trDocumentID = 0;
                 var calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
                 var newTRDocument = db.TRDocument.Create();
+                db.TRDocument.Add(newTRDocument);
                 // The new row is filled inside the LogChange callback, so every field set there is
                 // recorded in the change log with this transaction.
                 LogLogic.LogChange(
@@ -94,6 +95,7 @@ namespace RenveFen.Logic
 
                 // Create Document
                 var newTRDocument = db.TRDocument.Create();
+                db.TRDocument.Add(newTRDocument);
                 LogLogic.LogChange(
                         db.TransactionID, newTRDocument.TRDocumentID, lockInfo.UserID,
                         newTRDocument,
@@ -140,6 +142,7 @@ namespace RenveFen.Logic
 
                 // Create Document Item
                 var newTRDocumentItem = db.TRDocumentItem.Create();
+                db.TRDocumentItem.Add(newTRDocumentItem);
                 // The new link is created after the old links are retired, so it is never among
                 // the links the loop changes.
                 LogLogic.LogChange(
@@ -188,6 +191,7 @@ namespace RenveFen.Logic
 
                 // Create Document Item
                 var newTRDocumentItem = db.TRDocumentItem.Create();
+                db.TRDocumentItem.Add(newTRDocumentItem);
                 LogLogic.LogChange(
                         db.TransactionID, newTRDocumentItem.TRDocumentItemID, lockInfo.UserID,
                         newTRDocumentItem,
@@ -232,6 +236,7 @@ namespace RenveFen.Logic
                 // Create Comment
                 var calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
                 var newTRComment = db.TRComment.Create();
+                db.TRComment.Add(newTRComment);
                 LogLogic.LogChange(
                         db.TransactionID, newTRComment.TRCommentID, lockInfo.UserID,
                         newTRComment,
@@ -275,6 +280,7 @@ namespace RenveFen.Logic
                 // Create Comment
                 var calcType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType);
                 var newTRComment = db.TRComment.Create();
+                db.TRComment.Add(newTRComment);
                 LogLogic.LogChange(
                         db.TransactionID, newTRComment.TRCommentID, lockInfo.UserID,
                         newTRComment,

@@ -62,6 +62,7 @@ namespace RenveFen.Logic
                 if (addNew)
                 {
                     reviewComment = db.TRReviewComment.Create();
+                    db.TRReviewComment.Add(reviewComment);
                     LogLogic.LogChange(db.TransactionID, reviewComment.TRReviewCommentID, lockInfo.UserID, reviewComment,
                         c =>
                         {
@@ -78,6 +79,7 @@ namespace RenveFen.Logic
                 }
 
                 TRReviewCommentItem reviewCommentItem = db.TRReviewCommentItem.Create();
+                db.TRReviewCommentItem.Add(reviewCommentItem);
 
                 LogLogic.LogChange(db.TransactionID, reviewCommentItem.TRReviewCommentItemID, lockInfo.UserID, reviewCommentItem,
                     rci =>

@@ -63,6 +63,7 @@ namespace RenveFen.Logic
 
                         // calculation item
                         CalculationItem newItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newItem);
                         // Each change goes through LogChange so the new values are recorded
                         // against this transaction and user while they are set.
                         LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x => {
@@ -81,6 +82,7 @@ namespace RenveFen.Logic
 
                         // transaction
                         TRDTCItem newTran = db.TRDTCItem.Create();
+                        db.TRDTCItem.Add(newTran);
                         LogLogic.LogChange(db.TransactionID, newTran.TRDTCItemID, lockInfo.UserID, newTran, x => {
                             // Amounts begin at zero rounded to the source company's transaction
                             // decimal places, and each Original field takes the same value, so
@@ -163,6 +165,7 @@ namespace RenveFen.Logic
                             }
                                                         
                             var newItem = db.CalculationItem.Create();
+                            db.CalculationItem.Add(newItem);
                             LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x => {
                                 x.CalculationGroupID = calculationGroupID;                            
                                 x.DisplayText = newItemDescription;
@@ -177,6 +180,7 @@ namespace RenveFen.Logic
 
                             // transaction
                             TRDTCItem newTran = db.TRDTCItem.Create();
+                            db.TRDTCItem.Add(newTran);
                             LogLogic.LogChange(db.TransactionID, newTran.TRDTCItemID, lockInfo.UserID, newTran, x => {
                                 x.OpeningCA = 0;
                                 x.OriginalOpeningCA = x.OpeningCA;

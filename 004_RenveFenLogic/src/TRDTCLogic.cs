@@ -177,6 +177,7 @@ namespace RenveFen.Logic
         public static TRDTCMapping AddDTMappingPassthrough(IRenveFenDbContext db, int trYearID, long trDTItemID, long trCTItemID, LockInfo lockInfo)
         {
             var map = db.TRDTCMapping.Create();
+            db.TRDTCMapping.Add(map);
             // Fields are set through the change log so the new mapping's initial values are
             // recorded in history.
             LogLogic.LogChange(db.TransactionID, map.TRDTCMappingID, lockInfo.UserID, map, item =>
@@ -219,6 +220,7 @@ namespace RenveFen.Logic
         private static void AddDTOperation(IRenveFenDbContext db, long trDTCItemID, int sequence, string operation, string journal, decimal? fromTD, decimal? toTD, decimal? fromRate, decimal? toRate, LockInfo lockInfo)
         {
             var hist = db.TRDTCHistory.Create();
+            db.TRDTCHistory.Add(hist);
             LogLogic.LogChange(db.TransactionID, hist.TRDTCHistoryID, lockInfo.UserID, hist, item =>
             {
                 item.TRDTCItemID = trDTCItemID;

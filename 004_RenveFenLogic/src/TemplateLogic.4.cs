@@ -53,6 +53,7 @@ namespace RenveFen.Logic
             try
             {
                 var calculationItem = db.CalculationItem.Create();
+                db.CalculationItem.Add(calculationItem);
                 // The item ID is read from a freshly created entity before it is saved, so the
                 // logged key is whatever Create gives it at this point.
                 LogLogic.LogChange(db.TransactionID, calculationItem.CalculationItemID, lockInfo.UserID, calculationItem,
