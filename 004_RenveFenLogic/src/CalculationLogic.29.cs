@@ -41,6 +41,10 @@ namespace RenveFen.Logic
                 // Entries from one call share that transaction ID.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
                 {
+                    obj.TaxPeriodId = taxPeriodId;
+                    obj.CalculationTypeId = calcTypeID;
+                    obj.FileName = fileName;
+                    obj.SupportingDocument = doc;
                 });
                 documentID = newDocument.Id;
                 return documentID;
@@ -87,6 +91,10 @@ namespace RenveFen.Logic
                 // The new document is logged before the existing items are read and logged.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
                 {
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.FileName = fileName;
+                    obj.SupportingDocument = doc;
                 });
 
                 // get the document items
@@ -119,7 +127,12 @@ namespace RenveFen.Logic
                 db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.Sequence = sequence.Value;
+                    obj.CalcDocumentId = newDocument.Id;
                 });
 
 
@@ -160,7 +173,11 @@ namespace RenveFen.Logic
                 db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.CalcDocumentId = calcDocumentID;
                 });
             }
             finally
@@ -198,7 +215,12 @@ namespace RenveFen.Logic
                 db.CalcComment.Add(comm);
                 LogLogic.LogChange(db.TransactionID, comm.Id, lockInfo.UserID, comm, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.CalcHeaderId = CalcHeaderId;
+                    obj.Comment = comment;
                 });
             }
             finally

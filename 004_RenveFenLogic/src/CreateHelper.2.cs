@@ -11,8 +11,8 @@ namespace RenveFen.Logic
         // Metodo per creare un record inserendo subito un record di log
         public static CTLOBItem CreateCTLOBItem(IRenveFenDbContext db, int ctlobHeaderID, int calculationGroupID, long? calculationItemID, int taxYearID, decimal value, decimal fcValue, LockInfo lockInfo, bool save = false)
         {
-            // Create only builds the instance from the set. The record is not added to the context
-            // here, and the save flag is not read in this method.
+            // Create only builds the instance from the set, so the record is added to the context
+            // here; with save true it is also saved before it is returned.
             CTLOBItem entity = db.CTLOBItem.Create();
             db.CTLOBItem.Add(entity);
             // The ID argument is read before the lambda runs, so it holds whatever the fresh
@@ -36,6 +36,7 @@ namespace RenveFen.Logic
                     // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
                     // item.Opzionale = ""; (no such field in the model)
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 

@@ -7,8 +7,8 @@ namespace RenveFen.Logic
     {
         public static RenveFen.Framework.Model.Entities.GLRItem CreateGLRItem(RenveFen.Framework.Model.IRenveFenDbContext db, int glrHeaderID, string accountNumber, string description, decimal originalAmount, decimal currentAmount, decimal fcOriginalAmount, decimal fcCurrentAmount, decimal capturedAmount, decimal fcCapturedAmount, int sequence, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
-            // DbSet.Create only builds the entity instance and does not add it to the set, so the
-            // caller decides whether and when it is persisted.
+            // DbSet.Create only builds the entity instance and does not add it to the set, so it is
+            // added here; the caller decides when it is saved.
             var glrItem = db.GLRItem.Create();
             db.GLRItem.Add(glrItem);
 
@@ -74,6 +74,7 @@ namespace RenveFen.Logic
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });
 
+            if (save) db.SaveChanges();
             return (ctlHeader);
         }
 
@@ -164,6 +165,7 @@ namespace RenveFen.Logic
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });
 
+            if (save) db.SaveChanges();
             return (rtlobHeader);
         }
 

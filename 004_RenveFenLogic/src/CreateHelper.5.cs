@@ -12,14 +12,13 @@ using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 namespace RenveFen.Logic
 {
 	/// <summary>
-	/// Each method creates a detached entity through the context set and leaves persisting to the
-	/// caller.
+	/// Each method creates an entity through the context set and adds it to the set; with save
+	/// true it is saved before it is returned, otherwise saving is left to the caller.
 	/// </summary>
 	internal static partial class CreateHelper
 	{
 		/// <summary>
-		/// The save flag is never read here; nothing in this method saves or adds the entity to its
-		/// set.
+		/// The entity is added to its set; with save true it is saved so its ID is set on return.
 		/// </summary>
 		public static RTLHeader CreateRTLHeader(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, bool save = false)
 		{
@@ -33,6 +32,7 @@ namespace RenveFen.Logic
 				oldRTLHeader.TaxPeriodID = taxPeriodID;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -71,6 +71,7 @@ namespace RenveFen.Logic
 				oldCompanyIncomeCategory.IsRefined = isRefined;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -116,6 +117,7 @@ namespace RenveFen.Logic
 				oldCompanyCurrency.Implemented = implemented;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -133,6 +135,7 @@ namespace RenveFen.Logic
 				oldTaxPeriod.TaxRate = taxRate;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -163,6 +166,7 @@ namespace RenveFen.Logic
 				oldTaxYear.DisplayOnly = displayOnly;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 	}

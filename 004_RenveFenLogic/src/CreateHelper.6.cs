@@ -17,12 +17,12 @@ namespace RenveFen.Logic
     {
         /// <summary>
         /// Builds a provisional tax header and sets its fields through LogLogic.LogChange under the
-        /// current transaction and lock user. The save flag is never read here, so nothing is
-        /// saved; the caller must add and save the entity.
+        /// current transaction and lock user. The entity is added to its set; the save flag is never
+        /// read here, so the caller must save it.
         /// </summary>
         public static ProvHeader CreateProvHeader(IRenveFenDbContext db, int provTaxPeriodID, int calculationStateID, DateTime? taxPeriodEndDate, int sequence, int? groupID, decimal estimatedTaxPayable, LockInfo lockInfo, bool save = false)
         {
-            // The entity comes from the DbSet's Create, so it is not yet added to the context, and
+            // The entity comes from the DbSet's Create and is added to the context at once, and
             // its key still holds the default value when it is passed to LogChange below.
             ProvHeader newProvHeader = db.ProvHeader.Create();
             db.ProvHeader.Add(newProvHeader);
@@ -111,12 +111,13 @@ namespace RenveFen.Logic
 #endif
                 });
 
+            if (save) db.SaveChanges();
             return newProvHeaderCol;
         }
 
         /// <summary>
-        /// Builds a value for a header column and estimation type. The save flag is not used, as in
-        /// the other builders.
+        /// Builds a value for a header column and estimation type. The save flag is not used
+        /// here.
         /// </summary>
         public static ProvHeaderColValue CreateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, int provEstimationTypeID, decimal value, LockInfo lockInfo, bool save = false)
         {
@@ -306,6 +307,7 @@ namespace RenveFen.Logic
 #endif
                 });
 
+            if (save) db.SaveChanges();
             return newCalculationItem;
         }
     }

@@ -31,8 +31,8 @@ namespace RenveFen.Logic
                 calculationItemID = calculationItem.CalculationItemID;
                 calculationItemSequence = calculationItem.Sequence;
             }
-            // Create() only builds the entity; it is not added to the context here, and the save
-            // flag is never read, so the caller must add and save it.
+            // Create() only builds the entity, so it is added to the context here; the save flag
+            // is never read, so the caller must save it.
             var provCTCItem = db.ProvCTCItem.Create();
             db.ProvCTCItem.Add(provCTCItem);
             // The key is read before any values are set, so a key the store generates on insert is

@@ -44,7 +44,7 @@ namespace RenveFen.Logic
                     {
                         var newCompanyUserGroup = db.CompanyUserGroup.Create();
                         db.CompanyUserGroup.Add(newCompanyUserGroup);
-                        LogLogic.LogChange<CompanyUserGroup>(db.TransactionID, newCompanyUserGroup.CompanyUserGroupID, lockInfo.UserID, newCompanyUserGroup, id => { });
+                        LogLogic.LogChange<CompanyUserGroup>(db.TransactionID, newCompanyUserGroup.CompanyUserGroupID, lockInfo.UserID, newCompanyUserGroup, id => { id.CompanyID = company.CompanyID; id.UserGroupID = userGroupID; });
                     }
 
                     await db.SaveChangesAsync();
@@ -96,7 +96,7 @@ namespace RenveFen.Logic
                     {
                         var newUserUserGroup = db.UserUserGroup.Create();
                         db.UserUserGroup.Add(newUserUserGroup);
-                        LogLogic.LogChange<UserUserGroup>(db.TransactionID, newUserUserGroup.UserUserGroupID, lockInfo.UserID, newUserUserGroup, id => { });
+                        LogLogic.LogChange<UserUserGroup>(db.TransactionID, newUserUserGroup.UserUserGroupID, lockInfo.UserID, newUserUserGroup, id => { id.UserID = user.ID; id.UserGroupID = userGroupID; });
                     }
 
                     // A single save writes all links from the loop together.

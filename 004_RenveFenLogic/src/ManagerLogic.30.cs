@@ -214,7 +214,7 @@ ORDER BY AuditLog.AuditDate";
 
 					// The change goes through the change log so the audit entry and the new value
 					// are recorded together.
-					LogLogic.LogChange(db.TransactionID, userSetting.UserSettingID, lockInfo.UserID, userSetting, x => x.CalculationDisplayMode = displayMode);
+					LogLogic.LogChange(db.TransactionID, userSetting.UserSettingID, lockInfo.UserID, userSetting, x => { x.UserID = userId; x.CalculationDisplayMode = displayMode; });
 
 					await db.SaveChangesAsync();
 				}

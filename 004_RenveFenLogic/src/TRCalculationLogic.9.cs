@@ -66,6 +66,10 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, reviewComment.TRReviewCommentID, lockInfo.UserID, reviewComment,
                         c =>
                         {
+                            c.TRYearID = trYearID;
+                            c.CalculationTypeID = calcType.CalculationTypeID;
+                            c.CalculationGroupID = calculationGroupID;
+                            c.CalculationItemID = calculationItemID;
                         });
                 }
 
@@ -84,6 +88,9 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, reviewCommentItem.TRReviewCommentItemID, lockInfo.UserID, reviewCommentItem,
                     rci =>
                     {
+                        rci.TRReviewCommentID = reviewComment.TRReviewCommentID;
+                        rci.Sequence = sequence;
+                        rci.Comment = comment;
                     });
             }
             finally

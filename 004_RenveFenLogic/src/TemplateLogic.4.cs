@@ -41,7 +41,7 @@ namespace RenveFen.Logic
         #region CalculationItem
 
         /// <summary>
-        /// Creates a new calculation item with only its display text and audit fields set. The
+        /// Creates a new calculation item in the group with only its display text and audit fields set. The
         /// group is then resequenced so that sequence numbers stay consistent.
         /// </summary>
         public async static Task AddCalculationItem(IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
@@ -59,6 +59,7 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, calculationItem.CalculationItemID, lockInfo.UserID, calculationItem,
                     x =>
                     {
+                        x.CalculationGroupID = calculationGroupID;
                         x.DisplayText = displayText;
                         x.ModifiedByUserID = lockInfo.UserID;
                         x.DateModified = DateTime.Now;
