@@ -41,8 +41,8 @@ namespace RenveFen.Logic
         #region CalculationItem
 
         /// <summary>
-        /// Creates a new calculation item in the group with only its display text and audit fields set. The
-        /// group is then resequenced so that sequence numbers stay consistent.
+        /// Creates a new calculation item in the group with only its display text and audit fields
+        /// set. The group is then resequenced so that sequence numbers stay consistent.
         /// </summary>
         public async static Task AddCalculationItem(IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
         {
