@@ -36,10 +36,15 @@ namespace RenveFen.Logic
                 long documentID = 0;
                 int calcTypeID = DatabaseSelector.SelectCalculationTypeByCode(db, calculationType).CalculationTypeID;
                 CalcDocument newDocument = db.CalcDocument.Create();
+                db.CalcDocument.Add(newDocument);
                 // The log entry is keyed by the entity's Id and tagged with db.TransactionID.
                 // Entries from one call share that transaction ID.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
                 {
+                    obj.TaxPeriodId = taxPeriodId;
+                    obj.CalculationTypeId = calcTypeID;
+                    obj.FileName = fileName;
+                    obj.SupportingDocument = doc;
                 });
                 documentID = newDocument.Id;
                 return documentID;
@@ -82,9 +87,14 @@ namespace RenveFen.Logic
 
                 // add the calculation document
                 CalcDocument newDocument = db.CalcDocument.Create();
+                db.CalcDocument.Add(newDocument);
                 // The new document is logged before the existing items are read and logged.
                 LogLogic.LogChange(db.TransactionID, newDocument.Id, lockInfo.UserID, newDocument, obj =>
                 {
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.FileName = fileName;
+                    obj.SupportingDocument = doc;
                 });
 
                 // get the document items
@@ -114,9 +124,15 @@ namespace RenveFen.Logic
 
                 // add the calculation document item
                 CalcDocumentItem docItem = db.CalcDocumentItem.Create();
+                db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.Sequence = sequence.Value;
+                    obj.CalcDocumentId = newDocument.Id;
                 });
 
 
@@ -154,9 +170,14 @@ namespace RenveFen.Logic
 
                 // add the calculation document item
                 CalcDocumentItem docItem = db.CalcDocumentItem.Create();
+                db.CalcDocumentItem.Add(docItem);
                 LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.CalcDocumentId = calcDocumentID;
                 });
             }
             finally
@@ -191,9 +212,15 @@ namespace RenveFen.Logic
 
                 // add the calculation comment
                 CalcComment comm = db.CalcComment.Create();
+                db.CalcComment.Add(comm);
                 LogLogic.LogChange(db.TransactionID, comm.Id, lockInfo.UserID, comm, obj =>
                 {
-
+                    obj.TaxPeriodId = taxPeriodID;
+                    obj.CalculationTypeId = calcType;
+                    obj.CalculationGroupID = calculationGroupID;
+                    obj.CalculationItemID = calculationItemID;
+                    obj.CalcHeaderId = CalcHeaderId;
+                    obj.Comment = comment;
                 });
             }
             finally

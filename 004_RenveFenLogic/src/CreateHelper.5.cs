@@ -12,18 +12,18 @@ using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 namespace RenveFen.Logic
 {
 	/// <summary>
-	/// Each method creates a detached entity through the context set and leaves persisting to the
-	/// caller.
+	/// Each method creates an entity through the context set and adds it to the set; with save
+	/// true it is saved before it is returned, otherwise saving is left to the caller.
 	/// </summary>
 	internal static partial class CreateHelper
 	{
 		/// <summary>
-		/// The save flag is never read here; nothing in this method saves or adds the entity to its
-		/// set.
+		/// The entity is added to its set; with save true it is saved so its ID is set on return.
 		/// </summary>
 		public static RTLHeader CreateRTLHeader(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.RTLHeader.Create();
+			db.RTLHeader.Add(result);
 			// The key is read from the freshly created entity before any field is set and before
 			// saving, so it holds the default value of its type, not a database-assigned ID.
 			LogLogic.LogChange(db.TransactionID, result.RTLHeaderID, lockInfo.UserID, result, new Action<RTLHeader>(oldRTLHeader =>
@@ -32,12 +32,14 @@ namespace RenveFen.Logic
 				oldRTLHeader.TaxPeriodID = taxPeriodID;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
 		public static RTLItem CreateRTLItem(IRenveFenDbContext db, int rtlHeaderID, int calculationGroupID, long? calculationItemID, int taxYearID, decimal value, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.RTLItem.Create();
+			db.RTLItem.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.RTLItemID, lockInfo.UserID, result, new Action<RTLItem>(oldRTLItem =>
 			{
 				oldRTLItem.RTLHeaderID = rtlHeaderID;
@@ -53,6 +55,7 @@ namespace RenveFen.Logic
 		public static CompanyIncomeCategory CreateCompanyIncomeCategory(IRenveFenDbContext db, int companyID, string categoryCode, string categoryDescription, int sequence, MineTypeEnum mineType, int mineNumber, bool isNewMine, bool isIsolated, bool? isRefined, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.CompanyIncomeCategory.Create();
+			db.CompanyIncomeCategory.Add(result);
 			// The key passed here is CompanyID, not a key of the category itself, read before the
 			// callback sets it.
 			LogLogic.LogChange(db.TransactionID, result.CompanyID, lockInfo.UserID, result, new Action<CompanyIncomeCategory>(oldCompanyIncomeCategory =>
@@ -68,12 +71,14 @@ namespace RenveFen.Logic
 				oldCompanyIncomeCategory.IsRefined = isRefined;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
 		public static Company CreateCompany(IRenveFenDbContext db, string companyName, bool isForConsolidation, bool isForeign, bool isDivision, DateTime? acquisitionDate, DateTime? disposalDate, decimal inclusionPercentage, string companyReference, bool useCBC, int? taxJurisdictionID, int? incorporatedInID, int? classifierTemplateID, bool useRoyalty, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.Company.Create();
+			db.Company.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.CompanyID, lockInfo.UserID, result, new Action<Company>(oldCompany =>
 			{
 				oldCompany.CompanyName = companyName;
@@ -97,6 +102,7 @@ namespace RenveFen.Logic
 		public static CompanyCurrency CreateCompanyCurrency(IRenveFenDbContext db, int companyID, int sequence, bool changeLC, bool changeFC, bool changeHI, int currencyID, DateTime? startDate, DateTime? endDate, decimal? spotRate, bool implemented, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.CompanyCurrency.Create();
+			db.CompanyCurrency.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.CompanyCurrencyID, lockInfo.UserID, result, new Action<CompanyCurrency>(oldCompanyCurrency =>
 			{
 				oldCompanyCurrency.CompanyID = companyID;
@@ -111,12 +117,14 @@ namespace RenveFen.Logic
 				oldCompanyCurrency.Implemented = implemented;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
 		public static TaxPeriod CreateTaxPeriod(IRenveFenDbContext db, int taxYearID, string description, DateTime startDate, DateTime endDate, decimal taxRate, LockInfo lockInfo, bool save = false)
 		{
 			var result = db.TaxPeriod.Create();
+			db.TaxPeriod.Add(result);
 			// TaxYearID is passed as the logged key, read before the callback assigns it.
 			LogLogic.LogChange(db.TransactionID, result.TaxYearID, lockInfo.UserID, result, new Action<TaxPeriod>(oldTaxPeriod =>
 			{
@@ -127,6 +135,7 @@ namespace RenveFen.Logic
 				oldTaxPeriod.TaxRate = taxRate;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -146,6 +155,7 @@ namespace RenveFen.Logic
 			}
 
 			var result = db.TaxYear.Create();
+			db.TaxYear.Add(result);
 			LogLogic.LogChange(db.TransactionID, result.TaxYearID, lockInfo.UserID, result, new Action<TaxYear>(oldTaxYear =>
 			{
 				oldTaxYear.CompanyID = companyID;
@@ -156,6 +166,7 @@ namespace RenveFen.Logic
 				oldTaxYear.DisplayOnly = displayOnly;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 	}

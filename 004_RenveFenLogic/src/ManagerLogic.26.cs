@@ -43,7 +43,8 @@ namespace RenveFen.Logic
                     foreach (var company in companies)
                     {
                         var newCompanyUserGroup = db.CompanyUserGroup.Create();
-                        LogLogic.LogChange<CompanyUserGroup>(db.TransactionID, newCompanyUserGroup.CompanyUserGroupID, lockInfo.UserID, newCompanyUserGroup, id => { });
+                        db.CompanyUserGroup.Add(newCompanyUserGroup);
+                        LogLogic.LogChange<CompanyUserGroup>(db.TransactionID, newCompanyUserGroup.CompanyUserGroupID, lockInfo.UserID, newCompanyUserGroup, id => { id.CompanyID = company.CompanyID; id.UserGroupID = userGroupID; });
                     }
 
                     await db.SaveChangesAsync();
@@ -94,7 +95,8 @@ namespace RenveFen.Logic
                     foreach (var user in users)
                     {
                         var newUserUserGroup = db.UserUserGroup.Create();
-                        LogLogic.LogChange<UserUserGroup>(db.TransactionID, newUserUserGroup.UserUserGroupID, lockInfo.UserID, newUserUserGroup, id => { });
+                        db.UserUserGroup.Add(newUserUserGroup);
+                        LogLogic.LogChange<UserUserGroup>(db.TransactionID, newUserUserGroup.UserUserGroupID, lockInfo.UserID, newUserUserGroup, id => { id.UserID = user.ID; id.UserGroupID = userGroupID; });
                     }
 
                     // A single save writes all links from the loop together.

@@ -203,6 +203,7 @@ ORDER BY AuditLog.AuditDate";
 					if (userSetting.CreatedByUserID == 0)
 					{
 						userSetting = db.UserSetting.Create();
+						db.UserSetting.Add(userSetting);
 					
 						// No reason to update if the setting is the same as what we have currently (i.e. default settings)
 					} else if (displayMode == userSetting.CalculationDisplayMode) {
@@ -213,7 +214,7 @@ ORDER BY AuditLog.AuditDate";
 
 					// The change goes through the change log so the audit entry and the new value
 					// are recorded together.
-					LogLogic.LogChange(db.TransactionID, userSetting.UserSettingID, lockInfo.UserID, userSetting, x => x.CalculationDisplayMode = displayMode);
+					LogLogic.LogChange(db.TransactionID, userSetting.UserSettingID, lockInfo.UserID, userSetting, x => { x.UserID = userId; x.CalculationDisplayMode = displayMode; });
 
 					await db.SaveChangesAsync();
 				}

@@ -62,9 +62,14 @@ namespace RenveFen.Logic
                 if (addNew)
                 {
                     reviewComment = db.TRReviewComment.Create();
+                    db.TRReviewComment.Add(reviewComment);
                     LogLogic.LogChange(db.TransactionID, reviewComment.TRReviewCommentID, lockInfo.UserID, reviewComment,
                         c =>
                         {
+                            c.TRYearID = trYearID;
+                            c.CalculationTypeID = calcType.CalculationTypeID;
+                            c.CalculationGroupID = calculationGroupID;
+                            c.CalculationItemID = calculationItemID;
                         });
                 }
 
@@ -78,10 +83,14 @@ namespace RenveFen.Logic
                 }
 
                 TRReviewCommentItem reviewCommentItem = db.TRReviewCommentItem.Create();
+                db.TRReviewCommentItem.Add(reviewCommentItem);
 
                 LogLogic.LogChange(db.TransactionID, reviewCommentItem.TRReviewCommentItemID, lockInfo.UserID, reviewCommentItem,
                     rci =>
                     {
+                        rci.TRReviewCommentID = reviewComment.TRReviewCommentID;
+                        rci.Sequence = sequence;
+                        rci.Comment = comment;
                     });
             }
             finally

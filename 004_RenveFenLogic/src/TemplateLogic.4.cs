@@ -41,8 +41,8 @@ namespace RenveFen.Logic
         #region CalculationItem
 
         /// <summary>
-        /// Creates a new calculation item with only its display text and audit fields set. The
-        /// group is then resequenced so that sequence numbers stay consistent.
+        /// Creates a new calculation item in the group with only its display text and audit fields
+        /// set. The group is then resequenced so that sequence numbers stay consistent.
         /// </summary>
         public async static Task AddCalculationItem(IRenveFenDbContext db, int calculationGroupID, string displayText, LockInfo lockInfo)
         {
@@ -53,11 +53,13 @@ namespace RenveFen.Logic
             try
             {
                 var calculationItem = db.CalculationItem.Create();
+                db.CalculationItem.Add(calculationItem);
                 // The item ID is read from a freshly created entity before it is saved, so the
                 // logged key is whatever Create gives it at this point.
                 LogLogic.LogChange(db.TransactionID, calculationItem.CalculationItemID, lockInfo.UserID, calculationItem,
                     x =>
                     {
+                        x.CalculationGroupID = calculationGroupID;
                         x.DisplayText = displayText;
                         x.ModifiedByUserID = lockInfo.UserID;
                         x.DateModified = DateTime.Now;
