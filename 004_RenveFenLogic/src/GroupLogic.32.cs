@@ -46,7 +46,7 @@ namespace RenveFen.Logic
                 // Column and row indexes start at 0 and increase by one. ColumnIndex("Name") below
                 // resolves the index registered here.
                 int i = 0;
-                cl.AddColumn<string>(i++, "Name", 100, Column.ColumnTypes.ro, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                cl.AddColumn<string>(i++, "Name", 100, Column.ColumnTypes.Text, 100, 100, "Name", null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
                 
                 RowList rl = new RowList();
 
@@ -95,6 +95,7 @@ namespace RenveFen.Logic
             
         }
 
+#if NOT_YET_COMPILING // another program version: CompanyGroup.IsTargetEntity, CompanyIncomeCategory.Default/CRC/IncomeCategoryName/Code/Description, Data.CompanyIncomeCategory.CompanyIncomeCategoryID/Name/Code/Category/Description/Default/CRC, GetCompanyIncomeCategoriesForEntity, CTCLogic.SetIncomeCategories(db, id, list, lockInfo) exist nowhere
         /// <summary>
         /// Merges the default income categories of every non-target company in the group into the
         /// target company, then adds only the newly created category ids to the target's latest
@@ -188,5 +189,6 @@ namespace RenveFen.Logic
             }
             
         }
+#endif
     }
 }

@@ -26,6 +26,7 @@ namespace RenveFen.Logic
 {
     public static partial class GroupLogic
     {
+#if OTHER_VERSION // the copy built is GroupLogic.48.cs (there a company that is not a division is Company.IsDivision == false)
         public static void TaxPayerGroupCompanyDivisionChecks(IRenveFenDbContext db, int groupId, bool groupIsTaxPayer)
         {
             // When the group is not a tax payer, no membership rule is checked and the method
@@ -54,6 +55,7 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
 
         public async static Task<List<CompanyForDesignatedEntity>> GroupGetDivisionsEligibleForDesignatedEntity(IRenveFenDbContext db, int groupId)
         {
@@ -223,6 +225,7 @@ namespace RenveFen.Logic
             return data;
         }
 
+#if OTHER_VERSION // the copy built is GroupLogic.44.cs (this one lists Data.Group rows filtered on Group.IsReal, which exists nowhere; the client reads a "gl" list of CompanyGroups)
         /// <summary>
         ///     Gets a list of groups as an XML string.
         /// </summary>
@@ -245,6 +248,7 @@ namespace RenveFen.Logic
             // Now serialize the data into XML
             return await data.ToXMLAsync();
         }
+#endif
 
         /// <summary>
         /// Get list of designated companies
@@ -371,6 +375,7 @@ namespace RenveFen.Logic
             return await data.ToXMLAsync();
         }
         #endregion
+#if OTHER_VERSION // the copy built is GroupLogic.32.cs (this one needs DataGridBuilder, which exists nowhere)
         internal static async Task<GridResult> CreateGroupXML(IRenveFenDbContext db)
         {
             // Create the grid results
@@ -378,8 +383,10 @@ namespace RenveFen.Logic
 
             return result;
         }
+#endif
 
         #region xml export
+#if OTHER_VERSION // the copy built is GroupLogic.44.cs (this one returns a plain group list, not the grid the client draws)
         public async static Task<string> GetGroupXML(IRenveFenDbContext db)
         {
             var groups = DatabaseSelector.SelectAllGroups(db);
@@ -395,6 +402,7 @@ namespace RenveFen.Logic
             // Now serialize the data into XML
             return await data.ToXMLAsync();
         }
+#endif
         #endregion
     }
 }

@@ -54,11 +54,41 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
+        /// Returns the company-group links as a "gl" list of CompanyGroups, which the tax year
+        /// managers use to filter their companies by group.
+        /// </summary>
+        /// <param name="db"></param>
+        /// <returns></returns>
+        public static async Task<string> GetRelatedGroupListObject(IRenveFenDbContext db)
+        {
+            TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
+            try
+            {
+                List<CompanyGroup> companyGroups = await DatabaseSelector.SelectAllCompanyGroups(db);
+
+                XmlList x = new XmlList("gl");
+
+                foreach (CompanyGroup cg in companyGroups)
+                {
+                    x.Add(new RenveFen.Data.CompanyGroups().CopyFrom(cg));
+                }
+
+                string s = x.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
+                TraceObj.TraceLeave(new Tuple<string, string>("traceLevel", "1"), s);
+                return s;
+            }
+            catch (Exception e)
+            {
+                TraceObj.TraceLeave(new Tuple<string, string>("traceLevel", "1"), e);
+                throw;
+            }
+        }
+
+        /// <summary>
         /// Returns the XML data for Group Info.
         /// </summary>
         /// <param name="db"></param>
         /// <returns></returns>
-#if NOT_YET_COMPILING // waits on CreateGroupXML, whose copies (GroupLogic.32.cs, GroupLogic.4.cs) are of another program version
         public static async Task<string> GetGroupXML(IRenveFenDbContext db)
         {
             TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "1"));
@@ -81,7 +111,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
 
         /// <summary>
         /// Returns the XML data for Group Info sorted in detail by DISBS period based on the provided date parameters.

@@ -93,9 +93,41 @@ namespace RenveFen.Logic
 #endif
 
         /// <summary>
-        /// Saves the group's flags and audit fields under a screen lock.
+        /// Checks the tax payer group rules for the group's companies: only divisions may be
+        /// linked to a tax payer group, and a company may be linked to one tax payer group only.
         /// </summary>
-#if NOT_YET_COMPILING // another program: Group.IsAffectiliate/IsFormerTaxpayer/IsPillar2Group/IsFixedRatio/CreatedBy/CreatedDate/LastModifiedBy/LastModifiedDate and TaxPayerGroupCompanyDivisionChecks (only in GroupLogic.4.cs, another program) exist nowhere; no other copy
+        public static void TaxPayerGroupCompanyDivisionChecks(IRenveFenDbContext db, int groupId, bool groupIsTaxPayer)
+        {
+            // When the group is not a tax payer, no membership rule is checked and the method
+            // returns at once.
+            if (groupIsTaxPayer)
+            {
+                // One query loads this group's links together with every link to any tax payer
+                // group, so both checks below can run in memory without more round trips.
+                var allCompanies = db.CompanyGroup.Include(cg => cg.Company).Include(cg => cg.Group).Where(cg => cg.Group.IsTaxPayer || cg.GroupID == groupId).ToList();
+                var allCompanyIDsLinkedToThisGroup = allCompanies.Where(cg => cg.GroupID == groupId).Select(cg => cg.CompanyID).ToList();
+                // Only links of this group whose loaded Group row is not yet flagged as tax payer
+                // count here. A company that is not a division then fails the check, and the
+                // message names each such company.
+                var divisionsLinkedWithToATaxpayerGroup = allCompanies.Where(cg => cg.GroupID == groupId && !cg.Group.IsTaxPayer && !cg.Company.IsDivision).ToList();
+                if (divisionsLinkedWithToATaxpayerGroup.Any())
+                {
+                    throw new ValidationException($"Only divisions can be linked to a group marked as a Tax Payer, the following companies are linked to this group: " + string.Join(",", divisionsLinkedWithToATaxpayerGroup.Select(cg => cg.Company.CompanyName)));
+                }
+                // A company linked to this group and also to a different tax payer group breaks
+                // the single tax payer group rule. For example, company 7 in this group 3 and in
+                // tax payer group 5 causes a throw that names company 7.
+                var groupHasAnotherTaxPayerGroup = allCompanies.Where(cg => cg.Group.IsTaxPayer && cg.GroupID != groupId && allCompanyIDsLinkedToThisGroup.Contains(cg.CompanyID));
+                if (groupHasAnotherTaxPayerGroup.Any())
+                {
+                    throw new ValidationException($"Companies are only allowed to be linked to a single group marked as a Tax Payer, the following companies are already linked to a Tax Payer group: {string.Join(",", groupHasAnotherTaxPayerGroup.Select(c => c.Company.CompanyName))}");
+                }
+            }
+        }
+
+        /// <summary>
+        /// Saves the group's settings under a screen lock.
+        /// </summary>
         public static async Task UpdateGroup(IRenveFenDbContext db, RenveFen.Data.Group group, LockInfo lockInfo)
         {
             using (tracer.TraceMethodEnterLeave(new Tuple<string, string>("traceLevel", "1")))
@@ -128,16 +160,13 @@ namespace RenveFen.Logic
                     // against this transaction and user.
                     LogLogic.LogChange(db.TransactionID, serverGroup.GroupID, lockInfo.UserID, serverGroup, r =>
                     {
-                        r.IsAffectiliate = group.IsAffectiliate;
+                        r.GroupName = group.Name;
+                        r.ShowForeignTax = group.ForeignCompanyTax;
+                        r.StartingRate = group.StartingRate;
+                        r.ExcludeFromAllCompaniesList = group.ExcludeFromAllCompaniesList;
+                        r.SortMode = (byte)group.SortMode;
                         r.IsTaxPayer = group.IsTaxPayer;
-                        r.IsFormerTaxpayer = group.IsFormerTaxpayer;
                         r.IsCBCGroup = group.IsCBCGroup;
-                        r.IsPillar2Group = group.IsPillar2Group;
-                        r.IsFixedRatio = group.IsFixedRatio;
-                        r.CreatedBy = group.CreatedBy;
-                        r.CreatedDate = group.CreatedDate;
-                        r.LastModifiedBy = group.LastModifiedBy;
-                        r.LastModifiedDate = group.LastModifiedDate;
                     });
 
                     {
@@ -154,7 +183,6 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
         internal enum TRPart
         {
