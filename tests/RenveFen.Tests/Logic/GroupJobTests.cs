@@ -1,0 +1,61 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using System.IO;
+using System.Xml.XPath;
+using RenveFen.Data;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Logic;
+using RenveFen.Utilities.Exceptions;
+using RenveFen.Utilities.Xml;
+using Xunit;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using Group = RenveFen.Framework.Model.Entities.Group;
+
+namespace RenveFen.Tests.Logic
+{
+    public class GroupJobTests
+    {
+        private static LockInfo Editor() =>
+            new LockInfo { CalculationType = "Group", ItemID = 2, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "GDISBS", OnceOff = true };
+
+        // Group/UpdateGroup: the settings the client edits are stored and the once-off lock is released; marking the
+        // group a tax payer while a company that is not a division is linked to it is refused and changes nothing.
+        [Fact]
+        public async Task UpdateGroupStoresTheSettingsAndRefusesATaxPayerGroupWithANonDivision()
+        {
+            var db = new FakeRenveFenDbContext();
+            var group = new Group { GroupID = 2, GroupName = "Old" };
+            var company = new Company { CompanyID = 5, CompanyName = "Acme", IsDivision = false };
+            db.Group.Add(group);
+            db.Company.Add(company);
+            db.CompanyGroup.Add(new CompanyGroup { CompanyGroupID = 1, CompanyID = 5, GroupID = 2, Company = company, Group = group });
+
+            await GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", ForeignCompanyTax = true, StartingRate = 28m, SortMode = GroupSortMode.CompanyOrder }, Editor());
+            Assert.Equal(("New", true, 28m, (byte)GroupSortMode.CompanyOrder), (group.GroupName, group.ShowForeignTax, group.StartingRate, group.SortMode));
+            Assert.Empty(db.Lock);
+
+            var ex = await Assert.ThrowsAsync<ValidationException>(() =>
+                GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", IsTaxPayer = true }, Editor()));
+            Assert.Contains("Acme", ex.Message);
+            Assert.False(group.IsTaxPayer);
+            Assert.Empty(db.Lock);
+        }
+
+        // Group/GetRelatedGroupListObject: every company-group link comes back under "gl" in the form the tax year
+        // managers parse (CompanyGroups, "cmpGrps").
+        [Fact]
+        public async Task RelatedGroupListHoldsTheCompanyGroupLinks()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.CompanyGroup.Add(new CompanyGroup { CompanyGroupID = 1, CompanyID = 5, GroupID = 2 });
+            db.CompanyGroup.Add(new CompanyGroup { CompanyGroupID = 3, CompanyID = 6, GroupID = 2 });
+
+            var xml = await GroupLogic.GetRelatedGroupListObject(db);
+            var links = new XPathDocument(new StringReader(xml)).CreateNavigator().ParseAndCreateListFromXML<CompanyGroups>("gl");
+
+            Assert.Equal(new[] { (1, 5, 2), (3, 6, 2) }, links.Select(l => (l.ID, l.CompanyID, l.GroupID)));
+        }
+    }
+}
