@@ -14,12 +14,19 @@ using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
 using Helpers = RenveFen.Data.Helpers;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using Group = RenveFen.Logic.Reporting.Group;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using ColumnList = RenveFen.Data.Grid.ColumnList;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using RTCIncomeType = RenveFen.Logic.RTCLogic.RTCIncomeType;
 
 namespace RenveFen.Logic;
 
 public static partial class GroupLogic
 {
+#if OTHER_VERSION // the logger built is GroupLogic.16.cs's
     static LoggerAdapter logger = null;
+#endif
 
     internal static SortedList<int, Row> ProcessGroup(Group sectionGroup, Dictionary<string, object> otherData)
     {
@@ -48,7 +55,7 @@ public static partial class GroupLogic
             // Add Header Row for this group (unless Group E, J or K)
             var cells0 = new CellList();
 
-            Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex("Item"), (object)sectionGroup.Name, StyleName.StNormalBoldHeader, celltype: CellType.Text);
+            Data.Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex("Item"), (object)sectionGroup.Name, StyleName.StNormalBoldHeader, tagType: CellType.Text);
 
             Item sectionItem = null;
 
@@ -110,7 +117,7 @@ public static partial class GroupLogic
                             }
                         }
 
-                        Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), value, styleName, celltype: CellType.Float);
+                        Data.Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), value, styleName, tagType: CellType.Float);
                     }
                     else
                     {
@@ -167,17 +174,17 @@ public static partial class GroupLogic
                                             styleName = StyleName.StYellowInputCell;
                                         }
 
-                                        Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, celltype: CellType.Float);
+                                        Data.Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, tagType: CellType.Float);
                                     }
                                     else
                                     {
-                                        Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, celltype: CellType.Float);
+                                        Data.Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, tagType: CellType.Float);
                                     }
                                 }
                             }
                             else
                             {
-                                Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, celltype: CellType.Float);
+                                Data.Helpers.CreateHelper.AddCell(cells0, columnList.ColumnIndex(column.Code), (object)value, styleName, tagType: CellType.Float);
                             }
                         }
                     }
@@ -186,7 +193,7 @@ public static partial class GroupLogic
 
             // The prefix increment makes the header the key-0 entry with row number 1.
             // AddAndOffsetRows then shifts each item's rows so they follow it.
-            result[rowIndex] = Row.Create(++rowIndex, cells: cells0, group: true);
+            result[rowIndex] = new Row { RowIndex = ++rowIndex, Cells = cells0, ShowAsGroup = true };
         }
 
         // Text and Data Rows
@@ -264,7 +271,7 @@ public static partial class GroupLogic
             }
         }
 
-        Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex("Item"), (object)itemCode, styleName);
+        Data.Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex("Item"), (object)itemCode, styleName);
 
         foreach (var columnGroup in columnGroups)
         {
@@ -323,7 +330,7 @@ public static partial class GroupLogic
                         styleName = StyleName.StStdBoldNumeric;
                     }
 
-                    Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), value.GetValue<decimal>(), styleName, celltype: CellType.Float);
+                    Data.Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), value.GetValue<decimal>(), styleName, tagType: CellType.Float);
                 }
                 else
                 {
@@ -372,12 +379,12 @@ public static partial class GroupLogic
                             {
                                 if (hasMining == true && miningIncomeCategory.MineNumber > 0)
                                 {
-                                    Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), (object)value.GetValue<decimal>(), styleName, celltype: CellType.Float);
+                                    Data.Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), (object)value.GetValue<decimal>(), styleName, tagType: CellType.Float);
                                 }
                             }
                             else
                             {
-                                Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), (object)value.GetValue<decimal>(), styleName, celltype: CellType.Float);
+                                Data.Helpers.CreateHelper.AddCell(cells1, columnList.ColumnIndex(column.Code), (object)value.GetValue<decimal>(), styleName, tagType: CellType.Float);
                             }
                         }
                     }
@@ -387,11 +394,12 @@ public static partial class GroupLogic
 
         // Both sides use rowIndex++, so the key is 0 and the row is created with 1; rowIndex ends
         // at 2 but is not read again. The result always holds exactly one row.
-        result[rowIndex++] = Row.Create(rowIndex++, cells: cells1, group: true);
+        result[rowIndex++] = new Row { RowIndex = rowIndex++, Cells = cells1, ShowAsGroup = true };
 
         return result;
     }
 
+#if NOT_YET_COMPILING // another program version: Reports.Nhria.Logic.CreateTemplateXmlResult, db.CompanyGroups/Companies/CompanyTaxPeriods/TemplateXmlColumns, CompanyTaxPeriod.CompanyConsolidations, ConsStatusType and the CealValues of CompanyGroupRTCData exist nowhere; the copy written for this model is GroupLogic.18.cs (listed out)
     internal static async Task<GridResult> CreateCombinedRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
     {
         // A group's data comes from many companies; we need to merge the data from many companies into a single row
@@ -529,7 +537,9 @@ public static partial class GroupLogic
 
         return templateXmlResult;
     }
+#endif
 
+#if NOT_YET_COMPILING // waits on the CreateCombinedRTCXML above; it returns JSON, while the client parses the XML "u" wrapper of the GroupLogic.39.cs copy
     public async static Task<string> GetCombinedRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
     {
         var gridResult = await CreateCombinedRTCXML(db, groupID, taxPeriodID, currentUserID);
@@ -541,7 +551,9 @@ public static partial class GroupLogic
         return jsonResult;
 
     }
+#endif
 
+#if NOT_YET_COMPILING // another program version: CompanyGroupRTCData(int) and RefreshDataAsync exist nowhere (this model fills CompanyGroupRTCData in GroupLogic.45.cs, GetRTCGroupDataForCompanyV2)
     internal static async Task<CompanyGroupRTCData> GetRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate, int? overrideLastCalcHeaderId = null)
     {
         var groupData = new CompanyGroupRTCData(company.CompanyID);
@@ -552,4 +564,5 @@ public static partial class GroupLogic
 
         return groupData;
     }
+#endif
 }

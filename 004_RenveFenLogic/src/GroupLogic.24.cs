@@ -1,4 +1,5 @@
 using EnumsNET;
+using MoreLinq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,6 +13,7 @@ using RenveFen.Logic.Reporting;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Exceptions;
 using CIC = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using Company = RenveFen.Framework.Model.Entities.Company;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
 
@@ -158,7 +160,7 @@ namespace RenveFen.Logic
                                     // report.
                                     incomeTypes.ForEach(ict =>
                                     {
-                                        if (!data.CICs.Any(cic => GetRtcIncomeType(cic) == ict))
+                                        if (!data.CICs.Any(cic => GetRTCIncomeType(cic) == ict))
                                         {
                                             throw new ProgrammingException("Table must contain at least one record for each IncomeType");
                                         }
@@ -252,7 +254,7 @@ namespace RenveFen.Logic
                             }
                             incomeTypes.ForEach(ict =>
                             {
-                                if (!data.CICs.Any(cic => GetRtcIncomeType(cic) == ict))
+                                if (!data.CICs.Any(cic => GetRTCIncomeType(cic) == ict))
                                 {
                                     throw new ProgrammingException("Table must contain at least one record for each IncomeType");
                                 }
@@ -403,7 +405,7 @@ namespace RenveFen.Logic
                             continue;
                         }
 
-                        var incomeType = GetRtcIncomeType(cic);
+                        var incomeType = GetRTCIncomeType(cic);
                         string ck = $"{trPart}::{incomeType}::{data.Company.CompanyID}";
                         // The column group looked up here was added just above for the same
                         // company and income type, because this category's flag matches it.
@@ -489,7 +491,7 @@ namespace RenveFen.Logic
                             foreach (var incomeType in incomeTypes)
                             {
                                 // Stores group by incomeType so it's easier to lookup the total collumn
-                                fetch[incomeType] = AddChild<RenveFen.Logic.Reporting.Group>(setAsCombined[incomeType], templateGroup.GroupCode, templateGroup.DisplayText, templateGroup);
+                                fetch[incomeType] = GetOrAddTRRTCChild<RenveFen.Logic.Reporting.Group>(setAsCombined[incomeType], templateGroup.GroupCode, templateGroup.DisplayText, new object[] { templateGroup });
 
                             }
 
@@ -523,7 +525,7 @@ namespace RenveFen.Logic
                                         {
                                             continue;
                                         }
-                                        var incomeType = GetRtcIncomeType(cic);
+                                        var incomeType = GetRTCIncomeType(cic);
 
                                         string key1 = $"{trPart}::{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                                         Column columnPor = columnGroupListDict[incomeType].GetColumn(key1);
@@ -557,7 +559,7 @@ namespace RenveFen.Logic
                                                     // Every branch below follows the same rule.
                                                     rtcValue = calcItem.NewCalculationValue - calcItem.CalculationValue.GetValueOrDefault();
                                                 }
-                                                SetValueWithTotal(dataPor, rtcValue, company.InclusionPercentage, dataTotal);
+                                                AddTRRTCInclusionValue(dataPor, rtcValue, company.InclusionPercentage, dataTotal);
                                             }
                                             else if (calcGroup.GroupCode == "RTC_L")
                                             {
@@ -573,7 +575,7 @@ namespace RenveFen.Logic
                                                 {
                                                     value_367e = showRCCalcsItems[trPart].Section367EGroupValue[key];
                                                 }
-                                                SetValueWithTotal(dataPor, value_367e, company.InclusionPercentage, dataTotal);
+                                                AddTRRTCInclusionValue(dataPor, value_367e, company.InclusionPercentage, dataTotal);
                                             }
                                             else if (calcGroup.GroupCode == "RTC_M")
                                             {
@@ -586,7 +588,7 @@ namespace RenveFen.Logic
                                                 {
                                                     value_367f = showRCCalcsItems[trPart].Section367FGroupValue[key];
                                                 }
-                                                SetValueWithTotal(dataPor, value_367f, company.InclusionPercentage, dataTotal);
+                                                AddTRRTCInclusionValue(dataPor, value_367f, company.InclusionPercentage, dataTotal);
                                             }
                                         }
                                         else
@@ -603,7 +605,7 @@ namespace RenveFen.Logic
                                         {
                                             continue;
                                         }
-                                        RTCLogic.RTCIncomeType incomeType = GetRtcIncomeType(cic);
+                                        RTCLogic.RTCIncomeType incomeType = GetRTCIncomeType(cic);
 
                                         string key1 = $"{trPart}::{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                                         Column columnPor = columnGroupListDict[incomeType].GetColumn(key1);
@@ -629,7 +631,7 @@ namespace RenveFen.Logic
                                         // SetValueWithTotal adds each value to the Total column
                                         // while it sets it, so Total builds up across every
                                         // company and category.
-                                        SetValueWithTotal(dataPor, value, company.InclusionPercentage, dataTotal);
+                                        AddTRRTCInclusionValue(dataPor, value, company.InclusionPercentage, dataTotal);
                                     }
                                 }
 
@@ -657,8 +659,8 @@ namespace RenveFen.Logic
                                                 foreach (var incomeType in incomeTypes)
                                                 {
                                                     var key = "Minimum percentage";
-                                                    var ck = GetGroupCode(calcGroup.GroupCode, key, rowNum);
-                                                    fetcher[incomeType] = AddChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], ck, key, key);
+                                                    var ck = FormatTRRTCItemName(calcGroup.GroupCode, key, rowNum);
+                                                    fetcher[incomeType] = GetOrAddTRRTCChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], ck, key, new object[] { key });
                                                 }
                                                 foreach (var incomeType in incomeTypes)
                                                 {
@@ -674,14 +676,14 @@ namespace RenveFen.Logic
                                                 foreach (var incomeType in incomeTypes)
                                                 {
                                                     var key = "Less transitional credit";
-                                                    var ck = GetGroupCode(calcGroup.GroupCode, key, rowNum);
+                                                    var ck = FormatTRRTCItemName(calcGroup.GroupCode, key, rowNum);
                                                     // A new child is added for each company with the
                                                     // same code. The credit is added into the Total on
                                                     // top of any credit already there, so credits from
                                                     // all companies are summed, presumably because
                                                     // AddChild returns the existing row when the code
                                                     // matches.
-                                                    fetcher[incomeType] = AddChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], ck, key, key);
+                                                    fetcher[incomeType] = GetOrAddTRRTCChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], ck, key, new object[] { key });
                                                 }
                                                 foreach (var incomeType in incomeTypes)
                                                 {
@@ -725,7 +727,7 @@ namespace RenveFen.Logic
 
                                         foreach (var incomeType in incomeTypes)
                                         {
-                                            var key = GetGroupCode(calcGroup.GroupCode, calcItem.DisplayText, rowNum);
+                                            var key = FormatTRRTCItemName(calcGroup.GroupCode, calcItem.DisplayText, rowNum);
                                             var displayName = calcItem.DisplayText;
                                             // RTC_K rows get fixed display names by Sequence 1 to
                                             // 7, and the key is rebuilt from that name so that
@@ -760,9 +762,9 @@ namespace RenveFen.Logic
                                                 {
                                                     displayName = "Closing capex";
                                                 }
-                                                key = GetGroupCode(calcGroup.GroupCode, displayName, rowNum);
+                                                key = FormatTRRTCItemName(calcGroup.GroupCode, displayName, rowNum);
                                             }
-                                            fetcher[incomeType] = AddChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], key, displayName, calcItem, displayName);
+                                            fetcher[incomeType] = GetOrAddTRRTCChild<RenveFen.Logic.Reporting.Item>(fetch[incomeType], key, displayName, new object[] { calcItem, displayName });
                                         }
 
                                         foreach (var cic in data.CICs)
@@ -771,7 +773,7 @@ namespace RenveFen.Logic
                                             {
                                                 continue;
                                             }
-                                            RTCLogic.RTCIncomeType incomeType = GetRtcIncomeType(cic);
+                                            RTCLogic.RTCIncomeType incomeType = GetRTCIncomeType(cic);
 
                                             string key1 = $"{trPart}::{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                                             Column columnPor = columnGroupListDict[incomeType].GetColumn(key1);
@@ -803,7 +805,7 @@ namespace RenveFen.Logic
                                                         {
                                                             miningValue = miningItem.NewCalculationValue - miningItem.CalculationValue.GetValueOrDefault();
                                                         }
-                                                        SetValueWithTotal(dataPor, miningValue, company.InclusionPercentage, dataTotal);
+                                                        AddTRRTCInclusionValue(dataPor, miningValue, company.InclusionPercentage, dataTotal);
                                                     }
                                                     else if(calcItem.Sequence == 6)
                                                     {
@@ -816,7 +818,7 @@ namespace RenveFen.Logic
                                                         {
                                                             value367E = showRCCalcsItems[trPart].CapexUtilised[key];
                                                         }
-                                                        SetValueWithTotal(dataPor, value367E, company.InclusionPercentage, dataTotal);
+                                                        AddTRRTCInclusionValue(dataPor, value367E, company.InclusionPercentage, dataTotal);
                                                     }
                                                     else if (calcItem.Sequence == 7)
                                                     {
@@ -829,7 +831,7 @@ namespace RenveFen.Logic
                                                         {
                                                             val367E = showRCCalcsItems[trPart].ClosingCapex[key];
                                                         }
-                                                        SetValueWithTotal(dataPor, val367E, company.InclusionPercentage, dataTotal);
+                                                        AddTRRTCInclusionValue(dataPor, val367E, company.InclusionPercentage, dataTotal);
                                                     }
                                                 }
                                                 else
@@ -850,7 +852,7 @@ namespace RenveFen.Logic
                                                     {
                                                         val367E = showRCCalcsItems[trPart].Section367EItemValue[key];
                                                     }
-                                                    SetValueWithTotal(dataPor, val367E, company.InclusionPercentage, dataTotal);
+                                                    AddTRRTCInclusionValue(dataPor, val367E, company.InclusionPercentage, dataTotal);
                                                 }
                                                 else 
                                                 {
@@ -871,7 +873,7 @@ namespace RenveFen.Logic
                                                     {
                                                         val367F = showRCCalcsItems[trPart].Section367FItemValue[key];
                                                     }
-                                                    SetValueWithTotal(dataPor, val367F, company.InclusionPercentage, dataTotal);
+                                                    AddTRRTCInclusionValue(dataPor, val367F, company.InclusionPercentage, dataTotal);
                                                 }
                                                 else
                                                 {
@@ -895,7 +897,7 @@ namespace RenveFen.Logic
                                                 {
                                                     value = calcItemSubGroup.NewCalculationValue - calcItemSubGroup.CalculationValue.GetValueOrDefault();
                                                 }
-                                                SetValueWithTotal(dataPor, value, company.InclusionPercentage, dataTotal);
+                                                AddTRRTCInclusionValue(dataPor, value, company.InclusionPercentage, dataTotal);
 
                                                 // A detail item with no old value is shown as blank.
                                                 // It has still been added into the Total by the call
@@ -919,7 +921,7 @@ namespace RenveFen.Logic
 
                 foreach (var incomeType in incomeTypes.Skip(1))
                 {
-                    setCombine = setCombine.Zip(sectionListDict[incomeType], (left, right) => ReportingHelper.Merge(left, right, CompareColumnGroups, CompareColumns, CompareGroups, CompareItems));
+                    setCombine = setCombine.Zip(sectionListDict[incomeType], (left, right) => ReportingHelper.Merge(left, right, CompareTRRTCColumnGroups, CompareTRRTCColumns, CompareTRRTCGroups, CompareTRRTCItems));
                 }
 
                 reports[trPart] = setCombine.ToDictionary(s => s.Code);
@@ -1002,12 +1004,12 @@ namespace RenveFen.Logic
             {
                 var otherReport = reports[trPart];
 
-                companyStandardDict = companyStandardDict.Zip(otherReport, (taxReturn, accrual) => ReportingHelper.Merge(taxReturn.Value, accrual.Value, CompareColumnGroups, CompareColumns, CompareGroups, CompareItems)).ToDictionary(s => s.Code);
+                companyStandardDict = companyStandardDict.Zip(otherReport, (taxReturn, accrual) => ReportingHelper.Merge(taxReturn.Value, accrual.Value, CompareTRRTCColumnGroups, CompareTRRTCColumns, CompareTRRTCGroups, CompareTRRTCItems)).ToDictionary(s => s.Code);
             }
 
             companyStandardDict.ForEach(rptkvp =>
             {
-                combinedRTC.AddReport("CTRRTC", rptkvp.Key, rptkvp.Value);
+                combinedRTC.AddSection(rptkvp.Value);
             });
 
             return new CombinedTRRTC(report, showCapex);

@@ -101,9 +101,9 @@ namespace RenveFen.Logic
 					trrtcData.Add(InitHelper.CopyFrom(new RenveFen.Data.TRRTCHeader(), trrtcHeader));
 			}
 
-			var combined = await CreateCombinedTRRTCTable(db, trYear, templateGroups, data, currentUserID);
+			var combined = await CreateCombinedTRRTCTable(db, trYear, data, templateGroups, currentUserID);
 
-			var altCTC = combined.Report.Alternatives[nameof(CombinedReportSection.CTRRTC)];
+			var altCTC = combined.Report.Alternatives["CTRRTC"];
 			var showCapex = combined.ShowCapex;
 
 			var parts = MiscUtils.GetEnumEnumerable<TRPart>().ToList();
@@ -111,7 +111,8 @@ namespace RenveFen.Logic
 			var row_params = new Dictionary<string, object>()
 			{
 				["ShowCapex"] = showCapex,
-				["DecimalPlaces"] = await GlobalLogic.GetDecimalPlaces(db)
+				["DecimalPlaces"] = await GlobalLogic.GetDecimalPlaces(db),
+				["DesignatedEntityCompanyId"] = group.DesignatedEntityCompanyID
 			};
 
 			// Column groups come from the first section of the combined alternative. The code
@@ -122,7 +123,7 @@ namespace RenveFen.Logic
 
 			int columnIndex = 0;
 
-			ColumnList.AddColumn<string>(columnIndex++, "Item", 200, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, bold: true, columnSortMode: DataGridViewColumnSortMode.NotSortable);
+			ColumnList.AddColumn<string>(columnIndex++, "Item", 200, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
 
 			// Tracking starts from the first group, so no spacer comes before the first data
 			// column. This throws if clist is empty.
@@ -137,7 +138,7 @@ namespace RenveFen.Logic
 				// no second spacer is added for the same switch.
 				if (cg_tr_part != current_tr_part)
 				{
-					ColumnList.AddColumn<string>(columnIndex++, string.Format("{0}::Spacer", cg_tr_part), 35, RenveFen.Data.Grid.Column.ColumnTypes.Spacer, 35, 35, null, "blank", columnSortMode: DataGridViewColumnSortMode.NotSortable);
+					ColumnList.AddColumn<string>(columnIndex++, string.Format("{0}::Spacer", cg_tr_part), 35, RenveFen.Data.Grid.Column.ColumnTypes.Spacer, 35, 35, null, "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
 					current_tr_part = cg_tr_part;
 					current_rtc_income_type = cg.MetaData.Find<RTCLogic.RTCIncomeType>();
 				}
@@ -148,7 +149,7 @@ namespace RenveFen.Logic
 					// clist is ordered by part and then income type.
 					if (cg_tr_income_type != current_rtc_income_type)
 					{
-						ColumnList.AddColumn<string>(columnIndex++, string.Format("{0}::{1}::Spacer", cg_tr_part, cg_tr_income_type), 25, RenveFen.Data.Grid.Column.ColumnTypes.Spacer, 25, 25, null, "blank", columnSortMode: DataGridViewColumnSortMode.NotSortable);
+						ColumnList.AddColumn<string>(columnIndex++, string.Format("{0}::{1}::Spacer", cg_tr_part, cg_tr_income_type), 25, RenveFen.Data.Grid.Column.ColumnTypes.Spacer, 25, 25, null, "blank", sortMode: DataGridViewColumnSortMode.NotSortable);
 						current_rtc_income_type = cg_tr_income_type;
 					}
 				}
@@ -158,7 +159,7 @@ namespace RenveFen.Logic
 					// A column whose int metadata is -1 is a total column with no company tooltip.
 					// Every other column carries company and year metadata.
 					if (c.MetaData.Find<int>() == -1)
-						ColumnList.AddColumn<decimal>(columnIndex++, c.Code, 70, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, columnSortMode: DataGridViewColumnSortMode.NotSortable);
+						ColumnList.AddColumn<decimal>(columnIndex++, c.Code, 70, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable);
 					else
 					{
 						var company = cg.MetaData.Find<RenveFen.Framework.Model.Entities.Company>();
@@ -173,7 +174,7 @@ namespace RenveFen.Logic
 							trYearOfCategoryData,
 						};
 
-						ColumnList.AddColumn<decimal>(columnIndex++, c.Code, 70, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, columnSortMode: DataGridViewColumnSortMode.NotSortable, toolTip: new IXmlGenerator[] { localValues });
+						ColumnList.AddColumn<decimal>(columnIndex++, c.Code, 70, RenveFen.Data.Grid.Column.ColumnTypes.Normal, 50, 10, sortMode: DataGridViewColumnSortMode.NotSortable, children: new IXmlGenerator[] { localValues });
 					}
 				}
 			}
@@ -186,9 +187,9 @@ namespace RenveFen.Logic
 
 			var CellList = new CellList();
 
-			CellList.AddCell<string>(ColumnList.ColumnIndex("Item"), $"Tax Return - Combined Royalty Tax Calculation [{group.GroupName} - Ending: {trYear.EndDate.ToString("d MMM yyyy")}]", StyleName.TRTitle, colspan: ColumnList.Count);
+			CellList.AddCell<string>(ColumnList.ColumnIndex("Item"), $"Tax Return - Combined Royalty Tax Calculation [{group.GroupName} - Ending: {trYear.EndDate.ToString("d MMM yyyy")}]", StyleName.TRTitle, spanColumns: ColumnList.Count);
 
-			RowList.AddRow(row++, heading: true, resizable: true, autoResize: true, cells: CellList);
+			RowList.AddRow(row++, frozen: true, autoResize: true, cells: CellList);
 
 			CellList = new CellList();
 
@@ -200,10 +201,10 @@ namespace RenveFen.Logic
 				var first = clist.First(z => z.MetaData.Find<TRPart>() == part).Columns.First();
 				var last = clist.Last(z => z.MetaData.Find<TRPart>() == part).Columns.Last();
 
-				CellList.AddCell<string>(ColumnList.ColumnIndex(first.Code), part.ToString().Replace('_', ' '), StyleName.TRHeading2, colspan: ColumnList.ColumnIndex(last.Code) - ColumnList.ColumnIndex(first.Code) + 1);
+				CellList.AddCell<string>(ColumnList.ColumnIndex(first.Code), part.ToString().Replace('_', ' '), StyleName.TRHeading2, spanColumns: ColumnList.ColumnIndex(last.Code) - ColumnList.ColumnIndex(first.Code) + 1);
 			}
 
-			RowList.AddRow(row++, heading: true, resizable: true, autoResize: true, cells: CellList);
+			RowList.AddRow(row++, frozen: true, autoResize: true, cells: CellList);
 
 			CellList = new CellList();
 
@@ -216,11 +217,11 @@ namespace RenveFen.Logic
 					var first = clist.First(z => z.MetaData.Find<TRPart>() == part && z.MetaData.Find<RTCLogic.RTCIncomeType>() == incomeType).Columns.First();
 					var last = clist.Last(z => z.MetaData.Find<TRPart>() == part && z.MetaData.Find<RTCLogic.RTCIncomeType>() == incomeType).Columns.Last();
 
-					CellList.AddCell<string>(ColumnList.ColumnIndex(first.Code), incomeType.ToString(), StyleName.TRText, colspan: ColumnList.ColumnIndex(last.Code) - ColumnList.ColumnIndex(first.Code) + 1);
+					CellList.AddCell<string>(ColumnList.ColumnIndex(first.Code), incomeType.ToString(), StyleName.TRText, spanColumns: ColumnList.ColumnIndex(last.Code) - ColumnList.ColumnIndex(first.Code) + 1);
 				}
 			}
 
-			RowList.AddRow(row++, heading: true, resizable: true, autoResize: true, cells: CellList);
+			RowList.AddRow(row++, frozen: true, autoResize: true, cells: CellList);
 
 			CellList = new CellList();
 
@@ -260,7 +261,7 @@ namespace RenveFen.Logic
 				}
 			}
 
-			RowList.AddRow(row++, heading: true, resizable: true, autoResize: true, cells: CellList);
+			RowList.AddRow(row++, frozen: true, autoResize: true, cells: CellList);
 
 			CellList = new CellList();
 
@@ -290,7 +291,7 @@ namespace RenveFen.Logic
 				}
 			}
 
-			RowList.AddRow(row++, heading: true, resizable: true, autoResize: true, cells: CellList);
+			RowList.AddRow(row++, frozen: true, autoResize: true, cells: CellList);
 
 			// NoCapex is true only when no company and category has capex turned on.
 			var noCapex = showCapex.All(c => c.Value.All(cv => !cv.Value));

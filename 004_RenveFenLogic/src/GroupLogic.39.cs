@@ -56,17 +56,15 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on CreateCombinedTRRTCXML (GroupLogic.26.cs, listed out: needs CreateCombinedTRRTCTable of GroupLogic.24.cs, another program version; GroupLogic.cs copy: another version)
-        public static async Task<string> GetCombinedTRRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
+        public static async Task<string> GetCombinedTRRTCXML(IRenveFenDbContext db, int groupID, int trYearID, int currentUserID)
         {
-            var r = await CreateCombinedTRRTCXML(db, groupID, taxPeriodID, currentUserID);
+            var r = await CreateCombinedTRRTCXML(db, groupID, trYearID, currentUserID);
 
             XmlList result = new("u");
             result.Add(r.LocalData);
             result.Add(r.Grid);
             return result.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         public static async Task<string> GetCompanyGroupListXML(IRenveFenDbContext db, int companyID)
         {

@@ -15,6 +15,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using ColumnList = RenveFen.Data.Grid.ColumnList;
 
 namespace RenveFen.Logic
 {
@@ -23,6 +24,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class GroupLogic
     {
+#if NOT_YET_COMPILING // another program version: RenveFenReportBL, AlternativeBL, GenerateXML and CompanyGroupCBCData.StartDate/EndDate/GroupCBCXML exist nowhere; nothing built calls it
         private static async Task<CompanyGroupCBCData> GetCBCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             // Get the combined displays from the query
@@ -65,7 +67,9 @@ namespace RenveFen.Logic
             };
             return groupCBCModel;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GroupLogic.26.cs (this one needs db.GetGroup/TRYears, GetTemplateGroupsForTRRTC and a GridResult.ProcessAlternative of another program)
         /// <summary>
         /// Create a combined TRR/TC table for all members of the group based on TR year.
         /// </summary>
@@ -110,7 +114,9 @@ namespace RenveFen.Logic
             combinedData.RenameColumns(templateGroupList.Select(tg => tg.GroupName).ToList());
             return combinedData;
         }
+#endif
 
+#if OTHER_VERSION // the copy built is GroupLogic.39.cs (this one needs XmlGenerationList, KeyIgnoreList, ReportGenerationForLogic of another program)
         /// <summary>
         /// Create and save the XML for the combined TRRTC table for all members of the group based on TR year.
         /// </summary>
@@ -176,6 +182,7 @@ namespace RenveFen.Logic
                 return null;
             }
         }
+#endif
 
 #if OTHER_VERSION // another copy of this member is built from GroupLogic.47.cs
         internal static async Task<CompanyGroupTRRTCData> GetTRRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
@@ -224,6 +231,7 @@ namespace RenveFen.Logic
         }
 #endif
 
+#if OTHER_VERSION // the copy built is GroupLogic.24.cs (this one needs CombineDisplaysBL, CategoryQueryBL, TRRTCComputationHelper of another program)
         /// <summary>
         /// Create a combined TRRTC table for all members of the group based on TR year.
         /// </summary>
@@ -267,6 +275,7 @@ namespace RenveFen.Logic
 
             return preTable;
         }
+#endif
 
         /// <summary>
         /// Append the rows of the source after the last row of the destination, offsetting their indexes.
