@@ -191,7 +191,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // waits on CreateCombinedCTCXML: its copies GroupLogic.13.cs (listed out: CreateCombinedCTCTableNew of GroupLogic.12.cs, GetCTCGroupDataForCompany, ... not built) and GroupLogicExtended.cs (another program version)
+#if NOT_YET_COMPILING // waits on CreateCombinedCTCXML: its copies GroupLogic.13.cs (listed out: needs CreateCombinedCTCTableNew of GroupLogic.12.cs, which needs CreateCombinedRTCTable of GroupLogic.17.cs, whose royalty figures on CompanyIncomeCategory exist nowhere) and GroupLogicExtended.cs (another program version)
         public static async Task<string> GetCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             logger.TraceEnter("GetCombinedCTCXML(IRenveFenDbContext, Int32, Int32, Boolean, Int32, Boolean)");

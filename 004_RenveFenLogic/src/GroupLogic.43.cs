@@ -106,7 +106,7 @@ namespace RenveFen.Logic
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
-#if NOT_YET_COMPILING // CreateGroupDDTXML exists nowhere
+#if NOT_YET_COMPILING // CreateGroupDDTXML exists nowhere: GroupLogic.34.cs's CreateStandardGroupDDTXML (listed out) builds only the Movement/MoveBalance types, while the client asks for the ValuationAllowance*/Recon* types, and CreateRotatedGroupDDTXML stands only in GroupLogicExtended.cs (another program: Create*Workbook)
         public static async Task<string> GetGroupDDTXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, DDTType ddtType,
             int currentUserID, string[] roles)
@@ -122,7 +122,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on CreateGroupDISBSXML, whose only copy (GroupLogicExtended.cs) is of another program version (GridResult.Success/.Data, Create*Workbook)
+#if NOT_YET_COMPILING // waits on CreateGroupDISBSXML, whose only copy (GroupLogicExtended.cs) is of another program version (GridResult.Success/.Data, CreateGroupDISBSWorkbook); no piece holds a builder of the group DISBS grid
         public static async Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, bool showSplit, bool showDetail,
             DISBSType disbsType,

@@ -12,6 +12,8 @@ using RenveFen.Utilities.Xml;
 using Xunit;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Framework.Model.Entities.Group;
+using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
+using ReferenceType = RenveFen.Framework.Model.Entities.ReferenceType;
 
 namespace RenveFen.Tests.Logic
 {
@@ -56,6 +58,24 @@ namespace RenveFen.Tests.Logic
             var links = new XPathDocument(new StringReader(xml)).CreateNavigator().ParseAndCreateListFromXML<CompanyGroups>("gl");
 
             Assert.Equal(new[] { (1, 5, 2), (3, 6, 2) }, links.Select(l => (l.ID, l.CompanyID, l.GroupID)));
+        }
+
+        // Group/GetGroupXML: the group manager grid holds one row per group in name order, each carrying its group for
+        // the property grid.
+        [Fact]
+        public async Task GroupManagerGridListsTheGroupsByName()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.ReferenceType.Add(new ReferenceType { ReferenceTypeID = 4, Code = "System Defaults" });
+            foreach (var code in new[] { "Decimal Places", "Decimal Places for Percentages", "Decimal Places for Exchange Rates", "Decimal Places for Percentages in Tax Rate Recon" })
+                db.ReferenceCode.Add(new ReferenceCode { ReferenceTypeID = 4, Code = code, Value = "2" });
+            db.Group.Add(new Group { GroupID = 1, GroupName = "Beta" });
+            db.Group.Add(new Group { GroupID = 2, GroupName = "Alpha" });
+
+            var nav = new XPathDocument(new StringReader(await GroupLogic.GetGroupXML(db))).CreateNavigator();
+            var groups = nav.ParseAndCreateListFromXML<RenveFen.Data.Group>("u/g/rl/r/d");
+
+            Assert.Equal(new[] { (2, "Alpha"), (1, "Beta") }, groups.Select(g => (g.ID, g.Name)));
         }
     }
 }
