@@ -70,7 +70,11 @@ namespace RenveFen.Logic
 
                 foreach (CompanyGroup cg in companyGroups)
                 {
-                    x.Add(new RenveFen.Data.CompanyGroups().CopyFrom(cg));
+                    // The tax year managers match these entries on ID against group IDs (their
+                    // group filter and isGroupIDUsed), so ID carries the group's ID here.
+                    var link = new RenveFen.Data.CompanyGroups().CopyFrom(cg);
+                    link.ID = cg.GroupID;
+                    x.Add(link);
                 }
 
                 string s = x.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);

@@ -46,7 +46,7 @@ namespace RenveFen.Tests.Logic
         }
 
         // Group/GetRelatedGroupListObject: every company-group link comes back under "gl" in the form the tax year
-        // managers parse (CompanyGroups, "cmpGrps").
+        // managers parse (CompanyGroups, "cmpGrps"), with ID holding the group's ID as they match it.
         [Fact]
         public async Task RelatedGroupListHoldsTheCompanyGroupLinks()
         {
@@ -57,7 +57,7 @@ namespace RenveFen.Tests.Logic
             var xml = await GroupLogic.GetRelatedGroupListObject(db);
             var links = new XPathDocument(new StringReader(xml)).CreateNavigator().ParseAndCreateListFromXML<CompanyGroups>("gl");
 
-            Assert.Equal(new[] { (1, 5, 2), (3, 6, 2) }, links.Select(l => (l.ID, l.CompanyID, l.GroupID)));
+            Assert.Equal(new[] { (2, 5, 2), (2, 6, 2) }, links.Select(l => (l.ID, l.CompanyID, l.GroupID)));
         }
 
         // Group/GetGroupXML: the group manager grid holds one row per group in name order, each carrying its group for
