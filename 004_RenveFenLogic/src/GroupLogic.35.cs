@@ -63,7 +63,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Gathers country-by-country reporting data for one company over startDate to endDate.
         /// </summary>
-#if OTHER_VERSION // another copy of this member stands in GroupLogic.cs (other-version list); this one fills the CompanyGroupCBCData of this file, whose name clashes with GroupLogic.5.cs's built nested class
+#if OTHER_VERSION // another copy of this member stands in GroupLogic.cs (wrapped there too: another program); this one fills the CompanyGroupCBCData of this file, whose name clashes with GroupLogic.5.cs's built nested class
         public static async Task<CompanyGroupCBCData> GetCBCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             var retval = new CompanyGroupCBCData()

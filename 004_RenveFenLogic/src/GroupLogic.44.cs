@@ -171,7 +171,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: its CompanyGroupRTCData (CalculationGroupRTC, CalculationItemRTC, CountryByCountryReportCalculationHeader) exists nowhere; the other copy stands in GroupLogic.2.cs
+#if NOT_YET_COMPILING // another model: its CompanyGroupRTCData (CalculationGroupRTC, CalculationItemRTC, CountryByCountryReportCalculationHeader) exists nowhere; the other copy stands in GroupLogic.2.cs (wrapped there too: another program)
         public static async Task<CompanyGroupRTCData> GetRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate, int? overrideLastCalcHeaderId)
         {
             TraceObj.TraceEnter(new Tuple<string, string>("traceLevel", "2"));
