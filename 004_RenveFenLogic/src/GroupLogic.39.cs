@@ -44,7 +44,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Keyed by a tax year ID rather than a tax period ID, unlike the other combined views.
         /// </summary>
-#if NOT_YET_COMPILING // waits on CreateCombinedTRCTCXMLNew, whose only copy GroupLogic.22.cs is of another program version (listed out); it builds on CreateCombinedTRCTCTableNew of GroupLogic.20.cs, whose money and key helpers (GetMoneyByFunctionalCurrency, GetFirstRate, GetCompanyColumn, GetTemplateKey, GetTotalColumn, AddCapexRowItem, GetGSRARowItem, ToFCId ...) exist nowhere
+#if NOT_YET_COMPILING // waits on CreateCombinedTRCTCXMLNew, whose only copy GroupLogic.22.cs (listed out) reads db.TemplateGroupBrokenDown and calls CanSkipGroupForCombined(isCombined:), which exist nowhere, and builds on CreateCombinedTRCTCTableNew of GroupLogic.20.cs (listed out), which reads CICRate.EffectiveToDate (nowhere)
         public static async Task<string> GetCombinedTRCTCXML(IRenveFenDbContext db, int groupID, int trYearID, int currentUserID)
         {
             (XmlList group, Data.Grid.Grid grid) = await CreateCombinedTRCTCXMLNew(db, groupID, trYearID, currentUserID);
