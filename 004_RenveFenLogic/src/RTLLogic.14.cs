@@ -124,6 +124,7 @@ namespace RenveFen.Logic {
                 x => x.CreatedByUserID = lockInfo.UserID);
 
             var newItem = db.CalculationItem.Create();
+            db.CalculationItem.Add(newItem);
             LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x => {
               x.CalculationGroupID = ci.CalculationGroupID;
               x.DisplayText = ci.DisplayText;
