@@ -47,8 +47,10 @@ namespace RenveFen.Logic
                     }
 
                     var item = db.CalculationItem.Create();
+                    db.CalculationItem.Add(item);
                     LogLogic.LogChange(db.TransactionID, item.CalculationItemID, lockInfo.UserID, item, x =>
                     {
+                        x.CalculationGroupID = calculationGroupID;
                         x.DisplayText = newName;
                         x.DefaultValue = decimal.Zero;
                     });
