@@ -79,7 +79,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // another model: its old-method journal posting writes CompanyJournal.DTCMappingID/Journal/Direction/JournalType/JournalCode/HasTaxJournal/DTCItemID and TaxJournalItem.CompanyID/HeaderID/DrAccountCode/CrAccountCode/Adjustment/Amount/RecordedForeign/Direction/JournalCode, EnumDirection (the 005 CompanyJournal is a journal definition, TaxJournalItem has DR/CR values): exist nowhere
         /// <summary>
         /// Updates CA and/or TD of an <see cref="DTCItem"/>. Changes are not saved to the database.
         /// </summary>
@@ -115,9 +114,10 @@ namespace RenveFen.Logic
             {
                 obj.ClosingCA = closingCA;
                 obj.ClosingTB = closingTB;
-                obj.ModifyUserID = lockInfo.UserID;
+                obj.ModifiedByUserID = lockInfo.UserID;
             });
 
+#if NOT_YET_COMPILING // the old-method journal posting (taken for calculations created before the "New Journalling Method Valid From" date) is written for another model: CompanyJournal.DTCMappingID/Journal/Direction/JournalType/JournalCode/HasTaxJournal/DTCItemID, TaxJournalItem.CompanyID/HeaderID/DrAccountCode/CrAccountCode/Adjustment/Amount/RecordedForeign/Direction/JournalCode and EnumDirection exist nowhere; the 005 CompanyJournal is a journal definition and TaxJournalItem holds period/year-to-date DR/CR values, and no built code of this model posts a per-edit DTC journal (CalculateAllDTCJournals/CalculateJournal02 are wrapped, CalculateDTCJournal only traces), so the amount/direction cannot be carried over without new journal rules. Until then only the balances change and the ExcelMeta rows are removed
             // Journals are posted only under the old journalling method and only for non-FC items.
             // In every other case only the balances change.
             if (!newJournallingMethod && !isFC)
@@ -170,6 +170,7 @@ namespace RenveFen.Logic
                     });
                 }
             }
+#endif
 
             // The ExcelMeta rows for a changed closing value are removed when the value is
             // overwritten. This is the only place in this method that saves, and the save also
@@ -191,7 +192,6 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             }
         }
-#endif
         #endregion
 
         #region Swap

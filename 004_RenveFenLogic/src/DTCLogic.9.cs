@@ -169,7 +169,6 @@ namespace RenveFen.Logic
                 ExceptionDispatchInfo.Capture(ex2).Throw();
         }
 
-#if NOT_YET_COMPILING // waits on UpdateMappedItemValuePassthrough (DTCLogic.cs, wrapped: it waits on UpdateItemPassthrough, another model); ExcelMetaType exists nowhere
         /// <summary>
         /// Adds an item mapping for passthrough mapped items and calculates the journal.
         /// </summary>
@@ -193,21 +192,21 @@ namespace RenveFen.Logic
                 var calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodID);
                 var taxJournalHeader = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, calcHeader.Id);
                 var item = DatabaseSelector.TrackDTCItem(db, itemID);
-                var excel = EnumerableFilter.FilterByItem(EnumerableFilter.FilterByItemType(DatabaseSelector.TrackExcelMetasByCalculationTypeAndID(db, CalculationType.TP.ToString(), taxPeriodID), ExcelMetaType.DTC.ToString()), itemID);
+                var excel = EnumerableFilter.FilterByItem(EnumerableFilter.FilterByItemType(DatabaseSelector.TrackExcelMetasByCalculationTypeAndID(db, "TP", taxPeriodID), "DTC"), itemID);
                 var group = DatabaseSelector.SelectCalculationGroup(db, item.CalculationGroupID);
                 var isNewJnlMethodValid = await ManagerLogic.IsNewJnlMethodValid(db, calcHeader.DateCreated);
-                var workbookContainer = await Framework.Cache.WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, CalculationType.TP.ToString(), taxPeriodID, lockInfo.UserID);
+                var workbookContainer = await Framework.Cache.WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", taxPeriodID, lockInfo.UserID);
                 var renderedWorkbook = workbookContainer.RenderedWorkbook;
-                var hiddenMappingWorksheet = GetHiddenMappingWorksheet(renderedWorkbook);
-                var usedRows = GetUsedRows(hiddenMappingWorksheet);
-                var mappingInfo = GetMappingInfo(usedRows, row);
+                var hiddenMappingWorksheet = WorkbookUtils.GetHiddenMappingWorksheet(renderedWorkbook);
+                var usedRows = WorkbookUtils.GetUsedRows(hiddenMappingWorksheet);
+                var mappingInfo = WorkbookUtils.GetMappingInfo(usedRows, row);
                 // The third field of the mapping info for the given row is the spreadsheet value.
                 // Convert.ToDecimal throws when that value cannot be read as a number.
                 var value = Convert.ToDecimal(mappingInfo.Item3);
                 value = Math.Round(value, decimalPlaces);
 
                 //Add calc item mapping:
-                WorkbookLogic.AddMappingPassthrough(db, CalculationType.TP.ToString(), taxPeriodID, itemType, itemID, row, lockInfo);
+                WorkbookLogic.AddMappingPassthrough(db, "TP", taxPeriodID, itemType, itemID, row, lockInfo);
 
                 //Update itemvalue:
                 UpdateMappedItemValuePassthrough(db, calcHeader, item, excel, group, taxJournalHeader.TaxJournalHeaderID, decimalPlaces, isNewJnlMethodValid, itemType, value, lockInfo);
@@ -235,7 +234,6 @@ namespace RenveFen.Logic
             if (exception is Exception ex2)
                 ExceptionDispatchInfo.Capture(ex2).Throw();
         }
-#endif
 
         #endregion Methods
     }

@@ -328,7 +328,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // UpdateMappedItemValuePassthrough (no other copy) waits on UpdateItemPassthrough, which stands only in DTCLogic.2.cs (another model's journal posting, wrapped there); AddMapping (the copy chosen is DTCLogic.9.cs, which waits on UpdateMappedItemValuePassthrough), IsAccepted and CanEditItem (copies built: DTCLogic.31.cs, DTCLogic.10.cs) are other versions written for another model (ViewModel, TaxGenericLogic, WorkflowHelper, db.Workflow/MappedItem/CompanyCalc, XmlSchemaDataTypes are declared nowhere)
+#if OTHER_VERSION // AddMapping: the copy built is DTCLogic.9.cs; this one is written for another model (ViewModel, TaxGenericLogic, WorkflowHelper are declared nowhere)
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodID,
@@ -388,6 +388,8 @@ namespace RenveFen.Logic
                 }
             }
         }
+
+#endif
 
         internal static bool UpdateMappedItemValuePassthrough(
             IRenveFenDbContext db,
@@ -520,6 +522,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if OTHER_VERSION // IsAccepted and CanEditItem: the copies built are DTCLogic.31.cs, DTCLogic.10.cs; these are written for another model (db.Workflow/MappedItem, XmlSchemaDataTypes are declared nowhere)
         public static async Task<bool> IsAccepted(
             IRenveFenDbContext db,
             int taxPeriodId

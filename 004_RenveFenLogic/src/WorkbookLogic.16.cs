@@ -30,7 +30,6 @@ namespace RenveFen.Logic
 
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // DeleteReportSheet/DeleteTrialBalance compile otherwise and wait only on UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs, out): its accrual branch UpdateAllCalcMappings (WorkbookLogic.31.cs) needs DTCLogic.UpdateMappedItemValuePassthrough (wrapped in DTCLogic.cs: it calls UpdateItemPassthrough, only in the other-model DTCLogic.2.cs); its provisional branch UpdateAllProvMappings (WorkbookLogic.33.cs) needs ProvCalculationLogic.CalculateProvisional/CalculateProvRTC, ProvCTCLogic, ProvRTCLogic.UpdateRTCCellValuePassthrough, ProvHeaderLogic.UpdateProvHeaderColValue, WorkbookUtils.HiddenMappingCol (provisional layer not built)
         /// <summary>
         /// Deletes one report worksheet, marks its row in the report sheet as empty, removes its
         /// stored metadata and recalculates the mappings, sending progress updates throughout.
@@ -182,7 +181,6 @@ namespace RenveFen.Logic
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(exception).Throw();
             }
         }
-#endif
         /// <summary>
         /// Deletes chosen rows from the trial balance of the given version on the "RenveFen_TB"
         /// sheet.
