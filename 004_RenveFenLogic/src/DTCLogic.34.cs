@@ -20,7 +20,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class DTCLogic
     {
-#if OTHER_VERSION // the copy built is DTCLogic.2.cs; this one reads DTCItem.Status/Code, Constants.StatusLookup, AmendStatus, AmendCalcStatus (exist nowhere) and waits on WorkbookLogic.UpdateAllCalcMappings and CalculateDTC
+#if OTHER_VERSION // the copy built is DTCLogic.2.cs; this one reads DTCItem.Status/Code, Constants.StatusLookup, AmendStatus, AmendCalcStatus (exist nowhere)
         /// <summary>
         /// Tries to rollback the item status.
         /// </summary>

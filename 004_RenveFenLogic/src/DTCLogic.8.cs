@@ -14,7 +14,7 @@ namespace RenveFen.Logic
     {
         #region DTC
 
-#if NOT_YET_COMPILING // another model: DTCItem.Name, DTCOpeningBalance.Title, CalculationItem.Code, TaxJournalItem.DTCItemID, FetchHelper.TrackTaxJournalItemsByTaxPeriod exist nowhere (it matches the opening balances to the items by title and code, which this model keeps only as CalculationItemID); also waits on WorkbookLogic.UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs, listed out); its other copy DTCLogic.3.cs is another program
+#if NOT_YET_COMPILING // another model: DTCItem.Name, DTCOpeningBalance.Title, CalculationItem.Code, TaxJournalItem.DTCItemID, FetchHelper.TrackTaxJournalItemsByTaxPeriod exist nowhere (it matches the opening balances to the items by title and code, which this model keeps only as CalculationItemID: a DTCItem has no name of its own, so the title match has no counterpart); the rest are alias mends (CalculationGroup/CalculationItem/DTCHistory/TaxPeriod) and WorkbookLogic.UpdateAllMappingsAndRecalculate is built now; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Takes the lock before the try block, so a failed lock attempt never reaches the finally
         /// that releases it. The finally removes the screen lock only for once-off locks.

@@ -156,7 +156,6 @@ namespace RenveFen.Logic
 
         #region Update
 
-#if NOT_YET_COMPILING // UpdateRenveFen needs DTCLogic.UpdateItemPassthrough (dtc: only in the other-model DTCLogic.2.cs)
         /// <summary>
         /// Imports the Tp_CTC, Tp_DTC and Tp_CTL sheets. Each row is matched to the calculation by
         /// position and label, and any mismatch throws ValidationException. Valid cells are logged
@@ -957,7 +956,6 @@ namespace RenveFen.Logic
                 System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture((Exception)exception).Throw();
         }
 
-#endif
 
         #endregion
     }

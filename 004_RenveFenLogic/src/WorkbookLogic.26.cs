@@ -50,7 +50,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, out: MergeWorkbook stands only in the other-version .6.cs/.7.cs pieces; it is called here with a WorksheetReport where it takes an Entities.MergedReport), SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport; called here with parameter names newWorksheetReport/newReportWorksheet/rendered it does not have) and UpdateAllMappingsAndRecalculate (WorkbookLogic.32.cs, out: its accrual branch waits on DTCLogic.UpdateMappedItemValuePassthrough, its provisional branch on the provisional layer)
+#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, out: MergeWorkbook stands only in the other-version .6.cs/.7.cs pieces; it is called here with a WorksheetReport where it takes an Entities.MergedReport), SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport; called here with parameter names newWorksheetReport/newReportWorksheet/rendered it does not have) (UpdateAllMappingsAndRecalculate is built now)
         /// <summary>
         /// This method will await for AccessLogic.GetLockOrFail, then
         /// it will begin importing a merge using the specified parameters, then using

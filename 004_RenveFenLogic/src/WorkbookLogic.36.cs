@@ -179,7 +179,6 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
-#if NOT_YET_COMPILING // DTCLogic.UpdateMappedItemValuePassthrough stands only in DTCLogic.cs (wrapped there: every branch calls UpdateItemPassthrough, only in the other-model DTCLogic.2.cs); CalculationLogic.CalculateDTC is built now
                     case "DTC":
                         {
                             var dtcItem = DatabaseSelector.TrackDTCItem(db, mapping.ItemID);
@@ -203,7 +202,6 @@ namespace RenveFen.Logic
                             await CalculationLogic.CalculateJournal(db, taxPeriodID, lockInfo);
                             break;
                         }
-#endif
                     case "CTL":
                         {
                             // The journal name fields are passed as empty strings. This call only
