@@ -137,7 +137,7 @@ namespace RenveFen.Logic
     }
 #endif
 
-#if OTHER_VERSION // the copy built is DTCLogic.2.cs; this one (recalculating) waits on UpdateItemPassthrough (only in DTCLogic.2.cs, another model's journal posting), LoggerAdapter.BeginDeferrableTrace (tracer)
+#if OTHER_VERSION // the copy built is DTCLogic.2.cs (saves the pasted closing CA/TB only); this one (locks, goes through UpdateItemPassthrough, whose old-method journal posting is left out, and recalculates) compiles too now
     /// <summary>
     /// Update CalcHeader and DTC Items.
     /// </summary>
