@@ -149,7 +149,7 @@ namespace RenveFen.Logic.Calculations.Global
                 var calculationStates = db.SelectAllCalculationStates();
                 var taxYears = db.SelectAllTaxYears().ToList();
                 var taxPeriods = db.SelectAllTaxPeriods();
-                var calcHeaders = await db.SelectAllCalcHeaders();
+                var calcHeaders = await db.SelectAllCTCCalcHeaders();
                 var provTaxYears = db.SelectAllProvTaxYears();
                 var provTaxPeriods = db.SelectAllProvTaxPeriods();
                 var provHeaders = db.SelectAllProvHeaders();
