@@ -12,9 +12,6 @@ namespace RenveFen.Tests.Logic
 {
     public class DtcJobTests
     {
-        private static LockInfo Editor() =>
-            new LockInfo { CalculationType = "DTC", ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
-
         // DTC/MapItems: each chosen CTC item becomes one DTCMapping of the DTC item, under the DTC item's own
         // calculation header, and the once-off lock is released.
         [Fact]
@@ -23,7 +20,7 @@ namespace RenveFen.Tests.Logic
             var db = new FakeRenveFenDbContext();
             db.DTCItem.Add(new DTCItem { DTCItemID = 6, CalcHeaderID = 30 });
 
-            await DTCLogic.MapItems(db, 6, new List<MapInfo> { new MapInfo { ID = 11 }, new MapInfo { ID = 12 } }, Editor());
+            await DTCLogic.MapItems(db, 6, new List<MapInfo> { new MapInfo { ID = 11 }, new MapInfo { ID = 12 } }, RouteJobTests.Editor("DTC"));
 
             var maps = db.DTCMapping.OrderBy(x => x.CTCItemID).ToList();
             Assert.Equal(new[] { (30, 6L, 11L), (30, 6L, 12L) }, maps.Select(x => (x.CalcHeaderID, x.DTCItemID, x.CTCItemID)));

@@ -19,9 +19,6 @@ namespace RenveFen.Tests.Logic
 {
     public class JobCoverageTests
     {
-        private static LockInfo Editor(string calculationType, int userID = 4) =>
-            new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = userID, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
-
         // Job 13 (overview messages button, Message/GetUnreadMessageCount): only unread messages to the user in
         // open tasks the user sends or receives are counted.
         [Fact]
@@ -51,7 +48,7 @@ namespace RenveFen.Tests.Logic
             db.TaxPeriod.Add(new TaxPeriod { TaxPeriodID = 8, Description = "FY24", EndDate = new DateTime(2024, 12, 31) });
             db.TaxPeriod.Add(new TaxPeriod { TaxPeriodID = 9, Description = "FY25", EndDate = new DateTime(2025, 12, 31) });
 
-            await CompanyLogic.UpdateTaxPeriod(db, 8, "FY24 long", new DateTime(2025, 2, 28), Editor("TaxPeriod"));
+            await CompanyLogic.UpdateTaxPeriod(db, 8, "FY24 long", new DateTime(2025, 2, 28), RouteJobTests.Editor("TaxPeriod"));
 
             Assert.Equal(("FY24 long", new DateTime(2025, 2, 28)), (db.TaxPeriod.Find(8).Description, db.TaxPeriod.Find(8).EndDate));
             Assert.Equal("FY25", db.TaxPeriod.Find(9).Description);
@@ -65,7 +62,7 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
 
-            await ManagerLogic.AddReferenceType(db, new RenveFen.Data.ReferenceType { Code = "System Defaults", Description = "Defaults" }, Editor("ReferenceType"));
+            await ManagerLogic.AddReferenceType(db, new RenveFen.Data.ReferenceType { Code = "System Defaults", Description = "Defaults" }, RouteJobTests.Editor("ReferenceType"));
 
             var stored = db.ReferenceType.Single();
             Assert.Equal(("System Defaults", "Defaults"), (stored.Code, stored.Description));
@@ -78,7 +75,7 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
 
-            await ManagerLogic.AddUserGroup(db, new RenveFen.Data.UserGroup { Name = "Tax team" }, Editor("UserGroup"));
+            await ManagerLogic.AddUserGroup(db, new RenveFen.Data.UserGroup { Name = "Tax team" }, RouteJobTests.Editor("UserGroup"));
 
             var stored = db.UserGroup.Single();
             Assert.Equal(("Tax team", 4, 4), (stored.UserGroupName, stored.CreatedByUserID, stored.ModifiedByUserID));
@@ -92,7 +89,7 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
             var task = Guid.NewGuid();
-            await MessageLogic.ArchiveTask(db, task, Editor("Task"));
+            await MessageLogic.ArchiveTask(db, task, RouteJobTests.Editor("Task"));
 
             var archive = db.TaskArchive.Single();
             Assert.Equal((task, 4, 4), (archive.TaskHeaderID, archive.UserID, archive.CreatedByUserID));
@@ -107,7 +104,7 @@ namespace RenveFen.Tests.Logic
             var db = new FakeRenveFenDbContext();
             db.CompanyCurrency.Add(new CompanyCurrency { CompanyCurrencyID = 1, CompanyID = 7, Sequence = 1, ChangeLC = true, StartDate = new DateTime(2024, 3, 1) });
 
-            var refused = await Assert.ThrowsAsync<ValidationException>(() => CompanyLogic.ToggleCompanyCurrencyHI(db, 7, true, new DateTime(2024, 2, 29), Editor("Company")));
+            var refused = await Assert.ThrowsAsync<ValidationException>(() => CompanyLogic.ToggleCompanyCurrencyHI(db, 7, true, new DateTime(2024, 2, 29), RouteJobTests.Editor("Company")));
 
             Assert.Equal("The effective date cannot be before the last currency event for this currency.", refused.Message);
             Assert.Equal(1, db.CompanyCurrency.Single().Sequence);
@@ -149,13 +146,13 @@ namespace RenveFen.Tests.Logic
             db.DDTItem.Add(mine);
             db.DDTItem.Add(theirs);
 
-            await DDTLogic.UpdateCalculationItem(db, 1, 7, 2, "Right-of-use leases", Editor("DDT"));
+            await DDTLogic.UpdateCalculationItem(db, 1, 7, 2, "Right-of-use leases", RouteJobTests.Editor("DDT"));
 
             Assert.Equal(("Right-of-use leases", true), (mine.CalculationItem.DisplayText, mine.CalculationItem.ForTemplate));
             Assert.Equal(("Leases", false), (shared.DisplayText, shared.ForTemplate));
             Assert.Same(shared, theirs.CalculationItem);
             Assert.Equal(2, db.CalculationItem.Count());
-            await Assert.ThrowsAsync<ValidationException>(() => DDTLogic.UpdateCalculationItem(db, 2, 7, 2, "Leases", Editor("DDT")));
+            await Assert.ThrowsAsync<ValidationException>(() => DDTLogic.UpdateCalculationItem(db, 2, 7, 2, "Leases", RouteJobTests.Editor("DDT")));
         }
 
         // Job 53 (group reports, Group/ChangeReportingCurrency): the group reports in the chosen currency from
@@ -167,7 +164,7 @@ namespace RenveFen.Tests.Logic
             db.Group.Add(new Group { GroupID = 3, ReportingCurrencyID = 1 });
             db.Group.Add(new Group { GroupID = 4, ReportingCurrencyID = 1 });
 
-            await GroupLogic.ChangeReportingCurrency(db, 3, 9, Editor("Group"));
+            await GroupLogic.ChangeReportingCurrency(db, 3, 9, RouteJobTests.Editor("Group"));
 
             Assert.Equal(new[] { 9, 1 }, db.Group.OrderBy(x => x.GroupID).Select(x => x.ReportingCurrencyID));
             Assert.Empty(db.Lock);

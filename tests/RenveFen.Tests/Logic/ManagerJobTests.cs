@@ -12,9 +12,6 @@ namespace RenveFen.Tests.Logic
 {
     public class ManagerJobTests
     {
-        private static LockInfo Editor() =>
-            new LockInfo { CalculationType = "ER", ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
-
         // Manager/SwapAverageCurrencies: the average rate of the chosen item turns direction (a second call turns
         // it back); its opening and closing directions, and other items, are left as they were.
         [Fact]
@@ -24,13 +21,13 @@ namespace RenveFen.Tests.Logic
             db.ERItem.Add(new ERItem { ERItemID = 6, ERHeaderID = 2, AverageRate = 1.5m });
             db.ERItem.Add(new ERItem { ERItemID = 7, ERHeaderID = 2, AverageRate = 1.5m });
 
-            await ManagerLogic.SwapAverageCurrencies(db, 6, Editor());
+            await ManagerLogic.SwapAverageCurrencies(db, 6, RouteJobTests.Editor("ER"));
             var item = db.ERItem.Find(6L);
             Assert.Equal((true, false, false, 1.5m), (item.SwapAverage, item.SwapOpening, item.SwapClosing, item.AverageRate));
             Assert.False(db.ERItem.Find(7L).SwapAverage);
             Assert.Empty(db.Lock);
 
-            await ManagerLogic.SwapAverageCurrencies(db, 6, Editor());
+            await ManagerLogic.SwapAverageCurrencies(db, 6, RouteJobTests.Editor("ER"));
             Assert.False(item.SwapAverage);
         }
 
@@ -44,7 +41,7 @@ namespace RenveFen.Tests.Logic
             db.ERItem.Add(new ERItem { ERItemID = 6, ERHeaderID = 2, OpeningRate = 1.2m, SwapOpening = true, AverageRate = 0m, ClosingRate = 1.4m });
             db.ERItem.Add(new ERItem { ERItemID = 7, ERHeaderID = 3, OpeningRate = 1.2m, AverageRate = 1.3m, ClosingRate = 1.4m });
 
-            await ManagerLogic.SwapBaseCurrencies(db, 2, Editor());
+            await ManagerLogic.SwapBaseCurrencies(db, 2, RouteJobTests.Editor("ER"));
 
             var header = db.ERHeader.Single();
             Assert.Equal((20, 10), (header.OriginCurrencyID, header.DestinationCurrencyID));

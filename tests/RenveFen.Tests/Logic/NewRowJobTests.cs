@@ -12,16 +12,13 @@ namespace RenveFen.Tests.Logic
     // Rows made with DbSet.Create() must be handed to their set, or the save that follows stores nothing.
     public class NewRowJobTests
     {
-        private static LockInfo Editor() =>
-            new LockInfo { CalculationType = "Manager", ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
-
         // Manager/LinkUsersToUserGroup: one UserUserGroup row per user, holding that user's ID and the group's ID.
         [Fact]
         public async Task LinkUsersToUserGroupStoresOneLinkPerUser()
         {
             var db = new FakeRenveFenDbContext();
 
-            await ManagerLogic.LinkUsersToUserGroup(db, 9, new List<User> { new User { ID = 21 }, new User { ID = 22 } }, Editor());
+            await ManagerLogic.LinkUsersToUserGroup(db, 9, new List<User> { new User { ID = 21 }, new User { ID = 22 } }, RouteJobTests.Editor("Manager"));
 
             Assert.Equal(new[] { (21, 9), (22, 9) }, db.UserUserGroup.Select(x => ValueTuple.Create(x.UserID, x.UserGroupID)).OrderBy(x => x.Item1).ToArray());
             Assert.Empty(db.Lock);
@@ -33,7 +30,7 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
 
-            await ManagerLogic.SetOverviewDisplayMode(db, 21, "Tree", Editor());
+            await ManagerLogic.SetOverviewDisplayMode(db, 21, "Tree", RouteJobTests.Editor("Manager"));
 
             var setting = Assert.Single(db.UserSetting);
             Assert.Equal((21, "Tree"), (setting.UserID, setting.CalculationDisplayMode));

@@ -16,8 +16,8 @@ namespace RenveFen.Tests.Logic
 {
     public class RouteJobTests
     {
-        private static LockInfo Editor(string calculationType) =>
-            new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
+        internal static LockInfo Editor(string calculationType, int userID = 4) =>
+            new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = userID, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
 
         // CBC/UpdateAllowEdit: the edit flag is stored, the line mode goes to the line the cell type names (T40
         // profit before tax, T79 tax accrued, T80 tax paid) and no other, and the once-off lock is released.
