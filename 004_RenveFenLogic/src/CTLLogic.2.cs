@@ -563,7 +563,7 @@ namespace RenveFen.Logic
                                         {
                                             item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
                                             item.TaxJournalCompanyID = journalHeader.CompanyID;
-                                            item.CompanyJournalID = JN_Group.CompanyJournalID;
+                                            item.CompanyJournal = JN_Group;
                                             item.DRGLAccount = drJournal;
                                             item.CRGLAccount = crJournal;
                                         });

@@ -81,6 +81,7 @@ namespace RenveFen.Logic
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
 								});
+					db.SaveChanges(); // the new journal gets its ID, read below
 					// Reload so the new journal is in the list that GetJournalsForBothGroups and
 					// FilterItem search next.
 					allCompanyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, companyId);
@@ -182,6 +183,7 @@ namespace RenveFen.Logic
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
 								});
+					db.SaveChanges(); // the new journal gets its ID, read below
 					allCompanyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, companyId);
 				}
 
@@ -258,6 +260,7 @@ namespace RenveFen.Logic
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
 								});
+					db.SaveChanges(); // the new journal gets its ID, read below
 					allCompanyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, companyId);
 				}
 				else
@@ -343,6 +346,7 @@ namespace RenveFen.Logic
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
 								});
+					db.SaveChanges(); // the new journal gets its ID, read below
 					allCompanyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, companyId);
 				}
 				else
@@ -426,6 +430,7 @@ namespace RenveFen.Logic
 							   o.CompanyID = companyId;
 							   o.Code = newJournalCode;
 								});
+					db.SaveChanges(); // the new journal gets its ID, read below
 					allCompanyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, companyId);
 				}
 				else

@@ -46,6 +46,7 @@ namespace RenveFen.Logic
                     obj.FileName = fileName;
                     obj.SupportingDocument = doc;
                 });
+                await db.SaveChangesAsync();
                 documentID = newDocument.Id;
                 return documentID;
             }
@@ -132,7 +133,7 @@ namespace RenveFen.Logic
                     obj.CalculationGroupID = calculationGroupID;
                     obj.CalculationItemID = calculationItemID;
                     obj.Sequence = sequence.Value;
-                    obj.CalcDocumentId = newDocument.Id;
+                    obj.CalcDocument = newDocument;
                 });
 
 

@@ -79,7 +79,7 @@ namespace RenveFen.Logic
                         rci.CreatedByUserID = lockInfo.UserID;
                         // The item is linked through the header's Id, so the new header must
                         // already be created and logged above.
-                        rci.CalcReviewCommentId = reviewComment.Id;
+                        rci.CalcReviewComment = reviewComment;
                         rci.Source = "Client";
                         rci.DateCreated = DateTime.Now;
                     }

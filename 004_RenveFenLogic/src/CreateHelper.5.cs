@@ -49,6 +49,7 @@ namespace RenveFen.Logic
 				oldRTLItem.Value = value;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 
@@ -96,6 +97,7 @@ namespace RenveFen.Logic
 				oldCompany.UseRoyalty = useRoyalty;
 			}));
 
+			if (save) db.SaveChanges();
 			return result;
 		}
 

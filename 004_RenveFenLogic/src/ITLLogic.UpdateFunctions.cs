@@ -272,6 +272,7 @@ namespace RenveFen.Logic
                             x.Sequence = ci.Sequence;
                             x.CreatedByUserID = lockInfo.UserID;
                         });
+                        db.SaveChanges();
 
                         // Only the target item's clone ID is returned, so the caller can find the
                         // row it renames.
@@ -309,7 +310,8 @@ namespace RenveFen.Logic
                         }
                     }
 
-                    // One save covers all clones and relinks of the group.
+                    // Each clone was saved as it was made (its ID is read right after); this save
+                    // covers the relinks.
                     db.SaveChanges();
                 }
 

@@ -54,6 +54,7 @@ namespace RenveFen.Logic
                         x.DisplayText = newName;
                         x.DefaultValue = decimal.Zero;
                     });
+                    await db.SaveChangesAsync();
                     // The new item joins the checked list so that later passes in this call skip
                     // its name. Without this line, an itemCount of 3 would give three items with
                     // the same title.

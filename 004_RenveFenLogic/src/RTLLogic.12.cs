@@ -85,6 +85,7 @@ namespace RenveFen.Logic
                                 c.ParentPageNumber = calcGroup.ParentPageNumber;
                                 c.RTLHeaderID = calcGroup.RTLHeaderID;
                             });
+                            await db.SaveChangesAsync();
 
                             i = newCalcGroup.CalculationGroupID;
                             var itemsOld = FetchHelper.SelectCalculationItemsRTLByRTLHeader(db, lastRTLHeader.RTLHeaderID);

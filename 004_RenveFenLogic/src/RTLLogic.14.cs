@@ -131,6 +131,7 @@ namespace RenveFen.Logic {
               x.Sequence = ci.Sequence;
               x.CreatedByUserID = lockInfo.UserID;
             });
+            db.SaveChanges();
 
             if (ci.CalculationItemID == calculationItemID) {
               result2 = newItem.CalculationItemID;

@@ -90,7 +90,7 @@ namespace RenveFen.Logic
                         x =>
                         {
                             x.CalculationGroupID = calculationGroupID;
-                            x.CalculationItemID = newItem.CalculationItemID;
+                            x.CalculationItem = newItem;
                             x.NewCalculationValue = 0;
                             x.CreatedByUserID = lockInfo.UserID;
                             x.DateCreated = DateTime.Now;

@@ -229,6 +229,7 @@ namespace RenveFen.Logic
                                 else if (historyItem.Operation == "ICO")
                                     _.Description = String.Format("Deferred Tax Intra-Company Transfer");
                             });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
                             // Refreshes the company journal list after creating a journal. A later
                             // history item with the same operation then finds it by code instead
                             // of creating a second journal with that code.
@@ -333,6 +334,7 @@ namespace RenveFen.Logic
 
                                 _.Description = String.Format("Unrecognized Tax Benefits Rollforward");
                             });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
                             // Make The Journal List Up To Date
                             cJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
@@ -402,6 +404,7 @@ namespace RenveFen.Logic
                                 _.CalculationItemID = calcItem.CalculationItemID;
                                 _.Description = String.Format("Deferred Income Transition Period Forex Translation"); // DT Transition Deferred Transitional Tax – Currency Translation
                             });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
                             cJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
                         else
@@ -480,6 +483,7 @@ namespace RenveFen.Logic
                                 _.CalculationItemID = calcItem.CalculationItemID;
                                 _.Description = String.Format("Deferred Income Transition Period Forex Translation"); // DT Transition Deferred Transitional Tax – Currency Translation
                             });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
                             cJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
                         else
@@ -556,6 +560,7 @@ namespace RenveFen.Logic
                                 _.CalculationItemID = calcItem.CalculationItemID;
                                 _.Description = String.Format("Deferred Income Unrealized Currency Translation"); // DT Deferred Tax Resolution Accruals - Currency Translation
                             });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
                             cJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
                         else

@@ -218,6 +218,7 @@ namespace RenveFen.Logic
                                     jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = journalOp;
                                 });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
 
                             // Reloaded so that a later history entry with the same code finds this
                             // journal instead of creating a duplicate.
@@ -310,6 +311,7 @@ namespace RenveFen.Logic
                                     jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = journalOp;
                                 });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
 
                             companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
@@ -366,6 +368,7 @@ namespace RenveFen.Logic
                                     jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_04";
                                 });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
 
                             companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
@@ -448,6 +451,7 @@ namespace RenveFen.Logic
                                     // TXB41JournalGroup therefore keep the two apart.
                                     jn.TXB41JournalGroup = "CTA";
                                 });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
 
                             companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }
@@ -522,6 +526,7 @@ namespace RenveFen.Logic
                                     jn.JournalName = calcGroup.DisplayText + " - " + calcItem.DisplayText;
                                     jn.TXB41JournalGroup = "JN_11";
                                 });
+                            await db.SaveChangesAsync(); // the new journal gets its ID, read below
 
                             companyJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, trYear.CompanyID);
                         }

@@ -56,8 +56,9 @@ namespace RenveFen.Logic
                                 newTR.DateCreated = ProjectDateTime.Truncate(DateTime.Now);
                                 newTR.CreatedByUserID = lockInfo.UserID;
                             });
+                await db.SaveChangesAsync();
 
-                // The ID is read only after LogChange has run the callback.
+                // The row is saved first, so the ID read here is the one the database assigned.
                 trDocumentID = newTRDocument.TRDocumentID;
                 return trDocumentID;
             }
@@ -151,7 +152,7 @@ namespace RenveFen.Logic
                             newTRItem =>
                             {
                                 newTRItem.TRDocumentItemID = 0;
-                                newTRItem.TRDocumentID = newTRDocument.TRDocumentID;
+                                newTRItem.TRDocument = newTRDocument;
                                 newTRItem.TRYearID = trYearID;
                                 newTRItem.CalculationGroupID = calculationGroupID;
                                 newTRItem.CalculationItemID = calculationItemID;

@@ -71,6 +71,7 @@ namespace RenveFen.Logic
                             c.CalculationGroupID = calculationGroupID;
                             c.CalculationItemID = calculationItemID;
                         });
+                    await db.SaveChangesAsync();
                 }
 
                 int sequence = 1;

@@ -108,7 +108,7 @@ namespace RenveFen.Logic
                             x.DateModified = x.DateCreated;
                             x.LinkedTRDTCItemID = sourceItem.TRDTCItemID;
                             x.CalculationGroupID = calculationGroupID;
-                            x.CalculationItemID = newItem.CalculationItemID;
+                            x.CalculationItem = newItem;
                             x.TRYearID = trYearID;
                             x.DefaultJournal = sourceItem.DefaultJournal;
                         });
@@ -202,7 +202,7 @@ namespace RenveFen.Logic
                                 // Copies made this way link to no source item and no source
                                 // calculation item.
                                 x.LinkedTRDTCItemID = null;
-                                x.CalculationItemID = newItem.CalculationItemID;
+                                x.CalculationItem = newItem;
                                 x.TRYearID = trYearID;
                                 // A copy has no source to take a journal from, so the default
                                 // journal starts empty; SaveOpeningClosing fills it on its first

@@ -50,8 +50,9 @@ namespace RenveFen.Logic
                     // delegate, nothing is added.
                     db.WorksheetMapping.Add(entity);
                 });
+                db.SaveChanges();
 
-                // This is read after the delegate has run.
+                // Read after the save, so it is the ID the database assigned.
                 result = newMapping.WorksheetMappingID;
             }
             catch (Exception ex)
