@@ -277,9 +277,10 @@ namespace RenveFen.Logic
                                                                                                                           calculationGroup.EnforceSign,
                                                                                                                           calculationGroup.ForTemplate,
                                                                                                                           lockInfo);
+                                db.SaveChanges();
 
-                                // The new group's ID is read immediately after creation and stored
-                                // as the mapping target for this source group.
+                                // The new group's ID, set by the save above, is stored as the
+                                // mapping target for this source group.
                                 calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
 
                             }
@@ -308,6 +309,7 @@ namespace RenveFen.Logic
                                                                                                                               calculationGroup.EnforceSign,
                                                                                                                               calculationGroup.ForTemplate,
                                                                                                                               lockInfo);
+                                    db.SaveChanges();
 
                                     calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
                                 }
@@ -334,7 +336,7 @@ namespace RenveFen.Logic
                                                                                                                           calculationItem.Sequence,
                                                                                                                           calculationItem.ForTemplate,
                                                                                                                           null,
-                                                                                                                          lockInfo);
+                                                                                                                          lockInfo, true);
 
                                 calculationItemMapping[calcItemID] = calcItem.CalculationItemID;
                             }
@@ -360,7 +362,7 @@ namespace RenveFen.Logic
                                                                                                                       calculationItem.Sequence,
                                                                                                                       calculationItem.ForTemplate,
                                                                                                                       null,
-                                                                                                                      lockInfo);
+                                                                                                                      lockInfo, true);
                             calculationItemMapping[calcItemID] = calcItem.CalculationItemID;
                         }
                     }

@@ -74,9 +74,9 @@ namespace RenveFen.Logic
 
                 DDTItem ddtItem = db.DDTItem.Create();
                 ddtItem.CalculationGroupID = calculationGroupId;
-                // The new item's key may not be generated until SaveChangesAsync runs, so this
-                // copy can hold a default rather than the key the database assigns.
-                ddtItem.CalculationItemID = calItem.CalculationItemID;
+                // The new item has no key until SaveChangesAsync runs, so it is linked through the
+                // navigation property and the save fills in the key.
+                ddtItem.CalculationItem = calItem;
                 ddtItem.CurrentYearValue = 0;
                 ddtItem.PreviousYearValue = null;
                 ddtItem.CreatedByUserID = lockInfo.UserID;

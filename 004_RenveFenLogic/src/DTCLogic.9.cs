@@ -80,7 +80,7 @@ namespace RenveFen.Logic
                     db.DTCItem.Add(newDTCItem);
                     LogLogic.LogChange(db.TransactionID, newDTCItem.DTCItemID, lockInfo.UserID, newDTCItem, x =>
                     {
-                        x.CalculationItem = newItem;
+                        x.CalculationItemID = newItem.CalculationItemID;
                         x.CalculationGroupID = calculationGroupID;
                         x.CalcHeaderID = calcHeaderID;
                         x.LinkedDTCItemID = newLinkedItemID;
@@ -141,7 +141,7 @@ namespace RenveFen.Logic
                         db.DTCItem.Add(newDTCItem);
                         LogLogic.LogChange(db.TransactionID, newDTCItem.DTCItemID, lockInfo.UserID, newDTCItem, x =>
                         {
-                            x.CalculationItem = newItem;
+                            x.CalculationItemID = newItem.CalculationItemID;
                             x.CalculationGroupID = calculationGroupID;
                             x.CalcHeaderID = calcHeaderID;
                             // Always null here as well, so new numbered items carry no link to

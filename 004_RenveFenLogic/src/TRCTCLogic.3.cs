@@ -66,6 +66,7 @@ namespace RenveFen.Logic
                     }
 
                     var newItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newItem);
                     LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID,
                         lockInfo.UserID, newItem,
                         x =>
