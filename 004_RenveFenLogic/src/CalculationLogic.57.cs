@@ -129,8 +129,8 @@ namespace RenveFen.Logic
                             rtlItems.Add(newRtlItem);
                         }
 
-                        // Changes are saved once per group, after all of that group's regular
-                        // items are created.
+                        // The group's regular items are saved together, after all of them are
+                        // created (the first item above was saved on its own).
                         await db.SaveChangesAsync();
                     }
 
