@@ -66,6 +66,7 @@ namespace RenveFen.Logic
                     }
 
                     var newItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newItem);
                     LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID,
                         lockInfo.UserID, newItem,
                         x =>
@@ -90,7 +91,7 @@ namespace RenveFen.Logic
                         x =>
                         {
                             x.CalculationGroupID = calculationGroupID;
-                            x.CalculationItemID = newItem.CalculationItemID;
+                            x.CalculationItem = newItem;
                             x.NewCalculationValue = 0;
                             x.CreatedByUserID = lockInfo.UserID;
                             x.DateCreated = DateTime.Now;
