@@ -113,6 +113,8 @@ namespace RenveFen.Logic
                             x.DefaultJournal = sourceItem.DefaultJournal;
                         });
 
+                        // Saved first, so that the query below reads the new item back.
+                        await db.SaveChangesAsync();
                         List<CalculationItem> items = EnumerableFilter.FilterByGroup(
                             FetchHelper.SelectCalculationItemsDTCByTaxReturn(db, trYearID), calculationGroupID);
 

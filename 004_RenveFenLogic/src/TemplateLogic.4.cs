@@ -65,8 +65,9 @@ namespace RenveFen.Logic
                         x.DateModified = DateTime.Now;
                     });
 
-                // Resequencing runs after the new item is set up so that it is included in the
+                // Resequencing runs after the new item is saved so that its query includes it in the
                 // renumbering.
+                await db.SaveChangesAsync();
                 ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
             }
             finally
