@@ -221,7 +221,7 @@ namespace RenveFen.Logic
 
         #region CalculationItem
 
-#if NOT_YET_COMPILING // another model: CalculationItem.CalculationHeaderID/LinkedItemID/MapDetail, DTCItem.DTC exist nowhere
+#if OTHER_VERSION // another model: CalculationItem.CalculationHeaderID/LinkedItemID/MapDetail, DTCItem.DTC exist nowhere; the copy built is DTCLogic.39.cs (on the model of _detachCTLItem)
         /// <summary>
         /// Private method to detach a <see cref="CalculationItem"/>. The item and all its linked items will be detached.
         /// </summary>
@@ -276,7 +276,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: XmlDataGridMultiplePaste.ID/Label/LinkedItemID/LinkedCalcHeaderID, CalculationLogic2 exist nowhere; needs _detachCalculationItem (above); its other copy DTCLogic.37.cs waits on the same _detachCalculationItem
+#if OTHER_VERSION // another model: XmlDataGridMultiplePaste.ID/Label/LinkedItemID/LinkedCalcHeaderID, CalculationLogic2, CalculationItem.LinkedItemID/CalculationHeader exist nowhere; the copy built is DTCLogic.37.cs
         /// <summary>
         /// Changes the items in a <see cref="DTCCalculationGroup"/>.
         /// </summary>
@@ -393,7 +393,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is DTCLogic.23.cs (waits on _detachCalculationItem); this one reads CalculationItem.CalculationHeaderID/DTCItemID/LinkedItemID, DTCItem.DTC, LogLogic.ExecuteAudited (exist nowhere)
+#if OTHER_VERSION // the copy built is DTCLogic.23.cs; this one reads CalculationItem.CalculationHeaderID/DTCItemID/LinkedItemID, DTCItem.DTC, LogLogic.ExecuteAudited (exist nowhere)
         /// <summary>
         /// Deletes items in a <see cref="DTCCalculationGroup"/>.
         /// </summary>

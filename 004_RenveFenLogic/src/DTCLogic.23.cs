@@ -14,7 +14,6 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
-#if NOT_YET_COMPILING // waits on _detachCalculationItem, whose only copies are of other models: DTCLogic.2.cs (CalculationItem.LinkedItemID/CalculationHeaderID/Label/MapDetail, DTCItem.DTC) and DTCLogic.39.cs (CalculationItem.CalcHeader/Description/Total/DTCApply/ReviewerComments/TaxJournals, DTCItem.TaxAdjustment, CalcReviewComment.CalcReviewCommentIDFWD); no DTC detach fits this model
         /// <summary>
         /// Deletes each listed deferred-tax item with its dependants, then recalculates deferred
         /// tax and the journal. Every ID must name an existing item whose CalculationItemID is set.
@@ -155,6 +154,5 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
     }
 }

@@ -18,7 +18,6 @@ namespace RenveFen.Logic
     private static readonly Tracer.Serilog.Adapters.LoggerAdapter logger = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DTCLogic));
 #endif
 
-#if NOT_YET_COMPILING // waits on _detachCalculationItem (only in DTCLogic.2.cs/.39.cs, other models), LoggerAdapter.BeginDeferrableTrace (tracer)
     /// <summary>
     /// Update Calculation Items and CalcHeader when Template Grid changes.
     /// </summary>
@@ -135,7 +134,6 @@ namespace RenveFen.Logic
         deferment.End();
       }
     }
-#endif
 
 #if OTHER_VERSION // the copy built is DTCLogic.2.cs (saves the pasted closing CA/TB only); this one (locks, goes through UpdateItemPassthrough, whose old-method journal posting is left out, and recalculates) compiles too now
     /// <summary>

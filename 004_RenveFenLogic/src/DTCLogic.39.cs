@@ -15,7 +15,7 @@ namespace RenveFen.Logic
 
         private static readonly LoggerAdapter _tracer = LogManagerAdapter.GetLogger(typeof(DTCLogic));
 
-#if NOT_YET_COMPILING // another model: CalcReviewComment.CalcReviewCommentIDFWD/Detail/RTFDetail/Review/Status, CalculationItem.CalcHeader/CalcTaxPeriod/CalculationItemStatus/DTCApp... exist nowhere; its other copy DTCLogic.2.cs is another model too
+#if OTHER_VERSION // another model: CalcReviewComment.CalcReviewCommentIDFWD/Detail/RTFDetail/Review/Status, CalculationItem.CalcHeader/CalcTaxPeriod/CalculationItemStatus/DTCApply/Total/TaxJournals, DTCItem.TaxAdjustment, TaxJournalItem.TaxJournalRunActionID exist nowhere; the copy built is the one below, on the model of _detachCTLItem (ITLLogic.UpdateFunctions.cs)
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             const string methodInfo = "_detachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)";
@@ -238,6 +238,110 @@ namespace RenveFen.Logic
             }
         }
 #endif
+
+        /// <summary>
+        /// Detaches a calculation item of the DTC from the previous calculation, as _detachCTLItem
+        /// does for the CTL: when the previous calculation's matching item was user-created, every
+        /// item of its group gets a new calculation item, and this calculation's DTC items, the tax
+        /// year's DTC opening balances, the period's DTC comments, document links and review
+        /// comments, and the period's tax journal items are moved to it. Returns the new id of the
+        /// given item, or the given id when nothing is copied. The caller holds the lock.
+        /// </summary>
+        private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
+        {
+            var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
+            var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
+            var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderID);
+
+            var calculationItems = FetchHelper.SelectCalculationItemsDTCByHeader(db, calcHeaderID);
+            var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
+
+            var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsDTCByHeader(db, previousCalcHeader.Id), calculationItemID);
+
+            var dtcItems = await DatabaseSelector.SelectDTCItems(db, calcHeaderID);
+            var openingBalances = DatabaseSelector.TrackDTCOpeningBalancesByTaxYear(db, taxPeriod.TaxYearID);
+            var journalItems = FetchHelper.SelectTaxJournalItemsByTaxPeriod(db, calcHeader.TaxPeriodId);
+
+            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "DTC");
+            var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+            var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+            var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
+
+            var result = calculationItemID;
+
+            if (oldCalcItem.CreatedByUserID != 0)
+            {
+                foreach (var ci in EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence))
+                {
+                    ci.ProxyWithCopyBack(
+                        x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
+                        x => x.CreatedByUserID = lockInfo.UserID);
+
+                    var newItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newItem);
+                    LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                    {
+                        x.CalculationGroupID = ci.CalculationGroupID;
+                        x.DisplayText = ci.DisplayText;
+                        x.Sequence = ci.Sequence;
+                        x.CreatedByUserID = lockInfo.UserID;
+                    });
+                    db.SaveChanges();
+
+                    if (ci.CalculationItemID == calculationItemID)
+                    {
+                        result = newItem.CalculationItemID;
+                    }
+
+                    var thisCalcItem = ci;
+                    foreach (var item in dtcItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        item.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackDTCItem(db, x.DTCItemID),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+
+                    foreach (var openingBalance in openingBalances.Where(o => o.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        openingBalance.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackDTCOpeningBalance(db, x.DTCOpeningBalanceID),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+
+                    foreach (var journalItem in journalItems.Where(j => j.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        journalItem.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackTaxJournalItem(db, x.TaxJournalItemID),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+
+                    foreach (var comment in comments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        comment.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackCalcComment(db, x.Id),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+
+                    foreach (var document in documents.Where(d => d.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        document.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackCalcDocumentItem(db, x.Id),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+
+                    foreach (var review in reviews.Where(r => r.CalculationItemID == thisCalcItem.CalculationItemID))
+                    {
+                        review.ProxyWithCopyBack(
+                            x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
+                            x => x.CalculationItemID = newItem.CalculationItemID);
+                    }
+                }
+
+                db.SaveChanges();
+            }
+
+            return result;
+        }
 
         #endregion private members
     }

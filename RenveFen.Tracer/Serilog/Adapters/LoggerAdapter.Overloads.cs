@@ -92,6 +92,9 @@ namespace RenveFen.Tracer.Serilog.Adapters
             /// <summary>Adds a named argument to this scope, and hands the scope back.</summary>
             public ScopedLogger AddParameters(string name, object value) => P(name, value);
 
+            /// <summary>Leaves this scope (a deferred trace, see <see cref="BeginDeferrableTrace"/>).</summary>
+            public void End() => Dispose();
+
             /// <summary>Leaves this scope with <paramref name="e"/>.</summary>
             public void LeaveException(Exception e)
             {

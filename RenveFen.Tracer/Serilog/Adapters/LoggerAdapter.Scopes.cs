@@ -146,6 +146,8 @@ namespace RenveFen.Tracer.Serilog.Adapters
         public ScopedLogger TraceMethodEnterLeave(params object[] args) => OpenScope(null, null, args);
         public ScopedLogger TraceMethodEnterLeave(string memberName) => OpenScope(memberName, null, (object[])null);
         public ScopedLogger BeginTraceScope(string memberName, params object[] args) => OpenScope(memberName, null, Pairs(args));
+        /// <summary>Opens a scope whose leave line is written when <see cref="ScopedLogger.End"/> is called, for async methods that cannot hold a using block.</summary>
+        public ScopedLogger BeginDeferrableTrace(string memberName, params object[] args) => OpenScope(memberName, null, Pairs(args));
         public ScopedLogger EnterMetric(params object[] args) => OpenScope(null, null, Pairs(args));
         public ScopedLogger EnterTrace(int traceLevel, params object[] args) => OpenScope(null, traceLevel, args);
         public ScopedLogger EnterGetter(params object[] args) => OpenScope(null, null, args);
