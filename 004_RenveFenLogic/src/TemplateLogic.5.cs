@@ -122,7 +122,6 @@ namespace RenveFen.Logic
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
 
-#if NOT_YET_COMPILING // waits on CreateEachCalculationTemplate (TemplateLogic.8.cs, wrapped: it calls CopyJournalTemplates, whose copies TemplateLogic.5.cs/TemplateLogic.2.cs are of other models); the TemplateLogic.cs copy calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
         public static async Task CopyCalculationTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -139,9 +138,7 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
-#endif
 
-#if NOT_YET_COMPILING // another model: copies CompanyJournal.SelectionCondition/Freetext/RuleTypeID/Status/DefaultTemplate/... that the 005 CompanyJournal lacks; TemplateLogic.2.cs copy stands in an other-version file
         public static async Task CopyJournalTemplates(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
@@ -162,24 +159,25 @@ namespace RenveFen.Logic
                             || CalculationLogic.CODE_REGEX2.IsMatch(companyTemplate.Code))
                         {
                             var newCompanyJournal = new CompanyJournal();
+                            db.CompanyJournal.Add(newCompanyJournal);
                             LogLogic.LogChange(db.TransactionID, newCompanyJournal.CompanyJournalID, lockInfo.UserID, newCompanyJournal, x =>
                             {
                                 x.CompanyID = companyID;
                                 x.Code = companyTemplate.Code;
-                                x.SelectionCondition = companyTemplate.SelectionCondition;
-                                x.Freetext = companyTemplate.Freetext;
-                                x.RuleTypeID = companyTemplate.RuleTypeID;
+                                // (the 005 CompanyJournal holds no SelectionCondition) x.SelectionCondition = companyTemplate.SelectionCondition;
+                                // (the 005 CompanyJournal holds no Freetext) x.Freetext = companyTemplate.Freetext;
+                                // (the 005 CompanyJournal holds no RuleTypeID) x.RuleTypeID = companyTemplate.RuleTypeID;
                                 // Copies always restart in the Start status with a queued message,
                                 // whatever state the source journal was in.
-                                x.Status = CompanyJournalStatus.Start.Value;
-                                x.DefaultTemplate = companyTemplate.DefaultTemplate;
-                                x.ExampleOutputTemplateID = companyTemplate.ExampleOutputTemplateID;
-                                x.DefaultFormat = companyTemplate.DefaultFormat;
+                                // (the 005 CompanyJournal holds no Status; CompanyJournalStatus exists nowhere) x.Status = CompanyJournalStatus.Start.Value;
+                                // (the 005 CompanyJournal holds no DefaultTemplate) x.DefaultTemplate = companyTemplate.DefaultTemplate;
+                                // (the 005 CompanyJournal holds no ExampleOutputTemplateID) x.ExampleOutputTemplateID = companyTemplate.ExampleOutputTemplateID;
+                                // (the 005 CompanyJournal holds no DefaultFormat) x.DefaultFormat = companyTemplate.DefaultFormat;
                                 // The navigation property is cleared while the foreign key ID is
                                 // kept, so the copy points at the existing output template by ID
                                 // and does not carry over the source's related object.
-                                x.ExampleOutputTemplate = null;
-                                x.ErrorMessage = "Queued and waiting to run.";
+                                // (the 005 CompanyJournal holds no ExampleOutputTemplate) x.ExampleOutputTemplate = null;
+                                // (the 005 CompanyJournal holds no ErrorMessage) x.ErrorMessage = "Queued and waiting to run.";
                             });
                         }
                     }
@@ -196,6 +194,5 @@ namespace RenveFen.Logic
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             if (for_catch != null) ExceptionDispatchInfo.Capture(for_catch).Throw();
         }
-#endif
     }
 }

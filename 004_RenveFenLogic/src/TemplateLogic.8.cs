@@ -83,7 +83,6 @@ namespace RenveFen.Logic
       /// <param name="defaultTemplate"></param>
       /// <param name="templateName"></param>
       /// <param name="CopyOneTemplate"></param>
-#if NOT_YET_COMPILING // calls TemplateLogic.CopyJournalTemplates, whose only copies are of other models (TemplateLogic.5.cs: CompanyJournal.SelectionCondition/Freetext/RuleTypeID/Status/DefaultTemplate/ExampleOutputTemplate/ErrorMessage, CompanyJournalStatus; TemplateLogic.2.cs: db.ExecuteProcAsync/SqlParam stored-procedure layer)
       public static async Task CreateEachCalculationTemplate(IRenveFenDbContext db, int companyID, int copyCompanyID, LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
       {
          // Only the first DTO is read, so the templates, groups and items of the copy company are
@@ -94,12 +93,14 @@ namespace RenveFen.Logic
          foreach (var companyTemplate in copyDto[0].CalculationTemplates)
          {
             var newTemplate = db.CalculationTemplate.Create();
+            db.CalculationTemplate.Add(newTemplate);
             LogLogic.LogChange(db.TransactionID, newTemplate.CalculationTemplateID, lockInfo.UserID, newTemplate, t =>
             {
                t.CopyValuesFrom(companyTemplate);
                t.CompanyID = companyID;
                t.TemplateState = "L";
             });
+            await db.SaveChangesAsync(); // the new template gets its ID (CopyValuesFrom set the source's), read by its groups below
 
 
             // Maps each source item ID to the ID of its copy, so links between items can be
@@ -115,12 +116,14 @@ namespace RenveFen.Logic
             {
                // Copies each CalculationGroup from the copy template
                var newCalcGroup = db.CalculationGroup.Create();
+               db.CalculationGroup.Add(newCalcGroup);
                LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, t =>
                {
                   t.CopyValuesFrom(companyCalcGroup);
                   // (the 005 CalculationGroup holds no CompanyID: its company is its template's) t.CompanyID = companyID;
                   t.CalculationTemplateID = newTemplate.CalculationTemplateID;
                });
+               await db.SaveChangesAsync(); // the new group gets its ID (CopyValuesFrom set the source's), handed to CreateCalculationItem below
                // Items of the CTL_C group are only copied for default templates.
                if (companyCalcGroup.GroupCode != "CTL_C" || defaultTemplate == true)
                {
@@ -188,7 +191,6 @@ namespace RenveFen.Logic
          }
 
       }
-#endif
       #endregion Copy Templates
    }
 }

@@ -290,7 +290,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy chosen is TemplateLogic.8.cs (not yet compiling: waits on CopyJournalTemplates); this one only forwards to CopyCalculationTemplates, whose chosen copy (TemplateLogic.5.cs) calls CreateEachCalculationTemplate back
+#if OTHER_VERSION // the copy built is TemplateLogic.8.cs; this one only forwards to CopyCalculationTemplates, whose chosen copy (TemplateLogic.5.cs) calls CreateEachCalculationTemplate back
         public static async Task CreateEachCalculationTemplate(IRenveFenDbContext db, int companyID, int copyCompanyID, Data.LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             if (defaultTemplate == true)
@@ -341,7 +341,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is TemplateLogic.5.cs (not yet compiling: waits on TemplateLogic.8.cs's CreateEachCalculationTemplate); this one calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
+#if OTHER_VERSION // the copy built is TemplateLogic.5.cs; this one calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
         /// <summary>
         /// The order is fixed: first build the source lists, then remove differences, then insert,
         /// then add missing entities. Each step receives the same three lists. With defaultTemplate
