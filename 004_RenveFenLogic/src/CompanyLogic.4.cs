@@ -149,6 +149,7 @@ namespace RenveFen.Logic
 						// Create the new company
 						var newCompany = CreateHelper.CreateCompany(db, newCompanyData.Name, sourceCompany.IsForConsolidation, sourceCompany.IsForeign, sourceCompany.IsDivision, null, null, 100m, newCompanyData.CompanyReference, sourceCompany.UseCBC, selectedSourceCompany.TaxJurisdictionID, selectedSourceCompany.IncorporatedInID,
 							selectedSourceCompany.ClassifierTemplateID, sourceCompany.UseRoyalty, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 
 						// Create the new tax years
 						var selectedTaxYear = new TaxYear();
@@ -158,6 +159,7 @@ namespace RenveFen.Logic
 						foreach (var sourceCompanyTaxYear in sourceCompanyTaxYears)
 						{
 							var taxYear = CreateHelper.CreateTaxYear(db, newCompany.CompanyID, sourceCompanyTaxYear.Description, sourceCompanyTaxYear.StartDate, sourceCompanyTaxYear.EndDate, sourceCompanyTaxYear.TaxRate, sourceCompanyTaxYear.DisplayOnly, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							taxYearsCreated[sourceCompanyTaxYear.TaxYearID] = taxYear.TaxYearID;
 							// Finds the copy of the year that holds the source's latest
 							// calculation. The new tax period is created under that year.
@@ -186,6 +188,7 @@ namespace RenveFen.Logic
 						foreach (var sourceCompanyIncomeCategory in sourceCompanyCompanyIncomeCategories)
 						{
 							var companyIncomeCategory = CreateHelper.CreateCompanyIncomeCategory(db, newCompany.CompanyID, sourceCompanyIncomeCategory.CategoryCode, sourceCompanyIncomeCategory.CategoryDescription, sourceCompanyIncomeCategory.Sequence, sourceCompanyIncomeCategory.MineTypeID, sourceCompanyIncomeCategory.MineNumber, sourceCompanyIncomeCategory.IsNewMine, sourceCompanyIncomeCategory.IsIsolated, sourceCompanyIncomeCategory.IsRefined, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							companyIncomeCategoryCreated[sourceCompanyIncomeCategory.CompanyIncomeCategoryID] = companyIncomeCategory.CompanyIncomeCategoryID;
 						}
 						// Key zero maps to null so that items with no income category (null turned
@@ -197,6 +200,7 @@ namespace RenveFen.Logic
 						foreach (var sourceCompanyCalculationTemplate in sourceCompanyCalculationTemplates)
 						{
 							var calculationTemplate = CreateHelper.CreateCalculationTemplate(db, newCompany.CompanyID, sourceCompanyCalculationTemplate.TemplateName, sourceCompanyCalculationTemplate.Hidden, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							calculationTemplatesCreated[sourceCompanyCalculationTemplate.CalculationTemplateID] = calculationTemplate.CalculationTemplateID;
 						}
 
@@ -211,6 +215,7 @@ namespace RenveFen.Logic
 						selectedTaxYear.StartDate = taxPeriodStart;
 						selectedTaxYear.EndDate = taxPeriodEnd;
 						var taxPeriod = CreateHelper.CreateTaxPeriod(db, selectedTaxYear.TaxYearID, newCompanyData.TaxPeriodDescription, taxPeriodStart, newCompanyData.TaxPeriodEnd, newCompanyData.TaxPeriodRate, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 
 						// Create the new company income category CIC Rates for SARS Tax Periods
 						foreach (var sourceCalcHeaderCICRate in sourceCalcHeaderCICRates)
@@ -231,6 +236,7 @@ namespace RenveFen.Logic
 						// CalculationItemID is null.
 						calculationItemsCreated[0] = null;
 						calcHeader = CreateHelper.CreateCalcHeader(db, sourceCalcHeader.CalculationTypeId, newCompany.CompanyID, taxPeriod.TaxPeriodID, calculationStateNew.CalculationStateID, sourceCalcHeader.OpeningBalancesEntered, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 						CreateHelper.CreateTaxJournalHeader(db, calcHeader.Id, lockInfo);
 
 						// Only the groups and items actually used by the source CTC items are
@@ -249,6 +255,7 @@ namespace RenveFen.Logic
 							// reference that was not copied first throws KeyNotFoundException.
 							var ctcItem = CreateHelper.CreateCTCItem(db, calcHeader.Id, calculationGroupsCreated[sourceCalcHeaderCTCItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderCTCItem.CalculationItemID.GetValueOrDefault()], companyIncomeCategoryCreated[sourceCalcHeaderCTCItem.CompanyIncomeCategoryID.GetValueOrDefault()],
 								sourceCalcHeaderCTCItem.CalculationValue, sourceCalcHeaderCTCItem.FCCalculationValue, sourceCalcHeaderCTCItem.Destination, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							// Keeps the source-to-copy CTC item IDs. DTC mappings, DISBS mappings
 							// and CTC worksheet mappings use them later.
 							ctcItemsCreated[sourceCalcHeaderCTCItem.CTCItemID] = ctcItem.CTCItemID;
@@ -316,6 +323,7 @@ namespace RenveFen.Logic
 							// the opening and closing rates equal the matched opening rate.
 							dtcItem.OpeningRate = ob.OpeningRate;
 							dtcItem.ClosingRate = ob.OpeningRate;
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							dtcItemsCreated[sourceCalcHeaderDTCItem.DTCItemID] = dtcItem.DTCItemID;
 						}
 
@@ -338,6 +346,7 @@ namespace RenveFen.Logic
 								sourceCalcHeaderDTCItem.ClosingTB, ob.OpeningRate, ob.OpeningCA, ob.OpeningTB, ob.OpeningRate, sourceCalcHeaderDTCItem.DefaultJournal, sourceCalcHeaderDTCItem.IsNonMonetary, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, lockInfo);
 							dtcItem.OpeningRate = ob.OpeningRate;
 							dtcItem.ClosingRate = ob.OpeningRate;
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							dtcItemsCreated[sourceCalcHeaderDTCItem.DTCItemID] = dtcItem.DTCItemID;
 						}
 						// Exactly one DTFCA row is copied, and its group must have been copied by
@@ -366,6 +375,7 @@ namespace RenveFen.Logic
 						// A null LastAcceptedTaxYearID maps to null through the zero entry added
 						// to taxYearsCreated.
 						var ctlob = CreateHelper.CreateCTLOBHeader(db, newCompany.CompanyID, sourceCalcHeaderCTLOBHeader.IsAccepted, taxYearsCreated[sourceCalcHeaderCTLOBHeader.LastAcceptedTaxYearID.GetValueOrDefault()], lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 						foreach (var sourceCalcHeaderCTLOBItem in sourceCalcHeaderCTLOBItems)
 						{
 							CreateHelper.CreateCTLOBItem(db, ctlob.CTLOBHeaderID, calculationGroupsCreated[sourceCalcHeaderCTLOBItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderCTLOBItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderCTLOBItem.TaxYearID].Value, sourceCalcHeaderCTLOBItem.Value, sourceCalcHeaderCTLOBItem.FCValue, lockInfo);
@@ -377,9 +387,11 @@ namespace RenveFen.Logic
 						if (sourceCalcHeaderCTLHeader.CreatedByUserID != 0)
 						{
 							var ctl = CreateHelper.CreateCTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							foreach (var sourceCalcHeaderCTLItem in sourceCalcHeaderCTLItems)
 							{
 								var ctlItem = CreateHelper.CreateCTLItem(db, ctl.CTLHeaderID, calculationGroupsCreated[sourceCalcHeaderCTLItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderCTLItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderCTLItem.TaxYearID].Value, sourceCalcHeaderCTLItem.Value, sourceCalcHeaderCTLItem.FCValue, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 								ctlItemsCreated[sourceCalcHeaderCTLItem.CTLItemID] = ctlItem.CTLItemID;
 							}
 						}
@@ -405,13 +417,16 @@ namespace RenveFen.Logic
 							_InsertCalculationGroupsAndItems(db, calculationTemplatesCreated, sourceCalcHeaderCTCItemCalcGroupIDs, calculationGroupsCreated, sourceCompanyCalculationGroups, sourceCalcHeaderCTCItemCalcItemIDs, calculationItemsCreated, sourceCompanyCalculationItems, lockInfo);
 
 							rtcHeader = CreateHelper.CreateRTCHeader(db, calcHeader.Id, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinRefined, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinUnrefined, sourceCalcHeaderRTCHeader.RoyaltyPctRefined, sourceCalcHeaderRTCHeader.RoyaltyPctUnrefined, sourceCalcHeaderRTCHeader.TransitionalCreditRefined, sourceCalcHeaderRTCHeader.TransitionalCreditUnrefined, sourceCalcHeaderRTCHeader.RoyaltyRefined, sourceCalcHeaderRTCHeader.RoyaltyUnrefined, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							foreach (var sourceCalcHeaderRTCItem in sourceCalcHeaderRTCItems)
 							{
 								var rtcItem = CreateHelper.CreateRTCItem(db, rtcHeader.RTCHeaderID, calculationGroupsCreated[sourceCalcHeaderRTCItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTCItem.CalculationItemID.GetValueOrDefault()], companyIncomeCategoryCreated[sourceCalcHeaderRTCItem.CompanyIncomeCategoryID.GetValueOrDefault()], sourceCalcHeaderRTCItem.CalculationValue, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 								rtcItemsCreated[sourceCalcHeaderRTCItem.RTCItemID] = rtcItem.RTCItemID;
 							}
 
 							var rtlob = CreateHelper.CreateRTLOBHeader(db, newCompany.CompanyID, sourceCalcHeaderRTLOBHeader.IsAccepted, taxYearsCreated[sourceCalcHeaderRTLOBHeader.LastAcceptedTaxYearID.GetValueOrDefault()], lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							foreach (var rtlobItem in sourceCalcHeaderRTLOBItems)
 							{
 								CreateHelper.CreateRTLOBItem(db, rtlob.RTLOBHeaderID, calculationGroupsCreated[rtlobItem.CalculationGroupID], calculationItemsCreated[rtlobItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[rtlobItem.TaxYearID].Value, rtlobItem.Value, lockInfo);
@@ -422,10 +437,12 @@ namespace RenveFen.Logic
 							if (sourceCalcHeaderRTLHeader.CreatedByUserID != 0)
 							{
 								var rtl = CreateHelper.CreateRTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 
 								foreach (var sourceCalcHeaderRTLItem in sourceCalcHeaderRTLItems)
 								{
 									var rtlItem = CreateHelper.CreateRTLItem(db, rtl.RTLHeaderID, calculationGroupsCreated[sourceCalcHeaderRTLItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTLItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderRTLItem.TaxYearID].Value, sourceCalcHeaderRTLItem.Value, lockInfo);
+									await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 									rtlItemsCreated[sourceCalcHeaderRTLItem.RTLItemID] = rtlItem.RTLItemID;
 								}
 							}
@@ -435,6 +452,7 @@ namespace RenveFen.Logic
 						// finds the view that holds an item.
 						var ddtItemsCreated = new Dictionary<DDTView, Dictionary<long, long>>();
 						var ddtView = CreateHelper.CreateDDTHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 						foreach (var sourceDDTView1 in sourceDDTView)
 						{
 							ddtItemsCreated[sourceDDTView1] = new Dictionary<long, long>();
@@ -459,6 +477,7 @@ namespace RenveFen.Logic
 							foreach (var ddtItem in sourceDDTView1.DDTItem)
 							{
 								var newDDTItem = CreateHelper.CreateDDTItem(db, destinationDdtView.DDTViewID, calculationGroupsCreated[ddtItem.CalculationGroupID], calculationItemsCreated[ddtItem.CalculationItemID].Value, ddtItem.CurrentYearValue, ddtItem.PreviousYearValue, ddtItem.FCCurrentYearValue, ddtItem.FCPreviousYearValue, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 								ddtItemsCreated[sourceDDTView1][ddtItem.DDTItemID] = newDDTItem.DDTItemID;
 							}
 
@@ -472,6 +491,7 @@ namespace RenveFen.Logic
 
 						var disbsItemsCreated = new Dictionary<DISBSView, Dictionary<long, long>>();
 						var disbsView = CreateHelper.CreateDISBSHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 						foreach (var sourceDISBSView1 in sourceDISBSView)
 						{
 							disbsItemsCreated[sourceDISBSView1] = new Dictionary<long, long>();
@@ -493,6 +513,7 @@ namespace RenveFen.Logic
 							foreach (var disbsItem in sourceDISBSView1.DISBSItem)
 							{
 								var newDISBSItem = CreateHelper.CreateDISBSItem(db, destinationDisbsView.DISBSViewID, calculationGroupsCreated[disbsItem.CalculationGroupID], calculationItemsCreated[disbsItem.CalculationItemID].Value, disbsItem.CurrentYearValue, disbsItem.PreviousYearValue, disbsItem.FCCurrentYearValue, disbsItem.FCPreviousYearValue, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 								disbsItemsCreated[sourceDISBSView1][disbsItem.DISBSItemID] = newDISBSItem.DISBSItemID;
 							}
 
@@ -507,6 +528,7 @@ namespace RenveFen.Logic
 							foreach (var disbsSplitMappingItem in sourceDISBSView1.DISBSSplitMappingItem)
 							{
 								var newDisbsSplitMappingItem = CreateHelper.CreateDISBSSplitMappingItem(db, destinationDisbsView.DISBSViewID, disbsSplitMappingItem.Description, disbsSplitMappingItem.Sequence, lockInfo);
+								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 								newSplitMappingItemIds[disbsSplitMappingItem.DISBSSplitMappingItemID] = newDisbsSplitMappingItem.DISBSSplitMappingItemID;
 							}
 
@@ -520,11 +542,13 @@ namespace RenveFen.Logic
 
 						// Create the GLRView
 						var glrView = CreateHelper.CreateGLRHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
+						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 						// Parse through the GLRItems
 						var glrItemsCreated = new Dictionary<long, long>();
 						foreach (var glrItem in sourceGLRItems)
 						{
 							var newGLRItem = CreateHelper.CreateGLRItem(db, glrView.GLRHeaderID, glrItem.AccountNumber, glrItem.Description, glrItem.OriginalAmount, glrItem.CurrentAmount, glrItem.FCOriginalAmount, glrItem.FCCurrentAmount, glrItem.CapturedAmount, glrItem.FCCapturedAmount, glrItem.Sequence, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 							glrItemsCreated[glrItem.GLRItemID] = newGLRItem.GLRItemID;
 						}
 
@@ -575,6 +599,7 @@ namespace RenveFen.Logic
 							// null version stays null.
 							var mergedReport = CreateHelper.CreateMergedReport(db, newCompany.CompanyID, "TP", taxPeriod.TaxPeriodID, sourceWorksheetReport.WorksheetRow, sourceWorksheetReport.Version == null ? null : (int?)1, sourceWorksheetReport.OriginalFile, sourceWorksheetReport.SelectedColumns, sourceWorksheetReport.ColumnTypes,
 								sourceWorksheetReport.Designators, sourceWorksheetReport.SelectedRows, sourceWorksheetReport.KeyColumn, lockInfo);
+							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 
 							// Classifiers are re-attached through the new report ID but keep their
 							// source key values and classifier IDs.

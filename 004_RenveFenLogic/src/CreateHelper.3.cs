@@ -75,9 +75,10 @@ namespace RenveFen.Logic
             DISBSMapping result;
             try
             {
-                // DbSet.Create only builds the instance (a proxy where proxies are enabled); it is
-                // not added to the context here, so nothing is inserted unless a caller adds it.
+                // DbSet.Create only builds the instance (a proxy where proxies are enabled), so it
+                // is added to the context here; with save true it is also saved before it is returned.
                 var newDISBSMapping = db.DISBSMapping.Create();
+                db.DISBSMapping.Add(newDISBSMapping);
 
                 // Field values are set inside the callback rather than before the call, so
                 // LogChange can record each assignment in the change log under the current
@@ -95,6 +96,7 @@ namespace RenveFen.Logic
                         x.DISBSItemID = disbsItemID;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDISBSMapping;
             }
             catch (Exception ex)
@@ -130,6 +132,7 @@ namespace RenveFen.Logic
             try
             {
                 var newDISBSSplitMappingItem = db.DISBSSplitMappingItem.Create();
+                db.DISBSSplitMappingItem.Add(newDISBSSplitMappingItem);
 
                 LogLogic.LogChange(
                     db.TransactionID,
@@ -143,6 +146,7 @@ namespace RenveFen.Logic
                         x.Sequence = sequence;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDISBSSplitMappingItem;
             }
             catch (Exception ex)
@@ -175,6 +179,7 @@ namespace RenveFen.Logic
             try
             {
                 var newDISBSSplitMapping = db.DISBSSplitMapping.Create();
+                db.DISBSSplitMapping.Add(newDISBSSplitMapping);
 
                 LogLogic.LogChange(
                     db.TransactionID,
@@ -188,6 +193,7 @@ namespace RenveFen.Logic
                         x.CompanyIncomeCategoryID = companyIncomeCategoryID;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDISBSSplitMapping;
             }
             catch (Exception ex)
@@ -239,6 +245,7 @@ namespace RenveFen.Logic
             try
             {
                 var newDTCOpeningBalance = db.DTCOpeningBalance.Create();
+                db.DTCOpeningBalance.Add(newDTCOpeningBalance);
 
                 LogLogic.LogChange(
                     db.TransactionID,
@@ -259,6 +266,7 @@ namespace RenveFen.Logic
                         x.IsNonMonetary = isNonMonetary;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDTCOpeningBalance;
             }
             catch (Exception ex)
@@ -337,6 +345,7 @@ namespace RenveFen.Logic
             try
             {
                 var newDTCItem = db.DTCItem.Create();
+                db.DTCItem.Add(newDTCItem);
 
                 LogLogic.LogChange(
                     db.TransactionID,
@@ -374,6 +383,7 @@ namespace RenveFen.Logic
                         x.OriginalFCOpeningTB = originalFCOpeningTB;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDTCItem;
             }
             catch (Exception ex)
@@ -405,6 +415,7 @@ namespace RenveFen.Logic
             try
             {
                 var newDTCMapping = db.DTCMapping.Create();
+                db.DTCMapping.Add(newDTCMapping);
 
                 // The key passed to the change log here is the DTCItemID read from the new mapping
                 // before any field is set, not the value assigned to DTCItemIDFK below.
@@ -420,6 +431,7 @@ namespace RenveFen.Logic
                         x.CTCItemID = ctcItemID;
                     });
 
+                if (save) db.SaveChanges();
                 result = newDTCMapping;
             }
             catch (Exception ex)
@@ -451,6 +463,7 @@ namespace RenveFen.Logic
             try
             {
                 var newGLRHeader = db.GLRHeader.Create();
+                db.GLRHeader.Add(newGLRHeader);
 
                 LogLogic.LogChange(
                     db.TransactionID,
@@ -463,6 +476,7 @@ namespace RenveFen.Logic
                         x.TaxPeriodID = taxPeriodID;
                     });
 
+                if (save) db.SaveChanges();
                 result = newGLRHeader;
             }
             catch (Exception ex)
