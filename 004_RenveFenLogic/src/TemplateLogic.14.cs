@@ -32,6 +32,7 @@ namespace RenveFen.Logic
                 {
                     // create a new line
                     var companyJournal = new CompanyJournal();
+                    db.CompanyJournal.Add(companyJournal);
 
                     // track line for changes
                     LogLogic.LogChange(db.TransactionID, companyJournal.CompanyJournalID, lockInfo.UserID, companyJournal, entity =>

@@ -164,6 +164,10 @@ namespace RenveFen.Logic
                             {
                                 x.CompanyID = companyID;
                                 x.Code = companyTemplate.Code;
+                                // The journal's required texts come from the source journal as well.
+                                x.Description = companyTemplate.Description;
+                                x.DRDisplayText = companyTemplate.DRDisplayText;
+                                x.CRDisplayText = companyTemplate.CRDisplayText;
                                 // (the 005 CompanyJournal holds no SelectionCondition) x.SelectionCondition = companyTemplate.SelectionCondition;
                                 // (the 005 CompanyJournal holds no Freetext) x.Freetext = companyTemplate.Freetext;
                                 // (the 005 CompanyJournal holds no RuleTypeID) x.RuleTypeID = companyTemplate.RuleTypeID;
