@@ -103,6 +103,7 @@ namespace RenveFen.Logic
                     // A new rebate object is passed through the change logger, so its creation is
                     // recorded like any other edit.
                     FixedRebate fixedRebate = new FixedRebate();
+                    db.FixedRebate.Add(fixedRebate);
                     LogLogic.LogChange(db.TransactionID, fixedRebate.FixedRebateID, lockInfo.UserID, fixedRebate, fxdRbt =>
                     {
                         fxdRbt.CalculationItemID = calculationItemID;

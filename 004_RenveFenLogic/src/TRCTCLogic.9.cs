@@ -147,10 +147,13 @@ namespace RenveFen.Logic
             try
             {
                 var item = new TRFixedRebate();
+                db.TRFixedRebate.Add(item);
 
                 LogLogic.LogChange(db.TransactionID, item.TRFixedRebateID, lockInfo.UserID, item, r =>
                 {
-
+                    r.TRYearID = trYearID;
+                    r.CalculationItemID = calculationItemID;
+                    r.Percentage = percentage;
                 });
 
                 await db.SaveChangesAsync();
