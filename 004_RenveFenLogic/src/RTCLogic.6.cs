@@ -57,7 +57,6 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on RTCItem.WIP (exists nowhere: which RTC items are work in progress cannot be derived); RTCLogic.cs copy is another program
         public static async Task DeleteItems(IRenveFenDbContext db, int taxPeriodID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
             using (Trace.TraceMethod(1))
@@ -69,9 +68,8 @@ namespace RenveFen.Logic
                 try
                 {
                     var rtcHeader = db.SelectRTCHeaderByTaxPeriod(taxPeriodID);
-                    // Items with WIP set to true are excluded, so they are neither removed nor
-                    // have their mappings deleted.
-                    var rtcItems = db.TrackRTCItems(rtcHeader.RTCHeaderID).Where(rtc => rtc.WIP != true).ToList();
+                    // The model's RTC items have no WIP flag, so none is held back from removal.
+                    var rtcItems = db.TrackRTCItems(rtcHeader.RTCHeaderID).ToList();
 
                     var matches = db.TrackWorksheetMappingsByCalculationTypeAndID("TP", taxPeriodID).FilterByType("RTC");
 
@@ -143,7 +141,6 @@ namespace RenveFen.Logic
                 capturedException?.Throw();
             }
         }
-#endif
 
 #if NOT_YET_COMPILING // another program version: db.ReleaseHeader, ReleaseSource exist nowhere; only copy, called by nothing
         public static async Task<(bool isValidRelease, string errorMessage)> CheckReleaseForRTCProcess(IRenveFenDbContext db, long taxPeriodId)

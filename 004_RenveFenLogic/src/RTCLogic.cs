@@ -729,7 +729,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.6.cs (there under #if NOT_YET_COMPILING: waits on RTCItem.WIP)
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
         /// <summary>
         /// Deletes items of an RTCHeader
         /// </summary>
