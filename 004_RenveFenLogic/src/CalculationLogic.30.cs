@@ -77,8 +77,8 @@ namespace RenveFen.Logic
                         rci.Sequence = sequence;
                         rci.Comment = comment;
                         rci.CreatedByUserID = lockInfo.UserID;
-                        // The item is linked through the header's Id, so the new header must
-                        // already be created and logged above.
+                        // The item is linked to the header itself, so a new header created above
+                        // gets its Id when both are saved.
                         rci.CalcReviewComment = reviewComment;
                         rci.Source = "Client";
                         rci.DateCreated = DateTime.Now;

@@ -214,6 +214,9 @@ namespace RenveFen.Logic
 						// taxPeriodEnd.
 						selectedTaxYear.StartDate = taxPeriodStart;
 						selectedTaxYear.EndDate = taxPeriodEnd;
+						// The year is already saved and change detection is off here, so the new dates are
+						// picked up explicitly for the saves below.
+						db.ChangeTracker.DetectChanges();
 						var taxPeriod = CreateHelper.CreateTaxPeriod(db, selectedTaxYear.TaxYearID, newCompanyData.TaxPeriodDescription, taxPeriodStart, newCompanyData.TaxPeriodEnd, newCompanyData.TaxPeriodRate, lockInfo);
 						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
 
@@ -226,8 +229,9 @@ namespace RenveFen.Logic
 							CreateHelper.CreateCICRate(db, taxPeriod.TaxPeriodID, companyIncomeCategoryCreated[sourceCalcHeaderCICRate.CompanyIncomeCategoryID].Value, sourceCalcHeaderCICRate.TaxRate, sourceCalcHeaderCICRate.GoldMiningTaxRate, lockInfo, false);
 						}
 
-						// Saves the company, years, currencies, categories, templates and period
-						// before the calculation header and its items are created against them.
+						// The company, years, currencies, categories, templates and period are saved
+						// above as each is made; this save writes the CIC rates before the calculation
+						// header and its items are created against them.
 						await db.SaveChangesAsync();
 
 						var calculationGroupsCreated = new Dictionary<int, int>();

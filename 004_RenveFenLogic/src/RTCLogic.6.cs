@@ -75,15 +75,15 @@ namespace RenveFen.Logic
 
                     foreach (var calculationItemID in calculationItemIDs)
                     {
-                        await _detachCalculationItem(db, rtcHeader.RTCHeaderID, calculationItemID, lockInfo);
+                        var detachedItemID = await _detachCalculationItem(db, rtcHeader.RTCHeaderID, calculationItemID, lockInfo);
 
                         // Fetch the Calculation Item
-                        var calcItem = db.TrackCalculationItem(calculationItemID);
+                        var calcItem = db.TrackCalculationItem(detachedItemID);
 
                         // Fetch the Calculation Group
                         var calcGroup = db.SelectCalculationGroup(calcItem.CalculationGroupID);
 
-                        foreach (var rtcItem in rtcItems.Where(rtc => rtc.CalculationItemID == calculationItemID).ToList())
+                        foreach (var rtcItem in rtcItems.Where(rtc => rtc.CalculationItemID == detachedItemID).ToList())
                         {
                             var match = matches.FilterDetail("RTC", string.Empty, rtcItem.RTCItemID);
 

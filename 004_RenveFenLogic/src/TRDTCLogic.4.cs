@@ -212,6 +212,7 @@ namespace RenveFen.Logic
                                 x.DefaultJournal = string.Empty;
                             });        
                             
+                            await db.SaveChangesAsync();
                             List<CalculationItem> items = EnumerableFilter.FilterByGroup(
                                 FetchHelper.SelectCalculationItemsDTCByTaxReturn(db, trYearID), calculationGroupID);
 

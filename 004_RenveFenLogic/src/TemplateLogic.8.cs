@@ -175,7 +175,9 @@ namespace RenveFen.Logic
                }
             }
             // Saves once per template, so every group and item of a template is written together
-            // with its relinked items.
+            // with its relinked items. The relinked items are already saved, so their change is
+            // picked up explicitly for callers that switch change detection off.
+            db.ChangeTracker.DetectChanges();
             await db.SaveChangesAsync();
          }
 

@@ -18,6 +18,9 @@ namespace RenveFen.Framework.Model.Entities
             this.DateCreated = DateTime.Now;
             this.DateModified = DateTime.Now;
             this.Active = true;
+            // The required texts start empty (the model allows empty strings), so a journal the
+            // calculations make without them can be saved.
+            this.Description = this.DRDisplayText = this.CRDisplayText = string.Empty;
             this.TaxJournalItem = new List<TaxJournalItem>();
             this.TRJournalItem = new List<TRJournalItem>();
         }
