@@ -198,5 +198,73 @@ namespace RenveFen.Logic
 #endif
 
         #endregion
+
+        /// <summary>
+        /// The shared step of the DTC and RTC detach helpers, as _detachCTLItem does it for the CTL:
+        /// every item of the group gets a new calculation item (saved at once, so its key can be
+        /// used), the period's comments, document links and review comments of the calculation type
+        /// move to it, and moveItemRows moves the caller's own rows from the old id to the new one.
+        /// Returns the new id of calculationItemID.
+        /// </summary>
+        internal static long DetachGroupItems(IRenveFenDbContext db, IEnumerable<CalculationItem> groupItems, long calculationItemID,
+            int taxPeriodID, string calculationTypeCode, LockInfo lockInfo, Action<long, long> moveItemRows)
+        {
+            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationTypeCode);
+            var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
+            var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
+            var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
+
+            var result = calculationItemID;
+            foreach (var ci in groupItems.OrderBy(ci => ci.Sequence))
+            {
+                ci.ProxyWithCopyBack(
+                    x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
+                    x => x.CreatedByUserID = lockInfo.UserID);
+
+                var newItem = db.CalculationItem.Create();
+                db.CalculationItem.Add(newItem);
+                LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                {
+                    x.CalculationGroupID = ci.CalculationGroupID;
+                    x.DisplayText = ci.DisplayText;
+                    x.Sequence = ci.Sequence;
+                    x.CreatedByUserID = lockInfo.UserID;
+                });
+                db.SaveChanges();
+
+                if (ci.CalculationItemID == calculationItemID)
+                {
+                    result = newItem.CalculationItemID;
+                }
+
+                var oldID = ci.CalculationItemID;
+                var newID = newItem.CalculationItemID;
+                moveItemRows(oldID, newID);
+
+                foreach (var comment in comments.Where(c => c.CalculationItemID == oldID))
+                {
+                    comment.ProxyWithCopyBack(
+                        x => DatabaseSelector.TrackCalcComment(db, x.Id),
+                        x => x.CalculationItemID = newID);
+                }
+
+                foreach (var document in documents.Where(d => d.CalculationItemID == oldID))
+                {
+                    document.ProxyWithCopyBack(
+                        x => DatabaseSelector.TrackCalcDocumentItem(db, x.Id),
+                        x => x.CalculationItemID = newID);
+                }
+
+                foreach (var review in reviews.Where(r => r.CalculationItemID == oldID))
+                {
+                    review.ProxyWithCopyBack(
+                        x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
+                        x => x.CalculationItemID = newID);
+                }
+            }
+
+            db.SaveChanges();
+            return result;
+        }
     }
 }

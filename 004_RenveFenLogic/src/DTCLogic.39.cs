@@ -262,82 +262,34 @@ namespace RenveFen.Logic
             var openingBalances = DatabaseSelector.TrackDTCOpeningBalancesByTaxYear(db, taxPeriod.TaxYearID);
             var journalItems = FetchHelper.SelectTaxJournalItemsByTaxPeriod(db, calcHeader.TaxPeriodId);
 
-            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "DTC");
-            var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-            var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-            var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-
             var result = calculationItemID;
 
             if (oldCalcItem.CreatedByUserID != 0)
             {
-                foreach (var ci in EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence))
-                {
-                    ci.ProxyWithCopyBack(
-                        x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
-                        x => x.CreatedByUserID = lockInfo.UserID);
-
-                    var newItem = db.CalculationItem.Create();
-                    db.CalculationItem.Add(newItem);
-                    LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+                    calculationItemID, calcHeader.TaxPeriodId, "DTC", lockInfo, (oldID, newID) =>
                     {
-                        x.CalculationGroupID = ci.CalculationGroupID;
-                        x.DisplayText = ci.DisplayText;
-                        x.Sequence = ci.Sequence;
-                        x.CreatedByUserID = lockInfo.UserID;
+                        foreach (var item in dtcItems.Where(i => i.CalculationItemID == oldID))
+                        {
+                            item.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackDTCItem(db, x.DTCItemID),
+                                x => x.CalculationItemID = newID);
+                        }
+
+                        foreach (var openingBalance in openingBalances.Where(o => o.CalculationItemID == oldID))
+                        {
+                            openingBalance.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackDTCOpeningBalance(db, x.DTCOpeningBalanceID),
+                                x => x.CalculationItemID = newID);
+                        }
+
+                        foreach (var journalItem in journalItems.Where(j => j.CalculationItemID == oldID))
+                        {
+                            journalItem.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackTaxJournalItem(db, x.TaxJournalItemID),
+                                x => x.CalculationItemID = newID);
+                        }
                     });
-                    db.SaveChanges();
-
-                    if (ci.CalculationItemID == calculationItemID)
-                    {
-                        result = newItem.CalculationItemID;
-                    }
-
-                    var thisCalcItem = ci;
-                    foreach (var item in dtcItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        item.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackDTCItem(db, x.DTCItemID),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-
-                    foreach (var openingBalance in openingBalances.Where(o => o.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        openingBalance.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackDTCOpeningBalance(db, x.DTCOpeningBalanceID),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-
-                    foreach (var journalItem in journalItems.Where(j => j.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        journalItem.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackTaxJournalItem(db, x.TaxJournalItemID),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-
-                    foreach (var comment in comments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        comment.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackCalcComment(db, x.Id),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-
-                    foreach (var document in documents.Where(d => d.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        document.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackCalcDocumentItem(db, x.Id),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-
-                    foreach (var review in reviews.Where(r => r.CalculationItemID == thisCalcItem.CalculationItemID))
-                    {
-                        review.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                            x => x.CalculationItemID = newItem.CalculationItemID);
-                    }
-                }
-
-                db.SaveChanges();
             }
 
             return result;

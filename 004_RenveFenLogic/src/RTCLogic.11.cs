@@ -230,68 +230,20 @@ namespace RenveFen.Logic
 
                 var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
 
-                var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTC");
-                var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-                var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-                var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calcHeader.TaxPeriodId, calculationType.CalculationTypeID);
-
                 var result2 = calculationItemID;
 
                 if (oldCalcItem.CreatedByUserID != 0)
                 {
-                    foreach (var ci in EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence))
-                    {
-                        ci.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
-                            x => x.CreatedByUserID = lockInfo.UserID);
-
-                        var newItem = db.CalculationItem.Create();
-                        db.CalculationItem.Add(newItem);
-                        LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                    result2 = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+                        calculationItemID, calcHeader.TaxPeriodId, "RTC", lockInfo, (oldID, newID) =>
                         {
-                            x.CalculationGroupID = ci.CalculationGroupID;
-                            x.DisplayText = ci.DisplayText;
-                            x.Sequence = ci.Sequence;
-                            x.CreatedByUserID = lockInfo.UserID;
+                            foreach (var item in rtcItems.Where(i => i.CalculationItemID == oldID))
+                            {
+                                item.ProxyWithCopyBack(
+                                    x => DatabaseSelector.TrackRTCItem(db, x.RTCItemID),
+                                    x => x.CalculationItemID = newID);
+                            }
                         });
-                        db.SaveChanges();
-
-                        if (ci.CalculationItemID == calculationItemID)
-                        {
-                            result2 = newItem.CalculationItemID;
-                        }
-
-                        var thisCalcItem = ci;
-                        foreach (var item in rtcItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID))
-                        {
-                            item.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackRTCItem(db, x.RTCItemID),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-
-                        foreach (var comment in comments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
-                        {
-                            comment.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCalcComment(db, x.Id),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-
-                        foreach (var document in documents.Where(d => d.CalculationItemID == thisCalcItem.CalculationItemID))
-                        {
-                            document.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCalcDocumentItem(db, x.Id),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-
-                        foreach (var review in reviews.Where(r => r.CalculationItemID == thisCalcItem.CalculationItemID))
-                        {
-                            review.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-                    }
-
-                    db.SaveChanges();
                 }
 
                 result = result2;
