@@ -66,12 +66,14 @@ namespace RenveFen.Logic
                         case "RTL":
                             await RTLLogic.UpdateCellValue(db, hasTaxCategoryValues, lockInfo);
                             break;
+#if NOT_YET_COMPILING // the provisional layer is not built: ProvCTCLogic.UpdateCellValue (ProvCTCLogic.3.cs, listed out) waits on UpdateCTCCellValuePassthrough and ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue (ProvRTCLogic.4.cs, listed out) on UpdateRTCCellValuePassthrough and ProvCalculationLogic.CalculateProvRTC; until it builds, a PROV_CTC/PROV_RTC paste matches no case and updates nothing
                         case "PROV_CTC":
                             await ProvCTCLogic.UpdateCellValue(db, hasTaxCategoryValues, lockInfo);
                             break;
                         case "PROV_RTC":
                             await ProvRTCLogic.UpdateCellValue(db, hasTaxCategoryValues, lockInfo);
                             break;
+#endif
                         case "TR_DTC":
                             await TRDTCLogic.UpdateItem(db, hasTaxCategoryValues, lockInfo);
                             break;
@@ -128,9 +130,11 @@ namespace RenveFen.Logic
                         case "TR_CTC":
                             updateCellErrorList = await TRCTCLogic.UpdateCalculationItem(db, hasCalculationItemValues, lockInfo);
                             break;
+#if NOT_YET_COMPILING // TRDTCLogic.UpdateCalculationItem: both copies are another model (TRDTCLogic.22.cs: CalculationItem.TemplateColumn/CalculationColumn, TRDTCItem.AccountCode, SwapSourceToDTC/SwapDTCToSource; TRDTCLogic.2.cs: TRDTCItem.CA/TB/CalculationCA/CalculationTB/SyncKey, AuditInfo, db.GetID exist nowhere); until one builds, a TR_DTC item paste matches no case and updates nothing
                         case "TR_DTC":
                             updateCellErrorList = await TRDTCLogic.UpdateCalculationItem(db, hasCalculationItemValues, lockInfo);
                             break;
+#endif
                     }
                 }
                 // UpdateCell for All Calculation Group Values
@@ -142,18 +146,22 @@ namespace RenveFen.Logic
                     var firstCalculationGroupValue = hasCalculationGroupValues.First(); // Assuming control type is the same for all CalculationGroup values
                     switch (firstCalculationGroupValue.ControlType)
                     {
+#if NOT_YET_COMPILING // CTCLogic.UpdateCalculationGroup: the CTCLogic.21.cs copy (listed out) is another program's proxy/log layer (InitHelper.CreateCalculationItemProxy/CreateCTCItemProxy..., CalculationItemLogic, CalcCommentLogic, CalcDocumentItemLogic, CalcReviewCommentLogic, ProvCTCLineModeLogic, ProvCTCItemLogic, LogLogic.WriteToChangeLog exist nowhere), the CTCLogic.cs copy runs through RenveFenUtilities.RunLongRunningCode; until one builds, a CTC group paste matches no case and updates nothing
                         case "CTC":
                             await CTCLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
+#endif
                         case "RTC":
                             await RTCLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
                         case "RTL":
                             await RTLLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
+#if NOT_YET_COMPILING // CTLLogic.UpdateCalculationGroup: the CTLLogic.21.cs copy (listed out) writes the pasted cell through XmlDataGridMultiplePaste.ApplyToCalculationGroup with DatabaseSelector.SelectCTLLineItem/SelectCTLOBLineItem, which exist nowhere and whose work cannot be derived (the CTLLogic.2.cs and ITL copies are other programs); until it builds, a CTL group paste matches no case and updates nothing
                         case "CTL":
                             await CTLLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
+#endif
                         case "TR_CTC":
                             await TRCTCLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
@@ -224,6 +232,7 @@ namespace RenveFen.Logic
 
                 }
 
+#if NOT_YET_COMPILING // the provisional layer is not built: ProvRTCLogic.UpdateTransitionalCreditRefined/Unrefined (ProvRTCLogic.5.cs, listed out) need ProvCalculationLogic.CalculateProvRTC; until it builds, provisional tax accrual and balance sheet cells update nothing
                 // UpdateCell for All Provisional Tax Accrual
                 var hasProvisionalTaxAccrualCellTypes = cellValues.Where(x => x.CellType == CellType.ProvisionalTaxAccrualAddition || x.CellType == CellType.ProvisionalTaxAccrualSubtraction
                                                                       || x.CellType == CellType.AnnualTaxAccrual).ToList();
@@ -238,6 +247,7 @@ namespace RenveFen.Logic
                 {
                     await ProvRTCLogic.UpdateTransitionalCreditUnrefined(db, hasProvisionalBalanceSheetCellTypes, lockInfo);
                 }
+#endif
             }
             finally
             {

@@ -396,7 +396,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.24.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.24.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -439,7 +439,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy is in CTCLogic.21.cs (listed out)
+#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy, in CTCLogic.21.cs (listed out), is another program's proxy/log layer (InitHelper.Create*Proxy, CalculationItemLogic/CalcCommentLogic/... loggers, LogLogic.WriteToChangeLog exist nowhere)
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {

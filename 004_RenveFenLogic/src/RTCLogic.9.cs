@@ -71,10 +71,12 @@ namespace RenveFen.Logic
                             LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, (s) => { s.CreatedByUserID = 0; });
 
                             var newCalcGroup = db.CalculationGroup.Create();
+                            db.CalculationGroup.Add(newCalcGroup);
 
-                            // The new group is written with SystemID 48 and CreatedByUserID 0, so
+                            // The new group is written with CreatedByUserID 0 (the SystemID 48 of the other version has no column in the model), so
                             // a later paste onto it skips this branch.
-                            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, (s) => { s.SystemID = 48; s.CreatedByUserID = 0; });
+                            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, (s) => { s.CreatedByUserID = 0; });
+                            await db.SaveChangesAsync();
 
                             calcGroupIdAssigned = newCalcGroup.CalculationGroupID;
 
@@ -84,42 +86,37 @@ namespace RenveFen.Logic
                             foreach (var item in calcItems)
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    InitHelper.ProxyWithCopyBack(item,
-                                    (i) => { i.CalculationGroupID = calcGroupIdAssigned; },
-                                    (i) => { db.LogChange(lockInfo.UserID, LogLogic.OP_UPD, i); });
+                                    LogLogic.LogChange(db.TransactionID, item.CalculationItemID, lockInfo.UserID, item,
+                                    (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
 
                             foreach (var item in DatabaseSelector.SelectRTCItems(db, rtcHeader.RTCHeaderID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    InitHelper.ProxyWithCopyBack(item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; },
-                                        (i) => { db.LogChange(lockInfo.UserID, LogLogic.OP_UPD, i); });
+                                    LogLogic.LogChange(db.TransactionID, item.RTCItemID, lockInfo.UserID, item,
+                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
                             foreach (var item in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    InitHelper.ProxyWithCopyBack(item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; },
-                                        (i) => { db.LogChange(lockInfo.UserID, LogLogic.OP_UPD, i); });
+                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
+                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
                             foreach (var item in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    InitHelper.ProxyWithCopyBack(item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; },
-                                        (i) => { db.LogChange(lockInfo.UserID, LogLogic.OP_UPD, i); });
+                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
+                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
                             foreach (var item in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    InitHelper.ProxyWithCopyBack(item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; },
-                                        (i) => { db.LogChange(lockInfo.UserID, LogLogic.OP_UPD, i); });
+                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
+                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
                             // Save here so we get new RTCItems.
@@ -131,7 +128,7 @@ namespace RenveFen.Logic
                             calcGroup = DatabaseSelector.TrackCalculationGroup(db, calcGroupIdAssigned);
                         }
 
-                        LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, (s) => { s.Display = cell.CellDisplaytext; });
+                        LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, (s) => { s.DisplayText = cell.CellDisplaytext; });
                         // Saved per cell, so on a failure later in the loop the cells already
                         // handled stay renamed.
                         await db.SaveChangesAsync();
@@ -152,6 +149,7 @@ namespace RenveFen.Logic
             }
         }
 
+#if NOT_YET_COMPILING // AuditLogic, NonCopyLockLogic and Globalization.ValidationConstants (another program's audit, lock and message layers) exist nowhere; no client route calls it
         /// <summary>
         /// Runs before the paste to warn about carried-over groups. It returns both warning
         /// messages once, however many cells match, and returns an empty list when none do.
@@ -224,5 +222,6 @@ namespace RenveFen.Logic
                 }
             }
         }
+#endif
     }
 }

@@ -242,7 +242,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.9.cs (listed out: another version too - db.LogChange, LogLogic.OP_UPD, AuditLogic declared nowhere)
+#if OTHER_VERSION // the copy built is RTCLogic.9.cs (this one is another program: SqlQueryEx, ToolMethods, db.TransactionRequestResult declared nowhere)
         /// <summary>
         /// Updates a Calculation column only.
         /// </summary>
