@@ -17,7 +17,7 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
 
-            await DDTLogic.AddItem(db, 1, 9, "Item", new LockInfo { CalculationType = "DDT", ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true });
+            await DDTLogic.AddItem(db, 1, 9, "Item", RouteJobTests.Editor("DDT"));
 
             var calculationItem = Assert.Single(db.CalculationItem);
             var ddtItem = Assert.Single(db.DDTItem);
