@@ -81,6 +81,36 @@ namespace RenveFen.Logic
             #endregion
         }
 
+        /// <summary>
+        /// The reverse of CopyFrom for the fields the tax-year screen sends: description, dates
+        /// and the tax rate, rounded to percentageDecimalPlaces. The key, the gold mining rate and
+        /// the display-only flag of the stored year are left as they are.
+        /// </summary>
+        public static RenveFen.Framework.Model.Entities.TaxYear MapToEntity(this TaxYear self, RenveFen.Framework.Model.Entities.TaxYear entity, int percentageDecimalPlaces)
+        {
+            #region "Body"
+            entity.Description = self.Description;
+            entity.StartDate = self.StartDate;
+            entity.EndDate = self.EndDate;
+            entity.TaxRate = Math.Round(self.TaxRate, percentageDecimalPlaces);
+
+            return entity;
+            #endregion
+        }
+
+        /// <summary>
+        /// Keeps a CTL_C item of the year in step with the edited year: the CTL builders create
+        /// each CTL_C item with the year's description as its text (CalculationLogic.55.cs
+        /// CheckCTLTaxYearList, CalculationLogic.62.cs CreateCTLCalculation, AcceptCTL in
+        /// CalculationLogic.CTLLogic.cs).
+        /// </summary>
+        public static void RecalculateForTaxYear(this RenveFen.Framework.Model.Entities.CalculationItem self, TaxYear ty)
+        {
+            #region "Body"
+            self.DisplayText = ty.Description;
+            #endregion
+        }
+
         #endregion
 
         #endregion

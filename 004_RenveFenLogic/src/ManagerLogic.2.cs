@@ -585,7 +585,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // this one needs db.UpdateAsync and the RenveFen*Helper caches, declared nowhere; no copy of this member is built yet: the one that fits the 005 model is ManagerLogic.35.cs (NOT_YET_COMPILING)
+#if OTHER_VERSION // the copy built is ManagerLogic.35.cs (this one needs db.UpdateAsync and the RenveFen*Helper caches, declared nowhere)
         public static async Task UpdateTaxYear(IRenveFenDbContext db, TaxYear ty, LockInfo lockInfo)
         {
             await db.UpdateAsync(ty, lockInfo, false);

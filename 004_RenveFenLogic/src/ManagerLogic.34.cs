@@ -223,7 +223,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Tax Years
-#if OTHER_VERSION // another model (TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears); no copy of this member is built yet: the one that fits the 005 model is ManagerLogic.35.cs (NOT_YET_COMPILING)
+#if OTHER_VERSION // the copy built is ManagerLogic.35.cs (this one is of another model: TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears)
         internal static async Task UpdateTaxYear(IRenveFenDbContext db, RenveFen.Data.TaxYear ty, LockInfo lockInfo)
         {
             const string traceMethod = "UpdateTaxYear(IRenveFenDbContext, TaxYear, LockInfo)";

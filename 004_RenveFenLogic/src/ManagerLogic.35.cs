@@ -17,7 +17,6 @@ namespace RenveFen.Logic
 {
     public static partial class ManagerLogic
     {
-#if NOT_YET_COMPILING // RenveFen.Data.TaxYear.MapToEntity(entity, decimals) and CalculationItem.RecalculateForTaxYear(ty) exist nowhere, and what the latter sets on the CTL_C items cannot be told (ManagerLogic.7.cs's SaveTaxYear sets the items' DisplayText to the year's description, CTLLogic.13.cs names CTL_C items by the end year); the other copies (ManagerLogic.2.cs: db.UpdateAsync, RenveFen*Helper caches; ManagerLogic.34.cs: TaxYear.DefaultTaxYear/Code/Active/Narrative, db.TaxYears) are of other models
         public static async Task UpdateTaxYear(
           IRenveFenDbContext db,
           RenveFen.Data.TaxYear ty,
@@ -51,7 +50,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         public static async Task<RenveFen.Data.User> UpdateUser(
           IRenveFenDbContext db,
