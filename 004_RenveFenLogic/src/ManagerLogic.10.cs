@@ -69,11 +69,13 @@ namespace RenveFen.Logic
                         if(check.Count == 0 || ((latest != null && latestFYPeriod.EndDate == latest.EndDate)))
                         {
                             RenveFen.Framework.Model.Entities.TaxYear newTy = db.TaxYear.Create();                        
+                            db.TaxYear.Add(newTy);
 
                             // The change is logged under the caller's user and the current
                             // transaction, using the ID the created entity holds at this point.
                             LogLogic.LogChange<RenveFen.Framework.Model.Entities.TaxYear>(db.TransactionID, newTy.TaxYearID, lockInfo.UserID,
-                                newTy);
+                                newTy, x => { ty.MapToEntity(x, percentageDecimalPlaces); x.CompanyID = companyID; });
+                            await db.SaveChangesAsync(); // the new year's ID is returned below
 
                             ret = new TaxYearFeedback
                             {

@@ -31,5 +31,20 @@ namespace RenveFen.Tests.Logic
             Assert.Equal((34m, true), (year.GoldMiningTaxRate, year.DisplayOnly));
             Assert.Empty(db.Lock);
         }
+
+        // Manager/AddTaxYear: the first year of a company is stored for that company with the fields the screen sends.
+        [Fact]
+        public async Task AddTaxYearStoresTheNewYearForTheCompany()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.ReferenceType.Add(new ReferenceType { ReferenceTypeID = 4, Code = "System Defaults" });
+            db.ReferenceCode.Add(new ReferenceCode { ReferenceTypeID = 4, Code = "Decimal Places for Percentages", Value = "2" });
+
+            var added = new RenveFen.Data.TaxYear { Description = "FY 2025", StartDate = new DateTime(2024, 3, 1), EndDate = new DateTime(2025, 2, 28), TaxRate = 27m };
+            await ManagerLogic.AddTaxYear(db, 3, added, RouteJobTests.Editor("Company"));
+
+            var year = db.TaxYear.Single();
+            Assert.Equal((3, "FY 2025", new DateTime(2025, 2, 28), 27m), (year.CompanyID, year.Description, year.EndDate, year.TaxRate));
+        }
     }
 }
