@@ -27,6 +27,10 @@ using RenveFen.Utilities.Extensions;
 using Trace = System.Diagnostics.Trace;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using Currency = RenveFen.Framework.Model.Entities.Currency;
+using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using ERItem = RenveFen.Framework.Model.Entities.ERItem;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using UserGroup = RenveFen.Framework.Model.Entities.UserGroup;
 
 namespace RenveFen.Logic
@@ -176,7 +180,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
 
-#if NOT_YET_COMPILING // another program version: uint company/user IDs, UserGroupRole, Role.RoleID, UserGroup.GroupDescription, db.MarkForDeletion/DelayValidation/SelectTaxPeriodById/SelectTaxYearIncomeCategories, GetCapexaSupportedIncomeGroups and CompanyIncomeCategoriesEx exist nowhere; only UpdateCompanyIncomeCategory above is built from this file
+#if NOT_YET_COMPILING // another program version: uint company/user IDs, UserGroupRole, Role.RoleID, UserGroup.GroupDescription, db.MarkForDeletion/DelayValidation/SelectTaxPeriodById/SelectTaxYearIncomeCategories, GetCapexaSupportedIncomeGroups and CompanyIncomeCategoriesEx exist nowhere; only UpdateCompanyIncomeCategory above and AddCurrency are built from this file
         /// <summary>
         /// Re-reads the IsNewMine flag for every category of one mine in a tax period and writes it
         /// back through LogChange, which puts an audit entry on each category. It takes no lock and
@@ -660,6 +664,8 @@ namespace RenveFen.Logic
             return ret;
         }
 
+#endif
+
         /// <summary>
         /// Adds a currency, then creates one exchange-rate header per currency that already exists,
         /// with one rate item for every distinct tax period date pair.
@@ -705,30 +711,30 @@ namespace RenveFen.Logic
                 // chronological order. Distinct removes pairs that repeat across periods.
                 periodDates = distinctDates.OrderBy((string er) => er).ToList();
                 Currency thisCurrency = db.Currency.Create();
+                db.Currency.Add(thisCurrency);
                 LogLogic.LogChange(db.TransactionID, (long)thisCurrency.CurrencyID, lockInfo.UserID, thisCurrency,
-                    delegate(Currency so) { });
+                    delegate(Currency so) { so.CurrencyCode = currency.Code; so.CurrencyName = currency.Name; so.IsReportingCurrency = currency.IsReportingCurrency; });
+                await db.SaveChangesAsync(); // the new currency's ID goes on its headers below
                 foreach (Currency foreignCurrency in currencies)
                 {
                     ERHeader erh = db.ERHeader.Create();
+                    db.ERHeader.Add(erh);
                     LogLogic.LogChange(db.TransactionID, (long)erh.ERHeaderID, lockInfo.UserID, erh,
-                        delegate(ERHeader so) { });
+                        delegate(ERHeader so) { so.OriginCurrencyID = thisCurrency.CurrencyID; so.DestinationCurrencyID = foreignCurrency.CurrencyID; });
+                    await db.SaveChangesAsync(); // the header's ID goes on its items below
                     foreach (string periodDate in periodDates)
                     {
                         string[] dates = periodDate.Split('|');
                         ERItem item = db.ERItem.Create();
+                        db.ERItem.Add(item);
                         LogLogic.LogChange(db.TransactionID, item.ERItemID, lockInfo.UserID, item,
                             delegate(ERItem so)
                             {
-                                // Opening and closing rates both start at the currency's default
-                                // rate.
-                                so.ClosingRate = currency.DefaultRate;
-                                so.OpeningRate = currency.DefaultRate;
+                                // The rates start at zero: the screen sends no default rate.
                                 // DateTime.Parse reads the "s" strings back regardless of culture,
                                 // because they are in ISO 8601 form.
                                 so.StartDate = DateTime.Parse(dates[0]);
                                 so.EndDate = DateTime.Parse(dates[1]);
-                                so.BaseCurrencyID = db.GetStrategyID();
-                                so.ForeignCurrencyID = foreignCurrency.CurrencyID;
                                 so.ERHeaderID = erh.ERHeaderID;
                                 so.ModifiedByUserID = lockInfo.UserID;
                                 so.DateModified = DateTime.Now;
@@ -753,6 +759,7 @@ namespace RenveFen.Logic
                 startTicks, Stopwatch.GetTimestamp(), null, null);
         }
 
+#if NOT_YET_COMPILING // (continued) another program version, as above
         /// <summary>
         /// Only checks that a type-1 calculation header with a status exists for the period. The
         /// same message is raised for a missing header and for a missing status.

@@ -422,7 +422,7 @@ namespace RenveFen.Logic
 		/// of the header. Otherwise it is the first other currency found in the header's exchange
 		/// rates.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: db.ERHeaders, Currency.ClosingDate, LockInfo.DefaultCurrencyID, ERHeader.Clone, DatabaseSelector.SelectERHeaderCurrenciesFromDistinctExchangeRates exist nowhere; the other copy ManagerLogic.8.cs (inside its NOT_YET_COMPILING region) needs RenveFen.Data.Currency.DefaultRate, db.GetStrategyID and ERItem.BaseCurrencyID/ForeignCurrencyID (the 005 model keeps the pair on ERHeader as Origin/DestinationCurrencyID), which exist nowhere
+#if OTHER_VERSION // the copy built is ManagerLogic.8.cs (this one is of another model: db.ERHeaders, Currency.ClosingDate, LockInfo.DefaultCurrencyID, ERHeader.Clone, DatabaseSelector.SelectERHeaderCurrenciesFromDistinctExchangeRates exist nowhere)
 		public static async Task AddCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)
 		{
 			ERHeader erHeader = db.ERHeaders.Where(x => x.ReportPeriod.ClosingDate.Year == currency.ClosingDate.Year && x != null).OrderByDescending(o => o.CreatedOn).FirstOrDefault();
