@@ -132,7 +132,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Saves the provisional tax year and all its provisional tax periods.
         /// </summary>
-#if NOT_YET_COMPILING // another model: ProvTaxYear/ProvTaxPeriod IntFieldValue/StringFieldValue/DateFieldValue, ProvTaxYear.CompanyID, ProvTaxPeriod.Ordinal/EndDate and ConvertType exist nowhere; the other copy ManagerLogic.5.cs is of another model too (db.WithMergedData, ProvTaxYear.ProvHeader/ExCalc)
+#if OTHER_VERSION // the copy built is ManagerLogic.5.cs; this one is of another model (IntFieldValue/StringFieldValue/DateFieldValue, ProvTaxYear.CompanyID, ProvTaxPeriod.Ordinal/EndDate and ConvertType exist nowhere)
         public static async Task SaveProvTaxYear(IRenveFenDbContext db, int companyId, ProvTaxYear provTaxYear, List<ProvTaxPeriod> provTaxPeriods, LockInfo lockInfo)
         {
             const string traceName = "SaveProvTaxYear(IRenveFenDbContext, Int32, ProvTaxYear, List`1, LockInfo)";

@@ -67,14 +67,10 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Saves the details of a provisional tax year together with its provisional tax periods.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: db.WithMergedData, ProvTaxYear.ProvHeader, ProvHeader.ExCalc exist nowhere; the other copy ManagerLogic.28.cs is of another model too (IntFieldValue/DateFieldValue ...)
 		public static async Task SaveProvTaxYear(IRenveFenDbContext db, int companyId, RenveFen.Data.ProvTaxYear provTaxYear, List<RenveFen.Data.ProvTaxPeriod> provTaxPeriods, LockInfo lockInfo)
 		{
-			db.WithMergedData<ProvTaxYear>
-			(
-				modifiedData: provTaxYear,
-				act: x =>
 				{
+					var x = DatabaseSelector.TrackProvTaxYear(db, provTaxYear.ID);
 					// A CreatedByUserID of 0 marks a year not yet stored; it is added and given
 					// its owner and creator only in that case.
 					if (x.CreatedByUserID == 0)
@@ -96,7 +92,6 @@ namespace RenveFen.Logic
 					// Saves at once, so the lookup by end date below can find a newly added year.
 					db.SaveChanges();
 				}
-			);
 
 			// Re-reads the saved year by company and end date, so the ProvTaxYearID exists before
 			// any period is linked to it; this needs the save above to have run and at most one
@@ -107,26 +102,25 @@ namespace RenveFen.Logic
 			// Finds the latest year ending before this one; index becomes the count of its
 			// Provisional headers and lastEndDate its end date, so new period names go on from
 			// there. With no earlier year, index stays 0 and lastEndDate stays DateTime.MinValue.
-			foreach (var earlierYear in from py in db.ProvTaxYear where py.EndDate < provTaxYear.EndDate select py)
+			foreach (var earlierYear in from py in db.ProvTaxYear.Include("ProvTaxPeriod.ProvHeader") where py.EndDate < provTaxYear.EndDate select py)
 			{
 				// Uses >= rather than relying on query order, so the year with the largest end
 				// date wins whatever order the rows come back in.
 				if (earlierYear.EndDate >= lastEndDate)
 				{
 					lastEndDate = earlierYear.EndDate;
-					index = earlierYear.ProvHeader.Where(p => p.TaxPeriodID == (int)TaxPeriodTypeEnum.Provisional).Count();
+					// Every ProvHeader of the model hangs off one of the year's provisional periods.
+					index = earlierYear.ProvTaxPeriod.SelectMany(p => p.ProvHeader).Count();
 				}
 			}
 			foreach (var provTaxPeriod in provTaxPeriods ?? Enumerable.Empty<RenveFen.Data.ProvTaxPeriod>())
 			{
-				// A ProvTaxPeriodID of -1 marks a period that does not exist yet; it is read
+				// An ID of -1 marks a period that does not exist yet; it is read
 				// before merging, while the incoming value is still untouched.
-				var newProvisionalTaxPeriod = provTaxPeriod.ProvTaxPeriodID == -1;
+				var newProvisionalTaxPeriod = provTaxPeriod.ID == -1;
 
-				db.WithMergedData(
-					modifiedData: provTaxPeriod,
-					act: x =>
 					{
+						var x = DatabaseSelector.TrackProvTaxPeriod(db, provTaxPeriod.ID);
 						if (newProvisionalTaxPeriod)
 						{
 							db.ProvTaxPeriod.Add(x);
@@ -150,8 +144,8 @@ namespace RenveFen.Logic
 						x.ModifiedByUserID = lockInfo.UserID;
 						db.SaveChanges();
 					}
-				);
 
+#if NOT_YET_COMPILING // ProvHeader.ERDateType/ApproxFincYearEnd/FincYearEnd/ExCalc, ProvTaxYear.ProvHeader and ERDateTypeEnum/TaxPeriodTypeEnum have no home in the 005 model; the loop only calls SaveChanges again
 				// Walks the Provisional headers of later UseCurrentYear years for this company
 				// whose period number matches the current index; when index + 1 equals that year's
 				// NumberOfPayments, the match uses this year's NumberOfPayments. Each match
@@ -170,9 +164,9 @@ namespace RenveFen.Logic
 				{
 					db.SaveChanges();
 				}
+#endif
 			}
 		}
-#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
 		public static async Task DeleteProvTaxYear(IRenveFenDbContext db, int provTaxYearId, LockInfo lockInfo)
@@ -281,15 +275,11 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if NOT_YET_COMPILING // another model: RenveFen.Data.TRYear saved through db.WithMergedData, which exists nowhere (ManagerLogic.29.cs copy: another model too)
 		public static async Task SaveTRYear(IRenveFenDbContext db, int companyID, RenveFen.Data.TRYear trYear, LockInfo lockInfo)
 		{
 			// Update the Tax Return Year
-			db.WithMergedData
-			(
-				modifiedData: trYear,
-				act: x =>
 				{
+					var x = DatabaseSelector.TrackTRYear(db, trYear.ID);
 					// A year is also added as new when it belongs to another company, so saving it
 					// under companyID adds a row rather than changing the other company's year.
 					if (x.CreatedByUserID == 0 || x.CompanyID != companyID)
@@ -302,14 +292,10 @@ namespace RenveFen.Logic
 					x.Description = trYear.EndDate.ToString("MMM yyyy");
 					x.StartDate = trYear.StartDate;
 					x.EndDate = trYear.EndDate;
-					x.LodgementOrigin = trYear.LodgementOrigin;
-					x.IncludeReconciliationDetails = trYear.IncludeReconciliationDetails;
 					x.ModifiedByUserID = lockInfo.UserID;
 					db.SaveChanges();
 				}
-			);
 		}
-#endif
 
 #if OTHER_VERSION // another copy of this member is built from ManagerLogic.19.cs
 		public static async Task DeleteTRYear(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
