@@ -20,7 +20,6 @@ namespace RenveFen.Logic
     public static partial class TRRTCLogic
     {
         /// <summary>
-#if NOT_YET_COMPILING // written for another model (CalculationItem.Title/Autocalculated/Expression/Fund, TRRTCItem.IncomeType/Sequence exist nowhere); its other copy in TRRTCLogic.cs is listed out too
         /// Creates itemCount items in the group under an edit lock; with itemCount of zero no items
         /// are created, but the group is still resequenced.
         /// </summary>
@@ -32,7 +31,7 @@ namespace RenveFen.Logic
             {
                 // Get the TR RTC header from the database
                 TRRTCHeader trrtc = DatabaseSelector.SelectTRRTCHeaderByTRYear(db, trYearID);
-                List<CalculationItem> current = FetchHelper.SelectCalculationItemsRTCByHeader(db, trrtc.TRRTCHeaderID);
+                List<CalculationItem> current = FetchHelper.SelectCalculationItemsTRRTCByHeader(db, trrtc.TRRTCHeaderID);
                 CalculationGroup group = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);
                 List<CompanyIncomeCategory> categories = FetchHelper.SelectIncomeCategoriesByTaxReturn(db, trYearID);
 
@@ -51,37 +50,39 @@ namespace RenveFen.Logic
                     {
                         if (j == 1) newName = itemTitle;
                         else newName = $"{itemTitle}{j}";
-                        if (!list.Any(row => row.Title == newName)) break;
+                        if (!list.Any(row => row.DisplayText == newName)) break;
                     }
 
                     // Add new ITR RTC item
                     CalculationItem newItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newItem);
                     LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, item =>
                     {
-                        item.Title = newName;
+                        item.DisplayText = newName;
                         item.CalculationGroupID = calculationGroupID;
-                        item.Autocalculated = false;
-                        item.LabelAutoPopulate = false;
-                        item.CalculationTypeID = CalculationTypeID.Expression;
-                        item.Precision = null;
-                        item.Expression = "";
-                        item.IsRequiredInTax = null;
-                        item.IsCGTEvent = null;
-                        item.Fund = false;
+                        item.CreatedByUserID = lockInfo.UserID;
+                        item.DateCreated = DateTime.Now;
+                        item.ModifiedByUserID = lockInfo.UserID;
+                        item.DateModified = item.DateCreated;
                     });
                     // Adding the new item to the list lets later iterations see its name, so items
                     // created in the same call never share a title.
                     list.Add(newItem);
 
                     TRRTCItem trrtcItem = db.TRRTCItem.Create();
-                    // Links the new item to the return header with sequence 0; the resequence
-                    // after saving replaces the placeholder order.
+                    db.TRRTCItem.Add(trrtcItem);
+                    // Links the new item to the return header; the item's sequence stays 0 until
+                    // the resequence after saving replaces the placeholder order.
                     LogLogic.LogChange(db.TransactionID, trrtcItem.TRRTCItemID, lockInfo.UserID, trrtcItem, item =>
                     {
-                        item.CalculationItemID = newItem.CalculationItemID;
+                        item.CalculationItem = newItem;
                         item.TRRTCHeaderID = trrtc.TRRTCHeaderID;
-                        item.IncomeType = 0;
-                        item.Sequence = 0;
+                        item.CalculationGroupID = calculationGroupID;
+                        item.CompanyRefinedStatus = 0;
+                        item.CreatedByUserID = lockInfo.UserID;
+                        item.DateCreated = DateTime.Now;
+                        item.ModifiedByUserID = lockInfo.UserID;
+                        item.DateModified = item.DateCreated;
                     });
 
                     // For groups that allow special income, each new item gets one extra row per
@@ -93,11 +94,18 @@ namespace RenveFen.Logic
                             foreach (CompanyIncomeCategory companyIncomeCategory in categories)
                             {
                                 TRRTCItem item2 = db.TRRTCItem.Create();
+                                db.TRRTCItem.Add(item2);
                                 LogLogic.LogChange(db.TransactionID, item2.TRRTCItemID, lockInfo.UserID, item2, item =>
                                 {
+                                    item.CalculationItem = newItem;
+                                    item.TRRTCHeaderID = trrtc.TRRTCHeaderID;
+                                    item.CalculationGroupID = calculationGroupID;
                                     item.CompanyIncomeCategoryID = companyIncomeCategory.CompanyIncomeCategoryID;
-                                    item.IncomeType = 0;
-                                    item.Sequence = 0;
+                                    item.CompanyRefinedStatus = 0;
+                                    item.CreatedByUserID = lockInfo.UserID;
+                                    item.DateCreated = DateTime.Now;
+                                    item.ModifiedByUserID = lockInfo.UserID;
+                                    item.DateModified = item.DateCreated;
                                 });
                             }
                         }
@@ -108,7 +116,7 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
 
                 // Resequence
-                list = FetchHelper.SelectCalculationItemsRTCByHeader(db, trrtc.TRRTCHeaderID).FilterByGroup(calculationGroupID);
+                list = FetchHelper.SelectCalculationItemsTRRTCByHeader(db, trrtc.TRRTCHeaderID).FilterByGroup(calculationGroupID);
                 ModifyHelper.SequenceCalculationItems(db, list);
             }
             finally
@@ -118,7 +126,6 @@ namespace RenveFen.Logic
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         /// <summary>
         /// Links a row of the hidden mapping worksheet to an item and then refreshes that mapping,

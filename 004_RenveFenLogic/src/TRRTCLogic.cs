@@ -366,7 +366,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
+#if OTHER_VERSION // the copy built is TRRTCLogic.3.cs (this one reads TRRTCCalculationGroups/TRRTCItemMaps/GeneratedYears/Bravelin names that exist nowhere)
         // add items
         public static async Task AddItems(IRenveFenDbContext db, int trYearID, int calculationGroupID, string itemTitle, int itemCount, LockInfo lockInfo)
         {
