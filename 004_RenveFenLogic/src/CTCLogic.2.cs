@@ -673,7 +673,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: CompanyIncomeCategoryLogic, CalculationGroup.CompanyIncomeCategoryID, CalculationGroupLogic exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.14.cs; this one is written for another program (CompanyIncomeCategoryLogic, CalculationGroup.CompanyIncomeCategoryID, CalculationGroupLogic exist nowhere)
         /// <summary>
         /// Removes the whole group for the category. A category with no group does nothing.
         /// </summary>

@@ -20,7 +20,7 @@ namespace RenveFen.Logic
 {
     public static partial class CalculationLogic
     {
-#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere
+#if OTHER_VERSION // the copy built is CalculationLogic.76.cs; this one is written for another program version (ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere)
         [Trace]
         public static async Task<string> GetAllReviewCommentXML(IRenveFenDbContext db, int taxPeriodID, string[] roles)
         {
@@ -75,7 +75,7 @@ namespace RenveFen.Logic
             return false;
         }
 
-#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere; AddReviewComment(db, int, string, int, long?, int?, string, LockInfo): the copy built is CalculationLogic.30.cs; SetReviewCommentState: the copy built is CalculationLogic.86.cs
+#if NOT_YET_COMPILING // written for another program version: ReviewCommentReportLogic, TaxYearSettingsLogic, DesignatedEntityAssessableLossLimitationHelper, db.CalculationReviewComment(Item)s, UserManagementLogic declared nowhere; AddReviewComment(db, int, string, int, long?, int?, string, LockInfo): the copy built is CalculationLogic.30.cs; SetReviewCommentState: the copy built is CalculationLogic.86.cs; UpdateReviewComment: the copy built is CalculationLogic.87.cs; DeleteLastReviewComment: the copy built is CalculationLogic.70.cs
         [Trace]
         public static async Task AddReviewComment(IRenveFenDbContext db, int taxPeriodID, string calculationType, int calculationGroupID, long? calculationItemID, int? calcHeaderId, string comment, LockInfo lockInfo)
         {

@@ -17,7 +17,7 @@ namespace RenveFen.Logic
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
 #endif
 
-#if NOT_YET_COMPILING // UpdateExchangeRates: written for another model (ERHeader.AverageRate/ClosingRate/ClosingSpot/SpotRate, ERItem.SwapOpening); the copy built is the one in CalculationLogic.5.cs
+#if OTHER_VERSION // the copy built is CalculationLogic.5.cs; this one (UpdateExchangeRates) is written for another model (ERHeader.AverageRate/ClosingRate/ClosingSpot/SpotRate, ERItem.SwapOpening)
         public static async Task UpdateExchangeRates(IRenveFenDbContext db, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             const string traceSignature = "UpdateExchangeRates(IRenveFenDbContext, DateTime, DateTime, LockInfo)";

@@ -112,7 +112,7 @@ namespace RenveFen.Logic
             return value;
         }
 
-#if NOT_YET_COMPILING // GetDTCItem(row, db) exists nowhere; the copy built is TRDTCLogic.5.cs
+#if OTHER_VERSION // the copy built is TRDTCLogic.5.cs; this one calls GetDTCItem(row, db), which exists nowhere
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             // Only the second part of the decoded tag selects the branch; any other tag adds no

@@ -12,7 +12,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRRTCLogic
     {
-#if NOT_YET_COMPILING // another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002 (its other copies in TRRTCLogic.2-.8 do not compile either)
+#if OTHER_VERSION // the copy built is TRRTCLogic.3.cs; this one is of another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002
         // add mapping
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {

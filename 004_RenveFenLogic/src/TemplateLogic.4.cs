@@ -733,7 +733,7 @@ namespace RenveFen.Logic
         /// before the template row itself, so no tree row is left referring to a template that no
         /// longer exists.
         /// </summary>
-#if NOT_YET_COMPILING // another program version: ClassifierLogic, ClassifierTemplate.ClassifierTemplateID, DatabaseSelector.SelectAllClassifierTrees exist nowhere
+#if OTHER_VERSION // the copy built is TemplateLogic.10.cs; this one is of another program version (ClassifierLogic, ClassifierTemplate.ClassifierTemplateID, DatabaseSelector.SelectAllClassifierTrees exist nowhere)
         public static async Task DeleteClassifierTemplate(IRenveFenDbContext db, ClassifierTemplate template, LockInfo lockInfo)
         {
             var usedClassifierTemplates = await ClassifierLogic.GetUsedClassifierTemplates(db);
