@@ -100,7 +100,7 @@ namespace RenveFen.Logic
 
         #region Calculation Helper
 
-#if OTHER_VERSION // the copy built is CalculationLogic.11.cs (trace only); this one posts the DTC journals, but it needs CalculateJournal02 (CalculationLogic.9.cs, written for another CompanyJournal model) and GetPreviousCalculationItemIDs (CalculationLogic.8.cs, #if: CompanyJournal.IsPosted/PeriodNumber)
+#if NOT_YET_COMPILING // CalculateAllDTCJournals: this is the copy that posts the DTC journals, but it needs CalculateJournal02 (CalculationLogic.9.cs, written for another CompanyJournal model) and GetPreviousCalculationItemIDs (CalculationLogic.8.cs, #if: CompanyJournal.IsPosted/PeriodNumber); CalculationLogic.11.cs's copy (trace only) is built meanwhile
         /// <summary>
         /// Rebuilds the DTC journals for a calculation from its DTC items, the company's journals,
         /// and each item's history.
