@@ -109,7 +109,8 @@ namespace RenveFen.Logic
 				if (earlierYear.EndDate >= lastEndDate)
 				{
 					lastEndDate = earlierYear.EndDate;
-					// Every ProvHeader of the model hangs off one of the year's provisional periods.
+					// The other version counted the year's Provisional-type headers; the model's
+					// ProvHeader hangs off a provisional period, so all headers of its periods count.
 					index = earlierYear.ProvTaxPeriod.SelectMany(p => p.ProvHeader).Count();
 				}
 			}

@@ -713,14 +713,14 @@ namespace RenveFen.Logic
                 Currency thisCurrency = db.Currency.Create();
                 db.Currency.Add(thisCurrency);
                 LogLogic.LogChange(db.TransactionID, (long)thisCurrency.CurrencyID, lockInfo.UserID, thisCurrency,
-                    delegate(Currency so) { so.CurrencyCode = currency.Code; so.CurrencyName = currency.Name; so.IsReportingCurrency = currency.IsReportingCurrency; });
+                    delegate(Currency so) { so.CurrencyCode = currency.Code; so.CurrencyName = currency.Name; so.IsReportingCurrency = currency.IsReportingCurrency; so.CreatedByUserID = so.ModifiedByUserID = lockInfo.UserID; });
                 await db.SaveChangesAsync(); // the new currency's ID goes on its headers below
                 foreach (Currency foreignCurrency in currencies)
                 {
                     ERHeader erh = db.ERHeader.Create();
                     db.ERHeader.Add(erh);
                     LogLogic.LogChange(db.TransactionID, (long)erh.ERHeaderID, lockInfo.UserID, erh,
-                        delegate(ERHeader so) { so.OriginCurrencyID = thisCurrency.CurrencyID; so.DestinationCurrencyID = foreignCurrency.CurrencyID; });
+                        delegate(ERHeader so) { so.OriginCurrencyID = thisCurrency.CurrencyID; so.DestinationCurrencyID = foreignCurrency.CurrencyID; so.CreatedByUserID = so.ModifiedByUserID = lockInfo.UserID; });
                     await db.SaveChangesAsync(); // the header's ID goes on its items below
                     foreach (string periodDate in periodDates)
                     {
@@ -736,6 +736,7 @@ namespace RenveFen.Logic
                                 so.StartDate = DateTime.Parse(dates[0]);
                                 so.EndDate = DateTime.Parse(dates[1]);
                                 so.ERHeaderID = erh.ERHeaderID;
+                                so.CreatedByUserID = lockInfo.UserID;
                                 so.ModifiedByUserID = lockInfo.UserID;
                                 so.DateModified = DateTime.Now;
                             });

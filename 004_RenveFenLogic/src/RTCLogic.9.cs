@@ -73,9 +73,10 @@ namespace RenveFen.Logic
                             var newCalcGroup = db.CalculationGroup.Create();
                             db.CalculationGroup.Add(newCalcGroup);
 
-                            // The new group is written with CreatedByUserID 0 (the SystemID 48 of the other version has no column in the model), so
+                            // The new group takes the old group's values (its template, code and text, which the
+                            // model requires) and is written with CreatedByUserID 0 (the SystemID 48 of the other version has no column in the model), so
                             // a later paste onto it skips this branch.
-                            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, (s) => { s.CreatedByUserID = 0; });
+                            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, (s) => { s.CopyValuesFrom(calcGroup); s.CalculationGroupID = 0; s.CreatedByUserID = 0; });
                             await db.SaveChangesAsync();
 
                             calcGroupIdAssigned = newCalcGroup.CalculationGroupID;

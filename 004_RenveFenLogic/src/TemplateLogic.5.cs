@@ -171,15 +171,15 @@ namespace RenveFen.Logic
                                 // (the 005 CompanyJournal holds no SelectionCondition) x.SelectionCondition = companyTemplate.SelectionCondition;
                                 // (the 005 CompanyJournal holds no Freetext) x.Freetext = companyTemplate.Freetext;
                                 // (the 005 CompanyJournal holds no RuleTypeID) x.RuleTypeID = companyTemplate.RuleTypeID;
-                                // Copies always restart in the Start status with a queued message,
-                                // whatever state the source journal was in.
+                                // (other model:) copies always restart in the Start status with a
+                                // queued message, whatever state the source journal was in.
                                 // (the 005 CompanyJournal holds no Status; CompanyJournalStatus exists nowhere) x.Status = CompanyJournalStatus.Start.Value;
                                 // (the 005 CompanyJournal holds no DefaultTemplate) x.DefaultTemplate = companyTemplate.DefaultTemplate;
                                 // (the 005 CompanyJournal holds no ExampleOutputTemplateID) x.ExampleOutputTemplateID = companyTemplate.ExampleOutputTemplateID;
                                 // (the 005 CompanyJournal holds no DefaultFormat) x.DefaultFormat = companyTemplate.DefaultFormat;
-                                // The navigation property is cleared while the foreign key ID is
-                                // kept, so the copy points at the existing output template by ID
-                                // and does not carry over the source's related object.
+                                // (other model:) the navigation property is cleared while the foreign
+                                // key ID is kept, so the copy points at the existing output template
+                                // by ID and does not carry over the source's related object.
                                 // (the 005 CompanyJournal holds no ExampleOutputTemplate) x.ExampleOutputTemplate = null;
                                 // (the 005 CompanyJournal holds no ErrorMessage) x.ErrorMessage = "Queued and waiting to run.";
                             });
