@@ -16,7 +16,7 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Create a Company
 		/// </summary>
-#if NOT_YET_COMPILING // another program: copies ~22 Company fields (AlertFromDate, AlertLevel, Ledger, Domain, PaymentStatus, ...) and ~20 TaxYear fields (CurrentTaxYear, FileSequenceYear, Next*/Previous*) that neither the 005 entities nor the 002 DTOs hold; CompanyLogic.cs copy: _CreateCompany exists nowhere
+#if OTHER_VERSION // the copy built is CompanyLogic.cs (with _CreateCompany); this one is of another program: copies ~22 Company fields (AlertFromDate, AlertLevel, Ledger, Domain, PaymentStatus, ...) and ~20 TaxYear fields (CurrentTaxYear, FileSequenceYear, Next*/Previous*) that neither the 005 entities nor the 002 DTOs hold
 		public static async Task CreateCompany(IRenveFenDbContext db, RenveFen.Data.Company company, string groupIDs, RenveFen.Data.TaxYear taxYear, int initialLC, int initialFC, bool createTemplates,
 			int copyTemplateCompanyID, LockInfo lockInfo)
 		{

@@ -202,8 +202,7 @@ namespace RenveFen.Logic
         /// <param name="copyTemplateCompanyID"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if NOT_YET_COMPILING // _CreateCompany exists nowhere; the other copy CompanyLogic.7.cs (which takes the client's RenveFen.Data.Company/TaxYear) is of another program
-        public static async Task CreateCompany(IRenveFenDbContext db, Company company, String groupIDs, TaxYear taxYear, int initialLC, int initialFC, bool createTemplates, int copyTemplateCompanyID, LockInfo lockInfo)
+        public static async Task CreateCompany(IRenveFenDbContext db, RenveFen.Data.Company company, String groupIDs, TaxYear taxYear, int initialLC, int initialFC, bool createTemplates, int copyTemplateCompanyID, LockInfo lockInfo)
         {
             {
                 try
@@ -211,11 +210,12 @@ namespace RenveFen.Logic
                     await _CreateCompany(db, company, groupIDs, taxYear, initialLC, initialFC, createTemplates, copyTemplateCompanyID, lockInfo);
                     // All entities staged by _CreateCompany are committed together in this single
                     // save.
-                    await db.SaveAsync();
+                    await db.SaveChangesAsync();
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    // The context's save already puts every validation message in the exception text.
+                    qwu.Error(dbEntityValidationException.Message);
                     throw;
                 }
                 catch (Exception exception)
@@ -225,7 +225,143 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
+
+        /// <summary>
+        /// Stages a new company from the client's company and first tax year: its group links, the
+        /// tax year, the calculation templates (copied from copyTemplateCompanyID, or the default
+        /// templates when it is 0), the local and functional currencies and one income category per
+        /// system income category. The company itself is saved first, because the rows after it
+        /// read its new ID; the rest is saved by the caller.
+        /// </summary>
+        private static async Task _CreateCompany(IRenveFenDbContext db, RenveFen.Data.Company company, String groupIDs, TaxYear taxYear, int initialLC, int initialFC, bool createTemplates, int copyTemplateCompanyID, LockInfo lockInfo)
+        {
+            {
+                try
+                {
+                    var incomeCategories = await DatabaseSelector.SelectAllIncomeCategories(db);
+
+                    //Check GroupIDs for validity
+                    String[] groupIDArray = new String[0];
+
+                    if (!String.IsNullOrEmpty(groupIDs))
+                    {
+                        // Each comma-separated entry must be a plain integer; an empty entry such as
+                        // from "1,,2" throws.
+                        groupIDArray = groupIDs.Split(',');
+                    }
+
+                    var groups = new List<Framework.Model.Entities.Group>();
+
+                    foreach (var groupID in groupIDArray)
+                    {
+                        groups.Add(DatabaseSelector.SelectGroup(db, Int32.Parse(groupID)));
+                    }
+
+                    // Only divisions may belong to a group marked as a tax payer, and then to one
+                    // such group at most.
+                    if (!company.IsDivision && groups.Any(x => x.IsTaxPayer))
+                    {
+                        throw new RenveFen.Utilities.Exceptions.ValidationException("Only divisions are allowed to belong to groups that are marked as Tax Payers.");
+                    }
+
+                    if (groups.Count(x => x.IsTaxPayer) > 1)
+                    {
+                        throw new RenveFen.Utilities.Exceptions.ValidationException("Divisions are only allowed to be linked to a single group marked as a Tax Payer, but you are trying to link this " +
+                            "division (" + company.Name + ") to the following groups which are all marked as Tax Payers:" + String.Join(",", groups.Where(x => x.IsTaxPayer).Select(c => c.GroupName)));
+                    }
+
+                    // The DTO carries each link both as an ID and as its display text. The ID is
+                    // taken as sent; a display text, when sent, is resolved as UpdateCompany does:
+                    // the country by the three-letter code between its last '(' and ')', the
+                    // classifier template by name.
+                    int? taxJurisdictionID = company.TaxJurisdictionID;
+                    if (!string.IsNullOrEmpty(company.TaxJurisdiction))
+                    {
+                        var taxJurisdictionWithoutRate = company.TaxJurisdiction.Remove(company.TaxJurisdiction.LastIndexOf(')'));
+                        var taxJurisdictionCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, taxJurisdictionWithoutRate.Remove(0, taxJurisdictionWithoutRate.LastIndexOf('(') + 1));
+
+                        if (taxJurisdictionCountry.CreatedByUserID == 0)
+                        {
+                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised tax jurisdiction");
+                        }
+                        taxJurisdictionID = taxJurisdictionCountry.CountryCodeID;
+                    }
+
+                    int? incorporatedInID = company.IncorporatedInID;
+                    if (!string.IsNullOrEmpty(company.IncorporatedIn))
+                    {
+                        var incorporatedInWithoutRate = company.IncorporatedIn.Remove(company.IncorporatedIn.LastIndexOf(')'));
+                        var incorporatedInCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, incorporatedInWithoutRate.Remove(0, incorporatedInWithoutRate.LastIndexOf('(') + 1));
+
+                        if (incorporatedInCountry.CreatedByUserID == 0)
+                        {
+                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised country of incorporation");
+                        }
+                        incorporatedInID = incorporatedInCountry.CountryCodeID;
+                    }
+
+                    int? classifierTemplateID = company.ClassifierTemplateID;
+                    if (!string.IsNullOrEmpty(company.ClassifierTemplate))
+                    {
+                        // An unmatched template name leaves the company without a classifier
+                        // template instead of failing.
+                        var classifierTemplate = DatabaseSelector.SelectClassifierTemplateByName(db, company.ClassifierTemplate);
+                        classifierTemplateID = classifierTemplate.CreatedByUserID != 0 ? classifierTemplate.ClassifierTemplateID : (int?)null;
+                    }
+
+                    //Insert Company
+                    var thisCompany = CreateHelper.CreateCompany(db, company.Name, company.IsForConsolidation, company.IsForeign, company.IsDivision, company.AcquisitionDate, company.DisposalDate, company.InclusionPercentage, company.CompanyReference, company.UseCBC,
+                        taxJurisdictionID, incorporatedInID, classifierTemplateID, company.UseRoyalty, lockInfo);
+                    await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+
+                    //Insert Company Group(s)
+                    foreach (var group in groups)
+                    {
+                        var newCompanyGroup = db.CompanyGroup.Create();
+                        db.CompanyGroup.Add(newCompanyGroup);
+
+                        LogLogic.LogChange(db.TransactionID, newCompanyGroup.CompanyGroupID, lockInfo.UserID, newCompanyGroup, x =>
+                        {
+                            x.CompanyID = thisCompany.CompanyID;
+                            x.GroupID = group.GroupID;
+                        });
+                    }
+
+                    //Insert first TaxYear
+                    CreateHelper.CreateTaxYear(db, thisCompany.CompanyID, taxYear.Description, taxYear.StartDate, taxYear.EndDate, taxYear.TaxRate, taxYear.IsDisplayOnly, lockInfo);
+
+                    //Copy Templates
+                    if (createTemplates)
+                    {
+                        // With no source company (0) the default templates are copied.
+                        if (copyTemplateCompanyID == 0)
+                        {
+                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, true, string.Empty, false);
+                        }
+                        else
+                        {
+                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, false, string.Empty, false);
+                        }
+                    }
+
+                    //Insert Company Currencies
+                    CreateHelper.CreateCompanyCurrency(db, thisCompany.CompanyID, 1, true, false, false, initialLC, null, null, null, true, lockInfo, true);
+                    CreateHelper.CreateCompanyCurrency(db, thisCompany.CompanyID, 2, false, true, false, initialFC, null, null, null, true, lockInfo, true);
+
+                    //Insert all Income Categories for this Company
+                    foreach (var incomeCategory in incomeCategories)
+                    {
+                        CreateHelper.CreateCompanyIncomeCategory(db, thisCompany.CompanyID, incomeCategory.CategoryCode, incomeCategory.CategoryDescription,
+                            incomeCategory.Sequence, MineTypeEnum.Yes, 1, false, false, null, lockInfo, false);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    qwu.Exception(exception);
+                    throw;
+                }
+            }
+        }
 
         /// <summary>
         /// Copies calculation groups and items into the target, recording old-to-new IDs in the
