@@ -32,7 +32,7 @@ namespace RenveFen.Logic {
 		/// Later stages read the group and item mappings and the comment bridges that earlier
 		/// stages build. The method returns the new CalcHeader Id.
 		/// </summary>
-		public static async Task<int> CreateCalculations(IRenveFenDbContext db, int companyId, int taxYearId, TaxPeriod taxPeriod, LockInfo lockInfo) {
+		public static async Task<int> CreateCalculations(IRenveFenDbContext db, int companyId, int taxYearId, RenveFen.Data.TaxPeriod taxPeriod, LockInfo lockInfo) {
 			int DESIGNATED_ENTITY_DECIMAL_PLACES = await GlobalLogic.GetDecimalPlaces(db);
 
 			CheckBaseTemplateExtraSection(db, lockInfo);
@@ -91,7 +91,7 @@ namespace RenveFen.Logic {
 			TaxYear previousTaxYear = db.TaxYear.FirstOrDefault(x => x.TaxYearID == taxYearId);
 
 			var ctcResult = await CreateTaxPeriodAndHeaderAsync(db, taxYearId, taxPeriod, lockInfo,
-				previousCalculationId, companyId, waitOpChannel, waitOperation, progress);
+				companyId, previousCalculationId, waitOpChannel, waitOperation, progress);
 
 			TaxPeriod newTaxPeriod = ctcResult.Item1;
 			CalcHeader newCalculation = ctcResult.Item2;
@@ -553,7 +553,7 @@ namespace RenveFen.Logic {
 				foreach (CalculationItem ctcCalcItem in previousTemplateCalcItems.FilterForTemplateByGroup(ctcGroup.CalculationGroupID)) {
 					CalculationItem previousCtcCalculationItemToMap = previousCTCCalcItems.FirstOrDefault(x =>
 						x.CalculationGroupID == prevCTCCalcGroup.CalculationGroupID &&
-						x.EnumValue == ctcCalcItem.EnumValue) ?? new CalculationItem();
+						x.TemplateItemCode == ctcCalcItem.TemplateItemCode) ?? new CalculationItem();
 
 					if (previousCtcCalculationItemToMap.CreatedByUserID != 0) {
 						// Keyed from the template item ID to the matched previous item ID, and
@@ -827,7 +827,7 @@ namespace RenveFen.Logic {
 							         templateCalcItems.FilterForTemplateByGroup(rtcCalcGroup.CalculationGroupID)) {
 								var previousRTCCalcItemToMap = previousRTCCalcItems.FirstOrDefault(x =>
 									x.CalculationGroupID == prevRTCCalcGroup.CalculationGroupID &&
-									x.EnumValue == rtcCalcItem.EnumValue) ?? new CalculationItem();
+									x.TemplateItemCode == rtcCalcItem.TemplateItemCode) ?? new CalculationItem();
 
 								if (previousRTCCalcItemToMap.CreatedByUserID != 0) {
 									// Unlike the CTC map, this entry is keyed from the previous
@@ -1049,7 +1049,7 @@ namespace RenveFen.Logic {
 
 				bool useOpeningRateOverride = false;
 				ERItem fcOpeningRate = FetchHelper.FetchExchangeRate(db, newTaxPeriod.TaxPeriodID,
-					currentLC.CurrencyID, currentFC.CurrencyID, ref useOpeningRateOverride);
+					currentLC.CurrencyID, currentFC.CurrencyID, out useOpeningRateOverride);
 
 				await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, companyId, newTaxPeriod.StartDate);
 
@@ -1069,7 +1069,7 @@ namespace RenveFen.Logic {
 
 					erYearOverride =
 						FetchHelper.FetchExchangeRate(db, filteredPrevPeriods.TaxPeriodID,
-							prevLcCompanyCurrency.CurrencyID, currentFC.CurrencyID, ref useLcClosingOverride);
+							prevLcCompanyCurrency.CurrencyID, currentFC.CurrencyID, out useLcClosingOverride);
 				}
 
 				foreach (var dtcOpeningBalanceItem in newDTCOpeningBalances) {
@@ -1640,8 +1640,8 @@ namespace RenveFen.Logic {
 										previousCTCCalcItems.FilterItem(ctcItem.CalculationItemID);
 
 									var itemToLink = itemsToMap.SingleOrDefault(x =>
-										x.Group.GroupCode == previousCTCCalculationGroup.GroupCode && x.CalculationItem.EnumValue ==
-										previousCTCCalculationItem.EnumValue);
+										x.Group.GroupCode == previousCTCCalculationGroup.GroupCode && x.CalculationItem.TemplateItemCode ==
+										previousCTCCalculationItem.TemplateItemCode);
 
 									// When the previous CTC_I had no category-less rows but the
 									// new one does, the match is narrowed to the category-less
@@ -1655,7 +1655,7 @@ namespace RenveFen.Logic {
 										    x.CompanyIncomeCategoryID == null) > 0) {
 										itemToLink = itemsToMap.SingleOrDefault(x =>
 											x.Group.GroupCode == previousCTCCalculationGroup.GroupCode &&
-											x.CalculationItem.EnumValue == previousCTCCalculationItem.EnumValue &&
+											x.CalculationItem.TemplateItemCode == previousCTCCalculationItem.TemplateItemCode &&
 											x.Item.CompanyIncomeCategoryID == null);
 									}
 
@@ -1721,7 +1721,7 @@ namespace RenveFen.Logic {
 									var previousRTCCalculationGroup = previousRTCCalcGroups.FilterItem(rtcItem.CalculationGroupID);
 									var previousRTCCalculationItem = previousRTCCalcItems.FilterItem(rtcItem.CalculationItemID);
 
-									var itemToLink = itemsToMap.SingleOrDefault(x => x.Group.GroupCode == previousRTCCalculationGroup.GroupCode && x.CalculationItem.EnumValue == previousRTCCalculationItem.EnumValue);
+									var itemToLink = itemsToMap.SingleOrDefault(x => x.Group.GroupCode == previousRTCCalculationGroup.GroupCode && x.CalculationItem.TemplateItemCode == previousRTCCalculationItem.TemplateItemCode);
 
 									if (itemToLink != null) {
 										item_id_map[rtcItem.RTCItemID] = itemToLink.Item.RTCItemID;
@@ -1757,7 +1757,7 @@ namespace RenveFen.Logic {
 								foreach (var dtcItem in previousDTCItems) {
 									var previousDTCItemToMap = currentDtcItems.SingleOrDefault(x =>
 										x.CalculationGroup.GroupCode == dtcItem.CalculationGroup.GroupCode &&
-										x.CalculationItem.EnumValue == dtcItem.CalculationItem.EnumValue);
+										x.CalculationItem.TemplateItemCode == dtcItem.CalculationItem.TemplateItemCode);
 
 									item_id_map[dtcItem.DTCItemID] = previousDTCItemToMap.DTCItemID;
 								}
@@ -1783,7 +1783,7 @@ namespace RenveFen.Logic {
 								foreach (var ctlItem in previousCTLCalculation.PreviousCTLItems) {
 									var previousDTCItemToMap = currentCTLItems.SingleOrDefault(x =>
 										x.CalculationGroup.GroupCode == ctlItem.CalculationGroup.GroupCode &&
-										x.CalculationItem.EnumValue == ctlItem.CalculationItem.EnumValue);
+										x.CalculationItem.TemplateItemCode == ctlItem.CalculationItem.TemplateItemCode);
 
 									item_id_map[ctlItem.CTLItemID] = previousDTCItemToMap.CTLItemID;
 								}
@@ -1814,7 +1814,7 @@ namespace RenveFen.Logic {
 								foreach (var rtlItem in previousRTLCalculation.PreviousRTLItems) {
 									var previousRTLItemToMap =
 										currentRtlItems.SingleOrDefault(x => x.CalculationGroup.GroupCode == rtlItem.CalculationGroup.GroupCode &&
-										x.CalculationItem.EnumValue == rtlItem.CalculationItem.EnumValue);
+										x.CalculationItem.TemplateItemCode == rtlItem.CalculationItem.TemplateItemCode);
 
 									item_id_map[rtlItem.RTLItemID] = previousRTLItemToMap.RTLItemID;
 								}
@@ -1878,7 +1878,7 @@ namespace RenveFen.Logic {
 								foreach (var glrItem in previousGLRItems) {
 									var previousGLRItemToMap = currentGLRItems.SingleOrDefault(x =>
 										x.CalculationGroup.GroupCode == glrItem.CalculationGroup.GroupCode &&
-										x.CalculationItem.EnumValue == glrItem.CalculationItem.EnumValue);
+										x.CalculationItem.TemplateItemCode == glrItem.CalculationItem.TemplateItemCode);
 
 									item_id_map[glrItem.GLRItemID] = previousGLRItemToMap.GLRItemID;
 								}
