@@ -156,7 +156,7 @@ namespace RenveFen.Logic {
             }
         }
 
-#if NOT_YET_COMPILING // waits on CreateCTLXML (only copy CTLLogic.17.cs, listed out: another model's CalculationGroup/TaxYear members); the other copy CTLLogic.15.cs is of another version
+#if NOT_YET_COMPILING // waits on CreateCTLXML (built nowhere: CTLLogic.17.cs and the ITL copy ITLLogic.7.cs are both listed out, reasons with counts in the csproj); the other copy CTLLogic.15.cs is of another version (CTL_Header, CTL_OB, CalcItemCTLOB declared nowhere)
         internal static async Task<GridResult> CreateCTLOBXML(IRenveFenDbContext db, Services.IServerVersionInfoService serverVersionInfoService, int taxPeriodId, LockInfo lockInfo, string[] roles) {
             using (_vecLog.EnterTrace(1, new { db, serverVersionInfoService, taxPeriodId, lockInfo, roles })) {
                 // Always asks CreateCTLXML for the opening-balance variant (true).
