@@ -83,6 +83,35 @@ namespace RenveFen.Logic
       return self;
     }
 
+    /// <summary>
+    /// A row of the hidden mapping sheet as GetMappingInfo reads it: the row index is the id, column A's
+    /// link (without its "=") the sheet location and column B the location name.
+    /// </summary>
+    public static Data.WorksheetCell CopyFrom(this Data.WorksheetCell self, DevExpress.Spreadsheet.CellRange row)
+    {
+      (int id, bool isInvalid, double value, string locationName, string sheetLocation) = RenveFen.Utilities.WorkbookUtils.GetMappingInfo(row);
+      self.ID = id;
+      self.SheetLocation = sheetLocation;
+      self.LocationName = locationName;
+      self.IsInvalid = isInvalid;
+
+      return self;
+    }
+
+    /// <summary>
+    /// A row of the hidden grouping sheet as WorkbookUtils.AddGrouping writes it: the name in column A and
+    /// links to the opening and closing cells in columns B and C (read without their "="); the row index is the id.
+    /// </summary>
+    public static Data.WorksheetGrouping CopyFrom(this Data.WorksheetGrouping self, DevExpress.Spreadsheet.CellRange row)
+    {
+      self.ID = row.TopRowIndex;
+      self.GroupingName = row[0, 0].DisplayText;
+      self.OBCell = (row[0, 1].Formula ?? string.Empty).TrimStart('=');
+      self.CBCell = (row[0, 2].Formula ?? string.Empty).TrimStart('=');
+
+      return self;
+    }
+
     public static Data.WorksheetReport CopyFrom(this Data.WorksheetReport self, MergedReport item)
     {
       CopyMergedReportData(self, item);

@@ -93,7 +93,6 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
-#if NOT_YET_COMPILING // CreateWorkbookXML (only copy that builds the grid: WorkbookLogic.async.cs, listed out; the thin one in WorkbookLogic.7.cs and the route's WorkbookLogic.7.cs copy of GetWorkbookXML are another program) lacks only its row types CIC/WSCBC/AL/GROUP/PHV, which exist nowhere and cannot be mended by name: its lists do not fit the client (it writes income categories to "gl", hidden grouping-sheet rows to "wcl", hidden mapping-sheet rows to "wml", company groups to "wgl", while XmlDataControl/MappableControl/WorkbookControl read "gl" as Group, "wcl" as WorksheetCell, "wml" as WorksheetMapping, "wgl" as WorksheetGrouping)
         /// <summary>
         /// Gets the XML encoded string of the specified calculation types rendered workbook together with its grid.
         /// </summary>
@@ -112,7 +111,6 @@ namespace RenveFen.Logic
             xmlList.Add(grid);
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         /// <summary>
         /// Gets the report which is rendered into the calculation workbook at the given worksheet row.

@@ -182,8 +182,8 @@ namespace RenveFen.Logic {
 			// Get hidden mapping sheet
 			var myAliasSheet = WorkbookUtils.GetHiddenMappingWorksheet(workbookContainer.RenderedWorkbook);
 
-			// Rows of the hidden mapping and grouping sheets are sent to the client as the "wml"
-			// and "wcl" lists.
+			// Rows of the hidden mapping and grouping sheets are sent to the client as the "wcl"
+			// and "wgl" lists, the stored mappings as the "wml" list.
 			var myAliasRows = WorkbookUtils.GetUsedRows(myAliasSheet);
 
 			var myWorksheetMappingList = DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(
@@ -365,7 +365,7 @@ namespace RenveFen.Logic {
 
 			var myTaxJournalHeaderXml = new RenveFen.Data.Journal().CopyFrom(myTaxJournalHeader);
 
-			var myIncomeCategoryList = F.Let(() => new XmlList("gl"), x => myResultIncomeCategories.ForEach(cic => x.Add(new CIC().CopyFrom(cic))));
+			var myIncomeCategoryList = F.Let(() => new XmlList("cicl"), x => myResultIncomeCategories.ForEach(cic => x.Add(new RenveFen.Data.CompanyIncomeCategory().CopyFrom(cic))));
 
 			var myJnlMethod = new RenveFen.Data.CTL().CopyFrom(myCTLHeader, myCTLOBHeader);
 
@@ -382,20 +382,23 @@ namespace RenveFen.Logic {
 			var myWorkbookXml = await new RenveFen.Data.Workbook().CopyFrom(workbookContainer);
 
 			var myWorkbookCBCGroupingList
-				= F.Let(() => new XmlList("wcl"), x => myGroupingRows.ForEach(wscbc => x.Add(new WSCBC().CopyFrom(wscbc))));
+				= F.Let(() => new XmlList("wgl"), x => myGroupingRows.ForEach(wscbc => x.Add(new RenveFen.Data.WorksheetGrouping().CopyFrom(wscbc))));
 
 			var myAliasRowsList
-				= F.Let(() => new XmlList("wml"), x => myAliasRows.ForEach(al => x.Add(new AL().CopyFrom(al))));
+				= F.Let(() => new XmlList("wcl"), x => myAliasRows.ForEach(al => x.Add(new RenveFen.Data.WorksheetCell().CopyFrom(al))));
 
 			var myGroupsList
-				= F.Let(() => new XmlList("wgl"), x => myThisCompanyGroups.ForEach(cg => x.Add(new GROUP().CopyFrom(cg))));
+				= F.Let(() => new XmlList("gl"), x => myThisCompanyGroups.ForEach(cg => x.Add(new RenveFen.Data.Group().CopyFrom(cg))));
+
+			var myWorksheetMappingsList
+				= F.Let(() => new XmlList("wml"), x => myWorksheetMappingList.ForEach(wm => x.Add(new RenveFen.Data.WorksheetMapping().CopyFrom(wm))));
 
 			var myProvHeaderXml = new RenveFen.Data.ProvHeader() {
 				StateName = myProvCalcState.StateName,
 				Editable = calculationEditable,
 			}.CopyFrom(myProvHeader);
 
-			myProvHeaderXml.Children.Add(F.Let(() => new XmlList("phvl"), phvl => provHeaderValues.ForEach(phv => phvl.Add(new PHV().CopyFrom(phv)))));
+			myProvHeaderXml.Children.Add(F.Let(() => new XmlList("phvl"), phvl => provHeaderValues.ForEach(phv => phvl.Add(new RenveFen.Data.ProvHeaderValue().CopyFrom(phv)))));
 			var myProvTaxPeriodXml = new RenveFen.Data.ProvTaxPeriod().CopyFrom(myProvTaxPeriod);
 			var myProvTaxYearXml = new RenveFen.Data.ProvTaxYear().CopyFrom(myProvTaxYear);
 
@@ -429,6 +432,7 @@ namespace RenveFen.Logic {
 				myWorkbookXml,
 				myWorkbookCBCGroupingList,
 				myAliasRowsList,
+				myWorksheetMappingsList,
 				myGroupsList,
 				myProvHeaderXml,
 				myProvTaxPeriodXml,
