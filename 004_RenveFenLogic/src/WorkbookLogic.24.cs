@@ -113,6 +113,16 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
+        /// Gets the specified calculation types rendered workbook, its file as a Base64 string in OriginalFile
+        /// (the client's workbook download writes it out as an .xlsx file).
+        /// </summary>
+        public static async Task<RenveFen.Data.Workbook> GetWorkbook(IRenveFenDbContext db, string calculationType, int calculationID, LockInfo lockInfo)
+        {
+            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, lockInfo.UserID);
+            return await new RenveFen.Data.Workbook().CopyFrom(container);
+        }
+
+        /// <summary>
         /// Gets the report which is rendered into the calculation workbook at the given worksheet row.
         /// </summary>
         /// <param name="db">The database context with which to access the database.</param>

@@ -97,7 +97,7 @@ namespace RenveFen.Logic
         public static async Task<RenderedWorkbookContainer> ImportMergedReport(IRenveFenDbContext db,
             string calculationType, int calculationId, int? version, int? worksheetRow, string rowFilterSheetName,
             string colFilterSheetName,
-            MergedReport newMergedReport, string newSelectedRows,
+            RenveFen.Data.MergedReport newMergedReport, string newSelectedRows,
             List<string[]> leftFileLines, List<string[]> rightFileLines, List<string> deletedKeysToKeep)
         {
             var operation = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
@@ -224,8 +224,8 @@ namespace RenveFen.Logic
                     // plan of 10 entries and the selection 2, 9 and 12, only entries 2 and 9 are
                     // merged.
                     var rowFilterMergePlan = newSelectedRowList
-                        .Where(i => i >= 0 && i < keyFieldRowFilterMergePlan.Count)
-                        .Select(i => keyFieldRowFilterMergePlan[i])
+                        .Where(i => i >= 0 && i < keyFieldRowFilterMergePlan.Rows.Count)
+                        .Select(i => keyFieldRowFilterMergePlan.Rows[i])
                         .ToList();
 
                     MergeWorkbook(newMergedReport, preWorkingLeftFileLines, rowFilterMergePlan, rowFilterSheetName,

@@ -50,7 +50,7 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, out: MergeWorkbook stands only in the other-version .6.cs/.7.cs pieces; it is called here with a WorksheetReport where it takes an Entities.MergedReport), SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport; called here with parameter names newWorksheetReport/newReportWorksheet/rendered it does not have) (UpdateAllMappingsAndRecalculate is built now)
+#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, listed out: MergeWorkbook is built nowhere) and SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport is built nowhere)
         /// <summary>
         /// This method will await for AccessLogic.GetLockOrFail, then
         /// it will begin importing a merge using the specified parameters, then using
@@ -104,9 +104,9 @@ namespace RenveFen.Logic
                     calculationType,
                     calculationID,
                     worksheetRow,
-                    newWorksheetReport: newWorksheetReport,
-                    newReportWorksheet: newReportWorksheet,
-                    rendered: returnedRenderedWorkbook,
+                    worksheetReport: newWorksheetReport,
+                    rw: newReportWorksheet,
+                    workbook: returnedRenderedWorkbook,
                     classifierAllocation: classifierAllocation,
                     lockInfo: lockInfo
                     );

@@ -23,7 +23,7 @@ namespace RenveFen.Logic
     {
         #region new API
 
-#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport (its copies WorkbookLogic.29.cs and .3.cs are written for other models: MergedReport.TemplateType/OriginalFileType/PresentationFile..., CacheManager exist nowhere) and calls UpdateTask with parameter names stepMessage/progress (MeasuredWaitOperationTask.UpdateTask takes description/progressCurrentValue)
+#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport, whose only copies are written for other models: WorkbookLogic.29.cs (listed out) sets MergedReport.TemplateType/OriginalFileType/PresentationFile/PresentationFileType/CalculationMergedReportVersion/CalculationCompanyVersion/CreatedDateTimeUTC and reads CacheManager, byte[].ConvertOriginalToPDF and the report's OriginalFileType/PresentationFileType, none of which the 005 entity or the 002 MergedReport has; WorkbookLogic.3.cs reads db.DataWarehouseCalculations/Calculations and MergedReport.Sheets
         /// <summary>
         /// Returns the merged report ID; the caller's lock is acquired first and fails the call if
         /// unavailable.
@@ -38,13 +38,13 @@ namespace RenveFen.Logic
 
             try
             {
-                await update.SendUpdateAsync(reportTask.UpdateTask(stepMessage: "Loading current worksheet report...", progress: 1));
+                await update.SendUpdateAsync(reportTask.UpdateTask(description: "Loading current worksheet report...", progressCurrentValue: 1));
                 var mergedReport = await DatabaseSelector.SelectWorksheetReportByCalculationTypeIDAndRow(db, calculationType, calculationID, worksheetRow);
 
-                await update.SendUpdateAsync(reportTask.UpdateTask(stepMessage: "Loading workbook report index...", progress: 2));
+                await update.SendUpdateAsync(reportTask.UpdateTask(description: "Loading workbook report index...", progressCurrentValue: 2));
                 var reportSheet = WorkbookUtils.GetHiddenReportWorksheet(workbook.RenderedWorkbook);
 
-                await update.SendUpdateAsync(reportTask.UpdateTask(stepMessage: "Updating workbook report references...", progress: 3));
+                await update.SendUpdateAsync(reportTask.UpdateTask(description: "Updating workbook report references...", progressCurrentValue: 3));
                 WorkbookUtils.UnprotectSheet(reportSheet);
                 // Duplicates are removed before the lookup so FindReportRow resolves to a single
                 // row for this sheet.
@@ -69,7 +69,7 @@ namespace RenveFen.Logic
                 // it would be stored unprotected.
                 WorkbookUtils.ProtectSheet(reportSheet);
 
-                await update.SendUpdateAsync(reportTask.UpdateTask(stepMessage: "Saving merged report metadata...", progress: 4));
+                await update.SendUpdateAsync(reportTask.UpdateTask(description: "Saving merged report metadata...", progressCurrentValue: 4));
                 // Metadata is saved before the workbook, using the row found above; mergedReport
                 // is assumed non-null here.
                 var mergedReportID = await SetMergedReport(db, companyID, calculationType, calculationID, mergedReport.MergedReportID, worksheetReport, classifierAllocation, lockInfo);
