@@ -25,7 +25,7 @@ namespace RenveFen.Logic
     {
         #region GetExportedWorkbook
 
-#if NOT_YET_COMPILING // written for another program (only copy): GetRenderedWorkbook(db, type, id, out Workbook), NoWorksheetsException, GetWorksheetSelectListForWorkbook, the static WaitOperationUpdateChannel.TaskUpdate and an ExportedWorkbookData with settable Data and a Worksheets list exist nowhere (the 002 DTO takes the bytes and protected-sheet failures in its constructor)
+#if NOT_YET_COMPILING // written for another program (only copy): GetRenderedWorkbook(db, type, id, out Workbook), NoWorksheetsException, GetWorksheetSelectListForWorkbook, the static WaitOperationUpdateChannel.TaskUpdate and an ExportedWorkbookData with settable Data and a Worksheets list exist nowhere (the 002 DTO takes the bytes and protected-sheet failures in its constructor); the client (CfcControl.4.cs) reads this route's reply as a bare byte[], not an ExportedWorkbookData
         public static async Task<ExportedWorkbookData> GetExportedWorkbook(
             IRenveFenDbContext db,
             string calculationType,
