@@ -93,7 +93,6 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
-#if NOT_YET_COMPILING // CreateWorkbookXML (only copy that builds the grid: WorkbookLogic.async.cs, listed out; the thin one in WorkbookLogic.7.cs and the route's WorkbookLogic.7.cs copy of GetWorkbookXML are another program) lacks only its row types CIC/WSCBC/AL/GROUP/PHV, which exist nowhere and cannot be mended by name: its lists do not fit the client (it writes income categories to "gl", hidden grouping-sheet rows to "wcl", hidden mapping-sheet rows to "wml", company groups to "wgl", while XmlDataControl/MappableControl/WorkbookControl read "gl" as Group, "wcl" as WorksheetCell, "wml" as WorksheetMapping, "wgl" as WorksheetGrouping)
         /// <summary>
         /// Gets the XML encoded string of the specified calculation types rendered workbook together with its grid.
         /// </summary>
@@ -112,7 +111,16 @@ namespace RenveFen.Logic
             xmlList.Add(grid);
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
+
+        /// <summary>
+        /// Gets the specified calculation types rendered workbook, its file as a Base64 string in OriginalFile
+        /// (the client's workbook download writes it out as an .xlsx file).
+        /// </summary>
+        public static async Task<RenveFen.Data.Workbook> GetWorkbook(IRenveFenDbContext db, string calculationType, int calculationID, LockInfo lockInfo)
+        {
+            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationID, lockInfo.UserID);
+            return await new RenveFen.Data.Workbook().CopyFrom(container);
+        }
 
         /// <summary>
         /// Gets the report which is rendered into the calculation workbook at the given worksheet row.
