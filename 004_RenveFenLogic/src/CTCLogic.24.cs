@@ -66,7 +66,7 @@ namespace RenveFen.Logic
                         case "RTL":
                             await RTLLogic.UpdateCellValue(db, hasTaxCategoryValues, lockInfo);
                             break;
-#if NOT_YET_COMPILING // the provisional layer is not built: ProvCTCLogic.UpdateCellValue (ProvCTCLogic.3.cs, listed out) waits on UpdateCTCCellValuePassthrough and ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue (ProvRTCLogic.4.cs, listed out) on UpdateRTCCellValuePassthrough and ProvCalculationLogic.CalculateProvRTC; until it builds, a PROV_CTC/PROV_RTC paste matches no case and updates nothing
+#if NOT_YET_COMPILING // the provisional layer is not built: ProvCTCLogic.UpdateCellValue (ProvCTCLogic.3.cs, listed out) waits on UpdateCTCCellValuePassthrough and ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue (ProvRTCLogic.4.cs, listed out) on ProvCalculationLogic.CalculateProvRTC; until it builds, a PROV_CTC/PROV_RTC paste matches no case and updates nothing
                         case "PROV_CTC":
                             await ProvCTCLogic.UpdateCellValue(db, hasTaxCategoryValues, lockInfo);
                             break;

@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             return isDirty;
         }
 
-#if NOT_YET_COMPILING // written for another model: ProvRTCGlobalValue.AdjustedEBIT/CompanyID/ProvDescriptionData, LockInfo.IsNewRecord, RoyaltyTypeEnum, GrantCalcData, ProvEstimationType.ListSequence, CalculationGroup.CalculationGroupTypeID, db.DisableValidation exist nowhere
+#if NOT_YET_COMPILING // written for another model, about 25 names exist nowhere: RoyaltyTypeEnum, ProvRTCCol, GrantCalcData, ViewProvRTCCalc, CalculationGroupTypeEnum, LicenseLogic, LicenceSection, SARSConfigLogic, YearEndAdjustmentLogic, SystemConstants, RTCIncomeType.Actual/Adjusted/Final, RoyaltyCalculation.GlobalValuesFromProvHeader, ProvRTCGlobalValue.ProvDescriptionData, ProvEstimationType.ListSequence/ProvTypeIsPercent, CalculationGroup.CalculationGroupTypeID/IsIncomeResult, Company.IsArchived, ProvTaxPeriod.EndDate, db.DisableValidation; the copy that fits the model is ProvCalculationLogic.3.cs (listed out: waits on CalculateProvisional)
         public static async Task CalculateProvRTC(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo,
             bool skipDesignatedEntityCalc = false)
         {
@@ -755,7 +755,7 @@ namespace RenveFen.Logic
                 percentageDefaultMinerals, tonnageThreshold);
         }
 
-#if NOT_YET_COMPILING // written for another model: ProvRTCGlobalValue.AdjustedEBIT/CompanyID/ProvDescriptionData, LockInfo.IsNewRecord, ProvEstimationType.ListSequence, db.DisableValidation, Workbook.Worksheets on the 005 entity exist nowhere
+#if NOT_YET_COMPILING // only copy of CalculateProvisional (every provisional write route and CalculateProvRTC wait on it), written for another model, about 30 names exist nowhere: ProvCTCCol, ProvRTCCol, GrantCalcData, ViewProvRTCCalc, RoyaltyTypeEnum, CalculationGroupTypeEnum, LicenseLogic, LicenceSection, SystemConstants, RTCIncomeType.Actual/Adjusted/Final, RoyaltyCalculation.GlobalValuesFromProvHeader, ProvRTCGlobalValue.AdjustedEBIT/AdjustedProvisonalEBIT/CompanyID/PercentageChangeInFinalCTax/ProvDescriptionData, ProvEstimationType.ListSequence/ProvTypeIsPercent, ProvHeaderCol.CompanyID, CalculationGroup.CalculationGroupTypeID/IsIncomeResult, Company.IsArchived, LockInfo.IsNewRecord/IsRecalculating, db.DisableValidation, Workbook.Worksheets on the 005 entity
         public static async Task CalculateProvisional(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo,
             bool skipDesignatedEntityCalc = false)
         {

@@ -108,7 +108,7 @@ namespace RenveFen.Logic
             return valueExists;
         }
 
-#if NOT_YET_COMPILING // waits on CreateProvSummaryXML, whose copies are another model: ProvHeaderLogic.6.cs (grid of another version: AddRow(isVisible:, isEnabled:, rowMappingID:, localData:), AddColumn(autoSize:, maxWidth:); CustColumnValueHelper, FetchHelper.SelectProvHeaderValuesForProvTaxYear/SelectProvRTCGlobalValuesForProvTaxYear exist nowhere) and ProvHeaderLogic.2.cs
+#if NOT_YET_COMPILING // waits on CreateProvSummaryXML, whose copies are another version: ProvHeaderLogic.6.cs (grid of another version: AddRow isEnabled/rowMappingID/groupName, AddColumn maxWidth/isNullable, AddCell displayText have no counterpart in the 002 grid; RenveFen.Data.CalcState, CustColumnValueHelper, FetchHelper.SelectProvHeaderValuesForProvTaxYear/SelectProvRTCGlobalValuesForProvTaxYear exist nowhere) and ProvHeaderLogic.2.cs (a stored-procedure layer)
         /// <summary>
         /// Creates an XML document of the provisional summary including the summary and summary transparent tables.
         /// </summary>

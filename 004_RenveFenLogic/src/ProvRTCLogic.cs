@@ -114,7 +114,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if NOT_YET_COMPILING // written for another model: ProvRTCLineMode.Mode, ProvRTCItem.Value, ProvRTCItem.PriorValue, ProvRTCItem.ManualInput, ProvRTCItem.Yearly, ProvRTCItem.PriorValue1 exist nowhere
+#if NOT_YET_COMPILING // written for another model: ProvRTCItem.PriorValue, PriorValue1, ManualInput and Yearly exist nowhere (ProvRTCLineMode.Mode stands as LineMode and ProvRTCItem.Value as CalculationValue in the model)
         internal static void UpdateRTCLineModePassthrough(IRenveFenDbContext db, ProvRTCLineMode provRTCLineMode,
             string lineMode, string calcGroupCode, int calcItemSequence, ProvHeader provHeader,
             ProvTaxYear provTaxYear, List<ProvRTCItem> provRTCItems, List<WorksheetMapping> worksheetMappings,
@@ -268,7 +268,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         /// <summary>
         /// lineMode carries the mode and group code as sent by the caller. The line-mode entity
         /// itself is re-fetched as tracked, so that LogChange edits an attached instance.
@@ -297,18 +297,16 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model: ProvRTCItem.Value exist nowhere
         internal static void UpdateRTCCellValuePassthrough(IRenveFenDbContext db, ProvRTCItem provRTCItem, decimal value,
             LockInfo lockInfo)
         {
             LogLogic.LogChange(db.TransactionID, provRTCItem.ProvRTCItemID, lockInfo.UserID, provRTCItem, s =>
             {
-                s.Value = value;
+                s.CalculationValue = value;
             });
         }
-#endif
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             await DatabaseUtils.PerformOperationAsync(db, async () =>
@@ -376,7 +374,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model: DatabaseUtils exist nowhere
+#if NOT_YET_COMPILING // another program (its own grid layer and model): DatabaseUtils, GridLogic, PCTCConstants, RenveFenUtils, EntityExtensions, ProvFedAmend, ProvStateAllocProv, ProvProvince, ProvRTCRate, ProvHeaderLock, ProvHeader.Corporation/TY/UpLockIND, ProvRTCItem.ItemCode/ItemLabel/RowOrder/ReasonComment/Footnote..., GridResult.RTCXml/RTCResult/AmendNumber and six DatabaseSelector.Get*Async exist nowhere (about 40 names); ProvRTCLogic.4.cs's GetRTCXML wants a CreateRTCXML returning the group list and the grid, which no piece holds
         internal static async Task<GridResult> CreateRTCXML(IRenveFenDbContext db, int provHeaderID,
             PCTCDisplay displayType, LockInfo lockInfo, string[] roles)
         {
@@ -497,7 +495,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: waits on CreateRTCXML/UpdateRTCCellValuePassthrough here and ProvCalculationLogic.CalculateProvRTC)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         public static async Task<string> GetRTCXML(IRenveFenDbContext db, int provHeaderID, PCTCDisplay displayType,
             LockInfo lockInfo, string[] roles)
         {
