@@ -16,6 +16,7 @@ using RenveFen.Logic.Services;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Logic.Calculations.Accrual;
 using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 namespace RenveFen.Logic
 {
@@ -97,6 +98,7 @@ namespace RenveFen.Logic
                     var calculationGroup = DatabaseSelector.SelectCalculationGroup(db, selectedItem.CalculationGroupID);
                     var calcItem = DatabaseSelector.SelectCalculationItem(db, selectedItem.CalculationItemID.Value);
 
+#if NOT_YET_COMPILING // CalculationItem.Parent1ItemID/Parent1GroupID1 exist nowhere (the 005 item has no parent level); the list is not read below
                     // Keeps the selected item plus its direct children (Parent1 matches), ordered
                     // by Sequence.
                     var filteredItems = EnumerableFilter.FilterByGroup(
@@ -113,6 +115,7 @@ namespace RenveFen.Logic
                                 || (ci.Parent1ItemID == calcItem.CalculationItemID 
                                  && ci.Parent1GroupID1 == calcItem.CalculationGroupID))
                             .ToList();
+#endif
 
                     var attachmentMapping = EnumerableFilter.FilterByType(DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "TP", calcHeader.TaxPeriodId), "CTC");
 
@@ -154,10 +157,11 @@ namespace RenveFen.Logic
                     ModifyHelper.SequenceCalculationItems(db, ctcItems);
 
                 }
-                // FCI headers are recalculated through their controlled foreign company record,
+                // CFC headers (calculation type "CFC", as CfcOperations.8.cs creates them) are
+                // recalculated through their controlled foreign company record,
                 // which must exist exactly once; other types recalculate the CTC and then the
                 // journal for the tax period.
-                if (calcHeader.CalculationTypeId == (int)CalculationType.FCI)
+                if (calcHeader.CalculationTypeId == DatabaseSelector.SelectCalculationTypeByCode(db, "CFC").CalculationTypeID)
                 {
                     var src = db.ControlledForeignCompanyCalculation.Single(x => x.CalculationCalcHeaderId == calcHeaderID);
                     await CfcCalculation.CalculateCfc(db, src.Id, lockInfo);
@@ -176,6 +180,70 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
             
+        }
+
+        /// <summary>
+        /// Detaches a calculation item of the CTC from the previous calculation, as the DTC and RTC
+        /// detach helpers do (DTCLogic.39.cs, RTCLogic.11.cs): when the previous calculation's
+        /// matching item was user-created, every item of its group gets a new calculation item,
+        /// and this calculation's CTC items and fixed rebates, the period's CTC comments, document
+        /// links and review comments, and the provisional CTC line modes and items of the given
+        /// item (the rows CTCLogic.25.cs's copy carries over) are moved to it. Returns the new id
+        /// of the given item, or the given id when nothing is copied. The caller holds the lock.
+        /// </summary>
+        private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
+        {
+            var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
+            var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderID);
+
+            var calculationItems = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderID);
+            var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
+
+            var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsCTCByHeader(db, previousCalcHeader.Id), calculationItemID);
+
+            var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
+            var fixedRebates = DatabaseSelector.SelectFixedRebatesByCalculation(db, calcHeaderID);
+            var provLineModes = DatabaseSelector.SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
+            var provItems = DatabaseSelector.SelectProvCTCItemsByCalculationItem(db, calculationItemID);
+
+            var result = calculationItemID;
+
+            if (oldCalcItem.CreatedByUserID != 0)
+            {
+                result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+                    calculationItemID, calcHeader.TaxPeriodId, "CTC", lockInfo, (oldID, newID) =>
+                    {
+                        foreach (var item in ctcItems.Where(i => i.CalculationItemID == oldID))
+                        {
+                            item.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackCTCItem(db, x.CTCItemID),
+                                x => x.CalculationItemID = newID);
+                        }
+
+                        foreach (var fixedRebate in fixedRebates.Where(f => f.CalculationItemID == oldID))
+                        {
+                            fixedRebate.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackFixedRebate(db, x.FixedRebateID),
+                                x => x.CalculationItemID = newID);
+                        }
+
+                        foreach (var lineMode in provLineModes.Where(l => l.CalculationItemID == oldID))
+                        {
+                            lineMode.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackProvCTCLineMode(db, x.ProvCTCLineModeID),
+                                x => x.CalculationItemID = newID);
+                        }
+
+                        foreach (var provItem in provItems.Where(p => p.CalculationItemID == oldID))
+                        {
+                            provItem.ProxyWithCopyBack(
+                                x => DatabaseSelector.TrackProvCTCItem(db, x.ProvCTCItemID),
+                                x => x.CalculationItemID = newID);
+                        }
+                    });
+            }
+
+            return result;
         }
     }
 }

@@ -126,7 +126,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: CalculationItemLogic exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.15.cs; this one is written for another program: CalculationItemLogic exists nowhere
         /// <summary>
         /// Throws on an empty selection. Each item is deleted separately, so a failure part-way
         /// leaves the earlier deletions in place.

@@ -449,7 +449,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (RenveFenUtilities, ClientGroup exist nowhere); its other copy is in CTCLogic.25.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.15.cs; this one is written for another model (RenveFenUtilities, ClientGroup exist nowhere); another copy is in CTCLogic.25.cs (listed out)
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
