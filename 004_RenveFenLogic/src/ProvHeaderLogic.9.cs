@@ -6,6 +6,9 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Global;
+using ProvHeaderCol = RenveFen.Framework.Model.Entities.ProvHeaderCol;
+using ProvHeaderColValue = RenveFen.Framework.Model.Entities.ProvHeaderColValue;
+using ProvHeaderValue = RenveFen.Framework.Model.Entities.ProvHeaderValue;
 
 namespace RenveFen.Logic;
 
@@ -44,8 +47,10 @@ public static partial class ProvHeaderLogic
 			// Saved before recalculating so the calculation reads the new values.
 			await db.SaveChangesAsync();
 
+#if NOT_YET_COMPILING // ProvCalculationLogic.CalculateProvisional is built nowhere (ProvCalculationLogic.cs copy: another model); until it builds, the new column values are saved and the provisional header is not recalculated
 			ProvHeaderCol provHeaderCol = DatabaseSelector.SelectProvHeaderCol(db, provHeaderColID);
 			await ProvCalculationLogic.CalculateProvisional(db, provHeaderCol.ProvHeaderID, lockInfo);
+#endif
 		}
 		finally
 		{
@@ -80,11 +85,13 @@ public static partial class ProvHeaderLogic
 				DatabaseSelector.TrackProvHeaderValueForProvHeaderAndProvEstimationType(db, provHeaderID,
 					provEstimationTypeID);
 			LogLogic.LogChange(db.TransactionID, headerValue.ProvHeaderValueID, lockInfo.UserID, headerValue,
-				x => { x.BoolValue = selected; });
+				x => { x.UseInEstimate = selected; });
 
 			await db.SaveChangesAsync();
 
+#if NOT_YET_COMPILING // ProvCalculationLogic.CalculateProvisional is built nowhere (ProvCalculationLogic.cs copy: another model); until it builds, the estimation type's use-in-estimate flag is saved and the provisional header is not recalculated
 			await ProvCalculationLogic.CalculateProvisional(db, provHeaderID, lockInfo);
+#endif
 		}
 		finally
 		{

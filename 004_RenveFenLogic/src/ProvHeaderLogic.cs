@@ -196,7 +196,7 @@ namespace RenveFen.Logic
             return UseRoyalty;
         }
 
-#if NOT_YET_COMPILING // forwards to an UpdateUseInEstimate(..., int userID) overload that exists nowhere; its other copy is ProvHeaderLogic.9.cs (waits on ProvCalculationLogic.CalculateProvisional)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.9.cs; this one forwards to an UpdateUseInEstimate(..., int userID) overload that exists nowhere
         public static async Task UpdateUseInEstimate(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateUseInEstimate(db, provHeaderID, provEstimationTypeID, selected, lockInfo.UserID);
@@ -292,7 +292,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // forwards to an UpdateProvHeaderColValue(..., int userID, string) overload that exists nowhere; its other copy is ProvHeaderLogic.9.cs (waits on ProvCalculationLogic.CalculateProvisional)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.9.cs; this one forwards to an UpdateProvHeaderColValue(..., int userID, string) overload that exists nowhere
         public static async Task UpdateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, decimal value, string Section, LockInfo lockInfo)
         {
             await UpdateProvHeaderColValue(db, provHeaderColID, value, lockInfo.UserID, Section);

@@ -29,7 +29,7 @@ namespace RenveFen.Logic
 			// An unrecognised calculationType matches no case, so nothing is updated or saved.
 			switch (calculationType)
 			{
-#if NOT_YET_COMPILING // UpdateAllProvMappings stands only in WorkbookLogic.33.cs (listed out: the provisional layer - ProvCalculationLogic.CalculateProvisional/CalculateProvRTC, ProvCTCLogic, ProvRTCLogic.UpdateRTCCellValuePassthrough, ProvHeaderLogic.UpdateProvHeaderColValue, WorkbookUtils.HiddenMappingCol - is not built); until it builds, a "PH" request matches no case and updates nothing
+#if NOT_YET_COMPILING // UpdateAllProvMappings stands only in WorkbookLogic.33.cs (listed out: the provisional layer - ProvCalculationLogic.CalculateProvisional/CalculateProvRTC, ProvCTCLogic, ProvRTCLogic.UpdateRTCCellValuePassthrough, WorkbookUtils.HiddenMappingCol - is not built); until it builds, a "PH" request matches no case and updates nothing
 				case CALCULATION_TYPE_PROVISIONAL: await UpdateAllProvMappings(db, calculationID, lockInfo, alteredMappings); break;
 #endif
 				case CALCULATION_TYPE_TAXRETURN: await UpdateAllTRMappings(db, calculationID, lockInfo, alteredMappings); break;
