@@ -150,7 +150,7 @@ namespace RenveFen.Logic
                         }
 
                         // Create Royalty Calculation Item once off:
-                        if (!DatabaseSelector.SelectRTCItems(db, thisRTCHeader.RTCHeaderID).Where(item => item.CalcItemId == IDConstants.CalcItem_RTC_Cost_Of_Royalty && item.CTCIncomeCategoryID == companyIncomeCategoryID).Any())
+                        if (!DatabaseSelector.SelectRTCItems(db, thisRTCHeader.RTCHeaderID).Where(item => item.CalcItemId == IDConstants.CalcItem_RTC_Cost_Of_Royalty && item.CompanyIncomeCategoryID == companyIncomeCategoryID).Any())
                         {
                             var ctcCalcTemplateRoyaltyItems = new List<CalculationItem>();
                             var ctcCalcTemplateRoyaltyGroups = FetchHelper.SelectCalculationGroupsRTCByHeader(db, thisRTCHeader.RTCHeaderID);

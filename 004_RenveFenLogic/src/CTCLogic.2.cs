@@ -633,7 +633,7 @@ namespace RenveFen.Logic
 
         #region Non-Specific Income Categories tab
 
-#if OTHER_VERSION // the copy chosen is CTC.Logic.cs (listed out: IDConstants, RTCItem.CTCIncomeCategoryID exist nowhere)
+#if OTHER_VERSION // the copy chosen is CTC.Logic.cs (listed out: IDConstants.CalcItem_RTC_Cost_Of_Royalty exists nowhere)
         /// <summary>
         /// Reuses the group already tied to this income category. Otherwise it creates a
         /// user-removable CTCGroupOne group whose title carries the rate, for example "Mining

@@ -27,7 +27,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
-#if NOT_YET_COMPILING // waits on AddIncomeCategory (CTC.Logic.cs: IDConstants.CalcItem_RTC_Cost_Of_Royalty and RTCItem.CTCIncomeCategoryID exist nowhere) and on DeleteIncomeCategory(db, calcHeaderID, cicID, groups, items, lockInfo), which stands only in CTCLogic.2.cs (another program: CompanyIncomeCategoryLogic, CalculationGroupLogic)
+#if NOT_YET_COMPILING // waits only on AddIncomeCategory (CTC.Logic.cs, listed out: IDConstants.CalcItem_RTC_Cost_Of_Royalty, the ID of the royalty template's cost-of-royalty item, exists nowhere and cannot be derived); DeleteIncomeCategory is called in the form of the built CTCLogic.14.cs copy (income category, header, item IDs, group IDs)
         /// <summary>
         /// Makes the header's income categories match icList exactly. Current categories missing
         /// from icList are deleted and new IDs are added at the period's tax rate. Example: current
@@ -77,7 +77,7 @@ namespace RenveFen.Logic
                     // that were loaded before any change.
                     foreach (CompanyIncomeCategory c in removeIncomeCategoryList)
                     {
-                        await DeleteIncomeCategory(db, calcHeaderID, c.CompanyIncomeCategoryID, cgList, ciList, lockInfo);
+                        await DeleteIncomeCategory(db, c.CompanyIncomeCategoryID, calcHeaderID, ciList.Select(ci => ci.CalculationItemID).ToList(), cgList.Select(cg => (long)cg.CalculationGroupID).ToList(), lockInfo);
                     }
 
                     foreach (int id in add)
