@@ -27,7 +27,7 @@ namespace RenveFen.Logic
         /// Adds an income category and sets it up for every company, retiring older categories with
         /// the same code. This runs under the screen lock described by lockInfo.
         /// </summary>
-#if NOT_YET_COMPILING // another model: IncomeCategory.Code/Description/ReportCode/CompanyIncomeCategory (the 005 entity holds CategoryCode/CategoryDescription; the DTO lacks ReportCode/CompanyIncomeCategory), BaseHelper.NEW_PREFIX and CompanyIncomeCategory.Code/MineType exist nowhere; the ManagerLogic.3.cs copy is of another model too
+#if NOT_YET_COMPILING // another model: the new category's ReportCode and CompanyIncomeCategory stand neither in the 005 IncomeCategory nor in the 002 DTO the client sends (ID/Code/Description/Sequence), and BaseHelper.NEW_PREFIX, the prefix given to the retired categories, is declared nowhere and its value is held nowhere; the rest would only need the entity's CategoryCode/CategoryDescription for Code/Description (also on the CompanyIncomeCategory rows) and the entity Company; the ManagerLogic.3.cs copy is of another model too
         public static async Task AddIncomeCategory(IRenveFenDbContext db, RenveFen.Data.IncomeCategory ic, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);

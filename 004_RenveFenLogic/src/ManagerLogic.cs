@@ -34,7 +34,7 @@ namespace RenveFen.Logic
 		/// when the item's opening and closing rates differ. All four entities are logged before a
 		/// single save.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.30.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
 		public static async Task SwapOpeningCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -79,7 +79,7 @@ namespace RenveFen.Logic
 		/// Same as SwapOpeningCurrencies, except the lookup starts from the item's end date and
 		/// then uses that row's start date.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom)
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.30.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
 		public static async Task SwapClosingCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
