@@ -174,7 +174,7 @@ namespace RenveFen.Logic
             return output;
         }
 
-#if NOT_YET_COMPILING // forwards to an UpdateEstimationType(..., int userID) overload that exists nowhere
+#if NOT_YET_COMPILING // forwards to an UpdateEstimationType(..., int userID) overload that exists nowhere (no copy or sibling shows what selecting an estimation type for a group writes; the route's only caller is the unbuilt 003 src/UserControls/.../SummaryControl.7.cs)
         public static async Task UpdateEstimationType(IRenveFenDbContext db, int provHeaderID, int groupID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateEstimationType(db, provHeaderID, groupID, provEstimationTypeID, selected, lockInfo.UserID);
