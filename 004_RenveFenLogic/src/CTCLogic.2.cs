@@ -126,7 +126,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another program: CalculationItemLogic exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.15.cs; this one is written for another program: CalculationItemLogic exists nowhere
         /// <summary>
         /// Throws on an empty selection. Each item is deleted separately, so a failure part-way
         /// leaves the earlier deletions in place.
@@ -633,7 +633,7 @@ namespace RenveFen.Logic
 
         #region Non-Specific Income Categories tab
 
-#if OTHER_VERSION // the copy chosen is CTC.Logic.cs (listed out: IDConstants, RTCItem.CTCIncomeCategoryID exist nowhere)
+#if OTHER_VERSION // the copy chosen is CTC.Logic.cs (listed out: IDConstants.CalcItem_RTC_Cost_Of_Royalty exists nowhere)
         /// <summary>
         /// Reuses the group already tied to this income category. Otherwise it creates a
         /// user-removable CTCGroupOne group whose title carries the rate, for example "Mining
