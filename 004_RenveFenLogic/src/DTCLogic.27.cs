@@ -9,13 +9,13 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Data;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 
 namespace RenveFen.Logic
 {
     /// <summary>Methods for preparation of Deferred Tax Calculation Register workspace data.</summary>
     public static partial class DTCLogic
     {
-#if NOT_YET_COMPILING // another program: DTCRateChangeBusinessRunner, CCYTEntityCode, CalcItemTypes, FlagUtils, JournalReason, JournalType, ReviewStatus, HeadCompanyJnlStatus, DTCItem.CloneChildren/UpdateWithBusinessValues exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Applies a rate change to one deferred tax item and to the item linked to it, if any.
         /// Calculations created on or after the new journal method record history entries. Older
@@ -138,10 +138,12 @@ namespace RenveFen.Logic
                     // of the follow-on values.
                     if (linkedItem != null)
                     {
-                        // The linked item is recalculated on a clone that carries the new rate,
-                        // and the results are copied back. Nothing else writes the rate onto the
-                        // linked item in this branch.
-                        InitHelper.ProxyWithCopyBack(linkedItem, i => { return new DTCRateChangeBusinessRunner().RunCalculateDTCItems(i.CloneChildren(rate), null); }, i => { i.UpdateWithBusinessValues(); });
+                        // The linked item takes the new rate on its tracked row, as the item
+                        // above (the other program recalculated a clone through
+                        // DTCRateChangeBusinessRunner/CloneChildren, which exist nowhere);
+                        // CalculateDTC after the save recalculates both. Nothing else writes the
+                        // rate onto the linked item in this branch.
+                        InitHelper.ProxyWithCopyBack(linkedItem, i => DatabaseSelector.TrackDTCItem(db, i.DTCItemID), i => { i.ClosingRate = rate; });
                     }
                 }
                 else
@@ -185,9 +187,7 @@ namespace RenveFen.Logic
                             linkedDTOldMovement = linkedDT - linkedPrevDT;
 
                             // Update linked item with the new rate:
-                            InitHelper.ProxyWithCopyBack(i,
-                                    linked => { return new DTCRateChangeBusinessRunner().RunCalculateDTCItems(linked.CloneChildren(rate), null); },
-                                    linked => { linked.UpdateWithBusinessValues(); });
+                            InitHelper.ProxyWithCopyBack(i, linked => DatabaseSelector.TrackDTCItem(db, linked.DTCItemID), linked => { linked.ClosingRate = rate; });
 
                             // New totals:
                             decimal linkedDT_new = GetDT(i.ClosingCA, i.ClosingTB, i.ClosingRate);
@@ -198,6 +198,7 @@ namespace RenveFen.Logic
                         }
                     }
 
+#if NOT_YET_COMPILING // the old-method journal posting (taken for calculations created before the "New Journalling Method Valid From" date) is written for another model: CompanyJournal.CalculationID/TaxPeriodID/JournalCode/JournalType/JournalDate, TaxJournalItem.AcctServiceJournalHeaderID/CalcItemType/CalculationID/LinkedCalculationItemID/JournalCode/JournalName/JournalDate/JournalType/Value/DebitGLCode/CreditGLCode/Description/Reason/ReviewStatus/..., TaxJournalHeader.AcctServiceJournalHeaderID, CalcHeader.CalculationID, FlagUtils, JournalType, JournalReason, CalcItemTypes, ReviewStatus, HeadCompanyJnlStatus, CCYTEntityCode exist nowhere; the 005 CompanyJournal is a journal definition and no built code of this model posts a per-edit DTC journal (as in UpdateItemPassthrough, DTCLogic.2.cs). Until then such calculations take only the new rates
                     // Create the Journals:
                     decimal journalValue = 0;
                     decimal linkedJournalValue = 0;
@@ -500,6 +501,7 @@ namespace RenveFen.Logic
                             );
                         }
                     }
+#endif
                 }
 
                 // Changes are saved before the recalculations run. The calls that follow use the
@@ -527,6 +529,5 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
     }
 }

@@ -86,7 +86,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.27.cs; this one is of another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies a tax rate change to one worksheet item under the header lock; only Worksheet
         /// calculations are changed.
