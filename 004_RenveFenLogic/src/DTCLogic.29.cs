@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Tracer.Serilog.Adapters;
@@ -15,7 +16,6 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
-#if NOT_YET_COMPILING // another model: CalendarRules, CompanyJournal.CalculationEffectiveDate/CalculationHeader/JournalCode/JournalDate/..., DTCItem.DTCItemCode/Description/ExchangeRate... exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Changes the status of a deferred tax item. Under the new journal method it rewrites the
         /// item's history. Otherwise it overwrites the closing figures and posts adjustment
@@ -110,16 +110,20 @@ namespace RenveFen.Logic
                     // exchange-rate conversion is marked as not done, so it has to run again.
                     LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, (c) =>
                     {
+#if NOT_YET_COMPILING // DTCItem.ExchangeRateConverted/ExchangeRateConversionDate (the "conversion to be run again" mark) exist nowhere in this model
                         c.ExchangeRateConverted = false;
                         c.ExchangeRateConversionDate = null;
+#endif
                         c.ClosingRate = rate;
                     });
+#if NOT_YET_COMPILING // DTCItem.ExchangeRateConverted/ExchangeRateConversionDate (the "conversion to be run again" mark) exist nowhere in this model
                     if (fcItem != null)
                         InitHelper.ProxyWithCopyBack(fcItem, (p) => p, (c) =>
                         {
                             c.ExchangeRateConverted = false;
                             c.ExchangeRateConversionDate = null;
                         });
+#endif
 
                     fcItem = null;
                     nOps = null;
@@ -163,6 +167,7 @@ namespace RenveFen.Logic
                         }
                     }
 
+#if NOT_YET_COMPILING // the old-method journal posting (taken for calculations created before the "New Journalling Method Valid From" date) is written for another model: CompanyJournal.JournalCode/JournalDate/JournalDescription/CalculationEffectiveDate/CalculationTypeID/RelatedCalcHeaderID/CalculationHeader/TaxPeriodID, TaxJournalItem.DR_Acc/CR_Acc/DR_FC/CR_FC/PeriodValue/JournalIndicator/CalculationMethod/LinkId/NewLinkId, TaxJournalHeader.CalculationEffectiveDate/CalculationGroupID/CalculationTypeID/TaxPeriodID, DTCItem.DTCItemCode/Description/FunctionalCurrency, CalendarRules, SettingsLogic, InitHelper.CreateDescriptionJournal exist nowhere; the 005 CompanyJournal is a journal definition and no built code of this model posts a per-edit DTC journal (as in UpdateItemPassthrough, DTCLogic.2.cs). Until then such calculations take only the new closing figures
                     // The journal posts the change in deferred tax. For example, if the closing DT
                     // was 100 before and 80 after, the value is -20. A zero change posts no
                     // journal.
@@ -261,6 +266,7 @@ namespace RenveFen.Logic
                             c.NewLinkId = $"DTL_{savedLinkedItem.DTCItemCode}";
                         });
                     }
+#endif
                 }
                 // This saves both branches. Under the new method that means the CTS operations and
                 // flag changes. Otherwise it means the closing values and journals.
@@ -282,6 +288,5 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
     }
 }

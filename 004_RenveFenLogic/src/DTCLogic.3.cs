@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     {
         #region DO
 
-#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.29.cs; this one is of another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies a change of status to one worksheet item under the calculation header lock. Does
         /// nothing when the header is not a Worksheet calculation.
