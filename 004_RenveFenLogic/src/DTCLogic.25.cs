@@ -13,7 +13,6 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
-#if NOT_YET_COMPILING // another model: CompanyJournal.CompanyJournalCategoryID/CreditAccountCode/CreditAmount/DebitAmount/JournalHeaderId..., AddOperation forms exist nowhere; its other copy DTCLogic.3.cs is another program
         public static async Task DoAdjustment(IRenveFenDbContext db, int calcHeaderID, long itemID, bool isFC, decimal openingCA,
             decimal openingTB, string adjJournalName, string adjDRJournal, string adjCRJournal, string dtJournalName, string dtDRJournal,
             string dtCRJournal, DTCOBAdjustType adjustmentType, LockInfo lockInfo)
@@ -24,12 +23,12 @@ namespace RenveFen.Logic
             try
             {
                 var decimalPlaces = await GlobalLogic.GetDecimalPlaces(db);
-                var header = await SelectCalcHeader(db, calcHeaderID);
-                var journalHeader = SelectTaxJournalHeaderByCalculation(db, calcHeaderID);
-                var item = TrackDTCItem(db, itemID);
+                var header = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
+                var journalHeader = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, calcHeaderID);
+                var item = DatabaseSelector.TrackDTCItem(db, itemID);
 
-                var calcGroup = SelectCalculationGroup(db, item.CalculationGroupID);
-                var compJournals = SelectCompanyJournalsByCompany(db, header.CompanyId);
+                var calcGroup = DatabaseSelector.SelectCalculationGroup(db, item.CalculationGroupID);
+                var compJournals = DatabaseSelector.SelectCompanyJournalsByCompany(db, header.CompanyId);
                 // The journal method depends on when the calculation header was created, so older
                 // calculations keep the older method of booking journals.
                 var isNewJnlMethod = await ManagerLogic.IsNewJnlMethodValid(db, header.DateCreated);
@@ -43,7 +42,7 @@ namespace RenveFen.Logic
 
                         // The new history entry is numbered after the existing ones. With 3
                         // entries on record, this one becomes number 4.
-                        var historyNumber = SelectDTCHistoryByDTCItem(db, item.DTCItemID).Count + 1;
+                        var historyNumber = DatabaseSelector.SelectDTCHistoryByDTCItem(db, item.DTCItemID).Count + 1;
                         // The "before" figure uses the item's current foreign currency opening
                         // values. The "after" figure uses the new carrying amount with the item's
                         // existing foreign currency tax base, not openingTB.
@@ -55,6 +54,7 @@ namespace RenveFen.Logic
                         // Under the new journal method, this branch only clears the foreign
                         // currency results. The balances are rebuilt when the item's journals are
                         // recalculated after saving.
+#if NOT_YET_COMPILING // DTCItem.DTAValueFC/DTAOpeningBalFC/DTAIncomeFC/DTACloseBalFC/DTAOtherComprehensiveIncomeFC/DTALiabilityValueFC/DTLOpeningBalFC/DTLIncomeFC/DTLOtherComprehensiveIncomeFC/DTLCloseBalFC/DeferredIncomeTaxExpenseIncomeStatementFC/DeferredIncomeTaxExpenseOtherComprehensiveFC (stored FC results) exist nowhere in this model, whose DTCItem keeps no FC results to clear
                         LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, i =>
                         {
                             i.DTAValueFC = 0;
@@ -70,9 +70,11 @@ namespace RenveFen.Logic
                             i.DeferredIncomeTaxExpenseIncomeStatementFC = 0;
                             i.DeferredIncomeTaxExpenseOtherComprehensiveFC = 0;
                         });
+#endif
                     }
                     else
                     {
+#if NOT_YET_COMPILING // the old-method FC path clears stored FC results and posts a JN_16 journal of another model: DTCItem.DTAValueFC/DTAOpeningBalFC/DTAIncomeFC/DTACloseBalFC/DTAOtherComprehensiveIncomeFC/DTALiabilityValueFC/DTLOpeningBalFC/DTLIncomeFC/DTLOtherComprehensiveIncomeFC/DTLCloseBalFC/DeferredIncomeTaxExpenseIncomeStatementFC/DeferredIncomeTaxExpenseOtherComprehensiveFC (stored FC results) exist nowhere in this model, whose DTCItem keeps no FC results to clear; CompanyJournal.CompanyJournalCategoryID/TransactionDate/CreditAccountCode/DebitAccountCode/CreditAmount/DebitAmount/...FC/JournalHeaderId/IsOrigin, TaxJournalItem.JournalCode/Label/Taxation/Counterparty/RecordNumber/RecordDescription/LineNo/NatureCode/.../DTCItemID, DatabaseSelector.SelectCompanyJournalCategoryIDByCode exist nowhere; the 005 CompanyJournal is a journal definition and no built code of this model posts a per-edit DTC journal (as in UpdateItemPassthrough, DTCLogic.2.cs). Until then such calculations are only recalculated
                         // The foreign currency deferred tax is captured before the result fields
                         // are cleared, and is compared with the value computed after the clear.
                         var beforeDT = GetDT(item.FCOpeningCA, item.FCOpeningTB, item.OpeningRate);
@@ -167,6 +169,7 @@ namespace RenveFen.Logic
                                 j.ExcludeOpeningBalance = false;
                             });
                         }
+#endif
                     }
                 }
                 else
@@ -182,7 +185,7 @@ namespace RenveFen.Logic
                         else if (adjustmentType == DTCOBAdjustType.Intercompany)
                             jnlCode = "ICO";
 
-                        var historyNumber = SelectDTCHistoryByDTCItem(db, item.DTCItemID).Count + 1;
+                        var historyNumber = DatabaseSelector.SelectDTCHistoryByDTCItem(db, item.DTCItemID).Count + 1;
                         // The history compares the item's current local opening values with the
                         // new ones passed in, and is recorded before the item itself changes.
                         var calculatedDTA = GetTD(item.OpeningCA, item.OpeningTB);
@@ -212,6 +215,7 @@ namespace RenveFen.Logic
                             i.OpeningCA = openingCA;
                             i.OpeningTB = openingTB;
                         });
+#if NOT_YET_COMPILING // the old-method journal posting (taken for calculations created before the "New Journalling Method Valid From" date) is written for another model: CompanyJournal.CompanyJournalCategoryID/TransactionDate/CreditAccountCode/DebitAccountCode/CreditAmount/DebitAmount/...FC/JournalHeaderId/IsOrigin, TaxJournalItem.JournalCode/Label/Taxation/Counterparty/RecordNumber/RecordDescription/LineNo/NatureCode/.../DTCItemID, DatabaseSelector.SelectCompanyJournalCategoryIDByCode exist nowhere; the 005 CompanyJournal is a journal definition and no built code of this model posts a per-edit DTC journal (as in UpdateItemPassthrough, DTCLogic.2.cs). Until then such calculations take only the new opening figures
                         // The item is read again here, after LogChange has applied the new opening
                         // values. If this line moved above the change, the difference would always
                         // be zero.
@@ -295,6 +299,7 @@ namespace RenveFen.Logic
                                 j.MonthlyCalculated = false;
                             });
                         }
+#endif
                     }
                 }
 
@@ -320,6 +325,5 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
     }
 }

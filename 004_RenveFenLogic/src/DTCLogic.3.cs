@@ -841,7 +841,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.25.cs; this one is of another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Applies an opening-balance adjustment of the given type to one worksheet item under the
         /// header lock.
