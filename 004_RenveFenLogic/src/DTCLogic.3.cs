@@ -331,7 +331,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.36.cs; this one is of another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// The header is not given by the caller but read from the item's group, so the item is
         /// loaded before any lock is taken.

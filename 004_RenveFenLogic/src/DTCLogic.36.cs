@@ -121,10 +121,9 @@ namespace RenveFen.Logic
                 );
         }
 
-#if NOT_YET_COMPILING // another model: DTCOpeningBalance.CrDr/OpeningBalance (a signed amount) exist nowhere; the 005 DTCOpeningBalance holds OpeningCA/OpeningTB/FCOpeningCA/FCOpeningTB/OpeningRate/IsNonMonetary, no sign or single amount to negate; its other copy DTCLogic.3.cs is another program
         /// <summary>
-        /// Like SwapNonMonetary, but also flips the sign and amount of the item's matching opening
-        /// balance for the tax year.
+        /// Like SwapNonMonetary, but also flips the non-monetary flag of the item's matching
+        /// opening balance for the tax year.
         /// </summary>
         public static async Task SwapOBNonMonetary(
             IRenveFenDbContext db
@@ -166,15 +165,19 @@ namespace RenveFen.Logic
                         );
 
                     // Only an opening balance with a nonzero CreatedByUserID is flipped and
-                    // logged; otherwise only the item's sign changes.
+                    // logged; otherwise only the item's flag changes.
                     if (openingBalance.CreatedByUserID != 0)
                         openingBalance.ProxyWithCopyBack(
                             (clone) =>
                             {
-                                // CrDr and the amount are both negated so the two stay consistent,
-                                // e.g. a debit of 500 becomes a credit of -500.
-                                clone.CrDr = openingBalance.CrDr.Negate();
+                                // The non-monetary flag of the opening balance is flipped as the
+                                // item's is (the other model negated CrDr and its signed amount;
+                                // this model keeps the flag on DTCOpeningBalance, which
+                                // ToggleDTCItemNonMonetary in DTCLogic.7.cs flips too).
+                                clone.IsNonMonetary = !openingBalance.IsNonMonetary;
+#if NOT_YET_COMPILING // DTCOpeningBalance.OpeningBalance (a single signed amount) exists nowhere; this model's OpeningCA/OpeningTB carry no Cr/Dr sign to keep in step with the flag
                                 clone.OpeningBalance = openingBalance.OpeningBalance*-1;
+#endif
                                 return clone;
                             }
                             ,(modified) =>
@@ -189,8 +192,10 @@ namespace RenveFen.Logic
                                     ,openingBalance
                                     ,(original) =>
                                     {
-                                        original.CrDr = modified.CrDr;
+                                        original.IsNonMonetary = modified.IsNonMonetary;
+#if NOT_YET_COMPILING // DTCOpeningBalance.OpeningBalance (a single signed amount) exists nowhere; this model's OpeningCA/OpeningTB carry no Cr/Dr sign to keep in step with the flag
                                         original.OpeningBalance = modified.OpeningBalance;
+#endif
                                     }
                                 );
 
@@ -249,7 +254,6 @@ namespace RenveFen.Logic
                 ,null
                 );
         }
-#endif
 
         /// <summary>
         /// Deletes the given DTC mappings by ID, logging each deletion.
