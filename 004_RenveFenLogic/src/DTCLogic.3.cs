@@ -729,7 +729,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.8.cs; this one is of another program: LockObject, Logger, WorksheetLogic, CheckDTInputParity, CalculationType members, db.DeferredTaxCalculationItems/DeferredTaxCalculationItemDifferences exist nowhere
         /// <summary>
         /// Accepts the opening balances after checking that every active item has a derivable other
         /// fund or PPE, and records whether any item had either.

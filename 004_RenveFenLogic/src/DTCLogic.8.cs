@@ -7,6 +7,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using DTCHistory = RenveFen.Framework.Model.Entities.DTCHistory;
+using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 
 namespace RenveFen.Logic
 {
@@ -14,7 +18,6 @@ namespace RenveFen.Logic
     {
         #region DTC
 
-#if NOT_YET_COMPILING // another model: DTCItem.Name, DTCOpeningBalance.Title, CalculationItem.Code, TaxJournalItem.DTCItemID, FetchHelper.TrackTaxJournalItemsByTaxPeriod exist nowhere (it matches the opening balances to the items by title and code, which this model keeps only as CalculationItemID: a DTCItem has no name of its own, so the title match has no counterpart); the rest are alias mends (CalculationGroup/CalculationItem/DTCHistory/TaxPeriod) and WorkbookLogic.UpdateAllMappingsAndRecalculate is built now; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Takes the lock before the try block, so a failed lock attempt never reaches the finally
         /// that releases it. The finally removes the screen lock only for once-off locks.
@@ -67,9 +70,14 @@ namespace RenveFen.Logic
 
                         // A title match is tried only against items with no CalculationItemID.
                         // When nothing matches, the empty DTCItem has CreatedByUserID 0, which the
-                        // check below treats as not found.
-                        DTCItem dtItem = obDTCItemList.Where(i => ((i.CalculationItemID == null) && (i.Name == obItem.Title)))
-                            .FirstOrDefault() ?? new DTCItem();
+                        // check below treats as not found. The code match compares the template
+                        // item codes, as CanEditItem matches items across headers.
+                        DTCItem dtItem =
+#if NOT_YET_COMPILING // DTCItem.Name and DTCOpeningBalance.Title exist nowhere: in this model a DTC item without a CalculationItemID has no name of its own (and CanEditItem refuses such items), so only the code match below applies
+                            obDTCItemList.Where(i => ((i.CalculationItemID == null) && (i.Name == obItem.Title)))
+                            .FirstOrDefault() ??
+#endif
+                            new DTCItem();
                         
 
                         // Not found, perhaps it was renamed, retry against the Code rather than the Title
@@ -81,7 +89,7 @@ namespace RenveFen.Logic
                             // never called on null.
                             CalculationGroup obMatchedCalcGroup = obDTCCalcGroups.FilterByCode(obCalcGroup.GroupCode);
                             CalculationItem obMatchedCalcItem =
-                                obDTCCalcItems.FilterByGroup(obMatchedCalcGroup.CalculationGroupID).Where(ci => (ci.Code != null) && (ci.Code.Equals(obCalcItem.Code)))
+                                obDTCCalcItems.FilterByGroup(obMatchedCalcGroup.CalculationGroupID).Where(ci => (ci.TemplateItemCode != null) && (ci.TemplateItemCode.Equals(obCalcItem.TemplateItemCode)))
                                     .FirstOrDefault() ?? new CalculationItem();
                             dtItem = obDTCItemList.FilterByCalculationGroupAndItem(obMatchedCalcGroup.CalculationGroupID, obMatchedCalcItem.CalculationItemID);
                         }
@@ -95,8 +103,9 @@ namespace RenveFen.Logic
 
                             InitHelper.ProxyWithCopyBack(dtItem, db.DTCItem.Add);
 
-                            // Remove auxiliary items for this item.
-                            foreach (TaxJournalItem taxJournalItem in obTaxJournalItems.Where(ci => ci.DTCItemID == dtItem.DTCItemID).ToList())
+                            // Remove auxiliary items for this item (its journal lines carry its
+                            // calculation item).
+                            foreach (TaxJournalItem taxJournalItem in obTaxJournalItems.FilterByCalculationItem(dtItem.CalculationItemID))
                             {
                                 // The item is removed from both the context and the tracked list,
                                 // so later matches in the loop never see it again. The ToList
@@ -132,7 +141,6 @@ namespace RenveFen.Logic
                 if(lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         #endregion
     }

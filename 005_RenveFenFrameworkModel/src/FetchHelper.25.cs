@@ -195,6 +195,18 @@ namespace RenveFen.Framework.Model
       }
 
       /// <summary>
+      /// Same as SelectTaxJournalItemsByTaxPeriod but tracked, so the returned rows can be removed or changed and
+      /// saved on this context.
+      /// </summary>
+      /// <param name="db">The context to query against.</param>
+      /// <param name="taxPeriodID">The Tax Period ID to filter the query by.</param>
+      /// <returns>List of Tax Journal Items</returns>
+      public static List<TaxJournalItem> TrackTaxJournalItemsByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
+      {
+         return db.TaxJournalItem.Where(x => x.TaxJournalHeader.CalcHeader.TaxPeriodId == taxPeriodID).ToList();
+      }
+
+      /// <summary>
       /// Fetch all Tax Journal Items for the DTC Movements based on the supplied Tax Period ID
       /// </summary>
       /// <param name="db">The context to query against.</param>
