@@ -21,7 +21,7 @@ namespace RenveFen.Logic
     public static partial class DTCLogic
     {
         #region OB Adjustment Row
-#if NOT_YET_COMPILING // another model: DTCItem.AdjustmentRate/AdjustmentTB/Amount/ClosingDTA/ClosingDTL/InitialDTA/.../MappingType/OBAdjustmentFC, CalcCellColour, CalcType exist nowhere; its other copy DTCLogic.3.cs is another program
+#if NOT_YET_COMPILING // another model (86 errors): the new rows set DTCItem.OBAdjustmentType/AdjustmentRate/AdjustmentTB/Amount/InitialDTA(FC)/InitialDTL(FC)/ClosingDTA(FC)/ClosingDTL(FC)/InPreviousBalanceSheet/OBAdjustmentInFC/OBAdjustmentFC/MappingType, CalculationItem.IsActive/IsPresented/IsAccounting/IsEditable/IsCalculated/CalcTemplate/CalcTypeCode/PresentCalcTypeCode/ConditionCode/ColourCode/Percentage/SourceItem/Link/LinkedItem/Amount/LinkCode, and hang a DTCOpeningBalance on the DTC item by DTCOpeningBalance.DTCItemID/TaxPeriodID/CurrentBalance/BalanceInYear (this model keys the opening balance by tax year, group and calculation item), with CalcType.DEFERRED_TAX_CALCULATION/AMOUNT_ENTERED, CalcCellColour, LinkType, LinkCondition, DTCMappingType - all exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Adds opening-balance adjustment rows under a screen lock. With linkedItemID set, one
         /// CALCULATED_ROW is created that copies the linked item's rates. Otherwise itemCount

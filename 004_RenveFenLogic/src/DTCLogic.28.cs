@@ -13,7 +13,7 @@ namespace RenveFen.Logic
 {
     public static partial class DTCLogic
     {
-#if NOT_YET_COMPILING // another model: CalculationItem.AnnexureID/Factor/FrisRef/IsEditable/Label/LineItemNumberId, CompanyJournal.DRRate/DRValue/Rate/ShowOnTF/TaxJournal... exist nowhere (254 errors); its other copy DTCLogic.3.cs is another program
+#if NOT_YET_COMPILING // another model (254 errors): the new calculation lines copy CalculationItem.AnnexureID/Factor/FrisRef/IsEditable/Label/LineItemNumberId and DTCInfo.CalcItemAnnexure/CalcItemFactor/CalcItemFRISRef/CalcItemEditable/CalcItemLabel/CalcItemLineItemNo/Label; the history it re-distributes by ratio reads DTCHistory.OperationRatio/Rate/ClosingRate/MovementAmount/MovementNature/Nature/RecCapChange/CalculationID/Opening- and ClosingDeferredTax/TemporaryDifference/... (this model's DTCHistory holds only Sequence/Operation/Journal/From-/ToTD/From-/ToRate); the journals it recreates use CompanyJournal.DRValue/Rate/TaxJournalHeaderID/... and TaxJournalItem.DTCItemID/Description/CurrencyRecord/... - all exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Performs a DTC split operation. It creates new <see cref="DTCItem"/> and
         /// <see cref="CalculationItem"/> records and then:
