@@ -132,8 +132,9 @@ namespace RenveFen.Logic
                 // journal items and history.
                 await db.SaveChangesAsync();
 
-                // Update all the downstream processes
-                await WorkbookLogic.UpdateAllMappingsAndRecalculate(db, "TP", calcHeaderID, lockInfo, new MappingAlterations() { UpdateAll = true });
+                // Update all the downstream processes (an accrual calculation is named by its tax
+                // period here: the built UpdateAllCalcMappings takes the tax period ID)
+                await WorkbookLogic.UpdateAllMappingsAndRecalculate(db, "TP", obHeader.TaxPeriodId, lockInfo, new MappingAlterations() { UpdateAll = true });
             }
             finally
             {
