@@ -18,7 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRDTCLogic
     {
-#if NOT_YET_COMPILING // another model: TRDTCItem.AdjustmentType/HistoricalDebit/HistoricalCredit/OpeningDTCTo/CarryForwardCrJournalExportID/SubCarryForwardCrJournalExportID/Clear() exist nowhere; the route TRDTC/DoStatusChange waits (its TRDTCLogic.2.cs copy is another model too)
+#if NOT_YET_COMPILING // another model (9 errors): TRDTCItem.AdjustmentType (the CS mark)/HistoricalDebit/HistoricalCredit/OpeningDTCTo/CarryForwardCrJournalExportID/SubCarryForwardCrJournalExportID and TRDTCItem.Clear() (the linked item's reset) exist nowhere; the history part (CTA rows dropped and renumbered, CTS rows added, as in the built DTC DoStatusChange of DTCLogic.29.cs) compiles, but without those members the openings would be zeroed with no status mark. The route TRDTC/DoStatusChange waits (this copy is private too; its TRDTCLogic.2.cs copy is another model)
         /// <summary>
         /// Internal: Does the status change. Expects a lock.
         /// </summary>
