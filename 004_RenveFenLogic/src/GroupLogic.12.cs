@@ -12,7 +12,11 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using Company = RenveFen.Framework.Model.Entities.Company;
-using Workbook = RenveFen.Framework.Model.Entities.Workbook;
+using Workbook = DevExpress.Spreadsheet.Workbook;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
+using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Logic
 {
@@ -43,7 +47,7 @@ namespace RenveFen.Logic
                 {
                     var company = companies[c];
 
-                    CompanyGroupRTCData cd = await GetRTCGroupDataForCompany(db, company, taxYear.StartDate, taxPeriod.EndDate);
+                    CompanyGroupRTCData cd = await GetRTCGroupDataForCompanyV2(db, company, taxYear.StartDate, taxPeriod.EndDate);
 
                     rtcCompanyData.Add(cd);
                 }
@@ -51,7 +55,7 @@ namespace RenveFen.Logic
                 var currentGroup = DatabaseSelector.SelectTemplateByName(db, "Royalty Current Tax Calculation");
                 var currentGroups = DatabaseSelector.SelectTemplateGroupsByTemplate(db, currentGroup.TemplateID);
 
-                CombinedRTC combinedRTC = await CreateCombinedRTCTable(db, taxPeriod, currentGroups, rtcCompanyData, currentUserID, true);
+                CombinedRTC combinedRTC = await CreateCombinedRTCTable(db, taxPeriod, rtcCompanyData, currentGroups, currentUserID, true);
 
                 // The group royalty net expense is read per category from the combined RTC report
                 // and negated, so that it can be set against the calculated royalty later.
@@ -73,7 +77,7 @@ namespace RenveFen.Logic
                             decimal royalty = itemToExtract[cicColumn].GetValue<decimal>();
                             totalActualRoyalty += royalty;
 
-                            cicKey = GetCICColumnKey(curr.Company, cat);
+                            cicKey = GetCTCExportCategoryKey(curr.Company, cat);
                             mapToRoyaltyAccount[cicKey] = decimal.MinusOne * royalty;
                         }
                     }
@@ -101,7 +105,7 @@ namespace RenveFen.Logic
                 // loop branches on CICs.Count to address that column the same way.
                 if(curr.CICs.Count == 0)
                 {
-                    string cicKey = GetCompanyColumnKey(curr.Company);
+                    string cicKey = GetCTCExportCompanyKey(curr.Company);
                     DataColumn cicColumn = new DataColumn(cicKey, typeof(decimal));
                     cicColumn.ExtendedProperties.Add("CompanyId", curr.Company.CompanyID);
                     cicColumn.ExtendedProperties.Add("IncomeCategoryId", 0);
@@ -118,7 +122,7 @@ namespace RenveFen.Logic
 
                         var category = curr.CICs[j];
 
-                        string cicKey = GetCICColumnKey(curr.Company, category);
+                        string cicKey = GetCTCExportCategoryKey(curr.Company, category);
                         DataColumn cicColumn = new DataColumn(cicKey, typeof(decimal));
                         cicColumn.ExtendedProperties.Add("CompanyId", curr.Company.CompanyID);
                         cicColumn.ExtendedProperties.Add("IncomeCategoryId", category.CompanyIncomeCategoryID);
@@ -183,7 +187,7 @@ namespace RenveFen.Logic
                 }
             }
 
-            var hasCTCKCICRates = companyData.Any(cd => cd.CICRates.Any(cicr => (cd.Company.IsDesignatedEntity || !cicr.IsCreatedFromCalc) && cicr.TaxRate != 0));
+            var hasCTCKCICRates = companyData.Any(cd => cd.CICRates.Any(cicr => (cd.IsDesignatedEntity || !cicr.IsCreatedFromCalc) && cicr.TaxRate != 0));
 
             var companiesWithMiningIncome = companyData.Any(cd => cd.CICs.Any(x => x.MineTypeID == MineTypeEnum.Mining));
 
@@ -208,7 +212,7 @@ namespace RenveFen.Logic
                 }
 
                 var rowList = new List<DataRow>();
-                groupToRowList[GroupKey(gp)] = rowList;
+                groupToRowList[GetCTCExportGroupKey(gp)] = rowList;
 
                 var row = ctcTable.NewRow();
 
@@ -266,7 +270,7 @@ namespace RenveFen.Logic
                         for(int j = 0; j < marketData.CICs.Count; j++)
                         {
                             var cic = marketData.CICs[j];
-                            string cicKey = GetCICColumnKey(market, cic);
+                            string cicKey = GetCTCExportCategoryKey(market, cic);
 
                             if(cic.IsRefined.HasValue)
                             {
@@ -283,7 +287,7 @@ namespace RenveFen.Logic
                     {
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(market);
+                            string cicKey = GetCTCExportCompanyKey(market);
                             decimal total = marketData.CTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID).FCCalculationValue * (marketData.Company.InclusionPercentage / 100);
                             row[cicKey] = total;
                         }
@@ -292,7 +296,7 @@ namespace RenveFen.Logic
                             for(int j = 0; j < marketData.CICs.Count; j++)
                             {
                                 var cic = marketData.CICs[j];
-                                string cicKey = GetCICColumnKey(market, cic);
+                                string cicKey = GetCTCExportCategoryKey(market, cic);
 
                                 if(!cic.HasMiningIncome)
                                 {
@@ -311,7 +315,7 @@ namespace RenveFen.Logic
                         for(int j = 0; j < marketData.CICs.Count; j++)
                         {
                             var cic = marketData.CICs[j];
-                            string cicKey = GetCICColumnKey(market, cic);
+                            string cicKey = GetCTCExportCategoryKey(market, cic);
 
                             if(cic.HasMiningIncome && cic.MineNumber > 0)
                             {
@@ -333,7 +337,7 @@ namespace RenveFen.Logic
                     {
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(market);
+                            string cicKey = GetCTCExportCompanyKey(market);
                             var valueV = marketData.CTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID);
                             decimal total = valueV.CalculationValue;
 
@@ -351,7 +355,7 @@ namespace RenveFen.Logic
                             for(int j = 0; j < marketData.CICs.Count; j++)
                             {
                                 var cic = marketData.CICs[j];
-                                string cicKey = GetCICColumnKey(market, cic);
+                                string cicKey = GetCTCExportCategoryKey(market, cic);
 
                                 decimal total = marketData.CTCItems.FilterGroupLevelIncomeCategoryItem(calcGroup.CalculationGroupID, cic.CompanyIncomeCategoryID).CalculationValue;
 
@@ -377,7 +381,7 @@ namespace RenveFen.Logic
                     {
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(market);
+                            string cicKey = GetCTCExportCompanyKey(market);
                             var valueM = marketData.CTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID);
                             decimal total = valueM.FCCalculationValue * (marketData.Company.InclusionPercentage / 100);
                             row[cicKey] = total;
@@ -386,7 +390,7 @@ namespace RenveFen.Logic
                         {
                             var firstCIC = marketData.CICs.FirstOrDefault();
 
-                            string cicKey = GetCICColumnKey(market, firstCIC);
+                            string cicKey = GetCTCExportCategoryKey(market, firstCIC);
 
                             var valueM = marketData.CTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID);
                             decimal total = valueM.FCCalculationValue * (marketData.Company.InclusionPercentage / 100);
@@ -397,7 +401,7 @@ namespace RenveFen.Logic
                     {
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(market);
+                            string cicKey = GetCTCExportCompanyKey(market);
                             var valueB = marketData.CTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID);
                             decimal total = valueB.FCCalculationValue * (marketData.Company.InclusionPercentage / 100);
                             row[cicKey] = total;
@@ -407,7 +411,7 @@ namespace RenveFen.Logic
                             for(int j = 0; j < marketData.CICs.Count; j++)
                             {
                                 var cic = marketData.CICs[j];
-                                string cicKey = GetCICColumnKey(market, cic);
+                                string cicKey = GetCTCExportCategoryKey(market, cic);
 
                                 var value = gp.GroupCode == "CTC_I"
                                     ? marketData.CTCItems.FirstOrDefault(x => x.CalculationGroupID == calcGroup.CalculationGroupID && x.CompanyIncomeCategoryID == cic.CompanyIncomeCategoryID)
@@ -495,7 +499,7 @@ namespace RenveFen.Logic
                                         var c = DISBSGroupCalcItemToCTCItemDic[disbsKey];
                                         var key3 = $"{disbsKey}:{calcItem.DisplayText}";
 
-                                        AddOrRetrieveCombinedRow(c, key3, calcItem.DisplayText, calcItem.Sequence, ref ctcTable);
+                                        AddCTCExportRowIfMissing(c, key3, calcItem.DisplayText, calcItem.Sequence, ctcTable);
 
                                         disbsEntry = DISBSGroupCalcItemToCTCItemDic[disbsKey][key3];
                                         break;
@@ -508,8 +512,8 @@ namespace RenveFen.Logic
                                     if(calcItem.Sequence == 2)
                                     {
                                         // Special case
-                                        string royaltyAdjKey = GetCentralizedName(1);
-                                        AddOrRetrieveCombinedRow(subGroupDic, royaltyAdjKey, "Group royalty adjustment", 0, ref ctcTable);
+                                        string royaltyAdjKey = GetCTCExportRoyaltyAdjustmentKey(1);
+                                        AddCTCExportRowIfMissing(subGroupDic, royaltyAdjKey, "Group royalty adjustment", 0, ctcTable);
                                     }
 
                                     // The key prefix switches from 0 to 2 after sequence 2 and is
@@ -525,23 +529,23 @@ namespace RenveFen.Logic
                                     // across companies.
                                     if(calcItem.Sequence > 3)
                                     {
-                                        key2 = GetCentralizedName(key, calcItem.Sequence, calcItem.DisplayText);
+                                        key2 = GetCTCExportItemKey(key, calcItem.Sequence, calcItem.DisplayText);
                                     }
                                     else
                                     {
                                         TemplateItem item = itemList.FilterBySequence(calcItem.Sequence);
-                                        key2 = GetCentralizedName(key, calcItem.Sequence, item.DisplayText);
+                                        key2 = GetCTCExportItemKey(key, calcItem.Sequence, item.DisplayText);
                                     }
                                     break;
                                 }
                             case "CTC_P":
                                 {
-                                    key2 = GetCentralizedName(0, calcItem.Sequence, calcItem.DisplayText);
+                                    key2 = GetCTCExportItemKey(0, calcItem.Sequence, calcItem.DisplayText);
                                     break;
                                 }
                             case "CTC_V":
                                 {
-                                    key2 = GetCentralizedName(0, calcItem.Sequence, calcItem.DisplayText);
+                                    key2 = GetCTCExportItemKey(0, calcItem.Sequence, calcItem.DisplayText);
                                     break;
                                 }
                         }
@@ -551,18 +555,18 @@ namespace RenveFen.Logic
                             // Replace calcItem.DisplayText with the one in templateItem
                             if(calcItem.Sequence > 3)
                             {
-                                AddOrRetrieveCombinedRow(subGroupDic, key2, calcItem.DisplayText, calcItem.Sequence, ref ctcTable);
+                                AddCTCExportRowIfMissing(subGroupDic, key2, calcItem.DisplayText, calcItem.Sequence, ctcTable);
                             }
                             else
                             {
                                 TemplateItem item = itemList.FilterBySequence(calcItem.Sequence);
 
-                                AddOrRetrieveCombinedRow(subGroupDic, key2, item.DisplayText, calcItem.Sequence, ref ctcTable);
+                                AddCTCExportRowIfMissing(subGroupDic, key2, item.DisplayText, calcItem.Sequence, ctcTable);
                             }
                         }
                         else
                         {
-                            AddOrRetrieveCombinedRow(subGroupDic, key2, calcItem.DisplayText, calcItem.Sequence, ref ctcTable);
+                            AddCTCExportRowIfMissing(subGroupDic, key2, calcItem.DisplayText, calcItem.Sequence, ctcTable);
                         }
 
                         entry = subGroupDic[key2];
@@ -580,7 +584,7 @@ namespace RenveFen.Logic
                         {
                             if(calcGroup.GroupCode != "CTC_T" && !isMiningGroup && calcGroup.GroupCode != "CTC_V") // Special case
                             {
-                                string cicKey = GetCompanyColumnKey(market);
+                                string cicKey = GetCTCExportCompanyKey(market);
                                 decimal total = marketData.CTCItems.FilterItemLevelTotalItem(calcGroup.CalculationGroupID, calcItem.CalculationItemID).FCCalculationValue * (market.InclusionPercentage / 100);
                                 entry[cicKey] = total;
                                 // The CTC_B amounts are also added to the matching DISBS row,
@@ -600,7 +604,7 @@ namespace RenveFen.Logic
                             for(int j = 0; j < marketData.CICs.Count; j++)
                             {
                                 var cic = marketData.CICs[j];
-                                string cicKey = GetCICColumnKey(market, cic);
+                                string cicKey = GetCTCExportCategoryKey(market, cic);
 
                                 if(calcGroup.GroupCode == "CTC_T")
                                 {
@@ -702,24 +706,24 @@ namespace RenveFen.Logic
             var chargeableIncomeGroup = groups.FilterByCode("CTC_J");
 
             // Row 0 of each list is the group header row; the sub-rows follow in key order.
-            var taxableIncomeRow = groupToRowList[GroupKey(chargeableIncomeGroup)][0];
+            var taxableIncomeRow = groupToRowList[GetCTCExportGroupKey(chargeableIncomeGroup)][0];
 
             var assessLossAdjustGroup = groups.FilterByCode("CTC_S");
             DataRow assessLossAdjustRow = null;
             if(anyIsolated || companiesWithMiningIncome)
             {
-                assessLossAdjustRow = groupToRowList[GroupKey(assessLossAdjustGroup)][0];
+                assessLossAdjustRow = groupToRowList[GetCTCExportGroupKey(assessLossAdjustGroup)][0];
             }
 
             var taxPayableGroup = groups.FilterByCode("CTC_V");
-            var taxPayableRow = groupToRowList[GroupKey(taxPayableGroup)][0];
+            var taxPayableRow = groupToRowList[GetCTCExportGroupKey(taxPayableGroup)][0];
 
             var resGroup = groups.FilterByCode("CTC_Q");
             DataRow resRow = null;
 
             if(isMiningCTC)
             {
-                resRow = groupToRowList[GroupKey(resGroup)][0];
+                resRow = groupToRowList[GetCTCExportGroupKey(resGroup)][0];
             }
 
             var unifiedTaxGroup = groups.FilterByCode("CTC_R");
@@ -727,36 +731,36 @@ namespace RenveFen.Logic
 
             if(isMiningCTC)
             {
-                unifiedTaxRow = groupToRowList[GroupKey(unifiedTaxGroup)][0];
+                unifiedTaxRow = groupToRowList[GetCTCExportGroupKey(unifiedTaxGroup)][0];
             }
 
             var balCfGroup = groups.FilterByCode("CTC_F");
-            var balCfRow = groupToRowList[GroupKey(balCfGroup)][0];
+            var balCfRow = groupToRowList[GetCTCExportGroupKey(balCfGroup)][0];
 
             var balBfGroup = groups.FilterByCode("CTC_G");
-            var balBfRow = groupToRowList[GroupKey(balBfGroup)][0];
+            var balBfRow = groupToRowList[GetCTCExportGroupKey(balBfGroup)][0];
 
             var totalCreditGroup = groups.FilterByCode("CTC_H");
-            var totalCreditRow = groupToRowList[GroupKey(totalCreditGroup)][0];
+            var totalCreditRow = groupToRowList[GetCTCExportGroupKey(totalCreditGroup)][0];
 
             var grossTaxGroup = groups.FilterByCode("CTC_I");
-            var grossTaxRow = groupToRowList[GroupKey(grossTaxGroup)][0];
+            var grossTaxRow = groupToRowList[GetCTCExportGroupKey(grossTaxGroup)][0];
 
             var additionalGroup = groups.FilterByCode("CTC_O");
             // CTC_O and CTC_W may be skipped, so they are looked up with TryGetValue, and their
             // rows can be null.
-            var additionalRow = groupToRowList.TryGetValue(GroupKey(additionalGroup), out var vg2) ? vg2[0] : null;
+            var additionalRow = groupToRowList.TryGetValue(GetCTCExportGroupKey(additionalGroup), out var vg2) ? vg2[0] : null;
 
             var balanceBoughtForwardGroup = groups.FilterByCode("CTC_AssessableLossReallocated");
-            var balanceBoughtForwardRow = groupToRowList[GroupKey(balanceBoughtForwardGroup)][0];
+            var balanceBoughtForwardRow = groupToRowList[GetCTCExportGroupKey(balanceBoughtForwardGroup)][0];
 
             var groupCapexAdjustmentGroup = groups.FilterByCode("CTC_GroupCapexAdjustment");
-            var groupCapexAdjustmentRow = groupToRowList[GroupKey(groupCapexAdjustmentGroup)][0];
+            var groupCapexAdjustmentRow = groupToRowList[GetCTCExportGroupKey(groupCapexAdjustmentGroup)][0];
 
             var capexGroup = groups.FilterByCode("CTC_AssessableLossRecognised");
-            var capexRow = groupToRowList[GroupKey(capexGroup)][0];
+            var capexRow = groupToRowList[GetCTCExportGroupKey(capexGroup)][0];
 
-            var addionalRowSum = groupToRowList.TryGetValue(GroupKey(royalityGroup), out var vg3) ? vg3[0] : null;
+            var addionalRowSum = groupToRowList.TryGetValue(GetCTCExportGroupKey(royalityGroup), out var vg3) ? vg3[0] : null;
 
             #endregion variable(s) and data retrieval
 
@@ -769,7 +773,7 @@ namespace RenveFen.Logic
 
                 if(marketData.CICs.Count == 0)
                 {
-                    string cicKey = GetCompanyColumnKey(market);
+                    string cicKey = GetCTCExportCompanyKey(market);
                     decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(balCfRow, cicKey);
                     decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(balBfRow, cicKey);
                     decimal valueN = MiscUtils.GetCellValueOrDefault<decimal>(totalCreditRow, cicKey);
@@ -800,7 +804,7 @@ namespace RenveFen.Logic
                     for(int j = 0; j < marketData.CICs.Count; j++)
                     {
                         var cic = marketData.CICs[j];
-                        string cicKey = GetCICColumnKey(market, cic);
+                        string cicKey = GetCTCExportCategoryKey(market, cic);
 
                         decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(balCfRow, cicKey);
                         decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(balBfRow, cicKey);
@@ -848,7 +852,7 @@ namespace RenveFen.Logic
 
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(marketData.Company);
+                            string cicKey = GetCTCExportCompanyKey(marketData.Company);
                             decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(subRow, cicKey);
                             decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(currRow, cicKey);
                             currRow[cicKey] = valueM + valueL;
@@ -857,7 +861,7 @@ namespace RenveFen.Logic
                         {
                             foreach(var cic in marketData.CICs)
                             {
-                                string cicKey = GetCICColumnKey(marketData.Company, cic);
+                                string cicKey = GetCTCExportCategoryKey(marketData.Company, cic);
 
                                 decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(subRow, cicKey);
                                 decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(currRow, cicKey);
@@ -878,7 +882,7 @@ namespace RenveFen.Logic
 
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(marketData.Company);
+                            string cicKey = GetCTCExportCompanyKey(marketData.Company);
                             decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(subRow, cicKey);
                             decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(subRow, "Total");
                             subRow["Total"] = valueM + valueL;
@@ -887,7 +891,7 @@ namespace RenveFen.Logic
                         {
                             foreach(var cic in marketData.CICs)
                             {
-                                string cicKey = GetCICColumnKey(marketData.Company, cic);
+                                string cicKey = GetCTCExportCategoryKey(marketData.Company, cic);
 
                                 decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(subRow, cicKey);
                                 decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(subRow, "Total");
@@ -905,7 +909,7 @@ namespace RenveFen.Logic
 
                     if(marketData.CICs.Count == 0)
                     {
-                        string cicKey = GetCompanyColumnKey(marketData.Company);
+                        string cicKey = GetCTCExportCompanyKey(marketData.Company);
                         decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(currRow, cicKey);
                         decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(currRow, "Total");
                         currRow["Total"] = valueM + valueL;
@@ -914,7 +918,7 @@ namespace RenveFen.Logic
                     {
                         foreach(var cic in marketData.CICs)
                         {
-                            string cicKey = GetCICColumnKey(marketData.Company, cic);
+                            string cicKey = GetCTCExportCategoryKey(marketData.Company, cic);
                             decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(currRow, cicKey);
                             decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(currRow, "Total");
                             currRow["Total"] = valueM + valueL;
@@ -930,7 +934,7 @@ namespace RenveFen.Logic
             if(hasIncomeSplittingCompany)
             {
                 var royaltyAdjustmentGroup = groups.FilterByCode("CTC_T");
-                var royaltyAdjustmentRows = groupToRowList[GroupKey(royaltyAdjustmentGroup)];
+                var royaltyAdjustmentRows = groupToRowList[GetCTCExportGroupKey(royaltyAdjustmentGroup)];
                 // Rows 2 and 3 of CTC_T are expected to be calculated royalty and royalty
                 // adjustment; the special "Group royalty adjustment" row sorts into the sub-rows,
                 // which shifts these positions.
@@ -952,7 +956,7 @@ namespace RenveFen.Logic
                                 continue;
                             }
 
-                            string cicKey = GetCICColumnKey(company, cic);
+                            string cicKey = GetCTCExportCategoryKey(company, cic);
 
                             // mapToRoyaltyAccount holds the negated RTC royalty in local currency;
                             // it is scaled by inclusion and converted to foreign currency before
@@ -979,13 +983,13 @@ namespace RenveFen.Logic
                 }
 
                 var ctcUGroup = groups.FilterByCode("CTC_U");
-                var ctcURow = groupToRowList[GroupKey(ctcUGroup)][0];
+                var ctcURow = groupToRowList[GetCTCExportGroupKey(ctcUGroup)][0];
 
                 if(companiesWithMiningIncome)
                 {
                     // This re-fetches the CTC_W row from the group map; the null from TryGetValue
                     // cannot reach the loop below while companiesWithMiningIncome holds.
-                    addionalRowSum = groupToRowList[GroupKey(royalityGroup)][0];
+                    addionalRowSum = groupToRowList[GetCTCExportGroupKey(royalityGroup)][0];
                 }
 
                 for(int i = 0; i < companies.Count; i++)
@@ -1008,7 +1012,7 @@ namespace RenveFen.Logic
                             continue;
                         }
 
-                        string cicKey = GetCICColumnKey(company, cic);
+                        string cicKey = GetCTCExportCategoryKey(company, cic);
 
                         decimal current = MiscUtils.GetCellValueOrDefault<decimal>(ctcURow, cicKey);
                         // Apply the same royalty difference to CTC_U, CTC_F, taxable income and,
@@ -1088,7 +1092,7 @@ namespace RenveFen.Logic
                 DataRow ctcURow = null;
                 if(hasIncomeSplittingCompany)
                 {
-                    ctcURow = groupToRowList[GroupKey(ctcUGroup)][0];
+                    ctcURow = groupToRowList[GetCTCExportGroupKey(ctcUGroup)][0];
                 }
 
                 // Reads an unscaled FC group total for one category; callers apply the inclusion
@@ -1110,7 +1114,7 @@ namespace RenveFen.Logic
                         // ctcURow is filled only when there is an income-splitting company;
                         // without one, this reads from a null row and depends on
                         // GetCellValueOrDefault handling that.
-                        decimal royaltyAdjustment = MiscUtils.GetCellValueOrDefault<decimal>(ctcURow, GetCICColumnKey(sourceData.Company, sourceCIC));
+                        decimal royaltyAdjustment = MiscUtils.GetCellValueOrDefault<decimal>(ctcURow, GetCTCExportCategoryKey(sourceData.Company, sourceCIC));
                         miningIncome = royaltyAdjustment
                             + FCGroupValue(sourceData, "CTC_B", sourceCIC)
                             + FCGroupValue(sourceData, "CTC_C", sourceCIC)
@@ -1206,31 +1210,31 @@ namespace RenveFen.Logic
 
                 TemplateGroup RESCGGroup = groups.FilterByCode("CTC_P");
 
-                List<DataRow> currentCapexRows = groupToRowList[GroupKey(RESCGGroup)];
+                List<DataRow> currentCapexRows = groupToRowList[GetCTCExportGroupKey(RESCGGroup)];
 
                 // The seven capex rows are ensured in sequence order, so the last two are always
                 // capex utilised and closing capex, which the index arithmetic below relies on.
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Opening capex", 1);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Additions", 2);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Other adjustments", 3);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Proceeds on capex disposals", 4);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Available capex", 5);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Capex utilised", 6);
-                currentCapexRows = AddOrRetrieveCombinedRow(currentCapexRows, "Closing capex", 7);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Opening capex", 1);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Additions", 2);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Other adjustments", 3);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Proceeds on capex disposals", 4);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Available capex", 5);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Capex utilised", 6);
+                currentCapexRows = MergeCTCExportSequenceRows(currentCapexRows, "Closing capex", 7);
 
-                groupToRowList[GroupKey(RESCGGroup)] = currentCapexRows;
+                groupToRowList[GetCTCExportGroupKey(RESCGGroup)] = currentCapexRows;
 
                 int numRows = currentCapexRows.Count;
                 int closingCapextUtilisedIndex = numRows - 2;
                 int closingCapexIndex = numRows - 1;
 
-                capexUtilisedRow = groupToRowList[GroupKey(RESCGGroup)][closingCapextUtilisedIndex];
-                DataRow closingCapexRow = groupToRowList[GroupKey(RESCGGroup)][closingCapexIndex];
+                capexUtilisedRow = groupToRowList[GetCTCExportGroupKey(RESCGGroup)][closingCapextUtilisedIndex];
+                DataRow closingCapexRow = groupToRowList[GetCTCExportGroupKey(RESCGGroup)][closingCapexIndex];
 
                 // Row 1 of CTC_Q and CTC_R carry the item-level section 367E and 367F values; row
                 // 0 carries the group value.
-                DataRow section367ERow = groupToRowList[GroupKey(resGroup)][1];
-                DataRow section367FRow = groupToRowList[GroupKey(unifiedTaxGroup)][1];
+                DataRow section367ERow = groupToRowList[GetCTCExportGroupKey(resGroup)][1];
+                DataRow section367FRow = groupToRowList[GetCTCExportGroupKey(unifiedTaxGroup)][1];
 
                 for(int i = 0; i < companies.Count; ++i)
                 {
@@ -1252,7 +1256,7 @@ namespace RenveFen.Logic
                             continue;
                         }
 
-                        string cicKey = GetCICColumnKey(market, cic);
+                        string cicKey = GetCTCExportCategoryKey(market, cic);
 
                         // Capex results are keyed by company name and category description joined
                         // by a newline, so two categories with the same name and description would
@@ -1274,8 +1278,8 @@ namespace RenveFen.Logic
             {
                 // Rows 1 and 2 of CTC_V are expected to be revenue and ratio, in that order, as
                 // produced by the template sequence.
-                var revenueRow = groupToRowList[GroupKey(taxPayableGroup)][1];
-                var ratioRow = groupToRowList[GroupKey(taxPayableGroup)][2];
+                var revenueRow = groupToRowList[GetCTCExportGroupKey(taxPayableGroup)][1];
+                var ratioRow = groupToRowList[GetCTCExportGroupKey(taxPayableGroup)][2];
 
                 CalculationLogic.GoldMiningCalcData goldMiningData = new CalculationLogic.GoldMiningCalcData();
 
@@ -1291,7 +1295,7 @@ namespace RenveFen.Logic
                             continue;
                         }
 
-                        string cicKey = GetCICColumnKey(cd.Company, ic);
+                        string cicKey = GetCTCExportCategoryKey(cd.Company, ic);
 
                         // Profit comes from the CTC_W row filled in the royalty step, so this has
                         // to run after the income-splitting adjustments have been added to it.
@@ -1324,7 +1328,7 @@ namespace RenveFen.Logic
                                 continue;
                             }
 
-                            string cicKey = GetCICColumnKey(company, cic);
+                            string cicKey = GetCTCExportCategoryKey(company, cic);
 
                             // Mining columns receive the computed gold-mining rate and ratio,
                             // replacing the rate that the tax payable pass read from the items.
@@ -1338,7 +1342,7 @@ namespace RenveFen.Logic
 
                 var goldMiningTaxRatesBreakdownCICs = companyData.Where(x => !x.IsDesignatedEntity).SelectMany(x => x.CICs.Where(y => y.MineTypeID == MineTypeEnum.Mining).Select(y => y)).ToList();
 
-                if(groupToRowList.TryGetValue(GroupKey(goldMiningTaxRatesBreakdownGroup), out var gmtrbRows))
+                if(groupToRowList.TryGetValue(GetCTCExportGroupKey(goldMiningTaxRatesBreakdownGroup), out var gmtrbRows))
                 {
                     // The breakdown row is found by its Item text being "Y"; more than one such
                     // row makes SingleOrDefault throw.
@@ -1357,8 +1361,8 @@ namespace RenveFen.Logic
 
                                 if(targetIncomeCategory != null)
                                 {
-                                    string cicKey2 = GetCICColumnKey(companies.Single(co => co.CompanyID == targetIncomeCategory.CompanyID), targetIncomeCategory);
-                                    string cicKey3 = GetCICColumnKey(data.Company, cic);
+                                    string cicKey2 = GetCTCExportCategoryKey(companies.Single(co => co.CompanyID == targetIncomeCategory.CompanyID), targetIncomeCategory);
+                                    string cicKey3 = GetCTCExportCategoryKey(data.Company, cic);
 
                                     // Convert.ToDecimal throws if the source cell is DBNull, so
                                     // the designated entity's breakdown cell has to be filled.
@@ -1387,7 +1391,7 @@ namespace RenveFen.Logic
             {
                 // Row 1 of CTC_S holds the per-column loss allocation, and row 0 holds the
                 // assessable loss itself.
-                var assessLossAdjustDataRow = groupToRowList[GroupKey(assessLossAdjustGroup)][1];
+                var assessLossAdjustDataRow = groupToRowList[GetCTCExportGroupKey(assessLossAdjustGroup)][1];
 
                 var assessableLosses = new CalculationLogic.GoldMiningLossAllocationData<string>();
 
@@ -1404,13 +1408,13 @@ namespace RenveFen.Logic
 
                     if(cd.CICs.Count == 0)
                     {
-                        colNames.Add(GetCompanyColumnKey(cd.Company));
+                        colNames.Add(GetCTCExportCompanyKey(cd.Company));
                     }
                     else
                     {
                         foreach(var ic in cd.CICs)
                         {
-                            colNames.Add(GetCICColumnKey(cd.Company, ic));
+                            colNames.Add(GetCTCExportCategoryKey(cd.Company, ic));
                         }
                     }
                 }
@@ -1426,7 +1430,7 @@ namespace RenveFen.Logic
 
                     if(cd.CICs.Count == 0)
                     {
-                        string cicKey = GetCompanyColumnKey(cd.Company);
+                        string cicKey = GetCTCExportCompanyKey(cd.Company);
 
                         decimal d1 = MiscUtils.GetCellValueOrDefault<decimal>(addionalRowSum, cicKey);
                         decimal d2 = MiscUtils.GetCellValueOrDefault<decimal>(assessLossAdjustRow, cicKey);
@@ -1442,7 +1446,7 @@ namespace RenveFen.Logic
                     {
                         foreach(var ic in cd.CICs)
                         {
-                            string cicKey = GetCICColumnKey(cd.Company, ic);
+                            string cicKey = GetCTCExportCategoryKey(cd.Company, ic);
 
                             decimal d1 = MiscUtils.GetCellValueOrDefault<decimal>(addionalRowSum, cicKey);
                             decimal d2 = MiscUtils.GetCellValueOrDefault<decimal>(assessLossAdjustRow, cicKey);
@@ -1470,7 +1474,7 @@ namespace RenveFen.Logic
 
                     if(data.CICs.Count == 0)
                     {
-                        string cicKey = GetCompanyColumnKey(data.Company);
+                        string cicKey = GetCTCExportCompanyKey(data.Company);
                         // The allocation result replaces the assessable loss, the allocation and
                         // the taxable income for every older-calculation column, undoing the
                         // per-company values set earlier.
@@ -1482,7 +1486,7 @@ namespace RenveFen.Logic
                     {
                         foreach(var ic in data.CICs)
                         {
-                            string cicKey = GetCICColumnKey(data.Company, ic);
+                            string cicKey = GetCTCExportCategoryKey(data.Company, ic);
 
                             assessLossAdjustRow[cicKey] = result.AssessableLoss[cicKey];
 
@@ -1495,7 +1499,7 @@ namespace RenveFen.Logic
             }
 
             var ctckGroup = groups.FilterByCode("CTC_K");
-            var ctckRow = groupToRowList[GroupKey(ctckGroup)][0];
+            var ctckRow = groupToRowList[GetCTCExportGroupKey(ctckGroup)][0];
 
             for(int i = 0; i < companies.Count; i++)
             {
@@ -1504,7 +1508,7 @@ namespace RenveFen.Logic
 
                 if(data.CICs.Count == 0)
                 {
-                    string cicKey = GetCompanyColumnKey(data.Company);
+                    string cicKey = GetCTCExportCompanyKey(data.Company);
                     decimal valueL = 0;
 
                     if(anyIsolated)
@@ -1536,7 +1540,7 @@ namespace RenveFen.Logic
                     decimal temp1 = 0;
                     foreach(var ic in data.CICs)
                     {
-                        string cicKey = GetCICColumnKey(data.Company, ic);
+                        string cicKey = GetCTCExportCategoryKey(data.Company, ic);
                         decimal valueL = 0;
                         if(anyIsolated)
                         {
@@ -1556,7 +1560,7 @@ namespace RenveFen.Logic
 
                     foreach(var ic in data.CICs)
                     {
-                        string cicKey = GetCICColumnKey(data.Company, ic);
+                        string cicKey = GetCTCExportCategoryKey(data.Company, ic);
                         decimal valueL = 0;
                         if(anyIsolated)
                         {
@@ -1605,8 +1609,8 @@ namespace RenveFen.Logic
                     continue;
                 }
 
-                var row = groupToRowList[GroupKey(gp)][0];
-                var rowList = groupToRowList[GroupKey(gp)].Skip(1).ToList();
+                var row = groupToRowList[GetCTCExportGroupKey(gp)][0];
+                var rowList = groupToRowList[GetCTCExportGroupKey(gp)].Skip(1).ToList();
 
                 if(rowList.Count == 0)
                 {
@@ -1620,7 +1624,7 @@ namespace RenveFen.Logic
 
                     if(marketData.CICs.Count == 0)
                     {
-                        string cicKey = GetCompanyColumnKey(marketData.Company);
+                        string cicKey = GetCTCExportCompanyKey(marketData.Company);
                         // A company column keeps its existing header value only when every sub-row
                         // is empty there; once any sub-row has a value, the header becomes the sum
                         // of the sub-rows alone. For example, header 50 with sub-rows 10 and empty
@@ -1641,7 +1645,7 @@ namespace RenveFen.Logic
                     {
                         foreach(var ic in marketData.CICs)
                         {
-                            string cicKey = GetCICColumnKey(marketData.Company, ic);
+                            string cicKey = GetCTCExportCategoryKey(marketData.Company, ic);
                             // Starting from null leaves the header cell untouched when no sub-row
                             // has a value for this category, so a DBNull written earlier is kept.
                             decimal? total = null;
@@ -1665,9 +1669,9 @@ namespace RenveFen.Logic
             }
 
             var RESTTaxableIncomeGroup = groups.FilterByCode("CTC_M");
-            DataRow RESTaxableIncomeRow = groupToRowList[GroupKey(RESTTaxableIncomeGroup)][0];
+            DataRow RESTaxableIncomeRow = groupToRowList[GetCTCExportGroupKey(RESTTaxableIncomeGroup)][0];
             var RESChargeableIncomeGroup = groups.FilterByCode("CTC_N");
-            DataRow RESChargeableIncomeRow = groupToRowList[GroupKey(RESChargeableIncomeGroup)][0];
+            DataRow RESChargeableIncomeRow = groupToRowList[GetCTCExportGroupKey(RESChargeableIncomeGroup)][0];
 
             for(int i = 0; i < companies.Count; i++)
             {
@@ -1676,7 +1680,7 @@ namespace RenveFen.Logic
 
                 if(data.CICs.Count == 0)
                 {
-                    string cicKey = GetCompanyColumnKey(data.Company);
+                    string cicKey = GetCTCExportCompanyKey(data.Company);
                     decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(ctckRow, cicKey);
                     decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(RESTaxableIncomeRow, cicKey);
                     decimal num1 = valueL + valueM;
@@ -1686,7 +1690,7 @@ namespace RenveFen.Logic
                 {
                     foreach(var ic in data.CICs)
                     {
-                        string cicKey = GetCICColumnKey(data.Company, ic);
+                        string cicKey = GetCTCExportCategoryKey(data.Company, ic);
                         decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(ctckRow, cicKey);
                         decimal valueM = MiscUtils.GetCellValueOrDefault<decimal>(RESTaxableIncomeRow, cicKey);
                         decimal num1 = valueL + valueM;
@@ -1703,7 +1707,7 @@ namespace RenveFen.Logic
                     continue;
                 }
 
-                var rowsToConvert = groupToRowList[GroupKey(gp)];
+                var rowsToConvert = groupToRowList[GetCTCExportGroupKey(gp)];
                 for(int i = 0; i < rowsToConvert.Count; i++)
                 {
                     // Row 0 of CTC_V holds tax rates as percentages, not amounts, so it is neither
@@ -1721,7 +1725,7 @@ namespace RenveFen.Logic
 
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(marketData.Company);
+                            string cicKey = GetCTCExportCompanyKey(marketData.Company);
                             decimal? value = MiscUtils.GetCellValue<decimal>(row, cicKey);
                             if(value != null)
                             {
@@ -1733,7 +1737,7 @@ namespace RenveFen.Logic
                         {
                             foreach(var ic in marketData.CICs)
                             {
-                                string cicKey = GetCICColumnKey(marketData.Company, ic);
+                                string cicKey = GetCTCExportCategoryKey(marketData.Company, ic);
                                 decimal? value = MiscUtils.GetCellValue<decimal>(row, cicKey);
                                 if(value != null)
                                 {
@@ -1757,7 +1761,7 @@ namespace RenveFen.Logic
                     continue;
                 }
 
-                var rows = groupToRowList[GroupKey(gp)];
+                var rows = groupToRowList[GetCTCExportGroupKey(gp)];
                 for(int i = 0; i < rows.Count; i++)
                 {
                     // Row 0 of CTC_V is a rate row, so adding its cells would give a sum of
@@ -1779,7 +1783,7 @@ namespace RenveFen.Logic
 
                         if(marketData.CICs.Count == 0)
                         {
-                            string cicKey = GetCompanyColumnKey(marketData.Company);
+                            string cicKey = GetCTCExportCompanyKey(marketData.Company);
 
                             decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(row, cicKey);
                             decimal valueM2 = MiscUtils.GetCellValueOrDefault<decimal>(row, "Total");
@@ -1796,7 +1800,7 @@ namespace RenveFen.Logic
                         {
                             foreach(var ic in marketData.CICs)
                             {
-                                string cicKey = GetCICColumnKey(marketData.Company, ic);
+                                string cicKey = GetCTCExportCategoryKey(marketData.Company, ic);
 
                                 decimal valueL = MiscUtils.GetCellValueOrDefault<decimal>(row, cicKey);
                                 decimal valueM2 = MiscUtils.GetCellValueOrDefault<decimal>(row, "Total");

@@ -63,8 +63,8 @@ namespace RenveFen.Logic
 
             bool hasGroupCBCAvailable = false;
 
-            WaitOperationUpdate waitOperationUpdate = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
-            WaitOperationMeasuredTask measuredTask = WaitOperationUpdateChannel.CreateMeasuredTask("Combined CTC Progress:", companies.Count);
+            WaitOperationUpdateChannel waitOperationUpdate = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
+            MeasuredWaitOperationTask measuredTask = WaitOperationUpdateChannel.CreateMeasuredTask("Combined CTC Progress:", companies.Count);
 
             await waitOperationUpdate.SendUpdateAsync(measuredTask);
 
@@ -613,10 +613,10 @@ namespace RenveFen.Logic
                                 // Both lookups use index [0] of the group's rows, so the CTC_O and
                                 // CTC_GroupCapexAdjustment groups must be present in dataTableData
                                 // with a main row whenever capex breakdowns are returned.
-                                DataRow capexAdjustmentRow = dataTableData[groupCode_O.GetGroupTitle()][0];
+                                DataRow capexAdjustmentRow = dataTableData[GetCTCExportTemplateGroupKey(groupCode_O)][0];
 
                                 var groupCode_GroupCapexAdjustment = ctcTemplateGroups.FilterByCode("CTC_GroupCapexAdjustment");
-                                DataRow companyCapexAllowableRow = dataTableData[groupCode_GroupCapexAdjustment.GetGroupTitle()][0];
+                                DataRow companyCapexAllowableRow = dataTableData[GetCTCExportTemplateGroupKey(groupCode_GroupCapexAdjustment)][0];
 
                                 var capexAdjustmentValue = capexAdjustmentRow.GetCellValueOrDefault<decimal>("Total"); 
                                 var companyAllowableValue = companyCapexAllowableRow.GetCellValueOrDefault<decimal>("Total"); 
@@ -644,13 +644,13 @@ namespace RenveFen.Logic
                             if (groupCode == "CTC_W" || groupCode == "CTC_S" || groupCode == "CTC_J")
                             {
                                 var groupTaxIncomeAdjustmentCalcGroup = ctcTemplateGroups.FilterByCode("CTC_W");
-                                DataRow groupTaxIncomeAdjustmentRow = dataTableData[groupTaxIncomeAdjustmentCalcGroup.GetGroupTitle()][0];
+                                DataRow groupTaxIncomeAdjustmentRow = dataTableData[GetCTCExportTemplateGroupKey(groupTaxIncomeAdjustmentCalcGroup)][0];
                                 
                                 var companySectionDCalcGroup = ctcTemplateGroups.FilterByCode("CTC_S");
-                                DataRow companySectionDRow = dataTableData[companySectionDCalcGroup.GetGroupTitle()][0];
+                                DataRow companySectionDRow = dataTableData[GetCTCExportTemplateGroupKey(companySectionDCalcGroup)][0];
 
                                 var companyAllowableLoss = ctcTemplateGroups.FilterByCode("CTC_J");
-                                DataRow companyAllowableLossRow = dataTableData[companyAllowableLoss.GetGroupTitle()][0];
+                                DataRow companyAllowableLossRow = dataTableData[GetCTCExportTemplateGroupKey(companyAllowableLoss)][0];
                                             
                                 var groupTaxIncomeAdjustment = groupTaxIncomeAdjustmentRow.GetCellValueOrDefault<decimal>("Total"); 
                                 var companySectionD = companySectionDRow.GetCellValueOrDefault<decimal>("Total"); 
@@ -801,7 +801,7 @@ namespace RenveFen.Logic
                                                         DataColumn companyCapexColumn = null;
 
                                                         var groupCapexAdjustmentGroup = ctcTemplateGroups.FilterByCode("CTC_GroupCapexAdjustment");
-                                                        DataRow groupCapexAdjustmentRow = dataTableData[groupCapexAdjustmentGroup.GetGroupTitle()][0];
+                                                        DataRow groupCapexAdjustmentRow = dataTableData[GetCTCExportTemplateGroupKey(groupCapexAdjustmentGroup)][0];
 
                                                         if (!currentCompanyGroupCTCData.IsDesignatedEntity)
                                                         {

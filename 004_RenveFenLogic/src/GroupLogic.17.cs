@@ -20,6 +20,9 @@ using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Extensions;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
+using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 
 
 namespace RenveFen.Logic
@@ -41,7 +44,7 @@ namespace RenveFen.Logic
 
             // With no used income type there is nothing to lay out, so an empty report comes back.
             // Later code reads incomeTypes[0], which depends on this early return.
-            var incomeTypes = companyData.GetUsedIncomeTypes();
+            var incomeTypes = GetUsedIncomeTypes(companyData);
             if (incomeTypes.Count == 0)
                 return new CombinedRTC(report, showCapex);
 
@@ -382,7 +385,7 @@ namespace RenveFen.Logic
 
                         // Value is always present here because categories with a null IsRefined
                         // were skipped just above.
-                        var incomeType = cic.GetIncomeType().Value;
+                        var incomeType = GlobalLogic.GetIncomeType(cic).Value;
                         var columnGroup = incomeTypeColumnGroupLists[incomeType][$"{incomeType}::{data.Company.CompanyID}"];
 
                         String columnName = $"{data.Company.CompanyID}::{cic.CompanyIncomeCategoryID}";
@@ -468,7 +471,7 @@ namespace RenveFen.Logic
                 var linkGroupsByIncomeType = new Dictionary<RTCLogic.RTCIncomeType, Reporting.Group>();
                 foreach (var incomeType in incomeTypes)
                 {
-                    linkGroupsByIncomeType[incomeType] = sectionsByIncomeType[incomeType].AddChildByCode<Reporting.Group>(cgd.GroupCode, cgd.DisplayText, cgd);
+                    linkGroupsByIncomeType[incomeType] = GetOrAddTRRTCChild<Reporting.Group>(sectionsByIncomeType[incomeType], cgd.GroupCode, cgd.DisplayText, new object[] { cgd });
                 }
 
                 foreach (var data in companyData)
@@ -492,7 +495,7 @@ namespace RenveFen.Logic
                             if (cic.IsRefined == null)
                                 continue;
 
-                            var incomeType = cic.GetIncomeType().Value;
+                            var incomeType = GlobalLogic.GetIncomeType(cic).Value;
                             var columnName = $"{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                             var column = incomeTypeColumnGroupLists[incomeType].GetColumn(columnName);
                             var pivotData = linkGroupsByIncomeType[incomeType][column];
@@ -510,7 +513,7 @@ namespace RenveFen.Logic
                                     var rtcItem = data.RTCItems.FilterGroupLevelIncomeCategoryItem(calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
                                     // Every SetValue in this method passes the company's inclusion
                                     // percentage and the matching Total cell along with the value.
-                                    pivotData.SetValue(rtcItem.CalculationValue, company.InclusionPercentage, pivotDataTotal);
+                                    AddTRRTCInclusionValue(pivotData, rtcItem.CalculationValue, company.InclusionPercentage, pivotDataTotal);
                                 }
                                 else if (calculationGroup.GroupCode == "RTC_L")
                                 {
@@ -518,12 +521,12 @@ namespace RenveFen.Logic
                                     // description joined with a newline, so that text must match
                                     // the key used when the capex was worked out.
                                     var value = capexData[incomeType].Section367EGroupValue[companyAndCICDesc];
-                                    pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                    AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                 }
                                 else if (calculationGroup.GroupCode == "RTC_M")
                                 {
                                     var value = capexData[incomeType].Section367FGroupValue[companyAndCICDesc];
-                                    pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                    AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                 }
                             }
                             else
@@ -539,7 +542,7 @@ namespace RenveFen.Logic
                             if (cic.IsRefined == null)
                                 continue;
 
-                            var incomeType = cic.GetIncomeType().Value;
+                            var incomeType = GlobalLogic.GetIncomeType(cic).Value;
                             var columnName = $"{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                             var column = incomeTypeColumnGroupLists[incomeType].GetColumn(columnName);
                             var pivotData = linkGroupsByIncomeType[incomeType][column];
@@ -549,7 +552,7 @@ namespace RenveFen.Logic
                             var pivotDataTotal = linkGroupsByIncomeType[incomeType][columnTotal];
 
                             var rtcItem = data.RTCItems.FilterGroupLevelIncomeCategoryItem(calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
-                            pivotData.SetValue(rtcItem.CalculationValue, company.InclusionPercentage, pivotDataTotal);
+                            AddTRRTCInclusionValue(pivotData, rtcItem.CalculationValue, company.InclusionPercentage, pivotDataTotal);
                         }
                     }
 
@@ -582,8 +585,8 @@ namespace RenveFen.Logic
                                     foreach (var incomeType in incomeTypes)
                                     {
                                         var columnPreNameTotal = "Minimum percentage";
-                                        var columnPreNameCodeTotal = CreateReportCodeString(calculationGroup.GroupCode, columnPreNameTotal, sequenceOffset);
-                                        minimumPercentageLinkGroupsByIncomeType[incomeType] = linkGroupsByIncomeType[incomeType].AddChildByCode<Reporting.Item>(columnPreNameCodeTotal, columnPreNameTotal, columnPreNameTotal);
+                                        var columnPreNameCodeTotal = FormatTRRTCItemName(calculationGroup.GroupCode, columnPreNameTotal, sequenceOffset);
+                                        minimumPercentageLinkGroupsByIncomeType[incomeType] = GetOrAddTRRTCChild<Reporting.Item>(linkGroupsByIncomeType[incomeType], columnPreNameCodeTotal, columnPreNameTotal, new object[] { columnPreNameTotal });
                                     }
 
                                     foreach (var incomeType in incomeTypes)
@@ -602,8 +605,8 @@ namespace RenveFen.Logic
                                     foreach (var incomeType in incomeTypes)
                                     {
                                         var columnPreNameTotal = "Less transitional credit";
-                                        var columnPreNameCodeTotal = CreateReportCodeString(calculationGroup.GroupCode, columnPreNameTotal, sequenceOffset);
-                                        transitionalCreditLinkGroupsByIncomeType[incomeType] = linkGroupsByIncomeType[incomeType].AddChildByCode<Reporting.Item>(columnPreNameCodeTotal, columnPreNameTotal, columnPreNameTotal);
+                                        var columnPreNameCodeTotal = FormatTRRTCItemName(calculationGroup.GroupCode, columnPreNameTotal, sequenceOffset);
+                                        transitionalCreditLinkGroupsByIncomeType[incomeType] = GetOrAddTRRTCChild<Reporting.Item>(linkGroupsByIncomeType[incomeType], columnPreNameCodeTotal, columnPreNameTotal, new object[] { columnPreNameTotal });
                                     }
                                     foreach (var incomeType in incomeTypes)
                                     {
@@ -624,7 +627,7 @@ namespace RenveFen.Logic
 
                             foreach (var incomeType in incomeTypes)
                             {
-                                var sequenceCode = CreateReportCodeString(calculationGroup.GroupCode, calculatedItem.DisplayText, sequenceOffset);
+                                var sequenceCode = FormatTRRTCItemName(calculationGroup.GroupCode, calculatedItem.DisplayText, sequenceOffset);
 
                                 var displayText = calculatedItem.DisplayText;
                                 // With consolidated capex, RTC_K items 1 to 7 get fixed captions
@@ -648,7 +651,7 @@ namespace RenveFen.Logic
                                         displayText = "Closing capex";
                                 }
 
-                                itemsByIncomeType[incomeType] = linkGroupsByIncomeType[incomeType].AddChildByCode<Reporting.Item>(sequenceCode, displayText, calculatedItem, displayText);
+                                itemsByIncomeType[incomeType] = GetOrAddTRRTCChild<Reporting.Item>(linkGroupsByIncomeType[incomeType], sequenceCode, displayText, new object[] { calculatedItem, displayText });
 
                             }
 
@@ -658,7 +661,7 @@ namespace RenveFen.Logic
                                 if (cic.IsRefined == null)
                                     continue;
 
-                                var incomeType = cic.GetIncomeType().Value;
+                                var incomeType = GlobalLogic.GetIncomeType(cic).Value;
                                 var columnName = $"{cic.CompanyID}::{cic.CompanyIncomeCategoryID}";
                                 var column = incomeTypeColumnGroupLists[incomeType].GetColumn(columnName);
                                 var pivotData = itemsByIncomeType[incomeType][column];
@@ -679,17 +682,17 @@ namespace RenveFen.Logic
                                         if (calculatedItem.Sequence < 6)
                                         {
                                             var value = data.RTCItems.FilterDetailItem(calculationGroup.CalculationGroupID, calculatedItem.CalculationItemID, cic.CompanyIncomeCategoryID);
-                                            pivotData.SetValue(value.CalculationValue, company.InclusionPercentage, pivotDataTotal);
+                                            AddTRRTCInclusionValue(pivotData, value.CalculationValue, company.InclusionPercentage, pivotDataTotal);
                                         }
                                         else if (calculatedItem.Sequence == 6)
                                         {
                                             var value = capexData[incomeType].CapexUtilised[companyAndCICDesc];
-                                            pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                            AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                         }
                                         else if (calculatedItem.Sequence == 7)
                                         {
                                             var value = capexData[incomeType].ClosingCapex[companyAndCICDesc];
-                                            pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                            AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                         }
                                     }
                                     else
@@ -702,7 +705,7 @@ namespace RenveFen.Logic
                                     if (cic.HasMiningIncome && cic.MineNumber > 0)
                                     {
                                         var value = capexData[incomeType].Section367EItemValue[companyAndCICDesc];
-                                        pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                        AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                     }
                                     else
                                     {
@@ -714,7 +717,7 @@ namespace RenveFen.Logic
                                     if (cic.HasMiningIncome && cic.MineNumber > 0)
                                     {
                                         var value = capexData[incomeType].Section367FItemValue[companyAndCICDesc];
-                                        pivotData.SetValue(value, company.InclusionPercentage, pivotDataTotal);
+                                        AddTRRTCInclusionValue(pivotData, value, company.InclusionPercentage, pivotDataTotal);
                                     }
                                     else
                                     {
@@ -724,7 +727,7 @@ namespace RenveFen.Logic
                                 else
                                 {
                                     var rtcItem2 = data.RTCItems.FilterDetailItem(calculationGroup.CalculationGroupID, calculatedItem.CalculationItemID, cic.CompanyIncomeCategoryID);
-                                    pivotData.SetValue(rtcItem2.CalculationValue, company.InclusionPercentage, pivotDataTotal);
+                                    AddTRRTCInclusionValue(pivotData, rtcItem2.CalculationValue, company.InclusionPercentage, pivotDataTotal);
                                 }
                             }
                         }
@@ -738,10 +741,10 @@ namespace RenveFen.Logic
             IEnumerable<Reporting.Section> combinedSection = incomeTypeSectionLists[incomeTypes[0]];
             foreach (var incomeType in incomeTypes.Skip(1))
             {
-                combinedSection = combinedSection.Zip(incomeTypeSectionLists[incomeType], (left, right) => ReportingHelper.Merge(left, right, DefaultCompareColumnGroups, DefaultCompareColumns, DefaultCompareGroups, DefaultCompareItems));
+                combinedSection = combinedSection.Zip(incomeTypeSectionLists[incomeType], (left, right) => ReportingHelper.Merge(left, right, CompareRTCColumnGroups, CompareRTCColumns, CompareRTCGroups, CompareRTCItems));
             }
             
-            combinedSection.ForEach(alt.AddSection);
+            combinedSection.ToList().ForEach(alt.AddSection);
 
             string rk1 = "RTC_A";
             string rk2 = "RTC_C";

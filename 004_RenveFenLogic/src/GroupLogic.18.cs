@@ -12,6 +12,9 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Reporting;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
+using ColumnList = RenveFen.Data.Grid.ColumnList;
+using Column = RenveFen.Logic.Reporting.Column;
+using Group = RenveFen.Framework.Model.Entities.Group;
 
 namespace RenveFen.Logic
 {
@@ -52,7 +55,7 @@ namespace RenveFen.Logic
             bool someCbcData = false;
 
             WaitOperationUpdateChannel channel = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
-            WaitOperationTask repTask = WaitOperationUpdateChannel.CreateMeasuredTask("Combined RTC Progress:", companies.Count);
+            var repTask = WaitOperationUpdateChannel.CreateMeasuredTask("Combined RTC Progress:", companies.Count);
             await channel.SendUpdateAsync(repTask);
 
             // Processes one company at a time on the shared context and sends a progress update
@@ -63,7 +66,7 @@ namespace RenveFen.Logic
                 Company company = companies[i];
                 await channel.SendUpdateAsync(repTask.UpdateTask("Processing: " + company.CompanyName, i));
 
-                CompanyGroupRTCData data = await GetRTCGroupDataForCompany(db, company, taxYear.StartDate, taxPeriod.EndDate);
+                CompanyGroupRTCData data = await GetRTCGroupDataForCompanyV2(db, company, taxYear.StartDate, taxPeriod.EndDate);
 
                 allGroupData.Add(data);
 
@@ -100,13 +103,13 @@ namespace RenveFen.Logic
 
             // The combined table is built from all gathered company data. The "CRTC" alternative
             // must exist in its report.
-            crtc = await CreateCombinedRTCTable(db, taxPeriod, templateGroups, allGroupData, currentUserID);
+            crtc = await CreateCombinedRTCTable(db, taxPeriod, allGroupData, templateGroups, currentUserID);
             Alternative alt = crtc.Report.Alternatives["CRTC"];
             Dictionary<RTCLogic.RTCIncomeType, Dictionary<int, bool>> showCapex = crtc.ShowCapex;
 
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             parameters["ShowCapex"] = showCapex;
-            parameters["DecimalPlaces"] = GlobalLogic.GetDecimalPlaces(db);
+            parameters["DecimalPlaces"] = await GlobalLogic.GetDecimalPlaces(db);
             parameters["DesignatedEntityCompanyId"] = designatedEntityCompanyId;
 
             Data.CalcType calcType = new Data.CalcType { Value = "Group_Combined_RTC", NumberFormat = await GlobalLogic.CreateNumberFormat(db), PercentageFormat = await GlobalLogic.CreatePercentageFormat(db), ExchangeRateFormat = await GlobalLogic.CreateExchangeRateFormat(db) };
@@ -159,11 +162,11 @@ namespace RenveFen.Logic
 
             columnList.AddColumn<string>(
                 i++, "Item", groupSpacer,
-                columnTypes: Data.Grid.Column.ColumnTypes.None,
+                type: Data.Grid.Column.ColumnTypes.None,
                 allowFilter: true,
                 sortMode: DataGridViewColumnSortMode.NotSortable,
-                minimumWidth: 50,
-                minimumCharacters: 10);
+                baseWidth: 50,
+                minWidth: 10);
 
             // A spacer column goes in only when the income type changes between consecutive column
             // groups. No spacer comes before the first type, so with types A, A, B the layout is
@@ -178,11 +181,11 @@ namespace RenveFen.Logic
                 {
                     columnList.AddColumn<string>(
                         i++, indicator + "::Spacer", 25,
-                        columnTypes: Data.Grid.Column.ColumnTypes.Blank,
+                        type: Data.Grid.Column.ColumnTypes.Blank,
                         sortMode: DataGridViewColumnSortMode.NotSortable,
-                        minimumWidth: 25,
-                        minimumCharacters: 25,
-                        tag: "blank");
+                        baseWidth: 25,
+                        minWidth: 25,
+                        image: "blank");
 
                     currentIncomeType = indicator;
                 }
@@ -197,10 +200,10 @@ namespace RenveFen.Logic
                     {
                         columnList.AddColumn<decimal>(
                             i++, column.Code, 70,
-                            columnTypes: Data.Grid.Column.ColumnTypes.None,
+                            type: Data.Grid.Column.ColumnTypes.None,
                             sortMode: DataGridViewColumnSortMode.NotSortable,
-                            minimumWidth: 50,
-                            minimumCharacters: 10);
+                            baseWidth: 50,
+                            minWidth: 10);
                     }
                     else
                     {
@@ -216,11 +219,11 @@ namespace RenveFen.Logic
 
                         columnList.AddColumn<decimal>(
                             i++, column.Code, 70,
-                            columnTypes: Data.Grid.Column.ColumnTypes.None,
+                            type: Data.Grid.Column.ColumnTypes.None,
                             sortMode: DataGridViewColumnSortMode.NotSortable,
-                            minimumWidth: 50,
-                            minimumCharacters: 10,
-                            metaData: metaData);
+                            baseWidth: 50,
+                            minWidth: 10,
+                            children: metaData);
                     }
                 }
             }
@@ -236,7 +239,7 @@ namespace RenveFen.Logic
                 columnList.ColumnIndex("Item"),
                 string.Format("Combined Royalty Tax Calculation [{0} - Ending: {1}]", group.GroupName, taxPeriod.EndDate.ToString("d MMM yyyy")),
                 StyleName.Bold14,
-                length: columnList.Count);
+                spanColumns: columnList.Count);
 
             j = 0;
             rows.AddRow(j++,
@@ -259,7 +262,7 @@ namespace RenveFen.Logic
                 headingCells.AddCell<string>(
                     columnList.ColumnIndex(first.Code), incomeType.ToString(),
                     StyleName.Bold11_Border_Center,
-                    length: columnGroups.IndexOf(last) - columnGroups.IndexOf(first) + 1);
+                    spanColumns: columnGroups.IndexOf(last) - columnGroups.IndexOf(first) + 1);
             }
 
             rows.AddRow(j++,

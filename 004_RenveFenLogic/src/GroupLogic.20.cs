@@ -11,6 +11,8 @@ using RenveFen.Logic.Calculations.Global;
 using RenveFen.Utilities;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using TRYear = RenveFen.Framework.Model.Entities.TRYear;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 
 namespace RenveFen.Logic
 {
@@ -62,7 +64,7 @@ namespace RenveFen.Logic
                 // A template with this exact name must exist. The result is dereferenced directly.
                 var tmpTemplate = DatabaseSelector.SelectTemplateByName(db, "Royalty Current Tax Calculation");
                 var tmpTemplateGroups = DatabaseSelector.SelectTemplateGroupsByTemplate(db, tmpTemplate.TemplateID);
-                var combinedTRRTC = await CreateCombinedTRRTCTable(db, trYear, tmpTemplateGroups, royaltyCompanyData, currentUserID);
+                var combinedTRRTC = await CreateCombinedTRRTCTable(db, trYear, royaltyCompanyData, tmpTemplateGroups, currentUserID);
                 // This path through the royalty report must exist. Each lookup is dereferenced
                 // without a null check.
                 var dataTableRoyalty = combinedTRRTC.Report.Alternatives["CTRRTC"].GetSection("RTC_J").GetChild("RTC_J").GetChildByName("Royalty net expense");
@@ -75,7 +77,7 @@ namespace RenveFen.Logic
                     var cd = companyData[i];
                     foreach (var dir in directionValues)
                     {
-                        var fcId = ToFCId(dir);
+                        var fcId = GetTRPartCode(dir);
                         for (int j = 0; j < cd.CICs.Count; j++)
                         {
                             var cic = cd.CICs[j];
@@ -90,7 +92,7 @@ namespace RenveFen.Logic
                                 var biString = $"{dir}::{cd.Company.CompanyID}::{cic.CompanyIncomeCategoryID}";
                                 var tmpColumn = dataTableRoyalty.ColumnGroups.GetColumn(biString);
                                 var value = dataTableRoyalty[tmpColumn].GetValue<decimal>();
-                                var key = GetCompanyColumn(fcId, cd.Company, cic);
+                                var key = GetCTCCategoryTotalKey(fcId, cd.Company, cic);
                                 // The net expense is stored with its sign flipped. For example,
                                 // -1000 becomes 1000, which is then converted at the average LC to
                                 // FC rate.
@@ -116,7 +118,7 @@ namespace RenveFen.Logic
             // table is laid out.
             foreach (var fcId in fcIds)
             {
-                var totalColumn = GetTotalColumn(fcId);
+                var totalColumn = GetCTCTotalKey(fcId);
                 groupRoyaltyCtcTable.Columns.Add(totalColumn, typeof(decimal));
             }
             groupRoyaltyCtcTable.Columns.Add("Sequence", typeof(int));
@@ -125,7 +127,7 @@ namespace RenveFen.Logic
                 CompanyGroupTRCTCData co = companyData[i];
                 foreach (var fcId in fcIds)
                 {
-                    string coColumn = GetCompanyColumn(fcId, co.Company);
+                    string coColumn = GetCTCCompanyTotalKey(fcId, co.Company);
                     groupRoyaltyCtcTable.Columns.Add(coColumn, typeof(decimal));
                 }
             }
@@ -138,7 +140,7 @@ namespace RenveFen.Logic
             ctcTable.Columns.Add("Sequence", typeof(int));
             foreach (var fcId in fcIds)
             {
-                var totalColumn = GetTotalColumn(fcId);
+                var totalColumn = GetCTCTotalKey(fcId);
                 ctcTable.Columns.Add(totalColumn, typeof(decimal));
                 for (int i = 0; i < companyData.Count; i++)
                 {
@@ -148,7 +150,7 @@ namespace RenveFen.Logic
                     // CICs.Count == 0 to choose between these two column shapes.
                     if (co.CICs.Count == 0) // If no CICs
                     {
-                        var coColumn = new DataColumn(GetCompanyColumn(fcId, co.Company), typeof(decimal));
+                        var coColumn = new DataColumn(GetCTCCompanyTotalKey(fcId, co.Company), typeof(decimal));
                         coColumn.ExtendedProperties.Add("CompanyId", co.Company.CompanyID);
                         coColumn.ExtendedProperties.Add("IncomeCategoryId", 0);
                         coColumn.ExtendedProperties.Add("MineNo", 0);
@@ -160,7 +162,7 @@ namespace RenveFen.Logic
                         for (int j = 0; j < co.CICs.Count; j++)
                         {
                             var cic = co.CICs[j];
-                            var basicCoColumn = new DataColumn(GetCompanyColumn(fcId, co.Company, cic), typeof(decimal));
+                            var basicCoColumn = new DataColumn(GetCTCCategoryTotalKey(fcId, co.Company, cic), typeof(decimal));
                             basicCoColumn.ExtendedProperties.Add("CompanyId", co.Company.CompanyID);
                             basicCoColumn.ExtendedProperties.Add("IncomeCategoryId", cic.CompanyIncomeCategoryID);
                             // MineNo stays 0 unless the category has mining income.
@@ -209,7 +211,7 @@ namespace RenveFen.Logic
                 var dataRows = new List<DataRow>();
                 // The first row in each list is always the group row, and item rows follow in key
                 // order. Later steps rely on index [0] and on fixed item positions.
-                templateToDataRow[GetTemplateKey(x)] = dataRows;
+                templateToDataRow[GetCTCGroupKey(x)] = dataRows;
                 var row = ctcTable.NewRow();
 
                 var itemText = x.DisplayText;
@@ -248,7 +250,7 @@ namespace RenveFen.Logic
                 {
                     // Totals start at zero and are summed only in the final pass, after currency
                     // conversion.
-                    row[GetTotalColumn(fcId)] = 0;
+                    row[GetCTCTotalKey(fcId)] = 0;
                 }
 
                 // This loops over companyData.Count but also reads companies[j], which again
@@ -273,12 +275,12 @@ namespace RenveFen.Logic
                             for (int k = 0; k < cd.CICs.Count; k++)
                             {
                                 var cic = cd.CICs[k];
-                                string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                 if (cic.IsRefined != null)
                                 {
                                     var bvItem = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
 
-                                    object value = GetMoneyByFunctionalCurrency(fcId, bvItem.NewFCCalculationValue, bvItem.FCCalculationValue, co);
+                                    object value = GetCTCInclusionSectionValue(fcId, bvItem.NewFCCalculationValue, bvItem.FCCalculationValue, co);
                                     row[coItemColumn] = value ?? 0;
                                 }
                                 else
@@ -291,9 +293,9 @@ namespace RenveFen.Logic
                         {
                             if (cd.CICs.Count == 0) // If no CICs
                             {
-                                var totalColumn = GetCompanyColumn(fcId, co);
+                                var totalColumn = GetCTCCompanyTotalKey(fcId, co);
                                 var gi = EnumerableFilter.FilterGroupLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID);
-                                object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                 row[totalColumn] = value ?? 0;
                             }
                             else
@@ -301,12 +303,12 @@ namespace RenveFen.Logic
                                 for (int k = 0; k < cd.CICs.Count; k++)
                                 {
                                     var cic = cd.CICs[k];
-                                    string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                    string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                     // Categories with mining income are left blank in group G.
                                     if (!cic.HasMiningIncome) // Except Group "G" when mining income is present.
                                     {
                                         var gi = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
-                                        object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                        object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                         row[coItemColumn] = value ?? 0;
                                     }
                                     else
@@ -321,7 +323,7 @@ namespace RenveFen.Logic
                             for (int k = 0; k < cd.CICs.Count; k++)
                             {
                                 var cic = cd.CICs[k];
-                                string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                 // Mining groups are filled only for categories with mining income
                                 // and a mine number above 0. Group P cells for those categories
                                 // are left unset here, because the capex step fills them.
@@ -330,7 +332,7 @@ namespace RenveFen.Logic
                                     if (calculationGroup.GroupCode != "CTC_P") // Except group "P" when gold  mining income is present
                                     {
                                         var gi = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
-                                        object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                        object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                         row[coItemColumn] = value ?? 0;
                                     }
                                 }
@@ -344,9 +346,9 @@ namespace RenveFen.Logic
                         {
                             if (cd.CICs.Count == 0) // If no CICs
                             {
-                                var totalColumn = GetCompanyColumn(fcId, co);
+                                var totalColumn = GetCTCCompanyTotalKey(fcId, co);
                                 var gi = EnumerableFilter.FilterGroupLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID);
-                                object value = GetFirstRate(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
+                                object value = GetCTCSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
 
                                 // CreatedByUserID 0 marks a rate nobody entered. In that case the
                                 // tax period rate from the calculation is used.
@@ -361,9 +363,9 @@ namespace RenveFen.Logic
                                 for (int k = 0; k < cd.CICs.Count; k++)
                                 {
                                     var cic = cd.CICs[k];
-                                    string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                    string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                     var gi = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
-                                    object value = GetFirstRate(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
+                                    object value = GetCTCSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
 
                                     // Non-gold categories always show the entered tax rate. A
                                     // per-category rate overrides the period rate only when a user
@@ -388,9 +390,9 @@ namespace RenveFen.Logic
                         {
                             if (cd.CICs.Count == 0) // If no CICs
                             {
-                                var totalColumn = GetCompanyColumn(fcId, co);
+                                var totalColumn = GetCTCCompanyTotalKey(fcId, co);
                                 var gi = EnumerableFilter.FilterGroupLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID);
-                                var value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                var value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                 row[totalColumn] = value ?? 0;
                             }
                             else
@@ -398,9 +400,9 @@ namespace RenveFen.Logic
                                 // Tax payable is a company total, so it is written only to the
                                 // column of the first income category.
                                 var cic = cd.CICs.FirstOrDefault();
-                                var totalColumn = GetCompanyColumn(fcId, co, cic);
+                                var totalColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                 var gi = EnumerableFilter.FilterGroupLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID);
-                                var value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                var value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                 row[totalColumn] = value ?? 0;
                             }
                         }
@@ -408,11 +410,11 @@ namespace RenveFen.Logic
                         {
                             if (cd.CICs.Count == 0) // If no CICs
                             {
-                                var totalColumn = GetCompanyColumn(fcId, co);
+                                var totalColumn = GetCTCCompanyTotalKey(fcId, co);
 
                                 // This item is not an income category specific item. It is safe to apply total value parameters
                                 var gi = EnumerableFilter.FilterGroupLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID);
-                                var value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                var value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                 row[totalColumn] = value ?? 0;
                             }
                             else
@@ -420,7 +422,7 @@ namespace RenveFen.Logic
                                 for (int k = 0; k < cd.CICs.Count; k++)
                                 {
                                     var cic = cd.CICs[k];
-                                    string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                    string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                     var gi = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, cic.CompanyIncomeCategoryID);
 
                                     // By default use new values. If DB value is null (Exempt income or user chose not to override calc), use calculation values (system generated).
@@ -434,7 +436,7 @@ namespace RenveFen.Logic
                                         newValue = gi.NewCalculationValue;
                                     }
 
-                                    var value = GetMoneyByFunctionalCurrency(fcId, newValue, calcValue, co);
+                                    var value = GetCTCInclusionSectionValue(fcId, newValue, calcValue, co);
                                     row[coItemColumn] = value ?? 0;
                                 }
                             }
@@ -462,7 +464,7 @@ namespace RenveFen.Logic
                     if (calculationItems.Count != 0)
                     {
                         // This index becomes part of the group T keys. Sequence 2 also adds a
-                        // "Group royalty adjustment" row with key ItemDataKey(1), and items after
+                        // "Group royalty adjustment" row with key GetCTCRoyaltyAdjustmentKey(1), and items after
                         // 2 switch to index 2. Together these fix the row positions read later as
                         // groupTRows[2] and [3].
                         var groupCodeIndex = 0;
@@ -481,8 +483,8 @@ namespace RenveFen.Logic
                                 case "CTC_T":
                                     if (i.Sequence == 2)
                                     {
-                                        itemKey = ItemDataKey(1);
-                                        GetGSRARowItem(groupForSequence, itemKey, "Group royalty adjustment", 0, ref ctcTable);
+                                        itemKey = GetCTCRoyaltyAdjustmentKey(1);
+                                        AddCTCRowIfMissing(groupForSequence, itemKey, "Group royalty adjustment", 0, ctcTable);
                                     }
                                     if (i.Sequence > 2)
                                     {
@@ -493,34 +495,34 @@ namespace RenveFen.Logic
                                     // sequence.
                                     if (i.Sequence > 3)
                                     {
-                                        itemKey = ItemDataKey(groupCodeIndex, i.Sequence, i.DisplayText);
+                                        itemKey = GetCTCItemKey(groupCodeIndex, i.Sequence, i.DisplayText);
                                         break;
                                     }
                                     var ti = EnumerableFilter.FilterBySequence(templateItems, i.Sequence);
-                                    itemKey = ItemDataKey(groupCodeIndex, i.Sequence, ti.DisplayText);
+                                    itemKey = GetCTCItemKey(groupCodeIndex, i.Sequence, ti.DisplayText);
                                     break;
                                 case "CTC_P":
                                 case "CTC_V":
-                                    itemKey = ItemDataKey(0, i.Sequence, i.DisplayText);
+                                    itemKey = GetCTCItemKey(0, i.Sequence, i.DisplayText);
                                     break;
                             }
                             if (calculationGroup.GroupCode == "CTC_T")
                             {
                                 if (i.Sequence > 3)
                                 {
-                                    GetGSRARowItem(groupForSequence, itemKey, i.DisplayText, i.Sequence, ref ctcTable);
+                                    AddCTCRowIfMissing(groupForSequence, itemKey, i.DisplayText, i.Sequence, ctcTable);
                                 }
                                 else
                                 {
                                     var ti = EnumerableFilter.FilterBySequence(templateItems, i.Sequence);
-                                    GetGSRARowItem(groupForSequence, itemKey, ti.DisplayText, i.Sequence, ref ctcTable);
+                                    AddCTCRowIfMissing(groupForSequence, itemKey, ti.DisplayText, i.Sequence, ctcTable);
                                 }
                             }
                             else
                             {
-                                GetGSRARowItem(groupForSequence, itemKey, i.DisplayText, i.Sequence, ref ctcTable);
+                                AddCTCRowIfMissing(groupForSequence, itemKey, i.DisplayText, i.Sequence, ctcTable);
                             }
-                            // GetGSRARowItem is expected to have added a row under itemKey.
+                            // AddCTCRowIfMissing is expected to have added a row under itemKey.
                             // Otherwise this indexer throws.
                             var srow = groupForSequence[itemKey];
                             // For designated entities the "identify value" rows only carry a value
@@ -541,9 +543,9 @@ namespace RenveFen.Logic
                                 {
                                     if (calculationGroup.GroupCode != "CTC_T" && isMiningGroup == false && calculationGroup.GroupCode != "CTC_V")
                                     {
-                                        var coItemColumn = GetCompanyColumn(fcId, co);
+                                        var coItemColumn = GetCTCCompanyTotalKey(fcId, co);
                                         var gi = EnumerableFilter.FilterItemLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, i.CalculationItemID);
-                                        object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                        object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
 
                                         // A null value leaves the cell untouched, not zero. This
                                         // matters for the nullable sums further down.
@@ -558,13 +560,13 @@ namespace RenveFen.Logic
                                 {
                                     var cic = cd.CICs[k];
 
-                                    string coItemColumn = GetCompanyColumn(fcId, co, cic);
+                                    string coItemColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                     if (calculationGroup.GroupCode == "CTC_T") // If Group T
                                     {
                                         if (cic.IsRefined != null)
                                         {
                                             var gi = EnumerableFilter.FilterDetailItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, i.CalculationItemID, cic.CompanyIncomeCategoryID);
-                                            object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                            object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
 
                                             if (value != null)
                                             {
@@ -581,7 +583,7 @@ namespace RenveFen.Logic
                                         if (cic.HasMiningIncome && cic.MineNumber > 0)
                                         {
                                             var gi = EnumerableFilter.FilterDetailItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, i.CalculationItemID, cic.CompanyIncomeCategoryID);
-                                            object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                            object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
 
                                             if (value != null)
                                             {
@@ -603,7 +605,7 @@ namespace RenveFen.Logic
                                             // instead of as money.
                                             if (i.Sequence == 2) // If sequence 2, this is the entered rate info.
                                             {
-                                                object value = GetFirstRate(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
+                                                object value = GetCTCSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue);
                                                 if (value != null)
                                                 {
                                                     srow[coItemColumn] = value;
@@ -611,7 +613,7 @@ namespace RenveFen.Logic
                                             }
                                             else
                                             {
-                                                object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                                object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
                                                 if (value != null)
                                                 {
                                                     srow[coItemColumn] = value;
@@ -630,7 +632,7 @@ namespace RenveFen.Logic
                                         if (k == 0) // Only process as total value
                                         {
                                             var gi = EnumerableFilter.FilterItemLevelTotalItem(cd.TRCTCItems, calculationGroup.CalculationGroupID, i.CalculationItemID);
-                                            object value = GetMoneyByFunctionalCurrency(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
+                                            object value = GetCTCInclusionSectionValue(fcId, gi.NewFCCalculationValue, gi.FCCalculationValue, co);
 
                                             if (value != null)
                                             {
@@ -657,7 +659,7 @@ namespace RenveFen.Logic
                                             newValue = gi.NewCalculationValue;
                                         }
 
-                                        object value = GetMoneyByFunctionalCurrency(fcId, newValue, calcValue, co);
+                                        object value = GetCTCInclusionSectionValue(fcId, newValue, calcValue, co);
 
                                         if (value != null)
                                         {
@@ -675,48 +677,48 @@ namespace RenveFen.Logic
             // Process calculations
             var groupW = EnumerableFilter.FilterByCode(templateGroups, "CTC_W");
             var groupJ = EnumerableFilter.FilterByCode(templateGroups, "CTC_J");
-            DataRow taxableIncomeRow = templateToDataRow[GetTemplateKey(groupJ)][0];
+            DataRow taxableIncomeRow = templateToDataRow[GetCTCGroupKey(groupJ)][0];
             var sGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_S");
             DataRow sRow = null;
             // Group S exists only when an isolated category or gold mining income is present.
             // Otherwise sRow stays null, and it is read only under the same conditions.
             if (anyIsolated || anyMiningIncomeExists)
             {
-                sRow = templateToDataRow[GetTemplateKey(sGroup)][0];
+                sRow = templateToDataRow[GetCTCGroupKey(sGroup)][0];
             }
             var groupV = EnumerableFilter.FilterByCode(templateGroups, "CTC_V");
-            DataRow groupVRow = templateToDataRow[GetTemplateKey(groupV)][0];
+            DataRow groupVRow = templateToDataRow[GetCTCGroupKey(groupV)][0];
             var groupQ = EnumerableFilter.FilterByCode(templateGroups, "CTC_Q");
             DataRow groupQRow = null;
             if (isMiningCTC)
             {
-                groupQRow = templateToDataRow[GetTemplateKey(groupQ)][0];
+                groupQRow = templateToDataRow[GetCTCGroupKey(groupQ)][0];
             }
             var groupR = EnumerableFilter.FilterByCode(templateGroups, "CTC_R");
             DataRow groupRRow = null;
             if (isMiningCTC)
             {
-                groupRRow = templateToDataRow[GetTemplateKey(groupR)][0];
+                groupRRow = templateToDataRow[GetCTCGroupKey(groupR)][0];
             }
             var capexAdjGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_F");
-            DataRow capexAdjRow = templateToDataRow[GetTemplateKey(capexAdjGroup)][0];
+            DataRow capexAdjRow = templateToDataRow[GetCTCGroupKey(capexAdjGroup)][0];
             var gGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_G");
-            DataRow totalBeforeTaxLossRow = templateToDataRow[GetTemplateKey(gGroup)][0];
+            DataRow totalBeforeTaxLossRow = templateToDataRow[GetCTCGroupKey(gGroup)][0];
             var hGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_H");
-            DataRow totalTaxLossRow = templateToDataRow[GetTemplateKey(hGroup)][0];
+            DataRow totalTaxLossRow = templateToDataRow[GetCTCGroupKey(hGroup)][0];
             var iGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_I");
-            DataRow taxableIncomeAfterTaxLossRow = templateToDataRow[GetTemplateKey(iGroup)][0];
+            DataRow taxableIncomeAfterTaxLossRow = templateToDataRow[GetCTCGroupKey(iGroup)][0];
             var oGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_O");
-            DataRow etaRow = templateToDataRow.TryGetValue(GetTemplateKey(oGroup), out var etaRows) ? etaRows[0] : null;
+            DataRow etaRow = templateToDataRow.TryGetValue(GetCTCGroupKey(oGroup), out var etaRows) ? etaRows[0] : null;
             var assessableLossReallocatedGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_AssessableLossReallocated");
-            DataRow assessableLossReallocatedRow = templateToDataRow[GetTemplateKey(assessableLossReallocatedGroup)][0];
+            DataRow assessableLossReallocatedRow = templateToDataRow[GetCTCGroupKey(assessableLossReallocatedGroup)][0];
             var gcaGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_GroupCapexAdjustment");
-            DataRow groupCapexAdjustmentRow = templateToDataRow[GetTemplateKey(gcaGroup)][0];
+            DataRow groupCapexAdjustmentRow = templateToDataRow[GetCTCGroupKey(gcaGroup)][0];
             var arrGroup = EnumerableFilter.FilterByCode(templateGroups, "CTC_AssessableLossRecognised");
-            DataRow assessableLossRecognisedRow = templateToDataRow[GetTemplateKey(arrGroup)][0];
+            DataRow assessableLossRecognisedRow = templateToDataRow[GetCTCGroupKey(arrGroup)][0];
 
             // Capital loss group
-            DataRow clRow = templateToDataRow.TryGetValue(GetTemplateKey(groupW), out List<DataRow> clRows) ? clRows[0] : null;
+            DataRow clRow = templateToDataRow.TryGetValue(GetCTCGroupKey(groupW), out List<DataRow> clRows) ? clRows[0] : null;
 
             foreach (var fcId in fcIds)
             {
@@ -726,7 +728,7 @@ namespace RenveFen.Logic
                     CompanyGroupTRCTCData tb = companyData[i];
                     if (tb.CICs.Count == 0)
                     {
-                        var totalColumn = GetCompanyColumn(fcId, co);
+                        var totalColumn = GetCTCCompanyTotalKey(fcId, co);
 
                         decimal fValue = capexAdjRow.GetCellValueOrDefault<decimal>(totalColumn);
                         decimal bValue = totalBeforeTaxLossRow.GetCellValueOrDefault<decimal>(totalColumn);
@@ -758,7 +760,7 @@ namespace RenveFen.Logic
                         for (int j = 0; j < tb.CICs.Count; j++)
                         {
                             var cic = tb.CICs[j];
-                            string companyColumn = GetCompanyColumn(fcId, co, cic);
+                            string companyColumn = GetCTCCategoryTotalKey(fcId, co, cic);
 
                             decimal fValue = capexAdjRow.GetCellValueOrDefault<decimal>(companyColumn);
                             decimal bValue = totalBeforeTaxLossRow.GetCellValueOrDefault<decimal>(companyColumn);
@@ -790,7 +792,7 @@ namespace RenveFen.Logic
             {
                 // Group T rows holding the designated entity royalty reduction and the included royalty.
                 var groupT = EnumerableFilter.FilterByCode(templateGroups, "CTC_T");
-                var groupTRows = templateToDataRow[GetTemplateKey(groupT)];
+                var groupTRows = templateToDataRow[GetCTCGroupKey(groupT)];
                 // Index 2 is the reduction row and index 3 is the included-royalty row, based on
                 // the group T key order set up earlier.
                 var groupTRowAfterReducation = groupTRows[2];
@@ -810,7 +812,7 @@ namespace RenveFen.Logic
                                 var incomeCategory = cd.CICs[j];
                                 if (incomeCategory.IsRefined != null)
                                 {
-                                    string coColumn = GetCompanyColumn(fcId, co, incomeCategory);
+                                    string coColumn = GetCTCCategoryTotalKey(fcId, co, incomeCategory);
                                     // Example: a royalty of 1000 with InclusionPercentage 60 gives
                                     // 600. With a reduction of 450, the adjustment is 150.
                                     decimal includedDesignatedEntityRoyalty = desigCompanyRoyaltyInfo[coColumn] * (cd.Company.InclusionPercentage / 100m);
@@ -836,12 +838,12 @@ namespace RenveFen.Logic
                 }
 
                 var groupU = EnumerableFilter.FilterByCode(templateGroups, "CTC_U");
-                var groupURow = templateToDataRow[GetTemplateKey(groupU)][0];
+                var groupURow = templateToDataRow[GetCTCGroupKey(groupU)][0];
                 if (anyMiningIncomeExists)
                 {
                     // The W row is read again here, because its earlier lookup returned null when
                     // group W was absent.
-                    clRow = templateToDataRow[GetTemplateKey(groupW)][0];
+                    clRow = templateToDataRow[GetCTCGroupKey(groupW)][0];
                 }
 
                 // Add the royalty adjustment to the affected rows.
@@ -858,7 +860,7 @@ namespace RenveFen.Logic
                                 var incomeCategory = cd.CICs[j];
                                 if (incomeCategory.IsRefined != null)
                                 {
-                                    string coColumn = GetCompanyColumn(fcId, co, incomeCategory);
+                                    string coColumn = GetCTCCategoryTotalKey(fcId, co, incomeCategory);
                                     var currValue = groupURow.GetCellValueOrDefault<decimal>(coColumn);
                                     groupURow[coColumn] = currValue + desigCompanyRoyaltyCalculation[coColumn];
                                     currValue = capexAdjRow.GetCellValueOrDefault<decimal>(coColumn);
@@ -908,8 +910,8 @@ namespace RenveFen.Logic
                         // Otherwise it starts at zero and adds groups A, B, D, E, H and I.
                         if (data.RoyaltyAvailable)
                         {
-                            miningIncome = royaltyRow.GetCellValueOrDefault<decimal>(GetCompanyColumn("TA", data.Company, incomeCategory));
-                            miningIncomeNew = royaltyRow.GetCellValueOrDefault<decimal>(GetCompanyColumn("TR", data.Company, incomeCategory));
+                            miningIncome = royaltyRow.GetCellValueOrDefault<decimal>(GetCTCCategoryTotalKey("TA", data.Company, incomeCategory));
+                            miningIncomeNew = royaltyRow.GetCellValueOrDefault<decimal>(GetCTCCategoryTotalKey("TR", data.Company, incomeCategory));
                             incomeGroupCodes = new[] { "CTC_B", "CTC_C", "CTC_H", "CTC_I" };
                         }
                         else
@@ -979,7 +981,7 @@ namespace RenveFen.Logic
                 DataRow groupURow = null;
                 if (anyHasRefined)
                 {
-                    groupURow = templateToDataRow[GetTemplateKey(groupU)][0];
+                    groupURow = templateToDataRow[GetCTCGroupKey(groupU)][0];
                 }
 
                 // Capex is calculated together for the companies of a division group.
@@ -1029,24 +1031,24 @@ namespace RenveFen.Logic
                 }
 
                 var groupP = EnumerableFilter.FilterByCode(templateGroups, "CTC_P");
-                var capexRows = templateToDataRow[GetTemplateKey(groupP)];
+                var capexRows = templateToDataRow[GetCTCGroupKey(groupP)];
                 // The seven capex rows are appended to group P in this order. The last two rows
                 // are "Capex utilised" and "Closing capex", which is why they are read at count -
                 // 2 and count - 1.
-                capexRows = AddCapexRowItem(capexRows, "Opening capex", 1);
-                capexRows = AddCapexRowItem(capexRows, "Additions", 2);
-                capexRows = AddCapexRowItem(capexRows, "Other adjustments", 3);
-                capexRows = AddCapexRowItem(capexRows, "Proceeds on capex disposals", 4);
-                capexRows = AddCapexRowItem(capexRows, "Available capex", 5);
-                capexRows = AddCapexRowItem(capexRows, "Capex utilised", 6);
-                capexRows = AddCapexRowItem(capexRows, "Closing capex", 7);
-                templateToDataRow[GetTemplateKey(groupP)] = capexRows;
+                capexRows = MergeCTCSequenceRows(capexRows, "Opening capex", 1);
+                capexRows = MergeCTCSequenceRows(capexRows, "Additions", 2);
+                capexRows = MergeCTCSequenceRows(capexRows, "Other adjustments", 3);
+                capexRows = MergeCTCSequenceRows(capexRows, "Proceeds on capex disposals", 4);
+                capexRows = MergeCTCSequenceRows(capexRows, "Available capex", 5);
+                capexRows = MergeCTCSequenceRows(capexRows, "Capex utilised", 6);
+                capexRows = MergeCTCSequenceRows(capexRows, "Closing capex", 7);
+                templateToDataRow[GetCTCGroupKey(groupP)] = capexRows;
                 int capexRowCount = capexRows.Count;
-                var capexUtilisedRow = templateToDataRow[GetTemplateKey(groupP)][capexRowCount - 2];
-                var closingCapexRow = templateToDataRow[GetTemplateKey(groupP)][capexRowCount - 1];
+                var capexUtilisedRow = templateToDataRow[GetCTCGroupKey(groupP)][capexRowCount - 2];
+                var closingCapexRow = templateToDataRow[GetCTCGroupKey(groupP)][capexRowCount - 1];
                 // Index 1 is the first item row under the Q and R group rows.
-                var groupQItemRow = templateToDataRow[GetTemplateKey(groupQ)][1];
-                var groupRItemRow = templateToDataRow[GetTemplateKey(groupR)][1];
+                var groupQItemRow = templateToDataRow[GetCTCGroupKey(groupQ)][1];
+                var groupRItemRow = templateToDataRow[GetCTCGroupKey(groupR)][1];
 
                 foreach (var fcId in fcIds)
                 {
@@ -1061,16 +1063,16 @@ namespace RenveFen.Logic
                                 var cic = cd.CICs[j];
                                 if (cic.MineTypeID != MineTypeEnum.NonMining)
                                 {
-                                    var coColumn = GetCompanyColumn(fcId, co, cic);
+                                    var coColumn = GetCTCCategoryTotalKey(fcId, co, cic);
                                     // Capex results are keyed by the company name, a newline and
                                     // the category description. These lookups use the same form.
                                     var capexKey = co.CompanyName + "\n" + cic.CategoryDescription;
-                                    capexUtilisedRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCCapexUtilised[capexKey], capexData.FCCapexUtilised[capexKey], co);
-                                    closingCapexRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCClosingCapex[capexKey], capexData.FCClosingCapex[capexKey], co);
-                                    groupQRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCSection367EGroupValue[capexKey], capexData.FCSection367EGroupValue[capexKey], co);
-                                    groupQItemRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCSection367EItemValue[capexKey], capexData.FCSection367EItemValue[capexKey], co);
-                                    groupRRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCSection367FGroupValue[capexKey], capexData.FCSection367FGroupValue[capexKey], co);
-                                    groupRItemRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, capexDataNew.FCSection367FItemValue[capexKey], capexData.FCSection367FItemValue[capexKey], co);
+                                    capexUtilisedRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCCapexUtilised[capexKey], capexData.FCCapexUtilised[capexKey], co);
+                                    closingCapexRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCClosingCapex[capexKey], capexData.FCClosingCapex[capexKey], co);
+                                    groupQRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCSection367EGroupValue[capexKey], capexData.FCSection367EGroupValue[capexKey], co);
+                                    groupQItemRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCSection367EItemValue[capexKey], capexData.FCSection367EItemValue[capexKey], co);
+                                    groupRRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCSection367FGroupValue[capexKey], capexData.FCSection367FGroupValue[capexKey], co);
+                                    groupRItemRow[coColumn] = GetCTCInclusionSectionValue(fcId, capexDataNew.FCSection367FItemValue[capexKey], capexData.FCSection367FItemValue[capexKey], co);
                                 }
                             }
                         }
@@ -1081,8 +1083,8 @@ namespace RenveFen.Logic
             if (anyMiningIncomeExists)
             {
                 // Gold mining tax rates.
-                var revenueRow = templateToDataRow[GetTemplateKey(groupV)][1];
-                var ratioRow = templateToDataRow[GetTemplateKey(groupV)][2];
+                var revenueRow = templateToDataRow[GetCTCGroupKey(groupV)][1];
+                var ratioRow = templateToDataRow[GetCTCGroupKey(groupV)][2];
                 var goldMiningData = new CalculationLogic.GoldMiningCalcData();
                 goldMiningData.SetIncomeCategories(companyData.Where(cd => cd.CICs.Count > 0).SelectMany(cd => cd.CICs).Distinct());
                 var goldMiningDataNew = new CalculationLogic.GoldMiningCalcData();
@@ -1095,14 +1097,14 @@ namespace RenveFen.Logic
                         if (incomeCategory.MineTypeID == MineTypeEnum.RsaGold)
                         {
                             var incomeCategoryID = incomeCategory.CompanyIncomeCategoryID;
-                            var taColumn = GetCompanyColumn("TA", groupData.Company, incomeCategory);
+                            var taColumn = GetCTCCategoryTotalKey("TA", groupData.Company, incomeCategory);
                             goldMiningData.Profit[incomeCategoryID] = clRow.GetCellValueOrDefault<decimal>(taColumn);
                             goldMiningData.Revenue[incomeCategoryID] = revenueRow.GetCellValueOrDefault<decimal>(taColumn);
                             // At most one rate per category is allowed, because SingleOrDefault
                             // throws on duplicates. A missing rate gives 0.
                             goldMiningData.GoldMiningTaxrate[incomeCategoryID] = groupData.CICRates.SingleOrDefault(rate => rate.CompanyIncomeCategoryID == incomeCategory.CompanyIncomeCategoryID)?.GoldMiningTaxRate ?? decimal.Zero;
 
-                            var trColumn = GetCompanyColumn("TR", groupData.Company, incomeCategory);
+                            var trColumn = GetCTCCategoryTotalKey("TR", groupData.Company, incomeCategory);
                             goldMiningDataNew.Profit[incomeCategoryID] = clRow.GetCellValueOrDefault<decimal>(trColumn);
                             goldMiningDataNew.Revenue[incomeCategoryID] = revenueRow.GetCellValueOrDefault<decimal>(trColumn);
                             goldMiningDataNew.GoldMiningTaxrate[incomeCategoryID] = groupData.CICRates.SingleOrDefault(rate => rate.CompanyIncomeCategoryID == incomeCategory.CompanyIncomeCategoryID)?.GoldMiningTaxRate ?? decimal.Zero;
@@ -1127,9 +1129,9 @@ namespace RenveFen.Logic
                                 var cic = cd.CICs[j];
                                 if (cic.MineTypeID == MineTypeEnum.RsaGold)
                                 {
-                                    var coColumn = GetCompanyColumn(fcId, co, cic);
-                                    groupVRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, goldMiningInfoNew.TaxRatePerIncomeCategory[cic.CompanyIncomeCategoryID], goldMiningInfo.TaxRatePerIncomeCategory[cic.CompanyIncomeCategoryID], co);
-                                    ratioRow[coColumn] = GetMoneyByFunctionalCurrency(fcId, goldMiningInfoNew.RatioPerIncomeCategory[cic.CompanyIncomeCategoryID], goldMiningInfo.RatioPerIncomeCategory[cic.CompanyIncomeCategoryID], co);
+                                    var coColumn = GetCTCCategoryTotalKey(fcId, co, cic);
+                                    groupVRow[coColumn] = GetCTCInclusionSectionValue(fcId, goldMiningInfoNew.TaxRatePerIncomeCategory[cic.CompanyIncomeCategoryID], goldMiningInfo.TaxRatePerIncomeCategory[cic.CompanyIncomeCategoryID], co);
+                                    ratioRow[coColumn] = GetCTCInclusionSectionValue(fcId, goldMiningInfoNew.RatioPerIncomeCategory[cic.CompanyIncomeCategoryID], goldMiningInfo.RatioPerIncomeCategory[cic.CompanyIncomeCategoryID], co);
                                 }
                             }
                         }
@@ -1148,7 +1150,7 @@ namespace RenveFen.Logic
                         return y;
                     }))
                     .ToList();
-                if (templateToDataRow.TryGetValue(GetTemplateKey(breakdownGroup), out var breakdownRows))
+                if (templateToDataRow.TryGetValue(GetCTCGroupKey(breakdownGroup), out var breakdownRows))
                 {
                     // The breakdown row whose first cell is "Y" holds the designated rate.
                     var designatedRateRow = breakdownRows.SingleOrDefault(x => x.ItemArray[0].ToString() == "Y");
@@ -1166,8 +1168,8 @@ namespace RenveFen.Logic
                                     var targetCompany = companies.Single(c => c.CompanyID == targetIncomeCategory.Company.CompanyID);
                                     foreach (var fcId in fcIds)
                                     {
-                                        var targetColumn = GetCompanyColumn(fcId, targetCompany, targetIncomeCategory);
-                                        var designatedColumn = GetCompanyColumn(fcId, designatedData.Company, cic);
+                                        var targetColumn = GetCTCCategoryTotalKey(fcId, targetCompany, targetIncomeCategory);
+                                        var designatedColumn = GetCTCCategoryTotalKey(fcId, designatedData.Company, cic);
                                         // This direct cast requires a decimal in the designated
                                         // column. A DBNull there throws.
                                         var taxRate = (decimal)designatedRateRow[designatedColumn];
@@ -1190,7 +1192,7 @@ namespace RenveFen.Logic
             if (anyMiningIncomeExists)
             {
                 // Gold mining assessable loss allocation.
-                var lossAllocationRow = templateToDataRow[GetTemplateKey(sGroup)][1];
+                var lossAllocationRow = templateToDataRow[GetCTCGroupKey(sGroup)][1];
                 var lossAllocationData = new CalculationLogic.GoldMiningLossAllocationData<string>();
                 var lossAllocationDataNew = new CalculationLogic.GoldMiningLossAllocationData<string>();
                 var lossColumns = new List<string>();
@@ -1203,15 +1205,15 @@ namespace RenveFen.Logic
                     {
                         if (groupData.CICs.Count == 0)
                         {
-                            lossColumns.Add(GetCompanyColumn("TA", groupData.Company));
-                            lossColumnsNew.Add(GetCompanyColumn("TR", groupData.Company));
+                            lossColumns.Add(GetCTCCompanyTotalKey("TA", groupData.Company));
+                            lossColumnsNew.Add(GetCTCCompanyTotalKey("TR", groupData.Company));
                         }
                         else
                         {
                             foreach (var incomeCategory in groupData.CICs)
                             {
-                                lossColumns.Add(GetCompanyColumn("TA", groupData.Company, incomeCategory));
-                                lossColumnsNew.Add(GetCompanyColumn("TR", groupData.Company, incomeCategory));
+                                lossColumns.Add(GetCTCCategoryTotalKey("TA", groupData.Company, incomeCategory));
+                                lossColumnsNew.Add(GetCTCCategoryTotalKey("TR", groupData.Company, incomeCategory));
                             }
                         }
                     }
@@ -1236,15 +1238,15 @@ namespace RenveFen.Logic
                     {
                         if (groupData.CICs.Count == 0)
                         {
-                            SetLossAllocationValues(lossAllocationData, GetCompanyColumn("TA", groupData.Company));
-                            SetLossAllocationValues(lossAllocationDataNew, GetCompanyColumn("TR", groupData.Company));
+                            SetLossAllocationValues(lossAllocationData, GetCTCCompanyTotalKey("TA", groupData.Company));
+                            SetLossAllocationValues(lossAllocationDataNew, GetCTCCompanyTotalKey("TR", groupData.Company));
                         }
                         else
                         {
                             foreach (var incomeCategory in groupData.CICs)
                             {
-                                SetLossAllocationValues(lossAllocationData, GetCompanyColumn("TA", groupData.Company, incomeCategory));
-                                SetLossAllocationValues(lossAllocationDataNew, GetCompanyColumn("TR", groupData.Company, incomeCategory));
+                                SetLossAllocationValues(lossAllocationData, GetCTCCategoryTotalKey("TA", groupData.Company, incomeCategory));
+                                SetLossAllocationValues(lossAllocationDataNew, GetCTCCategoryTotalKey("TR", groupData.Company, incomeCategory));
                             }
                         }
                     }
@@ -1263,22 +1265,22 @@ namespace RenveFen.Logic
                         }
 
                         var lossResultColumns = cd.CICs.Count == 0
-                            ? new List<string> { GetCompanyColumn(fcId, cd.Company) }
-                            : cd.CICs.Select(ic => GetCompanyColumn(fcId, cd.Company, ic)).ToList();
+                            ? new List<string> { GetCTCCompanyTotalKey(fcId, cd.Company) }
+                            : cd.CICs.Select(ic => GetCTCCategoryTotalKey(fcId, cd.Company, ic)).ToList();
                         foreach (var column in lossResultColumns)
                         {
-                            sRow[column] = GetFirstRate(fcId, lossAllocationResultNew.AssessableLoss[column], lossAllocationResult.AssessableLoss[column]);
-                            lossAllocationRow[column] = GetFirstRate(fcId, lossAllocationResultNew.LossAllocation[column], lossAllocationResult.LossAllocation[column]);
+                            sRow[column] = GetCTCSectionValue(fcId, lossAllocationResultNew.AssessableLoss[column], lossAllocationResult.AssessableLoss[column]);
+                            lossAllocationRow[column] = GetCTCSectionValue(fcId, lossAllocationResultNew.LossAllocation[column], lossAllocationResult.LossAllocation[column]);
                             // This overwrites taxable income with the income after loss
                             // allocation, which is what the tax step reads next.
-                            taxableIncomeRow[column] = GetFirstRate(fcId, lossAllocationResultNew.Income[column], lossAllocationResult.Income[column]);
+                            taxableIncomeRow[column] = GetCTCSectionValue(fcId, lossAllocationResultNew.Income[column], lossAllocationResult.Income[column]);
                         }
                     }
                 }
             }
 
             var groupKRow = EnumerableFilter.FilterByCode(templateGroups, "CTC_K");
-            var taxAtTaxRateRow = templateToDataRow[GetTemplateKey(groupKRow)][0];
+            var taxAtTaxRateRow = templateToDataRow[GetCTCGroupKey(groupKRow)][0];
 
             foreach (var fc in fcIds)
             {
@@ -1291,8 +1293,8 @@ namespace RenveFen.Logic
                     {
                         // Tax is always computed from the "TA" and "TR" cells. GetFirstRate then
                         // picks the result that matches the view being written.
-                        var incomeColumn = GetCompanyColumn(fc, cd.Company);
-                        var companyLossColumn = GetCompanyColumn("TA", cd.Company);
+                        var incomeColumn = GetCTCCompanyTotalKey(fc, cd.Company);
+                        var companyLossColumn = GetCTCCompanyTotalKey("TA", cd.Company);
                         decimal lossValue = decimal.Zero;
                         if (anyIsolated)
                         {
@@ -1312,7 +1314,7 @@ namespace RenveFen.Logic
                             taxValue = decimal.Zero;
                         }
 
-                        var companyRoyaltyCaclulationColumn = GetCompanyColumn("TR", cd.Company);
+                        var companyRoyaltyCaclulationColumn = GetCTCCompanyTotalKey("TR", cd.Company);
                         lossValue = decimal.Zero;
                         if (anyIsolated)
                         {
@@ -1327,7 +1329,7 @@ namespace RenveFen.Logic
                             taxValue2 = decimal.Zero;
                         }
 
-                        taxAtTaxRateRow[incomeColumn] = GetFirstRate(fc, taxValue2, taxValue);
+                        taxAtTaxRateRow[incomeColumn] = GetCTCSectionValue(fc, taxValue2, taxValue);
                     }
                     else
                     {
@@ -1337,7 +1339,7 @@ namespace RenveFen.Logic
                         for (int j = 0; j < cd.CICs.Count; j++)
                         {
                             var cic = cd.CICs[j];
-                            var companyLossColumn = GetCompanyColumn("TA", cd.Company, cic);
+                            var companyLossColumn = GetCTCCategoryTotalKey("TA", cd.Company, cic);
                             decimal lossValue = 0;
                             if (anyIsolated)
                             {
@@ -1348,7 +1350,7 @@ namespace RenveFen.Logic
                             aggreatedIncomeValue += incomeValue;
 
 
-                            var companyColumn2 = GetCompanyColumn("TR", cd.Company, cic);
+                            var companyColumn2 = GetCTCCategoryTotalKey("TR", cd.Company, cic);
                             lossValue = decimal.Zero;
                             if (anyIsolated)
                             {
@@ -1362,9 +1364,9 @@ namespace RenveFen.Logic
                         for (int j = 0; j < cd.CICs.Count; j++)
                         {
                             var cic = cd.CICs[j];
-                            var incomeColumn = GetCompanyColumn(fc, cd.Company, cic);
+                            var incomeColumn = GetCTCCategoryTotalKey(fc, cd.Company, cic);
 
-                            var companyLossColumn = GetCompanyColumn("TA", cd.Company, cic);
+                            var companyLossColumn = GetCTCCategoryTotalKey("TA", cd.Company, cic);
                             decimal lossValue = decimal.Zero;
                             if (anyIsolated)
                             {
@@ -1394,7 +1396,7 @@ namespace RenveFen.Logic
                                 }
                             }
 
-                            var companyRoyaltyAdjsutmentColumn = GetCompanyColumn("TR", cd.Company, cic);
+                            var companyRoyaltyAdjsutmentColumn = GetCTCCategoryTotalKey("TR", cd.Company, cic);
                             lossValue = decimal.Zero;
                             if (anyIsolated)
                             {
@@ -1414,7 +1416,7 @@ namespace RenveFen.Logic
                                 }
                             }
 
-                            taxAtTaxRateRow[incomeColumn] = GetFirstRate(fc, taxValue2, taxValue);
+                            taxAtTaxRateRow[incomeColumn] = GetCTCSectionValue(fc, taxValue2, taxValue);
                         }
                     }
                 }
@@ -1435,9 +1437,9 @@ namespace RenveFen.Logic
                     continue;
                 }
 
-                var groupRow = templateToDataRow[GetTemplateKey(x)][0];
+                var groupRow = templateToDataRow[GetCTCGroupKey(x)][0];
 
-                var childRows = templateToDataRow[GetTemplateKey(x)].Skip(1).ToList();
+                var childRows = templateToDataRow[GetCTCGroupKey(x)].Skip(1).ToList();
                 if (childRows.Count == 0)
                 {
                     continue;
@@ -1451,7 +1453,7 @@ namespace RenveFen.Logic
 
                         if (cd.CICs.Count == 0)
                         {
-                            var companyColumn = GetCompanyColumn(fcId, cd.Company);
+                            var companyColumn = GetCTCCompanyTotalKey(fcId, cd.Company);
                             decimal totalAdditionValue = default(decimal);
                             foreach (var childRow in childRows)
                             {
@@ -1464,7 +1466,7 @@ namespace RenveFen.Logic
                         {
                             foreach (var cic in cd.CICs)
                             {
-                                var companyColumn = GetCompanyColumn(fcId, cd.Company, cic);
+                                var companyColumn = GetCTCCategoryTotalKey(fcId, cd.Company, cic);
 
                                 // A nullable sum leaves the group cell untouched when every child
                                 // is blank, so it does not show 0.
@@ -1489,10 +1491,10 @@ namespace RenveFen.Logic
             }
 
             var groupM = EnumerableFilter.FilterByCode(templateGroups, "CTC_M");
-            var taxPayableRow = templateToDataRow[GetTemplateKey(groupM)][0];
+            var taxPayableRow = templateToDataRow[GetCTCGroupKey(groupM)][0];
 
             var groupN = EnumerableFilter.FilterByCode(templateGroups, "CTC_N");
-            var mozTaxAndCreditsRow = templateToDataRow[GetTemplateKey(groupN)][0];
+            var mozTaxAndCreditsRow = templateToDataRow[GetCTCGroupKey(groupN)][0];
 
             foreach (var fcId in fcIds)
             {
@@ -1502,7 +1504,7 @@ namespace RenveFen.Logic
 
                     if (cd.CICs.Count == 0)
                     {
-                        var companyColumn = GetCompanyColumn(fcId, cd.Company);
+                        var companyColumn = GetCTCCompanyTotalKey(fcId, cd.Company);
                         decimal taxAtTaxRate = taxAtTaxRateRow.GetCellValueOrDefault<decimal>(companyColumn);
                         decimal taxPayable = taxPayableRow.GetCellValueOrDefault<decimal>(companyColumn);
                         // Group N is the tax at the tax rate (K) plus tax payable (M). For
@@ -1514,7 +1516,7 @@ namespace RenveFen.Logic
                     {
                         foreach (var cic in cd.CICs)
                         {
-                            var companyColumn = GetCompanyColumn(fcId, cd.Company, cic);
+                            var companyColumn = GetCTCCategoryTotalKey(fcId, cd.Company, cic);
                             decimal taxAtTaxRate = taxAtTaxRateRow.GetCellValueOrDefault<decimal>(companyColumn);
                             decimal taxPayable = taxPayableRow.GetCellValueOrDefault<decimal>(companyColumn);
                             var sumOfTax = taxAtTaxRate + taxPayable;
@@ -1534,7 +1536,7 @@ namespace RenveFen.Logic
                 }
 
                 // Convert company values to the reporting currency.
-                var childRows = templateToDataRow[GetTemplateKey(x)];
+                var childRows = templateToDataRow[GetCTCGroupKey(x)];
                 for (int k = 0; k < childRows.Count; k++)
                 {
                     // The group V row holds rates, not money, so it is not converted.
@@ -1552,7 +1554,7 @@ namespace RenveFen.Logic
 
                             if (cd.CICs.Count == 0)
                             {
-                                var coColumn = GetCompanyColumn(fcId, cd.Company);
+                                var coColumn = GetCTCCompanyTotalKey(fcId, cd.Company);
                                 var currValue = row.GetCellValue<decimal>(coColumn);
                                 if (currValue != null)
                                 {
@@ -1567,7 +1569,7 @@ namespace RenveFen.Logic
                             {
                                 foreach (var incomeCategory in cd.CICs)
                                 {
-                                    var coColumn = GetCompanyColumn(fcId, cd.Company, incomeCategory);
+                                    var coColumn = GetCTCCategoryTotalKey(fcId, cd.Company, incomeCategory);
                                     var currValue = row.GetCellValue<decimal>(coColumn);
                                     if (currValue != null)
                                     {
@@ -1592,7 +1594,7 @@ namespace RenveFen.Logic
                 }
 
                 // Add the company values of each row to its total columns.
-                var childRows = templateToDataRow[GetTemplateKey(x)];
+                var childRows = templateToDataRow[GetCTCGroupKey(x)];
                 for (int k = 0; k < childRows.Count; k++)
                 {
                     if (x.GroupCode == "CTC_V" && k == 0)
@@ -1619,21 +1621,21 @@ namespace RenveFen.Logic
                             CompanyGroupTRCTCData cd = companyData[j];
                             if (cd.CICs.Count == 0)
                             {
-                                var coColumn = GetCompanyColumn(fcId, cd.Company);
+                                var coColumn = GetCTCCompanyTotalKey(fcId, cd.Company);
                                 // Each category column is added to the running total for its view.
                                 // Blank cells count as zero.
                                 var currValue = row.GetCellValueOrDefault<decimal>(coColumn);
-                                var prevValue = row.GetCellValueOrDefault<decimal>(GetTotalColumn(fcId));
-                                row[GetTotalColumn(fcId)] = (prevValue + currValue);
+                                var prevValue = row.GetCellValueOrDefault<decimal>(GetCTCTotalKey(fcId));
+                                row[GetCTCTotalKey(fcId)] = (prevValue + currValue);
                             }
                             else
                             {
                                 foreach (var incomeCategory in cd.CICs)
                                 {
-                                    var coColumn = GetCompanyColumn(fcId, cd.Company, incomeCategory);
+                                    var coColumn = GetCTCCategoryTotalKey(fcId, cd.Company, incomeCategory);
                                     var currValue = row.GetCellValueOrDefault<decimal>(coColumn);
-                                    var prevValue = row.GetCellValueOrDefault<decimal>(GetTotalColumn(fcId));
-                                    row[GetTotalColumn(fcId)] = (prevValue + currValue);
+                                    var prevValue = row.GetCellValueOrDefault<decimal>(GetCTCTotalKey(fcId));
+                                    row[GetCTCTotalKey(fcId)] = (prevValue + currValue);
                                 }
                             }
                         }
@@ -1645,8 +1647,8 @@ namespace RenveFen.Logic
             if (groupQRow != null && groupRRow != null)
             {
                 combinedCaTotal = groupQRow;
-                var qVal = groupQRow.GetCellValueOrDefault<decimal>(GetTotalColumn("TR"));
-                var rVal = groupRRow.GetCellValueOrDefault<decimal>(GetTotalColumn("TR"));
+                var qVal = groupQRow.GetCellValueOrDefault<decimal>(GetCTCTotalKey("TR"));
+                var rVal = groupRRow.GetCellValueOrDefault<decimal>(GetCTCTotalKey("TR"));
                 // The group with the smaller absolute "TR" total is returned. Q wins a tie.
                 if (Math.Abs(rVal) < Math.Abs(qVal))
                 {

@@ -54,7 +54,7 @@ namespace RenveFen.Logic
             WaitOperationUpdateChannel channel = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
             // Progress runs from 0 to the company count. Each update reports the index of the
             // company about to be processed.
-            WaitOperationMeasuredTask task = WaitOperationUpdateChannel.CreateMeasuredTask("Combined TR-CTC Progress:", companies.Count);
+            MeasuredWaitOperationTask task = WaitOperationUpdateChannel.CreateMeasuredTask("Combined TR-CTC Progress:", companies.Count);
             await channel.SendUpdateAsync(task);
 
             for (int i = 0; i < companies.Count; i++)
@@ -178,7 +178,7 @@ namespace RenveFen.Logic
                 foreach (string identifier in new[] { "TR", "TA", "D" })
                 {
                     columns.AddColumn<string>(columnSeq++, $"{identifier}Spacer", 25, Column.ColumnTypes.Blank, 25, 25, null, "blank", null, null, true, null, DataGridViewColumnSortMode.NotSortable);
-                    columns.AddColumn<decimal>(columnSeq++, GetColumnName(identifier), 70, Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
+                    columns.AddColumn<decimal>(columnSeq++, GetCTCTotalKey(identifier), 70, Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable);
 
                     // The company columns must line up with the headings written later. Both walk
                     // companies and companyGroupTRCTCData by the same index, so the two lists must
@@ -203,7 +203,7 @@ namespace RenveFen.Logic
                         // repeats this same split.
                         if (calcData.CICs.Count == 0)
                         {
-                            string columnName = GetColumnName(identifier, calcData.Company);
+                            string columnName = GetCTCCompanyTotalKey(identifier, calcData.Company);
 
                             columns.AddColumn<decimal>(columnSeq++, columnName, 70, Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable, columnIDElement);
                         }
@@ -212,7 +212,7 @@ namespace RenveFen.Logic
                             for (int cicseq = 0; cicseq < calcData.CICs.Count; cicseq++)
                             {
                                 Entities.CompanyIncomeCategory currentCIC = calcData.CICs[cicseq];
-                                string columnName = GetColumnName(identifier, calcData.Company, currentCIC);
+                                string columnName = GetCTCCategoryTotalKey(identifier, calcData.Company, currentCIC);
 
                                 columns.AddColumn<decimal>(columnSeq++, columnName, 70, Column.ColumnTypes.Normal, 50, 10, null, null, null, null, true, null, DataGridViewColumnSortMode.NotSortable, columnIDElement);
                             }
@@ -254,7 +254,7 @@ namespace RenveFen.Logic
 
             foreach (string identifier in new[] { "TR", "TA", "D" })
             {
-                string headingName = GetColumnName(identifier);
+                string headingName = GetCTCTotalKey(identifier);
 
                 string skinnyHeading = string.Empty;
 
@@ -292,7 +292,7 @@ namespace RenveFen.Logic
 
                     if (calcData.CICs.Count == 0)
                     {
-                        headingName = GetColumnName(identifier, calcData.Company);
+                        headingName = GetCTCCompanyTotalKey(identifier, calcData.Company);
                         cells.AddCell<string>(columns.ColumnIndex(headingName), $"{calcData.Company.CompanyName}\nTotal\nDr / (Cr){percentageInfo}", StyleName.ColumnHeading);
                     }
                     else
@@ -300,7 +300,7 @@ namespace RenveFen.Logic
                         for (int cicSeq = 0; cicSeq < calcData.CICs.Count; cicSeq++)
                         {
                             Entities.CompanyIncomeCategory currentCIC = calcData.CICs[cicSeq];
-                            headingName = GetColumnName(identifier, calcData.Company, currentCIC);
+                            headingName = GetCTCCategoryTotalKey(identifier, calcData.Company, currentCIC);
 
                             string goldMiningInformation = string.Empty;
 
@@ -339,7 +339,7 @@ namespace RenveFen.Logic
                     // no column of its own.
                     if (notApplicable[company.CompanyID])
                     {
-                        string columnName = GetColumnName(identifier, company);
+                        string columnName = GetCTCCompanyTotalKey(identifier, company);
                         cells.AddCell<string>(columns.ColumnIndex(columnName), "N/A", StyleName.SmallNotApplicableCenteredNumberText);
                     }
                     else
@@ -348,7 +348,7 @@ namespace RenveFen.Logic
 
                         if (calcData.CICs.Count == 0)
                         {
-                            string columnName = GetColumnName(identifier, company);
+                            string columnName = GetCTCCompanyTotalKey(identifier, company);
                             StyleName yearEndFormat = StyleName.ColumnHeading;
 
                             // A company whose year end falls on a different date than the group
@@ -366,7 +366,7 @@ namespace RenveFen.Logic
                             for (int cicSeq = 0; cicSeq < calcData.CICs.Count; cicSeq++)
                             {
                                 Entities.CompanyIncomeCategory currentCIC = calcData.CICs[cicSeq];
-                                string columnName = GetColumnName(identifier, company, currentCIC);
+                                string columnName = GetCTCCategoryTotalKey(identifier, company, currentCIC);
                                 StyleName yearEndFormat = StyleName.ColumnHeading;
 
                                 if (calcData.TRYear.EndDate.Date != trYear.EndDate.Date)
@@ -393,7 +393,7 @@ namespace RenveFen.Logic
 
                     if (notApplicable[company.CompanyID])
                     {
-                        string columnName = GetColumnName(identifier, company);
+                        string columnName = GetCTCCompanyTotalKey(identifier, company);
                         cells.AddCell<string>(columns.ColumnIndex(columnName), "N/A", StyleName.SmallNotApplicableCenteredNumberText);
                     }
                     else
@@ -404,7 +404,7 @@ namespace RenveFen.Logic
 
                         if (calcData.CICs.Count == 0)
                         {
-                            headingName = GetColumnName(identifier, company);
+                            headingName = GetCTCCompanyTotalKey(identifier, company);
                             // Currency rows show the functional and reporting currency codes for
                             // every applicable column.
                             cells.AddCell<string>(columns.ColumnIndex(headingName), $"FC: {calcData.FunctionalCurrency.CurrencyCode} // RC: {reportingCurrency.CurrencyCode}", StyleName.CurrencyHeading);
@@ -414,7 +414,7 @@ namespace RenveFen.Logic
                             for (int cicSeq = 0; cicSeq < calcData.CICs.Count; cicSeq++)
                             {
                                 Entities.CompanyIncomeCategory currentCIC = calcData.CICs[cicSeq];
-                                headingName = GetColumnName(identifier, company, currentCIC);
+                                headingName = GetCTCCategoryTotalKey(identifier, company, currentCIC);
                                 cells.AddCell<string>(columns.ColumnIndex(headingName), $"FC: {calcData.FunctionalCurrency.CurrencyCode} // RC: {reportingCurrency.CurrencyCode}", StyleName.CurrencyHeading);
                             }
                         }
@@ -546,7 +546,7 @@ namespace RenveFen.Logic
                             {
                                 // Values are rounded to 2 places before the sign test, so a tiny
                                 // negative such as -0.004 stays yellow.
-                                decimal? netProfitAfterTax = firstRow.GetCellValue<decimal>(GetColumnName(identifier));
+                                decimal? netProfitAfterTax = firstRow.GetCellValue<decimal>(GetCTCTotalKey(identifier));
                                 if (netProfitAfterTax != null)
                                 {
                                     if (Math.Round(netProfitAfterTax.Value, 2) < 0)
@@ -565,10 +565,10 @@ namespace RenveFen.Logic
                                 if (totalsRow != null)
                                 {
                                     TemplateGroup templateGroupO = templateGroups.FilterByCode("CTC_O");
-                                    DataRow rowO = rowListsByGroup[GetDictionaryKey(templateGroupO)][0];
+                                    DataRow rowO = rowListsByGroup[GetCTCGroupKey(templateGroupO)][0];
 
                                     TemplateGroup templateGroupGcpa = templateGroups.FilterByCode("CTC_GroupCapexAdjustment");
-                                    DataRow rowGcpa = rowListsByGroup[GetDictionaryKey(templateGroupGcpa)][0];
+                                    DataRow rowGcpa = rowListsByGroup[GetCTCGroupKey(templateGroupGcpa)][0];
 
                                     decimal currentOTrTotal = rowO.GetCellValueOrDefault<decimal>("TRTotal");
                                     decimal currentGcpaTrTotal = rowGcpa.GetCellValueOrDefault<decimal>("TRTotal");
@@ -594,17 +594,17 @@ namespace RenveFen.Logic
                                     TemplateGroup templateGroupW = templateGroups.FilterByCode("CTC_W");
                                     // All three groups must exist in rowListsByGroup and have a
                                     // row. Otherwise the indexer or [0] throws.
-                                    DataRow rowW = rowListsByGroup[GetDictionaryKey(templateGroupW)][0];
+                                    DataRow rowW = rowListsByGroup[GetCTCGroupKey(templateGroupW)][0];
 
                                     TemplateGroup templateGroupS = templateGroups.FilterByCode("CTC_S");
-                                    DataRow rowS = rowListsByGroup[GetDictionaryKey(templateGroupS)][0];
+                                    DataRow rowS = rowListsByGroup[GetCTCGroupKey(templateGroupS)][0];
 
                                     TemplateGroup templateGroupJ = templateGroups.FilterByCode("CTC_J");
-                                    DataRow rowJ = rowListsByGroup[GetDictionaryKey(templateGroupJ)][0];
+                                    DataRow rowJ = rowListsByGroup[GetCTCGroupKey(templateGroupJ)][0];
 
-                                    decimal wValue = rowW.GetCellValueOrDefault<decimal>(GetColumnName(identifier));
-                                    decimal sValue = rowS.GetCellValueOrDefault<decimal>(GetColumnName(identifier));
-                                    decimal jValue = rowJ.GetCellValueOrDefault<decimal>(GetColumnName(identifier));
+                                    decimal wValue = rowW.GetCellValueOrDefault<decimal>(GetCTCTotalKey(identifier));
+                                    decimal sValue = rowS.GetCellValueOrDefault<decimal>(GetCTCTotalKey(identifier));
+                                    decimal jValue = rowJ.GetCellValueOrDefault<decimal>(GetCTCTotalKey(identifier));
 
                                     if (wValue < 0)
                                     {
@@ -630,7 +630,7 @@ namespace RenveFen.Logic
                             // CTC_V has no value in its total column, only per-company cells.
                             if (templateGroupCode != "CTC_V")
                             {
-                                cells.AddCell(columns.ColumnIndex(GetColumnName(identifier)), firstRow[GetColumnName(identifier)], styleName, null, null, CellType.Number);
+                                cells.AddCell(columns.ColumnIndex(GetCTCTotalKey(identifier)), firstRow[GetCTCTotalKey(identifier)], styleName, null, null, CellType.Number);
                             }
 
                             // These groups draw a bottom border on their per-company cells.
@@ -655,7 +655,7 @@ namespace RenveFen.Logic
 
                                     if (calcData.CICs.Count == 0)
                                     {
-                                        string columnName = GetColumnName(identifier, company);
+                                        string columnName = GetCTCCompanyTotalKey(identifier, company);
                                         decimal assessableLoss = firstRow.GetCellValueOrDefault<decimal>(columnName);
                                         styleName = StyleName.SmallCenteredNumber;
 
@@ -685,7 +685,7 @@ namespace RenveFen.Logic
                                             }
 
                                             Entities.CompanyIncomeCategory currentCIC = calcData.CICs[currentCICSeq];
-                                            string columnName = GetColumnName(identifier, company, currentCIC);
+                                            string columnName = GetCTCCategoryTotalKey(identifier, company, currentCIC);
                                             // For CTC_O this value is cast to decimal below, so a
                                             // DBNull there throws.
                                             object data = firstRow[columnName];
@@ -738,7 +738,7 @@ namespace RenveFen.Logic
                                                             DataColumn dataColumn = null;
 
                                                             TemplateGroup templateGroup = templateGroups.FilterByCode("CTC_GroupCapexAdjustment");
-                                                            DataRow castRow = rowListsByGroup[GetDictionaryKey(templateGroup)][0];
+                                                            DataRow castRow = rowListsByGroup[GetCTCGroupKey(templateGroup)][0];
 
                                                             if (!calcData.IsDesignatedEntity)
                                                             {
@@ -861,11 +861,11 @@ namespace RenveFen.Logic
                                     // and row 1 of CTC_V uses the small style.
                                     if (templateGroupCode == "CTC_P" && (sequenceDBValue == 5 || sequenceDBValue == 7))
                                     {
-                                        cells.AddCell(columns.ColumnIndex(GetColumnName(identifier)), currentRow[GetColumnName(identifier)], StyleName.YellowColumnHeadingCenteredNumberPositiveNegative, null, null, CellType.Number);
+                                        cells.AddCell(columns.ColumnIndex(GetCTCTotalKey(identifier)), currentRow[GetCTCTotalKey(identifier)], StyleName.YellowColumnHeadingCenteredNumberPositiveNegative, null, null, CellType.Number);
                                     }
                                     else if (templateGroupCode == "CTC_V" && sequenceDBValue == 1)
                                     {
-                                        cells.AddCell(columns.ColumnIndex(GetColumnName(identifier)), currentRow[GetColumnName(identifier)], StyleName.SmallCenteredNumber, null, null, CellType.Number);
+                                        cells.AddCell(columns.ColumnIndex(GetCTCTotalKey(identifier)), currentRow[GetCTCTotalKey(identifier)], StyleName.SmallCenteredNumber, null, null, CellType.Number);
                                     }
                                     else if (templateGroupCode != "CTC_Gold_Mining_Tax_Rates_Breakdown"
                                         && !(templateGroupCode == "CTC_Income_Tax_Adjustment_Per_Gold_Mine_Breakdown" && currentRow["Item"].ToString() == "Tax rate Y"))
@@ -891,7 +891,7 @@ namespace RenveFen.Logic
 
                                             if (calcData.CICs.Count == 0)
                                             {
-                                                string columnName = GetColumnName(identifier, company);
+                                                string columnName = GetCTCCompanyTotalKey(identifier, company);
                                                 decimal? assessableLoss = currentRow.GetCellValue<decimal>(columnName);
                                                 styleName = StyleName.SmallBorderedCenteredNumber;
 
@@ -938,7 +938,7 @@ namespace RenveFen.Logic
 
                                                     Entities.CompanyIncomeCategory currentCIC = calcData.CICs[currentCICSeq];
 
-                                                    string columnName = GetColumnName(identifier, company, currentCIC);
+                                                    string columnName = GetCTCCategoryTotalKey(identifier, company, currentCIC);
 
                                                     decimal? assessableLoss = currentRow.GetCellValue<decimal>(columnName);
                                                     styleName = StyleName.SmallBorderedCenteredNumber;
