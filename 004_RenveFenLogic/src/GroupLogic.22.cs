@@ -445,7 +445,7 @@ namespace RenveFen.Logic
 
                 // The order of these skip checks does not change the outcome, since any match
                 // skips the whole group. They only decide whether a section appears at all.
-                if (CTCLogic.CanSkipGroupForCombined(templateGroups.FilterByCode(templateGroupCode), hasMiningCompany, sharesFunctionalCurrency, anyIsolated, isRefineryGroup, anyNonDesignatedEntity, isCombined: true))
+                if (CTCLogic.CanSkipGroupForCombined(templateGroups.FilterByCode(templateGroupCode), hasMiningCompany, sharesFunctionalCurrency, anyIsolated, isRefineryGroup, anyNonDesignatedEntity, showCapexForMultipleFCs: true))
                 {
                     continue;
                 }

@@ -191,13 +191,13 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // waits on CreateCombinedCTCXML: its copies GroupLogic.13.cs (listed out: needs CreateCombinedCTCTableNew of GroupLogic.12.cs, which needs CreateCombinedRTCTable of GroupLogic.17.cs, whose royalty figures on CompanyIncomeCategory exist nowhere) and GroupLogicExtended.cs (another program version)
+#if NOT_YET_COMPILING // waits on CreateCombinedCTCXML: GroupLogic.13.cs (listed out) needs five names that exist nowhere (GetDesignatedEntityGoldMiningTaxRateCheck, IsDesignatedEntityAlreadyConsolidated, IsDesignatedEntityCICWithGoldMiningRate, db.SelectUnrefinedCategoriesForCompany, Workbook.Merge) and CreateCombinedCTCTableNew of GroupLogic.12.cs (listed out: CICRate.IsCreatedFromCalc exists nowhere, and it needs CreateCombinedRTCTable of GroupLogic.17.cs, whose royalty figures on CompanyIncomeCategory and CombinedIncomeTaxDesignatedLogic exist nowhere); GroupLogicExtended.cs's copy is of another program version
         public static async Task<string> GetCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             logger.TraceEnter("GetCombinedCTCXML(IRenveFenDbContext, Int32, Int32, Boolean, Int32, Boolean)");
             try
             {
-                (XmlList dataXml, Grid dataGrid) = await CreateCombinedCTCXML(db, groupID, taxPeriodID, showDetail, currentUserID, returnCapexBreakdowns);
+                (XmlList dataXml, Grid dataGrid) = await CreateCombinedCTCXML(db, groupID, taxPeriodID, returnCapexBreakdowns: returnCapexBreakdowns, currentUserID: currentUserID, showDetail: showDetail);
 
                 // Unlike the missing-rate XML, there is no null check here, so the results are
                 // always wrapped and returned.

@@ -29,7 +29,7 @@ namespace RenveFen.Logic
         /// Same "u" wrapper as the current tax view, but the first child is the LocalData part of
         /// the result rather than a group list.
         /// </summary>
-#if NOT_YET_COMPILING // waits on CreateCombinedRTCXML (GroupLogic.18.cs, listed out: needs CreateCombinedRTCTable of GroupLogic.17.cs, whose royalty figures on CompanyIncomeCategory exist nowhere; the GroupLogic.2.cs copy is of another program)
+#if NOT_YET_COMPILING // waits on CreateCombinedRTCXML (GroupLogic.18.cs, listed out: it passes no consolidateCapex and uses AddColumn(allowFilter:)/AddRow(merge:...) of another grid API), which needs CreateCombinedRTCTable of GroupLogic.17.cs (listed out: its royalty reset reads ten CompanyIncomeCategory royalty members and CompanyGroupRTCData.SelectedForSubmission, its group capex step CombinedIncomeTaxDesignatedLogic and CapexData.AvailableCapex, none of which exist); the GroupLogic.2.cs copy is of another program
         public static async Task<string> GetCombinedRTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             var r = await CreateCombinedRTCXML(db, groupID, taxPeriodID, currentUserID);
@@ -44,7 +44,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// Keyed by a tax year ID rather than a tax period ID, unlike the other combined views.
         /// </summary>
-#if NOT_YET_COMPILING // waits on CreateCombinedTRCTCXMLNew, whose only copy GroupLogic.22.cs (listed out) reads db.TemplateGroupBrokenDown and calls CanSkipGroupForCombined(isCombined:), which exist nowhere, and builds on CreateCombinedTRCTCTableNew of GroupLogic.20.cs (listed out), which reads CICRate.EffectiveToDate (nowhere)
+#if NOT_YET_COMPILING // waits on CreateCombinedTRCTCXMLNew, whose only copy GroupLogic.22.cs (listed out) reads db.TemplateGroupBrokenDown, which exists nowhere, and calls CreateCombinedTRCTCTableNew with another signature (calculateTotalsAsRows, flags in another order) than GroupLogic.20.cs's (listed out: it reads CICRate.EffectiveToDate, which exists nowhere)
         public static async Task<string> GetCombinedTRCTCXML(IRenveFenDbContext db, int groupID, int trYearID, int currentUserID)
         {
             (XmlList group, Data.Grid.Grid grid) = await CreateCombinedTRCTCXMLNew(db, groupID, trYearID, currentUserID);
