@@ -154,7 +154,7 @@ namespace RenveFen.Logic
                             savedLinkedItem = otherItem;
                             linkedClosingDT = GetDT(otherItem.ClosingCA, otherItem.ClosingTB, otherItem.ClosingRate);
 
-                            InitHelper.ProxyWithCopyBack(otherItem, (p) => p, (c) =>
+                            InitHelper.ProxyWithCopyBack(otherItem, (p) => DatabaseSelector.TrackDTCItem(db, p.DTCItemID), (c) =>
                             {
                                 // Resetting closing to opening removes the linked item's period
                                 // movement. The journal further down posts that removed movement.

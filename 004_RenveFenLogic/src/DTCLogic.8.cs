@@ -101,7 +101,7 @@ namespace RenveFen.Logic
                         if (canEditItem)
                         {
 
-                            InitHelper.ProxyWithCopyBack(dtItem, db.DTCItem.Add);
+                            InitHelper.ProxyWithCopyBack(dtItem, p => DatabaseSelector.TrackDTCItem(db, p.DTCItemID));
 
                             // Remove auxiliary items for this item (its journal lines carry its
                             // calculation item).
@@ -126,7 +126,7 @@ namespace RenveFen.Logic
                 }
 
                 // The changes affect the header via ChangedDate, note this in the log.
-                LogLogic.LogChange(db.TransactionID, obHeader.Id, lockInfo.UserID, obHeader, e => db.CalcHeader.Add(e));
+                LogLogic.LogChange(db.TransactionID, obHeader.Id, lockInfo.UserID, obHeader, e => db.CalcHeader.Attach(e));
 
                 // Changes are saved before the remap, so the recalculation works on the cleared
                 // journal items and history.

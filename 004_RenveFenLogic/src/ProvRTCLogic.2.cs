@@ -150,7 +150,6 @@ namespace RenveFen.Logic
 
         #region Enhanced Passthrough - RTC Item
 
-#if NOT_YET_COMPILING // waits on UpdateRTCCellValuePassthrough (ProvRTCLogic.cs, wrapped: ProvRTCItem.Value exists nowhere)
         internal static bool UpdateMappedRTCItemValuePassthrough
             (IRenveFenDbContext db, ProvRTCItem item, decimal value, LockInfo lockInfo)
         {
@@ -161,7 +160,6 @@ namespace RenveFen.Logic
 
             return true;
         }
-#endif
 
         internal static bool UpdateMappedTransitionalCreditRefinedPassthrough(IRenveFenDbContext db, ProvRTCGlobalValue provRTCGlobalValue, decimal value, LockInfo lockInfo)
         {

@@ -382,10 +382,10 @@ namespace RenveFen.Logic {
 			var myWorkbookXml = await new RenveFen.Data.Workbook().CopyFrom(workbookContainer);
 
 			var myWorkbookCBCGroupingList
-				= F.Let(() => new XmlList("wgl"), x => myGroupingRows.ForEach(wscbc => x.Add(new RenveFen.Data.WorksheetGrouping().CopyFrom(wscbc))));
+				= F.Let(() => new XmlList("wgl"), x => myGroupingRows.Where(r => !WorkbookUtils.IsSpecialRowEmpty(r)).ToList().ForEach(wscbc => x.Add(new RenveFen.Data.WorksheetGrouping().CopyFrom(wscbc))));
 
 			var myAliasRowsList
-				= F.Let(() => new XmlList("wcl"), x => myAliasRows.ForEach(al => x.Add(new RenveFen.Data.WorksheetCell().CopyFrom(al))));
+				= F.Let(() => new XmlList("wcl"), x => myAliasRows.Where(r => !WorkbookUtils.IsSpecialRowEmpty(r)).ToList().ForEach(al => x.Add(new RenveFen.Data.WorksheetCell().CopyFrom(al))));
 
 			var myGroupsList
 				= F.Let(() => new XmlList("gl"), x => myThisCompanyGroups.ForEach(cg => x.Add(new RenveFen.Data.Group().CopyFrom(cg))));

@@ -62,7 +62,7 @@ namespace RenveFen.Logic.Calculations.Global
                     var companyCurrencies = await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyId);
                     var companyCurrency = companyCurrencies.Where(cci => cci.ChangeLC && cci.StartDate.HasValue).ToList();
 
-                    InitHelper.ProxyWithCopyBack(header, x => db.CalcHeader.Add(x), x => LogLogic.LogChange(db.TransactionID, x.Id, lockInfo.UserID, x));
+                    InitHelper.ProxyWithCopyBack(header, x => db.CalcHeader.Attach(x), x => LogLogic.LogChange(db.TransactionID, x.Id, lockInfo.UserID, x));
 
                     CfcOperations.RollbackIfNeeded(db, header.Id, lockInfo);
 
@@ -73,7 +73,7 @@ namespace RenveFen.Logic.Calculations.Global
 
                     if (matchingCompanyCurrency != null)
                     {
-                        InitHelper.ProxyWithCopyBack(matchingCompanyCurrency, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
+                        InitHelper.ProxyWithCopyBack(matchingCompanyCurrency, x => db.CompanyCurrency.Attach(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
                     }
 
                     // A taxPeriodId of -1 also takes the first-period branch above, and
@@ -96,7 +96,7 @@ namespace RenveFen.Logic.Calculations.Global
                     foreach (var remainingTaxPeriod in remainingTaxPeriods)
                     {
                         var remainingHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, remainingTaxPeriod.TaxPeriodID);
-                        LogLogic.LogChange(db.TransactionID, remainingHeader.Id, lockInfo.UserID, remainingHeader, x => db.CalcHeader.Add(x));
+                        LogLogic.LogChange(db.TransactionID, remainingHeader.Id, lockInfo.UserID, remainingHeader, x => db.CalcHeader.Attach(x));
 
                         // A currency change belongs to a period when it starts on the day after
                         // that period ends, e.g. a period ending 31 March matches a StartDate of 1
@@ -105,7 +105,7 @@ namespace RenveFen.Logic.Calculations.Global
 
                         if (ec != null)
                         {
-                            InitHelper.ProxyWithCopyBack(ec, x => db.CompanyCurrency.Add(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
+                            InitHelper.ProxyWithCopyBack(ec, x => db.CompanyCurrency.Attach(x), x => LogLogic.LogChange(db.TransactionID, x.CompanyCurrencyID, lockInfo.UserID, x));
                         }
                     }
 
