@@ -115,7 +115,7 @@ namespace RenveFen.Logic
 
                             // The edit goes through a proxy with copy-back, so the zeroed values
                             // reach the tracked CTLItem and are saved with it.
-                            InitHelper.ProxyWithCopyBack(taxYearGroupA, db.CreateProxy<CTLItem>,
+                            InitHelper.ProxyWithCopyBack(taxYearGroupA, p => DatabaseSelector.TrackCTLItem(db, p.CTLItemID),
                                 ctlitem => {
                                     ctlitem.Value = decimal.Zero;
                                     ctlitem.FCValue = decimal.Zero;

@@ -108,7 +108,7 @@ namespace RenveFen.Logic
                         if (lastYearValueRTLitem.CreatedByUserID != 0)
                         {
                             lastYearValue = lastYearValueRTLitem.Value;
-                            lastYearValueRTLitem.ProxyWithCopyBack(itl => { itl.Value = 0; return itl; }, itl => itl.Value = lastYearValueRTLitem.Value);
+                            lastYearValueRTLitem.ProxyWithCopyBack(itl => { itl.Value = 0; return DatabaseSelector.TrackRTLItem(db, itl.RTLItemID); }, itl => itl.Value = lastYearValueRTLitem.Value);
                         }
                     }
 

@@ -96,7 +96,7 @@ namespace RenveFen.Logic
             // "Plant Opening".
             if (item.LinkedDTCItemID == dtcItem.DTCItemID)
             {
-              var linkedCalculationItem = DatabaseSelector.SelectCalculationItem(db, item.CalculationItemID);
+              var linkedCalculationItem = DatabaseSelector.TrackCalculationItem(db, item.CalculationItemID);
               var linkedCalculationGroup = DatabaseSelector.SelectCalculationGroup(db, linkedCalculationItem.CalculationGroupID);
               InitHelper.ProxyWithCopyBack(linkedCalculationItem, linked => linked.DisplayText = calcItem.DisplayText + " " + linkedCalculationGroup.DisplayText);
               break;

@@ -48,7 +48,7 @@ namespace RenveFen.Logic
                     LC.CurrencyID, FC.CurrencyID, out Boolean invert);
 
                 //Line 20 - LC OB, Line 25 - FC OB
-                InitHelper.ProxyWithCopyBack(item, i => db.CreateProxy(i), i =>
+                InitHelper.ProxyWithCopyBack(item, i => DatabaseSelector.TrackDTCItem(db, i.DTCItemID), i =>
                 {
                     if (isFC)
                     {
@@ -77,7 +77,7 @@ namespace RenveFen.Logic
                     if (!item.IsNonMonetary)
                         fcOCAValue = exchangeRate.AtOpeningRate(item.OpeningCA, invert);
                     fcOTBValue = exchangeRate.AtOpeningRate(item.OpeningTB, invert);
-                    InitHelper.ProxyWithCopyBack(item_ob, i => db.CreateProxy(i), i =>
+                    InitHelper.ProxyWithCopyBack(item_ob, i => DatabaseSelector.TrackDTCOpeningBalance(db, i.DTCOpeningBalanceID), i =>
                     {
                         i.FCOpeningCA = fcOCAValue;
                         i.FCOpeningTB = fcOTBValue;
@@ -91,7 +91,7 @@ namespace RenveFen.Logic
                     // opening amounts; foreign amounts and the rate are not copied to them.
                     if (linkedItem.LinkedDTCItemID != null && linkedItem.LinkedDTCItemID == item.DTCItemID) //Because Opening will only update the linked item (e.g. Line 4.2 amount updates Line 16.2)
                     {
-                        InitHelper.ProxyWithCopyBack(linkedItem, i => db.CreateProxy(i), i =>
+                        InitHelper.ProxyWithCopyBack(linkedItem, i => DatabaseSelector.TrackDTCItem(db, i.DTCItemID), i =>
                         {
                             i.OpeningCA = item.OpeningCA;
                             i.OpeningTB = item.OpeningTB;
@@ -102,7 +102,7 @@ namespace RenveFen.Logic
                         item_ob = doc.FilterByCalculationGroupAndItem(linkedItem.CalculationGroupID, linkedItem.CalculationItemID);
                         if (item_ob.CreatedByUserID != 0)
                         {
-                            InitHelper.ProxyWithCopyBack(item_ob, i => db.CreateProxy(i), i =>
+                            InitHelper.ProxyWithCopyBack(item_ob, i => DatabaseSelector.TrackDTCOpeningBalance(db, i.DTCOpeningBalanceID), i =>
                             {
                                 i.OpeningCA = linkedItem.OpeningCA;
                                 i.OpeningTB = linkedItem.OpeningTB;

@@ -457,7 +457,7 @@ namespace RenveFen.Logic
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
 
-            var _trctcItem = db.SelectTRCTCItem(trctcItemID);
+            var _trctcItem = db.TrackTRCTCItem(trctcItemID);
 
             LogLogic.LogChange(db.TransactionID, _trctcItem.TRCTCItemID, lockInfo.UserID, _trctcItem,
                 x =>

@@ -80,7 +80,7 @@ namespace RenveFen.Logic
                     var newLinkedCalcGroup = calcGroups.FilterByCode(newLinkedCalcGroupCode);
 
                     // set new calcgroup in tc item
-                    InitHelper.ProxyWithCopyBack(item, (t) => t.Set(p => p.CalculationGroupID, newCalcGroup.CalculationGroupID));
+                    InitHelper.ProxyWithCopyBack(item, (t) => DatabaseSelector.TrackTRDTCItem(db, t.TRDTCItemID).Set(p => p.CalculationGroupID, newCalcGroup.CalculationGroupID));
 
                     // Mappings tied to the item's old group are dropped, so none point at a group
                     // the item no longer belongs to.
@@ -126,7 +126,7 @@ namespace RenveFen.Logic
                     if (linkedItem.CreatedByUserID != 0 && !string.IsNullOrEmpty(newLinkedCalcGroupCode))
                     {
                         // set new calcgroup in linked item
-                        InitHelper.ProxyWithCopyBack(linkedItem, (t) => t.Set(p => p.CalculationGroupID, newLinkedCalcGroup.CalculationGroupID));
+                        InitHelper.ProxyWithCopyBack(linkedItem, (t) => DatabaseSelector.TrackTRDTCItem(db, t.TRDTCItemID).Set(p => p.CalculationGroupID, newLinkedCalcGroup.CalculationGroupID));
                     }
 
                     // set new calcgroup in calc item

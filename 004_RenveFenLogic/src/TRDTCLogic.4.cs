@@ -245,7 +245,7 @@ namespace RenveFen.Logic
 
             try
             {                
-                TRDTCItem item = DatabaseSelector.SelectTRDTCItem(db, itemID);                
+                TRDTCItem item = DatabaseSelector.TrackTRDTCItem(db, itemID);                
 
                 // No save is called in this method, so these changes stay in the context until the
                 // caller saves them.
@@ -285,7 +285,7 @@ namespace RenveFen.Logic
 
             try
             {                
-                TRDTCItem item = DatabaseSelector.SelectTRDTCItem(db, itemID);
+                TRDTCItem item = DatabaseSelector.TrackTRDTCItem(db, itemID);
 
                 LogLogic.LogChange(db.TransactionID, item.TRDTCItemID, lockInfo.UserID, item, x => {
                     // Only the FC opening amount and the modified fields change here, and like the
