@@ -92,7 +92,7 @@ namespace RenveFen.Logic
                             }
 
 
-                            foreach (var item in DatabaseSelector.SelectRTCItems(db, rtcHeader.RTCHeaderID))
+                            foreach (var item in DatabaseSelector.TrackRTCItems(db, rtcHeader.RTCHeaderID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
                                     LogLogic.LogChange(db.TransactionID, item.RTCItemID, lockInfo.UserID, item,
@@ -102,14 +102,14 @@ namespace RenveFen.Logic
                             foreach (var item in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
+                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcComment(db, p.Id),
                                         (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 
                             foreach (var item in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
                             {
                                 if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
+                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcDocumentItem(db, p.Id),
                                         (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
                             }
 

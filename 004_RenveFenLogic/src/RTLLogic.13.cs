@@ -134,7 +134,7 @@ namespace RenveFen.Logic
 						{
 							RTLHeader rTLHeader = DatabaseSelector.SelectRTLHeader(db, rTLItem.RTLHeaderID);
 							RTLOBHeader rTLOBHeader = DatabaseSelector.SelectRTLOBHeaderByCompany(db, calcHeader.CompanyId);
-							List<RTLItem> source = DatabaseSelector.SelectRTLItems(db, rTLHeader.RTLHeaderID);
+							List<RTLItem> source = DatabaseSelector.TrackRTLItems(db, rTLHeader.RTLHeaderID);
 							List<CalculationGroup> source2 = FetchHelper.SelectCalculationGroupsRTLByHeader(db, rTLHeader.RTLHeaderID);
 							List<CalculationItem> source3 = FetchHelper.SelectCalculationItemsRTLByRTLHeader(db, rTLHeader.RTLHeaderID);
 							CalculationGroup calcGrp = source2.FilterItem(rTLItem.CalculationGroupID);

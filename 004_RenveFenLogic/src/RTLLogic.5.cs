@@ -171,7 +171,7 @@ namespace RenveFen.Logic
                 List<CalculationGroup> rtlGroups = FetchHelper.SelectCalculationGroupsRTLByHeader(db, rtlHeader.RTLHeaderID);
                 CalculationGroup group = rtlGroups.FilterItem(rtlItem.CalculationGroupID);
                 CalculationItem item = DatabaseSelector.SelectCalculationItem(db, rtlItem.CalculationItemID);
-                List<RTLItem> rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeader.RTLHeaderID);
+                List<RTLItem> rtlItems = DatabaseSelector.TrackRTLItems(db, rtlHeader.RTLHeaderID);
                 List<TaxYear> taxYears = FetchHelper.SelectTaxYearsForRTLHistoryByRTLHeader(db, rtlHeader.RTLHeaderID);
                 TaxYear lastFinYear = taxYears.LastOrDefault();
                 CalculationGroup rtlTaxableIncomeGroup = rtlGroups.FilterByCode("RTL_A");
