@@ -29,7 +29,7 @@ namespace RenveFen.Logic
     {
         #region Misc Item operations
 
-#if NOT_YET_COMPILING // written for another program: IRenveFenDbContext.CalculationItems, WorkingSchedule, IRenveFenDbContext.DivisionalComputations, EagerLoader, CompanyLogic.GetCompany, RateLogic ... exist nowhere
+#if OTHER_VERSION // the copy built is CTCLogic.7.cs; this one is written for another program: IRenveFenDbContext.CalculationItems, WorkingSchedule, IRenveFenDbContext.DivisionalComputations, EagerLoader, CompanyLogic.GetCompany, RateLogic ... exist nowhere
         /// <summary>
         /// Appends itemCount items after the highest SortOrderID in the group, numbering from 0
         /// when the group is empty. The title is a format string whose {0} receives each item's

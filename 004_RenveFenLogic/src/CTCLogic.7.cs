@@ -18,7 +18,7 @@ namespace RenveFen.Logic
     {
         private static readonly LoggerAdapter Logger = LogManagerAdapter.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-#if NOT_YET_COMPILING // written for another model (CalculationItem.Caption/ItemTypeID/IsCalculated..., CTCItem.Depreciation/Amount/SAR... exist nowhere); its other copy in CTCLogic.2.cs is listed out too
+#if OTHER_VERSION // the copy built is the next one in this file; this one is written for another model (CalculationItem.Caption/ItemTypeID/IsCalculated..., CTCItem.Depreciation/Amount/SAR/IsOnlyForSpecialIncome... exist nowhere)
         /// <summary>
         /// Adds itemCount items to the group, each with one plain CTC item and, when the group
         /// allows special income, one extra CTC item per income category. Runs only while the lock
@@ -234,6 +234,109 @@ namespace RenveFen.Logic
             Logger.TraceLeave(nameof(AddItems), new Tuple<string, string>("traceLevel", "1"));
         }
 #endif
+
+        /// <summary>
+        /// Adds itemCount items to the group, each with one CTC item without an income category
+        /// and, when the group allows special income, one more CTC item per income category of
+        /// the calculation. The steps are those of the copy above, in the model's terms, as the
+        /// RTC screen does them (RTCLogic.AddItems): the caption is the item's DisplayText, each
+        /// item is saved before its CTC items are made so they take its key, and the CTC items
+        /// start at zero with the destination a new CTC item has (0).
+        /// </summary>
+        public static async Task AddItems(IRenveFenDbContext db, int calcHeaderID, int calculationGroupID, string itemTitle, int itemCount, LockInfo lockInfo)
+        {
+            Logger.TraceEnter(nameof(AddItems), new Tuple<string, string>("traceLevel", "1"));
+            try
+            {
+                await AccessLogic.GetLockOrFail(db, lockInfo);
+
+                Exception batchException = null;
+
+                try
+                {
+                    var calcItems = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderID);
+
+                    var calcGroup = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);
+
+                    var incomeCategories = FetchHelper.SelectIncomeCategoriesByCalculation(db, calcHeaderID);
+
+                    var currentCalcItems = calcItems.FilterByGroup(calculationGroupID);
+
+                    for (var i = 0; i < itemCount; i++)
+                    {
+                        var newName = itemTitle;
+
+                        var nextCount = 1;
+
+                        // The first free name in the group: the title, then title2, title3 ...
+                        while (true)
+                        {
+                            newName = nextCount == 1 ? itemTitle : $"{itemTitle}{nextCount}";
+
+                            if (!currentCalcItems.Any(calcItem => calcItem.DisplayText == newName))
+                            {
+                                break;
+                            }
+
+                            nextCount++;
+                        }
+
+                        var newItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newItem);
+
+                        LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem,
+                            calcItem =>
+                            {
+                                calcItem.CalculationGroupID = calculationGroupID;
+                                calcItem.DisplayText = newName;
+                            });
+
+                        // Saved here so the CTC items below take the new item's key.
+                        await db.SaveChangesAsync();
+
+                        currentCalcItems.Add(newItem);
+
+                        CreateHelper.CreateCTCItem(db, calcHeaderID, calculationGroupID, newItem.CalculationItemID, null, 0, 0, 0, lockInfo);
+
+                        if (calcGroup.AllowSpecialIncome && incomeCategories.Count > 0)
+                        {
+                            foreach (var companyIncomeCategory in incomeCategories)
+                            {
+                                CreateHelper.CreateCTCItem(db, calcHeaderID, calculationGroupID, newItem.CalculationItemID, companyIncomeCategory.CompanyIncomeCategoryID, 0, 0, 0, lockInfo);
+                            }
+                        }
+
+                        await db.SaveChangesAsync();
+                    }
+
+                    currentCalcItems = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderID).FilterByGroup(calculationGroupID);
+
+                    ModifyHelper.SequenceCalculationItems(db, currentCalcItems);
+                }
+                catch (Exception ex)
+                {
+                    batchException = ex;
+                }
+
+                if (lockInfo.OnceOff)
+                {
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+                }
+
+                if (batchException != null)
+                {
+                    ExceptionDispatchInfo.Capture(batchException).Throw();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.TraceLeave(nameof(AddItems), ex, new Tuple<string, string>("traceLevel", "1"));
+
+                throw;
+            }
+
+            Logger.TraceLeave(nameof(AddItems), new Tuple<string, string>("traceLevel", "1"));
+        }
 
         /// <summary>
         /// Maps a row of the hidden mapping sheet onto a CTC item, stores that row's value on the
