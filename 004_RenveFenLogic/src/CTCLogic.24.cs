@@ -146,11 +146,9 @@ namespace RenveFen.Logic
                     var firstCalculationGroupValue = hasCalculationGroupValues.First(); // Assuming control type is the same for all CalculationGroup values
                     switch (firstCalculationGroupValue.ControlType)
                     {
-#if NOT_YET_COMPILING // CTCLogic.UpdateCalculationGroup: the CTCLogic.21.cs copy (listed out) is another program's proxy/log layer (InitHelper.CreateCalculationItemProxy/CreateCTCItemProxy..., CalculationItemLogic, CalcCommentLogic, CalcDocumentItemLogic, CalcReviewCommentLogic, ProvCTCLineModeLogic, ProvCTCItemLogic, LogLogic.WriteToChangeLog exist nowhere), the CTCLogic.cs copy runs through RenveFenUtilities.RunLongRunningCode; until one builds, a CTC group paste matches no case and updates nothing
                         case "CTC":
                             await CTCLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;
-#endif
                         case "RTC":
                             await RTCLogic.UpdateCalculationGroup(db, hasCalculationGroupValues, lockInfo);
                             break;

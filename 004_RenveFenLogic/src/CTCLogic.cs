@@ -439,7 +439,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere; its other copy, in CTCLogic.21.cs (listed out), is another program's proxy/log layer (InitHelper.Create*Proxy, CalculationItemLogic/CalcCommentLogic/... loggers, LogLogic.WriteToChangeLog exist nowhere)
+#if OTHER_VERSION // the copy built is the next one in this file (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -448,6 +448,99 @@ namespace RenveFen.Logic
             }, lockInfo);
         }
 #endif
+
+        /// <summary>
+        /// Renames the pasted CTC group (cell.GroupID) of the calculation cell.CalcHeaderID. When the
+        /// previous calculation also holds that group, this calculation's items, CTC items,
+        /// comments, documents and review comments first move to a new group, so the previous
+        /// calculation keeps its name. These are the steps of the CTCLogic.21.cs copy (listed out:
+        /// another program's proxy/log layer, whose changes are hidden in InitHelper proxies and
+        /// LogLogic.WriteToChangeLog), with each change written as the RTC screen writes the same
+        /// step (RTCLogic.UpdateCalculationGroup, RTCLogic.9.cs). The provisional line modes and
+        /// items that the CTCLogic.21.cs copy also moves are left where they are: the RTC sibling
+        /// has no such step, and no provisional CTC piece is built.
+        /// </summary>
+        public static async Task UpdateCalculationGroup(IRenveFenDbContext db,
+            List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
+        {
+            await AccessLogic.GetLockOrFail(db, lockInfo);
+
+            try
+            {
+                foreach (var cell in cellValues)
+                {
+                    var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTC");
+                    var calcGroup = DatabaseSelector.TrackCalculationGroup(db, cell.GroupID);
+
+                    var calculation = await DatabaseSelector.SelectCalcHeader(db, cell.CalcHeaderID);
+                    var items = FetchHelper.SelectCalculationItemsCTCByHeader(db, cell.CalcHeaderID);
+                    var previousCalculation = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, cell.CalcHeaderID);
+
+                    var calcGroupPrevious = FetchHelper.SelectCalculationGroupsCTCByHeader(db, previousCalculation.Id).FilterItem(cell.GroupID);
+
+                    int oldGroupId = cell.GroupID;
+                    int newGroupId = cell.GroupID;
+
+                    if (calcGroupPrevious.CreatedByUserID != 0)
+                    {
+                        LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.CreatedByUserID = 0; });
+
+                        var newCalcGroup = db.CalculationGroup.Create();
+                        db.CalculationGroup.Add(newCalcGroup);
+                        LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, s => { s.CopyValuesFrom(calcGroup); s.CalculationGroupID = 0; s.CreatedByUserID = 0; });
+                        await db.SaveChangesAsync();
+
+                        newGroupId = newCalcGroup.CalculationGroupID;
+
+                        foreach (var calcItem in items)
+                        {
+                            if (calcItem.CalculationGroupID == cell.GroupID)
+                                LogLogic.LogChange(db.TransactionID, calcItem.CalculationItemID, lockInfo.UserID, calcItem, i => { i.CalculationGroupID = newGroupId; });
+                        }
+
+                        foreach (var ctcItem in DatabaseSelector.TrackCTCItems(db, cell.CalcHeaderID))
+                        {
+                            if (ctcItem.CalculationGroupID == cell.GroupID)
+                                LogLogic.LogChange(db.TransactionID, ctcItem.CTCItemID, lockInfo.UserID, ctcItem, i => { i.CalculationGroupID = newGroupId; });
+                        }
+
+                        foreach (var comment in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
+                        {
+                            if (comment.CalculationGroupID == cell.GroupID)
+                                LogLogic.LogChange(db.TransactionID, comment.Id, lockInfo.UserID, comment, p => DatabaseSelector.TrackCalcComment(db, p.Id), i => { i.CalculationGroupID = newGroupId; });
+                        }
+
+                        foreach (var docItem in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
+                        {
+                            if (docItem.CalculationGroupID == cell.GroupID)
+                                LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, p => DatabaseSelector.TrackCalcDocumentItem(db, p.Id), i => { i.CalculationGroupID = newGroupId; });
+                        }
+
+                        foreach (var comment in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
+                        {
+                            if (comment.CalculationGroupID == cell.GroupID)
+                                LogLogic.LogChange(db.TransactionID, comment.Id, lockInfo.UserID, comment, i => { i.CalculationGroupID = newGroupId; });
+                        }
+
+                        await db.SaveChangesAsync();
+                        calcGroup = DatabaseSelector.TrackCalculationGroup(db, newGroupId);
+                    }
+
+                    LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.DisplayText = cell.CellDisplaytext; });
+
+                    await db.SaveChangesAsync();
+
+                    Comments.CommentsLogic.RenameCommentItemGroup(db, calculation.TaxPeriodId, oldGroupId, newGroupId, cell.CellDisplaytext);
+                }
+            }
+            finally
+            {
+                if (lockInfo.OnceOff)
+                {
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+                }
+            }
+        }
 
 #if OTHER_VERSION // the copy built is CTCLogic.15.cs; this one is written for another model (RenveFenUtilities, ClientGroup exist nowhere); another copy is in CTCLogic.25.cs (listed out)
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
