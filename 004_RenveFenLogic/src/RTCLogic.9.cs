@@ -136,7 +136,7 @@ namespace RenveFen.Logic
 
                         // When no replacement was made, the old and new group IDs passed here are
                         // equal.
-                        CommentsLogic.RenameCommentItemGroup(db, cell.TaxPeriodID, calcGroup.CalculationGroupID, calcGroupIdAssigned, cell.CellDisplaytext);
+                        CommentsLogic.RenameCommentItemGroup(db, cell.TaxPeriodID, (int)cell.GroupCalculationID, calcGroupIdAssigned, cell.CellDisplaytext);
                     }
                 }
                 finally
