@@ -13,6 +13,9 @@ using RenveFen.Logic.Global;
 using RenveFen.Logic.Helpers;
 using RenveFen.Utilities;
 using DataEntities = RenveFen.Data;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using MergedReport = RenveFen.Framework.Model.Entities.MergedReport;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Logic
 {
@@ -31,7 +34,7 @@ namespace RenveFen.Logic
             int calcHeaderID,
             Guid taskHeaderID,
             DataEntities.TaskMessage msg,
-            List<TaskAttachment> attachments,
+            List<DataEntities.TaskMessageAttachment> attachments,
             LockInfo lockInfo)
         {
             // The value stays 0 only if an exception is thrown before the next period is found.
@@ -76,7 +79,7 @@ namespace RenveFen.Logic
                     // The header change is logged first but saved later with the rest of the work,
                     // so the approval and the roll-forward are saved together.
                     header.Approved = true;
-                    header.CalculationStateID = approvedState.CalculationStateID;
+                    header.CalculationStateId = approvedState.CalculationStateID;
                     // The time is local server time, not UTC.
                     header.CalculationDate = DateTime.Now;
                 });
@@ -382,7 +385,7 @@ namespace RenveFen.Logic
                             // and it must be reworked.
                             header.Calculated = false;
                             header.Approved = true;
-                            header.CalculationStateID =
+                            header.CalculationStateId =
                                 rejectedState.CalculationStateID;
                             header.CalculationDate = DateTime.Now;
                         });
@@ -637,7 +640,7 @@ namespace RenveFen.Logic
                                         db.TransactionID, nextCICRate.CICRateID,
                                         lockInfo.UserID, nextCICRate, rate =>
                                         {
-                                            rate.Rate = thisCICRate.Rate;
+                                            rate.TaxRate = thisCICRate.TaxRate;
                                         });
                                 }
 
@@ -1523,7 +1526,7 @@ namespace RenveFen.Logic
                             LogLogic.LogChange(db.TransactionID, ctl.CTLItemID,
                                 lockInfo.UserID, ctl, item =>
                                 {
-                                    item.CalculationValue = 0;
+                                    item.Value = 0;
                                     item.ModifiedByUserID = lockInfo.UserID;
                                 });
                         }
@@ -1593,7 +1596,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, nextCTLItem.CTLItemID,
                                         lockInfo.UserID, nextCTLItem, item =>
                                         {
-                                            item.CalculationValue = thisCTLItem.CalculationValue;
+                                            item.Value = thisCTLItem.Value;
                                         });
                                 }
                             }
@@ -1639,7 +1642,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, nextCTLItem.CTLItemID,
                                         lockInfo.UserID, nextCTLItem, item =>
                                         {
-                                            item.CalculationValue = thisCTLItem.CalculationValue;
+                                            item.Value = thisCTLItem.Value;
                                         });
                                 }
                             }
@@ -1658,7 +1661,7 @@ namespace RenveFen.Logic
                             LogLogic.LogChange(db.TransactionID, rtl.RTLItemID,
                                 lockInfo.UserID, rtl, item =>
                                 {
-                                    item.CalculationValue = 0;
+                                    item.Value = 0;
                                     item.ModifiedByUserID = lockInfo.UserID;
                                 });
                         }
@@ -1727,7 +1730,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, nextRTLItem.RTLItemID,
                                         lockInfo.UserID, nextRTLItem, item =>
                                         {
-                                            item.CalculationValue = thisRTLItem.CalculationValue;
+                                            item.Value = thisRTLItem.Value;
                                         });
                                 }
                             }
@@ -1771,7 +1774,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, nextRTLItem.RTLItemID,
                                         lockInfo.UserID, nextRTLItem, item =>
                                         {
-                                            item.CalculationValue = thisRTLItem.CalculationValue;
+                                            item.Value = thisRTLItem.Value;
                                         });
                                 }
                             }
@@ -1784,10 +1787,10 @@ namespace RenveFen.Logic
 
                     foreach (var disbsView in thisDISBSView)
                     {
-                        // Description pairs each DISBS working row with its next-period twin.
-                        // Single throws if a description is missing or repeated in the next
+                        // The view name pairs each DISBS working row with its next-period twin.
+                        // Single throws if a name is missing or repeated in the next
                         // period.
-                        var nextView = nextDISBSView.Single(x => x.Description == disbsView.Description);
+                        var nextView = nextDISBSView.Single(x => x.Name == disbsView.Name);
 
                         // get distinct calc groups and items present in that specific DISBS WC row.
                         var disbsCalcGroups = disbsView.DISBSItem
@@ -1800,12 +1803,12 @@ namespace RenveFen.Logic
                             .ToList();
 
                         var nextDisbsCalcGroups = nextDISBSView
-                            .Single(x => x.Description == disbsView.Description).DISBSItem
+                            .Single(x => x.Name == disbsView.Name).DISBSItem
                             .Select(x => x.CalculationGroup)
                             .Distinct()
                             .ToList();
                         var nextDisbsCalcItems = nextDISBSView
-                            .Single(x => x.Description == disbsView.Description).DISBSItem
+                            .Single(x => x.Name == disbsView.Name).DISBSItem
                             .Select(x => x.CalculationItem)
                             .Distinct()
                             .ToList();
@@ -1871,10 +1874,10 @@ namespace RenveFen.Logic
                         var ddtCalcItems = ddtView.DDTItem.Select(x => x.CalculationItem).Distinct().ToList();
 
                         var nextDdtCalcGroups = nextDDTView
-                            .Single(x => x.Description == ddtView.Description).DDTItem
+                            .Single(x => x.Name == ddtView.Name).DDTItem
                             .Select(x => x.CalculationGroup).Distinct().ToList();
                         var nextDdtCalcItems = nextDDTView
-                            .Single(x => x.Description == ddtView.Description).DDTItem
+                            .Single(x => x.Name == ddtView.Name).DDTItem
                             .Select(x => x.CalculationItem).Distinct().ToList();
 
                         // Every pairing of group and item is tried, and only pairs found in the
@@ -1989,7 +1992,7 @@ namespace RenveFen.Logic
                                         comment =>
                                         {
                                             comment.CalculationGroupID = calcGroupMapping[reviewComment.CalculationGroupID];
-                                            comment.CalculationTypeID = reviewComment.CalculationTypeID;
+                                            comment.CalculationTypeId = reviewComment.CalculationTypeId;
                                             comment.Title = reviewComment.Title;
                                             comment.Text = reviewComment.Text;
                                             comment.IsClosed = reviewComment.IsClosed;
@@ -2037,7 +2040,7 @@ namespace RenveFen.Logic
                                         {
                                             comment.CalculationGroupID = calcGroupMapping[reviewComment.CalculationGroupID];
                                             comment.CalculationItemID = calcItemMapping[reviewComment.CalculationItemID.Value];
-                                            comment.CalculationTypeID = reviewComment.CalculationTypeID;
+                                            comment.CalculationTypeId = reviewComment.CalculationTypeId;
                                             comment.Title = reviewComment.Title;
                                             comment.Text = reviewComment.Text;
                                             comment.IsClosed = reviewComment.IsClosed;
@@ -2060,7 +2063,7 @@ namespace RenveFen.Logic
                                             // newReviewComment.Id is read after Create but before
                                             // any save, so the items are linked through the value
                                             // the new comment has at that moment.
-                                            item.CalcReviewCommentID = newReviewComment.Id;
+                                            item.CalcReviewCommentId = newReviewComment.Id;
                                             item.Text = reviewCommentItem.Text;
                                         });
                                 }
@@ -2136,14 +2139,14 @@ namespace RenveFen.Logic
                     if (thisCBC.CreatedByUserID != 0)
                     {
                         InitHelper.ProxyWithCopyBack(nextCBC,
-                            x => db.CBC.Find(x.Id), cbc =>
+                            x => db.CBC.Find(x.CBCID), cbc =>
                             {
                                 cbc.Note = thisCBC.Note;
                                 cbc.PrincipalActivityID = thisCBC.PrincipalActivityID;
                             });
                         if (thisCBCNote.CreatedByUserID != 0 && newTaxYear)
                             InitHelper.ProxyWithCopyBack(nextCBCNote,
-                                x => db.CBCNote.Find(x.Id), note =>
+                                x => db.CBCNote.Find(x.CBCNoteID), note =>
                                 {
                                     note.FootnoteAboutBasis = thisCBCNote.FootnoteAboutBasis;
                                     note.FootnoteAboutGrossRevenue = thisCBCNote.FootnoteAboutGrossRevenue;
@@ -2727,7 +2730,7 @@ namespace RenveFen.Logic
                                 if (thisCalcItem.CalculationItemID == nextCalcItem.CalculationItemID ||
                                     thisCalcItem.DisplayText == nextCalcItem.DisplayText)
                                 {
-                                    InitHelper.ProxyWithCopyBack(nextFixedRebate, x => db.FixedRebate.Find(x.ID), rebate =>
+                                    InitHelper.ProxyWithCopyBack(nextFixedRebate, x => db.FixedRebate.Find(x.FixedRebateID), rebate =>
                                     {
                                         rebate.FixedRebateTypeID = thisFixedRebate.FixedRebateTypeID;
                                         rebate.IsOverride = thisFixedRebate.IsOverride;
@@ -2893,7 +2896,7 @@ namespace RenveFen.Logic
 
                 // Calculation mappings of the next period are refreshed after the worksheet
                 // mappings and items were replaced.
-                await WorkbookLogic.UpdateAllCalcMappings(db, nextTaxPeriod.TaxPeriodID, lockInfo);
+                await WorkbookLogic.UpdateAllCalcMappings(db, nextTaxPeriod.TaxPeriodID, lockInfo, null);
 
                 // approve the related CFC calculations
                 await CfcOperations.ApproveRelatedCfcCalculations(
