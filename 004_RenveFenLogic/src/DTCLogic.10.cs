@@ -21,12 +21,13 @@ namespace RenveFen.Logic
     public static partial class DTCLogic
     {
         #region OB Adjustment Row
-#if NOT_YET_COMPILING // another model (86 errors): the new rows set DTCItem.OBAdjustmentType/AdjustmentRate/AdjustmentTB/Amount/InitialDTA(FC)/InitialDTL(FC)/ClosingDTA(FC)/ClosingDTL(FC)/InPreviousBalanceSheet/OBAdjustmentInFC/OBAdjustmentFC/MappingType, CalculationItem.IsActive/IsPresented/IsAccounting/IsEditable/IsCalculated/CalcTemplate/CalcTypeCode/PresentCalcTypeCode/ConditionCode/ColourCode/Percentage/SourceItem/Link/LinkedItem/Amount/LinkCode, and hang a DTCOpeningBalance on the DTC item by DTCOpeningBalance.DTCItemID/TaxPeriodID/CurrentBalance/BalanceInYear (this model keys the opening balance by tax year, group and calculation item), with CalcType.DEFERRED_TAX_CALCULATION/AMOUNT_ENTERED, CalcCellColour, LinkType, LinkCondition, DTCMappingType - all exist nowhere; its other copy DTCLogic.3.cs is another program
         /// <summary>
         /// Adds opening-balance adjustment rows under a screen lock. With linkedItemID set, one
-        /// CALCULATED_ROW is created that copies the linked item's rates. Otherwise itemCount
-        /// ADJ_ROW rows are created, each with the given title and rate. Every row is a calculation
-        /// item, a DTC item and an opening balance, in that order, each recorded through LogChange.
+        /// row is created that copies the linked item's rates. Otherwise itemCount rows are
+        /// created, each with the given title and rate. Every row is a calculation item, a DTC
+        /// item and an opening balance (keyed by the tax year, the group and the new calculation
+        /// item, as UpdateOBItem and DeleteOBItems find it), in that order, each recorded through
+        /// LogChange. This model keeps no row type (calculated/adjustment row) on the DTC item.
         /// </summary>
         public static async Task AddOBItems(IRenveFenDbContext db, int calculationGroupID, int calcHeaderID, long? linkedItemID, string itemTitle, decimal newRate, int itemCount, LockInfo lockInfo)
         {
@@ -69,29 +70,12 @@ namespace RenveFen.Logic
 
                     //create calcItem with defaults
                     CalculationItem newCalcItem = db.CalculationItem.Create();
+                    db.CalculationItem.Add(newCalcItem);
                     LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, (sRecord =>
                         {
-                            sRecord.IsActive = true;
-                            sRecord.IsPresented = true;
-                            sRecord.IsAccounting = true;
-                            sRecord.IsEditable = true;
-                            sRecord.IsCalculated = false;
-                            sRecord.CalcTemplate = false;
-                            sRecord.CalcTypeCode = (Int16)CalcType.DEFERRED_TAX_CALCULATION;
-                            sRecord.ConditionCode = (Int16)LinkCondition.ALLWAYS_SHOW;
-                            sRecord.ColourCode = (Int16)CalcCellColour.WHITE;
-                            sRecord.PresentCalcTypeCode = (Int16)CalcType.AMOUNT_ENTERED;
-                            sRecord.Percentage = 0m;
-                            sRecord.SourceItem = null;
-                            sRecord.Link = false;
-                            sRecord.LinkedItem = null;
                             sRecord.CalculationGroupID = calculationGroupID;
                             //----calcItem details----
-                            sRecord.Amount = 0m;
                             sRecord.DisplayText = newItemDescription;
-                            sRecord.LinkCode = (Int16)LinkType.GRID_ROW;
-
-                            return sRecord;
                         }));
                     
                     //resequence calcItems
@@ -99,11 +83,9 @@ namespace RenveFen.Logic
 
                     //create dtcItem for relevant group
                     DTCItem newDTItem = db.DTCItem.Create();
+                    db.DTCItem.Add(newDTItem);
                     LogLogic.LogChange(db.TransactionID, newDTItem.DTCItemID, lockInfo.UserID, newDTItem, (sRecord =>
                         {
-                            // Rows linked to an existing item are marked CALCULATED_ROW.
-                            // Free-standing rows below are marked ADJ_ROW.
-                            sRecord.OBAdjustmentType = (Int16)DTCOBAdjustType.CALCULATED_ROW;
                             sRecord.CalcHeaderID = calcHeaderID;
                             sRecord.CalculationGroupID = calculationGroupID;
                             // The DTC item points at the calculation item created just above, so
@@ -113,45 +95,26 @@ namespace RenveFen.Logic
                             sRecord.OpeningTB = 0m;
                             sRecord.OpeningRate = newItemOpeningRate;
                             sRecord.ClosingRate = newItemClosingRate;
-                            sRecord.AdjustmentRate = 0m;
-                            sRecord.AdjustmentTB = 0m;
                             sRecord.ClosingCA = 0m;
                             sRecord.ClosingTB = 0m;
-                            sRecord.InitialDTA = 0m;
-                            sRecord.InitialDTAFC = 0m;
-                            sRecord.InitialDTL = 0m;
-                            sRecord.InitialDTLFC = 0m;
-                            sRecord.ClosingDTA = 0m;
-                            sRecord.ClosingDTAFC = 0m;
-                            sRecord.ClosingDTL = 0m;
-                            sRecord.ClosingDTLFC = 0m;
-                            sRecord.InPreviousBalanceSheet = false;
-                            // New rows start with the opening-balance adjustment held in foreign
-                            // currency and every amount set to zero.
-                            sRecord.OBAdjustmentInFC = true;
-                            sRecord.OBAdjustmentFC = 0m;
-                            sRecord.Amount = 0m;
                             // This is set only in the linked branch. In the else branch it stays
                             // null, so those rows carry no link.
                             sRecord.LinkedDTCItemID = newLinkedItemID;
-                            sRecord.MappingType = (Int16)DTCMappingType.MANUAL;
-                            return sRecord;
                         }));
 
                     DTCOpeningBalance thisOpeningBalance = db.DTCOpeningBalance.Create();
+                    db.DTCOpeningBalance.Add(thisOpeningBalance);
                     LogLogic.LogChange(db.TransactionID, thisOpeningBalance.DTCOpeningBalanceID, lockInfo.UserID, thisOpeningBalance, (sRecord =>
                     {
 
-                        sRecord.TaxPeriodID = thisTaxPeriod.TaxPeriodID;
                         sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
-                        // The opening balance hangs off the new DTC item and belongs to the tax
-                        // period and tax year of the calculation header.
-                        sRecord.DTCItemID = newDTItem.DTCItemID;
-                        sRecord.CurrentBalance = 0m;
-                        sRecord.BalanceInYear = 0m;
-
-                        return sRecord;
+                        // The opening balance belongs to the tax year of the calculation header
+                        // and is found by the new DTC item's group and calculation item.
+                        sRecord.CalculationGroupID = calculationGroupID;
+                        sRecord.CalculationItemID = newCalcItem.CalculationItemID;
                     }));
+
+                    await db.SaveChangesAsync();
                 }
                 else
                 {
@@ -195,31 +158,12 @@ namespace RenveFen.Logic
 
                         //create calcItem with defaults
                         CalculationItem newCalcItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newCalcItem);
                         LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, (sRecord =>
                         {
-                            sRecord.IsActive = true;
-                            sRecord.IsPresented = true;
-                            sRecord.IsAccounting = true;
-                            sRecord.IsEditable = true;
-                            sRecord.IsCalculated = false;
-                            sRecord.CalcTemplate = false;
-                            sRecord.CalcTypeCode = (Int16)CalcType.DEFERRED_TAX_CALCULATION;
-                            // Only this branch sets an income category on the new calculation
-                            // item.
-                            sRecord.IncomeCategoryCode = (Int16)IncomeCategory.NO_DATA;
-                            sRecord.LinkCode = (Int16)LinkType.GRID_ROW;
-                            sRecord.ConditionCode = (Int16)LinkCondition.ALLWAYS_SHOW;
-                            sRecord.ColourCode = (Int16)CalcCellColour.WHITE;
-                            sRecord.PresentCalcTypeCode = (Int16)CalcType.AMOUNT_ENTERED;
-                            sRecord.Percentage = 0m;
-                            sRecord.SourceItem = null;
-                            sRecord.Link = false;
-                            sRecord.LinkedItem = null;
                             sRecord.CalculationGroupID = calculationGroupID;
                             //----calcItem details----
-                            sRecord.Amount = 0m;
                             sRecord.DisplayText = newItemDescription;
-                            return sRecord;
                         }));
                         
                         //resequence calcItems
@@ -227,9 +171,9 @@ namespace RenveFen.Logic
 
                         //create dtcItem for relevant group
                         DTCItem newDTItem = db.DTCItem.Create();
+                        db.DTCItem.Add(newDTItem);
                         LogLogic.LogChange(db.TransactionID, newDTItem.DTCItemID, lockInfo.UserID, newDTItem, (sRecord =>
                         {
-                            sRecord.OBAdjustmentType = (Int16)DTCOBAdjustType.ADJ_ROW;
                             sRecord.CalcHeaderID = calcHeaderID;
                             sRecord.CalculationGroupID = calculationGroupID;
                             sRecord.CalculationItemID = newCalcItem.CalculationItemID;
@@ -237,39 +181,24 @@ namespace RenveFen.Logic
                             sRecord.OpeningTB = 0m;
                             sRecord.OpeningRate = newItemOpeningRate;
                             sRecord.ClosingRate = newItemClosingRate;
-                            sRecord.AdjustmentRate = 0m;
-                            sRecord.AdjustmentTB = 0m;
                             sRecord.ClosingCA = 0m;
                             sRecord.ClosingTB = 0m;
-                            sRecord.InitialDTA = 0m;
-                            sRecord.InitialDTAFC = 0m;
-                            sRecord.InitialDTL = 0m;
-                            sRecord.InitialDTLFC = 0m;
-                            sRecord.ClosingDTA = 0m;
-                            sRecord.ClosingDTAFC = 0m;
-                            sRecord.ClosingDTL = 0m;
-                            sRecord.ClosingDTLFC = 0m;
-                            sRecord.InPreviousBalanceSheet = false;
-                            sRecord.OBAdjustmentInFC = true;
-                            sRecord.OBAdjustmentFC = 0m;
-                            sRecord.Amount = 0m;
                             sRecord.LinkedDTCItemID = newLinkedItemID;
-                            sRecord.MappingType = (Int16)DTCMappingType.MANUAL;
-                            return sRecord;
                         }));
 
                         DTCOpeningBalance thisOpeningBalance = db.DTCOpeningBalance.Create();
+                        db.DTCOpeningBalance.Add(thisOpeningBalance);
                         LogLogic.LogChange(db.TransactionID, thisOpeningBalance.DTCOpeningBalanceID, lockInfo.UserID, thisOpeningBalance, (sRecord =>
                         {
 
-                            sRecord.TaxPeriodID = thisTaxPeriod.TaxPeriodID;
                             sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
-                            sRecord.DTCItemID = newDTItem.DTCItemID;
-                            sRecord.CurrentBalance = 0m;
-                            sRecord.BalanceInYear = 0m;
-
-                            return sRecord;
+                            sRecord.CalculationGroupID = calculationGroupID;
+                            sRecord.CalculationItemID = newCalcItem.CalculationItemID;
                         }));
+
+                        // Saved on every pass: the unique-title check of the next pass reads
+                        // the group's items through their stored opening balances.
+                        await db.SaveChangesAsync();
                     }
                     
                 }
@@ -287,7 +216,6 @@ namespace RenveFen.Logic
             if (exception != null)
                 ExceptionDispatchInfo.Capture(exception).Throw();
         }
-#endif
 
         /// <summary>
         /// Decides whether a DTC item may be edited. Editing is allowed only if the item's
