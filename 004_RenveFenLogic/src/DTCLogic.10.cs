@@ -108,6 +108,11 @@ namespace RenveFen.Logic
                     {
 
                         sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
+                        // As the model's own AddCalculationItem (DTCLogic.7.cs) writes this row: the item's opening rate and the
+                        // creator, which the OB screens read to tell a stored opening balance from none.
+                        sRecord.OpeningRate = newItemOpeningRate;
+                        sRecord.CreatedByUserID = lockInfo.UserID;
+                        sRecord.ModifiedByUserID = lockInfo.UserID;
                         // The opening balance belongs to the tax year of the calculation header
                         // and is found by the new DTC item's group and calculation item.
                         sRecord.CalculationGroupID = calculationGroupID;
@@ -192,6 +197,11 @@ namespace RenveFen.Logic
                         {
 
                             sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
+                            // As the model's own AddCalculationItem (DTCLogic.7.cs) writes this row: the item's opening rate and the
+                            // creator, which the OB screens read to tell a stored opening balance from none.
+                            sRecord.OpeningRate = newItemOpeningRate;
+                            sRecord.CreatedByUserID = lockInfo.UserID;
+                            sRecord.ModifiedByUserID = lockInfo.UserID;
                             sRecord.CalculationGroupID = calculationGroupID;
                             sRecord.CalculationItemID = newCalcItem.CalculationItemID;
                         }));

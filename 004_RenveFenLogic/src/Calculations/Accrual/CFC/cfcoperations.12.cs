@@ -19,7 +19,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         /// return. When any were added, it marks the income item, the rebate item and the income
         /// group as not editable.
         /// </summary>
-#if NOT_YET_COMPILING // CTCLogic.AddItems / TRCTCLogic.AddItems exist nowhere; its only caller is CfcOperations.8.cs (another model, listed out)
+#if NOT_YET_COMPILING // its only caller is CfcOperations.8.cs (another model, listed out); its TRCTCLogic.AddItems calls pass the calculation before the group, while the built TRCTCLogic.3.cs copy takes the group first
         public static async Task SetupCtcItemsIfNeeded(IRenveFenDbContext db, int parentEntityId, CfcParent parentType, LockInfo lockInfo)
         {
             List<CalculationItem> items = parentType == CfcParent.CTC
