@@ -34,8 +34,7 @@ namespace RenveFen.Tests.Logic
             cache.Setup(c => c.GetOrAddWorkbook("TP", 10)).ReturnsAsync(new RenderedWorkbookContainer(1, 0, new WorkbookCacheKey("TP", 10), 2, 4, sheets));
             db.WorkbookCache = cache.Object;
 
-            await WorkbookLogic.DeleteTrialBalance(db, "TP", 10,
-                new LockInfo { CalculationType = "TP", ItemID = 10, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true });
+            await WorkbookLogic.DeleteTrialBalance(db, "TP", 10, RouteJobTests.Editor("TP"));
 
             Assert.Empty(db.MergedReport);
             Assert.Contains(sheets.Worksheets, s => s.Name == "Data");

@@ -19,9 +19,6 @@ namespace RenveFen.Tests.Logic
 {
     public class GroupJobTests
     {
-        private static LockInfo Editor() =>
-            new LockInfo { CalculationType = "Group", ItemID = 2, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "GDISBS", OnceOff = true };
-
         // Group/UpdateGroup: the settings the client edits are stored and the once-off lock is released; marking the
         // group a tax payer while a company that is not a division is linked to it is refused and changes nothing.
         [Fact]
@@ -34,12 +31,12 @@ namespace RenveFen.Tests.Logic
             db.Company.Add(company);
             db.CompanyGroup.Add(new CompanyGroup { CompanyGroupID = 1, CompanyID = 5, GroupID = 2, Company = company, Group = group });
 
-            await GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", ForeignCompanyTax = true, StartingRate = 28m, SortMode = GroupSortMode.CompanyOrder }, Editor());
+            await GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", ForeignCompanyTax = true, StartingRate = 28m, SortMode = GroupSortMode.CompanyOrder }, RouteJobTests.Editor("Group"));
             Assert.Equal(("New", true, 28m, (byte)GroupSortMode.CompanyOrder), (group.GroupName, group.ShowForeignTax, group.StartingRate, group.SortMode));
             Assert.Empty(db.Lock);
 
             var ex = await Assert.ThrowsAsync<ValidationException>(() =>
-                GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", IsTaxPayer = true }, Editor()));
+                GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", IsTaxPayer = true }, RouteJobTests.Editor("Group")));
             Assert.Contains("Acme", ex.Message);
             Assert.False(group.IsTaxPayer);
             Assert.Empty(db.Lock);

@@ -17,9 +17,8 @@ namespace RenveFen.Tests.Logic
         {
             var db = new FakeRenveFenDbContext();
             var parentID = Guid.NewGuid();
-            var lockInfo = new LockInfo { CalculationType = "Template", ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
 
-            await TemplateLogic.AddTemplateBranch(db, 12, parentID, 7, lockInfo);
+            await TemplateLogic.AddTemplateBranch(db, 12, parentID, 7, RouteJobTests.Editor("Template"));
 
             var node = db.ClassifierTree.Single();
             Assert.Equal((12, (Guid?)parentID, 7), (node.ClassifierTemplateID, node.ParentClassifierTreeID, node.ClassifierID));
