@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Moq;
 using RenveFen.Data;
-using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
@@ -30,9 +28,7 @@ namespace RenveFen.Tests.Logic
             sheets.Worksheets.Add("RenveFen_TB");
             sheets.Worksheets.Add("RenveFen_TB_ColumnFilter");
             sheets.Worksheets.Add("Data");
-            var cache = new Mock<IWorkbookCache>();
-            cache.Setup(c => c.GetOrAddWorkbook("TP", 10)).ReturnsAsync(new RenderedWorkbookContainer(1, 0, new WorkbookCacheKey("TP", 10), 2, 4, sheets));
-            db.WorkbookCache = cache.Object;
+            RouteJobTests.CacheWorkbook(db, "TP", 10, 1, sheets);
 
             await WorkbookLogic.DeleteTrialBalance(db, "TP", 10, RouteJobTests.Editor("TP"));
 

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Moq;
 using RenveFen.Data;
+using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
@@ -18,6 +20,15 @@ namespace RenveFen.Tests.Logic
     {
         internal static LockInfo Editor(string calculationType, int userID = 4) =>
             new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = userID, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
+
+        // Serves the given workbook from a mocked workbook cache as the rendered workbook of (type, id), rendered
+        // for company 2 by user 4.
+        internal static void CacheWorkbook(FakeRenveFenDbContext db, string type, int id, int workbookID, DevExpress.Spreadsheet.Workbook workbook)
+        {
+            var cache = new Mock<IWorkbookCache>();
+            cache.Setup(c => c.GetOrAddWorkbook(type, id)).ReturnsAsync(new RenderedWorkbookContainer(workbookID, 0, new WorkbookCacheKey(type, id), 2, 4, workbook));
+            db.WorkbookCache = cache.Object;
+        }
 
         // CBC/UpdateAllowEdit: the edit flag is stored, the line mode goes to the line the cell type names (T40
         // profit before tax, T79 tax accrued, T80 tax paid) and no other, and the once-off lock is released.

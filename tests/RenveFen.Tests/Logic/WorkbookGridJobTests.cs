@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Moq;
-using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Logic;
 using Xunit;
@@ -19,9 +17,7 @@ namespace RenveFen.Tests.Logic
             var workbook = new DevExpress.Spreadsheet.Workbook();
             workbook.Worksheets[0].Name = "Tax";
             workbook.Worksheets[0].Cells[1, 1].Value = 125;
-            var cache = new Mock<IWorkbookCache>();
-            cache.Setup(c => c.GetOrAddWorkbook("TP", 5)).ReturnsAsync(new RenderedWorkbookContainer(7, 0, new WorkbookCacheKey("TP", 5), 2, 4, workbook));
-            db.WorkbookCache = cache.Object;
+            RouteJobTests.CacheWorkbook(db, "TP", 5, 7, workbook);
 
             var result = await WorkbookLogic.GetWorkbook(db, "TP", 5, RouteJobTests.Editor("TP"));
 

@@ -1,8 +1,6 @@
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
-using Moq;
-using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
@@ -28,9 +26,7 @@ namespace RenveFen.Tests.Logic
                 sheet.Cells[row, 0].Value = keys[row];
                 sheet.Cells[row, 1].Value = row + 5;
             }
-            var cache = new Mock<IWorkbookCache>();
-            cache.Setup(c => c.GetOrAddWorkbook("TP", 10)).ReturnsAsync(new RenderedWorkbookContainer(1, 0, new WorkbookCacheKey("TP", 10), 2, 4, workbook));
-            db.WorkbookCache = cache.Object;
+            RouteJobTests.CacheWorkbook(db, "TP", 10, 1, workbook);
 
             var result = await WorkbookLogic.GetMergedReportDuplicateCheck(db, "TP", 10, null, 3, "Data", Encoding.UTF8.GetBytes("A1,9\nB2,7\nC3,1\n"));
 
