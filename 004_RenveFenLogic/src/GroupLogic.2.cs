@@ -12,7 +12,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Reporting;
 using RenveFen.Tracer.Serilog.Adapters;
 using RenveFen.Utilities;
-using Helpers = RenveFen.Data.Helpers;
 using Company = RenveFen.Framework.Model.Entities.Company;
 using Group = RenveFen.Logic.Reporting.Group;
 using TemplateGroup = RenveFen.Framework.Model.Entities.TemplateGroup;
