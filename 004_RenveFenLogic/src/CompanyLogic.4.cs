@@ -148,8 +148,7 @@ namespace RenveFen.Logic
 
 						// Create the new company
 						var newCompany = CreateHelper.CreateCompany(db, newCompanyData.Name, sourceCompany.IsForConsolidation, sourceCompany.IsForeign, sourceCompany.IsDivision, null, null, 100m, newCompanyData.CompanyReference, sourceCompany.UseCBC, selectedSourceCompany.TaxJurisdictionID, selectedSourceCompany.IncorporatedInID,
-							selectedSourceCompany.ClassifierTemplateID, sourceCompany.UseRoyalty, lockInfo);
-						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							selectedSourceCompany.ClassifierTemplateID, sourceCompany.UseRoyalty, lockInfo, true);
 
 						// Create the new tax years
 						var selectedTaxYear = new TaxYear();
@@ -158,8 +157,7 @@ namespace RenveFen.Logic
 						var taxYearsCreated = new Dictionary<int, int?>();
 						foreach (var sourceCompanyTaxYear in sourceCompanyTaxYears)
 						{
-							var taxYear = CreateHelper.CreateTaxYear(db, newCompany.CompanyID, sourceCompanyTaxYear.Description, sourceCompanyTaxYear.StartDate, sourceCompanyTaxYear.EndDate, sourceCompanyTaxYear.TaxRate, sourceCompanyTaxYear.DisplayOnly, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var taxYear = CreateHelper.CreateTaxYear(db, newCompany.CompanyID, sourceCompanyTaxYear.Description, sourceCompanyTaxYear.StartDate, sourceCompanyTaxYear.EndDate, sourceCompanyTaxYear.TaxRate, sourceCompanyTaxYear.DisplayOnly, lockInfo, true);
 							taxYearsCreated[sourceCompanyTaxYear.TaxYearID] = taxYear.TaxYearID;
 							// Finds the copy of the year that holds the source's latest
 							// calculation. The new tax period is created under that year.
@@ -187,8 +185,7 @@ namespace RenveFen.Logic
 						var companyIncomeCategoryCreated = new Dictionary<int, int?>();
 						foreach (var sourceCompanyIncomeCategory in sourceCompanyCompanyIncomeCategories)
 						{
-							var companyIncomeCategory = CreateHelper.CreateCompanyIncomeCategory(db, newCompany.CompanyID, sourceCompanyIncomeCategory.CategoryCode, sourceCompanyIncomeCategory.CategoryDescription, sourceCompanyIncomeCategory.Sequence, sourceCompanyIncomeCategory.MineTypeID, sourceCompanyIncomeCategory.MineNumber, sourceCompanyIncomeCategory.IsNewMine, sourceCompanyIncomeCategory.IsIsolated, sourceCompanyIncomeCategory.IsRefined, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var companyIncomeCategory = CreateHelper.CreateCompanyIncomeCategory(db, newCompany.CompanyID, sourceCompanyIncomeCategory.CategoryCode, sourceCompanyIncomeCategory.CategoryDescription, sourceCompanyIncomeCategory.Sequence, sourceCompanyIncomeCategory.MineTypeID, sourceCompanyIncomeCategory.MineNumber, sourceCompanyIncomeCategory.IsNewMine, sourceCompanyIncomeCategory.IsIsolated, sourceCompanyIncomeCategory.IsRefined, lockInfo, true);
 							companyIncomeCategoryCreated[sourceCompanyIncomeCategory.CompanyIncomeCategoryID] = companyIncomeCategory.CompanyIncomeCategoryID;
 						}
 						// Key zero maps to null so that items with no income category (null turned
@@ -199,8 +196,7 @@ namespace RenveFen.Logic
 						var calculationTemplatesCreated = new Dictionary<int, int>();
 						foreach (var sourceCompanyCalculationTemplate in sourceCompanyCalculationTemplates)
 						{
-							var calculationTemplate = CreateHelper.CreateCalculationTemplate(db, newCompany.CompanyID, sourceCompanyCalculationTemplate.TemplateName, sourceCompanyCalculationTemplate.Hidden, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var calculationTemplate = CreateHelper.CreateCalculationTemplate(db, newCompany.CompanyID, sourceCompanyCalculationTemplate.TemplateName, sourceCompanyCalculationTemplate.Hidden, lockInfo, true);
 							calculationTemplatesCreated[sourceCompanyCalculationTemplate.CalculationTemplateID] = calculationTemplate.CalculationTemplateID;
 						}
 
@@ -217,8 +213,7 @@ namespace RenveFen.Logic
 						// The year is already saved and change detection is off here, so the new dates are
 						// picked up explicitly for the saves below.
 						db.ChangeTracker.DetectChanges();
-						var taxPeriod = CreateHelper.CreateTaxPeriod(db, selectedTaxYear.TaxYearID, newCompanyData.TaxPeriodDescription, taxPeriodStart, newCompanyData.TaxPeriodEnd, newCompanyData.TaxPeriodRate, lockInfo);
-						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+						var taxPeriod = CreateHelper.CreateTaxPeriod(db, selectedTaxYear.TaxYearID, newCompanyData.TaxPeriodDescription, taxPeriodStart, newCompanyData.TaxPeriodEnd, newCompanyData.TaxPeriodRate, lockInfo, true);
 
 						// Create the new company income category CIC Rates for SARS Tax Periods
 						foreach (var sourceCalcHeaderCICRate in sourceCalcHeaderCICRates)
@@ -390,8 +385,7 @@ namespace RenveFen.Logic
 						// a CTL header.
 						if (sourceCalcHeaderCTLHeader.CreatedByUserID != 0)
 						{
-							var ctl = CreateHelper.CreateCTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var ctl = CreateHelper.CreateCTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo, true);
 							foreach (var sourceCalcHeaderCTLItem in sourceCalcHeaderCTLItems)
 							{
 								var ctlItem = CreateHelper.CreateCTLItem(db, ctl.CTLHeaderID, calculationGroupsCreated[sourceCalcHeaderCTLItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderCTLItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderCTLItem.TaxYearID].Value, sourceCalcHeaderCTLItem.Value, sourceCalcHeaderCTLItem.FCValue, lockInfo);
@@ -420,17 +414,14 @@ namespace RenveFen.Logic
 
 							_InsertCalculationGroupsAndItems(db, calculationTemplatesCreated, sourceCalcHeaderCTCItemCalcGroupIDs, calculationGroupsCreated, sourceCompanyCalculationGroups, sourceCalcHeaderCTCItemCalcItemIDs, calculationItemsCreated, sourceCompanyCalculationItems, lockInfo);
 
-							rtcHeader = CreateHelper.CreateRTCHeader(db, calcHeader.Id, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinRefined, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinUnrefined, sourceCalcHeaderRTCHeader.RoyaltyPctRefined, sourceCalcHeaderRTCHeader.RoyaltyPctUnrefined, sourceCalcHeaderRTCHeader.TransitionalCreditRefined, sourceCalcHeaderRTCHeader.TransitionalCreditUnrefined, sourceCalcHeaderRTCHeader.RoyaltyRefined, sourceCalcHeaderRTCHeader.RoyaltyUnrefined, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							rtcHeader = CreateHelper.CreateRTCHeader(db, calcHeader.Id, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinRefined, sourceCalcHeaderRTCHeader.RoyaltyPctExclMinUnrefined, sourceCalcHeaderRTCHeader.RoyaltyPctRefined, sourceCalcHeaderRTCHeader.RoyaltyPctUnrefined, sourceCalcHeaderRTCHeader.TransitionalCreditRefined, sourceCalcHeaderRTCHeader.TransitionalCreditUnrefined, sourceCalcHeaderRTCHeader.RoyaltyRefined, sourceCalcHeaderRTCHeader.RoyaltyUnrefined, lockInfo, true);
 							foreach (var sourceCalcHeaderRTCItem in sourceCalcHeaderRTCItems)
 							{
-								var rtcItem = CreateHelper.CreateRTCItem(db, rtcHeader.RTCHeaderID, calculationGroupsCreated[sourceCalcHeaderRTCItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTCItem.CalculationItemID.GetValueOrDefault()], companyIncomeCategoryCreated[sourceCalcHeaderRTCItem.CompanyIncomeCategoryID.GetValueOrDefault()], sourceCalcHeaderRTCItem.CalculationValue, lockInfo);
-								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+								var rtcItem = CreateHelper.CreateRTCItem(db, rtcHeader.RTCHeaderID, calculationGroupsCreated[sourceCalcHeaderRTCItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTCItem.CalculationItemID.GetValueOrDefault()], companyIncomeCategoryCreated[sourceCalcHeaderRTCItem.CompanyIncomeCategoryID.GetValueOrDefault()], sourceCalcHeaderRTCItem.CalculationValue, lockInfo, true);
 								rtcItemsCreated[sourceCalcHeaderRTCItem.RTCItemID] = rtcItem.RTCItemID;
 							}
 
-							var rtlob = CreateHelper.CreateRTLOBHeader(db, newCompany.CompanyID, sourceCalcHeaderRTLOBHeader.IsAccepted, taxYearsCreated[sourceCalcHeaderRTLOBHeader.LastAcceptedTaxYearID.GetValueOrDefault()], lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var rtlob = CreateHelper.CreateRTLOBHeader(db, newCompany.CompanyID, sourceCalcHeaderRTLOBHeader.IsAccepted, taxYearsCreated[sourceCalcHeaderRTLOBHeader.LastAcceptedTaxYearID.GetValueOrDefault()], lockInfo, true);
 							foreach (var rtlobItem in sourceCalcHeaderRTLOBItems)
 							{
 								CreateHelper.CreateRTLOBItem(db, rtlob.RTLOBHeaderID, calculationGroupsCreated[rtlobItem.CalculationGroupID], calculationItemsCreated[rtlobItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[rtlobItem.TaxYearID].Value, rtlobItem.Value, lockInfo);
@@ -440,13 +431,11 @@ namespace RenveFen.Logic
 							// whenever there is no source RTC header.
 							if (sourceCalcHeaderRTLHeader.CreatedByUserID != 0)
 							{
-								var rtl = CreateHelper.CreateRTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
-								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+								var rtl = CreateHelper.CreateRTLHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo, true);
 
 								foreach (var sourceCalcHeaderRTLItem in sourceCalcHeaderRTLItems)
 								{
-									var rtlItem = CreateHelper.CreateRTLItem(db, rtl.RTLHeaderID, calculationGroupsCreated[sourceCalcHeaderRTLItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTLItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderRTLItem.TaxYearID].Value, sourceCalcHeaderRTLItem.Value, lockInfo);
-									await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+									var rtlItem = CreateHelper.CreateRTLItem(db, rtl.RTLHeaderID, calculationGroupsCreated[sourceCalcHeaderRTLItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderRTLItem.CalculationItemID.GetValueOrDefault()], taxYearsCreated[sourceCalcHeaderRTLItem.TaxYearID].Value, sourceCalcHeaderRTLItem.Value, lockInfo, true);
 									rtlItemsCreated[sourceCalcHeaderRTLItem.RTLItemID] = rtlItem.RTLItemID;
 								}
 							}
@@ -455,8 +444,7 @@ namespace RenveFen.Logic
 						// Item ID maps are kept per source view object, so a later lookup first
 						// finds the view that holds an item.
 						var ddtItemsCreated = new Dictionary<DDTView, Dictionary<long, long>>();
-						var ddtView = CreateHelper.CreateDDTHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo);
-						await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+						var ddtView = CreateHelper.CreateDDTHeader(db, newCompany.CompanyID, taxPeriod.TaxPeriodID, lockInfo, true);
 						foreach (var sourceDDTView1 in sourceDDTView)
 						{
 							ddtItemsCreated[sourceDDTView1] = new Dictionary<long, long>();
@@ -480,8 +468,7 @@ namespace RenveFen.Logic
 
 							foreach (var ddtItem in sourceDDTView1.DDTItem)
 							{
-								var newDDTItem = CreateHelper.CreateDDTItem(db, destinationDdtView.DDTViewID, calculationGroupsCreated[ddtItem.CalculationGroupID], calculationItemsCreated[ddtItem.CalculationItemID].Value, ddtItem.CurrentYearValue, ddtItem.PreviousYearValue, ddtItem.FCCurrentYearValue, ddtItem.FCPreviousYearValue, lockInfo);
-								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+								var newDDTItem = CreateHelper.CreateDDTItem(db, destinationDdtView.DDTViewID, calculationGroupsCreated[ddtItem.CalculationGroupID], calculationItemsCreated[ddtItem.CalculationItemID].Value, ddtItem.CurrentYearValue, ddtItem.PreviousYearValue, ddtItem.FCCurrentYearValue, ddtItem.FCPreviousYearValue, lockInfo, true);
 								ddtItemsCreated[sourceDDTView1][ddtItem.DDTItemID] = newDDTItem.DDTItemID;
 							}
 
@@ -516,8 +503,7 @@ namespace RenveFen.Logic
 
 							foreach (var disbsItem in sourceDISBSView1.DISBSItem)
 							{
-								var newDISBSItem = CreateHelper.CreateDISBSItem(db, destinationDisbsView.DISBSViewID, calculationGroupsCreated[disbsItem.CalculationGroupID], calculationItemsCreated[disbsItem.CalculationItemID].Value, disbsItem.CurrentYearValue, disbsItem.PreviousYearValue, disbsItem.FCCurrentYearValue, disbsItem.FCPreviousYearValue, lockInfo);
-								await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+								var newDISBSItem = CreateHelper.CreateDISBSItem(db, destinationDisbsView.DISBSViewID, calculationGroupsCreated[disbsItem.CalculationGroupID], calculationItemsCreated[disbsItem.CalculationItemID].Value, disbsItem.CurrentYearValue, disbsItem.PreviousYearValue, disbsItem.FCCurrentYearValue, disbsItem.FCPreviousYearValue, lockInfo, true);
 								disbsItemsCreated[sourceDISBSView1][disbsItem.DISBSItemID] = newDISBSItem.DISBSItemID;
 							}
 
@@ -551,8 +537,7 @@ namespace RenveFen.Logic
 						var glrItemsCreated = new Dictionary<long, long>();
 						foreach (var glrItem in sourceGLRItems)
 						{
-							var newGLRItem = CreateHelper.CreateGLRItem(db, glrView.GLRHeaderID, glrItem.AccountNumber, glrItem.Description, glrItem.OriginalAmount, glrItem.CurrentAmount, glrItem.FCOriginalAmount, glrItem.FCCurrentAmount, glrItem.CapturedAmount, glrItem.FCCapturedAmount, glrItem.Sequence, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+							var newGLRItem = CreateHelper.CreateGLRItem(db, glrView.GLRHeaderID, glrItem.AccountNumber, glrItem.Description, glrItem.OriginalAmount, glrItem.CurrentAmount, glrItem.FCOriginalAmount, glrItem.FCCurrentAmount, glrItem.CapturedAmount, glrItem.FCCapturedAmount, glrItem.Sequence, lockInfo, true);
 							glrItemsCreated[glrItem.GLRItemID] = newGLRItem.GLRItemID;
 						}
 
@@ -602,8 +587,7 @@ namespace RenveFen.Logic
 							// A copied report that had any version starts again at version 1. A
 							// null version stays null.
 							var mergedReport = CreateHelper.CreateMergedReport(db, newCompany.CompanyID, "TP", taxPeriod.TaxPeriodID, sourceWorksheetReport.WorksheetRow, sourceWorksheetReport.Version == null ? null : (int?)1, sourceWorksheetReport.OriginalFile, sourceWorksheetReport.SelectedColumns, sourceWorksheetReport.ColumnTypes,
-								sourceWorksheetReport.Designators, sourceWorksheetReport.SelectedRows, sourceWorksheetReport.KeyColumn, lockInfo);
-							await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+								sourceWorksheetReport.Designators, sourceWorksheetReport.SelectedRows, sourceWorksheetReport.KeyColumn, lockInfo, true);
 
 							// Classifiers are re-attached through the new report ID but keep their
 							// source key values and classifier IDs.

@@ -211,7 +211,6 @@ namespace RenveFen.Logic {
                             // missing key.
                             if (template.TemplateName != "Current Tax Liability" && template.TemplateName != "Royalty Tax Liability" && !template.ControlledForeignCompanyId.HasValue) {
                                 var newTemplate = CreateHelper.CreateCalculationTemplate(db, newCompany.CompanyID, template.TemplateName, template.Hidden, lockInfo, true);
-                                await db.SaveChangesAsync(); // CreateCalculationTemplate does not save even with save true: the new row's ID is read below
                                 templateMap[template.CalculationTemplateID] = newTemplate.CalculationTemplateID;
                             }
                         }
@@ -369,11 +368,9 @@ namespace RenveFen.Logic {
                         // mappings receive its default id.
                         if (rtcHeader.CreatedByUserID != 0) {
                             newRtcHeader = CreateHelper.CreateRTCHeader(db, newCalcHeader.Id, rtcHeader.RoyaltyPctExclMinRefined, rtcHeader.RoyaltyPctExclMinUnrefined, rtcHeader.RoyaltyPctRefined, rtcHeader.RoyaltyPctUnrefined, rtcHeader.TransitionalCreditRefined, rtcHeader.TransitionalCreditUnrefined, rtcHeader.RoyaltyRefined, rtcHeader.RoyaltyUnrefined, lockInfo, true);
-                            await db.SaveChangesAsync(); // CreateRTCHeader does not save even with save true: the new row's ID is read below
                             _InsertCalculationGroupsAndItems(db, templateMap, calcGroupIDs, groupMap, calculationGroups, calcItemIDs, itemMap, calculationItems, lockInfo);
                             foreach (var rtcItem in rtcItems) {
                                 var newRtcItem = CreateHelper.CreateRTCItem(db, newRtcHeader.RTCHeaderID, groupMap[rtcItem.CalculationGroupID], itemMap[rtcItem.CalculationItemID.GetValueOrDefault()], incomeCategoryMap[rtcItem.CompanyIncomeCategoryID.GetValueOrDefault()], rtcItem.CalculationValue, lockInfo, true);
-                                await db.SaveChangesAsync(); // CreateRTCItem does not save even with save true: the new row's ID is read below
                                 rtcItemMap[rtcItem.RTCItemID] = newRtcItem.RTCItemID;
                             }
                         }
@@ -382,7 +379,6 @@ namespace RenveFen.Logic {
                         await channel.SendUpdateAsync(waitTask.UpdateTask(string.Concat("Creating DDT template for ", newCompanyData.Name, "..."), stepOffset + 9));
                         var ddtItemMaps = new Dictionary<DDTView, Dictionary<long, long>>();
                         var newDdtHeader = CreateHelper.CreateDDTHeader(db, newCompany.CompanyID, newTaxPeriod.TaxPeriodID, lockInfo, true);
-                        await db.SaveChangesAsync(); // CreateDDTHeader does not save even with save true: the new row's ID is read below
                         foreach (var ddtView in ddtViews) {
                             ddtItemMaps[ddtView] = new Dictionary<long, long>();
                             calcGroupIDs = ddtView.DDTItem.Select(ddti => ddti.CalculationGroupID).Distinct().ToList();
@@ -398,7 +394,6 @@ namespace RenveFen.Logic {
                             await db.SaveChangesAsync();
                             foreach (var ddtItem in ddtView.DDTItem) {
                                 var newDdtItem = CreateHelper.CreateDDTItem(db, newDdtView.DDTViewID, groupMap[ddtItem.CalculationGroupID], itemMap[ddtItem.CalculationItemID].Value, ddtItem.CurrentYearValue, ddtItem.PreviousYearValue, ddtItem.FCCurrentYearValue, ddtItem.FCPreviousYearValue, lockInfo, true);
-                                await db.SaveChangesAsync(); // CreateDDTItem does not save even with save true: the new row's ID is read below
                                 ddtItemMaps[ddtView][ddtItem.DDTItemID] = newDdtItem.DDTItemID;
                             }
                             foreach (var ddtMapping in ddtView.DDTMapping.Where(x => x.DTCItemID.HasValue)) {
@@ -427,7 +422,6 @@ namespace RenveFen.Logic {
                             await db.SaveChangesAsync();
                             foreach (var disbsItem in disbsView.DISBSItem) {
                                 var newDisbsItem = CreateHelper.CreateDISBSItem(db, newDisbsView.DISBSViewID, groupMap[disbsItem.CalculationGroupID], itemMap[disbsItem.CalculationItemID].Value, disbsItem.CurrentYearValue, disbsItem.PreviousYearValue, disbsItem.FCCurrentYearValue, disbsItem.FCPreviousYearValue, lockInfo, true);
-                                await db.SaveChangesAsync(); // CreateDISBSItem does not save even with save true: the new row's ID is read below
                                 disbsItemMaps[disbsView][disbsItem.DISBSItemID] = newDisbsItem.DISBSItemID;
                             }
                             foreach (var disbsMapping in disbsView.DISBSMapping.Where(x => x.CTCItemID.HasValue)) {
@@ -450,7 +444,6 @@ namespace RenveFen.Logic {
                         var glrItemMap = new Dictionary<long, long>();
                         foreach (var glrItem in glrItems) {
                             var newGlrItem = CreateHelper.CreateGLRItem(db, newGlrHeader.GLRHeaderID, glrItem.AccountNumber, glrItem.Description, glrItem.OriginalAmount, glrItem.CurrentAmount, glrItem.FCOriginalAmount, glrItem.FCCurrentAmount, glrItem.CapturedAmount, glrItem.FCCapturedAmount, glrItem.Sequence, lockInfo, true);
-                            await db.SaveChangesAsync(); // CreateGLRItem does not save even with save true: the new row's ID is read below
                             glrItemMap[glrItem.GLRItemID] = newGlrItem.GLRItemID;
                         }
                         foreach (var glrMapping in glrMappings) {
@@ -486,7 +479,6 @@ namespace RenveFen.Logic {
                             // Any versioned report restarts at version 1. Unversioned reports stay
                             // null.
                             var newMergedReport = CreateHelper.CreateMergedReport(db, newCompany.CompanyID, "TP", newTaxPeriod.TaxPeriodID, mergedReport.WorksheetRow, mergedReport.Version.HasValue ? (int?)1 : null, mergedReport.OriginalFile, mergedReport.SelectedColumns, mergedReport.ColumnTypes, mergedReport.Designators, mergedReport.SelectedRows, mergedReport.KeyColumn, lockInfo, true);
-                            await db.SaveChangesAsync(); // CreateMergedReport does not save even with save true: the new row's ID is read below
                             foreach (var classifier in EnumerableFilter.FilterByMergedReport(classifiers, mergedReport.MergedReportID)) {
                                 CreateHelper.CreateMergedReportClassifier(db, newCompany.CompanyID, newMergedReport.MergedReportID, classifier.KeyValue, classifier.ClassifierID, lockInfo, false);
                             }

@@ -311,8 +311,7 @@ namespace RenveFen.Logic
 
                     //Insert Company
                     var thisCompany = CreateHelper.CreateCompany(db, company.Name, company.IsForConsolidation, company.IsForeign, company.IsDivision, company.AcquisitionDate, company.DisposalDate, company.InclusionPercentage, company.CompanyReference, company.UseCBC,
-                        taxJurisdictionID, incorporatedInID, classifierTemplateID, company.UseRoyalty, lockInfo);
-                    await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+                        taxJurisdictionID, incorporatedInID, classifierTemplateID, company.UseRoyalty, lockInfo, true);
 
                     //Insert Company Group(s)
                     foreach (var group in groups)
@@ -412,11 +411,10 @@ namespace RenveFen.Logic
                                                                                                                           calculationGroup.NegativeNumbers,
                                                                                                                           calculationGroup.EnforceSign,
                                                                                                                           calculationGroup.ForTemplate,
-                                                                                                                          lockInfo);
-                                db.SaveChanges();
+                                                                                                                          lockInfo, true);
 
-                                // The new group's ID, set by the save above, is stored as the
-                                // mapping target for this source group.
+                                // The new group's ID, set by the builder's save (save true), is
+                                // stored as the mapping target for this source group.
                                 calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
 
                             }
@@ -444,8 +442,7 @@ namespace RenveFen.Logic
                                                                                                                               calculationGroup.NegativeNumbers,
                                                                                                                               calculationGroup.EnforceSign,
                                                                                                                               calculationGroup.ForTemplate,
-                                                                                                                              lockInfo);
-                                    db.SaveChanges();
+                                                                                                                              lockInfo, true);
 
                                     calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
                                 }

@@ -108,6 +108,7 @@ namespace RenveFen.Logic
                     item.TaxPeriodID = taxPeriodID;
                     LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the modification info as ModifiedByUserID/DateModified
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
@@ -132,6 +133,7 @@ namespace RenveFen.Logic
                     // modification info.
                     LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the creation info as CreatedByUserID/DateCreated
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
@@ -183,6 +185,7 @@ namespace RenveFen.Logic
                     item.FCPreviousYearValue = fcPreviousYearValue;
                     LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the creation info as CreatedByUserID/DateCreated
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
     }

@@ -8,7 +8,7 @@ namespace RenveFen.Logic
         public static RenveFen.Framework.Model.Entities.GLRItem CreateGLRItem(RenveFen.Framework.Model.IRenveFenDbContext db, int glrHeaderID, string accountNumber, string description, decimal originalAmount, decimal currentAmount, decimal fcOriginalAmount, decimal fcCurrentAmount, decimal capturedAmount, decimal fcCapturedAmount, int sequence, RenveFen.Data.LockInfo lockInfo, bool save = false)
         {
             // DbSet.Create only builds the entity instance and does not add it to the set, so it is
-            // added here; the caller decides when it is saved.
+            // added here; it is saved here only when save is true.
             var glrItem = db.GLRItem.Create();
             db.GLRItem.Add(glrItem);
 
@@ -30,6 +30,8 @@ namespace RenveFen.Logic
                 // and the save flag is passed on unchanged.
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });
+
+            if (save) db.SaveChanges();
 
             // The caller gets the same instance that was passed to LogChange.
             return (glrItem);
@@ -124,6 +126,7 @@ namespace RenveFen.Logic
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });
 
+            if (save) db.SaveChanges();
             return (rtcHeader);
         }
 
@@ -145,6 +148,7 @@ namespace RenveFen.Logic
                 LogLogic.ModifyLockInfo(o, lockInfo, save);
             });
 
+            if (save) db.SaveChanges();
             return (rtcItem);
         }
 

@@ -205,6 +205,7 @@ namespace RenveFen.Logic
 
                 });
 
+            if (save) db.SaveChanges();
             return newCalculationTemplate;
         }
 
@@ -262,6 +263,7 @@ namespace RenveFen.Logic
 #endif
                 });
 
+            if (save) db.SaveChanges();
             return newCalculationGroup;
         }
 

@@ -190,6 +190,7 @@ namespace RenveFen.Logic
                 x.SelectedRows = selectedRows;
                 x.KeyColumn = keyColumn;                
             });
+            if (save) db.SaveChanges();
             return mergedReport;
         }
     }
