@@ -333,14 +333,7 @@ namespace RenveFen.Logic
                     if (createTemplates)
                     {
                         // With no source company (0) the default templates are copied.
-                        if (copyTemplateCompanyID == 0)
-                        {
-                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, true, string.Empty, false);
-                        }
-                        else
-                        {
-                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, false, string.Empty, false);
-                        }
+                        await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, copyTemplateCompanyID == 0, string.Empty, false);
                     }
 
                     //Insert Company Currencies
