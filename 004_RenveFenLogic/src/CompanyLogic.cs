@@ -277,27 +277,13 @@ namespace RenveFen.Logic
                     int? taxJurisdictionID = company.TaxJurisdictionID;
                     if (!string.IsNullOrEmpty(company.TaxJurisdiction))
                     {
-                        var taxJurisdictionWithoutRate = company.TaxJurisdiction.Remove(company.TaxJurisdiction.LastIndexOf(')'));
-                        var taxJurisdictionCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, taxJurisdictionWithoutRate.Remove(0, taxJurisdictionWithoutRate.LastIndexOf('(') + 1));
-
-                        if (taxJurisdictionCountry.CreatedByUserID == 0)
-                        {
-                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised tax jurisdiction");
-                        }
-                        taxJurisdictionID = taxJurisdictionCountry.CountryCodeID;
+                        taxJurisdictionID = SelectCountryCodeIDByDisplayText(db, company.TaxJurisdiction, "Un-recognised tax jurisdiction");
                     }
 
                     int? incorporatedInID = company.IncorporatedInID;
                     if (!string.IsNullOrEmpty(company.IncorporatedIn))
                     {
-                        var incorporatedInWithoutRate = company.IncorporatedIn.Remove(company.IncorporatedIn.LastIndexOf(')'));
-                        var incorporatedInCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, incorporatedInWithoutRate.Remove(0, incorporatedInWithoutRate.LastIndexOf('(') + 1));
-
-                        if (incorporatedInCountry.CreatedByUserID == 0)
-                        {
-                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised country of incorporation");
-                        }
-                        incorporatedInID = incorporatedInCountry.CountryCodeID;
+                        incorporatedInID = SelectCountryCodeIDByDisplayText(db, company.IncorporatedIn, "Un-recognised country of incorporation");
                     }
 
                     int? classifierTemplateID = company.ClassifierTemplateID;
@@ -353,6 +339,25 @@ namespace RenveFen.Logic
                     throw;
                 }
             }
+        }
+
+        /// <summary>
+        /// Resolves a country display text, such as the DTO's tax jurisdiction or country of
+        /// incorporation, to its CountryCodeID: the text from its last ')' on is dropped, and what
+        /// follows the last '(' before it is looked up as a three-letter code. Throws a
+        /// ValidationException with unrecognisedMessage when the lookup finds no country (it then
+        /// returns a blank row, whose CreatedByUserID is 0).
+        /// </summary>
+        private static int SelectCountryCodeIDByDisplayText(IRenveFenDbContext db, string displayText, string unrecognisedMessage)
+        {
+            var displayTextWithoutRate = displayText.Remove(displayText.LastIndexOf(')'));
+            var country = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, displayTextWithoutRate.Remove(0, displayTextWithoutRate.LastIndexOf('(') + 1));
+
+            if (country.CreatedByUserID == 0)
+            {
+                throw new RenveFen.Utilities.Exceptions.ValidationException(unrecognisedMessage);
+            }
+            return country.CountryCodeID;
         }
 
         /// <summary>
