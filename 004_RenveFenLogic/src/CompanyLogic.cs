@@ -277,27 +277,13 @@ namespace RenveFen.Logic
                     int? taxJurisdictionID = company.TaxJurisdictionID;
                     if (!string.IsNullOrEmpty(company.TaxJurisdiction))
                     {
-                        var taxJurisdictionWithoutRate = company.TaxJurisdiction.Remove(company.TaxJurisdiction.LastIndexOf(')'));
-                        var taxJurisdictionCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, taxJurisdictionWithoutRate.Remove(0, taxJurisdictionWithoutRate.LastIndexOf('(') + 1));
-
-                        if (taxJurisdictionCountry.CreatedByUserID == 0)
-                        {
-                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised tax jurisdiction");
-                        }
-                        taxJurisdictionID = taxJurisdictionCountry.CountryCodeID;
+                        taxJurisdictionID = SelectCountryCodeIDByDisplayText(db, company.TaxJurisdiction, "Un-recognised tax jurisdiction");
                     }
 
                     int? incorporatedInID = company.IncorporatedInID;
                     if (!string.IsNullOrEmpty(company.IncorporatedIn))
                     {
-                        var incorporatedInWithoutRate = company.IncorporatedIn.Remove(company.IncorporatedIn.LastIndexOf(')'));
-                        var incorporatedInCountry = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, incorporatedInWithoutRate.Remove(0, incorporatedInWithoutRate.LastIndexOf('(') + 1));
-
-                        if (incorporatedInCountry.CreatedByUserID == 0)
-                        {
-                            throw new RenveFen.Utilities.Exceptions.ValidationException("Un-recognised country of incorporation");
-                        }
-                        incorporatedInID = incorporatedInCountry.CountryCodeID;
+                        incorporatedInID = SelectCountryCodeIDByDisplayText(db, company.IncorporatedIn, "Un-recognised country of incorporation");
                     }
 
                     int? classifierTemplateID = company.ClassifierTemplateID;
@@ -311,8 +297,7 @@ namespace RenveFen.Logic
 
                     //Insert Company
                     var thisCompany = CreateHelper.CreateCompany(db, company.Name, company.IsForConsolidation, company.IsForeign, company.IsDivision, company.AcquisitionDate, company.DisposalDate, company.InclusionPercentage, company.CompanyReference, company.UseCBC,
-                        taxJurisdictionID, incorporatedInID, classifierTemplateID, company.UseRoyalty, lockInfo);
-                    await db.SaveChangesAsync(); // the new row is saved here: its ID is read below
+                        taxJurisdictionID, incorporatedInID, classifierTemplateID, company.UseRoyalty, lockInfo, true);
 
                     //Insert Company Group(s)
                     foreach (var group in groups)
@@ -334,14 +319,7 @@ namespace RenveFen.Logic
                     if (createTemplates)
                     {
                         // With no source company (0) the default templates are copied.
-                        if (copyTemplateCompanyID == 0)
-                        {
-                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, true, string.Empty, false);
-                        }
-                        else
-                        {
-                            await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, false, string.Empty, false);
-                        }
+                        await TemplateLogic.CopyCalculationTemplates(db, thisCompany.CompanyID, copyTemplateCompanyID, lockInfo, copyTemplateCompanyID == 0, string.Empty, false);
                     }
 
                     //Insert Company Currencies
@@ -361,6 +339,25 @@ namespace RenveFen.Logic
                     throw;
                 }
             }
+        }
+
+        /// <summary>
+        /// Resolves a country display text, such as the DTO's tax jurisdiction or country of
+        /// incorporation, to its CountryCodeID: the text from its last ')' on is dropped, and what
+        /// follows the last '(' before it is looked up as a three-letter code. Throws a
+        /// ValidationException with unrecognisedMessage when the lookup finds no country (it then
+        /// returns a blank row, whose CreatedByUserID is 0).
+        /// </summary>
+        private static int SelectCountryCodeIDByDisplayText(IRenveFenDbContext db, string displayText, string unrecognisedMessage)
+        {
+            var displayTextWithoutRate = displayText.Remove(displayText.LastIndexOf(')'));
+            var country = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, displayTextWithoutRate.Remove(0, displayTextWithoutRate.LastIndexOf('(') + 1));
+
+            if (country.CreatedByUserID == 0)
+            {
+                throw new RenveFen.Utilities.Exceptions.ValidationException(unrecognisedMessage);
+            }
+            return country.CountryCodeID;
         }
 
         /// <summary>
@@ -412,11 +409,10 @@ namespace RenveFen.Logic
                                                                                                                           calculationGroup.NegativeNumbers,
                                                                                                                           calculationGroup.EnforceSign,
                                                                                                                           calculationGroup.ForTemplate,
-                                                                                                                          lockInfo);
-                                db.SaveChanges();
+                                                                                                                          lockInfo, true);
 
-                                // The new group's ID, set by the save above, is stored as the
-                                // mapping target for this source group.
+                                // The new group's ID, set by the builder's save (save true), is
+                                // stored as the mapping target for this source group.
                                 calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
 
                             }
@@ -444,8 +440,7 @@ namespace RenveFen.Logic
                                                                                                                               calculationGroup.NegativeNumbers,
                                                                                                                               calculationGroup.EnforceSign,
                                                                                                                               calculationGroup.ForTemplate,
-                                                                                                                              lockInfo);
-                                    db.SaveChanges();
+                                                                                                                              lockInfo, true);
 
                                     calculationGroupMapping[calcGroupID] = calcGroup.CalculationGroupID;
                                 }
