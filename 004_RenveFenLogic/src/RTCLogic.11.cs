@@ -214,7 +214,7 @@ namespace RenveFen.Logic
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
 
-            var result = 0L;
+            var result = calculationItemID;
 
             try
             {
@@ -230,11 +230,9 @@ namespace RenveFen.Logic
 
                 var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
 
-                var result2 = calculationItemID;
-
                 if (oldCalcItem.CreatedByUserID != 0)
                 {
-                    result2 = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+                    result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                         calculationItemID, calcHeader.TaxPeriodId, "RTC", lockInfo, (oldID, newID) =>
                         {
                             foreach (var item in rtcItems.Where(i => i.CalculationItemID == oldID))
@@ -245,8 +243,6 @@ namespace RenveFen.Logic
                             }
                         });
                 }
-
-                result = result2;
             }
             finally
             {

@@ -96,7 +96,7 @@ namespace RenveFen.Logic {
     private static async Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo) {
       await AccessLogic.GetLockOrFail(db, lockInfo);
 
-      var result = 0L;
+      var result = calculationItemID;
 
       try {
         var rtlHeader = DatabaseSelector.SelectRTLHeader(db, rtlHeaderID);
@@ -112,8 +112,6 @@ namespace RenveFen.Logic {
         var oldCalcItem = EnumerableFilter.FilterItem(lastCalculationItems, calculationItemID);
 
         var rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeaderID);
-
-        var result2 = calculationItemID;
 
         if (oldCalcItem.CreatedByUserID != 0) {
           var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
@@ -134,7 +132,7 @@ namespace RenveFen.Logic {
             db.SaveChanges();
 
             if (ci.CalculationItemID == calculationItemID) {
-              result2 = newItem.CalculationItemID;
+              result = newItem.CalculationItemID;
             }
 
             var thisCalcItem = ci;
@@ -157,8 +155,6 @@ namespace RenveFen.Logic {
 
           db.SaveChanges();
         }
-
-        result = result2;
       }
       finally {
         if (lockInfo.OnceOff) {
