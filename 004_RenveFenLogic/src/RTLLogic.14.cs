@@ -116,6 +116,9 @@ namespace RenveFen.Logic {
         if (oldCalcItem.CreatedByUserID != 0) {
           var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
 
+          var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
+          var reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID);
+
           foreach (var ci in itemsToBlock) {
             ci.ProxyWithCopyBack(
                 x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
@@ -142,14 +145,10 @@ namespace RenveFen.Logic {
                   x => x.CalculationItemID = newItem.CalculationItemID);
             }
 
-            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
-            foreach (var commentItem in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID)) {
+            foreach (var commentItem in reviewComments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID)) {
               commentItem.ProxyWithCopyBack(
                   x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                  x => {
-                    if (x.CalculationItemID == thisCalcItem.CalculationItemID)
-                      x.CalculationItemID = newItem.CalculationItemID;
-                  });
+                  x => x.CalculationItemID = newItem.CalculationItemID);
             }
           }
 
