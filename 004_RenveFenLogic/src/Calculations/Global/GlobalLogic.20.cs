@@ -154,6 +154,10 @@ namespace RenveFen.Logic.Calculations.Global
                 var provTaxPeriods = db.SelectAllProvTaxPeriods();
                 var provHeaders = db.SelectAllProvHeaders();
                 var trYears = db.SelectAllTRYears();
+                // All groups sorted by name, and each company's group ids from the links: a
+                // company's groups are the sorted groups it is linked to, each once.
+                var allGroups = db.SelectAllGroups();
+                var groupIdsByCompany = db.SelectAllGroupsRelated().ToLookup(cg => cg.CompanyID, cg => cg.GroupID);
 
                 // A year is listed when it overlaps the filter range.
                 Func<DateTime, DateTime, bool> inRange = (start, end) => start <= endDateFilter && end >= startDateFilter;
@@ -165,7 +169,8 @@ namespace RenveFen.Logic.Calculations.Global
                 foreach (var company in companies)
                 {
                     var companyGroups = new XmlList("gl");
-                    foreach (var group in await db.SelectGroupsByCompany(company.CompanyID))
+                    var companyGroupIds = new HashSet<int>(groupIdsByCompany[company.CompanyID]);
+                    foreach (var group in allGroups.Where(g => companyGroupIds.Contains(g.GroupID)))
                     {
                         var groupData = new RenveFen.Data.Group().CopyFrom(group);
                         companyGroups.Add(groupData);
