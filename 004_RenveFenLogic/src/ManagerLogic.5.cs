@@ -102,7 +102,9 @@ namespace RenveFen.Logic
 			// Finds the latest year ending before this one; index becomes the count of its
 			// Provisional headers and lastEndDate its end date, so new period names go on from
 			// there. With no earlier year, index stays 0 and lastEndDate stays DateTime.MinValue.
-			foreach (var earlierYear in from py in db.ProvTaxYear.Include("ProvTaxPeriod.ProvHeader") where py.EndDate < provTaxYear.EndDate select py)
+			// Each earlier year's header count is counted in the query rather than loading its
+			// periods and headers.
+			foreach (var earlierYear in from py in db.ProvTaxYear where py.EndDate < provTaxYear.EndDate select new { py.EndDate, HeaderCount = py.ProvTaxPeriod.SelectMany(p => p.ProvHeader).Count() })
 			{
 				// Uses >= rather than relying on query order, so the year with the largest end
 				// date wins whatever order the rows come back in.
@@ -111,7 +113,7 @@ namespace RenveFen.Logic
 					lastEndDate = earlierYear.EndDate;
 					// The other version counted the year's Provisional-type headers; the model's
 					// ProvHeader hangs off a provisional period, so all headers of its periods count.
-					index = earlierYear.ProvTaxPeriod.SelectMany(p => p.ProvHeader).Count();
+					index = earlierYear.HeaderCount;
 				}
 			}
 			foreach (var provTaxPeriod in provTaxPeriods ?? Enumerable.Empty<RenveFen.Data.ProvTaxPeriod>())
