@@ -14,11 +14,13 @@ namespace RenveFen.Framework.Model
     public static partial class FetchHelper
     {
         [TraceLevel("1")]
-        public static CalcHeader SelectClosestPreviousApprovedCalcHeaderByProvHeader(this IRenveFenDbContext db, int provHeaderId, int forCompanyId)
+        public static CalcHeader SelectClosestPreviousApprovedCalcHeaderByProvHeader(this IRenveFenDbContext db, int provHeaderId, int? forCompanyId = null)
         {
             // Single throws when no ProvHeader has this id; the Include loads the tax year so its
             // start date can bound the query below.
             ProvHeader provHeader = db.ProvHeader.Include(x => x.ProvTaxPeriod.ProvTaxYear).Single(x => x.ProvHeaderID == provHeaderId);
+            // Without a company, the company the provisional's tax year belongs to.
+            int companyId = forCompanyId ?? provHeader.ProvTaxPeriod.ProvTaxYear.CompanyID;
 
             // Only approved calculations qualify whose period ends after the tax year starts and
             // no later than the provision period's display date; the latest end date wins, and
@@ -26,7 +28,7 @@ namespace RenveFen.Framework.Model
             return db
                 .CalcHeader
                 .Where(x => x.CalculationState.StateName == "Approved"
-                    && x.CompanyId == forCompanyId
+                    && x.CompanyId == companyId
                     && x.TaxPeriod.EndDate > provHeader.ProvTaxPeriod.ProvTaxYear.StartDate
                     && x.TaxPeriod.EndDate <= provHeader.ProvTaxPeriod.DisplayDate
                     )
@@ -40,9 +42,7 @@ namespace RenveFen.Framework.Model
             // The approved calculation is looked up for the company the provisional belongs to.
             // Like SelectCalcHeaderForCompanyEarliestPreviousByEndDate, an empty CalcHeader comes
             // back when none matches.
-            int companyId = db.ProvHeader.Where(x => x.ProvHeaderID == provHeaderId).Select(x => x.ProvTaxPeriod.ProvTaxYear.CompanyID).Single();
-
-            return SelectClosestPreviousApprovedCalcHeaderByProvHeader(db, provHeaderId, companyId) ?? new CalcHeader();
+            return SelectClosestPreviousApprovedCalcHeaderByProvHeader(db, provHeaderId) ?? new CalcHeader();
         }
 
         [TraceLevel("1")]
