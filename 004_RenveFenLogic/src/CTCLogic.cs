@@ -456,7 +456,8 @@ namespace RenveFen.Logic
         /// calculation keeps its name. These are the steps of the CTCLogic.21.cs copy (listed out:
         /// another program's proxy/log layer, whose changes are hidden in InitHelper proxies and
         /// LogLogic.WriteToChangeLog), with each change written as the RTC screen writes the same
-        /// step (RTCLogic.UpdateCalculationGroup, RTCLogic.9.cs). The provisional line modes and
+        /// step (RTCLogic.UpdateCalculationGroup, RTCLogic.9.cs); the move to the new group is
+        /// CalculationLogic.SplitGroupFromPrevious, which both use. The provisional line modes and
         /// items that the CTCLogic.21.cs copy also moves are left where they are: the RTC sibling
         /// has no such step, and no provisional CTC piece is built.
         /// </summary>
@@ -483,46 +484,14 @@ namespace RenveFen.Logic
 
                     if (calcGroupPrevious.CreatedByUserID != 0)
                     {
-                        LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.CreatedByUserID = 0; });
-
-                        var newCalcGroup = db.CalculationGroup.Create();
-                        db.CalculationGroup.Add(newCalcGroup);
-                        LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, s => { s.CopyValuesFrom(calcGroup); s.CalculationGroupID = 0; s.CreatedByUserID = 0; });
-                        await db.SaveChangesAsync();
-
-                        newGroupId = newCalcGroup.CalculationGroupID;
-
-                        foreach (var calcItem in items)
+                        newGroupId = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupID, items, calculation.TaxPeriodId, calculationType.CalculationTypeID, lockInfo, groupId =>
                         {
-                            if (calcItem.CalculationGroupID == cell.GroupID)
-                                LogLogic.LogChange(db.TransactionID, calcItem.CalculationItemID, lockInfo.UserID, calcItem, i => { i.CalculationGroupID = newGroupId; });
-                        }
-
-                        foreach (var ctcItem in DatabaseSelector.TrackCTCItems(db, cell.CalcHeaderID))
-                        {
-                            if (ctcItem.CalculationGroupID == cell.GroupID)
-                                LogLogic.LogChange(db.TransactionID, ctcItem.CTCItemID, lockInfo.UserID, ctcItem, i => { i.CalculationGroupID = newGroupId; });
-                        }
-
-                        foreach (var comment in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
-                        {
-                            if (comment.CalculationGroupID == cell.GroupID)
-                                LogLogic.LogChange(db.TransactionID, comment.Id, lockInfo.UserID, comment, p => DatabaseSelector.TrackCalcComment(db, p.Id), i => { i.CalculationGroupID = newGroupId; });
-                        }
-
-                        foreach (var docItem in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
-                        {
-                            if (docItem.CalculationGroupID == cell.GroupID)
-                                LogLogic.LogChange(db.TransactionID, docItem.Id, lockInfo.UserID, docItem, p => DatabaseSelector.TrackCalcDocumentItem(db, p.Id), i => { i.CalculationGroupID = newGroupId; });
-                        }
-
-                        foreach (var comment in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, calculation.TaxPeriodId, calculationType.CalculationTypeID))
-                        {
-                            if (comment.CalculationGroupID == cell.GroupID)
-                                LogLogic.LogChange(db.TransactionID, comment.Id, lockInfo.UserID, comment, i => { i.CalculationGroupID = newGroupId; });
-                        }
-
-                        await db.SaveChangesAsync();
+                            foreach (var ctcItem in DatabaseSelector.TrackCTCItems(db, cell.CalcHeaderID))
+                            {
+                                if (ctcItem.CalculationGroupID == cell.GroupID)
+                                    LogLogic.LogChange(db.TransactionID, ctcItem.CTCItemID, lockInfo.UserID, ctcItem, i => { i.CalculationGroupID = groupId; });
+                            }
+                        });
                         calcGroup = DatabaseSelector.TrackCalculationGroup(db, newGroupId);
                     }
 

@@ -266,5 +266,55 @@ namespace RenveFen.Logic
             db.SaveChanges();
             return result;
         }
+
+        /// <summary>
+        /// The shared step of the CTC and RTC UpdateCalculationGroup, taken when the previous
+        /// calculation also holds the renamed group: calcGroup's CreatedByUserID is cleared, a new
+        /// group copying its values is added and saved, and the calculation's items, the caller's
+        /// own rows (moveTypeRows, given the new group id), and the period's comments, document links
+        /// and review comments of the calculation type that are in group oldGroupID move to it; then
+        /// all is saved. Returns the new group id.
+        /// </summary>
+        internal static async Task<int> SplitGroupFromPrevious(IRenveFenDbContext db, CalculationGroup calcGroup, long oldGroupID,
+            IEnumerable<CalculationItem> calcItems, int taxPeriodID, int calculationTypeID, LockInfo lockInfo, Action<int> moveTypeRows)
+        {
+            LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.CreatedByUserID = 0; });
+
+            var newCalcGroup = db.CalculationGroup.Create();
+            db.CalculationGroup.Add(newCalcGroup);
+            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, s => { s.CopyValuesFrom(calcGroup); s.CalculationGroupID = 0; s.CreatedByUserID = 0; });
+            await db.SaveChangesAsync();
+
+            var newGroupID = newCalcGroup.CalculationGroupID;
+
+            foreach (var item in calcItems)
+            {
+                if (item.CalculationGroupID == oldGroupID)
+                    LogLogic.LogChange(db.TransactionID, item.CalculationItemID, lockInfo.UserID, item, i => { i.CalculationGroupID = newGroupID; });
+            }
+
+            moveTypeRows(newGroupID);
+
+            foreach (var item in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationTypeID))
+            {
+                if (item.CalculationGroupID == oldGroupID)
+                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcComment(db, p.Id), i => { i.CalculationGroupID = newGroupID; });
+            }
+
+            foreach (var item in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, taxPeriodID, calculationTypeID))
+            {
+                if (item.CalculationGroupID == oldGroupID)
+                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcDocumentItem(db, p.Id), i => { i.CalculationGroupID = newGroupID; });
+            }
+
+            foreach (var item in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationTypeID))
+            {
+                if (item.CalculationGroupID == oldGroupID)
+                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, i => { i.CalculationGroupID = newGroupID; });
+            }
+
+            await db.SaveChangesAsync();
+            return newGroupID;
+        }
     }
 }

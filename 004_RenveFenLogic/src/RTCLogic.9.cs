@@ -66,63 +66,24 @@ namespace RenveFen.Logic
                         // move to it before the rename.
                         if (calcGroupPrevious.CreatedByUserID != 0)
                         {
-                            // Clears CreatedByUserID on the tracked group through the change log,
-                            // so the clear is recorded for this transaction.
-                            LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, (s) => { s.CreatedByUserID = 0; });
-
-                            var newCalcGroup = db.CalculationGroup.Create();
-                            db.CalculationGroup.Add(newCalcGroup);
-
-                            // The new group takes the old group's values (its template, code and text, which the
-                            // model requires) and is written with CreatedByUserID 0 (the SystemID 48 of the other version has no column in the model), so
-                            // a later paste onto it skips this branch.
-                            LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, (s) => { s.CopyValuesFrom(calcGroup); s.CalculationGroupID = 0; s.CreatedByUserID = 0; });
-                            await db.SaveChangesAsync();
-
-                            calcGroupIdAssigned = newCalcGroup.CalculationGroupID;
-
-                            // Every row still pointing at the old group ID is moved to the new
-                            // group, so the item, comment, document and review-comment sets below
-                            // stay together under one group.
-                            foreach (var item in calcItems)
+                            // CalculationLogic.SplitGroupFromPrevious clears CreatedByUserID on the
+                            // tracked group through the change log, so the clear is recorded for
+                            // this transaction. The new group takes the old group's values (its
+                            // template, code and text, which the model requires) and is written with
+                            // CreatedByUserID 0 (the SystemID 48 of the other version has no column in
+                            // the model), so a later paste onto it skips this branch. Every row still
+                            // pointing at the old group ID (items, the RTC items moved here, comments,
+                            // documents and review comments) is moved to the new group, so they stay
+                            // together under one group, and all is saved.
+                            calcGroupIdAssigned = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupCalculationID, calcItems, cell.TaxPeriodID, calculationType.CalculationTypeID, lockInfo, groupId =>
                             {
-                                if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.CalculationItemID, lockInfo.UserID, item,
-                                    (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
-                            }
-
-
-                            foreach (var item in DatabaseSelector.TrackRTCItems(db, rtcHeader.RTCHeaderID))
-                            {
-                                if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.RTCItemID, lockInfo.UserID, item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
-                            }
-
-                            foreach (var item in DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
-                            {
-                                if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcComment(db, p.Id),
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
-                            }
-
-                            foreach (var item in DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
-                            {
-                                if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item, p => DatabaseSelector.TrackCalcDocumentItem(db, p.Id),
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
-                            }
-
-                            foreach (var item in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, cell.TaxPeriodID, calculationType.CalculationTypeID))
-                            {
-                                if (item.CalculationGroupID == cell.GroupCalculationID)
-                                    LogLogic.LogChange(db.TransactionID, item.Id, lockInfo.UserID, item,
-                                        (i) => { i.CalculationGroupID = calcGroupIdAssigned; });
-                            }
-
-                            // Save here so we get new RTCItems.
-
-                            await db.SaveChangesAsync();
+                                foreach (var item in DatabaseSelector.TrackRTCItems(db, rtcHeader.RTCHeaderID))
+                                {
+                                    if (item.CalculationGroupID == cell.GroupCalculationID)
+                                        LogLogic.LogChange(db.TransactionID, item.RTCItemID, lockInfo.UserID, item,
+                                            (i) => { i.CalculationGroupID = groupId; });
+                                }
+                            });
 
                             // From here calcGroup is the new group, so the rename below applies to
                             // it and not to the carried-over one.
