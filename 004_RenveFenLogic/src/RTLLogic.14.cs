@@ -96,7 +96,7 @@ namespace RenveFen.Logic {
     private static async Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo) {
       await AccessLogic.GetLockOrFail(db, lockInfo);
 
-      var result = 0L;
+      var result = calculationItemID;
 
       try {
         var rtlHeader = DatabaseSelector.SelectRTLHeader(db, rtlHeaderID);
@@ -113,10 +113,11 @@ namespace RenveFen.Logic {
 
         var rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeaderID);
 
-        var result2 = calculationItemID;
-
         if (oldCalcItem.CreatedByUserID != 0) {
           var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
+
+          var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
+          var reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID);
 
           foreach (var ci in itemsToBlock) {
             ci.ProxyWithCopyBack(
@@ -134,7 +135,7 @@ namespace RenveFen.Logic {
             db.SaveChanges();
 
             if (ci.CalculationItemID == calculationItemID) {
-              result2 = newItem.CalculationItemID;
+              result = newItem.CalculationItemID;
             }
 
             var thisCalcItem = ci;
@@ -144,21 +145,15 @@ namespace RenveFen.Logic {
                   x => x.CalculationItemID = newItem.CalculationItemID);
             }
 
-            var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
-            foreach (var commentItem in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID)) {
+            foreach (var commentItem in reviewComments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID)) {
               commentItem.ProxyWithCopyBack(
                   x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                  x => {
-                    if (x.CalculationItemID == thisCalcItem.CalculationItemID)
-                      x.CalculationItemID = newItem.CalculationItemID;
-                  });
+                  x => x.CalculationItemID = newItem.CalculationItemID);
             }
           }
 
           db.SaveChanges();
         }
-
-        result = result2;
       }
       finally {
         if (lockInfo.OnceOff) {
