@@ -100,9 +100,6 @@ namespace RenveFen.Logic
 
                         if (canEditItem)
                         {
-
-                            InitHelper.ProxyWithCopyBack(dtItem, p => DatabaseSelector.TrackDTCItem(db, p.DTCItemID));
-
                             // Remove auxiliary items for this item (its journal lines carry its
                             // calculation item).
                             foreach (TaxJournalItem taxJournalItem in obTaxJournalItems.FilterByCalculationItem(dtItem.CalculationItemID))
