@@ -201,15 +201,15 @@ namespace RenveFen.Logic
 
             var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsCTCByHeader(db, previousCalcHeader.Id), calculationItemID);
 
-            var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
-            var fixedRebates = DatabaseSelector.SelectFixedRebatesByCalculation(db, calcHeaderID);
-            var provLineModes = DatabaseSelector.SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
-            var provItems = DatabaseSelector.SelectProvCTCItemsByCalculationItem(db, calculationItemID);
-
             var result = calculationItemID;
 
             if (oldCalcItem.CreatedByUserID != 0)
             {
+                var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
+                var fixedRebates = DatabaseSelector.SelectFixedRebatesByCalculation(db, calcHeaderID);
+                var provLineModes = DatabaseSelector.SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
+                var provItems = DatabaseSelector.SelectProvCTCItemsByCalculationItem(db, calculationItemID);
+
                 result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                     calculationItemID, calcHeader.TaxPeriodId, "CTC", lockInfo, (oldID, newID) =>
                     {

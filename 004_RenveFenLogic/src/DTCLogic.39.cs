@@ -250,7 +250,6 @@ namespace RenveFen.Logic
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
-            var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
             var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderID);
 
             var calculationItems = FetchHelper.SelectCalculationItemsDTCByHeader(db, calcHeaderID);
@@ -258,14 +257,15 @@ namespace RenveFen.Logic
 
             var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsDTCByHeader(db, previousCalcHeader.Id), calculationItemID);
 
-            var dtcItems = await DatabaseSelector.SelectDTCItems(db, calcHeaderID);
-            var openingBalances = DatabaseSelector.TrackDTCOpeningBalancesByTaxYear(db, taxPeriod.TaxYearID);
-            var journalItems = FetchHelper.SelectTaxJournalItemsByTaxPeriod(db, calcHeader.TaxPeriodId);
-
             var result = calculationItemID;
 
             if (oldCalcItem.CreatedByUserID != 0)
             {
+                var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
+                var dtcItems = await DatabaseSelector.SelectDTCItems(db, calcHeaderID);
+                var openingBalances = DatabaseSelector.TrackDTCOpeningBalancesByTaxYear(db, taxPeriod.TaxYearID);
+                var journalItems = FetchHelper.SelectTaxJournalItemsByTaxPeriod(db, calcHeader.TaxPeriodId);
+
                 result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                     calculationItemID, calcHeader.TaxPeriodId, "DTC", lockInfo, (oldID, newID) =>
                     {

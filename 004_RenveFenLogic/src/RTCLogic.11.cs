@@ -228,12 +228,12 @@ namespace RenveFen.Logic
 
                 var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsRTCByHeader(db, previousRTCHeader.RTCHeaderID), calculationItemID);
 
-                var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
-
                 var result2 = calculationItemID;
 
                 if (oldCalcItem.CreatedByUserID != 0)
                 {
+                    var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
+
                     result2 = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                         calculationItemID, calcHeader.TaxPeriodId, "RTC", lockInfo, (oldID, newID) =>
                         {
