@@ -51,23 +51,10 @@ namespace RenveFen.Logic
                 decimal newItemOpeningRate = 0m;
                 decimal newItemClosingRate = 0m;
 
-                if (linkedItemID != null)
+                // Creates one row: a calculation item (the group resequenced after it), its DTC item and
+                // its opening balance, from the locals above as they stand at the call, then saves.
+                async Task AddOBRow()
                 {
-                    DTCItem linkedItem = DatabaseSelector.SelectDTCItem(db, (long)linkedItemID);
-                    CalculationItem linkedCalcItem = DatabaseSelector.SelectCalculationItem(db, (long)linkedItem.CalculationItemID);
-                    newLinkedCalcItemID = linkedCalcItem.CalculationItemID;
-                    newLinkedItemID = linkedItem.DTCItemID;
-
-                    CalculationGroup thisCalcGroup = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);
-
-                    // The description combines the linked item's text with this group's text, for
-                    // example "Land - Fixed assets".
-                    newItemDescription = string.Format("{0} - {1}", linkedCalcItem.DisplayText, thisCalcGroup.DisplayText);
-                    // The linked item's rates are rounded to the configured percentage places.
-                    // They are not recalculated.
-                    newItemOpeningRate = Math.Round(linkedItem.OpeningRate, percentageDecimalPlaces);
-                    newItemClosingRate = Math.Round(linkedItem.ClosingRate, percentageDecimalPlaces);
-
                     //create calcItem with defaults
                     CalculationItem newCalcItem = db.CalculationItem.Create();
                     db.CalculationItem.Add(newCalcItem);
@@ -121,6 +108,26 @@ namespace RenveFen.Logic
 
                     await db.SaveChangesAsync();
                 }
+
+                if (linkedItemID != null)
+                {
+                    DTCItem linkedItem = DatabaseSelector.SelectDTCItem(db, (long)linkedItemID);
+                    CalculationItem linkedCalcItem = DatabaseSelector.SelectCalculationItem(db, (long)linkedItem.CalculationItemID);
+                    newLinkedCalcItemID = linkedCalcItem.CalculationItemID;
+                    newLinkedItemID = linkedItem.DTCItemID;
+
+                    CalculationGroup thisCalcGroup = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);
+
+                    // The description combines the linked item's text with this group's text, for
+                    // example "Land - Fixed assets".
+                    newItemDescription = string.Format("{0} - {1}", linkedCalcItem.DisplayText, thisCalcGroup.DisplayText);
+                    // The linked item's rates are rounded to the configured percentage places.
+                    // They are not recalculated.
+                    newItemOpeningRate = Math.Round(linkedItem.OpeningRate, percentageDecimalPlaces);
+                    newItemClosingRate = Math.Round(linkedItem.ClosingRate, percentageDecimalPlaces);
+
+                    await AddOBRow();
+                }
                 else
                 {
                     newItemDescription = itemTitle;
@@ -161,54 +168,9 @@ namespace RenveFen.Logic
                             }
                         }
 
-                        //create calcItem with defaults
-                        CalculationItem newCalcItem = db.CalculationItem.Create();
-                        db.CalculationItem.Add(newCalcItem);
-                        LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, (sRecord =>
-                        {
-                            sRecord.CalculationGroupID = calculationGroupID;
-                            //----calcItem details----
-                            sRecord.DisplayText = newItemDescription;
-                        }));
-                        
-                        //resequence calcItems
-                        ModifyHelper.SequenceCalculationItemsInGroupForTemplate(db, calculationGroupID);
-
-                        //create dtcItem for relevant group
-                        DTCItem newDTItem = db.DTCItem.Create();
-                        db.DTCItem.Add(newDTItem);
-                        LogLogic.LogChange(db.TransactionID, newDTItem.DTCItemID, lockInfo.UserID, newDTItem, (sRecord =>
-                        {
-                            sRecord.CalcHeaderID = calcHeaderID;
-                            sRecord.CalculationGroupID = calculationGroupID;
-                            sRecord.CalculationItemID = newCalcItem.CalculationItemID;
-                            sRecord.OpeningCA = 0m;
-                            sRecord.OpeningTB = 0m;
-                            sRecord.OpeningRate = newItemOpeningRate;
-                            sRecord.ClosingRate = newItemClosingRate;
-                            sRecord.ClosingCA = 0m;
-                            sRecord.ClosingTB = 0m;
-                            sRecord.LinkedDTCItemID = newLinkedItemID;
-                        }));
-
-                        DTCOpeningBalance thisOpeningBalance = db.DTCOpeningBalance.Create();
-                        db.DTCOpeningBalance.Add(thisOpeningBalance);
-                        LogLogic.LogChange(db.TransactionID, thisOpeningBalance.DTCOpeningBalanceID, lockInfo.UserID, thisOpeningBalance, (sRecord =>
-                        {
-
-                            sRecord.TaxYearID = thisTaxPeriod.TaxYearID;
-                            // As the model's own AddCalculationItem (DTCLogic.7.cs) writes this row: the item's opening rate and the
-                            // creator, which the OB screens read to tell a stored opening balance from none.
-                            sRecord.OpeningRate = newItemOpeningRate;
-                            sRecord.CreatedByUserID = lockInfo.UserID;
-                            sRecord.ModifiedByUserID = lockInfo.UserID;
-                            sRecord.CalculationGroupID = calculationGroupID;
-                            sRecord.CalculationItemID = newCalcItem.CalculationItemID;
-                        }));
-
                         // Saved on every pass: the unique-title check of the next pass reads
                         // the group's items through their stored opening balances.
-                        await db.SaveChangesAsync();
+                        await AddOBRow();
                     }
                     
                 }
