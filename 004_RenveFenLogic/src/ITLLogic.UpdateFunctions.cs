@@ -255,6 +255,13 @@ namespace RenveFen.Logic
                     // Store the SortOrders of each calc item in the same calc group
                     var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
 
+                    // The period's ITL review comments, read once and tracked (the selector does not
+                    // use AsNoTracking); each pass below repoints those pointing at its original item.
+                    // A comment repointed in an earlier pass holds a newly created item's id, which no
+                    // later original item has.
+                    var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTL");
+                    var reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, itlHeader.TaxPeriodID, calculationType.CalculationTypeID);
+
                     foreach (var ci in itemsToBlock)
                     {
                         // Save change order
@@ -294,19 +301,13 @@ namespace RenveFen.Logic
                                 x => x.CalculationItemID = newItem.CalculationItemID);
                         }
 
-                        // Update comments
-                        var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTL");
-                        // Every ITL comment of the period is tracked on each pass. Only those
-                        // pointing at the current original item are repointed.
-                        foreach (var commentItem in DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, itlHeader.TaxPeriodID, calculationType.CalculationTypeID))
+                        // Update comments: only those pointing at the current original item are
+                        // repointed.
+                        foreach (var commentItem in reviewComments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
                         {
                             commentItem.ProxyWithCopyBack(
                                 x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                                x =>
-                                {
-                                    if (x.CalculationItemID == thisCalcItem.CalculationItemID)
-                                        x.CalculationItemID = newItem.CalculationItemID;
-                                });
+                                x => x.CalculationItemID = newItem.CalculationItemID);
                         }
                     }
 
