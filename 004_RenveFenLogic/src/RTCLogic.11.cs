@@ -228,10 +228,10 @@ namespace RenveFen.Logic
 
                 var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsRTCByHeader(db, previousRTCHeader.RTCHeaderID), calculationItemID);
 
-                var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
-
                 if (oldCalcItem.CreatedByUserID != 0)
                 {
+                    var rtcItems = DatabaseSelector.SelectRTCItems(db, rtcHeaderID);
+
                     result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                         calculationItemID, calcHeader.TaxPeriodId, "RTC", lockInfo, (oldID, newID) =>
                         {
