@@ -859,7 +859,7 @@ namespace RenveFen.Logic
         }
 #endif
         
-#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.30.cs; this one is of another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Gets the dt XML.
         /// </summary>
@@ -1059,7 +1059,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
+#if OTHER_VERSION // the copy built is DTCLogic.30.cs; this one is of another model: DTCItem.CalculationHeaderID/DateDeleted/LinkedDTCItem, LockInfo.TaxPeriodID/CompanyID, GridResult.Data, db.CalculationHeader/DbSet/TaxGroup, XmlList.AddNode exist nowhere
         /// <summary>
         /// Creates the dt XML.
         /// </summary>
