@@ -438,7 +438,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
-#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); CreateGeneralLedgerReconXml stands only here (another program), the copies of the others are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs (CreateGeneralLedgerReconXml: .5.cs, written for the model)
         public static async Task MapItems(IRenveFenDbContext db, int glrHeaderID, long glrItemID, List<MapInfo> disbsItems, LockInfo lockInfo)
         {
             try
@@ -732,7 +732,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 
 
-#if OTHER_VERSION // the copy of GetGlrXml chosen is GeneralLedgerReconLogic.7.cs (both wait on CreateGeneralLedgerReconXml)
+#if OTHER_VERSION // the copy of GetGlrXml chosen is GeneralLedgerReconLogic.7.cs
         public static async Task<string> GetGlrXml(IRenveFenDbContext db, int companyId, int taxPeriodId, bool export, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
         {
             var gridResult = await CreateGeneralLedgerReconXml(db, companyId, taxPeriodId, export, showFunctionalCurrency, lockInfo, roles).ConfigureAwait(true);

@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
+using RenveFen.Data.CalcOptions;
 using RenveFen.Data.Grid;
+using RenveFen.Data.Helpers;
+using RenveFen.Framework.Cache;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
@@ -244,6 +247,277 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var gridResult = new GridResult(data, grid);
 
             return gridResult;
+        }
+
+        /// <summary>
+        /// Builds the GL reconciliation screen: one row per GLR item in its Sequence order, then each journal of the
+        /// header as a debit row and a credit row. The column keys are those the GLRecon comments read (CommentsLogic.8.cs:
+        /// -702 OriginalAmount .. -706 DifferenceAmount), the column names those the client and BuildQuickAccessFields read;
+        /// the amounts shown are the item's stored ones (FC ones when showFunctionalCurrency), as CalculateGLR stores them.
+        /// No total row: the header's DifferenceTotal counts mapped items only, so it is no plain sum of a column. What
+        /// export would change is given nowhere, so it changes nothing here.
+        /// </summary>
+        internal static async Task<GridResult> CreateGeneralLedgerReconXml(IRenveFenDbContext db, int companyId, int taxPeriodId,
+            bool export, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
+        {
+            GLRHeader glrHeader = DatabaseSelector.SelectGLRHeaderByCompanyTaxPeriod(db, companyId, taxPeriodId);
+            CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, taxPeriodId);
+            RenveFen.Framework.Model.Entities.Company company = await DatabaseSelector.SelectCompany(db, companyId);
+            RenveFen.Framework.Model.Entities.TaxPeriod taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodId);
+            RenveFen.Framework.Model.Entities.TaxYear taxYear = DatabaseSelector.SelectTaxYear(db, taxPeriod.TaxYearID);
+            CalculationState calcState = DatabaseSelector.SelectCalculationState(db, calcHeader.CalculationStateId);
+            List<RenveFen.Framework.Model.Entities.Group> groups = await FetchHelper.SelectGroupsByCompany(db, companyId);
+
+            List<GLRItem> glrItems = DatabaseSelector.SelectGLRItems(db, glrHeader.GLRHeaderID);
+            List<GLRJournal> glrJournals = DatabaseSelector.SelectGLRJournals(db, glrHeader.GLRHeaderID).OrderBy(j => j.GLRJournalID).ToList();
+
+            RenveFen.Framework.Model.Entities.CompanyCurrency lc = FetchHelper.SelectLC(db, companyId, taxPeriod.EndDate);
+            RenveFen.Framework.Model.Entities.Currency lcCurrency = DatabaseSelector.SelectCurrency(db, lc.CurrencyID);
+            RenveFen.Framework.Model.Entities.CompanyCurrency fc = FetchHelper.SelectFC(db, companyId, taxPeriod.EndDate);
+            RenveFen.Framework.Model.Entities.Currency fcCurrency = DatabaseSelector.SelectCurrency(db, fc.CurrencyID);
+            bool isNext = await ManagerLogic.IsFCValid(db, taxPeriod.StartDate);
+
+            bool enableCBC = await ManagerLogic.IsCBCValid(db, calcHeader.DateCreated) && company.UseCBC;
+            RenveFen.Framework.Model.Entities.Group groupCBC = DatabaseSelector.SelectGroupForCBC(db);
+            bool enableRoyalty = FetchHelper.SelectIncomeCategoriesByCalculation(db, calcHeader.Id).Any(cic => cic.IsRefined.HasValue);
+            bool royaltyAvailable = await ManagerLogic.IsRoyaltyValid(db, calcHeader.DateCreated) && company.UseRoyalty;
+            RenveFen.Framework.Model.Entities.MergedReport mergedReport = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, "TP", taxPeriodId);
+
+            // The workbook mappings of the period ("wml") and the cells of its hidden mapping sheet ("wcl"), which the
+            // screen's map, un-map and double-click read, built as CfcData.5.cs builds them.
+            RenderedWorkbookContainer container = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", taxPeriodId, lockInfo.UserID);
+            List<RenveFen.Framework.Model.Entities.WorksheetMapping> worksheetMappings = DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(db, "TP", taxPeriodId);
+            var usedRows = WorkbookUtils.GetUsedRows(WorkbookUtils.GetHiddenMappingWorksheet(container.RenderedWorkbook));
+
+            bool editable = false;
+            bool locked = calcState.StateName == "Locked";
+            Tuple<bool, RenveFen.Framework.Model.Entities.Lock> lockResult = await AccessLogic.TryGetLock(db, lockInfo);
+            RenveFen.Framework.Model.Entities.Lock editLock = lockResult.Item2;
+            RenveFen.Framework.Model.Entities.User lockUser = await DatabaseSelector.SelectUser(db, editLock.CreatedByUserID);
+            if (lockResult.Item1)
+            {
+                editable = IsCalculationEditable(db, calcHeader.Id, roles);
+            }
+            bool canEdit = editable && !locked;
+
+            // The value the client shows as its calculation type (export file name); given nowhere, named after the
+            // mapping screen's "GL_Recon_Mapping".
+            CalcType calcTypeObj = new CalcType
+            {
+                Value = "GL_Recon",
+                NumberFormat = await GlobalLogic.CreateNumberFormat(db),
+                PercentageFormat = await GlobalLogic.CreatePercentageFormat(db),
+                ExchangeRateFormat = await GlobalLogic.CreateExchangeRateFormat(db)
+            };
+
+            RenveFen.Data.Lock lockObj = new RenveFen.Data.Lock
+            {
+                UserName = $"{lockUser.FirstName} {lockUser.LastName}",
+                LockInfo = lockResult.Item1 ? string.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, editLock),
+                LockExpiry = LockLogic.GetLockExpiry(editLock)
+            };
+            RenveFen.Data.Lock lockDataObj = InitHelper.CopyFrom(lockObj, editLock);
+
+            MappingCalcOptions calcOptions = new MappingCalcOptions
+            {
+                Editable = editable,
+                Title = $"GL Recon - [{company.CompanyName} - {taxPeriod.Description}]",
+                State = calcState.StateName,
+                RolledBack = locked,
+                NewFCValid = isNext,
+                AllowFC = lcCurrency.CurrencyID != fcCurrency.CurrencyID && isNext,
+                GLRAvailable = glrHeader.GLRHeaderID != 0,
+                CBCAvailable = enableCBC,
+                TBAvailable = mergedReport.CreatedByUserID != 0,
+                AllowRoyalty = royaltyAvailable,
+                RoyaltyAvailable = royaltyAvailable && enableRoyalty,
+                GroupsAvailable = groups.Count > 0,
+                GroupCBCAvailable = groupCBC.GroupID != 0,
+                IncludeReviewStage = company.IncludeReviewStage,
+                MappingRequired = !await AllMapped(db, glrHeader.GLRHeaderID, calcHeader.Id)
+            };
+
+            CurrentCalculation calcDataObj = InitHelper.CopyFrom(new CurrentCalculation
+            {
+                StateName = calcState.StateName,
+                Editable = editable,
+                NewFCValid = isNext,
+                RolledBack = locked,
+                CBCAvailable = enableCBC
+            }, calcHeader);
+            RenveFen.Data.TaxPeriod taxPeriodDataObj = InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), taxPeriod);
+            RenveFen.Data.TaxYear taxYearDataObj = InitHelper.CopyFrom(new RenveFen.Data.TaxYear(), taxYear);
+            RenveFen.Data.Company companyDataObj = InitHelper.CopyFrom(new RenveFen.Data.Company(), company);
+            RenveFen.Data.GLR glrDataObj = InitHelper.CopyFrom(new RenveFen.Data.GLR(), glrHeader);
+            RenveFen.Data.Currency lcDataObj = InitHelper.CopyFrom(new RenveFen.Data.LocalCurrency(), lcCurrency);
+            RenveFen.Data.Currency fcDataObj = InitHelper.CopyFrom(new RenveFen.Data.FunctionalCurrency(), fcCurrency);
+
+            XmlList groupsXml = new XmlList("gl");
+            foreach (RenveFen.Framework.Model.Entities.Group g in groups)
+            {
+                groupsXml.Add(InitHelper.CopyFrom(new RenveFen.Data.Group(), g));
+            }
+
+            // The additional-data schemas under the keys the client reads ("accounts", "journalsCredit",
+            // "journalsDebit"), from the reference codes the journal quick-access update reads; a schema not stored is
+            // left out, as the client treats a missing key as no schema.
+            XmlList schemaXml = new XmlList("schemaData");
+            foreach (var schema in new[]
+            {
+                Tuple.Create("accounts", "AccountJsonSchemaData"),
+                Tuple.Create("journalsCredit", "JournalJsonSchemaDataCredit"),
+                Tuple.Create("journalsDebit", "JournalJsonSchemaDataDebit")
+            })
+            {
+                string encodedSchema = await ManagerLogic.GetReferenceCodeValue(db, schema.Item2);
+                if (!string.IsNullOrEmpty(encodedSchema))
+                {
+                    schemaXml.Add(new SchemaData { Key = schema.Item1, EncodedSchemaData = encodedSchema });
+                }
+            }
+
+            XmlList worksheetCellsXml = new XmlList("wcl");
+            foreach (DevExpress.Spreadsheet.CellRange row in usedRows.Where(r => !WorkbookUtils.IsSpecialRowEmpty(r)))
+            {
+                worksheetCellsXml.Add(new RenveFen.Data.WorksheetCell().CopyFrom(row));
+            }
+
+            XmlList worksheetMappingsXml = new XmlList("wml");
+            foreach (RenveFen.Framework.Model.Entities.WorksheetMapping wsm in worksheetMappings)
+            {
+                worksheetMappingsXml.Add(InitHelper.CopyFrom(new RenveFen.Data.WorksheetMapping(), wsm));
+            }
+
+            ColumnList columns = new ColumnList();
+            int col = 0;
+            columns.AddColumn<string>(col++, "AccountNumber", 100, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<string>(col++, "Description", 300, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<decimal>(col++, nameof(GLRItem.OriginalAmount), 100, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<decimal>(col++, nameof(GLRItem.JournalAmount), 100, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<decimal>(col++, nameof(GLRItem.CurrentAmount), 100, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<decimal>(col++, nameof(GLRItem.RenveFenAmount), 100, Column.ColumnTypes.Normal, 50, 10);
+            columns.AddColumn<decimal>(col++, "Difference", 100, Column.ColumnTypes.Normal, 50, 10);
+
+            RowList rows = new RowList();
+            int rowIndex = 0;
+
+            CellList cells = new CellList();
+            cells.AddCell<string>(columns.ColumnIndex("AccountNumber"), "Account", StyleName.ColumnHeading);
+            cells.AddCell<string>(columns.ColumnIndex("Description"), "Description", StyleName.ColumnHeading);
+            cells.AddCell<string>(columns.ColumnIndex(nameof(GLRItem.OriginalAmount)), "Original", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -702);
+            cells.AddCell<string>(columns.ColumnIndex(nameof(GLRItem.JournalAmount)), "Journals", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -703);
+            cells.AddCell<string>(columns.ColumnIndex(nameof(GLRItem.CurrentAmount)), "Current", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -704);
+            cells.AddCell<string>(columns.ColumnIndex(nameof(GLRItem.RenveFenAmount)), "RenveFen", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -705);
+            cells.AddCell<string>(columns.ColumnIndex("Difference"), "Difference", StyleName.ColumnHeading, tagType: CellType.ColumnHeader, tagValue: -706);
+            rows.AddRow(rowIndex++, frozen: true, cells: cells);
+
+            StyleName editStyle = canEdit ? StyleName.Editable : StyleName.Uneditable;
+
+            // Item rows: the cell types are those the client posts back (DiamondControl account number, Textbox
+            // description, Currency for OriginalAmount and RenveFenAmount, which the built updates store in the item's
+            // Original and Captured amounts); the other amounts are computed by CalculateGLR and shown read-only.
+            for (int i = 0; i < glrItems.Count; i++)
+            {
+                GLRItem item = glrItems[i];
+
+                cells = new CellList();
+                cells.AddCell<string>(columns.ColumnIndex("AccountNumber"), item.AccountNumber, editStyle, tagType: CellType.DiamondControl, tagValue: item.GLRItemID, readOnly: !canEdit);
+                cells.AddCell<string>(columns.ColumnIndex("Description"), item.Description, editStyle, tagType: CellType.Textbox, tagValue: item.GLRItemID, readOnly: !canEdit);
+                cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.OriginalAmount)), showFunctionalCurrency ? item.FCOriginalAmount : item.OriginalAmount, editStyle, tagType: CellType.Currency, tagValue: item.GLRItemID, readOnly: !canEdit);
+                cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.JournalAmount)), (showFunctionalCurrency ? item.FCJournalAmount : item.JournalAmount).GetValueOrDefault(), StyleName.Computed, tagType: CellType.CalculatedCell, tagValue: item.GLRItemID);
+                cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.CurrentAmount)), showFunctionalCurrency ? item.FCCurrentAmount : item.CurrentAmount, StyleName.Computed, tagType: CellType.CalculatedCell, tagValue: item.GLRItemID);
+                cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.RenveFenAmount)), (showFunctionalCurrency ? item.FCRenveFenAmount : item.RenveFenAmount).GetValueOrDefault(), editStyle, tagType: CellType.Currency, tagValue: item.GLRItemID, readOnly: !canEdit);
+                cells.AddCell<decimal>(columns.ColumnIndex("Difference"), (showFunctionalCurrency ? item.FCDifferenceAmount : item.DifferenceAmount).GetValueOrDefault(), StyleName.Computed, tagType: CellType.CalculatedCell, tagValue: item.GLRItemID);
+
+                GLRInfo glrInfo = InitHelper.CopyFrom(new GLRInfo(), item);
+                glrInfo.RenveFenAmount = item.RenveFenAmount.GetValueOrDefault();
+
+                XmlList itemData = new XmlList("d")
+                {
+                    glrInfo,
+                    new AddDelete { Delete = canEdit },
+                    new Move { Up = i > 0, Down = i < glrItems.Count - 1 }
+                };
+
+                rows.AddRow(rowIndex++, readOnly: !canEdit, calculationItemID: item.GLRItemID, calculationItemSequence: item.Sequence, cells: cells, children: itemData);
+            }
+
+            // Journal rows, after the items since a journal names two items (its debit and its credit one): per journal a
+            // debit row then a credit row, the pair the client's journal posting reads, each showing its item's account
+            // and the journal's value (FC value when showFunctionalCurrency), posted back as a PlainNumber to the
+            // journal's Value; the rows carry the journal's id, which the delete, swap and additional-data routes take.
+            // Swap follows the calculation's editability alone, as the client keeps Swap on a rolled-back screen.
+            foreach (GLRJournal journal in glrJournals)
+            {
+                foreach (bool debit in new[] { true, false })
+                {
+                    GLRItem account = debit ? journal.DRItem : journal.CRItem;
+
+                    cells = new CellList();
+                    cells.AddCell<string>(columns.ColumnIndex("AccountNumber"), account?.AccountNumber, StyleName.Uneditable);
+                    cells.AddCell<string>(columns.ColumnIndex("Description"), account?.Description, StyleName.Uneditable);
+                    cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.JournalAmount)), showFunctionalCurrency ? journal.FCValue : journal.Value, editStyle, tagType: CellType.PlainNumber, tagValue: journal.GLRJournalID, readOnly: !canEdit);
+
+                    GLRJournalInfo journalInfo = new GLRJournalInfo
+                    {
+                        ID = journal.GLRJournalID,
+                        Value = journal.Value,
+                        FCValue = journal.FCValue,
+                        AccountNumber = account?.AccountNumber,
+                        Debit = debit,
+                        Swap = journal.Swap,
+                        AdditionalDataCredit = journal.AdditionalDataCredit,
+                        AdditionalDataDebit = journal.AdditionalDataDebit
+                    };
+
+                    XmlList journalData = new XmlList("d")
+                    {
+                        journalInfo,
+                        new AddDelete { Delete = canEdit },
+                        new Move { Swap = editable }
+                    };
+
+                    rows.AddRow(rowIndex++, readOnly: !canEdit, cells: cells, children: journalData);
+                }
+            }
+
+            columns.Sort();
+            rows.Sort();
+
+            var printData = new PrintData
+            {
+                Landscape = true,
+                HeadingColumns = 2,
+                HeadingRows = 1
+            };
+
+            XmlList data = new XmlList("d")
+            {
+                calcTypeObj,
+                lockDataObj,
+                calcOptions,
+                calcDataObj,
+                taxPeriodDataObj,
+                taxYearDataObj,
+                companyDataObj,
+                groupsXml,
+                glrDataObj,
+                lcDataObj,
+                fcDataObj,
+                schemaXml,
+                worksheetCellsXml,
+                worksheetMappingsXml
+            };
+
+            var grid = new Grid
+            {
+                PrintData = printData,
+                Styles = await GlobalLogic.GetGlobalStyleList(db),
+                Columns = columns,
+                Rows = rows
+            };
+
+            return new GridResult(data, grid);
         }
     }
 }

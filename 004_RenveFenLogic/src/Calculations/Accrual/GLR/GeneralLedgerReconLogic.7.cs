@@ -35,7 +35,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             return xml;
         }
 
-#if NOT_YET_COMPILING // CreateGeneralLedgerReconXml stands only in GeneralLedgerReconLogic.2.cs, another program: a trial build finds no name to mend - GLRJournal.CompanyID/TaxPeriodID/GLRCalculationType/CalculationTypeSetting, Company.CapitalDeductionIncomeCategory, db.DataTaxBasisGroupLookup/DataCapitalDeductionItem, TaxPeriod.TaxTypeStructure/TaxType/StartDussDate, RenveFenStore, Enums.Method and XmlBuilder.CreateGeneralLedgerReconXml are declared nowhere, and its rows come from stored procedures db.jp_GL_Calculation_Items_List/_Categories_List/_Mapping_MoreLinq whose SQL the repo lacks; the same grid under another name, RunCalculation (GeneralLedgerReconLogic.6.cs), is another program too (rendered workbook templates, ExcelReference, Models.GLR). Not written: the client GLRControl gives the rows' GLRInfo/GLRJournalInfo, journal rows in debit/credit pairs, the cell tags (Currency, DiamondControl, Textbox, PlainNumber, TaxPeriodBasedCombobox, JSONQuickAccessButton, AcctValue, ItemAttribute) and the columns OriginalAmount/RenveFenAmount, but not the full column list (where GLRItem's CurrentAmount/CapturedAmount/JournalAmount/DifferenceAmount stand), the order of item and journal rows, or the totals
         public static async Task<string> GetGlrXml(IRenveFenDbContext db, int companyId, int taxPeriodId, bool export, bool showFunctionalCurrency,
             LockInfo lockInfo, string[] roles)
         {
@@ -54,7 +53,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             return xml;
         }
-#endif
         #endregion
 
         public static async Task DeleteGLRItem(IRenveFenDbContext db, int glrHeaderID, long currentItemID, LockInfo lockInfo)
