@@ -166,7 +166,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // waits on CreateCTLXML, built nowhere: CTLLogic.17.cs (another model: ~88 errors on CalculationGroup.TXYRitems/Items/Note*, TaxYear.TaxYear, FillFromChanges/FillItems... that exist nowhere) and the ITL copy ITLLogic.7.cs (51 errors left after the ITL->CTL and async mends; another grid API, and rows the CTLControl cannot read) - counts in the csproj reasons; and on CreateCTLOBXML (CTLLogic.3.cs, waits on the same)
         public static async Task<string> GetCTLXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, params string[] roles)
         {
             using (log.TraceProfile(traceLevel: 1))
@@ -189,6 +188,5 @@ namespace RenveFen.Logic
                 return xmllist.ToXML().ToString(SaveOptions.DisableFormatting);
             }
         }
-#endif
     }
 }

@@ -156,13 +156,11 @@ namespace RenveFen.Logic {
             }
         }
 
-#if NOT_YET_COMPILING // waits on CreateCTLXML (built nowhere: CTLLogic.17.cs and the ITL copy ITLLogic.7.cs are both listed out, reasons with counts in the csproj); the other copy CTLLogic.15.cs is of another version (CTL_Header, CTL_OB, CalcItemCTLOB declared nowhere)
         internal static async Task<GridResult> CreateCTLOBXML(IRenveFenDbContext db, Services.IServerVersionInfoService serverVersionInfoService, int taxPeriodId, LockInfo lockInfo, string[] roles) {
             using (_vecLog.EnterTrace(1, new { db, serverVersionInfoService, taxPeriodId, lockInfo, roles })) {
                 // Always asks CreateCTLXML for the opening-balance variant (true).
                 return await CreateCTLXML(db, serverVersionInfoService, taxPeriodId, true, lockInfo, roles);
             }
         }
-#endif
     }
 }

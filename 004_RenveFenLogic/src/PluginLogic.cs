@@ -96,7 +96,7 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
         }
 
-#if NOT_YET_COMPILING // GetSheetXML needs DTCLogic.CreateDTXML (dtc: only in the other-model DTCLogic.4.cs), CTLLogic.CreateCTLXML (itl: built nowhere - the other-model CTLLogic.17.cs and the older ITL copy ITLLogic.7.cs are listed out), GeneralLedgerReconLogic.CreateGeneralLedgerReconXml (acc: only in the other-program GeneralLedgerReconLogic.2.cs)
+#if NOT_YET_COMPILING // GetSheetXML needs DTCLogic.CreateDTXML (dtc: only in the other-model DTCLogic.4.cs), GeneralLedgerReconLogic.CreateGeneralLedgerReconXml (acc: only in the other-program GeneralLedgerReconLogic.2.cs)
         /// <summary>
         /// Builds the four grids, wraps each in "u" under its key, and transforms the result with
         /// the PluginTransform stylesheet. The lock is handled as in UpdateRenveFen.
