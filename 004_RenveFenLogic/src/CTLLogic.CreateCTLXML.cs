@@ -364,8 +364,7 @@ namespace RenveFen.Logic
                 RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Totals"), "Totals", StyleName.Column, null, null, CellType.DecimalBold, -999L, true, null, null, null, null, default(IndicatorAlignment));
                 foreach (TaxYear historyTaxYear in historyTaxYears)
                 {
-                    string currencyText = fc ? functionalCurrency.CurrencyCode : localCurrency.CurrencyCode;
-                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(historyTaxYear.Description), $"{historyTaxYear.Description}\n{currencyText} Dr / (Cr)", StyleName.Column, null, null, CellType.DecimalBold, historyTaxYear.TaxYearID * -3, true, null, null, null, null, default(IndicatorAlignment));
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(historyTaxYear.Description), $"{historyTaxYear.Description}\nDr / (Cr)", StyleName.Column, null, null, CellType.DecimalBold, historyTaxYear.TaxYearID * -3, true, null, null, null, null, default(IndicatorAlignment));
                 }
                 RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells, null);
 
