@@ -430,7 +430,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // calls NewDDTDisplayColumns/NewUIDataHandler, which exist nowhere (no other copy)
+#if OTHER_VERSION // the copy built is DDTLogic.5.cs; this one is another program: it parses the XML of this file's stored-procedure GetDDTXML with NewUIDataHandler/NewDDTDisplayColumns (declared nowhere)
         /// <summary>
         /// Builds the schedule grid for one period and view, then parses the XML with the same
         /// column set as the mapping grid.
@@ -450,7 +450,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (SharedConstants, TPTypeCodes, XMLCommon exist nowhere); its other copy is DDTLogic.9.cs (needs CreateDDTXML)
+#if OTHER_VERSION // the copy built is DDTLogic.9.cs; this one is written for another model (SharedConstants, TPTypeCodes, XMLCommon exist nowhere; runs stored procedure dbo.SpDDTDisplay)
         /// <summary>
         /// Runs the display procedure in schedule mode and rebuilds its rows as grid XML. Amount
         /// cells are formatted for the chosen currency, and the source data set is attached as an

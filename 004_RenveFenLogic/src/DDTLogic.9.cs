@@ -40,7 +40,6 @@ namespace RenveFen.Logic
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
         
-#if NOT_YET_COMPILING // its CreateDDTXML stands only in DDTLogic.2.cs, another program: a trial build finds no name to mend, only NewUIDataHandler/NewDDTDisplayColumns (declared nowhere), and that copy parses the XML of DDTLogic.2's own GetDDTXML, which runs stored procedure dbo.SpDDTDisplay (its SQL is not in the repo; paired with this GetDDTXML it would call itself). Not written: the client DDTControl reads the lists CalcOptions/LocalCurrency/FunctionalCurrency/Views/ViewGroupMappings, the rows' Annotation/AddDelete/Move/Validate, posts edits only from DataCell/StaticText cells and names one column, OCLastYear (UpdateCellValue stores its edits in FCCurrentYearValue); the other value columns and which of CurrentYearValue/PreviousYearValue/FCPreviousYearValue each shows, the rows per DDTType and for the valuation allowance (VA), and the rate for the Reporting view are given nowhere
         public static async Task<string> GetDDTXML(IRenveFenDbContext db, int taxPeriodID, int viewId, bool showValuationAllowance, RenveFen.Data.CurrencyType curType, int? reportingCurrencyID, RenveFen.Data.LockInfo lockInfo, params string[] roles)
         {
             var (DDT, ICTDD) = await CreateDDTXML(db, taxPeriodID, viewId, showValuationAllowance, curType, reportingCurrencyID, lockInfo, roles);
@@ -51,7 +50,6 @@ namespace RenveFen.Logic
 
             return xmlList.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
 
         /// <summary>
         /// Returns (opening, movement, closing) valuation allowance for one disclosure line;
