@@ -10,7 +10,6 @@ using RenveFen.Tracer.Serilog.Adapters;
 namespace RenveFen.Logic {
     public static partial class TRDTCLogic {
 
-#if NOT_YET_COMPILING // CreateDTXML stands only in TRDTCLogic.3.cs, another model's mining-income grid (db.ITaxYearInformation, DataGridColumn, GetGridXMLForDeferredTaxControl, PopulateTRJournalItemValues, ExceptionLogic, Stopwatch.Checkpoint exist nowhere); no other copy under any name, and the TR DTC grid's columns are given nowhere else, so it is not written
         [DecorateMethod]
 		public static async Task<string> GetDTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, params string[] roles) {
 			var (control, data) = await CreateDTXML(db, trYearID, showFC, lockInfo, roles);
@@ -22,8 +21,6 @@ namespace RenveFen.Logic {
 				data
 			}.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
 		}
-
-#endif
 
         [DecorateMethod]
 		public static async Task<string> GetLinkXML(IRenveFenDbContext db, int trYearID, int calculationGroupID) {
