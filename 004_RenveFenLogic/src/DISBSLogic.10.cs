@@ -172,7 +172,6 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // its CreateDISBSXML stands only in DISBSLogic.3.cs, another program: beside one name mend (TaxPeriod, ambiguous with the 002 type) a trial build finds GridLogic (CreateGridXMLAsync/GetGridVersionAsync/ValidateClientServerVersions/InitializeRoles), GridIDs.DISBS/StateDISBS/ForeignDISBS, CXUtilities.SHA256ComputeHash, GridResult.Mode/XML and a parameterless GridResult declared nowhere, and that copy builds no rows: it returns a grid definition stored under a grid ID outside the repo. Not written: DISBSLogic.4.cs's wrapped section helper (Item/ThisYear/LastYear, group total in the header row) tags its cells Text/Decimal/DecimalEdit/TextEdit/Label, while the client DISBSControl posts edits only from SheetCell/AddRow/RowRowLabel cells; the sections and their order per DISBSType, the source of the split rows (Item/SplitItemID/ThisYear/LastYear/Sequence) and which value the OCLastYear column shows (the client posts its edits as PreviousYear=false, FC=true) are given nowhere
         /// <summary>
         /// Retrieves the XML representation of a DISBS View.
         /// </summary>
@@ -213,7 +212,6 @@ namespace RenveFen.Logic
                 throw;
             }
         }
-#endif
         #endregion
     }
 }

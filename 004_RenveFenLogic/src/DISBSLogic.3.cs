@@ -670,7 +670,7 @@ namespace RenveFen.Logic
             return false;
         }
 
-#if NOT_YET_COMPILING // another program: GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere (no other copy)
+#if OTHER_VERSION // the copy built is DISBSLogic.16.cs; this one is another program (GridLogic, GridIDs, GridResult.Mode/XML, CXUtilities exist nowhere): it returns a grid definition stored under a grid ID outside the repo
         internal async static Task<GridResult> CreateDISBSXML(
               IRenveFenDbContext db
             , RenveFen.Logic.Services.IServerVersionInfoService serverVersionInfoService
@@ -736,7 +736,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is DISBSLogic.10.cs (waits on CreateDISBSXML, above); this one reads GridResult.XML (exists nowhere)
+#if OTHER_VERSION // the copy built is DISBSLogic.10.cs; this one reads GridResult.XML (exists nowhere)
         public async static Task<string> GetDISBSXML(
                IRenveFenDbContext db
              , Services.IServerVersionInfoService serverVersionInfoService
