@@ -35,7 +35,7 @@ namespace RenveFen.Logic.Calculations.Global
             Dictionary<CalculationSelection, string> options, int calculationId, bool export, LockInfo lockInfo,
             params string[] roles)
         {
-            var waitOperationChannel = await WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
+            var waitOperationChannel = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
             // The step total is the number of set flags, so every selected section below advances
             // the counter by one step.
             var waitOperation = new MeasuredWaitOperationTask("Gathering calculation data...",
@@ -65,7 +65,7 @@ namespace RenveFen.Logic.Calculations.Global
                 {
                     isLegacyCtc = bool.Parse(uniqueCollectionOption);
                 }
-                var ctcXml = await CTCLogic.CreateCTXML(db, serverVersionInfoService, calculation.Id, isLegacyCtc, lockInfo, roles);
+                var ctcXml = await CTCLogic.CreateCTXML(db, serverVersionInfoService, calculation.Id, isLegacyCtc, lockInfo, roles, false);
                 gridResults.Add(ctcXml);
             }
 
@@ -150,6 +150,7 @@ namespace RenveFen.Logic.Calculations.Global
                 gridResults.Add(rtlXml);
             }
 
+#if NOT_YET_COMPILING // ReconLogic.CreateReconXML is built nowhere (ReconLogic.cs, listed out: no copy, entity or client column of the Recon/tax-memo grids to derive it from); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.USMultiStateTaxApportionment))
             {
                 // Reports as "Recon" although the flag is USMultiStateTaxApportionment; it needs
@@ -168,7 +169,9 @@ namespace RenveFen.Logic.Calculations.Global
                 var reconXml = await ReconLogic.CreateReconXML(db, serverVersionInfoService, calculation.CompanyId, calculationId, isLegacyOnly, lockInfo, roles);
                 gridResults.Add(reconXml);
             }
+#endif
 
+#if NOT_YET_COMPILING // DISBSLogic.CreateDISBSXML is not built yet (being written); this section also calls DISBSView.GetDISBSGridResult with DISBSView.DTAID, which exist nowhere; until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.NOLIOnDISBS))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering DISBS data...", counter++));
@@ -199,6 +202,7 @@ namespace RenveFen.Logic.Calculations.Global
                 // from this section.
                 gridResults.AddRange(await disbsViews.ToAsyncEnumerable().SelectAwait(async x => await x.GetDISBSGridResult(db, calculationId, disbsHeader.DISBSHeaderID, x.DTAID, showSplit, curType, reportingCurrencyId)).ToListAsync());
             }
+#endif
 
             if (calculations.HasFlag(CalculationSelection.NOLIOnDDTS))
             {
@@ -225,7 +229,7 @@ namespace RenveFen.Logic.Calculations.Global
                     }
                 }
 
-                gridResults.AddRange(await ddtViews.ToAsyncEnumerable().SelectAwait(async x => await x.GetDDTGridResult(db, calculationId, ddtHeader.DDTHeaderID, x.DTAID, showValuationAllowance, curType, reportingCurrencyId)).ToListAsync());
+                gridResults.AddRange(await ddtViews.ToAsyncEnumerable().SelectAwait(async x => await DDTLogic.CreateDDTXML(db, calculationId, x.DDTViewID, showValuationAllowance, curType, reportingCurrencyId, lockInfo, roles)).ToListAsync());
             }
 
             if (calculations.HasFlag(CalculationSelection.Journals))
@@ -278,6 +282,7 @@ namespace RenveFen.Logic.Calculations.Global
                 gridResults.Add(cbcXml);
             }
 
+#if NOT_YET_COMPILING // ProvHeaderLogic.CreateProvSummaryXML is built nowhere (ProvHeaderLogic.6.cs listed out: another grid version; ProvHeaderLogic.2.cs: stored-procedure layer); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.ProvisionSummary))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Provisional Summary data...", counter++));
@@ -285,7 +290,9 @@ namespace RenveFen.Logic.Calculations.Global
                 var provSumXml = await ProvHeaderLogic.CreateProvSummaryXML(db, calculationId, lockInfo, roles);
                 gridResults.Add(provSumXml);
             }
+#endif
 
+#if NOT_YET_COMPILING // ProvCTCLogic.CreateCTCXML is built nowhere (ProvCTCLogic.2.cs, listed out, is another program; no ProvCTCLogic piece is built); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.ProvisionCTC))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Provisional CTC data...", counter++));
@@ -295,7 +302,9 @@ namespace RenveFen.Logic.Calculations.Global
                 var provCTCXml = await ProvCTCLogic.CreateCTCXML(db, calculationId, PCTCDisplay.US | PCTCDisplay.AMT | PCTCDisplay.Foreign, lockInfo, roles);
                 gridResults.Add(provCTCXml);
             }
+#endif
 
+#if NOT_YET_COMPILING // ProvRTCLogic.CreateRTCXML is built nowhere (ProvRTCLogic.4.cs waits on a CreateRTCXML no piece holds; ProvRTCLogic.cs's is another program); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.ProvisionRTC))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Provisional RTC data...", counter++));
@@ -303,7 +312,9 @@ namespace RenveFen.Logic.Calculations.Global
                 var provRTCXml = await ProvRTCLogic.CreateRTCXML(db, calculationId, PCTCDisplay.US | PCTCDisplay.AMT | PCTCDisplay.Foreign, lockInfo, roles);
                 gridResults.Add(provRTCXml);
             }
+#endif
 
+#if NOT_YET_COMPILING // TRCTCLogic.CreateCTXML (TRCTCLogic.5.cs) is wrapped: its special branch CreateSpecialCTTRXML (tax returns with income categories) exists nowhere; until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.TaxReturnCTC))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Tax Return CTC data...", counter++));
@@ -316,6 +327,7 @@ namespace RenveFen.Logic.Calculations.Global
                 var trCtcXml = await TRCTCLogic.CreateCTXML(db, calculationId, isLegacyCTC, lockInfo, roles);
                 gridResults.Add(trCtcXml);
             }
+#endif
 
             if (calculations.HasFlag(CalculationSelection.TaxReturnRTC))
             {

@@ -22,7 +22,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
-#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: ReconLogic.CreateReconXML, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic.CreateCTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere); also WorkbookLogic.GetCombinedExportedWorkbook (its copies WorkbookLogic.cs/.19.cs are wrapped/listed out), CheckExportAllowed (GlobalLogic.6.cs, wrapped), Workbook.Clone
+#if NOT_YET_COMPILING // GetCalculationData (GlobalLogic.14.cs) is built now; still missing: CheckExportAllowed (both copies wrapped: GlobalLogic.6.cs's needs the approval getters CBCRLogic.GetCBCRApproval, DLLogic.GetDLApproval, GLLogic.GetGLApproval, OBRLogic.GetOBRApproval, EVLogic.GetEVApproval, which exist nowhere; GlobalLogic.2.cs's is another model), WorkbookLogic.GetCombinedExportedWorkbook (built nowhere: WorkbookLogic.19.cs is listed out, written for another grid/comment model; WorkbookLogic.cs's copy is wrapped) and a Clone of the DevExpress rendered workbook (declared nowhere)
         /// <summary>
         /// Gathers the data of the selected calculations and creates the merged export workbook,
         /// including the stored comments and the user names
@@ -116,7 +116,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: ReconLogic.CreateReconXML, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic.CreateCTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere); also WorkbookLogic.GetCombinedExportedWorkbook (its copies WorkbookLogic.cs/.19.cs are wrapped/listed out), CheckExportAllowed (GlobalLogic.6.cs, wrapped), Workbook.Clone
+#if NOT_YET_COMPILING // needs GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere) and WorkbookLogic.GetCombinedExportedWorkbook (built nowhere: WorkbookLogic.19.cs is listed out, written for another grid/comment model; WorkbookLogic.cs's copy is wrapped)
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db,
             CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId,
             DateTime startDate,

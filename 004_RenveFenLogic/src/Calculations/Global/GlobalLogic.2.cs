@@ -182,7 +182,7 @@ namespace RenveFen.Logic.Calculations.Global {
             return null;
         }
 
-#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (TaxPeriod.CompanyID, db.TaxReturn, ApprovedCalculationExportException)
+#if NOT_YET_COMPILING // helper of the export members above (the chosen GetExportedCalculationData, GlobalLogic.19.cs, calls GlobalLogic.6.cs's copy, wrapped too); written for another model (TaxPeriod.CompanyID, db.TaxReturn, ApprovedCalculationExportException)
         static async Task CheckExportAllowed(IRenveFenDbContext db, int taxPeriodId, CalculationSelection selectedCalculations) {
             if (selectedCalculations.HasAllFlags(CalculationSelection.CompanyCalculation)) {
                 var currentTaxPeriod = db.TaxPeriod.Find(taxPeriodId);
@@ -248,7 +248,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (db.TaxReturn, GridResult.GridID/Data, CalculationMeta, ExcelMeta.Issuer...)
+#if OTHER_VERSION // the copy built is GlobalLogic.14.cs; this one is written for another model (db.TaxReturn, GridResult.GridID/Data, CalculationMeta, ExcelMeta.Issuer...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, bool export, LockInfo? lockInfo, string[] roles) {
                 var gridList = new List<GridResult>();
                 var xmlList = new XmlList();
@@ -406,7 +406,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // helper of the export members above (their copies in GlobalLogic.19/.21.cs wait on GetCalculationData, GlobalLogic.14.cs); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
+#if NOT_YET_COMPILING // helper of the group export members above (their chosen copies in GlobalLogic.19/.21.cs wait on it; GlobalLogic.18.cs's copy is listed out); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetExportGroupCalculationData(IRenveFenDbContext db, CalculationSelection calculations, IReadOnlyDictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var showUnapproved = roles.Any(role => role == AppRole.CanViewGlobalCalculations.ToString());
                 // Users without the role see only approved or suggested returns. Explicitly
@@ -535,7 +535,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (ExternalTermSet, RenveFenPlus)
+#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on CheckExportAllowed and WorkbookLogic.GetCombinedExportedWorkbook); this one is another program (ExternalTermSet, RenveFenPlus)
         public static async Task<ExportedWorkbookData> GetExportedCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, string calculationType, int calculationId, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, true, lockInfo, roles);
 
@@ -561,7 +561,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (ExternalTermSet, RenveFenPlus)
+#if OTHER_VERSION // the copy chosen is GlobalLogic.19.cs (waits on GetExportGroupCalculationData); this one is another program (ExternalTermSet, RenveFenPlus)
         public static async Task<ExportedWorkbookData> GetExportedGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 
@@ -576,7 +576,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.21.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
+#if OTHER_VERSION // the copy built is GlobalLogic.21.cs; this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
         public static async Task<string> GetPrintCalculationData(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int calculationId, LockInfo? lockInfo, string[] roles) {
                 var tuple = await GetCalculationData(db, serverVersionInfoService, calculations, options, calculationId, false, lockInfo, roles);
 
@@ -608,7 +608,7 @@ namespace RenveFen.Logic.Calculations.Global {
             }
 #endif
 
-#if OTHER_VERSION // the copy chosen is GlobalLogic.21.cs (waits on GetCalculationData/GetExportGroupCalculationData); this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
+#if OTHER_VERSION // the copy chosen is GlobalLogic.21.cs (waits on GetExportGroupCalculationData); this one is another program (XmlData, DbMetaFlag, PM_PRINT_VIEW)
         public static async Task<string> GetPrintGroupData(IRenveFenDbContext db, CalculationSelection calculations, Dictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var tuple = await GetExportGroupCalculationData(db, calculations, options, groupId, startDate, endDate, currentUserId, roles);
 

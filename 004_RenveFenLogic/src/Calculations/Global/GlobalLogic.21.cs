@@ -32,7 +32,6 @@ namespace RenveFen.Logic.Calculations.Global
             return int.Parse(decimalsConst?.Value ?? "2");
         }
 
-#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: ReconLogic.CreateReconXML, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic.CreateCTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere)
         /// <summary>
         /// Returns the print XML for one calculation, covering only the parts flagged in
         /// calculations.
@@ -52,9 +51,8 @@ namespace RenveFen.Logic.Calculations.Global
 
             return xml;
         }
-#endif
 
-#if NOT_YET_COMPILING // needs GetCalculationData (only in GlobalLogic.14.cs, other-version list: its DISBS/DDT sections call DISBSView/DDTView.GetDISBSGridResult/GetDDTGridResult with DTAID (another model), and it waits on builders built nowhere: ReconLogic.CreateReconXML, ProvHeaderLogic.CreateProvSummaryXML, ProvCTCLogic.CreateCTCXML, ProvRTCLogic.CreateRTCXML, TRCTCLogic.CreateCTXML) or GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere)
+#if NOT_YET_COMPILING // needs GetExportGroupCalculationData (only in GlobalLogic.18.cs/GlobalLogic.2.cs, another program: GlobalCalculationItem, XmlString, OtherTaxReturnLogic, NotepadLogic, DDT12Type ... exist nowhere)
         /// <summary>
         /// Returns the print XML for a calculation group, limited to the parts flagged in
         /// calculations and to the range from startDate to endDate.
