@@ -22,7 +22,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
-#if NOT_YET_COMPILING // GetCalculationData (GlobalLogic.14.cs) is built now; still missing: CheckExportAllowed (both copies wrapped: GlobalLogic.6.cs's needs the approval getters CBCRLogic.GetCBCRApproval, DLLogic.GetDLApproval, GLLogic.GetGLApproval, OBRLogic.GetOBRApproval, EVLogic.GetEVApproval, which exist nowhere; GlobalLogic.2.cs's is another model), WorkbookLogic.GetCombinedExportedWorkbook (built nowhere: WorkbookLogic.19.cs is listed out, written for another grid/comment model; WorkbookLogic.cs's copy is wrapped) and a Clone of the DevExpress rendered workbook (declared nowhere)
+#if NOT_YET_COMPILING // GetCalculationData (GlobalLogic.14.cs) is built now; still missing: CheckExportAllowed (both copies wrapped: GlobalLogic.6.cs's needs the approval getters CBCRLogic.GetCBCRApproval, DLLogic.GetDLApproval, GLLogic.GetGLApproval, OBRLogic.GetOBRApproval, EVLogic.GetEVApproval, which exist nowhere (no CBCR/DL/GL/OBR/EV logic stands in the repo and the client selects none of those flags); GlobalLogic.2.cs's is another model), WorkbookLogic.GetCombinedExportedWorkbook (built nowhere: a trial build of WorkbookLogic.19.cs, listed out, fails on ScopedWatch/Traceable, IWaitOperationUpdateChannel, string.EscapeName, Global.CreateUniqueName, Cell.CellAddress, CommentStoreItems.CellAddressBox, UnprotectSheetResult.SucessfullyExposed; WorkbookLogic.cs's copy is wrapped) and a Clone of the DevExpress rendered workbook (declared nowhere)
         /// <summary>
         /// Gathers the data of the selected calculations and creates the merged export workbook,
         /// including the stored comments and the user names
