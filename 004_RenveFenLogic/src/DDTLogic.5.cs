@@ -321,7 +321,7 @@ namespace RenveFen.Logic
                 AllowReviewComments = CalculationLogic.AreReviewCommentsAllowed(roles, currentCalculation.CalculationStateId, allStates, reviewComments.Count),
                 GLRAvailable = glrHeader.GLRHeaderID != 0,
                 CBCAvailable = cbcAvailable,
-                TBAvailable = trialBalance.CreatedByUserID != 0,
+                TBAvailable = trialBalance != null && trialBalance.CreatedByUserID != 0,
                 AllowRoyalty = useRoyaltyV2,
                 RoyaltyAvailable = useRoyaltyV2 & hasRefinedCategories,
                 GroupsAvailable = groups.Count > 0,
@@ -367,12 +367,14 @@ namespace RenveFen.Logic
 
             // Value columns by the currency the screen asks for: functional shows the FC values
             // (edits in OCLastYear are stored in FCCurrentYearValue), reporting shows the FC values
-            // at the period's closing rate (read-only), any other currency the entity values
+            // at the period's closing rate, previous-year ones at the previous period's as the group
+            // DDT conversion does (read-only), any other currency the entity values
             // (edits in ThisYear are stored in CurrentYearValue). Previous-year columns are never
             // edited: DDT/UpdateCellValue stores current-year values only.
             bool showFC = curType == CurrencyType.Functional;
             bool showRC = curType == CurrencyType.Reporting;
             Func<decimal, decimal> toShown = value => value;
+            Func<decimal, decimal> toShownPrevious = value => value;
             string shownCurrency = lc.CurrencyCode;
             if (showFC)
                 shownCurrency = fc.CurrencyCode;
@@ -380,10 +382,12 @@ namespace RenveFen.Logic
             {
                 Entities.ERItem rate = FetchHelper.FetchExchangeRate(db, taxPeriodId, fc.CurrencyID, reportingCurrencyID.Value, out bool reversed);
                 toShown = value => rate.AtClosingRate(value, reversed);
+                Entities.ERItem previousRate = FetchHelper.FetchExchangeRate(db, previousTaxPeriod.TaxPeriodID, fc.CurrencyID, reportingCurrencyID.Value, out bool previousReversed);
+                toShownPrevious = value => previousRate.AtClosingRate(value, previousReversed);
                 shownCurrency = DatabaseSelector.SelectCurrency(db, reportingCurrencyID.Value).CurrencyCode;
             }
             Func<DDTItem, decimal> currentValue = x => showFC || showRC ? toShown(x.FCCurrentYearValue) : x.CurrentYearValue;
-            Func<DDTItem, decimal?> previousValue = x => showFC || showRC ? (x.FCPreviousYearValue.HasValue ? toShown(x.FCPreviousYearValue.Value) : (decimal?)null) : x.PreviousYearValue;
+            Func<DDTItem, decimal?> previousValue = x => showFC || showRC ? (x.FCPreviousYearValue.HasValue ? toShownPrevious(x.FCPreviousYearValue.Value) : (decimal?)null) : x.PreviousYearValue;
             string currentColumn = showFC ? "OCLastYear" : "ThisYear";
             string previousColumn = showFC ? "FCPrevYearAmount" : "LastYear";
 
@@ -391,7 +395,8 @@ namespace RenveFen.Logic
             // DTC item links to, with the (opening, movement, closing) GetDDT_VA_Item gives.
             List<DDTItem> vaItems = new List<DDTItem>();
             DDTView journalView = views.FirstOrDefault(x => x.UseForJournals);
-            if (showValuationAllowance && journalView != null)
+            // GetDDT_VA_Item gives local-currency amounts, so the lines are shown in the local-currency view only.
+            if (showValuationAllowance && journalView != null && !showFC && !showRC)
             {
                 List<DTCItem> dtcItems = await DatabaseSelector.SelectDTCItems(db, currentCalculation.Id);
                 List<DDTMapping> journalMappings = db.DDTMapping.Where(x => x.DDTViewID == journalView.DDTViewID).ToList();
@@ -471,7 +476,7 @@ namespace RenveFen.Logic
                         new AddDelete { Add = canChangeRows, Delete = canChangeRows && !fixedItem },
                         new Move
                         {
-                            Up = canChangeRows && !fixedItem && item.CalculationItem.Sequence > topSequence,
+                            Up = canChangeRows && !fixedItem && item.CalculationItem.Sequence > (calculationGroup.GroupCode == "DDT_A" ? 13 : topSequence),
                             Down = canChangeRows && !fixedItem && item.CalculationItem.Sequence < bottomSequence,
                             Swap = canChangeRows && (calculationGroup.GroupCode == "DDT_B" || calculationGroup.GroupCode == "DDT_C")
                         },
