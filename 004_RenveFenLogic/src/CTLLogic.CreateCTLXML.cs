@@ -284,13 +284,20 @@ namespace RenveFen.Logic
                 Func<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID), decimal> shown = v => fc ? v.Info.FCValue : v.Info.Value;
 
                 // One value cell: tagged Locked with the stored row's ID and its CTLInfo, which is
-                // what CTLControl posts (CellValue -> Value of that row); CTL_A/CTL_B are derived
-                // balances and stay read-only, as in the RTL builders.
-                void AddValueCell(CellList cells, CalculationGroup group, (CTLInfo Info, int CalculationGroupID, long? CalculationItemID) value)
+                // what CTLControl posts (CellValue -> Value of that row); CTL_A/CTL_B are captured
+                // while the opening balances are not accepted and read-only afterwards, as in the
+                // RTL builders (RTLLogic.7.cs/.8.cs).
+                void AddValueCell(CellList cells, CalculationGroup group, (CTLInfo Info, int CalculationGroupID, long? CalculationItemID) value, CalculationItem item = null)
                 {
-                    int column = columns.ColumnIndex(EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID).Description);
+                    TaxYear valueTaxYear = EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID);
+                    int column = columns.ColumnIndex(valueTaxYear.Description);
                     RenveFen.Data.Grid.LocalData localData = new RenveFen.Data.Grid.LocalData(value.Info);
-                    bool derived = fc || group.GroupCode == "CTL_A" || group.GroupCode == "CTL_B";
+                    // Accepted CTL_C cells as RTL_C in RTLLogic.8.cs: years ending before the last
+                    // accepted year begins are data cells; on the item of this period's year every
+                    // year but this one is, this one is read-only; the others are read-only, their
+                    // mapping shown read-only.
+                    bool adjustment = !openingBalance && group.GroupCode == "CTL_C" && !(valueTaxYear.EndDate < lastAcceptedTaxYear.StartDate) && !(item.TaxYearID == taxYear.TaxYearID && value.Info.TaxYearID != taxYear.TaxYearID);
+                    bool derived = fc || adjustment || (!openingBalance && (group.GroupCode == "CTL_A" || group.GroupCode == "CTL_B"));
                     StyleName cellStyle = derived ? StyleName.InputDecimalNumber : (calculationDataEditableState ? StyleName.DataInput : StyleName.DataFilledIn);
                     if (calculationDataEditableState && !derived && !openingBalance)
                     {
@@ -307,10 +314,10 @@ namespace RenveFen.Logic
                             cellStyle = StyleName.DataHighlight;
                         }
                     }
-                    if (!derived && !openingBalance)
+                    if ((!derived || (adjustment && !fc && item.TaxYearID != taxYear.TaxYearID)) && !openingBalance)
                     {
                         WorksheetMapping worksheetMapping = EnumerableFilter.FilterDetail(worksheetMappings, "CTL", string.Empty, value.Info.ID);
-                        (bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, percentageFormat);
+                        (bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState && !derived, cellStyle, null, worksheetMapping, usedRows, percentageFormat);
                         if (mappingDisplayInfo.Item1)
                         {
                             RenveFen.Data.Helpers.CreateHelper.AddCell(cells, column, shown(value), mappingDisplayInfo.Item3, null, null, CellType.Locked, value.Info.ID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
@@ -413,7 +420,18 @@ namespace RenveFen.Logic
                         RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), itemValues.Sum(shown), StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
                         foreach (var value in itemValues)
                         {
-                            AddValueCell(cells, calculationGroup, value);
+                            // CTL_C items are named by year and show only the years before their
+                            // own (item "2020": 2019, not 2020), as RTL_C in RTLLogic.7.cs/.8.cs; the
+                            // hidden years count in the capture totals only (RTLLogic.7.cs).
+                            if (calculationGroup.GroupCode == "CTL_C" && int.Parse(calcItem.DisplayText) - 1 < int.Parse(EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID).Description))
+                            {
+                                if (openingBalance)
+                                {
+                                    yearTotals[value.Info.TaxYearID] += shown(value);
+                                }
+                                continue;
+                            }
+                            AddValueCell(cells, calculationGroup, value, calcItem);
                             yearTotals[value.Info.TaxYearID] += shown(value);
                             if (calculationGroup.GroupCode == "CTL_H")
                             {
