@@ -171,7 +171,6 @@ namespace RenveFen.Logic.Calculations.Global
             }
 #endif
 
-#if NOT_YET_COMPILING // DISBSLogic.CreateDISBSXML is not built yet (being written); this section also calls DISBSView.GetDISBSGridResult with DISBSView.DTAID, which exist nowhere; until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.NOLIOnDISBS))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering DISBS data...", counter++));
@@ -200,9 +199,8 @@ namespace RenveFen.Logic.Calculations.Global
 
                 // One grid per DISBS view row, built one after another; no rows means no grids
                 // from this section.
-                gridResults.AddRange(await disbsViews.ToAsyncEnumerable().SelectAwait(async x => await x.GetDISBSGridResult(db, calculationId, disbsHeader.DISBSHeaderID, x.DTAID, showSplit, curType, reportingCurrencyId)).ToListAsync());
+                gridResults.AddRange(await disbsViews.ToAsyncEnumerable().SelectAwait(async x => await DISBSLogic.CreateDISBSXML(db, serverVersionInfoService, calculationId, x.DISBSViewID, showSplit, curType, reportingCurrencyId, DISBSType.Normal, lockInfo, roles)).ToListAsync());
             }
-#endif
 
             if (calculations.HasFlag(CalculationSelection.NOLIOnDDTS))
             {
