@@ -328,13 +328,13 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 AllowFC = lcCurrency.CurrencyID != fcCurrency.CurrencyID && isNext,
                 GLRAvailable = glrHeader.GLRHeaderID != 0,
                 CBCAvailable = enableCBC,
-                TBAvailable = mergedReport.CreatedByUserID != 0,
+                TBAvailable = mergedReport != null && mergedReport.CreatedByUserID != 0,
                 AllowRoyalty = royaltyAvailable,
                 RoyaltyAvailable = royaltyAvailable && enableRoyalty,
                 GroupsAvailable = groups.Count > 0,
                 GroupCBCAvailable = groupCBC.GroupID != 0,
                 IncludeReviewStage = company.IncludeReviewStage,
-                MappingRequired = !await AllMapped(db, glrHeader.GLRHeaderID, calcHeader.Id)
+                MappingRequired = glrHeader.GLRHeaderID != 0 && !await AllMapped(db, glrHeader.GLRHeaderID, calcHeader.Id)
             };
 
             CurrentCalculation calcDataObj = InitHelper.CopyFrom(new CurrentCalculation
@@ -414,8 +414,12 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             StyleName editStyle = canEdit ? StyleName.Editable : StyleName.Uneditable;
 
             // Item rows: the cell types are those the client posts back (DiamondControl account number, Textbox
-            // description, Currency for OriginalAmount and RenveFenAmount, which the built updates store in the item's
-            // Original and Captured amounts); the other amounts are computed by CalculateGLR and shown read-only.
+            // description, Currency for OriginalAmount and RenveFenAmount); CTC/UpdateListOfCellValues routes none of
+            // these types. When reached: UpdateGlrAccountNumber stores AccountNumber, UpdateGLRDescription Description
+            // (and CapturedAmount), UpdateGLROriginalValue (FC)OriginalAmount, UpdateGLRCapturedValue (FC)CapturedAmount.
+            // Currency-tagged amount cells leave the client's mapping (ItemAttribute), select-from-map (AcctValue) and
+            // double-click (Amount) paths without a matching cell. The other amounts are computed by CalculateGLR and
+            // shown read-only.
             for (int i = 0; i < glrItems.Count; i++)
             {
                 GLRItem item = glrItems[i];
@@ -444,8 +448,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             // Journal rows, after the items since a journal names two items (its debit and its credit one): per journal a
             // debit row then a credit row, the pair the client's journal posting reads, each showing its item's account
-            // and the journal's value (FC value when showFunctionalCurrency), posted back as a PlainNumber to the
-            // journal's Value; the rows carry the journal's id, which the delete, swap and additional-data routes take.
+            // and the journal's value (FC value when showFunctionalCurrency), posted back as a PlainNumber, a type
+            // CTC/UpdateListOfCellValues does not route (UpdateGLRJournalValue, when reached, stores Value only, so the
+            // FC cell is read-only); the rows carry the journal's id, which the delete, swap and additional-data routes take.
             // Swap follows the calculation's editability alone, as the client keeps Swap on a rolled-back screen.
             foreach (GLRJournal journal in glrJournals)
             {
@@ -456,10 +461,11 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     cells = new CellList();
                     cells.AddCell<string>(columns.ColumnIndex("AccountNumber"), account?.AccountNumber, StyleName.Uneditable);
                     cells.AddCell<string>(columns.ColumnIndex("Description"), account?.Description, StyleName.Uneditable);
-                    cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.JournalAmount)), showFunctionalCurrency ? journal.FCValue : journal.Value, editStyle, tagType: CellType.PlainNumber, tagValue: journal.GLRJournalID, readOnly: !canEdit);
+                    cells.AddCell<decimal>(columns.ColumnIndex(nameof(GLRItem.JournalAmount)), showFunctionalCurrency ? journal.FCValue : journal.Value, editStyle, tagType: CellType.PlainNumber, tagValue: journal.GLRJournalID, readOnly: !canEdit || showFunctionalCurrency);
 
                     GLRJournalInfo journalInfo = new GLRJournalInfo
                     {
+                        // The client's Post Journals (GLRControl.7.cs GetJournals) reads this as an item ID.
                         ID = journal.GLRJournalID,
                         Value = journal.Value,
                         FCValue = journal.FCValue,
