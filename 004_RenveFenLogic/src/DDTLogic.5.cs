@@ -321,7 +321,7 @@ namespace RenveFen.Logic
                 AllowReviewComments = CalculationLogic.AreReviewCommentsAllowed(roles, currentCalculation.CalculationStateId, allStates, reviewComments.Count),
                 GLRAvailable = glrHeader.GLRHeaderID != 0,
                 CBCAvailable = cbcAvailable,
-                TBAvailable = trialBalance != null && trialBalance.CreatedByUserID != 0,
+                TBAvailable = trialBalance.CreatedByUserID != 0,
                 AllowRoyalty = useRoyaltyV2,
                 RoyaltyAvailable = useRoyaltyV2 & hasRefinedCategories,
                 GroupsAvailable = groups.Count > 0,

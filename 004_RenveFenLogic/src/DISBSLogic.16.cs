@@ -159,8 +159,7 @@ namespace RenveFen.Logic
                 AllowReviewComments = allowReviewComments,
                 GLRAvailable = glrHeader.GLRHeaderID != 0,
                 CBCAvailable = await ManagerLogic.IsCBCValid(db, calcHeader.DateCreated) & company.UseCBC,
-                // The trial-balance selector gives null when the period has none.
-                TBAvailable = trialBalance != null && trialBalance.CreatedByUserID != 0,
+                TBAvailable = trialBalance.CreatedByUserID != 0,
                 RoyaltyAvailable = await ManagerLogic.IsRoyaltyValid(db, calcHeader.DateCreated) & company.UseRoyalty,
                 GroupsAvailable = groups.Count > 0,
                 GroupCBCAvailable = groupForCBC.GroupID != 0,

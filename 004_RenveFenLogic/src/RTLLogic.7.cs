@@ -150,7 +150,7 @@ namespace RenveFen.Logic
                 AllowReviewComments = false, //No review comments
                 GLRAvailable = glr.GLRHeaderID != 0,
                 CBCAvailable = useCBC,
-                TBAvailable = tbReport != null && tbReport.CreatedByUserID != 0,
+                TBAvailable = tbReport.CreatedByUserID != 0,
                 AllowRoyalty = true,
                 RoyaltyAvailable = true,
                 GroupsAvailable = groups.Count > 0, //uses groups from General group dropdown and if populated, should enable button

@@ -184,7 +184,6 @@ namespace RenveFen.Framework.Model
 			}
 		}
 		
-#if OTHER_VERSION // other version of SelectLatestTrialBalanceByCalculationTypeAndID; the copy built is the extension method in DatabaseSelector.6.cs
 		/// <summary>
 		/// calculationType is compared by exact equality in the database query; a null type matches
 		/// no rows unless Entity Framework's null comparison rules apply to the column.
@@ -226,7 +225,6 @@ namespace RenveFen.Framework.Model
 				throw;
 			}
 		}
-#endif
 		
 		/// <summary>
 		///     Selects a Lock instance with a matching LockID from the database asynchronously.

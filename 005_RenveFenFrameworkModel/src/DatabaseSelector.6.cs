@@ -94,6 +94,7 @@ new string[4] { "db", "calculationType", "calculationID", "version" }, new objec
 new string[3] { "db", "calculationType", "calculationID" }, new object[3] { db, calculationType, calculationID },
                 () => db.MergedReport.AsNoTracking().Where(x => x.CalculationType == calculationType && x.CalculationID == calculationID && x.WorksheetRow == null && x.Version != null).OrderBy(x => x.Version).ToList());
         }
+#if OTHER_VERSION // the copy built is DatabaseSelector.49.cs (empty MergedReport when none, as its callers read CreatedByUserID/MergedReportID without a null check)
         public static async Task<MergedReport> SelectLatestTrialBalanceByCalculationTypeAndID(this IRenveFenDbContext db, string calculationType, int calculationID)
         {
             // Unlike the other lookups, an absent trial balance yields null rather than an empty
@@ -103,6 +104,7 @@ new string[3] { "db", "calculationType", "calculationID" }, new object[3] { db, 
 new string[3] { "db", "calculationType", "calculationID" }, new object[3] { db, calculationType, calculationID },
                 () => db.MergedReport.AsNoTracking().Where(x => x.CalculationType == calculationType && x.CalculationID == calculationID && x.WorksheetRow == null && x.Version != null).OrderByDescending(x => x.Version).FirstOrDefaultAsync());
         }
+#endif
         public static MergedReport TrackTrialBalance(this IRenveFenDbContext db, int mergedReportID)
         {
             return TraceSelectorQuery("TrackTrialBalance(IRenveFenDbContext, Int32)",

@@ -328,7 +328,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 AllowFC = lcCurrency.CurrencyID != fcCurrency.CurrencyID && isNext,
                 GLRAvailable = glrHeader.GLRHeaderID != 0,
                 CBCAvailable = enableCBC,
-                TBAvailable = mergedReport != null && mergedReport.CreatedByUserID != 0,
+                TBAvailable = mergedReport.CreatedByUserID != 0,
                 AllowRoyalty = royaltyAvailable,
                 RoyaltyAvailable = royaltyAvailable && enableRoyalty,
                 GroupsAvailable = groups.Count > 0,
