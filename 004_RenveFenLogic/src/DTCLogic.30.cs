@@ -59,11 +59,11 @@ namespace RenveFen.Logic
 		/// <summary>
 		/// Builds the DTC (deferred tax continuity) grid for a tax period: one group row per DTC
 		/// calculation group (its group-level DTC item) followed by the group's DTC items in
-		/// calculation item sequence, each with its stored closing balances, movements and opening
-		/// balances, a group total and a grand total; the DTC_E group shows its DTFCA row, whose
-		/// value cell carries the DTFCAInfo that DTC/DoFCA is posted with. The metadata list holds
-		/// what DTCControl reads: lock, DTCCalcOptions, calculation, currencies and the worksheet
-		/// mappings of the period.
+		/// calculation item sequence, each with its stored closing and opening CA/TB (TD and DT
+		/// from them) and movements, the group totals and grand total as CreateDTOBXML sums them;
+		/// the DTC_E group shows its DTFCA row, whose value cell carries the DTFCAInfo that
+		/// DTC/DoFCA is posted with. The metadata list holds what DTCControl reads: lock,
+		/// DTCCalcOptions, calculation, currencies and the worksheet mappings of the period.
 		/// </summary>
 		public static async Task<GridResult> CreateDTXML(IRenveFenDbContext db, int taxPeriodId, bool showFunctionalCurrency, LockInfo lockInfo, string[] roles)
 		{
@@ -80,7 +80,9 @@ namespace RenveFen.Logic
 			var ddtHeader = db.SelectDDTHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodId);
 			var disbsHeader = db.SelectDISBSHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodId);
 			var glrHeader = db.SelectGLRHeaderByCompanyTaxPeriod(company.CompanyID, taxPeriodId);
-			var calculationState = db.SelectAllCalculationStates().FilterItem(calcHeader.CalculationStateId);
+			var allCalculationStates = db.SelectAllCalculationStates();
+			var calculationState = allCalculationStates.FilterItem(calcHeader.CalculationStateId);
+			var reviewComments = db.SelectCalcReviewCommentsByTaxPeriodAndCalcType(taxPeriodId, db.SelectCalculationTypeByCode("DTC").CalculationTypeID);
 			var groups = await db.SelectGroupsByCompany(company.CompanyID);
 			var calculationGroups = db.SelectCalculationGroupsDTCByHeader(calcHeader.Id);
 			var calculationItems = db.SelectCalculationItemsDTCByHeader(calcHeader.Id);
@@ -136,6 +138,8 @@ namespace RenveFen.Logic
 				RolledBack = locked,
 				NewFCValid = isNext,
 				AllowFC = lcCurrency.CurrencyID != fcCurrency.CurrencyID && isNext,
+				AllowReviewComments = CalculationLogic.AreReviewCommentsAllowed(roles, calcHeader.CalculationStateId, allCalculationStates, reviewComments.Count),
+				MappingRequired = !DTCLogic.AllMapped(db, calcHeader.Id, company.IsForConsolidation || company.IsDivision),
 				GLRAvailable = glrHeader.GLRHeaderID != 0,
 				CBCAvailable = enableCBC,
 				TBAvailable = mergedReport.CreatedByUserID != 0,
@@ -201,7 +205,7 @@ namespace RenveFen.Logic
 			int row = 0;
 			var cells = new CellList();
 			string currencyCode = showFunctionalCurrency ? fcCurrency.CurrencyCode : lcCurrency.CurrencyCode;
-			cells.AddCell<string>(columns.ColumnIndex("Item"), string.Format("Deferred Tax Calculation in {0} - [{1} - {2}]", currencyCode, company.CompanyName, taxPeriod.Description), StyleName.Title, columns.Count);
+			cells.AddCell<string>(0, string.Format("Deferred Tax Calculation in {0} - [{1} - {2}]", currencyCode, company.CompanyName, taxPeriod.Description), StyleName.Title, columns.Count);
 			rows.AddRow(row++, null, true, true, cells: cells);
 
 			cells = new CellList();
@@ -228,6 +232,9 @@ namespace RenveFen.Logic
 			rows.AddRow(row++, null, true, true, true, cells: cells);
 
 			var grandTotals = new decimal[sumColumns.Length];
+			// As in CreateDTOBXML: the group totals run on and are cleared only after DTC_B, so
+			// the DTC_B and DTC_D totals take in DTC_A and DTC_C as the stored DTC totals do.
+			var groupTotals = new decimal[sumColumns.Length];
 
 			foreach (var groupItem in dtcItems.FilterAllGroups())
 			{
@@ -246,12 +253,11 @@ namespace RenveFen.Logic
 					.Select(x => (dtcItem: x, calcItem: calculationItems.FilterItem(x.CalculationItemID)))
 					.OrderBy(x => x.calcItem.Sequence)
 					.ToList();
-				var groupTotals = new decimal[sumColumns.Length];
 
 				foreach (var (dtcItem, calcItem) in items)
 				{
-					// The FC view shows the stored FC balances; its TD and DT come from them as in
-					// CreateDTOBXML, and the movements are stored in local currency only.
+					// The FC view shows the stored FC balances; TD and DT come from the shown CA/TB
+					// as in CreateDTOBXML, and the movements are stored in local currency only.
 					decimal closingCA = showFunctionalCurrency ? dtcItem.FCClosingCA : dtcItem.ClosingCA;
 					decimal closingTB = showFunctionalCurrency ? dtcItem.FCClosingTB : dtcItem.ClosingTB;
 					decimal openingCA = showFunctionalCurrency ? dtcItem.FCOpeningCA : dtcItem.OpeningCA;
@@ -260,15 +266,15 @@ namespace RenveFen.Logic
 					{
 						["ClosingCA"] = closingCA,
 						["ClosingTB"] = closingTB,
-						["ClosingTD"] = showFunctionalCurrency ? DTCLogic.GetTD(closingCA, closingTB) : dtcItem.ClosingTD,
-						["ClosingDT"] = showFunctionalCurrency ? DTCLogic.GetDT(closingCA, closingTB, dtcItem.ClosingRate) : dtcItem.ClosingDT,
+						["ClosingTD"] = DTCLogic.GetTD(closingCA, closingTB),
+						["ClosingDT"] = DTCLogic.GetDT(closingCA, closingTB, dtcItem.ClosingRate),
 						["TDMovement"] = showFunctionalCurrency ? 0.00M : dtcItem.MovementTD,
 						["CTCMovement"] = showFunctionalCurrency ? 0.00M : dtcItem.MovementCTC,
 						["OBCalculated"] = showFunctionalCurrency ? 0.00M : dtcItem.CalculatedOB,
 						["OpeningCA"] = openingCA,
 						["OpeningTB"] = openingTB,
-						["OpeningTD"] = showFunctionalCurrency ? DTCLogic.GetTD(openingCA, openingTB) : dtcItem.OpeningTD,
-						["OpeningDT"] = showFunctionalCurrency ? DTCLogic.GetDT(openingCA, openingTB, dtcItem.OpeningRate) : dtcItem.OpeningDT
+						["OpeningTD"] = DTCLogic.GetTD(openingCA, openingTB),
+						["OpeningDT"] = DTCLogic.GetDT(openingCA, openingTB, dtcItem.OpeningRate)
 					};
 
 					bool recalc = calcGroup.LinkedItems || !editable || locked;
@@ -280,10 +286,11 @@ namespace RenveFen.Logic
 					cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Input, dtcItem.DTCItemID, recalc || isPrepOnlyCapture);
 
 					// The closing CA and TB are what the client posts (CellType.Formula, stored by
-					// DTC/UpdateItem in DTCItem.ClosingCA/ClosingTB); in the FC view only the CA.
-					bool closingReadOnly = !editable || locked;
+					// DTC/UpdateItem in DTCItem.ClosingCA/ClosingTB); read-only in the FC view, as
+					// UpdateItem stores only the local currency balances.
+					bool closingReadOnly = !editable || locked || showFunctionalCurrency;
 					cells.AddCell(columns.ColumnIndex("ClosingCA"), closingCA, closingReadOnly ? StyleName.Uneditable : StyleName.Editable, null, null, CellType.Formula, dtcItem.DTCItemID, closingReadOnly);
-					cells.AddCell(columns.ColumnIndex("ClosingTB"), closingTB, closingReadOnly || showFunctionalCurrency ? StyleName.Uneditable : StyleName.Editable, null, null, CellType.Formula, dtcItem.DTCItemID, closingReadOnly || showFunctionalCurrency);
+					cells.AddCell(columns.ColumnIndex("ClosingTB"), closingTB, closingReadOnly ? StyleName.Uneditable : StyleName.Editable, null, null, CellType.Formula, dtcItem.DTCItemID, closingReadOnly);
 					cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(values["ClosingTD"], lcDP), StyleName.Computed, null, null, CellType.CalculatedCell, dtcItem.DTCItemID);
 					cells.AddCell(columns.ColumnIndex("ClosingRate"), Math.Round(dtcItem.ClosingRate, rateDP), StyleName.Computed, null, null, CellType.CalculatedCell, dtcItem.DTCItemID);
 					cells.AddCell(columns.ColumnIndex("ClosingDT"), Math.Round(values["ClosingDT"], lcDP), StyleName.Computed, null, null, CellType.CalculatedCell, dtcItem.DTCItemID);
@@ -324,19 +331,23 @@ namespace RenveFen.Logic
 
 				rows.AddRow(row++);
 				cells = new CellList();
-				cells.AddCell(columns.ColumnIndex("Item"), "Total", StyleName.Bold, null, null, CellType.DTOBGroup);
+				cells.AddCell(columns.ColumnIndex("Item"), calcGroup.GroupCode == "DTC_A" || calcGroup.GroupCode == "DTC_C" ? "Sub-Total" : calcGroup.GroupCode == "DTC_B" || calcGroup.GroupCode == "DTC_D" ? "Total" : string.Empty, StyleName.Bold, null, null, CellType.DTOBGroup);
 				for (int s = 0; s < sumColumns.Length; s++)
 				{
 					cells.AddCell(columns.ColumnIndex(sumColumns[s]), Math.Round(groupTotals[s], lcDP), StyleName.BoldNumber, null, null, CellType.CalculatedCell);
 				}
 				rows.AddRow(row++, null, true, null, true, cells: cells);
+				if (calcGroup.GroupCode == "DTC_B")
+				{
+					groupTotals = new decimal[sumColumns.Length];
+				}
 			}
 
 			// DTC_E holds no DTC items but the calculation's one DTFCA row (DTC/DoFCA); where its
 			// value stands is given nowhere, so it is put in the closing DT column.
 			if (dtfca.CreatedByUserID != 0)
 			{
-				var fcaGroup = calculationGroups.FilterItem(dtfca.CalculationGroupID);
+				var fcaGroup = db.SelectCalculationGroup(dtfca.CalculationGroupID);
 				rows.AddRow(row++);
 				cells = new CellList();
 				cells.AddCell(columns.ColumnIndex("Item"), fcaGroup.DisplayText, StyleName.Bold, null, null, CellType.ParentNode);
