@@ -1451,5 +1451,267 @@ namespace RenveFen.Logic
             // The result holds both the criteria XML and the grid.
             return gr;
         }
+
+        /// <summary>
+        /// Builds the group DISBS grid: one column per company the user can access in the group,
+        /// after the Item and Total columns, in the order of the company, calculation and DISBS
+        /// lists the client indexes by column. Each company's DISBS items come from the view mapped
+        /// to the group (GetDISBSGroupDataForCompany); the rows are one section per calculation
+        /// group in group sequence, a group row with the plain sums of its items, then one row per
+        /// item, items of the companies merged by their display text (as the other group builders
+        /// merge rows). Each value is the item's functional-currency year-to-date value, scaled by
+        /// the inclusion percentage and taken to the reporting currency the way CreateGroupCTLXML
+        /// takes its current year movement (average rates over the local-currency change groups,
+        /// less the previous period's year-to-date when the range starts inside a tax year).
+        /// </summary>
+        public static async Task<GridResult> CreateGroupDISBSXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate,
+            bool showSplit, bool showDetail, DISBSType disbsType, int currentUserID)
+        {
+            // The repo holds no group form of the split, mapped-detail, percentage or starting-rate
+            // views: the stored values are shown for each of them, as CreateDISBSXML does.
+            var group = DatabaseSelector.SelectGroup(db, groupID);
+            var reportingCurrency = DatabaseSelector.SelectCurrency(db, group.ReportingCurrencyID);
+            var companies = await FetchHelper.SelectCompaniesAccessibleByGroupAndUser(db, groupID, currentUserID);
+
+            var companyDISBSData = new List<CompanyGroupDISBSData>();
+            var noCompanyCalcData = new Dictionary<Int32, Boolean>();
+            var shouldDisplayCbC = false;
+            foreach (var company in companies)
+            {
+                var data = await GetDISBSGroupDataForCompany(db, company, groupID, startDate, endDate);
+                companyDISBSData.Add(data);
+                noCompanyCalcData[company.CompanyID] = data.TaxYears.Count == 0;
+                if (data.CBCs.Count > 0)
+                {
+                    shouldDisplayCbC = true;
+                }
+            }
+
+            // Rows: calculation groups by code in group sequence, items by display text in the
+            // order they first appear (companies in column order, items in item sequence).
+            var sections = new List<Tuple<RenveFen.Framework.Model.Entities.CalculationGroup, List<String>>>();
+            for (Int32 i = 0; i < companies.Count; i++)
+            {
+                if (noCompanyCalcData[companies[i].CompanyID])
+                {
+                    continue;
+                }
+                var data = companyDISBSData[i];
+                foreach (var item in data.DISBSItems[data.LastTaxPeriod.TaxPeriodID].OrderBy(x => x.CalculationGroup.Sequence).ThenBy(x => x.CalculationItem.Sequence))
+                {
+                    var section = sections.FirstOrDefault(x => x.Item1.GroupCode == item.CalculationGroup.GroupCode);
+                    if (section == null)
+                    {
+                        section = Tuple.Create(item.CalculationGroup, new List<String>());
+                        sections.Add(section);
+                    }
+                    if (!section.Item2.Contains(item.CalculationItem.DisplayText))
+                    {
+                        section.Item2.Add(item.CalculationItem.DisplayText);
+                    }
+                }
+            }
+            sections = sections.OrderBy(x => x.Item1.Sequence).ToList();
+
+            // The year-to-date value of one row of one company in reporting currency.
+            Decimal RowValue(Int32 j, String groupCode, String text)
+            {
+                var c = companies[j];
+                var item = companyDISBSData[j];
+                Decimal FCValue(IEnumerable<DISBSItem> items) =>
+                    items.Where(x => x.CalculationGroup.GroupCode == groupCode && x.CalculationItem.DisplayText == text).Sum(x => x.FCCurrentYearValue) * c.InclusionPercentage / 100M;
+
+                Decimal value = 0.0M;
+                if (item.StartMatchesTaxYear == false)
+                {
+                    var fci_pre = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
+                    value -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci_pre.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(FCValue(item.PreviousDISBSItems), bestPre, false);
+                }
+                // Latter tax years first, each local-currency change group at its own period's
+                // average rate, as CreateGroupCTLXML's current year movement.
+                for (Int32 k = item.TaxYears.Count - 1; k >= 0; k--)
+                {
+                    var year = item.TaxYears[k];
+                    Decimal? running = null;
+                    foreach (var ih in item.LocalCurrencyChangeTaxPeriodGroups[year.TaxYearID])
+                    {
+                        var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, ih.StartDate);
+                        value += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(FCValue(item.DISBSItems[ih.TaxPeriodID]), best, false);
+                        if (running != null)
+                        {
+                            value -= (Decimal)running;
+                        }
+                        running = value;
+                    }
+                }
+                return value;
+            }
+
+            var calcType = new CalcType();
+            calcType.Value = "Group_DISBS";
+            calcType.NumberFormat = await GlobalLogic.CreateNumberFormat(db);
+            calcType.PercentageFormat = await GlobalLogic.CreatePercentageFormat(db);
+            calcType.ExchangeRateFormat = await GlobalLogic.CreateExchangeRateFormat(db);
+
+            var criteria = new GeneralCalcOptions();
+            criteria.Title = $"Group DISBS [{group.GroupName} - {startDate:d MMM yyyy} to {endDate:d MMM yyyy}]";
+            criteria.GroupCBCAvailable = shouldDisplayCbC;
+
+            var dateRange = new XmlList("dl");
+            dateRange.Add(new StartDate() { Value = startDate });
+            dateRange.Add(new EndDate() { Value = endDate });
+
+            var gh = InitHelper.CopyFrom(new RenveFen.Data.Group(), group);
+            var rh = InitHelper.CopyFrom((RenveFen.Data.Currency)new ReportingCurrency(), reportingCurrency);
+
+            // Companies without data get empty entries so every list stays in column order.
+            var clist = new XmlList("col");
+            var calist = new XmlList("ccl");
+            var disbsl = new XmlList("disbsl");
+            for (Int32 i = 0; i < companies.Count; i++)
+            {
+                clist.Add(InitHelper.CopyFrom(new RenveFen.Data.Company(), companies[i]));
+                if (noCompanyCalcData[companies[i].CompanyID])
+                {
+                    calist.Add(new CurrentCalculation());
+                    disbsl.Add(new RenveFen.Data.DISBS());
+                }
+                else
+                {
+                    calist.Add(InitHelper.CopyFrom(new CurrentCalculation(), companyDISBSData[i].MostRecentCalculation));
+                    disbsl.Add(InitHelper.CopyFrom(new RenveFen.Data.DISBS(), companyDISBSData[i].MostRecentDISBS));
+                }
+            }
+
+            #region construct the Grid
+
+            var cols = new ColumnList();
+            Int32 cCount = 0;
+            cols.AddColumn<String>(cCount++, "Item", 300, frozen: true);
+            cols.AddColumn<Decimal>(cCount++, "Total", 130);
+            foreach (var company in companies)
+            {
+                cols.AddColumn<Decimal>(cCount++, company.CompanyName, 130);
+            }
+
+            var rows = new RowList();
+            Int32 rCount = 0;
+            const long MARGIN_CELLID = -100;
+            var cl1 = new CellList();
+            cl1.AddCell(cols.ColumnIndex("Item"), "Group DISBS in " + reportingCurrency.CurrencyCode + " - [" + group.GroupName + " - " + startDate.ToString("d MMM yyyy") + " to " + endDate.ToString("d MMM yyyy") + "]", StyleName.GridTitle, cols.Count);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
+            cl1 = new CellList();
+            cl1.AddCell(cols.ColumnIndex("Total"), "Total", StyleName.GridColumnHeader, tagType: CellType.Indicator, tagValue: MARGIN_CELLID);
+            foreach (var company in companies)
+            {
+                var text = Math.Abs(company.InclusionPercentage - 100) == 0
+                    ? $"{company.CompanyName}\nDr / (Cr)"
+                    : $"{company.CompanyName}\nDr / (Cr)\n{company.InclusionPercentage.ToString("0.##########")}%";
+                cl1.AddCell(cols.ColumnIndex(company.CompanyName), text, StyleName.GridColumnHeader, tagType: CellType.Indicator, tagValue: (long)(company.CompanyID * -11));
+            }
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: cl1);
+
+            // First period start, last period end and currencies per company, as CreateGroupCTLXML.
+            var startRow = new CellList();
+            var endRow = new CellList();
+            var currencyRow = new CellList();
+            for (Int32 i = 0; i < companies.Count; i++)
+            {
+                var company = companies[i];
+                if (noCompanyCalcData[company.CompanyID])
+                {
+                    startRow.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridNoData);
+                    endRow.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridNoData);
+                    currencyRow.AddCell(cols.ColumnIndex(company.CompanyName), "N/A", StyleName.GridNoData);
+                    continue;
+                }
+                var data = companyDISBSData[i];
+                var dts = data.FirstTaxPeriod.StartDate;
+                var dtStyle = StyleName.GridText;
+                if (company.AcquisitionDate != null && company.AcquisitionDate.Value == dts) { dtStyle = StyleName.GridGood; }
+                else if (dts != startDate) { dtStyle = StyleName.GridBad; }
+                startRow.AddCell(cols.ColumnIndex(company.CompanyName), dts.ToString("d-MMM-yyyy"), dtStyle);
+                var dte = data.LastTaxPeriod.EndDate;
+                dtStyle = StyleName.GridText;
+                if (company.DisposalDate != null && company.DisposalDate.Value == dte) { dtStyle = StyleName.GridGood; }
+                else if (dte != endDate) { dtStyle = StyleName.GridBad; }
+                endRow.AddCell(cols.ColumnIndex(company.CompanyName), dte.ToString("d-MMM-yyyy"), dtStyle);
+                currencyRow.AddCell(cols.ColumnIndex(company.CompanyName), $"FC: {data.FunctionalCurrency.CurrencyCode} // RC: {reportingCurrency.CurrencyCode}", StyleName.GridText);
+            }
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: startRow);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: endRow);
+            rows.AddRow(rCount++, readOnly: true, frozen: true, autoResize: true, cells: currencyRow);
+
+            foreach (var section in sections)
+            {
+                var calcGroup = section.Item1;
+                // Item values per company, in the section's row order.
+                var values = section.Item2.Select(text => Enumerable.Range(0, companies.Count)
+                    .Select(j => noCompanyCalcData[companies[j].CompanyID] ? 0.0M : RowValue(j, calcGroup.GroupCode, text)).ToList()).ToList();
+
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: null);
+
+                cl1 = new CellList();
+                cl1.AddCell(cols.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.GridParameters, tagType: CellType.Label);
+                for (Int32 j = 0; j < companies.Count; j++)
+                {
+                    if (noCompanyCalcData[companies[j].CompanyID])
+                    {
+                        cl1.AddCell(cols.ColumnIndex(companies[j].CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
+                        continue;
+                    }
+                    cl1.AddCell(cols.ColumnIndex(companies[j].CompanyName), values.Sum(v => v[j]), StyleName.GridColumnTotal1, tagType: CellType.Decimal);
+                }
+                cl1.AddCell(cols.ColumnIndex("Total"), values.Sum(v => v.Sum()), StyleName.GridColumnTotal1, tagType: CellType.Decimal);
+                rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
+
+                for (Int32 r = 0; r < section.Item2.Count; r++)
+                {
+                    cl1 = new CellList();
+                    cl1.AddCell(cols.ColumnIndex("Item"), section.Item2[r], StyleName.GridText, tagType: CellType.Standard);
+                    for (Int32 j = 0; j < companies.Count; j++)
+                    {
+                        if (noCompanyCalcData[companies[j].CompanyID])
+                        {
+                            cl1.AddCell(cols.ColumnIndex(companies[j].CompanyName), "N/A", StyleName.GridCannotCalculate, tagType: CellType.Decimal);
+                            continue;
+                        }
+                        cl1.AddCell(cols.ColumnIndex(companies[j].CompanyName), values[r][j], StyleName.GridOpeningClosingBalance, tagType: CellType.Decimal);
+                    }
+                    cl1.AddCell(cols.ColumnIndex("Total"), values[r].Sum(), StyleName.GridColumnTotal1, tagType: CellType.Decimal);
+                    rows.AddRow(rCount++, readOnly: true, frozen: null, autoResize: null, cells: cl1);
+                }
+            }
+
+            #endregion
+
+            cols.Sort();
+            rows.Sort();
+
+            var p = new PrintData();
+            p.Landscape = true;
+            p.HeadingColumns = 1;
+            p.HeadingRows = 2;
+
+            var document = new XmlList("d");
+            document.Add(calcType);
+            document.Add(criteria);
+            document.Add(dateRange);
+            document.Add(gh);
+            document.Add(rh);
+            document.Add(clist);
+            document.Add(calist);
+            document.Add(disbsl);
+
+            var grid = new Grid()
+            {
+                PrintData = p,
+                Styles = await GlobalLogic.GetGlobalStyleList(db),
+                Columns = cols,
+                Rows = rows
+            };
+
+            return new GridResult(document, grid);
+        }
     }
 }

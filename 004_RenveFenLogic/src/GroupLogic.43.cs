@@ -122,7 +122,6 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // waits on CreateGroupDISBSXML, whose only copy (GroupLogicExtended.cs) is of another program version (GridResult.Success/.Data, CreateGroupDISBSWorkbook); no piece holds a builder of the group DISBS grid
         public static async Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, bool showSplit, bool showDetail,
             DISBSType disbsType,
@@ -146,6 +145,5 @@ namespace RenveFen.Logic
             };
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
-#endif
     }
 }
