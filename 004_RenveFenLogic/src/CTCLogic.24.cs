@@ -29,6 +29,11 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
+        // Cells the built client controls post under their own cell type (by control type, as one type can mean
+        // another thing on another screen): value cells, then item-label cells.
+        private static readonly (string ControlType, CellType CellType)[] ClientValueCells = { ("DTC", CellType.Formula), ("CTL", CellType.Locked), ("RTC", CellType.Numeric), ("RTL", CellType.Value), ("TR_DTC", CellType.Data), ("GLR", CellType.Currency) };
+        private static readonly (string ControlType, CellType CellType)[] ClientItemLabelCells = { ("DTC", CellType.Input), ("CTL", CellType.Comments), ("RTL", CellType.Comment), ("TR_CTC", CellType.DescriptionArea) };
+
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> updateCellErrorList = new List<string>();
@@ -37,8 +42,8 @@ namespace RenveFen.Logic
             await AccessLogic.GetLockOrFail(db, lockInfo);
             try
             {
-                // UpdateCell for All TaxCategory Values
-                var hasTaxCategoryValues = cellValues.Where(x => x.CellType == CellType.TaxCategory).ToList();
+                // UpdateCell for All TaxCategory Values and the client's value cells (ClientValueCells; GLR's go to the amount blocks below)
+                var hasTaxCategoryValues = cellValues.Where(x => x.CellType == CellType.TaxCategory || ClientValueCells.Contains((x.ControlType, x.CellType))).ToList();
                 // Each cell type is handled in its own pass, in a fixed order. Tax categories run
                 // first, then the GLR amount columns that depend on that same subset, then the
                 // other types.
@@ -97,8 +102,8 @@ namespace RenveFen.Logic
                 {
                     await GeneralLedgerReconLogic.UpdateGLRCapturedValue(db, hasRENVEFENAMOUNTValues, lockInfo);
                 }
-                // UpdateCell for All Calculation Item Values
-                var hasCalculationItemValues = cellValues.Where(x => x.CellType == CellType.CalculationItem).ToList();
+                // UpdateCell for All Calculation Item Values and the client's item-label cells (ClientItemLabelCells)
+                var hasCalculationItemValues = cellValues.Where(x => x.CellType == CellType.CalculationItem || ClientItemLabelCells.Contains((x.ControlType, x.CellType))).ToList();
                 if (hasCalculationItemValues.Count > 0)
                 {
                     // A control type not listed here, such as PROV_CTC, leaves these cells
@@ -137,8 +142,8 @@ namespace RenveFen.Logic
 #endif
                     }
                 }
-                // UpdateCell for All Calculation Group Values
-                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup).ToList();
+                // UpdateCell for All Calculation Group Values and the RTL client's group-label (Description) cells
+                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup || (x.ControlType == "RTL" && x.CellType == CellType.Description)).ToList();
                 if (hasCalculationGroupValues.Count > 0)
                 {
                     // Only the control types listed here are handled for groups. DTC and the PROV
@@ -198,8 +203,8 @@ namespace RenveFen.Logic
                             break;
                     }
                 }
-                // UpdateCell for All GLR Journal Values
-                var hasGlrJournalValues = cellValues.Where(x => x.CellType == CellType.GLRJournal).ToList();
+                // UpdateCell for All GLR Journal Values and the GLR client's journal value (PlainNumber) cells
+                var hasGlrJournalValues = cellValues.Where(x => x.CellType == CellType.GLRJournal || (x.ControlType == "GLR" && x.CellType == CellType.PlainNumber)).ToList();
                 if (hasGlrJournalValues.Count > 0)
                 {
                     await GeneralLedgerReconLogic.UpdateGLRJournalValue(db, hasGlrJournalValues, lockInfo);
@@ -219,8 +224,8 @@ namespace RenveFen.Logic
                     await GeneralLedgerReconLogic.UpdateJsonQuickAccessField(db, hasGlrQuickAccessValues);
                 }
 
-                // UpdateCell for All GLR Account Number Values
-                var hasAccountNumberValues = cellValues.Where(x => x.CellType == CellType.GLRAccountProvisionNumber).ToList();
+                // UpdateCell for All GLR Account Number Values and the GLR client's account (DiamondControl) cells
+                var hasAccountNumberValues = cellValues.Where(x => x.CellType == CellType.GLRAccountProvisionNumber || (x.ControlType == "GLR" && x.CellType == CellType.DiamondControl)).ToList();
                 if (hasAccountNumberValues.Count > 0)
                 {
                     // Messages from the account-number update are appended, so they are kept

@@ -10,23 +10,44 @@ namespace RenveFen.Tests.Logic
 {
     public class PasteJobTests
     {
-        // CTC/UpdateListOfCellValues: a pasted DTC tax-category cell is routed by its control type to the DTC item
-        // update (closing CA/TB land on the item the cell names), nothing is reported back, and the once-off lock
-        // is released.
+        // CTC/UpdateListOfCellValues: a DTC closing CA/TB cell posted as the client posts it (CellType.Formula) is
+        // routed by its control type to the DTC item update (closing CA/TB land on the item the cell names), nothing
+        // is reported back, and the once-off lock is released.
         [Fact]
-        public async Task PastedDtcTaxCategoryCellIsRoutedToTheDtcItem()
+        public async Task PostedDtcFormulaCellIsRoutedToTheDtcItem()
         {
             var db = new FakeRenveFenDbContext();
             db.DTCItem.Add(new DTCItem { DTCItemID = 6 });
             db.DTCItem.Add(new DTCItem { DTCItemID = 7 });
 
-            var cell = new XmlDataGridMultiplePaste { CellType = CellType.TaxCategory, ControlType = "DTC", CalculationItemID = 6, CCA = 150m, CTB = 100m };
+            var cell = new XmlDataGridMultiplePaste { CellType = CellType.Formula, ControlType = "DTC", CalculationItemID = 6, CCA = 150m, CTB = 100m };
             var messages = await CTCLogic.UpdateListOfCellValues(db, new List<XmlDataGridMultiplePaste> { cell }, RouteJobTests.Editor("DTC"));
 
             Assert.Empty(messages);
             Assert.Equal((150m, 100m), (db.DTCItem.Find(6L).ClosingCA, db.DTCItem.Find(6L).ClosingTB));
             Assert.Equal(0m, db.DTCItem.Find(7L).ClosingCA);
             Assert.Empty(db.Lock);
+        }
+
+        // CTC/UpdateListOfCellValues: a GLR account cell posted as the client posts it (CellType.DiamondControl) reaches
+        // the GLR account-number update: a number another item of the header holds is reported back and not stored,
+        // a free one is stored on the item the cell names.
+        [Fact]
+        public async Task PostedGlrDiamondControlCellsSetTheAccountNumber()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.GLRItem.Add(new GLRItem { GLRItemID = 3, GLRHeaderID = 1, AccountNumber = "4000" });
+            db.GLRItem.Add(new GLRItem { GLRItemID = 4, GLRHeaderID = 1, AccountNumber = "4100" });
+
+            var cells = new List<XmlDataGridMultiplePaste>
+            {
+                new XmlDataGridMultiplePaste { CellType = CellType.DiamondControl, ControlType = "GLR", CalculationItemID = 3, accountNumber = "4100" },
+                new XmlDataGridMultiplePaste { CellType = CellType.DiamondControl, ControlType = "GLR", CalculationItemID = 4, accountNumber = "4200" }
+            };
+            var messages = await CTCLogic.UpdateListOfCellValues(db, cells, RouteJobTests.Editor("GLR"));
+
+            Assert.Equal(new[] { "4100" }, messages);
+            Assert.Equal(("4000", "4200"), (db.GLRItem.Find(3L).AccountNumber, db.GLRItem.Find(4L).AccountNumber));
         }
     }
 }

@@ -414,9 +414,10 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             StyleName editStyle = canEdit ? StyleName.Editable : StyleName.Uneditable;
 
             // Item rows: the cell types are those the client posts back (DiamondControl account number, Textbox
-            // description, Currency for OriginalAmount and RenveFenAmount); CTC/UpdateListOfCellValues routes none of
-            // these types. When reached: UpdateGlrAccountNumber stores AccountNumber, UpdateGLRDescription Description
-            // (and CapturedAmount), UpdateGLROriginalValue (FC)OriginalAmount, UpdateGLRCapturedValue (FC)CapturedAmount.
+            // description, Currency for OriginalAmount and RenveFenAmount); CTC/UpdateListOfCellValues routes DiamondControl
+            // to UpdateGlrAccountNumber (AccountNumber) and Currency to UpdateGLROriginalValue ((FC)OriginalAmount) and
+            // UpdateGLRCapturedValue ((FC)CapturedAmount), not Textbox: UpdateGLRDescription would also set CapturedAmount
+            // from the cell's value, which the client's Textbox post leaves 0.
             // Currency-tagged amount cells leave the client's mapping (ItemAttribute), select-from-map (AcctValue) and
             // double-click (Amount) paths without a matching cell. The other amounts are computed by CalculateGLR and
             // shown read-only.
@@ -448,8 +449,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
             // Journal rows, after the items since a journal names two items (its debit and its credit one): per journal a
             // debit row then a credit row, the pair the client's journal posting reads, each showing its item's account
-            // and the journal's value (FC value when showFunctionalCurrency), posted back as a PlainNumber, a type
-            // CTC/UpdateListOfCellValues does not route (UpdateGLRJournalValue, when reached, stores Value only, so the
+            // and the journal's value (FC value when showFunctionalCurrency), posted back as a PlainNumber, which
+            // CTC/UpdateListOfCellValues routes to UpdateGLRJournalValue (it stores Value only, so the
             // FC cell is read-only); the rows carry the journal's id, which the delete, swap and additional-data routes take.
             // Swap follows the calculation's editability alone, as the client keeps Swap on a rolled-back screen.
             foreach (GLRJournal journal in glrJournals)
