@@ -278,17 +278,20 @@ namespace RenveFen.Logic
                     cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.AddRow, disbsItem.DISBSItemID, labelReadOnly);
                     cells.AddCell(columns.ColumnIndex("ThisYear"), disbsItem.CurrentYearValue, StyleName.Css223, null, null, CellType.SheetCell, disbsItem.DISBSItemID);
                     cells.AddCell(columns.ColumnIndex("LastYear"), disbsItem.PreviousYearValue ?? 0m, priorYearReadOnly ? StyleName.ReadOnly : StyleName.PriorYear, null, null, CellType.SheetCell, disbsItem.DISBSItemID, priorYearReadOnly);
-                    // Its edits are stored in FCCurrentYearValue; it is entered as the LastYear column is.
+                    // A current-year value, read-only as ThisYear is: CalculateDisbs rewrites FCCurrentYearValue.
                     if (showFC)
-                        cells.AddCell(columns.ColumnIndex("OCLastYear"), disbsItem.FCCurrentYearValue, priorYearReadOnly ? StyleName.ReadOnly : StyleName.PriorYear, null, null, CellType.SheetCell, disbsItem.DISBSItemID, priorYearReadOnly);
-                    rows.AddRow(r++, null, true, null, true, calcGroup.CalculationGroupID, calcGroup.GroupCode, calcItem.CalculationItemID, calcItem.Sequence, null, cells);
+                        cells.AddCell(columns.ColumnIndex("OCLastYear"), disbsItem.FCCurrentYearValue, StyleName.Css223, null, null, CellType.SheetCell, disbsItem.DISBSItemID);
+                    // The split parent (first DISBS_A item) carries the Add the client's first split item is added by.
+                    bool splitParent = split && calcGroup.GroupCode == "DISBS_A" && disbsItem == items[0];
+                    rows.AddRow(r++, null, true, null, true, calcGroup.CalculationGroupID, calcGroup.GroupCode, calcItem.CalculationItemID, calcItem.Sequence, null, cells, null,
+                        children: splitParent ? new IXmlGenerator[] { new XmlList("d") { new AddDelete { Add = !nextCalcLocked & isPreparer }, InitHelper.CopyFrom(new RenveFen.Data.CalculationGroup(), calcGroup), InitHelper.CopyFrom(new RenveFen.Data.CalculationItem(), calcItem) } } : null);
 
                     // The view's split items go under the first item of DISBS_A, where the client
                     // adds and deletes split items: their label is the RowRowLabel the client renames
                     // through DISBS/UpdateSplitItem, their value cells the IncomeSplit cells it
                     // deletes through DISBS/DeleteSplitItem. No per-year amount of a split item is
                     // stored, so the rows carry no values.
-                    if (split && calcGroup.GroupCode == "DISBS_A" && disbsItem == items[0])
+                    if (splitParent)
                     {
                         foreach (var splitItem in splitItems)
                         {
@@ -298,7 +301,7 @@ namespace RenveFen.Logic
                             cells.AddCell(columns.ColumnIndex("LastYear"), null, StyleName.ReadOnly, null, null, CellType.IncomeSplit, splitItem.DISBSSplitMappingItemID);
                             var rowData = new XmlList("d")
                             {
-                                new AddDelete { Add = !nextCalcLocked & isPreparer, Delete = !nextCalcLocked & isPreparer },
+                                new AddDelete { Add = !nextCalcLocked & isPreparer, Delete = splitItem.Sequence != -1 & !nextCalcLocked & isPreparer },
                                 InitHelper.CopyFrom(new RenveFen.Data.CalculationGroup(), calcGroup),
                                 InitHelper.CopyFrom(new RenveFen.Data.CalculationItem(), calcItem),
                             };

@@ -13,6 +13,7 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic.Calculations.Global;
 using RenveFen.Logic.Global;
 using RenveFen.Utilities;
+using RenveFen.Utilities.Exceptions;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
 using CalculationType = RenveFen.Framework.Model.Entities.CalculationType;
@@ -56,9 +57,11 @@ namespace RenveFen.Logic
 			var fc = FetchHelper.SelectFC(db, company.CompanyID, trYear.EndDate);
 			var fcCurrency = DatabaseSelector.SelectCurrency(db, fc.CurrencyID);
 
-			// This grid has no accrual to date FC validity by, so it is checked against the tax
-			// return's creation date, as royalty validity is in the current tax grid.
-			bool newFCValid = await ManagerLogic.IsFCValid(db, trYear.DateCreated);
+			// FC validity is dated by the closest approved accrual calculation, as in the tax return current tax grid.
+			CalcHeader accrual = await CalculationLogic.GetClosestApprovedAccrualCalculation(db, company.CompanyID, trYear.EndDate);
+			if (accrual == null)
+				throw new NoDataException("There is no approved calculation for this tax return.");
+			bool newFCValid = await ManagerLogic.IsFCValid(db, accrual.DateCreated);
 			bool allowRoyalty = await ManagerLogic.IsRoyaltyValid(db, trYear.DateCreated) && company.UseRoyalty;
 			MergedReport trialBalance = await DatabaseSelector.SelectLatestTrialBalanceByCalculationTypeAndID(db, "TR", trYearID);
 
@@ -191,15 +194,15 @@ namespace RenveFen.Logic
 
 			List<TRDTCItem> groupRows = items.FilterAllGroups();
 
-			// Groups come in calculation group sequence (the order of calcGroups).
-			foreach (CalculationGroup calcGroup in calcGroups)
+			// Groups come in calculation group sequence.
+			foreach (CalculationGroup calcGroup in calcGroups.OrderBy(g => g.Sequence))
 			{
 				TRDTCItem group = groupRows.FirstOrDefault(g => g.CalculationGroupID == calcGroup.CalculationGroupID);
 				if (group == null)
 					continue;
 
 				RenveFen.Data.CalculationGroup dataCalcGroup = InitHelper.CopyFrom(new RenveFen.Data.CalculationGroup(), calcGroup);
-				bool hasReviewComments = reviewComments.FilterByGroup(calcGroup.CalculationGroupID).CreatedByUserID != 0;
+				bool hasReviewComments = reviewComments.FilterByItem(calcGroup.CalculationGroupID, null).CreatedByUserID != 0;
 				// Items of DTC_B and DTC_D are added by linking an item of their parent group (as
 				// GetLinkXML offers); SwapItem moves items between DTC_A and DTC_C only.
 				bool linked = calcGroup.GroupCode == "DTC_B" || calcGroup.GroupCode == "DTC_D";
@@ -238,8 +241,9 @@ namespace RenveFen.Logic
 					cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null,
 						CellType.LabelItemValue, item.TRDTCItemID);
 
-					// In FC the client posts and maps the closing CA only; the closing TB stays read-only.
-					AddClosingCell(cells, columns.ColumnIndex("ClosingCA"), closingCA, showFC ? "FCCCA" : "CCA", editable, item.TRDTCItemID, worksheetMappings, workbookCellMapping, percentageFormat);
+					// In FC both stay read-only: the client posts an FC closing CA edit as a DTC (not TR_DTC) value
+					// and TR_DTC UpdateItemPassthrough stores only the local currency closing balances.
+					AddClosingCell(cells, columns.ColumnIndex("ClosingCA"), closingCA, showFC ? "FCCCA" : "CCA", editable && !showFC, item.TRDTCItemID, worksheetMappings, workbookCellMapping, percentageFormat);
 					if (showFC)
 						cells.AddCell(columns.ColumnIndex("ClosingTB"), closingTB, StyleName.RenveFen_LabelRight, null, null, CellType.Data, item.TRDTCItemID);
 					else
@@ -267,13 +271,15 @@ namespace RenveFen.Logic
 					RenveFen.Data.DTCInfo info = InitHelper.CopyFrom(new RenveFen.Data.DTCInfo(), item);
 					info.DefaultJournal ??= string.Empty;
 					info.Editable = editable;
+					info.VA = items.FilterLinkedItem(item.TRDTCItemID).CreatedByUserID != 0;
+					bool itemReviewComments = reviewComments.FilterByItem(calcGroup.CalculationGroupID, calcItem.CalculationItemID).CreatedByUserID != 0;
 
 					XmlList itemData = new XmlList("d")
 					{
 						info,
 						dataCalcGroup,
-						new Annotation { ReviewComments = hasReviewComments, AddReviewComments = canAddReviewComments || (isPreparer && hasReviewComments) },
-						new AddDelete { Add = canChange && calcGroup.AllowChildren, Delete = canChange, Linked = linked },
+						new Annotation { ReviewComments = itemReviewComments, AddReviewComments = canAddReviewComments || (isPreparer && itemReviewComments) },
+						new AddDelete { Add = canChange && calcGroup.AllowChildren, Delete = canChange && calcGroup.AllowChildren, Linked = linked },
 						new Move
 						{
 							Up = canChange && calcItem.CalculationItemID != groupCalcItems[0].CalculationItemID,
