@@ -17,7 +17,6 @@ namespace RenveFen.Logic
 {
     public static partial class TRCTCLogic
     {
-#if NOT_YET_COMPILING // CreateSpecialCTTRXML (the grid for tax returns with income categories, as CalculateTRCTC picks CalculateSpecialTRCTC for them) exists nowhere and its per-category rows/columns cannot be derived; CreateNormalCTTRXML (TRCTCLogic.6.cs) is built, but wrapping the special branch alone would give those returns the normal grid
         public static async Task<GridResult> CreateCTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, string[] roles)
         {
             // Tax returns with income categories need the special export; all others use the
@@ -31,7 +30,6 @@ namespace RenveFen.Logic
                 return await CreateNormalCTTRXML(db, trYearID, showFC, lockInfo, roles);
             }
         }
-#endif
 
         public static async Task ClearFixedRebate(IRenveFenDbContext db, int trFixedRebateID, LockInfo lockInfo)
         {

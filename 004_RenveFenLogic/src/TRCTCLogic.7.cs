@@ -23,7 +23,6 @@ namespace RenveFen.Logic {
 
     //--------------------------------------------------------------------------
 
-#if NOT_YET_COMPILING // needs CreateCTXML (TRCTCLogic.5.cs), wrapped: CreateSpecialCTTRXML exists nowhere
     public static async Task<string> GetCTXML(IRenveFenDbContext db, int trYearID, bool showFC, LockInfo lockInfo, string[] roles) {
 
       var (ctcXml, grid) = await CreateCTXML(db, trYearID, showFC, lockInfo, roles);
@@ -34,7 +33,6 @@ namespace RenveFen.Logic {
 
       return xml.ToXML().ToString(SaveOptions.DisableFormatting);
     }
-#endif
 
     //--------------------------------------------------------------------------
 

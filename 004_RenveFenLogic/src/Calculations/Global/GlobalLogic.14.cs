@@ -312,7 +312,6 @@ namespace RenveFen.Logic.Calculations.Global
             }
 #endif
 
-#if NOT_YET_COMPILING // TRCTCLogic.CreateCTXML (TRCTCLogic.5.cs) is wrapped: its special branch CreateSpecialCTTRXML (tax returns with income categories) exists nowhere; until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.TaxReturnCTC))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Tax Return CTC data...", counter++));
@@ -325,7 +324,6 @@ namespace RenveFen.Logic.Calculations.Global
                 var trCtcXml = await TRCTCLogic.CreateCTXML(db, calculationId, isLegacyCTC, lockInfo, roles);
                 gridResults.Add(trCtcXml);
             }
-#endif
 
             if (calculations.HasFlag(CalculationSelection.TaxReturnRTC))
             {
