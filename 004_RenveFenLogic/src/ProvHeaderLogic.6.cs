@@ -30,7 +30,7 @@ namespace RenveFen.Logic
         /// <param name="lockInfo"><see cref="LockInfo"/> instance of the current user</param>
         /// <param name="roles">Role names which will be used to determine whether the summary is editable</param>
         /// <returns>The summary grid together with its metadata</returns>
-        private static async Task<GridResult> CreateProvSummaryXML(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo, params string[] roles)
+        internal static async Task<GridResult> CreateProvSummaryXML(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo, params string[] roles)
         {
             int taxDPs = await GlobalLogic.GetDecimalPlaces(db);
             int percentageDPs = await GlobalLogic.GetPercentageDecimalPlaces(db);
@@ -71,7 +71,7 @@ namespace RenveFen.Logic
             RenderedWorkbookContainer rwc = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "PH", provHeaderID, lockInfo.UserID);
             DevExpress.Spreadsheet.Worksheet headerMappingWorksheet = WorkbookUtils.GetHiddenMappingWorksheet(rwc.RenderedWorkbook);
 
-            List<int> mappingRows = WorkbookUtils.GetUsedRows(headerMappingWorksheet);
+            List<DevExpress.Spreadsheet.CellRange> mappingRows = WorkbookUtils.GetUsedRows(headerMappingWorksheet);
             List<WorksheetMapping> mappingList = DatabaseSelector.SelectWorksheetMappingsByCalculationTypeAndID(db, "PH", provHeaderID);
 
             List<CompanyIncomeCategory> companyIncomeCategories = FetchHelper.SelectIncomeCategoriesByProvHeader(db, provHeaderID);
@@ -164,24 +164,56 @@ namespace RenveFen.Logic
             {
                 ID = rwc.WorkbookId
             };
-            XmlList wcl = F.Let(() => new XmlList("wcl"), l => l.AddRange(allCalculationStates.Select(set => InitHelper.CopyFrom(new RenveFen.Data.CalcState(), set))));
-            XmlList exportWorkbookMappingList = F.Let(() => new XmlList("wml"), l => l.AddRange(mappingList.Select(wm => InitHelper.CopyFrom(new RenveFen.Data.WorkbookMapping(), wm))));
-            XmlList exportProvHeaderList = F.Let(() => new XmlList("phl"), l => l.AddRange(provHeaderTaxPeriodProvHeaders.Select(ph => InitHelper.CopyFrom(new RenveFen.Data.ProvHeader(), ph))));
+            // The client reads "wcl" as the used rows of the hidden mapping sheet, sent as WorkbookLogic.CreateWorkbookXML sends them.
+            XmlList wcl = F.Let(() => new XmlList("wcl"), l => l.AddRange(mappingRows.Where(r => !WorkbookUtils.IsSpecialRowEmpty(r)).Select(r => new RenveFen.Data.WorksheetCell().CopyFrom(r))));
+            XmlList exportWorkbookMappingList = F.Let(() => new XmlList("wml"), l => l.AddRange(mappingList.Select(wm => InitHelper.CopyFrom(new RenveFen.Data.WorksheetMapping(), wm))));
+            // Each header of the period carries its own "phvl" value list, as WorkbookLogic.CreateWorkbookXML sends its header; the client reads both.
+            // Editable is this screen's flag and is set on the header shown only (given nowhere for the period's other headers).
+            XmlList exportProvHeaderList = F.Let(() => new XmlList("phl"), l => l.AddRange(provHeaderTaxPeriodProvHeaders.Select(ph =>
+            {
+                RenveFen.Data.ProvHeader exportProvHeader = new RenveFen.Data.ProvHeader
+                {
+                    StateName = EnumerableFilter.FilterItem(allCalculationStates, ph.CalculationStateID).StateName,
+                    Editable = ph.ProvHeaderID == provHeaderID && editable
+                }.CopyFrom(ph);
+                exportProvHeader.Children.Add(F.Let(() => new XmlList("phvl"), phvl => EnumerableFilter.FilterByProvHeader(taxYearProvHeaderValues, ph.ProvHeaderID).ForEach(phv => phvl.Add(new RenveFen.Data.ProvHeaderValue().CopyFrom(phv)))));
+                return exportProvHeader;
+            })));
+
+            // The header's latest open review request and that task's newest message, filled as TRRTCLogic's summary fills them; empty ones when there is none.
+            TaskHeader lastReviewRequest = DatabaseSelector.SelectTaskHeadersProvSubmittedForReviewByProvHeader(db, provHeaderID).OrderByDescending(th => th.DateCreated).FirstOrDefault() ?? new TaskHeader();
+            TaskMessage lastTaskMessage = DatabaseSelector.SelectTaskMessagesByTaskHeader(db, lastReviewRequest.TaskHeaderID).OrderByDescending(tm => tm.DateCreated).FirstOrDefault() ?? new TaskMessage();
+            RenveFen.Data.TaskHeader exportTaskHeader = InitHelper.CopyFrom(new RenveFen.Data.TaskHeader(), lastReviewRequest);
+            if (lastReviewRequest.SenderID == null)
+            {
+                exportTaskHeader.SenderName = "RenveFen";
+            }
+            else
+            {
+                User sender = await DatabaseSelector.SelectUser(db, (int)lastReviewRequest.SenderID);
+                exportTaskHeader.SenderName = $"{sender.FirstName} {sender.LastName}";
+            }
+            User recipient = await DatabaseSelector.SelectUser(db, lastReviewRequest.RecipientID);
+            exportTaskHeader.RecipientName = $"{recipient.FirstName} {recipient.LastName}";
+            exportTaskHeader.AssociatedCompanyID = provTaxYear.CompanyID;
+            RenveFen.Data.TaskMessage exportTaskMessage = InitHelper.CopyFrom(new RenveFen.Data.TaskMessage(), lastTaskMessage);
+            User messageRecipient = await DatabaseSelector.SelectUser(db, lastTaskMessage.RecipientID);
+            exportTaskMessage.RecipientName = $"{messageRecipient.FirstName} {messageRecipient.LastName}";
             RenveFen.Data.ProvTaxPeriod exportProvTaxPeriod = InitHelper.CopyFrom(new RenveFen.Data.ProvTaxPeriod(), provTaxPeriod);
             RenveFen.Data.ProvTaxYear exportProvTaxYear = InitHelper.CopyFrom(new RenveFen.Data.ProvTaxYear(), provTaxYear);
 
             ColumnList columns = new ColumnList();
             int columnIndex = 0;
-            columns.AddColumn<decimal>(columnIndex++, "Chooser", 25, Column.ColumnTypes.Normal, 25, 10, autoSize: true, isNullable: true);
-            columns.AddColumn<string>(columnIndex++, "Item", 300, Column.ColumnTypes.Normal, 100, 100, autoSize: true, isNullable: true);
+            columns.AddColumn<decimal>(columnIndex++, "Chooser", 25, Column.ColumnTypes.Normal, 25, 10);
+            columns.AddColumn<string>(columnIndex++, "Item", 300, Column.ColumnTypes.Normal, 100, 100);
             if (provTaxYear.UseCurrentYear)
             {
                 columns
-                    .AddColumn<decimal>(columnIndex++, "TaxPayable", 100, Column.ColumnTypes.Normal, 100, 100, autoSize: true)
-                    .AddColumn<decimal>(columnIndex++, "CumulativePercentage", 100, Column.ColumnTypes.Normal, 100, 100, autoSize: true)
-                    .AddColumn<decimal>(columnIndex++, "EstimatedProvisional", 100, Column.ColumnTypes.Normal, 100, 100, autoSize: true)
-                    .AddColumn<decimal>(columnIndex++, "LessPaymentsMade", 100, Column.ColumnTypes.Normal, 100, 100, autoSize: true)
-                    .AddColumn<decimal>(columnIndex++, "LessRebates", 100, Column.ColumnTypes.Normal, 100, 100, autoSize: true);
+                    .AddColumn<decimal>(columnIndex++, "TaxPayable", 100, Column.ColumnTypes.Normal, 100, 100)
+                    .AddColumn<decimal>(columnIndex++, "CumulativePercentage", 100, Column.ColumnTypes.Normal, 100, 100)
+                    .AddColumn<decimal>(columnIndex++, "EstimatedProvisional", 100, Column.ColumnTypes.Normal, 100, 100)
+                    .AddColumn<decimal>(columnIndex++, "LessPaymentsMade", 100, Column.ColumnTypes.Normal, 100, 100)
+                    .AddColumn<decimal>(columnIndex++, "LessRebates", 100, Column.ColumnTypes.Normal, 100, 100);
 
                 foreach (ProvHeaderCol phc in provHeaderCols)
                 {
@@ -189,51 +221,51 @@ namespace RenveFen.Logic
                     {
                         InitHelper.CopyFrom(new RenveFen.Data.ProvHeaderCol(), phc)
                     };
-                    columns.AddColumn<decimal>(columnIndex++, phc.Sequence.ToString(), 100, Column.ColumnTypes.Normal, minWidth: 100, maxWidth: 100, autoSize: true, metaData: colData);
+                    columns.AddColumn<decimal>(columnIndex++, phc.Sequence.ToString(), 100, Column.ColumnTypes.Normal, minWidth: 100, children: colData);
                 }
             }
-            columns.AddColumn<decimal>(columnIndex++, "CurrentPayment", 130, Column.ColumnTypes.Normal, 130, 130, autoSize: true);
+            columns.AddColumn<decimal>(columnIndex++, "CurrentPayment", 130, Column.ColumnTypes.Normal, 130, 130);
             if (provTaxYear.UseCurrentYear)
             {
-                columns.AddColumn<decimal>(columnIndex++, "InEstimateChooser", 25, Column.ColumnTypes.Normal, 25, 10, autoSize: true);
+                columns.AddColumn<decimal>(columnIndex++, "InEstimateChooser", 25, Column.ColumnTypes.Normal, 25, 10);
             }
 
             RowList rows = new RowList();
             CellList cells = new CellList();
             int rowIndex = 0;
             cells = new CellList();
-            cells.AddCell<string>(0, $"Provisional - Summary - [{worksheetCompany.CompanyName} - {provTaxPeriod.Description} - Payment Due By: {provTaxPeriod.PaymentDate.ToString("dd MMM yyyy")}]", StyleName.FooterHeading, columns.Count, isReadOnly: true);
-            rows.AddRow(rowIndex++, isVisible: true, isEnabled: true, allowSelect: true, cells: cells);
+            cells.AddCell<string>(0, $"Provisional - Summary - [{worksheetCompany.CompanyName} - {provTaxPeriod.Description} - Payment Due By: {provTaxPeriod.PaymentDate.ToString("dd MMM yyyy")}]", StyleName.FooterHeading, columns.Count, readOnly: true);
+            rows.AddRow(rowIndex++, readOnly: false, allowSelect: true, cells: cells);
 
-            rows.AddRow(rowIndex++, isVisible: true);
+            rows.AddRow(rowIndex++);
 
             cells = new CellList();
-            cells.AddCell<string>(0, "Income Tax", StyleName.RowHeader, columns.Count, cellType: CellType.None);
-            rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells);
+            cells.AddCell<string>(0, "Income Tax", StyleName.RowHeader, columns.Count, tagType: CellType.None);
+            rows.AddRow(rowIndex++, allowSelect: true, cells: cells);
 
             cells = new CellList();
             cells.AddCell<string>(columns.ColumnIndex("Chooser"), "Select", StyleName.ColumnHeader);
             cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated\nMethods", StyleName.ColumnHeader);
             if (provTaxYear.UseCurrentYear)
             {
-                cells.AddCell<string>(columns.ColumnIndex("TaxPayable"), "Income tax\npayable", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -100);
-                cells.AddCell<string>(columns.ColumnIndex("CumulativePercentage"), "Cumulative\npercentage\npayable", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -101);
-                cells.AddCell<string>(columns.ColumnIndex("EstimatedProvisional"), "Estimated\nprovisional", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -102);
-                cells.AddCell<string>(columns.ColumnIndex("LessPaymentsMade"), "Less provisional\npayments made", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -103);
-                cells.AddCell<string>(columns.ColumnIndex("LessRebates"), "Less rebates", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -104);
+                cells.AddCell<string>(columns.ColumnIndex("TaxPayable"), "Income tax\npayable", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -100);
+                cells.AddCell<string>(columns.ColumnIndex("CumulativePercentage"), "Cumulative\npercentage\npayable", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -101);
+                cells.AddCell<string>(columns.ColumnIndex("EstimatedProvisional"), "Estimated\nprovisional", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -102);
+                cells.AddCell<string>(columns.ColumnIndex("LessPaymentsMade"), "Less provisional\npayments made", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -103);
+                cells.AddCell<string>(columns.ColumnIndex("LessRebates"), "Less rebates", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -104);
 
                 for (int index = 0; index < provHeaderCols.Count; index++)
                 {
                     ProvHeaderCol phc = provHeaderCols[index];
-                    cells.AddCell<string>(columns.ColumnIndex(phc.Sequence.ToString()), phc.Description, StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: phc.ProvHeaderColID * -1);
+                    cells.AddCell<string>(columns.ColumnIndex(phc.Sequence.ToString()), phc.Description, StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: phc.ProvHeaderColID * -1);
                 }
             }
-            cells.AddCell<string>(columns.ColumnIndex("CurrentPayment"), "Current provisional\npayment", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -401);
+            cells.AddCell<string>(columns.ColumnIndex("CurrentPayment"), "Current provisional\npayment", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -401);
             if (provTaxYear.UseCurrentYear)
             {
                 cells.AddCell<string>(columns.ColumnIndex("InEstimateChooser"), "Use in\nestimate", StyleName.ColumnHeader);
             }
-            rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells);
+            rows.AddRow(rowIndex++, allowSelect: true, cells: cells);
 
             decimal estimatedMethodsCumulativeProvisional = 0, estimatedMethodsMaxTaxPayable = 0, estimatedMethodsEstimatedProvisionalTotal = 0, estimatedMethodsLessRebatesTotal = 0, estimatedMethodsLessPaymentsMadeTotal = 0;
 
@@ -305,15 +337,15 @@ namespace RenveFen.Logic
                     {
                         included++;
                     }
-                    rows.AddRow(rowIndex++, isVisible: true);
+                    rows.AddRow(rowIndex++);
 
                     cells = new CellList();
                     // The Chooser and InEstimateChooser cells get the parsed PH_<code> cell type
                     // and the header ID as their mapping ID. The client uses these to tell which
                     // method row and header a toggle belongs to.
-                    cells.AddCell<bool>(columns.ColumnIndex("Chooser"), isIncluded, isIncluded ? StyleName.Selected : StyleName.Empty, cellType: petType, cellMappingID: provHeader.ProvHeaderID, isReadOnly: !editable);
+                    cells.AddCell<bool>(columns.ColumnIndex("Chooser"), isIncluded, isIncluded ? StyleName.Selected : StyleName.Empty, tagType: petType, tagValue: provHeader.ProvHeaderID, readOnly: !editable);
                     cells.AddCell<string>(columns.ColumnIndex("Item"), pet.Description, isIncluded ? StyleName.AltRow1 : StyleName.Row1);
-                    cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(phvRow.AccrualValue, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(phvRow.AccrualValue, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (isIncluded)
                     {
                         if (_UseInEstimate)
@@ -325,11 +357,11 @@ namespace RenveFen.Logic
                             estimatedMethodsMaxTaxPayable = phvRow.AccrualValue;
                         }
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex("CumulativePercentage"), Math.Round(cumulativePercentage, percentageDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("CumulativePercentage"), Math.Round(cumulativePercentage, percentageDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     // The tax payable is scaled by the cumulative percentage. For example, 200000
                     // at 50% gives 100000.
                     decimal estimatedProvisional = phvRow.AccrualValue * cumulativePercentage / 100;
-                    cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedProvisional, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedProvisional, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (_UseInEstimate)
                     {
                         estimatedMethodsEstimatedProvisionalTotal += estimatedProvisional;
@@ -339,12 +371,12 @@ namespace RenveFen.Logic
                     // row and grows with each estimation type, because provHeaders is only filled
                     // once, above this loop.
                     decimal lastApprovedTaxPayable = provHeaders.Sum(pph => pph.EstimatedTaxPayable);
-                    cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * lastApprovedTaxPayable, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * lastApprovedTaxPayable, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (_UseInEstimate)
                     {
                         estimatedMethodsLessPaymentsMadeTotal += lastApprovedTaxPayable;
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex("LessRebates"), Math.Round(phvRow.RebateValue, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("LessRebates"), Math.Round(phvRow.RebateValue, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (_UseInEstimate)
                     {
                         estimatedMethodsLessRebatesTotal += phvRow.RebateValue;
@@ -365,28 +397,28 @@ namespace RenveFen.Logic
                         // Excluded rows show the value read-only.
                         bool fields = !isIncluded;
                         StyleName customColumnStyleName = editable == true && !fields ? StyleName.InputBackground : StyleName.TableBackground;
-                        cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), customColumnStyleName, isReadOnly: !editable || fields, cellType: petType, cellMappingID: phc.ProvHeaderColID);
+                        cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), customColumnStyleName, readOnly: !editable || fields, tagType: petType, tagValue: phc.ProvHeaderColID);
                         if (_UseInEstimate)
                         {
                             totalCustom[phc.Sequence.ToString()] += colValue;
                         }
                     }
 
-                    cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), phvRow.ProvisionalValue, _UseInEstimate ? StyleName.InfoBackground : StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), phvRow.ProvisionalValue, _UseInEstimate ? StyleName.InfoBackground : StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     // "Use in estimate" can only be edited on methods selected for the header, and
                     // only while the summary is editable.
-                    cells.AddCell<bool>(columns.ColumnIndex("InEstimateChooser"), _UseInEstimate, _UseInEstimate ? StyleName.Selected : StyleName.Empty, cellType: petType, cellMappingID: provHeader.ProvHeaderID, isReadOnly: !(editable && isIncluded));
+                    cells.AddCell<bool>(columns.ColumnIndex("InEstimateChooser"), _UseInEstimate, _UseInEstimate ? StyleName.Selected : StyleName.Empty, tagType: petType, tagValue: provHeader.ProvHeaderID, readOnly: !(editable && isIncluded));
 
                     LocalData _LocalData = new LocalData
                     (
                         InitHelper.CopyFrom(new RenveFen.Data.ProvEstimationType(), pet)
                     );
 
-                    rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, rowMappingID: petCode, cells: cells, localData: _LocalData);
+                    rows.AddRow(rowIndex++, allowSelect: true, tag: petCode, cells: cells, children: new IXmlGenerator[] { _LocalData });
                 }
             }
 
-            rows.AddRow(rowIndex++, isVisible: true);
+            rows.AddRow(rowIndex++);
             decimal estimatedMethodsCumulativeProvisionalAvg = 0.0m, estimatedMethodsEstimatedProvisionalAvg = 0.0m, estimatedMethodsLessRebatesAvg = 0.0m, estimatedMethodsLessPaymentsMadeAvg = 0.0m;
             // When no method is flagged UseInEstimate, the averages stay at 0 instead of dividing
             // by zero.
@@ -406,13 +438,13 @@ namespace RenveFen.Logic
             }
 
             cells = new CellList();
-            cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated tax payable", StyleName.Row1, cellType: CellType.PH_ETP);
+            cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated tax payable", StyleName.Row1, tagType: CellType.PH_ETP);
             if (provTaxYear.UseCurrentYear)
             {
-                cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(estimatedMethodsCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
-                cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedMethodsEstimatedProvisionalAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
-                cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * estimatedMethodsLessPaymentsMadeAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
-                cells.AddCell<decimal>(columns.ColumnIndex("LessRebates"), Math.Round(estimatedMethodsLessRebatesAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(estimatedMethodsCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedMethodsEstimatedProvisionalAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * estimatedMethodsLessPaymentsMadeAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("LessRebates"), Math.Round(estimatedMethodsLessRebatesAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
 
                 for (int index = 0; index < provHeaderCols.Count; index++)
                 {
@@ -426,7 +458,7 @@ namespace RenveFen.Logic
                     {
                         colValue = colValue / included;
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
                 }
             }
 
@@ -450,42 +482,43 @@ namespace RenveFen.Logic
             }
             WorksheetMapping wmapping = EnumerableFilter.FilterDetail(mappingList, "PH", "PH_ETP", provHeaderID);
             (bool isFormula, bool cellReadOnly, StyleName cellStyleName, string cellFormula, string cellToolTip) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(!provTaxYear.UseCurrentYear && editable, currentPaymentStyleName, null, wmapping, mappingRows, percentageFormat);
+            // The value cell is tagged EstimatedTaxPayable: the client posts an edit of a cell so tagged to ProvHeader/UpdateEstimatedTaxPayable (any other tag goes to UpdateProvHeaderColValue).
             if (mappingDisplayInfo.isFormula)
             {
-                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), provHeader.EstimatedTaxPayable, mappingDisplayInfo.cellStyleName, cellType: CellType.PH_ETP, cellMappingID: provHeaderID, isReadOnly: mappingDisplayInfo.cellReadOnly, displayText: mappingDisplayInfo.cellToolTip, tooltip: mappingDisplayInfo.cellFormula);
+                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), provHeader.EstimatedTaxPayable, mappingDisplayInfo.cellStyleName, tagType: CellType.EstimatedTaxPayable, tagValue: provHeaderID, readOnly: mappingDisplayInfo.cellReadOnly, toolTip: mappingDisplayInfo.cellToolTip, indicatorText: mappingDisplayInfo.cellFormula);
             }
             else
             {
                 // This value is read-only in current-year mode or when the user cannot edit.
-                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), provHeader.EstimatedTaxPayable, currentPaymentStyleName, isReadOnly: provTaxYear.UseCurrentYear || !editable, cellType: CellType.PH_ETP, cellMappingID: provHeaderID);
+                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), provHeader.EstimatedTaxPayable, currentPaymentStyleName, readOnly: provTaxYear.UseCurrentYear || !editable, tagType: CellType.EstimatedTaxPayable, tagValue: provHeaderID);
             }
-            rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells, rowMappingID: "PH_ETP");
+            rows.AddRow(rowIndex++, allowSelect: true, cells: cells, tag: "PH_ETP");
             List<decimal> estimatedMethodsRoyalties = new List<decimal>();
             // Royalty rows need current-year mode as well as a valid royalty setup. Without it,
             // the TaxPayable and related columns were never added.
             if (proceedWithRoyalty && provTaxYear.UseCurrentYear)
             {
-                rows.AddRow(rowIndex++, isVisible: true);
+                rows.AddRow(rowIndex++);
 
                 cells = new CellList();
-                cells.AddCell<string>(0, "Royalty Tax", StyleName.RowHeader, columns.Count, cellType: CellType.None);
-                rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells);
+                cells.AddCell<string>(0, "Royalty Tax", StyleName.RowHeader, columns.Count, tagType: CellType.None);
+                rows.AddRow(rowIndex++, allowSelect: true, cells: cells);
 
                 cells = new CellList();
                 cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated\nMethods", StyleName.ColumnHeader);
-                cells.AddCell<string>(columns.ColumnIndex("TaxPayable"), "Royalty tax\npayable", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -700);
-                cells.AddCell<string>(columns.ColumnIndex("CumulativePercentage"), "Cumulative\npercentage\npayable", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -701);
-                cells.AddCell<string>(columns.ColumnIndex("EstimatedProvisional"), "Estimated\nprovisional", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -702);
-                cells.AddCell<string>(columns.ColumnIndex("LessPaymentsMade"), "Less royalty\nprovisional\npayments made", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -703);
+                cells.AddCell<string>(columns.ColumnIndex("TaxPayable"), "Royalty tax\npayable", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -700);
+                cells.AddCell<string>(columns.ColumnIndex("CumulativePercentage"), "Cumulative\npercentage\npayable", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -701);
+                cells.AddCell<string>(columns.ColumnIndex("EstimatedProvisional"), "Estimated\nprovisional", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -702);
+                cells.AddCell<string>(columns.ColumnIndex("LessPaymentsMade"), "Less royalty\nprovisional\npayments made", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -703);
                 cells.AddCell<string>(columns.ColumnIndex("LessRebates"), "", StyleName.ColumnHeader);
 
                 for (int index = 0; index < provHeaderCols.Count; index++)
                 {
                     ProvHeaderCol phc = provHeaderCols[index];
-                    cells.AddCell<string>(columns.ColumnIndex(phc.Sequence.ToString()), phc.Description, StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: phc.ProvHeaderColID * -1);
+                    cells.AddCell<string>(columns.ColumnIndex(phc.Sequence.ToString()), phc.Description, StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: phc.ProvHeaderColID * -1);
                 }
-                cells.AddCell<string>(columns.ColumnIndex("CurrentPayment"), "Current royalty\npayment", StyleName.ColumnHeader, cellType: CellType.TextWrapped, cellMappingID: -1001);
-                rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells);
+                cells.AddCell<string>(columns.ColumnIndex("CurrentPayment"), "Current royalty\npayment", StyleName.ColumnHeader, tagType: CellType.TextWrapped, tagValue: -1001);
+                rows.AddRow(rowIndex++, allowSelect: true, cells: cells);
 
                 decimal totalPayableValue = 0, feePayableValue = 0, estimatedMethodsLessRoyaltyPaymentsMadeTotal = 0;
                 Dictionary<string, decimal> totalCustomRoyalty = new Dictionary<string, decimal>();
@@ -555,13 +588,13 @@ namespace RenveFen.Logic
                     ProvRTCGlobalValue rtcgv = EnumerableFilter.FilterByProvEstimationType(provRTCGlobalValuesForCurrentHeader, pet.ProvEstimationTypeID);
                     bool _UseInEstimate = EnumerableFilter.FilterByProvEstimationType(provHeaderValues, pet.ProvEstimationTypeID).UseInEstimate;
 
-                    rows.AddRow(rowIndex++, isVisible: true);
+                    rows.AddRow(rowIndex++);
 
                     cells = new CellList();
-                    cells.AddCell<string>(columns.ColumnIndex("Item"), pet.Description, isIncluded ? StyleName.AltRow1 : StyleName.Row1, cellType: petType);
+                    cells.AddCell<string>(columns.ColumnIndex("Item"), pet.Description, isIncluded ? StyleName.AltRow1 : StyleName.Row1, tagType: petType);
                     decimal roycntax = rtcgv.RoyaltyRefined + rtcgv.RoyaltyUnrefined;
 
-                    cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(roycntax, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(roycntax, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (isIncluded)
                     {
                         if (_UseInEstimate)
@@ -575,15 +608,15 @@ namespace RenveFen.Logic
                     }
                     // This uses the income-tax cumulativePercentage, not
                     // cumulativePercentageRoyalty.
-                    cells.AddCell<decimal>(columns.ColumnIndex("CumulativePercentage"), Math.Round(cumulativePercentage, percentageDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("CumulativePercentage"), Math.Round(cumulativePercentage, percentageDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     decimal estimatedProvisional = roycntax * cumulativePercentage / 100;
 
-                    cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedProvisional, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(estimatedProvisional, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (_UseInEstimate)
                     {
                         feePayableValue += estimatedProvisional;
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * lastApprovedRoyaltyTaxPayable, taxDPs), StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * lastApprovedRoyaltyTaxPayable, taxDPs), StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
                     if (_UseInEstimate)
                     {
                         estimatedMethodsLessRoyaltyPaymentsMadeTotal += lastApprovedRoyaltyTaxPayable;
@@ -618,7 +651,7 @@ namespace RenveFen.Logic
 
                         bool fields = !isIncluded;
                         StyleName customColumnStyleName = editable == true && !fields ? StyleName.InputBackground : StyleName.TableBackground;
-                        cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), customColumnStyleName, isReadOnly: !editable || fields, cellType: petType, cellMappingID: phc.ProvHeaderColID);
+                        cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), customColumnStyleName, readOnly: !editable || fields, tagType: petType, tagValue: phc.ProvHeaderColID);
                         if (isIncluded)
                         {
                             totalCustomRoyalty[phc.Sequence.ToString()] += colValue;
@@ -639,10 +672,10 @@ namespace RenveFen.Logic
                     {
                         currentRoyaltyPaymentTotal += estimatedProvisionalRoyalty;
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), estimatedProvisionalRoyalty, _UseInEstimate ? StyleName.InfoBackground : StyleName.TableBackground, cellType: CellType.Number, isReadOnly: true);
-                    rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells, rowMappingID: petCode, groupName: "Royalties");
+                    cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), estimatedProvisionalRoyalty, _UseInEstimate ? StyleName.InfoBackground : StyleName.TableBackground, tagType: CellType.Number, readOnly: true);
+                    rows.AddRow(rowIndex++, allowSelect: true, cells: cells, tag: petCode, section: "Royalties");
                 }
-                rows.AddRow(rowIndex++, isVisible: true);
+                rows.AddRow(rowIndex++);
                 decimal feesEstCumulativeProvisionalAvg = 0.0m, feesMaxEstCumulativeProvisionalAvg = 0.0m, feesMaxEstLessPaymentsMadeAvg = 0.0m;
                 // The royalty averages divide by the income-tax "included" count, so both sections
                 // use the same method count.
@@ -664,10 +697,10 @@ namespace RenveFen.Logic
                 }
 
                 cells = new CellList();
-                cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated tax payable", StyleName.Row1, cellType: CellType.PH_ETP);
-                cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(feesEstCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
-                cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(feesMaxEstCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
-                cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * feesMaxEstLessPaymentsMadeAvg, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
+                cells.AddCell<string>(columns.ColumnIndex("Item"), "Estimated tax payable", StyleName.Row1, tagType: CellType.PH_ETP);
+                cells.AddCell<decimal>(columns.ColumnIndex("TaxPayable"), Math.Round(feesEstCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("EstimatedProvisional"), Math.Round(feesMaxEstCumulativeProvisionalAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
+                cells.AddCell<decimal>(columns.ColumnIndex("LessPaymentsMade"), Math.Round(-1 * feesMaxEstLessPaymentsMadeAvg, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
 
                 for (int index = 0; index < provHeaderCols.Count; index++)
                 {
@@ -681,7 +714,7 @@ namespace RenveFen.Logic
                     {
                         colValue = colValue / included;
                     }
-                    cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), StyleName.HighlightBackground, cellType: CellType.Number, isReadOnly: true);
+                    cells.AddCell<decimal>(columns.ColumnIndex(phc.Sequence.ToString()), Math.Round(colValue, taxDPs), StyleName.HighlightBackground, tagType: CellType.Number, readOnly: true);
                 }
                 if (estimatedMethodsLessRoyaltyRebatesTotal < decimal.Zero)
                 {
@@ -710,8 +743,8 @@ namespace RenveFen.Logic
                 {
                     currentPaymentStyleName = StyleName.ErrorBackground;
                 }
-                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), maxAvg, currentPaymentStyleName, cellType: CellType.Number, isReadOnly: true);
-                rows.AddRow(rowIndex++, isVisible: true, allowSelect: true, cells: cells, rowMappingID: "PH_ETP", groupName: "Royalties");
+                cells.AddCell<decimal>(columns.ColumnIndex("CurrentPayment"), maxAvg, currentPaymentStyleName, tagType: CellType.Number, readOnly: true);
+                rows.AddRow(rowIndex++, allowSelect: true, cells: cells, tag: "PH_ETP", section: "Royalties");
             }
 
             // Columns and rows are sorted by index before they are sent, so the order of insertion
@@ -743,6 +776,8 @@ namespace RenveFen.Logic
                 exportProvHeaderList,
                 exportProvTaxPeriod,
                 exportProvTaxYear,
+                exportTaskHeader,
+                exportTaskMessage,
                 metaMessage
             };
 
@@ -754,6 +789,17 @@ namespace RenveFen.Logic
                 Rows = rows,
             };
             return new GridResult(d, grid);
+        }
+
+        /// <summary>
+        /// One custom column's value as CreateProvSummaryXML keeps it: the column, the section of
+        /// the first value seen and the largest value.
+        /// </summary>
+        private class CustColumnValueHelper
+        {
+            public int columnID;
+            public string section;
+            public decimal value;
         }
         #endregion
     }

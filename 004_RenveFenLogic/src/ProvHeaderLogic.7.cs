@@ -108,7 +108,6 @@ namespace RenveFen.Logic
             return valueExists;
         }
 
-#if NOT_YET_COMPILING // waits on CreateProvSummaryXML, whose copies are another version: ProvHeaderLogic.6.cs (grid of another version: AddRow isEnabled/rowMappingID/groupName, AddColumn maxWidth/isNullable, AddCell displayText have no counterpart in the 002 grid; RenveFen.Data.CalcState, CustColumnValueHelper, FetchHelper.SelectProvHeaderValuesForProvTaxYear/SelectProvRTCGlobalValuesForProvTaxYear exist nowhere) and ProvHeaderLogic.2.cs (a stored-procedure layer)
         /// <summary>
         /// Creates an XML document of the provisional summary including the summary and summary transparent tables.
         /// </summary>
@@ -123,6 +122,5 @@ namespace RenveFen.Logic
 
             return xmlDoc.ToXML().ToString(System.Xml.Linq.SaveOptions.DisableFormatting);
         }
-#endif
     }
 }

@@ -280,7 +280,6 @@ namespace RenveFen.Logic.Calculations.Global
                 gridResults.Add(cbcXml);
             }
 
-#if NOT_YET_COMPILING // ProvHeaderLogic.CreateProvSummaryXML is built nowhere (ProvHeaderLogic.6.cs listed out: another grid version; ProvHeaderLogic.2.cs: stored-procedure layer); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.ProvisionSummary))
             {
                 await waitOperationChannel.SendUpdateAsync(waitOperation.UpdateTask("Gathering Provisional Summary data...", counter++));
@@ -288,7 +287,6 @@ namespace RenveFen.Logic.Calculations.Global
                 var provSumXml = await ProvHeaderLogic.CreateProvSummaryXML(db, calculationId, lockInfo, roles);
                 gridResults.Add(provSumXml);
             }
-#endif
 
 #if NOT_YET_COMPILING // ProvCTCLogic.CreateCTCXML is built nowhere (ProvCTCLogic.2.cs, listed out, is another program; no ProvCTCLogic piece is built); until it builds, this selection adds no grid
             if (calculations.HasFlag(CalculationSelection.ProvisionCTC))
