@@ -180,7 +180,7 @@ namespace RenveFen.Logic
                 return exportProvHeader;
             })));
 
-            // The header's latest open review request and that task's newest message, filled as TRRTCLogic's summary fills them; empty ones when there is none.
+            // The header's latest open review request (the selector the built ProvHeader routes use) and that task's newest message (which message is given nowhere for the provisional), with sender/recipient names as TRRTCLogic's summary fills them; empty ones when there is none.
             TaskHeader lastReviewRequest = DatabaseSelector.SelectTaskHeadersProvSubmittedForReviewByProvHeader(db, provHeaderID).OrderByDescending(th => th.DateCreated).FirstOrDefault() ?? new TaskHeader();
             TaskMessage lastTaskMessage = DatabaseSelector.SelectTaskMessagesByTaskHeader(db, lastReviewRequest.TaskHeaderID).OrderByDescending(tm => tm.DateCreated).FirstOrDefault() ?? new TaskMessage();
             RenveFen.Data.TaskHeader exportTaskHeader = InitHelper.CopyFrom(new RenveFen.Data.TaskHeader(), lastReviewRequest);
