@@ -126,8 +126,9 @@ namespace RenveFen.Framework.Model
         /// <returns>The user with the given ID.</returns>
         public static async Task<User> SelectUser(this IRenveFenDbContext db, int userID)
         {
-            // Null when no user has this id.
-            return await db.User.SingleOrDefaultAsync(user => user.UserID == userID);
+            // An empty User when no user has this id (as the DatabaseSelector.50.cs copy gives it), since callers
+            // read its names without a null check, e.g. for the recipient 0 of a screen's empty review task.
+            return await db.User.SingleOrDefaultAsync(user => user.UserID == userID) ?? new User();
         }
 
         /// <summary>

@@ -52,19 +52,11 @@ namespace RenveFen.Framework.Model {
         }
 
         public static List<ProvHeaderValue> SelectProvHeaderValuesForProvTaxYear(this IRenveFenDbContext db, int provTaxYearID) {
-            return (from phv in db.ProvHeaderValue.AsNoTracking()
-                    join ph in db.ProvHeader.AsNoTracking() on phv.ProvHeaderID equals ph.ProvHeaderID
-                    join ptp in db.ProvTaxPeriod.AsNoTracking() on ph.ProvTaxPeriodID equals ptp.ProvTaxPeriodID
-                    where ptp.ProvTaxYearID == provTaxYearID
-                    select phv).ToList();
+            return db.Database.SqlQuery<ProvHeaderValue>(PROVHEADERVALUES_SELECT_BY_PROVTAXYEAR, provTaxYearID).ToList();
         }
 
         public static List<ProvRTCGlobalValue> SelectProvRTCGlobalValuesForProvTaxYear(this IRenveFenDbContext db, int provTaxYearID) {
-            return (from rtcgv in db.ProvRTCGlobalValue.AsNoTracking()
-                    join ph in db.ProvHeader.AsNoTracking() on rtcgv.ProvHeaderID equals ph.ProvHeaderID
-                    join ptp in db.ProvTaxPeriod.AsNoTracking() on ph.ProvTaxPeriodID equals ptp.ProvTaxPeriodID
-                    where ptp.ProvTaxYearID == provTaxYearID
-                    select rtcgv).ToList();
+            return db.Database.SqlQuery<ProvRTCGlobalValue>(PROVRTCGLOBALVALUES_SELECT_BY_PROVTAXYEAR, provTaxYearID).ToList();
         }
     }
 }
