@@ -460,7 +460,7 @@ namespace RenveFen.Logic
                             // Only the group's own row is left out.
                             if (!skipGroup)
                             {
-                                xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Item"), displayText, StyleName.CellBold, null, null, CellType.String, ctcItem.CTCItemID, !calcDataEditable | stateIsLocked | isOnlyCaptureOnlyPreparer);
+                                xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Item"), displayText, StyleName.CellBold, null, null, CellType.Genericlable, ctcItem.CTCItemID, !calcDataEditable | stateIsLocked | isOnlyCaptureOnlyPreparer);
                             }
                         }
 
@@ -559,9 +559,9 @@ namespace RenveFen.Logic
                             if (!skipGroup)
                             {
                                 if (displayValues.Item1)
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), ctcItem.CalculationValue, displayValues.Item3, null, null, CellType.Decimal, ctcItem.CTCItemID, displayValues.Item2, displayValues.Item5, null, displayValues.Item4);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), ctcItem.CalculationValue, displayValues.Item3, null, null, CellType.Amount, ctcItem.CTCItemID, displayValues.Item2, displayValues.Item5, null, displayValues.Item4);
                                 else
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), ctcItem.CalculationValue, styleValue, null, null, CellType.Decimal, ctcItem.CTCItemID, !editable);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), ctcItem.CalculationValue, styleValue, null, null, CellType.Amount, ctcItem.CTCItemID, !editable);
                             }
                         }
                         else
@@ -689,7 +689,7 @@ namespace RenveFen.Logic
                                 // value is always read-only.
                                 bool ctcActiveItem = fixedRebate.CalculationItemID == calcItem.CalculationItemID;
                                 string displayTextCTCItem = calcItem.DisplayText;
-                                CellType ctcItemCellType = CellType.StringEditable;
+                                CellType ctcItemCellType = CellType.Description;
                                 bool isEditable = calcDataEditable & !stateIsLocked & !isOnlyCaptureOnlyPreparer;
 
                                 StyleName? ctcItemStyleName = null;
@@ -856,9 +856,9 @@ namespace RenveFen.Logic
                                     }
                                 }
                                 if (displayValues2.Item1)
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, displayValues2.Item3, null, null, CellType.Decimal, thisCTCItem.CTCItemID, displayValues2.Item2, displayValues2.Item5, null, displayValues2.Item4);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, displayValues2.Item3, null, null, CellType.Amount, thisCTCItem.CTCItemID, displayValues2.Item2, displayValues2.Item5, null, displayValues2.Item4);
                                 else
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, ctcItemStyleValue, null, null, CellType.Decimal, thisCTCItem.CTCItemID, !isEditable);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, ctcItemStyleValue, null, null, CellType.Amount, thisCTCItem.CTCItemID, !isEditable);
 
                                 if (showFC)
                                 {

@@ -31,7 +31,7 @@ namespace RenveFen.Logic
     {
         // Cells the built client controls post under their own cell type (by control type, as one type can mean
         // another thing on another screen): value cells, then item-label cells.
-        private static readonly (string ControlType, CellType CellType)[] ClientValueCells = { ("DTC", CellType.Formula), ("CTL", CellType.Locked), ("RTC", CellType.Numeric), ("RTL", CellType.Value), ("TR_DTC", CellType.Data), ("GLR", CellType.Currency) };
+        private static readonly (string ControlType, CellType CellType)[] ClientValueCells = { ("DTC", CellType.Formula), ("CTL", CellType.Locked), ("RTC", CellType.Numeric), ("RTL", CellType.Value), ("TR_DTC", CellType.Data), ("GLR", CellType.Currency), ("CTC", CellType.Amount), ("CFC", CellType.UserInputted), ("TR_CTC", CellType.EditableOnline) };
         private static readonly (string ControlType, CellType CellType)[] ClientItemLabelCells = { ("DTC", CellType.Input), ("CTL", CellType.Comments), ("RTL", CellType.Comment), ("TR_CTC", CellType.DescriptionArea) };
 
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
@@ -142,8 +142,8 @@ namespace RenveFen.Logic
 #endif
                     }
                 }
-                // UpdateCell for All Calculation Group Values and the RTL client's group-label (Description) cells
-                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup || (x.ControlType == "RTL" && x.CellType == CellType.Description)).ToList();
+                // UpdateCell for All Calculation Group Values and the client's group-label cells: RTL Description, CTC Genericlable and the CFC screen's Group (posted as CTC)
+                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup || (x.ControlType == "RTL" && x.CellType == CellType.Description) || (x.ControlType == "CTC" && (x.CellType == CellType.Genericlable || x.CellType == CellType.Group))).ToList();
                 if (hasCalculationGroupValues.Count > 0)
                 {
                     // Only the control types listed here are handled for groups. DTC and the PROV

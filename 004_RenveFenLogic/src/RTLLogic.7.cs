@@ -320,7 +320,7 @@ namespace RenveFen.Logic
                 if (grp.GroupCode != "RTL_H")
                 {
                     cells = new CellList();
-                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.String, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
+                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.Description, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
                 }
 
                 var bold = 0;
@@ -370,7 +370,7 @@ namespace RenveFen.Logic
                                 // edit rights.
                                 if (rtlObHeader.IsAccepted)
                                 {
-                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.Value, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
                                 }
                                 else
                                 {
@@ -382,7 +382,7 @@ namespace RenveFen.Logic
                                         style = StyleName.TextCurrDelete;
                                     }
 
-                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                    cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.Value, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                                 }
                                 // adding the revenue value to totals object here helps to combine some processes that we have to do
                                 // Combining things here helps us not to have to completely reprocess the whole dataset again
@@ -393,7 +393,7 @@ namespace RenveFen.Logic
                         {
                             if (rtlObHeader.IsAccepted)
                             {
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, StyleName.TextCurrNonEdit, null, null, core.CellType.Value, rtlItem.RTLOBItemID, true, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
                             else
                             {
@@ -403,7 +403,7 @@ namespace RenveFen.Logic
                                     style = StyleName.TextCurrDelete;
                                 }
 
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.Value, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
 
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
@@ -418,7 +418,7 @@ namespace RenveFen.Logic
                                 style = StyleName.TextCurrDelete;
                             }
 
-                            cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                            cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, style, null, null, core.CellType.Value, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
                             // Combining things here helps us not to have to completely reprocess the whole dataset again
                             totalsByYear[rtlItem.TaxYearID] += rtlItem.Value;
@@ -463,11 +463,11 @@ namespace RenveFen.Logic
 
                         if (grp.GroupCode == "RTL_C")
                         {
-                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Integer, ci.CalculationItemID);
+                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Comment, ci.CalculationItemID);
                         }
                         else
                         {
-                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Integer, ci.CalculationItemID, !(editable && !rolledBack && !capOnlyEdit));
+                            cells.AddCell(columns.ColumnIndex("Item"), ci.DisplayText, null, null, null, core.CellType.Comment, ci.CalculationItemID, !(editable && !rolledBack && !capOnlyEdit));
                         }
 
                         var oVal = rtlObItems.FilterRTLOBItemTotal(grp.CalculationGroupID, ci.CalculationItemID);
@@ -507,7 +507,7 @@ namespace RenveFen.Logic
 
                             if (!cyEnableAndSet)
                             {
-                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, styleColor, null, null, core.CellType.DecimalLink, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
+                                cells.AddCell(columns.ColumnIndex(ocYearDescription), rtlItem.Value, styleColor, null, null, core.CellType.Value, rtlItem.RTLOBItemID, !editable, null, null, null, null, IndicatorAlignment.Right, null, ld);
                             }
 
                             // adding the revenue value to totals object here helps to combine some processes that we have to do
@@ -559,7 +559,7 @@ namespace RenveFen.Logic
                 if (grp.GroupCode == "RTL_H")
                 {
                     cells = new CellList();
-                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.String, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
+                    cells.AddCell(columns.ColumnIndex("Item"), grp.DisplayText, StyleName.EditControlNonEdit, null, null, core.CellType.Description, grp.CalculationGroupID, !(editable && !rolledBack && !capOnlyEdit));
 
                     decimal sum = 0;
 

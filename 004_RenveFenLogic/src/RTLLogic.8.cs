@@ -300,7 +300,7 @@ namespace RenveFen.Logic
 				if (calculationGroup.GroupCode != "RTL_H")
 				{
 					cells = new CellList();
-					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.Description, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 				}
 				int totalRowIndex = 0;
 				bool hasReviewComment = false;
@@ -359,13 +359,13 @@ namespace RenveFen.Logic
 						{
 							if (rtlItem.TaxYearID == lastTaxYear.TaxYearID)
 							{
-								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Value, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 								yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 							}
 						}
 						else if (calculationGroup.GroupCode == "RTL_B")
 						{
-							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.DecimalLink, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, StyleName.InputDecimalNumber, null, null, CellType.Value, rtlItem.RTLItemID, true, null, null, null, null, default(IndicatorAlignment), null, localData);
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 						}
 						else
@@ -394,11 +394,11 @@ namespace RenveFen.Logic
 							// cell.
 							if (mappingDisplayInfo.Item1)
 							{
-								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.Value, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 							}
 							else
 							{
-								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+								RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.Value, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 							}
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
 						}
@@ -454,11 +454,11 @@ namespace RenveFen.Logic
 						// capture-only.
 						if (calculationGroup.GroupCode == "RTL_C")
 						{
-							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Comment, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						else
 						{
-							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Integer, calcItem.CalculationItemID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Comment, calcItem.CalculationItemID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						hasReviewComment = false;
 						CalcReviewComment itemReviewComment = EnumerableFilter.FilterByItem(reviewComments, calculationGroup.CalculationGroupID, calcItem.CalculationItemID);
@@ -547,11 +547,11 @@ namespace RenveFen.Logic
 									(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 									if (mappingDisplayInfo.Item1)
 									{
-										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.Value, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 									}
 									else
 									{
-										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.Value, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 									}
 								}
 								else if (calcItem.TaxYearID.Value == taxYear.TaxYearID)
@@ -580,11 +580,11 @@ namespace RenveFen.Logic
 										(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 										if (mappingDisplayInfo.Item1)
 										{
-											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.Value, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 										}
 										else
 										{
-											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+											RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.Value, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 										}
 									}
 								}
@@ -596,7 +596,7 @@ namespace RenveFen.Logic
 									(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(false, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 									if (mappingDisplayInfo.Item1)
 									{
-										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+										RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.Value, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 									}
 									else
 									{
@@ -624,11 +624,11 @@ namespace RenveFen.Logic
 								(bool, bool, StyleName, string, string) mappingDisplayInfo = GlobalLogic.GetMappingDisplayInfo(calculationDataEditableState, cellStyle, null, worksheetMapping, usedRows, textRTLPercentageFormat);
 								if (mappingDisplayInfo.Item1)
 								{
-									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.DecimalLink, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
+									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, mappingDisplayInfo.Item3, null, null, CellType.Value, rtlItem.RTLItemID, mappingDisplayInfo.Item2, mappingDisplayInfo.Item5, null, mappingDisplayInfo.Item4, null, default(IndicatorAlignment), null, localData);
 								}
 								else
 								{
-									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.DecimalLink, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
+									RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(yearDescription), rtlItem.Value, cellStyle, null, null, CellType.Value, rtlItem.RTLItemID, !calculationDataEditableState, null, null, null, null, default(IndicatorAlignment), null, localData);
 								}
 							}
 							yearTotals[rtlItem.TaxYearID] += rtlItem.Value;
@@ -689,7 +689,7 @@ namespace RenveFen.Logic
 				if (calculationGroup.GroupCode == "RTL_H")
 				{
 					cells = new CellList();
-					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.String, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
+					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calculationGroup.DisplayText, StyleName.NonBlankHeading, null, null, CellType.Description, calculationGroup.CalculationGroupID, !calculationDataEditableState || isLockedInformation || captureOnly, null, null, null, null, default(IndicatorAlignment), null);
 					decimal historyTotal = 0m;
 					// The history total in the Totals column is the sum of every year's RTL_H
 					// total.

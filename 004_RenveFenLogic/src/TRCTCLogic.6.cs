@@ -553,7 +553,7 @@ namespace RenveFen.Logic
                         var mappingInfoTrue = GlobalLogic.GetMappingDisplayInfo(isEditable, sn.Value, null, wml, workbookCellMapping, percentageFormatStr);
                         if (mappingInfoTrue.Item1)
                         {
-                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, mappingInfoTrue.Item3, null, null, CellType.Input, rectcr.TRCTCItemID, mappingInfoTrue.Item2, mappingInfoTrue.Item5, null, mappingInfoTrue.Item4);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, mappingInfoTrue.Item3, null, null, CellType.EditableOnline, rectcr.TRCTCItemID, mappingInfoTrue.Item2, mappingInfoTrue.Item5, null, mappingInfoTrue.Item4);
                         }
                         else
                         {
@@ -573,7 +573,7 @@ namespace RenveFen.Logic
                                     editingAllowed = true;
                                 }
                             }
-                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, sn, null, null, CellType.Input, rectcr.TRCTCItemID, editingAllowed);
+                            cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), rectcr.NewCalculationValue, sn, null, null, CellType.EditableOnline, rectcr.TRCTCItemID, editingAllowed);
 
                         }
                     }
@@ -804,7 +804,7 @@ namespace RenveFen.Logic
                     }
 
 
-                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), ddname, snt, null, null, CellType.Todo, ri.TRCTCItemID, !isEditable || readOnlyUser);
+                    cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), ddname, snt, null, null, CellType.DescriptionArea, ri.TRCTCItemID, !isEditable || readOnlyUser);
 
                     hasComment_Reviewer = false;
                     if (EnumerableFilter.FilterByCalculationGroupAndItem(lstTRCTCComment, ri.CalculationGroupID, ri.CalculationItemID).CreatedByUserID != 0)
@@ -880,14 +880,14 @@ namespace RenveFen.Logic
 
                     if (mappingInfoFalse.Item1)
                     {
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, mappingInfoFalse.Item3, null, null, CellType.Input, ri.TRCTCItemID, mappingInfoFalse.Item2, mappingInfoFalse.Item5, null, mappingInfoFalse.Item4);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, mappingInfoFalse.Item3, null, null, CellType.EditableOnline, ri.TRCTCItemID, mappingInfoFalse.Item2, mappingInfoFalse.Item5, null, mappingInfoFalse.Item4);
                     }
                     else
                     {
                         // This is true when the cell is not editable, matching the lock flag
                         // passed for the Item cell.
                         bool editingAllowed = !isEditable2;
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, snt, null, null, CellType.Input, ri.TRCTCItemID, editingAllowed);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("TRTotal"), ri.NewCalculationValue, snt, null, null, CellType.EditableOnline, ri.TRCTCItemID, editingAllowed);
                     }
 
                     if (ri.CalculationValue != null)

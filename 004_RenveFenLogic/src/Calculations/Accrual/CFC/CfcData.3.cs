@@ -154,7 +154,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                            columnList.ColumnIndex("Item"),
                            displayText,
                            style: StyleName.R1C8,
-                           tagType: CellType.GroupItem,
+                           tagType: CellType.Group,
                            tagValue: ctcItem.CTCItemID,
                            readOnly: !editable | nextCalcLocked | captureOnly
                        );
@@ -311,12 +311,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         // case; otherwise the plain style and !editable decide.
                         if (mappingDisplayInfo.Item1)
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: mappingDisplayInfo.Item3, tagType: CellType.ReadOnly, tagValue: ctcItem.CTCItemID,
+                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: mappingDisplayInfo.Item3, tagType: CellType.UserInputted, tagValue: ctcItem.CTCItemID,
                                 readOnly: mappingDisplayInfo.Item2, toolTip: mappingDisplayInfo.Item5, indicatorText: mappingDisplayInfo.Item4);
                         }
                         else
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: styleName, tagType: CellType.ReadOnly, tagValue: ctcItem.CTCItemID,
+                            cells.AddCell(columnList.ColumnIndex("Total"), ctcItem.CalculationValue, style: styleName, tagType: CellType.UserInputted, tagValue: ctcItem.CTCItemID,
                                 readOnly: !editable);
                         }
                     }
@@ -440,7 +440,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         cells.AddCell(
                                columnList.ColumnIndex("Item"),
                                detailDisplayText,
-                               tagType: CellType.DetailItem,
+                               tagType: CellType.RowKey,
                                tagValue: detailCtcItem.CTCItemID,
                                readOnly: !editable | nextCalcLocked | captureOnly
                            );
@@ -562,12 +562,12 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
                         if (detailMappingDisplayInfo.Item1)
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailMappingDisplayInfo.Item3, tagType: CellType.ReadOnly, tagValue: detailCtcItem.CTCItemID,
+                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailMappingDisplayInfo.Item3, tagType: CellType.UserInputted, tagValue: detailCtcItem.CTCItemID,
                                 readOnly: detailMappingDisplayInfo.Item2, toolTip: detailMappingDisplayInfo.Item5, indicatorText: detailMappingDisplayInfo.Item4);
                         }
                         else
                         {
-                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailStyle, tagType: CellType.ReadOnly, tagValue: detailCtcItem.CTCItemID,
+                            cells.AddCell(columnList.ColumnIndex("Total"), detailCtcItem.CalculationValue, style: detailStyle, tagType: CellType.UserInputted, tagValue: detailCtcItem.CTCItemID,
                                 readOnly: !editable);
                         }
 
