@@ -441,7 +441,7 @@ namespace RenveFen.Logic
                             cells.AddCell(columns.ColumnIndex("NMI"), fyiDTCItem.IsNonMonetary ? "NMI" : "MI");
                         }
 
-                        cells.AddCell(columns.ColumnIndex("Item"), fyiCalcItem.DisplayText, null, null, null, CellType.DTOBItem, fyiDTCItem.DTCItemID, recalc || isPrepOnlyCapture);
+                        cells.AddCell(columns.ColumnIndex("Item"), fyiCalcItem.DisplayText, null, null, null, CellType.Item, fyiDTCItem.DTCItemID, recalc || isPrepOnlyCapture);
 
                         StyleName style = is_Editable ? StyleName.Editable : StyleName.Uneditable;
                         // When an editable row already has a non-zero OpeningCA, it is marked as a
@@ -453,11 +453,11 @@ namespace RenveFen.Logic
 
                         // Only the carrying amount cell can be edited in this view. The tax base
                         // cell below is always uneditable.
-                        cells.AddCell(columns.ColumnIndex("OpeningCA"), fyiDTCItem.FCOpeningCA, style, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID, !is_Editable);
+                        cells.AddCell(columns.ColumnIndex("OpeningCA"), fyiDTCItem.FCOpeningCA, style, null, null, CellType.Value, fyiDTCItem.DTCItemID, !is_Editable);
                         observationBE += fyiDTCItem.FCOpeningCA;
                         fcObservationBE += fyiDTCItem.FCOpeningCA;
 
-                        cells.AddCell(columns.ColumnIndex("OpeningTB"), fyiDTCItem.FCOpeningTB, StyleName.Uneditable, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID);
+                        cells.AddCell(columns.ColumnIndex("OpeningTB"), fyiDTCItem.FCOpeningTB, StyleName.Uneditable, null, null, CellType.Value, fyiDTCItem.DTCItemID);
                         observationTB += fyiDTCItem.FCOpeningTB;
                         fcObservationTB += fyiDTCItem.FCOpeningTB;
 
@@ -471,7 +471,7 @@ namespace RenveFen.Logic
 
                         if (fyiDTCItem.LinkedDTCItemID == null)
                         {
-                            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(fyiDTCItem.OpeningRate, rateDP), StyleName.EditableRate, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID);
+                            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(fyiDTCItem.OpeningRate, rateDP), StyleName.EditableRate, null, null, CellType.Value, fyiDTCItem.DTCItemID);
                         }
                         else
                         {
@@ -736,7 +736,7 @@ namespace RenveFen.Logic
                             cells.AddCell(columns.ColumnIndex("NMI"), fyiDTCItem.IsNonMonetary ? "NMI" : "MI");
                         }
 
-                        cells.AddCell(columns.ColumnIndex("Item"), fyiCalcItem.DisplayText, null, null, null, CellType.DTOBItem, fyiDTCItem.DTCItemID, recalc || isPrepOnlyCapture);
+                        cells.AddCell(columns.ColumnIndex("Item"), fyiCalcItem.DisplayText, null, null, null, CellType.Item, fyiDTCItem.DTCItemID, recalc || isPrepOnlyCapture);
 
                         StyleName style = editable ? StyleName.Editable : StyleName.Uneditable;
                         if (fyiDTCItem.OpeningCA != 0.00M)
@@ -744,7 +744,7 @@ namespace RenveFen.Logic
                             style = StyleName.ManualValue;
                         }
 
-                        cells.AddCell(columns.ColumnIndex("OpeningCA"), fyiDTCItem.OpeningCA, style, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID, !editable);
+                        cells.AddCell(columns.ColumnIndex("OpeningCA"), fyiDTCItem.OpeningCA, style, null, null, CellType.Value, fyiDTCItem.DTCItemID, !editable);
                         observationBE += fyiDTCItem.OpeningCA;
                         fcObservationBE += fyiDTCItem.OpeningCA;
 
@@ -754,7 +754,7 @@ namespace RenveFen.Logic
                             style = StyleName.ManualValue;
                         }
 
-                        cells.AddCell(columns.ColumnIndex("OpeningTB"), fyiDTCItem.OpeningTB, style, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID, !editable);
+                        cells.AddCell(columns.ColumnIndex("OpeningTB"), fyiDTCItem.OpeningTB, style, null, null, CellType.Value, fyiDTCItem.DTCItemID, !editable);
                         observationTB += fyiDTCItem.OpeningTB;
                         fcObservationTB += fyiDTCItem.OpeningTB;
 
@@ -788,7 +788,7 @@ namespace RenveFen.Logic
 
                             // The rate cell is read-only when the calculation cannot be edited or
                             // is locked.
-                            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(fyiDTCItem.OpeningRate, rateDP), style, null, null, CellType.DecimalCell, fyiDTCItem.DTCItemID, !editable || locked);
+                            cells.AddCell(columns.ColumnIndex("OpeningRate"), Math.Round(fyiDTCItem.OpeningRate, rateDP), style, null, null, CellType.Value, fyiDTCItem.DTCItemID, !editable || locked);
                         }
                         else
                         {
