@@ -485,8 +485,8 @@ namespace RenveFen.Logic
                 bool hide = false;
 
                 // With income categories the income category groups (CTC_O to CTC_W) are shown by
-                // the CanSkipGroupForIncomeCategories rule, with the flags CalculateSpecialTRCTC uses.
-                if (lstIncomeCategories.Count > 0 ? CTCLogic.CanSkipGroupForIncomeCategories(tcr, miningIncomeCategories, RenveFenServerSettingsExtensions.IsCompanyDivision(thisCompany, thisTRYear), anyIsolatedIncomeCategories, allowRoyalty, anyGoldMineIncomeCategories) : CTCLogic.CanSkipGroupForNoIncomeCategories(tcr))
+                // the CanSkipGroupForIncomeCategories rule, with the flags CalculateSpecialTRCTC uses; designated-entity groups skip as without them.
+                if (lstIncomeCategories.Count > 0 ? CTCLogic.CanSkipGroupForIncomeCategories(tcr, miningIncomeCategories, RenveFenServerSettingsExtensions.IsCompanyDivision(thisCompany, thisTRYear), anyIsolatedIncomeCategories, allowRoyalty, anyGoldMineIncomeCategories) || CTCLogic.CanSkipGroupForNonDesignatedEntity(tcr) : CTCLogic.CanSkipGroupForNoIncomeCategories(tcr))
                 {
                     continue;
                 }
