@@ -76,8 +76,9 @@ namespace RenveFen.Framework.Model
 
         public static async Task<CalcHeader> SelectCalcHeaderByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
-            // Throws if two calc headers share the tax period; none gives an empty new CalcHeader.
-            return await db.CalcHeader.SingleOrDefaultAsync(ch => ch.TaxPeriodId == taxPeriodID) ?? new CalcHeader();
+            // The period's CTC calculation (a CFC calculation header can stand on the same tax period, as the
+            // DatabaseSelector.47.cs copy filters it out); none gives an empty new CalcHeader.
+            return await db.CalcHeader.SingleOrDefaultAsync(ch => ch.TaxPeriodId == taxPeriodID && ch.CalculationTypeId == (int)CalculationTypes.CTC) ?? new CalcHeader();
         }
 
 #if OTHER_VERSION // other version of GetCFCCalcIDsByCTCHeaderID (its body is written for the other entity set); the copy built is the one in DatabaseSelector.44.cs
