@@ -471,7 +471,7 @@ namespace RenveFen.Logic
                         if (calcComments.FilterByCalculationGroup(calcGroup.CalculationGroupID).CreatedByUserID != 0)
                         {
                             hasGeneral = true;
-                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, ctcItem.CTCItemID);
+                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comments, ctcItem.CTCItemID);
                         }
 
                         //Check attachments
@@ -479,7 +479,7 @@ namespace RenveFen.Logic
                         if (calcDocumentItems.FilterByCalculationGroup(calcGroup.CalculationGroupID).Count > 0)
                         {
                             hasAttachments = true;
-                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment, ctcItem.CTCItemID);
+                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachments, ctcItem.CTCItemID);
                         }
 
                         //Check review comments
@@ -495,7 +495,7 @@ namespace RenveFen.Logic
                             {
                                 reviewText = "comments_closed";
                             }
-                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerReviewComment"), reviewText, null, null, null, CellType.ReviewComment, ctcItem.CTCItemID);
+                            xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerReviewComment"), reviewText, null, null, null, CellType.ReviewComments, ctcItem.CTCItemID);
                         }
 
                         //Value
@@ -742,7 +742,7 @@ namespace RenveFen.Logic
                                 if (calcComments.FilterByCalculationGroupAndItem(thisCTCItem.CalculationGroupID, thisCTCItem.CalculationItemID).CreatedByUserID != 0)
                                 {
                                     hasGeneralDetail = true;
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, thisCTCItem.CTCItemID);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comments, thisCTCItem.CTCItemID);
                                 }
 
                                 //Check attachments
@@ -750,7 +750,7 @@ namespace RenveFen.Logic
                                 if (calcDocumentItems.FilterByCalculationItem(thisCTCItem.CalculationGroupID, thisCTCItem.CalculationItemID).Count > 0)
                                 {
                                     hasAttachmentsDetail = true;
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment, thisCTCItem.CTCItemID);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachments, thisCTCItem.CTCItemID);
                                 }
 
                                 //Check review comments
@@ -764,7 +764,7 @@ namespace RenveFen.Logic
                                     {
                                         reviewText = "comments_closed";
                                     }
-                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerReviewComment"), reviewText, null, null, null, CellType.ReviewComment, thisCTCItem.CTCItemID);
+                                    xmlCellList1.AddCell(xmlColumnList.ColumnIndex("SpacerReviewComment"), reviewText, null, null, null, CellType.ReviewComments, thisCTCItem.CTCItemID);
                                 }
 
                                 // The value cell's editability is computed afresh from

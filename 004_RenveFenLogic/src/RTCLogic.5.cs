@@ -888,7 +888,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerDocuments"),
 							"attachment",
-							tagType: CellType.Children);
+							tagType: CellType.Attachment);
 					}
 					CalcReviewComment calcReviewComment =
 						EnumerableFilter.FilterByGroup(calcReviewComments, calcGroup.CalculationGroupID);
@@ -901,7 +901,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerReviewComment"),
 							commentStatus,
-							tagType: CellType.Credits);
+							tagType: CellType.ReviewComments);
 					}
 
 					foreach (RTCIncomeType incomeType in rtcIncomeTypes)
@@ -1206,7 +1206,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerDocuments"),
 							"attachment",
-							tagType: CellType.Children,
+							tagType: CellType.Attachment,
 							tagValue: rtcCalcItem.CalculationItemID);
 					}
 					CalcReviewComment calcReviewCommentRow =
@@ -1220,7 +1220,7 @@ namespace RenveFen.Logic
 						itemCells.AddCell(
 							columns.ColumnIndex("SpacerReviewComment"),
 							commentStatus,
-							tagType: CellType.Credits,
+							tagType: CellType.ReviewComments,
 							tagValue: rtcCalcItem.CalculationItemID);
 					}
 

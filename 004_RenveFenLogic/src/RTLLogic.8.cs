@@ -334,7 +334,7 @@ namespace RenveFen.Logic
 						{
 							commentImage = "comments_closed";
 						}
-						RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calculationGroup.CalculationGroupID, true, null, null, null, null, default(IndicatorAlignment), null);
+						RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.ReviewCommentsIcon, calculationGroup.CalculationGroupID, true, null, null, null, null, default(IndicatorAlignment), null);
 					}
 					decimal groupTotal = EnumerableFilter.FilterRTLItemTotal(rtlItems, calculationGroup.CalculationGroupID, null);
 					RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), groupTotal, StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
@@ -470,7 +470,7 @@ namespace RenveFen.Logic
 							{
 								commentImage = "comments_closed";
 							}
-							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.Image, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
+							RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), commentImage, null, null, null, CellType.ReviewCommentsIcon, calcItem.CalculationItemID, true, null, null, null, null, default(IndicatorAlignment), null);
 						}
 						decimal itemTotal = EnumerableFilter.FilterRTLItemTotal(rtlItems, calculationGroup.CalculationGroupID, calcItem.CalculationItemID);
 						StyleName totalStyle = StyleName.InputDecimalNumberTotal;

@@ -606,13 +606,13 @@ namespace RenveFen.Logic
                     if (EnumerableFilter.FilterByCalculationGroup(lstTRCTCComment, tcr.CalculationGroupID).CreatedByUserID != 0)
                     {
                         hasComment_Reviewer = true;
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comments, rectcr.TRCTCItemID);
                     }
 
                     if (EnumerableFilter.FilterByCalculationGroup(lstTRCTCDocument, tcr.CalculationGroupID).Count > 0)
                     {
                         hasDocuments = true;
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment, rectcr.TRCTCItemID);
                     }
 
                     var lstRGTRCTC = EnumerableFilter.FilterByGroup(lstTRReviewComment, rectcr.CalculationGroupID);
@@ -625,7 +625,7 @@ namespace RenveFen.Logic
                         {
                             sHeaderComment = "comments_closed";
                         }
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, rectcr.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.ReviewStatus, rectcr.TRCTCItemID);
                     }
 
                     // The group's stored per-category rows; where there are any, the group total
@@ -921,14 +921,14 @@ namespace RenveFen.Logic
                     if (EnumerableFilter.FilterByCalculationGroupAndItem(lstTRCTCComment, ri.CalculationGroupID, ri.CalculationItemID).CreatedByUserID != 0)
                     {
                         hasComment_Reviewer = true;
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comment, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerGeneralComment"), "comment", null, null, null, CellType.Comments, ri.TRCTCItemID);
                     }
 
                     hasDocuments = false;
                     if (EnumerableFilter.FilterByCalculationItem(lstTRCTCDocument, ri.CalculationGroupID, ri.CalculationItemID).Count > 0)
                     {
                         hasDocuments = true;
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Annotation, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment, ri.TRCTCItemID);
                     }
 
                     hasReviewComments = false;
@@ -941,7 +941,7 @@ namespace RenveFen.Logic
                         {
                             sHeaderComment = "comments_closed";
                         }
-                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.Review, ri.TRCTCItemID);
+                        cells = RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), sHeaderComment, null, null, null, CellType.ReviewStatus, ri.TRCTCItemID);
                     }
 
                     if (isFixedRebate)

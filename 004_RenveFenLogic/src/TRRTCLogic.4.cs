@@ -554,7 +554,7 @@ namespace RenveFen.Logic
                         if (allTRDocumentItems.FilterByCalculationGroup(cg.CalculationGroupID).Count > 0)
                         {
                             documents = true;
-                            cellList.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attach);
+                            cellList.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment);
                         }
 
                         TRReviewComment trReviewComment = allTRReviewComments.FilterByGroup(cg.CalculationGroupID);
@@ -566,7 +566,7 @@ namespace RenveFen.Logic
                             if (trReviewComment.IsClosed)
                                 comment = "comments_closed";
 
-                            cellList.AddCell(columnList.ColumnIndex("SpacerReviewComment"), comment, null, null, null, CellType.AddAttach);
+                            cellList.AddCell(columnList.ColumnIndex("SpacerReviewComment"), comment, null, null, null, CellType.ReviewComment);
                         }
 
                         foreach (RTCIncomeType royaltyIncomeType in royaltyIncomeTypes)
@@ -780,7 +780,7 @@ namespace RenveFen.Logic
                         if (allTRDocumentItems.FilterByCalculationItem(cg.CalculationGroupID, item.CalculationItemID).Count > 0)
                         {
                             documentsItem = true;
-                            cellList.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attach, item.CalculationItemID);
+                            cellList.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", null, null, null, CellType.Attachment, item.CalculationItemID);
                         }
 
                         var trReviewCommentItem = allTRReviewComments.FilterByItem(cg.CalculationGroupID, item.CalculationItemID);
@@ -791,7 +791,7 @@ namespace RenveFen.Logic
                             if (trReviewCommentItem.IsClosed)
                                 comment = "comments_closed";
 
-                            cellList.AddCell(columnList.ColumnIndex("SpacerReviewComment"), comment, null, null, null, CellType.AddAttach, item.CalculationItemID);
+                            cellList.AddCell(columnList.ColumnIndex("SpacerReviewComment"), comment, null, null, null, CellType.ReviewComment, item.CalculationItemID);
                         }
 
                         bool allInvalidForTotals = true;

@@ -167,7 +167,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     if (commentList.FilterByCalculationGroup(cg.CalculationGroupID).CreatedByUserID != 0)
                     {
                         hasComments = true;
-                        cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.Comments, tagValue: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.AddComment, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -179,7 +179,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     if (documentItemList.FilterByCalculationGroup(cg.CalculationGroupID).Any())
                     {
                         hasDocuments = true;
-                        cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.Documents, tagValue: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.AddDocument, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -201,7 +201,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                             reviewCommentContent = "comments_closed";
                         }
 
-                        cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComments, tagValue: ctcItem.CTCItemID);
+                        cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComment, tagValue: ctcItem.CTCItemID);
                     }
                     else
                     {
@@ -450,7 +450,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         if (commentList.FilterByCalculationGroupAndItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID).CreatedByUserID != 0)
                         {
                             hasComments = true;
-                            cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.Comments, tagValue: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerGeneralComment"), "comment", style: null, tagType: CellType.AddComment, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
@@ -462,7 +462,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         if (documentItemList.FilterByCalculationItem(detailCtcItem.CalculationGroupID, detailCtcItem.CalculationItemID).Any())
                         {
                             hasDocuments = true;
-                            cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.Documents, tagValue: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerDocuments"), "attachment", style: null, tagType: CellType.AddDocument, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
@@ -482,7 +482,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                                 reviewCommentContent = "comments_closed";
                             }
 
-                            cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComments, tagValue: detailCtcItem.CTCItemID);
+                            cells.AddCell(columnList.ColumnIndex("SpacerReviewComment"), reviewCommentContent, style: null, tagType: CellType.ReviewComment, tagValue: detailCtcItem.CTCItemID);
                         }
                         else
                         {
