@@ -230,7 +230,7 @@ namespace RenveFen.Logic
 
                     MergeWorkbook(newMergedReport, preWorkingLeftFileLines, rowFilterMergePlan, rowFilterSheetName,
                         newColumnSelection,
-                        oldRenderedWorkbookContainer, highlightCellsContainingSet: rowFilterHighlights);
+                        oldRenderedWorkbookContainer, deletedButKeptKeys: rowFilterHighlights);
                 }
                 else
                 {
@@ -277,7 +277,7 @@ namespace RenveFen.Logic
 
                     MergeWorkbook(newMergedReport, colMerger, deletedKeysUpper,
                         line => line, colFilterSheetName, newColumnSelection,
-                        oldRenderedWorkbookContainer, highlightCellsContainingSet: colFilterHighlights);
+                        oldRenderedWorkbookContainer, deletedButKeptKeys: colFilterHighlights);
                 }
                 else
                 {

@@ -50,7 +50,6 @@ namespace RenveFen.Logic
     /// </summary>
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // waits on ImportMergedReport (WorkbookLogic.25.cs, listed out: MergeWorkbook is built nowhere) and SetWorksheetReport (WorkbookLogic.30.cs, wrapped: SetMergedReport is built nowhere)
         /// <summary>
         /// This method will await for AccessLogic.GetLockOrFail, then
         /// it will begin importing a merge using the specified parameters, then using
@@ -138,7 +137,6 @@ namespace RenveFen.Logic
             if (lockInfo != null && lockInfo.OnceOff)
                 await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
         }
-#endif
 
         /// <summary>
         /// This method will try to remove mapping rows (by setting the cell value to "EMPTY"), with the assumption

@@ -24,14 +24,13 @@ namespace RenveFen.Logic
     {
         public static async Task<int> SetMergedReport(
             IRenveFenDbContext db, int companyId, string calculationType, int calculationId,
-            int mergedReportId, MergedReport mr, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
+            int mergedReportId, RenveFen.Data.MergedReport mr, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             // Step 0: Initialize.
             MergedReport currentMergedReport = DatabaseSelector.TrackMergedReport(db, mergedReportId);
 
             // The file is decoded once, before any database change, so a bad Base64 string throws
-            // FormatException and leaves nothing half-written. The same bytes feed both the
-            // original and the PDF copy.
+            // FormatException and leaves nothing half-written.
             byte[] mrFile = Convert.FromBase64String(mr.OriginalFile);
 
             int resultMergedReportId = currentMergedReport.MergedReportID;
@@ -41,23 +40,29 @@ namespace RenveFen.Logic
             if (mr is WorksheetReport && currentMergedReport.CreatedByUserID == 0 ||
                 mr is TrialBalance && mr.ID == 0)
             {
+                // The new row holds what the report carries in the model's fields: a worksheet
+                // report its worksheet row, a trial balance its version.
                 MergedReport newMergedReport = db.MergedReport.Create();
+                db.MergedReport.Add(newMergedReport);
                 LogLogic.LogChange<MergedReport>(db.TransactionID, newMergedReport.MergedReportID, lockInfo.UserID, newMergedReport,
                     x =>
                     {
-                        x.MergedReportID = currentMergedReport.MergedReportID;
-                        x.TemplateType = TemplateType.Dollar.ToString();
-                        x.OriginalFileType = mr.OriginalFileType;
-                        x.OriginalFile = mrFile;
-                        x.PresentationFileType = mr.PresentationFileType;
-                        x.PresentationFile = mrFile.ConvertOriginalToPDF();
-                        x.CalculationMergedReportVersion = CacheManager.MergedReportVersion;
-                        x.CalculationCompanyVersion = 0;
+                        x.CompanyID = companyId;
                         x.CalculationType = calculationType;
                         x.CalculationID = calculationId;
+                        x.WorksheetRow = (mr as WorksheetReport)?.WorksheetRow;
+                        x.Version = (mr as TrialBalance)?.Version;
+                        x.OriginalFile = mrFile;
+                        x.SelectedColumns = mr.SelectedColumns;
+                        x.ColumnTypes = mr.ColumnTypes;
+                        x.Designators = mr.Designators ?? "";
+                        x.SelectedRows = mr.SelectedRows;
+                        x.KeyColumn = mr.KeyColumn;
                         x.CreatedByUserID = lockInfo.UserID;
-                        x.CreatedDateTimeUTC = DateTime.UtcNow;
+                        x.ModifiedByUserID = lockInfo.UserID;
                     });
+                // Saved here so the new row has its ID before the classifiers below link to it.
+                await db.SaveChangesAsync();
                 resultMergedReportId = newMergedReport.MergedReportID;
                 currentMergedReport = newMergedReport;
             }
@@ -66,11 +71,13 @@ namespace RenveFen.Logic
                 LogLogic.LogChange<MergedReport>(db.TransactionID, currentMergedReport.MergedReportID, lockInfo.UserID, currentMergedReport,
                     x =>
                     {
-                        x.OriginalFileType = mr.OriginalFileType;
                         x.OriginalFile = mrFile;
-                        x.PresentationFileType = mr.PresentationFileType;
-                        x.PresentationFile = mrFile.ConvertOriginalToPDF();
-                        x.CalculationMergedReportVersion = CacheManager.MergedReportVersion;
+                        x.SelectedColumns = mr.SelectedColumns;
+                        x.ColumnTypes = mr.ColumnTypes;
+                        x.Designators = mr.Designators ?? "";
+                        x.SelectedRows = mr.SelectedRows;
+                        x.KeyColumn = mr.KeyColumn;
+                        x.ModifiedByUserID = lockInfo.UserID;
                     });
 
                 // Only the update branch saves here. The classifier removals and additions below
@@ -90,8 +97,10 @@ namespace RenveFen.Logic
             // Step 2: build connection between MR and classifiers
             foreach (var alloc in classifierAllocation)
             {
-                AddMergedReportClassifierPassthrough(db, companyId,
-                    resultMergedReportId, alloc.Value, alloc.Key, lockInfo);
+                // The passthrough only creates the classifier; it is added to the set here so the
+                // save below stores it.
+                db.MergedReportClassifier.Add(AddMergedReportClassifierPassthrough(db, companyId,
+                    resultMergedReportId, alloc.Value, alloc.Key, lockInfo));
             }
 
 
@@ -119,7 +128,7 @@ namespace RenveFen.Logic
                 string logEntry = null;
                 // When no user matches the lock's UserID, the log entry falls back to the machine
                 // name, so the workbook always records an importer.
-                User user = db.User.FirstOrDefault(x => x.UserID == lockInfo.UserID);
+                RenveFen.Framework.Model.Entities.User user = db.User.FirstOrDefault(x => x.UserID == lockInfo.UserID);
                 if (user != null)
                 {
                     logEntry = user.FirstAndLastName();

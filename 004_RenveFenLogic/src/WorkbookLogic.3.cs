@@ -178,7 +178,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member stands in WorkbookLogic.30.cs (held there under NOT_YET_COMPILING: SetMergedReport, UpdateWorkbook)
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.30.cs
         internal static async Task<int> SetWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, WorksheetReport worksheetReport, ReportWorksheet rw, RenderedWorkbookContainer workbook, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -516,7 +516,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member stands in WorkbookLogic.26.cs (held there under NOT_YET_COMPILING: ImportMergedReport, SetWorksheetReport); this one is another program (OfficeReadingGateway, ReportAligner, NeuralNetwork, MergedReportBuilder... exist nowhere)
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.26.cs; this one is another program (OfficeReadingGateway, ReportAligner, NeuralNetwork, MergedReportBuilder... exist nowhere)
         public static async Task ImportWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, string reportName, string rowFilterSheetName, WorksheetReport newWorksheetReport, string newSelectedRows, List<string[]> leftFileLines, List<string[]> modifiedRightFileLines, List<string> deletedKeysToKeep, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
@@ -622,7 +622,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member stands in WorkbookLogic.29.cs (listed out; written for another model too)
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.29.cs (this one is another model: DataWarehouseCalculations/Calculations, MergedReport.Sheets)
         internal static async Task<int> SetMergedReport(IRenveFenDbContext db, int companyId, string calculationType, int calculationId, int mergedReportId, MergedReport mr, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))

@@ -23,7 +23,6 @@ namespace RenveFen.Logic
     {
         #region new API
 
-#if NOT_YET_COMPILING // SetWorksheetReport needs SetMergedReport, whose only copies are written for other models: WorkbookLogic.29.cs (listed out) sets MergedReport.TemplateType/OriginalFileType/PresentationFile/PresentationFileType/CalculationMergedReportVersion/CalculationCompanyVersion/CreatedDateTimeUTC and reads CacheManager, byte[].ConvertOriginalToPDF and the report's OriginalFileType/PresentationFileType, none of which the 005 entity or the 002 MergedReport has; WorkbookLogic.3.cs reads db.DataWarehouseCalculations/Calculations and MergedReport.Sheets
         /// <summary>
         /// Returns the merged report ID; the caller's lock is acquired first and fails the call if
         /// unavailable.
@@ -88,7 +87,6 @@ namespace RenveFen.Logic
                     await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
         }
-#endif
 
         #endregion
 

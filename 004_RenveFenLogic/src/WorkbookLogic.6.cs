@@ -106,7 +106,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member stands in WorkbookLogic.25.cs (listed out: SetTrialBalance, MergeWorkbook)
+#if OTHER_VERSION // another copy of this member is built from WorkbookLogic.25.cs
         /// <summary>
         /// Imports a trial balance under the calculation lock and retries on record locking
         /// conflicts. Here CheckLock sits outside the try, so a lock denial leaves the method

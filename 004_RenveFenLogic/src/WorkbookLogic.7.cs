@@ -19,7 +19,6 @@ namespace RenveFen.Logic
 {
     public static partial class WorkbookLogic
     {
-#if NOT_YET_COMPILING // MergeColumnCache, MoveWorkbookRowRun, WriteMergeWorkbookRow, ApplyImportHighlightColor and MergePlanRow.Key exist nowhere, and it sets MergeWorkbookRowState members (OriginalRowIndex, FillColor, ModifiedDate) that WorkbookLogic.8.cs declares read-only or not at all
         [TraceLogger]
         private static void MergeWorkbook(MergedReport mergedReport,
             List<string[]> leftSourceRows,
@@ -185,13 +184,14 @@ namespace RenveFen.Logic
                 var collectReferencesTask = mergeTask.UpdateTask(statusCollectingReferences, 3);
                 waitOperationUpdateChannel.SendUpdateAsync(collectReferencesTask).GetAwaiter().GetResult();
                 var rowHighlights = BuildMergeRowHighlights(mergePlanRows, mergedReport.KeyColumn, deletedButKeptKeys);
-                var rowStates = mergePlanRows.Select((row, mergedIndex) => new MergeWorkbookRowState
-                {
-                    OriginalRowIndex = row.Key,
-                    Fields = row.Item,
-                    FillColor = rowHighlights[mergedIndex],
-                    ModifiedDate = MergeColumnCache.GetModifiedDate(row.Item, mergedReport.KeyColumn)
-                }).ToList();
+                // OriginalRowIndex is the one-based left row (plan index + 1); a row can be left in
+                // place unrewritten when WorkbookMergeRowPlanner finds it may be copied as is.
+                var copyRuns = WorkbookMergeRowPlanner.BuildCopyRuns(leftSourceRows,
+                    mergePlanRows.Select((row, mergedIndex) => new WorkbookMergeRowPlanner.RowWriteState(row.Item, row.OriginalIndex, rowHighlights[mergedIndex] != MergedReportRowHighlight.None)).ToList(),
+                    selectedColumns, mergedReport.KeyColumn);
+                var copyableRows = new HashSet<int>(copyRuns.SelectMany(run => Enumerable.Range(run.DestinationStartIndex, run.RowCount)));
+                var rowStates = mergePlanRows.Select((row, mergedIndex) => new MergeWorkbookRowState(
+                    row.Item, rowHighlights[mergedIndex], row.OriginalIndex + 1, copyableRows.Contains(mergedIndex))).ToList();
 
                 // This maps each one-based source row to its one-based merged position, so a later
                 // check can tell whether a matched row kept its earlier saved position. If source
@@ -316,7 +316,7 @@ namespace RenveFen.Logic
                     // Unchanged rows were already moved into place with their content, so only
                     // changed or inserted rows are rewritten. Only these rows are later
                     // row-autofitted.
-                    bool rowIsUnchanged = MergeColumnCache.IsUnchangedMergeRow(rowState, mergedReport, previousSavedRowBySourceIndex, mergedIndex);
+                    bool rowIsUnchanged = rowState.CanCopySourceRow;
                     if (!rowIsUnchanged)
                     {
                         var currentRow = workSheet.Rows[mergedIndex];
@@ -369,7 +369,7 @@ namespace RenveFen.Logic
                 {
                     for (int i = 0; i < selectedColumns.Count; i++)
                     {
-                        workSheet.Columns[i].AutoFitColumns();
+                        workSheet.Columns[i].AutoFit();
                     }
                 }
 
@@ -404,7 +404,47 @@ namespace RenveFen.Logic
                 workBook.EndUpdate();
             }
         }
-#endif
+
+        /// <summary>
+        /// Moves a run of whole sheet rows (values and formats) from sourceStart to targetStart and
+        /// clears the rows it left; MergeWorkbook never lets the two ranges overlap.
+        /// </summary>
+        private static void MoveWorkbookRowRun(DevExpress.Spreadsheet.Workbook workBook, Worksheet workSheet, int sourceStart, int targetStart, int length)
+        {
+            if (length <= 0 || sourceStart == targetStart)
+                return;
+            int lastColumn = workSheet.GetUsedRange().RightColumnIndex;
+            var source = workSheet.Range.FromLTRB(0, sourceStart, lastColumn, sourceStart + length - 1);
+            workSheet.Range.FromLTRB(0, targetStart, lastColumn, targetStart + length - 1).CopyFrom(source);
+            source.ClearContents();
+            source.ClearFormats();
+        }
+
+        /// <summary>
+        /// Writes a merged line into a sheet row: sheet column i takes the line's value at the i-th
+        /// selected column (the inverse of RebuildLeftFileLinesFromProjectedRows), set from text as
+        /// the other merged-report row writes do.
+        /// </summary>
+        private static void WriteMergeWorkbookRow(Row currentRow, string[] fields, MergedReport mergedReport)
+        {
+            var selectedColumns = mergedReport.SelectedColumns.ParseIntSequenceString();
+            for (int i = 0; i < selectedColumns.Count; i++)
+            {
+                var column = selectedColumns[i];
+                currentRow[0, i].SetValueFromText(fields != null && column < fields.Length ? fields[column] ?? string.Empty : string.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Fills a merged row with its highlight colour; a row without highlight (transparent) keeps
+        /// the cleared fill.
+        /// </summary>
+        private static void ApplyImportHighlightColor(Worksheet workSheet, int rowIndex, System.Drawing.Color fillColor)
+        {
+            if (fillColor == System.Drawing.Color.Transparent)
+                return;
+            workSheet.Range.FromLTRB(0, rowIndex, workSheet.GetUsedRange().RightColumnIndex, rowIndex).FillColor = fillColor;
+        }
 
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.22.cs
         [TraceLogger]
