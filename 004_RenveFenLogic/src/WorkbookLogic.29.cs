@@ -80,7 +80,7 @@ namespace RenveFen.Logic
                         x.ModifiedByUserID = lockInfo.UserID;
                     });
 
-                // Only the update branch saves here. The classifier removals and additions below
+                // Both branches save the report row here. The classifier removals and additions below
                 // are saved together by the SaveChangesAsync before RemoveReferences.
                 await db.SaveChangesAsync();
             }
