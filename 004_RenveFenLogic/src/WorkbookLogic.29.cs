@@ -80,7 +80,7 @@ namespace RenveFen.Logic
                         x.ModifiedByUserID = lockInfo.UserID;
                     });
 
-                // Both branches save the report row here. The classifier removals and additions below
+                // The updated row is saved here (a new row was saved above). The classifier removals and additions below
                 // are saved together by the SaveChangesAsync before RemoveReferences.
                 await db.SaveChangesAsync();
             }
