@@ -115,6 +115,8 @@ namespace RenveFen.Logic
                 var oldSelectedColumns = new HashSet<int>(selectedColumns);
                 var sheetColumns = originalSelectedColumns.ParseIntSequenceString();
                 var oldSheetColumns = new HashSet<int>(sheetColumns);
+                // A row is only left unrewritten when the sheet already shows the selected columns.
+                bool sameColumns = sheetColumns.SequenceEqual(selectedColumns);
                 var columnTypes = mergedReport.ColumnTypes.Split(',');
 
                 // keyColIdx is the key column's position among the selected columns, which is the
@@ -316,7 +318,7 @@ namespace RenveFen.Logic
                     // Unchanged rows were already moved into place with their content, so only
                     // changed or inserted rows are rewritten. Only these rows are later
                     // row-autofitted.
-                    bool rowIsUnchanged = rowState.CanCopySourceRow;
+                    bool rowIsUnchanged = sameColumns && rowState.CanCopySourceRow;
                     if (!rowIsUnchanged)
                     {
                         var currentRow = workSheet.Rows[mergedIndex];
@@ -431,7 +433,10 @@ namespace RenveFen.Logic
             for (int i = 0; i < selectedColumns.Count; i++)
             {
                 var column = selectedColumns[i];
-                currentRow[0, i].SetValueFromText(fields != null && column < fields.Length ? fields[column] ?? string.Empty : string.Empty);
+                var text = fields != null && column < fields.Length ? fields[column] ?? string.Empty : string.Empty;
+                // The key column keeps its text (leading zeros), as the sheet formats it as text.
+                if (column == mergedReport.KeyColumn) currentRow[0, i].Value = text;
+                else currentRow[0, i].SetValueFromText(text);
             }
         }
 
