@@ -314,11 +314,9 @@ namespace RenveFen.Logic
                 // The list includes the selected period itself, because the comparison is <=, and
                 // is sorted newest first.
                 taxPeriods = provTaxPeriods.OrderByDescending(pptp => pptp.DisplayDate).Where(pptp => pptp.DisplayDate <= provTaxPeriod.DisplayDate).ToList();
+                // The sum already holds the selected period: earlier periods of 25 and 25 plus a
+                // selected period of 50 give 100.
                 cumulativePercentage = taxPeriods.Sum(pptp => pptp.Percentage);
-                // The selected period's percentage is added again on top of the sum, which already
-                // contains it. For example, earlier periods of 25 and 25 plus a selected period of
-                // 50 give 100 + 50 = 150.
-                cumulativePercentage += provTaxPeriod.Percentage;
 
                 foreach (ProvTaxPeriod pptp in taxPeriods)
                 {
