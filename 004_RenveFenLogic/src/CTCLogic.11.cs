@@ -80,7 +80,7 @@ namespace RenveFen.Logic
 
     public static async Task<GridResult> CreateCTXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown)
     {
-      return await CreateNormalXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles);
+      return await CreateSpecialXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, returnCapexBreakdown);
     }
 
     /// <summary>

@@ -34,6 +34,35 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task<GridResult> CreateNormalXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles)
         {
+            return await CreateCTCGridXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, null);
+        }
+
+        /// <summary>
+        /// Builds the current-tax grid for a calculation with income categories: the grid of
+        /// CreateNormalXML plus one column per income category after the Total column, filled from
+        /// the stored per-category rows the calculation keeps (AddGhostItemIncomeCategoryCells and
+        /// ...GroupHeader write a row without category and one per category for each group and
+        /// item): the group row shows the group's row of that category, an item row the item's row
+        /// of that category. The income category groups (CTC_O to CTC_W) are shown as
+        /// CanSkipGroupForIncomeCategories allows, with the flags CalculateSpecialCTC derives, and
+        /// "cicl" lists the calculation's income categories. A total whose row has category cells
+        /// is the sum the calculation writes, so it is locked and the category cells take its edit
+        /// rule. Without income categories it gives exactly the grid of CreateNormalXML.
+        /// </summary>
+        public static async Task<GridResult> CreateSpecialXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown)
+        {
+            // returnCapexBreakdown is not served: the one per-calculation capex breakdown (CalculationLogic.4.cs CalculateCapexDataForCTC, not built) looks categories up with FilterGroupLevelIncomeCategoryItem, which without the placeholder category matches every row of the group and throws on a calculation with categories.
+            var incomeCategories = FetchHelper.SelectIncomeCategoriesByCalculation(db, calcHeaderID);
+            return await CreateCTCGridXML(db, serverVersionInfoService, calcHeaderID, showFC, lockInfo, roles, incomeCategories);
+        }
+
+        /// <summary>
+        /// The grid of CreateNormalXML; given the calculation's income categories (as
+        /// CreateSpecialXML passes them), it adds the per-category columns and cells described at
+        /// CreateSpecialXML. Without categories (null or none) it builds the normal grid unchanged.
+        /// </summary>
+        private static async Task<GridResult> CreateCTCGridXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, List<Framework.Model.Entities.CompanyIncomeCategory> incomeCategories)
+        {
             var decimalPlaces = await GlobalLogic.GetPercentageDecimalPlaces(db);
             var exchangeRateDecimalPlaces = await GlobalLogic.GetExchangeRateDecimalPlaces(db);
 
@@ -68,6 +97,7 @@ namespace RenveFen.Logic
             var calcGroupsForHeader = FetchHelper.SelectCalculationGroupsCTCByHeader(db, calcHeaderID);
             var calcItemsForHeader = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderID);
             var thisCTCItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
+            var cics = incomeCategories ?? new List<Framework.Model.Entities.CompanyIncomeCategory>();
             var excelMetas = DatabaseSelector.SelectExcelMetasByCalculationTypeAndID(db, "TP", thisTaxPeriod.TaxPeriodID).FilterByItemType("CTC");
             var calcComments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, thisTaxPeriod.TaxPeriodID, calcType.CalculationTypeID);
             var calcReviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, thisTaxPeriod.TaxPeriodID, calcType.CalculationTypeID);
@@ -254,6 +284,10 @@ namespace RenveFen.Logic
             var xmlFunctionalCurrency = InitHelper.CopyFrom((Data.Currency)new FunctionalCurrency(), functionalCurrency);
 
             var xmlCICListMetaData = new XmlList("cicl");
+            foreach (var cic in cics)
+            {
+                xmlCICListMetaData.Add(InitHelper.CopyFrom(new Data.CompanyIncomeCategory(), cic));
+            }
 
             var xmlWorksheet = new Data.Workbook { ID = gridFileResult.WorkbookId };
             var xmlCellList = new XmlList("wcl");
@@ -313,6 +347,11 @@ namespace RenveFen.Logic
             xmlColumnList.AddColumn<string>(columnIndex++, "SpacerDocuments", 25, Data.Grid.Column.ColumnTypes.Image, 25, 25, null, "blank");
             xmlColumnList.AddColumn<string>(columnIndex++, "SpacerReviewComment", 25, Data.Grid.Column.ColumnTypes.Image, 25, 25, null, "blank");
             xmlColumnList.AddColumn<decimal>(columnIndex++, "Total", 75, Data.Grid.Column.ColumnTypes.String, 50, 10);
+            // One column per income category, named by its ID (the client reads the cells by tag, not by column name).
+            foreach (var cic in cics)
+            {
+                xmlColumnList.AddColumn<decimal>(columnIndex++, "IC" + cic.CompanyIncomeCategoryID, 75, Data.Grid.Column.ColumnTypes.String, 50, 10);
+            }
             // The six foreign-currency columns exist only when showFC is true. Every later cell
             // that uses ColumnIndex("FC…") is guarded by showFC for this reason.
             if (showFC)
@@ -343,6 +382,10 @@ namespace RenveFen.Logic
             // The negative IDs mark these header cells apart from real CTC item IDs, which are
             // used as cell IDs everywhere else.
             xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("Total"), @"Total - " + thisTaxYear.Description, StyleName.HeaderText, null, null, CellType.Header, -333);
+            foreach (var cic in cics)
+            {
+                xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("IC" + cic.CompanyIncomeCategoryID), cic.CategoryDescription, StyleName.HeaderText, null, null, CellType.Header);
+            }
             if (showFC)
             {
                 xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("FCTotal"), @"Total - " + thisTaxYear.Description, StyleName.HeaderText, null, null, CellType.Header, -233);
@@ -382,14 +425,46 @@ namespace RenveFen.Logic
             // calcGroupsForHeader matters.
             decimal currentTaxRate = 0;
             bool calcGroupHasItem = false;
+            // The flags CalculateSpecialCTC derives for the income category groups (CTC_O to CTC_W);
+            // royalty is newRoyaltyIsCurrentAndCompanyUsesRoyalty, the division the company's division check.
+            var miningIncomeCategories = cics.Any(ic => ic.HasMiningIncome && ic.MineNumber > 0);
+            var anyIsolatedIncomeCategories = newCICRate && cics.Any(ic => ic.IsIsolated);
+            var anyGoldMineIncomeCategories = cics.Any(ic => ic.MineTypeID == MineTypeEnum.Gold);
+            // The stored row of one income category for a group (itemID null) or an item, matched on the
+            // stored fields as FilterDetailItem matches them; an empty CTCItem when none is stored, the newest one of duplicates.
+            Framework.Model.Entities.CTCItem IncomeCategoryRow(Framework.Model.Entities.CTCItem totalItem, int cicID)
+            {
+                return thisCTCItems.Where(x => x.CalculationGroupID == totalItem.CalculationGroupID && x.CalculationItemID == totalItem.CalculationItemID && x.CompanyIncomeCategoryID == cicID).OrderByDescending(x => x.CTCItemID).FirstOrDefault() ?? new Framework.Model.Entities.CTCItem();
+            }
+            // A category value cell: editable under the rule the row's total has in the normal grid
+            // (tagged Amount by its own CTC item, mapped cells shown as mapped), otherwise locked.
+            void AddIncomeCategoryCell(CellList cells, Framework.Model.Entities.CompanyIncomeCategory cic, Framework.Model.Entities.CTCItem cicItem, bool editable, StyleName lockedStyle, CellType lockedType)
+            {
+                int cicColumn = xmlColumnList.ColumnIndex("IC" + cic.CompanyIncomeCategoryID);
+                if (editable)
+                {
+                    var cicDisplayValues = GlobalLogic.GetMappingDisplayInfo(true, StyleName.CellTabStopEditable, excelMetas.FilterByItemTypeSubtypeAndID("CTC", string.Empty, cicItem.CTCItemID), worksheetMappings.FilterDetail("CTC", string.Empty, cicItem.CTCItemID), usedRows, pctFormat);
+                    if (cicDisplayValues.Item1)
+                        cells.AddCell(cicColumn, cicItem.CalculationValue, cicDisplayValues.Item3, null, null, CellType.Amount, cicItem.CTCItemID, cicDisplayValues.Item2, cicDisplayValues.Item5, null, cicDisplayValues.Item4);
+                    else
+                        cells.AddCell(cicColumn, cicItem.CalculationValue, StyleName.CellTabStopEditable, null, null, CellType.Amount, cicItem.CTCItemID, false);
+                }
+                else
+                {
+                    cells.AddCell(cicColumn, cicItem.CalculationValue, lockedStyle, null, null, lockedType, cicItem.CTCItemID, true);
+                }
+            }
             foreach (var calcGroup in calcGroupsForHeader)
             {
                 bool skipGroup = false;
-                if (!CanSkipGroupForNoIncomeCategories(calcGroup))
+                if (cics.Count > 0 ? !CanSkipGroupForIncomeCategories(calcGroup, miningIncomeCategories, thisCompany.IsCompanyDivision(thisTaxPeriod), anyIsolatedIncomeCategories, newRoyaltyIsCurrentAndCompanyUsesRoyalty, anyGoldMineIncomeCategories) : !CanSkipGroupForNoIncomeCategories(calcGroup))
                 {
                     if ((isGroup || !CanSkipGroupForNonDesignatedEntity(calcGroup)))
                     {
                         var ctcItem = thisCTCItems.FilterGroupLevelTotalItem(calcGroup.CalculationGroupID);
+                        // The group's stored per-category rows; where there are any, the group total is their sum, so it is shown locked.
+                        var groupCICItems = cics.Select(cic => IncomeCategoryRow(ctcItem, cic.CompanyIncomeCategoryID)).ToList();
+                        bool groupHasCICCells = groupCICItems.Any(x => x.CTCItemID != 0);
 
                         // The first visible group is preceded by the currency-code header row.
                         // Each later group is preceded by a blank spacer row, which carries the
@@ -414,6 +489,10 @@ namespace RenveFen.Logic
                         {
                             xmlCellList1 = new CellList();
                             xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("Total"), localCurrency.CurrencyCode, StyleName.CurrencyHeader);
+                            foreach (var cic in cics)
+                            {
+                                xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("IC" + cic.CompanyIncomeCategoryID), localCurrency.CurrencyCode, StyleName.CurrencyHeader);
+                            }
                             if (showFC)
                                 xmlCellList1.AddCell<string>(xmlColumnList.ColumnIndex("FCTotal"), functionalCurrency.CurrencyCode, StyleName.CurrencyHeader);
                             xmlRowList.AddRow(rowIndex1++, null, true, true, true, null, null, null, null, null, xmlCellList1);
@@ -501,7 +580,7 @@ namespace RenveFen.Logic
                         }
 
                         //Value
-                        if (calcGroup.AllowEdit)
+                        if (calcGroup.AllowEdit && !groupHasCICCells)
                         {
                             StyleName styleValue = calcDataEditable ? StyleName.CellTabStopEditable : StyleName.Cell1RightReadOnly;
                             if (calcDataEditable)
@@ -581,6 +660,17 @@ namespace RenveFen.Logic
                                 // The value is captured after the CTC_V cell is added, so only
                                 // later groups use it in "[Tax Rate]".
                                 currentTaxRate = ctcItem.CalculationValue;
+                            }
+                        }
+
+                        // A category cell takes the edit rule the group total has in the normal grid.
+                        for (int ci = 0; ci < cics.Count; ci++)
+                        {
+                            if (groupCICItems[ci].CTCItemID != 0)
+                            {
+                                bool cicEditable = calcGroup.AllowEdit && calcDataEditable && !(calcGroup.GroupCode == "CTC_I" & isSouthAfricanJurisdictionCompany & calcGroupsForHeaderContainsLimitation);
+                                var cicLockedStyle = calcGroup.GroupCode == "CTC_V" ? StyleName.Cell1RightLIGHTRED : calcGroup.AllowEdit ? StyleName.Cell1RightReadOnly : StyleName.Cell1Right;
+                                AddIncomeCategoryCell(xmlCellList1, cics[ci], groupCICItems[ci], cicEditable, cicLockedStyle, calcGroup.AllowEdit ? CellType.Amount : CellType.FormulaSum);
                             }
                         }
 
@@ -686,6 +776,7 @@ namespace RenveFen.Logic
                             {
                                 var thisCTCItem = sortedItem.Value;
                                 var calcItem = calcItemsForHeader.FilterItem(thisCTCItem.CalculationItemID);
+                                var itemCICItems = cics.Select(cic => IncomeCategoryRow(thisCTCItem, cic.CompanyIncomeCategoryID)).ToList();
                                 xmlCellList1 = new CellList();
                                 // The fixed-rebate item shows its percentage in the label, and its
                                 // value is always read-only.
@@ -857,10 +948,26 @@ namespace RenveFen.Logic
                                         ctcItemStyleValue = StyleName.Cell1RightReadOnly;
                                     }
                                 }
+                                // With category cells the item total is their sum: it is locked and its edit rule goes to the category cells.
+                                bool itemCICEditable = isEditable;
+                                if (itemCICItems.Any(x => x.CTCItemID != 0))
+                                {
+                                    isEditable = false;
+                                    ctcItemStyleValue = StyleName.Cell1RightReadOnly;
+                                    displayValues2 = GlobalLogic.GetMappingDisplayInfo(false, ctcItemStyleValue, excelMetaWithValue2, mapping2, usedRows, pctFormat);
+                                }
                                 if (displayValues2.Item1)
                                     xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, displayValues2.Item3, null, null, CellType.Amount, thisCTCItem.CTCItemID, displayValues2.Item2, displayValues2.Item5, null, displayValues2.Item4);
                                 else
                                     xmlCellList1.AddCell(xmlColumnList.ColumnIndex("Total"), thisCTCItem.CalculationValue, ctcItemStyleValue, null, null, CellType.Amount, thisCTCItem.CTCItemID, !isEditable);
+
+                                for (int ci = 0; ci < cics.Count; ci++)
+                                {
+                                    if (itemCICItems[ci].CTCItemID != 0)
+                                    {
+                                        AddIncomeCategoryCell(xmlCellList1, cics[ci], itemCICItems[ci], itemCICEditable, StyleName.Cell1RightReadOnly, CellType.Amount);
+                                    }
+                                }
 
                                 if (showFC)
                                 {
