@@ -81,7 +81,9 @@ namespace RenveFen.Framework.Model
 
     public static List<CTCItem> FilterTotalColumnItems(this IEnumerable<CTCItem> items, int calculationGroupID)
     {
-      IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID);
+      // The item rows of the group: its group-level total row (no calculation item) is not one of them,
+      // as the callers read each row's CalculationItem and keep the group total when there are none.
+      IEnumerable<CTCItem> filteredItems = items.Where(x => x.CalculationGroupID == calculationGroupID && x.CalculationItemID != null);
       if (!items.ContainsFakeIncomeCategory())
       {
         // Without a placeholder category, the total column is the rows with no income category;
