@@ -42,6 +42,8 @@ namespace RenveFen.Logic {
       await AccessLogic.GetLockOrFail(db, lockInfo);
       try {
         DatabaseSelector.SelectTRYear(db, trYearID);
+        // One id per calculation item: a row's income-category cells carry their own rows' ids.
+        currentItemIDs = currentItemIDs.GroupBy(id => DatabaseSelector.SelectTRCTCItems(db, trYearID).FilterItem(id).CalculationItemID).Select(ids => ids.First()).ToList();
         foreach (long currentItemID in currentItemIDs) {
           // Items are reselected on every pass because the previous pass deleted rows and
           // renumbered the group, so a list read once before the loop would be stale.
