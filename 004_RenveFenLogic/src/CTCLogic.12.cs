@@ -264,8 +264,6 @@ namespace RenveFen.Logic
             var xmlCurrentCalculation = InitHelper.CopyFrom(new CurrentCalculation(), thisCalcHeader);
             var xmlTaxPeriod = InitHelper.CopyFrom(new Data.TaxPeriod(), thisTaxPeriod);
             var xmlTaxYear = InitHelper.CopyFrom(new Data.TaxYear(), thisTaxYear);
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            thisCompany.IsCompanyDivision(thisTaxPeriod);
             var xmlCompany = InitHelper.CopyFrom(new Data.Company(), thisCompany);
             var xmlJournalHeader = InitHelper.CopyFrom(new Data.Journal(), journalHeader);
 

@@ -1570,8 +1570,6 @@ namespace RenveFen.Logic
             var disbsl = new XmlList("disbsl");
             for (Int32 i = 0; i < companies.Count; i++)
             {
-                // CopyFrom(Company) reads the company's division check, so it is run first. (at its last period in the range)
-                companies[i].IsCompanyDivision(companyDISBSData[i].LastTaxPeriod);
                 clist.Add(InitHelper.CopyFrom(new RenveFen.Data.Company(), companies[i]));
                 if (noCompanyCalcData[companies[i].CompanyID])
                 {

@@ -153,8 +153,6 @@ namespace RenveFen.Logic
             };
 
             RenveFen.Data.TaxPeriod exportTaxPeriod = InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), latestApprovedTaxPeriod);
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            worksheetCompany.IsCompanyDivision(provTaxYear);
             RenveFen.Data.Company exportCompany = InitHelper.CopyFrom(new RenveFen.Data.Company(), worksheetCompany);
             XmlList ccg = F.Let(() => new XmlList("gl"), l =>
             {

@@ -527,8 +527,6 @@ namespace RenveFen.Logic
 			RenveFen.Data.TaxYear thisTaxYearData =
 				new RenveFen.Data.TaxYear().CopyFrom(thisTaxYear);
 
-			// CopyFrom(Company) reads the company's division check, so it is run first.
-			thisCompany.IsCompanyDivision(thisTaxPeriod);
 			RenveFen.Data.Company thisCompanyData =
 				new RenveFen.Data.Company().CopyFrom(thisCompany);
 

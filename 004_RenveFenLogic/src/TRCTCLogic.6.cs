@@ -240,8 +240,6 @@ namespace RenveFen.Logic
                 NewFCValid = true
             }, aCalcHeader);
 
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            RenveFenServerSettingsExtensions.IsCompanyDivision(thisCompany, thisTRYear);
             var cXml = InitHelper.CopyFrom(new RenveFen.Data.Company(), thisCompany);
 
             XmlList gl = new XmlList("gl");
