@@ -209,8 +209,6 @@ namespace RenveFen.Logic
                 }.CopyFrom(nextCalcHeader);
                 RenveFen.Data.TaxPeriod taxPeriodData = new RenveFen.Data.TaxPeriod().CopyFrom(taxPeriod);
                 RenveFen.Data.TaxYear taxYearData = new RenveFen.Data.TaxYear().CopyFrom(taxYear);
-                // CopyFrom(Company) reads the company's division check, so it is run first.
-                company.IsCompanyDivision(taxPeriod);
                 RenveFen.Data.Company companyData = new RenveFen.Data.Company().CopyFrom(company);
                 RenveFen.Data.Journal journalData = new RenveFen.Data.Journal().CopyFrom(taxJournalHeader);
                 XmlList groupList = new XmlList("gl");

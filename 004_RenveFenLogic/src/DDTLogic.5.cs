@@ -356,8 +356,6 @@ namespace RenveFen.Logic
             dtego.Add(new NextCalculation { StateName = nextState.StateName }.CopyFrom(nextCalculation));
             dtego.Add(new TaxPeriod().CopyFrom(thisTaxPeriod));
             dtego.Add(new TaxYear().CopyFrom(thisTaxYear));
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            company.IsCompanyDivision(thisTaxPeriod);
             dtego.Add(new Company().CopyFrom(company));
             dtego.Add(new DDT().CopyFrom(header));
             dtego.Add(new GLR().CopyFrom(glrHeader));

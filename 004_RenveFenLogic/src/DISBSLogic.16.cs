@@ -198,8 +198,6 @@ namespace RenveFen.Logic
             var xmlCBC = InitHelper.CopyFrom(new RenveFen.Data.CBC(), cbc);
             xmlCBC.Children.Add(InitHelper.CopyFrom(new RenveFen.Data.Group(), groupForCBC));
 
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            company.IsCompanyDivision(taxPeriod);
             var data = new XmlList("d")
             {
                 xmlCalcType,

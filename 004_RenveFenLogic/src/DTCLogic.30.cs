@@ -372,8 +372,6 @@ namespace RenveFen.Logic
 			columns.Sort();
 			rows.Sort();
 
-			// CopyFrom(Company) reads the company's division check, so it is run first.
-			company.IsCompanyDivision(taxPeriod);
 			var localData = new XmlList("d")
 			{
 				calcType,

@@ -347,8 +347,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }, calcHeader);
             RenveFen.Data.TaxPeriod taxPeriodDataObj = InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), taxPeriod);
             RenveFen.Data.TaxYear taxYearDataObj = InitHelper.CopyFrom(new RenveFen.Data.TaxYear(), taxYear);
-            // CopyFrom(Company) reads the company's division check, so it is run first.
-            company.IsCompanyDivision(taxPeriod);
             RenveFen.Data.Company companyDataObj = InitHelper.CopyFrom(new RenveFen.Data.Company(), company);
             RenveFen.Data.GLR glrDataObj = InitHelper.CopyFrom(new RenveFen.Data.GLR(), glrHeader);
             RenveFen.Data.Currency lcDataObj = InitHelper.CopyFrom(new RenveFen.Data.LocalCurrency(), lcCurrency);
