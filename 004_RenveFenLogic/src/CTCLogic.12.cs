@@ -46,8 +46,10 @@ namespace RenveFen.Logic
         /// of that category. The income category groups (CTC_O to CTC_W) are shown as
         /// CanSkipGroupForIncomeCategories allows, with the flags CalculateSpecialCTC derives, and
         /// "cicl" lists the calculation's income categories. A total whose row has category cells
-        /// is the sum the calculation writes, so it is locked and the category cells take its edit
-        /// rule. Without income categories it gives exactly the grid of CreateNormalXML.
+        /// is taken as their sum, as the other-version CalculateSpecialCTC (CalculationLogic.51.cs,
+        /// not built; the built CalculateCTC runs the BaseTaxCalc procedure) writes it, so it is
+        /// locked and the category cells take its edit rule. Without income categories it gives
+        /// exactly the grid of CreateNormalXML.
         /// </summary>
         public static async Task<GridResult> CreateSpecialXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int calcHeaderID, bool showFC, LockInfo lockInfo, string[] roles, bool returnCapexBreakdown)
         {
