@@ -64,9 +64,10 @@ namespace RenveFen.Framework.Model
 
         public static async Task<List<TaxPeriod>> SelectTaxPeriodsByJournal(this IRenveFenDbContext db, int taxJournalHeaderID)
         {
-            // taxJournalHeaderID is bound as the company parameter of the by-company query.
+            // The periods of the journal header's company (the by-company query takes the company id).
+            int companyID = db.TaxJournalHeader.Where(h => h.TaxJournalHeaderID == taxJournalHeaderID).Select(h => h.CompanyID).FirstOrDefault();
             List<TaxPeriod> value = (await db.Database.SqlQuery<TaxPeriod>(TAXPERIODS_SELECT_BY_COMPANY,
-                                        taxJournalHeaderID).ToListAsync());
+                                        companyID).ToListAsync());
             return value;
         }
 
