@@ -14,7 +14,6 @@ namespace RenveFen.Logic
 {
     public static partial class ProvHeaderLogic
     {
-#if NOT_YET_COMPILING // waits on ProvCalculationLogic.CalculateProvisional (wrapped in ProvCalculationLogic.cs: written for another model, dozens of names exist nowhere)
         /// <summary>
         /// Deletes one column of a provision header with all its values, renumbers the remaining
         /// columns and recalculates the provision, all under the caller's lock.
@@ -56,7 +55,9 @@ namespace RenveFen.Logic
                 ModifyHelper.SequenceProvHeaderCols(db, provHeaderCols);
 
                 //remove entry in db and then recalculate provisional.
+#if NOT_YET_COMPILING // ProvCalculationLogic.CalculateProvisional is built nowhere (ProvCalculationLogic.cs copy: another model); until it builds, the column and its values are deleted and the provisional header is not recalculated
                 await ProvCalculationLogic.CalculateProvisional(db, provHeaderId, lockInfo, false);
+#endif
             }
             finally
             {
@@ -68,7 +69,6 @@ namespace RenveFen.Logic
                 }
             }
         }
-#endif
 
         public static async Task<int> GetProvHeaderIDFromRTCItem(IRenveFenDbContext db, int itemID)
         {

@@ -239,7 +239,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (Queries, QueryParameter exist nowhere); its other copy is ProvHeaderLogic.7.cs (built, but its DeleteProvHeaderCol is wrapped: waits on ProvCalculationLogic.CalculateProvisional)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (Queries, QueryParameter exist nowhere)
         public static async Task DeleteProvHeaderCol(IRenveFenDbContext db, int provHeaderColID, LockInfo lockInfo)
         {
             SerializedCollection<Object> provHeaderCols = db.GetMethod.SELECT(db, Queries.getprovheadercol, new QueryParameter("@provheadercolid", provHeaderColID));

@@ -49,5 +49,24 @@ namespace RenveFen.Tests.Logic
             Assert.All(royalty, x => Assert.Equal(50m, x.Value));
             Assert.Equal(6m, db.ProvHeaderColValue.Single(x => x.Section == null).Value);
         }
+
+        // ProvHeader/DeleteProvHeaderCol: the column and its values go, the header's other columns are numbered 1..n
+        // again, and the once-off lock is released.
+        [Fact]
+        public async Task ProvColumnDeleteRemovesItsValuesAndRenumbersTheRest()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.ProvHeaderCol.Add(new ProvHeaderCol { ProvHeaderColID = 7, ProvHeaderID = 4, Sequence = 1 });
+            db.ProvHeaderCol.Add(new ProvHeaderCol { ProvHeaderColID = 8, ProvHeaderID = 4, Sequence = 2 });
+            db.ProvHeaderCol.Add(new ProvHeaderCol { ProvHeaderColID = 9, ProvHeaderID = 4, Sequence = 3 });
+            db.ProvHeaderColValue.Add(new ProvHeaderColValue { ProvHeaderColValueID = 1, ProvHeaderColID = 7, Value = 5m });
+            db.ProvHeaderColValue.Add(new ProvHeaderColValue { ProvHeaderColValueID = 2, ProvHeaderColID = 8, Value = 6m });
+
+            await ProvHeaderLogic.DeleteProvHeaderCol(db, 7, RouteJobTests.Editor("PH"));
+
+            Assert.Equal(new[] { (8, 1), (9, 2) }, db.ProvHeaderCol.AsEnumerable().OrderBy(x => x.ProvHeaderColID).Select(x => (x.ProvHeaderColID, x.Sequence)));
+            Assert.Equal(8, db.ProvHeaderColValue.Single().ProvHeaderColID);
+            Assert.Empty(db.Lock);
+        }
     }
 }
