@@ -213,7 +213,9 @@ namespace RenveFen.Logic
                             await db.SaveChangesAsync();
                             // This runs after the save so that it sees the newly created columns,
                             // reports and mapping rows.
+#if NOT_YET_COMPILING // WorkbookLogic.UpdateAllProvMappings (WorkbookLogic.33.cs, listed out) needs the provisional layer, which is not built (ProvCalculationLogic.CalculateProvisional is of another model); until it builds, the next header's PH mappings other than PH_ETP are not rebuilt here
                             await WorkbookLogic.UpdateAllProvMappings(db, nextCalculationState.ProvHeaderID, lockInfo);
+#endif
                         }
                         else
                         {
