@@ -108,9 +108,9 @@ namespace RenveFen.Logic
                         if (!nextProvTaxYear.UseCurrentYear)
                         {
                             // The next period's old attachments, reports and workbook are cleared
-                            // only when it already has a stored workbook. A placeholder container
-                            // means the period has nothing to clear.
-                            if (nextContainer.CreatedByUserId != 0)
+                            // only when it already has a stored workbook. No container (the cache
+                            // gives none without one) or a placeholder means nothing to clear.
+                            if (nextContainer != null && nextContainer.CreatedByUserId != 0)
                             {
                                 foreach (var worksheetAttachment in nextWorksheetAttachmentsToMark)
                                 {
@@ -145,10 +145,12 @@ namespace RenveFen.Logic
                             // The cloned workbook replaces container, so any balance roll after
                             // this point acts on the next period's copy and leaves the approved
                             // workbook unchanged.
-                            container = await db.WorkbookCache.CloneWorkbookToNewPeriod(container.CalculationType, nextCalculationState.ProvHeaderID, lockInfo.UserID, container);
+                            // The cache gives no container for a period with no stored workbook: there is nothing to clone then.
+                            if (container != null)
+                                container = await db.WorkbookCache.CloneWorkbookToNewPeriod(container.CalculationType, nextCalculationState.ProvHeaderID, lockInfo.UserID, container);
 
                             //Determine if we must adjust the workbook cash balances forward
-                            if (provTaxPeriod.ProvTaxYearID != nextProvHeader.ProvTaxYearID)
+                            if (container != null && provTaxPeriod.ProvTaxYearID != nextProvHeader.ProvTaxYearID)
                             {
                                 WorkbookHelper.RollBalancesForward(container.RenderedWorkbook);
                             }
@@ -177,6 +179,8 @@ namespace RenveFen.Logic
                                     // and an unversioned one stays unversioned. Null designators
                                     // are stored as an empty string.
                                     var newMergedReport = CreateHelper.CreateMergedReport(db, existingMergedReport.CompanyID, existingMergedReport.CalculationType, nextCalculationState.ProvHeaderID, existingMergedReport.WorksheetRow, existingMergedReport.Version == null ? null : (int?)1, existingMergedReport.OriginalFile, existingMergedReport.SelectedColumns, existingMergedReport.ColumnTypes, existingMergedReport.Designators ?? "", existingMergedReport.SelectedRows, existingMergedReport.KeyColumn, lockInfo);
+                                    // Saved before its classifiers read its key.
+                                    await db.SaveChangesAsync();
                                     foreach (var existingClassifier in DatabaseSelector.SelectMergedReportClassifiersByMergedReport(db, existingMergedReport.MergedReportID))
                                     {
                                         CreateHelper.CreateMergedReportClassifier(db, existingClassifier.CompanyID, newMergedReport.MergedReportID, existingClassifier.KeyValue, existingClassifier.ClassifierID, lockInfo);
