@@ -90,6 +90,12 @@ namespace RenveFen.Logic
                         //Delete all existing worksheet linking
                         foreach (var provHeaderCol in provHeaderColsToMark)
                         {
+                            // Its values go first, as DeleteProvHeaderCol removes them (the link does not cascade).
+                            foreach (var provHeaderColValue in DatabaseSelector.TrackProvHeaderColValuesForProvHeaderCol(db, provHeaderCol.ProvHeaderColID))
+                            {
+                                db.ProvHeaderColValue.Remove(provHeaderColValue);
+                                LogLogic.LogDelete(db.TransactionID, provHeaderColValue, lockInfo.UserID);
+                            }
                             db.ProvHeaderCol.Remove(provHeaderCol);
                             LogLogic.LogDelete(db.TransactionID, provHeaderCol, lockInfo.UserID);
                         }
