@@ -195,18 +195,6 @@ namespace RenveFen.Logic
                 var rowStates = mergePlanRows.Select((row, mergedIndex) => new MergeWorkbookRowState(
                     row.Item, rowHighlights[mergedIndex], row.OriginalIndex + 1, copyableRows.Contains(mergedIndex))).ToList();
 
-                // This maps each one-based source row to its one-based merged position, so a later
-                // check can tell whether a matched row kept its earlier saved position. If source
-                // rows repeat, the last merged index wins.
-                var previousSavedRowBySourceIndex = new Dictionary<int, int>();
-                for (int mergedIndex = 0; mergedIndex < rowStates.Count; mergedIndex++)
-                {
-                    if (rowStates[mergedIndex].OriginalRowIndex.HasValue)
-                    {
-                        previousSavedRowBySourceIndex[rowStates[mergedIndex].OriginalRowIndex.Value] = mergedIndex + 1;
-                    }
-                }
-
                 int oldMaxRow = workSheet.GetUsedRange().BottomRowIndex;
                 // The width covers at least the selected columns even when the used range is
                 // narrower, so highlight clearing and trailing cleanup reach every column that is
@@ -330,7 +318,7 @@ namespace RenveFen.Logic
                         }
 
                         actualChangedRows.Add(mergedIndex);
-                        WriteMergeWorkbookRow(currentRow, rowState.Fields, mergedReport);
+                        WriteMergeWorkbookRow(currentRow, rowState.Fields, selectedColumns, mergedReport.KeyColumn);
                     }
                 }
 
@@ -427,15 +415,14 @@ namespace RenveFen.Logic
         /// selected column (the inverse of RebuildLeftFileLinesFromProjectedRows), set from text as
         /// the other merged-report row writes do.
         /// </summary>
-        private static void WriteMergeWorkbookRow(Row currentRow, string[] fields, MergedReport mergedReport)
+        private static void WriteMergeWorkbookRow(Row currentRow, string[] fields, List<int> selectedColumns, int keyColumn)
         {
-            var selectedColumns = mergedReport.SelectedColumns.ParseIntSequenceString();
             for (int i = 0; i < selectedColumns.Count; i++)
             {
                 var column = selectedColumns[i];
                 var text = fields != null && column < fields.Length ? fields[column] ?? string.Empty : string.Empty;
                 // The key column keeps its text (leading zeros), as the sheet formats it as text.
-                if (column == mergedReport.KeyColumn) currentRow[0, i].Value = text;
+                if (column == keyColumn) currentRow[0, i].Value = text;
                 else currentRow[0, i].SetValueFromText(text);
             }
         }
