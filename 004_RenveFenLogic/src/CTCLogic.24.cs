@@ -30,9 +30,10 @@ namespace RenveFen.Logic
     public static partial class CTCLogic
     {
         // Cells the built client controls post under their own cell type (by control type, as one type can mean
-        // another thing on another screen): value cells, then item-label cells.
+        // another thing on another screen): value cells, item-label cells, then group-label cells.
         private static readonly (string ControlType, CellType CellType)[] ClientValueCells = { ("DTC", CellType.Formula), ("CTL", CellType.Locked), ("RTC", CellType.Numeric), ("RTL", CellType.Value), ("TR_DTC", CellType.Data), ("GLR", CellType.Currency), ("CTC", CellType.Amount), ("CFC", CellType.UserInputted), ("TR_CTC", CellType.EditableOnline) };
         private static readonly (string ControlType, CellType CellType)[] ClientItemLabelCells = { ("DTC", CellType.Input), ("CTL", CellType.Comments), ("RTL", CellType.Comment), ("TR_CTC", CellType.DescriptionArea) };
+        private static readonly (string ControlType, CellType CellType)[] ClientGroupLabelCells = { ("RTL", CellType.Description), ("CTC", CellType.Genericlable), ("CTC", CellType.Group) };
 
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -142,8 +143,8 @@ namespace RenveFen.Logic
 #endif
                     }
                 }
-                // UpdateCell for All Calculation Group Values and the client's group-label cells: RTL Description, CTC Genericlable and the CFC screen's Group (posted as CTC)
-                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup || (x.ControlType == "RTL" && x.CellType == CellType.Description) || (x.ControlType == "CTC" && (x.CellType == CellType.Genericlable || x.CellType == CellType.Group))).ToList();
+                // UpdateCell for All Calculation Group Values and the client's group-label cells (ClientGroupLabelCells; the CFC screen posts its Group cells as CTC)
+                var hasCalculationGroupValues = cellValues.Where(x => x.CellType == CellType.CalculationGroup || ClientGroupLabelCells.Contains((x.ControlType, x.CellType))).ToList();
                 if (hasCalculationGroupValues.Count > 0)
                 {
                     // Only the control types listed here are handled for groups. DTC and the PROV

@@ -43,7 +43,8 @@ namespace RenveFen.Logic {
       try {
         DatabaseSelector.SelectTRYear(db, trYearID);
         // One id per calculation item: a row's income-category cells carry their own rows' ids.
-        currentItemIDs = currentItemIDs.GroupBy(id => DatabaseSelector.SelectTRCTCItems(db, trYearID).FilterItem(id).CalculationItemID).Select(ids => ids.First()).ToList();
+        var yearItems = DatabaseSelector.SelectTRCTCItems(db, trYearID);
+        currentItemIDs = currentItemIDs.GroupBy(id => yearItems.FilterItem(id).CalculationItemID).Select(ids => ids.First()).ToList();
         foreach (long currentItemID in currentItemIDs) {
           // Items are reselected on every pass because the previous pass deleted rows and
           // renumbered the group, so a list read once before the loop would be stale.
