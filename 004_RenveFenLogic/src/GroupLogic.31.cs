@@ -1513,6 +1513,20 @@ namespace RenveFen.Logic
             }
             sections = sections.OrderBy(x => x.Item1.Sequence).ToList();
 
+            // A company period's average rate to reporting currency, looked up once for all rows.
+            var periodRates = new Dictionary<(Int32, Int32), (RenveFen.Framework.Model.Entities.ERItem Rate, Boolean Reversed)>();
+            (RenveFen.Framework.Model.Entities.ERItem Rate, Boolean Reversed) PeriodRate(CompanyGroupDISBSData item, RenveFen.Framework.Model.Entities.TaxPeriod period)
+            {
+                var key = (item.Company.CompanyID, period.TaxPeriodID);
+                if (!periodRates.TryGetValue(key, out var rate))
+                {
+                    var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, period.StartDate);
+                    var erItem = FetchHelper.FetchExchangeRate(db, period.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var reversed);
+                    periodRates[key] = rate = (erItem, reversed);
+                }
+                return rate;
+            }
+
             // The year-to-date value of one row of one company in reporting currency.
             Decimal RowValue(Int32 j, String groupCode, String text)
             {
@@ -1524,8 +1538,8 @@ namespace RenveFen.Logic
                 Decimal value = 0.0M;
                 if (item.StartMatchesTaxYear == false)
                 {
-                    var fci_pre = FetchHelper.SelectFC(db, item.Company.CompanyID, item.PreviousTaxPeriod.StartDate);
-                    value -= FetchHelper.FetchExchangeRate(db, item.PreviousTaxPeriod.TaxPeriodID, fci_pre.CurrencyID, reportingCurrency.CurrencyID, reversed: out var bestPre).AtAverageRate(FCValue(item.PreviousDISBSItems), bestPre, false);
+                    var pre = PeriodRate(item, item.PreviousTaxPeriod);
+                    value -= pre.Rate.AtAverageRate(FCValue(item.PreviousDISBSItems), pre.Reversed, false);
                 }
                 // Latter tax years first, each local-currency change group at its own period's
                 // average rate, as CreateGroupCTLXML's current year movement.
@@ -1535,8 +1549,8 @@ namespace RenveFen.Logic
                     Decimal? running = null;
                     foreach (var ih in item.LocalCurrencyChangeTaxPeriodGroups[year.TaxYearID])
                     {
-                        var fci = FetchHelper.SelectFC(db, item.Company.CompanyID, ih.StartDate);
-                        value += FetchHelper.FetchExchangeRate(db, ih.TaxPeriodID, fci.CurrencyID, reportingCurrency.CurrencyID, reversed: out var best).AtAverageRate(FCValue(item.DISBSItems[ih.TaxPeriodID]), best, false);
+                        var rate = PeriodRate(item, ih);
+                        value += rate.Rate.AtAverageRate(FCValue(item.DISBSItems[ih.TaxPeriodID]), rate.Reversed, false);
                         if (running != null)
                         {
                             value -= (Decimal)running;
