@@ -955,16 +955,6 @@ namespace RenveFen.Logic
                         isEditable2 = false;
                     }
 
-                    // The item's stored per-category detail rows; where there are any, the item
-                    // total is written by CalculateSpecialTRCTC from them, so it is locked and the
-                    // category cells take its edit rule.
-                    var itemCICItems = lstIncomeCategories.Select(cic => EnumerableFilter.FilterDetailItem(lstTRCTCItem, ri.CalculationGroupID, ri.CalculationItemID, cic.CompanyIncomeCategoryID)).ToList();
-                    bool cicEditable = isEditable2;
-                    if (itemCICItems.Any(ici => ici.CreatedByUserID != 0))
-                    {
-                        isEditable2 = false;
-                    }
-
                     snt = isEditable2 ? StyleName.NOTData_Grey_LeftBorder_Unlocked_Cell : StyleName.NOTData_Grey_LeftBorder_Locked_Cell;
                     if (isEditable2)
                     {
@@ -997,6 +987,18 @@ namespace RenveFen.Logic
                             isEditable2 = false;
                             snt = StyleName.NOTData_Grey_LeftBorder_Locked_Cell;
                         }
+                    }
+
+                    // The item's stored per-category detail rows; where there are any, the item
+                    // total is written by CalculateSpecialTRCTC from them, so it is locked and the
+                    // category cells take its edit rule (after the limitation rows' one, as in the CTC grid).
+                    var itemCICItems = lstIncomeCategories.Select(cic => EnumerableFilter.FilterDetailItem(lstTRCTCItem, ri.CalculationGroupID, ri.CalculationItemID, cic.CompanyIncomeCategoryID)).ToList();
+                    bool cicEditable = isEditable2;
+                    if (itemCICItems.Any(ici => ici.CreatedByUserID != 0))
+                    {
+                        isEditable2 = false;
+                        snt = StyleName.NOTData_Grey_LeftBorder_Locked_Cell;
+                        mappingInfoFalse = GlobalLogic.GetMappingDisplayInfo(false, snt.Value, null, aWM, workbookCellMapping, percentageFormatStr);
                     }
 
                     if (mappingInfoFalse.Item1)
