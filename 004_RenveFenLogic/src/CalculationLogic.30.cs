@@ -200,19 +200,20 @@ namespace RenveFen.Logic
         #endregion
 
         /// <summary>
-        /// The shared step of the DTC and RTC detach helpers, on the model of _detachCTLItem for the
+        /// The shared step of the DTC, RTC and RTL detach helpers, on the model of _detachCTLItem for the
         /// CTL (which moves only the review comments): every item of the group gets a new
         /// calculation item (saved at once, so its key can be used), the period's comments,
         /// document links and review comments of the calculation type move to it, and
-        /// moveItemRows moves the caller's own rows from the old id to the new one.
+        /// moveItemRows moves the caller's own rows from the old id to the new one. Without
+        /// moveCommentsAndDocuments (the RTL) only the review comments move.
         /// Returns the new id of calculationItemID.
         /// </summary>
         internal static long DetachGroupItems(IRenveFenDbContext db, IEnumerable<CalculationItem> groupItems, long calculationItemID,
-            int taxPeriodID, string calculationTypeCode, LockInfo lockInfo, Action<long, long> moveItemRows)
+            int taxPeriodID, string calculationTypeCode, LockInfo lockInfo, Action<long, long> moveItemRows, bool moveCommentsAndDocuments = true)
         {
             var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, calculationTypeCode);
-            var comments = DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
-            var documents = DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
+            var comments = moveCommentsAndDocuments ? DatabaseSelector.SelectCalcCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID) : new List<CalcComment>();
+            var documents = moveCommentsAndDocuments ? DatabaseSelector.SelectCalcDocumentItemsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID) : new List<CalcDocumentItem>();
             var reviews = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, taxPeriodID, calculationType.CalculationTypeID);
 
             var result = calculationItemID;

@@ -111,48 +111,18 @@ namespace RenveFen.Logic {
         var lastCalculationItems = FetchHelper.SelectCalculationItemsRTLByRTLHeader(db, lastRTLHeader.RTLHeaderID);
         var oldCalcItem = EnumerableFilter.FilterItem(lastCalculationItems, calculationItemID);
 
-        var rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeaderID);
-
         if (oldCalcItem.CreatedByUserID != 0) {
-          var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
-
-          var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "RTL");
-          var reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, rtlHeader.TaxPeriodID, calculationType.CalculationTypeID);
-
-          foreach (var ci in itemsToBlock) {
-            ci.ProxyWithCopyBack(
-                x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
-                x => x.CreatedByUserID = lockInfo.UserID);
-
-            var newItem = db.CalculationItem.Create();
-            db.CalculationItem.Add(newItem);
-            LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x => {
-              x.CalculationGroupID = ci.CalculationGroupID;
-              x.DisplayText = ci.DisplayText;
-              x.Sequence = ci.Sequence;
-              x.CreatedByUserID = lockInfo.UserID;
-            });
-            db.SaveChanges();
-
-            if (ci.CalculationItemID == calculationItemID) {
-              result = newItem.CalculationItemID;
-            }
-
-            var thisCalcItem = ci;
-            foreach (var item in rtlItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID)) {
-              item.ProxyWithCopyBack(
-                  x => DatabaseSelector.TrackRTLItem(db, x.RTLItemID),
-                  x => x.CalculationItemID = newItem.CalculationItemID);
-            }
-
-            foreach (var commentItem in reviewComments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID)) {
-              commentItem.ProxyWithCopyBack(
-                  x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                  x => x.CalculationItemID = newItem.CalculationItemID);
-            }
-          }
-
-          db.SaveChanges();
+          var rtlItems = DatabaseSelector.SelectRTLItems(db, rtlHeaderID);
+          result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+              calculationItemID, rtlHeader.TaxPeriodID, "RTL", lockInfo,
+              (oldID, newID) => {
+                foreach (var item in rtlItems.Where(i => i.CalculationItemID == oldID)) {
+                  item.ProxyWithCopyBack(
+                      x => DatabaseSelector.TrackRTLItem(db, x.RTLItemID),
+                      x => x.CalculationItemID = newID);
+                }
+              },
+              moveCommentsAndDocuments: false);
         }
       }
       finally {
