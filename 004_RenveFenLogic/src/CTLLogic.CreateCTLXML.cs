@@ -117,8 +117,9 @@ namespace RenveFen.Logic
                 // The last history year is the opening-balance year: CTL_A shows only its column.
                 TaxYear lastTaxYear = historyTaxYears.LastOrDefault();
                 CalculationGroup openingGroup = EnumerableFilter.FilterByCode(calculationGroups, "CTL_A");
-                decimal openingBalanceValue = storedValues.Where(v => v.CalculationGroupID == openingGroup.CalculationGroupID && v.Info.TaxYearID == lastTaxYear?.TaxYearID).Sum(v => v.Info.Value);
-                decimal openingBalanceFCValue = storedValues.Where(v => v.CalculationGroupID == openingGroup.CalculationGroupID && v.Info.TaxYearID == lastTaxYear?.TaxYearID).Sum(v => v.Info.FCValue);
+                var openingValues = storedValues.Where(v => v.CalculationGroupID == openingGroup.CalculationGroupID && v.Info.TaxYearID == lastTaxYear?.TaxYearID).ToList();
+                decimal openingBalanceValue = openingValues.Sum(v => v.Info.Value);
+                decimal openingBalanceFCValue = openingValues.Sum(v => v.Info.FCValue);
 
                 CompanyCurrency localCompanyCurrency = FetchHelper.SelectLC(db, company.CompanyID, taxPeriod.EndDate);
                 Currency localCurrency = DatabaseSelector.SelectCurrency(db, localCompanyCurrency.CurrencyID);
@@ -177,8 +178,9 @@ namespace RenveFen.Logic
                     LockInfo = (isLocked ? string.Empty : (await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation))),
                     LockExpiry = LockLogic.GetLockExpiry(lockInformation)
                 }.CopyFrom(lockInformation);
-                string title = serverVersionInfoService.IsOCIEquityChangeApplicableToAccrualCalculation(taxPeriod) ? "CTL" : "ITL";
-                string heading = serverVersionInfoService.IsOCIEquityChangeApplicableToAccrualCalculation(taxPeriod) ? "Current Tax Liability" : "Income Tax Liability";
+                bool ociEquityChange = serverVersionInfoService.IsOCIEquityChangeApplicableToAccrualCalculation(taxPeriod);
+                string title = ociEquityChange ? "CTL" : "ITL";
+                string heading = ociEquityChange ? "Current Tax Liability" : "Income Tax Liability";
                 if (openingBalance)
                 {
                     title += " - Capture O/B";
@@ -407,7 +409,9 @@ namespace RenveFen.Logic
                     {
                         Add = calculationGroup.GroupCode == "CTL_H" && calculationDataEditableState && !isLockedInformation && canAddDelete
                     };
-                    RenveFen.Data.Grid.LocalData groupLocalData = new RenveFen.Data.Grid.LocalData(groupAnnotation, calculationGroupData, JournalOf(calculationGroup), ValidateOf(calculationGroup), groupAddDelete);
+                    var groupJournal = JournalOf(calculationGroup);
+                    var groupValidate = ValidateOf(calculationGroup);
+                    RenveFen.Data.Grid.LocalData groupLocalData = new RenveFen.Data.Grid.LocalData(groupAnnotation, calculationGroupData, groupJournal, groupValidate, groupAddDelete);
                     int itemCount = 0;
                     foreach (CalculationItem calcItem in groupItems)
                     {
@@ -450,7 +454,7 @@ namespace RenveFen.Logic
                                 Delete = itemCount > 4 && calculationDataEditableState && !isLockedInformation && canAddDelete
                             };
                         }
-                        RenveFen.Data.Grid.LocalData itemLocalData = new RenveFen.Data.Grid.LocalData(itemAnnotation, calculationGroupData, calculationItemData, JournalOf(calculationGroup), ValidateOf(calculationGroup), itemAddDelete);
+                        RenveFen.Data.Grid.LocalData itemLocalData = new RenveFen.Data.Grid.LocalData(itemAnnotation, calculationGroupData, calculationItemData, groupJournal, groupValidate, itemAddDelete);
                         RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, calculationGroup.CalculationGroupID, calculationGroup.GroupCode, calcItem.CalculationItemID, calcItem.Sequence, null, cells, null, itemLocalData);
                     }
                     if (calculationGroup.GroupCode == "CTL_H")

@@ -453,7 +453,8 @@ namespace RenveFen.Logic
                 {
                     // DDT recalculation rewrites every DDT_B/DDT_C item from its mappings and DDT_A
                     // items 1 to 12 by position, so only the other DDT_A items keep a typed value.
-                    bool computed = calculationGroup.GroupCode != "DDT_A" || (item.CalculationItem.Sequence >= 1 && item.CalculationItem.Sequence <= 12);
+                    bool fixedItem = calculationGroup.GroupCode == "DDT_A" && item.CalculationItem.Sequence >= 1 && item.CalculationItem.Sequence <= 12;
+                    bool computed = calculationGroup.GroupCode != "DDT_A" || fixedItem;
                     bool valueReadOnly = !editable || rolledBack || computed || showRC;
                     Grid.StyleName valueStyle = valueReadOnly ? Grid.StyleName.DataFilledIn : Grid.StyleName.DataInput;
 
@@ -464,12 +465,13 @@ namespace RenveFen.Logic
                     RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), item.CalculationItem.DisplayText, null, null, null, CellType.StaticText, item.DDTItemID, !editable || rolledBack || captureOnly);
                     if (hasReviewComment)
                         RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("SpacerReviewComment"), reviewComment.IsClosed ? "comments_closed" : "comments", null, null, null, CellType.ReviewComments, item.DDTItemID);
-                    RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(cells, columns.ColumnIndex(currentColumn), currentValue(item), valueStyle, null, null, CellType.DataCell, item.DDTItemID, valueReadOnly);
-                    RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(cells, columns.ColumnIndex(previousColumn), previousValue(item), Grid.StyleName.DataFilledIn, null, null, CellType.DataCell, item.DDTItemID, true);
-                    totalCurrent += currentValue(item);
-                    totalPrevious += previousValue(item) ?? 0m;
+                    var itemCurrent = currentValue(item);
+                    var itemPrevious = previousValue(item);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(cells, columns.ColumnIndex(currentColumn), itemCurrent, valueStyle, null, null, CellType.DataCell, item.DDTItemID, valueReadOnly);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<decimal>(cells, columns.ColumnIndex(previousColumn), itemPrevious, Grid.StyleName.DataFilledIn, null, null, CellType.DataCell, item.DDTItemID, true);
+                    totalCurrent += itemCurrent;
+                    totalPrevious += itemPrevious ?? 0m;
 
-                    bool fixedItem = calculationGroup.GroupCode == "DDT_A" && item.CalculationItem.Sequence >= 1 && item.CalculationItem.Sequence <= 12;
                     XmlList rowData = new XmlList("d")
                     {
                         new Annotation { ReviewComments = hasReviewComment, AddReviewComments = calcOptions.AllowReviewComments },

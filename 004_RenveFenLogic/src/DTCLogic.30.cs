@@ -253,6 +253,12 @@ namespace RenveFen.Logic
 					.Select(x => (dtcItem: x, calcItem: calculationItems.FilterItem(x.CalculationItemID)))
 					.OrderBy(x => x.calcItem.Sequence)
 					.ToList();
+				var sortedCalcItems = calculationItems.FilterByGroup(calcGroup.CalculationGroupID).OrderBy(ci => ci.Sequence).ToList();
+				bool recalc = calcGroup.LinkedItems || !editable || locked;
+				// The closing CA and TB are what the client posts (CellType.Formula, stored by
+				// DTC/UpdateItem in DTCItem.ClosingCA/ClosingTB); read-only in the FC view, as
+				// UpdateItem stores only the local currency balances.
+				bool closingReadOnly = !editable || locked || showFunctionalCurrency;
 
 				foreach (var (dtcItem, calcItem) in items)
 				{
@@ -277,7 +283,6 @@ namespace RenveFen.Logic
 						["OpeningDT"] = DTCLogic.GetDT(openingCA, openingTB, dtcItem.OpeningRate)
 					};
 
-					bool recalc = calcGroup.LinkedItems || !editable || locked;
 					cells = new CellList();
 					if (lcCurrency.CurrencyID != fcCurrency.CurrencyID)
 					{
@@ -285,10 +290,6 @@ namespace RenveFen.Logic
 					}
 					cells.AddCell(columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Input, dtcItem.DTCItemID, recalc || isPrepOnlyCapture);
 
-					// The closing CA and TB are what the client posts (CellType.Formula, stored by
-					// DTC/UpdateItem in DTCItem.ClosingCA/ClosingTB); read-only in the FC view, as
-					// UpdateItem stores only the local currency balances.
-					bool closingReadOnly = !editable || locked || showFunctionalCurrency;
 					cells.AddCell(columns.ColumnIndex("ClosingCA"), closingCA, closingReadOnly ? StyleName.Uneditable : StyleName.Editable, null, null, CellType.Formula, dtcItem.DTCItemID, closingReadOnly);
 					cells.AddCell(columns.ColumnIndex("ClosingTB"), closingTB, closingReadOnly ? StyleName.Uneditable : StyleName.Editable, null, null, CellType.Formula, dtcItem.DTCItemID, closingReadOnly);
 					cells.AddCell(columns.ColumnIndex("ClosingTD"), Math.Round(values["ClosingTD"], lcDP), StyleName.Computed, null, null, CellType.CalculatedCell, dtcItem.DTCItemID);
@@ -313,7 +314,6 @@ namespace RenveFen.Logic
 					dtcInfo.DefaultJournal = dtcInfo.DefaultJournal ?? string.Empty;
 					dtcInfo.VA = dtcItems.FilterLinkedItem(dtcItem.DTCItemID).CreatedByUserID != 0;
 
-					var sortedCalcItems = calculationItems.FilterByGroup(dtcItem.CalculationGroupID).OrderBy(ci => ci.Sequence).ToList();
 					var itemData = new XmlList("d")
 					{
 						dtcInfo,
