@@ -18,8 +18,8 @@ namespace RenveFen.Tests.Logic
 {
     public class RouteJobTests
     {
-        internal static LockInfo Editor(string calculationType, int userID = 4) =>
-            new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = userID, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
+        internal static LockInfo Editor(string calculationType) =>
+            new LockInfo { CalculationType = calculationType, ItemID = 3, UserID = 4, InstanceID = Guid.NewGuid(), Screen = "Edit", OnceOff = true };
 
         // Serves the given workbook from a mocked workbook cache as the rendered workbook of (type, id), rendered
         // for company 2 by user 4.
