@@ -164,7 +164,8 @@ namespace RenveFen.Logic.Calculations.Global
 
                 // The client looks every group listed under a company up in the top-level list,
                 // so that list holds each group of the listed companies once.
-                var groups = new List<RenveFen.Data.Group>();
+                var groupList = new XmlList("gl");
+                var listedGroupIds = new HashSet<int>();
                 var companyList = new XmlList("col");
                 foreach (var company in companies)
                 {
@@ -174,8 +175,8 @@ namespace RenveFen.Logic.Calculations.Global
                     {
                         var groupData = new RenveFen.Data.Group().CopyFrom(group);
                         companyGroups.Add(groupData);
-                        if (groups.All(g => g.ID != groupData.ID))
-                            groups.Add(new RenveFen.Data.Group().CopyFrom(group));
+                        if (listedGroupIds.Add(group.GroupID))
+                            groupList.Add(new RenveFen.Data.Group().CopyFrom(group));
                     }
 
                     var taxYearList = new XmlList("tyl");
@@ -234,10 +235,6 @@ namespace RenveFen.Logic.Calculations.Global
                     companyData.Children.Add(trYearList);
                     companyList.Add(companyData);
                 }
-
-                var groupList = new XmlList("gl");
-                foreach (var group in groups)
-                    groupList.Add(group);
 
                 var result = new XmlList("ov")
                 {
