@@ -16,6 +16,8 @@ namespace RenveFen.Logic {
     using RenveFen.Logic.Calculations.Global;
     using RenveFen.Utilities;
     using RenveFen.Utilities.WaitOperations;
+    using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+    using TemplateItem = RenveFen.Framework.Model.Entities.TemplateItem;
 
     public static partial class GroupLogic {
         /// <summary>
@@ -209,7 +211,7 @@ namespace RenveFen.Logic {
 
                     var swapped = false;
                     var currency = FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID,
-                        functionalCurrency.CurrencyID, reportingCurrency.CurrencyID, ref swapped);
+                        functionalCurrency.CurrencyID, reportingCurrency.CurrencyID, out swapped);
 
                     // The rate row may be stored with its closing side inverted. Flipping the flag
                     // keeps AtClosingRate converting in the right direction.
@@ -326,7 +328,7 @@ namespace RenveFen.Logic {
                                 // swapped.
                                 var swappedLocal = false;
                                 if (FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID,
-                                        localCurrency.CurrencyID, functionalCurrency.CurrencyID, ref swappedLocal).SwapClosing)
+                                        localCurrency.CurrencyID, functionalCurrency.CurrencyID, out swappedLocal).SwapClosing)
                                     swappedLocal = !swappedLocal;
 
                                 foreach (var ddtItem in balanceItems) {
@@ -442,7 +444,7 @@ namespace RenveFen.Logic {
                             if (movementItems.Count > 0) {
                                 var swappedLocal = false;
                                 if (FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID,
-                                        localCurrency.CurrencyID, functionalCurrency.CurrencyID, ref swappedLocal).SwapClosing)
+                                        localCurrency.CurrencyID, functionalCurrency.CurrencyID, out swappedLocal).SwapClosing)
                                     swappedLocal = !swappedLocal;
 
                                 foreach (var ddtItem in movementItems) {
@@ -577,14 +579,14 @@ namespace RenveFen.Logic {
 
             // The column index doubles as the display order. Item is 0, Total is 1, and the
             // companies follow from 2.
-            CreateHelper.AddColumn<string>(columns, index++, "Item", 300, default, 50, 10, null, null, null, null, true, true,
+            RenveFen.Data.Helpers.CreateHelper.AddColumn<string>(columns, index++, "Item", 300, default, 50, 10, null, null, null, null, true, true,
                 System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
-            CreateHelper.AddColumn<decimal>(columns, index++, "Total", 130, default, 50, 10, null, null, null, null, true, null,
+            RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, index++, "Total", 130, default, 50, 10, null, null, null, null, true, null,
                 System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
             for (var i = 0; i < coys.Count; i++) {
                 var coy = coys[i];
-                CreateHelper.AddColumn<decimal>(columns, index++, coy.CompanyName, 130, default, 50, 10, null, null, null, null, true, null,
+                RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, index++, coy.CompanyName, 130, default, 50, 10, null, null, null, null, true, null,
                     System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
                 recs.Add(0M);
                 totalsB.Add(0M);
@@ -595,7 +597,7 @@ namespace RenveFen.Logic {
             // The extra VA_CLOSING column is added only for a single-company MoveBalance report
             // that has valuation allowance rows.
             if (ddtType == DDTType.MoveBalance && tableCE.Rows.Count > 0 && coys.Count == 1)
-                CreateHelper.AddColumn<decimal>(columns, index++, "VA_CLOSING", 130, default, 50, 10, null, null, null, null, true, null,
+                RenveFen.Data.Helpers.CreateHelper.AddColumn<decimal>(columns, index++, "VA_CLOSING", 130, default, 50, 10, null, null, null, null, true, null,
                     System.Windows.Forms.DataGridViewColumnSortMode.NotSortable);
 
             //
@@ -606,15 +608,15 @@ namespace RenveFen.Logic {
             var rowIndex = 0;
 
             cells = new CellList();
-            CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"),
                 string.Format("Group Disclosure 1 on Deferred Tax in {0} - [{1} - {2} to {3}]", reportingCurrency.CurrencyCode,
                     grp.GroupName, startDate.ToString("d MMM yyyy"), endDate.ToString("d MMM yyyy")),
                 StyleName.TotalLabelStyle, columns.Count);
             // The title cell spans all columns because columns.Count is passed as its span.
-            CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             cells = new CellList();
-            CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Total"), "Total", StyleName.HeadingStyle);
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Total"), "Total", StyleName.HeadingStyle);
 
             for (var i = 0; i < coys.Count; i++) {
                 var coy = coys[i];
@@ -628,10 +630,10 @@ namespace RenveFen.Logic {
                     var percentageS = percentage.ToString("0.##########");
                     colName = string.Format("{0}\nDr / (Cr)\n{1}%", coy.CompanyName, percentageS);
                 }
-                CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), colName, StyleName.HeadingStyle);
+                RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), colName, StyleName.HeadingStyle);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             //
             // Start dates
@@ -640,7 +642,7 @@ namespace RenveFen.Logic {
             for (var i = 0; i < coys.Count; i++) {
                 var coy = coys[i];
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
                 } else {
                     var firstPeriod = list[i].FirstTaxPeriod;
                     var date = firstPeriod.StartDate;
@@ -655,11 +657,11 @@ namespace RenveFen.Logic {
                         style = StyleName.InfoWarningCellStyle;
                     }
 
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), date.ToString("d-MMM-yyyy"), style);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), date.ToString("d-MMM-yyyy"), style);
                 }
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             //
             // End dates
@@ -668,7 +670,7 @@ namespace RenveFen.Logic {
             for (var i = 0; i < coys.Count; i++) {
                 var coy = coys[i];
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
                 } else {
                     var lastPeriod = list[i].LastTaxPeriod;
                     var date = lastPeriod.EndDate;
@@ -682,11 +684,11 @@ namespace RenveFen.Logic {
                         style = StyleName.InfoWarningCellStyle;
                     }
 
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), date.ToString("d-MMM-yyyy"), style);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), date.ToString("d-MMM-yyyy"), style);
                 }
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             //
             // Currencies
@@ -695,23 +697,23 @@ namespace RenveFen.Logic {
             for (var i = 0; i < coys.Count; i++) {
                 var coy = coys[i];
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A", StyleName.NotApplicableStyle);
                 } else {
                     var data = list[i];
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
                         string.Format("FC: {0} // RC: {1}", data.FunctionalCurrency.CurrencyCode, reportingCurrency.CurrencyCode),
                         StyleName.InfoCellStyle);
                 }
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             var groupA = EnumerableFilter.FilterByCode(templateGroups, "DDT_A");
 
             cells = new CellList();
-            CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), groupA.DisplayText, StyleName.SubHeadingStyle, null, null,
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"), groupA.DisplayText, StyleName.SubHeadingStyle, null, null,
                 CellType.STRING);
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             // Template item sequence 12 is the closing balance line. Its row is only reserved
             // during the template loop and is filled once reconciliation is known.
@@ -724,15 +726,15 @@ namespace RenveFen.Logic {
                 // Sequence 2 is preceded by a caption row for the current-year change lines.
                 if (templateItem.Sequence == 2) {
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Current year change:");
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Current year change:");
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                 }
                 else if (templateItem.Sequence == 10)
                     fxRow = rowIndex++;
                 else if (templateItem.Sequence == 11 && (anyAcquisitions || anyDisposals)) {
                     if (anyAcquisitions) {
                         cells = new CellList();
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Change on acquisition");
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Change on acquisition");
 
                         var acquisitionTotal = 0M;
 
@@ -740,7 +742,7 @@ namespace RenveFen.Logic {
                             var coy = coys[i];
 
                             if (skipCoy[coy.CompanyID]) {
-                                CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                                RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                                     StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                                 continue;
                             }
@@ -769,7 +771,7 @@ namespace RenveFen.Logic {
                                     var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, data.FirstTaxPeriod.StartDate);
 
                                     var swapped = false;
-                                    value = FetchHelper.FetchExchangeRate(db, data.FirstTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                                    value = FetchHelper.FetchExchangeRate(db, data.FirstTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                                         .AtOpeningRate(item.FCCurrentYearValue, swapped);
                                 }
                                 else {
@@ -785,7 +787,7 @@ namespace RenveFen.Logic {
                                     var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, data.PreviousTaxPeriod.StartDate);
 
                                     var swapped = false;
-                                    value = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                                    value = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                                         .AtClosingRate(item.FCCurrentYearValue, swapped);
                                 }
                             }
@@ -796,24 +798,24 @@ namespace RenveFen.Logic {
 
                             recs[i] = recs[i] + value;
                             var style = acquired[i] ? StyleName.InputCellStyle : StyleName.InfoOtherCellStyle;
-                            CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
                             acquisitionTotal += value;
                         }
 
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), acquisitionTotal, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), acquisitionTotal, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                     }
 
                     if (anyDisposals) {
                         cells = new CellList();
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Change on disposal");
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Change on disposal");
 
                         var disposalTotal = 0M;
 
                         for (var i = 0; i < coys.Count; i++) {
                             var coy = coys[i];
                             if (skipCoy[coy.CompanyID]) {
-                                CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                                RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                                     StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                                 continue;
                             }
@@ -835,7 +837,7 @@ namespace RenveFen.Logic {
                                 // The value is negated because disposing of a company takes its
                                 // balance out of the group. For example, a closing balance of 500
                                 // becomes -500.
-                                value = FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                                value = FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                                     .AtClosingRate(closingOc, swapped) * -1;
                             }
 
@@ -848,12 +850,12 @@ namespace RenveFen.Logic {
                             // row adds each company's sequence-12 value to it later.
                             closingTotal = closingTotal + value;
                             var style = disposed[i] ? StyleName.InputCellStyle : StyleName.InfoOtherCellStyle;
-                            CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
                             disposalTotal = disposalTotal + value;
                         }
 
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), disposalTotal, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), disposalTotal, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                     }
                 }
 
@@ -865,7 +867,7 @@ namespace RenveFen.Logic {
                 }
                 else {
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), templateItem.DisplayText, null, null, null, CellType.LEFT_ALIGNED);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), templateItem.DisplayText, null, null, null, CellType.LEFT_ALIGNED);
                 }
 
                 var rowTotal = 0M;
@@ -878,7 +880,7 @@ namespace RenveFen.Logic {
                         if (templateItem.Sequence == totalItem)
                             continue;
 
-                        CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                        RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                             StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                         continue;
                     }
@@ -905,7 +907,7 @@ namespace RenveFen.Logic {
 
                                 var item = EnumerableFilter.FilterByCalculationGroupAndItem(ddtItems, calcGroup.CalculationGroupID, calcItem.CalculationItemID);
                                 var swapped = false;
-                                value = FetchHelper.FetchExchangeRate(db, data.FirstTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                                value = FetchHelper.FetchExchangeRate(db, data.FirstTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                                     .AtOpeningRate(item.FCCurrentYearValue, swapped);
                             }
                             else {
@@ -919,7 +921,7 @@ namespace RenveFen.Logic {
 
                                 var item = EnumerableFilter.FilterByCalculationGroupAndItem(ddtItems, calcGroup.CalculationGroupID, calcItem.CalculationItemID);
                                 var swapped = false;
-                                value = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                                value = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                                     .AtClosingRate(item.FCCurrentYearValue, swapped);
                             }
 
@@ -944,7 +946,7 @@ namespace RenveFen.Logic {
                         var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, taxYear.StartDate);
 
                         var swapped = false;
-                        value = FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped)
+                        value = FetchHelper.FetchExchangeRate(db, data.LastTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped)
                             .AtClosingRate(item.FCCurrentYearValue, swapped);
 
                         value = value * coy.InclusionPercentage / 100M;
@@ -981,7 +983,7 @@ namespace RenveFen.Logic {
                             var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, data.PreviousTaxPeriod.StartDate);
 
                             var swapped = false;
-                            var currency = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped);
+                            var currency = FetchHelper.FetchExchangeRate(db, data.PreviousTaxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped);
 
                             // Movement lines are converted at the average rate. The difference
                             // against opening and closing rates ends up in the foreign currency
@@ -1026,7 +1028,7 @@ namespace RenveFen.Logic {
                                 var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, taxPeriod.StartDate);
 
                                 var swapped = false;
-                                var currency = FetchHelper.FetchExchangeRate(db, taxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped);
+                                var currency = FetchHelper.FetchExchangeRate(db, taxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped);
 
                                 var currentLine = currency.AtAverageRate(ddtItem.FCCurrentYearValue, swapped, false);
                                 currentLine = currentLine * coy.InclusionPercentage / 100M;
@@ -1075,7 +1077,7 @@ namespace RenveFen.Logic {
                                     var cyCompany = FetchHelper.SelectFC(db, data.Company.CompanyID, taxPeriod.StartDate);
 
                                     var swapped = false;
-                                    var currency = FetchHelper.FetchExchangeRate(db, taxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, ref swapped);
+                                    var currency = FetchHelper.FetchExchangeRate(db, taxPeriod.TaxPeriodID, cyCompany.CurrencyID, reportingCurrency.CurrencyID, out swapped);
 
                                     var currentLine = currency.AtAverageRate(ddtItem.FCCurrentYearValue, swapped, false);
                                     currentLine = currentLine * coy.InclusionPercentage / 100M;
@@ -1123,7 +1125,7 @@ namespace RenveFen.Logic {
                             style = StyleName.MismatchStyle;
                         }
 
-                        CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value, style, null, null, CellType.DOUBLE);
                     }
 
                     rowTotal += value;
@@ -1142,15 +1144,15 @@ namespace RenveFen.Logic {
                     if (templateItem.Sequence == 2 && anyMismatch)
                         totalStyle = StyleName.WarningCellStyle;
 
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), rowTotal, totalStyle, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), rowTotal, totalStyle, null, null, CellType.DOUBLE);
 
                     // The sequence 3 row is added only when at least one company has a local
                     // currency that differs from its functional currency. Its cells are built
                     // regardless.
                     if (templateItem.Sequence != 3)
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                     else if (anyCurrencyDiff)
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                 }
             }
 
@@ -1158,7 +1160,7 @@ namespace RenveFen.Logic {
             // Foreign currency adjustment
             //
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Foreign currency adjustment", null, null, null,
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Foreign currency adjustment", null, null, null,
                 CellType.LEFT_ALIGNED);
 
             // The total is summed from all companies. Skipped companies have adjustments of 0
@@ -1169,47 +1171,47 @@ namespace RenveFen.Logic {
                 var coy = coys[i];
 
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                         StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                     continue;
                 }
 
                 var value = fxAdjustments[i];
 
-                CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                     value, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 fxTotal, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
             // The row is written at the index reserved at sequence 10, not at the current end.
             // Only the trailing blank row advances rowIndex.
-            CreateHelper.AddRow(rows, fxRow, null, true, null, true, null, null, null, null, null, cells);
-            CreateHelper.AddRow(rows, rowIndex++, null, true);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, fxRow, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
             //
             // Part 2: Deferred tax assets and liabilities are attributable to the following items:
             //
             cells = new CellList();
-            CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Item"),
                 "Deferred tax assets and liabilities are attributable to the following items:",
                 StyleName.SubHeadingStyle, columns.Count);
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             var groupB = EnumerableFilter.FilterByCode(templateGroups, "DDT_B");
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), groupB.DisplayText, StyleName.SubHeadingStyle, null, null, CellType.STRING);
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), groupB.DisplayText, StyleName.SubHeadingStyle, null, null, CellType.STRING);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             for (var i = 0; i < tableB.Rows.Count; i++) {
                 var dataRow = tableB.Rows[i];
                 cells = new CellList();
-                CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"], null, null, null, CellType.LEFT_ALIGNED);
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"], null, null, null, CellType.LEFT_ALIGNED);
 
-                CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                     (decimal)dataRow["Total"], StyleName.InputCellStyle, null, null, CellType.DOUBLE);
 
                 // The group total for part 2 is accumulated from the row totals, which include
@@ -1219,7 +1221,7 @@ namespace RenveFen.Logic {
                 for (var j = 0; j < coys.Count; j++) {
                     var coy = coys[j];
                     if (skipCoy[coy.CompanyID]) {
-                        CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                        RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                             StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                         continue;
                     }
@@ -1234,14 +1236,14 @@ namespace RenveFen.Logic {
                         style = StyleName.InfoOtherCellStyle;
                     }
 
-                    CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value.GetValueOrDefault(), style, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value.GetValueOrDefault(), style, null, null, CellType.DOUBLE);
                 }
 
-                CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
             }
 
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 totalB, StyleName.TotalStyle, null, null, CellType.DOUBLE);
             // The net total is B plus C, both in reporting currency and already scaled.
             netTotal = netTotal + totalB;
@@ -1249,26 +1251,26 @@ namespace RenveFen.Logic {
             for (var j = 0; j < coys.Count; j++) {
                 var coy = coys[j];
                 netTotals[j] = netTotals[j] + totalsB[j];
-                CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), totalsB[j], StyleName.TotalStyle, null, null, CellType.DOUBLE);
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), totalsB[j], StyleName.TotalStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             var groupC = EnumerableFilter.FilterByCode(templateGroups, "DDT_C");
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), groupC.DisplayText, StyleName.SubHeadingStyle, null, null, CellType.STRING);
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), groupC.DisplayText, StyleName.SubHeadingStyle, null, null, CellType.STRING);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             for (var i = 0; i < tableC.Rows.Count; i++) {
                 var dataRow = tableC.Rows[i];
 
                 cells = new CellList();
-                CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"], null, null, null, CellType.LEFT_ALIGNED);
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"], null, null, null, CellType.LEFT_ALIGNED);
 
-                CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                     (decimal)dataRow["Total"], StyleName.InputCellStyle, null, null, CellType.DOUBLE);
 
                 totalC = totalC + (decimal)dataRow["Total"];
@@ -1276,7 +1278,7 @@ namespace RenveFen.Logic {
                 for (var j = 0; j < coys.Count; j++) {
                     var coy = coys[j];
                     if (skipCoy[coy.CompanyID]) {
-                        CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
+                        RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), "N/A",
                             StyleName.InputCellSpecialStyle, null, null, CellType.DOUBLE);
                         continue;
                     }
@@ -1288,26 +1290,26 @@ namespace RenveFen.Logic {
                     if (!value.HasValue)
                         style = StyleName.InfoOtherCellStyle;
 
-                    CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                         value.GetValueOrDefault(), style, null, null, CellType.DOUBLE);
                 }
 
-                CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
             }
 
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 totalC, StyleName.TotalStyle, null, null, CellType.DOUBLE);
             netTotal += totalC;
 
             for (var j = 0; j < coys.Count; j++) {
                 var coy = coys[j];
                 netTotals[j] = netTotals[j] + totalsC[j];
-                CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                     totalsC[j], StyleName.TotalStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             var anyError = false;
             var errors = new List<bool>();
@@ -1334,7 +1336,7 @@ namespace RenveFen.Logic {
                         data.LastTaxPeriod.TaxPeriodID,
                         cyCompany.CurrencyID,
                         reportingCurrency.CurrencyID,
-                        ref swapped).AtClosingRate(tolerance, swapped);
+                        out swapped).AtClosingRate(tolerance, swapped);
                 }
 
                 // The tolerance never falls below the base amount, even when the converted value
@@ -1363,8 +1365,8 @@ namespace RenveFen.Logic {
             cells = new CellList();
             // This uses the template item captured at sequence 12, so the template must contain
             // that item.
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), totalTemplateItem.DisplayText, null, null, null, CellType.LEFT_ALIGNED);
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), totalTemplateItem.DisplayText, null, null, null, CellType.LEFT_ALIGNED);
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 closingTotal, anyError ? StyleName.WarningCellStyle : StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
 
             var netAssets = tableNet.NewRow();
@@ -1374,7 +1376,7 @@ namespace RenveFen.Logic {
             netLiabilities["Item"] = "Companies with a net deferred tax liability";
 
             for (var j = 0; j < coys.Count; j++) {
-                CreateHelper.AddCell(cells, columns.ColumnIndex(coys[j].CompanyName),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coys[j].CompanyName),
                     recs[j], errors[j] ? StyleName.WarningCellStyle : StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
                 // A zero balance is reported with the assets. Each company lands in exactly one of
                 // the two rows, and the other row's cell stays DBNull.
@@ -1385,25 +1387,25 @@ namespace RenveFen.Logic {
             }
 
             // The closing balance goes into the row reserved during the template loop.
-            CreateHelper.AddRow(rows, totalItemRow, null, true, null, null, null, null, null, null, null, cells);
-            CreateHelper.AddRow(rows, rowIndex++, null, true);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, totalItemRow, null, true, null, null, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
             //
             // Net deferred tax asset / (liability)
             //
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Net deferred tax asset / (liability)", StyleName.SubHeadingStyle);
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Net deferred tax asset / (liability)", StyleName.SubHeadingStyle);
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 netTotal, anyError ? StyleName.WarningCellStyle : StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
 
             for (var j = 0; j < coys.Count; j++) {
                 var coy = coys[j];
-                CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                     netTotals[j], errors[j] ? StyleName.WarningCellStyle : StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
-            CreateHelper.AddRow(rows, rowIndex++, null, true);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
             var assetTotal = 0M;
             var liabilityTotal = 0M;
@@ -1427,133 +1429,133 @@ namespace RenveFen.Logic {
             // Companies with a net deferred tax asset
             //
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), netAssets["Item"], StyleName.SubHeadingStyle, null, null, CellType.LEFT_ALIGNED);
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), netAssets["Item"], StyleName.SubHeadingStyle, null, null, CellType.LEFT_ALIGNED);
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 (decimal)netAssets["Total"], StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
 
             for (var j = 0; j < coys.Count; j++) {
                 var coy = coys[j];
                 // Skipped companies show a blank here instead of "N/A".
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
                         "", StyleName.TotalStyle, null, null, CellType.DOUBLE);
                     continue;
                 }
 
                 var cellValue = netAssets[coy.CompanyName];
                 if (string.IsNullOrEmpty(cellValue.ToString()))
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
                         "", StyleName.TotalStyle, null, null, CellType.DOUBLE);
                 else
-                    CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                         (decimal)cellValue, StyleName.TotalStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             //
             // Companies with a net deferred tax liability
             //
             cells = new CellList();
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), netLiabilities["Item"], StyleName.SubHeadingStyle, null, null,
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), netLiabilities["Item"], StyleName.SubHeadingStyle, null, null,
                 CellType.LEFT_ALIGNED);
-            CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
+            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"),
                 (decimal)netLiabilities["Total"], StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
 
             for (var j = 0; j < coys.Count; j++) {
                 var coy = coys[j];
                 if (skipCoy[coy.CompanyID]) {
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
                         "", StyleName.TotalStyle, null, null, CellType.DOUBLE);
                     continue;
                 }
 
                 var cellValue = netLiabilities[coy.CompanyName];
                 if (string.IsNullOrEmpty(cellValue.ToString()))
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName),
                         "", StyleName.TotalStyle, null, null, CellType.DOUBLE);
                 else
-                    CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName),
                         (decimal)cellValue, StyleName.TotalStyle, null, null, CellType.DOUBLE);
             }
 
-            CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+            RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             //
             // Valuation allowances
             //
             if (tableCE.Rows.Count > 0) {
                 if (ddtType == DDTType.MoveBalance) {
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Valuation allowances", StyleName.SubHeadingStyle);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Valuation allowances", StyleName.SubHeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"),
                         "A valuation allowance is included in the following deferred tax items:", null, 4);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     cells = new CellList();
                     // These headings use fixed column positions 1 to 3 rather than named columns.
                     // Those are the Total column and the first two company columns.
-                    CreateHelper.AddCell<string>(cells, 1, "Opening Balance", StyleName.HeadingStyle);
-                    CreateHelper.AddCell<string>(cells, 2, "Change in allowance", StyleName.HeadingStyle);
-                    CreateHelper.AddCell<string>(cells, 3, "Closing Balance", StyleName.HeadingStyle);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, 1, "Opening Balance", StyleName.HeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, 2, "Change in allowance", StyleName.HeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, 3, "Closing Balance", StyleName.HeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     for (var i = 0; i < tableCE.Rows.Count; i++) {
                         var dataRow = tableCE.Rows[i];
 
                         cells = new CellList();
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"]);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"]);
 
                         // Empty cells are read as zero, because a row may have been created
                         // without every column being set.
                         var opening = string.IsNullOrEmpty(dataRow["Opening"].ToString()) ? 0M : (decimal)dataRow["Opening"];
                         openingBalance = openingBalance + opening;
-                        CreateHelper.AddCell(cells, 1, opening, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 1, opening, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
 
                         var change = string.IsNullOrEmpty(dataRow["Change"].ToString()) ? 0M : (decimal)dataRow["Change"];
                         changeInAllowance = changeInAllowance + change;
-                        CreateHelper.AddCell(cells, 2, change, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 2, change, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
 
                         var closing = string.IsNullOrEmpty(dataRow["Closing"].ToString()) ? 0M : (decimal)dataRow["Closing"];
                         closingBalance = closingBalance + closing;
-                        CreateHelper.AddCell(cells, 3, closing, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 3, closing, StyleName.InputCellStyle, null, null, CellType.DOUBLE);
 
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                     }
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, 1, openingBalance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
-                    CreateHelper.AddCell(cells, 2, changeInAllowance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
-                    CreateHelper.AddCell(cells, 3, closingBalance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 1, openingBalance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 2, changeInAllowance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, 3, closingBalance, StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                 }
                 else if (ddtType == DDTType.Movement) {
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Valuation allowances", StyleName.SubHeadingStyle);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), "Valuation allowances", StyleName.SubHeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Item"),
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"),
                         "A valuation allowance is included in the following deferred tax items:", null, 4);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     var totals = new List<decimal>(coys.Count);
 
                     cells = new CellList();
-                    CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Total"), "Total\nClosing Balance", StyleName.HeadingStyle);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex("Total"), "Total\nClosing Balance", StyleName.HeadingStyle);
 
                     for (var i = 0; i < coys.Count; i++) {
                         var coy = coys[i];
@@ -1567,18 +1569,18 @@ namespace RenveFen.Logic {
                             colName = string.Format("{0}\nDr / (Cr)\n{1}%", coy.CompanyName, percentageS);
                         }
 
-                        CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), colName, StyleName.HeadingStyle);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell<string>(cells, columns.ColumnIndex(coy.CompanyName), colName, StyleName.HeadingStyle);
                         totals.Add(0M);
                     }
 
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
-                    CreateHelper.AddRow(rows, rowIndex++, null, true);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true);
 
                     for (var i = 0; i < tableCE.Rows.Count; i++) {
                         var dataRow = tableCE.Rows[i];
 
                         cells = new CellList();
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"]);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), dataRow["Item"]);
 
                         // In Movement mode the Total cell of tableCE is never written while it is
                         // built, so this starts at zero and sums the company cells.
@@ -1592,28 +1594,28 @@ namespace RenveFen.Logic {
                             if (!value.HasValue)
                                 style = StyleName.InfoOtherCellStyle;
 
-                            CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value.GetValueOrDefault(), style, null, null, CellType.DOUBLE);
+                            RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), value.GetValueOrDefault(), style, null, null, CellType.DOUBLE);
 
                             totals[j] = totals[j] + value.GetValueOrDefault();
 
                             total = total + value.GetValueOrDefault();
                         }
 
-                        CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), total, StyleName.TotalStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), total, StyleName.TotalStyle, null, null, CellType.DOUBLE);
 
-                        CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                        RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                     }
 
                     cells = new CellList();
-                    CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), totals.Sum(), StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
+                    RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Total"), totals.Sum(), StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
 
                     for (var j = 0; j < coys.Count; j++) {
                         var coy = coys[j];
 
-                        CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), totals[j], StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
+                        RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex(coy.CompanyName), totals[j], StyleName.FinalTotalStyle, null, null, CellType.DOUBLE);
                     }
 
-                    CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
+                    RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, cells);
                 }
             }
 

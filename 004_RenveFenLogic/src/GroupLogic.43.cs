@@ -106,7 +106,7 @@ namespace RenveFen.Logic
             return xml.ToXML().ToString(SaveOptions.DisableFormatting);
         }
 
-#if NOT_YET_COMPILING // CreateGroupDDTXML exists nowhere: GroupLogic.34.cs's CreateStandardGroupDDTXML (listed out) builds only the Movement/MoveBalance types, while the client asks for the ValuationAllowance*/Recon* types (nothing maps one set to the other, and no code builds the Recon per item views, whose analysis rows the client opens by a CompanyID|TaxPeriodID row tag), and CreateRotatedGroupDDTXML stands only in GroupLogicExtended.cs (another program: Create*Workbook)
+#if NOT_YET_COMPILING // CreateGroupDDTXML exists nowhere: GroupLogic.34.cs's CreateStandardGroupDDTXML (built, but called by nothing) builds only the Movement/MoveBalance types, while the client asks for the ValuationAllowance*/Recon* types (nothing maps one set to the other, and no code builds the Recon per item views, whose analysis rows the client opens by a CompanyID|TaxPeriodID row tag), and CreateRotatedGroupDDTXML stands only in GroupLogicExtended.cs (another program: Create*Workbook)
         public static async Task<string> GetGroupDDTXML(IRenveFenDbContext db, int groupID,
             DateTime startDate, DateTime endDate, DDTType ddtType,
             int currentUserID, string[] roles)
