@@ -164,7 +164,6 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if NOT_YET_COMPILING // written for another model: CalcHeader.CalcHeaderID/TaxPeriodID (the model has Id/TaxPeriodId) and the DTCOpeningBalance it creates
         public static void AddCalculationItem(IRenveFenDbContext db, LockInfo lockInfo, int calculationGroupID, int calcHeaderID, string newItemDescription,
             long? newLinkedCalcItemID, long? newLinkedItemID, decimal newItemClosingRate, int percentageDecimalPlaces, decimal newItemOpeningRate)
         {
@@ -172,7 +171,7 @@ namespace RenveFen.Logic
             // calculation item in any group already had this description. Only then are the DTC
             // item and opening balance created.
             var blank = db.CalculationItem.Any(ci => ci.DisplayText == newItemDescription) == false;
-            var thisTaxPeriod = db.TaxPeriod.First(t => t.TaxPeriodID == db.CalcHeader.First(hdr => hdr.CalcHeaderID == calcHeaderID).TaxPeriodID);
+            var thisTaxPeriod = db.TaxPeriod.First(t => t.TaxPeriodID == db.CalcHeader.First(hdr => hdr.Id == calcHeaderID).TaxPeriodId);
 
             var newCalcItem = new CalculationItem();
             newCalcItem.CalculationGroupID = calculationGroupID;
@@ -228,7 +227,6 @@ namespace RenveFen.Logic
                 db.SaveChanges();
             }
         }
-#endif
 
         public static void SaveCalculationItemTemplateSequence(IRenveFenDbContext db, LockInfo lockInfo, List<int> newTemplateSequence)
         {
