@@ -11,9 +11,7 @@ using RenveFen.Framework.Model.Custom;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Framework.Model.Infrastructure;
 using RenveFen.Logic.Helpers;
-#if NOT_YET_COMPILING // Helpers/AssessableLossLimitationCalculator.cs is listed out; only the wrapped members use it
 using static RenveFen.Logic.Helpers.AssessableLossLimitationCalculator;
-#endif
 using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Logic
