@@ -1,5 +1,5 @@
-// The designer part of CommentManagerUI, joined from the older tree's copy (src/UserControls/Comments/CommentManagerUI.cs,
-// whose InitializeComponent the client class calls but does not hold).
+// The designer part of CommentManagerUI, moved here from the older tree's copy (src/UserControls/Comments/CommentManagerUI.cs):
+// the client class calls InitializeComponent but did not hold it.
 namespace RenveFen.Client.UserControls.Comments
 {
     public partial class CommentManagerUI

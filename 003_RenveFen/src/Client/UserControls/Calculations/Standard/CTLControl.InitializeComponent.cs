@@ -3,8 +3,8 @@
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	// The designer method of CTLControl. The Client class (CTLControl.cs) declares the fields and calls
-	// InitializeComponent but held no body for it; this one is taken over from the older copy of the class,
-	// CTLControl (003_RenveFen/src/UserControls/Calculations/Standard/CTLControl.7.cs), with CTL read as CTL
+	// InitializeComponent but held no body for it; this one is moved here from the older copy of the class,
+	// ITLControl (003_RenveFen/src/UserControls/Calculations/Standard/ITLControl.7.cs), with ITL read as CTL
 	// (the Client's name for it). The older copy's show-mappings button, which the Client class no longer
 	// has, is left as comments.
 	partial class CTLControl
@@ -68,8 +68,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			this.btnAccept = new System.Windows.Forms.ToolStripButton();
 			this.tssFC = new System.Windows.Forms.ToolStripSeparator();
 			this.btnFC = new RenveFen.Client.Helpers.Components.CheckedToolstripButton();
-			// (older copy: // (older copy: this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();))
-			// (older copy: // (older copy: this.btnShowMappings = new System.Windows.Forms.ToolStripButton();))
+			// (older copy: this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator();)
+			// (older copy: this.btnShowMappings = new System.Windows.Forms.ToolStripButton();)
 			this.dgvCTL = new RenveFen.Client.Helpers.GridView.OneClickEditSpanningDataGridView();
 			this.tsMain.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.dgvCTL)).BeginInit();
@@ -125,7 +125,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				this.btnAccept,
 				this.tssFC,
 				this.btnFC});
-				// (older copy: // (older copy, after btnFC: this.toolStripSeparator1, this.btnShowMappings))
+				// (older copy, after btnFC: this.toolStripSeparator1, this.btnShowMappings)
 			this.tsMain.Location = new System.Drawing.Point(0, 0);
 			this.tsMain.Name = "tsMain";
 			this.tsMain.Size = new System.Drawing.Size(1076, 25);
@@ -467,18 +467,18 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			// 
 			// toolStripSeparator1
 			// 
-			// (older copy: // (older copy: this.toolStripSeparator1.Name = "toolStripSeparator1";))
-			// (older copy: // (older copy: this.toolStripSeparator1.Size = new System.Drawing.Size(6, 25);))
+			// (older copy: this.toolStripSeparator1.Name = "toolStripSeparator1";)
+			// (older copy: this.toolStripSeparator1.Size = new System.Drawing.Size(6, 25);)
 			// 
 			// btnShowMappings
 			// 
-			// (older copy: // (older copy: this.btnShowMappings.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;))
-			// (older copy: // (older copy: this.btnShowMappings.Image = ((System.Drawing.Image)(resources.GetObject("btnShowMappings.Image")));))
-			// (older copy: // (older copy: this.btnShowMappings.ImageTransparentColor = System.Drawing.Color.Magenta;))
-			// (older copy: // (older copy: this.btnShowMappings.Name = "btnShowMappings";))
-			// (older copy: // (older copy: this.btnShowMappings.Size = new System.Drawing.Size(131, 22);))
-			// (older copy: // (older copy: this.btnShowMappings.Text = "Workbook Mappings...";))
-			// (older copy: // (older copy: this.btnShowMappings.Click += new System.EventHandler(this.btnShowMappings_Click);))
+			// (older copy: this.btnShowMappings.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;)
+			// (older copy: this.btnShowMappings.Image = ((System.Drawing.Image)(resources.GetObject("btnShowMappings.Image")));)
+			// (older copy: this.btnShowMappings.ImageTransparentColor = System.Drawing.Color.Magenta;)
+			// (older copy: this.btnShowMappings.Name = "btnShowMappings";)
+			// (older copy: this.btnShowMappings.Size = new System.Drawing.Size(131, 22);)
+			// (older copy: this.btnShowMappings.Text = "Workbook Mappings...";)
+			// (older copy: this.btnShowMappings.Click += new System.EventHandler(this.btnShowMappings_Click);)
 			// 
 			// dgvCTL
 			// 

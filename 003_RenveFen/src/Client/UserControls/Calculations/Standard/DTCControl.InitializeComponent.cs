@@ -3,7 +3,7 @@
 namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	// The designer method of DTCControl. The Client copy of the class (DTCControl.Designer.cs) declares the
-	// fields and calls InitializeComponent but held no body for it; this one is taken over from the older
+	// fields and calls InitializeComponent but held no body for it; this one is moved here from the older
 	// copy of the class (003_RenveFen/src/UserControls/Calculations/Standard/DTCControl.Designer.cs), with ITL read
 	// as CTL (the Client's name for it). Items the Client class no longer declares (the split-opening-balance
 	// and show-mappings buttons and their separators) are left as comments.
