@@ -700,7 +700,7 @@ namespace RenveFen.Logic
 
                 decimal corporateTaxRate = thisTaxPeriod.TaxRate;
 
-                // SetGroupValues/SetGroupJournalValues and their helpers are the local functions of
+                // SetGroupValues/SetGroupJournalValues and their helpers are the local functions moved here from
                 // ProcessDisBSE (CalculationLogic.27.cs, another model's copy), on this method's lists.
             // The caller's view must not be null here, because of the null-forgiving operator.
             // Only the sequence 1 line of a group takes the current tax value. Every other line in
