@@ -22,41 +22,6 @@ namespace RenveFen.CarbonX
 
             return GetTagData<T>(treeList.Selection[0]);
         }
-        /// <summary>
-        /// Returns the node's tag as T. Without searchParents, a tag of another type throws
-        /// ArgumentException instead of returning null; with it, parents are searched and null
-        /// comes back at the root.
-        /// </summary>
-        private static T GetTagData<T>(TreeListNode treeListNode, bool searchParents = false) where T : class
-        {
-            while(true)
-            {
-                var result = treeListNode.Tag as T;
-
-                if (result != null)
-                {
-                    return result;
-                }
-
-                if (!searchParents)
-                {
-                    break;
-                }
-                else
-                {
-                    if (treeListNode.ParentNode == null)
-                    {
-                        return default(T);
-                    }
-                    else
-                    {
-                        treeListNode = treeListNode.ParentNode;
-                    }
-                }
-            }
-
-            throw new ArgumentException("Tag is wrong data type.");
-        }
         private bool DoesCurrentTagDataMatchType<T>(TreeListNode treeListNode) where T : class
         {
             return treeListNode.Tag is T;

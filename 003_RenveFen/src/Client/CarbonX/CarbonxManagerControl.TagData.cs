@@ -13,7 +13,7 @@ namespace RenveFen.Client.CarbonX
         /// Returns the node's tag as T. Without searchParents, a tag of another type throws
         /// ArgumentException instead of returning null; with it, parents are searched and null
         /// comes back at the root.
-        /// (Taken over from the older copy of this class, 003_RenveFen/src/CarbonX/CarbonxManagerControl.3.cs.)
+        /// (Moved here from the older copy of this class, 003_RenveFen/src/CarbonX/CarbonxManagerControl.3.cs.)
         /// </summary>
         private static T GetTagData<T>(TreeListNode treeListNode, bool searchParents = false) where T : class
         {
