@@ -363,13 +363,13 @@ namespace RenveFen.Client.UserControls.Managers
                     // server receives the whole entry each time.
                     switch (tag.CellType)
                     {
-                        case CellType.JrnlTmpltDescription:
+                        case CellType.JournalTemplateEditorItemHeading:
                             jrnlTmplt.Description = curValue;
                             break;
-                        case CellType.JrnlTmpltDRJournal:
+                        case CellType.JournalTemplateEditorAccountDR:
                             jrnlTmplt.DRJournal = curValue;
                             break;
-                        case CellType.JrnlTmpltCRJournal:
+                        case CellType.JournalTemplateEditorAccountCR:
                             jrnlTmplt.CRJournal = curValue;
                             break;
                     }
@@ -392,13 +392,13 @@ namespace RenveFen.Client.UserControls.Managers
 
                     switch (tag.CellType)
                     {
-                        case CellType.JrnlTmpltDescription:
+                        case CellType.JournalTemplateEditorItemHeading:
                             cJrnl.Description = curValue;
                             break;
-                        case CellType.JrnlTmpltDRJournal:
+                        case CellType.JournalTemplateEditorAccountDR:
                             cJrnl.DRJournal = curValue;
                             break;
-                        case CellType.JrnlTmpltCRJournal:
+                        case CellType.JournalTemplateEditorAccountCR:
                             cJrnl.CRJournal = curValue;
                             break;
                     }
