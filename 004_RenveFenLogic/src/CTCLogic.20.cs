@@ -115,7 +115,7 @@ namespace RenveFen.Logic
                 // The state change goes through LogChange so that it is recorded against the user
                 // and the transaction.
                 LogLogic.LogChange<CalcHeader>(db.TransactionID, ch.Id, lockInfo.UserID, ch, (CalcHeader x) => {
-                    x.CalculationState = newState;
+                    x.CalculationStateId = newState.CalculationStateID;
                 });
 
                 string ret = string.Empty;
@@ -149,7 +149,7 @@ namespace RenveFen.Logic
                 CalculationState newState = DatabaseSelector.SelectCalculationStateByName(db, "Approval Requested");
 
                 LogLogic.LogChange<CalcHeader>(db.TransactionID, ch.Id, lockInfo.UserID, ch, (CalcHeader x) => {
-                    x.CalculationState = newState;
+                    x.CalculationStateId = newState.CalculationStateID;
                 });
 
                 string ret = string.Empty;
