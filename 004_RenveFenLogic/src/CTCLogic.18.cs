@@ -88,6 +88,8 @@ namespace RenveFen.Logic
                 var calcHeader = await db.SelectCalcHeader(calcHeaderID);
                 var newState = db.SelectCalculationStateByName("Reviewed");
                 LogLogic.LogChange(db.TransactionID, calcHeader.Id, lockInfo.UserID, calcHeader, x => x.CalculationStateId = newState.CalculationStateID);
+                // Saved before the notices, as in Reject; without review tasks nothing below saves it.
+                await db.SaveChangesAsync();
                 var user = db.User.FilterItem(lockInfo.UserID);
 
                 var taskHeaders = db.SelectTaskHeadersSubmittedForReviewByCalculation(calcHeaderID);

@@ -117,6 +117,9 @@ namespace RenveFen.Logic
                 LogLogic.LogChange<CalcHeader>(db.TransactionID, ch.Id, lockInfo.UserID, ch, (CalcHeader x) => {
                     x.CalculationStateId = newState.CalculationStateID;
                 });
+                // The state change is saved before any message is sent, as Reject does; without a
+                // task or message nothing below saves it.
+                await db.SaveChangesAsync();
 
                 string ret = string.Empty;
 
@@ -151,6 +154,9 @@ namespace RenveFen.Logic
                 LogLogic.LogChange<CalcHeader>(db.TransactionID, ch.Id, lockInfo.UserID, ch, (CalcHeader x) => {
                     x.CalculationStateId = newState.CalculationStateID;
                 });
+                // The state change is saved before any message is sent, as Reject does; without a
+                // task or message nothing below saves it.
+                await db.SaveChangesAsync();
 
                 string ret = string.Empty;
 
