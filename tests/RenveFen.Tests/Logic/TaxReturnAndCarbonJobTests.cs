@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using RenveFen.Data;
+using RenveFen.Data.DTO.CarbonX;
+using RenveFen.Framework.Model;
+using RenveFen.Framework.Model.Entities;
+using RenveFen.Logic;
+using RenveFen.Logic.CarbonX;
+using Xunit;
+using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
+
+namespace RenveFen.Tests.Logic
+{
+    public class TaxReturnAndCarbonJobTests
+    {
+        // Job 55 (tax return DT mapping, TRDTC/MapItems): each chosen TR CT item is mapped to the chosen TR DT item at 100%, and the once-off lock is released.
+        [Fact]
+        public async Task TrDtMappingMapsEachChosenCtItemToTheDtItemInFull()
+        {
+            var db = new FakeRenveFenDbContext();
+
+            await TRDTCLogic.MapItems(db, 8, 5, new List<MapInfo> { new MapInfo { ID = 11 }, new MapInfo { ID = 12 } }, RouteJobTests.Editor("TR"));
+
+            Assert.Equal(new[] { "5>11 100/100", "5>12 100/100" },
+                db.TRDTCMapping.OrderBy(m => m.TRCTCItemID).Select(m => $"{m.TRDTCItemID}>{m.TRCTCItemID} {m.Percentages1:0}/{m.Percentages2:0}"));
+            Assert.Empty(db.Lock);
+        }
+
+        // Job 56 (CarbonX manager, CarbonXYear/DeleteItem -> TaxYearService.DeleteItemAsync): a year whose company years hold periods is refused; another is deleted with its company and device year rows.
+        [Fact]
+        public async Task CarbonTaxYearWithPeriodsIsKeptAndOneWithoutIsDeletedWithItsRows()
+        {
+            var db = new FakeRenveFenDbContext();
+            var withPeriods = new carbonx_CompanyYear { Id = 1, YearId = 1, carbonx_Period = new List<carbonx_Period> { new carbonx_Period { Id = 1 } } };
+            var empty = new carbonx_CompanyYear { Id = 2, YearId = 2, carbonx_Period = new List<carbonx_Period>() };
+            var values = new carbonx_DeviceYearValues { Id = 3, YearId = 2 };
+            db.carbonx_CompanyYear.Add(withPeriods);
+            db.carbonx_CompanyYear.Add(empty);
+            db.carbonx_DeviceYearValues.Add(values);
+            db.carbonx_Year.Add(new carbonx_Year { Id = 1, carbonx_CompanyYear = new List<carbonx_CompanyYear> { withPeriods }, carbonx_DeviceYearValues = new List<carbonx_DeviceYearValues>() });
+            db.carbonx_Year.Add(new carbonx_Year { Id = 2, carbonx_CompanyYear = new List<carbonx_CompanyYear> { empty }, carbonx_DeviceYearValues = new List<carbonx_DeviceYearValues> { values } });
+            var years = new TaxYearService(db, null, null);
+
+            Assert.Equal(DeleteObjectResult.ForeignKeyConstraint, await years.DeleteItemAsync(new YearDto { Id = 1 }));
+            Assert.Equal(DeleteObjectResult.Deleted, await years.DeleteItemAsync(new YearDto { Id = 2 }));
+
+            Assert.Equal(1, db.carbonx_Year.Single().Id);
+            Assert.Same(withPeriods, db.carbonx_CompanyYear.Single());
+            Assert.Empty(db.carbonx_DeviceYearValues);
+        }
+
+        // Job 57 (CarbonX tax period unmap, Workbook/DeleteMapping): the mapping of the chosen cell is deleted, other mappings stay, and the once-off lock is released.
+        [Fact]
+        public async Task CarbonTaxUnmapDeletesOnlyTheChosenMapping()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 1, CalculationType = "TP", CalculationID = 30, ItemID = 6 });
+            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 2, CalculationType = "TP", CalculationID = 30, ItemID = 7 });
+
+            await WorkbookLogic.DeleteMapping(db, 2, RouteJobTests.Editor("TP"));
+
+            Assert.Equal(1, db.WorksheetMapping.Single().WorksheetMappingID);
+            Assert.Empty(db.Lock);
+        }
+    }
+}
