@@ -33,8 +33,9 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
-        // Job 40 (RTC, Workbook/DeleteMapping): the RTC grid's unmap posts the mapping's key (the built RTC/ routes read
-        // its calculation group or type through db.Database.SqlQuery); that mapping is removed, the item's others stay.
+        // Jobs 40 and 57 (RTC, CarbonX tax period; Workbook/DeleteMapping): the grid's unmap posts the mapping's key (the
+        // built RTC/ routes read their calculation group or type through db.Database.SqlQuery); that mapping is removed,
+        // the item's others stay.
         [Fact]
         public async Task RtcUnmapRemovesOnlyThePostedMapping()
         {

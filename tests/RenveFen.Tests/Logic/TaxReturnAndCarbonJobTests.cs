@@ -8,7 +8,6 @@ using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using RenveFen.Logic.CarbonX;
 using Xunit;
-using WorksheetMapping = RenveFen.Framework.Model.Entities.WorksheetMapping;
 
 namespace RenveFen.Tests.Logic
 {
@@ -48,20 +47,6 @@ namespace RenveFen.Tests.Logic
             Assert.Equal(1, db.carbonx_Year.Single().Id);
             Assert.Same(withPeriods, db.carbonx_CompanyYear.Single());
             Assert.Empty(db.carbonx_DeviceYearValues);
-        }
-
-        // Job 57 (CarbonX tax period unmap, Workbook/DeleteMapping): the mapping of the chosen cell is deleted, other mappings stay, and the once-off lock is released.
-        [Fact]
-        public async Task CarbonTaxUnmapDeletesOnlyTheChosenMapping()
-        {
-            var db = new FakeRenveFenDbContext();
-            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 1, CalculationType = "TP", CalculationID = 30, ItemID = 6 });
-            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 2, CalculationType = "TP", CalculationID = 30, ItemID = 7 });
-
-            await WorkbookLogic.DeleteMapping(db, 2, RouteJobTests.Editor("TP"));
-
-            Assert.Equal(1, db.WorksheetMapping.Single().WorksheetMappingID);
-            Assert.Empty(db.Lock);
         }
     }
 }
