@@ -135,6 +135,7 @@ namespace RenveFen.Logic
                     obj.Sequence = sequence.Value;
                     obj.CalcDocument = newDocument;
                 });
+                await db.SaveChangesAsync();
 
 
             }
@@ -180,6 +181,7 @@ namespace RenveFen.Logic
                     obj.CalculationItemID = calculationItemID;
                     obj.CalcDocumentId = calcDocumentID;
                 });
+                await db.SaveChangesAsync();
             }
             finally
             {

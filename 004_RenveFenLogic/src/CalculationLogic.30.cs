@@ -84,6 +84,7 @@ namespace RenveFen.Logic
                         rci.DateCreated = DateTime.Now;
                     }
                 );
+                await db.SaveChangesAsync();
             }
             finally
             {

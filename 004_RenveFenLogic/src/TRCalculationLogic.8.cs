@@ -162,6 +162,7 @@ namespace RenveFen.Logic
                                 newTRItem.CreatedByUserID = lockInfo.UserID;
 
                             });
+                await db.SaveChangesAsync();
             }
             finally
             {
@@ -208,6 +209,7 @@ namespace RenveFen.Logic
                                 newTRItem.CreatedByUserID = lockInfo.UserID;
 
                             });
+                await db.SaveChangesAsync();
             }
             finally
             {
@@ -252,6 +254,7 @@ namespace RenveFen.Logic
                                 newComment.CreatedByUserID = lockInfo.UserID;
                                 newComment.Comment = comment;
                             });
+                await db.SaveChangesAsync();
             }
             finally
             {

@@ -26,6 +26,8 @@ namespace RenveFen.Logic
 				// An empty list adds no mappings but still takes and releases the lock.
 				foreach (MapInfo mapInfo in trCTItems)
 					AddDTMappingPassthrough(db, trYearID, trDTItemID, mapInfo.ID, lockInfo);
+
+				await db.SaveChangesAsync();
 			}
 			finally
 			{

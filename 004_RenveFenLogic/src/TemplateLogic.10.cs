@@ -111,6 +111,7 @@ namespace RenveFen.Logic
                 RenveFen.Framework.Model.ModifyHelper.DeleteCalculationGroupsByCompany(db, companyID);
                 RenveFen.Framework.Model.ModifyHelper.DeleteCalculationTemplatesByCompany(db, companyID);
                 RenveFen.Framework.Model.ModifyHelper.DeleteCompanyJournalsByCompany(db, companyID);
+                await db.SaveChangesAsync();
             }
             finally
             {
