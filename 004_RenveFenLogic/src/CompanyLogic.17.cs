@@ -105,6 +105,7 @@ namespace RenveFen.Logic {
 
                     c.ChangeHI = lastHI == null ? false : !lastHI.ChangeHI;
                 });
+                await db.SaveChangesAsync();
 
                 // Later data is recalculated from the effective date only after the new entry is
                 // recorded.

@@ -156,6 +156,7 @@ namespace RenveFen.Logic
                             // passes a stale Sequence overwrites the current order.
                             so.DateModified = DateTime.Now;
                         });
+                    await db.SaveChangesAsync().ConfigureAwait(false);
                 }
                 finally
                 {

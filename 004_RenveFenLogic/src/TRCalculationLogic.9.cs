@@ -93,6 +93,7 @@ namespace RenveFen.Logic
                         rci.Sequence = sequence;
                         rci.Comment = comment;
                     });
+                await db.SaveChangesAsync();
             }
             finally
             {

@@ -61,8 +61,7 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
-        /// Performs no lock check and never calls SaveChanges; the caller must save for the
-        /// removals to persist.
+        /// Performs no lock check; the removals are saved before it returns.
         /// </summary>
         public static async Task DeleteAttachment_New(IRenveFenDbContext db, string worksheetAttachmentId, int workbookId)
         {
@@ -85,6 +84,7 @@ namespace RenveFen.Logic
                 }
 
             }
+            await db.SaveChangesAsync();
             logTraceLeave(stopwatch);
         }
 
