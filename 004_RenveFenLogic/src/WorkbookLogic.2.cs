@@ -503,6 +503,7 @@ namespace RenveFen.Logic
             try
             {
                 var worksheetAttachment = db.WorksheetAttachment.Create();
+                db.WorksheetAttachment.Add(worksheetAttachment);
                 LogLogic.LogChange(db.TransactionID, worksheetAttachment.WorksheetAttachmentID, lockInfo.UserID, worksheetAttachment, w =>
                 {
                     w.CalculationType = calculationType;

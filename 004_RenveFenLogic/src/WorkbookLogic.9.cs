@@ -103,6 +103,8 @@ namespace RenveFen.Logic
                     }
 
                     var result = AddWorksheetAttachmentPassthrough(db, calculationType, calculationID, cellName, fileName, sequence, file, lockInfo);
+                    // Saved so the new row has the ID returned below.
+                    await db.SaveChangesAsync();
 
                     worksheetAttachmentID = result.WorksheetAttachmentID;
                 }

@@ -35,5 +35,24 @@ namespace RenveFen.Tests.Logic
             var issue = Assert.Single(result.MergeIssues);
             Assert.Equal("A1 0,1 0", issue.Key + " " + string.Join(",", issue.OriginalRows) + " " + string.Join(",", issue.NewRows));
         }
+
+        // Job 52 (attachments, Workbook/AddAttachment): a file attached to a cell that already has an attachment name is
+        // stored for the calculation under that name, after the name's last attachment, with the file's bytes.
+        [Fact]
+        public async Task AttachmentIsStoredAfterTheCellsLastOne()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.WorksheetAttachment.Add(new WorksheetAttachment { WorksheetAttachmentID = 1, CalculationType = "TP", CalculationID = 10, DefinedName = "_____ATTACH_____B2", Sequence = 2, FileName = "old.pdf" });
+            var workbook = new DevExpress.Spreadsheet.Workbook();
+            workbook.Worksheets.Add("Data");
+            workbook.DefinedNames.Add("_____ATTACH_____B2", "=Data!B2");
+            RouteJobTests.CacheWorkbook(db, "TP", 10, 1, workbook);
+
+            await WorkbookLogic.AddAttachment(db, "TP", 10, "Data!B2", "new.pdf", "_____ATTACH_____B2", new[] { System.Convert.ToBase64String(new byte[] { 7, 8 }) }, RouteJobTests.Editor("TP"));
+
+            var added = db.WorksheetAttachment.Single(a => a.FileName == "new.pdf");
+            Assert.Equal(("TP", 10, "_____ATTACH_____B2", 3), (added.CalculationType, added.CalculationID, added.DefinedName, added.Sequence));
+            Assert.Equal(new byte[] { 7, 8 }, added.Attachment);
+        }
     }
 }
