@@ -60,8 +60,10 @@ namespace RenveFen.Logic
                         }
                     }
 
-                    // The tax calculation runs before the journal, and the journal uses the tax
-                    // period read from the header above.
+                    // The changed rate is saved first, as SetFixedRebate does, because the tax
+                    // calculation runs in the database. The tax calculation runs before the
+                    // journal, and the journal uses the tax period read from the header above.
+                    await db.SaveChangesAsync();
                     await CalculationLogic.CalculateCTC(db, calcHeaderID, lockInfo);
                     await CalculationLogic.CalculateJournal(db, taxPeriodID, lockInfo);
                 }
