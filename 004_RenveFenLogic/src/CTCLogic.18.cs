@@ -130,17 +130,18 @@ namespace RenveFen.Logic
                         };
                         await MessageLogic.SendMessage(db, taskHeader.TaskHeaderID, nagMsg, null, lockInfo);
                     }
+                }
 
-                    if (usersWithNoOrFaultyEmailAddresses.Count > 0)
+                // Thrown once every task has had its message, naming all users gathered above.
+                if (usersWithNoOrFaultyEmailAddresses.Count > 0)
+                {
+                    var usersFullname = new List<String>();
+                    foreach (var user2 in usersWithNoOrFaultyEmailAddresses)
                     {
-                        var usersFullname = new List<String>();
-                        foreach (var user2 in usersWithNoOrFaultyEmailAddresses)
-                        {
-                            var userFullName = user2.FullName;
-                            usersFullname.Add(userFullName);
-                        }
-                        throw new Exception("The following users will not get emails because they do not have an email address in the system: " + string.Join(", ", usersFullname));
+                        var userFullName = user2.FullName;
+                        usersFullname.Add(userFullName);
                     }
+                    throw new Exception("The following users will not get emails because they do not have an email address in the system: " + string.Join(", ", usersFullname));
                 }
             }
             finally
