@@ -397,7 +397,7 @@ namespace RenveFen.Client.UserControls.Managers
                     Row currentRow = dgvER.Rows[e.RowIndex].Tag as Row;
 
                     // Only decimal cells post an update. Other edits just cause a reload.
-                    if (currentCellTag.CellType == CellType.DecimalNumber)
+                    if (currentCellTag.CellType == CellType.NumberType)
                     {
                         ERItem ERI = null;
                         if (currentRow.LocalData.ContainsKey("ERItem"))
@@ -481,7 +481,7 @@ namespace RenveFen.Client.UserControls.Managers
             {
                 CellTag cellTag = (CellTag)dgvER.CurrentCell.Tag;
                 if (cellTag != null)
-                    if (cellTag.CellType == CellType.DecimalNumber)
+                    if (cellTag.CellType == CellType.NumberType)
                         if (!decimal.TryParse(e.FormattedValue.ToString(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out _))
                             e.Cancel = false;
             }

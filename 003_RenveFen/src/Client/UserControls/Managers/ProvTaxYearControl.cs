@@ -655,7 +655,7 @@ namespace RenveFen.Client.UserControls.Managers
                             CellTag cellTag = (CellTag)cell.Tag;
                             // A year-level row carries both a Start and an End cell. Which date is
                             // set depends on the column name, not on the cell type.
-                            if (cellTag.CellType == CellType.PROV_TAX_YEAR_START_DATE)
+                            if (cellTag.CellType == CellType.DateTimeStamp)
                             {
                                 // Every year-level row carries the year ID. The last tagged row
                                 // read wins, so all of them must agree.
@@ -671,7 +671,7 @@ namespace RenveFen.Client.UserControls.Managers
                                     provTaxYear.IsDateModified = true;
                                 }
                             }
-                            else if (cellTag.CellType == CellType.PROV_TAX_YEAR_NUMBER_OF_PAYMENTS)
+                            else if (cellTag.CellType == CellType.ProvTaxPeriodNumberOfPeriods)
                             {
                                 provTaxYear.ID = (int)cellTag.ItemID.Value;
                                 if (dgvProv.Columns[cell.ColumnIndex].Name == "Start")
@@ -679,7 +679,7 @@ namespace RenveFen.Client.UserControls.Managers
                                     provTaxYear.NumberOfPayments = Convert.ToInt32(cell.Value);
                                 }
                             }
-                            else if (cellTag.CellType == CellType.PROV_TAX_YEAR_USE_CURRENT_YEAR)
+                            else if (cellTag.CellType == CellType.ProvTaxPeriodUseCurrentYear)
                             {
                                 provTaxYear.ID = (int)cellTag.ItemID.Value;
                                 if (dgvProv.Columns[cell.ColumnIndex].Name == "Start")
@@ -687,7 +687,7 @@ namespace RenveFen.Client.UserControls.Managers
                                     provTaxYear.UseCurrentYear = Convert.ToBoolean(cell.Value);
                                 }
                             }
-                            else if (cellTag.CellType == CellType.PROV_TAX_YEAR_PERIOD_DATE)
+                            else if (cellTag.CellType == CellType.ProvTaxPeriod)
                             {
                                 switch (dgvProv.Columns[cell.ColumnIndex].Name)
                                 {

@@ -527,7 +527,7 @@ namespace RenveFen.Client.UserControls.Managers
                         if (cell.Tag != null)
                         {
                             CellTag tag = (CellTag)cell.Tag;
-                            if (tag.CellType == CellType.TRYearDescription)
+                            if (tag.CellType == CellType.Text)
                             {
                                 tmpTRYear.ID = (int)tag.ItemID.Value;
                                 // The description spans columns, so only the cell in the "Start"
@@ -536,7 +536,7 @@ namespace RenveFen.Client.UserControls.Managers
                                 if (dgvTR.Columns[cell.ColumnIndex].Name == "Start")
                                     tmpTRYear.Description = ((string)cell.Value ?? string.Empty).Trim();
                             }
-                            if (tag.CellType == CellType.TRYearDates)
+                            if (tag.CellType == CellType.Date)
                             {
                                 tmpTRYear.ID = (int)tag.ItemID.Value;
                                 switch (dgvTR.Columns[cell.ColumnIndex].Name)

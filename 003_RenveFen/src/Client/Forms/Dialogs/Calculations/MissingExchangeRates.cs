@@ -205,17 +205,17 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             try
             {
                 var tag = (CellTag)dgvER.CurrentCell.Tag;
-                if (tag.CellType == CellType.OpeningExchangeRate)
+                if (tag.CellType == CellType.PercentageEditor)
                 {
                     li = Utils.CreateLockInfo(Guid.Empty, "ExchangeRate", tag.ItemID.Value, "MExRt");
                     Utils.ServerPostCall<string>("Manager/SwapOpeningCurrencies", new Dictionary<string, object> { { "ERItemID", tag.ItemID.Value }, { "LockInfo", li }});
                 }
-                else if (tag.CellType == CellType.AverageExchangeRate)
+                else if (tag.CellType == CellType.NumericEditor)
                 {
                     li = Utils.CreateLockInfo(Guid.Empty, "ExchangeRate", tag.ItemID.Value, "MExRt");
                     Utils.ServerPostCall<string>("Manager/SwapAverageCurrencies", new Dictionary<string, object> { { "ERItemID", tag.ItemID.Value }, { "LockInfo", li }});
                 }
-                else if (tag.CellType == CellType.ClosingExchangeRate)
+                else if (tag.CellType == CellType.CurrencyEditor)
                 {
                     li = Utils.CreateLockInfo(Guid.Empty, "ExchangeRate", tag.ItemID.Value, "MExRt");
                     Utils.ServerPostCall<string>("Manager/SwapClosingCurrencies", new Dictionary<string, object> { { "ERItemID", tag.ItemID.Value }, { "LockInfo", li }});
@@ -246,7 +246,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     var tag = (CellTag)c.Tag;
                     if (tag == null) continue;
 
-                    if (tag.CellType == CellType.OpeningExchangeRate)
+                    if (tag.CellType == CellType.PercentageEditor)
                     {
                         // A cell that does not parse shows a message but does not stop the save,
                         // so the remaining valid rates are still sent. A null cell value throws
@@ -262,7 +262,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                             XtraMessageBox.Show("RenveFen was not able to recognise the format of the number entered.  Please check your entry and potentially your regional settings.");
                         }
                     }
-                    else if (tag.CellType == CellType.AverageExchangeRate)
+                    else if (tag.CellType == CellType.NumericEditor)
                     {
                         if (c.Value.ToString().CompleteTryParse(out decimal? n2))
                         {
@@ -273,7 +273,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                             XtraMessageBox.Show("RenveFen was not able to recognise the format of the number entered.  Please check your entry and potentially your regional settings.");
                         }
                     }
-                    else if (tag.CellType == CellType.ClosingExchangeRate)
+                    else if (tag.CellType == CellType.CurrencyEditor)
                     {
                         if (c.Value.ToString().CompleteTryParse(out decimal? n3))
                         {
@@ -349,7 +349,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     if (tag.ItemID.HasValue)
                     {
                         // Swap applies only to rate cells that belong to a stored item.
-                        if (tag.CellType == CellType.OpeningExchangeRate || tag.CellType == CellType.AverageExchangeRate || tag.CellType == CellType.ClosingExchangeRate)
+                        if (tag.CellType == CellType.PercentageEditor || tag.CellType == CellType.NumericEditor || tag.CellType == CellType.CurrencyEditor)
                         {
                             btnSwap.Enabled = true;
                         }

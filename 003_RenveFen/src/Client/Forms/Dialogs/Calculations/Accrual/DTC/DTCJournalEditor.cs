@@ -658,7 +658,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                             // must carry a CellTag, or this throws and the catch below reloads the
                             // grid.
                             CellTag ct = (CellTag)dgvJournal.CurrentCell.Tag;
-                            if (ct.CellType == CellType.Description)
+                            if (ct.CellType == CellType.Text || ct.CellType == CellType.Memo_StyleTextbox || ct.CellType == CellType.EditableText)
                             {
                                 Utils.ServerPostCall<string>(DescriptionUpdateRoute, new Dictionary<string, object>
                                        {
@@ -669,7 +669,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                                 Modified = true;
                                 Program.DoRefresh(Identity);
                             }
-                            else if (ct.CellType == CellType.CreditRetainAmt)
+                            else if (ct.CellType == CellType.MultiLineDropDown || ct.CellType == CellType.CR_StyleTextbox || ct.CellType == CellType.LookupRef)
                             {
                                 Utils.ServerPostCall<string>(CRJournalUpdateRoute, new Dictionary<string, object>
                                        {

@@ -601,7 +601,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                         DataGridViewCell dgvcCell = dgvStatus.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
                         //Check for spanning datagridview
-                        if (((CellTag)dgvcCell.Tag).CellType == CellType.Spanning)
+                        if (((CellTag)dgvcCell.Tag).CellType == CellType.Edit)
                         {
                             if (ThisCalculation.NewJNMethodValid)
                             {

@@ -321,7 +321,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
                     DataGridViewCell cell = dgvRate.Rows[e.RowIndex].Cells[e.ColumnIndex];
                     // This assumes every cell Tag is a CellTag. Any other Tag throws, which ends
                     // in the catch below and triggers a reload.
-                    if (((CellTag)cell.Tag).CellType == CellType.PercentElement)
+                    if (((CellTag)cell.Tag).CellType == CellType.Input)
                     {
                         string colName = dgvRate.Columns[cell.ColumnIndex].Name; // cell name
                         // Only the opening or closing rate column changes newRate, and the cell

@@ -330,7 +330,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
 
                     Cell = dgvStatus.Rows[e.RowIndex].Cells[e.ColumnIndex];
 
-                    if (((CellTag)Cell.Tag).CellType == CellType.CBBool) {
+                    if (((CellTag)Cell.Tag).CellType == CellType.TRCicTextEntryItemValue) {
                         switch (dgvStatus.Columns[Cell.ColumnIndex].Name) {
                             case "OpeningCA":
                                 // Cell values are cast straight to decimal, so a non-decimal value
