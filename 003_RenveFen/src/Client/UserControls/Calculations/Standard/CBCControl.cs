@@ -571,9 +571,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             CellType tp = tag.CellType;
             // The test relies on the enum member name. Any CellType whose name starts with "CBC"
-            // counts as an input cell, except CBCNote, which is edited but never mapped. The
+            // counts as an input cell, except CBCNoteMultiline, which is edited but never mapped. The
             // prefix check is ordinal, so it is case-sensitive.
-            if (!tp.ToString().StartsWith("CBC", StringComparison.Ordinal) || tag.CellType == CellType.CBCNote)
+            if (!tp.ToString().StartsWith("CBC", StringComparison.Ordinal) || tag.CellType == CellType.CBCNoteMultiline)
             {
                 return false;
             }
@@ -1391,14 +1391,14 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                         switch (tag.CellType)
                         {
-                            case CellType.CBCDecimal:
-                            case CellType.CBCLC:
-                            case CellType.CBCFC:
-                            case CellType.CBCFinal:
-                            case CellType.CBCPercent:
-                            case CellType.CBCPercentBT:
-                            case CellType.CBCReadOnly2Dec:
-                            case CellType.CBCRoyalty:
+                            case CellType.CBCUnrelatedParty:
+                            case CellType.CBCRelatedParty:
+                            case CellType.CBCProfitBeforeTax:
+                            case CellType.CBCIncomeTaxPaid:
+                            case CellType.CBCIncomeTaxAccrued:
+                            case CellType.CBCStatedCapital:
+                            case CellType.CBCAccumulatedEarnings:
+                            case CellType.CBCTangibleAssets:
                                 {
                                     // The cell must hold a boxed decimal for these types. Any
                                     // other runtime type makes the cast throw, which the catch
@@ -1423,7 +1423,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                             // Whole-number cells must hold a boxed int, so a decimal value here
                             // would fail the cast.
-                            case CellType.CBCUInt:
+                            case CellType.CBCNumberOfEmployees:
                                 {
                                     int val2 = (int)cell.Value;
                                     string fname = "Update" + column.Name;
@@ -1441,7 +1441,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                             // Notes are saved against the note's own ID, not the tax period. A
                             // null ItemID is sent as 0.
-                            case CellType.CBCNote:
+                            case CellType.CBCNoteMultiline:
                                 {
                                     string val2 = (string)cell.Value;
 

@@ -211,7 +211,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                             // Only the NetIncome cell of the item is selected; the first match
                             // ends the search, and EndRedraw still runs in the finally block.
-                            if ((tag != null) && (tag.CellType == CellType.NetIncome) && (tag.ItemID == itemId))
+                            if ((tag != null) && (tag.CellType == CellType.UserInputted) && (tag.ItemID == itemId))
                             {
                                 cell.Selected = true;
                                 dgvCTC.CurrentCell = cell;
@@ -248,7 +248,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             var cell = dgcHTE.Rows[row].Cells[column];
                             var tag = cell?.Tag as CellTag;
 
-                            if ((tag != null) && (tag.CellType == CellType.NetIncome) && (tag.ItemID == itemId))
+                            if ((tag != null) && (tag.CellType == CellType.UserInputted) && (tag.ItemID == itemId))
                             {
                                 cell.Selected = true;
                                 dgcHTE.CurrentCell = cell;

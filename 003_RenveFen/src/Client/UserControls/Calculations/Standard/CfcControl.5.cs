@@ -53,11 +53,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             var cellTag = (CellTag)currentCell.Tag;
 
-            // Cells with no tag, and cells that are not of type Map, cannot be mapped. The menu
+            // Cells with no tag, and cells that are not of type UserInputted, cannot be mapped. The menu
             // stays fully disabled for them.
             if (cellTag == null) return;
 
-            if (cellTag.CellType != CellType.Map) return;
+            if (cellTag.CellType != CellType.UserInputted) return;
             
             var row = (targetDataGridView.Rows[currentCell.RowIndex].Tag as Row);
 
@@ -431,7 +431,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var cellTag = (CellTag)theDataGridView.CurrentCell.Tag;
 
-                if (cellTag != null && cellTag.CellType == CellType.Map)
+                if (cellTag != null && cellTag.CellType == CellType.UserInputted)
                 {
                     var cellRow = (theDataGridView.Rows[theDataGridView.CurrentCell.RowIndex].Tag as RenveFen.Data.Grid.Row);
 

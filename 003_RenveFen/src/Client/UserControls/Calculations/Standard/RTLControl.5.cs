@@ -87,7 +87,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 // treated as untagged.
                 CellTag cellTag = (CellTag)thisCell.Tag;
 
-                if ((cellTag != null) && (cellTag.CellType == CellType.Autocalc))
+                if ((cellTag != null) && (cellTag.CellType == CellType.Value))
                 {
                     RenveFen.Data.Grid.Row thisRow = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     // Cells in the RTL_K calculation group are never offered for mapping.
@@ -348,7 +348,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 DataGridViewCell thisCell = dgvRTL.CurrentCell;
                 CellTag cellTag = (CellTag)thisCell.Tag;
 
-                if (cellTag?.CellType == CellType.Autocalc)
+                if (cellTag?.CellType == CellType.Value)
                 {
                     RenveFen.Data.Grid.Row row = dgvRTL.Rows[thisCell.RowIndex].Tag as RenveFen.Data.Grid.Row;
                     long ItemID = cellTag.ItemID ?? 0;

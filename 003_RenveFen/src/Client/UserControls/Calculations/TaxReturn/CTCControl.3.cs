@@ -387,7 +387,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                 // Only item input cells can match. A tag of another type gives null here and would
                 // throw on CellType.
                 var t = cel.Tag as CellTag;
-                if (t.CellType == CellType.ItemInput)
+                if (t.CellType == CellType.EditableOnline)
                 {
                   if (t.ItemID == itemID)
                   {

@@ -284,7 +284,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                 DataGridViewCell cell = dgvCTC.CurrentCell;
                 var tag = (CellTag)cell?.Tag;
 
-                if (tag != null && tag.CellType == CellType.Mapping)
+                if (tag != null && tag.CellType == CellType.EditableOnline)
                 {
                     //	enable mapping?
 

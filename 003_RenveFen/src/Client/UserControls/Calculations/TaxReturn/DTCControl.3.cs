@@ -327,7 +327,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                                 // type makes tag null and the next line throws.
                                 CellTag tag = cell.Tag as CellTag;
 
-                                if (tag.CellType == CellType.Calc)
+                                if (tag.CellType == CellType.Data)
                                 {
                                     if (tag.ItemID == itemID)
                                     {
