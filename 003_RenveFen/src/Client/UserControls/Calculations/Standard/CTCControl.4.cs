@@ -502,7 +502,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                 // This assumes every non-null tag is a CellTag. Any other tag type
                                 // gives null here and throws on the next line.
                                 var tag = cell.Tag as CellTag;
-                                if (tag.CellType == CellType.DataEntry)
+                                if (tag.CellType == CellType.Amount)
                                 {
                                     var itemRow = tag.ItemID;
                                     if (itemRow == itemID)

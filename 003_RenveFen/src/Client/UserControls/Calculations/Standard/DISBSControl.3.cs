@@ -275,7 +275,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                     // Only the value cell in the ThisYear column for the item is
                                     // selected; if no cell matches, nothing ends up selected
                                     // because all selections were cleared above.
-                                    if ((tag.CellType == CellType.ValueCell) && (tag.ItemID == itemID) && (dgvDISBS.Columns[columnIndex].Name == "ThisYear"))
+                                    if ((tag.CellType == CellType.SheetCell) && (tag.ItemID == itemID) && (dgvDISBS.Columns[columnIndex].Name == "ThisYear"))
                                     {
                                         cell.Selected = true;
                                         dgvDISBS.CurrentCell = cell;

@@ -391,7 +391,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         // If a tag is not a CellTag, the cast gives null and the next line throws.
                         CellTag ct = pCell.Tag as CellTag;
 
-                        if (ct.CellType != CellType.DTXCalcCell) continue;
+                        if (ct.CellType != CellType.Formula) continue;
 
                         if (ct.ItemID != itemID) continue;
                         DataGridViewColumn col = dgvDTC.Columns[j];

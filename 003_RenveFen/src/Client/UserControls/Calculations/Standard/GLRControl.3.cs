@@ -251,7 +251,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                     // other type would give null here and fail on the next line.
                                     CellTag thisCellTag = thisCell.Tag as CellTag;
 
-                                    if (thisCellTag.CellType == CellType.AcctValue)
+                                    if (thisCellTag.CellType == CellType.Currency)
                                     {
                                         if (thisCellTag.ItemID == itemID)
                                         {

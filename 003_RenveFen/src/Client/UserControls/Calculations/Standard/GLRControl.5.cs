@@ -205,7 +205,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 var cell = dgvGLR.CurrentCell;
 
                 var cellTag = (CellTag)cell.Tag;
-                if (cellTag == null || cellTag.CellType != CellType.ItemAttribute)
+                if (cellTag == null || cellTag.CellType != CellType.Currency)
                     return;
 
                 var row = dgvGLR.CurrentRow.Tag as Row;
