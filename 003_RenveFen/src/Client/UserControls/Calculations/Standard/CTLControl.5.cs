@@ -157,7 +157,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 var rowTag = row.Tag as Row;
                 // The direct cast means a non-CellTag tag would throw here, outside any try block;
                 // a null tag simply skips the mapping options.
-                if (cellTag != null && cellTag.CellType == CellType.Input)
+                if (cellTag != null && cellTag.CellType == CellType.Locked)
                 {
                     // no mapping options for the CTL_K group
                     if (rowTag.CalculationGroupCode != "CTL_K")

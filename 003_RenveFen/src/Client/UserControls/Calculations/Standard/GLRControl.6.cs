@@ -277,7 +277,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 DataGridViewCell dgvc = dgvGLR.CurrentCell;
                 CellTag tag = (CellTag)dgvc.Tag;
-                if (tag == null || tag.CellType != CellType.Amount) return;
+                if (tag == null || tag.CellType != CellType.Currency) return;
 
                 RenveFen.Data.Grid.Row grdrow = dgvGLR.CurrentRow.Tag as RenveFen.Data.Grid.Row;
                 GLRInfo info = null;

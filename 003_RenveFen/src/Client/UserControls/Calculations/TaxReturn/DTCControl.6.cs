@@ -443,7 +443,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 			{
 				DataGridViewCell Cell = this.dgvDTC.CurrentCell;
 				CellTag CellInfo = (CellTag)Cell.Tag;
-				if (CellInfo != null && CellInfo.CellType == CellType.Amount)
+				if (CellInfo != null && CellInfo.CellType == CellType.Data)
 				{
 					// Rows in group DTC_E do not open the workbook on double-click; only amount
 					// cells in other groups follow their mapping.
