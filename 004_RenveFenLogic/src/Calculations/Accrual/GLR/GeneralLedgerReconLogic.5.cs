@@ -418,9 +418,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             // to UpdateGlrAccountNumber (AccountNumber) and Currency to UpdateGLROriginalValue ((FC)OriginalAmount) and
             // UpdateGLRCapturedValue ((FC)CapturedAmount), not Textbox: UpdateGLRDescription would also set CapturedAmount
             // from the cell's value, which the client's Textbox post leaves 0.
-            // Currency-tagged amount cells leave the client's mapping (ItemAttribute), select-from-map (AcctValue) and
-            // double-click (Amount) paths without a matching cell. The other amounts are computed by CalculateGLR and
-            // shown read-only.
+            // The client's mapping, select-from-map and double-click paths also read the Currency-tagged amount cells.
+            // The other amounts are computed by CalculateGLR and shown read-only.
             for (int i = 0; i < glrItems.Count; i++)
             {
                 GLRItem item = glrItems[i];

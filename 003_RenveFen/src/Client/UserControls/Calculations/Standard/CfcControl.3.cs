@@ -196,7 +196,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 try
                 {
-                    // Clears the old selection first so only the matching NetIncome cell ends up
+                    // Clears the old selection first so only the matching UserInputted cell ends up
                     // selected.
                     foreach (DataGridViewCell cell in dgvCTC.SelectedCells)
                     {
@@ -209,7 +209,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             var cell = dgvCTC.Rows[row].Cells[column];
                             var tag = cell?.Tag as CellTag;
 
-                            // Only the NetIncome cell of the item is selected; the first match
+                            // Only the UserInputted cell of the item is selected; the first match
                             // ends the search, and EndRedraw still runs in the finally block.
                             if ((tag != null) && (tag.CellType == CellType.UserInputted) && (tag.ItemID == itemId))
                             {

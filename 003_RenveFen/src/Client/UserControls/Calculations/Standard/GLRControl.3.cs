@@ -218,7 +218,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         }
 
         /// <summary>
-        /// Selects the first AcctValue cell whose tag matches itemID, in the amount column the
+        /// Selects the first Currency cell whose tag matches itemID, in the amount column the
         /// qualifier picks, and scrolls it into view. "O"/"FO" pick OriginalAmount and "T"/"FT"
         /// pick RenveFenAmount. Any other qualifier selects nothing, but existing selections are
         /// still cleared. Does nothing at all if the grid is already redrawing.

@@ -68,7 +68,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         /// <summary>
         /// Every mapping action starts disabled or hidden and is turned back on only for an
-        /// Autocalc cell outside the RTL_K group, on an editable, accepted schedule.
+        /// Value cell outside the RTL_K group, on an editable, accepted schedule.
         /// </summary>
         private void ContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
