@@ -102,7 +102,7 @@ namespace RenveFen.Logic
                     // A non-null result means the task's recipient has no usable e-mail address;
                     // those users are gathered so they can be named in one exception.
                     user1 = await MessageLogic.GetUserWithNoOrFaultyEmailAddress(db, taskHeader.RecipientID);
-                    if (user1 != null)
+                    if (user1 != null && !usersWithNoOrFaultyEmailAddresses.Any(u => u.ID == user1.ID))
                     {
                         usersWithNoOrFaultyEmailAddresses.Add(user1);
                     }
@@ -132,7 +132,7 @@ namespace RenveFen.Logic
                     }
                 }
 
-                // Thrown once every task has had its message, naming all users gathered above.
+                // Thrown once every task has had its message, naming each user gathered above once.
                 if (usersWithNoOrFaultyEmailAddresses.Count > 0)
                 {
                     var usersFullname = new List<String>();

@@ -71,10 +71,11 @@ namespace RenveFen.Logic
             if (link != null)
             {
                 db.WorkbookAttachmentsLink.Remove(link);
+                await db.SaveChangesAsync();
             }
 
-            // Runs against the database, so the link removed above is still counted until saved;
-            // the attachment is dropped here only when no link is stored.
+            // Runs against the database after the removal is saved, so the attachment goes with
+            // its last link.
             if (db.WorkbookAttachmentsLink.Count(x => x.AttachmentID == worksheetAttachmentId) == 0)
             {
                 WorkbookAttachments att = db.WorkbookAttachments.FirstOrDefault(x => x.ID == worksheetAttachmentId);

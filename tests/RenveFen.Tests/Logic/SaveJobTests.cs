@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using RenveFen.Data;
@@ -13,7 +12,7 @@ namespace RenveFen.Tests.Logic
     public class SaveJobTests
     {
         // A screen's own lock (not once-off), already held as the open screen holds it: releasing it saves nothing.
-        private static async Task<LockInfo> HeldScreenLock(FakeRenveFenDbContext db, string type)
+        internal static async Task<LockInfo> HeldScreenLock(FakeRenveFenDbContext db, string type)
         {
             var li = RouteJobTests.Editor(type);
             li.OnceOff = false;
@@ -22,26 +21,12 @@ namespace RenveFen.Tests.Logic
         }
 
         // Counts the saves that find the change made (renewing the lock saves too, before the route's writes).
-        private static Func<int> SavesOnceChanged(FakeRenveFenDbContext db, Func<bool> changed)
+        internal static Func<int> SavesOnceChanged(FakeRenveFenDbContext db, Func<bool> changed)
         {
             int saves = 0;
             void Watch() => db.AddPostSaveAction(() => { if (changed()) saves++; Watch(); });
             Watch();
             return () => saves;
-        }
-
-        // TRDTC/MapItems from the TR DT mapping dialog: the new mappings are saved by the route itself.
-        [Fact]
-        public async Task TrDtMappingUnderTheScreenLockIsSaved()
-        {
-            var db = new FakeRenveFenDbContext();
-            var li = await HeldScreenLock(db, "Company");
-            var saves = SavesOnceChanged(db, () => db.TRDTCMapping.Any());
-
-            await TRDTCLogic.MapItems(db, 8, 5, new List<MapInfo> { new MapInfo { ID = 11 } }, li);
-
-            Assert.Single(db.TRDTCMapping);
-            Assert.True(saves() > 0);
         }
 
         // Template/DeleteAllCalculationTemplates from the calculation template manager: the company's templates

@@ -13,17 +13,19 @@ namespace RenveFen.Tests.Logic
 {
     public class TaxReturnAndCarbonJobTests
     {
-        // Job 55 (tax return DT mapping, TRDTC/MapItems): each chosen TR CT item is mapped to the chosen TR DT item at 100%, and the once-off lock is released.
+        // Job 55 (tax return DT mapping, TRDTC/MapItems): under the dialog's screen lock, each chosen TR CT item is mapped to the chosen TR DT item at 100%, and the route saves the mappings itself.
         [Fact]
         public async Task TrDtMappingMapsEachChosenCtItemToTheDtItemInFull()
         {
             var db = new FakeRenveFenDbContext();
+            var li = await SaveJobTests.HeldScreenLock(db, "TR");
+            var saves = SaveJobTests.SavesOnceChanged(db, () => db.TRDTCMapping.Count() == 2);
 
-            await TRDTCLogic.MapItems(db, 8, 5, new List<MapInfo> { new MapInfo { ID = 11 }, new MapInfo { ID = 12 } }, RouteJobTests.Editor("TR"));
+            await TRDTCLogic.MapItems(db, 8, 5, new List<MapInfo> { new MapInfo { ID = 11 }, new MapInfo { ID = 12 } }, li);
 
             Assert.Equal(new[] { "5>11 100/100", "5>12 100/100" },
                 db.TRDTCMapping.OrderBy(m => m.TRCTCItemID).Select(m => $"{m.TRDTCItemID}>{m.TRCTCItemID} {m.Percentages1:0}/{m.Percentages2:0}"));
-            Assert.Empty(db.Lock);
+            Assert.True(saves() > 0);
         }
 
         // Job 56 (CarbonX manager, CarbonXYear/DeleteItem -> TaxYearService.DeleteItemAsync): a year whose company years hold periods is refused; another is deleted with its company and device year rows.

@@ -36,8 +36,9 @@ namespace RenveFen.Tests.Logic
             Assert.Equal("A1 0,1 0", issue.Key + " " + string.Join(",", issue.OriginalRows) + " " + string.Join(",", issue.NewRows));
         }
 
-        // Job 52 (attachments, Workbook/AddAttachment): a file attached to a cell that already has an attachment name is
-        // stored for the calculation under that name, after the name's last attachment, with the file's bytes.
+        // Job 52 (attachments, Workbook/AddAttachment): under the screen lock, a file attached to a cell that already has
+        // an attachment name is stored for the calculation under that name, after the name's last attachment, with the
+        // file's bytes, and the route saves it itself.
         [Fact]
         public async Task AttachmentIsStoredAfterTheCellsLastOne()
         {
@@ -47,12 +48,15 @@ namespace RenveFen.Tests.Logic
             workbook.Worksheets.Add("Data");
             workbook.DefinedNames.Add("_____ATTACH_____B2", "=Data!B2");
             RouteJobTests.CacheWorkbook(db, "TP", 10, 1, workbook);
+            var li = await SaveJobTests.HeldScreenLock(db, "TP");
+            var saves = SaveJobTests.SavesOnceChanged(db, () => db.WorksheetAttachment.Count() == 2);
 
-            await WorkbookLogic.AddAttachment(db, "TP", 10, "Data!B2", "new.pdf", "_____ATTACH_____B2", new[] { System.Convert.ToBase64String(new byte[] { 7, 8 }) }, RouteJobTests.Editor("TP"));
+            await WorkbookLogic.AddAttachment(db, "TP", 10, "Data!B2", "new.pdf", "_____ATTACH_____B2", new[] { System.Convert.ToBase64String(new byte[] { 7, 8 }) }, li);
 
             var added = db.WorksheetAttachment.Single(a => a.FileName == "new.pdf");
             Assert.Equal(("TP", 10, "_____ATTACH_____B2", 3), (added.CalculationType, added.CalculationID, added.DefinedName, added.Sequence));
             Assert.Equal(new byte[] { 7, 8 }, added.Attachment);
+            Assert.True(saves() > 0);
         }
     }
 }
