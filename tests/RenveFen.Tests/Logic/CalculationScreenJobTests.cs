@@ -13,8 +13,9 @@ namespace RenveFen.Tests.Logic
 {
     public class CalculationScreenJobTests
     {
-        // Job 38 (CTC, CTC/SubmitForReview): submitted without a task, as the toolbar posts it when the user skips
-        // task creation, the calculation moves to "Review Requested" by its state key; other calculations keep theirs.
+        // Job 38 (CTC, CTC/SubmitForReview): submitted without a task under the screen's lock, as the toolbar posts it
+        // when the user skips task creation, the calculation moves to "Review Requested" by its state key and the route
+        // saves it; other calculations keep theirs.
         [Fact]
         public async Task CtcSubmitForReviewWithoutTaskSetsTheReviewRequestedState()
         {
@@ -24,13 +25,15 @@ namespace RenveFen.Tests.Logic
             db.CalculationState.Add(new CalculationState { CalculationStateID = 2, StateName = "Review Requested" });
             db.CalcHeader.Add(new CalcHeader { Id = 30, CalculationStateId = 1, CalculationState = opened });
             db.CalcHeader.Add(new CalcHeader { Id = 31, CalculationStateId = 1, CalculationState = opened });
+            var li = await SaveJobTests.HeldScreenLock(db, "CTC");
+            var saves = SaveJobTests.SavesOnceChanged(db, () => db.CalcHeader.Find(30).CalculationStateId == 2);
 
-            var reply = await CTCLogic.SubmitForReview(db, 30, null, null, new List<RenveFen.Data.TaskMessageAttachment>(), RouteJobTests.Editor("CTC"));
+            var reply = await CTCLogic.SubmitForReview(db, 30, null, null, new List<RenveFen.Data.TaskMessageAttachment>(), li);
 
             Assert.Equal(string.Empty, reply);
             Assert.Equal(new[] { 2, 1 }, db.CalcHeader.OrderBy(x => x.Id).Select(x => x.CalculationStateId));
             Assert.Empty(db.TaskHeader);
-            Assert.Empty(db.Lock);
+            Assert.True(saves() > 0);
         }
 
         // Jobs 40 and 57 (RTC, CarbonX tax period; Workbook/DeleteMapping): the grid's unmap posts the mapping's key (the
