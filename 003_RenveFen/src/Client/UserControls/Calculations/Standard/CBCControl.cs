@@ -1400,10 +1400,10 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             case CellType.CBCAccumulatedEarnings:
                             case CellType.CBCTangibleAssets:
                                 {
-                                    // The cell must hold a boxed decimal for these types. Any
-                                    // other runtime type makes the cast throw, which the catch
-                                    // reports before refreshing.
-                                    decimal val2 = (decimal)cell.Value;
+                                    // The line-mode selector cells above PBT, tax paid and tax
+                                    // accrued carry the same tags but hold the mode's character;
+                                    // only the value cells (boxed decimals) are posted.
+                                    if (!(cell.Value is decimal val2)) break;
                                     // The server action name comes from the grid column name. For
                                     // example, column ProfitBeforeTax posts to
                                     // CBC/UpdateProfitBeforeTax, so renaming a column changes the

@@ -420,7 +420,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         }
 
         /// <summary>
-        /// Double-clicking a mapped Map cell opens the workbook at the linked cell. Unmapped cells
+        /// Double-clicking a mapped value cell (UserInputted) opens the workbook at the linked cell. Unmapped cells
         /// do nothing.
         /// </summary>
         private void dgvCTC_CellDoubleClick(object sender, DataGridViewCellEventArgs e)

@@ -526,7 +526,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 if (tag != null)
                 {
-                    // Lookup links on rows in the DTC_E group do not open the worksheet.
+                    // Closing CA/TB cells (Formula) on rows in the DTC_E group do not open the worksheet.
                     if (tag.CellType == CellType.Formula && (dgvDTC.Rows[currentCell.RowIndex].Tag as Row).CalculationGroupCode != "DTC_E")
                     {
                         long itemID = tag.ItemID.GetValueOrDefault(0L);
