@@ -225,10 +225,11 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
                 Dictionary<string, dynamic> localData = base.ProcessUpdateLocalData(data);
 
                 // The template itself is parsed from the root of the response, and the tree nodes
-                // from "ct" elements. Both entries are added on top of whatever the base class
-                // collects.
+                // from inside the template element, where Template/GetClassifierTemplateTreeXML
+                // writes them as its children. Both entries are added on top of whatever the base
+                // class collects.
                 localData["ClassifierTemplate"] = XmlHelpers.ParseAndCreateFromXML<ClassifierTemplate>(data, null);
-                localData["ClassifierTreeNodes"] = XmlHelpers.ParseAndCreateListFromXML<RenveFen.Data.ClassifierTree>(data, "ct");
+                localData["ClassifierTreeNodes"] = XmlHelpers.ParseAndCreateListFromXML<RenveFen.Data.ClassifierTree>(data, "clsTem");
                 result = localData;
                 return result;
             }
