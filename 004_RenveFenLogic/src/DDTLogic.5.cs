@@ -265,7 +265,7 @@ namespace RenveFen.Logic
             bool cbcAvailable = (await ManagerLogic.IsCBCValid(db, currentCalculation.DateCreated)) && company.UseCBC;
             bool hasRefinedCategories = FetchHelper.SelectIncomeCategoriesByCalculation(db, currentCalculation.Id).Any(cic => cic.IsRefined != null);
             bool useRoyaltyV2 = (await ManagerLogic.IsRoyaltyValid(db, currentCalculation.DateCreated)) && company.UseRoyalty;
-            bool newFCValid = thisTaxPeriod.StartDate >= await ManagerLogic.GetFCValidDate(db);
+            bool newFCValid = await ManagerLogic.IsFCValid(db, thisTaxPeriod.StartDate);
 
             // The screen counts as rolled back once the next period's calculation is locked.
             Entities.TaxPeriod nextTaxPeriod = FetchHelper.SelectTaxPeriodNextByTaxPeriod(db, thisTaxPeriod);

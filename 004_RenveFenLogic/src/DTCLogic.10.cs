@@ -45,7 +45,6 @@ namespace RenveFen.Logic
                 CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
                 TaxPeriod thisTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
 
-                long? newLinkedCalcItemID = null;
                 long? newLinkedItemID = null;
                 string newItemDescription = string.Empty;
                 decimal newItemOpeningRate = 0m;
@@ -113,7 +112,6 @@ namespace RenveFen.Logic
                 {
                     DTCItem linkedItem = DatabaseSelector.SelectDTCItem(db, (long)linkedItemID);
                     CalculationItem linkedCalcItem = DatabaseSelector.SelectCalculationItem(db, (long)linkedItem.CalculationItemID);
-                    newLinkedCalcItemID = linkedCalcItem.CalculationItemID;
                     newLinkedItemID = linkedItem.DTCItemID;
 
                     CalculationGroup thisCalcGroup = DatabaseSelector.SelectCalculationGroup(db, calculationGroupID);

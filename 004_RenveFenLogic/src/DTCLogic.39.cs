@@ -252,15 +252,14 @@ namespace RenveFen.Logic
             var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
             var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderID);
 
-            var calculationItems = FetchHelper.SelectCalculationItemsDTCByHeader(db, calcHeaderID);
-            var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
-
             var oldCalcItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsDTCByHeader(db, previousCalcHeader.Id), calculationItemID);
 
             var result = calculationItemID;
 
             if (oldCalcItem.CreatedByUserID != 0)
             {
+                var calculationItems = FetchHelper.SelectCalculationItemsDTCByHeader(db, calcHeaderID);
+                var calculationItem = EnumerableFilter.FilterItem(calculationItems, calculationItemID);
                 var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calcHeader.TaxPeriodId);
                 var dtcItems = await DatabaseSelector.SelectDTCItems(db, calcHeaderID);
                 var openingBalances = DatabaseSelector.TrackDTCOpeningBalancesByTaxYear(db, taxPeriod.TaxYearID);

@@ -1527,13 +1527,20 @@ namespace RenveFen.Logic
                 return rate;
             }
 
+            // A period's items by row (group code, item text), built once per item list for all rows.
+            var rowItems = new Dictionary<IEnumerable<DISBSItem>, ILookup<(String, String), DISBSItem>>();
+
             // The year-to-date value of one row of one company in reporting currency.
             Decimal RowValue(Int32 j, String groupCode, String text)
             {
                 var c = companies[j];
                 var item = companyDISBSData[j];
-                Decimal FCValue(IEnumerable<DISBSItem> items) =>
-                    items.Where(x => x.CalculationGroup.GroupCode == groupCode && x.CalculationItem.DisplayText == text).Sum(x => x.FCCurrentYearValue) * c.InclusionPercentage / 100M;
+                Decimal FCValue(IEnumerable<DISBSItem> items)
+                {
+                    if (!rowItems.TryGetValue(items, out var byRow))
+                        rowItems[items] = byRow = items.ToLookup(x => (x.CalculationGroup.GroupCode, x.CalculationItem.DisplayText));
+                    return byRow[(groupCode, text)].Sum(x => x.FCCurrentYearValue) * c.InclusionPercentage / 100M;
+                }
 
                 Decimal value = 0.0M;
                 if (item.StartMatchesTaxYear == false)

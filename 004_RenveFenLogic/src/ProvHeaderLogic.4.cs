@@ -88,10 +88,11 @@ namespace RenveFen.Logic
                         var nextWorksheetMappingsToMark = DatabaseSelector.TrackWorksheetMappingsByCalculationTypeAndID(db, "PH", nextCalculationState.ProvHeaderID);
 
                         //Delete all existing worksheet linking
+                        var provHeaderColValuesToMark = FetchHelper.TrackProvHeaderColValuesForProvHeader(db, nextCalculationState.ProvHeaderID).ToLookup(v => v.ProvHeaderColID);
                         foreach (var provHeaderCol in provHeaderColsToMark)
                         {
                             // Its values go first, as DeleteProvHeaderCol removes them (the link does not cascade).
-                            foreach (var provHeaderColValue in DatabaseSelector.TrackProvHeaderColValuesForProvHeaderCol(db, provHeaderCol.ProvHeaderColID))
+                            foreach (var provHeaderColValue in provHeaderColValuesToMark[provHeaderCol.ProvHeaderColID])
                             {
                                 db.ProvHeaderColValue.Remove(provHeaderColValue);
                                 LogLogic.LogDelete(db.TransactionID, provHeaderColValue, lockInfo.UserID);
