@@ -79,7 +79,8 @@ namespace RenveFen.Logic
             {
                 CalcHeader calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
                 // One id per calculation item: a row's income-category cells carry their own rows' ids.
-                currentItemIDs = currentItemIDs.GroupBy(id => DatabaseSelector.SelectCTCItem(db, id).CalculationItemID).Select(ids => ids.First()).ToList();
+                var headerItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
+                currentItemIDs = currentItemIDs.GroupBy(id => EnumerableFilter.FilterItem(headerItems, id).CalculationItemID).Select(ids => ids.First()).ToList();
 
                 // Every selected item is detached first, in a separate pass, before any row is
                 // deleted; ctcItem.CalculationItemID must have a value or .Value throws.

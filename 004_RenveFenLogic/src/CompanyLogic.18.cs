@@ -33,39 +33,15 @@ namespace RenveFen.Logic
                 string incorporatedIn = company.IncorporatedIn;
                 int? incorporatedInID_NEW = null;
 
+                // Each text ends with its three-letter country code in parentheses, e.g. "Some Country (ABC)".
                 if (!string.IsNullOrEmpty(taxJurisdiction))
                 {
-                    // The value is expected to end with the three-letter code in parentheses, e.g.
-                    // "Some Country (ABC)" gives "ABC". A value with no ')' makes LastIndexOf
-                    // return -1 and Remove throw.
-                    string tjWithoutLastParentheses = taxJurisdiction.Remove(taxJurisdiction.LastIndexOf(')'));
-                    string threeLetterCountryCodeTax = tjWithoutLastParentheses.Remove(0, tjWithoutLastParentheses.LastIndexOf('(') + 1);
-
-                    CountryCode countryCode_forTax = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, threeLetterCountryCodeTax);
-
-                    // The selector is expected to return an empty entity rather than null when the
-                    // code is unknown; a CreatedByUserID of zero marks that empty result.
-                    if (countryCode_forTax.CreatedByUserID == 0)
-                    {
-                        throw new ValidationException("Un-recognised tax jurisdiction");
-                    }
-
-                    taxJurisdictionID_NEW = countryCode_forTax.CountryCodeID;
+                    taxJurisdictionID_NEW = SelectCountryCodeIDByDisplayText(db, taxJurisdiction, "Un-recognised tax jurisdiction");
                 }
 
                 if (!string.IsNullOrEmpty(incorporatedIn))
                 {
-                    string iiWithoutLastParentheses = incorporatedIn.Remove(incorporatedIn.LastIndexOf(')'));
-                    string threeLetterCountryCodeInc = iiWithoutLastParentheses.Remove(0, iiWithoutLastParentheses.LastIndexOf('(') + 1);
-
-                    CountryCode countryCode_forIncorported = DatabaseSelector.SelectCountryCodeByThreeLetterCode(db, threeLetterCountryCodeInc);
-
-                    if (countryCode_forIncorported.CreatedByUserID == 0)
-                    {
-                        throw new ValidationException("Un-recognised country of incorporation");
-                    }
-
-                    incorporatedInID_NEW = countryCode_forIncorported.CountryCodeID;
+                    incorporatedInID_NEW = SelectCountryCodeIDByDisplayText(db, incorporatedIn, "Un-recognised country of incorporation");
                 }
 
                 string classifierTemplateName = company.ClassifierTemplate;

@@ -67,9 +67,7 @@ namespace RenveFen.Framework.Model
             // The periods of the journal's company, read through its calculation as the FetchHelper.41.cs copy does (the
             // builders fill no TaxJournalHeader.CompanyID); the by-company query takes the company id.
             int companyID = db.TaxJournalHeader.Where(h => h.TaxJournalHeaderID == taxJournalHeaderID).Select(h => h.CalcHeader.CompanyId).FirstOrDefault();
-            List<TaxPeriod> value = (await db.Database.SqlQuery<TaxPeriod>(TAXPERIODS_SELECT_BY_COMPANY,
-                                        companyID).ToListAsync());
-            return value;
+            return await db.SelectTaxPeriodsForGroupByCompany(companyID);
         }
 
         public static TaxPeriod SelectTaxPeriodPreviousByTaxPeriod(this IRenveFenDbContext db, TaxPeriod taxPeriod)
