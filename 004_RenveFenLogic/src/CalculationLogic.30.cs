@@ -201,12 +201,12 @@ namespace RenveFen.Logic
         #endregion
 
         /// <summary>
-        /// The shared step of the DTC, RTC and RTL detach helpers, on the model of _detachCTLItem for the
+        /// The shared step of the DTC, RTC, RTL and CTL detach helpers, first written as _detachCTLItem for the
         /// CTL (which moves only the review comments): every item of the group gets a new
         /// calculation item (saved at once, so its key can be used), the period's comments,
         /// document links and review comments of the calculation type move to it, and
         /// moveItemRows moves the caller's own rows from the old id to the new one. Without
-        /// moveCommentsAndDocuments (the RTL) only the review comments move.
+        /// moveCommentsAndDocuments (the RTL and CTL) only the review comments move.
         /// Returns the new id of calculationItemID.
         /// </summary>
         internal static long DetachGroupItems(IRenveFenDbContext db, IEnumerable<CalculationItem> groupItems, long calculationItemID,

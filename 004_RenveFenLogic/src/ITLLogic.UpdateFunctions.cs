@@ -220,7 +220,9 @@ namespace RenveFen.Logic
             // and save.
             await AccessLogic.GetLockOrFail(db, lockInfo);
 
-            var result = 0L;
+            // Defaults to the given ID, so a group that was not user-created returns the same item
+            // ID, with no clone.
+            var result = calculationItemID;
 
             try
             {
@@ -241,84 +243,26 @@ namespace RenveFen.Logic
                 var calcItemsFor1stYear = FetchHelper.SelectCalculationItemsCTLByCTLHeader(db, lastITLHeader.CTLHeaderID);
                 var oldCalcItem = EnumerableFilter.FilterItem(calcItemsFor1stYear, calculationItemID);
 
-                var itlItems = DatabaseSelector.SelectCTLItems(db, itlHeaderID);
-
-                // Defaults to the given ID, so a group that was not user-created returns the same
-                // item ID, with no clone.
-                var result2 = calculationItemID;
-
                 // Check to see if this is a non My Business Account
                 // Do not create copies for Non My Busines Accounts
                 if (oldCalcItem.CreatedByUserID != 0)
                 {
-                    // For all calc items in the same calc group
-                    // Store the SortOrders of each calc item in the same calc group
-                    var itemsToBlock = EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID).OrderBy(ci => ci.Sequence);
-
-                    // The period's ITL review comments, read once and tracked (the selector does not
-                    // use AsNoTracking); each pass below repoints those pointing at its original item.
-                    // A comment repointed in an earlier pass holds a newly created item's id, which no
-                    // later original item has.
-                    var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTL");
-                    var reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, itlHeader.TaxPeriodID, calculationType.CalculationTypeID);
-
-                    foreach (var ci in itemsToBlock)
-                    {
-                        // Save change order
-                        ci.ProxyWithCopyBack(
-                            x => DatabaseSelector.TrackCalculationItem(db, x.CalculationItemID),
-                            x => x.CreatedByUserID = lockInfo.UserID);
-
-                        // Create new Calc Item and set all identical properties to the Calc Item that's being saved
-                        var newItem = db.CalculationItem.Create();
-                        db.CalculationItem.Add(newItem);
-                        LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem, x =>
+                    // Every item of the group is cloned; the ITL items linked to each move to its
+                    // clone, and only the period's ITL review comments move with them.
+                    var itlItems = DatabaseSelector.SelectCTLItems(db, itlHeaderID);
+                    result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
+                        calculationItemID, itlHeader.TaxPeriodID, "CTL", lockInfo,
+                        (oldID, newID) =>
                         {
-                            x.CalculationGroupID = ci.CalculationGroupID;
-                            x.DisplayText = ci.DisplayText;
-                            x.Sequence = ci.Sequence;
-                            x.CreatedByUserID = lockInfo.UserID;
-                        });
-                        db.SaveChanges();
-
-                        // Only the target item's clone ID is returned, so the caller can find the
-                        // row it renames.
-                        if (ci.CalculationItemID == calculationItemID)
-                        {
-                            result2 = newItem.CalculationItemID;
-                        }
-
-                        // RENVEFEN-1361 - Take into account duplicated instruction names in the database
-                        var thisCalcItem = ci;
-                        var itlItemsToUpdate = itlItems.Where(i => i.CalculationItemID == thisCalcItem.CalculationItemID);
-
-                        // For all ITL items linked to that Calc Item
-                        // Change Item link to new Calc Item
-                        foreach (var item in itlItemsToUpdate)
-                        {
-                            item.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCTLItem(db, x.CTLItemID),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-
-                        // Update comments: only those pointing at the current original item are
-                        // repointed.
-                        foreach (var commentItem in reviewComments.Where(c => c.CalculationItemID == thisCalcItem.CalculationItemID))
-                        {
-                            commentItem.ProxyWithCopyBack(
-                                x => DatabaseSelector.TrackCalcReviewComment(db, x.Id),
-                                x => x.CalculationItemID = newItem.CalculationItemID);
-                        }
-                    }
-
-                    // Each clone was saved as it was made (its ID is read right after); this save
-                    // covers the relinks.
-                    db.SaveChanges();
+                            foreach (var item in itlItems.Where(i => i.CalculationItemID == oldID))
+                            {
+                                item.ProxyWithCopyBack(
+                                    x => DatabaseSelector.TrackCTLItem(db, x.CTLItemID),
+                                    x => x.CalculationItemID = newID);
+                            }
+                        },
+                        moveCommentsAndDocuments: false);
                 }
-
-                // result is only set after the work succeeds. An exception propagates instead of
-                // returning 0.
-                result = result2;
             }
             finally
             {
