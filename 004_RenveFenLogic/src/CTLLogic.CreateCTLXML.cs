@@ -284,6 +284,10 @@ namespace RenveFen.Logic
                 Dictionary<int, decimal> yearTotals = historyTaxYears.ToDictionary(y => y.TaxYearID, y => 0m);
                 Dictionary<int, decimal> historyTotals = historyTaxYears.ToDictionary(y => y.TaxYearID, y => 0m);
                 Func<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID), decimal> shown = v => fc ? v.Info.FCValue : v.Info.Value;
+                // The shown years' stored values by row (group, item), and the previous period's by
+                // row and year (the first of each), each built once for all cells.
+                var valuesByRow = storedValues.Where(v => yearTotals.ContainsKey(v.Info.TaxYearID)).ToLookup(v => (v.CalculationGroupID, v.CalculationItemID));
+                var previousByCell = previousValues.GroupBy(p => (p.CalculationGroupID, p.CalculationItemID, p.Info.TaxYearID)).ToDictionary(g => g.Key, g => g.First());
 
                 // One value cell: tagged Locked with the stored row's ID and its CTLInfo, which is
                 // what CTLControl posts (CellValue -> Value of that row); CTL_A/CTL_B are captured
@@ -305,11 +309,11 @@ namespace RenveFen.Logic
                     {
                         // Highlighted where the value differs from the previous period's (found by
                         // group and item, then by the previous group of the same code).
-                        (CTLInfo Info, int CalculationGroupID, long? CalculationItemID) previous = previousValues.FirstOrDefault(p => p.CalculationGroupID == value.CalculationGroupID && p.CalculationItemID == value.CalculationItemID && p.Info.TaxYearID == value.Info.TaxYearID);
+                        previousByCell.TryGetValue((value.CalculationGroupID, value.CalculationItemID, value.Info.TaxYearID), out var previous);
                         if (previous.Info == null)
                         {
                             CalculationGroup previousGroup = EnumerableFilter.FilterByCode(previousCalculationGroups, group.GroupCode);
-                            previous = previousValues.FirstOrDefault(p => p.CalculationGroupID == previousGroup.CalculationGroupID && p.CalculationItemID == value.CalculationItemID && p.Info.TaxYearID == value.Info.TaxYearID);
+                            previousByCell.TryGetValue((previousGroup.CalculationGroupID, value.CalculationItemID, value.Info.TaxYearID), out previous);
                         }
                         if ((previous.Info == null && value.Info.Value != 0m) || (previous.Info != null && previous.Info.Value != value.Info.Value))
                         {
@@ -330,6 +334,8 @@ namespace RenveFen.Logic
                 }
 
                 // Review comment icon and the row's Annotation, as the RTL builder sets them.
+                bool isReviewer = roles.Contains("Reviewer") || roles.Contains("Approver") || roles.Contains("External Reviewer");
+                bool isPreparer = roles.Contains("Preparer (Capture Only)") || roles.Contains("Preparer");
                 Annotation AddReviewComment(CellList cells, CalcReviewComment reviewComment, long id)
                 {
                     bool hasReviewComment = reviewComment.CreatedByUserID != 0;
@@ -337,8 +343,7 @@ namespace RenveFen.Logic
                     {
                         RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("SpacerReviewComment"), reviewComment.IsClosed ? "comments_closed" : "comments", null, null, null, CellType.RenveFenComments, id, true, null, null, null, null, default(IndicatorAlignment), null);
                     }
-                    bool addReviewComments = !openingBalance && (roles.Contains("Reviewer") || roles.Contains("Approver") || roles.Contains("External Reviewer")
-                        || ((roles.Contains("Preparer (Capture Only)") || roles.Contains("Preparer")) && hasReviewComment));
+                    bool addReviewComments = !openingBalance && (isReviewer || (isPreparer && hasReviewComment));
                     return new Annotation
                     {
                         ReviewComments = hasReviewComment,
@@ -381,7 +386,7 @@ namespace RenveFen.Logic
                 {
                     RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, null, null, null, null, null, null, null, null);
                     RenveFen.Data.CalculationGroup calculationGroupData = new RenveFen.Data.CalculationGroup().CopyFrom(calculationGroup);
-                    IOrderedEnumerable<CalculationItem> groupItems = EnumerableFilter.FilterByGroup(calculationItems, calculationGroup.CalculationGroupID).OrderBy(ci => ci.Sequence);
+                    List<CalculationItem> groupItems = EnumerableFilter.FilterByGroup(calculationItems, calculationGroup.CalculationGroupID).OrderBy(ci => ci.Sequence).ToList();
                     bool hasItems = groupItems.Any() || calculationGroup.GroupCode == "CTL_C";
                     // The group row is added after its items at the index reserved here (rows are
                     // sorted at the end): CTL_H's heading carries the sums of its items.
@@ -392,8 +397,7 @@ namespace RenveFen.Logic
                     if (!hasItems)
                     {
                         // Groups without items hold one value per year on the group row.
-                        List<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID)> groupValues = storedValues
-                            .Where(v => v.CalculationGroupID == calculationGroup.CalculationGroupID && v.CalculationItemID == null && yearTotals.ContainsKey(v.Info.TaxYearID)).ToList();
+                        List<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID)> groupValues = valuesByRow[(calculationGroup.CalculationGroupID, (long?)null)].ToList();
                         if (calculationGroup.GroupCode == "CTL_A")
                         {
                             groupValues = groupValues.Where(v => v.Info.TaxYearID == lastTaxYear.TaxYearID).ToList();
@@ -419,8 +423,7 @@ namespace RenveFen.Logic
                         cells = new CellList();
                         RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Item"), calcItem.DisplayText, null, null, null, CellType.Comments, calcItem.CalculationItemID, labelReadOnly || calculationGroup.GroupCode == "CTL_C", null, null, null, null, default(IndicatorAlignment), null);
                         Annotation itemAnnotation = AddReviewComment(cells, EnumerableFilter.FilterByItem(reviewComments, calculationGroup.CalculationGroupID, calcItem.CalculationItemID), calcItem.CalculationItemID);
-                        List<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID)> itemValues = storedValues
-                            .Where(v => v.CalculationGroupID == calculationGroup.CalculationGroupID && v.CalculationItemID == calcItem.CalculationItemID && yearTotals.ContainsKey(v.Info.TaxYearID)).ToList();
+                        List<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID)> itemValues = valuesByRow[(calculationGroup.CalculationGroupID, (long?)calcItem.CalculationItemID)].ToList();
                         RenveFen.Data.Helpers.CreateHelper.AddCell(cells, columns.ColumnIndex("Totals"), itemValues.Sum(shown), StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
                         foreach (var value in itemValues)
                         {

@@ -193,6 +193,8 @@ namespace RenveFen.Logic
 			rows.AddRow(j++, null, true, true, true, cells: cells);
 
 			List<TRDTCItem> groupRows = items.FilterAllGroups();
+			// Each calculation item's first TR DTC item, found once for all rows.
+			var itemsByCalculationItem = items.Where(x => x.CalculationItemID.HasValue).GroupBy(x => x.CalculationItemID.Value).ToDictionary(g => g.Key, g => g.First());
 
 			// Groups come in calculation group sequence.
 			foreach (CalculationGroup calcGroup in calcGroups.OrderBy(g => g.Sequence))
@@ -227,8 +229,7 @@ namespace RenveFen.Logic
 
 				foreach (CalculationItem calcItem in groupCalcItems)
 				{
-					TRDTCItem item = items.FirstOrDefault(x => x.CalculationItemID == calcItem.CalculationItemID);
-					if (item == null)
+					if (!itemsByCalculationItem.TryGetValue(calcItem.CalculationItemID, out TRDTCItem item))
 						continue;
 
 					decimal closingCA = showFC ? item.FCClosingCA : item.ClosingCA;
