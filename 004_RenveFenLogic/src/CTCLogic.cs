@@ -470,11 +470,9 @@ namespace RenveFen.Logic
             {
                 foreach (var cell in cellValues)
                 {
-                    var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTC");
                     var calcGroup = DatabaseSelector.TrackCalculationGroup(db, cell.GroupID);
 
                     var calculation = await DatabaseSelector.SelectCalcHeader(db, cell.CalcHeaderID);
-                    var items = FetchHelper.SelectCalculationItemsCTCByHeader(db, cell.CalcHeaderID);
                     var previousCalculation = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, cell.CalcHeaderID);
 
                     var calcGroupPrevious = FetchHelper.SelectCalculationGroupsCTCByHeader(db, previousCalculation.Id).FilterItem(cell.GroupID);
@@ -484,7 +482,9 @@ namespace RenveFen.Logic
 
                     if (calcGroupPrevious.CreatedByUserID != 0)
                     {
-                        newGroupId = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupID, items, calculation.TaxPeriodId, calculationType.CalculationTypeID, lockInfo, groupId =>
+                        var calculationType = DatabaseSelector.SelectCalculationTypeByCode(db, "CTC");
+                        var items = FetchHelper.SelectCalculationItemsCTCByHeader(db, cell.CalcHeaderID);
+                        calcGroup = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupID, items, calculation.TaxPeriodId, calculationType.CalculationTypeID, lockInfo, groupId =>
                         {
                             foreach (var ctcItem in DatabaseSelector.TrackCTCItems(db, cell.CalcHeaderID))
                             {
@@ -492,7 +492,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, ctcItem.CTCItemID, lockInfo.UserID, ctcItem, i => { i.CalculationGroupID = groupId; });
                             }
                         });
-                        calcGroup = DatabaseSelector.TrackCalculationGroup(db, newGroupId);
+                        newGroupId = calcGroup.CalculationGroupID;
                     }
 
                     LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.DisplayText = cell.CellDisplaytext; });

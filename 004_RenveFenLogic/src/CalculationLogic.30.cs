@@ -276,9 +276,9 @@ namespace RenveFen.Logic
         /// group copying its values is added and saved, and the calculation's items, the caller's
         /// own rows (moveTypeRows, given the new group id), and the period's comments, document links
         /// and review comments of the calculation type that are in group oldGroupID move to it; then
-        /// all is saved. Returns the new group id.
+        /// all is saved. Returns the new group (tracked).
         /// </summary>
-        internal static async Task<int> SplitGroupFromPrevious(IRenveFenDbContext db, CalculationGroup calcGroup, long oldGroupID,
+        internal static async Task<CalculationGroup> SplitGroupFromPrevious(IRenveFenDbContext db, CalculationGroup calcGroup, long oldGroupID,
             IEnumerable<CalculationItem> calcItems, int taxPeriodID, int calculationTypeID, LockInfo lockInfo, Action<int> moveTypeRows)
         {
             LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, s => { s.CreatedByUserID = 0; });
@@ -317,7 +317,7 @@ namespace RenveFen.Logic
             }
 
             await db.SaveChangesAsync();
-            return newGroupID;
+            return newCalcGroup;
         }
     }
 }

@@ -75,7 +75,7 @@ namespace RenveFen.Logic
                             // pointing at the old group ID (items, the RTC items moved here, comments,
                             // documents and review comments) is moved to the new group, so they stay
                             // together under one group, and all is saved.
-                            calcGroupIdAssigned = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupCalculationID, calcItems, cell.TaxPeriodID, calculationType.CalculationTypeID, lockInfo, groupId =>
+                            calcGroup = await CalculationLogic.SplitGroupFromPrevious(db, calcGroup, cell.GroupCalculationID, calcItems, cell.TaxPeriodID, calculationType.CalculationTypeID, lockInfo, groupId =>
                             {
                                 foreach (var item in DatabaseSelector.TrackRTCItems(db, rtcHeader.RTCHeaderID))
                                 {
@@ -87,7 +87,7 @@ namespace RenveFen.Logic
 
                             // From here calcGroup is the new group, so the rename below applies to
                             // it and not to the carried-over one.
-                            calcGroup = DatabaseSelector.TrackCalculationGroup(db, calcGroupIdAssigned);
+                            calcGroupIdAssigned = calcGroup.CalculationGroupID;
                         }
 
                         LogLogic.LogChange(db.TransactionID, calcGroup.CalculationGroupID, lockInfo.UserID, calcGroup, (s) => { s.DisplayText = cell.CellDisplaytext; });
