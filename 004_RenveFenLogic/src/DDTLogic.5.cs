@@ -395,11 +395,13 @@ namespace RenveFen.Logic
             // DTC item links to, with the (opening, movement, closing) GetDDT_VA_Item gives.
             List<DDTItem> vaItems = new List<DDTItem>();
             DDTView journalView = views.FirstOrDefault(x => x.UseForJournals);
+            List<DTCItem> dtcItems = null;
+            List<DDTMapping> journalMappings = null;
             // GetDDT_VA_Item gives local-currency amounts, so the lines are shown in the local-currency view only.
             if (showValuationAllowance && journalView != null && !showFC && !showRC)
             {
-                List<DTCItem> dtcItems = await DatabaseSelector.SelectDTCItems(db, currentCalculation.Id);
-                List<DDTMapping> journalMappings = db.DDTMapping.Where(x => x.DDTViewID == journalView.DDTViewID).ToList();
+                dtcItems = await DatabaseSelector.SelectDTCItems(db, currentCalculation.Id);
+                journalMappings = db.DDTMapping.Where(x => x.DDTViewID == journalView.DDTViewID).ToList();
                 List<DDTItem> journalItems = db.DDTItem.Include(x => x.CalculationItem).Where(x => x.DDTViewID == journalView.DDTViewID).ToList();
                 foreach (DTCItem dtcItem in dtcItems.Where(x => x.LinkedDTCItemID != null))
                 {
@@ -510,9 +512,13 @@ namespace RenveFen.Logic
                 RenveFen.Data.Helpers.CreateHelper.AddRow(rows, rowIndex++, null, true, null, true, null, null, null, null, null, cells, "DDT_VA");
 
                 decimal totalOpening = 0m, totalChange = 0m, totalClosing = 0m;
+                // GetDDT_VA_Item on the lists loaded above, once for all lines; as its own lookup of
+                // the journal view does, the lines need exactly one (Single throws otherwise).
+                views.Single(x => x.UseForJournals);
+                List<DTCOpeningBalance> openingBalances = DatabaseSelector.SelectDTCOpeningBalancesByTaxYear(db, thisTaxYear.TaxYearID);
                 foreach (DDTItem vaItem in vaItems)
                 {
-                    Tuple<decimal, decimal, decimal> va = await GetDDT_VA_Item(db, taxPeriodId, vaItem);
+                    Tuple<decimal, decimal, decimal> va = GetDDT_VA_Item(dtcItems, journalMappings, openingBalances, vaItem);
                     totalOpening += va.Item1;
                     totalChange += va.Item2;
                     totalClosing += va.Item3;

@@ -11,6 +11,7 @@ namespace RenveFen.Logic
     using Z.EntityFramework.Plus;
 
     using System;
+    using System.Collections.Generic;
     using System.Collections.Concurrent;
     using System.Data;
     using System.Data.Common;
@@ -74,6 +75,18 @@ namespace RenveFen.Logic
             var taxYear = DatabaseSelector.SelectTaxYear(db, taxPeriod.TaxYearID);
             var thisDTCOpeningBalances = DatabaseSelector.SelectDTCOpeningBalancesByTaxYear(db, taxYear.TaxYearID);
 
+            return GetDDT_VA_Item(dtcItems, thisDDTMappings, thisDTCOpeningBalances, item);
+        }
+
+        /// <summary>
+        /// GetDDT_VA_Item on lists already loaded: the calculation's DTC items, the journal view's
+        /// DDT mappings and the tax year's DTC opening balances (the DDT grid loads them once for
+        /// all its valuation-allowance lines).
+        /// </summary>
+        internal static Tuple<decimal, decimal, decimal> GetDDT_VA_Item(List<RenveFen.Framework.Model.Entities.DTCItem> dtcItems,
+            List<RenveFen.Framework.Model.Entities.DDTMapping> thisDDTMappings, List<RenveFen.Framework.Model.Entities.DTCOpeningBalance> thisDTCOpeningBalances,
+            RenveFen.Framework.Model.Entities.DDTItem item)
+        {
             decimal va = 0.00m, va_Old = 0.00m, va_New = 0.00m;
             // Mappings without a DTC item are skipped, so a line mapped only to other sources
             // yields (0, 0, 0).
