@@ -250,8 +250,6 @@ namespace RenveFen.Logic
             {
                 await AccessLogic.GetLockOrFail(db, lockInfo);
 
-                Exception batchException = null;
-
                 try
                 {
                     var calcItems = FetchHelper.SelectCalculationItemsCTCByHeader(db, calcHeaderID);
@@ -264,7 +262,7 @@ namespace RenveFen.Logic
 
                     for (var i = 0; i < itemCount; i++)
                     {
-                        var newName = itemTitle;
+                        string newName;
 
                         var nextCount = 1;
 
@@ -313,19 +311,13 @@ namespace RenveFen.Logic
 
                     ModifyHelper.SequenceCalculationItems(db, currentCalcItems);
                 }
-                catch (Exception ex)
+                finally
                 {
-                    batchException = ex;
-                }
-
-                if (lockInfo.OnceOff)
-                {
-                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
-                }
-
-                if (batchException != null)
-                {
-                    ExceptionDispatchInfo.Capture(batchException).Throw();
+                    // A once-off lock is released whether or not the additions succeeded.
+                    if (lockInfo.OnceOff)
+                    {
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+                    }
                 }
             }
             catch (Exception ex)
