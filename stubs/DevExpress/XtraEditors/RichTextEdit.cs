@@ -87,10 +87,11 @@ namespace DevExpress.XtraEditors
     public class RichTextEdit : BaseEdit
     {
         private readonly RichEditControl editor = new RichEditControl();
-        public RichTextEdit() : this(new RepositoryItemRichTextEdit()) { }
+        public RichTextEdit() : this(null) { }
         protected RichTextEdit(RepositoryItemRichTextEdit properties)
         {
-            InitProperties(properties);
+            // An editor registered under its EditorTypeName gets the repository item type it was registered with.
+            InitProperties(properties ?? (RepositoryItemRichTextEdit)Registrator.EditorRegistrationInfo.Default.Editors[EditorTypeName]?.CreateRepositoryItem() ?? new RepositoryItemRichTextEdit());
             SetInner(editor);
             editor.ContentChanged += (s, e) => { if (!UpdatingInner) UserChanged(editor.Text); };
         }
