@@ -450,6 +450,8 @@ namespace RenveFen.Utilities.WaitOperations
                                 break;
 
                             case ProgressWaitFormCommand.EndOperation:
+                            case ProgressWaitFormCommand.OperationFinished:
+                            case ProgressWaitFormCommand.OperationCancelled:
                                 EndOperation((Guid)arg);
                                 break;
 
