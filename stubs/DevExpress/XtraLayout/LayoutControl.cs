@@ -115,9 +115,9 @@ namespace DevExpress.XtraLayout
         public void Remove(BaseLayoutItem item, bool dispose)
         {
             if (item == null) return;
+            item.Parent?.Items.Remove(item);
             item.DetachControls(this, dispose);
             if (item is LayoutControlGroup group) RemoveHeaderButtons(group);
-            item.Parent?.Items.Remove(item);
             HiddenItems.Remove(item);
             if (dispose) item.Dispose();
             RequestLayout();
