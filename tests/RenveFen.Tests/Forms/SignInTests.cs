@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Newtonsoft.Json.Linq;
+using RenveFen.Client.Forms;
+using RenveFen.Client.Forms.Dialogs.Global;
+using RenveFen.Utilities;
+using RenveFen.Utilities.Configuration;
+using Xunit;
+
+namespace RenveFen.Tests.Forms
+{
+    [Collection("GlobalState")]
+    public class SignInTests
+    {
+        // Sign In on the Login dialog posts nothing while a field is empty; with both filled it posts
+        // Access/AuthenticateUser with the user name and the password encrypted with the secret of the client's own
+        // configuration (RenveFen.Client.exe.config), and signs in with the user the server answers. It runs in an
+        // application domain set up as the client's, with that configuration file.
+        [Fact]
+        public void SignInPostsTheEncryptedPassword()
+        {
+            var bin = Path.GetDirectoryName(typeof(SignInTests).Assembly.Location);
+            var client = AppDomain.CreateDomain("client", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "RenveFen.Client.exe.config") });
+            var requests = new List<string>();
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); } catch { return; }
+                    using (var reader = new StreamReader(context.Request.InputStream)) lock (requests) requests.Add(context.Request.Url.AbsolutePath + " " + reader.ReadToEnd());
+                    var bytes = Encoding.UTF8.GetBytes("{\"ID\":7,\"UserName\":\"ann\",\"Roles\":\"RenveFen User\",\"SessionID\":\"s1\"}");
+                    context.Response.ContentType = "application/json";
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            try
+            {
+                client.SetData("url", url);
+                client.DoCallBack(SignIn);
+
+                Assert.Equal("", client.GetData("messages"));
+                var request = Assert.Single(requests);
+                Assert.StartsWith("/api/Access/AuthenticateUser ", request);
+                var posted = JObject.Parse(request.Substring(request.IndexOf(' ') + 1));
+                Assert.Equal("ann", (string)posted["UserName"]);
+                Assert.NotEqual("s3cret", (string)posted["Password"]);
+                client.SetData("password", (string)posted["Password"]);
+                client.DoCallBack(Decrypt);
+                Assert.Equal("s3cret", client.GetData("plain"));
+                Assert.Equal(DialogResult.OK, client.GetData("result"));
+            }
+            finally
+            {
+                listener.Close();
+                AppDomain.Unload(client);
+            }
+        }
+
+        private static void SignIn()
+        {
+            var domain = AppDomain.CurrentDomain;
+            RenveFenUserSettingsManager.Instance.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = (string)domain.GetData("url") });
+            using (var main = new MainForm())
+            using (var login = new Login())
+            {
+                typeof(MainForm).Assembly.GetType("RenveFen.Client.Program").GetField("MainTCForm", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, main);
+                // A message shown (an error the sign-in reports) is noted and closed, so the test goes on to fail.
+                var messages = new List<string>();
+                var timer = new System.Windows.Forms.Timer { Interval = 200 };
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != main && f != login).ToList().ForEach(f => { messages.Add(f.Text); f.Close(); });
+                timer.Start();
+                Control Field(string name) => (Control)typeof(Login).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(login);
+                void SignInClick() => typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Field("btnLogin"), new object[] { EventArgs.Empty });
+                Field("txtUserName").Text = "ann";
+                SignInClick();
+                Field("txtPassword").Text = "s3cret";
+                SignInClick();
+                timer.Dispose();
+                domain.SetData("messages", string.Join(", ", messages));
+                domain.SetData("result", login.DialogResult);
+            }
+        }
+
+        private static void Decrypt()
+        {
+            var domain = AppDomain.CurrentDomain;
+            domain.SetData("plain", RenveFen.Framework.Security.Encryption.Decrypt((string)domain.GetData("password")));
+        }
+    }
+}
