@@ -47,7 +47,11 @@ namespace DevExpress.Utils
             catch (Exception) { }
         }
         public List<KeyValuePair<string, Image>> Images { get; } = new List<KeyValuePair<string, Image>>();
-        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) { }
+        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            if (Images.Count == 0) return;
+            using (var ms = new System.IO.MemoryStream()) { Images[0].Value.Save(ms, System.Drawing.Imaging.ImageFormat.Png); info.AddValue("Data", ms.ToArray()); }
+        }
     }
 
     public class ImageCollectionImages : IEnumerable<Image>

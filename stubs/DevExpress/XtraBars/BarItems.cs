@@ -380,8 +380,10 @@ namespace DevExpress.XtraBars
         internal override void UpdateVisual(ToolStripItem visual, BarItemLink link)
         {
             var text = visual.Text;
-            base.UpdateVisual(visual, link);
-            if (visual is ToolStripControlHost host) { host.Control.Enabled = Enabled; visual.Text = text; }
+            // The caption that the base puts into a host's Text reaches the editor; it is no edit of the value.
+            syncing = true;
+            try { base.UpdateVisual(visual, link); if (visual is ToolStripControlHost host) { host.Control.Enabled = Enabled; visual.Text = text; } }
+            finally { syncing = false; }
         }
 
         public void Reset() => EditValue = null;
