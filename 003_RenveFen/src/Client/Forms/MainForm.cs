@@ -62,7 +62,7 @@ namespace RenveFen.Client.Forms
         private Dictionary<int, int> LoadedCalcWindows = new Dictionary<int, int>();
         public List<Group> Groups = new List<Group>();
         public string CurrentGroupFilter = "All";
-        private static List<RenveFen.Data.Enumerations.AuthenticationProviders> _allAuthProviders;
+        private static List<RenveFen.Data.Enumerations.AuthenticationProviders> _allAuthProviders = Enum.GetValues(typeof(RenveFen.Data.Enumerations.AuthenticationProviders)).Cast<RenveFen.Data.Enumerations.AuthenticationProviders>().ToList();
         private List<Helpers.DevXControlHelper.ComboBoxBridger> GroupFiltersLinked = new();
         private readonly DevExpress.Utils.Design.ISvgPaletteProvider _svgPaletteProvider;
         private readonly Dictionary<string, Bitmap> _standardBitmapCache = new Dictionary<string, Bitmap>();
