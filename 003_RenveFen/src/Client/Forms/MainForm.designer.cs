@@ -217,6 +217,7 @@ namespace RenveFen.Client.Forms
             // 
             // dockPanel1_Container
             // 
+            this.dockPanel1_Container.Controls.Add(this.tcTasks);
             this.dockPanel1_Container.Location = new System.Drawing.Point(2, 30);
             this.dockPanel1_Container.Size = new System.Drawing.Size(196, 168);
             // 
