@@ -89,6 +89,17 @@ namespace DevExpress.XtraBars.Docking
             Size = new Size(200, 200);
         }
 
+        /// <summary>A ControlContainer the designer adds to the panel takes the place of the one the panel made.</summary>
+        protected override void OnControlAdded(ControlEventArgs e)
+        {
+            base.OnControlAdded(e);
+            if (!(e.Control is ControlContainer added) || added == ControlContainer) return;
+            ControlContainer.Dispose();
+            ControlContainer = added;
+            added.Dock = System.Windows.Forms.DockStyle.Fill;
+            added.BringToFront();
+        }
+
         public DockManager DockManager { get; internal set; }
         public ControlContainer ControlContainer { get; private set; }
         public DockPanelOptions Options { get; }
