@@ -473,7 +473,7 @@ namespace DevExpress.XtraTreeList
                 base.Nodes.Clear();
                 Selection.Clear();
                 if (rows == null) return;
-                if (OptionsBehavior.AutoPopulateColumns && Columns.Count == 0 && rows.Count > 0) PopulateColumns(rows[0]);
+                if (OptionsBehavior.AutoPopulateColumns && Columns.Count == 0 && (rows.Count > 0 || rows is ITypedList)) PopulateColumns(rows);
                 var byKey = new Dictionary<object, TreeListNode>();
                 var created = new List<TreeListNode>();
                 foreach (var row in rows.Cast<object>())
@@ -502,9 +502,9 @@ namespace DevExpress.XtraTreeList
             finally { base.EndUpdate(); }
         }
 
-        private void PopulateColumns(object sample)
+        private void PopulateColumns(IList rows)
         {
-            var props = sample is DataRowView v ? ((ITypedList)v.DataView).GetItemProperties(null) : TypeDescriptor.GetProperties(sample);
+            var props = rows is ITypedList typed ? typed.GetItemProperties(null) : TypeDescriptor.GetProperties(rows[0]);
             foreach (PropertyDescriptor p in props)
                 if (p.Name != KeyFieldName && p.Name != ParentFieldName && p.IsBrowsable) Columns.AddField(p.Name);
         }
