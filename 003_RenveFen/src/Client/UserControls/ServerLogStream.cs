@@ -401,7 +401,6 @@ namespace RenveFen.Client.UserControls
                 // cleanup handlers
                 lvLog.MouseDown -= LvLog_MouseDown;
                 lvLog.KeyDown -= LvLog_KeyDown;
-                Dispose();
             }
             catch (Exception ex)
             {
