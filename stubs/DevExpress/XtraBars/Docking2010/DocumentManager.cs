@@ -346,7 +346,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         public bool Contains(Document d) => items.Contains(d);
         public int IndexOf(Document d) => items.IndexOf(d);
         internal void Add(Document d) { if (!items.Contains(d)) { items.Add(d); d.Parent = group; group.Tabs.TabPages.Add(d.Page); } }
-        internal void Remove(Document d) { if (items.Remove(d)) { group.Tabs.TabPages.Remove(d.Page); if (d.Parent == group) d.Parent = null; } }
+        internal void Remove(Document d) { if (items.Remove(d)) { if (d.Page.ContainsFocus) group.Tabs.Focus(); group.Tabs.TabPages.Remove(d.Page); if (d.Parent == group) d.Parent = null; } }
         public IEnumerator<Document> GetEnumerator() => items.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
