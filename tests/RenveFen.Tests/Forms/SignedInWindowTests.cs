@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraBars.Docking2010.Views.Tabbed;
+using RenveFen.Client.Forms;
+using RenveFen.Client.Helpers;
+using RenveFen.Utilities;
+using RenveFen.Utilities.Configuration;
+using RenveFen.Utilities.Extensions;
+using Xunit;
+using Timer = System.Windows.Forms.Timer;
+
+namespace RenveFen.Tests.Forms
+{
+    [Collection("GlobalState")]
+    public class SignedInWindowTests
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+        private static readonly Type ClientProgram = typeof(MainForm).Assembly.GetType("RenveFen.Client.Program");
+
+        // Sign-in, once the licence check passes (MainForm.DisplaySignIn): the provider items are asked of the server and the
+        // signed-in menu is built without those it rules out. Here Entra ID is active and not linked, Active Directory is not active.
+        [Fact]
+        public void SignedInMenuOffersOnlyTheProviderLinksTheServerLeavesOpen()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            var answers = new Dictionary<string, string>
+            {
+                ["/api/AuthenticationProviders/ActiveAuthenticationProviders"] = "[0,1]",
+                ["/api/AuthenticationProviders/GetAllLinkedActiveAuthenticationProvidersForUser"] = "[]",
+                ["/api/AuthenticationProviders/GetUnAllowedAuthenticationProvidersForUser"] = "[]",
+            };
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            new Thread(() =>
+            {
+                while (listener.IsListening)
+                {
+                    HttpListenerContext context;
+                    try { context = listener.GetContext(); } catch { return; }
+                    var found = answers.TryGetValue(context.Request.Url.AbsolutePath, out var body);
+                    var bytes = Encoding.UTF8.GetBytes(found ? body : "");
+                    context.Response.StatusCode = found ? 200 : 404;
+                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                    context.Response.Close();
+                }
+            }) { IsBackground = true }.Start();
+            var settings = RenveFenUserSettingsManager.Instance;
+            settings.LoadSettings(true);
+            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = url });
+            RestClient.ResetInstance();
+            var main = new MainForm();
+            try
+            {
+                ClientProgram.GetField("IsLoggedIn", Any).SetValue(null, true);
+                ClientProgram.GetField("Roles", Any).SetValue(null, new[] { "Preparer" });
+                var bar = (Bar)typeof(MainForm).GetField("barMain", Any).GetValue(main);
+                var lookup = typeof(MainForm).GetMethod("GetAuthProviderMenuItemsThatShouldBeVisible", Any);
+
+                var itemsToLeaveOut = AsyncExtensions.RunSynchronously(() => (Task<List<string>>)lookup.Invoke(main, new object[] { null, null, null }));
+                MenuStripHelper.PopulateMenuStrip(bar, main, itemsToLeaveOut);
+
+                var file = ((BarSubItem)bar.ItemLinks[0].Item).ItemLinks.Select(l => l.Caption).ToList();
+                Assert.Contains("Link Entra ID Account", file);
+                Assert.DoesNotContain("Link Active Directory Account", file);
+            }
+            finally
+            {
+                ClientProgram.GetField("IsLoggedIn", Any).SetValue(null, false);
+                ClientProgram.GetField("Roles", Any).SetValue(null, new string[0]);
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(settings, null);
+                main.Dispose();
+                listener.Close();
+                settings.LoadSettings(true);
+                RestClient.ResetInstance();
+            }
+        }
+
+        // Closing the last document tab while the focus is inside it; the next document that opens then loads.
+        [Fact]
+        public void LastDocumentClosesWithTheFocusInsideAndTheNextOneLoads()
+        {
+            RenveFenUserSettingsManager.Instance.LoadSettings(true);
+            var main = new MainForm();
+            ClientProgram.GetField("MainTCForm", Any).SetValue(null, main);
+            var view = (TabbedView)typeof(MainForm).GetField("tvMain", Any).GetValue(main);
+            Exception closing = null;
+            var focusInside = false;
+            var next = new UserControl();
+            var nextLoaded = false;
+            next.Load += (s, e) => nextLoaded = true;
+            var timer = new Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                // The signed-out start asks for a server first.
+                var dialogs = Application.OpenForms.Cast<Form>().Where(f => f != main).ToList();
+                if (dialogs.Count > 0) { dialogs.ForEach(f => f.Close()); return; }
+                timer.Stop();
+                var box = new TextBox();
+                var first = new UserControl { Controls = { box } };
+                var document = main.AddDocument(first);
+                box.Focus();
+                focusInside = first.ContainsFocus;
+                try { view.Controller.Close(document); } catch (Exception ex) { closing = ex; }
+                main.AddDocument(next);
+                Application.DoEvents();
+                typeof(MainForm).GetField("ForceClose", Any).SetValue(main, true);
+                main.Close();
+            };
+            timer.Start();
+            try
+            {
+                Application.Run(main);
+            }
+            finally
+            {
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(RenveFenUserSettingsManager.Instance, null);
+            }
+
+            Assert.True(focusInside);
+            Assert.Null(closing);
+            Assert.True(nextLoaded);
+        }
+    }
+}
