@@ -221,6 +221,10 @@ namespace RenveFen.Client.Forms
             this.dockPanel1_Container.Location = new System.Drawing.Point(2, 30);
             this.dockPanel1_Container.Size = new System.Drawing.Size(196, 168);
             // 
+            // tcTasks
+            // 
+            this.tcTasks.Dock = System.Windows.Forms.DockStyle.Fill;
+            // 
             // flyoutPanel1
             // 
             this.flyoutPanel1.Controls.Add(this.MainFlyoutPanel);
