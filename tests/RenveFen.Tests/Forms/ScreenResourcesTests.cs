@@ -1,14 +1,12 @@
+using System;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using RenveFen.Client.Forms;
 using RenveFen.Client.UserControls.Calculations;
 using RenveFen.Client.UserControls.Calculations.Standard;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
+using RenveFen.Tests.Utilities;
 using Xunit;
 
 namespace RenveFen.Tests.Forms
@@ -21,25 +19,7 @@ namespace RenveFen.Tests.Forms
         [Fact]
         public void OverviewAndCtcScreensAreCreated()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); } catch { return; }
-                    var bytes = Encoding.UTF8.GetBytes("[]");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
+            var server = new LocalServer((request, body) => Tuple.Create(200, "[]"));
 
             var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Settings");
             var folderExisted = Directory.Exists(folder);
@@ -49,7 +29,7 @@ namespace RenveFen.Tests.Forms
             try
             {
                 manager.LoadSettings(true);
-                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = url });
+                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
                 manager.SaveSettings();
                 using (var main = new MainForm())
                 {
@@ -61,7 +41,7 @@ namespace RenveFen.Tests.Forms
             finally
             {
                 mainField.SetValue(null, previousMain);
-                listener.Close();
+                server.Dispose();
                 // The main window stays subscribed to the settings singleton; this one is gone.
                 typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(manager, null);
                 File.Delete(Path.Combine(folder, "userDebugSettings.json"));

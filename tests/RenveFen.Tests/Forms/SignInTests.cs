@@ -2,17 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Forms.Dialogs.Global;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
+using RenveFen.Tests.Utilities;
 using Xunit;
 
 namespace RenveFen.Tests.Forms
@@ -29,36 +26,16 @@ namespace RenveFen.Tests.Forms
         {
             var bin = Path.GetDirectoryName(typeof(SignInTests).Assembly.Location);
             var client = AppDomain.CreateDomain("client", null, new AppDomainSetup { ApplicationBase = bin, ConfigurationFile = Path.Combine(bin, "RenveFen.Client.exe.config") });
-            var requests = new List<string>();
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); } catch { return; }
-                    using (var reader = new StreamReader(context.Request.InputStream)) lock (requests) requests.Add(context.Request.Url.AbsolutePath + " " + reader.ReadToEnd());
-                    var bytes = Encoding.UTF8.GetBytes("{\"ID\":7,\"UserName\":\"ann\",\"Roles\":\"RenveFen User\",\"SessionID\":\"s1\"}");
-                    context.Response.ContentType = "application/json";
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
+            var server = new LocalServer((request, body) => Tuple.Create(200, "{\"ID\":7,\"UserName\":\"ann\",\"Roles\":\"RenveFen User\",\"SessionID\":\"s1\"}"));
             try
             {
-                client.SetData("url", url);
+                client.SetData("url", server.Url);
                 client.DoCallBack(SignIn);
 
                 Assert.Equal("", client.GetData("messages"));
-                var request = Assert.Single(requests);
-                Assert.StartsWith("/api/Access/AuthenticateUser ", request);
-                var posted = JObject.Parse(request.Substring(request.IndexOf(' ') + 1));
+                var request = Assert.Single(server.Requests);
+                Assert.StartsWith("POST /api/Access/AuthenticateUser ", request);
+                var posted = JObject.Parse(request.Substring(request.IndexOf('{')));
                 Assert.Equal("ann", (string)posted["UserName"]);
                 Assert.NotEqual("s3cret", (string)posted["Password"]);
                 client.SetData("password", (string)posted["Password"]);
@@ -68,7 +45,7 @@ namespace RenveFen.Tests.Forms
             }
             finally
             {
-                listener.Close();
+                server.Dispose();
                 AppDomain.Unload(client);
             }
         }

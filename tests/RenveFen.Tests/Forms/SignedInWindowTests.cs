@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
@@ -15,6 +11,7 @@ using RenveFen.Client.Helpers;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Utilities.Extensions;
+using RenveFen.Tests.Utilities;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
 
@@ -31,35 +28,16 @@ namespace RenveFen.Tests.Forms
         [Fact]
         public void SignedInMenuOffersOnlyTheProviderLinksTheServerLeavesOpen()
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var url = $"http://localhost:{((IPEndPoint)probe.LocalEndpoint).Port}/";
-            probe.Stop();
             var answers = new Dictionary<string, string>
             {
                 ["/api/AuthenticationProviders/ActiveAuthenticationProviders"] = "[0,1]",
                 ["/api/AuthenticationProviders/GetAllLinkedActiveAuthenticationProvidersForUser"] = "[]",
                 ["/api/AuthenticationProviders/GetUnAllowedAuthenticationProvidersForUser"] = "[]",
             };
-            var listener = new HttpListener();
-            listener.Prefixes.Add(url);
-            listener.Start();
-            new Thread(() =>
-            {
-                while (listener.IsListening)
-                {
-                    HttpListenerContext context;
-                    try { context = listener.GetContext(); } catch { return; }
-                    var found = answers.TryGetValue(context.Request.Url.AbsolutePath, out var body);
-                    var bytes = Encoding.UTF8.GetBytes(found ? body : "");
-                    context.Response.StatusCode = found ? 200 : 404;
-                    context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                    context.Response.Close();
-                }
-            }) { IsBackground = true }.Start();
+            var server = new LocalServer((request, body) => answers.TryGetValue(request.Url.AbsolutePath, out var answer) ? Tuple.Create(200, answer) : Tuple.Create(404, ""));
             var settings = RenveFenUserSettingsManager.Instance;
             settings.LoadSettings(true);
-            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = url });
+            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
             RestClient.ResetInstance();
             var main = new MainForm();
             try
@@ -82,7 +60,7 @@ namespace RenveFen.Tests.Forms
                 ClientProgram.GetField("Roles", Any).SetValue(null, new string[0]);
                 typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(settings, null);
                 main.Dispose();
-                listener.Close();
+                server.Dispose();
                 settings.LoadSettings(true);
                 RestClient.ResetInstance();
             }

@@ -18,44 +18,6 @@ namespace RenveFen.Tests.Utilities
     [Collection("GlobalState")]
     public class ServerCallTests
     {
-        /// <summary>A local HTTP server answering each request through <paramref name="answer"/> (status, body).</summary>
-        private sealed class LocalServer : IDisposable
-        {
-            private readonly HttpListener _listener = new HttpListener();
-            public readonly List<string> Requests = new List<string>();
-            public readonly string Url;
-
-            public LocalServer(Func<HttpListenerRequest, string, Tuple<int, string>> answer)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-                Url = $"http://localhost:{port}/";
-                _listener.Prefixes.Add(Url);
-                _listener.Start();
-                new Thread(() =>
-                {
-                    while (_listener.IsListening)
-                    {
-                        HttpListenerContext context;
-                        try { context = _listener.GetContext(); } catch { return; }
-                        string body;
-                        using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
-                        lock (Requests) Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + body);
-                        var reply = answer(context.Request, body);
-                        var bytes = Encoding.UTF8.GetBytes(reply.Item2);
-                        context.Response.StatusCode = reply.Item1;
-                        context.Response.ContentType = "application/json";
-                        context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-                        context.Response.Close();
-                    }
-                }) { IsBackground = true }.Start();
-            }
-
-            public void Dispose() => _listener.Close();
-        }
-
         // Job 8 (check for updates): POST Global/GetLatestVersionInfo under the server's api/ base,
         // with the session headers, then compare the server's version with the client's.
         [Fact]
