@@ -73,6 +73,8 @@ namespace DevExpress.XtraEditors
 
         public ItemTemplateCollection Templates { get; } = new ItemTemplateCollection();
         public IStyleController StyleController { get; set; }
+        /// <summary>A type (the designer's data source) binds an empty list of that type, as DevExpress does.</summary>
+        public new object DataSource { get => base.DataSource; set => base.DataSource = value is Type type ? new BindingSource { DataSource = type } : value; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public bool HotTrackItems { get; set; }
         public bool ItemAutoHeight { get; set; }
@@ -136,6 +138,8 @@ namespace DevExpress.XtraEditors
 
         public ItemTemplateCollection Templates { get; } = new ItemTemplateCollection();
         public IStyleController StyleController { get; set; }
+        /// <summary>A type (the designer's data source) binds an empty list of that type, as DevExpress does.</summary>
+        public new object DataSource { get => base.DataSource; set => base.DataSource = value is Type type ? new BindingSource { DataSource = type } : value; }
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public bool HotTrackItems { get; set; }
         /// <summary>The bool property of the data source's items that holds whether an item is checked (read when bound, written when the user checks).</summary>
