@@ -257,8 +257,8 @@ namespace RenveFen.Client.Forms
                 return;
             }
 
-            // This blocks the UI thread until the provider lookup completes. As shown, it returns
-            // both the Entra ID and Active Directory titles.
+            // This blocks the UI thread until the provider lookup completes. It returns the titles of the
+            // provider items the menu leaves out.
             var providersThatShouldBeVisible = AsyncExtensions.RunSynchronously(() => GetAuthProviderMenuItemsThatShouldBeVisible());
 
             // Load the main menu
