@@ -435,7 +435,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             control.TextChanged += (s, e) => { if (caption == null) document.Page.Text = control.Text; };
             Documents.Add(document);
             syncing = true;
-            try { EnsureGroup().Items.Add(document); } finally { syncing = false; }
+            try { EnsureGroup().Items.Add(document); document.Parent.Tabs.SelectedTab = document.Page; } finally { syncing = false; }
             Hook(document.Parent);
             RaiseAdded(document);
             return document;
