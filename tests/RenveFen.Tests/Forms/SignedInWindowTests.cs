@@ -12,6 +12,7 @@ using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Utilities.Extensions;
 using RenveFen.Tests.Utilities;
+using RenveFen.Utilities.WaitOperations;
 using Xunit;
 using Timer = System.Windows.Forms.Timer;
 
@@ -110,6 +111,57 @@ namespace RenveFen.Tests.Forms
             Assert.True(focusInside);
             Assert.Null(closing);
             Assert.True(nextLoaded);
+        }
+
+        // Opening the tax-return RTC while another document is open (as from the overview): the new document is shown
+        // and loads, so its data is asked of the server before MainForm reads the title that data gives.
+        [Fact]
+        public void TaxReturnRtcOpenedBesideAnotherDocumentAsksTheServerForItsData()
+        {
+            var server = new LocalServer((request, body) => request.Url.AbsolutePath.StartsWith("/api/Comments/") ? Tuple.Create(200, "[]") : Tuple.Create(404, ""));
+            var settings = RenveFenUserSettingsManager.Instance;
+            settings.LoadSettings(true);
+            // As Program.Main sets them up before the main window.
+            ClientProgram.GetProperty("RefreshList", Any).SetValue(null, Activator.CreateInstance(ClientProgram.GetProperty("RefreshList", Any).PropertyType));
+            WaitOperationManager.SetWaitFormType(typeof(RenveFenWaitForm));
+            WaitOperationManager.UseSignalRUpdates(false);
+            var main = new MainForm();
+            ClientProgram.GetField("MainTCForm", Any).SetValue(null, main);
+            // The signed-out start asks for a server first; later the server's error messages are closed.
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f != main).ToList().ForEach(f => f.Close());
+            closer.Start();
+            var timer = new Timer { Interval = 1500 };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+                RestClient.ResetInstance();
+                ClientProgram.GetField("IsLoggedIn", Any).SetValue(null, true);
+                ClientProgram.GetField("Roles", Any).SetValue(null, new[] { "Preparer" });
+                main.AddDocument(new UserControl());
+                try { main.ShowTRRTC(1, 1, Guid.Empty); } catch (Exception) { }
+                closer.Stop();
+                typeof(MainForm).GetField("ForceClose", Any).SetValue(main, true);
+                main.Close();
+            };
+            timer.Start();
+            try
+            {
+                Application.Run(main);
+            }
+            finally
+            {
+                WaitOperationManager.UseSignalRUpdates(true);
+                ClientProgram.GetField("IsLoggedIn", Any).SetValue(null, false);
+                ClientProgram.GetField("Roles", Any).SetValue(null, new string[0]);
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(settings, null);
+                server.Dispose();
+                settings.LoadSettings(true);
+                RestClient.ResetInstance();
+            }
+
+            lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST /api/TRRTC/GetRTCXML "));
         }
     }
 }
