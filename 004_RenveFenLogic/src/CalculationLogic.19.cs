@@ -393,8 +393,8 @@ namespace RenveFen.Logic
             decimal goldMiningRatio = 0;
 
             // This guard keeps the division from hitting zero, which happens when revenue is zero
-            // or negative or profit is zero. In that case the ratio stays 0.
-            if (fractionAssumedProfit != 0)
+            // or negative or profit is zero, and keeps a loss out. In both cases the ratio stays 0.
+            if (fractionAssumedProfit > 0)
             {
                 // Worked example: profit 20, revenue 100 and rate 10 give a fraction of 20 and a
                 // ratio of 10 - (10 * 5 / 20) = 7.5. A fraction of 5 gives 0, and anything below 5
@@ -402,8 +402,7 @@ namespace RenveFen.Logic
                 goldMiningRatio = goldminingrate - (goldminingrate * 5 / fractionAssumedProfit);
             }
 
-            // A negative ratio is clamped to 0, so the returned ratio is never below zero. A
-            // negative fraction from a loss also lands here.
+            // A negative ratio is clamped to 0, so the returned ratio is never below zero.
             if (goldMiningRatio < 0)
             {
                 goldMiningRatio = 0;

@@ -33,13 +33,15 @@ namespace RenveFen.Tests.Logic
         }
 
         // Gold-mining tax (CTC): the assumed-profit fraction is profit over revenue in percent; the rate is
-        // y - y * 5 / x, never below zero, and no revenue gives zeros.
+        // y - y * 5 / x, never below zero, a loss gives rate zero, and no revenue gives zeros.
         [Fact]
         public void GoldMiningRateFollowsTheProfitFraction()
         {
             var rate = CalculationLogic.GetGoldMiningRatioAndRate(20m, 100m, 10m);
             Assert.Equal((20m, 7.5m), (rate.Ratio, rate.Rate));
             Assert.Equal(0m, CalculationLogic.GetGoldMiningRatioAndRate(2m, 100m, 10m).Rate);
+            rate = CalculationLogic.GetGoldMiningRatioAndRate(-10m, 50m, 34m);
+            Assert.Equal((-20m, 0m), (rate.Ratio, rate.Rate));
             rate = CalculationLogic.GetGoldMiningRatioAndRate(20m, 0m, 10m);
             Assert.Equal((0m, 0m), (rate.Ratio, rate.Rate));
         }
