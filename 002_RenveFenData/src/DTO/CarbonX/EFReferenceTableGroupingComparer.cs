@@ -41,6 +41,13 @@ namespace RenveFen.Data.DTO.CarbonX
                 return false;
             }
 
+            if (!string.Equals(left.Fuel?.ToUpperInvariant(), right.Fuel?.ToUpperInvariant())
+                || left.CalculationLabel != right.CalculationLabel
+                || !object.Equals(left.StationaryOrMobile, right.StationaryOrMobile))
+            {
+                return false;
+            }
+
             // Before 2024, or for the 2006 label, tiers must match exactly, including null against
             // null.
             if (left.CalculationLabel == CalculationLabel.CalculationLabel2006 || !_yearGreaterOrEqualTo2024)

@@ -26,10 +26,6 @@ namespace RenveFen.Data.DTO.CarbonX
 
         #region Public Methods
 
-        /// <summary>
-        /// Fuel, label and source type are not checked here; callers must rely on hash buckets or
-        /// pre-filtering for that.
-        /// </summary>
         public bool Equals(NCVReferenceTableGrouping left, NCVReferenceTableGrouping right)
         {
             if (left == null || right == null)
@@ -37,8 +33,13 @@ namespace RenveFen.Data.DTO.CarbonX
                 return false;
             }
 
-            // Only the left label is tested, so with mixed labels the result can depend on
-            // argument order.
+            if (!string.Equals(left.Fuel?.ToUpperInvariant(), right.Fuel?.ToUpperInvariant())
+                || left.CalculationLabel != right.CalculationLabel
+                || !object.Equals(left.StationaryOrMobile, right.StationaryOrMobile))
+            {
+                return false;
+            }
+
             if (left.CalculationLabel == CalculationLabel.CalculationLabel2006 || !_yearGreaterOrEqualTo2024)
             {
                 return left.Tier == right.Tier;
