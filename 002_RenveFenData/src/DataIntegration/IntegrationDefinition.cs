@@ -174,14 +174,14 @@ namespace RenveFen.Data.DataIntegration
                 {
                     var usedRange = activeWorksheet.GetUsedRange();
                     // DataStartRow is 1-based. For example, a DataStartRow of 5 starts at row
-                    // index 4, and rows above it are skipped. The indexes are relative to the used
-                    // range, not to the sheet.
-                    for (var rowIndex = Settings.DataStartRow-1; rowIndex < usedRange.RowCount; rowIndex++)
+                    // index 4, and rows above it are skipped. The indexes are relative to the
+                    // sheet, not to the used range.
+                    for (var rowIndex = Settings.DataStartRow-1; rowIndex <= usedRange.BottomRowIndex; rowIndex++)
                     {
                         // Parts are joined with no separator, so "1"+"23" and "12"+"3" both give
                         // "123". Every key builder here must join in the same column order for
                         // keys to match.
-                        uniqueKeys.Add(string.Join("", columnIndexes.Select(columnIndex => usedRange[rowIndex, columnIndex].Value)));
+                        uniqueKeys.Add(string.Join("", columnIndexes.Select(columnIndex => activeWorksheet.Cells[rowIndex, columnIndex].Value)));
                     }
                 }
                 return uniqueKeys;
