@@ -28,6 +28,12 @@ namespace RenveFen.Data.Grid
 		{
 			log.TraceEnter(columns);
 			columnNameMap = new Dictionary<string, int>();
+			foreach (var column in this)
+			{
+				if (columnNameMap.ContainsKey(column.ColumnName))
+					throw new InvalidOperationException("There is already a column with the specified name");
+				columnNameMap[column.ColumnName] = column.ColumnIndex;
+			}
 			log.TraceLeave();
 		}
 
