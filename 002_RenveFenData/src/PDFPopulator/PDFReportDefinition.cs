@@ -152,7 +152,7 @@ namespace PDFPopulator
         /// <returns>Newly constructed and initialized field definition</returns>
         public PDFFieldDefinition AddField(string newName, Rectangle bounds, int pageNumber)
         {
-            string n = "";
+            string n = newName;
             var Field = new PDFFieldDefinition()
             {
                 Name = n,
@@ -175,7 +175,7 @@ namespace PDFPopulator
         /// <param name="fieldDefinition">The new field definition to add.</param>
         public void AddField(PDFFieldDefinition fieldDefinition)
         {
-            string n = "";
+            string n = fieldDefinition.Name;
             fieldDefinition.Name = n;
             // This is the same hook-up as the other overload. A definition passed here twice would
             // be subscribed twice and listed twice, so each of its updates would then be raised
@@ -226,7 +226,7 @@ namespace PDFPopulator
         /// <returns>Newly constructed and initialized table definition</returns>
         public PDFTableDefinition AddNewTable(string newName, Rectangle bounds, int pageNumber)
         {
-            string n = "";
+            string n = newName;
             var Table = new PDFTableDefinition()
             {
                 Name = n,
