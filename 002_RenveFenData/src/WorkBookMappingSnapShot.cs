@@ -33,14 +33,13 @@ namespace RenveFen.Data
 				return mappingAlterations;
 			}
 
-			// Iterates over the initial list, so the current snapshot needs at least as many rows
-			// or indexing throws.
-			for (int i = 0; i < initialMapping.Count; i++)
+			// Iterates over the longer list; a row missing from one snapshot counts as empty there.
+			for (int i = 0; i < (initialMapping.Count > currentMapping.Count ? initialMapping.Count : currentMapping.Count); i++)
 			{
 				// A cell counts as empty when its text is "EMPTY"; empty-to-filled is an addition,
 				// filled-to-empty a deletion.
-				var isInitialEmpty = initialMapping[i].TextValue == EMPTY_CELL_TEXT_VALUE;
-				var isCurrentEmpty = currentMapping[i].TextValue == EMPTY_CELL_TEXT_VALUE;
+				var isInitialEmpty = i >= initialMapping.Count || initialMapping[i].TextValue == EMPTY_CELL_TEXT_VALUE;
+				var isCurrentEmpty = i >= currentMapping.Count || currentMapping[i].TextValue == EMPTY_CELL_TEXT_VALUE;
 
 				if (isInitialEmpty && !isCurrentEmpty)
 				{
@@ -50,7 +49,8 @@ namespace RenveFen.Data
 				{
 					mappingAlterations.Deletions.Add(i);
 				}
-				else if (initialMapping[i].NumericValue != currentMapping[i].NumericValue)
+				else if (i < initialMapping.Count && i < currentMapping.Count &&
+				         initialMapping[i].NumericValue != currentMapping[i].NumericValue)
 				{
 					mappingAlterations.ValueChanges.Add(i);
 				}
