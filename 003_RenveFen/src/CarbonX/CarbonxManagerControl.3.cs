@@ -69,9 +69,12 @@ namespace RenveFen.CarbonX
             {
                 // Walks up from the selected node to the nearest ancestor tagged as a company, so
                 // this works when a child node is selected; with searchParents set it returns null
-                // if none is found, and the division.Id and division.Name reads below would then
-                // throw.
+                // if none is found, and then nothing is opened.
+                if (!this.treeList.Selection.Any())
+                    return;
                 var division = GetTagData<CompanyForListDto>(this.treeList.Selection[0], true);
+                if (division == null)
+                    return;
                 var ctrl = new RenveFen.UserControls.Generic.GenericListControl()
                 {
                     CollectionEditorParameters = new UserControls.Generic.GenericCollectionEditorParameters<AddressBookDto>(
@@ -101,7 +104,11 @@ namespace RenveFen.CarbonX
         {
             try
             {
+                if (!this.treeList.Selection.Any())
+                    return;
                 var division = GetTagData<CompanyForListDto>(this.treeList.Selection[0], true);
+                if (division == null)
+                    return;
                 var ctrl = new RenveFen.UserControls.Generic.GenericListControl()
                 {
                     CollectionEditorParameters = new UserControls.Generic.GenericCollectionEditorParameters<ContactDto>(
