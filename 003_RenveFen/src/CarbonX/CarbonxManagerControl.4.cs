@@ -91,7 +91,7 @@ namespace RenveFen.CarbonX
                 {
                     // The selected node may sit below its company, so this walks up through parent
                     // nodes until one carries a CompanyDto with a non-default Id.
-                    var parent = treeList.Selection[0].ParentNode;
+                    var parent = treeList.Selection[0];
                     var tag = GetTagData<CompanyDto>(treeList.Selection[0]);
 
                     while (true)
