@@ -27,6 +27,8 @@ namespace RenveFen.CarbonX
     {
         private static readonly LoggerAdapter lg = LogManagerAdapter.GetLogger(typeof(TaxYearEditor));
 
+        private object _referenceTablesStartDate;
+
         // ReSharper disable once InconsistentNaming
         private async void TaxYearEditor_Load(object sender, EventArgs e)
         {
@@ -69,9 +71,8 @@ namespace RenveFen.CarbonX
 
         private async Task GetRefrenceTableData()
         {
-            // Skips the fetch when any cached NCV row has an effective date earlier than the
-            // year's start date; on first load the list must be non-null or this throws.
-            if (_referenceTableNCVDto.Any(x => Year.StartDate > x.EffectiveDate))
+            // Skips the fetch when the cached tables were all fetched as of the year's start date.
+            if (_referenceTablesStartDate != null && Equals(_referenceTablesStartDate, Year.StartDate))
             {
                 return;
             }
@@ -93,6 +94,8 @@ namespace RenveFen.CarbonX
 
             var result5 = await ReferenceTableClient.GetReferenceTableContentsAsync(ReferenceTable.EFN2O, Year.StartDate);
             _referenceTableEFN2O = result5.Cast<ReferenceTableEFN2ODto>().ToList();
+
+            _referenceTablesStartDate = Year.StartDate;
         }
 
         private void GridView1_CellValueChanged(object sender, CellValueChangedEventArgs e)

@@ -21,6 +21,8 @@ namespace RenveFen.Client.CarbonX
     {
         private static readonly LoggerAdapter Log = LogManagerAdapter.GetLogger(typeof(TaxYearEditor));
 
+        private System.DateTime? _referenceTablesStartDate;
+
         private void GridView1_CellValueChanged(object sender, CellValueChangedEventArgs e)
         {
             using var trace = LogManagerAdapter.TraceMethod(Log);
@@ -38,11 +40,9 @@ namespace RenveFen.Client.CarbonX
         {
             using var trace = LogManagerAdapter.TraceMethod(Log);
 
-            //Do this if the ncv has never been got before..
-            if (_referenceTableNCVDto.Any(x => Year.StartDate > x.EffectiveDate))
+            // Skips the fetch when the cached tables were all fetched as of the year's start date.
+            if (_referenceTablesStartDate == Year.StartDate)
             {
-                // Returns as soon as any loaded NCV row takes effect before the year's start date,
-                // so an empty NCV list always triggers a full reload of all five tables.
                 return;
             }
 
@@ -52,8 +52,6 @@ namespace RenveFen.Client.CarbonX
                 .Cast<ReferenceTableB1Dto>()
                 .ToList();
 
-            // Reassigning the NCV list here is what later calls test to decide whether to skip the
-            // load.
             _referenceTableNCVDto = (await ReferenceTableClient.GetReferenceTableContentsIncludeCurrentSelectedAsync(ReferenceTable.NCV, Year.StartDate, Year.DeviceYearValues.ToList()))
                 .Cast<ReferenceTableNCVDto>()
                 .ToList();
@@ -69,6 +67,8 @@ namespace RenveFen.Client.CarbonX
             _referenceTableEFN2O = (await ReferenceTableClient.GetReferenceTableContentsIncludeCurrentSelectedAsync(ReferenceTable.EFN2O, Year.StartDate, Year.DeviceYearValues.ToList()))
                 .Cast<ReferenceTableEFN2ODto>()
                 .ToList();
+
+            _referenceTablesStartDate = Year.StartDate;
         }
     }
 }
