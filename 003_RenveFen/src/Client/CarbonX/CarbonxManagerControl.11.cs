@@ -23,10 +23,10 @@ namespace RenveFen.Client.CarbonX
         {
             var savingItem = args.TargetItem as Data.CarbonX.PeriodDto;
             
-            // A period is found overlapping when its start or its end falls inside an existing
+            // A period is found overlapping when it encloses, or its start or its end falls inside, an existing
             // period, with both bounds inclusive. Example: existing 1 Jan–31 Mar and saving 31
             // Mar–30 Jun gives an overlap, because the shared day counts.
-            var overlappingPeriods = this.periods.Where(x => savingItem.StartDate >= x.StartDate && savingItem.StartDate <= x.EndDate || savingItem.EndDate >= x.StartDate && savingItem.EndDate <= x.EndDate ).ToList();
+            var overlappingPeriods = this.periods.Where(x => savingItem.StartDate >= x.StartDate && savingItem.StartDate <= x.EndDate || savingItem.EndDate >= x.StartDate && savingItem.EndDate <= x.EndDate || savingItem.StartDate <= x.StartDate && savingItem.EndDate >= x.EndDate ).ToList();
             
             // The period must lie within the selected tax year, both bounds inclusive. A period
             // that ends exactly on the year's EndDate is accepted.
