@@ -212,8 +212,8 @@ namespace RenveFen.CarbonX
                 SelectNodeWithoutEvent(addingNode);
                 return addingNode;
             }
-            var node = parentNode.Nodes.FirstOrDefault(x => x.Tag.ToString() == NEW_NODE_TAG) ?? parentNode.Nodes.FirstOrDefault(x => // Find node that is already bound to DTO
-                (x.Tag as TDto)?.Id == dto.Id);
+            var node = parentNode.Nodes.FirstOrDefault(x => // Find node that is already bound to DTO
+                (x.Tag as TDto)?.Id == dto.Id) ?? parentNode.Nodes.FirstOrDefault(x => x.Tag.ToString() == NEW_NODE_TAG);
             if (node != null)
             {
                 node[0] = displayValue(dto);

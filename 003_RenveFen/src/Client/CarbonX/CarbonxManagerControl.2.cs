@@ -36,11 +36,11 @@ namespace RenveFen.Client.CarbonX
 
             TreeListNode ReplaceExistingItem()
             {
-                // A placeholder node is matched before any id match, so saving a new record
-                // renames its placeholder in place; x.Tag.ToString() assumes every child has a
-                // non-null Tag.
-                var itemNode = parentNode.Nodes.FirstOrDefault(x => x.Tag.ToString() == NEW_NODE_TAG) // Might be new node!
-                    ?? parentNode.Nodes.FirstOrDefault(x => x.Tag is TDto itemDto && dto.Id == itemDto.Id); // Or existing node
+                // An id match is tried first; failing that, a placeholder node is matched, so saving
+                // a new record renames its placeholder in place; x.Tag.ToString() assumes every child
+                // has a non-null Tag.
+                var itemNode = parentNode.Nodes.FirstOrDefault(x => x.Tag is TDto itemDto && dto.Id == itemDto.Id) // Existing node
+                    ?? parentNode.Nodes.FirstOrDefault(x => x.Tag.ToString() == NEW_NODE_TAG); // Or might be new node!
 
                 if (itemNode != null)
                 {
