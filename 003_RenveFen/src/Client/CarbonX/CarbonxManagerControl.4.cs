@@ -168,11 +168,17 @@ namespace RenveFen.Client.CarbonX
                 // where the next period starts.
                 var periods = _periodsClient.GetItemsAsync(periodDto.CompanyYearId).Result.ToList();
                 // The year is matched by its external id to the company year's import identifier;
-                // if none matches, the new-period branch below fails on the null.
+                // if none matches, no new period is created.
                 YearDto currentSelectedYearDto = _yearsClient.GetItemsAsync(dataProvider.Id).GetAwaiter().GetResult().FirstOrDefault(y => y.ExternalId == companyYearDto.ImportIdentifier);
                 if (periodDto.Id == 0)
                 {
                     text = $"New {itemName}...";
+                    if (currentSelectedYearDto == null)
+                    {
+                        XtraMessageBox.Show("No year found for the selected company year", "Year not found", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        Proc.TraceOut();
+                        return;
+                    }
                     PeriodDto lastPeriod = periods.LastOrDefault();
                     // A new period starts the month after the last existing one ends, or at the
                     // start of the year's calendar year when none exist yet. Example: last period
@@ -204,9 +210,9 @@ namespace RenveFen.Client.CarbonX
                         }
                         // If the start month is on or after the first earlier financial year end's
                         // month, the period runs to the year's end date; otherwise it stops at
-                        // that financial year end. Example: year end in February and start in
+                        // the end of that month in the start date's year. Example: year end in February and start in
                         // April gives the year's end date.
-                        endDate = startDate.Month >= preventviousFinancialYearEnds.First().Month ? currentSelectedYearDto.EndDate : preventviousFinancialYearEnds.First();
+                        endDate = startDate.Month >= preventviousFinancialYearEnds.First().Month ? currentSelectedYearDto.EndDate : startDate.AddMonths(preventviousFinancialYearEnds.First().Month - startDate.Month).EndOfMonth();
                     }
 
                     periodDto.StartDate = startDate;
