@@ -79,7 +79,7 @@ namespace RenveFen.Client.CarbonX
                     {
                         CollectionEditorParameters = new GenericCollectionEditorParameters<ReferenceTableDtoBase>(
                             description: "Reference Table",
-                            getCollection: () => _referenceTableClient.GetFiltered<ReferenceTableDtoBase>(referenceTableTag.Table, DateTime.Now.Date),
+                            getCollection: () => _referenceTableClient.GetFiltered<ReferenceTableDtoBase>(referenceTableTag.Table, new DateTime(referenceTableTag.Year, 1, 1)),
                             addNew: () => ReferenceTableDtoBase.CreateReferenceTableDtoBase(referenceTableTag.Table, referenceTableTag.CalculationLabel),
                             save: async (items, createNew) =>
                                 {
