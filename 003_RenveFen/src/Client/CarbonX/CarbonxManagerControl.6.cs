@@ -183,10 +183,10 @@ namespace RenveFen.Client.CarbonX
             Forms.PDFViewer.PDFViewer pdfViewer = new Forms.PDFViewer.PDFViewer () ;
             MemoryStream pdfData = new MemoryStream () ;
 
-            // The data provider is read from the first selected node before the selection count is
-            // checked below, so this line needs at least one selected node. GetTagData is called
+            // The data provider is read from the first selected node, and is left null when no
+            // node is selected. GetTagData is called
             // with true, which is passed even when a year node is selected.
-            DataProviderDto dataProviderData = GetTagData<DataProviderDto>(treeList.Selection[0], true);//use this to obtain the company name
+            DataProviderDto dataProviderData = treeList.Selection.Count > 0 ? GetTagData<DataProviderDto>(treeList.Selection[0], true) : null;//use this to obtain the company name
             YearDto yearData = null ;
             int dataProviderId = -1 ;
             DateTime endDate = DateTime.MinValue ;
@@ -243,8 +243,11 @@ namespace RenveFen.Client.CarbonX
             }
 
             // The header fields come from the first calculation only. If the server returned an
-            // empty list, First throws here, since the loop's count check further down comes too
-            // late.
+            // empty list, there is nothing to show.
+            if ( webApiResult.Count == 0 )
+            {
+                return;
+            }
             List<Tuple<string, string>> fieldDataHeaderList = GenerateFieldDataHeader ( webApiResult.First() , dataProviderData ) ;
             // Every DA180FormNames value that can be parsed from the selection must have an entry
             // here. A parsed value with no entry throws KeyNotFoundException in the loop below.
