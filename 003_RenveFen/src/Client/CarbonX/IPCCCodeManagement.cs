@@ -43,8 +43,13 @@ namespace RenveFen.Client.CarbonX
 
         private void bbiNew_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            // A node must be focused, and its Id, FullName and FullIPCCCode must be non-null, or
-            // this throws.
+            // Without a focused node nothing is added. The node's Id, FullName and FullIPCCCode
+            // must be non-null, or this throws.
+            if (treeList1.FocusedNode == null)
+            {
+                return;
+            }
+
             var parentId = treeList1.FocusedNode.GetValue("Id").ToString();
             var parentFullName = treeList1.FocusedNode.GetValue("FullName").ToString();
             var parentFullIpccCode = treeList1.FocusedNode.GetValue("FullIPCCCode").ToString();
@@ -74,10 +79,11 @@ namespace RenveFen.Client.CarbonX
             _editFormFullNameEdit = e.BindableControls["FullName"] as TextEdit;
             _editFormFullIpccCodeEdit = e.BindableControls["FullIPCCCode"] as TextEdit;
 
-            // Tag keeps the row's FullName as it stood when the form opened. For a new row this is
-            // the parent's name plus " > ", the prefix the typed name is appended to.
-            _editFormNameEdit.Tag = _bindingList.Single(x => x.Id == e.Node.GetValue("Id").ToString()).FullName;
-            _editFormIpccEdit.Tag = _bindingList.Single(x => x.Id == e.Node.GetValue("Id").ToString()).FullIPCCCode;
+            // Tag keeps the row's FullName without its own Name, as it stood when the form opened.
+            // This is the parent's name plus " > ", the prefix the typed name is appended to.
+            var editedRow = _bindingList.Single(x => x.Id == e.Node.GetValue("Id").ToString());
+            _editFormNameEdit.Tag = editedRow.FullName.Substring(0, editedRow.FullName.Length - (editedRow.Name ?? string.Empty).Length);
+            _editFormIpccEdit.Tag = editedRow.FullIPCCCode.Substring(0, editedRow.FullIPCCCode.Length - (editedRow.IndividualIPCCCode ?? string.Empty).Length);
 
             _editFormNameEdit.EditValueChanged += EditFormNameEditOnEditValueChanged;
             _editFormIpccEdit.EditValueChanged += EditFormIpccEditOnEditValueChanged;
