@@ -109,7 +109,7 @@ public class ReferenceTableListControl : XtraUserControl, IEditorControl
         _data.ListChanged += data_ListChanged;
 
         var newObject = InitializeReferenceTableDto();
-        _data.AddingNew += (sender, args) => args.NewObject = newObject;
+        _data.AddingNew += (sender, args) => args.NewObject = InitializeReferenceTableDto();
 
         var gridView = gridControl.DefaultView as GridView;
 
@@ -265,6 +265,7 @@ public class ReferenceTableListControl : XtraUserControl, IEditorControl
     {
         // isNew is the value captured when the dialog opened, so a carried-forward copy is
         // appended as a new row rather than overwriting the row it was cloned from.
+        var wasDirty = IsDirty;
         if (isNew)
         {
             _data.Add(e.TargetItem);
@@ -274,9 +275,9 @@ public class ReferenceTableListControl : XtraUserControl, IEditorControl
         gridView.RefreshRow(gridView.GetSelectedRows().First());
         UpdateRecordCount();
         UpdateButtons();
-        // The item has already been saved on its own. The ListChanged raised by Add is cleared
+        // The item has already been saved on its own. The flag is restored to its earlier state
         // here.
-        IsDirty = false;
+        IsDirty = wasDirty;
     }
 
     private void gridControl_DataSourceChanged(object sender, EventArgs e)
@@ -295,13 +296,14 @@ public class ReferenceTableListControl : XtraUserControl, IEditorControl
         if (data.Id > 0)
             await ReferenceTableClient.DeleteReferenceTableItemAsync(data);
 
+        var wasDirty = IsDirty;
         _data.Remove(data);
         gridView.RefreshData();
         UpdateRecordCount();
         UpdateButtons();
 
-        // Removal raises ListChanged, but the deletion is already applied, so the flag is cleared.
-        IsDirty = false;
+        // Removal raises ListChanged, but the deletion is already applied, so the flag is restored.
+        IsDirty = wasDirty;
     }
 
     private void bbiSelect_ItemClick(object sender, ItemClickEventArgs e)
