@@ -34,7 +34,7 @@ namespace RenveFen.CarbonX
 
             // Blank display text means the lookup editor did not produce a name. The name is then
             // resolved from the cell value, which must parse as an integer id.
-            if (string.IsNullOrWhiteSpace(e.DisplayText))
+            if (string.IsNullOrWhiteSpace(e.DisplayText) && e.Value != null)
             {
                 // First throws unless every ReferenceTable column name has a matching entry in
                 // _referenceTables.

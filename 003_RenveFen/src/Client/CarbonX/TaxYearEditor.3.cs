@@ -33,7 +33,7 @@ namespace RenveFen.Client.CarbonX
 			{
 				e.DisplayText = "Not applicable";
 			}
-			else if (string.IsNullOrWhiteSpace(e.DisplayText))
+			else if (string.IsNullOrWhiteSpace(e.DisplayText) && e.Value != null)
 			{
 				// First throws when no entry's value makes "ReferenceTable" plus that value equal
 				// the column's field name, and int.Parse throws on a non-numeric cell value.
