@@ -249,12 +249,12 @@ namespace RenveFen.Client.Credentials
 
 		IEnumerator<KeyValuePair<CredentialHostKey, NetworkCredential>> IEnumerable<KeyValuePair<CredentialHostKey, NetworkCredential>>.GetEnumerator()
 		{
-			return _cacheForHosts.GetEnumerator();
+			return ((IEnumerable<KeyValuePair<CredentialHostKey, NetworkCredential>>)_cacheForHosts ?? Enumerable.Empty<KeyValuePair<CredentialHostKey, NetworkCredential>>()).GetEnumerator();
 		}
 
 		IEnumerator<KeyValuePair<CredentialUriKey, NetworkCredential>> IEnumerable<KeyValuePair<CredentialUriKey, NetworkCredential>>.GetEnumerator()
 		{
-			return _cache.GetEnumerator();
+			return ((IEnumerable<KeyValuePair<CredentialUriKey, NetworkCredential>>)_cache ?? Enumerable.Empty<KeyValuePair<CredentialUriKey, NetworkCredential>>()).GetEnumerator();
 		}
 
 		#endregion
@@ -265,7 +265,7 @@ namespace RenveFen.Client.Credentials
 		{
 			// This counts both maps together, so the total differs from either IReadOnlyDictionary
 			// view's own key count.
-			get { using (Logger.DebugCall(traceExitReturnValue: true)) { return _cache.Count + _cacheForHosts.Count; } }
+			get { using (Logger.DebugCall(traceExitReturnValue: true)) { return (_cache?.Count ?? 0) + (_cacheForHosts?.Count ?? 0); } }
 		}
 
 		//HOSTS
@@ -274,7 +274,7 @@ namespace RenveFen.Client.Credentials
 		{
 			using (Logger.TraceCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 			{
-				return _cacheForHosts.ContainsKey(key);
+				return _cacheForHosts != null && _cacheForHosts.ContainsKey(key);
 			}
 		}
 
@@ -284,7 +284,7 @@ namespace RenveFen.Client.Credentials
 			{
 				using (Logger.DebugCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 				{
-					return _cacheForHosts[key];
+					return (_cacheForHosts ?? new Dictionary<CredentialHostKey, NetworkCredential>())[key];
 				}
 			}
 		}
@@ -298,7 +298,7 @@ namespace RenveFen.Client.Credentials
 		{
 			using (Logger.TraceCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 			{
-				return _cacheForHosts.TryGetValue(key, out value);
+				return (_cacheForHosts ?? new Dictionary<CredentialHostKey, NetworkCredential>()).TryGetValue(key, out value);
 			}
 		}
 
@@ -313,7 +313,7 @@ namespace RenveFen.Client.Credentials
 		{
 			using (Logger.TraceCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 			{
-				return _cache.ContainsKey(key);
+				return _cache != null && _cache.ContainsKey(key);
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace RenveFen.Client.Credentials
 			{
 				using (Logger.DebugCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 				{
-					return _cache[key];
+					return (_cache ?? new Dictionary<CredentialUriKey, NetworkCredential>())[key];
 				}
 			}
 		}
@@ -337,7 +337,7 @@ namespace RenveFen.Client.Credentials
 		{
 			using (Logger.TraceCall(traceEntryValues: new[] { new object[] { key } }, traceExitReturnValue: true))
 			{
-				return _cache.TryGetValue(key, out value);
+				return (_cache ?? new Dictionary<CredentialUriKey, NetworkCredential>()).TryGetValue(key, out value);
 			}
 		}
 
