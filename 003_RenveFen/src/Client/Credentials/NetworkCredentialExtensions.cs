@@ -26,11 +26,11 @@ namespace RenveFen.Client.Credentials
             string r;
             try
             {
-                // Encoding.ASCII turns each non-ASCII character into '?', so such names or
-                // passwords are encoded altered. A null Password adds nothing after the colon. A
+                // Encoding.UTF8 keeps non-ASCII characters, so such names or
+                // passwords are encoded unaltered. A null Password adds nothing after the colon. A
                 // null networkCredential throws NullReferenceException, which is traced and
                 // rethrown.
-                r = Convert.ToBase64String(Encoding.ASCII.GetBytes(networkCredential.UserNameWithDomain() + ":" + networkCredential.Password));
+                r = Convert.ToBase64String(Encoding.UTF8.GetBytes(networkCredential.UserNameWithDomain() + ":" + networkCredential.Password));
             }
             catch (Exception e)
             {
