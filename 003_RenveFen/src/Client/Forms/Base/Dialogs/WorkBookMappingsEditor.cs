@@ -686,6 +686,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
             this.MapsFromCell,
             this.colValue,
             this.LinkCol});
+            this.listView1.CheckBoxes = true;
             this.listView1.Font = new System.Drawing.Font("Segoe UI", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.listView1.FullRowSelect = true;
             this.listView1.GridLines = true;
