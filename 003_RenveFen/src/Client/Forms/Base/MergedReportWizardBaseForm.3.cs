@@ -361,10 +361,9 @@ namespace RenveFen.Client.Forms.Base
                             {
                                 newRow3[col] = _designatorList[scIndex];
                             }
-                            // This reads _designatorList[scIndex] even when the guard above found
-                            // the list shorter than scIndex + 1, so it throws when fewer
-                            // designators exist than selected columns.
-                            if (_designatorList[scIndex] == "Amount")
+                            // The Amount check is made only when the list has an entry for
+                            // scIndex, as fewer designators may exist than selected columns.
+                            if (_designatorList.Count > scIndex && _designatorList[scIndex] == "Amount")
                             {
                                 WorkingAmountColumn = scIndex;
                             }
