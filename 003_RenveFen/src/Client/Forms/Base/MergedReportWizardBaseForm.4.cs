@@ -311,7 +311,7 @@ namespace RenveFen.Client.Forms.Base
             // Each unticked insert is removed, and every later inserted or deleted index is moved
             // up one, because that line no longer exists in the merged output. For example,
             // inserts {2,5} with 2 dropped leave {4}.
-            foreach (var insertedRow in _insertedRows)
+            foreach (var insertedRow in _insertedRows.OrderByDescending(r => r.Key))
             {
                 if (!_selectedRowList.Contains(insertedRow.Key))
                 {
