@@ -55,9 +55,10 @@ namespace RenveFen.Client.Forms.Base
                 // pick the wrong tag.
                 var rowHandle = view.GetVisibleIndex(e.RowHandle);
 
-                // Rows flagged Delete get no editor, so their Include checkbox is not drawn; every
-                // other row shares the "repositoryItemSelectRow" item.
-                if (_deletedRowTags[rowHandle].RowType == MergedReportWizardBaseForm.RowType.Delete)
+                // Rows flagged Insert get no editor, so their Include checkbox is not drawn; every
+                // other row shares the "repositoryItemSelectRow" item, as AfterStep2 reads the
+                // Include of Delete rows.
+                if (_deletedRowTags[rowHandle].RowType == MergedReportWizardBaseForm.RowType.Insert)
                     e.RepositoryItem = null;
                 else
                     e.RepositoryItem = view.GridControl.RepositoryItems["repositoryItemSelectRow"];
@@ -84,8 +85,8 @@ namespace RenveFen.Client.Forms.Base
 
                 var rowHandle = view.GetVisibleIndex(view.FocusedRowHandle);
                 var dr = _deletedRowTags[rowHandle];
-                // Only Insert rows are locked; Delete rows are already kept from editing because
-                // their cell has no repository item.
+                // Only Insert rows are locked, matching their cell having no repository item;
+                // Delete rows keep an editable Include checkbox.
                 e.Cancel = dr.RowType == MergedReportWizardBaseForm.RowType.Insert;
             }
             catch (Exception x)
@@ -127,9 +128,9 @@ namespace RenveFen.Client.Forms.Base
                 var view = sender as GridView;
                 var rowHandle = view.GetVisibleIndex(e.RowHandle);
                 var dr = _deletedRowTags[rowHandle];
-                // Delete rows show a grey Include cell to match their missing checkbox; all others
+                // Insert rows show a grey Include cell to match their missing checkbox; all others
                 // are reset to white so no colour is left over.
-                if (dr.RowType == MergedReportWizardBaseForm.RowType.Delete)
+                if (dr.RowType == MergedReportWizardBaseForm.RowType.Insert)
                     e.Appearance.BackColor = Color.LightGray;
                 else
                     e.Appearance.BackColor = Color.White;
