@@ -580,10 +580,9 @@ namespace RenveFen.Forms.Base
                             _deletedRows = _originalDeletedRows;
                             grpStep1.Visible = false;
                             grpStep2.Visible = false;
-                            grpStep3.Visible = false;
+                            // Only the Step 3 group is shown for Step 3.
+                            grpStep3.Visible = true;
                             grpStep4.Visible = false;
-                            // Step 3 has no panel of its own, so every step group stays hidden
-                            // here.
                             grpStep5.Visible = false;
                             btnFinish.Text = "&Next";
                             btnBack.Enabled = true;

@@ -124,8 +124,8 @@ public partial class MergedReportWizardBaseForm : AutoCloseBaseForm
 					_deletedRows = new SortedDictionary<int, string[]>(_originalDeletedRows);
 					grpStep1.Visible = false;
 					grpStep2.Visible = false;
-					// All step groups are hidden for Step 3.
-					grpStep3.Visible = false;
+					// Only the Step 3 group is shown for Step 3.
+					grpStep3.Visible = true;
 					grpStep4.Visible = false;
 					grpStep5.Visible = false;
 					btnFinish.Text = "&Next";
