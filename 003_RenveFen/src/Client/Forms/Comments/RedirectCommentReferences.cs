@@ -238,7 +238,7 @@ namespace RenveFen.Client.Forms.Comments
                         // Delete comments associated with Deleted Sheet
                         CommentsController.DeleteCommentsFromWorksheet(taxPeriodID, record.OriginalName);   
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(record.RedirectTo))
                     {
                         // Redirect comments from deleted sheet to a new sheet name.
                         CommentsController.RelinkWorksheetComments(
