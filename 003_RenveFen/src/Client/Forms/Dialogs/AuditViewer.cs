@@ -117,12 +117,12 @@ namespace RenveFen.Client.Forms.Dialogs
         {
             // An empty DateEdit passes null, meaning no bound on that side. The as-casts assume
             // both combos hold a List, which EditValueType.List sets; with nothing checked, the
-            // cast gives null and Cast throws.
+            // cast gives null, which is read as an empty selection.
             var auditLogSearchParameters = new AuditLogSearchParameters(
                 this.deStartDate.EditValue is not null ? this.deStartDate.DateTime : null,
                 this.deEndDate.EditValue is not null ? this.deEndDate.DateTime : null,
-                ((this.ccbeEntities.EditValue) as List<object>).Cast<string>(),
-                ((this.ccbeUsers.EditValue) as List<object>).Cast<User>()
+                ((this.ccbeEntities.EditValue) as List<object> ?? new List<object>()).Cast<string>(),
+                ((this.ccbeUsers.EditValue) as List<object> ?? new List<object>()).Cast<User>()
                                                             .Select(x => x.ID),
                 this._preloadedSearchParameters is not null
                     ? this._preloadedSearchParameters.PrimaryKeyValues
@@ -256,7 +256,7 @@ namespace RenveFen.Client.Forms.Dialogs
                 // Wrapping the single AuditData in a list lets it show as a one-row detail view.
                 e.ChildList = new List<AuditData>
                                   {
-                                      this._auditLogEntries[ e.RowHandle ]
+                                      this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
                                           .AuditData,
                                   };
             }
@@ -266,17 +266,17 @@ namespace RenveFen.Client.Forms.Dialogs
                 {
                     // When Changes is null, no ChildList is set. The tab still appears because
                     // MasterRowEmpty always reports the row as not empty.
-                    if ( this._auditLogEntries[ e.RowHandle ]
+                    if ( this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
                                .AuditData.Changes is not null )
                     {
-                          e.ChildList = new List<AuditDataChange>( this._auditLogEntries[ e.RowHandle ]
+                          e.ChildList = new List<AuditDataChange>( this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
                                                                            .AuditData.Changes );
                     }
                 }
                 else if ( e.RelationIndex == 1 )
                 {
                       e.ChildList = new List<KeyValuePair<string, object>>(
-                              this._auditLogEntries[ e.RowHandle ]
+                              this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
                                   .AuditData.ColumnValues );
                 }
             }
@@ -345,21 +345,20 @@ namespace RenveFen.Client.Forms.Dialogs
         {
             if ( e.RelationIndex == 0 )
             {
-                // Here e.RowHandle belongs to the detail view, which always holds one row, so it
-                // is 0. That means this indexes the first entry of _auditLogEntries, not
-                // necessarily the expanded master row's entry.
-                if ( this._auditLogEntries[ e.RowHandle ]
-                         .AuditData.Changes is not null )
+                // Here e.RowHandle belongs to the detail view, which always holds one row, so the
+                // AuditData is read from that view (the sender) rather than from _auditLogEntries.
+                if ( ((AuditData)((GridView)sender).GetRow(e.RowHandle))
+                         .Changes is not null )
                 {
-                    e.ChildList = new List<AuditDataChange>( this._auditLogEntries[ e.RowHandle ]
-                                                                  .AuditData.Changes );
+                    e.ChildList = new List<AuditDataChange>( ((AuditData)((GridView)sender).GetRow(e.RowHandle))
+                                                                  .Changes );
                 }
             }
             else if ( e.RelationIndex == 1 )
             {
                 e.ChildList = new List<KeyValuePair<string, object>>(
-                        this._auditLogEntries[ e.RowHandle ]
-                            .AuditData.ColumnValues );
+                        ((AuditData)((GridView)sender).GetRow(e.RowHandle))
+                            .ColumnValues );
             }
         }
 
