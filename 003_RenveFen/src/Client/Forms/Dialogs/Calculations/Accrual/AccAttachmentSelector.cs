@@ -79,7 +79,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual
 
                     try
                     {
-                        string filePath = tmpPath + doc1.FileName;
+                        string filePath = tmpPath + Path.GetFileName(doc1.FileName);
                         // An empty file with the document's name lets the shell return the icon
                         // registered for that extension. DeleteOnClose removes it when the stream
                         // is disposed, right after extraction.
