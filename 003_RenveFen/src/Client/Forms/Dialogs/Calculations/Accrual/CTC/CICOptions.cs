@@ -326,15 +326,17 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.CTC
                     // Otherwise this throws and the dialog closes.
                     txtGoldMiningRate.Text = CurrentCICRate.GoldminingTaxRate.ToString(PercentageFormat, System.Globalization.CultureInfo.InvariantCulture);
                     txtRate.Text = CurrentCICRate.TaxRate.ToString(PercentageFormat, System.Globalization.CultureInfo.InvariantCulture);
-                    // The stored flag is loaded only when it is editable, so a gold category keeps
-                    // the forced tick.
-                    if (lcIsolated.Enabled)
+                    // The stored flag is loaded for every category except gold, so a gold category
+                    // keeps the forced tick.
+                    if (CurrentCompanyIncomeCategory.MineType != MineTypeEnum.Gold)
                     {
                         chkIsolated.Checked = CurrentCompanyIncomeCategory.IsIsolated;
                     }
                     if (!CurrentCompanyIncomeCategory.IsRefined.HasValue)//null
                     {
+                        cbRefined.SelectedIndexChanged -= cbRefined_SelectedIndexChanged;
                         cbRefined.SelectedIndex = 0;
+                        cbRefined.SelectedIndexChanged += cbRefined_SelectedIndexChanged;
                         _previousRefinedIndex = 0;
                     }
                     else if (CurrentCompanyIncomeCategory.IsRefined.Value)//refined
@@ -523,7 +525,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.CTC
                 if (!cbRefined.Properties.Items.Cast<object>().Any(item => item.ToString() == "None")) { index += 1; }
                 // A disabled combo always saves null, whatever it shows, so royalties stay unset
                 // when the caller did not allow them.
-                if (!cbRefined.Enabled || index == 0) { IsRefined = null; }
+                if (!cbRefined.Enabled || index <= 0) { IsRefined = null; }
                 else if (index == 1) { IsRefined = true; }
                 else IsRefined = false;
                 DialogResult = DialogResult.OK;
