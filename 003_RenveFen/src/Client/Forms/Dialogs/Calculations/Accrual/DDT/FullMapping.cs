@@ -52,7 +52,10 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DDT
                     // Only the first cell is used; RowsInfo holds only rows currently laid out, so
                     // a selected node that is scrolled out of view or inside a collapsed group may
                     // have no entry here.
-                    var cell = sourceControl.ViewInfo.RowsInfo[sourceNode].Cells[0];
+                    var rowInfo = sourceControl.ViewInfo.RowsInfo[sourceNode];
+                    if (rowInfo == null)
+                        continue;
+                    var cell = rowInfo.Cells[0];
 
                     var rect = cell.Bounds;
                     // Lines start at the right edge of the source cell and end at the left edge of
@@ -179,6 +182,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DDT
 
         private void sourceDragDropEvents_EndDragDrop(object sender, EndDragDropEventArgs e)
         {
+            currentDragOperationLineInfo = null;
+            esiCentre.Invalidate();
         }
 
         private void destinationDragDropEvents_BeginDragDrop(object sender, BeginDragDropEventArgs e)
