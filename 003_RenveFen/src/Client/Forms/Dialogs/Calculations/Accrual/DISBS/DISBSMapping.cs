@@ -558,6 +558,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DISBS
             bool overwrite = result == DialogResult.Yes;
             // Unlike the map and unmap calls, this call sends no LockInfo or ForPreviousYear flag.
             // The button is only visible in previous-year mode.
+            try
+            {
             _=RenveFen.Client.Helpers.Utils.ServerPostCall<string>("DISBS/TryMapPriorYearItems",
                 new Dictionary<string, Object> 
                 { 
@@ -568,6 +570,11 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DISBS
             Program.DoRefresh(Identity);
 
             DoRefresh();
+            }   // try
+            catch (Exception ex)
+            {
+                Program.HandleError(ex);
+            }   // try
         }, new {sender, e});
         #endregion // Events
 
