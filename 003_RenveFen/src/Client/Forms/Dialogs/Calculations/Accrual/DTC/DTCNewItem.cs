@@ -247,6 +247,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                         {
                             ItemCount = 1;
                         }
+                        numCount.Value = ItemCount;
                     }
                     catch (Exception ex)
                     {
@@ -271,6 +272,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                     {
                         ItemCount = 1;
                     }
+                    numCount.Value = ItemCount;
                 }
                 catch (Exception ex)
                 {
