@@ -1375,11 +1375,17 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                 catch (System.Exception ex)
                 {
                     // After an error the grid is reloaded so it shows the server's state again. If
-                    // that reload also fails, the exception reaches the outer catch and is
-                    // rethrown.
+                    // that reload also fails, its exception is logged.
                     Program.HandleError(ex);
-                    LoadLists();
-                    PopulateGrid(true);
+                    try
+                    {
+                        LoadLists();
+                        PopulateGrid(true);
+                    }
+                    catch (System.Exception reloadEx)
+                    {
+                        logger.Error(reloadEx);
+                    }
                 }
             }
             catch (System.Exception ex)

@@ -697,8 +697,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                 catch (Exception ex)
                 {
                     Program.HandleError(ex);
-                    LoadLists();
-                    PopulateGrid(true);
+                    try
+                    {
+                        LoadLists();
+                        PopulateGrid(true);
+                    }
+                    catch (Exception reloadEx)
+                    {
+                        log.Error(reloadEx);
+                    }
                 }
             }
             catch (Exception ex)

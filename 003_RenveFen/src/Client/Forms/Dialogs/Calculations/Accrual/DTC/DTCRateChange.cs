@@ -530,8 +530,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                 // After any failure, the server's figures are reloaded so the grid does not keep a
                 // value that was never recalculated.
                 Program.HandleError(err, Program.Severity.Medium);
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadErr)
+                {
+                    _logger.Error(reloadErr);
+                }
             }
         }
 

@@ -643,8 +643,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                     RenveFen.Client.Program.HandleError(ex);
 
                     //Recalc
-                    LoadLists();
-                    PopulateGrid(true);
+                    try
+                    {
+                        LoadLists();
+                        PopulateGrid(true);
+                    }
+                    catch (Exception reloadEx)
+                    {
+                        log.Error(reloadEx);
+                    }
                 }
             }
         }
