@@ -1274,15 +1274,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                             if (cell.Value != null && !string.IsNullOrEmpty(cell.Value.ToString()))
                             {
                                 string value = cell.Value.ToString();
-                                // The sub-item is found by the row's own ID, so a rename on a
-                                // linked row looks for that ID in Items.
-                                Items.Where(i => i.ID == dtInfo.ID).FirstOrDefault().Name = value;
+                                // The sub-item is found by the row's own ID, or on a linked row
+                                // by the ID of the sub-item it points to.
+                                long parentID = dtInfo.LinkedID.HasValue ? dtInfo.LinkedID.Value : dtInfo.ID;
+                                Items.Where(i => i.ID == parentID).FirstOrDefault().Name = value;
                                 //If the item clicked was the linked item, rename both. Otherwise, only rename the linked item if it exists. 
                                 foreach (DTCInfo i in LinkedItems)
                                 {
                                     // The linked partner gets the new name with its group name
                                     // appended, matching the format used when it was added.
-                                    if (i.LinkedID == dtInfo.ID)
+                                    if (i.LinkedID == parentID)
                                     {
                                         CalculationGroup cg = null;
                                         if (dtInfo.LinkedID.HasValue)

@@ -559,13 +559,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
             if (cell.Value != null && !string.IsNullOrEmpty(cell.Value.ToString()))
             {
               string newitem = cell.Value.ToString();
-              // A rename is applied to Items by the row's ID. The linked partner's name is rebuilt
-              // as "name - group name", following the same group rule used when adding.
-              DTCInfo d = Items.Find(i => i.ID == dtInfo.ID);
+              // A rename is applied to Items by the row's ID, or on a linked row by the ID it points
+              // to. The linked partner's name is rebuilt as "name - group name", following the same
+              // group rule used when adding.
+              long parentID = dtInfo.LinkedID ?? dtInfo.ID;
+              DTCInfo d = Items.Find(i => i.ID == parentID);
               d.Name = newitem;
               foreach (DTCInfo d2 in LinkedItems)
               {
-                if (d2.LinkedID == dtInfo.ID)
+                if (d2.LinkedID == parentID)
                 {
                   CalculationGroup cg = null;
                   if (dtInfo.LinkedID != null)
