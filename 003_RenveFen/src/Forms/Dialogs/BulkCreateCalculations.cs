@@ -88,7 +88,7 @@ namespace RenveFen.Forms.Dialogs
                 {
                     TaxPeriodEnd = EOM,
                     TaxPeriodDescription = EOM.ToString("MMM yyyy"),
-                    TaxPeriodRate = this.SelectedCompanyTaxYear.TaxRate
+                    TaxPeriodRate = this.SelectedCompanyTaxPeriod.TaxRate
                 };
             }
             catch (Exception E)
@@ -181,8 +181,8 @@ namespace RenveFen.Forms.Dialogs
                 // regenerated.
                 foreach (CompanyInfo CI in this.NewCompanies)
                 {
-                    // New rows take the rate from the tax year in the adding handler, but existing
-                    // rows take it from the last tax period here.
+                    // Existing rows take the rate from the tax period, as new rows do in the adding
+                    // handler.
                     CI.TaxPeriodRate = this.SelectedCompanyTaxPeriod.TaxRate;
                     CI.TaxPeriodEnd = EOM;
                 }

@@ -98,7 +98,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         /// <summary>
         /// Supplies defaults for each row added through the grid's new-item row. This reads
-        /// SelectedCompanyTaxYear without a null check. The grid's layout item starts disabled and
+        /// SelectedCompanyTaxPeriod without a null check. The grid's layout item starts disabled and
         /// is only enabled after a company is selected, which keeps this from running before then.
         /// </summary>
         private void NewCompanies_AddingNew(object sender, AddingNewEventArgs e)
@@ -110,7 +110,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 TaxPeriodStart = defaultFYStart,
                 TaxPeriodEnd = defaultTPEnd,
-                TaxPeriodRate = this.SelectedCompanyTaxYear.TaxRate
+                TaxPeriodRate = this.SelectedCompanyTaxPeriod.TaxRate
             };
             NormalizeCompanyDates(newCompanyInfo);
 
