@@ -274,14 +274,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Group
             }
         }
         /// <summary>
-        /// Activation bypasses btnSelect.Enabled, so a double-click reaches DoSelect even on a
-        /// group the Select button would block.
+        /// Activation bypasses btnSelect.Enabled, so it repeats the access check the Select
+        /// button applies before reaching DoSelect.
         /// </summary>
         private void lvGroup_ItemActivate(object sender, EventArgs e)
         {
             try
             {
-                if (lvGroup.SelectedItems.Count > 0)
+                if (lvGroup.SelectedItems.Count > 0
+                    && (_allowSelectionOfIncompleteGroups || UsersGroups.Contains(lvGroup.SelectedItems[0].Text)))
                 {
                     DoSelect();
                 }
