@@ -177,8 +177,8 @@ public partial class MappingSelector : XtraUserControl
 			{
 				return;
 			}
-			// The whole row's LookupKey is read here, so a null value throws.
-			if (e.Column.FieldName == "LookupKey" && gridView1.GetRowCellValue((e).RowHandle, "LookupKey").ToString().Contains("[NotFound]"))
+			// The whole row's LookupKey is read here; a null value keeps the default colour.
+			if (e.Column.FieldName == "LookupKey" && gridView1.GetRowCellValue((e).RowHandle, "LookupKey")?.ToString().Contains("[NotFound]") == true)
 			{
 				e.Appearance.ForeColor = Color.Red;
 			}
