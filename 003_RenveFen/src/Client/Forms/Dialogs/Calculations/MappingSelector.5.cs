@@ -365,8 +365,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
             try
             {
-                // Any type not listed, including "PCTC" and "PRTCGV", falls through and returns an
-                // empty field name. That empty name is then used as a key in the AddMapping post.
+                // Any type not listed falls through and returns an empty field name. That empty
+                // name is then used as a key in the AddMapping post.
                 string mapToCalcPeriodIDField = "";
                 // A null CalculationType matches no case and returns "".
                 switch (CalculationType)
@@ -396,7 +396,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     case "DISBS":
                         mapToCalcPeriodIDField = "TaxPeriodID";
                         break;
-                    // Types starting with "TR" are keyed by TRYearID, "Prov" types by
+                    // Types starting with "TR" are keyed by TRYearID, provision types by
                     // ProvHeaderID, and the rest by TaxPeriodID.
                     case "TRCTC":
                         mapToCalcPeriodIDField = "TRYearID";
@@ -406,6 +406,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     case "ProvHeader":
                         mapToCalcPeriodIDField = "ProvHeaderID";
                         break;
+                    case "PCTC":
                     case "ProvCTC":
                         mapToCalcPeriodIDField = "ProvHeaderID";
                         break;
@@ -415,6 +416,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     case "TRRTC":
                         mapToCalcPeriodIDField = "TRYearID";
                         break;
+                    case "PRTCGV":
                     case "ProvRTC":
                         mapToCalcPeriodIDField = "ProvHeaderID";
                         break;
