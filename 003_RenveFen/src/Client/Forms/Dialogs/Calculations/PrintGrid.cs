@@ -227,6 +227,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
                         var compareColumnBitmap = new Bitmap(compareWidth, totalHeight);
                         var g = Graphics.FromImage(compareColumnBitmap);
                         g.DrawImage(memImage, recSrc, recDest, GraphicsUnit.Pixel);
+                        g.Dispose();
+                        memImage.Dispose();
 
                         var margRect1 = e.MarginBounds;
                         var marginWidth = margRect1.Width;
@@ -396,10 +398,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
                                     temp += _widthPerPage[x] - compareWidth;
                                 recDest1 = new Rectangle(temp, 0, _widthPerPage[k] + 1, compareHeight);
                                 graph.DrawImage(compareGridBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
+                                graph.Dispose();
                             }
                         }
 
                         _memoryImages.AddRange(images);
+                        gridBitmap.Dispose();
+                        compareGridBitmap.Dispose();
+                        compareColumnBitmap.Dispose();
 
                         // Create a rectangle for each page
                         for (var y = 0; y < pagesDown; y++) {
