@@ -769,7 +769,7 @@ public class PrintPreview : AutoCloseBaseForm
 	{
 		try
 		{
-			if (int.Parse(txtFitAcross.Text) <= 0) txtFitAcross.Text = "0";
+			if (!int.TryParse(txtFitAcross.Text, out int across) || across <= 0) txtFitAcross.Text = "0";
 		}
 		catch (Exception exception)
 		{
@@ -783,7 +783,7 @@ public class PrintPreview : AutoCloseBaseForm
 	{
 		try
 		{
-			if (int.Parse(txtFitDown.Text) <= 0) txtFitDown.Text = "0";
+			if (!int.TryParse(txtFitDown.Text, out int down) || down <= 0) txtFitDown.Text = "0";
 		} 
 		catch (Exception exception)
 		{
@@ -800,7 +800,14 @@ public class PrintPreview : AutoCloseBaseForm
 	{
 		try
 		{
-			FitPages();
+			try
+			{
+				FitPages();
+			}
+			catch (Exception exception)
+			{
+				Program.HandleError(exception);
+			}
 		}
 		catch (Exception exception)
 		{
