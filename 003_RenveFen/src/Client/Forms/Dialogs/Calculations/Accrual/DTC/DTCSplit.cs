@@ -1314,8 +1314,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                     Program.HandleError(ex);
                     // On failure the grid is reloaded so it shows the last state the server
                     // accepted instead of the rejected entry.
-                    LoadLists();
-                    PopulateGrid(true);
+                    try
+                    {
+                        LoadLists();
+                        PopulateGrid(true);
+                    }
+                    catch (Exception reloadEx)
+                    {
+                        Program.HandleError(reloadEx);
+                    }
                 }
 
             }

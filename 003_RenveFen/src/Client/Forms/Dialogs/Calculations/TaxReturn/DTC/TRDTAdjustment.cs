@@ -472,8 +472,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
             {
                 // After an error the grid is reloaded, which discards the failed edit.
                 Program.HandleError(exception);
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadEx)
+                {
+                    Program.HandleError(reloadEx);
+                }
             }
         }
 

@@ -341,8 +341,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
                 // After an error the grid is reloaded so that it drops the rejected value and
                 // shows the server's figures again.
                 Program.HandleError(ex);
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadEx)
+                {
+                    Program.HandleError(reloadEx);
+                }
             }
         }
         

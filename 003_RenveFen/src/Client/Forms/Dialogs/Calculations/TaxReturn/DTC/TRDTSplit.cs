@@ -595,8 +595,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
         Program.HandleError(ex);
         // If something fails, the grid is reloaded from the lists so it no longer shows a value
         // that was never stored.
-        LoadLists();
-        PopulateGrid(true);
+        try
+        {
+          LoadLists();
+          PopulateGrid(true);
+        }
+        catch (Exception reloadEx)
+        {
+          Program.HandleError(reloadEx);
+        }
       }
     }
 

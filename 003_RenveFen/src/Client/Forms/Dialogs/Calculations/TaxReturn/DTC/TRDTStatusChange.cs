@@ -361,9 +361,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
 
                 // After a failed edit, reloading puts the grid back to what the server holds for
                 // the current values.
-                this.LoadLists();
+                try {
+                    this.LoadLists();
 
-                this.PopulateGrid(true);
+                    this.PopulateGrid(true);
+                }
+                catch (Exception reloadEx) {
+                    Program.HandleError(reloadEx, Program.Severity.Medium);
+                }
             }
         }
 
