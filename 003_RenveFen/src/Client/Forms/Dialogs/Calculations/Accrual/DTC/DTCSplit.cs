@@ -902,15 +902,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
                         // The remaining items are renumbered -10, -20, ... in list order so IDs
                         // stay dense for the next add. Each linked partner is looked up by the old
-                        // ID before it changes, then pointed to the new one. Example: deleting -20
+                        // ID before any ID changes, then pointed to the new one. Example: deleting -20
                         // from [-10, -20, -30] turns -30 into -20, and its partner's LinkedID
                         // follows.
                         long current = 0;
                         DTCInfo foundLinked;
+                        List<DTCInfo> partners = Items.Select(it => LinkedItems.Where(li => li.LinkedID == it.ID).FirstOrDefault()).ToList();
                         for (int i = 0; i < Items.Count; i++)
                         {
                             DTCInfo item = Items[i];
-                            foundLinked = LinkedItems.Where(li => li.LinkedID == item.ID).FirstOrDefault();
+                            foundLinked = partners[i];
                             current -= 10;
                             item.ID = current;
                             if (foundLinked != null)

@@ -345,12 +345,13 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn.DTC
         // partner's LinkedID is fixed before the next item is renumbered, so the pairs stay
         // matched.
         long startval = 0;
+        List<DTCInfo> partners = Items.Select(it => LinkedItems.Find(l => l.LinkedID == it.ID)).ToList();
         for (int i = 0; i < Items.Count; i++)
         {
           DTCInfo item = Items[i];
-          // The partner is looked up before item.ID is overwritten. If the lookup ran after the
+          // The partners are looked up before any item.ID is overwritten. If the lookup ran after the
           // renumbering, it could match the wrong item or none.
-          DTCInfo li = LinkedItems.Find(l => l.LinkedID == item.ID);
+          DTCInfo li = partners[i];
           startval = startval - 10;
           item.ID = startval;
           if (li != null)
