@@ -55,7 +55,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook {
       //Populate List
       foreach (ReconCellInfo itm in ReconCells) {
         item = new ListViewItem {
-          Text = itm.worksheetTitle ?? "",
+          Text = itm.cellAddress ?? "",
           Tag = itm
         };
 
@@ -71,7 +71,6 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Workbook {
         }
         // Sub-items must be added in the same order as the columns in the constructor, since a
         // ListView places them by position.
-        item.SubItems.Add(itm.cellAddress);
         item.SubItems.Add(itm.worksheet.Name);
 
 
