@@ -46,9 +46,9 @@ namespace RenveFen.Client.Forms.Dialogs
 				{
 					var target = cell.Offset(property.OffsetPosition.RowOffset, property.OffsetPosition.ColumnOffset);
 					var value  = target.Value.ToObject();
-					// Values pass through ToString before a TypeConverter, so a null cell value
-					// throws here.
-					value = property.TypeConverter != null ? property.TypeConverter.ConvertToSource(value.ToString()) : Convert.ChangeType(value, property.Property.PropertyType);
+					// Values pass through ToString before a TypeConverter; a null cell value
+					// stays null.
+					value = value == null ? null : property.TypeConverter != null ? property.TypeConverter.ConvertToSource(value.ToString()) : Convert.ChangeType(value, property.Property.PropertyType);
 					if (property.Editable != null && property.Editable.AllowEdit)
 					{
 						// The fill is cleared before the base save runs, so the saved file carries
@@ -62,11 +62,14 @@ namespace RenveFen.Client.Forms.Dialogs
 				cell = attributes.RepeatDirection == RepeatDirection.Vertical ? cell.Offset(1, 0) : cell.Offset(0, 1);
 				items.Add(rsp);
 			}
-			// Records are posted only after the base save returns, whatever its result.
+			// Records are posted only after the base save returns, and only if it succeeded.
 			var res = base.ExecuteCore(state);
 
-			var parameters = new Dictionary<String, Object> { ["records"] = items };
-			Utils.ServerPostCall<String>("CFC/UpdateIT10BData", parameters);
+			if (res)
+			{
+				var parameters = new Dictionary<String, Object> { ["records"] = items };
+				Utils.ServerPostCall<String>("CFC/UpdateIT10BData", parameters);
+			}
 
 			return res;
 		}
