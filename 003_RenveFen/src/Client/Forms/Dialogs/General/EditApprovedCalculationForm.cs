@@ -622,14 +622,10 @@ namespace RenveFen.Client.Forms.Dialogs.General
                                               { "LockInfo", lkI },
                                               { "Roles", Program.Roles }
                                         });
+                                    Program.DoRefresh(new RefreshData("Rollback") { "REFRESH" });
+                                    AccrualCalculationType = false;
+                                    Close();
                                 }
-                                Program.DoRefresh(new RefreshData("Rollback") { "REFRESH" });
-                                AccrualCalculationType = false;
-                                Close();
-
-                                Program.DoRefresh(new RefreshData("Rollback") { "REFRESH" });
-                                AccrualCalculationType = false;
-                                Close();
                             }
 
                         }
