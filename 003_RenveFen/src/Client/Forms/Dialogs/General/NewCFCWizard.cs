@@ -49,6 +49,7 @@ namespace RenveFen.Client.Forms.Dialogs.General
             _parentType = parentType;
 
             InitializeComponent();
+            cbCurrency.SelectedIndexChanged += (s, e) => CheckFinishState();
         }
 
         #endregion Public constructor
@@ -118,9 +119,9 @@ namespace RenveFen.Client.Forms.Dialogs.General
         /// </summary>
         private void CheckFinishState()
         {
-            // && binds tighter than ||: the chosen mode needs its own name box filled, and the
-            // status change control must be valid in both modes.
-            this.btnFinish.Enabled = (rbExistingForeignCompany.Checked && !string.IsNullOrWhiteSpace(txtExistingForeignCompany.Text) || !rbExistingForeignCompany.Checked && !string.IsNullOrWhiteSpace(txtCompanyName.Text)) && this.cfcStatusChange1.IsValid;
+            // && binds tighter than ||: the chosen mode needs its own name box filled, standalone
+            // mode also needs a currency, and the status change control must be valid in both modes.
+            this.btnFinish.Enabled = (rbExistingForeignCompany.Checked && !string.IsNullOrWhiteSpace(txtExistingForeignCompany.Text) || !rbExistingForeignCompany.Checked && !string.IsNullOrWhiteSpace(txtCompanyName.Text) && cbCurrency.SelectedItem != null) && this.cfcStatusChange1.IsValid;
         }
 
         /// <summary>
