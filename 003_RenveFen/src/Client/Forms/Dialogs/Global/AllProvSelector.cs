@@ -234,7 +234,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 {
                     Program.CursorWait();
                     // BeginUpdate stops the tree repainting for each added node; EndUpdate is
-                    // reached only when no exception occurs.
+                    // called in the finally block below.
                     tvProvHeaders.BeginUpdate();
                     
                     // Clearing first lets PopulateTree be run again without leaving duplicate
@@ -249,10 +249,9 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                             Tag = company.Value,
                         };
                         
-                        // Every company, tax year and tax period needs an entry in its lookup; one
-                        // with no children in the XML has no key, so this indexer throws
-                        // KeyNotFoundException and the handler below reports it.
-                        foreach (ProvTaxYear provTaxYear in _provTaxYears[company.Value.ID])
+                        // A company, tax year or tax period with no children in the XML has no key
+                        // in its lookup, so an empty list is used for it.
+                        foreach (ProvTaxYear provTaxYear in _provTaxYears.ContainsKey(company.Value.ID) ? _provTaxYears[company.Value.ID] : new List<ProvTaxYear>())
                         {
                             TreeNode provTaxYearNode = new TreeNode
                             {
@@ -260,7 +259,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                                 Tag = provTaxYear,
                             };
                             
-                            foreach (ProvTaxPeriod provTaxPeriod in _provTaxPeriods[provTaxYear.ID])
+                            foreach (ProvTaxPeriod provTaxPeriod in _provTaxPeriods.ContainsKey(provTaxYear.ID) ? _provTaxPeriods[provTaxYear.ID] : new List<ProvTaxPeriod>())
                             {
                                 TreeNode provTaxPeriodNode = new TreeNode
                                 {
@@ -268,7 +267,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                                     Tag = provTaxPeriod,
                                 };
                                 
-                                foreach (ProvHeader provHeader in _provHeaders[provTaxPeriod.ID])
+                                foreach (ProvHeader provHeader in _provHeaders.ContainsKey(provTaxPeriod.ID) ? _provHeaders[provTaxPeriod.ID] : new List<ProvHeader>())
                                 {
                                     TreeNode provHeaderNode = new TreeNode
                                     {
@@ -283,11 +282,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                         }
                         tvProvHeaders.Nodes.Add(companyNode);
                     }
-                    tvProvHeaders.EndUpdate();
                 }
                 finally
                 {
-                    // The wait cursor is restored even when building the tree throws.
+                    // Updating ends and the wait cursor is restored even when building the tree throws.
+                    tvProvHeaders.EndUpdate();
                     Program.CursorNormal();
                 }
             }
