@@ -129,7 +129,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				// Bolding follows the same message as the displayed row. It is the latest message
 				// when collapsed and the node's own message when expanded, so a thread stays bold
 				// while its newest message is unread.
-				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString());
+				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString() == string.Empty ? e.Node.GetValue("OriginalID").ToString() : e.Node.GetValue("LatestID").ToString());
 
 				if (e.Node.Expanded)
 					LatestID = Guid.Parse(e.Node.GetValue("OriginalID").ToString());
@@ -152,7 +152,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				// LatestID is the task's latest message while the node is collapsed, and
 				// OriginalID is the node's own message once expanded. The flag follows the same
 				// rule as the displayed text.
-				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString());
+				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString() == string.Empty ? e.Node.GetValue("OriginalID").ToString() : e.Node.GetValue("LatestID").ToString());
 
 				if (e.Node.Expanded)
 					LatestID = Guid.Parse(e.Node.GetValue("OriginalID").ToString());
@@ -301,7 +301,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 								{"TaskHeaderID", Task.ID},
 								{"Message", x_Message},
 								{"Attachments", new List<TaskMessageAttachment>()},
-								{"lockInfo", LockInfo}
+								{"lockInfo", LL}
 							});
 
 						if (!string.IsNullOrEmpty(RetVal))
@@ -546,7 +546,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				btnUnArchive.Enabled = true;
 
 				TreeListNode node = tlArchivedTasks.Selection[0];
-				Guid selectedID = Guid.Parse(node.GetValue("LatestID").ToString());
+				Guid selectedID = Guid.Parse(node.GetValue("LatestID").ToString() == string.Empty ? node.GetValue("OriginalID").ToString() : node.GetValue("LatestID").ToString());
 
 				if (node.Expanded)
 					selectedID = Guid.Parse(node.GetValue("OriginalID").ToString());
