@@ -103,7 +103,6 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 // The prompt for the requested key opens right after the grid is bound, so the
                 // list is already visible behind the edit form.
                 PromptForNewCredential(_newKey);
-                _newKey = null;
             }
         }
 
@@ -270,6 +269,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                     "Prompt for credentials...", MessageBoxButtons.YesNo,
                     MessageBoxIcon.Question) == DialogResult.No)
             {
+                this.DialogResult = DialogResult.None;
                 return; // don't close;
             }
             Close();
