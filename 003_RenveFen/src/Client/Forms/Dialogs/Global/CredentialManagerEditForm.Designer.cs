@@ -156,6 +156,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             if (invalidField.Length > 0)
             {
                 MessageBox.Show($"Please fill the required field '{invalidField}' to add a new credential.", "Missing Information:", MessageBoxButtons.OK);
+                this.DialogResult = DialogResult.None;
             }
             else
             {

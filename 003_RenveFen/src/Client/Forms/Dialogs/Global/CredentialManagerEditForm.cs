@@ -36,7 +36,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 
             if (this.cbeCredentialType.Text == "URL")
             {
-                if (this.teUri.Text.Trim().Length == 0)
+                if (this.teUri.Text.Trim().Length == 0 || !Uri.TryCreate(this.teUri.Text, UriKind.Absolute, out _))
                 {
                     invalidField = "URL";
                 }
