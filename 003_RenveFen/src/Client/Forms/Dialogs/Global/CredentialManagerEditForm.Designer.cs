@@ -163,13 +163,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 if (this.cbeCredentialType.Text == "URL")
                 {
                     var uriKey = new CredentialUriKey(new Uri(this.teUri.Text), this.cbeAuthenticationType.Text);
-                    var netCredential = new NetworkCredential(this.teUsername.Text, this.tePassword.Text, this.teDomain.Text);
+                    var netCredential = this.ceDefaultCredentials.Checked ? CredentialService.DefaultNetworkCredentials : new NetworkCredential(this.teUsername.Text, this.tePassword.Text, this.teDomain.Text);
                     this.EditValue = new CredentialServiceEntry(uriKey, netCredential);
                 }
                 else if (this.cbeCredentialType.Text == "Host & Port")
                 {
                     var hostKey = new CredentialHostKey(this.teHost.Text, int.Parse(this.tePort.Text), this.cbeAuthenticationType.Text);
-                    var netCredential = new NetworkCredential(this.teUsername.Text, this.tePassword.Text, this.teDomain.Text);
+                    var netCredential = this.ceDefaultCredentials.Checked ? CredentialService.DefaultNetworkCredentials : new NetworkCredential(this.teUsername.Text, this.tePassword.Text, this.teDomain.Text);
                     this.EditValue = new CredentialServiceEntry(hostKey, netCredential);
                 }
 

@@ -21,8 +21,8 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             string invalidField;
 
             // Fields are checked in a fixed order and only the first gap is reported. The user
-            // name is required even when default credentials are chosen.
-            if (this.teUsername.Text.Trim().Length == 0)
+            // name is required unless default credentials are chosen.
+            if (!this.ceDefaultCredentials.Checked && this.teUsername.Text.Trim().Length == 0)
             {
                 invalidField = "User Name";
                 return invalidField;
