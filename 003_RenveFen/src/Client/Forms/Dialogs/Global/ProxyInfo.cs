@@ -564,6 +564,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             // 
             this.tePassword.Location = new System.Drawing.Point(93, 254);
             this.tePassword.Name = "tePassword";
+            this.tePassword.Properties.UseSystemPasswordChar = true;
             this.tePassword.Size = new System.Drawing.Size(311, 20);
             this.tePassword.StyleController = this.AutoCloseBaseFormlayoutControl1ConvertedLayout;
             this.tePassword.TabIndex = 16;
