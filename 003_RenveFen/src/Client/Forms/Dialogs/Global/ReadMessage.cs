@@ -148,10 +148,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             }
 
             // The completed label pair follows DateCompleted alone, independent of IsDone.
-            lblCompletedStatic.Visible = Task.DateCompleted is not null;
-            lblCompleted.Visible = lblCompletedStatic.Visible;
+            var hasCompleted = Task.DateCompleted is not null;
+            lblCompletedStatic.Visible = hasCompleted;
+            lblCompleted.Visible = hasCompleted;
 
-            if (lblCompleted.Visible)
+            if (hasCompleted)
             {
                 lblCompleted.Text = Task.DateCompleted.Value.ToString("dd MMM yyyy, hh:mm:ss tt");
             }
