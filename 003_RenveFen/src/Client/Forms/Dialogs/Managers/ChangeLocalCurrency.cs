@@ -33,7 +33,7 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
             InitializeComponent();
             // Defaults used when the caller sets nothing before showing: today's date and a rate
             // of zero.
-            SelectedDate = DateTime.Today.ToString("yyyy/MM/dd");
+            SelectedDate = DateTime.Today.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
             SpotRate = decimal.Zero;
         }
 
@@ -199,7 +199,7 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
             {
                 // Written back in the same "yyyy/MM/dd" form the Shown handler parses, so
                 // reopening with these values round-trips.
-                this.SelectedDate = this.calDate.DateTime.Date.ToString("yyyy/MM/dd");
+                this.SelectedDate = this.calDate.DateTime.Date.ToString("yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
 
                 decimal? spotRate;
                 // The mask lets partial text such as "-" or "12." through, so the text is parsed

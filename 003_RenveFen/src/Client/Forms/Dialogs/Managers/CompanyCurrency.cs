@@ -350,8 +350,8 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
                     DateSelector cdlg = new DateSelector();
                     // This assumes that a hyperinflation entry always has StartDate or EndDate. If
                     // neither is set, EndDate.Value throws and HandleError reports it.
-                    if (item.StartDate.HasValue) cdlg.SelectedDate = item.StartDate.Value.ToString(@"yyyy/MM/dd");
-                    else cdlg.SelectedDate = item.EndDate.Value.ToString(@"yyyy/MM/dd");
+                    if (item.StartDate.HasValue) cdlg.SelectedDate = item.StartDate.Value.ToString(@"yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
+                    else cdlg.SelectedDate = item.EndDate.Value.ToString(@"yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
 
                     if (cdlg.ShowDialog(this) == DialogResult.OK)
                     {
@@ -370,7 +370,7 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
                     {
                         ChangeLocalCurrency cdlg = new ChangeLocalCurrency();
                         // This check repeats the outer condition, so here it is always true.
-                        if (item.StartDate.HasValue) cdlg.SelectedDate = item.StartDate.Value.ToString(@"yyyy/MM/dd");
+                        if (item.StartDate.HasValue) cdlg.SelectedDate = item.StartDate.Value.ToString(@"yyyy/MM/dd", System.Globalization.CultureInfo.InvariantCulture);
                         if (item.SpotRate.HasValue) cdlg.SpotRate = item.SpotRate.Value;
 
                         if (cdlg.ShowDialog(this) == DialogResult.OK)
