@@ -567,8 +567,8 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
                         // The node is carried on the item's Tag so the click handlers know which
                         // branch was targeted.
                         newMenuItem.Tag = node;
-                        // Both items follow the form's Enabled state at the moment of the click.
-                        newMenuItem.Enabled = Enabled;
+                        // Both items follow the lock's Editable state as read at the last refresh.
+                        newMenuItem.Enabled = Editable;
                         menu.Items.Add(newMenuItem);
 
                         // "Remove" is offered only for non-root rows. The root has an empty
@@ -578,7 +578,7 @@ namespace RenveFen.Client.Forms.Dialogs.Managers
                             newMenuItem = new DXMenuItem("Remove Classifier", removeClassifierMenuItemClick);
                             newMenuItem.BeginGroup = true;
                             newMenuItem.Tag = node;
-                            newMenuItem.Enabled = Enabled;
+                            newMenuItem.Enabled = Editable;
                             menu.Items.Add(newMenuItem);
                         }
 
