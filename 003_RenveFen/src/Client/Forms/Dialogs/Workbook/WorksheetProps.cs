@@ -270,8 +270,9 @@ namespace RenveFen.Client.Forms.Dialogs.Workbook
             workbook.Document.Worksheets.ActiveWorksheet = workSheet;
 
             // The first visible row has a fixed place. Its name, description and colour cannot be
-            // edited here, and the move buttons also keep it at position 0.
-            if (item.Index == 0)
+            // edited here, and the move buttons also keep it at position 0. A read-only
+            // calculation keeps these fields locked for every sheet.
+            if (item.Index == 0 || CalcIsReadOnly)
             {
                 txtName.Enabled = false;
                 txtDescription.Enabled = false;
