@@ -264,6 +264,7 @@ namespace RenveFen.Client.Forms.Integration
 
             Urltxt.CurrentValue = AdvancedSettings.Url;
             RequestBodyParameterTextEdit.CurrentValue = AdvancedSettings.Body;
+            timeoutSpinEdit.Value = AdvancedSettings.TimeoutSeconds;
             SetRequestVerbItemsAndSelected();
         }
 
@@ -388,9 +389,9 @@ namespace RenveFen.Client.Forms.Integration
             var encodedValue = Convert.ToBase64String(
                 Encoding.GetEncoding("ISO-8859-1").GetBytes($"{txtBasicAuthUsername.Text}:{txtBasicAuthPassword.Text}"));
 
-            // The existing Authorization header is looked up with the parent form's data objects.
-            // For a top-level dialog ParentForm is null, so null is passed.
-            var basicAuthHeader = IntegrationHttpClient.GetAuthorisationHeaderIfPresent(AdvancedSettings.CustomHeaders, (ParentForm as IIntegrationDataObjectProvider)?.DataObjects);
+            // The existing Authorization header is looked up in the grid's list with this form's
+            // data objects; resolving a header key throws on null data objects.
+            var basicAuthHeader = IntegrationHttpClient.GetAuthorisationHeaderIfPresent(_customHeadersBindingList.ToList(), DataObjects ?? new object[0]);
             if (basicAuthHeader != null)
             {
                 // Here the scheme is written upper-cased ("BASIC YTpi"). The new header added
@@ -430,7 +431,7 @@ namespace RenveFen.Client.Forms.Integration
         private void timeoutSpinEdit_EditValueChanged(object sender, EventArgs e)
         {
             // The spin value is a timeout in seconds, stored as an int.
-            AdvancedSettings.TimeoutSeconds = int.Parse(timeoutSpinEdit.Value.ToString());
+            AdvancedSettings.TimeoutSeconds = (int)timeoutSpinEdit.Value;
         }
 
         private void cbeSystemAdminSettings_SelectedIndexChanged(object sender, EventArgs e)
