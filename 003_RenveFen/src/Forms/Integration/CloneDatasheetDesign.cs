@@ -124,7 +124,7 @@ namespace RenveFen.Forms.Integration
                     {
                         // A recon column can be flagged either through Settings.ReconColumnID or
                         // through ReconColumn.
-                        if (definition.Settings.ReconColumnID == col.UniqueID || definition.ReconColumn.UniqueID == col.UniqueID)
+                        if (definition.Settings.ReconColumnID == col.UniqueID || definition.ReconColumn?.UniqueID == col.UniqueID)
                         {
                             stuff += " (recon)";
                         }
@@ -147,13 +147,17 @@ namespace RenveFen.Forms.Integration
         /// </summary>
         private void btnOK_Click(object sender, EventArgs e)
         {
+            // The definition is found again by sheet name, so with duplicate names the first match
+            // wins. If nothing is selected, nothing is copied.
+            var currentDef = DefinitionsSavedList?.FirstOrDefault(x => x.SheetName == PreviousDefinitionsDropDown.Text);
+            if (currentDef == null)
+            {
+                return;
+            }
+
             // The target's existing columns are dropped before copying, so the result holds only
             // the copied design.
             CopyToDefinition.Columns.Clear();
-
-            // The definition is found again by sheet name, so with duplicate names the first match
-            // wins. If nothing is selected, currentDef is null.
-            var currentDef = DefinitionsSavedList.FirstOrDefault(x => x.SheetName == PreviousDefinitionsDropDown.Text);
 
             CopyToDefinition.IsReconSheet = currentDef.IsReconSheet;
 

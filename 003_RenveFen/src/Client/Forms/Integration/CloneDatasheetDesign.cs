@@ -551,7 +551,7 @@ namespace RenveFen.Client.Forms.Integration
                         {
                             // A column counts as the recon column if either the settings ID or the
                             // ReconColumn reference matches it.
-                            if (definition.Settings.ReconColumnID == col.UniqueID || definition.ReconColumn.UniqueID == col.UniqueID)
+                            if (definition.Settings.ReconColumnID == col.UniqueID || definition.ReconColumn?.UniqueID == col.UniqueID)
                             {
                                 colName = colName + " (recon)";
                             }
@@ -621,13 +621,17 @@ namespace RenveFen.Client.Forms.Integration
             }
             try
             {
+                // The datasheet is found by sheet name, so when two definitions share a name the
+                // first one in DefinitionsSavedList is used.
+                var cp = DefinitionsSavedList?.FirstOrDefault(x => x.SheetName == PreviousDefinitionsDropDown.Text);
+                if (cp == null)
+                {
+                    return;
+                }
+
                 // Existing columns of the target are discarded, so the copy replaces the design
                 // instead of merging into it.
                 CopyToDefinition.Columns.Clear();
-
-                // The datasheet is found by sheet name, so when two definitions share a name the
-                // first one in DefinitionsSavedList is used.
-                var cp = DefinitionsSavedList.FirstOrDefault(x => x.SheetName == PreviousDefinitionsDropDown.Text);
                 // The dropdown lists only definitions of the same recon kind, so this normally
                 // leaves the flag unchanged.
                 CopyToDefinition.IsReconSheet = cp.IsReconSheet;
