@@ -158,10 +158,10 @@ namespace RenveFen.Client.Forms.Integration
         private void BtnDone_Click(object sender, EventArgs e)
         {
             // Validate configuration before saving
-            if (CurrentColumn.Type == IntegrationColumnType.Formula)
+            if (Equals(lueColumnType.EditValue, IntegrationColumnType.Formula))
             {
-                // Check if the current source column would create a circular reference
-                if (WouldCreateCircularReference(CurrentColumn, CurrentColumn.SourceColumn))
+                // Check if the selected source column would create a circular reference
+                if (WouldCreateCircularReference(CurrentColumn, lueSourceColumn.EditValue as IntegrationColumn))
                 {
                     XtraMessageBox.Show(
                         "This column configuration creates a circular reference.",
@@ -172,10 +172,9 @@ namespace RenveFen.Client.Forms.Integration
                 }
 
                 // Also check grouping column if applicable
-                if (CurrentColumn.Settings?.GroupFormula != null)
+                if (cbePreDefinedFormula.EditValue is GroupCondition)
                 {
-                    var groupColumn = IntegrationDefinition.Columns.FirstOrDefault(c =>
-                        c.UniqueID == CurrentColumn.Settings.GroupFormula.GroupColumnUniqueID);
+                    var groupColumn = lueGroupingColumn.EditValue as IntegrationColumn;
 
                     if (WouldCreateCircularReference(CurrentColumn, groupColumn))
                     {
