@@ -86,6 +86,7 @@ namespace RenveFen.Forms.Integration
         private void LoadPreviousImports()
         {
             _previousImportDefinitions.Clear();
+            bool loadFailed = false;
 
             Task.Factory.StartNew(() =>
             {
@@ -100,13 +101,18 @@ namespace RenveFen.Forms.Integration
                 }
                 catch (Exception e)
                 {
-                    // When the user chooses OK this calls itself again from inside the task and
-                    // waits on a new task. The outer Wait returns only after every retry is done.
-                    if (XtraMessageBox.Show("The previous imports could not load correctly. Click OK if you would like to try to load these again.", "Load Previous imports...",
-                            MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.OK)
-                        LoadPreviousImports();
+                    loadFailed = true;
                 }
             }).Wait();
+
+            // When the user chooses OK this calls itself again on the UI thread, and the retry
+            // binds the lookup.
+            if (loadFailed && XtraMessageBox.Show("The previous imports could not load correctly. Click OK if you would like to try to load these again.", "Load Previous imports...",
+                    MessageBoxButtons.OKCancel, MessageBoxIcon.Exclamation) == DialogResult.OK)
+            {
+                LoadPreviousImports();
+                return;
+            }
 
             luePreviousImports.Properties.DataSource = _previousImportDefinitions;
         }

@@ -480,6 +480,8 @@ namespace RenveFen.Forms.Integration
 							_mappingIssues.Remove(mappingIssue);
 						}
 
+						if (e.Cell.ColumnIndex >= _currentImportDefinition.IntegrationDefinition.Columns.Count) return;
+
 						// Get the name of the column to map to
 						string sourceColumnName = e.Cell.Value.ToString();
 						// Get the name of the destination column

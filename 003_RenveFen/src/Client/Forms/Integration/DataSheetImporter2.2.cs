@@ -125,6 +125,8 @@ namespace RenveFen.Client.Forms.Integration
                             .ToList()
                             .ForEach(x => _mappingIssues.Remove(x));
 
+                if (e.Cell.ColumnIndex >= _currentMappingDefinition.IntegrationDefinition.Columns.Count) return;
+
                 string columnName = e.Cell.Value.ToString();
                 // The edited cell's column index is used directly as an index into the
                 // definition's columns, so sheet column 0 must line up with definition column 0
@@ -277,6 +279,7 @@ namespace RenveFen.Client.Forms.Integration
             try
             {
                 _previousImportDefinitions.Clear();
+                bool loadFailed = false;
 
                 // The server call runs on a task, but Wait() blocks the caller until the task has
                 // finished, so the data source below is bound only after the list has been filled.
@@ -289,21 +292,24 @@ namespace RenveFen.Client.Forms.Integration
                                               }
                                               catch (Exception)
                                               {
-                                                  // On failure the user can retry. OK calls this
-                                                  // method again, which clears the list and starts a
-                                                  // fresh load, and this can repeat as many times as
-                                                  // the user chooses.
-                                                  if (XtraMessageBox.Show(
-                                                                          "The previous imports could not load correctly. Click OK if you would like to try to load these again.",
-                                                                          "Load Previous imports...",
-                                                                          MessageBoxButtons.OKCancel,
-                                                                          MessageBoxIcon.Warning) ==
-                                                      DialogResult.OK)
-                                                  {
-                                                      LoadPreviousImports();
-                                                  }
+                                                  loadFailed = true;
                                               }
                                           }).Wait();
+
+                // On failure the user can retry. OK calls this
+                // method again, which clears the list and starts a
+                // fresh load, and this can repeat as many times as
+                // the user chooses.
+                if (loadFailed && XtraMessageBox.Show(
+                                        "The previous imports could not load correctly. Click OK if you would like to try to load these again.",
+                                        "Load Previous imports...",
+                                        MessageBoxButtons.OKCancel,
+                                        MessageBoxIcon.Warning) ==
+                    DialogResult.OK)
+                {
+                    LoadPreviousImports();
+                    return;
+                }
 
                 luePreviousImports.Properties.DataSource = _previousImportDefinitions;
             }
