@@ -46,7 +46,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
             if (!Clipboard.ContainsText(TextDataFormat.Text))
                 return null;
 
-            var content = Clipboard.GetText(TextDataFormat.Text);
+            var content = Clipboard.GetText(TextDataFormat.UnicodeText);
 
             var processedTable = ProcessTextDataRows(content);
 
