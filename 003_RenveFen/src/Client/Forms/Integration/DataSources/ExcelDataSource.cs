@@ -42,6 +42,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
         }
         
         DataSourceMapperWorkbookImportUtil _selectionDialog;
+        string _loadedSettings;
 
         public ExcelDataSource()
         {
@@ -70,6 +71,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
                 // A new selection dialog is bound to each chosen file, and the reselect button is
                 // enabled only once one exists, since SelectRange and SaveSettings use it.
                 _selectionDialog = new DataSourceMapperWorkbookImportUtil(openFileDialogExcel.FileName, null, null);
+                _lastSelectedResult = null;
                 sbReselectRange.Enabled = true;
                 SelectRange();
             }
@@ -99,6 +101,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
 
         public override void LoadSettings(string settings)
         {
+            _loadedSettings = settings;
             var deserializeObject = JsonConvert.DeserializeObject<ExcelDataSourceSettings>(settings);
             // Only the file path is restored, and only if the file still exists; the saved range
             // is not applied here, so a range must be selected again before data is available.
@@ -110,8 +113,10 @@ namespace RenveFen.Client.Forms.Integration.DataSources
 
         public override string SaveSettings()
         {
-            // Reads from the selection dialog, so it relies on a file having been selected in this
-            // session.
+            // Reads from the selection dialog when a file has been selected in this session;
+            // otherwise the previously loaded settings are kept.
+            if (_selectionDialog == null)
+                return _loadedSettings ?? JsonConvert.SerializeObject(new ExcelDataSourceSettings());
             var excelDataSourceSettings = JsonConvert.SerializeObject(new ExcelDataSourceSettings
             {
                 Filename = _selectionDialog.WorkbookPath,
