@@ -120,11 +120,12 @@ namespace RenveFen.Client.Forms.Integration.DataSources
                 return null;
             }
 
-            var conn = new OleDbConnection(OleConnStr.Text);
+            OleDbConnection conn = null;
             bool connectionSucceeded = true;
 
             try
             {
+                conn = new OleDbConnection(OleConnStr.Text);
                 conn.Open();
             }
             catch
