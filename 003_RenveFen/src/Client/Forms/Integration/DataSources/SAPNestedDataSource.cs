@@ -219,7 +219,7 @@ public class SAPNestedDataSource : DataSourceUserControlBase
             _ = taxYear.StartDate.Year;
             _ = taxPeriod.EndDate.Month;
             _ = taxYear.StartDate.Month;
-            pteFiscalPeriod.Text = "[Tax Period End Date:mm]";
+            pteFiscalPeriod.Text = "[Tax Period End Date:MM]";
         }
         catch (Exception ex)
         {
