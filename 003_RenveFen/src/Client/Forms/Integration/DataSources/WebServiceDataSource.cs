@@ -106,6 +106,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
 			// Building a Uri throws on a malformed resolved address, so a bad URL fails here,
 			// before the admin settings are fetched or any request is sent.
 			_ = new Uri(url);
+			UpdateAdvSettings();
 			var dataObjectProvider = this.FindForm() as IIntegrationDataObjectProvider;
 
 			// Fetches the system admin web service settings and keeps the ones that apply to the
