@@ -6,7 +6,6 @@ using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 
 using DevExpress.XtraEditors;
@@ -366,10 +365,8 @@ namespace RenveFen.Client.Forms.Integration
             }
             else
             {
-                using (MemoryStream ms = new MemoryStream(bytes))
-                {
-                    table = (DataTable)new BinaryFormatter().Deserialize(ms);
-                }
+                // The bytes are the XML that DataTableHelpers.GetBytes writes.
+                table = DataTableHelpers.GetTable(bytes);
 
                 // Create new data table:
                 cleanTable = new DataTable();
