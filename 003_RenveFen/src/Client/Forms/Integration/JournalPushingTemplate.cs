@@ -83,9 +83,12 @@ public class JournalPushingTemplate : AutoCloseBaseForm, IIntegrationDataObjectP
 			LoadDefinitionData();
 		});
 
-		// This runs after the blocking load, so the first page is shown even when a saved template
-		// type selected another one.
-		navigationPaneSource.Pages[0].Show();
+		// This runs after the blocking load, so the page chosen by a saved template type is shown,
+		// and the first page is shown when none was chosen.
+		if (navigationPaneSource.SelectedPage is NavigationPage selectedPage)
+			selectedPage.Show();
+		else
+			navigationPaneSource.Pages[0].Show();
 	}
 
 	private void LoadDefinitionData()
