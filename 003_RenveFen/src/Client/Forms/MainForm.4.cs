@@ -306,8 +306,8 @@ public partial class MainForm
             ldapService.ProvidedAccount =
                 AccountMaintenanceDAP.SlimUserAccount(Program.ActiveAccount);
 
-            // When hasAccount is true, the issue handler runs first and then execution carries on
-            // with the link steps below.
+            // When hasAccount is true, the issue handler runs and this flow stops; the handler
+            // restarts the link flow or shows the message.
             bool hasAccount = await ldapService.HasAccountAsync();
             if (hasAccount)
             {
@@ -320,6 +320,7 @@ public partial class MainForm
                     AuthenticationProviders.ActiveDirectory);
 
                 GlobalBusyForm.ShowGlobalBusy(Program.MainTCForm, "Re-displaying links form...");
+                return;
             }
 
             string adUsername = await ldapService.GetAccountNameAsync();
@@ -333,6 +334,7 @@ public partial class MainForm
                     AuthenticationProviders.ActiveDirectory);
 
                 GlobalBusyForm.ShowGlobalBusy(Program.MainTCForm, "Re-displaying links form...");
+                return;
             }
 
             bool linkedSuccessfully =
