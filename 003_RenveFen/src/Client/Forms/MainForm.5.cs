@@ -258,7 +258,11 @@ namespace RenveFen.Client.Forms
                         };
 
                         var downloadTask = new MeasuredWaitOperationTask("Updating RenveFen", "Downloading update...", 100);
-                        WaitOperationManager.Instance.StartBlockingWaitOperationAsync(this, downloadTask, downloadFileAsync);
+                        var downloadWaitTask = WaitOperationManager.Instance.StartBlockingWaitOperationAsync(this, downloadTask, downloadFileAsync);
+                        while (!downloadWaitTask.IsCompleted)
+                        {
+                            Application.DoEvents();
+                        }
 
                         if (updateCancelled == false)
                         {
