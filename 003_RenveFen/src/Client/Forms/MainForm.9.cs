@@ -176,6 +176,7 @@ namespace RenveFen.Client.Forms {
                         // Unregistered calculation IDs are left out of the dictionary.
                         RefreshControl rfControl = (e.Document.Control as RefreshControl);
                         if (((rfControl != null) 
+                                    && (e.Cancel == false)
                                     && LoadedCalcWindows.ContainsKey(rfControl.CalculationID))) {
                             // This pairs with RegisterCommentDocumentCount. For example, two
                             // windows open for calculation 7 give a count of 2. Closing one leaves
