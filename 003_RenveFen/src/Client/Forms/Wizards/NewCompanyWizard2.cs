@@ -371,8 +371,8 @@ namespace RenveFen.Client.Forms.Wizards
 
                 // Stays empty when no group is checked.
                 var groupIDs = string.Empty;
-                if (clbcGroups.SelectedItems.Any())
-                    groupIDs = new StringBuilder().AppendSequence(clbcGroups.SelectedItems.Cast<Group>(), (sb2, group) => sb2.AppendFormat(",{0}", group.ID.ToString())).Remove(0, 1).ToString();
+                if (clbcGroups.CheckedItems.Cast<Group>().Any())
+                    groupIDs = new StringBuilder().AppendSequence(clbcGroups.CheckedItems.Cast<Group>(), (sb2, group) => sb2.AppendFormat(",{0}", group.ID.ToString())).Remove(0, 1).ToString();
 
                 var lockInfo = Utils.CreateLockInfo(Guid.Empty, "Companies", 1, "NewCoWiz", true);
 
