@@ -339,8 +339,8 @@ namespace RenveFen.Client.Forms.Wizards
             }
 
             // This choice sets the day before the next period's start: with periods, the latest
-            // date used; with none, the day after the end of CompanyCalcdetails.Period; otherwise
-            // the first day of the tax year.
+            // date used; with none, the end of CompanyCalcdetails.Period; otherwise the day
+            // before the first day of the tax year.
             if (Dateused.Count != 0)
             {
                 // Gap months added above fall on the start day of their month, while period end
@@ -350,11 +350,11 @@ namespace RenveFen.Client.Forms.Wizards
             }
             else if (CompanyCalcdetails.Period != null)
             {
-                lastUsedMonthDate = CompanyCalcdetails.Period.EndDate.AddDays(1);
+                lastUsedMonthDate = CompanyCalcdetails.Period.EndDate;
             }
             else
             {
-                lastUsedMonthDate = startDateofTaxYear;
+                lastUsedMonthDate = startDateofTaxYear.AddDays(-1);
             }
 
             // Calculate the indices of used months based on the updated Dateused list.
@@ -649,7 +649,7 @@ namespace RenveFen.Client.Forms.Wizards
                         XtraMessageBox.Show("The new period cannot fall outside the tax year.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
                     }
-                    if (startdate < TaxYear.StartDate.Date)
+                    if (startdate.AddDays(1) < TaxYear.StartDate.Date)
                     {
                         XtraMessageBox.Show("The new period cannot begin before the start date of the tax year.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         return;
@@ -707,10 +707,17 @@ namespace RenveFen.Client.Forms.Wizards
                     _customRefresh();
                 }
 
+                if (headerID == -1)
+                {
+                    NewCalculationID = null;
+                    DialogResult = DialogResult.Cancel;
+                    Close();
+                    return;
+                }
 
                 // headerID stays at -1 when CreateCalculations raised an
                 // InvalidOperationException, since that error is only shown and not rethrown, and
-                // the form still closes here.
+                // the form then closes with Cancel above.
                 NewCalculationCompanyID = companyID;
                 NewCalculationID = headerID;
                 Close();
