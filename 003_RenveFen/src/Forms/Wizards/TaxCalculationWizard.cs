@@ -342,11 +342,11 @@ public partial class TaxCalculationWizard : AutoCloseBaseForm
             // node in any of the company's tax years.
             var periods_root = co_tree
                 .FindNodes("TAX PERIODS")
-                .First();
+                .FirstOrDefault();
 
             // The licence check only runs when the company has no tax period at all. Returning
             // early leaves ddlTaxYear still bound to its previous data.
-            if (periods_root.FirstChild == null)
+            if (periods_root?.FirstChild == null)
             {
                 var licenseInformation = Utils.ServerGetCall<LicenceInfoDto>("Access/GetLicenceDetail");
 

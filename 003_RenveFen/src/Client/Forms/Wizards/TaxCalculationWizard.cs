@@ -447,7 +447,7 @@ namespace RenveFen.Client.Forms.Wizards
 						// This searches from the company node. FirstChild is non-null if any tax
 						// year of the company has a period, so the licence check runs only for a
 						// company with no periods at all.
-						TreeItem taxPeriodNode = compNode.FindNodes("TAX PERIODS").First().FirstChild;
+						TreeItem taxPeriodNode = compNode.FindNodes("TAX PERIODS").FirstOrDefault()?.FirstChild;
 
 						// Check licence count
 						if (taxPeriodNode == null)
