@@ -32,6 +32,7 @@ namespace RenveFen.Client.Forms.Wizards
         public WorksheetReportWizard(Company company, string calculationType, int calculationID, int worksheetRow, string rowFilterSheetName, string reportName, byte[] newFile = null)
             : base(company, calculationType, calculationID, null, rowFilterSheetName, newFile)
         {
+            InitializeComponent();
             _currentWorksheetRow = worksheetRow;
             _currentReportName = reportName;
         }
