@@ -152,8 +152,8 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
         /// <summary>
-        /// Removes only the mapped shapes from the diagram. The root and the connectors are not in
-        /// Map.
+        /// Removes every item from the diagram, including the root and the connectors, which are not
+        /// in Map.
         /// </summary>
         private void ClearMap()
         {
@@ -165,6 +165,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                     {
                         diagramControl.Items.Remove(shape);
                     }
+                    diagramControl.Items.Clear();
                     Map.Clear();
 
 
