@@ -61,7 +61,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
         public int cx, cy;
         private DevExpress.XtraDiagram.DiagramShape root;
         /// <summary>
-        /// Removes the mapped shapes from the diagram and clears the map.
+        /// Removes all items from the diagram and clears the map.
         /// </summary>
         private void ClearMap()
         {
@@ -69,6 +69,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
             {
                 this.diagramControl.Items.Remove(shape);
             }
+            this.diagramControl.Items.Clear();
             this.Map.Clear();
         }
         /// <summary>
@@ -122,8 +123,8 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
                     return;
                 }
                 // The value stored is the shape the walk came from, not a shape for this cell;
-                // ClearMap relies only on Map.Values to remove items, so shapes for cells never
-                // added here stay on the diagram between runs.
+                // ClearMap clears every diagram item, so shapes for cells never added here do not
+                // stay on the diagram between runs.
                 this.Map.Add(cell, fromShape);
             }
             foreach (DevExpress.Spreadsheet.CellRange dependent in cell.DirectDependents)
@@ -240,8 +241,8 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
             // rather than a fixed port, so the port arguments are not used.
             connector.BeginItemPointIndex = -1;
             connector.EndItemPointIndex = -1;
-            // The connector joins the diagram before styling is set; it is not added to Map, so
-            // ClearMap does not remove it.
+            // The connector joins the diagram before styling is set; it is not added to Map, but
+            // ClearMap still removes it with the other diagram items.
             this.diagramControl.Items.Add(connector);
             connector.Appearance.BorderColor = Color.Black;
             connector.Appearance.BorderSize = 2;
