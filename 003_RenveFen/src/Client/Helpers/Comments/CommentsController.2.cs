@@ -375,7 +375,7 @@ namespace RenveFen.Client.Helpers.Comments
                             {
                                 // Input and valid cells show their value; calculated cells show
                                 // the check result instead.
-                                if (ctag.CellType == CellType.Input || ctag.CellType == CellType.CellValid)
+                                if ((ctag.CellType == CellType.Input || ctag.CellType == CellType.CellValid) && cell.Value != null)
                                 {
                                     ws[row.Index + startRow, cell.ColumnIndex + startColumn].SetValueFromText(cell.Value.ToString());
                                 }
