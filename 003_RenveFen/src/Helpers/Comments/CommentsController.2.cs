@@ -436,6 +436,11 @@ namespace RenveFen.Helpers.Comments
                 MessageBox.Show("Issue with column key anchor, there is none");
                 return; // anchor column (col key) doesn't exist.
             }
+            if (ctTest == null)
+            {
+                MessageBox.Show("No address is listed for the selected cell");
+                return;
+            }
 
             // The selected row is expected to carry a Row tag. The sequence defaults to "(all)"
             // when the row has none.

@@ -45,6 +45,10 @@ namespace RenveFen.Client.Helpers.Comments
                 {
                     MessageBox.Show("Issue with column key anchor, there is none");
                 }
+                else if (triangleNames == null)
+                {
+                    MessageBox.Show("No address is listed for the selected cell");
+                }
                  
                 else
                 {
