@@ -221,14 +221,14 @@ namespace RenveFen.Helpers.Comments
                     Utils.ServerPostCall<string>("Comments/DeleteCommentsFromWorksheet", param);
                     // Matches any address that contains the sheet name as a substring, so every
                     // sheet whose name contains it is affected too. Failures are swallowed, and
-                    // the method always returns true.
+                    // the method then returns false.
                     var commentsToKill = CommentsController.LoadedLibraries[taxPeriodId].commentItems.Where(x => x.MetaAddress.Contains(sheetName)).ToList();
                     foreach(var killMe in commentsToKill)
 					{
                         CommentsController.LoadedLibraries[taxPeriodId].commentItems.Remove(killMe);
                     }
                 }
-                catch  { }
+                catch  { _result = false; }
 
                 return _result;
 

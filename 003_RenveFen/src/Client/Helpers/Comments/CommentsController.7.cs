@@ -59,8 +59,7 @@ namespace RenveFen.Client.Helpers.Comments
 
         public static bool DeleteCommentsFromWorksheet(int taxPeriodId, string sheetName)
         {
-            // The result is never set to false, so callers get true even when the server call or
-            // the local removal throws.
+            // The result is set to false when the server call or the local removal throws.
             bool result = true;
             try
             {
@@ -79,6 +78,7 @@ namespace RenveFen.Client.Helpers.Comments
             }
             catch
             {
+                result = false;
             }
 
             return result;
