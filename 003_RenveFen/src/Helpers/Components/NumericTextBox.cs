@@ -19,6 +19,7 @@ namespace RenveFen.Helpers.Components
         {
             try
             {
+                if (string.IsNullOrEmpty(Text)) return false;
                 Clipboard.SetText(Text);
                 return true;
             }
@@ -89,7 +90,7 @@ namespace RenveFen.Helpers.Components
                         return;
                     }
 
-                    // DoCopy either returns true or throws, so Ctrl+C always stops here.
+                    // DoCopy returns false only for an empty box, so Ctrl+C with text stops here.
                     if (key == Keys.C)
                     {
                         var result = DoCopy();

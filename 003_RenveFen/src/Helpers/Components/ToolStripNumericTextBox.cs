@@ -65,6 +65,7 @@ public class ToolStripNumericTextBox : ToolStripTextBox
     {
         using (_Logger.BeginSemanticScope())
         {
+            if (string.IsNullOrEmpty(Text)) return false;
             Clipboard.SetText(Text);
             return true;
         }

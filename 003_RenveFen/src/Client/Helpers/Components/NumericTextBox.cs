@@ -49,6 +49,8 @@ namespace RenveFen.Client.Helpers.Components
             _logger.TraceEnter();
             try
             {
+                if (String.IsNullOrEmpty(this.Text))
+                    return _logger.TraceLeave(false);
                 Clipboard.SetText(this.Text);
                 return _logger.TraceLeave(true);
             }

@@ -377,7 +377,7 @@ namespace RenveFen.Client.Helpers.Components
 
         /// <summary>
         /// Copies the whole text, not just the selection, and returns true so the key is marked
-        /// handled.
+        /// handled; an empty box copies nothing and returns false.
         /// </summary>
         private bool DoCopy()
         {
@@ -392,8 +392,15 @@ namespace RenveFen.Client.Helpers.Components
             bool returnValue;
             try
             {
-                Clipboard.SetText(Text);
-                returnValue = true;
+                if (string.IsNullOrEmpty(Text))
+                {
+                    returnValue = false;
+                }
+                else
+                {
+                    Clipboard.SetText(Text);
+                    returnValue = true;
+                }
             }
             catch (Exception exception)
             {
