@@ -91,9 +91,9 @@ public class ToolStripNumericTextBox : ToolStripTextBox
             if (_integersOnly)
             {
                 // The integer path truncates toward zero, so "12.9" pastes as "12" and "-3.7" as
-                // "-3". Text that does not parse with the current culture pastes as nothing, but
+                // "-3". Text that does not parse with the invariant culture pastes as nothing, but
                 // it still replaces the selection.
-                sText = double.TryParse(sText, out double number) ? Math.Truncate(number).ToString() : string.Empty;
+                sText = double.TryParse(sText, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double number) ? Math.Truncate(number).ToString() : string.Empty;
             }
 
             // Assigning SelectedText replaces the current selection, so an empty result deletes

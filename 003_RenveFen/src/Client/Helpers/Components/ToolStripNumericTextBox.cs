@@ -459,7 +459,7 @@ namespace RenveFen.Client.Helpers.Components
                     {
                         // In integer mode the pasted value is truncated, so "12.5" pastes as "12",
                         // and text that does not parse pastes as nothing.
-                        s = double.TryParse(s, out double d) ? Math.Truncate(d).ToString() : string.Empty;
+                        s = double.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.InvariantCulture, out double d) ? Math.Truncate(d).ToString() : string.Empty;
                     }
 
                     SelectedText = s;
