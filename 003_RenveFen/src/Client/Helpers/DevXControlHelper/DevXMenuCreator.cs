@@ -89,6 +89,7 @@ namespace RenveFen.Client.Helpers.DevXControlHelper
                     }
 
                     _inDropDown = false;
+                    WireControls(toolDropButton, barDropDown);
                 }
                 else if (toolItem is ToolStripMenuItem toolMenuOfButtons)
                 {
@@ -105,6 +106,7 @@ namespace RenveFen.Client.Helpers.DevXControlHelper
                         }
 
                         _inDropDown = false;
+                        WireControls(toolMenuOfButtons, barDropDown);
                     }
                     else
                     {
@@ -130,6 +132,7 @@ namespace RenveFen.Client.Helpers.DevXControlHelper
                     }
 
                     _inDropDown = false;
+                    WireControls(toolItemSplit, barDropDown);
                 }
                 else if (toolItem is ToolStripSeparator)
                 {
@@ -339,9 +342,16 @@ namespace RenveFen.Client.Helpers.DevXControlHelper
             // exactly one ToolStrip item, which holds because every bar item is created for a
             // single source item.
             var lookupEntry = ControlLookup.FirstOrDefault(x => x.Value == e.Item);
-            // PerformClick raises the original item's Click event, so the screen's existing
-            // handlers keep doing the work.
-            lookupEntry.Key.PerformClick();
+            // PerformClick raises the original item's Click event (ButtonClick for a split
+            // button), so the screen's existing handlers keep doing the work.
+            if (lookupEntry.Key is ToolStripSplitButton splitButton)
+            {
+                splitButton.PerformButtonClick();
+            }
+            else
+            {
+                lookupEntry.Key.PerformClick();
+            }
         }
 
         private void ToolItem_VisibleChanged(object sender, EventArgs e)
@@ -349,7 +359,7 @@ namespace RenveFen.Client.Helpers.DevXControlHelper
             var toolItem = sender as ToolStripItem;
             // Showing the item sets it to Always. This also overrides a Never that was set during
             // the initial wiring.
-            ControlLookup[toolItem].Visibility = toolItem.Visible ? BarItemVisibility.Always : BarItemVisibility.Never;
+            ControlLookup[toolItem].Visibility = toolItem.Available ? BarItemVisibility.Always : BarItemVisibility.Never;
         }
 
         private void ToolItem_EnabledChanged(object sender, EventArgs e)
