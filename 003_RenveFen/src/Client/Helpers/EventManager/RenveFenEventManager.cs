@@ -65,9 +65,9 @@ namespace RenveFen.Client.Helpers.EventManager
             // If there are handlers for this event type, invoke them
             if (eventHandlers.ContainsKey(commandOrEventType))
             {
-                // This iterates the live list, so a handler that subscribes or unsubscribes for
-                // the same type during publish makes the enumerator throw.
-                foreach (var handler in eventHandlers[commandOrEventType])
+                // This iterates a snapshot of the list, so a handler that subscribes or unsubscribes
+                // for the same type during publish does not disturb the loop.
+                foreach (var handler in eventHandlers[commandOrEventType].ToArray())
                 {
                     // Cast to Action<T> and invoke it
                     (handler as Action<T>)?.Invoke(commandOrEvent);
