@@ -23,6 +23,13 @@ namespace RenveFen.Client.Helpers.GridView {
                 }
             }
         }
+        public DataGridViewSpanningImageColumn() : this(0) {
+        }
+        public override object Clone() {
+            var column = (DataGridViewSpanningImageColumn)base.Clone();
+            column._baseWidth = _baseWidth;
+            return column;
+        }
         public DataGridViewSpanningImageColumn(int baseWidth) {
             _baseWidth = baseWidth;
             // Cells cloned from this template start with the same base width as the column.
