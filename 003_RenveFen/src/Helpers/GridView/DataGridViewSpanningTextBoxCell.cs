@@ -198,7 +198,7 @@ namespace RenveFen.Helpers.GridView
                     paintingThis = false;
                     // Selecting a covered cell also selects the cell that spans it, so the
                     // highlight drawn over the whole span matches the selection.
-                    if (Selected)
+                    if ((cellState & DataGridViewElementStates.Selected) != 0)
                     {
                         spanningCell.Selected = true;
                     }

@@ -526,7 +526,7 @@ namespace RenveFen.Client.Helpers.GridView
                             abort = false;
                             // Selecting a covered cell also selects the cell that covers it, so
                             // the span acts as one selection.
-                            if (this.Selected) cell.Selected = true; //ipso facto, base cell is too...
+                            if ((elementState & DataGridViewElementStates.Selected) != 0) cell.Selected = true; //ipso facto, base cell is too...
                             break;
                         }
                     }

@@ -109,7 +109,7 @@ namespace RenveFen.Client.Helpers.GridView {
                 drawThis = false;
                 // Selecting a covered cell also selects the cell that covers it, so the visible
                 // spanned area shows the selection.
-                if (this.Selected) {
+                if ((cellState & DataGridViewElementStates.Selected) != 0) {
                   dataCell.Selected = true;
                 }
                 break;
