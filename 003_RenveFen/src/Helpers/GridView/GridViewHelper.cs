@@ -702,17 +702,13 @@ namespace RenveFen.Helpers.GridView
                                 else
                                 {
                                     Bitmap bitmap = Utils.GetImage(cell.Value);
-                                    if (bitmap == null)
+                                    // A missing image leaves only this cell's value unset; the
+                                    // remaining cells and rows are still drawn.
+                                    if (bitmap != null)
                                     {
-                                        // A missing image ends DrawGrid at this point. The rest of
-                                        // this row and all later rows are skipped, but the finally
-                                        // block still restores layout, the cursor and the scroll
-                                        // position.
-                                        return;
+                                        bitmap.Tag = cell.Value;
+                                        gridCell.Value = bitmap;
                                     }
-
-                                    bitmap.Tag = cell.Value;
-                                    gridCell.Value = bitmap;
                                 }
                             }
 

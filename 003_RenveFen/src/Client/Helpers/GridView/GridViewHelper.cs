@@ -722,17 +722,13 @@ namespace RenveFen.Client.Helpers.GridView
                                     else
                                     {
                                         var image = Utils.GetImage(cell.Value);
-                                        if (image == null)
+                                        // An image that cannot be resolved leaves only this cell's
+                                        // value unset. The remaining cells and rows are still drawn.
+                                        if (image != null)
                                         {
-                                            // This return leaves the whole method, not just this
-                                            // cell. All remaining cells and rows are then skipped,
-                                            // although the finally block still restores the layout
-                                            // and redraw.
-                                            return;
+                                            image.Tag = cell.Value;
+                                            gridViewCell.Value = image;
                                         }
-
-                                        image.Tag = cell.Value;
-                                        gridViewCell.Value = image;
                                     }
                                 }
                             }
