@@ -592,10 +592,9 @@ namespace RenveFen.Client.Helpers.GridView
 
                             try
                             {
-                                // The unboxing cast throws for any value that is not a decimal.
-                                // The catch then skips the custom format and the clipboard call,
-                                // so only the text stays in dataObj.
-                                var dataValue = (decimal)SelectedCells[0].Value;
+                                // A value that is not a decimal gets a null Value, so only its
+                                // text is kept in the record.
+                                var dataValue = SelectedCells[0].Value as decimal?;
                                 var record = new RenveFenClipboardFormatRecord(0, dataValue, 0, clipString);
                                 renveFenClipboardRecords.Add(record);
 
@@ -658,8 +657,8 @@ namespace RenveFen.Client.Helpers.GridView
 
         /// <summary>
         /// Splits text into rows on CRLF and into fields on tabs. Rows that are blank or only
-        /// whitespace are dropped. Empty fields are kept, so column positions stay aligned. Text
-        /// that uses only LF line ends becomes a single row.
+        /// whitespace are dropped unless they contain a tab. Empty fields are kept, so column
+        /// positions stay aligned. Text that uses only LF line ends becomes a single row.
         /// </summary>
         private List<List<string>> VerySimpleDelimitedDataRead(string data)
         {
@@ -668,7 +667,7 @@ namespace RenveFen.Client.Helpers.GridView
                 try
                 {
                     return data.Split(new string[] { "\r\n" }, StringSplitOptions.None)
-                        .Where(line => !string.IsNullOrWhiteSpace(line))
+                        .Where(line => line.Contains("\t") || !string.IsNullOrWhiteSpace(line))
                         .ToArray()
                         .Select(x => x.Split(new string[] { "\t" }, StringSplitOptions.None).ToList())
                         .ToList();
@@ -794,6 +793,12 @@ namespace RenveFen.Client.Helpers.GridView
 
                         //Get the current cell to be pasted into, and ensure that it is readonly
                         var currentCell = CurrentCell;
+
+                        if (currentCell == null)
+                        {
+                            return false;
+                        }
+
                         // The read-only flag is saved and the cell locked while selection and
                         // preview run. It is restored before values are written, and set to false
                         // again in the finally block.
@@ -817,11 +822,11 @@ namespace RenveFen.Client.Helpers.GridView
                             // caller still treats the key as unhandled.
                             if (parentInfo == null)
                             {
-                                if (isRenveFenFormat)
+                                if (isRenveFenFormat && decimal.TryParse(pastedTextLines[0][0], out var firstValue))
                                 {
-                                    // In the custom format the first text field is expected to be
-                                    // numeric; decimal.Parse throws otherwise.
-                                    selectedCells[0].Value = decimal.Parse(pastedTextLines[0][0]);
+                                    // In the custom format a numeric first text field is written
+                                    // as a decimal; other text is handled as plain text below.
+                                    selectedCells[0].Value = firstValue;
                                 }
                                 else if (pastedTextLines.Count > 0)
                                 {
@@ -951,14 +956,13 @@ namespace RenveFen.Client.Helpers.GridView
                                         {
                                             if (cellTag.CellType == CellType.CurrencyValue)
                                             {
-                                                // The cell's value before the paste is recorded, and
-                                                // the cast requires a currency cell to hold a
-                                                // decimal.
+                                                // The cell's value before the paste is recorded; an
+                                                // empty cell is recorded as zero.
                                                 var gridCellItems = new GridCellItemRecords
                                                 {
                                                     RowIndex = row,
                                                     columnIndex = column,
-                                                    CellValue = (decimal)Rows[row].Cells[column].Value
+                                                    CellValue = Convert.ToDecimal(Rows[row].Cells[column].Value)
                                                 };
 
                                                 negativePositiveValues.Add(gridCellItems);
@@ -985,10 +989,10 @@ namespace RenveFen.Client.Helpers.GridView
                                                 {
                                                     decimal? valueInteger = renveFenClipboardRecords.First(x => x.Row == rowIndex && x.Column == columnIndex).Value;
 
-                                                    // The cast needs the target to hold a decimal. An
-                                                    // equal value is skipped, so it does not show up as
-                                                    // a change or a sign prompt.
-                                                    if ((decimal)cellValue == valueInteger)
+                                                    // An equal value is skipped, so it does not show up
+                                                    // as a change or a sign prompt; an empty target is
+                                                    // never equal.
+                                                    if (cellValue is decimal && (decimal)cellValue == valueInteger)
                                                     {
                                                         columnIndex++;
                                                         continue;
@@ -1007,7 +1011,7 @@ namespace RenveFen.Client.Helpers.GridView
                                                     // Sign check runs before the write. Records pile up
                                                     // in the shared gridCellItemRecords for this paste,
                                                     // and the returned list is the same object.
-                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueInteger, parentControl);
+                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueInteger, parentControl) ?? gridCellItem;
                                                     Rows[row].Cells[column].Value = valueInteger;
                                                 }
                                             }
@@ -1044,14 +1048,14 @@ namespace RenveFen.Client.Helpers.GridView
 
                                                     decimal? resultNumber = valueForssibleInteger;
 
-                                                    if (resultNumber == (decimal)cellValue)
+                                                    if (cellValue is decimal && resultNumber == (decimal)cellValue)
                                                     {
                                                         columnIndex++;
                                                         continue;
                                                     }
 
                                                     Rows[row].Cells[column].Value = valueForssibleInteger;
-                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueForssibleInteger, parentControl);
+                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueForssibleInteger, parentControl) ?? gridCellItem;
                                                 }
                                             }
 
@@ -1061,8 +1065,9 @@ namespace RenveFen.Client.Helpers.GridView
                                             if (pasteResult != null)
                                             {
                                                 cellsWhereValueChanged.Add(pasteResult);
-                                                columnIndex++;
                                             }
+
+                                            columnIndex++;
                                         }
                                         else
                                         {
@@ -1074,9 +1079,8 @@ namespace RenveFen.Client.Helpers.GridView
                                 rowIndex++;
                             }
 
-                            // gridCellItem may be null when the last checked cell returned early,
-                            // and then no sign prompt is shown even if earlier cells were
-                            // recorded.
+                            // gridCellItem holds the sign corrections recorded so far in this
+                            // paste.
                             if (gridCellItem != null)
                             {
                                 // Only one entry per item description is kept, so a row that
@@ -1103,7 +1107,7 @@ namespace RenveFen.Client.Helpers.GridView
 
                                     if (dr == DialogResult.Yes || dr == DialogResult.OK)
                                     {
-                                        foreach (var gridCellItems in tempGridCellItem)
+                                        foreach (var gridCellItems in gridCellItem)
                                         {
                                             // CellValue holds the value with the sign already
                                             // corrected, written back to the recorded cell.
@@ -1169,7 +1173,10 @@ namespace RenveFen.Client.Helpers.GridView
 
                         // The current cell is left editable after any paste, whatever its ReadOnly
                         // state was before.
-                        CurrentCell.ReadOnly = false;
+                        if (CurrentCell != null)
+                        {
+                            CurrentCell.ReadOnly = false;
+                        }
                     }
 
                     return true;
