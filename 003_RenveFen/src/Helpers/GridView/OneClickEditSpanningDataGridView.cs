@@ -145,7 +145,7 @@ namespace RenveFen.Helpers.GridView
 				}
 
 				// Invalidate old and new selected rows
-				if (_previousRow    != -1)                      InvalidateRow(_previousRow);
+				if (_previousRow    != -1 && _previousRow < Rows.Count) InvalidateRow(_previousRow);
 				if (CurrentCellAddress.Y >= 0)                  InvalidateRow(CurrentCellAddress.Y);
 				_previousRow = CurrentCellAddress.Y;
 			}
@@ -312,6 +312,7 @@ namespace RenveFen.Helpers.GridView
 			using (new MethodLogger(logger, new { e }))
 			{
 				base.OnCellValidating(e);
+				_swapSign = false;
 
 				if (Redrawing) return;
 				var cell = Rows[e.RowIndex].Cells[e.ColumnIndex];
@@ -369,8 +370,9 @@ namespace RenveFen.Helpers.GridView
 					if (!skip.HasValue || skip.Value) return;
 					// This path handles rows that enforce the sign by forcing a choice before the
 					// value is accepted. Rows that do not enforce it are handled after the edit in
-					// OnCellEndEdit, which asks but never blocks.
-					if (!validate.EnforceSign) return;
+					// OnCellEndEdit, which asks but never blocks. An unedited cell is not parsed, so
+					// it is not asked either.
+					if (!validate.EnforceSign || !IsCurrentCellDirty) return;
 
 					if (value > 0 && validate.NegativeNumbers)
 					{

@@ -131,7 +131,7 @@ namespace RenveFen.Client.Helpers.GridView
 
             // Repaints both the row being left and the row being entered, so any row-level drawing
             // follows the current cell.
-            if (_previousRow != -1)
+            if (_previousRow != -1 && _previousRow < Rows.Count)
                 InvalidateRow(_previousRow);
 
             if (CurrentCellAddress.Y >= 0)
@@ -276,6 +276,7 @@ namespace RenveFen.Client.Helpers.GridView
         protected override void OnCellValidating(DataGridViewCellValidatingEventArgs e)
         {
             base.OnCellValidating(e);
+            _swapSign = false;
             if (Redrawing == true)
                 return;
 
@@ -359,7 +360,7 @@ namespace RenveFen.Client.Helpers.GridView
                 if (v.Skip.GetValueOrDefault(true))
                     return;
 
-                if (v.EnforceSign)
+                if (v.EnforceSign && IsCurrentCellDirty)
                 {
 
                     // Only a strictly positive or strictly negative value can prompt; zero never
