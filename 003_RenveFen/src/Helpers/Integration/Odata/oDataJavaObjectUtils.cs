@@ -143,10 +143,9 @@ namespace RenveFen.Helpers.Integration.Odata
                         break;
                     }
 
-                    // Takes the text strictly between the braces minus one more character, so for
-                    // {"a":"1",} the trailing comma is dropped; a closing brace right after an
-                    // opening one gives a negative length and throws.
-                    records.Add(text.Substring(k + 1, c - k - 2));
+                    // Takes the text strictly between the braces, so {"a":"1"} gives "a":"1" and
+                    // an empty brace pair gives an empty record.
+                    records.Add(text.Substring(k + 1, c - k - 1));
 
                     i = c + 1;
                 }

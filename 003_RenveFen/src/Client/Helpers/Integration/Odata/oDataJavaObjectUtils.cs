@@ -93,11 +93,10 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
                             || (currCurlEnd == -1))) {
                     break;
                 }
-                // Takes the text between the brace pair minus one extra trailing character. For
-                // "{a:1}" at 0 and 4 this is length 2, giving "a:", so the final character before
-                // the brace is dropped.
+                // Takes the text between the brace pair. For "{a:1}" at 0 and 4 this is length 3,
+                // giving "a:1", so every character before the brace is kept.
                 objStrs.Add(text.Substring((currCurlStart + 1), ((currCurlEnd - currCurlStart) 
-                                - 2)));
+                                - 1)));
                 currTextPos = (currCurlEnd + 1);
             }
             return objStrs.ToArray();
