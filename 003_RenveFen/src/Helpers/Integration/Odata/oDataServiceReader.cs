@@ -49,8 +49,8 @@ namespace RenveFen.Helpers.Integration.Odata
 				};
 				_client = new oDataClient(odataClientSettings);
 				// The constructor stores the parameters wrapped in parentheses, so the string is
-				// appended straight after the service name as a key segment.
-				_parameterString = $"({parameterString})";
+				// appended straight after the service name as a key segment; empty stays empty.
+				_parameterString = string.IsNullOrEmpty(parameterString) ? string.Empty : $"({parameterString})";
 			}
         }
 
@@ -101,7 +101,7 @@ namespace RenveFen.Helpers.Integration.Odata
             if (properties == null)
                 return table;
             var columns = properties.Select(x => x.Key)
-                .Concat(parent == null ? Enumerable.Empty<string>() : parent.Values.OfType<IEnumerable<IDictionary<string, object>>>().First().SelectMany(x => x.Keys))
+                .Concat(parent == null ? Enumerable.Empty<string>() : parent.Values.OfType<IEnumerable<IDictionary<string, object>>>().First().SelectMany(x => x.Keys).Distinct())
                 .Select(x => new DataColumn(x)).ToArray();
             table.Columns.AddRange(columns);
             foreach (var item in parents) {
@@ -113,7 +113,7 @@ namespace RenveFen.Helpers.Integration.Odata
                 // copy for every row. For example, 2 collections give 2 copies of each key.
                 var itemValues = item.Repeat(count).ToLookup(x => x.Key, x => x.Value);
                 // Only the first record of each child collection supplies values.
-                var childrenValues = children.SelectMany(x => x.First()).ToLookup(x => x.Key, x => x.Value);
+                var childrenValues = children.SelectMany(x => x.Take(1).SelectMany(r => r)).ToLookup(x => x.Key, x => x.Value);
                 // If a key appears in both the parent and a child, ToDictionary throws
                 // ArgumentException.
                 var values = itemValues.Concat(childrenValues).ToDictionary(x => x.Key, x => x.ToArray());

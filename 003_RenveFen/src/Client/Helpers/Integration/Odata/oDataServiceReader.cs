@@ -56,7 +56,7 @@ namespace RenveFen.Client.Helpers.Integration.Odata
 
             // Wrapping the parameters in parentheses makes them the key segment, so the request
             // path becomes "Service(params)/Results".
-            _parameterString = "(" + _parameterString + ")";
+            _parameterString = String.IsNullOrEmpty(_parameterString) ? String.Empty : "(" + _parameterString + ")";
         }
 
         public DataTable GetTable()
@@ -109,7 +109,7 @@ namespace RenveFen.Client.Helpers.Integration.Odata
 
                 // Parent keys come first, then the keys of every record in that entry's first
                 // child collection. For {Id, Items:[{A}]} the columns are Id, Items, A.
-                var columns = withRecords.Select(x => x.Key).Concat(expandable == null ? Enumerable.Empty<string>() : expandable.Values.OfType<IEnumerable<IDictionary<string, object>>>().First().SelectMany(x => x.Keys)).Select(x => new DataColumn(x)).ToArray();
+                var columns = withRecords.Select(x => x.Key).Concat(expandable == null ? Enumerable.Empty<string>() : expandable.Values.OfType<IEnumerable<IDictionary<string, object>>>().First().SelectMany(x => x.Keys).Distinct()).Select(x => new DataColumn(x)).ToArray();
                 table.Columns.AddRange(columns);
                 foreach (var row in parents)
                 {
@@ -122,7 +122,7 @@ namespace RenveFen.Client.Helpers.Integration.Odata
                     // values[i] lines up with row i.
                     var repeatLookup = row.Repeat(repeats).ToLookup(x => x.Key, x => x.Value);
                     // Only the first record of each child collection supplies child values.
-                    var expandLookups = number.SelectMany(x => x.First()).ToLookup(x => x.Key, x => x.Value);
+                    var expandLookups = number.SelectMany(x => x.Take(1).SelectMany(r => r)).ToLookup(x => x.Key, x => x.Value);
 
                     var grandLookup = repeatLookup.Concat(expandLookups).ToDictionary(x => x.Key, x => x.ToArray());
 
