@@ -54,7 +54,7 @@ namespace RenveFen.Helpers.Integration
 
         public string GetFilterString()
         {
-            return Name + " " + GetValue() + Value;
+            return Name + " " + GetOdataOperator() + " " + GetValue();
         }
     }
 

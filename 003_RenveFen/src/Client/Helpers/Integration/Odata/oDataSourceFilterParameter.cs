@@ -47,13 +47,13 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
         }
         
         /// <summary>
-        /// The result is the name, one space, then the value text appended twice over with no
-        /// separator.
+        /// The result is the name, the OData operator and the value text, separated by single
+        /// spaces.
         /// </summary>
         public string GetFilterString() {
             return (this.Name + 
                     (" " + 
-                        (this.GetValue() + this.Value)));
+                        (this.GetOdataOperator() + (" " + this.GetValue()))));
         }
     }
 }
