@@ -106,9 +106,9 @@ namespace RenveFen.Helpers.Integration
 			if (string.IsNullOrWhiteSpace(value))
 				return null;
 
-			// RemoveEmptyEntries means an empty RawValue or a null or empty delimiter saves as a
-			// string that yields one item here, so that value throws rather than round-tripping.
-			string[] items = value.Split(new[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+			// Empty items are kept, so an empty RawValue or a null or empty delimiter still gives
+			// two items and round-trips.
+			string[] items = value.Split(new[] { Seperator }, StringSplitOptions.None);
 			// A RawValue or delimiter containing the separator itself splits into more than two
 			// items and is rejected here.
 			if (items.Length != 2)

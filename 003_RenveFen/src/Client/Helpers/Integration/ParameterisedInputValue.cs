@@ -65,9 +65,8 @@ namespace RenveFen.Client.Helpers.Integration {
             if(string.IsNullOrWhiteSpace(value))
                 return null;
 
-            // Empty pieces are dropped, so an empty raw value or delimiter leaves one piece and
-            // throws below; a saved string only reads back when both parts are non-empty.
-            string[] valueBeforeAndAfterSeperator = value.Split(new[] { Seperator }, StringSplitOptions.RemoveEmptyEntries);
+            // Empty pieces are kept, so an empty raw value or delimiter still gives two pieces.
+            string[] valueBeforeAndAfterSeperator = value.Split(new[] { Seperator }, StringSplitOptions.None);
 
             // A separator inside either part gives more than two pieces, so this throws rather
             // than guess where the split belongs.
