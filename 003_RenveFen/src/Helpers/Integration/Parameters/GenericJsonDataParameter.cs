@@ -129,9 +129,9 @@ namespace RenveFen.Helpers.Integration.Parameters
             var jsonObject = JObject.Parse(extractedJsonString);
 
             // At this point we should have the JSON string. We now go and extract
-            // the parameter value from it.
+            // the parameter value from it; a missing property gives an empty string.
             return jsonObject.Property(Identifier
-                .Replace("data-", string.Empty)).Value.ToString();
+                .Replace("data-", string.Empty))?.Value?.ToString() ?? string.Empty;
         }
 
         /// <summary>

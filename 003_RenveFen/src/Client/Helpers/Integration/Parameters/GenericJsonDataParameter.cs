@@ -30,11 +30,10 @@ namespace RenveFen.Client.Helpers.Integration.Parameters
             // A record with no JSON yields an empty string instead of a parse error.
             if (string.IsNullOrWhiteSpace(jsonString)) { return string.Empty; }
             // Stripping "data-" removes every occurrence, so an identifier that itself contains
-            // "data-" looks up a different name. A missing property makes Value throw
-            // NullReferenceException.
+            // "data-" looks up a different name. A missing property yields an empty string.
             return JObject.Parse(jsonString)
-                            .Property(Identifier.Replace("data-", string.Empty)).Value
-                            .ToString();
+                            .Property(Identifier.Replace("data-", string.Empty))?.Value
+                            ?.ToString() ?? string.Empty;
         }
 
         protected override ParameterDisplayInfo InitialiseDisplayInfo() => new ParameterDisplayInfo("JSON data parameters...", InputType.Name + " - " + Identifier.Replace("data-", string.Empty), null, Identifier);
