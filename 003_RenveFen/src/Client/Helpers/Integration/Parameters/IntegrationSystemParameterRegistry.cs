@@ -44,7 +44,7 @@ namespace RenveFen.Client.Helpers.Integration.Parameters
         /// backtracking into a link once it has matched.
         /// </summary>
         private const string DELIMITER_NEW_REGEX_PATTERN =
-            @"(?>(?<parameter>(?>{0}(?<identifier>(?>[\w\'\ \--[:]]+))(?(:):(?>(?<formatString>[^\]\r\n\t:]+))|(?<formatString>)){1})))(?:\.(?>(?<parameter>(?>{0}(?<identifier>(?>[\w\'\ \--[:]]+))(?(:):(?>(?<formatString>[^\]\r\n\t:]+))|(?<formatString>)){1}))))*";
+            @"(?>(?<parameter>(?>{0}(?<identifier>(?>[\w\'\ \--[:]]+))(?(:):(?>(?<formatString>[^\]}}\r\n\t:]+))|(?<formatString>)){1})))(?:\.(?>(?<parameter>(?>{0}(?<identifier>(?>[\w\'\ \--[:]]+))(?(:):(?>(?<formatString>[^\]}}\r\n\t:]+))|(?<formatString>)){1}))))*";
         #endregion
 
         private readonly List<ParameterTypeProcessingObject> _typeProcessingRegistry;
