@@ -42,7 +42,7 @@ namespace RenveFen.Client.Helpers.Integration {
         /// time.
         /// </summary>
         public bool IsValidFormatString { get => !FormatStringValidationErrors.Any(); }
-        public bool HasFormatString { get => string.IsNullOrEmpty(RawFormatString); }
+        public bool HasFormatString { get => !string.IsNullOrEmpty(RawFormatString); }
         public IEnumerable<string> FormatStringValidationErrors { get => formatStringValidationErrors; }
         public bool InputTypeValidated { get => inputTypeValidated; }
         public bool? FormatStringTypeValidated { get => formatStringTypeValidated; }
