@@ -159,12 +159,12 @@ namespace RenveFen.Helpers.Integration.SAPNested
             // Cycle through return entries
             foreach (account_balance accountBalance in glAccountBalances.account_balances)
             {
-                // Only use balances for the period we need, or period 12
+                // Only use balances up to the period we need
                 int dataPeriod = int.Parse(accountBalance.fis_period);
-                // A period passes when it is at or before the requested one, or when it is 12,
-                // even if 12 is later than requested. Example: requesting period 3 sums periods 1,
-                // 2, 3 and 12, so debits, credits and sales cover those four entries.
-                if (dataPeriod <= fiscalPeriod || dataPeriod == 12)
+                // A period passes when it is at or before the requested one. Example: requesting
+                // period 3 sums periods 1, 2 and 3, so debits, credits and sales cover those three
+                // entries.
+                if (dataPeriod <= fiscalPeriod)
                 {
                     // Only get stuff for the period we need
                     classAccount.balance = accountBalance.balance;

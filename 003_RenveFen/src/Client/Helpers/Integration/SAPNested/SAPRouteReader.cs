@@ -199,13 +199,12 @@ namespace RenveFen.Client.Helpers.Integration.SAPNested
                 // Throws FormatException on a non-numeric period, which faults this task and so
                 // the whole GetData call.
                 var parsedFiscalPeriod = int.Parse(account_balances.fis_period);
-                // Periods up to the chosen one are included, and period 12 is always included even
-                // when it is later than the chosen period. Debits, credits and sales are summed
+                // Periods up to the chosen one are included. Debits, credits and sales are summed
                 // over every included period, while balance, period and currency come from the
                 // last included entry in response order. Example: with a chosen period of 3 and
-                // periods 1 to 12 returned, periods 1, 2, 3 and 12 are summed and the row reports
-                // period 12's balance.
-                if (parsedFiscalPeriod <= fiscalPeriod || parsedFiscalPeriod == 12)
+                // periods 1 to 12 returned, periods 1, 2 and 3 are summed and the row reports
+                // period 3's balance.
+                if (parsedFiscalPeriod <= fiscalPeriod)
                 {
                     accountsBalance.balance = account_balances.balance;
                     accountsBalance.credit_per += account_balances.credit_per;
