@@ -25,7 +25,7 @@ namespace RenveFen.Client.Helpers.Integration
     {
         public static SystemAdminWebServiceSettingsDto GetSystemAdminWebServiceSettingsForURL(this List<SystemAdminWebServiceSettingsDto> settings, string url)
         {
-            return settings.OrderBy(setting => setting.URL).ThenBy(setting => setting.URL.Length).FirstOrDefault(systemAdminSetting => url.StartsWith(systemAdminSetting.URL));
+            return settings.OrderByDescending(setting => setting.URL.Length).ThenBy(setting => setting.URL).FirstOrDefault(systemAdminSetting => url.StartsWith(systemAdminSetting.URL));
         }
 
         /// <summary>
