@@ -29,6 +29,7 @@ public class DevXCircularReferenceChecker
     {
         CellsChecked = new List<CellRange>();
         CircularCells = new List<CellRange>();
+        ErrorCells = new List<CellRange>();
         // Hidden sheets are not scanned.
         foreach (var s in myWorkbook.Worksheets.Where(w => w.Visible))
         {
