@@ -320,8 +320,8 @@ public class CompanyUI
 		this.IsDivision = company.IsDivision;
 		// The setter accepts only the yyyy/MM/dd pattern, so a null date becomes an empty string
 		// rather than null.
-		this.AcquisitionDate = company.AcquisitionDate == null ? string.Empty : company.AcquisitionDate.Value.ToString("yyyy/MM/dd");
-		this.DisposalDate = company.DisposalDate == null ? string.Empty : company.DisposalDate.Value.ToString("yyyy/MM/dd");
+		this.AcquisitionDate = company.AcquisitionDate == null ? string.Empty : company.AcquisitionDate.Value.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+		this.DisposalDate = company.DisposalDate == null ? string.Empty : company.DisposalDate.Value.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
 		this.Groups = groups;
 		this.FirstTaxYearStart = firstTaxYear.StartDate;
 		this.InclusionPercentage = company.InclusionPercentage;

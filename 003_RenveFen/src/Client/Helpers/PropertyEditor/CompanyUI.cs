@@ -54,8 +54,8 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 			IsDivision = company.IsDivision;
 			// Dates are held as "yyyy/MM/dd" strings so that the setters below accept them; a
 			// missing date becomes an empty string, which the setters allow.
-			AcquisitionDate = !company.AcquisitionDate.HasValue ? string.Empty : company.AcquisitionDate.Value.ToString("yyyy/MM/dd");
-			DisposalDate = !company.DisposalDate.HasValue ? string.Empty : company.DisposalDate.Value.ToString("yyyy/MM/dd");
+			AcquisitionDate = !company.AcquisitionDate.HasValue ? string.Empty : company.AcquisitionDate.Value.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+			DisposalDate = !company.DisposalDate.HasValue ? string.Empty : company.DisposalDate.Value.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
 			Groups = groups;
 			FirstTaxYearStart = firstTaxYear.StartDate;
 			InclusionPercentage = company.InclusionPercentage;
