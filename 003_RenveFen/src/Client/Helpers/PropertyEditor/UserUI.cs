@@ -123,7 +123,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 		[Description("This is a required field.")]
 		[Category($"{nameof(AuthenticationProviders.RenveFen)} Authentication")]
 		[DisplayName($"Allow {nameof(AuthenticationProviders.RenveFen)} Login")]
-		[PasswordPropertyText(password: true)]
+		[PasswordPropertyText(password: false)]
 		public bool                     AllowRenveFenAuthentication
 		{
 			get => allowRenveFenLogin;
