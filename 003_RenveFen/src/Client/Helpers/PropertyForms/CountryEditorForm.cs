@@ -83,12 +83,12 @@ namespace RenveFen.Client.Helpers.PropertyForms
 
                         if(string.IsNullOrEmpty(Country))
                             Country = string.Empty;
-                        else
+                        else if(Country.LastIndexOf(')') >= 0)
                         {
                             // Country is expected as "Name (CODE)", the format SelectItem writes.
                             // The code is the text between the last '(' and the last ')', e.g.
-                            // "France (FRA)" gives "FRA". A non-empty value with no ')' makes
-                            // Remove throw, since LastIndexOf returns -1.
+                            // "France (FRA)" gives "FRA". A non-empty value with no ')' leaves
+                            // the code empty, so nothing is preselected.
                             string country = Country.Remove(Country.LastIndexOf(')'));
                             threeLetterCode = country.Remove(0, country.LastIndexOf('(') + 1);
                         }
