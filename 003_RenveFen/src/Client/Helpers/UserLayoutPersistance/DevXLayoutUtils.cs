@@ -113,6 +113,7 @@ namespace RenveFen.Client.Helpers.UserLayoutPersistance
                                 RenveFenUserSettingsManager.Instance.CurrentSettings.MappingUILayout = stream.ToArray();
                                 break;
                         }
+                        _CustomLayouts[key.Substring(0, key.Length - "_DEFAULT".Length)] = stream;
                         RenveFenUserSettingsManager.Instance.SaveSettings();
                     }
                     // A null stream (no stored layout) or an empty one leaves the grid's current
