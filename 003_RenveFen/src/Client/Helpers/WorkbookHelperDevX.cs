@@ -139,9 +139,9 @@ namespace RenveFen.Client.Helpers
                     if (unsureColumn != null)
                     {
                         var dataStartRow = currentIntegrationDefinition.Settings.DataStartRow;
-                        // The upper bound is exclusive, so the bottom row of the data range is not
+                        // The upper bound is inclusive, so the bottom row of the data range is also
                         // checked.
-                        for (int rowIndex = dataStartRow; rowIndex < sheet.GetDataRange().BottomRowIndex; rowIndex++)
+                        for (int rowIndex = dataStartRow; rowIndex <= sheet.GetDataRange().BottomRowIndex; rowIndex++)
                         {
                             // Sequence is used directly as the zero-based column index.
                             var cellToCheck = sheet.Cells[rowIndex, unsureColumn.Sequence];
