@@ -167,8 +167,8 @@ namespace RenveFen.Helpers
                     WaitOperationManager.Instance.StartBlockingWaitOperation((Form)Program.MainTCForm, new IndeterminateWaitOperationTask("Saving workbook(s)...", string.Empty), delegate (WaitOperationManager.BlockingWaitOperationController controller)
                     {
                         // A workbook that is neither editable nor in admin debug mode is dequeued
-                        // and dropped. Its auto-save time is left unchanged, so it is queued again
-                        // on a later tick while it stays modified.
+                        // and dropped. Its auto-save time is moved forward one interval, so it is
+                        // not queued again until then while it stays modified.
                         while (_currentSaveQueue.Any())
                         {
                             var currentWorkbook = _currentSaveQueue.Dequeue();
@@ -212,6 +212,10 @@ namespace RenveFen.Helpers
                                 // Reached only if the save returned normally. If it throws, the
                                 // exception leaves the loop and later queued workbooks stay in the
                                 // queue.
+                                currentWorkbook.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
+                            }
+                            else
+                            {
                                 currentWorkbook.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
                             }
                         }

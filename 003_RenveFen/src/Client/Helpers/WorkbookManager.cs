@@ -405,9 +405,13 @@ namespace RenveFen.Client.Helpers
 
                                 // Read-only calculations are dropped from the queue without
                                 // saving, unless the control is in admin debug mode. Their
-                                // AutoSaveTime is not moved forward, so they can be queued again
-                                // on a later tick if still modified.
-                                if (!workbhookControlReference.workbookControl.ThisCalculation.Editable && !workbhookControlReference.workbookControl.AdminDebugMode) { continue; }
+                                // AutoSaveTime is moved forward one interval, so they are not
+                                // queued again until that time if still modified.
+                                if (!workbhookControlReference.workbookControl.ThisCalculation.Editable && !workbhookControlReference.workbookControl.AdminDebugMode)
+                                {
+                                    workbhookControlReference.AutoSaveTime = DateTime.Now.AddMinutes(WorkbookManager.AutoSaveInterval);
+                                    continue;
+                                }
 
                                 // SuspendAutoSave keeps QueueOverdueWorkbooks from queuing this
                                 // workbook again while it is being saved. The finally below always
