@@ -136,7 +136,7 @@ namespace RenveFen.UserControls.Base
                     // The column's A1 reference becomes a protected range for columns the user may
                     // not edit.
                     var columnLocation = worksheet.Columns[integrationDefinition.Columns.IndexOf(associatedColumn)].GetReferenceA1();
-                    worksheet.ProtectedRanges.Add(string.Format("DataColumn{0}Protected", columnLocation[1]), columnLocation);
+                    worksheet.ProtectedRanges.Add(string.Format("DataColumn{0}Protected", columnLocation.Split(':')[0]), columnLocation);
                 }
                 if (designMode)
                 {
@@ -255,6 +255,8 @@ namespace RenveFen.UserControls.Base
             // lands on row 4.
             var currentRow = currentImportDefinition.IntegrationDefinition.Settings.DataStartRow - 2; //2 Row offset for 0 index vs 1 index
             workSheet.Workbook.BeginUpdate();
+            try
+            {
             // Map version 1 outside preview imports each mapped column as a whole array, starting
             // on the template row. This path ignores maxRowsToBeImported and the merge states, so
             // every record in FullResult is written in order.
@@ -490,9 +492,8 @@ namespace RenveFen.UserControls.Base
                     workSheet.Range[currentImportDefinition.IntegrationDefinition.Settings.ReconTargetCurrentTotalLocalAddress].Formula = "=" + currentImportDefinition.IntegrationDefinition.ReconCurrentTotalLocalAddress;
                     workSheet.Range[currentImportDefinition.IntegrationDefinition.Settings.ReconDifferenceLocation].Formula = currentImportDefinition.IntegrationDefinition.ReconDifferenceFormula;
                 }
-                // Only the first character of the A1 reference is used as the column in the SUM
-                // formula.
-                var cellCharacter = cellToPlaceValue.GetReferenceA1()[0];
+                // The letters of the A1 reference are used as the column in the SUM formula.
+                var cellCharacter = new string(cellToPlaceValue.GetReferenceA1().TakeWhile(char.IsLetter).ToArray());
                 // When no records were imported, a literal 0 is written instead of a SUM, because
                 // the SUM range would otherwise end above where it starts.
                 if (rowsImported == 0)
@@ -531,7 +532,11 @@ namespace RenveFen.UserControls.Base
             }
             #endregion
             #endregion
-            workSheet.Workbook.EndUpdate();
+            }
+            finally
+            {
+                workSheet.Workbook.EndUpdate();
+            }
         }
         public static void FormatDataSheet(Worksheet workSheet, IntegrationDefinition integrationDefinition)
         {
@@ -835,9 +840,9 @@ namespace RenveFen.UserControls.Base
             }
             foreach (var userDataColumn in integrationDefinition.UserEditableColumns.Where(x => x.Type == IntegrationColumnType.FixedValue || x.Type == IntegrationColumnType.DerivedClassifierLabel))
             {
-                // The row count passed here is UsedRange.RowCount minus DataStartRow, so the
-                // checked rows run from DataStartRow down to the end of the used range.
-                var colRange = worksheet.Cells[integrationDefinition.Settings.DataStartRow, userDataColumn.Sequence, worksheet.UsedRange.RowCount - integrationDefinition.Settings.DataStartRow, userDataColumn.Sequence];
+                // The checked rows run from DataStartRow down to the last data row, the row above
+                // the totals row that ends the used range.
+                var colRange = worksheet.Cells[integrationDefinition.Settings.DataStartRow, userDataColumn.Sequence, worksheet.UsedRange.RowCount - 2, userDataColumn.Sequence];
                 for (var rowCounter = 0; rowCounter < colRange.RowCount; rowCounter++)
                 {
                     if (colRange.Cells[rowCounter, 0].Value == null)

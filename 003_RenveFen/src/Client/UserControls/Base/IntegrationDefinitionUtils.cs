@@ -176,7 +176,7 @@ namespace RenveFen.Client.UserControls.Base
                     else
                     {
                         var columnRange = worksheet.Columns[integrationDefinition.Columns.IndexOf(integrationDefinitionColumn)].GetReferenceA1();
-                        worksheet.ProtectedRanges.Add($"DataColumn{columnRange[1]}Protected", columnRange);
+                        worksheet.ProtectedRanges.Add($"DataColumn{columnRange.Split(':')[0]}Protected", columnRange);
                         cell.Protection.Locked = true;
                     }
 
@@ -310,6 +310,7 @@ namespace RenveFen.Client.UserControls.Base
         /// </summary>
         public static void ImportDataIntoDesignedWorksheet2(ImportBase currentImportDefinition, Worksheet workSheet, OrderedListMergeResult<DataRow> mergeResult, out int amountOfRowsImported, int maxRowsToBeImported = int.MaxValue, bool previewonly = false, DrawingModes drawMode = DrawingModes.RunMode)
         {
+            var updateStarted = false;
             try
             {
                 workSheet.AutoFilter.Clear();
@@ -333,6 +334,7 @@ namespace RenveFen.Client.UserControls.Base
                 // All writes are batched between BeginUpdate and the EndUpdate call near the end
                 // of the method.
                 workSheet.Workbook.BeginUpdate();
+                updateStarted = true;
 
                 if (currentImportDefinition.MapVersion == 1 && !previewonly)
                 {
@@ -570,7 +572,7 @@ namespace RenveFen.Client.UserControls.Base
                             = currentImportDefinition.IntegrationDefinition.ReconDifferenceFormula;
                     }
 
-                    var column = cellWithTotal.GetReferenceA1()[0];
+                    var column = new string(cellWithTotal.GetReferenceA1().TakeWhile(char.IsLetter).ToArray());
 
                     // With no imported rows, the total is a literal 0 rather than a SUM over an
                     // empty or inverted range.
@@ -606,13 +608,17 @@ namespace RenveFen.Client.UserControls.Base
                     workSheet.AutoFilter.Apply(rng);
                 }
 
-                workSheet.Workbook.EndUpdate();
-
-
             }
             catch (Exception)
             {
                 throw;
+            }
+            finally
+            {
+                if (updateStarted)
+                {
+                    workSheet.Workbook.EndUpdate();
+                }
             }
         }
 
@@ -1045,7 +1051,7 @@ namespace RenveFen.Client.UserControls.Base
         }
 
         /// <summary>
-        /// Returns false when an editable Text or classifier cell in the recon data rows has a null
+        /// Returns false when an editable Text or classifier cell in the recon data rows has no
         /// value. A missing definition, or one that is not a recon sheet, counts as complete.
         /// </summary>
         public static bool IsDataSheetsReconSheetComplete(Worksheet worksheet, IntegrationDefinition integrationDefinition)
@@ -1066,11 +1072,11 @@ namespace RenveFen.Client.UserControls.Base
                 var usedRange = worksheet.GetUsedRange().RowCount;
                 // The range is built in R1C1 notation, using Sequence as the column number.
                 var searchRange = worksheet.Range[
-                    "R" + integrationDefinition.Settings.DataStartRow + "C" + editableColumn.Sequence + ":R" + (usedRange - integrationDefinition.Settings.DataStartRow) + "C" + editableColumn.Sequence];
+                    "R" + integrationDefinition.Settings.DataStartRow + "C" + editableColumn.Sequence + ":R" + (usedRange - 1) + "C" + editableColumn.Sequence];
 
                 for (var i = 0; i < searchRange.RowCount; i++)
                 {
-                    if (searchRange[i, 0].Value == null)
+                    if (searchRange[i, 0].Value == null || searchRange[i, 0].Value.IsEmpty)
                     {
                         return false;
                     }
