@@ -131,11 +131,11 @@ namespace RenveFen.Client.UserControls.Base {
                     int deltaColumn = GetDeltaCellFromViewRange(firstDisplayedColumnIndex, firstDisplayedColumnIndex + displayedColCount, ParentGrid.CurrentCell.ColumnIndex);
                     int deltaRow = GetDeltaCellFromViewRange(firstDisplayedRowIndex, firstDisplayedRowIndex + displayedRowCount, ParentGrid.CurrentCell.RowIndex);
 
-                    // A delta of zero means no scroll is needed, so the current position is kept.
-                    if (deltaColumn > 0)
+                    // A delta of zero scrolls the view back to the start of the grid.
+                    if (deltaColumn >= 0)
                         ParentGrid.FirstDisplayedScrollingColumnIndex = deltaColumn;
 
-                    if (deltaRow > 0)
+                    if (deltaRow >= 0)
                         ParentGrid.FirstDisplayedScrollingRowIndex = deltaRow;
                 } catch { }
 
@@ -153,7 +153,7 @@ namespace RenveFen.Client.UserControls.Base {
                 int viewableCount = (int)Math.Floor((double)(visibleEnd - visibleStart) / 2);
                 int delta = cellStart - viewableCount;
                 // Cells in the first half of the grid cannot be centred, so the index is clamped
-                // to zero and left unscrolled.
+                // to zero and the view scrolls to the start.
                 if (delta < 0)
                     delta = 0;
 
@@ -289,8 +289,8 @@ namespace RenveFen.Client.UserControls.Base {
         public virtual bool CancelClose() {
             try {
                 try {
-                    // During a forced close this returns true, which cancels the close from this
-                    // control's side.
+                    // During a forced close this returns false without prompting, so the close
+                    // goes ahead.
                     if (!Program.MainTCForm.ForceClose) {
                         if (Changes) {
                             DialogResult whatDo = XtraMessageBox.Show("Would you like to save your changes?", "Save Changes?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
@@ -310,7 +310,7 @@ namespace RenveFen.Client.UserControls.Base {
                         return false;
                     }
 
-                    return true;
+                    return false;
                 } catch (Exception ex) {
                     Program.HandleError(ex);
                     return true;
@@ -358,12 +358,10 @@ namespace RenveFen.Client.UserControls.Base {
                     if (e.Objects.ContainsKey("REFRESH"))
                         requiresRefresh = true;
 
-                    // ROLLBACK overrides an earlier REFRESH in the same message, and it reads
-                    // ThisCalculationType.Value without a null check, so a rollback arriving
-                    // before ProcessUpdateLocalData has run throws here and is passed to
-                    // Program.HandleError.
+                    // ROLLBACK overrides an earlier REFRESH in the same message; a rollback
+                    // arriving before ProcessUpdateLocalData has run still requests a refresh.
                     if (e.Objects.ContainsKey("ROLLBACK"))
-                        requiresRefresh = !(ThisCalculationType.Value == "DTC");     // don't roll back for type "DTC"
+                        requiresRefresh = !(ThisCalculationType?.Value == "DTC");     // don't roll back for type "DTC"
 
                     if (e.Objects.ContainsKey("CALC-REFRESH") && IsMatch(e.Objects))
                         requiresRefresh = true;
