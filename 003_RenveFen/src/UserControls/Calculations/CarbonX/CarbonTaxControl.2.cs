@@ -52,7 +52,7 @@ namespace RenveFen.UserControls.Calculations.CarbonX
                 if (Editable)
                 {
                     DataGridViewCell CurrentCell = this.dgvCTC.CurrentCell;
-                    CellTag CurrentCellTag = (CellTag)CurrentCell.Tag;
+                    CellTag CurrentCellTag = (CellTag)CurrentCell?.Tag;
                     if (((object)CurrentCellTag != null) && (CurrentCellTag.CellType == CellType.CompensationUnit))
                     {
                         string CalculationGroupCode = (this.dgvCTC.Rows[CurrentCell.RowIndex].Tag as Row).CalculationGroupCode;

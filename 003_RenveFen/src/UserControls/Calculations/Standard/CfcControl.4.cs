@@ -43,7 +43,7 @@ namespace RenveFen.UserControls.Calculations.Standard
             { return; }
 
             DataGridViewCell currentCell = dgv.CurrentCell;
-            CellTag t = (CellTag)currentCell.Tag;
+            CellTag t = (CellTag)currentCell?.Tag;
 
             if (t == null || t.CellType != CellType.ReferenceCell)
             { return; }

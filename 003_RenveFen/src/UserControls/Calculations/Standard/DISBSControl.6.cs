@@ -54,7 +54,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                 var cell = this.dgvDISBS.CurrentCell;
                 // A direct cast, so a tag of another type throws. A null tag is allowed and falls
                 // through with every mapping item off.
-                var cellTag = (CellTag)cell.Tag;
+                var cellTag = (CellTag)cell?.Tag;
                 if (cellTag != null && cellTag.CellType == CellType.Input)
                 {
                     if (dgvDISBS.Columns[cell.ColumnIndex].Name != "LastYear")

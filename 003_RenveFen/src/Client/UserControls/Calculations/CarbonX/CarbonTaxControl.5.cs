@@ -297,16 +297,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                                 using (Repository<TaskHeader> taskRepo = Program.CreateRepository<TaskHeader>())
                                 using (Repository<TaskMessage> messageRepo = Program.CreateRepository<TaskMessage>())
                                 {
-                                    // Single() throws if there is not exactly one change-set task
-                                    // for this calculation, or not exactly one message on that
-                                    // task. That exception is then handled and rethrown by the
-                                    // outer catch.
+                                    // The first matching change-set task and its first message
+                                    // are taken; the placeholders remain when none are found.
                                     existingHeader = taskRepo.Filtered(
                                         t => t.AssociatedHeaderID == ThisCalculation.ID
-                                        && t.TaskType == Program.InstanceToken.BudgetChangeSetTaskType).Single();
+                                        && t.TaskType == Program.InstanceToken.BudgetChangeSetTaskType).FirstOrDefault() ?? new TaskHeader();
 
                                     existingInitialMessage = messageRepo.Filtered(
-                                        m => m.TaskHeaderID == existingHeader.ID).Single();
+                                        m => m.TaskHeaderID == existingHeader.ID).FirstOrDefault() ?? new TaskMessage();
                                 }
                             }
 
@@ -633,8 +631,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 
         /// <summary>
         /// Applies only when the control is editable and the current cell is tagged as an
-        /// item-notes cell. CurrentCell must not be null, because its Tag is read before the null
-        /// check.
+        /// item-notes cell. Nothing happens when there is no current cell.
         /// </summary>
         private void ContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
@@ -643,7 +640,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 if (Editable)
                 {
                     DataGridViewCell cell = dgvCTC.CurrentCell;
-                    CellTag tag = (CellTag)cell.Tag;
+                    CellTag tag = (CellTag)cell?.Tag;
                     if (tag != null && tag.CellType == CellType.ItemNotes)
                     {
                         // The row tag is assumed to be a Row. A different tag type gives null and

@@ -723,7 +723,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 			{
 				// Cannot do anything if cell is not appropriate
 				var cell = dgvRTC.CurrentCell;
-				CellTag tag = (CellTag)cell.Tag;
+				CellTag tag = (CellTag)cell?.Tag;
 				if (tag == null || !_validTag(tag.CellType)) { return; }
 
 				// Or the value type does not have a mapping

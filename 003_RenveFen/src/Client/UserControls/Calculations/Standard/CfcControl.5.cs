@@ -51,7 +51,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             var currentCell = targetDataGridView.CurrentCell;
 
-            var cellTag = (CellTag)currentCell.Tag;
+            var cellTag = (CellTag)currentCell?.Tag;
 
             // Cells with no tag, and cells that are not of type UserInputted, cannot be mapped. The menu
             // stays fully disabled for them.

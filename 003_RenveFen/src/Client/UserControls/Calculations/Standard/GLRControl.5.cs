@@ -204,7 +204,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 var cell = dgvGLR.CurrentCell;
 
-                var cellTag = (CellTag)cell.Tag;
+                var cellTag = (CellTag)cell?.Tag;
                 if (cellTag == null || cellTag.CellType != CellType.Currency)
                     return;
 

@@ -1103,9 +1103,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
 
             DataGridViewCell cell = dgvRTC.CurrentCell;
-            // The cast throws if the current cell is null or its Tag is not a CellTag. A null Tag
-            // passes the cast and is caught by the check below.
-            CellTag tag = (CellTag)cell.Tag;
+            // The cast throws if the Tag is not a CellTag. No current cell or a null Tag passes the
+            // cast and is caught by the check below.
+            CellTag tag = (CellTag)cell?.Tag;
 
             if (tag == null)
             {
