@@ -313,7 +313,8 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
          {
             cellValue = valueCell.Value.ToString();
             // The text after the last space is dropped. For example, "Methane 25" gives "Methane".
-            return cellValue.Substring(0, cellValue.LastIndexOf(" "));
+            int spaceIndex = cellValue.LastIndexOf(" ");
+            return spaceIndex < 0 ? cellValue : cellValue.Substring(0, spaceIndex);
          }
 
          return null;

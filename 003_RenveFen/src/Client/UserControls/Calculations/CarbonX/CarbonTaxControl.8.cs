@@ -221,9 +221,9 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 {
                     string itemDescription = dgvCTC.Rows[e.RowIndex].Cells[0].Value.ToString();
                     // The id is the text before the last space. For example, "Item 12 kg" gives
-                    // "Item 12". With no space, LastIndexOf returns -1 and Substring throws
-                    // ArgumentOutOfRangeException.
-                    string itemId = itemDescription.Substring(0, itemDescription.LastIndexOf(" "));
+                    // "Item 12". With no space, the whole description is the id.
+                    int spaceIndex = itemDescription.LastIndexOf(" ");
+                    string itemId = spaceIndex < 0 ? itemDescription : itemDescription.Substring(0, spaceIndex);
                     // double.Parse uses the current culture and throws FormatException for text
                     // that is not a number.
                     double result = double.Parse(cell.Value.ToString());
