@@ -80,15 +80,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             try
             {
                 // Rejecting moves the state backwards (forwardDirection false).
-                // TryMoveCalculationState runs its own confirmation, issue check, reload and
-                // refresh first, and only then does the prompt below appear.
-                await TryMoveCalculationState("Reject", "Needs adjustments", false);
-
+                // The prompt below appears first; TryMoveCalculationState then runs its own
+                // confirmation, issue check, reload and refresh.
                 if (XtraMessageBox.Show("Are you sure that you want to reject this calculation?", "Reject Calculation?", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.No)
                     return;
 
-                // When this runs, the state move above has already completed. Answering No only
-                // skips this reply message and the second reload.
+                await TryMoveCalculationState("Reject", "Needs adjustments", false);
+
+                // When this runs, the state move above has already completed.
                 CreateStateChangeReplyMessage(_currentTaskInformation.taskHeader, _currentTaskInformation.taskMessage, "Needs adjustments");
                 LoadLists();
                 PopulateGrid(true);
@@ -127,7 +126,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                 }
                 else
                 {
-                    var builder = new StringBuilder().AppendLine("The following items need to be addressed before the state of this calculation can be changed:");
+                    var builder = new StringBuilder().AppendLine("The following items need to be addressed before the state of this calculation can be changed:").AppendLine(string.Join(Environment.NewLine, invalidMessages.Select(x => x.Message)));
 
                     XtraMessageBox.Show(this, builder.ToString(), "Cannot change calculation's state", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 
