@@ -160,12 +160,13 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
                         var cellTag = cell.Tag as CellTag;
                         if (cellTag is not null && cellTag.Cell.TagType == "TierTextWithTooltip")
                         {
+                            e.Paint(e.CellBounds, DataGridViewPaintParts.All);
                             // Draws a 10x10 warning icon 5 px in from the left edge with its top
                             // 15 px above the bottom edge, which leaves a 5 px bottom margin. For
                             // a 22 px tall cell at Y=100 the icon spans Y=107 to 117.
                             e.Graphics.DrawImage(warningImage, e.CellBounds.X + 5, e.CellBounds.Y + e.CellBounds.Height - 15, 10, 10);
-                            // Setting Handled stops the grid's own painting for this cell, so only
-                            // the icon is drawn.
+                            // Setting Handled stops the grid's own painting for this cell, which
+                            // was already painted above before the icon was drawn.
                             e.Handled = true;  // Prevent default painting
                         }
                     }
