@@ -368,12 +368,17 @@ namespace RenveFen.Client.UserControls.Calculations
             sbDelete.Enabled     = index.HasValue && !_changesLocked;
             ddbModifyCfc.Enabled = index.HasValue && !_changesLocked;
 
-            if (index.HasValue && _renameCfcMenuItem != null)
+            if (index.HasValue)
             {// Only allow Rename and change currency, if the CFC is not linked to a foreign company...
                 var cfcCalculationStatus = gvCfcCalculations.GetRow(index.Value) as ControlledForeignCompanyCalculationStatus;
 
-                _renameCfcMenuItem.Enabled = _changeCalculationCurrencyMenuItem.Enabled =
+                _changeCalculationCurrencyMenuItem.Enabled =
                     (!cfcCalculationStatus.LinkedToForeignCompany);
+
+                if (_renameCfcMenuItem != null)
+                {
+                    _renameCfcMenuItem.Enabled = _changeCalculationCurrencyMenuItem.Enabled;
+                }
             }
         }
 
