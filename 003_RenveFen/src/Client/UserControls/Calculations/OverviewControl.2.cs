@@ -302,7 +302,7 @@ namespace RenveFen.Client.UserControls.Calculations
                     // tag type would throw here.
                     var tag = (CalcTag) cell.Tag;
 
-                    if (tag.Calculation == null)
+                    if (tag.Calculation == null && tag.ProvTaxYear == null && tag.TaxReturnYear == null)
                         continue;
 
                     // The first matching cell in column order wins; later duplicates of the same
