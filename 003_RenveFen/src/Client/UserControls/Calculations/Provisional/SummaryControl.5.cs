@@ -272,8 +272,8 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
         }
 
         /// <summary>
-        /// All mapping items start hidden each time the menu opens; only the audit log item depends
-        /// on whether the current cell has a tag.
+        /// All mapping items start hidden each time the menu opens and are shown again only for
+        /// tagged, mappable cells.
         /// </summary>
         private void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
@@ -292,13 +292,14 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
                 if (ctag == null)
                     return;
 
+                WorksheetMapping mapping = null;
+
                 // Provisional payment cells map by item ID alone; other cells must sit in a
                 // populated column.
                 if (ctag.CellType == CellType.ProvisionalPayments)
                 {
-                    // The looked-up mapping is not used here; with ItemID null, the lookup falls
-                    // back to item 0.
-                    ThisWorksheetMappings.SelectDetail("PH", CellType.ProvisionalPayments.ToString(), ctag.ItemID ?? 0);
+                    // With ItemID null, the lookup falls back to item 0.
+                    mapping = ThisWorksheetMappings.SelectDetail("PH", CellType.ProvisionalPayments.ToString(), ctag.ItemID ?? 0);
                 }
                 else
                 {
@@ -315,12 +316,20 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
                     if (provHeaderCol?.IsPopulated != true)
                         return;
 
-                    ThisWorksheetMappings.SelectDetail("PH", ctag.CellType.ToString(), ctag.ItemID ?? 0);
+                    mapping = ThisWorksheetMappings.SelectDetail("PH", ctag.CellType.ToString(), ctag.ItemID ?? 0);
+                }
+
+                if (!mapping.IsPopulated)
+                    _MapItem.Visible = true;
+                else
+                {
+                    _UnmapItem.Visible = true;
+                    _SwapSign.Visible = true;
+                    _SetPercentage.Visible = true;
                 }
 
                 // if the cell is read-only, disable mapping
-                if (dgvProvHeader.CurrentCell.ReadOnly)
-                    _MapItem.Enabled = false;
+                _MapItem.Enabled = !dgvProvHeader.CurrentCell.ReadOnly;
             }
         }
 
