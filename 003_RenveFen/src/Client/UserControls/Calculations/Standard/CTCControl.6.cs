@@ -182,8 +182,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     .ToList();
 
                 // The row above the current one is captured before the refresh so the cursor can
-                // be put back near the deleted rows. If the current row is the first, this is -1.
-                var index = dgvCTC.CurrentCell.RowIndex - 1;
+                // be put back near the deleted rows. If the current row is the first, the first row is used.
+                var index = Math.Max(dgvCTC.CurrentCell.RowIndex - 1, 0);
                 var column = dgvCTC.CurrentCell.OwningColumn.Name;
 
                 Utils.ServerPostCall<string>("CTC/DeleteItems", new Dictionary<string, object>
