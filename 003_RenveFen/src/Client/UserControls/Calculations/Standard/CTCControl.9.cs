@@ -49,10 +49,10 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             // When not editable only the audit log and destination items are set; all mapping and
             // rebate items stay hidden.
-            if (Editable)
+            if (Editable && this.dgvCTC.CurrentCell != null)
             {
                 DataGridViewCell cell = this.dgvCTC.CurrentCell;
-                // Assumes a current cell exists; the tag may be null, and then itemID stays 0 for
+                // A current cell exists here; the tag may be null, and then itemID stays 0 for
                 // the mapping lookup.
                 CellTag cellTag = (CellTag)cell.Tag;
                 // The row is assumed to carry a Row tag; a missing one throws on the next line.
