@@ -210,17 +210,15 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         { "LockInfo", this.LockInfo },
                     });
 
-                    // Comment cleanup uses every row touched by the selected cells, not just the
-                    // current row, so one row with several selected cells is added more than once.
+                    // Comment cleanup uses the selected cells that lie in rows of the deleted item,
+                    // so one row with several selected cells is added more than once.
                     var selectedCalcItems = new List<long>();
                     foreach (DataGridViewCell cell in dgvCTL.SelectedCells)
                     {
                         var row2 = cell.OwningRow;
-                        if (row2.Tag != null)
+                        if (row2.Tag is Row calcRow2 && calcRow2.CalculationItem == calcItem.ID)
                         {
-                            var calcRow2 = row2.Tag as Row;
-                            // A row with no CalculationItem gives 0 here, and comments are then
-                            // deleted for row id 0.
+                            // Only rows of the deleted item reach this point.
                             selectedCalcItems.Add(calcRow2.CalculationItem.GetValueOrDefault());
                         }
                     }
