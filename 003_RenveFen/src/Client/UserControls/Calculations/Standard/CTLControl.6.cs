@@ -416,7 +416,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 {
                     TaxPeriodID = CurrentTaxPeriodID,
                         GroupCalculationID = (long)ct.ItemID,
-                        CellDisplaytext = cell.Value.ToString(),
+                        CellDisplaytext = Convert.ToString(cell.Value),
                         CellType = CellType.GroupComments,
                         ControlType = "CTL"
                     };
