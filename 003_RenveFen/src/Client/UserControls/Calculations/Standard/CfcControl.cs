@@ -190,10 +190,13 @@ private void CreateMappingMenu(DataGridView grid)
 
 private void _viewAuditLog_Click(object sender, EventArgs e)
 {
-  // The item ID comes from the current cell of dgvCTC even when the menu was opened on dgcHTE. It
-  // throws if there is no current cell or its Tag is not a CellTag.
+  // The item ID comes from the current cell of the grid the menu was opened on. Nothing is shown
+  // if there is no current cell or its Tag is not a CellTag.
+  var grid = ((sender as ToolStripItem)?.Owner as ContextMenuStrip)?.SourceControl as DataGridView ?? dgvCTC;
+  if (!(grid.CurrentCell?.Tag is CellTag tag))
+    return;
   new AuditViewer(new RenveFen.Data.DTO.AuditLogSearchParameters(null, null, new List<string>() { "CfcItem" }, null,
-      new Dictionary<string, object>() { { "CfcItemId" , (dgvCTC.CurrentCell.Tag as CellTag).ItemID }}))
+      new Dictionary<string, object>() { { "CfcItemId" , tag.ItemID }}))
     .ShowDialog(this);
 }
 
