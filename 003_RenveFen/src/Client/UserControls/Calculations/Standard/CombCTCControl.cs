@@ -550,7 +550,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         { "LockInfo", li },
                     });
                     MissingExchangeRates mex = new MissingExchangeRates();
-                    mex.CurrentCalculationType = ERCalculationSelection.Group_CTC;
+                    mex.CurrentCalculationType = ERCalculationSelection.Combined_CTC;
                     mex.CurrentGroupID = CurrentGroupID;
                     mex.CurrentStartDate = CurrentStartDate;
                     mex.CurrentEndDate = CurrentEndDate;
