@@ -146,12 +146,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             // Current-year mapping is prompted first. The prior-year mapping dialog also needs
             // prior-year mapping to be available at all, not only required.
-            if (ThisCalcOptions.CurrentYearMappingRequired)
+            if (ThisCalcOptions?.CurrentYearMappingRequired == true)
             {
                 // When no options are loaded, view 0 is used.
                 new DDTMapping(false) { CurrentCompanyID = CurrentCompanyID, CurrentTaxPeriodID = CurrentTaxPeriodID, CurrentViewID = ThisCalcOptions?.CurrentViewId ?? 0 }.ShowDialog(this);
             }
-            if (ThisCalcOptions.PreviousYearMappingAvailable && ThisCalcOptions.PreviousYearMappingRequired)
+            if (ThisCalcOptions?.PreviousYearMappingAvailable == true && ThisCalcOptions.PreviousYearMappingRequired)
             {
                 new DDTMapping(true) { CurrentCompanyID = CurrentCompanyID, CurrentTaxPeriodID = CurrentTaxPeriodID, CurrentViewID = ThisCalcOptions?.CurrentViewId ?? 0 }.ShowDialog(this);
             }
