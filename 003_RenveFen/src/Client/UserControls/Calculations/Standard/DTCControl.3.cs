@@ -303,9 +303,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 if (confirm == DialogResult.No)
                     return;
 
-                // Focus moves one row up from the current cell because the current row is expected
-                // to be among those removed.
-                var goToRow = dgvDTC.CurrentCell.RowIndex - 1;
+                // Focus moves to the row above the first selected row, because the selected rows
+                // are expected to be removed.
+                var goToRow = Math.Max(rowsSelected.DefaultIfEmpty(dgvDTC.CurrentCell.RowIndex).Min() - 1, 0);
                 var colName = dgvDTC.CurrentCell.OwningColumn.Name;
 
                 try
@@ -380,7 +380,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 }
 
                 DoRefresh();
-                dgvDTC.CurrentCell = dgvDTC.Rows[goToRow].Cells[colName];
+                if (dgvDTC.Rows.Count > 0)
+                    dgvDTC.CurrentCell = dgvDTC.Rows[Math.Min(goToRow, dgvDTC.Rows.Count - 1)].Cells[colName];
 
                 Program.DoRefresh(Identity);
 
