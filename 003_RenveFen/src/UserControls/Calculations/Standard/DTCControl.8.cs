@@ -333,13 +333,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                                 {
                                     if (ThisCalcOptions.NewJNMethodValid)
                                     {
-                                        // The dialog only appears when the credit journal is
-                                        // empty. Because defaultJournalCR starts non-empty, this
-                                        // happens only when it has been set from an item default
-                                        // that is empty. In practice the earlier check leaves the
-                                        // literal in place, so the prompt shows only if that
-                                        // literal is ever removed.
-                                        if (string.IsNullOrEmpty(defaultJournalCR))
+                                        // The dialog only appears when the item has no default
+                                        // journal.
+                                        if (string.IsNullOrEmpty(dtcInfo.DefaultJournal))
                                         {
                                             var jDetails = new DTCNewJournalDetails();
                                             jDetails.SetName(defaultJournalName);
@@ -363,7 +359,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                                     }
                                     else
                                     {
-                                        if (string.IsNullOrEmpty(defaultJournalCR))
+                                        if (string.IsNullOrEmpty(dtcInfo.DefaultJournal))
                                         {
                                             var jDetails = new DTCJournalDetails();
                                             jDetails.SetName(defaultJournalName);

@@ -208,11 +208,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                                         if (ThisCalcOptions.NewJNMethodValid)
                                         {
-                                            // newCRDisplayText gets a non-empty default above and
-                                            // is only replaced when DefaultJournal is non-empty.
-                                            // So in the code shown this check is false and neither
-                                            // dialog opens.
-                                            if (string.IsNullOrEmpty(newCRDisplayText))
+                                            // The journal details dialog opens only when the row
+                                            // has no default journal.
+                                            if (string.IsNullOrEmpty(thisDTInfo.DefaultJournal))
                                             {
                                                 DTCNewJournalDetails dlg = new DTCNewJournalDetails();
                                                 dlg.SetName(newJournalName);
@@ -235,7 +233,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                         }
                                         else
                                         {
-                                            if (string.IsNullOrEmpty(newCRDisplayText))
+                                            if (string.IsNullOrEmpty(thisDTInfo.DefaultJournal))
                                             {
                                                 DTCJournalDetails dlg = new DTCJournalDetails();
                                                 dlg.SetName(newJournalName);

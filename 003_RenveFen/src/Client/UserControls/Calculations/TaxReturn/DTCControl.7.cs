@@ -135,8 +135,8 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                                 CRJournalName = DTInfo.DefaultJournal;
 
                             // The DTC_A and DTC_B calculation groups never ask for journal
-                            // details.
-                            if (calculationgroup.Code != "DTC_A" && calculationgroup.Code != "DTC_B" && string.IsNullOrEmpty(CRJournalName))
+                            // details; the others ask when the row has no default journal.
+                            if (calculationgroup.Code != "DTC_A" && calculationgroup.Code != "DTC_B" && string.IsNullOrEmpty(DTInfo.DefaultJournal))
                             {
                                 var frm = new DTCNewJournalDetails();
                                 frm.SetName(JournalName);
