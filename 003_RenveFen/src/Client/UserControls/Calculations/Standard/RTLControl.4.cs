@@ -208,13 +208,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             // thrown.
                             Utils.ServerPostCall<String>("RTL/DeleteItem", new Dictionary<string, object> { { "TaxPeriodID", this.CurrentTaxPeriodID }, { "CalculationItemID", objItem.ID }, { "LockInfo", this.LockInfo } });
                             var lst = new List<long>();
-                            // Comment cleanup covers every row that has a selected cell, not just
-                            // the current row. A row with several selected cells adds its ID once
+                            // Comment cleanup covers only the selected cells of the current row.
+                            // A row with several selected cells adds its ID once
                             // per cell, and a row without a calculation item adds 0.
                             foreach (DataGridViewCell objCell in this.dgvRTL.SelectedCells)
                             {
                                 var objRow1 = objCell.OwningRow;
-                                if (objRow1.Tag != null)
+                                if (objRow1.Tag != null && objRow1 == this.dgvRTL.CurrentRow)
                                 {
                                     RenveFen.Data.Grid.Row objRow2 = objRow1.Tag as RenveFen.Data.Grid.Row;
                                     lst.Add(objRow2.CalculationItem.GetValueOrDefault());
