@@ -80,7 +80,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // even when the schedule is locked or not yet accepted.
             _viewAuditLog.Enabled = (dgvRTL.CurrentCell != null) && (dgvRTL.CurrentCell.Tag != null);
 
-            if (Editable && ThisRTL.Accepted)
+            if (Editable && ThisRTL.Accepted && (dgvRTL.CurrentCell != null))
             {
                 DataGridViewCell thisCell = dgvRTL.CurrentCell;
                 // A direct cast, so a non-null tag of another type throws here rather than being
