@@ -297,8 +297,10 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
       var r = default(Grid.Row);
 
       // Assumes a current row whose Tag is a Grid.Row. If there is no row, or the tag is something
-      // else, this throws before the dialog opens.
-      r = dgvCTC.CurrentRow.Tag as Grid.Row;
+      // else, the dialog is not opened.
+      r = dgvCTC.CurrentRow?.Tag as Grid.Row;
+      if (r == null)
+        return;
 
       var dlg = new Forms.Dialogs.Calculations.TaxReturn.TRComments();
       dlg.CurrentCompanyID = CurrentCompanyID;
@@ -314,7 +316,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       var r = default(Grid.Row);
 
-      r = dgvCTC.CurrentRow.Tag as Grid.Row;
+      r = dgvCTC.CurrentRow?.Tag as Grid.Row;
+      if (r == null)
+        return;
       var dlg = new Forms.Dialogs.Calculations.TaxReturn.CTC.TRAttachments();
       dlg.CurrentCompanyID = CurrentCompanyID;
       dlg.CurrentCalculationID = CalculationID;
