@@ -52,10 +52,10 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         private ToolStripMenuItem _viewAuditLog;
 
         /// <summary>
-        /// This screen reports itself as the SCT calculation type, and OnLoad passes that name to
+        /// This screen reports itself as the CTC calculation type, and OnLoad passes that name to
         /// the comment registration.
         /// </summary>
-        protected override Data.CalculationSelection CurrentCalculationType => CalculationSelection.SCT;
+        protected override Data.CalculationSelection CurrentCalculationType => CalculationSelection.CTC;
 
         public CTCControl()
         {
