@@ -205,15 +205,15 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
         try
         {
-          // Matching another window's request is done only on window type and group. The year is
-          // not compared, so a request for this group's combined grid brings this window forward
-          // whatever year it shows.
+          // Matching another window's request is done on window type and group, and on the tax
+          // period end date when the request names one (the opener sends it in round-trip format).
           if (!rc &&
               matchList != null &&
               matchList.ContainsKey("RequestedWindowType") &&
               matchList["RequestedWindowType"] == "CombinedTRCTC" &&
               matchList.ContainsKey("GroupID") &&
-              matchList["GroupID"] == CurrentGroupID.ToString())
+              matchList["GroupID"] == CurrentGroupID.ToString() &&
+              (!matchList.ContainsKey("TaxPeriodEndDate") || matchList["TaxPeriodEndDate"] == CurrentEndDate.ToString("O")))
           {
             rc = true;
           }
@@ -604,7 +604,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             // rates dialog closes the window but does not undo the change.
             if (new MissingExchangeRates()
             {
-              CurrentCalculationType = ERCalculationSelection.TCCalc,
+              CurrentCalculationType = ERCalculationSelection.TRCalc,
               CurrentGroupID = CurrentGroupID,
               CurrentStartDate = CurrentStartDate,
               CurrentEndDate = CurrentEndDate
