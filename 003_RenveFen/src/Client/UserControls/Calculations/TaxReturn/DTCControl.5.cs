@@ -320,6 +320,8 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         return;
 
       var cell = dgvDTC.CurrentCell;
+      if (cell == null)
+        return;
       var row = dgvDTC.Rows[cell.RowIndex].Tag as Row;
 
       DTCInfo Info = null;
