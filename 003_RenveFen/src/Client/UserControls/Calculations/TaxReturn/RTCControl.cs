@@ -1653,7 +1653,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                             TaxYearID = CalculationID,
                             GroupCalculationID = row.CalculationItem ?? 0,
                             CellDisplaytext = cell.Value.ToString(),
-                            CellType = CellType.Comment,
+                            CellType = CellType.Description,
                             ControlType = "TR_RTC"
                         };
 
