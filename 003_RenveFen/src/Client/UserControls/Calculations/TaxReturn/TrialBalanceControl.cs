@@ -115,7 +115,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         {
             try
             {
-                Program.MainTCForm.ShowProvRTC(CurrentCompanyID, CalculationID, false);
+                Program.MainTCForm.ShowTRRTC(CurrentCompanyID, CalculationID, Guid.Empty, false);
             }
             catch (Exception ex)
             {
@@ -147,7 +147,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         {
             try
             {
-                Program.MainTCForm.ShowProvWorkbook(CurrentCompanyID, CalculationID, ThisLock.ID, false);
+                Program.MainTCForm.ShowTRWorkbook(CurrentCompanyID, CalculationID, ThisLock.ID, false);
             }
             catch (Exception ex)
             {
