@@ -267,24 +267,15 @@ namespace RenveFen.Client.UserControls.Comments
             return;
          }
 
-         // Other sorted columns compare the field text with String.Compare. Descending order swaps
-         // the operands.
+         // Other sorted columns compare the field text with String.Compare. The grid reverses the
+         // result for descending order.
          if (e.Column.SortOrder != DevExpress.Data.ColumnSortOrder.None)
          {
             CommentItemDto c1 = gridView.GetRow(gridView.GetRowHandle(e.ListSourceRowIndex1)) as CommentItemDto;
             CommentItemDto c2 = gridView.GetRow(gridView.GetRowHandle(e.ListSourceRowIndex2)) as CommentItemDto;
             string s1 = c1.GetFieldStringByName(e.Column.FieldName);
             string s2 = c2.GetFieldStringByName(e.Column.FieldName);
-            e.Result = 0;
-
-            if (e.Column.SortOrder == DevExpress.Data.ColumnSortOrder.Ascending)
-            {
-               e.Result = String.Compare(s1, s2);
-            }
-            else
-            {
-               e.Result = String.Compare(s2, s1);
-            }
+            e.Result = String.Compare(s1, s2);
             e.Handled = true;
          }
       }
