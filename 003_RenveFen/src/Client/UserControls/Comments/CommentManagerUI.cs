@@ -298,6 +298,10 @@ namespace RenveFen.Client.UserControls.Comments
                 (cond.CalculationType == grid.WindowName))]
                );
             }
+            else
+            {
+                _filteredDataSource = _comments.commentItems;
+            }
 
             AppendSystemComments();
 
