@@ -97,10 +97,15 @@ namespace RenveFen.Client.UserControls.CustomEditors
 				// Only leading spaces are trimmed, so "a; b" splits into "a" and "b", but trailing
 				// spaces stay in the stored address.
 				var rngCalc = r.TrimStart();
+				if ( rngCalc.Length < 1 )
+				{
+					continue;
+				}
 				this.CellAddresses.Add(rngCalc);
-				// Every entry must contain '!' or this index throws; for "Sheet1!$A$1" the text
+				// An entry without '!' shows its whole text; for "Sheet1!$A$1" the text
 				// after it is "$A$1", shown as "[:A:1]".
-				var formattedRangeName = rngCalc.Split('!')[1];
+				var rangeParts = rngCalc.Split('!');
+				var formattedRangeName = rangeParts[rangeParts.Length - 1];
 				formattedRangeName = $"[{formattedRangeName.Replace('$', ':')}]";
 
 				var button = new SimpleButton();
@@ -142,17 +147,17 @@ namespace RenveFen.Client.UserControls.CustomEditors
 			var calc = ( sender as SimpleButton).Tag as string;
 			CellActionEvent ae = new CellActionEvent() { CellAddress = calc };
 
-			// Throws if no handler is attached to CellRemoved; the control removes nothing itself,
+			// Does nothing if no handler is attached to CellRemoved; the control removes nothing itself,
 			// so a handler must update RangeDelimitedString and call Reset.
-			this.CellRemoved.Invoke(this, ae);
+			this.CellRemoved?.Invoke(this, ae);
 		}
 
 		private void Button_Click(object sender, EventArgs e)
 		{
 			var calc = ( sender as SimpleButton ).Tag as string;
 			CellActionEvent ae = new CellActionEvent() { CellAddress = calc };
-			// Throws if no handler is attached to CellClicked.
-			this.CellClicked.Invoke(this, ae );
+			// Does nothing if no handler is attached to CellClicked.
+			this.CellClicked?.Invoke(this, ae );
 		}
 
 		/// <summary>
