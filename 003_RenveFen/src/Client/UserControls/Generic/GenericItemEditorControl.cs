@@ -33,6 +33,7 @@ namespace RenveFen.Client.UserControls.Generic {
         private readonly bool _shouldUseGenericDelete;
         private bool _isBinding;
         private bool _isDirty;
+        private bool _lastSaveSucceeded;
         private GenericEditorParameters _editorParameters;
 
         /// <summary>
@@ -480,9 +481,10 @@ namespace RenveFen.Client.UserControls.Generic {
         private async void bbiSaveAndNew_ItemClick( object sender, ItemClickEventArgs e ) {
             try {
                 await SaveItemAsync();
-                // Runs even when the save was cancelled or rejected, because SaveItemAsync returns
-                // normally in those cases.
-                EditorParameters.InitNewObject();
+                // Skipped when the save was cancelled or rejected, so the unsaved edits are kept.
+                if (_lastSaveSucceeded) {
+                    EditorParameters.InitNewObject();
+                }
             }
             catch ( Exception ex ) {
 
@@ -493,6 +495,7 @@ namespace RenveFen.Client.UserControls.Generic {
         }
 
         private async Task SaveItemAsync() {
+            _lastSaveSucceeded = false;
             try {
                 // ItemSaving handlers can cancel. Then nothing is saved and the buttons are left
                 // unchanged.
@@ -502,6 +505,7 @@ namespace RenveFen.Client.UserControls.Generic {
                         var (result, callback) = await EditorParameters.SaveObjectAsync(bindingSource1.Current as DtoBase);
                         OnRaiseItemSaved(new ItemSavedEventArgs(result));
                         callback();
+                        _lastSaveSucceeded = true;
                     }
                     this.UpdateButtons();
                 }
