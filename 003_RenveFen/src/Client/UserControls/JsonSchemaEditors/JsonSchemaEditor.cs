@@ -442,8 +442,10 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
                 using (Log.EnterMethod(2, new[] { "item", "currentObject", "write" }, new object[] { item, currentObject, write }))
                 {
                     // Only items derived from the generic BaseJsonSchemaLayoutControlItem take
-                    // part. Plain layout items, such as labels or spacers, are skipped.
-                    if (RenveFen.Utilities.MiscUtils.IsSubclassOfRawGeneric(item.GetType(), typeof(BaseJsonSchemaLayoutControlItem<>)))
+                    // part. Plain layout items, such as labels or spacers, are skipped. On read,
+                    // items with no matching key in the JSON keep their current value.
+                    if (RenveFen.Utilities.MiscUtils.IsSubclassOfRawGeneric(item.GetType(), typeof(BaseJsonSchemaLayoutControlItem<>))
+                        && (write || currentObject.Property(item.Name) != null))
                     {
                         switch (item)
                         {
@@ -487,7 +489,8 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
             }
             else
             {
-                if (RenveFen.Utilities.MiscUtils.IsSubclassOfRawGeneric(item.GetType(), typeof(BaseJsonSchemaLayoutControlItem<>)))
+                if (RenveFen.Utilities.MiscUtils.IsSubclassOfRawGeneric(item.GetType(), typeof(BaseJsonSchemaLayoutControlItem<>))
+                    && (write || currentObject.Property(item.Name) != null))
                 {
                     switch (item)
                     {
