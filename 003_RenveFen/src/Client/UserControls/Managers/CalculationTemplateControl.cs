@@ -333,7 +333,7 @@ namespace RenveFen.Client.UserControls.Managers
             PopulateTemplates();
 
             // Deleting all templates applies only to a real company, never to the default set.
-            this.btnDeleteTemplates.Visible = (this.CurrentCompanyID != 0 && this.ThisCalculationTemplates.Count > 0);
+            this.btnDeleteTemplates.Visible = (this.Editable && this.CurrentCompanyID != 0 && this.ThisCalculationTemplates.Count > 1);
         }
 
         /// <summary>
@@ -364,7 +364,7 @@ namespace RenveFen.Client.UserControls.Managers
                 }
                 else
                 {
-                    if (this.ThisCalculationTemplates.Count == 0)
+                    if (this.ThisCalculationTemplates.Count <= 1)
                     {
                         Company copySourceComp = new Company();
 
@@ -538,8 +538,15 @@ namespace RenveFen.Client.UserControls.Managers
             {
                 Program.HandleError(ex);
                 // After a failed save, reloading discards the rejected edit from the grid.
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadEx)
+                {
+                    Program.HandleError(reloadEx);
+                }
             }
         }
 
