@@ -537,7 +537,11 @@ namespace RenveFen.Client.UserControls.Managers
                         {
                             // After saving, the grid is reloaded and the property grid cleared.
                             // The next selection therefore starts from server data.
-                            SaveChanges();
+                            if (!SaveChanges())
+                            {
+                                e.Cancel = true;
+                                return;
+                            }
 
                             Changes = false;
 
