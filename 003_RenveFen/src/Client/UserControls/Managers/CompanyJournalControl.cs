@@ -186,7 +186,7 @@ namespace RenveFen.Client.UserControls.Managers
             // Deleting all entries only applies to a real company that has entries. This runs
             // after Workflow, so the button stays hidden for Default or an empty grid even when
             // editing is allowed.
-            btnDeleteTemplates.Visible = (CurrentCompanyID != 0) && (dgvMain.Rows.Count > 0);
+            btnDeleteTemplates.Visible = Editable && (CurrentCompanyID != 0) && (dgvMain.Rows.Count > 0);
         } // End void PopulateGrid
 
         #endregion
@@ -422,8 +422,13 @@ namespace RenveFen.Client.UserControls.Managers
                 // After a failed save, the grid is rebuilt from the server. This discards the
                 // local edit that was not saved, so the grid and the server agree again.
                 Program.HandleError(ex);
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadEx)
+                { Program.HandleError(reloadEx); }
             }
         } // End void dgvMain_CellValueChanged
 
