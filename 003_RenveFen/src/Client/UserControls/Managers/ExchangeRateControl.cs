@@ -457,8 +457,15 @@ namespace RenveFen.Client.UserControls.Managers
                 Program.HandleError(err, Program.Severity.Medium);
                 // When an edit fails, the screen reloads so the rejected value in the cell is
                 // replaced by the server's data.
-                LoadLists();
-                PopulateGrid(true);
+                try
+                {
+                    LoadLists();
+                    PopulateGrid(true);
+                }
+                catch (Exception reloadErr)
+                {
+                    Program.HandleError(reloadErr, Program.Severity.Medium);
+                }
             }
         }
 
@@ -483,7 +490,7 @@ namespace RenveFen.Client.UserControls.Managers
                 if (cellTag != null)
                     if (cellTag.CellType == CellType.NumberType)
                         if (!decimal.TryParse(e.FormattedValue.ToString(), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out _))
-                            e.Cancel = false;
+                            e.Cancel = true;
             }
             catch (Exception err)
             {
