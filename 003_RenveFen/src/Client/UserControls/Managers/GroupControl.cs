@@ -231,7 +231,7 @@ namespace RenveFen.Client.UserControls.Managers
 
                     // Designated-entity rules are checked before any server call. A tax payer
                     // needs an entity, but only while the feature is enabled. A non-tax-payer may
-                    // never have one. After a rule failure the method still returns true with
+                    // never have one. After a rule failure the method returns false with
                     // Changes left set, so the edit stays pending.
                     if (_isDesignatedEntitiesEnabled && newGroupUI.IsTaxPayer && newGroupUI.DesignatedEntity == null)
                     {
@@ -241,7 +241,7 @@ namespace RenveFen.Client.UserControls.Managers
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
 
-                        ret = true;
+                        ret = false;
                     }
                     else if (newGroupUI.DesignatedEntity != null && !newGroupUI.IsTaxPayer)
                     {
@@ -251,7 +251,7 @@ namespace RenveFen.Client.UserControls.Managers
                             MessageBoxButtons.OK,
                             MessageBoxIcon.Error);
 
-                        ret = true;
+                        ret = false;
                     }
                     else
                     {
@@ -484,8 +484,8 @@ namespace RenveFen.Client.UserControls.Managers
 
             try
             {
-                // SaveChanges returns true on every path, so the screen reloads even after a rule
-                // failure. That reload clears Changes and drops the rejected edit.
+                // SaveChanges returns false after a rule failure, so the screen reloads only when
+                // the save goes ahead, and a rejected edit stays pending.
                 if (SaveChanges())
                 {
                     DoRefresh();
@@ -648,8 +648,8 @@ namespace RenveFen.Client.UserControls.Managers
 
                     // Leaving the property grid with pending edits asks the user whether to save.
                     // Cancel keeps focus in the grid, No discards nothing but lets focus move, and
-                    // Yes saves and reloads. If the designated-entity rules block the save,
-                    // Changes is still cleared here, so the edit is lost on reload.
+                    // Yes saves and reloads. If the designated-entity rules block the save, focus
+                    // stays in the grid and the edit stays pending.
                     e.Cancel = false;
                     result = DevExpress.XtraEditors.XtraMessageBox.Show(
                         "Would you like to save your changes?",
@@ -665,7 +665,11 @@ namespace RenveFen.Client.UserControls.Managers
 
                     if (result == DialogResult.Yes)
                     {
-                        SaveChanges();
+                        if (!SaveChanges())
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         Changes = false;
                         DoRefresh();
                         pgMain.SelectedObject = null;
