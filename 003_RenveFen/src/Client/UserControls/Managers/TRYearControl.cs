@@ -202,10 +202,10 @@ namespace RenveFen.Client.UserControls.Managers
                                 XtraMessageBox.Show(this, "A company cannot have two tax return years with the same description.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 return false;
                             }
-                            // Rejects the edited year when its start or its end falls inside an
+                            // Rejects the edited year when its range shares any day with an
                             // existing year of the same company. Both bounds are inclusive: a year
                             // starting 2023-12-31 clashes with one ending 2023-12-31.
-                            if ((tmpTRYear.StartDate >= existing.StartDate && tmpTRYear.StartDate <= existing.EndDate) || (tmpTRYear.EndDate >= existing.StartDate && tmpTRYear.EndDate <= existing.EndDate))
+                            if (tmpTRYear.StartDate <= existing.EndDate && tmpTRYear.EndDate >= existing.StartDate)
                             {
                                 XtraMessageBox.Show(this, "The tax return year cannot overlap or precede existing tax return years.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 return false;
@@ -574,10 +574,14 @@ namespace RenveFen.Client.UserControls.Managers
                         Changes = false;
                         pTRYear.Visible = false;
                         btnSave.Enabled = false;
+                    }
+                    else if (!SaveChanges())
+                    {
+                        tvTaxYears.AfterSelect -= tvTRYears_AfterSelect;
+                        tvTaxYears.SelectedNode = CurrentNode;
+                        tvTaxYears.AfterSelect += tvTRYears_AfterSelect;
                         return;
                     }
-                    else
-                        SaveChanges();
                 }
                 // Read after the save prompt so that a save, which refreshes the screen, is
                 // followed by selecting the node now chosen.
