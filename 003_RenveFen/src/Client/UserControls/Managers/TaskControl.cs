@@ -307,9 +307,10 @@ namespace RenveFen.Client.UserControls.Managers
                 // OriginalID repeats ID so the hidden column can be read back after the display
                 // override rewrites the visible cells.
                 row["OriginalID"] = message.ID;
-                // LatestID is filled only on top-level rows. Nested replies receive null, because
-                // only a collapsed top-level row stands in for the whole thread.
-                row["LatestID"] = latestMessage?.ID;
+                // LatestID holds the task's latest message only on top-level rows. Nested replies
+                // receive their own ID, because only a collapsed top-level row stands in for the
+                // whole thread.
+                row["LatestID"] = (latestMessage ?? message).ID;
             }
             catch (Exception ex)
             {
