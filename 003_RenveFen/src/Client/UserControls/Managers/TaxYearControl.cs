@@ -6,6 +6,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Globalization;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml.XPath;
 using DevExpress.XtraEditors;
@@ -204,12 +205,10 @@ namespace RenveFen.Client.UserControls.Managers
                     return togo;
                 }
 
-                // On Add New the current node is the company, so its children are the siblings.
-                // When editing, they come from the parent. Every child is assumed to carry a
-                // TaxYearTag.
-                foreach (TreeNode tn in (CurrentNode.NodeType == NodeType.Root ? CurrentNode.Nodes : CurrentNode.Parent.Nodes))
+                // On Add New the current node is the company. When editing, it is the parent. Every
+                // loaded year of that company is checked, including years hidden by a search.
+                foreach (TaxYearTag ty_otherTag in ThisTaxYears[((Company)(CurrentNode.NodeType == NodeType.Root ? CurrentNode.Tag : CurrentNode.Parent.Tag)).ID].Values)
                 {
-                    TaxYearTag ty_otherTag = tn.Tag as TaxYearTag;
                     if (ty_otherTag.TaxYear.ID != tyui.TaxYearID)
                     {
                         if (ty_otherTag.TaxYear.Description == tyui.Description)
@@ -219,12 +218,10 @@ namespace RenveFen.Client.UserControls.Managers
                             return togo;
                         }
 
-                        // The check passes only when an endpoint of the edited year falls inside
-                        // another year. A new year that fully encloses an existing one is not
-                        // caught here. Other years are matched by ID, so a new year (ID 0) is
-                        // compared with every sibling.
-                        if (tyui.StartDate >= ty_otherTag.TaxYear.StartDate && tyui.StartDate <= ty_otherTag.TaxYear.EndDate ||
-                            tyui.EndDate >= ty_otherTag.TaxYear.StartDate && tyui.EndDate <= ty_otherTag.TaxYear.EndDate)
+                        // The check fails when the edited year shares any day with another year,
+                        // including a new year that fully encloses an existing one. Other years
+                        // are matched by ID, so a new year (ID 0) is compared with every sibling.
+                        if (tyui.StartDate <= ty_otherTag.TaxYear.EndDate && tyui.EndDate >= ty_otherTag.TaxYear.StartDate)
                         {
                             XtraMessageBox.Show(this, "The tax year cannot overlap or precede existing years.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                             togo = false;
@@ -240,10 +237,10 @@ namespace RenveFen.Client.UserControls.Managers
 
                     TaxYearTag ty_otherTag;
 
-                    // FirstNode is the latest year because of the key order built in
+                    // The first loaded entry is the latest year because of the key order built in
                     // ProcessUpdateLocalData. Only that year is checked against the company's last
                     // tax period.
-                    ty_otherTag = CurrentNode.Parent.FirstNode.Tag as TaxYearTag;
+                    ty_otherTag = ThisTaxYears[comp.ID].Values.First();
 
                     if (tyui.TaxYearID == ty_otherTag.TaxYear.ID)
                     {
@@ -275,7 +272,7 @@ namespace RenveFen.Client.UserControls.Managers
                     ty.StartDate = ty_tag.TaxYear.StartDate;
                     ty.TaxRate = ty_tag.TaxYear.TaxRate;
 
-                    TaxYearTag ty_otherTag = CurrentNode.Parent.FirstNode.Tag as TaxYearTag;
+                    TaxYearTag ty_otherTag = ThisTaxYears[(CurrentNode.Parent.Tag as Company).ID].Values.First();
                     // Only the most recent year may have its end date changed. For any other year
                     // the stored start date, rate and end date are sent back unchanged, so only
                     // the description can differ.
@@ -384,9 +381,12 @@ namespace RenveFen.Client.UserControls.Managers
             localData["Groups"] = ret;
 
             // Items are added to the combo box each time data is parsed. GroupFilterLookup stops a
-            // named group from being added twice, but "All" and "Ungrouped" have no such guard.
-            toolStripGroupFilter.Items.Add("All");
-            toolStripGroupFilter.Items.Add("Ungrouped");
+            // named group from being added twice, and "All" and "Ungrouped" are added only once.
+            if (!toolStripGroupFilter.Items.Contains("All"))
+            {
+                toolStripGroupFilter.Items.Add("All");
+                toolStripGroupFilter.Items.Add("Ungrouped");
+            }
 
             foreach (Group g in Program.MainTCForm.Groups)
             {
