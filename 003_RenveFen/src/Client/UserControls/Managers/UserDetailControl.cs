@@ -260,9 +260,9 @@ namespace RenveFen.Client.UserControls.Managers
 							{
 								ui.Password = ui.FirstName;
 								ui.AllowRenveFenAuthentication = false;
-								// This assigns the complement of the RenveFen flag, which sets
-								// every other bit, not just the ones the user chose.
-								newAuthes = ~AuthenticationProviderFlags.RenveFen; // remove renvefen authentication
+								// This clears the RenveFen flag and keeps the other
+								// providers the user chose.
+								newAuthes &= ~AuthenticationProviderFlags.RenveFen; // remove renvefen authentication
 							}
 							else
 							{
