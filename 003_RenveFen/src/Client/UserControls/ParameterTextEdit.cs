@@ -1078,7 +1078,7 @@ namespace RenveFen.Client.UserControls
 
                     try {
                         // Attempt to parse the JSON
-                        var parsedJson = JsonConvert.DeserializeObject<dynamic>(InnerEditor.Text);
+                        var parsedJson = JsonConvert.DeserializeObject<dynamic>(GetCurrentTextValue());
 
                         if (parsedJson == null) {
                             __result = false;
