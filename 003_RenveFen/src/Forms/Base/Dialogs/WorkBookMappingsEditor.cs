@@ -126,6 +126,8 @@ namespace RenveFen.Forms.Base.Dialogs
                 TempRowHasLock = true;
             }
 
+            try
+            {
             // Build a list of the used mapping lines.
             List<IRange> map_used = WorkbookUtils.GetUsedRows(this.MappingSheet);
 
@@ -133,7 +135,7 @@ namespace RenveFen.Forms.Base.Dialogs
             List<IRange> grp_used = WorkbookUtils.GetUsedRows(this.GroupingSheet);
 
             // The sheets are unprotected so the cells can be written, then protected again
-            // afterwards. An exception in between leaves them unprotected and the lock held.
+            // afterwards, and the lock is released, even if an exception occurs in between.
             WorkbookUtils.UnprotectSheet(MappingSheet);
             WorkbookUtils.UnprotectSheet(GroupingSheet);
 
@@ -170,12 +172,16 @@ namespace RenveFen.Forms.Base.Dialogs
                     }
                 }
             }
+            }
+            finally
+            {
             WorkbookUtils.ProtectSheet(MappingSheet);
             WorkbookUtils.ProtectSheet(GroupingSheet);
 
             if (TempRowHasLock)
             {
                 (this.MappingSheet as IWorksheet).WorkbookSet.ReleaseLock();
+            }
             }
         }
         #endregion

@@ -212,8 +212,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                     var usedMapRows = RenveFen.Utilities.WorkbookUtils.GetUsedRows(MappingSheet);
                     var usedGroupingRows = GroupingSheet.GetUsedRange();
                     // Both hidden sheets are unprotected only while the flags are written and
-                    // protected again at the end. If anything throws in between, they are left
-                    // unprotected and the wait cursor stays on.
+                    // protected again at the end, even if anything throws in between.
                     RenveFen.Utilities.WorkbookUtils.UnprotectSheet(MappingSheet);
                     RenveFen.Utilities.WorkbookUtils.UnprotectSheet(GroupingSheet);
                     foreach (ListViewItem item in listView1.Items)
@@ -274,13 +273,16 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                             }
                         }
                     }
-                    RenveFen.Utilities.WorkbookUtils.ProtectSheet(MappingSheet);
-                    RenveFen.Utilities.WorkbookUtils.ProtectSheet(GroupingSheet);
-                    this.Cursor = Cursors.Default;
                 }
                 catch (Exception ex)
                 {
                     throw;
+                }
+                finally
+                {
+                    RenveFen.Utilities.WorkbookUtils.ProtectSheet(MappingSheet);
+                    RenveFen.Utilities.WorkbookUtils.ProtectSheet(GroupingSheet);
+                    this.Cursor = Cursors.Default;
                 }
             }
         }
