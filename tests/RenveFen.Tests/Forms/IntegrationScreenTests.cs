@@ -1,8 +1,12 @@
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using RenveFen.Client.Forms.Integration;
 using RenveFen.Client.Forms.Integration.DataSources;
 using RenveFen.Client.UserControls;
+using RenveFen.Data.DataIntegration;
+using RenveFen.Utilities;
 using Xunit;
 
 namespace RenveFen.Tests.Forms
@@ -23,6 +27,24 @@ namespace RenveFen.Tests.Forms
                 Assert.IsType<RepositoryItemParameterTextEdit>(url.Properties);
                 Assert.True(url.Properties.AllowEmptyValue);
                 Assert.False(url.Properties.MultiLine);
+            }
+        }
+
+        // Comparing data imports: an import set as the importer stores it (DataTableHelpers.GetBytes) reads back.
+        [Fact]
+        public void ImportCompareReadsAStoredImportSet()
+        {
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text, IsPartOfUniqueKey = true });
+            var stored = new DataTable("Table");
+            stored.Columns.Add("Account");
+            stored.Rows.Add("4000");
+
+            using (var screen = new ImportCompare(definition))
+            {
+                var table = screen.GetTable(new DataImportMapDefinition { DataTableBytes = stored.GetBytes() });
+
+                Assert.Equal("4000", table.Rows.Cast<DataRow>().Single()["Account"]);
             }
         }
     }
