@@ -8,6 +8,7 @@ using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers;
+using RenveFen.Client.UserControls.Calculations.TaxReturn;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Utilities.Extensions;
@@ -113,10 +114,13 @@ namespace RenveFen.Tests.Forms
             Assert.True(nextLoaded);
         }
 
-        // Opening the tax-return RTC while another document is open (as from the overview): the new document is shown
-        // and loads, so its data is asked of the server before MainForm reads the title that data gives.
-        [Fact]
-        public void TaxReturnRtcOpenedBesideAnotherDocumentAsksTheServerForItsData()
+        // Opening the tax-return RTC while another document is open (as from the overview, or from the tax-return trial
+        // balance's RTC button): the new document is shown and loads, so its data is asked of the server before MainForm
+        // reads the title that data gives.
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void TaxReturnRtcOpenedBesideAnotherDocumentAsksTheServerForItsData(bool fromTrialBalance)
         {
             var server = new LocalServer((request, body) => request.Url.AbsolutePath.StartsWith("/api/Comments/") ? Tuple.Create(200, "[]") : Tuple.Create(404, ""));
             var settings = RenveFenUserSettingsManager.Instance;
@@ -140,7 +144,12 @@ namespace RenveFen.Tests.Forms
                 ClientProgram.GetField("IsLoggedIn", Any).SetValue(null, true);
                 ClientProgram.GetField("Roles", Any).SetValue(null, new[] { "Preparer" });
                 main.AddDocument(new UserControl());
-                try { main.ShowTRRTC(1, 1, Guid.Empty); } catch (Exception) { }
+                try
+                {
+                    if (!fromTrialBalance) main.ShowTRRTC(1, 1, Guid.Empty);
+                    else typeof(TrialBalanceControl).GetMethod("btnRTC_Click", Any).Invoke(new TrialBalanceControl { CurrentCompanyID = 1, CalculationID = 1 }, new object[] { null, EventArgs.Empty });
+                }
+                catch (Exception) { }
                 closer.Stop();
                 typeof(MainForm).GetField("ForceClose", Any).SetValue(main, true);
                 main.Close();
