@@ -2,8 +2,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using Newtonsoft.Json;
 using RenveFen.Client.Forms.Integration;
 using RenveFen.Client.Forms.Integration.DataSources;
+using RenveFen.Client.Helpers.Integration;
+using RenveFen.Client.Helpers.Integration.Parameters;
 using RenveFen.Client.UserControls;
 using RenveFen.Data.DataIntegration;
 using RenveFen.Utilities;
@@ -45,6 +48,24 @@ namespace RenveFen.Tests.Forms
                 var table = screen.GetTable(new DataImportMapDefinition { DataTableBytes = stored.GetBytes() });
 
                 Assert.Equal("4000", table.Rows.Cast<DataRow>().Single()["Account"]);
+            }
+        }
+
+        // The SAP trial balance data source reopens its saved settings: a company code left empty (saved as the empty
+        // value and its delimiter) comes back empty beside the other inputs and saves again unchanged.
+        [Fact]
+        public void SapDataSourceReopensAnEmptyCompanyCode()
+        {
+            var delimiter = IntegrationSystemParameterRegistry.Instance.RegisteredParameterDelimiters.First().DisplayValue;
+            string Saved(string raw) => new ParameterisedInputValue(raw, delimiter).GetSingleStringForSaving();
+            var settings = new SAPNestedDataSource.SAPNestedDataSourceSettings { CompanyCode = Saved(""), FiscalYear = Saved("2024"), FinancialPeriod = Saved("3") };
+
+            using (var screen = new SAPNestedDataSource())
+            {
+                screen.LoadSettings(JsonConvert.SerializeObject(settings));
+                var reopened = JsonConvert.DeserializeObject<SAPNestedDataSource.SAPNestedDataSourceSettings>(screen.SaveSettings());
+
+                Assert.Equal((Saved(""), Saved("2024"), Saved("3")), (reopened.CompanyCode, reopened.FiscalYear, reopened.FinancialPeriod));
             }
         }
     }
