@@ -129,7 +129,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				// Bolding follows the same message as the displayed row. It is the latest message
 				// when collapsed and the node's own message when expanded, so a thread stays bold
 				// while its newest message is unread.
-				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString() == string.Empty ? e.Node.GetValue("OriginalID").ToString() : e.Node.GetValue("LatestID").ToString());
+				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString());
 
 				if (e.Node.Expanded)
 					LatestID = Guid.Parse(e.Node.GetValue("OriginalID").ToString());
@@ -152,7 +152,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				// LatestID is the task's latest message while the node is collapsed, and
 				// OriginalID is the node's own message once expanded. The flag follows the same
 				// rule as the displayed text.
-				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString() == string.Empty ? e.Node.GetValue("OriginalID").ToString() : e.Node.GetValue("LatestID").ToString());
+				Guid LatestID = Guid.Parse(e.Node.GetValue("LatestID").ToString());
 
 				if (e.Node.Expanded)
 					LatestID = Guid.Parse(e.Node.GetValue("OriginalID").ToString());
@@ -429,8 +429,8 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				row["Due By"] = task.DueDate.Value.ToString(_DateFormat);
 			
 			row["OriginalID"] = message.ID;
-			// latestMessage is null for replies, which leaves LatestID empty on those rows.
-			row["LatestID"] = latestMessage?.ID;
+			// latestMessage is null for replies, which then carry their own ID as LatestID.
+			row["LatestID"] = (latestMessage ?? message).ID;
 		}
 
 		private void CreateReplyTree(TaskHeader task,
@@ -441,8 +441,8 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 			var tempTaskMsg = new TaskMessage();
 
 			// Replies are nested msgl elements inside each message, and the method recurses into
-			// them. Only the top-level messages receive latestMessage. Deeper rows get a null
-			// LatestID.
+			// them. Only the top-level messages receive latestMessage. Deeper rows get their own
+			// ID as LatestID.
 			foreach (XPathNavigator msgNav in messageList.Select(@"msgl/" + tempTaskMsg.XmlElementName))
 			{
 				TaskMessage tempMsg = XmlHelpers.CreateFromXML<TaskMessage>(msgNav);
@@ -546,7 +546,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
 				btnUnArchive.Enabled = true;
 
 				TreeListNode node = tlArchivedTasks.Selection[0];
-				Guid selectedID = Guid.Parse(node.GetValue("LatestID").ToString() == string.Empty ? node.GetValue("OriginalID").ToString() : node.GetValue("LatestID").ToString());
+				Guid selectedID = Guid.Parse(node.GetValue("LatestID").ToString());
 
 				if (node.Expanded)
 					selectedID = Guid.Parse(node.GetValue("OriginalID").ToString());
