@@ -34,7 +34,7 @@ namespace RenveFen.Data
 			}
 
 			// Iterates over the longer list; a row missing from one snapshot counts as empty there.
-			for (int i = 0; i < (initialMapping.Count > currentMapping.Count ? initialMapping.Count : currentMapping.Count); i++)
+			for (int i = 0; i < System.Math.Max(initialMapping.Count, currentMapping.Count); i++)
 			{
 				// A cell counts as empty when its text is "EMPTY"; empty-to-filled is an addition,
 				// filled-to-empty a deletion.

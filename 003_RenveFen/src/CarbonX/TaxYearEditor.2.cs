@@ -27,7 +27,7 @@ namespace RenveFen.CarbonX
     {
         private static readonly LoggerAdapter lg = LogManagerAdapter.GetLogger(typeof(TaxYearEditor));
 
-        private object _referenceTablesStartDate;
+        private DateTime? _referenceTablesStartDate;
 
         // ReSharper disable once InconsistentNaming
         private async void TaxYearEditor_Load(object sender, EventArgs e)
@@ -72,7 +72,7 @@ namespace RenveFen.CarbonX
         private async Task GetRefrenceTableData()
         {
             // Skips the fetch when the cached tables were all fetched as of the year's start date.
-            if (_referenceTablesStartDate != null && Equals(_referenceTablesStartDate, Year.StartDate))
+            if (_referenceTablesStartDate == Year.StartDate)
             {
                 return;
             }

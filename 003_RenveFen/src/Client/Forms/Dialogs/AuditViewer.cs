@@ -251,13 +251,13 @@ namespace RenveFen.Client.Forms.Dialogs
 
         private void gvAuditLogEntries_MasterRowGetChildList(object sender, MasterRowGetChildListEventArgs e)
         {
+            var auditData = this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ].AuditData;
             if ( this.ceShowTechnical.Checked )
             {
                 // Wrapping the single AuditData in a list lets it show as a one-row detail view.
                 e.ChildList = new List<AuditData>
                                   {
-                                      this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
-                                          .AuditData,
+                                      auditData,
                                   };
             }
             else
@@ -266,18 +266,14 @@ namespace RenveFen.Client.Forms.Dialogs
                 {
                     // When Changes is null, no ChildList is set. The tab still appears because
                     // MasterRowEmpty always reports the row as not empty.
-                    if ( this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
-                               .AuditData.Changes is not null )
+                    if ( auditData.Changes is not null )
                     {
-                          e.ChildList = new List<AuditDataChange>( this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
-                                                                           .AuditData.Changes );
+                          e.ChildList = new List<AuditDataChange>( auditData.Changes );
                     }
                 }
                 else if ( e.RelationIndex == 1 )
                 {
-                      e.ChildList = new List<KeyValuePair<string, object>>(
-                              this._auditLogEntries[ this.gvAuditLogEntries.GetDataSourceRowIndex(e.RowHandle) ]
-                                  .AuditData.ColumnValues );
+                      e.ChildList = new List<KeyValuePair<string, object>>( auditData.ColumnValues );
                 }
             }
         }
@@ -343,22 +339,19 @@ namespace RenveFen.Client.Forms.Dialogs
 
         private void gvAuditData_MasterRowGetChildList(object sender, MasterRowGetChildListEventArgs e)
         {
+            // Here e.RowHandle belongs to the detail view, which always holds one row, so the
+            // AuditData is read from that view (the sender) rather than from _auditLogEntries.
+            var auditData = (AuditData)((GridView)sender).GetRow(e.RowHandle);
             if ( e.RelationIndex == 0 )
             {
-                // Here e.RowHandle belongs to the detail view, which always holds one row, so the
-                // AuditData is read from that view (the sender) rather than from _auditLogEntries.
-                if ( ((AuditData)((GridView)sender).GetRow(e.RowHandle))
-                         .Changes is not null )
+                if ( auditData.Changes is not null )
                 {
-                    e.ChildList = new List<AuditDataChange>( ((AuditData)((GridView)sender).GetRow(e.RowHandle))
-                                                                  .Changes );
+                    e.ChildList = new List<AuditDataChange>( auditData.Changes );
                 }
             }
             else if ( e.RelationIndex == 1 )
             {
-                e.ChildList = new List<KeyValuePair<string, object>>(
-                        ((AuditData)((GridView)sender).GetRow(e.RowHandle))
-                            .ColumnValues );
+                e.ChildList = new List<KeyValuePair<string, object>>( auditData.ColumnValues );
             }
         }
 

@@ -296,10 +296,8 @@ namespace RenveFen.Client.Forms.Integration
                                               }
                                           }).Wait();
 
-                // On failure the user can retry. OK calls this
-                // method again, which clears the list and starts a
-                // fresh load, and this can repeat as many times as
-                // the user chooses.
+                // On failure the user can retry. OK calls this method again, which clears the list
+                // and starts a fresh load, and this can repeat as many times as the user chooses.
                 if (loadFailed && XtraMessageBox.Show(
                                         "The previous imports could not load correctly. Click OK if you would like to try to load these again.",
                                         "Load Previous imports...",

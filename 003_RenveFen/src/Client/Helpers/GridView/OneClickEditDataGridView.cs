@@ -992,7 +992,7 @@ namespace RenveFen.Client.Helpers.GridView
                                                     // An equal value is skipped, so it does not show up
                                                     // as a change or a sign prompt; an empty target is
                                                     // never equal.
-                                                    if (cellValue is decimal && (decimal)cellValue == valueInteger)
+                                                    if (cellValue is decimal cellDecimal && cellDecimal == valueInteger)
                                                     {
                                                         columnIndex++;
                                                         continue;
@@ -1048,7 +1048,7 @@ namespace RenveFen.Client.Helpers.GridView
 
                                                     decimal? resultNumber = valueForssibleInteger;
 
-                                                    if (cellValue is decimal && resultNumber == (decimal)cellValue)
+                                                    if (cellValue is decimal cellDecimal && resultNumber == cellDecimal)
                                                     {
                                                         columnIndex++;
                                                         continue;

@@ -1277,7 +1277,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
                                 string value = cell.Value.ToString();
                                 // The sub-item is found by the row's own ID, or on a linked row
                                 // by the ID of the sub-item it points to.
-                                long parentID = dtInfo.LinkedID.HasValue ? dtInfo.LinkedID.Value : dtInfo.ID;
+                                long parentID = dtInfo.LinkedID ?? dtInfo.ID;
                                 Items.Where(i => i.ID == parentID).FirstOrDefault().Name = value;
                                 //If the item clicked was the linked item, rename both. Otherwise, only rename the linked item if it exists. 
                                 foreach (DTCInfo i in LinkedItems)
