@@ -557,7 +557,7 @@ namespace RenveFen.Forms.Base
                 var count = _selectedRowList.Count;
                 var ascendingOrder = _insertedRows!.Keys.ToList();
                 var recalcedDeletedRowsToKeep = _deletedRowsToKeep!.ToList();
-                foreach (var pair in _insertedRows!)
+                foreach (var pair in _insertedRows!.OrderByDescending(p => p.Key))
                 {
                     if (!_selectedRowList!.Contains(pair.Key))
                     {
@@ -597,12 +597,11 @@ namespace RenveFen.Forms.Base
                     _confirmData.Rows.Add(dataRow);
                 }
 
-                for (var i = 0; i < ascendingOrder.Count; i++)
+                foreach (var insertKey in _insertedRows.Keys.Where(k => _selectedRowList.Contains(k)))
                 {
-                    // The entries in ascendingOrder are expected to be positions that are also in
-                    // _selectedRowList. IndexOf returns -1 when one is not, and Rows[-1] then
-                    // throws.
-                    var selected = _selectedRowList.IndexOf(ascendingOrder[i]);
+                    // Insert keys share the numbering of _selectedRowList, so each selected insert
+                    // is found there directly.
+                    var selected = _selectedRowList.IndexOf(insertKey);
                     _confirmData.Rows[selected]["Inserted"] = true;
                 }
 

@@ -359,12 +359,11 @@ namespace RenveFen.Client.Forms.Base
                 _confirmData.Rows.Add(row);
             }
 
-            for (int i = 0; i < currentInsertedRows.Count; i++)
+            foreach (var insertKey in _insertedRows.Keys.Where(k => _selectedRowList.Contains(k)))
             {
-                // Every remaining inserted index is expected to be in _selectedRowList; otherwise
-                // IndexOf returns -1 and the Rows indexer throws. Deleted rows, by contrast, are
-                // checked for -1 below.
-                var confirmRowIndex = _selectedRowList.IndexOf(currentInsertedRows[i]);
+                // Insert keys share the numbering of _selectedRowList, so each selected insert
+                // is found there directly.
+                var confirmRowIndex = _selectedRowList.IndexOf(insertKey);
                 _confirmData.Rows[confirmRowIndex]["Inserted"] = true;
             }
 
