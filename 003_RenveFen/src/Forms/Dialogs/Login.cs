@@ -230,12 +230,19 @@ namespace RenveFen.Forms.Dialogs
 
         private void sbFixDanaLogin_Click(object sender, EventArgs e)
         {
-            var result = Utils.ServerGetCall<string>("Access/FixDanaLogin");
-            XtraMessageBox.Show(result, "Response");
-            // Retry tells the caller the dialog was closed by the repair request rather than by a
-            // login, so the caller can decide whether to show the dialog again.
-            this.DialogResult = DialogResult.Retry;
-            this.Close();
+            try
+            {
+                var result = Utils.ServerGetCall<string>("Access/FixDanaLogin");
+                XtraMessageBox.Show(result, "Response");
+                // Retry tells the caller the dialog was closed by the repair request rather than by a
+                // login, so the caller can decide whether to show the dialog again.
+                this.DialogResult = DialogResult.Retry;
+                this.Close();
+            }
+            catch (Exception ex)
+            {
+                Program.HandleError(ex, Program.Severity.High);
+            }
         }
     }
 }

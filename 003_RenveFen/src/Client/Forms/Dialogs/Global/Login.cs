@@ -240,12 +240,19 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         
         private void sbFixSamLogin_Click(object sender, EventArgs e)
         {
-            XtraMessageBox.Show(Utils.ServerGetCall<string>("Access/FixSamLogin"), "Response");
+            try
+            {
+                XtraMessageBox.Show(Utils.ServerGetCall<string>("Access/FixSamLogin"), "Response");
 
-            // Retry tells the caller to reopen the dialog after the server's response has been
-            // shown.
-            DialogResult = DialogResult.Retry;
-            Close();
+                // Retry tells the caller to reopen the dialog after the server's response has been
+                // shown.
+                DialogResult = DialogResult.Retry;
+                Close();
+            }
+            catch (Exception ex)
+            {
+                Program.HandleError(ex, Program.Severity.High);
+            }
         }
 
         /// <summary>
