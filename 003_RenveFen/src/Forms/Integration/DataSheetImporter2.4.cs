@@ -114,7 +114,7 @@ namespace RenveFen.Forms.Integration
             {
                 if (i != e.Index && (checkSingle || ((DataSheetImporter2.UnmappedKeyIssue)clbcIssues.GetItem(i)).UnmappedItem == ((DataSheetImporter2.UnmappedKeyIssue)clbcIssues.GetItem(e.Index)).UnmappedItem))
                 {
-                    clbcIssues.SetItemChecked(i, e.CurrentValue == CheckState.Checked);
+                    clbcIssues.SetItemChecked(i, e.NewValue == CheckState.Checked);
                 }
             }
         }
