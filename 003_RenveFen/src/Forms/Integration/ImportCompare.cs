@@ -149,10 +149,10 @@ namespace RenveFen.Forms.Integration
 
 		private void RemoveRowFromTable(DataGridViewRow row, DataTable table)
 		{
-			string value = row.Cells[0].Value.ToString();
+			string value = row.Cells[KeyField].Value.ToString();
 			for (int num = table.Rows.Count - 1; num >= 0; num--)
 			{
-				if (table.Rows[num][0].ToString() == value)
+				if (table.Rows[num][KeyField].ToString() == value)
 				{
 					table.Rows[num].Delete();
 					break;

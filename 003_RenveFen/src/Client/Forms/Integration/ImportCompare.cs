@@ -145,10 +145,10 @@ namespace RenveFen.Client.Forms.Integration
         private void RemoveRowFromTable(DataGridViewRow row, DataTable table)
         {
             string uniqueValue;
-            uniqueValue = row.Cells[0].Value.ToString();
+            uniqueValue = this.CurrentIntegrationDefinition.GetUniqueKey(row);
             for (int i = table.Rows.Count - 1; i >= 0; i--)
             {
-                if (table.Rows[i][0].ToString() == uniqueValue)
+                if (this.CurrentIntegrationDefinition.GetUniqueKey(table.Rows[i]) == uniqueValue)
                 {
                     table.Rows[i].Delete();
 
