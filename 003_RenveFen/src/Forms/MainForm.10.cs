@@ -284,10 +284,17 @@ public partial class MainForm : XtraForm
 					e.Cancel = true;
 				}
 			}
-			else if (ThisCalculation != null && WorkbookManager.IsWorkbookModifiedReview(ThisCalculation.ID) && XtraMessageBox.Show("Your workbook has unsaved changes.\n Do you want to save changes?", "Unsaved Changes In Workbook:", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.OK)
+			else if (ThisCalculation != null && WorkbookManager.IsWorkbookModifiedReview(ThisCalculation.ID))
 			{
-				// Only OK saves; Cancel still lets the form close.
-				WorkbookManager.SaveWorkbookFromCTCControl(ThisCalculation.ID);
+				// Only OK saves; Cancel keeps the form open.
+				if (XtraMessageBox.Show("Your workbook has unsaved changes.\n Do you want to save changes?", "Unsaved Changes In Workbook:", MessageBoxButtons.OKCancel, MessageBoxIcon.Asterisk) == DialogResult.OK)
+				{
+					WorkbookManager.SaveWorkbookFromCTCControl(ThisCalculation.ID);
+				}
+				else
+				{
+					e.Cancel = true;
+				}
 			}
 		}
 	}
