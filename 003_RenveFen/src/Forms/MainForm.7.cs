@@ -216,6 +216,7 @@ namespace RenveFen.Forms
                             MessageBox.Show("A file download error has occurred. Exception message is:\r\n" + args.Error.Message, Resources.ProgramName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                         }
 
+                        updateCancelled = args.Cancelled || args.Error != null;
                         downloadTask.SetCompleted();
                         Stats.Instance.Report(this, Stats.Events.PromptInstallUpdate);
                     };
@@ -223,6 +224,7 @@ namespace RenveFen.Forms
                     wc.DownloadFileAsync(new Uri(latest.DownloadUri), updateFile.FullName);
                     while (downloadTask.Completed == false)
                     {
+                        if (WaitOperationManager.Instance.ShouldEscape) wc.CancelAsync();
                         Task.Delay(100).Wait();
                     }
                     
