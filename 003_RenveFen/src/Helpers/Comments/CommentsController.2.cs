@@ -243,14 +243,13 @@ namespace RenveFen.Helpers.Comments
                                 if (xmlCheck.CellType == CellType.IncomeValue)
                                 {
                                     Row selectitem = colTest.Tag as Row;
-                                    if (selectitem != null)
+                                    if (selectitem != null && gr.addressTable.GetColumnByXY(placonfigTest.RowIndex, placonfigTest.ColumnIndex) != null)
                                     {
 
                                         string rowSeqNumTest = "(all)";
                                         String stringToPostResult = "";
-                                     // The lookup uses the cell's grid position. If that position
-                                     // has no column entry, testit is null and the ColumnKey
-                                     // access below throws.
+                                     // The lookup uses the cell's grid position. Cells whose
+                                     // position has no column entry are not checked.
                                      CellAddressBox testit = gr.addressTable.GetColumnByXY(placonfigTest.RowIndex,placonfigTest.ColumnIndex);
                                     // The first check is for an "(all)" entry matching the row's
                                     // group code and the column key. It runs for every IncomeValue
@@ -446,7 +445,7 @@ namespace RenveFen.Helpers.Comments
             // when the row has none.
             selectitem = selGrid.Rows[selGrid.SelectedCells[0].RowIndex].Tag as Row;
             rowSeqNum = "(all)";
-            if (selectitem.CalculationItemSequence !=null)
+            if (selectitem != null && selectitem.CalculationItemSequence !=null)
             {
                 rowSeqNum = selectitem.CalculationItemSequence.ToString();
             }

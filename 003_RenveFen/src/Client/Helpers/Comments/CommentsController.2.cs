@@ -384,7 +384,7 @@ namespace RenveFen.Client.Helpers.Comments
                                 {
                                     //check if allowed.
                                     var testingRow = row.Tag as Row;
-                                    if (testingRow != null)
+                                    if (testingRow != null && addressTable.GetColumnByXY(cell.RowIndex, cell.ColumnIndex) != null)
                                     {
                                         String rowSeqNumTest = "(all)";
                                         string resultString = "";

@@ -56,7 +56,7 @@ namespace RenveFen.Client.Helpers.Comments
                     // A row with no CalculationItemSequence is shown as "(all)". The value the
                     // dialog returns in RowSequence is what gets stored, not this default.
                     string rowSequence = "(all)";
-                    if (rowData.CalculationItemSequence != null)
+                    if (rowData != null && rowData.CalculationItemSequence != null)
                         rowSequence = rowData.CalculationItemSequence.ToString();
 
                     RenveFen.Client.Forms.Comments.AddSystemCommentToGrid CommentForm = new Forms.Comments.AddSystemCommentToGrid();
