@@ -139,8 +139,8 @@ namespace RenveFen.Helpers.Comments
             try
             {
                 // Taken before the host templates are searched. If the grid belongs to no period,
-                // this is -1 and the GridsLinked loop below throws, after the grid has already
-                // been removed from its host template list.
+                // this is -1 and the GridsLinked loop below is skipped once the grid has been
+                // removed from its host template list.
                 var taxPeriodId =
                     GetTaxPeriodIdByGrid(grid);
 
@@ -172,6 +172,8 @@ namespace RenveFen.Helpers.Comments
                 {
                     foundKey.Value.Remove(grid);
                 }
+
+                if (!LoadedLibraries.ContainsKey(taxPeriodId)) return;
 
                 // Walks backwards from Count down to 1 and reads index i-1, so removing the
                 // matched entry cannot shift an entry that has not yet been checked. With three

@@ -347,6 +347,8 @@ namespace RenveFen.Client.Helpers.Comments
                 hostEntry.Value.Value.Remove(grid);
             }
 
+            if (!LoadedLibraries.ContainsKey(taxPeriodId)) return;
+
             // The loop runs backwards and breaks after one removal, so removing from the list
             // during the loop does not skip an entry.
             for (Int32 i = LoadedLibraries[taxPeriodId].GridsLinked.Count - 1; i >= 0; --i)
