@@ -295,16 +295,16 @@ namespace RenveFen.Helpers.Comments
                                 continue;
                             var uivalue = taxaCell.Value;
                             decimal decValue;
-                            decimal.TryParse(uivalue, out decValue);
+                            decimal.TryParse(uivalue, NumberStyles.Number, CultureInfo.InvariantCulture, out decValue);
                             // Values are compared after rounding to five decimals, so a change
                             // smaller than 0.00001 does not reset the checklist; for example
                             // 12.345671 and 12.345674 both round to 12.34567 and count as equal.
                             if (comment.CheckListValidated
-                                    && (Math.Round(comment.ValueWhenSet, 5) != Math.Round(decimal.Parse(uivalue, CultureInfo.InvariantCulture), 5))
+                                    && (Math.Round(comment.ValueWhenSet, 5) != Math.Round(decValue, 5))
                                )
                             {
                                 Console.WriteLine(comment.ItemName + ":" + comment.GroupName + ":a]=" + comment.ValueWhenSet.ToString() +
-                                                  " != b]=" + decimal.Parse(uivalue, CultureInfo.InvariantCulture).ToString());
+                                                  " != b]=" + decValue.ToString());
                                 foreach (var ch in checklist)
                                 {
                                     ch.Validated = false;

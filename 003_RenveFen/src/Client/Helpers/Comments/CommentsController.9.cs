@@ -56,14 +56,15 @@ public static partial class CommentsController
                         if (tCell == null)
                             continue;
                         string cellCurrentValue = tCell.Value;
+                        decimal.TryParse(cellCurrentValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out decimal currentValue);
 
                         // Checklists are only invalidated when they were validated; values are
                         // compared to 5 decimal places so that rounding noise doesn't unapprove
-                        // them. The cell text is parsed as an invariant-culture decimal and throws
-                        // if it isn't numeric.
-                        if (itemDto.CheckListValidated && Math.Round(itemDto.ValueWhenSet, 5) != Math.Round(decimal.Parse(cellCurrentValue, System.Globalization.CultureInfo.InvariantCulture), 5))
+                        // them. The cell text is parsed as an invariant-culture decimal; text
+                        // that isn't numeric counts as 0.
+                        if (itemDto.CheckListValidated && Math.Round(itemDto.ValueWhenSet, 5) != Math.Round(currentValue, 5))
                         {
-                            Log.Verbose(itemDto.ItemName + ":" + itemDto.GroupName + ":a]=" + itemDto.ValueWhenSet.ToString() + " != b]=" + decimal.Parse(cellCurrentValue, System.Globalization.CultureInfo.InvariantCulture).ToString());
+                            Log.Verbose(itemDto.ItemName + ":" + itemDto.GroupName + ":a]=" + itemDto.ValueWhenSet.ToString() + " != b]=" + currentValue.ToString());
                             foreach (CommentItemDto.CheckListItemDef item in checkList)
                             {
                                 item.Validated = false;
