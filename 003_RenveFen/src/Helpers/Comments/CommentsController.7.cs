@@ -209,9 +209,8 @@ namespace RenveFen.Helpers.Comments
                                             select x).ToList());
 
                         tGrid.addressTable.AnchorComments(gridItems);
-                        // CalculationOptions must hold a GeneralCalcOptions here; any other type
-                        // throws on this cast.
-                        var calcOptions = (GeneralCalcOptions)CalculationOptions;
+                        // The state lives on BaseCalcOptions, so CfcCalcOptions is read too.
+                        var calcOptions = (BaseCalcOptions)CalculationOptions;
                         // Checklists are revalidated against current cell values only while the
                         // calculation is editable and not yet approved; an approved, read-only
                         // calculation instead has every checklist item marked validated.

@@ -171,12 +171,13 @@ namespace RenveFen.Helpers.Comments
 
             if (definition != null)
             {
-                // The options are cast straight to GeneralCalcOptions, so a period registered with
-                // CfcCalcOptions throws here.
-                var calcOptions = (GeneralCalcOptions)definition.CalculationOptions;
+                // The state lives on BaseCalcOptions, so a period registered with CfcCalcOptions
+                // is read the same way.
+                var calcOptions = (BaseCalcOptions)definition.CalculationOptions;
+                string calcState = calcOptions.State;
                 var gridLinkDef = definition.GetGridLinkDefByGrid(fromGrid);
 
-                if (calcOptions.State == "Approved")
+                if (calcState == "Approved")
                 {
                     //dont allow adding new items
                     MessageBox.Show("Calculation is approved, no more items can be added", "Calculation Locked:");
@@ -184,7 +185,7 @@ namespace RenveFen.Helpers.Comments
                 }
 
                 AddTemplatedComment(definition.TaxPeriodId, definition.CalculationOptions, gridLinkDef.WindowName,
-                    gridLinkDef.TemplateType, calcOptions.State, gridLinkDef.ScreenGrid);
+                    gridLinkDef.TemplateType, calcState, gridLinkDef.ScreenGrid);
             }
         }
 

@@ -408,11 +408,11 @@ namespace RenveFen.Client.Helpers.Comments
                         tFilteredComments.AddRange(commentItems.Where(x => (x.CalculationType == tGrid.TemplateType && x.CalculationTypeName == tGrid.WindowName)).ToList());
                         tGrid.addressTable.AnchorComments(tFilteredComments);
 
-                        // CalculationOptions must be a GeneralCalcOptions here, or the cast
-                        // throws. Editable calculations that are not approved re-check comment
+                        // The state lives on BaseCalcOptions, so CfcCalcOptions is read too.
+                        // Editable calculations that are not approved re-check comment
                         // values; approved read-only ones have their old checklists marked
                         // validated.
-                        GeneralCalcOptions calcOptions = (GeneralCalcOptions)this.CalculationOptions;
+                        BaseCalcOptions calcOptions = (BaseCalcOptions)this.CalculationOptions;
                         if (calcOptions.Editable && calcOptions.State != "Approved")
                             RefreshCommentValueValidation(tGrid);
                         if (!calcOptions.Editable && calcOptions.State == "Approved")

@@ -215,13 +215,13 @@ namespace RenveFen.Client.Helpers.Comments
 			var taxData = GetTaxPeriodDataByGrid(grid);
 			if (!(taxData != null))
 				return;
-			// This cast assumes a GeneralCalcOptions. RegisterGrid also accepts CfcCalcOptions,
-			// which this handler cannot cast.
-			var calcOptions = (GeneralCalcOptions) taxData.CalculationOptions;
+			// The state lives on BaseCalcOptions, so both GeneralCalcOptions and CfcCalcOptions,
+			// which RegisterGrid accepts, are read here.
+			var calcOptions = (BaseCalcOptions) taxData.CalculationOptions;
 			GridRegistationDef gridReg = taxData.GetGridLinkDefByGrid(grid);
 			// New comments are refused while the calculation is approved, even though the menu
 			// entry may still be visible.
-			if (((GeneralCalcOptions)calcOptions).State == "Approved")
+			if (calcOptions.State == "Approved")
 			{
 				MessageBox.Show("Calculation is approved, no more items can be added", "Calculation Locked:");
 				return;
