@@ -58,7 +58,7 @@ namespace RenveFen.Helpers
                 var wb = new WorkBook();
                 // The workbook is copied into a DevExpress workbook so the rendering never changes
                 // wbMain.
-                var temp = wbMain.ActiveWorksheet.SaveToMemory(SpreadsheetGear.FileFormat.OpenXMLWorkbook);
+                var temp = wbMain.SaveToMemory(SpreadsheetGear.FileFormat.OpenXMLWorkbook);
                 wb.LoadDocument(temp);
 
                 var c = System.Globalization.CultureInfo.CurrentCulture;
