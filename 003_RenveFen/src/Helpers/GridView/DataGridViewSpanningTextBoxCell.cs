@@ -334,7 +334,7 @@ namespace RenveFen.Helpers.GridView
                 bounds.Width += cell.Size.Width;
             }
 
-            var result = base.PositionEditingPanel(cellBounds, cellClip, cellStyle, singleVerticalBorderAdded, singleHorizontalBorderAdded, isFirstDisplayedColumn, isFirstDisplayedRow);
+            var result = base.PositionEditingPanel(bounds, cellClip, cellStyle, singleVerticalBorderAdded, singleHorizontalBorderAdded, isFirstDisplayedColumn, isFirstDisplayedRow);
             return result;
         }
 
