@@ -265,9 +265,14 @@ public class OneClickEditDataGridView: RedrawingDataGridView
                     // highlighted leaves an empty string, and the clipboard is then cleared.
                     if (IsCurrentCellInEditMode)
                     {
-                        DataGridViewCustomTextBoxEditingControl txtBox = (DataGridViewCustomTextBoxEditingControl)EditingControl;
-                        if (txtBox.SelectedText != null)
-                            selectedNonTableCellText = txtBox.SelectedText;
+                        DataGridViewCustomTextBoxEditingControl txtBox = EditingControl as DataGridViewCustomTextBoxEditingControl;
+                        if (txtBox != null)
+                        {
+                            if (txtBox.SelectedText != null)
+                                selectedNonTableCellText = txtBox.SelectedText;
+                        }
+                        else if (CurrentCell != null && CurrentCell.Value != null)
+                            selectedNonTableCellText = CurrentCell.Value.ToString();
                     }
                     else
                         if (SelectedCells.Count == 1)
@@ -390,7 +395,7 @@ public class OneClickEditDataGridView: RedrawingDataGridView
                     if (SelectedCells.Count > 1)
                     {
                         //Get a list of all cells that have not been made Read Only and sort them by row
-                        List<System.Drawing.Point> visibleCellsSelected = SelectedCells.Cast<DataGridViewTextBoxCell>().Where(cell => !cell.ReadOnly).OrderBy(cell => cell.RowIndex).Select(cell => new System.Drawing.Point(cell.RowIndex, cell.ColumnIndex)).ToList();
+                        List<System.Drawing.Point> visibleCellsSelected = SelectedCells.OfType<DataGridViewTextBoxCell>().Where(cell => !cell.ReadOnly).OrderBy(cell => cell.RowIndex).Select(cell => new System.Drawing.Point(cell.RowIndex, cell.ColumnIndex)).ToList();
 
                         int textIndx = 0;
                         foreach (System.Drawing.Point selectedCellIndex in visibleCellsSelected)

@@ -545,13 +545,10 @@ namespace RenveFen.Client.Helpers.GridView
                     {
                         var clipString = "";
 
-                        if (IsCurrentCellInEditMode)
+                        // Only a text box editor has selected text; a check box or combo box cell
+                        // in edit mode is copied by its value below.
+                        if (IsCurrentCellInEditMode && EditingControl is DataGridViewCustomTextBoxEditingControl control)
                         {
-                            // The cast assumes the editing control is
-                            // DataGridViewCustomTextBoxEditingControl; any other editor type would
-                            // throw here.
-                            var control = (DataGridViewCustomTextBoxEditingControl)EditingControl;
-
                             if (control.SelectedText != null)
                             {
                                 clipString = control.SelectedText;
