@@ -268,8 +268,10 @@ namespace RenveFen.Helpers.GridView
 				{
 
 					// Parentheses mean a negative amount, e.g. "(150)" becomes "-150" before
-					// parsing.
-					var strValue = e.Value.ToString().Replace("(", "-").Replace(")", string.Empty);
+					// parsing. A percent sign means the text shows the value times 100, as the
+					// "0.00%" cell format does, so "12.5%" is stored as 0.125.
+					var percent = e.Value.ToString().Contains("%");
+					var strValue = e.Value.ToString().Replace("(", "-").Replace(")", string.Empty).Replace("%", string.Empty);
 
 					// An empty entry or a lone minus sign is stored as zero rather than failing
 					// the parse.
@@ -278,6 +280,7 @@ namespace RenveFen.Helpers.GridView
 					try
 					{
 						var value = decimal.Parse(strValue, CultureInfo.InvariantCulture);
+						if (percent) value /= 100;
 						// _swapSign is set in OnCellValidating when the user agrees to change
 						// sign, and validating runs before parsing, so the flip happens here on
 						// the parsed value. It is cleared after one use so it affects only this

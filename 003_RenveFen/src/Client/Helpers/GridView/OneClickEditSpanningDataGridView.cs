@@ -235,8 +235,11 @@ namespace RenveFen.Client.Helpers.GridView
                 return;
 
             // Converts brackets again because a value can reach parsing without passing through
-            // the editor. An empty entry or a lone "-" is stored as 0.
-            string ParseValue = e.Value.ToString().Replace("(", "-").Replace(")", string.Empty);
+            // the editor. An empty entry or a lone "-" is stored as 0. A percent sign means the
+            // text shows the value times 100, as the "0.00%" cell format does, so "12.5%" is
+            // stored as 0.125.
+            bool percent = e.Value.ToString().Contains("%");
+            string ParseValue = e.Value.ToString().Replace("(", "-").Replace(")", string.Empty).Replace("%", string.Empty);
             if (string.IsNullOrEmpty(ParseValue) || ParseValue == "-")
                 ParseValue = "0";
 
@@ -252,6 +255,8 @@ namespace RenveFen.Client.Helpers.GridView
                     feedbackMessages.FeedbackToUser(ParseValue);
                     return;
                 }
+                if (percent)
+                    newNumber /= 100;
                 // Applies the sign change agreed to during validation. For example, 250 becomes
                 // -250.
                 if (_swapSign)
