@@ -23,7 +23,7 @@ namespace RenveFen.Helpers.Integration
         public DataSourceFilterParameter(string name, DataSourceFilterOperator myoperator, string value)
             : base(name)
         {
-            ID = new Guid().ToString();
+            ID = Guid.NewGuid().ToString();
             this.Operator = myoperator;
             Value = value; 
         }
