@@ -107,7 +107,7 @@ namespace RenveFen.Helpers.Integration.SAPNested
         /// <returns>Initialised data table</returns>
         private static DataTable InitialiseDataTable(string tableName)
         {
-            // Columns without a type are strings. The balance columns hold doubles, and the float
+            // Columns without a type are strings. The balance columns hold doubles, and the decimal
             // and other values from the connector are converted into them when a row is filled.
             return new DataTable(tableName)
             {
@@ -151,7 +151,7 @@ namespace RenveFen.Helpers.Integration.SAPNested
             durationTimer.Stop();
 
             // Cache the opening balance
-            float dblBalanceCarriedForward = glAccountBalances.balance_carried_forward;
+            decimal dblBalanceCarriedForward = glAccountBalances.balance_carried_forward;
 
             // Loop through the period balances in this data set and accumulate them until we reach the fiscal year or period required
             account_balance classAccount = new account_balance();

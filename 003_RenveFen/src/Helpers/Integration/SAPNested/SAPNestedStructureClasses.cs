@@ -39,8 +39,8 @@ namespace RenveFen.Helpers.Integration.SAPNested
 
 
         /// <summary>
-        /// One account's figures for one fiscal year and period; amounts are float, so large
-        /// balances lose precision beyond about seven significant digits.
+        /// One account's figures for one fiscal year and period; amounts are decimal, so large
+        /// balances keep their full precision.
         /// </summary>
         public class account_balance
         {
@@ -48,17 +48,17 @@ namespace RenveFen.Helpers.Integration.SAPNested
             public string gl_account { get; set; }
             public string fisc_year { get; set; }
             public string fis_period { get; set; }
-            public float debits_per { get; set; }
-            public float credit_per { get; set; }
-            public float per_sales { get; set; }
-            public float balance { get; set; }
+            public decimal debits_per { get; set; }
+            public decimal credit_per { get; set; }
+            public decimal per_sales { get; set; }
+            public decimal balance { get; set; }
             public string currency { get; set; }
             public string currency_iso { get; set; }
         }
 
         public class gl_account_balances
         {
-            public float balance_carried_forward { get; set; }
+            public decimal balance_carried_forward { get; set; }
             public Return @return { get; set; }
             public IList<account_balance> account_balances { get; set; }
         }

@@ -297,19 +297,19 @@ namespace RenveFen.Client.Helpers.Integration.SAPNested
             public string fisc_year { get; set; }
             public string fis_period { get; set; }
             /// <summary>
-            /// The amounts are single-precision floats, so the sums carry float rounding before
-            /// they are stored in double columns.
+            /// The amounts are decimal, so large balances and their sums keep their full precision
+            /// before they are stored in double columns.
             /// </summary>
-            public float debits_per { get; set; }
-            public float credit_per { get; set; }
-            public float per_sales { get; set; }
-            public float balance { get; set; }
+            public decimal debits_per { get; set; }
+            public decimal credit_per { get; set; }
+            public decimal per_sales { get; set; }
+            public decimal balance { get; set; }
             public string currency { get; set; }
             public string currency_iso { get; set; }
         }
         public class gl_account_balances
         {
-            public float balance_carried_forward { get; set; }
+            public decimal balance_carried_forward { get; set; }
             public Return @return { get; set; }
             public IList<account_balance> account_balances { get; set; }
         }
