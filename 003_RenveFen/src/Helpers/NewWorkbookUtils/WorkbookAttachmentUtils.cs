@@ -81,7 +81,7 @@ namespace RenveFen.Helpers.NewWorkbookUtils
                     FileData = splitFiles,
                     Id = _tempId,
                     DataLoaded = true,
-                    TargetCell = targetCell.Address,
+                    TargetCell = targetCell.Address.Replace("$", ""),
                     TargetWorksheet = targetCell.Worksheet.Name
                 };
             }
@@ -233,9 +233,8 @@ namespace RenveFen.Helpers.NewWorkbookUtils
 
                 // Records with a negative Id were created by AddFile and have no server record
                 // yet; the server Id replaces the temporary one in the attachment sheet so the
-                // next reload picks up the permanent Id. A deleted record is still checked here,
-                // so one that was added and then removed before saving is sent to both calls.
-                if(item.Id < 0)
+                // next reload picks up the permanent Id. A deleted record is not uploaded.
+                else if(item.Id < 0)
                 {
                     int tempId = item.Id;
                     int id = Utils.ServerPostCall<int>("Workbook/AddAttachment_New", new Dictionary<string, object>
@@ -246,6 +245,7 @@ namespace RenveFen.Helpers.NewWorkbookUtils
                     });
 
                     WorkbookUtils.UpdateAttachmentSheetId(_targetWorkBook, tempId, id);
+                    item.Id = id;
                 }
             }
         }
@@ -323,7 +323,7 @@ namespace RenveFen.Helpers.NewWorkbookUtils
             // Cell.Address carries $ signs while the stored TargetCell does not, so they are
             // removed before comparing.
             return _attachments.Where(x => x.TargetCell == cell.Address.Replace("$", "") && x.TargetWorksheet ==
-                                           cell.Worksheet.Name).ToList();
+                                           cell.Worksheet.Name && x.Deleted == false).ToList();
         }
 
         public IReadOnlyList<AttachmentData> GetAttachmentsExcludingCell(IRange cell)
@@ -336,7 +336,7 @@ namespace RenveFen.Helpers.NewWorkbookUtils
             // Only attachments on the same worksheet are returned, which limits the candidates for
             // linking to that sheet.
             return _attachments.Where(x => x.TargetCell != cell.Address.Replace("$", "") && x.TargetWorksheet ==
-                                           cell.Worksheet.Name).ToList();
+                                           cell.Worksheet.Name && x.Deleted == false).ToList();
         }
 
         public static IReadOnlyList<string> QueryRunningAttachmentProcesses()

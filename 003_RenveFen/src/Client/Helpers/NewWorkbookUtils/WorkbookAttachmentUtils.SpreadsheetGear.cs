@@ -115,7 +115,7 @@ namespace RenveFen.Client.Helpers.NewWorkbookUtils
                         { "WorkbookId", _workbookId }
                     });
                 }
-                if (int.TryParse(item.Id, out var temporaryId) && temporaryId < 0)
+                else if (int.TryParse(item.Id, out var temporaryId) && temporaryId < 0)
                 {
                     int id = Utils.ServerPostCall<int>("Workbook/AddAttachment_New", new Dictionary<string, object>
                     {
