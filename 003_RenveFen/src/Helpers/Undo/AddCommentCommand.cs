@@ -4,8 +4,8 @@ using SpreadsheetGear.Commands;
 namespace RenveFen.Helpers.Undo
 {
     /// <summary>
-    /// Attaches the same comment text to every cell in the range; undo relies on ActiveCell state
-    /// capture.
+    /// Attaches the same comment text to every cell in the range; undo relies on ActiveCell and
+    /// Comments state capture.
     /// </summary>
     public class AddCommentCommand : CommandRange
     {
@@ -37,7 +37,7 @@ namespace RenveFen.Helpers.Undo
 
         public override CommandUndoSupport UndoSupport => CommandUndoSupport.FullySupported;
 
-        protected override CommandRangeUndoFlags UndoFlags => CommandRangeUndoFlags.ActiveCell;
+        protected override CommandRangeUndoFlags UndoFlags => CommandRangeUndoFlags.ActiveCell | CommandRangeUndoFlags.Comments;
 
         #endregion
     }
