@@ -24,6 +24,6 @@ namespace RenveFen.Client.Helpers.Undo
 
 		public override CommandUndoSupport UndoSupport => CommandUndoSupport.Yes;
 
-		protected override CommandRangeUndoFlags UndoFlags => CommandRangeUndoFlags.ValuesOrFormulas;
+		protected override CommandRangeUndoFlags UndoFlags => CommandRangeUndoFlags.Font;
 	}
 }
