@@ -299,7 +299,7 @@ internal static class Program
 
             // When the server is unavailable the error box is still shown but no refresh is
             // requested.
-            if (MainTCForm.ServerUnavailable)
+            if (MainTCForm == null || MainTCForm.ServerUnavailable)
                 return;
 
             var refreshData = new RefreshData("HandleError") { "REFRESH" };

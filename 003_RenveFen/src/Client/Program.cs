@@ -375,8 +375,9 @@ internal static class Program
                         showMessageBoxFunc(displayMessage, "Error", MessageBoxButtons.OK, icon);
                     }
                     // Skipping the refresh while the server is unavailable avoids a refresh that
-                    // would fail again and re-enter this handler.
-                    if (!MainTCForm.ServerUnavailable)
+                    // would fail again and re-enter this handler. Before the main form exists
+                    // (an error during startup) there is nothing to refresh.
+                    if (MainTCForm is not null && !MainTCForm.ServerUnavailable)
                     {
                         var refreshData = new RefreshData("HandleError"){"REFRESH"};
                         if (exception is LockOverrideException)
