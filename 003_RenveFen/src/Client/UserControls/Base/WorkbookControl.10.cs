@@ -80,6 +80,8 @@ namespace RenveFen.Client.UserControls.Base {
 						formatting = currentFormatting.Replace(".0", ".00");
 					} else if (currentFormatting.Contains("#0")) {
 						formatting = currentFormatting.Replace("#0", "#0.0");
+					} else if (currentFormatting == "0%") {
+						formatting = "0.0%";
 					} else {
 						// Any format that matches no rule is left unchanged. The finally block
 						// still releases the lock on this return.
