@@ -191,7 +191,7 @@ namespace RenveFen.Client.UserControls.Base
             
             // The lock is released on both paths; the modified flags are only set when cells were
             // removed.
-            if (RemoveRenveFenSensitiveCells(wbMain.RangeSelection, RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.OBCB))
+            if (RemoveRenveFenSensitiveCells(RenveFen.Utilities.WorkbookUtils.GetCell(wbMain.ActiveWorkbook, groupingAddress), RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.OBCB))
             {
                 wbMain.ActiveWorkbook.IsModified = true;
                 
