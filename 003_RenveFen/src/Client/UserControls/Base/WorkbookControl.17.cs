@@ -347,10 +347,12 @@ namespace RenveFen.Client.UserControls.Base
 
                         if (cancelToken.IsCancellationRequested)
                         {
+                            brush.Dispose();
                             goforever = false;
                             break;
                         }
                         FillRoundedRectangle(borderdrawer, brush, rect, 10);
+                        brush.Dispose();
                     }
                 }
                 if (drawerparams.drawBorders)
@@ -401,6 +403,7 @@ namespace RenveFen.Client.UserControls.Base
                         SolidBrush cBrush = new SolidBrush(colour1);
                         if (cancelToken.IsCancellationRequested)
                         {
+                            cBrush.Dispose();
                             goforever = false;
                             break;
                         }
@@ -439,6 +442,8 @@ namespace RenveFen.Client.UserControls.Base
                             inflatedtopleft.Y += (record.rectangle.Height - 11);
                             borderdrawer.DrawString("C", font, Brushes.White, inflatedtopleft);
                         }
+                        font.Dispose();
+                        cBrush.Dispose();
 
                     }
                 }
@@ -545,6 +550,8 @@ namespace RenveFen.Client.UserControls.Base
             // The workbook set stays locked while the sheet is exported, rebuilt and re-read, so
             // the sheet is not changed partway through.
             wbMain.ActiveWorkbookSet.GetLock();
+            try
+            {
 
             // Only the active worksheet is exported. It must be the sheet named by
             // CurrentIntegrationDefinition, or the lookup below finds nothing.
@@ -564,8 +571,12 @@ namespace RenveFen.Client.UserControls.Base
 
             PopulateWorkBook();
             SaveAndUpdateValues();
-            wbMain.ActiveWorkbookSet.ReleaseLock();
-            csTemp.Dispose();
+            }
+            finally
+            {
+                wbMain.ActiveWorkbookSet.ReleaseLock();
+                csTemp.Dispose();
+            }
             // The definitions are loaded again so they reflect the regenerated workbook rather
             // than the state from before the redraw.
             LoadIntegrationDefinitionsForWorkbook();
@@ -604,6 +615,8 @@ namespace RenveFen.Client.UserControls.Base
                 debugModeToolStripMenuItem.Checked = _adminDebugMode;
 
                 wbMain.GetLock();
+                try
+                {
 
                 #region Mapping Sheet
                 var workSheet = WorkbookUtils.GetMappingWorksheet(wbMain.ActiveWorkbook);
@@ -679,8 +692,12 @@ namespace RenveFen.Client.UserControls.Base
                     WorkbookUtils.ProtectSheet(reportSheet);
                 }
                 #endregion
-                // The lock taken above is released only after all five sheets have been switched.
-                wbMain.ReleaseLock();
+                }
+                finally
+                {
+                    // The lock taken above is released after all five sheets have been switched, or if switching fails.
+                    wbMain.ReleaseLock();
+                }
             #region Wait Operation
             })) {}
             #endregion 
