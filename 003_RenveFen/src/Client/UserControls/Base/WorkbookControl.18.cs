@@ -71,10 +71,9 @@ namespace RenveFen.Client.UserControls.Base
                 if (processed == 0)
                     processed++;
 
-                // processed is at least 1 here, so a single sheet is named by thisFaceSheets[0];
-                // if no sheet name starts with the face sheet code, the array is empty and this
-                // index throws.
-                var processText = processed == 1
+                // A single matching sheet is named by thisFaceSheets[0]; otherwise the count of
+                // matching sheets is reported.
+                var processText = thisFaceSheets.Length == 1
                     ? $"Processed {thisFaceSheets[0].Name}"
                     : $"Processed {thisFaceSheets.Length} {ph.Face.Code} sheets";
 
@@ -222,9 +221,8 @@ namespace RenveFen.Client.UserControls.Base
 
         private void CleanUpNotesToTheAccountsDocument(WorksPhase notes1749Phase, string clickedCellAddress)
         {
-            // First throws if no face cell has this address, so callers must pass a name known to
-            // the face.
-            var worksheetMapping = notes1749Phase.Face.Mappings.FirstOrDefault(m => m.WorksheetRow == notes1749Phase.Face.Cells.First(c => c.SheetLocation == clickedCellAddress).ID);
+            // If no face cell has this address, no mapping is found.
+            var worksheetMapping = notes1749Phase.Face.Mappings.FirstOrDefault(m => m.WorksheetRow == notes1749Phase.Face.Cells.FirstOrDefault(c => c.SheetLocation == clickedCellAddress)?.ID);
 
             if (worksheetMapping != null)
             {
