@@ -390,14 +390,16 @@ namespace RenveFen.Client.UserControls.Base
                         RefreshCommentAnchorsFromController();
                         CommentsController.RebindUIsForPeriod(CalculationID);
                         HighlightCommentRecord();
-                        // The lock is released only on the success paths; an exception thrown
-                        // after GetLock leaves it held while it propagates.
+                        // The lock is released here on the success path; an exception thrown
+                        // after GetLock releases it in the catch below before it propagates.
                         wbMain.ReleaseLock();
                     }
                 }
             }
             catch (Exception ex)
             {
+                if (wbMain.ActiveWorkbookSet.HasLock)
+                    wbMain.ReleaseLock();
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
                 if (fug.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
