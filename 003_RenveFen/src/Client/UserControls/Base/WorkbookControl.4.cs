@@ -121,6 +121,8 @@ namespace RenveFen.Client.UserControls.Base {
 					importer.Dispose();
 
 					wbMain.ActiveWorkbook.Worksheets[activeSheetName].Select();
+				} else {
+					ThisWorkbook.OriginalFile = origFile;
 				}
 			} catch( Exception ex ) {
 				Program.HandleError( ex );
@@ -173,6 +175,7 @@ namespace RenveFen.Client.UserControls.Base {
 					return;
 
 				wbMain.ActiveWorkbookSet.GetLock();
+				var lockReleased = false;
 
 				try {
 					wbMain.ActiveWorkbook.Worksheets.Add().Name = CurrentIntegrationDefinition.SheetName;
@@ -180,9 +183,11 @@ namespace RenveFen.Client.UserControls.Base {
 					// DrawSheetFromCurrentIntegrationDefinition runs with the workbook set
 					// unlocked, then it is taken again in finally for the save.
 					wbMain.ActiveWorkbookSet.ReleaseLock();
+					lockReleased = true;
 					DrawSheetFromCurrentIntegrationDefinition();
 				} finally {
-					wbMain.ActiveWorkbookSet.GetLock();
+					if( lockReleased )
+						wbMain.ActiveWorkbookSet.GetLock();
 					// Marks the workbook modified so the following save writes the new sheet even
 					// if drawing failed or left nothing changed.
 					wbMain.ActiveWorkbook.IsModified = true;
