@@ -160,6 +160,7 @@ namespace RenveFen.Client.UserControls.Base
                         Program.DoCalculationRefresh(CalculationType, CalculationID);
                     }
 
+                    UpdateGroupingsList();
                     return;
                 }
                 else
@@ -168,8 +169,8 @@ namespace RenveFen.Client.UserControls.Base
                     wbMain.ActiveCommandManager.Execute(deleteRows);
                 }
 
-                // Unlike the column delete, this is skipped on the sensitive-cell path and after
-                // an exception, since it sits inside try rather than finally.
+                // Unlike the column delete, this is skipped when the user cancels and after an
+                // exception, since it sits inside try rather than finally.
                 UpdateGroupingsList();
             }
             catch
