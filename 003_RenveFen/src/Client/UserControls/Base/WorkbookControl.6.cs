@@ -64,12 +64,11 @@ namespace RenveFen.Client.UserControls.Base
         public void UpdateGroupingsFromGroupingSheet()
         {
             {
+                // Holds the workbook set lock while the grouping sheet is read. The release
+                // below sits in the finally, so the lock is freed even if a row throws.
+                wbMain.GetLock();
                 try
                 {
-                    // Holds the workbook set lock while the grouping sheet is read. The release
-                    // below sits inside the try, so if any row throws, the lock is left held when
-                    // the exception propagates.
-                    wbMain.GetLock();
 
                     var myWorksheet = RenveFen.Utilities.WorkbookUtils.GetGroupingWorksheet(wbMain.ActiveWorkbook);
                     var usedRange = myWorksheet.UsedRange;
@@ -102,23 +101,25 @@ namespace RenveFen.Client.UserControls.Base
                         }
 
                     }
-
-                    wbMain.ReleaseLock();
                 }
                 catch (Exception exc)
                 {
                     throw;
+                }
+                finally
+                {
+                    wbMain.ReleaseLock();
                 }
             }
         }
 
         public void UpdateMappedValuesPostSave()
         {
+            // The lock covers the server update, the local mapping update, the refresh
+            // broadcast and the cell list refresh. It is released whether or not they succeed.
+            wbMain.ActiveWorkbookSet.GetLock();
             try
             {
-                // The lock covers the server update, the local mapping update, the refresh
-                // broadcast and the cell list refresh. It is released only on the success path.
-                wbMain.ActiveWorkbookSet.GetLock();
 
                 //Update our Server Side Mappings
                 UpdateCalculationMappings();
@@ -136,12 +137,14 @@ namespace RenveFen.Client.UserControls.Base
                 Program.DoRefresh(myRef);
 
                 LocalRefreshMappingCellList();
-
-                wbMain.ActiveWorkbookSet.ReleaseLock();
             }
             catch (Exception exc)
             {
                 throw;
+            }
+            finally
+            {
+                wbMain.ActiveWorkbookSet.ReleaseLock();
             }
         }
 
