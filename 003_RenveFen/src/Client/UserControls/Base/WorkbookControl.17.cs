@@ -548,8 +548,10 @@ namespace RenveFen.Client.UserControls.Base
 
             DevExpress.Spreadsheet.Workbook csTemp = new DevExpress.Spreadsheet.Workbook();
             // The workbook set stays locked while the sheet is exported, rebuilt and re-read, so
-            // the sheet is not changed partway through.
-            wbMain.ActiveWorkbookSet.GetLock();
+            // the sheet is not changed partway through. PopulateWorkBook swaps in a new workbook
+            // set, so the set locked here is the one released below.
+            var lockedWorkbookSet = wbMain.ActiveWorkbookSet;
+            lockedWorkbookSet.GetLock();
             try
             {
 
@@ -574,7 +576,7 @@ namespace RenveFen.Client.UserControls.Base
             }
             finally
             {
-                wbMain.ActiveWorkbookSet.ReleaseLock();
+                lockedWorkbookSet.ReleaseLock();
                 csTemp.Dispose();
             }
             // The definitions are loaded again so they reflect the regenerated workbook rather

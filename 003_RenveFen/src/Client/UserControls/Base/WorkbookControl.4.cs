@@ -79,7 +79,10 @@ namespace RenveFen.Client.UserControls.Base {
 			// being replaced.
 			SuspendAutoSave = true;
 			var workbook = new DevExpress.Spreadsheet.Workbook();
-			wbMain.ActiveWorkbookSet.GetLock();
+			// PopulateWorkBook in the catch swaps in a new workbook set, so the set locked here is
+			// the one released in finally.
+			var lockedWorkbookSet = wbMain.ActiveWorkbookSet;
+			lockedWorkbookSet.GetLock();
 			wbMain.SuspendLayout();
 			try {
 				var importer = new DataSheetImporter2( WaitOperationManager.Instance.StartBlockingWaitOperation( ParentForm, 
@@ -135,7 +138,7 @@ namespace RenveFen.Client.UserControls.Base {
 
 				wbMain.ResumeLayout();
 
-				wbMain.ActiveWorkbookSet.ReleaseLock();
+				lockedWorkbookSet.ReleaseLock();
 				LocalRefreshMappingCellList();
 
 				SuspendAutoSave = false;

@@ -303,7 +303,8 @@ namespace RenveFen.Client.UserControls.Base
                 // The file is decoded before the lock is taken, so malformed base64 throws here
                 // while nothing is locked and the current workbook is still open.
                 var buffer = Convert.FromBase64String(ThisWorkbook.OriginalFile);
-                wbMain.ActiveWorkbookSet.GetLock();
+                var lockedWorkbookSet = wbMain.ActiveWorkbookSet;
+                lockedWorkbookSet.GetLock();
                 try
                 {
                     // The control is unregistered before the old workbook closes and registered
@@ -343,7 +344,7 @@ namespace RenveFen.Client.UserControls.Base
                     // never counts as an unsaved change. WorkbookHasBeenPopulated is also set on
                     // failure.
                     wbMain.ActiveWorkbook.IsModified = false;
-                    wbMain.ActiveWorkbookSet.ReleaseLock();
+                    lockedWorkbookSet.ReleaseLock();
 
                     UpdateWorkbookModifiedFlag(true);
                     //TP-18437 Mark workbook populated
