@@ -341,8 +341,8 @@ namespace RenveFen.Client.UserControls.Base
 			#endregion
 			try
 			{
-				// Autosave is suspended for the whole dialog and is turned back on only after
-				// SaveAndUpdateValues. If anything throws, SuspendAutoSave stays true.
+				// Autosave is suspended for the whole dialog and is turned back on after
+				// SaveAndUpdateValues. If anything throws, SuspendAutoSave is reset before rethrowing.
 				SuspendAutoSave = true;
 				// The view lock is held only long enough to read the active cell. The workbook set
 				// lock is then held for the whole time the modal dialog is open.
@@ -350,15 +350,22 @@ namespace RenveFen.Client.UserControls.Base
 				IRange selectedCell = wbMain.ActiveCell;
 				wbMain.ReleaseLock();
 				wbMain.ActiveWorkbookSet.GetLock();
-				_addAttachmentBasic = new AddAttachmentsBasic(_workbookAttachmentUtils, selectedCell, LockInfo, WorkBookID) { LinkedWindow = this };
-				_addAttachmentBasic.ShowDialog();
-				wbMain.ActiveWorkbookSet.ReleaseLock();
+				try
+				{
+					_addAttachmentBasic = new AddAttachmentsBasic(_workbookAttachmentUtils, selectedCell, LockInfo, WorkBookID) { LinkedWindow = this };
+					_addAttachmentBasic.ShowDialog();
+				}
+				finally
+				{
+					wbMain.ActiveWorkbookSet.ReleaseLock();
+				}
 
 				SaveAndUpdateValues();
 				SuspendAutoSave = false;
 			}
 			catch (Exception fug_zo)
 			{
+				SuspendAutoSave = false;
 				#region Error Tracing
 				if (fug.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
 				{
@@ -591,7 +598,10 @@ namespace RenveFen.Client.UserControls.Base
 										   "-OR- By clicking 'YES' we can recreate these Datasheets.",
 										   "Unable to find Datasheet(s)", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 						{
-							wbMain.ActiveWorkbookSet.GetLock();
+							// PopulateWorkBook below swaps in a new workbook set, so the set locked
+							// here is the one released in finally.
+							var lockedWorkbookSet = wbMain.ActiveWorkbookSet;
+							lockedWorkbookSet.GetLock();
 							// RestoringDataSheets is set while the lock is held, and it is cleared
 							// in the finally block. This keeps the early-return guard active for
 							// the whole time the restore is running.
@@ -620,19 +630,20 @@ namespace RenveFen.Client.UserControls.Base
 
 								UpdateWorkbookModifiedFlag(true);
 
-								// If anything above throws, the exception is swallowed and
-								// ResumeLayout is not reached. The finally block still clears
-								// autosave suspension, releases the lock and resets the restoring
-								// flag.
-								wbMain.ResumeLayout();
+								// If anything above throws, the user is shown the error. The
+								// finally block resumes layout, clears autosave suspension,
+								// releases the lock and resets the restoring flag.
 							}
-							catch
+							catch (Exception ex)
 							{
+								XtraMessageBox.Show("Unable to recreate the Datasheet(s): " + ex.Message,
+												   "Unable to find Datasheet(s)", MessageBoxButtons.OK, MessageBoxIcon.Error);
 							}
 							finally
 							{
+								wbMain.ResumeLayout();
 								SuspendAutoSave = false;
-								wbMain.ActiveWorkbookSet.ReleaseLock();
+								lockedWorkbookSet.ReleaseLock();
 								RestoringDataSheets = false;
 							}
 						}
