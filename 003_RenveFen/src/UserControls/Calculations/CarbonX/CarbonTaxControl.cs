@@ -214,8 +214,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
                 else
                 {
                     // The tuple pattern always matches, so the state manager is called only when
-                    // rejectStatus is non-blank; with it still blank this returns NoCurrentItem
-                    // and the method exits before any status change.
+                    // rejectStatus is non-blank; it is set here so the rejection reaches the
+                    // state manager.
+                    rejectStatus = "Returned for Corrections";
                     var result = (CalculationState.Sent, CalculationState.Reviewed) is (var lower, var higher) && string.IsNullOrWhiteSpace(rejectStatus) ?
                                   ManageCalculationProcessStateTransitionResult.NoCurrentItem :
                                   Norvevel.OutSidesCarbonXStateManager.MoveNextCalculationState(lower, higher, CalculationState.Rejected, rejectStatus, EnforceReviewPermissions);
