@@ -94,13 +94,14 @@ namespace RenveFen.UserControls.Calculations
                             string methodController = "Calculation/GetCalculationOverviewMenuOptions";
                             Dictionary<string, object> dictionary = new();
                             dictionary.Add("calculationID", calcTag.Calculation.ID);
+                            groupToolStripMenuItem.Enabled = true;
+                            royaltiesToolStripMenuItem.Enabled = true;
                             foreach (string item in Utils.ServerPostCall<string>(methodController, dictionary).Split('|'))
                             {
-                                // Each item overwrites all three flags, so only the last item in
-                                // the split reply decides the final Enabled state; "Groups:0" or
-                                // "RTC:0" disables only when it is that last item.
-                                if (item == "Groups:" + 0) groupToolStripMenuItem.Enabled = false; else groupToolStripMenuItem.Enabled = true;
-                                if (item == "RTC:" + 0) royaltiesToolStripMenuItem.Enabled = false; else royaltiesToolStripMenuItem.Enabled = true;
+                                // Both entries start enabled; "Groups:0" or "RTC:0" anywhere in
+                                // the split reply disables the matching entry.
+                                if (item == "Groups:" + 0) groupToolStripMenuItem.Enabled = false;
+                                if (item == "RTC:" + 0) royaltiesToolStripMenuItem.Enabled = false;
                                 // This depends only on the calculation, not on the server item,
                                 // yet it is reset on every pass; an empty reply still yields one
                                 // item, so it always runs at least once.
