@@ -232,8 +232,8 @@ namespace RenveFen.UserControls.Calculations
 
             _initialLoad = true;
             _dataProviderClient = new CarbonXDataProviderClient(ConnectionUtils.CurrentServerUrl, ConnectionUtils.BuildHttpClient(Program.InstanceToken, ConnectionUtils.CurrentServerUrl));
-            // Registers this control for every message in the application; it stays registered
-            // after the control closes, since nothing here removes the filter.
+            // Registers this control for every message in the application; OnClose removes the
+            // filter.
             Application.AddMessageFilter(this);
         }
 
@@ -405,6 +405,7 @@ namespace RenveFen.UserControls.Calculations
         public override void OnClose()
         {
             Program.MainTCForm.RemoveLinkedGroupFilter(tscGroup);
+            Application.RemoveMessageFilter(this);
 
             base.OnClose();
         }

@@ -45,6 +45,7 @@ namespace RenveFen.Client.UserControls.Calculations
             // The group filter drop-down is unlinked from the main form before closing so the main
             // form no longer refers to this control's drop-down.
             Program.MainTCForm.RemoveLinkedGroupFilter(FilterGroupDropDown);
+            System.Windows.Forms.Application.RemoveMessageFilter(this);
 
             base.OnClose();
         }
