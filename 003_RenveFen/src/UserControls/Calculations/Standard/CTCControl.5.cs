@@ -276,10 +276,8 @@ namespace RenveFen.UserControls.Calculations.Standard
                             .Select(c => c.Tag as RenveFen.Data.CellTag).Select(c => (c.ItemID.Value)).Distinct().ToList();
 
                         // The cursor goes back to one row above the current one after the refresh.
-                        // If the current row is the first, this gives -1 and the Rows lookup
-                        // throws, which the outer handler reports after the delete has already
-                        // happened.
-                        int saveTopRowIndex = dgvCTC.CurrentCell.RowIndex - 1;
+                        // If the current row is the first, the cursor stays on the first row.
+                        int saveTopRowIndex = Math.Max(0, dgvCTC.CurrentCell.RowIndex - 1);
                         string currentColumn = dgvCTC.CurrentCell.OwningColumn.Name;
                         Utils.ServerPostCall<string>("CTC/DeleteItems", new Dictionary<string, object>
                         {
