@@ -476,7 +476,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                 // Cancelling the box or typing text that does not parse changes nothing and shows
                 // no message.
-                if (!string.IsNullOrEmpty(input) && decimal.TryParse(input, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal inputValue))
+                if (!string.IsNullOrEmpty(input) && decimal.TryParse(input, NumberStyles.Number, CultureInfo.CurrentCulture, out decimal inputValue))
                 {
                     // The server's reply is not examined. The refresh below runs whatever the call
                     // returns, unless it throws.
