@@ -326,19 +326,14 @@ namespace RenveFen.UserControls.Calculations.Standard
                         }
                     }
 
-                    // Comment row IDs are read from the grid's current selection, not from the
-                    // tags gathered above. A row with no calculation item gives 0 through
-                    // GetValueOrDefault.
+                    // Comment row IDs are read from the row gathered above with this tag, not
+                    // from the grid's current selection. A row with no calculation item gives 0
+                    // through GetValueOrDefault.
                     var calcItemRowIds = new List<Int64>();
-                    foreach (DataGridViewCell cell in dgvDISBS.SelectedCells)
+                    var calcItemRow = kvp.Value;
+                    if (calcItemRow != null)
                     {
-                        var row = cell.OwningRow;
-                        if (row.Tag != null)
-                        {
-                            var calcItemRow = row.Tag as Row;
-                            var calcItemRowId = calcItemRow.CalculationItem;
-                            calcItemRowIds.Add(calcItemRowId.GetValueOrDefault());
-                        }
+                        calcItemRowIds.Add(calcItemRow.CalculationItem.GetValueOrDefault());
                     }
                     foreach (var calcItemRowId in calcItemRowIds)
                     {

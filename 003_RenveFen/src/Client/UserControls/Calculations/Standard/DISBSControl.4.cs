@@ -290,22 +290,15 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                 }
                             }
 
-                            // Row IDs here come from every selected cell, not from the
-                            // deduplicated list. A row with several selected cells adds its ID
-                            // more than once.
+                            // The row ID comes from the row gathered above with this tag, not
+                            // from the grid's current selection, which the refresh below changes.
                             var ThisCalcItemRowIDList = new List<long>();
 
-                            foreach (var item in dgvDISBS.SelectedCells)
+                            if (TI.Value != null)
                             {
-                                var row = ((DataGridViewCell)item).OwningRow;
-
-                                if (row.Tag != null)
-                                {
-                                    var ThisRow = row.Tag as Row;
-                                    // A row without a CalculationItem yields 0, and that 0 is
-                                    // passed on to the comment delete.
-                                    ThisCalcItemRowIDList.Add(ThisRow.CalculationItem.GetValueOrDefault());
-                                }
+                                // A row without a CalculationItem yields 0, and that 0 is
+                                // passed on to the comment delete.
+                                ThisCalcItemRowIDList.Add(TI.Value.CalculationItem.GetValueOrDefault());
                             }
 
                             foreach (var item in ThisCalcItemRowIDList)
