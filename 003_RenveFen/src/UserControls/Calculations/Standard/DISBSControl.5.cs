@@ -195,7 +195,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         if (curDlg.ShowDialog(this) == DialogResult.OK)
                             _reportingCurrencyID = curDlg.SelectedCurrency.ID;
                         else
+                        {
+                            reportingCurrencyToolStripMenuItem.Checked = false;
+                            functionalCurrencyToolStripMenuItem.Checked = _curType == CurrencyType.Functional;
                             return;
+                        }
                     }
 
                     _curType = CurrencyType.Reporting;

@@ -134,11 +134,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     {
                         // Select currency
                         CurrencySelector frm = new CurrencySelector();
-                        // Cancelling leaves the reporting item checked and the functional item
-                        // unchecked while _curType keeps its previous value, because the return
-                        // skips the assignment below.
+                        // Cancelling puts the menu back to the currency mode, which stays as it was.
                         if (frm.ShowDialog(this) != DialogResult.OK)
+                        {
+                            reportingCurrencyToolStripMenuItem.Checked = false;
+                            functionalCurrencyToolStripMenuItem.Checked = _curType == CurrencyType.Functional;
                             return;
+                        }
                         _reportingCurrencyID = frm.SelectedCurrency.ID;
                     }
                     _curType = CurrencyType.Reporting;

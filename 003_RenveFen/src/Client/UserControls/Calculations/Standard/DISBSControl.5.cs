@@ -216,9 +216,10 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         }
                         else
                         {
-                            // Cancelling the selector leaves the reporting item checked and the
-                            // functional item cleared, but the currency mode and grid stay as they
-                            // were.
+                            // Cancelling the selector puts the menu back to the currency mode and
+                            // grid, which stay as they were.
+                            reportingCurrencyToolStripMenuItem.Checked = false;
+                            functionalCurrencyToolStripMenuItem.Checked = _curType == CurrencyType.Functional;
                             return;
                         }
                     }
