@@ -295,8 +295,6 @@ namespace RenveFen.UserControls.Calculations.Standard
                         continue;
                     }
 
-                    ids.Add(dt.ID);
-
                     if (dt.VA)
                     {
                         XtraMessageBox.Show(
@@ -329,6 +327,8 @@ namespace RenveFen.UserControls.Calculations.Standard
                             MessageBoxIcon.Information);
                         continue;
                     }
+
+                    ids.Add(dt.ID);
                 }
 
                 if (!canDelete)
@@ -351,7 +351,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                     return;
                 }
 
-                var rowIndex = dgvDTC.CurrentCell.RowIndex - 1;
+                var rowIndex = Math.Max(0, dgvDTC.CurrentCell.RowIndex - 1);
                 var currentColumn = dgvDTC.CurrentCell.OwningColumn.Name;
 
                 try
