@@ -272,11 +272,13 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// <summary>
         /// Posts a foreign currency amount for the selected cell rather than the selected row: the
         /// DTFCAInfo comes from the cell's own local data, so the active column decides which item
-        /// is posted. Unlike the other handlers there is no try/catch, so a failure in the post
-        /// call reaches the caller unhandled.
+        /// is posted. As in the other handlers, a failure in the post call is reported through
+        /// Program.HandleError.
         /// </summary>
         private void btnFCA_Click(object sender, EventArgs e)
         {
+            try
+            {
             var row = dgvDTC.CurrentRow.Tag as Row;
             DTFCAInfo oItem = null;
             var cellData = row.GetCellLocalData(dgvDTC.CurrentCell.ColumnIndex);
@@ -315,6 +317,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                 PopulateGrid(true);
 
                 Program.DoRefresh(Identity);
+            }
+            }
+            catch (Exception ex)
+            {
+                Program.HandleError(ex, Program.Severity.Medium);
             }
         }
         private void btnFC_Click(object sender, EventArgs e)

@@ -213,6 +213,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         private void btnFCA_Click(object sender, EventArgs e)
         {
+            try
+            {
             Row row = (dgvDTC.CurrentRow.Tag as Row);
             DTFCAInfo info = null;
             // FCA info is read from the current cell's local data, not from the row-level "DTInfo"
@@ -225,8 +227,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 return;
 
             // The unboxing cast needs the cell to hold a boxed decimal; a null, DBNull or other
-            // numeric type throws here, and this handler has no try/catch, so the exception is not
-            // passed to HandleError.
+            // numeric type throws here, and the exception is passed to HandleError.
             decimal val = (decimal)dgvDTC.CurrentCell.Value;
             RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC.DTCFCADetails dlg = new Forms.Dialogs.Calculations.Accrual.DTC.DTCFCADetails
             {
@@ -253,6 +254,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 LoadLists(false);
                 PopulateGrid(true);
                 RenveFen.Client.Program.DoRefresh(Identity);
+            }
+            }
+            catch (Exception ex)
+            {
+                RenveFen.Client.Program.HandleError(ex);
             }
         }
 
