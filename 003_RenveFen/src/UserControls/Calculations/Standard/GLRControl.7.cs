@@ -271,7 +271,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                         var filterForDebitAccount = accounts.Single(a => a.ID == debitJournalInfo.AccountID.Value);
                         // The journal amount always comes from the debit side; the credit row's
                         // Value is not used here.
-                        journals.Add(new Helpers.Integration.Journal(debitJournalInfo.Value, filterForDebitAccount, filterForCreditAccount, creditJournalInfo.AdditionalDataCredit, debitJournalInfo.AdditionalDataDebit));
+                        journals.Add(new Helpers.Integration.Journal(debitJournalInfo.Value, filterForCreditAccount, filterForDebitAccount, creditJournalInfo.AdditionalDataCredit, debitJournalInfo.AdditionalDataDebit));
                         // Skips the partner row already used above, so each debit/credit pair
                         // yields exactly one journal and the second row is not treated as the
                         // start of a new pair.
