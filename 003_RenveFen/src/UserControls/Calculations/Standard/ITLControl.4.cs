@@ -202,8 +202,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             {
                 if (XtraMessageBox.Show("Delete selected item?", "Delete Item?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.No) return;
 
-                // Deletion acts on the current row, but the comment cleanup further down walks
-                // every selected cell, so the two sets can differ when several rows are selected.
+                // Deletion acts on the current row, and the comment cleanup further down walks
+                // every selected cell but keeps only the deleted item's ID.
                 Row row = dgvITL.CurrentRow.Tag as Row;
                 if (row == null) return;
 
@@ -222,9 +222,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                     { "LockInfo", LockInfo }
                 });
 
-                // IDs are collected per selected cell, so a row with several selected cells adds
-                // its ID more than once. A row whose Row has no CalculationItem adds 0 through
-                // GetValueOrDefault.
+                // IDs are collected per selected cell, keeping only the deleted item's ID, once.
                 List<long> calculationItemIDs = new List<long>();
                 foreach (DataGridViewCell cell in dgvITL.SelectedCells)
                 {
@@ -232,7 +230,8 @@ namespace RenveFen.UserControls.Calculations.Standard
                     if (owningRow.Tag != null)
                     {
                         Row finalRow = owningRow.Tag as Row;
-                        calculationItemIDs.Add(finalRow.CalculationItem.GetValueOrDefault());
+                        if (finalRow != null && finalRow.CalculationItem == calculationItem.ID && !calculationItemIDs.Contains(finalRow.CalculationItem.GetValueOrDefault()))
+                            calculationItemIDs.Add(finalRow.CalculationItem.GetValueOrDefault());
                     }
                 }
                 foreach (long calculationItemID in calculationItemIDs)
