@@ -160,7 +160,7 @@ namespace RenveFen.UserControls.Calculations.Standard
             try
             {
                 DataGridViewCell cell = dgvITL.CurrentCell;
-                CellTag tag = (CellTag)cell.Tag;
+                CellTag tag = cell.Tag as CellTag;
 
                 if (tag != null)
                 {
