@@ -196,7 +196,7 @@ namespace RenveFen.UserControls.Calculations.Standard
                     // adds its item ID more than once and its comments are deleted repeatedly.
                     DataGridViewRow downloadRow = cell.OwningRow;
 
-                    if ( downloadRow.Tag != null )
+                    if ( downloadRow.Tag != null && downloadRow == dgvRTL.CurrentRow )
                     {
                         Data.Grid.Row calcRow = downloadRow.Tag as Data.Grid.Row;
                         // A row with no CalculationItem adds 0 through GetValueOrDefault, so
