@@ -63,6 +63,8 @@ namespace RenveFen.UserControls.Calculations.TaxReturn {
 				this.tssPrepare.Visible = false;
                 this.btnSubmitReview.Visible = false;
                 this.btnSubmitReview.Enabled = false;
+                this.btnSubmitApproval.Visible = false;
+                this.btnSubmitApproval.Enabled = false;
                 this.tssReview.Visible = false;
                 this.btnReviewComments.Visible = false;
                 this.tssApprove.Visible = false;

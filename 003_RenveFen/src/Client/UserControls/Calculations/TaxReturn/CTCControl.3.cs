@@ -59,6 +59,8 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         tssPrepare.Visible = false;
         btnSubmitReview.Visible = false;
         btnSubmitReview.Enabled = false;
+        btnSubmitApproval.Visible = false;
+        btnSubmitApproval.Enabled = false;
         tssReview.Visible = false;
         btnReviewComments.Visible = false;
         tssApprove.Visible = false;
