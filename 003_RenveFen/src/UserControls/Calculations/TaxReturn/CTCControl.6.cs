@@ -281,7 +281,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
       {
         // The current rate is prefilled. The value is a whole percentage, e.g. 28 means 28%, not
         // 0.28.
-        var newRate = DevExpress.XtraEditors.XtraInputBox.Show(this, "Please enter a tax rate (%), e.g. 28 would equal a rate of 28%:", "Set tax rate", ThisTRYear.TaxRate.ToString());
+        var newRate = DevExpress.XtraEditors.XtraInputBox.Show(this, "Please enter a tax rate (%), e.g. 28 would equal a rate of 28%:", "Set tax rate", Convert.ToString(ThisTRYear.TaxRate, System.Globalization.CultureInfo.InvariantCulture));
         // An empty entry or a cancelled dialog leaves the rate unchanged.
         if (string.IsNullOrEmpty(newRate)) return;
         // The input is parsed with the invariant culture, so "28.5" works whatever the Windows
