@@ -111,10 +111,10 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
                 }
                 catch (Exception ex)
                 {
-                    // Unlike the click handlers, this logs the exception and rethrows it instead
-                    // of handing it to Program.HandleError.
+                    // This logs the exception and then hands it to Program.HandleError, like the
+                    // click handlers.
                     faq.Exception(ex);
-                    throw;
+                    Program.HandleError(ex, Program.Severity.Medium);
                 }
             }
         }
