@@ -198,6 +198,10 @@ namespace RenveFen.UserControls.Comments
         {
                 RefreshHighlights();
 
+                // Focus moves made here must not sync back to the documents.
+                bool wasRefreshing = _refreshingHighlights;
+                _refreshingHighlights = true;
+
                 // find and focus appropriate row
                 try
                 {
@@ -231,6 +235,7 @@ namespace RenveFen.UserControls.Comments
                     }
                 }
                 catch { }
+                _refreshingHighlights = wasRefreshing;
         }
 
         /// <summary>
@@ -665,7 +670,10 @@ namespace RenveFen.UserControls.Comments
                 {
                     var dr = MessageBox.Show("Delete focused workbook comment? This can not be undone. Are you sure?", "Delete Comment:", MessageBoxButtons.OKCancel);
                     if(dr == DialogResult.OK && comment.ID == -1)
+                    {
                         this._comments.commentItems.Remove(comment);
+                        this.RebindDataSource();
+                    }
                 }
             }
         }
