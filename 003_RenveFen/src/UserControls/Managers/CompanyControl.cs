@@ -589,10 +589,12 @@ namespace RenveFen.UserControls.Managers
                     }
                     else if (result == DialogResult.Yes)
                     {
-                        // The result of SaveChanges is not checked here, so Changes is cleared and
-                        // the grid reloaded even when validation fails. Any edits in the grid are
-                        // then replaced by the reloaded data.
-                        SaveChanges();
+                        // If validation fails, focus stays in the grid and the edits stay pending.
+                        if (!SaveChanges())
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         Changes = false;
                         DoRefresh();
                         pgMain.SelectedObject = null;
@@ -723,9 +725,6 @@ namespace RenveFen.UserControls.Managers
                         }
                         , "Company Contacts"
                         , MessageBoxButtons.OKCancel);
-
-                        var currHistory = new CompanyCurrency { CurrentCompanyID = company.ID };
-                        currHistory.ShowDialog(this);
                     }
                 }
             }
