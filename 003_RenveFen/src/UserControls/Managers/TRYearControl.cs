@@ -311,16 +311,13 @@ namespace RenveFen.UserControls.Managers
                                         "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                     return false;
                                 }
-                                // The overlap test only checks whether either end of this year
-                                // falls inside the other year's range, with both bounds inclusive.
+                                // The overlap test checks whether the two ranges share any day,
+                                // with both bounds inclusive.
                                 // Shared boundary days count as overlap, so a year ending on the
                                 // day the other starts is rejected.
                                 if (
-                                    (ThisTRYear.StartDate >= ThatTRYear.StartDate &&
-                                     ThisTRYear.StartDate <= ThatTRYear.EndDate)
-                                    ||
-                                    (ThisTRYear.EndDate >= ThatTRYear.StartDate &&
-                                     ThisTRYear.EndDate <= ThatTRYear.EndDate)
+                                    (ThisTRYear.StartDate <= ThatTRYear.EndDate &&
+                                     ThisTRYear.EndDate >= ThatTRYear.StartDate)
                                 )
                                 {
                                     XtraMessageBox.Show(this,
@@ -435,11 +432,12 @@ namespace RenveFen.UserControls.Managers
                     string groupXML = Utils.ServerPostCall<string>("Group/GetGroupListXML", null);
                     result["Groups"] = groupXML;
 
-                    // Each call appends "All" and "Ungrouped" to the combo again. The
-                    // GroupFilterLookup name check keeps group names from being added twice, but
-                    // it does not cover these two entries.
-                    toolStripGroupFilter.Items.Add("All");
-                    toolStripGroupFilter.Items.Add("Ungrouped");
+                    // "All" and "Ungrouped" are added to the combo only once. The
+                    // GroupFilterLookup name check keeps group names from being added twice.
+                    if (!toolStripGroupFilter.Items.Contains("All"))
+                        toolStripGroupFilter.Items.Add("All");
+                    if (!toolStripGroupFilter.Items.Contains("Ungrouped"))
+                        toolStripGroupFilter.Items.Add("Ungrouped");
 
                     // Only groups that have at least one listed company are offered. The combo
                     // index returned by Add is recorded so PopulateTree can find the group ID
