@@ -189,19 +189,18 @@ namespace RenveFen.UserControls.Managers
 
             foreach (DataGridViewRow row in this.dgvMain.Rows)
             {
-                // Stops the whole loop, not just this row, so later rows keep their previous
-                // visibility.
+                // Skips only this row; later rows are still filtered.
                 if (row.Tag is not Row r)
-                    return;
+                    continue;
 
                 User user = null;
                 
                 if (r.LocalData.ContainsKey(nameof(User)))
                     user = r.LocalData[nameof(User)] as User;
 
-                // Stops the whole loop too, when a row has no populated user.
+                // Skips this row too, when it has no populated user.
                 if (user == null || !user.IsPopulated)
-                    return;
+                    continue;
 
                 // Null means no filter applied, and the row stays visible.
                 Boolean? searchResult = null;
@@ -440,9 +439,12 @@ namespace RenveFen.UserControls.Managers
                     }
                     if (dr == DialogResult.Yes)
                     {
-                        // The result of SaveChanges is ignored, so a failed check still refreshes
-                        // and drops the edits.
-                        this.SaveChanges();
+                        // A failed save keeps focus and the edits, as Cancel does.
+                        if (!this.SaveChanges())
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
                         this.Changes = false;
                         this.DoRefresh();
                         this.pgMain.SelectedObject = null;

@@ -495,9 +495,8 @@ namespace RenveFen.Client.UserControls.Managers
 				var gridRow = row.Tag as Row;
 				if (gridRow == null)
 				{
-					// Stops at the first row without a Row tag, so later rows keep their old
-					// visibility and are not added to _users.
-					return;
+					// Skips only this row; later rows are still filtered and added to _users.
+					continue;
 				}
 
 				User user = null;
@@ -506,11 +505,10 @@ namespace RenveFen.Client.UserControls.Managers
 					user = gridRow.LocalData["User"] as User;
 				}
 
-				// Also stops the whole loop rather than skipping the row, which leaves _users
-				// holding only the users read before this point.
+				// Skips this row too, when it has no populated user.
 				if (user == null || !user.IsPopulated)
 				{
-					return;
+					continue;
 				}
 
 				_users.Add(user);
