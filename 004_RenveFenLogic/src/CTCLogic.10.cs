@@ -137,23 +137,23 @@ namespace RenveFen.Logic
                 }
                 if (await RTCLogic.HasMismatch(db, taxPeriod.TaxPeriodID))
                 {
-                    mainApprovalDto.ApprovalCombinedStatus = CalculationApproval.EntityRTCStatusMismatch;
+                    mainApprovalDto.ApprovalCombinedStatus |= CalculationApproval.EntityRTCStatusMismatch;
                 }
 
                 // The mapping and mismatch checks for deferred balances only run once opening
                 // balances have been entered.
                 if (!header.OpeningBalancesEntered)
                 {
-                    mainApprovalDto.ApprovalCombinedStatus = CalculationApproval.DeferredOpeningMissing;
+                    mainApprovalDto.ApprovalCombinedStatus |= CalculationApproval.DeferredOpeningMissing;
                 }
                 else
                 {
                     if (!DTCLogic.AllMapped(db, calcHeaderID,
                         thisCompany.IsForConsolidation || thisCompany.IsDivision))
-                        mainApprovalDto.ApprovalCombinedStatus = CalculationApproval.DeferredMappingRequired;
+                        mainApprovalDto.ApprovalCombinedStatus |= CalculationApproval.DeferredMappingRequired;
 
                     if (await DTCLogic.IsMismatch(db, calcHeaderID))
-                        mainApprovalDto.ApprovalCombinedStatus = CalculationApproval.DeferredMismatch;
+                        mainApprovalDto.ApprovalCombinedStatus |= CalculationApproval.DeferredMismatch;
                 }
 
                 if (!CTLLogic.IsAccepted(db, thisCompany.CompanyID))
