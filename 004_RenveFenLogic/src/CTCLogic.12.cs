@@ -229,7 +229,7 @@ namespace RenveFen.Logic
             xmlCalcType.PercentageFormat = pctFormat;
             xmlCalcType.ExchangeRateFormat = await GlobalLogic.CreateExchangeRateFormat(db);
             var xmlLock = new Data.Lock();
-            xmlLock.UserName = user.FirstName + " " + user.LastName;
+            if (user != null) xmlLock.UserName = user.FirstName + " " + user.LastName;
             // The lock description text is left empty when the current user holds the lock, so
             // only other users see who holds it.
             xmlLock.LockInfo = lockedByMe == true ? String.Empty : await RenveFen.Logic.Global.LockLogic.GetLockInfo(db, lockInformation);
