@@ -263,22 +263,22 @@ namespace RenveFen.Logic
                 var taxPeriods = await taxPeriod.GetTaxPeriodsUptoAndIncluding(company).ConfigureAwait(false);
 
                 // This is the earliest period up to and including the current one whose type is
-                // not NDA. The next few lines dereference firstPeriodWithData without a null
-                // check, so they throw when every period is NDA.
+                // not NDA. It is null when every period is NDA, and the next few lines then find
+                // no matching items.
                 var firstPeriodWithData = taxPeriods.FirstOrDefault(f => f.TaxPeriodTypeID != TaxPeriodTypes.NDA);
 
                 // CTC items are matched by comparing CalcID against a TaxPeriodID, so the items
                 // must share that ID space for any of them to count.
-                var ctcHasData = ctcItems.Any(f => f.ItemValue != 0 && f.CalcID == firstPeriodWithData.TaxPeriodID);
+                var ctcHasData = firstPeriodWithData != null && ctcItems.Any(f => f.ItemValue != 0 && f.CalcID == firstPeriodWithData.TaxPeriodID);
 
                 var calcItemForNdaCalc = calcItems.Where(f =>
-                    f.CopiedFromCalc > 0 && f.CopiedFromTaxPeriod == firstPeriodWithData.TaxPeriodID).ToList();
+                    f.CopiedFromCalc > 0 && firstPeriodWithData != null && f.CopiedFromTaxPeriod == firstPeriodWithData.TaxPeriodID).ToList();
 
                 // This is true when a "differences acceptable to HMRC" item was either copied from
                 // an earlier calculation or has a non-zero CTC value on the same line in the first
                 // period with data.
                 var hasRecordedInPriorYearsAfterItemsValue = calcItems
-                   .Where(p => p.CopiedFromCalc > 0 || ctcItems.Any(p2 => p2.LineNumber == p.LineNumber && p2.CalcID == firstPeriodWithData.TaxPeriodID && p2.ItemValue != 0))
+                   .Where(p => p.CopiedFromCalc > 0 || (firstPeriodWithData != null && ctcItems.Any(p2 => p2.LineNumber == p.LineNumber && p2.CalcID == firstPeriodWithData.TaxPeriodID && p2.ItemValue != 0)))
                     .Any(f => f.CategoryID == CategoryList.CTCDifferencesAcceptableToHMRCShortDescription);
 
                 var calcHeaderLockState = lockInfo.Lock.State;
