@@ -52,7 +52,7 @@ namespace RenveFen.Logic
 				sortCalcItems.RemoveAt(idx); 
 				// For the group [A, B, C], moving B gives idx 1. Removing it leaves [A, C], and
 				// inserting at 2 gives [A, C, B].
-				sortCalcItems.Insert(idx + 1, calcItem); 
+				sortCalcItems.Insert(Math.Min(idx + 1, sortCalcItems.Count), calcItem); 
 				// Every item in the group is renumbered from 0, so gaps or repeats in the old
 				// Sequence values disappear. For example, 3, 7, 7 become 0, 1, 2.
 				for (int i = 0; i < sortCalcItems.Count; i++) 
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
 				sortCalcItems.RemoveAt(idx); 
 				// For the group [A, B, C], moving C gives idx 2. Removing it leaves [A, B], and
 				// inserting at 1 gives [A, C, B].
-				sortCalcItems.Insert(idx - 1, calcItem); 
+				sortCalcItems.Insert(Math.Max(idx - 1, 0), calcItem); 
 				for (int i = 0; i < sortCalcItems.Count; i++) 
 				{ 
 					@CalculationItem item1 = sortCalcItems[i]; 

@@ -114,7 +114,7 @@ namespace RenveFen.Logic
                 var indexCurrentCalculationItem = listForSort.IndexOf(item);
 
                 listForSort.RemoveAt(indexCurrentCalculationItem);
-                listForSort.Insert(indexCurrentCalculationItem + 1, item);
+                listForSort.Insert(Math.Min(indexCurrentCalculationItem + 1, listForSort.Count), item);
 
                 // Every item in the group is renumbered from zero, so gaps or duplicates in the
                 // old sequences are removed.

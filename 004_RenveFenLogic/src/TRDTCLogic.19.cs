@@ -72,7 +72,7 @@ namespace RenveFen.Logic
 					reorderedCalItemsForGroup.RemoveAt(index);
 					// After RemoveAt, inserting at index + 1 swaps the item with the one that
 					// followed it.
-					reorderedCalItemsForGroup.Insert(index + 1, currentCI);
+					reorderedCalItemsForGroup.Insert(System.Math.Min(index + 1, reorderedCalItemsForGroup.Count), currentCI);
 
 					for (int i = 0; i < reorderedCalItemsForGroup.Count; i++)
 						InitHelper.ProxyWithCopyBack(reorderedCalItemsForGroup[i],(CalculationItem ci) => 
@@ -123,7 +123,7 @@ namespace RenveFen.Logic
 					reorderedCalItemsForGroup.RemoveAt(index);
 					// After RemoveAt, inserting at index - 1 swaps the item with the one before
 					// it.
-					reorderedCalItemsForGroup.Insert(index - 1, currentCI);
+					reorderedCalItemsForGroup.Insert(System.Math.Max(index - 1, 0), currentCI);
 
 					for (int i = 0; i < reorderedCalItemsForGroup.Count; i++)
 						InitHelper.ProxyWithCopyBack(reorderedCalItemsForGroup[i],(ci) => { ci.Sequence = i + 1; return ci; });

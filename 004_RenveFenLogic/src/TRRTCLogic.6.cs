@@ -48,7 +48,7 @@ namespace RenveFen.Logic
                     // place later in sequence order.
                     int index = calculationItemList.IndexOf(selected);
                     calculationItemList.RemoveAt(index);
-                    calculationItemList.Insert(index + 1, selected);
+                    calculationItemList.Insert(Math.Min(index + 1, calculationItemList.Count), selected);
                     // The whole group is renumbered from 1 in its new order, not just the two
                     // swapped items. For example, sequences 10, 20, 30 with the middle item moved
                     // down become 1 for the first, 2 for the old third and 3 for the moved item.
@@ -100,7 +100,7 @@ namespace RenveFen.Logic
                     // Moving up puts the item one place earlier in the group's Sequence order.
                     int index = calculationItemList.IndexOf(selected);
                     calculationItemList.RemoveAt(index);
-                    calculationItemList.Insert(index - 1, selected);
+                    calculationItemList.Insert(Math.Max(index - 1, 0), selected);
                     // Every item in the group is marked Changed, so all of their sequences are
                     // written in one save.
                     for (int i = 0; i < calculationItemList.Count; ++i)

@@ -89,7 +89,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     // moved line is reinserted one slot later, based on its old position.
                     int index = itemsList.IndexOf(currentItem);
                     itemsList.RemoveAt(index);
-                    itemsList.Insert(index + 1, currentItem);
+                    itemsList.Insert(Math.Min(index + 1, itemsList.Count), currentItem);
 
                     for (int i = 0; i < itemsList.Count; i++)
                     {
@@ -138,7 +138,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     // Same reordering as MoveItemDown, but the line goes one slot earlier.
                     int index = itemsList.IndexOf(currentItem);
                     itemsList.RemoveAt(index);
-                    itemsList.Insert(index - 1, currentItem);
+                    itemsList.Insert(Math.Max(index - 1, 0), currentItem);
 
                     for (int i = 0; i < itemsList.Count; i++)
                     {
