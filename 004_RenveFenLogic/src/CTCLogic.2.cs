@@ -458,11 +458,10 @@ namespace RenveFen.Logic
                         }
 
                         // The FinalOfficial baseline is always written. A Final baseline is also
-                        // written when the approving company reports official values in USD.
+                        // written when that CTC's company reports official values in USD.
                         await CorporateTaxComputationLogic.CreateBaseline(db, lockInfo, ctc2.FilingCompanyWorkingSchedule, VersionValuesType.FinalOfficial, calcHeaderID);
-                        // This reads the flag of the company being approved, not of ctc2, so every
-                        // CTC in the week follows that one company's USD setting.
-                        if (company.IsOfficialValueInUSD)
+                        // This reads the flag of ctc2's own filing company.
+                        if (ctc2.FilingCompanyWorkingSchedule.Company.IsOfficialValueInUSD)
                         {
                             await CorporateTaxComputationLogic.CreateBaseline(db, lockInfo, ctc2.FilingCompanyWorkingSchedule, VersionValuesType.Final, calcHeaderID);
                         }
@@ -483,17 +482,18 @@ namespace RenveFen.Logic
                         //Create Tax packs
                         if (ctc2.FilingCompanyWorkingSchedule.Company.JurisdictionID == rules.JurisdictionDatabase)
                         {
-                            var taxPack = await db.TaxPacks.AsQueryable().Where(pack => pack.CompanyID == ctc.WorkingSchedule[0].CompanyID
-                                            && pack.YearOfAssessment == ctc.WorkingSchedule[0].YearOfAssessment
+                            var ctc2Ws = ctc2.FilingCompanyWorkingSchedule;
+                            var taxPack = await db.TaxPacks.AsQueryable().Where(pack => pack.CompanyID == ctc2Ws.CompanyID
+                                            && pack.YearOfAssessment == ctc2Ws.YearOfAssessment
                                                     && pack.TaxType == TaxType.CorporateTax).FirstOrDefaultAsync();
 
                             if (taxPack == null)
                                 taxPack = new TaxPack();
 
-                            taxPack.CalculationHeaderID = calcHeaderID;
+                            taxPack.CalculationHeaderID = ctc2.CalculationHeaderID;
                             taxPack.TaxType = TaxType.CorporateTax;
-                            taxPack.YearOfAssessment = ctc.WorkingSchedule[0].YearOfAssessment;
-                            taxPack.CompanyID = ctc.WorkingSchedule[0].CompanyID;
+                            taxPack.YearOfAssessment = ctc2Ws.YearOfAssessment;
+                            taxPack.CompanyID = ctc2Ws.CompanyID;
 
                             // A key of 0 means the pack was newly constructed above and not
                             // loaded, so it is created. An existing pack only gets a FinalOfficial
@@ -790,10 +790,10 @@ namespace RenveFen.Logic
                 .Where(a => a.CalculationStatus == CalcStep.Approved)
                 .ToListAsync();
 
-            // Assumes at least one approved Final CTC matched. With none, re.FirstOrDefault() is
-            // null and this throws.
+            // With no approved Final CTC matched, the header ID is the default and no rate is found.
+            var firstApprovedHeaderID = re.Select(r => r.CalculationHeaderID).FirstOrDefault();
             var highestRate = await db.CalculatedCorporateTaxRates.AsQueryable()
-                .Where(a => a.CalculationHeaderID == re.FirstOrDefault().CalculationHeaderID).OrderByDescending(r => r.LocalRate)
+                .Where(a => a.CalculationHeaderID == firstApprovedHeaderID).OrderByDescending(r => r.LocalRate)
                 .FirstOrDefaultAsync();
 
             var goldMiningCics = await db.CompanyIncomeCategories.AsQueryable().AsNoTracking()
