@@ -112,9 +112,9 @@ namespace RenveFen.Logic
                         }
 
                         // Because the group has been changed, we also need to update the provisctcitem
-                        foreach (ProvCTCItem item in DatabaseSelector.SelectProvCTCItemsByCalculationGroup(db, cell.GroupID))
+                        foreach (ProvCTCItem item in DatabaseSelector.SelectProvCTCItemsByCalculationGroup(db, (int)cell.GroupCalculationID))
                         {
-                            if (item.CalculationGroupID == (int)cell.GroupCalculationID)
+                            if (item.CalculationGroupID == cell.GroupID)
                             {
                                 InitHelper.ProxyWithCopyBack(item, InitHelper.CreateProvCTCItemProxy, ProvCTCItemLogic.LogProvCTCItem);
                             }
@@ -203,11 +203,9 @@ namespace RenveFen.Logic
 
                         if (!formulaExists)
                         {
-                            // Each recalculation replaces rowsForUpdate rather than adding to it.
-                            // The ids flagged above are lost once any row without an active
-                            // formula is recalculated, and the returned list is the result of the
-                            // last recalculation.
-                            rowsForUpdate = await ExecuteSPLogic.ReCalculateTaxTypeList(db, calc.TaxPeriodId, CTC.CalculationTypeID, item.AcceptedTaxTypeCommitteesID.ToList(), true);
+                            // Each recalculation adds its result to rowsForUpdate, keeping the ids
+                            // flagged above and the results of earlier recalculations.
+                            rowsForUpdate.AddRange(await ExecuteSPLogic.ReCalculateTaxTypeList(db, calc.TaxPeriodId, CTC.CalculationTypeID, item.AcceptedTaxTypeCommitteesID.ToList(), true));
                         }
                     }
 
