@@ -64,6 +64,7 @@ namespace RenveFen.Logic
         {
             _Log.TraceEnter(Tuple.Create("traceLevel", "1"));
             var result = false;
+            Exception errorToThrow = null;
 
             await GetLockOrFail(db, lockInfo);
 
@@ -87,11 +88,17 @@ namespace RenveFen.Logic
                 await CalculationLogic.CalculateJournal(db, ctcItem.CalcHeader.TaxPeriodId, lockInfo);
                 result = true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-				// Unlike the rebate update, a failure here leaves a once-off lock in place.
-				throw;
+				// As with the rebate update, a once-off lock is released before the error is rethrown.
+				errorToThrow = ex;
             }
+
+            if (lockInfo.OnceOff == true)
+                await LockLogic.RemoveScreenLock(db, lockInfo);
+
+            if (errorToThrow != null)
+                throw errorToThrow;
 
             _Log.TraceLeave(nameof(result), result, Tuple.Create("traceLevel", "1"));
             return result;
@@ -101,25 +108,39 @@ namespace RenveFen.Logic
         {
             var calculationItemIDs = new List<string>();
             await GetLockOrFail(db, lockInfo);
+            Exception errorToThrow = null;
 
-            foreach (var item in cellValues)
+            try
             {
-                // Single throws if the ID is absent, leaving earlier edits unsaved.
-                var ctcitem = db.CTCItem.Where(x => x.CTCItemID == item.CTCItemID).Single();
-                updatevalue(item, ctcitem);
-                // One ID is added per pasted cell, so duplicates appear when several cells hit the
-                // same calculation item.
-                calculationItemIDs.Add(ctcitem.CalculationItemID);
+                foreach (var item in cellValues)
+                {
+                    // Single throws if the ID is absent, leaving earlier edits unsaved.
+                    var ctcitem = db.CTCItem.Where(x => x.CTCItemID == item.CTCItemID).Single();
+                    updatevalue(item, ctcitem);
+                    // One ID is added per pasted cell, so duplicates appear when several cells hit the
+                    // same calculation item.
+                    calculationItemIDs.Add(ctcitem.CalculationItemID);
+                }
+
+                await db.SaveChangesAsync();
+
+                // The header of the first pasted cell is used for the whole batch, so all cells are
+                // expected to share one CalcHeaderID; an empty list yields the default ID.
+                var calcHeader = await SelectCalcHeader(db, cellValues.Select(x => x.CalcHeaderID).FirstOrDefault());
+
+                await CalculationLogic.CalculateCTC(db, cellValues.Select(x => x.CalcHeaderID).FirstOrDefault(), lockInfo);
+                await CalculationLogic.CalculateJournal(db, calcHeader.TaxPeriodId, lockInfo);
+            }
+            catch (Exception ex)
+            {
+                errorToThrow = ex;
             }
 
-            await db.SaveChangesAsync();
+            if (lockInfo.OnceOff == true)
+                await LockLogic.RemoveScreenLock(db, lockInfo);
 
-            // The header of the first pasted cell is used for the whole batch, so all cells are
-            // expected to share one CalcHeaderID; an empty list yields the default ID.
-            var calcHeader = await SelectCalcHeader(db, cellValues.Select(x => x.CalcHeaderID).FirstOrDefault());
-
-            await CalculationLogic.CalculateCTC(db, cellValues.Select(x => x.CalcHeaderID).FirstOrDefault(), lockInfo);
-            await CalculationLogic.CalculateJournal(db, calcHeader.TaxPeriodId, lockInfo);
+            if (errorToThrow != null)
+                throw errorToThrow;
             
             return calculationItemIDs;
         }
