@@ -190,8 +190,8 @@ namespace RenveFen.Logic
         /// detach helpers do (DTCLogic.39.cs, RTCLogic.11.cs): when the previous calculation's
         /// matching item was user-created, every item of its group gets a new calculation item,
         /// and this calculation's CTC items and fixed rebates, the period's CTC comments, document
-        /// links and review comments, and the provisional CTC line modes and items of the given
-        /// item (the rows CTCLogic.25.cs's copy carries over) are moved to it. Returns the new id
+        /// links and review comments, and the provisional CTC line modes and items of each item
+        /// of the group (the rows CTCLogic.25.cs's copy carries over) are moved to it. Returns the new id
         /// of the given item, or the given id when nothing is copied. The caller holds the lock.
         /// </summary>
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db, int calcHeaderID, long calculationItemID, LockInfo lockInfo)
@@ -210,8 +210,6 @@ namespace RenveFen.Logic
             {
                 var ctcItems = DatabaseSelector.SelectCTCItems(db, calcHeaderID);
                 var fixedRebates = DatabaseSelector.SelectFixedRebatesByCalculation(db, calcHeaderID);
-                var provLineModes = DatabaseSelector.SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
-                var provItems = DatabaseSelector.SelectProvCTCItemsByCalculationItem(db, calculationItemID);
 
                 result = CalculationLogic.DetachGroupItems(db, EnumerableFilter.FilterByGroup(calculationItems, calculationItem.CalculationGroupID),
                     calculationItemID, calcHeader.TaxPeriodId, "CTC", lockInfo, (oldID, newID) =>
@@ -230,14 +228,14 @@ namespace RenveFen.Logic
                                 x => x.CalculationItemID = newID);
                         }
 
-                        foreach (var lineMode in provLineModes.Where(l => l.CalculationItemID == oldID))
+                        foreach (var lineMode in DatabaseSelector.SelectProvCTCLineModesByCalculationItem(db, oldID))
                         {
                             lineMode.ProxyWithCopyBack(
                                 x => DatabaseSelector.TrackProvCTCLineMode(db, x.ProvCTCLineModeID),
                                 x => x.CalculationItemID = newID);
                         }
 
-                        foreach (var provItem in provItems.Where(p => p.CalculationItemID == oldID))
+                        foreach (var provItem in DatabaseSelector.SelectProvCTCItemsByCalculationItem(db, oldID))
                         {
                             provItem.ProxyWithCopyBack(
                                 x => DatabaseSelector.TrackProvCTCItem(db, x.ProvCTCItemID),

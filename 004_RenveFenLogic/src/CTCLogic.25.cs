@@ -75,9 +75,8 @@ namespace RenveFen.Logic
                         calcType.CalculationTypeID);
                 List<FixedRebate> fixedRebateList = DatabaseSelector
                     .SelectFixedRebatesByCalculation(db, calcHeaderID);
-                // Provisional line modes and items are loaded only for the detached item, so only
-                // its provisional rows are repointed; rows of the other group members keep their
-                // old item id.
+                // Provisional line modes and items are loaded here for the detached item; the rows
+                // of each group member are loaded again in the loop below and repointed there.
                 List<ProvCTCLineMode> provCTCLineModeList = DatabaseSelector
                     .SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
                 List<ProvCTCItem> provCTCItemList = DatabaseSelector
@@ -103,9 +102,8 @@ namespace RenveFen.Logic
                             item.SetDateModified(DateTime.Now);
                         }));
 
-                    // The new item's id is read right after Create and again in the child copies
-                    // below; those children are keyed on whatever id the entity holds at that
-                    // point, before SaveChangesAsync runs.
+                    // The new item is saved right after it is filled in, so its id and the child
+                    // copies below are keyed on the id assigned by the database.
                     CalculationItem newItem = db.CalculationItem.Create();
                     LogLogic.LogChange(
                         db.TransactionID,
@@ -135,6 +133,7 @@ namespace RenveFen.Logic
                         item.SetDisplayPriorYearToDate(ci.DisplayPriorYearToDate);
                         item.SetIsPriorYearYTDLocked(ci.IsPriorYearYTDLocked);
                         }));
+                    await db.SaveChangesAsync();
 
                     // Remember the new calculation item id.
                     //
@@ -278,7 +277,8 @@ namespace RenveFen.Logic
                     }
                     // These rows are moved rather than copied: the tracked entity is edited in
                     // place and saved with the changes below.
-                    foreach (var provCTCLinMode in provCTCLineModeList)
+                    foreach (var provCTCLinMode in DatabaseSelector
+                        .SelectProvCTCLineModesByCalculationItem(db, ci.CalculationItemID))
                     {
                         if (provCTCLinMode.CalculationItemID == ci.CalculationItemID)
                         {
@@ -287,7 +287,8 @@ namespace RenveFen.Logic
                             provCTCLinMode.DateModified = DateTime.Now;
                         }
                     }
-                    foreach (var provCTCItm in provCTCItemList)
+                    foreach (var provCTCItm in DatabaseSelector
+                        .SelectProvCTCItemsByCalculationItem(db, ci.CalculationItemID))
                     {
                         if (provCTCItm.CalculationItemID == ci.CalculationItemID)
                         {
