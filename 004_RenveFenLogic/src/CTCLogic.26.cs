@@ -19,6 +19,7 @@ namespace RenveFen.Logic
             // The lock is taken before the try block, so if this call throws, the finally block
             // never runs and no once-off lock is released.
             await AccessLogic.GetLockOrFail(db, lockInfo);
+            CalculationItem newItem = null;
             try
             {
                 long newCalcItemID = calculationItemID;
@@ -62,20 +63,20 @@ namespace RenveFen.Logic
                 {
                     // Clearing the link goes through LogChange so the unlink is logged like every
                     // other edit.
-                    CalculationItem oldTempleteItem = DatabaseSelector.TrackCalculationItem(db, calculationItemID);
+                    CalculationItem oldTempleteItem = DatabaseSelector.TrackCalculationItem(db, existingCalcItemFromTempleteForCTC.CalculationItemID);
                     // Log change of calc item
-                    LogLogic.LogChange(db.TransactionID, calculationItemID, lockInfo.UserID, oldTempleteItem, (x) =>
+                    LogLogic.LogChange(db.TransactionID, existingCalcItemFromTempleteForCTC.CalculationItemID, lockInfo.UserID, oldTempleteItem, (x) =>
                     {
                         x.LinkedCalculationItemID = null;
                     });
                 }
 
                 // Create a new calculation item for CTC from the template item
-                var newItem = db.CalculationItem.Create();
+                newItem = db.CalculationItem.Create();
                 newItem.CalculationGroupID = existingCalcItemFromTempleteForCTC.CalculationGroupID;
                 newItem.DisplayText = existingCalcItemFromTempleteForCTC.DisplayText;
                 // The new line takes over the template line's link to the original item.
-                newItem.LinkedCalculationItemID = existingCalcItemFromTempleteForCTC.LinkedCalculationItemID;
+                newItem.LinkedCalculationItemID = calculationItemID;
                 newItem.Sequence = existingCalcItemFromTempleteForCTC.Sequence;
                 newItem.ForTemplate = true;
                 newItem.CreatedByUserID = lockInfo.UserID;
@@ -90,7 +91,7 @@ namespace RenveFen.Logic
 
                 // The lambdas below capture this value, so it must be set before any of them run.
                 newCalcItemID = newItem.CalculationItemID;
-                foreach (CTCItem currCTCItem in ctcItems.Where(x => x.CalculationHeaderID == calcHeaderID))
+                foreach (CTCItem currCTCItem in ctcItems.Where(x => x.CalculationItemID == calculationItemID))
                 {
                     var newCtcItem = DatabaseSelector.TrackCTCItem(db, currCTCItem.CTCItemID);
 
@@ -149,10 +150,15 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
                 return newCalcItemID;
             }
-            catch
+            catch (Exception ex)
             {
-                // Any failure returns -1, but the new line saved earlier stays in the database.
-                Console.WriteLine("oops");
+                // Any failure returns -1; a new line saved earlier is removed again.
+                Console.WriteLine(ex);
+                if (newItem != null)
+                {
+                    db.CalculationItem.Remove(newItem);
+                    await db.SaveChangesAsync();
+                }
                 return -1;
             }
             finally
