@@ -146,9 +146,8 @@ namespace RenveFen.Logic
                     LogLogic.LogChange(db.TransactionID, pr.CalculationItemID, lockInfo.UserID, pr,
                         x =>
                         {
-                            // Despite the method name, the listed lines have ForTemplate cleared,
-                            // not set.
-                            x.ForTemplate = false;
+                            // The listed lines have ForTemplate set.
+                            x.ForTemplate = true;
                             x.ModifiedByUserID = lockInfo.UserID;
                             x.DateModified = DateTime.Now;
                         });
