@@ -312,6 +312,7 @@ namespace RenveFen.Logic
 
 			// Everything needed from here on has already been loaded into lists. Each row that
 			// gets updated is attached again with MakeTracking.
+			db.Save();
 			db.GetChangeTracker().Clear();
 
 			// Copying from the prior year needs thisRTC. A new tax year only zeroes the values, so
@@ -409,9 +410,9 @@ namespace RenveFen.Logic
 						continue;
 					}
 
-					// The item is matched by DisplayText across all next-year DTC items, not only
-					// those in nextDTCCalcGroup.
-					var nextDTCCalcItem = nextDTCCalcItems.FirstOrDefault(ci => ci.DisplayText == thisDTCGroupCalcItem.DisplayText);
+					// The item is matched by DisplayText among the next-year DTC items in
+					// nextDTCCalcGroup.
+					var nextDTCCalcItem = nextDTCCalcItems.FirstOrDefault(ci => ci.CalculationGroupID == nextDTCCalcGroup.CalculationGroupID && ci.DisplayText == thisDTCGroupCalcItem.DisplayText);
 					if (nextDTCCalcItem == null)
 					{
 						continue;
@@ -446,8 +447,8 @@ namespace RenveFen.Logic
 								x.OpeningCA = thisDTCItem.OpeningCA;
 								x.OpeningTB = thisDTCItem.OpeningTB;
 
-								x.FCOpeningCA = thisDTCItem.OpeningCA;
-								x.FCOpeningTB = thisDTCItem.OpeningTB;
+								x.FCOpeningCA = thisDTCItem.FCOpeningCA;
+								x.FCOpeningTB = thisDTCItem.FCOpeningTB;
 
 								x.OpeningRate = thisDTCItem.OpeningRate;
 							}
@@ -460,8 +461,8 @@ namespace RenveFen.Logic
 							x.ClosingCA = thisDTCItem.ClosingCA;
 							x.ClosingTB = thisDTCItem.ClosingTB;
 
-							x.FCClosingCA = thisDTCItem.ClosingCA;
-							x.FCClosingTB = thisDTCItem.ClosingTB;
+							x.FCClosingCA = thisDTCItem.FCClosingCA;
+							x.FCClosingTB = thisDTCItem.FCClosingTB;
 
 							x.ClosingRate = thisDTCItem.ClosingRate;
 							x.OriginalClosingCA = x.ClosingCA;
@@ -525,8 +526,8 @@ namespace RenveFen.Logic
 				}
 			}
 
-			// The context is disposed here. Any changes still pending and not saved by this method
-			// are not persisted by it.
+			// Pending changes are saved before the context is disposed here.
+			db.Save();
 			db.Dispose();
 		}
 	}
