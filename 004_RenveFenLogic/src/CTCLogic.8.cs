@@ -526,7 +526,7 @@ namespace RenveFen.Logic
                                 }
 
                                 // if it rolls forward as a positive, then just ignore entirely
-                                if (thisCTCItem.CalculationValue >= 0)
+                                if (!swapSign && thisCTCItem.CalculationValue >= 0)
                                     thisCTCItem = new CTCItem();
                             }
                             else if (!newTaxYear)
@@ -791,6 +791,7 @@ namespace RenveFen.Logic
 
                                 // we will pull in the capped loss as our calculation value
                                 if (noSourceItemsExist
+                                    && nextCalcGroup.GroupCode == "CTC_I"
                                     && companyIncomeCategoryID == normalIncomeCategory.CompanyIncomeCategoryID)
                                 {
                                     calcValue = cappedLoss;
@@ -955,7 +956,7 @@ namespace RenveFen.Logic
                                         next_CTC_I_LossBroughtForwardRowItem.CalculationItemID)
                                     {
                                         thisCTCItem = EnumerableFilter.FilterGroupLevelIncomeCategoryItem(
-                                            thisCTCItems, nextCalcGroup.CalculationGroupID, null);
+                                            thisCTCItems, thisCalcGroup.CalculationGroupID, null);
                                     }
 
                                     nextItem = nextCTCItems.FirstOrDefault(x =>
@@ -1457,6 +1458,7 @@ namespace RenveFen.Logic
                                 }
 
                                 // start the history over
+                                if (existing != null)
                                 foreach (var dtcHistoryToRemove in DatabaseSelector
                                              .TrackDTCHistoryByDTCItem(db, existing.DTCItemID))
                                 {
@@ -2790,6 +2792,8 @@ namespace RenveFen.Logic
                                         report.MPath = mr.MPath;
                                     });
 
+                                await db.SaveChangesAsync();
+
                                 foreach (var mrc in DatabaseSelector
                                              .SelectMergedReportClassifiersByMergedReport(db, mr.MergedReportID))
                                 {
@@ -2809,7 +2813,7 @@ namespace RenveFen.Logic
                             }
                         }
 
-                        // Saved once after all reports.
+                        // The classifiers are saved after all reports.
                         await db.SaveChangesAsync();
                     }
 
