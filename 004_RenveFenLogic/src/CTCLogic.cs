@@ -225,9 +225,9 @@ namespace RenveFen.Logic
                         }
                         else
                         {
-                            // The state change runs only when validation passes; its task is not
+                            // The state change runs only when validation passes; its task is
                             // awaited here.
-                            var approveTask = new CalculationsBaseLogic(db).UpdateCalculationState(
+                            await new CalculationsBaseLogic(db).UpdateCalculationState(
                                 calcHeaderID,
                                 targetCalculationState,
                                 lockInfo);
@@ -523,11 +523,12 @@ namespace RenveFen.Logic
                 long _calculationItemID = calculationItemID;
                 LockInfo _lockInfo = lockInfo;
 
-                // The query yields three ints in column order: group ID, row start, row end;
+                // The query yields three ints as rows in this order: group ID, row start, row end;
                 // indexes 0, 1 and 2 below rely on that order.
                 int[] groupIDAndRowStartAndEndID = await db.Database.SqlQuery<int>(
-                    "SELECT CalculationGroupID, RowStart, RowEnd FROM CalculationItem " +
-                    "WHERE CalculationItemID = @CalculationItemID",
+                    "SELECT v.ColumnValue FROM CalculationItem " +
+                    "CROSS APPLY (VALUES (0, CalculationGroupID), (1, RowStart), (2, RowEnd)) AS v(Position, ColumnValue) " +
+                    "WHERE CalculationItemID = @CalculationItemID ORDER BY v.Position",
                     new SqlParameter("@CalculationItemID", _calculationItemID)).ToArrayAsync();
 
                 // Picks an existing sheet range lying inside the item's row span; SingleOrDefault
@@ -619,8 +620,8 @@ namespace RenveFen.Logic
                         meta.CalculationGroupID = groupIDAndRowStartAndEndID[0];
                         meta.RowStart = rowStart;
                         // The range spans one row per detached item from the lowest row; with
-                        // rowStart 10 and 3 items, RowEnd is 13.
-                        meta.RowEnd = rowStart + ctItems.Length;
+                        // rowStart 10 and 3 items, RowEnd is 12.
+                        meta.RowEnd = rowStart + ctItems.Length - 1;
 
                         db.ExcelMeta.Add(meta);
 
@@ -702,15 +703,17 @@ namespace RenveFen.Logic
                         && _calculationItemID == 25242))).ToArrayAsync();
                 }
 
-                // Mappings are removed by the same index as items, which assumes both arrays line
-                // up one to one; a shorter mapping array throws out of range.
+                // All mappings are removed together with the first item.
                 for (int i = 0; i < ctItems.Length; i++)
                 {
                     db.CTCItem.Remove(ctItems[i]);
 
-                    if (dtcMappings != null)
+                    if (dtcMappings != null && i == 0)
                     {
-                        db.DTCMapping.Remove(dtcMappings[i]);
+                        foreach (DTCMapping dtcMapping in dtcMappings)
+                        {
+                            db.DTCMapping.Remove(dtcMapping);
+                        }
                     }
 
                     await db.SaveChangesAsync();
