@@ -88,6 +88,8 @@ namespace RenveFen.Logic
                 CTLOBItems = CTLOBItems,
                 db = db,
                 lockInfo = lockInfo,
+                CalcHeaders = new List<CalcHeader> { calcHeader },
+                obCTL = db.CTLOBHeader.FirstOrDefault(),
                 companyID = lockInfo.CompanyID,
                 taxPeriodID = taxPeriodID,
                 taxPeriod = taxPeriod,
@@ -119,9 +121,9 @@ namespace RenveFen.Logic
 
             await Task.Run(() =>
             {
-                // Items are updated in parallel while sharing the main context's change tracking;
+                // Items are updated one at a time through the main context's change tracking;
                 // each iteration writes only its own item.
-                Parallel.ForEach(mainDbCTLOBItems, mainCTLOBi =>
+                foreach (var mainCTLOBi in mainDbCTLOBItems)
                 {
                     //use display text because master and user bu could have different calculation item ids
                     string mainDescription = mainCTLOBi.CalculationItem?.DisplayText ?? mainCTLOBi.CalculationGroup.DisplayText;
@@ -146,7 +148,7 @@ namespace RenveFen.Logic
                             mainCTLOBi.Value = workCTLOBi.Value;
                         }
                     }
-                });
+                }
 
                 ctlOB.CalcStatusID = Framework.Model.Constants.CalculationTemplateStatus.Completed;
 
@@ -279,7 +281,7 @@ namespace RenveFen.Logic
                     int decimalPlaces = DatabaseSelector.GetDecimalPlaces(db);
                     var ctlOBHeaders = db.CTLOBHeader.ToList();
 
-                    Parallel.ForEach(saveChangesData.CalcGroupDescOrValueChanges, groupDescOrValueChange =>
+                    foreach (var groupDescOrValueChange in saveChangesData.CalcGroupDescOrValueChanges)
                     {
                         int calcGroupID = Convert.ToInt32(groupDescOrValueChange.Column);
 
@@ -297,10 +299,10 @@ namespace RenveFen.Logic
 
                             TrackCTLOBItem(db, ctlOBItem);
 
-                            // Saves on a shared context from parallel iterations.
+                            // Saves on the shared context after each item.
                             _ = db.SaveChanges();
                         }
-                    });
+                    }
 
                     foreach (var ctlOBHeader in ctlOBHeaders)
                     {
@@ -435,16 +437,16 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
-        /// Runs the stored procedure for each item in parallel on one shared context, then saves.
+        /// Runs the stored procedure for each item in turn on one shared context, then saves.
         /// </summary>
         public static void SaveCTLOBSpecialIncomeItems(LockInfo lockInfo, IRenveFenDbContext db, IEnumerable<CTLOBSpecialIncome> ctlOBSpecialItems, int companyID)
         {
             try
             {
-                Parallel.ForEach(ctlOBSpecialItems, x =>
+                foreach (var x in ctlOBSpecialItems)
                 {
                     CTLOBSpecialIncomeProc(db, x);
-                });
+                }
                 _ = db.SaveChanges();
             }
             catch (Exception e)
@@ -638,7 +640,9 @@ namespace RenveFen.Logic
                 }
                 newOPItem = new CalculationGroup();
                 newOPItem.Sequence = calcGroup.Sequence;
+                newOPItem.Code = cell.Code;
                 newOPItem.GroupCode = cell.GroupCode;
+                newOPItem.ParentCalculationGroupID = calcGroup.ParentCalculationGroupID;
                 newOPItem.Hidden = calcGroup.Hidden;
                 newOPItem.DisplayText = cell.CellDisplaytext;
                 newOPItem.AllowChildren = calcGroup.AllowChildren;
@@ -839,9 +843,9 @@ namespace RenveFen.Logic
                         });
                     }
 
-                    // Review comments are relinked above and then passed to
+                    // Review comments still on the old group after the relink above are passed to
                     // DeleteCalcReviewComments.
-                    DatabaseSelector.DeleteCalcReviewComments(db, calcGroup.CalcReviewComments.ToList());
+                    DatabaseSelector.DeleteCalcReviewComments(db, calcGroup.CalcReviewComments.Where(c => c.CalculationGroupID == calcGroup.CalculationGroupID).ToList());
 
                     _ = db.SaveChanges();
 
@@ -1261,11 +1265,11 @@ namespace RenveFen.Logic
                                 // the parent item untouched.
                                 if (childrenCounts[parent.CalculationGroupID] == renveFenYearsMinusCurrentCount)
                                 {
-                                    // In the selected year the parent is reset to 0 before every
-                                    // child is added, so after the child loop it holds only the
-                                    // last child's value; in other years it is reset only while it
-                                    // is still zero or null, so children accumulate there.
-                                    if (year.TaxYearID == obCTL.SelectedYearAsInt ||
+                                    // In the selected year the parent is reset to 0 before the
+                                    // first child is added, so children accumulate; in other
+                                    // years it is reset only while it is still zero or null, so
+                                    // children accumulate there too.
+                                    if ((year.TaxYearID == obCTL.SelectedYearAsInt && child == children[0]) ||
                                         (
                                         year.TaxYearID != obCTL.SelectedYearAsInt &&
                                         (parentCTLOBItem.Value == decimal.Zero || parentCTLOBItem.Value == null)
@@ -1354,9 +1358,8 @@ namespace RenveFen.Logic
 
         public decimal? ForLoopTaxJournalComputation(CTLOBComputation ctlObContext, TaxJournalItem taxJnlItm)
         {
-            // Four parallel passes over the same journal item; their results are added at the end.
+            // Four passes over the same journal item; their results are added at the end.
             decimal[] forLoopOutputs = new int[] { 0, 1, 2, 3 }
-            .AsParallel()
             .Select(i =>
             {
                 IRenveFenDbContext db = ctlObContext.db;
@@ -1372,11 +1375,10 @@ namespace RenveFen.Logic
                 JN_Group = DatabaseSelector.GetCompanyJournal(db, journalCode, ctlObContext.companyID);
 
                 // The per-year lambdas write to the shared locals newCRValue and the others, so
-                // when several years match, whichever year finishes last decides the value; years
+                // when several years match, the last year in the list decides the value; years
                 // are not summed here.
                 ctlObContext.taxYearsPlusPrevious
-                .AsParallel()
-                .ForAll(year =>
+                .ForEach(year =>
                 {
                     TaxJournalHeader journalHeader = DatabaseSelector.GetMappedOpenTaxJournalHeader(db, year.TaxYearID, (int)companyID);
                     TaxPeriod currentTaxPeriod = DatabaseSelector.GetCurrentTaxPeriodOfTaxYear(db, ctlObContext.taxPeriod);
@@ -1430,7 +1432,7 @@ namespace RenveFen.Logic
             })
             .ToArray();
 
-            // Each of the four parallel passes runs the same lookup with identical inputs, so the
+            // Each of the four passes runs the same lookup with identical inputs, so the
             // sum is four times the single value unless some pass returns zero; only the index i
             // gates which passes assign, and every assignment is guarded by i == 0.
             return forLoopOutputs[0] + forLoopOutputs[1] + forLoopOutputs[2] + forLoopOutputs[3];
@@ -1457,7 +1459,7 @@ namespace RenveFen.Logic
             string matchTypeCode = mappingType != null ?
                 mappingType.Code :
                 "";
-            Logger.Log("CTLOGIC", $"ExpressionMap: {exp.CalculationItem.DisplayText}");
+            Logger.Log("CTLOGIC", $"ExpressionMap: {exp.CalculationItem?.DisplayText}");
 
             var matchType = db.MatchType.First(i => i.Code == "BU");
             var expComps = DatabaseSelector.GetExpressionCompositions(db, expCode, matchType.MatchTypeID, DatabaseSelector.GetTaxYear(db, ctlObContext.obCTL.SelectedYearAsInt).PeriodOfAssessment).ToList();
