@@ -98,10 +98,10 @@ namespace RenveFen.Logic
                     await waitOperationChannel.SendUpdateAsync(aTask.UpdateTask("Creating year", 1));
                     List<TaxYear> years = DatabaseSelector.SelectTaxYearsByCompany(db, calcHeader.CompanyId).ToList();
 
-                    TaxYear taxYear = years.FirstOrDefault(x => x.StartDate == endDate);
+                    TaxYear taxYear = years.FirstOrDefault(x => x.StartDate == startDate);
                     if (taxYear == null)
                     {
-                        taxYear = CreateHelper.CreateTaxYear(db, calcHeader.CompanyId, endDate.Year.ToString(), startDate, endDate, lastYear.TaxRate, true, lockInfo, true);
+                        taxYear = CreateHelper.CreateTaxYear(db, calcHeader.CompanyId, endDate.Year.ToString(), startDate, endDate, forward ? taxYears.First().TaxRate : lastYear.TaxRate, true, lockInfo, true);
                         var calcGroup = groups.FirstOrDefault(x => x.GroupCode == "CTL_A");
                         CTLOBItem newCTLOBItem = new CTLOBItem()
                         {

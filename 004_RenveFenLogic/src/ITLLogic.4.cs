@@ -118,7 +118,7 @@ namespace RenveFen.Logic
 						var taxYear = DatabaseSelector.SelectTaxYearsByCompany(db, calcHeader.CompanyID).FirstOrDefault(ty => ty.EndDate.Year == endDate.Year);
 
 						if(taxYear == null)
-							taxYear = CreateHelper.CreateTaxYear(db, calcHeader.CompanyID, endDate.Year.ToString(), startDate, endDate, lastTaxYear.TaxRate, true, lockInfo, true);
+							taxYear = CreateHelper.CreateTaxYear(db, calcHeader.CompanyID, endDate.Year.ToString(), startDate, endDate, forward ? taxYears.First().TaxRate : lastTaxYear.TaxRate, true, lockInfo, true);
 
 						taxYears.Add(taxYear);
 
