@@ -302,7 +302,7 @@ namespace RenveFen.Logic
 				lockInitData,
 				calcOptions,
 				InitHelper.CopyFrom(new CurrentCalculation(), thisCalculation),
-				InitHelper.CopyFrom(new NextCalculation { StateName = currentState.StateName }, calculationNext),
+				InitHelper.CopyFrom(new NextCalculation { StateName = calculationNextState.StateName }, calculationNext),
 				InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), thisTaxPeriod),
 				InitHelper.CopyFrom(new RenveFen.Data.TaxYear(), firstTaxYear),
 				InitHelper.CopyFrom(new RenveFen.Data.Company(), thisCompany),

@@ -138,7 +138,7 @@ namespace RenveFen.Logic
 			var calcOptions = new GeneralCalcOptions { Editable = editable, Title = string.Format("{0} - [{1} - {2}]", titleName, thisCompany.CompanyName, thisTaxPeriod.Description), State = calculationState.StateName, RolledBack = nextCalcLocked, NewFCValid = isNewFCValid, AllowFC = false, AllowReviewComments = false, GLRAvailable = glrHeader.GLRHeaderID != 0, CBCAvailable = cbcAvailable, TBAvailable = trialBalance.CreatedByUserID != 0, AllowRoyalty = royaltyAvailable, RoyaltyAvailable = royaltyOk, GroupsAvailable = groups.Count > 0, GroupCBCAvailable = groupCBC.GroupID != 0, IncludeReviewStage = thisCompany.IncludeReviewStage };
 
 			var current = new CurrentCalculation().CopyFrom(calcHeader);
-			var next = new NextCalculation { StateName = calculationState.StateName }.CopyFrom(nextCalcHeader);
+			var next = new NextCalculation { StateName = nextCalculationState.StateName }.CopyFrom(nextCalcHeader);
 			var tp = new RenveFen.Data.TaxPeriod().CopyFrom(thisTaxPeriod);
 			var ty = new RenveFen.Data.TaxYear().CopyFrom(thisTaxYear);
 			var c = new RenveFen.Data.Company().CopyFrom(thisCompany);

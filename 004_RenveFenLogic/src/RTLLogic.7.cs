@@ -162,7 +162,7 @@ namespace RenveFen.Logic
 
             //  Dirty hack to copy calc state fields into state
             core.NextCalculation nr = new core.NextCalculation();
-            nr.StateName = csState.StateName;
+            nr.StateName = nextState.StateName;
             var ns = nr.CopyFrom(nextCah);
 
             core.TaxPeriod tp = new core.TaxPeriod().CopyFrom(currentTaxPeriod);
