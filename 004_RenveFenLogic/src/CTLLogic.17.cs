@@ -267,7 +267,7 @@ namespace RenveFen.Logic
             };
 
             var currentCalculation = new Data.CurrentCalculation().CopyFrom(ch);
-            var nextCalculation = new Data.NextCalculation { StateName = thisStateItem.StateName }.CopyFrom(nextCalc);
+            var nextCalculation = new Data.NextCalculation { StateName = nextStateItem.StateName }.CopyFrom(nextCalc);
             var taxPeriod = new Data.TaxPeriod().CopyFrom(thisTaxPeriod);
             var taxYearData = new Data.TaxYear().CopyFrom(thisTaxYear);
             var company = new Data.Company().CopyFrom(thisCompany);
@@ -538,7 +538,7 @@ namespace RenveFen.Logic
 
                                 // FirstOrDefault is used here, so a year without an IND_NOTE item
                                 // gives null.
-                                if (CTEither.CTLItemID == firstIndNote.CTLItemID)
+                                if (firstIndNote != null && CTEither.CTLItemID == firstIndNote.CTLItemID)
                                 {
                                     // This changes the loaded item in memory. The larger value is
                                     // then seen by every later read of it during this call,
@@ -716,7 +716,7 @@ namespace RenveFen.Logic
                                     cellValue = taxYear.Value;
                                     if (taxYear.Value == 0 && taxYear.GetValue() == 0)
                                     {
-                                        cellValue = Decimal.Parse(calcType.NumberFormat);
+                                        cellValue = 0;
                                     }
                                 }
                                 // Only items whose usage is "scalar" contribute to the per-year
@@ -928,7 +928,7 @@ namespace RenveFen.Logic
 
                                 // As in the FC layout, a year without an IND_NOTE item gives null
                                 // here.
-                                if (CTEither.CTLItemID == firstIndNote.CTLItemID)
+                                if (firstIndNote != null && CTEither.CTLItemID == firstIndNote.CTLItemID)
                                 {
                                     CTEither.Value += EnumerableFilter.FilterOpeningBalance(thisCTLItems, CBCv1Enabled);
                                 }

@@ -207,7 +207,7 @@ namespace RenveFen.Logic
                 RenveFen.Data.CurrentCalculation currentCalculation = new RenveFen.Data.CurrentCalculation().CopyFrom(calcHeader);
                 RenveFen.Data.CurrentCalculation nextCalculation = new RenveFen.Data.NextCalculation
                 {
-                    StateName = calculationState.StateName
+                    StateName = nextCalculationState.StateName
                 }.CopyFrom(nextCalcHeader);
                 RenveFen.Data.TaxPeriod taxPeriodData = new RenveFen.Data.TaxPeriod().CopyFrom(taxPeriod);
                 RenveFen.Data.TaxYear taxYearData = new RenveFen.Data.TaxYear().CopyFrom(taxYear);

@@ -168,9 +168,9 @@ namespace RenveFen.Logic
 
             var calculation = new CurrentCalculation().CopyFrom(calcHeader);
 
-            // StateName is filled from the current calculation's state, not the next one. CopyFrom
-            // then copies the next header's fields on top.
-            var nextCalculation = new NextCalculation() { StateName = currentCalcState.StateName }.CopyFrom(nextCalcHeader);
+            // StateName is filled from the next calculation's state. CopyFrom then copies the next
+            // header's fields on top.
+            var nextCalculation = new NextCalculation() { StateName = nextCalcState.StateName }.CopyFrom(nextCalcHeader);
 
             var taxPeriod = new Data.TaxPeriod().CopyFrom(thisTaxPeriod);
 
