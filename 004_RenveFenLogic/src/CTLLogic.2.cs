@@ -75,7 +75,7 @@ namespace RenveFen.Logic
                     // When no template journal is posted, the value is copied to the existing
                     // opening-balance item instead. CreatedByUserID of 0 marks a placeholder item
                     // that is not stored, so it is left alone.
-                    if (!createTemplateOB && obItem.CreatedByUserID != 0)
+                    if (!createTemplateOB && obItem != null && obItem.CreatedByUserID != 0)
                     {
                         // The reload matches on RowVersion, so the copy applies only if the row
                         // has not changed since it was read.
@@ -566,6 +566,10 @@ namespace RenveFen.Logic
                                             item.CompanyJournal = JN_Group;
                                             item.DRGLAccount = drJournal;
                                             item.CRGLAccount = crJournal;
+                                            item.DRValue = newDRValue.Round(decimalPlaces);
+                                            item.CRValue = newCRValue.Round(decimalPlaces);
+                                            item.YearToDateDRValue = newYTDDRValue.Round(decimalPlaces);
+                                            item.YearToDateCRValue = newYTDCRValue.Round(decimalPlaces);
                                         });
                                     }
                                 }
@@ -704,12 +708,12 @@ namespace RenveFen.Logic
                 // same company journal.
                 if (detachYear.EndDate < actualLastYear.StartDate)
                 {//Detaching in  a non current  year
-                    // This looks up CTLItem by the value passed as the header ID, as the code
-                    // stands.
-                    var CompanyJournalID = db.CTLItem.Where(i => i.CTLItemID == ctlHeaderID).Single().CompanyJournalID;
-                    if (db.CalculationItem.Any(i => i.CompanyJournalID == CompanyJournalID
-                                                    && CalculationLogic.ItemCreatedByUserIDChanged(i, null)
+                    // This takes the company journal of the header's first CTL item.
+                    var CompanyJournalID = db.CTLItem.Where(i => i.CTLHeaderID == ctlHeaderID).First().CompanyJournalID;
+                    if (db.CalculationItem.Where(i => i.CompanyJournalID == CompanyJournalID
                                                     && i.TaxPeriod.TaxYearID == actualLastYear.TaxYearID)
+                                          .AsEnumerable()
+                                          .Any(i => CalculationLogic.ItemCreatedByUserIDChanged(i, null))
                        )
                     {//Creation source is from a calc item in current year
                         createTemplateOB = true;
@@ -743,6 +747,7 @@ namespace RenveFen.Logic
             );
 
             var ctlItems = db.CTLItem.Include(i => i.CTLHeader.CTLOBItem).Include(i => i.CTLHeader).Where(i => i.CTLHeaderID == ctlHeaderID).ToList();
+            var oldValues = ctlItems.ToDictionary(i => i.CTLItemID, i => i.Value);
 
             foreach (var ctlItem in ctlItems)
             {
@@ -781,9 +786,9 @@ namespace RenveFen.Logic
                 foreach (var ctlItem in ctlItems)
                 {
                     // The reversal is the negated line value. A line at 200 subtracts 200 from DR,
-                    // CR, YTD DR and YTD CR of its journal. It reads the value after the zeroing
-                    // loop above, so a MANBS line here gives 0.
-                    decimal journalValue = 0m - ctlItem.Value;
+                    // CR, YTD DR and YTD CR of its journal. It uses the value the line held
+                    // before the zeroing loop above.
+                    decimal journalValue = 0m - oldValues[ctlItem.CTLItemID];
 
                     switch ((CTLConfigurationValueType)ctlItem.ConfigType)
                     {
@@ -1138,6 +1143,10 @@ namespace RenveFen.Logic
                                         item.CompanyJournalID = JN_Group.CompanyJournalID;
                                         item.DRGLAccount = ctlItem.DRGLAccount;
                                         item.CRGLAccount = ctlItem.CRGLAccount;
+                                        item.DRValue = newDRValue.Round(decimalPlaces);
+                                        item.CRValue = newCRValue.Round(decimalPlaces);
+                                        item.YearToDateDRValue = newYTDDRValue.Round(decimalPlaces);
+                                        item.YearToDateCRValue = newYTDCRValue.Round(decimalPlaces);
                                     });
                                 }
                             }
@@ -1221,8 +1230,7 @@ namespace RenveFen.Logic
 
 
                 // All items of the header are re-read and passed through, not only the pasted
-                // ones. An item without a cell gets its first matching value, which is 0 when
-                // there is none.
+                // ones. An item without a cell is passed its current value.
                 var changedCtlItemsForHeader = db.CTLItem.Include(i => i.CTLHeader)
                                             .Include(i => i.CTLHeader.CalculationItem)
                                             .Include(i => i.CompanyJournal)
@@ -1235,7 +1243,7 @@ namespace RenveFen.Logic
                     var itemCalcItem = ctlItem.CTLHeader.CalculationItem;
                     var itemCalcGroup = itemCalcItem.CalculationGroup;
                     var obCTL = db.CTLOBHeader.Include(i => i.CTLOBItem).Single(i => i.CalculationItemID == itemCalcItem.CalculationItemID);
-                    var value = cellValues.Where(w => w.Guid == ctlItem.CTLItemID).Select(s => s.Value).FirstOrDefault();
+                    var value = cellValues.Where(w => w.Guid == ctlItem.CTLItemID).Select(s => s.Value).DefaultIfEmpty(ctlItem.Value).FirstOrDefault();
                     var metaSkip = cellValues.Where(w => w.Guid == ctlItem.CTLItemID).Select(s => s.MetaSkip).FirstOrDefault();
                     var obItem = obCTL.CTLOBItem.SingleOrDefault(i => i.CTLItemID == ctlItem.CTLItemID);
 
@@ -1339,9 +1347,13 @@ namespace RenveFen.Logic
                 // System divisions always get a new period. Otherwise an existing later year is
                 // reused with the company's existing period in it, and First throws if that
                 // company has none.
-                if (targetDiv.IsSystem || allocatedTaxYear == targetTaxYear)
+                if (allocatedTaxYear == targetTaxYear)
                 {
                     allocatedTaxYear = tmpTaxYear;
+                    allocatedTaxPeriod = db.TaxPeriod.Create();
+                }
+                else if (targetDiv.IsSystem)
+                {
                     allocatedTaxPeriod = db.TaxPeriod.Create();
                 }
                 else
@@ -1362,9 +1374,9 @@ namespace RenveFen.Logic
                 // The minimum date of the calculation item bounds the search for an earlier year.
                 var firstDate = db.GetMinDateForCalculationItem(taxPeriodID);
 
-                // Of the years ending before that date, the one with the earliest end date is
+                // Of the years ending before that date, the one with the latest end date is
                 // chosen. FirstAsync throws when no such year exists.
-                allocatedTaxYear = await db.TaxYear.Include(i => i.TaxPeriod.Select(p => p.TaxDivisionState)).Where(i => i.EndDate < firstDate).OrderBy(i => i.EndDate).FirstAsync();
+                allocatedTaxYear = await db.TaxYear.Include(i => i.TaxPeriod.Select(p => p.TaxDivisionState)).Where(i => i.EndDate < firstDate).OrderByDescending(i => i.EndDate).FirstAsync();
                 // If that year is the target's own year, there is nothing earlier to add.
                 if(allocatedTaxYear == targetTaxYear)
                 {
