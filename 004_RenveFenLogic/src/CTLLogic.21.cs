@@ -55,9 +55,12 @@ namespace RenveFen.Logic
 								calcGroup.ProxyWithCopyBack(x => db.CalculationGroup.Attach(x), x => db.CalculationGroup.Attach(x));
 
 								var newCalcGroup = db.CalculationGroup.Create();
+								db.CalculationGroup.Add(newCalcGroup);
 								LogLogic.LogChange(db.TransactionID, (long)newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, data => data.CopyValuesFrom(calcGroup));
-								// The ID is read here, before SaveChangesAsync, and is passed on
-								// to RenameCommentItemGroup and to the reload below.
+								// Saved at once, so the ID read here (CopyValuesFrom set the source's)
+								// is the copy's own: the rows moved below, RenameCommentItemGroup and
+								// the reload use it.
+								await db.SaveChangesAsync();
 								int newCalcGroupId = newCalcGroup.CalculationGroupID;
 
 								foreach (var calcItem in FetchHelper.SelectCalculationItemsCTLByCTLHeader(db, ctlHeader.CTLHeaderID))

@@ -94,6 +94,7 @@ namespace RenveFen.Logic
 
                     // Create the new calculation group as a clone of the renamed one
                     var newCalcGroup = db.CalculationGroup.Create();
+                    db.CalculationGroup.Add(newCalcGroup);
                     // The clone keeps the same GroupCode and header, so later key lookups by code
                     // find it. The original row stays as it was for earlier periods.
                     LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, x =>
@@ -103,6 +104,8 @@ namespace RenveFen.Logic
                         x.DisplayText = calcGroup2.DisplayText;
                         x.CreatedByUserID = lockInfo.UserID;
                     });
+                    // Saved at once, so the clone's ID read below is its stored one.
+                    db.SaveChanges();
 
                     // Move all the calc items to the new cloned heading
                     var newCalcHeadingID = newCalcGroup.CalculationGroupID;
