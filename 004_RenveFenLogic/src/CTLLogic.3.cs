@@ -32,7 +32,9 @@ namespace RenveFen.Logic {
 
                 // Only items whose TaxYear equals the last CTL year are removed; items of every
                 // other year stay.
-                var itemYears = (await db.OBCTLAPI.GetObCTLForTaxPeriodAsync(taxPeriodID)).OBCTLItems.Where(f => f.TaxYear == lastYear).ToList();
+                var obCTL = await db.OBCTLAPI.GetObCTLForTaxPeriodAsync(taxPeriodID);
+                if (obCTL == null) return;
+                var itemYears = obCTL.OBCTLItems.Where(f => f.TaxYear == lastYear).ToList();
                 if (itemYears.Any()) {
                     foreach (var delItem in itemYears) {
                         db.OBCTLItemAPI.Delete(delItem);
@@ -119,6 +121,7 @@ namespace RenveFen.Logic {
                 // one passed in.
                 excelMeta = await db.ExcelMetaAPI.AddAsync(excelMeta);
                 var obCTL = await db.OBCTLAPI.GetObCTLForTaxPeriodAsync(taxPeriodID);
+                if (obCTL == null) return;
                 var cellItem = new CTLOBItem(obCTL, itemType, excelMeta);
                 db.OBCTLItemAPI.Add(cellItem);
                 await db.SaveChangesAsync();
