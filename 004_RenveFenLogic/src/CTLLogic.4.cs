@@ -142,13 +142,13 @@ namespace RenveFen.Logic
                     wroteCurrencies = true;
                 }
 
-                // A CTL_H group builds its own cell list after its item cells are added, so only
+                /* Prepare new CellList */
+                cellList = new CellList();
+
+                // A CTL_H group adds its text cell after its item cells are added, so only
                 // other groups start their text cell here.
                 if (calcGroup.GroupCode != "CTL_H")
                 {
-                    /* Prepare new CellList */
-                    cellList = new CellList();
-
                     /* Add Item Text for this line */
                     cellList.AddCell(cl.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.ItemText, null, null, CellType.Alpha, calcGroup.CalculationGroupID, !editable | nextCalcLocked | captureOnly);
                 }
@@ -165,6 +165,7 @@ namespace RenveFen.Logic
                 }
                 else
                 {
+                    if (calcGroup.GroupCode == "CTL_H") rowNum = currentRow++;
                     // CTL_C without items still counts as having items for the row flag but writes
                     // no total or year values.
                     if (calcGroup.GroupCode == "CTL_C")
@@ -316,8 +317,7 @@ namespace RenveFen.Logic
 
                         StyleName sStyle = captureOnly ? StyleName.Validated : StyleName.TableColumnEvenRow;
                         // Item cells are appended to cellList after the group row has been added
-                        // with it; for CTL_H they end up in a list that is replaced before the
-                        // heading row is built.
+                        // with it; for CTL_H they go into the list the heading row is built from.
                         cellList.AddCell(cl.ColumnIndex(colName), "", sStyle, null, null, CellType.Alpha, null, false, data: ld);
 
                         #endregion
@@ -330,9 +330,6 @@ namespace RenveFen.Logic
 
                 if (calcGroup.GroupCode == "CTL_H")
                 {
-                    /* Prepare new CellList */
-                    cellList = new CellList();
-
                     /* Add Item Text for this line */
                     cellList.AddCell(cl.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.ItemText, null, null, CellType.Alpha, calcGroup.CalculationGroupID, !editable | nextCalcLocked | captureOnly);
 
@@ -360,8 +357,7 @@ namespace RenveFen.Logic
                     // add/delete allowed.
                     AddDelete ad = new AddDelete() { Add = (editable & !nextCalcLocked) & addDeleteAllowed };
                     LocalData ld = new LocalData(cg, v, ad);
-                    // Uses the reserved rowNum; if the group had no items this stays 0, the same
-                    // number as the opening heading row.
+                    // Uses the reserved rowNum, taken whether or not the group has items.
                     rl.AddRow(rowNum, null, true, null, true, calcGroup.CalculationGroupID, calcGroup.GroupCode, null, null, null, cellList, null, ld);
 
                     #endregion
