@@ -41,7 +41,7 @@ namespace RenveFen.Logic
 
             // Single throws unless exactly one currency has this code.
             Currency fc = (from x in localGrid.parentDbContext.Set<Currency>() where x.CurrencyCodeAlpha == "USD" select x).Single();
-            List<CalculationItem> calcItemList = (from x in localGrid.parentDbContext.Set<CalculationItem>() where x.GroupID == calcGroup.CalculationGroupID orderby x.Sequence select x).Distinct().ToList<CalculationItem>();
+            List<CalculationItem> calcItemList = (from x in localGrid.parentDbContext.Set<CalculationItem>() where x.GroupID == calcGroup.CalculationGroupID select x).Distinct().OrderBy(x => x.Sequence).ToList<CalculationItem>();
             List<TaxJournalItem> journalItems = (from x in localGrid.parentDbContext.Set<TaxJournalItem>() where x.CompanyID == localGrid.company.CompanyID && x.TaxYearID == localGrid.taxYear.TaxYearID && x.CalculationGroupID == calcGroup.CalculationGroupID select x).ToList<TaxJournalItem>();
             List<CalcReviewComment> reviewComments = localGrid.reviewComments;
             List<CTLItem> thisCTLItems = localGrid.ctlItems;
@@ -234,8 +234,8 @@ namespace RenveFen.Logic
                          int yearIndexLimit = taxYearList.IndexOf(taxYearList.Single(x => x.Description == colName));
 
                          // For CTL_C the row label is itself a tax year description; the cell is
-                         // skipped when that year comes after the column's year, so only columns
-                         // at or after the row's own year show a value.
+                         // skipped from the row's own year column on (the + 1), as in CTLLogic.9.cs,
+                         // so the row's own year never shows a value.
                          if (taxYearList.IndexOf(taxYearList.Single(x => x.Description == calcItem.DisplayText)) + 1 > yearIndexLimit)
                          {
                              bypass = true;
