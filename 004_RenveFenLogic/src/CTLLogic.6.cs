@@ -292,7 +292,7 @@ namespace RenveFen.Logic
             taxYearList, calcGroup.CalculationGroupID, calcItem.CalculationItemID).ForEach(item =>
             {
               //  add each items
-              itemCells.AddCell(cl.ColumnIndex("XXX"),
+              itemCells.AddCell(cl.ColumnIndex(taxYearList.FilterItem(item.TaxYearID).Description),
                  item.Value,
                  null, null, null,
                  CellType.number_2,
