@@ -101,7 +101,7 @@ namespace RenveFen.Logic
             if (ch.calcGroup.GroupCode == "CTL_C")
             {
                 bool isForecast = false;
-                if(ch.calcGroup.GroupCode == "ITL_C")
+                if(ch.calcGroup.GroupCode == "CTL_C")
                 {
                     var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.Description == colName));
                     if((ch.taxYearList.IndexOf(ch.taxYearList.Single(x => x.Description == calcItem.DisplayText))+1) > split)
@@ -452,7 +452,7 @@ namespace RenveFen.Logic
                 if (ch.calcGroup.GroupCode == "CTL_C")
                 {
                     bool isForecast = false;
-                    if(ch.calcGroup.GroupCode == "ITL_C")
+                    if(ch.calcGroup.GroupCode == "CTL_C")
                     {
                         var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.TaxYearID == itlItem.TaxYearID));
                         var cGroupTaxYear = ch.taxYearList.FirstOrDefault(y => y.Description == calcItem.DisplayText);
