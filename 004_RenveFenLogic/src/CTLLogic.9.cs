@@ -94,6 +94,11 @@ namespace RenveFen.Logic
             }
             else
             {
+                if (calcGroup.GroupCode == "CTL_H")
+                {
+                    vm.cellList = new CellList();
+                    localRow = currentRow++;
+                }
                 // A group with no items shows its totals on the group row itself. The journal icon
                 // appears only for CTL_K, and only when journal entries exist for the group.
                 if (calcGroup.GroupCode == "CTL_K" && vm.journalItems.FilterByCalculationGroup(calcGroup.CalculationGroupID).Count > 0)
