@@ -48,6 +48,7 @@ namespace RenveFen.Logic
                     // for name clashes: CTL items or CTL-OB items.
                     if (ctlobHeader.IsAccepted == true)
                     {
+                        isUnique = true;
                         foreach (var matchedItem in FetchHelper.SelectCalculationItemsCTLByCTLHeaderAndGroup(db, ctlHeader.CTLHeaderID, calculationItem.CalculationGroupID))
                         {
                             // The comparison is an exact, case-sensitive string match.
