@@ -203,14 +203,13 @@ namespace RenveFen.Logic
 					//If this is a new JN_XX group, we should be recreating everything and simply summing the period values
 					if (REGEX_NEWJN.IsMatch(cj.Code))
 					{
-						// The FPYA branch sums the foreign-currency fields FCDRValue and
-						// FCYearToDateDRValue. It writes the total into DRValue and
-						// YearToDateDRValue.
-						ytdPRValue = ytdPRValue + item.FCDRValue;
+						// The FPYA branch sums DRValue and YearToDateDRValue, the same
+						// fields it writes the total into.
+						ytdPRValue = ytdPRValue + item.DRValue;
 					}
 					else //Else continue using YTD values
 					{
-						ytdPRValue = ytdPRValue + item.FCYearToDateDRValue;
+						ytdPRValue = ytdPRValue + item.YearToDateDRValue;
 					}
 				}
 
