@@ -57,15 +57,15 @@ namespace RenveFen.Logic
 						journalCode = JournalService.RoyaltyUnrefinedAccrualJournalCode;
 					}
 					
-					// Items keep the descending start-date order, so index 0 is the current period
+					// Period groups keep the descending start-date order, so index 0 is the current period
 					// and index 1 the previous one.
-					var royaltyItems = group.ToList();
-					var firstRecord = royaltyItems[0];
+					var royaltyItems = group.GroupBy(x => x.RTCHeader.CalcHeader.TaxPeriodId).ToList();
+					var firstRecord = royaltyItems[0].First();
 					// With only one period in the year so far, the previous value counts as zero,
 					// so the journal takes the whole current value.
 					var secondRecord = royaltyItems.Count > 1 ? royaltyItems[1] : null;
 
-					CalculateYearToDateJournal(db, journalCode, firstRecord.RTCHeader.CalcHeader.CompanyId, firstRecord.RTCHeader.CalcHeader.TaxPeriodId, firstRecord.RTCHeader.CalcHeaderID, firstRecord.CalculationValue, secondRecord?.CalculationValue ?? 0, lockInfo);
+					CalculateYearToDateJournal(db, journalCode, firstRecord.RTCHeader.CalcHeader.CompanyId, firstRecord.RTCHeader.CalcHeader.TaxPeriodId, firstRecord.RTCHeader.CalcHeaderID, royaltyItems[0].Sum(x => x.CalculationValue), secondRecord?.Sum(x => x.CalculationValue) ?? 0, lockInfo);
 
 				}
 
