@@ -291,7 +291,11 @@ namespace RenveFen.Logic
                             // Later items in the same currency are ignored.
                             if (functionalCurrencyValues.ContainsKey(ctItem.CurrencyID.Value) == false)
                             {
-                                functionalCurrencyValues[ctItem.CurrencyID.Value] = ctItem.FCCurrentYear / ctItems.Where(x => x.CalculationItemID == item.CalculationItemID && x.CalculationGroupID == item.CalculationGroupID && x.CurrencyID == ctItem.CurrencyID).Sum(x => x.FCCurrentYear);
+                                var fcTotal = ctItems.Where(x => x.CalculationItemID == item.CalculationItemID && x.CalculationGroupID == item.CalculationGroupID && x.CurrencyID == ctItem.CurrencyID).Sum(x => x.FCCurrentYear);
+                                if (fcTotal != 0)
+                                {
+                                    functionalCurrencyValues[ctItem.CurrencyID.Value] = ctItem.FCCurrentYear / fcTotal;
+                                }
                             }
                         }
                     }
@@ -335,7 +339,7 @@ namespace RenveFen.Logic
         {
             try
             {
-                return db.DISBSItem.Where(x => x.CalculationGroupID == groupId).Sum(x => x.CurrentYearValue);
+                return db.DISBSItem.Where(x => x.CalculationGroupID == groupId).Sum(x => (Decimal?)x.CurrentYearValue) ?? 0;
             }
             catch (Exception)
             {
