@@ -136,7 +136,12 @@ namespace RenveFen.Logic
             var deferredTaxReport = new CalculateDeferredTax(db, calcHeaders, ctcCalculationItems, lockInfo, taxPeriod.CalendarMonth, taxPeriod.CalendarYear, workUpClosingExchangeRate, lcc.CurrencyID).Calculate();
 
             // This takes the CTC items and start to roll the balances through
-            var ctcHeaderItem = ctcCalculationItems.Single(x => !x.CompanyIncomeCategoryID.HasValue);
+            var ctcHeaderItem = ctcCalculationItems.SingleOrDefault(x => !x.CompanyIncomeCategoryID.HasValue);
+            if (ctcHeaderItem == null)
+            {
+                var storedHeaderItem = await db.GetCTCHeaderItem(calcHeaderId);
+                ctcHeaderItem = ctcCalculationItems.Single(x => x.CTCItemID == storedHeaderItem.CTCItemID);
+            }
             // Movement data is loaded only when this returns true; otherwise an empty list is
             // used, so the movement sums below come to zero.
             var ctcMovementCalculationType = await db.GetCTCMovementCalculationTypePossible(ctcHeaderItem);
@@ -196,8 +201,8 @@ namespace RenveFen.Logic
                 {
                     CTCItem = r,
                     DTCIncomeCategory = r.CompanyIncomeCategoryID.HasValue ? null : calculationItemsForDTC.Select(x => x.DTCIncomeCategory).FirstOrDefault(x => x != null),
-                    DTCBalance = deferredTaxReport.GetOpeningBalance(ctcHeaderItem),
-                    DTCItem = deferredTaxReport.GetOpeningDTC(ctcHeaderItem)
+                    DTCBalance = deferredTaxReport.GetOpeningBalance(r),
+                    DTCItem = deferredTaxReport.GetOpeningDTC(r)
                 }));
 
             // Income category items are added after the CTC items. Each enumeration reruns the
@@ -284,7 +289,10 @@ namespace RenveFen.Logic
             // recalculated.
             foreach (var calculationItemForDtc in calculationItemsForDTC)
             {
-                SumDTCGrandTotal(dtcBalIndividualTotals[0], calculationItemForDtc.DTCItem);
+                if (calculationItemForDtc.DTCItem != null)
+                {
+                    SumDTCGrandTotal(dtcBalIndividualTotals[0], calculationItemForDtc.DTCItem);
+                }
             }
 
             // DTC calc is done now we update the balances for the report ( DTC via new balance ), the below is for new and update balance items
@@ -430,7 +438,7 @@ namespace RenveFen.Logic
                 ctcHeaderItem.CalculationValue = initialOpeningCAs.Sum(i => i.CalculationValue);
                 ctcHeaderItem.FCCalculationValue = initialOpeningCAs.Sum(i => i.FCCalculationValue);
 
-                await ctcHeaderItem.Update(ctcHeaderItem.CalculationValue, ctcHeaderItem.CalculationValue, lockInfo, db);
+                await ctcHeaderItem.Update(ctcHeaderItem.CalculationValue, ctcHeaderItem.FCCalculationValue, lockInfo, db);
             }
             else
             {
@@ -441,7 +449,7 @@ namespace RenveFen.Logic
                 ctcHeaderItem.CalculationValue = closingCAFum;
                 ctcHeaderItem.FCCalculationValue = closingCAFCFum;
 
-                await ctcHeaderItem.Update(ctcHeaderItem.CalculationValue, ctcHeaderItem.CalculationValue, lockInfo, db);
+                await ctcHeaderItem.Update(ctcHeaderItem.CalculationValue, ctcHeaderItem.FCCalculationValue, lockInfo, db);
             }
         }
 #endif
