@@ -106,7 +106,7 @@ public static partial class CalculationLogic
         // Post - IC
         await DoDesignatedEntityCtcCalc(db, (int) bamHeaders["DECTCAftertIC"],
             drAssessableLossDict.Values.OfType<DesignatedEntityCalcAssessableLossIncomeCategoryData>().ToList(),
-            () => CalculateCtcDesignatedEntity(db, taxPeriodId, lockInfo), 
+            () => Task.CompletedTask, 
             (_2) =>
             {
                 var (groupCode, dictColumnIndex, cache, getValue) = _2;
@@ -151,8 +151,8 @@ public static partial class CalculationLogic
         var calculationCache = new CalcItemCache<IYearCalcItem>(CalcGroupSR.DE_CTC);
 
         // Post - IC
-        await DoDesignatedEntityCtcCalc(db, trRow.IDField<TRRow>().TRYearID, null,
-            () => CalculateTRCtcDesignatedEntity(db, trYearId, lockInfo), 
+        await DoDesignatedEntityCtcCalc(db, trRow.IDField<TRRow>().TRYearID, new List<DesignatedEntityCalcAssessableLossIncomeCategoryData>(),
+            () => Task.CompletedTask, 
             (_2) =>
             {
                 var (groupCode, dictKeyOrSequence, cache, getValue) = _2;
@@ -254,8 +254,7 @@ public static partial class CalculationLogic
 
         var calculationCache = new CalcItemCache<IMineFieldCalcItem>(CalcGroupSR.DE_RTC);
 
-        // The recalculate callback calls this same method again, so each capex adjustment is
-        // followed by a full fresh pass.
+        // The recalculate callback after the capex adjustment does no further work here.
         await DoDesignatedEntityRtcCalc(db, bamHeaders.DERTCIICalcHeaderId, royaltyAdjustmentCalcData, 
             (_1) =>
             {
@@ -265,7 +264,7 @@ public static partial class CalculationLogic
             {
                 return _2.getValue(calculationCache);
             },
-            () => CalculateRtcDesignatedEntity(db, taxPeriodId, lockInfo), 
+            () => Task.CompletedTask, 
             () => Task.CompletedTask, calculationCache, taxPeriodId);
     }
 
@@ -297,7 +296,7 @@ public static partial class CalculationLogic
             (_2) =>
             {
                 return _2.getValue(calculationCache);
-            }, () => CalculateTRRtcDesignatedEntity(db, taxYearId, lockInfo), 
+            }, () => Task.CompletedTask, 
             () => Task.CompletedTask, calculationCache);
     }
 
@@ -397,8 +396,8 @@ public static partial class CalculationLogic
         var drTaxableIncomeDict = retRtc.DivisionalTranspose;
 
         // Post - IC
-        await DoDesignatedEntityCtcCalc(db, bamHeaders.DECTCAftertIC, null,
-            () => CalculateProvCtcDesignatedEntity(db, provHeaderId, lockInfo),
+        await DoDesignatedEntityCtcCalc(db, bamHeaders.DECTCAftertIC, new List<DesignatedEntityCalcAssessableLossIncomeCategoryData>(),
+            () => Task.CompletedTask,
             null,
             null,
             null,
@@ -427,7 +426,7 @@ public static partial class CalculationLogic
         {
             // Every adjustment row must already have a saved detail; one missing detail stops the
             // whole run before anything is written.
-            if (!royaltyAdjustmentCalcDetails.Any(o => o.Id == rtc.DesignatedEntityRtcCalcItemId))
+            if (!royaltyAdjustmentCalcDetails.Any(o => o.DesignatedEntityRtcCalcItemId == rtc.DesignatedEntityRtcCalcItemId))
             {
                 Log.Error(new { rtc.ID }, "Calculation differences found");
                 throw new Exception("All items are not yet completed. Calculation cannot proceed.");
