@@ -96,9 +96,11 @@ namespace RenveFen.Logic
             {
 
                 var Documentdata = db.DocumentDatas.Where(d => d.CalcDocumentID == calcDocumentID).FirstOrDefault();
-                // Only the first DocumentData row for the document is removed. Remove is called
-                // without a null check, so a document with no data row fails here.
-                db.DocumentDatas.Remove(Documentdata);
+                // Only the first DocumentData row for the document is removed, when one exists.
+                if (Documentdata != null)
+                {
+                    db.DocumentDatas.Remove(Documentdata);
+                }
                 var calcDocItemId = db.CalculationDocumentItems.Where(di => di.CalculationDocumentID == calcDocumentID).Select(di => (long?)di.CalculationDocumentItemID).ToList();
 
                 // ToList never returns null, so this block always runs. An empty list simply
