@@ -29,15 +29,15 @@ namespace RenveFen.Logic
 
                 // For NEWJN journals with newJnlValid set, the period values are brought forward
                 // with debit and credit swapped, so a previous DR of 100 becomes a CR of 100.
-                // Foreign-currency values keep their own side. All other journals start the period
+                // Foreign-currency values are swapped the same way. All other journals start the period
                 // at zero and carry only the year-to-date figures.
                 TaxJournalItem newJournalItem = new TaxJournalItem
                 {
                     // for newJnlValid case where journal items are brought forward
                     CRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.DRValue : decimal.Zero,
                     DRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.CRValue : decimal.Zero,
-                    FCCRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.FCCRValue : decimal.Zero,
-                    FCDRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.FCDRValue : decimal.Zero,
+                    FCCRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.FCDRValue : decimal.Zero,
+                    FCDRValue = (data.newJnlValid && REGEX_NEWJN.IsMatch(cj.Code)) ? previousJournalItem.FCCRValue : decimal.Zero,
 
                     // for both, values are brought forward
                     YearToDateCRValue = previousJournalItem.YearToDateCRValue,
@@ -46,7 +46,7 @@ namespace RenveFen.Logic
                     FCYearToDateDRValue = previousJournalItem.FCYearToDateDRValue,
 
                     CalculationItemID = previousJournalItem.CalculationItemID,
-                    TaxPeriodID = previousJournalItem.TaxPeriodID,
+                    TaxPeriodID = data.state.newTaxPeriod.TaxPeriodID,
                     CompanyJournalID = previousJournalItem.CompanyJournalID,
                     TaxJournalHeaderID = data.state.newJournalHeader.TaxJournalHeaderID,
                     CreatedByUserID = data.state.lockInfo.UserID,
@@ -187,7 +187,7 @@ namespace RenveFen.Logic
                 {
                     // Create new Sequence = 0 CBC for new tax year
 
-                    CBC previousCBC = data.state.db.CBC.FirstOrDefault(x => x.TaxPeriodID == data.state.taxPeriod.TaxPeriodID && x.Sequence == 0);
+                    CBC previousCBC = data.state.db.CBC.FirstOrDefault(x => x.TaxPeriodID == data.state.taxPeriod.TaxPeriodID && x.Sequence == 0) ?? new CBC();
                     DateTime now = DateTime.Now;
 
                     // Only the three line modes carry into a new tax year. The amounts, party
