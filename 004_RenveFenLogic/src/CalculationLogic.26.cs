@@ -43,8 +43,8 @@ namespace RenveFen.Logic
                 {
                     disbsItem.CalculationItem = DataService.Instance.CalculationGroupItems.FirstOrDefault(o => o.Id == disbsItem.CalculationItemID);
                 }
-                // The row to save is matched by group code and item sequence rather than by ID.
-                DISBSItem DISBSItemRes = DataService.Instance.DISBSItems.FirstOrDefault(x => x.CalculationGroup.GroupCode == disbsItem.CalculationGroup.GroupCode && x.CalculationItem.Sequence == disbsItem.CalculationItem.Sequence);
+                // The row to save is matched within the same view by group code and item sequence rather than by ID.
+                DISBSItem DISBSItemRes = DataService.Instance.DISBSItems.FirstOrDefault(x => x.DISBSViewID == disbsItem.DISBSViewID && x.CalculationGroup != null && x.CalculationItem != null && x.CalculationGroup.GroupCode == disbsItem.CalculationGroup.GroupCode && x.CalculationItem.Sequence == disbsItem.CalculationItem.Sequence);
                 DataService.Instance.SaveDISBSItem(DISBSItemRes);
             }
         }
@@ -148,6 +148,7 @@ namespace RenveFen.Logic
                 DataService.Instance.SaveChanges();
                 // After the new row is saved the method calls itself and returns, so the
                 // compare-and-update path below never runs in the call that created the row.
+                disbs_d.disbsItemCollection = DataService.Instance.DISBSItems.Where((DISBSItem di) => di.CalculationGroupID == DISBS_D_Item.CalculationGroupID && di.DISBSViewID == disbs_d.disbsView.DISBSViewID).ToList();
                 CalculateDISBS_D(disbs_d, dtcGroup, dtc_deprec_assetsGroup, pendingSave);
                 return;
             }
@@ -308,9 +309,8 @@ namespace RenveFen.Logic
                     });
                 }
                 DataService.Instance.SaveChanges();
-                // Same pattern as DISBS_D: save the new rows, re-enter, and return without
-                // reaching the update path in this call.
-                CalculateDISBS_F(disbs, dtcGroup, dtc_propertyGroup, pendingSave);
+                // As for DISBS_H, the new rows (one per child view) already carry the totals, so
+                // there is no re-entry; the update path waits for the next call.
                 return;
             }
 
@@ -450,7 +450,7 @@ namespace RenveFen.Logic
             decimal fcNewCurrentValue2 = dtc_residentialGroup.DTCItemCollection.Sum((DTCItem i) => i.MovementFC) + dtc_commercialGroup.DTCItemCollection.Sum((DTCItem i) => i.MovementFC);
             // Commercial closings are added only when a prior residential group exists and has at
             // least one closing value; otherwise the whole figure is 0.
-            decimal newPrevValue2 = prevYrdtc_residentialGroup == null || !prevYrdtc_residentialGroup.DTCItemCollection.Any((DTCItem i) => i.Closing.HasValue) ? 0m : (prevYrdtc_residentialGroup.DTCItemCollection.Sum((DTCItem i) => i.Closing) ?? 0m) + (prevYrdtc_commercialGroup.DTCItemCollection.Sum((DTCItem i) => i.Closing) ?? 0m);
+            decimal newPrevValue2 = prevYrdtc_residentialGroup == null || !prevYrdtc_residentialGroup.DTCItemCollection.Any((DTCItem i) => i.Closing.HasValue) ? 0m : (prevYrdtc_residentialGroup.DTCItemCollection.Sum((DTCItem i) => i.Closing) ?? 0m) + (prevYrdtc_commercialGroup?.DTCItemCollection.Sum((DTCItem i) => i.Closing) ?? 0m);
             decimal? fcNewPrevValue2 = 0m;
             // The residential FC closing is 0 when that group is missing or has no FC closing
             // values.
