@@ -44,7 +44,7 @@ namespace RenveFen.Logic
             {
                 // Each linked row is changed through the change log, so the edit is recorded
                 // against this transaction and user.
-                LogLogic.LogChange(db.TransactionID, pr.DDTItemID, lockInfo.UserID, pr, x =>
+                await LogLogic.LogChange(db.TransactionID, pr.DDTItemID, lockInfo.UserID, pr, x =>
                 {
                     x.CurrentYearValue = newCurrentValue;
                     x.PreviousYearValue = newPrevValue;
@@ -729,14 +729,14 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
-        /// The first choice is the item reached from a keyed entry in the group with no calculation
+        /// The first choice is the item reached from a keyed entry in the group that has a calculation
         /// item. Otherwise, this finds the tax year of the first carried-down capital allowance
         /// item and returns the matching item from the year before it. It returns null if neither
         /// is found.
         /// </summary>
         private static async Task<CalculationItem?> GetCalculationItemForKeying(IRenveFenDbContext db, CalculationGroup CTC_I_Group)
         {
-            var xCI = await db.CTCItem.Where(x => x.CalculationGroupID == CTC_I_Group.CalculationGroupID && x.CalculationItemID is null).Select(x => x.CalculationItem).FirstOrDefaultAsync();
+            var xCI = await db.CTCItem.Where(x => x.CalculationGroupID == CTC_I_Group.CalculationGroupID && x.CalculationItemID is not null).Select(x => x.CalculationItem).FirstOrDefaultAsync();
 
             if (xCI is not null)
             {
@@ -828,11 +828,11 @@ namespace RenveFen.Logic
             }
             else
             {
-                // Otherwise, the second group's total is added again on top of the value from
-                // GetCDC.
+                // Otherwise, the second group's total is added on top of the value from
+                // GetCDC only when GetCDC has not already included it.
                 var CDC_MIN = availableCalculationItems.Where(x => x.CalculationGroupID == _Gold_Mining_Tax_Rates_Breakdown.CalculationGroupID);
 
-                if (CDC_MIN != null && CDC_MIN.Any())
+                if (CDC_MIN != null && CDC_MIN.Any() && !availableCalculationItems.Any(x => x.CalculationGroupID == _old_Assessable_Loss_Breakdown.CalculationGroupID && x.DisplayText == "Company assessable loss limitation"))
                 {
                     CDC += CDC_MIN.Sum(x => (x.CurrentYearValue ?? 0) - ((x.PreviousYearValue ?? 0) - x.Deletions - x.Adjustments));
                 }
@@ -901,13 +901,16 @@ namespace RenveFen.Logic
 
             // A second call within the same transaction only bumps the counter and returns. Only
             // the first call does the work and the follow-on call.
-            if (detectedChanges.TryGetValue(thisPass, out var thisThreadCount))
+            lock (detectedChanges)
             {
-                detectedChanges[thisPass] = ++thisThreadCount;
-                return;
-            }
+                if (detectedChanges.TryGetValue(thisPass, out var thisThreadCount))
+                {
+                    detectedChanges[thisPass] = ++thisThreadCount;
+                    return;
+                }
 
-            detectedChanges.Add(thisPass, 1);
+                detectedChanges.Add(thisPass, 1);
+            }
 
             // Only items whose group has ShowCYPY set to "Y" take part.
             var availableItems = db.CalculationItem.Where(x => x.CalculationGroup.ShowCYPY == "Y");
@@ -953,7 +956,7 @@ namespace RenveFen.Logic
                                     case 103360:
                                         // SingleOrDefault throws when more than one
                                         // additional-info row matches.
-                                        var _old_attr_tis_act_states_txd_nat_rs = db.CompanyAdditionalInfo.Where(x => x.AdditionalInfoItemID == 56).Where(x => x.InfoValue == "1").SingleOrDefault();
+                                        var _old_attr_tis_act_states_txd_nat_rs = db.CompanyAdditionalInfo.Where(x => x.CompanyID == lockInfo.CompanyID && x.AdditionalInfoItemID == 56).Where(x => x.InfoValue == "1").SingleOrDefault();
                                         var _old_sum_ict_1 = db.ChildCompanyAllocation.Where(x => x.ParentCompanyID == lockInfo.CompanyID);
 
                                         if (_old_attr_tis_act_states_txd_nat_rs != null && _old_sum_ict_1.Any())
@@ -1002,7 +1005,10 @@ namespace RenveFen.Logic
             await PopulateCurrent1PreviousYearListValues(db, lockInfo, taxYearID, companyID);
             // The key is removed only after the save and the follow-on call complete. Until then,
             // every call for this transaction ID is short-circuited.
-            detectedChanges.Remove(thisPass);
+            lock (detectedChanges)
+            {
+                detectedChanges.Remove(thisPass);
+            }
         }
 
         public static void RecalculateFinalTaxPayableReceivable(IRenveFenDbContext db, LockInfo lockInfo, TaxPeriod thisTaxPeriod, long taxYearID)
@@ -1084,7 +1090,7 @@ namespace RenveFen.Logic
         public static async Task SaveTaxAuthIdentifierAmount(IRenveFenDbContext db, LockInfo lockInfo, TaxYear assessTaxYear, decimal lcValue)
         {
             var taxYear = db.CompanyAdditionalInfo.Where(x => x.CompanyID == lockInfo.CompanyID && x.AdditionalInfoItemID == 1).Select(x => x.FinancialYearTaxYear.TaxYear1).FirstOrDefault();
-            if (taxYear > assessTaxYear.TaxYear1)
+            if (taxYear < assessTaxYear.TaxYear1)
             {
                 if (taxYear < assessTaxYear.TaxYear1 && !(assessTaxYear.TaxYear1 == NBTYID || assessTaxYear.TaxYear1 == 2012 && lockInfo.CompanyID == 49565) && assessTaxYear.TaxYear1 >= 2009 || taxYear == 0)
                 {
