@@ -1223,14 +1223,14 @@ namespace RenveFen.Logic
 						// CapexUtilised, because group values are negative when capex is claimed.
 						// A tie falls through to the 7E figures. Local and foreign currency are
 						// chosen independently, so they can come from different methods. Example:
-						// total367F = -900 and total367E = -1000 gives |-900| < |-1000|, so 7E is
-						// used.
-						if (Math.Abs(internalData.total367F) < Math.Abs(internalData.total367E))
+						// total367F = -900 and total367E = -1000 gives |-1000| < |-900| false, so
+						// 7E is used.
+						if (Math.Abs(internalData.total367E) < Math.Abs(internalData.total367F))
 							capexData.CapexUtilised[icName] = internalData.finalCapexClaimablePerMinePerTB7F[icName];
 						else
 							capexData.CapexUtilised[icName] = internalData.finalCapexClaimablePerTB[icName];
 
-						if (Math.Abs(internalData.fcTotal367F) < Math.Abs(internalData.fcTotal367E))
+						if (Math.Abs(internalData.fcTotal367E) < Math.Abs(internalData.fcTotal367F))
 							capexData.FCCapexUtilised[icName] = internalData.fcFinalCapexClaimablePerMinePerTB7F[icName];
 						else
 							capexData.FCCapexUtilised[icName] = internalData.fcFinalCapexClaimablePerTB[icName];
