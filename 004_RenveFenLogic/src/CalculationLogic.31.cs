@@ -110,6 +110,8 @@ namespace RenveFen.Logic
                         LogLogic.LogChange<CBC>(db.TransactionID, cbc.CBCID, lockInfo.UserID, cbc, ctl =>
                         {
                             ctl.ProfitBeforeTax = profitBeforeTax;
+                            ctl.IncomeTaxAccrued = incomeTaxAccrued;
+                            ctl.IncomeTaxPaid = incomeTaxPaid;
                         });
                     }
                 }
