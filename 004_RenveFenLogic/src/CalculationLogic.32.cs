@@ -530,8 +530,8 @@ namespace RenveFen.Logic
 
                 var ctcARCISIITotal = DatabaseSelector.SelectCTCItemGroupTotal(db, ctcCalculation.Id, "CTC_N");
 
-                var lc = FetchHelper.SelectLC(db, ctlHeader.CompanyID, thisTaxPeriod.EndDate);
-                var fc = FetchHelper.SelectFC(db, ctlHeader.CompanyID, thisTaxPeriod.EndDate);
+                var lc = FetchHelper.SelectLC(db, ctcCalculation.CompanyId, thisTaxPeriod.EndDate);
+                var fc = FetchHelper.SelectFC(db, ctcCalculation.CompanyId, thisTaxPeriod.EndDate);
                 var ratesLCFC = await GlobalLogic.FetchExchangeRate(db, taxPeriodID, lc.CurrencyID, fc.CurrencyID);
 
                 var taxYearList = FetchHelper.SelectTaxYearsForCTLOBHistoryByCTLOBHeader(db, ctlobHeader.CTLOBHeaderID);
