@@ -194,10 +194,11 @@ namespace RenveFen.Logic
 
                     var mappings = EnumerableFilter.FilterByDTCItem(mappedItems, dtcItem.DTCItemID);
 
-                    // Mappings that have a used CTC or a balance are flagged and removed. The
+                    // Mappings whose used CTC is no longer available for mapping are flagged and
+                    // removed. The
                     // PendingDeletion flag is set before RemoveRange so that code still holding
                     // these objects can tell they are going away.
-                    var mappingsToRemove = mappings.Where(map => map.CTCUsedID != null || map.Balance != null).ToList();
+                    var mappingsToRemove = mappings.Where(map => map.CTCUsedID != null && !availableCtcMappings.Contains(map.CTCUsedID.Value)).ToList();
                     mappingsToRemove.ForEach(map => map.PendingDeletion = true);
                     db.DTCMapping.RemoveRange(mappingsToRemove);
 
