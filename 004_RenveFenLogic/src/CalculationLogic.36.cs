@@ -256,7 +256,7 @@ namespace RenveFen.Logic
 
             var totals = db.DTCItemTotals.Where(x => x.CalcHeaderID == calcHeaderID).ToList();
 
-            foreach (var items in dtcGroups)
+            foreach (var items in dtcGroups.OrderBy(x => dtcGroups_GroupCode[x.Key] == "DTC_B" || dtcGroups_GroupCode[x.Key] == "DTC_D" ? 1 : 0))
             {
                 var totalsItem = totals.FirstOrDefault(x => x.CalculationGroupID == items.Key);
                 if (totalsItem == null)
@@ -279,9 +279,8 @@ namespace RenveFen.Logic
                 {
                     SumDTCItem(totalsItem, item);
                 }
-                // DTC_B also takes in the DTC_A totals, and DTC_D takes in DTC_C, as they stand
-                // when this group is reached. This gives the right result only if the A and C
-                // groups were summed earlier in this loop.
+                // DTC_B also takes in the DTC_A totals, and DTC_D takes in DTC_C. The loop takes
+                // DTC_B and DTC_D last, so the A and C groups are already summed.
                 if (totalsItem.GroupCode == "DTC_B")
                 {
                     var totalsItemA = totals.FirstOrDefault(x => x.GroupCode == "DTC_A");

@@ -254,7 +254,7 @@ namespace RenveFen.Logic
 
             // Initialise and update the group totals
             var grandTotalRows = db.DTCItemTotals.Where(x => x.CalcHeaderID == calcHeaderId).ToList();
-            foreach (var subSortedAmounts in sortedOpeningAmounts)
+            foreach (var subSortedAmounts in sortedOpeningAmounts.OrderBy(x => sortedGroupsNames[x.Key] == "DTC_B" || sortedGroupsNames[x.Key] == "DTC_D" ? 1 : 0))
             {
                 // A total row is created for any group that has none yet, and it is also added to
                 // the local list so later group lookups find it.
@@ -280,9 +280,8 @@ namespace RenveFen.Logic
                     SumDTCItem(grandTotalRow, dtcItem);
                 }
 
-                // DTC_B also takes in the DTC_A row as it stands at this point, so DTC_A must
-                // already have been zeroed and summed earlier in this loop. If it has not, stale
-                // or partial A totals are added.
+                // DTC_B also takes in the DTC_A row as it stands at this point. The loop takes
+                // DTC_B and DTC_D last, so DTC_A has already been zeroed and summed.
                 if (grandTotalRow.GroupCode == "DTC_B")
                 {
                     var aGroupRow = grandTotalRows.FirstOrDefault(x => x.GroupCode == "DTC_A");
@@ -488,10 +487,10 @@ namespace RenveFen.Logic
                         item.LCYearToDateAmount = null;
                         item.FCAmount = null;
                         item.FCYearToDateAmount = null;
-                        item.FCYearToDateDRValue = movementEffectER;
-                        item.FCDRValue = movementEffectER;
-                        item.LCDRValue = effectER;
-                        item.LCYearToDateDRValue = effectER;
+                        item.LCYearToDateDRValue = movementEffectER;
+                        item.LCDRValue = movementEffectER;
+                        item.FCDRValue = effectER;
+                        item.FCYearToDateDRValue = effectER;
                     });
                 }
             }
