@@ -114,7 +114,7 @@ namespace RenveFen.Logic
                 DatabaseSelector.SelectCTCItems(db, previousYearCalcHeader.Id);
 
             var previousYearGroupLevelIncomeCategoryItems =
-                EnumerableFilter.FilterGroupLevelIncomeCategoryRowItems(previousYearCtcItems, groupLevelIncomeCategoryRowGroup.CalculationGroupID);
+                EnumerableFilter.FilterGroupLevelIncomeCategoryRowItems(previousYearCtcItems, EnumerableFilter.FilterByCode(previousYearCtcGroups, "CTC_V").CalculationGroupID);
 
             List<CompanyIncomeCategory> previousYearCalcIncomeCategories =
                 FetchHelper.SelectIncomeCategoriesByCalculation(db, previousYearCalcHeader.Id);
@@ -339,7 +339,7 @@ namespace RenveFen.Logic
                                 foreach
                                   (DTCItem dtcItem in previousYearLastCalcDtcItems)
                                 {
-                                    if (dtcItem.CalculationItemID == calcItem.CalculationItemID)
+                                    if (dtcItem.CalculationItemID == calcItem.CalculationItemID && previousYearDtcMovements.Contains(dtcItem))
                                     {
                                         // Only one DTC row per calculation item is kept among the
                                         // prior-year movements. The other rows for that item are
