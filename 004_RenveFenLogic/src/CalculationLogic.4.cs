@@ -447,16 +447,13 @@ namespace RenveFen.Logic
                     {
                         // Single throws unless exactly one helper item matches both the source
                         // comment id and the item id.
-                        commentItemRollforwardHelper.CalcReviewCommentItems.Where(w => w.CalcReviewCommentId == sourceCommentableObjectsForValuesPoco.CalcReviewCommentId && w.CalcReviewCommentItemId == sourceCommentableObjectsForValuesPoco.CalcReviewCommentItemId).Select(s =>
-                            new CalcReviewCommentItem()
-                            {
-                                CalcReviewCommentItemId = newCommentableObject.CalcReviewCommentItemId,
-                                CommentableObjectCodeName = newCommentableObject.CommentableObjectCodeName,
-                                CommentableObjectId = newCommentableObject.CommentableObjectId,
-                                CalculationGroupCodeName = newCommentableObject.CalculationGroupCodeName,
-                                CalcReviewCommentItemColumnName = newCommentableObject.CalcReviewCommentItemColumnName,
-                                CalcReviewCommentId = ctlSourceCommentForValue.CalcReviewCommentId
-                            }).Single().CalcReviewCommentId = ctlSourceCommentForValue.CalcReviewCommentId;
+                        var helperCommentItem = commentItemRollforwardHelper.CalcReviewCommentItems.Where(w => w.CalcReviewCommentId == sourceCommentableObjectsForValuesPoco.CalcReviewCommentId && w.CalcReviewCommentItemId == sourceCommentableObjectsForValuesPoco.CalcReviewCommentItemId).Single();
+                        helperCommentItem.CalcReviewCommentItemId = newCommentableObject.CalcReviewCommentItemId;
+                        helperCommentItem.CommentableObjectCodeName = newCommentableObject.CommentableObjectCodeName;
+                        helperCommentItem.CommentableObjectId = newCommentableObject.CommentableObjectId;
+                        helperCommentItem.CalculationGroupCodeName = newCommentableObject.CalculationGroupCodeName;
+                        helperCommentItem.CalcReviewCommentItemColumnName = newCommentableObject.CalcReviewCommentItemColumnName;
+                        helperCommentItem.CalcReviewCommentId = ctlSourceCommentForValue.CalcReviewCommentId;
                     }
                 }
             }
