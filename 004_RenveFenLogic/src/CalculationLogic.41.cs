@@ -35,10 +35,10 @@ namespace RenveFen.Logic
                 if (!tji.IsForeignCurrency)
                 {
                     Decimal drValue = exchangeRate.AtAverageRate(tji.YearToDateDRValue, monthlyExchangeRateUsed, isHyperInflationaryAtYearEnd);
-                    Decimal crValue = exchangeRate.AtAverageRate(tji.YearToDateDRValue, monthlyExchangeRateUsed, isHyperInflationaryAtYearEnd);
+                    Decimal crValue = exchangeRate.AtAverageRate(tji.YearToDateCRValue, monthlyExchangeRateUsed, isHyperInflationaryAtYearEnd);
                     // Items are touched only when JournalItemChange reports a difference, so
                     // unchanged rows keep their modified user and date.
-                    if (JournalItemChange(tji, null, null, null, null, crValue, crValue, drValue, drValue))
+                    if (JournalItemChange(tji, null, null, null, null, drValue, crValue, drValue, crValue))
                     {
                         // The item is re-fetched as a tracked entity so that SaveChangesAsync
                         // persists these assignments.
@@ -48,9 +48,9 @@ namespace RenveFen.Logic
                         if (nTji.CreatedByUserID == 0)
                             continue;
                         nTji.FCYearToDateDRValue = drValue;
-                        nTji.FCYearToDateCRValue = nTji.FCYearToDateDRValue;
-                        nTji.FCDRValue = crValue;
-                        nTji.FCCRValue = nTji.FCDRValue;
+                        nTji.FCYearToDateCRValue = crValue;
+                        nTji.FCDRValue = drValue;
+                        nTji.FCCRValue = crValue;
                         nTji.ModifiedByUserID = lockInfo.UserID;
                         nTji.DateModified = DateTime.Now;
                     }
