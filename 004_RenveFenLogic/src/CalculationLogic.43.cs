@@ -239,7 +239,7 @@ namespace RenveFen.Logic
                     // The "Calculated CFC Income" row takes its local value from the first element
                     // of the CFC result tuple rather than from its own stored value. The foreign
                     // figure on line 244 is still converted from the row's stored value.
-                    if (ctcG_Any.CalculationItem.DisplayText == "Calculated CFC Income")
+                    if (ctcG_Any.CalculationItem.DisplayText == "Calculated CFC Income" && cfcTotal != null)
                     {
                         if (cfcTotal != null)
                         {
@@ -306,7 +306,7 @@ namespace RenveFen.Logic
                 AssessableLossLimitationCalculator.WriteValuesToCtc(db, calcHeaderID, data);
 
                 ctcITotal = data.AssessableLossAllowed;
-                fcCtc_ITotal = data.AssessableLossAllowed;
+                fcCtc_ITotal = exRate.AtAverageRate(data.AssessableLossAllowed);
             }
             else if (CtcItemChange(ctcI, ctcITotal, fcCtc_ITotal))
             {
@@ -425,20 +425,21 @@ namespace RenveFen.Logic
             foreach (var ctcItem in ctcItemsTracked.FilterTotalColumnItems(ctcMGroup.CalculationGroupID))
             {
                 long? calculationItemId = ctcItem.CalculationItemID;
+                var itemValue = ctcItem.CalculationValue;
                 
 
-                // Line 415 overwrites the fixed rebate row with the K item's stored
+                // Line 415 sets the fixed rebate row's value to the K item's stored
                 // CalculationValue times the rebate percentage, so the rebate follows the tax
                 // figure already on the K item. Example: K = 28,000 and Percentage = 10 gives
                 // 2,800.
                 if (itemRebate == calculationItemId.Value)
                 {
-                    ctcItem.CalculationValue = ctcK.CalculationValue * fixedRibate.Percentage / 100.0M;
+                    itemValue = ctcK.CalculationValue * fixedRibate.Percentage / 100.0M;
                 }
 
                 // The CFC rebate row takes its local value from the second element of the CFC
                 // result tuple rather than from its own stored value.
-                if (ctcItem.CalculationItem.DisplayText is "Calculated CFC 6quat rebate")
+                if (ctcItem.CalculationItem.DisplayText is "Calculated CFC 6quat rebate" && cfcTotal != null)
                 {
                     if (cfcTotal != null)
                     {
@@ -447,11 +448,11 @@ namespace RenveFen.Logic
                 }
                 else
                 {
-                    value = ctcItem.CalculationValue;
+                    value = itemValue;
                 }
 
                 ctcMTotal += value;
-                fcValue = exRate.AtAverageRate(ctcItem.CalculationValue);
+                fcValue = exRate.AtAverageRate(itemValue);
                 fcCtc_MTotal += fcValue;
                 if (CtcItemChange(ctcItem, value, fcValue))
                 {

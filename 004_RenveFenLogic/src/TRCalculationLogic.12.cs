@@ -309,7 +309,7 @@ namespace RenveFen.Logic
                 var data = GetAssessableLossLimitationDataForTaxReturnCtc(db, trYearID, currentCompany);
                 AssessableLossLimitationCalculator.WriteValuesToTaxReturnCtc(db, trYearID, data);
                 CTC_I_Total = data.AssessableLossAllowed;
-                FC_CTC_I_Total = data.AssessableLossAllowed;
+                FC_CTC_I_Total = exchangeRate.AtAverageRate(data.AssessableLossAllowed, exchangeRateType, isTaxPeriodHyperinflationary);
             }
             else {
                 // I - Less: Loss carried forward from previous year
@@ -464,26 +464,27 @@ namespace RenveFen.Logic
 
             foreach (var item in EnumerableFilter.FilterTotalColumnItems(trCTCItems, calcGroup_CTC_M.CalculationGroupID))
             {
+                decimal itemValue = item.NewCalculationValue;
                 // only if it's a 6quat tax rebate - link to fix the display percentage
                 if (trFixedRebate.CalculationItemID == item.CalculationItemID.Value)
                 {
-                    // The fixed rebate line is overwritten in memory as a percentage of K's stored
+                    // The fixed rebate line's value is a percentage of K's stored
                     // NewCalculationValue, not of CTC_K_Total computed above. If K changed in this
                     // run, the rebate uses the value from before the change is applied. For
                     // example, a stored K of 1000 and a Percentage of 15 give 150.
-                    item.NewCalculationValue = group_CTC_K_TotalItem.NewCalculationValue *
+                    itemValue = group_CTC_K_TotalItem.NewCalculationValue *
                         trFixedRebate.Percentage / 100;
                 }
                 // fixing values on add
                 value = item.CalculationItem.DisplayText == "Calculated CFC 6quat rebate"
                     ? calculatedCfc.Item2
-                    : item.NewCalculationValue;
+                    : itemValue;
                 CTC_M_Total += value;
 
-                // The FC value converts item.NewCalculationValue even when value was replaced by
+                // The FC value converts itemValue even when value was replaced by
                 // the calculated CFC rebate, so for that line the two columns can come from
                 // different amounts.
-                fcValue = exchangeRate.AtAverageRate(item.NewCalculationValue, exchangeRateType, isTaxPeriodHyperinflationary);
+                fcValue = exchangeRate.AtAverageRate(itemValue, exchangeRateType, isTaxPeriodHyperinflationary);
 
                 FC_CTC_M_Total += fcValue;
 
