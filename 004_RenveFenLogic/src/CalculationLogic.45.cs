@@ -129,7 +129,7 @@ namespace RenveFen.Logic
                 {
                     // Single throws if a breakdown row has no parent among the CTC_V rows or more
                     // than one, and that stops the whole run.
-                    var parent = provCtcItems.Single(y => y.CalculationItemID == provCtcItem.ParentCalculationItemID);
+                    var parent = provCtcItems.Single(y => y.CompanyIncomeCategoryID == provCtcItem.CompanyIncomeCategoryID);
                     // A negative breakdown value leaves the parent's value as it was; zero
                     // overwrites it.
                     if (provCtcItem.CalculationValue >= decimal.Zero)
