@@ -402,15 +402,15 @@ namespace RenveFen.Logic
             // Dates are compared at two levels. A period qualifies first by its assessment year
             // end on or before endDate. It then qualifies by the first day of the month after its
             // period month, also on or before endDate. Only Status2Approved headers are kept.
-            // SingleOrDefaultAsync throws if more than one approved header survives across the
-            // company's qualified companies, and returns null when none does.
-            return await db.Set<QualifiedCompany>().AsNoTracking()
+            // The surviving approved header with the latest period date is returned, or null
+            // when none survives.
+            var closest = await db.Set<QualifiedCompany>().AsNoTracking()
                                                    //Find out which company we are concerned with.
                                                    .Where(qc => qc.CompanyID == companyID)
                                                    //Find the calculation linked to the quilifieed company within the desired end date.
                                                    .SelectMany(qc => qc.CalcHeaders.Where(ch => qc.TaxPeriod.AssessmentYearEndDate <= endDate)
                 //Order the data by assessment year decending. Make sure we get the newest assessment year.
-                                                                               .OrderByDescending(ch => DbFunctions.AddDays(qc.TaxPeriod.AssessmentYearEndDate, DateTime.DaysInMonth(qc.TaxPeriod.PeriodYear, qc.TaxPeriod.PeriodMonth)))
+                                                                               .OrderByDescending(ch => DbFunctions.AddDays(qc.TaxPeriod.AssessmentYearEndDate, DbFunctions.DiffDays(DbFunctions.CreateDateTime(qc.TaxPeriod.PeriodYear, qc.TaxPeriod.PeriodMonth, 1, 0, 0, 0), DbFunctions.AddMonths(DbFunctions.CreateDateTime(qc.TaxPeriod.PeriodYear, qc.TaxPeriod.PeriodMonth, 1, 0, 0, 0), 1))))
                                                                                .OrderByDescending(ch => ch.CalculationApprovalStatus == CalculationApprovalStatusEnum.Status2Approved ? 1 : 2)
                                                                                .ThenByDescending(t => t.EntryDate)
                                                                                .Select(ch => new
@@ -422,15 +422,22 @@ namespace RenveFen.Logic
                                                                                }))
                                                    .Select(res => new
                                                    {
-                                                       Item = new CalcHeader
+                                                       Item = new
                                                        {
-                                                           CalculationHeaderId = res.CalculationHeaderId,
-                                                           CalculationApprovalStatus = res.CalculationApprovalStatus
+                                                           res.CalculationHeaderId,
+                                                           res.CalculationApprovalStatus
                                                        },
-                                                       Date = new DateTime(res.PeriodYear, res.PeriodMonth, 1).AddMonths(1)
+                                                       Date = DbFunctions.AddMonths(DbFunctions.CreateDateTime(res.PeriodYear, res.PeriodMonth, 1, 0, 0, 0), 1)
                                                    })
                                                    .Where(obj => obj.Date <= endDate && obj.Item.CalculationApprovalStatus == CalculationApprovalStatusEnum.Status2Approved)
-                                                   .Select(res => res.Item).SingleOrDefaultAsync(db.Cts);
+                                                   .OrderByDescending(obj => obj.Date)
+                                                   .ThenByDescending(obj => obj.Item.CalculationHeaderId)
+                                                   .Select(res => res.Item).FirstOrDefaultAsync(db.Cts);
+            return closest == null ? null : new CalcHeader
+            {
+                CalculationHeaderId = closest.CalculationHeaderId,
+                CalculationApprovalStatus = closest.CalculationApprovalStatus
+            };
         }
 #endif
         #endregion
