@@ -42,7 +42,7 @@ namespace RenveFen.Logic
 
 			var targetGroup = db.Group.Include(x => x.CompanyGroup.Select(y => y.Company)).Single(x => x.GroupID == groupId);
 
-			var companies = targetGroup.CompanyGroup.Select(x => x.Company).Where(company => company.CompanyID == 1097).ToList();
+			var companies = targetGroup.CompanyGroup.Select(x => x.Company).ToList();
 
 			var thisTaxPeriod = await DatabaseSelector.SelectTaxPeriod(db, calculation.TaxPeriodId);
 
@@ -88,8 +88,8 @@ namespace RenveFen.Logic
 				throw new InvalidOperationException("No matching tax period for company/companies " + string.Join(", ", noMatchingCompanies));
 			}
 
-			// The combined report covers every company in the group, not just the filtered list
-			// used for header matching.
+			// The combined report covers every company in the group, the same companies used
+			// for header matching.
 			var reportResult = await GetCombinedRtc(db, lockInfo, thisTaxPeriod,
 				targetGroup.CompanyGroup.Select(x => x.Company).ToList());
 
