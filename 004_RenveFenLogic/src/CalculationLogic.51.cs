@@ -777,7 +777,7 @@ namespace RenveFen.Logic
                 AssessableLossLimitationCalculator.WriteValuesToCtc(db, calcHeaderID, data);
 
                 assessableLossValue = data.AssessableLossAllowed;
-                assessableLossFCValue = data.AssessableLossAllowed;
+                assessableLossFCValue = averageRate.AtAverageRate(data.AssessableLossAllowed);
             }
             else
             {
