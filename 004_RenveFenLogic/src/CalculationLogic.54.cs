@@ -54,7 +54,7 @@ namespace RenveFen.Logic
                     Log.Debug("Calculation locks are about to expire - renewing locks for remaining calculations");
                     locksForMultiplePeriods = await GetLocksForMultiplePeriods(uow.DbContext, locksForMultiplePeriods.Keys, lockInfo);                    
                 }
-                await uow.DoWorkInTransactionAsync(async (db) => await RecalculatePeriod(db, versionInfoService, orderedPeriodsByCompany[i], lockInfo), IsolationLevel.ReadCommitted);
+                await uow.DoWorkInTransactionAsync(async (db) => await CheckAndRecalculatePeriodIfForced(db, versionInfoService, orderedPeriodsByCompany[i], lockInfo), IsolationLevel.ReadCommitted);
             }
             return orderedPeriodsByCompany.Count;
         }
