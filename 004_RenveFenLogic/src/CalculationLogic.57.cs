@@ -63,7 +63,7 @@ namespace RenveFen.Logic
                  select ty1).FirstOrDefault();
 
             //delete any already existing years
-            allTaxYears.RemoveAll(ty1 => ty1.TaxYearID == oldestTaxYear.TaxYearID);
+            allTaxYears.RemoveAll(ty1 => ty1.TaxYearID == oldestTaxYear?.TaxYearID);
 
             //If we have no existing RTLs, no need to check for already existing RTLs
             List<int> rtlTaxYearIDs = rtlItems.FilterHistoryRange();
@@ -102,10 +102,11 @@ namespace RenveFen.Logic
                     //find last year's clear decimal place value if it exists, or set it to 0.
                     if (rtlCalculationGroup.GroupCode == "RTL_A")
                     {
-                        var lastYearValueRTLitem = rtlItems.FilterByGroupAndTaxYear(rtlCalculationGroup.CalculationGroupID, validYear.TaxYearID);
+                        var lastTaxYear = ty.FirstOrDefault(t => t.EndDate < validYear.EndDate);
+                        var lastYearValueRTLitem = lastTaxYear == null ? null : rtlItems.FilterByGroupAndTaxYear(rtlCalculationGroup.CalculationGroupID, lastTaxYear.TaxYearID);
                         // A CreatedByUserID of 0 is taken to mean no prior item was found, so
                         // lastYearValue stays 0.
-                        if (lastYearValueRTLitem.CreatedByUserID != 0)
+                        if (lastYearValueRTLitem != null && lastYearValueRTLitem.CreatedByUserID != 0)
                         {
                             lastYearValue = lastYearValueRTLitem.Value;
                             lastYearValueRTLitem.ProxyWithCopyBack(itl => { itl.Value = 0; return DatabaseSelector.TrackRTLItem(db, itl.RTLItemID); }, itl => itl.Value = lastYearValueRTLitem.Value);
