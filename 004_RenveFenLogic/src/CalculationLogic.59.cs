@@ -157,9 +157,9 @@ namespace RenveFen.Logic
 
 #if OTHER_VERSION // ContinueRTL: the copy built is CalculationLogic.60.cs (fits the callers' (db, taxPeriodID, previousRTLHeaderID, lockInfo) and the 005 RTLItem; this one reads RTLItem.Values/FCValues)
         /// <summary>
-        /// Creates a new reportable-tax-loss worksheet. Rows are built first from the previous
-        /// worksheet's groups, items and years, and then from the company's opening balances. Only
-        /// the first part fills the returned map.
+        /// Creates a new reportable-tax-loss worksheet. Rows are built from the previous
+        /// worksheet's groups, items and years, or from the company's opening balances when there
+        /// is no previous worksheet. Only the first part fills the returned map.
         /// </summary>
         [Method]
         public static async Task<Tuple<RTLHeader, Dictionary<long, RTLItem>>> ContinueRTL(IRenveFenDbContext db, int companyID, int taxPeriodID, LockInfo lockInfo, int previousRTLHeaderID)
@@ -232,58 +232,61 @@ namespace RenveFen.Logic
                 }
             }
 
-            // This block runs whatever previousRTLHeaderID is. It requires an opening-balance
+            // This block runs only when previousRTLHeaderID is 0. It requires an opening-balance
             // header and a ReportableTaxLoss template for the company.
-            RTLOBHeader rTLOBHeader = DatabaseSelector.SelectRTLOBHeaderByCompany(db, calcHeader.CompanyId);
-            List<RTLOBItem> rTLOBItems = DatabaseSelector.SelectRTLOBItems(db, rTLOBHeader.RTLOBHeaderID);
-            CalculationTemplate calculationTemplate = DatabaseSelector.SelectCalculationTemplateByCompanyAndName(db, calcHeader.CompanyId, TemplateType.ReportableTaxLoss);
-            List<CalculationGroup> calculationGroups = DatabaseSelector.SelectCalculationGroupsByTemplate(db, calculationTemplate.CalculationTemplateID);
-            List<CalculationItem> calculationItems2 = FetchHelper.SelectCalculationItemsRTLOBByRTLOBHeader(db, rTLOBHeader.RTLOBHeaderID);
-            List<int> taxYears2 = rTLOBItems.FilterHistoryYear();
-            foreach (CalculationGroup calculationGroup in calculationGroups)
+            if (previousRTLHeaderID == 0)
             {
-                IEnumerable<CalculationItem> calculationItems3 = calculationItems2.FilterByGroup(calculationGroup.CalculationGroupID).OrderBy(ci => ci.Sequence);
-                foreach (int taxYear in taxYears2)
+                RTLOBHeader rTLOBHeader = DatabaseSelector.SelectRTLOBHeaderByCompany(db, calcHeader.CompanyId);
+                List<RTLOBItem> rTLOBItems = DatabaseSelector.SelectRTLOBItems(db, rTLOBHeader.RTLOBHeaderID);
+                CalculationTemplate calculationTemplate = DatabaseSelector.SelectCalculationTemplateByCompanyAndName(db, calcHeader.CompanyId, TemplateType.ReportableTaxLoss);
+                List<CalculationGroup> calculationGroups = DatabaseSelector.SelectCalculationGroupsByTemplate(db, calculationTemplate.CalculationTemplateID);
+                List<CalculationItem> calculationItems2 = FetchHelper.SelectCalculationItemsRTLOBByRTLOBHeader(db, rTLOBHeader.RTLOBHeaderID);
+                List<int> taxYears2 = rTLOBItems.FilterHistoryYear();
+                foreach (CalculationGroup calculationGroup in calculationGroups)
                 {
-                    RTLOBItem rtlobItem = rTLOBItems.FilterByGroupAndTaxYear(calculationGroup.CalculationGroupID, taxYear);
-                    // The sizes follow the opening-balance arrays, so each zero row keeps the same
-                    // number of values.
-                    decimal[] value = new decimal[rtlobItem.Values.Length];
-                    decimal[] fcValue = new decimal[rtlobItem.FCValues.Length];
-
-
-                    if (rtlobItem.CreatedByUserID != 0)
+                    IEnumerable<CalculationItem> calculationItems3 = calculationItems2.FilterByGroup(calculationGroup.CalculationGroupID).OrderBy(ci => ci.Sequence);
+                    foreach (int taxYear in taxYears2)
                     {
-                        value = rtlobItem.Values;
-                        fcValue = rtlobItem.FCValues;
+                        RTLOBItem rtlobItem = rTLOBItems.FilterByGroupAndTaxYear(calculationGroup.CalculationGroupID, taxYear);
+                        // The sizes follow the opening-balance arrays, so each zero row keeps the same
+                        // number of values.
+                        decimal[] value = new decimal[rtlobItem.Values.Length];
+                        decimal[] fcValue = new decimal[rtlobItem.FCValues.Length];
+
+
+                        if (rtlobItem.CreatedByUserID != 0)
+                        {
+                            value = rtlobItem.Values;
+                            fcValue = rtlobItem.FCValues;
+                        }
+
+                        RTLItem rtlItem = CreateHelper.CreateRTLItem(db, rTLHeader.RTLHeaderID, calculationGroup.CalculationGroupID, null, taxYear, value, fcValue, lockInfo, false);
                     }
 
-                    RTLItem rtlItem = CreateHelper.CreateRTLItem(db, rTLHeader.RTLHeaderID, calculationGroup.CalculationGroupID, null, taxYear, value, fcValue, lockInfo, false);
-                }
-
-                if (calculationItems3.Any())
-                {
-                    foreach (CalculationItem calculationItem in calculationItems3)
+                    if (calculationItems3.Any())
                     {
-                        foreach (int taxYear in taxYears2)
+                        foreach (CalculationItem calculationItem in calculationItems3)
                         {
-                            RTLOBItem rtlobItem = rTLOBItems.FilterByGroupTaxYearAndCalculationItem(calculationGroup.CalculationGroupID, taxYear, calculationItem.CalculationItemID);
-                            decimal[] value = new decimal[rtlobItem.Values.Length];
-                            decimal[] fcValue = new decimal[rtlobItem.FCValues.Length];
-
-                            if (rtlobItem.CreatedByUserID != 0)
+                            foreach (int taxYear in taxYears2)
                             {
-                                value = rtlobItem.Values;
-                                fcValue = rtlobItem.FCValues;
-                            }
+                                RTLOBItem rtlobItem = rTLOBItems.FilterByGroupTaxYearAndCalculationItem(calculationGroup.CalculationGroupID, taxYear, calculationItem.CalculationItemID);
+                                decimal[] value = new decimal[rtlobItem.Values.Length];
+                                decimal[] fcValue = new decimal[rtlobItem.FCValues.Length];
 
-                            RTLItem rtlItem = CreateHelper.CreateRTLItem(db, rTLHeader.RTLHeaderID, calculationGroup.CalculationGroupID, calculationItem.CalculationItemID, taxYear, value, fcValue, lockInfo, false);
+                                if (rtlobItem.CreatedByUserID != 0)
+                                {
+                                    value = rtlobItem.Values;
+                                    fcValue = rtlobItem.FCValues;
+                                }
+
+                                RTLItem rtlItem = CreateHelper.CreateRTLItem(db, rTLHeader.RTLHeaderID, calculationGroup.CalculationGroupID, calculationItem.CalculationItemID, taxYear, value, fcValue, lockInfo, false);
+                            }
                         }
                     }
                 }
             }
 
-            // Rows from both the previous worksheet and the opening balances are saved together in
+            // Rows from the previous worksheet or the opening balances are saved together in
             // this one call.
             await db.SaveChangesAsync();
 
