@@ -414,7 +414,7 @@ namespace RenveFen.Logic {
 				if (ctcGroup.AllowSpecialIncome) {
 					//Income Categories
 
-					bool limitExists = true;
+					bool limitExists = ctcGroup.GroupCode == "CTC_I";
 					decimal accumulatedIncomeCategoriesTotal = 0;
 
 					if (ctcGroup.GroupCode == "CTC_I") {
@@ -1354,7 +1354,7 @@ namespace RenveFen.Logic {
 							     newDisbsItem.CalculationItem.DeferredTaxCalculationItemID);
 					}
 
-					var glrMap = glrMappings.SingleOrDefault(
+					var glrMap = previousDISBSItemToMap == null ? null : glrMappings.SingleOrDefault(
 						x => x.DISBSItemID == previousDISBSItemToMap.DISBSItemID);
 
 					if (glrMap != null) {
