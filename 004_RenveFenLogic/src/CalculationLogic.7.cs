@@ -206,26 +206,23 @@ namespace RenveFen.Logic {
 
                 foreach (CalculationGroup sourceDdtCalcGroup in sourceDdtCalcGroupList) {
                     // Groups within a view are matched on OriginalIndex rather than on a code.
-                    if (destinationDdtCalcGroupList.SingleOrDefault(x => x.OriginalIndex == sourceDdtCalcGroup.OriginalIndex) == null) {
+                    CalculationGroup destinationDdtCalcGroup = destinationDdtCalcGroupList.SingleOrDefault(x => x.OriginalIndex == sourceDdtCalcGroup.OriginalIndex);
+                    if (destinationDdtCalcGroup == null) {
                         return false;
                     }
 
-                    // The item lists cover the whole view, not only the current group, and they do
-                    // not depend on the loop variable. Every item in the view is checked again for
-                    // each group, which gives the same answer each time. View items with no
+                    // The item lists cover only the current group on each side. View items with no
                     // CalculationItem are dropped so that reading CalculationCode below cannot hit
                     // null.
                     List<CalculationItem> sourceDdtCalcItemList =
-                        sourceDdtView.DDTItem.Select(x => x.CalculationItem).Where(y => y != null).Distinct()
+                        sourceDdtView.DDTItem.Where(x => x.CalculationGroup == sourceDdtCalcGroup).Select(x => x.CalculationItem).Where(y => y != null).Distinct()
                             .ToList();
                     List<CalculationItem> destinationDdtCalcItemList =
-                        destinationDdtView.DDTItem.Select(x => x.CalculationItem).Where(y => y != null).Distinct()
+                        destinationDdtView.DDTItem.Where(x => x.CalculationGroup == destinationDdtCalcGroup).Select(x => x.CalculationItem).Where(y => y != null).Distinct()
                             .ToList();
 
                     foreach (CalculationItem sourceDdtCalcGroupItem in sourceDdtCalcItemList) {
-                        // Items are matched by code across the whole destination view, so an item
-                        // may sit under a different group in the destination and still count as
-                        // present.
+                        // Items are matched by code within the matching destination group.
                         if (destinationDdtCalcItemList.SingleOrDefault(x => x.TemplateItemCode == sourceDdtCalcGroupItem.TemplateItemCode) == null) {
                             return false;
                         }
@@ -257,25 +254,24 @@ namespace RenveFen.Logic {
                     destinationDisbsView.DISBSItem.Select(x => x.CalculationGroup).Distinct().ToList();
 
                 foreach (CalculationGroup sourceDisbsCalcGroup in sourceDisbsCalcGroupList) {
-                    if (destinationDisbsCalcGroupList.SingleOrDefault(x => x.OriginalIndex == sourceDisbsCalcGroup.OriginalIndex) == null) {
+                    CalculationGroup destinationDisbsCalcGroup = destinationDisbsCalcGroupList.SingleOrDefault(x => x.OriginalIndex == sourceDisbsCalcGroup.OriginalIndex);
+                    if (destinationDisbsCalcGroup == null) {
                         return false;
                     }
 
-                    // As in DDT, the items are taken from the whole view, not from the current
-                    // group.
+                    // As in DDT, the items are taken from the current group only.
                     List<CalculationItem> sourceDisbsCalcItemList =
-                        sourceDisbsView.DISBSItem.Select(x => x.CalculationItem).Where(y => y != null).Distinct()
+                        sourceDisbsView.DISBSItem.Where(x => x.CalculationGroup == sourceDisbsCalcGroup).Select(x => x.CalculationItem).Where(y => y != null).Distinct()
                             .ToList();
                     List<CalculationItem> destinationDisbsCalcItemList =
-                        destinationDisbsView.DISBSItem.Select(x => x.CalculationItem).Where(y => y != null).Distinct()
+                        destinationDisbsView.DISBSItem.Where(x => x.CalculationGroup == destinationDisbsCalcGroup).Select(x => x.CalculationItem).Where(y => y != null).Distinct()
                             .ToList();
 
                     foreach (CalculationItem sourceDisbsCalcGroupItem in sourceDisbsCalcItemList) {
                         // When the current group is DISBS_E, source items with Sequence 10 or
                         // higher are not required in the destination. A Sequence of 9 is still
-                        // checked. Because the list covers the whole view, this skip applies to
-                        // every item in the view while DISBS_E is the group being checked. The
-                        // same items are checked again on the passes for other groups.
+                        // checked. Because the list covers only the current group, this skip
+                        // applies to the items of DISBS_E alone.
                         if (sourceDisbsCalcGroup.GroupCode == "DISBS_E" && sourceDisbsCalcGroupItem.Sequence > 9) {
                             continue;
                         }
