@@ -208,11 +208,11 @@ namespace RenveFen.Forms.Integration
 
                 var topLeftCell =
                     _targetWorksheet.Cells[_currentImportDefinition.IntegrationDefinition.DataStartingAddress];
-                // The range covers the header row plus every data row, and it reaches one column
-                // past the last one. With data starting at B2, 3 rows in data and 2 columns, it
-                // spans B2:E5.
+                // The range covers the header row plus every data row, and ends at the last
+                // column. With data starting at B2, 3 rows in data and 2 columns, it
+                // spans B2:C4.
                 var newDataRange = _targetWorksheet.Range[
-                    $"{topLeftCell.GetReferenceA1()}:{_targetWorksheet.Cells[topLeftCell.RowIndex + data.Count, topLeftCell.ColumnIndex + (data.Count > 0 ? data[0].Length : 0)].GetReferenceA1()}"];
+                    $"{topLeftCell.GetReferenceA1()}:{_targetWorksheet.Cells[topLeftCell.RowIndex + Math.Max(0, data.Count - 1), topLeftCell.ColumnIndex + Math.Max(0, (data.Count > 0 ? data[0].Length : 0) - 1)].GetReferenceA1()}"];
 
                 //clear workheet none destructive - don't clear formulas
                 operationTask.ReportProgress(50);
