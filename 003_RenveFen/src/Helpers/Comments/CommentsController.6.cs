@@ -219,10 +219,9 @@ namespace RenveFen.Helpers.Comments
                 try
                 {
                     Utils.ServerPostCall<string>("Comments/DeleteCommentsFromWorksheet", param);
-                    // Matches any address that contains the sheet name as a substring, so every
-                    // sheet whose name contains it is affected too. Failures are swallowed, and
-                    // the method then returns false.
-                    var commentsToKill = CommentsController.LoadedLibraries[taxPeriodId].commentItems.Where(x => x.MetaAddress.Contains(sheetName)).ToList();
+                    // Matches only comments grouped under this exact sheet name, as the server
+                    // does. Failures are swallowed, and the method then returns false.
+                    var commentsToKill = CommentsController.LoadedLibraries[taxPeriodId].commentItems.Where(x => x.GroupName == sheetName).ToList();
                     foreach(var killMe in commentsToKill)
 					{
                         CommentsController.LoadedLibraries[taxPeriodId].commentItems.Remove(killMe);
@@ -246,7 +245,7 @@ namespace RenveFen.Helpers.Comments
             {
                 // There is no ContainsKey check here, so a period that is not loaded throws and
                 // the exception is rethrown.
-                var commentsToRelink = CommentsController.LoadedLibraries[taxPeriodId].commentItems.Where(x => x.MetaAddress.Contains(fromSheetName)).ToList();
+                var commentsToRelink = CommentsController.LoadedLibraries[taxPeriodId].commentItems.Where(x => x.GroupName == fromSheetName).ToList();
                 foreach (var commentToRelink in commentsToRelink)
                 {
                     commentToRelink.GroupName = toSheetName;
