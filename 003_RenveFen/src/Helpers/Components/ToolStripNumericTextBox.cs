@@ -239,7 +239,7 @@ public class ToolStripNumericTextBox : ToolStripTextBox
                 if (_integersOnly)
                 {
                     // Parsing uses the invariant culture, so only "." is a decimal point here,
-                    // while paste and the IntegersOnly setter parse with the current culture.
+                    // while the IntegersOnly setter parses with the current culture.
                     int _ = int.Parse(text, CultureInfo.InvariantCulture);
                 }
                 else
