@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using RenveFen.Client.Forms.Integration;
@@ -48,6 +49,29 @@ namespace RenveFen.Tests.Forms
                 var table = screen.GetTable(new DataImportMapDefinition { DataTableBytes = stored.GetBytes() });
 
                 Assert.Equal("4000", table.Rows.Cast<DataRow>().Single()["Account"]);
+            }
+        }
+
+        // The Common/Difference filter takes a row out of the compared table by the definition's key column, not by
+        // column 0: with a repeated name in column 0, the row removed is the one with the grid row's account.
+        [Fact]
+        public void ImportCompareRemovesARowByItsKey()
+        {
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Name", Type = IntegrationColumnType.Text });
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text, IsPartOfUniqueKey = true });
+            var table = new DataTable();
+            table.Columns.Add("Name");
+            table.Columns.Add("Account");
+            table.Rows.Add("Sales", "4000");
+            table.Rows.Add("Sales", "4100");
+
+            using (var screen = new ImportCompare(definition))
+            using (var grid = new DataGridView { BindingContext = new BindingContext(), DataSource = table })
+            {
+                typeof(ImportCompare).GetMethod("RemoveRowFromTable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(screen, new object[] { grid.Rows[0], table });
+
+                Assert.Equal("4100", table.Rows.Cast<DataRow>().Single()["Account"]);
             }
         }
 
