@@ -825,8 +825,8 @@ namespace RenveFen.UserControls.Base
         /// <summary>
         /// A missing definition and a non-recon sheet both count as complete. Otherwise, any null
         /// cell in an editable FixedValue or DerivedClassifierLabel column makes the sheet
-        /// incomplete. Sequence is used as the column index, and DataStartRow is used as the first
-        /// row index.
+        /// incomplete. Sequence is used as the column index, and the 1-based DataStartRow gives
+        /// the first row.
         /// </summary>
         public static bool IsDataSheetsReconSheetComplete(SpreadsheetGear.IWorksheet worksheet, IntegrationDefinition integrationDefinition)
         {
@@ -840,9 +840,9 @@ namespace RenveFen.UserControls.Base
             }
             foreach (var userDataColumn in integrationDefinition.UserEditableColumns.Where(x => x.Type == IntegrationColumnType.FixedValue || x.Type == IntegrationColumnType.DerivedClassifierLabel))
             {
-                // The checked rows run from DataStartRow down to the last data row, the row above
-                // the totals row that ends the used range.
-                var colRange = worksheet.Cells[integrationDefinition.Settings.DataStartRow, userDataColumn.Sequence, worksheet.UsedRange.RowCount - 2, userDataColumn.Sequence];
+                // The checked rows run from the zero-based first data row, DataStartRow - 1, down
+                // to the last data row, the row above the totals row that ends the used range.
+                var colRange = worksheet.Cells[integrationDefinition.Settings.DataStartRow - 1, userDataColumn.Sequence, worksheet.UsedRange.RowCount - 2, userDataColumn.Sequence];
                 for (var rowCounter = 0; rowCounter < colRange.RowCount; rowCounter++)
                 {
                     if (colRange.Cells[rowCounter, 0].Value == null)
