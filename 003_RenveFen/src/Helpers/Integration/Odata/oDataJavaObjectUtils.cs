@@ -29,6 +29,7 @@ namespace RenveFen.Helpers.Integration.Odata
             try{
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(URL);
                 request.Method = "GET";
+                request.Credentials = new NetworkCredential(UserName, Password);
                 request.UserAgent = "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/58.0.3029.110 Safari/537.36";
                 request.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
                 HttpWebResponse responseObj = (HttpWebResponse)request.GetResponse();
@@ -56,8 +57,12 @@ namespace RenveFen.Helpers.Integration.Odata
         {
             try{
                 string[] jArray = ExtractRecords(jo);
+                if (jArray.Length == 0)
+                {
+                    return new DataTable();
+                }
 
-                // Column names come from the first record only; an empty record array throws here.
+                // Column names come from the first record only.
                 List<KeyValuePair<string, string>> res = ExtractRecord(jArray[0]);
                 
                 DataTable dt = new DataTable();
@@ -86,14 +91,13 @@ namespace RenveFen.Helpers.Integration.Odata
             try{
                 List<KeyValuePair<string, string>> result = new List<KeyValuePair<string, string>>();
 
-                // Splitting on commas and colons means any value containing either character is
-                // cut short or misaligned; a field with no colon throws.
-                foreach (string x in text.Split(','))
+                // Fields are split on commas outside quotes and at the first colon; a field with
+                // no colon throws.
+                foreach (string x in SplitOutsideQuotes(text))
                 {
-                    string[] temp = x.Split(':');
-                    // Quotes become spaces rather than being removed, so values keep padding; keys
-                    // keep their quotes.
-                    KeyValuePair<string, string> record = new KeyValuePair<string, string>(temp[0], temp[1].Replace('"', ' '));
+                    string[] temp = x.Split(new[] { ':' }, 2);
+                    // Surrounding spaces and quotes are removed from keys and values.
+                    KeyValuePair<string, string> record = new KeyValuePair<string, string>(temp[0].Trim().Trim('"'), temp[1].Trim().Trim('"'));
                     result.Add(record);
                 }
                 return result;
@@ -119,6 +123,27 @@ namespace RenveFen.Helpers.Integration.Odata
             {
                 throw;
             }
+        }
+
+        private static List<string> SplitOutsideQuotes(string text)
+        {
+            List<string> parts = new List<string>();
+            bool quoted = false;
+            int start = 0;
+            for (int j = 0; j < text.Length; j++)
+            {
+                if (text[j] == '"')
+                {
+                    quoted = !quoted;
+                }
+                else if (text[j] == ',' && !quoted)
+                {
+                    parts.Add(text.Substring(start, j - start));
+                    start = j + 1;
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
         }
 
         public string[] ExtractRecords(string text)

@@ -23,6 +23,7 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
         public System.Data.DataTable GetData() {
             HttpWebRequest httpWebRequest = ((HttpWebRequest)(WebRequest.Create(this.URL)));
             httpWebRequest.Method = "GET";
+            httpWebRequest.Credentials = new NetworkCredential(this.UserName, this.Password);
             httpWebRequest.UserAgent = "Mozilla/5.0 (Windows NT 6.1; Win64; x64) AppleWebKit/537.36 (KHTML, like Gecko) Chrome/58.0.3029.110 Safari/537.36";
             httpWebRequest.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
             HttpWebResponse httpWebResponse = ((HttpWebResponse)(httpWebRequest.GetResponse()));
@@ -40,8 +41,11 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
         
         public System.Data.DataTable DeserializeJavaObjectString(string jo) {
             string[] objStrs = this.ExtractRecords(jo);
+            if ((objStrs.Length == 0)) {
+                return new System.Data.DataTable();
+            }
             // The first record fixes the column names and count. Later records must have the same
-            // number of fields, or the row add fails. An empty record array throws here.
+            // number of fields, or the row add fails.
             List<KeyValuePair<string, string>> record = this.ExtractRecord(objStrs[0]);
             System.Data.DataTable dt = new System.Data.DataTable();
             foreach (KeyValuePair<string, string> kvp in record) {
@@ -56,14 +60,13 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
         
         public List<KeyValuePair<string, string>> ExtractRecord(string text) {
             List<KeyValuePair<string, string>> dic = new List<KeyValuePair<string, string>>();
-            // Splits on every comma and colon with no quote handling, so a value containing either
-            // character breaks the pairing. A field without a colon throws on the value index.
-            string[] recs = text.Split(Convert.ToChar(","));
-            for (int i = 0; (i < recs.Length); i++) {
-                string[] kvp = recs[i].Split(Convert.ToChar(":"));
-                // Quotes in values become spaces rather than being removed, so quoted values keep
-                // leading and trailing spaces. Keys keep their quotes.
-                KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>(kvp[0], kvp[1].Replace(Convert.ToChar("\""), Convert.ToChar(32)));
+            // Splits on commas outside quotes and at the first colon, so a value containing either
+            // character stays whole. A field without a colon throws on the value index.
+            List<string> recs = SplitOutsideQuotes(text);
+            for (int i = 0; (i < recs.Count); i++) {
+                string[] kvp = recs[i].Split(new[] { ':' }, 2);
+                // Surrounding spaces and quotes are removed from keys and values.
+                KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>(kvp[0].Trim().Trim('"'), kvp[1].Trim().Trim('"'));
                 dic.Add(keyValuePair);
             }
             return dic;
@@ -75,6 +78,23 @@ namespace RenveFen.Client.Helpers.Integration.Odata {
                 values.Add(kvp.Value);
             }
             return values.ToArray();
+        }
+        
+        private static List<string> SplitOutsideQuotes(string text) {
+            List<string> parts = new List<string>();
+            bool quoted = false;
+            int start = 0;
+            for (int j = 0; (j < text.Length); j++) {
+                if ((text[j] == '"')) {
+                    quoted = !quoted;
+                }
+                else if (((text[j] == ',') && !quoted)) {
+                    parts.Add(text.Substring(start, (j - start)));
+                    start = (j + 1);
+                }
+            }
+            parts.Add(text.Substring(start));
+            return parts;
         }
         
         public string[] ExtractRecords(string text) {
