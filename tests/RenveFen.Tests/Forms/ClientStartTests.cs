@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -52,6 +53,30 @@ namespace RenveFen.Tests.Forms
 
             Assert.Contains("ServerConnections", opened);
             Assert.Equal(new[] { "File", "Tools", "Help" }, menu);
+        }
+
+        // A start that fails before the main window exists (e.g. the proxy lookup) is reported as Program.Main does it:
+        // the message is shown and the handler returns instead of throwing on the missing main window.
+        [Fact]
+        public void StartErrorBeforeTheMainWindowIsShownWithoutCrash()
+        {
+            var program = typeof(MainForm).Assembly.GetType("RenveFen.Client.Program");
+            var mainField = program.GetField("MainTCForm", BindingFlags.Static | BindingFlags.NonPublic);
+            var before = mainField.GetValue(null);
+            mainField.SetValue(null, null);
+            try
+            {
+                var shown = new List<string>();
+                Func<string, string, MessageBoxButtons, MessageBoxIcon, DialogResult> show = (text, caption, buttons, icon) => { shown.Add(text); return DialogResult.OK; };
+                var handleError = program.GetMethods(BindingFlags.Static | BindingFlags.Public).Single(m => m.Name == "HandleError" && m.GetParameters().Length == 4);
+                var high = Enum.Parse(handleError.GetParameters()[1].ParameterType, "High");
+                handleError.Invoke(null, new object[] { new InvalidOperationException("proxy lookup failed"), high, "proxy lookup failed", show });
+                Assert.Equal(new[] { "proxy lookup failed" }, shown);
+            }
+            finally
+            {
+                mainField.SetValue(null, before);
+            }
         }
     }
 }
