@@ -47,6 +47,7 @@ namespace RenveFen.UserControls.Calculations.Standard
             this._MapItem.Enabled = false;
             this._UnmapItem.Enabled = false;
             this._SetPercentage.Visible = false;
+            this._SwapSign.Visible = false;
             _viewAuditLog.Enabled = this.dgvDISBS.CurrentCell?.Tag != null;
 
             if (Editable)
@@ -71,9 +72,8 @@ namespace RenveFen.UserControls.Calculations.Standard
                             // offered only while a link exists.
                             this._MapItem.Enabled = !detail.IsPopulated;
                             this._UnmapItem.Enabled = detail.IsPopulated;
-                            // _SwapSign is never reset at the top of this handler. It keeps
-                            // whatever visibility was set on an earlier opening until a later
-                            // opening reaches this line.
+                            // _SwapSign is hidden at the top of this handler and shown here only
+                            // while a link exists.
                             this._SwapSign.Visible = this._UnmapItem.Enabled;
                             this._SetPercentage.Visible = this._UnmapItem.Enabled;
 
