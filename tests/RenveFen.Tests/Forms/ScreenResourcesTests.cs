@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using RenveFen.Client.Forms;
 using RenveFen.Client.UserControls.Calculations;
 using RenveFen.Client.UserControls.Calculations.Standard;
@@ -48,6 +50,48 @@ namespace RenveFen.Tests.Forms
                 if (!folderExisted && Directory.Exists(folder)) Directory.Delete(folder);
                 manager.LoadSettings(true);
             }
+        }
+
+        // The standard DTC's FCA button while the grid has no current row (an empty grid): the failure is reported
+        // through Program.HandleError's message box, like the other buttons, not thrown out of the click handler.
+        [Fact]
+        public void DtcFcaOnAnEmptyGridIsReportedNotThrown()
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            var clientProgram = typeof(MainForm).Assembly.GetType("RenveFen.Client.Program");
+            var mainField = clientProgram.GetField("MainTCForm", any);
+            var previousMain = mainField.GetValue(null);
+            var server = new LocalServer((request, body) => Tuple.Create(200, "[]"));
+            var manager = RenveFenUserSettingsManager.Instance;
+            var reported = 0;
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => !(f is MainForm)).ToList().ForEach(f => { reported++; f.Close(); });
+            try
+            {
+                manager.LoadSettings(true);
+                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+                clientProgram.GetProperty("RefreshList", any).SetValue(null, Activator.CreateInstance(clientProgram.GetProperty("RefreshList", any).PropertyType));
+                using (var main = new MainForm())
+                {
+                    mainField.SetValue(null, main);
+                    using (var dtc = new DTCControl())
+                    {
+                        closer.Start();
+                        typeof(DTCControl).GetMethod("btnFCA_Click", any).Invoke(dtc, new object[] { null, EventArgs.Empty });
+                    }
+                }
+            }
+            finally
+            {
+                closer.Stop();
+                mainField.SetValue(null, previousMain);
+                server.Dispose();
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", any)?.SetValue(manager, null);
+                manager.LoadSettings(true);
+                RenveFen.Client.Helpers.RestClient.ResetInstance();
+            }
+
+            Assert.True(reported > 0);
         }
     }
 }
