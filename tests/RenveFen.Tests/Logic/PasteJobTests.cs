@@ -5,6 +5,10 @@ using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
 using Xunit;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 
 namespace RenveFen.Tests.Logic
 {
@@ -48,6 +52,27 @@ namespace RenveFen.Tests.Logic
 
             Assert.Equal(new[] { "4100" }, messages);
             Assert.Equal(("4000", "4200"), (db.GLRItem.Find(3L).AccountNumber, db.GLRItem.Find(4L).AccountNumber));
+        }
+
+        // CTL/UpdateCellValue with accepted opening balances (CTLLogic.UpdateCellValuePassthrough): a CTL_K value
+        // changed from 100 to 80 is stored and posted as a new JN_14 journal line holding the -20 delta in DR, CR and
+        // both year-to-date figures.
+        [Fact]
+        public void CtlKPasteBooksTheDeltaOnItsNewJournalLine()
+        {
+            var db = new FakeRenveFenDbContext();
+            var ctlItem = new CTLItem { CTLItemID = 5, Value = 100m };
+            db.CTLItem.Add(ctlItem);
+            var year = new TaxYear { TaxYearID = 2, StartDate = new System.DateTime(2024, 1, 1), EndDate = new System.DateTime(2024, 12, 31) };
+
+            CTLLogic.UpdateCellValuePassthrough(db, ctlItem, null, 10, 80m, "Provision", "D1", "C1",
+                new CTLOBHeader { IsAccepted = true }, new CTLItem(), new CalculationGroup { GroupCode = "CTL_K" }, new CalculationItem(),
+                year, year, year, new TaxJournalHeader { TaxJournalHeaderID = 7 }, new List<TaxJournalItem>(), new List<CompanyJournal>(), 2, RouteJobTests.Editor("CTL"));
+
+            Assert.Equal(80m, ctlItem.Value);
+            var line = Assert.Single(db.TaxJournalItem);
+            Assert.Equal((-20m, -20m, -20m, -20m), (line.DRValue, line.CRValue, line.YearToDateDRValue, line.YearToDateCRValue));
+            Assert.StartsWith("JN_14-", Assert.Single(db.CompanyJournal).Code);
         }
     }
 }
