@@ -3,6 +3,11 @@ using RenveFen.Data;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
+using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
+using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
+using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
 using TaxPeriod = RenveFen.Framework.Model.Entities.TaxPeriod;
 using TaxYear = RenveFen.Framework.Model.Entities.TaxYear;
 using RenveFen.Logic;
@@ -74,6 +79,38 @@ namespace RenveFen.Tests.Logic
             Assert.True(reversed);
             FetchHelper.FetchExchangeRate(db, 3, 1, 1, out reversed);
             Assert.False(reversed);
+        }
+
+        // Royalty accrual journal (JN_20, refined): the year to date is the sum of this period's refined
+        // categories (100 + 50) and the period value takes off the sum of last period's (60 + 30).
+        [Fact]
+        public void RoyaltyJournalSumsEveryIncomeCategoryOfEachPeriod()
+        {
+            var db = new FakeRenveFenDbContext();
+            var group = new CalculationGroup { CalculationGroupID = 1, GroupCode = "RTC_J" };
+            var item = new CalculationItem { CalculationItemID = 2, Sequence = 3 };
+            db.CompanyJournal.Add(new CompanyJournal { CompanyJournalID = 20, CompanyID = 5, Code = "JN_20" });
+            var journalHeader = new TaxJournalHeader { TaxJournalHeaderID = 40, TaxJournalItem = new System.Collections.Generic.List<TaxJournalItem>() };
+            foreach (var (periodID, values) in new[] { (1, new[] { 60m, 30m }), (2, new[] { 100m, 50m }) })
+            {
+                var period = new TaxPeriod { TaxPeriodID = periodID, TaxYearID = 1, StartDate = new System.DateTime(2024, periodID, 1) };
+                var calc = new CalcHeader { Id = 10 + periodID, CompanyId = 5, TaxPeriodId = periodID, TaxPeriod = period };
+                var rtcHeader = new RTCHeader { RTCHeaderID = 20 + periodID, CalcHeaderID = calc.Id, CalcHeader = calc };
+                db.TaxPeriod.Add(period);
+                db.CalcHeader.Add(calc);
+                db.RTCHeader.Add(rtcHeader);
+                foreach (var value in values)
+                    db.RTCItem.Add(new RTCItem { RTCItemID = db.RTCItem.Count() + 1, RTCHeaderID = rtcHeader.RTCHeaderID, RTCHeader = rtcHeader, CalculationGroup = group, CalculationItem = item,
+                        CompanyIncomeCategory = new CompanyIncomeCategory { IsRefined = true }, CalculationValue = value });
+                if (periodID == 2)
+                    journalHeader.CalcHeader = calc;
+            }
+            db.TaxJournalHeader.Add(journalHeader);
+
+            CalculationLogic.CalculateRoyaltyTaxJournals(db, 2, new LockInfo { UserID = 9 });
+
+            var line = journalHeader.TaxJournalItem.Single();
+            Assert.Equal((20L, 150m, 60m), (line.CompanyJournalID, line.YearToDateDRValue, line.DRValue));
         }
     }
 }
