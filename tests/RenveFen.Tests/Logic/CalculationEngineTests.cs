@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using RenveFen.Data;
 using RenveFen.Framework.Model;
@@ -111,6 +112,37 @@ namespace RenveFen.Tests.Logic
 
             var line = journalHeader.TaxJournalItem.Single();
             Assert.Equal((20L, 150m, 60m), (line.CompanyJournalID, line.YearToDateDRValue, line.DRValue));
+        }
+
+        // Clone calculations (Calculation/CloneCalculations): the template check compares the DDT and DISBS
+        // items group by group. A DISBS_E item above Sequence 9 missing in the destination is allowed; a DDT
+        // item that sits under another group in the destination is a mismatch.
+        [Fact]
+        public void TemplateCheckComparesDdtAndDisbsItemsWithinTheirGroup()
+        {
+            var db = new FakeRenveFenDbContext();
+            var source = new CalcHeader { Id = 1, CompanyId = 1, TaxPeriodId = 10 };
+            var destination = new CalcHeader { Id = 2, CompanyId = 2, TaxPeriodId = 20 };
+            CalculationGroup Group(string code, int index) => new CalculationGroup { GroupCode = code, OriginalIndex = index };
+            CalculationItem Item(string code, int sequence) => new CalculationItem { TemplateItemCode = code, Sequence = sequence };
+            DISBSItem Disbs(CalculationGroup g, CalculationItem i) => new DISBSItem { CalculationGroup = g, CalculationItem = i };
+            DDTItem Ddt(CalculationGroup g, CalculationItem i) => new DDTItem { CalculationGroup = g, CalculationItem = i };
+
+            db.DISBSHeader.Add(new DISBSHeader { DISBSHeaderID = 1, CompanyID = 1, TaxPeriodID = 10 });
+            db.DISBSHeader.Add(new DISBSHeader { DISBSHeaderID = 2, CompanyID = 2, TaxPeriodID = 20 });
+            CalculationGroup sourceE = Group("DISBS_E", 5), sourceF = Group("DISBS_F", 6), destinationE = Group("DISBS_E", 5), destinationF = Group("DISBS_F", 6);
+            db.DISBSView.Add(new DISBSView { DISBSViewID = 1, DISBSHeaderID = 1, DISBSItem = new List<DISBSItem> { Disbs(sourceE, Item("E1", 1)), Disbs(sourceE, Item("E10", 10)), Disbs(sourceF, Item("F1", 1)) } });
+            db.DISBSView.Add(new DISBSView { DISBSViewID = 2, DISBSHeaderID = 2, DISBSItem = new List<DISBSItem> { Disbs(destinationE, Item("E1", 1)), Disbs(destinationF, Item("F1", 1)) } });
+
+            Assert.True(CalculationLogic.CheckTemplateMismatch(db, source, destination));
+
+            db.DDTHeader.Add(new DDTHeader { DDTHeaderID = 1, CompanyID = 1, TaxPeriodID = 10 });
+            db.DDTHeader.Add(new DDTHeader { DDTHeaderID = 2, CompanyID = 2, TaxPeriodID = 20 });
+            CalculationGroup sourceA = Group("DDT_A", 1), sourceB = Group("DDT_B", 2), destinationA = Group("DDT_A", 1), destinationB = Group("DDT_B", 2);
+            db.DDTView.Add(new DDTView { DDTViewID = 1, DDTHeaderID = 1, DDTItem = new List<DDTItem> { Ddt(sourceA, Item("A1", 1)), Ddt(sourceB, Item("B1", 1)) } });
+            db.DDTView.Add(new DDTView { DDTViewID = 2, DDTHeaderID = 2, DDTItem = new List<DDTItem> { Ddt(destinationA, Item("B1", 1)), Ddt(destinationB, Item("A1", 1)) } });
+
+            Assert.False(CalculationLogic.CheckTemplateMismatch(db, source, destination));
         }
     }
 }
