@@ -552,23 +552,15 @@ namespace RenveFen.Forms.Base
                 }
 
                 // Each inserted row the user did not select lowers the index of every later
-                // inserted row and every later kept-deleted row by one. For example, with inserts
-                // at 3 and 7 and only 7 selected, dropping 3 moves 7 to 6.
+                // kept-deleted row by one. Inserts are taken from the highest key down so each
+                // shift compares against unshifted indexes. For example, with inserts at 3 and 7
+                // and only 7 selected, dropping 3 moves a kept-deleted row at 8 to 7.
                 var count = _selectedRowList.Count;
-                var ascendingOrder = _insertedRows!.Keys.ToList();
                 var recalcedDeletedRowsToKeep = _deletedRowsToKeep!.ToList();
                 foreach (var pair in _insertedRows!.OrderByDescending(p => p.Key))
                 {
                     if (!_selectedRowList!.Contains(pair.Key))
                     {
-                        ascendingOrder.Remove(pair.Key);
-                        for (var i = 0; i < ascendingOrder.Count; i++)
-                        {
-                            if (ascendingOrder[i] > pair.Key)
-                            {
-                                ascendingOrder[i]--;
-                            }
-                        }
                         for (var i = 0; i < recalcedDeletedRowsToKeep.Count; i++)
                         {
                             if (recalcedDeletedRowsToKeep[i] > pair.Key)

@@ -304,27 +304,16 @@ namespace RenveFen.Client.Forms.Base
             }
 
             var selectedRowCount = _selectedRowList.Count;
-            //This are the currently inserted ones, this is to correct the inserted rows indexs
-            var currentInsertedRows = _insertedRows.Keys.ToList();
             var currentDeletedRows = GetCurrentPreviewDeletedRowIndexes();
 
-            // Each unticked insert is removed, and every later inserted or deleted index is moved
-            // up one, because that line no longer exists in the merged output. For example,
-            // inserts {2,5} with 2 dropped leave {4}.
+            // For each unticked insert, every later deleted index is moved up one, because that
+            // line no longer exists in the merged output. Inserts are taken from the highest key
+            // down so each shift compares against unshifted indexes. For example, deletes {6}
+            // with inserts {2,5} both dropped leave {4}.
             foreach (var insertedRow in _insertedRows.OrderByDescending(r => r.Key))
             {
                 if (!_selectedRowList.Contains(insertedRow.Key))
                 {
-                    currentInsertedRows.Remove(insertedRow.Key);
-
-                    for (int i = 0; i < currentInsertedRows.Count; i++)
-                    {
-                        if (currentInsertedRows[i] > insertedRow.Key)
-                        {
-                            currentInsertedRows[i] = currentInsertedRows[i] - 1;
-                        }
-                    }
-
                     for (int i = 0; i < currentDeletedRows.Count; i++)
                     {
                         if (currentDeletedRows[i] > insertedRow.Key)
