@@ -13,14 +13,14 @@ namespace RenveFen.CarbonX
     {
         /// <summary>
         /// Returns null when nothing is selected; otherwise only the first selected node is read,
-        /// with no parent search.
+        /// with a parent search only when searchParents is set.
         /// </summary>
-        private T GetCurrentTagData<T>() where T : class
+        private T GetCurrentTagData<T>(bool searchParents = false) where T : class
         {
             if (!treeList.Selection.Any())
                 return default(T);
 
-            return GetTagData<T>(treeList.Selection[0]);
+            return GetTagData<T>(treeList.Selection[0], searchParents);
         }
         private bool DoesCurrentTagDataMatchType<T>(TreeListNode treeListNode) where T : class
         {
@@ -69,10 +69,8 @@ namespace RenveFen.CarbonX
             {
                 // Walks up from the selected node to the nearest ancestor tagged as a company, so
                 // this works when a child node is selected; with searchParents set it returns null
-                // if none is found, and then nothing is opened.
-                if (!this.treeList.Selection.Any())
-                    return;
-                var division = GetTagData<CompanyForListDto>(this.treeList.Selection[0], true);
+                // if none is found, and then nothing is opened, as when nothing is selected.
+                var division = GetCurrentTagData<CompanyForListDto>(searchParents: true);
                 if (division == null)
                     return;
                 var ctrl = new RenveFen.UserControls.Generic.GenericListControl()
@@ -104,9 +102,7 @@ namespace RenveFen.CarbonX
         {
             try
             {
-                if (!this.treeList.Selection.Any())
-                    return;
-                var division = GetTagData<CompanyForListDto>(this.treeList.Selection[0], true);
+                var division = GetCurrentTagData<CompanyForListDto>(searchParents: true);
                 if (division == null)
                     return;
                 var ctrl = new RenveFen.UserControls.Generic.GenericListControl()
