@@ -161,10 +161,6 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
             using (LoggerAdapter dtpcm = dtp.TraceMethod ( tracingLevel: "2" ).Params (  ))
 	            try {
 
-                    foreach (DiagramShape shape in Map.Values)
-                    {
-                        diagramControl.Items.Remove(shape);
-                    }
                     diagramControl.Items.Clear();
                     Map.Clear();
 

@@ -65,10 +65,6 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
         /// </summary>
         private void ClearMap()
         {
-            foreach (DevExpress.XtraDiagram.DiagramShape shape in this.Map.Values)
-            {
-                this.diagramControl.Items.Remove(shape);
-            }
             this.diagramControl.Items.Clear();
             this.Map.Clear();
         }
