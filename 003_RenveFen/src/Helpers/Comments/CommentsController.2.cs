@@ -243,14 +243,13 @@ namespace RenveFen.Helpers.Comments
                                 if (xmlCheck.CellType == CellType.IncomeValue)
                                 {
                                     Row selectitem = colTest.Tag as Row;
-                                    if (selectitem != null && gr.addressTable.GetColumnByXY(placonfigTest.RowIndex, placonfigTest.ColumnIndex) != null)
+                                    // The lookup uses the cell's grid position. Cells whose
+                                    // position has no column entry are not checked.
+                                    if (selectitem != null && gr.addressTable.GetColumnByXY(placonfigTest.RowIndex, placonfigTest.ColumnIndex) is CellAddressBox testit)
                                     {
 
                                         string rowSeqNumTest = "(all)";
                                         String stringToPostResult = "";
-                                     // The lookup uses the cell's grid position. Cells whose
-                                     // position has no column entry are not checked.
-                                     CellAddressBox testit = gr.addressTable.GetColumnByXY(placonfigTest.RowIndex,placonfigTest.ColumnIndex);
                                     // The first check is for an "(all)" entry matching the row's
                                     // group code and the column key. It runs for every IncomeValue
                                     // cell on a tagged row.

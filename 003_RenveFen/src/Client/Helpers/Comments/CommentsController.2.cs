@@ -384,13 +384,11 @@ namespace RenveFen.Client.Helpers.Comments
                                 {
                                     //check if allowed.
                                     var testingRow = row.Tag as Row;
-                                    if (testingRow != null && addressTable.GetColumnByXY(cell.RowIndex, cell.ColumnIndex) != null)
+                                    if (testingRow != null && addressTable.GetColumnByXY(cell.RowIndex, cell.ColumnIndex) is CellAddressingUtils.CellAddressBox testingColumn)
                                     {
                                         String rowSeqNumTest = "(all)";
                                         string resultString = "";
 
-                                        var testingColumn = addressTable.GetColumnByXY(cell.RowIndex, cell.ColumnIndex);
-                                        
                                         // A calculated cell passes the "(all)" check when an entry
                                         // exists for its row's group code and its column key.
                                         var containsAll = systemTemplateInfoLookupDtos.FirstOrDefault(x=> testingRow.CalculationGroupCode == x.GroupCode && x.RowSequence == rowSeqNumTest && x.ColumnKey == testingColumn.ColumnKey);
