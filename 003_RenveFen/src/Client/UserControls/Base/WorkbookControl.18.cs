@@ -47,7 +47,7 @@ namespace RenveFen.Client.UserControls.Base
                 // Matches by name prefix, so every sheet whose name begins with the grouping's
                 // face sheet code is cleaned, not only the one under the cursor.
                 var thisFaceSheets = ph.SpreadsheetBook.Sheets.Cast<IWorksheet>().Where(x => x.Name.StartsWith(associatedGrouping.FaceSheetCode)).ToArray();
-                int processed = 0, updated = 0;
+                int updated = 0;
 
                 using (new LoadingOverlayContext(this, $"Processing {ph.Face.Code} sheets..."))
                 {
@@ -59,7 +59,6 @@ namespace RenveFen.Client.UserControls.Base
                             foreach (var area in AreaLinker.GetCleanUpAreasForSheetPair(ph, worksheetProcessor))
                                 LayoutGenerator.EraseCleanableArea(area);
 
-                            processed++;
                             App.MessageProvider.ShowStatus($"Cleaned up sheet: {sheet.Name}");
 
                             if (worksheetProcessor.WriteTo(ph) == WriteOK.Yes)
@@ -68,9 +67,6 @@ namespace RenveFen.Client.UserControls.Base
                 }
 
                 // groupings can have multiple sheets with the same cell address!
-                if (processed == 0)
-                    processed++;
-
                 // A single matching sheet is named by thisFaceSheets[0]; otherwise the count of
                 // matching sheets is reported.
                 var processText = thisFaceSheets.Length == 1
