@@ -213,13 +213,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
                 }
                 else
                 {
-                    // The tuple pattern always matches, so the state manager is called only when
-                    // rejectStatus is non-blank; it is set here so the rejection reaches the
-                    // state manager.
+                    // rejectStatus is set here so the rejection always reaches the state manager.
                     rejectStatus = "Returned for Corrections";
-                    var result = (CalculationState.Sent, CalculationState.Reviewed) is (var lower, var higher) && string.IsNullOrWhiteSpace(rejectStatus) ?
-                                  ManageCalculationProcessStateTransitionResult.NoCurrentItem :
-                                  Norvevel.OutSidesCarbonXStateManager.MoveNextCalculationState(lower, higher, CalculationState.Rejected, rejectStatus, EnforceReviewPermissions);
+                    var result = Norvevel.OutSidesCarbonXStateManager.MoveNextCalculationState(CalculationState.Sent, CalculationState.Reviewed, CalculationState.Rejected, rejectStatus, EnforceReviewPermissions);
 
                     if (result != ManageCalculationProcessStateTransitionResult.Success) return;
                 }
