@@ -329,15 +329,10 @@ namespace RenveFen.UserControls.Calculations.Standard
                     // Comment row IDs are read from the row gathered above with this tag, not
                     // from the grid's current selection. A row with no calculation item gives 0
                     // through GetValueOrDefault.
-                    var calcItemRowIds = new List<Int64>();
                     var calcItemRow = kvp.Value;
                     if (calcItemRow != null)
                     {
-                        calcItemRowIds.Add(calcItemRow.CalculationItem.GetValueOrDefault());
-                    }
-                    foreach (var calcItemRowId in calcItemRowIds)
-                    {
-                        CommentsController.DeleteCommentsByCalcItemRowId(this.CalculationID, this.CurrentCalculationType.ToString(), (int)calcItemRowId);
+                        CommentsController.DeleteCommentsByCalcItemRowId(this.CalculationID, this.CurrentCalculationType.ToString(), (int)calcItemRow.CalculationItem.GetValueOrDefault());
                     }
                     // Comments are stored against grid addresses. The address table is rebuilt
                     // after the comments are removed so the remaining comments map to the right

@@ -292,18 +292,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                             // The row ID comes from the row gathered above with this tag, not
                             // from the grid's current selection, which the refresh below changes.
-                            var ThisCalcItemRowIDList = new List<long>();
-
                             if (TI.Value != null)
                             {
                                 // A row without a CalculationItem yields 0, and that 0 is
                                 // passed on to the comment delete.
-                                ThisCalcItemRowIDList.Add(TI.Value.CalculationItem.GetValueOrDefault());
-                            }
-
-                            foreach (var item in ThisCalcItemRowIDList)
-                            {
-                                CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)item);
+                                CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)TI.Value.CalculationItem.GetValueOrDefault());
                             }
 
                             // The comment address table is rebuilt from the grid after comments
