@@ -208,16 +208,12 @@ namespace RenveFen.Helpers
                                     currentWorkbook.WorkbookControl.SuspendAutoSave = false;
                                     
                                 }
+                            }
 
-                                // Reached only if the save returned normally. If it throws, the
-                                // exception leaves the loop and later queued workbooks stay in the
-                                // queue.
-                                currentWorkbook.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
-                            }
-                            else
-                            {
-                                currentWorkbook.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
-                            }
+                            // For a saved workbook this is reached only if the save returned
+                            // normally. If it throws, the exception leaves the loop and later
+                            // queued workbooks stay in the queue.
+                            currentWorkbook.AutoSaveTime = DateTime.Now.AddMinutes(AutoSaveInterval);
                         }
                     });
                 }
