@@ -492,8 +492,8 @@ namespace RenveFen.UserControls.Base
                     workSheet.Range[currentImportDefinition.IntegrationDefinition.Settings.ReconTargetCurrentTotalLocalAddress].Formula = "=" + currentImportDefinition.IntegrationDefinition.ReconCurrentTotalLocalAddress;
                     workSheet.Range[currentImportDefinition.IntegrationDefinition.Settings.ReconDifferenceLocation].Formula = currentImportDefinition.IntegrationDefinition.ReconDifferenceFormula;
                 }
-                // The letters of the A1 reference are used as the column in the SUM formula.
-                var cellCharacter = new string(cellToPlaceValue.GetReferenceA1().TakeWhile(char.IsLetter).ToArray());
+                // The column letters of the cell are used as the column in the SUM formula.
+                var cellCharacter = WorkbookUtils.GetColNameFromIndex(cellToPlaceValue.ColumnIndex);
                 // When no records were imported, a literal 0 is written instead of a SUM, because
                 // the SUM range would otherwise end above where it starts.
                 if (rowsImported == 0)

@@ -572,7 +572,7 @@ namespace RenveFen.Client.UserControls.Base
                             = currentImportDefinition.IntegrationDefinition.ReconDifferenceFormula;
                     }
 
-                    var column = new string(cellWithTotal.GetReferenceA1().TakeWhile(char.IsLetter).ToArray());
+                    var column = WorkbookUtils.GetColNameFromIndex(cellWithTotal.ColumnIndex);
 
                     // With no imported rows, the total is a literal 0 rather than a SUM over an
                     // empty or inverted range.
