@@ -310,32 +310,29 @@ namespace RenveFen.Client.UserControls.Base
         /// </summary>
         public static void ImportDataIntoDesignedWorksheet2(ImportBase currentImportDefinition, Worksheet workSheet, OrderedListMergeResult<DataRow> mergeResult, out int amountOfRowsImported, int maxRowsToBeImported = int.MaxValue, bool previewonly = false, DrawingModes drawMode = DrawingModes.RunMode)
         {
-            var updateStarted = false;
+            workSheet.AutoFilter.Clear();
+            workSheet.AutoFilter.Disable();
+
+            if (workSheet.Tables.Count > 0)
+            {
+                workSheet.Tables.Clear();
+            }
+
+            // Header styles are fetched or created in this workbook before any header cell is
+            // formatted, because FormatHeaderCell reads the static style fields.
+            InitWorkbookHeaderStyles(workSheet);
+
+            amountOfRowsImported = 0;
+            // DataStartRow - 2 is the zero-based header row; for example 5 - 2 = 3. Data is
+            // then written from rowIndex + 1, which is the styled start row drawn by
+            // DrawSheetFromIntegrationDefinition.
+            var rowIndex = currentImportDefinition.IntegrationDefinition.Settings.DataStartRow - 2;
+
+            // All writes are batched between BeginUpdate and the EndUpdate call near the end
+            // of the method.
+            workSheet.Workbook.BeginUpdate();
             try
             {
-                workSheet.AutoFilter.Clear();
-                workSheet.AutoFilter.Disable();
-
-                if (workSheet.Tables.Count > 0)
-                {
-                    workSheet.Tables.Clear();
-                }
-
-                // Header styles are fetched or created in this workbook before any header cell is
-                // formatted, because FormatHeaderCell reads the static style fields.
-                InitWorkbookHeaderStyles(workSheet);
-
-                amountOfRowsImported = 0;
-                // DataStartRow - 2 is the zero-based header row; for example 5 - 2 = 3. Data is
-                // then written from rowIndex + 1, which is the styled start row drawn by
-                // DrawSheetFromIntegrationDefinition.
-                var rowIndex = currentImportDefinition.IntegrationDefinition.Settings.DataStartRow - 2;
-
-                // All writes are batched between BeginUpdate and the EndUpdate call near the end
-                // of the method.
-                workSheet.Workbook.BeginUpdate();
-                updateStarted = true;
-
                 if (currentImportDefinition.MapVersion == 1 && !previewonly)
                 {
                     currentImportDefinition.GetMappedDataTableFromBytes(currentImportDefinition.DataTableBytes);
@@ -615,10 +612,7 @@ namespace RenveFen.Client.UserControls.Base
             }
             finally
             {
-                if (updateStarted)
-                {
-                    workSheet.Workbook.EndUpdate();
-                }
+                workSheet.Workbook.EndUpdate();
             }
         }
 
