@@ -343,16 +343,14 @@ namespace RenveFen.Client.UserControls.Base
                             colour2 = GetColorLerp(record.colour2, alpha);
                         }
 
-                        System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point((int)record.xpos, (int)record.ypos), new System.Drawing.Point((int)record.xpos2, (int)record.ypos2), colour1, colour2);
+                        using System.Drawing.Drawing2D.LinearGradientBrush brush = new System.Drawing.Drawing2D.LinearGradientBrush(new System.Drawing.Point((int)record.xpos, (int)record.ypos), new System.Drawing.Point((int)record.xpos2, (int)record.ypos2), colour1, colour2);
 
                         if (cancelToken.IsCancellationRequested)
                         {
-                            brush.Dispose();
                             goforever = false;
                             break;
                         }
                         FillRoundedRectangle(borderdrawer, brush, rect, 10);
-                        brush.Dispose();
                     }
                 }
                 if (drawerparams.drawBorders)
@@ -400,10 +398,9 @@ namespace RenveFen.Client.UserControls.Base
                         // Inside the loop the button face does not flash and uses the solid record
                         // colour.
                         Color colour1 = Color.FromArgb(255, record.colour1);
-                        SolidBrush cBrush = new SolidBrush(colour1);
+                        using SolidBrush cBrush = new SolidBrush(colour1);
                         if (cancelToken.IsCancellationRequested)
                         {
-                            cBrush.Dispose();
                             goforever = false;
                             break;
                         }
@@ -412,7 +409,7 @@ namespace RenveFen.Client.UserControls.Base
                         borderdrawer.DrawLine(Pens.Gray, rect.Left, rect.Top, rect.Left, rect.Bottom);
                         borderdrawer.DrawLine(Pens.Gray, rect.Left, rect.Top, rect.Right, rect.Top);
 
-                        Font font = new Font("Tahoma", 6, FontStyle.Bold);
+                        using Font font = new Font("Tahoma", 6, FontStyle.Bold);
                         if (record.ismappable)
                         {
                             inflatedtopleft.Y += 1;
@@ -442,8 +439,6 @@ namespace RenveFen.Client.UserControls.Base
                             inflatedtopleft.Y += (record.rectangle.Height - 11);
                             borderdrawer.DrawString("C", font, Brushes.White, inflatedtopleft);
                         }
-                        font.Dispose();
-                        cBrush.Dispose();
 
                     }
                 }
