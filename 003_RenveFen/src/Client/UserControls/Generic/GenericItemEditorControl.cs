@@ -33,7 +33,6 @@ namespace RenveFen.Client.UserControls.Generic {
         private readonly bool _shouldUseGenericDelete;
         private bool _isBinding;
         private bool _isDirty;
-        private bool _lastSaveSucceeded;
         private GenericEditorParameters _editorParameters;
 
         /// <summary>
@@ -480,9 +479,8 @@ namespace RenveFen.Client.UserControls.Generic {
 
         private async void bbiSaveAndNew_ItemClick( object sender, ItemClickEventArgs e ) {
             try {
-                await SaveItemAsync();
                 // Skipped when the save was cancelled or rejected, so the unsaved edits are kept.
-                if (_lastSaveSucceeded) {
+                if (await SaveItemAsync()) {
                     EditorParameters.InitNewObject();
                 }
             }
@@ -494,8 +492,12 @@ namespace RenveFen.Client.UserControls.Generic {
 
         }
 
-        private async Task SaveItemAsync() {
-            _lastSaveSucceeded = false;
+        /// <summary>
+        /// Returns true once the item has been saved; false when the save was cancelled or
+        /// rejected by validation.
+        /// </summary>
+        private async Task<bool> SaveItemAsync() {
+            bool saved = false;
             try {
                 // ItemSaving handlers can cancel. Then nothing is saved and the buttons are left
                 // unchanged.
@@ -505,7 +507,7 @@ namespace RenveFen.Client.UserControls.Generic {
                         var (result, callback) = await EditorParameters.SaveObjectAsync(bindingSource1.Current as DtoBase);
                         OnRaiseItemSaved(new ItemSavedEventArgs(result));
                         callback();
-                        _lastSaveSucceeded = true;
+                        saved = true;
                     }
                     this.UpdateButtons();
                 }
@@ -533,6 +535,7 @@ namespace RenveFen.Client.UserControls.Generic {
 
                 throw;
             }
+            return saved;
         }
 
         private async void bbiSaveAndClose_ItemClick( object sender, ItemClickEventArgs e ) {
