@@ -703,19 +703,19 @@ namespace RenveFen.Logic
                         && _calculationItemID == 25242))).ToArrayAsync();
                 }
 
-                // All mappings are removed together with the first item.
+                // All mappings are removed up front (they are loaded only when there are items),
+                // so they are saved together with the first item.
+                if (dtcMappings != null)
+                {
+                    foreach (DTCMapping dtcMapping in dtcMappings)
+                    {
+                        db.DTCMapping.Remove(dtcMapping);
+                    }
+                }
+
                 for (int i = 0; i < ctItems.Length; i++)
                 {
                     db.CTCItem.Remove(ctItems[i]);
-
-                    if (dtcMappings != null && i == 0)
-                    {
-                        foreach (DTCMapping dtcMapping in dtcMappings)
-                        {
-                            db.DTCMapping.Remove(dtcMapping);
-                        }
-                    }
-
                     await db.SaveChangesAsync();
                 }
 
