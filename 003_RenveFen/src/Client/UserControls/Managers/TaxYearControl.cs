@@ -207,7 +207,8 @@ namespace RenveFen.Client.UserControls.Managers
 
                 // On Add New the current node is the company. When editing, it is the parent. Every
                 // loaded year of that company is checked, including years hidden by a search.
-                foreach (TaxYearTag ty_otherTag in ThisTaxYears[((Company)(CurrentNode.NodeType == NodeType.Root ? CurrentNode.Tag : CurrentNode.Parent.Tag)).ID].Values)
+                SortedDictionary<string, TaxYearTag> companyYears = ThisTaxYears[((Company)(CurrentNode.NodeType == NodeType.Root ? CurrentNode.Tag : CurrentNode.Parent.Tag)).ID];
+                foreach (TaxYearTag ty_otherTag in companyYears.Values)
                 {
                     if (ty_otherTag.TaxYear.ID != tyui.TaxYearID)
                     {
@@ -240,7 +241,7 @@ namespace RenveFen.Client.UserControls.Managers
                     // The first loaded entry is the latest year because of the key order built in
                     // ProcessUpdateLocalData. Only that year is checked against the company's last
                     // tax period.
-                    ty_otherTag = ThisTaxYears[comp.ID].Values.First();
+                    ty_otherTag = companyYears.Values.First();
 
                     if (tyui.TaxYearID == ty_otherTag.TaxYear.ID)
                     {
@@ -272,7 +273,7 @@ namespace RenveFen.Client.UserControls.Managers
                     ty.StartDate = ty_tag.TaxYear.StartDate;
                     ty.TaxRate = ty_tag.TaxYear.TaxRate;
 
-                    TaxYearTag ty_otherTag = ThisTaxYears[(CurrentNode.Parent.Tag as Company).ID].Values.First();
+                    TaxYearTag ty_otherTag = companyYears.Values.First();
                     // Only the most recent year may have its end date changed. For any other year
                     // the stored start date, rate and end date are sent back unchanged, so only
                     // the description can differ.
