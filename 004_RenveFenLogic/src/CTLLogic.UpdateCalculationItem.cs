@@ -29,7 +29,6 @@ namespace RenveFen.Logic
                 // Display texts that already exist in the target group are collected here and
                 // returned to the caller.
                 var duplicates = new List<string>();
-                var isUnique = true;
 
                 foreach (var cell in cellValues)
                 {
@@ -48,7 +47,7 @@ namespace RenveFen.Logic
                     // for name clashes: CTL items or CTL-OB items.
                     if (ctlobHeader.IsAccepted == true)
                     {
-                        isUnique = true;
+                        var isUnique = true;
                         foreach (var matchedItem in FetchHelper.SelectCalculationItemsCTLByCTLHeaderAndGroup(db, ctlHeader.CTLHeaderID, calculationItem.CalculationGroupID))
                         {
                             // The comparison is an exact, case-sensitive string match.
