@@ -75,12 +75,8 @@ namespace RenveFen.Logic
                         calcType.CalculationTypeID);
                 List<FixedRebate> fixedRebateList = DatabaseSelector
                     .SelectFixedRebatesByCalculation(db, calcHeaderID);
-                // Provisional line modes and items are loaded here for the detached item; the rows
-                // of each group member are loaded again in the loop below and repointed there.
-                List<ProvCTCLineMode> provCTCLineModeList = DatabaseSelector
-                    .SelectProvCTCLineModesByCalculationItem(db, calculationItemID);
-                List<ProvCTCItem> provCTCItemList = DatabaseSelector
-                    .SelectProvCTCItemsByCalculationItem(db, calculationItemID);
+                // Provisional line modes and items are loaded per group member in the loop below
+                // and repointed there.
                 // Every member of the group is recreated, not only the detached one, so each new
                 // item leaves the group and keeps its original sequence order.
                 IOrderedEnumerable<CalculationItem> sortedCalcItemsInGroup =
