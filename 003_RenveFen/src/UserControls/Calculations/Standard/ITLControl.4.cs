@@ -222,23 +222,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                     { "LockInfo", LockInfo }
                 });
 
-                // IDs are collected per selected cell, keeping only the deleted item's ID, once.
-                List<long> calculationItemIDs = new List<long>();
+                // The deleted item's comments are removed once, when a selected cell lies on one of
+                // its rows.
                 foreach (DataGridViewCell cell in dgvITL.SelectedCells)
                 {
-                    DataGridViewRow owningRow = cell.OwningRow;
-                    if (owningRow.Tag != null)
+                    if ((cell.OwningRow.Tag as Row)?.CalculationItem == calculationItem.ID)
                     {
-                        Row finalRow = owningRow.Tag as Row;
-                        if (finalRow != null && finalRow.CalculationItem == calculationItem.ID && !calculationItemIDs.Contains(finalRow.CalculationItem.GetValueOrDefault()))
-                            calculationItemIDs.Add(finalRow.CalculationItem.GetValueOrDefault());
+                        // The long ID is narrowed to int for the comments API, so IDs above
+                        // int.MaxValue wrap to a different value.
+                        CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)calculationItem.ID);
+                        break;
                     }
-                }
-                foreach (long calculationItemID in calculationItemIDs)
-                {
-                    // The long ID is narrowed to int for the comments API, so IDs above
-                    // int.MaxValue wrap to a different value.
-                    CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)calculationItemID);                
                 }
                 // The address table is rebuilt after the comments are removed and before
                 // DoRefresh, so the comment anchors match the grid's rows as they stand.
