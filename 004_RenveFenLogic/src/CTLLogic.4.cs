@@ -156,16 +156,15 @@ namespace RenveFen.Logic
                 /* Get all the CalculationItems for this group */
                 int rowNum = 0;
                 List<CalculationItem> cig = EnumerableFilter.FilterByGroup(calcItemList, calcGroup.CalculationGroupID).OrderBy(calcItem => calcItem.CalculationItemID).ToList();
+                // A CTL_H row number is reserved now, with or without items, before any item rows
+                // take the next numbers, so the heading row added later sits above them.
+                if (calcGroup.GroupCode == "CTL_H") rowNum = currentRow++;
                 if (cig.Any())
                 {
                     pp = true;
-                    // A CTL_H row number is reserved now, before the item rows take the next
-                    // numbers, so the heading row added later sits above them.
-                    if (calcGroup.GroupCode == "CTL_H") rowNum = currentRow++;
                 }
                 else
                 {
-                    if (calcGroup.GroupCode == "CTL_H") rowNum = currentRow++;
                     // CTL_C without items still counts as having items for the row flag but writes
                     // no total or year values.
                     if (calcGroup.GroupCode == "CTL_C")
