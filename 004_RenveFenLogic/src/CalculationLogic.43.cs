@@ -241,10 +241,7 @@ namespace RenveFen.Logic
                     // figure on line 244 is still converted from the row's stored value.
                     if (ctcG_Any.CalculationItem.DisplayText == "Calculated CFC Income" && cfcTotal != null)
                     {
-                        if (cfcTotal != null)
-                        {
-                            value = cfcTotal.Item1;
-                        }
+                        value = cfcTotal.Item1;
                     }
                     else
                     {
@@ -441,10 +438,7 @@ namespace RenveFen.Logic
                 // result tuple rather than from its own stored value.
                 if (ctcItem.CalculationItem.DisplayText is "Calculated CFC 6quat rebate" && cfcTotal != null)
                 {
-                    if (cfcTotal != null)
-                    {
-                        value = cfcTotal.Item2;
-                    }
+                    value = cfcTotal.Item2;
                 }
                 else
                 {
