@@ -90,8 +90,7 @@ namespace RenveFen.Logic
 
 			// The combined report covers every company in the group, the same companies used
 			// for header matching.
-			var reportResult = await GetCombinedRtc(db, lockInfo, thisTaxPeriod,
-				targetGroup.CompanyGroup.Select(x => x.Company).ToList());
+			var reportResult = await GetCombinedRtc(db, lockInfo, thisTaxPeriod, companies);
 
 			// Only the first alternative in the report is read.
 			var altEntry = reportResult.Report.Alternatives.First();
