@@ -409,10 +409,6 @@ namespace RenveFen.Logic
                                                    .Where(qc => qc.CompanyID == companyID)
                                                    //Find the calculation linked to the quilifieed company within the desired end date.
                                                    .SelectMany(qc => qc.CalcHeaders.Where(ch => qc.TaxPeriod.AssessmentYearEndDate <= endDate)
-                //Order the data by assessment year decending. Make sure we get the newest assessment year.
-                                                                               .OrderByDescending(ch => DbFunctions.AddDays(qc.TaxPeriod.AssessmentYearEndDate, DbFunctions.DiffDays(DbFunctions.CreateDateTime(qc.TaxPeriod.PeriodYear, qc.TaxPeriod.PeriodMonth, 1, 0, 0, 0), DbFunctions.AddMonths(DbFunctions.CreateDateTime(qc.TaxPeriod.PeriodYear, qc.TaxPeriod.PeriodMonth, 1, 0, 0, 0), 1))))
-                                                                               .OrderByDescending(ch => ch.CalculationApprovalStatus == CalculationApprovalStatusEnum.Status2Approved ? 1 : 2)
-                                                                               .ThenByDescending(t => t.EntryDate)
                                                                                .Select(ch => new
                                                                                {
                                                                                    ch.CalculationHeaderId,
