@@ -64,7 +64,6 @@ namespace RenveFen.Logic
         {
             _Log.TraceEnter(Tuple.Create("traceLevel", "1"));
             var result = false;
-            Exception errorToThrow = null;
 
             await GetLockOrFail(db, lockInfo);
 
@@ -88,17 +87,12 @@ namespace RenveFen.Logic
                 await CalculationLogic.CalculateJournal(db, ctcItem.CalcHeader.TaxPeriodId, lockInfo);
                 result = true;
             }
-            catch (Exception ex)
+            finally
             {
-				// As with the rebate update, a once-off lock is released before the error is rethrown.
-				errorToThrow = ex;
+				// As with the rebate update, a once-off lock is released whether or not the move succeeded.
+				if (lockInfo.OnceOff == true)
+					await LockLogic.RemoveScreenLock(db, lockInfo);
             }
-
-            if (lockInfo.OnceOff == true)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
-
-            if (errorToThrow != null)
-                throw errorToThrow;
 
             _Log.TraceLeave(nameof(result), result, Tuple.Create("traceLevel", "1"));
             return result;
@@ -108,7 +102,6 @@ namespace RenveFen.Logic
         {
             var calculationItemIDs = new List<string>();
             await GetLockOrFail(db, lockInfo);
-            Exception errorToThrow = null;
 
             try
             {
@@ -131,16 +124,11 @@ namespace RenveFen.Logic
                 await CalculationLogic.CalculateCTC(db, cellValues.Select(x => x.CalcHeaderID).FirstOrDefault(), lockInfo);
                 await CalculationLogic.CalculateJournal(db, calcHeader.TaxPeriodId, lockInfo);
             }
-            catch (Exception ex)
+            finally
             {
-                errorToThrow = ex;
+                if (lockInfo.OnceOff == true)
+                    await LockLogic.RemoveScreenLock(db, lockInfo);
             }
-
-            if (lockInfo.OnceOff == true)
-                await LockLogic.RemoveScreenLock(db, lockInfo);
-
-            if (errorToThrow != null)
-                throw errorToThrow;
             
             return calculationItemIDs;
         }
