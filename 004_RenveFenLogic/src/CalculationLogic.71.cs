@@ -408,6 +408,12 @@ namespace RenveFen.Logic
                     x => x.TaxPeriodID == taxPeriodId)
                     .DeleteFromQueryAsync();
 
+            await
+                db.CommentStoreItems.Where(
+                    x =>
+                        x.TaxPeriodID == taxPeriodId)
+                    .DeleteFromQueryAsync();
+
             await updateChannel.SendUpdateAsync(updateTask.UpdateTask("Deleting..: TaxPeriod,TaxPeriodID...", 0));
             // The tax period row goes only after every table that stores its id has been cleared
             // above.
