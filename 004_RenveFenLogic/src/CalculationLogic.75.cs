@@ -66,6 +66,7 @@ namespace RenveFen.Logic
                             createdItem.Commentnote = mr.Commentnote;
                             createdItem.OriginalRequiredConsecutiveReference = mr.OriginalRequiredConsecutiveReference;
                         });
+                        await dbContext.SaveChangesAsync();
 
                         // Classifier rows are read by the old report's ID and attached to the new
                         // report, so each copied report keeps its own classifier layout in the new
@@ -88,7 +89,7 @@ namespace RenveFen.Logic
                         }
                     }
                 }
-                // One save covers every copied report and classifier, and it runs before comments
+                // This save covers the copied classifiers, and it runs before comments
                 // roll and mappings refresh, so those later steps can see the copied rows.
                 await dbContext.SaveChangesAsync();
             }
