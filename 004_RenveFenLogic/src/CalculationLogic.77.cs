@@ -20,7 +20,7 @@ namespace RenveFen.Logic
         {
             using (traceLogger.TraceTimedMethod(new Tuple<string, string>("traceLevel", "1")))
             {
-                var thisCalcHeader = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, calculationId);
+                var thisCalcHeader = await db.CalcHeader.SingleAsync(x => x.Id == calculationId);
                 var taxPeriod = await db.TaxPeriod.Include(x => x.TaxYear).SingleAsync(x => x.TaxPeriodID == thisCalcHeader.TaxPeriodId);
                 var company = await db.Company.Include(x => x.CompanyGroup.Select(y => y.Group)).SingleAsync(x => x.CompanyID == thisCalcHeader.CompanyId);
                 // The company must belong to exactly one group flagged as tax payer, or Single
