@@ -116,11 +116,12 @@ namespace RenveFen.Logic
     				CTCItem ctcFTotal = ctcItems.FilterGroupLevelTotalItem(ctcCalculationGroups.FilterByCode("CTC_F").CalculationGroupID);
     				List<CTCItem> ctcFIncomeCategoryRowList = ctcItems.FilterGroupLevelIncomeCategoryRowItems(ctcFTotal.CalculationGroupID);
     				CTCItem ctcHTotal = ctcItems.FilterGroupLevelTotalItem(ctcCalculationGroups.FilterByCode("CTC_H").CalculationGroupID);
+    				List<CTCItem> ctcHIncomeCategoryRowList = ctcItems.FilterGroupLevelIncomeCategoryRowItems(ctcHTotal.CalculationGroupID);
     				Dictionary<int, decimal> dictionary2 = new Dictionary<int, decimal>();
     				foreach (CompanyIncomeCategory item2 in companyIncomeCategories)
     				{
     					CTCItem ctcNCategory = ctcFIncomeCategoryRowList.FilterGroupLevelIncomeCategoryItem(ctcFTotal.CalculationGroupID, item2.CompanyIncomeCategoryID);
-    					CTCItem cTCItem = ctcFIncomeCategoryRowList.FilterGroupLevelIncomeCategoryItem(ctcHTotal.CalculationGroupID, item2.CompanyIncomeCategoryID);
+    					CTCItem cTCItem = ctcHIncomeCategoryRowList.FilterGroupLevelIncomeCategoryItem(ctcHTotal.CalculationGroupID, item2.CompanyIncomeCategoryID);
     					// The category amount is the sum of its CTC_F and CTC_H row values in the
     					// functional currency.
     					decimal num = ctcNCategory.FCCalculationValue + cTCItem.FCCalculationValue;
