@@ -66,23 +66,24 @@ namespace RenveFen.Logic
 
                     var mappings = db.DISBSMapping.Where(x => x.DISBSViewID == view.DISBSViewID).ToList();
 
-                    // A view with no mappings does not add its name to ControlNames. If either
-                    // period has items to map, the flag is set and the whole loop stops, so later
-                    // views are never checked and their names are never added.
+                    // A view with no mappings adds its name to ControlNames when either period
+                    // has items to map; the flag is set and the loop moves on to the next view.
                     if (mappings.Count == 0)
                     {
                         List<CTCItem> thisCtdisbsItemsToMap = FetchHelper.FetchCTDISBSItemsToMap(db, thisDisbs.TaxPeriodID);
                         List<CTCItem> previousCtdisbsItemsToMap = FetchHelper.FetchCTDISBSItemsToMap(db, previousTaxPeriod.TaxPeriodID);
                         if (thisCtdisbsItemsToMap.Count != 0)
                         {
+                            result.ControlNames.Add(view.Name);
                             result.IsDISBSmappingRequired = true;
-                            break;
+                            continue;
                         }
 
                         if (previousCtdisbsItemsToMap.Count != 0)
                         {
+                            result.ControlNames.Add(view.Name);
                             result.IsDISBSmappingRequired = true;
-                            break;
+                            continue;
                         }
                         else
                         {
