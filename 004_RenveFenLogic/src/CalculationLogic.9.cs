@@ -171,6 +171,7 @@ public static partial class CalculationLogic
             if (journalItem.CreatedByUserID == 0) //NEW
             {
                 journalItem = db.TaxJournalItem.Create();
+                journalItem.JournalItemChange(newDebitValue, newDebitValue, newYearToDateDebitValue, newYearToDateDebitValue);
             }
             // Only the links are logged here; the debit values are assumed to be applied by
             // JournalItemChange.
