@@ -357,9 +357,8 @@ namespace RenveFen.Logic
                 // owns.
                 taxPeriod.Active = false;
 
-                // Candidate neighbours are any other period of the same year, with no filter on
-                // Active.
-                var taxPeriods = db.TaxPeriod.Where(x => x.TaxYearID == taxPeriod.TaxYearID && x.TaxPeriodID != taxPeriod.TaxPeriodID).ToList();
+                // Candidate neighbours are the other active periods of the same year.
+                var taxPeriods = db.TaxPeriod.Where(x => x.TaxYearID == taxPeriod.TaxYearID && x.TaxPeriodID != taxPeriod.TaxPeriodID && x.Active).ToList();
 
                 foreach (var prd in taxPeriods)
                 {
@@ -587,7 +586,7 @@ namespace RenveFen.Logic
                 .Join(
                     db.TaxPeriod,
                     l => l.ParentObjectID,
-                    p => p.TaxPeriodID,
+                    p => p.TaxPeriodID.ToString(),
                     (l, p) => new { Lock = l, TaxPeriod = p }
                 )
                 .Where(x => periodIds.Contains(x.TaxPeriod.TaxPeriodID)
@@ -871,10 +870,11 @@ namespace RenveFen.Logic
 
             // Now write out the new items
             var newItems = new List<CTCItem>();
+            var idMap = new Dictionary<int, CTCItem>();
             foreach (var item in sourceItems)
             {
-                // CTCItemRef is copied as is. It still holds the source's reference values, not
-                // new IDs created for the destination.
+                // CTCItemRef is copied first and pointed at the new parent once the new items
+                // have been saved and given their IDs.
                 var newItem = new CTCItem
                 {
                     CompanyID = destinationCompanyID,
@@ -893,11 +893,20 @@ namespace RenveFen.Logic
                     Active = true
                 };
                 newItems.Add(newItem);
+                idMap[item.CTCItemID] = newItem;
             }
 
             db.CTCItem.AddRange(newItems);
             // One save applies the deactivations and the inserts together. When the source has no
             // active items, the destination is simply cleared.
+            db.SaveChanges();
+
+            foreach (var item in sourceItems)
+            {
+                CTCItem parent;
+                if (item.CTCItemRef != null && idMap.TryGetValue((int)item.CTCItemRef, out parent))
+                    idMap[item.CTCItemID].CTCItemRef = parent.CTCItemID;
+            }
             db.SaveChanges();
         }
         #endregion
