@@ -120,10 +120,9 @@ namespace RenveFen.Logic
                 DDTHeader currDDTHeader = await ddtProcessHeader(db, taxPeriod, calcGroup, lastDDTItem);
 
                 {
-                    // The previous year is searched only in taxYearList, which holds the year of
-                    // the period being calculated, so it is found only if that list holds the
-                    // group's year minus one.
-                    TaxYear previousYear = taxYearList.FirstOrDefault(ty => ty.Year == calcGroup.Year - 1);
+                    // The previous year is searched among all tax years as the group's year minus
+                    // one.
+                    TaxYear previousYear = db.Set<TaxYear>().FirstOrDefault(ty => ty.Year == calcGroup.Year - 1);
 
                     // Stays null when there is no previous year, no matching group, no PTU or no
                     // adjustments row, and the change calculation then runs without a prior-year
@@ -595,13 +594,13 @@ namespace RenveFen.Logic
                                  select p).ToList();
             }
 
-            CheckCTLTaxYearList(db, taxPeriodID, currentTaxYear.Year, itlCalcGroups, lockInfo);
+            await CheckCTLTaxYearList(db, taxPeriodID, currentTaxYear.Year, itlCalcGroups, lockInfo);
             InternalsCTL.itlCollapseToHeader(db, taxPeriodID);
 
             foreach (CalculationGroup itlCalcGroup in itlCalcGroups)
             {
                 //get last processed item 
-                TaxYear previousTaxYear = taxYearList.FirstOrDefault(ty => ty.Year == itlCalcGroup.Year - 1);
+                TaxYear previousTaxYear = db.Set<TaxYear>().FirstOrDefault(ty => ty.Year == itlCalcGroup.Year - 1);
 
                 CalculationGroup previousCalcGroup = null;
 
