@@ -65,7 +65,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             foreach (var controlledForeignCompanyCalculation in controlledForeignCompanyCalculations.ToList())
             {
                 // CurrentOwnershipPercentage takes the latest history entry dated on or before the
-                // parent period end. First throws when there is no such entry.
+                // parent period end. It is left at the default value when there is no such entry.
                 ControlledForeignCompanyCalculationStatus result = new ControlledForeignCompanyCalculationStatus
                 {
                     Id = controlledForeignCompanyCalculation.Id,
@@ -88,7 +88,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                         OwnershipPercentage = x.OwnershipPercentage,
                         CfcQualification = x.CfcQualification
                     }),
-                    CurrentOwnershipPercentage = controlledForeignCompanyCalculation.ControlledForeignCompany.ControlledForeignCompanyHistory.Where(x => x.ActionDate <= periodEndDateFromParent).OrderByDescending(x => x.ActionDate).First().OwnershipPercentage
+                    CurrentOwnershipPercentage = controlledForeignCompanyCalculation.ControlledForeignCompany.ControlledForeignCompanyHistory.Where(x => x.ActionDate <= periodEndDateFromParent).OrderByDescending(x => x.ActionDate).Select(x => x.OwnershipPercentage).FirstOrDefault()
                 };
 
                 // Reads the HTE result from the CFC's own calculation. GetCTCItem is called for
