@@ -183,10 +183,15 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                 cfcNumber++;
             }
 
-            // The company name comes from the first calculation, so an empty result throws here. A
-            // parent type other than CtCalc reads TRYear.Company, which is only filtered for the
+            // The company name comes from the first calculation, or from the parent when there are
+            // none. A parent type other than CtCalc reads TRYear.Company, which is only filtered for the
             // TaxReturn type.
-            IT10BReportData data = new IT10BReportData(parentType == CfcParent.CtCalc ? calculations[0].CtcCalcHeader.Company.CompanyName : calculations[0].TRYear.Company.CompanyName, parentType, records);
+            string companyName = calculations.Count > 0
+                ? (parentType == CfcParent.CtCalc ? calculations[0].CtcCalcHeader.Company.CompanyName : calculations[0].TRYear.Company.CompanyName)
+                : parentType == CfcParent.CtCalc
+                    ? await db.CalcHeader.Where(x => x.Id == parentId).Select(x => x.Company.CompanyName).SingleOrDefaultAsync()
+                    : await db.TRYear.Where(x => x.TRYearID == parentId).Select(x => x.Company.CompanyName).SingleOrDefaultAsync();
+            IT10BReportData data = new IT10BReportData(companyName, parentType, records);
             return (data);
         }
 
