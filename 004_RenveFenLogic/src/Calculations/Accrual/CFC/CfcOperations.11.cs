@@ -48,10 +48,10 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 			// the header when it is deleted.
 			db.CalcHeader.Remove(cfc.ControlledForeignCompanyCalculation.First().CalculationCalcHeader);
 			db.ControlledForeignCompanyCalculation.Remove(cfc.ControlledForeignCompanyCalculation.First());
-			// Items and groups are taken only from the first template, while every template is
+			// Items and groups are taken from every template, and every template is
 			// removed on the next lines.
-			db.CalculationItem.RemoveRange(cfc.CalculationTemplate.First().CalculationGroup.SelectMany(x => x.CalculationItem));
-			db.CalculationGroup.RemoveRange(cfc.CalculationTemplate.First().CalculationGroup);
+			db.CalculationItem.RemoveRange(cfc.CalculationTemplate.SelectMany(t => t.CalculationGroup).SelectMany(x => x.CalculationItem).ToList());
+			db.CalculationGroup.RemoveRange(cfc.CalculationTemplate.SelectMany(t => t.CalculationGroup).ToList());
 			db.CalculationTemplate.RemoveRange(cfc.CalculationTemplate);
 
 			// All dependents are marked for removal before the CFC itself, and one
@@ -162,6 +162,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 				GroupLockId = lockInfo.LockedByUserId,
 				TemplateID = group != null ? group.TemplateID : parentEntityId,
 			};
+
+			db.CalculationGroup.Add(newGroup);
+			await db.SaveChangesAsync();
 
 			if (isMorganised)
 			{
