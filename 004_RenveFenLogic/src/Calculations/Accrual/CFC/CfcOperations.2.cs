@@ -26,7 +26,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         /// </summary>
         public static async Task CreateOrRollForwardCfcCalculationForCtc(IRenveFenDbContext db, int controlledForeignCompanyId, int parentCtcCalcHeaderId, DateTime taxPeriodStartDate, int? newCurrencyId, LockInfo lockInfo, CalculationAction action)
         {
-            await CreateOrRollForwardCfcCalculation(db, controlledForeignCompanyId, parentCtcCalcHeaderId, CfcParent.F316_CTC, null, newCurrencyId, lockInfo, action);
+            var controlledForeignCompany = db.ControlledForeignCompany.Single(cfc => cfc.ControlledForeignCompanyID == controlledForeignCompanyId);
+            var sourceCfcCalculation = controlledForeignCompany is ForeignSubsidiary fs ? fs.ControlledForeignCompanyCalculation : (controlledForeignCompany as ForeignBranch)?.ControlledForeignCompanyCalculation;
+            await CreateOrRollForwardCfcCalculation(db, controlledForeignCompanyId, parentCtcCalcHeaderId, CfcParent.F316_CTC, sourceCfcCalculation, newCurrencyId, lockInfo, action);
         }
 
         #endregion
@@ -84,8 +86,8 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     var nextTaxYear = currentTaxYear + 1;
                     var targetTaxReturn = db.TaxReturnItem.Where(x => x.ControlledForeignCompanyCalculation.ControlledForeignCompanyID == controlledForeignCompanyId && x.CalendarYear == nextTaxYear).SingleOrDefault();
                     // A missing tax return for the year is created and attached to the company's
-                    // return header so the roll can continue. It is not saved here, so its ID is
-                    // still 0 when passed to the rollforward below.
+                    // return header so the roll can continue. It is saved here, so it has an ID
+                    // when passed to the rollforward below.
                     if (targetTaxReturn == null) //create a new Tax Return
                     {
                         var newTaxReturn = new TaxReturnItem
@@ -95,6 +97,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
                         controlledForeignCompany.CFCReturnHeaderItem.TaxReturnItem.Add(newTaxReturn);
                         db.TaxReturnItem.Add(newTaxReturn);
+                        db.SaveChanges();
                         targetTaxReturn = newTaxReturn;
                     }
 
@@ -106,9 +109,8 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     if (nextTaxYear != parentTaxReturnYear)
                     {
                         // Past the first rolled year, the next source is the calculation the
-                        // company now references. Only a foreign subsidiary's is used; any other
-                        // type gets a new empty calculation as its source.
-                        currentSourceCfcCalculation = (db.ControlledForeignCompany.Single(x => x.ControlledForeignCompanyID == controlledForeignCompanyId) is ForeignSubsidiary fs ? fs.ControlledForeignCompanyCalculation : new ControlledForeignCompanyCalculation());
+                        // company now references, for a foreign subsidiary or a foreign branch.
+                        currentSourceCfcCalculation = (db.ControlledForeignCompany.Single(x => x.ControlledForeignCompanyID == controlledForeignCompanyId) is ForeignSubsidiary fs ? fs.ControlledForeignCompanyCalculation : foreignBranch.ControlledForeignCompanyCalculation);
                     }
                     currentTaxYear = nextTaxYear;
                 }
@@ -172,11 +174,11 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             {
                 var taxReturn = db.TaxReturnItem.Single(tr => parentId == tr.ID);
 
-                // Both prior figures come from the tax return whose fiscal year end equals the
-                // parent year and that has a calculation. They stay null when there is none, and
-                // more than one match throws.
-                var priorTaxIncome = db.TaxReturnItem.Where(tr => tr.FiscalYearEnd == parentTaxReturnYear && tr.ControlledForeignCompanyCalculationID == tr.ControlledForeignCompanyCalculation.ID).Select(tr => (decimal?)tr.ControlledForeignCompanyCalculation.TaxAdjustedIncomeCalculationValue).SingleOrDefault();
-                var priorTaxPaidOrAccruedOnTax = db.TaxReturnItem.Where(tr => tr.FiscalYearEnd == parentTaxReturnYear && tr.ControlledForeignCompanyCalculationID == tr.ControlledForeignCompanyCalculation.ID).Select(tr => (decimal?)tr.ControlledForeignCompanyCalculation.TaxPaidOrAccruedOnTaxAdjustedIncomeCalculationValue).SingleOrDefault();
+                // Both prior figures come from this company's tax return whose fiscal year end is
+                // the year before the parent year and that has a calculation. They stay null when
+                // there is none, and more than one match throws.
+                var priorTaxIncome = db.TaxReturnItem.Where(tr => tr.FiscalYearEnd == parentTaxReturnYear - 1 && tr.ControlledForeignCompanyCalculation.ControlledForeignCompanyID == controlledForeignCompanyId && tr.ControlledForeignCompanyCalculationID == tr.ControlledForeignCompanyCalculation.ID).Select(tr => (decimal?)tr.ControlledForeignCompanyCalculation.TaxAdjustedIncomeCalculationValue).SingleOrDefault();
+                var priorTaxPaidOrAccruedOnTax = db.TaxReturnItem.Where(tr => tr.FiscalYearEnd == parentTaxReturnYear - 1 && tr.ControlledForeignCompanyCalculation.ControlledForeignCompanyID == controlledForeignCompanyId && tr.ControlledForeignCompanyCalculationID == tr.ControlledForeignCompanyCalculation.ID).Select(tr => (decimal?)tr.ControlledForeignCompanyCalculation.TaxPaidOrAccruedOnTaxAdjustedIncomeCalculationValue).SingleOrDefault();
 
                 var f860 = new F860Ctc(parentId, priorTaxIncome, priorTaxPaidOrAccruedOnTax);
                 var f860Mapper = new TaxReturnItemToF860CtcMapper(db, f860);
@@ -194,12 +196,11 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             // reopen the CTC items are recreated with zero values.
             var copiedCtcItems = RollforwardCtcCalculation(db, newCFCCalculation.F316_CTC, sourceCFC?.F316_CTC, action == CalculationAction.Open, true, specialRules, lockInfo);
             // Is the parent CTC included in the child AEI Sched? Then grab its calc value:
-            var aeiScheduleCtcChild = db.AEIScheduleCtcChild.SingleOrDefault(x => x.CTCId == parentCTC.ID);
+            var aeiScheduleCtcChild = parentCTC == null ? null : db.AEIScheduleCtcChild.SingleOrDefault(x => x.CTCId == parentCTC.ID);
 
             // The value of the CTC item whose eligibility level has sequence 1 is passed to the
-            // AEI schedule child. If no copied item has that level, the default pair makes this
-            // throw.
-            var cfcCtcCalculationValue = copiedCtcItems.FirstOrDefault(x => x.Key.ControlledForeignCompanyRoleCalc.Sequence == 1).Value.CalculationValue;
+            // AEI schedule child. If no copied item has that level, zero is passed.
+            var cfcCtcCalculationValue = copiedCtcItems.FirstOrDefault(x => x.Key.ControlledForeignCompanyRoleCalc.Sequence == 1).Value?.CalculationValue ?? 0;
 
             if (aeiScheduleCtcChild != null)
                 aeiScheduleCtcChild.CalculationValue = cfcCtcCalculationValue;
@@ -236,7 +237,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
                     // The group-level value is the one with no item id. It is looked up or
                     // created, so every target group always ends up with a value row.
                     var targetCtcItem = targetCalculationData.FindOrCreateValueByGroupAndItemId(targetCalculationGroup.CalculationGroupID);
-                    var sourceCtcItem = copyValues && sourceCalculationGroup != null ? sourceCalculationData.Values.SingleOrDefault(a => a.CalculationGroupID == sourceCalculationGroup.CalculationGroupID) : null;
+                    var sourceCtcItem = copyValues && sourceCalculationGroup != null ? sourceCalculationData.Values.SingleOrDefault(a => a.CalculationGroupID == sourceCalculationGroup.CalculationGroupID && a.CalculationItemID == null) : null;
 
                     // Only values that were actually copied are added to the map. A source value
                     // that appears twice would make Add throw.
