@@ -206,9 +206,9 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             if (targetData == null) return;
             var incomeItem = targetData.Values.SingleOrDefault(x => x.DisplayText == IncomeItemTitle);
             var otherCfcIncomeItem = targetData.Values.SingleOrDefault(x => x.DisplayText == OtherCfcIncomeTitle);
-            // Single throws when the rebate item is missing, so the rebateItem null check below
-            // can never be true.
-            var rebateItem = targetData.Values.Single(x => x.DisplayText == RebateItemTitle);
+            // A missing rebate item is null here, so the check below falls back to the
+            // functional currency.
+            var rebateItem = targetData.Values.SingleOrDefault(x => x.DisplayText == RebateItemTitle);
             if(incomeItem == null || incomeItem.CalculationValue == 0 || otherCfcIncomeItem == null || otherCfcIncomeItem.CalculationValue == 0 || rebateItem == null || rebateItem.CalculationValue == 0)
             {
                 targetData.TargetCurrency = targetData.FunctionalCurrencyItem;
