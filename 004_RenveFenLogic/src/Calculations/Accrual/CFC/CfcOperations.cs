@@ -308,7 +308,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             {
                 if (cfcCalc.ForeignCompanyCalculationBeforeEditsID != cfc.LinkedForeignCompanyId)
                 {
-                    cfc.LinkedForeignCompanyId = (int)cfcCalc.ForeignCompanyCalculationBeforeEditsID;
+                    cfcCalc.ForeignCompanyCalculationBeforeEditsID = cfc.LinkedForeignCompanyId;
                     await db.SaveChangesAsync(db.UserId);
                 }
             }
