@@ -71,9 +71,12 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 foreach (var cell in cellValues)
                 {
                     var decValue = default(decimal);
-                    // If the pasted text does not parse (current culture), decValue stays 0, so
-                    // the entry's amount is set to zero.
-                    decimal.TryParse(cell.CellDisplaytext, out decValue);
+                    // If non-empty pasted text does not parse (current culture), the cell is
+                    // skipped. Empty text leaves decValue at 0, so the entry's amount is set to zero.
+                    if (!decimal.TryParse(cell.CellDisplaytext, out decValue) && !string.IsNullOrWhiteSpace(cell.CellDisplaytext))
+                    {
+                        continue;
+                    }
 
                     var itemId = default(long);
                     // An unparsable row value leaves itemId at 0.
@@ -163,9 +166,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
                 if (currentItem.IsNotNull())
                 {
-                    // Only the first mapping found for the item is unlinked.
-                    var currentMapping = (from m in db.GLRMapping where m.GLRItemID == currentItemID select m).FirstOrDefault();
-                    if (currentMapping != null)
+                    // Every mapping found for the item is unlinked.
+                    foreach (var currentMapping in (from m in db.GLRMapping where m.GLRItemID == currentItemID select m).ToList())
                     {
                         var ddtItemId = currentMapping?.DDTItemID;
                         if (ddtItemId != null)
@@ -330,6 +332,10 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     if (glrItem.Fields != null)
                     {
                         var extensionData = JObject.Parse(glrItem.Fields);
+                        if (journal?.Fields != null)
+                        {
+                            extensionData.Merge(JObject.Parse(journal.Fields), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                        }
                         // Only schema properties flagged as quick access may be written. Any other
                         // key in the paste is ignored.
                         var propertyNames = RenveFen.Data.JsonSchemas.GLRJournalJsonSchema.GetSchema()
