@@ -20,24 +20,45 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
         public async static Task SetSplitDeferredTaxMappings(IRenveFenDbContext db, int glrHeaderId, bool newValue, LockInfo lockInfo)
         {
-            // The included paths are the navigation properties the filter below reads, so it runs
-            // on loaded entities.
-            var header = await db.GLRHeader
-                .Include(x => x.GLRMapping.Select(y => y.DISBSItem.CalculationItem))
-                .Include(x => x.GLRMapping.Select(y => y.DISBSItem.CalculationGroup))
-                .Include(x => x.GLRMapping.Select(y => y.DDTItem))
-                .SingleAsync(x => x.GLRHeaderID == glrHeaderId);
+            await AccessLogic.GetLockOrFail(db, lockInfo);
+            Exception wrapperException = null;
+            try
+            {
+                // The included paths are the navigation properties the filter below reads, so it runs
+                // on loaded entities.
+                var header = await db.GLRHeader
+                    .Include(x => x.GLRMapping.Select(y => y.DISBSItem.CalculationItem))
+                    .Include(x => x.GLRMapping.Select(y => y.DISBSItem.CalculationGroup))
+                    .Include(x => x.GLRMapping.Select(y => y.DDTItem))
+                    .SingleAsync(x => x.GLRHeaderID == glrHeaderId);
 
-            header.SplitDeferredTaxMappings = newValue;
-            // Turning the split on removes mappings to the combined "Deferred tax (liability) /
-            // asset" line in group DISBS_D. Turning it off removes every mapping with a DDT item.
-            // A mapping with no DISBSItem gives null in the first test and is kept.
-            var mappings = newValue 
-                ? header.GLRMapping.Where(x => x.DISBSItem?.CalculationGroup.GroupCode == "DISBS_D" && x.DISBSItem?.CalculationItem.DisplayText == "Deferred tax (liability) / asset").ToList()
-                : header.GLRMapping.Where(x => x.DDTItem != null).ToList();
+                header.SplitDeferredTaxMappings = newValue;
+                // Turning the split on removes mappings to the combined "Deferred tax (liability) /
+                // asset" line in group DISBS_D. Turning it off removes every mapping with a DDT item.
+                // A mapping with no DISBSItem gives null in the first test and is kept.
+                var mappings = newValue 
+                    ? header.GLRMapping.Where(x => x.DISBSItem?.CalculationGroup.GroupCode == "DISBS_D" && x.DISBSItem?.CalculationItem.DisplayText == "Deferred tax (liability) / asset").ToList()
+                    : header.GLRMapping.Where(x => x.DDTItem != null).ToList();
 
-            db.GLRMapping.RemoveRange(mappings);
-            await db.SaveChangesAsync();
+                foreach (var mapping in mappings)
+                {
+                    LogLogic.LogDelete(db.TransactionID, mapping, lockInfo.UserID);
+                }
+                db.GLRMapping.RemoveRange(mappings);
+                await db.SaveChangesAsync();
+            }
+            catch (Exception x)
+            {
+                wrapperException = x;
+            }
+            if (lockInfo.OnceOff)
+            {
+                await LockLogic.RemoveScreenLock(db, lockInfo);
+            }
+            if (wrapperException != null)
+            {
+                ExceptionDispatchInfo.Capture(wrapperException).Throw();
+            }
         }
 
         #endregion
