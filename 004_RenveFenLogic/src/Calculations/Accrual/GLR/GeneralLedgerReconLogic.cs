@@ -139,11 +139,11 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     if (itemType.HasValue())
                     {
                         int column;
-                        // The tag splits into entity type, subtype and column; only entity type
-                        // "FO" reads original amounts, every other type reads captured amounts.
+                        // The tag splits into entity type, subtype and column; subtypes "FO" and
+                        // "O" read original amounts, every other subtype reads captured amounts.
                         SelectHelper.DecodeTag(itemType, out string entityType, out string subType, out column);
                         string value;
-                        if (entityType == "FO")
+                        if (subType == "FO" || subType == "O")
                             value = db.GLROriginal().FilterByProcessingId(itemId).Select(x => x.GLROriginalAmount).FilterByColumn(column).AsEnumerable().Sum(x => x.Nullable()).ToString();
                         else
                             value = db.GLRCaptured().FilterByProcessingId(itemId).Select(x => x.GLRCapturedAmount).FilterByColumn(column).AsEnumerable().Sum(x => x.Nullable()).ToString();
