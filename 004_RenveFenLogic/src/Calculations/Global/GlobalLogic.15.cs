@@ -205,7 +205,7 @@ public static partial class GlobalLogic
 
         //Set last selection       
         //If we want to redirect this in calculation window            
-        var companyTaxPeriods = taxPeriods.Where(p => p.TaxYear.TaxYearID == dto.TaxYearId && p.Company.CompanyID == companyId).ToList();
+        var companyTaxPeriods = taxPeriods.Where(p => p.TaxYear.TaxYearID == taxYearId && p.Company.CompanyID == companyId).ToList();
         if (companyTaxPeriods.Count > 0)
         {
             dto.TaxYearId = companyTaxPeriods[0].TaxYear.TaxYearID;
