@@ -136,10 +136,10 @@ namespace RenveFen.Logic.Calculations.Global
                         resultAssessments.Add(result);
                         var xml = new GridResultXmlResult(result);
                         xmlList.AddList(xml);
-                        // The loop is left once the wait operation reports Completed or a cancel
-                        // was requested. Any remaining group types are then neither calculated nor
-                        // counted in x.
-                        if ((calcTask.State == WaitOperationState.Completed) || (calcTask.CancelRequest != CancelRequestType.None))
+                        // The loop is left once the wait operation reports it did not complete or a
+                        // cancel was requested. Any remaining group types are then neither
+                        // calculated nor counted in x.
+                        if ((calcTask.State != WaitOperationState.Completed) || (calcTask.CancelRequest != CancelRequestType.None))
                             break;
                     }
                     // x advances for skipped types too, so the progress value tracks the position
@@ -193,9 +193,9 @@ namespace RenveFen.Logic.Calculations.Global
             //remove any rows that are not configured to be purged from the original set
             tableDatas.RemoveAll(r => r.PurgeAfterUnits == 0);
 
-            // From here on every configured row counts as Days: rows stored in hours are switched
-            // to days before either branch below filters them.
-            var units = tableDatas.Where(d => d.PurgeAfterUnits == TimeDateUnit.Hours.Value).ToList();
+            // Rows stored in days stay in days, and rows stored in hours keep their unit so that
+            // either branch below can filter them.
+            var units = tableDatas.Where(d => d.PurgeAfterUnits == TimeDateUnit.Days.Value).ToList();
             foreach (var r in units)
                 r.PurgeAfterUnits = TimeDateUnit.Days.Value;
 
