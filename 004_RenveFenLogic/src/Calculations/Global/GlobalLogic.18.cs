@@ -568,9 +568,16 @@ namespace RenveFen.Logic.Calculations.Global
                                     drivingCalculationID: 0)
                         });
 
-                        // Returning here skips the combined container, clearing the progress task
-                        // and caching the roll-forward workbook.
+                        // Returning here skips the combined container.
                         exportedWorkbookData.RenderedWorkbook = new RenderedWorkbook(calculatedData, xmlContainerImpactResearch);
+
+                        await waitOperationUpdateChannel.ClearTaskAsync(measuredWaitOperationTask);
+
+                        if (rollForwardWorkbook != null)
+                        {
+                            var rollForwardExportId = RenderedWorkbookCache.GetInstance().AddCachedWorkbook(calculationId, calculationType, "RollForward", rollForwardWorkbook);
+                            exportedWorkbookData.RollForwardInfo = (rollForwardExportId.OnSuccess("Roll Forward Workbook does not exist"), ("Start", startDate),("End", DateTime.Now), commentStoreItems, commentHistory);
+                        }
 
                         return exportedWorkbookData;
                     }
