@@ -46,6 +46,8 @@ namespace RenveFen.Logic.Calculations.Global
 
             await updateChannel.SendUpdateAsync(waitOperation);
 
+            try
+            {
             // The export permission check runs only for tax-period calculations, before any data
             // is gathered.
             if (calculationType == "TP")
@@ -94,10 +96,11 @@ namespace RenveFen.Logic.Calculations.Global
                 ? (await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, calculationType, calculationId, lockInfo.UserID)).RenderedWorkbook.Clone()
                 : new Workbook();
             
-            // Comments are matched by TaxPeriodID against calculationId whatever the calculation
-            // type.
-            List<CommentStoreItems> allComments =
-                db.CommentStoreItems.Where(x => x.TaxPeriodID == calculationId).ToList();
+            // Comments are matched by TaxPeriodID against calculationId for tax-period
+            // calculations only.
+            List<CommentStoreItems> allComments = calculationType == "TP"
+                ? db.CommentStoreItems.Where(x => x.TaxPeriodID == calculationId).ToList()
+                : new List<CommentStoreItems>();
             
             var userNames = DatabaseSelector.SelectAllUserNames(db);
 
@@ -108,11 +111,13 @@ namespace RenveFen.Logic.Calculations.Global
                 await WorkbookLogic.GetCombinedExportedWorkbook(
                     db, calculationGridResults, workbook, allComments, userNames, endDate);
             
-            // The progress task is cleared only on success; if a step above throws, it is left
-            // open.
-            await updateChannel.ClearTaskAsync(waitOperation);
-
             return exportedDataObject;
+            }
+            finally
+            {
+                // The progress task is cleared whether the export succeeds or a step above throws.
+                await updateChannel.ClearTaskAsync(waitOperation);
+            }
         }
 #endif
 
@@ -137,6 +142,8 @@ namespace RenveFen.Logic.Calculations.Global
 
             await updateChannel.SendUpdateAsync(waitOperation);
 
+            try
+            {
             WaitOperationUpdateChannel.SetAmbientParentTask(waitOperation);
 
             var (calculationGridResults, xmlTables) = await GetExportGroupCalculationData(db,
@@ -153,9 +160,13 @@ namespace RenveFen.Logic.Calculations.Global
                 await WorkbookLogic.GetCombinedExportedWorkbook(
                     db, calculationGridResults, workbook, null, userNames, System.DateTime.Today);
             
-            await updateChannel.ClearTaskAsync(waitOperation);
-
             return exportedDataObject;
+            }
+            finally
+            {
+                // The progress task is cleared whether the export succeeds or a step above throws.
+                await updateChannel.ClearTaskAsync(waitOperation);
+            }
         }
 #endif
 
