@@ -207,7 +207,7 @@ namespace RenveFen.Logic.Calculations.Global {
                     }
                     
                     var taxReturn = companyId == null
-                        ? null
+                        ? db.TaxReturn.FirstOrDefault(t => t.TaxPeriodID == taxPeriodId && t.CompanyID == null)
                         : db.TaxReturn.FirstOrDefault(t => t.TaxPeriodID == taxPeriodId && t.CompanyID == companyId);
                     if (taxReturn?.ApprovedCalculation == true) {
                         var company = companyId == null ? null : await db.Company.Where(c => c.CompanyID == companyId).FirstOrDefaultAsync();
@@ -482,7 +482,7 @@ namespace RenveFen.Logic.Calculations.Global {
                 }
 
                 // Get Types
-                var group = await db.TaxPeriod.Where(x => x.StartDate == startDate && x.EndDate == endDate && x.CompanyID == null).Select(q => new { Type = q.TaxPeriodType, QualifiedProject = q.QualifiedProjectType, QualifiedReceipts = q.QualifiedReceiptsType  }).SingleOrDefaultAsync();
+                var group = await db.TaxPeriod.Where(x => x.StartDate == startDate && x.EndDate == endDate && x.CompanyID == null).Select(q => new { Id = q.TaxPeriodID, Type = q.TaxPeriodType, QualifiedProject = q.QualifiedProjectType, QualifiedReceipts = q.QualifiedReceiptsType  }).SingleOrDefaultAsync();
                 var type = group?.Type;
                 var qualifiedProjectType = group?.QualifiedProject;
                 var qualifiedReceiptsType = group?.QualifiedReceipts;
@@ -516,8 +516,8 @@ namespace RenveFen.Logic.Calculations.Global {
                     }
                 };
 
-                // The first matching return's id is used. With no returns this passes 0.
-                await GlobalLogic.CheckExportAllowed(db, calculationIds.FirstOrDefault(), calculations);
+                // The group tax period is checked. Without a group period there is nothing to check.
+                if (group != null) await GlobalLogic.CheckExportAllowed(db, group.Id, calculations);
 
                 // The export check runs before the workbooks are generated, so a rejected export
                 // produces no files.
@@ -553,7 +553,7 @@ namespace RenveFen.Logic.Calculations.Global {
                 // Its JSON must hold a LAST_ARG that converts to ExternalTermSet. Each of the four
                 // worksheet keys below must be present, or the dictionary lookup throws
                 // KeyNotFoundException.
-                var worksheets = ((ExternalTermSet)((dynamic)JsonConvert.DeserializeObject<ExpandoObject>(tuple.Item2[1].Value)).out_jsonpayload.LAST_ARG).worksheetToExternalTerm;
+                var worksheets = ((ExternalTermSet)((dynamic)JsonConvert.DeserializeObject<ExpandoObject>(XElement.Parse(tuple.Item2[1].Value).Element(@"out_jsonpayload").Value)).LAST_ARG).worksheetToExternalTerm;
 
                 // The four workbooks are decoded from base64 in a fixed order: calculation,
                 // report, base, working paper. A malformed string throws FormatException.
@@ -570,7 +570,7 @@ namespace RenveFen.Logic.Calculations.Global {
 
                 // Same layout as the single-company export. Index 1 is the PM_LINK entry added
                 // after the group meta.
-                var worksheets = ((ExternalTermSet)((dynamic)JsonConvert.DeserializeObject<ExpandoObject>(tuple.Item2[1].Value)).out_jsonpayload.LAST_ARG).worksheetToExternalTerm;
+                var worksheets = ((ExternalTermSet)((dynamic)JsonConvert.DeserializeObject<ExpandoObject>(XElement.Parse(tuple.Item2[1].Value).Element(@"out_jsonpayload").Value)).LAST_ARG).worksheetToExternalTerm;
 
                 return new ExportedWorkbookData(RenveFenPlus.Utilities.Types.Corporation, filename, Convert.FromBase64String(worksheets["CALCULATION"].fileBase64), Convert.FromBase64String(worksheets["REPORT"].fileBase64), Convert.FromBase64String(worksheets["BASE"].fileBase64), Convert.FromBase64String(worksheets["WORKINGPAPER"].fileBase64));
         }
