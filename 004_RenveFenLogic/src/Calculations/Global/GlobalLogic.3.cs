@@ -363,11 +363,11 @@ namespace RenveFen.Logic.Calculations.Global
                         cc = FetchHelper.SelectFC(db, calcHeader.CompanyId, taxPeriodLast.EndDate);
                         Currency fcPrevCurrency = DatabaseSelector.SelectCurrency(db, cc.CurrencyID);
 
-                        // This direction check tests the current year's header (erheader), not a
-                        // header for the previous year's currency pair.
+                        // This direction check tests the header for the previous year's currency pair.
                         if (lcPrevCurrency.CurrencyID != fcPrevCurrency.CurrencyID)
                         {
-                            if (erheader.DestinationCurrencyID == fcPrevCurrency.CurrencyID)
+                            ERHeader erheaderPrev = DatabaseSelector.SelectERHeaderByCurrencies(db, lcPrevCurrency.CurrencyID, fcPrevCurrency.CurrencyID).GetResultViaTask();
+                            if (erheaderPrev.DestinationCurrencyID == fcPrevCurrency.CurrencyID)
                             {
                                 currencyCode1 = lcPrevCurrency.CurrencyCode;
                                 currencyCode2 = fcPrevCurrency.CurrencyCode;
@@ -556,8 +556,9 @@ namespace RenveFen.Logic.Calculations.Global
                     if (lcPrevCurrency.CurrencyID != fcPrevCurrency.CurrencyID)
                     {
                         // As in the tax period version, the previous year's direction is tested
-                        // against the current year's header.
-                        if (erheader.DestinationCurrencyID == fcPrevCurrency.CurrencyID)
+                        // against the header for the previous year's currency pair.
+                        ERHeader erheaderPrev = DatabaseSelector.SelectERHeaderByCurrencies(db, lcPrevCurrency.CurrencyID, fcPrevCurrency.CurrencyID).GetResultViaTask();
+                        if (erheaderPrev.DestinationCurrencyID == fcPrevCurrency.CurrencyID)
                         {
                             currencyCode1 = lcPrevCurrency.CurrencyCode;
                             currencyCode2 = fcPrevCurrency.CurrencyCode;
