@@ -47,7 +47,7 @@ namespace RenveFen.Logic.Calculations.Global
 
             // Only currencies flagged ChangeLC with a start date are validated. The start date is
             // passed on as the earliest date rates are expected from.
-            foreach (var cci in (db.CompanyCurrencies.Where(cci => cci.ChangeLC && cci.StartDate.HasValue)))
+            foreach (var cci in (db.Companies.Where(c => c.CompanyID == taxYear.CompanyID).SelectMany(c => c.CompanyCurrencies).Where(cci => cci.ChangeLC && cci.StartDate.HasValue)))
             {
                 var rates = await ExchangeRateLogic.ValidateExchangeRatesForPeriodsBeforeYearEnd(
                     taxYear.CompanyID,
@@ -138,7 +138,7 @@ namespace RenveFen.Logic.Calculations.Global
                 .Select(tp => tp.EndDate)
                 .ToArray();
 
-            foreach (var cci in (db.CompanyCurrencies.Where(cci => cci.ChangeLC && cci.StartDate.HasValue)))
+            foreach (var cci in (db.Companies.Where(c => c.CompanyID == taxYear.CompanyID).SelectMany(c => c.CompanyCurrencies).Where(cci => cci.ChangeLC && cci.StartDate.HasValue)))
             {
                 var rates = await ExchangeRateLogic.ValidateExchangeRatesForPeriodsBeforeYearEnd(
                     taxYear.CompanyID,
