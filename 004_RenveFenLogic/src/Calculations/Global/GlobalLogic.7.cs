@@ -119,9 +119,8 @@ namespace RenveFen.Logic.Calculations.Global
 					cells.AddCell(columns.ColumnIndex("Heading"), fillDate.ToString("d-MMM-yyyy"), (StyleName?)StyleName.PrimaryText, null);
 
 					var currList = new List<string>(newCurrencies);
-					// This is a substring match on the whole entry, so a date string that also
-					// appears in another field pulls that entry into this row.
-					var possibleExchangeRates = ocRates.Where(d => d.Contains(date));
+					// Only entries whose first field is this date are placed in this row.
+					var possibleExchangeRates = ocRates.Where(d => d.Split('|')[0] == date);
 					foreach (var ocSplit in possibleExchangeRates)
 					{
 						var split = ocSplit.Split('|');
