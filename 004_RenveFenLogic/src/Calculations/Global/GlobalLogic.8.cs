@@ -150,8 +150,7 @@ namespace RenveFen.Logic.Calculations.Global
                     if (taxPeriod.TaxPeriodID == 0)
                     {
                         companyDto.TaxYears.Add(taxYearDto);
-                        tccWizardDto.Companies.Add(companyDto);
-                        continue;
+                        break;
                     }
 
                     var calcHeader = calcHeaders.FilterByTaxPeriod(taxPeriod.TaxPeriodID);
