@@ -82,10 +82,9 @@ namespace RenveFen.Logic.Calculations.Global
                 lastUnlocked = reportingPeriods.LastOrDefault() ?? new TaxPeriod();
             }
 
-            // Periods are sorted newest first, so this picks the newest period ending on or after
-            // the stop period; when the stop period is itself in the list, that is the newest
-            // period overall.
-            TaxPeriod firstOpenPeriod = reportingPeriods.FirstOrDefault(tp => tp.EndDate >= lastUnlocked.EndDate);
+            // Periods are sorted newest first, so this picks the oldest period ending on or after
+            // the stop period; when the stop period is itself in the list, that is the stop period.
+            TaxPeriod firstOpenPeriod = reportingPeriods.LastOrDefault(tp => tp.EndDate >= lastUnlocked.EndDate);
 
             var result = new XmlList("tpl");
 
@@ -95,8 +94,11 @@ namespace RenveFen.Logic.Calculations.Global
             {
                 if (firstOpenPeriod != null)
                 {
-                    var p = new Data.TaxPeriod().CopyFrom(firstOpenPeriod);
-                    result.Add(p);
+                    foreach (TaxPeriod openPeriod in reportingPeriods.Where(tp => tp.EndDate >= lastUnlocked.EndDate))
+                    {
+                        var p = new Data.TaxPeriod().CopyFrom(openPeriod);
+                        result.Add(p);
+                    }
                 }
 
                 // The synthetic entry is added only when the chosen period is the company's
