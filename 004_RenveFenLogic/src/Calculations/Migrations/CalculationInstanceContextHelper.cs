@@ -180,7 +180,9 @@ namespace RenveFen.Logic.Calculations.Migrations
 
 			var newCalculationItems = new List<CalculationItem>();
 
-			foreach (var calculationGroupItem in calculationItems.ToList())
+			var itemsToRename = calculationItems.ToList();
+
+			foreach (var calculationGroupItem in itemsToRename)
 			{
 				// The predicate is the same on every pass; a subclass may override it, for example
 				// to change what counts as a clash.
@@ -189,7 +191,7 @@ namespace RenveFen.Logic.Calculations.Migrations
 				// Items are compared within their own group, matched by GroupCode. For example,
 				// renaming an item to "Interest" throws when another template item in the same
 				// group is already called "Interest".
-				var calculationGroupItemsInGroup = CalculationItems.Where(x => x.CalculationGroup.GroupCode == calculationGroupItem.CalculationGroup.GroupCode).ToList();
+				var calculationGroupItemsInGroup = CalculationItems.Where(x => x.CalculationGroup.GroupCode == calculationGroupItem.CalculationGroup.GroupCode && !itemsToRename.Contains(x)).ToList();
 
 				//We don't need to worry about GroupValueItemsCollection being updated as the
 				//calculationItem is added in at that point.
