@@ -301,11 +301,10 @@ namespace RenveFen.Logic.Calculations.Migrations
 					break;
 			}
 
-			// Groups strictly after the anchor shift up by one; the anchor and earlier groups stay
-			// put. Example: anchor at 3, groups at 4 and 5 become 5 and 6. The new group then
-			// takes 4 for after or 3 for before, so for before the anchor itself keeps 3 and the
-			// two share a sequence value.
-			calculationGroupsForTemplate.GroupBy(x => x.Sequence <= preInsertionSequence)
+			// Groups at or after the insertion point shift up by one; earlier groups stay put.
+			// Example: anchor at 3, groups at 4 and 5 become 5 and 6, and the new group takes 4
+			// for after. For before the anchor also moves to 4 and the new group takes 3.
+			calculationGroupsForTemplate.GroupBy(x => x.Sequence < preInsertionSequence + sequenceOffset)
 				.SingleOrDefault(x => x.Key == false)
 				?.ForEach(x => { x.Sequence += 1; });
 
@@ -330,7 +329,7 @@ namespace RenveFen.Logic.Calculations.Migrations
 					break;
 			}
 
-			template.TemplateGroup.GroupBy(x => x.Sequence <= preInsertionSequence)
+			template.TemplateGroup.GroupBy(x => x.Sequence < preInsertionSequence + sequenceOffset)
 				.SingleOrDefault(x => x.Key == false)
 				?.ForEach(x => { x.Sequence += 1; });
 
