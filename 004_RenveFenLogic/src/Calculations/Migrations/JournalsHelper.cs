@@ -171,6 +171,7 @@ namespace RenveFen.Logic.Calculations.Migrations
                 .Where(matchPredicate)
                 .ToList()
                 .Where(x => x.CompanyJournalID > 0)
+                .Distinct()
                 .ToList();
 
             var counter = 0;
@@ -190,6 +191,7 @@ namespace RenveFen.Logic.Calculations.Migrations
                     // of ItemSpecificJournalCodes. Any prefix added to that list must not be a
                     // prefix of another entry.
                     var compositeKeyOfExistingJournalType = ItemSpecificJournalCodes.SingleOrDefault(existingJournal.Code.StartsWith);
+                    var targetJournal = companyJournalForCurrentCompany;
                     if (compositeKeyOfExistingJournalType != null)
                     {
                         var newCompositeJournal = new CompanyJournal
@@ -204,29 +206,28 @@ namespace RenveFen.Logic.Calculations.Migrations
                         // Fix entity basics etc for each new journal type
                         newCompositeJournal = MigrationHelper.FixEntityBasics(newCompositeJournal);
 
-                        // This replaces the per-company template for the rest of this company's
-                        // loop, so later non-item-specific journals of the same company are also
-                        // remapped onto the latest composite template.
-                        companyJournalForCurrentCompany = this.AddCompanyJournalTemplate(newCompositeJournal, taxPeriod.TaxYear.Company);
+                        // The composite template receives only this journal's items; other
+                        // journals of this company still use the per-company template.
+                        targetJournal = this.AddCompanyJournalTemplate(newCompositeJournal, taxPeriod.TaxYear.Company);
                     }
                     foreach (var taxJournalItem in existingJournal.TaxJournalItem)
                     {
                         // Both the ID and the navigation are set because the target may only have
                         // a temporary ID until it is saved.
-                        taxJournalItem.CompanyJournalID = companyJournalForCurrentCompany.CompanyJournalID;
-                        taxJournalItem.CompanyJournal = companyJournalForCurrentCompany;
-                        companyJournalForCurrentCompany.TaxJournalItem.Add(taxJournalItem);
+                        taxJournalItem.CompanyJournalID = targetJournal.CompanyJournalID;
+                        taxJournalItem.CompanyJournal = targetJournal;
+                        targetJournal.TaxJournalItem.Add(taxJournalItem);
                     }
                     // Removal from the old journal runs as a second pass so that the old journal's
                     // collection is not changed while it is being iterated above. Every item now
                     // on the new journal is removed, including items moved there from other
                     // journals; Remove on an absent item does nothing.
-                    foreach (var taxJournalItem in companyJournalForCurrentCompany.TaxJournalItem)
+                    foreach (var taxJournalItem in targetJournal.TaxJournalItem)
                     {
                         existingJournal.TaxJournalItem.Remove(taxJournalItem);
                     }
 
-                    var existingJournalItemIds = companyJournalForCurrentCompany.TaxJournalItem.Select(i => i.TaxJournalItemID)
+                    var existingJournalItemIds = targetJournal.TaxJournalItem.Select(i => i.TaxJournalItemID)
                         .ToList();
                     // This query runs against the database, so it sees only saved assignments.
                     // Items that were just moved are excluded by ID, and the old template is
