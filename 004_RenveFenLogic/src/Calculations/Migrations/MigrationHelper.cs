@@ -202,8 +202,8 @@ namespace RenveFen.Logic.Calculations.Migrations
         public void FixEntityBasics<T>([NotNull] IEnumerable<T> entities, int userId)
             where T : class, IModifiedFieldsObject, ISequencedObject
         {
-            // Entities are numbered in enumeration order. A non-zero Sequence is kept and becomes
-            // the counter's value. For example, 0, 0, 3 becomes 1, 2, 3.
+            // Entities are numbered in enumeration order. A non-zero Sequence is kept and the
+            // counter continues after it. For example, 0, 0, 3 becomes 1, 2, 3.
             var seqNum = 1;
             foreach (var entity in entities)
             {
@@ -211,7 +211,7 @@ namespace RenveFen.Logic.Calculations.Migrations
 
                 if (entity.Sequence != 0)
                 {
-                    seqNum = entity.Sequence;
+                    seqNum = entity.Sequence + 1;
                 }
                 else
                 {
