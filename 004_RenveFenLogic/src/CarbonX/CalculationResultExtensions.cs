@@ -132,14 +132,15 @@ public static class CalculationResultExtensions
       Mass? nullable1;
       if (!source.Select<TSource, CalculationResult<Mass?>>(selector).Any<CalculationResult<Mass?>>((Func<CalculationResult<Mass?>, bool>) (x => x.HasError)))
       {
+        Mass firstMass = source.Select<TSource, CalculationResult<Mass?>>(selector).First<CalculationResult<Mass?>>((Func<CalculationResult<Mass?>, bool>) (x => !x.HasError)).Result.Value;
         double num = source.Select<TSource, CalculationResult<Mass?>>(selector).Sum<CalculationResult<Mass?>>((Func<CalculationResult<Mass?>, double>) (x =>
         {
           Mass? nullable2 = x.Result;
           // Throws if a result without error still holds a null mass.
-          return nullable2.Value.Value;
+          return nullable2.Value.As(firstMass.Unit);
         }));
-        // The unit is taken from the first result, and each value's number is summed as it stands,
-        // with no conversion; mixed units would add, for example, 1 t and 500 kg as 501 in tonnes.
+        // The unit is taken from the first result, and each value is converted to that unit before
+        // it is summed.
         nullable1 = source.Select<TSource, CalculationResult<Mass?>>(selector).First<CalculationResult<Mass?>>((Func<CalculationResult<Mass?>, bool>) (x => !x.HasError)).Result;
         Mass unit = nullable1.Value;
         nullable1 = new Mass?(new Mass(num, unit.Unit));
