@@ -262,7 +262,7 @@ namespace RenveFen.Logic.CarbonX
                                                     foreach (GasType value in Enums.GetValues<GasType>())
                                                     {
                                                         // Get GWPIPCC value, default to zero
-                                                        var gwpValue = carbonx_ReferenceTableB1s.FirstOrDefault(x => x.Gas == actualIPCCCode) ??
+                                                        var gwpValue = carbonx_ReferenceTableB1s.FirstOrDefault() ??
                                                                        carbonx_ReferenceTableB1.EmptyValues();
 
                                                         // Get GHG from GWPIPCC table
