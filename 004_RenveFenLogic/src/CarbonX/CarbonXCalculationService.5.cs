@@ -99,6 +99,7 @@ namespace RenveFen.Logic.CarbonX {
                 await carbonx_ReferenceTableIPCCCodesRepository.GetAllIPCCCodes();
             // Devices are processed in groups of quv.SchemaVersion425.BatchSize, each group
             // awaited before the next starts.
+            List<CarbonCalculation> allCalculations = null;
             for (int i = 0; i < deviceIds.Count; i += quv.SchemaVersion425.BatchSize) {
                 IEnumerable<int> batch = deviceIds.Skip(i).Take(quv.SchemaVersion425.BatchSize);
                 IEnumerable<CompanyCarbonCalcResult> companyResults =
@@ -114,14 +115,14 @@ namespace RenveFen.Logic.CarbonX {
                             return RunDeviceCarbonCalculation(emissionFactors, ipccCodes, yearValues, deviceId, year, dataProvider,
                                     new DateTime(1900, 1, 1), new DateTime(2100, 12, 31));
                         }));
-                // This returns inside the first loop pass, so only the first batch is computed and
-                // only the first result's calculations are returned; later batches never run.
-                return companyResults.FirstOrDefault()?.calculations;
+                // Calculations from every device in every batch are collected together.
+                allCalculations = allCalculations ?? new List<CarbonCalculation>();
+                allCalculations.AddRange(companyResults.SelectMany(r => r.calculations));
 
             }
-            // Reached only when no device has values for the year, so callers get null rather than
+            // Null when no device has values for the year, so callers get null rather than
             // an empty list.
-            return null;
+            return allCalculations;
         }
     }
 }
