@@ -169,9 +169,9 @@ namespace RenveFen.Logic.CarbonX
                 .Include(x => x.carbonx_PeriodInput)
                 .Single(x => x.Id == periodId);
 
-            // The lookup is by device only, with no gas type. It throws if the device has several
-            // inputs, for example one per gas.
-            var carbonxPeriodInput = carbonxPeriod.carbonx_PeriodInput.SingleOrDefault(x => x.DeviceId == deviceId);
+            // The lookup is by device among the rows with no gas type, so emissions rows are not
+            // matched. It throws if the device has several such rows.
+            var carbonxPeriodInput = carbonxPeriod.carbonx_PeriodInput.SingleOrDefault(x => x.DeviceId == deviceId && x.GasType == null);
             if (carbonxPeriodInput == null)
             {
                 // activityUnit is used only when a row is created. An existing row keeps its own

@@ -21,8 +21,9 @@ namespace RenveFen.Logic.CarbonX
                 .Include(x => x.carbonx_PeriodInput)
                 .Single(x => x.Id == periodId);
 
-            // SingleOrDefault throws if the period holds two inputs for one device.
-            var input = period.carbonx_PeriodInput.SingleOrDefault(i => i.DeviceId == deviceId);
+            // The lookup is by device among the rows with no gas type, so emissions rows are not
+            // matched. SingleOrDefault throws if the period holds two such inputs for one device.
+            var input = period.carbonx_PeriodInput.SingleOrDefault(i => i.DeviceId == deviceId && i.GasType == null);
 
             if (input == null)
             {
