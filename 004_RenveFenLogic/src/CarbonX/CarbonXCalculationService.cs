@@ -189,8 +189,9 @@ public partial class CarbonXCalculationService
             var filteredResults = results.Where(x => periodsInYear.Any(k => k.Start == x.Start && k.End == x.End));
 
             var calcs = new List<CompanyCarbonCalcResult>();
+            var calcPeriods = new List<carbonx_Period>();
             // periodsInYear has no explicit ordering. The XML loop below pairs calcs[index] with
-            // periodsInYear[index] by position.
+            // calcPeriods[index] by position.
             foreach (var destPeriod in periodsInYear)
             {
                 var srcResult = filteredResults.FirstOrDefault(x => x.Start == destPeriod.Start && x.End == destPeriod.End);
@@ -253,6 +254,7 @@ public partial class CarbonXCalculationService
                 }
 
                 calcs.Add(thisYearResult);
+                calcPeriods.Add(destPeriod);
             }
 
             var performanceAllowance = GetPerformanceAllowance(period.Year);
@@ -276,18 +278,18 @@ public partial class CarbonXCalculationService
             for (int index = 0; index < calcs.Count; index++)
             {
                 var yearData = new XElement("Year_Data",
-                    new XElement("Month", new XElement("Number", periodsInYear[index].Order.ToString())),
-                    new XElement("IC_Order_Number", periodsInYear[index].Year.CICOrderNumber),
-                    new XElement("Date_Range", new XElement("Start_Date", periodsInYear[index].Start.ToString("yyyy-MM-dd")), new XElement("End_Date", periodsInYear[index].End.ToString("yyyy-MM-dd"))),
-                    new XElement("Financial_Year_Benchmark", periodsInYear[index].Year.EmissionIntensity),
+                    new XElement("Month", new XElement("Number", calcPeriods[index].Order.ToString())),
+                    new XElement("IC_Order_Number", calcPeriods[index].Year.CICOrderNumber),
+                    new XElement("Date_Range", new XElement("Start_Date", calcPeriods[index].Start.ToString("yyyy-MM-dd")), new XElement("End_Date", calcPeriods[index].End.ToString("yyyy-MM-dd"))),
+                    new XElement("Financial_Year_Benchmark", calcPeriods[index].Year.Benchmark),
                     new XElement("Performance_Allowance", performanceAllowance.ToString("F2")));
 
                 var deviceCalc = calcs[index].DeviceCalcResults;
-                var perMonthResult = deviceCalc.PerMonthCarbonCalcResults.FirstOrDefault(x => x.MonthPeriod == new CalculationPeriod(periodsInYear[index].Start, periodsInYear[index].End));
+                var perMonthResult = deviceCalc.PerMonthCarbonCalcResults.FirstOrDefault(x => x.MonthPeriod == new CalculationPeriod(calcPeriods[index].Start, calcPeriods[index].End));
 
                 // The last period in the list reports ThisMonth totals, and every earlier period
                 // reports MonthPeriod totals.
-                var useCurrent = index == periodsInYear.Count - 1;
+                var useCurrent = calcPeriods[index] == periodsInYear[periodsInYear.Count - 1];
                 var availableCO2e = (double?)0;
                 var emissionIntensity = (double?)0;
                 CarbonXCalculationService.CalculationTotals totalsThisYear;
@@ -323,10 +325,10 @@ public partial class CarbonXCalculationService
                         var deviceData = new XElement("Device_Summary",
                             new XElement("Device_Name", string.IsNullOrWhiteSpace(item.Device.Name) ? "Unnamed" : item.Device.Name),
                             new XElement("CO2_Emissions_Tonnes",
-                                new XElement("CO2e_Before_Allowances", totalsThisYear.RandValueBeforeAllowances),
+                                new XElement("CO2e_Before_Allowances", useCurrent ? totalsThisYear.RandValueBeforeAllowances : totalsAllMonths.RandValueBeforeAllowances),
                                 new XElement("CO2e_Allowances_Applied", useCurrent ? totalsThisYear.RandValueOfAllowances : totalsAllMonths.RandValueOfAllowances),
                                 new XElement("CO2e_Tonnes_After_Allowances", useCurrent ? totalsThisYear.RandValueAfterAllowances : totalsAllMonths.RandValueAfterAllowances),
-                                new XElement("Three_Percent_Of_Liquid_Fuel_Reduction", totalsThisYear.PetrolDieselReduction)
+                                new XElement("Three_Percent_Of_Liquid_Fuel_Reduction", useCurrent ? totalsThisYear.PetrolDieselReduction : totalsAllMonths.PetrolDieselReduction)
                             ));
                         yearData.Add(deviceData);
                     }
@@ -457,7 +459,7 @@ public partial class CarbonXCalculationService
                 .Where((InputBasedCarbonCalcResult<PeriodDto> x) => x.CalculationLabel == calculationLabel)
                 .Sum((InputBasedCarbonCalcResult<PeriodDto> x) => x.RandValueOfAllowances);
             int count = carbonCalcResult.SelectMany((PeriodCarbonCalcResult x) => x).Count((ItemCarbonCalcResult<PeriodDto> x) => x is CombustionCalcResult combustionCalcResult && combustionCalcResult.IsPetrolOrDiesel);
-            CalculationResult<double?> petrolDieselReduction = ((count > 0) ? (randValueBeforeAllowances - randValueOfAllowances) : new CalculationResult<double?>(0.0, null));
+            CalculationResult<double?> petrolDieselReduction = ((count > 0) ? new CalculationResult<double?>(0.03 * (randValueBeforeAllowances - randValueOfAllowances).Value) : new CalculationResult<double?>(0.0, null));
             CalculationResult<double?> randValueAfterAllowances = randValueBeforeAllowances - randValueOfAllowances - petrolDieselReduction;
             result = new CalculationTotals(randValueBeforeAllowances, randValueOfAllowances, petrolDieselReduction, randValueAfterAllowances);
         }
@@ -489,7 +491,7 @@ public partial class CarbonXCalculationService
                     && ((x.Period.Start >= _startDate2024 && x.Period.End <= endDate)
                         || (x.Period.End.Year == year && x.Period.Start < endDate))
                     && !((x.Period.Start.Year == year && x.Period.End < _startDate2024)
-                         || (x.Period.End.Year == year)))
+                         || (x.Period.End.Year > year)))
                 .Select(x => new CarbonCalculation
                 {
                     PeriodId = x.Period.Id,
