@@ -53,21 +53,32 @@ namespace RenveFen.Logic.CarbonX
 
             CreateMap<carbonx_Device, DeviceDto>().ReverseMap();
 
-            // The year description is flattened in from the linked year; the reverse map has no
-            // configuration to ignore the periods collection, so it is mapped back like the other
+            // The year description is flattened in from the linked year; the reverse map ignores
+            // the periods collection, so it is not mapped back like the other
             // members.
             CreateMap<carbonx_CompanyYear, CompanyYearDto>()
                 .ForMember(x => x.Description, y => { y.MapFrom(z => z.carbonx_Year.Description); })
                 .ForMember(x => x.Periods, expression => { expression.MapFrom(y => y.carbonx_Period); })
-                .ReverseMap();
+                .ReverseMap()
+                .ForMember(x => x.carbonx_Period, y => { y.Ignore(); });
 
             CreateMap<carbonx_Year, YearDto>()
                 .ForMember(x => x.DeviceYearValues, y => { y.MapFrom(z => z.carbonx_DeviceYearValues); });
 
-            // The reverse map for years is declared separately and, unlike the other reverse maps,
-            // maps the nested device-year values back onto the entity instead of ignoring them.
+            // The reverse map for years is declared separately. The nested device-year values are
+            // mapped onto the year's own rows with the same Id, so edited keys are kept and no new
+            // rows are added for Entity Framework to insert again.
             CreateMap< YearDto,carbonx_Year >()
-                .ForMember(x => x.carbonx_DeviceYearValues, y => { y.MapFrom(z => z.DeviceYearValues); });
+                .ForMember(x => x.carbonx_DeviceYearValues, y => { y.Ignore(); })
+                .AfterMap((src, dest, context) =>
+                {
+                    foreach (var value in dest.carbonx_DeviceYearValues)
+                    {
+                        var valueDto = src.DeviceYearValues?.FirstOrDefault(x => x.Id == value.Id);
+                        if (valueDto != null)
+                            context.Mapper.Map(valueDto, value);
+                    }
+                });
 
             CreateMap<carbonx_DeviceYearValues, DeviceYearValuesDto>()
                 .ForMember(x => x.DeviceName, y => { y.MapFrom(z => z.carbonx_Device.Name); })
