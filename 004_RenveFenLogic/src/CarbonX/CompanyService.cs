@@ -27,7 +27,7 @@ namespace RenveFen.Logic.CarbonX
 
             // True restricts the list to divisions that have no data provider.
             if (divisionsOnly)
-                companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.IsCompanyDivisionUsingDangerousDateCheck(DateTime.Now) && company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName));
+                companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName).AsEnumerable().Where(company => company.IsCompanyDivisionUsingDangerousDateCheck(DateTime.Now)).AsQueryable());
             else
                 companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName));
 
@@ -48,7 +48,7 @@ namespace RenveFen.Logic.CarbonX
             // If the provider already has a division, only unlinked divisions are offered,
             // matching the rule enforced when linking.
             if (dataProvider.Company.Any(x => x.IsCompanyDivisionUsingDangerousDateCheck(DateTime.Now)))
-                companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.IsCompanyDivisionUsingDangerousDateCheck(DateTime.Now) && company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName));
+                companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName).AsEnumerable().Where(company => company.IsCompanyDivisionUsingDangerousDateCheck(DateTime.Now)).AsQueryable());
             else
                 companiesDto = Mapper.ProjectTo<CompanyForListDto>(DbContext.Company.Where(company => company.carbonx_DataProvider == null).OrderBy(x => x.CompanyName));
 
