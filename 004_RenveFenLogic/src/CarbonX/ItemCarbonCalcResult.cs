@@ -228,11 +228,10 @@ namespace RenveFen.Logic.CarbonX
             if (percentage1 > percentage2)
               percentage1 = percentage2;
             // Uncapped percentage allowances are applied to the rand value before allowances, and
-            // fixed allowances are then taken off that figure. The result is floored at zero.
+            // fixed allowances are then added to that figure. The result is floored at zero.
             // Example: R1000 before allowances, 40% requested, a 30% cap and R50 fixed gives 1000
-            // × 0.30 − 50 = R250. With R400 fixed instead, 300 − 400 is negative, so the result is
-            // 0.
-            return new double?(Math.Max((double) this.RandValueBeforeAllowances.Result.Value * (percentage1 / 100.0) - amount, 0.0));
+            // × 0.30 + 50 = R350. With R400 fixed instead, the result is 300 + 400 = R700.
+            return new double?(Math.Max((double) this.RandValueBeforeAllowances.Result.Value * (percentage1 / 100.0) + amount, 0.0));
           }), nameof (RandValueOfAllowances));
         }
         catch (Exception ex)
