@@ -48,11 +48,13 @@ namespace RenveFen.Logic.CarbonX
 
                 foreach (carbonx_Year carbonxYear in yearsToInsert)
                 {
-                    // A year overlaps when its start or end date falls inside another year's
+                    // A year overlaps when its range shares any date with another year's
                     // range, bounds included, so a new year that starts on an existing year's end
                     // date is rejected.
-                    carbonx_Year existingYear = DbContext.carbonx_Year.SingleOrDefault(x => (carbonxYear.StartDate >= x.StartDate && carbonxYear.StartDate <= x.EndDate ||
-                    carbonxYear.EndDate >= x.StartDate && carbonxYear.EndDate <= x.EndDate) && carbonxYear.DataProviderId == x.DataProviderId);
+                    carbonx_Year existingYear = DbContext.carbonx_Year.SingleOrDefault(x => (carbonxYear.StartDate <= x.EndDate &&
+                    carbonxYear.EndDate >= x.StartDate) && carbonxYear.DataProviderId == x.DataProviderId);
+                    existingYear = existingYear ?? yearsToInsert.FirstOrDefault(x => x != carbonxYear && carbonxYear.StartDate <= x.EndDate &&
+                    carbonxYear.EndDate >= x.StartDate && carbonxYear.DataProviderId == x.DataProviderId);
 
                     if (existingYear != null)
                     {
@@ -92,8 +94,8 @@ namespace RenveFen.Logic.CarbonX
                     Mapper.Map(yearDto, carbonxYear);
 
                     //Do not disallow start/enddate overlaps with year of any company, different data providers may have different companies
-                    carbonx_Year existingYear = DbContext.carbonx_Year.SingleOrDefault(x => (carbonxYear.StartDate >= x.StartDate && carbonxYear.StartDate <= x.EndDate ||
-                    carbonxYear.EndDate >= x.StartDate && carbonxYear.EndDate <= x.EndDate) && carbonxYear.DataProviderId == x.DataProviderId && carbonxYear.Id != x.Id);
+                    carbonx_Year existingYear = DbContext.carbonx_Year.SingleOrDefault(x => (carbonxYear.StartDate <= x.EndDate &&
+                    carbonxYear.EndDate >= x.StartDate) && carbonxYear.DataProviderId == x.DataProviderId && carbonxYear.Id != x.Id);
 
                     if (existingYear != null)
                     {
