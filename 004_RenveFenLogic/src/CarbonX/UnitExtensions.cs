@@ -111,10 +111,19 @@ namespace RenveFen.Logic.CarbonX
 				{
 				}
 
-			var targetQuantityInfo = FindQuantityInfo(unit);
-			// Null only comes back when the cache already holds null; a route that cannot be found
-			// throws from GetConversionFactor instead.
-			double? conversionFactor = GetConversionFactor(quantity.Unit, unit);
+			QuantityInfo targetQuantityInfo;
+			double? conversionFactor;
+			try
+			{
+				targetQuantityInfo = FindQuantityInfo(unit);
+				// Null only comes back when the cache already holds null; a route that cannot be found
+				// throws from GetConversionFactor instead.
+				conversionFactor = GetConversionFactor(quantity.Unit, unit);
+			}
+			catch (ArgumentException)
+			{
+				return false;
+			}
 			if (!conversionFactor.HasValue)
 				return false;
 
