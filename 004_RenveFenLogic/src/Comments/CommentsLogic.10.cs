@@ -415,15 +415,14 @@ namespace RenveFen.Logic.Comments
 
                                 foreach (var incomeCat in incomeCategories)
                                 {
-                                    // Each category must have a matching RTCItem for this group
-                                    // and item; FirstOrDefault returning null makes
-                                    // .CalculationValue throw. A company with no matching
+                                    // A category with no matching RTCItem for this group and
+                                    // item adds 0. A company with no matching
                                     // categories gives a sum of 0.
-                                    sum = sum + db.RTCItem.FirstOrDefault(x => x.RTCHeaderID == rtcHeader.RTCHeaderID &&
+                                    sum = sum + (db.RTCItem.FirstOrDefault(x => x.RTCHeaderID == rtcHeader.RTCHeaderID &&
                                    x.CalculationGroupID == item.CalculationGroupID &&
                                    x.CalculationItemID == item.CalculationItemID &&
                                    x.CompanyIncomeCategoryID == incomeCat.CompanyIncomeCategoryID
-                                ).CalculationValue;
+                                )?.CalculationValue ?? 0);
                                 }
                                 changed = item.ItemValue != sum;
                             }
@@ -485,9 +484,9 @@ namespace RenveFen.Logic.Comments
                     {
                         // A raw SQL query with a parameter is used here instead of a DbSet.
                         // SingleOrDefault throws if more than one row matches and returns null if
-                        // none does. The next line dereferences that result without a null check.
+                        // none does. A missing row leaves changed false.
                         var pctcItem = db.Database.SqlQuery<ProvCTCItem>("SELECT * FROM [tbl_ProvCTCItem] WHERE [ProvCTCItemID] = @ProvCTCItemID ", new SqlParameter("@ProvCTCItemID", (object)item.ItemID ?? DBNull.Value)).SingleOrDefault();
-                        changed = pctcItem.ProvCalculationValue != item.ItemValue;
+                        changed = pctcItem != null && pctcItem.ProvCalculationValue != item.ItemValue;
                         break;
                     }
                 // These calculation types are matched explicitly but perform no comparison, so
