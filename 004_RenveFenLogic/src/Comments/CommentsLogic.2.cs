@@ -308,7 +308,7 @@ namespace RenveFen.Logic.Comments
 
                 // This sums ClosingCA over DTC items whose CalcHeaderID equals the comment's
                 // TaxPeriodID. The groupCode and columnKey arguments do not affect the result.
-                var list = db.DTCItem.Where(x => x.CalcHeaderID== commentItem.TaxPeriodID).Sum(x => x.ClosingCA);
+                var list = db.DTCItem.Where(x => x.CalcHeaderID== commentItem.TaxPeriodID).Sum(x => (decimal?)x.ClosingCA) ?? 0;
 
             return list;
         }
