@@ -238,7 +238,7 @@ namespace RenveFen.Logic.Comments
                                                                 && x.TaxGroupDescription.GroupDescription != Constants.CTLTaxableIncomeGroupDescription).Select(y => y.CTLItemID);
                         // The taxable income total is rebuilt from the ITL values of this year's
                         // calc type, not read as stored.
-                        foreach (var row in thisYearItlGroup)
+                        if (thisYearItlGroup != null) foreach (var row in thisYearItlGroup)
                         {
                             // Only the first ITL value in each row that points at a counted CTL
                             // item is added. For example, rows whose first matches are 100 and -30
