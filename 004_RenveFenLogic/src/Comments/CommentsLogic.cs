@@ -331,21 +331,22 @@ namespace RenveFen.Logic.Comments
                     newComment.UserName = cmtItem.UserName;
                     newComment.RollForward = cmtItem.RollForward;
 
-                    // WorkflowLog must hold a JSON array of checklist items; a null or malformed
-                    // value makes deserialization fail or yield null, which breaks this whole roll
-                    // and skips the single SaveChanges below, so no comment is copied.
-                    var wflog = JsonConvert.DeserializeObject<List<CommentItemDto.CheckListItemDef>>(cmtItem.WorkflowLog);
+                    // WorkflowLog holds a JSON array of checklist items, or is empty when the comment
+                    // has no checklist, in which case it is copied as is; a malformed value makes
+                    // deserialization fail, which breaks this whole roll and skips the single
+                    // SaveChanges below, so no comment is copied.
+                    var wflog = string.IsNullOrWhiteSpace(cmtItem.WorkflowLog) ? null : JsonConvert.DeserializeObject<List<CommentItemDto.CheckListItemDef>>(cmtItem.WorkflowLog);
 
                     // Each copied checklist item keeps its definition but has Validated cleared
                     // and Notes emptied, so the new period starts with every check open.
-                    foreach (var item in wflog)
+                    foreach (var item in wflog ?? new List<CommentItemDto.CheckListItemDef>())
                     {
                         item.Validated = false;
                         item.Notes = "";
                     }
 
                     var newwflog = JsonConvert.SerializeObject(wflog);
-                    newComment.WorkflowLog = newwflog;
+                    newComment.WorkflowLog = wflog == null ? cmtItem.WorkflowLog : newwflog;
 
                     // Only on a new year are the year-labelled column names rewritten, e.g.
                     // newYearNumber 2025 gives "2025\nDr / (Cr)"; other column names are copied
