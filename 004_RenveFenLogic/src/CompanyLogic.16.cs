@@ -26,13 +26,13 @@ namespace RenveFen.Logic
                 var companyCurrencies = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, companyID)).Where(c => c.StartDate <= periodStartDate).OrderByDescending(cc => cc.Sequence).ToList();
                 // Picks the latest currency row flagged as a functional-currency change on or
                 // before the date; with none, the threshold below falls back to sequence 0, so
-                // every row qualifies.
+                // every hyperinflation row qualifies.
                 var lastCC = companyCurrencies.Where(cc => cc.ChangeFC).FirstOrDefault();
-                var startHI = companyCurrencies.Where(ccur => ccur.Sequence >= (lastCC?.Sequence ?? 0)).OrderByDescending(ccur => ccur.Sequence).FirstOrDefault();
+                var startHI = companyCurrencies.Where(ccur => ccur.ChangeHI && ccur.Sequence >= (lastCC?.Sequence ?? 0)).OrderByDescending(ccur => ccur.Sequence).FirstOrDefault();
                 if (startHI == null)
                     return false;
                 // ReSharper disable once ReplaceWithSingleAssignment.True
-                return companyCurrencies.Where(ccur => ccur.Sequence >= startHI.Sequence).OrderBy(ccur => ccur.Sequence).FirstOrDefault() == null;
+                return companyCurrencies.Where(ccur => ccur.Sequence > startHI.Sequence).OrderBy(ccur => ccur.Sequence).FirstOrDefault() == null;
             }
         }
 
