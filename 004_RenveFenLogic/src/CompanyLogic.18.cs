@@ -211,9 +211,9 @@ namespace RenveFen.Logic
                 List<CompanyGroup> ccgroups = db.CompanyGroup.Include(cg => cg.Company).Include(cg => cg.Group).Where(cg => cg.Group.IsTaxPayer).ToList()
                                                     .Where(cg => cg.CompanyID == company.ID).ToList();
 
-                // A non-division in exactly one taxpayer group is not rejected here; the error
-                // message is chosen by division status only.
-                if (ccgroups.Count > 1)
+                // A non-division in any taxpayer group is rejected; the error message is chosen by
+                // division status only.
+                if (ccgroups.Count > 1 || (ccgroups.Count > 0 && !company.IsDivision))
                 {
                     if (!company.IsDivision)
                     {
@@ -226,10 +226,10 @@ namespace RenveFen.Logic
                     }
                 }
 
-                if (company.UseCBC)
+                if (company.UseCBC && !db.CompanyGroup.Any(x => x.CompanyID == company.ID && x.GroupID == cbcGroup.GroupID))
                 {
-                    // The CBC membership is always created when UseCBC is on, even when one
-                    // already exists and was left in place above.
+                    // The CBC membership is created when UseCBC is on and none exists after the
+                    // changes above.
                     CompanyGroup newCompanyGroup = db.CompanyGroup.Create();
                     db.CompanyGroup.Add(newCompanyGroup);
 
