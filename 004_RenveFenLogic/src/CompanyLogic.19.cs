@@ -46,9 +46,9 @@ namespace RenveFen.Logic
             try
             {
                 CompanyCurrency companyCurrency = DatabaseSelector.TrackCompanyCurrency(db,companyCurrencyID);
-                // A local-currency change may only take effect after every existing period has
-                // started; any period starting on or before the effective date blocks it.
-                if (companyCurrency.ChangeLC && effectiveDate.HasValue && FetchHelper.SelectTaxPeriodsByCompany(db, companyCurrency.CompanyID).Where(tp => tp.StartDate <= effectiveDate.Value).Any())
+                // A local-currency change may not take effect within an existing period; any
+                // period spanning the effective date blocks it.
+                if (companyCurrency.ChangeLC && effectiveDate.HasValue && FetchHelper.SelectTaxPeriodsByCompany(db, companyCurrency.CompanyID).Where(tp => tp.StartDate <= effectiveDate.Value && tp.EndDate >= effectiveDate.Value).Any())
                     throw new ValidationException("The local currency cannot be changed within an existing tax period.");
                 LogLogic.LogChange(db.TransactionID, companyCurrency.CompanyCurrencyID, lockInfo.UserID, companyCurrency, c => { c.StartDate = effectiveDate; });
                 await db.SaveChangesAsync();
@@ -74,7 +74,7 @@ namespace RenveFen.Logic
             // Periods run in start-date order so each period is recalculated after the ones before
             // it.
             foreach(var taxPeriod in FetchHelper.SelectTaxPeriodsByCompany(db,companyID)
-                                     .Where(tp => tp.StartDate >= startDate)
+                                     .Where(tp => tp.EndDate >= startDate)
                                      .OrderBy(tp => tp.StartDate).ToList())
             {
                 GlobalLogic.GetMissingTaxPeriodExchangeDates(db,taxPeriod.TaxPeriodID,null,out var missingFunctionalRateDates,out var missingPresentationRateDates,out var missiongReportingRateDates);

@@ -43,10 +43,9 @@ namespace RenveFen.Logic {
 
                 //  Validation logic - begin
                 if (changeLocal) {
-                    // If this is a local currency change, check that no tax periods exist 
-                    if (db.SelectTaxPeriodsByCompany(companyId).Where(p => p.StartDate <= effectiveDate).Any()) {
-                        // Any tax period starting on or before the effective date blocks the
-                        // change, not just periods that contain the date.
+                    // If this is a local currency change, check that no tax period contains the effective date
+                    if (db.SelectTaxPeriodsByCompany(companyId).Where(p => p.StartDate <= effectiveDate && p.EndDate >= effectiveDate).Any()) {
+                        // Only a tax period that contains the effective date blocks the change.
                         throw new RenveFen.Utilities.Exceptions.ValidationException("The local currency cannot be changed within an existing tax period.");
                     }
 
