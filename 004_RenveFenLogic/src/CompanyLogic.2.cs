@@ -411,9 +411,8 @@ namespace RenveFen.Logic
 
         public static bool IsADesignatedEntity(IRenveFenDbContext db, int companyId)
         {
-            // SingleOrDefault throws if more than one group names this company as its designated
-            // entity. A single match or no match returns normally.
-            return db.Group.SingleOrDefault(x => x.DesignatedEntityCompanyID == companyId) != null;
+            // Returns true if one or more groups name this company as their designated entity.
+            return db.Group.Any(x => x.DesignatedEntityCompanyID == companyId);
         }
 
 
