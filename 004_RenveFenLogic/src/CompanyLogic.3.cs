@@ -333,13 +333,13 @@ namespace RenveFen.Logic
                 var sourceAttachments = db.GetEntities<WorksheetAttachment>().Include(a => a.WorksheetMappings)
                     .Where(x => x.CompanyID == sourceCompany.ID);
 
+                foreach (var target in newCompanyDataList)
                 foreach (var x in sourceAttachments)
                 {
                     var copyToCompanyAttachment = new WorksheetAttachment();
-                    // CompanyID is taken from the source attachment, so each copy is stored under
-                    // the source company rather than a new company, and one copy is made per
-                    // source attachment whatever the number of target companies.
-                    copyToCompanyAttachment.CompanyID = x.CompanyID;
+                    // CompanyID is taken from the target company, so one copy of each source
+                    // attachment is stored under every target company.
+                    copyToCompanyAttachment.CompanyID = target.CompanyID;
                     copyToCompanyAttachment.AttachmentName = x.AttachmentName;
 
                     if (x.WorksheetMappings.Any())
