@@ -317,7 +317,7 @@ namespace RenveFen.Logic
 							// the matched balance. The opening rate is passed in for both the
 							// opening and the closing rate.
 							var dtcItem = CreateHelper.CreateDTCItem(db, calcHeader.Id, calculationGroupsCreated[sourceCalcHeaderDTCItem.CalculationGroupID], calculationItemsCreated[sourceCalcHeaderDTCItem.CalculationItemID.GetValueOrDefault()], null, sourceCalcHeaderDTCItem.ClosingCA, sourceCalcHeaderDTCItem.ClosingTB, ob.OpeningRate, ob.OpeningCA, ob.OpeningTB, ob.OpeningRate, sourceCalcHeaderDTCItem.ClosingCA,
-								sourceCalcHeaderDTCItem.ClosingTB, ob.OpeningRate, ob.OpeningCA, ob.OpeningTB, ob.OpeningRate, sourceCalcHeaderDTCItem.DefaultJournal, ob.IsNonMonetary, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, lockInfo);
+								sourceCalcHeaderDTCItem.ClosingTB, ob.OpeningRate, ob.OpeningCA, ob.OpeningTB, ob.OpeningRate, sourceCalcHeaderDTCItem.DefaultJournal, sourceCalcHeaderDTCItem.IsNonMonetary, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, sourceCalcHeaderDTCItem.FCClosingCA, sourceCalcHeaderDTCItem.FCClosingTB, ob.FCOpeningCA, ob.FCOpeningTB, lockInfo);
 							// Both rates are set again on the returned entity after creation, so
 							// the opening and closing rates equal the matched opening rate.
 							dtcItem.OpeningRate = ob.OpeningRate;
