@@ -52,8 +52,8 @@ namespace RenveFen.Logic {
                     // Check that the previous local currency change has been implemented before allowing a new change
                     CompanyCurrency lastCompanyCcyChange = results.Where((cc => cc.ChangeLC)).LastOrDefault();
                     // If the company has no earlier local currency change, LastOrDefault returns
-                    // null and this check throws rather than passing.
-                    if (lastCompanyCcyChange.Implemented == false) {
+                    // null and this check passes.
+                    if (lastCompanyCcyChange != null && lastCompanyCcyChange.Implemented == false) {
                         throw new RenveFen.Utilities.Exceptions.ValidationException("The previous local currency change must be implemented before a new change can be made.");
                     }
                 }
