@@ -89,8 +89,9 @@ namespace RenveFen.Logic
                     await db.SaveAsync();
                     // The period update is saved before recalculating forward, so the later
                     // periods are computed against the stored new end date. The recalculation's
-                    // own changes are not saved by this method.
+                    // own changes are committed by a second save.
                     await _recalculateForward(db, lockInfo.companyID, endDate, lockInfo);
+                    await db.SaveAsync();
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
