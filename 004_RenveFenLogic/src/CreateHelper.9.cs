@@ -617,8 +617,7 @@ namespace RenveFen.Logic
             x.ModifiedByUserID = lockInfo.UserID;
 
             db.ProvHeader.Add(x);
-            if (save)
-                db.SaveChanges();
+            db.SaveChanges();
 
             // The history row takes ProvHeaderID from the new header. Entity Framework fills a
             // store-generated key only once SaveChanges has written the header, so the header must
