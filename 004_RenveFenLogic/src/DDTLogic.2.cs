@@ -42,13 +42,13 @@ namespace RenveFen.Logic
                 {
                     // Null FC prior-year values count as 0 and inactive items are left out. For
                     // example, active values 100, null and 40 give 140.
-                    ddtGroupSum = db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => (x.FCPreviousYearValue ?? 0));
+                    ddtGroupSum = db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => (decimal?)(x.FCPreviousYearValue ?? 0)) ?? 0;
                 }
                 else
                 {
                     // The same sum is narrowed to the rows linked to one calculation item.
                     // Inactive rows still don't count.
-                    ddtGroupSum = db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => (x.FCPreviousYearValue ?? 0));
+                    ddtGroupSum = db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => (decimal?)(x.FCPreviousYearValue ?? 0)) ?? 0;
                 }
 
                 return ddtGroupSum;
