@@ -60,8 +60,8 @@ namespace RenveFen.Logic
 				db.DDTItem.Add(ddtItem);
 
 				// DDT Mapping
-				var ddtMappings = ddtView.DDTMapping.Where(x => x.DDTItem.CalculationGroupID == item.CalculationGroupID);
-				// Links are picked by the calculation group of their row, not by the row itself.
+				var ddtMappings = ddtView.DDTMapping.Where(x => x.DDTItem == item);
+				// Links are picked by the row they belong to.
 				foreach(var ddtMapping in ddtMappings)
 				{
 					var newDDTMapping = db.DDTMapping.Create();
