@@ -184,9 +184,9 @@ namespace RenveFen.Logic
 
                 // existing mappings for update
                 var unchangedPreviousDTCItemMappings = await db.DDTMapping.Where(x => x.DDTViewID == viewId && x.PreviousDTCItemID != null).ToListAsync();
-                // Both lists are loaded before the loop and are not refreshed, so a mapping
-                // created inside UpdateDdtMapping is not found again for a later item with the
-                // same DDTItemID.
+                // Both lists are loaded before the loop; a mapping created inside
+                // UpdateDdtMapping is added to the list passed in, so it is found again for a
+                // later item with the same DDTItemID.
                 var unchangedDTCItemMappings = await db.DDTMapping.Where(x => x.DDTViewID == viewId && x.DTCItemID != null).ToListAsync();
 
                 foreach (var pastYearDDTItem in lastPastYearDDTViewDDTItems)
@@ -222,9 +222,9 @@ namespace RenveFen.Logic
                             if (pastYearDDTItem.RefSrcDtcItemID == null)
                             {
                                 // A past-year DDT item with no RefSrcDtcItemID leaves
-                                // pastYearMapping null here, so this lookup dereferences a null
-                                // reference and throws before any mapping is written.
-                                var currentYearDDTItems = await db.DDTItem.Where(x => x.DDTView.DDTView40.IsCurrentIS && x.DDTHeader.TaxPeriodID == currentDDTView.DDTHeader.TaxPeriod.TaxPeriodID && x.CalculationItemID == pastYearMapping.CalculationItemID).ToListAsync();
+                                // pastYearMapping null here, so this lookup uses the
+                                // CalculationItemID of the past-year DDT item itself.
+                                var currentYearDDTItems = await db.DDTItem.Where(x => x.DDTView.DDTView40.IsCurrentIS && x.DDTHeader.TaxPeriodID == currentDDTView.DDTHeader.TaxPeriod.TaxPeriodID && x.CalculationItemID == pastYearDDTItem.CalculationItemID).ToListAsync();
 
                                 var result = UpdateDdtMapping(db, viewId, currentYearDdtItem, currentYearDDTItems, mapFromPreviousDTC ? unchangedPreviousDTCItemMappings : unchangedDTCItemMappings, lockInfo, roles);
 
@@ -238,6 +238,7 @@ namespace RenveFen.Logic
                                     // Candidates are filtered by the previous-year period number
                                     // on the view and by the current tax period on the header, and
                                     // must match the group code of the past-year item.
+                                    var srcCalculationItemID = pastYearMapping?.CalculationItemID ?? db.DTCItem.Where(d => d.DTCItemID == pastYearDDTItem.RefSrcDtcItemID).Select(d => d.CalculationItemID).FirstOrDefault();
                                     var currentYearDDTItems = db.DDTItem
                                         .Include(x => x.DDTView)
                                         .Include(x => x.DDTHeader)
@@ -245,7 +246,7 @@ namespace RenveFen.Logic
                                         .Include(x => x.CalculationGroup)
                                         .Where(x => x.DDTView.DDTView40.DDTView.TaxPeriodNumber == previousYearPeriodNumber &&
                                                     x.DDTHeader.TaxPeriodID == currentDDTView.DDTHeader.TaxPeriod.TaxPeriodID &&
-                                                    x.CalculationItemID == pastYearMapping.CalculationItemID &&
+                                                    x.CalculationItemID == srcCalculationItemID &&
                                                     x.CalculationGroup.GroupCode == pastYearDDTItem.CalculationGroup.GroupCode).ToList();
 
                                     var result = UpdateDdtMapping(db, viewId, currentYearDdtItem, currentYearDDTItems, mapFromPreviousDTC ? unchangedPreviousDTCItemMappings : unchangedDTCItemMappings, lockInfo, roles);
@@ -312,6 +313,7 @@ namespace RenveFen.Logic
                         newEntity.PreviousDTCItemID = currentYearSrcItems.First().DTCItemID;
 
                         db.DDTMapping.Add(newEntity);
+                        existingDdtMappings.Add(newEntity);
                     }
 
 
