@@ -84,9 +84,9 @@ namespace RenveFen.Logic
                 // An item ID of 0 totals every active line in the group. Any other value totals
                 // only that item's lines.
                 if (ddtCalcItemID == 0)
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => x.CurrentYearValue);
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => (decimal?)x.CurrentYearValue) ?? 0;
                 else
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => x.CurrentYearValue);
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => (decimal?)x.CurrentYearValue) ?? 0;
             }
         }
 
@@ -97,9 +97,9 @@ namespace RenveFen.Logic
             else
             {
                 if (ddtCalcItemID == 0)
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => x.FCCurrentYearValue);
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => (decimal?)x.FCCurrentYearValue) ?? 0;
                 else
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => x.FCCurrentYearValue);
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => (decimal?)x.FCCurrentYearValue) ?? 0;
             }
         }
 
@@ -111,9 +111,9 @@ namespace RenveFen.Logic
             {
                 // A missing previous-year value counts as 0 in the total.
                 if (ddtCalcItemID == 0)
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => x.PreviousYearValue ?? 0); 
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.Active == true).Sum(x => (decimal?)(x.PreviousYearValue ?? 0)) ?? 0; 
                 else
-                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => x.PreviousYearValue ?? 0);
+                    return db.DDTItem.Where(x => x.CalculationGroupID == ddtCalculationGroupID && x.CalculationItemID == ddtCalcItemID && x.Active == true).Sum(x => (decimal?)(x.PreviousYearValue ?? 0)) ?? 0;
             }
         }
     }
