@@ -74,13 +74,14 @@ namespace RenveFen.Logic
 
             // Groups are gathered once so each group's shared items are split before its items are
             // copied.
-            List<int> allUniqueGroupIds = sourceView.DDTItem.Where(x => x.DDTViewID == viewId).Select(x => x.CalculationItem.CalculationGroupID).Distinct().ToList();
+            List<int> allUniqueGroupIds = sourceView.DDTItem.Where(x => x.DDTViewID == viewId).Select(x => x.CalculationItem.CalculationGroupID.Value).Distinct().ToList();
             foreach (var currentGroupId in allUniqueGroupIds)
             {
                 DetachCalculationItemsInGroup(db, sourceView.DDTViewID, currentGroupId, lockInfo);
                 foreach (var currentSourceItem in sourceView.DDTItem.Where(x => x.CalculationItem.CalculationGroupID == currentGroupId).ToList())
                 {
                     DDTItem destinationItem = db.DDTItem.Add(db.DDTItem.Create());
+                    destinationItem.CalculationItem = db.CalculationItem.Add(db.CalculationItem.Create());
                     destinationItem.DDTView = destintationView;
                     destinationItem.CalculationItem.CalculationGroupID = currentSourceItem.CalculationItem.CalculationGroupID.Value;
                     destinationItem.CalculationItem.DisplayText = currentSourceItem.CalculationItem.DisplayText;
@@ -241,11 +242,12 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task TryMapPriorYearItems(IRenveFenDbContext db, int viewId, bool overwrite)
         {
+            var priorTaxYear = db.DDTView.Include(y => y.DDTHeader.TaxPeriod)
+                            .Single(y => y.DDTViewID == viewId).DDTHeader.TaxPeriod.TaxYear - 1;
             foreach (var priorView in
                 db.DDTView.Where(
                     x => x.DDTHeader.TaxPeriod.TaxYear
-                        == db.DDTView.Include(y => y.DDTHeader.TaxPeriod)
-                            .Single(y => y.DDTViewID == viewId).DDTHeader.TaxPeriod.TaxYear - 1
+                        == priorTaxYear
                       && x.IsEditable == true
                       && x.IsJournalView == false
                 ).Include(x => x.DDTItem.Select(y => y.CalculationItem)).ToList())
@@ -324,6 +326,10 @@ namespace RenveFen.Logic
                     destintationCalculationItem.ModifiedByUserID = lockInfo.UserID;
                     destintationCalculationItem.DateModified = destintationCalculationItem.DateCreated;
                     db.CalculationItem.Add(destintationCalculationItem);
+                    foreach (var sharedDDTItem in db.DDTItem.Where(x => x.DDTViewID == viewId && x.CalculationItemID == currentCalculationItem.CalculationItemID).ToList())
+                    {
+                        sharedDDTItem.CalculationItem = destintationCalculationItem;
+                    }
                 }
             }
             // One save commits every item added for the group, so the caller sees them before it
