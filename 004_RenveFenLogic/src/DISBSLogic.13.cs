@@ -71,14 +71,14 @@ namespace RenveFen.Logic
             foreach (var disbsMapping in disbsMaps)
             {
                 var priorMaps = disbsPriorMaps.Where(x =>
-                    x.CTCItemID == disbsMapping.PreviousCTCItemID).ToList();
+                    x.DISBSItemID == disbsMapping.DISBSItemID).ToList();
 
                 // Existing prior links are kept unless overwrite is requested.
                 if (priorMaps.Any() && !overwrite) continue;
 
                 var CTDISBSItem = ctDISBSMap
                     .SingleOrDefault(x =>
-                        x.CTCItemID == disbsMapping.PreviousCTCItemID);
+                        x.CalculationItemID == disbsMapping.CTCItem_CTCItemID.CalculationItemID);
 
                 if (CTDISBSItem == null) continue;
 
