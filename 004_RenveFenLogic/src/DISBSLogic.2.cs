@@ -54,7 +54,8 @@ namespace RenveFen.Logic
 				var calculationItems = view.DISBSItem
 					.Where(x => x.CalculationGroupID == calculationGroupId)
 					.Select(x => x.CalculationItem)
-					.Distinct();
+					.Distinct()
+					.ToList();
 
 				// Go through each calcItem. If this calcItem is referenced by multiple views, then we need to create a new calcItem to assign to this view.
 				// If this calcItem is referenced by ONLY this view, then we don't need to do anything.
@@ -80,6 +81,12 @@ namespace RenveFen.Logic
 						tempCalculationItem.ModifiedByUserID = lockInfo.UserID;
 						tempCalculationItem.DateModified = tempCalculationItem.DateCreated;
 						db.CalculationItem.Add(tempCalculationItem);
+
+						// re-assign this view's items in the group to the new copy of the item
+						foreach (var disbsItem in view.DISBSItem.Where(x => x.CalculationGroupID == calculationGroupId && x.CalculationItemID == calculationItem.CalculationItemID))
+						{
+							disbsItem.CalculationItem = tempCalculationItem;
+						}
 					}
 				}
 
@@ -247,12 +254,14 @@ namespace RenveFen.Logic
 			{
 				// The whole group is processed first and then the edited item. Each helper calls
 				// SaveChanges on its own, so if a later step fails, the earlier steps are already
-				// stored.
+				// stored. The group step may already move this view's row to a copy, so the row's
+				// item ID is read again after it.
+				var disbsItem = db.DISBSItem.FirstOrDefault(x => x.CalculationItemID == calculationItemId && x.DISBSViewID == viewId);
 				DISBSLogic.DetachCalculationItemsInGroup(db, viewId, calculationGroupId, lockInfo);
 
 				// When the item is used only once, this returns the same ID, and the new text is
 				// written to the existing row.
-				var newCalculationItemId = DISBSLogic.DetachCalculationItem(db, viewId, calculationItemId, lockInfo);
+				var newCalculationItemId = DISBSLogic.DetachCalculationItem(db, viewId, disbsItem?.CalculationItemID ?? calculationItemId, lockInfo);
 
 				// Single throws if the returned ID matches no row. The new text goes only to the
 				// row this view now owns.
