@@ -43,6 +43,10 @@ namespace RenveFen.Logic
                     nextItem.Sequence = dISBSItem.Sequence;
                     nextItem.ParentItemID = null;
                     newCurrentItemId = (int)nextItem.DISBSItemID;
+                    foreach (var sibling in await db.DISBSItem.Where(w => w.ParentItemID == currentItemId && w.DISBSItemID != newCurrentItemId).ToListAsync())
+                    {
+                        sibling.ParentItemID = newCurrentItemId;
+                    }
                 }
             }
             else
@@ -55,7 +59,10 @@ namespace RenveFen.Logic
             // After the save, the surviving row is moved up by one, swapping with whichever row
             // holds the sequence just below it. Example: removing sequence 5 promotes a child to
             // 5, which then swaps with the row at 4.
-            await Logic.DISBSLogic.MoveItem(db, newCurrentItemId, -1, lockInfo);
+            if (newCurrentItemId != currentItemId)
+            {
+                await Logic.DISBSLogic.MoveItem(db, newCurrentItemId, -1, lockInfo);
+            }
         }
 #endif
 
@@ -64,10 +71,11 @@ namespace RenveFen.Logic
         {
             var currentItem = await db.DISBSItem.Where(w => w.DISBSItemID == currentItemId).FirstAsync();
             int originalSequence = currentItem.Sequence;
-            // The lookup is by Sequence alone, across every view, so it relies on Sequence values
-            // not repeating where the swap matters; if no row holds the target position the item
-            // still moves and a gap or duplicate can follow.
-            var newPos = await db.DISBSItem.Where(w => w.Sequence == originalSequence + movementCount).FirstOrDefaultAsync();
+            // The lookup is by Sequence within the item's own view; if no row holds the target
+            // position the item still moves and a gap or duplicate can follow.
+            var currentViewId = currentItem.DISBSViewID;
+            var newPos = await db.DISBSItem.Where(w => w.Sequence == originalSequence + movementCount
+                                                    && w.DISBSViewID == currentViewId).FirstOrDefaultAsync();
             if (newPos != null)
             {
                 // Swapping positions keeps the two rows from sharing a sequence. Example: moving
@@ -263,8 +271,8 @@ namespace RenveFen.Logic
                 t.Direct = (t.Direct == null) ? 0 : t.Direct;
             }
 
-            var exactMatchingUsingItemNameAndTitleStringAndDirect = totalDISBSItems.Join(totalCTCItems, s => new { s.ItemName, s.TitleString, s.Direct }
-                                                                                                       , i => new { i.ItemName, i.TitleString, i.Direct }
+            var exactMatchingUsingItemNameAndTitleStringAndDirect = totalDISBSItems.Join(totalCTCItems, s => new { s.ItemName, s.TitleString, Direct = (int?)s.Direct }
+                                                                                                       , i => new { i.ItemName, i.TitleString, Direct = (int?)(i.Direct == true ? 1 : 0) }
                                                                                                        , (s, i) => new { DISBSItem = s, CTCItem = i });
             foreach (var item in exactMatchingUsingItemNameAndTitleStringAndDirect)
             {
@@ -368,7 +376,7 @@ namespace RenveFen.Logic
                         // The projection is an anonymous type, so FirstOrDefault returns null when
                         // nothing matches rather than a row with ItemID 0; this branch is reached
                         // only when a row is found.
-                        if (matchingBTCItem.ItemID != 0)
+                        if (matchingBTCItem != null && matchingBTCItem.ItemID != 0)
                         {
                             // Only a row whose Sequence is unique among book-to-tax items links
                             // the CTC item to the DISBS item; when two or more share that index
@@ -381,6 +389,8 @@ namespace RenveFen.Logic
                         }
                     }
                 }
+
+                await db.SaveChangesAsync();
             }
         }
 #endif
@@ -487,13 +497,15 @@ namespace RenveFen.Logic
                     }
                 }
             }
+
+            await db.SaveChangesAsync();
         }
 #endif
 
 #if OTHER_VERSION // the copy built is DISBSLogic.13.cs
         /// <summary>
         /// Only the first entry of mapItems is used, and its ItemID is matched against DISBS item
-        /// IDs and CTC item IDs alike.
+        /// IDs.
         /// </summary>
         public async static Task UnmapItems(IRenveFenDbContext db, int viewId, bool forPreviousYear, List<MapInfo> mapItems, LockInfo lockInfo)
         {
@@ -522,7 +534,10 @@ namespace RenveFen.Logic
                                                       select t).FirstOrDefaultAsync();
 
                 UnifiedTBCNode unifiedNode = unifiedTBCCollection.UnifiedTBCNodes.Where(c => c.TBCItem.DISBSItemID == mapItems.FirstOrDefault().ItemID).FirstOrDefault();
-                unifiedNode.TBCItem.DISBSItemID = null;
+                if (unifiedNode != null)
+                {
+                    unifiedNode.TBCItem.DISBSItemID = null;
+                }
 
 
 
@@ -548,7 +563,7 @@ namespace RenveFen.Logic
             }
 
 
-            var dr = db.CTCItemFlat.Where(w => w.ItemID == mapItems.FirstOrDefault().ItemID).FirstOrDefault();
+            var dr = db.CTCItemFlat.Where(w => w.DISBSItemID == mapItems.FirstOrDefault().ItemID).FirstOrDefault();
             if (dr != null)
             {
                 dr.DISBSItemID = null;
