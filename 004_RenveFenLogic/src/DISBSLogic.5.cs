@@ -56,7 +56,7 @@ namespace RenveFen.Logic
 
                 var item = db.DISBSItem.Create();
                 item.CalculationGroupID = calculationGroupId;
-                item.CalculationItemID = calculationItem.CalculationItemID;
+                item.CalculationItem = calculationItem;
                 item.CurrentYearValue = 0m;
                 item.PreviousYearValue = null;
                 item.CreatedByUserID = lockInfo.UserID;
