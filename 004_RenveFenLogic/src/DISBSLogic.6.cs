@@ -51,17 +51,19 @@ namespace RenveFen.Logic
                 var newDISBSView = db.DISBSView.Create();
                 newDISBSView.Name = newName;
                 newDISBSView.DISBSHeaderID = view.DISBSHeaderID;
+                db.DISBSView.Add(newDISBSView);
+                await db.SaveChangesAsync();
 
                 // DisplayOrder, Indent and the calculation group and item IDs are carried across
                 // unchanged, so the copy keeps the source layout and calculation links.
                 foreach (var existingDISBSItem in view.DISBSItem)
                 {
                     var newDISBSItem = db.DISBSItem.Create();
+                    db.DISBSItem.Add(newDISBSItem);
                     LogLogic.LogChange(db.TransactionID, newDISBSItem.DISBSItemID, lockInfo.UserID, newDISBSItem, item =>
                                           {
-                                              // The new view and item have not been saved yet, so
-                                              // the IDs read here are whatever the unsaved
-                                              // entities hold until SaveChangesAsync runs.
+                                              // The new view was saved above, so the view ID read
+                                              // here is the one the database assigned.
                                               item.DISBSViewID = newDISBSView.DISBSViewID;
                                               item.CategoryCode = existingDISBSItem.CategoryCode;
                                               item.CategoryLayer = existingDISBSItem.CategoryLayer;
@@ -81,6 +83,7 @@ namespace RenveFen.Logic
                                               item.ReferenceCode = existingDISBSItem.ReferenceCode;
                                               item.Name = existingDISBSItem.Name;
                                           });
+                    await db.SaveChangesAsync();
 
                     // Only mappings whose item ID matches the source item are copied, and each is
                     // reattached to that item's copy, so every line keeps its own account
@@ -88,6 +91,7 @@ namespace RenveFen.Logic
                     foreach (var DISBSMapping in view.DISBSMapping.Where(x => x.DISBSItemID == existingDISBSItem.DISBSItemID))
                     {
                         var newDISBSMapping = db.DISBSMapping.Create();
+                        db.DISBSMapping.Add(newDISBSMapping);
                         LogLogic.LogChange(db.TransactionID, newDISBSMapping.DISBSMappingID, lockInfo.UserID, newDISBSMapping,
                                               mapping =>
                                               {
@@ -101,6 +105,7 @@ namespace RenveFen.Logic
                 foreach (var disbsSplitMappingItem in view.DISBSSplitMappingItem)
                 {
                     var newMapping = db.DISBSSplitMappingItem.Create();
+                    db.DISBSSplitMappingItem.Add(newMapping);
                     LogLogic.LogChange(db.TransactionID, newMapping.DISBSSplitMappingItemID, lockInfo.UserID, newMapping, mapping =>
                     {
                         mapping.Amount = disbsSplitMappingItem.Amount;
@@ -109,6 +114,7 @@ namespace RenveFen.Logic
                         mapping.GlrItemID = disbsSplitMappingItem.GlrItemID;
                         mapping.IsCredit = disbsSplitMappingItem.IsCredit;
                     });
+                    await db.SaveChangesAsync();
 
                     // Split mappings are copied through their parent split mapping item and
                     // attached to that item's copy, so each child stays grouped under the same
@@ -116,6 +122,7 @@ namespace RenveFen.Logic
                     foreach (var disbsSplitMapping in disbsSplitMappingItem.DISBSSplitMapping)
                     {
                         var splitMapping = db.DISBSSplitMapping.Create();
+                        db.DISBSSplitMapping.Add(splitMapping);
                         LogLogic.LogChange(db.TransactionID, splitMapping.DISBSSplitMappingID, lockInfo.UserID, splitMapping, mapping =>
                         {
                             mapping.AccountID = disbsSplitMapping.AccountID;
