@@ -150,7 +150,7 @@ namespace RenveFen.Logic
                 },
                 new Column()
                 {
-                    Data = "CreditsAppliedAmount",
+                    Data = "PaymentsMadeXMLDataIndexes",
                     Name = "PaymentsMadeXMLDataIndexes",
                     ReadOnly = true,
                     Title = "Adjustment",
@@ -220,7 +220,7 @@ namespace RenveFen.Logic
                 },
                 new Column()
                 {
-                    Data = "CreditsAppliedAmount",
+                    Data = "AMTAdjustments",
                     Name = "AMTAdjustments",
                     ReadOnly = true,
                     Title = "AMT Adjustments",
