@@ -246,10 +246,10 @@ namespace RenveFen.Logic
 
             foreach (var link in db.CalculationItem.Where(x => x.LinkedItemID == calculationItemID && x.CalculationHeaderID == calcHeaderID))
             {
-                // A link is only updated while the context has no pending changes. Once the first
-                // link is logged, HasChanges is true, so at most one link per call is detached
-                // here. The recursive call above may also already have left pending changes.
-                if (!db.ChangeTracker.HasChanges())
+                // A link is only updated while it still points to this item, so every link under
+                // this header is detached here. The recursive call above may also already have
+                // left pending changes.
+                if (link.LinkedItemID == calculationItemID)
                 {
                     LogLogic.LogChange<CalculationItem>(db.TransactionID, link.CalculationItemID, lockInfo.UserID, link, (obj) =>
                     {
@@ -689,7 +689,7 @@ namespace RenveFen.Logic
                 obj.ModifyUserID = lockInfo.UserID;
             });
 
-            LogLogic.LogChange<DTCItem>(db.TransactionID, itemID, lockInfo.UserID, await db.DTCItem.FindAsync(itemID), (obj) =>
+            LogLogic.LogChange<DTCItem>(db.TransactionID, itemID, lockInfo.UserID, await db.DTCItem.FindAsync((long)itemID), (obj) =>
             {
                 obj.ItemTitle = "Reversal - M/R";
                 obj.ModifyUserID = lockInfo.UserID;
