@@ -75,11 +75,13 @@ namespace RenveFen.Logic
                     else
                     {
 #if NOT_YET_COMPILING // the old-method FC path clears stored FC results and posts a JN_16 journal of another model: DTCItem.DTAValueFC/DTAOpeningBalFC/DTAIncomeFC/DTACloseBalFC/DTAOtherComprehensiveIncomeFC/DTALiabilityValueFC/DTLOpeningBalFC/DTLIncomeFC/DTLOtherComprehensiveIncomeFC/DTLCloseBalFC/DeferredIncomeTaxExpenseIncomeStatementFC/DeferredIncomeTaxExpenseOtherComprehensiveFC (stored FC results) exist nowhere in this model, whose DTCItem keeps no FC results to clear; CompanyJournal.CompanyJournalCategoryID/TransactionDate/CreditAccountCode/DebitAccountCode/CreditAmount/DebitAmount/...FC/JournalHeaderId/IsOrigin, TaxJournalItem.JournalCode/Label/Taxation/Counterparty/RecordNumber/RecordDescription/LineNo/NatureCode/.../DTCItemID, DatabaseSelector.SelectCompanyJournalCategoryIDByCode exist nowhere; the 005 CompanyJournal is a journal definition and no built code of this model posts a per-edit DTC journal (as in UpdateItemPassthrough, DTCLogic.2.cs). Until then such calculations are only recalculated
-                        // The foreign currency deferred tax is captured before the result fields
-                        // are cleared, and is compared with the value computed after the clear.
+                        // The foreign currency deferred tax is captured before the opening carrying
+                        // amount changes and the result fields are cleared, and is compared with the
+                        // value computed afterwards.
                         var beforeDT = GetDT(item.FCOpeningCA, item.FCOpeningTB, item.OpeningRate);
                         LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, i =>
                         {
+                            i.FCOpeningCA = openingCA;
                             i.DTAValueFC = 0;
                             i.DTAOpeningBalFC = 0;
                             i.DTAIncomeFC = 0;
