@@ -78,6 +78,8 @@ namespace RenveFen.Logic
                 // FCA is minus of sum of all values
                 decimal fcaTotal = -1 * (valueIS + valueEquity + valueGoodwill);
 
+                dtfca.Value = fcaTotal;
+
                 // The four journal codes must exist for the company; each lookup result is
                 // dereferenced without a check.
                 var JN_15_F_Group = listCompanyJournal.FilterItem("JN_15_F");
