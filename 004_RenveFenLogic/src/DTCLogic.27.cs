@@ -156,7 +156,7 @@ namespace RenveFen.Logic
                     decimal dtOldMovement = DT - prevDT;
 
                     // Update this item:
-                    LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, i => { i.ClosingRate = rate; });
+                    LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, item, i => { i.ClosingRate = rate; if (afterCurrentYear == false) { i.OpeningRate = rate; } });
                     // This is recomputed from the updated item, so it reflects the new closing
                     // rate.
                     decimal DT_new = GetDT(item.ClosingCA, item.ClosingTB, item.ClosingRate);
@@ -187,7 +187,7 @@ namespace RenveFen.Logic
                             linkedDTOldMovement = linkedDT - linkedPrevDT;
 
                             // Update linked item with the new rate:
-                            InitHelper.ProxyWithCopyBack(i, linked => DatabaseSelector.TrackDTCItem(db, linked.DTCItemID), linked => { linked.ClosingRate = rate; });
+                            InitHelper.ProxyWithCopyBack(i, linked => DatabaseSelector.TrackDTCItem(db, linked.DTCItemID), linked => { linked.ClosingRate = rate; if (afterCurrentYear == false) { linked.OpeningRate = rate; } });
 
                             // New totals:
                             decimal linkedDT_new = GetDT(i.ClosingCA, i.ClosingTB, i.ClosingRate);
