@@ -206,8 +206,14 @@ namespace RenveFen.Logic
                     // entries together.
                     await db.SaveChangesAsync();
 
-                    // The item journal is not recalculated here, unlike SwapNonMonetary; only the
-                    // header DTC and the period journal are rebuilt.
+                    // As in SwapNonMonetary, the item journal is rebuilt first, then the header DTC
+                    // and the period journal.
+                    await CalculationLogic.CalculateDTCJournal (
+                        db
+                        ,itemID
+                        ,lockInfo
+                        );
+
                     await CalculationLogic.CalculateDTC (
                         db
                         ,dtcItem.CalcHeaderID
