@@ -258,7 +258,8 @@ namespace RenveFen.Logic
       InitHelper.ProxyWithCopyBack(calcHJournalLine, item => item.CalculationItemID = targetCalcHItem.CalculationItemID);
       // This method takes no lock itself and never saves; the caller is expected to hold the lock,
       // and the recalculation runs against the unsaved changes.
-      await CalculationLogic.CalculateJournal(db, calcHeaderID, lockInfo);
+      var calcHeader = await DatabaseSelector.SelectCalcHeader(db, calcHeaderID);
+      await CalculationLogic.CalculateJournal(db, calcHeader.TaxPeriodId, lockInfo);
     }
 #endif
   }
