@@ -156,7 +156,7 @@ namespace RenveFen.Logic
                     if (linkedItem.LinkedDTCItemID != null && linkedItem.LinkedDTCItemID == dtCalculationItemID) //Because Opening will only update the linked item (e.g. Line 4.2 amount updates Line 16.2)
                     {
                         var linkedCalcitem = DatabaseSelector.SelectCalculationItem(db, linkedItem.CalculationItemID);
-                        var linkedCalculationGroup = DatabaseSelector.SelectCalculationGroup(db, linkedCalcitem.CalculationGroupID);
+                        var linkedCalculationGroup = DatabaseSelector.SelectCalculationGroup(db, newCalcItem.CalculationGroupID);
 
                         // The linked line's calculation item is pointed at the renamed item and
                         // takes its name and group, keeping the group object consistent with the
