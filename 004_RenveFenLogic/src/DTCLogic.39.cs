@@ -137,8 +137,8 @@ namespace RenveFen.Logic
                         // total, so the pair still nets to zero.
                         item.Total = calcItem.Total * -1;
 
-                        // Unlike the main new item, the counterpart is attached to no header.
-                        item.CalcHeader = null;
+                        // Like the main new item, the counterpart is attached to the calculation header.
+                        item.CalcHeader = calcHeader;
                         item.ParentCalculationItem = null;
                         item.CalculationItemStatus = null;
                         item.CalcTaxPeriod = taxPeriod;
