@@ -77,10 +77,9 @@ namespace RenveFen.Logic
                         item.CYTaxRate = rate * 100;
                         if (item.OpeningCA != null && item.OpeningCA != decimal.Zero)
                         {
-                            // The multiply by 100 and divide by 100 cancel out, so the position
-                            // equals the opening CA times the stored percentage rate, with no
-                            // division back to a fraction.
-                            item.OpeningCurrDeferredTaxPosition = (item.OpeningCA * 100 * item.CYTaxRate.Value) / 100;
+                            // The position equals the opening CA times the stored percentage rate,
+                            // divided by 100 to turn the percentage back into a fraction.
+                            item.OpeningCurrDeferredTaxPosition = (item.OpeningCA * item.CYTaxRate.Value) / 100;
                         }
                         else
                         {
@@ -92,7 +91,7 @@ namespace RenveFen.Logic
 
                         if (item.ClosingCA != null)
                         {
-                            item.ClosingCurrDeferredTaxPosition = (item.ClosingCA * 100 * item.CYTaxRate.Value) / 100;
+                            item.ClosingCurrDeferredTaxPosition = (item.ClosingCA * item.CYTaxRate.Value) / 100;
                         }
                         else
                         {
@@ -528,6 +527,11 @@ namespace RenveFen.Logic
                                     dtgItem.IsDeferredTax = true;
                                 }
                             }
+                            using (IRenveFenDbContext dbc = new RenveFenDbContext())
+                            {
+                                dbc.DTCItem.Add(dtgItem);
+                                dbc.SaveChanges();
+                            }
 
                             // The copied opening balance gets its TB set but is never attached to
                             // db, so the save that follows does not write it. Any save error is
@@ -687,10 +691,10 @@ namespace RenveFen.Logic
 
                                         if (linkedItem.LinkedDTCItemID != 0)
                                         {
-                                            // The opening balance copy is never added to a
-                                            // context, so this save does not insert it. Errors are
-                                            // only written to the log.
+                                            // The opening balance copy is added to db, so this
+                                            // save inserts it. Errors are only written to the log.
                                             var check2 = mapper.Map<DTCOpeningBalance>(Clone<DTCOpeningBalance>(newOCB));
+                                            db.DTCOpeningBalance.Add(check2);
 
                                             try
                                             {
@@ -709,10 +713,9 @@ namespace RenveFen.Logic
                                     calcHeader.HasChangedSinceCalculation = true;
 
                                     // This call uses the nine-argument overload and passes the
-                                    // source deferred tax ID where a calculation item ID is
-                                    // expected. Each pass overwrites xml, so only the last one is
-                                    // returned.
-                                    xml = await GetStatusChangeXML(db, calcHeaderID, dtItem.DTCItemID, openingCA, openingTB, rate, null, lockInfo, roles);
+                                    // calculation item ID. Each pass overwrites xml, so only the
+                                    // last one is returned.
+                                    xml = await GetStatusChangeXML(db, calcHeaderID, itemID, openingCA, openingTB, rate, null, lockInfo, roles);
                                     Debug.WriteLine(xml);
                                 }
                             }
