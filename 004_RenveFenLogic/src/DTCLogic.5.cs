@@ -50,11 +50,10 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
             });
 
-            // Every TaxJournalItem row is loaded and rewritten. A CreatedByUserID of 0 marks a row
-            // that has not been stamped yet. Only those rows get their creator, journal, header,
-            // group and period set. Rows that are already stamped keep their links and only get
-            // new values and modified fields.
-            db.TaxJournalItem.ToList().ForEach(
+            // One new TaxJournalItem row is created and filled in. Its CreatedByUserID of 0 marks it
+            // as not stamped yet, so it is added and gets its creator, journal, header, group and
+            // period set.
+            new List<TaxJournalItem> { new TaxJournalItem() }.ForEach(
                 x =>
                 {
                     x.ModifiedByUserID = lockInfo.UserID;
@@ -106,7 +105,7 @@ namespace RenveFen.Logic
             LockInfo lockInfo, int decimalPlaces,
             CompanyJournal JN_15_I_Group, TaxJournalHeader journalHeader, CalculationGroup calcGroup, CalcHeader header)
         {
-            db.TaxJournalItem.ToList().ForEach(
+            new List<TaxJournalItem> { new TaxJournalItem() }.ForEach(
                 x =>
                 {
                     x.ModifiedByUserID = lockInfo.UserID;
@@ -151,7 +150,7 @@ namespace RenveFen.Logic
         public static void Update15ETaxJournalItem(IRenveFenDbContext db, decimal valueEquity, LockInfo lockInfo, int decimalPlaces,
             CompanyJournal JN_15_E_Group, TaxJournalHeader journalHeader, CalculationGroup calcGroup, CalcHeader header)
         {
-            db.TaxJournalItem.ToList().ForEach(
+            new List<TaxJournalItem> { new TaxJournalItem() }.ForEach(
                 x =>
                 {
                     x.ModifiedByUserID = lockInfo.UserID;
@@ -195,7 +194,7 @@ namespace RenveFen.Logic
         public static void Update15GTaxJournalItem(IRenveFenDbContext db, decimal valueGoodwill, LockInfo lockInfo, int decimalPlaces, 
             CompanyJournal JN_15_G_Group, TaxJournalHeader journalHeader, CalculationGroup calcGroup, CalcHeader header)
         {            
-            db.TaxJournalItem.ToList().ForEach(x =>
+            new List<TaxJournalItem> { new TaxJournalItem() }.ForEach(x =>
             {
                 x.ModifiedByUserID = lockInfo.UserID;
                 x.DateModified = DateTime.Now;
