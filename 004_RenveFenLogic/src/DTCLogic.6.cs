@@ -81,9 +81,9 @@ namespace RenveFen.Logic
 				// Single throws unless exactly one linked entry refers to this DTC item.
 				long linkedCtItemID = linkedItems.Single(so => so.DTCItem == item).CalculationItem.CalculationItemID;
 				itemLinkMapping.Add(ctItemID, linkedCtItemID);
-				// This filter does not depend on the loop variable, so the same journal items are
-				// re-pointed on every pass.
-				saveJournalItems.Where(so => so.cCalculationItem == so.cCalculationItem.DTCItem.cCalculationItem).ToList().ForEach(pr => LogLogic.LogChange(db.TransactionID, pr.TaxJournalItemID, lockInfo.UserID, pr, x =>
+				// Only this item's journal items posted against their own calculation item are
+				// re-pointed on this pass.
+				saveJournalItems.Where(so => so.DTCItemID == item.DTCItemID && so.cCalculationItem == so.cCalculationItem.DTCItem.cCalculationItem).ToList().ForEach(pr => LogLogic.LogChange(db.TransactionID, pr.TaxJournalItemID, lockInfo.UserID, pr, x =>
 				{
 					x.CalculationItemID = item.CalculationItemID;
 					x.ModifiedByUserID = lockInfo.UserID;
@@ -146,6 +146,7 @@ namespace RenveFen.Logic
 								};
 								db.DTCHistory.Add(newHistory);
 								db.SaveChanges();
+								saveDTCHistories.Add(newHistory);
 							}
 						}
 					}
@@ -193,6 +194,7 @@ namespace RenveFen.Logic
 								};
 								db.DTCHistory.Add(newHistory);
 								db.SaveChanges();
+								saveDTCHistories.Add(newHistory);
 							}
 						}
 					}
@@ -251,10 +253,11 @@ namespace RenveFen.Logic
 					}
 
 					JN_Group = DatabaseSelector.TrackCompanyJournal(db, JN_Group.CompanyJournalID);
+					long targetItemID = itemLinkMapping.TryGetValue(journal.CalculationItemID, out long mappedItemID) ? mappedItemID : linkedItem.CalculationItemID;
 					TaxJournalItem JI_Group = db.TaxJournalItem.FirstOrDefault(
 						so => so.CompanyJournalID == JN_Group.CompanyJournalID &&
 								so.TaxJournalHeaderID == journal.TaxJournalHeaderID &&
-								so.CalculationItemID == linkedItem.CalculationItemID &&
+								so.CalculationItemID == targetItemID &&
 								so.TaxPeriodID == journal.TaxPeriodID);
 
 					if (JI_Group == null)
@@ -263,7 +266,7 @@ namespace RenveFen.Logic
 						{
 							CompanyJournalID = JN_Group.CompanyJournalID,
 							TaxJournalHeaderID = journal.TaxJournalHeaderID,
-							CalculationItemID = itemLinkMapping[journal.CalculationItemID],
+							CalculationItemID = targetItemID,
 							DRValue = 0,
 							CRValue = 0,
 							YearToDateDRValue = 0,
@@ -560,6 +563,7 @@ namespace RenveFen.Logic
 										};
 										db.DTCHistory.Add(newHistory);
 										db.SaveChanges();
+										saveDTCHistories.Add(newHistory);
 									}
 								}
 							}
@@ -571,7 +575,10 @@ namespace RenveFen.Logic
 								// linked value as in the loop above.
 								decimal ratio = columnSelector(historyRecord, items.First(so => historyRecord.DTCItemID == so.DTCItem.DTCItemID));
 								DTCHistory savedHistory = saveDTCHistories.First(so => so.Sequence == historyRecord.Sequence && so.DTCItemID == historyRecord.DTCItemID);
-								DTCHistory record = saveDTCHistories.FirstOrDefault(so => so.Sequence == historyRecord.Sequence && so.DTCItemID == linkedItemID);
+								DTCHistory record = saveDTCHistories.FirstOrDefault(so => so.Sequence == historyRecord.Sequence && so.DTCItemID == linkedItemID)
+									?? db.DTCHistory
+										.Where(so => so.Sequence == historyRecord.Sequence && so.DTCItemID == linkedItemID)
+										.Select(so => DatabaseSelector.TrackDTCHistory(db, so.DTCHistoryID)).FirstOrDefault();
 								if (record != null)
 								{
 									LogLogic.LogChange(db.TransactionID, record.DTCHistoryID, lockInfo.UserID, record, x =>
@@ -708,6 +715,7 @@ namespace RenveFen.Logic
 											so.Value2,
 											Type = Regex.Match(so.Value1, @"^(.+)\s+(\d+)$")
 										})
+										.Where(so => so.Type.Success)
 										.Select(so => new
 										{
 											so.CalculationItemID,
