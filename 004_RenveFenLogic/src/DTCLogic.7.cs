@@ -83,6 +83,7 @@ namespace RenveFen.Logic
                                 b.TaxYearID == pr.CalcHeader.TaxPeriod.TaxYearID &&
                                 b.CalculationGroupID == pr.CalculationGroupID &&
                                 b.CalculationItemID == linkedItem.CalculationItemID);
+                if (so == null) continue;
 
                 LogLogic.LogChange(db.TransactionID, so.DTCOpeningBalanceID, lockInfo.UserID, so, x =>
                 {
@@ -391,7 +392,7 @@ namespace RenveFen.Logic
             
             LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, pr, x =>
             {
-                x.FCOpeningCA = Math.Round(openingCA, decimalPlaces);
+                x.FCOpeningCA = Math.Round(fcOpeningCA, decimalPlaces);
                 x.ModifiedByUserID = lockInfo.UserID;
                 x.DateModified = DateTime.Now;
             });
@@ -403,7 +404,7 @@ namespace RenveFen.Logic
                 pr = DatabaseSelector.TrackDTCItem(db, item.DTCItemID);
                 LogLogic.LogChange(db.TransactionID, item.DTCItemID, lockInfo.UserID, pr, x =>
                 {
-                    x.FCOpeningCA = Math.Round(openingCA, decimalPlaces);
+                    x.FCOpeningCA = Math.Round(fcOpeningCA, decimalPlaces);
                     x.ModifiedByUserID = lockInfo.UserID;
                     x.DateModified = DateTime.Now;
                 });
@@ -523,9 +524,13 @@ namespace RenveFen.Logic
                                     x.DateCreated = DateTime.Now;
                                     x.ModifiedByUserID = lockInfo.UserID;
                                     x.DateModified = x.DateCreated;
-                                    x.Description = cj_JN_16.Description;
+                                    x.Description = journalDRName.Item2;
                                     x.DRDisplayText = cj_JN_16.DRDisplayText;
                                     x.CRDisplayText = cj_JN_16.CRDisplayText;
+                                    x.FCDRValue = cj_JN_16.FCDRValue;
+                                    x.FCCRValue = cj_JN_16.FCCRValue;
+                                    x.FCYTDDRValue = cj_JN_16.FCYTDDRValue;
+                                    x.FCYTDCRValue = cj_JN_16.FCYTDCRValue;
                                     // The timestamp suffix makes each created code unique while
                                     // keeping the prefix the existence check looks for.
                                     x.Code = string.Format("{0}-{1}", journalCode, DateTime.Now.ToString("yyMMddHHmmss"));
@@ -598,9 +603,13 @@ namespace RenveFen.Logic
                                 x.DateCreated = DateTime.Now;
                                 x.ModifiedByUserID = lockInfo.UserID;
                                 x.DateModified = x.DateCreated;
-                                x.Description = cj_JN_16.Description;
+                                x.Description = dtDRJournal;
                                 x.DRDisplayText = cj_JN_16.DRDisplayText;
                                 x.CRDisplayText = cj_JN_16.CRDisplayText;
+                                x.FCDRValue = cj_JN_16.FCDRValue;
+                                x.FCCRValue = cj_JN_16.FCCRValue;
+                                x.FCYTDDRValue = cj_JN_16.FCYTDDRValue;
+                                x.FCYTDCRValue = cj_JN_16.FCYTDCRValue;
                                 x.Code = string.Format("{0}-{1}", journalCode, DateTime.Now.ToString("yyMMddHHmmss"));
                                 db.CompanyJournal.Add(x);
                                 db.SaveChanges();
