@@ -607,8 +607,11 @@ namespace RenveFen.Logic
 
                     // The difference between the total and the part of it scaled to this item's
                     // share of the foreign-currency total. For example, ca 1000, fc 500 and an
-                    // item FC of 250 give |1000 - 2 * 250| = 500.
-                    decimal result = Math.Ceiling(Math.Abs(ca - ca / fc * ctItem.FCCalculationValue));
+                    // item FC of 250 give |1000 - 2 * 250| = 500. With a zero foreign-currency
+                    // total no part can be scaled, so the whole total is the difference.
+                    decimal result = 0 == fc
+                        ? Math.Ceiling(Math.Abs(ca))
+                        : Math.Ceiling(Math.Abs(ca - ca / fc * ctItem.FCCalculationValue));
 
                     // A result of zero or less, or a zero from FitsInLongDecimal, allows the edit.
                     return 0 >= result || result.FitsInLongDecimal() == 0;
