@@ -313,12 +313,11 @@ namespace RenveFen.Logic.Global
             Aop.LogEnter(db, userId, authenticationProvider, key);
             try
             {
-                db.UserExternalAuthentication.Remove(new UserExternalAuthentication
-                {
-                    UserId = userId,
-                    AuthenticationProvider = authenticationProvider,
-                    AuthenticationKey = key
-                });
+                var userExt = db.UserExternalAuthentication.SingleOrDefault(x =>
+                    x.UserId == userId && (int) x.AuthenticationProvider == (int) authenticationProvider &&
+                    x.AuthenticationKey == key);
+                if (userExt != null)
+                    db.UserExternalAuthentication.Remove(userExt);
                 var rv = db.SaveChanges() > 0;
                 Aop.LogLeave(returnValue: rv);
                 return rv;
@@ -668,7 +667,11 @@ namespace RenveFen.Logic.Global
             Aop.LogEnter(db, supportedAuthentication);
             try
             {
-                db.SupportedAuthentication.Remove(supportedAuthentication.MapToDBObj());
+                var dbObj = supportedAuthentication.MapToDBObj();
+                var supportedAuthenticationEntry =
+                    db.SupportedAuthentication.SingleOrDefault(x => (int) x.Id == (int) dbObj.Id);
+                if (supportedAuthenticationEntry != null)
+                    db.SupportedAuthentication.Remove(supportedAuthenticationEntry);
                 var rv = db.SaveChanges() > 0;
                 Aop.LogLeave(returnValue: rv);
                 return rv;
