@@ -92,7 +92,9 @@ public class OpenIdAuthenticationService : IOpenIdAuthenticationService
         }
         else
         {
-            return true;
+            // Active Directory sign-in carries no token: the caller is the Windows identity the
+            // request was sent with. No other provider's token can be checked here, so it is refused.
+            return authenticationProvider == AuthenticationProviders.ActiveDirectory;
         }
         try
         {
