@@ -151,7 +151,7 @@ namespace RenveFen.Logic
             DateTime dashboardStart;
             DateTime dashboardEnd;
 
-            if (DateTime.Compare(startDate, endDate) > 0)
+            if (DateTime.Compare(startDate, endDate) <= 0)
             {
                 dashboardStart = startDate;
                 dashboardEnd = endDate;
@@ -177,10 +177,6 @@ namespace RenveFen.Logic
 
             foreach (var taxperiod in tpq)
                 xmlList.AddColumn(taxperiod.TaxPeriodID + "|" + taxperiod.Description);
-
-            var xml = await xmlList.ToStringAsync(FormatType.Xml, null, false, null);
-            var doc = XDocument.Parse(xml);
-            var rows = doc.Root.Elements("row");
 
             foreach (var company in selectedGroups)
             {
@@ -258,6 +254,10 @@ namespace RenveFen.Logic
                     }
                 }
             }
+
+            var xml = await xmlList.ToStringAsync(FormatType.Xml, null, false, null);
+            var doc = XDocument.Parse(xml);
+            var rows = doc.Root.Elements("row");
 
             xml = doc.Root.ToString();
 
