@@ -255,10 +255,9 @@ namespace RenveFen.Logic
                     missingFxRates.Add(string.Format("{0}|3|A|{1}|{2}|{3}", data[x].TaxYears[0].StartDate.ToString("s"), data[x].PreviousTaxPeriod.EndDate.ToString("s"), fromCurrency, toCurrency));
                 }
 
-                // The final tax year must end exactly on endDate, because the two comparisons
-                // together mean equality. If none does, FirstOrDefault returns null and the next
-                // line throws.
-                TaxYear finalTaxYear = data[x].TaxYears.Where(p => p.EndDate <= endDate && p.EndDate >= endDate).FirstOrDefault();
+                // The final tax year is the one that contains endDate. If none does,
+                // FirstOrDefault returns null and the next line throws.
+                TaxYear finalTaxYear = data[x].TaxYears.Where(p => p.StartDate <= endDate && p.EndDate >= endDate).FirstOrDefault();
                 startCurrency = FetchHelper.SelectLC(db, data[x].Company.CompanyID, finalTaxYear.StartDate);
                 localCurrency = DatabaseSelector.SelectCurrency(db, startCurrency.CurrencyID);
                 startFcurrency = FetchHelper.SelectFC(db, data[x].Company.CompanyID, finalTaxYear.StartDate);
