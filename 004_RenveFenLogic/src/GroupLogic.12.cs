@@ -1739,7 +1739,7 @@ namespace RenveFen.Logic
                             {
                                 string cicKey = GetCTCExportCategoryKey(marketData.Company, ic);
                                 decimal? value = MiscUtils.GetCellValue<decimal>(row, cicKey);
-                                if(value != null)
+                                if(value != null && !(gp.GroupCode == "CTC_V" && value.Value == new decimal(-987654321)))
                                 {
                                     decimal rcValue = marketData.FCRCExchangeRate.AtAverageRate(value.Value);
                                     row[cicKey] = rcValue;

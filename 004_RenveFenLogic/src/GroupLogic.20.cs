@@ -1571,7 +1571,7 @@ namespace RenveFen.Logic
                                 {
                                     var coColumn = GetCTCCategoryTotalKey(fcId, cd.Company, incomeCategory);
                                     var currValue = row.GetCellValue<decimal>(coColumn);
-                                    if (currValue != null)
+                                    if (currValue != null && !(x.GroupCode == "CTC_V" && currValue.Value == new decimal(-987654321)))
                                     {
                                         var currValueCombined = cd.FCRCExchangeRate.AtAverageRate(currValue.Value);
                                         row[coColumn] = currValueCombined;
