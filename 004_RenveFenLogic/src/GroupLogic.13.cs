@@ -389,8 +389,7 @@ namespace RenveFen.Logic
 
                 if (notApplicable[company.CompanyID])
                 {
-                    string colName = string.Format("{0}::{1}", company.CompanyName, company.CompanyID);
-                    grid1CellList.AddCell<string>(grid1Columns.ColumnIndex(colName), "N/A", StyleName.HeadingCellNotApplicable);
+                    AddNotApplicableCells(grid1CellList, grid1Columns, company.CompanyName, company.CompanyID, companiesCTCData[i]);
                     continue;
                 }
 
@@ -436,8 +435,7 @@ namespace RenveFen.Logic
 
                 if (notApplicable[company.CompanyID])
                 {
-                    string colName = string.Format("{0}::{1}", company.CompanyName, company.CompanyID);
-                    grid1CellList.AddCell<string>(grid1Columns.ColumnIndex(colName), "N/A", StyleName.HeadingCellNotApplicable);
+                    AddNotApplicableCells(grid1CellList, grid1Columns, company.CompanyName, company.CompanyID, companiesCTCData[i]);
                     continue;
                 }
 
@@ -574,9 +572,8 @@ namespace RenveFen.Logic
                 }
                 else if (groupCode != "CTC_P")
                 {
-                    // row is dereferenced before the null test below, so an empty group fails at
-                    // this point rather than being skipped.
-                    string colDescr = row["Item"].ToString();
+                    // row is null for an empty group; the checks below then skip it.
+                    string colDescr = row?["Item"].ToString();
                     // CTC_I keeps its values but is always labelled "Assessable loss allowed",
                     // whatever text comes from the template.
                     if (groupCode == "CTC_I") colDescr = "Assessable loss allowed";
@@ -1273,6 +1270,25 @@ namespace RenveFen.Logic
             GridResult returnGridResult = new GridResult
             (xmlList, new RenveFen.Data.Grid.Grid { PrintData = printData, Styles = gridStyles, Columns = grid1Columns, Rows = grid1Rows });
             return returnGridResult;
+        }
+
+        // A company whose calculation is not applicable shows "N/A" in each of its columns: one
+        // per income category, or its single column when it has none.
+        private static void AddNotApplicableCells(CellList cellList, ColumnList columns, string companyName, int companyID, CompanyGroupCTCData companyCTCData)
+        {
+            if (companyCTCData.CICs.Count == 0)
+            {
+                string colName = string.Format("{0}::{1}", companyName, companyID);
+                cellList.AddCell<string>(columns.ColumnIndex(colName), "N/A", StyleName.HeadingCellNotApplicable);
+            }
+            else
+            {
+                foreach (var incomeCategory in companyCTCData.CICs)
+                {
+                    string colName = string.Format("{0}{1}::{2}::{3}", companyName, incomeCategory.CategoryDescription, incomeCategory.CompanyID, incomeCategory.CompanyIncomeCategoryID);
+                    cellList.AddCell<string>(columns.ColumnIndex(colName), "N/A", StyleName.HeadingCellNotApplicable);
+                }
+            }
         }
 
     }
