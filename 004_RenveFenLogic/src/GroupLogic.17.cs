@@ -74,14 +74,16 @@ namespace RenveFen.Logic
                 // after version 180, the category is selected in the profile and the company is
                 // selected for submission. In every other case they are reset to zero before the
                 // report is built.
+                var companyTransitionalCredit = (decimal)data.CICs.Where(x => x.SelectedInProfile).Sum(x => x.TransitionalCredit);
+                var companyCreditKept = data.CalcCreatedAfterVersion180 && data.SelectedForSubmission && data.CICs.Any(x => x.SelectedInProfile);
                 data.CICs = data.CICs.Select(cic =>
                 {
                     decimal transitionalCredit = 0;
                     decimal royalty = 0;
                     decimal royaltyWithoutMinimum = 0;
                     decimal royaltyExpenseUnrecouped = 0;
-                    decimal transitionalCreditRefined = 0;
-                    decimal transitionalCreditUnrefined = 0;
+                    decimal transitionalCreditRefined = companyCreditKept ? data.RTC.TransitionalCreditRefined : 0;
+                    decimal transitionalCreditUnrefined = companyCreditKept ? data.RTC.TransitionalCreditUnrefined : 0;
                     decimal adjustment = 0;
                     decimal grossRoyaltyExpenseWithAdjustment = 0;
                     decimal grossRoyaltyExpenseWithAdjustmentAllocatedAfterTransitionalCredit = 0;
@@ -93,7 +95,7 @@ namespace RenveFen.Logic
                         // Each selected category gets the company total of transitional credit
                         // across all its selected categories, not just its own share. For example,
                         // credits of 10 and 30 give both categories 40.
-                        transitionalCredit = (decimal)data.CICs.Where(x => x.SelectedInProfile).Sum(x => x.TransitionalCredit);
+                        transitionalCredit = companyTransitionalCredit;
                         royalty = cic.Royalty;
                         royaltyWithoutMinimum = cic.RoyaltyWithoutMinimum;
                         royaltyExpenseUnrecouped = cic.RoyaltyExpenseUnrecouped ?? 0.0M;
@@ -111,7 +113,7 @@ namespace RenveFen.Logic
                     cic.RoyaltyWithoutMinimum = royaltyWithoutMinimum;
                     cic.RoyaltyExpenseUnrecouped = royaltyExpenseUnrecouped;
                     // These two are company-level values, yet they are written once per category.
-                    // The outcome for the company is set by the last category processed.
+                    // They are kept whenever the company qualifies and any category is selected.
                     data.RTC.TransitionalCreditRefined = transitionalCreditRefined;
                     data.RTC.TransitionalCreditUnrefined = transitionalCreditUnrefined;
                     cic.Adjustment = adjustment;
