@@ -123,10 +123,10 @@ public static partial class GroupLogic
                         var company = columnGroup.MetaData.Find<Company>();
                         var companyID = (int?)otherData["DesignatedEntityCompanyId"];
 
-                        // The lookup indexer throws KeyNotFoundException when a company id is not
-                        // in the ShowCapex table for this income type. When capexAllocRow is
-                        // false, short-circuiting skips the lookup entirely.
-                        if (capexAllocRow == false || dictShowCapex[incomeType][company.CompanyID] == true)
+                        // A company id that is not in the ShowCapex table for this income type is
+                        // shown. When capexAllocRow is false, short-circuiting skips the lookup
+                        // entirely.
+                        if (capexAllocRow == false || !dictShowCapex[incomeType].TryGetValue(company.CompanyID, out var showCapex) || showCapex)
                         {
                             var miningIncomeCategory = column.MetaData.Find<CompanyIncomeCategory>();
 
@@ -336,7 +336,7 @@ public static partial class GroupLogic
                     // Entity column
                     var company = columnGroup.MetaData.Find<Company>();
 
-                    if (capexAllocRow == false || dictShowCapex[incomeType][company.CompanyID] == true)
+                    if (capexAllocRow == false || !dictShowCapex[incomeType].TryGetValue(company.CompanyID, out var showCapex) || showCapex)
                     {
                         // In RTC_J, entity cells for items 1, 2, 3 and 5 are left out, so those
                         // rows carry only total-column values.
@@ -468,8 +468,8 @@ public static partial class GroupLogic
                 otherData["DesignatedEntityCompanyId"] = designatedEntityRTCData.CompanyID;
                 otherData["TaxPeriodID"] = taxPeriodID;
                 // True means entity columns are shown only where ShowCapex allows. The table below
-                // holds only the designated entity, so for any other company id the lookups in
-                // ProcessGroup and ProcessItem throw.
+                // holds only the designated entity, so any other company id is shown by
+                // ProcessGroup and ProcessItem.
                 otherData["CapexAllocRow"] = true;
 
                 // First, build up a table of if the value should be shown, depending on the type of section
