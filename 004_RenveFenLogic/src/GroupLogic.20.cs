@@ -173,7 +173,7 @@ namespace RenveFen.Logic
                             var cicRates = DatabaseSelector.SelectCICRatesByIncomeCategory(db, cic.CompanyIncomeCategoryID).OrderByDescending(x => x.DateModified).Take(1).ToList();
                             if (cicRates.Count <= 1)
                             {
-                                basicCoColumn.ExtendedProperties.Add("GoldMiningTaxRate", cicRates.First().GoldMiningTaxRate);
+                                basicCoColumn.ExtendedProperties.Add("GoldMiningTaxRate", cicRates.FirstOrDefault()?.GoldMiningTaxRate ?? decimal.Zero);
                                 ctcTable.Columns.Add(basicCoColumn);
                             }
                         }
