@@ -144,8 +144,8 @@ namespace RenveFen.Logic
                     SortedDictionary<string, List<DataRow>> sortedDataCompany = GetDataRowSeriesFromTrYear(db, currentUserID, out DataRow totalRowCompany, columnList, gridSort, accountsTreeCodeRootPath, currency, group, data, qty, codification, out EditType? firstColumEditType, trYear);
                     if (firstColumEditType != null)
                     {
-                        // Add throws if a second call reports an edit type already present.
-                        cellEditStates.Add((int)firstColumEditType, false);
+                        // A repeated edit type keeps a single entry.
+                        cellEditStates[(int)firstColumEditType] = false;
                         // Only the last call that reports an edit type decides this flag.
                         addDiferenciaFinal = firstColumEditType == EditType.TEXT;
                     }
@@ -161,30 +161,30 @@ namespace RenveFen.Logic
                 {
                     if (trYears != null)
                     {
-                        trYearsMaxCount = Math.Max(trYearsMaxCount, trYears.Count);
-                        foreach (TRYear tryear in trYears)
+                        trYearsMaxCount = Math.Max(trYearsMaxCount, trYears.Count(a => a.CompanyID == company.CompanyID));
+                        foreach (TRYear tryear in trYears.Where(a => a.CompanyID == company.CompanyID))
                         {
                             SortedDictionary<string, List<DataRow>> sortedDataCompany = GetDataRowSeriesFromTrYear(db, currentUserID, out DataRow totalRowCompany, columnList, gridSort, accountsTreeCodeRootPath, currency, group, data, qty, codification, out EditType? firstColumEditType, tryear);
                             if (firstColumEditType != null)
                             {
-                                cellEditStates.Add((int)firstColumEditType, false);
+                                cellEditStates[(int)firstColumEditType] = false;
                                 addDiferenciaFinal = firstColumEditType == EditType.TEXT;
                             }
-                            // This key has no company ID, so two companies with the same name and
-                            // first sub-key make Add throw.
-                            dataRowSeries.Add(DataTools.TextToAscii(company.Name) + DataTools.TextToAscii(sortedDataCompany.First().Key), sortedDataCompany.First().Value);
+                            // The key includes the company ID, so two companies with the same name
+                            // and first sub-key stay apart.
+                            dataRowSeries.Add(DataTools.TextToAscii(company.Name + "_") + company.CompanyID + DataTools.TextToAscii(sortedDataCompany.First().Key), sortedDataCompany.First().Value);
                         }
                     }
                     else if (defaulttrYear != null)
                     {
-                        trYearsMaxCount = Math.Max(trYearsMaxCount, trYears.Count);
+                        trYearsMaxCount = Math.Max(trYearsMaxCount, 1);
                         SortedDictionary<string, List<DataRow>> sortedDataCompany = GetDataRowSeriesFromTrYear(db, currentUserID, out DataRow totalRowCompany, columnList, gridSort, accountsTreeCodeRootPath, currency, group, data, qty, codification, out EditType? firstColumEditType, defaulttrYear);
                         if (firstColumEditType != null)
                         {
-                            cellEditStates.Add((int)firstColumEditType, false);
+                            cellEditStates[(int)firstColumEditType] = false;
                             addDiferenciaFinal = firstColumEditType == EditType.TEXT;
                         }
-                        dataRowSeries.Add(DataTools.TextToAscii(company.Name) + DataTools.TextToAscii(sortedDataCompany.First().Key), sortedDataCompany.First().Value);
+                        dataRowSeries.Add(DataTools.TextToAscii(company.Name + "_") + company.CompanyID + DataTools.TextToAscii(sortedDataCompany.First().Key), sortedDataCompany.First().Value);
                     }
 
                     
@@ -228,6 +228,6 @@ namespace RenveFen.Logic
         /// Otherwise it keeps the text from the first digit 1-9 onward, so "0004050" keeps "4050"
         /// and inner zeros stay.
         /// </summary>
-        public static int? GetParentIDFromDataRow(DataRow dataRow) => dataRow["Codification"] == null || dataRow["Codification"] == DBNull.Value || !(dataRow["Codification"] is string) || ((string)dataRow["Codification"]).Length <= 0 || ((string)dataRow["Codification"]).All(a => a == '0') ? null : (int?)(dataRow["Codification"].Prop<string>()?.Substring(dataRow["Codification"].Prop<string>().IndexOfAny(new char[] { '1', '2', '3', '4', '5', '6', '7', '8', '9' }), dataRow["Codification"].Prop<string>().Length - dataRow["Codification"].Prop<string>().IndexOfAny(new char[] { '1', '2', '3', '4', '5', '6', '7', '8', '9' })));
+        public static int? GetParentIDFromDataRow(DataRow dataRow) => dataRow["Codification"] == null || dataRow["Codification"] == DBNull.Value || !(dataRow["Codification"] is string) || ((string)dataRow["Codification"]).Length <= 0 || ((string)dataRow["Codification"]).All(a => a == '0') ? null : (int?)int.Parse(dataRow["Codification"].Prop<string>()?.Substring(dataRow["Codification"].Prop<string>().IndexOfAny(new char[] { '1', '2', '3', '4', '5', '6', '7', '8', '9' }), dataRow["Codification"].Prop<string>().Length - dataRow["Codification"].Prop<string>().IndexOfAny(new char[] { '1', '2', '3', '4', '5', '6', '7', '8', '9' })));
     }
 }
