@@ -870,7 +870,7 @@ namespace RenveFen.Logic
                                     else if (templateGroupCode != "CTC_Gold_Mining_Tax_Rates_Breakdown"
                                         && !(templateGroupCode == "CTC_Income_Tax_Adjustment_Per_Gold_Mine_Breakdown" && currentRow["Item"].ToString() == "Tax rate Y"))
                                     {
-                                        cells.AddCell(columns.ColumnIndex("TRTotal"), currentRow["TRTotal"], StyleName.SmallCenteredNumber, null, null, CellType.Number);
+                                        cells.AddCell(columns.ColumnIndex(GetCTCTotalKey(identifier)), currentRow[GetCTCTotalKey(identifier)], StyleName.SmallCenteredNumber, null, null, CellType.Number);
                                     }
 
                                     for (int stuffSeq = 0; stuffSeq < companies.Count; stuffSeq++)
