@@ -651,10 +651,9 @@ namespace RenveFen.Logic
                         n++;
                         CreateHelper.AddCell(cells, columns.ColumnIndex("ConstituentNumber"), n, StyleName.CurrentNumber)
                             .AddCell(columns.ColumnIndex("Constituents"), co.CompanyName);
-                        // The country of incorporation is filled in only when it differs from the
-                        // tax jurisdiction. The cast requires IncorporatedInID to be set in that
-                        // case.
-                        if (co.IncorporatedInID != tjc.CountryCodeID)
+                        // The country of incorporation is filled in only when it is set and
+                        // differs from the tax jurisdiction.
+                        if (co.IncorporatedInID.HasValue && co.IncorporatedInID != tjc.CountryCodeID)
                         {
                             CountryCode incCountry = allCountryCodes.FilterItem((int)co.IncorporatedInID);
                             CreateHelper.AddCell(cells, columns.ColumnIndex("DiffCOI"), incCountry.Country);
