@@ -52,14 +52,15 @@ namespace RenveFen.Logic
 
             // Lists every blocked company rather than the first one, so the user sees them all at
             // once.
-            var notOpenCalculations = calculations.Where(x => !calculationOpenStatuses.Contains(x.CalcStatusTypeID)).ToList();
+            var notOpenCalculations = targetGroup.CompanyGroup.Zip(calculations, (cg, x) => (Calc: x, Company: cg.Company))
+                .Where(x => x.Calc == null || !calculationOpenStatuses.Contains(x.Calc.CalcStatusTypeID)).ToList();
 
             if (notOpenCalculations.Any())
             {
                 // Company names are joined with new lines. For example, two blocked companies
                 // produce one message with two name lines.
                 throw new ValidationException($"Not all calculations are open for editing.  Calculations for the following companies are problematic: " +
-                    $"{string.Join(Environment.NewLine, notOpenCalculations.Select(x  => x.Company.Name))}");
+                    $"{string.Join(Environment.NewLine, notOpenCalculations.Select(x => x.Company.Name))}");
             }
 
             // This is reached only after every calculation has passed the check above.
@@ -385,16 +386,16 @@ namespace RenveFen.Logic
                         AdjustmentType adjustmentType = AdjustmentType.AllDeductions;
 
                         // Takes the latest deduction by LogDate. An empty CalcDeduction1 makes
-                        // FirstOrDefault return null, and reading its type then throws.
+                        // FirstOrDefault return null, which leaves the check at AllDeductions.
                         if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault()
-                            .DataDictionaryTypeID ==
+                            ?.DataDictionaryTypeID ==
                             (int)DDTType.NoCloseRequired)
                         {
                             // A latest deduction that needs no close is checked as QOnly.
                             // Otherwise the check stays AllDeductions.
                             adjustmentType = AdjustmentType.QOnly;
                         }
-                        else if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault().CalcQ2Q3940 == null
+                        else if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault()?.CalcQ2Q3940 == null
                         )
                         {
 
@@ -484,8 +485,8 @@ namespace RenveFen.Logic
                     wot.Update("Finished RED/deduction/PPE/CTC check....", 3, 100);
 
                     // Equals the share of RED items that need validation. For example, 8 items
-                    // with 2 flagged gives 100 * (1 - (8 - 2) / 8) = 25. A count of zero throws
-                    // DivideByZeroException in decimal arithmetic.
+                    // with 2 flagged gives 100 * (1 - (8 - 2) / 8) = 25. A count of zero leaves
+                    // the share at 0.
                     var q4Percentage = 0m;
 
                     if (calculation.Q4.ActiveQ4)
@@ -493,14 +494,14 @@ namespace RenveFen.Logic
                         var q4Red1sCount = calculation.Q4.Q4_Red1s_List.Count();
                         var q4ReviewedRed1sCount = calculation.Q4.Q4_Red1s_List.Count(x => x.NeedsValidation == true);
 
-                        q4Percentage = (100 * (1 - (1.0m * q4Red1sCount - 1.0m * q4ReviewedRed1sCount) / q4Red1sCount));
+                        q4Percentage = q4Red1sCount == 0 ? 0m : (100 * (1 - (1.0m * q4Red1sCount - 1.0m * q4ReviewedRed1sCount) / q4Red1sCount));
                     }
                     else
                     {
                         var red1sCount = calculation.Red1s_List.Count();
                         var reviewedRed1sCount = calculation.Red1s_List.Count(x => x.NeedsValidation == true);
 
-                        q4Percentage = (100 * (1 - (1.0m * red1sCount - 1.0m * reviewedRed1sCount) / red1sCount));
+                        q4Percentage = red1sCount == 0 ? 0m : (100 * (1 - (1.0m * red1sCount - 1.0m * reviewedRed1sCount) / red1sCount));
                     }
 
                     q4Percentages.Add(q4Percentage);
@@ -950,15 +951,15 @@ namespace RenveFen.Logic
                     {
                         AdjustmentType adjustmentType = AdjustmentType.AllDeductions;
 
-                        // An empty CalcDeduction1 makes FirstOrDefault return null, and reading
-                        // its type then throws.
+                        // An empty CalcDeduction1 makes FirstOrDefault return null, which
+                        // leaves the check at AllDeductions.
                         if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault()
-                            .DataDictionaryTypeID ==
+                            ?.DataDictionaryTypeID ==
                             (int)DDTType.NoCloseRequired)
                         {
                             adjustmentType = AdjustmentType.QOnly;
                         }
-                        else if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault().CalcQ2Q3940 == null
+                        else if (calculation.CalcDeduction1.OrderByDescending(x => x.LogDate).FirstOrDefault()?.CalcQ2Q3940 == null
                         )
                         {
 
@@ -1039,7 +1040,7 @@ namespace RenveFen.Logic
                     wot.Update("Finished RED/deduction/PPE/CTC check....", 3, 100);
 
                     // For example, 4 items with 1 flagged gives 100 * (1 - (4 - 1) / 4) = 25. A
-                    // count of zero throws DivideByZeroException.
+                    // count of zero leaves the share at 0.
                     var q4Percentage = 0m;
 
                     if (calculation.Q4.ActiveQ4)
@@ -1047,14 +1048,14 @@ namespace RenveFen.Logic
                         var q4Red1sCount = calculation.Q4.Q4_Red1s_List.Count();
                         var q4ReviewedRed1sCount = calculation.Q4.Q4_Red1s_List.Count(x => x.NeedsValidation == true);
 
-                        q4Percentage = (100 * (1 - (1.0m * q4Red1sCount - 1.0m * q4ReviewedRed1sCount) / q4Red1sCount));
+                        q4Percentage = q4Red1sCount == 0 ? 0m : (100 * (1 - (1.0m * q4Red1sCount - 1.0m * q4ReviewedRed1sCount) / q4Red1sCount));
                     }
                     else
                     {
                         var red1sCount = calculation.Red1s_List.Count();
                         var reviewedRed1sCount = calculation.Red1s_List.Count(x => x.NeedsValidation == true);
 
-                        q4Percentage = (100 * (1 - (1.0m * red1sCount - 1.0m * reviewedRed1sCount) / red1sCount));
+                        q4Percentage = red1sCount == 0 ? 0m : (100 * (1 - (1.0m * red1sCount - 1.0m * reviewedRed1sCount) / red1sCount));
                     }
 
                     q4Percentages.Add(q4Percentage);
