@@ -482,12 +482,12 @@ namespace RenveFen.Logic {
                                     // DDT items can land on the same display-text row.
                                     var currentValue = MiscUtils.GetCellValueOrDefault<decimal>(table3, coy.CompanyName);
 
+                                    // Ownership scaling is applied to the closing amount before it
+                                    // is added to the accumulated cell value.
+                                    closing = closing * coy.InclusionPercentage / 100M;
+
                                     if (!disposed[i])
                                         currentValue += closing;
-
-                                    // Ownership scaling is applied to the accumulated cell value
-                                    // after the closing amount has been added.
-                                    currentValue = currentValue * coy.InclusionPercentage / 100M;
 
                                     table3[coy.CompanyName] = currentValue;
                                 }
