@@ -45,29 +45,29 @@ namespace RenveFen.Logic
             if (company.AcquisitionDate.HasValue)
                 all_tax_periods = all_tax_periods.Where(x =>
                       // starts on or after the acquisition
-                      x.StartDate.Date >= company.AcquisitionDate.Value.Date ||
+                      DbFunctions.TruncateTime(x.StartDate) >= company.AcquisitionDate.Value.Date ||
 
                       // spans the acquisition date
-                      x.StartDate.Date <= company.AcquisitionDate.Value.Date &&
+                      DbFunctions.TruncateTime(x.StartDate) <= company.AcquisitionDate.Value.Date &&
                       x.EndDate >= company.AcquisitionDate.Value.Date
                 );
 
             // With a disposal date, only periods ending on or before that day are kept.
             if (company.DisposalDate.HasValue)
                 all_tax_periods = all_tax_periods.Where(x =>
-                    x.EndDate.Date <= company.DisposalDate.Value.Date
+                    DbFunctions.TruncateTime(x.EndDate) <= company.DisposalDate.Value.Date
                 );
 
             // Keeps periods ending no later than the chosen period that also start inside its tax
             // year or span the year's start, so partial years that cross the boundary still count.
             all_tax_periods = 
                 all_tax_periods.Where(x =>
-                    x.EndDate.Date <= tax_period.EndDate.Date &&
+                    DbFunctions.TruncateTime(x.EndDate) <= tax_period.EndDate.Date &&
 
                     // partial years specific condition
-                    (x.StartDate.Date >= tax_year.StartDate ||
+                    (DbFunctions.TruncateTime(x.StartDate) >= tax_year.StartDate ||
                      
-                     x.StartDate.Date <= tax_year.StartDate &&
+                     DbFunctions.TruncateTime(x.StartDate) <= tax_year.StartDate &&
                      x.EndDate >= tax_year.StartDate.Date)
                 );
 
