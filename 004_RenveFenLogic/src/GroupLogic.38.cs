@@ -38,8 +38,10 @@ namespace RenveFen.Logic
                 var functionalCurrency = await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, company.CompanyID);
                 // Takes the currency change with the highest Sequence that is flagged ChangeFC and
                 // whose TaxPeriodID is no later than the end date. With no such row,
-                // FirstOrDefault returns null and reading CurrencyID throws.
-                companyGroupCTLData.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, functionalCurrency.Where(ch => ch.ChangeFC).OrderByDescending(ch => ch.Sequence).FirstOrDefault(tp => tp.StartDate <= endDate.Date).CurrencyID);
+                // FirstOrDefault returns null and FunctionalCurrency stays null.
+                var latestFunctionalCurrency = functionalCurrency.Where(ch => ch.ChangeFC).OrderByDescending(ch => ch.Sequence).FirstOrDefault(tp => tp.StartDate <= endDate.Date);
+                if (latestFunctionalCurrency != null)
+                    companyGroupCTLData.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, latestFunctionalCurrency.CurrencyID);
 
                 var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, company.CompanyID, startDate, endDate);
 
@@ -61,7 +63,7 @@ namespace RenveFen.Logic
                     // The latest-ending period of this tax year that falls within the range.
                     var lastTaxPeriod = taxPeriods.Where(tp => tp.TaxYearID == taxYear.TaxYearID).OrderByDescending(tp => tp.EndDate).FirstOrDefault();
 
-                    companyGroupCTLData.LastTaxPeriods[taxYear.TaxYearID] = lastTaxPeriod;
+                    companyGroupCTLData.LastTaxPeriods[taxYear.TaxYearID] = lastTaxPeriod ?? new TaxPeriod();
 
                     // The range is clipped to this tax year. For example, a year from 1 Jan to 31
                     // Dec with a range of 1 Mar to 30 Jun gives 1 Mar to 30 Jun. The start
@@ -77,9 +79,9 @@ namespace RenveFen.Logic
                     var lastLocalCurrencyTaxPeriod = await FetchHelper.SelectTaxPeriodsLCChangeGroupsByTaxYearAndDateRange(db, taxYear, rangeStart, rangeEnd);
                     // The year's last tax period always joins its local-currency change groups, so
                     // it gets journal items, calculation headers and a CTC_N total too. When the
-                    // year has no periods in the range, lastTaxPeriod is null and this adds a null
-                    // entry, which the loop below then dereferences.
-                    lastLocalCurrencyTaxPeriod.Add(lastTaxPeriod);
+                    // year has no periods in the range, lastTaxPeriod is null and nothing is added.
+                    if (lastTaxPeriod != null)
+                        lastLocalCurrencyTaxPeriod.Add(lastTaxPeriod);
                     companyGroupCTLData.LocalCurrencyChangeTaxPeriodGroups[taxYear.TaxYearID] = lastLocalCurrencyTaxPeriod;
                     foreach (var taxPeriod in lastLocalCurrencyTaxPeriod)
                     {
