@@ -171,6 +171,7 @@ namespace RenveFen.Logic
                                       where row1.number == 2021.12m
                                       select row1).FirstOrDefault();
 
+                    if (info != null)
                     foreach (var dtc in info.fields)
                     {
                         if (dtc.number == 2021.722m)
