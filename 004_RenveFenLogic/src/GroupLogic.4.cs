@@ -37,10 +37,10 @@ namespace RenveFen.Logic
                 // group, so both checks below can run in memory without more round trips.
                 var allCompanies = db.CompanyGroup.Include(cg => cg.Company).Include(cg => cg.Group).Where(cg => cg.Group.IsTaxPayer || cg.GroupID == groupId).ToList();
                 var allCompanyIDsLinkedToThisGroup = allCompanies.Where(cg => cg.GroupID == groupId).Select(cg => cg.CompanyID).ToList();
-                // Only links of this group whose loaded Group row is not yet flagged as tax payer
-                // count here. A legal entity that is not a head company then fails the check, and
+                // Every link of this group counts here. A legal entity that is not a head company
+                // then fails the check, and
                 // the message names each such company.
-                var divisionsLinkedWithToATaxpayerGroup = allCompanies.Where(cg => cg.GroupID == groupId && !cg.Group.IsTaxPayer && cg.Company.CompanyType == CompanyTypeEnum.LegalEntity && !cg.Company.IsHead).ToList();
+                var divisionsLinkedWithToATaxpayerGroup = allCompanies.Where(cg => cg.GroupID == groupId && cg.Company.CompanyType == CompanyTypeEnum.LegalEntity && !cg.Company.IsHead).ToList();
                 if (divisionsLinkedWithToATaxpayerGroup.Any())
                 {
                     throw new ValidationException($"Only divisions can be linked to a group marked as a Tax Payer, the following companies are linked to this group: " + string.Join(",", divisionsLinkedWithToATaxpayerGroup.Select(cg => cg.Company.CompanyName)));
