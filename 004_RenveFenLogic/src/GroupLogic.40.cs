@@ -49,7 +49,10 @@ namespace RenveFen.Logic
             CompanyCurrency cc = ccs
                 .Where(cur => cur.ChangeFC && cur.StartDate <= endDate)
                 .FirstOrDefault();
-            data.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, cc.CurrencyID);
+            if (cc != null)
+            {
+                data.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, cc.CurrencyID);
+            }
 
             List<TaxPeriod> taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, company.CompanyID, startDate, endDate);
 
@@ -98,7 +101,10 @@ namespace RenveFen.Logic
                 var taxPeriodsLC = await FetchHelper.SelectTaxPeriodsLCChangeGroupsByTaxYearAndDateRange(db, ty, startDtLC, endDtLC);
                 // If the fetch already returned this period, it appears twice in the list and its
                 // dictionary entries are simply rewritten.
-                taxPeriodsLC.Add(lastTp);
+                if (lastTp != null)
+                {
+                    taxPeriodsLC.Add(lastTp);
+                }
                 data.LocalCurrencyChangeTaxPeriodGroups[ty.TaxYearID] = taxPeriodsLC;
                 foreach (TaxPeriod tpLC in taxPeriodsLC)
                 {
