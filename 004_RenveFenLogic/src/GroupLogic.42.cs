@@ -44,14 +44,14 @@ namespace RenveFen.Logic
                 await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, company.CompanyID);
             // Among currency changes flagged ChangeFC and effective on or before endDate, this
             // takes the one with the highest Sequence. If none qualify, FirstOrDefault returns
-            // null and reading CurrencyID throws a NullReferenceException, so the company needs at
-            // least one such change by endDate.
-            ret.FunctionalCurrency = DatabaseSelector.SelectCurrency(db,
-                (from ch in changeCompanyCurrencies
+            // null and FunctionalCurrency stays null.
+            var latestFunctionalCurrency = (from ch in changeCompanyCurrencies
                  where ch.ChangeFC
                  orderby ch.Sequence descending
                  where ch.StartDate.Value.Date <= endDate.Date
-                 select ch).FirstOrDefault().CurrencyID);
+                 select ch).FirstOrDefault();
+            if (latestFunctionalCurrency != null)
+                ret.FunctionalCurrency = DatabaseSelector.SelectCurrency(db, latestFunctionalCurrency.CurrencyID);
 
             var taxPeriods = await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange
                 (db, company.CompanyID, startDate, endDate);         // For our ranges.
@@ -91,10 +91,10 @@ namespace RenveFen.Logic
                     (db, taxYear, rangeStart, rangeEnd);
 
                 // This adds the latest period ending inside this tax year, even if the query
-                // already returned it. It is null when no period ends within the year, and the
-                // loop below would then throw on taxPeriod.TaxPeriodID. Repeated periods simply
-                // overwrite the same dictionary keys.
-                taxPeriodsPerTC.Add(lastPerYear);
+                // already returned it. It is null when no period ends within the year, and is then
+                // not added. Repeated periods simply overwrite the same dictionary keys.
+                if (lastPerYear != null)
+                    taxPeriodsPerTC.Add(lastPerYear);
                 ret.LocalCurrencyChangeTaxPeriodGroups[taxYear.TaxYearID] = taxPeriodsPerTC;
                 // Each period needs a DISBS header, a group view and a calculation header. Every
                 // lookup result is dereferenced without a null check.
