@@ -117,8 +117,8 @@ namespace RenveFen.Logic
             foreach (var taxYear in data.TaxYears)
             {
                 // Despite the name, this picks the period with the latest EndDate that lies wholly
-                // inside the tax year. It is null when no fetched period fits, and that null is
-                // still added below, where the inner loop reads its members.
+                // inside the tax year. It is null when no fetched period fits, and then nothing is
+                // added below.
                 var firstPeriodForTaxYear = taxPeriods
                     .Where(tp => tp.StartDate >= taxYear.StartDate && tp.EndDate <= taxYear.EndDate)
                     .OrderByDescending(tp => tp.EndDate)
@@ -146,7 +146,8 @@ namespace RenveFen.Logic
                 // If the fetched list already holds this period, it appears twice. The dictionary
                 // writes below just overwrite the same key, but LocalCurrencyChangeTaxPeriodGroups
                 // keeps the duplicate.
-                taxPeriodsForTaxYearPlus.Add(firstPeriodForTaxYear);
+                if (firstPeriodForTaxYear != null)
+                    taxPeriodsForTaxYearPlus.Add(firstPeriodForTaxYear);
 
                 // A later tax year with the same TaxYearID would replace this list.
                 data.LocalCurrencyChangeTaxPeriodGroups[taxYear.TaxYearID] = taxPeriodsForTaxYearPlus;
