@@ -47,6 +47,9 @@ namespace RenveFen.Logic
                                                                 .SelectMany(x => x.Company.CompanyIncomeCategory)
                                                                 .ToList();
 
+                foreach (var incomeCategory in allIncomeCategoriesInGroup.Where(y => y.IncomeCategory.CommonName.Equals(CommonName.GOLD_MINING, StringComparison.OrdinalIgnoreCase) && y.TaxRate.HasValue))
+                    goldMiningTaxRates[incomeCategory] = incomeCategory.TaxRate.Value;
+
                 decimal majorityGoldMiningTaxRate = goldMiningTaxRates.Any()
                     ? goldMiningTaxRates.Select(x => x.Value)
                                         .GroupBy(x => x)
@@ -106,10 +109,9 @@ namespace RenveFen.Logic
                 // group, so both checks below can run in memory without more round trips.
                 var allCompanies = db.CompanyGroup.Include(cg => cg.Company).Include(cg => cg.Group).Where(cg => cg.Group.IsTaxPayer || cg.GroupID == groupId).ToList();
                 var allCompanyIDsLinkedToThisGroup = allCompanies.Where(cg => cg.GroupID == groupId).Select(cg => cg.CompanyID).ToList();
-                // Only links of this group whose loaded Group row is not yet flagged as tax payer
-                // count here. A company that is not a division then fails the check, and the
-                // message names each such company.
-                var divisionsLinkedWithToATaxpayerGroup = allCompanies.Where(cg => cg.GroupID == groupId && !cg.Group.IsTaxPayer && !cg.Company.IsDivision).ToList();
+                // Every link of this group counts here. A company that is not a division then
+                // fails the check, and the message names each such company.
+                var divisionsLinkedWithToATaxpayerGroup = allCompanies.Where(cg => cg.GroupID == groupId && !cg.Company.IsDivision).ToList();
                 if (divisionsLinkedWithToATaxpayerGroup.Any())
                 {
                     throw new ValidationException($"Only divisions can be linked to a group marked as a Tax Payer, the following companies are linked to this group: " + string.Join(",", divisionsLinkedWithToATaxpayerGroup.Select(cg => cg.Company.CompanyName)));
