@@ -43,8 +43,9 @@ namespace RenveFen.Logic
             var allIncomeCategoryIds = companyIncomeCategories.Select(z => z.CompanyIncomeCategoryID).ToList();
 
             // Returns the company's own tracked category instances rather than the fetched ones,
-            // so callers compare against entities attached to the company.
-            return x.Company.CompanyIncomeCategory.Where(y => allIncomeCategoryIds.Contains(y.CompanyIncomeCategoryID)).ToList();
+            // so callers compare against entities attached to the company; the unsaved default
+            // category is returned as built.
+            return allIncomeCategoryIds.Contains(0) ? companyIncomeCategories.ToList() : x.Company.CompanyIncomeCategory.Where(y => allIncomeCategoryIds.Contains(y.CompanyIncomeCategoryID)).ToList();
         }
 
         private async static ValueTask<CompanyForDesignatedEntity> GetCompanyForDesignatedEntityValidation(IRenveFenDbContext db, CompanyGroup x, List<int> calculationOpenStatuses, List<CompanyIncomeCategory> allIncomeCategoriesInGroup, Dictionary<CompanyIncomeCategory, decimal> goldMiningTaxRates, decimal majorityGoldMiningTaxRate, RenveFen.Framework.Model.Entities.Group targetGroup)
