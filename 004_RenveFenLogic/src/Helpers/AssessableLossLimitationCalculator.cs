@@ -133,7 +133,7 @@ namespace RenveFen.Logic.Helpers
                     }
 
                     // Exactly one item must exist per income category, or Single throws.
-                    var target = ctcItems.Single(x => x.CompanyIncomeCategoryID == incomeCategoryData.IncomeCategoryId);
+                    var target = ctcItems.Single(x => x.CompanyIncomeCategoryID == (incomeCategoryData.IncomeCategoryId == -1 ? null : (int?) incomeCategoryData.IncomeCategoryId));
                     if (target is ProvCTCItem)
                     {
                         // Provisional items take this value as a delta: the share minus the actual
@@ -725,10 +725,10 @@ namespace RenveFen.Logic.Helpers
                 int? incomeCategoryId = incomeCategoryData.IncomeCategoryId == -1 ? null : (int?) incomeCategoryData.IncomeCategoryId;
 
                 var assessableLossAllowedTarget = cache.Find(calculationIdentifierId, "CTC_I", null, incomeCategoryId);
-                writeValue(assessableLossAllowedTarget, assessableLossAllowed);
+                if (assessableLossAllowedTarget != null) writeValue(assessableLossAllowedTarget, assessableLossAllowed);
 
                 var assessableLossLimitedTarget = cache.Find(calculationIdentifierId, "CTC_I", "Assessable loss limited", incomeCategoryId);
-                writeValue(assessableLossLimitedTarget, assessableLossLimitation);
+                if (assessableLossLimitedTarget != null) writeValue(assessableLossLimitedTarget, assessableLossLimitation);
 
                 if (typeof(TCalcItemType) == typeof(ProvCTCItem))
                 {
