@@ -95,6 +95,10 @@ namespace RenveFen.Logic
                         cellList = new CellList();
                         CreateHelper.AddCell(cellList, cl.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.Content_DisplayText, null, null, CellType.Domain, calcGroup.CalculationGroupID);
                     }
+                    else
+                    {
+                        cellList = new CellList();
+                    }
 
                     var groupRowNumber = 0;
                     var hasReviewComment = false;
@@ -392,9 +396,13 @@ namespace RenveFen.Logic
 
                         var localData = new RenveFen.Data.Grid.LocalData(calcGrp, validate);
 
-                        // The ITL_H group row is written at the row number reserved earlier, not
-                        // at currentRow. Its totals come from ppTotals, which is only complete
-                        // once the item rows have been produced.
+                        // The ITL_H group row is written at the row number reserved earlier, or at
+                        // currentRow when it has no items. Its totals come from ppTotals, which is
+                        // only complete once the item rows have been produced.
+                        if (!hasCalcItems)
+                        {
+                            groupRowNumber = currentRow++;
+                        }
                         CreateHelper.AddRow(rl, groupRowNumber, null,
                             true,
                             null,
