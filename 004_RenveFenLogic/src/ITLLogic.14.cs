@@ -147,6 +147,7 @@ namespace RenveFen.Logic
                     tp.SaveChanges();
                     return "";
                 }
+                var itlLGroupID = calcGroups.Flats().FirstOrDefault(q => q.GroupCode == "ITL_L").CalculationGroupID;
                 List<CalculationGroup> calcGroupsToRemove = new List<CalculationGroup>();
                 // ITL_L is dropped from the groups unless the first tax year is a stub year.
                 if (taxYearList[0].Description != "Stub")
@@ -163,11 +164,11 @@ namespace RenveFen.Logic
                 {
                     calcGroups.Remove(cg);
                 }
-                // Items are taken by ID range from ITL_A to ITL_L. When ITL_L has been removed,
-                // FirstOrDefault returns null and reading CalculationGroupID from it throws.
+                // Items are taken by ID range from ITL_A to ITL_L. The ITL_L group ID is read
+                // before that group may be removed from the list.
                 List<CalculationItem> calcItemList = tp.CalculationItems.Where(r => 
                     r.CalculationGroupID >= calcGroups.Flats().FirstOrDefault(q => q.GroupCode == "ITL_A").CalculationGroupID
-                    && r.CalculationGroupID <= calcGroups.Flats().FirstOrDefault(q => q.GroupCode == "ITL_L").CalculationGroupID).ToList();
+                    && r.CalculationGroupID <= itlLGroupID).ToList();
                 decimal bta;
                 TaxCalculation? tc;
                 bool permEditOnly;
