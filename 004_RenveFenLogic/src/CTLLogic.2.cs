@@ -104,11 +104,14 @@ namespace RenveFen.Logic
                                         .FilterByHeaderAndCompanyJournal(journalHeader.TaxJournalHeaderID, JN_05_Group.CompanyJournalID);
                                     // A CreatedByUserID of 0 means the lookup returned a
                                     // placeholder rather than a stored item, so a fresh entity is
-                                    // created in its place.
+                                    // created in its place and added on this header and journal.
                                     newJournal = JN_05_Item.CreatedByUserID == 0;
                                     if (newJournal)
                                     {
                                         JN_05_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_05_Item);
+                                        JN_05_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_05_Item.CompanyJournalID = JN_05_Group.CompanyJournalID;
                                     }
                                     // All four totals move by the same delta, so DR and CR stay
                                     // equal to each other, as do the two YTD totals.
@@ -147,7 +150,7 @@ namespace RenveFen.Logic
                                         {
                                             // Totals are rounded here, but the comparison above
                                             // used the unrounded totals.
-                                            InitHelper.ProxyWithCopyBack(JN_05_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_05_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -170,6 +173,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_06_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_06_Item);
+                                        JN_06_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_06_Item.CompanyJournalID = JN_06_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_06_Item.DRValue + journalValue;
                                     var newCRValue = JN_06_Item.CRValue + journalValue;
@@ -197,7 +203,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_06_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_06_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -220,6 +226,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_08_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_08_Item);
+                                        JN_08_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_08_Item.CompanyJournalID = JN_08_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_08_Item.DRValue + journalValue;
                                     var newCRValue = JN_08_Item.CRValue + journalValue;
@@ -247,7 +256,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_08_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_08_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -271,6 +280,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_07_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_07_Item);
+                                        JN_07_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_07_Item.CompanyJournalID = JN_07_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_07_Item.DRValue + journalValue;
                                     var newCRValue = JN_07_Item.CRValue + journalValue;
@@ -298,7 +310,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_07_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_07_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -322,6 +334,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_09_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_09_Item);
+                                        JN_09_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_09_Item.CompanyJournalID = JN_09_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_09_Item.DRValue + journalValue;
                                     var newCRValue = JN_09_Item.CRValue + journalValue;
@@ -349,7 +364,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_09_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_09_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -373,6 +388,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_10_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_10_Item);
+                                        JN_10_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_10_Item.CompanyJournalID = JN_10_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_10_Item.DRValue + journalValue;
                                     var newCRValue = JN_10_Item.CRValue + journalValue;
@@ -400,7 +418,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_10_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_10_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -425,6 +443,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_12_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_12_Item);
+                                        JN_12_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_12_Item.CompanyJournalID = JN_12_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_12_Item.DRValue + journalValue;
                                     var newCRValue = JN_12_Item.CRValue + journalValue;
@@ -452,7 +473,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_12_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_12_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);
@@ -476,6 +497,9 @@ namespace RenveFen.Logic
                                     if (newJournal)
                                     {
                                         JN_13_Item = db.TaxJournalItem.Create();
+                                        db.TaxJournalItem.Add(JN_13_Item);
+                                        JN_13_Item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                                        JN_13_Item.CompanyJournalID = JN_13_Group.CompanyJournalID;
                                     }
                                     var newDRValue = JN_13_Item.DRValue + journalValue;
                                     var newCRValue = JN_13_Item.CRValue + journalValue;
@@ -503,7 +527,7 @@ namespace RenveFen.Logic
                                             , default
                                             , default))
                                         {
-                                            InitHelper.ProxyWithCopyBack(JN_13_Item, item => db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
+                                            InitHelper.ProxyWithCopyBack(JN_13_Item, item => newJournal ? item : db.TaxJournalItem.Where(i => i.TaxJournalItemID == item.TaxJournalItemID && i.RowVersion == item.RowVersion).SingleOrDefault(), item =>
                                             {
                                                 item.DRValue = newDRValue.Round(decimalPlaces);
                                                 item.CRValue = newCRValue.Round(decimalPlaces);

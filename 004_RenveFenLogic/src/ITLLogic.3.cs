@@ -128,9 +128,14 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_05_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
                             // JournalItemChange decides whether the new figures differ from the
                             // line. The four null arguments leave its remaining comparisons unset.
-                            if (nonZero &&
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 // The proxy gets the new figures and the local journalItem is
@@ -171,7 +176,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_06_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -211,7 +221,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_08_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -250,7 +265,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_07_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -289,7 +309,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_09_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -328,7 +353,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_10_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -367,7 +397,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_12_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -406,7 +441,12 @@ namespace RenveFen.Logic
                                 nonZero = false;
                             }
 
-                            if (nonZero &&
+                            if (nonZero && newJournal)
+                            {
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_13_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
+                            }
+
+                            if (nonZero && !newJournal &&
                                 CalculationLogic.JournalItemChange(journalItem, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue, null, null, null, null))
                             {
                                 InitHelper.ProxyWithCopyBack(
@@ -450,6 +490,7 @@ namespace RenveFen.Logic
                                 // Two ITL_K saves within the same second would get the same code.
                                 var journalCode = string.Format("JN_14-{0}", DateTime.Now.ToString("yyMMddHHmmss"));
                                 JN_Group = db.CompanyJournal.Create();
+                                db.CompanyJournal.Add(JN_Group);
                                 // The new journal is named from drJournal. It is created through
                                 // LogChange, so it carries an audit entry like the value change
                                 // above.
@@ -462,26 +503,7 @@ namespace RenveFen.Logic
                                 // The new line is tied to the current journalHeader and to the
                                 // journal just created.
                                 journalItem = db.TaxJournalItem.Create();
-                                LogLogic.LogChange(db.TransactionID, journalItem.TaxJournalItemID, lockInfo.UserID, journalItem, item =>
-                                {
-                                    item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
-                                    item.CompanyJournalID = JN_Group.CompanyJournalID;
-                                    item.DRValue = newDRValue;
-                                    item.CRValue = newCRValue;
-                                    item.YearToDateDRValue = newYTDDRValue;
-                                    item.YearToDateCRValue = newYTDCRValue;
-                                    // The line is stamped as created by the current user and not
-                                    // yet modified. Its flags are copied from the opening balance
-                                    // header and the edited item.
-                                    item.ModifiedByUserID = 0;
-                                    item.CreatedByUserID = lockInfo.UserID;
-                                    item.DateCreated = DateTime.Now;
-                                    item.DateModified = DateTime.Now;
-                                    item.IsExternal = obITL.IsExternal;
-                                    item.IsRollup = itlItem.IsRollup;
-                                    item.IsCalculated = itlItem.IsCalculated;
-                                    item.IsReadOnly = itlItem.IsReadOnly;
-                                });
+                                LogNewJournalItem(db, journalItem, journalHeader, JN_Group, obITL, itlItem, lockInfo, newDRValue, newCRValue, newYTDDRValue, newYTDCRValue);
                             }
                             break;
                     }
@@ -500,6 +522,30 @@ namespace RenveFen.Logic
             // Runs after the save, so the comment check reads the new ITL values for this tax
             // period.
             CommentsLogic.CheckValueChange(db, currentTaxPeriodID, "ITL");
+        }
+
+        // The new line is stamped as created by the current user and not yet modified. Its flags
+        // are copied from the opening balance header and the edited item.
+        private static void LogNewJournalItem(IRenveFenDbContext db, TaxJournalItem journalItem, TaxJournalHeader journalHeader, CompanyJournal companyJournal, ITLOBHeader obITL, ITLItem itlItem, LockInfo lockInfo, decimal drValue, decimal crValue, decimal ytdDRValue, decimal ytdCRValue)
+        {
+            db.TaxJournalItem.Add(journalItem);
+            LogLogic.LogChange(db.TransactionID, journalItem.TaxJournalItemID, lockInfo.UserID, journalItem, item =>
+            {
+                item.TaxJournalHeaderID = journalHeader.TaxJournalHeaderID;
+                item.CompanyJournalID = companyJournal.CompanyJournalID;
+                item.DRValue = drValue;
+                item.CRValue = crValue;
+                item.YearToDateDRValue = ytdDRValue;
+                item.YearToDateCRValue = ytdCRValue;
+                item.ModifiedByUserID = 0;
+                item.CreatedByUserID = lockInfo.UserID;
+                item.DateCreated = DateTime.Now;
+                item.DateModified = DateTime.Now;
+                item.IsExternal = obITL.IsExternal;
+                item.IsRollup = itlItem.IsRollup;
+                item.IsCalculated = itlItem.IsCalculated;
+                item.IsReadOnly = itlItem.IsReadOnly;
+            });
         }
         #endregion
     }
