@@ -42,6 +42,24 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
+        // Group/UpdateGroup: saving a group already marked as a tax payer still refuses a linked company that is not
+        // a division.
+        [Fact]
+        public async Task UpdateGroupRefusesANonDivisionInAGroupAlreadyMarkedTaxPayer()
+        {
+            var db = new FakeRenveFenDbContext();
+            var group = new Group { GroupID = 2, GroupName = "Old", IsTaxPayer = true };
+            var company = new Company { CompanyID = 5, CompanyName = "Acme", IsDivision = false };
+            db.Group.Add(group);
+            db.Company.Add(company);
+            db.CompanyGroup.Add(new CompanyGroup { CompanyGroupID = 1, CompanyID = 5, GroupID = 2, Company = company, Group = group });
+
+            var ex = await Assert.ThrowsAsync<ValidationException>(() =>
+                GroupLogic.UpdateGroup(db, new RenveFen.Data.Group { ID = 2, Name = "New", IsTaxPayer = true }, RouteJobTests.Editor("Group")));
+            Assert.Contains("Acme", ex.Message);
+            Assert.Equal("Old", group.GroupName);
+        }
+
         // Group/GetRelatedGroupListObject: every company-group link comes back under "gl" in the form the tax year
         // managers parse (CompanyGroups, "cmpGrps"), with ID holding the group's ID as they match it.
         [Fact]
