@@ -111,6 +111,19 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
+        // Job 18 (company currency history): only a dated hyperinflation change makes the functional currency
+        // hyperinflationary; a plain local-currency change does not.
+        [Fact]
+        public async Task OnlyAHyperinflationChangeMakesTheCurrencyHyperinflationary()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.CompanyCurrency.Add(new CompanyCurrency { CompanyCurrencyID = 1, CompanyID = 7, Sequence = 3, ChangeLC = true, StartDate = new DateTime(2023, 1, 1) });
+            db.CompanyCurrency.Add(new CompanyCurrency { CompanyCurrencyID = 2, CompanyID = 8, Sequence = 3, ChangeFC = true, ChangeHI = true, StartDate = new DateTime(2023, 1, 1) });
+
+            Assert.False(await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, 7, new DateTime(2024, 1, 1)));
+            Assert.True(await CompanyLogic.IsFunctionalCurrencyHyperInflationary(db, 8, new DateTime(2024, 1, 1)));
+        }
+
         // Job 37 (roll back an approved tax return, Global/GetAllTaxReturnCalcByCompanyID): the company's
         // completed tax-return years are offered, no other state and no other company.
         [Fact]
