@@ -74,5 +74,25 @@ namespace RenveFen.Tests.Logic
             Assert.Equal((-20m, -20m, -20m, -20m), (line.DRValue, line.CRValue, line.YearToDateDRValue, line.YearToDateCRValue));
             Assert.StartsWith("JN_14-", Assert.Single(db.CompanyJournal).Code);
         }
+
+        // CTL/UpdateCellValue with accepted opening balances: a CTL_C value changed from 100 to 150 when the header
+        // has no JN_05 line yet is posted as a new JN_05 line of that header holding the 50 delta.
+        [Fact]
+        public void CtlCPasteWithoutJournalLineAddsTheJn05Line()
+        {
+            var db = new FakeRenveFenDbContext();
+            var ctlItem = new CTLItem { CTLItemID = 5, Value = 100m };
+            db.CTLItem.Add(ctlItem);
+            var year = new TaxYear { TaxYearID = 2, StartDate = new System.DateTime(2024, 1, 1), EndDate = new System.DateTime(2024, 12, 31) };
+
+            CTLLogic.UpdateCellValuePassthrough(db, ctlItem, null, 10, 150m, "Provision", "D1", "C1",
+                new CTLOBHeader { IsAccepted = true }, new CTLItem(), new CalculationGroup { GroupCode = "CTL_C" }, new CalculationItem(),
+                year, year, year, new TaxJournalHeader { TaxJournalHeaderID = 7 }, new List<TaxJournalItem>(),
+                new List<CompanyJournal> { new CompanyJournal { CompanyJournalID = 31, Code = "JN_05" } }, 2, RouteJobTests.Editor("CTL"));
+
+            var line = Assert.Single(db.TaxJournalItem);
+            Assert.Equal((7, 31L), (line.TaxJournalHeaderID, line.CompanyJournalID));
+            Assert.Equal((50m, 50m, 50m, 50m), (line.DRValue, line.CRValue, line.YearToDateDRValue, line.YearToDateCRValue));
+        }
     }
 }
