@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using AutoMapper;
 using RenveFen.Data;
 using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Framework.Model;
@@ -50,5 +52,20 @@ namespace RenveFen.Tests.Logic
             Assert.Same(withPeriods, db.carbonx_CompanyYear.Single());
             Assert.Empty(db.carbonx_DeviceYearValues);
         }
+
+        // Job 56 (CarbonX manager, CarbonXYear/AddOrUpdateItem -> TaxYearService.AddOrUpdateItemsAsync): a new year that encloses a stored year of the same data provider overlaps it and is refused.
+        [Fact]
+        public async Task CarbonTaxYearEnclosingAStoredYearIsRefused()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.carbonx_Year.Add(new carbonx_Year { Id = 1, DataProviderId = 4, Description = "2024", StartDate = new DateTime(2024, 3, 1), EndDate = new DateTime(2024, 9, 30) });
+            var mapper = new MapperConfiguration(c => c.AddProfile<CarbonXMappingProfile>()).CreateMapper();
+            var years = new TaxYearService(db, mapper, new DeviceService(db, mapper));
+
+            await Assert.ThrowsAsync<ArgumentException>(() => years.AddOrUpdateItemsAsync(new[] { new YearDto { DataProviderId = 4, StartDate = new DateTime(2024, 1, 1) } }, false));
+
+            Assert.Equal(1, db.carbonx_Year.Single().Id);
+        }
+
     }
 }
