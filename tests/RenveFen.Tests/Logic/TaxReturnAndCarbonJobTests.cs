@@ -67,5 +67,24 @@ namespace RenveFen.Tests.Logic
             Assert.Equal(1, db.carbonx_Year.Single().Id);
         }
 
+        // Job 56 (CarbonX manager, CarbonXYear/AddOrUpdateItem): a device reference key edited in the year editor is saved on the year's stored device row; no row is put in its place.
+        [Fact]
+        public async Task CarbonTaxYearSaveKeepsTheEditedDeviceKeyOnItsStoredRow()
+        {
+            var db = new FakeRenveFenDbContext();
+            var values = new carbonx_DeviceYearValues { Id = 3, YearId = 1, DeviceId = 5, ReferenceTableNCVKey = "7" };
+            var year = new carbonx_Year { Id = 1, DataProviderId = 4, Description = "2024", StartDate = new DateTime(2024, 1, 1), EndDate = new DateTime(2024, 12, 31), carbonx_DeviceYearValues = new List<carbonx_DeviceYearValues> { values } };
+            db.carbonx_DeviceYearValues.Add(values);
+            db.carbonx_Year.Add(year);
+            var mapper = new MapperConfiguration(c => c.AddProfile<CarbonXMappingProfile>()).CreateMapper();
+            var years = new TaxYearService(db, mapper, new DeviceService(db, mapper));
+            var edited = new YearDto { Id = 1, DataProviderId = 4, StartDate = new DateTime(2024, 1, 1) };
+            edited.DeviceYearValues.Add(new DeviceYearValuesDto { Id = 3, YearId = 1, DeviceId = 5, ReferenceTableNCVKey = "8" });
+
+            await years.AddOrUpdateItemsAsync(new[] { edited }, false);
+
+            Assert.Same(values, year.carbonx_DeviceYearValues.Single());
+            Assert.Equal("8", values.ReferenceTableNCVKey);
+        }
     }
 }
