@@ -10,7 +10,9 @@ using RenveFen.Logic;
 using RenveFen.Utilities.Exceptions;
 using RenveFen.Utilities.Xml;
 using Xunit;
+using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using Company = RenveFen.Framework.Model.Entities.Company;
+using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using Group = RenveFen.Framework.Model.Entities.Group;
 using ReferenceCode = RenveFen.Framework.Model.Entities.ReferenceCode;
 using ReferenceType = RenveFen.Framework.Model.Entities.ReferenceType;
@@ -91,6 +93,32 @@ namespace RenveFen.Tests.Logic
             var groups = nav.ParseAndCreateListFromXML<RenveFen.Data.Group>("u/g/rl/r/d");
 
             Assert.Equal(new[] { (2, "Alpha"), (1, "Beta") }, groups.Select(g => (g.ID, g.Name)));
+        }
+
+        // Group DISBS report (GroupLogic's CompanyGroupDISBSData Split): the functional-currency income split weighs an
+        // income category by its CTC_F row plus its CTC_H row, so CTC_H income that lifts the category above zero gives
+        // it its share of the CTC_N total.
+        [Fact]
+        public async Task DisbsIncomeSplitWeighsACategoryByItsCtcFAndCtcHRows()
+        {
+            var db = new FakeRenveFenDbContext();
+            var header = new CalcHeader { Id = 3, TaxPeriodId = 12, CalculationTypeId = (int)CalculationTypes.CTC };
+            db.CalcHeader.Add(header);
+            db.CompanyIncomeCategory.Add(new CompanyIncomeCategory { CompanyIncomeCategoryID = 7 });
+            var groups = new[] { "CTC_F", "CTC_H", "CTC_N" }.Select((code, i) => new CalculationGroup { CalculationGroupID = i + 1, GroupCode = code, Sequence = i }).ToList();
+            groups.ForEach(g => db.CalculationGroup.Add(g));
+            long id = 1;
+            void Row(CalculationGroup g, int? category, decimal value) => db.CTCItem.Add(new CTCItem { CTCItemID = id++, CalcHeaderID = 3, CalcHeader = header, CalculationGroupID = g.CalculationGroupID, CalculationGroup = g, CompanyIncomeCategoryID = category, FCCalculationValue = value });
+            Row(groups[0], null, -10m); Row(groups[0], 7, -10m);
+            Row(groups[1], null, 50m); Row(groups[1], 7, 50m);
+            Row(groups[2], null, 200m);
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 9, DISBSViewID = 4, Sequence = -1 });
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 5, DISBSViewID = 4, Sequence = 1 });
+            db.DISBSSplitMapping.Add(new DISBSSplitMapping { DISBSSplitMappingID = 1, DISBSViewID = 4, DISBSSplitMappingItemID = 5, CompanyIncomeCategoryID = 7 });
+
+            var split = await CalculationLogic.GetFunctionalCurrencyDisbsIncomeSplit(db, 12, 4);
+
+            Assert.Equal(new[] { (5, 200m) }, split.Select(x => (x.Key, x.Value)));
         }
     }
 }
