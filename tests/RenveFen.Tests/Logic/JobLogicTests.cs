@@ -154,6 +154,33 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
+        // Job 44 (DISBS mapping, DISBS/TryMapPriorYearItems): a line is linked to the prior year's CTC_B item of its
+        // own calculation item; a line that already has a prior-year link keeps it.
+        [Fact]
+        public async Task PriorYearMappingLinksEachLineToTheItemOfItsCalculationItem()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.TaxYear.Add(new TaxYear { TaxYearID = 1, CompanyID = 2, EndDate = new DateTime(2023, 12, 31) });
+            db.TaxYear.Add(new TaxYear { TaxYearID = 2, CompanyID = 2, EndDate = new DateTime(2024, 12, 31) });
+            db.TaxPeriod.Add(new TaxPeriod { TaxPeriodID = 10, TaxYearID = 1, EndDate = new DateTime(2023, 12, 31) });
+            var period = new TaxPeriod { TaxPeriodID = 20, TaxYearID = 2, EndDate = new DateTime(2024, 12, 31) };
+            db.TaxPeriod.Add(period);
+            db.DISBSView.Add(new DISBSView { DISBSViewID = 5, DISBSHeaderID = 1, DISBSHeader = new DISBSHeader { DISBSHeaderID = 1, TaxPeriodID = 20, TaxPeriod = period } });
+            var group = new CalculationGroup { CalculationGroupID = 3, GroupCode = "CTC_B" };
+            CTCItem Ctc(long id, int taxPeriodID, long calculationItemID) => new CTCItem { CTCItemID = id, CalcHeaderID = taxPeriodID, CalcHeader = new CalcHeader { Id = taxPeriodID, TaxPeriodId = taxPeriodID },
+                CalculationGroupID = 3, CalculationGroup = group, CalculationItemID = calculationItemID, CalculationItem = new CalculationItem { CalculationItemID = calculationItemID } };
+            db.CTCItem.Add(Ctc(11, 10, 7));
+            db.CTCItem.Add(Ctc(12, 10, 8));
+            db.DISBSMapping.Add(new DISBSMapping { DISBSMappingID = 1, DISBSViewID = 5, DISBSItemID = 30, CTCItemID = 21, CTCItem_CTCItemID = Ctc(21, 20, 7) });
+            db.DISBSMapping.Add(new DISBSMapping { DISBSMappingID = 2, DISBSViewID = 5, DISBSItemID = 31, CTCItemID = 22, CTCItem_CTCItemID = Ctc(22, 20, 8) });
+            db.DISBSMapping.Add(new DISBSMapping { DISBSMappingID = 3, DISBSViewID = 5, DISBSItemID = 31, PreviousCTCItemID = 99 });
+
+            await DISBSLogic.TryMapPriorYearItems(db, 5, false);
+
+            var links = db.DISBSMapping.Where(x => x.CTCItemID == null).OrderBy(x => x.DISBSItemID).ToList().Select(x => (x.DISBSItemID, x.PreviousCTCItemID)).ToList();
+            Assert.Equal(new[] { (30L, (long?)11), (31L, (long?)99) }, links);
+        }
+
         // Job 47 (CFC IT10B): CFC/UpdateIT10BData writes the schedule values to the company; an unknown company stops the save.
         [Fact]
         public async Task It10BValuesAreWrittenToTheForeignCompany()
