@@ -276,22 +276,16 @@ namespace RenveFen.Logic
                     foreach (var provCTCLinMode in DatabaseSelector
                         .SelectProvCTCLineModesByCalculationItem(db, ci.CalculationItemID))
                     {
-                        if (provCTCLinMode.CalculationItemID == ci.CalculationItemID)
-                        {
-                            provCTCLinMode.CalculationItemID = newItem.CalculationItemID;
-                            provCTCLinMode.ModifiedByUserID = lockInfo.UserID;
-                            provCTCLinMode.DateModified = DateTime.Now;
-                        }
+                        provCTCLinMode.CalculationItemID = newItem.CalculationItemID;
+                        provCTCLinMode.ModifiedByUserID = lockInfo.UserID;
+                        provCTCLinMode.DateModified = DateTime.Now;
                     }
                     foreach (var provCTCItm in DatabaseSelector
                         .SelectProvCTCItemsByCalculationItem(db, ci.CalculationItemID))
                     {
-                        if (provCTCItm.CalculationItemID == ci.CalculationItemID)
-                        {
-                            provCTCItm.CalculationItemID = newItem.CalculationItemID;
-                            provCTCItm.ModifiedByUserID = lockInfo.UserID;
-                            provCTCItm.DateModified = DateTime.Now;
-                        }
+                        provCTCItm.CalculationItemID = newItem.CalculationItemID;
+                        provCTCItm.ModifiedByUserID = lockInfo.UserID;
+                        provCTCItm.DateModified = DateTime.Now;
                     }
                     // Saved once per group member, so each item and its dependents are written
                     // before the next member is processed.

@@ -41,7 +41,7 @@ namespace RenveFen.Logic
                 var ctlHeaderPrevItem = EnumerableFilter.FilterItem(FetchHelper.SelectCalculationItemsCTLByCTLHeader(renveFenDb, ctlHeaderPrev.CTLHeaderID), calculationItemID);
                 var ctlItems        = DatabaseSelector.SelectCTLItems(renveFenDb, ctlHeaderID);
                 long returnValue    = calculationItemID;
-                Func<long> readReturnValue = () => calculationItemID;
+                CalculationItem requestedCopy = null;
 
                 // Nothing is copied or saved unless the previous period's matching item has a
                 // nonzero creating user; otherwise the supplied ID is returned unchanged.
@@ -72,7 +72,7 @@ namespace RenveFen.Logic
                         // Only the copy of the requested item supplies the return value; copies of
                         // the other group members do not change it.
                         if (ci.CalculationItemID == calculationItemID)
-                            readReturnValue = () => newItem.CalculationItemID;
+                            requestedCopy = newItem;
 
                         foreach (var ctlItem in ctlItems.Where(i => i.CalculationItemID == ci.CalculationItemID))
                         {
@@ -90,7 +90,7 @@ namespace RenveFen.Logic
 
                     // One save covers every new item, CTL row and comment change made in the loop.
                     await renveFenDb.SaveChangesAsync();
-                    returnValue = readReturnValue();
+                    if (requestedCopy != null) returnValue = requestedCopy.CalculationItemID;
                 }
 
                 return returnValue;

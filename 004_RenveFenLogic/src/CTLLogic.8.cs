@@ -101,13 +101,10 @@ namespace RenveFen.Logic
             if (ch.calcGroup.GroupCode == "CTL_C")
             {
                 bool isForecast = false;
-                if(ch.calcGroup.GroupCode == "CTL_C")
+                var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.Description == colName));
+                if((ch.taxYearList.IndexOf(ch.taxYearList.Single(x => x.Description == calcItem.DisplayText))+1) > split)
                 {
-                    var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.Description == colName));
-                    if((ch.taxYearList.IndexOf(ch.taxYearList.Single(x => x.Description == calcItem.DisplayText))+1) > split)
-                    {
-                        isForecast = true;                        
-                    }
+                    isForecast = true;                        
                 }
 
                 if (isForecast)
@@ -452,17 +449,14 @@ namespace RenveFen.Logic
                 if (ch.calcGroup.GroupCode == "CTL_C")
                 {
                     bool isForecast = false;
-                    if(ch.calcGroup.GroupCode == "CTL_C")
+                    var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.TaxYearID == itlItem.TaxYearID));
+                    var cGroupTaxYear = ch.taxYearList.FirstOrDefault(y => y.Description == calcItem.DisplayText);
+                    var cGroupTaxYear1 = ch.taxYearList.FirstOrDefault(y => y.EasyPdoStartDate <= cGroupTaxYear.EasyPdoStartDate.AddMonths(12) 
+                                                                                         && y.EasyPdoStartDate >= cGroupTaxYear.EasyPdoStartDate.AddMonths(12));
+                    // Check the next tax year  
+                    if ((ch.taxYearList.IndexOf(cGroupTaxYear1)+1) > split)
                     {
-                        var split = ch.taxYearList.IndexOf(ch.taxYearList.Single(y => y.TaxYearID == itlItem.TaxYearID));
-                        var cGroupTaxYear = ch.taxYearList.FirstOrDefault(y => y.Description == calcItem.DisplayText);
-                        var cGroupTaxYear1 = ch.taxYearList.FirstOrDefault(y => y.EasyPdoStartDate <= cGroupTaxYear.EasyPdoStartDate.AddMonths(12) 
-                                                                                             && y.EasyPdoStartDate >= cGroupTaxYear.EasyPdoStartDate.AddMonths(12));
-                        // Check the next tax year  
-                        if ((ch.taxYearList.IndexOf(cGroupTaxYear1)+1) > split)
-                        {
-                            isForecast = true;                        
-                        }
+                        isForecast = true;                        
                     }
 
                     if (isForecast)

@@ -61,14 +61,18 @@ namespace RenveFen.Logic
                 .OrderBy(ci => ci.Sequence);
 
             // CTL_H builds its group row at the end, once ppTotals is filled, so no group cell
-            // list is started here.
+            // is added here.
+            vm.cellList = new CellList();
             if (calcGroup.GroupCode != "CTL_H")
             {
-                vm.cellList = new CellList();
                 vm.cellList.AddCell(vm.cl.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.SubTitle, null, null,
                     CellType.Comment, calcGroup.CalculationGroupID, !vm.editable || vm.nextCalcLocked || vm.captureOnly);
             }
 
+            // Reserves the CTL_H header row index now, with or without items. Because currentRow
+            // moves on past it, the item rows come after it, and the row is filled in at the end
+            // of the method.
+            if (calcGroup.GroupCode == "CTL_H") localRow = currentRow++;
             if (filteredItems.Any())
             {
                 addLine = true;
@@ -80,13 +84,6 @@ namespace RenveFen.Logic
                                                 .FilterByGroup(calcGroup.CalculationGroupID)
                                                 .OrderByDescending(ci => ci.DisplayText);
                 }
-                if (calcGroup.GroupCode == "CTL_H")
-                {
-                    // Reserves the CTL_H header row index now. Because currentRow moves on past
-                    // it, the item rows come after it, and the row is filled in at the end of the
-                    // method.
-                    localRow = currentRow++;
-                }
             }
             else if (calcGroup.GroupCode == "CTL_C")
             {
@@ -94,11 +91,6 @@ namespace RenveFen.Logic
             }
             else
             {
-                if (calcGroup.GroupCode == "CTL_H")
-                {
-                    vm.cellList = new CellList();
-                    localRow = currentRow++;
-                }
                 // A group with no items shows its totals on the group row itself. The journal icon
                 // appears only for CTL_K, and only when journal entries exist for the group.
                 if (calcGroup.GroupCode == "CTL_K" && vm.journalItems.FilterByCalculationGroup(calcGroup.CalculationGroupID).Count > 0)

@@ -72,14 +72,7 @@ namespace RenveFen.Logic
                     {
                         List<CTCItem> thisCtdisbsItemsToMap = FetchHelper.FetchCTDISBSItemsToMap(db, thisDisbs.TaxPeriodID);
                         List<CTCItem> previousCtdisbsItemsToMap = FetchHelper.FetchCTDISBSItemsToMap(db, previousTaxPeriod.TaxPeriodID);
-                        if (thisCtdisbsItemsToMap.Count != 0)
-                        {
-                            result.ControlNames.Add(view.Name);
-                            result.IsDISBSmappingRequired = true;
-                            continue;
-                        }
-
-                        if (previousCtdisbsItemsToMap.Count != 0)
+                        if (thisCtdisbsItemsToMap.Count != 0 || previousCtdisbsItemsToMap.Count != 0)
                         {
                             result.ControlNames.Add(view.Name);
                             result.IsDISBSmappingRequired = true;

@@ -331,7 +331,7 @@ namespace RenveFen.Logic
             if (db.GetEntities<WorksheetAttachment>().Any(x => x.CompanyID == sourceCompany.ID))
             {
                 var sourceAttachments = db.GetEntities<WorksheetAttachment>().Include(a => a.WorksheetMappings)
-                    .Where(x => x.CompanyID == sourceCompany.ID);
+                    .Where(x => x.CompanyID == sourceCompany.ID).ToList();
 
                 foreach (var target in newCompanyDataList)
                 foreach (var x in sourceAttachments)

@@ -99,8 +99,6 @@ namespace RenveFen.Logic
                         royalty = cic.Royalty;
                         royaltyWithoutMinimum = cic.RoyaltyWithoutMinimum;
                         royaltyExpenseUnrecouped = cic.RoyaltyExpenseUnrecouped ?? 0.0M;
-                        transitionalCreditRefined = data.RTC.TransitionalCreditRefined;
-                        transitionalCreditUnrefined = data.RTC.TransitionalCreditUnrefined;
                         adjustment = cic.Adjustment;
                         grossRoyaltyExpenseWithAdjustment = cic.GrossRoyaltyExpenseWithAdjustment;
                         grossRoyaltyExpenseWithAdjustmentAllocatedAfterTransitionalCredit = cic.GrossRoyaltyExpenseWithAdjustmentAllocatedAfterTransitionalCredit;

@@ -90,17 +90,21 @@ namespace RenveFen.Logic
                     var hasCalcItems = false;
                     // ITL_H builds its row cells at the end of the iteration, so no group label
                     // cell is started here for it.
+                    cellList = new CellList();
                     if (calcGroup.GroupCode != "ITL_H")
                     {
-                        cellList = new CellList();
                         CreateHelper.AddCell(cellList, cl.ColumnIndex("Item"), calcGroup.DisplayText, StyleName.Content_DisplayText, null, null, CellType.Domain, calcGroup.CalculationGroupID);
-                    }
-                    else
-                    {
-                        cellList = new CellList();
                     }
 
                     var groupRowNumber = 0;
+                    // The ITL_H group row's index is reserved here, with or without items, before
+                    // any items are written, so the summary row sits above its items. The row
+                    // itself is added at the end of this iteration, once the per-year totals are
+                    // known.
+                    if (calcGroup.GroupCode == "ITL_H")
+                    {
+                        groupRowNumber = currentRow++;
+                    }
                     var hasReviewComment = false;
 
                     var filteredCalcItems = EnumerableFilter.FilterByGroup(calcItemList, calcGroup.CalculationGroupID)
@@ -108,14 +112,6 @@ namespace RenveFen.Logic
                     if (filteredCalcItems.Any())
                     {
                         hasCalcItems = true;
-                        if (calcGroup.GroupCode == "ITL_H")
-                        {
-                            // For ITL_H with items, the group row's index is reserved here, before
-                            // any items are written, so the summary row sits above its items. The
-                            // row itself is added at the end of this iteration, once the per-year
-                            // totals are known.
-                            groupRowNumber = currentRow++;
-                        }
                     }
                     else
                     {
@@ -396,13 +392,9 @@ namespace RenveFen.Logic
 
                         var localData = new RenveFen.Data.Grid.LocalData(calcGrp, validate);
 
-                        // The ITL_H group row is written at the row number reserved earlier, or at
-                        // currentRow when it has no items. Its totals come from ppTotals, which is
-                        // only complete once the item rows have been produced.
-                        if (!hasCalcItems)
-                        {
-                            groupRowNumber = currentRow++;
-                        }
+                        // The ITL_H group row is written at the row number reserved earlier. Its
+                        // totals come from ppTotals, which is only complete once the item rows have
+                        // been produced.
                         CreateHelper.AddRow(rl, groupRowNumber, null,
                             true,
                             null,

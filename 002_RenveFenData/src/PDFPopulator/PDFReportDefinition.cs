@@ -152,10 +152,9 @@ namespace PDFPopulator
         /// <returns>Newly constructed and initialized field definition</returns>
         public PDFFieldDefinition AddField(string newName, Rectangle bounds, int pageNumber)
         {
-            string n = newName;
             var Field = new PDFFieldDefinition()
             {
-                Name = n,
+                Name = newName,
                 Bounds = bounds,
                 PageNumber = pageNumber
             };
@@ -226,10 +225,9 @@ namespace PDFPopulator
         /// <returns>Newly constructed and initialized table definition</returns>
         public PDFTableDefinition AddNewTable(string newName, Rectangle bounds, int pageNumber)
         {
-            string n = newName;
             var Table = new PDFTableDefinition()
             {
-                Name = n,
+                Name = newName,
                 Bounds = bounds,
                 PageNumber = pageNumber
             };

@@ -141,9 +141,7 @@ public static class CalculationResultExtensions
         }));
         // The unit is taken from the first result, and each value is converted to that unit before
         // it is summed.
-        nullable1 = source.Select<TSource, CalculationResult<Mass?>>(selector).First<CalculationResult<Mass?>>((Func<CalculationResult<Mass?>, bool>) (x => !x.HasError)).Result;
-        Mass unit = nullable1.Value;
-        nullable1 = new Mass?(new Mass(num, unit.Unit));
+        nullable1 = new Mass?(new Mass(num, firstMass.Unit));
       }
       else
         nullable1 = new Mass?();

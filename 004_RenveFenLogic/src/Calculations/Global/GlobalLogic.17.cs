@@ -193,12 +193,6 @@ namespace RenveFen.Logic.Calculations.Global
             //remove any rows that are not configured to be purged from the original set
             tableDatas.RemoveAll(r => r.PurgeAfterUnits == 0);
 
-            // Rows stored in days stay in days, and rows stored in hours keep their unit so that
-            // either branch below can filter them.
-            var units = tableDatas.Where(d => d.PurgeAfterUnits == TimeDateUnit.Days.Value).ToList();
-            foreach (var r in units)
-                r.PurgeAfterUnits = TimeDateUnit.Days.Value;
-
             // This branch runs when neither TaxTransactions nor All is set.
             if ((purgeDataTypes & ApplicationConstants.PurgeDataTypes.TaxTransactions) != ApplicationConstants.PurgeDataTypes.TaxTransactions && 
                 (purgeDataTypes & ApplicationConstants.PurgeDataTypes.All) != ApplicationConstants.PurgeDataTypes.All)

@@ -82,9 +82,11 @@ namespace RenveFen.Logic.Calculations.Global
                 lastUnlocked = reportingPeriods.LastOrDefault() ?? new TaxPeriod();
             }
 
-            // Periods are sorted newest first, so this picks the oldest period ending on or after
-            // the stop period; when the stop period is itself in the list, that is the stop period.
-            TaxPeriod firstOpenPeriod = reportingPeriods.LastOrDefault(tp => tp.EndDate >= lastUnlocked.EndDate);
+            // Periods are sorted newest first, so the last open period is the oldest one ending on
+            // or after the stop period; when the stop period is itself in the list, that is the
+            // stop period.
+            var openPeriods = reportingPeriods.Where(tp => tp.EndDate >= lastUnlocked.EndDate).ToList();
+            TaxPeriod firstOpenPeriod = openPeriods.LastOrDefault();
 
             var result = new XmlList("tpl");
 
@@ -92,13 +94,10 @@ namespace RenveFen.Logic.Calculations.Global
             // we need to dynamically create one
             if (reportingPeriods.Count > 0)
             {
-                if (firstOpenPeriod != null)
+                foreach (TaxPeriod openPeriod in openPeriods)
                 {
-                    foreach (TaxPeriod openPeriod in reportingPeriods.Where(tp => tp.EndDate >= lastUnlocked.EndDate))
-                    {
-                        var p = new Data.TaxPeriod().CopyFrom(openPeriod);
-                        result.Add(p);
-                    }
+                    var p = new Data.TaxPeriod().CopyFrom(openPeriod);
+                    result.Add(p);
                 }
 
                 // The synthetic entry is added only when the chosen period is the company's

@@ -357,15 +357,14 @@ namespace RenveFen.Client.Forms.Base
                         // (Priority Last) Column designators: Amount/JournalReference/Narrative
                         if (_designatorList.Count > 0 && !string.IsNullOrEmpty(WorkingColumnTypes))
                         {
+                            // Fewer designators may exist than selected columns.
                             if (_designatorList.Count > scIndex)
                             {
                                 newRow3[col] = _designatorList[scIndex];
-                            }
-                            // The Amount check is made only when the list has an entry for
-                            // scIndex, as fewer designators may exist than selected columns.
-                            if (_designatorList.Count > scIndex && _designatorList[scIndex] == "Amount")
-                            {
-                                WorkingAmountColumn = scIndex;
+                                if (_designatorList[scIndex] == "Amount")
+                                {
+                                    WorkingAmountColumn = scIndex;
+                                }
                             }
                         }
                     }

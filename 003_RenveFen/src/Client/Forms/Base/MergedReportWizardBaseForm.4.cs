@@ -348,12 +348,16 @@ namespace RenveFen.Client.Forms.Base
                 _confirmData.Rows.Add(row);
             }
 
-            foreach (var insertKey in _insertedRows.Keys.Where(k => _selectedRowList.Contains(k)))
+            // Insert keys share the numbering of _selectedRowList, so each selected insert is
+            // found there directly.
+            foreach (var insertKey in _insertedRows.Keys)
             {
-                // Insert keys share the numbering of _selectedRowList, so each selected insert
-                // is found there directly.
                 var confirmRowIndex = _selectedRowList.IndexOf(insertKey);
-                _confirmData.Rows[confirmRowIndex]["Inserted"] = true;
+
+                if (confirmRowIndex != -1)
+                {
+                    _confirmData.Rows[confirmRowIndex]["Inserted"] = true;
+                }
             }
 
             for (var i = 0; i < currentDeletedRows.Count; i++)

@@ -772,7 +772,6 @@ namespace RenveFen.Client.Helpers.GridView
                 {
                     var cellsWhereValueChanged = new List<XmlDataGridMultiplePaste>();
                     var renveFenClipboardRecords = new List<RenveFenClipboardFormatRecord>();
-                    var gridCellItem = new List<GridCellItemRecords>();
                     var cells = new List<DataGridViewCell>();
                     var negativePositiveValues = new List<GridCellItemRecords>();
                     gridCellItemRecords = new List<GridCellItemRecords>();
@@ -1006,9 +1005,8 @@ namespace RenveFen.Client.Helpers.GridView
                                                     }
 
                                                     // Sign check runs before the write. Records pile up
-                                                    // in the shared gridCellItemRecords for this paste,
-                                                    // and the returned list is the same object.
-                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueInteger, parentControl) ?? gridCellItem;
+                                                    // in the shared gridCellItemRecords for this paste.
+                                                    CheckForPositiveOrNegativeNumber(row, column, valueInteger, parentControl);
                                                     Rows[row].Cells[column].Value = valueInteger;
                                                 }
                                             }
@@ -1052,7 +1050,7 @@ namespace RenveFen.Client.Helpers.GridView
                                                     }
 
                                                     Rows[row].Cells[column].Value = valueForssibleInteger;
-                                                    gridCellItem = CheckForPositiveOrNegativeNumber(row, column, valueForssibleInteger, parentControl) ?? gridCellItem;
+                                                    CheckForPositiveOrNegativeNumber(row, column, valueForssibleInteger, parentControl);
                                                 }
                                             }
 
@@ -1076,57 +1074,54 @@ namespace RenveFen.Client.Helpers.GridView
                                 rowIndex++;
                             }
 
-                            // gridCellItem holds the sign corrections recorded so far in this
-                            // paste.
-                            if (gridCellItem != null)
+                            // gridCellItemRecords holds the sign corrections recorded so far in
+                            // this paste.
+                            // Only one entry per item description is kept, so a row that
+                            // appears in several columns is listed once.
+                            var tempGridCellItem = MoreLinq.MoreEnumerable.DistinctBy(gridCellItemRecords, x => x.ItemDecription).ToList();
+
+                            if (tempGridCellItem.Count > 0)
                             {
-                                // Only one entry per item description is kept, so a row that
-                                // appears in several columns is listed once.
-                                var tempGridCellItem = MoreLinq.MoreEnumerable.DistinctBy(gridCellItem, x => x.ItemDecription).ToList();
+                                var retString = ValuesThatNeedToBeChangeToPostiveOrNegetive(tempGridCellItem);
 
-                                if (tempGridCellItem.Count > 0)
+                                DialogResult dr = DialogResult.None;
+
+                                // GLR screens offer OK/Cancel; others offer Yes/No/Cancel,
+                                // where No keeps the pasted signs and Cancel stops before
+                                // anything is saved.
+                                if (parentControl is GLRControl)
                                 {
-                                    var retString = ValuesThatNeedToBeChangeToPostiveOrNegetive(tempGridCellItem);
+                                    dr = XtraMessageBox.Show("Would you like to Implement the following changes?\n" + retString, "Change sign?", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                                }
+                                else
+                                {
+                                    dr = XtraMessageBox.Show("Would you like to Implement the following changes?\n" + retString, "Change sign?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+                                }
 
-                                    DialogResult dr = DialogResult.None;
-
-                                    // GLR screens offer OK/Cancel; others offer Yes/No/Cancel,
-                                    // where No keeps the pasted signs and Cancel stops before
-                                    // anything is saved.
-                                    if (parentControl is GLRControl)
+                                if (dr == DialogResult.Yes || dr == DialogResult.OK)
+                                {
+                                    foreach (var gridCellItems in gridCellItemRecords)
                                     {
-                                        dr = XtraMessageBox.Show("Would you like to Implement the following changes?\n" + retString, "Change sign?", MessageBoxButtons.OKCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                                    }
-                                    else
-                                    {
-                                        dr = XtraMessageBox.Show("Would you like to Implement the following changes?\n" + retString, "Change sign?", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
-                                    }
-
-                                    if (dr == DialogResult.Yes || dr == DialogResult.OK)
-                                    {
-                                        foreach (var gridCellItems in gridCellItem)
+                                        // CellValue holds the value with the sign already
+                                        // corrected, written back to the recorded cell.
+                                        Rows[gridCellItems.RowIndex].Cells[gridCellItems.columnIndex].Value = gridCellItems.CellValue;
+                                        if (pasteResult != null)
                                         {
-                                            // CellValue holds the value with the sign already
-                                            // corrected, written back to the recorded cell.
-                                            Rows[gridCellItems.RowIndex].Cells[gridCellItems.columnIndex].Value = gridCellItems.CellValue;
-                                            if (pasteResult != null)
-                                            {
-                                                var xmlPaste = cellsWhereValueChanged.FirstOrDefault(x => x.CalculationItemID == pasteResult.CalculationItemID);
+                                            var xmlPaste = cellsWhereValueChanged.FirstOrDefault(x => x.CalculationItemID == pasteResult.CalculationItemID);
 
-                                                if (xmlPaste != null)
-                                                {
-                                                    xmlPaste.CellValue = pasteResult.CellValue;
-                                                }
+                                            if (xmlPaste != null)
+                                            {
+                                                xmlPaste.CellValue = pasteResult.CellValue;
                                             }
                                         }
+                                    }
 
-                                        IsMultiplePaste(false);
-                                    }
-                                    else if (dr == DialogResult.Cancel)
-                                    {
-                                        IsMultiplePaste(false);
-                                        return false;
-                                    }
+                                    IsMultiplePaste(false);
+                                }
+                                else if (dr == DialogResult.Cancel)
+                                {
+                                    IsMultiplePaste(false);
+                                    return false;
                                 }
                             }
 

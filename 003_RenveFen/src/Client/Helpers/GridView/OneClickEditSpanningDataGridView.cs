@@ -369,14 +369,13 @@ namespace RenveFen.Client.Helpers.GridView
                 {
 
                     // Only a strictly positive or strictly negative value can prompt; zero never
-                    // does. Answering No clears any earlier pending swap.
+                    // does. Answering No leaves the swap cleared on entry.
                     if (newNumber > decimal.Zero && v.NegativeNumbers)
                     {
                         if (XtraMessageBox.Show("The value entered is not a negetive number. Would you like to convert your value to a negetive number?", "Change sign?", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == System.Windows.Forms.DialogResult.Yes)
                         {
                             _swapSign = true;
                         }
-                        else { _swapSign = false; }
                     }
                     else if (newNumber < decimal.Zero && !v.NegativeNumbers)
                     {
@@ -384,7 +383,6 @@ namespace RenveFen.Client.Helpers.GridView
                         {
                             _swapSign = true;
                         }
-                        else { _swapSign = false; }
                     }
                 }
 

@@ -132,11 +132,8 @@ namespace RenveFen.Client.UserControls.Base {
                     int deltaRow = GetDeltaCellFromViewRange(firstDisplayedRowIndex, firstDisplayedRowIndex + displayedRowCount, ParentGrid.CurrentCell.RowIndex);
 
                     // A delta of zero scrolls the view back to the start of the grid.
-                    if (deltaColumn >= 0)
-                        ParentGrid.FirstDisplayedScrollingColumnIndex = deltaColumn;
-
-                    if (deltaRow >= 0)
-                        ParentGrid.FirstDisplayedScrollingRowIndex = deltaRow;
+                    ParentGrid.FirstDisplayedScrollingColumnIndex = deltaColumn;
+                    ParentGrid.FirstDisplayedScrollingRowIndex = deltaRow;
                 } catch { }
 
                 ParentGrid.ResumeLayout();
@@ -306,8 +303,6 @@ namespace RenveFen.Client.UserControls.Base {
                                 return true;
                             }
                         }
-
-                        return false;
                     }
 
                     return false;

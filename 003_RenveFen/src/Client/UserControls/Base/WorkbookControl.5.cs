@@ -159,9 +159,6 @@ namespace RenveFen.Client.UserControls.Base
                         WorkbookManager.SaveSingleWorkbook(this);
                         Program.DoCalculationRefresh(CalculationType, CalculationID);
                     }
-
-                    UpdateGroupingsList();
-                    return;
                 }
                 else
                 {

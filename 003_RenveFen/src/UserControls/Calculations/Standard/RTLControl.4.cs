@@ -188,28 +188,17 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                 // Comments are cleared only after the DeleteItem call returns without throwing, so
                 // a failed server delete leaves every review comment in place.
-                List<long> itemsRemoved = new List<long>();
                 // By doing like this, we prevent deleting items' comments that weren't deleted at server
                 foreach ( DataGridViewCell cell in dgvRTL.SelectedCells )
                 {
-                    // One entry is added per selected cell, so a row with several selected cells
-                    // adds its item ID more than once and its comments are deleted repeatedly.
-                    DataGridViewRow downloadRow = cell.OwningRow;
-
-                    if ( downloadRow.Tag != null && downloadRow == dgvRTL.CurrentRow )
+                    // The comments are deleted once when a selected cell lies in the current row.
+                    if ( cell.OwningRow == dgvRTL.CurrentRow )
                     {
-                        Data.Grid.Row calcRow = downloadRow.Tag as Data.Grid.Row;
-                        // A row with no CalculationItem adds 0 through GetValueOrDefault, so
-                        // comments are then deleted for item row ID 0.
-                        itemsRemoved.Add( calcRow.CalculationItem.GetValueOrDefault() );
+                        // A row with no CalculationItem gives 0 through GetValueOrDefault, and the
+                        // long ID is cast to int without overflow checking.
+                        CommentsController.DeleteCommentsByCalcItemRowId( CalculationID, CurrentCalculationType.ToString(), (int)row.CalculationItem.GetValueOrDefault() );
+                        break;
                     }
-                }
-
-                foreach ( var itemRemoved in itemsRemoved )
-                {
-                    // The long ID is cast to int without overflow checking, so an ID above
-                    // int.MaxValue wraps to a different value.
-                    CommentsController.DeleteCommentsByCalcItemRowId( CalculationID, CurrentCalculationType.ToString(), (int)itemRemoved );
                 }
 
                 // The address table is rebuilt from the grid before DoRefresh reloads it.

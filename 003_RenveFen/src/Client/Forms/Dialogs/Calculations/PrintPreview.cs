@@ -800,19 +800,11 @@ public class PrintPreview : AutoCloseBaseForm
 	{
 		try
 		{
-			try
-			{
-				FitPages();
-			}
-			catch (Exception exception)
-			{
-				Program.HandleError(exception);
-			}
+			FitPages();
 		}
 		catch (Exception exception)
 		{
-
-			throw ;
+			Program.HandleError(exception);
 		}
 	}
 

@@ -181,40 +181,41 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 // an ArgumentException; the sorted dictionary also makes the tree list companies
                 // alphabetically by name.
                 _companies.Add(company.Name, company);
+                // Child lists are keyed by the parent's ID, so a parent ID repeated in the XML
+                // pools the children of both under one list. Every parent gets a list, empty when
+                // it has no children, so the tree can look each one up.
+                if (!_provTaxYears.ContainsKey(company.ID))
+                {
+                    _provTaxYears[company.ID] = new List<ProvTaxYear>();
+                }
                 
                 XPathNodeIterator provTaxYearIterator = companyNavigator.Select("ptyl/" + provTaxYear.XmlElementName);
                 while (provTaxYearIterator.MoveNext())
                 {
                     XPathNavigator provTaxYearNavigator = provTaxYearIterator.Current;
                     provTaxYear = provTaxYearNavigator.CreateFromXML<ProvTaxYear>();
-                    // Child lists are keyed by the parent's ID, so a parent ID repeated in the XML
-                    // pools the children of both under one list.
-                    if (!_provTaxYears.ContainsKey(company.ID))
-                    {
-                        _provTaxYears[company.ID] = new List<ProvTaxYear>();
-                    }
                     _provTaxYears[company.ID].Add(provTaxYear);
+                    if (!_provTaxPeriods.ContainsKey(provTaxYear.ID))
+                    {
+                        _provTaxPeriods[provTaxYear.ID] = new List<ProvTaxPeriod>();
+                    }
                     
                     XPathNodeIterator provTaxPeriodIterator = provTaxYearNavigator.Select("ptpl/" + provTaxPeriod.XmlElementName);
                     while (provTaxPeriodIterator.MoveNext())
                     {
                         XPathNavigator provTaxPeriodNavigator = provTaxPeriodIterator.Current;
                         provTaxPeriod = provTaxPeriodNavigator.CreateFromXML<ProvTaxPeriod>();
-                        if (!_provTaxPeriods.ContainsKey(provTaxYear.ID))
-                        {
-                            _provTaxPeriods[provTaxYear.ID] = new List<ProvTaxPeriod>();
-                        }
                         _provTaxPeriods[provTaxYear.ID].Add(provTaxPeriod);
+                        if (!_provHeaders.ContainsKey(provTaxPeriod.ID))
+                        {
+                            _provHeaders[provTaxPeriod.ID] = new List<ProvHeader>();
+                        }
                         
                         XPathNodeIterator provHeaderIterator = provTaxPeriodNavigator.Select("phl/" + provHeader.XmlElementName);
                         while (provHeaderIterator.MoveNext())
                         {
                             XPathNavigator provHeaderNavigator = provHeaderIterator.Current;
                             provHeader = provHeaderNavigator.CreateFromXML<ProvHeader>();
-                            if (!_provHeaders.ContainsKey(provTaxPeriod.ID))
-                            {
-                                _provHeaders[provTaxPeriod.ID] = new List<ProvHeader>();
-                            }
                             _provHeaders[provTaxPeriod.ID].Add(provHeader);
                         }
                     }    
@@ -249,9 +250,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                             Tag = company.Value,
                         };
                         
-                        // A company, tax year or tax period with no children in the XML has no key
-                        // in its lookup, so an empty list is used for it.
-                        foreach (ProvTaxYear provTaxYear in _provTaxYears.ContainsKey(company.Value.ID) ? _provTaxYears[company.Value.ID] : new List<ProvTaxYear>())
+                        foreach (ProvTaxYear provTaxYear in _provTaxYears[company.Value.ID])
                         {
                             TreeNode provTaxYearNode = new TreeNode
                             {
@@ -259,7 +258,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                                 Tag = provTaxYear,
                             };
                             
-                            foreach (ProvTaxPeriod provTaxPeriod in _provTaxPeriods.ContainsKey(provTaxYear.ID) ? _provTaxPeriods[provTaxYear.ID] : new List<ProvTaxPeriod>())
+                            foreach (ProvTaxPeriod provTaxPeriod in _provTaxPeriods[provTaxYear.ID])
                             {
                                 TreeNode provTaxPeriodNode = new TreeNode
                                 {
@@ -267,7 +266,7 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                                     Tag = provTaxPeriod,
                                 };
                                 
-                                foreach (ProvHeader provHeader in _provHeaders.ContainsKey(provTaxPeriod.ID) ? _provHeaders[provTaxPeriod.ID] : new List<ProvHeader>())
+                                foreach (ProvHeader provHeader in _provHeaders[provTaxPeriod.ID])
                                 {
                                     TreeNode provHeaderNode = new TreeNode
                                     {

@@ -210,21 +210,17 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         { "LockInfo", this.LockInfo },
                     });
 
-                    // Comment cleanup uses the selected cells that lie in rows of the deleted item,
-                    // so one row with several selected cells is added more than once.
-                    var selectedCalcItems = new List<long>();
+                    // The deleted item's comments are cleaned up once when a selected cell lies in
+                    // one of its rows.
                     foreach (DataGridViewCell cell in dgvCTL.SelectedCells)
                     {
                         var row2 = cell.OwningRow;
                         if (row2.Tag is Row calcRow2 && calcRow2.CalculationItem == calcItem.ID)
                         {
-                            // Only rows of the deleted item reach this point.
-                            selectedCalcItems.Add(calcRow2.CalculationItem.GetValueOrDefault());
+                            CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)calcItem.ID);
+                            break;
                         }
                     }
-
-                    foreach (long item in selectedCalcItems)
-                        CommentsController.DeleteCommentsByCalcItemRowId(CalculationID, CurrentCalculationType.ToString(), (int)item);
 
                     // The address table is rebuilt from the grid before DoRefresh reloads it, so
                     // it follows the grid as it stands after the comment deletes.

@@ -207,24 +207,17 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             // comment cleanup below runs only after the server call has not
                             // thrown.
                             Utils.ServerPostCall<String>("RTL/DeleteItem", new Dictionary<string, object> { { "TaxPeriodID", this.CurrentTaxPeriodID }, { "CalculationItemID", objItem.ID }, { "LockInfo", this.LockInfo } });
-                            var lst = new List<long>();
-                            // Comment cleanup covers only the selected cells of the current row.
-                            // A row with several selected cells adds its ID once
-                            // per cell, and a row without a calculation item adds 0.
+                            // Comment cleanup runs once when a selected cell lies in the current
+                            // row; a row without a calculation item gives 0.
                             foreach (DataGridViewCell objCell in this.dgvRTL.SelectedCells)
                             {
-                                var objRow1 = objCell.OwningRow;
-                                if (objRow1.Tag != null && objRow1 == this.dgvRTL.CurrentRow)
+                                if (objCell.OwningRow == this.dgvRTL.CurrentRow)
                                 {
-                                    RenveFen.Data.Grid.Row objRow2 = objRow1.Tag as RenveFen.Data.Grid.Row;
-                                    lst.Add(objRow2.CalculationItem.GetValueOrDefault());
+                                    // Comments are keyed by calculation ID, calculation type name
+                                    // and the item ID narrowed to int.
+                                    Helpers.Comments.CommentsController.DeleteCommentsByCalcItemRowId(this.CalculationID, CurrentCalculationType.ToString(), (int)objRow.CalculationItem.GetValueOrDefault());
+                                    break;
                                 }
-                            }
-                            foreach (var lngRowId in lst)
-                            {
-                                // Comments are keyed by calculation ID, calculation type name and
-                                // the item ID narrowed to int.
-                                Helpers.Comments.CommentsController.DeleteCommentsByCalcItemRowId(this.CalculationID, CurrentCalculationType.ToString(), (int)lngRowId);
                             }
                             // The address table is rebuilt after the comment deletions and before
                             // the refresh, so it reflects only the comments that remain.
