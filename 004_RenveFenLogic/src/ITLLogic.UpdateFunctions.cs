@@ -87,12 +87,9 @@ namespace RenveFen.Logic
                     // and all the grids will be recreated
                     var oriCalcGroupID = calculationGroupID;
 
-                    // Perform the rename before we clone a new one.
-                    calcGroup2.ProxyWithCopyBack(
-                        x => DatabaseSelector.TrackCalculationGroup(db, x.CalculationGroupID),
-                        x => x.DisplayText = displayText);
+                    // The original group keeps its text; only the clone carries the new text.
 
-                    // Create the new calculation group as a clone of the renamed one
+                    // Create the new calculation group as a clone of the original one, with the new text
                     var newCalcGroup = db.CalculationGroup.Create();
                     db.CalculationGroup.Add(newCalcGroup);
                     // The clone keeps the same GroupCode and header, so later key lookups by code
@@ -101,7 +98,7 @@ namespace RenveFen.Logic
                     {
                         x.ITLHeaderID = calcGroup2.ITLHeaderID;
                         x.GroupCode = calcGroup2.GroupCode;
-                        x.DisplayText = calcGroup2.DisplayText;
+                        x.DisplayText = displayText;
                         x.CreatedByUserID = lockInfo.UserID;
                     });
                     // Saved at once, so the clone's ID read below is its stored one.
