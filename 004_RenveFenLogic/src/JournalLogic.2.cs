@@ -118,9 +118,13 @@ namespace RenveFen.Logic
           var previousCalcHeader = await FetchHelper.SelectCalcHeaderPreviousByCalculation(db, calcHeaderId);
 
           // Both tuples come from CalculateEquityOciJournals, so either item may be null when that
-          // header has no "CTC_Income_Recognised" group. The current pair is dereferenced below
-          // without a check, while the previous pair falls back to 0 through ?. and ??.
+          // header has no "CTC_Income_Recognised" group. A null current pair is returned as it is,
+          // while the previous pair falls back to 0 through ?. and ??.
           var (ociJournal, equityJournal) = CalculateEquityOciJournals(db, calcHeaderId);
+          if (ociJournal == null || equityJournal == null)
+          {
+            return Tuple.Create(ociJournal, equityJournal);
+          }
           // previousCalcHeader is dereferenced directly, so a calculation with no previous header
           // throws here and the exception is logged and rethrown.
           var (previousOciJournal, previousEquityJournal) = CalculateEquityOciJournals(db, previousCalcHeader.Id);

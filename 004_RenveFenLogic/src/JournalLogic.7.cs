@@ -127,18 +127,22 @@ namespace RenveFen.Logic
                 var fullOCIEquityJournals = await JournalLogic.CalculateFullEquityOciJournals(db, calcHeader.Id); 
                 var (debitItem, creditItem) = fullOCIEquityJournals;
 
-                var debitItemRemappedJournal = debitItem;
-                var creditItemRemappedJournal = creditItem;
+                // A calculation without the "CTC_Income_Recognised" group gives a null pair, which adds no journals.
+                if (debitItem != null && creditItem != null)
+                {
+                    var debitItemRemappedJournal = debitItem;
+                    var creditItemRemappedJournal = creditItem;
 
-                // Dictionary.Add throws if an equal JournalGrouping key already exists. Whether
-                // that can happen depends on how JournalGrouping compares keys.
-                data.Add(new JournalGrouping { JournalType = debitItemRemappedJournal.CompanyJournal.Description, DRJournal = debitItemRemappedJournal.CompanyJournal.DRDisplayText, CRJournal = debitItemRemappedJournal.CompanyJournal.CRDisplayText }, new System.Collections.Generic.List<TaxJournalItem> { debitItemRemappedJournal });
-                data.Add(new JournalGrouping { JournalType = creditItemRemappedJournal.CompanyJournal.Description, DRJournal = creditItemRemappedJournal.CompanyJournal.DRDisplayText, CRJournal = creditItemRemappedJournal.CompanyJournal.CRDisplayText }, new System.Collections.Generic.List<TaxJournalItem> { creditItemRemappedJournal });
+                    // Dictionary.Add throws if an equal JournalGrouping key already exists. Whether
+                    // that can happen depends on how JournalGrouping compares keys.
+                    data.Add(new JournalGrouping { JournalType = debitItemRemappedJournal.CompanyJournal.Description, DRJournal = debitItemRemappedJournal.CompanyJournal.DRDisplayText, CRJournal = debitItemRemappedJournal.CompanyJournal.CRDisplayText }, new System.Collections.Generic.List<TaxJournalItem> { debitItemRemappedJournal });
+                    data.Add(new JournalGrouping { JournalType = creditItemRemappedJournal.CompanyJournal.Description, DRJournal = creditItemRemappedJournal.CompanyJournal.DRDisplayText, CRJournal = creditItemRemappedJournal.CompanyJournal.CRDisplayText }, new System.Collections.Generic.List<TaxJournalItem> { creditItemRemappedJournal });
 
-                // These journals are appended so that the lookup by CompanyJournalID in the
-                // totalling loops also finds the two OCI items.
-                allJournals.Add(debitItemRemappedJournal.CompanyJournal);
-                allJournals.Add(creditItemRemappedJournal.CompanyJournal);
+                    // These journals are appended so that the lookup by CompanyJournalID in the
+                    // totalling loops also finds the two OCI items.
+                    allJournals.Add(debitItemRemappedJournal.CompanyJournal);
+                    allJournals.Add(creditItemRemappedJournal.CompanyJournal);
+                }
 
             }
 

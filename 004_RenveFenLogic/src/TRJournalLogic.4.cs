@@ -105,14 +105,14 @@ namespace RenveFen.Logic
 			// The OCI equity journals are added only when the server reports the change applies to
 			// this tax period. They go into the "Current tax expense" group, and their journals
 			// are added to cjs so the lookup by CompanyJournalID below can find them. If that
-			// group is absent, the two items are dropped silently.
+			// group is absent, or the pair is null, the two items are dropped silently.
 			if (serverVersionInfoService.IsOCIEquityChangeApplicableToAccrualCalculation(calc.TaxPeriod))
 			{
 				(TaxJournalItem ocidebitJournalItem, TaxJournalItem ocicreditJournalItem) = JournalLogic.CalculateEquityOciJournals(db, calc.Id);
 				TaxJournalItem debitItem = ocidebitJournalItem;
 				TaxJournalItem creditItem = ocicreditJournalItem;
 				JournalGrouping jg = tditems.Keys.SingleOrDefault((JournalGrouping x) => x.JournalType == "Current tax expense");
-				if (jg != null)
+				if (jg != null && debitItem != null && creditItem != null)
 				{
 					tditems[jg].Add(debitItem);
 					tditems[jg].Add(creditItem);
