@@ -197,10 +197,11 @@ namespace RenveFen.Logic
 
             // If the rendered workbook already carries reporting colour schemes, the editable
             // state is taken from the first worksheet, code or comments node that has a sheet.
-            // First() throws if the matching nodes are all of other types or have no Sheet.
-            if (rwc.Nodes != null && rwc.Nodes.Any(r => r != null && r.ColorSchemaReporting != null))
+            // If no such node exists, the workbook is rebuilt as in the case without colour schemes.
+            if (rwc.Nodes != null && rwc.Nodes.Any(r => r != null && (r.WorksheetType == WorksheetType.Worksheet || r.WorksheetType == WorksheetType.Code || r.WorksheetType == WorksheetType.Comments)
+                                && r.ColorSchemaReporting != null && r.ColorSchemaReporting.Sheet != null))
             {
-                var colorSchemes = rwc.Nodes.Where(r => (r.WorksheetType == WorksheetType.Worksheet || r.WorksheetType == WorksheetType.Code || r.WorksheetType == WorksheetType.Comments)
+                var colorSchemes = rwc.Nodes.Where(r => r != null && (r.WorksheetType == WorksheetType.Worksheet || r.WorksheetType == WorksheetType.Code || r.WorksheetType == WorksheetType.Comments)
                                 && r.ColorSchemaReporting != null && r.ColorSchemaReporting.Sheet != null);
 
                 calculationEditableState = await EditableStates.GetViaColorCodesAsync(lockInfo.UserName, taxPeriod, colorSchemes.First().ColorSchemaReporting.Sheet, lockInfo.IsDataCenter);
