@@ -98,9 +98,9 @@ namespace RenveFen.Logic
 
                 if (remove && db.CompanyJournal.FirstOrDefault(x => x.CompanyJournalID == journalItem.CompanyJournalID) != null)
                 {
-                    // All items of that company journal are zeroed, across every header and in
-                    // both local and FC values. Nothing is saved here; the caller must save.
-                    foreach (var item in db.TaxJournalItem.Where(x => x.CompanyJournalID == journalItem.CompanyJournalID).ToList())
+                    // All items of that company journal under this header are zeroed, in both
+                    // local and FC values. Nothing is saved here; the caller must save.
+                    foreach (var item in db.TaxJournalItem.Where(x => x.CompanyJournalID == journalItem.CompanyJournalID && x.TaxJournalHeaderID == jh.TaxJournalHeaderID).ToList())
                     {
                         item.CRValue = 0;
                         item.DRValue = 0;
@@ -518,10 +518,10 @@ namespace RenveFen.Logic
                         .SelectMany(MR => MR.JsonTaxPairs.Select(AL => AL.JournalMetaHeaderID))
                         .Where(ID => ID != 0))
             {
-                // jeTaxValueDictionary is keyed by journal meta header id. Add throws if the same
-                // id is added twice, which happens when two sources under one id both reach line
-                // 508.
-                foreach (var rfj in jeTN.Where(a => jeTaxValueDictionary.All(b => b.Key != a.Guid)))
+                // jeTaxValueDictionary is keyed by journal meta header id. An id that already has
+                // a value is not computed again, and within one entry the last qualifying source
+                // wins.
+                foreach (var rfj in jeTN.ToList().Where(a => !jeTaxValueDictionary.ContainsKey(journalSummaryItem)))
                 {
                     Dictionary<int, RenderReferenceSource> sources;
                     if (string.IsNullOrEmpty(rfj.Definition))
@@ -557,7 +557,7 @@ namespace RenveFen.Logic
                         var renderJournalViewerCalculation = FormatEditor.Calculate(renderReferenceSourceJournal, db, tph, false, iConders, showFC);
                         // TotalX is parsed with the current culture, so it must be a plain decimal
                         // string.
-                        jeTaxValueDictionary.Add(journalSummaryItem, decimal.Parse(renderJournalViewerCalculation.TotalX));
+                        jeTaxValueDictionary[journalSummaryItem] = decimal.Parse(renderJournalViewerCalculation.TotalX);
                     }
                 }
             }
@@ -623,17 +623,17 @@ namespace RenveFen.Logic
             }
 
             //check if any elements for journal viewer have had user overrieds
-            _tph.HasJournalUserOverrides = k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsCurrentStateType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsIncomeTaxType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsPayslipType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTAPaylipType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsPermanentDMType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTemporaryDMType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsDeferredTaxType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsIMTType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsCurrentType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTransactionalFXLossType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")))
-                || k.taxPrepDropdown.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsOtherReportingType", a.GetPropertyValue("d"), a.GetPropertyValue("Description")));
+            _tph.HasJournalUserOverrides = k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsCurrentStateType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsIncomeTaxType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsPayslipType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTAPaylipType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsPermanentDMType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTemporaryDMType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsDeferredTaxType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsIMTType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsCurrentType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsTransactionalFXLossType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")))
+                || k.journalPackets.Any(a => _tph.FetchHelper().HasUserOverrides(db, "TaxIsOtherReportingType", a.GetPropertyValue("d"), a.GetPropertyValue("d").GetPropertyValue("Description")));
 
             // Saves the override flag along with any tracked changes made while building.
             db.SaveChanges();
