@@ -167,7 +167,7 @@ namespace RenveFen.Logic
                 userGroup.UserGroupName = ug.Name;
 
                 db.UserGroup.Add(userGroup);
-                // Unlike AddTaxYear, this method saves its own changes. No lock is taken or
+                // Like AddTaxYear, this method saves its own changes. No lock is taken or
                 // removed here, and lockInfo only supplies the user ID.
                 await db.SaveChangesAsync();
             }
