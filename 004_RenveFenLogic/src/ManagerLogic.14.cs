@@ -55,7 +55,7 @@ namespace RenveFen.Logic
                 // Guards against an empty or reversed range, which the defaults can leave, for
                 // example when no earlier year existed and the end date was never set; the end
                 // becomes one year less a day after the start.
-                if (trYear.StartDate >= trYear.EndDate)
+                if (trYear.StartDate != DateTime.MaxValue && trYear.StartDate >= trYear.EndDate)
                 {
                     trYear.EndDate = trYear.StartDate.AddYears(1).AddDays(-1);
                 }
