@@ -59,22 +59,25 @@ namespace RenveFen.Logic
                 // Newest tax year first, ordered by EndDate descending.
                 foreach (TaxYear taxYear in taxYearList.FilterByCompany(company.CompanyID).OrderByDescending(ty => ty.EndDate))
                 {
-                    // Makes one database call per tax year. The result is dereferenced without a
-                    // null check, so every tax year needs at least one calc header.
+                    // Makes one database call per tax year. A tax year with no calc header yet is
+                    // listed without a current calculation.
                     CalcHeader calcHeader = await db.SelectCalcHeaderLastByTaxYear(taxYear.TaxYearID);
-                    // Looks the state up in the list loaded once above, so there is no query per
-                    // row. The state must exist, because StateName is read directly.
-                    CalculationState calculationState = calculationStateList.FilterItem(calcHeader.CalculationStateId);
-                    CurrentCalculation currentCalculation = InitHelper.CopyFrom(new CurrentCalculation { StateName = calculationState.StateName }, calcHeader);
                     RenveFen.Data.TaxYear taxYearLocal = InitHelper.CopyFrom(new RenveFen.Data.TaxYear(), taxYear);
-                    taxYearLocal.Children.Add(currentCalculation);
+                    if (calcHeader != null)
+                    {
+                        // Looks the state up in the list loaded once above, so there is no query per
+                        // row. The state must exist, because StateName is read directly.
+                        CalculationState calculationState = calculationStateList.FilterItem(calcHeader.CalculationStateId);
+                        CurrentCalculation currentCalculation = InitHelper.CopyFrom(new CurrentCalculation { StateName = calculationState.StateName }, calcHeader);
+                        taxYearLocal.Children.Add(currentCalculation);
+                    }
                     children.Add(taxYearLocal);
                 }
                 // The latest calc header for the company picks the tax period shown. A company
-                // with no calc header makes calcHeaderLocal null, and the next line then throws.
+                // with no calc header makes calcHeaderLocal null, and then no tax period is shown.
                 CalcHeader calcHeaderLocal = await db.SelectCalcHeaderLastByCompany(company.CompanyID);
-                TaxPeriod taxPeriod = taxPeriodList.FilterItem(calcHeaderLocal.TaxPeriodId);
-                RenveFen.Data.TaxPeriod taxPeriodLocal = InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), taxPeriod);
+                TaxPeriod taxPeriod = calcHeaderLocal == null ? null : taxPeriodList.FilterItem(calcHeaderLocal.TaxPeriodId);
+                RenveFen.Data.TaxPeriod taxPeriodLocal = taxPeriod == null ? null : InitHelper.CopyFrom(new RenveFen.Data.TaxPeriod(), taxPeriod);
 
                 RenveFen.Data.Company companyLocal = InitHelper.CopyFrom(new RenveFen.Data.Company(), company);
                 // Companies with no acquisition date get Company.MIN_DATE, so the acquisition and
@@ -89,7 +92,10 @@ namespace RenveFen.Logic
                     // against them always passes on the upper side.
                     companyLocal.DisposalDate = DateTime.MaxValue;
                 }
-                companyLocal.Children.Add(taxPeriodLocal);
+                if (taxPeriodLocal != null)
+                {
+                    companyLocal.Children.Add(taxPeriodLocal);
+                }
                 companyLocal.Children.Add(children);
                 resultSet.Add(companyLocal);
             }
