@@ -135,6 +135,11 @@ namespace RenveFen.Logic
                 .Where(r => r.Code == referenceCode)
                 .FirstOrDefaultAsync();
 
+            if (code == null)
+            {
+                return new XmlList("x").ToXML().ToString(SaveOptions.DisableFormatting);
+            }
+
             Data.ReferenceCode referenceCodeXML = new Data.ReferenceCode
             {
                 ID = code.ReferenceCodeID,
