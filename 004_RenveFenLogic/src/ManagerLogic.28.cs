@@ -152,11 +152,9 @@ namespace RenveFen.Logic
                         {
                             throw new ValidationException("A company cannot have two provisional tax years with the same description.");
                         }
-                        // A year clashes when its start or end date falls inside an existing year,
-                        // bounds included. For example, an existing 1 Mar to 28 Feb year rejects a
-                        // new year starting on 28 Feb.
-                        if (provTaxYear.StartDate >= existingPty.StartDate && provTaxYear.StartDate <= existingPty.EndDate ||
-                            provTaxYear.EndDate >= existingPty.StartDate && provTaxYear.EndDate <= existingPty.EndDate)
+                        // A year clashes when the two years share any date, bounds included. A new
+                        // year must also not start before an existing year ends, so it cannot precede one.
+                        if (provTaxYear.StartDate <= existingPty.EndDate && (provTaxYear.ID == 0 || provTaxYear.EndDate >= existingPty.StartDate))
                         {
                             throw new ValidationException("The provisional tax year cannot overlap or precede existing provisional tax years.");
                         }

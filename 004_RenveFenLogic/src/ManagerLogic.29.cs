@@ -43,10 +43,9 @@ namespace RenveFen.Logic
                     {
                         throw new ValidationException("A company cannot have two tax return years with the same description.");
                     }
-                    // A clash is only found when the new start or end date falls inside an
-                    // existing year. A new year that fully encloses an existing one has neither
-                    // end inside it, so it passes this check.
-                    if (trYear.StartDate >= tryear.StartDate && trYear.StartDate <= tryear.EndDate || trYear.EndDate >= tryear.StartDate && trYear.EndDate <= tryear.EndDate)
+                    // A clash is found when the two years share any date. A new year must also
+                    // not start before an existing year ends, so it cannot precede one.
+                    if (trYear.StartDate <= tryear.EndDate && (trYear.ID == 0 || trYear.EndDate >= tryear.StartDate))
                     {
                         throw new ValidationException("The tax return year cannot overlap or precede existing tax return years.");
                     }
@@ -147,9 +146,8 @@ namespace RenveFen.Logic
                         // calcGroupMapping. It throws if the value does not fit in an int.
                         newCalcitem.CalculationGroupID = calcGroupMapping[Convert.ToInt32(calcItem.CalculationGroupID)];
                         newCalcitem.DisplayText = calcItem.DisplayText;
-                        // LinkedCalculationItemID is copied as the source item's ID and is not
-                        // translated through calcItemMapping. The later pass over calcItemsNew
-                        // writes back the same value.
+                        // LinkedCalculationItemID is first copied as the source item's ID. The
+                        // later pass over calcItemsNew translates it through calcItemMapping.
                         newCalcitem.LinkedCalculationItemID = calcItem.LinkedCalculationItemID;
                         newCalcitem.Sequence = calcItem.Sequence;
                         newCalcitem.ForTemplate = false;
@@ -223,9 +221,8 @@ namespace RenveFen.Logic
                         foreach (var calcGroup in rtcCalcGroups)
                         {
                             var newCalcGroup = db.CalculationGroup.Create();
-                            // The new group's ID is read before any save here. So the mapping
-                            // below records that pre-save value, not the ID the database assigns
-                            // later.
+                            // The group is saved before the mapping below, so the mapping records
+                            // the ID the database assigns.
                             LogLogic.LogChange(db.TransactionID, newCalcGroup.CalculationGroupID, lockInfo.UserID, newCalcGroup, prop =>
                             {
                                 prop.Sequence = calcGroup.Sequence;
@@ -243,6 +240,7 @@ namespace RenveFen.Logic
                                 prop.CalculationTemplateID = calcGroup.CalculationTemplateID;
 
                             });
+                            await db.SaveChangesAsync();
                             rtcCalcGroupMapping[calcGroup.CalculationGroupID] = newCalcGroup.CalculationGroupID;
                         }
 
@@ -252,10 +250,9 @@ namespace RenveFen.Logic
                             var newCalcItem = db.CalculationItem.Create();
                             LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, prop =>
                             {
-                                // The RTC items look up their group in calcGroupMapping, which
-                                // holds the CTC groups. They do not use rtcCalcGroupMapping, which
+                                // The RTC items look up their group in rtcCalcGroupMapping, which
                                 // the RTC groups were written to.
-                                prop.CalculationGroupID = calcGroupMapping[Convert.ToInt32(calcItem.CalculationGroupID)];
+                                prop.CalculationGroupID = rtcCalcGroupMapping[Convert.ToInt32(calcItem.CalculationGroupID)];
                                 prop.DisplayText = calcItem.DisplayText;
                                 prop.LinkedCalculationItemID = calcItem.LinkedCalculationItemID;
                                 prop.Sequence = calcItem.Sequence;
@@ -264,6 +261,7 @@ namespace RenveFen.Logic
 
 
                             });
+                            await db.SaveChangesAsync();
                             rtcCalcItemsNew.Add(newCalcItem);
                             rtcCalcItemMapping[calcItem.CalculationItemID] = newCalcItem.CalculationItemID;
                         }
@@ -327,6 +325,7 @@ namespace RenveFen.Logic
                             });
                             // DTC groups are added to the same calcGroupMapping as the CTC groups.
                             // Every source group ID across both sets therefore has to be distinct.
+                            await db.SaveChangesAsync();
                             calcGroupMapping[calcGroup.CalculationGroupID] = newCalcGroup.CalculationGroupID;
                         }
                     }
@@ -346,6 +345,7 @@ namespace RenveFen.Logic
                             prop.ForTemplate = false;
                             prop.AllowEdit = calcItem.AllowEdit;
                         });
+                        await db.SaveChangesAsync();
                         calcItemsNew.Add(newCalcItem);
                         calcItemMapping[calcItem.CalculationItemID] = newCalcItem.CalculationItemID;
                     }
@@ -356,7 +356,7 @@ namespace RenveFen.Logic
                     var trDTCMappings = new Dictionary<long, long>();
                     var trDTCItems = new List<TRDTCItem>();
                     // TRDTCItems keep their source DTCItemID and take CalculationValue1 as their
-                    // value. The map from source to new is filled before any save.
+                    // value. Each item is saved before the map from source to new is filled.
                     foreach (var dtItem in dtcItemsTP)
                     {
                         var newTrDtcItem = db.TRDTCItem.Create();
@@ -366,18 +366,19 @@ namespace RenveFen.Logic
                             prop.CalculationValue = dtItem.CalculationValue1;
                         });
                         trDTCItems.Add(newTrDtcItem);
+                        await db.SaveChangesAsync();
                         trDTCMappings[dtItem.DTCItemID] = newTrDtcItem.TRDTCItemID;
                     }
 
                     foreach (var calcItem in calcItemsNew)
                     {
-                        // Items with a link have the link value logged again with the same value
-                        // it already had.
+                        // Items with a link have it translated from the source item's ID to the
+                        // copied item's ID.
                         if (calcItem.LinkedCalculationItemID != null)
                         {
                             LogLogic.LogChange(db.TransactionID, calcItem.CalculationItemID, lockInfo.UserID, calcItem, prop =>
                             {
-                                prop.LinkedCalculationItemID = calcItem.LinkedCalculationItemID;
+                                prop.LinkedCalculationItemID = calcItemMapping[calcItem.LinkedCalculationItemID.Value];
                             });
                         }
                     }
@@ -391,8 +392,7 @@ namespace RenveFen.Logic
                     {
                         if (dtItem.LinkedDTCItemID != null)
                         {
-                            // trDTCMappings was filled before the save at the previous step, so
-                            // this ID is the pre-save value. FilterItem looks the entity up in
+                            // trDTCMappings holds the saved IDs. FilterItem looks the entity up in
                             // trDTCItems by that value.
                             var trDTCItemID = trDTCMappings[dtItem.DTCItemID];
                             //changing the linked_dtcitem for trDTCItem
@@ -498,6 +498,7 @@ namespace RenveFen.Logic
                                     prop.CompanyTaxTypeCode = mr.CompanyTaxTypeCode;
                                     prop.TRYearID = mr.TRYearID;
                                 });
+                                await db.SaveChangesAsync();
                                 var mrClassifiers = DatabaseSelector.SelectMergedReportClassifiersByMergedReport(db, mr.MergedReportID);
                                 foreach (var mrc in mrClassifiers)
                                 {
@@ -507,6 +508,7 @@ namespace RenveFen.Logic
                                     LogLogic.LogChange(db.TransactionID, newMRC.MergedReportClassifierID.GetHashCode(), lockInfo.UserID, newMRC, prop =>
                                     {
                                         prop.Value = mrc.Value;
+                                        prop.MergedReportID = newMR.MergedReportID;
                                     });
                                 }
                             }
