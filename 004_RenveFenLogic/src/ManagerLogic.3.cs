@@ -317,7 +317,8 @@ namespace RenveFen.Logic
             {
                 // The list is limited to the single company's categories and ordered by the
                 // current sequence. SingleOrDefault throws if more than one company row exists.
-                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == db.Company.SingleOrDefault().CompanyID).OrderBy(cic => cic.Sequence).ToList();
+                var companyID = db.Company.SingleOrDefault().CompanyID;
+                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
                 var cic = cicColl.SingleOrDefault(r => r.CompanyIncomeCategoryID == companyIncomeCategoryID);
                 cicColl.Remove(cic);
                 // Moving the item to index 0 and renumbering gives it sequence 1. For example, C
@@ -334,7 +335,8 @@ namespace RenveFen.Logic
         {
             await Task.Run(() =>
             {
-                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == db.Company.SingleOrDefault().CompanyID).OrderBy(cic => cic.Sequence).ToList();
+                var companyID = db.Company.SingleOrDefault().CompanyID;
+                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
                 var cic = cicColl.SingleOrDefault(r => r.CompanyIncomeCategoryID == companyIncomeCategoryID);
                 var idx = cicColl.IndexOf(cic);
 
@@ -357,7 +359,8 @@ namespace RenveFen.Logic
         {
             await Task.Run(() =>
             {
-                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == db.Company.SingleOrDefault().CompanyID).OrderBy(cic => cic.Sequence).ToList();
+                var companyID = db.Company.SingleOrDefault().CompanyID;
+                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
                 var cic = cicColl.SingleOrDefault(r => r.CompanyIncomeCategoryID == companyIncomeCategoryID);
                 var idx = cicColl.IndexOf(cic);
 
@@ -378,7 +381,8 @@ namespace RenveFen.Logic
         {
             await Task.Run(() =>
             {
-                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == db.Company.SingleOrDefault().CompanyID).OrderBy(cic => cic.Sequence).ToList();
+                var companyID = db.Company.SingleOrDefault().CompanyID;
+                var cicColl = db.CompanyIncomeCategory.Where(cic => cic.CompanyID == companyID).OrderBy(cic => cic.Sequence).ToList();
                 var cic = cicColl.SingleOrDefault(r => r.CompanyIncomeCategoryID == companyIncomeCategoryID);
                 cicColl.Remove(cic);
                 // Appending and renumbering gives the item sequence n, where n is the number of
