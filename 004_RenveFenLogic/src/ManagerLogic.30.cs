@@ -113,16 +113,17 @@ LEFT OUTER JOIN tbl_User UserDataUser ON AuditLog.UserData = UserDataUser.UserID
 					if (searchParameters.PrimaryKeyValues.Any())
 					{
 						int primaryKeyIndex = 0;
+						var primaryKeyParameterNames = new List<String>();
 						foreach(var value in searchParameters.PrimaryKeyValues)
 						{
 							var parameterName = $"primaryKeyValue{primaryKeyIndex++}";
-							// Each key adds its own AND clause, so two different key values can
-							// never both match one row. Only a single key value narrows the search
-							// usefully.
-							whereClauses.Add($"AuditLog.TablePK = @{parameterName}");
+							// All key values go into one IN clause, so a row matching any of them
+							// is returned.
+							primaryKeyParameterNames.Add("@" + parameterName);
 							parameters.Add(new SqlParameter(parameterName, value.Value));
 							countParameters.Add(new SqlParameter(parameterName, value.Value));
 						}
+						whereClauses.Add($"AuditLog.TablePK IN ({String.Join(", ", primaryKeyParameterNames)})");
 					}
 				}
 
@@ -305,6 +306,7 @@ ORDER BY AuditLog.AuditDate";
 				catch (Exception exc)
 				{
 					Logger.Debug($@"{exc.GetDebugInfo()}");
+					throw;
 				}
 				finally
 				{

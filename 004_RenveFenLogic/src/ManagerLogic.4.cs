@@ -397,16 +397,15 @@ namespace RenveFen.Logic
 
                 if (searchParameters.PrimaryKeyValues.Any())
                 {
-                    // Each key adds its own "TablePK = @primaryKeyValueN" clause joined with AND,
-                    // so two different keys can never both match one row; more than one key
-                    // narrows the result to nothing unless the values are equal.
+                    // All keys go into one "TablePK IN (@primaryKeyValueN, ...)" clause, so a row
+                    // matching any of them is returned.
                     int keyIndex = 0;
                     foreach (var keyValue in searchParameters.PrimaryKeyValues)
                     {
-                        whereClauses.Add("AuditLog.TablePK = @primaryKeyValue" + keyIndex);
                         queryParameters.Add(new SqlParameter("primaryKeyValue" + keyIndex, keyValue.Value));
                         keyIndex++;
                     }
+                    whereClauses.Add($"AuditLog.TablePK IN ({string.Join(", ", Enumerable.Range(0, keyIndex).Select(index => "@primaryKeyValue" + index))})");
                 }
 
                 // Clauses are joined with AND, so every supplied filter must hold at once; when
