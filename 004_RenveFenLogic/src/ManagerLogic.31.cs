@@ -73,6 +73,8 @@ namespace RenveFen.Logic
         public static async Task SwapClosingCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
+            try
+            {
             var thisItem = DatabaseSelector.TrackERItem(db, erItemID);
             var items = DatabaseSelector.SelectERItems(db, thisItem.ERHeaderID);
             var itemList = new List<ERItem>();
@@ -145,6 +147,12 @@ namespace RenveFen.Logic
             // Recalculation runs only after SaveChangesAsync, so it sees the saved rates. The
             // second list is passed empty.
             await ManagerLogic.Recalculate(db, itemList, new List<ERItem>(), lockInfo);
+            }
+            finally
+            {
+                if (lockInfo.OnceOff)
+                    await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+            }
         }
 
         public static async Task SwapOpeningCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
