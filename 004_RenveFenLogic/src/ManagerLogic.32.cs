@@ -95,9 +95,9 @@ namespace RenveFen.Logic
             item.GainLoneSwitching = ic.GainLoneSwitching;
             item.UseExemption = ic.UseExemption;
 
-            // A null IsRefined keeps the stored value, so this method can never clear IsRefined.
-            // refinedStatusChanged still fires in that case and removes the royalty passthrough.
-            if (ic.IsRefined != null)
+            // A null IsRefined clears the stored value when one is set.
+            // refinedStatusChanged fires in that case and removes the royalty passthrough.
+            if (ic.IsRefined != null || refinedStatusChanged)
             {
               item.IsRefined = ic.IsRefined;
             }
