@@ -418,9 +418,10 @@ namespace RenveFen.Logic
                     ORDER BY AuditLog.AuditDate";
 
                 var countSql = $@"SELECT Count(*) FROM AuditLog {(whereClauses.Any() ? $"\nWHERE \n{string.Join("\nAND ", whereClauses)}" : "")}";
-                // The count query and the select query below both take queryParameters; rowCount
+                // The count query takes copies of queryParameters and the select query below takes
+                // queryParameters itself; rowCount
                 // is computed here but not returned or otherwise used by this method.
-                int rowCount = db.Database.SqlQuery<int>(countSql, queryParameters.Cast<object>().ToArray()).FirstOrDefault();
+                int rowCount = db.Database.SqlQuery<int>(countSql, queryParameters.Select(p => ((ICloneable)p).Clone()).ToArray()).FirstOrDefault();
 
                 return db.Database.SqlQuery<AuditLogQueryResult>(sql, queryParameters.Cast<object>().ToArray()).Select(
                     x => new AuditLogEntry(x.AuditId, x.TransactionId, x.EntityType, x.AuditData, x.AuditDate, x.TablePK, x.UserData)).ToList();
