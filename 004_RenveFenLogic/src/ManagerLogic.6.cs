@@ -52,9 +52,8 @@ namespace RenveFen.Logic
         /// </summary>
         static Dictionary<long, long> trCTMappings;
         /// <summary>
-        /// Holds the last TRRTCHeader that CloneCalculation created. CloneWorksheetMapping also
-        /// reads it for RTC_HEADER mappings, so its value depends on which clone ran before on this
-        /// process.
+        /// Holds the last TRRTCHeader that CloneCalculation created in its current run. It is
+        /// reset to null when each clone starts.
         /// </summary>
         static RenveFen.Framework.Model.Entities.TRRTCHeader newTRRTC;
 
@@ -194,6 +193,7 @@ namespace RenveFen.Logic
                 trDTCMappings = new Dictionary<long, long>();
                 trRTCMappings = new Dictionary<long, long>();
                 trCTMappings = new Dictionary<long, long>();
+                newTRRTC = null;
 
 
 
@@ -486,6 +486,7 @@ namespace RenveFen.Logic
                     catch (Exception)
                     {
                         db.CancelChanges();
+                        throw;
                     }
                 }
 
@@ -540,8 +541,8 @@ namespace RenveFen.Logic
                     db.SaveChanges();
                     rtcCalcGroupMapping.Add(rtcCalcGroup.CalculationGroupID, newRTCCG.CalculationGroupID);
                 }
-                // RTC items keep their source LinkedCalculationItemID. Unlike the DTC side, it is
-                // not remapped here.
+                // RTC items first keep their source LinkedCalculationItemID. As on the DTC side, it
+                // is remapped once every item has a copy.
                 foreach (var src in db.CalculationItem_Ext().Where(c => c.CalculationGroupID != null))
                 {
                     var newRTCCI = new RenveFen.Framework.Model.Entities.CalculationItem();
@@ -557,6 +558,17 @@ namespace RenveFen.Logic
                     db.SaveChanges();
                     rtcCalcItemMapping.Add(src.CalculationItemID, newRTCCI.CalculationItemID);
                 }
+
+                foreach (var sourceRtcItemId in rtcCalcItemMapping.Keys.ToList())
+                {
+                    var rtcCi = (from c in db.CalculationItem where c.CalculationItemID == sourceRtcItemId select c).FirstOrDefault();
+                    if (!rtcCi.LinkedCalculationItemID.HasValue) continue;
+
+                    long newRtcItemId = rtcCalcItemMapping[sourceRtcItemId];
+                    var newRtcCi = (from c in db.CalculationItem where c.CalculationItemID == newRtcItemId select c).FirstOrDefault();
+                    newRtcCi.LinkedCalculationItemID = rtcCalcItemMapping[rtcCi.LinkedCalculationItemID.Value];
+                }
+                db.SaveChanges();
 
                 // Only RTC headers with income type 8 and form type 16 are copied. newTRRTC ends
                 // up as the last header copied.
@@ -635,7 +647,8 @@ namespace RenveFen.Logic
                     RenveFen.Framework.Model.Entities.WorksheetMapping newMapping = new RenveFen.Framework.Model.Entities.WorksheetMapping();
                     newMapping.ItemType = "RTC_HEADER";
                     // Every RTC_HEADER mapping points at the last header copied. If none was
-                    // copied, newTRRTC is still null or left over from an earlier call.
+                    // copied in this run, the mapping is skipped.
+                    if (newTRRTC == null) continue;
                     newMapping.ItemID = newTRRTC.TRRTCHeaderID;
                     newMapping.WorksheetRow = rtcMapping.WorksheetRow;
                     newMapping.SignChange = rtcMapping.SignChange;
@@ -918,13 +931,15 @@ namespace RenveFen.Logic
                         db.WorksheetMapping.Add(newMapping);
                     }
 
+                    var newYearRTCHeader = db.TRRTCHeader.Where(c => c.TRYearID == newTRYear.TRYearID).OrderByDescending(c => c.TRRTCHeaderID).FirstOrDefault();
                     foreach (var rtcMapping in wmappings.Where(c => c.ItemType == "RTC_HEADER"))
                     {
                         RenveFen.Framework.Model.Entities.WorksheetMapping newMapping = new RenveFen.Framework.Model.Entities.WorksheetMapping();
                         newMapping.ItemType = "RTC_HEADER";
-                        // Uses the header left in the static field by the last CloneCalculation
-                        // run.
-                        newMapping.ItemID = (long)newTRRTC.TRRTCHeaderID;
+                        // Uses the last RTC header stored for the target year. Without one, the
+                        // mapping is skipped.
+                        if (newYearRTCHeader == null) continue;
+                        newMapping.ItemID = (long)newYearRTCHeader.TRRTCHeaderID;
                         newMapping.WorksheetRow = rtcMapping.WorksheetRow;
                         newMapping.SignChange = rtcMapping.SignChange;
                         newMapping.Percentage = rtcMapping.Percentage;
