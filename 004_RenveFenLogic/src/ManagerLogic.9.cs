@@ -38,9 +38,9 @@ namespace RenveFen.Logic
 
                 List<Company> companies = await DatabaseSelector.SelectAllCompanies(db);
 
-                // icList is looked up by ic.Code, so if that lookup returns rows matching the code
-                // exactly, this check rejects the add before any renaming happens.
-                if (icList.Where(x => x.Code == ic.Code).Any())
+                // icList is looked up by ic.Code, so if an existing category with this code also has
+                // the same description, this check rejects the add before any renaming happens.
+                if (icList.Where(x => x.Description == ic.Description).Any())
                     throw new ValidationException("You cannot have two income categories with the same description");
 
                 for (int i = 0; i < icList.Count; i++)
@@ -63,6 +63,7 @@ namespace RenveFen.Logic
                 await db.SaveChangesAsync();
 
                 IncomeCategory newIc = db.IncomeCategory.Create();
+                db.IncomeCategory.Add(newIc);
                 LogLogic.LogChange<IncomeCategory>(db.TransactionID, newIc.IncomeCategoryID, 
                     lockInfo.UserID, newIc, 
                     delegate (IncomeCategory c)
