@@ -132,8 +132,9 @@ namespace RenveFen.Logic
                 var cicyCompanies = await db.CompaniesForDesignatedEntity
                     .FirstOrDefaultAsync(x => x.IsCIC).ConfigureAwait(false);
 
-                // The CIC designated entity is read without a null check, so this throws when no
-                // entity has IsCIC set.
+                // The CIC designated entity's companies are added only when an entity has IsCIC
+                // set.
+                if (cicyCompanies != null)
                 foreach (var x in cicyCompanies.Companies)
                 {
                     companiesByGroup.Add(await HierarchyUtil.GetOnlyCompanyGroup(db,
@@ -166,6 +167,7 @@ namespace RenveFen.Logic
                                 copy.ProvHeaderID = provHeaderID;
                                 db.ProvCICHistories.Add(copy);
                                 await db.SaveChangesAsync().ConfigureAwait(false);
+                                historyItem = copy;
                             }
                         }
                         //If we still haven't found one - we'll save changes to run default logic to create the ProvCICHistories
@@ -176,7 +178,7 @@ namespace RenveFen.Logic
                                     .FirstOrDefaultAsync(ph => ph.CompanyIncomeCategoryID == ic.CompanyIncomeCategoryID &&
                                     ph.ProvHeir.ProvHeaderID == provHeaderID)
                                     .ConfigureAwait(false))
-                            : null;
+                            : historyItem;
                     }
 
                     var isRefined = ic.IsRefined ?? false;
