@@ -84,8 +84,6 @@ namespace RenveFen.Logic
                     CoaItem coaItem = await DatabaseSelector.SelectCoaItemAsync(db, itemID);
                     if (coaItem != null)
                     {
-                        LogLogic.LogDelete<CoaItem>(db.TransactionID, itemID, lockInfo.UserID, coaItem);
-                        db.CoaItem.Remove(coaItem);
                         WorksheetMapping entity = new WorksheetMapping();
                         entity.CreatedByUserID = lockInfo.UserID;
                         entity.CreatedWorkstation = lockInfo.Station;
@@ -108,8 +106,6 @@ namespace RenveFen.Logic
                     Location location = await DatabaseSelector.SelectLocationAsync(db, itemID);
                     if (location != null)
                     {
-                        LogLogic.LogDelete<Location>(db.TransactionID, itemID, lockInfo.UserID, location);
-                        db.Location.Remove(location);
                         WorksheetMapping entity = new WorksheetMapping();
                         entity.CreatedByUserID = lockInfo.UserID;
                         entity.CreatedWorkstation = lockInfo.Station;
