@@ -146,7 +146,7 @@ namespace RenveFen.Logic
                                 .FirstOrDefaultAsync();
 
                             companyCalc = consolidatedPaymentCompanyCalc;
-                            hasConsolidatedTaxLoss = consolidatedPaymentCompanyCalc.HasConsolidatedTaxLoss;
+                            hasConsolidatedTaxLoss = consolidatedPaymentCompanyCalc?.HasConsolidatedTaxLoss ?? false;
                         }
                     }
                 }
