@@ -791,7 +791,7 @@ namespace RenveFen.Logic
                     {
                         // Exactly one of the linked columns may be an RTC column, or Single
                         // throws.
-                        provRTCCol = ext.CalculatedFrom.Select(cf => db.ProvHeaderCol.Single(
+                        provRTCCol = ext.CalculatedFrom.Where(cf => cf.ProvHeaderColID != default).Select(cf => db.ProvHeaderCol.Single(
                                 phc => phc.ProvHeaderColID == cf.ProvHeaderColID))
                             .Single(dbCol =>
                                 typeof(ProvRTCCol).IsAssignableFrom(dbCol.GetType()));
