@@ -512,7 +512,7 @@ namespace RenveFen.Logic
             using var rows = rowsProdr.GetSummaryDataRows(db, provHeaderId);
 
             var result = string.Concat(
-                "<ulw-root ta=\"old\" gid=\"grid\" ulwact=\"0\" xi =\"", GridServer.CDataZipBase64(rows.ToXml()), "\" au=\"0\" s=\"A3738\" rs=\"23\" df=\"Custom\" dc=\"1\" cc=\"\" fa=\"1\" dv=\"1,2,3,4,5,6\" dd=\"3\" cd=\"6\" cn=\"0\" ci=\"0\" ug=\"0\" cn=\"0\" ct=\"2265*\" doe=\"\" ult=\"0\" mr=\"1\" ic=\"16711680\" af=\"\" gc=\"F2F2F2\">",
+                "<ulw-root ta=\"old\" gid=\"grid\" ulwact=\"0\" xi =\"", Convert.ToBase64String(GridServer.CDataZipBase64(rows.ToXml())), "\" au=\"0\" s=\"A3738\" rs=\"23\" df=\"Custom\" dc=\"1\" cc=\"\" fa=\"1\" dv=\"1,2,3,4,5,6\" dd=\"3\" cd=\"6\" cn=\"0\" ci=\"0\" ug=\"0\" cn=\"0\" ct=\"2265*\" doe=\"\" ult=\"0\" mr=\"1\" ic=\"16711680\" af=\"\" gc=\"F2F2F2\">",
                 "<xul mr=\"1\">", finalAppReady, "</xul></ulw-root>");
 
             return result;
