@@ -118,7 +118,7 @@ namespace RenveFen.Logic {
                         // are added automatically.  Rows 5 and up have
                         // 0 data because it's client-variable.
                         //
-                        else if (group.GroupCode == "CTC_P" && ci.Sequence > 4) {
+                        else if (group.GroupCode == "CTC_P" && ci.Sequence >= 4) {
                             continue;
                         }
                         //
