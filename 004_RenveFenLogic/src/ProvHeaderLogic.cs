@@ -67,7 +67,7 @@ namespace RenveFen.Logic
                 approval = await SecurityLogic.CanReview(db, provheader.ProvTaxPeriod.ProvTaxYear.Company.CompanyID, lockInfo);
             }
             else if ((provheader.CalculationStateID == states.FilterByName("Review Requested").CalculationStateID) && ((TargetCalculationStateName == states.FilterByName("Complete").Name || TargetCalculationStateName == states.FilterByName("Not Approved").Name))
-                   && (provheader.ProvTaxPeriod.ProvTaxYear.Company.ReviewerSelfReviewEnabled == false || provheader.PreparerUserID != lockInfo.UserID))
+                   && (provheader.ProvTaxPeriod.ProvTaxYear.Company.ReviewerSelfReviewEnabled == true || provheader.PreparerUserID != lockInfo.UserID))
             {
                 approval = await SecurityLogic.CanReview(db, provheader.ProvTaxPeriod.ProvTaxYear.Company.CompanyID, lockInfo);
             }
@@ -76,7 +76,7 @@ namespace RenveFen.Logic
                 approval = await SecurityLogic.CanReview(db, provheader.ProvTaxPeriod.ProvTaxYear.Company.CompanyID, lockInfo);
             }
             else if ((provheader.CalculationStateID == states.FilterByName("Approval Requested").CalculationStateID) && TargetCalculationStateName == states.FilterByName("Complete").Name
-                   && (provheader.ProvTaxPeriod.ProvTaxYear.Company.ApproverSelfApproveEnabled == false || provheader.PreparerUserID != lockInfo.UserID))
+                   && (provheader.ProvTaxPeriod.ProvTaxYear.Company.ApproverSelfApproveEnabled == true || provheader.PreparerUserID != lockInfo.UserID))
             {
                 approval = await SecurityLogic.CanApprove(db, provheader.ProvTaxPeriod.ProvTaxYear.Company.CompanyID, lockInfo);
             }
@@ -120,9 +120,9 @@ namespace RenveFen.Logic
                 // Runs after the mapping is stored, so the query can see the newly uploaded value
                 // when it picks the replacement header.
                 SerializedCollection<Object> elementObjects = db.GetMethod.SELECT(db, Queries.replacenewheader, new QueryParameter("@workbookid", provHeaderID), new QueryParameter("@elementid", colID));
-                if (elementObjects != null)
+                if (elementObjects != null && elementObjects.Count > 0)
                 {
-                    // First() throws on an empty collection; only a null result is guarded here.
+                    // First() throws on an empty collection, so both a null and an empty result are guarded here.
                     if (elementObjects.First() is Element) {
                         Element element = (Element)elementObjects.First();
                         await UpdateDescription(db, element.ElementID, element.Description, lockInfo);
@@ -395,6 +395,10 @@ namespace RenveFen.Logic
 
                 await SendProvUploadCompleteEmail(db, provheader.ProvHeaderID, "Preparer");
             }
+            if (nextstate == null)
+            {
+                throw new InvalidOperationException("No transition is available from the current calculation state.");
+            }
             // This runs after every branch, so moving into Review Requested or Approval Requested
             // sends the ready-for-approval email a second time where the branch already sent it,
             // and a first time for the both-enabled New to Review Requested case.
@@ -414,8 +418,7 @@ namespace RenveFen.Logic
             if (task != null) { await TaskLogic.CreateTask(db, task, msg, attachments, lockInfo); }
 
             // nextstate is set only when a branch matches; a state with no transition for the
-            // company's settings leaves it null and this line throws after the header is already
-            // saved and logged.
+            // company's settings is rejected above, before the header is saved and logged.
             return nextstate.Description + " (" + nextstate.Name + ")";
         }
 #endif
