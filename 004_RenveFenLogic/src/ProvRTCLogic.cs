@@ -131,12 +131,12 @@ namespace RenveFen.Logic
                 provRTCLineMode.ProvEstimationTypeID);
 
             // The names say days, but MonthDiff returns the span between the dates as MiscUtils
-            // measures it. ratio is computed but never read below, and daysYtd of zero would throw
-            // DivideByZeroException before any item is touched.
+            // measures it. ratio is computed but never read below, and daysYtd of zero gives a
+            // ratio of zero.
             int daysInYear = MiscUtils.MonthDiff(provTaxYear.StartDate, provTaxYear.EndDate);
             int daysYtd = MiscUtils.MonthDiff(provTaxYear.StartDate, provHeader.TaxPeriodEndDate.Value);
             int pastDaysYear = daysInYear - daysYtd;
-            decimal ratio = (decimal)(pastDaysYear * 1.0 / daysYtd);
+            decimal ratio = daysYtd == 0 ? 0m : (decimal)(pastDaysYear * 1.0 / daysYtd);
 
             // A null CalculationItemID means the mode applies to the whole group row. Otherwise it
             // applies only to the matching item row within the group.
@@ -454,7 +454,7 @@ namespace RenveFen.Logic
                             ItemLabelTrimmed = PCTCConstants.PRTCSummaryLabel,
                             PrintRow = 1,
                             Value = provRTCItems
-                                .Where(a => !RenveFenUtils.Prtc.Summary.ItemCodes.Contains(a.ItemCode))
+                                .Where(a => RenveFenUtils.Prtc.Summary.ItemCodes.Contains(a.ItemCode))
                                 .Sum(a => a.Value),
                             ReasonComment = RenveFenUtils.Prtc.Summary.ItemCodes
                                 .Where(i => provRTCItems
