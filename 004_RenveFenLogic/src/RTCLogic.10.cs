@@ -35,6 +35,7 @@ namespace RenveFen.Logic
             {
                 foreach (var cell in cellValues)
                 {
+                    noException = true;
                     var rtcHeader = DatabaseSelector.SelectRTCHeaderByTaxPeriod(db, cell.TaxPeriodID);
 
                     List<CalculationItem> calculationItemsList = FetchHelper.SelectCalculationItemsRTCByHeader(db, rtcHeader.RTCHeaderID);
