@@ -210,7 +210,7 @@ namespace RenveFen.Logic
 
                         // When groups already exist, only their title and modification details
                         // change.
-                        calcGroups.Track(trackCalculationItem).ForEach(x =>
+                        await calcGroups.Track((Func<CalculationGroup, CalculationGroup>)(so => DatabaseSelector.TrackCalculationGroup(db, so.CalculationGroupID))).ForEach(x =>
                         {
                             x.DisplayText = cell.CellDisplaytext;
                             x.ModifiedByUserID = lockInfo.UserID;
@@ -282,7 +282,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
-                        calcItems.Track(trackCalculationItem).ForEach(x =>
+                        await calcItems.Track(trackCalculationItem).ForEach(x =>
                         {
                             x.DisplayText = cell.CellDisplaytext;
                             x.ModifiedByUserID = lockInfo.UserID;
@@ -364,6 +364,7 @@ namespace RenveFen.Logic
                     x.DateCreated = DateTime.Now;
                     x.ModifiedByUserID = lockInfo.UserID;
                     x.DateModified = x.DateCreated;
+                    onBeforeAdd?.Invoke(x);
                     return x;
                 });
                 // The items are read from the saved string, not from xDoc, so their rows come from
