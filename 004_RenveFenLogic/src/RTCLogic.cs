@@ -35,11 +35,12 @@ namespace RenveFen.Logic
             , LockInfo lockInfo)
         {
             // Anything added to select statement must also be added to update
+            var itemIDs = cellValues.Select(c =>
+                        c.CalculationItemID
+                    ).ToList();
             var items = await db.RTCItem
                 .Where(rtci =>
-                    cellValues.Select(c =>
-                        c.CalculationItemID
-                    ).Contains(rtci.RTCItemID))
+                    itemIDs.Contains(rtci.RTCItemID))
                 .ToListAsync();
 
             var rtcTitles = new List<string>(new string[]
@@ -458,7 +459,8 @@ namespace RenveFen.Logic
 
             return await Task.Run(async () =>
             {
-                var currentTaxPeriod = await db.TaxPeriod.Where(tp => tp.TaxPeriodID == cellValues.First().TaxPeriodID).SingleAsync();
+                var currentTaxPeriodID = cellValues.First().TaxPeriodID;
+                var currentTaxPeriod = await db.TaxPeriod.Where(tp => tp.TaxPeriodID == currentTaxPeriodID).SingleAsync();
                 var deletedItems = new List<string>();
                 var resultItemIDs = new List<string>();
 
@@ -1057,7 +1059,8 @@ namespace RenveFen.Logic
                     );
                 throw ex;
             }
-            foreach (var item in await db.CalculationItem.Where(ci => ci.RTCHeaderID == rtcHeaders[0].RTCHeaderID && ci.TransitionalCalculationType == null && (ci.PreviousSales == null && ci.Throughput == null) && ci.InputCompanyIncomeCategoryID == null && (ci.InputIncomeCategory == null && ci.InputIncomeLevySetting == null)).ToListAsync())
+            var firstRTCHeaderID = rtcHeaders[0].RTCHeaderID;
+            foreach (var item in await db.CalculationItem.Where(ci => ci.RTCHeaderID == firstRTCHeaderID && ci.TransitionalCalculationType == null && (ci.PreviousSales == null && ci.Throughput == null) && ci.InputCompanyIncomeCategoryID == null && (ci.InputIncomeCategory == null && ci.InputIncomeLevySetting == null)).ToListAsync())
             {
                 db.Delete(item);
             }
@@ -1177,7 +1180,8 @@ namespace RenveFen.Logic
             {
                 throw new Exception("Failed to get RTC header champion (Manufacturer).");
             }
-            var result = db.CalculationItem.Where(ci => ci.RTCHeaderID == rtcHeaders.First().RTCHeaderID && ci.TransitionalCalculationType == null && ci.InputItemMismatchFlag == true).Any();
+            var firstRTCHeaderID = rtcHeaders.First().RTCHeaderID;
+            var result = db.CalculationItem.Where(ci => ci.RTCHeaderID == firstRTCHeaderID && ci.TransitionalCalculationType == null && ci.InputItemMismatchFlag == true).Any();
 
             return result;
         }
