@@ -248,11 +248,10 @@ namespace RenveFen.Logic
             // would write 0 into the foreign keys.
             db.SaveChanges(); //Save to populate the id
 
-            foreach(var ci in so.CalculationItem)
+            foreach(var ci in so.CalculationItem.ToList())
             {
-                // Each item gets its own template copy. That copy keeps the source item's
-                // CalculationGroupID, not the new group's ID; only the item's RTL items and review
-                // comments move to it.
+                // Each item gets its own template copy. That copy is placed in the new group, and
+                // the item's RTL items and review comments move to it.
                 GenerateTemplate(ci, db, templateCalcGroup, lockInfo);
             }
 
@@ -315,8 +314,8 @@ namespace RenveFen.Logic
 
         /// <summary>
         /// Copies one child group and moves its items, RTL items, tax journal items and comments
-        /// onto the copy. Unlike the root overload, this one never reads calcGroup and does not go
-        /// into the group's own child groups.
+        /// onto the copy, which is placed under calcGroup. Unlike the root overload, this one does
+        /// not go into the group's own child groups.
         /// </summary>
         public static void GenerateTemplate(CalculationGroup so, IRenveFenDbContext db, CalculationGroup calcGroup, LockInfo lockInfo)
         {
@@ -340,11 +339,12 @@ namespace RenveFen.Logic
                 ModifiedByUserID = lockInfo.UserID,
                 DateModified = DateTime.Now
             });
+            calcGroup.ICalculationGroup.Add(templateCalcGroup);
             // The save must come before the loops so the copy's ID exists when the linked rows are
             // pointed at it.
             db.SaveChanges(); //Save to populate the id
 
-            foreach (var ci in so.CalculationItem)
+            foreach (var ci in so.CalculationItem.ToList())
             {
                 GenerateTemplate(ci, db, templateCalcGroup, lockInfo);
             }
@@ -394,7 +394,7 @@ namespace RenveFen.Logic
         {
             var templateCalcItem = db.CalculationItem.Add(new CalculationItem
             {
-                CalculationGroupID = ci.CalculationGroupID,
+                CalculationGroupID = calcGroup.CalculationGroupID,
                 DisplayText = ci.DisplayText,
                 LinkedCalculationItemID = ci.LinkedCalculationItemID,
                 Sequence = ci.Sequence,
