@@ -87,12 +87,12 @@ namespace RenveFen.Logic
             var nextPeriod = FetchHelper.SelectTaxPeriodNextByTaxPeriod(db, currentTaxPeriod);
             CalcHeader nextCah = await DatabaseSelector.SelectCalcHeaderByTaxPeriod(db, nextPeriod.TaxPeriodID);
             CalculationState nextState = calcStatesAll.FilterItem(nextCah.CalculationStateId);
-            // lastObYear is null when there are no history years, and dereferencing it on the next
-            // lines would then throw.
+            // lastObYear is null when there are no history years, so year id 0 is used for the
+            // lookup then.
             TaxYear lastObYear = rtlObYears.LastOrDefault();
 
             var group = calcGroupsRTL.FilterByCode("RTL_A");
-            var rtlItemsForFirstGroup = rtlObItems.FilterByGroupAndTaxYear(group.CalculationGroupID, lastObYear.TaxYearID);
+            var rtlItemsForFirstGroup = rtlObItems.FilterByGroupAndTaxYear(group.CalculationGroupID, lastObYear?.TaxYearID ?? 0);
 
             RenderedWorkbookContainer rwc = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", currentTaxPeriod.TaxPeriodID, lockInfo.UserID);
             bool useCBC = await ManagerLogic.IsCBCValid(db, cah.DateCreated) && company.UseCBC;
