@@ -172,6 +172,7 @@ namespace RenveFen.Logic
                 rtlItemID = Convert.ToInt32(XElement.Parse(itemCalcItem.SearchValue).Element("RTLItemID").Value);
 
                 rtlItem = await db.RTLItem.FindAsync(rtlItemID);
+                obRTL = await db.RTLOBHeader.FindAsync(rtlItem.RTLOBHeaderID);
 
                 decimal value = Convert.ToDecimal(row.PasteValue);
                 UpdateCellValuePassthrough(db, rtlItem, taxPeriod.TaxPeriodID, value, journalName, drJournal, crJournal, obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, journalHeader, journalItems, companyJournals, decimalPlaces, lockInfo);
@@ -189,8 +190,7 @@ namespace RenveFen.Logic
                 data.Value = currentValue;
             });
 
-            // obRTL is always dereferenced here, so callers must pass a header; UpdateCellValue
-            // passes null for it.
+            // obRTL is always dereferenced here, so callers must pass a header.
             if (obRTL.IsAccepted == true)
             {
                 // journalValue is the change just written; for example a value of 120 over an old
@@ -748,9 +748,8 @@ namespace RenveFen.Logic
                     LogLogic.LogAccess(db.TransactionID, lockInfo.UserID, "T", string.Format("Update Calculation Item {0} - {1}", currentTaxYear.Description, itemCalcItem.DisplayText));
                 }
 
-                // rtlItem is still null here, so the method it calls reads rtlItem.Value first and
-                // fails on it.
-                UpdateCellValuePassthrough(db, rtlItem, taxPeriod.TaxPeriodID, value, "JN_22", "JN_23", "JN_22", obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, null, null, null, decimalPlaces, lockInfo);
+                // The found or created item is passed on as the item whose value is set.
+                UpdateCellValuePassthrough(db, obItem, taxPeriod.TaxPeriodID, value, "JN_22", "JN_23", "JN_22", obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, null, null, null, decimalPlaces, lockInfo);
             }
         }
 #endif
@@ -875,9 +874,8 @@ namespace RenveFen.Logic
                 }
                 else if (rtlItem == null)
                 { // update existing obRTL in this tax period
-                    // Unlike UpdateCalculationGroup this lookup has no ordering, so with several
-                    // headers in the period range any one of them may be used.
-                    obRTL = await db.RTLOBHeader.Where(a => (a.TaxPeriodID == taxPeriod.TaxPeriodID && a.TaxYear >= taxPeriod.StartDate && a.TaxYear <= taxPeriod.EndDate)).FirstOrDefaultAsync();
+                    // As in UpdateCalculationGroup, the newest header in the period range is used.
+                    obRTL = await db.RTLOBHeader.Where(a => (a.TaxPeriodID == taxPeriod.TaxPeriodID && a.TaxYear >= taxPeriod.StartDate && a.TaxYear <= taxPeriod.EndDate)).OrderByDescending(a => a.TaxYear).FirstOrDefaultAsync();
                 }
 
                 obItem = await db.RTLItem.FirstOrDefaultAsync(a => a.RTLOBHeaderID == obRTL.RTLOBHeaderID && a.RTLSectionID == Convert.ToInt32(itemCalcGroup.RTLSectionID) && a.CalculationGroupID == Convert.ToInt32(itemCalcGroup.CalculationGroupID) && a.Name == itemCalcItem.DisplayText);
@@ -1002,7 +1000,7 @@ namespace RenveFen.Logic
                     LogLogic.LogAccess(db.TransactionID, lockInfo.UserID, "T", string.Format("Update Calculation Item {0} - {1}", currentTaxYear.Description, itemCalcItem.DisplayText));
                 }
 
-                UpdateCellValuePassthrough(db, rtlItem, taxPeriod.TaxPeriodID, value, "JN_22", "JN_23", "JN_22", obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, null, null, null, decimalPlaces, lockInfo);
+                UpdateCellValuePassthrough(db, obItem, taxPeriod.TaxPeriodID, value, "JN_22", "JN_23", "JN_22", obRTL, obItem, itemCalcGroup, itemCalcItem, currentTaxYear, valueYear, lastAcceptedTaxYear, null, null, null, decimalPlaces, lockInfo);
             }
 
             return valueCheck;
