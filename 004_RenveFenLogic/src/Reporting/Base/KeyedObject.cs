@@ -53,9 +53,22 @@ namespace RenveFen.Logic.Reporting.Base
 
         public override void Set(Int32 index, T item)
         {
-            // This only adds the new item's code and never removes the code of whatever was at
-            // that index; a code already present throws here.
-            _KeyedData.Add(item.Code, item);
+            // The new item's code replaces the code of whatever was at that index; a code held by
+            // another item throws here before anything changes.
+            T previous = Items.ContainsKey(index) ? Items[index] : default(T);
+            Boolean hasPrevious = !Equals(previous, default(T));
+            if (hasPrevious && previous.Code == item.Code)
+            {
+                _KeyedData[item.Code] = item;
+            }
+            else
+            {
+                _KeyedData.Add(item.Code, item);
+                if (hasPrevious)
+                {
+                    _KeyedData.Remove(previous.Code);
+                }
+            }
             base.Set(index, item);
         }
         
