@@ -151,9 +151,9 @@ namespace RenveFen.Logic
                 {
                     int? entityID = null;
                     // Equals is exact and case-sensitive. The two Contains checks match "benefit"
-                    // or "financial" anywhere in the name, in any case. Because the branches are
-                    // tested in order, the Contains branch for "benefit" is reached before any
-                    // later exact name that also contains that word. If no branch matches,
+                    // or "financial" anywhere in the name, in any case. The Contains branch for
+                    // "benefit" skips the exact name "Fringe Benefit - Disregard", which has its
+                    // own branch below. If no branch matches,
                     // entityID stays null.
                     if (cell.SourceEntity.Equals("Assess Other"))
                     {
@@ -163,7 +163,7 @@ namespace RenveFen.Logic
                     {
                         entityID = cell.EmployeePayID;
                     }
-                    else if (cell.SourceEntity.ToLower().Contains("benefit"))
+                    else if (cell.SourceEntity.ToLower().Contains("benefit") && !cell.SourceEntity.Equals("Fringe Benefit - Disregard"))
                     {
                         entityID = cell.EmployeeBenefitsID;
                     }
