@@ -114,13 +114,13 @@ namespace RenveFen.Logic
                 // Update TR information
                 var t = await db.TRYear.FirstAsync(x => x.TRYearID == trYearID);
                 // Approve and Reject both leave the status at CTCInProcess. The two outcomes
-                // differ only in the IsLocked and IsRejected flags set below.
+                // differ in the flags and dates set below.
                 t.TRStatusID = TRStatusEnum.CTCInProcess;
                 t.IsLocked = false;
+                if (t.IsRejected == true) t.HasPreviouslyBeenRejected = true;
                 t.IsRejected = false;                
                 t.IsRejectedRDO = false;                
                 t.DateApprovedOrRejectedOrCancelled = null;
-                t.HasPreviouslyBeenRejected = true;
                 t.DateRejected = null;
                 t.IsApprovedOrForReconsideration = false;
                 t.ModifiedByUserID = lockInfo.UserID;
@@ -222,11 +222,12 @@ namespace RenveFen.Logic
                 // Update TR information
                 var t = await db.TRYear.FirstAsync(x => x.TRYearID == trYearID);
                 t.TRStatusID = TRStatusEnum.CTCInProcess;
-                // A rejected return is flagged and locked. The approval date stays cleared, as it
-                // does in Approve.
+                // A rejected return is flagged and locked. The decision and rejection dates are
+                // set to the rejection time.
                 t.IsRejected = true;
                 t.IsLocked = true;
-                t.DateApprovedOrRejectedOrCancelled = null;
+                t.DateApprovedOrRejectedOrCancelled = nw;
+                t.DateRejected = nw;
 
                 t.ModifiedByUserID = lockInfo.UserID;
                 t.DateModified = nw;
