@@ -161,7 +161,10 @@ namespace RenveFen.Logic
             await AccessLogic.GetLockOrFail(db, lockInfo);
 
             // An empty ID array throws here, before anything is removed.
-            var groupItems = db.SelectCalculationItemsCTCByTaxReturn(calculationItemIDs[0].GetTRYearID(db.CalculationItem)).FilterByGroup(calculationItemIDs[0].GetCalculationGroupID(db.CalculationItem)).ToList();
+            var trYearID = calculationItemIDs[0].GetTRYearID(db.CalculationItem);
+            var calculationGroupID = calculationItemIDs[0].GetCalculationGroupID(db.CalculationItem);
+            var groupItems = db.SelectCalculationItemsCTCByTaxReturn(trYearID).FilterByGroup(calculationGroupID).ToList();
+            var removedEntries = db.SelectTRCTCItems(trYearID).ToList().Where(x => calculationItemIDs.Any(id => id == x.CalculationItemID)).ToList();
 
             foreach (var calculationItemID in calculationItemIDs)
             {
@@ -178,27 +181,27 @@ namespace RenveFen.Logic
 
             //Clean up any widgets associated with Calculation Items
             //All reports are deleted as this is a new CR Worksheet
-            var workSteet = db.SelectTrCtcWorksheet(groupItems[0].CalculationItem.CalculationGroup.TRYearID);
+            var workSteet = db.SelectTrCtcWorksheet(trYearID);
             var allItemsFromTheWorksheet = db.SelectWorkSheetCells(workSteet.WorkSheetID);
             var allReportsFromTheWorksheet = db.SelectReportSettings(workSteet.WorkSheetID);
             var allWorkSheetMapings = db.SelectWorksheetMappings();
 
-            // This loop walks the items that remain in the group, not the removed ones.
-            foreach (var ci in groupItems)
+            // This loop walks the entries of the removed items, not the items that remain.
+            foreach (var ci in removedEntries)
             {
-                TRCTCWorksheetItem oneTrCtcWorkSheetItem = allItemsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.CalculationItemID);
+                TRCTCWorksheetItem oneTrCtcWorkSheetItem = allItemsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.TRCTCItemID);
 
                 if (oneTrCtcWorkSheetItem != null)
                     db.WorkSheetCell.Remove(oneTrCtcWorkSheetItem);
 
-                ReportSettings oneReportSettingsItem = allReportsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.CalculationItemID);
+                ReportSettings oneReportSettingsItem = allReportsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.TRCTCItemID);
                 // Each pass looks the setting up again in the same list. The loop only ends if
                 // RemoveReportSettings takes the setting out of allReportsFromTheWorksheet, and
                 // SingleOrDefault throws if two settings match.
                 while (oneReportSettingsItem != null)
                 {
                     await db.RemoveReportSettings(oneReportSettingsItem, lockInfo);
-                    oneReportSettingsItem = allReportsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.CalculationItemID);
+                    oneReportSettingsItem = allReportsFromTheWorksheet.SingleOrDefault(x => x.TRCTCItemID == ci.TRCTCItemID);
                 }
 
                 WorksheetMapping workSheetMappingItem = allWorkSheetMapings.SingleOrDefault(x => x.ItemID == ci.CalculationItemID);
@@ -214,7 +217,7 @@ namespace RenveFen.Logic
 
             await db.SaveChangesAsync();
 
-            groupItems = db.SelectCalculationItemsCTCByTaxReturn(calculationItemIDs[0].GetTRYearID(db.CalculationItem)).FilterByGroup(calculationItemIDs[0].GetCalculationGroupID(db.CalculationItem)).ToList();
+            groupItems = db.SelectCalculationItemsCTCByTaxReturn(trYearID).FilterByGroup(calculationGroupID).ToList();
             db.SequenceCalculationItems(groupItems);
 
             // This method has no try/finally, so a once-off lock stays held if anything above
@@ -416,12 +419,14 @@ namespace RenveFen.Logic
 
         public static async Task RevertToPreviousState(IRenveFenDbContext db, int trYearId, LockInfo lockInfo)
         {
-            // The revert runs on a background task that is never awaited. This method returns
-            // before the revert ends, and errors from it are not seen here. No state history is
-            // written and no once-off lock is released.
+            // The revert is awaited, so errors from it reach the caller. No state history is
+            // written.
             await AccessLogic.GetLockOrFail(db, lockInfo);
 
-            var async = Task.Run(async () => { await AuditLogic.TaxReturnSummaryRevert(db, trYearId); });
+            await AuditLogic.TaxReturnSummaryRevert(db, trYearId);
+
+            if (lockInfo.OnceOff)
+                await LockLogic.RemoveScreenLock(db, lockInfo);
         }
 
         public static async Task SetTaxRate(IRenveFenDbContext db, int trYearId, decimal rate, LockInfo lockInfo)
