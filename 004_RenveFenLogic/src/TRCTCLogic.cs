@@ -357,11 +357,12 @@ namespace RenveFen.Logic {
 			});
 			// Check if there are any existing mappings to the item
 			DatabaseSelector.SelectTRDTCMapping(db, trYearID);
+			var trdtcirHeaderID = db.TRDTCIRHeader.Where(t => t.TRYearID == trYearID).Select(t => t.TRDTCIRHeaderID).FirstOrDefault();
 
 			// SingleOrDefault throws if more than one mapping matches, so at most one mapping per
 			// account, amount type or DTC item is expected.
-			var existingMapping = db.TRDTCMapping.SingleOrDefault(x => 
-				itemType == "AC" ? x.TBAccountID == itemID : (itemType == "AM" ? x.TBAmountTypeID == itemID : x.TRDTCItemID == itemID));
+			var existingMapping = db.TRDTCMapping.SingleOrDefault(x => x.TRDTCIRHeaderID == trdtcirHeaderID &&
+				(itemType == "AC" ? x.TBAccountID == itemID : (itemType == "AM" ? x.TBAmountTypeID == itemID : x.TRDTCItemID == itemID)));
 
 			// Update existing mapping
 			if (existingMapping != null)
@@ -372,7 +373,7 @@ namespace RenveFen.Logic {
 					lockInfo,
 					db,
 					existingMapping,
-					x => itemType == "AC" ? x.TBAccountID == itemID : (itemType == "AM" ? x.TBAmountTypeID == itemID : x.TRDTCItemID == itemID),
+					x => x.TRDTCIRHeaderID == trdtcirHeaderID && (itemType == "AC" ? x.TBAccountID == itemID : (itemType == "AM" ? x.TBAmountTypeID == itemID : x.TRDTCItemID == itemID)),
 					m =>
 					{
 						m.TRDTCIRRowID = row;
@@ -851,7 +852,7 @@ namespace RenveFen.Logic {
 				var amountType = db.TBAmountType.Single(a => a.TBAmountTypeID == trCTItem.TBAmountTypeID);
 
 				// Lookup amount
-				var amountRecord = db.TBAmount.FilterByTransaction(lockInfo.TransactionID).SingleOrDefault(c => c.TBAmountTypeID == trCTItem.TBAmountTypeID);
+				var amountRecord = db.TBAmount.FilterByTransaction(lockInfo.TransactionID).FilterByTaxYear(lockInfo.TaxYearID).SingleOrDefault(c => c.TBAmountTypeID == trCTItem.TBAmountTypeID);
 
 				// No record exists yet in the database
 				if (amountRecord == null)
@@ -896,6 +897,7 @@ namespace RenveFen.Logic {
 				x.type == "AccountValue_T" ||
 				x.type == "AdjustingValue" ||
 				x.type == "TargetValue" ||
+				x.type == "AccountValue_D" ||
 				x.type == "MarginValue"))
 			{
 				// Get the changed row
@@ -1164,7 +1166,7 @@ namespace RenveFen.Logic {
 
 
 				// New contructable item
-				TRCTCItem itemToConstruct = DatabaseSelector.SelectTRCT(db, trYearID).OrderByDescending(x => x.RowPosition).First();
+				TRCTCItem itemToConstruct = DatabaseSelector.SelectTRCT(db, trYearID).OrderByDescending(x => x.TRCTCItemID).First();
 
 				// The new item is fetched again through the context so that title and label
 				// changes are made on a tracked entity.
@@ -1366,9 +1368,9 @@ namespace RenveFen.Logic {
 				// comparisons below.
 				int currentItemID = (int)currentItemIDs[i];
 
-				// SingleOrDefault throws if more than one row of the year belongs to the same
-				// group.
-				var currentItem = DatabaseSelector.SelectTRCTItems(db, trYearID).SingleOrDefault(o => o.CalculationGroupID == currentItemID);
+				// The first row of the year that belongs to the group is taken as its reference
+				// row.
+				var currentItem = DatabaseSelector.SelectTRCTItems(db, trYearID).FirstOrDefault(o => o.CalculationGroupID == currentItemID);
 
 				if (currentItem != null)
 				{
@@ -1383,10 +1385,10 @@ namespace RenveFen.Logic {
 						lockInfo.HasPermission(Column.DenyDelete, item);
 
 						// Delete associated mappings
-						while (db.TRDTCMapping.SingleOrDefault(o => o.TRCTCItemID == item.TRCTCItemID) is TRDTCMapping mapping1)
+						while (db.TRDTCMapping.FirstOrDefault(o => o.TRCTCItemID == item.TRCTCItemID) is TRDTCMapping mapping1)
 						{
 							// The loop repeats until no mapping for the item remains, because
-							// SingleOrDefault allows only one at a time.
+							// FirstOrDefault returns only one at a time.
 							DatabaseCommitMethods.DeleteTRDTCMapping(db, mapping1.TRDTCMappingID);
 						}
 
@@ -1538,7 +1540,7 @@ namespace RenveFen.Logic {
 			int delegateID = fetchUsers.Where(a => a.IsCurrentDelegate).FirstOrDefault()?.UserID ?? 0;
 
 			// Get the results
-			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser.UserID ?? 0 : delegateID))
+			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser?.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser?.UserID ?? 0 : delegateID))
 				.Where(a => a.UserID == lockInfo.UserID || a.ResponsibilityUser == null || a.ResponsibilityUser.IsGeneric).ToList();
 
 			// Get results
@@ -1631,7 +1633,7 @@ namespace RenveFen.Logic {
 			int delegateID = fetchUsers.Where(a => a.IsCurrentDelegate).FirstOrDefault()?.UserID ?? 0;
 
 			// Get the results
-			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser.UserID ?? 0 : delegateID))
+			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser?.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser?.UserID ?? 0 : delegateID))
 				.Where(a => a.UserID == lockInfo.UserID || a.ResponsibilityUser == null || a.ResponsibilityUser.IsGeneric).ToList();
 
 			// Get results
@@ -1706,7 +1708,7 @@ namespace RenveFen.Logic {
 			int delegateID = fetchUsers.Where(a => a.IsCurrentDelegate).FirstOrDefault()?.UserID ?? 0;
 
 			// Get the results
-			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser.UserID ?? 0 : delegateID))
+			var usersToNotify = fetchUsers.Where(a => a.ResponsibilityUser?.UserID == (delegateID == 0 ? fetchUsers.FirstOrDefault()?.ResponsibilityUser?.UserID ?? 0 : delegateID))
 				.Where(a => a.UserID == lockInfo.UserID || a.ResponsibilityUser == null || a.ResponsibilityUser.IsGeneric).ToList();
 
 			// Get results
