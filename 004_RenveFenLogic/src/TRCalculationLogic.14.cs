@@ -1000,12 +1000,12 @@ namespace RenveFen.Logic
                         dataTCTC.Income[lCompanyIncomeCategory.CompanyIncomeCategoryID] = itemW.NewCalculationValue >= decimal.Zero ? itemW.NewCalculationValue : decimal.Zero;
 
                         // The foreign-currency input is built from different cells than the local
-                        // one: the CTC_S row's FC value, an average-rate conversion of the
-                        // allocation cell's FC value, and the unsplit FC value of CTC_W. The two
+                        // one: the CTC_S row's FC value, the allocation cell's FC value, and
+                        // the unsplit FC value of CTC_W. The two
                         // allocation runs are therefore independent, and their FC results are not
                         // derived from the local results.
                         data.AssessableLoss[lCompanyIncomeCategory.CompanyIncomeCategoryID] = item.NewFCCalculationValue;
-                        data.LossAllocation[lCompanyIncomeCategory.CompanyIncomeCategoryID] = exchangeRate.AtAverageRate(itemCTCwb.NewFCCalculationValue);
+                        data.LossAllocation[lCompanyIncomeCategory.CompanyIncomeCategoryID] = itemCTCwb.NewFCCalculationValue;
                         data.Income[lCompanyIncomeCategory.CompanyIncomeCategoryID] = itemW.NewFCCalculationValue;
                     }
 
@@ -1078,6 +1078,8 @@ namespace RenveFen.Logic
                 }
                 else
                 {
+                    decimal nonIsolatedJTotal = 0.00M;
+                    decimal fcNonIsolatedJTotal = 0.00M;
                     foreach (TRCTCItem item in rowItemsCTCs)
                     {
                         CompanyIncomeCategory ic = incomeCategories.FilterItem(item.CompanyIncomeCategoryID);
@@ -1137,6 +1139,8 @@ namespace RenveFen.Logic
                             // total, which is decided after the loop.
                             CTC_J_Total += newValues[ic.CompanyIncomeCategoryID];
                             FC_CTC_J_Total += newFCValues[ic.CompanyIncomeCategoryID];
+                            nonIsolatedJTotal += newValues[ic.CompanyIncomeCategoryID];
+                            fcNonIsolatedJTotal += newFCValues[ic.CompanyIncomeCategoryID];
                         }
                     }
 
@@ -1145,10 +1149,10 @@ namespace RenveFen.Logic
                     // Isolated categories were already settled above and are not touched here. For
                     // example, non-isolated values of +300 and -700 give CTC_J 0 and add +300 and
                     // -700 to CTC_S, a net of -400.
-                    if (CTC_J_Total < decimal.Zero)
+                    if (nonIsolatedJTotal < decimal.Zero)
                     {
-                        CTC_J_Total = 0.00M;
-                        FC_CTC_J_Total = 0.00M;
+                        CTC_J_Total -= nonIsolatedJTotal;
+                        FC_CTC_J_Total -= fcNonIsolatedJTotal;
                         foreach (TRCTCItem item in rowItemsCTCj)
                         {
                             CompanyIncomeCategory ic = incomeCategories.FilterItem(item.CompanyIncomeCategoryID);
