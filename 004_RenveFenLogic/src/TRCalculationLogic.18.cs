@@ -182,7 +182,7 @@ namespace RenveFen.Logic
                     // The reversing flag from the rate lookup and the hyperinflation check both
                     // change how AtAverageRate converts the value.
                     decimal fcYTDValue = avgExchangeRate.AtAverageRate(tbItem.YearToDateDRValue, reversing, isFunctionalCurrencyHyperInflationary),
-                            fcValue = avgExchangeRate.AtAverageRate(tbItem.YearToDateDRValue, reversing, isFunctionalCurrencyHyperInflationary);
+                            fcValue = avgExchangeRate.AtAverageRate(tbItem.DRValue, reversing, isFunctionalCurrencyHyperInflationary);
 
                     // The converted values are rounded to the configured number of decimal places
                     // before they are compared and stored.
