@@ -307,9 +307,9 @@ namespace RenveFen.Logic
                                          trCTC.TRCTCItemID == calculationItemID
                                          select trCTC).SingleOrDefaultAsync();
             // SingleOrDefaultAsync returns null when no item matches the year, group and item ID,
-            // including when calculationItemID is null, and this call then throws
-            // NullReferenceException. It also throws if more than one item matches.
-            return trCTCItem.CreateItemDocumentXML(db, roles);
+            // including when calculationItemID is null, and an empty string is then returned.
+            // It also throws if more than one item matches.
+            return trCTCItem?.CreateItemDocumentXML(db, roles) ?? string.Empty;
         }
 #endif
 
