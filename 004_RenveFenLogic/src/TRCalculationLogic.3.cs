@@ -1182,7 +1182,8 @@ namespace RenveFen.Logic
 				if (calculationType == CalculationTypeEnum.BASIC_PPH && db.GetType().Name == "ExternalPPH21QueryDbContext")
 				{
 					var db2 = (RenveFen.Framework.Data.ExternalPPH21QueryDbContext)db;
-					var trReviewComments = db2.Set<TRReviewComment>()
+					var sourceDb = db2.SourceDbContext;
+					var trReviewComments = sourceDb.Set<TRReviewComment>()
 						.Where(trr => trr.TRYearID == trYearID
 							&& trr.CalculationType == calculationType
 							&& trr.CalculationGroupID == calculationGroupID &&
@@ -1202,33 +1203,41 @@ namespace RenveFen.Logic
 							IsClosed = 0,
 						};
 
-						db2.Set<TRReviewComment>().Add(trReviewComment);
+						sourceDb.Set<TRReviewComment>().Add(trReviewComment);
 					}
 
-					TRReviewCommentItem trReviewCommentItem = new TRReviewCommentItem();
+					var sourceItem = trReviewComment.TRReviewCommentItems.FirstOrDefault(r => r.Sequence == item.Sequence);
+					if (sourceItem != null)
+					{
+						sourceItem.Comment = comment;
+					}
+					else
+					{
+						TRReviewCommentItem trReviewCommentItem = new TRReviewCommentItem();
 
-					trReviewCommentItem.TRReviewComment = trReviewComment;
-					trReviewCommentItem.Sequence = trReviewComment.TRReviewCommentItems
-									.Where(r => r.Sequence.HasValue).Select(r => r.Sequence.Value).DefaultIfEmpty().Max() + 1;
+						trReviewCommentItem.TRReviewComment = trReviewComment;
+						trReviewCommentItem.Sequence = trReviewComment.TRReviewCommentItems
+										.Where(r => r.Sequence.HasValue).Select(r => r.Sequence.Value).DefaultIfEmpty().Max() + 1;
 
-					string auditUser = SSOAdapter.GetCurrentSSOUser().UserName;
+						string auditUser = SSOAdapter.GetCurrentSSOUser().UserName;
 
-					trReviewCommentItem.AuditDateInserted = DateTime.Now;
-					trReviewCommentItem.AuditDateUpdated = trReviewCommentItem.AuditDateInserted;
-					trReviewCommentItem.AuditUserInserted = auditUser;
-					trReviewCommentItem.AuditUserUpdated = trReviewCommentItem.AuditUserInserted;
-					trReviewCommentItem.Comment = comment;
+						trReviewCommentItem.AuditDateInserted = DateTime.Now;
+						trReviewCommentItem.AuditDateUpdated = trReviewCommentItem.AuditDateInserted;
+						trReviewCommentItem.AuditUserInserted = auditUser;
+						trReviewCommentItem.AuditUserUpdated = trReviewCommentItem.AuditUserInserted;
+						trReviewCommentItem.Comment = comment;
 
-					db2.Set<TRReviewCommentItem>().Add(trReviewCommentItem);
+						sourceDb.Set<TRReviewCommentItem>().Add(trReviewCommentItem);
+					}
 
-					await db2.SaveChangesAsync();
+					await sourceDb.SaveChangesAsync();
 				}
 
 				int objectTypeID = Types.GetCalculationTRObjectType(calculationType, calculationGroupID);
 
-				// In the external PPH21 case the edited text is not copied over. A new item with
-				// this text is appended to the matching header in db2 and saved first, then the
-				// edit on db is saved.
+				// In the external PPH21 case the edited text is copied to the item with the same
+				// Sequence in the source context, or appended there when none exists, and saved
+				// first. Then the edit on db is saved.
 				await db.SaveChangesAsync();
 
 				LockLogic.DataChanged(trYearID, objectTypeID, lockInfo.SessionID);
