@@ -83,13 +83,13 @@ namespace RenveFen.Logic
             // only when aecgCurrency is not null.
             var aecgFCValue = Math.Round(ConvertToForeignCurrencyValue(lockInfo, db, decimalPlaces, aecgCurrency, Current_Unrefined_DR), decimalPlaces);
 
-            // Unlike the local values above, the foreign-currency values are added to what the
-            // item already holds. For example, an existing FCDRValue of 100 plus a converted 40
-            // gives 140, and the value grows on each run.
+            // Like the local values above, the foreign-currency values replace what the item
+            // already holds. For example, an existing FCDRValue of 100 and a converted 40 gives
+            // 40 on every run.
             if (aecgCurrency != null)
             {
-                var fcYTDValue = trji.FCYearToDateDRValue + aecgFCValue;
-                var fcValue = trji.FCDRValue + aecgFCValue;
+                var fcYTDValue = aecgFCValue;
+                var fcValue = aecgFCValue;
 
                 trji.FCYearToDateDRValue = fcYTDValue;
                 trji.FCYearToDateCRValue = trji.FCYearToDateDRValue;
@@ -262,7 +262,8 @@ namespace RenveFen.Logic
                 trrci => trrci.TRReviewCommentID,
                 (trrc, trrci) => new { trrc, trrci }).Where(y => y.trrc.TRYearID == trYearID
                     && y.trrc.CalculationGroupID == calculationGroupID
-                    && y.trrc.CalculationItemID == calculationItemID).LastOrDefault();
+                    && y.trrc.CalculationItemID == calculationItemID)
+                .OrderByDescending(y => y.trrc.TRReviewCommentID).ThenByDescending(y => y.trrci.Sequence).FirstOrDefault();
 
             // When no comment exists for that key, the call does nothing.
             if (tr != null)
@@ -282,12 +283,13 @@ namespace RenveFen.Logic
         public static void CreateJN_01_BalanceJournal(LockInfo lockInfo, IRenveFenDbContext db, TRYear trYear, TRDTCItem trDTItem, CalculationGroup calcGroup, CalculationItem calcItem, decimal newDRValue, decimal newYTDDRValue, bool newItem, int decimalPlaces)
         {
             // A journal belongs to one calculation item because its code ends with "-" and the
-            // item ID. The lookup does not filter on the journal number, so any history-prefixed
-            // journal for this item can match.
+            // item ID. The lookup also filters on the journal number, so only the JN_01 journal
+            // for this item can match.
             var cj_JN_01 = (from x in db.CompanyJournal
                             where x.Code.StartsWith(ProcDefQueries.DTLHISTORYPREFIX)
                             && x.CompanyID == trYear.CompanyID
                             && x.Code.EndsWith("-" + calcItem.CalculationItemID.ToString())
+                            && x.Code.Contains("_01")
                             select x).FirstOrDefault();
 
             if (cj_JN_01 == null)
@@ -370,12 +372,13 @@ namespace RenveFen.Logic
             if (ctdAmount.HasValue)
             {
 
-                // This lookup has no journal-number filter, so it can return the JN_01, JN_05 or
-                // another journal for the same item instead of a JN_02.
+                // This lookup filters on the journal number, so it returns only the JN_02
+                // journal for the same item.
                 var cj_JN_02 = (from x in db.CompanyJournal
                                 where x.Code.StartsWith(ProcDefQueries.DTLHISTORYPREFIX)
                                 && x.CompanyID == trYear.CompanyID
                                 && x.Code.EndsWith("-" + calcItem.CalculationItemID.ToString())
+                                && x.Code.Contains("_02")
                                 select x).FirstOrDefault();
 
                 // The firstItem flags are set in this method, but nothing in it reads them
@@ -433,11 +436,10 @@ namespace RenveFen.Logic
 
                 jd_JN_02.CompanyJournalID = cj_JN_02.CompanyJournalID;
                 jd_JN_02.CalculationItemID = trDTItem.CalculationItemID;
-                // The value is subtracted from what the item already holds, so each re-run moves
-                // it further. For example, an existing value of 0 and a ctdAmount of 200 give -200
-                // on the first run and -400 on the second.
-                jd_JN_02.DRValue -= Math.Round((ctdAmount ?? 0), decimalPlaces);
-                jd_JN_02.CRValue -= Math.Round((ctdAmount ?? 0), decimalPlaces);
+                // The value is set to the negated current amount, so a re-run gives the same
+                // result. For example, a ctdAmount of 200 gives -200 on every run.
+                jd_JN_02.DRValue = -Math.Round((ctdAmount ?? 0), decimalPlaces);
+                jd_JN_02.CRValue = -Math.Round((ctdAmount ?? 0), decimalPlaces);
                 // The standing journal carries no year-to-date balance, so those values are always
                 // zeroed.
                 jd_JN_02.YearToDateDRValue = 0;
@@ -632,8 +634,8 @@ namespace RenveFen.Logic
                         var cj_JN_04a = (from x in db.CompanyJournal
                                          where x.Code.StartsWith(ProcDefQueries.DTLHISTORYPREFIX)
                                          && x.CompanyID == trYear.CompanyID
-                                         && x.Code.EndsWith("-" + calcItem.CalculationItemID.ToString())
-                                         && x.Code.Contains("_04_ACY")
+                                         && x.Code.EndsWith("-" + calcItem.CalculationItemID.ToString() + "-ACY")
+                                         && x.Code.Contains("_04")
                                          select x).FirstOrDefault();
 
                         if (cj_JN_04a == null)
@@ -1014,15 +1016,14 @@ namespace RenveFen.Logic
                     // caller must supply that key.
                     if (firstItem["FPYA"])
                     {
-                        // The FX fields are filled with prAmount as it is, not with the converted
-                        // aecgFCValue computed above.
-                        jd_JN_16.FCDRValue = Math.Round(prAmount, decimalPlaces);
-                        jd_JN_16.FCCRValue = Math.Round(prAmount, decimalPlaces);
+                        // The FX fields are filled with the converted aecgFCValue computed above.
+                        jd_JN_16.FCDRValue = aecgFCValue.Value;
+                        jd_JN_16.FCCRValue = aecgFCValue.Value;
                     }
                     else
                     {
-                        jd_JN_16.FCDRValue += Math.Round(prAmount, decimalPlaces);
-                        jd_JN_16.FCCRValue += Math.Round(prAmount, decimalPlaces);
+                        jd_JN_16.FCDRValue += aecgFCValue.Value;
+                        jd_JN_16.FCCRValue += aecgFCValue.Value;
                     }
 
                     jd_JN_16.FCYearToDateDRValue = Math.Round(jd_JN_16.FCDRValue, decimalPlaces);
