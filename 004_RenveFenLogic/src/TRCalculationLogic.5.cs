@@ -514,9 +514,8 @@ namespace RenveFen.Logic
             {
                 // By default create and update Deferred Tax Balance Sheet account
                 var currentYearAmount = Math.Round(((historyItem.DRValue != 0) ? historyItem.DRValue : historyItem.CRValue), decimalPlaces);
-                // The new-item flag is discarded. A line returned fresh here is not added to
-                // TRJournalItem by this method.
-                var currentYearItem = GetTRJournalItem(db, currentYearJournal.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out _);
+                // A line returned fresh here is added to TRJournalItem below.
+                var currentYearItem = GetTRJournalItem(db, currentYearJournal.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out var currentYearNew);
                 LogLogic.LogChange(db.TransactionID, currentYearItem.TRJournalItemID, lockInfo.UserID, currentYearItem, (x) =>
                 {
                     x.CompanyJournalID = currentYearJournal.CompanyJournalID;
@@ -530,6 +529,13 @@ namespace RenveFen.Logic
                     // row twice counts it twice.
                     x.YearToDateDRValue = Math.Round((x.YearToDateDRValue + x.DRValue), decimalPlaces);
                     x.YearToDateCRValue = Math.Round((x.YearToDateCRValue + x.CRValue), decimalPlaces);
+
+                    if (currentYearNew)
+                    {
+                        x.CreatedByUserID = lockInfo.UserID;
+                        x.DateCreated = x.DateModified;
+                        db.TRJournalItem.Add(x);
+                    }
                 });
             }
 
@@ -538,7 +544,7 @@ namespace RenveFen.Logic
             {
                 // By default create and update Deferred Tax Income Statement account
                 var accumulatedYearAmount = Math.Round(((-historyItem.DRValue != 0) ? -historyItem.DRValue : -historyItem.CRValue), decimalPlaces);
-                var accumulatedYearItem = GetTRJournalItem(db, accumulatedYearJournal.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out _);
+                var accumulatedYearItem = GetTRJournalItem(db, accumulatedYearJournal.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out var accumulatedYearNew);
                 LogLogic.LogChange(db.TransactionID, accumulatedYearItem.TRJournalItemID, lockInfo.UserID, accumulatedYearItem, (x) =>
                 {
                     x.CompanyJournalID = accumulatedYearJournal.CompanyJournalID;
@@ -550,6 +556,13 @@ namespace RenveFen.Logic
                     x.DateModified = DateTime.Now;
                     x.YearToDateDRValue = Math.Round((x.YearToDateDRValue + x.DRValue), decimalPlaces);
                     x.YearToDateCRValue = Math.Round((x.YearToDateCRValue + x.CRValue), decimalPlaces);
+
+                    if (accumulatedYearNew)
+                    {
+                        x.CreatedByUserID = lockInfo.UserID;
+                        x.DateCreated = x.DateModified;
+                        db.TRJournalItem.Add(x);
+                    }
                 });
             }
 
@@ -610,7 +623,7 @@ namespace RenveFen.Logic
 
             // By default create and update Deferred Tax Balance Sheet account
             var amount = Math.Round(((historyItem.DRValue != 0) ? historyItem.DRValue : historyItem.CRValue), decimalPlaces);
-            var journalItem = GetTRJournalItem(db, companyJN.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out _);
+            var journalItem = GetTRJournalItem(db, companyJN.CompanyJournalID, trDTItem.CalculationItemID, trYear.TRYearID, out var newItem);
             LogLogic.LogChange(db.TransactionID, journalItem.TRJournalItemID, lockInfo.UserID, journalItem, (x) =>
             {
                 x.CompanyJournalID = companyJN.CompanyJournalID;
@@ -622,6 +635,13 @@ namespace RenveFen.Logic
                 x.DateModified = DateTime.Now;
                 x.YearToDateDRValue = Math.Round((x.YearToDateDRValue + x.DRValue), decimalPlaces);
                 x.YearToDateCRValue = Math.Round((x.YearToDateCRValue + x.CRValue), decimalPlaces);
+
+                if (newItem)
+                {
+                    x.CreatedByUserID = lockInfo.UserID;
+                    x.DateCreated = x.DateModified;
+                    db.TRJournalItem.Add(x);
+                }
             });
         }
 
