@@ -607,12 +607,11 @@ namespace RenveFen.Logic
             });
 
             // With no interim tax period for the year the FC tax lookup uses header id 0. When
-            // periods exist but no return header matches, taxReturnYear is null and this line
-            // throws.
-            int taxReturnYearId = !db.TaxPeriod.Any(r => r.TaxPeriodTypeID == (int)TaxPeriodTypes.Interim && r.TRYearID == thisCompany.TRYearID) ? 0 : taxReturnYear.TaxYearReturnHeaderID;
+            // periods exist but no return header matches, the lookup also uses header id 0.
+            int taxReturnYearId = !db.TaxPeriod.Any(r => r.TaxPeriodTypeID == (int)TaxPeriodTypes.Interim && r.TRYearID == thisCompany.TRYearID) || taxReturnYear == null ? 0 : taxReturnYear.TaxYearReturnHeaderID;
 
             // The query groups by a single header id, so it yields one row or none; with none,
-            // fTax is null and the uses below throw.
+            // fTax takes zero totals.
             var fTax = db.FCTax
                  .Where(w => w.TaxYearReturnHeaderID == taxReturnYearId)
                  .GroupBy(g => g.TaxYearReturnHeaderID)
@@ -624,7 +623,7 @@ namespace RenveFen.Logic
                      WithholdingTax = s.Sum(i1 => (decimal?)i1.WithholdingTax) ?? 0,
                      GeneralizedTaxOnEnterprises = s.Sum(i1 => (decimal?)i1.GeneralizedTaxOnEnterprises) ?? 0
                  })
-                 .FirstOrDefault();
+                 .FirstOrDefault() ?? new { CorporateTax = 0m, RefundableTax = 0m, DividendTax = 0m, WithholdingTax = 0m, GeneralizedTaxOnEnterprises = 0m };
             TRDTCItem trdtcItem_CTC101_281 = trdtcItems.FirstOrDefault(w => w.TRDTARow.RowPosition == 10);
             TRDTCItem trdtcItem_CTC125_291 = trdtcItems.FirstOrDefault(w => w.TRDTARow.RowPosition == 125);
             TRDTCItem trdtcItem_CTC127_292 = trdtcItems.FirstOrDefault(w => w.TRDTARow.RowPosition == 127);
@@ -632,7 +631,7 @@ namespace RenveFen.Logic
             TRDTCItem trdtcItem_CTC279_294 = trdtcItems.FirstOrDefault(w => w.TRDTARow.RowPosition == 134);
 
             //Column T, Row 14 (from O total) CorporateTax
-            decimal? value_T = trdtcItem_CTC101_281 == null ? 0 : (trdtcItem_O.CurrentAmount / 100) * fTax.CorporateTax;
+            decimal? value_T = trdtcItem_O == null ? 0 : (trdtcItem_O.CurrentAmount / 100) * fTax.CorporateTax;
             decimal? fc_CTC_T_Total = fTax.CorporateTax;
 
             //Sum of (Column U, Row = SP.25_Total) + (Column U, Row = SP.27_Total) + (Column U, Row = SP.31_Total) + (Column U, Row = SP.31_Total) from VN Reconciliation
