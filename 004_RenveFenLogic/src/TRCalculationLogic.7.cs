@@ -42,10 +42,10 @@ namespace RenveFen.Logic
             // or the dictionary indexer throws KeyNotFoundException.
             var newItems = ApplyTRCForumulas(inCTCMapItems);
             // The foreign-currency map is built from the same items. MapItemValues writes the
-            // foreign-currency sum onto the target item, but its returned dictionary holds
-            // NewCalculationValue. The FC dictionary is assumed to have every key of the local
+            // foreign-currency sum onto the target item, and this dictionary holds that
+            // NewFCCalculationValue. The FC dictionary is assumed to have every key of the local
             // one, because line 192 indexes it without a check.
-            var inCTCMapItemsFC = MapItemValues(updatedItems, TRCTCCalculations.GetCTCMapDataForCalculationFC());
+            var inCTCMapItemsFC = MapItemFCValues(updatedItems, TRCTCCalculations.GetCTCMapDataForCalculationFC());
 
             #endregion Calculate MapItemValues
 
@@ -675,7 +675,7 @@ namespace RenveFen.Logic
         /// <summary>
         /// For each map entry, the target is the first item whose code equals the last code in the
         /// entry's list. For each income category of that target, the method sums
-        /// NewCalculationValue and NewFCCalculationValue over all items in that category whose code
+        /// NewCalculationValue and NewFCCalculationValue over all other items in that category whose code
         /// is in the list, and writes the sums onto the target. Each category overwrites the
         /// previous sums, so the target ends with the sum for its last category. For example, list
         /// ["A1","A2","T"] with values 10 and 5 on A1 and A2 and 0 on T sets T to 15. The returned
@@ -688,18 +688,18 @@ namespace RenveFen.Logic
 
             foreach (var map in maps)
             {
-                // Because the target's code is the last list entry, the target itself is included
-                // in its own sum.
+                // The target itself is left out of its own sum, so a total it already holds is
+                // not added again.
                 var item = items.FirstOrDefault(x => x is TRCTCItem cti && cti.TRCalculationTaxItem.TaxCode == map.Value.Last());
                 if (item != null)
                 {
                     var castItem = (TRCTCItem)(BaseObject)item;
                     foreach (var compIncCat in castItem.TRCalculationTaxItem.CompanyIncomeCategoryList.Distinct())
                     {
-                        var value = items.Where(x => x is TRCTCItem cti && cti.TRCalculationTaxItem.CompanyIncomeCategoryList.Contains(compIncCat) && map.Value.Contains(cti.TRCalculationTaxItem.TaxCode))
+                        var value = items.Where(x => x is TRCTCItem cti && !ReferenceEquals(cti, castItem) && cti.TRCalculationTaxItem.CompanyIncomeCategoryList.Contains(compIncCat) && map.Value.Contains(cti.TRCalculationTaxItem.TaxCode))
                                          .Sum(x => ((TRCTCItem)(BaseObject)x).NewCalculationValue);
 
-                        var fcValue = items.Where(x => x is TRCTCItem cti && cti.TRCalculationTaxItem.CompanyIncomeCategoryList.Contains(compIncCat) && map.Value.Contains(cti.TRCalculationTaxItem.TaxCode))
+                        var fcValue = items.Where(x => x is TRCTCItem cti && !ReferenceEquals(cti, castItem) && cti.TRCalculationTaxItem.CompanyIncomeCategoryList.Contains(compIncCat) && map.Value.Contains(cti.TRCalculationTaxItem.TaxCode))
                                          .Sum(x => ((TRCTCItem)(BaseObject)x).NewFCCalculationValue);
 
 
@@ -710,6 +710,22 @@ namespace RenveFen.Logic
                 }
             }
             return tempItems;
+        }
+
+        /// <summary>
+        /// Runs MapItemValues one map at a time and returns each target's NewFCCalculationValue.
+        /// </summary>
+        private static Dictionary<string, decimal> MapItemFCValues(List<TRCTCItem> items, Dictionary<string, List<string>> maps)
+        {
+            var fcItems = new Dictionary<string, decimal>();
+            foreach (var map in maps)
+            {
+                MapItemValues(items, new Dictionary<string, List<string>> { { map.Key, map.Value } });
+                var item = items.FirstOrDefault(x => x.TRCalculationTaxItem.TaxCode == map.Value.Last());
+                if (item != null)
+                    fcItems.Add(map.Key, item.NewFCCalculationValue);
+            }
+            return fcItems;
         }
 
         /// <summary>
