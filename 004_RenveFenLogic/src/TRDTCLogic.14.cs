@@ -138,7 +138,7 @@ namespace RenveFen.Logic
 					int operationNr = DatabaseSelector.SelectTRDTCHistoryByDTCItem(db, dtcItem.TRDTCItemID).Count + 1;
 
 					// The old difference is taken from the stored balances before LogChange below
-					// overwrites them, so these steps must stay in this order.
+					// overwrites the carrying amount, so these steps must stay in this order.
 					decimal td = DTCLogic.GetTD(dtcItem.FCOpeningCA, dtcItem.FCOpeningTB);
 					// Only the carrying amount changes here; the stored FC tax base is kept.
 					decimal oktd = DTCLogic.GetTD(openingCA, dtcItem.FCOpeningTB);
@@ -146,8 +146,6 @@ namespace RenveFen.Logic
 					AddDTOperation(db, dtcItem.TRDTCItemID, operationNr, "FPYA", null, td, oktd, null, dtcItem.OpeningRate, lockInfo);
 
 					LogLogic.LogChange(db.TransactionID, dtcItem.TRDTCItemID, lockInfo.UserID, dtcItem, ti => ti.FCOpeningCA = openingCA);
-
-                    LogLogic.LogChange(db.TransactionID, dtcItem.TRDTCItemID, lockInfo.UserID, dtcItem, ti => ti.FCOpeningTB = openingCA);
 				}
 				else
 				{
