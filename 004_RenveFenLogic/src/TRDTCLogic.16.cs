@@ -1131,7 +1131,7 @@ namespace RenveFen.Logic
                             continue;
                         }
 
-                        // Split 0 keeps the original line at its full amount and marks it with DR
+                        // Split 0 scales the original line to its ratio share and marks it with DR
                         // code "N". Every further split gets a new journal and line worth its
                         // ratio share.
                         for (var split = 0; split < newDTCInfo.Count; split++)
@@ -1170,8 +1170,8 @@ namespace RenveFen.Logic
                             // 
                             if (split == 0)
                             {
-                                // Only the DR code changes on the original line. DRValue is not
-                                // scaled on this side.
+                                // The original line takes DR code "N" and its DR amounts are
+                                // scaled to this split's ratio share.
                                 trItem.ProxyWithCopyBack(cr => cr,
                                                          cr => {
                                                                  //
@@ -1179,6 +1179,10 @@ namespace RenveFen.Logic
                                                                  //
                                                                  // Dr Code
                                                                  cr.DRCode = "N";
+                                                                 // Dr Value
+                                                                 cr.DRValue = cr.DRValue * ratio;
+                                                                 // YTD Dr Value
+                                                                 cr.YearToDateDRValue = cr.YearToDateDRValue * ratio;
                                                                 });
                                 //
                                 // Update Original Journal, we will replace the code with the date stamp to keep uinque
