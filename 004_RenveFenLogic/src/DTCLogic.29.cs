@@ -72,6 +72,7 @@ namespace RenveFen.Logic
                     }
 
                     // re-sequence operations.
+                    await db.SaveChangesAsync();
                     var nOps = DatabaseSelector.TrackDTCHistoryByDTCItem(db, item.DTCItemID);
                     // After the CTA rows are removed, the remaining operations are renumbered 1..n
                     // with no gaps. A row is only logged as changed when its sequence actually

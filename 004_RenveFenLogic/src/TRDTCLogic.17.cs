@@ -78,6 +78,7 @@ namespace RenveFen.Logic
                 // History is re-read as tracked entities after the deletes so sequence changes are
                 // saved; gaps left by removed rows are closed, e.g. sequences 1, 3, 4 become 1, 2,
                 // 3.
+                await db.SaveChangesAsync();
                 dtcHistories = DatabaseSelector.TrackTRDTCHistoryByDTCItem(db, dtcItem.TRDTCItemID);
                 for (var i = 0; i < dtcHistories.Count; i++)
                 {
