@@ -66,7 +66,7 @@ namespace RenveFen.Logic
                 // A cell is skipped when both values are empty, when the old value parses and
                 // equals the new one, or when the new value is not a number. Skipped cells still
                 // keep the opening copy saved above; they only produce no grid row.
-                if ((cell.OldValue == "" && cell.Value == "") || (decimal.TryParse(cell.OldValue, out parsed) && decimal.Parse(cell.OldValue) == decimal.Parse(cell.Value)) || !decimal.TryParse(cell.Value, out parsed))
+                if ((cell.OldValue == "" && cell.Value == "") || !decimal.TryParse(cell.Value, out parsed) || (decimal.TryParse(cell.OldValue, out parsed) && decimal.Parse(cell.OldValue) == decimal.Parse(cell.Value)))
                 {
                     continue;
                 }
@@ -111,12 +111,16 @@ namespace RenveFen.Logic
             var itemsCount = itemCount + 1;
             var calculationGroup = db.TRDTCGroup.Single(g => g.TRDTCGroupID == calculationGroupID);
             TRDTCItem[] items = new TRDTCItem[itemsCount];
+            db.TRDTCItem.Where(tdi => tdi.TRYearID == trYearID && tdi.CalculationGroupID == calculationGroupID).OrderBy(tdi => tdi.DTCGroupOrder).Take(itemCount).ToArray().CopyTo(items, 0);
             TRDTCItem linkedItem;
 
             // re-number items following the new one
             for (int i = itemsCount - 1; i > 0; i--)
             {
-                items[i - 1].DTCGroupOrder = i + 1;
+                if (items[i - 1] != null)
+                {
+                    items[i - 1].DTCGroupOrder = i + 1;
+                }
             }
 
             // add the linked item first and populate it with the item of choice details
@@ -162,6 +166,7 @@ namespace RenveFen.Logic
                 linkedItem.SyncKey = syncKey;
 
                 items[itemCount] = linkedItem;
+                db.TRDTCItem.Add(linkedItem);
                 await db.SaveChangesAsync(new AuditInfo(lockInfo, $"{calculationGroup.Name}: Item added by preparer"));
             }
 
@@ -205,6 +210,7 @@ namespace RenveFen.Logic
             if (itemTitle != null)
             {
                 items[0] = item;
+                db.TRDTCItem.Add(item);
             }
 
             await db.SaveChangesAsync(new AuditInfo(lockInfo, $"{calculationGroup.Name}: Item added by preparer"));
@@ -704,6 +710,7 @@ namespace RenveFen.Logic
                 }
 
                 // now save
+                db.TRDTCItem.Add(item);
                 await db.SaveChangesAsync(new AuditInfo(lockInfo, $"Item split - {item.TRDTCItemID}"));
             }
 
@@ -752,6 +759,7 @@ namespace RenveFen.Logic
                 }
 
                 // now save
+                db.TRDTCItem.Add(item);
                 await db.SaveChangesAsync(new AuditInfo(lockInfo, $"Linked item split - {item.TRDTCItemID}"));
             }
 
@@ -783,7 +791,7 @@ namespace RenveFen.Logic
             // mark the items of any related internal request as changed
             if (hasInternalRequest)
             {
-                var internalRequest = db.TRInternalRequest.Where(tdi => tdi.BlockfillToTRDTCGroupID == itemID).FirstOrDefault();
+                var internalRequest = db.TRInternalRequest.Where(tdi => tdi.TRDTCItemID == itemID).FirstOrDefault();
 
                 foreach (var item in internalRequest.TRDTCFunctionalAllocation)
                 {
