@@ -46,6 +46,8 @@ namespace RenveFen.Logic
 
                 var trJournalItems = DS.SelectTRJournalItems(db, dtcItem.TRYearID);
 
+                var calculationItemID = dtcItem.CalculationItemID;
+
                 // Logs the calculation item link as cleared on the DTC item, using the values read
                 // before anything is removed.
                 LogLogic.LogChange(db.TransactionID, dtcItem.TRDTCItemID, lockInfo.UserID, dtcItem, item => item.CalculationItemID = null);
@@ -69,7 +71,7 @@ namespace RenveFen.Logic
                     {
                         foreach (var trji in EF.FilterByCompanyJournal(trJournalItems, cj.CompanyJournalID))
                         {
-                            if (dtcItem.CalculationItemID.HasValue && trji.CalculationItemID == dtcItem.CalculationItemID)
+                            if (calculationItemID.HasValue && trji.CalculationItemID == calculationItemID)
                             {
                                 // Journal items were read untracked, so each one is loaded again
                                 // as tracked before it can be removed.
