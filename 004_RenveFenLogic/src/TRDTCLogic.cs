@@ -126,7 +126,7 @@ namespace RenveFen.Logic
                     break;
                 case "CTA":
                 case "FCCTA":
-                    var mapCTA = AddDTMappingPassthrough(db, trYearID, row, itemID, lockInfo);
+                    var mapCTA = AddDTMappingPassthrough(db, trYearID, await GetDTCItem(row, db), itemID, lockInfo);
                     break;
             }
         }
