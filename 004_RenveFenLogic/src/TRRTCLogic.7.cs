@@ -72,6 +72,7 @@ namespace RenveFen.Logic
         {
             await AccessLogic.GetLockOrFail(db, lockInfo);
             var trrtcItem = new TRRTCItem();
+            var trrtcHeaderID = trrtcItem.TRRTCHeaderID;
 
             try
             {
@@ -89,13 +90,14 @@ namespace RenveFen.Logic
                     cell.CellValue = Math.Round(cell.CellValue, digits);
 
                     UpdateCellValuePassthrough(db, trrtcItem, cell.CellValue, lockInfo);
+                    trrtcHeaderID = trrtcItem.TRRTCHeaderID;
 
                     await db.SaveChangesAsync();
 
                     trrtcItem = new TRRTCItem();
                 }
 
-                var trrtcHeader = DatabaseSelector.SelectTRRTCHeader(db, trrtcItem.TRRTCHeaderID);
+                var trrtcHeader = DatabaseSelector.SelectTRRTCHeader(db, trrtcHeaderID);
                 // The true-ups are recalculated before the journals, and only once for the whole
                 // paste rather than once per cell.
                 await TRCalculationLogic.CalculateTRRTC(db, trrtcHeader.TRYearID, lockInfo);
