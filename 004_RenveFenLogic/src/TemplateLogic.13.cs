@@ -151,8 +151,8 @@ namespace RenveFen.Logic
                         LogLogic.LogChange(db.TransactionID, newCalcItem.CalculationItemID, lockInfo.UserID, newCalcItem, obj => { });
                         if (defaultItem.LinkedTemplateItemID != null)
                         {
-                            newCalcItems.Add(newCalcItem.CalculationItemID, newCalcItem);
-                            calcXrefToLink.Add(newCalcItem.CalculationItemID, defaultItem.LinkedTemplateItemID == null ? null : (long?) defaultItem.LinkedTemplateItemID);
+                            newCalcItems.Add(defaultItem.TemplateItemID, newCalcItem);
+                            calcXrefToLink.Add(defaultItem.TemplateItemID, defaultItem.LinkedTemplateItemID == null ? null : (long?) defaultItem.LinkedTemplateItemID);
                         }
                         // Every copied item is recorded here, not just linked ones, so any item
                         // can be a link target. Add throws if the same TemplateItemID appears
@@ -165,7 +165,7 @@ namespace RenveFen.Logic
                 foreach (KeyValuePair<long, CalculationItem> kv in newCalcItems)
                 {
                     var newCalcItem = kv.Value;
-                    var linkedItem = calcXrefToLink[newCalcItem.CalculationItemID];
+                    var linkedItem = calcXrefToLink[kv.Key];
                     if (linkedItem != null)
                     {
                         // The indexer throws KeyNotFoundException when the linked item is outside
@@ -203,11 +203,19 @@ namespace RenveFen.Logic
                 // locked.
                 await AccessLogic.GetLockOrFail(db, lockInfo);
 
-                DatabaseSelector.SelectDefaultEntityClassifierByCompany(db, companyID);
+                try
+                {
+                    DatabaseSelector.SelectDefaultEntityClassifierByCompany(db, companyID);
 
-                Dictionary<long, long> templateXref = new Dictionary<long, long>();
-                Dictionary<long, long?> itemXrefToLink = new Dictionary<long, long?>();
-                Dictionary<long, CalculationItem> newCalculationItems = new Dictionary<long, CalculationItem>();
+                    Dictionary<long, long> templateXref = new Dictionary<long, long>();
+                    Dictionary<long, long?> itemXrefToLink = new Dictionary<long, long?>();
+                    Dictionary<long, CalculationItem> newCalculationItems = new Dictionary<long, CalculationItem>();
+                }
+                finally
+                {
+                    if (lockInfo.OnceOff)
+                        await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
+                }
 
                 logger.TraceLeave("ImportCalculationDetails(IRenveFenDbContext, Int32, LockInfo)", new Tuple<string, string>("traceLevel", "1"));
 
