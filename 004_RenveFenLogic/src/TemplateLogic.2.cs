@@ -34,8 +34,8 @@ namespace RenveFen.Logic
                       cg.ForTemplate == true &&
                       ct.CompanyID == companyID &&
                       !cg.GroupCode.Contains("CFC")
-                orderby ci.CalculationGroupID, ci.Sequence
-                select ci).Distinct().ToList();
+                select ci).Distinct()
+                .OrderBy(ci => ci.CalculationGroupID).ThenBy(ci => ci.Sequence).ToList();
         }
 
         #endregion
