@@ -166,11 +166,12 @@ namespace RenveFen.Logic
                 {
                     var newCalcItem = kv.Value;
                     var linkedItem = calcXrefToLink[kv.Key];
-                    if (linkedItem != null)
+                    // When the linked item is outside this template's groups, the link is left
+                    // as created.
+                    long linkedCalcItemID;
+                    if (linkedItem != null && templateXref.TryGetValue(linkedItem.Value, out linkedCalcItemID))
                     {
-                        // The indexer throws KeyNotFoundException when the linked item is outside
-                        // this template's groups, and the whole import then fails before saving.
-                        newCalcItem.LinkedCalculationItemID = templateXref[linkedItem.Value];
+                        newCalcItem.LinkedCalculationItemID = linkedCalcItemID;
                     }
                 }
                 // A single save at the end means an exception anywhere above leaves no part of the

@@ -169,9 +169,13 @@ namespace RenveFen.Logic
                var linkedItemNewId = linkedItemMap[oldItem.CalculationItemID];
                if (linkedItemNewId != null)
                {
-                  // The indexer throws KeyNotFoundException when the link target was not copied,
-                  // for example a skipped CFC item or an item outside this template.
-                  oldItem.LinkedCalculationItemID = newCalculations[linkedItemNewId.Value];
+                  // When the link target was not copied, for example a skipped CFC item or an item
+                  // outside this template, the link is left as created.
+                  long newLinkedId;
+                  if (newCalculations.TryGetValue(linkedItemNewId.Value, out newLinkedId))
+                  {
+                     oldItem.LinkedCalculationItemID = newLinkedId;
+                  }
                }
             }
             // Saves once per template, so every group and item of a template is written together
