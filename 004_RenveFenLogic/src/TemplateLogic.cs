@@ -162,10 +162,10 @@ namespace RenveFen.Logic
 #if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
         public static async Task ImportIndividualTemplateIfMissing(IRenveFenDbContext db, int companyId, int cfcId, Data.LockInfo lockInfo, string templateName)
         {
-            List<CalculationTemplate> templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, companyId);
+            List<CalculationTemplate> templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, cfcId);
 
-            // The check uses companyId, but the copy is made onto cfcId from company 0. The
-            // template is copied only when companyId has no template with this exact name, and the
+            // The check uses cfcId, the company the copy is made onto from company 0. The
+            // template is copied only when cfcId has no template with this exact name, and the
             // comparison is case-sensitive.
             if (!templates.Any(t => t.TemplateName == templateName))
             {
