@@ -41,17 +41,16 @@ namespace RenveFen.Logic
 			await AccessLogic.GetLockOrFail(db, lockInfo:lockInfo);
 			try
 			{
-				var mappings = db.WorksheetMapping.Where(z => z.CalculationID == CalcID && z.WorksheetRow == mappingID);
+				var mappings = await db.WorksheetMapping.Where(z => z.CalculationID == CalcID && z.WorksheetRow == mappingID).ToListAsync();
 				if(mappings != null)
 					foreach(var mapping in mappings)
 					{
 						db.WorksheetMapping.Remove(mapping);
 						LogLogic.LogDelete(db.TransactionID, mapping, lockInfo.UserID);
-
-						// Each removal is saved on its own, so an earlier removal stays saved if a
-						// later save fails.
-						await db.SaveChangesAsync();
 					} 
+
+				// All removals are saved together, so no removal stays saved if the save fails.
+				await db.SaveChangesAsync();
 			}
 			finally
 			{
