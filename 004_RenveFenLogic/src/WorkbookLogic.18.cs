@@ -191,16 +191,16 @@ namespace RenveFen.Logic
                 worksheet.Unprotect(DASHBOARD_DEFAULT_PASSWORD);
 
                 // Protected ranges are visited from the highest numeric suffix down, so a name of
-                // "<prefix>12" is handled before "<prefix>3". Every protected range is parsed
-                // here, before the prefix filter runs, so each range on a listed sheet needs a
-                // numeric suffix after the prefix.
+                // "<prefix>12" is handled before "<prefix>3". Only ranges that pass the prefix
+                // filter are parsed, so each of those needs a numeric suffix after the prefix.
                 var unprotectedRanges = worksheet.ProtectedRanges
-                .OrderByDescending(range => Int32.Parse(range.Name.Substring(UNSHEET_PROTECTED_RANGE_NAME.Length)))
-                .Where(x => x.Name.StartsWith(UNSHEET_PROTECTED_RANGE_NAME) && x.IsProtected);
+                .Where(x => x.Name.StartsWith(UNSHEET_PROTECTED_RANGE_NAME) && x.IsProtected)
+                .OrderByDescending(range => Int32.Parse(range.Name.Substring(UNSHEET_PROTECTED_RANGE_NAME.Length)));
 
+                var worksheetID = Int32.Parse(worksheet.Name);
                 var taxPeriodTitle = await db.CompanyTaxPeriod.Include(x => x.TaxPeriod)
                                                         .SelectMany(x => x.Worksheets)
-                                                        .Where(x => x.CompanyWorksheetID == Int32.Parse(worksheet.Name))
+                                                        .Where(x => x.CompanyWorksheetID == worksheetID)
                                                         .Select(x => x.Description)
                                                         .FirstOrDefaultAsync();
 
@@ -343,10 +343,9 @@ namespace RenveFen.Logic
             // must parse as an integer CompanyWorksheetID.
             var visibleWorksheetIDs = workbook.Worksheets.Where(x => x.Visible == true).Select(x => Int32.Parse(x.Name));
 
-            // The IDs come from the workbook's sheet names, so a period appears once for every
-            // sheet it owns, and each of those entries is exported again. TotalPeriodCount counts
-            // these entries, not distinct periods.
-            var taxpeiodIDs = db.CompanyWorksheets.Where(x => (visibleWorksheetIDs.Contains(x.CompanyWorksheetID))).Select(x => x.CompanyTaxPeriodID).ToList();
+            // The IDs come from the workbook's sheet names and are made distinct, so a period
+            // that owns several sheets is exported once. TotalPeriodCount counts distinct periods.
+            var taxpeiodIDs = db.CompanyWorksheets.Where(x => (visibleWorksheetIDs.Contains(x.CompanyWorksheetID))).Select(x => x.CompanyTaxPeriodID).Distinct().ToList();
 
             // The active tab index is read before any sheets are added, so the report and the zip
             // name refer to the tab the user had open.
@@ -533,14 +532,6 @@ namespace RenveFen.Logic
 
                     measuredWaitOperationTask.ReportProgress($"Setup {backupWorkbookWorksheetCount} sheets");
 
-                    // Sheets are disposed from the last to the first, so the indexes still to be
-                    // visited are not changed.
-                    for (int i = (backupWorkbookWorksheetCount - 1); i > -1; i--)
-                    {
-                        measuredWaitOperationTask.ReportWaitOperationProgress(((double)(backupWorkbookWorksheetCount - i) / (double)backupWorkbookWorksheetCount), $"Deletng {backupWorkbook.Worksheets[i].Name}");
-                        backupWorkbook.Worksheets[i].Dispose();
-                    }
-
                     var exportFileName = String.Format(DASHBOARD_TITLE_PATTERN, DateTime.Now.ToString(DASHBOARD_DATE_PATTERN), exportChecksHelper.getWorkbookType(calculations.FirstOrDefault()));
 
                     byte[] resultStorableFile;
@@ -553,10 +544,10 @@ namespace RenveFen.Logic
                     resultStorableFile = workbook.SaveDocument(DocumentFormat.OpenXmlWithMacros);
                     backupWorkbook.SaveDocument(resultStorableFile, DocumentFormat.Xlsx);
 
-                    // calculations must not be empty, or FirstOrDefault returns null and reading
-                    // WorkbookID throws. This matters most if every dirty recalculation failed and
-                    // removed its entry.
-                    var workbookName = db.Workbooks.FirstOrDefault(x => x.WorkbookID == calculations.FirstOrDefault().WorkbookID)?.Workbook_Name;
+                    // When calculations is empty, no workbook is matched and the name stays empty.
+                    // This can happen if every dirty recalculation failed and removed its entry.
+                    var workbookID = calculations.FirstOrDefault()?.WorkbookID;
+                    var workbookName = db.Workbooks.FirstOrDefault(x => x.WorkbookID == workbookID)?.Workbook_Name;
 
                     var zipResult = outputReportService.Export(
                         reportFile: resultStorableFile
@@ -574,6 +565,14 @@ namespace RenveFen.Logic
                         , companyName: db.Owners.FirstOrDefault().Coname
                         , workbookName: workbookName??""
                         , backupWorkbook: backupWorkbook);
+
+                    // Sheets are disposed from the last to the first, so the indexes still to be
+                    // visited are not changed.
+                    for (int i = (backupWorkbookWorksheetCount - 1); i > -1; i--)
+                    {
+                        measuredWaitOperationTask.ReportWaitOperationProgress(((double)(backupWorkbookWorksheetCount - i) / (double)backupWorkbookWorksheetCount), $"Deletng {backupWorkbook.Worksheets[i].Name}");
+                        backupWorkbook.Worksheets[i].Dispose();
+                    }
 
                     measuredWaitOperationTask.ReportWaitOperationProgress(1,"Encoding done!");
 
