@@ -179,7 +179,7 @@ namespace RenveFen.Logic
 
                 // A null or empty workflow log gives no status line. Status reads Validated only
                 // when every checklist item is validated.
-                var stuff = JsonConvert.DeserializeObject<List<CommentItemDto.CheckListItemDef>>(item.WorkflowLog);
+                var stuff = string.IsNullOrEmpty(item.WorkflowLog) ? null : JsonConvert.DeserializeObject<List<CommentItemDto.CheckListItemDef>>(item.WorkflowLog);
                 if (stuff != null)
                 {
                     // All() is true for an empty list, so the count check is what keeps an empty
@@ -296,7 +296,7 @@ namespace RenveFen.Logic
                      */
                     var wamtw_ids = mappingsToRemove.Select(mapping => mapping.WorkbookAttachment_NewId).ToList();
                     var all_workbook_attachments_to_remove = (from wa in db.WorkbookAttachments_New
-                                                              where wamtw_ids.Contains(wa.Id)
+                                                              where wamtw_ids.Contains(wa.Id) && !db.WorksheetMapping.Any(wm => wm.WorkbookAttachment_NewId == wa.Id)
                                                               select wa).ToList();
 
                     if (all_workbook_attachments_to_remove.Any())
@@ -345,12 +345,16 @@ namespace RenveFen.Logic
                 try
                 {
                     await DataLogic.BeginTransactionAsync(db);
+                    transaction = db.Database.CurrentTransaction;
                     await DataLogic.RemoveMissingMergedReportClassifiers(db, calculationType, calculationID);
+                    transaction?.Commit();
+                    transaction?.Dispose();
                     transaction = null;
                 }
                 catch
                 {
                     transaction?.Rollback();
+                    transaction?.Dispose();
                     throw;
                 }
             }
@@ -448,12 +452,16 @@ namespace RenveFen.Logic
                 try
                 {
                     await DataLogic.BeginTransactionAsync(db);
+                    transaction = db.Database.CurrentTransaction;
                     await DataLogic.RemoveMissingNames(db, calculationType, calculationID, userID);
+                    transaction?.Commit();
+                    transaction?.Dispose();
                     transaction = null;
                 }
                 catch
                 {
                     transaction?.Rollback();
+                    transaction?.Dispose();
                     throw;
                 }
             }
@@ -677,11 +685,11 @@ namespace RenveFen.Logic
                     // so the returned id is the one the worksheet mapping is looked up by.
                     var _DeduplicatedId = DedeuplicateAttachments(db, existingWorkbookAttachment.Select(wam => wam.WorkbookAttachment_NewId).Distinct().ToList());
                     // The mapping is fetched again against the kept id and the new file name.
-                    // SingleOrDefault throws if more than one mapping matches, and the result is
-                    // null if none does.
+                    // SingleOrDefault throws if more than one mapping matches, and the mapping
+                    // found above is kept if none does.
                     worksheetMapping = await db.WorksheetMapping
                         .Where(wm => wm.CalculationType == calculationType && wm.CalculationID == calculationID && wm.WorkbookAttachment_NewId == _DeduplicatedId && wm.WorkbookAttachment.FileName == fileName)
-                        .SingleOrDefaultAsyncSafe();
+                        .SingleOrDefaultAsyncSafe() ?? worksheetMapping;
                     addingNewAttachment = false;
                 }
 
@@ -970,10 +978,10 @@ namespace RenveFen.Logic
                         mapping.WorkbookAttachment_NewId = retainedId;
                     }
                 }
-                // Stub entities carrying only the Id stand for the discarded rows. Nothing is
+                // The discarded rows are loaded so the context tracks their removal. Nothing is
                 // committed here, so the removals and the re-pointed links are saved by the
                 // caller's next CommitChangesAsync.
-                db.WorkbookAttachments_New.RemoveRange(ids.Skip(1).Select(x => new WorkbookAttachments_New() { Id = x }));
+                db.WorkbookAttachments_New.RemoveRange(db.WorkbookAttachments_New.Where(x => ids.Contains(x.Id) && x.Id != retainedId).ToList());
 
                 result = retainedId;
                 #endregion Old Code

@@ -41,6 +41,7 @@ namespace RenveFen.Logic.Comments
 				++i;
 				await waitOpUpChannel.SendUpdateAsync(waitOpMeasured.UpdateTask(comment.ItemName, i));
 
+				if (string.IsNullOrEmpty(comment.WorkflowLog)) continue;
 				var checkList = JsonConvert.DeserializeObject<List<CheckListItemDef>>(comment.WorkflowLog);
 
 				// An empty checklist or one already fully validated is left untouched, so the save

@@ -51,6 +51,7 @@ namespace RenveFen.Logic.Comments
 
                 // A WorkflowLog holding the JSON literal null gives a null list here, and the
                 // Count test then throws.
+                if (string.IsNullOrEmpty(commentStoreItem.WorkflowLog)) continue;
                 var workflowSummary = JsonConvert.DeserializeObject<List<CommentItemDto.CheckListItemDef>>(commentStoreItem.WorkflowLog);
                 if (workflowSummary.Count <= 0) continue;
                 // A list with no validated entry has nothing to reset, so the value lookup below
