@@ -488,7 +488,7 @@ namespace RenveFen.Logic
                 // Removing from index 0 through RowCount - 1 clears the existing data rows,
                 // counting from the top of the sheet, before the merged rows are written back in.
                 // A sheet with 10 data rows loses rows 0 to 9.
-                worksheetOrNull.Rows.Remove(0, rowFilterSheetCellRange.RowCount - 1);
+                worksheetOrNull.Rows.Remove(0, rowFilterSheetCellRange.RowCount);
             }
 
             await WaitOperationUpdateChannel.GetWaitOperationUpdateChannel().SendUpdateAsync(
@@ -546,10 +546,9 @@ namespace RenveFen.Logic
 
                 if (worksheetOrNull != null)
                 {
-                    // Each pass reads the data range again, so this index moves down as rows are
-                    // written. The first row written reuses whatever row count the sheet reports
-                    // after the clear.
-                    addCount = worksheetOrNull.GetDataRange().RowCount - 1;
+                    // Each pass moves this index down one row, so rows are written in order from
+                    // the top of the cleared sheet.
+                    addCount++;
 
                     // Events are suppressed while cells are set one by one, so writing a row does
                     // not fire per-cell worksheet handlers during the batch.
