@@ -270,7 +270,7 @@ namespace RenveFen.Logic
 
                     Merger<string[], string> colMerger = new Merger<string[], string>(
                             colFilterLeftFileLines,
-                            rightFileLines,
+                            newWorkingRightFileLines,
                             line => line[5]
                             , string.IsNullOrEmpty);
 
