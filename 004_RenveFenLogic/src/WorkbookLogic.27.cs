@@ -93,18 +93,21 @@ namespace RenveFen.Logic {
 
         if (container != null) {
           var attachments = DatabaseSelector.SelectWorksheetAttachmentsByCalculationTypeAndID(db, calculationType, calculationID);
-          // Newest attachments (highest ID) come first, but every attachment is checked against
-          // all others, so two overlapping attachments can both be removed.
+          // Newest attachments (highest ID) come first, and each attachment is checked only
+          // against newer attachments that were kept, so the newer of two overlapping ones stays.
           attachments.Sort((x, y) => y.WorksheetAttachmentID.CompareTo(x.WorksheetAttachmentID));
+          var keptAttachments = new HashSet<object>();
 
           // The upper bound for a placement row is the lowest used row reached on any static
           // worksheet, whichever sheet the attachment sits on.
           var maxPlacementRow = container.Workbook.GetStaticWorksheets().Max((sheet) => sheet.GetUsedRange().BottomRowIndex);                               
           foreach (var attachment in attachments) {
-            // An attachment removed here is not skipped; it still runs the worksheet and overlap
-            // checks below and can be passed to Remove again.
-            if (attachment.PlacementRow < 0 || attachment.PlacementRow > maxPlacementRow)
+            // An attachment removed here is skipped; it does not run the worksheet and overlap
+            // checks below.
+            if (attachment.PlacementRow < 0 || attachment.PlacementRow > maxPlacementRow) {
               db.WorksheetAttachment.Remove(DatabaseSelector.TrackWorksheetAttachment(db, attachment.WorksheetAttachmentID));
+              continue;
+            }
             
             var worksheet = container.Workbook.Worksheets.TryGetWorksheetOrNull(attachment.WorksheetName);
             // A missing worksheet, or a placement column past the column count, removes the
@@ -115,10 +118,11 @@ namespace RenveFen.Logic {
             }
 
             var placementCell = worksheet.Cells[attachment.PlacementRow, attachment.PlacementColumn];
-            // The overlap search runs over the full list, including attachments already removed
-            // earlier in this loop.
+            // The overlap search runs only over attachments already kept earlier in this loop.
             var overlappingAttachment = attachments.FirstOrDefault((a) => {
               if (a.WorksheetAttachmentID == attachment.WorksheetAttachmentID)
+                return false;
+              if (!keptAttachments.Contains(a))
                 return false;
               // Each other attachment's covered range is built from its stored comment properties
               // with 320 as the size argument, and only ranges on the same worksheet count.
@@ -130,6 +134,8 @@ namespace RenveFen.Logic {
             });
             if (overlappingAttachment != null)
               db.WorksheetAttachment.Remove(DatabaseSelector.TrackWorksheetAttachment(db, attachment.WorksheetAttachmentID));
+            else
+              keptAttachments.Add(attachment);
           }
         }
      }
