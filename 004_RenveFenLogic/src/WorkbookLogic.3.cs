@@ -193,10 +193,11 @@ namespace RenveFen.Logic
                 .Arg("classifierAllocation", classifierAllocation)
                 .Arg("lockInfo", lockInfo))
             {
+                bool updatingCurrentWorkbook = false;
+                int calcID = 0;
+                CalculationStorageTypes? certainStorageType = null;
                 try
                 {
-                    bool updatingCurrentWorkbook = false;
-                    int calcID = 0;
                     DateTime checkLockTime;
 
                     // An InMemory save takes its timestamp from ConcurrentOperationManager and
@@ -204,7 +205,6 @@ namespace RenveFen.Logic
                     // and locks it in the database first.
                     if (lockInfo.SaveState != WorkbookModifiedAfterSaveState.InMemory)
                     {
-                        CalculationStorageTypes? certainStorageType = null;
                         // The DataWarehouse reference is tried before the Calculation one, so when
                         // both exist, the DataWarehouse storage type is the one that gets locked.
                         // FirstOrDefaultAsync returns 0 when nothing matches, so 0 means no
@@ -386,7 +386,7 @@ namespace RenveFen.Logic
                             // sees this save through GetLastModified.
                             if (lockInfo.SaveState != WorkbookModifiedAfterSaveState.InMemory)
                             {
-                                await WorkbookLogic.ReleaseLock(db, calcID, CalculationStorageTypes.Calculation, lockInfo.UserID);
+                                await WorkbookLogic.ReleaseLock(db, calcID, certainStorageType.Value, lockInfo.UserID);
                             }
                             else
                             {
@@ -397,6 +397,8 @@ namespace RenveFen.Logic
                         }
                         else
                         {
+                            if (updatingCurrentWorkbook)
+                                await WorkbookLogic.ReleaseLock(db, calcID, certainStorageType.Value, lockInfo.UserID);
                             return -1;
                         }
                     }
@@ -405,6 +407,8 @@ namespace RenveFen.Logic
                 }
                 catch (Exception ex)
                 {
+                    if (updatingCurrentWorkbook)
+                        await WorkbookLogic.ReleaseLock(db, calcID, certainStorageType.Value, lockInfo.UserID);
                     throw;
                 }
             }
@@ -486,9 +490,9 @@ namespace RenveFen.Logic
                 var validReportNames = (await db.ReportSheets.Where(s => !s.Deleted && s.CalculationTypeID == calculationID).Select(s => s.SheetTitle).ToListAsync()).ToHashSet();
 
                 var worksheetHasOrphans = await db.WorksheetReports.AnyAsync(r => r.CalculationType == calculationType && r.CalculationTypeID == calculationID && !validReportNames.Contains(r.ReportName));
-                // FirstAsync throws when no data warehouse calculation has a merged report.
-                var mergedReport = await db.DataWarehouseCalculations.SelectMany(c => c.MergedReports).FirstAsync();
-                var mergedReportHasOrphans = await db.MergedReportRows.AnyAsync(r => r.MergedReportID == mergedReport.MergedReportID && r.SourceCalculationTypeID.HasValue && r.SourceCalculationTypeID.Value == calculationID && !validReportNames.Contains(r.SheetName));
+                // When this data warehouse calculation has no merged report, no merged row orphans are reported.
+                var mergedReport = await db.DataWarehouseCalculations.Where(c => c.CalculationID == calculationID).SelectMany(c => c.MergedReports).FirstOrDefaultAsync();
+                var mergedReportHasOrphans = mergedReport != null && await db.MergedReportRows.AnyAsync(r => r.MergedReportID == mergedReport.MergedReportID && r.SourceCalculationTypeID.HasValue && r.SourceCalculationTypeID.Value == calculationID && !validReportNames.Contains(r.SheetName));
 
                 // One cleanup pass handles both tables, so it runs if either one has orphans.
                 if (worksheetHasOrphans || mergedReportHasOrphans)
