@@ -204,13 +204,12 @@ namespace RenveFen.Logic
                             // this additional check makes sure that this doesn't happen and all cells are checked if they contain numbers.
                             if (mappedRange != null)
                             {
-                                // The numeric value is read before the error check and is used
-                                // only when the cell holds no error value. An error cell leaves
-                                // the result at zero rather than stopping the whole run.
-                                var numericValue = mappedRange[0, 0].Value.NumericValue;
-
-                                if (!mappedRange[0, 0].Value.IsError)
+                                // The numeric value is read only when the cell holds a number and
+                                // no error value. Any other cell leaves the result at zero rather
+                                // than stopping the whole run.
+                                if (!mappedRange[0, 0].Value.IsError && mappedRange[0, 0].Value.IsNumeric)
                                 {
+                                    var numericValue = mappedRange[0, 0].Value.NumericValue;
                                     var mappedValue = Convert.ToDecimal(numericValue);
 
                                     if (wm.SignChange)
