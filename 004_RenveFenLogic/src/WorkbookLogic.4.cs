@@ -174,7 +174,7 @@ namespace RenveFen.Logic
             // short to reach the key column, gets an empty key instead of throwing.
             var merger = new Merger<string[], string>(originalLines, newLines, line =>
             {
-                if (line == null || line.Length <= keyColumn)
+                if (line == null || keyColumn < 0 || line.Length <= keyColumn)
                     return String.Empty;
                 return line[keyColumn] == null ? String.Empty : line[keyColumn].ToUpperInvariant();
             }, String.IsNullOrEmpty);
@@ -317,8 +317,8 @@ namespace RenveFen.Logic
                             Key = key,
                             OriginalRowCount = originalRowIndexes.Count,
                             NewHasDuplicate = newKeys.Contains(key),
-                            OriginalWasKept = originalRowIndexes.Any(rowIndex => rowIndex >= 0 && rowIndex < oldSnapshot.ProjectedRows.Count && oldSnapshot.ProjectedRows[rowIndex].KeyFillColor != MergedReportRowHighlightPalette.GetFillColor(MergedReportRowHighlight.ValidDuplicate)),
-                            OriginalRows = originalRowIndexes.Where(rowIndex => rowIndex >= 0 && rowIndex < oldSnapshot.ProjectedRows.Count).Select(rowIndex => oldSnapshot.ProjectedRows[rowIndex].ToMergedReportDuplicateRow(oldSnapshot.ProjectedColumnHeaders)).ToList(),
+                            OriginalWasKept = oldSnapshot.ProjectedRows.Any(row => originalRowIndexes.Contains(row.RowIndex) && row.KeyFillColor != MergedReportRowHighlightPalette.GetFillColor(MergedReportRowHighlight.ValidDuplicate)),
+                            OriginalRows = oldSnapshot.ProjectedRows.Where(row => originalRowIndexes.Contains(row.RowIndex)).Select(row => row.ToMergedReportDuplicateRow(oldSnapshot.ProjectedColumnHeaders)).ToList(),
                             NewRows = newSnapshot.ProjectedRows.Where(row => string.Equals((row.ProjectedValues.Count > projectedKeyColumnIndex ? row.ProjectedValues[projectedKeyColumnIndex] : string.Empty) ?? string.Empty, key, StringComparison.OrdinalIgnoreCase)).Select(row => row.ToMergedReportDuplicateRow(newSnapshot.ProjectedColumnHeaders)).ToList()
                         };
                     })
