@@ -52,8 +52,8 @@ namespace RenveFen.Logic
 #if OTHER_VERSION // another copy of this member is built from WorkbookLogic.16.cs
         /// <summary>
         /// Deletes the given trial balance rows for one version, then rebuilds the row classifier
-        /// allocation. Only XPO LockingException counts toward the retry limit; any other exception
-        /// is logged and the loop repeats without advancing retryCount.
+        /// allocation. Every exception other than a lock denial counts toward the retry limit; once
+        /// it is reached, a locking failure throws ApplicationException and any other error is rethrown.
         /// </summary>
         public static async Task DeleteTrialBalanceRows(IRenveFenDbContext db, string calculationType, int calculationID, int version, List<int> rowsToDelete, LockInfo lockInfo)
         {
@@ -97,8 +97,12 @@ namespace RenveFen.Logic
                         if (retryCount >= SharedConstants.TransactionRetryCount)
                             throw new ApplicationException(message);
                     }
-                    // The delay grows with retryCount. A non-locking error leaves the count
-                    // unchanged, so it waits the same interval each time it repeats.
+                    else if (++retryCount >= SharedConstants.TransactionRetryCount)
+                    {
+                        Log.Append(message, ex);
+                        throw;
+                    }
+                    // The delay grows with retryCount.
                     await System.Threading.Tasks.Task.Delay(ExtensionUtils.CalculateMSForExponentialBackoff(retryCount));
                     Log.Append(message, ex);
                 }
@@ -158,6 +162,11 @@ namespace RenveFen.Logic
                             await System.Threading.Tasks.Task.Delay(ExtensionUtils.CalculateMSForExponentialBackoff(retryCount));
                         }
                     }
+                    else if (++retryCount >= SharedConstants.TransactionRetryCount)
+                    {
+                        Log.Append(message, ex);
+                        throw;
+                    }
                     Log.Append(message, ex);
                 }
             }
@@ -196,6 +205,11 @@ namespace RenveFen.Logic
                         retryCount++;
                         if (retryCount >= SharedConstants.TransactionRetryCount)
                             throw new ApplicationException(message);
+                    }
+                    else if (++retryCount >= SharedConstants.TransactionRetryCount)
+                    {
+                        Log.Append(message, ex);
+                        throw;
                     }
                     await System.Threading.Tasks.Task.Delay(ExtensionUtils.CalculateMSForExponentialBackoff(retryCount));
                     Log.Append(message, ex);
@@ -410,7 +424,7 @@ namespace RenveFen.Logic
                         db.UpdateMappingsAction(alteredMappings.AWPEA.AlteredCells, alteredMappings.AWPEA.RemovedMappingIDs, WorkbookMapping.ACTION_IE_INITIALESTIMATE_PBCCLIENT_IMPLEMENTATION, calculationType, calculationId);
                         db.UpdateAffirmationWPEstimateStepTypeHeader();
                         // Fix problem with 1017 on initial Estimates showing up on 1018 test
-                        db.PopulateRowClassifierAllocation(calculationType, calculationId, classification: 1018);
+                        db.PopulateRowClassifierAllocation(calculationType, calculationId, classification: 1018).GetAwaiter().GetResult();
                     }
                 });
 
