@@ -73,15 +73,15 @@ namespace RenveFen.Logic
                     {
                         if (sheetNames.Contains("_Index_"))
                         {
-                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets["_Index_"].Index - 1);
+                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets["_Index_"].Index);
                         }
                         else if (sheetNames.Contains("RenveFen_TB"))
                         {
-                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets["RenveFen_TB"].Index - 1);
+                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets["RenveFen_TB"].Index);
                         }
                         else
                         {
-                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets[0].Index - 1);
+                            workSheet = workBook.Worksheets.Insert(workBook.Worksheets[0].Index);
                         }
                     }
                     else if (sheetName == "RenveFen_TB")
@@ -765,10 +765,10 @@ namespace RenveFen.Logic
         [TraceLogger]
         public static async Task<string> GetWorkbookLogBlock(IRenveFenDbContext db, int blockID)
         {
-            return await (await db.WorkbookLog
-                .FirstOrDefaultAsync(c => c.WorkbookLogID == blockID))?
-                .ChangeSheetBlock?
-                .Decompress();
+            var log = await db.WorkbookLog
+                .FirstOrDefaultAsync(c => c.WorkbookLogID == blockID);
+            if (log?.ChangeSheetBlock is null) return null;
+            return await log.ChangeSheetBlock.Decompress();
         }
 #endif
 
