@@ -288,7 +288,7 @@ namespace RenveFen.Logic {
 			// user stays null if calculationType matches none of the cases or if the lock lookup
 			// returns null.
 			var myLockUser = new RenveFen.Data.Lock() {
-				UserName = user.FirstName + " " + user.LastName
+				UserName = user == null ? string.Empty : user.FirstName + " " + user.LastName
 			};
 
 			// When the current user holds the lock, no lock message is shown.
