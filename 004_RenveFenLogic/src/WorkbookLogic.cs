@@ -126,8 +126,8 @@ namespace RenveFen.Logic
                     calcSheet.Visible = false;
                 }
 
-                // After merging, sheet 0 (the first original sheet, now hidden) is made active,
-                // and interwoven comments below are placed on it.
+                // After merging, sheet 0 (the first original sheet, now hidden) is made active.
+                // Interwoven comments below are placed on each calculation's own new sheet.
                 targetSheet = workbook.Worksheets[0];
                 workbook.Worksheets.ActiveWorksheet = targetSheet;
 
@@ -135,6 +135,7 @@ namespace RenveFen.Logic
                 {
                     if (calcGridResult.Calculation.InterweaveComments)
                     {
+                        targetSheet = workbook.Worksheets[calcGridResult.SheetName];
                         foreach (long commentID in calcGridResult.InterweaveCommentStoreIDs)
                         {
                             CommentStoreItems? rootComment = newCommentsForPeriod
@@ -393,10 +394,15 @@ namespace RenveFen.Logic
                 {
                     GridColumn? colTemp = grid.Columns[cell.ColumnIndex];
 
+                    if (indexesToIgnore.Contains(cell.ColumnIndex))
+                    {
+                        continue;
+                    }
+
                     int adjustedCellColumnIndex = cell.ColumnIndex;
 
-                    // A cell whose own column is hidden also satisfies the >= test, so it shares
-                    // its position with the visible cell to its left.
+                    // Cells in hidden columns are skipped above, so only visible cells are
+                    // shifted here.
                     foreach (int ignoreColumnIndex in indexesToIgnore)
                     {
                         if (cell.ColumnIndex >= ignoreColumnIndex)
@@ -411,12 +417,11 @@ namespace RenveFen.Logic
                     {
                         int spanColumns = cell.SpanColumns.Value;
 
-                        // The span is compared to the hidden indexes as if it were a column index,
-                        // not a range. Example: a span of 3 with column 2 hidden becomes 2,
-                        // whichever column the cell starts in.
+                        // The span shrinks by one for each hidden column that lies inside the
+                        // columns it covers.
                         foreach (int ignoreColumnIndex in indexesToIgnore)
                         {
-                            if (spanColumns >= ignoreColumnIndex)
+                            if (ignoreColumnIndex >= cell.ColumnIndex && ignoreColumnIndex < cell.ColumnIndex + cell.SpanColumns.Value)
                             {
                                 spanColumns--;
                             }
