@@ -112,6 +112,7 @@ namespace RenveFen.Logic
                             // The first hidden-sheet row matching the mapping is used; later
                             // duplicates are ignored.
                             CellRange match = trData.FirstOrDefault(m => IsCellRangeMatch(wm, m));
+                            if (match is null) continue;
 
                             // Defaults to zero, so an error or non-numeric cell writes zero to the
                             // item rather than leaving its old value.
