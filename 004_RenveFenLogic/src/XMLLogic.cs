@@ -42,10 +42,10 @@ namespace RenveFen.Logic
                         // Only attributes of a are walked. One present in b alone is never
                         // reported, and one missing from b leaves attrB null.
                         var attrB = elemB.Attributes(attrA.Name).FirstOrDefault();
-                        if (attrA.Value != attrB.Value)
+                        if (attrB == null || attrA.Value != attrB.Value)
                         {
                             attrANew.Add(attrA);
-                            attrBNew.Add(attrB);
+                            if (attrB != null) attrBNew.Add(attrB);
                         }
                     }
 
