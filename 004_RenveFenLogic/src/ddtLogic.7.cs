@@ -36,11 +36,11 @@ namespace RenveFen.Logic
             if (ddtView.UseForJournals)
                 throw new InvalidOperationException("You cannot delete the view being used to drive the journals.");
 
-            // A calculation item is deleted along with the view only when this view's item is its
-            // last DDT item; one shared with another view's item is kept. The same item reached by
+            // A calculation item is deleted along with the view only when all its DDT items belong
+            // to this view; one shared with another view's item is kept. The same item reached by
             // several DDT items here is listed once.
             var ddtItems = new List<CalculationItem>(ddtView.DDTItem.Select(x => x.CalculationItem).Distinct());
-            ddtItems = new List<CalculationItem>(ddtItems.Where(x => x.DDTItem.Count <= 1));
+            ddtItems = new List<CalculationItem>(ddtItems.Where(x => x.DDTItem.All(d => ddtView.DDTItem.Contains(d))));
 
             // The mappings are copied to a new list before RemoveRange, because removing them
             // detaches them from the navigation collection being read.
