@@ -36,7 +36,7 @@ namespace RenveFen.Framework.Model
     {
       var result= base.DeleteUser(username, deleteAllRelatedData);
       if (result)
-        AuditScope.Log("aspnet_memberdhip:deleteuser", new {username = username, deleteAllRelatedData = deleteAllRelatedData});
+        AuditScope.Log("aspnet_membership:DeleteUser", new {username = username, deleteAllRelatedData = deleteAllRelatedData});
       return result;
     }
 

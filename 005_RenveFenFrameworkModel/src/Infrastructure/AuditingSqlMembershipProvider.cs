@@ -135,7 +135,7 @@ namespace RenveFen.Framework.Model.Infrastructure
                 {
                     result = base.DeleteUser(username, deleteAllRelatedData);
                     if (result)
-                        AuditScope.Log("aspnet_memberdhip:deleteuser", new { username = username, deleteAllRelatedData = deleteAllRelatedData });
+                        AuditScope.Log("aspnet_membership:DeleteUser", new { username = username, deleteAllRelatedData = deleteAllRelatedData });
                 }
                 catch (Exception ex)
                 {
