@@ -31,9 +31,9 @@ namespace RenveFen.Framework.Model
             // description against description.
             if (designatedEntityCIC.CategoryDescription != groupCIC.IncomeCategoryIdentifier)
                 return false;
-            // Fails only when both the mining flag and the mine number differ; either one agreeing
-            // is enough.
-            if (designatedEntityCIC.HasMiningIncome != groupCIC.HasMiningIncome && designatedEntityCIC.MineNumber != groupCIC.MineNumber)
+            // Fails when either the mining flag or the mine number differs; both must
+            // agree.
+            if (designatedEntityCIC.HasMiningIncome != groupCIC.HasMiningIncome || designatedEntityCIC.MineNumber != groupCIC.MineNumber)
                 return false;
             // A refined flag set on one side only never matches.
             if (designatedEntityCIC.IsRefined.HasValue != groupCIC.IsRefined.HasValue)
