@@ -106,10 +106,14 @@ namespace RenveFen.Framework.Model
             // A UserID of 0 marks a user with no database row yet. The catch block relies on this
             // flag to decide whether to undo the login.
             var newUser = user.UserID == 0;
+            var createdLogin = false;
             try
             {
                 if (membershipUser == null)
+                {
                     membershipUser = Membership.CreateUser(user.UserName, password, user.UserName);
+                    createdLogin = true;
+                }
                 if (newUser)
                     db.User.Add(user);
                 // Every role the user currently holds is removed before the requested ones are
@@ -131,11 +135,10 @@ namespace RenveFen.Framework.Model
             }
             catch
             {
-                // On any failure for a new user, a login with this name is deleted before the
-                // exception is rethrown. This happens even when the caller passed that login in.
-                // Existing users keep their login and whatever role state was reached before the
-                // failure.
-                if (newUser && Membership.GetUser(user.UserName) != null)
+                // On any failure for a new user, the login created here is deleted before the
+                // exception is rethrown; a login the caller passed in is kept. Existing users keep
+                // their login and whatever role state was reached before the failure.
+                if (newUser && createdLogin && Membership.GetUser(user.UserName) != null)
                     Membership.DeleteUser(user.UserName);
                 // A bare throw keeps the original stack trace for the caller.
                 throw;

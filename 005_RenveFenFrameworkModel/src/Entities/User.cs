@@ -111,11 +111,13 @@ namespace RenveFen.Framework.Model.Entities
         public static void SaveUserAndMembership(IRenveFenDbContext db, User user, string password, IEnumerable<string> roles, MembershipUser membershipUser)
         {
             bool isAdd = user.UserID == 0;
+            bool membershipCreated = false;
             try
             {
                 if (membershipUser == null)
                 {
                     membershipUser = Membership.CreateUser(user.UserName, password, user.UserName);
+                    membershipCreated = true;
                 }
 
                 if (isAdd)
@@ -140,7 +142,7 @@ namespace RenveFen.Framework.Model.Entities
             }
             catch
             {
-                if (isAdd)
+                if (isAdd && membershipCreated)
                 {
                     if (Membership.GetUser(user.UserName) != null)
                     {
