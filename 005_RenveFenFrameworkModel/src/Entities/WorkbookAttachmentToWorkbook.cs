@@ -19,10 +19,10 @@ namespace RenveFen.Framework.Model.Entities
 		public int WorkbookId { get; set; }
     
 		/// <summary>
-		/// The name must stay matched to the navigation below for the foreign key convention to
-		/// pair them.
+		/// The ForeignKey attribute pairs this key with the navigation below.
 		/// </summary>
 		[Required]
+		[ForeignKey("WorkbookAttachments_New")]
 		[Display(Name="Workbook attachment new ID")]
 		public int WorkbookAttachment_NewId { get; set; }
     
