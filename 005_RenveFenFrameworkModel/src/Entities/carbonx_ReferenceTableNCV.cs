@@ -124,7 +124,7 @@ public NCVTier Tier {get;set;}
 
 
 
-public System.Linq.Expressions.Expression<Func<NCVTier, NCVTier, bool>> TierEquals(NCVTier left, NCVTier right) => logger.Trace(() => (Expression<Func<NCVTier, NCVTier, bool>>)((l, r) => left == right));
+public System.Linq.Expressions.Expression<Func<NCVTier, NCVTier, bool>> TierEquals(NCVTier left, NCVTier right) => logger.Trace(() => (Expression<Func<NCVTier, NCVTier, bool>>)((l, r) => l == r));
 
 }
 }
