@@ -58,9 +58,10 @@ namespace RenveFen.Framework.Model
         [ExecutionTimeAspect]
         public static decimal FilterGroupLevelTotal(this IEnumerable<TRCTCItem> items, int calculationGroupID)
         {
-            // Rows with no income category form the group total. An empty match sums to zero.
+            // The items' rows with no income category form the group total; the group total row
+            // itself (no calculation item) is left out. An empty match sums to zero.
             return
-                items.Where(c => c.CalculationGroupID == calculationGroupID && c.CompanyIncomeCategoryID == null).Select(c => c.NewCalculationValue).Sum();
+                items.Where(c => c.CalculationGroupID == calculationGroupID && c.CompanyIncomeCategoryID == null && c.CalculationItemID != null).Select(c => c.NewCalculationValue).Sum();
         }
 
         /// <summary>
@@ -77,7 +78,7 @@ namespace RenveFen.Framework.Model
         public static decimal FilterGroupLevelFCTotal(this IEnumerable<TRCTCItem> items, int calculationGroupID)
         {
             return
-                items.Where(c => c.CalculationGroupID == calculationGroupID && c.CompanyIncomeCategoryID == null).Select(c => c.NewFCCalculationValue).Sum();
+                items.Where(c => c.CalculationGroupID == calculationGroupID && c.CompanyIncomeCategoryID == null && c.CalculationItemID != null).Select(c => c.NewFCCalculationValue).Sum();
         }
 
         /// <summary>
