@@ -458,12 +458,13 @@ namespace RenveFen.Framework.Model
             items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID is null);
 
         /// <summary>
-        /// The rows must have some income category. The result does not depend on the
-        /// companyIncomeCategoryID argument.
+        /// The rows must have some income category. A non-null companyIncomeCategoryID keeps only
+        /// rows with that exact category.
         /// </summary>
         public static IEnumerable<ProvRTCItem> FilterByCalculationGroupIDAndCalculationItemIDAndCompanyIncomeCategoryID(this IEnumerable<ProvRTCItem> items,
             int calculationGroupID, long? calculationItemID, int? companyIncomeCategoryID) =>
-            items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID == calculationItemID && c.CompanyIncomeCategoryID is not null);
+            items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID == calculationItemID && c.CompanyIncomeCategoryID is not null
+                             && (companyIncomeCategoryID is null || c.CompanyIncomeCategoryID == companyIncomeCategoryID));
 
         // ------------------------------------------------------------------
         // RTLItem
