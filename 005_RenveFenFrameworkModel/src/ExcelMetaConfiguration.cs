@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
             HasKey(x => x.ExcelMetaID);
 
             // uniqueidentifier matches the Guid key on the class.
-            Property(x => x.ExcelMetaID).HasColumnName(@"ExcelMetaID").HasColumnType("uniqueidentifier").IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
+            Property(x => x.ExcelMetaID).HasColumnName(@"ExcelMetaID").HasColumnType("uniqueidentifier").IsRequired().HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.None);
             // nvarchar(10): longer values fail on save. The limit must match the MaxLength and
             // StringLength attributes on ExcelMeta.
             Property(x => x.CalculationType).HasColumnName(@"CalculationType").HasColumnType("nvarchar").IsRequired().HasMaxLength(10);
