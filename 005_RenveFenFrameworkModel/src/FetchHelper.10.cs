@@ -35,8 +35,10 @@ namespace RenveFen.Framework.Model
                                 join cti in db.CTCItem
                                   on ci.CalculationItemID equals cti.CalculationItemID
                                 where cti.CalcHeaderID == calcHeaderID
-                                orderby ci.CalculationGroupID, ci.Sequence
-                                select ci).Distinct().ToList();
+                                select ci).Distinct()
+                                          .OrderBy(item => item.CalculationGroupID)
+                                          .ThenBy(item => item.Sequence)
+                                          .ToList();
 
             return calcItemList;
         }
@@ -54,8 +56,10 @@ namespace RenveFen.Framework.Model
                                 join pcti in db.ProvCTCItem.AsNoTracking()
                                   on ci.CalculationItemID equals pcti.CalculationItemID
                                 where pcti.ProvHeaderID == provHeaderID
-                                orderby ci.CalculationGroupID, ci.Sequence
-                                select ci).Distinct().ToList();
+                                select ci).Distinct()
+                                          .OrderBy(item => item.CalculationGroupID)
+                                          .ThenBy(item => item.Sequence)
+                                          .ToList();
 
             return calcItemList;
         }
@@ -73,8 +77,10 @@ namespace RenveFen.Framework.Model
                                 join pcti in db.ProvCTCItem
                                   on ci.CalculationItemID equals pcti.CalculationItemID
                                 where pcti.ProvHeaderID == provHeaderID
-                                orderby ci.CalculationGroupID, ci.Sequence
-                                select ci).Distinct().ToList();
+                                select ci).Distinct()
+                                          .OrderBy(item => item.CalculationGroupID)
+                                          .ThenBy(item => item.Sequence)
+                                          .ToList();
 
             return calcItemList;
         }
