@@ -14,8 +14,8 @@ namespace RenveFen.Framework.Model
             var query = (from ci in db.CalculationItem.AsNoTracking()
                          join prtci in db.ProvRTCItem.AsNoTracking() on ci.CalculationItemID equals prtci.CalculationItemID
                          where prtci.ProvHeaderID == provHeaderID
-                         orderby ci.CalculationGroupID, ci.Sequence
                          select ci).Distinct()
+                         .OrderBy(ci => ci.CalculationGroupID).ThenBy(ci => ci.Sequence)
                          .ToList();
             return query;
         }
@@ -30,8 +30,8 @@ namespace RenveFen.Framework.Model
             var query = (from ci in db.CalculationItem
                          join prtci in db.ProvRTCItem on ci.CalculationItemID equals prtci.CalculationItemID
                          where prtci.ProvHeaderID == provHeaderID
-                         orderby ci.CalculationGroupID, ci.Sequence
                          select ci).Distinct()
+                         .OrderBy(ci => ci.CalculationGroupID).ThenBy(ci => ci.Sequence)
                          .ToList();
             return query;
         }
@@ -45,8 +45,8 @@ namespace RenveFen.Framework.Model
             var query = (from ci in db.CalculationItem
                          join trcti in db.TRCTCItem on ci.CalculationItemID equals trcti.CalculationItemID
                          where trcti.TRYearID == trYearID
-                         orderby ci.CalculationGroupID, ci.Sequence
                          select ci).Distinct()
+                         .OrderBy(ci => ci.CalculationGroupID).ThenBy(ci => ci.Sequence)
                          .ToList();
             return query;
         }
