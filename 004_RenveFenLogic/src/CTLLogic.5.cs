@@ -51,7 +51,7 @@ namespace RenveFen.Logic
             List<ExcelMeta> itlMetaList = (from x in localGrid.obCTL.ExcelMetas where x.CalculationGroupID == calcGroup.CalculationGroupID && x.Context == "CTLOB_Relationship" && x.MetaType == "Item" orderby x.ID select x).ToList<ExcelMeta>();
             string[] roles = (from x in localGrid.parentDbContext.Set<TaxRole>() where x.GroupID == localGrid.company.GroupID && x.TaxServiceType.Description == "CTL" select x.TaxRoleCode).ToArray<string>();
             List<CompanyJournal> companyJournals = (from x in localGrid.parentDbContext.Set<CompanyJournal>() where x.CompanyID == localGrid.company.CompanyID && x.TaxYearID == localGrid.taxYear.TaxYearID && x.CalculationGroupID == calcGroup.CalculationGroupID select x).ToList<CompanyJournal>();
-            List<CalculationItem> prevCalcItemList = (from x in localGrid.parentDbContext.Set<CalculationItem>() where x.GroupID == calcGroup.CalculationGroupID orderby x.Sequence select x).Distinct().ToList<CalculationItem>();
+            List<CalculationItem> prevCalcItemList = (from x in localGrid.parentDbContext.Set<CalculationItem>() where x.GroupID == calcGroup.CalculationGroupID select x).Distinct().OrderBy(x => x.Sequence).ToList<CalculationItem>();
             // First throws when the company's currency code matches no currency row.
             Currency lc = (from x in localGrid.parentDbContext.Set<Currency>() where x.CurrencyCodeAlpha == localGrid.company.CurrencyCodeAlpha select x).First<Currency>();
             bool editable = AccessPermission.IsTaxItemAndCurrentTaxYear(localGrid.parentDbContext, roles);

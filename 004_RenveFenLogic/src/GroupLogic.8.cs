@@ -29,7 +29,7 @@ namespace RenveFen.Logic
             List<CompanyIncomeCategory> companyIncomeCategories = (from a in db.CompanyIncomeCategory
                                                                    join b in db.CTCItem on a.CompanyIncomeCategoryID equals b.CompanyIncomeCategoryID
                                where b.CalcHeaderID == latestCalcHeader.Id
-                               select a).OrderBy(cic => cic.CategoryCode).ThenBy(cic => cic.Sequence).Distinct().ToList();
+                               select a).Distinct().OrderBy(cic => cic.CategoryCode).ThenBy(cic => cic.Sequence).ToList();
 
             // With no CTCItem rows, a single unsaved Normal Income category stands in so callers
             // always get at least one category; x.Company must be loaded or this throws.
@@ -128,7 +128,7 @@ namespace RenveFen.Logic
             List<CompanyIncomeCategory> list = (from a in db.CompanyIncomeCategory
                                                 join b in db.CTCItem on a.CompanyIncomeCategoryID equals b.CompanyIncomeCategoryID
                                                 where b.CalcHeaderID == calcHeaderId
-                                                select a).OrderBy(cic => cic.CategoryCode).ThenBy(cic => cic.Sequence).Distinct().ToList();
+                                                select a).Distinct().OrderBy(cic => cic.CategoryCode).ThenBy(cic => cic.Sequence).ToList();
 
             if (!list.Any<CompanyIncomeCategory>())
             {

@@ -42,9 +42,9 @@ namespace RenveFen.Framework.Model
 								rti => rti.CalculationItemID,
 								(ci, rti) => new { ci, rti })
 							.Where(t => t.rti.RTCHeaderID == rtcHeaderID)
-							.OrderBy(h => h.ci.CalculationGroupID)
-							.ThenBy(h => h.ci.Sequence)
-							.Select(h => h.ci).Distinct().ToList();
+							.Select(h => h.ci).Distinct()
+							.OrderBy(ci => ci.CalculationGroupID)
+							.ThenBy(ci => ci.Sequence).ToList();
 			}
 			catch (Exception cowex)
 			{
@@ -98,9 +98,9 @@ namespace RenveFen.Framework.Model
 								trrti => trrti.CalculationItemID,
 								(ci, trrti) => new { ci, trrti })
 							.Where(t => t.trrti.TRRTCHeaderID == trrtcHeaderID)
-							.OrderBy(h => h.ci.CalculationGroupID)
-							.ThenBy(h => h.ci.Sequence)
-							.Select(h => h.ci).Distinct().ToList();
+							.Select(h => h.ci).Distinct()
+							.OrderBy(ci => ci.CalculationGroupID)
+							.ThenBy(ci => ci.Sequence).ToList();
 			}
 			catch (Exception cowex)
 			{
@@ -148,9 +148,9 @@ namespace RenveFen.Framework.Model
 								dti => dti.CalculationItemID,
 								(ci, dti) => new { ci, dti })
 							.Where(t => t.dti.CalcHeaderID == calcHeaderID)
-							.OrderBy(h => h.ci.CalculationGroupID)
-							.ThenBy(h => h.ci.Sequence)
-							.Select(h => h.ci).Distinct().ToList();
+							.Select(h => h.ci).Distinct()
+							.OrderBy(ci => ci.CalculationGroupID)
+							.ThenBy(ci => ci.Sequence).ToList();
 			}
 			catch (Exception cowex)
 			{
@@ -200,9 +200,9 @@ namespace RenveFen.Framework.Model
 								trdti => trdti.CalculationItemID,
 								(ci, trdti) => new { ci, trdti })
 							.Where(t => t.trdti.TRYearID == trYearID)
-							.OrderBy(h => h.ci.CalculationGroupID)
-							.ThenBy(h => h.ci.Sequence)
-							.Select(h => h.ci).Distinct().ToList();
+							.Select(h => h.ci).Distinct()
+							.OrderBy(ci => ci.CalculationGroupID)
+							.ThenBy(ci => ci.Sequence).ToList();
 			}
 			catch (Exception cowex)
 			{

@@ -78,8 +78,6 @@ namespace RenveFen.Framework.Model
         {
             var ddtViewId2 = ddtViewId;
 
-            // EF6 does not keep an OrderBy across a later Distinct, so the Sequence ordering is
-            // not guaranteed in the returned list.
             return db.DDTItem
                 .Join(db.CalculationGroup,
                     d => d.CalculationGroupID,
@@ -96,9 +94,9 @@ namespace RenveFen.Framework.Model
                     (t.g.GroupCode == "DDT_B" || t.g.GroupCode == "DDT_C")
                 )
 
-                .OrderBy(t => t.i.Sequence)
                 .Select(t => t.d)
                 .Distinct()
+                .OrderBy(d => d.CalculationItem.Sequence)
                 .ToList();
         }
 
@@ -176,12 +174,12 @@ namespace RenveFen.Framework.Model
                 ? rawDDT.Where(t => !deferredMappingIds.Contains(t.ci.CalculationItemID))
                 : rawDDT; // no filter if not splitting
 
-            // The list of IDs becomes a SQL IN clause. As with the earlier Distinct, the OrderBy
-            // by Sequence is not guaranteed to survive into this list.
+            // The list of IDs becomes a SQL IN clause.
             var ddtItems = await
                 filteredDDT
                     .Select(t => t.x)
                     .Distinct()
+                    .OrderBy(x => x.CalculationItem.Sequence)
                     .ToListAsync()
                     .ConfigureAwait(false);
 

@@ -28,10 +28,10 @@ namespace RenveFen.Framework.Model {
                     cic => (int?)cic.CompanyIncomeCategoryID, cti => cti.CompanyIncomeCategoryID,
                     (cic, cti) => new { cic, cti })
                 .Where(h => h.cti.CalcHeaderID == calcHeaderID)
-                .OrderBy(h => h.cic.CategoryCode)
-                .ThenBy(h => h.cic.Sequence)
                 .Select(h => h.cic)
-                .Distinct().ToList();
+                .Distinct()
+                .OrderBy(cic => cic.CategoryCode)
+                .ThenBy(cic => cic.Sequence).ToList();
         }
 
         /// <summary>
@@ -46,10 +46,10 @@ namespace RenveFen.Framework.Model {
                     cic => (int?)cic.CompanyIncomeCategoryID, rti => rti.CompanyIncomeCategoryID,
                     (cic, rti) => new { cic, rti })
                 .Where(h => h.rti.RTCHeaderID == rtcHeaderID)
-                .OrderBy(h => h.cic.CategoryCode)
-                .ThenBy(h => h.cic.Sequence)
                 .Select(h => h.cic)
-                .Distinct().ToList();
+                .Distinct()
+                .OrderBy(cic => cic.CategoryCode)
+                .ThenBy(cic => cic.Sequence).ToList();
         }
 
          /// <summary>
@@ -63,10 +63,10 @@ namespace RenveFen.Framework.Model {
                     cic => (int?)cic.CompanyIncomeCategoryID, rti => rti.CompanyIncomeCategoryID,
                     (cic, rti) => new { cic, rti })
                 .Where(h => h.rti.TRRTCHeaderID == trRtcHeaderID)
-                .OrderBy(h => h.cic.CategoryCode)
-                .ThenBy(h => h.cic.Sequence)
                 .Select(h => h.cic)
-                .Distinct().ToList();
+                .Distinct()
+                .OrderBy(cic => cic.CategoryCode)
+                .ThenBy(cic => cic.Sequence).ToList();
         }
 
         /// <summary>
@@ -80,10 +80,10 @@ namespace RenveFen.Framework.Model {
                     cic => (int?)cic.CompanyIncomeCategoryID, tri => tri.CompanyIncomeCategoryID,
                     (cic, tri) => new { cic, tri })
                 .Where(h => h.tri.TRYearID == trYearId)
-                .OrderBy(h => h.cic.CategoryCode)
-                .ThenBy(h => h.cic.Sequence)
                 .Select(h => h.cic)
-                .Distinct().ToList();
+                .Distinct()
+                .OrderBy(cic => cic.CategoryCode)
+                .ThenBy(cic => cic.Sequence).ToList();
         }
     }
 }

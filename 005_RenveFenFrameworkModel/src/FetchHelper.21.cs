@@ -13,8 +13,7 @@ namespace RenveFen.Framework.Model {
             return (from cic in db.CompanyIncomeCategory
                     join pcti in db.ProvCTCItem on cic.CompanyIncomeCategoryID equals pcti.CompanyIncomeCategoryID
                     where pcti.ProvHeaderID == provHeaderID
-                    orderby cic.CategoryCode, cic.Sequence
-                    select cic).Distinct().ToList();
+                    select cic).Distinct().OrderBy(cic => cic.CategoryCode).ThenBy(cic => cic.Sequence).ToList();
         }
 
         public static List<CTLItem> SelectCTLItemsHistoryByCTLHeaderAndGroup(this IRenveFenDbContext db, int itlHeaderID, int calculationGroupID) {
