@@ -28,10 +28,10 @@ namespace RenveFen.Framework.Model
                     (ci, ob) => new { ci, ob }
                 )
                 .Where(joined => joined.ob.TaxYearID == taxYearID)
-                .OrderBy(joined => joined.ci.CalculationGroupID)
-                    .ThenBy(joined => joined.ci.Sequence)
                 .Select(joined => joined.ci)
                 .Distinct()
+                .OrderBy(ci => ci.CalculationGroupID)
+                    .ThenBy(ci => ci.Sequence)
                 .ToList();
             return calculationItems;
 
@@ -56,10 +56,10 @@ namespace RenveFen.Framework.Model
                     (ci, itli) => new { ci, itli }
                 )
                 .Where(joined => (joined.itli.CTLOBHeaderID == itlobHeaderID) && (joined.itli.CalculationItemID != null))
-                .OrderBy(joined => joined.ci.CalculationGroupID)
-                    .ThenBy(joined => joined.ci.Sequence)
                 .Select(joined => joined.ci)
                 .Distinct()
+                .OrderBy(ci => ci.CalculationGroupID)
+                    .ThenBy(ci => ci.Sequence)
                 .ToList();
             return calculationItems;
 
@@ -84,9 +84,9 @@ namespace RenveFen.Framework.Model
                 .Where(joined => (joined.itli.CTLOBHeaderID == itlobHeaderID)
                     && (joined.itli.CalculationGroupID == calculationGroupID)
                     && (joined.itli.CalculationItemID != null))
-                .OrderBy(joined => joined.ci.Sequence)
                 .Select(joined => joined.ci)
                 .Distinct()
+                .OrderBy(ci => ci.Sequence)
                 .ToList();
             return calculationItems;
 
