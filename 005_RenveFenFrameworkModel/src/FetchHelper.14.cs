@@ -43,8 +43,7 @@ namespace RenveFen.Framework.Model
                                    where
                                        itli.CTLHeaderID == itlHeaderID
                                        && itli.CalculationItemID != null
-                                   orderby q.CalculationGroupID, q.Sequence
-                                   select q).Distinct().ToList();
+                                   select q).Distinct().OrderBy(q => q.CalculationGroupID).ThenBy(q => q.Sequence).ToList();
 
                 if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
@@ -87,8 +86,7 @@ namespace RenveFen.Framework.Model
                                        itli.CTLHeaderID == itlHeaderID
                                        && itli.CalculationGroupID == calculationGroupID
                                        && itli.CalculationItemID != null
-                                   orderby q.Sequence
-                                   select q).Distinct().ToList();
+                                   select q).Distinct().OrderBy(q => q.Sequence).ToList();
 
                 if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
@@ -128,8 +126,7 @@ namespace RenveFen.Framework.Model
                                    where
                                        rtli.RTLOBHeaderID == rtlobHeaderID
                                        && rtli.CalculationItemID != null
-                                   orderby q.CalculationGroupID, q.Sequence
-                                   select q).Distinct().ToList();
+                                   select q).Distinct().OrderBy(q => q.CalculationGroupID).ThenBy(q => q.Sequence).ToList();
 
                 if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
@@ -168,8 +165,7 @@ namespace RenveFen.Framework.Model
                                          rtli.RTLOBHeaderID == rtlobHeaderID
                                          && rtli.CalculationGroupID == calculationGroupID
                                          && rtli.CalculationItemID != null
-                                     orderby q.Sequence
-                                     select q).Distinct().ToList();
+                                     select q).Distinct().OrderBy(q => q.Sequence).ToList();
 
                 if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
