@@ -24,8 +24,7 @@ namespace RenveFen.Framework.Model
 			return (from ci in db.CalculationItem
 					join rtli in db.RTLItem on ci.CalculationItemID equals rtli.CalculationItemID
 					where rtli.RTLHeaderID == rtlHeaderID && rtli.CalculationItemID != null
-					orderby ci.CalculationGroupID, ci.Sequence
-					select ci).Distinct().ToList();
+					select ci).Distinct().OrderBy(ci => ci.CalculationGroupID).ThenBy(ci => ci.Sequence).ToList();
 		}
 
 		public static List<Entities.CalculationItem> SelectCalculationItemsRTLByRTLHeaderAndGroup(this IRenveFenDbContext db, int rtlHeaderID, int calculationGroupID)
@@ -33,8 +32,7 @@ namespace RenveFen.Framework.Model
 			return (from ci in db.CalculationItem
 					join rtli in db.RTLItem on ci.CalculationItemID equals rtli.CalculationItemID
 					where rtli.RTLHeaderID == rtlHeaderID && rtli.CalculationGroupID == calculationGroupID && rtli.CalculationItemID != null
-					orderby ci.Sequence
-					select ci).Distinct().ToList();
+					select ci).Distinct().OrderBy(ci => ci.Sequence).ToList();
 		}
 
 		public static int SelectCalculationItemsCountOverAllDISBS(this IRenveFenDbContext db, long calculationItemID)
