@@ -55,10 +55,11 @@ namespace RenveFen.Framework.Model
         public static async Task<List<TaxPeriod>> SelectTaxPeriodsForGroupByCompanyAndDateRange(this IRenveFenDbContext db,
             int companyID, DateTime startDate, DateTime endDate)
         {
-            // startDate and endDate are not passed to the query, so the result is every period of
-            // the company.
+            // startDate and endDate are not passed to the query; the company's periods are filtered
+            // to those overlapping the range after they are read.
             List<TaxPeriod> value = (await db.Database.SqlQuery<TaxPeriod>(TAXPERIODS_SELECT_BY_COMPANY,
-                                        companyID).ToListAsync());
+                                        companyID).ToListAsync())
+                                        .Where(p => p.StartDate <= endDate && p.EndDate >= startDate).ToList();
             return value;
         }
 
