@@ -74,8 +74,8 @@ namespace RenveFen.Framework.Model
             // Only groups flagged ForTemplate that belong to templates owned by the company are
             // included.
             return db.CalculationGroup.AsNoTracking().Join(db.CalculationTemplate.AsNoTracking(),cg=> cg.CalculationTemplateID,ct=>ct.CalculationTemplateID,
-                (cg, ct) => new { cg, ct }).Where(x => x.cg.ForTemplate && x.ct.CompanyID == companyID).OrderBy(x => x.cg.CalculationTemplateID).ThenBy(x => x.cg.Sequence)
-                .Select(x => x.cg).Distinct().ToList();
+                (cg, ct) => new { cg, ct }).Where(x => x.cg.ForTemplate && x.ct.CompanyID == companyID)
+                .Select(x => x.cg).Distinct().OrderBy(cg => cg.CalculationTemplateID).ThenBy(cg => cg.Sequence).ToList();
         }
     }
 }
