@@ -208,9 +208,9 @@ namespace RenveFen.Framework.Model
             // Migration: ToArray because it is async.
             CompanyCurrency[] divisionCurrencies = (await DatabaseSelector.SelectCompanyCurrencies(db)).ToArray();
 
-            // Candidate currency changes are taken across all companies, not only companyID. The
+            // Candidate currency changes are taken for companyID only. The
             // start-date bounds compare against startDate and endDate including any time part.
-            var divCurs = divisionCurrencies.Where(cc => cc.ChangeLC == true && cc.Implemented == true && cc.StartDate != null && cc.StartDate.Value.Date >= startDate && cc.StartDate.Value.Date <= endDate).ToList();
+            var divCurs = divisionCurrencies.Where(cc => cc.Company.CompanyID == companyID && cc.ChangeLC == true && cc.Implemented == true && cc.StartDate != null && cc.StartDate.Value.Date >= startDate && cc.StartDate.Value.Date <= endDate).ToList();
 
             // The first change whose trimmed periods carry a currency other than that company's
             // functional currency decides the result. Later changes are not looked at.
@@ -270,10 +270,10 @@ namespace RenveFen.Framework.Model
             CompanyCurrency companyCurrency2 = companyCurrencies.FirstOrDefault(c => c.Company.CompanyID == companyId && c.StartDate != null && c.StartDate.Value.Date <= dateTime.Date && (c.CompanyDivisionTo != null && c.CompanyDivisionTo.Value.Date == dateTime.Date));
 
             // This is true when the currency started on or before the date, its division bounds
-            // differ, and its division end lies after the date.
+            // differ, and its division end is open or lies after the date.
             Boolean IsDateInDivisonToCompanyCurrencyPeriod(CompanyCurrency companyCurrency, DateTime startDate)
             {
-                return (companyCurrency.StartDate != null && companyCurrency.StartDate.Value.Date <= startDate.Date) && (companyCurrency.CompanyDivisionFrom != companyCurrency.CompanyDivisionTo && companyCurrency.CompanyDivisionTo.Value.Date > startDate.Date);
+                return (companyCurrency.StartDate != null && companyCurrency.StartDate.Value.Date <= startDate.Date) && (companyCurrency.CompanyDivisionFrom != companyCurrency.CompanyDivisionTo && (companyCurrency.CompanyDivisionTo == null || companyCurrency.CompanyDivisionTo.Value.Date > startDate.Date));
             }
 
             CompanyCurrency companyCurrency = null;
@@ -295,12 +295,12 @@ namespace RenveFen.Framework.Model
                 return companyCurrency;
 
             // This finds the tax period that contains the currency's division end date.
-            TaxPeriod divisionTaxPeriod = taxPeriods.FirstOrDefault(t => t.StartDate.Date <= companyCurrency.CompanyDivisionTo.Value.Date && t.EndDate.Date >= companyCurrency.CompanyDivisionTo.Value.Date);
+            TaxPeriod divisionTaxPeriod = taxPeriods.FirstOrDefault(t => companyCurrency.CompanyDivisionTo != null && t.StartDate.Date <= companyCurrency.CompanyDivisionTo.Value.Date && t.EndDate.Date >= companyCurrency.CompanyDivisionTo.Value.Date);
             List<TaxPeriod> filteredTaxPeriods = null;
 
-            // A division period coded "NULL" widens the range to every period up to the current
+            // A missing division period or one coded "NULL" widens the range to every period up to the current
             // one. Otherwise the range starts at the division period.
-            if (divisionTaxPeriod.TaxPeriodCode.Equals("NULL"))
+            if (divisionTaxPeriod == null || divisionTaxPeriod.TaxPeriodCode.Equals("NULL"))
                 filteredTaxPeriods = taxPeriods.Where(t => t.EndDate.Date <= taxPeriod.EndDate.Date).ToList();
             else
                 filteredTaxPeriods = taxPeriods.Where(t => t.EndDate.Date >= divisionTaxPeriod.EndDate.Date && t.EndDate.Date <= taxPeriod.EndDate.Date).ToList();
