@@ -118,7 +118,7 @@ namespace RenveFen.Framework.Model
                                                   select c;
                                         var company = foo.FirstOrDefault();
 
-                                        if (company != null)
+                                        if (company != null && !rc.Contains(company))
                                         {
                                                 rc.Add(company);
                                         }
