@@ -14,7 +14,7 @@ using RenveFen.Utilities.ExtensionMethods;
 
 namespace RenveFen.Framework.Model
 {
-	public static class FetchHelper
+	public static partial class FetchHelper
 	{
 		#region Private Properties
 
