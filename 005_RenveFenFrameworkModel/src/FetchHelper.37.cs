@@ -80,7 +80,7 @@ namespace RenveFen.Framework.Model
                         (
                             new Collection<string>{ "DISBS_A", "DISBS_B", "DISBS_C", "DISBS_D", "DISBS_OtherComprehensiveIncome_CurrentTax", "DISBS_OtherComprehensiveIncome_DeferredTax", "DISBS_Equity_CurrentTax", "DISBS_Equity_DeferredTax" }.Contains(x.CalculationGroup.GroupCode)
                             || ((x.CalculationGroup.GroupCode == "DISBS_G" || x.CalculationGroup.GroupCode == "DISBS_H") && royaltiesValid)
-                        )).OrderBy(x => x.CalculationGroup.Sequence).ThenBy(x => x.CalculationItem.Sequence).Distinct().ToList();
+                        )).Distinct().OrderBy(x => x.CalculationGroup.Sequence).ThenBy(x => x.CalculationItem.Sequence).ToList();
 
                 // Equity and other comprehensive income lines with a zero current-year value carry
                 // nothing to journal; lines in the other groups are kept even at zero.
