@@ -47,7 +47,7 @@ namespace RenveFen.Framework.Model
                     where cg.ForTemplate == false && ct.CompanyID == companyID
                     orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
-                return MapGroup.Distinct().ToList();
+                return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }
         }
 
@@ -69,7 +69,7 @@ namespace RenveFen.Framework.Model
                     where cg.ForTemplate == true && ct.CompanyID == companyID && !cg.GroupCode.Contains("CFC")
                     orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
-                return MapGroup.Distinct().ToList();
+                return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }
 
         }
@@ -90,7 +90,7 @@ namespace RenveFen.Framework.Model
                     where ct.CompanyID == companyID
                     orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
-                return MapGroup.Distinct().ToList();
+                return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }
 
         }
