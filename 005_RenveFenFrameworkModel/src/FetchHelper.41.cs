@@ -78,10 +78,10 @@ namespace RenveFen.Framework.Model {
             if (taxPeriods.Count == 0)
                 return newTaxPeriods;
 
-            // Currencies without an effective date are dropped, and the rest are walked in
+            // Currencies without a start date are dropped, and the rest are walked in
             // sequence order, so the result follows that order and may hold the same period twice.
             var companyCurrencies = (await DatabaseSelector.SelectCompanyCurrenciesByCompany(db, taxYear.CompanyID))
-                .Where(cc => cc.EffectiveDate != null).OrderBy(cc => cc.Sequence);
+                .Where(cc => cc.StartDate != null).OrderBy(cc => cc.Sequence);
             if (!companyCurrencies.Any())
                 return newTaxPeriods;
 
