@@ -54,9 +54,9 @@ namespace RenveFen.Framework.Model
                 (from cg in db.CalculationGroup
                     join pcti in db.ProvCTCItem on cg.CalculationGroupID equals pcti.CalculationGroupID
                     where pcti.ProvHeaderID == provHeaderID
-                    orderby cg.Sequence
                     select cg
                 ).Distinct()
+                .OrderBy(x => x.Sequence)
                 .ToList();
         }
         #endregion SelectCalculationGroupsProvCTCByHeader / TrackCalculationGroupsProvCTCByHeader
@@ -107,9 +107,9 @@ namespace RenveFen.Framework.Model
                 (from cg in db.CalculationGroup
                     join prtci in db.ProvRTCItem on cg.CalculationGroupID equals prtci.CalculationGroupID
                     where prtci.ProvHeaderID == provHeaderID
-                    orderby cg.Sequence
                     select cg
                 ).Distinct()
+                .OrderBy(x => x.Sequence)
                 .ToList();
         }
         #endregion SelectCalculationGroupsProvRTCByProvHeader / TrackCalculationGroupsProvRTCByProvHeader
