@@ -45,7 +45,7 @@ namespace RenveFen.Framework.Model
                 // AsNoTracking means the returned entities are not attached to db, so edits to
                 // them are not saved by SaveChanges on this context.
                 result = db.CalculationGroup.AsNoTracking().Join(db.TRCTCItem.AsNoTracking(), cg => cg.CalculationGroupID, trcti => trcti.CalculationGroupID, (cg, trcti) => new { cg, trcti }).
-                    Where(h => h.trcti.TRYearID == trYearID).OrderBy(h => h.cg.Sequence).Select(h => h.cg).Distinct().ToList();
+                    Where(h => h.trcti.TRYearID == trYearID).Select(h => h.cg).Distinct().OrderBy(cg => cg.Sequence).ToList();
             }
             catch (Exception ex)
             {
@@ -109,7 +109,7 @@ namespace RenveFen.Framework.Model
                 // calculation group. ToList runs the query here, so database errors surface inside
                 // the try and are traced before rethrow.
                 result = db.CalculationGroup.AsNoTracking().Join(db.TRRTCItem.AsNoTracking(), cg => cg.CalculationGroupID, trrtci => trrtci.CalculationGroupID, (cg, trrtci) => new { cg, trrtci }).
-                    Where(h => h.trrtci.TRRTCHeaderID == trrtcID).OrderBy(h => h.cg.Sequence).Select(h => h.cg).Distinct().ToList();
+                    Where(h => h.trrtci.TRRTCHeaderID == trrtcID).Select(h => h.cg).Distinct().OrderBy(cg => cg.Sequence).ToList();
             }
             catch (Exception ex)
             {
@@ -165,7 +165,7 @@ namespace RenveFen.Framework.Model
                 // The filter is on the item side of the join. Groups with no RTCItem for this
                 // header never appear, whatever their Sequence.
                 result = db.CalculationGroup.AsNoTracking().Join(db.RTCItem.AsNoTracking(), cg => cg.CalculationGroupID, rti => rti.CalculationGroupID, (cg, rti) => new { cg, rti }).
-                    Where(h => h.rti.RTCHeaderID == rtcHeaderID).OrderBy(h => h.cg.Sequence).Select(h => h.cg).Distinct().ToList();
+                    Where(h => h.rti.RTCHeaderID == rtcHeaderID).Select(h => h.cg).Distinct().OrderBy(cg => cg.Sequence).ToList();
             }
             catch (Exception ex)
             {
@@ -221,7 +221,7 @@ namespace RenveFen.Framework.Model
                 // The query runs against the database at ToList. Until then nothing is fetched, so
                 // a closed or broken context fails here and is traced by the catch below.
                 result = db.CalculationGroup.AsNoTracking().Join(db.DTCItem.AsNoTracking(), cg => cg.CalculationGroupID, dti => dti.CalculationGroupID, (cg, dti) => new { cg, dti }).
-                    Where(h => h.dti.CalcHeaderID == calcHeaderID).OrderBy(h => h.cg.Sequence).Select(h => h.cg).Distinct().ToList();
+                    Where(h => h.dti.CalcHeaderID == calcHeaderID).Select(h => h.cg).Distinct().OrderBy(cg => cg.Sequence).ToList();
             }
             catch (Exception ex)
             {
