@@ -23,7 +23,7 @@ namespace RenveFen.Framework.Model
 
             // The join yields one row per item, so a group used by several items appears
             // repeatedly until Distinct collapses it.
-            return query.Distinct().ToList();
+            return query.Distinct().OrderBy(cg => cg.Sequence).ToList();
         }
 
         public static List<CalculationGroup> SelectCalculationGroupsDTCOBByTaxYear(this IRenveFenDbContext db, Int32 taxYearID)
@@ -34,7 +34,7 @@ namespace RenveFen.Framework.Model
                         orderby cg.Sequence
                         select cg;
 
-            return query.Distinct().ToList();
+            return query.Distinct().OrderBy(cg => cg.Sequence).ToList();
         }
 
         /// <summary>
@@ -48,7 +48,7 @@ namespace RenveFen.Framework.Model
                         orderby cg.Sequence
                         select cg;
             
-            return query.Distinct().ToList();
+            return query.Distinct().OrderBy(cg => cg.Sequence).ToList();
         }
 
         /// <summary>
