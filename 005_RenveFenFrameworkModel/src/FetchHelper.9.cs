@@ -24,9 +24,9 @@ namespace RenveFen.Framework.Model
                         (cg, rtli) => new { cg, rtli }
                     )
                     .Where(h => h.rtli.RTLHeaderID == rtlHeaderID)
-                    .OrderBy(h => h.cg.Sequence)
                     .Select(h => h.cg)
                     .Distinct()
+                    .OrderBy(cg => cg.Sequence)
                     .ToList();
         }
 
