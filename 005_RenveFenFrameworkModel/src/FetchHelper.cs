@@ -1147,7 +1147,7 @@ namespace RenveFen.Framework.Model
             "pty.CompanyID = @p0 AND " +
             "ptp.DisplayDate >= @p1 " +
         "ORDER BY " +
-            "ptp.DisplayDate DESC";
+            "ptp.DisplayDate ASC";
 
         const string PROVTAXPERIOD_SELECT_CLOSEST_BEFORE_BY_ENDDATE =
         "SELECT " +
