@@ -72,11 +72,11 @@ namespace RenveFen.Logic
 			var nextCalculationState = calculationStates.FilterItem(nextCalcHeader.CalculationStateID);
 
 			// The opening balance shown is the group ITL_A amount for the last tax year in the
-			// history. lastTaxYear is taken with LastOrDefault, so an empty history reaches
-			// lastTaxYear.TaxYearID with no year to read.
+			// history. lastTaxYear is taken with LastOrDefault, so an empty history leaves it null
+			// and the lookup uses tax year 0.
 			lastTaxYear = taxYearList.LastOrDefault();
 			var groupA = calculationGroups.FilterByCode("ITL_A");
-			var lastA = obITLItems.FilterByGroupAndTaxYear(groupA.CalculationGroupID, lastTaxYear.TaxYearID);
+			var lastA = obITLItems.FilterByGroupAndTaxYear(groupA.CalculationGroupID, lastTaxYear?.TaxYearID ?? 0);
 
 			var orginalLC = FetchHelper.SelectLC(db, calcHeader.CompanyID, thisTaxPeriod.EndDate);
 			lc = DatabaseSelector.SelectCurrency(db, orginalLC.CurrencyID);
