@@ -242,17 +242,17 @@ namespace RenveFen.Logic
             mappingRows.ForEach((row) =>
             {
                 // Column 0 of each used mapping row carries the list group ID. The four ranges
-                // below are read from fixed cells in the sheet's first row, columns 6 to 13, taken
-                // as start and end pairs. They are the same for every mapping row and are prefixed
+                // below are read from the same mapping row, columns 6 to 13, taken
+                // as start and end pairs. They are prefixed
                 // with the sheet name.
                 var listGroupID = row.Cells[0, 0].Value.ToString();
                 var content = new List<string>
                 {
                     listGroupID,
-                    $"{row.Worksheet.Name}!{row.Worksheet.Cells[0, 6].Value}:{row.Worksheet.Cells[0, 7].Value}",
-                    $"{row.Worksheet.Name}!{row.Worksheet.Cells[0, 8].Value}:{row.Worksheet.Cells[0, 9].Value}",
-                    $"{row.Worksheet.Name}!{row.Worksheet.Cells[0, 10].Value}:{row.Worksheet.Cells[0, 11].Value}",
-                    $"{row.Worksheet.Name}!{row.Worksheet.Cells[0, 12].Value}:{row.Worksheet.Cells[0, 13].Value}"
+                    $"{row.Worksheet.Name}!{row.Cells[0, 6].Value}:{row.Cells[0, 7].Value}",
+                    $"{row.Worksheet.Name}!{row.Cells[0, 8].Value}:{row.Cells[0, 9].Value}",
+                    $"{row.Worksheet.Name}!{row.Cells[0, 10].Value}:{row.Cells[0, 11].Value}",
+                    $"{row.Worksheet.Name}!{row.Cells[0, 12].Value}:{row.Cells[0, 13].Value}"
                 };
                 wcl.AddRow("wc", content);
             });
