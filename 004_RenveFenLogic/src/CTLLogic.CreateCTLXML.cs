@@ -400,7 +400,7 @@ namespace RenveFen.Logic
                         List<(CTLInfo Info, int CalculationGroupID, long? CalculationItemID)> groupValues = valuesByRow[(calculationGroup.CalculationGroupID, (long?)null)].ToList();
                         if (calculationGroup.GroupCode == "CTL_A")
                         {
-                            groupValues = groupValues.Where(v => v.Info.TaxYearID == lastTaxYear.TaxYearID).ToList();
+                            groupValues = groupValues.Where(v => v.Info.TaxYearID == lastTaxYear?.TaxYearID).ToList();
                         }
                         RenveFen.Data.Helpers.CreateHelper.AddCell(groupCells, columns.ColumnIndex("Totals"), groupValues.Sum(shown), StyleName.InputDecimalNumberTotal, null, null, CellType.Decimal, null, true, null, null, null, null, default(IndicatorAlignment), "CrossTotal");
                         foreach (var value in groupValues)

@@ -101,7 +101,7 @@ namespace RenveFen.Logic
 			CalculationState nextCalculationState = EnumerableFilter.FilterItem(allCalculationStates, nextCalcHeader.CalculationStateId);
 			// The last history year is taken as the current year for the opening balance. The
 			// RTL_A group only shows its value in this column.
-			TaxYear lastTaxYear = historyTaxYears.LastOrDefault();
+			TaxYear lastTaxYear = historyTaxYears.LastOrDefault() ?? new TaxYear();
 			CalculationGroup openingGroup = EnumerableFilter.FilterByCode(calculationGroups, "RTL_A");
 			RTLItem openingItem = EnumerableFilter.FilterByGroupAndTaxYear(rtlItems, openingGroup.CalculationGroupID, lastTaxYear.TaxYearID);
 			RenderedWorkbookContainer renderedWorkbookContainer = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", taxPeriod.TaxPeriodID, lockInfo.UserID);
@@ -523,7 +523,7 @@ namespace RenveFen.Logic
 									continue;
 								}
 								TaxYear itemTaxYear = EnumerableFilter.FilterItem(historyTaxYears, rtlItem.TaxYearID);
-								TaxYear acceptedTaxYear = EnumerableFilter.FilterItem(historyTaxYears, rtlOBHeader.LastAcceptedTaxYearID.Value);
+								TaxYear acceptedTaxYear = lastAcceptedTaxYear;
 								// Years that end before the last accepted tax year begins are
 								// editable data cells. For this, the header must have a last
 								// accepted year ID.
