@@ -242,10 +242,9 @@ namespace RenveFen.Logic
                     : item.NewCalculationValue;
                 CTC_G_Total += value;
 
-                // Unlike the other groups, G converts NewFCCalculationValue rather than the local
-                // value, so the FC column is not derived from the local amount chosen just above
-                // (which may be the calculated CFC income).
-                fcValue = exchangeRate.AtAverageRate(item.NewFCCalculationValue, exchangeRateType, isTaxPeriodHyperinflationary);
+                // As in the other groups, G converts the local value, so the FC column is derived
+                // from the local amount chosen just above (which may be the calculated CFC income).
+                fcValue = exchangeRate.AtAverageRate(value, exchangeRateType, isTaxPeriodHyperinflationary);
 
                 FC_CTC_G_Total += fcValue;
 
@@ -263,22 +262,16 @@ namespace RenveFen.Logic
             if (trCTCItemChange(group_CTC_G_TotalItem, CTC_G_Total, FC_CTC_G_Total))
             {
                 // need to perform the calculation again in case any value in the column was changed
-                value = group_CTC_G_TotalItem.NewCalculationValue;
-                // This adds the group total item's own stored value on top of the column sum
-                // already in CTC_G_Total, so the J total below includes it as well.
-                CTC_G_Total += value;
-
-                fcValue = exchangeRate.AtAverageRate(group_CTC_G_TotalItem.NewFCCalculationValue, exchangeRateType, isTaxPeriodHyperinflationary);
-
-                FC_CTC_G_Total += fcValue;
+                value = CTC_G_Total;
+                // The group total item takes the column sum already in CTC_G_Total, which the J
+                // total below also uses.
+                fcValue = FC_CTC_G_Total;
 
                 LogLogic.LogChange(db.TransactionID, group_CTC_G_TotalItem.TRCTCItemID, lockInfo.UserID, group_CTC_G_TotalItem, change =>
                 {
                     change.NewCalculationValue = value;
-                    // The local column gets only the total item's stored value, while the FC
-                    // column gets the running sum that now includes it, so the two columns of this
-                    // line are built differently.
-                    change.NewFCCalculationValue = FC_CTC_G_Total;
+                    // Both columns of this line get the column sums.
+                    change.NewFCCalculationValue = fcValue;
                 });
             }
 
@@ -481,10 +474,9 @@ namespace RenveFen.Logic
                     : itemValue;
                 CTC_M_Total += value;
 
-                // The FC value converts itemValue even when value was replaced by
-                // the calculated CFC rebate, so for that line the two columns can come from
-                // different amounts.
-                fcValue = exchangeRate.AtAverageRate(itemValue, exchangeRateType, isTaxPeriodHyperinflationary);
+                // The FC value converts value, including when it was replaced by the calculated
+                // CFC rebate, so both columns come from the same amount.
+                fcValue = exchangeRate.AtAverageRate(value, exchangeRateType, isTaxPeriodHyperinflationary);
 
                 FC_CTC_M_Total += fcValue;
 
