@@ -168,6 +168,32 @@ namespace RenveFen.Tests.Logic
             await Assert.ThrowsAsync<ValidationException>(() => DDTLogic.UpdateCalculationItem(db, 2, 7, 2, "Leases", RouteJobTests.Editor("DDT")));
         }
 
+        // Job 45 (DDT, DDT/DeleteDDTView): an item that only the deleted view's DDT items use goes with the view,
+        // also when two of its DDT items lie in that view.
+        [Fact]
+        public async Task DdtDeleteViewRemovesItemUsedTwiceOnlyByThatView()
+        {
+            var db = new FakeRenveFenDbContext();
+            var item = new CalculationItem { CalculationItemID = 7, CalculationGroupID = 2, DisplayText = "Leases" };
+            db.CalculationItem.Add(item);
+            var header = new DDTHeader { DDTHeaderID = 1, TaxPeriodID = 8 };
+            var view = new DDTView { DDTViewID = 1, DDTHeaderID = 1, DDTHeader = header };
+            db.DDTView.Add(view);
+            db.DDTView.Add(new DDTView { DDTViewID = 2, DDTHeaderID = 1, DDTHeader = header });
+            foreach (var (id, group) in new[] { (1L, 2), (2L, 3) })
+            {
+                var ddtItem = new DDTItem { DDTItemID = id, DDTViewID = 1, DDTView = view, CalculationGroupID = group, CalculationItemID = 7, CalculationItem = item };
+                view.DDTItem.Add(ddtItem);
+                item.DDTItem.Add(ddtItem);
+                db.DDTItem.Add(ddtItem);
+            }
+
+            await DDTLogic.DeleteDDTView(db, 1, RouteJobTests.Editor("DDT"));
+
+            Assert.Empty(db.CalculationItem);
+            Assert.Empty(db.DDTItem);
+        }
+
         // Job 53 (group reports, Group/ChangeReportingCurrency): the group reports in the chosen currency from
         // then on; other groups keep theirs.
         [Fact]
