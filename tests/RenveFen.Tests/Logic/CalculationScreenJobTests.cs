@@ -52,6 +52,21 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
+        // Workbook/DeleteMappingNew: every mapping of the posted worksheet row is removed in one save; other rows stay.
+        [Fact]
+        public async Task DeleteMappingNewRemovesEveryMappingOfTheRow()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 5, CalculationType = "TP", CalculationID = 8, ItemType = "RTC", ItemID = 11, WorksheetRow = 3 });
+            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 6, CalculationType = "TP", CalculationID = 8, ItemType = "RTC", ItemID = 12, WorksheetRow = 3 });
+            db.WorksheetMapping.Add(new WorksheetMapping { WorksheetMappingID = 7, CalculationType = "TP", CalculationID = 8, ItemType = "RTC", ItemID = 11, WorksheetRow = 4 });
+
+            await WorkbookLogic.DeleteMappingNew(db, 8, 3, RouteJobTests.Editor("RTC"));
+
+            Assert.Equal(7, db.WorksheetMapping.Single().WorksheetMappingID);
+            Assert.Empty(db.Lock);
+        }
+
         // Job 38 (CTC, CTC/Reject): an approved calculation cannot be sent back; its state stays and the once-off
         // lock is still released.
         [Fact]
