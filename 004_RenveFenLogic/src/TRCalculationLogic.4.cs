@@ -88,12 +88,9 @@ namespace RenveFen.Logic
             // 40 on every run.
             if (aecgCurrency != null)
             {
-                var fcYTDValue = aecgFCValue;
-                var fcValue = aecgFCValue;
-
-                trji.FCYearToDateDRValue = fcYTDValue;
+                trji.FCYearToDateDRValue = aecgFCValue;
                 trji.FCYearToDateCRValue = trji.FCYearToDateDRValue;
-                trji.FCDRValue = fcValue;
+                trji.FCDRValue = aecgFCValue;
                 trji.FCCRValue = trji.FCDRValue;
                 trji.ModifiedByUserID = lockInfo.UserID;
                 trji.DateModified = DateTime.Now;

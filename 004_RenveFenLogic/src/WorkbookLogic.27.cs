@@ -96,7 +96,7 @@ namespace RenveFen.Logic {
           // Newest attachments (highest ID) come first, and each attachment is checked only
           // against newer attachments that were kept, so the newer of two overlapping ones stays.
           attachments.Sort((x, y) => y.WorksheetAttachmentID.CompareTo(x.WorksheetAttachmentID));
-          var keptAttachments = new HashSet<object>();
+          var keptAttachments = new List<WorksheetAttachment>();
 
           // The upper bound for a placement row is the lowest used row reached on any static
           // worksheet, whichever sheet the attachment sits on.
@@ -119,11 +119,7 @@ namespace RenveFen.Logic {
 
             var placementCell = worksheet.Cells[attachment.PlacementRow, attachment.PlacementColumn];
             // The overlap search runs only over attachments already kept earlier in this loop.
-            var overlappingAttachment = attachments.FirstOrDefault((a) => {
-              if (a.WorksheetAttachmentID == attachment.WorksheetAttachmentID)
-                return false;
-              if (!keptAttachments.Contains(a))
-                return false;
+            var overlappingAttachment = keptAttachments.FirstOrDefault((a) => {
               // Each other attachment's covered range is built from its stored comment properties
               // with 320 as the size argument, and only ranges on the same worksheet count.
               var dimensions = new CellPlacementDimensions(new CommentPropertiesVml(a.CommentProperties), 320);

@@ -45,7 +45,6 @@ namespace RenveFen.Framework.Model
                     from cg in db.CalculationGroup.AsNoTracking()
                     join ct in db.CalculationTemplate.AsNoTracking() on cg.CalculationTemplateID equals ct.CalculationTemplateID
                     where cg.ForTemplate == false && ct.CompanyID == companyID
-                    orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
                 return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }
@@ -67,7 +66,6 @@ namespace RenveFen.Framework.Model
                     from cg in db.CalculationGroup
                     join ct in db.CalculationTemplate on cg.CalculationTemplateID equals ct.CalculationTemplateID
                     where cg.ForTemplate == true && ct.CompanyID == companyID && !cg.GroupCode.Contains("CFC")
-                    orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
                 return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }
@@ -88,7 +86,6 @@ namespace RenveFen.Framework.Model
                     from cg in db.CalculationGroup.AsNoTracking()
                     join ct in db.CalculationTemplate.AsNoTracking() on cg.CalculationTemplateID equals ct.CalculationTemplateID
                     where ct.CompanyID == companyID
-                    orderby cg.CalculationTemplateID, cg.Sequence
                     select cg;
                 return MapGroup.Distinct().OrderBy(x => x.CalculationTemplateID).ThenBy(x => x.Sequence).ToList();
             }

@@ -18,7 +18,6 @@ namespace RenveFen.Framework.Model
             var query = from cg in db.CalculationGroup.AsNoTracking()
                         join trdti in db.TRDTCItem.AsNoTracking() on cg.CalculationGroupID equals trdti.CalculationGroupID
                         where trdti.TRYearID == trYearID
-                        orderby cg.Sequence
                         select cg;
 
             // The join yields one row per item, so a group used by several items appears
@@ -31,7 +30,6 @@ namespace RenveFen.Framework.Model
             var query = from cg in db.CalculationGroup.AsNoTracking()
                         join dtob in db.DTCOpeningBalance.AsNoTracking() on cg.CalculationGroupID equals dtob.CalculationGroupID
                         where dtob.TaxYearID == taxYearID
-                        orderby cg.Sequence
                         select cg;
 
             return query.Distinct().OrderBy(cg => cg.Sequence).ToList();
@@ -45,7 +43,6 @@ namespace RenveFen.Framework.Model
             var query = from cg in db.CalculationGroup.AsNoTracking()
                         join itli in db.CTLOBItem.AsNoTracking() on cg.CalculationGroupID equals itli.CalculationGroupID
                         where itli.CTLOBHeaderID == itlobHeaderID
-                        orderby cg.Sequence
                         select cg;
             
             return query.Distinct().OrderBy(cg => cg.Sequence).ToList();
