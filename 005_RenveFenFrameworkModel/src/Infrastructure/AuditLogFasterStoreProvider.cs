@@ -19,6 +19,7 @@ using LazyCache;
 using Microsoft.Extensions.Caching.Memory;
 using MoreLinq;
 using Polly;
+using Polly.CircuitBreaker;
 using RenveFen.Data.DTO;
 using RenveFen.Utilities;
 using Serilog;
@@ -128,17 +129,16 @@ WHERE ";
             _cacheService = cacheService;
             _connectionString = connectionString;
 
-            // The committer and consumer get dedicated threads, and neither call is awaited. An
-            // exception that ends either loop is lost with its task, and the queue then stops
-            // being committed or drained.
+            // The committer and consumer get dedicated threads, each blocking on its loop. An
+            // exception that ends either loop is rethrown on that thread.
             new Thread(() =>
             {
-                CommitterAsync(_fasterLog, _cts.Token);
+                CommitterAsync(_fasterLog, _cts.Token).GetAwaiter().GetResult();
             }).Start();
 
             new Thread(() =>
             {
-                ConsumerAsync(_fasterLog, scanUncommitted: true, _cts.Token);
+                ConsumerAsync(_fasterLog, scanUncommitted: true, _cts.Token).GetAwaiter().GetResult();
             }).Start();
 
         }
@@ -247,6 +247,8 @@ WHERE ";
                 {
                     while (!cancellationToken.IsCancellationRequested)
                     {
+                        try
+                        {
                         await _committerfailurepolicy.ExecuteAsync(async () =>
                         {
                             // The delay runs inside the policy, so cancellation here counts as a
@@ -255,6 +257,11 @@ WHERE ";
                             await Task.Delay(TimeSpan.FromMilliseconds(COMMIT_PERIOD_MS), cancellationToken);
                             await log.CommitAsync(cancellationToken);
                         });
+                        }
+                        catch (Exception ex) when (!(ex is OperationCanceledException) && !(ex is ApplicationException) && !(ex is BrokenCircuitException))
+                        {
+                            Log.Error(ex, "Failed to commit the audit log queue.");
+                        }
                     }
                 }
                 catch (OperationCanceledException)
@@ -308,8 +315,10 @@ WHERE ";
                         var nextAddress = iter.Current.nextAddress;
 
                         // An entry is completed and truncated below only after this call returns.
-                        // A failing entry throws out of the loop instead of being skipped, and
-                        // each failure counts toward the consumer circuit breaker.
+                        // A failing entry is logged and skipped, and each failure counts toward
+                        // the consumer circuit breaker.
+                        try
+                        {
                         await _consumerfailurepolicy.ExecuteAsync(async () =>
                         {
                             var json = Encoding.UTF8.GetString(result);
@@ -327,6 +336,11 @@ WHERE ";
                                 await ProcessAuditNetEvent(evt);
                             }
                         });
+                        }
+                        catch (Exception ex) when (!(ex is ApplicationException) && !(ex is BrokenCircuitException))
+                        {
+                            Log.Error(ex, "Failed to process audit event from the queue.");
+                        }
 
                         // Tell the log that we're done with this part of the log
                         logIterator.CompleteUntil(nextAddress);
@@ -586,12 +600,12 @@ WHERE ";
                     insertCommand.Parameters.Add(
                         new SqlParameter("@TransactionId", SqlDbType.NVarChar)
                         {
-                            Value = ef.TransactionId
+                            Value = ef.TransactionId ?? ""
                         });
                     // DateTime.Now is the time this row was written from the queue, not when the
                     // change happened.
                     insertCommand.Parameters.Add(
-                        new SqlParameter("@AuditDate", SqlDbType.NVarChar)
+                        new SqlParameter("@AuditDate", SqlDbType.DateTime)
                         {
                             Value = DateTime.Now
                         });
@@ -667,7 +681,7 @@ WHERE ";
                                 {
                                     Value = auditEvent.CustomFields["EventId"].ToString()
                                 },
-                                new SqlParameter("@AuditDate", SqlDbType.NVarChar)
+                                new SqlParameter("@AuditDate", SqlDbType.DateTime)
                                 {
                                     Value = DateTime.Now
                                 },
