@@ -52,12 +52,12 @@ namespace RenveFen.Framework.Model.Infrastructure
             this DateTimePropertyConfiguration dateTimePropertyConfiguration,
             DateTime sqlDefaultValue)
         {
-            // The text is inserted unquoted, e.g. "01/02/2020 00:00:00", so it is not a quoted SQL
-            // date literal.
+            // The text is inserted as a quoted ISO 8601 SQL date literal, e.g.
+            // '2020-01-02T00:00:00.000'.
             return
                 HasDefaultSqlValue(
                     dateTimePropertyConfiguration,
-                    sqlDefaultValue.ToString(CultureInfo.InvariantCulture)) as DateTimePropertyConfiguration;
+                    $"'{sqlDefaultValue.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture)}'") as DateTimePropertyConfiguration;
         }
 
         /// <summary>
