@@ -23,9 +23,9 @@ namespace RenveFen.Framework.Model
             ToTable("tbl_MergedReportClassifier", schema);
             HasKey(x => x.MergedReportClassifierID);
 
-            // The key is a uniqueidentifier the database generates on insert, so a value set in
-            // code before saving is not what gets stored.
-            Property(x => x.MergedReportClassifierID).HasColumnName(@"MergedReportClassifierID").HasColumnType("uniqueidentifier").IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
+            // The key is a uniqueidentifier set in code before saving, and that value is what gets
+            // stored.
+            Property(x => x.MergedReportClassifierID).HasColumnName(@"MergedReportClassifierID").HasColumnType("uniqueidentifier").IsRequired().HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
             Property(x => x.CompanyID).HasColumnName(@"CompanyID").HasColumnType("int").IsRequired();
             Property(x => x.MergedReportID).HasColumnName(@"MergedReportID").HasColumnType("int").IsRequired();
             // KeyValue holds at most 300 characters and cannot be null.
