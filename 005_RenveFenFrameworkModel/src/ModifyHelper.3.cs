@@ -176,10 +176,10 @@ namespace RenveFen.Framework.Model
             }
             try
             {
-                // No OrderBy is applied, so the new numbers follow whatever order the query
-                // returns, not the previous Sequence values. If a view has items at 3, 7 and 9,
-                // they become 1, 2 and 3 only when the rows come back in that order.
-                List<DISBSSplitMappingItem> disbsSplitMappingItemList = db.DISBSSplitMappingItem.Where(x => x.DISBSViewID == disbsViewId).ToList();
+                // Items are ordered by their previous Sequence values, so the new numbers keep
+                // that order. If a view has items at 3, 7 and 9,
+                // they become 1, 2 and 3.
+                List<DISBSSplitMappingItem> disbsSplitMappingItemList = db.DISBSSplitMappingItem.Where(x => x.DISBSViewID == disbsViewId).OrderBy(x => x.Sequence).ToList();
                 // Items whose Sequence is -1 are only dropped from this in-memory list, not from
                 // the database, so they keep -1 and are never renumbered; every other item of the
                 // view is packed into 1..n.
