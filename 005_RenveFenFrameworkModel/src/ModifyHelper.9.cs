@@ -335,8 +335,8 @@ public static partial class ModifyHelper
                 500000,
                 logEvent: dbDiscovery.LogEvent);
 
-            var workbookIds = dbDiscovery.Attachment.Where(a => a.WorkbookID != null).Select(a => a.WorkbookID);
-            var pageIds = dbDiscovery.Attachment.Where(a => a.PageID != null).Select(a => a.PageID);
+            var workbookIds = dbDiscovery.Attachment.Where(a => a.WorkbookID == workbookId).Select(a => a.WorkbookID);
+            var pageIds = dbDiscovery.Attachment.Where(a => a.WorkbookID == workbookId && a.PageID != null).Select(a => a.PageID);
 
             await ScriptHelper.ExecInBatchesAsync(dbDiscovery, "DELETE FROM dbo.FileTransferInfo WHERE FileTransferInfoID IN ({0})",
                 dbDiscovery.LocalFileInfo.Where(lfi => workbookIds.Contains(lfi.WorkbookID) || pageIds.Contains(lfi.PageID))
@@ -404,15 +404,13 @@ public static partial class ModifyHelper
                 (SELECT lfi.LocalFileInfoID
                 FROM dbo.QuestionnaireAnswer qa
                 INNER JOIN dbo.LocalFileInfo lfi ON lfi.QuestionnaireAnswerID = qa.QuestionnaireAnswerID
-                WHERE qa.RowStatus = @rowStatus);
+                WHERE qa.RowStatus <> @rowStatus);
 
         DELETE FROM dbo.FileTransferInfo
             WHERE FileTransferInfoID IN 
                 (SELECT fti.FileTransferInfoID
                 FROM dbo.FileTransferInfo fti
-                INNER JOIN @deletedAttachmentsDeltas ON fti.FileTransferInfoID = fti.FileTransferInfoID
-                INNER JOIN dbo.QuestionnaireAnswer qa ON qa.AttachmentID = fti.FileTransferInfoID
-                WHERE qa.RowStatus = @rowStatus);
+                INNER JOIN @deletedAttachmentsDeltas d ON d.FileTransferInfoID = fti.FileTransferInfoID);
         ";
 
         // Row status is passed as a parameter so the SQL compares against the same active value as
