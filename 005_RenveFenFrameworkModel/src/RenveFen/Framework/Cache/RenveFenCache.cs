@@ -128,11 +128,12 @@ namespace RenveFen.Framework.Cache
 
                 // AddOrUpdate returns default when caching is disabled or the store yields null,
                 // and then nothing is cached. The caller gets default rather than a retry.
-                if (await AddOrUpdate(key, getValue) == null) return default;
+                var addedValue = await AddOrUpdate(key, getValue);
+                if (addedValue == null) return default;
 
-                // The value is read back from the cache instead of using the loaded one. If the
-                // entry was rejected or evicted straight after Set, this returns default.
-                return _cache.Get<TValue>(key);
+                // The loaded value is returned directly, so a rejection or eviction straight
+                // after Set does not turn it into default.
+                return addedValue;
             }
             finally
             {
@@ -202,10 +203,11 @@ namespace RenveFen.Framework.Cache
                 {
                     valueAlreadyExistedInCache = true;
                     previousItemValue = existingItem;
-                    // An existing entry keeps High priority, but sliding expiry is set only on a
-                    // first insert. Set then replaces the entry's options, so an updated entry no
-                    // longer expires.
+                    // An existing entry keeps High priority. Set replaces the entry's options, so
+                    // sliding expiry is applied again when a timeout is configured.
                     entryOptions.Priority = CacheItemPriority.High;
+                    if (_runningCacheConfiguration.HasTimeout)
+                        entryOptions.SlidingExpiration = TimeSpan.FromMinutes(_runningCacheConfiguration.TimeoutMinutes);
                 }
                 else if (_runningCacheConfiguration.HasTimeout)
                 {
