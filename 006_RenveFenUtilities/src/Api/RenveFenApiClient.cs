@@ -226,12 +226,15 @@ namespace RenveFen.Utilities.Api
             try
             {
               // The error body is read as a serialized Exception. If that fails with a
-              // JsonException, the catch below swallows it and the generic "not expected"
-              // ApiException is thrown instead.
+              // JsonException or SerializationException, the catches below swallow it and the
+              // generic "not expected" ApiException is thrown instead.
               Exception exception = JsonConvert.DeserializeObject<Exception>(responseText, JsonSerializerSettings);
               throw new ApiException("An exception was returned by the server, with HTTP status code of (" + status + ").", status, responseText, headers, exception);
             }
             catch (JsonException)
+            {
+            }
+            catch (System.Runtime.Serialization.SerializationException)
             {
             }
           }
