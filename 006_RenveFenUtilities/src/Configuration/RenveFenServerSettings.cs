@@ -119,9 +119,9 @@ namespace RenveFen.Utilities.Configuration
                 Serilog.Log.Debug("Configuration :\n{0}", configuration.GetDebugView());
 
                 _serverConfigurationOptions = configurationOptions;
-            }
 
-            return _serverConfigurationOptions;
+                return configurationOptions;
+            }
         }
 
         /// <summary>
