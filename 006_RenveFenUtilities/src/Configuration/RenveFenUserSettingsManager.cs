@@ -93,7 +93,7 @@ namespace RenveFen.Utilities.Configuration
             File.WriteAllText(Path.Combine(SettingsFolderPath, SettingsFileName), JsonConvert.SerializeObject(CurrentSettings, Formatting.Indented));
             // The event is raised only after the file has been written, so handlers that reread
             // the settings get the new values.
-            if (HasChangesServerSettings())
+            if (_existingSettings != null && HasChangesServerSettings())
             {
                 OnServerConnectionChanged();
             }
