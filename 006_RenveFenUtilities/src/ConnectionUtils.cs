@@ -446,11 +446,12 @@ public static class ConnectionUtils
                         actualEx = ex2.InnerException;
                     }
 
-                    // The first four failed attempts (waitCount 0 to 3) retry straight away on the
-                    // same server. From the fifth on, each failure goes to
+                    // The first four connection failures (waitCount 0 to 3) retry straight away on
+                    // the same server; any other failure goes straight to HandleConnectionException,
+                    // which rethrows it. From the fifth on, each failure goes to
                     // HandleConnectionException, which either switches to the fallback and resets
                     // the count or throws.
-                    if (waitCount > 3)
+                    if (waitCount > 3 || !connectionException)
                     {
                         if (ConnectionUtils.HandleConnectionException(connectionException, actualEx, serverUrl))
                             waitCount = 0;
@@ -524,6 +525,10 @@ public static class ConnectionUtils
                         connectionException = true;
                     }
                     catch (WebException)
+                    {
+                        connectionException = true;
+                    }
+                    catch (HttpRequestException ex) when (ex.GetType() == typeof(HttpRequestException))
                     {
                         connectionException = true;
                     }
