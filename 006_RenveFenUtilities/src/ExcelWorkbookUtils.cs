@@ -66,7 +66,8 @@ namespace RenveFen.Utilities
 
                 foreach (var passwordArgEntry in PasswordEntries)
                 {
-                    XmlNode filterNode = definitionPart.CustomXmlPartDocument.CreateTextNode(passwordArgEntry.GetXMLNodeString());
+                    XmlNode filterNode = definitionPart.CustomXmlPartDocument.CreateElement("Entry");
+                    filterNode.InnerText = passwordArgEntry.GetXMLNodeString();
                     topElement.AppendChild(filterNode);
                 }                
                 definitionPart.CustomXmlPartDocument.AppendChild(topElement);
@@ -156,7 +157,7 @@ namespace RenveFen.Utilities
             public string DateSet;
 
             public void CreateFromXMLnode(XmlNode node) {
-                var words = node.Value.Split('|');
+                var words = node.InnerText.Split('|');
                 SheetName = words[0];
                 Password = words[1];
                 SetByUser = words[2];
