@@ -77,7 +77,25 @@ namespace RenveFen.Utilities.Exceptions
         {
             using (new MethodLogger(_logger, info, context))
             {
+                var messages = new List<string>();
+                foreach (SerializationEntry entry in info)
+                {
+                    string[] stored = entry.Name == "ValidationMessages" ? info.GetValue(entry.Name, typeof(string[])) as string[] : null;
+                    if (stored != null)
+                    {
+                        messages.AddRange(stored);
+                    }
+                }
+                _validationMessages = messages.AsReadOnly();
+            }
+        }
 
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            using (new MethodLogger(_logger, info, context))
+            {
+                base.GetObjectData(info, context);
+                info.AddValue("ValidationMessages", new List<string>(_validationMessages).ToArray());
             }
         }
 
