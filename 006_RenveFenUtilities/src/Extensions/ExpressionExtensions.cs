@@ -562,10 +562,16 @@ namespace RenveFen.Utilities.Extensions
 
             // The handler is taken off before the value is set and put back right after, so the
             // property setter raises its changed event with no subscriber attached. If SetValue
-            // throws, the handler is not restored.
+            // throws, the handler is still restored.
             ComponentEventsHelper.Events(control).RemoveHandler(changedEvent(), eventDelegate);
-            propertyInfo.SetValue(control, value, null);
-            ComponentEventsHelper.Events(control).AddHandler(changedEvent(), eventDelegate);
+            try
+            {
+                propertyInfo.SetValue(control, value, null);
+            }
+            finally
+            {
+                ComponentEventsHelper.Events(control).AddHandler(changedEvent(), eventDelegate);
+            }
         }
         
         #endregion METHODS
