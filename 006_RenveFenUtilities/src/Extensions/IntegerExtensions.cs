@@ -6,7 +6,7 @@ public static class IntegerExtensions
 	{
 		var remainder = value % multiple;
 		var rounded = value - remainder;
-		if (remainder >= multiple / 2) // Round up if remainder is at least half of the multiple
+		if (remainder >= multiple - remainder) // Round up if remainder is at least half of the multiple
 		{
 			rounded += multiple;
 		}
