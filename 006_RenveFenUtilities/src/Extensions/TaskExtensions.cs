@@ -185,9 +185,11 @@ namespace RenveFen.Utilities.Extensions
                                 !(aggregateException.InnerException is AggregateException))
                                 return antecedent;
                             // Flatten lifts errors from every nested AggregateException into one
-                            // level; wrapping that result in a new faulted task means awaiting it
+                            // level; faulting a new task with those errors means awaiting it
                             // surfaces the first client error directly.
-                            return Task.FromException(aggregateException.Flatten());
+                            var completion = new TaskCompletionSource<object>();
+                            completion.SetException(aggregateException.Flatten().InnerExceptions);
+                            return completion.Task;
                         },
                         CancellationToken.None, TaskContinuationOptions.ExecuteSynchronously,
                         TaskScheduler.Default).Unwrap();
