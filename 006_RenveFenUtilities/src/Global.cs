@@ -39,11 +39,11 @@ namespace RenveFen.Utilities {
             WebProxy proxy = new WebProxy(proxyInfo[0], false);
             if (proxyInfo.Length > 1) {
                 // Any value with more than one field is read as user and password, and exactly
-                // four fields add a domain. Two fields throw an index error.
+                // four fields add a domain. Two fields give an empty password.
                 NetworkCredential proxyCredentials = 
                     proxyInfo.Length == 4
                     ? new NetworkCredential(proxyInfo[1], proxyInfo[2], proxyInfo[3])
-                    : new NetworkCredential(proxyInfo[1], proxyInfo[2]);
+                    : new NetworkCredential(proxyInfo[1], proxyInfo.Length > 2 ? proxyInfo[2] : string.Empty);
                 proxy.Credentials = proxyCredentials;
             }
             return proxy;
