@@ -30,7 +30,7 @@ namespace RenveFen.Utilities
 					ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
 					DateParseHandling = DateParseHandling.None,
 					PreserveReferencesHandling = PreserveReferencesHandling.Objects,
-					TypeNameHandling = TypeNameHandling.Auto,
+					TypeNameHandling = TypeNameHandling.None,
 					Converters = new List<JsonConverter> { new ForceJsonTypeNameHandlingConverter() }
 				}
 			});
