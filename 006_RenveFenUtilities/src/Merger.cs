@@ -127,6 +127,10 @@ namespace RenveFen.Utilities
 			// Get list of keys from NewData
 			var rightKeys = RightList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).OrderBy(v => v).ToList();
 
+			// Keys in their list order, used for positions
+			var leftOrder = LeftList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).ToList();
+			var rightOrder = RightList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).ToList();
+
 			// Create a hashset of left keys (old)
 			var leftKeySet = new HashSet<R>(leftKeys);
 			// Create a hashset of right keys (new)
@@ -146,15 +150,15 @@ namespace RenveFen.Utilities
 			var rightKeyCount = new Dictionary<R, int>();
 
 			// Only the first position of a repeated key is kept.
-			for (var i = 0; i < leftKeys.Count; i++)
+			for (var i = 0; i < leftOrder.Count; i++)
 			{
-				if (! leftKeyPositions.ContainsKey(leftKeys[i]))
-					leftKeyPositions[leftKeys[i]] = i;
+				if (! leftKeyPositions.ContainsKey(leftOrder[i]))
+					leftKeyPositions[leftOrder[i]] = i;
 			}
 
-			for (var i = 0; i < rightKeys.Count; i++)
+			for (var i = 0; i < rightOrder.Count; i++)
 			{
-				var key = rightKeys[i];
+				var key = rightOrder[i];
 				if (! rightKeyPositions.ContainsKey(key))
 					rightKeyPositions[key] = i;
 				if (rightKeyCount.ContainsKey(key))
@@ -273,7 +277,7 @@ namespace RenveFen.Utilities
 		{
 			var deletedKeySet = new HashSet<R>(DeletedKeys);
 			var deletedKeysToKeepSet = deletedKeysToKeep != null ? new HashSet<R>(deletedKeysToKeep) : null;
-			var restoreCount = 0;
+			var restoreCount = deletedKeysToKeepSet == null ? 0 : LeftList.Count(v => ! IsBlank(GetKey(v)) && deletedKeySet.Contains(GetKey(v)) && deletedKeysToKeepSet.Contains(GetKey(v)));
 
 			// Runs from the last index down, so deletions are reported highest index first and
 			// earlier indexes stay valid while handlers remove rows.
@@ -286,10 +290,10 @@ namespace RenveFen.Utilities
 				if (deletedKeysToKeepSet?.Contains(key) == true)
 				{
 					OnItemDeleted(new ItemDeletedEventArgs<T>(item, index, true));
-					// restoreCount numbers the saved rows in this descending order; restoringIndex
-					// below numbers the restored rows in ascending new order.
+					// restoreCount counts down, so saved rows are numbered in ascending order to
+					// match restoringIndex below, which numbers the restored rows in ascending new order.
+					restoreCount--;
 					OnItemSaved(new IndexedItemEventArgs<T>(item, index, restoreCount));
-					restoreCount++;
 					continue;
 				}
 
