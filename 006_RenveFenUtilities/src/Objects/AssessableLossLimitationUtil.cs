@@ -72,9 +72,8 @@ namespace RenveFen.Utilities.Objects
 
                 // The allowance can never exceed the non-negative taxable income.
                 lossAmountAfterFloorAmount = System.Math.Min(lossAmountAfterFloorAmount, adjustedPositiveTaxableIncome);
-                // The part of the loss that is not set off this time, worked out before the final
-                // cap by the loss.
-                var lossLimited = totalLossBroughtForward - lossAmountAfterFloorAmount;
+                // The part of the loss that is not set off this time; never below zero.
+                var lossLimited = System.Math.Max(0m, totalLossBroughtForward - lossAmountAfterFloorAmount);
 
                 // Even though the lossAmountAfterFloorAmount might be greater than the actual amount available to claim,
                 // the claim amount must always be equal or less than the loss brought forward.
