@@ -1,5 +1,7 @@
 using System;
 using System.Reactive.Subjects;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using MoreLinq;
 using System.Reactive.Linq;
 
@@ -33,7 +35,7 @@ namespace RenveFen.Utilities
                 // A delegate bound to an instance keeps that instance reachable through Target, so
                 // only static methods or non-capturing lambdas are accepted; otherwise the weak
                 // reference would give no benefit.
-                if (onNext.Target != null)
+                if (onNext.Target != null && !IsNonCapturingClosure(onNext.Target))
                 {
                     throw new ArgumentException(
                         "onNext must refer to a static method, or else the subscription will still hold a strong reference to target");
@@ -60,6 +62,13 @@ namespace RenveFen.Utilities
             {
                 throw;
             }
+        }
+
+        private static bool IsNonCapturingClosure(object target)
+        {
+            var type = target.GetType();
+            return type.IsDefined(typeof(CompilerGeneratedAttribute), false)
+                && type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Length == 0;
         }
 
         private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Log = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ObservableUtils));
