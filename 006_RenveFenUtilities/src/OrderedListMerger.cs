@@ -105,8 +105,8 @@ namespace RenveFen.Utilities
                     lkState = OrderedListMergeResultItemState.Inserted;
                 else if (deletedItems.Contains(mergeCandidate))
                     lkState = deletedItemsToKeep.Contains(mergeCandidate)
-                        ? OrderedListMergeResultItemState.Updated
-                        : OrderedListMergeResultItemState.Deleted;
+                        ? OrderedListMergeResultItemState.Deleted
+                        : OrderedListMergeResultItemState.Updated;
 
                 allItems.Add(new OrderedListMergeResultItem<TItem>(mergeCandidate, lkState));
             }
