@@ -48,6 +48,11 @@ namespace RenveFen.Utilities.PDFReports
                     }
                 }
 
+                var readOnlyCopy = new MemoryStream();
+                doc.SaveDocument(readOnlyCopy);
+                readOnlyCopy.Position = 0;
+                pDfViewer.LoadDocument(readOnlyCopy);
+
                 viewerReference = pDfViewer;
 
                 pDfViewer.FormFieldGotFocus += new PdfFormFieldFocusEventHandler(pDfViewer_FormFieldGotFocus);
