@@ -104,10 +104,14 @@ public static class PDFReportUtils
                                         MemoryStream generatedPDF = RenderToPDF(annexurePageReport, annexureSheets, fieldSourceValues, annexureTables);
                                         using (PdfDocumentProcessor annexuretPDFDocument = new PdfDocumentProcessor())
                                         {
+                                            generatedPDF.Position = 0;
                                             annexuretPDFDocument.LoadDocument(generatedPDF);
-                                            // Only the first page of the rendered annex is
+                                            // Every page of the rendered annex is
                                             // appended to this document.
-                                            pDFDocument.Document.Pages.Add(annexuretPDFDocument.Document.Pages[0]);
+                                            foreach (PdfPage annexurePage in annexuretPDFDocument.Document.Pages)
+                                            {
+                                                pDFDocument.Document.Pages.Add(annexurePage);
+                                            }
                                             // The annex now holds every remaining row, so the loop
                                             // over this table stops here.
                                             break;
