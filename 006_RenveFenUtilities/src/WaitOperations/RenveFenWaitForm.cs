@@ -159,7 +159,7 @@ namespace RenveFen.Utilities.WaitOperations
 
                         #region Cancel button
 
-                        if (wrapper.Cancellable)
+                        if (wrapper.Cancellable && !(taskLayoutControlGroup.Items.FindByName("CancelButton") is LayoutControlItem))
                         {
                             // The wrapper travels in Tag so the click handler can request
                             // cancellation for the right task without a lookup.
