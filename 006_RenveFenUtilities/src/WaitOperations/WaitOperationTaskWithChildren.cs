@@ -36,7 +36,7 @@ namespace RenveFen.Utilities.WaitOperations
         /// Newtonsoft.Json uses this constructor, so a restored task keeps its taskId.
         /// </summary>
         [JsonConstructor]
-        private WaitOperationTaskWithChildren(Guid taskId, string title, string description, WaitFormProgressBarType progressBarType, int? progressMaxValue = null, int progressCurrentValue = 0, WaitOperationTaskWithChildren parentTask = null) : base(taskId, title, description, progressBarType, progressMaxValue, 0)
+        private WaitOperationTaskWithChildren(Guid taskId, string title, string description, WaitFormProgressBarType progressBarType, int? progressMaxValue = null, int progressCurrentValue = 0, WaitOperationTaskWithChildren parentTask = null) : base(taskId, title, description, progressBarType, progressMaxValue, progressCurrentValue)
         {
             using (_logger.Trace(new
             {
