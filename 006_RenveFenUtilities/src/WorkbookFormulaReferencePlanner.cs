@@ -268,7 +268,8 @@ namespace RenveFen.Utilities
                 ? new SheetReference(workbook, rewrittenSheetName)
                 : expression.SheetReference.Clone();
 
-            sheetReference.StartSheetName = rewrittenSheetName;
+            if (SheetNamesEqual(sheetReference.StartSheetName, targetSheetName))
+                sheetReference.StartSheetName = rewrittenSheetName;
             // For a 3-D span, the end sheet is renamed only when it is the target sheet.
             if (!string.IsNullOrEmpty(sheetReference.EndSheetName) && SheetNamesEqual(sheetReference.EndSheetName, targetSheetName))
                 sheetReference.EndSheetName = rewrittenSheetName;
