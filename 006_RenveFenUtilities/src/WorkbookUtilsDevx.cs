@@ -109,7 +109,7 @@ namespace RenveFen.Utilities
             } while (depth > 0 && i < s.Length);
 
             // The outer parentheses are stripped only when the group closed with balanced depth.
-            if (depth == 0 && bld.Length > 0)
+            if (depth == 0 && bld.Length > 1)
             {
                 bld.Remove(bld.Length - 1, 1).Remove(0, 1);
             }
@@ -149,7 +149,7 @@ namespace RenveFen.Utilities
             if (tokens.Length == 3)
                 start = 1;
             var end = start + 1;
-            if (tokens.Length < end)
+            if (tokens.Length <= end)
                 return new Tuple<string, string>("", "");
 
             return Tuple.Create<string, string>(tokens[start].RemoveQuotes(), tokens[end]);
