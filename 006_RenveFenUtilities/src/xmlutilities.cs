@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Xml.XPath;
 
 #region " Namespaces "
@@ -130,9 +131,15 @@ namespace RenveFen.Utilities {
 				} else if(t == typeof(Type)) {
 					data = Type.GetType(attrNode.Value);
 				} else if(t == typeof(Color)) {
-					// An unknown name gives a Color with that name and zero ARGB rather than an
-					// error.
-					data = System.Drawing.Color.FromName(attrNode.Value);
+					// An unknown name that is not a hex ARGB value gives a Color with that name
+					// and zero ARGB rather than an error.
+					var namedColor = System.Drawing.Color.FromName(attrNode.Value);
+					int argb;
+					if(!namedColor.IsKnownColor && int.TryParse(attrNode.Value, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out argb)) {
+						data = System.Drawing.Color.FromArgb(argb);
+					} else {
+						data = namedColor;
+					}
 				} else if(t.IsEnum) {
 					// Enum.Parse is case-sensitive here, so the text must match a member name or
 					// number exactly.
