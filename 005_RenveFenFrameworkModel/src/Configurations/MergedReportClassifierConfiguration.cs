@@ -24,7 +24,7 @@ namespace RenveFen.Framework.Model.Configurations
           .HasColumnName("MergedReportClassifierID")
           .HasColumnType("uniqueidentifier")
           .IsRequired()
-          .HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
+          .HasDatabaseGeneratedOption(DatabaseGeneratedOption.None);
       // CompanyID is stored here as well as on the parent MergedReport, and nothing in this
       // mapping forces the two to match.
       Property(x => x.CompanyID)
