@@ -154,6 +154,20 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.Lock);
         }
 
+        // Job 44 (DISBS split mapping): renumbering a view's split items keeps their previous order.
+        [Fact]
+        public void SplitItemsAreRenumberedInTheirPreviousOrder()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 1, DISBSViewID = 3, Sequence = 7 });
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 2, DISBSViewID = 3, Sequence = 3 });
+            db.DISBSSplitMappingItem.Add(new DISBSSplitMappingItem { DISBSSplitMappingItemID = 3, DISBSViewID = 3, Sequence = 9 });
+
+            db.SequenceDISBSSplitMappingItems(3);
+
+            Assert.Equal(new[] { 2, 1, 3 }, db.DISBSSplitMappingItem.OrderBy(x => x.DISBSSplitMappingItemID).Select(x => x.Sequence));
+        }
+
         // Job 44 (DISBS mapping, DISBS/TryMapPriorYearItems): a line is linked to the prior year's CTC_B item of its
         // own calculation item; a line that already has a prior-year link keeps it.
         [Fact]
