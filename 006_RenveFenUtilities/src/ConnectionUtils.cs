@@ -240,8 +240,8 @@ public static class ConnectionUtils
                 }
 
                 // For any other failure the body is expected to be a serialized exception. If it
-                // is not valid JSON, the raw text and status code go out as
-                // UnknownRequestException.
+                // is not valid JSON or not a serialized exception, the raw text and status code go
+                // out as UnknownRequestException.
                 var content = result.Content.ReadAsStringAsync().Result;
 
                 Exception exception;
@@ -249,7 +249,7 @@ public static class ConnectionUtils
                 {
                     exception = DeserialiseException(content);
                 }
-                catch (JsonReaderException)
+                catch (Exception ex) when (ex is JsonReaderException || ex is System.Runtime.Serialization.SerializationException)
                 {
                     throw new UnknownRequestException(content, (int)result.StatusCode);
                 }
