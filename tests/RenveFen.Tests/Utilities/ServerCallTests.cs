@@ -55,6 +55,29 @@ namespace RenveFen.Tests.Utilities
             }
         }
 
+        // A validation failure the server sends back keeps its messages on the client.
+        [Fact]
+        public void EntityValidationMessagesReachTheClient()
+        {
+            var error = JsonConvert.SerializeObject(new EntityValidationException(new[] { "Name is required.", "Code is too long." }), RenveFenApi.GetSharedStandardApiSerializerSettings());
+            using (var server = new LocalServer((request, body) => Tuple.Create(500, error)))
+            {
+                var raised = Assert.Throws<EntityValidationException>(() => ConnectionUtils.ServerPostCall<object>("Group/AddGroup", new { Name = "g" }, InstanceToken.Empty, null, null, null, null, server.Url));
+                Assert.Equal(new[] { "Name is required.", "Code is too long." }, raised.ValidationMessages);
+            }
+        }
+
+        // A POST whose reply cannot be read is not sent to the server again.
+        [Fact]
+        public void UnreadableReplyIsNotPostedAgain()
+        {
+            using (var server = new LocalServer((request, body) => Tuple.Create(200, "{\"VersionNumber\":[1]}")))
+            {
+                Assert.ThrowsAny<Exception>(() => ConnectionUtils.ServerPostCall<UpdateInfo>("Global/GetLatestVersionInfo", string.Empty, InstanceToken.Empty, null, null, null, null, server.Url));
+                Assert.Single(server.Requests);
+            }
+        }
+
         // A server that answers 404 counts as unreachable: after five tries the call moves to the
         // connection's fallback URL and carries on there.
         [Fact]
