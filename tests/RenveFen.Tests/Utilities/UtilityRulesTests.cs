@@ -27,6 +27,16 @@ namespace RenveFen.Tests.Utilities
             Assert.Throws<ArgumentException>(() => OrderedListMerger.Merge(new string[0], new[] { "a", "a" }, null, x => x));
         }
 
+        // Data import sheet (IntegrationDefinitionUtils): a kept deleted row stays as Updated, a dropped one is Deleted.
+        [Fact]
+        public void OrderedListMergeMarksKeptDeletedRowsUpdated()
+        {
+            var result = OrderedListMerger.Merge(new[] { "a", "b", "c" }, new[] { "a" }, new[] { "b" }, x => x);
+
+            Assert.Equal(OrderedListMergeResultItemState.Updated, result.FullResult.Single(x => x.Item == "b").State);
+            Assert.Equal(OrderedListMergeResultItemState.Deleted, result.FullResult.Single(x => x.Item == "c").State);
+        }
+
         // Data import (ImportBase): keys of the new data are compared with the old; blank keys are ignored.
         [Fact]
         public void MergerFindsNewDeletedAndDuplicateKeys()
