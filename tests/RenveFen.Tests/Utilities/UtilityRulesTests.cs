@@ -107,6 +107,20 @@ namespace RenveFen.Tests.Utilities
             Assert.Equal(new[] { "1", "2" }, FileUtils.ParseCsv(Encoding.UTF8.GetBytes("1;2"), delimiter: ";").Single());
         }
 
+        // Protect sheet with a password (RenveFenProtectSheetViewModel): each sheet's password survives a save and reopen.
+        [Fact]
+        public void SheetPasswordsSurviveSaveAndReopen()
+        {
+            var workbook = new DevExpress.Spreadsheet.Workbook();
+            workbook.Worksheets.Add("A").SetRenveFenCustomPassword("pa", "ann");
+            workbook.Worksheets.Add("B").SetRenveFenCustomPassword("pb", "bob");
+            var reopened = new DevExpress.Spreadsheet.Workbook();
+            reopened.LoadDocument(workbook.SaveDocument(DevExpress.Spreadsheet.DocumentFormat.Xlsx));
+
+            Assert.Equal("pa", reopened.Worksheets["A"].GetRenveFenCustomPassword());
+            Assert.Equal("pb", reopened.Worksheets["B"].GetRenveFenCustomPassword());
+        }
+
         [Fact]
         public void ZippedFileUnzipsToTheSameContent()
         {
