@@ -121,15 +121,15 @@ namespace RenveFen.Utilities
 
 		void AnalyseData()
 		{
-			// Get list of keys from OldData
-			var leftKeys = LeftList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).OrderBy(v => v).ToList();
-
-			// Get list of keys from NewData
-			var rightKeys = RightList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).OrderBy(v => v).ToList();
-
 			// Keys in their list order, used for positions
 			var leftOrder = LeftList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).ToList();
 			var rightOrder = RightList.Select(v => GetKey(v)).Where(v => ! IsBlank(v)).ToList();
+
+			// Get list of keys from OldData
+			var leftKeys = leftOrder.OrderBy(v => v).ToList();
+
+			// Get list of keys from NewData
+			var rightKeys = rightOrder.OrderBy(v => v).ToList();
 
 			// Create a hashset of left keys (old)
 			var leftKeySet = new HashSet<R>(leftKeys);
@@ -277,7 +277,7 @@ namespace RenveFen.Utilities
 		{
 			var deletedKeySet = new HashSet<R>(DeletedKeys);
 			var deletedKeysToKeepSet = deletedKeysToKeep != null ? new HashSet<R>(deletedKeysToKeep) : null;
-			var restoreCount = deletedKeysToKeepSet == null ? 0 : LeftList.Count(v => ! IsBlank(GetKey(v)) && deletedKeySet.Contains(GetKey(v)) && deletedKeysToKeepSet.Contains(GetKey(v)));
+			var restoreCount = deletedKeysToKeepSet == null ? 0 : LeftList.Select(v => GetKey(v)).Count(key => ! IsBlank(key) && deletedKeySet.Contains(key) && deletedKeysToKeepSet.Contains(key));
 
 			// Runs from the last index down, so deletions are reported highest index first and
 			// earlier indexes stay valid while handlers remove rows.
