@@ -228,8 +228,8 @@ namespace RenveFen.Logic
                         .Select(i => keyFieldRowFilterMergePlan.Rows[i])
                         .ToList();
 
-                    // The highlighted keys (passed as highlightCellsContainingSet in the first commit, a name no MergeWorkbook
-                    // copy has) go to deletedButKeptKeys, the slot the preview (.21) also hands its highlight set.
+                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (.21) also hands its
+                    // highlight set.
                     MergeWorkbook(newMergedReport, preWorkingLeftFileLines, rowFilterMergePlan, rowFilterSheetName,
                         newColumnSelection,
                         oldRenderedWorkbookContainer, deletedButKeptKeys: rowFilterHighlights);
@@ -277,8 +277,8 @@ namespace RenveFen.Logic
                     await operation.SendUpdateAsync(
                         operationRoot.UpdateTask("Rebuilding column-filter sheet...", 6));
 
-                    // The highlighted keys (passed as highlightCellsContainingSet in the first commit, a name no MergeWorkbook
-                    // copy has) go to deletedButKeptKeys, the slot the preview (.21) also hands its highlight set.
+                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (.21) also hands its
+                    // highlight set.
                     MergeWorkbook(newMergedReport, colMerger, deletedKeysUpper,
                         line => line, colFilterSheetName, newColumnSelection,
                         oldRenderedWorkbookContainer, deletedButKeptKeys: colFilterHighlights);
