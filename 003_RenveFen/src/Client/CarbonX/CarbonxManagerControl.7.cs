@@ -185,8 +185,8 @@ namespace RenveFen.Client.CarbonX
                         // 16.5.
                         double CarbonEmissionEquivalentInt = (EmissionFactorByCO2 + EmissionFactorByCH4 * 23 + EmissionFactorByN2O * 296 )* data.First().NCV / 1000;
                         double CarbonEmissionEquivalentCO = ActivitySum * CarbonEmissionEquivalentInt;
-                        string test = CarbonEmissionEquivalentCO.ToString();
-                        econTable1.Rows.Add(data.Key.IPCCCode, data.Key.FuelType, EmissionFactorByCO2, EmissionFactorByCH4, EmissionFactorByN2O, data.First().NCV, 1000, CarbonEmissionEquivalentInt, ActivitySum, test);
+                        string carbonEmissionEquivalentCOText = CarbonEmissionEquivalentCO.ToString();
+                        econTable1.Rows.Add(data.Key.IPCCCode, data.Key.FuelType, EmissionFactorByCO2, EmissionFactorByCH4, EmissionFactorByN2O, data.First().NCV, 1000, CarbonEmissionEquivalentInt, ActivitySum, carbonEmissionEquivalentCOText);
                     }
                 }
                 tables.Add(new Tuple<string, DataTable>("New Table", econTable1));
