@@ -99,11 +99,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                         throw new Exception("Missing item data!");
                                     }
 
-                                    decimal x1 = rtlItem.Value;
+                                    decimal previousValue = rtlItem.Value;
                                     // The cell value is cast straight to decimal. A null or
                                     // non-decimal value throws here and ends in the catch block,
                                     // which reloads the grid.
-                                    decimal x2 = (decimal)currentCell.Value;
+                                    decimal enteredValue = (decimal)currentCell.Value;
                                     string pNewJournalName = string.Empty;
                                     string pDRDisplayText = string.Empty;
                                     string pCRDisplayText = string.Empty;
@@ -115,7 +115,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                         // stored RTLInfo value, so it is negative when the figure
                                         // is lowered. For example, 1,500 replacing 1,200 gives
                                         // 300.
-                                        decimal difference = x2 - x1;
+                                        decimal difference = enteredValue - previousValue;
 
                                         bool inThisTaxYear = false;
                                         // Years that end before the last accepted year starts
@@ -199,7 +199,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                     {
                                         TaxPeriodID = CurrentTaxPeriodID,
                                         CalculationItemID = currentCellTag.ItemID.Value,
-                                        CellValue = x2,
+                                        CellValue = enteredValue,
                                         JournalName = pNewJournalName,
                                         DRJournal = pDRDisplayText,
                                         CRJournal = pCRDisplayText,
