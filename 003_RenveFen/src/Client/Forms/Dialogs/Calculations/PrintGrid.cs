@@ -366,37 +366,37 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
                                 // non-heading widths and heights of the earlier pages, because
                                 // each page holds the heading part again.
                                 var recSrc1 = new Rectangle(compareWidth, compareHeight, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
-                                var temp = compareWidth;
+                                var sourceX = compareWidth;
                                 for (var x = 0; x < k; x++)
-                                    temp += _widthPerPage[x] - compareWidth;
-                                var temp2 = compareHeight;
+                                    sourceX += _widthPerPage[x] - compareWidth;
+                                var sourceY = compareHeight;
                                 for (var x = 0; x < j; x++)
-                                    temp2 += _heightPerPage[x] - compareHeight;
-                                var recDest1 = new Rectangle(temp, temp2, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
+                                    sourceY += _heightPerPage[x] - compareHeight;
+                                var recDest1 = new Rectangle(sourceX, sourceY, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
                                 graph.DrawImage(gridBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
                                 
                                 // The left heading strip is taken from the compare column, so
                                 // every page down shows the heading columns that belong to its own
                                 // rows.
                                 recSrc1 = new Rectangle(0, compareHeight, compareWidth, _heightPerPage[j] + 1);    // Compare widths always = compareWidth unlike totalWidth which depends on size and which page
-                                temp2 = compareHeight;
+                                sourceY = compareHeight;
                                 for (var x = 0; x < j; x++)
-                                    temp2 += _heightPerPage[x] - compareHeight;
-                                recDest1 = new Rectangle(0, temp2, compareWidth, _heightPerPage[j] + 1);
+                                    sourceY += _heightPerPage[x] - compareHeight;
+                                recDest1 = new Rectangle(0, sourceY, compareWidth, _heightPerPage[j] + 1);
                                 graph.DrawImage(compareColumnBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
                                 
                                 // Draw header cells onto image
                                 if (k == 0) {
                                     recSrc1 = new Rectangle(0, 0, _widthPerPage[k] + 1, compareHeight);
-                                    temp = 0;
+                                    sourceX = 0;
                                 }
                                 else {
                                     recSrc1 = new Rectangle(compareWidth, 0, _widthPerPage[k] + 1, compareHeight);
-                                    temp = compareWidth;
+                                    sourceX = compareWidth;
                                 }
                                 for (var x = 0; x < k; x++)
-                                    temp += _widthPerPage[x] - compareWidth;
-                                recDest1 = new Rectangle(temp, 0, _widthPerPage[k] + 1, compareHeight);
+                                    sourceX += _widthPerPage[x] - compareWidth;
+                                recDest1 = new Rectangle(sourceX, 0, _widthPerPage[k] + 1, compareHeight);
                                 graph.DrawImage(compareGridBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
                                 graph.Dispose();
                             }
