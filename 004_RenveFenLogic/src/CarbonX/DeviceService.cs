@@ -80,9 +80,9 @@ namespace RenveFen.Logic.CarbonX
             // query reads devices from the database.
             await DbContext.SaveChangesAsync();
             await CreateMissingDeviceYearValuesAsync();
-            var tmp = new List<DeviceDto>(Mapper.Map<IEnumerable<DeviceDto>>(newEntites));
-            tmp.AddRange(result);
-            return tmp;
+            var allDevices = new List<DeviceDto>(Mapper.Map<IEnumerable<DeviceDto>>(newEntites));
+            allDevices.AddRange(result);
+            return allDevices;
         }
 
 
