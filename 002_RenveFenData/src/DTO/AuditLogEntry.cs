@@ -49,7 +49,7 @@ namespace RenveFen.Data.DTO
         {
             // This only receives the parsed number for the integer check, and the value is
             // discarded.
-            int tmp = 0;
+            int parsedNumber = 0;
 
             this.auditEntryId = auditEntryId;
             this.entityType = entityType;
@@ -69,7 +69,7 @@ namespace RenveFen.Data.DTO
             this.description = description;
 
             // Early exit if rawAuditData is just a number (constant)
-            if (int.TryParse(rawAuditData, out tmp))
+            if (int.TryParse(rawAuditData, out parsedNumber))
                 return;
 
             // Parsing runs only when rawAuditData is not a plain integer such as "42". For integer
