@@ -49,21 +49,21 @@ namespace RenveFen.Framework.Model
             return db.Currency.SqlQuery(CURRENCY_SELECT, currencyID).SingleOrDefault() ?? new Currency();
         }
 
-#if OTHER_VERSION // other version of SelectAllERHeaders (its body is written for the other entity set); the copy built is the one in DatabaseSelector.46.cs
+#if OTHER_VERSION // other version of SelectAllERHeaders (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncSelectAllLookups.cs
         public static async Task<List<ERHeader>> SelectAllERHeaders(this IRenveFenDbContext db)
         {
             return db.ERHeader.Include(x => x.Currency1).Include(x => x.Currency).ToList();
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectERHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.49.cs
+#if OTHER_VERSION // other version of SelectERHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncERHeaderAndLockSelects.cs
         public static async Task<ERHeader> SelectERHeader(this IRenveFenDbContext db, int erHeaderID)
         {
             return db.ERHeader.WhereKeyIs(erHeaderID).Include(x => x.Currency1).Include(x => x.Currency).SingleOrDefault().OrNew(null);
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectERHeadersByCurrency (its body is written for the other entity set); the copy built is the one in DatabaseSelector.49.cs
+#if OTHER_VERSION // other version of SelectERHeadersByCurrency (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncERHeaderAndLockSelects.cs
         public static async Task<List<ERHeader>> SelectERHeadersByCurrency(this IRenveFenDbContext db, int currencyID)
         {
             // Matches headers where the currency is either side of the pair, so a currency used as
@@ -72,7 +72,7 @@ namespace RenveFen.Framework.Model
         }
 #endif
 
-#if OTHER_VERSION // other version of SelectERHeaderByCurrencies (its body is written for the other entity set); the copy built is the one in DatabaseSelector.49.cs
+#if OTHER_VERSION // other version of SelectERHeaderByCurrencies (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncERHeaderAndLockSelects.cs
         public static async Task<ERHeader> SelectERHeaderByCurrencies(this IRenveFenDbContext db, int originCurrencyID, int destinationCurrencyID)
         {
             // Pair order matters: a header stored as B to A is not found when asking for A to B.
@@ -83,14 +83,14 @@ namespace RenveFen.Framework.Model
 
         // ER Header
 
-#if OTHER_VERSION // other version of TrackERHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.51.cs
+#if OTHER_VERSION // other version of TrackERHeader (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncERHeaderTracking.cs
         public static async Task<ERHeader> TrackERHeader(this IRenveFenDbContext db, int erHeaderID)
         {
             return db.ERHeader.WhereKeyIs(erHeaderID).SingleOrDefault().OrNew(null);
         }
 #endif
 
-#if OTHER_VERSION // other version of TrackERHeadersByCurrency (its body is written for the other entity set); the copy built is the one in DatabaseSelector.51.cs
+#if OTHER_VERSION // other version of TrackERHeadersByCurrency (its body is written for the other entity set); the copy built is the one in DatabaseSelector.AsyncERHeaderTracking.cs
         public static async Task<List<ERHeader>> TrackERHeadersByCurrency(this IRenveFenDbContext db, int currencyID)
         {
             return db.ERHeader.Where(x => x.CurrencyID == currencyID || x.ConvertToCurrencyID == currencyID).ToList();

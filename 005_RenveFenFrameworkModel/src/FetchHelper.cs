@@ -1699,7 +1699,7 @@ namespace RenveFen.Framework.Model
                 "u.UserID = uug.UserID AND " +
                 "uug.UserGroupID IN ({0})";
 
-#if OTHER_VERSION // other version of cow; the copy built is the initialised cow field in FetchHelper.14.cs
+#if OTHER_VERSION // other version of cow; the copy built is the initialised cow field in FetchHelper.CTLAndRTLOBCalculationItems.cs
         private static LoggerAdapter cow;
 #endif
 
