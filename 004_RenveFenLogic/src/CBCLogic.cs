@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             }, lockInfo);
         }
 
-#if OTHER_VERSION // the copy built is CBCLogic.6.cs
+#if OTHER_VERSION // the copy built is CBCLogic.RevenueAndCapitalUpdates.cs
         public static async Task UpdateUnrelatedParty(IRenveFenDbContext db, int taxPeriodID, decimal unrelatedParty, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -52,7 +52,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.6.cs
+#if OTHER_VERSION // the copy built is CBCLogic.RevenueAndCapitalUpdates.cs
         public static async Task UpdateRelatedParty(IRenveFenDbContext db, int taxPeriodID, decimal relatedParty, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -64,7 +64,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.6.cs
+#if OTHER_VERSION // the copy built is CBCLogic.RevenueAndCapitalUpdates.cs
         public static async Task UpdateProfitBeforeTax(IRenveFenDbContext db, int taxPeriodID, decimal profitBeforeTax, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -76,7 +76,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.5.cs
+#if OTHER_VERSION // the copy built is CBCLogic.IncomeTaxAndEmployeeUpdates.cs
         public static async Task UpdateIncomeTaxPaid(IRenveFenDbContext db, int taxPeriodID, decimal incomeTaxPaid, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -88,7 +88,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.5.cs
+#if OTHER_VERSION // the copy built is CBCLogic.IncomeTaxAndEmployeeUpdates.cs
         public static async Task UpdateIncomeTaxAccrued(IRenveFenDbContext db, int taxPeriodID, decimal incomeTaxAccrued, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -100,7 +100,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.6.cs
+#if OTHER_VERSION // the copy built is CBCLogic.RevenueAndCapitalUpdates.cs
         public static async Task UpdateStatedCapital(IRenveFenDbContext db, int taxPeriodID, decimal statedCapital, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -112,7 +112,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.4.cs
+#if OTHER_VERSION // the copy built is CBCLogic.CbcXmlAndNotes.cs
         public static async Task UpdateAccumulatedEarnings(IRenveFenDbContext db, int taxPeriodID, decimal accumulatedEarnings, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -129,7 +129,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.5.cs
+#if OTHER_VERSION // the copy built is CBCLogic.IncomeTaxAndEmployeeUpdates.cs
         public static async Task UpdateNumberOfEmployees(IRenveFenDbContext db, int taxPeriodID, int numberOfEmployees, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -141,7 +141,7 @@ namespace RenveFen.Logic
         }
 #endif
          
-#if OTHER_VERSION // the copy built is CBCLogic.6.cs
+#if OTHER_VERSION // the copy built is CBCLogic.RevenueAndCapitalUpdates.cs
         public static async Task UpdateTangibleAssets(IRenveFenDbContext db, int taxPeriodID, decimal tangibleAssets, LockInfo lockInfo)
         {
             await UpdateCbcProperty(db, taxPeriodID, x =>
@@ -153,7 +153,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.4.cs
+#if OTHER_VERSION // the copy built is CBCLogic.CbcXmlAndNotes.cs
         public static async Task UpdateCBCNote(IRenveFenDbContext db, int cbcNoteID, string note, LockInfo lockInfo)
         {
             await UpdateCbcNoteProperty(db, cbcNoteID, x =>
@@ -166,7 +166,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.2.cs
+#if OTHER_VERSION // the copy built is CBCLogic.AddMapping.cs
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodId,
@@ -182,7 +182,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.5.cs
+#if OTHER_VERSION // the copy built is CBCLogic.IncomeTaxAndEmployeeUpdates.cs
         internal static async Task<bool> UpdateMappedItemValue(
             IRenveFenDbContext db,
             int taxPeriodId,
@@ -246,7 +246,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.3.cs; this one is written for another program: GridResult() without arguments, GridResult.Success/Message, RenveFenDataConverterForOECDUtilities, TaxPeriod.LangID/CBaseCurrency exist nowhere
+#if OTHER_VERSION // the copy built is CBCLogic.CreateCBCXML.cs; this one is written for another program: GridResult() without arguments, GridResult.Success/Message, RenveFenDataConverterForOECDUtilities, TaxPeriod.LangID/CBaseCurrency exist nowhere
         /// <summary>
         /// Never throws for generation failures: any exception becomes Success = false with its
         /// message appended to the user text.
@@ -273,7 +273,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CBCLogic.4.cs; this one is written for another program: RenveFenUIRenderingOECDUtilities, TaxPeriod.LangID exist nowhere
+#if OTHER_VERSION // the copy built is CBCLogic.CbcXmlAndNotes.cs; this one is written for another program: RenveFenUIRenderingOECDUtilities, TaxPeriod.LangID exist nowhere
         /// <summary>
         /// Returns the preview rendered for the period's language; the company is looked up but not
         /// used, and a missing tax period throws instead of being caught.

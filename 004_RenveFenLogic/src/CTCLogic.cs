@@ -89,7 +89,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is CTCLogic.16.cs
+#if OTHER_VERSION // the copy built is CTCLogic.CTXmlAndEditableState.cs
         /// <summary>
         /// Same edit rules as IsCalculationEditable, plus flags for the Approved, Printing, Closed
         /// and Review Requested states, which hold whatever the role.
@@ -176,7 +176,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // written for another model (RenveFenUtilities.RunLongRunningCode, CalculationsBaseLogic exist nowhere); its other copy is in CTCLogic.10.cs (listed out)
+#if NOT_YET_COMPILING // written for another model (RenveFenUtilities.RunLongRunningCode, CalculationsBaseLogic exist nowhere); its other copy is in CTCLogic.CanApprove.cs (listed out)
         public static async Task<List<CalculationApprovalDto>> CanApprove(IRenveFenDbContext db, int calcHeaderID, string targetStateName, LockInfo lockInfo)
         {
             var returnable = new List<CalculationApprovalDto>();
@@ -244,7 +244,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.16.cs
+#if OTHER_VERSION // the copy built is CTCLogic.CTXmlAndEditableState.cs
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, int taxPeriodId)
         {
             using(var context = new RenveFenDbContext(db.Member))
@@ -303,7 +303,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is CTCLogic.11.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.ChangeTaxRateAndCreateXml.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task ChangeTaxRate(IRenveFenDbContext db,
             int taxPeriodId, decimal rate, LockInfo lockInfo)
         {
@@ -314,7 +314,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.7.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.AddItemsAndMapping.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task AddMapping(IRenveFenDbContext db,
             int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo)
         {
@@ -352,7 +352,7 @@ namespace RenveFen.Logic
             return returnable;
         }
 
-#if OTHER_VERSION // the copy built is CTCLogic.19.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.SetCICRateAndFixedRebate.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task SetFixedRebate(IRenveFenDbContext db,
            int calcHeaderID, long calculationItemID, decimal percentage, LockInfo lockInfo)
         {
@@ -364,7 +364,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.23.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.UpdateFixedRebatePercentage.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task UpdateFixedRebatePercentage(IRenveFenDbContext db,
             int fixedRebateID, decimal percentage, LockInfo lockInfo)
         {
@@ -375,7 +375,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.11.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.ChangeTaxRateAndCreateXml.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task ClearFixedRebate(IRenveFenDbContext db,
             int fixedRebateID, LockInfo lockInfo)
         {
@@ -385,7 +385,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.22.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.UpdateCellValue.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -396,7 +396,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is CTCLogic.24.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.UpdateListOfCellValues.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         public static async Task<List<string>> UpdateListOfCellValues(IRenveFenDbContext db,
             List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -453,12 +453,12 @@ namespace RenveFen.Logic
         /// Renames the pasted CTC group (cell.GroupID) of the calculation cell.CalcHeaderID. When the
         /// previous calculation also holds that group, this calculation's items, CTC items,
         /// comments, documents and review comments first move to a new group, so the previous
-        /// calculation keeps its name. These are the steps of the CTCLogic.21.cs copy (listed out:
+        /// calculation keeps its name. These are the steps of the CTCLogic.UpdateCalculationGroupOtherVersion.cs copy (listed out:
         /// another program's proxy/log layer, whose changes are hidden in InitHelper proxies and
         /// LogLogic.WriteToChangeLog), with each change written as the RTC screen writes the same
-        /// step (RTCLogic.UpdateCalculationGroup, RTCLogic.9.cs); the move to the new group is
+        /// step (RTCLogic.UpdateCalculationGroup, RTCLogic.UpdateCalculationGroup.cs); the move to the new group is
         /// CalculationLogic.SplitGroupFromPrevious, which both use. The provisional line modes and
-        /// items that the CTCLogic.21.cs copy also moves are left where they are: the RTC sibling
+        /// items that the CTCLogic.UpdateCalculationGroupOtherVersion.cs copy also moves are left where they are: the RTC sibling
         /// has no such step, and no provisional CTC piece is built.
         /// </summary>
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db,
@@ -511,7 +511,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is CTCLogic.15.cs; this one is written for another model (RenveFenUtilities, ClientGroup exist nowhere); another copy is in CTCLogic.25.cs (listed out)
+#if OTHER_VERSION // the copy built is CTCLogic.DeleteItems.cs; this one is written for another model (RenveFenUtilities, ClientGroup exist nowhere); another copy is in CTCLogic.DetachCalculationItemOtherVersion.cs (listed out)
         private static async Task<long> _detachCalculationItem(IRenveFenDbContext db,
             int calcHeaderID, long calculationItemID, LockInfo lockInfo)
         {
@@ -732,7 +732,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is CTCLogic.22.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
+#if OTHER_VERSION // the copy built is CTCLogic.UpdateCellValue.cs (this one runs through RenveFenUtilities.RunLongRunningCode, which exists nowhere)
         /// <summary>
         /// A passthrough to update a new calculation's item, as well as its corresponding
         /// values in the database, that can be called with an instance of

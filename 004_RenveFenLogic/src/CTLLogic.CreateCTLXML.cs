@@ -39,7 +39,7 @@ namespace RenveFen.Logic
     {
         /// <summary>
         /// Builds the current tax liability grid and its data package for one tax period, on the
-        /// model of the RTL builders (RTLLogic.8.cs, RTLLogic.7.cs): fixed Item, review-comment
+        /// model of the RTL builders (RTLLogic.CreateRTLXML.cs, RTLLogic.CreateRTLOBXML.cs): fixed Item, review-comment
         /// spacer and Totals columns, then one column per history tax year; one row per
         /// calculation group and per item in Sequence order; a grand Total row. Until the opening
         /// balances are accepted the rows hold the CTL/OB items, afterwards the CTL items of the
@@ -74,7 +74,7 @@ namespace RenveFen.Logic
                 List<CalcReviewComment> reviewComments = DatabaseSelector.SelectCalcReviewCommentsByTaxPeriodAndCalcType(db, taxPeriodId, calculationType.CalculationTypeID);
 
                 // Each stored value as (CTLInfo, group, item): CTLInfo.ID is the CTLOBItemID in
-                // capture and the CTLItemID otherwise (InitHelper.4.cs).
+                // capture and the CTLItemID otherwise (InitHelper.GroupGlrAndCtlCopies.cs).
                 List<CalculationGroup> calculationGroups;
                 List<CalculationItem> calculationItems;
                 List<TaxYear> historyTaxYears;
@@ -292,13 +292,13 @@ namespace RenveFen.Logic
                 // One value cell: tagged Locked with the stored row's ID and its CTLInfo, which is
                 // what CTLControl posts (CellValue -> Value of that row); CTL_A/CTL_B are captured
                 // while the opening balances are not accepted and read-only afterwards, as in the
-                // RTL builders (RTLLogic.7.cs/.8.cs).
+                // RTL builders (RTLLogic.CreateRTLOBXML.cs/.8.cs).
                 void AddValueCell(CellList cells, CalculationGroup group, (CTLInfo Info, int CalculationGroupID, long? CalculationItemID) value, CalculationItem item = null)
                 {
                     TaxYear valueTaxYear = EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID);
                     int column = columns.ColumnIndex(valueTaxYear.Description);
                     RenveFen.Data.Grid.LocalData localData = new RenveFen.Data.Grid.LocalData(value.Info);
-                    // Accepted CTL_C cells as RTL_C in RTLLogic.8.cs: years ending before the last
+                    // Accepted CTL_C cells as RTL_C in RTLLogic.CreateRTLXML.cs: years ending before the last
                     // accepted year begins are data cells; on the item of this period's year every
                     // year but this one is, this one is read-only; the others are read-only, their
                     // mapping shown read-only.
@@ -354,7 +354,7 @@ namespace RenveFen.Logic
                 RenveFen.Data.CompanyJournal JournalOf(CalculationGroup group)
                 {
                     // CTL_K rows carry the JN_14 company journal, the one CTLControl offers when a
-                    // CTL_K change posts a new journal (as CTLLogic.6.cs, another program, sets it).
+                    // CTL_K change posts a new journal (as CTLLogic.WriteCalculationItemsWithGroup.cs, another program, sets it).
                     return group.GroupCode == "CTL_K" ? new RenveFen.Data.CompanyJournal().CopyFrom(companyJournals.FilterItem("JN_14")) : null;
                 }
 
@@ -428,8 +428,8 @@ namespace RenveFen.Logic
                         foreach (var value in itemValues)
                         {
                             // CTL_C items are named by year and show only the years before their
-                            // own (item "2020": 2019, not 2020), as RTL_C in RTLLogic.7.cs/.8.cs; the
-                            // hidden years count in the capture totals only (RTLLogic.7.cs).
+                            // own (item "2020": 2019, not 2020), as RTL_C in RTLLogic.CreateRTLOBXML.cs/.8.cs; the
+                            // hidden years count in the capture totals only (RTLLogic.CreateRTLOBXML.cs).
                             if (calculationGroup.GroupCode == "CTL_C" && int.Parse(calcItem.DisplayText) - 1 < int.Parse(EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID).Description))
                             {
                                 if (openingBalance)
@@ -490,7 +490,7 @@ namespace RenveFen.Logic
                     Landscape = true
                 };
                 RenveFenStyleList globalStyleList = await GlobalLogic.GetGlobalStyleList(db);
-                // The data package in the order of the CTL copies (CTLLogic.17.cs/.15.cs): the RTL
+                // The data package in the order of the CTL copies (CTLLogic.CreateCTLXMLOtherVersion.cs/.15.cs): the RTL
                 // package plus the local and functional currencies CTLControl reads.
                 XmlList data = new XmlList("d");
                 data.Add(calcType);

@@ -6,7 +6,7 @@ namespace RenveFen.Logic
     {
         /// <summary>
         /// Calculation group codes of the inter-company (CTL) template groups whose opening-balance changes are posted to
-        /// a template journal (UpdateCellValuePassthrough, CTLLogic.2.cs: CTL_C to CTL_J each to a fixed journal, CTL_K to a
+        /// a template journal (UpdateCellValuePassthrough, CTLLogic.UpdateCellValuePassthrough.cs: CTL_C to CTL_J each to a fixed journal, CTL_K to a
         /// new journal per change). The names are the GroupCode values compared by name.
         /// </summary>
         public enum InterCompanyGroupCode

@@ -16,7 +16,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTLLogic
     {
-#if OTHER_VERSION // another copy of this member is built from CTLLogic.20.cs
+#if OTHER_VERSION // another copy of this member is built from CTLLogic.IsCalculationEditable.cs
         // Checks if it is possible to edit the Calculation to load data, based on the direction links and the roles of the user.
         // Cant edit if the direction is blocked and the user is not admin.
         internal static async Task<bool> IsCalculationEditable(IRenveFenDbContext db, int taxPeriodID, string[] roles)

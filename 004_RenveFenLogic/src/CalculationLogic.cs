@@ -262,7 +262,7 @@ namespace RenveFen.Logic
         #endregion
 #endif
 
-#if OTHER_VERSION // DeleteTaxYear / DeleteTaxPeriod: built from CalculationLogic.72.cs / CalculationLogic.71.cs
+#if OTHER_VERSION // DeleteTaxYear / DeleteTaxPeriod: built from CalculationLogic.DeleteTaxYear.cs / CalculationLogic.DeleteTaxPeriod.cs
         /// <summary>
         /// This outcode deletes a Tax Year and its Tax Periods, and extends the neighbouring Tax Year over its dates
         /// </summary>
@@ -523,7 +523,7 @@ namespace RenveFen.Logic
 
 
 
-#if NOT_YET_COMPILING // CheckAndRecalculateAllPeriodsIfForced .. AddGhostCellsToDatabase: written for another model (UnitOfWorkFactory.Create, Company.Entity, TaxYear.EntityID, db.AmendmentTracker, LockInfo.Now/RootLogID/AppIdentifier, CalculationLockLogic, Lock.ParentObjectID, IServerVersionInfoService.IsForced, ToCalx, CTCItem.CompanyID/CTCNo...); other copies: CalculationLogic.54.cs (CheckAndRecalculate*: built), .86.cs (RecalculatePeriod: built), .81.cs (GetLocksForMultiplePeriods: built), .85.cs (PatchCalxWithAssessableLossLimitations: listed out); AddGhostCellsToDatabase stands only here
+#if NOT_YET_COMPILING // CheckAndRecalculateAllPeriodsIfForced .. AddGhostCellsToDatabase: written for another model (UnitOfWorkFactory.Create, Company.Entity, TaxYear.EntityID, db.AmendmentTracker, LockInfo.Now/RootLogID/AppIdentifier, CalculationLockLogic, Lock.ParentObjectID, IServerVersionInfoService.IsForced, ToCalx, CTCItem.CompanyID/CTCNo...); other copies: CalculationLogic.CheckAndRecalculateIfForced.cs (CheckAndRecalculate*: built), .86.cs (RecalculatePeriod: built), .81.cs (GetLocksForMultiplePeriods: built), .85.cs (PatchCalxWithAssessableLossLimitations: listed out); AddGhostCellsToDatabase stands only here
         /// <summary>
         /// Recalculates the tracked Tax Periods of all active companies when a recalculation is forced
         /// </summary>
@@ -761,7 +761,7 @@ namespace RenveFen.Logic
 
 
 #endif
-#if NOT_YET_COMPILING // GetAllOpenCalcs: written for another model (Lock.ParentObjectID/ParentObjectDescriptor, TaxYear.EntityID); other copy: CalculationLogic.75.cs
+#if NOT_YET_COMPILING // GetAllOpenCalcs: written for another model (Lock.ParentObjectID/ParentObjectDescriptor, TaxYear.EntityID); other copy: CalculationLogic.FinalizeCreationAndOpenCalcs.cs
         /// <summary>
         /// Function to get all 'open calcs'. Return a list of open calcs grouped by entityID
         /// </summary>
@@ -833,7 +833,7 @@ namespace RenveFen.Logic
 
 
 #endif
-#if NOT_YET_COMPILING // CloneCalculations: written for another model (CTCItem.CompanyID/CTCItemRef/CTCNo/DisplayText/Manual..., db.CTCDataTransaction); other copy: CalculationLogic.58.cs
+#if NOT_YET_COMPILING // CloneCalculations: written for another model (CTCItem.CompanyID/CTCItemRef/CTCNo/DisplayText/Manual..., db.CTCDataTransaction); other copy: CalculationLogic.CloneCalculations.cs
         #region CloneCalculations
 
         /// <summary>

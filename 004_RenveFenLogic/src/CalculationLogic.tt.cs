@@ -75,7 +75,7 @@ namespace RenveFen.Logic
             return retVal;
         }
 
-#if OTHER_VERSION // CalculateDDT: the copy built is CalculationLogic.34.cs (this one is written for another model: DBHandler, db.PostAsAsync, DBEventHandler, PTU, CalculationGroup.TaxYearID)
+#if OTHER_VERSION // CalculateDDT: the copy built is CalculationLogic.CalculateDDT.cs (this one is written for another model: DBHandler, db.PostAsAsync, DBEventHandler, PTU, CalculationGroup.TaxYearID)
         /// <summary>
         /// Locks the period for DDT, recalculates each DDT calculation group (BPM and MPM), then
         /// unlocks. The Processing status is saved and published before any work, and Unlocked only
@@ -206,7 +206,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // ContinueCTL(db, taxPeriodID, previousCTLHeaderID, lockInfo): the copy built is CalculationLogic.59.cs (calc2); this one is written for another model (CTLHeader.TaxProcessID/TaxID/CTLGroupID/UpdatedBy..., CTLGroup, db.PostAsync, GetPreviousData, InternalsCTL)
+#if OTHER_VERSION // ContinueCTL(db, taxPeriodID, previousCTLHeaderID, lockInfo): the copy built is CalculationLogic.ContinueCTL.cs (calc2); this one is written for another model (CTLHeader.TaxProcessID/TaxID/CTLGroupID/UpdatedBy..., CTLGroup, db.PostAsync, GetPreviousData, InternalsCTL)
         /// <summary>
         /// Builds a fresh header for each calculation group from the previous period's data and
         /// returns only the last group's header and previous items; with no groups both are null.
@@ -344,7 +344,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // CheckCTLTaxYearList: the copy picked is CalculationLogic.55.cs (this one is written for another model: CalculationGroup.TaxYearID/Year/Code, CollectionEntry, db.PreviewChanges)
+#if OTHER_VERSION // CheckCTLTaxYearList: the copy picked is CalculationLogic.CTLTaxYearListAndDivisionChecks.cs (this one is written for another model: CalculationGroup.TaxYearID/Year/Code, CollectionEntry, db.PreviewChanges)
         /// <summary>
         /// Walks tax years from newest to oldest looking for the first final, mandatory collection
         /// group older than the given year that has a current header. The first hit triggers one
@@ -549,7 +549,7 @@ namespace RenveFen.Logic
             return retVal;
         }
 
-#if OTHER_VERSION // CalculateCTL: the copy built is CalculationLogic.32.cs (fits the 005 CTLHeader/CTLItem; this one is written for another model: CTLGroup, db.Post, DBEventHandler)
+#if OTHER_VERSION // CalculateCTL: the copy built is CalculationLogic.CalculateCTL.cs (fits the 005 CTLHeader/CTLItem; this one is written for another model: CTLGroup, db.Post, DBEventHandler)
         /// <summary>
         /// Locks the period for CTL, reconciles earlier years, collapses to the header,
         /// recalculates every group, writes the collapsed record and unlocks.

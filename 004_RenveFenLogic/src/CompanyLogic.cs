@@ -36,7 +36,7 @@ namespace RenveFen.Logic
         /// <param name="newCompanyDataList"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.6.cs (this one calls _CloneCompanyCalculationStructure, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.CloneCompanyCalculationStructure.cs (this one calls _CloneCompanyCalculationStructure, declared nowhere)
         public static async Task CloneCompanyCalculationStructure(IRenveFenDbContext db, Company sourceCompany, List<CompanyInfo> newCompanyDataList, bool GenCTL_RTLCalcs, LockInfo lockInfo)
         {
             {
@@ -77,7 +77,7 @@ namespace RenveFen.Logic
         /// <param name="endDate"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls _UpdateTaxPeriod, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.UpdateTaxPeriodAndCurrency.cs (this one calls _UpdateTaxPeriod, declared nowhere)
         public static async Task UpdateTaxPeriod(IRenveFenDbContext db, int taxPeriodID, string description, DateTime endDate, LockInfo lockInfo)
         {
             {
@@ -117,7 +117,7 @@ namespace RenveFen.Logic
         /// <param name="businessActivities"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs (this one calls _SetBusinessActivities, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.HyperInflationAndRecalculation.cs (this one calls _SetBusinessActivities, declared nowhere)
         public static async Task SetBusinessActivities(IRenveFenDbContext db, int companyID, List<BusinessActivity> businessActivities, LockInfo lockInfo)
         {
             {
@@ -149,7 +149,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyId"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.11.cs
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.DeleteCurrencyAndApprovedList.cs
         public static async Task<List<CalcHeader>> GetCompaniesTaxCalcHeaders(IRenveFenDbContext db, int companyId)
         {
             {
@@ -173,7 +173,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="name"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.7.cs (this one reads Company.Name, which the 005 entity holds as CompanyName)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.CompanyExists.cs (this one reads Company.Name, which the 005 entity holds as CompanyName)
         public static async Task<bool> CompanyExists(IRenveFenDbContext db, string name)
         {
             {
@@ -516,7 +516,7 @@ namespace RenveFen.Logic
         /// <param name="GenCTL_RTLCalcs"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.4.cs (this one calls _AddCompaniesAndCalculations, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.AddCompaniesAndCalculations.cs (this one calls _AddCompaniesAndCalculations, declared nowhere)
         public static async Task AddCompaniesAndCalculations(IRenveFenDbContext db, Company sourceCompany, List<CompanyInfo> newCompanyDataList, bool GenCTL_RTLCalcs, LockInfo lockInfo)
         {
             {
@@ -548,7 +548,7 @@ namespace RenveFen.Logic
         /// <param name="groups"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.18.cs (this one calls _UpdateCompany, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.UpdateCompanyAndAddCurrency.cs (this one calls _UpdateCompany, declared nowhere)
         public static async Task UpdateCompany(IRenveFenDbContext db, Company company, String groups, LockInfo lockInfo)
         {
             {
@@ -579,7 +579,7 @@ namespace RenveFen.Logic
         /// <param name="roles"></param>
         /// <param name="lockInfo"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.10.cs (this one calls _DeleteCompany, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.DeleteCompany.cs (this one calls _DeleteCompany, declared nowhere)
         public static async Task DeleteCompany(IRenveFenDbContext db, int companyID, String[] roles, LockInfo lockInfo)
         {
             {
@@ -612,7 +612,7 @@ namespace RenveFen.Logic
         /// This is a thin internal pass-through, so callers outside this class share the same
         /// check.
         /// </summary>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.HyperInflationAndRecalculation.cs
         internal static async Task<bool> IsFunctionalCurrencyHyperInflationary(IRenveFenDbContext db, int companyID, DateTime periodStartDate)
         {
             return await _IsFunctionalCurrencyHyperInflationary(db, companyID, periodStartDate);
@@ -623,7 +623,7 @@ namespace RenveFen.Logic
         /// _recalculateForward
         /// </summary>
         /// <param name="db"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls TaxPeriodLogic._recalcTaxPeriod, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.UpdateTaxPeriodAndCurrency.cs (this one calls TaxPeriodLogic._recalcTaxPeriod, declared nowhere)
         internal static async Task _recalculateForward(IRenveFenDbContext db, int companyID, DateTime startDate, LockInfo lockInfo)
         {
             {
@@ -668,7 +668,7 @@ namespace RenveFen.Logic
         /// <param name="changeLocal"></param>
         /// <param name="currencyID"></param>
         /// <param name="effectiveDate"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.5.cs (this one calls _ChangeCompanyCurrency, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.ChangeCompanyCurrency.cs (this one calls _ChangeCompanyCurrency, declared nowhere)
         public static async Task ChangeCompanyCurrency(IRenveFenDbContext db, int companyId, bool changeLocal, int currencyID, DateTime effectiveDate, decimal spotRate, LockInfo lockInfo)
         {
             {
@@ -709,7 +709,7 @@ namespace RenveFen.Logic
         /// <param name="changeLocal"></param>
         /// <param name="currencyID"></param>
         /// <param name="lockInfo"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.5.cs (this one calls _ChangeInitialCompanyCurrency, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.ChangeCompanyCurrency.cs (this one calls _ChangeInitialCompanyCurrency, declared nowhere)
         public static async Task ChangeInitialCompanyCurrency(IRenveFenDbContext db, int companyID, bool changeLocal, int currencyID, LockInfo lockInfo)
         {
             {
@@ -747,7 +747,7 @@ namespace RenveFen.Logic
         /// <param name="companyID"></param>
         /// <param name="changeLocal"></param>
         /// <param name="lockInfo"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.17.cs (this one calls _ToggleCompanyCurrencyHI, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.ToggleCompanyCurrencyHI.cs (this one calls _ToggleCompanyCurrencyHI, declared nowhere)
         public static async Task ToggleCompanyCurrencyHI(IRenveFenDbContext db, int companyID, bool changeLocal, DateTime effectiveDate, LockInfo lockInfo)
         {
             {
@@ -781,7 +781,7 @@ namespace RenveFen.Logic
         /// <param name="currencyID"></param>
         /// <param name="effectiveDate"></param>
         /// <param name="lockInfo"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.19.cs (this one calls _UpdateCompanyCurrency, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.UpdateTaxPeriodAndCurrency.cs (this one calls _UpdateCompanyCurrency, declared nowhere)
         public static async Task UpdateCompanyCurrency(IRenveFenDbContext db, int companyCurrencyID, int currencyID, DateTime? effectiveDate, LockInfo lockInfo)
         {
             {
@@ -815,7 +815,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyCurrencyID"></param>
         /// <param name="lockInfo"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.11.cs (this one calls _DeleteCompanyCurrency, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.DeleteCurrencyAndApprovedList.cs (this one calls _DeleteCompanyCurrency, declared nowhere)
         public static async Task DeleteCompanyCurrency(IRenveFenDbContext db, int companyCurrencyID, LockInfo lockInfo)
         {
             {
@@ -845,7 +845,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyID"></param>
         /// <param name="lockInfo"></param>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.16.cs
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.HyperInflationAndRecalculation.cs
         public static async Task ReCalculateCompany(IRenveFenDbContext db, int companyID, LockInfo lockInfo)
         {
             {
@@ -876,7 +876,7 @@ namespace RenveFen.Logic
         /// <param name="db"></param>
         /// <param name="companyID"></param>
         /// <returns></returns>
-#if OTHER_VERSION // another copy of this member is built from CompanyLogic.8.cs (this one calls _createCompanyCurrencyXML, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from CompanyLogic.CreateCompanyCurrencyXML.cs (this one calls _createCompanyCurrencyXML, declared nowhere)
         internal static async Task<GridResult> CreateCompanyCurrencyXML(IRenveFenDbContext db, int companyID)
         {
             {

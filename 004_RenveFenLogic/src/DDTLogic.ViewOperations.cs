@@ -114,7 +114,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ddtLogic.7.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
+#if OTHER_VERSION // the copy built is DDTLogic.DeleteViewAndItem.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
         public static async Task DeleteDDTView(IRenveFenDbContext db, int viewId, LockInfo lockInfo)
         {
             DDTView destintationView = db.DDTView.Include(x => x.CalculationGroup)
@@ -235,7 +235,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is DDTLogic.14.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
+#if OTHER_VERSION // the copy built is DDTLogic.UnmapAndPriorYearMapping.cs; this one is written for another DDTView/CalculationItem (DDTView.CalculationGroup/IsEditable/IsJournalView, CalculationItem.CustomMappingItemId)
         /// <summary>
         /// Carries custom mappings forward from every editable, non-journal view whose tax year is
         /// one less than the target view's year. Views from any header in that year are scanned.

@@ -224,7 +224,7 @@ namespace RenveFen.Logic
             return result;
         }
 
-#if OTHER_VERSION // the copy built is DISBSLogic.11.cs; this one is written for another model (DISBSHelper, CalculationApprovalDto.Message/MessageID, CalcHeader.AntilaTaxPeriodId, CTONonConformingResultsLogic exist nowhere)
+#if OTHER_VERSION // the copy built is DISBSLogic.MapItems.cs; this one is written for another model (DISBSHelper, CalculationApprovalDto.Message/MessageID, CalcHeader.AntilaTaxPeriodId, CTONonConformingResultsLogic exist nowhere)
         public async static Task<CalculationApprovalDto> IsMismatch(IRenveFenDbContext db,
             int taxPeriodID, LockInfo lockInfo)
         {
@@ -330,7 +330,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is DISBSLogic.5.cs; this one is written for another model (DISBSHelper, DISBSMapping.TaxPeriodID exist nowhere)
+#if OTHER_VERSION // the copy built is DISBSLogic.AddMappingAndSplitItem.cs; this one is written for another model (DISBSHelper, DISBSMapping.TaxPeriodID exist nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID,
             string itemType, long itemID, int row, LockInfo lockInfo)
         {
@@ -463,7 +463,7 @@ namespace RenveFen.Logic
             return result;
         }
 
-#if OTHER_VERSION // the copy built is DISBSLogic.14.cs; this one is written for another model (CTCStaticLogic exists nowhere)
+#if OTHER_VERSION // the copy built is DISBSLogic.UnmapSplitItemsAndUpdateCell.cs; this one is written for another model (CTCStaticLogic exists nowhere)
         public async static Task<bool> UpdateCellValue(IRenveFenDbContext db,
             long currentItemID, decimal value, bool prevYear,
             bool fc, LockInfo lockInfo)

@@ -328,7 +328,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // AddMapping: the copy built is DTCLogic.9.cs; this one is written for another model (ViewModel, TaxGenericLogic, WorkflowHelper are declared nowhere)
+#if OTHER_VERSION // AddMapping: the copy built is DTCLogic.AddItemsAndMapping.cs; this one is written for another model (ViewModel, TaxGenericLogic, WorkflowHelper are declared nowhere)
         public static async Task AddMapping(
             IRenveFenDbContext db,
             int taxPeriodID,
@@ -522,7 +522,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // IsAccepted and CanEditItem: the copies built are DTCLogic.31.cs, DTCLogic.10.cs; these are written for another model (db.Workflow/MappedItem, XmlSchemaDataTypes are declared nowhere)
+#if OTHER_VERSION // IsAccepted and CanEditItem: the copies built are DTCLogic.GetChangeXml.cs, DTCLogic.AddOBItems.cs; these are written for another model (db.Workflow/MappedItem, XmlSchemaDataTypes are declared nowhere)
         public static async Task<bool> IsAccepted(
             IRenveFenDbContext db,
             int taxPeriodId

@@ -69,7 +69,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GroupLogic.26.cs (this one needs db.GetGroup/TRYears, GetTemplateGroupsForTRRTC and a GridResult.ProcessAlternative of another program)
+#if OTHER_VERSION // the copy built is GroupLogic.CreateCombinedTRRTCXML.cs (this one needs db.GetGroup/TRYears, GetTemplateGroupsForTRRTC and a GridResult.ProcessAlternative of another program)
         /// <summary>
         /// Create a combined TRR/TC table for all members of the group based on TR year.
         /// </summary>
@@ -116,7 +116,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GroupLogic.39.cs (this one needs XmlGenerationList, KeyIgnoreList, ReportGenerationForLogic of another program)
+#if OTHER_VERSION // the copy built is GroupLogic.CombinedXmlGetters.cs (this one needs XmlGenerationList, KeyIgnoreList, ReportGenerationForLogic of another program)
         /// <summary>
         /// Create and save the XML for the combined TRRTC table for all members of the group based on TR year.
         /// </summary>
@@ -184,7 +184,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from GroupLogic.47.cs
+#if OTHER_VERSION // another copy of this member is built from GroupLogic.TRGroupDataForCompany.cs
         internal static async Task<CompanyGroupTRRTCData> GetTRRTCGroupDataForCompany(IRenveFenDbContext db, Company company, DateTime startDate, DateTime endDate)
         {
             // Get the combined displays from the query
@@ -231,7 +231,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GroupLogic.24.cs (this one needs CombineDisplaysBL, CategoryQueryBL, TRRTCComputationHelper of another program)
+#if OTHER_VERSION // the copy built is GroupLogic.CreateCombinedTRRTCTable.cs (this one needs CombineDisplaysBL, CategoryQueryBL, TRRTCComputationHelper of another program)
         /// <summary>
         /// Create a combined TRRTC table for all members of the group based on TR year.
         /// </summary>

@@ -27,7 +27,7 @@ namespace RenveFen.Logic
     public static partial class GroupLogic
     {
         #region DDT Missing Exchange Rate
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.27.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateDDTMissingGroupExchangeRateXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateDDTMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             // The template and the name selector pick the DDT variant of the shared missing-rate
@@ -37,7 +37,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.41.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.GetDDTMissingGroupExchangeRateXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetDDTMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             GridResult result = await CreateDDTMissingGroupExchangeRateXML(db, groupID, startDate, endDate, lockInfo);
@@ -48,7 +48,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region DISBS Missing Exchange Rate
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.DivisionAndGroupXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetDISBSMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             // Unlike DDT and CTL, DISBS has no internal Create method returning the GridResult.
@@ -62,7 +62,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region CTL Missing Exchange Rate
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.11.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateCTLMissingGroupExchangeRateXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCTLMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             var wbk = await CreateMissingExchangeRateModel(db, groupID, startDate, endDate, lockInfo, () => HtmlMissingExchangeRateTemplates.TemplateCTL, nm => nm.CTLMissingExchangeRate);
@@ -70,7 +70,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.38.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.GetCTLGroupDataForCompany.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCTLMissingGroupExchangeRateXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, LockInfo lockInfo)
         {
             GridResult result = await CreateCTLMissingGroupExchangeRateXML(db, groupID, startDate, endDate, lockInfo);
@@ -92,7 +92,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.DivisionAndGroupXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetGroupDISBSXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate,
                                                 bool showSplit, bool showDetail, DISBSType disbsType, int currentUserID)
         {
@@ -105,7 +105,7 @@ namespace RenveFen.Logic
 
         #region Group DDT Results
         //Standard
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.34.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateStandardGroupDDTXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateStandardGroupDDTXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, DDTType ddtType, int currentUserID, string[] roles)
         {
             // The bool selects the standard layout. CreateRotatedGroupDDTXML passes true for the
@@ -124,7 +124,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.DivisionAndGroupXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is passed on to CreateGroupDDTXML. The standard and rotated builders accept roles
         /// but do not use it.
@@ -150,7 +150,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.DivisionAndGroupXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is accepted but not passed to the workbook builder.
         /// </summary>
@@ -163,7 +163,7 @@ namespace RenveFen.Logic
 #endif
 
         //Combined
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.15.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateCombinedCTLXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCombinedCTLXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             var wbk = await CreateCombinedCTLWorkbook(db, groupID, taxPeriodID, currentUserID);
@@ -171,7 +171,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.39.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CombinedXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCombinedCTLXML(IRenveFenDbContext db, int groupID, int taxPeriodID, int currentUserID)
         {
             GridResult result = await CreateCombinedCTLXML(db, groupID, taxPeriodID, currentUserID);
@@ -183,7 +183,7 @@ namespace RenveFen.Logic
 
         #region Group CTC Results
         //Combined
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.13.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateCombinedCTCXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         internal async static Task<GridResult> CreateCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             var wbk = await CreateCombinedCTCWorkbook(db, groupID, taxPeriodID, showDetail, currentUserID, returnCapexBreakdowns);
@@ -191,7 +191,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.38.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.GetCTLGroupDataForCompany.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetCombinedCTCXML(IRenveFenDbContext db, int groupID, int taxPeriodID, bool showDetail, int currentUserID, bool returnCapexBreakdowns)
         {
             GridResult result = await CreateCombinedCTCXML(db, groupID, taxPeriodID, showDetail, currentUserID, returnCapexBreakdowns);
@@ -202,7 +202,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Group CBC Results
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.29.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.CreateGroupCBCXML.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         /// <summary>
         /// roles is accepted but not passed to CreateGroupCBCWorkbook.
         /// </summary>
@@ -213,7 +213,7 @@ namespace RenveFen.Logic
             return result;
         }
 #endif
-#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.43.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
+#if OTHER_VERSION // another copy of this member is chosen: GroupLogic.DivisionAndGroupXmlGetters.cs (this copy is of another program version: GridResult.Success/.Data, CreateMissingExchangeRateModel / Create*Workbook declared nowhere)
         public async static Task<string> GetGroupCBCXML(IRenveFenDbContext db, int groupID, DateTime startDate, DateTime endDate, CBCType cbcType, int currentUserID, string[] roles)
         {
             GridResult result = await CreateGroupCBCXML(db, groupID, startDate, endDate, cbcType, currentUserID, roles);

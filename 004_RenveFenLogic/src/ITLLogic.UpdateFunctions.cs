@@ -9,7 +9,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTLLogic // ITLLogic before the ITL->CTL rename: only _detachCTLItem is built from this file (its other members are OTHER_VERSION)
     {
-#if OTHER_VERSION // ITL copy (before the ITL->CTL rename); the copy meant to build is CTLLogic.21.cs (the client sends cellValues)
+#if OTHER_VERSION // ITL copy (before the ITL->CTL rename); the copy meant to build is CTLLogic.UpdateCalculationGroup.cs (the client sends cellValues)
         /// <summary>
         /// Updates the calc group.
         /// </summary>

@@ -117,7 +117,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (ILockable declared nowhere, TaxJournalItem.Description)
+#if OTHER_VERSION // another copy of this member: JournalLogic.EditorUpdates.cs; this one is of another version (ILockable declared nowhere, TaxJournalItem.Description)
         [LogAspect]
         public static async Task UpdateEditorDescription(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -131,7 +131,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (ILockable declared nowhere, CompanyJournal.Name)
+#if OTHER_VERSION // another copy of this member: JournalLogic.EditorUpdates.cs; this one is of another version (ILockable declared nowhere, CompanyJournal.Name)
         [LogAspect]
         public static async Task UpdateEditorCRJournal(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -180,7 +180,7 @@ namespace RenveFen.Logic
             return list;
         }
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.9.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
+#if OTHER_VERSION // another copy of this member: JournalLogic.EditorUpdates.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
         [LogAspect]
         public static async Task UpdateDTCEditorDescription(IRenveFenDbContext db, long currentItemID, string newValue, LockInfo lockInfo)
         {
@@ -192,7 +192,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.8.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
+#if OTHER_VERSION // another copy of this member: JournalLogic.GetEditorAndViewerXML.cs; this one is of another version (db.TaxJournalDTCItem, ILockable declared nowhere)
         [LogAspect]
         public static async Task UpdateDTCEditorCRJournal(IRenveFenDbContext db, long currentItemID, long currentDTCItemID, string newValue, LockInfo lockInfo)
         {
@@ -216,7 +216,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.7.cs; this one is of another version (JournalViewerPacket, TaxSummaryNodePacket, SmartFormFactory declared nowhere)
+#if OTHER_VERSION // another copy of this member: JournalLogic.CreateViewerXML.cs; this one is of another version (JournalViewerPacket, TaxSummaryNodePacket, SmartFormFactory declared nowhere)
         [LogAspect]
         internal static async Task<GridResult> CreateViewerXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
         {
@@ -641,7 +641,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member: JournalLogic.8.cs (not yet compiling); this one calls the CreateViewerXML of this file (another version)
+#if OTHER_VERSION // another copy of this member: JournalLogic.GetEditorAndViewerXML.cs (not yet compiling); this one calls the CreateViewerXML of this file (another version)
         [LogAspect]
         public static async Task<string> GetViewerXML(IRenveFenDbContext db, IServerVersionInfoService serverVersionInfoService, int taxPeriodID, bool showFC, LockInfo lockInfo, string[] roles)
         {
@@ -656,7 +656,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is JournalLogic.2.cs; this one is of another program version (TaxPeriodFormTaxPeriodHeader, TaxForm... declared nowhere)
+#if OTHER_VERSION // the copy built is JournalLogic.CalculateEquityOciJournals.cs; this one is of another program version (TaxPeriodFormTaxPeriodHeader, TaxForm... declared nowhere)
         [LogAspect]
         public static async Task<Tuple<TaxJournalItem, TaxJournalItem>> CalculateFullEquityOciJournals(IRenveFenDbContext db, int calcHeaderId)
         {

@@ -34,7 +34,7 @@ namespace RenveFen.Logic
 		/// when the item's opening and closing rates differ. All four entities are logged before a
 		/// single save.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.30.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.SwapCurrencies.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.AuditSearchAndCurrencySwap.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
 		public static async Task SwapOpeningCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -58,7 +58,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.30.cs (this one needs ManagerLogic.SwapCurrencies(item, source) and ERHeader.ExchangeRateSource of another model)
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.AuditSearchAndCurrencySwap.cs (this one needs ManagerLogic.SwapCurrencies(item, source) and ERHeader.ExchangeRateSource of another model)
 		public static async Task SwapAverageCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -79,7 +79,7 @@ namespace RenveFen.Logic
 		/// Same as SwapOpeningCurrencies, except the lookup starts from the item's end date and
 		/// then uses that row's start date.
 		/// </summary>
-#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.31.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.30.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
+#if NOT_YET_COMPILING // another model: DatabaseSelector.SelectERItem(db, header, date) and ManagerLogic.SwapCurrencies(item, item) exist nowhere, SwapCurrencies(item, header.ExchangeRateSource) swaps the whole item by a rate source the 005 ERHeader lacks (the built SwapCurrencies(item) turns all three rates, this route one); the other copy ManagerLogic.SwapCurrencies.cs is of another model too (ERHeader.IsProcessed/BaseCurrencyRateSetID, ERItem.FillFrom). Unlike the built SwapAverageCurrencies (ManagerLogic.AuditSearchAndCurrencySwap.cs: toggles the item's SwapAverage flag and recalculates), both copies also turn neighbouring rows that share this rate (same start/end date, the day before/after), and they pick and turn them differently, so the 005 swap-flag form cannot be read off them
 		public static async Task SwapClosingCurrencies(IRenveFenDbContext db, long erItemID, LockInfo lockInfo)
 		{
 			ERItem item = DatabaseSelector.TrackERItem(db, erItemID);
@@ -130,7 +130,7 @@ namespace RenveFen.Logic
 
 		/// <summary>
 		/// Turns the direction of every rate the item holds, so that after its header's currencies
-		/// are swapped each rate still converts the same way (as ManagerLogic.7.cs's
+		/// are swapped each rate still converts the same way (as ManagerLogic.SynchronousEdits.cs's
 		/// SwitchERHeaderCurrencies does). A rate of zero is left unswapped. The 005 model keeps the
 		/// direction per rate in the item's swap flags and has no exchange-rate source, so the
 		/// source the other-model callers pass is not taken.
@@ -256,7 +256,7 @@ namespace RenveFen.Logic
 			return returnItems;
 		}
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.28.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.Recalculate.cs
 		/// <summary>
 		/// Refreshes deferred tax and reapplies justifications for every balance touched by the
 		/// changed items. Opening and closing changes go through ocList, and average changes go
@@ -358,7 +358,7 @@ namespace RenveFen.Logic
 		/// are ignored. An entry that fails to parse or update is published and skipped, so the
 		/// other entries still apply. Recalculation runs once, after all entries are applied.
 		/// </summary>
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.34.cs (the client sends rates as C|id|value, which that copy parses; this one reads METHOD_id=value and needs DecimalUtility/ExceptionManager, declared nowhere)
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.UpdateRatesAndReferenceType.cs (the client sends rates as C|id|value, which that copy parses; this one reads METHOD_id=value and needs DecimalUtility/ExceptionManager, declared nowhere)
 		public static async Task UpdateRates(IRenveFenDbContext db, List<string> rates, LockInfo lockInfo)
 		{
 			var ocList = new List<ERItem>();
@@ -422,7 +422,7 @@ namespace RenveFen.Logic
 		/// of the header. Otherwise it is the first other currency found in the header's exchange
 		/// rates.
 		/// </summary>
-#if OTHER_VERSION // the copy built is ManagerLogic.8.cs (this one is of another model: db.ERHeaders, Currency.ClosingDate, LockInfo.DefaultCurrencyID, ERHeader.Clone, DatabaseSelector.SelectERHeaderCurrenciesFromDistinctExchangeRates exist nowhere)
+#if OTHER_VERSION // the copy built is ManagerLogic.CompanyIncomeCategoryEdits.cs (this one is of another model: db.ERHeaders, Currency.ClosingDate, LockInfo.DefaultCurrencyID, ERHeader.Clone, DatabaseSelector.SelectERHeaderCurrenciesFromDistinctExchangeRates exist nowhere)
 		public static async Task AddCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)
 		{
 			ERHeader erHeader = db.ERHeaders.Where(x => x.ReportPeriod.ClosingDate.Year == currency.ClosingDate.Year && x != null).OrderByDescending(o => o.CreatedOn).FirstOrDefault();
@@ -515,7 +515,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.33.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.UpdateCurrencyCategoryEmail.cs
 		public static async Task UpdateCurrency(IRenveFenDbContext db, Currency currency, LockInfo lockInfo)
 		{
 			currency.WasStarred = false;
@@ -532,7 +532,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.DeleteSetupRecords.cs
 		public static async Task DeleteCurrency(IRenveFenDbContext db, int currencyID, LockInfo lockInfo)
 		{
 			IGATManager.markAsDeleted(db, "Currency", currencyID);
@@ -544,7 +544,7 @@ namespace RenveFen.Logic
 
 		#region Security
 		#region UserGroup
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.AddTaxYearAndUserGroup.cs
 		public static async Task AddUserGroup(IRenveFenDbContext db, UserGroup ug, LockInfo lockInfo)
 		{
 			ug.WasStarred = false;
@@ -558,7 +558,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.35.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.UpdateTaxYearAndUser.cs
 		public static async Task UpdateUserGroup(IRenveFenDbContext db, UserGroup ug, LockInfo lockInfo)
 		{
 			ug.WasStarred = false;
@@ -584,7 +584,7 @@ namespace RenveFen.Logic
 		}
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.DeleteUsersAndGroups.cs
 		public static async Task DeleteUserGroup(IRenveFenDbContext db, int userGroupID, LockInfo lockInfo)
 		{
 			// Permissions are marked deleted before the group. Only the group row with the latest
@@ -601,7 +601,7 @@ namespace RenveFen.Logic
 		#endregion
 
 		#region CompanyUserGroup
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.17.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.DeleteSetupRecords.cs
 		public static async Task DeleteCompanyUserGroup(IRenveFenDbContext db, int companyUserGroupID, LockInfo lockInfo)
 		{
 			CompanyUserGroup cug = DatabaseSelector.SelectCompanyUserGroup(db, companyUserGroupID);
@@ -624,7 +624,7 @@ namespace RenveFen.Logic
 		#endregion
 
 		#region UserUserGroup
-#if OTHER_VERSION // another copy of this member is built from ManagerLogic.20.cs
+#if OTHER_VERSION // another copy of this member is built from ManagerLogic.DeleteUsersAndGroups.cs
 		public static async Task DeleteUserUserGroup(IRenveFenDbContext db, int userUserGroupID, LockInfo lockInfo)
 		{
 			UserUserGroup uug = DatabaseSelector.SelectUserUserGroup(db, userUserGroupID);

@@ -301,7 +301,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy chosen is ProvCTCLogic.3.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
+#if OTHER_VERSION // the copy chosen is ProvCTCLogic.GetXMLAndUpdateCells.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
         /// <summary>
         /// Loads everything needed and runs the passthrough, then applies the per-mode rules below.
         /// It saves once and then clears assessable-loss mappings, which saves again.
@@ -470,7 +470,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy chosen is ProvCTCLogic.3.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
+#if OTHER_VERSION // the copy chosen is ProvCTCLogic.GetXMLAndUpdateCells.cs (listed out: waits on CreateCTCXML and ProvCalculationLogic.CalculateProvisional)
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
 

@@ -40,7 +40,7 @@ namespace RenveFen.Logic
             return isDirty;
         }
 
-#if NOT_YET_COMPILING // written for another model, about 25 names exist nowhere: RoyaltyTypeEnum, ProvRTCCol, GrantCalcData, ViewProvRTCCalc, CalculationGroupTypeEnum, LicenseLogic, LicenceSection, SARSConfigLogic, YearEndAdjustmentLogic, SystemConstants, RTCIncomeType.Actual/Adjusted/Final, RoyaltyCalculation.GlobalValuesFromProvHeader, ProvRTCGlobalValue.ProvDescriptionData, ProvEstimationType.ListSequence/ProvTypeIsPercent, CalculationGroup.CalculationGroupTypeID/IsIncomeResult, Company.IsArchived, ProvTaxPeriod.EndDate, db.DisableValidation; the copy that fits the model is ProvCalculationLogic.3.cs (listed out: waits on CalculateProvisional)
+#if NOT_YET_COMPILING // written for another model, about 25 names exist nowhere: RoyaltyTypeEnum, ProvRTCCol, GrantCalcData, ViewProvRTCCalc, CalculationGroupTypeEnum, LicenseLogic, LicenceSection, SARSConfigLogic, YearEndAdjustmentLogic, SystemConstants, RTCIncomeType.Actual/Adjusted/Final, RoyaltyCalculation.GlobalValuesFromProvHeader, ProvRTCGlobalValue.ProvDescriptionData, ProvEstimationType.ListSequence/ProvTypeIsPercent, CalculationGroup.CalculationGroupTypeID/IsIncomeResult, Company.IsArchived, ProvTaxPeriod.EndDate, db.DisableValidation; the copy that fits the model is ProvCalculationLogic.CalculateProvRTC.cs (listed out: waits on CalculateProvisional)
         public static async Task CalculateProvRTC(IRenveFenDbContext db, int provHeaderID, LockInfo lockInfo,
             bool skipDesignatedEntityCalc = false)
         {

@@ -46,7 +46,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.5.cs
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.CanApprove.cs
         public static async Task<CalculationApproval> CanApprove(IRenveFenDbContext db, int provHeaderID, string TargetCalculationStateName, LockInfo lockInfo)
         {
             // Get the CalculationStates
@@ -94,7 +94,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.3.cs; this one is written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.AddColumnAndMapping.cs; this one is written for another model (AddMappingtoTable, Queries, UpdateMappingTable exist nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int provHeaderID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             int colID;
@@ -132,7 +132,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (Queries, ProvHeaderElement exist nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.ColumnAndSummaryQueries.cs; this one is written for another model (Queries, ProvHeaderElement exist nowhere)
         public static async Task<int> GetProvHeaderIdFromItem(IRenveFenDbContext db, int itemID)
         {
             SerializedCollection<Object> provHeaderColResults = db.GetMethod.SELECT(db, Queries.getProvHeaderIDFromItem, new QueryParameter("@ElementValueID", itemID));
@@ -147,7 +147,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (ProvHeaderElement exists nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.ColumnAndSummaryQueries.cs; this one is written for another model (ProvHeaderElement exists nowhere)
         public static async Task<int> GetProvHeaderIDFromRTCItem(IRenveFenDbContext db, int itemID)
         {
             ProvHeaderElementValue provHeaderElementValue = db.ProvHeaderElementValue.Find(itemID);
@@ -174,7 +174,7 @@ namespace RenveFen.Logic
             return output;
         }
 
-#if NOT_YET_COMPILING // forwards to an UpdateEstimationType(..., int userID) overload that exists nowhere (no copy or sibling shows what selecting an estimation type for a group writes; the route's only caller is the unbuilt 003 src/UserControls/.../SummaryControl.7.cs)
+#if NOT_YET_COMPILING // forwards to an UpdateEstimationType(..., int userID) overload that exists nowhere (no copy or sibling shows what selecting an estimation type for a group writes; the route's only caller is the unbuilt 003 src/UserControls/.../SummaryControl.CellChangesAndLayout.cs)
         public static async Task UpdateEstimationType(IRenveFenDbContext db, int provHeaderID, int groupID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateEstimationType(db, provHeaderID, groupID, provEstimationTypeID, selected, lockInfo.UserID);
@@ -196,14 +196,14 @@ namespace RenveFen.Logic
             return UseRoyalty;
         }
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.9.cs; this one forwards to an UpdateUseInEstimate(..., int userID) overload that exists nowhere
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.ColumnValueUpdates.cs; this one forwards to an UpdateUseInEstimate(..., int userID) overload that exists nowhere
         public static async Task UpdateUseInEstimate(IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID, bool selected, LockInfo lockInfo)
         {
             await UpdateUseInEstimate(db, provHeaderID, provEstimationTypeID, selected, lockInfo.UserID);
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is ProvHeaderLogic.8.cs (LogChange on the tracked header; waits on the tracer's TraceMethod(methodParams:)); this one calls a batch DbSet.Update with an entity
+#if OTHER_VERSION // the copy chosen is ProvHeaderLogic.SubmitAndEstimatedTax.cs (LogChange on the tracked header; waits on the tracer's TraceMethod(methodParams:)); this one calls a batch DbSet.Update with an entity
         public static async Task UpdateEstimatedTaxPayable(IRenveFenDbContext db, int provHeaderID, decimal estimatedTaxPayable, LockInfo lockInfo)
         {
             ProvHeader header = db.ProvHeader.Single(x => x.ProvHeaderID == provHeaderID);
@@ -217,7 +217,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.3.cs; this one is written for another model (Queries, QuerySetParameter exist nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.AddColumnAndMapping.cs; this one is written for another model (Queries, QuerySetParameter exist nowhere)
         public static async Task AddProvHeaderCol(IRenveFenDbContext db, int provHeaderID, string description, LockInfo lockInfo)
         {
             ProvHeaderCol provHeaderCol = new ProvHeaderCol();
@@ -239,7 +239,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.7.cs; this one is written for another model (Queries, QueryParameter exist nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.ColumnAndSummaryQueries.cs; this one is written for another model (Queries, QueryParameter exist nowhere)
         public static async Task DeleteProvHeaderCol(IRenveFenDbContext db, int provHeaderColID, LockInfo lockInfo)
         {
             SerializedCollection<Object> provHeaderCols = db.GetMethod.SELECT(db, Queries.getprovheadercol, new QueryParameter("@provheadercolid", provHeaderColID));
@@ -292,7 +292,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.9.cs; this one forwards to an UpdateProvHeaderColValue(..., int userID, string) overload that exists nowhere
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.ColumnValueUpdates.cs; this one forwards to an UpdateProvHeaderColValue(..., int userID, string) overload that exists nowhere
         public static async Task UpdateProvHeaderColValue(IRenveFenDbContext db, int provHeaderColID, decimal value, string Section, LockInfo lockInfo)
         {
             await UpdateProvHeaderColValue(db, provHeaderColID, value, lockInfo.UserID, Section);
@@ -301,7 +301,7 @@ namespace RenveFen.Logic
 
         // Updates the description and CalculationState of the ProvHeader.
         // Returns the description of the CalculationState
-#if OTHER_VERSION // the copy built is ProvHeaderLogic.8.cs; this one is written for another model (ClientChangeLogic, SendProvUploadCompleteEmail exist nowhere)
+#if OTHER_VERSION // the copy built is ProvHeaderLogic.SubmitAndEstimatedTax.cs; this one is written for another model (ClientChangeLogic, SendProvUploadCompleteEmail exist nowhere)
         public static async Task<string> SubmitForReview(IRenveFenDbContext db, int provHeaderID, TaskHeader task, TaskMessage msg, List<TaskMessageAttachment> attachments, LockInfo lockInfo)
         {
             // Get the CalculationStates

@@ -18,7 +18,7 @@ namespace RenveFen.Logic
 {
     public static partial class ProvRTCLogic
     {
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.5.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.TransitionalCreditUpdates.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
         /// <summary>
         /// Every pasted cell targets the one active global value row. Changes are saved once, only
         /// after every cell has passed.
@@ -72,7 +72,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.5.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.TransitionalCreditUpdates.cs (listed out: waits on ProvCalculationLogic.CalculateProvRTC); this one runs through DatabaseUtils.PerformOperationAsync, which exists nowhere
         public static async Task<bool> UpdateTransitionalCreditUnrefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             return await DatabaseUtils.PerformOperationAsync(db, async () =>
@@ -268,7 +268,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.GetXMLAndUpdateCells.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.CalculateProvRTC.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         /// <summary>
         /// lineMode carries the mode and group code as sent by the caller. The line-mode entity
         /// itself is re-fetched as tracked, so that LogChange edits an attached instance.
@@ -306,7 +306,7 @@ namespace RenveFen.Logic
             });
         }
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.GetXMLAndUpdateCells.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.CalculateProvRTC.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             await DatabaseUtils.PerformOperationAsync(db, async () =>
@@ -374,7 +374,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if NOT_YET_COMPILING // another program (its own grid layer and model): DatabaseUtils, GridLogic, PCTCConstants, RenveFenUtils, EntityExtensions, ProvFedAmend, ProvStateAllocProv, ProvProvince, ProvRTCRate, ProvHeaderLock, ProvHeader.Corporation/TY/UpLockIND, ProvRTCItem.ItemCode/ItemLabel/RowOrder/ReasonComment/Footnote..., GridResult.RTCXml/RTCResult/AmendNumber and six DatabaseSelector.Get*Async exist nowhere (about 40 names); ProvRTCLogic.4.cs's GetRTCXML wants a CreateRTCXML returning the group list and the grid, which no piece holds
+#if NOT_YET_COMPILING // another program (its own grid layer and model): DatabaseUtils, GridLogic, PCTCConstants, RenveFenUtils, EntityExtensions, ProvFedAmend, ProvStateAllocProv, ProvProvince, ProvRTCRate, ProvHeaderLock, ProvHeader.Corporation/TY/UpLockIND, ProvRTCItem.ItemCode/ItemLabel/RowOrder/ReasonComment/Footnote..., GridResult.RTCXml/RTCResult/AmendNumber and six DatabaseSelector.Get*Async exist nowhere (about 40 names); ProvRTCLogic.GetXMLAndUpdateCells.cs's GetRTCXML wants a CreateRTCXML returning the group list and the grid, which no piece holds
         internal static async Task<GridResult> CreateRTCXML(IRenveFenDbContext db, int provHeaderID,
             PCTCDisplay displayType, LockInfo lockInfo, string[] roles)
         {
@@ -495,7 +495,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy chosen is ProvRTCLogic.4.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.3.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
+#if OTHER_VERSION // the copy chosen is ProvRTCLogic.GetXMLAndUpdateCells.cs (listed out: its GetRTCXML waits on a CreateRTCXML returning the group and grid lists, built nowhere; its UpdateCellValue/UpdateLineMode on ProvCalculationLogic.CalculateProvRTC, whose fitting copy ProvCalculationLogic.CalculateProvRTC.cs waits on CalculateProvisional, and UpdateLineMode also on UpdateRTCLineModePassthrough here)
         public static async Task<string> GetRTCXML(IRenveFenDbContext db, int provHeaderID, PCTCDisplay displayType,
             LockInfo lockInfo, string[] roles)
         {

@@ -23,7 +23,7 @@ namespace RenveFen.Logic
     public static partial class RTCLogic
     {
         #region Methods
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.CellAndRefinedCreditUpdates.cs
         /// <summary>
         /// Updates a Column 8, Value cell in the grid.
         /// </summary>
@@ -87,7 +87,7 @@ namespace RenveFen.Logic
             );
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.CellAndRefinedCreditUpdates.cs
         /// <summary>
         /// Updates the Credit Transfer cell in the grid.
         /// </summary>
@@ -165,7 +165,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.11.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.UnrefinedCreditAndDetach.cs
         /// <summary>
         /// Updates the Credit Transfer cell in the grid.
         /// </summary>
@@ -243,7 +243,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy built is RTCLogic.9.cs (this one is another program: SqlQueryEx, ToolMethods, db.TransactionRequestResult declared nowhere)
+#if OTHER_VERSION // the copy built is RTCLogic.UpdateCalculationGroup.cs (this one is another program: SqlQueryEx, ToolMethods, db.TransactionRequestResult declared nowhere)
         /// <summary>
         /// Updates a Calculation column only.
         /// </summary>
@@ -360,7 +360,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another version (CalculationItem.RTCItemID, LogDeletedDependency exist nowhere); the copy built is RTCLogic.11.cs
+#if OTHER_VERSION // another version (CalculationItem.RTCItemID, LogDeletedDependency exist nowhere); the copy built is RTCLogic.UnrefinedCreditAndDetach.cs
         /// <summary>
         /// Removes the calculation item from the data model.
         /// </summary>
@@ -422,7 +422,7 @@ namespace RenveFen.Logic
 #endif
 
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.CellAndRefinedCreditUpdates.cs
         /// <summary>
         /// Removes the selected calculation item from the data model in the edit section.
         /// </summary>
@@ -667,7 +667,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.3.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.AddItems.cs
         /// <summary>
         /// Creates items for an RTCHeader
         /// </summary>
@@ -731,7 +731,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.GetRTCXMLAndDeleteItems.cs
         /// <summary>
         /// Deletes items of an RTCHeader
         /// </summary>
@@ -782,7 +782,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.8.cs (listed out: CalculationFormulaLogic.CalculateFormula exists nowhere)
+#if OTHER_VERSION // another copy of this member is meant to be built from RTCLogic.MoveItemUp.cs (listed out: CalculationFormulaLogic.CalculateFormula exists nowhere)
         /// <summary>
         /// Moves the row up in the grid.
         /// </summary>
@@ -873,7 +873,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.7.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.MoveItemDown.cs
         /// <summary>
         /// Moves the row down in the grid.
         /// </summary>
@@ -964,7 +964,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.5.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.CreateRTCXML.cs
         /// <summary>
         /// Calculates and selects all RTC data and returns a GridResult.
         /// </summary>
@@ -1089,7 +1089,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.6.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.GetRTCXMLAndDeleteItems.cs
         /// <summary>
         /// Returns the RTC xml.
         /// </summary>
@@ -1151,7 +1151,7 @@ namespace RenveFen.Logic
             return splitIDList;
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTCLogic.7.cs
+#if OTHER_VERSION // another copy of this member is built from RTCLogic.MoveItemDown.cs
         /// <summary>
         /// Returns bool True if input items have mismatch flag enabled.
         /// </summary>

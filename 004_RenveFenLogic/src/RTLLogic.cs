@@ -20,7 +20,7 @@ namespace RenveFen.Logic
     {
         #region RTL
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.GetRTLXMLAndDeleteLastYear.cs
         /// <summary>
         /// Check if there the latest rtl exist in this tax period.
         /// </summary>
@@ -60,7 +60,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.11.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.IsPYAMismatch.cs
         /// <summary>
         /// A missing header in both the current and last accepted year counts as a mismatch;
         /// otherwise the result is the reverse of its acceptance flag.
@@ -87,7 +87,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.4.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.AcceptRTL.cs
         /// <summary>
         /// Accept RTL
         /// </summary>
@@ -133,7 +133,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.UpdateCellValue.cs
         public static async Task UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(cellValues[0].TaxPeriodID);
@@ -518,7 +518,7 @@ namespace RenveFen.Logic
             db.SaveChanges();
         }
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.12.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.UpdateCalculationGroup.cs
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(cellValues[0].TaxPeriodID);
@@ -754,7 +754,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is RTLLogic.14.cs (this one reads CalculationItem.SearchValue, RTLItem.IsFixItem/RTLSection, InitHelper.ProxyWithCopyBackOnly/Require, LogLogic.LogAccess, which exist nowhere)
+#if OTHER_VERSION // the copy built is RTLLogic.DetachRTLItem.cs (this one reads CalculationItem.SearchValue, RTLItem.IsFixItem/RTLSection, InitHelper.ProxyWithCopyBackOnly/Require, LogLogic.LogAccess, which exist nowhere)
         private async static Task<long> _detachRTLItem(IRenveFenDbContext db, int rtlHeaderID, long calculationItemID, LockInfo lockInfo)
         {
             RTLItem rtlItem;
@@ -794,7 +794,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.13.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.UpdateCellValue.cs
         public static async Task<List<string>> UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             List<string> valueCheck = new List<string>();
@@ -1009,7 +1009,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Backup and Restore
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.6.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.AddTaxYear.cs
         public static async Task AddTaxYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
@@ -1364,7 +1364,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.GetRTLXMLAndDeleteLastYear.cs
         public static async Task DeleteLastYear(IRenveFenDbContext db, int taxPeriodID, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);
@@ -1388,7 +1388,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from RTLLogic.5.cs
+#if OTHER_VERSION // another copy of this member is built from RTLLogic.AddItemAndMapping.cs
         public static async Task AddItem(IRenveFenDbContext db, int taxPeriodID, string name, LockInfo lockInfo)
         {
             TaxPeriod taxPeriod = await db.TaxPeriod.FindAsync(taxPeriodID);

@@ -112,7 +112,7 @@ namespace RenveFen.Logic
             return value;
         }
 
-#if OTHER_VERSION // the copy built is TRDTCLogic.5.cs; this one calls GetDTCItem(row, db), which exists nowhere
+#if OTHER_VERSION // the copy built is TRDTCLogic.AddMappingAndBarGrids.cs; this one calls GetDTCItem(row, db), which exists nowhere
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
             // Only the second part of the decoded tag selects the branch; any other tag adds no
@@ -167,7 +167,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy built is TRDTCLogic.14.cs (this one has an empty body)
+#if OTHER_VERSION // the copy built is TRDTCLogic.DeleteItemsAndAdjustments.cs (this one has an empty body)
         public static async Task DoAdjustment(IRenveFenDbContext db, int trYearID, long itemID, bool isFC, decimal openingCA, decimal openingTB,
             string adjCRJournal, string dtCRJournal, DTCOBAdjustType adjustmentType, LockInfo lockInfo)
         {
@@ -193,7 +193,7 @@ namespace RenveFen.Logic
             return map;
         }
 
-#if OTHER_VERSION // the copy built is TRDTCLogic.19.cs (same loop, taken under the screen lock)
+#if OTHER_VERSION // the copy built is TRDTCLogic.MapAndMoveItems.cs (same loop, taken under the screen lock)
         public static async Task MapItems(IRenveFenDbContext db, int trYearID, long trDTItemID, List<MapInfo> trCTItems, LockInfo lockInfo)
         {
             foreach (var ctItem in trCTItems)
@@ -204,7 +204,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.22.cs (MapInfo carries no TRCTCItem)
+#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.SwapNonMonetaryAndUnmap.cs (MapInfo carries no TRCTCItem)
         public static async Task UnmapItems(IRenveFenDbContext db, List<MapInfo> mapItems, LockInfo lockInfo)
         {
             foreach (var mapItem in mapItems)
@@ -234,7 +234,7 @@ namespace RenveFen.Logic
             });
         }
 
-#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.23.cs (this one reads XmlDataGridMultiplePaste.FieldName/CellID/Difference, DoAdjustmentCore, Constant that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRDTCLogic.UpdateItem.cs (this one reads XmlDataGridMultiplePaste.FieldName/CellID/Difference, DoAdjustmentCore, Constant that exist nowhere)
         public static async Task UpdateItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
             foreach (var item in cellValues)

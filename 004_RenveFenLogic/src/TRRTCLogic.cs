@@ -12,7 +12,7 @@ namespace RenveFen.Logic
 {
     public static partial class TRRTCLogic
     {
-#if OTHER_VERSION // the copy built is TRRTCLogic.3.cs; this one is of another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002
+#if OTHER_VERSION // the copy built is TRRTCLogic.AddItemsAndMapping.cs; this one is of another model: TRRTCItemMaps/Locations/VtaTables/DataModule/RecordLogic/Bravelin names exist nowhere in 005/002
         // add mapping
         public static async Task AddMapping(IRenveFenDbContext db, int trYearID, string itemType, long itemID, int row, LockInfo lockInfo)
         {
@@ -56,7 +56,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.5.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.GetRTCXMLAndDeleteItems.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
         // has mismatch
         public static async Task<bool> HasMismatch(IRenveFenDbContext db, long trYearId)
         {
@@ -107,7 +107,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.CellAndRefinedCreditUpdates.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update cell value
         public static async Task<bool> UpdateCellValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -169,7 +169,7 @@ namespace RenveFen.Logic
             });
         }
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.CellAndRefinedCreditUpdates.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update transitional credit refined
         public static async Task<bool> UpdateTransitionalCreditRefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -234,7 +234,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.8.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.UpdateTransitionalCreditUnrefined.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update transitional credit unrefined
         public static async Task<bool> UpdateTransitionalCreditUnrefined(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -293,7 +293,7 @@ namespace RenveFen.Logic
             return true;
         }
 
-#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/DataModule/TRRTCCalculationGroup, which exist nowhere)
+#if OTHER_VERSION // the copy built is TRRTCLogic.MoveItemsAndUpdateGroup.cs (this one reads RecordLogic/DataModule/TRRTCCalculationGroup, which exist nowhere)
         // update calculation group
         public static async Task UpdateCalculationGroup(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -331,7 +331,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.7.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.CellAndRefinedCreditUpdates.cs (this one reads DataModule/RecordLogic/Bravelin names that exist nowhere)
         // update calculation item
         public static async Task UpdateCalculationItem(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo)
         {
@@ -366,7 +366,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is TRRTCLogic.3.cs (this one reads TRRTCCalculationGroups/TRRTCItemMaps/GeneratedYears/Bravelin names that exist nowhere)
+#if OTHER_VERSION // the copy built is TRRTCLogic.AddItemsAndMapping.cs (this one reads TRRTCCalculationGroups/TRRTCItemMaps/GeneratedYears/Bravelin names that exist nowhere)
         // add items
         public static async Task AddItems(IRenveFenDbContext db, int trYearID, int calculationGroupID, string itemTitle, int itemCount, LockInfo lockInfo)
         {
@@ -462,7 +462,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.5.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
+#if OTHER_VERSION // the copy that fits the model is TRRTCLogic.GetRTCXMLAndDeleteItems.cs (this one reads TRRTCItemMaps/VtaTables and other names that exist nowhere)
         // delete items
         public static async Task DeleteItems(IRenveFenDbContext db, int trYearID, List<long> calculationItemIDs, LockInfo lockInfo)
         {
@@ -519,7 +519,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
+#if OTHER_VERSION // the copy built is TRRTCLogic.MoveItemsAndUpdateGroup.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
         // move item up
         public static async Task MoveItemUp(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {
@@ -563,7 +563,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is TRRTCLogic.6.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
+#if OTHER_VERSION // the copy built is TRRTCLogic.MoveItemsAndUpdateGroup.cs (this one reads RecordLogic/TRRTCCalculationItemVM and TRRTCItem.Order, which exist nowhere)
         // move item down
         public static async Task MoveItemDown(IRenveFenDbContext db, int trYearID, long calculationItemID, LockInfo lockInfo)
         {

@@ -45,7 +45,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.4.cs (this one adds the RenveFen.Data.Classifier DTO to a db.Classifiers set; the 005 model's set is db.Classifier of entities)
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.TemplateEdits.cs (this one adds the RenveFen.Data.Classifier DTO to a db.Classifiers set; the 005 model's set is db.Classifier of entities)
         public static async Task AddClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             db.Classifiers.Add(classifier);
@@ -54,7 +54,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is TemplateLogic.15.cs (this one finds the RenveFen.Data.Classifier DTO by ClassifierId in a db.Classifiers set and SetValues(classifier) the DTO, whose public fields copy nothing onto the 005 entity)
+#if OTHER_VERSION // the copy built is TemplateLogic.UpdateClassifiersAndJournals.cs (this one finds the RenveFen.Data.Classifier DTO by ClassifierId in a db.Classifiers set and SetValues(classifier) the DTO, whose public fields copy nothing onto the 005 entity)
         public static async Task UpdateClassifier(IRenveFenDbContext db, Data.Classifier classifier, Data.LockInfo lockInfo, string[] roles)
         {
             Data.Classifier existingClassifier = await db.Classifiers.FindAsync(classifier.ClassifierId);
@@ -70,7 +70,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.DeleteClassifiersAndTemplates.cs
         public static async Task DeleteClassifier(IRenveFenDbContext db, int classifierID, Data.LockInfo lockInfo, string[] roles)
         {
             // A missing ID is ignored, and no save is made.
@@ -83,7 +83,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.4.cs (this one adds the RenveFen.Data.ClassifierTemplate DTO to a db.ClassifierTemplates set; the 005 model's set is db.ClassifierTemplate of entities)
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.TemplateEdits.cs (this one adds the RenveFen.Data.ClassifierTemplate DTO to a db.ClassifierTemplates set; the 005 model's set is db.ClassifierTemplate of entities)
         public static async Task AddClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
             db.ClassifierTemplates.Add(template);
@@ -91,7 +91,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.15.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.UpdateClassifiersAndJournals.cs
         public static async Task UpdateClassifierTemplate(IRenveFenDbContext db, Data.ClassifierTemplate template, Data.LockInfo lockInfo)
         {
             Data.ClassifierTemplate? existingTemplateItem = await db.FindAsync<Data.ClassifierTemplate>(template.ClassifierTemplateId);
@@ -106,7 +106,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.10.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.DeleteClassifiersAndTemplates.cs
         public static async Task DeleteClassifierTemplate(IRenveFenDbContext db, int classifierTemplateID, Data.LockInfo lockInfo)
         {
             Data.ClassifierTemplate? classifierTemplate = await db.FindAsync<Data.ClassifierTemplate>(classifierTemplateID);
@@ -130,7 +130,7 @@ namespace RenveFen.Logic
             await db.SaveChangesAsync();
         }
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.5.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.CopyTemplates.cs
         public static async Task ChangeTemplateBranch(IRenveFenDbContext db, Guid branchID, Guid newParentID, Data.LockInfo lockInfo)
         {
             // An unknown branch ID is ignored, but SaveChangesAsync still runs and commits any
@@ -145,7 +145,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.11.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.GetListXMLAndDeleteItems.cs
         public static async Task DeleteTemplateBranch(IRenveFenDbContext db, Guid branchID, Data.LockInfo lockInfo)
         {
             // An unknown ID is ignored. The save still commits other pending changes.
@@ -159,7 +159,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.ImportCalculationTemplates.cs
         public static async Task ImportIndividualTemplateIfMissing(IRenveFenDbContext db, int companyId, int cfcId, Data.LockInfo lockInfo, string templateName)
         {
             List<CalculationTemplate> templates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, cfcId);
@@ -290,7 +290,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // the copy built is TemplateLogic.8.cs; this one only forwards to CopyCalculationTemplates, whose chosen copy (TemplateLogic.5.cs) calls CreateEachCalculationTemplate back
+#if OTHER_VERSION // the copy built is TemplateLogic.CreateClassifierXML.cs; this one only forwards to CopyCalculationTemplates, whose chosen copy (TemplateLogic.CopyTemplates.cs) calls CreateEachCalculationTemplate back
         public static async Task CreateEachCalculationTemplate(IRenveFenDbContext db, int companyID, int copyCompanyID, Data.LockInfo lockInfo, bool defaultTemplate, string templateName, bool CopyOneTemplate)
         {
             if (defaultTemplate == true)
@@ -306,7 +306,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.13.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.ImportCalculationTemplates.cs
         public static async Task ImportCalculationTemplates(IRenveFenDbContext db, int companyID, Data.LockInfo lockInfo)
         {
             int copyCompanyID = 0; // Use the Default Template company
@@ -341,7 +341,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // the copy built is TemplateLogic.5.cs; this one calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
+#if OTHER_VERSION // the copy built is TemplateLogic.CopyTemplates.cs; this one calls RemoveDifferences/InsertNewData/AddMissingEntities, which exist nowhere
         /// <summary>
         /// The order is fixed: first build the source lists, then remove differences, then insert,
         /// then add missing entities. Each step receives the same three lists. With defaultTemplate
@@ -394,7 +394,7 @@ namespace RenveFen.Logic
         }
 
         //Update Template Group based on displayText and templateGroupId
-#if OTHER_VERSION // another copy of this member is built from TemplateLogic.16.cs
+#if OTHER_VERSION // another copy of this member is built from TemplateLogic.UpdateTemplateGroupAndItem.cs
         public static async Task UpdateTemplateGroup(IRenveFenDbContext db, int templateGroupID, string displayText, Data.LockInfo lockInfo)
         {
             Framework.Model.Entities.TemplateGroup existingGroup = await db.TemplateGroups.FindAsync(templateGroupID);

@@ -79,7 +79,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if NOT_YET_COMPILING // GetCombinedExportedWorkbook: the copy to build is WorkbookLogic.19.cs (public, the signature its callers use); this one reads GridResult.Calculation/catCalculationMappings/InterweaveCommentStoreIDs, ExportedWorkbookData.ExportedWorkbook and CommentStoreItems.RootID/ParentCommentID, which exist nowhere
+#if NOT_YET_COMPILING // GetCombinedExportedWorkbook: the copy to build is WorkbookLogic.GetCombinedExportedWorkbook.cs (public, the signature its callers use); this one reads GridResult.Calculation/catCalculationMappings/InterweaveCommentStoreIDs, ExportedWorkbookData.ExportedWorkbook and CommentStoreItems.RootID/ParentCommentID, which exist nowhere
         internal static async Task<ExportedWorkbookData> GetCombinedExportedWorkbook(IRenveFenDbContext db, List<GridResult> calculations, IWorkbook workbook, List<CommentStoreItems>? newCommentsForPeriod, Dictionary<int, string> usersList, DateTime indexDate)
         {
             IEnumerable<ExportProtectionIssue>? protectionIssues = Enumerable.Empty<ExportProtectionIssue>();

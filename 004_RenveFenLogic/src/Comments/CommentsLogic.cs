@@ -28,7 +28,7 @@ namespace RenveFen.Logic.Comments
             return comments;
         }
 
-#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.12.cs
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.ValidateAllCommentsForCurrentState.cs
         /// <summary>
         /// Validation runs synchronously per comment; nothing here is awaited.
         /// </summary>
@@ -140,7 +140,7 @@ namespace RenveFen.Logic.Comments
             return itemDTO;
         }
 
-#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.9.cs
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.LookupsAndTemplateCodes.cs
         public async static Task<List<string>> GetUserNameList(IRenveFenDbContext db)
         {
             // Distinct user IDs are pulled first so the user lookup becomes one Contains query;
@@ -155,7 +155,7 @@ namespace RenveFen.Logic.Comments
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.8.cs
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.GetCommentItemValue.cs
         public async static Task<List<SystemTemplateColumnLookupDto>> GetColumnLookupList(IRenveFenDbContext db)
         {
             // Only columns referenced by at least one comment are returned.
@@ -175,7 +175,7 @@ namespace RenveFen.Logic.Comments
         }
 #endif
 
-#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.7.cs
+#if OTHER_VERSION // another copy of this member is built from Comments/CommentsLogic.CheckValueChangeAndDelete.cs
         /// <summary>
         /// Returns false when no comment has this ID; nothing is saved in that case.
         /// </summary>

@@ -73,7 +73,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from GlobalLogic.17.cs
+#if OTHER_VERSION // built from GlobalLogic.SystemSettingsAndDataPurge.cs
         public static async Task<int> GetExchangeRateDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("EXRatePctDecPlaces_SYID");
@@ -288,11 +288,11 @@ namespace RenveFen.Logic.Calculations.Global
         #endregion
 
         private static EmailServerInfo _emailServerInfo;
-#if OTHER_VERSION // the _logger built is GlobalLogic.23.cs's
+#if OTHER_VERSION // the _logger built is GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs's
         private static LoggerAdapter _logger;
 #endif
 
-#if OTHER_VERSION // built from GlobalLogic.17.cs
+#if OTHER_VERSION // built from GlobalLogic.SystemSettingsAndDataPurge.cs
         public static async Task<EmailServerInfo> GetEmailServerInformation(IRenveFenDbContext db)
         {
             var result = new EmailServerInfo();
@@ -315,7 +315,7 @@ namespace RenveFen.Logic.Calculations.Global
 
         
 
-#if OTHER_VERSION // the copy built is GlobalLogic.24.cs; this one calls db.SetSystemSettingValue, which exists nowhere
+#if OTHER_VERSION // the copy built is GlobalLogic.RollbackAndSaveUpdate.cs; this one calls db.SetSystemSettingValue, which exists nowhere
         public static async Task<bool> SetEmailServerInformation(IRenveFenDbContext db, EmailServerInfo emailServerInfo, LockInfo lockInfo)
         {
             await db.SetSystemSettingValue("EMail_Server_SYID", emailServerInfo.Server, lockInfo);
@@ -387,7 +387,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GlobalLogic.25.cs; this one calls db.SetSystemSettingValue, which exists nowhere
+#if OTHER_VERSION // the copy built is GlobalLogic.SetMaintenanceAndProxy.cs; this one calls db.SetSystemSettingValue, which exists nowhere
         /// <summary>
         /// The bypass lists and locale are read here but never written, so only the listed flags
         /// and values are persisted.

@@ -20,7 +20,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
         public const string IncomeItemTitle = "Calculated CFC Income";
         public const string RebateItemTitle = "Calculated CFC 6quat rebate";
 
-#if OTHER_VERSION // written for another model (ControlledForeignCompanyCalculation.Name, db.UserId, CTCItem.ExcelMeta); the copies built are RenameCfc in CfcOperations.11.cs, AddMapping in CfcOperations.4.cs
+#if OTHER_VERSION // written for another model (ControlledForeignCompanyCalculation.Name, db.UserId, CTCItem.ExcelMeta); the copies built are RenameCfc in CfcOperations.DeleteAndRenameCfc.cs, AddMapping in CfcOperations.HistoryEntryAndMapping.cs
         #region CFC Operations
         /// <summary>
         /// Renames a calculated CFC.
@@ -82,7 +82,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             return true;
         }
 
-#if OTHER_VERSION // written for another model (XmlDataGridMultiplePaste.DocItem/CTCItemID, CTCItem.ExcelMeta); the copy built of UpdateCellValueBeforeChanges is in CfcOperations.13.cs
+#if OTHER_VERSION // written for another model (XmlDataGridMultiplePaste.DocItem/CTCItemID, CTCItem.ExcelMeta); the copy built of UpdateCellValueBeforeChanges is in CfcOperations.ValueAndExemptionUpdates.cs
         /// <summary>
         /// Updates multiple CFC calulation values.
         /// </summary>
@@ -168,7 +168,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
-#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.6/.11/.13/.14.cs (the .5/.7 copies of ApproveRelatedCfcCalculations/CreateCfcCalculationsFor*IfNeeded wait on CreateOrRollForwardCfcCalculation, CfcOperations.8.cs; CreateCfc in .6 is wrapped)
+#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.6/.11/.13/.14.cs (the .5/.7 copies of ApproveRelatedCfcCalculations/CreateCfcCalculationsFor*IfNeeded wait on CreateOrRollForwardCfcCalculation, CfcOperations.CreateOrRollForwardCfcCalculation.cs; CreateCfc in .6 is wrapped)
         /// <summary>
         /// Approves all CFC calculations related to the trigger calculation which were nto Rejected, updating any changes to the Approved Website and it's FC owners.
         /// This should always be used when approving related CFC calculations.
@@ -210,7 +210,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
 
 #endif
 
-        // RollbackIfNeeded stands only here (called by GlobalLogic.24.cs RollbackCalculation); it fits the model, so it is built
+        // RollbackIfNeeded stands only here (called by GlobalLogic.RollbackAndSaveUpdate.cs RollbackCalculation); it fits the model, so it is built
         [Trace]
         public static void RollbackIfNeeded(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo)
         {

@@ -81,7 +81,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.4.cs; this one is written for another model (LookupLogic, LockInfo.Empty, GLRItem.GLRAmount exist nowhere)
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.AddMapping.cs; this one is written for another model (LookupLogic, LockInfo.Empty, GLRItem.GLRAmount exist nowhere)
         public static async Task<bool> AllMapped(IRenveFenDbContext db, int calcHeaderId, int glrHeaderId)
         {
             const string traceMethod = "AllMapped(IRenveFenDbContext, Int32, Int32)";
@@ -116,7 +116,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.4.cs; this one is written for another model (PreModifiedFieldsBaseObject, ExcelMeta.Subtype, db.SelectMappedForEntryMethod exist nowhere)
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.AddMapping.cs; this one is written for another model (PreModifiedFieldsBaseObject, ExcelMeta.Subtype, db.SelectMappedForEntryMethod exist nowhere)
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodId, string itemType, long itemId, int row, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -185,7 +185,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.9.cs; this one is written for another model (GLRItem.DeferredSplitType/Credit/GLRType exist nowhere)
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.SwapJournalAndUnmap.cs; this one is written for another model (GLRItem.DeferredSplitType/Credit/GLRType exist nowhere)
         /// <summary>
         /// Switches items of the header between the split deferred-tax layout and the combined one.
         /// Items with CreatedByUserID of zero are never changed.
@@ -319,7 +319,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.11.cs; this one is written for another XmlDataGridMultiplePaste (RowId/Type/Value)
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.JournalValueUpdates.cs; this one is written for another XmlDataGridMultiplePaste (RowId/Type/Value)
         public static async Task UpdateGLROriginalValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -413,7 +413,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
         }
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.10.cs; this one reads XmlDataGridMultiplePaste.RowId/Type
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.DescriptionAndDataUpdates.cs; this one reads XmlDataGridMultiplePaste.RowId/Type
         public static async Task UpdateGLRCapturedValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -501,7 +501,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
         }
 
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.12.cs; this one reads GLRItem.GLRNumber and AccountingValidation
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.QuickAccessAndAccountNumber.cs; this one reads GLRItem.GLRNumber and AccountingValidation
         /// <summary>
         /// Stores the pasted account number and returns the validation messages. The number is
         /// saved even when messages are returned, so callers must show the list rather than expect
@@ -564,7 +564,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.10.cs; this one reads GLRItem.GLRDescription and AccountingValidation
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.DescriptionAndDataUpdates.cs; this one reads GLRItem.GLRDescription and AccountingValidation
         /// <summary>
         /// Stores the pasted description and returns any validation message; as with account
         /// numbers, the value is saved even when it fails AccountNameVeto.
@@ -613,7 +613,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.3.cs
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.AddJournalAndItem.cs
         /// <summary>
         /// Creates a journal on one account, using the same item for credit and debit with zero
         /// amounts. Single makes the call fail when the item id is unknown, before anything is
@@ -660,7 +660,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.3.cs
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.AddJournalAndItem.cs
         /// <summary>
         /// Creates a journal between two accounts with zero amounts. The item ids are not looked up
         /// here, so only the database constraints guard them.
@@ -703,7 +703,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.7.cs; this one needs PreModifiedFieldsBaseObject, which exists nowhere
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.GetXmlAndDelete.cs; this one needs PreModifiedFieldsBaseObject, which exists nowhere
         public static async Task DeleteGLRJournal(IRenveFenDbContext db, long glrJournalID, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
@@ -735,7 +735,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.10.cs; this one reads GLRItem.ExtraData
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.DescriptionAndDataUpdates.cs; this one reads GLRItem.ExtraData
         public static async Task UpdateGLRItemAdditionalData(IRenveFenDbContext db, long itemId, string newData) =>
             await Task.Run(() =>
             {
@@ -767,7 +767,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.10.cs; this one reads GLRJournal.DebitExtraData/CreditExtraData
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.DescriptionAndDataUpdates.cs; this one reads GLRJournal.DebitExtraData/CreditExtraData
         public static async Task UpdateGLRJournalAdditionalData(IRenveFenDbContext db, long journalId, string newData, bool credit) =>
             await Task.Run(() =>
             {
@@ -802,7 +802,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             });
 #endif
 
-#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.11.cs; this one is written for another XmlDataGridMultiplePaste (RowId/Type/Value)
+#if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.JournalValueUpdates.cs; this one is written for another XmlDataGridMultiplePaste (RowId/Type/Value)
         public static async Task UpdateGLRJournalValue(IRenveFenDbContext db, List<XmlDataGridMultiplePaste> cellValues, LockInfo lockInfo) =>
             await Task.Run(() =>
             {
