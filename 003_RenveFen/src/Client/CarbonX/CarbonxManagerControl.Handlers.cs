@@ -8,11 +8,11 @@ namespace RenveFen.Client.CarbonX
     // Members the built CarbonxManagerControl parts call that no copy of the class declared; written from their callers.
     public partial class CarbonxManagerControl
     {
-        // The window's identity that ScreenId returns (CarbonxManagerControl.6.cs); one per instance, as RefreshControl's.
+        // The window's identity that ScreenId returns (CarbonxManagerControl.DocumentControlAndDA180.cs); one per instance, as RefreshControl's.
         private readonly System.Guid hpb = System.Guid.NewGuid();
 
         /// <summary>
-        /// The companies the link/unlink dialogs (CarbonXManagerControl.13.cs) list. Unlink is enabled on a company
+        /// The companies the link/unlink dialogs (CarbonxManagerControl.DivisionAndTreeHandlers.cs) list. Unlink is enabled on a company
         /// node: the list is then the companies linked to that node's data provider. Link is enabled on the data
         /// provider's "Linked Company/Divisions" node: the list is then the companies not linked to any provider.
         /// </summary>
@@ -30,7 +30,7 @@ namespace RenveFen.Client.CarbonX
         }
 
         /// <summary>
-        /// Called when the tax year editor starts a save (CarbonxManagerControl.12.cs); the save itself and the tree
+        /// Called when the tax year editor starts a save (CarbonxManagerControl.LoadAndYearEditing.cs); the save itself and the tree
         /// reload that follows are done by the editor and its ItemSaved handler.
         /// </summary>
         private void OnAddorUpdateSavingBegin()
@@ -39,7 +39,7 @@ namespace RenveFen.Client.CarbonX
         }
 
         /// <summary>
-        /// Called when the tax year editor has deleted its year (CarbonxManagerControl.12.cs): the tree is reloaded so
+        /// Called when the tax year editor has deleted its year (CarbonxManagerControl.LoadAndYearEditing.cs): the tree is reloaded so
         /// the year's node goes, and the editor's page is replaced by the empty placeholder.
         /// </summary>
         private async void OnDelete(ItemDeletedEventArgs<YearDto> args)
@@ -49,7 +49,7 @@ namespace RenveFen.Client.CarbonX
         }
 
         /// <summary>
-        /// Re-validates the manager's editors (CarbonxManagerControl.5.cs: before and after a reference table item is
+        /// Re-validates the manager's editors (CarbonxManagerControl.TableEditingAndSelection.cs: before and after a reference table item is
         /// saved, and as the address book / contact lists' save check), so their error state shows the row in progress
         /// and then the stored result. True when every editor validates.
         /// </summary>

@@ -5,15 +5,15 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl
     {
-        // The tracer the CarbonxManagerControl.4.cs members write to (Proc.TraceIn / Proc.TraceOut); no part declared it.
-        // It is the class's one tracer, hpc (set by the static constructor, CarbonxManagerControl.9.cs).
+        // The tracer the CarbonxManagerControl.ActivityDevicePeriodEditors.cs members write to (Proc.TraceIn / Proc.TraceOut); no part declared it.
+        // It is the class's one tracer, hpc (set by the static constructor, CarbonxManagerControl.DataCallsAndTagTypes.cs).
         private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc => hpc;
 
         /// <summary>
         /// Returns the node's tag as T. Without searchParents, a tag of another type throws
         /// ArgumentException instead of returning null; with it, parents are searched and null
         /// comes back at the root.
-        /// (Moved here from the older copy of this class, 003_RenveFen/src/CarbonX/CarbonxManagerControl.3.cs.)
+        /// (Moved here from the older copy of this class, 003_RenveFen/src/CarbonX/CarbonxManagerControl.TagDataAndRibbon.cs.)
         /// </summary>
         private static T GetTagData<T>(TreeListNode treeListNode, bool searchParents = false) where T : class
         {

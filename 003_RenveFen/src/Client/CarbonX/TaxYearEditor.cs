@@ -173,7 +173,7 @@ namespace RenveFen.Client.CarbonX
         /// Runs the same five fetches in the same order with no catch. Any failure propagates to
         /// whoever awaits the returned task.
         /// </summary>
-#if RENVEFEN_OTHER_VERSION // a shorter version; the built one is in TaxYearEditor.5.cs
+#if RENVEFEN_OTHER_VERSION // a shorter version; the built one is in TaxYearEditor.ReferenceTableData.cs
         private async Task GetRefrenceTableData()
         {
             _referenceTableB1Values = await ReferenceTableClient.GetBManualValues(false);

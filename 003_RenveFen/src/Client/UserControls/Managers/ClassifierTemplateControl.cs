@@ -1,4 +1,4 @@
-// The classifier template manager (window type "ClassifierTemplateManager", opened from MainForm.7.cs), which no part held.
+// The classifier template manager (window type "ClassifierTemplateManager", opened from MainForm.ReferenceDataMenus.cs), which no part held.
 // It is the reference type manager (ReferenceTypeControl.cs) applied to classifier templates (002 ClassifierTemplate: ID,
 // Name): the same grid and property grid, and the server's template routes (Template/GetClassifierTemplateManagerXML,
 // AddClassifierTemplate, UpdateClassifierTemplate, DeleteClassifierTemplate).

@@ -1,4 +1,4 @@
-// The reference code manager (window type "ReferenceCodeManager", opened from MainForm.7.cs), which no part held. It is the
+// The reference code manager (window type "ReferenceCodeManager", opened from MainForm.ReferenceDataMenus.cs), which no part held. It is the
 // reference type manager (ReferenceTypeControl.cs) applied to reference codes: the same grid and property grid, the
 // ReferenceCodeUI property editor, and the server's reference code routes (Manager/GetReferenceCodeXML, AddReferenceCode,
 // UpdateReferenceCode, DeleteReferenceCode).

@@ -4,7 +4,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	// The designer method of CTLControl. The Client class (CTLControl.cs) declares the fields and calls
 	// InitializeComponent but held no body for it; this one is moved here from the older copy of the class,
-	// ITLControl (003_RenveFen/src/UserControls/Calculations/Standard/ITLControl.7.cs), with ITL read as CTL
+	// ITLControl (003_RenveFen/src/UserControls/Calculations/Standard/ITLControl.Layout.cs), with ITL read as CTL
 	// (the Client's name for it). The older copy's show-mappings button, which the Client class no longer
 	// has, is left as comments.
 	partial class CTLControl

@@ -59,7 +59,7 @@ namespace RenveFen.Client.Forms
 
     public partial class MainForm : XtraForm
     {
-#if RENVEFEN_OTHER_VERSION // another version of the update download (called nowhere; uses members that exist in no version); the built one is the download in CheckForUpdates, MainForm.5.cs
+#if RENVEFEN_OTHER_VERSION // another version of the update download (called nowhere; uses members that exist in no version); the built one is the download in CheckForUpdates, MainForm.CompanySignInAndUpdates.cs
         private async Task _DownloadUpdate()
         {
             var downloadsFolder = new DirectoryInfo(KnownFolders.Downloads.Path);

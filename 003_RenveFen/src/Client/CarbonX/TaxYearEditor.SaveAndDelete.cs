@@ -10,7 +10,7 @@ using DeleteObjectResult = RenveFen.Data.DeleteObjectResult;
 namespace RenveFen.Client.CarbonX
 {
     // The save and delete handlers the designer wires (TaxYearEditor.Designer.cs); the Client copy of the
-    // class held neither. Moved here from the older copy of the class (003_RenveFen/src/CarbonX/TaxYearEditor.2.cs).
+    // class held neither. Moved here from the older copy of the class (003_RenveFen/src/CarbonX/TaxYearEditor.LoadAndReferenceTableData.cs).
     public partial class TaxYearEditor
     {
         // ReSharper disable once InconsistentNaming

@@ -256,7 +256,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             DoRefresh();
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (IsCAStateActivityValid, ValidateExternalReviewDataComments and ValidateCurrentAccrualVersion exist nowhere)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ApprovalStateChanges.cs (IsCAStateActivityValid, ValidateExternalReviewDataComments and ValidateCurrentAccrualVersion exist nowhere)
         /// <summary>
         /// Each check runs only if the one before it passed: the comments check and the accrual
         /// version check are skipped once the state activity check fails. The result is true only

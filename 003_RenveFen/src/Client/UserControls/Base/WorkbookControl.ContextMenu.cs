@@ -16,7 +16,7 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug => logger; // woven tracer field the decompiled code uses: the class's one tracer (WorkbookControl.17.cs)
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug => logger; // woven tracer field the decompiled code uses: the class's one tracer (WorkbookControl.IntegrationDrawing.cs)
 
         /// <summary>
         /// Takes the workbook-set lock itself, so it reads the sheet names in their current order.

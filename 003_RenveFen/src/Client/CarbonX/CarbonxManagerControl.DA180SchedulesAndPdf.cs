@@ -202,7 +202,7 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
     }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.LoadAndYearEditing.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
     private async Task<DeleteObjectResult?> DeleteNodeItem(Func<Task<DeleteObjectResult>> serviceDelete)
     {
         // PDF: Call the service delete method

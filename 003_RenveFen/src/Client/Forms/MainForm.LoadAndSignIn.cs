@@ -332,7 +332,7 @@ namespace RenveFen.Client.Forms
             CommentsController.CreateFlyoutHolder();
         }
 
-#if RENVEFEN_OTHER_VERSION // a shortened version; the built copy (asks the server which providers apply) is in MainForm.12.cs
+#if RENVEFEN_OTHER_VERSION // a shortened version; the built copy (asks the server which providers apply) is in MainForm.AuthenticationLinking.cs
         /// <summary>
         /// Gets the auth provider menu items that should be visible
         /// </summary>

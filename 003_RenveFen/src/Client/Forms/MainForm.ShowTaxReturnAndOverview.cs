@@ -288,7 +288,7 @@ public partial class MainForm
         _ = this.BringWindowToFront(attributes, false);
     }
 
-#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.12.cs and MainForm.13.cs
+#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.AuthenticationLinking.cs and MainForm.AuthenticationMenuUpdates.cs
     /// <summary>
     /// This is an async void event handler, so every exception is caught here. Anything escaping
     /// would reach the synchronisation context rather than a caller.
@@ -519,7 +519,7 @@ public partial class MainForm
             MessageBoxIcon.Asterisk);
     }
 
-#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.12.cs and MainForm.13.cs
+#if RENVEFEN_OTHER_VERSION // another version of the provider-linking members (AdService/GlobalBusyForm); the built copies are in MainForm.AuthenticationLinking.cs and MainForm.AuthenticationMenuUpdates.cs
     async void UpdateMenuStripAuthenticationProviders(
         ActiveAuthenticationProvidersChangedEvent e)
     {

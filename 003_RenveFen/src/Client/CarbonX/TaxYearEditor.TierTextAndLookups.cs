@@ -7,7 +7,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class TaxYearEditor : XtraUserControl, RenveFen.Client.UserControls.Generic.IEditorControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter iia => Log; // woven tracer field the decompiled code uses: the class's one tracer (TaxYearEditor.5.cs)
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter iia => Log; // woven tracer field the decompiled code uses: the class's one tracer (TaxYearEditor.ReferenceTableData.cs)
 
         /// <summary>
         /// Display-text handler for the grid: for network calculations from 2024 on, every tier

@@ -60,7 +60,7 @@ namespace RenveFen.Client.CarbonX
             editMethod(newItem, itemNode);
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.DivisionAndTreeHandlers.cs (it fits the CarbonX v2 clients)
         /// <summary>
         /// This method will perform a delete of the currently selected node.  Regardless of the level of the node in the tree, if the node is selected then we will perform the action
         /// </summary>
@@ -71,7 +71,7 @@ namespace RenveFen.Client.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.DivisionAndTreeHandlers.cs (it fits the CarbonX v2 clients)
         /// <summary>
         /// This method will perform a refresh of the currently selected node(s).  If no node is selected then we will refresh all the data in the tree
         /// </summary>

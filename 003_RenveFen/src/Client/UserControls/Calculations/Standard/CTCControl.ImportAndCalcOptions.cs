@@ -15,7 +15,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
     public partial class CTCControl : MappableControl
     {
-#if RENVEFEN_OTHER_VERSION // another declaration of the logger; the built one is in CTCControl.3.cs
+#if RENVEFEN_OTHER_VERSION // another declaration of the logger; the built one is in CTCControl.ExportOptionsAndLists.cs
         static LoggerAdapter dir = LoggerAdapter.Create();
 #endif
 

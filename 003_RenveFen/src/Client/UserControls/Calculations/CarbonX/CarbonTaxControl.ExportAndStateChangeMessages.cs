@@ -38,7 +38,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Tracer => s_log; // the class's one tracer (CarbonTaxControl.8.cs)
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Tracer => s_log; // the class's one tracer (CarbonTaxControl.ApprovalStateChanges.cs)
 
         /// <summary>
         /// Opens every attachment for the current tax period with type "CTC". The lists and grid
@@ -236,7 +236,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             }
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ApprovalStateChanges.cs (it fits the CarbonX period client the screen uses)
         private async Task TryMoveCalculationState(string newStateName, string message, bool forwardDirection)
         {
             using (Tracer.Trace(
@@ -459,7 +459,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.9.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ReviewAndCellValueChanged.cs (it fits the CarbonX period client the screen uses)
         private async void btnSubmitReview_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -493,7 +493,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ApprovalStateChanges.cs (it fits the CarbonX period client the screen uses)
         private async void BtnSubmitApproval_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -538,7 +538,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
             }
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.9.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ReviewAndCellValueChanged.cs (it fits the CarbonX period client the screen uses)
         private async void btnReviewed_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -574,7 +574,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ApprovalStateChanges.cs (it fits the CarbonX period client the screen uses)
         private async void btnApprove_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))
@@ -606,7 +606,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.8.cs (it fits the CarbonX period client the screen uses)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonTaxControl.ApprovalStateChanges.cs (it fits the CarbonX period client the screen uses)
         private async void btnReject_Click(object sender, EventArgs e)
         {
             using (Tracer.Trace(parameters: new { sender, e }, settings: new TraceSettings { Level = 2 }))

@@ -18,7 +18,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
     {
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.DivisionAndTreeHandlers.cs (it fits the CarbonX v2 clients)
         async private void bbiLinkDivision_ItemClick(object sender, ItemClickEventArgs e)
         {
             // Every handler opens a trace scope that records the method signature and arguments
@@ -38,7 +38,7 @@ namespace RenveFen.Client.CarbonX
         }
 #endif
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonXManagerControl.13.cs (it fits the CarbonX v2 clients)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.DivisionAndTreeHandlers.cs (it fits the CarbonX v2 clients)
         async private void bbiUnlinkDivision_ItemClick(object sender, ItemClickEventArgs e)
         {
             using (hpc.TraceScope2("bbiUnlinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))

@@ -17,7 +17,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dqx => s_log; // the class's one tracer (CarbonTaxControl.8.cs)
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dqx => s_log; // the class's one tracer (CarbonTaxControl.ApprovalStateChanges.cs)
 		#region Message Bars 
 
 		

@@ -74,7 +74,7 @@ namespace RenveFen.Client.CarbonX
             Proc.TraceOut();
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.LoadAndYearEditing.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
         /// <summary>
         /// Declared async void, so any exception rethrown here goes to the UI thread's handler
         /// instead of the caller.
@@ -409,7 +409,7 @@ namespace RenveFen.Client.CarbonX
             }
         }
 
-#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.12.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
+#if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.LoadAndYearEditing.cs (it fits the CarbonX v2 clients and the Data.DeleteObjectResult enum)
         private async void CarbonxManagerControl_Load(object sender, EventArgs e)
         {
             Proc.TraceIn(new object[] { $"{nameof(sender)}", sender, $"{nameof(e)}", e });
