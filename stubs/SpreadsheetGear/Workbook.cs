@@ -1,5 +1,5 @@
 // Stand-in for SpreadsheetGear: an in-memory workbook of named worksheets whose cells hold values and formulas.
-// Only the members RenveFen calls (004 ITLLogic.7.cs / ITLLogic.11.cs), written from those callers.
+// Only the members RenveFen calls (004 ITLLogic.CreateITLXML.cs / ITLLogic.CalculationScopes.cs), written from those callers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
