@@ -292,7 +292,7 @@ namespace RenveFen.Logic
                 // One value cell: tagged Locked with the stored row's ID and its CTLInfo, which is
                 // what CTLControl posts (CellValue -> Value of that row); CTL_A/CTL_B are captured
                 // while the opening balances are not accepted and read-only afterwards, as in the
-                // RTL builders (RTLLogic.CreateRTLOBXML.cs/.8.cs).
+                // RTL builders (RTLLogic.CreateRTLOBXML.cs/RTLLogic.CreateRTLXML.cs).
                 void AddValueCell(CellList cells, CalculationGroup group, (CTLInfo Info, int CalculationGroupID, long? CalculationItemID) value, CalculationItem item = null)
                 {
                     TaxYear valueTaxYear = EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID);
@@ -428,7 +428,7 @@ namespace RenveFen.Logic
                         foreach (var value in itemValues)
                         {
                             // CTL_C items are named by year and show only the years before their
-                            // own (item "2020": 2019, not 2020), as RTL_C in RTLLogic.CreateRTLOBXML.cs/.8.cs; the
+                            // own (item "2020": 2019, not 2020), as RTL_C in RTLLogic.CreateRTLOBXML.cs/RTLLogic.CreateRTLXML.cs; the
                             // hidden years count in the capture totals only (RTLLogic.CreateRTLOBXML.cs).
                             if (calculationGroup.GroupCode == "CTL_C" && int.Parse(calcItem.DisplayText) - 1 < int.Parse(EnumerableFilter.FilterItem(historyTaxYears, value.Info.TaxYearID).Description))
                             {
@@ -490,7 +490,7 @@ namespace RenveFen.Logic
                     Landscape = true
                 };
                 RenveFenStyleList globalStyleList = await GlobalLogic.GetGlobalStyleList(db);
-                // The data package in the order of the CTL copies (CTLLogic.CreateCTLXMLOtherVersion.cs/.15.cs): the RTL
+                // The data package in the order of the CTL copies (CTLLogic.CreateCTLXMLOtherVersion.cs/CTLLogic.CreateCTLOBXMLOtherVersion.cs): the RTL
                 // package plus the local and functional currencies CTLControl reads.
                 XmlList data = new XmlList("d");
                 data.Add(calcType);

@@ -80,7 +80,7 @@ public static partial class CalculationLogic
 
         return ret;
     }
-#if NOT_YET_COMPILING // written for another program version: IMineFieldCalcItem, CalcGroupSR, TRRow, CalculationReportPeriod, ColumnHeading, DisposeCollector declared nowhere; the copies built of DoDesignatedEntityRtcCalc, AddGeneralComment/AddDocumentToItem, UpdateGeneralComment and DeleteGeneralComment are CalculationLogic.DoDesignatedEntityRtcCalc.cs, .29.cs, .87.cs and .69.cs
+#if NOT_YET_COMPILING // written for another program version: IMineFieldCalcItem, CalcGroupSR, TRRow, CalculationReportPeriod, ColumnHeading, DisposeCollector declared nowhere; the copies built of DoDesignatedEntityRtcCalc, AddGeneralComment/AddDocumentToItem, UpdateGeneralComment and DeleteGeneralComment are CalculationLogic.DoDesignatedEntityRtcCalc.cs, CalculationLogic.AddDocumentsAndComments.cs, CalculationLogic.UpdateComments.cs and CalculationLogic.CreateRtlCalculationAndDeletes.cs
     
     /// <summary>
     /// Manages the processing of CalcItem for DE (Designated Entity) CTC Calculations

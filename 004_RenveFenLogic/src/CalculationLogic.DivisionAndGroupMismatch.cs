@@ -179,7 +179,7 @@ namespace RenveFen.Logic
             }
         }
 
-#if OTHER_VERSION // CheckDivisionMismatch(db, int, int, int): the copy built is CalculationLogic.CheckDivisionMismatch.cs (its (groupId, taxPeriodId) order is the one GroupLogic.12/.17 pass)
+#if OTHER_VERSION // CheckDivisionMismatch(db, int, int, int): the copy built is CalculationLogic.CheckDivisionMismatch.cs (its (groupId, taxPeriodId) order is the one GroupLogic.CreateCombinedCTCTableNew/GroupLogic.CreateCombinedRTCTable pass)
         public static async Task<DivisionMismatchType> CheckDivisionMismatch(IRenveFenDbContext db, int taxPeriodId, int groupId, int userId)
         {
             using (Trace.EnterMethod("traceLevel", 1.ToString()))

@@ -46,7 +46,7 @@ namespace RenveFen.Logic
             Log.Debug("Period [{description}] for company {company} with id [{id}] recalculated and unlocked!", taxPeriod.Description, taxPeriod.TaxYear.Company.CompanyName, taxPeriod.TaxPeriodID);
         }
 
-#if NOT_YET_COMPILING // RecalculateTaxYearDesignatedEntity waits on CalculateTRRtcDesignatedEntity / CalculateTRCtcDesignatedEntity, whose only copies (CalculationLogic.CalculateTRRtcDesignatedEntity.cs / .52.cs) are written for another model
+#if NOT_YET_COMPILING // RecalculateTaxYearDesignatedEntity waits on CalculateTRRtcDesignatedEntity / CalculateTRCtcDesignatedEntity, whose only copies (CalculationLogic.CalculateTRRtcDesignatedEntity.cs / CalculationLogic.CalculateTRCtcDesignatedEntity.cs) are written for another model
         [TraceLogger]
         public static async Task RecalculateTaxYearDesignatedEntity(IRenveFenDbContext db, int taxYearId, LockInfo lockInfo)
         {

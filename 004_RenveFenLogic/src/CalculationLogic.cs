@@ -523,7 +523,7 @@ namespace RenveFen.Logic
 
 
 
-#if NOT_YET_COMPILING // CheckAndRecalculateAllPeriodsIfForced .. AddGhostCellsToDatabase: written for another model (UnitOfWorkFactory.Create, Company.Entity, TaxYear.EntityID, db.AmendmentTracker, LockInfo.Now/RootLogID/AppIdentifier, CalculationLockLogic, Lock.ParentObjectID, IServerVersionInfoService.IsForced, ToCalx, CTCItem.CompanyID/CTCNo...); other copies: CalculationLogic.CheckAndRecalculateIfForced.cs (CheckAndRecalculate*: built), .86.cs (RecalculatePeriod: built), .81.cs (GetLocksForMultiplePeriods: built), .85.cs (PatchCalxWithAssessableLossLimitations: listed out); AddGhostCellsToDatabase stands only here
+#if NOT_YET_COMPILING // CheckAndRecalculateAllPeriodsIfForced .. AddGhostCellsToDatabase: written for another model (UnitOfWorkFactory.Create, Company.Entity, TaxYear.EntityID, db.AmendmentTracker, LockInfo.Now/RootLogID/AppIdentifier, CalculationLockLogic, Lock.ParentObjectID, IServerVersionInfoService.IsForced, ToCalx, CTCItem.CompanyID/CTCNo...); other copies: CalculationLogic.CheckAndRecalculateIfForced.cs (CheckAndRecalculate*: built), CalculationLogic.RecalculatePeriod.cs (RecalculatePeriod: built), CalculationLogic.GetFunctionalCurrencyDisbsIncomeSplit.cs (GetLocksForMultiplePeriods: built), CalculationLogic.PatchCalxWithAssessableLossLimitations.cs (PatchCalxWithAssessableLossLimitations: listed out); AddGhostCellsToDatabase stands only here
         /// <summary>
         /// Recalculates the tracked Tax Periods of all active companies when a recalculation is forced
         /// </summary>

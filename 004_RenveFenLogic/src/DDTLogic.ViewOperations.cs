@@ -45,7 +45,7 @@ namespace RenveFen.Logic
 
         #region Core
 
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         /// <summary>
         /// Creates a duplicate DDT View from the provided ViewId.
         /// </summary>
@@ -101,7 +101,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         public static async Task RenameDDTView(IRenveFenDbContext db, int viewId, string newName, LockInfo lockInfo)
         {
             // Renaming an unknown id matches nothing and saves without error.
@@ -130,7 +130,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         /// <summary>
         /// Makes the given view the only journal view within the lock holder's region.
         /// </summary>
@@ -164,7 +164,7 @@ namespace RenveFen.Logic
 
 
         #region Client-Specific
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         /// <summary>
         /// Assigns the group to a view. A missing group id changes nothing and still saves.
         /// </summary>
@@ -179,7 +179,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         /// <summary>
         /// Returns the first item in the period that belongs to a group with no view, or null when
         /// every item is mapped.
@@ -200,7 +200,7 @@ namespace RenveFen.Logic
         }
 #endif
 
-#if OTHER_VERSION // built from DDTLogic.3/.4/.12/.15.cs (the DDTLogic.N pieces)
+#if OTHER_VERSION // built from DDTLogic.AddItemAndJournalView/DDTLogic.CloneDDTView/DDTLogic.MoveItemAndViewMapping/DDTLogic.UpdateCellValue.cs (the DDTLogic pieces)
         /// <summary>
         /// Writes the value into slot 0 of either the foreign currency or the local amount list for
         /// every DDT item that uses the calculation item.

@@ -27,7 +27,7 @@ namespace RenveFen.Logic
         /// Because this is a struct, FirstOrDefault returns a zeroed value instead of null when
         /// nothing matches, so all three IDs read as 0.
         /// </summary>
-#if NOT_YET_COMPILING // its name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.CombinedTableHelpers.cs/.6.cs); only Dashboard (below, wrapped) uses it
+#if NOT_YET_COMPILING // its name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.CombinedTableHelpers.cs/GroupLogic.CompanyGroupDataTypes.cs); only Dashboard (below, wrapped) uses it
         private struct CompanyGroupCTLData
         {
             public int CompanyGroupCTLID;
@@ -92,7 +92,7 @@ namespace RenveFen.Logic
         #endregion
 
         #region Group Dashboard
-#if NOT_YET_COMPILING // another version: builds on the private struct CompanyGroupCTLData of this file, whose name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.CombinedTableHelpers.cs/.6.cs); nothing in the client calls Group/Dashboard
+#if NOT_YET_COMPILING // another version: builds on the private struct CompanyGroupCTLData of this file, whose name clashes with the built nested class GroupLogic.CompanyGroupCTLData (GroupLogic.CombinedTableHelpers.cs/GroupLogic.CompanyGroupDataTypes.cs); nothing in the client calls Group/Dashboard
         public async static Task<GridResult> Dashboard(IRenveFenDbContext db, int groupID, LockInfo lockInfo, DateTime startDate, DateTime endDate)
         {
             //Fetch a XML report from the database

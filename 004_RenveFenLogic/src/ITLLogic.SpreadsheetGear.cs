@@ -7,7 +7,7 @@ namespace RenveFen.Logic
     public static partial class ITLLogic
     {
         /// <summary>
-        /// The workbook helpers the ITL pieces call on SpreadsheetGear workbooks (ITLLogic.ItemsAndMappings.cs, .7.cs, .11.cs):
+        /// The workbook helpers the ITL pieces call on SpreadsheetGear workbooks (ITLLogic.ItemsAndMappings.cs, ITLLogic.CreateITLXML.cs, ITLLogic.CalculationScopes.cs):
         /// open the stored workbook, find its hidden mapping sheet and read its mapping rows. A mapping row
         /// holds in column A a formula pointing at the mapped cell (e.g. "=Sheet1!B5"), in column B the
         /// location's name; the row number is the mapping's id. Rules as in RenveFen.Utilities.WorkbookUtils.

@@ -105,7 +105,7 @@ namespace RenveFen.Logic {
 		}
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Check if the mapping item has a mismatch.
 		/// </summary>
@@ -136,7 +136,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Verifies that the current user can approve the specified task at the specified time.
 		/// </summary>
@@ -294,7 +294,7 @@ namespace RenveFen.Logic {
 			return mappedTotal;
 		}
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Changes the applicable tax rate for the specified tax year and recalculates tax return items
 		/// and income adjustment values.
@@ -329,7 +329,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Adds a calculation item mapping to the specified account or amount on the specified row of the
 		/// tax return description block.
@@ -463,7 +463,7 @@ namespace RenveFen.Logic {
 		}
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Edits a Tax Return value and updates all applicable year-to-date and opening values. This method recalculates the calculation
 		/// items and income adjustments where applicable.
@@ -622,7 +622,7 @@ namespace RenveFen.Logic {
 		}
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Updates tax return calculation group values.
 		/// </summary>
@@ -747,7 +747,7 @@ namespace RenveFen.Logic {
 #endif
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Updates the value of a tax return calculation item with the specified new value.
 		/// </summary>
@@ -1045,7 +1045,7 @@ namespace RenveFen.Logic {
 
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Adds all calculation items to an existing calculation group.
 		/// </summary>
@@ -1338,7 +1338,7 @@ namespace RenveFen.Logic {
 #endif
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Deletes all items from a calculation group
 		/// </summary>
@@ -1445,7 +1445,7 @@ namespace RenveFen.Logic {
 #endif
 
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Moves the specified calculation item up by one row.
 		/// </summary>
@@ -1471,7 +1471,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Moves the specified calculation item down by one row.
 		/// </summary>
@@ -1497,7 +1497,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Submits the tax return for review, or directly to approval if there is no reviewer on the tax branch.
 		/// </summary>
@@ -1592,7 +1592,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Submits the tax return for approval.
 		/// </summary>
@@ -1677,7 +1677,7 @@ namespace RenveFen.Logic {
 		}
 #endif
 
-#if OTHER_VERSION // built from the TRCTCLogic.3-11 pieces
+#if OTHER_VERSION // built from the TRCTCLogic pieces
 		/// <summary>
 		/// Clears prior reviewer or approver task message for the specified tax year and updates or adds
 		/// the new reviewer's message.

@@ -228,7 +228,7 @@ namespace RenveFen.Logic
                         .Select(i => keyFieldRowFilterMergePlan.Rows[i])
                         .ToList();
 
-                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (.21) also hands its
+                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (WorkbookLogic.GetMergedReportPreview.cs) also hands its
                     // highlight set.
                     MergeWorkbook(newMergedReport, preWorkingLeftFileLines, rowFilterMergePlan, rowFilterSheetName,
                         newColumnSelection,
@@ -277,7 +277,7 @@ namespace RenveFen.Logic
                     await operation.SendUpdateAsync(
                         operationRoot.UpdateTask("Rebuilding column-filter sheet...", 6));
 
-                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (.21) also hands its
+                    // The highlighted keys go to deletedButKeptKeys, the slot the preview (WorkbookLogic.GetMergedReportPreview.cs) also hands its
                     // highlight set.
                     MergeWorkbook(newMergedReport, colMerger, deletedKeysUpper,
                         line => line, colFilterSheetName, newColumnSelection,

@@ -276,7 +276,7 @@ namespace RenveFen.Logic
                             }
                             break;
                         }
-#if NOT_YET_COMPILING // ProvCTCLogic.UpdateCellValue (ProvCTCLogic.GetXMLAndUpdateCells.cs) needs ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue/UpdateTransitionalCredit(Un)Refined (ProvRTCLogic.GetXMLAndUpdateCells.cs/.5.cs) need ProvCalculationLogic.CalculateProvRTC: both built nowhere
+#if NOT_YET_COMPILING // ProvCTCLogic.UpdateCellValue (ProvCTCLogic.GetXMLAndUpdateCells.cs) needs ProvCalculationLogic.CalculateProvisional, ProvRTCLogic.UpdateCellValue/UpdateTransitionalCredit(Un)Refined (ProvRTCLogic.GetXMLAndUpdateCells.cs/ProvRTCLogic.TransitionalCreditUpdates.cs) need ProvCalculationLogic.CalculateProvRTC: both built nowhere
                     case "PCTC":
                         {
                             XDGList = new List<XmlDataGridMultiplePaste>(){

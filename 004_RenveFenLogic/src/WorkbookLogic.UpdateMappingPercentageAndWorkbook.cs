@@ -36,7 +36,7 @@ namespace RenveFen.Logic
                 LogLogic.LogChange(db.TransactionID, mapping.WorksheetMappingID, lockInfo.UserID, mapping, (x) =>
                 {
                     // Stored as the percentage itself (100 = the whole value), the way the mapping
-                    // readers (WorkbookLogic.31/.33) apply WorksheetMapping.Percentage.
+                    // readers (WorkbookLogic.UpdateAllCalcMappings/WorkbookLogic.UpdateAllProvMappings) apply WorksheetMapping.Percentage.
                     mapping.Percentage = percentage;
                 });
 

@@ -280,7 +280,7 @@ namespace RenveFen.Logic
 
         /// <summary>
         /// A used row of the hidden mapping sheet belongs to a mapping when its row index is the
-        /// mapping's WorksheetRow (the row the mapping was written to; WorkbookLogic.RemoveMissingMappings.cs and .13.cs
+        /// mapping's WorksheetRow (the row the mapping was written to; WorkbookLogic.RemoveMissingMappings.cs and WorkbookLogic.DeleteAttachmentsAndCells.cs
         /// pair them the same way).
         /// </summary>
         private static bool IsCellRangeMatch(WorksheetMapping wm, CellRange row) => row.TopRowIndex == wm.WorksheetRow;

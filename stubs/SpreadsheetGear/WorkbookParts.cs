@@ -1,5 +1,5 @@
 // Stand-in for SpreadsheetGear: workbook undo history switch, external-link options, custom XML parts and
-// defined names (IRange.Name). Only the members RenveFen calls (Client WorkbookControl.PropertiesAndWorkbookEvents.cs / .4.cs), written
+// defined names (IRange.Name). Only the members RenveFen calls (Client WorkbookControl.PropertiesAndWorkbookEvents.cs / WorkbookControl.DataSheetMenuHandlers.cs), written
 // from those callers.
 using System;
 using System.Collections.Generic;

@@ -219,7 +219,7 @@ namespace DevExpress.Spreadsheet
         /// <summary>The fill colour of the first cell; setting it fills every cell solid (empty colour: no fill).</summary>
         public System.Drawing.Color FillColor { get => Fill.BackgroundColor; set => Fill.BackgroundColor = value; }
 
-        /// <summary>The top-left and bottom-right corners as one-based row/column numbers (WorkbookLogic.31 compares Row - 1 with a zero-based row).</summary>
+        /// <summary>The top-left and bottom-right corners as one-based row/column numbers (WorkbookLogic.UpdateAllCalcMappings compares Row - 1 with a zero-based row).</summary>
         public CellPosition TopLeft => new CellPosition(TopRowIndex + 1, LeftColumnIndex + 1);
         public CellPosition BottomRight => new CellPosition(BottomRowIndex + 1, RightColumnIndex + 1);
 

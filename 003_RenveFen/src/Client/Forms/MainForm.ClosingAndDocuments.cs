@@ -19,7 +19,7 @@ using System.Windows.Forms;
 
 namespace RenveFen.Client.Forms {
     public partial class MainForm : XtraForm {
-        // The tracer these handlers (MainForm.ShowCommentsCTCAndRTC.cs, .7.cs, .9.cs) write to; declared in none of the MainForm parts.
+        // The tracer these handlers (MainForm.ShowCommentsCTCAndRTC.cs, MainForm.ReferenceDataMenus.cs, MainForm.ClosingAndDocuments.cs) write to; declared in none of the MainForm parts.
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fjn = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MainForm));
         
         /// <summary>

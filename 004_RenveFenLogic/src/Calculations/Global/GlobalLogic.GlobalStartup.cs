@@ -23,7 +23,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     public static partial class GlobalLogic
     {
-#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
+#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / GlobalLogic.FetchExchangeRate.cs / GlobalLogic.ValidTaxPeriodAndVersionInfo.cs / GlobalLogic.ExportedDataAndGlobalStyleList.cs / GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs (the GlobalLogic pieces)
         /// <summary>
         /// This method determines if there are any tax periods in the requested tax year with a missing exchange rate
         /// </summary>
@@ -80,7 +80,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
+#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / GlobalLogic.FetchExchangeRate.cs / GlobalLogic.ValidTaxPeriodAndVersionInfo.cs / GlobalLogic.ExportedDataAndGlobalStyleList.cs / GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs (the GlobalLogic pieces)
         internal static async Task<GridResult> CreateTaxReturnMissingExchangeRateXml(IRenveFenDbContext db,
             int calcHeaderId, int? reportingCurrencyId)
         {
@@ -114,7 +114,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
+#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / GlobalLogic.FetchExchangeRate.cs / GlobalLogic.ValidTaxPeriodAndVersionInfo.cs / GlobalLogic.ExportedDataAndGlobalStyleList.cs / GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs (the GlobalLogic pieces)
         /// <summary>
         /// This method determines if there are any tax periods in the requested tax year with a missing exchange rate
         /// </summary>
@@ -192,7 +192,7 @@ namespace RenveFen.Logic.Calculations.Global
             EmailServer = await GetEmailServerInformation(db);
         }
 
-#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
+#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / GlobalLogic.FetchExchangeRate.cs / GlobalLogic.ValidTaxPeriodAndVersionInfo.cs / GlobalLogic.ExportedDataAndGlobalStyleList.cs / GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs (the GlobalLogic pieces)
         /// <summary>
         /// Returns a SINGLETON style list for all GridViews in the global context (client side)
         /// </summary>
@@ -232,7 +232,7 @@ namespace RenveFen.Logic.Calculations.Global
             RenveFen.Utilities.Extensions.TaskExtensions.RunViaSyncContext(() => GlobalStartup_Async(db));
         }
 
-#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / .12.cs / .22.cs / .19.cs / .23.cs (the GlobalLogic.4-23 pieces)
+#if OTHER_VERSION // built from GlobalLogic.PrintDataAndProxyGetters.cs / GlobalLogic.FetchExchangeRate.cs / GlobalLogic.ValidTaxPeriodAndVersionInfo.cs / GlobalLogic.ExportedDataAndGlobalStyleList.cs / GlobalLogic.LastTaxYearAndOpenTRApprovedCalc.cs (the GlobalLogic pieces)
         public static async Task RebuildStyleList(IRenveFenDbContext db)
         {
             // The table is emptied before rebuilding, so every style row comes from the current

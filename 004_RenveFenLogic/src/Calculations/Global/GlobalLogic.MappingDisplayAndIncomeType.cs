@@ -406,7 +406,7 @@ namespace RenveFen.Logic.Calculations.Global {
         }
 #endif
 
-#if NOT_YET_COMPILING // helper of the group export members above (their chosen copies in GlobalLogic.19/.21.cs wait on it; GlobalLogic.GetExportCalculationData.cs's copy is listed out); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
+#if NOT_YET_COMPILING // helper of the group export members above (their chosen copies in GlobalLogic.ExportedDataAndGlobalStyleList/GlobalLogic.PrintDataAndProxyGetters.cs wait on it; GlobalLogic.GetExportCalculationData.cs's copy is listed out); written for another model (db.TaxReturn, CalculationObjects, ExcelMeta.QueryID...)
         static async Task<Tuple<List<GridResult>, XmlList>> GetExportGroupCalculationData(IRenveFenDbContext db, CalculationSelection calculations, IReadOnlyDictionary<CalculationSelection, string> options, int groupId, DateTime startDate, DateTime endDate, int currentUserId, string[] roles) {
                 var showUnapproved = roles.Any(role => role == AppRole.CanViewGlobalCalculations.ToString());
                 // Users without the role see only approved or suggested returns. Explicitly

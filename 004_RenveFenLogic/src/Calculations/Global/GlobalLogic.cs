@@ -24,7 +24,7 @@ namespace RenveFen.Logic.Calculations.Global
     {
         #region Decimal Places
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         /// <summary>
         /// Each of these getters truncates the stored double toward zero. A negative stored value
         /// passes through unchanged, and the format builders below that do not clamp will throw
@@ -37,7 +37,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<int> GetPercentageDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("PctDecPlaces_SYID");
@@ -45,7 +45,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         /// <summary>
         /// The setting is read as a double and truncated toward zero, so 3.9 becomes 3. The
         /// nullable return type never carries null here.
@@ -57,7 +57,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<int> GetPercentageDecimalPlacesForRoyalities(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("PctDecPlaces_ROYA_SYID");
@@ -65,7 +65,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<int> GetTaxReturnPercentageDecimalPlaces(IRenveFenDbContext db)
         {
             var setting = await db.GetSystemSettingValue<double>("TaxRetPctDecPlaces_SYID");
@@ -153,7 +153,7 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
         }
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreateNumberFormat(IRenveFenDbContext db)
         {
             int decimalPlaces = await GetDecimalPlaces(db);
@@ -162,7 +162,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreateNumberFormatForRoyalties(IRenveFenDbContext db)
         {
             int? decimalPlaceLimit = await GetPercentageDecimalPlaceLimitForRoyalties(db);
@@ -176,7 +176,7 @@ namespace RenveFen.Logic.Calculations.Global
 #endif
 
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreatePercentageFormat(IRenveFenDbContext db)
         {
             int percentageDecimalPlaces = await GetPercentageDecimalPlaces(db);
@@ -193,7 +193,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreateFormattedPercentageFormat(IRenveFenDbContext db)
         {
             int decimalPlaces = await GetPercentageDecimalPlaces(db);
@@ -208,7 +208,7 @@ namespace RenveFen.Logic.Calculations.Global
 #endif
 
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreatePercentageFormatForRoyalties(IRenveFenDbContext db)
         {
             int maxRoyaltyDecPlaces = await GetPercentageDecimalPlacesForRoyalities(db);
@@ -233,7 +233,7 @@ namespace RenveFen.Logic.Calculations.Global
                 .ToString();
         }
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         /// <summary>
         /// This reads the tax-return place count, not the royalty one, so it yields the same string
         /// as CreateTaxReturnPercentageFormat.
@@ -250,7 +250,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<string> CreateExchangeRateFormat(IRenveFenDbContext db)
         {
             int exchangeRatePercentageDecimalPlaces = await GetExchangeRateDecimalPlaces(db);
@@ -267,7 +267,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         /// <summary>
         /// Uses the royalty percentage place count for exchange rates shown with royalties.
         /// </summary>
@@ -355,7 +355,7 @@ namespace RenveFen.Logic.Calculations.Global
 
 
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<ProxyInfo> GetProxyInformation(IRenveFenDbContext db, int currentUserId)
         {
             var result = new ProxyInfo();
@@ -409,7 +409,7 @@ namespace RenveFen.Logic.Calculations.Global
 
         #region AutoUpdate
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<UpdateInfo> GetLatestVersion(IRenveFenDbContext db)
         {
             var latestVersionText = await db.GetSystemSettingValue<string>("AutoUpdate_LatestVersion_SYID");
@@ -424,7 +424,7 @@ namespace RenveFen.Logic.Calculations.Global
         }
 #endif
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         public static async Task<UpdateInfo> GetVersionInfo(IRenveFenDbContext db, string version)
         {
             // AsNoTracking is used because the row is only copied out. SingleOrDefaultAsync throws
@@ -459,7 +459,7 @@ namespace RenveFen.Logic.Calculations.Global
             return result;
         }
 
-#if OTHER_VERSION // built from the GlobalLogic.4-23 pieces (GlobalLogic.6/.8/.9/.12/.16/.20/.21/.22)
+#if OTHER_VERSION // built from the GlobalLogic pieces (GlobalLogic.ExchangeRateFormats/GlobalLogic.NewCalcWizard/GlobalLogic.RoyaltyAndPercentageFormats/GlobalLogic.FetchExchangeRate/GlobalLogic.GetCompanyTaxPeriodAndLastCalculationState/GlobalLogic.OverviewXml/GlobalLogic.PrintDataAndProxyGetters/GlobalLogic.ValidTaxPeriodAndVersionInfo)
         /// <summary>
         /// Unlike GetVersionInfo, this query is tracked and returns the entity itself, so changes
         /// made to it can be saved through db.

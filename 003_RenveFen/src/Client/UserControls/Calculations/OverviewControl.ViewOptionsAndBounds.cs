@@ -368,7 +368,7 @@ namespace RenveFen.Client.UserControls.Calculations
 			public OverviewControl dbk;
 			public RenveFen.Data.Company company;
 
-			// The carbon tax company linked to this company (as in OverviewControl.5's carbon tax check).
+			// The carbon tax company linked to this company (as in OverviewControl.PopulateGrid's carbon tax check).
 			public bool dbl(RenveFen.Data.DTO.CarbonX.CompanyDto dbo) => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName;
 		}
 

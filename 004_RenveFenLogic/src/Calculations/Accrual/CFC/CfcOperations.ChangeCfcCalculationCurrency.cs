@@ -46,7 +46,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             await db.SaveChangesAsync();
         }
         
-#if NOT_YET_COMPILING // CreateCfc and its two helpers: ApplyCreateRequest, CreateDtoForExistingChanges, CalcLogic, RunContext exist nowhere; CreateOrRollForwardCfcCalculation(ForCtc) stand only in CfcOperations.2/.8/.9.cs (another model)
+#if NOT_YET_COMPILING // CreateCfc and its two helpers: ApplyCreateRequest, CreateDtoForExistingChanges, CalcLogic, RunContext exist nowhere; CreateOrRollForwardCfcCalculation(ForCtc) stand only in CfcOperations.RollForwardOtherVersion/CfcOperations.CreateOrRollForwardCfcCalculation/CfcOperations.CreateOrRollForwardCfcCalculationForCtc.cs (another model)
         public static async Task CreateCfc(IRenveFenDbContext db, ControlledForeignCompanyCreateRequest request, LockInfo lockInfo)
         {
             var cfc = db.ControlledForeignCompany.Create();

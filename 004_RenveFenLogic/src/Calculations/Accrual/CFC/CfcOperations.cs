@@ -168,7 +168,7 @@ namespace RenveFen.Logic.Calculations.Accrual.CFC
             }
         }
 
-#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.4/.6/.11/.13/.14.cs (the .5/.7 copies of ApproveRelatedCfcCalculations/CreateCfcCalculationsFor*IfNeeded wait on CreateOrRollForwardCfcCalculation, CfcOperations.CreateOrRollForwardCfcCalculation.cs; CreateCfc in .6 is wrapped)
+#if OTHER_VERSION // written for another model (CalcHeader.ctcCalculationStateID, ControlledForeignCompanyCreateRequest/History members, CloneCtcCalculation, LogService); the copies built are in CfcOperations.HistoryEntryAndMapping/CfcOperations.ChangeCfcCalculationCurrency/CfcOperations.DeleteAndRenameCfc/CfcOperations.ValueAndExemptionUpdates/CfcOperations.UpdateForeignCompanyValues.cs (the CfcOperations.ApproveRelatedCfcCalculations/CfcOperations.CreateCfcCalculationsIfNeeded copies of ApproveRelatedCfcCalculations/CreateCfcCalculationsFor*IfNeeded wait on CreateOrRollForwardCfcCalculation, CfcOperations.CreateOrRollForwardCfcCalculation.cs; CreateCfc in CfcOperations.ChangeCfcCalculationCurrency is wrapped)
         /// <summary>
         /// Approves all CFC calculations related to the trigger calculation which were nto Rejected, updating any changes to the Approved Website and it's FC owners.
         /// This should always be used when approving related CFC calculations.

@@ -22,7 +22,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 {
     public static partial class GeneralLedgerReconLogic
     {
-#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.AddJournalAndItem/GeneralLedgerReconLogic.CreateXml/GeneralLedgerReconLogic.GetXmlAndDelete/GeneralLedgerReconLogic.MapAndMoveItems/GeneralLedgerReconLogic.SwapJournalAndUnmap/GeneralLedgerReconLogic.JournalValueUpdates/GeneralLedgerReconLogic.QuickAccessAndAccountNumber.cs
         public static async Task SwapGLRJournal(IRenveFenDbContext db, long itemID, LockInfo lockInfo)
         {
             try
@@ -444,7 +444,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             }
         }
 
-#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.3/.5/.7/.8/.9/.11/.12.cs (CreateGeneralLedgerReconXml: .5.cs, written for the model)
+#if OTHER_VERSION // written for another model (GLRItem.Fields/IsDeleted/Order, GLRJournal.IsNotNull, XmlDataGridMultiplePaste.RowValue/Key, ApplicationStateProvider, CloneManager, db.TransactionLog); the copies built are in GeneralLedgerReconLogic.AddJournalAndItem/GeneralLedgerReconLogic.CreateXml/GeneralLedgerReconLogic.GetXmlAndDelete/GeneralLedgerReconLogic.MapAndMoveItems/GeneralLedgerReconLogic.SwapJournalAndUnmap/GeneralLedgerReconLogic.JournalValueUpdates/GeneralLedgerReconLogic.QuickAccessAndAccountNumber.cs (CreateGeneralLedgerReconXml: GeneralLedgerReconLogic.CreateXml.cs, written for the model)
         public static async Task MapItems(IRenveFenDbContext db, int glrHeaderID, long glrItemID, List<MapInfo> disbsItems, LockInfo lockInfo)
         {
             try
