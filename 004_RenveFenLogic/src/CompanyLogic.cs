@@ -26,7 +26,7 @@ namespace RenveFen.Logic
 {
     public static partial class CompanyLogic
     {
-        private static readonly LoggerAdapter qwu = LogManagerAdapter.GetLogger(typeof(CompanyLogic));
+        private static readonly LoggerAdapter CompanyLogicTracer = LogManagerAdapter.GetLogger(typeof(CompanyLogic));
         #region CalculationStructure
         /// <summary>
         /// CloneCompanyCalculationStructure
@@ -52,14 +52,14 @@ namespace RenveFen.Logic
                 {
                     // Validation failures are logged with their entity-level messages before being
                     // rethrown.
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     // A bare throw rethrows the same exception and keeps its original stack trace
                     // for callers.
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -95,12 +95,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -129,12 +129,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -216,12 +216,12 @@ namespace RenveFen.Logic
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
                     // The context's save already puts every validation message in the exception text.
-                    qwu.Error(dbEntityValidationException.Message);
+                    CompanyLogicTracer.Error(dbEntityValidationException.Message);
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -336,7 +336,7 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -501,7 +501,7 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -528,12 +528,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -559,12 +559,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -592,12 +592,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -653,7 +653,7 @@ namespace RenveFen.Logic
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -689,12 +689,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -728,12 +728,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -761,12 +761,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -797,12 +797,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -827,12 +827,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
@@ -858,12 +858,12 @@ namespace RenveFen.Logic
                 }
                 catch (DbEntityValidationException dbEntityValidationException)
                 {
-                    qwu.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
+                    CompanyLogicTracer.Error(DbContextHelper.getDbEntityValidationMessage(dbEntityValidationException));
                     throw;
                 }
                 catch (Exception exception)
                 {
-                    qwu.Exception(exception);
+                    CompanyLogicTracer.Exception(exception);
                     throw;
                 }
             }
