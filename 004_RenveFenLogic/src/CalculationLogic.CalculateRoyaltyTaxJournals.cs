@@ -20,9 +20,9 @@ namespace RenveFen.Logic
 			long startTimestamp = 0;
 			// startTimestamp stays zero when entry is not traced, yet the leave trace still
 			// receives it.
-			if (eaf.ShouldTrace(traceMethodName, traceConfiguration, parameterNames, parameterValues))
+			if (CalculationLogicTracer.ShouldTrace(traceMethodName, traceConfiguration, parameterNames, parameterValues))
 			{
-				eaf.TraceEnter(traceMethodName, traceConfiguration, parameterNames, parameterValues);
+				CalculationLogicTracer.TraceEnter(traceMethodName, traceConfiguration, parameterNames, parameterValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			try
@@ -74,16 +74,16 @@ namespace RenveFen.Logic
 			{
 				var exceptionNames = new[] { "$exception" };
 				var exceptionValues = new object[] { exception };
-				if (eaf.ShouldTrace(traceMethodName, traceConfiguration, exceptionNames, exceptionValues))
+				if (CalculationLogicTracer.ShouldTrace(traceMethodName, traceConfiguration, exceptionNames, exceptionValues))
 				{
-					eaf.TraceLeave(traceMethodName, traceConfiguration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CalculationLogicTracer.TraceLeave(traceMethodName, traceConfiguration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// Rethrown after tracing so callers still see the original failure.
 				throw;
 			}
-			if (eaf.ShouldTrace(traceMethodName, traceConfiguration, null, null))
+			if (CalculationLogicTracer.ShouldTrace(traceMethodName, traceConfiguration, null, null))
 			{
-				eaf.TraceLeave(traceMethodName, traceConfiguration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+				CalculationLogicTracer.TraceLeave(traceMethodName, traceConfiguration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 	}

@@ -23,11 +23,11 @@ namespace RenveFen.Logic
             object[] parameterValues = { db, dtCalculationItemId, lockInfo };
             long startTimestamp = Stopwatch.GetTimestamp();
 
-            if (eaf.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
-                eaf.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
+                CalculationLogicTracer.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
 
-            if (eaf.ShouldTrace(methodName, traceParameters, null, null))
-                eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, null, null))
+                CalculationLogicTracer.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
 
         public static async Task CalculateAllDTCJournals(IRenveFenDbContext db, int calcHeaderId, LockInfo lockInfo)
@@ -38,11 +38,11 @@ namespace RenveFen.Logic
             object[] parameterValues = { db, calcHeaderId, lockInfo };
             long startTimestamp = Stopwatch.GetTimestamp();
 
-            if (eaf.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
-                eaf.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
+                CalculationLogicTracer.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
 
-            if (eaf.ShouldTrace(methodName, traceParameters, null, null))
-                eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, null, null))
+                CalculationLogicTracer.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
 
 #if OTHER_VERSION // CalculateJournal: the copy built is CalculationLogic.CalculateJournal.cs (this one only traces)
@@ -54,11 +54,11 @@ namespace RenveFen.Logic
             object[] parameterValues = { db, taxPeriodId, lockInfo };
             long startTimestamp = Stopwatch.GetTimestamp();
 
-            if (eaf.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
-                eaf.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
+                CalculationLogicTracer.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
 
-            if (eaf.ShouldTrace(methodName, traceParameters, null, null))
-                eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, null, null))
+                CalculationLogicTracer.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
 #endif
 
@@ -102,9 +102,9 @@ namespace RenveFen.Logic
             // The timestamp stays 0 unless the entry is traced, so the leave traces only get real
             // timings when tracing was on at entry.
             long startTimestamp = 0;
-            if (eaf.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
             {
-                eaf.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
+                CalculationLogicTracer.TraceEnter(methodName, traceParameters, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -179,13 +179,13 @@ namespace RenveFen.Logic
                 parameterNames = new[] { "$exception" };
                 parameterValues = new object[] { ex };
                 traceParameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (eaf.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
-                    eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+                if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, parameterNames, parameterValues))
+                    CalculationLogicTracer.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), parameterNames, parameterValues);
                 throw;
             }
             traceParameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (eaf.ShouldTrace(methodName, traceParameters, null, null))
-                eaf.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            if (CalculationLogicTracer.ShouldTrace(methodName, traceParameters, null, null))
+                CalculationLogicTracer.TraceLeave(methodName, traceParameters, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
     }
 }

@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class CalculationLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter eaf = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalculationLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CalculationLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalculationLogic));
     }
 }

@@ -27,9 +27,9 @@ namespace RenveFen.Logic
 			long trcEnterTime = 0;
 			// Trace arguments are built on every call. Only ShouldTrace decides whether entry is
 			// recorded and the timer started. Otherwise trcEnterTime stays 0.
-			if (eaf.ShouldTrace(traceMethod, traceLevels, traceNames, traceValues))
+			if (CalculationLogicTracer.ShouldTrace(traceMethod, traceLevels, traceNames, traceValues))
 			{
-				eaf.TraceEnter(traceMethod, traceLevels, traceNames, traceValues);
+				CalculationLogicTracer.TraceEnter(traceMethod, traceLevels, traceNames, traceValues);
 				trcEnterTime = Stopwatch.GetTimestamp();
 			}
 			try
@@ -488,17 +488,17 @@ namespace RenveFen.Logic
 			{
 				var exceptionNames = new[] { "$exception" };
 				var exceptionValues = new object[] { exception };
-				if (eaf.ShouldTrace(traceMethod, traceLevels, exceptionNames, exceptionValues))
+				if (CalculationLogicTracer.ShouldTrace(traceMethod, traceLevels, exceptionNames, exceptionValues))
 				{
-					eaf.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CalculationLogicTracer.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// A bare throw rethrows with the original stack trace after the exit trace is
 				// written.
 				throw;
 			}
-			if (eaf.ShouldTrace(traceMethod, traceLevels, null, null))
+			if (CalculationLogicTracer.ShouldTrace(traceMethod, traceLevels, null, null))
 			{
-				eaf.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), null, null);
+				CalculationLogicTracer.TraceLeave(traceMethod, traceLevels, trcEnterTime, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 	}

@@ -353,7 +353,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static async Task CheckCTLTaxYearList(IRenveFenDbContext db, int taxPeriodID, int taxYearID, List<CalculationGroup> itlCalcGroups, LockInfo lockInfo)
         {
-            eaf.InfoIf($"checking ctl tax year list for taxYearID {taxYearID}");
+            CalculationLogicTracer.InfoIf($"checking ctl tax year list for taxYearID {taxYearID}");
 
             // AsNoTracking keeps these year rows out of the change tracker so the previews below
             // list only item changes.
@@ -416,7 +416,7 @@ namespace RenveFen.Logic
 
                                 foreach (CTLItem currItlItem in newItlItems)
                                 {
-                                    eaf.DebugIf($"ctl item update preset {currItlItem.CTLItemID}/{itlHeader.CTLHeaderID} == {itlHeader.CTLHeaderID} {currItlItem.CTLItemID}");
+                                    CalculationLogicTracer.DebugIf($"ctl item update preset {currItlItem.CTLItemID}/{itlHeader.CTLHeaderID} == {itlHeader.CTLHeaderID} {currItlItem.CTLItemID}");
 
                                     // Items match on header, tax year and indicator, and on
                                     // exactly one of assessee or associee; rows with both or
@@ -445,10 +445,10 @@ namespace RenveFen.Logic
                                     // row and saved at once.
                                     if (previousItlItem == null)
                                     {
-                                        eaf.ErrorIf("problem in find previous item");
+                                        CalculationLogicTracer.ErrorIf("problem in find previous item");
 
                                         // insert supermode
-                                        eaf.Trace(TaxTracerLevels.Lvl1ImportantFinalResults, $"no previous detected recreating item ID: {currItlItem.CTLItemID}");
+                                        CalculationLogicTracer.Trace(TaxTracerLevels.Lvl1ImportantFinalResults, $"no previous detected recreating item ID: {currItlItem.CTLItemID}");
 
                                         db.Set<CTLItem>().Add(new CTLItem()
                                         {
@@ -482,7 +482,7 @@ namespace RenveFen.Logic
                                     {
                                         // update!
 
-                                        eaf.Trace(TaxTracerLevels.Lvl1ImportantFinalResults, $"updating values for ID: {currItlItem.CTLItemID}");
+                                        CalculationLogicTracer.Trace(TaxTracerLevels.Lvl1ImportantFinalResults, $"updating values for ID: {currItlItem.CTLItemID}");
 
                                         previousItlItem.Value = newItlItem.Value;
                                         previousItlItem.FCValue = newItlItem.FCValue;
