@@ -7,6 +7,6 @@ namespace RenveFen.Logic
         /// <summary>
         /// One logger shared by every part of this partial class, tagged with CalculationLogic.
         /// </summary>
-        private static LoggerAdapter @this = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
+        private static LoggerAdapter CalculationLogicSharedTracer = LogManagerAdapter.GetLogger(typeof(CalculationLogic));
     }
 }
