@@ -6,7 +6,7 @@ namespace RenveFen.Logic.Calculations.Global
     /// </summary>
     static partial class GlobalLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter alfi = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GlobalLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter GlobalLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GlobalLogic));
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Logger = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GlobalLogic));
     }
 }

@@ -27,8 +27,8 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "taxPeriod", "originCurrencyId", "destinationCurrencyId" };
             var argValues = new object[] { db, taxPeriod, originCurrencyId, destinationCurrencyId };
             long start = Stopwatch.GetTimestamp();
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
 
             try
             {
@@ -40,16 +40,16 @@ namespace RenveFen.Logic.Calculations.Global
                 // covers the whole period and not a single date.
                 exchangeRate = await db.FetchExchangeRate(fromDate, toDate, originCurrencyId, destinationCurrencyId);
 
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
                 return exchangeRate;
             }
             catch (Exception exception)
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
         }
@@ -74,8 +74,8 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "companyId", "startDate", "endDate", "originCurrencyId", "destinationCurrencyId" };
             var argValues = new object[] { db, companyId, startDate, endDate, originCurrencyId, destinationCurrencyId };
             long start = Stopwatch.GetTimestamp();
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
 
             try
             {
@@ -85,16 +85,16 @@ namespace RenveFen.Logic.Calculations.Global
                 // currency pair alone.
                 exchangeRate = await db.FetchExchangeRate(startDate, endDate, originCurrencyId, destinationCurrencyId);
 
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
                 return exchangeRate;
             }
             catch (Exception exception)
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
         }
@@ -118,9 +118,9 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "allDates" };
             var argValues = new object[] { db, allDates };
             long start = 0;
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
             {
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -227,14 +227,14 @@ namespace RenveFen.Logic.Calculations.Global
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
             var resultNames = new[] { "ocRates", "aveRates", "currencies" };
             var resultValues = new object[] { ocRates, aveRates, currencies };
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
-                alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
+                GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
         }
 
         // To get missing exchange dates of a tax period
@@ -250,9 +250,9 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "taxPeriodId", "reportingCurrencyId" };
             var argValues = new object[] { db, taxPeriodId, reportingCurrencyId };
             long start = 0;
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
             {
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -432,14 +432,14 @@ namespace RenveFen.Logic.Calculations.Global
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
             var resultNames = new[] { "ocRates", "aveRates", "currencies" };
             var resultValues = new object[] { ocRates, aveRates, currencies };
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
-                alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
+                GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
         }
 
         internal static void GetMissingTaxReturnExchangeDates(IRenveFenDbContext db,
@@ -454,9 +454,9 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "taxReturnYearId", "reportingCurrencyId" };
             var argValues = new object[] { db, taxReturnYearId, reportingCurrencyId };
             long start = 0;
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
             {
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -618,14 +618,14 @@ namespace RenveFen.Logic.Calculations.Global
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                    alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                    GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
             var resultNames = new[] { "ocRates", "aveRates", "currencies" };
             var resultValues = new object[] { ocRates, aveRates, currencies };
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
-                alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, resultNames, resultValues))
+                GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
         }
 
 #if OTHER_VERSION // the copy built is GlobalLogic.OverviewXml.cs; this one is written for another program (CalcHeader.CalcDate/ExistenceUser/IsSilver..., XmlList.AddCandidateValue, CalcStatus, Config exist nowhere)
@@ -636,8 +636,8 @@ namespace RenveFen.Logic.Calculations.Global
             var argNames = new[] { "db", "currentUserId", "startDateFilter", "endDateFilter" };
             var argValues = new object[] { db, currentUserId, startDateFilter, endDateFilter };
             long start = Stopwatch.GetTimestamp();
-            if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                alfi.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
+            if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                GlobalLogicTracer.TraceEnter(methodId, methodTraceLevel, argNames, argValues);
 
             // The whole build runs on a thread-pool task, and the .Result calls inside block that
             // task rather than the caller.
@@ -847,16 +847,16 @@ namespace RenveFen.Logic.Calculations.Global
                     }
                     #endregion
 
-                    if (alfi.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
-                        alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
+                    if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, argNames, argValues))
+                        GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), argNames, argValues);
                     return xmlList;
                 }
                 catch (Exception exception)
                 {
                     var exceptionNames = new[] { "$exception" };
                     var exceptionValues = new object[] { exception };
-                    if (alfi.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
-                        alfi.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    if (GlobalLogicTracer.ShouldTrace(methodId, methodTraceLevel, exceptionNames, exceptionValues))
+                        GlobalLogicTracer.TraceLeave(methodId, methodTraceLevel, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                     throw;
                 }
             });
