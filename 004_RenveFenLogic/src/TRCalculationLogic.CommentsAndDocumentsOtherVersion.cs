@@ -23,7 +23,7 @@ namespace RenveFen.Logic
 		public static async Task DeleteGeneralComment(IRenveFenDbContext db, long trCommentID,
 				LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new[] { "db", "trCommentID", "lockInfo" }, new object[] { db, trCommentID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new[] { "db", "trCommentID", "lockInfo" }, new object[] { db, trCommentID, lockInfo }))
 			{
 				int yearID;
 
@@ -53,7 +53,7 @@ namespace RenveFen.Logic
 		public static async Task AddDocumentToItem(IRenveFenDbContext db, int trYearID, string calculationType,
 			int calculationGroupID, long? calculationItemID, long trDocumentID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "trDocumentID", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, trDocumentID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "trDocumentID", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, trDocumentID, lockInfo }))
 			{
 				int objectTypeID = Types.GetCalculationTRObjectType(calculationType, calculationGroupID);
 
@@ -117,7 +117,7 @@ namespace RenveFen.Logic
 
 		public static async Task RemoveDocumentFromItem(IRenveFenDbContext db, string calculationType, long trDocumentItemID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "calculationType", "trDocumentItemID", "lockInfo" }, new object[] { db, calculationType, trDocumentItemID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "calculationType", "trDocumentItemID", "lockInfo" }, new object[] { db, calculationType, trDocumentItemID, lockInfo }))
 			{
 				var item = await db.Set<TRDocumentJoin>().IncludeAuditFields()
 					.Where(r => r.TRDocumentJoinID == trDocumentItemID).FirstOrDefaultAsync();
@@ -222,7 +222,7 @@ namespace RenveFen.Logic
 		public static async Task<long> AddDocument(IRenveFenDbContext db, int trYearID, string calculationType,
 			string fileName, string[] document, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "fileName", "document", "lockInfo" }, new object[] { db, trYearID, calculationType, fileName, document, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "fileName", "document", "lockInfo" }, new object[] { db, trYearID, calculationType, fileName, document, lockInfo }))
 			{
 				int objectTypeID = Types.GetCalculationTRObjectType(calculationType, 0);
 
@@ -252,7 +252,7 @@ namespace RenveFen.Logic
 
 		public static async Task DeleteDocument(IRenveFenDbContext db, long trDocumentID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trDocumentID", "lockInfo" }, new object[] { db, trDocumentID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trDocumentID", "lockInfo" }, new object[] { db, trDocumentID, lockInfo }))
 			{
 				var document = await db.Set<TRDocument>().IncludeAuditFields()
 					.Where(d => d.TRDocumentID == trDocumentID)
@@ -276,7 +276,7 @@ namespace RenveFen.Logic
 		public static async Task AddDocumentAndItem(IRenveFenDbContext db, int trYearID, string calculationType,
 			int calculationGroupID, long? calculationItemID, string fileName, string[] document, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "fileName", "document", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, fileName, document, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "fileName", "document", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, fileName, document, lockInfo }))
 			{
 				// Each step saves and checks the lock on its own. The document is stored before
 				// the join is tried, so a failing join leaves the document in place.
@@ -291,7 +291,7 @@ namespace RenveFen.Logic
 
 		public static async Task<string[]> GetDocument(IRenveFenDbContext db, long trDocumentId)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trDocumentId" }, new object[] { db, trDocumentId }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trDocumentId" }, new object[] { db, trDocumentId }))
 			{
 				TRDocument document = await db.Set<TRDocument>().AsNoTracking()
 					.Where(d => d.TRDocumentID == trDocumentId)
@@ -318,7 +318,7 @@ namespace RenveFen.Logic
 		#region Calculation CRUD
 		internal static async Task<GridResult> CreateCommentXML(IRenveFenDbContext db, int trYearID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationGroupID, calculationItemID, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationGroupID, calculationItemID, lockInfo, roles }))
 			{
 				var query = db.Set<TRComment>()
 					.Where(r => r.TRYearID == trYearID);
@@ -346,7 +346,7 @@ namespace RenveFen.Logic
 
 		public static async Task<string> GetCommentXML(IRenveFenDbContext db, int trYearID, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationGroupID, calculationItemID, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationGroupID, calculationItemID, lockInfo, roles }))
 			{
 				var query = db.Set<TRComment>()
 					.Where(r => r.TRYearID == trYearID);
@@ -383,7 +383,7 @@ namespace RenveFen.Logic
 
 		internal static async Task<GridResult> CreateDocumentXML(IRenveFenDbContext db, int trYearID, string calculationType, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, lockInfo, roles }))
 			{
 				int documentType;
 				Dictionary<int, int> arrCTSeq = null;
@@ -555,7 +555,7 @@ namespace RenveFen.Logic
 					}
 					catch (Exception e)
 					{
-						aahz.Info(e);
+						TRCalculationLogicTracer.Info(e);
 					}
 
 					var calcGroup = item.Calculation.CompanyIncomeCategory;
@@ -770,7 +770,7 @@ namespace RenveFen.Logic
 
 		public static async Task<string> GetDocumentXML(IRenveFenDbContext db, int trYearID, string calculationType, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, lockInfo, roles }))
 			{
 				int documentType;
 				Dictionary<int, int> arrCTSeq = null;
@@ -910,7 +910,7 @@ namespace RenveFen.Logic
 					}
 					catch (Exception e)
 					{
-						aahz.Info(e);
+						TRCalculationLogicTracer.Info(e);
 					}
 
 					var calcGroup = item.Calculation.CompanyIncomeCategory;
@@ -1099,7 +1099,7 @@ namespace RenveFen.Logic
 			IRenveFenDbContext db, int trYearID, string calculationType, int calculationGroupID,
 			long? calculationItemID, string comment, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "comment", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, comment, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "comment", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, comment, lockInfo }))
 			{
 				var trReviewComments = db.Set<TRReviewComment>()
 					.Where(trr => trr.TRYearID == trYearID
@@ -1165,7 +1165,7 @@ namespace RenveFen.Logic
 
 		public static async Task UpdateReviewComment(IRenveFenDbContext db, long trReviewCommentItemID, string comment, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trReviewCommentItemID", "comment", "lockInfo" }, new object[] { db, trReviewCommentItemID, comment, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trReviewCommentItemID", "comment", "lockInfo" }, new object[] { db, trReviewCommentItemID, comment, lockInfo }))
 			{
 				var item = await db.Set<TRReviewCommentItem>().IncludeAuditFields()
 					.Where(r => r.TRReviewCommentItemID == trReviewCommentItemID).FirstOrDefaultAsync();
@@ -1248,7 +1248,7 @@ namespace RenveFen.Logic
 				int trYearID, string calculationType, int calculationGroupID,
 				long? calculationItemID, bool state, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "state", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, state, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "state", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, state, lockInfo }))
 			{
 				var trReviewComment = await db.Set<TRReviewComment>().IncludeAuditFields()
 					.Where(r => r.TRYearID == trYearID
@@ -1276,7 +1276,7 @@ namespace RenveFen.Logic
 			IRenveFenDbContext db, int trYearID, string calculationType, int calculationGroupID,
 			long? calculationItemID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo }))
 			{
 				var trReviewComment = await db.Set<TRReviewComment>().IncludeAuditFields()
 					.Where(r => r.TRYearID == trYearID
@@ -1341,7 +1341,7 @@ namespace RenveFen.Logic
 
 		internal static async Task<GridResult> CreateReviewCommentXML(IRenveFenDbContext db, int trYearID, string calculationType, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo, roles }))
 			{
 				var query = db.Set<TRReviewCommentItem>()
 					.Where(r => r.TRReviewComment.TRYearID == trYearID &&
@@ -1380,7 +1380,7 @@ namespace RenveFen.Logic
 
 		public static async Task<string> GetReviewCommentXML(IRenveFenDbContext db, int trYearID, string calculationType, int calculationGroupID, long? calculationItemID, LockInfo lockInfo, string[] roles)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo, roles }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "calculationType", "calculationGroupID", "calculationItemID", "lockInfo", "roles" }, new object[] { db, trYearID, calculationType, calculationGroupID, calculationItemID, lockInfo, roles }))
 			{
 				var query = db.Set<TRReviewCommentItem>()
 					.Where(r => r.TRReviewComment.TRYearID == trYearID &&
@@ -1436,7 +1436,7 @@ namespace RenveFen.Logic
 
 		internal static async Task<GridResult> CreateAllReviewCommentXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "lockInfo" }, new object[] { db, trYearID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "lockInfo" }, new object[] { db, trYearID, lockInfo }))
 			{
 				var query = db.Set<TRReviewCommentItem>()
 							.Where(r => r.TRReviewComment.TRYearID == trYearID);
@@ -1470,7 +1470,7 @@ namespace RenveFen.Logic
 
 		public static async Task<string> GetAllReviewCommentXML(IRenveFenDbContext db, int trYearID, LockInfo lockInfo)
 		{
-			using (aahz.DebugWatch(new string[] { "db", "trYearID", "lockInfo" }, new object[] { db, trYearID, lockInfo }))
+			using (TRCalculationLogicTracer.DebugWatch(new string[] { "db", "trYearID", "lockInfo" }, new object[] { db, trYearID, lockInfo }))
 			{
 				var query = db.Set<TRReviewCommentItem>()
 					.Where(r => r.TRReviewComment.TRYearID == trYearID);

@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class TRCalculationLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter aahz = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(TRCalculationLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter TRCalculationLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(TRCalculationLogic));
     }
 }
