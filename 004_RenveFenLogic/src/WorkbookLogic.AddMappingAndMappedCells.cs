@@ -26,9 +26,9 @@ namespace RenveFen.Logic
             Int64 start = 0;
             // Start stays 0 when tracing is off, so any later leave trace that does fire gets no
             // real elapsed time.
-            if (afep.ShouldTrace(methodName, traceParams, names, values))
+            if (WorkbookLogicTracer.ShouldTrace(methodName, traceParams, names, values))
             {
-                afep.TraceEnter(methodName, traceParams, names, values);
+                WorkbookLogicTracer.TraceEnter(methodName, traceParams, names, values);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -60,9 +60,9 @@ namespace RenveFen.Logic
                 String[] exceptionNames = { "$exception" };
                 Object[] exceptionValues = { ex };
                 Tuple<String, String>[] exceptionTraceParams = { Tuple.Create("traceLevel", "1") };
-                if (afep.ShouldTrace(methodName, exceptionTraceParams, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace(methodName, exceptionTraceParams, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave(methodName, exceptionTraceParams, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave(methodName, exceptionTraceParams, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 // The rethrow keeps the original stack trace; the exception trace is only a side
                 // record.
@@ -73,9 +73,9 @@ namespace RenveFen.Logic
             String[] resultNames = { null };
             Object[] resultValues = { result };
             Tuple<String, String>[] resultTraceParams = { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace(methodName, resultTraceParams, resultNames, resultValues))
+            if (WorkbookLogicTracer.ShouldTrace(methodName, resultTraceParams, resultNames, resultValues))
             {
-                afep.TraceLeave(methodName, resultTraceParams, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                WorkbookLogicTracer.TraceLeave(methodName, resultTraceParams, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -91,9 +91,9 @@ namespace RenveFen.Logic
             Object[] values = { db, CalcID };
             Tuple<String, String>[] traceParams = { Tuple.Create("traceLevel", "1") };
             Int64 start = 0;
-            if (afep.ShouldTrace(methodName, traceParams, names, values))
+            if (WorkbookLogicTracer.ShouldTrace(methodName, traceParams, names, values))
             {
-                afep.TraceEnter(methodName, traceParams, names, values);
+                WorkbookLogicTracer.TraceEnter(methodName, traceParams, names, values);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -111,9 +111,9 @@ namespace RenveFen.Logic
                 String[] exceptionNames = { "$exception" };
                 Object[] exceptionValues = { ex };
                 Tuple<String, String>[] exceptionTraceParams = { Tuple.Create("traceLevel", "1") };
-                if (afep.ShouldTrace(methodName, exceptionTraceParams, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace(methodName, exceptionTraceParams, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave(methodName, exceptionTraceParams, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave(methodName, exceptionTraceParams, start, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
@@ -121,9 +121,9 @@ namespace RenveFen.Logic
             String[] resultNames = { null };
             Object[] resultValues = { result };
             Tuple<String, String>[] resultTraceParams = { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace(methodName, resultTraceParams, resultNames, resultValues))
+            if (WorkbookLogicTracer.ShouldTrace(methodName, resultTraceParams, resultNames, resultValues))
             {
-                afep.TraceLeave(methodName, resultTraceParams, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                WorkbookLogicTracer.TraceLeave(methodName, resultTraceParams, start, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }

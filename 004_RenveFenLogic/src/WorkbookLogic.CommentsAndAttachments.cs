@@ -39,9 +39,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { comments, usersList };
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
             long tracerTimestamp = 0;
-            if (afep.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, paramNames, paramValues);
                 tracerTimestamp = Stopwatch.GetTimestamp();
             }
             ReadOnlyCollection<ExportProtectionIssue> result;
@@ -75,17 +75,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("AddCommentsToWorkbookAsThreadedComments(IReadOnlyDictionary`2, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -101,9 +101,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, workbook };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
-            if (afep.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -139,17 +139,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("AddRenveFenStylesToWorkbook(IRenveFenDbContext, IWorkbook)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -163,9 +163,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { item, usersList };
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
             long tracerTimestamp = 0;
-            if (afep.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, paramNames, paramValues);
                 tracerTimestamp = Stopwatch.GetTimestamp();
             }
             string result;
@@ -202,17 +202,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("GetToolTipText(CommentStoreItems, Dictionary`2)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -233,9 +233,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, calculationType, calculationId, userId, mappingsToRemove };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -310,17 +310,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("RemoveReferences(IRenveFenDbContext, String, Int32, Int32, List`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -335,9 +335,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, calculationType, calculationID, userID };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
-            if (afep.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -362,17 +362,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("RemoveMissingMergedReportClassifiersPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -393,9 +393,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, companyID, mergedReportID, classifierID, key, lockInfo };
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
             long tracerTimestamp = 0;
-            if (afep.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, paramNames, paramValues);
                 tracerTimestamp = Stopwatch.GetTimestamp();
             }
             MergedReportClassifier result;
@@ -416,17 +416,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("AddMergedReportClassifierPassthrough(IRenveFenDbContext, Int32, Int32, Int32, String, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -442,9 +442,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, calculationType, calculationID, userID };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
-            if (afep.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -469,17 +469,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("RemoveMissingNamesPassthrough(IRenveFenDbContext, String, Int32, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -502,9 +502,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, calculationType, calculationID, definedName, fileName, sequence, attachment, lockInfo };
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
             long tracerTimestamp = 0;
-            if (afep.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, paramNames, paramValues);
                 tracerTimestamp = Stopwatch.GetTimestamp();
             }
             WorksheetAttachment result;
@@ -527,17 +527,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("AddWorksheetAttachmentPassthrough(IRenveFenDbContext, String, Int32, String, String, Int32, Byte[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -561,9 +561,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, calculationType, calculationID, cellName, address, fileName, document, lockInfo };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, paramNames, paramValues);
             }
             long result;
             try
@@ -764,17 +764,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("AddAttachment(IRenveFenDbContext, String, Int32, String, String, String, String[], LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -790,9 +790,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, worksheetAttachmentId, workbookId };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -813,17 +813,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("DeleteAttachment_New(IRenveFenDbContext, String, Int32)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -838,9 +838,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, worksheetAttachmentID, lockInfo };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -869,17 +869,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { null };
-            if (afep.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("DeleteAttachment(IRenveFenDbContext, Int64, LockInfo)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
         }
 #endif
@@ -894,9 +894,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, worksheetAttachmentId };
             long tracerTimestamp = Stopwatch.GetTimestamp();
             var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (afep.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, paramNames, paramValues);
             }
             string[] result;
             try
@@ -928,17 +928,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("GetAttachment(IRenveFenDbContext, Int64)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -953,9 +953,9 @@ namespace RenveFen.Logic
             var paramValues = new object[] { db, ids };
             var traceConfig = new[] { Tuple.Create("traceLevel", "2") };
             long tracerTimestamp = 0;
-            if (afep.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, paramNames, paramValues))
+            if (WorkbookLogicTracer.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, paramNames, paramValues))
             {
-                afep.TraceEnter("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, paramNames, paramValues);
+                WorkbookLogicTracer.TraceEnter("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, paramNames, paramValues);
                 tracerTimestamp = Stopwatch.GetTimestamp();
             }
             int result;
@@ -990,17 +990,17 @@ namespace RenveFen.Logic
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (afep.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, exceptionNames, exceptionValues))
+                if (WorkbookLogicTracer.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, exceptionNames, exceptionValues))
                 {
-                    afep.TraceLeave("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    WorkbookLogicTracer.TraceLeave("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (afep.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, returnNames, returnValues))
+            if (WorkbookLogicTracer.ShouldTrace("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, returnNames, returnValues))
             {
-                afep.TraceLeave("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                WorkbookLogicTracer.TraceLeave("DedeuplicateAttachments(IRenveFenDbContext, IReadOnlyList`1)", traceConfig, tracerTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }

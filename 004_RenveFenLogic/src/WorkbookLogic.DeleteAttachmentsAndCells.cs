@@ -160,8 +160,8 @@ namespace RenveFen.Logic
         {
             Tuple<string, string>[] configuration = GetTraceConfiguration(traceParams);
             object[] paramValues = new object[paramNames.Length];
-            if (afep.ShouldTrace(memberName, configuration, paramNames, paramValues))
-                afep.TraceEnter(memberName, configuration, paramNames, paramValues);
+            if (WorkbookLogicTracer.ShouldTrace(memberName, configuration, paramNames, paramValues))
+                WorkbookLogicTracer.TraceEnter(memberName, configuration, paramNames, paramValues);
         }
 
         /// <summary>
@@ -181,8 +181,8 @@ namespace RenveFen.Logic
             string[] names = { null };
             object[] values = { result };
             long endTicks = System.Diagnostics.Stopwatch.GetTimestamp();
-            if (afep.ShouldTrace(memberName, configuration, names, values))
-                afep.TraceLeave(memberName, configuration, endTicks - stopwatch.ElapsedTicks, endTicks, names, values);
+            if (WorkbookLogicTracer.ShouldTrace(memberName, configuration, names, values))
+                WorkbookLogicTracer.TraceLeave(memberName, configuration, endTicks - stopwatch.ElapsedTicks, endTicks, names, values);
         }
 
         /// <summary>

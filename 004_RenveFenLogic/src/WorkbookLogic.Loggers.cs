@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class WorkbookLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter afep = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WorkbookLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter WorkbookLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(WorkbookLogic));
     }
 }

@@ -21,7 +21,7 @@ namespace RenveFen.Logic
         public static bool SaveAttachment_New(IRenveFenDbContext db, int workbookid, string Id, string filename, byte[] fileData, int userID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("workbookid", workbookid)
                 .Arg("Id", Id)
                 .Arg("filename", filename)
@@ -82,7 +82,7 @@ namespace RenveFen.Logic
         public static async Task<string[]> GetAttachment_New(IRenveFenDbContext db, string ID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("ID", ID))
             {
                 try
@@ -108,7 +108,7 @@ namespace RenveFen.Logic
         public static async Task<List<RenveFen.Framework.Model.Entities.WorksheetAttachment>> SelectWorksheetAttachmentsByCalculationID(IRenveFenDbContext db, int CalcID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("CalcID", CalcID))
             {
                 try
@@ -132,7 +132,7 @@ namespace RenveFen.Logic
         public static async Task<string> GetWorksheetReportListXML(IRenveFenDbContext db, string calculationType, int calculationID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID))
             {
@@ -154,7 +154,7 @@ namespace RenveFen.Logic
         public static async Task<WorksheetReport> GetWorksheetReport(IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
                 .Arg("worksheetRow", worksheetRow))
@@ -182,7 +182,7 @@ namespace RenveFen.Logic
         internal static async Task<int> SetWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, WorksheetReport worksheetReport, ReportWorksheet rw, RenderedWorkbookContainer workbook, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("companyID", companyID)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
@@ -418,7 +418,7 @@ namespace RenveFen.Logic
         public static async Task DeleteReportSheet(IRenveFenDbContext db, string calculationType, int calculationId, string sheet, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationId", calculationId)
                 .Arg("sheet", sheet)
@@ -444,7 +444,7 @@ namespace RenveFen.Logic
         public static async Task DeleteWorksheetReportRows(IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow, List<int> rowsToDelete, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
                 .Arg("worksheetRow", worksheetRow)
@@ -472,7 +472,7 @@ namespace RenveFen.Logic
         internal static async Task<bool> CleanupOrphanedReportRowsAsync(IRenveFenDbContext db, string calculationType, int calculationID, RenderedWorkbookContainer renderedWorkbookContainer, int userID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
                 .Arg("renderedWorkbookContainer", renderedWorkbookContainer)
@@ -510,7 +510,7 @@ namespace RenveFen.Logic
         static async System.Threading.Tasks.Task RemoveMissingReportsPassthrough(IRenveFenDbContext db, string calculationType, int calculationID, int userID)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
                 .Arg("userID", userID))
@@ -524,7 +524,7 @@ namespace RenveFen.Logic
         public static async Task ImportWorksheetReport(IRenveFenDbContext db, int companyID, string calculationType, int calculationID, int worksheetRow, string reportName, string rowFilterSheetName, WorksheetReport newWorksheetReport, string newSelectedRows, List<string[]> leftFileLines, List<string[]> modifiedRightFileLines, List<string> deletedKeysToKeep, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("companyID", companyID)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationID", calculationID)
@@ -630,7 +630,7 @@ namespace RenveFen.Logic
         internal static async Task<int> SetMergedReport(IRenveFenDbContext db, int companyId, string calculationType, int calculationId, int mergedReportId, MergedReport mr, Dictionary<string, int> classifierAllocation, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("companyId", companyId)
                 .Arg("calculationType", calculationType)
                 .Arg("calculationId", calculationId)
@@ -680,7 +680,7 @@ namespace RenveFen.Logic
         internal static async Task DeleteMergedReportRows(IRenveFenDbContext db, int mergedReportId, string sheetName, List<int> rowsToDelete, LockInfo lockInfo)
         {
             using (LogContexts.TraceLevel.Push("1"))
-            using (afep.Context("db", db)
+            using (WorkbookLogicTracer.Context("db", db)
                 .Arg("mergedReportId", mergedReportId)
                 .Arg("sheetName", sheetName)
                 .Arg("rowsToDelete", rowsToDelete)
@@ -701,7 +701,7 @@ namespace RenveFen.Logic
         private static string GetMergeKey(string[] fields, int keyColumn)
         {
             using (LogContexts.TraceLevel.Push("2"))
-            using (WorkbookLogic.afep.Context("fields", fields)
+            using (WorkbookLogic.WorkbookLogicTracer.Context("fields", fields)
                 .Arg("keyColumn", keyColumn))
             {
                 try
@@ -727,7 +727,7 @@ namespace RenveFen.Logic
         private static string GetComparableMergeKey(string[] fields, int keyColumn)
         {
             using (LogContexts.TraceLevel.Push("2"))
-            using (WorkbookLogic.afep.Context("fields", fields)
+            using (WorkbookLogic.WorkbookLogicTracer.Context("fields", fields)
                 .Arg("keyColumn", keyColumn))
             {
                 try
@@ -745,7 +745,7 @@ namespace RenveFen.Logic
         private static bool IsMergeKeyBlank(string[] fields, int keyColumn)
         {
             using (LogContexts.TraceLevel.Push("2"))
-            using (WorkbookLogic.afep.Context("fields", fields)
+            using (WorkbookLogic.WorkbookLogicTracer.Context("fields", fields)
                 .Arg("keyColumn", keyColumn))
             {
                 try
@@ -767,7 +767,7 @@ namespace RenveFen.Logic
         private static SortedDictionary<int, MergedReportRowHighlight> BuildMergeRowHighlights(List<Merger<string[], string>.MergePlanRow> rows, int keyColumn, ISet<string> deletedButKeptKeys = null)
         {
             using (LogContexts.TraceLevel.Push("2"))
-            using (WorkbookLogic.afep.Context("rows", rows)
+            using (WorkbookLogic.WorkbookLogicTracer.Context("rows", rows)
                 .Arg("keyColumn", keyColumn)
                 .Arg("deletedButKeptKeys", deletedButKeptKeys))
             {
