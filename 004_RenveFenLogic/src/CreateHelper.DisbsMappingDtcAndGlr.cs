@@ -26,12 +26,12 @@ namespace RenveFen.Logic
         private static long TraceCreateEnter(string method, string[] names, object[] values)
         {
             var config = CreateTraceConfig();
-            if (!ahjq.ShouldTrace(method, config, names, values))
+            if (!CreateHelperTracer.ShouldTrace(method, config, names, values))
             {
                 return 0;
             }
 
-            ahjq.TraceEnter(method, config, names, values);
+            CreateHelperTracer.TraceEnter(method, config, names, values);
             return Stopwatch.GetTimestamp();
         }
 
@@ -44,9 +44,9 @@ namespace RenveFen.Logic
             var names = new[] { name };
             var values = new[] { value };
             var config = CreateTraceConfig();
-            if (ahjq.ShouldTrace(method, config, names, values))
+            if (CreateHelperTracer.ShouldTrace(method, config, names, values))
             {
-                ahjq.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                CreateHelperTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
         }
 

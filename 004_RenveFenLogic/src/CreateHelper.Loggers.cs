@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class CreateHelper
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ahjq = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CreateHelper));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CreateHelperTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CreateHelper));
     }
 }

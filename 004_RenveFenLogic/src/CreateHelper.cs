@@ -50,9 +50,9 @@ namespace RenveFen.Logic
 			// The signature string names each parameter's type in order, with Nullable`1 for
 			// nullable ones. Keep it in step with the parameter list, because the same literal is
 			// repeated at entry, on failure and on return in every method here.
-			if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				// startTimestamp is set only when the entry check passes. If it does not, it stays
 				// 0, and any leave trace that does run is given 0 as its start.
 				startTimestamp = Stopwatch.GetTimestamp();
@@ -96,9 +96,9 @@ namespace RenveFen.Logic
 				// parameters.
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// A bare throw rethrows the same exception with its original stack trace, so
 				// callers see the real failure point and not this method.
@@ -110,9 +110,9 @@ namespace RenveFen.Logic
 			// Only the successful path reaches this point. After an exception the leave trace has
 			// already been written in the catch block, so each call is left exactly once.
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCBC(IRenveFenDbContext, Int32, Boolean, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Decimal, Int32, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -128,9 +128,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, taxYearID, note, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			CBCNote result;
@@ -152,17 +152,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCBCNote(IRenveFenDbContext, Int32, String, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -181,9 +181,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, taxPeriodID, companyIncomeCategoryID, taxRate, GoldminingtaxRate, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			CICRate result;
@@ -209,17 +209,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCICRate(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -240,9 +240,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, calculationTypeID, companyID, taxPeriodID, calculationStateID, openingBalancesEntered, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			CalcHeader result;
@@ -267,17 +267,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCalcHeader(IRenveFenDbContext, Int32, Int32, Int32, Int32, Boolean, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -300,9 +300,9 @@ namespace RenveFen.Logic
 			// Both nullable parameters appear as Nullable`1 in the signature string, so the string
 			// alone cannot tell this overload from one with other nullable types in those
 			// positions.
-			if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			CTCItem result;
@@ -335,17 +335,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCTCItem(IRenveFenDbContext, Int32, Int32, Nullable`1, Nullable`1, Decimal, Decimal, IncomeStatementDestination, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -361,9 +361,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, calcHeaderID, calculationItemID, percentage, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			FixedRebate result;
@@ -388,17 +388,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateFixedRebate(IRenveFenDbContext, Int32, Int64, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -417,9 +417,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, calcHeaderID, calculationGroupID, value, vaValue, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			DTFCA result;
@@ -443,17 +443,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateDTFCA(IRenveFenDbContext, Int32, Int32, Decimal, Decimal, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -470,9 +470,9 @@ namespace RenveFen.Logic
 			object[] paramValues = { db, companyID, accepted, lastAcceptedTaxYearID, lockInfo, save };
 			Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
 			long startTimestamp = 0;
-			if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues))
 			{
-				ahjq.TraceEnter("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
+				CreateHelperTracer.TraceEnter("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, paramNames, paramValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 			CTLOBHeader result;
@@ -497,17 +497,17 @@ namespace RenveFen.Logic
 			{
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { ex };
-				if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
+				if (CreateHelperTracer.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, exceptionNames, exceptionValues))
 				{
-					ahjq.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					CreateHelperTracer.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			string[] resultNames = { null };
 			object[] resultValues = { result };
-			if (ahjq.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
+			if (CreateHelperTracer.ShouldTrace("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, resultNames, resultValues))
 			{
-				ahjq.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				CreateHelperTracer.TraceLeave("CreateCTLOBHeader(IRenveFenDbContext, Int32, Boolean, Nullable`1, LockInfo, Boolean)", traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
