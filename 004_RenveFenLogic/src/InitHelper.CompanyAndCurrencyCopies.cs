@@ -17,9 +17,9 @@ namespace RenveFen.Logic
             long logTimestampn1 = 0;
             // Tracing is decided per call. When it is off, no enter record is written and the
             // timestamp stays 0. The leave calls below then receive 0 as their start value.
-            if (ahmh.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("ToCompanyDataModel(Company)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("ToCompanyDataModel(Company)", logOptions, logNames, logValues);
                 // The start time is taken after TraceEnter returns, so the time spent tracing
                 // entry is not counted in the elapsed time passed to TraceLeave.
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -77,9 +77,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("ToCompanyDataModel(Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("ToCompanyDataModel(Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 // A bare throw rethrows the original exception with its stack trace intact.
                 // Tracing here only records the failure and never swallows it.
@@ -91,9 +91,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { modelResult_ToCompanyDataModel };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("ToCompanyDataModel(Company)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("ToCompanyDataModel(Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("ToCompanyDataModel(Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return modelResult_ToCompanyDataModel;
         }
@@ -110,9 +110,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -158,9 +158,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -168,9 +168,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CompanyForDesignatedEntity, Company)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -185,9 +185,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -203,9 +203,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -213,9 +213,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(ControlledForeignCompany, ControlledForeignCompany)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -230,9 +230,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -262,9 +262,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -272,9 +272,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(ControlledForeignCompanyCalculation, ControlledForeignCompanyCalculation)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -289,9 +289,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -315,9 +315,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -325,9 +325,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CompanyCurrency, CompanyCurrency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -342,9 +342,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -366,9 +366,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -376,9 +376,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CompanyIncomeCategory, CompanyIncomeCategory)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -393,9 +393,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -411,9 +411,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -421,9 +421,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CompanyJournal, CompanyJournal)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -438,9 +438,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -455,9 +455,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -465,9 +465,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CompanyUserGroup, CompanyUserGroup)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -481,9 +481,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -500,9 +500,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CountryCode, CountryCode)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CountryCode, CountryCode)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -510,9 +510,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CountryCode, CountryCode)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CountryCode, CountryCode)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CountryCode, CountryCode)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -526,9 +526,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(Currency, Currency)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(Currency, Currency)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -544,9 +544,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(Currency, Currency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(Currency, Currency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -554,9 +554,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(Currency, Currency)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(Currency, Currency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(Currency, Currency)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -571,9 +571,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -588,9 +588,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -598,9 +598,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(CurrentCalculation, CalcHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }
@@ -614,9 +614,9 @@ namespace RenveFen.Logic
             object[] logValues = new object[] { self, item };
             System.Tuple<string, string>[] logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
             long logTimestampn1 = 0;
-            if (ahmh.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
             {
-                ahmh.TraceEnter("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues);
+                InitHelperTracer.TraceEnter("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues);
                 logTimestampn1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -632,9 +632,9 @@ namespace RenveFen.Logic
                 logNames = new String[] { "$exception" };
                 logValues = new object[] { logException };
                 logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-                if (ahmh.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
+                if (InitHelperTracer.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
                 {
-                    ahmh.TraceLeave("CopyFrom(DDT, DDTHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                    InitHelperTracer.TraceLeave("CopyFrom(DDT, DDTHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
                 }
                 throw;
             }
@@ -642,9 +642,9 @@ namespace RenveFen.Logic
             logNames = new String[] { null };
             logValues = new object[] { self };
             logOptions = new System.Tuple<string, string>[] { new System.Tuple<string, string>("traceLevel", "5") };
-            if (ahmh.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
+            if (InitHelperTracer.ShouldTrace("CopyFrom(DDT, DDTHeader)", logOptions, logNames, logValues))
             {
-                ahmh.TraceLeave("CopyFrom(DDT, DDTHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
+                InitHelperTracer.TraceLeave("CopyFrom(DDT, DDTHeader)", logOptions, logTimestampn1, System.Diagnostics.Stopwatch.GetTimestamp(), logNames, logValues);
             }
             return self;
         }

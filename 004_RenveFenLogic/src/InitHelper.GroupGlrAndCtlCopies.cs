@@ -18,7 +18,7 @@ namespace RenveFen.Logic
         {
             // The trace scope wraps the whole copy, so entry, exit and any exception are traced.
             // Every CopyFrom returns self, which allows new X().CopyFrom(item) in one expression.
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 // item is dereferenced without a check, so a null item throws before any field of
@@ -36,7 +36,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static RenveFen.Data.FixedRebate CopyFrom(this RenveFen.Data.FixedRebate self, RenveFen.Framework.Model.Entities.TRFixedRebate item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
             self.ID = item.TRFixedRebateID;
@@ -48,7 +48,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.Group CopyFrom(this RenveFen.Data.Group self, RenveFen.Framework.Model.Entities.Group item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.GroupID;
@@ -75,7 +75,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.Group ToGroupDataModel(this RenveFen.Framework.Model.Entities.Group item)
         {
-            using (ahmh.TraceScope(new object[] { item }))
+            using (InitHelperTracer.TraceScope(new object[] { item }))
             {
 
                 // This mirrors the Group CopyFrom field by field. A field added to one must also
@@ -99,7 +99,7 @@ namespace RenveFen.Logic
 
         public static GLR CopyFrom(this GLR self, GLRHeader item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.GLRHeaderID;
@@ -111,7 +111,7 @@ namespace RenveFen.Logic
 
         public static GLRInfo CopyFrom(this GLRInfo self, RenveFen.Framework.Model.Entities.GLRItem item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
             self.ID = item.GLRItemID;
@@ -137,7 +137,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.IncomeCategory CopyFrom(this RenveFen.Data.IncomeCategory self, RenveFen.Framework.Model.Entities.IncomeCategory item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.IncomeCategoryID;
@@ -152,7 +152,7 @@ namespace RenveFen.Logic
         // This method use for to combine CTLHeader and CTLOBHeader primary table structure to single CTL entity
         public static CTL CopyFrom(this CTL self, RenveFen.Framework.Model.Entities.CTLHeader item, RenveFen.Framework.Model.Entities.CTLOBHeader obItem)
         {
-            using (ahmh.TraceScope(new object[] { self, item, obItem}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item, obItem}))
             {
 
                 self.ID = item.CTLHeaderID;
@@ -168,7 +168,7 @@ namespace RenveFen.Logic
 
         public static CTLInfo CopyFrom(this CTLInfo self, RenveFen.Framework.Model.Entities.CTLItem item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.CTLItemID;
@@ -185,7 +185,7 @@ namespace RenveFen.Logic
         /// </summary>
         public static CTLInfo CopyFrom(this CTLInfo self, RenveFen.Framework.Model.Entities.CTLOBItem item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.CTLOBItemID;
@@ -198,7 +198,7 @@ namespace RenveFen.Logic
 
         public static Journal CopyFrom(this Journal self, RenveFen.Framework.Model.Entities.TaxJournalHeader item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
                 // Only the header ID is copied; the other fields of the journal keep whatever
                 // values they already had.
@@ -209,7 +209,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.JournalTemplate CopyFrom(this RenveFen.Data.JournalTemplate self, RenveFen.Framework.Model.Entities.JournalTemplate item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.JournalTemplateID;
@@ -224,7 +224,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.Lock CopyFrom(this RenveFen.Data.Lock self, RenveFen.Framework.Model.Entities.Lock item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 // ItemID -1 marks a dummy lock. The flag is written on both branches so an
@@ -252,7 +252,7 @@ namespace RenveFen.Logic
 
         public static RenveFen.Data.Mapping CopyFrom(this RenveFen.Data.Mapping self, RenveFen.Framework.Model.Entities.CompanyBusinessActivity item)
         {
-            using (ahmh.TraceScope(new object[] { self, item}))
+            using (InitHelperTracer.TraceScope(new object[] { self, item}))
             {
 
                 self.ID = item.CompanyBusinessActivityID;

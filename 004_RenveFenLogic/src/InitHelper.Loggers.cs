@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class InitHelper
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ahmh = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(InitHelper));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter InitHelperTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(InitHelper));
     }
 }

@@ -23,9 +23,9 @@ namespace RenveFen.Logic
 			// Entry is traced only when the check approves this method name, these options and
 			// these arguments. When it does not, startTimestamp stays 0, and any leave trace
 			// written later measures its elapsed time from zero.
-			if (ahmh.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues);
 				// The timestamp is taken after TraceEnter, so the time spent writing the entry
 				// trace is left out of the measured duration.
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -53,9 +53,9 @@ namespace RenveFen.Logic
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 				// The check runs again with the new arguments, so the decision to trace the
 				// failure can differ from the decision to trace the entry.
-				if (ahmh.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				// A bare rethrow keeps the original stack trace, and the caller sees the same
 				// exception that the tracing observed.
@@ -70,9 +70,9 @@ namespace RenveFen.Logic
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			// The leave trace is written only on normal completion; the failure path writes its
 			// own leave trace and never reaches this point.
-			if (ahmh.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(BusinessActivity, BusinessActivity)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -91,9 +91,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CalculationGroup result;
@@ -120,9 +120,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -132,9 +132,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CalculationGroup, CalculationGroup)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -149,9 +149,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CalculationItem result;
@@ -181,9 +181,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CalculationItem, CalculationItem)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CalculationItem, CalculationItem)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -193,9 +193,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationItem, CalculationItem)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CalculationItem, CalculationItem)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CalculationItem, CalculationItem)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -210,9 +210,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CalculationTemplate result;
@@ -234,9 +234,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -246,9 +246,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CalculationTemplate, CalculationTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -263,9 +263,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CBC result;
@@ -298,9 +298,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CBC, CBC)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CBC, CBC)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -310,9 +310,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CBC, CBC)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CBC, CBC)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CBC, CBC)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -327,9 +327,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CBCNote result;
@@ -350,9 +350,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CBCNote, CBCNote)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CBCNote, CBCNote)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -362,9 +362,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CBCNote, CBCNote)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CBCNote, CBCNote)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CBCNote, CBCNote)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -379,9 +379,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.CICRate result;
@@ -405,9 +405,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(CICRate, CICRate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(CICRate, CICRate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -417,9 +417,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(CICRate, CICRate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(CICRate, CICRate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(CICRate, CICRate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -434,9 +434,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.Classifier result;
@@ -460,9 +460,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(Classifier, Classifier)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(Classifier, Classifier)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -472,9 +472,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Classifier, Classifier)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(Classifier, Classifier)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(Classifier, Classifier)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -489,9 +489,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.ClassifierTemplate result;
@@ -513,9 +513,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -525,9 +525,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(ClassifierTemplate, ClassifierTemplate)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -542,9 +542,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.ClassifierTree result;
@@ -567,9 +567,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -579,9 +579,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(ClassifierTree, ClassifierTree)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -600,9 +600,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.Comment result;
@@ -623,9 +623,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(Comment, CalcComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(Comment, CalcComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -635,9 +635,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, CalcComment)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(Comment, CalcComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(Comment, CalcComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -656,9 +656,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.Comment result;
@@ -678,9 +678,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(Comment, TRComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(Comment, TRComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -690,9 +690,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Comment, TRComment)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(Comment, TRComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(Comment, TRComment)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
@@ -714,9 +714,9 @@ namespace RenveFen.Logic
 			System.Tuple<string, string>[] traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
 			long startTimestamp = 0L;
-			if (ahmh.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceEnter("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues);
+				InitHelperTracer.TraceEnter("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			RenveFen.Data.Company result;
@@ -777,9 +777,9 @@ namespace RenveFen.Logic
 				parameterValues[0] = exceptionObject;
 				traceOptions = new System.Tuple<string, string>[1];
 				traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-				if (ahmh.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
+				if (InitHelperTracer.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
 				{
-					ahmh.TraceLeave("CopyFrom(Company, Company)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+					InitHelperTracer.TraceLeave("CopyFrom(Company, Company)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 				}
 				throw;
 			}
@@ -789,9 +789,9 @@ namespace RenveFen.Logic
 			parameterValues[0] = result;
 			traceOptions = new System.Tuple<string, string>[1];
 			traceOptions[0] = System.Tuple.Create<string, string>("traceLevel", "5");
-			if (ahmh.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
+			if (InitHelperTracer.ShouldTrace("CopyFrom(Company, Company)", traceOptions, parameterNames, parameterValues))
 			{
-				ahmh.TraceLeave("CopyFrom(Company, Company)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
+				InitHelperTracer.TraceLeave("CopyFrom(Company, Company)", traceOptions, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), parameterNames, parameterValues);
 			}
 			return result;
 		}
