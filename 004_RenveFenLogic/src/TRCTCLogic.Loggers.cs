@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class TRCTCLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter abrk = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(TRCTCLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter TRCTCLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(TRCTCLogic));
     }
 }

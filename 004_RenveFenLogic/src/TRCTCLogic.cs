@@ -38,14 +38,14 @@ namespace RenveFen.Logic {
 			long timestamp = 0;
 			// Tracing is checked once on entry and once on leave, so a level change between the
 			// two checks can log a leave without a matching enter.
-			if (abrk.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[3]
+			if (TRCTCLogicTracer.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[3]
 				{
 					"db",
 					"trYearID",
 					"roles"
 				}, new object[3] { db, trYearID, roles }))
 			{
-				abrk.TraceEnter("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[3]
+				TRCTCLogicTracer.TraceEnter("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[3]
 				{
 					"db",
 					"trYearID",
@@ -89,17 +89,17 @@ namespace RenveFen.Logic {
 			}
 			catch (Exception ex)
 			{
-				if (abrk.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
+				if (TRCTCLogicTracer.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
 				{
-					abrk.TraceLeave("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
+					TRCTCLogicTracer.TraceLeave("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
 				}
 				// The original exception is rethrown unchanged once the failure has been traced.
 				throw;
 			}
 			// The leave trace passes an unnamed slot for the return value.
-			if (abrk.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { result }))
+			if (TRCTCLogicTracer.ShouldTrace("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { result }))
 			{
-				abrk.TraceLeave("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { result });
+				TRCTCLogicTracer.TraceLeave("IsTaxReturnEditable(IRenveFenDbContext, Int32, String[])", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { result });
 			}
 			return result;
 		}
@@ -117,7 +117,7 @@ namespace RenveFen.Logic {
 			int trYearId
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[2] { "db", "trYearId" }, new object[2] { db, trYearId });
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[2] { "db", "trYearId" }, new object[2] { db, trYearId });
 			
 			// Both sets stay queryable here, and filtering happens further down.
 			var taxReturnItems = db.TRCT;
@@ -147,7 +147,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[4] { "db", "trYearID", "TargetCalculationStateName", "lockInfo" }, new object[4]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[4] { "db", "trYearID", "TargetCalculationStateName", "lockInfo" }, new object[4]
 			{
 				db,
 				trYearID,
@@ -229,7 +229,7 @@ namespace RenveFen.Logic {
 		)
 		{
 			long timestamp = 0;
-			if (abrk.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+			if (TRCTCLogicTracer.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"mappedItems",
 					"trCTItems",
@@ -237,7 +237,7 @@ namespace RenveFen.Logic {
 					"trDTCItemID"
 				}, new object[4] { mappedItems, trCTItems, icCount, trDTCItemID }))
 			{
-				abrk.TraceEnter("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+				TRCTCLogicTracer.TraceEnter("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"mappedItems",
 					"trCTItems",
@@ -280,15 +280,15 @@ namespace RenveFen.Logic {
 			}
 			catch (Exception ex)
 			{
-				if (abrk.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
+				if (TRCTCLogicTracer.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
 				{
-					abrk.TraceLeave("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
+					TRCTCLogicTracer.TraceLeave("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
 				}
 				throw;
 			}
-			if (abrk.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { mappedTotal }))
+			if (TRCTCLogicTracer.ShouldTrace("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { mappedTotal }))
 			{
-				abrk.TraceLeave("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { mappedTotal });
+				TRCTCLogicTracer.TraceLeave("GetCTMappedTotal(IEnumerable`1, IEnumerable`1, Int32, Int64)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { mappedTotal });
 			}
 
 			return mappedTotal;
@@ -310,7 +310,7 @@ namespace RenveFen.Logic {
 			// The rate arrives as a percentage, but the stored rate is a fraction. For example, an
 			// input of 28 is compared with 0.28, and the update call is made only when they
 			// differ.
-			using var logger = abrk.TracerLogger(new string[4] { "db", "trYearID", "rate", "lockInfo" }, new object[4]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[4] { "db", "trYearID", "rate", "lockInfo" }, new object[4]
 			{
 				db,
 				trYearID,
@@ -346,7 +346,7 @@ namespace RenveFen.Logic {
 		{
 			// itemType selects the key the mapping is matched on: "AC" for an account, "AM" for an
 			// amount type, and any other value for a DTC item.
-			using var logger = abrk.TracerLogger(new string[6] { "db", "trYearID", "itemType", "itemID", "row", "lockInfo" }, new object[6]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[6] { "db", "trYearID", "itemType", "itemID", "row", "lockInfo" }, new object[6]
 			{
 				db,
 				trYearID,
@@ -411,7 +411,7 @@ namespace RenveFen.Logic {
 		)
 		{
 			long timestamp = 0;
-			if (abrk.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+			if (TRCTCLogicTracer.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"db",
 					"item",
@@ -419,7 +419,7 @@ namespace RenveFen.Logic {
 					"lockInfo"
 				}, new object[4] { db, item, value, lockInfo }))
 			{
-				abrk.TraceEnter("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+				TRCTCLogicTracer.TraceEnter("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"db",
 					"item",
@@ -449,15 +449,15 @@ namespace RenveFen.Logic {
 			}
 			catch (Exception ex)
 			{
-				if (abrk.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
+				if (TRCTCLogicTracer.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
 				{
-					abrk.TraceLeave("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
+					TRCTCLogicTracer.TraceLeave("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
 				}
 				throw;
 			}
-			if (abrk.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { result }))
+			if (TRCTCLogicTracer.ShouldTrace("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1], new object[1] { result }))
 			{
-				abrk.TraceLeave("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { result });
+				TRCTCLogicTracer.TraceLeave("UpdateMappedItemValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1], new object[1] { result });
 			}
 			return result;
 		}
@@ -475,7 +475,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
 			// Check if any of the cells is trying to edit a locked period detail
 			if (db.TBPeriodDetail.FilterLocked(lockInfo.TransactionID).Any(x => cellValues.Any(c => x.PeriodDetailID == c.itemID.ToLongOrDefault())))
 			{
@@ -574,7 +574,7 @@ namespace RenveFen.Logic {
 		)
 		{
 			long timestamp = 0;
-			if (abrk.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+			if (TRCTCLogicTracer.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"db",
 					"item",
@@ -582,7 +582,7 @@ namespace RenveFen.Logic {
 					"lockInfo"
 				}, new object[4] { db, item, newValue, lockInfo }))
 			{
-				abrk.TraceEnter("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
+				TRCTCLogicTracer.TraceEnter("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[4]
 				{
 					"db",
 					"item",
@@ -608,16 +608,16 @@ namespace RenveFen.Logic {
 			}
 			catch (Exception ex)
 			{
-				if (abrk.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
+				if (TRCTCLogicTracer.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, new string[1] { "$exception" }, new object[1] { ex }))
 				{
-					abrk.TraceLeave("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
+					TRCTCLogicTracer.TraceLeave("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), new string[1] { "$exception" }, new object[1] { ex });
 				}
 				throw;
 			}
 			// This method returns nothing, so the leave trace carries no values.
-			if (abrk.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (TRCTCLogicTracer.ShouldTrace("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				abrk.TraceLeave("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), null, null);
+				TRCTCLogicTracer.TraceLeave("UpdateCellValuePassthrough(IRenveFenDbContext, TRCTCItem, Decimal, LockInfo)", new[] { Tuple.Create("traceLevel", "2") }, timestamp, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -633,7 +633,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
 			// Check if any of the cells is trying to edit a locked period detail
 			if (db.TBPeriodDetail.FilterLocked(lockInfo.TransactionID).Any(x => cellValues.Any(c => x.PeriodDetailID == c.itemID.ToLongOrDefault())))
 			{
@@ -758,7 +758,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[3] { "db", "cellValues", "lockInfo" }, new object[3] { db, cellValues, lockInfo });
 			// Check if any of the cells is trying to edit a locked period detail
 			if (db.TBPeriodDetail.FilterLocked(lockInfo.TransactionID).Any(x => cellValues.Any(c => x.PeriodDetailID == c.itemID.ToLongOrDefault())))
 			{
@@ -1063,7 +1063,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[6] { "db", "trYearID", "calculationGroupID", "itemTitle", "itemCount", "lockInfo" }, new object[6]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[6] { "db", "trYearID", "calculationGroupID", "itemTitle", "itemCount", "lockInfo" }, new object[6]
 			{
 				db,
 				trYearID,
@@ -1350,7 +1350,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[4] { "db", "trYearID", "currentItemIDs", "lockInfo" }, new object[4]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[4] { "db", "trYearID", "currentItemIDs", "lockInfo" }, new object[4]
 			{
 				db,
 				trYearID,
@@ -1457,7 +1457,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[4] { "db", "trYearID", "currentItemID", "lockInfo" }, new object[4]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[4] { "db", "trYearID", "currentItemID", "lockInfo" }, new object[4]
 			{
 				db,
 				trYearID,
@@ -1483,7 +1483,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[4] { "db", "trYearID", "currentItemID", "lockInfo" }, new object[4]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[4] { "db", "trYearID", "currentItemID", "lockInfo" }, new object[4]
 			{
 				db,
 				trYearID,
@@ -1511,7 +1511,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[6] { "db", "trYearID", "task", "msg", "attachments", "lockInfo" }, new object[6]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[6] { "db", "trYearID", "task", "msg", "attachments", "lockInfo" }, new object[6]
 			{
 				db,
 				trYearID,
@@ -1606,7 +1606,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[6] { "db", "trYearID", "task", "msg", "attachments", "lockInfo" }, new object[6]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[6] { "db", "trYearID", "task", "msg", "attachments", "lockInfo" }, new object[6]
 			{
 				db,
 				trYearID,
@@ -1692,7 +1692,7 @@ namespace RenveFen.Logic {
 			LockInfo lockInfo
 		)
 		{
-			using var logger = abrk.TracerLogger(new string[6] { "db", "trYearID", "taskHeaderID", "msg", "attachments", "lockInfo" }, new object[6]
+			using var logger = TRCTCLogicTracer.TracerLogger(new string[6] { "db", "trYearID", "taskHeaderID", "msg", "attachments", "lockInfo" }, new object[6]
 			{
 				db,
 				trYearID,
