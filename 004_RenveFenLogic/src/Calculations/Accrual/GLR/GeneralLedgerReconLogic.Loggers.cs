@@ -6,6 +6,6 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
     /// </summary>
     static partial class GeneralLedgerReconLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter amlt = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GeneralLedgerReconLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter GeneralLedgerReconLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GeneralLedgerReconLogic));
     }
 }

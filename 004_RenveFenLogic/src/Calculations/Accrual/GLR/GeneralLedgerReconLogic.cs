@@ -28,9 +28,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             long stopWatch = 0;
             // The stopwatch is only started when the enter trace is written, so on this path
             // TraceLeave can receive a start of zero when entry was not traced but exit is.
-            if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -46,37 +46,37 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     && (header.CalculationStateId == states.FilterByName("New").CalculationStateID || header.CalculationStateId == states.FilterByName("Needs Adjustments").CalculationStateID))
                 {
                     var result = new object[] { true };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, result))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, result))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
                 }
                 // reviewers are allowed to edit if the company is reviewer calc editable and the calc was just sent for review
                 if (roles.Contains("Reviewer")
                     && (header.Company.ReviewerCalculationEditable && header.CalculationStateId == states.FilterByName("Review Requested").CalculationStateID))
                 {
                     var result = new object[] { true };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, result))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, result))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
                 }
                 // approvers are allowed to edit if the company is approver calc editable and the calc was just sent for approval
                 if (roles.Contains("Approver")
                     && (header.Company.ApproverCalculationEditable && header.CalculationStateId == states.FilterByName("Approval Requested").CalculationStateID))
                 {
                     var result = new object[] { true };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, result))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, result))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return true;
                 }
 
                 // No role matched its allowed state, including the case of an empty roles array.
                 var falseResult = new object[] { false };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, falseResult))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, falseResult); return false;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, falseResult))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, falseResult); return false;
             }
             catch (Exception ex)
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
         }
 
@@ -89,8 +89,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var traceNames = new[] { "db", "calcHeaderId", "glrHeaderId" };
             var traceValues = new object[] { db, calcHeaderId, glrHeaderId };
             long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-            if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
             try
             {
                 // AllMapped counts every GLRAmount under the header's items and compares it with
@@ -103,15 +103,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var mapped = await db.SelectMappedForEntryMethod(ap.TaxPeriodID, LookupLogic.EntryMethod, true, LockInfo.Empty, false);
                 var resultNames = new string[] { null };
                 var result = new object[] { total == mapped.Count };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, result))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return total == mapped.Count;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, result))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, result); return total == mapped.Count;
             }
             catch (Exception ex)
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
         }
 #endif
@@ -125,8 +125,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "taxPeriodId", "itemType", "itemId", "row", "lockInfo" };
                 var traceValues = new object[] { db, taxPeriodId, itemType, itemId, row, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     // The shared GLR data for the tax period is copied into this context before
@@ -172,15 +172,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         }
                     }
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -198,8 +198,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     var traceNames = new[] { "db", "glrHeaderId", "newValue", "lockInfo" };
                     var traceValues = new object[] { db, glrHeaderId, newValue, lockInfo };
                     long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                        amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                        GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                     try
                     {
                         // GLRAmount is loaded eagerly because each item's amounts are changed in
@@ -248,15 +248,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
                         db.SaveChanges();
 
-                        if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                            amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                        if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                            GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                     }
                     catch (Exception ex)
                     {
                         var exNames = new[] { "$exception" };
                         var exValues = new object[] { ex };
-                        if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                            amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                        if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                            GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                     }
                 });
 #endif
@@ -274,9 +274,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var traceValues = new object[] { db, item, metas, itemType, value, lockInfo };
             var resultNames = new string[] { null };
             long stopWatch = 0;
-            if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -284,8 +284,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 if (item.CreatedByUserID == 0)
                 {
                     var falseResult = new object[] { false };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, falseResult))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, falseResult); return false;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, falseResult))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, falseResult); return false;
                 }
 
                 // "FO" and "FT" write the functional-currency amount; "O" and "T" write the plain
@@ -307,15 +307,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 }
 
                 var trueResult = new object[] { true };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, trueResult))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, trueResult); return true;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, trueResult))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, trueResult); return true;
             }
             catch (Exception ex)
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
         }
 
@@ -328,8 +328,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "cellValues", "lockInfo" };
                 var traceValues = new object[] { db, cellValues, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     // Only the first pasted cell is applied; the rest of the list is ignored. An
@@ -349,15 +349,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     else if (item.Type == "O")
                         UpdateGLROriginalValuePassthrough(db, newItem, db.ExcelMeta.ToList(), false, item.Value.Nullable<decimal>().Default(), lockInfo);
 
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -373,9 +373,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var traceNames = new[] { "db", "item", "metas", "isFC", "amount", "lockInfo" };
             var traceValues = new object[] { db, item, metas, isFC, amount, lockInfo };
             long stopWatch = 0;
-            if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -404,13 +404,13 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
             // The leave trace is written after the try block, so it runs only when no exception
             // was thrown.
-            if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
         }
 
 #if OTHER_VERSION // the copy built is GeneralLedgerReconLogic.DescriptionAndDataUpdates.cs; this one reads XmlDataGridMultiplePaste.RowId/Type
@@ -422,8 +422,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "cellValues", "lockInfo" };
                 var traceValues = new object[] { db, cellValues, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     // As with original values, only the first pasted cell counts and an unparsable
@@ -442,15 +442,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     else if (item.Type == "T")
                         UpdateGlrCapturedValuePassthrough(db, newItem, metas, false, item.Value.Nullable<decimal>().Default(), lockInfo);
 
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -466,9 +466,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             var traceNames = new[] { "db", "item", "metas", "isFunctionalCurrency", "amount", "lockInfo" };
             var traceValues = new object[] { db, item, metas, isFunctionalCurrency, amount, lockInfo };
             long stopWatch = 0;
-            if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -493,11 +493,11 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
             }
-            if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+            if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
         }
 
 
@@ -515,8 +515,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "cellValues", "lockInfo" };
                 var traceValues = new object[] { db, cellValues, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var results = new List<string>();
@@ -551,15 +551,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     db.SaveChanges();
                     var resultNames = new string[] { null };
                     var resultValues = new object[] { results };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, resultValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, resultValues); return results;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, resultValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, resultValues); return results;
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -577,8 +577,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "cellValues", "lockInfo" };
                 var traceValues = new object[] { db, cellValues, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var results = new List<string>();
@@ -600,15 +600,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     db.SaveChanges();
                     var resultNames = new string[] { null };
                     var resultValues = new object[] { results };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, resultNames, resultValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, resultValues); return results;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, resultNames, resultValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), resultNames, resultValues); return results;
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -627,8 +627,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "glrHeaderID", "glrItemID", "lockInfo" };
                 var traceValues = new object[] { db, glrHeaderID, glrItemID, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var account = db.GLRItem.Single(x => x.GLRItemID == glrItemID);
@@ -647,15 +647,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     journal.DateCreated = (DateTime)time;
                     db.GLRJournal.Add(journal);
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -673,8 +673,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "glrHeaderID", "creditGLRItemID", "debitGLRItemID", "lockInfo" };
                 var traceValues = new object[] { db, glrHeaderID, creditGLRItemID, debitGLRItemID, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var journal = new GLRJournal();
@@ -690,15 +690,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
 
                     db.GLRJournal.Add(journal);
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -712,8 +712,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "glrJournalID", "lockInfo" };
                 var traceValues = new object[] { db, glrJournalID, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     // The modified fields are stamped on the journal right before it is removed,
@@ -722,15 +722,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     PreModifiedFieldsBaseObject(journal, lockInfo.UserID);
                     db.GLRJournal.Remove(journal);
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -744,8 +744,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "itemId", "newData" };
                 var traceValues = new object[] { db, itemId, newData };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     // ExtraData holds the deferred tag that SetSplitDeferredTaxMappings reads, so
@@ -754,15 +754,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                     item.ExtraData = newData;
 
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -776,8 +776,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "journalId", "newData", "credit" };
                 var traceValues = new object[] { db, journalId, newData, credit };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var journal = db.GLRJournal.Single(x => x.GLRJournalID == journalId);
@@ -789,15 +789,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         journal.DebitExtraData = newData;
 
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
@@ -811,8 +811,8 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                 var traceNames = new[] { "db", "cellValues", "lockInfo" };
                 var traceValues = new object[] { db, cellValues, lockInfo };
                 long stopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
-                if (amlt.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
-                    amlt.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+                    GeneralLedgerReconLogicTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 try
                 {
                     var item = cellValues.First();
@@ -828,15 +828,15 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         journal.AmountOriginal = item.Value.Nullable<decimal>().Default();
 
                     db.SaveChanges();
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, null, null))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, null, null))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
                 catch (Exception ex)
                 {
                     var exNames = new[] { "$exception" };
                     var exValues = new object[] { ex };
-                    if (amlt.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                        amlt.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
+                    if (GeneralLedgerReconLogicTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                        GeneralLedgerReconLogicTracer.TraceLeave(traceMethod, traceLevel, stopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), exNames, exValues); throw;
                 }
             });
 #endif
