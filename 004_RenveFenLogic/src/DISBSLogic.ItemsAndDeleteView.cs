@@ -31,9 +31,9 @@ namespace RenveFen.Logic
 			Int64 startTimestamp = 0;
 			// The name and value arrays are parallel. Each parameter name lines up with the value
 			// at the same index.
-			if (nhq.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, lockInfo }))
+			if (DISBSLogicTracer.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, lockInfo }))
 			{
-				nhq.TraceEnter("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, lockInfo });
+				DISBSLogicTracer.TraceEnter("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, lockInfo });
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -100,8 +100,8 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
-					nhq.TraceLeave("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+				if (DISBSLogicTracer.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+					DISBSLogicTracer.TraceLeave("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				// A bare throw rethrows the same exception with its original stack trace, after
 				// the exit has been traced.
 				throw;
@@ -112,8 +112,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("DetachCalculationItemsInGroup(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 		/// <summary>
@@ -130,9 +130,9 @@ namespace RenveFen.Logic
 			};
 
 			Int64 startTimestamp = 0;
-			if (nhq.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationItemId), nameof(lockInfo) }, new object[] { db, viewId, calculationItemId, lockInfo }))
+			if (DISBSLogicTracer.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationItemId), nameof(lockInfo) }, new object[] { db, viewId, calculationItemId, lockInfo }))
 			{
-				nhq.TraceEnter("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationItemId), nameof(lockInfo) }, new object[] { db, viewId, calculationItemId, lockInfo });
+				DISBSLogicTracer.TraceEnter("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationItemId), nameof(lockInfo) }, new object[] { db, viewId, calculationItemId, lockInfo });
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -208,8 +208,8 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
-					nhq.TraceLeave("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+				if (DISBSLogicTracer.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+					DISBSLogicTracer.TraceLeave("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				throw;
 			} // end try-catch
 
@@ -220,8 +220,8 @@ namespace RenveFen.Logic
 
 			// The single null name marks the traced value as the method's return value rather than
 			// a parameter.
-			if (nhq.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, new String[] { null }, new object[] { newCalculationItemId }))
-				nhq.TraceLeave("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new String[] { null }, new object[] { newCalculationItemId });
+			if (DISBSLogicTracer.ShouldTrace("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, new String[] { null }, new object[] { newCalculationItemId }))
+				DISBSLogicTracer.TraceLeave("DetachCalculationItem(IRenveFenDbContext, Int32, Int64, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new String[] { null }, new object[] { newCalculationItemId });
 			return newCalculationItemId;
 		}
 
@@ -244,8 +244,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(calculationItemId), nameof(displayText), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, calculationItemId, displayText, lockInfo }))
-				nhq.TraceEnter("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(calculationItemId), nameof(displayText), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, calculationItemId, displayText, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(calculationItemId), nameof(displayText), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, calculationItemId, displayText, lockInfo }))
+				DISBSLogicTracer.TraceEnter("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(calculationItemId), nameof(displayText), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, calculationItemId, displayText, lockInfo });
 			// In the public methods the start time is always taken, unlike the helpers, where it
 			// is taken only when tracing is on.
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -276,8 +276,8 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
-					nhq.TraceLeave("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+				if (DISBSLogicTracer.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+					DISBSLogicTracer.TraceLeave("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				throw;
 			} // end try-catch
 
@@ -286,8 +286,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("UpdateCalculationItem(IRenveFenDbContext, Int32, Int64, Int64, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 #if NOT_YET_COMPILING // calls the entity method DISBSView.CloneView(newName, lockInfo, db, out newViewId), which exists nowhere; the other copy (DISBSLogic.ChangeViewUsedForJournals.cs) copies DISBSItem/DISBSSplitMapping members another model has (CategoryCode, AccountID, ...)
@@ -303,8 +303,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo }))
-				nhq.TraceEnter("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo }))
+				DISBSLogicTracer.TraceEnter("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			Int32 newViewId;
@@ -326,9 +326,9 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -338,8 +338,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, new String[] { null }, new object[] { newViewId }))
-				nhq.TraceLeave("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new String[] { null }, new object[] { newViewId });
+			if (DISBSLogicTracer.ShouldTrace("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, new String[] { null }, new object[] { newViewId }))
+				DISBSLogicTracer.TraceLeave("CloneView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new String[] { null }, new object[] { newViewId });
 			return newViewId;
 		}
 #endif
@@ -357,8 +357,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo }))
-				nhq.TraceEnter("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo }))
+				DISBSLogicTracer.TraceEnter("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(newName), nameof(lockInfo) }, new object[] { db, viewId, newName, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			try
@@ -381,9 +381,9 @@ namespace RenveFen.Logic
 				{
 					Tuple.Create("traceLevel", "2")
 				};
-				if (nhq.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -393,8 +393,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("RenameView(IRenveFenDbContext, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 #endif
 
@@ -411,8 +411,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(groupId), nameof(viewId), nameof(lockInfo) }, new object[] { db, groupId, viewId, lockInfo }))
-				nhq.TraceEnter("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(groupId), nameof(viewId), nameof(lockInfo) }, new object[] { db, groupId, viewId, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(groupId), nameof(viewId), nameof(lockInfo) }, new object[] { db, groupId, viewId, lockInfo }))
+				DISBSLogicTracer.TraceEnter("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(groupId), nameof(viewId), nameof(lockInfo) }, new object[] { db, groupId, viewId, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			try
@@ -447,9 +447,9 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -459,8 +459,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("SetGroupViewMapping(IRenveFenDbContext, Int32, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 #endif
 
@@ -475,8 +475,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(lockInfo) }, new object[] { db, viewId, lockInfo }))
-				nhq.TraceEnter("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(lockInfo) }, new object[] { db, viewId, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(lockInfo) }, new object[] { db, viewId, lockInfo }))
+				DISBSLogicTracer.TraceEnter("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(lockInfo) }, new object[] { db, viewId, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			try
@@ -507,9 +507,9 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -519,8 +519,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("DeleteView(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 #if OTHER_VERSION // the copy built is DISBSLogic.ChangeViewUsedForJournals.cs (marks the journal view with DISBSView.UseForJournals, as the model does); this one maps the view to a DISBSReportGroup named "Journals" (db.DISBSGroupViewMapping/DISBSReportGroup exist nowhere)
@@ -536,8 +536,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(newJournalViewId), nameof(lockInfo) }, new object[] { db, newJournalViewId, lockInfo }))
-				nhq.TraceEnter("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(newJournalViewId), nameof(lockInfo) }, new object[] { db, newJournalViewId, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(newJournalViewId), nameof(lockInfo) }, new object[] { db, newJournalViewId, lockInfo }))
+				DISBSLogicTracer.TraceEnter("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tags, new[] { nameof(db), nameof(newJournalViewId), nameof(lockInfo) }, new object[] { db, newJournalViewId, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			try
@@ -575,9 +575,9 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -587,8 +587,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("ChangeViewUsedForJournals(IRenveFenDbContext, Int32, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 #endif
 
@@ -607,8 +607,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(itemTitle), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, itemTitle, lockInfo }))
-				nhq.TraceEnter("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(itemTitle), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, itemTitle, lockInfo });
+			if (DISBSLogicTracer.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(itemTitle), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, itemTitle, lockInfo }))
+				DISBSLogicTracer.TraceEnter("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tags, new[] { nameof(db), nameof(viewId), nameof(calculationGroupId), nameof(itemTitle), nameof(lockInfo) }, new object[] { db, viewId, calculationGroupId, itemTitle, lockInfo });
 			var startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 
 			try
@@ -654,9 +654,9 @@ namespace RenveFen.Logic
 					Tuple.Create("traceLevel", "2")
 				};
 
-				if (nhq.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
+				if (DISBSLogicTracer.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", exceptionTags, new[] { "$exception" }, new object[] { ex }))
 				{
-					nhq.TraceLeave("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+					DISBSLogicTracer.TraceLeave("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", exceptionTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
 				}
 				throw;
 			} // end try-catch
@@ -666,8 +666,8 @@ namespace RenveFen.Logic
 				Tuple.Create("traceLevel", "2")
 			};
 
-			if (nhq.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tag2s, null, null))
-				nhq.TraceLeave("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (DISBSLogicTracer.ShouldTrace("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tag2s, null, null))
+				DISBSLogicTracer.TraceLeave("AddItem(IRenveFenDbContext, Int32, Int32, String, LockInfo)", tracing_tag2s, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 		#endregion

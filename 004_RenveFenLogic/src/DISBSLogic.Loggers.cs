@@ -6,6 +6,6 @@ namespace RenveFen.Logic
     /// </summary>
     static partial class DISBSLogic
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter nhq = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DISBSLogic));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter DISBSLogicTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DISBSLogic));
     }
 }

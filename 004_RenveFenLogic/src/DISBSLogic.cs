@@ -31,9 +31,9 @@ namespace RenveFen.Logic
             string[] paramNames = { "db", "taxPeriodID", "roles" };
             object[] paramValues = { db, taxPeriodID, roles };
             long startTicks = 0;
-            if (nhq.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                nhq.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                DISBSLogicTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -91,9 +91,9 @@ namespace RenveFen.Logic
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (nhq.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                    DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
@@ -101,9 +101,9 @@ namespace RenveFen.Logic
 
             string[] resultNames = { null };
             object[] resultValues = { result };
-            if (nhq.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
             {
-                nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                     resultNames, resultValues);
             }
             return result;
@@ -117,9 +117,9 @@ namespace RenveFen.Logic
             string[] paramNames = { "db", "taxPeriodID", "disbsHeaderID", "forPreviousYear" };
             object[] paramValues = { db, taxPeriodID, disbsHeaderID, forPreviousYear };
             long startTicks = 0;
-            if (nhq.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                nhq.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                DISBSLogicTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -206,9 +206,9 @@ namespace RenveFen.Logic
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (nhq.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                    DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
@@ -216,9 +216,9 @@ namespace RenveFen.Logic
 
             string[] resultNames = { null };
             object[] resultValues = { result };
-            if (nhq.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
             {
-                nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                     resultNames, resultValues);
             }
             return result;
@@ -228,7 +228,7 @@ namespace RenveFen.Logic
         public async static Task<CalculationApprovalDto> IsMismatch(IRenveFenDbContext db,
             int taxPeriodID, LockInfo lockInfo)
         {
-            LoggerAdapter logger = nhq
+            LoggerAdapter logger = DISBSLogicTracer
                 .WithTraceInfo(new
                 {
                     db,
@@ -334,7 +334,7 @@ namespace RenveFen.Logic
         public static async Task AddMapping(IRenveFenDbContext db, int taxPeriodID,
             string itemType, long itemID, int row, LockInfo lockInfo)
         {
-            LoggerAdapter logger = nhq
+            LoggerAdapter logger = DISBSLogicTracer
                 .WithTraceInfo(new
                 {
                     db,
@@ -420,9 +420,9 @@ namespace RenveFen.Logic
             string[] paramNames = { "db", "item", "meta", "value", "lockInfo" };
             object[] paramValues = { db, item, meta, value, lockInfo };
             long startTicks = 0;
-            if (nhq.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                nhq.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                DISBSLogicTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -445,9 +445,9 @@ namespace RenveFen.Logic
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (nhq.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                    DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
@@ -455,9 +455,9 @@ namespace RenveFen.Logic
 
             string[] resultNames = { null };
             object[] resultValues = { result };
-            if (nhq.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
             {
-                nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                     resultNames, resultValues);
             }
             return result;
@@ -468,7 +468,7 @@ namespace RenveFen.Logic
             long currentItemID, decimal value, bool prevYear,
             bool fc, LockInfo lockInfo)
         {
-            LoggerAdapter logger = nhq
+            LoggerAdapter logger = DISBSLogicTracer
                 .WithTraceInfo(new
                 {
                     db,
@@ -534,9 +534,9 @@ namespace RenveFen.Logic
             string[] paramNames = { "db", "item", "meta", "value", "prevYear", "fc", "lockInfo" };
             object[] paramValues = { db, item, meta, value, prevYear, fc, lockInfo };
             long startTicks = 0;
-            if (nhq.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                nhq.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                DISBSLogicTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -568,17 +568,17 @@ namespace RenveFen.Logic
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (nhq.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                    DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (nhq.ShouldTrace(methodName, traceConfig, null, null))
+            if (DISBSLogicTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                nhq.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
+                DISBSLogicTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(),
                     null, null);
             }
         }
