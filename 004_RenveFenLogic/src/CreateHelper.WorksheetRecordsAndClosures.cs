@@ -15,7 +15,7 @@ namespace RenveFen.Logic
 	/// </summary>
 	public static RenveFen.Framework.Model.Entities.MergedReportClassifier CreateMergedReportClassifier(RenveFen.Framework.Model.IRenveFenDbContext db, int companyID, int mergedReportID, string keyValue, int classifierID, RenveFen.Data.LockInfo lockInfo, bool save = false)
 	{
-		CreateHelper.ctx context; RenveFen.Framework.Model.Entities.MergedReportClassifier classifier; System.Guid classifierGuid;
+		CreateHelper.MergedReportClassifierClosure context; RenveFen.Framework.Model.Entities.MergedReportClassifier classifier; System.Guid classifierGuid;
 		// If ShouldTrace is false on entry, startTimestamp stays 0, and any leave record written
 		// later carries 0 as its start. The signature string must be the same text in the enter
 		// call and both leave calls so the three records match up.
@@ -26,7 +26,7 @@ namespace RenveFen.Logic
 		{
 			// All arguments are copied into one context object so the delegate passed to LogChange
 			// can reach them after this method hands off control.
-			context = new CreateHelper.ctx();
+			context = new CreateHelper.MergedReportClassifierClosure();
 		context.companyID = companyID;
 		context.mergedReportID = mergedReportID;
 		context.keyValue = keyValue;
@@ -44,7 +44,7 @@ namespace RenveFen.Logic
 			// The change-log key is the Guid's hash code widened to long, so it always lies in
 			// Int32 range rather than carrying the full Guid. The Guid is read after Create() so
 			// the key belongs to this new row.
-			LogLogic.LogChange<RenveFen.Framework.Model.Entities.MergedReportClassifier>(transactionID, (long) classifierGuid.GetHashCode(), context.lockInfo.UserID, classifier, new System.Action<RenveFen.Framework.Model.Entities.MergedReportClassifier>(context.ahlm));
+			LogLogic.LogChange<RenveFen.Framework.Model.Entities.MergedReportClassifier>(transactionID, (long) classifierGuid.GetHashCode(), context.lockInfo.UserID, classifier, new System.Action<RenveFen.Framework.Model.Entities.MergedReportClassifier>(context.Populate));
 			result = classifier;
 		}
 		catch (System.Exception ex)
@@ -68,13 +68,13 @@ namespace RenveFen.Logic
 	/// </summary>
 	public static RenveFen.Framework.Model.Entities.WorksheetAttachment CreateWorksheetAttachment(RenveFen.Framework.Model.IRenveFenDbContext db, string calculationType, int calculationID, int sequence, string fileName, string definedName, byte[] attachment, RenveFen.Data.LockInfo lockInfo, bool save = false)
 	{
-		CreateHelper.cty context; RenveFen.Framework.Model.Entities.WorksheetAttachment worksheetAttachment;
+		CreateHelper.WorksheetAttachmentClosure context; RenveFen.Framework.Model.Entities.WorksheetAttachment worksheetAttachment;
 		string[] parameterNames = new string[9]; object[] parameterValues = new object[9]; parameterNames[0] = "db"; parameterValues[0] = db; parameterNames[1] = "calculationType"; parameterValues[1] = calculationType; parameterNames[2] = "calculationID"; parameterValues[2] = calculationID; parameterNames[3] = "sequence"; parameterValues[3] = sequence; parameterNames[4] = "fileName"; parameterValues[4] = fileName; parameterNames[5] = "definedName"; parameterValues[5] = definedName; parameterNames[6] = "attachment"; parameterValues[6] = attachment; parameterNames[7] = "lockInfo"; parameterValues[7] = lockInfo; parameterNames[8] = "save"; parameterValues[8] = save; System.Tuple<string, string>[] traceProperties = new System.Tuple<string, string>[1]; traceProperties[0] = System.Tuple.Create<string, string>("traceLevel", "1"); long startTimestamp = default(long); bool tracing; tracing = logger.ShouldTrace("CreateWorksheetAttachment(IRenveFenDbContext, Strin" +
 							"g, Int32, Int32, String, String, Byte[], LockInfo, Boolean)", traceProperties, parameterNames, parameterValues); if (tracing) {  logger.TraceEnter("CreateWorksheetAttachment(IRenveFenDbContext, Strin" +
 							"g, Int32, Int32, String, String, Byte[], LockInfo, Boolean)", traceProperties, parameterNames, parameterValues); startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); } RenveFen.Framework.Model.Entities.WorksheetAttachment result;
 		try
 		{
-			context = new CreateHelper.cty();
+			context = new CreateHelper.WorksheetAttachmentClosure();
 		context.calculationType = calculationType;
 		context.calculationID = calculationID;
 		context.sequence = sequence;
@@ -87,7 +87,7 @@ namespace RenveFen.Logic
 			worksheetAttachment = context.db.WorksheetAttachment.Create();
 			// Unlike the classifier, the attachment's own ID is passed straight through as the
 			// change-log key.
-			LogLogic.LogChange<RenveFen.Framework.Model.Entities.WorksheetAttachment>(context.db.TransactionID, worksheetAttachment.WorksheetAttachmentID, context.lockInfo.UserID, worksheetAttachment, new System.Action<RenveFen.Framework.Model.Entities.WorksheetAttachment>(context.ahln));
+			LogLogic.LogChange<RenveFen.Framework.Model.Entities.WorksheetAttachment>(context.db.TransactionID, worksheetAttachment.WorksheetAttachmentID, context.lockInfo.UserID, worksheetAttachment, new System.Action<RenveFen.Framework.Model.Entities.WorksheetAttachment>(context.Populate));
 			result = worksheetAttachment;
 		}
 		catch (System.Exception ex)
@@ -106,13 +106,13 @@ namespace RenveFen.Logic
 	/// </summary>
 	public static RenveFen.Framework.Model.Entities.WorksheetMapping CreateWorksheetMapping(RenveFen.Framework.Model.IRenveFenDbContext db, string calculationType, int calculationID, int worksheetRow, string itemType, long itemID, bool signChange, decimal percentage, RenveFen.Data.LockInfo lockInfo, bool save = false)
 	{
-		CreateHelper.ctz context; RenveFen.Framework.Model.Entities.WorksheetMapping worksheetMapping;
+		CreateHelper.WorksheetMappingClosure context; RenveFen.Framework.Model.Entities.WorksheetMapping worksheetMapping;
 		string[] parameterNames = new string[10]; object[] parameterValues = new object[10]; parameterNames[0] = "db"; parameterValues[0] = db; parameterNames[1] = "calculationType"; parameterValues[1] = calculationType; parameterNames[2] = "calculationID"; parameterValues[2] = calculationID; parameterNames[3] = "worksheetRow"; parameterValues[3] = worksheetRow; parameterNames[4] = "itemType"; parameterValues[4] = itemType; parameterNames[5] = "itemID"; parameterValues[5] = itemID; parameterNames[6] = "signChange"; parameterValues[6] = signChange; parameterNames[7] = "percentage"; parameterValues[7] = percentage; parameterNames[8] = "lockInfo"; parameterValues[8] = lockInfo; parameterNames[9] = "save"; parameterValues[9] = save; System.Tuple<string, string>[] traceProperties = new System.Tuple<string, string>[1]; traceProperties[0] = System.Tuple.Create<string, string>("traceLevel", "1"); long startTimestamp = default(long); bool tracing; tracing = logger.ShouldTrace("CreateWorksheetMapping(IRenveFenDbContext, String, Int" +
 							"32, Int32, String, Int64, Boolean, Decimal, LockInfo, Boolean)", traceProperties, parameterNames, parameterValues); if (tracing) {  logger.TraceEnter("CreateWorksheetMapping(IRenveFenDbContext, String, Int" +
 							"32, Int32, String, Int64, Boolean, Decimal, LockInfo, Boolean)", traceProperties, parameterNames, parameterValues); startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); } RenveFen.Framework.Model.Entities.WorksheetMapping result;
 		try
 		{
-			context = new CreateHelper.ctz();
+			context = new CreateHelper.WorksheetMappingClosure();
 		context.calculationType = calculationType;
 		context.calculationID = calculationID;
 		context.worksheetRow = worksheetRow;
@@ -126,7 +126,7 @@ namespace RenveFen.Logic
 			worksheetMapping = context.db.WorksheetMapping.Create();
 			// TransactionID is read inline here, but it comes from the same context as in the
 			// classifier case.
-			LogLogic.LogChange<RenveFen.Framework.Model.Entities.WorksheetMapping>(context.db.TransactionID, worksheetMapping.WorksheetMappingID, context.lockInfo.UserID, worksheetMapping, new System.Action<RenveFen.Framework.Model.Entities.WorksheetMapping>(context.ahlo));
+			LogLogic.LogChange<RenveFen.Framework.Model.Entities.WorksheetMapping>(context.db.TransactionID, worksheetMapping.WorksheetMappingID, context.lockInfo.UserID, worksheetMapping, new System.Action<RenveFen.Framework.Model.Entities.WorksheetMapping>(context.Populate));
 			result = worksheetMapping;
 		}
 		catch (System.Exception ex)
@@ -629,34 +629,34 @@ namespace RenveFen.Logic
 		}
 			// The argument holders the three Create methods above fill and hand to LogChange; each
 		// applies its arguments to the new row through the entity extension of CreateHelper.EntityFillExtensions.cs.
-		internal sealed class ctx
+		internal sealed class MergedReportClassifierClosure
 		{
 			public int companyID; public int mergedReportID; public string keyValue; public int classifierID;
 			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
 
-			internal void ahlm(RenveFen.Framework.Model.Entities.MergedReportClassifier x)
+			internal void Populate(RenveFen.Framework.Model.Entities.MergedReportClassifier x)
 			{
 				x.CreateMergedReportClassifier(companyID, mergedReportID, keyValue, classifierID, lockInfo, db, save);
 			}
 		}
 
-		internal sealed class cty
+		internal sealed class WorksheetAttachmentClosure
 		{
 			public string calculationType; public int calculationID; public int sequence; public string fileName; public string definedName; public byte[] attachment;
 			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
 
-			internal void ahln(RenveFen.Framework.Model.Entities.WorksheetAttachment x)
+			internal void Populate(RenveFen.Framework.Model.Entities.WorksheetAttachment x)
 			{
 				x.CreateWorksheetAttachment(calculationType, calculationID, sequence, fileName, definedName, attachment, lockInfo, db, save);
 			}
 		}
 
-		internal sealed class ctz
+		internal sealed class WorksheetMappingClosure
 		{
 			public string calculationType; public int calculationID; public int worksheetRow; public string itemType; public long itemID; public bool signChange; public decimal percentage;
 			public RenveFen.Data.LockInfo lockInfo; public RenveFen.Framework.Model.IRenveFenDbContext db; public bool save;
 
-			internal void ahlo(RenveFen.Framework.Model.Entities.WorksheetMapping x)
+			internal void Populate(RenveFen.Framework.Model.Entities.WorksheetMapping x)
 			{
 				x.CreateWorksheetMapping(calculationType, calculationID, worksheetRow, itemType, itemID, signChange, percentage, lockInfo, db, save);
 			}
