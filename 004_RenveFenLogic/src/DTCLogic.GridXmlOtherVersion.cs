@@ -586,13 +586,13 @@ namespace RenveFen.Logic
                                         davittAdc = dbc.DAVC_Item.FirstOrDefault(x => x.ID == davittAdc.ID);
                                     }
 
-                                    long aaia = 0;
+                                    long savedCalculationItemID = 0;
                                     var newItem = new CalculationItem();
                                     if (cllowItems != null)
                                     {
                                         // The new item's key is set to the linked item's deferred
                                         // tax ID and it is placed in calculation group 23. After
-                                        // the mapping and insert below, aaia holds whatever key
+                                        // the mapping and insert below, savedCalculationItemID holds whatever key
                                         // the saved entity carries.
                                         newItem = new CalculationItem
                                         {
@@ -636,9 +636,9 @@ namespace RenveFen.Logic
                                         dbc.CalculationItem.Add(newItem);
                                         dbc.SaveChanges();
                                         var calculationItems = newItem;
-                                        aaia = calculationItems.CalculationItemID;
+                                        savedCalculationItemID = calculationItems.CalculationItemID;
                                     }
-                                    linkedItem.CalculationItemID = aaia;
+                                    linkedItem.CalculationItemID = savedCalculationItemID;
                                     linkedItem.DTCItemID = 0;
                                     linkedItem.ModifiedByUserID = lockInfo.UserID;
                                     linkedItem.DateModified = DateTime.Now;
@@ -677,7 +677,7 @@ namespace RenveFen.Logic
                                         
                                         DTCOpeningBalance newOCB = new DTCOpeningBalance
                                         {
-                                            CalculationItemID = aaia,
+                                            CalculationItemID = savedCalculationItemID,
                                             CreatedByUserID = lockInfo.UserID,
                                             Code = ocblowItem.Code,
                                             DateCreated = DateTime.Now,
