@@ -141,9 +141,9 @@ namespace RenveFen.Logic
 					// overwrites the carrying amount, so these steps must stay in this order.
 					decimal td = DTCLogic.GetTD(dtcItem.FCOpeningCA, dtcItem.FCOpeningTB);
 					// Only the carrying amount changes here; the stored FC tax base is kept.
-					decimal oktd = DTCLogic.GetTD(openingCA, dtcItem.FCOpeningTB);
+					decimal newOpeningTD = DTCLogic.GetTD(openingCA, dtcItem.FCOpeningTB);
 
-					AddDTOperation(db, dtcItem.TRDTCItemID, operationNr, "FPYA", null, td, oktd, null, dtcItem.OpeningRate, lockInfo);
+					AddDTOperation(db, dtcItem.TRDTCItemID, operationNr, "FPYA", null, td, newOpeningTD, null, dtcItem.OpeningRate, lockInfo);
 
 					LogLogic.LogChange(db.TransactionID, dtcItem.TRDTCItemID, lockInfo.UserID, dtcItem, ti => ti.FCOpeningCA = openingCA);
 				}
@@ -170,9 +170,9 @@ namespace RenveFen.Logic
 					decimal td = DTCLogic.GetTD(dtcItem.OpeningCA, dtcItem.OpeningTB);
 					// The history row records the temporary difference from the stored balances
 					// beside the one from the new balances.
-					decimal oktd = DTCLogic.GetTD(openingCA, openingTB);
+					decimal newOpeningTD = DTCLogic.GetTD(openingCA, openingTB);
 
-					AddDTOperation(db, dtcItem.TRDTCItemID, operationNr, operationText, adjCRJournal, td, oktd, null, dtcItem.OpeningRate, lockInfo);
+					AddDTOperation(db, dtcItem.TRDTCItemID, operationNr, operationText, adjCRJournal, td, newOpeningTD, null, dtcItem.OpeningRate, lockInfo);
 
 					string defaultJournalIfMissing = "Deferred tax income statement";
                     if (adjustmentType == DTCOBAdjustType.Intercompany)
