@@ -119,15 +119,15 @@ namespace RenveFen.Logic
                 // as a key in the returned dictionary throws KeyNotFoundException.
                 cicList = RTCLogic.GetRoyaltyCICIDSplit(thisCategories);
 
-                foreach (var ittx in MiscUtils.GetEnumEnumerable<RTCLogic.RTCIncomeType>())
+                foreach (var incomeType in MiscUtils.GetEnumEnumerable<RTCLogic.RTCIncomeType>())
                 {
                     // If a category ID is listed under more than one income type, its items are
                     // copied into each of those sub-lists.
-                    foreach (var cicID in cicList[ittx])
+                    foreach (var cicID in cicList[incomeType])
                     {
                         var  filteredThisTrrtcItems = thisTRRTCItemList.Where(x =>
                             x.CompanyIncomeCategoryID == cicID);
-                        thisTRRTCItemSubLists[ittx].AddRange(filteredThisTrrtcItems);
+                        thisTRRTCItemSubLists[incomeType].AddRange(filteredThisTrrtcItems);
                     }
                 }
 
