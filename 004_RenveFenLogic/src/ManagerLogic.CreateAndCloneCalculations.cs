@@ -114,17 +114,17 @@ namespace RenveFen.Logic
 
             // FirstOrDefault returns null for an unknown ID, and the state check below then throws
             // a NullReferenceException.
-            var txry = db.TRYear.Where(x => x.TRYearID == trYearId).FirstOrDefault();
+            var trYear = db.TRYear.Where(x => x.TRYearID == trYearId).FirstOrDefault();
 
             // Only years in ResultsCalculationExecuted or Exported may go on. Any other state
             // throws before any work starts.
-            if ((txry.CalculationStateID != (int)RenveFen.Framework.Constants.InternalCalcConstants.CalculationStatesConst.ResultsCalculationExecuted) && (txry.CalculationStateID != (short)RenveFen.Framework.Constants.InternalCalcConstants.CalculationStatesConst.Exported))
+            if ((trYear.CalculationStateID != (int)RenveFen.Framework.Constants.InternalCalcConstants.CalculationStatesConst.ResultsCalculationExecuted) && (trYear.CalculationStateID != (short)RenveFen.Framework.Constants.InternalCalcConstants.CalculationStatesConst.Exported))
             {
                 throw new Exception(RenveFen.Framework.Exception.ExceptionMessages.STATE_NEEDS_TO_BE_FURTHER_ITERATED);
             }
 
             // An archived year is refused even when its state would allow the calculation.
-            if (txry.IsArchived == true)
+            if (trYear.IsArchived == true)
             {
                 throw new Exception(RenveFen.Framework.Exception.ExceptionMessages.RETURN_IS_ARCHIVED);
             }
@@ -166,12 +166,12 @@ namespace RenveFen.Logic
         /// attachments and merged reports. All of it runs in one transaction, and any failure
         /// cancels the pending changes.
         /// </summary>
-        public static void CloneCalculation(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear txry)
+        public static void CloneCalculation(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear trYear)
         {
             var lockInfo = LocalInstance.GetFromCurrentThread().XPOListener.LockInfoFor(string.Empty);
             // Picks the accrual tax period that contains the source start date, with both ends
             // inclusive. If no period matches, the clone step below throws when it reads TaxRate.
-            var relevantAccrualTaxPeriod = (from c in db.AccrualTaxPeriod_Ext() where txry.StartDate >= c.StartDate && txry.StartDate <= c.EndDate select c).FirstOrDefault();
+            var relevantAccrualTaxPeriod = (from c in db.AccrualTaxPeriod_Ext() where trYear.StartDate >= c.StartDate && trYear.StartDate <= c.EndDate select c).FirstOrDefault();
 
             var newState = RenveFen.Logic.CalculationLogic.GetStartingState(db);
 
@@ -180,7 +180,7 @@ namespace RenveFen.Logic
                 // This query is deferred and runs each time one of the ItemType filters below
                 // enumerates it.
                 var wmappings = from c in db.WorksheetMapping
-                                where c.CalculationType == InternalCalcConstants.CalculationTypeConst.TaxReturn && c.CalculationID == txry.TRYearID
+                                where c.CalculationType == InternalCalcConstants.CalculationTypeConst.TaxReturn && c.CalculationID == trYear.TRYearID
                                 select c;
 
 
@@ -210,21 +210,21 @@ namespace RenveFen.Logic
 
                 // The tax rate comes from the accrual period, not from the source year.
                 clone.TaxRate = relevantAccrualTaxPeriod.TaxRate;
-                clone.StartDate = txry.StartDate;
-                clone.EndDate = txry.EndDate;
-                clone.Description = txry.Description;
+                clone.StartDate = trYear.StartDate;
+                clone.EndDate = trYear.EndDate;
+                clone.Description = trYear.Description;
                 clone.CalculationStateID = newState.CalculationStateID;
-                clone.PropertyVariable1 = txry.PropertyVariable1;
-                clone.PropertyVariable2 = txry.PropertyVariable2;
-                clone.PropertyVariable3 = txry.PropertyVariable3;
-                clone.PropertyVariable4 = txry.PropertyVariable4;
-                clone.PropertyVariable5 = txry.PropertyVariable5;                
-                clone.FinishLatter = txry.FinishLatter;
-                clone.FinishLatterVr = txry.FinishLatterVr;
-                clone.HqtSearch = txry.HqtSearch;
-                clone.FirstCategory = txry.FirstCategory;
-                clone.IsVatVendor = txry.IsVatVendor;
-                clone.VatNumber = txry.VatNumber;
+                clone.PropertyVariable1 = trYear.PropertyVariable1;
+                clone.PropertyVariable2 = trYear.PropertyVariable2;
+                clone.PropertyVariable3 = trYear.PropertyVariable3;
+                clone.PropertyVariable4 = trYear.PropertyVariable4;
+                clone.PropertyVariable5 = trYear.PropertyVariable5;                
+                clone.FinishLatter = trYear.FinishLatter;
+                clone.FinishLatterVr = trYear.FinishLatterVr;
+                clone.HqtSearch = trYear.HqtSearch;
+                clone.FirstCategory = trYear.FirstCategory;
+                clone.IsVatVendor = trYear.IsVatVendor;
+                clone.VatNumber = trYear.VatNumber;
                 // Saves so that clone.TRYearID exists before child rows point to it.
                 db.SaveChanges();
 
@@ -232,7 +232,7 @@ namespace RenveFen.Logic
                 // Only the first worksheet data row of the source year is copied.
                 var trWorksheetData = (from c in db.TRWorksheetData
                                        where c.CalculationType == InternalCalcConstants.CalculationTypeConst.TaxReturn
-                                       where c.CalculationID == txry.TRYearID
+                                       where c.CalculationID == trYear.TRYearID
                                        select c).FirstOrDefault<TRWorksheetData>();
 
                 // The new worksheet row is only filled and stored when source data exists. It is
@@ -477,8 +477,8 @@ namespace RenveFen.Logic
                                 CalculationLogic.DTCMapDifferenceToModel(db, dtcMapping.TRYearId, dtcMapping);
                             }
                         }
-                        // Balances are aggregated for the source year txry, not for the clone.
-                        CalculationLogic.UpdateAggregatedBalancesFromDTC(db, txry, deleteBalances: false);
+                        // Balances are aggregated for the source year trYear, not for the clone.
+                        CalculationLogic.UpdateAggregatedBalancesFromDTC(db, trYear, deleteBalances: false);
 
                         db.TRWorksheetData.Add(newTRWorksheetData);
                         db.SaveChanges();
@@ -494,7 +494,7 @@ namespace RenveFen.Logic
                 // aggregated balances.
                 if (trWorksheetData == null)
                 {
-                    CalculationLogic.UpdateAggregatedBalancesFromDTC(db, txry, deleteBalances: false);
+                    CalculationLogic.UpdateAggregatedBalancesFromDTC(db, trYear, deleteBalances: false);
                 }
 
                 foreach (var dtcMapping in wmappings.Where(c => c.ItemType == "DTC"))
@@ -683,12 +683,12 @@ namespace RenveFen.Logic
 
                 // ToList materialises the rows before the loop, because each helper call saves
                 // changes while it runs.
-                foreach (var wa in db.WorksheetAttachment.Where(c => c.CalculationType == "TR" && c.CalculationID == txry.TRYearID).ToList())
+                foreach (var wa in db.WorksheetAttachment.Where(c => c.CalculationType == "TR" && c.CalculationID == trYear.TRYearID).ToList())
                 {
                     CreateWorkSheetAttachment(db, clone, wa);
                 }
 
-                foreach (var mr in db.MergedReport.Where(c => c.CalculationType == "TR" && c.CalculationID == txry.TRYearID).ToList())
+                foreach (var mr in db.MergedReport.Where(c => c.CalculationType == "TR" && c.CalculationID == trYear.TRYearID).ToList())
                 {
                     CreateMergedReport(db, clone, mr);
                 }
@@ -731,12 +731,12 @@ namespace RenveFen.Logic
         /// Copies one worksheet attachment onto the given year as a TR attachment. The stamps use
         /// the current thread's user.
         /// </summary>
-        public static void CreateWorkSheetAttachment(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear txry, RenveFen.Framework.Model.Entities.WorksheetAttachment wa)
+        public static void CreateWorkSheetAttachment(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear trYear, RenveFen.Framework.Model.Entities.WorksheetAttachment wa)
         {
             var lockInfo = LocalInstance.GetFromCurrentThread().XPOListener.LockInfoFor(string.Empty);
             RenveFen.Framework.Model.Entities.WorksheetAttachment newWa = new RenveFen.Framework.Model.Entities.WorksheetAttachment();
             newWa.CalculationType = "TR";
-            newWa.CalculationID = txry.TRYearID;
+            newWa.CalculationID = trYear.TRYearID;
             newWa.DefinedName = wa.DefinedName;
             newWa.FileName = wa.FileName;
             newWa.Sequence = wa.Sequence;
@@ -755,13 +755,13 @@ namespace RenveFen.Logic
         /// Copies a merged report and its classifiers onto the given year. The report is saved
         /// first so that the classifiers can refer to MergedReportID.
         /// </summary>
-        public static void CreateMergedReport(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear txry, RenveFen.Framework.Model.Entities.MergedReport mr)
+        public static void CreateMergedReport(IRenveFenDbContext db, RenveFen.Framework.Model.Entities.TRYear trYear, RenveFen.Framework.Model.Entities.MergedReport mr)
         {
             var lockInfo = LocalInstance.GetFromCurrentThread().XPOListener.LockInfoFor(string.Empty);
             var newMR = new RenveFen.Framework.Model.Entities.MergedReport();
-            newMR.CompanyID = txry.CompanyID;
+            newMR.CompanyID = trYear.CompanyID;
             newMR.CalculationType = "TR";
-            newMR.CalculationID = txry.TRYearID;
+            newMR.CalculationID = trYear.TRYearID;
             newMR.WorksheetRow = mr.WorksheetRow;
             // The copy starts again at version 1 when the source had a version, and stays without
             // one when the source had none.

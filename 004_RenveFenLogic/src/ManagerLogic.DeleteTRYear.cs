@@ -29,7 +29,7 @@ namespace RenveFen.Logic
                 // All dependent rows are tracked up front. They are then marked for removal
                 // children first (items before headers, classifiers before reports), so the order
                 // of the deletes sent on save respects the foreign keys.
-                var txry = db.TrackTRYear(trYearID);
+                var trackedTRYear = db.TrackTRYear(trYearID);
                 var trCTCItems = db.TrackTRCTCItems(trYearID);
                 var trFixedRebates = db.TrackTRFixedRebatesByYear(trYearID);
                 var trComments = db.TrackTRComments(trYearID);
@@ -170,12 +170,12 @@ namespace RenveFen.Logic
 
 
                 //remove Calculation State
-                var histories = db.CalculationStateHistory.Where(x => x.TRYearID == txry.TRYearID).ToList();
+                var histories = db.CalculationStateHistory.Where(x => x.TRYearID == trackedTRYear.TRYearID).ToList();
                 foreach (var history in histories)
                     db.CalculationStateHistory.Remove(history);
                 
                 //remove TRYear
-                db.TRYear.Remove(txry);
+                db.TRYear.Remove(trackedTRYear);
 
                 // One save applies every removal above together.
                 await db.SaveChangesAsync();

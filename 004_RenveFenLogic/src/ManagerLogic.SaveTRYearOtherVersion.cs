@@ -66,21 +66,21 @@ namespace RenveFen.Logic
                 var newState = DatabaseSelector.SelectCalculationStateByName(db, "New");
                 var newCalc = false;
 
-                var txry = DatabaseSelector.TrackTRYear(db, trYear.ID);
+                var trYearEntity = DatabaseSelector.TrackTRYear(db, trYear.ID);
                 // CreatedByUserID of zero is read as "no stored row yet". Only in that case is a
                 // fresh TRYear created and the whole copy below performed. An existing year only
                 // has its header updated and is then recalculated.
-                if (txry.CreatedByUserID == 0)
+                if (trYearEntity.CreatedByUserID == 0)
                 {
                     newCalc = true;
-                    txry = db.TRYear.Create();
+                    trYearEntity = db.TRYear.Create();
                 }
 
-                LogLogic.LogChange(db.TransactionID, txry.TRYearID, lockInfo.UserID, txry, prop =>
+                LogLogic.LogChange(db.TransactionID, trYearEntity.TRYearID, lockInfo.UserID, trYearEntity, prop =>
                 {
                     // Source type is marked as created only when the caller passed ID 0. Otherwise
                     // the stored source type is kept.
-                    prop.SourceEntityType = trYear.ID == 0 ? LogLogic.LogCreated : txry.SourceEntityType;
+                    prop.SourceEntityType = trYear.ID == 0 ? LogLogic.LogCreated : trYearEntity.SourceEntityType;
                     prop.CompanyID = companyID;
                     prop.TaxPeriodId = relevantAccrualTaxPeriod.TaxPeriodID;
                     prop.ApprovalDate = trYear.ApprovalDate;
@@ -179,7 +179,7 @@ namespace RenveFen.Logic
                     {
                         //need to add TRCTCItem along with CalculationValue to TRCTCItem and NewCalculationValue to ctcTRCTCItem
                         var newCtcItem = db.TRCTCItem.Create();
-                        newCtcItem.TRYearID = txry.TRYearID;
+                        newCtcItem.TRYearID = trYearEntity.TRYearID;
                         newCtcItem.CalculationGroupID = calcGroupMapping[ctcItem.CalculationGroupID];
                         // A CTC line without an item stays without one. Otherwise its item must
                         // already be in calcItemMapping.
@@ -205,7 +205,7 @@ namespace RenveFen.Logic
 
                     // The CFC calculations are created only after the TR CTC items exist and the
                     // year has its ID.
-                    await CfcOperations.CreateCfcCalculationsForTaxReturnYearIfNeeded(db, calculation.Id, txry.TRYearID, lockInfo);
+                    await CfcOperations.CreateCfcCalculationsForTaxReturnYearIfNeeded(db, calculation.Id, trYearEntity.TRYearID, lockInfo);
 
                     //Add RTCCalcGDroup/CalcItem ==> TRRTCGroup/TRRTCItem
                     var rtcCalcGroupMapping = new Dictionary<int, int>();
@@ -274,7 +274,7 @@ namespace RenveFen.Logic
                         LogLogic.LogChange(db.TransactionID, newTRRTC.TRRTCHeaderID, lockInfo.UserID, newTRRTC, prop =>
                         {
                             prop.SourceEntityType = newTRRTC.SourceEntityType;
-                            prop.TRYearID = txry.TRYearID;
+                            prop.TRYearID = trYearEntity.TRYearID;
                             prop.CalculationValue = rtc.CalculationValue;
                             prop.FCCalculationValue = rtc.FCCalculationValue;
                             prop.CalculationComment = rtc.CalculationComment;
@@ -434,7 +434,7 @@ namespace RenveFen.Logic
                             prop.TRIndent = dtcMapping.Indent;
                             prop.TRTitle1 = dtcMapping.Title1;
                             prop.TRSequence = dtcMapping.Sequence;
-                            prop.TRYearID = txry.TRYearID;
+                            prop.TRYearID = trYearEntity.TRYearID;
                         });
                     }
 
@@ -446,11 +446,11 @@ namespace RenveFen.Logic
                     RenderedWorkbookContainer renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, "TP", calculation.TaxPeriodId, lockInfo.UserID);
                     if (renderedWorkbook == null)
                     {
-                        await db.WorkbookCache.CreateNewWorkbookForPeriod("TR", txry.TRYearID, lockInfo.UserID);
+                        await db.WorkbookCache.CreateNewWorkbookForPeriod("TR", trYearEntity.TRYearID, lockInfo.UserID);
                     }
                     else
                     {
-                        await db.WorkbookCache.CloneWorkbookToNewPeriod("TR", txry.TRYearID, lockInfo.UserID, renderedWorkbook);
+                        await db.WorkbookCache.CloneWorkbookToNewPeriod("TR", trYearEntity.TRYearID, lockInfo.UserID, renderedWorkbook);
 
                         // Attachments keep the TP calculation type and tax period of the source
                         // rows.
@@ -643,10 +643,10 @@ namespace RenveFen.Logic
                 // The recalculations run in this order: CTC, then DTC, then the DT journals, then
                 // the journal. This lets each step work from the figures saved by the step before
                 // it.
-                await TRCalculationLogic.CalculateTRCTC(db, txry.TRYearID, lockInfo);
-                await TRCalculationLogic.CalculateTRDTC(db, txry.TRYearID, lockInfo);
-                await TRCalculationLogic.CalculateAllTRDTJournals(db, txry.TRYearID, lockInfo);
-                await TRCalculationLogic.CalculateTRJournal(db, txry.TRYearID, lockInfo);
+                await TRCalculationLogic.CalculateTRCTC(db, trYearEntity.TRYearID, lockInfo);
+                await TRCalculationLogic.CalculateTRDTC(db, trYearEntity.TRYearID, lockInfo);
+                await TRCalculationLogic.CalculateAllTRDTJournals(db, trYearEntity.TRYearID, lockInfo);
+                await TRCalculationLogic.CalculateTRJournal(db, trYearEntity.TRYearID, lockInfo);
             }
             catch (Exception exc)
             {
