@@ -606,7 +606,7 @@ namespace RenveFen.Logic
             }
         }
 
-        public class map_des_return
+        public class GroupIDAndDescription
         {
             public int CalculationGroupID { get; set; }
 
