@@ -312,32 +312,32 @@ namespace RenveFen.Logic
 									lastTaxYearPriorYearAdjustmentCalcItem = pya;
 								}
 
-								var ityty = calcItemITLOBItems.FilterByGroupTaxYearAndCalculationItem(ty.CalculationGroupID, lastTaxYear.TaxYearID, pya.CalculationItemID);
+								var lastYearITLOBItem = calcItemITLOBItems.FilterByGroupTaxYearAndCalculationItem(ty.CalculationGroupID, lastTaxYear.TaxYearID, pya.CalculationItemID);
 
 				
 								// Only rows with a creating user set are removed; a 0 value means
 								// no record is there.
-								if(ityty.CreatedByUserID != 0)
+								if(lastYearITLOBItem.CreatedByUserID != 0)
 								{
-									var itlOBItem = DatabaseSelector.TrackITLOBItem(db, ityty.ITLOBItemID);
+									var itlOBItem = DatabaseSelector.TrackITLOBItem(db, lastYearITLOBItem.ITLOBItemID);
 									db.ITLOBItem.Remove(itlOBItem);
 									LogLogic.LogDelete(db.TransactionID, itlOBItem, lockInfo.UserID);
 
-									calcItemITLOBItems.Remove(ityty);
+									calcItemITLOBItems.Remove(lastYearITLOBItem);
 								}
 							}
 						}
 						else
 						{
-							var ityty = calcItemITLOBItems.FilterByGroupAndTaxYear(ty.CalculationGroupID, lastTaxYear.TaxYearID);
+							var lastYearITLOBItem = calcItemITLOBItems.FilterByGroupAndTaxYear(ty.CalculationGroupID, lastTaxYear.TaxYearID);
 							
-							if(ityty.CreatedByUserID != 0)
+							if(lastYearITLOBItem.CreatedByUserID != 0)
 							{
-								var itlOBItem = DatabaseSelector.TrackITLOBItem(db, ityty.ITLOBItemID);
+								var itlOBItem = DatabaseSelector.TrackITLOBItem(db, lastYearITLOBItem.ITLOBItemID);
 								db.ITLOBItem.Remove(itlOBItem);
 								LogLogic.LogDelete(db.TransactionID, itlOBItem, lockInfo.UserID);
 
-								calcItemITLOBItems.Remove(ityty);
+								calcItemITLOBItems.Remove(lastYearITLOBItem);
 							}
 						}
 					}
@@ -348,10 +348,10 @@ namespace RenveFen.Logic
 					{
 						var ityyty = new List<ITLOBItem>();
 
-						foreach(var ityty in calcItemITLOBItems)
+						foreach(var lastYearITLOBItem in calcItemITLOBItems)
 						{
-							if(ityty.CalculationItemID == lastTaxYearPriorYearAdjustmentCalcItem.CalculationItemID)
-								ityyty.Add(ityty);
+							if(lastYearITLOBItem.CalculationItemID == lastTaxYearPriorYearAdjustmentCalcItem.CalculationItemID)
+								ityyty.Add(lastYearITLOBItem);
 						}
 
 						foreach(var item in ityyty)
