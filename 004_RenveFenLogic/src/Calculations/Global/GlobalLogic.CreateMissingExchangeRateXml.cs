@@ -229,14 +229,14 @@ namespace RenveFen.Logic.Calculations.Global
 
 				foreach (var aver in aveRates)
 				{
-					var gugi = aver.Split('|');
-					var medFromCurr = gugi[4];
+					var rateParts = aver.Split('|');
+					var medFromCurr = rateParts[4];
 					var fromCurrency = DatabaseSelector.SelectCurrencyByCurrencyCode(db, medFromCurr);
-					var medToCurr = gugi[5];
+					var medToCurr = rateParts[5];
 					var toCurrency = DatabaseSelector.SelectCurrencyByCurrencyCode(db, medToCurr);
 
-					var startDate = DateTime.Parse(gugi[0]);
-					var endDate = DateTime.Parse(gugi[3]);
+					var startDate = DateTime.Parse(rateParts[0]);
+					var endDate = DateTime.Parse(rateParts[3]);
 
 					var firstExchangeRateHeader = await DatabaseSelector.SelectERHeaderByCurrencies(db, fromCurrency.CurrencyID, toCurrency.CurrencyID);
 					// Average rates keep [0] and [3] as start and end dates with no swap, unlike
