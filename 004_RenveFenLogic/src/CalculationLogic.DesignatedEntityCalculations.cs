@@ -42,9 +42,9 @@ public static partial class CalculationLogic
 
         // Prefix match, not equality: exactly one key may start with groupCode, otherwise Single
         // throws, so a code that is a prefix of another group's key cannot be used.
-        var vndd = ctcData.Single(kv => kv.Key.StartsWith(groupCode));
+        var groupEntry = ctcData.Single(kv => kv.Key.StartsWith(groupCode));
 
-        var dt = vndd.Value;
+        var dt = groupEntry.Value;
 
         DataRow dataRow;
 
