@@ -60,12 +60,12 @@ namespace RenveFen.Logic
 
                     // The snapshot is taken before the change so CheckAtSaveTime can compare the
                     // item against its state at load time.
-                    var asws = LockObject.TakeSnapshot(item, lockInfo);
+                    var itemSnapshot = LockObject.TakeSnapshot(item, lockInfo);
 
                     item.DifferenceChangeOfStatus(scJournalName, scDRJournal, scCRJournal,
                         rate, true, openingCA, openingTB, dtCRJournal);
 
-                    LockObject.CheckAtSaveTime(item, asws, lockInfo);
+                    LockObject.CheckAtSaveTime(item, itemSnapshot, lockInfo);
 
                     // Parity is checked after the lock check and before saving, so a failing check
                     // leaves nothing written.
@@ -120,11 +120,11 @@ namespace RenveFen.Logic
                     if (item == null)
                         throw new ArgumentException("Calculation item with id " + itemID.ToString() + " not found for #" + calcHeaderID.ToString());
 
-                    var asws = LockObject.TakeSnapshot(item, lockInfo);
+                    var itemSnapshot = LockObject.TakeSnapshot(item, lockInfo);
 
                     item.CreateDTRateChange(rate, trJournalName, trDRJournal, trCRJournal, dtJournalName, dtDRJournal, dtCRJournal, afterCurrentYear);
 
-                    LockObject.CheckAtSaveTime(item, asws, lockInfo);
+                    LockObject.CheckAtSaveTime(item, itemSnapshot, lockInfo);
 
                     CheckDTInputParity(item);
 
@@ -173,7 +173,7 @@ namespace RenveFen.Logic
                         throw new ArgumentException("Calculation item with id " + itemID.ToString() + " not found for #" + calcHeaderID.ToString());
 
                     int count = 0;
-                    var asws = LockObject.TakeSnapshot(item, lockInfo);
+                    var itemSnapshot = LockObject.TakeSnapshot(item, lockInfo);
 
                     foreach (var diff in item.Differences)
                     {
@@ -261,7 +261,7 @@ namespace RenveFen.Logic
                     // has been updated, so the check sees the final split.
                     item.CheckApportionments();
 
-                    LockObject.CheckAtSaveTime(item, asws, lockInfo);
+                    LockObject.CheckAtSaveTime(item, itemSnapshot, lockInfo);
                     // The split can change what the lock must cover, so the lock is re-evaluated
                     // after the save-time snapshot check.
                     WorksheetLogic.CheckNeedsLockUpdate(item, lockInfo);
@@ -819,11 +819,11 @@ namespace RenveFen.Logic
                                 hasPPE = true;
                         }
 
-                        var ash = LockObject.TakeSnapshot(calcHeader, lockInfo);
+                        var headerSnapshot = LockObject.TakeSnapshot(calcHeader, lockInfo);
 
                         CalcHeaderEntities.AcceptOB(calcHeader, hasOF, hasPPE);
 
-                        LockObject.CheckAtSaveTime(calcHeader, ash, lockInfo);
+                        LockObject.CheckAtSaveTime(calcHeader, headerSnapshot, lockInfo);
                     }
 
                     LockObject.CheckAtSaveTime(calcHeader, cw, lockInfo);
