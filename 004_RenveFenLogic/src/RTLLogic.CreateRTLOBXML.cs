@@ -279,7 +279,7 @@ namespace RenveFen.Logic
 
             RowList rows = new RowList();
 
-            var cnlt = 0;
+            var rowIndex = 0;
 
             // Column number 1
             CellList cells = new CellList();
@@ -289,7 +289,7 @@ namespace RenveFen.Logic
             // The heading cell spans every column (columns.Count), so it must be added after all
             // year columns exist.
             cells.AddCell<string>(columns.ColumnIndex("Item"), $"{titleRTLObOB} - [{company.CompanyName} - {currentTaxPeriod.Description}]", StyleName.HeadingLabelControl, columns.Count);
-            rows.AddRow(cnlt++, null, true, true, true, null, null, null, null, null, cells);
+            rows.AddRow(rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             cells = new CellList();
 
@@ -303,13 +303,13 @@ namespace RenveFen.Logic
                 cells.AddCell<string>(columns.ColumnIndex(tyDescription), $"{tyDescription}\nDr / (Cr)", StyleName.TextCentred, null, null, core.CellType.DecimalBold, (ty.TaxYearID * 2));
             }
 
-            rows.AddRow(cnlt++, null, true, true, true, null, null, null, null, null, cells);
+            rows.AddRow(rowIndex++, null, true, true, true, null, null, null, null, null, cells);
 
             // ======  Rows of data from Royalty Tax Liability Group and Items ======
 
             foreach (CalculationGroup grp in calcGroupsRTL)
             {
-                rows.AddRow(cnlt++, null, true);
+                rows.AddRow(rowIndex++, null, true);
 
                 //Group OB creation of the cells start here
 
@@ -336,7 +336,7 @@ namespace RenveFen.Logic
                     {
                         // RTL_H reserves this row index now so its group row, built only after its
                         // items, still sorts above them.
-                        bold = cnlt++;
+                        bold = rowIndex++;
                     }
                 }
                 else if (grp.GroupCode == "RTL_C")
@@ -447,7 +447,7 @@ namespace RenveFen.Logic
                     };
 
                     var groupLd = new LocalData(calcGroup, validate);
-                    rows.AddRow(cnlt++, null, split, null, true, grp.CalculationGroupID, grp.GroupCode, null, null, null, cells, null, groupLd);
+                    rows.AddRow(rowIndex++, null, split, null, true, grp.CalculationGroupID, grp.GroupCode, null, null, null, cells, null, groupLd);
                 }
 
                 //Items
@@ -552,7 +552,7 @@ namespace RenveFen.Logic
                         }
 
                         LocalData localData = new LocalData(calculationGroup, calculationItem, validate, addAndDeleteTwo);
-                        rows.AddRow(cnlt++, null, true, null, true, grp.CalculationGroupID, grp.GroupCode, ci.CalculationItemID, ci.Sequence, null, cells, null, localData);
+                        rows.AddRow(rowIndex++, null, true, null, true, grp.CalculationGroupID, grp.GroupCode, ci.CalculationItemID, ci.Sequence, null, cells, null, localData);
                     }
                 }
 
@@ -590,7 +590,7 @@ namespace RenveFen.Logic
                 }
             }
 
-            rows.AddRow(cnlt++, null, true);
+            rows.AddRow(rowIndex++, null, true);
 
             // ====== All Total row ======
             cells = new CellList();
@@ -613,7 +613,7 @@ namespace RenveFen.Logic
 
             cells.AddCell(columns.ColumnIndex("Totals"), tHist, StyleName.Balances, null, null, core.CellType.Decimal, null, true, null, null, null, null, IndicatorAlignment.Right, "CrossTotal");
 
-            rows.AddRow(cnlt++, null, true, null, true, null, null, null, null, null, cells);
+            rows.AddRow(rowIndex++, null, true, null, true, null, null, null, null, null, cells);
 
             // Rows and columns were added with their own sequence numbers, so sorting puts the
             // reserved RTL_H row back in place.
