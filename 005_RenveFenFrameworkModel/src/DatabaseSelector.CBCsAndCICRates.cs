@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<ent::CalcDocumentItem> TrackCalcDocumentItemsByTaxPeriodAndCalculationGroupItem(this IRenveFenDbContext db, int taxPeriodID, int calculationGroupID, long? calculationItemID)
         {
-            using (ccn.Enter(new { db, taxPeriodID, calculationGroupID, calculationItemID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxPeriodID, calculationGroupID, calculationItemID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 // All three keys must match. calculationItemID is nullable, so a null value is
                 // part of the filter rather than a wildcard.
@@ -42,7 +42,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBCNote SelectCBCNote(this IRenveFenDbContext db, int cbcNoteID)
         {
-            using (ccn.Enter(new { db, cbcNoteID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, cbcNoteID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBCNote
@@ -58,7 +58,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBCNote SelectCBCNoteByTaxYear(this IRenveFenDbContext db, int taxYearID)
         {
-            using (ccn.Enter(new { db, taxYearID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxYearID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBCNote
@@ -74,7 +74,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBCNote TrackCBCNote(this IRenveFenDbContext db, int cbcID)
         {
-            using (ccn.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBCNote
@@ -89,7 +89,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBCNote TrackCBCNoteByTaxYear(this IRenveFenDbContext db, int taxYearID)
         {
-            using (ccn.Enter(new { db, taxYearID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxYearID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBCNote
@@ -104,7 +104,7 @@ namespace RenveFen.Framework.Model
 
         public static ent::CBC SelectCBC(this IRenveFenDbContext db, int cbcID)
         {
-            using (ccn.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBC
@@ -120,7 +120,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBC SelectCBCByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
-            using (ccn.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBC
@@ -135,7 +135,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBC TrackCBC(this IRenveFenDbContext db, int cbcID)
         {
-            using (ccn.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, cbcID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBC
@@ -150,7 +150,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static ent::CBC TrackCBCByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
-            using (ccn.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CBC
@@ -165,7 +165,7 @@ namespace RenveFen.Framework.Model
 
         public static ent::CICRate SelectCICRate(this IRenveFenDbContext db, long cicRateID)
         {
-            using (ccn.Enter(new { db, cicRateID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, cicRateID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CICRate
@@ -181,7 +181,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<ent::CICRate> SelectCICRatesByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID)
         {
-            using (ccn.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
+            using (DatabaseSelectorTracer.Enter(new { db, taxPeriodID }, traceLevel: TraceLevel.BOUNDARY))
             {
                 return db
                     .CICRate

@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
         public static List<TemplateItem> GetRegenerateMissingDISBSETemplateItemsInCalc(this IRenveFenDbContext db,
             int disbsViewId)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 var disbsEItems = db.SelectDISBSETemplateItems();
                 // Throws if more than one item has this display text. Yields null if none has it,
@@ -61,7 +61,7 @@ namespace RenveFen.Framework.Model
                     regenerableDISBSItems.Remove(missingItem);
                 }
 
-                return ccn.traceLeave(maxTraceLevel:1)(regenerableDISBSItems);
+                return DatabaseSelectorTracer.traceLeave(maxTraceLevel:1)(regenerableDISBSItems);
             }
         }
         /// <summary>
@@ -71,7 +71,7 @@ namespace RenveFen.Framework.Model
         /// <returns></returns>
         public static IReadOnlyList<TemplateItem> SelectDISBSETemplateItems(this IRenveFenDbContext db)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // Retrieve DISBS_E Template Group instance.
                 var disbsEGroup = db.TemplateGroup.AsNoTracking().SingleOrDefault(x => x.GroupCode == "DISBS_E");
@@ -83,7 +83,7 @@ namespace RenveFen.Framework.Model
                     throw new System.Exception($"DISBS_E template group missing!");
                 }
 
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                     maxTraceLevel: 1)(
                     (IReadOnlyList<TemplateItem>)db.TemplateItem.AsNoTracking()
                     .Where(x => x.TemplateGroupID == disbsEGroup.TemplateGroupID)
@@ -102,12 +102,12 @@ namespace RenveFen.Framework.Model
         /// <returns></returns>
         public static TemplateItem TrackTemplateItem(this IRenveFenDbContext db, int templateItemID)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // DbSet.SqlQuery returns entities that the context tracks. When no row matches,
                 // this returns a new, empty TemplateItem instead of null, so callers cannot use a
                 // null check to detect "not found".
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (TemplateItem)(
                             db.TemplateItem.SqlQuery(TEMPLATEITEM_SELECT, templateItemID).SingleOrDefault()
@@ -119,10 +119,10 @@ namespace RenveFen.Framework.Model
 
         public static List<TemplateItem> TrackTemplateItemsByGroup(this IRenveFenDbContext db, int templateGroupID)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // These entities are tracked by the context, unlike the AsNoTracking reads above.
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (List<TemplateItem>)db.TemplateItem
                             .SqlQuery(
@@ -136,10 +136,10 @@ namespace RenveFen.Framework.Model
 
         public static List<CompanyUserGroup> SelectAllCompanyUserGroups(this IRenveFenDbContext db)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // Database.SqlQuery<T> materialises plain objects that the context does not track.
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (List<CompanyUserGroup>)db.Database.SqlQuery<CompanyUserGroup>(
                             COMPANYUSERGROUPS_SELECT_ALL
@@ -156,9 +156,9 @@ namespace RenveFen.Framework.Model
         /// <returns></returns>
         public static List<CompanyUserGroup> SelectCompanyUserGroupsByUserGroup(this IRenveFenDbContext db, int userGroupID)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (List<CompanyUserGroup>)db.Database.SqlQuery<CompanyUserGroup>(
                             COMPANYUSERGROUPS_SELECT_BY_USERGROUP, userGroupID
@@ -175,11 +175,11 @@ namespace RenveFen.Framework.Model
         /// <returns></returns>
         public static CompanyUserGroup TrackCompanyUserGroup(this IRenveFenDbContext db, int companyUserGroupID)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // Returns a tracked entity, or a new empty CompanyUserGroup when the ID is not
                 // found, never null.
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (CompanyUserGroup)(
                             db.CompanyUserGroup.SqlQuery(COMPANYUSERGROUP_SELECT, companyUserGroupID).SingleOrDefault()
@@ -198,11 +198,11 @@ namespace RenveFen.Framework.Model
         /// <returns></returns>
         public static async Task<Lock> SelectLock(this IRenveFenDbContext db, Guid lockID)
         {
-            using (ccn.traceEnter())
+            using (DatabaseSelectorTracer.traceEnter())
             {
                 // Unlike the Track methods, this returns null when no lock has the ID. It throws
                 // if more than one does.
-                return ccn.traceLeave(
+                return DatabaseSelectorTracer.traceLeave(
                         maxTraceLevel: 1)(
                         (Lock)await db.Locks.SingleOrDefaultAsync(x => x.LockID == lockID)
                     );

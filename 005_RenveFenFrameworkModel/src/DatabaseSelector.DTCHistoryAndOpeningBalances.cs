@@ -21,9 +21,9 @@ namespace RenveFen.Framework.Model
 			long startTime = 0L;
 			// startTime stays zero when tracing is off; the leave calls below pass it on as is, so
 			// only a traced entry yields a meaningful elapsed time.
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -43,7 +43,7 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
@@ -52,7 +52,7 @@ namespace RenveFen.Framework.Model
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtcMapping };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtcMapping;
 		}
@@ -68,9 +68,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, calcHeaderID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -84,14 +84,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dbTaxCalcResults };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dbTaxCalcResults;
 		}
@@ -106,9 +106,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtcItemID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -122,14 +122,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtcMappings };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtcMappings;
 		}
@@ -146,9 +146,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, calcHeaderID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -164,14 +164,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtFCA };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtFCA;
 		}
@@ -187,9 +187,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtfcaID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -203,14 +203,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtFCA };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtFCA;
 		}
@@ -226,9 +226,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, calcHeaderID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -242,14 +242,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtFCA };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtFCA;
 		}
@@ -265,9 +265,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtCalculationItemID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -283,14 +283,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtCHistories };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtCHistories;
 		}
@@ -306,9 +306,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtHistoryID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -322,14 +322,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtCHistory };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtCHistory;
 		}
@@ -345,9 +345,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtCalculationItemID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -361,14 +361,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtCHistories };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtCHistories;
 		}
@@ -384,9 +384,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, taxYearID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -400,14 +400,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtCOpeningBalances };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtCOpeningBalances;
 		}
@@ -423,9 +423,9 @@ namespace RenveFen.Framework.Model
 			var paramValues = new object[] { db, dtOBID };
 			var traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
 			long startTime = 0L;
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues))
 			{
-				ccn.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
+				DatabaseSelectorTracer.TraceEnter(methodName, traceAttributes, paramNames, paramValues);
 				startTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 
@@ -439,14 +439,14 @@ namespace RenveFen.Framework.Model
 				paramNames = new string[] { "$exception" };
 				paramValues = new object[] { ex };
 				traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-				if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+				if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 				throw;
 			}
 
 			paramNames = new string[] { null };
 			paramValues = new object[] { dtCOpeningBalance };
 			traceAttributes = new Tuple<string, string>[] { new Tuple<string, string>("traceLevel", "1") };
-			if (ccn.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) ccn.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
+			if (DatabaseSelectorTracer.ShouldTrace(methodName, traceAttributes, paramNames, paramValues)) DatabaseSelectorTracer.TraceLeave(methodName, traceAttributes, startTime, System.Diagnostics.Stopwatch.GetTimestamp(), paramNames, paramValues);
 
 			return dtCOpeningBalance;
 		}

@@ -31,9 +31,9 @@ namespace RenveFen.Framework.Model
             // The start timestamp is taken only when the enter trace is written. If ShouldTrace is
             // false on entry but true on return or failure, TraceLeave receives a start of 0 and
             // the elapsed time it derives is meaningless.
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             GLRMapping result;
@@ -48,9 +48,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 // A plain throw rethrows with the original stack trace; the trace above only
                 // records the exception and does not handle it.
@@ -62,9 +62,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -80,9 +80,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "glrHeaderID" };
             var argValues = new object[] { db, glrHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<GLRMapping> result;
@@ -97,9 +97,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -107,9 +107,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -124,9 +124,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "glrItemID" };
             var argValues = new object[] { db, glrItemID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<GLRMapping> result;
@@ -141,9 +141,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -151,9 +151,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -177,18 +177,18 @@ namespace RenveFen.Framework.Model
             // The enter check gets an empty config, while the leave check gets traceLevel 1, so
             // whether the enter and the leave of one call are traced can differ.
             var enterConfig = new Tuple<string, string>[0];
-            if (ccn.ShouldTrace(methodName, enterConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, enterConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, enterConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, enterConfig, argNames, argValues);
             }
             var result = await db.IncomeCategory.AsNoTracking().ToListAsync();
 
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -204,9 +204,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "code" };
             var argValues = new object[] { db, code };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<IncomeCategory> result;
@@ -224,9 +224,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -234,9 +234,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -252,9 +252,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "incomeCategoryID" };
             var argValues = new object[] { db, incomeCategoryID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             IncomeCategory result;
@@ -267,9 +267,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -277,9 +277,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -295,9 +295,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "code" };
             var argValues = new object[] { db, code };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<IncomeCategory> result;
@@ -313,9 +313,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -323,9 +323,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -342,9 +342,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db" };
             var argValues = new object[] { db };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<CTLHeader> result;
@@ -358,9 +358,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -368,9 +368,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -386,9 +386,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "itlHeaderID" };
             var argValues = new object[] { db, itlHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             CTLHeader result;
@@ -404,9 +404,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -414,9 +414,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;
@@ -433,9 +433,9 @@ namespace RenveFen.Framework.Model
             var argNames = new[] { "db", "taxPeriodID" };
             var argValues = new object[] { db, taxPeriodID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodName, traceConfig, argNames, argValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, traceConfig, argNames, argValues))
             {
-                ccn.TraceEnter(methodName, traceConfig, argNames, argValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, traceConfig, argNames, argValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             CTLHeader result;
@@ -449,9 +449,9 @@ namespace RenveFen.Framework.Model
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { exception };
                 var errorConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if (ccn.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodName, errorConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(methodName, errorConfig, startTicks, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
@@ -459,9 +459,9 @@ namespace RenveFen.Framework.Model
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
             var returnConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, returnConfig, returnNames, returnValues))
             {
-                ccn.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                DatabaseSelectorTracer.TraceLeave(methodName, returnConfig, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
 
             return result;

@@ -27,9 +27,9 @@ namespace RenveFen.Framework.Model
             // TraceEnter and TraceLeave call, so all three decisions use the same setting.
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
                 // The start time is read only when entry tracing ran. It is read after TraceEnter,
                 // so the time spent writing the entry log is not counted in the measured duration.
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
@@ -45,9 +45,9 @@ namespace RenveFen.Framework.Model
                 // the entry trace has already used the argument arrays.
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -58,9 +58,9 @@ namespace RenveFen.Framework.Model
                 // same TraceLeave call records both normal and failed exits.
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 // A bare throw rethrows the original exception with its stack trace, so tracing
@@ -79,9 +79,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trDTCItemID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -94,9 +94,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -105,9 +105,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -124,9 +124,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, linkedTRDTCItemID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -138,9 +138,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -149,9 +149,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -173,9 +173,9 @@ namespace RenveFen.Framework.Model
             // for the database.
             long ccnTimestamp0 = Stopwatch.GetTimestamp();
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
             }
             try
             {
@@ -185,9 +185,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -196,9 +196,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -217,9 +217,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, dtCalculationItemID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -231,9 +231,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -242,9 +242,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -260,9 +260,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trYearID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -273,9 +273,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -284,9 +284,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -302,9 +302,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trYearID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -315,9 +315,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -326,9 +326,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -344,9 +344,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trDTCMappingID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -358,9 +358,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -369,9 +369,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -387,9 +387,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trYearID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -400,9 +400,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -411,9 +411,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -429,9 +429,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trDTCItemID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -442,9 +442,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -453,9 +453,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;
@@ -471,9 +471,9 @@ namespace RenveFen.Framework.Model
             var ccnValues = new object[] {db, trDTCItemID};
             var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
             long ccnTimestamp0 = 0;
-            if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
             {
-                ccn.TraceEnter("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
                 ccnTimestamp0 = Stopwatch.GetTimestamp();
             }
             try
@@ -484,9 +484,9 @@ namespace RenveFen.Framework.Model
 
                 ccnNames = new string[] {null};
                 ccnValues = new object[] {ccnReturn1};
-                if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 return ccnReturn1;
@@ -495,9 +495,9 @@ namespace RenveFen.Framework.Model
             {
                 ccnNames = new[] {"$exception"};
                 ccnValues = new object[] {ccnException2};
-                if (ccn.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
                 {
-                    ccn.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
                 }
 
                 throw;

@@ -29,9 +29,9 @@ namespace RenveFen.Framework.Model
             long startTicks = 0;
             // Timing starts only when entry is traced. If entry tracing is off but exit tracing is
             // on, startTicks stays 0 and the reported duration becomes the raw timestamp.
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.MergedReport result;
@@ -50,9 +50,9 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 // A bare throw keeps the original stack trace; the trace call above only records
                 // the failure and never swallows it.
@@ -62,9 +62,9 @@ namespace RenveFen.Framework.Model
             // parameter.
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -81,9 +81,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "calculationType", "calculationID" };
             var paramValues = new object[] { db, calculationType, calculationID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.MergedReport result;
@@ -105,17 +105,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -132,9 +132,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "calculationType", "calculationID" };
             var paramValues = new object[] { db, calculationType, calculationID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<RenveFen.Framework.Model.Entities.MergedReport> result;
@@ -152,17 +152,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -179,9 +179,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db" };
             var paramValues = new object[] { db };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<RenveFen.Framework.Model.Entities.TRRTCHeader> result;
@@ -195,17 +195,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -221,9 +221,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "rtcHeaderID" };
             var paramValues = new object[] { db, rtcHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.TRRTCHeader result;
@@ -237,17 +237,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -264,9 +264,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "trYearID" };
             var paramValues = new object[] { db, trYearID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.TRRTCHeader result;
@@ -280,17 +280,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -307,9 +307,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "rtcHeaderID" };
             var paramValues = new object[] { db, rtcHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.TRRTCHeader result;
@@ -323,17 +323,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -349,9 +349,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "trYearID" };
             var paramValues = new object[] { db, trYearID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.TRRTCHeader result;
@@ -365,17 +365,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -390,9 +390,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db" };
             var paramValues = new object[] { db };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             List<RenveFen.Framework.Model.Entities.RTCHeader> result;
@@ -404,17 +404,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -430,9 +430,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "rtcHeaderID" };
             var paramValues = new object[] { db, rtcHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.RTCHeader result;
@@ -444,17 +444,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -471,9 +471,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "calcHeaderID" };
             var paramValues = new object[] { db, calcHeaderID };
             long startTicks = 0;
-            if (ccn.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, paramNames, paramValues))
             {
-                ccn.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
+                DatabaseSelectorTracer.TraceEnter(methodInfo, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             RenveFen.Framework.Model.Entities.RTCHeader result;
@@ -487,17 +487,17 @@ namespace RenveFen.Framework.Model
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ccn.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
+                if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, exceptionNames, exceptionValues))
                 {
-                    ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodInfo, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(methodInfo, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }

@@ -36,9 +36,9 @@ namespace RenveFen.Framework.Model
             // 0 as the start, so any duration taken from them is only meaningful when the entry
             // was traced too.
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -55,9 +55,9 @@ namespace RenveFen.Framework.Model
                 // TraceLeave call reports either an error or a result.
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 // A bare throw rethrows the original exception with its stack intact after the
                 // trace. Tracing never swallows the error.
@@ -67,9 +67,9 @@ namespace RenveFen.Framework.Model
             // A null name marks the value as the return value rather than a named parameter.
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -86,9 +86,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID" };
             var parameterValues = new object[] { db, companyID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -103,18 +103,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -130,9 +130,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID" };
             var parameterValues = new object[] { db, companyID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -146,18 +146,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -176,9 +176,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "taxYearID" };
             var parameterValues = new object[] { db, taxYearID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -198,18 +198,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -229,9 +229,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "taxYearID" };
             var parameterValues = new object[] { db, taxYearID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -247,18 +247,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -279,9 +279,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID" };
             var parameterValues = new object[] { db, companyID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -297,18 +297,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -325,9 +325,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID" };
             var parameterValues = new object[] { db, companyID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -343,18 +343,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -370,9 +370,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID", "code" };
             var parameterValues = new object[] { db, companyID, code };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -388,18 +388,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -416,9 +416,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyJournalID" };
             var parameterValues = new object[] { db, companyJournalID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -434,18 +434,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -461,9 +461,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "companyID" };
             var parameterValues = new object[] { db, companyID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -478,18 +478,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -509,9 +509,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db" };
             var parameterValues = new object[] { db };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -526,18 +526,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -554,9 +554,9 @@ namespace RenveFen.Framework.Model
             var parameterNames = new[] { "db", "journalTemplateID" };
             var parameterValues = new object[] { db, journalTemplateID };
             long startTimestamp = 0;
-            if (ccn.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(method, traceConfig, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(method, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -572,18 +572,18 @@ namespace RenveFen.Framework.Model
             {
                 var errorNames = new[] { "$exception" };
                 var errorValues = new object[] { e };
-                if (ccn.ShouldTrace(method, traceConfig, errorNames, errorValues))
+                if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, errorNames, errorValues))
                 {
-                    ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
+                    DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), errorNames, errorValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ccn.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (DatabaseSelectorTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                ccn.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                DatabaseSelectorTracer.TraceLeave(method, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }

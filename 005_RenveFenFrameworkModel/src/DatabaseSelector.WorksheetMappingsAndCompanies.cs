@@ -35,9 +35,9 @@ namespace RenveFen.Framework.Model
             long startTimestamp = default;
             // The names and values arrays are matched by position, so a new parameter must be
             // added at the same index in both, here and in the TraceEnter call below.
-            if (ccn.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "ID" }, varValues: new object[] { db, ID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "ID" }, varValues: new object[] { db, ID }))
             {
-                ccn.TraceEnter(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "ID" }, varValues: new object[] { db, ID });
+                DatabaseSelectorTracer.TraceEnter(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "ID" }, varValues: new object[] { db, ID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             Entities.WorkbookAttachments_New _value;
@@ -52,9 +52,9 @@ namespace RenveFen.Framework.Model
             {
                 // On failure the leave trace carries the exception under the name "$exception" in
                 // place of a return value, which sets the failure record apart from a normal exit.
-                if (ccn.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 // A bare throw rethrows the same exception with its original stack trace, so
                 // callers see the database error and not this helper.
@@ -62,9 +62,9 @@ namespace RenveFen.Framework.Model
             }
             // A null variable name marks the traced value as the method's return value, not a
             // named parameter.
-            if (ccn.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "GetAttachment_New(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -91,9 +91,9 @@ namespace RenveFen.Framework.Model
             // SaveChanges.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetAttachmentID" }, varValues: new object[] { db, worksheetAttachmentID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetAttachmentID" }, varValues: new object[] { db, worksheetAttachmentID }))
             {
-                ccn.TraceEnter(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetAttachmentID" }, varValues: new object[] { db, worksheetAttachmentID });
+                DatabaseSelectorTracer.TraceEnter(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetAttachmentID" }, varValues: new object[] { db, worksheetAttachmentID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             Entities.WorksheetAttachment _value;
@@ -106,15 +106,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetAttachment(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -139,9 +139,9 @@ namespace RenveFen.Framework.Model
             // every one of them until it is disposed.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
             {
-                ccn.TraceEnter(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
+                DatabaseSelectorTracer.TraceEnter(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             List<Entities.WorksheetAttachment> _value;
@@ -155,15 +155,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetAttachmentsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -188,9 +188,9 @@ namespace RenveFen.Framework.Model
             // detached from the context.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID }))
             {
-                ccn.TraceEnter(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             Entities.WorksheetMapping _value;
@@ -200,15 +200,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -235,9 +235,9 @@ namespace RenveFen.Framework.Model
             // worksheet row. The three values together are expected to identify one row.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID", "row" }, varValues: new object[] { db, calculationType, calculationID, row }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID", "row" }, varValues: new object[] { db, calculationType, calculationID, row }))
             {
-                ccn.TraceEnter(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID", "row" }, varValues: new object[] { db, calculationType, calculationID, row });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID", "row" }, varValues: new object[] { db, calculationType, calculationID, row });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             Entities.WorksheetMapping _value;
@@ -251,15 +251,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMappingByCalculationTypeIDAndRow(IRenveFenDbContext, String, Int32, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -282,9 +282,9 @@ namespace RenveFen.Framework.Model
         {
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
             {
-                ccn.TraceEnter(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             List<Entities.WorksheetMapping> _value;
@@ -301,15 +301,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "SelectWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -332,9 +332,9 @@ namespace RenveFen.Framework.Model
             // mapping will be changed and saved through this context.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID }))
             {
-                ccn.TraceEnter(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID });
+                DatabaseSelectorTracer.TraceEnter(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "db", "worksheetMappingID" }, varValues: new object[] { db, worksheetMappingID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             Entities.WorksheetMapping _value;
@@ -344,15 +344,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetMapping(IRenveFenDbContext, Int64)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -375,9 +375,9 @@ namespace RenveFen.Framework.Model
         {
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID }))
             {
-                ccn.TraceEnter(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
+                DatabaseSelectorTracer.TraceEnter(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "db", "calculationType", "calculationID" }, varValues: new object[] { db, calculationType, calculationID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             List<Entities.WorksheetMapping> _value;
@@ -393,15 +393,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "TrackWorksheetMappingsByCalculationTypeAndID(IRenveFenDbContext, String, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -426,9 +426,9 @@ namespace RenveFen.Framework.Model
             // workbook has no definitions.
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             long startTimestamp = default;
-            if (ccn.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "db", "WorkbookID" }, varValues: new object[] { db, WorkbookID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "db", "WorkbookID" }, varValues: new object[] { db, WorkbookID }))
             {
-                ccn.TraceEnter(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "db", "WorkbookID" }, varValues: new object[] { db, WorkbookID });
+                DatabaseSelectorTracer.TraceEnter(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "db", "WorkbookID" }, varValues: new object[] { db, WorkbookID });
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             List<Entities.IntegrationDefinition> _value;
@@ -440,15 +440,15 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
-            if (ccn.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, varNames: new string[] { null }, varValues: new object[] { _value }))
             {
-                ccn.TraceLeave(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
+                DatabaseSelectorTracer.TraceLeave(caller: "GetIntegrationDefinitionsForWorkbook(IRenveFenDbContext, Int32)", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new string[] { null }, varValues: new object[] { _value });
             }
             return _value;
         }
@@ -467,9 +467,9 @@ namespace RenveFen.Framework.Model
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
             // The caller name here is the bare method name, without the parameter signature used
             // by the synchronous helpers.
-            if (ccn.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "db" }, varValues: new object[] { db }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "db" }, varValues: new object[] { db }))
             {
-                ccn.TraceEnter(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "db" }, varValues: new object[] { db });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "db" }, varValues: new object[] { db });
             }
             try
             {
@@ -480,9 +480,9 @@ namespace RenveFen.Framework.Model
                 List<Entities.Company> _value = await db.Company.ToListAsync().ConfigureAwait(continueOnCapturedContext: false);
                 // Here the return value is traced under an empty-string name, where the
                 // synchronous helpers use null.
-                if (ccn.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
                 {
-                    ccn.TraceLeave(caller: "SelectAllCompanies", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectAllCompanies", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
                 }
 
                 // The return sits inside the try block, so only failures of the query or of the
@@ -491,9 +491,9 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectAllCompanies", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectAllCompanies", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectAllCompanies", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
@@ -507,27 +507,27 @@ namespace RenveFen.Framework.Model
         {
             long startTimestamp = Stopwatch.GetTimestamp();
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
-            if (ccn.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "db", "companyID" }, varValues: new object[] { db, companyID }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "db", "companyID" }, varValues: new object[] { db, companyID }))
             {
-                ccn.TraceEnter(caller: "SelectCompany", traceAttributes, varNames: new[] { "db", "companyID" }, varValues: new object[] { db, companyID });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectCompany", traceAttributes, varNames: new[] { "db", "companyID" }, varValues: new object[] { db, companyID });
             }
             try
             {
                 // FirstOrDefaultAsync does not throw on duplicates. With no OrderBy, which
                 // matching row comes back is not fixed.
                 Entities.Company _value = await db.Company.FirstOrDefaultAsync(x => x.CompanyID == companyID).ConfigureAwait(continueOnCapturedContext: false) ?? new Entities.Company();
-                if (ccn.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
                 {
-                    ccn.TraceLeave(caller: "SelectCompany", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectCompany", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
                 }
 
                 return _value;
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompany", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectCompany", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectCompany", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }
@@ -542,27 +542,27 @@ namespace RenveFen.Framework.Model
         {
             long startTimestamp = Stopwatch.GetTimestamp();
             var traceAttributes = new[] { new Tuple<string, string>(item1: "traceLevel", item2: "1") };
-            if (ccn.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "db", "companyName" }, varValues: new object[] { db, companyName }))
+            if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "db", "companyName" }, varValues: new object[] { db, companyName }))
             {
-                ccn.TraceEnter(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "db", "companyName" }, varValues: new object[] { db, companyName });
+                DatabaseSelectorTracer.TraceEnter(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "db", "companyName" }, varValues: new object[] { db, companyName });
             }
             try
             {
                 // If several companies share a name, one of them is returned without a set order.
                 // When no company has the name, the result is a blank Company, not null.
                 Entities.Company _value = await db.Company.FirstOrDefaultAsync(x => x.CompanyName == companyName).ConfigureAwait(continueOnCapturedContext: false) ?? new Entities.Company();
-                if (ccn.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "" }, varValues: new object[] { _value }))
                 {
-                    ccn.TraceLeave(caller: "SelectCompanyByCompanyName", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectCompanyByCompanyName", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "" }, varValues: new object[] { _value });
                 }
 
                 return _value;
             }
             catch (Exception e)
             {
-                if (ccn.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
+                if (DatabaseSelectorTracer.ShouldTrace(caller: "SelectCompanyByCompanyName", traceAttributes, varNames: new[] { "$exception" }, varValues: new object[] { e }))
                 {
-                    ccn.TraceLeave(caller: "SelectCompanyByCompanyName", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
+                    DatabaseSelectorTracer.TraceLeave(caller: "SelectCompanyByCompanyName", traceAttributes, startTimestamp, Stopwatch.GetTimestamp(), varNames: new[] { "$exception" }, varValues: new object[] { e });
                 }
                 throw;
             }

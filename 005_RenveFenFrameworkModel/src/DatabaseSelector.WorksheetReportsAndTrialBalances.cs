@@ -122,9 +122,9 @@ new string[2] { "db", "mergedReportID" }, new object[2] { db, mergedReportID },
             long start = 0;
             // start stays 0 when entry is not traced. The leave trace then receives a zero start
             // timestamp, so the elapsed time is meaningful only when entry was traced.
-            if (ccn.ShouldTrace(methodName, config, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, config, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(methodName, config, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, config, parameterNames, parameterValues);
                 start = Stopwatch.GetTimestamp();
             }
             T result;
@@ -151,9 +151,9 @@ new string[2] { "db", "mergedReportID" }, new object[2] { db, mergedReportID },
             // so start is always set.
             long start = Stopwatch.GetTimestamp();
             Tuple<string, string>[] config = new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") };
-            if (ccn.ShouldTrace(methodName, config, parameterNames, parameterValues))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, config, parameterNames, parameterValues))
             {
-                ccn.TraceEnter(methodName, config, parameterNames, parameterValues);
+                DatabaseSelectorTracer.TraceEnter(methodName, config, parameterNames, parameterValues);
             }
             T result;
             try
@@ -176,9 +176,9 @@ new string[2] { "db", "mergedReportID" }, new object[2] { db, mergedReportID },
             Tuple<string, string>[] config = new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") };
             // ShouldTrace is checked again on leave with the result or exception as values, so the
             // decision may differ from the one made on entry.
-            if (ccn.ShouldTrace(methodName, config, names, values))
+            if (DatabaseSelectorTracer.ShouldTrace(methodName, config, names, values))
             {
-                ccn.TraceLeave(methodName, config, start, Stopwatch.GetTimestamp(), names, values);
+                DatabaseSelectorTracer.TraceLeave(methodName, config, start, Stopwatch.GetTimestamp(), names, values);
             }
         }
         #endregion

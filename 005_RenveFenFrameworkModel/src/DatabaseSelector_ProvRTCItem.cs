@@ -15,9 +15,9 @@ namespace RenveFen.Framework.Model {
 			long __startCounter = 0;
 			// The trace check runs before the try, so a failure inside it is not caught by the
 			// handler below.
-			if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID"}, new object[]{(object)db, (object)provHeaderID}))
+			if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID"}, new object[]{(object)db, (object)provHeaderID}))
 			{
-				ccn.TraceEnter("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID"}, new object[]{(object)db, (object)provHeaderID});
+				DatabaseSelectorTracer.TraceEnter("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID"}, new object[]{(object)db, (object)provHeaderID});
 				// The start timestamp is taken after TraceEnter, so the measured time leaves out
 				// the cost of the enter trace.
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -30,9 +30,9 @@ namespace RenveFen.Framework.Model {
 				var rtnVal = db.ProvRTCItem.Where(x => x.ProvHeaderID == provHeaderID).ToList();
 				// The trace check runs again on exit with the result. Enter and leave traces can
 				// then be written or skipped on their own.
-				if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
@@ -40,9 +40,9 @@ namespace RenveFen.Framework.Model {
 			{
 				// The exception is offered to the trace under the name "$exception" before it is
 				// rethrown.
-				if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("TrackProvRTCItemsForProvHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				// A bare throw keeps the original stack trace. The exception always reaches the
 				// caller, whether or not it was traced.
@@ -56,9 +56,9 @@ namespace RenveFen.Framework.Model {
 		/// </summary>
 		public static List<ProvRTCItem> TrackProvRTCItemsForProvHeaderByEstimationType(this IRenveFenDbContext db, int provHeaderID, int provEstimationTypeID) {
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID", "provEstimationTypeID"}, new object[]{(object)db, (object)provHeaderID, (object)provEstimationTypeID}))
+			if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID", "provEstimationTypeID"}, new object[]{(object)db, (object)provHeaderID, (object)provEstimationTypeID}))
 			{
-				ccn.TraceEnter("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID", "provEstimationTypeID"}, new object[]{(object)db, (object)provHeaderID, (object)provEstimationTypeID});
+				DatabaseSelectorTracer.TraceEnter("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "provHeaderID", "provEstimationTypeID"}, new object[]{(object)db, (object)provHeaderID, (object)provEstimationTypeID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -66,17 +66,17 @@ namespace RenveFen.Framework.Model {
 				// Both IDs must match. An estimation type that has no rows under this header gives
 				// an empty list.
 				var rtnVal = db.ProvRTCItem.Where(x => x.ProvHeaderID == provHeaderID && x.ProvEstimationTypeID == provEstimationTypeID).ToList();
-				if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("TrackProvRTCItemsForProvHeaderByEstimationType(IRenveFenDbContext, Int32, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -88,9 +88,9 @@ namespace RenveFen.Framework.Model {
 		/// </summary>
 		public static List<RTLItem> SelectRTLItems(this IRenveFenDbContext db, int rtlHeaderID) {
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
+			if(DatabaseSelectorTracer.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
 			{
-				ccn.TraceEnter("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
+				DatabaseSelectorTracer.TraceEnter("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -99,17 +99,17 @@ namespace RenveFen.Framework.Model {
 				// not saved unless they are attached again. TrackRTLItems runs the same filter
 				// with tracking on.
 				var rtnVal = db.RTLItem.AsNoTracking().Where(x => x.RTLHeaderID == rtlHeaderID).ToList();
-				if(ccn.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -123,9 +123,9 @@ namespace RenveFen.Framework.Model {
 			// Same trace pattern as the other methods. Only the result type differs, since the
 			// decimal is boxed for the trace.
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
+			if(DatabaseSelectorTracer.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
 			{
-				ccn.TraceEnter("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
+				DatabaseSelectorTracer.TraceEnter("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -135,17 +135,17 @@ namespace RenveFen.Framework.Model {
 				// non-nullable decimal. Items of 100.00 and -30.00 give 70.00, and a header with
 				// no items gives 0.
 				var rtnVal = db.RTLItem.AsNoTracking().Where(x => x.RTLHeaderID == rtlHeaderID).Select(x => x.Value).DefaultIfEmpty(0).Sum();
-				if(ccn.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLClosingBalance(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -159,9 +159,9 @@ namespace RenveFen.Framework.Model {
 			// The ID here is a long, unlike the int header IDs, so the traced signature reads
 			// Int64.
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlItemID"}, new object[]{(object)db, (object)rtlItemID}))
+			if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlItemID"}, new object[]{(object)db, (object)rtlItemID}))
 			{
-				ccn.TraceEnter("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlItemID"}, new object[]{(object)db, (object)rtlItemID});
+				DatabaseSelectorTracer.TraceEnter("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlItemID"}, new object[]{(object)db, (object)rtlItemID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -171,17 +171,17 @@ namespace RenveFen.Framework.Model {
 				// throws. A missing ID returns a new, unattached RTLItem with default fields
 				// instead of null, so callers cannot find a missing row by a null check.
 				var rtnVal = db.RTLItem.SingleOrDefault(x => x.RTLItemID == rtlItemID) ?? new RTLItem();
-				if(ccn.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("TrackRTLItem(IRenveFenDbContext, Int64)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -193,9 +193,9 @@ namespace RenveFen.Framework.Model {
 		/// </summary>
 		public static List<RTLItem> TrackRTLItems(this IRenveFenDbContext db, int rtlHeaderID) {
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
+			if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
 			{
-				ccn.TraceEnter("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
+				DatabaseSelectorTracer.TraceEnter("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -203,17 +203,17 @@ namespace RenveFen.Framework.Model {
 				// This is the tracked form of SelectRTLItems, used when the caller will modify and
 				// save the items. An unknown header gives an empty list.
 				var rtnVal = db.RTLItem.Where(x => x.RTLHeaderID == rtlHeaderID).ToList();
-				if(ccn.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("TrackRTLItems(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -226,9 +226,9 @@ namespace RenveFen.Framework.Model {
 		public static List<RTLHeader> SelectAllRTLHeaders(this IRenveFenDbContext db) {
 			// This method takes no filter argument, so only the context is passed to the trace.
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db"}, new object[]{(object)db}))
+			if(DatabaseSelectorTracer.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db"}, new object[]{(object)db}))
 			{
-				ccn.TraceEnter("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db"}, new object[]{(object)db});
+				DatabaseSelectorTracer.TraceEnter("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db"}, new object[]{(object)db});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -236,17 +236,17 @@ namespace RenveFen.Framework.Model {
 				// Loads every header with no filter or paging, so the list grows with the table.
 				// The headers are untracked.
 				var rtnVal = db.RTLHeader.AsNoTracking().ToList();
-				if(ccn.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{rtnVal}))
 				{
-					ccn.TraceLeave("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{rtnVal});
+					DatabaseSelectorTracer.TraceLeave("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{e}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{e}))
 				{
-					ccn.TraceLeave("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{e});
+					DatabaseSelectorTracer.TraceLeave("SelectAllRTLHeaders(IRenveFenDbContext)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{e});
 				}
 				throw;
 			}
@@ -259,9 +259,9 @@ namespace RenveFen.Framework.Model {
 		public static RTLHeader SelectRTLHeader(this IRenveFenDbContext db, int rtlHeaderID) {
 			// Same trace and rethrow pattern as the item lookups above.
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
+			if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID}))
 			{
-				ccn.TraceEnter("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
+				DatabaseSelectorTracer.TraceEnter("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "rtlHeaderID"}, new object[]{(object)db, (object)rtlHeaderID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -270,17 +270,17 @@ namespace RenveFen.Framework.Model {
 				// never null. Duplicate IDs throw an InvalidOperationException, which is traced
 				// and rethrown below.
 				var rtnVal = db.RTLHeader.AsNoTracking().SingleOrDefault(x => x.RTLHeaderID == rtlHeaderID) ?? new RTLHeader();
-				if(ccn.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLHeader(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}
@@ -293,9 +293,9 @@ namespace RenveFen.Framework.Model {
 		public static RTLHeader SelectRTLHeaderByTaxPeriod(this IRenveFenDbContext db, int taxPeriodID) {
 			// The lookup key is the tax period, not the header ID.
 			long __startCounter = 0;
-			if(ccn.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "taxPeriodID"}, new object[]{(object)db, (object)taxPeriodID}))
+			if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "taxPeriodID"}, new object[]{(object)db, (object)taxPeriodID}))
 			{
-				ccn.TraceEnter("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "taxPeriodID"}, new object[]{(object)db, (object)taxPeriodID});
+				DatabaseSelectorTracer.TraceEnter("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"db", "taxPeriodID"}, new object[]{(object)db, (object)taxPeriodID});
 				__startCounter = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try 
@@ -304,17 +304,17 @@ namespace RenveFen.Framework.Model {
 				// SingleOrDefault throw. No match returns a new RTLHeader with default fields, so
 				// callers should check its ID rather than test for null.
 				var rtnVal = db.RTLHeader.AsNoTracking().SingleOrDefault(x => x.TaxPeriodID == taxPeriodID) ?? new RTLHeader();
-				if(ccn.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{null}, new object[]{(object)rtnVal}))
 				{
-					ccn.TraceLeave("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{null}, new object[]{(object)rtnVal});
 				}
 				return rtnVal;
 			}
 			catch(System.Exception e)
 			{
-				if(ccn.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
+				if(DatabaseSelectorTracer.ShouldTrace("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, new string[]{"$exception"}, new object[]{(object)e}))
 				{
-					ccn.TraceLeave("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
+					DatabaseSelectorTracer.TraceLeave("SelectRTLHeaderByTaxPeriod(IRenveFenDbContext, Int32)", new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "1")}, __startCounter, System.Diagnostics.Stopwatch.GetTimestamp(), new string[]{"$exception"}, new object[]{(object)e});
 				}
 				throw;
 			}

@@ -7,7 +7,7 @@ namespace RenveFen.Framework.Model
 
     public static partial class DatabaseSelector
     {
-        private static readonly LoggerAdapter ccn = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
+        private static readonly LoggerAdapter DatabaseSelectorTracer = LogManagerAdapter.GetLogger(typeof(DatabaseSelector));
     }
 
     public static partial class ModifyHelper
