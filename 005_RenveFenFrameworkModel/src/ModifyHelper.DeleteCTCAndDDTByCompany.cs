@@ -26,9 +26,9 @@ namespace RenveFen.Framework.Model
             long startTimestamp = 0;
             // ShouldTrace is asked again at leave time. Entry and leave tracing are decided
             // separately, so one can happen without the other.
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 // The timestamp is taken only when entry is traced. Otherwise it stays 0, and
                 // TraceLeave still receives that 0 as the start.
                 startTimestamp = Stopwatch.GetTimestamp();
@@ -56,9 +56,9 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 // A bare throw re-raises the original exception with its stack trace, so callers
                 // see the same error that was traced.
@@ -68,9 +68,9 @@ namespace RenveFen.Framework.Model
             // This point is reached only when the removal did not throw. The leave trace here
             // passes no parameters.
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -89,9 +89,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -109,17 +109,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -138,9 +138,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -156,17 +156,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -184,9 +184,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -207,17 +207,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -236,9 +236,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -254,17 +254,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -283,9 +283,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -304,17 +304,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -332,9 +332,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -352,17 +352,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -380,9 +380,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -401,17 +401,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -429,9 +429,9 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyId };
             Tuple<string, string>[] traceConfig = { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(methodSignature, traceConfig, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -447,17 +447,17 @@ namespace RenveFen.Framework.Model
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
                 traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-                if(edh.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
+                if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, paramNames, paramValues))
                 {
-                    edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
 
             traceConfig = new[] { Tuple.Create("traceLevel", "1") };
-            if(edh.ShouldTrace(methodSignature, traceConfig, null, null))
+            if(ModifyHelperTracer.ShouldTrace(methodSignature, traceConfig, null, null))
             {
-                edh.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 

@@ -25,9 +25,9 @@ namespace RenveFen.Framework.Model
             long startTimestamp = 0;
             // ShouldTrace is asked again on exit and on failure, with different arguments, so the
             // entry, exit and failure traces can each be recorded or skipped independently.
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 // The timestamp is taken only when entry tracing runs. If entry is skipped but
                 // leave tracing runs, TraceLeave receives a start of 0.
                 startTimestamp = Stopwatch.GetTimestamp();
@@ -45,17 +45,17 @@ namespace RenveFen.Framework.Model
                 // trace below is never reached.
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             // Null names and values mark a normal exit; the failure path passes the exception pair
             // instead.
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -66,9 +66,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -82,15 +82,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -101,9 +101,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -114,15 +114,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -133,9 +133,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -146,15 +146,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -169,9 +169,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "disbsViewId" };
             object[] parameterValues = { db, disbsViewId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -199,15 +199,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -222,9 +222,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -235,15 +235,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -254,9 +254,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -271,15 +271,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -290,9 +290,9 @@ namespace RenveFen.Framework.Model
             string[] parameterNames = { "db", "companyId" };
             object[] parameterValues = { db, companyId };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -305,15 +305,15 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
-                if (edh.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(methodName, traceConfig, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, traceConfig, null, null))
             {
-                edh.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 

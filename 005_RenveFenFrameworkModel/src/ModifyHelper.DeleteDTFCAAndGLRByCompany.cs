@@ -30,9 +30,9 @@ namespace RenveFen.Framework.Model
             long startTicks = 0;
             // The same method name, level tag and parameters go to the entry check and the entry
             // trace, so both see the same call.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -59,9 +59,9 @@ namespace RenveFen.Framework.Model
                 var exValues = new object[] { ex };
                 // The exception is passed under the name "$exception" so the failure trace can be
                 // told apart from the normal leave, which passes no values.
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 // A bare throw keeps the original stack trace, so callers see the failure where it
@@ -72,9 +72,9 @@ namespace RenveFen.Framework.Model
             #region Trace.
             // The leave trace on success passes null names and values, because no result is
             // returned.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }
@@ -94,9 +94,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -121,18 +121,18 @@ namespace RenveFen.Framework.Model
                 #region Trace.
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 throw;
             }
 
             #region Trace.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }
@@ -152,9 +152,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -179,18 +179,18 @@ namespace RenveFen.Framework.Model
                 #region Trace.
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 throw;
             }
 
             #region Trace.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }
@@ -211,9 +211,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -232,18 +232,18 @@ namespace RenveFen.Framework.Model
                 #region Trace.
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 throw;
             }
 
             #region Trace.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }
@@ -264,9 +264,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "glrHeaderId" };
             var paramValues = new object[] { db, glrHeaderId };
             long startTicks = 0;
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -295,18 +295,18 @@ namespace RenveFen.Framework.Model
                 #region Trace.
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 throw;
             }
 
             #region Trace.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }
@@ -323,9 +323,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues))
             {
-                edh.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             #endregion
@@ -351,18 +351,18 @@ namespace RenveFen.Framework.Model
                 #region Trace.
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, exNames, exValues))
                 {
-                    edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 #endregion
                 throw;
             }
 
             #region Trace.
-            if (edh.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
+            if (ModifyHelperTracer.ShouldTrace(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, null, null))
             {
-                edh.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(strMethodName, new[] { Tuple.Create("traceLevel", $"{traceLevel}") }, startTicks, Stopwatch.GetTimestamp(), null, null);
             }
             #endregion
         }

@@ -22,9 +22,9 @@ namespace RenveFen.Framework.Model
             // startTimestamp is set only when entry tracing is on. If ShouldTrace answers
             // differently on leave, TraceLeave receives 0 as the start, so the elapsed time it
             // sees is not meaningful.
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 // The timestamp is taken after TraceEnter, so the time spent writing the entry
                 // trace is not counted in the elapsed time.
                 startTimestamp = Stopwatch.GetTimestamp();
@@ -45,9 +45,9 @@ namespace RenveFen.Framework.Model
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
                 // The exception is passed as a named value under "$exception" so the leave trace
                 // can record the failure in place of a result.
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 // Rethrows with the original stack, so tracing never swallows a failed delete. The
                 // caller still sees the exception from RemoveRange or the query.
@@ -56,9 +56,9 @@ namespace RenveFen.Framework.Model
             configuration = new[] { Tuple.Create("traceLevel", "1") };
             // Null names and values mark a normal exit, which tells it apart from the exception
             // path above.
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -73,9 +73,9 @@ namespace RenveFen.Framework.Model
             var parameterValues = new object[] { db, companyId };
             var configuration = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -89,16 +89,16 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             configuration = new[] { Tuple.Create("traceLevel", "1") };
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -113,9 +113,9 @@ namespace RenveFen.Framework.Model
             var parameterValues = new object[] { db, companyId };
             var configuration = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -127,16 +127,16 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             configuration = new[] { Tuple.Create("traceLevel", "1") };
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -151,9 +151,9 @@ namespace RenveFen.Framework.Model
             var parameterValues = new object[] { db, companyId };
             var configuration = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -165,16 +165,16 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             configuration = new[] { Tuple.Create("traceLevel", "1") };
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -189,9 +189,9 @@ namespace RenveFen.Framework.Model
             var parameterValues = new object[] { db, companyId };
             var configuration = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -205,16 +205,16 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             configuration = new[] { Tuple.Create("traceLevel", "1") };
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -229,9 +229,9 @@ namespace RenveFen.Framework.Model
             var parameterValues = new object[] { db, companyId };
             var configuration = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (edh.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, parameterNames, parameterValues))
             {
-                edh.TraceEnter(methodName, configuration, parameterNames, parameterValues);
+                ModifyHelperTracer.TraceEnter(methodName, configuration, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -245,16 +245,16 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configuration = new[] { Tuple.Create("traceLevel", "1") };
-                if (edh.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
+                if (ModifyHelperTracer.ShouldTrace(methodName, configuration, exceptionNames, exceptionValues))
                 {
-                    edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
             configuration = new[] { Tuple.Create("traceLevel", "1") };
-            if (edh.ShouldTrace(methodName, configuration, null, null))
+            if (ModifyHelperTracer.ShouldTrace(methodName, configuration, null, null))
             {
-                edh.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                ModifyHelperTracer.TraceLeave(methodName, configuration, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

@@ -110,7 +110,7 @@ namespace RenveFen.Framework.Model
             // The count covers every change pending on this context, not only the documents queued
             // above.
             var removed = await db.SaveChangesAsync();
-            edh.ActionableException("Removed Mapping object", $"Workbook ID = {calculationId}, Count = {removed}");
+            ModifyHelperTracer.ActionableException("Removed Mapping object", $"Workbook ID = {calculationId}, Count = {removed}");
         }
 #endif
 
@@ -122,20 +122,20 @@ namespace RenveFen.Framework.Model
 
 
             var removed = await db.SaveChangesAsync();
-            edh.ActionableException("Removed Attachment object", $"Workbook ID = {calculationId}, Count = {removed}");
+            ModifyHelperTracer.ActionableException("Removed Attachment object", $"Workbook ID = {calculationId}, Count = {removed}");
         }
 #endif
 
         public static async Task DeleteWorksheetAttachmentNewByWorkbook(this IRenveFenDbContext db, int workbookId)
         {
             var removed = await db.SaveChangesAsync();
-            edh.ActionableException("Removed Attachment New object", $"Workbook ID = {workbookId}, Count = {removed}");
+            ModifyHelperTracer.ActionableException("Removed Attachment New object", $"Workbook ID = {workbookId}, Count = {removed}");
         }
 
         public static async Task DeleteDataSheetDataByWorkbook(this IRenveFenDbContext db, int workbookId)
         {
             var removed = await db.SaveChangesAsync();
-            edh.ActionableException("Removed Data Sheet Data object", $"Workbook ID = {workbookId}, Count = {removed}");
+            ModifyHelperTracer.ActionableException("Removed Data Sheet Data object", $"Workbook ID = {workbookId}, Count = {removed}");
         }
     }
 }

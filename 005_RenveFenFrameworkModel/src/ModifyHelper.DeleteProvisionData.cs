@@ -24,7 +24,7 @@ public static partial class ModifyHelper
     {
         // Traces the call with its arguments so a failed rerun can be matched to the calculation,
         // type and user it was for.
-        using var trace = edh.TraceWithObjectState($"{nameof(DeleteWorkbookByCalculationId)}({nameof(IRenveFenDbContext)}, {nameof(Int32)}, {nameof(String)}, {nameof(Int32)})", new { db, calculationId, calculationType, userId });
+        using var trace = ModifyHelperTracer.TraceWithObjectState($"{nameof(DeleteWorkbookByCalculationId)}({nameof(IRenveFenDbContext)}, {nameof(Int32)}, {nameof(String)}, {nameof(Int32)})", new { db, calculationId, calculationType, userId });
 
         var entitiesToDelete = new List<Workbook>();
 
@@ -312,7 +312,7 @@ public static partial class ModifyHelper
     /// </summary>
     public static async Task CleanUpFullWorkbook(this IRenveFenDbContext db, int workbookId)
     {
-        using var trace = edh.TraceWithObjectState($"{nameof(CleanUpFullWorkbook)}({nameof(IRenveFenDbContext)}, {nameof(Int32)})", new { db, workbookId });
+        using var trace = ModifyHelperTracer.TraceWithObjectState($"{nameof(CleanUpFullWorkbook)}({nameof(IRenveFenDbContext)}, {nameof(Int32)})", new { db, workbookId });
 
         await db.WorkbookTable.Where(wt => wt.WorkbookID == workbookId).DeleteAsync();
 
@@ -360,7 +360,7 @@ public static partial class ModifyHelper
     /// </summary>
     public static async Task CleanupUnusedWorkbookAttachmentsNew(this IRenveFenDbContext db)
     {
-        using var trace = edh.TraceWithObjectState($"{nameof(CleanupUnusedWorkbookAttachmentsNew)}({nameof(IRenveFenDbContext)})", new { db });
+        using var trace = ModifyHelperTracer.TraceWithObjectState($"{nameof(CleanupUnusedWorkbookAttachmentsNew)}({nameof(IRenveFenDbContext)})", new { db });
 
         var sqlQans = $@"
         DECLARE @attachmentIdsToDelete TABLE(AttachmentID INT);

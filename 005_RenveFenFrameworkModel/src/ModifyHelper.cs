@@ -27,9 +27,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "query", "set" };
             var paramValues = new object[] { db, query, set };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 // The start time is taken only when the entry is traced. Otherwise TraceLeave gets
                 // zero as its start value.
                 startTicks = Stopwatch.GetTimestamp();
@@ -45,18 +45,18 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 // A bare throw keeps the original stack trace after the failure has been traced.
                 throw;
             }
             // The leave trace passes null name and value arrays because this method returns
             // nothing.
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -72,9 +72,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "query", "set" };
             var paramValues = new object[] { db, query, set };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             int count;
@@ -89,9 +89,9 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
@@ -99,9 +99,9 @@ namespace RenveFen.Framework.Model
             // parameter.
             var resultNames = new string[] { null };
             var resultValues = new object[] { count };
-            if (edh.ShouldTrace(method, traceConfig, resultNames, resultValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, resultNames, resultValues))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return count;
         }
@@ -119,9 +119,9 @@ namespace RenveFen.Framework.Model
             // Unlike the sync helpers, this one takes the start time before ShouldTrace, so a
             // leave trace always gets a real start time.
             long startTicks = Stopwatch.GetTimestamp();
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
             }
             try
             {
@@ -132,15 +132,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -157,9 +157,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -180,15 +180,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -432,9 +432,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "calculationItems" };
             var paramValues = new object[] { db, calculationItems };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -452,15 +452,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -476,9 +476,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "calculationGroupId" };
             var paramValues = new object[] { db, calculationGroupId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -499,15 +499,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -522,9 +522,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -536,15 +536,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -558,9 +558,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -572,15 +572,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -594,9 +594,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -608,15 +608,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
 
@@ -630,9 +630,9 @@ namespace RenveFen.Framework.Model
             var paramNames = new[] { "db", "companyId" };
             var paramValues = new object[] { db, companyId };
             long startTicks = 0;
-            if (edh.ShouldTrace(method, traceConfig, paramNames, paramValues))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, paramNames, paramValues))
             {
-                edh.TraceEnter(method, traceConfig, paramNames, paramValues);
+                ModifyHelperTracer.TraceEnter(method, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
             try
@@ -644,15 +644,15 @@ namespace RenveFen.Framework.Model
             {
                 var exNames = new[] { "$exception" };
                 var exValues = new object[] { ex };
-                if (edh.ShouldTrace(method, traceConfig, exNames, exValues))
+                if (ModifyHelperTracer.ShouldTrace(method, traceConfig, exNames, exValues))
                 {
-                    edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
+                    ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), exNames, exValues);
                 }
                 throw;
             }
-            if (edh.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
+            if (ModifyHelperTracer.ShouldTrace(method, traceConfig, (string[])null, (object[])null))
             {
-                edh.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+                ModifyHelperTracer.TraceLeave(method, traceConfig, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
             }
         }
     }

@@ -12,7 +12,7 @@ namespace RenveFen.Framework.Model
 
     public static partial class ModifyHelper
     {
-        private static readonly LoggerAdapter edh = LogManagerAdapter.GetLogger(typeof(ModifyHelper));
+        private static readonly LoggerAdapter ModifyHelperTracer = LogManagerAdapter.GetLogger(typeof(ModifyHelper));
     }
 
     public static partial class EnumerableFilter
