@@ -17,7 +17,7 @@ namespace RenveFen.Framework.Model
         /// <summary>
         /// One adapter over the global Serilog logger, shared by every call.
         /// </summary>
-        static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter cow = new RenveFen.Tracer.Serilog.Adapters.LoggerAdapter(Serilog.Log.Logger);
+        static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter FetchHelperTracer = new RenveFen.Tracer.Serilog.Adapters.LoggerAdapter(Serilog.Log.Logger);
         #endregion Class Level
 
         #region Methods
@@ -29,9 +29,9 @@ namespace RenveFen.Framework.Model
         {
             // The entry trace is built only when trace level 1 is enabled, so argument logging
             // costs nothing otherwise.
-            if (cow.ShouldTrace(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID))
+            if (FetchHelperTracer.ShouldTrace(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID))
             {
-                var logNotebook = cow.TraceEnter(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID);
+                var logNotebook = FetchHelperTracer.TraceEnter(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID);
             }
 
             try
@@ -45,9 +45,9 @@ namespace RenveFen.Framework.Model
                                        && itli.CalculationItemID != null
                                    select q).Distinct().OrderBy(q => q.CalculationGroupID).ThenBy(q => q.Sequence).ToList();
 
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, ctlItemList);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, ctlItemList);
                 }
 
                 return ctlItemList;
@@ -57,9 +57,9 @@ namespace RenveFen.Framework.Model
             {
                 // The error is traced with the same TraceLeave call used for a normal exit,
                 // passing the exception in place of the result.
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
                 }
                 // A bare throw keeps the original stack trace for the caller.
                 throw;
@@ -71,9 +71,9 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationItem> SelectCalculationItemsCTLByCTLHeaderAndGroup(this IRenveFenDbContext db, int itlHeaderID, int calculationGroupID)
         {
-            if (cow.ShouldTrace(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID, nameof(calculationGroupID), calculationGroupID))
+            if (FetchHelperTracer.ShouldTrace(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID, nameof(calculationGroupID), calculationGroupID))
             {
-                var logNotebook = cow.TraceEnter(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID, nameof(calculationGroupID), calculationGroupID);
+                var logNotebook = FetchHelperTracer.TraceEnter(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(itlHeaderID), itlHeaderID, nameof(calculationGroupID), calculationGroupID);
             }
 
             try
@@ -88,9 +88,9 @@ namespace RenveFen.Framework.Model
                                        && itli.CalculationItemID != null
                                    select q).Distinct().OrderBy(q => q.Sequence).ToList();
 
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, ctlItemList);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, ctlItemList);
                 }
 
                 return ctlItemList;
@@ -98,9 +98,9 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception exx)
             {
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsCTLByCTLHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
                 }
                 throw;
             }
@@ -112,9 +112,9 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationItem> SelectCalculationItemsRTLOBByRTLOBHeader(this IRenveFenDbContext db, int rtlobHeaderID)
         {
-            if (cow.ShouldTrace(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID))
+            if (FetchHelperTracer.ShouldTrace(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID))
             {
-                var logNotebook = cow.TraceEnter(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID);
+                var logNotebook = FetchHelperTracer.TraceEnter(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID);
             }
 
             try
@@ -128,18 +128,18 @@ namespace RenveFen.Framework.Model
                                        && rtli.CalculationItemID != null
                                    select q).Distinct().OrderBy(q => q.CalculationGroupID).ThenBy(q => q.Sequence).ToList();
 
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, rtlobItemList);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, rtlobItemList);
                 }
 
                 return rtlobItemList;
             }
             catch (Exception exx)
             {
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeader), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
                 }
                 throw;
             }
@@ -150,9 +150,9 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationItem> SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup(this IRenveFenDbContext db, int rtlobHeaderID, int calculationGroupID)
         {
-            if (cow.ShouldTrace(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID, nameof(calculationGroupID), calculationGroupID))
+            if (FetchHelperTracer.ShouldTrace(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID, nameof(calculationGroupID), calculationGroupID))
             {
-                var logNotebook = cow.TraceEnter(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID, nameof(calculationGroupID), calculationGroupID);
+                var logNotebook = FetchHelperTracer.TraceEnter(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), nameof(db), db, nameof(rtlobHeaderID), rtlobHeaderID, nameof(calculationGroupID), calculationGroupID);
             }
 
             try
@@ -167,9 +167,9 @@ namespace RenveFen.Framework.Model
                                          && rtli.CalculationItemID != null
                                      select q).Distinct().OrderBy(q => q.Sequence).ToList();
 
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, rtlobItemList);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), null, rtlobItemList);
                 }
 
                 return rtlobItemList;
@@ -177,9 +177,9 @@ namespace RenveFen.Framework.Model
             }
             catch (Exception exx)
             {
-                if (cow.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
+                if (FetchHelperTracer.ShouldTrace(new Tuple<string, string>("traceLevel", "1")))
                 {
-                    var logNotebook = cow.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
+                    var logNotebook = FetchHelperTracer.TraceLeave(nameof(SelectCalculationItemsRTLOBByRTLOBHeaderAndGroup), new Tuple<string, string>("traceLevel", "1"), default(long), default(long), nameof(exx), exx);
                 }
                 throw;
             }

@@ -36,7 +36,7 @@ namespace RenveFen.Framework.Model
         public static List<CalculationGroup> SelectCalculationGroupsWithNoForTemplateByCompany(this IRenveFenDbContext db,
             int companyID)
         {
-            using (cow.TraceEnterLeave("SelectCalculationGroupsWithNoForTemplateByCompany(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
+            using (FetchHelperTracer.TraceEnterLeave("SelectCalculationGroupsWithNoForTemplateByCompany(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
                        new string[2] { "db", "companyID" }, db, companyID))
             {
                 // Company ownership comes only through the template, so a group whose
@@ -57,7 +57,7 @@ namespace RenveFen.Framework.Model
         public static List<CalculationGroup> SelectCalculationGroupsByCompanyLinq(this IRenveFenDbContext db,
             int companyID)
         {
-            using (cow.TraceEnterLeave("SelectCalculationGroupsByCompanyLinq(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
+            using (FetchHelperTracer.TraceEnterLeave("SelectCalculationGroupsByCompanyLinq(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
                        new string[2] { "db", "companyID" }, db, companyID))
             {
                 // Unlike the other queries, this one does not use AsNoTracking, so the returned
@@ -79,7 +79,7 @@ namespace RenveFen.Framework.Model
         public static List<CalculationGroup> SelectAllCalculationGroupsByCompany(this IRenveFenDbContext db,
             int companyID)
         {
-            using (cow.TraceEnterLeave("SelectAllCalculationGroupsByCompany(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
+            using (FetchHelperTracer.TraceEnterLeave("SelectAllCalculationGroupsByCompany(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
                        new string[2] { "db", "companyID" }, db, companyID))
             {
                 var MapGroup =
@@ -98,7 +98,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationGroup> SelectCalculationGroupsCTCByHeader(this IRenveFenDbContext db, int calcHeaderID)
         {
-            using (cow.TraceEnterLeave(
+            using (FetchHelperTracer.TraceEnterLeave(
                        "SelectCalculationGroupsCTCByHeader(IRenveFenDbContext, Int32)", new Tuple<string, string>("traceLevel", "1"),
                        new string[2] { "db", "calcHeaderID" }, db, calcHeaderID))
             {

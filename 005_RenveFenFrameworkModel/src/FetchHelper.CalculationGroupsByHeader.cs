@@ -18,7 +18,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationGroup> SelectCalculationGroupsCTCByTaxReturn(this IRenveFenDbContext db, int trYearID)
         {
-            LoggerAdapter trace = cow;
+            LoggerAdapter trace = FetchHelperTracer;
             string[] names = new string[2];
             object[] values = new object[2];
             names[0] = "db";
@@ -87,7 +87,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationGroup> SelectCalculationGroupsTRRTCByHeader(this IRenveFenDbContext db, int trrtcID)
         {
-            LoggerAdapter trace = cow;
+            LoggerAdapter trace = FetchHelperTracer;
             string[] names = new string[2];
             object[] values = new object[2];
             names[0] = "db";
@@ -144,7 +144,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationGroup> SelectCalculationGroupsRTCByHeader(this IRenveFenDbContext db, int rtcHeaderID)
         {
-            LoggerAdapter trace = cow;
+            LoggerAdapter trace = FetchHelperTracer;
             string[] names = new string[2];
             object[] values = new object[2];
             names[0] = "db";
@@ -200,7 +200,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<CalculationGroup> SelectCalculationGroupsDTCByHeader(this IRenveFenDbContext db, int calcHeaderID)
         {
-            LoggerAdapter trace = cow;
+            LoggerAdapter trace = FetchHelperTracer;
             string[] names = new string[2];
             object[] values = new object[2];
             names[0] = "db";

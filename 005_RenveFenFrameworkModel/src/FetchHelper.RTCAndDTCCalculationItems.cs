@@ -24,9 +24,9 @@ namespace RenveFen.Framework.Model
 			object[] argValues = new object[] { db, rtcHeaderID };
 			// The "traceLevel" pair is passed to both the check and the trace call, so the two
 			// decide on the same level.
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
 			{
-				cow.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
+				FetchHelperTracer.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
 				__traceEnterTime = Stopwatch.GetTimestamp();
 			}
 
@@ -52,9 +52,9 @@ namespace RenveFen.Framework.Model
 				// uses a null name.
 				string[] exNames = new string[] { "$exception" };
 				object[] exValues = new object[] { cowex };
-				if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
+				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
-					cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
+					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
 				}
 				// A bare throw keeps the original stack trace for callers.
 				throw;
@@ -63,9 +63,9 @@ namespace RenveFen.Framework.Model
 			// A null name marks this value as the return value, not an argument.
 			string[] resultNames = new string[] { null };
 			object[] resultValues = new object[] { result };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
 			{
-				cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -80,9 +80,9 @@ namespace RenveFen.Framework.Model
 			long __traceEnterTime = 0;
 			string[] argNames = new string[] { "db", "trrtcHeaderID" };
 			object[] argValues = new object[] { db, trrtcHeaderID };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
 			{
-				cow.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
+				FetchHelperTracer.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
 				__traceEnterTime = Stopwatch.GetTimestamp();
 			}
 
@@ -106,18 +106,18 @@ namespace RenveFen.Framework.Model
 			{
 				string[] exNames = new string[] { "$exception" };
 				object[] exValues = new object[] { cowex };
-				if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
+				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
-					cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
+					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
 				}
 				throw;
 			}
 
 			string[] resultNames = new string[] { null };
 			object[] resultValues = new object[] { result };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
 			{
-				cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -132,9 +132,9 @@ namespace RenveFen.Framework.Model
 			long __traceEnterTime = 0;
 			string[] argNames = new string[] { "db", "calcHeaderID" };
 			object[] argValues = new object[] { db, calcHeaderID };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
 			{
-				cow.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
+				FetchHelperTracer.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
 				__traceEnterTime = Stopwatch.GetTimestamp();
 			}
 
@@ -156,18 +156,18 @@ namespace RenveFen.Framework.Model
 			{
 				string[] exNames = new string[] { "$exception" };
 				object[] exValues = new object[] { cowex };
-				if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
+				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
-					cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
+					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
 				}
 				throw;
 			}
 
 			string[] resultNames = new string[] { null };
 			object[] resultValues = new object[] { result };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
 			{
-				cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}
@@ -182,9 +182,9 @@ namespace RenveFen.Framework.Model
 			long __traceEnterTime = 0;
 			string[] argNames = new string[] { "db", "trYearID" };
 			object[] argValues = new object[] { db, trYearID };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues))
 			{
-				cow.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
+				FetchHelperTracer.TraceEnter(traceName, new[] { Tuple.Create("traceLevel", "1") }, argNames, argValues);
 				__traceEnterTime = Stopwatch.GetTimestamp();
 			}
 
@@ -208,18 +208,18 @@ namespace RenveFen.Framework.Model
 			{
 				string[] exNames = new string[] { "$exception" };
 				object[] exValues = new object[] { cowex };
-				if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
+				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
-					cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
+					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
 				}
 				throw;
 			}
 
 			string[] resultNames = new string[] { null };
 			object[] resultValues = new object[] { result };
-			if (cow.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
+			if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, resultNames, resultValues))
 			{
-				cow.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
+				FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), resultNames, resultValues);
 			}
 			return result;
 		}

@@ -25,11 +25,11 @@ namespace RenveFen.Framework.Model
             // Stays zero when entry tracing is off, so a later leave trace may get a zero start
             // timestamp.
             long startTimestamp = 0;
-            // Entry, leave and failure each ask cow.ShouldTrace on their own, so one can be traced
+            // Entry, leave and failure each ask FetchHelperTracer.ShouldTrace on their own, so one can be traced
             // without the others.
-            if (cow.ShouldTrace(methodName, enterSettings, enterNames, enterValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, enterSettings, enterNames, enterValues))
             {
-                cow.TraceEnter(methodName, enterSettings, enterNames, enterValues);
+                FetchHelperTracer.TraceEnter(methodName, enterSettings, enterNames, enterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -53,9 +53,9 @@ namespace RenveFen.Framework.Model
                 var failNames = new string[] { "$exception" };
                 var failValues = new object[] { ex };
                 var failSettings = new Tuple<string, string>[] { Tuple.Create("traceLevel", "1") };
-                if (cow.ShouldTrace(methodName, failSettings, failNames, failValues))
+                if (FetchHelperTracer.ShouldTrace(methodName, failSettings, failNames, failValues))
                 {
-                    cow.TraceLeave(methodName, failSettings, startTimestamp, Stopwatch.GetTimestamp(), failNames, failValues);
+                    FetchHelperTracer.TraceLeave(methodName, failSettings, startTimestamp, Stopwatch.GetTimestamp(), failNames, failValues);
                 }
                 // Rethrow with "throw;" keeps the original stack trace, and no result is returned
                 // after a failure.
@@ -66,9 +66,9 @@ namespace RenveFen.Framework.Model
             var leaveNames = new string[] { null };
             var leaveValues = new object[] { result };
             var leaveSettings = new Tuple<string, string>[] { Tuple.Create("traceLevel", "1") };
-            if (cow.ShouldTrace(methodName, leaveSettings, leaveNames, leaveValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, leaveSettings, leaveNames, leaveValues))
             {
-                cow.TraceLeave(methodName, leaveSettings, startTimestamp, Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                FetchHelperTracer.TraceLeave(methodName, leaveSettings, startTimestamp, Stopwatch.GetTimestamp(), leaveNames, leaveValues);
             }
             return result;
         }

@@ -25,8 +25,8 @@ namespace RenveFen.Framework.Model
             // Stays zero when tracing is off at entry; TraceLeave is then handed a zero start, so
             // any elapsed time it reports is only meaningful when the entry trace also ran.
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRDTCHistory> __ct__Result;
@@ -47,8 +47,8 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
@@ -57,8 +57,8 @@ namespace RenveFen.Framework.Model
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }
@@ -74,8 +74,8 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, trYearID };
             Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRDTCHistory> __ct__Result;
@@ -92,16 +92,16 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }
@@ -116,8 +116,8 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, companyID };
             Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRDTCItem> __ct__Result;
@@ -134,16 +134,16 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }
@@ -156,8 +156,8 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, trYearID };
             Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRJournalItem> __ct__Result;
@@ -172,16 +172,16 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }
@@ -194,8 +194,8 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, trYearID };
             Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRJournalItem> __ct__Result;
@@ -208,16 +208,16 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }
@@ -230,8 +230,8 @@ namespace RenveFen.Framework.Model
             object[] paramValues = { db, trYearID };
             Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
             long __ct__startTimestamp = default(long);
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceEnter("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
                 __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             List<TRJournalItem> __ct__Result;
@@ -244,16 +244,16 @@ namespace RenveFen.Framework.Model
                 paramsNames = new string [] { "$exception" };
                 paramValues = new object [] { __ct__Exception1 };
                 __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (cow.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    cow.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
             paramValues = new object [] { __ct__Result };
             __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (cow.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                cow.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
             return __ct__Result;
         }

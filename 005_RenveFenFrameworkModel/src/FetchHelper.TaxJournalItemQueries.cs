@@ -31,9 +31,9 @@ namespace RenveFen.Framework.Model
 
          // Tracing is opt-in per call: when ShouldTrace is false no enter event is written and
          // startTimestamp stays 0, so any later leave trace is computed from a zero start.
-         if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
          {
-            cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+            FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
             startTimestamp = Stopwatch.GetTimestamp();
          }
 
@@ -81,9 +81,9 @@ namespace RenveFen.Framework.Model
 
             // The exception is traced as a leave event, and throw; then rethrows it with the
             // original stack trace, so callers never receive a partial dictionary.
-            if (cow.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
             {
-               cow.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+               FetchHelperTracer.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
          }
@@ -94,9 +94,9 @@ namespace RenveFen.Framework.Model
          var resultValues = new object[] { groupedListReturn };
          var leaveConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-         if (cow.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
          {
-            cow.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            FetchHelperTracer.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
          }
 
          return groupedListReturn;
@@ -118,9 +118,9 @@ namespace RenveFen.Framework.Model
          var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
          long startTimestamp = 0;
 
-         if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
          {
-            cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+            FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
             startTimestamp = Stopwatch.GetTimestamp();
          }
 
@@ -163,9 +163,9 @@ namespace RenveFen.Framework.Model
             var exceptionValues = new object[] { ex };
             var exceptionConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-            if (cow.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
             {
-               cow.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+               FetchHelperTracer.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
          }
@@ -174,9 +174,9 @@ namespace RenveFen.Framework.Model
          var resultValues = new object[] { groupedListReturn };
          var leaveConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-         if (cow.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
          {
-            cow.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            FetchHelperTracer.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
          }
 
          return groupedListReturn;
@@ -220,9 +220,9 @@ namespace RenveFen.Framework.Model
          var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
          long startTimestamp = 0;
 
-         if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
          {
-            cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+            FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
             startTimestamp = Stopwatch.GetTimestamp();
          }
 
@@ -243,9 +243,9 @@ namespace RenveFen.Framework.Model
             var exceptionValues = new object[] { ex };
             var exceptionConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-            if (cow.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
             {
-               cow.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+               FetchHelperTracer.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
          }
@@ -254,9 +254,9 @@ namespace RenveFen.Framework.Model
          var resultValues = new object[] { listReturn };
          var leaveConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-         if (cow.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
          {
-            cow.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            FetchHelperTracer.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
          }
 
          return listReturn;
@@ -277,9 +277,9 @@ namespace RenveFen.Framework.Model
          var traceConfig = new[] { Tuple.Create("traceLevel", "1") };
          long startTimestamp = 0;
 
-         if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
          {
-            cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+            FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
             startTimestamp = Stopwatch.GetTimestamp();
          }
 
@@ -300,9 +300,9 @@ namespace RenveFen.Framework.Model
             var exceptionValues = new object[] { ex };
             var exceptionConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-            if (cow.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, exceptionConfig, exceptionNames, exceptionValues))
             {
-               cow.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+               FetchHelperTracer.TraceLeave(methodName, exceptionConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
          }
@@ -311,9 +311,9 @@ namespace RenveFen.Framework.Model
          var resultValues = new object[] { listReturn };
          var leaveConfig = new[] { Tuple.Create("traceLevel", "1") };
 
-         if (cow.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
+         if (FetchHelperTracer.ShouldTrace(methodName, leaveConfig, resultNames, resultValues))
          {
-            cow.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            FetchHelperTracer.TraceLeave(methodName, leaveConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
          }
 
          return listReturn;

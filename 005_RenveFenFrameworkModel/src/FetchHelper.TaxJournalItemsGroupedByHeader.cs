@@ -20,9 +20,9 @@ namespace RenveFen.Framework.Model
             long startTicks = 0;
             // Entry is traced only when ShouldTrace agrees. Otherwise startTicks stays 0, and any
             // leave trace later receives 0 as its start time.
-            if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -58,11 +58,11 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (cow.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
                     // The exception is traced as the leave value and then rethrown with throw;,
                     // which keeps the original stack trace.
-                    cow.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    FetchHelperTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
@@ -70,9 +70,9 @@ namespace RenveFen.Framework.Model
             // A null name marks this entry as the return value rather than a parameter.
             string[] resultNames = { null };
             object[] resultValues = { dictionary };
-            if (cow.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
             {
-                cow.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                FetchHelperTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             // When no items match, this is an empty dictionary, never null.
             return dictionary;
@@ -87,9 +87,9 @@ namespace RenveFen.Framework.Model
             string[] paramNames = { "db", "taxJournalHeaderID" };
             object[] paramValues = { db, taxJournalHeaderID };
             long startTicks = 0;
-            if (cow.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, paramNames, paramValues))
             {
-                cow.TraceEnter(methodName, traceConfig, paramNames, paramValues);
+                FetchHelperTracer.TraceEnter(methodName, traceConfig, paramNames, paramValues);
                 startTicks = Stopwatch.GetTimestamp();
             }
 
@@ -121,18 +121,18 @@ namespace RenveFen.Framework.Model
             {
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { ex };
-                if (cow.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
+                if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, exceptionNames, exceptionValues))
                 {
-                    cow.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    FetchHelperTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
             string[] resultNames = { null };
             object[] resultValues = { dictionary };
-            if (cow.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
+            if (FetchHelperTracer.ShouldTrace(methodName, traceConfig, resultNames, resultValues))
             {
-                cow.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                FetchHelperTracer.TraceLeave(methodName, traceConfig, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return dictionary;
         }

@@ -28,9 +28,9 @@ namespace RenveFen.Framework.Model
             // when ShouldTrace differs between entry and exit.
             long startTimestamp = 0;
 
-            if (cow.ShouldTrace(methodSignature, traceConfig, parameterNames, parameterValues))
+            if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, parameterNames, parameterValues))
             {
-                cow.TraceEnter(methodSignature, traceConfig, parameterNames, parameterValues);
+                FetchHelperTracer.TraceEnter(methodSignature, traceConfig, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -72,9 +72,9 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
 
-                if (cow.ShouldTrace(methodSignature, traceConfig, exceptionNames, exceptionValues))
+                if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, exceptionNames, exceptionValues))
                 {
-                    cow.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    FetchHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 // Rethrow keeps the original stack trace; tracing here only records the failure
@@ -87,9 +87,9 @@ namespace RenveFen.Framework.Model
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
 
-            if (cow.ShouldTrace(methodSignature, traceConfig, resultNames, resultValues))
+            if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, resultNames, resultValues))
             {
-                cow.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                FetchHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
 
             return result;
@@ -114,9 +114,9 @@ namespace RenveFen.Framework.Model
             // gets a real duration even if entry tracing was skipped.
             long startTimestamp = Stopwatch.GetTimestamp();
 
-            if (cow.ShouldTrace(methodSignature, traceConfig, parameterNames, parameterValues))
+            if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, parameterNames, parameterValues))
             {
-                cow.TraceEnter(methodSignature, traceConfig, parameterNames, parameterValues);
+                FetchHelperTracer.TraceEnter(methodSignature, traceConfig, parameterNames, parameterValues);
             }
 
             List<User> result;
@@ -145,9 +145,9 @@ namespace RenveFen.Framework.Model
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
 
-                if (cow.ShouldTrace(methodSignature, traceConfig, exceptionNames, exceptionValues))
+                if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, exceptionNames, exceptionValues))
                 {
-                    cow.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    FetchHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
@@ -156,9 +156,9 @@ namespace RenveFen.Framework.Model
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
 
-            if (cow.ShouldTrace(methodSignature, traceConfig, resultNames, resultValues))
+            if (FetchHelperTracer.ShouldTrace(methodSignature, traceConfig, resultNames, resultValues))
             {
-                cow.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                FetchHelperTracer.TraceLeave(methodSignature, traceConfig, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
 
             return result;

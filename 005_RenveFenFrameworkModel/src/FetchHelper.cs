@@ -1699,8 +1699,8 @@ namespace RenveFen.Framework.Model
                 "u.UserID = uug.UserID AND " +
                 "uug.UserGroupID IN ({0})";
 
-#if OTHER_VERSION // other version of cow; the copy built is the initialised cow field in FetchHelper.CTLAndRTLOBCalculationItems.cs
-        private static LoggerAdapter cow;
+#if OTHER_VERSION // other version of FetchHelperTracer; the copy built is the initialised FetchHelperTracer field in FetchHelper.CTLAndRTLOBCalculationItems.cs
+        private static LoggerAdapter FetchHelperTracer;
 #endif
 
 #if NOT_YET_COMPILING // FetchObjects: 'DbHelper' is declared nowhere
@@ -1708,9 +1708,9 @@ namespace RenveFen.Framework.Model
             where T : class
         {
             // The timer is keyed by the calling method's name, so every query made through this
-            // helper is logged under that name. If cow has not been assigned when this runs, the
+            // helper is logged under that name. If FetchHelperTracer has not been assigned when this runs, the
             // call fails before any SQL is sent.
-            return cow.Timer(TickInfo.GetMethodName(), () =>
+            return FetchHelperTracer.Timer(TickInfo.GetMethodName(), () =>
             {
                 // A context is fetched for each call. How long it lives is decided by DbHelper,
                 // not here, and this method never disposes it.
