@@ -19,9 +19,9 @@ namespace RenveFen.Framework.Model
             long startTimestamp = 0;
             // startTimestamp stays 0 when entry is not traced, yet the leave trace can still fire
             // and will receive that 0 as its start.
-            if (EnumerableFilter.dfd.ShouldTrace(methodName, configParameters, paramNames, paramValues))
+            if (EnumerableFilter.EnumerableFilterTracer.ShouldTrace(methodName, configParameters, paramNames, paramValues))
             {
-                EnumerableFilter.dfd.TraceEnter(methodName, configParameters, paramNames, paramValues);
+                EnumerableFilter.EnumerableFilterTracer.TraceEnter(methodName, configParameters, paramNames, paramValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -35,8 +35,8 @@ namespace RenveFen.Framework.Model
                 string[] exceptionNames = new string[1] { "$exception" };
                 object[] exceptionValues = new object[1] { ex };
                 configParameters = new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") };
-                if (EnumerableFilter.dfd.ShouldTrace(methodName, configParameters, exceptionNames, exceptionValues))
-                    EnumerableFilter.dfd.TraceLeave(methodName, configParameters, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (EnumerableFilter.EnumerableFilterTracer.ShouldTrace(methodName, configParameters, exceptionNames, exceptionValues))
+                    EnumerableFilter.EnumerableFilterTracer.TraceLeave(methodName, configParameters, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 // A bare throw rethrows the original exception with its stack trace intact.
                 throw;
             }
@@ -45,8 +45,8 @@ namespace RenveFen.Framework.Model
             string[] returnNames = new string[1] { null };
             object[] returnValues = new object[1] { result };
             configParameters = new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") };
-            if (EnumerableFilter.dfd.ShouldTrace(methodName, configParameters, returnNames, returnValues))
-                EnumerableFilter.dfd.TraceLeave(methodName, configParameters, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+            if (EnumerableFilter.EnumerableFilterTracer.ShouldTrace(methodName, configParameters, returnNames, returnValues))
+                EnumerableFilter.EnumerableFilterTracer.TraceLeave(methodName, configParameters, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             return result;
         }
 

@@ -16,8 +16,8 @@ namespace RenveFen.Framework.Model {
         private static T TraceCall<T>(string methodName, string[] paramNames, object[] paramValues, Func<T> body) {
             var configParameters = new[] { Tuple.Create("traceLevel", "1") };
             long startTicks = 0;
-            if (dfd.ShouldTrace(methodName, configParameters, paramNames, paramValues)) {
-                dfd.TraceEnter(methodName, configParameters, paramNames, paramValues);
+            if (EnumerableFilterTracer.ShouldTrace(methodName, configParameters, paramNames, paramValues)) {
+                EnumerableFilterTracer.TraceEnter(methodName, configParameters, paramNames, paramValues);
                 // The timestamp is taken after TraceEnter, so the measured time leaves out the
                 // cost of the entry trace.
                 startTicks = Stopwatch.GetTimestamp();
@@ -29,8 +29,8 @@ namespace RenveFen.Framework.Model {
                 var exceptionNames = new string[] { "$exception" };
                 var exceptionValues = new object[] { ex };
                 configParameters = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(methodName, configParameters, exceptionNames, exceptionValues)) {
-                    dfd.TraceLeave(methodName, configParameters, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                if (EnumerableFilterTracer.ShouldTrace(methodName, configParameters, exceptionNames, exceptionValues)) {
+                    EnumerableFilterTracer.TraceLeave(methodName, configParameters, startTicks, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 // The exception is rethrown with its original stack trace after the leave trace
                 // has been written.
@@ -41,8 +41,8 @@ namespace RenveFen.Framework.Model {
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
             configParameters = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(methodName, configParameters, resultNames, resultValues)) {
-                dfd.TraceLeave(methodName, configParameters, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
+            if (EnumerableFilterTracer.ShouldTrace(methodName, configParameters, resultNames, resultValues)) {
+                EnumerableFilterTracer.TraceLeave(methodName, configParameters, startTicks, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }

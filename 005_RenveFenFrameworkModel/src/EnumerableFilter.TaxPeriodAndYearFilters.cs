@@ -23,9 +23,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, taxPeriodID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 // The timestamp is taken after TraceEnter, so the time spent writing the entry
                 // trace is left out of the measured duration.
                 start = Stopwatch.GetTimestamp();
@@ -48,9 +48,9 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 // A bare throw rethrows the same exception with its original stack trace once it
                 // has been traced.
@@ -61,9 +61,9 @@ namespace RenveFen.Framework.Model
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -76,9 +76,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, taxPeriod };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             TaxPeriod result;
@@ -96,18 +96,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -119,9 +119,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, taxYearID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             List<TaxPeriod> result;
@@ -137,18 +137,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -160,9 +160,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, provTaxYearID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             ProvTaxYear result;
@@ -177,18 +177,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -200,9 +200,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, companyID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             List<ProvTaxYear> result;
@@ -217,18 +217,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -240,9 +240,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, provHeaderID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             ProvHeader result;
@@ -257,18 +257,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -280,9 +280,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, provTaxPeriodID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             ProvHeader result;
@@ -298,18 +298,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -321,9 +321,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, provTaxPeriodID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             List<ProvHeader> result;
@@ -340,18 +340,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -363,9 +363,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, trYearID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             TRYear result;
@@ -380,18 +380,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -402,9 +402,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, companyID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             List<TRYear> result;
@@ -417,18 +417,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -439,9 +439,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, taxYearID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             TaxYear result;
@@ -456,18 +456,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }
@@ -478,9 +478,9 @@ namespace RenveFen.Framework.Model
             object[] values = { items, companyID };
             Tuple<string, string>[] config = { Tuple.Create("traceLevel", "1") };
             long start = 0;
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceEnter(method, config, names, values);
+                EnumerableFilterTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
             List<TaxYear> result;
@@ -493,18 +493,18 @@ namespace RenveFen.Framework.Model
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "1") };
-                if (dfd.ShouldTrace(method, config, names, values))
+                if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
                 {
-                    dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                    EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             names = new string[] { null };
             values = new object[] { result };
             config = new[] { Tuple.Create("traceLevel", "1") };
-            if (dfd.ShouldTrace(method, config, names, values))
+            if (EnumerableFilterTracer.ShouldTrace(method, config, names, values))
             {
-                dfd.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                EnumerableFilterTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
             }
             return result;
         }

@@ -17,7 +17,7 @@ namespace RenveFen.Framework.Model
 
     public static partial class EnumerableFilter
     {
-        private static readonly LoggerAdapter dfd = LogManagerAdapter.GetLogger(typeof(EnumerableFilter));
+        private static readonly LoggerAdapter EnumerableFilterTracer = LogManagerAdapter.GetLogger(typeof(EnumerableFilter));
 
         private static readonly LoggerAdapter _loggerAdapter = LogManagerAdapter.GetLogger(typeof(EnumerableFilter));
     }
