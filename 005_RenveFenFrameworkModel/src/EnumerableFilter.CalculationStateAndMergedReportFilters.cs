@@ -15,7 +15,7 @@ namespace RenveFen.Framework.Model
         {
             // The trace scope is disposed when the method returns, so the exit is recorded even
             // when the filter throws.
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, calculationGroupID, calculationItemID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -33,7 +33,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static MergedReport FilterByVersion(this IEnumerable<MergedReport> items, Int32 version)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, version },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -51,7 +51,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static CalculationStateHistory FilterCalcHeaderItems(this IEnumerable<CalculationStateHistory> items, Int32 calcHeaderID, Int32 newCalculationStateID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, calcHeaderID, newCalculationStateID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -67,7 +67,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static CalculationStateHistory FilterProvHeaderItems(this IEnumerable<CalculationStateHistory> items, Int32 provHeaderID, Int32 newCalculationStateID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, provHeaderID, newCalculationStateID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -81,7 +81,7 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static CalculationStateHistory FilterTRYearItems(this IEnumerable<CalculationStateHistory> items, Int32 trYearID, Int32 newCalculationStateID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, trYearID, newCalculationStateID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -94,7 +94,7 @@ namespace RenveFen.Framework.Model
         #region MineType
         public static MineType FilterItem(this IEnumerable<MineType> items, Int32 mineTypeID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, mineTypeID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -107,7 +107,7 @@ namespace RenveFen.Framework.Model
 
         public static MineType FilterByName(this IEnumerable<MineType> items, String mineTypeName)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, mineTypeName },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -122,7 +122,7 @@ namespace RenveFen.Framework.Model
         #region CalculationState
         public static CalculationState FilterItem(this IEnumerable<CalculationState> items, Int32 calculationStateID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, calculationStateID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -134,7 +134,7 @@ namespace RenveFen.Framework.Model
 
         public static CalculationState FilterByName(this IEnumerable<CalculationState> items, String stateName)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, stateName },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -149,7 +149,7 @@ namespace RenveFen.Framework.Model
         #region MergedReportClassifier
         public static MergedReportClassifier FilterItem(this IEnumerable<MergedReportClassifier> items, Guid mergedReportClassifierID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, mergedReportClassifierID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -161,7 +161,7 @@ namespace RenveFen.Framework.Model
 
         public static List<MergedReportClassifier> FilterByMergedReport(this IEnumerable<MergedReportClassifier> items, Int32 mergedReportID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, mergedReportID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
@@ -173,7 +173,7 @@ namespace RenveFen.Framework.Model
 
         public static List<MergedReportClassifier> FilterByClassifier(this IEnumerable<MergedReportClassifier> items, Int32 classifierID)
         {
-            using var _L1 = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
+            using var traceScope = EnumerableFilterTracer.TraceMethod(// ggtraceblock_method_entry:source:csharp-trace-enter
                 new { items, classifierID },// ggtraceblock_method_entry:parameters:csharp-trace-enter
                 traceLevel: 1);
 
