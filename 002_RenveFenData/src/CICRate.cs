@@ -11,7 +11,7 @@ namespace RenveFen.Data
     /// </summary>
     public class CICRate : XmlObject
     {
-        private static RenveFenTracer.LoggerAdapter cw = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(CICRate));
+        private static RenveFenTracer.LoggerAdapter CICRateTracer = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(CICRate));
         public long ID;
         public Int32 CompanyIncomeCategoryID;
         public decimal TaxRate;
@@ -20,7 +20,7 @@ namespace RenveFen.Data
         [ExcludeFromCodeCoverage]
         public CICRate() : base("cicRate")
         {
-            using (cw.VoidEnterExitContext(
+            using (CICRateTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "5")))
             {
             }
@@ -28,7 +28,7 @@ namespace RenveFen.Data
         public override string ToString()
         {
             string _return = default;
-            using (cw.VoidEnterExitContext(
+            using (CICRateTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "4")))
             {
                 try
@@ -41,7 +41,7 @@ namespace RenveFen.Data
                 {
                     // Logs the stack trace and rethrows, so callers still see the original
                     // exception.
-                    _ = cw.ErrorStackTrace(ex);
+                    _ = CICRateTracer.ErrorStackTrace(ex);
                     throw;
                 }
             }
