@@ -10,7 +10,7 @@ namespace RenveFen.Data
     /// </summary>
     public class Classifier : XmlObject
     {
-        private static RenveFenTracer.LoggerAdapter cz = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(Classifier));
+        private static RenveFenTracer.LoggerAdapter ClassifierTracer = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(Classifier));
         public Int32 ID;
         public Int32 Code;
         public string Name;
@@ -19,7 +19,7 @@ namespace RenveFen.Data
         [ExcludeFromCodeCoverage]
         public Classifier() : base("cls")
         {
-            using (cz.VoidEnterExitContext(
+            using (ClassifierTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "5")))
             {
             }
@@ -27,7 +27,7 @@ namespace RenveFen.Data
         public override string ToString()
         {
             string _return = default;
-            using (cz.VoidEnterExitContext(
+            using (ClassifierTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "4")))
             {
                 try
@@ -40,7 +40,7 @@ namespace RenveFen.Data
                 {
                     // Logs the stack trace and rethrows with the original stack kept by the bare
                     // throw.
-                    _ = cz.ErrorStackTrace(ex);
+                    _ = ClassifierTracer.ErrorStackTrace(ex);
                     throw;
                 }
             }
