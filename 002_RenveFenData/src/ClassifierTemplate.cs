@@ -11,14 +11,14 @@ namespace RenveFen.Data
     /// </summary>
     public class ClassifierTemplate : XmlObject
     {
-        private static RenveFenTracer.LoggerAdapter cy = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(ClassifierTemplate));
+        private static RenveFenTracer.LoggerAdapter ClassifierTemplateTracer = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(ClassifierTemplate));
         public Int32 ID;
         public string Name;
 
         [ExcludeFromCodeCoverage]
         public ClassifierTemplate() : base("clsTem")
         {
-            using (cy.VoidEnterExitContext(
+            using (ClassifierTemplateTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "5")))
             {
             }
@@ -29,7 +29,7 @@ namespace RenveFen.Data
         public override string ToString()
         {
             string _return = default;
-            using (cy.VoidEnterExitContext(
+            using (ClassifierTemplateTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "4")))
             {
                 try
@@ -40,7 +40,7 @@ namespace RenveFen.Data
                 catch (Exception ex)
                 {
                     // Logged and rethrown unchanged so that tracing never swallows the error.
-                    _ = cy.ErrorStackTrace(ex);
+                    _ = ClassifierTemplateTracer.ErrorStackTrace(ex);
                     throw;
                 }
             }
