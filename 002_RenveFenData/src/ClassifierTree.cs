@@ -10,7 +10,7 @@ namespace RenveFen.Data
     /// </summary>
     public class ClassifierTree : XmlObject
     {
-        private static RenveFenTracer.LoggerAdapter cx = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(ClassifierTree));
+        private static RenveFenTracer.LoggerAdapter ClassifierTreeTracer = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(ClassifierTree));
         public Guid ID;
         public Guid? ParentClassifierTreeID;
         public Int32 ClassifierID;
@@ -20,7 +20,7 @@ namespace RenveFen.Data
         public ClassifierTree() : base("clsTree")
         {
             // The empty trace block only records constructor entry and exit at trace level 5.
-            using (cx.VoidEnterExitContext(
+            using (ClassifierTreeTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "5")))
             {
             }
