@@ -11,7 +11,7 @@ namespace RenveFen.Data
     /// </summary>
     public class CompanyForDesignatedEntity : Company
     {
-        private static RenveFenTracer.LoggerAdapter df = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(CompanyForDesignatedEntity));
+        private static RenveFenTracer.LoggerAdapter CompanyForDesignatedEntityTracer = RenveFenTracer.LogManagerAdapter.GetLogger(typeof(CompanyForDesignatedEntity));
         private string detail;
         private bool eligable;
         private bool isGoldMiningDifference;
@@ -21,7 +21,7 @@ namespace RenveFen.Data
         [ExcludeFromCodeCoverage]
         public CompanyForDesignatedEntity()
         {
-            using (df.VoidEnterExitContext(
+            using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "5")))
             {
                 // Detail starts empty rather than null, so readers can append or display it
@@ -38,7 +38,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             get
             {
-                using (df.ReturnEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.ReturnEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4")))
                 {
                     return detail;
@@ -50,7 +50,7 @@ namespace RenveFen.Data
             {
                 // The setter passes the new value to the trace context, so every assignment shows
                 // up in the log.
-                using (df.VoidEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4"),
                     new System.Tuple<string, object>[] { new System.Tuple<string, object>("value", value) }))
                 {
@@ -67,7 +67,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             get
             {
-                using (df.ReturnEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.ReturnEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4")))
                 {
                     return eligable;
@@ -77,7 +77,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             set
             {
-                using (df.VoidEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4"),
                     new System.Tuple<string, object>[] { new System.Tuple<string, object>("value", value) }))
                 {
@@ -95,7 +95,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             get
             {
-                using (df.ReturnEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.ReturnEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4")))
                 {
                     return isGoldMiningDifference;
@@ -105,7 +105,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             set
             {
-                using (df.VoidEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4"),
                     new System.Tuple<string, object>[] { new System.Tuple<string, object>("value", value) }))
                 {
@@ -119,7 +119,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             get
             {
-                using (df.ReturnEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.ReturnEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4")))
                 {
                     return calcHeaderAvailable;
@@ -129,7 +129,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             set
             {
-                using (df.VoidEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4"),
                     new System.Tuple<string, object>[] { new System.Tuple<string, object>("value", value) }))
                 {
@@ -148,7 +148,7 @@ namespace RenveFen.Data
             [ExcludeFromCodeCoverage]
             get
             {
-                using (df.ReturnEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.ReturnEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4")))
                 {
                     return potentialDesignatedEntities;
@@ -160,7 +160,7 @@ namespace RenveFen.Data
             {
                 // Assigning null is accepted and logged; after that, readers of the list must
                 // handle null.
-                using (df.VoidEnterExitContext(
+                using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                     new System.Tuple<string, string>("traceLevel", "4"),
                     new System.Tuple<string, object>[] { new System.Tuple<string, object>("value", value) }))
                 {
@@ -172,7 +172,7 @@ namespace RenveFen.Data
         public override string ToString()
         {
             string _return = default;
-            using (df.VoidEnterExitContext(
+            using (CompanyForDesignatedEntityTracer.VoidEnterExitContext(
                 new System.Tuple<string, string>("traceLevel", "4")))
             {
                 try
@@ -184,7 +184,7 @@ namespace RenveFen.Data
                 catch (System.Exception ex)
                 {
                     // Traces the failure and rethrows, keeping the caller's handling intact.
-                    _ = df.ErrorStackTrace(ex);
+                    _ = CompanyForDesignatedEntityTracer.ErrorStackTrace(ex);
                     throw;
                 }
             }
