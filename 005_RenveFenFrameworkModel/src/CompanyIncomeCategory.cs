@@ -134,7 +134,7 @@ namespace RenveFen.Framework.Model
         /// Static so one logger serves every instance; keyed to this type for the tracing
         /// attributes.
         /// </summary>
-        private static LoggerAdapter btr = LogManagerAdapter.GetLogger(typeof(Model.CompanyIncomeCategory));
+        private static LoggerAdapter CompanyIncomeCategoryTracer = LogManagerAdapter.GetLogger(typeof(Model.CompanyIncomeCategory));
 
         [TraceScope(Scope.All, LogLibrary.Tracer)]
         public override string ToString()
