@@ -95,7 +95,7 @@ namespace RenveFen.Framework.Model
         /// <summary>
         /// Static logger for the tracing attributes on this type.
         /// </summary>
-        private static LoggerAdapter btt = LogManagerAdapter.GetLogger(typeof(Model.CompanyJournal));
+        private static LoggerAdapter CompanyJournalTracer = LogManagerAdapter.GetLogger(typeof(Model.CompanyJournal));
 
         [TraceScope(Scope.All, LogLibrary.Tracer)]
         public override string ToString()
