@@ -15,7 +15,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 /// </summary>
 public class JournalTemplate : ModifiedFieldsWithActiveBaseObject, IModifiedFieldsObject
 {
-    private static readonly LoggerAdapter eos = LogManagerAdapter.GetLogger(typeof(JournalTemplate));
+    private static readonly LoggerAdapter JournalTemplateTracer = LogManagerAdapter.GetLogger(typeof(JournalTemplate));
 
     public JournalTemplate()
     {
@@ -65,9 +65,9 @@ public class JournalTemplate : ModifiedFieldsWithActiveBaseObject, IModifiedFiel
         var traceOptions = new[] { Tuple.Create("traceLevel", "1") };
         // Stays zero when entry tracing is off, so a traced leave then reports a start of zero.
         long startTimestamp = 0;
-        if (eos.ShouldTrace("ToString()", traceOptions, null, null))
+        if (JournalTemplateTracer.ShouldTrace("ToString()", traceOptions, null, null))
         {
-            eos.TraceEnter("ToString()", traceOptions, null, null);
+            JournalTemplateTracer.TraceEnter("ToString()", traceOptions, null, null);
             startTimestamp = Stopwatch.GetTimestamp();
         }
 
@@ -83,9 +83,9 @@ public class JournalTemplate : ModifiedFieldsWithActiveBaseObject, IModifiedFiel
             var exceptionNames = new[] { "$exception" };
             var exceptionValues = new object[] { exception };
             traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-            if (eos.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
+            if (JournalTemplateTracer.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
             {
-                eos.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                JournalTemplateTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             // Bare throw keeps the original stack trace.
             throw;
@@ -95,9 +95,9 @@ public class JournalTemplate : ModifiedFieldsWithActiveBaseObject, IModifiedFiel
         var returnNames = new string[] { null };
         var returnValues = new object[] { result };
         traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-        if (eos.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
+        if (JournalTemplateTracer.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
         {
-            eos.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+            JournalTemplateTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
         }
         return result;
     }
