@@ -13,7 +13,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 /// </summary>
 public class Lock : ModifiedFieldsWithActiveBaseObject
 {
-    private static readonly LoggerAdapter eot = LogManagerAdapter.GetLogger(typeof(Lock));
+    private static readonly LoggerAdapter LockTracer = LogManagerAdapter.GetLogger(typeof(Lock));
 
     public Lock()
     {
@@ -63,9 +63,9 @@ public class Lock : ModifiedFieldsWithActiveBaseObject
     {
         var traceOptions = new[] { Tuple.Create("traceLevel", "1") };
         long startTimestamp = 0;
-        if (eot.ShouldTrace("ToString()", traceOptions, null, null))
+        if (LockTracer.ShouldTrace("ToString()", traceOptions, null, null))
         {
-            eot.TraceEnter("ToString()", traceOptions, null, null);
+            LockTracer.TraceEnter("ToString()", traceOptions, null, null);
             startTimestamp = Stopwatch.GetTimestamp();
         }
 
@@ -82,9 +82,9 @@ public class Lock : ModifiedFieldsWithActiveBaseObject
             var exceptionNames = new[] { "$exception" };
             var exceptionValues = new object[] { exception };
             traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-            if (eot.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
+            if (LockTracer.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
             {
-                eot.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                LockTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
         }
@@ -92,9 +92,9 @@ public class Lock : ModifiedFieldsWithActiveBaseObject
         var returnNames = new string[] { null };
         var returnValues = new object[] { result };
         traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-        if (eot.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
+        if (LockTracer.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
         {
-            eot.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+            LockTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
         }
         return result;
     }
