@@ -13,7 +13,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 /// </summary>
 public class LoginRef : ModifiedFieldsWithActiveBaseObject
 {
-    private static readonly LoggerAdapter eou = LogManagerAdapter.GetLogger(typeof(LoginRef));
+    private static readonly LoggerAdapter LoginRefTracer = LogManagerAdapter.GetLogger(typeof(LoginRef));
 
     public LoginRef()
     {
@@ -70,9 +70,9 @@ public class LoginRef : ModifiedFieldsWithActiveBaseObject
     {
         var traceOptions = new[] { Tuple.Create("traceLevel", "1") };
         long startTimestamp = 0;
-        if (eou.ShouldTrace("ToString()", traceOptions, null, null))
+        if (LoginRefTracer.ShouldTrace("ToString()", traceOptions, null, null))
         {
-            eou.TraceEnter("ToString()", traceOptions, null, null);
+            LoginRefTracer.TraceEnter("ToString()", traceOptions, null, null);
             startTimestamp = Stopwatch.GetTimestamp();
         }
 
@@ -88,9 +88,9 @@ public class LoginRef : ModifiedFieldsWithActiveBaseObject
             var exceptionNames = new[] { "$exception" };
             var exceptionValues = new object[] { exception };
             traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-            if (eou.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
+            if (LoginRefTracer.ShouldTrace("ToString()", traceOptions, exceptionNames, exceptionValues))
             {
-                eou.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                LoginRefTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
         }
@@ -98,9 +98,9 @@ public class LoginRef : ModifiedFieldsWithActiveBaseObject
         var returnNames = new string[] { null };
         var returnValues = new object[] { result };
         traceOptions = new[] { Tuple.Create("traceLevel", "1") };
-        if (eou.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
+        if (LoginRefTracer.ShouldTrace("ToString()", traceOptions, returnNames, returnValues))
         {
-            eou.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+            LoginRefTracer.TraceLeave("ToString()", traceOptions, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
         }
         return result;
     }
