@@ -34,7 +34,7 @@ public class ModifiedFieldsBaseObject : IModifiedFieldsObject
 /// </summary>
 public abstract class ModifiedFieldsWithActiveBaseObject : ModifiedFieldsBaseObject
 {
-    private static readonly LoggerAdapter eov = LogManagerAdapter.GetLogger(typeof(ModifiedFieldsWithActiveBaseObject));
+    private static readonly LoggerAdapter ModifiedFieldsWithActiveBaseObjectTracer = LogManagerAdapter.GetLogger(typeof(ModifiedFieldsWithActiveBaseObject));
 
     [Required]
     public bool Active { get; set; }
