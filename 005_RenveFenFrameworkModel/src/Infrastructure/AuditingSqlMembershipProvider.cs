@@ -14,7 +14,7 @@ namespace RenveFen.Framework.Model.Infrastructure
     public class AuditingSqlMembershipProvider : SqlMembershipProvider
     {
         // tracer
-        static LoggerAdapter ein = LogManagerAdapter.GetLogger(typeof(AuditingSqlMembershipProvider));
+        static LoggerAdapter AuditingSqlMembershipProviderTracer = LogManagerAdapter.GetLogger(typeof(AuditingSqlMembershipProvider));
 
         /// <summary>
         /// This placeholder replaces passwords, security answers and reset results in every trace
@@ -36,9 +36,9 @@ namespace RenveFen.Framework.Model.Infrastructure
             var configuration = TraceConfiguration();
             // When tracing is off for this call, 0 is returned as the start. TraceLeave repeats
             // the ShouldTrace check, so that 0 is never used to compute a duration.
-            if (!ein.ShouldTrace(method, configuration, names, values))
+            if (!AuditingSqlMembershipProviderTracer.ShouldTrace(method, configuration, names, values))
                 return 0;
-            ein.TraceEnter(method, configuration, names, values);
+            AuditingSqlMembershipProviderTracer.TraceEnter(method, configuration, names, values);
             // This is a raw Stopwatch timestamp in Stopwatch ticks, not TimeSpan ticks, so any
             // duration must be scaled by Stopwatch.Frequency.
             return Stopwatch.GetTimestamp();
@@ -47,8 +47,8 @@ namespace RenveFen.Framework.Model.Infrastructure
         private static void TraceLeave(string method, long start, string[] names, object[] values)
         {
             var configuration = TraceConfiguration();
-            if (ein.ShouldTrace(method, configuration, names, values))
-                ein.TraceLeave(method, configuration, start, Stopwatch.GetTimestamp(), names, values);
+            if (AuditingSqlMembershipProviderTracer.ShouldTrace(method, configuration, names, values))
+                AuditingSqlMembershipProviderTracer.TraceLeave(method, configuration, start, Stopwatch.GetTimestamp(), names, values);
         }
 
         private static void TraceException(string method, long start, Exception ex)
