@@ -27,20 +27,20 @@ public static class ConnectionUtils
 {
     #region Logger
 
-    private static readonly LoggerAdapter st = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ConnectionUtils));
+    private static readonly LoggerAdapter ConnectionUtilsTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ConnectionUtils));
     #endregion
     public static string CurrentServerUrl
     {
         get
         {
-            using (st.TraceIn(("traceLevel", "3")))
+            using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3")))
                 try
                 {
                     return RenveFenUserSettingsManager.Instance.CurrentSettings.CurrentServerUrl;
                 }
                 catch (Exception exception)
                 {
-                    st.TraceException(exception);
+                    ConnectionUtilsTracer.TraceException(exception);
                     throw;
                 }
         }
@@ -53,14 +53,14 @@ public static class ConnectionUtils
     /// </summary>
     private static Exception DeserialiseException(string jsonObject)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(jsonObject), jsonObject)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(jsonObject), jsonObject)))
             try
             {
                 return JsonConvert.DeserializeObject<Exception>(jsonObject, RenveFenApi.GetSharedStandardApiSerializerSettings());
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -170,7 +170,7 @@ public static class ConnectionUtils
 
     private static bool SwitchToNextServer()
     {
-        using (st.TraceIn(("traceLevel", "3")))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3")))
             try
             {
                 // This looks up the connection at the current ServerConnectionIndex and changes
@@ -192,14 +192,14 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
 
     private static bool FindConnectionException(AggregateException exception)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(exception), exception)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(exception), exception)))
             try
             {
                 // The match is on the exact type only, so a subclass of HttpRequestException is
@@ -208,14 +208,14 @@ public static class ConnectionUtils
             }
             catch (Exception exception1)
             {
-                st.TraceException(exception1);
+                ConnectionUtilsTracer.TraceException(exception1);
                 throw;
             }
     }
 
     private static void HandleRequestFailure(HttpResponseMessage result, Action unavailableAction, Action notFoundAction)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(result), result), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(result), result), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction)))
             try
             {
                 if (result.IsSuccessStatusCode)
@@ -258,14 +258,14 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
 
     private static bool HandleConnectionException(bool connectionException, Exception savedEx, string overrideServerUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(connectionException), connectionException), (nameof(savedEx), savedEx), (nameof(overrideServerUrl), overrideServerUrl)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(connectionException), connectionException), (nameof(savedEx), savedEx), (nameof(overrideServerUrl), overrideServerUrl)))
             try
             {
                 if (connectionException)
@@ -299,7 +299,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -310,7 +310,7 @@ public static class ConnectionUtils
     /// </summary>
     public static HttpClient SetupHttpClient(HttpClient client, InstanceToken token, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(client), client), (nameof(token), token), (nameof(serverUrl), serverUrl)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(client), client), (nameof(token), token), (nameof(serverUrl), serverUrl)))
             try
             {
                 client.BaseAddress = new Uri(new Uri(serverUrl ?? CurrentServerUrl), "api/");
@@ -345,14 +345,14 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
 
     public static HttpClient BuildHttpClient(InstanceToken instanceToken, String serverUrl)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(instanceToken), instanceToken), (nameof(serverUrl), serverUrl)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(instanceToken), instanceToken), (nameof(serverUrl), serverUrl)))
             try
             {
                 // Proxy = null leaves the proxy choice to the handler's default behaviour.
@@ -363,7 +363,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -375,7 +375,7 @@ public static class ConnectionUtils
     private static T ServerCall<T>(string path, object data, InstanceToken token, IWebProxy proxy,
                                     Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
                             (nameof(okAction), okAction), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -465,7 +465,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -476,7 +476,7 @@ public static class ConnectionUtils
     private static async Task<T> ServerCallAsync<T>(string path, object data, InstanceToken token, IWebProxy proxy,
                                                     Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
                             (nameof(okAction), okAction), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -551,7 +551,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -559,7 +559,7 @@ public static class ConnectionUtils
     public static T ServerGetCall<T>(string path, InstanceToken token, IWebProxy proxy,
                                     Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(token), token), (nameof(proxy), proxy), (nameof(okAction), okAction),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(token), token), (nameof(proxy), proxy), (nameof(okAction), okAction),
                             (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -568,7 +568,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -576,7 +576,7 @@ public static class ConnectionUtils
     public static T ServerPostCall<T>(string path, object data, InstanceToken token, IWebProxy proxy,
                                         Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
                             (nameof(okAction), okAction), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -586,7 +586,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -594,7 +594,7 @@ public static class ConnectionUtils
     public static Task<T> ServerGetCallAsync<T>(string path, InstanceToken token, IWebProxy proxy,
                                                 Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(token), token), (nameof(proxy), proxy), (nameof(okAction), okAction),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(token), token), (nameof(proxy), proxy), (nameof(okAction), okAction),
                             (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -602,7 +602,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -610,7 +610,7 @@ public static class ConnectionUtils
     public static Task<T> ServerPostCallAsync<T>(string path, object data, InstanceToken token, IWebProxy proxy,
                                                     Action okAction, Action unavailableAction, Action notFoundAction, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(data), data), (nameof(token), token), (nameof(proxy), proxy),
                             (nameof(okAction), okAction), (nameof(unavailableAction), unavailableAction), (nameof(notFoundAction), notFoundAction), (nameof(serverUrl), serverUrl)))
             try
             {
@@ -619,7 +619,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -628,7 +628,7 @@ public static class ConnectionUtils
                                                             Action okAction, Action unavailableAction, Action notFoundAction,
                                                             CancellationToken cancellationToken = default, string serverUrl = null)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(destination), destination), (nameof(progressReporting), progressReporting),
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(path), path), (nameof(destination), destination), (nameof(progressReporting), progressReporting),
                             (nameof(token), token), (nameof(proxy), proxy), (nameof(okAction), okAction), (nameof(unavailableAction), unavailableAction),
                             (nameof(notFoundAction), notFoundAction), (nameof(cancellationToken), cancellationToken), (nameof(serverUrl), serverUrl)))
             try
@@ -648,7 +648,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
@@ -660,7 +660,7 @@ public static class ConnectionUtils
     /// </summary>
     public static string FormatBytes(this Int64 len, string formatString)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(len), len), (nameof(formatString), formatString)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(len), len), (nameof(formatString), formatString)))
             try
             {
                 string[] sizes = { "B", "KB", "MB", "GB", "TB" };
@@ -676,14 +676,14 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
 
     public static async Task DownloadFileWithProgress(string url, string destinationPath, IProgress<double> progress, IWebProxy proxy)
     {
-        using (st.TraceIn(("traceLevel", "3"), (nameof(url), url), (nameof(destinationPath), destinationPath), (nameof(progress), progress), (nameof(proxy), proxy)))
+        using (ConnectionUtilsTracer.TraceIn(("traceLevel", "3"), (nameof(url), url), (nameof(destinationPath), destinationPath), (nameof(progress), progress), (nameof(proxy), proxy)))
             try
             {
                 var httpClientHandler = new HttpClientHandler() { Proxy = proxy };
@@ -739,7 +739,7 @@ public static class ConnectionUtils
             }
             catch (Exception exception)
             {
-                st.TraceException(exception);
+                ConnectionUtilsTracer.TraceException(exception);
                 throw;
             }
     }
