@@ -35,7 +35,7 @@ namespace RenveFen.Utilities
 			{
 				// The timestamp stays 0 when tracing is off, and is taken only after the enter
 				// trace so logging time is not counted.
-				long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ) ) { qd.TraceEnter( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+				long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ) ) { NameValueMapTracer.TraceEnter( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 				string qdReturnValue;
 
@@ -50,13 +50,13 @@ namespace RenveFen.Utilities
 				{
 					// Logs the exception as the leave entry, then re-throws it unchanged with the
 					// original stack.
-					if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 					// Plain throw keeps the original stack trace for callers.
 					throw;
 				}
 
 				// The null parameter name marks this entry as the return value, not an argument.
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 				return qdReturnValue;
 			}
 
@@ -64,7 +64,7 @@ namespace RenveFen.Utilities
 			{
 				// The trace records both the name and the incoming value before any change is
 				// made.
-				long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ) ) { qd.TraceEnter( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+				long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 				try
 				{
@@ -102,12 +102,12 @@ namespace RenveFen.Utilities
 				}
 				catch ( Exception qdException )
 				{
-					if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 					throw;
 				}
 
 				// Setter has no return value, so the leave trace passes no parameters.
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: null, parmValues: null ) ) { qd.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public void Clear()
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { qd.TraceEnter( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			try
 			{
@@ -127,11 +127,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { qd.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 		}
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool ContainsKey( string key )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { qd.TraceEnter( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			bool qdReturnValue;
 
@@ -149,11 +149,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -163,7 +163,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool ContainsValue( string value )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { qd.TraceEnter( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			bool qdReturnValue;
 
@@ -173,11 +173,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -187,7 +187,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public string GetKey( string value )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { qd.TraceEnter( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			string qdReturnValue;
 
@@ -198,11 +198,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -211,7 +211,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public string GetValue( string key )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { qd.TraceEnter( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			string qdReturnValue;
 
@@ -222,11 +222,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -236,7 +236,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool DeleteByKey( string key )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { qd.TraceEnter( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			bool qdReturnValue;
 
@@ -257,11 +257,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -270,7 +270,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool DeleteByValue( string value )
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { qd.TraceEnter( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			bool qdReturnValue;
 
@@ -289,11 +289,11 @@ namespace RenveFen.Utilities
 			}
 			catch ( Exception qdException )
 			{
-				if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { qd.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
 				throw;
 			}
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { qd.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
 			return qdReturnValue;
 		}
 
@@ -303,18 +303,18 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public NameValueMap()
 		{
-			long qdTimestamp = 0; if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { qd.TraceEnter( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
 
 			_nameToValue = new Dictionary<string, string>();
 			_valueToName = new Dictionary<string, string>();
 
-			if ( qd.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { qd.TraceLeave( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 		}
 
 		/// <summary>
 		/// One logger shared by all instances. It is static, so it is initialised before the
 		/// constructor's first trace call.
 		/// </summary>
-		private static LoggerAdapter qd = LogManagerAdapter.GetLogger( typeof( NameValueMap ) );
+		private static LoggerAdapter NameValueMapTracer = LogManagerAdapter.GetLogger( typeof( NameValueMap ) );
 	}
 }
