@@ -14,7 +14,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
    /// </summary>
    public class OrderedScriptCollection : IReadOnlyDictionary<ScriptType, IEnumerable<SqlScript>>
    {
-      private static readonly LoggerAdapter fx = LogManagerAdapter.GetLogger(typeof(OrderedScriptCollection));
+      private static readonly LoggerAdapter OrderedScriptCollectionTracer = LogManagerAdapter.GetLogger(typeof(OrderedScriptCollection));
 
       private readonly IReadOnlyDictionary<ScriptType, Dictionary<string, SqlScript>> _readOnlyDictionaryImplementation;
 
@@ -46,7 +46,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       /// </returns>
       public IEnumerator<KeyValuePair<ScriptType, IEnumerable<SqlScript>>> GetEnumerator()
       {
-         using (fx != null ? fx.TraceMethod() : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
          {
             // Builds a new dictionary on every call, so the enumerator walks a snapshot whose
             // values expose the scripts of each type without their name keys.
@@ -69,7 +69,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
 
       public SqlScript? GetScriptByNumber(int number)
       {
-         using (fx != null ? fx.TraceMethod(number) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(number) : null)
          {
             // Types are searched in key order and the first type holding a script with this number
             // wins; null when no type has one.
@@ -79,7 +79,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
 
       public SqlScript? GetScriptByNumber(ScriptType type, int number)
       {
-         using (fx != null ? fx.TraceMethod(type, number) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(type, number) : null)
          {
             if (!this.TryGetValue(type, out Dictionary<string, SqlScript> value))
             {
@@ -96,7 +96,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
 
       public SqlScript? GetScriptByName(string name)
       {
-         using (fx != null ? fx.TraceMethod(name) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(name) : null)
          {
             // Names are unique only within a type, so when the same name exists under several
             // types the first type in key order wins.
@@ -106,7 +106,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
 
       public SqlScript? GetScriptByName(ScriptType type, string name)
       {
-         using (fx != null ? fx.TraceMethod(type, name) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(type, name) : null)
          {
             if (!this.TryGetValue(type, out Dictionary<string, SqlScript> dict))
             {
@@ -139,7 +139,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod() : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
             {
                return _readOnlyDictionaryImplementation.Count;
             }
@@ -155,7 +155,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       /// </returns>
       public bool ContainsKey(ScriptType key)
       {
-         using (fx != null ? fx.TraceMethod(key) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(key) : null)
          {
             return _readOnlyDictionaryImplementation.ContainsKey(key);
          }
@@ -173,10 +173,10 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          // Private overload returning the inner name-keyed dictionary, used by the lookups above;
          // the public overload below exposes only the scripts.
-         using (fx != null ? fx.TraceMethod(key) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(key) : null)
          {
             var result = _readOnlyDictionaryImplementation.TryGetValue(key, out value);
-            fx?.TraceReturn(result, value);
+            OrderedScriptCollectionTracer?.TraceReturn(result, value);
             return result;
          }
       }
@@ -191,7 +191,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       /// </returns>
       public bool TryGetValue(ScriptType key, out IEnumerable<SqlScript>? value)
       {
-         using (fx != null ? fx.TraceMethod(key) : null)
+         using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(key) : null)
          {
             // The out value stays null when the type is absent, which the nullable signature
             // allows.
@@ -218,7 +218,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod(key) : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod(key) : null)
             {
                // Throws KeyNotFoundException when the type has no scripts registered.
                return _readOnlyDictionaryImplementation[key].Values.AsEnumerable();
@@ -234,7 +234,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod() : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
             {
                return _readOnlyDictionaryImplementation.Keys;
             }
@@ -249,7 +249,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod() : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
             {
                return _readOnlyDictionaryImplementation.Values.Select(x => x.Values.AsEnumerable());
             }
@@ -268,7 +268,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod() : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
             {
                if (!this._readOnlyDictionaryImplementation.ContainsKey(ScriptType.Change))
                {
@@ -284,7 +284,7 @@ namespace RenveFen.Upgrades.Infrastructure.Scripts
       {
          get
          {
-            using (fx != null ? fx.TraceMethod() : null)
+            using (OrderedScriptCollectionTracer != null ? OrderedScriptCollectionTracer.TraceMethod() : null)
             {
                // True only when the Create type holds exactly six scripts; five or seven both give
                // false.
