@@ -64,8 +64,8 @@ namespace RenveFen.Framework.Model.Custom
         /// </summary>
         public void Clear()
         {
-            LoggerAdapter enc = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
-            using (enc.EnterMethod(traceLevel:1))
+            LoggerAdapter cacheTracer = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
+            using (cacheTracer.EnterMethod(traceLevel:1))
             {
                 // Replaces the whole store instead of clearing it. Lists already returned to
                 // callers are separate copies, so they are not affected.
@@ -82,13 +82,13 @@ namespace RenveFen.Framework.Model.Custom
         /// <returns>The <typeparamref name="TCalcItemType"/> records found.</returns>
         public IEnumerable<TCalcItemType> FindAll(int calcIdentifierId, string groupCode, string displayText)
         {
-            LoggerAdapter enc = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
-            using (enc.EnterMethod(traceLevel:1))
+            LoggerAdapter cacheTracer = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
+            using (cacheTracer.EnterMethod(traceLevel:1))
             {
                 // Passes a null category, so no category filter is applied and all cached rows for
                 // the key are returned.
                 IEnumerable<TCalcItemType> oRet = FindInternal(calcIdentifierId, groupCode, displayText, null);
-                return enc.LeaveMethod(oRet, traceLevel:1);
+                return cacheTracer.LeaveMethod(oRet, traceLevel:1);
             }
         }
 
@@ -101,13 +101,13 @@ namespace RenveFen.Framework.Model.Custom
         /// <returns>The found <typeparamref name="TCalcItemType"/> record, or <c>null</c> if not found.</returns>
         public TCalcItemType Find(int calcIdentifierId, string groupCode, string displayText)
         {
-            LoggerAdapter enc = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
-            using (enc.EnterMethod(traceLevel:1))
+            LoggerAdapter cacheTracer = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
+            using (cacheTracer.EnterMethod(traceLevel:1))
             {
                 // Returns default(TCalcItemType) when nothing matches, whether the key was never
                 // loaded or was loaded with no rows.
                 TCalcItemType oRet = FindInternal(calcIdentifierId, groupCode, displayText, null).FirstOrDefault();
-                return enc.LeaveMethod(oRet, traceLevel:1);
+                return cacheTracer.LeaveMethod(oRet, traceLevel:1);
             }
         }
 
@@ -121,11 +121,11 @@ namespace RenveFen.Framework.Model.Custom
         /// <returns>The found <typeparamref name="TCalcItemType"/> record, or <c>null</c> if not found.</returns>
         public TCalcItemType Find(int calcIdentifierId, string groupCode, string displayText, int? incomeCategoryId)
         {
-            LoggerAdapter enc = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
-            using (enc.EnterMethod(traceLevel:1))
+            LoggerAdapter cacheTracer = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
+            using (cacheTracer.EnterMethod(traceLevel:1))
             {
                 TCalcItemType oRet = FindInternal(calcIdentifierId, groupCode, displayText, incomeCategoryId).FirstOrDefault();
-                return enc.LeaveMethod(oRet, traceLevel:1);
+                return cacheTracer.LeaveMethod(oRet, traceLevel:1);
             }
         }
 
@@ -139,8 +139,8 @@ namespace RenveFen.Framework.Model.Custom
         /// <param name="incomeCategoryId">Income category identifier.</param>
         private IEnumerable<TCalcItemType> FindInternal(int calcIdentifierId, string groupCode, string displayText, int? incomeCategoryId)
         {
-            LoggerAdapter enc = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
-            using (enc.EnterMethod(traceLevel:2))
+            LoggerAdapter cacheTracer = Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CalcItemCache<TCalcItemType>));
+            using (cacheTracer.EnterMethod(traceLevel:2))
             {
                 // Stays null only when the key has not been loaded yet. A loaded key always yields
                 // a list, even an empty one, so a null here is what triggers the database load.
@@ -298,7 +298,7 @@ namespace RenveFen.Framework.Model.Custom
 
                 // The result is null only if the store already held this display text without it
                 // being found earlier. Every other path sets a list.
-                return enc.LeaveMethod(oRet, traceLevel:2);
+                return cacheTracer.LeaveMethod(oRet, traceLevel:2);
             }
         }
 
