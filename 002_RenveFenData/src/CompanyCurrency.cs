@@ -39,9 +39,9 @@ namespace RenveFen.Data
 
         public CompanyCurrency() : base("cmpCur")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }

@@ -50,9 +50,9 @@ namespace RenveFen.Data
         /// </summary>
         public DTCHistory() : base("dtcHis")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }

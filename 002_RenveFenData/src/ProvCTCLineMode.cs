@@ -31,11 +31,11 @@ namespace RenveFen.Data
         /// </summary>
         public ProvCTCLineMode() : base("provCTCLM")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
                 // The clocked block is empty, so the trace records only construction timing and no
                 // work.
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }

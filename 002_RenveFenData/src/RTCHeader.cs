@@ -34,10 +34,10 @@ namespace RenveFen.Data
         /// </summary>
         public RTCHeader() : base("rtcHdr")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
                 // The empty clocked block only times construction for the tracer.
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }

@@ -33,9 +33,9 @@ namespace RenveFen.Data
         /// </summary>
         public RTL() : base("rtl")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }

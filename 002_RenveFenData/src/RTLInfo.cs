@@ -28,9 +28,9 @@ namespace RenveFen.Data
         /// </summary>
         public RTLInfo() : base("rtlInf")
         {
-            using (MethodTracer oll = new MethodTracer(logger))
+            using (MethodTracer methodTracer = new MethodTracer(logger))
             {
-                using (new ClockedBlockTracer("Constructors", oll))
+                using (new ClockedBlockTracer("Constructors", methodTracer))
                 { }
             }
         }
