@@ -21,20 +21,20 @@ namespace RenveFen.Framework.Model
             // The start timestamp is taken only when the entry trace runs. If entry tracing is
             // skipped, it stays at its default of 0 and is still passed to TraceLeave.
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvHeader> ___returnValue___;
+            List<ProvHeader> returnValue;
             // Any failure is traced by the catch block and then rethrown with a bare throw, so the
             // caller gets the original exception and stack trace.
             try
             {
                 // Returns a list of zero or more <see cref="ProvHeader"/>.
-                ___returnValue___ = db.ProvHeader.AsNoTracking().ToList();
+                returnValue = db.ProvHeader.AsNoTracking().ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
             // A null parameter name marks the traced value as the return value rather than an
             // argument. The same start timestamp is reused so TraceLeave can measure the elapsed
             // time.
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectAllProvHeaders
@@ -53,14 +53,14 @@ namespace RenveFen.Framework.Model
             // entry trace runs. Tracing is the same sync pattern, and it runs around the awaited
             // query.
             long ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  }
-            ProvHeader ___returnValue___;
+            ProvHeader returnValue;
             try
             {
                 // SingleOrDefaultAsync throws if more than one header has this id. When none is
                 // found, a new header with EffectiveFromDate set to ProvHeader.MAXSCADATE is
                 // returned instead of null, so callers never get null. That placeholder is not
                 // attached to the context.
-                ___returnValue___ = await db.ProvHeader
+                returnValue = await db.ProvHeader
                     .AsNoTracking()
                     .SingleOrDefaultAsync(x => x.ProvHeaderID == provHeaderID) 
                         ?? new ProvHeader
@@ -71,8 +71,8 @@ namespace RenveFen.Framework.Model
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
             // The traced return value is either the stored header or the unsaved placeholder. The
             // trace alone cannot tell the two apart.
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         } // SelectProvHeader
 #endif
 
@@ -86,13 +86,13 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "provTaxPeriodID" }; var methodParameters = new object[] { db , provTaxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            ProvHeader ___returnValue___;
+            ProvHeader returnValue;
             // A period with no headers yields a new ProvHeader with default field values. This
             // differs from SelectProvHeader, whose placeholder sets EffectiveFromDate.
             try
             {
                 // Returns the top 1 <see cref="ProvHeader"/> for the <see cref="provTaxPeriodID"/>.
-                ___returnValue___ = (
+                returnValue = (
                     db.ProvHeader
                         .AsNoTracking()
                         .Where(x => x.ProvTaxPeriodID == provTaxPeriodID)
@@ -101,8 +101,8 @@ namespace RenveFen.Framework.Model
                     ?? new ProvHeader();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectProvHeaderLatestForProvTaxPeriod
@@ -121,20 +121,20 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "provTaxPeriodID" }; var methodParameters = new object[] { db , provTaxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvHeader> ___returnValue___;
+            List<ProvHeader> returnValue;
             try
             {
                 // Returns a list of zero or more <see cref="ProvHeader"/> for the <see cref="provTaxPeriodID"/>, sequenced
                 // for highest first.
-                ___returnValue___ = db.ProvHeader
+                returnValue = db.ProvHeader
                    .AsNoTracking()
                    .Where(x => x.ProvTaxPeriodID == provTaxPeriodID)
                    .OrderByDescending(x => x.Sequence)
                    .ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectProvHeadersForProvTaxPeriod
@@ -153,14 +153,14 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "taxPeriodID" }; var methodParameters = new object[] { db , taxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            ProvHeader ___returnValue___;
+            ProvHeader returnValue;
             // There is no AsNoTracking here, so a found header is attached to the context, and
             // changes to it are written by the next SaveChanges. The empty placeholder is not
             // attached, so changing it saves nothing unless it is added.
             try
             {
                 // Returns an existing <see cref="ProvHeader"/>.
-                ___returnValue___ =
+                returnValue =
                     db.ProvHeader
                         .SingleOrDefault(x => x.ProvHeaderID == taxPeriodID) 
                             ?? new ProvHeader
@@ -168,8 +168,8 @@ namespace RenveFen.Framework.Model
                             };
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // TrackProvHeader
@@ -183,22 +183,22 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "provTaxYearID" }; var methodParameters = new object[] { db , provTaxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            ProvTaxYear ___returnValue___;
+            ProvTaxYear returnValue;
             // Database.SqlQuery maps the rows onto ProvTaxYear without the context tracking them.
             // The id goes in as a query parameter, not as text in the SQL.
             try
             {
                 // SingleOrDefault throws if PROVTAXYEAR_SELECT returns more than one row. No row
                 // gives a new ProvTaxYear with default values, so the result is never null.
-                ___returnValue___ =
+                returnValue =
                     db.Database
                         .SqlQuery<ProvTaxYear>(PROVTAXYEAR_SELECT,
                             provTaxYearID)
                         .SingleOrDefault() ?? new ProvTaxYear();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectProvTaxYear
@@ -212,17 +212,17 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" }; var methodParameters = new object[] { db }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvTaxYear> ___returnValue___;
+            List<ProvTaxYear> returnValue;
             try
             {
                 // The raw query runs when ToList is called, and the rows are not tracked. An empty
                 // table gives an empty list.
-                ___returnValue___ = db.Database.SqlQuery<ProvTaxYear>(PROVTAXYEARS_SELECT_ALL).
+                returnValue = db.Database.SqlQuery<ProvTaxYear>(PROVTAXYEARS_SELECT_ALL).
                     ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectAllProvTaxYears
@@ -237,18 +237,18 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "companyID" }; var methodParameters = new object[] { db , companyID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvTaxYear> ___returnValue___;
+            List<ProvTaxYear> returnValue;
             try
             {
                 // companyID is passed as the single query parameter of
                 // PROVTAXYEARS_SELECT_BY_COMPANY. No match gives an empty list.
-                ___returnValue___ = db.Database.SqlQuery<ProvTaxYear>(PROVTAXYEARS_SELECT_BY_COMPANY,
+                returnValue = db.Database.SqlQuery<ProvTaxYear>(PROVTAXYEARS_SELECT_BY_COMPANY,
                     companyID)
                     .ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectProvTaxYearsByCompany
@@ -262,20 +262,20 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "provTaxYearID" }; var methodParameters = new object[] { db , provTaxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            ProvTaxYear ___returnValue___;
+            ProvTaxYear returnValue;
             try
             {
                 // This uses the DbSet's SqlQuery instead of Database.SqlQuery, so a found year is
                 // tracked by the context and saved by SaveChanges. It runs the same
                 // PROVTAXYEAR_SELECT as SelectProvTaxYear. A new ProvTaxYear returned when nothing
                 // matches is not attached.
-                ___returnValue___ = db.ProvTaxYear.SqlQuery( PROVTAXYEAR_SELECT,
+                returnValue = db.ProvTaxYear.SqlQuery( PROVTAXYEAR_SELECT,
                     provTaxYearID)
                         .SingleOrDefault() ?? new ProvTaxYear();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // TrackProvTaxYear
@@ -289,19 +289,19 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" }; var methodParameters = new object[] { db }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvTaxPeriod> ___returnValue___;
+            List<ProvTaxPeriod> returnValue;
             try
             {
                 // The empty parameter array means the query takes no parameters, the same as
                 // passing none. The rows are not tracked.
-                ___returnValue___ = db.Database.SqlQuery<ProvTaxPeriod>(PROVTAXPERIODS_SELECT_ALL,
+                returnValue = db.Database.SqlQuery<ProvTaxPeriod>(PROVTAXPERIODS_SELECT_ALL,
                                 new object[] {
                                 })
                             .ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectAllProvTaxPeriods
@@ -316,19 +316,19 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "taxPeriodID" }; var methodParameters = new object[] { db , taxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            ProvTaxPeriod ___returnValue___;
+            ProvTaxPeriod returnValue;
             try
             {
                 // SingleOrDefault throws if PROVTAXPERIOD_SELECT returns more than one row for
                 // taxPeriodID. No row gives a new ProvTaxPeriod with default values, never null.
-                ___returnValue___ =
+                returnValue =
                     db.Database.SqlQuery<ProvTaxPeriod>(PROVTAXPERIOD_SELECT,
                         taxPeriodID)
                         .SingleOrDefault() ?? new ProvTaxPeriod();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
 
         #endregion // SelectProvTaxPeriod
@@ -348,18 +348,18 @@ namespace RenveFen.Framework.Model
         {
             var methodParameterNames = new string[] { "db" , "taxYearID" }; var methodParameters = new object[] { db , taxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
-            List<ProvTaxPeriod> ___returnValue___;
+            List<ProvTaxPeriod> returnValue;
             try
             {
                 // Returns List of <see cref="ProvTaxPeriod"/>.
-                ___returnValue___ = db.Database
+                returnValue = db.Database
                     .SqlQuery<ProvTaxPeriod>(PROVTAXPERIODS_SELECT_BY_PROVTAXYEAR,
                         taxYearID)
                     .ToList();
             }
             catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { ___returnValue___ }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
-            return ___returnValue___;
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            return returnValue;
         }
         
         #endregion // SelectProvTaxPeriodsForTaxYear
