@@ -20,7 +20,7 @@ namespace RenveFen.Framework.Model
             var methodParameterNames = new string[] { "db" }; var methodParameters = new object[] { db }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
             // The start timestamp is taken only when the entry trace runs. If entry tracing is
             // skipped, it stays at its default of 0 and is still passed to TraceLeave.
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvHeader> returnValue;
             // Any failure is traced by the catch block and then rethrown with a bare throw, so the
             // caller gets the original exception and stack trace.
@@ -29,11 +29,11 @@ namespace RenveFen.Framework.Model
                 // Returns a list of zero or more <see cref="ProvHeader"/>.
                 returnValue = db.ProvHeader.AsNoTracking().ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
             // A null parameter name marks the traced value as the return value rather than an
             // argument. The same start timestamp is reused so TraceLeave can measure the elapsed
             // time.
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvHeaders(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -52,7 +52,7 @@ namespace RenveFen.Framework.Model
             // Unlike the other methods, this one takes the start timestamp whether or not the
             // entry trace runs. Tracing is the same sync pattern, and it runs around the awaited
             // query.
-            long ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  }
+            long traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  }
             ProvHeader returnValue;
             try
             {
@@ -68,10 +68,10 @@ namespace RenveFen.Framework.Model
                             EffectiveFromDate = ProvHeader.MAXSCADATE
                         };
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
             // The traced return value is either the stored header or the unsaved placeholder. The
             // trace alone cannot tell the two apart.
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeader(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         } // SelectProvHeader
 #endif
@@ -85,7 +85,7 @@ namespace RenveFen.Framework.Model
         SelectProvHeaderLatestForProvTaxPeriod(this IRenveFenDbContext db,int provTaxPeriodID)
         {
             var methodParameterNames = new string[] { "db" , "provTaxPeriodID" }; var methodParameters = new object[] { db , provTaxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             ProvHeader returnValue;
             // A period with no headers yields a new ProvHeader with default field values. This
             // differs from SelectProvHeader, whose placeholder sets EffectiveFromDate.
@@ -100,8 +100,8 @@ namespace RenveFen.Framework.Model
                         .FirstOrDefault())
                     ?? new ProvHeader();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeaderLatestForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -120,7 +120,7 @@ namespace RenveFen.Framework.Model
         SelectProvHeadersForProvTaxPeriod(this IRenveFenDbContext db,int provTaxPeriodID)
         {
             var methodParameterNames = new string[] { "db" , "provTaxPeriodID" }; var methodParameters = new object[] { db , provTaxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvHeader> returnValue;
             try
             {
@@ -132,8 +132,8 @@ namespace RenveFen.Framework.Model
                    .OrderByDescending(x => x.Sequence)
                    .ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvHeadersForProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -152,7 +152,7 @@ namespace RenveFen.Framework.Model
         TrackProvHeader(this IRenveFenDbContext db,int taxPeriodID)
         {
             var methodParameterNames = new string[] { "db" , "taxPeriodID" }; var methodParameters = new object[] { db , taxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             ProvHeader returnValue;
             // There is no AsNoTracking here, so a found header is attached to the context, and
             // changes to it are written by the next SaveChanges. The empty placeholder is not
@@ -167,8 +167,8 @@ namespace RenveFen.Framework.Model
                             {
                             };
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvHeader(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -182,7 +182,7 @@ namespace RenveFen.Framework.Model
         SelectProvTaxYear(this IRenveFenDbContext db,int provTaxYearID)
         {
             var methodParameterNames = new string[] { "db" , "provTaxYearID" }; var methodParameters = new object[] { db , provTaxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             ProvTaxYear returnValue;
             // Database.SqlQuery maps the rows onto ProvTaxYear without the context tracking them.
             // The id goes in as a query parameter, not as text in the SQL.
@@ -196,8 +196,8 @@ namespace RenveFen.Framework.Model
                             provTaxYearID)
                         .SingleOrDefault() ?? new ProvTaxYear();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -211,7 +211,7 @@ namespace RenveFen.Framework.Model
         public static List<ProvTaxYear> SelectAllProvTaxYears(this IRenveFenDbContext db)
         {
             var methodParameterNames = new string[] { "db" }; var methodParameters = new object[] { db }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvTaxYear> returnValue;
             try
             {
@@ -220,8 +220,8 @@ namespace RenveFen.Framework.Model
                 returnValue = db.Database.SqlQuery<ProvTaxYear>(PROVTAXYEARS_SELECT_ALL).
                     ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxYears(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -236,7 +236,7 @@ namespace RenveFen.Framework.Model
         SelectProvTaxYearsByCompany(this IRenveFenDbContext db,int companyID)
         {
             var methodParameterNames = new string[] { "db" , "companyID" }; var methodParameters = new object[] { db , companyID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvTaxYear> returnValue;
             try
             {
@@ -246,8 +246,8 @@ namespace RenveFen.Framework.Model
                     companyID)
                     .ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxYearsByCompany(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -261,7 +261,7 @@ namespace RenveFen.Framework.Model
         TrackProvTaxYear(this IRenveFenDbContext db,int provTaxYearID)
         {
             var methodParameterNames = new string[] { "db" , "provTaxYearID" }; var methodParameters = new object[] { db , provTaxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             ProvTaxYear returnValue;
             try
             {
@@ -273,8 +273,8 @@ namespace RenveFen.Framework.Model
                     provTaxYearID)
                         .SingleOrDefault() ?? new ProvTaxYear();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "TrackProvTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -288,7 +288,7 @@ namespace RenveFen.Framework.Model
         public static List<ProvTaxPeriod> SelectAllProvTaxPeriods(this IRenveFenDbContext db)
         {
             var methodParameterNames = new string[] { "db" }; var methodParameters = new object[] { db }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvTaxPeriod> returnValue;
             try
             {
@@ -299,8 +299,8 @@ namespace RenveFen.Framework.Model
                                 })
                             .ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectAllProvTaxPeriods(IRenveFenDbContext)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -315,7 +315,7 @@ namespace RenveFen.Framework.Model
         SelectProvTaxPeriod(this IRenveFenDbContext db,int taxPeriodID)
         {
             var methodParameterNames = new string[] { "db" , "taxPeriodID" }; var methodParameters = new object[] { db , taxPeriodID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             ProvTaxPeriod returnValue;
             try
             {
@@ -326,8 +326,8 @@ namespace RenveFen.Framework.Model
                         taxPeriodID)
                         .SingleOrDefault() ?? new ProvTaxPeriod();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriod(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
 
@@ -347,7 +347,7 @@ namespace RenveFen.Framework.Model
         SelectProvTaxPeriodsForTaxYear(this IRenveFenDbContext db,int taxYearID)
         {
             var methodParameterNames = new string[] { "db" , "taxYearID" }; var methodParameters = new object[] { db , taxYearID }; var traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") };
-            long ___traceStopTimeStamp___1 = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  ___traceStopTimeStamp___1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            long traceStartTimestamp = default; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceEnter( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters);  traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp(); }
             List<ProvTaxPeriod> returnValue;
             try
             {
@@ -357,8 +357,8 @@ namespace RenveFen.Framework.Model
                         taxYearID)
                     .ToList();
             }
-            catch(System.Exception ____exception) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { ____exception }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
-            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , ___traceStopTimeStamp___1 , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
+            catch(System.Exception caughtException) { methodParameterNames = new string[] { "$exception" }; methodParameters = new object[] { caughtException }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  } throw; }
+            methodParameterNames = new string[] { null }; methodParameters = new object[] { returnValue }; traceLevel = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1") }; if( DatabaseSelectorTracer.ShouldTrace( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , methodParameterNames , methodParameters) ) {   DatabaseSelectorTracer.TraceLeave( "SelectProvTaxPeriodsForTaxYear(IRenveFenDbContext, Int32)" , traceLevel , traceStartTimestamp , System.Diagnostics.Stopwatch.GetTimestamp() , methodParameterNames , methodParameters);  }
             return returnValue;
         }
         
