@@ -21,46 +21,46 @@ namespace RenveFen.Framework.Model
         {
             // The names and values arrays are matched by position. Each name must stay at the same
             // index as its value for the trace to pair them correctly.
-            var ccnNames = new[] {"db", "trYearID"};
-            var ccnValues = new object[] {db, trYearID};
+            var traceNames = new[] {"db", "trYearID"};
+            var traceValues = new object[] {db, trYearID};
             // The trace level is fixed per method and passed again with every ShouldTrace,
             // TraceEnter and TraceLeave call, so all three decisions use the same setting.
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues);
                 // The start time is read only when entry tracing ran. It is read after TraceEnter,
                 // so the time spent writing the entry log is not counted in the measured duration.
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The items are tracked, so changes to them are saved by the next SaveChanges on
                 // this context. A year with no items gives an empty list, never null.
-                var ccnReturn1 = db.TRCTCItem.Where(x => x.TRYearID == trYearID).ToList();
+                var returnValue = db.TRCTCItem.Where(x => x.TRYearID == trYearID).ToList();
 
                 // A single null name marks the traced value as the method's return value rather
                 // than a named argument. The arrays are replaced, not changed in place, because
                 // the entry trace has already used the argument arrays.
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
                 // The "$exception" name marks the traced value as the thrown exception, so the
                 // same TraceLeave call records both normal and failed exits.
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRCTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 // A bare throw rethrows the original exception with its stack trace, so tracing
@@ -75,14 +75,14 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static TRDTCItem SelectTRDTCItem(this IRenveFenDbContext db, long trDTCItemID)
         {
-            var ccnNames = new[] {"db", "trDTCItemID"};
-            var ccnValues = new object[] {db, trDTCItemID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trDTCItemID"};
+            var traceValues = new object[] {db, trDTCItemID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -90,24 +90,24 @@ namespace RenveFen.Framework.Model
                 // null, so callers must not test the result for null. SingleOrDefault throws if
                 // more than one row matches, and the catch block logs that exception and rethrows
                 // it.
-                var ccnReturn1 = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.TRDTCItemID == trDTCItemID) ?? new TRDTCItem();
+                var returnValue = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.TRDTCItemID == trDTCItemID) ?? new TRDTCItem();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -120,38 +120,38 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static TRDTCItem SelectTRDTCItemByLinked(this IRenveFenDbContext db, long linkedTRDTCItemID)
         {
-            var ccnNames = new[] {"db", "linkedTRDTCItemID"};
-            var ccnValues = new object[] {db, linkedTRDTCItemID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "linkedTRDTCItemID"};
+            var traceValues = new object[] {db, linkedTRDTCItemID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // This assumes at most one item points at a given linked item. If two items share
                 // the same LinkedTRDTCItemID, SingleOrDefault throws. If none does, a new empty
                 // TRDTCItem is returned, never null.
-                var ccnReturn1 = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.LinkedTRDTCItemID == linkedTRDTCItemID) ?? new TRDTCItem();
+                var returnValue = db.TRDTCItem.AsNoTracking().SingleOrDefault(x => x.LinkedTRDTCItemID == linkedTRDTCItemID) ?? new TRDTCItem();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItemByLinked(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -166,39 +166,39 @@ namespace RenveFen.Framework.Model
         /// <returns><see cref="List{TRDTCItem}"/></returns>
         public static async Task<List<TRDTCItem>> SelectTRDTCItems(this IRenveFenDbContext db, int trYearID)
         {
-            var ccnNames = new[] {"db", "trYearID"};
-            var ccnValues = new object[] {db, trYearID};
+            var traceNames = new[] {"db", "trYearID"};
+            var traceValues = new object[] {db, trYearID};
             // Unlike the synchronous helpers, the start time is read whether or not tracing is on.
             // The measured time also covers the awaited query, including any time spent waiting
             // for the database.
-            long ccnTimestamp0 = Stopwatch.GetTimestamp();
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            long traceStartTimestamp = Stopwatch.GetTimestamp();
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues);
             }
             try
             {
                 // The query runs asynchronously and without tracking, so the returned items are
                 // read-only snapshots. A year with no items gives an empty list.
-                var ccnReturn1 = await (from i in db.TRDTCItem.AsNoTracking() where i.TRYearID == trYearID select i).ToListAsync();
+                var returnValue = await (from i in db.TRDTCItem.AsNoTracking() where i.TRYearID == trYearID select i).ToListAsync();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -213,38 +213,38 @@ namespace RenveFen.Framework.Model
         /// <returns>Tracked instance of TRDTCItem</returns>
         public static TRDTCItem TrackTRDTCItem(this IRenveFenDbContext db, long dtCalculationItemID)
         {
-            var ccnNames = new[] {"db", "dtCalculationItemID"};
-            var ccnValues = new object[] {db, dtCalculationItemID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "dtCalculationItemID"};
+            var traceValues = new object[] {db, dtCalculationItemID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The found entity is tracked, so edits to it are saved by the next SaveChanges on
                 // this context. The fallback instance is created here and never attached, so edits
                 // to it are not saved unless the caller adds it to the set.
-                var ccnReturn1 = db.TRDTCItem.SingleOrDefault(x => x.TRDTCItemID == dtCalculationItemID) ?? new TRDTCItem();
+                var returnValue = db.TRDTCItem.SingleOrDefault(x => x.TRDTCItemID == dtCalculationItemID) ?? new TRDTCItem();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -256,37 +256,37 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<TRDTCItem> TrackTRDTCItems(this IRenveFenDbContext db, int trYearID)
         {
-            var ccnNames = new[] {"db", "trYearID"};
-            var ccnValues = new object[] {db, trYearID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trYearID"};
+            var traceValues = new object[] {db, trYearID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The items are tracked for editing. Use SelectTRDTCItems for read-only access to
                 // the same set without change tracking.
-                var ccnReturn1 = db.TRDTCItem.Where(x => x.TRYearID == trYearID).ToList();
+                var returnValue = db.TRDTCItem.Where(x => x.TRYearID == trYearID).ToList();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCItems(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -298,37 +298,37 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<TRDTCMapping> SelectTRDTCMappings(this IRenveFenDbContext db, int trYearID)
         {
-            var ccnNames = new[] {"db", "trYearID"};
-            var ccnValues = new object[] {db, trYearID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trYearID"};
+            var traceValues = new object[] {db, trYearID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The mappings are read without tracking, so changes to them are not saved through
                 // this context. A year with no mappings gives an empty list.
-                var ccnReturn1 = db.TRDTCMapping.AsNoTracking().Where(x => x.TRYearID == trYearID).ToList();
+                var returnValue = db.TRDTCMapping.AsNoTracking().Where(x => x.TRYearID == trYearID).ToList();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -340,38 +340,38 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static TRDTCMapping TrackTRDTCMapping(this IRenveFenDbContext db, long trDTCMappingID)
         {
-            var ccnNames = new[] {"db", "trDTCMappingID"};
-            var ccnValues = new object[] {db, trDTCMappingID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trDTCMappingID"};
+            var traceValues = new object[] {db, trDTCMappingID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // This is tracked and works like TrackTRDTCItem: a missing ID gives a new,
                 // detached TRDTCMapping rather than null, and duplicate IDs make SingleOrDefault
                 // throw.
-                var ccnReturn1 = db.TRDTCMapping.SingleOrDefault(x => x.TRDTCMappingID == trDTCMappingID) ?? new TRDTCMapping();
+                var returnValue = db.TRDTCMapping.SingleOrDefault(x => x.TRDTCMappingID == trDTCMappingID) ?? new TRDTCMapping();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMapping(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -383,37 +383,37 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<TRDTCMapping> TrackTRDTCMappings(this IRenveFenDbContext db, int trYearID)
         {
-            var ccnNames = new[] {"db", "trYearID"};
-            var ccnValues = new object[] {db, trYearID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trYearID"};
+            var traceValues = new object[] {db, trYearID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // This is the tracked version of SelectTRDTCMappings. The returned mappings are
                 // saved by the next SaveChanges on this context.
-                var ccnReturn1 = db.TRDTCMapping.Where(x => x.TRYearID == trYearID).ToList();
+                var returnValue = db.TRDTCMapping.Where(x => x.TRYearID == trYearID).ToList();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappings(IRenveFenDbContext, Int32)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -425,37 +425,37 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<TRDTCMapping> TrackTRDTCMappingsByDTCItem(this IRenveFenDbContext db, long trDTCItemID)
         {
-            var ccnNames = new[] {"db", "trDTCItemID"};
-            var ccnValues = new object[] {db, trDTCItemID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trDTCItemID"};
+            var traceValues = new object[] {db, trDTCItemID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The filter is on the item, not the year, so the result holds every mapping that
                 // points at this item. An item with no mappings gives an empty list.
-                var ccnReturn1 = db.TRDTCMapping.Where(x => x.TRDTCItemID == trDTCItemID).ToList();
+                var returnValue = db.TRDTCMapping.Where(x => x.TRDTCItemID == trDTCItemID).ToList();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("TrackTRDTCMappingsByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
@@ -467,37 +467,37 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<TRDTCHistory> SelectTRDTCHistoryByDTCItem(this IRenveFenDbContext db, long trDTCItemID)
         {
-            var ccnNames = new[] {"db", "trDTCItemID"};
-            var ccnValues = new object[] {db, trDTCItemID};
-            var ccnConfig = new[] {Tuple.Create("traceLevel", "1")};
-            long ccnTimestamp0 = 0;
-            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+            var traceNames = new[] {"db", "trDTCItemID"};
+            var traceValues = new object[] {db, trDTCItemID};
+            var traceConfig = new[] {Tuple.Create("traceLevel", "1")};
+            long traceStartTimestamp = 0;
+            if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
             {
-                DatabaseSelectorTracer.TraceEnter("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues);
-                ccnTimestamp0 = Stopwatch.GetTimestamp();
+                DatabaseSelectorTracer.TraceEnter("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues);
+                traceStartTimestamp = Stopwatch.GetTimestamp();
             }
             try
             {
                 // The history rows come back ordered by Sequence and are read-only. If Sequence
                 // values repeat, the order among equal rows is not fixed.
-                var ccnReturn1 = db.TRDTCHistory.AsNoTracking().Where(x => x.TRDTCItemID == trDTCItemID).OrderBy(x => x.Sequence).ToList();
+                var returnValue = db.TRDTCHistory.AsNoTracking().Where(x => x.TRDTCItemID == trDTCItemID).OrderBy(x => x.Sequence).ToList();
 
-                ccnNames = new string[] {null};
-                ccnValues = new object[] {ccnReturn1};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new string[] {null};
+                traceValues = new object[] {returnValue};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
-                return ccnReturn1;
+                return returnValue;
             }
-            catch (Exception ccnException2)
+            catch (Exception caughtException)
             {
-                ccnNames = new[] {"$exception"};
-                ccnValues = new object[] {ccnException2};
-                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnNames, ccnValues))
+                traceNames = new[] {"$exception"};
+                traceValues = new object[] {caughtException};
+                if (DatabaseSelectorTracer.ShouldTrace("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceNames, traceValues))
                 {
-                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", ccnConfig, ccnTimestamp0, Stopwatch.GetTimestamp(), ccnNames, ccnValues);
+                    DatabaseSelectorTracer.TraceLeave("SelectTRDTCHistoryByDTCItem(IRenveFenDbContext, Int64)", traceConfig, traceStartTimestamp, Stopwatch.GetTimestamp(), traceNames, traceValues);
                 }
 
                 throw;
