@@ -35,36 +35,36 @@ namespace RenveFen.Utilities
 			{
 				// The timestamp stays 0 when tracing is off, and is taken only after the enter
 				// trace so logging time is not counted.
-				long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ) ) { NameValueMapTracer.TraceEnter( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+				long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ) ) { NameValueMapTracer.TraceEnter( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "index" }, parmValues: new object[ 1 ] { index } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-				string qdReturnValue;
+				string returnValue;
 
 				try
 				{
 					// Checked explicitly so the exception message names the missing key. A null
 					// index makes Dictionary throw ArgumentNullException instead.
-					if ( _nameToValue.ContainsKey( index ) ) { qdReturnValue = _nameToValue[ index ]; }
+					if ( _nameToValue.ContainsKey( index ) ) { returnValue = _nameToValue[ index ]; }
 					else throw new KeyNotFoundException( $"Invalid key: {index}" );
 				}
-				catch ( Exception qdException )
+				catch ( Exception caughtException )
 				{
 					// Logs the exception as the leave entry, then re-throws it unchanged with the
 					// original stack.
-					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 					// Plain throw keeps the original stack trace for callers.
 					throw;
 				}
 
 				// The null parameter name marks this entry as the return value, not an argument.
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-				return qdReturnValue;
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"get_Item(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"get_Item(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+				return returnValue;
 			}
 
 			set
 			{
 				// The trace records both the name and the incoming value before any change is
 				// made.
-				long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+				long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 2 ] { "index", "value" }, parmValues: new object[ 2 ] { index, value } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
 				try
 				{
@@ -100,14 +100,14 @@ namespace RenveFen.Utilities
 						_valueToName[ value ] = index;
 					}
 				}
-				catch ( Exception qdException )
+				catch ( Exception caughtException )
 				{
-					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+					if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 					throw;
 				}
 
 				// Setter has no return value, so the leave trace passes no parameters.
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"set_Item(String, String)", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"set_Item(String, String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 			}
 		}
 
@@ -116,7 +116,7 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public void Clear()
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
 			try
 			{
@@ -125,13 +125,13 @@ namespace RenveFen.Utilities
 				// Dictionary.Clear does not throw in practice.
 				_valueToName.Clear();
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"Clear()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @"Clear()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 		}
 
 		/// <summary>
@@ -139,22 +139,22 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool ContainsKey( string key )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			bool qdReturnValue;
+			bool returnValue;
 
 			try
 			{
-				qdReturnValue = _nameToValue.ContainsKey( key );
+				returnValue = _nameToValue.ContainsKey( key );
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -163,22 +163,22 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool ContainsValue( string value )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			bool qdReturnValue;
+			bool returnValue;
 
 			try
 			{
-				qdReturnValue = _valueToName.ContainsKey( value );
+				returnValue = _valueToName.ContainsKey( value );
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"ContainsValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"ContainsValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -187,23 +187,23 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public string GetKey( string value )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			string qdReturnValue;
+			string returnValue;
 
 			try
 			{
-				if ( _valueToName.ContainsKey( value ) ) { qdReturnValue = _valueToName[ value ]; }
+				if ( _valueToName.ContainsKey( value ) ) { returnValue = _valueToName[ value ]; }
 				else throw new KeyNotFoundException( $"Invalid value: {value}" );
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -211,23 +211,23 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public string GetValue( string key )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			string qdReturnValue;
+			string returnValue;
 
 			try
 			{
-				if ( _nameToValue.ContainsKey( key ) ) { qdReturnValue = _nameToValue[ key ]; }
+				if ( _nameToValue.ContainsKey( key ) ) { returnValue = _nameToValue[ key ]; }
 				else throw new KeyNotFoundException( $"Invalid key: {key}" );
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"GetValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"GetValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -236,13 +236,13 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool DeleteByKey( string key )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "key" }, parmValues: new object[ 1 ] { key } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			bool qdReturnValue;
+			bool returnValue;
 
 			try
 			{
-				if ( !_nameToValue.ContainsKey( key ) ) { qdReturnValue = false; }
+				if ( !_nameToValue.ContainsKey( key ) ) { returnValue = false; }
 				else
 				{
 					// The value must be read before the forward entry is removed, or there is
@@ -252,17 +252,17 @@ namespace RenveFen.Utilities
 					// Removing by the stored value keeps the sides inverse. For example, with a→1,
 					// deleting a also removes 1→a.
 					_valueToName.Remove( value );
-					qdReturnValue = true;
+					returnValue = true;
 				}
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByKey(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByKey(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -270,13 +270,13 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public bool DeleteByValue( string value )
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ) ) { NameValueMapTracer.TraceEnter( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: new string[ 1 ] { "value" }, parmValues: new object[ 1 ] { value } ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
-			bool qdReturnValue;
+			bool returnValue;
 
 			try
 			{
-				if ( !_valueToName.ContainsKey( value ) ) { qdReturnValue = false; }
+				if ( !_valueToName.ContainsKey( value ) ) { returnValue = false; }
 				else
 				{
 					// Capture the owning name first, since it is needed to remove the forward
@@ -284,17 +284,17 @@ namespace RenveFen.Utilities
 					var key = _valueToName[ value ];
 					_valueToName.Remove( value );
 					_nameToValue.Remove( key );
-					qdReturnValue = true;
+					returnValue = true;
 				}
 			}
-			catch ( Exception qdException )
+			catch ( Exception caughtException )
 			{
-				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { qdException } ); }
+				if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { "$exception" }, parmValues: new object[ 1 ] { caughtException } ); }
 				throw;
 			}
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { qdReturnValue } ); }
-			return qdReturnValue;
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @"DeleteByValue(String)", parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ) ) { NameValueMapTracer.TraceLeave( memberName: @"DeleteByValue(String)", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: new string[ 1 ] { null }, parmValues: new object[ 1 ] { returnValue } ); }
+			return returnValue;
 		}
 
 		/// <summary>
@@ -303,12 +303,12 @@ namespace RenveFen.Utilities
 		/// </summary>
 		public NameValueMap()
 		{
-			long qdTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); qdTimestamp = Stopwatch.GetTimestamp(); }
+			long traceStartTimestamp = 0; if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceEnter( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, parmNames: null, parmValues: null ); traceStartTimestamp = Stopwatch.GetTimestamp(); }
 
 			_nameToValue = new Dictionary<string, string>();
 			_valueToName = new Dictionary<string, string>();
 
-			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: qdTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
+			if ( NameValueMapTracer.ShouldTrace( traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, memberName: @".ctor()", parmNames: null, parmValues: null ) ) { NameValueMapTracer.TraceLeave( memberName: @".ctor()", traceParms: new Tuple<string, string>[ 1 ] { new Tuple<string, string>( item1: "traceLevel", item2: "5" ) }, startTimestamp: traceStartTimestamp, endTimestamp: Stopwatch.GetTimestamp(), parmNames: null, parmValues: null ); }
 		}
 
 		/// <summary>
