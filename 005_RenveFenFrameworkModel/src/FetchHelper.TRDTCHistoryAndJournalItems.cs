@@ -21,46 +21,46 @@ namespace RenveFen.Framework.Model
             // must match for the trace to pair each name with its value.
             string[] paramsNames = { "db", "trYearID" };
             object[] paramValues = { db, trYearID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
             // Stays zero when tracing is off at entry; TraceLeave is then handed a zero start, so
             // any elapsed time it reports is only meaningful when the entry trace also ran.
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRDTCHistory> __ct__Result;
+            List<TRDTCHistory> returnValue;
             try {
                 // The join on TRDTCItem exists only to filter by TRYearID, since the history row
                 // carries just the item ID. ToList runs the query here, inside the try, so
                 // database failures are traced before they propagate.
-                __ct__Result = (from dth in db.TRDTCHistory.AsNoTracking()
+                returnValue = (from dth in db.TRDTCHistory.AsNoTracking()
             join dti in db.TRDTCItem.AsNoTracking() on dth.TRDTCItemID equals dti.TRDTCItemID where (dti.TRYearID == trYearID)
             orderby dth.TRDTCItemID, dth.Sequence
             select dth
                 ).ToList();
-            } catch (Exception __ct__Exception) {
+            } catch (Exception caughtException) {
                 // On failure the exception is traced under the name "$exception" and then rethrown
                 // with a bare throw, which keeps the original stack trace. The method never
                 // swallows a query error.
-                object __ct__Exception1 = __ct__Exception;
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             // A null name marks the return value in the leave trace. ShouldTrace is asked again
             // because tracing may have been switched on or off while the query ran.
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
         /// <summary>
         /// Same query and ordering as SelectTRDTCHistoryByTaxReturn, but without AsNoTracking, so
@@ -72,38 +72,38 @@ namespace RenveFen.Framework.Model
         {
             string[] paramsNames = { "db", "trYearID" };
             object[] paramValues = { db, trYearID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRDTCHistory> __ct__Result;
+            List<TRDTCHistory> returnValue;
             try {
                 // Both sets are tracked here, so the context holds these history rows and later
                 // edits to them are persisted with the next save.
-                __ct__Result = (from dth in db.TRDTCHistory
+                returnValue = (from dth in db.TRDTCHistory
             join dti in db.TRDTCItem on dth.TRDTCItemID equals dti.TRDTCItemID where (dti.TRYearID == trYearID)
             orderby dth.TRDTCItemID, dth.Sequence
             select dth
                 ).ToList();
-            } catch (Exception __ct__Exception) {
-                object __ct__Exception1 = __ct__Exception;
+            } catch (Exception caughtException) {
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("TrackTRDTCHistoryByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
         /// <summary>
         /// Returns the deferred tax items across all tax return years of a company, read without
@@ -114,38 +114,38 @@ namespace RenveFen.Framework.Model
         {
             string[] paramsNames = { "db", "companyID" };
             object[] paramValues = { db, companyID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRDTCItem> __ct__Result;
+            List<TRDTCItem> returnValue;
             try {
                 // The join to TRYear is needed because items link to a company only through their
                 // year. Distinct is applied in the database over the item columns; with one year
                 // per item the join yields no duplicates, so it only guards the result shape.
-                __ct__Result = (from trdtci in db.TRDTCItem.AsNoTracking()
+                returnValue = (from trdtci in db.TRDTCItem.AsNoTracking()
             join txry in db.TRYear.AsNoTracking() on trdtci.TRYearID equals txry.TRYearID where (txry.CompanyID == companyID)
             select trdtci
                 ).Distinct().ToList();
-            } catch (Exception __ct__Exception) {
-                object __ct__Exception1 = __ct__Exception;
+            } catch (Exception caughtException) {
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("FetchTRDTCItemsByCompany(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
 
         /// <summary>
@@ -154,36 +154,36 @@ namespace RenveFen.Framework.Model
         public static List<TRJournalItem> SelectTRJournalItemsForDTMovementsByTaxReturn(this IRenveFenDbContext db, int trYearID) {
             string[] paramsNames = { "db", "trYearID" };
             object[] paramValues = { db, trYearID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRJournalItem> __ct__Result;
+            List<TRJournalItem> returnValue;
             try {
                 // The SQL text comes from a constant defined elsewhere in this partial class, and
                 // trYearID is passed as a parameter value rather than concatenated into the text.
                 // The result columns must match TRJournalItem property names, since SqlQuery maps
                 // by name and does not track the returned objects.
-                __ct__Result = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_MOVEMENTS_BY_TRYEAR, trYearID).ToList();
-            } catch (Exception __ct__Exception) {
-                object __ct__Exception1 = __ct__Exception;
+                returnValue = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_MOVEMENTS_BY_TRYEAR, trYearID).ToList();
+            } catch (Exception caughtException) {
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTMovementsByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
 
         /// <summary>
@@ -192,34 +192,34 @@ namespace RenveFen.Framework.Model
         public static List<TRJournalItem> SelectTRJournalItemsForDTRateChangeByTaxReturn(this IRenveFenDbContext db, int trYearID) {
             string[] paramsNames = { "db", "trYearID" };
             object[] paramValues = { db, trYearID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRJournalItem> __ct__Result;
+            List<TRJournalItem> returnValue;
             try {
                 // Same pattern as the movements query: a parameterised raw SQL constant, with rows
                 // mapped by column name into untracked TRJournalItem objects.
-                __ct__Result = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_RATECHANGE_BY_TRYEAR, trYearID).ToList();
-            } catch (Exception __ct__Exception) {
-                object __ct__Exception1 = __ct__Exception;
+                returnValue = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_RATECHANGE_BY_TRYEAR, trYearID).ToList();
+            } catch (Exception caughtException) {
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTRateChangeByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
 
         /// <summary>
@@ -228,34 +228,34 @@ namespace RenveFen.Framework.Model
         public static List<TRJournalItem> SelectTRJournalItemsForDTPYAByTaxReturn(this IRenveFenDbContext db, int trYearID) {
             string[] paramsNames = { "db", "trYearID" };
             object[] paramValues = { db, trYearID };
-            Tuple<string, string> [] __ct__LogKeysHook = { Tuple.Create<string, string>("traceLevel", "1") };
-            long __ct__startTimestamp = default(long);
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues);
-                __ct__startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
+            Tuple<string, string> [] traceTags = { Tuple.Create<string, string>("traceLevel", "1") };
+            long traceStartTimestamp = default(long);
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceEnter("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues);
+                traceStartTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            List<TRJournalItem> __ct__Result;
+            List<TRJournalItem> returnValue;
             try {
                 // Same pattern as the movements and rate change queries, using the prior year
                 // adjustment SQL constant.
-                __ct__Result = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_PYA_BY_TRYEAR, trYearID).ToList();
-            } catch (Exception __ct__Exception) {
-                object __ct__Exception1 = __ct__Exception;
+                returnValue = db.Database.SqlQuery<TRJournalItem>(TRJOURNALITEMS_SELECT_DTC_PYA_BY_TRYEAR, trYearID).ToList();
+            } catch (Exception caughtException) {
+                object exceptionAsObject = caughtException;
                 paramsNames = new string [] { "$exception" };
-                paramValues = new object [] { __ct__Exception1 };
-                __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+                paramValues = new object [] { exceptionAsObject };
+                traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+                if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                    FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
                 }
                 throw;
             }
             paramsNames = new string [] { null };
-            paramValues = new object [] { __ct__Result };
-            __ct__LogKeysHook = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
-            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, paramsNames, paramValues)) {
-                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", __ct__LogKeysHook, __ct__startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
+            paramValues = new object [] { returnValue };
+            traceTags = new Tuple<string, string>[] { Tuple.Create<string, string>("traceLevel", "1") };
+            if (FetchHelperTracer.ShouldTrace("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, paramsNames, paramValues)) {
+                FetchHelperTracer.TraceLeave("SelectTRJournalItemsForDTPYAByTaxReturn(IRenveFenDbContext, Int32)", traceTags, traceStartTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), paramsNames, paramValues);
             }
-            return __ct__Result;
+            return returnValue;
         }
 
     }
