@@ -46,12 +46,12 @@ namespace RenveFen.Framework.Model
 							.OrderBy(ci => ci.CalculationGroupID)
 							.ThenBy(ci => ci.Sequence).ToList();
 			}
-			catch (Exception cowex)
+			catch (Exception caughtException)
 			{
 				// "$exception" lets the trace tell a failure apart from a normal return, which
 				// uses a null name.
 				string[] exNames = new string[] { "$exception" };
-				object[] exValues = new object[] { cowex };
+				object[] exValues = new object[] { caughtException };
 				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
 					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
@@ -102,10 +102,10 @@ namespace RenveFen.Framework.Model
 							.OrderBy(ci => ci.CalculationGroupID)
 							.ThenBy(ci => ci.Sequence).ToList();
 			}
-			catch (Exception cowex)
+			catch (Exception caughtException)
 			{
 				string[] exNames = new string[] { "$exception" };
-				object[] exValues = new object[] { cowex };
+				object[] exValues = new object[] { caughtException };
 				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
 					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
@@ -152,10 +152,10 @@ namespace RenveFen.Framework.Model
 							.OrderBy(ci => ci.CalculationGroupID)
 							.ThenBy(ci => ci.Sequence).ToList();
 			}
-			catch (Exception cowex)
+			catch (Exception caughtException)
 			{
 				string[] exNames = new string[] { "$exception" };
-				object[] exValues = new object[] { cowex };
+				object[] exValues = new object[] { caughtException };
 				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
 					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
@@ -204,10 +204,10 @@ namespace RenveFen.Framework.Model
 							.OrderBy(ci => ci.CalculationGroupID)
 							.ThenBy(ci => ci.Sequence).ToList();
 			}
-			catch (Exception cowex)
+			catch (Exception caughtException)
 			{
 				string[] exNames = new string[] { "$exception" };
-				object[] exValues = new object[] { cowex };
+				object[] exValues = new object[] { caughtException };
 				if (FetchHelperTracer.ShouldTrace(traceName, new[] { Tuple.Create("traceLevel", "1") }, exNames, exValues))
 				{
 					FetchHelperTracer.TraceLeave(traceName, new[] { Tuple.Create("traceLevel", "1") }, __traceEnterTime, Stopwatch.GetTimestamp(), exNames, exValues);
