@@ -1259,21 +1259,21 @@ namespace RenveFen.Framework.Model
         }
 
         /// <summary>
-        /// Filters pairs on their i member and keeps base rows only, meaning the group matches and
+        /// Filters pairs on their Item member and keeps base rows only, meaning the group matches and
         /// CalculationItemID is null. The TaxYear half of each pair is not examined.
         /// </summary>
-        public static IEnumerable<dx<CTLOBItem, TaxYear>> FindCTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<dx<CTLOBItem, TaxYear>> source, int calculationGroupID)
+        public static IEnumerable<ItemWithTaxYear<CTLOBItem, TaxYear>> FindCTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<ItemWithTaxYear<CTLOBItem, TaxYear>> source, int calculationGroupID)
         {
-            return source.Where(a => a.i.CalculationGroupID == calculationGroupID && a.i.CalculationItemID == null);
+            return source.Where(a => a.Item.CalculationGroupID == calculationGroupID && a.Item.CalculationItemID == null);
         }
         
         /// <summary>
         /// The item ID is non-nullable here, so base rows with a null CalculationItemID never
         /// match. Use the two-argument overload for those.
         /// </summary>
-        public static IEnumerable<dx<CTLOBItem, TaxYear>> FindCTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<dx<CTLOBItem, TaxYear>> source, int calculationGroupID, long calculationItemID)
+        public static IEnumerable<ItemWithTaxYear<CTLOBItem, TaxYear>> FindCTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<ItemWithTaxYear<CTLOBItem, TaxYear>> source, int calculationGroupID, long calculationItemID)
         {
-            return source.Where(a => a.i.CalculationGroupID == calculationGroupID && a.i.CalculationItemID == calculationItemID);
+            return source.Where(a => a.Item.CalculationGroupID == calculationGroupID && a.Item.CalculationItemID == calculationItemID);
         }
 
         /// <summary>
@@ -1417,11 +1417,11 @@ namespace RenveFen.Framework.Model
         /// <returns>
         /// The <see cref="IEnumerable"/>.
         /// </returns>
-        public static IEnumerable<RTLOBItem> FindRTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<dx<RTLOBItem, TaxYear>> source, int calculationGroupID)
+        public static IEnumerable<RTLOBItem> FindRTLOBItemByCalculationGroupIDAndCalculationItemID(this IEnumerable<ItemWithTaxYear<RTLOBItem, TaxYear>> source, int calculationGroupID)
         {
-            // Unlike the CTLOBItem pair overloads, this projects each pair to its i member.
+            // Unlike the CTLOBItem pair overloads, this projects each pair to its Item member.
             // Callers receive bare RTLOBItem rows, and the TaxYear half is discarded.
-            return source.Where(a => a.i.CalculationGroupID == calculationGroupID && a.i.CalculationItemID == null).Select(a => a.i);
+            return source.Where(a => a.Item.CalculationGroupID == calculationGroupID && a.Item.CalculationItemID == null).Select(a => a.Item);
         }
     }
 }
