@@ -26,7 +26,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         #region Private Variables
 
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter
-            dir =
+            ClassTracer =
                 new
                     RenveFen.Tracer.Serilog.Adapters.LoggerAdapter(typeof(RenveFen.Client.UserControls.Calculations.Standard.CTCControl)
                     );
@@ -41,11 +41,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // Tracing is checked at level 2 before any work. The timestamp is taken only when
             // tracing is on, so the elapsed time reported on leave is meaningful only in that
             // case.
-            if (dir.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
+            if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "rowIndex", "data" },
                     new object[] { rowIndex, data })) {
-                dir.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)",
+                ClassTracer.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "rowIndex", "data" },
                     new object[] { rowIndex, data });
@@ -62,12 +62,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             ((System.Collections.Generic.Dictionary<string,
                               object>)ThisDict);
 
-                        if (dir.ShouldTrace(
+                        if (ClassTracer.ShouldTrace(
                             "ProcessRowLocalData(Int32, XPathNavigator)",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            dir.TraceLeave(
+                            ClassTracer.TraceLeave(
                                 "ProcessRowLocalData(Int32, XPathNavigator)",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
@@ -100,12 +100,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         ((System.Collections.Generic.Dictionary<string,
                           object>)ThisDict);
 
-                    if (dir.ShouldTrace(
+                    if (ClassTracer.ShouldTrace(
                         "ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        dir.TraceLeave(
+                        ClassTracer.TraceLeave(
                             "ProcessRowLocalData(Int32, XPathNavigator)",
                             new[] { Tuple.Create("traceLevel", "2") },
                             _dir_sw, System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -118,11 +118,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             } catch (Exception exception) {
                 // Failures are traced together with their elapsed time and then rethrown
                 // unchanged, so callers still see the original exception.
-                if (dir.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
+                if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)",
+                    ClassTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -141,9 +141,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetPrintExportOptions()",
+            if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetPrintExportOptions()",
+                ClassTracer.TraceEnter("GetPrintExportOptions()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -160,11 +160,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 }
                 });
 
-                if (dir.ShouldTrace("GetPrintExportOptions()",
+                if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    dir.TraceLeave("GetPrintExportOptions()",
+                    ClassTracer.TraceLeave("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -173,11 +173,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetPrintExportOptions()",
+                if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetPrintExportOptions()",
+                    ClassTracer.TraceLeave("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -193,9 +193,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetSelectPrintCalculations()",
+            if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetSelectPrintCalculations()",
+                ClassTracer.TraceEnter("GetSelectPrintCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -220,11 +220,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             (RenveFen.Data.CalculationSelection)CalculationSelection
                                 .None;
 
-                        if (dir.ShouldTrace("GetSelectPrintCalculations()",
+                        if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            dir.TraceLeave("GetSelectPrintCalculations()",
+                            ClassTracer.TraceLeave("GetSelectPrintCalculations()",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -241,11 +241,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     var __trace_result =
                         (RenveFen.Data.CalculationSelection)ToCalcSelector.SelectedCalculations;
 
-                    if (dir.ShouldTrace("GetSelectPrintCalculations()",
+                    if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        dir.TraceLeave("GetSelectPrintCalculations()",
+                        ClassTracer.TraceLeave("GetSelectPrintCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -255,11 +255,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetSelectPrintCalculations()",
+                if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetSelectPrintCalculations()",
+                    ClassTracer.TraceLeave("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -275,9 +275,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetSelectExportCalculations()",
+            if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetSelectExportCalculations()",
+                ClassTracer.TraceEnter("GetSelectExportCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -302,11 +302,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             (RenveFen.Data.CalculationSelection)CalculationSelection
                                 .None;
 
-                        if (dir.ShouldTrace("GetSelectExportCalculations()",
+                        if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            dir.TraceLeave("GetSelectExportCalculations()",
+                            ClassTracer.TraceLeave("GetSelectExportCalculations()",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -323,11 +323,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     var __trace_result =
                         (RenveFen.Data.CalculationSelection)ToCalcSelector.SelectedCalculations;
 
-                    if (dir.ShouldTrace("GetSelectExportCalculations()",
+                    if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        dir.TraceLeave("GetSelectExportCalculations()",
+                        ClassTracer.TraceLeave("GetSelectExportCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -337,11 +337,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetSelectExportCalculations()",
+                if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetSelectExportCalculations()",
+                    ClassTracer.TraceLeave("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -356,9 +356,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetIndividualExportFileName()",
+            if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetIndividualExportFileName()",
+                ClassTracer.TraceEnter("GetIndividualExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -373,11 +373,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                                     .Replace("_", " ") + " - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (dir.ShouldTrace("GetIndividualExportFileName()",
+                if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    dir.TraceLeave("GetIndividualExportFileName()",
+                    ClassTracer.TraceLeave("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -386,11 +386,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetIndividualExportFileName()",
+                if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetIndividualExportFileName()",
+                    ClassTracer.TraceLeave("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -405,9 +405,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetWorkbookExportFileName()",
+            if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetWorkbookExportFileName()",
+                ClassTracer.TraceEnter("GetWorkbookExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -419,11 +419,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                                 " - Workbook - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (dir.ShouldTrace("GetWorkbookExportFileName()",
+                if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    dir.TraceLeave("GetWorkbookExportFileName()",
+                    ClassTracer.TraceLeave("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -432,11 +432,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetWorkbookExportFileName()",
+                if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetWorkbookExportFileName()",
+                    ClassTracer.TraceLeave("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -451,9 +451,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("GetCombinedExportFileName()",
+            if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceEnter("GetCombinedExportFileName()",
+                ClassTracer.TraceEnter("GetCombinedExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -464,11 +464,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 System.String __trace_result = (ThisCompany.Name + " - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (dir.ShouldTrace("GetCombinedExportFileName()",
+                if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    dir.TraceLeave("GetCombinedExportFileName()",
+                    ClassTracer.TraceLeave("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -477,11 +477,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (dir.ShouldTrace("GetCombinedExportFileName()",
+                if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("GetCombinedExportFileName()",
+                    ClassTracer.TraceLeave("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -503,11 +503,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("CanShow(IWin32Window)",
+            if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
                     new[] { Tuple.Create("traceLevel", "1") },
                     new[] { "parent" },
                     new object[] { parent })) {
-                dir.TraceEnter("CanShow(IWin32Window)",
+                ClassTracer.TraceEnter("CanShow(IWin32Window)",
                     new[] { Tuple.Create("traceLevel", "1") },
                     new[] { "parent" },
                     new object[] { parent });
@@ -530,11 +530,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     {
                         var __trace_result = false;
 
-                        if (dir.ShouldTrace("CanShow(IWin32Window)",
+                        if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
                             new[] { Tuple.Create("traceLevel", "1") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            dir.TraceLeave("CanShow(IWin32Window)",
+                            ClassTracer.TraceLeave("CanShow(IWin32Window)",
                                 new[] { Tuple.Create("traceLevel", "1") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -549,11 +549,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 {
                     var __trace_result = true;
 
-                    if (dir.ShouldTrace("CanShow(IWin32Window)",
+                    if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        dir.TraceLeave("CanShow(IWin32Window)",
+                        ClassTracer.TraceLeave("CanShow(IWin32Window)",
                             new[] { Tuple.Create("traceLevel", "1") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -563,11 +563,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (dir.ShouldTrace("CanShow(IWin32Window)",
+                if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("CanShow(IWin32Window)",
+                    ClassTracer.TraceLeave("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -586,11 +586,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (dir.ShouldTrace("LoadLists(Boolean)",
+            if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "returnCapexBreakdown" },
                     new object[] { returnCapexBreakdown })) {
-                dir.TraceEnter("LoadLists(Boolean)",
+                ClassTracer.TraceEnter("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "returnCapexBreakdown" },
                     new object[] { returnCapexBreakdown });
@@ -693,11 +693,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     Workflow();
                 }
             } catch (Exception exception) {
-                if (dir.ShouldTrace("LoadLists(Boolean)",
+                if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    dir.TraceLeave("LoadLists(Boolean)",
+                    ClassTracer.TraceLeave("LoadLists(Boolean)",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -709,9 +709,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             // The leave trace is written only after a normal completion. The exception path traces
             // its own leave before rethrowing, so it never reaches this point.
-            if (dir.ShouldTrace("LoadLists(Boolean)",
+            if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                dir.TraceLeave("LoadLists(Boolean)",
+                ClassTracer.TraceLeave("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                     System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
