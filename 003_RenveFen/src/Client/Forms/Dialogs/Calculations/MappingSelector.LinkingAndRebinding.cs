@@ -22,8 +22,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>Closing the Dialogue</summary>
         private void MappingSelector_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter();
 
             try
             {
@@ -53,16 +53,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 // The exception is rethrown after tracing, so a failed save stops the close
                 // handler instead of being swallowed.
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
         #endregion
         #endregion
@@ -71,22 +71,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region Methods.Event.gridControl1_MouseDoubleClick
         private void gridControl1_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(sender, e);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(sender, e);
 
             try
             {
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
@@ -102,8 +102,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// </summary>
         public bool drawConnectorsOption()
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter();
 
             try
             {
@@ -111,15 +111,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 // draw.
                 bool toggle = drawConnectorToggle.Checked;
 
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(toggle);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(toggle);
 
                 return toggle;
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -132,8 +132,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// </summary>
         public void LinkMappableCellToCalculation(RefreshControl toCalcControl, long CalculationItemID, int mapSheetRowID)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(toCalcControl, CalculationItemID, mapSheetRowID);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(toCalcControl, CalculationItemID, mapSheetRowID);
 
             try
             {
@@ -197,14 +197,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
         #endregion
 
@@ -213,8 +213,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <param name="rowID">Sheet Row ID</param>
         public void RefreshDataPersistBySheetRowID(int rowID)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(rowID);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(rowID);
 
             try
             {
@@ -245,14 +245,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
@@ -260,8 +260,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region ReBindData
         public void ReBindData()
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter();
 
             try
             {
@@ -278,14 +278,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
@@ -293,8 +293,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region FocusOnRow
         public void FocusOnRow(int WorksheetRowID)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(WorksheetRowID);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(WorksheetRowID);
 
             try
             {
@@ -317,14 +317,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
@@ -332,8 +332,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region ReLinkRecords
         public void ReLinkRecords()
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter();
 
             try
             {
@@ -346,22 +346,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
         #endregion
 
         #region GetPeriodFieldNameFromCalculationType
         public string GetPeriodFieldNameFromCalculationType(string CalculationType)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(CalculationType);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(CalculationType);
 
             try
             {
@@ -431,15 +431,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                         break;
                 }
 
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(mapToCalcPeriodIDField);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(mapToCalcPeriodIDField);
 
                 return mapToCalcPeriodIDField;
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -455,22 +455,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <returns>String itemTag</returns>
         private string GetItemTag(string CalculationType)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(CalculationType);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(CalculationType);
 
             try
             {
                 string itemType = CalculationMappingManager.GetItemTag(CalculationType);
 
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(itemType);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(itemType);
 
                 return itemType;
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -484,8 +484,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <returns>String GetRefreshMessagePrefix</returns>
         private string GetRefreshMessagePrefix(string CalculationType)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(CalculationType);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(CalculationType);
 
             try
             {
@@ -501,15 +501,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     RefreshMessagePrefix = "ProvRTC";
                 }
 
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(RefreshMessagePrefix);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(RefreshMessagePrefix);
 
                 return RefreshMessagePrefix;
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -522,8 +522,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseClick on the grid control</summary>
         private void gridControl1_MouseClick(object sender, MouseEventArgs e)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(sender, e);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(sender, e);
 
             try
             {
@@ -533,14 +533,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
         #endregion
 
@@ -548,8 +548,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseUp will remove the CheckForDrag option so that drag and drop actions are prevented</summary>
         private void gridControl1_MouseUp(object sender, MouseEventArgs e)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(sender, e);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(sender, e);
 
             try
             {
@@ -560,14 +560,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
@@ -576,8 +576,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseMove on the grid control - The stage where drag and drops begin or get prevented</summary>
         private void gridControl1_MouseMove(object sender, MouseEventArgs e)
         {
-            if (gtk.ShouldTrace())
-                gtk.TraceEnter(sender, e);
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceEnter(sender, e);
 
             try
             {
@@ -600,14 +600,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (gtk.ShouldTrace())
-                    gtk.TraceLeave(exception);
+                if (ClassTracer.ShouldTrace())
+                    ClassTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (gtk.ShouldTrace())
-                gtk.TraceLeave();
+            if (ClassTracer.ShouldTrace())
+                ClassTracer.TraceLeave();
         }
 
         #endregion
