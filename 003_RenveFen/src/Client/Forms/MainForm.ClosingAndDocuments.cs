@@ -20,7 +20,7 @@ using System.Windows.Forms;
 namespace RenveFen.Client.Forms {
     public partial class MainForm : XtraForm {
         // The tracer these handlers (MainForm.ShowCommentsCTCAndRTC.cs, MainForm.ReferenceDataMenus.cs, MainForm.ClosingAndDocuments.cs) write to; declared in none of the MainForm parts.
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fjn = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MainForm));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MainForm));
         
         /// <summary>
         /// Tracing wraps every handler here. The timestamp is taken only when tracing is on, so
@@ -29,12 +29,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                fjn.TraceEnter("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -87,28 +87,28 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                fjn.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                ClassTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         private void MainForm_FormClosed(object sender, FormClosedEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                fjn.TraceEnter("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -127,28 +127,28 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                fjn.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                ClassTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         private void tvMain_DocumentClosing(object sender, DocumentCancelEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                fjn.TraceEnter("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -201,17 +201,17 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                fjn.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                ClassTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
@@ -221,10 +221,10 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         public void RegisterCommentDocumentCount(int calculationId) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "calculationId"}, new System.Object[] {
                         calculationId})) {
-                fjn.TraceEnter("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                ClassTracer.TraceEnter("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "calculationId"}, new System.Object[] {
                             calculationId});
                 __start = Stopwatch.GetTimestamp();
@@ -238,17 +238,17 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, null, null)) {
-                fjn.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, null, null)) {
+                ClassTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
@@ -258,8 +258,8 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         internal void Logout() {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                fjn.TraceEnter("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null);
+            if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                ClassTracer.TraceEnter("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null);
                 __start = Stopwatch.GetTimestamp();
             }
             try {
@@ -279,29 +279,29 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                fjn.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                ClassTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         // Adds a new document and returns it
         public BaseDocument AddDocument(RefreshControl control, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "control",
                         "newGroup"}, new System.Object[] {
                         control,
                         newGroup})) {
-                fjn.TraceEnter("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                ClassTracer.TraceEnter("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "control",
                             "newGroup"}, new System.Object[] {
                             control,
@@ -340,19 +340,19 @@ namespace RenveFen.Client.Forms {
                 result = document;
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -362,12 +362,12 @@ namespace RenveFen.Client.Forms {
         // Adds a new document and returns it
         public BaseDocument AddDocument(Control control, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "control",
                         "newGroup"}, new System.Object[] {
                         control,
                         newGroup})) {
-                fjn.TraceEnter("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                ClassTracer.TraceEnter("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "control",
                             "newGroup"}, new System.Object[] {
                             control,
@@ -397,19 +397,19 @@ namespace RenveFen.Client.Forms {
                 result = document;
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -421,12 +421,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private BaseDocument _FindDocumentInCollection(BaseDocumentCollection documents, Func<BaseDocument, bool> match) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "documents",
                         "match"}, new System.Object[] {
                         documents,
                         match})) {
-                fjn.TraceEnter("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "documents",
                             "match"}, new System.Object[] {
                             documents,
@@ -440,19 +440,19 @@ namespace RenveFen.Client.Forms {
                 result = documents.Reverse().Where(match).Select(fd => fd).FirstOrDefault();
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -461,10 +461,10 @@ namespace RenveFen.Client.Forms {
         
         private BaseDocument _FindDocument(Func<BaseDocument, bool> match) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "match"}, new System.Object[] {
                         match})) {
-                fjn.TraceEnter("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "match"}, new System.Object[] {
                             match});
                 __start = Stopwatch.GetTimestamp();
@@ -476,19 +476,19 @@ namespace RenveFen.Client.Forms {
                 result = this._FindDocumentInCollection(this.tvMain.FloatDocuments, match) ?? this._FindDocumentInCollection(this.tvMain.Documents, match);
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -500,12 +500,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private bool _MatchRefreshControl(BaseDocument document, Dictionary<string, string> matchList) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "document",
                         "matchList"}, new System.Object[] {
                         document,
                         matchList})) {
-                fjn.TraceEnter("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                ClassTracer.TraceEnter("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "document",
                             "matchList"}, new System.Object[] {
                             document,
@@ -531,19 +531,19 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -554,12 +554,12 @@ namespace RenveFen.Client.Forms {
         // PRE: Matchlist is a list of specific key values pairs that are matched agains what the RefreshControl contains (i.e. custName, <custName>)
         public bool BringWindowToFront(Dictionary<string, string> matchList, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (fjn.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "matchList",
                         "newGroup"}, new System.Object[] {
                         matchList,
                         newGroup})) {
-                fjn.TraceEnter("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                ClassTracer.TraceEnter("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "matchList",
                             "newGroup"}, new System.Object[] {
                             matchList,
@@ -594,19 +594,19 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (fjn.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    fjn.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    ClassTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (fjn.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                fjn.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                ClassTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
