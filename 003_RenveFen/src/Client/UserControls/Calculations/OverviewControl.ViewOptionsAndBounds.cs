@@ -8,9 +8,9 @@ namespace RenveFen.Client.UserControls.Calculations
 		{
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (czg.ShouldTrace("PrepViewOptions()", traceParams, null, null))
+			if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
 			{
-				czg.TraceEnter("PrepViewOptions()", traceParams, null, null);
+				ClassTracer.TraceEnter("PrepViewOptions()", traceParams, null, null);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -77,15 +77,15 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (czg.ShouldTrace("PrepViewOptions()", traceParams, exceptionNames, exceptionValues))
-						czg.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, exceptionNames, exceptionValues))
+						ClassTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// Rethrown after tracing, so callers still see the original exception.
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (czg.ShouldTrace("PrepViewOptions()", traceParams, null, null))
-				czg.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
+				ClassTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void UpdateViewOptionsBox(DevExpress.XtraEditors.Repository.RepositoryItemCheckedComboBoxEdit repositoryItemCheckedComboBoxEdit1, DevExpress.XtraBars.BarEditItem barEditItem1)
 		{
@@ -93,9 +93,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			var traceArgValues = new object[] { repositoryItemCheckedComboBoxEdit1, barEditItem1 };
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (czg.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues))
+			if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues))
 			{
-				czg.TraceEnter("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues);
+				ClassTracer.TraceEnter("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -108,14 +108,14 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (czg.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, exceptionNames, exceptionValues))
-						czg.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, exceptionNames, exceptionValues))
+						ClassTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (czg.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, null, null))
-				czg.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, null, null))
+				ClassTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void PopulateGroupsDevX(int selectedIndex)
 		{
@@ -123,9 +123,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			var traceArgNames = new string[] { nameof (selectedIndex) };
 			var traceArgValues = new object[] { selectedIndex };
 			long traceStartTime = default(long);
-			if (czg.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues))
+			if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues))
 			{
-				czg.TraceEnter("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues);
+				ClassTracer.TraceEnter("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -159,22 +159,22 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (czg.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, exceptionNames, exceptionValues))
-						czg.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, exceptionNames, exceptionValues))
+						ClassTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (czg.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, null, null))
-				czg.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, null, null))
+				ClassTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void CalculateBounds()
 		{
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (czg.ShouldTrace("CalculateBounds()", traceParams, null, null))
+			if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
 			{
-				czg.TraceEnter("CalculateBounds()", traceParams, null, null);
+				ClassTracer.TraceEnter("CalculateBounds()", traceParams, null, null);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -352,14 +352,14 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (czg.ShouldTrace("CalculateBounds()", traceParams, exceptionNames, exceptionValues))
-						czg.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, exceptionNames, exceptionValues))
+						ClassTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (czg.ShouldTrace("CalculateBounds()", traceParams, null, null))
-				czg.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
+				ClassTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 		// Per-company state of the CalculateBounds lambdas: the company and the carbon tax company matched to it.
