@@ -19,7 +19,7 @@ namespace RenveFen.Client.CarbonX
 
 		static CarbonxManagerControl()
 		{
-			hpc = LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
+			ClassTracer = LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
 
 			_refreshed = true;
 		}

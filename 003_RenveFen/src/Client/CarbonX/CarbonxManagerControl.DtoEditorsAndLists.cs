@@ -13,7 +13,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, RenveFen.Client.UserControls.Base.IDocumentControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter hpc; // woven tracer field the decompiled code uses; set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer; // woven tracer field the decompiled code uses; set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
 
         /// <summary>
         /// Adds or refreshes the tree node for a device year values record under parentNode,
@@ -29,10 +29,10 @@ TreeListNode parentNode)
             // Tracing is optional. The start time is taken only when ShouldTrace allows it, and
             // otherwise stays 0. Any TraceLeave duration worked out from a start of 0 is
             // meaningless, but TraceLeave is gated by the same check.
-            if (hpc.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                ClassTracer.TraceEnter("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -54,19 +54,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                    ClassTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                ClassTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -88,10 +88,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"dto", "itemName", "parentNode", "createOrUpdateNodeMethod", "saveObject", "deleteObject", "lookups", "shouldUseGenericDelete"};
             object[] parameterValues = new object[] {dto, itemName, parentNode, createOrUpdateNodeMethod, saveObject, deleteObject, lookups, shouldUseGenericDelete};
             long startTimestamp = 0;
-            if (hpc.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+            if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                ClassTracer.TraceEnter("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -166,19 +166,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                    ClassTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+            if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                ClassTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
@@ -195,10 +195,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"title", "parameters", "rowDoubleClickAction"};
             object[] parameterValues = new object[] {title, parameters, rowDoubleClickAction};
             long startTimestamp = 0;
-            if (hpc.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+            if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                ClassTracer.TraceEnter("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -281,19 +281,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                    ClassTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+            if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                ClassTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -311,10 +311,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"title", "initNewObject", "dtos"};
             object[] parameterValues = new object[] {title, initNewObject, dtos};
             long startTimestamp = 0;
-            if (hpc.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+            if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                ClassTracer.TraceEnter("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -335,19 +335,19 @@ listMode: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                    ClassTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+            if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                ClassTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -362,10 +362,10 @@ listMode: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
             string[] parameterNames = new string[] {"dataProviderDto", "parentNode"};
             object[] parameterValues = new object[] {dataProviderDto, parentNode};
             long startTimestamp = 0;
-            if (hpc.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("EditDataProvider(DataProviderDto, TreeListNode)",
+                ClassTracer.TraceEnter("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -407,19 +407,19 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+                if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
+                    ClassTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
+                ClassTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -435,10 +435,10 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
             string[] parameterNames = new string[] {"facilityDto", "parentNode"};
             object[] parameterValues = new object[] {facilityDto, parentNode};
             long startTimestamp = 0;
-            if (hpc.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                hpc.TraceEnter("EditFacility(FacilityDto, TreeListNode)",
+                ClassTracer.TraceEnter("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -483,19 +483,19 @@ async delegate(RenveFen.Data.DTO.CarbonX.FacilityDto dto)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (hpc.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+                if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    hpc.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
+                    ClassTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (hpc.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+            if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                hpc.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
+                ClassTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
