@@ -16,7 +16,6 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter fug => logger; // woven tracer field the decompiled code uses: the class's one tracer (WorkbookControl.IntegrationDrawing.cs)
 
         /// <summary>
         /// Takes the workbook-set lock itself, so it reads the sheet names in their current order.
@@ -24,12 +23,12 @@ namespace RenveFen.Client.UserControls.Base
         public IReadOnlyList<string> GetSheetNameList()
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "1")
                 }))
             {
-                fug.TraceEnter("GetSheetNameList()", new Tuple<string, string>[1]
+                logger.TraceEnter("GetSheetNameList()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "1")
                 });
@@ -51,17 +50,17 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, names, values))
+                if (logger.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, names, values))
                 {
-                    fug.TraceLeave("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             string[] returnNames = new string[1] { null };
             object[] returnValues = new object[1] { returnValue };
-            if (fug.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, returnNames, returnValues))
+            if (logger.ShouldTrace("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, returnNames, returnValues))
             {
-                fug.TraceLeave("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+                logger.TraceLeave("GetSheetNameList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "1") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return returnValue;
         }
@@ -69,12 +68,12 @@ namespace RenveFen.Client.UserControls.Base
         private void AddContextMenuItems()
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1]
                 {
                     Tuple.Create("traceLevel", "2")
                 }))
             {
-                fug.TraceEnter("AddContextMenuItems()", new Tuple<string, string>[1]
+                logger.TraceEnter("AddContextMenuItems()", new Tuple<string, string>[1]
                 {
                     Tuple.Create("traceLevel", "2")
                 });
@@ -241,27 +240,27 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("AddContextMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
         private void _viewComment_Click(object sender, EventArgs e)
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1]
                 {
                     Tuple.Create("traceLevel", "2")
                 }, new string[2] { "sender", "e" }, new object[2] { sender, e }))
             {
-                fug.TraceEnter(
+                logger.TraceEnter(
                 "_viewComment_Click(Object, EventArgs)",
                 new Tuple<string, string>[1] { Tuple.Create(
                 "traceLevel",
@@ -281,15 +280,15 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("_viewComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -300,12 +299,12 @@ namespace RenveFen.Client.UserControls.Base
         private void _addComment_Click(object sender, EventArgs e)
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 }, new string[2] { "sender", "e" }, new object[2] { sender, e }))
             {
-                fug.TraceEnter(
+                logger.TraceEnter(
                 "_addComment_Click(Object, EventArgs)",
                 new Tuple<string, string>[1] { Tuple.Create(
                 "traceLevel",
@@ -402,15 +401,15 @@ namespace RenveFen.Client.UserControls.Base
                     wbMain.ReleaseLock();
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("_addComment_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -421,12 +420,12 @@ namespace RenveFen.Client.UserControls.Base
         private List<string> GetExistingMappingNamesList()
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 }))
             {
-                fug.TraceEnter("GetExistingMappingNamesList()", new Tuple<string, string>[1]
+                logger.TraceEnter("GetExistingMappingNamesList()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 });
@@ -475,17 +474,17 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
             string[] returnNames = new string[1] { null };
             object[] returnValues = new object[1] { returnValue };
-            if (fug.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, returnNames, returnValues))
+            if (logger.ShouldTrace("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, returnNames, returnValues))
             {
-                fug.TraceLeave("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+                logger.TraceLeave("GetExistingMappingNamesList()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return returnValue;
         }
@@ -497,12 +496,12 @@ namespace RenveFen.Client.UserControls.Base
         private void RenameMapping_Click(object sender, EventArgs e)
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 }, new string[2] { "sender", "e" }, new object[2] { sender, e }))
             {
-                fug.TraceEnter(
+                logger.TraceEnter(
                 "RenameMapping_Click(Object, EventArgs)",
                 new Tuple<string, string>[1] { Tuple.Create(
                 "traceLevel",
@@ -574,27 +573,27 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("RenameMapping_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
         private void _WorkbookExplorerMenu_Click(object sender, EventArgs e)
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1]
                 {
                     Tuple.Create("traceLevel", "2")
                 }, new string[2] { "sender", "e" }, new object[2] { sender, e }))
             {
-                fug.TraceEnter(
+                logger.TraceEnter(
                 "_WorkbookExplorerMenu_Click(Object, EventArgs)",
                 new Tuple<string, string>[1] { Tuple.Create(
                 "traceLevel",
@@ -611,27 +610,27 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("_WorkbookExplorerMenu_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
         protected virtual void AddGoMenuItems()
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 }))
             {
-                fug.TraceEnter("AddGoMenuItems()", new Tuple<string, string>[1]
+                logger.TraceEnter("AddGoMenuItems()", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 });
@@ -646,27 +645,27 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("AddGoMenuItems()", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
         private void attachmentOnSelectedCellToolStripMenuItem_Click(object sender, EventArgs e)
         {
             long timestamp = 0L;
-            if (fug.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1]
+            if (logger.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1]
                 {
     Tuple.Create("traceLevel", "2")
                 }, new string[2] { "sender", "e" }, new object[2] { sender, e }))
             {
-                fug.TraceEnter(
+                logger.TraceEnter(
                 "attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)",
                 new Tuple<string, string>[1] { Tuple.Create(
                 "traceLevel",
@@ -683,15 +682,15 @@ namespace RenveFen.Client.UserControls.Base
             {
                 string[] names = new string[1] { "$exception" };
                 object[] values = new object[1] { ex };
-                if (fug.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
+                if (logger.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, names, values))
                 {
-                    fug.TraceLeave("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
+                    logger.TraceLeave("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), names, values);
                 }
                 throw;
             }
-            if (fug.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
+            if (logger.ShouldTrace("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }))
             {
-                fug.TraceLeave("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("attachmentOnSelectedCellToolStripMenuItem_Click(Object, EventArgs)", new Tuple<string, string>[1] { Tuple.Create("traceLevel", "2") }, timestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

@@ -23,9 +23,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.OnPaint(PaintEventArgs)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e }))
+			if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e }))
 			{
-				fug.TraceEnter("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e });
+				logger.TraceEnter("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -35,15 +35,15 @@ namespace RenveFen.Client.UserControls.Base
 				DrawWorkBookGraphicHighlights();
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, null, null)) {
-				fug.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, null, null)) {
+				logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -59,9 +59,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.GetRenveFenCellTypesInRange(IRange)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells }))
+			if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells }))
 			{
-				fug.TraceEnter("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells });
+				logger.TraceEnter("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -199,16 +199,16 @@ namespace RenveFen.Client.UserControls.Base
 				}
 				RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes fug_rv = cellTypes;
 				#region Return Tracing
-				if (fug.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
 				{
-					fug.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
 				}
 				#endregion
 				return fug_rv;
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
@@ -224,9 +224,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.Refresh()
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null))
+			if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null))
 			{
-				fug.TraceEnter("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null);
+				logger.TraceEnter("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null);
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -236,15 +236,15 @@ namespace RenveFen.Client.UserControls.Base
 				DrawWorkBookGraphicHighlights();
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
-				fug.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
+				logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -255,9 +255,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.RoundedRect(Rectangle, Int32)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius }))
+			if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius }))
 			{
-				fug.TraceEnter("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius });
+				logger.TraceEnter("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -284,9 +284,9 @@ namespace RenveFen.Client.UserControls.Base
 					path.AddRectangle(bounds);
 					GraphicsPath fug_rv = path;
 					#region Return Tracing
-					if (fug.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+					if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
 					{
-						fug.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+						logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
 					}
 					#endregion
 					return fug_rv;
@@ -310,16 +310,16 @@ namespace RenveFen.Client.UserControls.Base
 				path.CloseFigure();
 				GraphicsPath fug_rv_c = path;
 				#region Return Tracing
-				if (fug.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv_c }))
+				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv_c }))
 				{
-					fug.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv_c });
+					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv_c });
 				}
 				#endregion
 				return fug_rv_c;
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
@@ -333,9 +333,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.OpenAttachmentWindowBasic()
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				fug.TraceEnter("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+				logger.TraceEnter("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -367,17 +367,17 @@ namespace RenveFen.Client.UserControls.Base
 			{
 				SuspendAutoSave = false;
 				#region Error Tracing
-				if (fug.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
+				if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
 				{
-					fug.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+					logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				fug.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -386,9 +386,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
+			if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
 			{
-				fug.TraceEnter("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
+				logger.TraceEnter("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -398,15 +398,15 @@ namespace RenveFen.Client.UserControls.Base
 				SaveNewAttachmentData();
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				fug.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
+				logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -416,9 +416,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.SaveNewAttachmentData()
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				fug.TraceEnter("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+				logger.TraceEnter("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -427,15 +427,15 @@ namespace RenveFen.Client.UserControls.Base
 				_workbookAttachmentUtils.SaveToServer();
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				fug.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
+				logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -447,9 +447,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.ProcessSaveToServerAndUpdateCalculations(WorkbookView)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain }))
+			if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain }))
 			{
-				fug.TraceEnter("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain });
+				logger.TraceEnter("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -506,15 +506,15 @@ namespace RenveFen.Client.UserControls.Base
 				}
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
-				fug.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
+				logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -524,9 +524,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				fug.TraceEnter("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+				logger.TraceEnter("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -535,9 +535,9 @@ namespace RenveFen.Client.UserControls.Base
 				if (RestoringDataSheets)
 				{
 					#region Return Tracing
-					if (fug.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+					if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 					{
-						fug.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 					}
 					#endregion
 					return;
@@ -545,9 +545,9 @@ namespace RenveFen.Client.UserControls.Base
 				if (WorkbookExplorerIsOpen)
 				{
 					#region Return Tracing
-					if (fug.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+					if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 					{
-						fug.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 					}
 					#endregion
 					return;
@@ -686,17 +686,17 @@ namespace RenveFen.Client.UserControls.Base
 			catch (Exception fug_zo)
 			{
 				#region Error Tracing
-				if (fug.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
+				if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
 				{
-					fug.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+					logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+			if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				fug.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -706,9 +706,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.GetIntegrationDefinitionForWorksheet(String)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName }))
+			if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName }))
 			{
-				fug.TraceEnter("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName });
+				logger.TraceEnter("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -718,16 +718,16 @@ namespace RenveFen.Client.UserControls.Base
 				// SingleOrDefault throws when more than one definition has the same sheet name.
 				IntegrationDefinition fug_rv = WorkBookIntegrationDefinitions?.SingleOrDefault(d => d.SheetName == sheetName);
 				#region Return Tracing
-				if (fug.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
 				{
-					fug.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
 				}
 				#endregion
 				return fug_rv;
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
@@ -739,9 +739,9 @@ namespace RenveFen.Client.UserControls.Base
 			// WorkbookControl.showIconsToolStripMenuItem_Click(Object, EventArgs)
 			long fug_ts = 0;
 			#region Arguments Tracing
-			if (fug.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
+			if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
 			{
-				fug.TraceEnter("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
+				logger.TraceEnter("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
 				fug_ts = Stopwatch.GetTimestamp();
 			}
 			#endregion
@@ -757,15 +757,15 @@ namespace RenveFen.Client.UserControls.Base
 				SaveUserPersonalSettings();
 			} catch (Exception fug_zo) {
 				#region Error Tracing
-				if (fug.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					fug.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
+					logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
-			if (fug.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				fug.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+			if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
+				logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}

@@ -32,7 +32,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void updateMappedValuesToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
             }
@@ -45,7 +45,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void listMappableCellsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 try
@@ -120,7 +120,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void showBalanceGroupingsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 try
@@ -166,7 +166,7 @@ namespace RenveFen.Client.UserControls.Base
         /// <param name="e"></param>
         private void wbMain_RangeSelectionChanged(object sender, RangeSelectionChangedEventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 // In the designer there is no live workbook to query, so handlers return before
@@ -213,7 +213,7 @@ namespace RenveFen.Client.UserControls.Base
         /// </summary>
         private void CheckToolbar(IRange range)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 // Layout is suspended so the many button changes cause one relayout. ResumeLayout
@@ -258,7 +258,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void wbMain_KeyUp(object sender, KeyEventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 if (DesignMode)
@@ -294,7 +294,7 @@ namespace RenveFen.Client.UserControls.Base
 
         private void wbMain_Click(object sender, EventArgs e)
         {
-            using var traceContext = fug.TraceMethod();
+            using var traceContext = logger.TraceMethod();
             try
             {
                 if (DesignMode)
@@ -335,7 +335,7 @@ namespace RenveFen.Client.UserControls.Base
         /// </summary>
         public void AddNewHighlights()//This method goes through the worksheets in a workbook displays graphical highlights according to what the Cell holds
         {
-            using var traceContext = fug.TraceMethod(traceLevel: 1);
+            using var traceContext = logger.TraceMethod(traceLevel: 1);
             try
             {
                 Cursor = Cursors.WaitCursor;
@@ -526,7 +526,7 @@ namespace RenveFen.Client.UserControls.Base
         /// </summary>
         public static byte[] GetImageBytes(Image x)
         {
-            using var traceContext = fug.TraceMethod(traceLevel: 1);
+            using var traceContext = logger.TraceMethod(traceLevel: 1);
             try
             {
                 var conv = new ImageConverter();

@@ -297,9 +297,9 @@ namespace RenveFen.Client.UserControls.Base
 				// then receive 0 as the start value, so timings are only meaningful when both
 				// checks pass.
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, null, null))
+				if (logger.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, null, null))
 				{
-					fug.TraceEnter("get_CurrentIntegrationDefinition()", logPropertyData, null, null);
+					logger.TraceEnter("get_CurrentIntegrationDefinition()", logPropertyData, null, null);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				RenveFen.Data.DataIntegration.IntegrationDefinition result;
@@ -313,11 +313,11 @@ namespace RenveFen.Client.UserControls.Base
 					// told apart from a normal return.
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, exceptionNames, exceptionVals))
 					{
 						// The exit is traced on the failure path as well, so every traced entry
 						// has a matching exit even when the member throws.
-						fug.TraceLeave("get_CurrentIntegrationDefinition()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("get_CurrentIntegrationDefinition()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					// A bare "throw;" rethrows the original exception with its stack trace intact,
 					// after the exit has been traced.
@@ -326,9 +326,9 @@ namespace RenveFen.Client.UserControls.Base
 				// A null name marks this entry as the return value rather than a named argument.
 				var returnNames = new string[] { null };
 				var returnVals = new object[] { result };
-				if (fug.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, returnNames, returnVals))
+				if (logger.ShouldTrace("get_CurrentIntegrationDefinition()", logPropertyData, returnNames, returnVals))
 				{
-					fug.TraceLeave("get_CurrentIntegrationDefinition()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
+					logger.TraceLeave("get_CurrentIntegrationDefinition()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
 				}
 				return result;
 			}
@@ -343,9 +343,9 @@ namespace RenveFen.Client.UserControls.Base
 					Tuple.Create("traceLevel", "3"),
 				};
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, argNames, argVals))
+				if (logger.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, argNames, argVals))
 				{
-					fug.TraceEnter("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, argNames, argVals);
+					logger.TraceEnter("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, argNames, argVals);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				try
@@ -358,16 +358,16 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, exceptionNames, exceptionVals))
 					{
-						fug.TraceLeave("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					throw;
 				}
 				// The setter returns nothing, so its exit is traced with null names and values.
-				if (fug.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, null, null))
+				if (logger.ShouldTrace("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, null, null))
 				{
-					fug.TraceLeave("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+					logger.TraceLeave("set_CurrentIntegrationDefinition(IntegrationDefinition)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 				}
 			}
 		}
@@ -380,9 +380,9 @@ namespace RenveFen.Client.UserControls.Base
 				Tuple.Create("traceLevel", "5"),
 			};
 			long logTimestamp = 0L;
-			if (fug.ShouldTrace(".ctor()", logPropertyData, null, null))
+			if (logger.ShouldTrace(".ctor()", logPropertyData, null, null))
 			{
-				fug.TraceEnter(".ctor()", logPropertyData, null, null);
+				logger.TraceEnter(".ctor()", logPropertyData, null, null);
 				logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			_addComment = new ToolStripMenuItem("Add Comment");
@@ -445,17 +445,17 @@ namespace RenveFen.Client.UserControls.Base
 			{
 				var exceptionNames = new string[] { "$exception" };
 				var exceptionVals = new object[] { ex };
-				if (fug.ShouldTrace(".ctor()", logPropertyData, exceptionNames, exceptionVals))
+				if (logger.ShouldTrace(".ctor()", logPropertyData, exceptionNames, exceptionVals))
 				{
 					// A failure in construction is traced with the exception and rethrown. The
 					// caller gets no partly built control.
-					fug.TraceLeave(".ctor()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+					logger.TraceLeave(".ctor()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 				}
 				throw;
 			}
-			if (fug.ShouldTrace(".ctor()", logPropertyData, null, null))
+			if (logger.ShouldTrace(".ctor()", logPropertyData, null, null))
 			{
-				fug.TraceLeave(".ctor()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave(".ctor()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 		/// <summary>
@@ -479,9 +479,9 @@ namespace RenveFen.Client.UserControls.Base
 				Tuple.Create("traceLevel", "2"),
 			};
 			long logTimestamp = 0L;
-			if (fug.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, argNames, argVals))
+			if (logger.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, argNames, argVals))
 			{
-				fug.TraceEnter("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, argNames, argVals);
+				logger.TraceEnter("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, argNames, argVals);
 				logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -498,15 +498,15 @@ namespace RenveFen.Client.UserControls.Base
 			{
 				var exceptionNames = new string[] { "$exception" };
 				var exceptionVals = new object[] { ex };
-				if (fug.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, exceptionNames, exceptionVals))
+				if (logger.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, exceptionNames, exceptionVals))
 				{
-					fug.TraceLeave("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+					logger.TraceLeave("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 				}
 				throw;
 			}
-			if (fug.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, null, null))
+			if (logger.ShouldTrace("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, null, null))
 			{
-				fug.TraceLeave("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("CurrentSettings_DisplayCommentsInTooltipsOptionChanged(Object, EventArgs)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 		/// <summary>
@@ -522,9 +522,9 @@ namespace RenveFen.Client.UserControls.Base
 					Tuple.Create("traceLevel", "3"),
 				};
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("get_CurrentCompanyId()", logPropertyData, null, null))
+				if (logger.ShouldTrace("get_CurrentCompanyId()", logPropertyData, null, null))
 				{
-					fug.TraceEnter("get_CurrentCompanyId()", logPropertyData, null, null);
+					logger.TraceEnter("get_CurrentCompanyId()", logPropertyData, null, null);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				int result;
@@ -536,17 +536,17 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("get_CurrentCompanyId()", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("get_CurrentCompanyId()", logPropertyData, exceptionNames, exceptionVals))
 					{
-						fug.TraceLeave("get_CurrentCompanyId()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("get_CurrentCompanyId()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					throw;
 				}
 				var returnNames = new string[] { null };
 				var returnVals = new object[] { result };
-				if (fug.ShouldTrace("get_CurrentCompanyId()", logPropertyData, returnNames, returnVals))
+				if (logger.ShouldTrace("get_CurrentCompanyId()", logPropertyData, returnNames, returnVals))
 				{
-					fug.TraceLeave("get_CurrentCompanyId()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
+					logger.TraceLeave("get_CurrentCompanyId()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
 				}
 				return result;
 			}
@@ -559,9 +559,9 @@ namespace RenveFen.Client.UserControls.Base
 					Tuple.Create("traceLevel", "3"),
 				};
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, argNames, argVals))
+				if (logger.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, argNames, argVals))
 				{
-					fug.TraceEnter("set_CurrentCompanyId(Int32)", logPropertyData, argNames, argVals);
+					logger.TraceEnter("set_CurrentCompanyId(Int32)", logPropertyData, argNames, argVals);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				try
@@ -574,15 +574,15 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, exceptionNames, exceptionVals))
 					{
-						fug.TraceLeave("set_CurrentCompanyId(Int32)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("set_CurrentCompanyId(Int32)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					throw;
 				}
-				if (fug.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, null, null))
+				if (logger.ShouldTrace("set_CurrentCompanyId(Int32)", logPropertyData, null, null))
 				{
-					fug.TraceLeave("set_CurrentCompanyId(Int32)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+					logger.TraceLeave("set_CurrentCompanyId(Int32)", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 				}
 			}
 		}
@@ -599,9 +599,9 @@ namespace RenveFen.Client.UserControls.Base
 					Tuple.Create("traceLevel", "3"),
 				};
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("get_AdminDebugMode()", logPropertyData, null, null))
+				if (logger.ShouldTrace("get_AdminDebugMode()", logPropertyData, null, null))
 				{
-					fug.TraceEnter("get_AdminDebugMode()", logPropertyData, null, null);
+					logger.TraceEnter("get_AdminDebugMode()", logPropertyData, null, null);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				bool result;
@@ -613,17 +613,17 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("get_AdminDebugMode()", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("get_AdminDebugMode()", logPropertyData, exceptionNames, exceptionVals))
 					{
-						fug.TraceLeave("get_AdminDebugMode()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("get_AdminDebugMode()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					throw;
 				}
 				var returnNames = new string[] { null };
 				var returnVals = new object[] { result };
-				if (fug.ShouldTrace("get_AdminDebugMode()", logPropertyData, returnNames, returnVals))
+				if (logger.ShouldTrace("get_AdminDebugMode()", logPropertyData, returnNames, returnVals))
 				{
-					fug.TraceLeave("get_AdminDebugMode()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
+					logger.TraceLeave("get_AdminDebugMode()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
 				}
 				return result;
 			}
@@ -641,9 +641,9 @@ namespace RenveFen.Client.UserControls.Base
 					Tuple.Create("traceLevel", "3"),
 				};
 				long logTimestamp = 0L;
-				if (fug.ShouldTrace("get_WorkBookID()", logPropertyData, null, null))
+				if (logger.ShouldTrace("get_WorkBookID()", logPropertyData, null, null))
 				{
-					fug.TraceEnter("get_WorkBookID()", logPropertyData, null, null);
+					logger.TraceEnter("get_WorkBookID()", logPropertyData, null, null);
 					logTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 				}
 				int result;
@@ -659,17 +659,17 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					var exceptionNames = new string[] { "$exception" };
 					var exceptionVals = new object[] { ex };
-					if (fug.ShouldTrace("get_WorkBookID()", logPropertyData, exceptionNames, exceptionVals))
+					if (logger.ShouldTrace("get_WorkBookID()", logPropertyData, exceptionNames, exceptionVals))
 					{
-						fug.TraceLeave("get_WorkBookID()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
+						logger.TraceLeave("get_WorkBookID()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionVals);
 					}
 					throw;
 				}
 				var returnNames = new string[] { null };
 				var returnVals = new object[] { result };
-				if (fug.ShouldTrace("get_WorkBookID()", logPropertyData, returnNames, returnVals))
+				if (logger.ShouldTrace("get_WorkBookID()", logPropertyData, returnNames, returnVals))
 				{
-					fug.TraceLeave("get_WorkBookID()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
+					logger.TraceLeave("get_WorkBookID()", logPropertyData, logTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnVals);
 				}
 				return result;
 			}
