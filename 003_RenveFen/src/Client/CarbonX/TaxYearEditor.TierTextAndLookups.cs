@@ -7,7 +7,6 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class TaxYearEditor : XtraUserControl, RenveFen.Client.UserControls.Generic.IEditorControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter iia => Log; // woven tracer field the decompiled code uses: the class's one tracer (TaxYearEditor.ReferenceTableData.cs)
 
         /// <summary>
         /// Display-text handler for the grid: for network calculations from 2024 on, every tier
@@ -22,9 +21,9 @@ namespace RenveFen.Client.CarbonX
             long startTimestamp = 0;
             // Timing starts only when tracing is on; otherwise startTimestamp stays 0 and is
             // passed as is to TraceLeave.
-            if (iia.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+            if (Log.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
             {
-                iia.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+                Log.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -60,16 +59,16 @@ namespace RenveFen.Client.CarbonX
                 // throw; so the original stack trace survives.
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (iia.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+                if (Log.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (iia.ShouldTrace(methodName, traceLevel, null, null))
+            if (Log.ShouldTrace(methodName, traceLevel, null, null))
             {
-                iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -83,9 +82,9 @@ namespace RenveFen.Client.CarbonX
             var parameterNames = new[] { "referenceTable", "id" };
             var parameterValues = new object[] { referenceTable, id };
             long startTimestamp = 0;
-            if (iia.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+            if (Log.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
             {
-                iia.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+                Log.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -108,9 +107,9 @@ namespace RenveFen.Client.CarbonX
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (iia.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+                if (Log.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
@@ -118,9 +117,9 @@ namespace RenveFen.Client.CarbonX
             // A null name marks the traced value as the return value rather than a parameter.
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (iia.ShouldTrace(methodName, traceLevel, returnNames, returnValues))
+            if (Log.ShouldTrace(methodName, traceLevel, returnNames, returnValues))
             {
-                iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -135,9 +134,9 @@ namespace RenveFen.Client.CarbonX
             var parameterNames = new[] { "calcType" };
             var parameterValues = new object[] { calcType };
             long startTimestamp = 0;
-            if (iia.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+            if (Log.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
             {
-                iia.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+                Log.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -157,18 +156,18 @@ namespace RenveFen.Client.CarbonX
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (iia.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+                if (Log.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
             var returnNames = new string[] { null };
             var returnValues = new object[] { result };
-            if (iia.ShouldTrace(methodName, traceLevel, returnNames, returnValues))
+            if (Log.ShouldTrace(methodName, traceLevel, returnNames, returnValues))
             {
-                iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), returnNames, returnValues);
             }
             return result;
         }
@@ -183,9 +182,9 @@ namespace RenveFen.Client.CarbonX
             var parameterNames = new[] { "sender", "e" };
             var parameterValues = new object[] { sender, e };
             long startTimestamp = 0;
-            if (iia.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+            if (Log.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
             {
-                iia.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+                Log.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -211,16 +210,16 @@ namespace RenveFen.Client.CarbonX
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (iia.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+                if (Log.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (iia.ShouldTrace(methodName, traceLevel, null, null))
+            if (Log.ShouldTrace(methodName, traceLevel, null, null))
             {
-                iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -231,9 +230,9 @@ namespace RenveFen.Client.CarbonX
             var parameterNames = new[] { "disposing" };
             var parameterValues = new object[] { disposing };
             long startTimestamp = 0;
-            if (iia.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+            if (Log.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
             {
-                iia.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+                Log.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -251,16 +250,16 @@ namespace RenveFen.Client.CarbonX
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (iia.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+                if (Log.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (iia.ShouldTrace(methodName, traceLevel, null, null))
+            if (Log.ShouldTrace(methodName, traceLevel, null, null))
             {
-                iia.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                Log.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

@@ -157,15 +157,15 @@ namespace RenveFen.Client.CarbonX
             }
             catch (AggregateException ex)
             {
-                iia.Error(this, "Error happened while handling a network request to retrieve Carbon X reference table information.", ex);
+                Log.Error(this, "Error happened while handling a network request to retrieve Carbon X reference table information.", ex);
             }
             catch (HttpRequestException ex)
             {
-                iia.Error(this, "Error happened while handling a network request to retrieve Carbon X reference table information.", ex);
+                Log.Error(this, "Error happened while handling a network request to retrieve Carbon X reference table information.", ex);
             }
             catch (Exception ex)
             {
-                iia.Error(this, "Error happened while trying to retrieve Carbon X reference table information.", ex);
+                Log.Error(this, "Error happened while trying to retrieve Carbon X reference table information.", ex);
             }
         }
 
