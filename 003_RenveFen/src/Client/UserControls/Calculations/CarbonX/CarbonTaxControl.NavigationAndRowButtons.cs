@@ -17,7 +17,6 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 {
     public partial class CarbonTaxControl : MappableControl
     {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter dqx => s_log; // the class's one tracer (CarbonTaxControl.ApprovalStateChanges.cs)
 		#region Message Bars 
 
 		
@@ -29,7 +28,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 			var traceParameters = new { sender, e };
 			// The trace scope wraps the whole handler and is disposed on exit, including when an
 			// exception is rethrown, so every click leaves a level 2 trace entry.
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				// The try body is empty, so only the scope entry and exit are traced for this menu
 				// item.
@@ -40,7 +39,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 				{
 					// The exception is traced before it leaves the scope, and the bare throw keeps
 					// the original stack trace for the caller.
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -48,14 +47,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void workbookToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -63,14 +62,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void cbcToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -78,14 +77,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void deferredTaxToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -94,14 +93,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void incomeStatementToolStripMenuItem_Click_1(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -109,14 +108,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void groupDTToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -124,14 +123,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void groupISToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -139,14 +138,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void groupCTLToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -154,14 +153,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void combinedCTCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -169,14 +168,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void combinedRTCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -184,14 +183,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void groupCBCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -208,14 +207,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnAddNew_Click(object sender, EventArgs e)
         {
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -224,14 +223,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -240,14 +239,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnUp_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -256,14 +255,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnDown_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -272,14 +271,14 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnAddComment_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				try
 				{
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
@@ -291,7 +290,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 		private void btnAttachFile_Click(object sender, EventArgs e)
 		{
 			var traceParameters = new { sender, e };
-			using (dqx.Scope(new { traceLevel = "2" }, traceParameters))
+			using (Tracer.Scope(new { traceLevel = "2" }, traceParameters))
 			{
 				// The outer try only catches failures in the error reporting itself; those are
 				// traced and rethrown to the caller of the click event.
@@ -313,7 +312,7 @@ namespace RenveFen.Client.UserControls.Calculations.CarbonX
 				}
 				catch (Exception exception)
 				{
-					dqx.TraceError(new { exception });
+					Tracer.TraceError(new { exception });
 					throw;
 				}
 			}
