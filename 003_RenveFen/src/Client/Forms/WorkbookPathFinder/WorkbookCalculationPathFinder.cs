@@ -46,7 +46,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         /// One logger for the whole class, named after the declaring type.
         /// </summary>
         [NonSerialized]
-        static LoggerAdapter dtp = new LoggerAdapter
+        static LoggerAdapter ClassTracer = new LoggerAdapter
             (
                 System.Reflection.MethodBase.GetCurrentMethod().DeclaringType
             );
@@ -76,7 +76,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
             // Every method here logs the exception through its trace scope and rethrows it,
             // leaving handling to the caller.
-            using (LoggerAdapter dtpcfc = dtp.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
 	            try {
 
                     if (e.Context != DiagramDrawingContext.Canvas)
@@ -144,7 +144,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpcfc.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -158,7 +158,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         private void ClearMap()
         {
 
-            using (LoggerAdapter dtpcm = dtp.TraceMethod ( tracingLevel: "2" ).Params (  ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params (  ))
 	            try {
 
                     diagramControl.Items.Clear();
@@ -168,7 +168,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpcm.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -189,7 +189,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         public void StartMapFrom(Cell cell)
         {
 
-            using (LoggerAdapter dtpsmf = dtp.TraceMethod ( tracingLevel: "1" ).Params ( cell ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( cell ))
 	            try {
 
                     ClearMap();
@@ -212,7 +212,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpsmf.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -230,7 +230,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter dtpmd = dtp.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
 	            try {
 
                     cx += 100;
@@ -283,7 +283,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpmd.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -302,7 +302,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter dtpmp = dtp.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
 	            try {
 
                     if (cell.Value != null)
@@ -361,7 +361,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpmp.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -377,7 +377,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter dtpc = dtp.TraceMethod ( tracingLevel: "2" ).Params ( fromShape, toShape, portBegin, portEnd ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( fromShape, toShape, portBegin, portEnd ))
 	            try {
 
                     DiagramConnector connector = new DiagramConnector();
@@ -397,7 +397,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpc.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -408,7 +408,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         {
             const int MARGIN = 30;
 
-            using (LoggerAdapter dtpbcs = dtp.TraceMethod ( tracingLevel: "2" ).Params ( cell, mapCellType ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( cell, mapCellType ))
 	            try {
 
                     DiagramShape shape = new DiagramShape();
@@ -485,7 +485,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpbcs.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -500,7 +500,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter dtpds = dtp.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
 	            try {
 
                     if (diagramControl.SelectedItems.Count != 0)
@@ -548,7 +548,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpds.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
@@ -557,7 +557,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         protected override void Dispose(bool disposing)
         {
 
-            using (LoggerAdapter dtpd = dtp.TraceMethod ( tracingLevel: "2" ).Params ( disposing ))
+            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( disposing ))
 	            try {
 
                     if (disposing && (components != null))
@@ -569,7 +569,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
                 }
 		            catch ( Exception exception )
 		            {
-		                dtpd.Exception ( exception );
+		                methodScope.Exception ( exception );
 		                throw;
 		            };
             
