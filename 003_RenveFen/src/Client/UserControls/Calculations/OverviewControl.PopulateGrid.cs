@@ -81,7 +81,7 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
                 // SingleOrDefault throws when more than one provider company is linked to the same
                 // database name. A null _dataProviderData, no match, or no year holding a period
                 // all count as no carbon tax.
-                var hasCarbonTax = _dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(dbo => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName)?.CompanyYears.Any(x => x.Periods.Any()) ?? false;
+                var hasCarbonTax = _dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(carbonCompany => carbonCompany is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && carbonCompany.AssociatedDataBaseName == company.DbName)?.CompanyYears.Any(x => x.Periods.Any()) ?? false;
 
                 if (hasTaxYears)
                     totalRows++;
@@ -353,7 +353,7 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
                 var hasTaxYears = _taxYears.ContainsKey(company.ID) && _taxYears[company.ID].Count > 0;
                 var hasProvTaxYears = _provTaxYears.ContainsKey(company.ID) && _provTaxYears[company.ID].Count > 0;
                 var hasTaxReturns = _trYears.ContainsKey(company.ID) && _trYears[company.ID].Count > 0;
-                var hasCarbonTax = _dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(dbo => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName)?.CompanyYears.Any(x => x.Periods.Any()) ?? false;
+                var hasCarbonTax = _dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(carbonCompany => carbonCompany is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && carbonCompany.AssociatedDataBaseName == company.DbName)?.CompanyYears.Any(x => x.Periods.Any()) ?? false;
                 // Matched by name. If no company in this group matches, _lastRowSelected keeps
                 // whatever value it had before.
                 if (_lastSelectedEntity == company.Name)
@@ -1048,7 +1048,7 @@ public partial class OverviewControl : RefreshControl, IMessageFilter
                     // on duplicate links.
                     var carbonTaxPeriods = _dataProviderData
                         .SelectMany(x => x.Companies)
-                        .SingleOrDefault(dbo => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName)
+                        .SingleOrDefault(carbonCompany => carbonCompany is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && carbonCompany.AssociatedDataBaseName == company.DbName)
                         ?.CompanyYears
                         .SelectMany(year => year.Periods);
 

@@ -202,15 +202,15 @@ namespace RenveFen.Client.UserControls.Calculations
 						{
 							while (companyEnumerator.MoveNext())
 							{
-								// Per-company state for the lambdas below (dbl and dbn) lives in
+								// Per-company state for the lambdas below (IsLinkedCarbonTaxCompany and IsCarbonTaxCompanyYear) lives in
 								// these scope objects, so a fresh pair is built each pass and
 								// earlier closures keep their own company.
-								OverviewControl.hj companyScope = new OverviewControl.hj();
-								companyScope.dbk = this;
+								OverviewControl.CompanyBoundsScope companyScope = new OverviewControl.CompanyBoundsScope();
+								companyScope.owner = this;
 								companyScope.company = companyEnumerator.Current;
-								OverviewControl.hk carbonScope = new OverviewControl.hk();
-								carbonScope.dbm = companyScope;
-								foreach (RenveFen.Data.TaxYear taxYear in this._taxYears[carbonScope.dbm.company.ID])
+								OverviewControl.CarbonTaxBoundsScope carbonScope = new OverviewControl.CarbonTaxBoundsScope();
+								carbonScope.companyScope = companyScope;
+								foreach (RenveFen.Data.TaxYear taxYear in this._taxYears[carbonScope.companyScope.company.ID])
 								{
 									if (taxYear.StartDate.Date < this._startDate)
 									{
@@ -242,17 +242,17 @@ namespace RenveFen.Client.UserControls.Calculations
 										// order. Across years, the period with the latest EndDate
 										// wins for each company.
 										var currentTaxPeriod = System.Linq.Enumerable.LastOrDefault(taxPeriods);
-										if (!this._lastTaxPeriods.ContainsKey(carbonScope.dbm.company.ID))
+										if (!this._lastTaxPeriods.ContainsKey(carbonScope.companyScope.company.ID))
 										{
-											this._lastTaxPeriods[carbonScope.dbm.company.ID] = currentTaxPeriod;
+											this._lastTaxPeriods[carbonScope.companyScope.company.ID] = currentTaxPeriod;
 										}
-										else if (currentTaxPeriod.EndDate > this._lastTaxPeriods[carbonScope.dbm.company.ID].EndDate)
+										else if (currentTaxPeriod.EndDate > this._lastTaxPeriods[carbonScope.companyScope.company.ID].EndDate)
 										{
-											this._lastTaxPeriods[carbonScope.dbm.company.ID] = currentTaxPeriod;
+											this._lastTaxPeriods[carbonScope.companyScope.company.ID] = currentTaxPeriod;
 										}
 									}
 								}
-								foreach (RenveFen.Data.ProvTaxYear provTaxYear in this._provTaxYears[carbonScope.dbm.company.ID])
+								foreach (RenveFen.Data.ProvTaxYear provTaxYear in this._provTaxYears[carbonScope.companyScope.company.ID])
 								{
 									if (provTaxYear.StartDate.Date < this._startDate)
 									{
@@ -275,7 +275,7 @@ namespace RenveFen.Client.UserControls.Calculations
 										}
 									}
 								}
-								foreach (RenveFen.Data.TRYear trYear in this._trYears[carbonScope.dbm.company.ID])
+								foreach (RenveFen.Data.TRYear trYear in this._trYears[carbonScope.companyScope.company.ID])
 								{
 									if (trYear.StartDate.Date < this._startDate)
 									{
@@ -290,13 +290,13 @@ namespace RenveFen.Client.UserControls.Calculations
 								// matches, which ends the whole calculation through the rethrow
 								// below. With no data provider data or no match, the carbon tax
 								// step is skipped for this company.
-								carbonScope.carbonTaxCompany = this._dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(carbonScope.dbm.dbl);
+								carbonScope.carbonTaxCompany = this._dataProviderData?.SelectMany(x => x.Companies).SingleOrDefault(carbonScope.companyScope.IsLinkedCarbonTaxCompany);
 								var periodList = carbonScope.carbonTaxCompany?.CompanyYears.SelectMany(x => x.Periods)?.OrderBy(x => x.StartDate).ToList();
 								// Carbon tax years widen the range only when the company has at
 								// least one carbon tax period. Years without periods are ignored.
 								if (periodList != null && periodList.Any<RenveFen.Data.DTO.CarbonX.PeriodDto>())
 								{
-									var carbonTaxYears = this._dataProviderData.SelectMany(x => x.Years).Where(carbonScope.dbn).ToList();
+									var carbonTaxYears = this._dataProviderData.SelectMany(x => x.Years).Where(carbonScope.IsCarbonTaxCompanyYear).ToList();
 									if (carbonTaxYears.Count > 0)
 									{
 										if (carbonTaxYears.Min(x => x.StartDate) < this._startDate)
@@ -363,22 +363,22 @@ namespace RenveFen.Client.UserControls.Calculations
 		}
 
 		// Per-company state of the CalculateBounds lambdas: the company and the carbon tax company matched to it.
-		private sealed class hj
+		private sealed class CompanyBoundsScope
 		{
-			public OverviewControl dbk;
+			public OverviewControl owner;
 			public RenveFen.Data.Company company;
 
 			// The carbon tax company linked to this company (as in OverviewControl.PopulateGrid's carbon tax check).
-			public bool dbl(RenveFen.Data.DTO.CarbonX.CompanyDto dbo) => dbo is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && dbo.AssociatedDataBaseName == company.DbName;
+			public bool IsLinkedCarbonTaxCompany(RenveFen.Data.DTO.CarbonX.CompanyDto carbonCompany) => carbonCompany is { AssociatedCompanyId: not null, AssociatedDataBaseName: not null } && carbonCompany.AssociatedDataBaseName == company.DbName;
 		}
 
-		private sealed class hk
+		private sealed class CarbonTaxBoundsScope
 		{
-			public hj dbm;
+			public CompanyBoundsScope companyScope;
 			public RenveFen.Data.DTO.CarbonX.CompanyDto carbonTaxCompany;
 
 			// The carbon tax years the matched company has a year of.
-			public bool dbn(RenveFen.Data.DTO.CarbonX.YearDto year) => carbonTaxCompany.CompanyYears.Any(x => x.YearId == year.Id);
+			public bool IsCarbonTaxCompanyYear(RenveFen.Data.DTO.CarbonX.YearDto year) => carbonTaxCompany.CompanyYears.Any(x => x.YearId == year.Id);
 		}
 	}
 }
