@@ -5,7 +5,7 @@ namespace RenveFen.Updates.Service {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public class ProgramUpdate {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter md = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ProgramUpdate));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ProgramUpdate));
 
         private VersionDetail versionInfoField;
 
@@ -17,37 +17,37 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("get_VersionInfo()", mdTp, null, null)) {
-                    md.TraceEnter("get_VersionInfo()", mdTp, null, null);
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_VersionInfo()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
-                    var mdReturnVal = this.versionInfoField;
+                    var returnValue = this.versionInfoField;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("get_VersionInfo()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
                         null}, new object[] {
-                        mdReturnVal})) {
-                        md.TraceLeave("get_VersionInfo()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mdReturnVal});
+                            returnValue});
                     }
 
-                    return mdReturnVal;
-                } catch (System.Exception mdEx) {
+                    return returnValue;
+                } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (md.ShouldTrace("get_VersionInfo()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
                         "$exception"}, new object[] {
-                        mdEx})) {
-                        md.TraceLeave("get_VersionInfo()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        exception})) {
+                        ClassTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mdEx});
+                    exception});
                     }
 
                     throw;
@@ -57,16 +57,16 @@ namespace RenveFen.Updates.Service {
             set {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("set_VersionInfo(VersionDetail)", mdTp, new string[] {
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    md.TraceEnter("set_VersionInfo(VersionDetail)", mdTp, new string[] {
+                    ClassTracer.TraceEnter("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
@@ -74,19 +74,19 @@ namespace RenveFen.Updates.Service {
                     this.versionInfoField = value;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("set_VersionInfo(VersionDetail)", mdTp, null, null)) {
-                        md.TraceLeave("set_VersionInfo(VersionDetail)", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, null, null)) {
+                        ClassTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
-            } catch (System.Exception mdEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (md.ShouldTrace("set_VersionInfo(VersionDetail)", mdTp, new string[] {
+                if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mdEx})) {
-                    md.TraceLeave("set_VersionInfo(VersionDetail)", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mdEx});
+                        exception});
                 }
 
                 throw;
@@ -99,37 +99,37 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("get_UpdateInfo()", mdTp, null, null)) {
-                    md.TraceEnter("get_UpdateInfo()", mdTp, null, null);
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_UpdateInfo()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
-                    var mdReturnVal = this.updateInfoField;
+                    var returnValue = this.updateInfoField;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("get_UpdateInfo()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
                         null}, new object[] {
-                        mdReturnVal})) {
-                        md.TraceLeave("get_UpdateInfo()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mdReturnVal});
+                            returnValue});
                     }
 
-                    return mdReturnVal;
-                } catch (System.Exception mdEx) {
+                    return returnValue;
+                } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (md.ShouldTrace("get_UpdateInfo()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
                         "$exception"}, new object[] {
-                        mdEx})) {
-                        md.TraceLeave("get_UpdateInfo()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        exception})) {
+                        ClassTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mdEx});
+                    exception});
                     }
 
                     throw;
@@ -139,16 +139,16 @@ namespace RenveFen.Updates.Service {
             set {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("set_UpdateInfo(UpdateDetail)", mdTp, new string[] {
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    md.TraceEnter("set_UpdateInfo(UpdateDetail)", mdTp, new string[] {
+                    ClassTracer.TraceEnter("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
@@ -156,19 +156,19 @@ namespace RenveFen.Updates.Service {
                     this.updateInfoField = value;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("set_UpdateInfo(UpdateDetail)", mdTp, null, null)) {
-                        md.TraceLeave("set_UpdateInfo(UpdateDetail)", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, null, null)) {
+                        ClassTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
-            } catch (System.Exception mdEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (md.ShouldTrace("set_UpdateInfo(UpdateDetail)", mdTp, new string[] {
+                if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mdEx})) {
-                    md.TraceLeave("set_UpdateInfo(UpdateDetail)", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mdEx});
+                        exception});
                 }
 
                 throw;
@@ -181,37 +181,37 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("get_UpdateFile()", mdTp, null, null)) {
-                    md.TraceEnter("get_UpdateFile()", mdTp, null, null);
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_UpdateFile()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
-                    var mdReturnVal = this.updateFileField;
+                    var returnValue = this.updateFileField;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("get_UpdateFile()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
                         null}, new object[] {
-                        mdReturnVal})) {
-                        md.TraceLeave("get_UpdateFile()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mdReturnVal});
+                            returnValue});
                     }
 
-                    return mdReturnVal;
-                } catch (System.Exception mdEx) {
+                    return returnValue;
+                } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (md.ShouldTrace("get_UpdateFile()", mdTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
                         "$exception"}, new object[] {
-                        mdEx})) {
-                        md.TraceLeave("get_UpdateFile()", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        exception})) {
+                        ClassTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mdEx});
+                    exception});
                     }
 
                     throw;
@@ -221,16 +221,16 @@ namespace RenveFen.Updates.Service {
             set {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mdTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mdS = default;
-                if (md.ShouldTrace("set_UpdateFile(String[])", mdTp, new string[] {
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    md.TraceEnter("set_UpdateFile(String[])", mdTp, new string[] {
+                    ClassTracer.TraceEnter("set_UpdateFile(String[])", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
-                    mdS = System.Diagnostics.Stopwatch.GetTimestamp();
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
@@ -238,19 +238,19 @@ namespace RenveFen.Updates.Service {
                     this.updateFileField = value;
 
                     // Tracer [END]
-                    if (md.ShouldTrace("set_UpdateFile(String[])", mdTp, null, null)) {
-                        md.TraceLeave("set_UpdateFile(String[])", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, null, null)) {
+                        ClassTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
-            } catch (System.Exception mdEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (md.ShouldTrace("set_UpdateFile(String[])", mdTp, new string[] {
+                if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mdEx})) {
-                    md.TraceLeave("set_UpdateFile(String[])", mdTp, mdS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mdEx});
+                        exception});
                 }
 
                 throw;
@@ -264,7 +264,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class GetLatestVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter me = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetLatestVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetLatestVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -272,10 +272,10 @@ namespace RenveFen.Updates.Service {
                 base(exception, cancelled, userState) {
             
             // Tracer [BEG]
-            System.Tuple<string,string>[] meTp = new System.Tuple<string,string>[] {
+            System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
-            long meS = default;
-            if (me.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", meTp, new string[] {
+            long traceStartTime = default;
+            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -284,7 +284,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                me.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", meTp, new string[] {
+                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -293,25 +293,25 @@ namespace RenveFen.Updates.Service {
                     exception,
                     cancelled,
                     userState});
-                meS = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             
             try {
                     this.results = results;
 
                 // Tracer [END]
-                if (me.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", meTp, null, null)) {
-                    me.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", meTp, meS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
-            } catch (System.Exception meEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (me.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", meTp, new string[] {
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    meEx})) {
-                    me.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", meTp, meS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        meEx});
+                        exception});
                 }
 
                 throw;
@@ -323,38 +323,38 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] meTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long meS = default;
-                if (me.ShouldTrace("get_Result()", meTp, null, null)) {
-                    me.TraceEnter("get_Result()", meTp, null, null);
-                    meS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
                         this.RaiseExceptionIfNecessary();
-                        var meReturnVal = ((RenveFen.Updates.Service.ProgramUpdate)(this.results[0]));
+                        var returnValue = ((RenveFen.Updates.Service.ProgramUpdate)(this.results[0]));
 
                     // Tracer [END]
-                    if (me.ShouldTrace("get_Result()", meTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
-                        meReturnVal})) {
-                        me.TraceLeave("get_Result()", meTp, meS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            meReturnVal});
+                            returnValue});
                     }
 
-                    return meReturnVal;
-            } catch (System.Exception meEx) {
+                    return returnValue;
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (me.ShouldTrace("get_Result()", meTp, new string[] {
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    meEx})) {
-                    me.TraceLeave("get_Result()", meTp, meS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    meEx});
+                    exception});
                 }
 
                 throw;
@@ -368,7 +368,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class GetVersionListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter mf = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetVersionListCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetVersionListCompletedEventArgs));
 
         private object[] results;
         
@@ -376,10 +376,10 @@ namespace RenveFen.Updates.Service {
                 base(exception, cancelled, userState) {
             
             // Tracer [BEG]
-            System.Tuple<string,string>[] mfTp = new System.Tuple<string,string>[] {
+            System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
-            long mfS = default;
-            if (mf.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mfTp, new string[] {
+            long traceStartTime = default;
+            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -388,7 +388,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                mf.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", mfTp, new string[] {
+                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -397,25 +397,25 @@ namespace RenveFen.Updates.Service {
                     exception,
                     cancelled,
                     userState});
-                mfS = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             
             try {
                     this.results = results;
 
                 // Tracer [END]
-                if (mf.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mfTp, null, null)) {
-                    mf.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mfTp, mfS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
-            } catch (System.Exception mfEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mf.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mfTp, new string[] {
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mfEx})) {
-                    mf.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mfTp, mfS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mfEx});
+                        exception});
                 }
 
                 throw;
@@ -427,38 +427,38 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mfTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mfS = default;
-                if (mf.ShouldTrace("get_Result()", mfTp, null, null)) {
-                    mf.TraceEnter("get_Result()", mfTp, null, null);
-                    mfS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
                         this.RaiseExceptionIfNecessary();
-                        var mfReturnVal = ((RenveFen.Updates.Service.VersionDetail[])(this.results[0]));
+                        var returnValue = ((RenveFen.Updates.Service.VersionDetail[])(this.results[0]));
 
                     // Tracer [END]
-                    if (mf.ShouldTrace("get_Result()", mfTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
-                        mfReturnVal})) {
-                        mf.TraceLeave("get_Result()", mfTp, mfS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mfReturnVal});
+                            returnValue});
                     }
 
-                    return mfReturnVal;
-            } catch (System.Exception mfEx) {
+                    return returnValue;
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mf.ShouldTrace("get_Result()", mfTp, new string[] {
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mfEx})) {
-                    mf.TraceLeave("get_Result()", mfTp, mfS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mfEx});
+                    exception});
                 }
 
                 throw;
@@ -472,7 +472,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class AddVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter mg = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(AddVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(AddVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -480,10 +480,10 @@ namespace RenveFen.Updates.Service {
                 base(exception, cancelled, userState) {
             
             // Tracer [BEG]
-            System.Tuple<string,string>[] mgTp = new System.Tuple<string,string>[] {
+            System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
-            long mgS = default;
-            if (mg.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mgTp, new string[] {
+            long traceStartTime = default;
+            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -492,7 +492,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                mg.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", mgTp, new string[] {
+                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -501,7 +501,7 @@ namespace RenveFen.Updates.Service {
                     exception,
                     cancelled,
                     userState});
-                mgS = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
             try {
@@ -509,18 +509,18 @@ namespace RenveFen.Updates.Service {
                 this.results = results;
 
                 // Tracer [END]
-                if (mg.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mgTp, null, null)) {
-                    mg.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mgTp, mgS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
-            } catch (System.Exception mgEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mg.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mgTp, new string[] {
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mgEx})) {
-                    mg.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mgTp, mgS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mgEx});
+                        exception});
                 }
 
                 throw;
@@ -532,38 +532,38 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mgTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mgS = default;
-                if (mg.ShouldTrace("get_Result()", mgTp, null, null)) {
-                    mg.TraceEnter("get_Result()", mgTp, null, null);
-                    mgS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
                     this.RaiseExceptionIfNecessary();
-                    var mgReturnVal = ((string)(this.results[0]));
+                    var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (mg.ShouldTrace("get_Result()", mgTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
-                        mgReturnVal})) {
-                        mg.TraceLeave("get_Result()", mgTp, mgS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mgReturnVal});
+                            returnValue});
                     }
 
-                    return mgReturnVal;
-            } catch (System.Exception mgEx) {
+                    return returnValue;
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mg.ShouldTrace("get_Result()", mgTp, new string[] {
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mgEx})) {
-                    mg.TraceLeave("get_Result()", mgTp, mgS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mgEx});
+                    exception});
                 }
 
                 throw;
@@ -577,7 +577,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class ModifyVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter mh = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ModifyVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ModifyVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -585,10 +585,10 @@ namespace RenveFen.Updates.Service {
                 base(exception, cancelled, userState) {
 
             // Tracer [BEG]
-            System.Tuple<string,string>[] mhTp = new System.Tuple<string,string>[] {
+            System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
-            long mhS = default;
-            if (mh.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mhTp, new string[] {
+            long traceStartTime = default;
+            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -597,7 +597,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                mh.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", mhTp, new string[] {
+                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -606,7 +606,7 @@ namespace RenveFen.Updates.Service {
                     exception,
                     cancelled,
                     userState});
-                mhS = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
             try {
@@ -614,18 +614,18 @@ namespace RenveFen.Updates.Service {
                 this.results = results;
 
                 // Tracer [END]
-                if (mh.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mhTp, null, null)) {
-                    mh.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mhTp, mhS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
-            } catch (System.Exception mhEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mh.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", mhTp, new string[] {
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mhEx})) {
-                    mh.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", mhTp, mhS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        mhEx});
+                        exception});
                 }
 
                 throw;
@@ -637,38 +637,38 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] mhTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long mhS = default;
-                if (mh.ShouldTrace("get_Result()", mhTp, null, null)) {
-                    mh.TraceEnter("get_Result()", mhTp, null, null);
-                    mhS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
                     this.RaiseExceptionIfNecessary();
-                    var mhReturnVal = ((string)(this.results[0]));
+                    var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (mh.ShouldTrace("get_Result()", mhTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
-                        mhReturnVal})) {
-                        mh.TraceLeave("get_Result()", mhTp, mhS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            mhReturnVal});
+                            returnValue});
                     }
 
-                    return mhReturnVal;
-            } catch (System.Exception mhEx) {
+                    return returnValue;
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mh.ShouldTrace("get_Result()", mhTp, new string[] {
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    mhEx})) {
-                    mh.TraceLeave("get_Result()", mhTp, mhS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    mhEx});
+                    exception});
                 }
 
                 throw;
@@ -682,7 +682,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class DeleteVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter mi = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DeleteVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DeleteVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -690,10 +690,10 @@ namespace RenveFen.Updates.Service {
                 base(exception, cancelled, userState) {
             
             // Tracer [BEG]
-            System.Tuple<string,string>[] miTp = new System.Tuple<string,string>[] {
+            System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
-            long miS = default;
-            if (mi.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", miTp, new string[] {
+            long traceStartTime = default;
+            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -702,7 +702,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                mi.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", miTp, new string[] {
+                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -711,25 +711,25 @@ namespace RenveFen.Updates.Service {
                     exception,
                     cancelled,
                     userState});
-                miS = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             
             try {
                     this.results = results;
 
                 // Tracer [END]
-                if (mi.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", miTp, null, null)) {
-                    mi.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", miTp, miS, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
-            } catch (System.Exception miEx) {
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mi.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", miTp, new string[] {
+                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    miEx})) {
-                    mi.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", miTp, miS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
-                        miEx});
+                        exception});
                 }
 
                 throw;
@@ -741,38 +741,38 @@ namespace RenveFen.Updates.Service {
             get {
 
                 // Tracer [BEG]
-                System.Tuple<string,string>[] miTp = new System.Tuple<string,string>[] {
+                System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
-                long miS = default;
-                if (mi.ShouldTrace("get_Result()", miTp, null, null)) {
-                    mi.TraceEnter("get_Result()", miTp, null, null);
-                    miS = System.Diagnostics.Stopwatch.GetTimestamp();
+                long traceStartTime = default;
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                    traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
                 try {
 
                         this.RaiseExceptionIfNecessary();
-                        var miReturnVal = ((string)(this.results[0]));
+                        var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (mi.ShouldTrace("get_Result()", miTp, new string[] {
+                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
-                        miReturnVal})) {
-                        mi.TraceLeave("get_Result()", miTp, miS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        returnValue})) {
+                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
-                            miReturnVal});
+                            returnValue});
                     }
 
-                    return miReturnVal;
-            } catch (System.Exception miEx) {
+                    return returnValue;
+            } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (mi.ShouldTrace("get_Result()", miTp, new string[] {
+                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
-                    miEx})) {
-                    mi.TraceLeave("get_Result()", miTp, miS, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    exception})) {
+                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
-                    miEx});
+                    exception});
                 }
 
                 throw;
