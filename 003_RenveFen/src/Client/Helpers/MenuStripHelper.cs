@@ -22,7 +22,7 @@ namespace RenveFen.Client.Helpers
     public static class MenuStripHelper
     {
         #region Static Fields and Constants
-        private static readonly LoggerAdapter ehg = LogManagerAdapter.GetLogger(typeof(MenuStripHelper));
+        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(MenuStripHelper));
         #endregion
 
         #region Static Functions
@@ -34,23 +34,23 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static bool UserInRole(string p_Roles)
         {
-            ehg.TraceEnter($"{nameof(UserInRole)}({nameof(p_Roles)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            ClassTracer.TraceEnter($"{nameof(UserInRole)}({nameof(p_Roles)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 foreach (var role in p_Roles.Split(','))
                 {
                     // Returning on the first match means the order of entries in the list never
                     // changes the result.
-                    if (role == "*") { ehg.TraceLeave(null, true); return true; }
-                    if (role == "#" && !Program.IsLoggedIn) { ehg.TraceLeave(null, true); return true; }
-                    if (Program.Roles != null && Program.Roles.Contains(role)) { ehg.TraceLeave(null, true); return true; }
+                    if (role == "*") { ClassTracer.TraceLeave(null, true); return true; }
+                    if (role == "#" && !Program.IsLoggedIn) { ClassTracer.TraceLeave(null, true); return true; }
+                    if (Program.Roles != null && Program.Roles.Contains(role)) { ClassTracer.TraceLeave(null, true); return true; }
                 }
-                ehg.TraceLeave(null, false);
+                ClassTracer.TraceLeave(null, false);
                 return false;
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
         }
@@ -62,7 +62,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static void FindEventsByName(object sender, object receiver, bool bind, string handlerPrefix, string handlerSuffix)
         {
-            ehg.TraceEnter($"{nameof(FindEventsByName)}({nameof(sender)}, {nameof(receiver)}, {nameof(bind)}, {nameof(handlerPrefix)}, {nameof(handlerSuffix)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            ClassTracer.TraceEnter($"{nameof(FindEventsByName)}({nameof(sender)}, {nameof(receiver)}, {nameof(bind)}, {nameof(handlerPrefix)}, {nameof(handlerSuffix)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 EventInfo[] eventInfo = sender.GetType().GetEvents();
@@ -91,10 +91,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
-            ehg.TraceLeave();
+            ClassTracer.TraceLeave();
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void PopulateMenuStrip(Bar bar, object receiver, List<string> menuItemIdsToIgnore = null)
         {
-            ehg.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            ClassTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 if (menuItemIdsToIgnore == null) menuItemIdsToIgnore = new List<string>();
@@ -132,10 +132,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
-            ehg.TraceLeave();
+            ClassTracer.TraceLeave();
         }
 
         /// <summary>
@@ -143,17 +143,17 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void PopulateMenuStrip(Bar bar, object receiver, params string[] menuItemIdsToIgnore)
         {
-            ehg.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            ClassTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 PopulateMenuStrip(bar, receiver, menuItemIdsToIgnore.ToList());
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
-            ehg.TraceLeave();
+            ClassTracer.TraceLeave();
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static void AddNode(XmlNode node, BarSubItem barSubItem, object receiver, List<string> menuItemIdsToIgnore)
         {
-            ehg.TraceEnter($"{nameof(AddNode)}({nameof(node)}, {nameof(barSubItem)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            ClassTracer.TraceEnter($"{nameof(AddNode)}({nameof(node)}, {nameof(barSubItem)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 var addSeparator = false;
@@ -240,10 +240,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
-            ehg.TraceLeave();
+            ClassTracer.TraceLeave();
         }
         #endregion
     }

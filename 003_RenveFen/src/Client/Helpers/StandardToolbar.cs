@@ -23,7 +23,7 @@ namespace RenveFen.Client.Helpers
     public static class StandardToolbar
     {
         #region Static Fields and Constants
-        private static readonly LoggerAdapter ehg = LogManagerAdapter.GetLogger(typeof(StandardToolbar));
+        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(StandardToolbar));
         #endregion
 
         #region Functions
@@ -33,7 +33,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static IReadOnlyList<ToolStripItem> CreateGoMenu(IActiveCalculationWindow activeCalculationWindow, IEnumerable<GoMenuItem> hiddenItems = null, IEnumerable<GoMenuItem> disabledItems = null, bool includeSplitter = false)
         {
-            ehg.TraceEnter($"{nameof(CreateGoMenu)}({nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)}, {nameof(includeSplitter)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            ClassTracer.TraceEnter($"{nameof(CreateGoMenu)}({nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)}, {nameof(includeSplitter)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 var result = new List<ToolStripItem>();
@@ -53,12 +53,12 @@ namespace RenveFen.Client.Helpers
                 result.Add(btnGo);
 
                 if (includeSplitter) result.Add(new ToolStripSeparator { Name = "tssGo", Size = new System.Drawing.Size(6, 25) });
-                ehg.TraceLeave(null, result);
+                ClassTracer.TraceLeave(null, result);
                 return result;
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
         }
@@ -107,7 +107,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static ToolStripMenuItem CreateMenuItem(GoMenuItem menuItem, IActiveCalculationWindow activeCalculationWindow, IEnumerable<GoMenuItem> hiddenItems, IEnumerable<GoMenuItem> disabledItems)
         {
-            ehg.TraceEnter($"{nameof(CreateMenuItem)}({nameof(menuItem)}, {nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            ClassTracer.TraceEnter($"{nameof(CreateMenuItem)}({nameof(menuItem)}, {nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 var result = new ToolStripMenuItem { Name = menuItem.DisplayName, Text = menuItem.Text, ToolTipText = menuItem.ToolTip };
@@ -120,12 +120,12 @@ namespace RenveFen.Client.Helpers
                 // Hiding a parent hides its children with it, and the same holds for disabling.
                 result.Visible = !hiddenItems.Contains(menuItem);
                 result.Enabled = !disabledItems.Contains(menuItem);
-                ehg.TraceLeave(null, result);
+                ClassTracer.TraceLeave(null, result);
                 return result;
             }
             catch (Exception ehx)
             {
-                ehg.TraceException(ehx);
+                ClassTracer.TraceException(ehx);
                 throw;
             }
         }
