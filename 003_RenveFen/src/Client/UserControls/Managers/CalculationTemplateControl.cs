@@ -776,7 +776,7 @@ namespace RenveFen.Client.UserControls.Managers
 
         #region CGT
 
-        private static LoggerAdapter cgt = LogManagerAdapter.GetLogger(typeof(CalculationTemplateControl));
+        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CalculationTemplateControl));
 
         #endregion
 
