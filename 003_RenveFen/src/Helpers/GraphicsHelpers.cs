@@ -20,7 +20,7 @@ namespace RenveFen.Helpers
         /// One logger is shared by every helper in this class. Each method asks it through
         /// ShouldTrace whether to trace before it builds any timing data.
         /// </summary>
-        private static LoggerAdapter cbr = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(GraphicsHelpers))));
+        private static LoggerAdapter ClassTracer = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(GraphicsHelpers))));
 
         private static Color InactiveCellColor = SystemColors.MenuBar;
         private static Color ActiveCellColor = SystemColors.ControlLightLight;
@@ -40,9 +40,9 @@ namespace RenveFen.Helpers
             long startTimestamp = 0;
             // The start timestamp is taken only when entry tracing is on. Otherwise it stays 0,
             // and the leave record gets 0 as its start.
-            if (cbr.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
+            if (ClassTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
             {
-                cbr.TraceEnter("Init()", traceParams, (string[])null, (object[])null);
+                ClassTracer.TraceEnter("Init()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -54,9 +54,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("Init()", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("Init()", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 // A bare throw rethrows with the original stack trace, so callers see the settings
@@ -64,8 +64,8 @@ namespace RenveFen.Helpers
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace RenveFen.Helpers
         {
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
+            if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
             {
-                cbr.TraceEnter("SaveUserSettings()", traceParams, (string[])null, (object[])null);
+                ClassTracer.TraceEnter("SaveUserSettings()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -92,16 +92,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("SaveUserSettings()", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -112,9 +112,9 @@ namespace RenveFen.Helpers
         {
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("GetSkinID()", traceParams, (string[])null, (object[])null))
+            if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, (string[])null, (object[])null))
             {
-                cbr.TraceEnter("GetSkinID()", traceParams, (string[])null, (object[])null);
+                ClassTracer.TraceEnter("GetSkinID()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             int result;
@@ -127,9 +127,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("GetSkinID()", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
@@ -137,8 +137,8 @@ namespace RenveFen.Helpers
             string[] returnNames = { null };
             object[] returnValues = { result };
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("GetSkinID()", traceParams, returnNames, returnValues))
-                cbr.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+            if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, returnNames, returnValues))
+                ClassTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             return result;
         }
 
@@ -152,9 +152,9 @@ namespace RenveFen.Helpers
             object[] argValues = { ID };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("SetSkinID(Int32)", traceParams, argNames, argValues))
+            if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, argNames, argValues))
             {
-                cbr.TraceEnter("SetSkinID(Int32)", traceParams, argNames, argValues);
+                ClassTracer.TraceEnter("SetSkinID(Int32)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -169,16 +169,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("SetSkinID(Int32)", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("SetSkinID(Int32)", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -194,9 +194,9 @@ namespace RenveFen.Helpers
             object[] argValues = { graphics, cellBounds, ThickColour, ThinColour };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues))
+            if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues))
             {
-                cbr.TraceEnter("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues);
+                ClassTracer.TraceEnter("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -226,16 +226,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -248,9 +248,9 @@ namespace RenveFen.Helpers
             object[] argValues = { gridView };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues))
+            if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues))
             {
-                cbr.TraceEnter("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues);
+                ClassTracer.TraceEnter("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -416,16 +416,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
         /// <summary>
         /// This records which grid positions, by row and column, hold a data cell. From that it
@@ -527,9 +527,9 @@ namespace RenveFen.Helpers
             object[] argValues = { historyRegister, gridView };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues))
+            if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues))
             {
-                cbr.TraceEnter("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues);
+                ClassTracer.TraceEnter("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -570,16 +570,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
-                cbr.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
+                ClassTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
         /// <summary>
         /// The corner radius is capped at half the height, so the corner arcs never overlap
@@ -592,9 +592,9 @@ namespace RenveFen.Helpers
             object[] argValues = { bounds, radius };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (cbr.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues))
+            if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues))
             {
-                cbr.TraceEnter("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues);
+                ClassTracer.TraceEnter("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             GraphicsPath result;
@@ -644,9 +644,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (cbr.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, exceptionNames, exceptionValues))
+                if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, exceptionNames, exceptionValues))
                 {
-                    cbr.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    ClassTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
@@ -654,8 +654,8 @@ namespace RenveFen.Helpers
             string[] returnNames = { null };
             object[] returnValues = { result };
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (cbr.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, returnNames, returnValues))
-                cbr.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+            if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, returnNames, returnValues))
+                ClassTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             return result;
         }
     }
