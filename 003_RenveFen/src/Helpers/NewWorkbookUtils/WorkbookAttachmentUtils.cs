@@ -363,9 +363,9 @@ namespace RenveFen.Helpers.NewWorkbookUtils
 
         static WorkbookAttachmentUtils()
         {
-            clx = LogManagerAdapter.GetLogger(typeof(WorkbookAttachmentUtils));
+            ClassTracer = LogManagerAdapter.GetLogger(typeof(WorkbookAttachmentUtils));
         }
 
-        private static LoggerAdapter clx;
+        private static LoggerAdapter ClassTracer;
     }
 }
