@@ -175,26 +175,26 @@ namespace RenveFen.Client.Forms.Base
 		#region Data Members
 
 		// Backing fields of the three properties below (declared in none of the parts).
-		private string gee;
-		private int gef;
-		private int geg;
+		private string _workingSelectedRows;
+		private int _workingKeyColumn;
+		private int _workingAmountColumn;
 
 		protected string WorkingSelectedRows
 		{
-			get { return gee; }
-			set { gee = value; }
+			get { return _workingSelectedRows; }
+			set { _workingSelectedRows = value; }
 		}
 
 		protected int WorkingKeyColumn
 		{
-			get { return gef; }
-			set { gef = value; }
+			get { return _workingKeyColumn; }
+			set { _workingKeyColumn = value; }
 		}
 
 		protected int WorkingAmountColumn
 		{
-			get { return geg; }
-			set { geg = value; }
+			get { return _workingAmountColumn; }
+			set { _workingAmountColumn = value; }
 		}
 
 		#endregion
