@@ -22,22 +22,22 @@ namespace RenveFen.Client.UserControls.Base
 {
     public partial class WorkbookControl : MappableControl
     {
-        private Guid fud;
-        private bool fue;
-        private List<IntegrationDefinition> fuf;
+        private Guid _currentLockId;
+        private bool _doNotShowMissingDataSheetDefinitionMessage;
+        private List<IntegrationDefinition> _workBookIntegrationDefinitions;
 
         public Guid CurrentLockId
         {
-            get { return fud; }
-            set { fud = value; }
+            get { return _currentLockId; }
+            set { _currentLockId = value; }
         }
 
         #region Private
 
         private bool DoNotShowMissingDataSheetDefinitionMessage
         {
-            get { return fue; }
-            set { fue = value; }
+            get { return _doNotShowMissingDataSheetDefinitionMessage; }
+            set { _doNotShowMissingDataSheetDefinitionMessage = value; }
         }
 
         #endregion
@@ -49,8 +49,8 @@ namespace RenveFen.Client.UserControls.Base
 
         private List<IntegrationDefinition> WorkBookIntegrationDefinitions
         {
-            get { return fuf; }
-            set { fuf = value; }
+            get { return _workBookIntegrationDefinitions; }
+            set { _workBookIntegrationDefinitions = value; }
         }
 
         #endregion
