@@ -17,18 +17,18 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
     public partial class RTCControl : MappableControl
     {
-        private Guid dia;
-        private int dib;
+        private Guid _currentLockID;
+        private int _currentCompanyID;
 
         public Guid CurrentLockID
         {
             get
             {
-                return dia;
+                return _currentLockID;
             }
             set
             {
-                dia = value;
+                _currentLockID = value;
             }
         }
 
@@ -36,11 +36,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             get
             {
-                return dib;
+                return _currentCompanyID;
             }
             set
             {
-                dib = value;
+                _currentCompanyID = value;
             }
         }
 
