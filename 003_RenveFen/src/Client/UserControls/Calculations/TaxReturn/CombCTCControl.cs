@@ -26,97 +26,97 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
   {
     private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CombCTCControl));
 
-    private Guid ddo;
+    private Guid _currentLockID;
     public Guid CurrentLockID
     {
       get
       {
         using (ClassTracer.Trace(levelModifier: 3))
         {
-          return ddo;
+          return _currentLockID;
         }
       }
       set
       {
         using (ClassTracer.Trace(levelModifier: 3, args: value))
         {
-          ddo = value;
+          _currentLockID = value;
         }
       }
     }
 
-    private int ddp;
+    private int _currentGroupID;
     public int CurrentGroupID
     {
       get
       {
         using (ClassTracer.Trace(levelModifier: 3))
         {
-          return ddp;
+          return _currentGroupID;
         }
       }
       set
       {
         using (ClassTracer.Trace(levelModifier: 3, args: value))
         {
-          ddp = value;
+          _currentGroupID = value;
         }
       }
     }
 
-    private int ddq;
+    private int _currentTRYearID;
     public int CurrentTRYearID
     {
       get
       {
         using (ClassTracer.Trace(levelModifier: 3))
         {
-          return ddq;
+          return _currentTRYearID;
         }
       }
       set
       {
         using (ClassTracer.Trace(levelModifier: 3, args: value))
         {
-          ddq = value;
+          _currentTRYearID = value;
         }
       }
     }
     
-    private DateTime ddr;
+    private DateTime _currentStartDate;
     public DateTime CurrentStartDate
     {
       get
       {
         using (ClassTracer.Trace(levelModifier: 3))
         {
-          return ddr;
+          return _currentStartDate;
         }
       }
       set
       {
         using (ClassTracer.Trace(levelModifier: 3, args: value))
         {
-          ddr = value;
+          _currentStartDate = value;
         }
       }
     }
     
-    private DateTime dds;
+    private DateTime _currentEndDate;
     public DateTime CurrentEndDate
     {
       get
       {
         using (ClassTracer.Trace(levelModifier: 3))
         {
-          return dds;
+          return _currentEndDate;
         }
       }
       set
       {
         using (ClassTracer.Trace(levelModifier: 3, args: value))
         {
-          dds = value;
+          _currentEndDate = value;
         }
       }
     }
