@@ -26,8 +26,8 @@ namespace RenveFen.UserControls.Calculations.Standard
 
     public partial class CTCControl : MappableControl
     {
-        private int fel;
-        private int fem;
+        private int _currentCompanyID;
+        private int _currentCalcHeaderID;
         private CTCCalcOptions ThisCTCCalcOptions;
         private Currency ThisLC;
         private Currency ThisFC;
@@ -45,11 +45,11 @@ namespace RenveFen.UserControls.Calculations.Standard
         {
             get
             {
-                return this.fel;
+                return this._currentCompanyID;
             }
             set
             {
-                this.fel = value;
+                this._currentCompanyID = value;
             }
         }
 
@@ -57,11 +57,11 @@ namespace RenveFen.UserControls.Calculations.Standard
         {
             get
             {
-                return this.fem;
+                return this._currentCalcHeaderID;
             }
             set
             {
-                this.fem = value;
+                this._currentCalcHeaderID = value;
             }
         }
 
