@@ -24,19 +24,19 @@ namespace RenveFen.Client.Helpers.Integration.Odata
             {
                 using (log.Enter())
                 {
-                    return etx;
+                    return _httpRequestSettings;
                 }
             }
         }
 
-        private readonly AdvancedHttpRequestSettings etx;
+        private readonly AdvancedHttpRequestSettings _httpRequestSettings;
         private readonly Simple.OData.Client.ODataClient _client;
         private readonly String _serviceName;
         private readonly String _parameterString;
 
         public oDataServiceReader(String baseUrl, String serviceName, String parameterString, AdvancedHttpRequestSettings httpRequestSettings, IIntegrationDataObjectProvider dataObjectProvider)
         {
-            etx = httpRequestSettings;
+            _httpRequestSettings = httpRequestSettings;
             _serviceName     = serviceName;
             _parameterString = parameterString;
             // Uri throws on a malformed base URL before any server call is made.
