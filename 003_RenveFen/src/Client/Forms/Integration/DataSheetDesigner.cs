@@ -24,7 +24,7 @@ namespace RenveFen.Client.Forms.Integration
     public class DataSheetDesigner : AutoCloseBaseForm
     {
         #region Private fields
-        private readonly RenveFen.Data.DataIntegration.IntegrationDefinition djp;
+        private readonly RenveFen.Data.DataIntegration.IntegrationDefinition _integrationDefinition;
         private BindingList<ColumnDesignClass> _columns = new BindingList<ColumnDesignClass>();
         // The next variable is used to prevent the column selection events
         // from being accepted if UpdateUiFromSelection is routed through
@@ -40,7 +40,7 @@ namespace RenveFen.Client.Forms.Integration
         public DataSheetDesigner(IntegrationDefinition definition)
         {
             InitializeComponent();
-            djp = definition;
+            _integrationDefinition = definition;
             lbcColumns.DataSource = _columns;
 
             if (!definition.IsReconSheet)
@@ -57,7 +57,7 @@ namespace RenveFen.Client.Forms.Integration
         /// <summary>
         /// Gets the <see cref="IntegrationDefinition"/> instance originally passed to the object in the constructor.
         /// </summary>
-        private IntegrationDefinition IntegrationDefinition => djp;
+        private IntegrationDefinition IntegrationDefinition => _integrationDefinition;
         #endregion
 
         #region Control events
