@@ -20,7 +20,7 @@ namespace RenveFen.Helpers.Comments
     public class GridRegistationDef
     {
         private static readonly LoggerAdapter trace = LogManagerAdapter.GetLogger(typeof(GridRegistationDef));
-        private readonly XmlDataControl czd;
+        private readonly XmlDataControl _xmlDataControl;
         public string WindowName;
         public string TemplateType;
         public OneClickEditSpanningDataGridView ScreenGrid;
@@ -41,7 +41,7 @@ namespace RenveFen.Helpers.Comments
             using (trace.TraceTrack(windowName, windowType, grid, gridData, xmlDataControl))
             {
                 SystemComments = new List<CommentItemDto>();
-                czd = xmlDataControl;
+                _xmlDataControl = xmlDataControl;
                 WindowName = windowName;
                 TemplateType = windowType;
                 ScreenGrid = grid;
@@ -74,7 +74,7 @@ namespace RenveFen.Helpers.Comments
             {
                 using (trace.TraceTrack())
                 {
-                    return czd;
+                    return _xmlDataControl;
                 }
             }
         }
