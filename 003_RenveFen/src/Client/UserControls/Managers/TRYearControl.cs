@@ -35,11 +35,11 @@ namespace RenveFen.Client.UserControls.Managers
 
         internal SuperTreeNode CurrentNode
         {
-            get { return cir; }
-            set { cir = value; }
+            get { return _currentNode; }
+            set { _currentNode = value; }
         }
 
-        private SuperTreeNode cir;
+        private SuperTreeNode _currentNode;
         private List<Company> ThisCompanies;
         private SortedDictionary<int, SortedDictionary<string, TRYear>> ThisTRYears;
         private List<CompanyGroups> relatedGroups;
