@@ -21,29 +21,29 @@ namespace RenveFen.Client.UserControls.Base
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			// WorkbookControl.OnPaint(PaintEventArgs)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e }))
 			{
 				logger.TraceEnter("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "e" }, new Object[] { e });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
 			{
 				base.OnPaint(e);
 				DrawWorkBookGraphicHighlights();
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, null, null)) {
-				logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("OnPaint(PaintEventArgs)", new[] { Tuple.Create("traceLevel", "6") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -57,12 +57,12 @@ namespace RenveFen.Client.UserControls.Base
 		public RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes GetRenveFenCellTypesInRange(IRange cells)
 		{
 			// WorkbookControl.GetRenveFenCellTypesInRange(IRange)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells }))
 			{
 				logger.TraceEnter("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "cells" }, new Object[] { cells });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -197,18 +197,18 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					cellTypes |= RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes.DatasheetFile;
 				}
-				RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes fug_rv = cellTypes;
+				RenveFen.Utilities.WorkbookUtils.RenveFenWorksheetCellTypes returnValue = cellTypes;
 				#region Return Tracing
-				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { returnValue }))
 				{
-					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { returnValue });
 				}
 				#endregion
-				return fug_rv;
-			} catch (Exception fug_zo) {
+				return returnValue;
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("GetRenveFenCellTypesInRange(IRange)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
@@ -222,29 +222,29 @@ namespace RenveFen.Client.UserControls.Base
 		public override void Refresh()
 		{
 			// WorkbookControl.Refresh()
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null))
 			{
 				logger.TraceEnter("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null);
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
 			{
 				base.Refresh();
 				DrawWorkBookGraphicHighlights();
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
-				logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("Refresh()", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -253,12 +253,12 @@ namespace RenveFen.Client.UserControls.Base
 		public GraphicsPath RoundedRect(Rectangle bounds, int radius)
 		{
 			// WorkbookControl.RoundedRect(Rectangle, Int32)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius }))
 			{
 				logger.TraceEnter("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "bounds", "radius" }, new Object[] { bounds, radius });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -282,14 +282,14 @@ namespace RenveFen.Client.UserControls.Base
 				if (radius == 0)
 				{
 					path.AddRectangle(bounds);
-					GraphicsPath fug_rv = path;
+					GraphicsPath rectanglePath = path;
 					#region Return Tracing
-					if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+					if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { rectanglePath }))
 					{
-						logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+						logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { rectanglePath });
 					}
 					#endregion
-					return fug_rv;
+					return rectanglePath;
 				}
 
 				// top left arc
@@ -308,18 +308,18 @@ namespace RenveFen.Client.UserControls.Base
 				path.AddArc(arc, 90, 90);
 
 				path.CloseFigure();
-				GraphicsPath fug_rv_c = path;
+				GraphicsPath roundedPath = path;
 				#region Return Tracing
-				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv_c }))
+				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { roundedPath }))
 				{
-					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv_c });
+					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { roundedPath });
 				}
 				#endregion
-				return fug_rv_c;
-			} catch (Exception fug_zo) {
+				return roundedPath;
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("RoundedRect(Rectangle, Int32)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
@@ -331,12 +331,12 @@ namespace RenveFen.Client.UserControls.Base
 		private void OpenAttachmentWindowBasic()
 		{
 			// WorkbookControl.OpenAttachmentWindowBasic()
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
 				logger.TraceEnter("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -363,13 +363,13 @@ namespace RenveFen.Client.UserControls.Base
 				SaveAndUpdateValues();
 				SuspendAutoSave = false;
 			}
-			catch (Exception fug_zo)
+			catch (Exception exception)
 			{
 				SuspendAutoSave = false;
 				#region Error Tracing
-				if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
+				if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { exception }))
 				{
-					logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+					logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
@@ -377,36 +377,36 @@ namespace RenveFen.Client.UserControls.Base
 			#region Return Tracing
 			if (logger.ShouldTrace("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("OpenAttachmentWindowBasic()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
 		private void saveAttachmentsToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// WorkbookControl.saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
 			{
 				logger.TraceEnter("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
 			{
 				// Saves only the attachment data to the server, not the workbook.
 				SaveNewAttachmentData();
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("saveAttachmentsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -414,28 +414,28 @@ namespace RenveFen.Client.UserControls.Base
 		private void SaveNewAttachmentData()
 		{
 			// WorkbookControl.SaveNewAttachmentData()
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
 				logger.TraceEnter("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
 			{
 				_workbookAttachmentUtils.SaveToServer();
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("SaveNewAttachmentData()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -445,12 +445,12 @@ namespace RenveFen.Client.UserControls.Base
 		public void ProcessSaveToServerAndUpdateCalculations(WorkbookView wbMain)
 		{
 			// WorkbookControl.ProcessSaveToServerAndUpdateCalculations(WorkbookView)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain }))
 			{
 				logger.TraceEnter("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "wbMain" }, new Object[] { wbMain });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -504,17 +504,17 @@ namespace RenveFen.Client.UserControls.Base
 				{
 					ToggleDebugMode(true);
 				}
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, null, null)) {
-				logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("ProcessSaveToServerAndUpdateCalculations(WorkbookView)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -522,12 +522,12 @@ namespace RenveFen.Client.UserControls.Base
 		public void SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
 		{
 			// WorkbookControl.SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
 				logger.TraceEnter("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -537,7 +537,7 @@ namespace RenveFen.Client.UserControls.Base
 					#region Return Tracing
 					if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 					{
-						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 					}
 					#endregion
 					return;
@@ -547,7 +547,7 @@ namespace RenveFen.Client.UserControls.Base
 					#region Return Tracing
 					if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 					{
-						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+						logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 					}
 					#endregion
 					return;
@@ -683,12 +683,12 @@ namespace RenveFen.Client.UserControls.Base
 					deleteWorksheetToolStripMenuItem.Enabled = false;
 				}
 			}
-			catch (Exception fug_zo)
+			catch (Exception exception)
 			{
 				#region Error Tracing
-				if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo }))
+				if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { exception }))
 				{
-					logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+					logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
@@ -696,7 +696,7 @@ namespace RenveFen.Client.UserControls.Base
 			#region Return Tracing
 			if (logger.ShouldTrace("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
 			{
-				logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("SetCurrentIntegrationDefinitionBasedOnActiveWorkSheet()", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
@@ -704,30 +704,30 @@ namespace RenveFen.Client.UserControls.Base
 		public IntegrationDefinition GetIntegrationDefinitionForWorksheet(string sheetName)
 		{
 			// WorkbookControl.GetIntegrationDefinitionForWorksheet(String)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName }))
 			{
 				logger.TraceEnter("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "sheetName" }, new Object[] { sheetName });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
 			{
 				// The result is null when the definitions are not loaded or when no name matches.
 				// SingleOrDefault throws when more than one definition has the same sheet name.
-				IntegrationDefinition fug_rv = WorkBookIntegrationDefinitions?.SingleOrDefault(d => d.SheetName == sheetName);
+				IntegrationDefinition returnValue = WorkBookIntegrationDefinitions?.SingleOrDefault(d => d.SheetName == sheetName);
 				#region Return Tracing
-				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { fug_rv }))
+				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new Object[] { returnValue }))
 				{
-					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { fug_rv });
+					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new string[] { null }, new Object[] { returnValue });
 				}
 				#endregion
-				return fug_rv;
-			} catch (Exception fug_zo) {
+				return returnValue;
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("GetIntegrationDefinitionForWorksheet(String)", new[] { Tuple.Create("traceLevel", "1") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
@@ -737,12 +737,12 @@ namespace RenveFen.Client.UserControls.Base
 		private void showIconsToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// WorkbookControl.showIconsToolStripMenuItem_Click(Object, EventArgs)
-			long fug_ts = 0;
+			long traceStartTime = 0;
 			#region Arguments Tracing
 			if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e }))
 			{
 				logger.TraceEnter("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new Object[] { sender, e });
-				fug_ts = Stopwatch.GetTimestamp();
+				traceStartTime = Stopwatch.GetTimestamp();
 			}
 			#endregion
 			try
@@ -755,17 +755,17 @@ namespace RenveFen.Client.UserControls.Base
 				wbMain.Invalidate();
 
 				SaveUserPersonalSettings();
-			} catch (Exception fug_zo) {
+			} catch (Exception exception) {
 				#region Error Tracing
-				if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { fug_zo })) {
-					logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { fug_zo });
+				if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new Object[] { exception })) {
+					logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), new[] { "$exception" }, new Object[] { exception });
 				}
 				#endregion
 				throw;
 			}
 			#region Return Tracing
 			if (logger.ShouldTrace("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-				logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, fug_ts, Stopwatch.GetTimestamp(), null, null);
+				logger.TraceLeave("showIconsToolStripMenuItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, traceStartTime, Stopwatch.GetTimestamp(), null, null);
 			}
 			#endregion
 		}
