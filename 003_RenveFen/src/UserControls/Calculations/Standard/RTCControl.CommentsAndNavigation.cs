@@ -41,8 +41,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             long __traceStopWatchStart = default(long);
             // Tracing is decided per call at trace level "2". TraceEnter and the stopwatch start
             // run only when ShouldTrace agrees.
-            if (fdw.ShouldTrace("LaunchCommentDialog()", arguments, null, null)) {
-                fdw.TraceEnter("LaunchCommentDialog()", arguments, null, null);
+            if (logger.ShouldTrace("LaunchCommentDialog()", arguments, null, null)) {
+                logger.TraceEnter("LaunchCommentDialog()", arguments, null, null);
                 __traceStopWatchStart = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try {
@@ -71,11 +71,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                 // the one from entry, so every trace point gets its own level "2" entry.
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("LaunchCommentDialog()", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("LaunchCommentDialog()", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
                     // Elapsed time runs from the entry timestamp to the moment of failure, not to
                     // the end of the method.
-                    fdw.TraceLeave("LaunchCommentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("LaunchCommentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 // After the rethrow the normal TraceLeave below is never reached, so each call
@@ -85,8 +85,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             // Reached only when the body completed without throwing.
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("LaunchCommentDialog()", arguments, null, null)) {
-                fdw.TraceLeave("LaunchCommentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("LaunchCommentDialog()", arguments, null, null)) {
+                logger.TraceLeave("LaunchCommentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -99,8 +99,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("LaunchAttachmentDialog()", arguments, null, null)) {
-                fdw.TraceEnter("LaunchAttachmentDialog()", arguments, null, null);
+            if (logger.ShouldTrace("LaunchAttachmentDialog()", arguments, null, null)) {
+                logger.TraceEnter("LaunchAttachmentDialog()", arguments, null, null);
                 __traceStopWatchStart = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try {
@@ -124,18 +124,18 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("LaunchAttachmentDialog()", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("LaunchAttachmentDialog()", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
                     // A failed open is traced with the exception and then rethrown to the caller.
-                    fdw.TraceLeave("LaunchAttachmentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("LaunchAttachmentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("LaunchAttachmentDialog()", arguments, null, null)) {
-                fdw.TraceLeave("LaunchAttachmentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("LaunchAttachmentDialog()", arguments, null, null)) {
+                logger.TraceLeave("LaunchAttachmentDialog()", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -151,14 +151,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             long __traceStopWatchStart = default(long);
             // itemID and qualifier are handed to the tracer by name so the trace record shows
             // which cell was requested.
-            if (fdw.ShouldTrace("SelectCell(Int64, String)", arguments, new string[] {
+            if (logger.ShouldTrace("SelectCell(Int64, String)", arguments, new string[] {
                         "itemID",
                         "qualifier"
                     }, new object[] {
                         itemID,
                         qualifier
                     })) {
-                fdw.TraceEnter("SelectCell(Int64, String)", arguments, new string[] {
+                logger.TraceEnter("SelectCell(Int64, String)", arguments, new string[] {
                         "itemID",
                         "qualifier"
                     }, new object[] {
@@ -242,9 +242,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("SelectCell(Int64, String)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("SelectCell(Int64, String)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("SelectCell(Int64, String)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("SelectCell(Int64, String)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 // A bare throw keeps the original stack trace, so the caller sees the same
@@ -253,8 +253,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("SelectCell(Int64, String)", arguments, null, null)) {
-                fdw.TraceLeave("SelectCell(Int64, String)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("SelectCell(Int64, String)", arguments, null, null)) {
+                logger.TraceLeave("SelectCell(Int64, String)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -269,14 +269,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -302,9 +302,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 // Only an exception escaping HandleError gets this far.
@@ -312,8 +312,8 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("ctcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -327,14 +327,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -361,17 +361,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("dtcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -385,14 +385,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -418,17 +418,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("itlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -442,14 +442,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -475,17 +475,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("rtlToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -499,14 +499,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -530,17 +530,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("reconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -553,14 +553,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -584,17 +584,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("glReconToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -607,14 +607,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -638,17 +638,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("journalToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -662,14 +662,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -693,17 +693,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("trialBalanceToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -717,14 +717,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -748,17 +748,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("workbookToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -772,14 +772,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -803,17 +803,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("cbcToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }
@@ -827,14 +827,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             System.Tuple<string, string>[] arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
             long __traceStopWatchStart = default(long);
-            if (fdw.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+            if (logger.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
                         sender,
                         e
                     })) {
-                fdw.TraceEnter("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
+                logger.TraceEnter("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, new string[] {
                         "sender",
                         "e"
                     }, new object[] {
@@ -860,17 +860,17 @@ namespace RenveFen.UserControls.Calculations.Standard
                 exceptionCaptureVariableValues[0] = exception;
                 arguments = new System.Tuple<string, string>[1];
                 arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-                if (fdw.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
+                if (logger.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, exceptionCaptureVariableNames, 
                         exceptionCaptureVariableValues)) {
-                    fdw.TraceLeave("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+                    logger.TraceLeave("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                         exceptionCaptureVariableNames, exceptionCaptureVariableValues);
                 }
                 throw;
             }
             arguments = new System.Tuple<string, string>[1];
             arguments[0] = System.Tuple.Create<string, string>("traceLevel", "2");
-            if (fdw.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
-                fdw.TraceLeave("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
+            if (logger.ShouldTrace("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, null, null)) {
+                logger.TraceLeave("deferredTaxToolStripMenuItem_Click(Object, EventArgs)", arguments, __traceStopWatchStart, System.Diagnostics.Stopwatch.GetTimestamp(), 
                     null, null);
             }
         }

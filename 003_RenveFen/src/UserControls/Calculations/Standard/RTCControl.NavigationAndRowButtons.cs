@@ -31,9 +31,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       // traceStart stays zero when tracing is off on entry; if tracing is switched on before
       // leave, the measured duration is not meaningful.
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -56,18 +56,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       // The config is rebuilt for the leave trace because the entry arrays are not reused past the
       // try block.
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -78,9 +78,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -101,16 +101,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -121,9 +121,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -142,16 +142,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -162,9 +162,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -183,16 +183,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -203,9 +203,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -226,16 +226,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -246,9 +246,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -267,16 +267,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -287,9 +287,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -310,16 +310,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -330,9 +330,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -371,16 +371,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -391,9 +391,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -482,16 +482,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -502,9 +502,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -537,16 +537,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -557,9 +557,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -591,16 +591,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
 
@@ -611,9 +611,9 @@ namespace RenveFen.UserControls.Calculations.Standard
       object[] traceValues = new object[] { sender, e };
       Tuple<string, string>[] traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
       long traceStart = default;
-      if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+      if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
       {
-        fdw.TraceEnter(traceName, traceConfig, traceNames, traceValues);
+        logger.TraceEnter(traceName, traceConfig, traceNames, traceValues);
         traceStart = Stopwatch.GetTimestamp();
       }
       try
@@ -634,16 +634,16 @@ namespace RenveFen.UserControls.Calculations.Standard
         traceNames = new string[] { "$exception" };
         traceValues = new object[] { exception };
         traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-        if (fdw.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
+        if (logger.ShouldTrace(traceName, traceConfig, traceNames, traceValues))
         {
-          fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
+          logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), traceNames, traceValues);
         }
         throw;
       }
       traceConfig = new Tuple<string, string>[] { Tuple.Create("traceLevel", "2") };
-      if (fdw.ShouldTrace(traceName, traceConfig, null, null))
+      if (logger.ShouldTrace(traceName, traceConfig, null, null))
       {
-        fdw.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
+        logger.TraceLeave(traceName, traceConfig, traceStart, Stopwatch.GetTimestamp(), null, null);
       }
     }
   }
