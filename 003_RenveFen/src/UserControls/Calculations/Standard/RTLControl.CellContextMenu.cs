@@ -30,7 +30,7 @@ namespace RenveFen.UserControls.Calculations.Standard
     {
         private void selectCalculationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "selectCalculationsToolStripMenuItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "selectCalculationsToolStripMenuItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -46,7 +46,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void btnAccept_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "btnAccept_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "btnAccept_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -74,7 +74,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void btnShowMappings_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "btnShowMappings_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "btnShowMappings_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -99,7 +99,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "ContextMenuStrip_Opening(Object, CancelEventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "ContextMenuStrip_Opening(Object, CancelEventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 // Every menu item is reset first so that a previous opening never leaves an action
                 // enabled for a cell that no longer supports it.
@@ -148,7 +148,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void MapItem_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "MapItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "MapItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -188,7 +188,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void UnmapItem_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "UnmapItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "UnmapItem_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -218,7 +218,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void SwapSign_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "SwapSign_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "SwapSign_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -245,7 +245,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void SetPercentage_Click(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "SetPercentage_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "SetPercentage_Click(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {
@@ -278,7 +278,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void dgvRTL_CurrentCellChanged(object sender, EventArgs e)
         {
-            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(fdk, "dgvRTL_CurrentCellChanged(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
+            using (LoggerTracerStopwatch logger = new LoggerTracerStopwatch(log, "dgvRTL_CurrentCellChanged(Object, EventArgs)", new object[] { sender, e }, traceLevel: 2))
             {
                 try
                 {

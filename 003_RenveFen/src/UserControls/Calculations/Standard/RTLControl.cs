@@ -28,9 +28,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                    if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
                     {
-                        fdk.TraceEnter("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103);
+                        log.TraceEnter("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -44,9 +44,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_3598d8422d7e43c2a777979f7a9994af)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                            if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "get_CurrentLockID()",
                                     debugTraceSettings_e68d2dec152045e886388170e4f22103,
                                     debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47,
@@ -62,12 +62,12 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                        if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
                         {
                             // The traced getter logs the value it is about to return. The value
                             // was captured inside the try, so the log matches what the caller
                             // receives.
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "get_CurrentLockID()",
                                 debugTraceSettings_e68d2dec152045e886388170e4f22103,
                                 debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47,
@@ -95,11 +95,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
+                    if (log.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
                     {
                         // The incoming value is logged on entry. TraceLeave below passes null
                         // arrays because a setter has no return value.
-                        fdk.TraceEnter(
+                        log.TraceEnter(
                             "set_CurrentLockID(Guid)",
                             __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab,
                             new [] { "value" },
@@ -115,9 +115,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception __debugTraceException_5c55a56819fb418585a82a9a4b95a5b1)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
+                            if (log.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "set_CurrentLockID(Guid)",
                                     __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab,
                                     __debugTraceLogDuration_dfcb48720670468c9c73418237ab2514,
@@ -131,10 +131,10 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
+                        if (log.ShouldTrace("set_CurrentLockID(Guid)", __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab))
                         {
                             // No return value to record, so both arrays are null.
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "set_CurrentLockID(Guid)",
                                 __debugTraceSettings_6e472b83ef144027a1595bebfac3d6ab,
                                 __debugTraceLogDuration_dfcb48720670468c9c73418237ab2514,
@@ -171,9 +171,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                    if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
                     {
-                        fdk.TraceEnter("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa);
+                        log.TraceEnter("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -187,9 +187,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_84bebdca2b6b46cf84d52994d83d93fb)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                            if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "get_CurrentCompanyID()",
                                     debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa,
                                     debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578,
@@ -202,9 +202,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                        if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "get_CurrentCompanyID()",
                                 debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa,
                                 debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578,
@@ -230,9 +230,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
+                    if (log.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
                     {
-                        fdk.TraceEnter(
+                        log.TraceEnter(
                             "set_CurrentCompanyID(Int32)",
                             __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991,
                             new [] { "value" },
@@ -248,9 +248,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception __debugTraceException_1866d09e4c774835a19d5ffd547c2333)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
+                            if (log.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "set_CurrentCompanyID(Int32)",
                                     __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991,
                                     __debugTraceLogDuration_31a8e926d3424bbdb9465013a7fe0cb8,
@@ -263,9 +263,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
+                        if (log.ShouldTrace("set_CurrentCompanyID(Int32)", __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "set_CurrentCompanyID(Int32)",
                                 __debugTraceSettings_2b399d3ce3df4bb6b4ae48c784f9e991,
                                 __debugTraceLogDuration_31a8e926d3424bbdb9465013a7fe0cb8,
@@ -300,9 +300,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                    if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
                     {
-                        fdk.TraceEnter("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d);
+                        log.TraceEnter("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -316,9 +316,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_b154e42a9a8846b48d6c5b18952f82e4)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                            if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "get_CurrentTaxPeriodID()",
                                     debugTraceSettings_214ae0bfea7a438c85ab6060629e135d,
                                     debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b,
@@ -331,9 +331,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                        if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "get_CurrentTaxPeriodID()",
                                 debugTraceSettings_214ae0bfea7a438c85ab6060629e135d,
                                 debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b,
@@ -359,9 +359,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
+                    if (log.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
                     {
-                        fdk.TraceEnter(
+                        log.TraceEnter(
                             "set_CurrentTaxPeriodID(Int32)",
                             __debugTraceSettings_338543ae300d4be19df481d9f5c28bda,
                             new [] { "value" },
@@ -377,9 +377,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception __debugTraceException_fca5ad85a9dc4bbf9a754bb2b3a8e82f)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
+                            if (log.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "set_CurrentTaxPeriodID(Int32)",
                                     __debugTraceSettings_338543ae300d4be19df481d9f5c28bda,
                                     __debugTraceLogDuration_30047eb2e29f410fb99543684d50aaf4,
@@ -392,9 +392,9 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
+                        if (log.ShouldTrace("set_CurrentTaxPeriodID(Int32)", __debugTraceSettings_338543ae300d4be19df481d9f5c28bda))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "set_CurrentTaxPeriodID(Int32)",
                                 __debugTraceSettings_338543ae300d4be19df481d9f5c28bda,
                                 __debugTraceLogDuration_30047eb2e29f410fb99543684d50aaf4,
@@ -430,9 +430,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                    if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
                     {
-                        fdk.TraceEnter("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf);
+                        log.TraceEnter("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_acfc09bc3933407da294762b7ea18951 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -446,9 +446,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_ba2f5e4191cb440394ea5e0106b92bc9)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                            if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "get_CurrentCalculationType()",
                                     debugTraceSettings_20a55bed820d48f08caeb38c150743bf,
                                     debugTraceLogDuration_acfc09bc3933407da294762b7ea18951,
@@ -461,9 +461,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                        if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "get_CurrentCalculationType()",
                                 debugTraceSettings_20a55bed820d48f08caeb38c150743bf,
                                 debugTraceLogDuration_acfc09bc3933407da294762b7ea18951,
@@ -499,9 +499,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                 // ShouldTrace decides whether this traced copy of the body runs or the plain copy
                 // after the block. The two copies must stay identical, or the control will behave
                 // differently depending on the trace settings.
-                if (fdk.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
                 {
-                    fdk.TraceEnter(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9);
+                    log.TraceEnter(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -517,9 +517,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_daf92a177ffc4567aaf1b48d394896ee)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (fdk.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                        if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 ".ctor()",
                                 debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9,
                                 debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3,
@@ -532,9 +532,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (fdk.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                    if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
                     {
-                        fdk.TraceLeave(
+                        log.TraceLeave(
                             ".ctor()",
                             debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9,
                             debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3,
@@ -572,9 +572,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (fdk.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
                 {
-                    fdk.TraceEnter("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34);
+                    log.TraceEnter("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -617,9 +617,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_5a3da59335e1468faeec846ec241914e)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (fdk.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                        if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "CreateMappingMenu()",
                                 debugTraceSettings_1accf488027945319042c3dd968d9c34,
                                 debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55,
@@ -632,9 +632,9 @@ namespace RenveFen.UserControls.Calculations.Standard
         
                     /* If you modify any of the variables within the protected code block they won't reflect
                      * into the Logger.TraceLeave method */
-                    if (fdk.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                    if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
                     {
-                        fdk.TraceLeave(
+                        log.TraceLeave(
                             "CreateMappingMenu()",
                             debugTraceSettings_1accf488027945319042c3dd968d9c34,
                             debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55,
@@ -694,9 +694,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (fdk.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
                 {
-                    fdk.TraceEnter(
+                    log.TraceEnter(
                         "_viewAuditLog_Click(Object, EventArgs)",
                         debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
                         new [] { "sender", "e" },
@@ -727,9 +727,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_4f73dfcfe9d747fea071a5a579466821)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (fdk.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                        if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "_viewAuditLog_Click(Object, EventArgs)",
                                 debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
                                 debugTraceLogDuration_78b3e7c79a334e8986cd741a541f0300,
@@ -742,9 +742,9 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                      * into the Logger.TraceLeave method */
-                    if (fdk.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                    if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
                     {
-                        fdk.TraceLeave(
+                        log.TraceLeave(
                             "_viewAuditLog_Click(Object, EventArgs)",
                             debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
                             debugTraceLogDuration_78b3e7c79a334e8986cd741a541f0300,
@@ -792,9 +792,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (fdk.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                    if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
                     {
-                        fdk.TraceEnter("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0);
+                        log.TraceEnter("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -808,9 +808,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_ec855818297e4ed685a3033f0b43fa91)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (fdk.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                            if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
                             {
-                                fdk.TraceLeave(
+                                log.TraceLeave(
                                     "get_Title()",
                                     debugTraceSettings_6b16595892d641cab1296c38dddb2fd0,
                                     debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4,
@@ -823,9 +823,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (fdk.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                        if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "get_Title()",
                                 debugTraceSettings_6b16595892d641cab1296c38dddb2fd0,
                                 debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4,
@@ -855,9 +855,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (fdk.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
                 {
-                    fdk.TraceEnter(
+                    log.TraceEnter(
                         "OnLoad(EventArgs)",
                         debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
                         new [] { "e" },
@@ -927,9 +927,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_2e8d41c7a5f94b0c9d3a6e1b7f02c58d)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (fdk.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                        if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "OnLoad(EventArgs)",
                                 debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
                                 debugTraceLogDuration_165af538a5b6437e856f90f5dc9dcfcc,
@@ -942,9 +942,9 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (fdk.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                    if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
                     {
-                        fdk.TraceLeave(
+                        log.TraceLeave(
                             "OnLoad(EventArgs)",
                             debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
                             debugTraceLogDuration_165af538a5b6437e856f90f5dc9dcfcc,
@@ -1026,9 +1026,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     global::System.Tuple.Create("traceLevel", "1"),
                 };
 
-                if (fdk.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
                 {
-                    fdk.TraceEnter("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067);
+                    log.TraceEnter("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -1045,9 +1045,9 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_033359e24a8e44b7bef5412ca82c341c)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (fdk.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                        if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
                         {
-                            fdk.TraceLeave(
+                            log.TraceLeave(
                                 "DoRefresh()",
                                 debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067,
                                 debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d,
@@ -1060,9 +1060,9 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (fdk.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                    if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
                     {
-                        fdk.TraceLeave(
+                        log.TraceLeave(
                             "DoRefresh()",
                             debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067,
                             debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d,
