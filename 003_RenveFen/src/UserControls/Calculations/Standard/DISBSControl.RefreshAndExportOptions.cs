@@ -23,7 +23,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         public override bool CanBringToFront(Dictionary<string, string> matchList)
         {
-            using (fgn.BeginTraceScope(new { matchList }))
+            using (logger.BeginTraceScope(new { matchList }))
             {
                 var retval=base.CanBringToFront(matchList);
                 try
@@ -56,7 +56,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         protected override void RefreshForm(object sender, RefreshWindowEventArgs e)
         {
-            using (fgn.BeginTraceScope(new { sender, e }))
+            using (logger.BeginTraceScope(new { sender, e }))
             {
                 try
                 {
@@ -179,7 +179,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override Dictionary<string, object> ProcessUpdateLocalData(XPathNavigator data)
         {
-            using (fgn.BeginTraceVerboseScope(new { data }))
+            using (logger.BeginTraceVerboseScope(new { data }))
             {
                 var retval = base.ProcessUpdateLocalData(data);
                 // With null data only the base entries are returned, and none of the keys below
@@ -198,7 +198,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override Dictionary<string, object> ProcessRowLocalData(int rowIndex, XPathNavigator data)
         {
-            using (fgn.BeginTraceVerboseScope(new { rowIndex, data }))
+            using (logger.BeginTraceVerboseScope(new { rowIndex, data }))
             {
                 var retval = base.ProcessRowLocalData(rowIndex, data);
                 // With null data only the base entries are returned, and none of the row keys
@@ -222,7 +222,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         protected override object GetPrintExportOptions()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 return new Dictionary<CalculationSelection, string>
                        {
@@ -239,7 +239,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         
         protected override CalculationSelection GetSelectPrintCalculations()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 var selector = new AccCalculationSelector{
                                                              AllowCBC=ThisCalcOptions.CBCAvailable,
@@ -252,7 +252,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override CalculationSelection GetSelectExportCalculations()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 // Unlike printing, export also offers the workbook option.
                 var selector = new AccCalculationSelector{
@@ -266,7 +266,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override string GetIndividualExportFileName()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 // Underscores in the calculation type become spaces, so a value "A_B" appears as
                 // "A B" in the file name.
@@ -278,7 +278,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override string GetWorkbookExportFileName()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 return ThisCompany.Name + " - Workbook" + " - " + ThisTaxPeriod.Description + ".xlsx";
             }
@@ -286,7 +286,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override string GetCombinedExportFileName()
         {
-            using (fgn.BeginTraceScope())
+            using (logger.BeginTraceScope())
             {
                 return ThisCompany.Name + " - " + ThisTaxPeriod.Description + ".xlsx";
             }
@@ -297,7 +297,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         public bool CanShow(IWin32Window parent)
         {
-            using (fgn.BeginTraceScope(new { parent }))
+            using (logger.BeginTraceScope(new { parent }))
             {
                 var erDialog = new MissingExchangeRates
                                {
@@ -321,7 +321,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         internal void CheckMapping()
         {
-            using (fgn.BeginTraceDebugScope())
+            using (logger.BeginTraceDebugScope())
             {
                 if (ThisCalcOptions.CurrentYearMappingRequired)
                     new DISBSMapping(isPrevious: false)

@@ -21,7 +21,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         void LoadLists()
         {
-            fgn.TraceEnter(traceLevel: 2);
+            logger.TraceEnter(traceLevel: 2);
             try
             {
                 // The request uses the view of the options held before this reload. It sends 0
@@ -55,10 +55,10 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         /// <summary>
         /// Sets menu and button state from the options and the user's roles. All role-dependent
@@ -67,7 +67,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         void Workflow()
         {
-            fgn.TraceEnter(traceLevel: 2);
+            logger.TraceEnter(traceLevel: 2);
             try
             {
                 try
@@ -237,14 +237,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         void PopulateGrid(bool doRedraw)
         {
-            fgn.TraceEnter(doRedraw, traceLevel: 2);
+            logger.TraceEnter(doRedraw, traceLevel: 2);
             try
             {
                 // A full redraw leaves no row selected, so the row buttons are disabled until
@@ -260,10 +260,10 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         /// <summary>
         /// Selects and scrolls to the "ThisYear" cell of the item with the given ID. The first
@@ -272,7 +272,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         void SelectCell(long itemID)
         {
-            fgn.TraceEnter(itemID, traceLevel: 2);
+            logger.TraceEnter(itemID, traceLevel: 2);
             try
             {
                 // Skipped entirely while the grid is already redrawing, so redraws are never
@@ -323,10 +323,10 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         #endregion
 
@@ -339,7 +339,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         private void ctcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 // The inner catch passes any failure to the application's error handler, so the
@@ -356,14 +356,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         private void rtcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -377,14 +377,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         private void dtcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -399,14 +399,14 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         private void itlToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -420,15 +420,15 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
 
         private void rtlToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -442,15 +442,15 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
 
         private void reconToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -464,15 +464,15 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
 
         private void glReconToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            fgn.TraceEnter(sender, e, traceLevel: 2);
+            logger.TraceEnter(sender, e, traceLevel: 2);
             try
             {
                 try
@@ -486,10 +486,10 @@ namespace RenveFen.UserControls.Calculations.Standard
             }
             catch (Exception logException)
             {
-                fgn.TraceLeave(thrown: logException, traceLevel: 2);
+                logger.TraceLeave(thrown: logException, traceLevel: 2);
                 throw;
             }
-            fgn.TraceLeave(traceLevel: 2);
+            logger.TraceLeave(traceLevel: 2);
         }
         #endregion
     }
