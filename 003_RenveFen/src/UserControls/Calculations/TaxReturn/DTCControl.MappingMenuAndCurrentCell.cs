@@ -20,7 +20,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -113,7 +113,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
                 {
                     // This logs the exception and then hands it to Program.HandleError, like the
                     // click handlers.
-                    faq.Exception(ex);
+                    debugLogger.Exception(ex);
                     Program.HandleError(ex, Program.Severity.Medium);
                 }
             }
@@ -125,7 +125,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void MapItem_Click(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -214,7 +214,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void UnmapItem_Click(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -284,7 +284,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void SwapSign_Click(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -348,7 +348,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void SetPercentage_Click(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -421,7 +421,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         void Rollback_Click(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
@@ -475,7 +475,7 @@ namespace RenveFen.UserControls.Calculations.TaxReturn
         /// </summary>
         private void dgvDTC_CurrentCellChanged(object sender, EventArgs e)
         {
-            using (faq.Scope())
+            using (debugLogger.Scope())
             {
                 try
                 {
