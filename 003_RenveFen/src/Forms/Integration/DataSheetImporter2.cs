@@ -30,9 +30,9 @@ namespace RenveFen.Forms.Integration
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
 			// Timing starts only when tracing is enabled. Otherwise startTicks stays 0.
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
+				log.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -124,18 +124,18 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				// The bare throw rethrows the exception with its original stack trace after the
 				// leave trace is written.
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -152,9 +152,9 @@ namespace RenveFen.Forms.Integration
 			object[] parameterValues = { mappedColumn, validMappableColumns };
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
+			if (log.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
 			{
-				dkk.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
+				log.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -170,18 +170,18 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
 			string[] returnNames = { null };
 			object[] returnValues = { returnValue };
-			if (dkk.ShouldTrace(methodName, traceOptions, returnNames, returnValues))
+			if (log.ShouldTrace(methodName, traceOptions, returnNames, returnValues))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), returnNames, returnValues);
 			}
 			return returnValue;
 		}
@@ -191,9 +191,9 @@ namespace RenveFen.Forms.Integration
 			const string methodName = "SaveImportDefinition()";
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
+				log.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -222,16 +222,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -240,9 +240,9 @@ namespace RenveFen.Forms.Integration
 			const string methodName = "LoadImportDefinitionData()";
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
+				log.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -312,16 +312,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -332,9 +332,9 @@ namespace RenveFen.Forms.Integration
 			object[] parameterValues = { sender, e };
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
+			if (log.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
 			{
-				dkk.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
+				log.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -355,16 +355,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -373,9 +373,9 @@ namespace RenveFen.Forms.Integration
 			const string methodName = "LoadDataSources()";
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
+				log.TraceEnter(methodName, traceOptions, (string[])null, (object[])null);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -437,16 +437,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -457,9 +457,9 @@ namespace RenveFen.Forms.Integration
 			object[] parameterValues = { sender, e };
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
+			if (log.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
 			{
-				dkk.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
+				log.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -523,16 +523,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -543,9 +543,9 @@ namespace RenveFen.Forms.Integration
 			object[] parameterValues = { sender, e };
 			Tuple<string, string>[] traceOptions = { Tuple.Create("traceLevel", "2") };
 			long startTicks = 0;
-			if (dkk.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
+			if (log.ShouldTrace(methodName, traceOptions, parameterNames, parameterValues))
 			{
-				dkk.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
+				log.TraceEnter(methodName, traceOptions, parameterNames, parameterValues);
 				startTicks = Stopwatch.GetTimestamp();
 			}
 
@@ -559,16 +559,16 @@ namespace RenveFen.Forms.Integration
 			{
 				string[] names = { "$exception" };
 				object[] values = { exception };
-				if (dkk.ShouldTrace(methodName, traceOptions, names, values))
+				if (log.ShouldTrace(methodName, traceOptions, names, values))
 				{
-					dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
+					log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), names, values);
 				}
 				throw;
 			}
 
-			if (dkk.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
+			if (log.ShouldTrace(methodName, traceOptions, (string[])null, (object[])null))
 			{
-				dkk.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				log.TraceLeave(methodName, traceOptions, startTicks, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 	}
