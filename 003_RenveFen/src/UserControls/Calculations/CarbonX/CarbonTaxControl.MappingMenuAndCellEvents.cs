@@ -38,9 +38,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             // written if tracing turns on mid-call, and it then reports a duration measured from
             // 0.
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -95,14 +95,14 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 // The exception is logged on the way out and rethrown unchanged, so the menu
                 // opening fails as it would without tracing.
                 throw;
             }
-            if (fng.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("ContextMenuStrip_Opening(Object, CancelEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -113,9 +113,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void MapItem_Click(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -194,12 +194,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("MapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -209,9 +209,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void UnmapItem_Click(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -256,12 +256,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("UnmapItem_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -270,9 +270,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void SwapSign_Click(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -310,12 +310,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("SwapSign_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -325,9 +325,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void SetPercentage_Click(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -374,12 +374,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("SetPercentage_Click(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -389,9 +389,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void dgvCTC_CurrentCellChanged(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -473,20 +473,20 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("dgvCTC_CurrentCellChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         private void dgvCTC_CellClick(object sender, DataGridViewCellEventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -525,12 +525,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("dgvCTC_CellClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -539,13 +539,13 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void dgvCTC_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
-            if (fng.ShouldTrace("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("dgvCTC_CellDoubleClick(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -558,20 +558,20 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             // unless tracing was on at entry. A leave trace written without an enter trace then
             // still has a real duration.
             long Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
-            if (fng.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
-                fng.TraceEnter("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+            if (Tracer.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+                Tracer.TraceEnter("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
             try
             {
                 await Program.HandleDataChanged(dgvCTC, e);
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("dgvCTC_CellValueChanged(Object, DataGridViewCellEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -580,9 +580,9 @@ namespace RenveFen.UserControls.Calculations.CarbonX
         private void dgvCTC_SelectionChanged(object sender, EventArgs e)
         {
             long Timestamp_1 = 0;
-            if (fng.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (Tracer.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                fng.TraceEnter("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                Tracer.TraceEnter("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 Timestamp_1 = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -591,12 +591,12 @@ namespace RenveFen.UserControls.Calculations.CarbonX
             }
             catch (Exception exception_1)
             {
-                if (fng.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
-                    fng.TraceLeave("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
+                if (Tracer.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { exception_1 }))
+                    Tracer.TraceLeave("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception_1 });
                 throw;
             }
-            if (fng.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
-                fng.TraceLeave("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (Tracer.ShouldTrace("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, (string[])null, (object[])null))
+                Tracer.TraceLeave("dgvCTC_SelectionChanged(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, Timestamp_1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
     }
 }
