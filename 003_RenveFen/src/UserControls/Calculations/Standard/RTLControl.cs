@@ -19,18 +19,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         { 
             get
             {
-                global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_e68d2dec152045e886388170e4f22103 = 
+                global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                     global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
                 
                 /* Parameters Trace */
                 {
-                    debugTraceSettings_e68d2dec152045e886388170e4f22103 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                    traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                    if (log.ShouldTrace("get_CurrentLockID()", traceSettings))
                     {
-                        log.TraceEnter("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103);
+                        log.TraceEnter("get_CurrentLockID()", traceSettings);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -44,11 +44,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_3598d8422d7e43c2a777979f7a9994af)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                            if (log.ShouldTrace("get_CurrentLockID()", traceSettings))
                             {
                                 log.TraceLeave(
                                     "get_CurrentLockID()",
-                                    debugTraceSettings_e68d2dec152045e886388170e4f22103,
+                                    traceSettings,
                                     debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47,
                                     global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                     new string[] { "$exception" },
@@ -62,14 +62,14 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (log.ShouldTrace("get_CurrentLockID()", debugTraceSettings_e68d2dec152045e886388170e4f22103))
+                        if (log.ShouldTrace("get_CurrentLockID()", traceSettings))
                         {
                             // The traced getter logs the value it is about to return. The value
                             // was captured inside the try, so the log matches what the caller
                             // receives.
                             log.TraceLeave(
                                 "get_CurrentLockID()",
-                                debugTraceSettings_e68d2dec152045e886388170e4f22103,
+                                traceSettings,
                                 debugTraceLogDuration_4bf6aaf939b64b238cc56921b68b7c47,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { null },
@@ -162,18 +162,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         {
             get
             {
-                global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa = 
+                global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                     global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
                 
                 /* Parameters Trace */
                 {
-                    debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa = new global::System.Tuple<global::System.String, global::System.String>[] {
+                    traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                    if (log.ShouldTrace("get_CurrentCompanyID()", traceSettings))
                     {
-                        log.TraceEnter("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa);
+                        log.TraceEnter("get_CurrentCompanyID()", traceSettings);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -187,11 +187,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_84bebdca2b6b46cf84d52994d83d93fb)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                            if (log.ShouldTrace("get_CurrentCompanyID()", traceSettings))
                             {
                                 log.TraceLeave(
                                     "get_CurrentCompanyID()",
-                                    debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa,
+                                    traceSettings,
                                     debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578,
                                     global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                     new string[] { "$exception" },
@@ -202,11 +202,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (log.ShouldTrace("get_CurrentCompanyID()", debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa))
+                        if (log.ShouldTrace("get_CurrentCompanyID()", traceSettings))
                         {
                             log.TraceLeave(
                                 "get_CurrentCompanyID()",
-                                debugTraceSettings_532ea0b206124987ae08e4cbe783c1fa,
+                                traceSettings,
                                 debugTraceLogDuration_20707c75a8ad4b09a400a2d79e414578,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { null },
@@ -291,18 +291,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         {
             get
             {
-                global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_214ae0bfea7a438c85ab6060629e135d = 
+                global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                     global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
                 
                 /* Parameters Trace */
                 {
-                    debugTraceSettings_214ae0bfea7a438c85ab6060629e135d = new global::System.Tuple<global::System.String, global::System.String>[] {
+                    traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                    if (log.ShouldTrace("get_CurrentTaxPeriodID()", traceSettings))
                     {
-                        log.TraceEnter("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d);
+                        log.TraceEnter("get_CurrentTaxPeriodID()", traceSettings);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -316,11 +316,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_b154e42a9a8846b48d6c5b18952f82e4)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                            if (log.ShouldTrace("get_CurrentTaxPeriodID()", traceSettings))
                             {
                                 log.TraceLeave(
                                     "get_CurrentTaxPeriodID()",
-                                    debugTraceSettings_214ae0bfea7a438c85ab6060629e135d,
+                                    traceSettings,
                                     debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b,
                                     global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                     new string[] { "$exception" },
@@ -331,11 +331,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (log.ShouldTrace("get_CurrentTaxPeriodID()", debugTraceSettings_214ae0bfea7a438c85ab6060629e135d))
+                        if (log.ShouldTrace("get_CurrentTaxPeriodID()", traceSettings))
                         {
                             log.TraceLeave(
                                 "get_CurrentTaxPeriodID()",
-                                debugTraceSettings_214ae0bfea7a438c85ab6060629e135d,
+                                traceSettings,
                                 debugTraceLogDuration_3fa9a9aaf9ec4688a15576bf3f17745b,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { null },
@@ -421,18 +421,18 @@ namespace RenveFen.UserControls.Calculations.Standard
             // grid registers for comments, so renaming the enum member changes that string.
             get
             {
-                global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_20a55bed820d48f08caeb38c150743bf = 
+                global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                     global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
                 
                 /* Parameters Trace */
                 {
-                    debugTraceSettings_20a55bed820d48f08caeb38c150743bf = new global::System.Tuple<global::System.String, global::System.String>[] {
+                    traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                    if (log.ShouldTrace("get_CurrentCalculationType()", traceSettings))
                     {
-                        log.TraceEnter("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf);
+                        log.TraceEnter("get_CurrentCalculationType()", traceSettings);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_acfc09bc3933407da294762b7ea18951 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -446,11 +446,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_ba2f5e4191cb440394ea5e0106b92bc9)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                            if (log.ShouldTrace("get_CurrentCalculationType()", traceSettings))
                             {
                                 log.TraceLeave(
                                     "get_CurrentCalculationType()",
-                                    debugTraceSettings_20a55bed820d48f08caeb38c150743bf,
+                                    traceSettings,
                                     debugTraceLogDuration_acfc09bc3933407da294762b7ea18951,
                                     global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                     new string[] { "$exception" },
@@ -461,11 +461,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (log.ShouldTrace("get_CurrentCalculationType()", debugTraceSettings_20a55bed820d48f08caeb38c150743bf))
+                        if (log.ShouldTrace("get_CurrentCalculationType()", traceSettings))
                         {
                             log.TraceLeave(
                                 "get_CurrentCalculationType()",
-                                debugTraceSettings_20a55bed820d48f08caeb38c150743bf,
+                                traceSettings,
                                 debugTraceLogDuration_acfc09bc3933407da294762b7ea18951,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { null },
@@ -487,21 +487,21 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         public RTLControl()
         {
-            global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9 = 
+            global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                 global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
             
             /* Parameters Trace */
             {
-                debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                     global::System.Tuple.Create("traceLevel", "5"),
                 };
 
                 // ShouldTrace decides whether this traced copy of the body runs or the plain copy
                 // after the block. The two copies must stay identical, or the control will behave
                 // differently depending on the trace settings.
-                if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                if (log.ShouldTrace(".ctor()", traceSettings))
                 {
-                    log.TraceEnter(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9);
+                    log.TraceEnter(".ctor()", traceSettings);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -517,11 +517,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_daf92a177ffc4567aaf1b48d394896ee)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                        if (log.ShouldTrace(".ctor()", traceSettings))
                         {
                             log.TraceLeave(
                                 ".ctor()",
-                                debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9,
+                                traceSettings,
                                 debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { "$exception" },
@@ -532,11 +532,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (log.ShouldTrace(".ctor()", debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9))
+                    if (log.ShouldTrace(".ctor()", traceSettings))
                     {
                         log.TraceLeave(
                             ".ctor()",
-                            debugTraceSettings_f2474749a1ee427f94b1a2b3cbb027a9,
+                            traceSettings,
                             debugTraceLogDuration_9f53ec4bcef1471890e9870da33c7bc3,
                             global::System.Diagnostics.Stopwatch.GetTimestamp(),
                             (string[])null,
@@ -563,18 +563,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         private void CreateMappingMenu()
         {
-            global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_1accf488027945319042c3dd968d9c34 = 
+            global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                 global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
             
             /* Parameters Trace */
             {
-                debugTraceSettings_1accf488027945319042c3dd968d9c34 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                if (log.ShouldTrace("CreateMappingMenu()", traceSettings))
                 {
-                    log.TraceEnter("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34);
+                    log.TraceEnter("CreateMappingMenu()", traceSettings);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -617,11 +617,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_5a3da59335e1468faeec846ec241914e)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                        if (log.ShouldTrace("CreateMappingMenu()", traceSettings))
                         {
                             log.TraceLeave(
                                 "CreateMappingMenu()",
-                                debugTraceSettings_1accf488027945319042c3dd968d9c34,
+                                traceSettings,
                                 debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { "$exception" },
@@ -632,11 +632,11 @@ namespace RenveFen.UserControls.Calculations.Standard
         
                     /* If you modify any of the variables within the protected code block they won't reflect
                      * into the Logger.TraceLeave method */
-                    if (log.ShouldTrace("CreateMappingMenu()", debugTraceSettings_1accf488027945319042c3dd968d9c34))
+                    if (log.ShouldTrace("CreateMappingMenu()", traceSettings))
                     {
                         log.TraceLeave(
                             "CreateMappingMenu()",
-                            debugTraceSettings_1accf488027945319042c3dd968d9c34,
+                            traceSettings,
                             debugTraceLogDuration_7873f980b8394ca6adcea7dca54b5e55,
                             global::System.Diagnostics.Stopwatch.GetTimestamp(),
                             (string[])null,
@@ -685,20 +685,20 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         private void _viewAuditLog_Click(object sender, EventArgs e)
         {
-            global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1 = 
+            global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                 global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
             
             /* Parameters Trace */
             {
-                debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceSettings))
                 {
                     log.TraceEnter(
                         "_viewAuditLog_Click(Object, EventArgs)",
-                        debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
+                        traceSettings,
                         new [] { "sender", "e" },
                         new [] { (sender as object), (e as object) });
 
@@ -727,11 +727,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_4f73dfcfe9d747fea071a5a579466821)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                        if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceSettings))
                         {
                             log.TraceLeave(
                                 "_viewAuditLog_Click(Object, EventArgs)",
-                                debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
+                                traceSettings,
                                 debugTraceLogDuration_78b3e7c79a334e8986cd741a541f0300,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { "$exception" },
@@ -742,11 +742,11 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                      * into the Logger.TraceLeave method */
-                    if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1))
+                    if (log.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceSettings))
                     {
                         log.TraceLeave(
                             "_viewAuditLog_Click(Object, EventArgs)",
-                            debugTraceSettings_90c6aadc0fc9491f972a0450fc1700d1,
+                            traceSettings,
                             debugTraceLogDuration_78b3e7c79a334e8986cd741a541f0300,
                             global::System.Diagnostics.Stopwatch.GetTimestamp(),
                             (string[])null,
@@ -783,18 +783,18 @@ namespace RenveFen.UserControls.Calculations.Standard
             // Title throws.
             get
             {
-                global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_6b16595892d641cab1296c38dddb2fd0 = 
+                global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                     global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
                 
                 /* Parameters Trace */
                 {
-                    debugTraceSettings_6b16595892d641cab1296c38dddb2fd0 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                    traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                         global::System.Tuple.Create("traceLevel", "3"),
                     };
 
-                    if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                    if (log.ShouldTrace("get_Title()", traceSettings))
                     {
-                        log.TraceEnter("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0);
+                        log.TraceEnter("get_Title()", traceSettings);
 
                         /* Start the stopwatch just before the code block */
                         var debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4 = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -808,11 +808,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         catch (System.Exception debugTraceException_ec855818297e4ed685a3033f0b43fa91)
                         {
                             /* Trace exceptions. Basically like a catch all */
-                            if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                            if (log.ShouldTrace("get_Title()", traceSettings))
                             {
                                 log.TraceLeave(
                                     "get_Title()",
-                                    debugTraceSettings_6b16595892d641cab1296c38dddb2fd0,
+                                    traceSettings,
                                     debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4,
                                     global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                     new string[] { "$exception" },
@@ -823,11 +823,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                         
                         /* If you modify any of the variables within the protected code block they won't reflect
                         * into the Logger.TraceLeave method */
-                        if (log.ShouldTrace("get_Title()", debugTraceSettings_6b16595892d641cab1296c38dddb2fd0))
+                        if (log.ShouldTrace("get_Title()", traceSettings))
                         {
                             log.TraceLeave(
                                 "get_Title()",
-                                debugTraceSettings_6b16595892d641cab1296c38dddb2fd0,
+                                traceSettings,
                                 debugTraceLogDuration_6b29818b6165494c9fe2268272ea79c4,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { null },
@@ -846,20 +846,20 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         protected override void OnLoad(EventArgs e)
         {
-            global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30 = 
+            global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                 global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
             
             /* Parameters Trace */
             {
-                debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                     global::System.Tuple.Create("traceLevel", "2"),
                 };
 
-                if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                if (log.ShouldTrace("OnLoad(EventArgs)", traceSettings))
                 {
                     log.TraceEnter(
                         "OnLoad(EventArgs)",
-                        debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
+                        traceSettings,
                         new [] { "e" },
                         new [] { (e as object) });
 
@@ -927,11 +927,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_2e8d41c7a5f94b0c9d3a6e1b7f02c58d)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                        if (log.ShouldTrace("OnLoad(EventArgs)", traceSettings))
                         {
                             log.TraceLeave(
                                 "OnLoad(EventArgs)",
-                                debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
+                                traceSettings,
                                 debugTraceLogDuration_165af538a5b6437e856f90f5dc9dcfcc,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { "$exception" },
@@ -942,11 +942,11 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (log.ShouldTrace("OnLoad(EventArgs)", debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30))
+                    if (log.ShouldTrace("OnLoad(EventArgs)", traceSettings))
                     {
                         log.TraceLeave(
                             "OnLoad(EventArgs)",
-                            debugTraceSettings_c97bf269b86f47b4bb9c6c20088c1a30,
+                            traceSettings,
                             debugTraceLogDuration_165af538a5b6437e856f90f5dc9dcfcc,
                             global::System.Diagnostics.Stopwatch.GetTimestamp(),
                             (string[])null,
@@ -1017,18 +1017,18 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         public override void DoRefresh()
         {
-            global::System.Tuple<global::System.String, global::System.String>[] debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067 = 
+            global::System.Tuple<global::System.String, global::System.String>[] traceSettings = 
                 global::System.Array.Empty<global::System.Tuple<global::System.String, global::System.String>>();
             
             /* Parameters Trace */
             {
-                debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067 = new global::System.Tuple<global::System.String, global::System.String>[] {
+                traceSettings = new global::System.Tuple<global::System.String, global::System.String>[] {
                     global::System.Tuple.Create("traceLevel", "1"),
                 };
 
-                if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                if (log.ShouldTrace("DoRefresh()", traceSettings))
                 {
-                    log.TraceEnter("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067);
+                    log.TraceEnter("DoRefresh()", traceSettings);
 
                     /* Start the stopwatch just before the code block */
                     var debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d = global::System.Diagnostics.Stopwatch.GetTimestamp();
@@ -1045,11 +1045,11 @@ namespace RenveFen.UserControls.Calculations.Standard
                     catch (System.Exception debugTraceException_033359e24a8e44b7bef5412ca82c341c)
                     {
                         /* Trace exceptions. Basically like a catch all */
-                        if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                        if (log.ShouldTrace("DoRefresh()", traceSettings))
                         {
                             log.TraceLeave(
                                 "DoRefresh()",
-                                debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067,
+                                traceSettings,
                                 debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d,
                                 global::System.Diagnostics.Stopwatch.GetTimestamp(),
                                 new string[] { "$exception" },
@@ -1060,11 +1060,11 @@ namespace RenveFen.UserControls.Calculations.Standard
 
                     /* If you modify any of the variables within the protected code block they won't reflect
                     * into the Logger.TraceLeave method */
-                    if (log.ShouldTrace("DoRefresh()", debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067))
+                    if (log.ShouldTrace("DoRefresh()", traceSettings))
                     {
                         log.TraceLeave(
                             "DoRefresh()",
-                            debugTraceSettings_8eb7b86a936242b1a2aaf406b91c2067,
+                            traceSettings,
                             debugTraceLogDuration_94e830f2f23c411fa76bf910622a7f6d,
                             global::System.Diagnostics.Stopwatch.GetTimestamp(),
                             (string[])null,
