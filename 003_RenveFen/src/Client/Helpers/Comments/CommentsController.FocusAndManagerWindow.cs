@@ -133,9 +133,9 @@ namespace RenveFen.Client.Helpers.Comments
                 }
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -216,9 +216,9 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -289,9 +289,9 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -341,9 +341,9 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -380,9 +380,9 @@ namespace RenveFen.Client.Helpers.Comments
                 LoadedUIs.Remove(TaxPeriodId);
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -422,9 +422,9 @@ namespace RenveFen.Client.Helpers.Comments
                 CommentManagerFlyout?.Close();
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -460,9 +460,9 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -515,9 +515,9 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -542,9 +542,9 @@ namespace RenveFen.Client.Helpers.Comments
                 UnRegisterGrid(sender as OneClickEditSpanningDataGridView);
 
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -571,9 +571,9 @@ namespace RenveFen.Client.Helpers.Comments
 
                 AddManagerTab(data.Item1, data.Item2);
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
@@ -598,9 +598,9 @@ namespace RenveFen.Client.Helpers.Comments
                 Tuple<int, object> data = (Tuple<int, object>)((ToolStripButton)sender).Tag;
                 AddManagerTab(data.Item1, data.Item2);
             }
-            catch (Exception fhfEx) when (fhfTraceing)
+            catch (Exception exception) when (fhfTraceing)
             {
-                var fhfObj = fhfEx;
+                var fhfObj = exception;
                 ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
