@@ -48,9 +48,9 @@ namespace RenveFen.Client.Helpers
                 ClassTracer.TraceLeave(null, false);
                 return false;
             }
-            catch (Exception ehx)
+            catch (Exception exception)
             {
-                ClassTracer.TraceException(ehx);
+                ClassTracer.TraceException(exception);
                 throw;
             }
         }
@@ -89,9 +89,9 @@ namespace RenveFen.Client.Helpers
                     }
                 }
             }
-            catch (Exception ehx)
+            catch (Exception exception)
             {
-                ClassTracer.TraceException(ehx);
+                ClassTracer.TraceException(exception);
                 throw;
             }
             ClassTracer.TraceLeave();
@@ -130,9 +130,9 @@ namespace RenveFen.Client.Helpers
                     AddNode(childNode, n, receiver, menuItemIdsToIgnore);
                 }
             }
-            catch (Exception ehx)
+            catch (Exception exception)
             {
-                ClassTracer.TraceException(ehx);
+                ClassTracer.TraceException(exception);
                 throw;
             }
             ClassTracer.TraceLeave();
@@ -148,9 +148,9 @@ namespace RenveFen.Client.Helpers
             {
                 PopulateMenuStrip(bar, receiver, menuItemIdsToIgnore.ToList());
             }
-            catch (Exception ehx)
+            catch (Exception exception)
             {
-                ClassTracer.TraceException(ehx);
+                ClassTracer.TraceException(exception);
                 throw;
             }
             ClassTracer.TraceLeave();
@@ -238,9 +238,9 @@ namespace RenveFen.Client.Helpers
                     }
                 }
             }
-            catch (Exception ehx)
+            catch (Exception exception)
             {
-                ClassTracer.TraceException(ehx);
+                ClassTracer.TraceException(exception);
                 throw;
             }
             ClassTracer.TraceLeave();
