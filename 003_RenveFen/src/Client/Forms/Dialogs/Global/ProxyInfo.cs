@@ -28,13 +28,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 // Trace level 3 is used here while the event handlers use 2, so that this
                 // frequently read getter can be traced separately from them.
                 System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "3")};
-                // gpw stays 0 when entry is not traced, so a later TraceLeave can receive 0 as its
+                // traceStartTime stays 0 when entry is not traced, so a later TraceLeave can receive 0 as its
                 // start timestamp.
-                long gpw = 0;
+                long traceStartTime = 0;
                 if (logger.ShouldTrace("get_ProxyInformation()", gptemp, null, null))
                 {
                     logger.TraceEnter("get_ProxyInformation()", gptemp, null, null);
-                    gpw = Stopwatch.GetTimestamp();
+                    traceStartTime = Stopwatch.GetTimestamp();
                 }
                 ProxyInformation gplocal;
                 try
@@ -46,14 +46,14 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                     string[] gpparams = new string[]{"$exception"};
                     object[] gpexception2 = new object[]{gpexception};
                     if (logger.ShouldTrace("get_ProxyInformation()", gptemp, gpparams, gpexception2))
-                        logger.TraceLeave("get_ProxyInformation()", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                        logger.TraceLeave("get_ProxyInformation()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                     throw;
                 }
                 // A null name marks the single value as the return value rather than an exception.
                 string[] gparams = new string[]{null};
                 object[] gpreturn = new object[]{gplocal};
                 if (logger.ShouldTrace("get_ProxyInformation()", gptemp, gparams, gpreturn))
-                    logger.TraceLeave("get_ProxyInformation()", gptemp, gpw, Stopwatch.GetTimestamp(), gparams, gpreturn);
+                    logger.TraceLeave("get_ProxyInformation()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gparams, gpreturn);
                 return gplocal;
             }
         }
@@ -97,11 +97,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             string[] gpnames = new string[]{"sender", "e"};
             object[] gpvalues = new object[]{sender, e};
             System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
-            long gpw = 0;
+            long traceStartTime = 0;
             if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues))
             {
                 logger.TraceEnter("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues);
-                gpw = Stopwatch.GetTimestamp();
+                traceStartTime = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -124,11 +124,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 string[] gpparams = new string[]{"$exception"};
                 object[] gpexception2 = new object[]{gpexception};
                 if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                 throw;
             }
             if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -140,11 +140,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             string[] gpnames = new string[]{"sender", "e"};
             object[] gpvalues = new object[]{sender, e};
             System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
-            long gpw = 0;
+            long traceStartTime = 0;
             if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues))
             {
                 logger.TraceEnter("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues);
-                gpw = Stopwatch.GetTimestamp();
+                traceStartTime = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -164,11 +164,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 string[] gpparams = new string[]{"$exception"};
                 object[] gpexception2 = new object[]{gpexception};
                 if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                 throw;
             }
             if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -180,11 +180,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             string[] gpnames = new string[]{"sender", "e"};
             object[] gpvalues = new object[]{sender, e};
             System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
-            long gpw = 0;
+            long traceStartTime = 0;
             if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, gpnames, gpvalues))
             {
                 logger.TraceEnter("btnOK_Click(Object, EventArgs)", gptemp, gpnames, gpvalues);
-                gpw = Stopwatch.GetTimestamp();
+                traceStartTime = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -208,11 +208,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 string[] gpparams = new string[]{"$exception"};
                 object[] gpexception2 = new object[]{gpexception};
                 if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                 throw;
             }
             if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, gpw, Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -224,11 +224,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             string[] gpnames = new string[]{"disposing"};
             object[] gpvalues = new object[]{disposing};
             System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
-            long gpw = 0;
+            long traceStartTime = 0;
             if (logger.ShouldTrace("Dispose(Boolean)", gptemp, gpnames, gpvalues))
             {
                 logger.TraceEnter("Dispose(Boolean)", gptemp, gpnames, gpvalues);
-                gpw = Stopwatch.GetTimestamp();
+                traceStartTime = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -243,11 +243,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 string[] gpparams = new string[]{"$exception"};
                 object[] gpexception2 = new object[]{gpexception};
                 if (logger.ShouldTrace("Dispose(Boolean)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("Dispose(Boolean)", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    logger.TraceLeave("Dispose(Boolean)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                 throw;
             }
             if (logger.ShouldTrace("Dispose(Boolean)", gptemp, null, null))
-                logger.TraceLeave("Dispose(Boolean)", gptemp, gpw, Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("Dispose(Boolean)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         #region Windows Form Designer generated code
@@ -260,11 +260,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         private void InitializeComponent()
         {
             System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
-            long gpw = 0;
+            long traceStartTime = 0;
             if (logger.ShouldTrace("InitializeComponent()", gptemp, null, null))
             {
                 logger.TraceEnter("InitializeComponent()", gptemp, null, null);
-                gpw = Stopwatch.GetTimestamp();
+                traceStartTime = Stopwatch.GetTimestamp();
             }
             try
             {
@@ -641,11 +641,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 string[] gpparams = new string[]{"$exception"};
                 object[] gpexception2 = new object[]{gpexception};
                 if (logger.ShouldTrace("InitializeComponent()", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("InitializeComponent()", gptemp, gpw, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    logger.TraceLeave("InitializeComponent()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
                 throw;
             }
             if (logger.ShouldTrace("InitializeComponent()", gptemp, null, null))
-                logger.TraceLeave("InitializeComponent()", gptemp, gpw, Stopwatch.GetTimestamp(), null, null);
+                logger.TraceLeave("InitializeComponent()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         #endregion
