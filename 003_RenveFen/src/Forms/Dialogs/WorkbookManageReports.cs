@@ -213,7 +213,7 @@ namespace RenveFen.Forms.Dialogs
                 {
                     // An ID of -1 tells the wizard this is a new report rather than an existing
                     // one.
-                    var wrw = new WorksheetReportWizard(CurrentCompany,
+                    var reportWizard = new WorksheetReportWizard(CurrentCompany,
                                                         CalculationType,
                                                         CalculationID,
                                                         -1,
@@ -221,7 +221,7 @@ namespace RenveFen.Forms.Dialogs
                                                         reportName,
                                                         b);
 
-                    if (wrw.ShowDialog(this) != DialogResult.OK)
+                    if (reportWizard.ShowDialog(this) != DialogResult.OK)
                         return;
 
                     // The calculation is refreshed only after the wizard finishes with OK; a
@@ -333,7 +333,7 @@ namespace RenveFen.Forms.Dialogs
 
                 // The wizard is given the existing report's ID, sheet and name, so the re-import
                 // replaces that report's data instead of creating a new one.
-                var wrw = new WorksheetReportWizard(CurrentCompany,
+                var reportWizard = new WorksheetReportWizard(CurrentCompany,
                                                     CalculationType,
                                                     CalculationID,
                                                     r.ID,
@@ -343,7 +343,7 @@ namespace RenveFen.Forms.Dialogs
 
                 // If the duplicates dialog was accepted, the server data may already have changed,
                 // so the calculation is refreshed even when this wizard is cancelled.
-                if (wrw.ShowDialog(this) != DialogResult.OK &&
+                if (reportWizard.ShowDialog(this) != DialogResult.OK &&
                     duplicateSheetsSkipped == false)
                     return;
 
@@ -365,7 +365,7 @@ namespace RenveFen.Forms.Dialogs
 
                 // Passing null instead of workbook bytes makes the wizard re-filter the data
                 // already stored for this report without importing a file.
-                var wrw = new WorksheetReportWizard(CurrentCompany,
+                var reportWizard = new WorksheetReportWizard(CurrentCompany,
                                                     CalculationType,
                                                     CalculationID,
                                                     r.ID,
@@ -373,7 +373,7 @@ namespace RenveFen.Forms.Dialogs
                                                     r.ReportName,
                                                     null);
 
-                if (wrw.ShowDialog(this) != DialogResult.OK)
+                if (reportWizard.ShowDialog(this) != DialogResult.OK)
                     return;
 
                 Program.DoCalculationRefresh(CalculationType, CalculationID);
