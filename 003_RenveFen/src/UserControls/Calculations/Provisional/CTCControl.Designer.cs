@@ -952,12 +952,12 @@ namespace RenveFen.UserControls.Calculations.Provisional
 
                     if (cell.Tag is CellTag ct)
                     {
-                        var cah = Grid.Columns[cell.ColumnIndex].LocalData;
+                        var columnLocalData = Grid.Columns[cell.ColumnIndex].LocalData;
                         ProvEstimationType est = null;
 
-                        if (cah.ContainsKey("ProvEstimationType"))
+                        if (columnLocalData.ContainsKey("ProvEstimationType"))
                         {
-                            est = cah["ProvEstimationType"] as ProvEstimationType;
+                            est = columnLocalData["ProvEstimationType"] as ProvEstimationType;
                         }
 
                         if (ct.CellType == CellType.Calculation || ct.CellType == CellType.Rate)
@@ -1037,12 +1037,12 @@ namespace RenveFen.UserControls.Calculations.Provisional
                             var row = this.dgvCTC.Rows[cell.RowIndex].Tag as Row;
                             int calGroup = row.CalculationGroup.Value;
                             var calItem = row.CalculationItem;
-                            var cah = Grid.Columns[cell.ColumnIndex].LocalData;
+                            var columnLocalData = Grid.Columns[cell.ColumnIndex].LocalData;
                             ProvEstimationType est = null;
 
-                            if (cah.ContainsKey("ProvEstimationType"))
+                            if (columnLocalData.ContainsKey("ProvEstimationType"))
                             {
-                                est = cah["ProvEstimationType"] as ProvEstimationType;
+                                est = columnLocalData["ProvEstimationType"] as ProvEstimationType;
                             }
 
                             var mode = new ProvCTCLineMode { ID = itemId, EstimationTypeID = est.ID, CalculationGroupID = calGroup, CalculationItemID = calItem, LineMode = "C" };
@@ -1086,12 +1086,12 @@ namespace RenveFen.UserControls.Calculations.Provisional
                             var row = this.dgvCTC.Rows[cell.RowIndex].Tag as Row;
                             int calGroup = row.CalculationGroup.Value;
                             var calItem = row.CalculationItem;
-                            var cah = Grid.Columns[cell.ColumnIndex].LocalData;
+                            var columnLocalData = Grid.Columns[cell.ColumnIndex].LocalData;
                             ProvEstimationType est = null;
 
-                            if (cah.ContainsKey("ProvEstimationType"))
+                            if (columnLocalData.ContainsKey("ProvEstimationType"))
                             {
-                                est = cah["ProvEstimationType"] as ProvEstimationType;
+                                est = columnLocalData["ProvEstimationType"] as ProvEstimationType;
                             }
 
                             var mode = new ProvCTCLineMode { ID = itemId, EstimationTypeID = est.ID, CalculationGroupID = calGroup, CalculationItemID = calItem, LineMode = "M" };
