@@ -126,7 +126,7 @@ namespace RenveFen.Client.CarbonX
             get
             {
                 // This is the same identifier on every access.
-                return hpb;
+                return _screenId;
             }
         }
 

@@ -9,7 +9,7 @@ namespace RenveFen.Client.CarbonX
     public partial class CarbonxManagerControl
     {
         // The window's identity that ScreenId returns (CarbonxManagerControl.DocumentControlAndDA180.cs); one per instance, as RefreshControl's.
-        private readonly System.Guid hpb = System.Guid.NewGuid();
+        private readonly System.Guid _screenId = System.Guid.NewGuid();
 
         /// <summary>
         /// The companies the link/unlink dialogs (CarbonxManagerControl.DivisionAndTreeHandlers.cs) list. Unlink is enabled on a company
