@@ -16,7 +16,7 @@ namespace RenveFen.Client.Forms.Dialogs
         private string _tempFileName;
 
         /// <summary>Backing field of ReportData.</summary>
-        private IT10BReportData gkg;
+        private IT10BReportData _reportData;
 
         /// <summary>
         /// The viewer is one spreadsheet filling the form; the handlers load the data when it is shown, refuse edits of

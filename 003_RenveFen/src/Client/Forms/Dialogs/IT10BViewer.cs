@@ -42,7 +42,7 @@ namespace RenveFen.Client.Forms.Dialogs
                 IT10BReportData value;
                 try
                 {
-                    value = gkg;
+                    value = _reportData;
                 }
                 catch (Exception exception)
                 {
@@ -78,7 +78,7 @@ namespace RenveFen.Client.Forms.Dialogs
 
                 try
                 {
-                    gkg = value;
+                    _reportData = value;
                 }
                 catch (Exception exception)
                 {
