@@ -77,11 +77,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "TCCompanyWizard_Load(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -140,17 +140,17 @@ namespace RenveFen.Client.Forms.Wizards
                     Close();
                 }
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -167,11 +167,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "LoadXML()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -192,17 +192,17 @@ namespace RenveFen.Client.Forms.Wizards
                 navigator = new XPathDocument(new StringReader(Utils.ServerPostCall<string>("Company/GetCompanyListXML"))).CreateNavigator();
                 _companies = navigator.ParseAndCreateListFromXML<Company>("cl");
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -215,11 +215,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "ValidateCompanyInputs()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
             try
@@ -269,17 +269,17 @@ namespace RenveFen.Client.Forms.Wizards
                     }
                 }
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -293,11 +293,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "ValidateYearInputs()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
             try
@@ -316,17 +316,17 @@ namespace RenveFen.Client.Forms.Wizards
                     result = true;
                 }
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -340,11 +340,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "Step4()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -401,17 +401,17 @@ namespace RenveFen.Client.Forms.Wizards
 
                 Close();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -426,27 +426,27 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "btnCancel_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
                 Close();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -459,27 +459,27 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "yearDateValue_DateTimeChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
                 ValidateYearInputs();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -492,27 +492,27 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "teCompanyName_Properties_EditValueChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
                 ValidateCompanyInputs();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -525,11 +525,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "spbWizard_SelectedItemChanged(Object, StepProgressBarSelectedItemChangedEventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -549,17 +549,17 @@ namespace RenveFen.Client.Forms.Wizards
                 // spbWizard.Items. The Controls.Add order does not matter.
                 nfMain.SelectedPageIndex = spbWizard.SelectedItemIndex;
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -572,11 +572,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "ValidateWizard()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
             try
@@ -613,17 +613,17 @@ namespace RenveFen.Client.Forms.Wizards
                     }
                 }
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -637,11 +637,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "sbNext_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -649,17 +649,17 @@ namespace RenveFen.Client.Forms.Wizards
                 // updates the icons and the page.
                 if (ValidateWizard()) spbWizard.SelectNext();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -672,11 +672,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "sbPrevious_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -684,17 +684,17 @@ namespace RenveFen.Client.Forms.Wizards
                 // step 0 blocks Previous. Previous is disabled there anyway.
                 if (ValidateWizard()) spbWizard.SelectPrevious();
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -706,27 +706,27 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "templates_CheckedChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
                 cbeCompanyTemplates.Enabled = ceClonedTemplates.Checked;
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -734,11 +734,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "Dispose(Boolean)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing }))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing });
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -750,17 +750,17 @@ namespace RenveFen.Client.Forms.Wizards
                 }
                 base.Dispose(disposing);
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -780,11 +780,11 @@ namespace RenveFen.Client.Forms.Wizards
         {
             const string traceName = "InitializeComponent()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
-            long frbStopWatch = 0;
+            long traceStartTime = 0;
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
                 ClassTracer.TraceEnter(traceName, traceLevel, null, null);
-                frbStopWatch = System.Diagnostics.Stopwatch.GetTimestamp();
+                traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
             {
@@ -1964,17 +1964,17 @@ namespace RenveFen.Client.Forms.Wizards
 					((System.ComponentModel.ISupportInitialize)(this.svgImageCollection1)).EndInit();
 					this.ResumeLayout(false);
             }
-            catch (Exception frbException)
+            catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { frbException }))
+                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { frbException });
+                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
             if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, frbStopWatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
 		}
 
