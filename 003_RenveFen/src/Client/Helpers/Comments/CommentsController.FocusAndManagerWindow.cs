@@ -29,8 +29,8 @@ namespace RenveFen.Client.Helpers.Comments
         private static void CommentItemdebugNewSysComment_Click(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = (OneClickEditSpanningDataGridView)((ToolStripMenuItem)sender).Tag;
@@ -133,15 +133,15 @@ namespace RenveFen.Client.Helpers.Comments
                 }
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         /// <summary>
@@ -151,8 +151,8 @@ namespace RenveFen.Client.Helpers.Comments
         private static void CommentItemdebug_Click(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = (OneClickEditSpanningDataGridView)((ToolStripMenuItem)sender).Tag;
@@ -216,15 +216,15 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion
@@ -236,8 +236,8 @@ namespace RenveFen.Client.Helpers.Comments
         public static void ActivateControl(Control control)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { control });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { control });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 // some controls we like to know about, because they they hold windows which hold controls
@@ -289,15 +289,15 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -308,8 +308,8 @@ namespace RenveFen.Client.Helpers.Comments
         public static void SetFocusedGrid(OneClickEditSpanningDataGridView grid, Control control)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { grid, control });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { grid, control });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 CommentsController.PeriodPoolDefinition taxPeriodData = GetTaxPeriodDataByGrid(grid);
@@ -341,15 +341,15 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -360,8 +360,8 @@ namespace RenveFen.Client.Helpers.Comments
         public static void CloseManagerUIWindow(int TaxPeriodId)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { TaxPeriodId });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { TaxPeriodId });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 RenveFenToolWindowManager.SwapControl(CommentManagerFlyout, commentManagerUIPlaceHolder, "Comment Manager:");
@@ -380,15 +380,15 @@ namespace RenveFen.Client.Helpers.Comments
                 LoadedUIs.Remove(TaxPeriodId);
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
         /// <summary>
@@ -398,8 +398,8 @@ namespace RenveFen.Client.Helpers.Comments
         public static void DestroyAllCommentUIs()
         { 
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 foreach (var Uiman in LoadedUIs.Values)
@@ -422,15 +422,15 @@ namespace RenveFen.Client.Helpers.Comments
                 CommentManagerFlyout?.Close();
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -441,8 +441,8 @@ namespace RenveFen.Client.Helpers.Comments
         public static void SetFocusedWorkbook(WorkbookControl workbook)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { workbook });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { workbook });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 // we need to know the tax period for this unfortunately
@@ -460,15 +460,15 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
         #region Hosting Event Handlers
@@ -480,8 +480,8 @@ namespace RenveFen.Client.Helpers.Comments
         private static void Grid_GotFocus(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = sender as OneClickEditSpanningDataGridView;
@@ -515,15 +515,15 @@ namespace RenveFen.Client.Helpers.Comments
 
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
 
@@ -535,22 +535,22 @@ namespace RenveFen.Client.Helpers.Comments
         private static void Grid_Disposed(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 UnRegisterGrid(sender as OneClickEditSpanningDataGridView);
 
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion
@@ -563,23 +563,23 @@ namespace RenveFen.Client.Helpers.Comments
         private static void _CommentItemUI_Click(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 Tuple<int, object> data = (Tuple<int, object>)((ToolStripMenuItem)sender).Tag;
 
                 AddManagerTab(data.Item1, data.Item2);
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
 
@@ -591,22 +591,22 @@ namespace RenveFen.Client.Helpers.Comments
         private static void StripButton_Click(object sender, EventArgs e)
         {
             // ClassTracer gets turned into trace code at build
-            var fhfTraceing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var fhfStartTick = fhfTraceing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 Tuple<int, object> data = (Tuple<int, object>)((ToolStripButton)sender).Tag;
                 AddManagerTab(data.Item1, data.Item2);
             }
-            catch (Exception exception) when (fhfTraceing)
+            catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (fhfTraceing) ClassTracer.TraceLeave(fhfStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion
