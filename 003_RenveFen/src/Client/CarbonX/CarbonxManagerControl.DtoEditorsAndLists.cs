@@ -13,7 +13,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, RenveFen.Client.UserControls.Base.IDocumentControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer; // woven tracer field the decompiled code uses; set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer; // set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
 
         /// <summary>
         /// Adds or refreshes the tree node for a device year values record under parentNode,

@@ -24,7 +24,7 @@ namespace RenveFen.Client.Forms.Dialogs
 {
     public partial class IT10BViewer : RibbonForm
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IT10BViewer)); // woven tracer field the decompiled code uses
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IT10BViewer));
 
         internal IT10BReportData ReportData
         {

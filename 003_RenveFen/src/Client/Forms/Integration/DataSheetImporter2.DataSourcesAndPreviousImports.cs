@@ -30,7 +30,7 @@ namespace RenveFen.Client.Forms.Integration
 {
     public partial class DataSheetImporter2 : RenveFen.Client.Forms.Base.AutoCloseBaseForm, IIntegrationDataObjectProvider
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DataSheetImporter2)); // woven tracer field the decompiled code uses
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DataSheetImporter2));
 
         #region Private Methods
 

@@ -18,7 +18,7 @@ namespace RenveFen.Client.Helpers.Comments
 {
     public static partial class CommentsController
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CommentsController)); // woven tracer field the decompiled code uses
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CommentsController));
 
         #region Event Handlers
         /// <summary>

@@ -20,7 +20,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 {
     public partial class MappingSelector : XtraUserControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MappingSelector)); // woven tracer field the decompiled code uses
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MappingSelector));
 
         /// <summary>
         /// Selects the master row whose MapSheetRowID equals worksheetMapping.WorksheetRow, expands
