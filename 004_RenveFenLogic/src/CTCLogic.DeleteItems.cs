@@ -22,7 +22,7 @@ namespace RenveFen.Logic
 {
     public static partial class CTCLogic
     {
-#if NOT_YET_COMPILING // waits on CalculationLogic.GetCTCDesignatedEntityAssessableLossLimitationDataStandalone (CalculationLogic.ReviewCommentsAndCombinedCtcValues.cs/CalculationLogic.GetAllReviewCommentXML.cs, calc, not in the build; asked in needs7/calc-from-ctc.txt)
+#if NOT_YET_COMPILING // waits on CalculationLogic.GetCTCDesignatedEntityAssessableLossLimitationDataStandalone (CalculationLogic.ReviewCommentsAndCombinedCtcValues.cs/CalculationLogic.GetAllReviewCommentXML.cs, not in the build)
         public static async Task<Workbook> GetAssessableLossLimitationBreakdown(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
         {
             // Exactly one header must exist for the tax period, or SingleAsync throws.
