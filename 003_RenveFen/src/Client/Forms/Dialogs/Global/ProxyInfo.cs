@@ -27,34 +27,34 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             {
                 // Trace level 3 is used here while the event handlers use 2, so that this
                 // frequently read getter can be traced separately from them.
-                System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "3")};
+                System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "3")};
                 // traceStartTime stays 0 when entry is not traced, so a later TraceLeave can receive 0 as its
                 // start timestamp.
                 long traceStartTime = 0;
-                if (logger.ShouldTrace("get_ProxyInformation()", gptemp, null, null))
+                if (logger.ShouldTrace("get_ProxyInformation()", traceSettings, null, null))
                 {
-                    logger.TraceEnter("get_ProxyInformation()", gptemp, null, null);
+                    logger.TraceEnter("get_ProxyInformation()", traceSettings, null, null);
                     traceStartTime = Stopwatch.GetTimestamp();
                 }
-                ProxyInformation gplocal;
+                ProxyInformation returnValue;
                 try
                 {
-                    gplocal = this.proxyInformation;
+                    returnValue = this.proxyInformation;
                 }
-                catch (Exception gpexception)
+                catch (Exception caughtException)
                 {
-                    string[] gpparams = new string[]{"$exception"};
-                    object[] gpexception2 = new object[]{gpexception};
-                    if (logger.ShouldTrace("get_ProxyInformation()", gptemp, gpparams, gpexception2))
-                        logger.TraceLeave("get_ProxyInformation()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                    string[] exceptionNames = new string[]{"$exception"};
+                    object[] exceptionValues = new object[]{caughtException};
+                    if (logger.ShouldTrace("get_ProxyInformation()", traceSettings, exceptionNames, exceptionValues))
+                        logger.TraceLeave("get_ProxyInformation()", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                     throw;
                 }
                 // A null name marks the single value as the return value rather than an exception.
-                string[] gparams = new string[]{null};
-                object[] gpreturn = new object[]{gplocal};
-                if (logger.ShouldTrace("get_ProxyInformation()", gptemp, gparams, gpreturn))
-                    logger.TraceLeave("get_ProxyInformation()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gparams, gpreturn);
-                return gplocal;
+                string[] returnNames = new string[]{null};
+                object[] returnValues = new object[]{returnValue};
+                if (logger.ShouldTrace("get_ProxyInformation()", traceSettings, returnNames, returnValues))
+                    logger.TraceLeave("get_ProxyInformation()", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), returnNames, returnValues);
+                return returnValue;
             }
         }
 
@@ -94,13 +94,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         /// </summary>
         private void rbProxy_CheckedChanged(object sender, EventArgs e)
         {
-            string[] gpnames = new string[]{"sender", "e"};
-            object[] gpvalues = new object[]{sender, e};
-            System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
+            string[] parameterNames = new string[]{"sender", "e"};
+            object[] parameterValues = new object[]{sender, e};
+            System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
             long traceStartTime = 0;
-            if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues))
+            if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, parameterNames, parameterValues))
             {
-                logger.TraceEnter("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues);
+                logger.TraceEnter("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, parameterNames, parameterValues);
                 traceStartTime = Stopwatch.GetTimestamp();
             }
             try
@@ -119,16 +119,16 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                     Program.HandleError(exception, Program.Severity.Medium, null);
                 }
             }
-            catch (Exception gpexception)
+            catch (Exception caughtException)
             {
-                string[] gpparams = new string[]{"$exception"};
-                object[] gpexception2 = new object[]{gpexception};
-                if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                string[] exceptionNames = new string[]{"$exception"};
+                object[] exceptionValues = new object[]{caughtException};
+                if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, exceptionNames, exceptionValues))
+                    logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
-            if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
+            if (logger.ShouldTrace("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, null, null))
+                logger.TraceLeave("rbProxy_CheckedChanged(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -137,13 +137,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         /// </summary>
         private void rbAuth_CheckedChanged(object sender, EventArgs e)
         {
-            string[] gpnames = new string[]{"sender", "e"};
-            object[] gpvalues = new object[]{sender, e};
-            System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
+            string[] parameterNames = new string[]{"sender", "e"};
+            object[] parameterValues = new object[]{sender, e};
+            System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
             long traceStartTime = 0;
-            if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues))
+            if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, parameterNames, parameterValues))
             {
-                logger.TraceEnter("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpnames, gpvalues);
+                logger.TraceEnter("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, parameterNames, parameterValues);
                 traceStartTime = Stopwatch.GetTimestamp();
             }
             try
@@ -159,16 +159,16 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                     Program.HandleError(exception, Program.Severity.Medium, null);
                 }
             }
-            catch (Exception gpexception)
+            catch (Exception caughtException)
             {
-                string[] gpparams = new string[]{"$exception"};
-                object[] gpexception2 = new object[]{gpexception};
-                if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                string[] exceptionNames = new string[]{"$exception"};
+                object[] exceptionValues = new object[]{caughtException};
+                if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, exceptionNames, exceptionValues))
+                    logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
-            if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
+            if (logger.ShouldTrace("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, null, null))
+                logger.TraceLeave("rbAuth_CheckedChanged(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -177,13 +177,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         /// </summary>
         private void btnOK_Click(object sender, EventArgs e)
         {
-            string[] gpnames = new string[]{"sender", "e"};
-            object[] gpvalues = new object[]{sender, e};
-            System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
+            string[] parameterNames = new string[]{"sender", "e"};
+            object[] parameterValues = new object[]{sender, e};
+            System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
             long traceStartTime = 0;
-            if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, gpnames, gpvalues))
+            if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", traceSettings, parameterNames, parameterValues))
             {
-                logger.TraceEnter("btnOK_Click(Object, EventArgs)", gptemp, gpnames, gpvalues);
+                logger.TraceEnter("btnOK_Click(Object, EventArgs)", traceSettings, parameterNames, parameterValues);
                 traceStartTime = Stopwatch.GetTimestamp();
             }
             try
@@ -203,16 +203,16 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 // propagates.
                 this.Close();
             }
-            catch (Exception gpexception)
+            catch (Exception caughtException)
             {
-                string[] gpparams = new string[]{"$exception"};
-                object[] gpexception2 = new object[]{gpexception};
-                if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                string[] exceptionNames = new string[]{"$exception"};
+                object[] exceptionValues = new object[]{caughtException};
+                if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", traceSettings, exceptionNames, exceptionValues))
+                    logger.TraceLeave("btnOK_Click(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
-            if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", gptemp, null, null))
-                logger.TraceLeave("btnOK_Click(Object, EventArgs)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
+            if (logger.ShouldTrace("btnOK_Click(Object, EventArgs)", traceSettings, null, null))
+                logger.TraceLeave("btnOK_Click(Object, EventArgs)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -221,13 +221,13 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            string[] gpnames = new string[]{"disposing"};
-            object[] gpvalues = new object[]{disposing};
-            System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
+            string[] parameterNames = new string[]{"disposing"};
+            object[] parameterValues = new object[]{disposing};
+            System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
             long traceStartTime = 0;
-            if (logger.ShouldTrace("Dispose(Boolean)", gptemp, gpnames, gpvalues))
+            if (logger.ShouldTrace("Dispose(Boolean)", traceSettings, parameterNames, parameterValues))
             {
-                logger.TraceEnter("Dispose(Boolean)", gptemp, gpnames, gpvalues);
+                logger.TraceEnter("Dispose(Boolean)", traceSettings, parameterNames, parameterValues);
                 traceStartTime = Stopwatch.GetTimestamp();
             }
             try
@@ -238,16 +238,16 @@ namespace RenveFen.Client.Forms.Dialogs.Global
                 }
                 base.Dispose(disposing);
             }
-            catch (Exception gpexception)
+            catch (Exception caughtException)
             {
-                string[] gpparams = new string[]{"$exception"};
-                object[] gpexception2 = new object[]{gpexception};
-                if (logger.ShouldTrace("Dispose(Boolean)", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("Dispose(Boolean)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                string[] exceptionNames = new string[]{"$exception"};
+                object[] exceptionValues = new object[]{caughtException};
+                if (logger.ShouldTrace("Dispose(Boolean)", traceSettings, exceptionNames, exceptionValues))
+                    logger.TraceLeave("Dispose(Boolean)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
-            if (logger.ShouldTrace("Dispose(Boolean)", gptemp, null, null))
-                logger.TraceLeave("Dispose(Boolean)", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
+            if (logger.ShouldTrace("Dispose(Boolean)", traceSettings, null, null))
+                logger.TraceLeave("Dispose(Boolean)", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         #region Windows Form Designer generated code
@@ -259,11 +259,11 @@ namespace RenveFen.Client.Forms.Dialogs.Global
         /// </summary>
         private void InitializeComponent()
         {
-            System.Tuple<string, string>[] gptemp = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
+            System.Tuple<string, string>[] traceSettings = new System.Tuple<string, string>[]{System.Tuple.Create<string, string>("traceLevel", "2")};
             long traceStartTime = 0;
-            if (logger.ShouldTrace("InitializeComponent()", gptemp, null, null))
+            if (logger.ShouldTrace("InitializeComponent()", traceSettings, null, null))
             {
-                logger.TraceEnter("InitializeComponent()", gptemp, null, null);
+                logger.TraceEnter("InitializeComponent()", traceSettings, null, null);
                 traceStartTime = Stopwatch.GetTimestamp();
             }
             try
@@ -636,16 +636,16 @@ namespace RenveFen.Client.Forms.Dialogs.Global
             ((System.ComponentModel.ISupportInitialize)(this.emptySpaceItem2)).EndInit();
             this.ResumeLayout(false);
             }
-            catch (Exception gpexception)
+            catch (Exception caughtException)
             {
-                string[] gpparams = new string[]{"$exception"};
-                object[] gpexception2 = new object[]{gpexception};
-                if (logger.ShouldTrace("InitializeComponent()", gptemp, gpparams, gpexception2))
-                    logger.TraceLeave("InitializeComponent()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), gpparams, gpexception2);
+                string[] exceptionNames = new string[]{"$exception"};
+                object[] exceptionValues = new object[]{caughtException};
+                if (logger.ShouldTrace("InitializeComponent()", traceSettings, exceptionNames, exceptionValues))
+                    logger.TraceLeave("InitializeComponent()", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 throw;
             }
-            if (logger.ShouldTrace("InitializeComponent()", gptemp, null, null))
-                logger.TraceLeave("InitializeComponent()", gptemp, traceStartTime, Stopwatch.GetTimestamp(), null, null);
+            if (logger.ShouldTrace("InitializeComponent()", traceSettings, null, null))
+                logger.TraceLeave("InitializeComponent()", traceSettings, traceStartTime, Stopwatch.GetTimestamp(), null, null);
         }
 
         #endregion
