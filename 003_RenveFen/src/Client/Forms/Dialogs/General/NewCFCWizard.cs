@@ -144,7 +144,7 @@ namespace RenveFen.Client.Forms.Dialogs.General
                                     OwnershipPercentage = cfcStatusChange1.OwnershipPercentage,
                                     ParentEntityId = (int) _parentEntityId,
                                     ParentType = _parentType,
-                                    CfcQualification = (bool)cfcStatusChange1.CfcQualifcation,
+                                    CfcQualification = cfcStatusChange1.CfcQualifcation,
                                     Name = rbExistingForeignCompany.Checked ? txtExistingForeignCompany.Text : txtCompanyName.Text,
                                     LinkedForeignCompanyId = rbExistingForeignCompany.Checked ? _existingCompanyId : 0,
                                     CurrencyId = rbExistingForeignCompany.Checked ? null : (int?)(cbCurrency.SelectedItem as Data.Currency).ID,
