@@ -329,7 +329,7 @@ namespace RenveFen.Client.UserControls.Base
                             // Spreadsheet cells are always collected as double. That sends the
                             // DevExpress path down the double branches of SetNumOp, while the
                             // DataGridView path yields decimal.
-                            output.Add((double) cell.Value.NumericValue);
+                            output.Add(cell.Value.NumericValue);
                         }
                     }
 
