@@ -100,8 +100,8 @@ namespace RenveFen.Client.UserControls.Base {
 							// A blank row is inserted at FirstRowToRetrieve and the header cell of
 							// the description column is set, giving the importer a named column to
 							// read.
-							workbook.Worksheets.ActiveWorksheet.Rows[(int) CurrentIntegrationDefinition.FirstRowToRetrieve].Insert( DevExpress.Spreadsheet.InsertMode.ShiftDown );
-							workbook.Worksheets.ActiveWorksheet.Cells[0, (int) CurrentIntegrationDefinition.DescriptionColumnIndex].Value = CurrentIntegrationDefinition.DescriptionColumnName;
+							workbook.Worksheets.ActiveWorksheet.Rows[CurrentIntegrationDefinition.FirstRowToRetrieve].Insert( DevExpress.Spreadsheet.InsertMode.ShiftDown );
+							workbook.Worksheets.ActiveWorksheet.Cells[0, CurrentIntegrationDefinition.DescriptionColumnIndex].Value = CurrentIntegrationDefinition.DescriptionColumnName;
 							return workbook.Worksheets.ActiveWorksheet; } ), CurrentIntegrationDefinition.ID, ThisTaxPeriod, new TaxYearAndPeriodObject( ThisTaxYear, ThisTaxPeriod ), ThisTaxYear, Program.CurrentUser );
 
 				if( importer.ShowDialog( this ) == DialogResult.OK ) {
