@@ -136,7 +136,7 @@ namespace RenveFen.Client.CarbonX
 
                 foreach (EnumMember<ReferenceTable> item in _referenceTables)
                 {
-                    switch (((ReferenceTable)item.Value))
+                    switch (item.Value)
                     {
                         case ReferenceTable.ReferenceTableNCV:
                             _ = _referenceTableNCVDto.Where(w => w.DisplayValue.Contains(CARBON_TAX_TIER_TEXT)).OrderByDescending(x => x.EffectiveDate).ToList();
