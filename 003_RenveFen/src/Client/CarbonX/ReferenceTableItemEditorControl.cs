@@ -805,7 +805,7 @@ public class ReferenceTableItemEditorControl : XtraUserControl, IEditorControl
             _dtoNew = result;
             OnRaiseItemSaved(new(_dtoNew));
             bbiSave.Enabled = false;
-            _dtoOriginal = (ReferenceTableDtoBase)CreateCopyOfSpecificType(_dtoNew, _referenceTableType);
+            _dtoOriginal = CreateCopyOfSpecificType(_dtoNew, _referenceTableType);
             IsDirty = false;
             // Closes the hosting form, so the control must sit on a form.
             Close();
