@@ -164,7 +164,7 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                     {
                         if (item.Checked)
                         {
-                            var citem = ((item as ListViewItem).Tag as CommentItemDto);
+                            var citem = item.Tag as CommentItemDto;
                             if (citem != null)
                             {
                                 doinvalidate = true;
@@ -440,13 +440,13 @@ namespace RenveFen.Client.Forms.Base.Dialogs
                             if (CellAnchor.HasMappable())
                             {
                                 var mapcell = CellAnchor.RenveFenCells.First(x => x.cellType == RenveFenCellTypes.MappingCell);
-                                var MapCellName = (mapcell as RenveFenCell).Name;
+                                var MapCellName = mapcell.Name;
                                 ListViewItem item = new ListViewItem(RenveFen.Utilities.WorkbookUtils.RelativeAddressDevX(c) + ":" + MapCellName) { Tag = CellAnchor };
                                 string AddInfo = "";
                                 // A count of zero means the cell is mappable but not linked; any
                                 // other count is shown as the number of links, e.g. 3 gives
                                 // "Mapped To Calculation [3 Link(s)]".
-                                var cnt = (mapcell as RenveFenCell).GetMappedEndpointCount();
+                                var cnt = mapcell.GetMappedEndpointCount();
                                 if (cnt == 0)
                                 {
                                     item.ImageKey = "mappable";
