@@ -187,7 +187,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.TaxReturn
             btnSave.Visible = false;
             txtComments.Enabled = false;
 
-            Editable = ((GeneralCalcOptions)ThisCalcOptions).Editable;
+            Editable = ThisCalcOptions.Editable;
 
             if (Editable)
             {
