@@ -71,7 +71,7 @@ namespace RenveFen.Client.Forms.Integration
         /// </summary>
         private void UpdateSheetDetailsCell_OLD()
         {
-            var importMapDefinition = RenveFen.Client.Helpers.Utils.ServerPostCall<DataImportMapDefinition>("DataImportMapping/GetImportDataMapping", _currentMappingDefinition.IntegrationDefinition.ID) as DataImportMapDefinition;
+            var importMapDefinition = RenveFen.Client.Helpers.Utils.ServerPostCall<DataImportMapDefinition>("DataImportMapping/GetImportDataMapping", _currentMappingDefinition.IntegrationDefinition.ID);
 
 
             _targetWorksheet
