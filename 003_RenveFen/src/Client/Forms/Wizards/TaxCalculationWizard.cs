@@ -760,7 +760,7 @@ namespace RenveFen.Client.Forms.Wizards
 								var selComp = new CompanySelector();
 								if (selComp.ShowDialog(this) == DialogResult.OK)
 								{
-									copyComp = (RenveFen.Data.Company)selComp.SelectedCompany;
+									copyComp = selComp.SelectedCompany;
 								}
 								else
 								{
@@ -799,7 +799,7 @@ namespace RenveFen.Client.Forms.Wizards
 								var selComp = new CompanySelector();
 								if (selComp.ShowDialog(this) == DialogResult.OK)
 								{
-									copyComp = (RenveFen.Data.Company)selComp.SelectedCompany;
+									copyComp = selComp.SelectedCompany;
 								}
 								else
 								{
