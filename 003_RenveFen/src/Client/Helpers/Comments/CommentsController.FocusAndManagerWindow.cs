@@ -262,7 +262,7 @@ namespace RenveFen.Client.Helpers.Comments
 
                     // A workbook can be activated while it is being torn down. A disposed one is
                     // ignored, so no tab is built for it.
-                    if (((Control)control).IsDisposed) return;
+                    if (control.IsDisposed) return;
 
                     //this does its own error checking
                     CommentsController.PeriodPoolDefinition taxPeriodData = GetPeriodDataByWorkbook((WorkbookControl)control);

@@ -104,7 +104,7 @@ namespace RenveFen.Client.Helpers.Comments {
 					// On the provision summary the row's first cell TagType replaces the address
 					// item name.
 					if (windowName == "ProvSummary")
-						address.ItemName = (rowCell.Cells[0] as Cell).TagType;
+						address.ItemName = rowCell.Cells[0].TagType;
 					comment.PrepareNewItemInfo(address.GroupName, address.ColumnName, address.ColumnGroup, address.ItemName, "", "Audit Comment", "Template", address.CellTypeName, address.Section);
 					comment.ShowDialog();
 
