@@ -225,7 +225,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // The first control in Panel2 is refreshed as a ManageCfcs panel whenever that panel
             // holds any control.
             if (splitContainerControl1.Panel2.Controls.Count > 0)
-                ((splitContainerControl1.Panel2.Controls[0] as ManageCfcs) as ManageCfcs).DoRefresh();
+                (splitContainerControl1.Panel2.Controls[0] as ManageCfcs).DoRefresh();
             base.DoRefresh();
         }
 
@@ -241,7 +241,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             if (splitContainerControl1.Panel2.Controls.Count > 0)
             {
-                ((splitContainerControl1.Panel2.Controls[0] as ManageCfcs) as ManageCfcs).DoRefresh();
+                (splitContainerControl1.Panel2.Controls[0] as ManageCfcs).DoRefresh();
             }
 
             if (this.capexBreakdown != null)
