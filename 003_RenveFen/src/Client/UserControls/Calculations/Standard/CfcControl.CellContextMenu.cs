@@ -295,9 +295,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     // Annotation, AddDelete and Move are each optional in LocalData. A missing
                     // key, a value of another type, or an unpopulated object keeps the related
                     // buttons disabled.
-                    if ((row.LocalData as Dictionary<string, Object>).ContainsKey("Annotation"))
+                    if (row.LocalData.ContainsKey("Annotation"))
                     {
-                        annotation = (row.LocalData as Dictionary<string, Object>)["Annotation"] as Annotation;
+                        annotation = row.LocalData["Annotation"] as Annotation;
                     }
 
                     if (annotation != null && annotation.IsPopulated == true)
@@ -323,9 +323,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                     AddDelete addDelete = null;
 
-                    if ((row.LocalData as Dictionary<string, Object>).ContainsKey("AddDelete"))
+                    if (row.LocalData.ContainsKey("AddDelete"))
                     {
-                        addDelete = (row.LocalData as Dictionary<string, Object>)["AddDelete"] as AddDelete;
+                        addDelete = row.LocalData["AddDelete"] as AddDelete;
                     }
 
                     if (addDelete != null && addDelete.IsPopulated == true)
@@ -343,9 +343,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                     Move move = null;
 
-                    if ((row.LocalData as Dictionary<string, Object>).ContainsKey("Move"))
+                    if (row.LocalData.ContainsKey("Move"))
                     {
-                        move = (row.LocalData as Dictionary<string, Object>)["Move"] as Move;
+                        move = row.LocalData["Move"] as Move;
                     }
 
                     if (move != null && move.IsPopulated == true)
