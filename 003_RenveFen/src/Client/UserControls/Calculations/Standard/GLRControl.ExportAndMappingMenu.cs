@@ -22,9 +22,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     GLRInfo glrItem = null;
                     // Row data is a string-keyed dictionary; an item row carries its entry under
                     // "GLRInfo". A row without that key leaves glrItem null.
-                    if (((System.Collections.Generic.Dictionary<string, object>)row.LocalData).ContainsKey("GLRInfo"))
+                    if (row.LocalData.ContainsKey("GLRInfo"))
                     {
-                        glrItem = ((System.Collections.Generic.Dictionary<string, object>)row.LocalData)["GLRInfo"] as GLRInfo;
+                        glrItem = row.LocalData["GLRInfo"] as GLRInfo;
                     }
 
                     // The move is identified by header and item ID plus the current lock info, and
@@ -55,9 +55,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 GLRJournalInfo info =null;
                 // Only rows holding a populated journal entry can be swapped; other rows do
                 // nothing.
-                if ( ((System.Collections.Generic.Dictionary<string, object>)row.LocalData).ContainsKey("GLRJournalInfo"))
+                if (row.LocalData.ContainsKey("GLRJournalInfo"))
                 {
-                    info = ((System.Collections.Generic.Dictionary<string, object>)row.LocalData)["GLRJournalInfo"] as GLRJournalInfo;
+                    info = row.LocalData["GLRJournalInfo"] as GLRJournalInfo;
                 }
                 if (info != null && info.IsPopulated)
                 {
@@ -211,9 +211,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 var row = dgvGLR.CurrentRow.Tag as Row;
 
                 GLRInfo glrItem = null;
-                if (((System.Collections.Generic.Dictionary<string, object>)row.LocalData).ContainsKey("GLRInfo"))
+                if (row.LocalData.ContainsKey("GLRInfo"))
                 {
-                    glrItem = ((System.Collections.Generic.Dictionary<string, object>)row.LocalData)["GLRInfo"] as GLRInfo;
+                    glrItem = row.LocalData["GLRInfo"] as GLRInfo;
 
                 }
                 if (glrItem == null || !glrItem.IsPopulated)
@@ -299,9 +299,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 var row = dgvGLR.CurrentRow.Tag as Row;
 
                 GLRInfo glrItem = null;
-                if (((System.Collections.Generic.Dictionary<string, object>)row.LocalData).ContainsKey("GLRInfo"))
+                if (row.LocalData.ContainsKey("GLRInfo"))
                 {
-                    glrItem = ((System.Collections.Generic.Dictionary<string, object>)row.LocalData)["GLRInfo"] as GLRInfo;
+                    glrItem = row.LocalData["GLRInfo"] as GLRInfo;
                 }
                 if (glrItem == null || !glrItem.IsPopulated)
                 {
