@@ -1086,7 +1086,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					// The grid reports edits while it is being redrawn; the Redrawing check keeps
 					// those programmatic writes from being sent back to the server as user edits.
-					var cell = dgvOB.Rows[e.RowIndex].Cells[e.ColumnIndex] as DataGridViewCell;
+					var cell = dgvOB.Rows[e.RowIndex].Cells[e.ColumnIndex];
 					var cellTag = (CellTag)cell.Tag;
 
 					var currentRow = dgvOB.Rows[e.RowIndex].Tag as Row;
