@@ -68,7 +68,7 @@ namespace RenveFen.Client.UserControls.Comments
       {
          if (e.Column == colValidate)
          {
-            var row = (CommentItemDto)_filteredDataSource[gridView.GetDataSourceRowIndex(e.RowHandle)];
+            var row = _filteredDataSource[gridView.GetDataSourceRowIndex(e.RowHandle)];
             var checkList = row.GetChecklist();
             if ((bool)e.Value == true)
             {
