@@ -44,7 +44,7 @@ namespace RenveFen.Client.Helpers.GridView
             base.OnPaint(e);
 
             // Border is drawn after the base paint, only under skin 1.
-            if (GraphicsHelpers.GetSkinID() == 1)
+            if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                 GraphicsHelpers.DrawRoundRecRidged(e.Graphics, Bounds, Color.DarkGray, Color.Black);
 
         }
