@@ -152,7 +152,7 @@ public class DataGridViewIndicatorCell : DataGridViewTextBoxCell
     {
         using var _ = Logger.DebugMethod(new { graphics, clipBounds, cellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts });
 
-        if (GraphicsHelpers.GetSkinID() == 1)
+        if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
         {
             advancedBorderStyle.All = DataGridViewAdvancedCellBorderStyle.None;
             // XOR clears the Border flag only when it is set in paintParts; if the caller did not
@@ -166,7 +166,7 @@ public class DataGridViewIndicatorCell : DataGridViewTextBoxCell
 
         // The ridged rounded border is drawn after the base paint so it sits on top of the
         // background, and only for cells holding a value.
-        if (GraphicsHelpers.GetSkinID() == 1 && value != null)
+        if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle && value != null)
         {
             GraphicsHelpers.DrawRoundRecRidged(graphics, cellBounds, GridViewHelper.BorderColor, Color.DarkSlateGray);
         }
