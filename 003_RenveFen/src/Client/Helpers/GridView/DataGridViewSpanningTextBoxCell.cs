@@ -83,7 +83,7 @@ namespace RenveFen.Client.Helpers.GridView {
       using (_log.RunTimer(new { graphics, clipBounds, bounds, cellStyle, advancedBorderStyle }, traceLevel: 2)) {
         // Under skin 1 no border is drawn. The border style is only set to None, and base painting
         // is skipped.
-        if (GraphicsHelpers.GetSkinID() == 1) {
+        if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle) {
           advancedBorderStyle.All = DataGridViewAdvancedCellBorderStyle.None;
         } else {
           base.PaintBorder(graphics, clipBounds, bounds, cellStyle, advancedBorderStyle);
@@ -138,7 +138,7 @@ namespace RenveFen.Client.Helpers.GridView {
           }
         }
         // Skin 1 also drops the border paint part here, to match PaintBorder.
-        if (GraphicsHelpers.GetSkinID() == 1) {
+        if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle) {
           base.Paint(graphics, clipBounds, newCellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts & ~DataGridViewPaintParts.Border);
         } else {
           base.Paint(graphics, clipBounds, newCellBounds, rowIndex, cellState, value, formattedValue, errorText, cellStyle, advancedBorderStyle, paintParts);
