@@ -453,7 +453,7 @@ namespace RenveFen.Client.Helpers.GridView
                         dataGridViewRow.DefaultCellStyle = styleData[row.DefaultRowStyle];
                     }
 
-                    if (GraphicsHelpers.GetSkinID() == 1)
+                    if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                     {
                         dataGridViewRow.DefaultCellStyle.BackColor = Color.LightGray;
                     }
@@ -484,11 +484,11 @@ namespace RenveFen.Client.Helpers.GridView
                             if (cell.Style.Value.ToString() == "T")
                             {
                                 gridViewCell.Style.BackColor = Color.LightSeaGreen;
-                                if (GraphicsHelpers.GetSkinID() == 1)
+                                if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                                     gridViewCell.Style.ForeColor = Color.White;
                             }
 
-                            if (cell.ReadOnly == false && GraphicsHelpers.GetSkinID() == 1)
+                            if (cell.ReadOnly == false && GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                             {
                                 var f = new Font("Helvetica", 9,
                                     gridViewCell.Style.Font.Style);
@@ -499,14 +499,14 @@ namespace RenveFen.Client.Helpers.GridView
                                 }
                             }
                         }
-                        else if (GraphicsHelpers.GetSkinID() == 1)
+                        else if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                         {
                             gridViewCell.Style.BackColor = Color.White;
                         }
 
                         // Under skin 1 this runs after the style-specific colours above and
                         // overrides them for every cell.
-                        if (GraphicsHelpers.GetSkinID() == 1)
+                        if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                         {
                             gridViewCell.Style.BackColor = SystemColors.ControlLightLight;
                         }
@@ -587,7 +587,7 @@ namespace RenveFen.Client.Helpers.GridView
                                 }
                             }
                         }
-                        else if (GraphicsHelpers.GetSkinID() == 1)
+                        else if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                         {
                             gridViewCell.Style.BackColor = Color.Green;
                         }
@@ -769,7 +769,7 @@ namespace RenveFen.Client.Helpers.GridView
             }
             finally
             {
-                if (GraphicsHelpers.GetSkinID() == 1)
+                if (GraphicsHelpers.GetSkinID() == (int)Skins.TaxCycle)
                 {
                     gridView.GridColor = Color.LightGray;
                     gridView.BackgroundColor = Color.LightGray;
