@@ -18,8 +18,7 @@ namespace RenveFen.Client.UserControls.Generic {
 		private DtoBase TargetObjectBeforeEdit;
         public DtoBase TargetObject {
 			get {
-                var result = _targetObject; 
-                return result;
+                return _targetObject;
             }
 			private set {
 				// The event fires only when a different instance is assigned. Reassigning the same
@@ -58,8 +57,7 @@ namespace RenveFen.Client.UserControls.Generic {
         }
 		public IReadOnlyList<GenericLookupInfo> Lookups {
             get {
-                var result = _lookups;
-                return result;
+                return _lookups;
             }
         }
 		public void InitNewObject() {
@@ -96,8 +94,7 @@ namespace RenveFen.Client.UserControls.Generic {
 		private bool _confirmDeletions;
 		public bool ConfirmDeletions {
             get {
-                var result = _confirmDeletions;
-                return result;
+                return _confirmDeletions;
             }
 			set {
                 _confirmDeletions = value;
