@@ -104,7 +104,7 @@ namespace RenveFen.Logic {
 			var myThisCompany = await DatabaseSelector.SelectCompany(db, myCalcHeader.CompanyId);
 
 			// Get the groups for this company.
-			var myThisCompanyGroups = await FetchHelper.SelectGroupsByCompany(db, (int)myCalcHeader.CompanyId);
+			var myThisCompanyGroups = await FetchHelper.SelectGroupsByCompany(db, myCalcHeader.CompanyId);
 
 			// Build the xml workbook_income_categories
 			var myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByCalculation(db, myCalcHeader.Id);
@@ -112,32 +112,32 @@ namespace RenveFen.Logic {
 			// provisional or tax-return set when that type applies; only one set reaches the
 			// output.
 			if (calculationType == CALCULATION_TYPE_PROVISIONAL) {
-				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByProvHeader(db, (int)myProvHeader.ProvHeaderID);
+				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByProvHeader(db, myProvHeader.ProvHeaderID);
 			}
 			if (calculationType == CALCULATION_TYPE_TAXRETURN) {
-				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByTaxReturn(db, (int)myTRYear.TRYearID);
+				myResultIncomeCategories = FetchHelper.SelectIncomeCategoriesByTaxReturn(db, myTRYear.TRYearID);
 			}
 
 			// Get the TaxYear
-			var myTaxYear = DatabaseSelector.SelectTaxYear(db, (int)myTaxPeriod.TaxYearID);
+			var myTaxYear = DatabaseSelector.SelectTaxYear(db, myTaxPeriod.TaxYearID);
 
 			// Get the CTLHeader
 			var myCTLHeader = DatabaseSelector.SelectCTLHeaderByTaxPeriod(db, provCalcId);
 
 			// Get the CTLOBHeader
-			var myCTLOBHeader = DatabaseSelector.SelectCTLOBHeaderByCompany(db, (int)myCalcHeader.CompanyId);
+			var myCTLOBHeader = DatabaseSelector.SelectCTLOBHeaderByCompany(db, myCalcHeader.CompanyId);
 
 			// Get the TaxJournalHeader
 			var myTaxJournalHeader = DatabaseSelector.SelectTaxJournalHeaderByCalculation(db, myCalcHeader.Id);
 
 			// Get the DDTHeader
-			var myDDTHeader = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, (int)myCalcHeader.CompanyId, provCalcId);
+			var myDDTHeader = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, myCalcHeader.CompanyId, provCalcId);
 
 			// Get the DISBSHeader:
-			var myDISBSHeader = DatabaseSelector.SelectDISBSHeaderByCompanyTaxPeriod(db, (int)myCalcHeader.CompanyId, provCalcId);
+			var myDISBSHeader = DatabaseSelector.SelectDISBSHeaderByCompanyTaxPeriod(db, myCalcHeader.CompanyId, provCalcId);
 
 			// Get the GLRHeader:
-			var myGLRHeader = DatabaseSelector.SelectGLRHeaderByCompanyTaxPeriod(db, (int)myThisCompany.CompanyID, (int)myTaxPeriod.TaxPeriodID);
+			var myGLRHeader = DatabaseSelector.SelectGLRHeaderByCompanyTaxPeriod(db, myThisCompany.CompanyID, myTaxPeriod.TaxPeriodID);
 
 			// Select the CalculationState
 			var myCalculationStatesList = DatabaseSelector.SelectAllCalculationStates(db);
@@ -197,9 +197,9 @@ namespace RenveFen.Logic {
 			var myGroupingRows = WorkbookUtils.GetUsedRows(myGroupingSheet);
 
 			// Get the ProvTaxPeriod
-			var myProvTaxPeriod = DatabaseSelector.SelectProvTaxPeriod(db, (int)myProvHeader.ProvTaxPeriodID);
+			var myProvTaxPeriod = DatabaseSelector.SelectProvTaxPeriod(db, myProvHeader.ProvTaxPeriodID);
 
-			var myProvTaxYear = DatabaseSelector.SelectProvTaxYear(db, (int)myProvTaxPeriod.ProvTaxYearID);
+			var myProvTaxYear = DatabaseSelector.SelectProvTaxYear(db, myProvTaxPeriod.ProvTaxYearID);
 
 			var myProvCalcState = DatabaseSelector.SelectCalculationState(db, myProvHeader.CalculationStateID);
 
@@ -311,7 +311,7 @@ namespace RenveFen.Logic {
 				// (v3) - [...]".
 				myWorkbookTitle =
 					"Prov - Workbook"
-						+ ((int)myProvHeader.Sequence == 1 ? string.Empty : string.Format(" (v{0})", myProvHeader.Sequence))
+						+ (myProvHeader.Sequence == 1 ? string.Empty : string.Format(" (v{0})", myProvHeader.Sequence))
 						+ " - [" + myThisCompany.CompanyName + " - " + myProvTaxPeriod.Description + "]";
 			} else if (calculationType == CALCULATION_TYPE_TAXRETURN) {
 				myWorkbookTitle = "TR - Workbook - [" + myThisCompany.CompanyName + " - " + myTRYear.Description + "]";

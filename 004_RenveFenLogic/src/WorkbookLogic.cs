@@ -447,7 +447,7 @@ namespace RenveFen.Logic
                         // The style is looked up by its enum name, so the workbook must already
                         // contain a style with that name.
                         cellRange.Style = targetSheet.Workbook.Styles[cell.Style.Value.ToString()];
-                        cellRange.Alignment.WrapText = requiresWrapText.Contains((StyleName)cell.Style.Value);
+                        cellRange.Alignment.WrapText = requiresWrapText.Contains(cell.Style.Value);
                     }
                     else
                     {
