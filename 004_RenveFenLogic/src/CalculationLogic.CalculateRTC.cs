@@ -403,7 +403,7 @@ namespace RenveFen.Logic
                 {
                     // `value` keeps the last category's rate after this loop. That value is what
                     // the header rate update below records.
-                    value = royaltyCalc.GetItem((RTCIncomeType)incomeType, (int)rtcJ1Item.CompanyIncomeCategoryID).RoyaltyPercentageExcludingMinimum;
+                    value = royaltyCalc.GetItem(incomeType, (int)rtcJ1Item.CompanyIncomeCategoryID).RoyaltyPercentageExcludingMinimum;
                     if (rtcItemChange(rtcJ1Item, value))
                     {
                         LogLogic.LogChange(db.TransactionID, rtcJ1Item.RTCItemID, lockInfo.UserID, rtcJ1Item, (proxy) => proxy.UpdateRTCItem(value));
@@ -425,7 +425,7 @@ namespace RenveFen.Logic
                 rtcFiltered = EnumerableFilter.FilterItemLevelIncomeCategoryRowItems(royaltySplitIncomeCategoryRTCItems[incomeType], rtcJ.CalculationGroupID, itemJ2.CalculationItemID);
                 foreach (RTCItem rtcJ2Item in rtcFiltered)
                 {
-                    value = royaltyCalc.GetItem((RTCIncomeType)incomeType, (int)rtcJ2Item.CompanyIncomeCategoryID).RoyaltyPercentage;
+                    value = royaltyCalc.GetItem(incomeType, (int)rtcJ2Item.CompanyIncomeCategoryID).RoyaltyPercentage;
 
                     if (rtcItemChange(rtcJ2Item, value))
                     {
@@ -446,7 +446,7 @@ namespace RenveFen.Logic
                 rtcFiltered = EnumerableFilter.FilterItemLevelIncomeCategoryRowItems(royaltySplitIncomeCategoryRTCItems[incomeType], rtcJ.CalculationGroupID, itemJ3.CalculationItemID);
                 foreach (RTCItem rtcJ3Item in rtcFiltered)
                 {
-                    value = royaltyCalc.GetItem((RTCIncomeType)incomeType, (int)rtcJ3Item.CompanyIncomeCategoryID).GrossRoyaltyExpenseWithAdjustment;
+                    value = royaltyCalc.GetItem(incomeType, (int)rtcJ3Item.CompanyIncomeCategoryID).GrossRoyaltyExpenseWithAdjustment;
                     if (rtcItemChange(rtcJ3Item, value))
                     {
                         // Any change to gross, allocated or net royalty expense sets
@@ -461,7 +461,7 @@ namespace RenveFen.Logic
                 rtcFiltered = EnumerableFilter.FilterItemLevelIncomeCategoryRowItems(royaltySplitIncomeCategoryRTCItems[incomeType], rtcJ.CalculationGroupID, rtcJ5.CalculationItemID);
                 foreach (RTCItem rtcJ5Item in rtcFiltered)
                 {
-                    value = royaltyCalc.GetItem((RTCIncomeType)incomeType, (int)rtcJ5Item.CompanyIncomeCategoryID).GrossRoyaltyExpenseWithAdjustmentAllocatedAfterTransitionalCreditWithCompanyAdjustment;
+                    value = royaltyCalc.GetItem(incomeType, (int)rtcJ5Item.CompanyIncomeCategoryID).GrossRoyaltyExpenseWithAdjustmentAllocatedAfterTransitionalCreditWithCompanyAdjustment;
                     if (rtcItemChange(rtcJ5Item, value))
                     {
                         addReConCorrection = true;
@@ -473,7 +473,7 @@ namespace RenveFen.Logic
                 rtcFiltered = EnumerableFilter.FilterItemLevelIncomeCategoryRowItems(royaltySplitIncomeCategoryRTCItems[incomeType], rtcJ.CalculationGroupID, rtcJ6.CalculationItemID);
                 foreach (RTCItem rtcJ6Item in rtcFiltered)
                 {
-                    value = royaltyCalc.GetItem((RTCIncomeType)incomeType, (int)rtcJ6Item.CompanyIncomeCategoryID).NetRoyaltyExpense;
+                    value = royaltyCalc.GetItem(incomeType, (int)rtcJ6Item.CompanyIncomeCategoryID).NetRoyaltyExpense;
                     if (rtcItemChange(rtcJ6Item, value))
                     {
                         addReConCorrection = true;

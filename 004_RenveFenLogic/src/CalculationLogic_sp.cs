@@ -65,7 +65,7 @@ namespace RenveFen.Logic
 				List<RTCItem> rtcItems = FetchHelper.SelectRTCItemsByHeaderGroupAndItemDisplayText(db, rtcHeader.RTCHeaderID, "RTC_J", "Royalty expense");
 				// The royalty expense is the sum of the "Royalty expense" items of group RTC_J. It
 				// becomes the current year's RTL_B value with its sign flipped.
-				decimal royaltyExpense = (decimal)rtcItems.Sum(rtci => rtci.CalculationValue);
+				decimal royaltyExpense = rtcItems.Sum(rtci => rtci.CalculationValue);
 
 				CompanyCurrency localCurrency = FetchHelper.SelectLC(db, header.CompanyID, currTaxPeriod.EndDate);
 				CompanyCurrency foreignCurrency = FetchHelper.SelectFC(db, header.CompanyID, currTaxPeriod.EndDate);
@@ -278,7 +278,7 @@ namespace RenveFen.Logic
 
 					RTCHeader rtcHeader = DatabaseSelector.SelectRTCHeaderByTaxPeriod(db, taxPeriodID);
 					List<RTCItem> rtcItems = FetchHelper.SelectRTCItemsByHeaderGroupAndItemDisplayText(db, rtcHeader.RTCHeaderID, "RTC_J", "Royalty expense");
-					decimal royaltyExpense = (decimal)rtcItems.Sum(rtci => rtci.CalculationValue);
+					decimal royaltyExpense = rtcItems.Sum(rtci => rtci.CalculationValue);
 
 					List<TaxYear> history = FetchHelper.SelectTaxYearsForRTLOBHistoryByRTLOBHeader(db, rtlobHeader.RTLOBHeaderID);
 					// Despite its name, this holds the current period's tax year. That year is the
