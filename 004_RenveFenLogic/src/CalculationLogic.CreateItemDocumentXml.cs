@@ -41,7 +41,7 @@ namespace RenveFen.Logic
 
             // Calculation type 9 reads company and state from the carbonx period instead of a
             // calculation header, and adds no header, period or year data to the result.
-            if (calculationType_.CalculationTypeID == 9)
+            if (calculationType_.CalculationTypeID == AdvancingCalculationTypeId)
             {
                 // Single throws if no carbonx period has this id, so the id must exist.
                 var singlePeriod = db.carbonx_Period.Include(x => x.carbonx_CompanyYear.Company).Include(x => x.CalculationState).Single(x => x.Id == taxPeriodId);
