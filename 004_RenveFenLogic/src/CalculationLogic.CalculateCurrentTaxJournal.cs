@@ -22,7 +22,7 @@ namespace RenveFen.Logic
             var ctcItems = db.CTCItem
                 .Include(x => x.CalculationGroup)
                 .Include(x => x.CalculationItem)
-                .Where(x => x.CalcHeader.TaxPeriod.TaxPeriodID == taxPeriodId && x.CalcHeader.CalculationTypeId == 1 && x.CalculationGroup.GroupCode == "CTC_Income_Recognised")
+                .Where(x => x.CalcHeader.TaxPeriod.TaxPeriodID == taxPeriodId && x.CalcHeader.CalculationTypeId == (int)CalculationTypes.CTC && x.CalculationGroup.GroupCode == "CTC_Income_Recognised")
                 .ToList();
             // Periods with recognised-income items use the "Profit or (loss)" line of that group;
             // otherwise the "CTC_N" group is used with a null item id.

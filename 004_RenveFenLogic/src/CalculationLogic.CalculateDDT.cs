@@ -21,7 +21,7 @@ namespace RenveFen.Logic
             await GlobalLogic.GetDecimalPlaces(db);
             // Single throws unless exactly one calculation of type 1 exists for the period. Every
             // later lookup depends on its CompanyId and Id.
-            CalcHeader currentCalculation = db.CalcHeader.Include(x => x.CalculationState).Single(x => x.TaxPeriodId == taxPeriodID && x.CalculationTypeId == 1);
+            CalcHeader currentCalculation = db.CalcHeader.Include(x => x.CalculationState).Single(x => x.TaxPeriodId == taxPeriodID && x.CalculationTypeId == (int)CalculationTypes.CTC);
             DDTHeader currentDDT = DatabaseSelector.SelectDDTHeaderByCompanyTaxPeriod(db, currentCalculation.CompanyId, taxPeriodID);
             TaxPeriod taxPeriod1 = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
             // Eager-loads items, their group and item definitions, and the mappings. The loops

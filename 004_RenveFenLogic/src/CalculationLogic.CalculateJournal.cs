@@ -16,7 +16,7 @@ namespace RenveFen.Logic
         public static async Task CalculateJournal(IRenveFenDbContext db, int taxPeriodId, LockInfo lockInfo)
         {
             // Single throws unless exactly one calculation header of type 1 exists for the period.
-            var calcHeader = db.CalcHeader.Include(x => x.TaxPeriod).Single(x => x.CalculationTypeId == 1 && x.TaxPeriodId == taxPeriodId);
+            var calcHeader = db.CalcHeader.Include(x => x.TaxPeriod).Single(x => x.CalculationTypeId == (int)CalculationTypes.CTC && x.TaxPeriodId == taxPeriodId);
             CompanyCurrency lc = FetchHelper.SelectLC(db, calcHeader.CompanyId, calcHeader.TaxPeriod.EndDate);
             CompanyCurrency fc = FetchHelper.SelectFC(db, calcHeader.CompanyId, calcHeader.TaxPeriod.EndDate);
             ERItem exchangeRate = FetchHelper.FetchExchangeRate(db, taxPeriodId, lc.CurrencyID, fc.CurrencyID, out bool monthlyExchangeRateUsed);
