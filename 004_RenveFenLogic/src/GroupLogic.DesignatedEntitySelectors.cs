@@ -23,7 +23,7 @@ namespace RenveFen.Logic
         {
          // Only calculations of type 1 count, newest first by DateCreated; First throws when the
          // company has none, so callers need at least one such CalcHeader.
-         var latestCalcHeader = db.CalcHeader.Include(y => y.TaxPeriod).OrderByDescending(y => y.DateCreated).Where(y => y.CalculationTypeId == 1 && y.CompanyId == x.CompanyID).First();
+         var latestCalcHeader = db.CalcHeader.Include(y => y.TaxPeriod).OrderByDescending(y => y.DateCreated).Where(y => y.CalculationTypeId == (int)CalculationTypes.CTC && y.CompanyId == x.CompanyID).First();
 
 
             List<CompanyIncomeCategory> companyIncomeCategories = (from a in db.CompanyIncomeCategory

@@ -77,7 +77,7 @@ namespace RenveFen.Logic
 
             // Expects exactly one header with calculation type 1 on the period. Single throws when
             // there is none or more than one.
-            companyGroupCTCData.CalcHeader = companyGroupCTCData.TaxPeriod?.CalcHeader.Single(x => x.CalculationTypeId == 1);
+            companyGroupCTCData.CalcHeader = companyGroupCTCData.TaxPeriod?.CalcHeader.Single(x => x.CalculationTypeId == (int)CalculationTypes.CTC);
             // Both flags fall back to false when there is no header.
             companyGroupCTCData.CalcCreatedAfter142 = companyGroupCTCData.CalcHeader != null && VersionHelper.WasCTCCalcCreatedAfterSpecifiedVersion(db, companyGroupCTCData.CalcHeader, 142);
             // Royalty needs a valid royalty setting for the header's creation date and the

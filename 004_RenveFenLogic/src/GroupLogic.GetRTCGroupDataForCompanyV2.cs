@@ -33,7 +33,7 @@ namespace RenveFen.Logic
             data.TaxPeriod = (await FetchHelper.SelectTaxPeriodsForGroupByCompanyAndDateRange(db, company.CompanyID, startDate, endDate)).LastOrDefault() ?? new TaxPeriod();
             // SingleOrDefaultAsync throws if more than one type-1 calculation exists for the
             // period; zero gives null.
-            data.CalcHeader = await db.CalcHeader.SingleOrDefaultAsync(x => x.CalculationTypeId == 1 &&
+            data.CalcHeader = await db.CalcHeader.SingleOrDefaultAsync(x => x.CalculationTypeId == (int)CalculationTypes.CTC &&
                                                                 x.TaxPeriodId == data.TaxPeriod.TaxPeriodID);
 
             // An empty header keeps every later query keyed on its Id from dereferencing null.
