@@ -233,7 +233,7 @@ public static partial class GroupLogic
     {
         // Parent Group has 0 or 1 Company and 0 or 1 RTCIncomeType
         var templateGroup = sectionItem.Parent.MetaData.Find<TemplateGroup>();
-        var itemCode = (string)sectionItem.MetaData.Find<string>();
+        var itemCode = sectionItem.MetaData.Find<string>();
         var itemIndex = (int)otherData["ItemIndex"];
 
         var columnGroups = sectionItem.Parent.Parent.ColumnGroups;
