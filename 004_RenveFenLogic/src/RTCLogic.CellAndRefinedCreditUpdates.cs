@@ -58,7 +58,7 @@ namespace RenveFen.Logic
 
                     long newCalculationItemId = await _detachCalculationItem(db, rtcHeader.RTCHeaderID, cell.CalculationItemID, lockInfo);
 
-                    calculationItem = DatabaseSelector.TrackCalculationItem(db, (long)newCalculationItemId);
+                    calculationItem = DatabaseSelector.TrackCalculationItem(db, newCalculationItemId);
 
                     LogLogic.LogChange(db.TransactionID, calculationItem.CalculationItemID, lockInfo.UserID, calculationItem, obj =>
                     {
