@@ -47,7 +47,7 @@ namespace RenveFen.Logic
 			await AccessLogic.GetLockOrFail(db, lockInfo);
 			try
 			{
-				TRDTCItem currentItem = (TRDTCItem)(await db.SelectTRDTCItems(trYearID)).FilterItem(currentItemID);
+				TRDTCItem currentItem = (await db.SelectTRDTCItems(trYearID)).FilterItem(currentItemID);
 				List<CalculationItem> cItemsByTR = db.SelectCalculationItemsDTCByTaxReturn(trYearID);
 				List<CalculationItem> sortedItemsByGroup = cItemsByTR
 					.FilterByGroup(currentItem.CalculationGroupID)
@@ -101,7 +101,7 @@ namespace RenveFen.Logic
 			await AccessLogic.GetLockOrFail(db, lockInfo);
 			try
 			{
-				TRDTCItem currentItem = (TRDTCItem)(await db.SelectTRDTCItems(trYearID)).FilterItem(currentItemID);
+				TRDTCItem currentItem = (await db.SelectTRDTCItems(trYearID)).FilterItem(currentItemID);
 				List<CalculationItem> cItemsByTR = db.SelectCalculationItemsDTCByTaxReturn(trYearID);
 				List<CalculationItem> sortedItemsByGroup = cItemsByTR
 						.FilterByGroup(currentItem.CalculationGroupID)
