@@ -15,15 +15,13 @@ namespace RenveFen.Framework.Model
 			// are not saved by SaveChanges. ToList runs the query here; no match gives an empty
 			// list, not null.
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_BY_SENDER_RECIPIENT_USER, new object[1] { userID }).ToList();
-			List<TaskHeader> selectTaskHeadersBySenderOrRecipient = list;
-			return selectTaskHeadersBySenderOrRecipient;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersSubmittedForReview(this IRenveFenDbContext db)
 		{
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_NOT_DONE_SUBMITTED_FOR_REVIEW).ToList();
-			List<TaskHeader> selectTaskHeadersSubmittedForReview = list;
-			return selectTaskHeadersSubmittedForReview;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersSubmittedForReviewByCalculation(this IRenveFenDbContext db, int calculationID)
@@ -31,36 +29,31 @@ namespace RenveFen.Framework.Model
 			// The id is passed as the single positional parameter, so the SQL text must refer to
 			// exactly one parameter.
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_ACCRUAL_NOT_DONE_SUBMITTED_FOR_REVIEW_BY_HEADER, new object[1] { calculationID }).ToList();
-			List<TaskHeader> selectTaskHeadersSubmittedForReviewByCalculation = list;
-			return selectTaskHeadersSubmittedForReviewByCalculation;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersSubmittedForReviewOrApprovalByCalculation(this IRenveFenDbContext db, int calculationID)
 		{
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_ACCRUAL_NOT_DONE_SUBMITTED_FOR_REVIEW_OR_APPROVAL_BY_HEADER, new object[1] { calculationID }).ToList();
-			List<TaskHeader> selectTaskHeadersSubmittedForReviewOrApprovalByCalculation = list;
-			return selectTaskHeadersSubmittedForReviewOrApprovalByCalculation;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersSubmittedForApprovalByCalculation(this IRenveFenDbContext db, int calculationID)
 		{
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_ACCRUAL_NOT_DONE_SUBMITTED_FOR_APPROVAL_BY_HEADER, new object[1] { calculationID }).ToList();
-			List<TaskHeader> selectTaskHeadersSubmittedForApprovalByCalculation = list;
-			return selectTaskHeadersSubmittedForApprovalByCalculation;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersProvSubmittedForReviewByProvHeader(this IRenveFenDbContext db, int calculationID)
 		{
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_PROVISIONAL_NOT_DONE_SUBMITTED_FOR_REVIEW_BY_HEADER, new object[1] { calculationID }).ToList();
-			List<TaskHeader> selectTaskHeadersProvSubmittedForReviewByProvHeader = list;
-			return selectTaskHeadersProvSubmittedForReviewByProvHeader;
+			return list;
 		}
 
 		public static List<TaskHeader> SelectTaskHeadersTRSubmittedForReviewByCalculation(this IRenveFenDbContext db, int calculationID)
 		{
 			List<TaskHeader> list = db.Database.SqlQuery<TaskHeader>(TASKHEADERS_SELECT_TR_NOT_DONE_SUBMITTED_FOR_REVIEW_BY_HEADER, new object[1] { calculationID }).ToList();
-			List<TaskHeader> selectTaskHeadersTRSubmittedForReviewByCalculation = list;
-			return selectTaskHeadersTRSubmittedForReviewByCalculation;
+			return list;
 		}
 
 		public static TaskHeader TrackTaskHeader(this IRenveFenDbContext db, System.Guid taskHeaderID)
@@ -70,16 +63,14 @@ namespace RenveFen.Framework.Model
 			// row matches, the fresh TaskHeader is neither attached nor added, so saving the
 			// context ignores it unless the caller adds it.
 			TaskHeader taskHeader = db.TaskHeader.SqlQuery(TASKHEADER_SELECT, new object[1] { taskHeaderID }).SingleOrDefault() ?? new TaskHeader();
-			TaskHeader trackTaskHeader = taskHeader;
-			return trackTaskHeader;
+			return taskHeader;
 		}
 
 		public static List<TaskMessage> SelectTaskMessagesByTaskHeader(this IRenveFenDbContext db, System.Guid taskHeaderID)
 		{
 			// Messages come back untracked; use TrackTaskMessage to edit one.
 			List<TaskMessage> list = db.Database.SqlQuery<TaskMessage>(TASKMESSAGES_SELECT_BY_TASKHEADER, new object[1] { taskHeaderID }).ToList();
-			List<TaskMessage> taskMessagesByTaskHeader = list;
-			return taskMessagesByTaskHeader;
+			return list;
 		}
 
 		public static TaskMessage TrackTaskMessage(this IRenveFenDbContext db, System.Guid taskMessageID)
@@ -87,16 +78,14 @@ namespace RenveFen.Framework.Model
 			// Same as TrackTaskHeader: a found message is tracked and duplicates throw. The empty
 			// fallback is detached and needs an explicit add before SaveChanges persists it.
 			TaskMessage taskMessage = db.TaskMessage.SqlQuery(TASKMESSAGE_SELECT, new object[1] { taskMessageID }).SingleOrDefault() ?? new TaskMessage();
-			TaskMessage trackTaskMessage = taskMessage;
-			return trackTaskMessage;
+			return taskMessage;
 		}
 
 		public static List<UserSetting> SelectAllUserSettings(this IRenveFenDbContext db)
 		{
 			// Loads every row and tracks each one in the context.
 			List<UserSetting> list = db.UserSetting.ToList();
-			List<UserSetting> allUserSettings = list;
-			return allUserSettings;
+			return list;
 		}
 
 		public static UserSetting SelectUserSetting(this IRenveFenDbContext db, int userSettingID)
@@ -104,8 +93,7 @@ namespace RenveFen.Framework.Model
 			// Unlike the Track methods this is a LINQ query on the set, so a found row is also
 			// tracked. A missing id yields an unattached empty UserSetting rather than null.
 			UserSetting userSetting = db.UserSetting.SingleOrDefault(x => x.UserSettingID == userSettingID) ?? new UserSetting();
-			UserSetting selectUserSetting = userSetting;
-			return selectUserSetting;
+			return userSetting;
 		}
 	}
 }
