@@ -163,7 +163,7 @@ namespace RenveFen.Framework.Model
                 // Only headers whose CalculationTypeId equals 1 are returned, and the filter runs
                 // in SQL. The unordered selects elsewhere in this class leave row order to the
                 // database, so callers must not rely on it.
-                _result = await (from x in db.CalcHeader where x.CalculationTypeId == 1
+                _result = await (from x in db.CalcHeader where x.CalculationTypeId == (int)CalculationTypes.CTC
                                  select x).ToListAsync();
                 // TraceLeave gets the whole materialized list as its result value, so a large
                 // table is passed to the tracer in full each time this query succeeds.
