@@ -28,7 +28,7 @@ namespace RenveFen.Logic.Comments
                 : filterTemplateType.StartsWith("Prov")
                     ? db.ProvTaxPeriod.Single(x => x.ProvTaxPeriodID == taxPeriodId).ProvHeader.FirstOrDefault()?.CalculationStateID ??
                       0
-                    : (db.CalcHeader.Single(x => x.TaxPeriodId == taxPeriodId && x.CalculationType.CalculationTypeID == 1)).CalculationStateId;
+                    : (db.CalcHeader.Single(x => x.TaxPeriodId == taxPeriodId && x.CalculationType.CalculationTypeID == (int)CalculationTypes.CTC)).CalculationStateId;
 
             // Review: 4,5,6
             if (new[] { 4, 5, 6 }.Contains(currentStateId)) return;
