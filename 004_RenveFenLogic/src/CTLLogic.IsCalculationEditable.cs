@@ -31,7 +31,7 @@ namespace RenveFen.Logic
             var calcStates = DatabaseSelector.SelectAllCalculationStates(db);
             // Single throws unless exactly one calculation header of type 1 exists for the period.
             // Company is loaded here because the reviewer and approver checks read its flags.
-            var calcHeader = db.CalcHeader.Include(x => x.Company).Single(ch => ch.TaxPeriodId == taxPeriodID && ch.CalculationTypeId == 1);
+            var calcHeader = db.CalcHeader.Include(x => x.Company).Single(ch => ch.TaxPeriodId == taxPeriodID && ch.CalculationTypeId == (int)CalculationTypes.CTC);
             var taxPeriod = await DatabaseSelector.SelectTaxPeriod(db, taxPeriodID);
             var taxYear = DatabaseSelector.SelectTaxYear(db, taxPeriod.TaxYearID);
 
