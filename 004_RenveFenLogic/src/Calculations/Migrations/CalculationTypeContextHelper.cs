@@ -155,7 +155,7 @@ namespace RenveFen.Logic.Calculations.Migrations
 			// Periods whose type 1 header is not in an active calculation state are flagged for
 			// recalculation, and this happens even for companies that later get no new group.
 			// First throws when a period has no header of type 1.
-			taxPeriods.Where(x => !referenceData.ActiveCalculationStateIds.Contains(x.CalcHeader.First(y => y.CalculationTypeId == 1).CalculationStateId)).ForEach(x => x.ForceRecalculate = true);
+			taxPeriods.Where(x => !referenceData.ActiveCalculationStateIds.Contains(x.CalcHeader.First(y => y.CalculationTypeId == (int)RenveFen.Framework.Model.CalculationTypes.CTC).CalculationStateId)).ForEach(x => x.ForceRecalculate = true);
 
 			var calculationTemplates =
 				await this.DbContext.CalculationTemplate
