@@ -31,8 +31,7 @@ namespace RenveFen.Data.CalcOptions
         /// </summary>
         public override string ToString()
         {
-            string name = Name;
-            return name;
+            return Name;
         }
     }
 }
