@@ -31,8 +31,7 @@ namespace RenveFen.Utilities.PDFReports
             try
             {
                 processor.LoadDocument(fileData);
-                int rtnValue = processor.Document.Pages.Count;
-                return rtnValue;
+                return processor.Document.Pages.Count;
             }
             catch (Exception ex)
             {
