@@ -176,8 +176,7 @@ namespace RenveFen.Logic
                     var calcHeader = await db.SelectCalcHeaderByTaxPeriod(taxPeriodId);
                     // No null check is made on the header, so a tax period without a calculation
                     // header fails here, and the catch block logs and rethrows.
-                    var result = calcHeader.OpeningBalancesEntered;
-                    return result;
+                    return calcHeader.OpeningBalancesEntered;
                 }
                 catch (Exception exception)
                 {

@@ -34,9 +34,7 @@ namespace RenveFen.Logic
                 // without saving.
                 if (list.Count == 1)
                     return;
-                long? calculationItemId = dtcItem.CalculationItemID;
-                long value = calculationItemId.Value;
-                CalculationItem calculationItem = calculationItems.FilterItem(new long?(value));
+                CalculationItem calculationItem = calculationItems.FilterItem(new long?(dtcItem.CalculationItemID.Value));
                 List<CalculationItem> calculationItemList1 = new List<CalculationItem>();
                 foreach (CalculationItem current in list)
                     calculationItemList1.Add(current);
@@ -76,9 +74,7 @@ namespace RenveFen.Logic
                 List<CalculationItem> list = calculationItems.FilterByGroup(dtcItem.CalculationGroupID).OrderBy<CalculationItem, int>(ci => ci.Sequence).ToList<CalculationItem>();
                 if (list.Count == 1)
                     return;
-                long? calculationItemId = dtcItem.CalculationItemID;
-                long value = calculationItemId.Value;
-                CalculationItem calculationItem = calculationItems.FilterItem(new long?(value));
+                CalculationItem calculationItem = calculationItems.FilterItem(new long?(dtcItem.CalculationItemID.Value));
                 List<CalculationItem> calculationItemList1 = new List<CalculationItem>();
                 foreach (CalculationItem current in list)
                     calculationItemList1.Add(current);
