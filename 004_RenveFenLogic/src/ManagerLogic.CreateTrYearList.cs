@@ -46,8 +46,7 @@ namespace RenveFen.Logic
             var xmlList = new XmlList("d") { companiesChildren };
             var grid = new d.Grid.Grid { PrintData = pd, Styles = styles, Columns = cols, Rows = rows };
             var xmlGridResult = new GridResult(xmlList, grid);
-            var res = xmlGridResult;
-            return res;
+            return xmlGridResult;
         }
     }
 }
