@@ -42,8 +42,7 @@ namespace RenveFen.Logic.Calculations.Global
             // The reference code is expected to exist, because its Value is read without a null
             // check.
             var rc = await FetchHelper.SelectReferenceCodeByTypeAndCode(db, ReferenceCodeType.SystemDefaults, code);
-            var strValue = rc.Value;
-            return strValue;
+            return rc.Value;
         }
         public static async Task<EmailServerInfo> GetEmailServerInformation(IRenveFenDbContext db)
         {
