@@ -137,8 +137,7 @@ namespace RenveFen.Logic
                     TaxYear prevTY = DatabaseSelector.SelectTaxYearPreviousByTaxYear(db, prevTP.TaxYearID);
                     TaxPeriod prevYearLastTP = DatabaseSelector
                         .SelectTaxPeriodLastForTaxYear(db, prevTY.TaxYearID);
-                    int taxPeriodID2 = prevYearLastTP.TaxPeriodID;
-                    taxPeriodID1 = taxPeriodID2;
+                    taxPeriodID1 = prevYearLastTP.TaxPeriodID;
                 }
 
                 //Get all items to map for the taxPeriodID
