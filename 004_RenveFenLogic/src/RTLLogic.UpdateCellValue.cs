@@ -154,8 +154,7 @@ namespace RenveFen.Logic
 							{
 								// Value is read directly, so an accepted header must have a last
 								// accepted tax year set.
-								int value = rTLOBHeader.LastAcceptedTaxYearID.Value;
-								tyLAY = DatabaseSelector.SelectTaxYear(db, value);
+								tyLAY = DatabaseSelector.SelectTaxYear(db, rTLOBHeader.LastAcceptedTaxYearID.Value);
 							}
 							TaxYear firstTaxYear = source4.FirstOrDefault();
 							UpdateCellValuePassthrough(db, rTLItem, cell.TaxPeriodID, cell.CellValue, cell.JournalName, cell.DRJournal, cell.CRJournal, rTLOBHeader, rtlRTLItemLY, calcGrp, calcItm, firstTaxYear, tyLY, tyLAY, calcHeaderTaxJournalHeader, taxJournalItems, companyJournal, decimals, lockInfo);
