@@ -35,8 +35,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 		/// </summary>
 		public override object GetReturnValue(ClassifierTemplateForm form)
         {
-			string val = form.ClassifierTemplate;
-			return val;
+			return form.ClassifierTemplate;
 		}
 	}
 }

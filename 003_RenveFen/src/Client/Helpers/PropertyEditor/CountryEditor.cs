@@ -34,8 +34,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor {
 		}
 
 		public override object GetReturnValue(CountryEditorForm form) {
-			string val = form.Country;
-			return val;
+			return form.Country;
 		}
 	}
 }

@@ -36,8 +36,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 		/// </summary>
 		public override object GetReturnValue(GroupEditorForm form)
         {
-			string val = form.Groups;
-			return val;
+			return form.Groups;
 		}
 	}
 }

@@ -25,8 +25,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor {
 		/// Returns the date as text, not as a DateTime.
 		/// </summary>
 		public override object GetReturnValue(NullDateEditorForm form) {
-			string val = form.Date;
-			return val;
+			return form.Date;
 		}		
 	}
 }

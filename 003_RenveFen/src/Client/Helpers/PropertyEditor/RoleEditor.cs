@@ -36,8 +36,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 		/// </summary>
 		public override object GetReturnValue(RoleEditorForm form)
         {
-			string val = form.Roles;
-			return val;
+			return form.Roles;
 		}
 	}
 }
