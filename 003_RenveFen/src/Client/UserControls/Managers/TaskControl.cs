@@ -205,8 +205,7 @@ namespace RenveFen.Client.UserControls.Managers
         {
             // Nothing here is edited in place: every action posts to the server at once, so there
             // is never anything left to save.
-            bool retVal = true;
-            return retVal;
+            return true;
         }
 
         #endregion

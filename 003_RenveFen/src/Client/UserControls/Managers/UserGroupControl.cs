@@ -67,8 +67,7 @@ namespace RenveFen.Client.UserControls.Managers
         {
             get
             {
-                var returnObject = "User Groups";
-                return returnObject;
+                return "User Groups";
             }
         }
 

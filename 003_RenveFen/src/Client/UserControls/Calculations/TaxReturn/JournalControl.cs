@@ -578,8 +578,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         /// <returns>GeneralCalcOptions object containing the calc options</returns>
         public override GeneralCalcOptions GetCalcOptions()
         {
-            var ret = ThisCalcOptions;
-            return ret;
+            return ThisCalcOptions;
         }
 
         public override CalculationSelection GetCalculationTypeSelection()
@@ -594,8 +593,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 		public override bool HasTrialBalance()
 		{
             // This depends on the loaded options, so it is valid only after the first refresh.
-            var ret = ThisCalcOptions.TBAvailable;
-            return ret;
+            return ThisCalcOptions.TBAvailable;
         }
 
         protected override void Dispose(bool disposing)
