@@ -365,39 +365,39 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations {
                                 // Copies the body of this tile. The source offset sums the
                                 // non-heading widths and heights of the earlier pages, because
                                 // each page holds the heading part again.
-                                var recSrc1 = new Rectangle(compareWidth, compareHeight, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
+                                var destinationRect = new Rectangle(compareWidth, compareHeight, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
                                 var sourceX = compareWidth;
                                 for (var x = 0; x < k; x++)
                                     sourceX += _widthPerPage[x] - compareWidth;
                                 var sourceY = compareHeight;
                                 for (var x = 0; x < j; x++)
                                     sourceY += _heightPerPage[x] - compareHeight;
-                                var recDest1 = new Rectangle(sourceX, sourceY, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
-                                graph.DrawImage(gridBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
+                                var sourceRect = new Rectangle(sourceX, sourceY, _widthPerPage[k] - compareWidth + 1, _heightPerPage[j] - compareHeight + 1);
+                                graph.DrawImage(gridBitmap, destinationRect, sourceRect, GraphicsUnit.Pixel);
                                 
                                 // The left heading strip is taken from the compare column, so
                                 // every page down shows the heading columns that belong to its own
                                 // rows.
-                                recSrc1 = new Rectangle(0, compareHeight, compareWidth, _heightPerPage[j] + 1);    // Compare widths always = compareWidth unlike totalWidth which depends on size and which page
+                                destinationRect = new Rectangle(0, compareHeight, compareWidth, _heightPerPage[j] + 1);    // Compare widths always = compareWidth unlike totalWidth which depends on size and which page
                                 sourceY = compareHeight;
                                 for (var x = 0; x < j; x++)
                                     sourceY += _heightPerPage[x] - compareHeight;
-                                recDest1 = new Rectangle(0, sourceY, compareWidth, _heightPerPage[j] + 1);
-                                graph.DrawImage(compareColumnBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
+                                sourceRect = new Rectangle(0, sourceY, compareWidth, _heightPerPage[j] + 1);
+                                graph.DrawImage(compareColumnBitmap, destinationRect, sourceRect, GraphicsUnit.Pixel);
                                 
                                 // Draw header cells onto image
                                 if (k == 0) {
-                                    recSrc1 = new Rectangle(0, 0, _widthPerPage[k] + 1, compareHeight);
+                                    destinationRect = new Rectangle(0, 0, _widthPerPage[k] + 1, compareHeight);
                                     sourceX = 0;
                                 }
                                 else {
-                                    recSrc1 = new Rectangle(compareWidth, 0, _widthPerPage[k] + 1, compareHeight);
+                                    destinationRect = new Rectangle(compareWidth, 0, _widthPerPage[k] + 1, compareHeight);
                                     sourceX = compareWidth;
                                 }
                                 for (var x = 0; x < k; x++)
                                     sourceX += _widthPerPage[x] - compareWidth;
-                                recDest1 = new Rectangle(sourceX, 0, _widthPerPage[k] + 1, compareHeight);
-                                graph.DrawImage(compareGridBitmap, recSrc1, recDest1, GraphicsUnit.Pixel);
+                                sourceRect = new Rectangle(sourceX, 0, _widthPerPage[k] + 1, compareHeight);
+                                graph.DrawImage(compareGridBitmap, destinationRect, sourceRect, GraphicsUnit.Pixel);
                                 graph.Dispose();
                             }
                         }
