@@ -25,7 +25,7 @@ namespace RenveFen.CarbonX
     // ReSharper disable once InconsistentNaming
     public partial class TaxYearEditor : XtraUserControl, IEditorControl
     {
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(TaxYearEditor));
+        private static readonly LoggerAdapter TaxYearEditorTracer = LogManagerAdapter.GetLogger(typeof(TaxYearEditor));
 
         private DateTime? _referenceTablesStartDate;
 

@@ -20,7 +20,7 @@ namespace RenveFen.Helpers
         /// One logger is shared by every helper in this class. Each method asks it through
         /// ShouldTrace whether to trace before it builds any timing data.
         /// </summary>
-        private static LoggerAdapter ClassTracer = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(GraphicsHelpers))));
+        private static LoggerAdapter GraphicsHelpersTracer = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(GraphicsHelpers))));
 
         private static Color InactiveCellColor = SystemColors.MenuBar;
         private static Color ActiveCellColor = SystemColors.ControlLightLight;
@@ -40,9 +40,9 @@ namespace RenveFen.Helpers
             long startTimestamp = 0;
             // The start timestamp is taken only when entry tracing is on. Otherwise it stays 0,
             // and the leave record gets 0 as its start.
-            if (ClassTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
+            if (GraphicsHelpersTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
             {
-                ClassTracer.TraceEnter("Init()", traceParams, (string[])null, (object[])null);
+                GraphicsHelpersTracer.TraceEnter("Init()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -54,9 +54,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("Init()", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("Init()", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 // A bare throw rethrows with the original stack trace, so callers see the settings
@@ -64,8 +64,8 @@ namespace RenveFen.Helpers
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("Init()", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("Init()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -75,9 +75,9 @@ namespace RenveFen.Helpers
         {
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
+            if (GraphicsHelpersTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
             {
-                ClassTracer.TraceEnter("SaveUserSettings()", traceParams, (string[])null, (object[])null);
+                GraphicsHelpersTracer.TraceEnter("SaveUserSettings()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -92,16 +92,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("SaveUserSettings()", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("SaveUserSettings()", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("SaveUserSettings()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -112,9 +112,9 @@ namespace RenveFen.Helpers
         {
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, (string[])null, (object[])null))
+            if (GraphicsHelpersTracer.ShouldTrace("GetSkinID()", traceParams, (string[])null, (object[])null))
             {
-                ClassTracer.TraceEnter("GetSkinID()", traceParams, (string[])null, (object[])null);
+                GraphicsHelpersTracer.TraceEnter("GetSkinID()", traceParams, (string[])null, (object[])null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             int result;
@@ -127,9 +127,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("GetSkinID()", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
@@ -137,8 +137,8 @@ namespace RenveFen.Helpers
             string[] returnNames = { null };
             object[] returnValues = { result };
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("GetSkinID()", traceParams, returnNames, returnValues))
-                ClassTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+            if (GraphicsHelpersTracer.ShouldTrace("GetSkinID()", traceParams, returnNames, returnValues))
+                GraphicsHelpersTracer.TraceLeave("GetSkinID()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             return result;
         }
 
@@ -152,9 +152,9 @@ namespace RenveFen.Helpers
             object[] argValues = { ID };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, argNames, argValues))
+            if (GraphicsHelpersTracer.ShouldTrace("SetSkinID(Int32)", traceParams, argNames, argValues))
             {
-                ClassTracer.TraceEnter("SetSkinID(Int32)", traceParams, argNames, argValues);
+                GraphicsHelpersTracer.TraceEnter("SetSkinID(Int32)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -169,16 +169,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("SetSkinID(Int32)", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("SetSkinID(Int32)", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("SetSkinID(Int32)", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("SetSkinID(Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -194,9 +194,9 @@ namespace RenveFen.Helpers
             object[] argValues = { graphics, cellBounds, ThickColour, ThinColour };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues))
+            if (GraphicsHelpersTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues))
             {
-                ClassTracer.TraceEnter("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues);
+                GraphicsHelpersTracer.TraceEnter("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -226,16 +226,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("DrawRoundRecRidged(Graphics, Rectangle, Color, Color)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
 
         /// <summary>
@@ -248,9 +248,9 @@ namespace RenveFen.Helpers
             object[] argValues = { gridView };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues))
+            if (GraphicsHelpersTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues))
             {
-                ClassTracer.TraceEnter("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues);
+                GraphicsHelpersTracer.TraceEnter("AddFunctionsCells(RedrawingDataGridView)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -416,16 +416,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("AddFunctionsCells(RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("AddFunctionsCells(RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
         /// <summary>
         /// This records which grid positions, by row and column, hold a data cell. From that it
@@ -527,9 +527,9 @@ namespace RenveFen.Helpers
             object[] argValues = { historyRegister, gridView };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues))
+            if (GraphicsHelpersTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues))
             {
-                ClassTracer.TraceEnter("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues);
+                GraphicsHelpersTracer.TraceEnter("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -570,16 +570,16 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
             }
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
-                ClassTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+            if (GraphicsHelpersTracer.ShouldTrace("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, (string[])null, (object[])null))
+                GraphicsHelpersTracer.TraceLeave("SkinCalulation(CellHistoryRegister, RedrawingDataGridView)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
         }
         /// <summary>
         /// The corner radius is capped at half the height, so the corner arcs never overlap
@@ -592,9 +592,9 @@ namespace RenveFen.Helpers
             object[] argValues = { bounds, radius };
             System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "5") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues))
+            if (GraphicsHelpersTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues))
             {
-                ClassTracer.TraceEnter("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues);
+                GraphicsHelpersTracer.TraceEnter("RoundedRect(Rectangle, Int32)", traceParams, argNames, argValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             GraphicsPath result;
@@ -644,9 +644,9 @@ namespace RenveFen.Helpers
                 string[] exceptionNames = { "$exception" };
                 object[] exceptionValues = { exception };
                 traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-                if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, exceptionNames, exceptionValues))
+                if (GraphicsHelpersTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    GraphicsHelpersTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
 
                 throw;
@@ -654,8 +654,8 @@ namespace RenveFen.Helpers
             string[] returnNames = { null };
             object[] returnValues = { result };
             traceParams = new[] { System.Tuple.Create("traceLevel", "5") };
-            if (ClassTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, returnNames, returnValues))
-                ClassTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+            if (GraphicsHelpersTracer.ShouldTrace("RoundedRect(Rectangle, Int32)", traceParams, returnNames, returnValues))
+                GraphicsHelpersTracer.TraceLeave("RoundedRect(Rectangle, Int32)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
             return result;
         }
     }

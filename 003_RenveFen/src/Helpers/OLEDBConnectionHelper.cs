@@ -12,7 +12,7 @@ namespace RenveFen.Helpers
 		/// <summary>
 		/// The CBR
 		/// </summary>
-		private static LoggerAdapter ClassTracer = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(OLEDBConnectionHelper))));
+		private static LoggerAdapter OLEDBConnectionHelperTracer = ((LoggerAdapter)(LogManagerAdapter.GetLogger(typeof(OLEDBConnectionHelper))));
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="OLEDBConnectionHelper"/> class.
@@ -21,9 +21,9 @@ namespace RenveFen.Helpers
 		{
 			System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "4") };
 			long startTimestamp = 0;
-			if (ClassTracer.ShouldTrace(".ctor()", traceParams, (string[])null, (object[])null))
+			if (OLEDBConnectionHelperTracer.ShouldTrace(".ctor()", traceParams, (string[])null, (object[])null))
 			{
-				ClassTracer.TraceEnter(".ctor()", traceParams, (string[])null, (object[])null);
+				OLEDBConnectionHelperTracer.TraceEnter(".ctor()", traceParams, (string[])null, (object[])null);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -34,16 +34,16 @@ namespace RenveFen.Helpers
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { exception };
 				traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-				if (ClassTracer.ShouldTrace(".ctor()", traceParams, exceptionNames, exceptionValues))
+				if (OLEDBConnectionHelperTracer.ShouldTrace(".ctor()", traceParams, exceptionNames, exceptionValues))
 				{
-					ClassTracer.TraceLeave(".ctor()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					OLEDBConnectionHelperTracer.TraceLeave(".ctor()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-			if (ClassTracer.ShouldTrace(".ctor()", traceParams, (string[])null, (object[])null))
-				ClassTracer.TraceLeave(".ctor()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+			if (OLEDBConnectionHelperTracer.ShouldTrace(".ctor()", traceParams, (string[])null, (object[])null))
+				OLEDBConnectionHelperTracer.TraceLeave(".ctor()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 		}
 
 		/// <summary>
@@ -54,9 +54,9 @@ namespace RenveFen.Helpers
 		{
 			System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "4") };
 			long startTimestamp = 0;
-			if (ClassTracer.ShouldTrace("EnumerateProviders()", traceParams, (string[])null, (object[])null))
+			if (OLEDBConnectionHelperTracer.ShouldTrace("EnumerateProviders()", traceParams, (string[])null, (object[])null))
 			{
-				ClassTracer.TraceEnter("EnumerateProviders()", traceParams, (string[])null, (object[])null);
+				OLEDBConnectionHelperTracer.TraceEnter("EnumerateProviders()", traceParams, (string[])null, (object[])null);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			string result;
@@ -84,9 +84,9 @@ namespace RenveFen.Helpers
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { exception };
 				traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-				if (ClassTracer.ShouldTrace("EnumerateProviders()", traceParams, exceptionNames, exceptionValues))
+				if (OLEDBConnectionHelperTracer.ShouldTrace("EnumerateProviders()", traceParams, exceptionNames, exceptionValues))
 				{
-					ClassTracer.TraceLeave("EnumerateProviders()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					OLEDBConnectionHelperTracer.TraceLeave("EnumerateProviders()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 
 				throw;
@@ -94,8 +94,8 @@ namespace RenveFen.Helpers
 			string[] returnNames = { null };
 			object[] returnValues = { result };
 			traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-			if (ClassTracer.ShouldTrace("EnumerateProviders()", traceParams, returnNames, returnValues))
-				ClassTracer.TraceLeave("EnumerateProviders()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+			if (OLEDBConnectionHelperTracer.ShouldTrace("EnumerateProviders()", traceParams, returnNames, returnValues))
+				OLEDBConnectionHelperTracer.TraceLeave("EnumerateProviders()", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
 			return result;
 		}
 
@@ -111,9 +111,9 @@ namespace RenveFen.Helpers
 			object[] argValues = { key };
 			System.Tuple<string, string>[] traceParams = { System.Tuple.Create("traceLevel", "4") };
 			long startTimestamp = 0;
-			if (ClassTracer.ShouldTrace("GetProvider(String)", traceParams, argNames, argValues))
+			if (OLEDBConnectionHelperTracer.ShouldTrace("GetProvider(String)", traceParams, argNames, argValues))
 			{
-				ClassTracer.TraceEnter("GetProvider(String)", traceParams, argNames, argValues);
+				OLEDBConnectionHelperTracer.TraceEnter("GetProvider(String)", traceParams, argNames, argValues);
 				startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			string result;
@@ -127,9 +127,9 @@ namespace RenveFen.Helpers
 				string[] exceptionNames = { "$exception" };
 				object[] exceptionValues = { exception };
 				traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-				if (ClassTracer.ShouldTrace("GetProvider(String)", traceParams, exceptionNames, exceptionValues))
+				if (OLEDBConnectionHelperTracer.ShouldTrace("GetProvider(String)", traceParams, exceptionNames, exceptionValues))
 				{
-					ClassTracer.TraceLeave("GetProvider(String)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					OLEDBConnectionHelperTracer.TraceLeave("GetProvider(String)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 
 				throw;
@@ -137,8 +137,8 @@ namespace RenveFen.Helpers
 			string[] returnNames = { null };
 			object[] returnValues = { result };
 			traceParams = new[] { System.Tuple.Create("traceLevel", "4") };
-			if (ClassTracer.ShouldTrace("GetProvider(String)", traceParams, returnNames, returnValues))
-				ClassTracer.TraceLeave("GetProvider(String)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
+			if (OLEDBConnectionHelperTracer.ShouldTrace("GetProvider(String)", traceParams, returnNames, returnValues))
+				OLEDBConnectionHelperTracer.TraceLeave("GetProvider(String)", traceParams, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), returnNames, returnValues);
 			return result;
 		}
 	}

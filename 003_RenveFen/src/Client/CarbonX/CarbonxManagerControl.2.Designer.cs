@@ -25,8 +25,8 @@ namespace RenveFen.Client.CarbonX {
                 System.Tuple.Create("traceLevel", "2"),
             };
             long __hpc_start_ticks = default(long);
-            if (ClassTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, null, null)) {
-                ClassTracer.TraceEnter("InitializeComponent()", __telemetry_attributes, null, null);
+            if (CarbonxManagerControlTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, null, null)) {
+                CarbonxManagerControlTracer.TraceEnter("InitializeComponent()", __telemetry_attributes, null, null);
                 __hpc_start_ticks = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try {
@@ -706,16 +706,16 @@ namespace RenveFen.Client.CarbonX {
                 __telemetry_attributes = new[] {
                     System.Tuple.Create("traceLevel", "2"),
                 };
-                if (ClassTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, __hpc_namesDouble, __hpc_valuesDouble)) {
-                    ClassTracer.TraceLeave("InitializeComponent()", __telemetry_attributes, __hpc_start_ticks, System.Diagnostics.Stopwatch.GetTimestamp(), __hpc_namesDouble, __hpc_valuesDouble);
+                if (CarbonxManagerControlTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, __hpc_namesDouble, __hpc_valuesDouble)) {
+                    CarbonxManagerControlTracer.TraceLeave("InitializeComponent()", __telemetry_attributes, __hpc_start_ticks, System.Diagnostics.Stopwatch.GetTimestamp(), __hpc_namesDouble, __hpc_valuesDouble);
                 }
                 throw;
             }
             __telemetry_attributes = new[] {
                 System.Tuple.Create("traceLevel", "2"),
             };
-            if (ClassTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, null, null)) {
-                ClassTracer.TraceLeave("InitializeComponent()", __telemetry_attributes, __hpc_start_ticks, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+            if (CarbonxManagerControlTracer.ShouldTrace("InitializeComponent()", __telemetry_attributes, null, null)) {
+                CarbonxManagerControlTracer.TraceLeave("InitializeComponent()", __telemetry_attributes, __hpc_start_ticks, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 

@@ -19,7 +19,7 @@ namespace RenveFen.Client.CarbonX
 
 		static CarbonxManagerControl()
 		{
-			ClassTracer = LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
+			CarbonxManagerControlTracer = LogManagerAdapter.GetLogger(typeof(CarbonxManagerControl));
 
 			_refreshed = true;
 		}

@@ -13,7 +13,7 @@ namespace RenveFen.Client.CarbonX
 {
     public partial class CarbonxManagerControl : XtraUserControl, RenveFen.Client.UserControls.Base.IDocumentControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer; // set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CarbonxManagerControlTracer; // set by the static constructor (CarbonxManagerControl.DataCallsAndTagTypes.cs)
 
         /// <summary>
         /// Adds or refreshes the tree node for a device year values record under parentNode,
@@ -29,10 +29,10 @@ TreeListNode parentNode)
             // Tracing is optional. The start time is taken only when ShouldTrace allows it, and
             // otherwise stays 0. Any TraceLeave duration worked out from a start of 0 is
             // meaningless, but TraceLeave is gated by the same check.
-            if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceEnter("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -54,19 +54,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                if (CarbonxManagerControlTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                    CarbonxManagerControlTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceLeave("CreateOrUpdateDeviceYearValuesNode(DeviceYearValuesDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -88,10 +88,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"dto", "itemName", "parentNode", "createOrUpdateNodeMethod", "saveObject", "deleteObject", "lookups", "shouldUseGenericDelete"};
             object[] parameterValues = new object[] {dto, itemName, parentNode, createOrUpdateNodeMethod, saveObject, deleteObject, lookups, shouldUseGenericDelete};
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                CarbonxManagerControlTracer.TraceEnter("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -166,19 +166,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                if (CarbonxManagerControlTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                    CarbonxManagerControlTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
+                CarbonxManagerControlTracer.TraceLeave("EditDto(T, String, TreeListNode, Action`2, Func`2, Func`2, IEnumerable`1, Boolean)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
@@ -195,10 +195,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"title", "parameters", "rowDoubleClickAction"};
             object[] parameterValues = new object[] {title, parameters, rowDoubleClickAction};
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+            if (CarbonxManagerControlTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                CarbonxManagerControlTracer.TraceEnter("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -281,19 +281,19 @@ TreeListNode parentNode)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                if (CarbonxManagerControlTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                    CarbonxManagerControlTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+            if (CarbonxManagerControlTracer.ShouldTrace("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
+                CarbonxManagerControlTracer.TraceLeave("ShowGenericList(String, GenericCollectionEditorParameters, Action`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -311,10 +311,10 @@ TreeListNode parentNode)
             string[] parameterNames = new string[] {"title", "initNewObject", "dtos"};
             object[] parameterValues = new object[] {title, initNewObject, dtos};
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+            if (CarbonxManagerControlTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                CarbonxManagerControlTracer.TraceEnter("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -335,19 +335,19 @@ listMode: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                if (CarbonxManagerControlTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                    CarbonxManagerControlTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
+            if (CarbonxManagerControlTracer.ShouldTrace("ShowSimpleList(String, Func`1, IEnumerable`1)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
+                CarbonxManagerControlTracer.TraceLeave("ShowSimpleList(String, Func`1, IEnumerable`1)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -362,10 +362,10 @@ listMode: RenveFen.Client.UserControls.Generic.ListMode.ReadOnly)
             string[] parameterNames = new string[] {"dataProviderDto", "parentNode"};
             object[] parameterValues = new object[] {dataProviderDto, parentNode};
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("EditDataProvider(DataProviderDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceEnter("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -407,19 +407,19 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+                if (CarbonxManagerControlTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
+                    CarbonxManagerControlTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditDataProvider(DataProviderDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceLeave("EditDataProvider(DataProviderDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
 
@@ -435,10 +435,10 @@ async delegate(RenveFen.Data.DTO.CarbonX.DataProviderDto dto)
             string[] parameterNames = new string[] {"facilityDto", "parentNode"};
             object[] parameterValues = new object[] {facilityDto, parentNode};
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues))
             {
-                ClassTracer.TraceEnter("EditFacility(FacilityDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceEnter("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, parameterNames, parameterValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
@@ -483,19 +483,19 @@ async delegate(RenveFen.Data.DTO.CarbonX.FacilityDto dto)
             {
                 string[] exceptionNames = new string[] {"$exception"};
                 object[] exceptionValues = new object[] {caughtException};
-                if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+                if (CarbonxManagerControlTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
+                    CarbonxManagerControlTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
                         new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(),
                         exceptionNames, exceptionValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
+            if (CarbonxManagerControlTracer.ShouldTrace("EditFacility(FacilityDto, TreeListNode)",
                 new[] {Tuple.Create("traceLevel", "2")}, null, null))
             {
-                ClassTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
+                CarbonxManagerControlTracer.TraceLeave("EditFacility(FacilityDto, TreeListNode)",
                     new[] {Tuple.Create("traceLevel", "2")}, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }

@@ -23,7 +23,7 @@ namespace RenveFen.Client.CarbonX
         {
             // Every handler opens a trace scope that records the method signature and arguments
             // for the whole call, including the awaited parts.
-            using (ClassTracer.TraceScope2("bbiLinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("bbiLinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 // The dialog's lookup queries the server with the typed filter and a row limit, so
                 // the whole company list is never fetched at once.
@@ -41,7 +41,7 @@ namespace RenveFen.Client.CarbonX
 #if RENVEFEN_OTHER_VERSION // another version of this member; the built one is in CarbonxManagerControl.DivisionAndTreeHandlers.cs (it fits the CarbonX v2 clients)
         async private void bbiUnlinkDivision_ItemClick(object sender, ItemClickEventArgs e)
         {
-            using (ClassTracer.TraceScope2("bbiUnlinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("bbiUnlinkDivision_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 var result = await ((RibbonControl)e.Item.Manager.Component).ShowInputDialogAsync<CompanyForListDto>(getFilteredData: (filter, take) => _referenceTableClient.GetCompaniesForCombo(filter, take), RenveFen.Client.Properties.Resources.text_dialog_choose_division_or_department);
 
@@ -56,7 +56,7 @@ namespace RenveFen.Client.CarbonX
 
         private void ShowGenericList()
         {
-            using (ClassTracer.TraceScope2("ShowGenericList()"))
+            using (CarbonxManagerControlTracer.TraceScope2("ShowGenericList()"))
             {
                 try
                 {
@@ -71,7 +71,7 @@ namespace RenveFen.Client.CarbonX
 #if RENVEFEN_OTHER_VERSION // another version of EditTable2 below, the one CarbonXManagerControl.Events.cs calls (it edits the table through ReferenceTableListControl and the CarbonX reference table client); nothing calls this one
         void EditTable(ReferenceTableTag referenceTableTag)
         {
-            using (ClassTracer.TraceScope2("EditTable(ReferenceTableTag)", new[] { "referenceTableTag" }, referenceTableTag))
+            using (CarbonxManagerControlTracer.TraceScope2("EditTable(ReferenceTableTag)", new[] { "referenceTableTag" }, referenceTableTag))
             {
                 try
                 {
@@ -125,7 +125,7 @@ namespace RenveFen.Client.CarbonX
 
         void EditTable2(ReferenceTableTag referenceTableTag)
         {
-            using (ClassTracer.TraceScope2("EditTable2(ReferenceTableTag)", new[] { "referenceTableTag" }, referenceTableTag))
+            using (CarbonxManagerControlTracer.TraceScope2("EditTable2(ReferenceTableTag)", new[] { "referenceTableTag" }, referenceTableTag))
             {
                 try
                 {
@@ -158,7 +158,7 @@ namespace RenveFen.Client.CarbonX
 
         void SelectNodeWithoutEvent(TreeListNode node)
         {
-            using (ClassTracer.TraceScope2("SelectNodeWithoutEvent(TreeListNode)", new[] { "node" }, node))
+            using (CarbonxManagerControlTracer.TraceScope2("SelectNodeWithoutEvent(TreeListNode)", new[] { "node" }, node))
             {
                 try
                 {
@@ -178,7 +178,7 @@ namespace RenveFen.Client.CarbonX
 
         private void treeList1_SelectionChanged(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceScope2("treeList1_SelectionChanged(Object, EventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("treeList1_SelectionChanged(Object, EventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 try
                 {
@@ -192,7 +192,7 @@ namespace RenveFen.Client.CarbonX
 
         T GetCurrentTagData<T>() where T : DtoBase
         {
-            using (ClassTracer.TraceScope2("GetCurrentTagData()"))
+            using (CarbonxManagerControlTracer.TraceScope2("GetCurrentTagData()"))
             {
                 try
                 {
@@ -210,7 +210,7 @@ namespace RenveFen.Client.CarbonX
 
         bool DoesCurrentTagDataMatchType<T>(TreeListNode treeListNode) where T : class
         {
-            using (ClassTracer.TraceScope2("DoesCurrentTagDataMatchType(TreeListNode)", new[] { "treeListNode" }, treeListNode))
+            using (CarbonxManagerControlTracer.TraceScope2("DoesCurrentTagDataMatchType(TreeListNode)", new[] { "treeListNode" }, treeListNode))
             {
                 try
                 {
@@ -226,7 +226,7 @@ namespace RenveFen.Client.CarbonX
 
         private void RibbonControl_Merge(object sender, RibbonMergeEventArgs e)
         {
-            using (ClassTracer.TraceScope2("RibbonControl_Merge(Object, RibbonMergeEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("RibbonControl_Merge(Object, RibbonMergeEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 try
                 {
@@ -252,7 +252,7 @@ namespace RenveFen.Client.CarbonX
 
         private void RibbonControl_UnMerge(object sender, RibbonMergeEventArgs e)
         {
-            using (ClassTracer.TraceScope2("RibbonControl_UnMerge(Object, RibbonMergeEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("RibbonControl_UnMerge(Object, RibbonMergeEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 try
                 {
@@ -270,7 +270,7 @@ namespace RenveFen.Client.CarbonX
 
         void bbiManageAddressBook_ItemClick(object sender, ItemClickEventArgs e)
         {
-            using (ClassTracer.TraceScope2("bbiManageAddressBook_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("bbiManageAddressBook_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 try
                 {
@@ -302,7 +302,7 @@ namespace RenveFen.Client.CarbonX
 
         void bbiManageContacts_ItemClick(object sender, ItemClickEventArgs e)
         {
-            using (ClassTracer.TraceScope2("bbiManageContacts_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
+            using (CarbonxManagerControlTracer.TraceScope2("bbiManageContacts_ItemClick(Object, ItemClickEventArgs)", new[] { "sender", "e" }, sender, e))
             {
                 try
                 {

@@ -6,8 +6,8 @@ namespace RenveFen.Client.CarbonX
     public partial class CarbonxManagerControl
     {
         // The tracer the CarbonxManagerControl.ActivityDevicePeriodEditors.cs members write to (Proc.TraceIn / Proc.TraceOut); no part declared it.
-        // It is the class's one tracer, ClassTracer (set by the static constructor, CarbonxManagerControl.DataCallsAndTagTypes.cs).
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc => ClassTracer;
+        // It is the class's one tracer, CarbonxManagerControlTracer (set by the static constructor, CarbonxManagerControl.DataCallsAndTagTypes.cs).
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter Proc => CarbonxManagerControlTracer;
 
         /// <summary>
         /// Returns the node's tag as T. Without searchParents, a tag of another type throws

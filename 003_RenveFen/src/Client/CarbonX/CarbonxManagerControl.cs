@@ -33,7 +33,7 @@ namespace RenveFen.Client.CarbonX
 {
 	public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
 	{
-		private static LoggerAdapter _logger => ClassTracer;
+		private static LoggerAdapter _logger => CarbonxManagerControlTracer;
 
 		private readonly CarbonXDataProviderClient _dataProviderClient;
 		private readonly CarbonXCompanyClient _companyClient;

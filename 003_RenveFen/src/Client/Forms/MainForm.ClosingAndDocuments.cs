@@ -20,7 +20,7 @@ using System.Windows.Forms;
 namespace RenveFen.Client.Forms {
     public partial class MainForm : XtraForm {
         // The tracer these handlers (MainForm.ShowCommentsCTCAndRTC.cs, MainForm.ReferenceDataMenus.cs, MainForm.ClosingAndDocuments.cs) write to; declared in none of the MainForm parts.
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MainForm));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter MainFormTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MainForm));
         
         /// <summary>
         /// Tracing wraps every handler here. The timestamp is taken only when tracing is on, so
@@ -29,12 +29,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                ClassTracer.TraceEnter("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -87,28 +87,28 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (MainFormTracer.ShouldTrace("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                MainFormTracer.TraceLeave("MainForm_FormClosing(Object, FormClosingEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         private void MainForm_FormClosed(object sender, FormClosedEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                ClassTracer.TraceEnter("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -127,28 +127,28 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (MainFormTracer.ShouldTrace("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                MainFormTracer.TraceLeave("MainForm_FormClosed(Object, FormClosedEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         private void tvMain_DocumentClosing(object sender, DocumentCancelEventArgs e) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "sender",
                         "e"}, new System.Object[] {
                         sender,
                         e})) {
-                ClassTracer.TraceEnter("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "sender",
                             "e"}, new System.Object[] {
                             sender,
@@ -201,17 +201,17 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (MainFormTracer.ShouldTrace("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                MainFormTracer.TraceLeave("tvMain_DocumentClosing(Object, DocumentCancelEventArgs)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
@@ -221,10 +221,10 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         public void RegisterCommentDocumentCount(int calculationId) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "calculationId"}, new System.Object[] {
                         calculationId})) {
-                ClassTracer.TraceEnter("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                MainFormTracer.TraceEnter("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "calculationId"}, new System.Object[] {
                             calculationId});
                 __start = Stopwatch.GetTimestamp();
@@ -238,17 +238,17 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, null, null)) {
-                ClassTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (MainFormTracer.ShouldTrace("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, null, null)) {
+                MainFormTracer.TraceLeave("RegisterCommentDocumentCount(Int32)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
@@ -258,8 +258,8 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         internal void Logout() {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null);
+            if (MainFormTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                MainFormTracer.TraceEnter("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null);
                 __start = Stopwatch.GetTimestamp();
             }
             try {
@@ -279,29 +279,29 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
+            if (MainFormTracer.ShouldTrace("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, null, null)) {
+                MainFormTracer.TraceLeave("Logout()", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), null, null);
             }
         }
         
         // Adds a new document and returns it
         public BaseDocument AddDocument(RefreshControl control, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "control",
                         "newGroup"}, new System.Object[] {
                         control,
                         newGroup})) {
-                ClassTracer.TraceEnter("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                MainFormTracer.TraceEnter("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "control",
                             "newGroup"}, new System.Object[] {
                             control,
@@ -340,19 +340,19 @@ namespace RenveFen.Client.Forms {
                 result = document;
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("AddDocument(RefreshControl, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -362,12 +362,12 @@ namespace RenveFen.Client.Forms {
         // Adds a new document and returns it
         public BaseDocument AddDocument(Control control, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "control",
                         "newGroup"}, new System.Object[] {
                         control,
                         newGroup})) {
-                ClassTracer.TraceEnter("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                MainFormTracer.TraceEnter("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "control",
                             "newGroup"}, new System.Object[] {
                             control,
@@ -397,19 +397,19 @@ namespace RenveFen.Client.Forms {
                 result = document;
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("AddDocument(Control, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -421,12 +421,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private BaseDocument _FindDocumentInCollection(BaseDocumentCollection documents, Func<BaseDocument, bool> match) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "documents",
                         "match"}, new System.Object[] {
                         documents,
                         match})) {
-                ClassTracer.TraceEnter("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "documents",
                             "match"}, new System.Object[] {
                             documents,
@@ -440,19 +440,19 @@ namespace RenveFen.Client.Forms {
                 result = documents.Reverse().Where(match).Select(fd => fd).FirstOrDefault();
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("_FindDocumentInCollection(BaseDocumentCollection, Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -461,10 +461,10 @@ namespace RenveFen.Client.Forms {
         
         private BaseDocument _FindDocument(Func<BaseDocument, bool> match) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "match"}, new System.Object[] {
                         match})) {
-                ClassTracer.TraceEnter("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "match"}, new System.Object[] {
                             match});
                 __start = Stopwatch.GetTimestamp();
@@ -476,19 +476,19 @@ namespace RenveFen.Client.Forms {
                 result = this._FindDocumentInCollection(this.tvMain.FloatDocuments, match) ?? this._FindDocumentInCollection(this.tvMain.Documents, match);
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("_FindDocument(Func`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -500,12 +500,12 @@ namespace RenveFen.Client.Forms {
         /// </summary>
         private bool _MatchRefreshControl(BaseDocument document, Dictionary<string, string> matchList) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         "document",
                         "matchList"}, new System.Object[] {
                         document,
                         matchList})) {
-                ClassTracer.TraceEnter("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                MainFormTracer.TraceEnter("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "document",
                             "matchList"}, new System.Object[] {
                             document,
@@ -531,19 +531,19 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("_MatchRefreshControl(BaseDocument, Dictionary`2)", new[] { Tuple.Create<string, string>("traceLevel", "2") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }
@@ -554,12 +554,12 @@ namespace RenveFen.Client.Forms {
         // PRE: Matchlist is a list of specific key values pairs that are matched agains what the RefreshControl contains (i.e. custName, <custName>)
         public bool BringWindowToFront(Dictionary<string, string> matchList, bool newGroup = false) {
             System.Int64 __start = default(System.Int64);
-            if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         "matchList",
                         "newGroup"}, new System.Object[] {
                         matchList,
                         newGroup})) {
-                ClassTracer.TraceEnter("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                MainFormTracer.TraceEnter("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "matchList",
                             "newGroup"}, new System.Object[] {
                             matchList,
@@ -594,19 +594,19 @@ namespace RenveFen.Client.Forms {
                 }
             }
             catch (System.Exception ex) {
-                if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+                if (MainFormTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex})) {
-                    ClassTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                    MainFormTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             "$exception"}, new System.Object[] {
                             ex});
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
+            if (MainFormTracer.ShouldTrace("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, new System.String[] {
                         null}, new System.Object[] {
                         result})) {
-                ClassTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
+                MainFormTracer.TraceLeave("BringWindowToFront(Dictionary`2, Boolean)", new[] { Tuple.Create<string, string>("traceLevel", "1") }, __start, Stopwatch.GetTimestamp(), new System.String[] {
                             null}, new System.Object[] {
                             result});
             }

@@ -42,9 +42,9 @@ namespace RenveFen.Client.Forms
             // The method name is written out as a literal here and in every trace call below.
             // Renaming the method does not update these strings, so the traces would keep the old
             // name.
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -80,9 +80,9 @@ namespace RenveFen.Client.Forms
                 // This exception path records the leave with the exception as its only named
                 // value. The normal-exit trace after the try block is skipped here because of the
                 // rethrow.
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 // A bare throw keeps the original stack trace. "throw __ex" would reset it to this
                 // line.
@@ -90,9 +90,9 @@ namespace RenveFen.Client.Forms
             }
             // This runs only on normal exit. It passes null for names and values because there is
             // no result to record.
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_TaxReturnYears(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -108,9 +108,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -136,15 +136,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_Currencies(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -160,9 +160,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -208,15 +208,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_ExchangeRates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -232,9 +232,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -258,15 +258,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_Classifiers(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -282,9 +282,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -305,15 +305,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_Rollback(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -329,9 +329,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -358,15 +358,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_ReferenceTypes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -382,9 +382,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -408,15 +408,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_ReferenceCodes(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -432,9 +432,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -458,15 +458,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_IncomeCategories(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -482,9 +482,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -508,15 +508,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_CalculationTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -532,9 +532,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -558,15 +558,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_CompanyJournals(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -582,9 +582,9 @@ namespace RenveFen.Client.Forms
             __ps[1] = "e";
             __pv[1] = e;
             long __tl = default;
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv))
             {
-                ClassTracer.TraceEnter("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
+                MainFormTracer.TraceEnter("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __ps, __pv);
                 __tl = global::System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -612,15 +612,15 @@ namespace RenveFen.Client.Forms
             }
             catch (Exception __ex)
             {
-                if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
+                if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], ["$exception"], [__ex]))
                 {
-                    ClassTracer.TraceLeave("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
+                    MainFormTracer.TraceLeave("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), ["$exception"], [__ex]);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
+            if (MainFormTracer.ShouldTrace("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], null, null))
             {
-                ClassTracer.TraceLeave("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave("MenuItemOnItemClick_ClassifierTemplates(Object, ItemClickEventArgs)", [Tuple.Create("traceLevel", "2")], __tl, global::System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

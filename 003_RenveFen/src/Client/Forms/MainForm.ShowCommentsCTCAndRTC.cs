@@ -29,9 +29,9 @@ namespace RenveFen.Client.Forms
             // start. Both timestamps are Stopwatch ticks: a difference of 25,000,000 at a
             // Stopwatch.Frequency of 10,000,000 is 2.5 seconds.
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -54,9 +54,9 @@ namespace RenveFen.Client.Forms
         {
             var exceptionNames = new[] { "$exception" };
             var exceptionValues = new object[] { ex };
-            if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
         // The exception is traced first and then rethrown with its original stack trace. The
         // success leave trace below is skipped.
@@ -65,9 +65,9 @@ namespace RenveFen.Client.Forms
 
         // Reached only when no exception escaped. ShouldTrace is asked again here, so entry and
         // leave tracing are decided separately.
-        if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+        if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
         {
-            ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
     }
 
@@ -89,9 +89,9 @@ namespace RenveFen.Client.Forms
         var argNames = new[] { "owner", "companyID", "trYearID", "calculationType", "calculationGroupID", "calculationItemID" };
         var argValues = new object[] { owner, companyID, trYearID, calculationType, calculationGroupID, calculationItemID };
         long startTimestamp = 0;
-        if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+        if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
         {
-            ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+            MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
             startTimestamp = Stopwatch.GetTimestamp();
         }
         try
@@ -113,16 +113,16 @@ namespace RenveFen.Client.Forms
         {
             var exceptionNames = new[] { "$exception" };
             var exceptionValues = new object[] { ex };
-            if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
             }
             throw;
         }
 
-        if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+        if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
         {
-            ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+            MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
         }
     }
 
@@ -136,9 +136,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "periodId" };
             var argValues = new object[] { periodId };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -175,16 +175,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -198,9 +198,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "calcHeaderID", "newGroup" };
             var argValues = new object[] { companyID, calcHeaderID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -214,16 +214,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -243,9 +243,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "calcHeaderID", "itemID", "newGroup" };
             var argValues = new object[] { companyID, calcHeaderID, itemID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -297,16 +297,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { e };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -323,9 +323,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "parentCompanyId", "cfcCalcHeaderId", "itemID", "newGroup" };
             var argValues = new object[] { parentCompanyId, cfcCalcHeaderId, itemID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -372,16 +372,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { e };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -398,9 +398,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "taxPeriodID", "groups", "startDate", "endDate", "lockID", "newGroup" };
             var argValues = new object[] { companyID, taxPeriodID, groups, startDate, endDate, lockID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -467,16 +467,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -490,9 +490,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "taxPeriodID", "lockID", "newGroup" };
             var argValues = new object[] { companyID, taxPeriodID, lockID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -505,16 +505,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -532,9 +532,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "taxPeriodID", "lockID", "itemID", "qualifier", "newGroup" };
             var argValues = new object[] { companyID, taxPeriodID, lockID, itemID, qualifier, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -584,16 +584,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -608,9 +608,9 @@ namespace RenveFen.Client.Forms
             var argNames = new[] { "companyID", "taxPeriodID", "groups", "startDate", "endDate", "lockID", "newGroup" };
             var argValues = new object[] { companyID, taxPeriodID, groups, startDate, endDate, lockID, newGroup };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(__name, traceLevel, argNames, argValues);
+                MainFormTracer.TraceEnter(__name, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -674,16 +674,16 @@ namespace RenveFen.Client.Forms
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
+                if (MainFormTracer.ShouldTrace(__name, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(__name, traceLevel, null, null))
+            if (MainFormTracer.ShouldTrace(__name, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                MainFormTracer.TraceLeave(__name, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
         

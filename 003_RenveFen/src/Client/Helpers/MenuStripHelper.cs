@@ -22,7 +22,7 @@ namespace RenveFen.Client.Helpers
     public static class MenuStripHelper
     {
         #region Static Fields and Constants
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(MenuStripHelper));
+        private static readonly LoggerAdapter MenuStripHelperTracer = LogManagerAdapter.GetLogger(typeof(MenuStripHelper));
         #endregion
 
         #region Static Functions
@@ -34,23 +34,23 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static bool UserInRole(string p_Roles)
         {
-            ClassTracer.TraceEnter($"{nameof(UserInRole)}({nameof(p_Roles)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            MenuStripHelperTracer.TraceEnter($"{nameof(UserInRole)}({nameof(p_Roles)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 foreach (var role in p_Roles.Split(','))
                 {
                     // Returning on the first match means the order of entries in the list never
                     // changes the result.
-                    if (role == "*") { ClassTracer.TraceLeave(null, true); return true; }
-                    if (role == "#" && !Program.IsLoggedIn) { ClassTracer.TraceLeave(null, true); return true; }
-                    if (Program.Roles != null && Program.Roles.Contains(role)) { ClassTracer.TraceLeave(null, true); return true; }
+                    if (role == "*") { MenuStripHelperTracer.TraceLeave(null, true); return true; }
+                    if (role == "#" && !Program.IsLoggedIn) { MenuStripHelperTracer.TraceLeave(null, true); return true; }
+                    if (Program.Roles != null && Program.Roles.Contains(role)) { MenuStripHelperTracer.TraceLeave(null, true); return true; }
                 }
-                ClassTracer.TraceLeave(null, false);
+                MenuStripHelperTracer.TraceLeave(null, false);
                 return false;
             }
             catch (Exception exception)
             {
-                ClassTracer.TraceException(exception);
+                MenuStripHelperTracer.TraceException(exception);
                 throw;
             }
         }
@@ -62,7 +62,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static void FindEventsByName(object sender, object receiver, bool bind, string handlerPrefix, string handlerSuffix)
         {
-            ClassTracer.TraceEnter($"{nameof(FindEventsByName)}({nameof(sender)}, {nameof(receiver)}, {nameof(bind)}, {nameof(handlerPrefix)}, {nameof(handlerSuffix)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            MenuStripHelperTracer.TraceEnter($"{nameof(FindEventsByName)}({nameof(sender)}, {nameof(receiver)}, {nameof(bind)}, {nameof(handlerPrefix)}, {nameof(handlerSuffix)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 EventInfo[] eventInfo = sender.GetType().GetEvents();
@@ -91,10 +91,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception exception)
             {
-                ClassTracer.TraceException(exception);
+                MenuStripHelperTracer.TraceException(exception);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            MenuStripHelperTracer.TraceLeave();
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void PopulateMenuStrip(Bar bar, object receiver, List<string> menuItemIdsToIgnore = null)
         {
-            ClassTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            MenuStripHelperTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 if (menuItemIdsToIgnore == null) menuItemIdsToIgnore = new List<string>();
@@ -132,10 +132,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception exception)
             {
-                ClassTracer.TraceException(exception);
+                MenuStripHelperTracer.TraceException(exception);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            MenuStripHelperTracer.TraceLeave();
         }
 
         /// <summary>
@@ -143,17 +143,17 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void PopulateMenuStrip(Bar bar, object receiver, params string[] menuItemIdsToIgnore)
         {
-            ClassTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            MenuStripHelperTracer.TraceEnter($"{nameof(PopulateMenuStrip)}({nameof(bar)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 PopulateMenuStrip(bar, receiver, menuItemIdsToIgnore.ToList());
             }
             catch (Exception exception)
             {
-                ClassTracer.TraceException(exception);
+                MenuStripHelperTracer.TraceException(exception);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            MenuStripHelperTracer.TraceLeave();
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static void AddNode(XmlNode node, BarSubItem barSubItem, object receiver, List<string> menuItemIdsToIgnore)
         {
-            ClassTracer.TraceEnter($"{nameof(AddNode)}({nameof(node)}, {nameof(barSubItem)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            MenuStripHelperTracer.TraceEnter($"{nameof(AddNode)}({nameof(node)}, {nameof(barSubItem)}, {nameof(receiver)}, {nameof(menuItemIdsToIgnore)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 var addSeparator = false;
@@ -240,10 +240,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception exception)
             {
-                ClassTracer.TraceException(exception);
+                MenuStripHelperTracer.TraceException(exception);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            MenuStripHelperTracer.TraceLeave();
         }
         #endregion
     }

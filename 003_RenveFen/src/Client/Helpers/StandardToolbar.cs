@@ -23,7 +23,7 @@ namespace RenveFen.Client.Helpers
     public static class StandardToolbar
     {
         #region Static Fields and Constants
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(StandardToolbar));
+        private static readonly LoggerAdapter StandardToolbarTracer = LogManagerAdapter.GetLogger(typeof(StandardToolbar));
         #endregion
 
         #region Functions
@@ -33,7 +33,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static IReadOnlyList<ToolStripItem> CreateGoMenu(IActiveCalculationWindow activeCalculationWindow, IEnumerable<GoMenuItem> hiddenItems = null, IEnumerable<GoMenuItem> disabledItems = null, bool includeSplitter = false)
         {
-            ClassTracer.TraceEnter($"{nameof(CreateGoMenu)}({nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)}, {nameof(includeSplitter)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            StandardToolbarTracer.TraceEnter($"{nameof(CreateGoMenu)}({nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)}, {nameof(includeSplitter)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 var result = new List<ToolStripItem>();
@@ -53,12 +53,12 @@ namespace RenveFen.Client.Helpers
                 result.Add(btnGo);
 
                 if (includeSplitter) result.Add(new ToolStripSeparator { Name = "tssGo", Size = new System.Drawing.Size(6, 25) });
-                ClassTracer.TraceLeave(null, result);
+                StandardToolbarTracer.TraceLeave(null, result);
                 return result;
             }
             catch (Exception ehx)
             {
-                ClassTracer.TraceException(ehx);
+                StandardToolbarTracer.TraceException(ehx);
                 throw;
             }
         }
@@ -107,7 +107,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         private static ToolStripMenuItem CreateMenuItem(GoMenuItem menuItem, IActiveCalculationWindow activeCalculationWindow, IEnumerable<GoMenuItem> hiddenItems, IEnumerable<GoMenuItem> disabledItems)
         {
-            ClassTracer.TraceEnter($"{nameof(CreateMenuItem)}({nameof(menuItem)}, {nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
+            StandardToolbarTracer.TraceEnter($"{nameof(CreateMenuItem)}({nameof(menuItem)}, {nameof(activeCalculationWindow)}, {nameof(hiddenItems)}, {nameof(disabledItems)})", ("traceLevel", $"{EH.TraceLevel.Detailed:d}"));
             try
             {
                 var result = new ToolStripMenuItem { Name = menuItem.DisplayName, Text = menuItem.Text, ToolTipText = menuItem.ToolTip };
@@ -120,12 +120,12 @@ namespace RenveFen.Client.Helpers
                 // Hiding a parent hides its children with it, and the same holds for disabling.
                 result.Visible = !hiddenItems.Contains(menuItem);
                 result.Enabled = !disabledItems.Contains(menuItem);
-                ClassTracer.TraceLeave(null, result);
+                StandardToolbarTracer.TraceLeave(null, result);
                 return result;
             }
             catch (Exception ehx)
             {
-                ClassTracer.TraceException(ehx);
+                StandardToolbarTracer.TraceException(ehx);
                 throw;
             }
         }

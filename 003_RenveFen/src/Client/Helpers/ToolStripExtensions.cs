@@ -20,7 +20,7 @@ namespace RenveFen.Client.Helpers
     public static class ToolStripExtensions
     {
         #region Static Fields and Constants
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ToolStripExtensions));
+        private static readonly LoggerAdapter ToolStripExtensionsTracer = LogManagerAdapter.GetLogger(typeof(ToolStripExtensions));
         #endregion
 
         #region Functions
@@ -31,7 +31,7 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void InsertRange(this ToolStrip toolStrip, IEnumerable<ToolStripItem> items, int index)
         {
-            ClassTracer.TraceEnter($"{nameof(InsertRange)}({nameof(toolStrip)}, {nameof(items)}, {nameof(index)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            ToolStripExtensionsTracer.TraceEnter($"{nameof(InsertRange)}({nameof(toolStrip)}, {nameof(items)}, {nameof(index)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 var i = index;
@@ -43,10 +43,10 @@ namespace RenveFen.Client.Helpers
             }
             catch (Exception ehx)
             {
-                ClassTracer.TraceException(ehx);
+                ToolStripExtensionsTracer.TraceException(ehx);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            ToolStripExtensionsTracer.TraceLeave();
         }
 
         /// <summary>
@@ -55,17 +55,17 @@ namespace RenveFen.Client.Helpers
         /// </summary>
         public static void InsertIntoToolstrip(this IReadOnlyList<ToolStripItem> items, ToolStrip toolStrip, int index)
         {
-            ClassTracer.TraceEnter($"{nameof(InsertIntoToolstrip)}({nameof(items)}, {nameof(toolStrip)}, {nameof(index)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
+            ToolStripExtensionsTracer.TraceEnter($"{nameof(InsertIntoToolstrip)}({nameof(items)}, {nameof(toolStrip)}, {nameof(index)})", ("traceLevel", $"{EH.TraceLevel.Publics:d}"));
             try
             {
                 InsertRange(toolStrip, items, index);
             }
             catch (Exception ehx)
             {
-                ClassTracer.TraceException(ehx);
+                ToolStripExtensionsTracer.TraceException(ehx);
                 throw;
             }
-            ClassTracer.TraceLeave();
+            ToolStripExtensionsTracer.TraceLeave();
         }
         #endregion
     }

@@ -19,9 +19,9 @@ namespace RenveFen.Client.UserControls
         protected override void Dispose(bool disposing)
         {
             long tSW11 = 0;
-            if (ClassTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "disposing" }, new object[] { disposing }))
+            if (ServerLogStreamTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "disposing" }, new object[] { disposing }))
             {
-                ClassTracer.TraceEnter("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "disposing" }, new object[] { disposing });
+                ServerLogStreamTracer.TraceEnter("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "disposing" }, new object[] { disposing });
                 tSW11 = Stopwatch.GetTimestamp();
             }
 
@@ -36,13 +36,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, tSW11, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, tSW11, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, tSW11, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("Dispose(Boolean)", new[] { Tuple.Create("traceLevel", "2") }, tSW11, Stopwatch.GetTimestamp(), null, null);
         }
 
         #region Windows Form Designer generated code
@@ -54,9 +54,9 @@ namespace RenveFen.Client.UserControls
         private void InitializeComponent()
         {
             long tSW12 = 0;
-            if (ClassTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+            if (ServerLogStreamTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
             {
-                ClassTracer.TraceEnter("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+                ServerLogStreamTracer.TraceEnter("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 tSW12 = Stopwatch.GetTimestamp();
             }
 
@@ -110,13 +110,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, tSW12, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, tSW12, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, tSW12, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("InitializeComponent()", new[] { Tuple.Create("traceLevel", "2") }, tSW12, Stopwatch.GetTimestamp(), null, null);
         }
 
         #endregion

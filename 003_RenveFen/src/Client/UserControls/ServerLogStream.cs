@@ -22,7 +22,7 @@ namespace RenveFen.Client.UserControls
         /// One logger is shared by all instances. Every member traces its entry and exit through
         /// it.
         /// </summary>
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ServerLogStream));
+        private static LoggerAdapter ServerLogStreamTracer = LogManagerAdapter.GetLogger(typeof(ServerLogStream));
 
         public override string Title
         {
@@ -31,16 +31,16 @@ namespace RenveFen.Client.UserControls
                 // Trace pattern used by every member: the start timestamp is taken only when
                 // tracing is enabled, and it stays 0 otherwise.
                 long tSW2 = 0;
-                if (ClassTracer.ShouldTrace("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, null, null))
+                if (ServerLogStreamTracer.ShouldTrace("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, null, null))
                 {
-                    ClassTracer.TraceEnter("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, null, null);
+                    ServerLogStreamTracer.TraceEnter("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, null, null);
                     tSW2 = Stopwatch.GetTimestamp();
                 }
 
                 string retValSW2 = "Server Logs";
 
-                if (ClassTracer.ShouldTrace("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, new string[] { null }, new object[] { retValSW2 }))
-                    ClassTracer.TraceLeave("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, tSW2, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { retValSW2 });
+                if (ServerLogStreamTracer.ShouldTrace("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, new string[] { null }, new object[] { retValSW2 }))
+                    ServerLogStreamTracer.TraceLeave("get_Title()", new[] { Tuple.Create("traceLevel", "3") }, tSW2, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { retValSW2 });
                 return retValSW2;
             }
         }
@@ -63,9 +63,9 @@ namespace RenveFen.Client.UserControls
         public override bool CanBringToFront(Dictionary<string, string> matchList)
         {
             long tSW1907 = 0;
-            if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "matchList" }, new object[] { matchList }))
+            if (ServerLogStreamTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "matchList" }, new object[] { matchList }))
             {
-                ClassTracer.TraceEnter("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "matchList" }, new object[] { matchList });
+                ServerLogStreamTracer.TraceEnter("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "matchList" }, new object[] { matchList });
                 tSW1907 = Stopwatch.GetTimestamp();
             }
 
@@ -103,13 +103,13 @@ namespace RenveFen.Client.UserControls
             {
                 // On failure the exit is traced with the exception, and "throw;" rethrows it with
                 // its original stack trace.
-                if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, tSW1907, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, tSW1907, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new object[] { retValSW1907 }))
-                ClassTracer.TraceLeave("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, tSW1907, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { retValSW1907 });
+            if (ServerLogStreamTracer.ShouldTrace("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, new string[] { null }, new object[] { retValSW1907 }))
+                ServerLogStreamTracer.TraceLeave("CanBringToFront(Dictionary`2)", new[] { Tuple.Create("traceLevel", "1") }, tSW1907, Stopwatch.GetTimestamp(), new string[] { null }, new object[] { retValSW1907 });
             return retValSW1907;
         }
 
@@ -121,9 +121,9 @@ namespace RenveFen.Client.UserControls
         internal void LogEvent(LogEvent evt)
         {
             long tSW3 = 0;
-            if (ClassTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "evt" }, new object[] { evt }))
+            if (ServerLogStreamTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "evt" }, new object[] { evt }))
             {
-                ClassTracer.TraceEnter("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "evt" }, new object[] { evt });
+                ServerLogStreamTracer.TraceEnter("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "evt" }, new object[] { evt });
                 tSW3 = Stopwatch.GetTimestamp();
             }
 
@@ -164,13 +164,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, tSW3, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, tSW3, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, tSW3, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("LogEvent(LogEvent)", new[] { Tuple.Create("traceLevel", "2") }, tSW3, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -181,9 +181,9 @@ namespace RenveFen.Client.UserControls
         private void SetupSignalR()
         {
             long tSW4 = 0;
-            if (ClassTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+            if (ServerLogStreamTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
             {
-                ClassTracer.TraceEnter("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+                ServerLogStreamTracer.TraceEnter("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 tSW4 = Stopwatch.GetTimestamp();
             }
 
@@ -199,13 +199,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, tSW4, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, tSW4, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, tSW4, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("SetupSignalR()", new[] { Tuple.Create("traceLevel", "2") }, tSW4, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -215,9 +215,9 @@ namespace RenveFen.Client.UserControls
         private void ServerLogStream_Load(object sender, EventArgs e)
         {
             long tSW5 = 0;
-            if (ClassTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                ServerLogStreamTracer.TraceEnter("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 tSW5 = Stopwatch.GetTimestamp();
             }
 
@@ -238,22 +238,22 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW5, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW5, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW5, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("ServerLogStream_Load(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW5, Stopwatch.GetTimestamp(), null, null);
         }
 
         // capture the clicked sub-item so the context menu can target "the cell"
         private void LvLog_MouseDown(object sender, MouseEventArgs e)
         {
             long tSW6 = 0;
-            if (ClassTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (ServerLogStreamTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                ServerLogStreamTracer.TraceEnter("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 tSW6 = Stopwatch.GetTimestamp();
             }
 
@@ -276,21 +276,21 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW6, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW6, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW6, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("LvLog_MouseDown(Object, MouseEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW6, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void LvLog_KeyDown(object sender, KeyEventArgs e)
         {
             long tSW7 = 0;
-            if (ClassTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (ServerLogStreamTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                ServerLogStreamTracer.TraceEnter("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 tSW7 = Stopwatch.GetTimestamp();
             }
 
@@ -306,21 +306,21 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW7, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW7, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW7, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("LvLog_KeyDown(Object, KeyEventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW7, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void CopyFocusedCell()
         {
             long tSW8 = 0;
-            if (ClassTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+            if (ServerLogStreamTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
             {
-                ClassTracer.TraceEnter("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+                ServerLogStreamTracer.TraceEnter("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 tSW8 = Stopwatch.GetTimestamp();
             }
 
@@ -340,21 +340,21 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, tSW8, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, tSW8, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, tSW8, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("CopyFocusedCell()", new[] { Tuple.Create("traceLevel", "2") }, tSW8, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void CopyFocusedRow()
         {
             long tSW9 = 0;
-            if (ClassTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+            if (ServerLogStreamTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
             {
-                ClassTracer.TraceEnter("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
+                ServerLogStreamTracer.TraceEnter("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 tSW9 = Stopwatch.GetTimestamp();
             }
 
@@ -372,13 +372,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, tSW9, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, tSW9, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, tSW9, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("CopyFocusedRow()", new[] { Tuple.Create("traceLevel", "2") }, tSW9, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -388,9 +388,9 @@ namespace RenveFen.Client.UserControls
         private void ServerLogStream_Disposed(object sender, EventArgs e)
         {
             long tSW10 = 0;
-            if (ClassTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
+                ServerLogStreamTracer.TraceEnter("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "sender", "e" }, new object[] { sender, e });
                 tSW10 = Stopwatch.GetTimestamp();
             }
 
@@ -404,13 +404,13 @@ namespace RenveFen.Client.UserControls
             }
             catch (Exception ex)
             {
-                if (ClassTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
-                    ClassTracer.TraceLeave("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW10, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
+                if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, new[] { "$exception" }, new object[] { ex }))
+                    ServerLogStreamTracer.TraceLeave("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW10, Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { ex });
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
-                ClassTracer.TraceLeave("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW10, Stopwatch.GetTimestamp(), null, null);
+            if (ServerLogStreamTracer.ShouldTrace("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, null, null))
+                ServerLogStreamTracer.TraceLeave("ServerLogStream_Disposed(Object, EventArgs)", new[] { Tuple.Create("traceLevel", "2") }, tSW10, Stopwatch.GetTimestamp(), null, null);
         }
     }
 }

@@ -5,7 +5,7 @@ namespace RenveFen.Forms.Dialogs
 {
     partial class BulkCreateCalculations
     {
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(BulkCreateCalculations));
+        private static LoggerAdapter BulkCreateCalculationsTracer = LogManagerAdapter.GetLogger(typeof(BulkCreateCalculations));
 
         /// <summary>
         /// Required designer variable.

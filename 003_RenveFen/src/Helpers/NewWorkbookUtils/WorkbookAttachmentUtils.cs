@@ -363,9 +363,9 @@ namespace RenveFen.Helpers.NewWorkbookUtils
 
         static WorkbookAttachmentUtils()
         {
-            ClassTracer = LogManagerAdapter.GetLogger(typeof(WorkbookAttachmentUtils));
+            WorkbookAttachmentUtilsTracer = LogManagerAdapter.GetLogger(typeof(WorkbookAttachmentUtils));
         }
 
-        private static LoggerAdapter ClassTracer;
+        private static LoggerAdapter WorkbookAttachmentUtilsTracer;
     }
 }

@@ -14,7 +14,7 @@ namespace RenveFen.Helpers.PropertyEditor
         /// One logger for the whole type, named after the declaring type so trace output can be
         /// filtered by class.
         /// </summary>
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(System.Reflection.MethodBase.GetCurrentMethod()?.DeclaringType);
+        private static LoggerAdapter CompanyIncomeCategoryUITracer = LogManagerAdapter.GetLogger(System.Reflection.MethodBase.GetCurrentMethod()?.DeclaringType);
 
         private int _companyincomecategoryid;
         /// <summary>
@@ -28,7 +28,7 @@ namespace RenveFen.Helpers.PropertyEditor
             {
                 // Every accessor opens a trace scope at level "4"; the grid reads properties
                 // often, so this level sees a lot of traffic.
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _companyincomecategoryid;
             }
@@ -37,7 +37,7 @@ namespace RenveFen.Helpers.PropertyEditor
             {
                 // The new value is captured before assignment, so the trace shows what the grid or
                 // the copy constructor wrote.
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _companyincomecategoryid = value;
             }
@@ -49,14 +49,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _companyid;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _companyid = value;
             }
@@ -72,14 +72,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _categorycode;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _categorycode = value;
             }
@@ -91,14 +91,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _categorydescription;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _categorydescription = value;
             }
@@ -114,14 +114,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _sequence;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _sequence = value;
             }
@@ -133,14 +133,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _minetype;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _minetype = value;
             }
@@ -156,14 +156,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _minenumber;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _minenumber = value;
             }
@@ -175,14 +175,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _isnewmine;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _isnewmine = value;
             }
@@ -194,14 +194,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _isisolated;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _isisolated = value;
             }
@@ -217,14 +217,14 @@ namespace RenveFen.Helpers.PropertyEditor
         {
             get
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
                 return _isrefined;
             }
 
             set
             {
-                using var traceScope = ClassTracer.TraceLeaveScope(new { value }, level: "4");
+                using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { value }, level: "4");
 
                 _isrefined = value;
             }
@@ -236,7 +236,7 @@ namespace RenveFen.Helpers.PropertyEditor
         /// </summary>
         public CompanyIncomeCategoryUI()
         {
-            using var traceScope = ClassTracer.TraceLeaveScope(level: "4");
+            using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(level: "4");
 
             _categorycode = string.Empty;
             _categorydescription = string.Empty;
@@ -249,7 +249,7 @@ namespace RenveFen.Helpers.PropertyEditor
         /// </summary>
         public CompanyIncomeCategoryUI(CompanyIncomeCategory incomeCategory)
         {
-            using var traceScope = ClassTracer.TraceLeaveScope(new { incomeCategory }, level: "4");
+            using var traceScope = CompanyIncomeCategoryUITracer.TraceLeaveScope(new { incomeCategory }, level: "4");
 
             // These defaults are overwritten below; they only matter if a later assignment throws
             // part-way through.

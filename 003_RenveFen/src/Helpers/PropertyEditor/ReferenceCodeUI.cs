@@ -11,7 +11,7 @@ namespace RenveFen.Helpers.PropertyEditor
     public class ReferenceCodeUI
     {
         #region Fields
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ReferenceCodeUI));
+        private static LoggerAdapter ReferenceCodeUITracer = LogManagerAdapter.GetLogger(typeof(ReferenceCodeUI));
         #endregion
 
         #region Constructors

@@ -12,7 +12,7 @@ namespace RenveFen.Helpers.PropertyEditor
     public class ReferenceTypeUI
     {
         // Fields...
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ReferenceTypeUI));
+        private static LoggerAdapter ReferenceTypeUITracer = LogManagerAdapter.GetLogger(typeof(ReferenceTypeUI));
 
         private int _referencetypeid;
         private string _code;

@@ -97,20 +97,20 @@ namespace RenveFen.Helpers.PropertyEditor
     /// </summary>
     public TaxYearUI()
     {
-      ClassTracer.TraceEnter();
+      TaxYearUITracer.TraceEnter();
 
       this._description = String.Empty;
       this._startdate = Company.MIN_DATE;
       this._enddate = Company.MIN_DATE;
 
-      ClassTracer.TraceLeave();
+      TaxYearUITracer.TraceLeave();
     }
 
     public TaxYearUI(TaxYear taxYear, Company company)
     {
       // The tax year is written to the trace on entry, so it is recorded even if copying it below
       // fails.
-      ClassTracer.TraceEnter("{0}", taxYear);
+      TaxYearUITracer.TraceEnter("{0}", taxYear);
 
       // Defaults are set before the copy so that Description is never null and both dates start at
       // Company.MIN_DATE.
@@ -132,18 +132,18 @@ namespace RenveFen.Helpers.PropertyEditor
       }
       catch (Exception eException)
       {
-        ClassTracer.TraceException(eException);
+        TaxYearUITracer.TraceException(eException);
         throw;
       }
 
-      ClassTracer.TraceLeave();
+      TaxYearUITracer.TraceLeave();
     }
 
     #endregion
 
     #region Class Logger
 
-    static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(TaxYearUI));
+    static LoggerAdapter TaxYearUITracer = LogManagerAdapter.GetLogger(typeof(TaxYearUI));
 
     #endregion
   }

@@ -24,7 +24,7 @@ namespace RenveFen.Helpers.PropertyEditor
 		/// arguments such as TraceLevel.ToString() are only built when tracing is on.
 		/// </summary>
 		[ClassTraceAttribute(AssemblyTraceLevel = ConstantsAdapter.AssemblyTraceLevelVerbose)]
-		private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(UserUI));
+		private static LoggerAdapter UserUITracer = LogManagerAdapter.GetLogger(typeof(UserUI));
 		#endregion
 
 		#region Class Constructors
@@ -33,9 +33,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		/// </summary>
 		public UserUI()
 		{
-			if (ClassTracer.ShouldTrace())
+			if (UserUITracer.ShouldTrace())
 			{
-				ClassTracer.TraceEnter();
+				UserUITracer.TraceEnter();
 			}
 			// The parameterless constructor leaves the integer IDs at 0 and the dates at
 			// DateTime.MinValue. Only these five strings get a non-null starting value.
@@ -52,15 +52,15 @@ namespace RenveFen.Helpers.PropertyEditor
 			}
 			catch (Exception ex)
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave(ex);
+					UserUITracer.TraceLeave(ex);
 				}
 				throw;
 			}
-			if (ClassTracer.ShouldTrace())
+			if (UserUITracer.ShouldTrace())
 			{
-				ClassTracer.TraceLeave();
+				UserUITracer.TraceLeave();
 			}
 		}
 
@@ -71,9 +71,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		/// <param name="schemaData">The schema describing the user's additional data.</param>
 		public UserUI(User user, JsonSchemaStoreData schemaData)
 		{
-			if (ClassTracer.ShouldTrace())
+			if (UserUITracer.ShouldTrace())
 			{
-				ClassTracer.TraceEnterWith("user", user);
+				UserUITracer.TraceEnterWith("user", user);
 			}
 			// The five text fields start empty, not null, so the grid shows blanks if the user
 			// supplies nothing. The role list, audit names and additional data keep their null
@@ -113,16 +113,16 @@ namespace RenveFen.Helpers.PropertyEditor
 			{
 				// The bare throw rethrows the exception with its original stack trace after the
 				// leave trace is written, so callers see the real failure point.
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave(ex);
+					UserUITracer.TraceLeave(ex);
 				}
 				throw;
 			}
 
-			if (ClassTracer.ShouldTrace())
+			if (UserUITracer.ShouldTrace())
 			{
-				ClassTracer.TraceLeave();
+				UserUITracer.TraceLeave();
 			}
 		}
 		#endregion
@@ -164,9 +164,9 @@ namespace RenveFen.Helpers.PropertyEditor
 			{
 				// Getters log the current trace level on entry and the value on exit. Every read
 				// by the grid therefore produces two trace entries when tracing is enabled.
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				int returnValue;
 				try
@@ -175,23 +175,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -199,15 +199,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -220,9 +220,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -231,23 +231,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -255,15 +255,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -277,9 +277,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -288,23 +288,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -312,15 +312,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -333,9 +333,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -344,28 +344,28 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
 					// The real return value is deliberately kept out of the trace, matching the
 					// masked setter. Do not switch this to TraceLeaveWith(returnValue) as the
 					// other getters do.
-					ClassTracer.TraceLeaveWith("********");
+					UserUITracer.TraceLeaveWith("********");
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
 					// The password is never passed to the tracer. A fixed mask is logged in its
 					// place, so trace output cannot reveal it even at verbose level.
-					ClassTracer.TraceEnterWith("value", "********");
+					UserUITracer.TraceEnterWith("value", "********");
 				}
 				try
 				{
@@ -373,15 +373,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -394,9 +394,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -405,23 +405,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -429,15 +429,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -450,9 +450,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -461,23 +461,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -485,15 +485,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -510,9 +510,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -521,23 +521,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -545,15 +545,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -572,9 +572,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				int returnValue;
 				try
@@ -583,23 +583,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -607,15 +607,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -630,9 +630,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				int returnValue;
 				try
@@ -641,23 +641,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -665,15 +665,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -691,9 +691,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -702,23 +702,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -726,15 +726,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -748,9 +748,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -759,23 +759,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -783,15 +783,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -809,9 +809,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				DateTime returnValue;
 				try
@@ -820,23 +820,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -844,15 +844,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -870,9 +870,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				DateTime returnValue;
 				try
@@ -881,15 +881,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
@@ -909,9 +909,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				string returnValue;
 				try
@@ -920,23 +920,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -944,15 +944,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}
@@ -967,9 +967,9 @@ namespace RenveFen.Helpers.PropertyEditor
 		{
 			get
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("traceLevel", ClassTracer.TraceLevel.ToString());
+					UserUITracer.TraceEnterWith("traceLevel", UserUITracer.TraceLevel.ToString());
 				}
 				JsonSchemaStoreData returnValue;
 				try
@@ -978,23 +978,23 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeaveWith(returnValue);
+					UserUITracer.TraceLeaveWith(returnValue);
 				}
 				return returnValue;
 			}
 			set
 			{
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceEnterWith("value", value);
+					UserUITracer.TraceEnterWith("value", value);
 				}
 				try
 				{
@@ -1002,15 +1002,15 @@ namespace RenveFen.Helpers.PropertyEditor
 				}
 				catch (Exception ex)
 				{
-					if (ClassTracer.ShouldTrace())
+					if (UserUITracer.ShouldTrace())
 					{
-						ClassTracer.TraceLeaveWith("$exception", ex);
+						UserUITracer.TraceLeaveWith("$exception", ex);
 					}
 					throw;
 				}
-				if (ClassTracer.ShouldTrace())
+				if (UserUITracer.ShouldTrace())
 				{
-					ClassTracer.TraceLeave();
+					UserUITracer.TraceLeave();
 				}
 			}
 		}

@@ -5,7 +5,7 @@ namespace RenveFen.Updates.Service {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public class ProgramUpdate {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ProgramUpdate));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ProgramUpdate));
 
         private VersionDetail versionInfoField;
 
@@ -20,8 +20,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_VersionInfo()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_VersionInfo()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_VersionInfo()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -30,10 +30,10 @@ namespace RenveFen.Updates.Service {
                     var returnValue = this.versionInfoField;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -42,10 +42,10 @@ namespace RenveFen.Updates.Service {
                 } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (ClassTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_VersionInfo()", traceParams, new string[] {
                         "$exception"}, new object[] {
                         exception})) {
-                        ClassTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_VersionInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                     }
@@ -60,10 +60,10 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    ClassTracer.TraceEnter("set_VersionInfo(VersionDetail)", traceParams, new string[] {
+                    ProgramUpdateTracer.TraceEnter("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -74,17 +74,17 @@ namespace RenveFen.Updates.Service {
                     this.versionInfoField = value;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, null, null)) {
-                        ClassTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ProgramUpdateTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, null, null)) {
+                        ProgramUpdateTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_VersionInfo(VersionDetail)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("set_VersionInfo(VersionDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -102,8 +102,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_UpdateInfo()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_UpdateInfo()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_UpdateInfo()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -112,10 +112,10 @@ namespace RenveFen.Updates.Service {
                     var returnValue = this.updateInfoField;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -124,10 +124,10 @@ namespace RenveFen.Updates.Service {
                 } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (ClassTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_UpdateInfo()", traceParams, new string[] {
                         "$exception"}, new object[] {
                         exception})) {
-                        ClassTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_UpdateInfo()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                     }
@@ -142,10 +142,10 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    ClassTracer.TraceEnter("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
+                    ProgramUpdateTracer.TraceEnter("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -156,17 +156,17 @@ namespace RenveFen.Updates.Service {
                     this.updateInfoField = value;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, null, null)) {
-                        ClassTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ProgramUpdateTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, null, null)) {
+                        ProgramUpdateTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_UpdateInfo(UpdateDetail)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("set_UpdateInfo(UpdateDetail)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -184,8 +184,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_UpdateFile()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_UpdateFile()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_UpdateFile()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -194,10 +194,10 @@ namespace RenveFen.Updates.Service {
                     var returnValue = this.updateFileField;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -206,10 +206,10 @@ namespace RenveFen.Updates.Service {
                 } catch (System.Exception exception) {
 
                     // Tracer [EXC]
-                    if (ClassTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_UpdateFile()", traceParams, new string[] {
                         "$exception"}, new object[] {
                         exception})) {
-                        ClassTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_UpdateFile()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                     }
@@ -224,10 +224,10 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
                     "value"}, new object[] {
                     value})) {
-                    ClassTracer.TraceEnter("set_UpdateFile(String[])", traceParams, new string[] {
+                    ProgramUpdateTracer.TraceEnter("set_UpdateFile(String[])", traceParams, new string[] {
                         "value"}, new object[] {
                         value});
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
@@ -238,17 +238,17 @@ namespace RenveFen.Updates.Service {
                     this.updateFileField = value;
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, null, null)) {
-                        ClassTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                    if (ProgramUpdateTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, null, null)) {
+                        ProgramUpdateTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
     }
 
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("set_UpdateFile(String[])", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("set_UpdateFile(String[])", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -264,7 +264,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class GetLatestVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetLatestVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetLatestVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -275,7 +275,7 @@ namespace RenveFen.Updates.Service {
             System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
             long traceStartTime = default;
-            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+            if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -284,7 +284,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                ProgramUpdateTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -300,16 +300,16 @@ namespace RenveFen.Updates.Service {
                     this.results = results;
 
                 // Tracer [END]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -326,8 +326,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_Result()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -337,10 +337,10 @@ namespace RenveFen.Updates.Service {
                         var returnValue = ((RenveFen.Updates.Service.ProgramUpdate)(this.results[0]));
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -349,10 +349,10 @@ namespace RenveFen.Updates.Service {
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                 }
@@ -368,7 +368,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class GetVersionListCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetVersionListCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(GetVersionListCompletedEventArgs));
 
         private object[] results;
         
@@ -379,7 +379,7 @@ namespace RenveFen.Updates.Service {
             System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
             long traceStartTime = default;
-            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+            if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -388,7 +388,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                ProgramUpdateTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -404,16 +404,16 @@ namespace RenveFen.Updates.Service {
                     this.results = results;
 
                 // Tracer [END]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -430,8 +430,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_Result()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -441,10 +441,10 @@ namespace RenveFen.Updates.Service {
                         var returnValue = ((RenveFen.Updates.Service.VersionDetail[])(this.results[0]));
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -453,10 +453,10 @@ namespace RenveFen.Updates.Service {
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                 }
@@ -472,7 +472,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class AddVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(AddVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(AddVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -483,7 +483,7 @@ namespace RenveFen.Updates.Service {
             System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
             long traceStartTime = default;
-            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+            if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -492,7 +492,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                ProgramUpdateTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -509,16 +509,16 @@ namespace RenveFen.Updates.Service {
                 this.results = results;
 
                 // Tracer [END]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -535,8 +535,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_Result()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -546,10 +546,10 @@ namespace RenveFen.Updates.Service {
                     var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -558,10 +558,10 @@ namespace RenveFen.Updates.Service {
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                 }
@@ -577,7 +577,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class ModifyVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ModifyVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ModifyVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -588,7 +588,7 @@ namespace RenveFen.Updates.Service {
             System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
             long traceStartTime = default;
-            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+            if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -597,7 +597,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                ProgramUpdateTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -614,16 +614,16 @@ namespace RenveFen.Updates.Service {
                 this.results = results;
 
                 // Tracer [END]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -640,8 +640,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_Result()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -651,10 +651,10 @@ namespace RenveFen.Updates.Service {
                     var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -663,10 +663,10 @@ namespace RenveFen.Updates.Service {
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                 }
@@ -682,7 +682,7 @@ namespace RenveFen.Updates.Service {
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.ComponentModel.DesignerCategoryAttribute("code")]
     public class DeleteVersionCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs {
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DeleteVersionCompletedEventArgs));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ProgramUpdateTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DeleteVersionCompletedEventArgs));
 
         private object[] results;
         
@@ -693,7 +693,7 @@ namespace RenveFen.Updates.Service {
             System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                 System.Tuple.Create("traceLevel", "2")};
             long traceStartTime = default;
-            if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+            if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                 "results",
                 "exception",
                 "cancelled",
@@ -702,7 +702,7 @@ namespace RenveFen.Updates.Service {
                 exception,
                 cancelled,
                 userState})) {
-                ClassTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                ProgramUpdateTracer.TraceEnter(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "results",
                     "exception",
                     "cancelled",
@@ -718,16 +718,16 @@ namespace RenveFen.Updates.Service {
                     this.results = results;
 
                 // Tracer [END]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
                 }
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace(".ctor(Object[], Exception, Boolean, Object)", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave(".ctor(Object[], Exception, Boolean, Object)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                         "$exception"}, new object[] {
                         exception});
                 }
@@ -744,8 +744,8 @@ namespace RenveFen.Updates.Service {
                 System.Tuple<string,string>[] traceParams = new System.Tuple<string,string>[] {
                     System.Tuple.Create("traceLevel", "3")};
                 long traceStartTime = default;
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
-                    ClassTracer.TraceEnter("get_Result()", traceParams, null, null);
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, null, null)) {
+                    ProgramUpdateTracer.TraceEnter("get_Result()", traceParams, null, null);
                     traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
                 }
 
@@ -755,10 +755,10 @@ namespace RenveFen.Updates.Service {
                         var returnValue = ((string)(this.results[0]));
 
                     // Tracer [END]
-                    if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                    if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                         null}, new object[] {
                         returnValue})) {
-                        ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                        ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                             null}, new object[] {
                             returnValue});
                     }
@@ -767,10 +767,10 @@ namespace RenveFen.Updates.Service {
             } catch (System.Exception exception) {
 
                 // Tracer [EXC]
-                if (ClassTracer.ShouldTrace("get_Result()", traceParams, new string[] {
+                if (ProgramUpdateTracer.ShouldTrace("get_Result()", traceParams, new string[] {
                     "$exception"}, new object[] {
                     exception})) {
-                    ClassTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
+                    ProgramUpdateTracer.TraceLeave("get_Result()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] {
                     "$exception"}, new object[] {
                     exception});
                 }

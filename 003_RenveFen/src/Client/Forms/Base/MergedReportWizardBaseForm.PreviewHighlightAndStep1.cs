@@ -25,7 +25,7 @@ namespace RenveFen.Client.Forms.Base
     public partial class MergedReportWizardBaseForm : AutoCloseBaseForm
     {
         // The tracer of the preview helpers below; declared in none of the parts.
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(MergedReportWizardBaseForm));
+        private static readonly LoggerAdapter MergedReportWizardBaseFormTracer = LogManagerAdapter.GetLogger(typeof(MergedReportWizardBaseForm));
 
         #region Preview row highlight helpers
 
@@ -40,9 +40,9 @@ namespace RenveFen.Client.Forms.Base
             var enterNames = new[] { "rowIndex" };
             var enterValues = new object[] { rowIndex };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
             {
-                ClassTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -60,9 +60,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? new string[] { null } : new[] { "$exception" };
                 var leaveValues = failure == null ? new object[] { res } : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
             return res;
@@ -79,9 +79,9 @@ namespace RenveFen.Client.Forms.Base
             var enterNames = new[] { "e", "highlight" };
             var enterValues = new object[] { e, highlight };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
             {
-                ClassTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -98,9 +98,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? null : new[] { "$exception" };
                 var leaveValues = failure == null ? null : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
         }
@@ -114,9 +114,9 @@ namespace RenveFen.Client.Forms.Base
             const string method = "ConfigureHighlightLegend()";
             var traceLevel = new[] { Tuple.Create("traceLevel", "2") };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, null, null))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(method, traceLevel, null, null);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, null, null);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -142,9 +142,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? null : new[] { "$exception" };
                 var leaveValues = failure == null ? null : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
         }
@@ -157,9 +157,9 @@ namespace RenveFen.Client.Forms.Base
             const string method = "LoadData()";
             var traceLevel = new[] { Tuple.Create("traceLevel", "2") };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, null, null))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(method, traceLevel, null, null);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, null, null);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -425,9 +425,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? null : new[] { "$exception" };
                 var leaveValues = failure == null ? null : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
         }
@@ -442,9 +442,9 @@ namespace RenveFen.Client.Forms.Base
             var enterNames = new[] { "column", "useFullBestFit" };
             var enterValues = new object[] { column, useFullBestFit };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, enterNames, enterValues))
             {
-                ClassTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, enterNames, enterValues);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -473,9 +473,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? null : new[] { "$exception" };
                 var leaveValues = failure == null ? null : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
         }
@@ -488,9 +488,9 @@ namespace RenveFen.Client.Forms.Base
             const string method = "AfterStep1()";
             var traceLevel = new[] { Tuple.Create("traceLevel", "2") };
             long ts = 0;
-            if (ClassTracer.ShouldTrace(method, traceLevel, null, null))
+            if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(method, traceLevel, null, null);
+                MergedReportWizardBaseFormTracer.TraceEnter(method, traceLevel, null, null);
                 ts = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             Exception failure = null;
@@ -704,9 +704,9 @@ namespace RenveFen.Client.Forms.Base
             {
                 var leaveNames = failure == null ? null : new[] { "$exception" };
                 var leaveValues = failure == null ? null : new object[] { failure };
-                if (ClassTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
+                if (MergedReportWizardBaseFormTracer.ShouldTrace(method, traceLevel, leaveNames, leaveValues))
                 {
-                    ClassTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
+                    MergedReportWizardBaseFormTracer.TraceLeave(method, traceLevel, ts, System.Diagnostics.Stopwatch.GetTimestamp(), leaveNames, leaveValues);
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace RenveFen.Client.Forms.Comments
         /// A single logger is shared by all instances and used by the trace wrappers in every
         /// method.
         /// </summary>
-        static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ReAddressLegacyComments));
+        static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ReAddressLegacyCommentsTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(ReAddressLegacyComments));
 
         int totalCalcsProcessed = 0;
         int totalCalcsToProcess = 0;
@@ -71,15 +71,15 @@ namespace RenveFen.Client.Forms.Comments
             // Every method follows the same trace pattern. It logs entry when tracing is enabled,
             // logs the exception and rethrows with throw so the stack trace is kept, and logs
             // leave with the elapsed timestamps.
-            object[] _ = { sender, e }; string[] __ = { "sender", "e" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { sender, e }; string[] __ = { "sender", "e" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             try
             {
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("ReAddressLegacyComments_Load(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
 
 
@@ -89,7 +89,7 @@ namespace RenveFen.Client.Forms.Comments
         /// </summary>
         public Dictionary<int, List<string>> GetCalcCommentPopulation()
         {
-            object[] _ = null; string[] __ = null; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __, _)) { ClassTracer.TraceEnter("GetCalcCommentPopulation()", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = null; string[] __ = null; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("GetCalcCommentPopulation()", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
 
 
             Dictionary<int, List<string>> retval;
@@ -109,9 +109,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("GetCalcCommentPopulation()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("GetCalcCommentPopulation()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { retval }; if (ClassTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("GetCalcCommentPopulation()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { retval }; if (ReAddressLegacyCommentsTracer.ShouldTrace("GetCalcCommentPopulation()", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("GetCalcCommentPopulation()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return retval;
         }
 
@@ -122,7 +122,7 @@ namespace RenveFen.Client.Forms.Comments
         /// </summary>
         public void ProcessTaxPeriod(int taxPeriodID, List<string> calcs, List<CommentItemDto> calcComments)
         {
-            object[] _ = { taxPeriodID, calcs, calcComments }; string[] __ = { "taxPeriodID", "calcs", "calcComments" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { taxPeriodID, calcs, calcComments }; string[] __ = { "taxPeriodID", "calcs", "calcComments" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
 
 
             try
@@ -341,9 +341,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessTaxPeriod(Int32, List`1, List`1)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
 
 
@@ -353,7 +353,7 @@ namespace RenveFen.Client.Forms.Comments
         /// </summary>
         private void button1_Click(object sender, EventArgs e)
         {
-            object[] _ = { sender, e }; string[] __ = { "sender", "e" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("button1_Click(Object, EventArgs)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { sender, e }; string[] __ = { "sender", "e" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("button1_Click(Object, EventArgs)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             try
             {
                 // These are the per-run totals. The reassignment counters shown in label6 are not
@@ -431,15 +431,15 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("button1_Click(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("button1_Click(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("button1_Click(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("button1_Click(Object, EventArgs)", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("button1_Click(Object, EventArgs)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
 
 
         private void AddLogEntry(string text)
         {
-            object[] _ = { text }; string[] __ = { "text" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("AddLogEntry(String)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { text }; string[] __ = { "text" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("AddLogEntry(String)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             try
             {
                 // AppendText keeps the caret at the end, so the multiline log scrolls to the
@@ -448,9 +448,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("AddLogEntry(String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("AddLogEntry(String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("AddLogEntry(String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("AddLogEntry(String)", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("AddLogEntry(String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
 
 
@@ -461,7 +461,7 @@ namespace RenveFen.Client.Forms.Comments
         /// <returns>Grid registration definition</returns>  
         public GridRegistationDef ParseReceivedXML(string receivedXML, string winName)
         {
-            object[] _ = { receivedXML, winName }; string[] __ = { "receivedXML", "winName" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ParseReceivedXML(String, String)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { receivedXML, winName }; string[] __ = { "receivedXML", "winName" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ParseReceivedXML(String, String)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
 
 
             GridRegistationDef _grDef = null;
@@ -501,9 +501,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ParseReceivedXML(String, String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ParseReceivedXML(String, String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { _grDef }; if (ClassTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("ParseReceivedXML(String, String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { _grDef }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ParseReceivedXML(String, String)", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ParseReceivedXML(String, String)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return _grDef;
         }
 
@@ -515,7 +515,7 @@ namespace RenveFen.Client.Forms.Comments
         /// <returns>Dictionary of data</returns>  
         public Dictionary<string, object> ProcessUpdateLocalData(XPathNavigator data)
         {
-            object[] _ = { data }; string[] __ = { "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { data }; string[] __ = { "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "1") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
 
 
             Dictionary<string, object> retVal = null;
@@ -528,9 +528,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ClassTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessUpdateLocalData(XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return retVal;
         }
 
@@ -543,7 +543,7 @@ namespace RenveFen.Client.Forms.Comments
         /// <returns>Dictionary of data</returns>  
         protected virtual Dictionary<string, object> ProcessColumnLocalData(int colIndex, XPathNavigator data)
         {
-            object[] _ = { colIndex, data }; string[] __ = { "colIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { colIndex, data }; string[] __ = { "colIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             Dictionary<string, object> retVal = null;
 
             try
@@ -554,9 +554,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ClassTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessColumnLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return retVal;
         }
 
@@ -569,7 +569,7 @@ namespace RenveFen.Client.Forms.Comments
         /// <returns>Dictionary of data</returns>  
         protected virtual Dictionary<string, object> ProcessRowLocalData(int rowIndex, XPathNavigator data)
         {
-            object[] _ = { rowIndex, data }; string[] __ = { "rowIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { rowIndex, data }; string[] __ = { "rowIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             Dictionary<string, object> retVal = null;
 
             try
@@ -581,9 +581,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return retVal;
         }
 
@@ -597,7 +597,7 @@ namespace RenveFen.Client.Forms.Comments
         /// <returns>Dictionary of data</returns>  
         protected virtual Dictionary<string, object> ProcessCellLocalData(int rowIndex, int columnIndex, XPathNavigator data)
         {
-            object[] _ = { rowIndex, columnIndex, data }; string[] __ = { "rowIndex", "columnIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { rowIndex, columnIndex, data }; string[] __ = { "rowIndex", "columnIndex", "data" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             Dictionary<string, object> retVal = null;
 
             try
@@ -609,15 +609,15 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ClassTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ClassTracer.TraceLeave("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
+            string[] __returnNames = { null }; object[] __returnValues = { retVal }; if (ReAddressLegacyCommentsTracer.ShouldTrace("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __returnNames, __returnValues)) { ReAddressLegacyCommentsTracer.TraceLeave("ProcessCellLocalData(Int32, Int32, XPathNavigator)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __returnNames, __returnValues); }
             return retVal;
         }
 
         protected override void Dispose(bool disposing)
         {
-            object[] _ = { disposing }; string[] __ = { "disposing" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, __, _)) { ClassTracer.TraceEnter("Dispose(Boolean)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            object[] _ = { disposing }; string[] __ = { "disposing" }; System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, __, _)) { ReAddressLegacyCommentsTracer.TraceEnter("Dispose(Boolean)", ___traceLevels, __, _); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             try
             {
                 // The container is disposed only on an explicit dispose, not from the finalizer
@@ -630,14 +630,14 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("Dispose(Boolean)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("Dispose(Boolean)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("Dispose(Boolean)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("Dispose(Boolean)", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("Dispose(Boolean)", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
 
         private void InitializeComponent()
         {
-            System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ClassTracer.ShouldTrace("InitializeComponent()", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceEnter("InitializeComponent()", ___traceLevels, (string[])null, (object[])null); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
+            System.Tuple<string, string>[] ___traceLevels = { System.Tuple.Create("traceLevel", "2") }; long __InternalMethod1 = default; if (ReAddressLegacyCommentsTracer.ShouldTrace("InitializeComponent()", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceEnter("InitializeComponent()", ___traceLevels, (string[])null, (object[])null); __InternalMethod1 = System.Diagnostics.Stopwatch.GetTimestamp(); }
             try
             {
                 this.components = new System.ComponentModel.Container();
@@ -780,9 +780,9 @@ namespace RenveFen.Client.Forms.Comments
             }
             catch (Exception _exception)
             {
-                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ClassTracer.ShouldTrace("InitializeComponent()", ___traceLevels, __exceptionNames, __exceptionValues)) { ClassTracer.TraceLeave("InitializeComponent()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
+                string[] __exceptionNames = { "$exception" }; object[] __exceptionValues = { _exception }; if (ReAddressLegacyCommentsTracer.ShouldTrace("InitializeComponent()", ___traceLevels, __exceptionNames, __exceptionValues)) { ReAddressLegacyCommentsTracer.TraceLeave("InitializeComponent()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), __exceptionNames, __exceptionValues); } throw;
             }
-            if (ClassTracer.ShouldTrace("InitializeComponent()", ___traceLevels, (string[])null, (object[])null)) { ClassTracer.TraceLeave("InitializeComponent()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
+            if (ReAddressLegacyCommentsTracer.ShouldTrace("InitializeComponent()", ___traceLevels, (string[])null, (object[])null)) { ReAddressLegacyCommentsTracer.TraceLeave("InitializeComponent()", ___traceLevels, __InternalMethod1, System.Diagnostics.Stopwatch.GetTimestamp(), (string[])null, (object[])null); }
         }
     }
 }

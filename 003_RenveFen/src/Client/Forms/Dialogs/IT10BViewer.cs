@@ -24,7 +24,7 @@ namespace RenveFen.Client.Forms.Dialogs
 {
     public partial class IT10BViewer : RibbonForm
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IT10BViewer));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter IT10BViewerTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IT10BViewer));
 
         internal IT10BReportData ReportData
         {
@@ -33,9 +33,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 var traceParams = new[] { Tuple.Create("traceLevel", "3") };
                 long stopwatch = 0L;
 
-                if (ClassTracer.ShouldTrace("get_ReportData()", traceParams, null, null))
+                if (IT10BViewerTracer.ShouldTrace("get_ReportData()", traceParams, null, null))
                 {
-                    ClassTracer.TraceEnter("get_ReportData()", traceParams, null, null);
+                    IT10BViewerTracer.TraceEnter("get_ReportData()", traceParams, null, null);
                     stopwatch = Stopwatch.GetTimestamp();
                 }
 
@@ -48,18 +48,18 @@ namespace RenveFen.Client.Forms.Dialogs
                 {
                     string[] traceMemberNames = new[] { "$exception" };
                     object[] traceMemberValues = new object[] { exception };
-                    if (ClassTracer.ShouldTrace("get_ReportData()", traceParams, traceMemberNames, traceMemberValues))
+                    if (IT10BViewerTracer.ShouldTrace("get_ReportData()", traceParams, traceMemberNames, traceMemberValues))
                     {
-                        ClassTracer.TraceLeave("get_ReportData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
+                        IT10BViewerTracer.TraceLeave("get_ReportData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
                     }
                     throw;
                 }
 
                 string[] resultNames = new string[] { null };
                 object[] resultValues = new object[] { value };
-                if (ClassTracer.ShouldTrace("get_ReportData()", traceParams, resultNames, resultValues))
+                if (IT10BViewerTracer.ShouldTrace("get_ReportData()", traceParams, resultNames, resultValues))
                 {
-                    ClassTracer.TraceLeave("get_ReportData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                    IT10BViewerTracer.TraceLeave("get_ReportData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), resultNames, resultValues);
                 }
                 return value;
             }
@@ -70,9 +70,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 var traceParams = new[] { Tuple.Create("traceLevel", "3") };
                 long stopwatch = 0L;
 
-                if (ClassTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues))
+                if (IT10BViewerTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues))
                 {
-                    ClassTracer.TraceEnter("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues);
+                    IT10BViewerTracer.TraceEnter("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues);
                     stopwatch = Stopwatch.GetTimestamp();
                 }
 
@@ -84,16 +84,16 @@ namespace RenveFen.Client.Forms.Dialogs
                 {
                     traceMemberNames = new[] { "$exception" };
                     traceMemberValues = new object[] { exception };
-                    if (ClassTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues))
+                    if (IT10BViewerTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, traceMemberNames, traceMemberValues))
                     {
-                        ClassTracer.TraceLeave("set_ReportData(IT10BReportData)", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
+                        IT10BViewerTracer.TraceLeave("set_ReportData(IT10BReportData)", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
                     }
                     throw;
                 }
 
-                if (ClassTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, null, null))
+                if (IT10BViewerTracer.ShouldTrace("set_ReportData(IT10BReportData)", traceParams, null, null))
                 {
-                    ClassTracer.TraceLeave("set_ReportData(IT10BReportData)", traceParams, stopwatch, Stopwatch.GetTimestamp(), null, null);
+                    IT10BViewerTracer.TraceLeave("set_ReportData(IT10BReportData)", traceParams, stopwatch, Stopwatch.GetTimestamp(), null, null);
                 }
             }
         }
@@ -103,9 +103,9 @@ namespace RenveFen.Client.Forms.Dialogs
             var traceParams = new[] { Tuple.Create("traceLevel", "1") };
             long stopwatch = 0L;
 
-            if (ClassTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, null, null))
             {
-                ClassTracer.TraceEnter("GetIT10FormTemplateFileInfo()", traceParams, null, null);
+                IT10BViewerTracer.TraceEnter("GetIT10FormTemplateFileInfo()", traceParams, null, null);
                 stopwatch = Stopwatch.GetTimestamp();
             }
 
@@ -129,18 +129,18 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 string[] traceMemberNames = new[] { "$exception" };
                 object[] traceMemberValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, traceMemberNames, traceMemberValues))
+                if (IT10BViewerTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, traceMemberNames, traceMemberValues))
                 {
-                    ClassTracer.TraceLeave("GetIT10FormTemplateFileInfo()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
+                    IT10BViewerTracer.TraceLeave("GetIT10FormTemplateFileInfo()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
                 }
                 throw;
             }
 
             string[] resultNames = new string[] { null };
             object[] resultValues = new object[] { value };
-            if (ClassTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, resultNames, resultValues))
+            if (IT10BViewerTracer.ShouldTrace("GetIT10FormTemplateFileInfo()", traceParams, resultNames, resultValues))
             {
-                ClassTracer.TraceLeave("GetIT10FormTemplateFileInfo()", traceParams, stopwatch, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                IT10BViewerTracer.TraceLeave("GetIT10FormTemplateFileInfo()", traceParams, stopwatch, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return value;
         }
@@ -176,9 +176,9 @@ namespace RenveFen.Client.Forms.Dialogs
             var traceParams = new[] { Tuple.Create("traceLevel", "2") };
             long stopwatch = 0L;
 
-            if (ClassTracer.ShouldTrace("LoadData()", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("LoadData()", traceParams, null, null))
             {
-                ClassTracer.TraceEnter("LoadData()", traceParams, null, null);
+                IT10BViewerTracer.TraceEnter("LoadData()", traceParams, null, null);
                 stopwatch = Stopwatch.GetTimestamp();
             }
 
@@ -315,16 +315,16 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 string[] traceMemberNames = new[] { "$exception" };
                 object[] traceMemberValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("LoadData()", traceParams, traceMemberNames, traceMemberValues))
+                if (IT10BViewerTracer.ShouldTrace("LoadData()", traceParams, traceMemberNames, traceMemberValues))
                 {
-                    ClassTracer.TraceLeave("LoadData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
+                    IT10BViewerTracer.TraceLeave("LoadData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace("LoadData()", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("LoadData()", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("LoadData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("LoadData()", traceParams, stopwatch, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -337,9 +337,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -349,15 +349,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("IT10BViewer_Load(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("IT10BViewer_Load(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Load(Object, EventArgs)", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("IT10BViewer_Load(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("IT10BViewer_Load(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -370,9 +370,9 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 Tuple.Create("traceLevel", "2")
             };
-            if (ClassTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -411,15 +411,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, null, null))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, null, null))
             {
-                ClassTracer.TraceLeave("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("IT10BViewer_FormClosing(Object, FormClosingEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -432,9 +432,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -457,15 +457,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("IT10BViewer_Shown(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("IT10BViewer_Shown(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("IT10BViewer_Shown(Object, EventArgs)", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("IT10BViewer_Shown(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("IT10BViewer_Shown(Object, EventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -478,9 +478,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -494,15 +494,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("spreadsheetControl1_ProtectionWarning(Object, HandledEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -515,9 +515,9 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 Tuple.Create("traceLevel", "2")
             };
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -539,15 +539,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, null, null))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, null, null))
             {
-                ClassTracer.TraceLeave("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("spreadsheetControl1_CellBeginEdit(Object, SpreadsheetCellCancelEventArgs)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -558,9 +558,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, null, null))
             {
-                ClassTracer.TraceEnter("ShowSpreadheetProtectionWarning()", traceParams, null, null);
+                IT10BViewerTracer.TraceEnter("ShowSpreadheetProtectionWarning()", traceParams, null, null);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -571,15 +571,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 string[] traceMemberNames = new[] { "$exception" };
                 object[] traceMemberValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, traceMemberNames, traceMemberValues))
+                if (IT10BViewerTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, traceMemberNames, traceMemberValues))
                 {
-                    ClassTracer.TraceLeave("ShowSpreadheetProtectionWarning()", traceParams, timestamp, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
+                    IT10BViewerTracer.TraceLeave("ShowSpreadheetProtectionWarning()", traceParams, timestamp, Stopwatch.GetTimestamp(), traceMemberNames, traceMemberValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("ShowSpreadheetProtectionWarning()", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("ShowSpreadheetProtectionWarning()", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("ShowSpreadheetProtectionWarning()", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -592,9 +592,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -615,15 +615,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, null, null))
+            if (IT10BViewerTracer.ShouldTrace("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, null, null))
             {
-                ClassTracer.TraceLeave("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("spreadsheetControl1_PopupMenuShowing(Object, PopupMenuShowingEventArgs)", traceParams, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -636,9 +636,9 @@ namespace RenveFen.Client.Forms.Dialogs
                 Tuple.Create("traceLevel", "2")
             };
             long timestamp = 0L;
-            if (ClassTracer.ShouldTrace("Dispose(Boolean)", param, paramNames, paramValues))
+            if (IT10BViewerTracer.ShouldTrace("Dispose(Boolean)", param, paramNames, paramValues))
             {
-                ClassTracer.TraceEnter("Dispose(Boolean)", param, paramNames, paramValues);
+                IT10BViewerTracer.TraceEnter("Dispose(Boolean)", param, paramNames, paramValues);
                 timestamp = Stopwatch.GetTimestamp();
             }
             try
@@ -655,15 +655,15 @@ namespace RenveFen.Client.Forms.Dialogs
             {
                 paramNames = new[] { "$exception" };
                 paramValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace("Dispose(Boolean)", param, paramNames, paramValues))
+                if (IT10BViewerTracer.ShouldTrace("Dispose(Boolean)", param, paramNames, paramValues))
                 {
-                    ClassTracer.TraceLeave("Dispose(Boolean)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
+                    IT10BViewerTracer.TraceLeave("Dispose(Boolean)", param, timestamp, Stopwatch.GetTimestamp(), paramNames, paramValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("Dispose(Boolean)", param, null, null))
+            if (IT10BViewerTracer.ShouldTrace("Dispose(Boolean)", param, null, null))
             {
-                ClassTracer.TraceLeave("Dispose(Boolean)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
+                IT10BViewerTracer.TraceLeave("Dispose(Boolean)", param, timestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

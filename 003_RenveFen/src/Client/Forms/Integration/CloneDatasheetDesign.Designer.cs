@@ -24,9 +24,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { disposing };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -42,13 +42,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         #region Windows Form Designer generated code
@@ -62,9 +62,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(InitializeComponent) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -246,13 +246,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         #endregion
@@ -271,6 +271,6 @@ namespace RenveFen.Client.Forms.Integration
         private System.Windows.Forms.ColumnHeader columnHeader2;
         private System.Windows.Forms.ComboBox CalcTypeList;
         private System.Windows.Forms.Label label3;   
-        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CloneDatasheetDesign));
+        private static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CloneDatasheetDesignTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CloneDatasheetDesign));
     }
 }

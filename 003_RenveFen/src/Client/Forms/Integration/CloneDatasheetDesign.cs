@@ -38,16 +38,16 @@ namespace RenveFen.Client.Forms.Integration
         /// </summary>
         private void ClearAll()
         {
-            // Every method follows this tracing pattern: enter and leave are logged through ClassTracer
+            // Every method follows this tracing pattern: enter and leave are logged through CloneDatasheetDesignTracer
             // only when ShouldTrace allows it, the elapsed time comes from Stopwatch timestamps,
             // and an exception is logged and then rethrown with "throw;" so the caller still sees
             // the original stack trace.
             const string __trace_method = nameof(ClearAll) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -63,13 +63,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
         /// <summary>
         /// A company change keeps the company list and clears from the types downward.
@@ -79,9 +79,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(CompanyChangingClear) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -96,13 +96,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
         /// <summary>
         /// A type change keeps the companies and types and clears from the workbooks downward.
@@ -112,9 +112,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(TypeChangingClear) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -128,13 +128,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
         /// <summary>
         /// A workbook change clears only the datasheet list and the preview.
@@ -144,9 +144,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(WorkbookChangingClear) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -159,13 +159,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
 
@@ -180,9 +180,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { comboBox };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -195,13 +195,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         /// <summary>
@@ -229,9 +229,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -248,13 +248,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void BuildCompanyList()
@@ -262,9 +262,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(BuildCompanyList) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -306,13 +306,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void CompanyDropdownList_SelectedIndexChanged(object? sender, EventArgs e)
@@ -322,9 +322,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -347,13 +347,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void RefreshWorkbookTypesCombo()
@@ -361,9 +361,9 @@ namespace RenveFen.Client.Forms.Integration
             const string __trace_method = nameof(RefreshWorkbookTypesCombo) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -392,22 +392,22 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void RefreshTypesList() {
             const string __trace_method = nameof(RefreshTypesList) + "()";
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, null, null);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -430,13 +430,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void WorkbookDropDown_SelectedIndexChanged(object? sender, EventArgs e)
@@ -446,9 +446,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -480,13 +480,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void PreviousDefinitionsDropDown_SelectedIndexChanged(object? sender, EventArgs e)
@@ -496,9 +496,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -511,13 +511,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
 
@@ -528,9 +528,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { definition };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -565,13 +565,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void button2_Click(object? sender, EventArgs e)
@@ -581,9 +581,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -598,13 +598,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void btnOK_Click(object? sender, EventArgs e)
@@ -614,9 +614,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -705,13 +705,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
 
         private void CalcTypeList_SelectedIndexChanged(object? sender, EventArgs e)
@@ -721,9 +721,9 @@ namespace RenveFen.Client.Forms.Integration
             object[] __function_logger_parameter_values = new object[] { sender, e };
             var __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
             long __trace_start = 0;
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values))
             {
-                ClassTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
+                CloneDatasheetDesignTracer.TraceEnter(__trace_method, __trace_parameters, __function_logger_parameter_names, __function_logger_parameter_values);
                 __trace_start = Stopwatch.GetTimestamp();
             }
             try
@@ -765,13 +765,13 @@ namespace RenveFen.Client.Forms.Integration
                 string[] __exception_logger_names = new string[] { "$exception" };
                 object[] __exception_logger_attributes = new object[] { __tracer_logger_exception };
                 __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
-                    ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
+                if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, __exception_logger_names, __exception_logger_attributes))
+                    CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), __exception_logger_names, __exception_logger_attributes);
                 throw;
             }
             __trace_parameters = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
-                ClassTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
+            if (CloneDatasheetDesignTracer.ShouldTrace(__trace_method, __trace_parameters, null, null))
+                CloneDatasheetDesignTracer.TraceLeave(__trace_method, __trace_parameters, __trace_start, Stopwatch.GetTimestamp(), null, null);
         }
     }
 }

@@ -29,9 +29,9 @@ namespace RenveFen.Client.Forms.Integration
 			// Stays 0 when entry tracing is off, so an exit trace can still be written but its
 			// elapsed time is then measured from 0, not from entry.
 			long startTimestamp = 0;
-			if (ClassTracer.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+			if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
 			{
-				ClassTracer.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+				DataSheetImporter2Tracer.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 
@@ -45,9 +45,9 @@ namespace RenveFen.Client.Forms.Integration
 				var exceptionValues = new object[] { exception };
 				// The exception is passed as the parameter value so the tracer can decide from it
 				// whether to record this exit.
-				if (ClassTracer.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+				if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
 				{
-					ClassTracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					DataSheetImporter2Tracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// Rethrowing with a bare throw keeps the original stack trace; the exit trace
 				// above is the only record of the failure here.
@@ -56,9 +56,9 @@ namespace RenveFen.Client.Forms.Integration
 
 			// Exit is traced only on normal return; the catch block has already written the exit
 			// trace when an exception escapes.
-			if (ClassTracer.ShouldTrace(methodName, traceLevel, (string[])null, (object[])null))
+			if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, (string[])null, (object[])null))
 			{
-				ClassTracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				DataSheetImporter2Tracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 
@@ -77,9 +77,9 @@ namespace RenveFen.Client.Forms.Integration
 			var parameterNames = new[] { "disposing" };
 			var parameterValues = new object[] { disposing };
 			long startTimestamp = 0;
-			if (ClassTracer.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
+			if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, parameterNames, parameterValues))
 			{
-				ClassTracer.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
+				DataSheetImporter2Tracer.TraceEnter(methodName, traceLevel, parameterNames, parameterValues);
 				startTimestamp = Stopwatch.GetTimestamp();
 			}
 
@@ -99,16 +99,16 @@ namespace RenveFen.Client.Forms.Integration
 			{
 				var exceptionNames = new[] { "$exception" };
 				var exceptionValues = new object[] { exception };
-				if (ClassTracer.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
+				if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, exceptionNames, exceptionValues))
 				{
-					ClassTracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					DataSheetImporter2Tracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 
-			if (ClassTracer.ShouldTrace(methodName, traceLevel, (string[])null, (object[])null))
+			if (DataSheetImporter2Tracer.ShouldTrace(methodName, traceLevel, (string[])null, (object[])null))
 			{
-				ClassTracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
+				DataSheetImporter2Tracer.TraceLeave(methodName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), (string[])null, (object[])null);
 			}
 		}
 

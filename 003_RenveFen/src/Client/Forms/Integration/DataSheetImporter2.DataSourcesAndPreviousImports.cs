@@ -30,13 +30,13 @@ namespace RenveFen.Client.Forms.Integration
 {
     public partial class DataSheetImporter2 : RenveFen.Client.Forms.Base.AutoCloseBaseForm, IIntegrationDataObjectProvider
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DataSheetImporter2));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter DataSheetImporter2Tracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DataSheetImporter2));
 
         #region Private Methods
 
         private void LoadDataSources()
         {
-            ClassTracer.TraceEnter();
+            DataSheetImporter2Tracer.TraceEnter();
 
             try
             {
@@ -96,7 +96,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -104,7 +104,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void UpdateMappingFromSheet(object sender, SpreadsheetCellEventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -162,7 +162,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -170,7 +170,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void navigationPaneSource_StateChanging(object sender, StateChangingEventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -180,7 +180,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -188,14 +188,14 @@ namespace RenveFen.Client.Forms.Integration
 
         private void PaintSourceHeader(string captionStr, Image imageRef)
         {
-            ClassTracer.TraceEnter(new { captionStr, imageRef });
+            DataSheetImporter2Tracer.TraceEnter(new { captionStr, imageRef });
 
             try
             {
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -203,7 +203,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void bciAutomaticallyRefreshData_CheckedChanged(object sender, ItemClickEventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -216,7 +216,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -224,7 +224,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void DataSheetImporter_Shown(object sender, EventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -247,7 +247,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -255,7 +255,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void TakeCareOfUnmappedColumns()
         {
-            ClassTracer.TraceEnter();
+            DataSheetImporter2Tracer.TraceEnter();
 
             try
             {
@@ -266,7 +266,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -274,7 +274,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void LoadPreviousImports()
         {
-            ClassTracer.TraceEnter();
+            DataSheetImporter2Tracer.TraceEnter();
 
             try
             {
@@ -313,7 +313,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -321,7 +321,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private void ddbRefreshData_Click(object sender, EventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -334,7 +334,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
@@ -342,7 +342,7 @@ namespace RenveFen.Client.Forms.Integration
 
         private DataSourceUserControlBase GetCurrentDataSourceUserControl()
         {
-            ClassTracer.TraceEnter();
+            DataSheetImporter2Tracer.TraceEnter();
 
             DataSourceUserControlBase retVal;
 
@@ -354,18 +354,18 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }
-            ClassTracer.TraceReturnValue(new { retVal });
+            DataSheetImporter2Tracer.TraceReturnValue(new { retVal });
 
             return retVal;
         }
 
         private void clbcIssues_MeasureItem(object sender, MeasureItemEventArgs e)
         {
-            ClassTracer.TraceEnter(new { sender, e });
+            DataSheetImporter2Tracer.TraceEnter(new { sender, e });
 
             try
             {
@@ -393,7 +393,7 @@ namespace RenveFen.Client.Forms.Integration
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex, "$exception");
+                DataSheetImporter2Tracer.TraceException(ex, "$exception");
 
                 throw;
             }

@@ -30,7 +30,7 @@ namespace RenveFen.Client.Forms.Wizards
         /// ShouldTrace allows it, and on an exception it logs the exit and rethrows with "throw;"
         /// so the original stack trace is kept.
         /// </summary>
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(NewCompanyWizard2));
+        private static readonly LoggerAdapter NewCompanyWizard2Tracer = LogManagerAdapter.GetLogger(typeof(NewCompanyWizard2));
 
         private bool _royaltyAvailable;
         private List<Group> _groups;
@@ -78,9 +78,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "TCCompanyWizard_Load(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -142,15 +142,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -168,9 +168,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "LoadXML()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -194,15 +194,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -216,9 +216,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "ValidateCompanyInputs()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
@@ -271,15 +271,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -294,9 +294,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "ValidateYearInputs()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
@@ -318,15 +318,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -341,9 +341,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "Step4()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -403,15 +403,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -427,9 +427,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "btnCancel_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -438,15 +438,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -460,9 +460,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "yearDateValue_DateTimeChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -471,15 +471,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -493,9 +493,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "teCompanyName_Properties_EditValueChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -504,15 +504,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -526,9 +526,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "spbWizard_SelectedItemChanged(Object, StepProgressBarSelectedItemChangedEventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -551,15 +551,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -573,9 +573,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "ValidateWizard()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             bool result;
@@ -615,15 +615,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new string[] { null }, new object[] { result }))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { result });
             }
             return result;
         }
@@ -638,9 +638,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "sbNext_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -651,15 +651,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -673,9 +673,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "sbPrevious_Click(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -686,15 +686,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -707,9 +707,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "templates_CheckedChanged(Object, EventArgs)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "sender", "e" }, new object[] { sender, e });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -718,15 +718,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -735,9 +735,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "Dispose(Boolean)";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing }))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing }))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing });
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, new[] { "disposing" }, new object[] { disposing });
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -752,15 +752,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         #endregion
@@ -781,9 +781,9 @@ namespace RenveFen.Client.Forms.Wizards
             const string traceName = "InitializeComponent()";
             var traceLevel = new[] { new Tuple<string, string>("traceLevel", "2") };
             long traceStartTime = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                NewCompanyWizard2Tracer.TraceEnter(traceName, traceLevel, null, null);
                 traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -1966,15 +1966,15 @@ namespace RenveFen.Client.Forms.Wizards
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
+                if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, new[] { "$exception" }, new object[] { exception }))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
+                    NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { exception });
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (NewCompanyWizard2Tracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                NewCompanyWizard2Tracer.TraceLeave(traceName, traceLevel, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
 		}
 

@@ -16,7 +16,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder
         /// <summary>
         /// One logger shared by every instance of this window, created once for the type.
         /// </summary>
-        static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(WorkbookCalculationPathFinder));
+        static LoggerAdapter WorkbookCalculationPathFinderTracer = LogManagerAdapter.GetLogger(typeof(WorkbookCalculationPathFinder));
 
         /// <summary>
         /// Role each mapped cell plays in the traced calculation path.

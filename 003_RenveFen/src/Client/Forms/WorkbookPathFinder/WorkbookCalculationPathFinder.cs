@@ -46,7 +46,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         /// One logger for the whole class, named after the declaring type.
         /// </summary>
         [NonSerialized]
-        static LoggerAdapter ClassTracer = new LoggerAdapter
+        static LoggerAdapter WorkbookCalculationPathFinderTracer = new LoggerAdapter
             (
                 System.Reflection.MethodBase.GetCurrentMethod().DeclaringType
             );
@@ -76,7 +76,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
             // Every method here logs the exception through its trace scope and rethrows it,
             // leaving handling to the caller.
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
 	            try {
 
                     if (e.Context != DiagramDrawingContext.Canvas)
@@ -158,7 +158,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         private void ClearMap()
         {
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params (  ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params (  ))
 	            try {
 
                     diagramControl.Items.Clear();
@@ -189,7 +189,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         public void StartMapFrom(Cell cell)
         {
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( cell ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "1" ).Params ( cell ))
 	            try {
 
                     ClearMap();
@@ -230,7 +230,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
 	            try {
 
                     cx += 100;
@@ -302,7 +302,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "1" ).Params ( fromShape, cell ))
 	            try {
 
                     if (cell.Value != null)
@@ -377,7 +377,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( fromShape, toShape, portBegin, portEnd ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params ( fromShape, toShape, portBegin, portEnd ))
 	            try {
 
                     DiagramConnector connector = new DiagramConnector();
@@ -408,7 +408,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         {
             const int MARGIN = 30;
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( cell, mapCellType ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params ( cell, mapCellType ))
 	            try {
 
                     DiagramShape shape = new DiagramShape();
@@ -500,7 +500,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
 
 
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params ( sender, e ))
 	            try {
 
                     if (diagramControl.SelectedItems.Count != 0)
@@ -557,7 +557,7 @@ namespace RenveFen.Client.Forms.WorkbookPathFinder {
         protected override void Dispose(bool disposing)
         {
 
-            using (LoggerAdapter methodScope = ClassTracer.TraceMethod ( tracingLevel: "2" ).Params ( disposing ))
+            using (LoggerAdapter methodScope = WorkbookCalculationPathFinderTracer.TraceMethod ( tracingLevel: "2" ).Params ( disposing ))
 	            try {
 
                     if (disposing && (components != null))

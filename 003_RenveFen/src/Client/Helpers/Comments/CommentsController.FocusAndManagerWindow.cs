@@ -18,7 +18,7 @@ namespace RenveFen.Client.Helpers.Comments
 {
     public static partial class CommentsController
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CommentsController));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CommentsControllerTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CommentsController));
 
         #region Event Handlers
         /// <summary>
@@ -28,9 +28,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void CommentItemdebugNewSysComment_Click(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = (OneClickEditSpanningDataGridView)((ToolStripMenuItem)sender).Tag;
@@ -136,12 +136,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         /// <summary>
@@ -150,9 +150,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void CommentItemdebug_Click(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = (OneClickEditSpanningDataGridView)((ToolStripMenuItem)sender).Tag;
@@ -219,12 +219,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion
@@ -235,9 +235,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         public static void ActivateControl(Control control)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { control });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { control });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 // some controls we like to know about, because they they hold windows which hold controls
@@ -292,12 +292,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -307,9 +307,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         public static void SetFocusedGrid(OneClickEditSpanningDataGridView grid, Control control)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { grid, control });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { grid, control });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 CommentsController.PeriodPoolDefinition taxPeriodData = GetTaxPeriodDataByGrid(grid);
@@ -344,12 +344,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -359,9 +359,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         public static void CloseManagerUIWindow(int TaxPeriodId)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { TaxPeriodId });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { TaxPeriodId });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 RenveFenToolWindowManager.SwapControl(CommentManagerFlyout, commentManagerUIPlaceHolder, "Comment Manager:");
@@ -383,12 +383,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
         /// <summary>
@@ -397,9 +397,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         public static void DestroyAllCommentUIs()
         { 
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 foreach (var Uiman in LoadedUIs.Values)
@@ -425,12 +425,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
 
@@ -440,9 +440,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         public static void SetFocusedWorkbook(WorkbookControl workbook)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { workbook });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "1") }, values: new object[] { workbook });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "1") }) : 0;
             try
             {
                 // we need to know the tax period for this unfortunately
@@ -463,12 +463,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "1") });
             }
         }
         #region Hosting Event Handlers
@@ -479,9 +479,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void Grid_GotFocus(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 OneClickEditSpanningDataGridView grid = sender as OneClickEditSpanningDataGridView;
@@ -518,12 +518,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
 
@@ -534,9 +534,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void Grid_Disposed(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 UnRegisterGrid(sender as OneClickEditSpanningDataGridView);
@@ -545,12 +545,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion
@@ -562,9 +562,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void _CommentItemUI_Click(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 Tuple<int, object> data = (Tuple<int, object>)((ToolStripMenuItem)sender).Tag;
@@ -574,12 +574,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
 
@@ -590,9 +590,9 @@ namespace RenveFen.Client.Helpers.Comments
         /// </summary>
         private static void StripButton_Click(object sender, EventArgs e)
         {
-            // ClassTracer gets turned into trace code at build
-            var isTracing = ClassTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
-            var traceStartTick = isTracing ? ClassTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
+            // CommentsControllerTracer gets turned into trace code at build
+            var isTracing = CommentsControllerTracer.ShouldTrace(arguments: new[] { Tuple.Create("traceLevel", "2") }, values: new object[] { sender, e });
+            var traceStartTick = isTracing ? CommentsControllerTracer.TraceEnter(arguments: new[] { Tuple.Create("traceLevel", "2") }) : 0;
             try
             {
                 Tuple<int, object> data = (Tuple<int, object>)((ToolStripButton)sender).Tag;
@@ -601,12 +601,12 @@ namespace RenveFen.Client.Helpers.Comments
             catch (Exception exception) when (isTracing)
             {
                 var fhfObj = exception;
-                ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
+                CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") }, variableProvider: () => new { fhfObj });
                 throw;
             }
             finally
             {
-                if (isTracing) ClassTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
+                if (isTracing) CommentsControllerTracer.TraceLeave(traceStartTick, arguments: new[] { Tuple.Create("traceLevel", "2") });
             }
         }
         #endregion

@@ -161,7 +161,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 
         #endregion
         #region Serilog.Tracing
-        static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CompanyIncomeCategoryUI));
+        static LoggerAdapter CompanyIncomeCategoryUITracer = LogManagerAdapter.GetLogger(typeof(CompanyIncomeCategoryUI));
         #endregion
 
     }

@@ -19,7 +19,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
       /// <summary>
       /// Shared by every instance. All tracing in ConvertTo goes through this logger.
       /// </summary>
-      private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(DateUI));
+      private static LoggerAdapter DateUITracer = LogManagerAdapter.GetLogger(typeof(DateUI));
 
       /// <summary>
       /// A non-DateTime value that DateTime.Parse cannot read with the invariant culture throws.
@@ -34,9 +34,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             System.Int64 __vhsStartTicks = default(System.Int64);
             // The start time is taken only when entry is traced. Otherwise it stays 0, and a later
             // leave trace receives 0 as its start.
-            if (ClassTracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
+            if (DateUITracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
             {
-               ClassTracer.TraceEnter("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
+               DateUITracer.TraceEnter("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
                __vhsStartTicks = Stopwatch.GetTimestamp();
             }
             System.Object __vhsReturn;
@@ -63,9 +63,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             catch (Exception vhs3CaughtException)
             {
                System.Object exception = (System.Object)vhs3CaughtException;
-               if (ClassTracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
+               if (DateUITracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
                {
-                  ClassTracer.TraceLeave("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
+                  DateUITracer.TraceLeave("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
                }
                // "throw;" keeps the original stack trace after the exception has been traced.
                throw;
@@ -74,9 +74,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             Object[] __vhsTraceReturnArgValues = new Object[] { __vhsReturn };
             // Each trace point asks ShouldTrace again, so the leave trace can be filtered
             // separately from the enter trace.
-            if (ClassTracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
+            if (DateUITracer.ShouldTrace("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
             {
-               ClassTracer.TraceLeave("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
+               DateUITracer.TraceLeave("ConvertTo(ITypeDescriptorContext, CultureInfo, Object, Type)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
             }
             return __vhsReturn;
          }

@@ -24,7 +24,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
 	   /// <summary>
 	   /// Shared by every instance. All property tracing in this class goes through this logger.
 	   /// </summary>
-	   private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ReferenceCodeUI));
+	   private static LoggerAdapter ReferenceCodeUITracer = LogManagerAdapter.GetLogger(typeof(ReferenceCodeUI));
 		
       public ReferenceCodeUI() { }
 
@@ -65,9 +65,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_ReferenceCodeID()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_ReferenceCodeID()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                int __vhsReturn;
@@ -78,17 +78,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_ReferenceCodeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_ReferenceCodeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceCodeID()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_ReferenceCodeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_ReferenceCodeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -98,9 +98,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                Object[] __vhsTraceSetMemberArgValues = new Object[] { value };
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
                {
-                  ClassTracer.TraceEnter("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
+                  ReferenceCodeUITracer.TraceEnter("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                try
@@ -110,15 +110,15 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
-               if (ClassTracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceCodeID(Int32)", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceLeave("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceLeave("set_ReferenceCodeID(Int32)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
                }
             }
         }
@@ -131,9 +131,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_Code()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Code()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_Code()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_Code()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                string __vhsReturn;
@@ -144,17 +144,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_Code()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_Code()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_Code()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_Code()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_Code()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Code()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_Code()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_Code()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -164,9 +164,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                Object[] __vhsTraceSetMemberArgValues = new Object[] { value };
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
                {
-                  ClassTracer.TraceEnter("set_Code(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
+                  ReferenceCodeUITracer.TraceEnter("set_Code(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                try
@@ -176,15 +176,15 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("set_Code(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("set_Code(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
-               if (ClassTracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Code(String)", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceLeave("set_Code(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceLeave("set_Code(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
                }
             }
         }
@@ -197,9 +197,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_Description()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Description()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_Description()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_Description()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                string __vhsReturn;
@@ -210,17 +210,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_Description()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_Description()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_Description()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_Description()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_Description()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Description()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_Description()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_Description()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -230,9 +230,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                Object[] __vhsTraceSetMemberArgValues = new Object[] { value };
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
                {
-                  ClassTracer.TraceEnter("set_Description(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
+                  ReferenceCodeUITracer.TraceEnter("set_Description(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                try
@@ -242,15 +242,15 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("set_Description(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("set_Description(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
-               if (ClassTracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Description(String)", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceLeave("set_Description(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceLeave("set_Description(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
                }
             }
         }
@@ -263,9 +263,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_Value()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Value()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_Value()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_Value()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                string __vhsReturn;
@@ -276,17 +276,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_Value()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_Value()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_Value()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_Value()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_Value()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_Value()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_Value()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_Value()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -296,9 +296,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                Object[] __vhsTraceSetMemberArgValues = new Object[] { value };
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
                {
-                  ClassTracer.TraceEnter("set_Value(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
+                  ReferenceCodeUITracer.TraceEnter("set_Value(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                try
@@ -308,15 +308,15 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("set_Value(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("set_Value(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
-               if (ClassTracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("set_Value(String)", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceLeave("set_Value(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceLeave("set_Value(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
                }
             }
         }
@@ -332,9 +332,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_ReferenceTypeID()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_ReferenceTypeID()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                int __vhsReturn;
@@ -345,17 +345,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_ReferenceTypeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_ReferenceTypeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceTypeID()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_ReferenceTypeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_ReferenceTypeID()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -375,9 +375,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             {
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceEnter("get_ReferenceType()", __vhsAdapterTags, (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceEnter("get_ReferenceType()", __vhsAdapterTags, (String[])null, (Object[])null);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                string __vhsReturn;
@@ -388,17 +388,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("get_ReferenceType()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("get_ReferenceType()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   throw;
                }
                String[] __vhsTraceGetMemberArgNames = new String[] { null };
                Object[] __vhsTraceGetMemberArgValues = new Object[] { __vhsReturn };
-               if (ClassTracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("get_ReferenceType()", __vhsAdapterTags, __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues))
                {
-                  ClassTracer.TraceLeave("get_ReferenceType()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
+                  ReferenceCodeUITracer.TraceLeave("get_ReferenceType()", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceGetMemberArgNames, __vhsTraceGetMemberArgValues);
                }
                return __vhsReturn;
             }
@@ -408,9 +408,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                Object[] __vhsTraceSetMemberArgValues = new Object[] { value };
                System.Tuple<System.String, System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "3") };
                Int64 __vhsStartTicks = default(Int64);
-               if (ClassTracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
+               if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues))
                {
-                  ClassTracer.TraceEnter("set_ReferenceType(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
+                  ReferenceCodeUITracer.TraceEnter("set_ReferenceType(String)", __vhsAdapterTags, __vhsTraceSetMemberArgNames, __vhsTraceSetMemberArgValues);
                   __vhsStartTicks = Stopwatch.GetTimestamp();
                }
                try
@@ -444,17 +444,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                catch (Exception vhsCaughtException)
                {
                   Object exception = vhsCaughtException;
-                  if (ClassTracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
+                  if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, new String[] { "$exception" }, new Object[] { exception }))
                   {
-                     ClassTracer.TraceLeave("set_ReferenceType(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
+                     ReferenceCodeUITracer.TraceLeave("set_ReferenceType(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new String[] { "$exception" }, new Object[] { exception });
                   }
                   // "throw;" passes the exception on to the grid, which reports the rejected
                   // value.
                   throw;
                }
-               if (ClassTracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, (String[])null, (Object[])null))
+               if (ReferenceCodeUITracer.ShouldTrace("set_ReferenceType(String)", __vhsAdapterTags, (String[])null, (Object[])null))
                {
-                  ClassTracer.TraceLeave("set_ReferenceType(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+                  ReferenceCodeUITracer.TraceLeave("set_ReferenceType(String)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
                }
             }
         }

@@ -23,7 +23,7 @@ namespace RenveFen.Client.Helpers.PropertyEditor
       /// Shared by every instance. It traces at level 1, while the properties of ReferenceCodeUI
       /// trace at level 3.
       /// </summary>
-      private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(ReferenceTypeConvertor));
+      private static LoggerAdapter ReferenceTypeConvertorTracer = LogManagerAdapter.GetLogger(typeof(ReferenceTypeConvertor));
 
       /// <summary>Returns whether this object supports a standard set of values that can be picked from a list.</summary>
       /// <returns>true in all cases.</returns>
@@ -35,9 +35,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             Object[] __vhsArgValues = new Object[] { context };
             System.Tuple<System.String,System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "1") };
             Int64 __vhsStartTicks = default(Int64);
-            if (ClassTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
             {
-               ClassTracer.TraceEnter("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
+               ReferenceTypeConvertorTracer.TraceEnter("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
                __vhsStartTicks = Stopwatch.GetTimestamp();
             }
             Boolean __vhsReturn;
@@ -49,17 +49,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             catch (Exception vhs4CaughtException)
             {
                System.Object exception = (System.Object)vhs4CaughtException;
-               if (ClassTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
+               if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
                {
-                  ClassTracer.TraceLeave("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
+                  ReferenceTypeConvertorTracer.TraceLeave("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
                }
                throw;
             }
             String[] __vhsTraceReturnArgNames = new String[] { null };
             Object[] __vhsTraceReturnArgValues = new Object[] { __vhsReturn };
-            if (ClassTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
             {
-               ClassTracer.TraceLeave("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
+               ReferenceTypeConvertorTracer.TraceLeave("GetStandardValuesSupported(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
             }
             return __vhsReturn;
          }
@@ -76,9 +76,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             Object[] __vhsArgValues = new Object[] { context };
             System.Tuple<System.String,System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "1") };
             Int64 __vhsStartTicks = default(Int64);
-            if (ClassTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
             {
-               ClassTracer.TraceEnter("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
+               ReferenceTypeConvertorTracer.TraceEnter("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
                __vhsStartTicks = Stopwatch.GetTimestamp();
             }
             StandardValuesCollection __vhsReturn;
@@ -96,18 +96,18 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             catch (Exception vhs4CaughtException)
             {
                System.Object exception = (System.Object)vhs4CaughtException;
-               if (ClassTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
+               if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
                {
-                  ClassTracer.TraceLeave("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
+                  ReferenceTypeConvertorTracer.TraceLeave("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
                }
                // "throw;" keeps the original stack trace after the exception has been traced.
                throw;
             }
             System.String[] __vhsTraceReturnArgNames0 = new System.String[] { null };
             System.Object[] __vhsTraceReturnArgValues0 = new System.Object[] { __vhsReturn };
-            if (ClassTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames0, __vhsTraceReturnArgValues0))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames0, __vhsTraceReturnArgValues0))
             {
-               ClassTracer.TraceLeave("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames0, __vhsTraceReturnArgValues0);
+               ReferenceTypeConvertorTracer.TraceLeave("GetStandardValues(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames0, __vhsTraceReturnArgValues0);
             }
             return __vhsReturn;
          }
@@ -123,9 +123,9 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             Object[] __vhsArgValues = new Object[] { context };
             System.Tuple<System.String,System.String>[] __vhsAdapterTags = new System.Tuple<System.String, System.String>[] { System.Tuple.Create("traceLevel", "1") };
             Int64 __vhsStartTicks = default(Int64);
-            if (ClassTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues))
             {
-               ClassTracer.TraceEnter("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
+               ReferenceTypeConvertorTracer.TraceEnter("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsArgNames, __vhsArgValues);
                __vhsStartTicks = Stopwatch.GetTimestamp();
             }
             bool __vhsReturn;
@@ -138,17 +138,17 @@ namespace RenveFen.Client.Helpers.PropertyEditor
             catch (Exception vhs4CaughtException)
             {
                System.Object exception = (System.Object)vhs4CaughtException;
-               if (ClassTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
+               if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, new System.String[] { "$exception" }, new System.Object[] { exception }))
                {
-                  ClassTracer.TraceLeave("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
+                  ReferenceTypeConvertorTracer.TraceLeave("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), new System.String[] { "$exception" }, new System.Object[] { exception });
                }
                throw;
             }
             String[] __vhsTraceReturnArgNames = new String[] { null };
             Object[] __vhsTraceReturnArgValues = new Object[] { __vhsReturn };
-            if (ClassTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
+            if (ReferenceTypeConvertorTracer.ShouldTrace("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsTraceReturnArgNames, __vhsTraceReturnArgValues))
             {
-               ClassTracer.TraceLeave("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
+               ReferenceTypeConvertorTracer.TraceLeave("GetStandardValuesExclusive(ITypeDescriptorContext)", __vhsAdapterTags, __vhsStartTicks, Stopwatch.GetTimestamp(), __vhsTraceReturnArgNames, __vhsTraceReturnArgValues);
             }
             return __vhsReturn;
          }

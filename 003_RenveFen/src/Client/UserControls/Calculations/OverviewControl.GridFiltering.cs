@@ -30,7 +30,7 @@ namespace RenveFen.Client.UserControls.Calculations
 {
 	public partial class OverviewControl : RefreshControl, IMessageFilter
 	{
-		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(OverviewControl));
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter OverviewControlTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(OverviewControl));
 		#region UI
 
 		private void createNewTaxYearAndPeriodToolStripMenuItem_ItemClick(object sender, ItemClickEventArgs e)
@@ -38,9 +38,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "createNewTaxYearAndPeriodToolStripMenuItem_ItemClick(Object, ItemClickEventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -49,15 +49,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -66,9 +66,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "deleteCalculationToolStripMenuItem_ItemClick(Object, ItemClickEventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -119,15 +119,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -137,9 +137,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "UpdateFilterResult(String)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "searchValueString" }, new object[] { searchValueString }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "searchValueString" }, new object[] { searchValueString }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "searchValueString" }, new object[] { searchValueString });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "searchValueString" }, new object[] { searchValueString });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -182,15 +182,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -199,9 +199,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "ShowAllRows()";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, null, null);
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, null, null);
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -216,15 +216,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -233,9 +233,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "HideAllRows()";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, null, null);
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, null, null);
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -250,15 +250,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 		/// <summary>
@@ -270,9 +270,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "HideGridRow(Int32)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -281,15 +281,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -298,9 +298,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "ShowGridRow(Int32)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "rowID" }, new object[] { rowID });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -311,15 +311,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -331,9 +331,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "DateFilterStart_EditValueChanged(Object, EventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -345,15 +345,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -362,9 +362,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "DateFilterEnd_EditValueChanged(Object, EventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -374,15 +374,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -391,9 +391,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "ButtonRefreshWithDateFilter_ItemClick(Object, ItemClickEventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -411,15 +411,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -428,9 +428,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "FilterGroupDropDown_EditValueChanged(Object, EventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -442,15 +442,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -459,9 +459,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "FilterCalculationTypeCombo_EditValueChanged(Object, EventArgs)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "sender", "e" }, new object[] { sender, e });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -469,15 +469,15 @@ namespace RenveFen.Client.UserControls.Calculations
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, null, null))
 			{
-				ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+				OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -492,9 +492,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			const string traceMethod__ = "CreateTextAndImageV2(String, Bitmap, Brush)";
 			var traceConfig__ = new[] { new System.Tuple<string, string>("traceLevel", "2") };
 			long loggerTimestamp__ = default;
-            if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "text", "icon", "brush" }, new object[] { text, icon, brush }))
+            if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "text", "icon", "brush" }, new object[] { text, icon, brush }))
             {
-                ClassTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "text", "icon", "brush" }, new object[] { text, icon, brush });
+                OverviewControlTracer.TraceEnter(traceMethod__, traceConfig__, new[] { "text", "icon", "brush" }, new object[] { text, icon, brush });
                 loggerTimestamp__ = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -504,9 +504,9 @@ namespace RenveFen.Client.UserControls.Calculations
                 var b = _iconCache.TryGetValue(icon ?? _nullBitmap, out var dict);
                 if (b && dict.TryGetValue(text, out var ret))
                 {
-                    if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new string[] { null }, new object[] { ret }))
+                    if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new string[] { null }, new object[] { ret }))
 					{
-						ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { ret });
+						OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { ret });
 					}
 					return ret;
                 }
@@ -564,17 +564,17 @@ namespace RenveFen.Client.UserControls.Calculations
                     _iconCache[icon ?? _nullBitmap] = retVal;
                 }
                 retVal[text] = returnImage;
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new string[] { null }, new object[] { returnImage }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new string[] { null }, new object[] { returnImage }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { returnImage });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new string[] { null }, new object[] { returnImage });
 				}
 				return returnImage;
             }
             catch (System.Exception __exception__)
             {
-                if (ClassTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
+                if (OverviewControlTracer.ShouldTrace(traceMethod__, traceConfig__, new[] { "$exception" }, new object[] { __exception__ }))
 				{
-					ClassTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
+					OverviewControlTracer.TraceLeave(traceMethod__, traceConfig__, loggerTimestamp__, System.Diagnostics.Stopwatch.GetTimestamp(), new[] { "$exception" }, new object[] { __exception__ });
 				}
 				throw;
             }

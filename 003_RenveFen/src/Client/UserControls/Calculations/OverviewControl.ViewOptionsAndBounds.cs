@@ -8,9 +8,9 @@ namespace RenveFen.Client.UserControls.Calculations
 		{
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
+			if (OverviewControlTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
 			{
-				ClassTracer.TraceEnter("PrepViewOptions()", traceParams, null, null);
+				OverviewControlTracer.TraceEnter("PrepViewOptions()", traceParams, null, null);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -77,15 +77,15 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, exceptionNames, exceptionValues))
-						ClassTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (OverviewControlTracer.ShouldTrace("PrepViewOptions()", traceParams, exceptionNames, exceptionValues))
+						OverviewControlTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				// Rethrown after tracing, so callers still see the original exception.
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (ClassTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
-				ClassTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (OverviewControlTracer.ShouldTrace("PrepViewOptions()", traceParams, null, null))
+				OverviewControlTracer.TraceLeave("PrepViewOptions()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void UpdateViewOptionsBox(DevExpress.XtraEditors.Repository.RepositoryItemCheckedComboBoxEdit repositoryItemCheckedComboBoxEdit1, DevExpress.XtraBars.BarEditItem barEditItem1)
 		{
@@ -93,9 +93,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			var traceArgValues = new object[] { repositoryItemCheckedComboBoxEdit1, barEditItem1 };
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues))
+			if (OverviewControlTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues))
 			{
-				ClassTracer.TraceEnter("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues);
+				OverviewControlTracer.TraceEnter("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceArgNames, traceArgValues);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -108,14 +108,14 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, exceptionNames, exceptionValues))
-						ClassTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (OverviewControlTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, exceptionNames, exceptionValues))
+						OverviewControlTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (ClassTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, null, null))
-				ClassTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (OverviewControlTracer.ShouldTrace("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, null, null))
+				OverviewControlTracer.TraceLeave("UpdateViewOptionsBox(RepositoryItemCheckedComboBoxEdit, BarEditItem)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void PopulateGroupsDevX(int selectedIndex)
 		{
@@ -123,9 +123,9 @@ namespace RenveFen.Client.UserControls.Calculations
 			var traceArgNames = new string[] { nameof (selectedIndex) };
 			var traceArgValues = new object[] { selectedIndex };
 			long traceStartTime = default(long);
-			if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues))
+			if (OverviewControlTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues))
 			{
-				ClassTracer.TraceEnter("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues);
+				OverviewControlTracer.TraceEnter("PopulateGroupsDevX(Int32)", traceParams, traceArgNames, traceArgValues);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -159,22 +159,22 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, exceptionNames, exceptionValues))
-						ClassTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (OverviewControlTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, exceptionNames, exceptionValues))
+						OverviewControlTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (ClassTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, null, null))
-				ClassTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (OverviewControlTracer.ShouldTrace("PopulateGroupsDevX(Int32)", traceParams, null, null))
+				OverviewControlTracer.TraceLeave("PopulateGroupsDevX(Int32)", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 		private void CalculateBounds()
 		{
 			var traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
 			long traceStartTime = default(long);
-			if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
+			if (OverviewControlTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
 			{
-				ClassTracer.TraceEnter("CalculateBounds()", traceParams, null, null);
+				OverviewControlTracer.TraceEnter("CalculateBounds()", traceParams, null, null);
 				traceStartTime = System.Diagnostics.Stopwatch.GetTimestamp();
 			}
 			try
@@ -352,14 +352,14 @@ namespace RenveFen.Client.UserControls.Calculations
 					string[] exceptionNames = new string[] { "$exception" };
 					object[] exceptionValues = new object[] { ex };
 					traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-					if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, exceptionNames, exceptionValues))
-						ClassTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+					if (OverviewControlTracer.ShouldTrace("CalculateBounds()", traceParams, exceptionNames, exceptionValues))
+						OverviewControlTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
 				}
 				throw;
 			}
 			traceParams = new[] { System.Tuple.Create("traceLevel", "2") };
-			if (ClassTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
-				ClassTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+			if (OverviewControlTracer.ShouldTrace("CalculateBounds()", traceParams, null, null))
+				OverviewControlTracer.TraceLeave("CalculateBounds()", traceParams, traceStartTime, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
 		}
 
 		// Per-company state of the CalculateBounds lambdas: the company and the carbon tax company matched to it.

@@ -23,7 +23,7 @@ namespace RenveFen.Client.UserControls.Calculations
     {
         private void UpdateUsersViewOptions()
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace())
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace())
             {
                 try
                 {
@@ -93,7 +93,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         private string AppendStringWithDelimiter(string sourceString, string addString, string delimiter)
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace("sourceString", sourceString, "addString", addString, "delimiter", delimiter))
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace("sourceString", sourceString, "addString", addString, "delimiter", delimiter))
             {
                 try
                 {
@@ -106,11 +106,11 @@ namespace RenveFen.Client.UserControls.Calculations
                     else
                         resultString = sourceString + delimiter + addString;
 
-                    return ClassTracer.TraceMethodReturn("AppendStringWithDelimiter(String, String, String)", resultString);
+                    return OverviewControlTracer.TraceMethodReturn("AppendStringWithDelimiter(String, String, String)", resultString);
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }
@@ -118,7 +118,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         private void RebuildAll()
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace())
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace())
             {
                 try
                 {
@@ -139,7 +139,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }
@@ -149,7 +149,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         private void CompanySearchText_EditValueChanging(object sender, ChangingEventArgs e)
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace("sender", sender, "e", e))
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace("sender", sender, "e", e))
             {
                 try
                 {
@@ -165,14 +165,14 @@ namespace RenveFen.Client.UserControls.Calculations
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }
         }
         private void ClearCompanyFilterButton_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace("sender", sender, "e", e))
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace("sender", sender, "e", e))
             {
                 try
                 {
@@ -183,7 +183,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }
@@ -195,7 +195,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         private void FilterCalculationTypeOptions_EditValueChanged(object sender, EventArgs e)
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace("sender", sender, "e", e))
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace("sender", sender, "e", e))
             {
                 try
                 {
@@ -215,7 +215,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }
@@ -224,7 +224,7 @@ namespace RenveFen.Client.UserControls.Calculations
 
         protected override void Dispose(bool disposing)
         {
-            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = ClassTracer.TraceMethodTrace("disposing", disposing))
+            using (RenveFen.Tracer.Serilog.Adapters.ScopedLock _tmp = OverviewControlTracer.TraceMethodTrace("disposing", disposing))
             {
                 try
                 {
@@ -237,7 +237,7 @@ namespace RenveFen.Client.UserControls.Calculations
                 }
                 catch (Exception exception)
                 {
-                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(ClassTracer, exception);
+                    RenveFen.Tracer.Serilog.Adapters.LoggerAdapterExtensions.TraceMethodException(OverviewControlTracer, exception);
                     throw;
                 }
             }

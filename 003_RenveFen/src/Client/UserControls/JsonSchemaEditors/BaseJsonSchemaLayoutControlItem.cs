@@ -11,7 +11,7 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
     public abstract class BaseJsonSchemaLayoutControlItem<TControl> : LayoutControlItem, IFixedLayoutControlItem
         where TControl : Control
     {
-        static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(BaseJsonSchemaLayoutControlItem<TControl>));
+        static LoggerAdapter BaseJsonSchemaLayoutControlItemTracer = LogManagerAdapter.GetLogger(typeof(BaseJsonSchemaLayoutControlItem<TControl>));
 
         private string _oldName;
         private IJsonSchemaHost _schemaHost;
@@ -19,7 +19,7 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
 
         protected BaseJsonSchemaLayoutControlItem()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
             _oldName = Name;
             JsonSchemaProperty = new JsonSchemaProperty();
             // Runs from the base constructor, so subclass fields and constructor code are not yet
@@ -35,12 +35,12 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
         {
             get
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(traceLevel: 3);
                 return _jsonSchemaProperty;
             }
             private set
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(value, traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(value, traceLevel: 3);
                 _jsonSchemaProperty = value;
                 // Subclasses are told of a new property only once a control exists to show it.
                 if (InnerControl != null) OnSchemaPropertyUpdated();
@@ -51,12 +51,12 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
         {
             get
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(traceLevel: 3);
                 return Control as TControl;
             }
             private set
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(value, traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(value, traceLevel: 3);
                 Control = value;
             }
         }
@@ -66,12 +66,12 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
         {
             get
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(traceLevel: 3);
                 return base.CustomizationFormText;
             }
             set
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(value, traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(value, traceLevel: 3);
                 base.CustomizationFormText = value;
                 // The text shown as Field Name also becomes Name, which moves the schema key in
                 // NameChanged.
@@ -81,7 +81,7 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
 
         protected override void NameChanged()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
             base.NameChanged();
             if (JsonSchemaProperty.ParentSchema != null)
             {
@@ -99,14 +99,14 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
         {
             get
             {
-                using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope(traceLevel: 3);
+                using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope(traceLevel: 3);
                 return FindJsonSchemaHost().Schema;
             }
         }
 
         private IJsonSchemaHost FindJsonSchemaHost()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
             // The host found first is cached; later reparenting is not looked up again.
             if (_schemaHost != null) return _schemaHost;
             if (Owner == null) return null;
@@ -126,7 +126,7 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
 
         public Control OnCreateControl()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMethodScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMethodScope();
             // In design mode the field writes its own property into the host schema under Name.
             // Otherwise it takes the property the schema already holds, so the indexer throws if
             // Name is missing.
@@ -142,13 +142,13 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
 
         public void OnInitialize()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMethodScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMethodScope();
             InitialiseControl();
         }
 
         public void OnDestroy()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMethodScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMethodScope();
             // Only the design-time schema loses the property; a runtime schema is left as loaded.
             if (FindJsonSchemaHost().SchemaDesignMode) HostJsonSchema.Properties.Remove(Name);
 
@@ -165,17 +165,17 @@ namespace RenveFen.Client.UserControls.JsonSchemaEditors
 
         protected virtual void InitialiseControl()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
         }
 
         protected virtual void DestroyingControl()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
         }
 
         protected internal virtual void OnSchemaPropertyUpdated()
         {
-            using LoggerAdapter.ScopedLogger methodScope = ClassTracer.TraceMemberScope();
+            using LoggerAdapter.ScopedLogger methodScope = BaseJsonSchemaLayoutControlItemTracer.TraceMemberScope();
         }
 
         /// <inheritdoc cref="IFixedLayoutControlItem.CustomizationImage" />

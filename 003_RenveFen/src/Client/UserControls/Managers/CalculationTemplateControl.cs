@@ -776,7 +776,7 @@ namespace RenveFen.Client.UserControls.Managers
 
         #region CGT
 
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CalculationTemplateControl));
+        private static LoggerAdapter CalculationTemplateControlTracer = LogManagerAdapter.GetLogger(typeof(CalculationTemplateControl));
 
         #endregion
 

@@ -48,7 +48,7 @@ namespace RenveFen.Client.UserControls.Managers
         private readonly string _DateFormat = "yyyy/MM/dd HH:mm";
 
         /// <summary> Logger class data. </summary>
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(TaskControl));
+        private static LoggerAdapter TaskControlTracer = LogManagerAdapter.GetLogger(typeof(TaskControl));
 
         #endregion
 

@@ -31,7 +31,7 @@ namespace RenveFen.Forms.Base.Dialogs
         private bool opening = true;
         private WorkbookUtils.RenveFenWorksheetCellTypes AffectCellTypes = WorkbookUtils.RenveFenWorksheetCellTypes.Map;
         #endregion   
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(WorkBookMappingsEditor));
+        private static LoggerAdapter WorkBookMappingsEditorTracer = LogManagerAdapter.GetLogger(typeof(WorkBookMappingsEditor));
         #region Constructors (1)
 
         /// <summary>  

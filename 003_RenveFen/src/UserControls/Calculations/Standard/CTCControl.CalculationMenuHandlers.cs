@@ -28,7 +28,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         #region Implementation
         private void LaunchAttachmentDialog()
         {
-            using (ClassTracer.Enter(traceLevel:2))
+            using (CTCControlTracer.Enter(traceLevel:2))
             {
                 // Requires a current row whose Tag is a Row with a CalculationGroup value; .Value
                 // throws when the group is not set.
@@ -50,7 +50,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private bool CanApprove(string targetStateName)
         {
-            using (ClassTracer.Enter(new { targetStateName }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { targetStateName }, traceLevel:2))
             {
                 if (!CommentsController.AreAllItemsValidatedForState(CalculationID, ThisCTCCalcOptions.State))
                     return false;
@@ -82,7 +82,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void SelectCell(Int64 itemID)
         {
-            using (ClassTracer.Enter(new { itemID }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { itemID }, traceLevel:2))
             {
                 // Skipped while a redraw is already in progress, so BeginRedraw/EndRedraw are
                 // never nested; in that case nothing is selected or deselected.
@@ -145,7 +145,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         /// </summary>
         private void dtcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -162,7 +162,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void rtcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -177,7 +177,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void itlToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -192,7 +192,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void rtlToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -209,7 +209,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void reconToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -224,7 +224,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void glReconToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -239,7 +239,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void journalToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -254,7 +254,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void trialBalanceToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -269,7 +269,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void workbookToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {
@@ -284,7 +284,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void cbcToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Enter(new { sender, e }, traceLevel:2))
+            using (CTCControlTracer.Enter(new { sender, e }, traceLevel:2))
             {
                 try
                 {

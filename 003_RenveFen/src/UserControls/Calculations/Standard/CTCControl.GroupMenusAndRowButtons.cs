@@ -46,7 +46,7 @@ namespace RenveFen.UserControls.Calculations.Standard
         {
             // Each menu action runs inside a trace entry, and any failure goes to
             // Program.HandleError, so no exception leaves the click handler.
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -61,7 +61,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void incomeStatementToolStripMenuItem_Click_1(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -76,7 +76,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void groupDTToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -95,7 +95,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void groupISToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -111,7 +111,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void groupITLToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -127,7 +127,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void combinedCTCToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -143,7 +143,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void combinedRTCToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -159,7 +159,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void groupCBCToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -176,7 +176,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void btnAddNew_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {
@@ -221,7 +221,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 
         private void btnDelete_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
+            using (CTCControlTracer.Entry((new[] { new Tuple<string, string>("traceLevel", "2") })))
             {
                 try
                 {

@@ -30,7 +30,7 @@ namespace RenveFen.UserControls.Calculations.Standard
 {
     public partial class CTCControl : MappableControl
     {
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CTCControl));
+        private static LoggerAdapter CTCControlTracer = LogManagerAdapter.GetLogger(typeof(CTCControl));
 
         #region Updating Data To Server
 

@@ -23,7 +23,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         #region Fields
 
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(MappedCellLocator));
+        private static LoggerAdapter MappedCellLocatorTracer = LogManagerAdapter.GetLogger(typeof(MappedCellLocator));
 
         private System.ComponentModel.IContainer components = null;
         private Button btn_Cancel;
@@ -56,7 +56,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// </summary>
         public void BuildListNew()
         {
-            using (Tracer _tracer = ClassTracer.StartTrace())
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace())
             {
                 try
                 {
@@ -72,7 +72,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex, _tracer);
+                    MappedCellLocatorTracer.TraceException(ex, _tracer);
                     // The exception is logged and then rethrown, so the caller still sees the
                     // failure.
                     throw;
@@ -82,14 +82,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         private void MappedCellLocator_Load(object sender, EventArgs e)
         {
-            using (Tracer _tracer = ClassTracer.StartTrace(__arglist(sender, e)))
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace(__arglist(sender, e)))
             {
             }
         }
 
         private void BtnSelect_Click(object sender, EventArgs e)
         {
-            using (Tracer _tracer = ClassTracer.StartTrace(__arglist(sender, e)))
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace(__arglist(sender, e)))
             {
                 try
                 {
@@ -108,7 +108,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex, _tracer);
+                    MappedCellLocatorTracer.TraceException(ex, _tracer);
                     throw;
                 }
             }
@@ -116,7 +116,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         private void Btn_Cancel_Click(object sender, EventArgs e)
         {
-            using (Tracer _tracer = ClassTracer.StartTrace(__arglist(sender, e)))
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace(__arglist(sender, e)))
             {
                 try
                 {
@@ -124,7 +124,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex, _tracer);
+                    MappedCellLocatorTracer.TraceException(ex, _tracer);
                     throw;
                 }
             }
@@ -132,7 +132,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         protected override void Dispose(bool disposing)
         {
-            using (Tracer _tracer = ClassTracer.StartTrace(__arglist(disposing)))
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace(__arglist(disposing)))
             {
                 try
                 {
@@ -146,7 +146,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex, _tracer);
+                    MappedCellLocatorTracer.TraceException(ex, _tracer);
                     throw;
                 }
             }
@@ -154,7 +154,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 
         private void InitializeComponent()
         {
-            using (Tracer _tracer = ClassTracer.StartTrace())
+            using (Tracer _tracer = MappedCellLocatorTracer.StartTrace())
             {
                 try
                 {
@@ -220,7 +220,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex, _tracer);
+                    MappedCellLocatorTracer.TraceException(ex, _tracer);
                     throw;
                 }
             }

@@ -22,9 +22,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { sender, e };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -45,14 +45,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         private void StartDragOperation(Point Location)
@@ -63,9 +63,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { Location };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -206,14 +206,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         /// <summary>
@@ -229,9 +229,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { r, g, b, a };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -250,16 +250,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
             String[] retNames = { null };
             Object[] retValues = { retVal };
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
 
             return retVal;
         }
@@ -272,9 +272,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { sender, e };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -289,14 +289,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         private void goToWorkbookButton_ItemClick(object sender, ItemClickEventArgs e)
@@ -307,9 +307,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { sender, e };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -321,14 +321,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         /// <summary>
@@ -344,9 +344,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { toLocation };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -372,14 +372,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         /// <summary>
@@ -394,9 +394,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { message, warning };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -426,14 +426,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         /// <summary>
@@ -445,9 +445,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Tuple<String, String>[] traceLevel = { Tuple.Create("traceLevel", "1") };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -461,16 +461,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
             String[] retNames = { null };
             Object[] retValues = { retVal };
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
 
             return retVal;
         }
@@ -483,9 +483,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { sender, e };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -499,14 +499,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         private void hideWindowButton_ItemClick(object sender, ItemClickEventArgs e)
@@ -517,9 +517,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Object[] traceValues = { sender, e };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, traceNames, traceValues))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, traceNames, traceValues);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -532,14 +532,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), (String[])null, (Object[])null);
         }
 
         /// <summary>
@@ -552,9 +552,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Tuple<String, String>[] traceLevel = { Tuple.Create("traceLevel", "1") };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -568,16 +568,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
             String[] retNames = { null };
             Object[] retValues = { retVal };
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
 
             return retVal;
         }
@@ -592,9 +592,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             Tuple<String, String>[] traceLevel = { Tuple.Create("traceLevel", "1") };
             long traceStart = 0;
 
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, (String[])null, (Object[])null))
             {
-                ClassTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
+                MappingSelectorTracer.TraceEnter(traceMethod, traceLevel, (String[])null, (Object[])null);
                 traceStart = Stopwatch.GetTimestamp();
             }
 
@@ -608,16 +608,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 String[] exNames = { "$exception" };
                 Object[] exValues = { _ex };
-                if (ClassTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
-                    ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
+                if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, exNames, exValues))
+                    MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), exNames, exValues);
 
                 throw;
             }
 
             String[] retNames = { null };
             Object[] retValues = { retVal };
-            if (ClassTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
-                ClassTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
+            if (MappingSelectorTracer.ShouldTrace(traceMethod, traceLevel, retNames, retValues))
+                MappingSelectorTracer.TraceLeave(traceMethod, traceLevel, traceStart, Stopwatch.GetTimestamp(), retNames, retValues);
             return retVal;
         }
     }

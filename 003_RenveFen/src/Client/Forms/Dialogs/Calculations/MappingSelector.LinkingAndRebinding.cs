@@ -22,8 +22,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>Closing the Dialogue</summary>
         private void MappingSelector_FormClosing(object sender, FormClosingEventArgs e)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter();
 
             try
             {
@@ -53,16 +53,16 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 // The exception is rethrown after tracing, so a failed save stops the close
                 // handler instead of being swallowed.
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
         #endregion
         #endregion
@@ -71,22 +71,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region Methods.Event.gridControl1_MouseDoubleClick
         private void gridControl1_MouseDoubleClick(object sender, MouseEventArgs e)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(sender, e);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(sender, e);
 
             try
             {
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion
@@ -102,8 +102,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// </summary>
         public bool drawConnectorsOption()
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter();
 
             try
             {
@@ -111,15 +111,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                 // draw.
                 bool toggle = drawConnectorToggle.Checked;
 
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(toggle);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(toggle);
 
                 return toggle;
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -132,8 +132,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// </summary>
         public void LinkMappableCellToCalculation(RefreshControl toCalcControl, long CalculationItemID, int mapSheetRowID)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(toCalcControl, CalculationItemID, mapSheetRowID);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(toCalcControl, CalculationItemID, mapSheetRowID);
 
             try
             {
@@ -197,14 +197,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
         #endregion
 
@@ -213,8 +213,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <param name="rowID">Sheet Row ID</param>
         public void RefreshDataPersistBySheetRowID(int rowID)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(rowID);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(rowID);
 
             try
             {
@@ -245,14 +245,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion
@@ -260,8 +260,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region ReBindData
         public void ReBindData()
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter();
 
             try
             {
@@ -278,14 +278,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion
@@ -293,8 +293,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region FocusOnRow
         public void FocusOnRow(int WorksheetRowID)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(WorksheetRowID);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(WorksheetRowID);
 
             try
             {
@@ -317,14 +317,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion
@@ -332,8 +332,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         #region ReLinkRecords
         public void ReLinkRecords()
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter();
 
             try
             {
@@ -346,22 +346,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
         #endregion
 
         #region GetPeriodFieldNameFromCalculationType
         public string GetPeriodFieldNameFromCalculationType(string CalculationType)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(CalculationType);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(CalculationType);
 
             try
             {
@@ -431,15 +431,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                         break;
                 }
 
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(mapToCalcPeriodIDField);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(mapToCalcPeriodIDField);
 
                 return mapToCalcPeriodIDField;
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -455,22 +455,22 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <returns>String itemTag</returns>
         private string GetItemTag(string CalculationType)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(CalculationType);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(CalculationType);
 
             try
             {
                 string itemType = CalculationMappingManager.GetItemTag(CalculationType);
 
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(itemType);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(itemType);
 
                 return itemType;
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -484,8 +484,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <returns>String GetRefreshMessagePrefix</returns>
         private string GetRefreshMessagePrefix(string CalculationType)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(CalculationType);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(CalculationType);
 
             try
             {
@@ -501,15 +501,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
                     RefreshMessagePrefix = "ProvRTC";
                 }
 
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(RefreshMessagePrefix);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(RefreshMessagePrefix);
 
                 return RefreshMessagePrefix;
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
@@ -522,8 +522,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseClick on the grid control</summary>
         private void gridControl1_MouseClick(object sender, MouseEventArgs e)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(sender, e);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(sender, e);
 
             try
             {
@@ -533,14 +533,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
         #endregion
 
@@ -548,8 +548,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseUp will remove the CheckForDrag option so that drag and drop actions are prevented</summary>
         private void gridControl1_MouseUp(object sender, MouseEventArgs e)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(sender, e);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(sender, e);
 
             try
             {
@@ -560,14 +560,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion
@@ -576,8 +576,8 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         /// <summary>MouseMove on the grid control - The stage where drag and drops begin or get prevented</summary>
         private void gridControl1_MouseMove(object sender, MouseEventArgs e)
         {
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceEnter(sender, e);
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceEnter(sender, e);
 
             try
             {
@@ -600,14 +600,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             }
             catch (Exception exception)
             {
-                if (ClassTracer.ShouldTrace())
-                    ClassTracer.TraceLeave(exception);
+                if (MappingSelectorTracer.ShouldTrace())
+                    MappingSelectorTracer.TraceLeave(exception);
 
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace())
-                ClassTracer.TraceLeave();
+            if (MappingSelectorTracer.ShouldTrace())
+                MappingSelectorTracer.TraceLeave();
         }
 
         #endregion

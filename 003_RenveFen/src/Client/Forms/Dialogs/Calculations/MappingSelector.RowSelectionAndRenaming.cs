@@ -20,7 +20,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
 {
     public partial class MappingSelector : XtraUserControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MappingSelector));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter MappingSelectorTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(MappingSelector));
 
         /// <summary>
         /// Selects the master row whose MapSheetRowID equals worksheetMapping.WorksheetRow, expands
@@ -34,9 +34,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { worksheetMapping };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -131,17 +131,17 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 // The rethrow keeps the original stack after the exit trace is written. The same
                 // pattern is used in every method here.
                 throw;
             }
-            if (ClassTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("SetSelectedRowFromProvisionalHeader(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -155,9 +155,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { worksheetMapping };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -230,15 +230,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("SetSelectedRowFromCalcCBCr(WorksheetMapping)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -250,9 +250,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         {
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "2"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, null, null))
             {
-                ClassTracer.TraceEnter("GetCalculationItemsMappedToSelected()", __gtTypes, null, null);
+                MappingSelectorTracer.TraceEnter("GetCalculationItemsMappedToSelected()", __gtTypes, null, null);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -297,15 +297,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("GetCalculationItemsMappedToSelected()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("GetCalculationItemsMappedToSelected()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("GetCalculationItemsMappedToSelected()", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("GetCalculationItemsMappedToSelected()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("GetCalculationItemsMappedToSelected()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -317,9 +317,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         {
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, null, null))
             {
-                ClassTracer.TraceEnter("GetCurrentMapDataBlock()", __gtTypes, null, null);
+                MappingSelectorTracer.TraceEnter("GetCurrentMapDataBlock()", __gtTypes, null, null);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             CalculationMappingManager.TaxPeriodMapData returnValue;
@@ -331,17 +331,17 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("GetCurrentMapDataBlock()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("GetCurrentMapDataBlock()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
             string[] __gtReturnNames = new string[] { null };
             object[] __gtReturnValues = new object[] { returnValue };
-            if (ClassTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, __gtReturnNames, __gtReturnValues))
+            if (MappingSelectorTracer.ShouldTrace("GetCurrentMapDataBlock()", __gtTypes, __gtReturnNames, __gtReturnValues))
             {
-                ClassTracer.TraceLeave("GetCurrentMapDataBlock()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtReturnNames, __gtReturnValues);
+                MappingSelectorTracer.TraceLeave("GetCurrentMapDataBlock()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtReturnNames, __gtReturnValues);
             }
             return returnValue;
         }
@@ -355,9 +355,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { sender, e };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "2"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -374,15 +374,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("CalcNavButton_ItemClick(Object, ItemClickEventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -395,9 +395,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { sender, e };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "2"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -408,15 +408,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("MappingSelector_Load(Object, EventArgs)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("MappingSelector_Load(Object, EventArgs)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -430,9 +430,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { MapRowID, NewName };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -456,15 +456,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("UpdateMappingNameNew(Int32, String)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("UpdateMappingNameNew(Int32, String)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -477,9 +477,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { newCellInfo };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("UpdateMappingNavigation(List`1)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("UpdateMappingNavigation(List`1)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -527,15 +527,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("UpdateMappingNavigation(List`1)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("UpdateMappingNavigation(List`1)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("UpdateMappingNavigation(List`1)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("UpdateMappingNavigation(List`1)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("UpdateMappingNavigation(List`1)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -550,9 +550,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             object[] __gtParamValues = new object[] { OldName, NewName, mappingsheet };
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "1"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtParamNames, __gtParamValues))
+            if (MappingSelectorTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtParamNames, __gtParamValues))
             {
-                ClassTracer.TraceEnter("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtParamNames, __gtParamValues);
+                MappingSelectorTracer.TraceEnter("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtParamNames, __gtParamValues);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -572,15 +572,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("RenameMappingCell(String, String, Worksheet)", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("RenameMappingCell(String, String, Worksheet)", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
         /// <summary>
@@ -591,9 +591,9 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
         {
             System.Tuple<string, string>[] __gtTypes = new System.Tuple<string, string>[] { System.Tuple.Create("traceLevel", "2"), };
             long __gtStopwatch = default(long);
-            if (ClassTracer.ShouldTrace("SaveNameChanges()", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("SaveNameChanges()", __gtTypes, null, null))
             {
-                ClassTracer.TraceEnter("SaveNameChanges()", __gtTypes, null, null);
+                MappingSelectorTracer.TraceEnter("SaveNameChanges()", __gtTypes, null, null);
                 __gtStopwatch = System.Diagnostics.Stopwatch.GetTimestamp();
             }
             try
@@ -638,15 +638,15 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations
             {
                 string[] __gtExNames = new string[] { "$exception" };
                 object[] __gtExValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace("SaveNameChanges()", __gtTypes, __gtExNames, __gtExValues))
+                if (MappingSelectorTracer.ShouldTrace("SaveNameChanges()", __gtTypes, __gtExNames, __gtExValues))
                 {
-                    ClassTracer.TraceLeave("SaveNameChanges()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
+                    MappingSelectorTracer.TraceLeave("SaveNameChanges()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), __gtExNames, __gtExValues);
                 }
                 throw;
             }
-            if (ClassTracer.ShouldTrace("SaveNameChanges()", __gtTypes, null, null))
+            if (MappingSelectorTracer.ShouldTrace("SaveNameChanges()", __gtTypes, null, null))
             {
-                ClassTracer.TraceLeave("SaveNameChanges()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                MappingSelectorTracer.TraceLeave("SaveNameChanges()", __gtTypes, __gtStopwatch, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

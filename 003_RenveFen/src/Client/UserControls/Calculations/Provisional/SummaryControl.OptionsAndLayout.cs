@@ -16,7 +16,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
 {
     public partial class SummaryControl : MappableControl
     {
-        static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(SummaryControl));
+        static readonly LoggerAdapter SummaryControlTracer = LogManagerAdapter.GetLogger(typeof(SummaryControl));
 
         #region methodes générées par Sense© Code
 
@@ -24,16 +24,16 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
         {
             // Every method logs entry and exception at the same trace level and rethrows, so
             // callers still see the original failure.
-            ClassTracer.EnterMethod(new { traceLevel = (int)1 });
+            SummaryControlTracer.EnterMethod(new { traceLevel = (int)1 });
             try
             {
                 var returnValue = this.CurrentCalculationType;
-                ClassTracer.ReturnMethod(returnValue, new { traceLevel = (int)1 });
+                SummaryControlTracer.ReturnMethod(returnValue, new { traceLevel = (int)1 });
                 return returnValue;
             }
             catch (Exception exception)
             {
-                ClassTracer.ReportException(exception, new { traceLevel = (int)1 });
+                SummaryControlTracer.ReportException(exception, new { traceLevel = (int)1 });
                 throw;
             }
         }
@@ -43,25 +43,25 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
         /// </summary>
         public override bool HasTrialBalance()
         {
-            ClassTracer.EnterMethod(new { traceLevel = (int)1 });
+            SummaryControlTracer.EnterMethod(new { traceLevel = (int)1 });
             try
             {
                 // Trial balance entries are expected exactly when the calculation options say a
                 // trial balance is available.
                 var returnValue = this.ThisCalcOptions.TBAvailable;
-                ClassTracer.ReturnMethod(returnValue, new { traceLevel = (int)1 });
+                SummaryControlTracer.ReturnMethod(returnValue, new { traceLevel = (int)1 });
                 return returnValue;
             }
             catch (Exception exception)
             {
-                ClassTracer.ReportException(exception, new { traceLevel = (int)1 });
+                SummaryControlTracer.ReportException(exception, new { traceLevel = (int)1 });
                 throw;
             }
         }
 
         public void DisplaySystemMessages(object sender, EventArgs e)
         {
-            ClassTracer.EnterMethod(new { traceLevel = (int)1 }, new { sender, e });
+            SummaryControlTracer.EnterMethod(new { traceLevel = (int)1 }, new { sender, e });
             try
             {
                 // Stopping the timer first makes this a one-shot check: the message box is modal,
@@ -87,17 +87,17 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
             }
             catch (Exception exception)
             {
-                ClassTracer.ReportException(exception, new { traceLevel = (int)1 });
+                SummaryControlTracer.ReportException(exception, new { traceLevel = (int)1 });
                 throw;
             }
-            ClassTracer.LeaveMethod(new { traceLevel = (int)1 });
+            SummaryControlTracer.LeaveMethod(new { traceLevel = (int)1 });
         }
         #endregion
 
         // Release any managed and unmanaged resources owned by the control.
         protected override void Dispose(bool disposing)
         {
-            ClassTracer.EnterMethod(new { traceLevel = (int)2 }, new { disposing });
+            SummaryControlTracer.EnterMethod(new { traceLevel = (int)2 }, new { disposing });
             try
             {
                 // Components are released only on an explicit Dispose; during finalisation other
@@ -112,10 +112,10 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
             }
             catch (Exception exception)
             {
-                ClassTracer.ReportException(exception, new { traceLevel = (int)2 });
+                SummaryControlTracer.ReportException(exception, new { traceLevel = (int)2 });
                 throw;
             }
-            ClassTracer.LeaveMethod(new { traceLevel = (int)2 });
+            SummaryControlTracer.LeaveMethod(new { traceLevel = (int)2 });
         }
 
         #region Component Designer generated code
@@ -124,7 +124,7 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
         //the contents of this method with the code editor.
         void InitializeComponent()
         {
-            ClassTracer.EnterMethod(new { traceLevel = (int)2 });
+            SummaryControlTracer.EnterMethod(new { traceLevel = (int)2 });
             try
             {
 
@@ -477,10 +477,10 @@ namespace RenveFen.Client.UserControls.Calculations.Provisional
             }
             catch (Exception exception)
             {
-                ClassTracer.ReportException(exception, new { traceLevel = (int)2 });
+                SummaryControlTracer.ReportException(exception, new { traceLevel = (int)2 });
                 throw;
             }
-            ClassTracer.LeaveMethod(new { traceLevel = (int)2 });
+            SummaryControlTracer.LeaveMethod(new { traceLevel = (int)2 });
         }
         #endregion
     }

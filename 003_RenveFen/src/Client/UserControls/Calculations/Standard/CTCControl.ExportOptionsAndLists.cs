@@ -26,7 +26,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         #region Private Variables
 
         private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter
-            ClassTracer =
+            CTCControlTracer =
                 new
                     RenveFen.Tracer.Serilog.Adapters.LoggerAdapter(typeof(RenveFen.Client.UserControls.Calculations.Standard.CTCControl)
                     );
@@ -41,11 +41,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // Tracing is checked at level 2 before any work. The timestamp is taken only when
             // tracing is on, so the elapsed time reported on leave is meaningful only in that
             // case.
-            if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
+            if (CTCControlTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "rowIndex", "data" },
                     new object[] { rowIndex, data })) {
-                ClassTracer.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)",
+                CTCControlTracer.TraceEnter("ProcessRowLocalData(Int32, XPathNavigator)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "rowIndex", "data" },
                     new object[] { rowIndex, data });
@@ -62,12 +62,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             ((System.Collections.Generic.Dictionary<string,
                               object>)ThisDict);
 
-                        if (ClassTracer.ShouldTrace(
+                        if (CTCControlTracer.ShouldTrace(
                             "ProcessRowLocalData(Int32, XPathNavigator)",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            ClassTracer.TraceLeave(
+                            CTCControlTracer.TraceLeave(
                                 "ProcessRowLocalData(Int32, XPathNavigator)",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
@@ -100,12 +100,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                         ((System.Collections.Generic.Dictionary<string,
                           object>)ThisDict);
 
-                    if (ClassTracer.ShouldTrace(
+                    if (CTCControlTracer.ShouldTrace(
                         "ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        ClassTracer.TraceLeave(
+                        CTCControlTracer.TraceLeave(
                             "ProcessRowLocalData(Int32, XPathNavigator)",
                             new[] { Tuple.Create("traceLevel", "2") },
                             _dir_sw, System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -118,11 +118,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             } catch (Exception exception) {
                 // Failures are traced together with their elapsed time and then rethrown
                 // unchanged, so callers still see the original exception.
-                if (ClassTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
+                if (CTCControlTracer.ShouldTrace("ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)",
+                    CTCControlTracer.TraceLeave("ProcessRowLocalData(Int32, XPathNavigator)",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -141,9 +141,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
+            if (CTCControlTracer.ShouldTrace("GetPrintExportOptions()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetPrintExportOptions()",
+                CTCControlTracer.TraceEnter("GetPrintExportOptions()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -160,11 +160,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 }
                 });
 
-                if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
+                if (CTCControlTracer.ShouldTrace("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    ClassTracer.TraceLeave("GetPrintExportOptions()",
+                    CTCControlTracer.TraceLeave("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -173,11 +173,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetPrintExportOptions()",
+                if (CTCControlTracer.ShouldTrace("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetPrintExportOptions()",
+                    CTCControlTracer.TraceLeave("GetPrintExportOptions()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -193,9 +193,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
+            if (CTCControlTracer.ShouldTrace("GetSelectPrintCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetSelectPrintCalculations()",
+                CTCControlTracer.TraceEnter("GetSelectPrintCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -220,11 +220,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             (RenveFen.Data.CalculationSelection)CalculationSelection
                                 .None;
 
-                        if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
+                        if (CTCControlTracer.ShouldTrace("GetSelectPrintCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            ClassTracer.TraceLeave("GetSelectPrintCalculations()",
+                            CTCControlTracer.TraceLeave("GetSelectPrintCalculations()",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -241,11 +241,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     var __trace_result =
                         (RenveFen.Data.CalculationSelection)ToCalcSelector.SelectedCalculations;
 
-                    if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
+                    if (CTCControlTracer.ShouldTrace("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        ClassTracer.TraceLeave("GetSelectPrintCalculations()",
+                        CTCControlTracer.TraceLeave("GetSelectPrintCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -255,11 +255,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetSelectPrintCalculations()",
+                if (CTCControlTracer.ShouldTrace("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetSelectPrintCalculations()",
+                    CTCControlTracer.TraceLeave("GetSelectPrintCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -275,9 +275,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
+            if (CTCControlTracer.ShouldTrace("GetSelectExportCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetSelectExportCalculations()",
+                CTCControlTracer.TraceEnter("GetSelectExportCalculations()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -302,11 +302,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                             (RenveFen.Data.CalculationSelection)CalculationSelection
                                 .None;
 
-                        if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
+                        if (CTCControlTracer.ShouldTrace("GetSelectExportCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            ClassTracer.TraceLeave("GetSelectExportCalculations()",
+                            CTCControlTracer.TraceLeave("GetSelectExportCalculations()",
                                 new[] { Tuple.Create("traceLevel", "2") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -323,11 +323,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     var __trace_result =
                         (RenveFen.Data.CalculationSelection)ToCalcSelector.SelectedCalculations;
 
-                    if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
+                    if (CTCControlTracer.ShouldTrace("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        ClassTracer.TraceLeave("GetSelectExportCalculations()",
+                        CTCControlTracer.TraceLeave("GetSelectExportCalculations()",
                             new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -337,11 +337,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetSelectExportCalculations()",
+                if (CTCControlTracer.ShouldTrace("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetSelectExportCalculations()",
+                    CTCControlTracer.TraceLeave("GetSelectExportCalculations()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -356,9 +356,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
+            if (CTCControlTracer.ShouldTrace("GetIndividualExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetIndividualExportFileName()",
+                CTCControlTracer.TraceEnter("GetIndividualExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -373,11 +373,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                                     .Replace("_", " ") + " - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    ClassTracer.TraceLeave("GetIndividualExportFileName()",
+                    CTCControlTracer.TraceLeave("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -386,11 +386,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetIndividualExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetIndividualExportFileName()",
+                    CTCControlTracer.TraceLeave("GetIndividualExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -405,9 +405,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
+            if (CTCControlTracer.ShouldTrace("GetWorkbookExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetWorkbookExportFileName()",
+                CTCControlTracer.TraceEnter("GetWorkbookExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -419,11 +419,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                                                 " - Workbook - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    ClassTracer.TraceLeave("GetWorkbookExportFileName()",
+                    CTCControlTracer.TraceLeave("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -432,11 +432,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetWorkbookExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetWorkbookExportFileName()",
+                    CTCControlTracer.TraceLeave("GetWorkbookExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -451,9 +451,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
+            if (CTCControlTracer.ShouldTrace("GetCombinedExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceEnter("GetCombinedExportFileName()",
+                CTCControlTracer.TraceEnter("GetCombinedExportFileName()",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null);
                 _dir_sw = System.Diagnostics.Stopwatch.GetTimestamp();
             }
@@ -464,11 +464,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 System.String __trace_result = (ThisCompany.Name + " - " +
                                                 ThisTaxPeriod.Description + ".xlsx");
 
-                if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                    ClassTracer.TraceLeave("GetCombinedExportFileName()",
+                    CTCControlTracer.TraceLeave("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new string[] { null },
@@ -477,11 +477,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
                 return __trace_result;
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("GetCombinedExportFileName()",
+                if (CTCControlTracer.ShouldTrace("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("GetCombinedExportFileName()",
+                    CTCControlTracer.TraceLeave("GetCombinedExportFileName()",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -503,11 +503,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
+            if (CTCControlTracer.ShouldTrace("CanShow(IWin32Window)",
                     new[] { Tuple.Create("traceLevel", "1") },
                     new[] { "parent" },
                     new object[] { parent })) {
-                ClassTracer.TraceEnter("CanShow(IWin32Window)",
+                CTCControlTracer.TraceEnter("CanShow(IWin32Window)",
                     new[] { Tuple.Create("traceLevel", "1") },
                     new[] { "parent" },
                     new object[] { parent });
@@ -530,11 +530,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     {
                         var __trace_result = false;
 
-                        if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
+                        if (CTCControlTracer.ShouldTrace("CanShow(IWin32Window)",
                             new[] { Tuple.Create("traceLevel", "1") },
                             new string[] { null },
                             new object[] { __trace_result })) {
-                            ClassTracer.TraceLeave("CanShow(IWin32Window)",
+                            CTCControlTracer.TraceLeave("CanShow(IWin32Window)",
                                 new[] { Tuple.Create("traceLevel", "1") },
                                 _dir_sw,
                                 System.Diagnostics.Stopwatch.GetTimestamp(),
@@ -549,11 +549,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 {
                     var __trace_result = true;
 
-                    if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
+                    if (CTCControlTracer.ShouldTrace("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") },
                         new string[] { null },
                         new object[] { __trace_result })) {
-                        ClassTracer.TraceLeave("CanShow(IWin32Window)",
+                        CTCControlTracer.TraceLeave("CanShow(IWin32Window)",
                             new[] { Tuple.Create("traceLevel", "1") }, _dir_sw,
                             System.Diagnostics.Stopwatch.GetTimestamp(),
                             new string[] { null },
@@ -563,11 +563,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     return __trace_result;
                 };
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("CanShow(IWin32Window)",
+                if (CTCControlTracer.ShouldTrace("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("CanShow(IWin32Window)",
+                    CTCControlTracer.TraceLeave("CanShow(IWin32Window)",
                         new[] { Tuple.Create("traceLevel", "1") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -586,11 +586,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             long _dir_sw = 0;
 
-            if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
+            if (CTCControlTracer.ShouldTrace("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "returnCapexBreakdown" },
                     new object[] { returnCapexBreakdown })) {
-                ClassTracer.TraceEnter("LoadLists(Boolean)",
+                CTCControlTracer.TraceEnter("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") },
                     new[] { "returnCapexBreakdown" },
                     new object[] { returnCapexBreakdown });
@@ -693,11 +693,11 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     Workflow();
                 }
             } catch (Exception exception) {
-                if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
+                if (CTCControlTracer.ShouldTrace("LoadLists(Boolean)",
                         new[] { Tuple.Create("traceLevel", "2") },
                         new[] { "$exception" },
                         new object[] { exception })) {
-                    ClassTracer.TraceLeave("LoadLists(Boolean)",
+                    CTCControlTracer.TraceLeave("LoadLists(Boolean)",
                         new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                         System.Diagnostics.Stopwatch.GetTimestamp(),
                         new[] { "$exception" },
@@ -709,9 +709,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             // The leave trace is written only after a normal completion. The exception path traces
             // its own leave before rethrowing, so it never reaches this point.
-            if (ClassTracer.ShouldTrace("LoadLists(Boolean)",
+            if (CTCControlTracer.ShouldTrace("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") }, null, null)) {
-                ClassTracer.TraceLeave("LoadLists(Boolean)",
+                CTCControlTracer.TraceLeave("LoadLists(Boolean)",
                     new[] { Tuple.Create("traceLevel", "2") }, _dir_sw,
                     System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }

@@ -16,12 +16,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     public partial class CTCControl : MappableControl
     {
 #if RENVEFEN_OTHER_VERSION // another declaration of the logger; the built one is in CTCControl.ExportOptionsAndLists.cs
-        static LoggerAdapter ClassTracer = LoggerAdapter.Create();
+        static LoggerAdapter CTCControlTracer = LoggerAdapter.Create();
 #endif
 
         private void btnImportWorkbook_Click(object sender, EventArgs e)
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod(traceLevel: 2, sender!, e!);
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod(traceLevel: 2, sender!, e!);
             try
             {
                 //check if we have an open workbook control
@@ -76,7 +76,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         private void dgvCTC_KeyDown(object sender, KeyEventArgs e)
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod(traceLevel: 2, sender!, e!);
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod(traceLevel: 2, sender!, e!);
 
             // Shift+F11 flips each button separately. If their visibilities differ, they stay
             // different.
@@ -125,21 +125,21 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         public override GeneralCalcOptions GetCalcOptions()
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod();
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod();
 
             return ThisCTCCalcOptions;
         }
 
         public override CalculationSelection GetCalculationTypeSelection()
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod();
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod();
 
             return CurrentCalculationType;
         }
 
         public override bool HasTrialBalance()
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod();
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod();
 
             return ThisCTCCalcOptions.TBAvailable;
         }
@@ -147,7 +147,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         protected override void Dispose(bool disposing)
         {
-            using var methodScope = CTCControl.ClassTracer.EnterMethod(traceLevel: 2, disposing);
+            using var methodScope = CTCControl.CTCControlTracer.EnterMethod(traceLevel: 2, disposing);
 
             if (disposing && (components != null))
             {

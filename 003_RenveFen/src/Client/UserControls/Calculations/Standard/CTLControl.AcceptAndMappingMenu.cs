@@ -25,7 +25,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
     {
         private void selectPrintCalculationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 PrintSelectedCalculations();
@@ -36,12 +36,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 // afterwards.
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void btnExport_ButtonClick(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 ExportCurrentCalculation();
@@ -50,12 +50,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void selectCalculationsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 ExportSelectedCalculations();
@@ -64,12 +64,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void btnAccept_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 var finalBalance = ThisCTL.ClosingBalance;
@@ -114,12 +114,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void btnFC_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 // The button's checked state is toggled by hand, and the view's flag copies it so
@@ -132,12 +132,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void ContextMenuStrip_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             _MapItem.Enabled = false;
             _UnmapItem.Enabled = false;
             _SwapSign.Enabled = false;
@@ -186,19 +186,19 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     }
                 }
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void MapItem_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             DisplayMapCellHelp();
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void UnmapItem_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 var cell = dgvCTL.CurrentCell;
@@ -246,12 +246,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
         }
 
         private void SwapSign_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 var cell = dgvCTL.CurrentCell;
@@ -283,13 +283,13 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
 
         }
 
         private void SetPercentage_Click(object sender, EventArgs e)
         {
-            ClassTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodEntry(new { sender, e }, new Tuple<string, string>("traceLevel", "2"));
             try
             {
                 var cell = dgvCTL.CurrentCell;
@@ -329,7 +329,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 Program.HandleError(err);
             }
-            ClassTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
+            CTLControlTracer.onMethodExit(new Tuple<string, string>("traceLevel", "2"));
 
         }
     }

@@ -26,9 +26,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
             // Timing starts only when tracing is enabled for this call. Otherwise 0 is returned
             // and passed to TraceMethodLeave unchanged.
-            if (ClassTracer.ShouldTrace(methodName, _traceOptions, argumentNames, argumentValues))
+            if (CTLControlTracer.ShouldTrace(methodName, _traceOptions, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, _traceOptions, argumentNames, argumentValues);
+                CTLControlTracer.TraceEnter(methodName, _traceOptions, argumentNames, argumentValues);
                 _startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -39,9 +39,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             Tuple<string, string>[] _traceOptions = new Tuple<string, string>[] { Tuple.Create("traceLevel", traceLevel) };
 
-            if (ClassTracer.ShouldTrace(methodName, _traceOptions, resultNames, resultValues))
+            if (CTLControlTracer.ShouldTrace(methodName, _traceOptions, resultNames, resultValues))
             {
-                ClassTracer.TraceLeave(methodName, _traceOptions, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                CTLControlTracer.TraceLeave(methodName, _traceOptions, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
         }
 

@@ -26,7 +26,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	public partial class CTLControl : MappableControl
 	{
-		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTLControl));
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CTLControlTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTLControl));
 		/// <summary>
 		/// The lock ID must be set before the control loads, because OnLoad copies it into
 		/// LockInfo.
@@ -189,9 +189,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				// Tracing is gated per call. When ShouldTrace is false nothing is logged on entry
 				// and the start timestamp stays 0. Any later TraceLeave then receives 0 as its
 				// start time.
-				if (ClassTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, null, null))
 				{
-					ClassTracer.TraceEnter("get_CurrentLockID()", traceAttributes, null, null);
+					CTLControlTracer.TraceEnter("get_CurrentLockID()", traceAttributes, null, null);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				Guid result;
@@ -210,9 +210,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("get_CurrentLockID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("get_CurrentLockID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					// A bare throw keeps the original stack trace. Tracing only observes the
 					// exception and never changes it.
@@ -226,9 +226,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, argumentNames2, argumentValues2))
+				if (CTLControlTracer.ShouldTrace("get_CurrentLockID()", traceAttributes, argumentNames2, argumentValues2))
 				{
-					ClassTracer.TraceLeave("get_CurrentLockID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
+					CTLControlTracer.TraceLeave("get_CurrentLockID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
 				}
 				return result;
 			}
@@ -243,9 +243,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceEnter("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues);
+					CTLControlTracer.TraceEnter("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				try
@@ -261,9 +261,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("set_CurrentLockID(Guid)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("set_CurrentLockID(Guid)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -272,9 +272,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				// Setters log their exit with no values, because a setter has nothing to return.
-				if (ClassTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("set_CurrentLockID(Guid)", traceAttributes, null, null))
 				{
-					ClassTracer.TraceLeave("set_CurrentLockID(Guid)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+					CTLControlTracer.TraceLeave("set_CurrentLockID(Guid)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 				}
 			}
 		}
@@ -288,9 +288,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, null, null))
 				{
-					ClassTracer.TraceEnter("get_CurrentCompanyID()", traceAttributes, null, null);
+					CTLControlTracer.TraceEnter("get_CurrentCompanyID()", traceAttributes, null, null);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				int result;
@@ -307,9 +307,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("get_CurrentCompanyID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("get_CurrentCompanyID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -319,9 +319,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, argumentNames2, argumentValues2))
+				if (CTLControlTracer.ShouldTrace("get_CurrentCompanyID()", traceAttributes, argumentNames2, argumentValues2))
 				{
-					ClassTracer.TraceLeave("get_CurrentCompanyID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
+					CTLControlTracer.TraceLeave("get_CurrentCompanyID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
 				}
 				return result;
 			}
@@ -334,9 +334,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceEnter("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues);
+					CTLControlTracer.TraceEnter("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				try
@@ -352,9 +352,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("set_CurrentCompanyID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("set_CurrentCompanyID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -362,9 +362,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("set_CurrentCompanyID(Int32)", traceAttributes, null, null))
 				{
-					ClassTracer.TraceLeave("set_CurrentCompanyID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+					CTLControlTracer.TraceLeave("set_CurrentCompanyID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 				}
 			}
 		}
@@ -378,9 +378,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, null, null))
 				{
-					ClassTracer.TraceEnter("get_CurrentTaxPeriodID()", traceAttributes, null, null);
+					CTLControlTracer.TraceEnter("get_CurrentTaxPeriodID()", traceAttributes, null, null);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				int result;
@@ -397,9 +397,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("get_CurrentTaxPeriodID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("get_CurrentTaxPeriodID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -409,9 +409,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, argumentNames2, argumentValues2))
+				if (CTLControlTracer.ShouldTrace("get_CurrentTaxPeriodID()", traceAttributes, argumentNames2, argumentValues2))
 				{
-					ClassTracer.TraceLeave("get_CurrentTaxPeriodID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
+					CTLControlTracer.TraceLeave("get_CurrentTaxPeriodID()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
 				}
 				return result;
 			}
@@ -424,9 +424,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceEnter("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues);
+					CTLControlTracer.TraceEnter("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				try
@@ -442,9 +442,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("set_CurrentTaxPeriodID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("set_CurrentTaxPeriodID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -452,9 +452,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("set_CurrentTaxPeriodID(Int32)", traceAttributes, null, null))
 				{
-					ClassTracer.TraceLeave("set_CurrentTaxPeriodID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+					CTLControlTracer.TraceLeave("set_CurrentTaxPeriodID(Int32)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 				}
 			}
 		}
@@ -468,9 +468,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, null, null))
 				{
-					ClassTracer.TraceEnter("get_CurrentCalculationType()", traceAttributes, null, null);
+					CTLControlTracer.TraceEnter("get_CurrentCalculationType()", traceAttributes, null, null);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				CalculationSelection result;
@@ -489,9 +489,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("get_CurrentCalculationType()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("get_CurrentCalculationType()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -501,9 +501,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, argumentNames2, argumentValues2))
+				if (CTLControlTracer.ShouldTrace("get_CurrentCalculationType()", traceAttributes, argumentNames2, argumentValues2))
 				{
-					ClassTracer.TraceLeave("get_CurrentCalculationType()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
+					CTLControlTracer.TraceLeave("get_CurrentCalculationType()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
 				}
 				return result;
 			}
@@ -527,9 +527,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				Tuple.Create("traceLevel", "2")
 			};
 			long timestampBeforeExecution = 0L;
-			if (ClassTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, null, null))
 			{
-				ClassTracer.TraceEnter("CreateMappingMenu()", traceAttributes, null, null);
+				CTLControlTracer.TraceEnter("CreateMappingMenu()", traceAttributes, null, null);
 				timestampBeforeExecution = Stopwatch.GetTimestamp();
 			}
 			try
@@ -569,9 +569,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "2")
 				};
-				if (ClassTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceLeave("CreateMappingMenu()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+					CTLControlTracer.TraceLeave("CreateMappingMenu()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 				}
 				throw;
 			}
@@ -579,9 +579,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			{
 				Tuple.Create("traceLevel", "2")
 			};
-			if (ClassTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("CreateMappingMenu()", traceAttributes, null, null))
 			{
-				ClassTracer.TraceLeave("CreateMappingMenu()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+				CTLControlTracer.TraceLeave("CreateMappingMenu()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -594,9 +594,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				Tuple.Create("traceLevel", "2")
 			};
 			long timestampBeforeExecution = 0L;
-			if (ClassTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues))
+			if (CTLControlTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues))
 			{
-				ClassTracer.TraceEnter("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues);
+				CTLControlTracer.TraceEnter("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues);
 				timestampBeforeExecution = Stopwatch.GetTimestamp();
 			}
 			try
@@ -625,9 +625,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "2")
 				};
-				if (ClassTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceLeave("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+					CTLControlTracer.TraceLeave("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 				}
 				throw;
 			}
@@ -635,9 +635,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			{
 				Tuple.Create("traceLevel", "2")
 			};
-			if (ClassTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, null, null))
 			{
-				ClassTracer.TraceLeave("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+				CTLControlTracer.TraceLeave("_viewAuditLog_Click(Object, EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -650,9 +650,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					Tuple.Create("traceLevel", "3")
 				};
 				long timestampBeforeExecution = 0L;
-				if (ClassTracer.ShouldTrace("get_Title()", traceAttributes, null, null))
+				if (CTLControlTracer.ShouldTrace("get_Title()", traceAttributes, null, null))
 				{
-					ClassTracer.TraceEnter("get_Title()", traceAttributes, null, null);
+					CTLControlTracer.TraceEnter("get_Title()", traceAttributes, null, null);
 					timestampBeforeExecution = Stopwatch.GetTimestamp();
 				}
 				string result;
@@ -671,9 +671,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 					{
 						Tuple.Create("traceLevel", "3")
 					};
-					if (ClassTracer.ShouldTrace("get_Title()", traceAttributes, argumentNames, argumentValues))
+					if (CTLControlTracer.ShouldTrace("get_Title()", traceAttributes, argumentNames, argumentValues))
 					{
-						ClassTracer.TraceLeave("get_Title()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+						CTLControlTracer.TraceLeave("get_Title()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 					}
 					throw;
 				}
@@ -683,9 +683,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "3")
 				};
-				if (ClassTracer.ShouldTrace("get_Title()", traceAttributes, argumentNames2, argumentValues2))
+				if (CTLControlTracer.ShouldTrace("get_Title()", traceAttributes, argumentNames2, argumentValues2))
 				{
-					ClassTracer.TraceLeave("get_Title()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
+					CTLControlTracer.TraceLeave("get_Title()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames2, argumentValues2);
 				}
 				return result;
 			}
@@ -700,9 +700,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				Tuple.Create("traceLevel", "2")
 			};
 			long timestampBeforeExecution = 0L;
-			if (ClassTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues))
+			if (CTLControlTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues))
 			{
-				ClassTracer.TraceEnter("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues);
+				CTLControlTracer.TraceEnter("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues);
 				timestampBeforeExecution = Stopwatch.GetTimestamp();
 			}
 			try
@@ -780,9 +780,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "2")
 				};
-				if (ClassTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceLeave("OnLoad(EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+					CTLControlTracer.TraceLeave("OnLoad(EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 				}
 				throw;
 			}
@@ -790,9 +790,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			{
 				Tuple.Create("traceLevel", "2")
 			};
-			if (ClassTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("OnLoad(EventArgs)", traceAttributes, null, null))
 			{
-				ClassTracer.TraceLeave("OnLoad(EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+				CTLControlTracer.TraceLeave("OnLoad(EventArgs)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -803,9 +803,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				Tuple.Create("traceLevel", "1")
 			};
 			long timestampBeforeExecution = 0L;
-			if (ClassTracer.ShouldTrace("DoRefresh()", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("DoRefresh()", traceAttributes, null, null))
 			{
-				ClassTracer.TraceEnter("DoRefresh()", traceAttributes, null, null);
+				CTLControlTracer.TraceEnter("DoRefresh()", traceAttributes, null, null);
 				timestampBeforeExecution = Stopwatch.GetTimestamp();
 			}
 			try
@@ -828,9 +828,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "1")
 				};
-				if (ClassTracer.ShouldTrace("DoRefresh()", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("DoRefresh()", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceLeave("DoRefresh()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+					CTLControlTracer.TraceLeave("DoRefresh()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 				}
 				throw;
 			}
@@ -838,9 +838,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			{
 				Tuple.Create("traceLevel", "1")
 			};
-			if (ClassTracer.ShouldTrace("DoRefresh()", traceAttributes, null, null))
+			if (CTLControlTracer.ShouldTrace("DoRefresh()", traceAttributes, null, null))
 			{
-				ClassTracer.TraceLeave("DoRefresh()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
+				CTLControlTracer.TraceLeave("DoRefresh()", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), null, null);
 			}
 		}
 
@@ -853,9 +853,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				Tuple.Create("traceLevel", "1")
 			};
 			long timestampBeforeExecution = 0L;
-			if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
+			if (CTLControlTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
 			{
-				ClassTracer.TraceEnter("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues);
+				CTLControlTracer.TraceEnter("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues);
 				timestampBeforeExecution = Stopwatch.GetTimestamp();
 			}
 			bool result;
@@ -902,9 +902,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 				{
 					Tuple.Create("traceLevel", "1")
 				};
-				if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
+				if (CTLControlTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
 				{
-					ClassTracer.TraceLeave("CanBringToFront(Dictionary`2)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+					CTLControlTracer.TraceLeave("CanBringToFront(Dictionary`2)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 				}
 				throw;
 			}
@@ -916,9 +916,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 			{
 				Tuple.Create("traceLevel", "1")
 			};
-			if (ClassTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
+			if (CTLControlTracer.ShouldTrace("CanBringToFront(Dictionary`2)", traceAttributes, argumentNames, argumentValues))
 			{
-				ClassTracer.TraceLeave("CanBringToFront(Dictionary`2)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
+				CTLControlTracer.TraceLeave("CanBringToFront(Dictionary`2)", traceAttributes, timestampBeforeExecution, Stopwatch.GetTimestamp(), argumentNames, argumentValues);
 			}
 			return result;
 		}

@@ -7,7 +7,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
     public partial class DDTControl : ExportableControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DDTControl));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter DDTControlTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(DDTControl));
         private void Workflow()
         {
             const string methodName = "Workflow()";
@@ -16,9 +16,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // not a real duration.
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, null, null);
+                DDTControlTracer.TraceEnter(methodName, traceTags, null, null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -230,18 +230,18 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 // Using throw alone keeps the original stack trace.
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
             // The leave trace is reached only on success. The failure path already traced and
             // rethrew above.
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -255,9 +255,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var traceTags = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, null, null);
+                DDTControlTracer.TraceEnter(methodName, traceTags, null, null);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -294,16 +294,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -318,9 +318,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { doRedraw };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -343,16 +343,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -367,9 +367,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -390,16 +390,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -414,9 +414,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -435,16 +435,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -459,9 +459,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -480,16 +480,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -504,9 +504,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -525,16 +525,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -546,9 +546,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -567,16 +567,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -591,9 +591,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -612,16 +612,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -636,9 +636,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -657,16 +657,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -682,9 +682,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var argumentValues = new object[] { sender, e };
             long startTimestamp = 0;
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, argumentNames, argumentValues))
             {
-                ClassTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
+                DDTControlTracer.TraceEnter(methodName, traceTags, argumentNames, argumentValues);
                 startTimestamp = System.Diagnostics.Stopwatch.GetTimestamp();
             }
 
@@ -703,16 +703,16 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { exception };
-                if (ClassTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
+                if (DDTControlTracer.ShouldTrace(methodName, traceTags, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(methodName, traceTags, null, null))
+            if (DDTControlTracer.ShouldTrace(methodName, traceTags, null, null))
             {
-                ClassTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
+                DDTControlTracer.TraceLeave(methodName, traceTags, startTimestamp, System.Diagnostics.Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

@@ -23,7 +23,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 try
                 {
@@ -102,7 +102,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 // Clicks on the in-grid add, delete, up and down buttons are routed to the same
                 // handlers as the toolbar buttons and end the click handling there.
@@ -168,7 +168,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 try
                 {
@@ -228,7 +228,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 List<XmlDataGridMultiplePaste> lstXmlDataGridMultiplePaste = new List<XmlDataGridMultiplePaste>();
                 CalculationControlNames ControlNames = new CalculationControlNames();
@@ -329,7 +329,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 // Recomputes the numeric summary shown for the current selection of the RTC grid.
                 SetNumOp(this.dgvRTC);
@@ -343,7 +343,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             string text() => $"{nameof(sender)} = {sender}, " +
                              $"{nameof(e)} = {e}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 // Send the data to the server.
                 var listOfParameter = new Dictionary<string, object>
@@ -363,7 +363,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         public override GeneralCalcOptions GetCalcOptions()
         {
-            using (var _T = ClassTracer.Trace(traceLevel: 1))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 1))
             {
                 return this.ThisCalcOptions;
             }
@@ -371,7 +371,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         public override CalculationSelection GetCalculationTypeSelection()
         {
-            using (var _T = ClassTracer.Trace(traceLevel: 1))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 1))
             {
                 return this.CurrentCalculationType;
             }
@@ -379,7 +379,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         public override bool HasTrialBalance()
         {
-            using (var _T = ClassTracer.Trace(traceLevel: 1))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 1))
             {
                 return this.ThisCalcOptions.TBAvailable;
             }
@@ -389,7 +389,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
         {
             string text() => $"{nameof(disposing)} = {disposing}";
 
-            using (var _T = ClassTracer.Trace(traceLevel: 2, args: text()))
+            using (var _T = RTCControlTracer.Trace(traceLevel: 2, args: text()))
             {
                 // Designer components exist only when the form designer created any, so they are
                 // disposed only on an explicit dispose call.

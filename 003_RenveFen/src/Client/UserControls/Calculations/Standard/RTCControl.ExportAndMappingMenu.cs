@@ -341,7 +341,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
         /// <summary>
         /// Wraps a handler body with enter/leave tracing at trace level 2. Enter and leave are
-        /// traced only when ClassTracer.ShouldTrace allows it for that call; when entry is not traced,
+        /// traced only when RTCControlTracer.ShouldTrace allows it for that call; when entry is not traced,
         /// start stays 0 and any leave record gets a start timestamp of 0.
         /// </summary>
         private static void RunTraced(string method, object sender, object e, Action body)
@@ -350,9 +350,9 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             var values = new[] { sender, e };
             var config = new[] { Tuple.Create("traceLevel", "2") };
             long start = 0;
-            if (ClassTracer.ShouldTrace(method, config, names, values))
+            if (RTCControlTracer.ShouldTrace(method, config, names, values))
             {
-                ClassTracer.TraceEnter(method, config, names, values);
+                RTCControlTracer.TraceEnter(method, config, names, values);
                 start = Stopwatch.GetTimestamp();
             }
 
@@ -369,8 +369,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                 names = new[] { "$exception" };
                 values = new object[] { ex };
                 config = new[] { Tuple.Create("traceLevel", "2") };
-                if (ClassTracer.ShouldTrace(method, config, names, values))
-                    ClassTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
+                if (RTCControlTracer.ShouldTrace(method, config, names, values))
+                    RTCControlTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), names, values);
                 throw;
             }
 
@@ -378,8 +378,8 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
             // handlers below, so a normal leave and an exception leave are never both written for
             // one call.
             config = new[] { Tuple.Create("traceLevel", "2") };
-            if (ClassTracer.ShouldTrace(method, config, null, null))
-                ClassTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), null, null);
+            if (RTCControlTracer.ShouldTrace(method, config, null, null))
+                RTCControlTracer.TraceLeave(method, config, start, Stopwatch.GetTimestamp(), null, null);
         }
     }
 }

@@ -28,12 +28,12 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 {
 	public partial class RTCControl : MappableControl
 	{
-		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(RTCControl));
+		private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter RTCControlTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(RTCControl));
 		private void groupISToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// Every handler opens a method-scoped log entry at trace level 2. Errors go to
 			// HandleError with Medium severity instead of reaching the form.
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				// Group reports cover the tax year start to the current period end, with times
@@ -48,7 +48,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void groupCTLToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				Program.MainTCForm.ShowGroupCTL(CurrentCompanyID, ThisCompanyGroups, ThisTaxYear.StartDate.Date, ThisTaxPeriod.EndDate.Date, ThisLock.ID, false);
@@ -61,7 +61,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void combinedCTCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				// Combined reports use the tax period dates unchanged and also pass this
@@ -76,7 +76,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void combinedRTCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				Program.MainTCForm.ShowCombinedRTC(CurrentCompanyID, CalculationID, ThisCompanyGroups, ThisTaxPeriod.StartDate, ThisTaxPeriod.EndDate, ThisLock.ID,  false);
@@ -89,7 +89,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void groupCBCToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				// The CBC group report spans the whole tax year and is keyed by the CBC group, not
@@ -105,7 +105,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnAddNew_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				var dlg = new NewItem() { Description = "New item" };
@@ -136,7 +136,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnDelete_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 
 
 			try
@@ -228,7 +228,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnUp_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				var row = dgvRTC.CurrentRow.Tag as dg.Row;
@@ -259,7 +259,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnDown_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				var row = dgvRTC.CurrentRow.Tag as dg.Row;
@@ -289,7 +289,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnAddComment_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				LaunchCommentDialog();
@@ -302,7 +302,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnAttachFile_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				LaunchAttachmentDialog();
@@ -315,7 +315,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
 
 		private void btnCalculationDocuments_Click(object sender, EventArgs e)
 		{
-			using var scoper = ClassTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
+			using var scoper = RTCControlTracer.Logger.BeginMetodScope(new Dictionary<string, string>() { { "traceLevel", "2" } }, new[] { "sender", "e" }, new[] { sender, e });
 			try
 			{
 				AccAllAttachments f1 = new AccAllAttachments()

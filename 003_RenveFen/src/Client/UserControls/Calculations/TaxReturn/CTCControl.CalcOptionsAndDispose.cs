@@ -19,7 +19,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {
     public partial class CTCControl : MappableControl
     {
-        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter ClassTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTCControl));
+        private static readonly RenveFen.Tracer.Serilog.Adapters.LoggerAdapter CTCControlTracer = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(CTCControl));
         private void dgvCTC_SelectionChanged(object sender, EventArgs e)
         {
             const string traceName = "dgvCTC_SelectionChanged(Object, EventArgs)";
@@ -29,9 +29,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             long startTimestamp = 0;
             // Trace entry is recorded only when tracing is enabled for this method; otherwise
             // startTimestamp stays 0 and the leave trace reports its duration from zero.
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -43,18 +43,18 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 // Rethrows with "throw;" so the original stack trace is kept after the exception
                 // is traced.
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
         private void tsiManageCfcs_Click(object sender, EventArgs e)
@@ -64,9 +64,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             var argNames = new[] { "sender", "e" };
             var argValues = new object[] { sender, e };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -99,16 +99,16 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -119,9 +119,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             var argNames = new[] { "sender", "e" };
             var argValues = new object[] { sender, e };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -154,16 +154,16 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
 
@@ -174,9 +174,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             // traced or silenced separately from user actions.
             var traceLevel = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, null, null);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -191,9 +191,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
@@ -201,9 +201,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             // A null name marks the traced value as the return value rather than a named argument.
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -213,9 +213,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             const string traceName = "GetCalculationTypeSelection()";
             var traceLevel = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, null, null);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -228,18 +228,18 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -249,9 +249,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             const string traceName = "HasTrialBalance()";
             var traceLevel = new[] { Tuple.Create("traceLevel", "1") };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, null, null);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, null, null);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -266,18 +266,18 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
             var resultNames = new string[] { null };
             var resultValues = new object[] { result };
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, resultNames, resultValues))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), resultNames, resultValues);
             }
             return result;
         }
@@ -289,9 +289,9 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             var argNames = new[] { "disposing" };
             var argValues = new object[] { disposing };
             long startTimestamp = 0;
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, argNames, argValues))
             {
-                ClassTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
+                CTCControlTracer.TraceEnter(traceName, traceLevel, argNames, argValues);
                 startTimestamp = Stopwatch.GetTimestamp();
             }
 
@@ -311,16 +311,16 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             {
                 var exceptionNames = new[] { "$exception" };
                 var exceptionValues = new object[] { ex };
-                if (ClassTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
+                if (CTCControlTracer.ShouldTrace(traceName, traceLevel, exceptionNames, exceptionValues))
                 {
-                    ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
+                    CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), exceptionNames, exceptionValues);
                 }
                 throw;
             }
 
-            if (ClassTracer.ShouldTrace(traceName, traceLevel, null, null))
+            if (CTCControlTracer.ShouldTrace(traceName, traceLevel, null, null))
             {
-                ClassTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
+                CTCControlTracer.TraceLeave(traceName, traceLevel, startTimestamp, Stopwatch.GetTimestamp(), null, null);
             }
         }
     }

@@ -24,21 +24,21 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {
   public partial class CombCTCControl : ExportableControl
   {
-    private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(CombCTCControl));
+    private static LoggerAdapter CombCTCControlTracer = LogManagerAdapter.GetLogger(typeof(CombCTCControl));
 
     private Guid _currentLockID;
     public Guid CurrentLockID
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return _currentLockID;
         }
       }
       set
       {
-        using (ClassTracer.Trace(levelModifier: 3, args: value))
+        using (CombCTCControlTracer.Trace(levelModifier: 3, args: value))
         {
           _currentLockID = value;
         }
@@ -50,14 +50,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return _currentGroupID;
         }
       }
       set
       {
-        using (ClassTracer.Trace(levelModifier: 3, args: value))
+        using (CombCTCControlTracer.Trace(levelModifier: 3, args: value))
         {
           _currentGroupID = value;
         }
@@ -69,14 +69,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return _currentTRYearID;
         }
       }
       set
       {
-        using (ClassTracer.Trace(levelModifier: 3, args: value))
+        using (CombCTCControlTracer.Trace(levelModifier: 3, args: value))
         {
           _currentTRYearID = value;
         }
@@ -88,14 +88,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return _currentStartDate;
         }
       }
       set
       {
-        using (ClassTracer.Trace(levelModifier: 3, args: value))
+        using (CombCTCControlTracer.Trace(levelModifier: 3, args: value))
         {
           _currentStartDate = value;
         }
@@ -107,14 +107,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return _currentEndDate;
         }
       }
       set
       {
-        using (ClassTracer.Trace(levelModifier: 3, args: value))
+        using (CombCTCControlTracer.Trace(levelModifier: 3, args: value))
         {
           _currentEndDate = value;
         }
@@ -125,7 +125,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           // This screen always reports the ERCTCCalc type to the base class, which also keys the
           // group export options.
@@ -146,7 +146,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     {
       get
       {
-        using (ClassTracer.Trace(levelModifier: 3))
+        using (CombCTCControlTracer.Trace(levelModifier: 3))
         {
           return ThisCalcOptions.Title;
         }
@@ -155,7 +155,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     protected override void OnLoad(EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: e))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: e))
       {
         try
         {
@@ -185,7 +185,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     /// </summary>
     public override void DoRefresh()
     {
-      using (ClassTracer.Trace(levelModifier: 1))
+      using (CombCTCControlTracer.Trace(levelModifier: 1))
       {
         LoadLists();
         PopulateGrid(true);
@@ -199,7 +199,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     /// </summary>
     public override bool CanBringToFront(Dictionary<string, string> matchList)
     {
-      using (ClassTracer.Trace(levelModifier: 1, args: matchList))
+      using (CombCTCControlTracer.Trace(levelModifier: 1, args: matchList))
       {
         bool rc = base.CanBringToFront(matchList);
 
@@ -234,7 +234,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     /// </summary>
     protected override void RefreshForm(object sender, RefreshWindowEventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -282,7 +282,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     protected override Dictionary<string, object> ProcessUpdateLocalData(XPathNavigator data)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: data))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: data))
       {
         Dictionary<string, object> rc = base.ProcessUpdateLocalData(data);
 
@@ -311,7 +311,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
     /// </summary>
     protected override Dictionary<string, object> ProcessColumnLocalData(int colIndex, XPathNavigator data)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { colIndex, data }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { colIndex, data }))
       {
         Dictionary<string, object> rc = base.ProcessColumnLocalData(colIndex, data);
 
@@ -327,7 +327,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     protected override object GetGroupPrintExportOptions()
     {
-      using (ClassTracer.Trace(levelModifier: 2))
+      using (CombCTCControlTracer.Trace(levelModifier: 2))
       {
         // Group print and export are limited to this calculation type for the current year.
         return new Dictionary<CalculationSelection, string>()
@@ -339,7 +339,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     protected override string GetIndividualExportFileName()
     {
-      using (ClassTracer.Trace(levelModifier: 2))
+      using (CombCTCControlTracer.Trace(levelModifier: 2))
       {
         // Underscores in the calculation type value become spaces. For a value "A_B" in group "G"
         // with year "Y", the file name is "G - A B - Y.xlsx".
@@ -373,7 +373,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     public bool CanShow(IWin32Window parent)
     {
-      using (ClassTracer.Trace(levelModifier: 1, args: parent))
+      using (CombCTCControlTracer.Trace(levelModifier: 1, args: parent))
       {
         // Returns false only when the missing exchange rates dialog is cancelled. Any other
         // result, including the dialog not being shown, counts as allowed.
@@ -389,7 +389,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void LoadLists()
     {
-      using (ClassTracer.Trace(levelModifier: 2))
+      using (CombCTCControlTracer.Trace(levelModifier: 2))
       {
         // Every key read below must be filled in by ProcessUpdateLocalData. Dropping a key there
         // makes the casts here throw on the next refresh.
@@ -414,7 +414,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void Workflow()
     {
-      using (ClassTracer.Trace(levelModifier: 2))
+      using (CombCTCControlTracer.Trace(levelModifier: 2))
       {
         try
         {
@@ -464,7 +464,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void PopulateGrid(bool doRedraw)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: doRedraw))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: doRedraw))
       {
         DrawGrid(dgvGTRCTC, doRedraw, false);
       }
@@ -472,7 +472,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void alphaSortToolStripMenuItem_Click(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -500,7 +500,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void coNumSortToolStripMenuItem_Click(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -524,7 +524,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void userSortToolStripMenuItem_Click(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -548,7 +548,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void setCompanyOrderToolStripMenuItem_Click(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -582,7 +582,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void btnChangeRC_Click(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -626,7 +626,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void dgvGCTC_SelectionChanged(object sender, EventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         // Runs on every selection change so the numeric summary follows the selected cells.
         SetNumOp(dgvGTRCTC);
@@ -635,7 +635,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void dgvGCTC_CellDoubleClick(object sender, DataGridViewCellEventArgs e)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: new { sender, e }))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: new { sender, e }))
       {
         try
         {
@@ -695,7 +695,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     protected override void Dispose(bool disposing)
     {
-      using (ClassTracer.Trace(levelModifier: 2, args: disposing))
+      using (CombCTCControlTracer.Trace(levelModifier: 2, args: disposing))
       {
         if (disposing && (components != null))
         {
@@ -707,7 +707,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
     private void InitializeComponent()
     {
-      using (ClassTracer.Trace(levelModifier: 2))
+      using (CombCTCControlTracer.Trace(levelModifier: 2))
       {
         components = new System.ComponentModel.Container();
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(CombCTCControl));

@@ -30,7 +30,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 {
     public class WorkbookControl : RenveFen.Client.UserControls.Base.WorkbookControl
     {
-        private static readonly LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(WorkbookControl));
+        private static readonly LoggerAdapter WorkbookControlTracer = LogManagerAdapter.GetLogger(typeof(WorkbookControl));
 
         private ToolStripMenuItem btnCTC;
         private ToolStripMenuItem btnDTC;
@@ -49,7 +49,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
         protected override void AddGoMenuItems()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             try
             {
@@ -57,7 +57,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
@@ -66,7 +66,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         {
             get
             {
-                using var traceFn = ClassTracer.TraceBlock();
+                using var traceFn = WorkbookControlTracer.TraceBlock();
 
                 string ret;
                 try
@@ -75,7 +75,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
                 }
                 catch (Exception ex)
                 {
-                    ClassTracer.TraceException(ex);
+                    WorkbookControlTracer.TraceException(ex);
                     throw;
                 }
                 
@@ -85,7 +85,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
         protected override void FormSetup()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             try
             {
@@ -102,14 +102,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override void RefreshForm(object sender, RefreshWindowEventArgs e)
         {
-            using var traceFn = ClassTracer.TraceBlock(("sender", sender), ("e", e));
+            using var traceFn = WorkbookControlTracer.TraceBlock(("sender", sender), ("e", e));
 
             try
             {
@@ -136,7 +136,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
         protected override Dictionary<string, object> ProcessUpdateLocalData(XPathNavigator data)
         {
-            using var traceFn = ClassTracer.TraceBlock(("data", data));
+            using var traceFn = WorkbookControlTracer.TraceBlock(("data", data));
 
             try
             {
@@ -154,14 +154,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override string GetXmlData()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             string ret;
             try
@@ -172,7 +172,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
             return ret;
@@ -181,7 +181,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
 
         protected override void LoadLists()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             try
             {
@@ -189,14 +189,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override void Workflow()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
             
             try
             {
@@ -215,14 +215,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override void SwitchToMapping(Tuple<string, string> tagParts, long itemID)
         {
-            using var traceFn = ClassTracer.TraceBlock(("tagParts", tagParts), ("itemID", itemID));
+            using var traceFn = WorkbookControlTracer.TraceBlock(("tagParts", tagParts), ("itemID", itemID));
 
             try
             {
@@ -249,14 +249,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override void Dispose(bool disposing)
         {
-            using var traceFn = ClassTracer.TraceBlock(("disposing", disposing));
+            using var traceFn = WorkbookControlTracer.TraceBlock(("disposing", disposing));
 
             try
             {
@@ -268,14 +268,14 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            using var traceFn = ClassTracer.TraceBlock(("e", e));
+            using var traceFn = WorkbookControlTracer.TraceBlock(("e", e));
 
             try
             {
@@ -286,7 +286,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
@@ -297,21 +297,21 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
         /// </summary>
         public virtual void RepaintHighlights()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             try
             {
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }
 
         private void InitializeComponent()
         {
-            using var traceFn = ClassTracer.TraceBlock();
+            using var traceFn = WorkbookControlTracer.TraceBlock();
 
             try
             {
@@ -329,7 +329,7 @@ namespace RenveFen.Client.UserControls.Calculations.TaxReturn
             }
             catch (Exception ex)
             {
-                ClassTracer.TraceException(ex);
+                WorkbookControlTracer.TraceException(ex);
                 throw;
             }
         }

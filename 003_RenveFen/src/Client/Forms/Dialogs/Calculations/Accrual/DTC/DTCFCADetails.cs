@@ -10,7 +10,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
     /// </summary>
     public class DTCFCADetails : RenveFen.Client.Forms.Base.AutoCloseBaseForm
     {
-        private static LoggerAdapter ClassTracer = LogManagerAdapter.GetLogger(typeof(DTCFCADetails));
+        private static LoggerAdapter DTCFCADetailsTracer = LogManagerAdapter.GetLogger(typeof(DTCFCADetails));
 
         #region properties
         private decimal _fcaamount;
@@ -19,14 +19,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _fcaamount;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _fcaamount = value;
                     // Setting the total only updates the text; the match colour and OK button are
@@ -42,14 +42,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _isamount;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _isamount = value;
 
@@ -64,14 +64,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _equityamount;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _equityamount = value;
                     txtEquity.Text = _equityamount.ToString(NumberFormat, System.Globalization.CultureInfo.InvariantCulture);
@@ -85,14 +85,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _goodwillamount;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _goodwillamount = value;
                     txtGoodwill.Text = _goodwillamount.ToString(NumberFormat, System.Globalization.CultureInfo.InvariantCulture);
@@ -106,14 +106,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _vaamount;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _vaamount = value;
 
@@ -128,14 +128,14 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         {
             get
             {
-                using (ClassTracer.TraceMethod(traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(traceLevel: 3))
                 {
                     return _hasva;
                 }
             }
             set
             {
-                using (ClassTracer.TraceMethod(new { value }, traceLevel: 3))
+                using (DTCFCADetailsTracer.TraceMethod(new { value }, traceLevel: 3))
                 {
                     _hasva = value;
                     // Only enables or disables the box; VAAmount keeps its value whether or not VA
@@ -175,7 +175,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void CheckMismatch()
         {
-            using (ClassTracer.TraceMethod(traceLevel: 2))
+            using (DTCFCADetailsTracer.TraceMethod(traceLevel: 2))
             {
                 bool contrainer = false;
 
@@ -205,7 +205,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void DTCFCADetails_Load(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -226,7 +226,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void btnOK_Click(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -249,7 +249,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void txtIS_ProcessValue(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -287,7 +287,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void txtEquity_ProcessValue(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -317,7 +317,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void txtGoodwill_ProcessValue(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -346,7 +346,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void txtVA_ProcessValue(object sender, EventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -374,7 +374,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         }
         private void txtIS_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -388,7 +388,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         }
         private void txtEquity_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -402,7 +402,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         }
         private void txtGoodwill_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -425,7 +425,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
         }
         private void txtVA_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 sender,
                 e
@@ -440,7 +440,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         protected override void Dispose(bool disposing)
         {
-            using (ClassTracer.TraceMethod(new
+            using (DTCFCADetailsTracer.TraceMethod(new
             {
                 disposing
             }, traceLevel: 2))
@@ -456,7 +456,7 @@ namespace RenveFen.Client.Forms.Dialogs.Calculations.Accrual.DTC
 
         private void InitializeComponent()
         {
-            using (ClassTracer.TraceMethod(traceLevel: 2))
+            using (DTCFCADetailsTracer.TraceMethod(traceLevel: 2))
             {
                 System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(DTCFCADetails));
                 lblIS = new System.Windows.Forms.Label();
