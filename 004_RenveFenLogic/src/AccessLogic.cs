@@ -174,7 +174,8 @@ namespace RenveFen.Logic
                 throw new LoginException("Invalid user name or password.");
             }
 
-            user.UnlockUser();
+            if (user.IsLockedOut && user.LastLockoutDate.AddMinutes(Membership.PasswordAttemptWindow) <= DateTime.Now)
+                user.UnlockUser();
 
             User userData = await DatabaseSelector.SelectUserByUserName(db, userName);
             if (userData == null)
