@@ -92,5 +92,21 @@ namespace RenveFen.Tests.Forms
                 Assert.Equal((Saved(""), Saved("2024"), Saved("3")), (reopened.CompanyCode, reopened.FiscalYear, reopened.FinancialPeriod));
             }
         }
+
+        // The OLE DB data source reopens its saved settings: the query in its parameter editor, the text it runs, comes back.
+        [Fact]
+        public void OledbDataSourceReopensItsQuery()
+        {
+            var delimiter = IntegrationSystemParameterRegistry.Instance.RegisteredParameterDelimiters.First().DisplayValue;
+
+            using (var screen = new OledbDataSource())
+            using (var reopened = new OledbDataSource())
+            {
+                All(screen).OfType<ParameterTextEdit>().Single().CurrentValue = new ParameterisedInputValue("SELECT * FROM Accounts", delimiter);
+                reopened.LoadSettings(screen.SaveSettings());
+
+                Assert.Equal("SELECT * FROM Accounts", All(reopened).OfType<ParameterTextEdit>().Single().CurrentValue.RawValue);
+            }
+        }
     }
 }

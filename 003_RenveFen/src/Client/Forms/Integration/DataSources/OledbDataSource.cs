@@ -13,6 +13,7 @@ using System.Data.OleDb;
 using System.Drawing;
 using System.Windows.Forms;
 using RenveFen.Client.Forms.Dialogs;
+using RenveFen.Client.Helpers.Integration;
 using RenveFen.Client.Helpers.Integration.Parameters;
 using RenveFen.Utilities;
 using RenveFen.Utilities.WaitOperations;
@@ -192,10 +193,15 @@ namespace RenveFen.Client.Forms.Integration.DataSources
             // Connection and query settings round-trip through OleDataSourceSettings as JSON.
             var settingsObj = JsonConvert.DeserializeObject<OleDataSourceSettings>(settings);
 
-            // A missing query leaves the current text of txtFilterString as it is.
+            // A missing filter leaves the current text of txtFilterString as it is.
+            if (settingsObj.FilterString != null)
+            {
+                txtFilterString.Text = settingsObj.FilterString;
+            }
+            // A missing query leaves the current text of parameterTextUserControl as it is.
             if (settingsObj.QueryString != null)
             {
-                txtFilterString.Text = settingsObj.QueryString;
+                parameterTextUserControl.CurrentValue = ParameterisedInputValue.CreateFromSingleStringSaveValue(settingsObj.QueryString);
             }
             // An empty connection string leaves the current text of OleConnStr as it is.
             if(settingsObj.ConnectionString.Length > 0)
@@ -219,6 +225,7 @@ namespace RenveFen.Client.Forms.Integration.DataSources
             }
 
             savedSettings.FilterString = txtFilterString.Text;
+            savedSettings.QueryString = parameterTextUserControl.CurrentValue.GetSingleStringForSaving();
             return JsonConvert.SerializeObject(savedSettings);
         }
 
