@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking2010.Views.Tabbed;
+using Newtonsoft.Json.Linq;
+using RenveFen.Client.CarbonX;
 using RenveFen.Client.Forms;
 using RenveFen.Client.Helpers;
 using RenveFen.Client.UserControls.Calculations.TaxReturn;
+using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Utilities.Extensions;
@@ -171,6 +174,39 @@ namespace RenveFen.Tests.Forms
             }
 
             lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST /api/TRRTC/GetRTCXML "));
+        }
+
+        // CarbonX DA180 schedule 01B2 (fugitive emissions): each gas of a source code is listed with its own warming
+        // potential, methane 23 and carbon dioxide 1, in D = A x B x GWP x 1000.
+        [Fact]
+        public void FugitiveEmissionsScheduleListsEachGasWithItsWarmingPotential()
+        {
+            var server = new LocalServer((request, body) => Tuple.Create(200, "\"\""));
+            var settings = RenveFenUserSettingsManager.Instance;
+            settings.LoadSettings(true);
+            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+            RestClient.ResetInstance();
+            var main = new MainForm();
+            ClientProgram.GetField("MainTCForm", Any).SetValue(null, main);
+            try
+            {
+                var rows = new[] { GasType.CH4, GasType.CO2 }.Select(gas => new CarbonCalculation { IsDA180_01B_2 = true, Gas = gas, IPCCCode = "1.B.1.a", FugitiveEmissionFactor = 0.5, FugitiveConversionFactor = 2, ActivityInTonnes = 3 }).ToList();
+                using (var control = new CarbonxManagerControl())
+                    typeof(CarbonxManagerControl).GetMethod("GetDA180_01B2", Any).Invoke(control, new object[] { rows, new List<Tuple<string, string>>(), CalculationLabel.Calculated });
+
+                string posted;
+                lock (server.Requests) posted = server.Requests.Single(r => r.StartsWith("POST /api/PDFReports/GetPDFReportDocument "));
+                var table = JArray.Parse((string)JObject.Parse(posted.Substring(posted.IndexOf('{')))["TableData"])[0]["Item2"];
+                Assert.Equal(new[] { "23000", "1000" }, table.Select(r => (string)r["Col6"]).OrderByDescending(d => d.Length));
+            }
+            finally
+            {
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(settings, null);
+                main.Dispose();
+                server.Dispose();
+                settings.LoadSettings(true);
+                RestClient.ResetInstance();
+            }
         }
     }
 }

@@ -30,18 +30,18 @@ public partial class CarbonxManagerControl : XtraUserControl, IDocumentControl
         DataTable dtCarbonCalculations = CreateDataTableWithColumns(8);
 
         // PDF: Fill and add populated datatable in all DataTables
-        foreach (var group in carbonCalculations.Where(x => x.IsDA180_01B_2 && x.Gas == GasType.CO2).GroupBy(x => new { x.IPCCCode, x.Gas }))
+        foreach (var group in carbonCalculations.Where(x => x.IsDA180_01B_2).GroupBy(x => new { x.IPCCCode, x.Gas }))
         {
             // Factors are taken from the first item of each IPCC code group, so every calculation
             // sharing a code is expected to carry the same factors; only ActivityInTonnes is
             // summed.
             double factorA = group.First().FugitiveEmissionFactor;
             double factorB = group.First().FugitiveConversionFactor;
-            double FactorGWPCO2 = 23;
+            double FactorGWPCO2 = group.Key.Gas == GasType.CH4 ? 23 : 1;
             double factorDE = 1000;
 
-            // Example: A=0.5, B=2, GWP 23 and 1000 give D = 0.5*2*23*1000 = 23000; with F=3 tonnes
-            // summed over the group, D1E = 69000.
+            // Example: A=0.5, B=2, GWP 23 (methane; carbon dioxide is 1) and 1000 give D =
+            // 0.5*2*23*1000 = 23000; with F=3 tonnes summed over the group, D1E = 69000.
             double factorD = (factorA * factorB) * FactorGWPCO2 * factorDE;
             double factorF = group.Sum(x => x.ActivityInTonnes);
             double factorD1E = factorD * factorF;
