@@ -64,6 +64,20 @@ namespace RenveFen.Tests.Utilities
             Assert.False(cell.IsAddressEqual(null));
         }
 
+        // Job 35 (comments): a column group covers ColSpan columns from ColIndex, so of two adjacent groups
+        // the second one names its own first column, and the column after a group is in none.
+        [Fact]
+        public void CommentColumnGroupsCoverTheirSpanOnly()
+        {
+            var table = new RenveFen.Client.Helpers.Comments.AddressTable();
+            table.AddColumnGroup("Current year", "CY", 1, 0, 2, "");
+            table.AddColumnGroup("Prior year", "PY", 3, 0, 2, "");
+
+            Assert.Equal("Prior year", table.GetColumnGroupNameByXY(1, 3));
+            Assert.Equal("PY", table.GetColumnGroupKeyByXY(1, 3));
+            Assert.Null(table.GetColumnGroupDefByXY(1, 5));
+        }
+
         // Database upgrade scripts: the number and kind come from the script's name.
         [Fact]
         public void SqlScriptNumberAndTypeComeFromItsName()

@@ -98,10 +98,9 @@ namespace RenveFen.Client.Helpers.Comments
             CellAddressingUtils.ColumnGroupDef returnGroup;
             foreach (CellAddressingUtils.ColumnGroupDef aCol in this.ColumnGroups)
             {
-                // A group covers heading rows below its own row and columns ColIndex through
-                // ColIndex + ColSpan, both ends included. For example, ColIndex 2 with ColSpan 3
-                // matches columns 2 to 5.
-                if (row > aCol.RowIndex && col >= aCol.ColIndex && col <= aCol.ColIndex + aCol.ColSpan)
+                // A group covers heading rows below its own row and its ColSpan columns from
+                // ColIndex on. For example, ColIndex 2 with ColSpan 3 matches columns 2 to 4.
+                if (row > aCol.RowIndex && col >= aCol.ColIndex && col < aCol.ColIndex + aCol.ColSpan)
                 {
                     cols.Add(aCol);
                 }
@@ -130,7 +129,7 @@ namespace RenveFen.Client.Helpers.Comments
             CellAddressingUtils.ColumnGroupDef returnGroup;
             foreach (CellAddressingUtils.ColumnGroupDef aCol in this.ColumnGroups)
             {
-                if (row > aCol.RowIndex && col >= aCol.ColIndex && col <= aCol.ColIndex + aCol.ColSpan)
+                if (row > aCol.RowIndex && col >= aCol.ColIndex && col < aCol.ColIndex + aCol.ColSpan)
                 {
                     cols.Add(aCol);
                 }
@@ -156,7 +155,7 @@ namespace RenveFen.Client.Helpers.Comments
             CellAddressingUtils.ColumnGroupDef returnGroup;
             foreach (CellAddressingUtils.ColumnGroupDef aCol in this.ColumnGroups)
             {
-                if (row > aCol.RowIndex && col >= aCol.ColIndex && col <= aCol.ColIndex + aCol.ColSpan)
+                if (row > aCol.RowIndex && col >= aCol.ColIndex && col < aCol.ColIndex + aCol.ColSpan)
                 {
                     cols.Add(aCol);
                 }
