@@ -135,6 +135,18 @@ namespace RenveFen.Tests.Utilities
             Assert.Equal("pb", reopened.Worksheets["B"].GetRenveFenCustomPassword());
         }
 
+        // Reference codes screen (ReferenceCodeUI): a reference type without its "(id)" is refused and the
+        // code keeps the type it had.
+        [Fact]
+        public void RefusedReferenceTypeLeavesTheCodeAsItWas()
+        {
+            var code = new RenveFen.Client.Helpers.PropertyEditor.ReferenceCodeUI { ReferenceType = "VAT - (12)" };
+
+            Assert.Throws<InvalidDataException>(() => code.ReferenceType = "VAT");
+            Assert.Equal("VAT - (12)", code.ReferenceType);
+            Assert.Equal(12, code.ReferenceTypeID);
+        }
+
         [Fact]
         public void ZippedFileUnzipsToTheSameContent()
         {

@@ -116,24 +116,26 @@ namespace RenveFen.Helpers.PropertyEditor
                 return _referencetype;
             }
             set {
-                _referencetype = value;
-                // The identifier is reset first so that it never keeps the value parsed from
-                // earlier text.
-                _referencetypeid = 0;
+                // The identifier starts at zero so that it never keeps the value parsed from
+                // earlier text. The text and the identifier are stored only after the text has
+                // parsed, so a rejected value leaves both as they were.
+                int referenceTypeId = 0;
                 // Only the exact text "Not set" leaves the identifier at zero; any other text must
                 // carry "(id)" or the setter throws, so a null value fails at the split.
-                if (_referencetype != "Not set")
+                if (value != "Not set")
                 {
                     // Parse reference type ID
-                    var fields = _referencetype.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
+                    var fields = value.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
                     if (fields.Length < 2)
                         throw new InvalidDataException("Invalid value format");
                     // Splitting on both parentheses with empty entries removed turns "Sales Tax -
                     // (12)" into "Sales Tax - " and "12", so fields[1] holds the identifier. A
                     // type name that itself contains parentheses shifts the fields, and a
                     // non-numeric field throws a FormatException.
-                    _referencetypeid = int.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture);
+                    referenceTypeId = int.Parse(fields[1], System.Globalization.CultureInfo.InvariantCulture);
                 }
+                _referencetype = value;
+                _referencetypeid = referenceTypeId;
             }
         }
         #endregion

@@ -416,20 +416,18 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                try
                {
                   string[] idTemp;
-                  // The text is stored before it is parsed. If parsing throws, the new text stays
-                  // and the ID has already been reset to 0.
-                  _referencetype = value;
-
-                  // The ID is reset first, so "Not set" always leaves the ID at 0.
-                  _referencetypeid = 0;
+                  // The text and the ID are stored only after the text has parsed, so a rejected
+                  // value leaves both as they were. The ID starts at 0, so "Not set" always
+                  // leaves the ID at 0.
+                  int referenceTypeId = 0;
                   // Only the exact text "Not set" skips parsing, and the comparison is
                   // case-sensitive.
-                  if (_referencetype != "Not set")
+                  if (value != "Not set")
                   {
                      // Splitting on '(' and ')' with empty pieces removed turns "VAT (12)" into
                      // ["VAT ", "12"] and "VAT - (12)" into ["VAT - ", "12"]. Either way the ID is
                      // the second piece.
-                     idTemp = _referencetype.Split(new char[] { '(', ')'}, StringSplitOptions.RemoveEmptyEntries);
+                     idTemp = value.Split(new char[] { '(', ')'}, StringSplitOptions.RemoveEmptyEntries);
                      // Text without a parenthesised part gives fewer than two pieces, so it is
                      // rejected before it is indexed.
                      if (idTemp.Length < 2)
@@ -438,8 +436,10 @@ namespace RenveFen.Client.Helpers.PropertyEditor
                      // If the second piece is not an integer, this throws FormatException, and one
                      // larger than Int32 throws OverflowException. Both are traced and rethrown
                      // like the InvalidDataException.
-                     _referencetypeid = Int32.Parse(idTemp[1], CultureInfo.InvariantCulture)  ;
+                     referenceTypeId = Int32.Parse(idTemp[1], CultureInfo.InvariantCulture)  ;
                   }
+                  _referencetype = value;
+                  _referencetypeid = referenceTypeId;
                }
                catch (Exception vhsCaughtException)
                {
