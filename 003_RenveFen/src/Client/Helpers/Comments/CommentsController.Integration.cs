@@ -16,8 +16,8 @@ namespace RenveFen.Client.Helpers.Comments
                 foreach (var library in LoadedLibraries.Values)
                     foreach (var itemDto in library.commentItems)
                     {
-                        itemDto.IsWorkbookCommentModified = false;
                         SaveComment(itemDto);
+                        itemDto.IsWorkbookCommentModified = false;
                     }
             }
         }

@@ -75,8 +75,8 @@ namespace RenveFen.Client.Helpers.Comments
 
         /// <summary>
         /// A comment is unsaved when it has never reached the server (ID -1) or its workbook text
-        /// changed. The modified flag is cleared before the post, so a failed save leaves the
-        /// comment marked as saved.
+        /// changed. The modified flag is cleared only after the post returns, so a failed save
+        /// leaves the comment marked as unsaved.
         /// </summary>
         public static void SaveAllUnsavedForPeriod(int taxPeriodId)
         {
@@ -84,8 +84,8 @@ namespace RenveFen.Client.Helpers.Comments
                 foreach (var itemDto in LoadedLibraries[taxPeriodId].commentItems)
                     if (itemDto.ID == -1 || itemDto.IsWorkbookCommentModified)
                     {
-                        itemDto.IsWorkbookCommentModified = false;
                         SaveComment(itemDto);
+                        itemDto.IsWorkbookCommentModified = false;
                     }
         }
 
