@@ -1,7 +1,13 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
+using System.Windows.Forms;
+using DevExpress.XtraBars;
+using DevExpress.XtraGrid;
 using RenveFen.Client.Helpers.Comments;
+using RenveFen.Client.UserControls.Comments;
 using RenveFen.Tests.Utilities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
@@ -13,6 +19,8 @@ namespace RenveFen.Tests.Forms
     [Collection("GlobalState")]
     public class CommentsTests
     {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+
         // A period's loaded comments, as CommentsController keeps them, without the server fetch.
         private static CommentsController.PeriodPoolDefinition Library(int taxPeriodId, params CommentItemDto[] comments)
         {
@@ -45,6 +53,38 @@ namespace RenveFen.Tests.Forms
                 CommentsController.LoadedLibraries.Remove(901);
                 server.Dispose();
                 settings.LoadSettings(true);
+            }
+        }
+
+        // Job 35 (comments), the comment manager filtered to the selected cell while the period has no active grid entry
+        // (null, as a screen that never registered leaves it): the list binds empty, with no error box.
+        [Fact]
+        public void CellFilterWithNoActiveGridBindsAnEmptyList()
+        {
+            var errors = 0;
+            var closer = new Timer { Interval = 200 };
+            closer.Tick += (s, e) => Application.OpenForms.Cast<Form>().ToList().ForEach(f => { errors++; f.Close(); });
+            try
+            {
+                using (var manager = new CommentManagerUI())
+                {
+                    var library = Library(902);
+                    library.HighlightItemAddress = new CellAddressingUtils.CellAddressBox { CurrentColumnIndex = 1, CurrentRowIndex = 1 };
+                    typeof(CommentManagerUI).GetField("_comments", Any).SetValue(manager, library);
+                    CommentsController.ActiveUiGridType[902] = null;
+                    closer.Start();
+
+                    ((BarCheckItem)typeof(CommentManagerUI).GetField("barCheckFilterToCell", Any).GetValue(manager)).Checked = true;
+
+                    Assert.Equal(0, errors);
+                    Assert.NotNull(((GridControl)typeof(CommentManagerUI).GetField("gridControl", Any).GetValue(manager)).DataSource);
+                }
+            }
+            finally
+            {
+                closer.Dispose();
+                CommentsController.ActiveUiGridType.Remove(902);
+                CommentsController.LoadedLibraries.Remove(902);
             }
         }
     }

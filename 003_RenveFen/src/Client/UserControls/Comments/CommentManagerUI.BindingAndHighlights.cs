@@ -313,9 +313,9 @@ namespace RenveFen.Client.UserControls.Comments
                                     {
                                         var grid = CommentsController.ActiveUiGridType[_comments.TaxPeriodId];
 
-                                        // If the highlighted address belongs to a different grid,
-                                        // the list is empty.
-                                        if (grid.ScreenGrid == _comments.HighlightItemAddress.ForDatagrid)
+                                        // If there is no active grid or the highlighted address
+                                        // belongs to a different grid, the list is empty.
+                                        if (grid != null && grid.ScreenGrid == _comments.HighlightItemAddress.ForDatagrid)
                                         {
                                             var cell = grid.ScreenGrid.Rows[_comments.HighlightItemAddress.CurrentRowIndex].Cells[_comments.HighlightItemAddress.CurrentColumnIndex];
                                             if (cell != null)
