@@ -7,11 +7,13 @@ using System.Windows.Forms;
 using DevExpress.XtraBars;
 using DevExpress.XtraGrid;
 using RenveFen.Client.Helpers.Comments;
+using RenveFen.Client.UserControls.Base;
 using RenveFen.Client.UserControls.Comments;
 using RenveFen.Tests.Utilities;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
 using RenveFen.Utilities.Configuration;
+using SpreadsheetGear.Windows.Forms;
 using Xunit;
 
 namespace RenveFen.Tests.Forms
@@ -85,6 +87,37 @@ namespace RenveFen.Tests.Forms
                 closer.Dispose();
                 CommentsController.ActiveUiGridType.Remove(902);
                 CommentsController.LoadedLibraries.Remove(902);
+            }
+        }
+
+        // Job 35 (comments), saving a workbook whose commented cell moved (rows inserted above it): the comment takes the
+        // anchor's new address and is marked for the comment save that follows the workbook's.
+        [Fact]
+        public void MovedWorkbookCommentAnchorIsSavedWithItsNewAddress()
+        {
+            var comment = new CommentItemDto { ID = 7, TaxPeriodID = 903, CalculationType = "Workbook", ItemName = "Note 1", ColumnName = "Sheet1!$B$2" };
+            try
+            {
+                // The workbook control's own set-up asks the server for the comment templates; only its workbook is needed.
+                var book = (WorkbookControl)FormatterServices.GetUninitializedObject(typeof(WorkbookControl));
+                using (var view = new WorkbookView())
+                {
+                    typeof(WorkbookControl).GetField("wbMain", Any).SetValue(book, view);
+                    book.CalculationID = 903;
+                    Library(903, comment);
+                    var anchors = WorkbookUtils.GetCommentWorkSheet(view.ActiveWorkbook);
+                    anchors.Cells[0, 0].Value = "Note 1";
+                    anchors.Cells[0, 1].Formula = "=Sheet1!$B$5";
+
+                    typeof(WorkbookControl).GetMethod("UpdateCommentAnchorsToController", Any).Invoke(book, null);
+
+                    Assert.Equal("Sheet1!$B$5", comment.ColumnName);
+                    Assert.True(comment.IsWorkbookCommentModified);
+                }
+            }
+            finally
+            {
+                CommentsController.LoadedLibraries.Remove(903);
             }
         }
     }

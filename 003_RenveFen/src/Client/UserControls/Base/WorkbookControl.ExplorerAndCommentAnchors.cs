@@ -252,8 +252,11 @@ namespace RenveFen.Client.UserControls.Base
                     else
                     {
                         // A live anchor formula follows row and column moves in the workbook, so
-                        // its current address, without the '=', is copied back into ColumnName.
-                        ct1.ColumnName = commentSheet.Cells[v, 1].Formula.ToString().Replace("=", "");
+                        // its current address, without the '=', is copied back into ColumnName. A
+                        // changed address marks the comment modified, so the comment save that
+                        // follows the workbook's (SaveAllUnsavedForPeriod) sends it to the server.
+                        if (ct1.ColumnName != rowCo) ct1.IsWorkbookCommentModified = true;
+                        ct1.ColumnName = rowCo;
                     }
                 }
                 v++;
