@@ -39,7 +39,11 @@ namespace RenveFen.Client.Helpers.DevxCustomCommands
             {
                 base.ApplyPermissions();
 
-                WorksheetProtectionUtils.SetRenveFenCustomPassword(Control.Document.Worksheets.ActiveWorksheet, this.Password, Program.CurrentUser.FullName);
+                // A chart sheet is not a worksheet, so its password goes into the workbook's password
+                // pack under the active sheet's name, the steps SetRenveFenCustomPassword takes.
+                var passwordPack = Control.Document.RenveFenCustomPasswords();
+                passwordPack.SetPassword(Control.Document.Sheets.ActiveSheet.Name, this.Password, Program.CurrentUser.FullName);
+                passwordPack.SaveAndEmbedRenveFenPasswords(Control.Document);
             }
             catch (Exception exception)
             {
