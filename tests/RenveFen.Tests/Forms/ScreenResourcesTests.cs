@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -6,6 +8,8 @@ using System.Windows.Forms;
 using RenveFen.Client.Forms;
 using RenveFen.Client.UserControls.Calculations;
 using RenveFen.Client.UserControls.Calculations.Standard;
+using RenveFen.Data;
+using RenveFen.Data.Grid;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Configuration;
 using RenveFen.Tests.Utilities;
@@ -92,6 +96,57 @@ namespace RenveFen.Tests.Forms
             }
 
             Assert.True(reported > 0);
+        }
+
+        // Right-clicking a mapped Map cell of a CTC_M row on an editable CFC screen: the mapping can be unmapped, its sign
+        // swapped and its percentage set, as on the other rows.
+        [Fact]
+        public void CfcMenuOnAMappedCtcMCellOffersThePercentage()
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+            var mainField = typeof(MainForm).Assembly.GetType("RenveFen.Client.Program").GetField("MainTCForm", any);
+            var previousMain = mainField.GetValue(null);
+            var server = new LocalServer((request, body) => Tuple.Create(200, "[]"));
+            var manager = RenveFenUserSettingsManager.Instance;
+            try
+            {
+                manager.LoadSettings(true);
+                manager.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+                using (var main = new MainForm())
+                {
+                    mainField.SetValue(null, main);
+                    using (var cfc = new CfcControl())
+                    {
+                        var grid = (DataGridView)typeof(CfcControl).GetField("dgvCTC", any).GetValue(cfc);
+                        typeof(CfcControl).GetMethod("CreateMappingMenu", any).Invoke(cfc, new object[] { grid });
+                        typeof(CfcControl).GetField("_editable", any).SetValue(cfc, true);
+                        var mapping = new WorksheetMapping { ItemType = SelectHelper.CreateTag("CFC", string.Empty), ItemID = 5 };
+                        typeof(XmlObject).GetProperty("IsPopulated").SetValue(mapping, true);
+                        typeof(RenveFen.Client.UserControls.Base.MappableControl).GetProperty("ThisWorksheetMappings").SetValue(cfc, new List<WorksheetMapping> { mapping });
+                        grid.Columns.Add("Map", "Map");
+                        var row = new DataGridViewRow { Tag = new Row { CalculationGroupCode = "CTC_M", LocalData = new Dictionary<string, object>() } };
+                        row.CreateCells(grid);
+                        row.Cells[0].Tag = new CellTag(CellType.UserInputted, 5);
+                        grid.Rows.Add(row);
+                        grid.CurrentCell = grid.Rows[0].Cells[0];
+
+                        // A right-click sets the menu's source grid (Mono's internal setter) and raises Opening.
+                        typeof(ContextMenuStrip).GetMethod("SetSourceControl", any).Invoke(grid.ContextMenuStrip, new object[] { grid });
+                        typeof(CfcControl).GetMethod("ContextMenuStrip_Opening", any).Invoke(cfc, new object[] { grid.ContextMenuStrip, new CancelEventArgs() });
+
+                        Assert.True(grid.ContextMenuStrip.Items["Unmap"].Enabled);
+                        Assert.True(grid.ContextMenuStrip.Items["Percentage"].Enabled);
+                    }
+                }
+            }
+            finally
+            {
+                mainField.SetValue(null, previousMain);
+                server.Dispose();
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", any)?.SetValue(manager, null);
+                manager.LoadSettings(true);
+                RenveFen.Client.Helpers.RestClient.ResetInstance();
+            }
         }
     }
 }

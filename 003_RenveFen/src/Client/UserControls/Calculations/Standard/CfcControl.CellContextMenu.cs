@@ -84,10 +84,7 @@ namespace RenveFen.Client.UserControls.Calculations.Standard
                     itemMap.Enabled = false;
                     itemUnmap.Enabled = true;
                     itemSwapSign.Enabled = true;
-                    // In the CTC_M group this sets Visible rather than Enabled. The percentage
-                    // item therefore stays disabled from the reset above, even when the cell is
-                    // mapped.
-                    itemPercentage.Visible = true;
+                    itemPercentage.Enabled = true;
                 }
                 else
                 {
