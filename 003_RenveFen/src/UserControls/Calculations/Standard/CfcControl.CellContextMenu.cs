@@ -55,11 +55,11 @@ namespace RenveFen.UserControls.Calculations.Standard
             WorksheetMapping m = ThisWorksheetMappings.SelectDetail("CFC", string.Empty, id);
 
             // Rows outside group "CTC_M" tie all three items to one mapping state: a populated
-            // mapping enables unmap and sign swap and shows the percentage item, and map is
+            // mapping enables unmap and shows the sign swap and percentage items, and map is
             // enabled only when unmap is not.
             if (type != "CTC_M")
             {
-                percentageItem.Visible = swapItem.Enabled = unmapItem.Enabled = m.IsPopulated;
+                percentageItem.Visible = swapItem.Visible = unmapItem.Enabled = m.IsPopulated;
 
                 mapItem.Enabled = !unmapItem.Enabled;
             }
