@@ -313,13 +313,14 @@ namespace RenveFen.UserControls {
             }
             set {
                 var value1 = value as ParameterisedInputValue;
-                if (value1 != null) {
+                if (value1 != null || value == null || value is DBNull) {
                     CurrentValue = value1;
                 }
 
                 // EditValue here reads back CurrentValue, so the base value is always rebuilt from
-                // the editor text and the selected delimiter, never the object passed in; a value
-                // that is not a ParameterisedInputValue leaves the current state unchanged.
+                // the editor text and the selected delimiter, never the object passed in; null or
+                // DBNull (a bound record with no value) clears the editor, and any other value that
+                // is not a ParameterisedInputValue leaves the current state unchanged.
                 base.EditValue = EditValue;
             }
         }

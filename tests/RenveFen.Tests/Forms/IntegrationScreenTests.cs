@@ -34,6 +34,23 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // A parameter editor bound to records clears when it moves from a record with a URL to one with none, rather
+        // than showing and handing back the earlier record's URL.
+        [Fact]
+        public void ParameterEditorClearsOnARecordWithNoValue()
+        {
+            var records = new BindingSource { DataSource = new List<AdvancedHttpRequestSettings> { new AdvancedHttpRequestSettings("http://host/a"), new AdvancedHttpRequestSettings { Url = null } } };
+
+            using (var screen = new WebServiceDataSource())
+            {
+                var url = All(screen).OfType<ParameterTextEdit>().Single();
+                url.DataBindings.Add("EditValue", records, "Url");
+                records.MoveNext();
+
+                Assert.Equal("", url.CurrentValue.RawValue);
+            }
+        }
+
         // Comparing data imports: an import set as the importer stores it (DataTableHelpers.GetBytes) reads back.
         [Fact]
         public void ImportCompareReadsAStoredImportSet()

@@ -786,11 +786,12 @@ namespace RenveFen.Client.UserControls
                     var __startingTimestamp = __logger.ShouldTrace("set_EditValue(Object)", __methodArguments, new[] { "value" }, new object[] { value }) ? System.Diagnostics.Stopwatch.GetTimestamp() : default;
                     try {
                         __logger.TraceEnter("set_EditValue(Object)", __methodArguments, new[] { "value" }, new object[] { value });
-                        // Only a ParameterisedInputValue is taken. Null, strings and other types
-                        // fall through without touching the current content.
+                        // A ParameterisedInputValue is taken, and null or DBNull (a bound record
+                        // with no value) clears the content. Strings and other types fall through
+                        // without touching it.
                         var assignValue = value as ParameterisedInputValue;
 
-                        if (assignValue != null) {
+                        if (assignValue != null || value == null || value is DBNull) {
                             // Routing through CurrentValue keeps _rawValue, the selected delimiter
                             // and the inner editor text in step with one another.
                             CurrentValue = assignValue;
