@@ -71,13 +71,15 @@ namespace RenveFen.Logic
                     });
                 }
 
-                // Create a new calculation item for CTC from the template item
+                // Create a new calculation item for CTC from the template item, or from the item
+                // itself when no template line links to it
+                var sourceCalcItem = existingCalcItemFromTempleteForCTC ?? calcItem;
                 newItem = db.CalculationItem.Create();
-                newItem.CalculationGroupID = existingCalcItemFromTempleteForCTC.CalculationGroupID;
-                newItem.DisplayText = existingCalcItemFromTempleteForCTC.DisplayText;
+                newItem.CalculationGroupID = sourceCalcItem.CalculationGroupID;
+                newItem.DisplayText = sourceCalcItem.DisplayText;
                 // The new line takes over the template line's link to the original item.
                 newItem.LinkedCalculationItemID = calculationItemID;
-                newItem.Sequence = existingCalcItemFromTempleteForCTC.Sequence;
+                newItem.Sequence = sourceCalcItem.Sequence;
                 newItem.ForTemplate = true;
                 newItem.CreatedByUserID = lockInfo.UserID;
                 newItem.DateCreated = DateTime.Now;
