@@ -79,6 +79,7 @@ namespace RenveFen.Logic
                         // whatever the new entity holds at that point, not a key issued by the
                         // database.
                         var newItem = db.CalculationItem.Create();
+                        db.CalculationItem.Add(newItem);
 
                         LogLogic.LogChange(db.TransactionID, newItem.CalculationItemID, lockInfo.UserID, newItem,
                             calcItem =>
@@ -123,14 +124,17 @@ namespace RenveFen.Logic
                         // caption.
                         currentCalcItems.Add(newItem);
 
+                        // Saved here so the CTC items below take the new item's key.
+                        await db.SaveChangesAsync();
+
                         var newCTCItem = db.CTCItem.Create();
+                        db.CTCItem.Add(newCTCItem);
 
                         LogLogic.LogChange(db.TransactionID, newCTCItem.CTCItemID, lockInfo.UserID, newCTCItem,
                             newItemCTCItem =>
                             {
                                 newItemCTCItem.CalcHeaderID = calcHeaderID;
-                                // Links to the new item's CalculationItemID as it stands inside
-                                // this loop, before this item's SaveChangesAsync.
+                                // Links to the key the save above gave the new item.
                                 newItemCTCItem.CalculationItemID = newItem.CalculationItemID;
 
                                 newItemCTCItem.Depreciation = false;
@@ -160,6 +164,7 @@ namespace RenveFen.Logic
                             foreach (var companyIncomeCategory in incomeCategories)
                             {
                                 var specialNewItem = db.CTCItem.Create();
+                                db.CTCItem.Add(specialNewItem);
 
                                 LogLogic.LogChange(db.TransactionID, specialNewItem.CTCItemID, lockInfo.UserID, specialNewItem,
                                     specialNewItemCTCItem =>
@@ -192,8 +197,7 @@ namespace RenveFen.Logic
                             }
                         }
 
-                        // Saving inside the loop writes each item and its CTC rows as a separate
-                        // batch.
+                        // Saving inside the loop writes each item's CTC rows as a separate batch.
                         await db.SaveChangesAsync();
                     }
 
