@@ -37,7 +37,7 @@ namespace RenveFen.Logic
                 // previous run. The order of tries is fixed: this group with the previous item
                 // first, then the previous group with this item, then the previous group with the
                 // previous item.
-                var lastCalcItem = ch.prevCalcItemList.Where(x => x.CalculationGroupID == calcItem.CalculationGroupID).FirstOrDefault() ?? new CalculationItem();
+                var lastCalcItem = ch.prevCalcItemList.Where(x => x.CalculationGroupID == calcItem.CalculationGroupID && x.DisplayText == calcItem.DisplayText).FirstOrDefault() ?? new CalculationItem();
 
                 var calcGroupPP = EnumerableFilter.FilterByCode(ch.prevCalcGroupList, calcGroup.GroupCode);
 
