@@ -91,16 +91,14 @@ namespace RenveFen.Logic
                 // Views are paired with their clones by Name, so two previous views with the same
                 // name, or a name missing from the clones, make Single throw.
                 var newDisbsView = newDisbsViewsList.Single(x => x.Name == previousDisbsView.Name);
+                newDisbsView.DISBSHeaderID = newDISBS.DISBSHeaderID;
+                newDisbsView.DISBSHeader = newDISBS;
 
                 // Create new DISBS items based from previous values
                 var prevDisbsItems = previousDisbsItemsList.Where(x => x.DISBSViewID == previousDisbsView.DISBSViewID).ToList();
 
                 var groupsDISBS = companyCalculationGroups.FilterCalculationGroupsDISBSByDISBSItems(prevDisbsItems).OrderBy(cg => cg.Sequence);
                 var itemsDISBS = companyCalculationItems.FilterCalculationItemsDISBSByDISBSItems(prevDisbsItems);
-
-                // From here on the template item list is replaced by the items the previous view
-                // actually used. So each view's loop covers only items that already existed in it.
-                calcItems = itemsDISBS;
 
                 foreach (var groupByCode in groupsForTemplate)
                 {
