@@ -27,8 +27,8 @@ namespace RenveFen.Logic
             await db.CTLOBItem.Where(x => x.CTLOBHeader.LastAcceptedTaxYearID == taxYearId).DeleteFromQueryAsync();
             await db.CTLOBHeader.Where(x => x.LastAcceptedTaxYearID == taxYearId).DeleteFromQueryAsync();
             await db.RTLItem.Where(x => x.TaxYearID == taxYearId).DeleteFromQueryAsync();
-            await db.RTLOBHeader.Where(x => x.LastAcceptedTaxYearID == taxYearId).DeleteFromQueryAsync();
             await db.RTLOBItem.Where(x => x.RTLOBHeader.LastAcceptedTaxYearID == taxYearId).DeleteFromQueryAsync();
+            await db.RTLOBHeader.Where(x => x.LastAcceptedTaxYearID == taxYearId).DeleteFromQueryAsync();
             await db.TaxYear.Where(x => x.TaxYearID == taxYearId).DeleteFromQueryAsync();
             try
             {
