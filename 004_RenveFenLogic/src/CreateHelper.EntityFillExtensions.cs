@@ -87,8 +87,8 @@ namespace RenveFen.Logic
                 db.CalcHeader.Add(x);
 
                 // With save false the header has not been inserted yet, so x.Id still holds its
-                // default value when the history row copies it below. Only the final save then
-                // writes both records.
+                // default value when the history row copies it below; the history row is therefore
+                // also linked to the header itself, and the final save fills in its key.
                 if (save)
                     db.SaveChanges();
 
@@ -97,6 +97,7 @@ namespace RenveFen.Logic
                 db.CalculationStateHistory.Add(new CalculationStateHistory()
                 {
                     CalcHeaderID = x.Id,
+                    CalcHeader = x,
                     PreviousState = null,
                     NewStateID = x.CalculationStateId,
                     ChangedUserID = lockInfo.UserID

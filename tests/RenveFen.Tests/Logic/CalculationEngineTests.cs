@@ -34,6 +34,7 @@ namespace RenveFen.Tests.Logic
             Assert.Equal((1, 5, 7, 2), (header.CalculationTypeId, header.CompanyId, header.TaxPeriodId, header.CalculationStateId));
             Assert.Equal((9, 9), (header.CreatedByUserID, header.ModifiedByUserID));
             var history = db.CalculationStateHistory.Single();
+            Assert.Same(header, history.CalcHeader);
             Assert.Null(history.PreviousState);
             Assert.Equal((2, 9), (history.NewStateID, history.ChangedUserID));
         }
