@@ -414,11 +414,11 @@ namespace RenveFen.Logic
                 // above.
                 if (RTCIncomeType.Refined == incomeType)
                 {
-                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateUnrefined(value));
+                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateRefined(value));
                 }
                 else
                 {
-                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateRefined(value));
+                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateUnrefined(value));
                 }
 
                 CalculationItem itemJ2 = EnumerableFilter.FilterBySequence(rtcJItems, 2);
@@ -435,11 +435,11 @@ namespace RenveFen.Logic
 
                 if (RTCIncomeType.Refined == incomeType)
                 {
-                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateUnrefinedCapped(value));
+                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateRefinedCapped(value));
                 }
                 else
                 {
-                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateRefinedCapped(value));
+                    LogLogic.LogChange(db.TransactionID, (long)rtc.RTCHeaderID, lockInfo.UserID, rtc, (proxy) => proxy.UpdateRateUnrefinedCapped(value));
                 }
 
                 CalculationItem itemJ3 = EnumerableFilter.FilterBySequence(rtcJItems, 3);
