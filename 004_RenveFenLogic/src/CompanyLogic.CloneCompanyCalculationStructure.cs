@@ -405,7 +405,7 @@ namespace RenveFen.Logic {
 
                         await channel.SendUpdateAsync(waitTask.UpdateTask(string.Concat("Creating DISBS template for ", newCompanyData.Name, "..."), stepOffset + 10));
                         var newDisbsHeader = CreateHelper.CreateDISBSHeader(db, newCompany.CompanyID, newTaxPeriod.TaxPeriodID, lockInfo, true);
-                        await db.SaveChangesAsync(); // CreateDISBSHeader does not save even with save true: the new row's ID is read below
+                        await db.SaveChangesAsync(); // the new row's ID is read below
                         var disbsItemMaps = new Dictionary<DISBSView, Dictionary<long, long>>();
                         foreach (var disbsView in disbsViews) {
                             disbsItemMaps[disbsView] = new Dictionary<long, long>();

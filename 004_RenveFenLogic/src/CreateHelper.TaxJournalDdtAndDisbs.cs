@@ -55,6 +55,7 @@ namespace RenveFen.Logic
                     // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
                     // item.Opzionale = ""; (no such field in the model)
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
@@ -93,6 +94,7 @@ namespace RenveFen.Logic
                     // item.ModificationInfo = lockInfo.ModificationInfo; (stamped by ModifyLockInfo above)
                     // item.Opzionale = ""; (no such field in the model)
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
@@ -150,6 +152,7 @@ namespace RenveFen.Logic
                     item.DTCItemID = dtcItemID;
                     item.DDTItemID = ddtItemID;
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
@@ -165,6 +168,7 @@ namespace RenveFen.Logic
                     item.TaxPeriodID = taxPeriodID;
                     LogLogic.ModifyLockInfo(item, lockInfo, save); // the model keeps the modification info as ModifiedByUserID/DateModified
                 });
+            if (save) db.SaveChanges();
             return entity;
         }
 
