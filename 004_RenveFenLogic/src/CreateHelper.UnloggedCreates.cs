@@ -617,15 +617,15 @@ namespace RenveFen.Logic
             x.ModifiedByUserID = lockInfo.UserID;
 
             db.ProvHeader.Add(x);
-            db.SaveChanges();
+            if (save)
+                db.SaveChanges();
 
             // The history row takes ProvHeaderID from the new header. Entity Framework fills a
-            // store-generated key only once SaveChanges has written the header, so the header must
-            // be saved before this row is added.
-            db.CalculationStateHistory.Add(new CalculationStateHistory() { ProvHeaderID = x.ProvHeaderID, PreviousState = null, NewStateID = x.CalculationStateID, ChangedUserID = lockInfo.UserID });
-            // This save runs whatever the save flag says, so createProvHeader always writes to the
-            // database before it returns.
-            db.SaveChanges();
+            // store-generated key only once SaveChanges has written the header, so with save false
+            // the row is also linked to the header itself, and the caller's save fills in its key.
+            db.CalculationStateHistory.Add(new CalculationStateHistory() { ProvHeaderID = x.ProvHeaderID, ProvHeader = x, PreviousState = null, NewStateID = x.CalculationStateID, ChangedUserID = lockInfo.UserID });
+            if (save)
+                db.SaveChanges();
         }
 
         /// <summary>
