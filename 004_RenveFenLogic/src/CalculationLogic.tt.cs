@@ -402,7 +402,7 @@ namespace RenveFen.Logic
                                     //process
                                     DBHandler.DimUsersSetBypassCheckAndSetUser(db, true);
 
-                                    CalculationLogic.CalculateCTL(db, taxPeriodID, lockInfo);
+                                    await CalculationLogic.CalculateCTL(db, taxPeriodID, lockInfo);
 
                                     processItl = false;
 
