@@ -54,6 +54,21 @@ namespace RenveFen.Tests.Logic
             Assert.Equal(("4000", "4200"), (db.GLRItem.Find(3L).AccountNumber, db.GLRItem.Find(4L).AccountNumber));
         }
 
+        // CTC/UpdateListOfCellValues: a GLR description cell (CellType.CalculationItem) renames the item it names and
+        // leaves its captured amount as it was.
+        [Fact]
+        public async Task PostedGlrDescriptionKeepsTheCapturedAmount()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.GLRItem.Add(new GLRItem { GLRItemID = 3, GLRHeaderID = 1, Description = "Debtors", CapturedAmount = 250m });
+
+            var cell = new XmlDataGridMultiplePaste { CellType = CellType.CalculationItem, ControlType = "GLR", CalculationItemID = 3, CellDisplaytext = "Trade debtors" };
+            var messages = await CTCLogic.UpdateListOfCellValues(db, new List<XmlDataGridMultiplePaste> { cell }, RouteJobTests.Editor("GLR"));
+
+            Assert.Empty(messages);
+            Assert.Equal(("Trade debtors", 250m), (db.GLRItem.Find(3L).Description, db.GLRItem.Find(3L).CapturedAmount));
+        }
+
         // CTL/UpdateCellValue with accepted opening balances (CTLLogic.UpdateCellValuePassthrough): a CTL_K value
         // changed from 100 to 80 is stored and posted as a new JN_14 journal line holding the -20 delta in DR, CR and
         // both year-to-date figures.

@@ -416,8 +416,7 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
             // Item rows: the cell types are those the client posts back (DiamondControl account number, Textbox
             // description, Currency for OriginalAmount and RenveFenAmount); CTC/UpdateListOfCellValues routes DiamondControl
             // to UpdateGlrAccountNumber (AccountNumber) and Currency to UpdateGLROriginalValue ((FC)OriginalAmount) and
-            // UpdateGLRCapturedValue ((FC)CapturedAmount), not Textbox: UpdateGLRDescription would also set CapturedAmount
-            // from the cell's value, which the client's Textbox post leaves 0.
+            // UpdateGLRCapturedValue ((FC)CapturedAmount), not Textbox.
             // The client's mapping, select-from-map and double-click paths also read the Currency-tagged amount cells.
             // The other amounts are computed by CalculateGLR and shown read-only.
             for (int i = 0; i < glrItems.Count; i++)

@@ -157,12 +157,9 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR
                         if (!found)
                         {
                             // The change goes through the change log with the user from the lock.
-                            // The captured amount is overwritten as well as the description, using
-                            // the cell's value as pasted, with no rounding applied.
                             LogLogic.LogChange<GLRItem>(db.TransactionID, item.GLRItemID, lockInfo.UserID, item, 
                             delegate(GLRItem a)
                             {
-                                a.CapturedAmount = cell.CellValue;
                                 a.Description = cell.CellDisplaytext;
                             });
 
