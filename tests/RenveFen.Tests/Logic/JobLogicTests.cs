@@ -291,6 +291,19 @@ namespace RenveFen.Tests.Logic
             Assert.Null(await JournalPushingLogic.GetJournalPushingDefinition(db, 13));
         }
 
+        // Job 43 (GLR journals, GLR/AddGLRJournal): the new journal is stored under its header on the given item for
+        // both sides, stamped with the user.
+        [Fact]
+        public async Task AddedGlrJournalIsStoredUnderItsHeader()
+        {
+            var db = new FakeRenveFenDbContext();
+
+            await RenveFen.Logic.Calculations.Accrual.GLR.GeneralLedgerReconLogic.AddGLRJournal(db, 1, 3, RouteJobTests.Editor("GLR"));
+
+            var journal = db.GLRJournal.Single();
+            Assert.Equal((1, 3L, 3L, 4), (journal.GLRHeaderID, journal.DRItemID, journal.CRItemID, journal.CreatedByUserID));
+        }
+
         // Job 33 (web-service settings): a new setting is added, a known one is updated in place.
         [Fact]
         public async Task WebServiceSettingsAreAddedThenUpdated()

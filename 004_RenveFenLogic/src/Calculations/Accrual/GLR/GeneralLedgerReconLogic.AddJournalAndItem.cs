@@ -18,7 +18,13 @@ namespace RenveFen.Logic.Calculations.Accrual.GLR {
                 GLRJournal glrJournal = db.GLRJournal.Create();
                 LogLogic.LogChange(db.TransactionID, glrJournal.GLRJournalID, lockInfo.UserID, glrJournal, x => {
                     x.CRItemID = glrItemID;
+                    x.DRItemID = glrItemID;
+                    x.CreatedByUserID = lockInfo.UserID;
+                    x.ModifiedByUserID = lockInfo.UserID;
+                    x.GLRHeaderID = glrHeaderID;
                 });
+                db.GLRJournal.Add(glrJournal);
+                await db.SaveChangesAsync();
             } finally {
                 if (lockInfo.OnceOff) await RenveFen.Logic.Global.LockLogic.RemoveScreenLock(db, lockInfo);
             }
