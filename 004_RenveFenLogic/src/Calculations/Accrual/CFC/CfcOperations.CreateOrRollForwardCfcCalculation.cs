@@ -15,8 +15,8 @@ public static partial class CfcOperations
 {
     public static async Task CreateOrRollForwardCfcCalculation(
         IRenveFenDbContext db, 
-        int parentId, 
         int controlledForeignCompanyId, 
+        int parentId, 
         CfcParent parentType, 
         ControlledForeignCompanyCalculation? sourceCfcCalculation, 
         int? newCurrencyId, 
