@@ -260,10 +260,9 @@ namespace RenveFen.Logic
                                 }
                             });
 
-                            // IncomeCategories starts as data.CICs itself, so the copies added
-                            // below end up in that same list. The loop that follows enumerates
-                            // data.CICs while that list grows.
-                            var miningIncome = new CalculationLogic.CapexCalcData { Company = data.Company, CalculationID = data.TRYear.TRYearID, IncomeCategories = data.CICs };
+                            // IncomeCategories starts empty and holds only the copies added
+                            // below, as in the division loop above.
+                            var miningIncome = new CalculationLogic.CapexCalcData { Company = data.Company, CalculationID = data.TRYear.TRYearID, IncomeCategories = new List<CIC>() };
 
                             foreach (var cic in data.CICs)
                             {
