@@ -175,7 +175,7 @@ namespace RenveFen.Logic.CarbonX.Units
         [Trace]
         public double As(Enum unit)
         {
-            return UnitConverter.Convert(Value, Unit, unit);
+            return UnitExtensions.AsAnyUnit(this, unit);
         }
 
         /// <summary>
@@ -206,9 +206,9 @@ namespace RenveFen.Logic.CarbonX.Units
                     return new ExtraEnergy(As(Unit), extra);
                 case EnergyUnit unit1:
                     var baseUnit = (EnergyUnit)unit;
-                    // The argument is cast to EnergyUnit, so this call binds to the ToUnit(Enum)
-                    // overload and comes back through this switch.
-                    return ToUnit(baseUnit);
+                    // As above, the current value is passed through unchanged, here as an Energy
+                    // amount in the requested unit.
+                    return new Energy(As(Unit), baseUnit);
                 default:
                     throw new ArgumentException("Must be EnergyUnit or ExtraEnergyUnit", nameof(unit));
             }
@@ -254,8 +254,8 @@ namespace RenveFen.Logic.CarbonX.Units
         [Trace]
         double IQuantity<CurrencyUnit>.As(CurrencyUnit unit)
         {
-            // This forwards to As(Enum). The CurrencyUnit is boxed to Enum, and the shared
-            // converter performs the conversion.
+            // This forwards to As(Enum). The CurrencyUnit is boxed to Enum, and UnitExtensions
+            // performs the conversion.
             return As(unit);
         }
 
