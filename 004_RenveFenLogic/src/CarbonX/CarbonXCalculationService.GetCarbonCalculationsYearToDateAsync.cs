@@ -41,19 +41,19 @@ namespace RenveFen.Logic.CarbonX
             // resolve to at least one provider.
             var dataProvider = (await _dataProviderService.GetFullDataProviderHierarchyAsync(dataProviderId)).First();
 
-            // Remove CompanyYears based on not being InScope
+            // Remove CompanyYears based on not being InScope or not of the requested year
             foreach (var company in dataProvider.Companies)
             {
                 // ToList() snapshots the matches so that removing from CompanyYears does not
                 // change the collection while it is being enumerated.
-                foreach (var companyYear in company.CompanyYears.Where(x => x.InScope == false).ToList())
+                foreach (var companyYear in company.CompanyYears.Where(x => x.InScope == false || x.YearId != carbonxPeriod.carbonx_CompanyYear.YearId).ToList())
                 {
                     company.CompanyYears.Remove(companyYear);
                 }
             }
 
-            // Remove not closed off Years
-            foreach (var year2 in dataProvider.Years.Where(x => x.IsClosedOff == false).ToList())
+            // Remove not closed off Years and the other years
+            foreach (var year2 in dataProvider.Years.Where(x => x.IsClosedOff == false || x.Id != carbonxPeriod.carbonx_CompanyYear.YearId).ToList())
             {
                 dataProvider.Years.Remove(year2);
             }
