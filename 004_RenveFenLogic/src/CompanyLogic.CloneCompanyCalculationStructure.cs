@@ -346,8 +346,7 @@ namespace RenveFen.Logic {
                         var commentHelper = new CommentItemRollforwardHelper();
                         await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo, false, "Current Tax Liability", true);
                         // These are re-read after the Current Tax Liability template has been
-                        // copied. The RTL call on line 259 reuses these lists, so it does not see
-                        // templates added on line 258.
+                        // copied, and again after the Royalty Tax Liability template for the RTL call.
                         var newTemplates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, newCompany.CompanyID);
                         var newGroups = FetchHelper.SelectCalculationGroupsByCompany(db, newCompany.CompanyID);
                         var newItems = FetchHelper.SelectCalculationItemsByCompany(db, newCompany.CompanyID);
@@ -362,6 +361,9 @@ namespace RenveFen.Logic {
                         calcItemIDs = calculationItems.Where(x => calcGroupIDs.Contains(x.CalculationGroupID)).Select(x => x.CalculationItemID).ToList();
                         _InsertCalculationGroupsAndItems(db, templateMap, calcGroupIDs, groupMap, calculationGroups, calcItemIDs, itemMap, calculationItems, lockInfo);
                         await TemplateLogic.CopyCalculationTemplates(db, newCompany.CompanyID, sourceCompany.Id, lockInfo, false, "Royalty Tax Liability", true);
+                        newTemplates = DatabaseSelector.SelectCalculationTemplatesByCompany(db, newCompany.CompanyID);
+                        newGroups = FetchHelper.SelectCalculationGroupsByCompany(db, newCompany.CompanyID);
+                        newItems = FetchHelper.SelectCalculationItemsByCompany(db, newCompany.CompanyID);
                         await CalculationLogic.CreateRtlCalculation(db, 0, newCompany, newCompany.CompanyID, newTaxPeriod, newTemplates, newGroups, newItems, groupMap, itemMap, previousTaxPeriod, commentHelper, lockInfo);
                         // RTC data is copied only when a real RTC header exists, meaning one with
                         // a non-zero creator. Otherwise newRtcHeader stays empty and the RTCH
