@@ -269,13 +269,13 @@ namespace RenveFen.Logic
                         switch (incomeRecognisedItem.Destination)
                         {
                             case IncomeStatementDestination.ProfitOrLoss:
-                                adjustedValue = tempEquityShare;
+                                adjustedValue = tempPLShare;
                                 break;
                             case IncomeStatementDestination.OtherComprehensiveIncome:
                                 adjustedValue = tempOCIShare;
                                 break;
                             case IncomeStatementDestination.Equity:
-                                adjustedValue = tempPLShare;
+                                adjustedValue = tempEquityShare;
                                 break;
                         }
 

@@ -115,6 +115,31 @@ namespace RenveFen.Tests.Logic
             Assert.Equal((20L, 150m, 60m), (line.CompanyJournalID, line.YearToDateDRValue, line.DRValue));
         }
 
+        // DISBS (CalculateDisbs) takes the rebate apportionment of the income-recognised split's P/L line: with a
+        // positive CTC_B amount of 100 the whole amount is shared out over the P/L line, so the category's P/L
+        // item carries 100 and its equity item nothing.
+        [Fact]
+        public void IncomeRecognisedSplitPutsThePLShareOnTheProfitOrLossItem()
+        {
+            CalculationGroup Group(int id, string code) => new CalculationGroup { CalculationGroupID = id, GroupCode = code };
+            CTCItem Ctc(int group, long? item, int? category, decimal value) =>
+                new CTCItem { CalculationGroupID = group, CalculationItemID = item, CompanyIncomeCategoryID = category, CalculationValue = value, ItemLevel = 1 };
+            var groups = new List<CalculationGroup> { Group(1, "CTC_Income_Recognised"), Group(2, "CTC_B"), Group(3, "CTC_V"), Group(4, "CTC_M"), Group(5, "CTC_K") };
+            var items = new List<CalculationItem> { new CalculationItem { CalculationItemID = 10, DisplayText = "Profit or (loss)" },
+                new CalculationItem { CalculationItemID = 11, DisplayText = "Other comprehensive income" }, new CalculationItem { CalculationItemID = 12, DisplayText = "Equity" } };
+            var ctcItems = new List<CTCItem> { Ctc(2, null, null, 100m), Ctc(2, null, 7, 50m), Ctc(5, null, 7, 100m), Ctc(1, 10, 7, 40m), Ctc(1, 11, 7, 0m), Ctc(1, 12, 7, 0m) };
+            var split = Ctc(2, 20, 7, 50m);
+            split.Destination = RenveFen.Data.DTO.IncomeStatementDestination.ProfitOrLoss;
+            ctcItems.Add(split);
+
+            var result = (CalculationLogic.IncomeRecognisedSplitInformation)typeof(CalculationLogic)
+                .GetMethod("IncomeRecognisedCalculations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .Invoke(null, new object[] { false, groups, items, ctcItems, new List<CompanyIncomeCategory> { new CompanyIncomeCategory { CompanyIncomeCategoryID = 7 } } });
+
+            decimal Rebate(RenveFen.Data.DTO.IncomeStatementDestination destination) => result.Lines.Single(x => x.IncomeStatementDestination == destination).RebateApportionment;
+            Assert.Equal((100m, 0m), (Rebate(RenveFen.Data.DTO.IncomeStatementDestination.ProfitOrLoss), Rebate(RenveFen.Data.DTO.IncomeStatementDestination.Equity)));
+        }
+
         // Clone calculations (Calculation/CloneCalculations): the template check compares the DDT and DISBS
         // items group by group. A DISBS_E item above Sequence 9 missing in the destination is allowed; a DDT
         // item that sits under another group in the destination is a mismatch.
