@@ -81,6 +81,7 @@ namespace RenveFen.Logic
             var infoItem = new CalculationReviewCommentItem
             {
                 CalcHeaderId = calcHeaderId,
+                CalculationItemID = calculationItemID,
                 CreatedBy = user,
                 ModifiedBy = user,
                 Created = DateTime.Now,
@@ -89,7 +90,7 @@ namespace RenveFen.Logic
                 IsActive = true
             };
             // The comment item is saved before the change is logged, so the log call sees the
-            // stored row. calculationItemID is not stored on the item; only calcHeaderId links it.
+            // stored row.
             db.CalculationReviewCommentItems.Add(infoItem);
             await db.SaveChangesAsync();
 
@@ -134,9 +135,7 @@ namespace RenveFen.Logic
             }
             else if (calculationItemID != null)
             {
-                // Runs only when calcHeaderId is null, so this filter matches rows whose
-                // CalcHeaderId is null rather than rows tied to calculationItemID.
-                db.CalculationReviewCommentItems.Where(x => x.CalcHeaderId == calcHeaderId).OrderByDescending(x => x.CalcReviewCommentItemID).Take(1).Delete();
+                db.CalculationReviewCommentItems.Where(x => x.CalcHeaderId == calcHeaderId && x.CalculationItemID == calculationItemID).OrderByDescending(x => x.CalcReviewCommentItemID).Take(1).Delete();
             }
             await db.SaveChangesAsync();
         }
