@@ -334,7 +334,7 @@ new DesignatedEntitiesDataProvider(db)
                                               }
 
                                               return calculatedUtilisedHere;
-                                          })(("CTC_P", $"Apply to offset tax {ChinaCompanySheetCalculator.GenerateSuffixForAssessableLossSection(residingIncomeCategoryId, lossesApplicationSequence)}", rtcItemCache))
+                                          })(("CTC_P", $"Apply to offset tax {ChinaCompanySheetCalculator.GenerateSuffixForAssessableLossSection(residingIncomeCategoryId, lossesApplicationSequence)}", new CalcItemCache<CTCItem>(db)))
                                           );
                 }
             }
