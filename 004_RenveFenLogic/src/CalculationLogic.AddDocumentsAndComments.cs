@@ -225,6 +225,7 @@ namespace RenveFen.Logic
                     obj.CalcHeaderId = CalcHeaderId;
                     obj.Comment = comment;
                 });
+                await db.SaveChangesAsync();
             }
             finally
             {
