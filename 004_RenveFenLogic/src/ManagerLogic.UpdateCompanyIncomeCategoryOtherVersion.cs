@@ -151,12 +151,11 @@ namespace RenveFen.Logic
         {
           List<string> capexGroups = new() { "CTC_P", "CTC_Q", "CTC_R" };
 
-          // Every CTCItem in these groups is loaded, and the query does not filter on company or
-          // calculation.
+          // Only this calculation's CTCItems in these groups for the updated category are zeroed.
           foreach (CTCItem calcItem in db.CTCItem
             .Include(x => x.CalculationGroup)
             .Include(x => x.CalculationItem)
-            .Where(x => capexGroups.Contains(x.CalculationGroup.GroupCode))
+            .Where(x => capexGroups.Contains(x.CalculationGroup.GroupCode) && x.CalcHeaderID == calcHeaderId && x.CompanyIncomeCategoryID == ic.ID)
             .ToList())
           {
             calcItem.CalculationValue = 0;
