@@ -23,9 +23,9 @@ namespace RenveFen.Logic
 				self.PushedData = item.PushedData;
 				self.ResponseData = item.ResponseData;
 				self.PushedSuccessfully = item.PushedSuccessfully;
-				// The business model holds the settings as JSON text, so they are serialized here;
-				// the reverse mapping assigns them back unchanged.
-				self.PushedSettings = Newtonsoft.Json.JsonConvert.SerializeObject(item.PushedSettings);
+				// The business model already holds the settings as JSON text, so they are stored
+				// unchanged, as the reverse mapping reads them.
+				self.PushedSettings = item.PushedSettings;
 
 				TraceLeave(methodInfo, startTicks, new string[] { null }, new object[] { self });
 				return (self);

@@ -291,6 +291,19 @@ namespace RenveFen.Tests.Logic
             Assert.Null(await JournalPushingLogic.GetJournalPushingDefinition(db, 13));
         }
 
+        // Job 43 (GLR journal posting, JournalPushing/SaveJournalPushingHistory): the pushed settings are stored and read back as sent.
+        [Fact]
+        public async Task JournalPushHistoryKeepsItsSettingsAsSent()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.User.Add(new User { UserID = 5, UserName = "anna" });
+
+            Assert.True(await JournalPushingLogic.SaveJournalPushingHistory(db, new RenveFen.Data.DataIntegration.JournalPushingHistory { JournalPushingDefinitionID = 3, PushedData = "[]", ResponseData = "ok", PushedSettings = "{\"url\":\"x\"}" }, 5));
+
+            var history = await JournalPushingLogic.RetrieveJournalPushingHistoryForJournalPushingDefinitionId(db, 3, 5);
+            Assert.Equal("{\"url\":\"x\"}", history.Single().PushedSettings);
+        }
+
         // Job 43 (GLR journals, GLR/AddGLRJournal): the new journal is stored under its header on the given item for
         // both sides, stamped with the user.
         [Fact]
