@@ -135,15 +135,16 @@ namespace RenveFen.Logic
                         // We can guarantee there is only one item for these groups per year because of the dialogs
                         if (calcGroup.GroupCode == "CTL_A")
                         {
-                            // CTL_A holds a single row per year, taken from the earliest year
-                            // before this call. Its value is rounded to the configured decimal
-                            // places, and only when the row was user-created.
+                            // CTL_A holds a single row per year. The new year's row takes the
+                            // value of the earliest year before this call, rounded to the
+                            // configured decimal places, and only when that row was user-created.
                             CTLOBItem CTLItem = ctlobitems.FilterByGroupAndTaxYear(calcGroup.CalculationGroupID, lastYear.TaxYearID);
                             if (CTLItem.CreatedByUserID != 0)
                             {
                                 var decimalPlaces = await RenveFen.Logic.Calculations.Global.GlobalLogic.GetDecimalPlaces(db);
                                 prior = Math.Round(CTLItem.Value, decimalPlaces);
                                 InitHelper.ProxyWithCopyBack(CTLItem, x => x, x => db.CTLOBItem.AddOrUpdate(x));
+                                ctlobitems.FilterByGroupAndTaxYear(calcGroup.CalculationGroupID, taxYear.TaxYearID).Value = prior;
                             }
                             CTLItem = null;
                             continue;

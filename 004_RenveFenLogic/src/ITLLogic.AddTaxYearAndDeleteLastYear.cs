@@ -140,10 +140,10 @@ namespace RenveFen.Logic
 
 							decimal backHistoryAmount = 0;
 
-							// ITL_A gets no items of its own. It only supplies backHistoryAmount
-							// from the earliest year's item, rounded to the system's decimal
-							// places. The amount stays 0 unless the matching ITL_A record has a
-							// creating user set.
+							// ITL_A takes backHistoryAmount from the earliest year's item, rounded
+							// to the system's decimal places, into the row the loop below creates
+							// for the new year. The amount stays 0 unless the matching ITL_A
+							// record has a creating user set.
 							if(calcGroup.GroupCode == "ITL_A")
 							{
 								var itlBackHistoryItem = calcItemITLOBItems.FilterByGroupAndTaxYear(calcGroup.CalculationGroupID, lastTaxYear.TaxYearID);
@@ -159,7 +159,6 @@ namespace RenveFen.Logic
 									{
 									});
 								}
-								continue;
 							}
 
 							foreach(var ty in taxYears)
