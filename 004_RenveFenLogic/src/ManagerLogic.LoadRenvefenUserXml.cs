@@ -83,13 +83,13 @@ namespace RenveFen.Logic
                     )
                     .ToArray();
 
-                // Precedence is Partner Admin, then Tax Preparer, then Tax Evaluator. First throws
-                // if the logged-in user has none of these roles.
+                // Precedence is Partner Admin, then Tax Preparer, then Tax Evaluator. A logged-in
+                // user with none of these roles gets null.
                 string logInUserRole = new string[] {
                     "Partner Admin",
                     "Tax Preparer",
                     "Tax Evaluator"
-                }.First(roleName => roleNames.Contains(roleName));
+                }.FirstOrDefault(roleName => roleNames.Contains(roleName));
 
                 //Boolean flag that should keep track of wether the logged in user
                 //is able to edit the selected renvefen user record.
