@@ -70,9 +70,9 @@ namespace RenveFen.Logic
                 rowCells.AddCell(columns.ColumnIndex("LoginName"), RenveFenUser.LogonName);
                 rowCells.AddCell(columns.ColumnIndex("Name"), RenveFenUser.Name);
                 rowCells.AddCell(columns.ColumnIndex("Email"), RenveFenUser.Email);
-                // Each user's SelectedCompanyID must match a company returned for the current
-                // user, or the CompanyName access fails.
-                rowCells.AddCell(columns.ColumnIndex("CompanyName"), Companies.FirstOrDefault(c => c.Id == RenveFenUser.SelectedCompanyID).CompanyName);
+                // A user whose SelectedCompanyID matches no company returned for the current user
+                // gets an empty company name.
+                rowCells.AddCell(columns.ColumnIndex("CompanyName"), Companies.FirstOrDefault(c => c.Id == RenveFenUser.SelectedCompanyID)?.CompanyName ?? "");
                 rowCells.AddCell(columns.ColumnIndex("StatusCode"), RenveFenUser.Status.CapitaliseFirstLetter() ?? "");
                 // The Role cell starts empty.
                 rowCells.AddCell(columns.ColumnIndex("Role"), "");
