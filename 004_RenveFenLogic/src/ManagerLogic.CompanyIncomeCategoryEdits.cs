@@ -366,9 +366,9 @@ namespace RenveFen.Logic
                                 TrackCategory,
                                 so =>
                                 {
-                                    // The counter starts at 1 and is stored as i + 1. The first
-                                    // kept entry gets 2, the next gets 3, and so on.
-                                    so.Sequence = i + 1;
+                                    // The counter starts at 1, so the first kept entry gets 1,
+                                    // the next gets 2, and so on.
+                                    so.Sequence = i;
                                     so.ModifiedByUserID = lockInfo.UserID;
                                     so.DateModified = DateTime.Now;
                                 });
