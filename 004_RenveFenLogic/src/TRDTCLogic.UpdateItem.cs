@@ -22,7 +22,6 @@ namespace RenveFen.Logic
 
             try
             {
-                long _trDtJournalid = 0;
                 //needed to recalc journal and TR
                 TRDTCItem trdtcItem = new TRDTCItem();
 
@@ -39,10 +38,10 @@ namespace RenveFen.Logic
                     UpdateItemPassthrough(db, trdtcItem, pst.IsFC, pst.CCA, pst.CTB, pst.CRJournal, _decimalPlaces, lockInfo);
                     // Saving after each item means earlier rows stay saved if a later row throws.
                     await db.SaveChangesAsync();
-                }
 
-                //this calculates the journal, which then recalculates the item into the TRDTC
-                await TRCalculationLogic.CalculateTRDTJournal(db, _trDtJournalid, lockInfo);
+                    //this calculates the item's journal, which then recalculates the item into the TRDTC
+                    await TRCalculationLogic.CalculateTRDTJournal(db, trdtcItem.TRDTCItemID, lockInfo);
+                }
 
                 //recalculate after journal entry
                 await TRCalculationLogic.CalculateTRDTC(db, trdtcItem.TRYearID, lockInfo);
