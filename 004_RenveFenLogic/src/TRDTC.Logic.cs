@@ -180,7 +180,8 @@ namespace RenveFen.Logic
 					}
 				}
 			}
-
+			// The group assignments above must be stored before the groups are queried below.
+			db.SaveChanges();
 
 			// make Sure that new calc groups are after the other calc groups (one group further)
 			if (newCalcGroup.CalculationGroupID > newLinkedCalcGroup.CalculationGroupID)
