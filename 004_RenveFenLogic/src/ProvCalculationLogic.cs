@@ -783,8 +783,7 @@ namespace RenveFen.Logic
                     var ext =
                         ((ProvCTCCol.ProvGroupCol)((ProvCTCCol)x).VariableItems.Where(v =>
                             v.GetType() == typeof(ProvCTCCol.ProvGroupCol)).Single());
-                    // Links with a default column id are skipped. A linked RTC column must exist,
-                    // because the queries below dereference provRTCCol.
+                    // Links with a default column id are skipped.
                     if (ext.CalculatedFrom.Where(cf => cf.ProvHeaderColID != default).Select(cf =>
                         db.ProvHeaderCol.Single(phc => phc.ProvHeaderColID == cf.ProvHeaderColID)).Any(dbCol =>
                         typeof(ProvRTCCol).IsAssignableFrom(dbCol.GetType())))
@@ -797,6 +796,9 @@ namespace RenveFen.Logic
                                 typeof(ProvRTCCol).IsAssignableFrom(dbCol.GetType()));
 
                     }
+                    // A column linked to no RTC column has no EBIT to carry, so it is skipped.
+                    if (provRTCCol == null)
+                        return;
 
                     // The nullable cast makes Sum return null on no rows, and the ?? turns that
                     // into 0 instead of throwing.
