@@ -51,7 +51,22 @@ namespace RenveFen.Logic
                 db.TRRTCItemMaps.AddOrUpdate(transactionID, trrtcItemMap);
             }
 
-            // One save covers every cleared map. If no map matched, there is nothing to save.
+            // The given item's maps then take the row in the same column.
+            foreach (var trrtcItemMap in db.TRRTCItemMaps.Where(m => m.TRRTCItemID == itemID).ToList())
+            {
+                if (itemType == TRRTCItemType.TransitionalCreditRefined)
+                {
+                    trrtcItemMap.TransitionalCreditRefinedRow = row;
+                }
+                else
+                {
+                    trrtcItemMap.TransitionalCreditUnrefinedRow = row;
+                }
+
+                db.TRRTCItemMaps.AddOrUpdate(transactionID, trrtcItemMap);
+            }
+
+            // One save covers every cleared and every newly mapped map.
             await db.SaveChangesAsync();
         }
 #endif
