@@ -285,9 +285,9 @@ namespace RenveFen.Logic
                                 // carrying amount.
                                 item.Difference = Decimal.Subtract(Decimal.Parse(item.CellValue), trData.ClosingTB).ToString();//convert to numerical
 
-                                // For a tax-base paste the closing carrying amount is passed where
-                                // the opening one is used elsewhere.
-                                await DoAdjustmentCore(db, trData.TRYearID, item.CellID, false, trData.ClosingCA, trData.OpeningTB,
+                                // Opening carrying amount and tax base are passed as the
+                                // adjustment base, as for a carrying-amount paste.
+                                await DoAdjustmentCore(db, trData.TRYearID, item.CellID, false, trData.OpeningCA, trData.OpeningTB,
                                     Constant.DefaultCRCAJournal, trData.DefaultJournal,
                                     DTCOBAdjustType.Both, lockInfo).ConfigureAwait(false);
                             }
