@@ -39,9 +39,8 @@ namespace RenveFen.Logic
                 if (!attachmentsForThisTransfer.Any())
                 {
                     RenderedWorkbookContainer renderedWorkbook = await WorkbookCacheHelper.GetRenderedWorkbookByCalculationTypeAndIdAsync(db, worksheetAttachment.CalculationType, worksheetAttachment.CalculationID, lockInfo.UserID);
-                    // First throws if no defined name refers to this attachment ID, which aborts
-                    // the delete; the finally block still releases a once-off lock and saves.
-                    DefinedName everythingUsingAttachment = renderedWorkbook.RenderedWorkbook.DefinedNames.First(x => x.RefersTo.Replace("=", string.Empty).Equals(worksheetAttachmentID.ToString()));
+                    // The attachment's defined name refers to the cell that marks it.
+                    DefinedName everythingUsingAttachment = renderedWorkbook.RenderedWorkbook.DefinedNames.First(x => x.Name.Equals(worksheetAttachment.DefinedName));
                     WorkbookHelper.ClearAttachmentCell(renderedWorkbook.RenderedWorkbook.GetCell(everythingUsingAttachment.RefersTo.Replace("=", string.Empty)));
                     renderedWorkbook.RenderedWorkbook.DefinedNames.Remove(everythingUsingAttachment);
                     await UpdateWorkbook(db, worksheetAttachment.CalculationType, worksheetAttachment.CalculationID, renderedWorkbook, false, lockInfo);

@@ -58,5 +58,26 @@ namespace RenveFen.Tests.Logic
             Assert.Equal(new byte[] { 7, 8 }, added.Attachment);
             Assert.True(saves() > 0);
         }
+
+        // Workbook/DeleteAttachment: deleting a calculation's last attachment clears its cell's marker and drops the
+        // cell's attachment name along with the stored attachment.
+        [Fact]
+        public async Task DeletingTheLastAttachmentClearsItsCell()
+        {
+            var db = new FakeRenveFenDbContext();
+            db.WorksheetAttachment.Add(new WorksheetAttachment { WorksheetAttachmentID = 1, CalculationType = "TP", CalculationID = 10, DefinedName = "_____ATTACH_____B2", Sequence = 1, FileName = "old.pdf" });
+            db.CalcHeader.Add(new CalcHeader { TaxPeriodId = 10, CalculationType = new CalculationType { CalculationTypeID = 1 } });
+            db.Workbook.Add(new Workbook { WorkbookID = 1, CalculationID = 10 });
+            var workbook = new DevExpress.Spreadsheet.Workbook();
+            workbook.Worksheets.Add("Data").Cells["B2"].Value = "@";
+            workbook.DefinedNames.Add("_____ATTACH_____B2", "=Data!B2");
+            RouteJobTests.CacheWorkbook(db, "TP", 10, 1, workbook);
+
+            await WorkbookLogic.DeleteAttachment(db, 1, RouteJobTests.Editor("TP"));
+
+            Assert.Empty(db.WorksheetAttachment);
+            Assert.True(workbook.Worksheets["Data"].Cells["B2"].Value.IsEmpty);
+            Assert.Empty(workbook.DefinedNames);
+        }
     }
 }
