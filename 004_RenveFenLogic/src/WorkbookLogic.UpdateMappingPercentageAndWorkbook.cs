@@ -241,7 +241,7 @@ namespace RenveFen.Logic
                                     // cell's calculated value is collected once per sheet. This
                                     // happens before the cell's name is cleared on the next line.
                                     if (changedSt.Contains(wbSheet.GetCalculatedCellValue(c.CellReference).ToString()) == false)
-                                        changedSt.Add(((string)wbSheet.GetCalculatedCellValue(c.CellReference)).ToString());
+                                        changedSt.Add(wbSheet.GetCalculatedCellValue(c.CellReference).ToString());
                                 }
                                 wbSheet.Rows.GetSet(c.CellReference).Name = null;
                             }
