@@ -294,7 +294,6 @@ namespace RenveFen.Logic
                 if ( calcTypesToRecalc.Contains( "RTC" ) && !calcedProvisional )
                     await ProvCalculationLogic.CalculateProvRTC( db, provHeaderID, lockInfo, false );
 
-                rowRangesToRemove.Clear();
                 // Mappings to system-created items are removed only after the recalculation has
                 // finished.
                 if (rowsToRemove.Count > 0)
