@@ -115,7 +115,7 @@ namespace RenveFen.Logic
         }
 
         /// <summary>
-        /// Renames one calculation item, then copies the new name onto at most one item of the same
+        /// Renames one calculation item, then copies the new name onto every item of the same
         /// template that links to it, prefixed with that item's group name.
         /// </summary>
         public static async Task UpdateCalculationItem(this IRenveFenDbContext db, long calculationItemID, string displayText, LockInfo lockInfo)
@@ -152,9 +152,6 @@ namespace RenveFen.Logic
                                 // " - ", e.g. group "Income" and name "Rent" give "Income - Rent".
                                 entity.DisplayText = "{0} - {1}".FormatInvariant(itemGroup?.DisplayText, displayText);
                             });
-                        // Only the first linking item is updated; any further items linking to the
-                        // same ID keep their old text.
-                        break;
                     }
                 await db.SaveChangesAsync();
             }
