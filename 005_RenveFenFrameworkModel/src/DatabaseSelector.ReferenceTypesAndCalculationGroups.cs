@@ -18,9 +18,7 @@ namespace RenveFen.Framework.Model
 		}
 		public static async Task<List<ReferenceType>> SelectAllReferenceTypes(this IRenveFenDbContext db)
 		{
-			// Passes 1 as the single parameter to the same query used for one type, so what "all"
-			// returns depends on how REFERENCETYPE_SELECT treats that value.
-			return await db.Database.SqlQuery<ReferenceType>(REFERENCETYPE_SELECT, 1).ToListAsync();
+			return await db.Database.SqlQuery<ReferenceType>(REFERENCETYPES_SELECT_ALL).ToListAsync();
 		}
 		public static ReferenceType SelectReferenceType(this IRenveFenDbContext db, int referenceTypeID)
 		{
