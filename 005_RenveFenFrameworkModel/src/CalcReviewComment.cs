@@ -81,9 +81,8 @@ namespace RenveFen.Framework.Model
 
         public CalcReviewComment()
         {
-            // New review comments start closed, not open; code that raises a new comment for
-            // review must set IsClosed to false explicitly.
-            this.IsClosed = true;
+            // New review comments start open for review.
+            this.IsClosed = false;
             this.DateCreated = DateTime.Now;
             this.DateModified = DateTime.Now;
             this.Active = true;

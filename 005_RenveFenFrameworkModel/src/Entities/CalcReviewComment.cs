@@ -14,8 +14,8 @@ namespace RenveFen.Framework.Model.Entities
     {
         public CalcReviewComment()
         {
-            // New comments start closed, active and stamped with the local time, not UTC.
-            this.IsClosed = true;
+            // New comments start open, active and stamped with the local time, not UTC.
+            this.IsClosed = false;
             this.DateCreated = DateTime.Now;
             this.DateModified = DateTime.Now;
             this.Active = true;
