@@ -9,7 +9,7 @@ namespace RenveFen.Framework.Model.Entities
 {
   /// <summary>
   /// Estimate header for one tax period; owns the values, columns, items and line modes below. Its
-  /// constructor sets no audit fields or Active flag, unlike most entities here.
+  /// constructor sets it active; the audit dates come from the base class.
   /// </summary>
   public class ProvHeader : ModifiedFieldsWithActiveBaseObject
   {
@@ -52,6 +52,7 @@ namespace RenveFen.Framework.Model.Entities
     
     public ProvHeader()
     {
+      Active = true;
     }
     
     
