@@ -28,9 +28,7 @@ public class ExcelMetaConfiguration : ModifiedFieldsWithActiveBaseObjectConfigur
       Property(x => x.ItemID).HasColumnName("ItemID").HasColumnType("bigint").IsRequired();
 
       HasIndex(x => new { x.CalculationType, x.CalculationID, x.ItemType }).HasName("IX_tbl_ExcelMeta_CalculationType_CalculationID_ItemType");
-      // Despite its name this index is not declared unique, so duplicate rows with all four values
-      // equal are accepted.
-      HasIndex(x => new { x.CalculationType, x.CalculationID, x.ItemType, x.ItemID }).HasName("IX_tbl_ExcelMeta_Unique");
+      HasIndex(x => new { x.CalculationType, x.CalculationID, x.ItemType, x.ItemID }).HasName("IX_tbl_ExcelMeta_Unique").IsUnique();
     }
   }
 }
