@@ -27,11 +27,10 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<long> FilterCalculationIDsByGroup(this IEnumerable<DTCItem> items, int calculationGroupID)
         {
-            // .Value throws for any matching item that has no CalculationItemID. The result holds
-            // each ID once.
+            // Group rows with no CalculationItemID are left out. The result holds each ID once.
             return items
                 .Where(i =>
-                    i.CalculationGroupID == calculationGroupID)
+                    i.CalculationGroupID == calculationGroupID && i.CalculationItemID != null)
                 .Select(i => i.CalculationItemID.Value)
                 .Distinct()
                 .ToList();
@@ -82,10 +81,10 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<long> FilterCalculationIDsByGroup(this IEnumerable<DTCOpeningBalance> items, int calculationGroupID)
         {
-            // .Value throws for any matching balance that has no CalculationItemID. Distinct
-            // removes repeated IDs, so each item appears once.
+            // Balances with no CalculationItemID are left out. Distinct removes repeated IDs, so
+            // each item appears once.
             return items
-                .Where(i => i.CalculationGroupID == calculationGroupID)
+                .Where(i => i.CalculationGroupID == calculationGroupID && i.CalculationItemID != null)
                 .Select(i => i.CalculationItemID.Value)
                 .Distinct()
                 .ToList();

@@ -74,11 +74,10 @@ namespace RenveFen.Framework.Model
         /// </summary>
         public static List<long> FilterCalculationIDsByGroup(this IEnumerable<TRDTCItem> items, int calculationGroupID)
         {
-            // Any item in the group with a null CalculationItemID makes .Value throw
-            // InvalidOperationException. This includes a group header row, which FilterAllGroups
-            // treats as having no CalculationItemID.
+            // The group header row, which FilterAllGroups treats as having no CalculationItemID,
+            // is left out.
             return items
-                    .Where(t => t.CalculationGroupID == calculationGroupID)
+                    .Where(t => t.CalculationGroupID == calculationGroupID && t.CalculationItemID != null)
                     .Select(i => i.CalculationItemID.Value)
                     .Distinct().ToList();
         }

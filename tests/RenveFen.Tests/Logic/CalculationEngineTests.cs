@@ -170,5 +170,21 @@ namespace RenveFen.Tests.Logic
 
             Assert.False(CalculationLogic.CheckTemplateMismatch(db, source, destination));
         }
+
+        // Tax-return DTC: the calculation item IDs of a group are those of its item rows; the group's header row,
+        // which has no calculation item, adds none.
+        [Fact]
+        public void TRDTCGroupCalculationItemIDsLeaveOutTheHeaderRow()
+        {
+            var items = new[]
+            {
+                new TRDTCItem { TRDTCItemID = 1, CalculationGroupID = 7 },
+                new TRDTCItem { TRDTCItemID = 2, CalculationGroupID = 7, CalculationItemID = 30 },
+                new TRDTCItem { TRDTCItemID = 3, CalculationGroupID = 7, CalculationItemID = 31 },
+                new TRDTCItem { TRDTCItemID = 4, CalculationGroupID = 8, CalculationItemID = 40 },
+            };
+
+            Assert.Equal(new long[] { 30, 31 }, items.FilterCalculationIDsByGroup(7));
+        }
     }
 }
