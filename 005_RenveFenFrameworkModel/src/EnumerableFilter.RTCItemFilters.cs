@@ -44,10 +44,11 @@ namespace RenveFen.Framework.Model
         {
             try
             {
-                // This sums every row of the group, whatever its RowType. An empty group gives 0.
-                // The decimal Sum throws OverflowException if the running total leaves the decimal
-                // range.
-                return items.Where(s => s.CalculationGroupID == calculationGroupID)
+                // This sums the item and income category rows of the group; its total rows are
+                // left out, as they repeat those values. An empty group gives 0. The decimal Sum
+                // throws OverflowException if the running total leaves the decimal range.
+                return items.Where(s => s.CalculationGroupID == calculationGroupID &&
+                    (s.RowType == RTCRowType.Row || s.RowType == RTCRowType.RowIncomeCategory))
                     .Select(c => c.CalculationValue)
                     .Sum();
             }
@@ -87,8 +88,8 @@ namespace RenveFen.Framework.Model
             }
         }
         /// <summary>
-        /// Rows of every RowType for the item are added together. For example, values 100, 250 and
-        /// -50 give 300, and no matching rows give 0.
+        /// The item and income category rows of the item are added together, its Totals row left
+        /// out. For example, values 100, 250 and -50 give 300, and no matching rows give 0.
         /// </summary>
         public static decimal FilterItemLevelTotal(this IEnumerable<RTCItem> items, int calculationGroupID, long? calculationItemID)
         {
@@ -98,7 +99,8 @@ namespace RenveFen.Framework.Model
                     // Se filtra por agrupación.
                     s.CalculationGroupID == calculationGroupID &&
                     // Que la fila sea del item.
-                    s.CalculationItemID == calculationItemID
+                    s.CalculationItemID == calculationItemID &&
+                    (s.RowType == RTCRowType.Row || s.RowType == RTCRowType.RowIncomeCategory)
                     ).Select(c => c.CalculationValue)
                     .Sum();
             }

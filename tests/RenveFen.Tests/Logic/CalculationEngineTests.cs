@@ -186,5 +186,21 @@ namespace RenveFen.Tests.Logic
 
             Assert.Equal(new long[] { 30, 31 }, items.FilterCalculationIDsByGroup(7));
         }
+
+        // RTC: a group's total adds its item and income category rows (100 + 40 + 60); its Totals row (200),
+        // which already holds that sum, is not added again.
+        [Fact]
+        public void RTCGroupTotalDoesNotAddTheTotalsRow()
+        {
+            var items = new[]
+            {
+                new RTCItem { CalculationGroupID = 5, CalculationItemID = 1, RowType = RTCRowType.Row, CalculationValue = 100m },
+                new RTCItem { CalculationGroupID = 5, CalculationItemID = 2, CompanyIncomeCategoryID = 3, RowType = RTCRowType.RowIncomeCategory, CalculationValue = 40m },
+                new RTCItem { CalculationGroupID = 5, CalculationItemID = 2, CompanyIncomeCategoryID = 4, RowType = RTCRowType.RowIncomeCategory, CalculationValue = 60m },
+                new RTCItem { CalculationGroupID = 5, RowType = RTCRowType.Totals, CalculationValue = 200m },
+            };
+
+            Assert.Equal(200m, items.FilterGroupLevelTotal(5));
+        }
     }
 }
