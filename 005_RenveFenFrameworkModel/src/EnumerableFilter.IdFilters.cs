@@ -604,12 +604,12 @@ namespace RenveFen.Framework.Model
             items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID is null && c.CompanyIncomeCategoryID is null);
 
         /// <summary>
-        /// This keeps rows that do have a CalculationItemID, across all items of the group,
-        /// excluding categorised rows.
+        /// This keeps the group-level rows, those with a null CalculationItemID, excluding
+        /// categorised rows.
         /// </summary>
         public static IEnumerable<RTCItem> FilterByCalculationGroupIDAndItemNull(this IEnumerable<RTCItem> items,
             int calculationGroupID) =>
-            items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID is not null && c.CompanyIncomeCategoryID is null);
+            items.Where(c => c.CalculationGroupID == calculationGroupID && c.CalculationItemID is null && c.CompanyIncomeCategoryID is null);
 
         /// <summary>
         /// A null calculationItemID selects group-level rows, and only rows with a category are

@@ -202,5 +202,20 @@ namespace RenveFen.Tests.Logic
 
             Assert.Equal(200m, items.FilterGroupLevelTotal(5));
         }
+
+        // RTC: the item-null filter gives a group's group-level row, the one with no calculation item; item rows
+        // and other groups' rows are not in it.
+        [Fact]
+        public void RTCItemNullFilterKeepsTheGroupLevelRow()
+        {
+            var items = new[]
+            {
+                new RTCItem { RTCItemID = 1, CalculationGroupID = 5 },
+                new RTCItem { RTCItemID = 2, CalculationGroupID = 5, CalculationItemID = 8 },
+                new RTCItem { RTCItemID = 3, CalculationGroupID = 6 },
+            };
+
+            Assert.Equal(new long[] { 1 }, items.FilterByCalculationGroupIDAndItemNull(5).Select(i => i.RTCItemID));
+        }
     }
 }
