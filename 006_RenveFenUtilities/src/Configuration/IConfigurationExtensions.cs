@@ -10,7 +10,7 @@ namespace RenveFen.Utilities.Configuration
     public static class IConfigurationExtensions
     {
         static RenveFen.Tracer.Serilog.Adapters.LoggerAdapter __trace = RenveFen.Tracer.Serilog.Adapters.LogManagerAdapter.GetLogger(typeof(IConfigurationExtensions));
-        static void Bind(this IConfiguration configuration, object instance, ObjectFactory objectFactory)
+        public static void Bind(this IConfiguration configuration, object instance, ObjectFactory objectFactory)
         {
             using (__trace.Scope(traceLevel: 5, configuration, instance, objectFactory))
             {

@@ -6,6 +6,8 @@ using System.Text;
 using RenveFen.Upgrades.Infrastructure.Scripts;
 using RenveFen.Utilities;
 using RenveFen.Utilities.Comments;
+using RenveFen.Utilities.Configuration;
+using Microsoft.Extensions.Configuration;
 using Xunit;
 
 namespace RenveFen.Tests.Utilities
@@ -166,5 +168,30 @@ namespace RenveFen.Tests.Utilities
                 Directory.Delete(dir, true);
             }
         }
-    }
+
+        // Settings binding with an object factory: a list of interface-typed settings is made item by item by
+        // the factory from each item's section, and each item is then filled from it.
+        [Fact]
+        public void FactoryBindingFillsAListOfInterfaceTypedSettings()
+        {
+            var configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string>
+            {
+                ["Name"] = "main",
+                ["Sinks:0:Kind"] = "file",
+                ["Sinks:0:Path"] = "log.txt",
+                ["Sinks:1:Kind"] = "file",
+                ["Sinks:1:Path"] = "audit.txt",
+            }).Build();
+            var settings = new BoundSettings();
+
+            configuration.Bind(settings, (type, section) => section["Kind"] == "file" ? new FileSink() : null);
+
+            Assert.Equal("main", settings.Name);
+            Assert.Equal(new[] { "log.txt", "audit.txt" }, settings.Sinks.Select(s => Assert.IsType<FileSink>(s).Path));
+        }
+
+        public interface ISink { }
+        public class FileSink : ISink { public string Path { get; set; } }
+        public class BoundSettings { public string Name { get; set; } public List<ISink> Sinks { get; set; } }
+}
 }
