@@ -65,9 +65,8 @@ namespace RenveFen.Framework.Model
 
         public TRReviewComment()
         {
-            // A new comment starts closed, so code that opens a comment must set IsClosed to false
-            // itself.
-            IsClosed = true;
+            // A new comment starts open.
+            IsClosed = false;
             // DateTime.Now is local server time, and each call reads the clock separately, so the
             // two dates can differ slightly; both are overwritten if the entity is loaded from the
             // database.

@@ -15,9 +15,8 @@ namespace RenveFen.Framework.Model.Entities
     public TRReviewComment()
     {
       // Primitive Constructors
-      IsClosed = true;
-      // New review comments start closed (IsClosed = true), so code that opens a thread has to
-      // clear the flag itself.
+      IsClosed = false;
+      // New review comments start open (IsClosed = false).
       DateCreated = DateTime.Now;
       // The timestamps use local time.
       DateModified = DateTime.Now;
