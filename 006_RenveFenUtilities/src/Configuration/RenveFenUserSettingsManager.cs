@@ -212,6 +212,11 @@ namespace RenveFen.Utilities.Configuration
             target.SerialisedCredentialCache = source.SerialisedCredentialCache;
             target.UserAutoSaveInterval = source.UserAutoSaveInterval;
             target.SkinId = source.SkinId;
+            target.OverviewSettings = source.OverviewSettings;
+            target.LastUsedAuthenticationProvider = source.LastUsedAuthenticationProvider;
+            target.LastLoginAutoOpen = source.LastLoginAutoOpen;
+            target.CommentsUILayout = source.CommentsUILayout;
+            target.MappingUILayout = source.MappingUILayout;
             target.ServerConnections.AddRange(source.ServerConnections.Select(x => x.Clone()).ToList());
             target.ProxyInformation = source.ProxyInformation?.Clone() ?? new ProxyInformation();
 

@@ -58,5 +58,36 @@ namespace RenveFen.Tests.Utilities
                 manager.LoadSettings(true);
             }
         }
+
+        [Fact]
+        public void UndoAfterSaveKeepsTheSavedLayoutAndSignInValues()
+        {
+            var folder = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "Settings");
+            var file = Path.Combine(folder, "userDebugSettings.json");
+            var folderExisted = Directory.Exists(folder);
+            var manager = RenveFenUserSettingsManager.Instance;
+            try
+            {
+                manager.LoadSettings(true);
+                manager.CurrentSettings.LastUsedAuthenticationProvider = "Windows";
+                manager.CurrentSettings.LastLoginAutoOpen = "Company A";
+                manager.CurrentSettings.MappingUILayout = new byte[] { 1, 2 };
+                manager.SaveSettings();
+
+                manager.CurrentSettings.UserAutoSaveInterval = 30;
+                manager.UndoChanges();
+
+                Assert.Equal(5, manager.CurrentSettings.UserAutoSaveInterval);
+                Assert.Equal("Windows", manager.CurrentSettings.LastUsedAuthenticationProvider);
+                Assert.Equal("Company A", manager.CurrentSettings.LastLoginAutoOpen);
+                Assert.Equal(new byte[] { 1, 2 }, manager.CurrentSettings.MappingUILayout);
+            }
+            finally
+            {
+                if (File.Exists(file)) File.Delete(file);
+                if (!folderExisted && Directory.Exists(folder)) Directory.Delete(folder);
+                manager.LoadSettings(true);
+            }
+        }
     }
 }
