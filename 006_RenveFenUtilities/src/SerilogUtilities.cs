@@ -184,8 +184,10 @@ public static class SerilogUtilities
       // Without a running message loop nothing is wired here, and because the wiring flag is set
       // anyway, a later call will not add this handler.
       if ( !Application.MessageLoop ) return;
-      Application.SetUnhandledExceptionMode( UnhandledExceptionMode.CatchException );
+      // The handler is attached before the mode is set: once a window exists, as it does while a
+      // message loop runs, setting the mode throws, and the catch below ignores that.
       Application.ThreadException += ( s, e ) => { Log.Fatal( e.Exception, "WinForms UI thread exception" ); };
+      Application.SetUnhandledExceptionMode( UnhandledExceptionMode.CatchException );
     }
     catch
     {
