@@ -1,6 +1,8 @@
+using System.Reflection;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using RenveFen.Data;
+using RenveFen.Data.DTO.CarbonX;
 using RenveFen.Utilities;
 using Xunit;
 
@@ -26,6 +28,16 @@ namespace RenveFen.Tests.Data
             Assert.Equal(new object[] { 4, "Mining & Co", true, 27.5m, GroupSortMode.ByMineNumber, (int?)9 },
                          new object[] { first.ID, first.Name, first.IsCBCGroup, first.StartingRate, first.SortMode, first.DesignatedEntityCompanyID });
             Assert.Null(read[1].DesignatedEntityCompanyID);
+        }
+
+        // CarbonX facilities: the DTO names the columns a facility list shows, its name first.
+        [Fact]
+        public void FacilityListShowsTheNameColumn()
+        {
+            var attribute = typeof(FacilityDto).GetCustomAttribute<DisplayColumnsAttribute>();
+
+            Assert.Equal(new[] { "Name", "FacilityCommissioningDate", "ValidFrom" }, attribute.ColumnNames);
+            Assert.Null(attribute.DisplayLabel);
         }
     }
 }

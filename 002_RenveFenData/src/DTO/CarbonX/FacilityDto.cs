@@ -6,7 +6,7 @@ namespace RenveFen.Data.DTO.CarbonX
 
     using RenveFen.Utilities;
 
-    [DisplayColumns("Name", "FacilityCommissioningDate", "ValidFrom")]
+    [DisplayColumns(new string[] { "Name", "FacilityCommissioningDate", "ValidFrom" })]
     public class FacilityDto :
         DtoBase
     {
