@@ -5,7 +5,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace RenveFen.Data.DTO.CarbonX
 {
-    [DisplayColumns("IPCCCode", "ActivityStartDate", "Description", "ValidFrom")]
+    [DisplayColumns(new string[] { "IPCCCode", "ActivityStartDate", "Description", "ValidFrom" })]
     public class ActivityDto : DtoBase
     {
         private string _IPCCCode;
