@@ -5,7 +5,7 @@ using RenveFen.Tracer.Serilog.Adapters;
 
 namespace RenveFen.Data.DTO.CarbonX
 {
-    [DisplayColumns(nameof(ActivityAmount), nameof(ActivityUnit))]
+    [DisplayColumns(new string[] { nameof(ActivityAmount), nameof(ActivityUnit) })]
     public class PeriodInputDto : DtoBase
     {
         static LoggerAdapter L = LogManagerAdapter.GetLogger(typeof(PeriodInputDto));
