@@ -6,13 +6,13 @@ using Exceptionless.DateTimeExtensions;
 
 namespace RenveFen.Data.DTO.CarbonX
 {
-    [DisplayColumns(
+    [DisplayColumns(new string[] {
       nameof(Description),
       nameof(StartDate),
       nameof(EndDate),
       nameof(CalculationStateId),
       nameof(CalculationStateDisplay),
-      nameof(CompanyYearId))]
+      nameof(CompanyYearId) })]
     public class PeriodDto : DtoBase
     {
         public const string TaskSentForReviewType = "CarbonTaxSentForReview";
@@ -100,7 +100,7 @@ namespace RenveFen.Data.DTO.CarbonX
         }
 
         [Editable(false)]
-        [DisplayColumns(nameof(PeriodInputDto.ActivityUnit), nameof(PeriodInputDto.ActivityAmount))]
+        [DisplayColumns(new string[] { nameof(PeriodInputDto.ActivityUnit), nameof(PeriodInputDto.ActivityAmount) })]
         public ICollection<PeriodInputDto> Inputs { get; }
 
         public override object Clone()
