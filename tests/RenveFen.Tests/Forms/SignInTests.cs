@@ -50,6 +50,42 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Sign out (Utils.LogoutUser) when the server refuses Access/LogoutUser with a message the client takes as a
+        // logout already done: the client's own session is cleared as after an accepted logout.
+        [Fact]
+        public void SignOutTheServerRefusesAsNotAuthorisedClearsTheSession()
+        {
+            const BindingFlags any = BindingFlags.Static | BindingFlags.NonPublic;
+            var program = typeof(MainForm).Assembly.GetType("RenveFen.Client.Program");
+            var error = Newtonsoft.Json.JsonConvert.SerializeObject(new Exception("You are not authorised to perform this action"), RenveFen.Utilities.Api.RenveFenApi.GetSharedStandardApiSerializerSettings());
+            var server = new LocalServer((request, body) => Tuple.Create(500, error));
+            var settings = RenveFenUserSettingsManager.Instance;
+            settings.LoadSettings(true);
+            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+            var main = new MainForm();
+            try
+            {
+                program.GetField("MainTCForm", any).SetValue(null, main);
+                program.GetField("IsLoggedIn", any).SetValue(null, true);
+                program.GetField("InstanceToken", any).SetValue(null, new InstanceToken { InstanceID = Guid.NewGuid(), CurrentUserID = 5, SessionID = "s1" });
+
+                typeof(MainForm).Assembly.GetType("RenveFen.Client.Helpers.Utils").GetMethod("LogoutUser").Invoke(null, null);
+
+                Assert.StartsWith("POST /api/Access/LogoutUser ", Assert.Single(server.Requests));
+                Assert.False((bool)program.GetField("IsLoggedIn", any).GetValue(null));
+                Assert.Equal(0, ((InstanceToken)program.GetField("InstanceToken", any).GetValue(null)).CurrentUserID);
+            }
+            finally
+            {
+                program.GetField("IsLoggedIn", any).SetValue(null, false);
+                program.GetField("InstanceToken", any).SetValue(null, new InstanceToken());
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", BindingFlags.Instance | BindingFlags.NonPublic)?.SetValue(settings, null);
+                main.Dispose();
+                server.Dispose();
+                settings.LoadSettings(true);
+            }
+        }
+
         private static void SignIn()
         {
             var domain = AppDomain.CurrentDomain;

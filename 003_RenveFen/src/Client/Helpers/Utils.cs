@@ -338,20 +338,12 @@ namespace RenveFen.Client.Helpers
                     try
                     {
                         Utils.ServerPostCall<string>("Access/LogoutUser", new Dictionary<string, object>() { { "InstanceID", Program.InstanceToken.InstanceID } });
-                        // The local session state is cleared only after the server has accepted
-                        // the logout.
-                        Program.IsLoggedIn = false;
-                        Program.CurrentUser = null;
-                        Program.InstanceToken.CurrentUserID = 0;
-                        Program.InstanceToken.SessionID = string.Empty;
-                        Program.Roles = new string[] { };
                     }
                     catch (Exception txp)
                     {
                         // Only these two exact message prefixes are swallowed, compared ordinally
-                        // and case sensitively. In those cases the local session fields below are
-                        // left as they were, because the assignments run only after a successful
-                        // post.
+                        // and case sensitively. In those cases the logout counts as done and the
+                        // local session fields below are cleared as after a successful post.
                         if (!txp.Message.StartsWith("Invalid object name ", StringComparison.Ordinal) &&
                             !txp.Message.StartsWith("You are not authorised to perform this action", StringComparison.Ordinal))
                         {
@@ -361,6 +353,13 @@ namespace RenveFen.Client.Helpers
                             throw;
                         }
                     }
+                    // The local session state is cleared once the server has accepted the logout
+                    // or refused it with one of the two messages above.
+                    Program.IsLoggedIn = false;
+                    Program.CurrentUser = null;
+                    Program.InstanceToken.CurrentUserID = 0;
+                    Program.InstanceToken.SessionID = string.Empty;
+                    Program.Roles = new string[] { };
                 }
             }
             catch (Exception __exception)
