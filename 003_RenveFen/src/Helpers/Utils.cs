@@ -218,7 +218,8 @@ namespace RenveFen.Helpers
 
         /// <summary>
         /// Does nothing when no user is logged in (CurrentUserID is 0). Local session state is
-        /// cleared only after the server logout call succeeds.
+        /// cleared only after the server logout call succeeds or fails with one of the two
+        /// tolerated messages.
         /// </summary>
         public static void LogoutUser()
         {
@@ -231,11 +232,23 @@ namespace RenveFen.Helpers
             try
             {
                 if (Program.InstanceToken.CurrentUserID != 0)
-                    try
                     {
-                        ServerPostCall<string>("Access/LogoutUser", new Dictionary<string, object> { { "InstanceID", Program.InstanceToken.InstanceID } });
-                        // These resets run only if the POST did not throw. The order of the resets
-                        // themselves does not matter.
+                        try
+                        {
+                            ServerPostCall<string>("Access/LogoutUser", new Dictionary<string, object> { { "InstanceID", Program.InstanceToken.InstanceID } });
+                        }
+                        catch (Exception ex)
+                        {
+                            // Errors whose message starts with one of these two exact prefixes are
+                            // swallowed, and the comparison is ordinal and case-sensitive. In that
+                            // case the logout counts as done and the local login state is cleared
+                            // below. Any other error is rethrown.
+                            if (!ex.Message.StartsWith("Invalid object name ", StringComparison.Ordinal) &&
+                                !ex.Message.StartsWith("You are not authorised to perform this action", StringComparison.Ordinal))
+                                throw;
+                        }
+                        // These resets run only if the POST did not throw or threw one of the two
+                        // messages above. The order of the resets themselves does not matter.
                         Program.IsLoggedIn = false;
                         Program.CurrentUser = null;
                         Program.InstanceToken.CurrentUserID = 0;
@@ -243,16 +256,6 @@ namespace RenveFen.Helpers
                         // An empty roles array is used rather than null, so later role checks see
                         // no roles instead of a null.
                         Program.Roles = new string[0];
-                    }
-                    catch (Exception ex)
-                    {
-                        // Errors whose message starts with one of these two exact prefixes are
-                        // swallowed, and the comparison is ordinal and case-sensitive. In that
-                        // case the local login state is left as it was. Any other error is
-                        // rethrown.
-                        if (!ex.Message.StartsWith("Invalid object name ", StringComparison.Ordinal) &&
-                            !ex.Message.StartsWith("You are not authorised to perform this action", StringComparison.Ordinal))
-                            throw;
                     }
             }
             catch (Exception __cbex)
