@@ -324,6 +324,8 @@ namespace RenveFen.Forms.Integration
 				}
 				catch
 				{
+					// A decimal cell that holds no number is left empty, so the row is still compared.
+					dataTable.Rows.Add(row.ItemArray.Select((value, i) => dataTable.Columns[i].DataType == typeof(decimal) && !decimal.TryParse(value.ToString(), out _) ? DBNull.Value : value).ToArray());
 				}
 			}
 			return dataTable;
