@@ -69,6 +69,27 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Comparing data imports: a row whose decimal column holds no number stays in the compared table, that cell empty.
+        [Fact]
+        public void ImportCompareKeepsARowWhoseAmountIsNoNumber()
+        {
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text, IsPartOfUniqueKey = true });
+            definition.Columns.Add(new IntegrationColumn { Name = "Amount", Type = IntegrationColumnType.Decimal });
+            var stored = new DataTable("Table");
+            stored.Columns.Add("Account");
+            stored.Columns.Add("Amount");
+            stored.Rows.Add("4000", "12");
+            stored.Rows.Add("4100", "n/a");
+
+            using (var screen = new ImportCompare(definition))
+            {
+                var table = screen.GetTable(new DataImportMapDefinition { DataTableBytes = stored.GetBytes() });
+
+                Assert.Equal(new object[] { "4000", 12m, "4100", System.DBNull.Value }, table.Rows.Cast<DataRow>().SelectMany(r => r.ItemArray));
+            }
+        }
+
         // The Common/Difference filter takes a row out of the compared table by the definition's key column, not by
         // column 0: with a repeated name in column 0, the row removed is the one with the grid row's account.
         [Fact]

@@ -393,7 +393,8 @@ namespace RenveFen.Client.Forms.Integration
                     }
                     catch
                     {
-                        // row is wrong!
+                        // A decimal cell that holds no number is left empty, so the row is still compared.
+                        cleanTable.Rows.Add(row.ItemArray.Select((value, c) => cleanTable.Columns[c].DataType == typeof(decimal) && !decimal.TryParse(value.ToString(), out _) ? DBNull.Value : value).ToArray());
                     }
                 }
 
