@@ -176,6 +176,42 @@ namespace RenveFen.Tests.Forms
             lock (server.Requests) Assert.Contains(server.Requests, r => r.StartsWith("POST /api/TRRTC/GetRTCXML "));
         }
 
+        // CarbonX DA180 account: the declaration date goes on the form as today's eight digits, day, month and year, also
+        // under a culture that writes the month first with no leading zeros.
+        [Fact]
+        public void DeclarationDateIsTodaysEightDigitsUnderAMonthFirstCulture()
+        {
+            var server = new LocalServer((request, body) => Tuple.Create(200, "\"\""));
+            var settings = RenveFenUserSettingsManager.Instance;
+            settings.LoadSettings(true);
+            settings.CurrentSettings.ServerConnections.Add(new ServerConnection { ServerUrl = server.Url });
+            RestClient.ResetInstance();
+            var main = new MainForm();
+            ClientProgram.GetField("MainTCForm", Any).SetValue(null, main);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                var rows = new List<CarbonCalculation> { new CarbonCalculation { IsDA180_01A_1 = true, Gas = GasType.CO2, IPCCCode = "1.A.1", EnvironmentalLevyRate = 120 } };
+                using (var control = new CarbonxManagerControl())
+                    typeof(CarbonxManagerControl).GetMethod("GetDA180", Any).Invoke(control, new object[] { rows, new List<Tuple<string, string>>(), CalculationLabel.Calculated });
+
+                string posted;
+                lock (server.Requests) posted = server.Requests.Single(r => r.StartsWith("POST /api/PDFReports/GetPDFReportDocument "));
+                var date = JArray.Parse((string)JObject.Parse(posted.Substring(posted.IndexOf('{')))["TableData"]).Single(t => (string)t["Item1"] == "Table_DeclarationDate")["Item2"].Single();
+                Assert.Equal(DateTime.Now.ToString("ddMMyyyy"), string.Concat(Enumerable.Range(1, 8).Select(i => (string)date["Col" + i])));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                typeof(RenveFenUserSettingsManager).GetField("ServerConnectionChanged", Any)?.SetValue(settings, null);
+                main.Dispose();
+                server.Dispose();
+                settings.LoadSettings(true);
+                RestClient.ResetInstance();
+            }
+        }
+
         // CarbonX DA180 schedule 01B2 (fugitive emissions): each gas of a source code is listed with its own warming
         // potential, methane 23 and carbon dioxide 1, in D = A x B x GWP x 1000.
         [Fact]

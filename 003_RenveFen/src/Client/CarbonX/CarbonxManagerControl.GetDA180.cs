@@ -136,11 +136,9 @@ namespace RenveFen.Client.CarbonX
                 fieldData.Add(new Tuple<string, string>("C_3_Total Amount", (GrossLevy - OverPaid + UnderPaid).ToString() ));
                 DateTime now = DateTime.Now;
                 now = now.Date;
-                // The short date string has its slashes stripped and the first eight characters go
-                // one per column, e.g. a culture giving "25/03/2024 00:00:00" yields
-                // 2,5,0,3,2,0,2,4. The result depends on the current culture's date format, and a
-                // string shorter than eight characters throws IndexOutOfRangeException.
-                var dateSlpit = now.ToString().Replace("/", "").AsSpan();
+                // The date's eight digits, day, month and year, go one per column whatever the
+                // current culture, e.g. 25 March 2024 yields 2,5,0,3,2,0,2,4.
+                var dateSlpit = now.ToString("ddMMyyyy", System.Globalization.CultureInfo.InvariantCulture).AsSpan();
                 econTable6.Rows.Add(dateSlpit[0], dateSlpit[1], dateSlpit[2], dateSlpit[3], dateSlpit[4], dateSlpit[5], dateSlpit[6], dateSlpit[7]);
                 tables.Add(new Tuple<string, DataTable>("Table_B_1", econTable1));
                 tables.Add(new Tuple<string, DataTable>("Table_B_2", econTable2));
