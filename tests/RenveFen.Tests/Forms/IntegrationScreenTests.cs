@@ -113,6 +113,41 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Designing two formula columns with the group condition formula: each keeps its own comparison value, the
+        // second one saved does not change the first.
+        [Fact]
+        public void GroupConditionColumnsKeepTheirOwnComparisonValue()
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text });
+            definition.Columns.Add(new IntegrationColumn { Name = "Amount", Type = IntegrationColumnType.Decimal });
+            IntegrationColumn Design(string name, decimal value)
+            {
+                using (var designer = new DataIntegrationColumnDesigner())
+                {
+                    T Field<T>(string field) => (T)typeof(DataIntegrationColumnDesigner).GetField(field, any).GetValue(designer);
+                    typeof(DataIntegrationColumnDesigner).GetProperty("IntegrationDefinition", any).SetValue(designer, definition);
+                    typeof(DataIntegrationColumnDesigner).GetMethod("DataIntegrationColumnDesigner_Load", any).Invoke(designer, new object[] { designer, System.EventArgs.Empty });
+                    Field<Control>("txtColumnName").Text = name;
+                    Field<DevExpress.XtraEditors.LookUpEdit>("lueColumnType").EditValue = IntegrationColumnType.Formula;
+                    Field<DevExpress.XtraEditors.LookUpEdit>("lueSourceColumn").EditValue = definition.Columns[1];
+                    Field<DevExpress.XtraEditors.ComboBoxEdit>("cbePreDefinedFormula").EditValue = PreDefinedFormula.GroupConditionFormula;
+                    Field<DevExpress.XtraEditors.ComboBoxEdit>("cbeOperator").EditValue = PreDefinedFormulaComparisonOperators.LargerThan;
+                    Field<DevExpress.XtraEditors.SpinEdit>("seOperatorValue").Value = value;
+                    Field<DevExpress.XtraEditors.LookUpEdit>("lueGroupingColumn").EditValue = definition.Columns[0];
+                    typeof(DataIntegrationColumnDesigner).GetMethod("BtnDone_Click", any).Invoke(designer, new object[] { null, System.EventArgs.Empty });
+                    Assert.Equal(DialogResult.OK, designer.DialogResult);
+                    return (IntegrationColumn)typeof(DataIntegrationColumnDesigner).GetProperty("CurrentColumn", any).GetValue(designer);
+                }
+            }
+
+            var first = Design("Large", 100);
+            Design("Larger", 500);
+
+            Assert.Equal(100, first.Settings.GroupFormula.ComparisonValue);
+        }
+
         // The SAP trial balance data source reopens its saved settings: a company code left empty (saved as the empty
         // value and its delimiter) comes back empty beside the other inputs and saves again unchanged.
         [Fact]

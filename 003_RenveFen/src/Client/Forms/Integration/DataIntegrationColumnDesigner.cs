@@ -226,10 +226,9 @@ namespace RenveFen.Client.Forms.Integration
             {
                 if (cbePreDefinedFormula.EditValue is GroupCondition)
                 {
-                    // The shared PreDefinedFormula.GroupConditionFormula instance is assigned and
-                    // then changed in place. Every column that holds this instance will show the
-                    // same operator, value and grouping column.
-                    CurrentColumn.Settings.GroupFormula = PreDefinedFormula.GroupConditionFormula;
+                    // Each column gets its own copy of the shared PreDefinedFormula.GroupConditionFormula,
+                    // so its operator, value and grouping column are its own.
+                    CurrentColumn.Settings.GroupFormula = new GroupCondition(PreDefinedFormula.GroupConditionFormula.Value, PreDefinedFormula.GroupConditionFormula.DisplayName, PreDefinedFormula.GroupConditionFormula.ComparisonOperator, PreDefinedFormula.GroupConditionFormula.ComparisonValue);
                     CurrentColumn.Settings.GroupFormula.ComparisonOperator = (PreDefinedFormulaComparisonOperators)cbeOperator.EditValue;
                     CurrentColumn.Settings.GroupFormula.ComparisonValue = seOperatorValue.Value;
                     CurrentColumn.Settings.GroupFormula.GroupColumnUniqueID = ((IntegrationColumn)lueGroupingColumn.EditValue).UniqueID;
