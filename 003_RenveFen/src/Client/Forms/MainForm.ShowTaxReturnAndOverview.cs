@@ -363,14 +363,14 @@ public partial class MainForm
         }
     }
 
-    async Task UpdateMenuStripAndPublishLinkedEvent(AuthenticationProviders authProviderLinked)
+    async Task UpdateMenuStripAndPublishLinkedEvent(AuthenticationProviders authProviderLinked, bool isLinked = true)
     {
         this.UpdateMenuStripAuthenticationProviders(authProviderLinked);
 
         ActiveAuthenticationProvidersChangedEvent aapcEvent =
             new ActiveAuthenticationProvidersChangedEvent(
                 authProviderLinked,
-                isLinked: true);
+                isLinked: isLinked);
 
         logger.Debug("Publishing Link update ...");
 
@@ -451,16 +451,16 @@ public partial class MainForm
         GlobalBusyForm.ShowGlobalBusy(
             Program.MainTCForm, "Logging out of Tax|Bravelin");
 
-        // The menu is refreshed and a linked event is published for each of the three providers,
-        // in this order, before login is requested.
+        // The menu is refreshed and an event saying the provider is no longer linked is published
+        // for each of the three providers, in this order, before login is requested.
         await this.UpdateMenuStripAndPublishLinkedEvent(
-            AuthenticationProviders.ActiveDirectory);
+            AuthenticationProviders.ActiveDirectory, isLinked: false);
 
         await this.UpdateMenuStripAndPublishLinkedEvent(
-            AuthenticationProviders.EntraID);
+            AuthenticationProviders.EntraID, isLinked: false);
 
         await this.UpdateMenuStripAndPublishLinkedEvent(
-            AuthenticationProviders.GoogleSso);
+            AuthenticationProviders.GoogleSso, isLinked: false);
 
         // Trigger Login Process
         await Program.RequestLogin();
