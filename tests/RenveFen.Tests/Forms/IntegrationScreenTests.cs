@@ -90,6 +90,28 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Comparing data imports of a definition with a tag column ahead of its data columns: the stored set holds only
+        // the data columns, and its amount column, not the column after it, is read as the decimal one.
+        [Fact]
+        public void ImportCompareTypesTheAmountColumnBehindATagColumn()
+        {
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Tag", Type = IntegrationColumnType.Tag });
+            definition.Columns.Add(new IntegrationColumn { Name = "Amount", Type = IntegrationColumnType.Decimal });
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text, IsPartOfUniqueKey = true });
+            var stored = new DataTable("Table");
+            stored.Columns.Add("Amount");
+            stored.Columns.Add("Account");
+            stored.Rows.Add("12", "Sales");
+
+            using (var screen = new ImportCompare(definition))
+            {
+                var table = screen.GetTable(new DataImportMapDefinition { DataTableBytes = stored.GetBytes() });
+
+                Assert.Equal(new object[] { 12m, "Sales" }, table.Rows.Cast<DataRow>().Single().ItemArray);
+            }
+        }
+
         // The Common/Difference filter takes a row out of the compared table by the definition's key column, not by
         // column 0: with a repeated name in column 0, the row removed is the one with the grid row's account.
         [Fact]

@@ -365,7 +365,8 @@ namespace RenveFen.Client.Forms.Integration
             }
             else
             {
-                // The bytes are the XML that DataTableHelpers.GetBytes writes.
+                // The bytes are the XML that DataTableHelpers.GetBytes writes of the importer's
+                // mapped table, one column per import data column of the definition.
                 table = DataTableHelpers.GetTable(bytes);
 
                 // Create new data table:
@@ -376,7 +377,7 @@ namespace RenveFen.Client.Forms.Integration
                 foreach (DataColumn column in table.Columns)
                 {
                     cleanTable.Columns.Add(column.ColumnName);
-                    if (this.CurrentIntegrationDefinition.Columns[i].Type == IntegrationColumnType.Decimal)
+                    if (this.CurrentIntegrationDefinition.ImportDataColumns[i].Type == IntegrationColumnType.Decimal)
                     {
                         cleanTable.Columns[i].DataType = System.Type.GetType("System.Decimal");
                     }
@@ -455,9 +456,9 @@ namespace RenveFen.Client.Forms.Integration
                 i = 0;
                 foreach (DataColumn column in table.Columns)
                 {
-                    if (this.CurrentIntegrationDefinition.Columns[i].Type == IntegrationColumnType.Decimal && !(dictonary.ContainsKey(this.CurrentIntegrationDefinition.Columns[i].Name)))
+                    if (this.CurrentIntegrationDefinition.ImportDataColumns[i].Type == IntegrationColumnType.Decimal && !(dictonary.ContainsKey(this.CurrentIntegrationDefinition.ImportDataColumns[i].Name)))
                     {
-                        dictonary.Add(this.CurrentIntegrationDefinition.Columns[i].Name, 0);
+                        dictonary.Add(this.CurrentIntegrationDefinition.ImportDataColumns[i].Name, 0);
                     }
 
                     i++;
@@ -468,13 +469,13 @@ namespace RenveFen.Client.Forms.Integration
                     i = 0;
                     foreach (DataColumn column in table.Columns)
                     {
-                        if (this.CurrentIntegrationDefinition.Columns[i].Type == IntegrationColumnType.Decimal)
+                        if (this.CurrentIntegrationDefinition.ImportDataColumns[i].Type == IntegrationColumnType.Decimal)
                         {
                             try
                             {
                                 if (row[i] != null)
                                 {
-                                    dictonary[this.CurrentIntegrationDefinition.Columns[i].Name] += Convert.ToDecimal(row[i].ToString());
+                                    dictonary[this.CurrentIntegrationDefinition.ImportDataColumns[i].Name] += Convert.ToDecimal(row[i].ToString());
                                 }
                             }
                             catch
