@@ -188,6 +188,19 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // The schemas loaded from the server register Journal twice (credit and debit): asking for Journal's schema
+        // gives its first registration instead of throwing.
+        [Fact]
+        public void JsonSchemaForATypeWithTwoRegistrationsIsTheFirst()
+        {
+            var registry = (IntegrationSystemParameterRegistry)System.Activator.CreateInstance(typeof(IntegrationSystemParameterRegistry), true);
+            var credit = new NJsonSchema.JsonSchema();
+            registry.RegisterOrUpdateJsonSchema(new JsonSchemaRegistration<Journal>(credit, j => j.AdditionalJsonDataCredit, nameof(Journal.AdditionalJsonDataCredit)));
+            registry.RegisterOrUpdateJsonSchema(new JsonSchemaRegistration<Journal>(new NJsonSchema.JsonSchema(), j => j.AdditionalJsonDataDebit, nameof(Journal.AdditionalJsonDataDebit)));
+
+            Assert.Same(credit, registry.GetJsonSchemaForType(typeof(Journal)));
+        }
+
         // The OLE DB data source reopens its saved settings: the query in its parameter editor, the text it runs, comes back.
         [Fact]
         public void OledbDataSourceReopensItsQuery()

@@ -108,9 +108,9 @@ namespace RenveFen.Client.Helpers.Integration.Parameters
         /// </returns>
         public JsonSchema GetJsonSchemaForType(Type type)
         {
-            // SingleOrDefault throws InvalidOperationException when more than one registration has
-            // this TargetType. Registrations are unique per type and property, not per type alone.
-            var match = _jsonSchemas.SingleOrDefault(x => x.TargetType == type);
+            // Registrations are unique per type and property, not per type alone, so a type with
+            // several (Journal has one per credit and debit property) gives its first registration.
+            var match = _jsonSchemas.FirstOrDefault(x => x.TargetType == type);
             return match?.Schema;
         }
 
