@@ -90,6 +90,31 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Job 35 (comments), the comment manager rebound for a period with no active grid entry (as after switching
+        // periods): it binds that period's comments, not the list it showed before.
+        [Fact]
+        public void RebindWithNoActiveGridEntryBindsThePeriodsComments()
+        {
+            var comment = new CommentItemDto { ID = 9, TaxPeriodID = 904 };
+            try
+            {
+                using (var manager = new CommentManagerUI())
+                {
+                    typeof(CommentManagerUI).GetField("_comments", Any).SetValue(manager, Library(904, comment));
+                    typeof(CommentManagerUI).GetField("_filteredDataSource", Any).SetValue(manager, new BindingList<CommentItemDto> { new CommentItemDto { ID = 8, TaxPeriodID = 905 } });
+
+                    manager.RebindDataSource();
+
+                    var bound = (BindingList<CommentItemDto>)((GridControl)typeof(CommentManagerUI).GetField("gridControl", Any).GetValue(manager)).DataSource;
+                    Assert.Equal(new[] { 9 }, bound.Select(c => c.ID));
+                }
+            }
+            finally
+            {
+                CommentsController.LoadedLibraries.Remove(904);
+            }
+        }
+
         // Job 35 (comments), saving a workbook whose commented cell moved (rows inserted above it): the comment takes the
         // anchor's new address and is marked for the comment save that follows the workbook's.
         [Fact]

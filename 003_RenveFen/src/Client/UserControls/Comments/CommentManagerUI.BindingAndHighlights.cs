@@ -289,6 +289,11 @@ namespace RenveFen.Client.UserControls.Comments
                                     _comments.commentItems :
                                     new BindingList<CommentItemDto>(_comments.commentItems.Where(o => o.CalculationType == grid.WindowName).OrderBy(o => o.Sequence).ToList());
                             }
+                            else
+                            {
+                                // A period with no active grid entry binds its whole list, as GetComments does.
+                                _filteredDataSource = _comments.commentItems;
+                            }
                         }
                     }
                     else
