@@ -115,6 +115,31 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Job 35 (comments), the comment manager filtered to the selected cell for a period with no active grid entry at
+        // all: the list binds empty, not the list it showed before.
+        [Fact]
+        public void CellFilterWithNoActiveGridEntryDropsTheEarlierList()
+        {
+            try
+            {
+                using (var manager = new CommentManagerUI())
+                {
+                    var library = Library(906);
+                    library.HighlightItemAddress = new CellAddressingUtils.CellAddressBox { CurrentColumnIndex = 1, CurrentRowIndex = 1 };
+                    typeof(CommentManagerUI).GetField("_comments", Any).SetValue(manager, library);
+                    typeof(CommentManagerUI).GetField("_filteredDataSource", Any).SetValue(manager, new BindingList<CommentItemDto> { new CommentItemDto { ID = 8, TaxPeriodID = 905 } });
+
+                    ((BarCheckItem)typeof(CommentManagerUI).GetField("barCheckFilterToCell", Any).GetValue(manager)).Checked = true;
+
+                    Assert.Empty((BindingList<CommentItemDto>)((GridControl)typeof(CommentManagerUI).GetField("gridControl", Any).GetValue(manager)).DataSource);
+                }
+            }
+            finally
+            {
+                CommentsController.LoadedLibraries.Remove(906);
+            }
+        }
+
         // Job 35 (comments), saving a workbook whose commented cell moved (rows inserted above it): the comment takes the
         // anchor's new address and is marked for the comment save that follows the workbook's.
         [Fact]

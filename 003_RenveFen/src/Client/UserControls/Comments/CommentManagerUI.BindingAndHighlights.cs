@@ -347,6 +347,10 @@ namespace RenveFen.Client.UserControls.Comments
                                             _filteredDataSource = new BindingList<CommentItemDto>();
                                         }
                                     }
+                                    else
+                                    {
+                                        _filteredDataSource = new BindingList<CommentItemDto>();
+                                    }
                                 }
                             }
                             else
