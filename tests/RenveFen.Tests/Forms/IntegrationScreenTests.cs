@@ -170,6 +170,30 @@ namespace RenveFen.Tests.Forms
             Assert.Equal(100, first.Settings.GroupFormula.ComparisonValue);
         }
 
+        // The data sheet designer of a sheet that is not a recon sheet: clicking a cell of the preview selects that
+        // cell's column in the column list.
+        [Fact]
+        public void DataSheetDesignerSelectsTheClickedColumn()
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
+            var definition = new IntegrationDefinition();
+            definition.Columns.Add(new IntegrationColumn { Name = "Account", Type = IntegrationColumnType.Text });
+            definition.Columns.Add(new IntegrationColumn { Name = "Amount", Type = IntegrationColumnType.Text });
+
+            using (var designer = new DataSheetDesigner(definition))
+            {
+                T Field<T>(string name) => (T)typeof(DataSheetDesigner).GetField(name, any).GetValue(designer);
+                Field<DevExpress.XtraEditors.TextEdit>("txtSheetName").EditValue = "Accounts";
+                typeof(DataSheetDesigner).GetMethod("UpdateSheetPreviewAndColumns", any).Invoke(designer, new object[] { null });
+                var sheet = Field<DevExpress.XtraSpreadsheet.SpreadsheetControl>("spreadsheetControl1").ActiveWorksheet;
+                sheet.SelectedCell = sheet[4, 1];
+
+                typeof(DataSheetDesigner).GetMethod("spreadsheetControl1_SelectionChanged", any).Invoke(designer, new object[] { null, System.EventArgs.Empty });
+
+                Assert.Equal("Amount", (Field<DevExpress.XtraEditors.ListBoxControl>("lbcColumns").SelectedItem as ColumnDesignClass)?.Name);
+            }
+        }
+
         // The SAP trial balance data source reopens its saved settings: a company code left empty (saved as the empty
         // value and its delimiter) comes back empty beside the other inputs and saves again unchanged.
         [Fact]

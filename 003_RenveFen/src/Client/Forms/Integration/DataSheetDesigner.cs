@@ -557,9 +557,9 @@ namespace RenveFen.Client.Forms.Integration
             // Find the column title that's closest to the selected area
             var sheet = spreadsheetControl1.ActiveWorksheet;
             var columnNumberStart = sheet.SelectedCell.LeftColumnIndex;
-            // The header row is read from row index 3 on recon sheets and row index 0 otherwise,
-            // and its text is matched against the column names in the list.
-            var dataColumnHeaderRange = sheet[IntegrationDefinition.IsReconSheet ? 3 : 0, columnNumberStart];
+            // The header row is read from row index 3, where the sheet is drawn with its column
+            // names on recon and other sheets alike, and its text is matched against the list.
+            var dataColumnHeaderRange = sheet[3, columnNumberStart];
 
             // SingleOrDefault throws if two list entries share the same name, so column names are
             // expected to be unique within the design.
