@@ -182,14 +182,14 @@ namespace RenveFen.Forms.Integration
         {
             var operationTask = new MeasuredWaitOperationTask("Preparing data...", string.Empty, 100, 10);
 
-            // The result is re-queried with the preview limit, so at most _previewResultsLimit
-            // rows are written to the sheet.
+            // The result is re-queried without the preview limit, so every row is written to the
+            // sheet.
             return WaitOperationManager.Instance.StartBlockingWaitOperation(this, operationTask, cntroller =>
             {
                 //get results again
 
                 var resultsDt =
-                    Converter.ToDataTable(_currentImportDefinition.MappedColumns, operationTask, _previewResultsLimit,
+                    Converter.ToDataTable(_currentImportDefinition.MappedColumns, operationTask, int.MaxValue,
                         out var uniqueKeyIssues);
 
                 //update mapping issues
