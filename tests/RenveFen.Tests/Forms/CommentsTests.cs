@@ -140,6 +140,19 @@ namespace RenveFen.Tests.Forms
             }
         }
 
+        // Job 35 (comments), the comment manager of a period whose grid registered with CFC calculation options: a
+        // calculation that cannot be edited locks the comment list.
+        [Fact]
+        public void CfcCalculationThatCannotBeEditedLocksTheCommentList()
+        {
+            using (var manager = new CommentManagerUI { CalcOptions = new RenveFen.Data.CalcOptions.CfcCalcOptions { Editable = false } })
+            {
+                manager.SetUILockedStatus();
+
+                Assert.True(((DevExpress.XtraGrid.Views.Grid.GridView)typeof(CommentManagerUI).GetField("gridView", Any).GetValue(manager)).OptionsBehavior.ReadOnly);
+            }
+        }
+
         // Job 35 (comments), saving a workbook whose commented cell moved (rows inserted above it): the comment takes the
         // anchor's new address and is marked for the comment save that follows the workbook's.
         [Fact]

@@ -317,9 +317,9 @@ namespace RenveFen.Client.UserControls.Comments
 
         public void SetUILockedStatus()
         {
-            // CalcOptions must be a GeneralCalcOptions. Any other value makes calcOpts null, and
-            // the Editable check throws.
-            var calcOpts = CalcOptions as GeneralCalcOptions;
+            // Editable lives on BaseCalcOptions, so GeneralCalcOptions and CfcCalcOptions, which
+            // RegisterGrid accepts, are both read here.
+            var calcOpts = CalcOptions as BaseCalcOptions;
             if (!calcOpts.Editable)
             {
                 // A locked period cannot be edited, and its comments cannot be deleted.
