@@ -224,9 +224,10 @@ namespace RenveFen.Client.Helpers.Comments
             if (AllowMultipleCommentWindows || LoadedUIs.Count == 0) //allow multple comment windows, or don't but nothing has been created yet
             {
                 // The header text is whatever sits between the first '[' and the first ']' of the
-                // options title. For example, "Provision [FY Q4] draft" gives "FY Q4". calcOptions
-                // must be GeneralCalcOptions with both brackets present, ']' after '['.
-                var title = (calcOptions as GeneralCalcOptions).Title;
+                // options title. For example, "Provision [FY Q4] draft" gives "FY Q4". The title
+                // lives on BaseCalcOptions, so CfcCalcOptions is read too; both brackets must be
+                // present, ']' after '['.
+                var title = (calcOptions as BaseCalcOptions).Title;
                 var st = title.IndexOf('[');
                 var ed = title.IndexOf(']');
                 title = title.Substring(st + 1, ed - st - 1);
