@@ -47,9 +47,9 @@ namespace RenveFen.Logic {
 
                 var waitOperationUpdateChannel = WaitOperationUpdateChannel.GetWaitOperationUpdateChannel();
                 var waitOperation = WaitOperationUpdateChannel.CreateMeasuredTask("Deleting worksheet report rows...", 3);
-               await waitOperationUpdateChannel.SendUpdateAsync(waitOperation);
 
                 try {
+                    await waitOperationUpdateChannel.SendUpdateAsync(waitOperation);
                     await waitOperationUpdateChannel.SendUpdateAsync(waitOperation.UpdateTask("Loading worksheet report...", 1));
                     var mergedReport = await DatabaseSelector.SelectWorksheetReportByCalculationTypeIDAndRow(db, calculationType, calculationID, worksheetRow);
                     // A CreatedByUserID of zero is treated as no stored report, and nothing is

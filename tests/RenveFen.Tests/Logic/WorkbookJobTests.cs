@@ -1,9 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.Remoting.Messaging;
 using System.Text;
 using System.Threading.Tasks;
 using RenveFen.Framework.Model;
 using RenveFen.Framework.Model.Entities;
 using RenveFen.Logic;
+using RenveFen.Utilities.WaitOperations;
 using Xunit;
 
 namespace RenveFen.Tests.Logic
@@ -78,6 +82,25 @@ namespace RenveFen.Tests.Logic
             Assert.Empty(db.WorksheetAttachment);
             Assert.True(workbook.Worksheets["Data"].Cells["B2"].Value.IsEmpty);
             Assert.Empty(workbook.DefinedNames);
+        }
+
+        // Workbook/DeleteWorksheetReportRows under a once-off lock: when the first progress update to the client fails,
+        // the call fails and the once-off lock it took is still released, so the screen is not left locked.
+        [Fact]
+        public async Task WorksheetReportRowDeletionReleasesItsOnceOffLockWhenProgressFails()
+        {
+            var db = new FakeRenveFenDbContext();
+            CallContext.LogicalSetData("WaitOperationId", Guid.NewGuid());
+            try
+            {
+                WaitOperationUpdateChannel.CreateWaitOperationUpdateChannelIfAvailable((id, t) => throw new InvalidOperationException("client gone"), (id, t) => Task.CompletedTask);
+                await Assert.ThrowsAsync<InvalidOperationException>(() => WorkbookLogic.DeleteWorksheetReportRows(db, "TP", 10, 0, new List<int> { 1 }, RouteJobTests.Editor("TP")));
+            }
+            finally
+            {
+                WaitOperationUpdateChannel.ClearAllWaitOperationContext();
+            }
+            Assert.Empty(db.Lock);
         }
     }
 }
