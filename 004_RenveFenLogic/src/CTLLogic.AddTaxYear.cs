@@ -27,7 +27,8 @@ namespace RenveFen.Logic
     {
         /// <summary>
         /// Adds one tax year to the company's liability opening-balance schedule. Returns false
-        /// before locking when a guard fails, and true otherwise.
+        /// before locking when a guard fails, and true once the year is added; an error while
+        /// adding it is passed on to the caller.
         /// </summary>
         public static async Task<bool> AddTaxYear(IRenveFenDbContext db, bool forward, int taxPeriodID, LockInfo lockInfo)
         {
@@ -225,6 +226,7 @@ namespace RenveFen.Logic
                 catch (Exception e)
                 {
                     Console.WriteLine(e.ToString());
+                    throw;
                 }
                 return true;
             }
