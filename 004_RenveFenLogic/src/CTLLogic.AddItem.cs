@@ -207,11 +207,11 @@ namespace RenveFen.Logic
                     DeleteHelper.DeleteCalculationItem(db, itemToDelete.CalculationItemID);
                 }
                 // Changes are saved before recalculating so the calculations read the item as
-                // already removed; here the journal is recalculated before CTL, the reverse of the
-                // order used when adding.
+                // already removed; CTL is recalculated before the journal, as when adding, so the
+                // journal reads the updated liability figures.
                 await db.SaveChangesAsync();
-                await CalculationLogic.CalculateJournal(db, taxPeriodID, lockInfo);
                 await CalculationLogic.CalculateCTL(db, taxPeriodID, lockInfo);
+                await CalculationLogic.CalculateJournal(db, taxPeriodID, lockInfo);
             }
             catch (Exception ex)
             {
