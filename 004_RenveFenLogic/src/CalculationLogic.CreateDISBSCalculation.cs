@@ -216,10 +216,10 @@ namespace RenveFen.Logic
                     var prevDisbsItem = previousDisbsItemsList.FilterItem(prevDisbsMapping.DISBSItemID);
                     // Old and new items are matched by group code plus item code, not by ID,
                     // because the IDs changed in the new period. SingleOrDefault returns null when
-                    // nothing matches, and the null is then dereferenced when the mapping is
-                    // built.
+                    // nothing matches; that mapping has no item to go to and is not carried over.
                     var disbsItemToMap = itemsToMap.SingleOrDefault(x => x.CalculationGroup.GroupCode == prevDisbsItem.CalculationGroup.GroupCode &&
                                                                     x.CalculationItem.TemplateItemCode == prevDisbsItem.CalculationItem.TemplateItemCode);
+                    if (disbsItemToMap == null) continue;
 
                     if (prevDisbsMapping.CTCItemID != null)
                     {

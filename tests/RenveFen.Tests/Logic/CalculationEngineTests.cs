@@ -6,6 +6,7 @@ using RenveFen.Framework.Model.Entities;
 using ERHeader = RenveFen.Framework.Model.Entities.ERHeader;
 using CalculationGroup = RenveFen.Framework.Model.Entities.CalculationGroup;
 using CalculationItem = RenveFen.Framework.Model.Entities.CalculationItem;
+using CalculationTemplate = RenveFen.Framework.Model.Entities.CalculationTemplate;
 using CompanyIncomeCategory = RenveFen.Framework.Model.Entities.CompanyIncomeCategory;
 using CompanyJournal = RenveFen.Framework.Model.Entities.CompanyJournal;
 using RTCHeader = RenveFen.Framework.Model.Entities.RTCHeader;
@@ -216,6 +217,33 @@ namespace RenveFen.Tests.Logic
             };
 
             Assert.Equal(new long[] { 1 }, items.FilterByCalculationGroupIDAndItemNull(5).Select(i => i.RTCItemID));
+        }
+
+        // DISBS roll-forward: a previous view's mapping whose DISBS_F item has no counterpart in the new view is
+        // not carried over, and the roll-forward goes on.
+        [Fact]
+        public async System.Threading.Tasks.Task DisbsRollForwardSkipsAMappingWhoseItemHasNoCounterpart()
+        {
+            var db = new FakeRenveFenDbContext();
+            var template = new CalculationTemplate { CalculationTemplateID = 1, TemplateName = "Disclosure on Income Statement and Balance Sheet" };
+            var groupF = new CalculationGroup { CalculationGroupID = 6, CalculationTemplateID = 1, GroupCode = "DISBS_F" };
+            var previous = new DISBSHeader { DISBSHeaderID = 1, CompanyID = 1, TaxPeriodID = 10, CreatedByUserID = 9 };
+            var view = new DISBSView { DISBSViewID = 3, DISBSHeaderID = 1, DISBSHeader = previous, Name = "Main" };
+            db.DISBSHeader.Add(previous);
+            db.DISBSView.Add(view);
+            db.DISBSItem.Add(new DISBSItem { DISBSItemID = 30, DISBSViewID = 3, DISBSView = view, CalculationGroupID = 6, CalculationGroup = groupF,
+                CalculationItemID = 70, CalculationItem = new CalculationItem { CalculationItemID = 70, CalculationGroupID = 6, TemplateItemCode = "F_OLD" } });
+            db.DISBSMapping.Add(new DISBSMapping { DISBSMappingID = 1, DISBSViewID = 3, DISBSItemID = 30, PreviousCTCItemID = 5 });
+            // The new view as its save stores it (the fake adds no graph and gives no IDs), found again by the reload.
+            db.DISBSView.Add(new DISBSView { Name = "Main" });
+
+            await CalculationLogic.CreateDISBSCalculation(db, RenveFen.Utilities.WaitOperations.WaitOperationUpdateChannel.GetWaitOperationUpdateChannel(),
+                new RenveFen.Utilities.WaitOperations.MeasuredWaitOperationTask("Create", null, 100), 1, 2,
+                new TaxPeriod { TaxPeriodID = 10 }, new TaxPeriod { TaxPeriodID = 20 }, new List<CalculationGroup> { groupF },
+                new List<CalculationItem>(), new List<CalculationTemplate> { template }, 0, new Dictionary<long, long>(),
+                new Dictionary<long, long?>(), false, new List<CTCItem>(), null, new LockInfo { UserID = 9 });
+
+            Assert.Equal(1, db.DISBSMapping.Count());
         }
     }
 }
