@@ -88,7 +88,7 @@ namespace RenveFen.Logic
 
                 var companyIncomeCategoryCache = new CompanyIncomeCategoryCache(db);
 
-                var designatedEntityAssessableLossDataFirstPass = await GetCombinedCtcData(db, lockInfo, thisTaxPeriod.TaxPeriodID, thisGroup.GroupID, hasMining);
+                var designatedEntityAssessableLossDataFirstPass = await GetCombinedCtcData(db, lockInfo, thisGroup.GroupID, thisTaxPeriod.TaxPeriodID, hasMining);
 
                 // Only the first entry of the combined data is read, and only the first table of
                 // its value is used to discover the income category columns, so an empty result
