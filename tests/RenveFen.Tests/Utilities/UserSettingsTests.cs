@@ -59,6 +59,8 @@ namespace RenveFen.Tests.Utilities
             }
         }
 
+        // Job 6 (user preferences), undo after a save: the saved layout and sign-in values stay, only the later edit
+        // goes back.
         [Fact]
         public void UndoAfterSaveKeepsTheSavedLayoutAndSignInValues()
         {
